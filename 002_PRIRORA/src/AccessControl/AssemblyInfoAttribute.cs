@@ -1,0 +1,11 @@
+using System;
+
+namespace AccessControl
+{
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

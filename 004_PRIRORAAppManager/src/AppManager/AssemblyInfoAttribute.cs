@@ -1,0 +1,9 @@
+using System;
+
+namespace AppManager
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

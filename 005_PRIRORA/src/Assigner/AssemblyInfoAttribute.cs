@@ -1,0 +1,9 @@
+using System;
+
+namespace Assigner
+{
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) {}
+    }
+}

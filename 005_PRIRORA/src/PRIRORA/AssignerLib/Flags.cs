@@ -1,0 +1,13 @@
+namespace PRIRORA.AssignerLib
+{
+    public enum FunctionEnableState
+    {
+        Disabled,
+        Enabled
+    }
+
+    /// <summary>
+    /// Notifies a named value change with its new value of type T.
+    /// </summary>
+    public delegate void AssignerVariableValueChanged<T>(string name, T value);
+}

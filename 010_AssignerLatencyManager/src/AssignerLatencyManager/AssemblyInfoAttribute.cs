@@ -1,0 +1,5 @@
+using System;
+
+namespace AssignerLatencyManager {
+	internal class AssemblyInfoAttribute : Attribute { public AssemblyInfoAttribute (String str) { } }
+}

@@ -1,0 +1,51 @@
+using PRIRORA.Blacklight;
+using PRIRORA.NetworkTypes.IODevice;
+
+namespace AudioEngine
+{
+    /// <summary>
+    /// Holds the lower and upper card slots of one connector and passes status changes to both.
+    /// </summary>
+    internal class DomainEditor
+    {
+        public DomainEditor(int blacklightPortIndex)
+        {
+            BlacklightPortIndex = blacklightPortIndex;
+
+            cards = new AspectFactory[]
+            {
+                new AspectFactory(BlacklightPortIndex, CardPosition.Lower),
+                new AspectFactory(BlacklightPortIndex, CardPosition.Upper)
+            };
+        }
+
+        internal AspectFactory[] cards;
+
+        public int BlacklightPortIndex { get; }
+
+        public void SetDeviceType(BlacklightDeviceStatus bl)
+        {
+            foreach (AspectFactory card in cards)
+            {
+                card.SetDeviceType(bl);
+            }
+        }
+
+        internal void ResetCurrentVersion()
+        {
+            foreach (AspectFactory card in cards)
+            {
+                card.ResetCurrentVersion();
+            }
+        }
+
+        /// <summary>
+        /// Values start at 1; they are passed on as the card index of the assigner functions.
+        /// </summary>
+        internal enum CardPosition
+        {
+            Lower = 1,
+            Upper = 2,
+        }
+    }
+}

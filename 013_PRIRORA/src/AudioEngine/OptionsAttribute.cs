@@ -1,0 +1,50 @@
+using PRIRORA.AudioEngineLib;
+
+namespace AudioEngine
+{
+    /// <summary>
+    /// Listens for join-emulator messages. Each message sets JoinEmulator on the process blocks it
+    /// names.
+    /// </summary>
+    class OptionsAttribute<TProcess> where TProcess : ProcessBlock, CommandResolver
+    {
+        private readonly DspConnections connections;
+        private readonly ProcessStore<TProcess> processStore;
+
+        /// <summary>
+        /// Messages from any connection other than the active one are ignored. Entries with an
+        /// out-of-range number, or a number with no block, are skipped, but their fields are still
+        /// read so the following entries stay aligned.
+        /// </summary>
+        private void OnJoinEmulatorMessage(ActivatorManager message)
+        {
+            if (this.connections.MessageSourceIsActiveConnection(message.ResolveMenuItem))
+            {
+                var numItems = message.ClearMethod();
+                for (var idx = 0; idx < numItems; ++idx)
+                {
+                    int num = (int)message.ClearMethod();
+                    bool joinEmulator = message.ExitDevice();
+                    if(num < processStore.PublishQueue())
+                    {
+                        var processBlock = processStore.ResolveTreeNode(num);
+                        if(processBlock != null)
+                        {
+                            // set the emulator flag on the process instance for num
+                            processBlock.JoinEmulator = joinEmulator;
+                        }
+                    }
+                }
+            }
+        }
+
+        public OptionsAttribute(ProcessStore<TProcess> processStore, int messageCode, DspConnections connections)
+        {
+            this.processStore = processStore;
+            this.connections = connections;
+            // Registers the handler in the constructor. From this point, messages with this code
+            // reach this instance.
+            this.connections.NavigateIcon(messageCode, OnJoinEmulatorMessage);
+        }
+    }
+}

@@ -1,0 +1,82 @@
+namespace AudioEngine
+{
+    using PRIRORA.AssignerLib;
+    using PRIRORA.NetworkTypes;
+
+    /// <summary>
+    /// Assigner function that publishes external card version data to the displays for the port
+    /// given by BlacklightPortIndex; it is display-only, so Input ignores everything.
+    /// </summary>
+    internal sealed class ProjectManager : AssignerFunction
+    {
+        public ProjectManager(FormDictionary formDictionary)
+            : base(
+                captionSet: "External151CardVersionData",
+                level: AssignerRegularity.BlacklightPort, 
+                index: AssignerRegularityHelper.ToRegular(
+                    assignerRegularity: AssignerRegularity.BlacklightPort, 
+                    numPorts: formDictionary.BlacklightPortIndex),
+                continuedMenuItemIndex: 0, 
+                displayAs: DisplayAs.Version, 
+                displayValue: null, 
+                inputValidity: InputValidity.None, 
+                outputValidity: OutputValidity.ValueOnly, 
+                displayUnits: DisplayUnits.Hex, 
+                ledColourType: LedColourType.Standard, 
+                persistent: true)
+        {
+        }
+
+        /// <summary>
+        /// Publishes the "no current version" state; the zero version number makes CleanDrive send
+        /// an empty version list.
+        /// </summary>
+        internal void DisconnectBitmap()
+        {
+            CleanDrive(name: "", versionNumber: 0, configurationVersionNumber: 0, description: "Error: No current version", sequenceCompatible: false);
+        }
+
+        /// <summary>
+        /// A version number of zero sends an empty version list instead of a VersionData entry, so
+        /// name, description and sequenceCompatible are dropped in that case.
+        /// </summary>
+        public void CleanDrive(
+            string name, uint versionNumber, uint configurationVersionNumber, string description, bool sequenceCompatible)
+        {
+            string configurationVersionString = configurationVersionNumber.ToString(provider: System.Globalization.CultureInfo.InvariantCulture);
+            // A configuration version of zero is shown as blank rather than "0".
+            if (configurationVersionNumber == 0)
+            {
+                configurationVersionString = "";
+            }
+
+            VersionListValueEventArgs valueEventArgs;
+
+            string versionNumberString = versionNumber.ToString(provider: System.Globalization.CultureInfo.InvariantCulture);
+            if (versionNumber > 0)
+            {
+                valueEventArgs = new VersionListValueEventArgs(
+                    new VersionData(
+                        name: name, 
+                        numberString: versionNumberString, 
+                        configurationVersionNumberString: configurationVersionString, 
+                        description: description, 
+                        sequenceCompatible: sequenceCompatible,
+                        directory: "Export"));
+            }
+            else
+            {
+                valueEventArgs = new VersionListValueEventArgs();
+            }
+
+            SendToDisplays(e: valueEventArgs);
+        }
+
+        /// <summary>
+        /// Display-only function, so input from the surface is deliberately ignored.
+        /// </summary>
+        protected override void Input(ValueEventArgs e)
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows.Controls;
+using PRIRORA.AutomationMenu.ViewModels;
+using PRIRORA.NetworkTypes;
+
+namespace PRIRORA.AutomationMenu.Controls.Broadcast.CueDetails.IOActions
+{
+	/// <summary>
+	/// Interaction logic for GpOutputActionItemView.xaml
+	/// </summary>
+	public partial class GpOutputActionItemView : UserControl
+	{
+		/// <summary>
+		/// This panel has no logic beyond loading its XAML.
+		/// </summary>
+		public GpOutputActionItemView()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using PRIRORA.BulkIO;
+using PRIRORA.NetworkTypes.IODevice;
+
+namespace Blacklight
+{
+    internal abstract class Condition : PRIRORA.UtilsLib.DisposableObject
+    {
+        /// <summary>
+        /// Receives the connectors to act on; an empty sequence is passed through as is.
+        /// </summary>
+        public abstract void DeleteReference(System.Collections.Generic.IEnumerable<MadiConnector> connectors);
+    }
+}

@@ -1,0 +1,15 @@
+using PRIRORA.WelveZo.Device;
+
+namespace BroadcastAudioServer
+{
+    internal sealed class MethodCollection : ISpecifiesDevicesBehaviour
+    {
+        /// <summary>
+        /// Device changes are accepted while the device is offline.
+        /// </summary>
+        public bool AllowsOfflineChanges
+        {
+            get { return true; }
+        }
+    }
+}

@@ -1,0 +1,394 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using PRIRORA.AccessControl;
+using PRIRORA.ApplicationViewController.ApplicationIncludes;
+using PRIRORA.ApplicationViewController.AssignerConfig;
+using PRIRORA.AssignerGroups;
+using PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders;
+using PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips;
+using PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips;
+using PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow;
+using PRIRORA.FrontPanel.Broadcast.AssignerConfig;
+using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.QuickControlLabels.Data;
+using PRIRORA.Severity;
+using PRIRORA.RalneRen.Hibernation;
+using PRIRORA.RalneRen.InputMonitor;
+using PRIRORA.RalneRen.ScreenSaver;
+using PRIRORA.StatusStrip.Data;
+using PRIRORA.TempestUtils;
+using PRIRORA.UIFramework;
+using PRIRORA.UIFramework.Assigner;
+using PRIRORA.UtilsLib;
+using PRIRORA.WpfCustomControls;
+
+namespace BroadcastChannelView
+{
+	/// <summary>
+	/// Main Channel View window
+	/// </summary>
+	public partial class ActivityStream : ApplicationViewMainWindow, IPopoutWindowParent
+	{
+		private static readonly SeverityTraceSource s_trace = new SeverityTraceSource("MainWindow", System.Diagnostics.SourceLevels.Warning);
+		protected readonly HibernationInputMonitor hibernationInputMonitor;		// handles monitoring the input for Hibernation
+		protected readonly TileScreenSaverMonitor tileScreenSaverMonitor;		// handles monitoring the input for the tile screen saver
+		/// <summary>
+		/// Gets the counter responsible for counting the period of inactivity on the surface
+		/// </summary>
+		public static InputInactivityCounter InputInactivityCounter
+		{
+			get;
+		} = new InputInactivityCounter();
+		/// <summary>
+		/// Both input monitors report against this source; it is static, so every window of this
+		/// class uses the same one.
+		/// </summary>
+		private static HibernationSource s_inputSource = HibernationSource.MainWindow;
+		#region Hibernation and Tile Screen Saver
+		/// <summary>
+		/// Construct the window and its components
+		/// </summary>
+		/// <param name="config">Args to auto-construct.</param>
+		public ActivityStream(string config, string identity) : base("BroadcastChannelView" + config, identity)
+		{
+			InitializeComponent();
+			AttachEventHandlers();
+			InitialiseScreen(config);
+			// Only the "1" configuration creates the hibernation and screen saver monitors; for
+			// any other value both fields stay null. Both monitors share the one static inactivity
+			// counter.
+			if (config == "1")
+			{
+				if (Options.Options.SupportsSurfaceHibernation)
+				{
+					hibernationInputMonitor = new HibernationInputMonitor(InputInactivityCounter, s_inputSource);
+				}
+				if (Options.Options.SupportsTileScreenSaver)
+				{
+					tileScreenSaverMonitor = new TileScreenSaverMonitor(InputInactivityCounter, s_inputSource);
+				}
+			}
+		}
+		/// <summary>
+		/// Gets the function to reset Hibernation
+		/// </summary>
+		/// <returns>The function to reset Hibernation</returns>
+		protected override Action GetHibernationResetInactivityFunction()
+		{
+			// The counter is initialised once with the type and has no setter, so the null branch
+			// is not reached by the shown code.
+			return (InputInactivityCounter != null) ? new Action(InputInactivityCounter.ResetInactivityCount) : null;
+		}
+		#endregion 
+		/// <summary>
+		/// Sets the screen for the configuration and brings the window to the front on a console.
+		/// </summary>
+		private void InitialiseScreen(string config)
+		{
+			// Unknown configuration strings fall back to the full channel view, the same as "1";
+			// only "2" picks the small view.
+			switch (config)
+			{
+				case "1":
+					ScreenID = ScreenID.ChannelView;
+					break;
+				case "2":
+					ScreenID = ScreenID.ChannelSmallView;
+					break;
+				default:
+					ScreenID = ScreenID.ChannelView;
+					break;
+			}
+			#region Window focus
+			if (ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole)
+			{
+				WindowState = WindowState.Normal;
+				// Setting Topmost on and then straight off raises the window to the front without
+				// leaving it pinned above other windows.
+				Topmost = true;
+				Topmost = false;
+			}
+			#endregion
+		}
+		#region Popup window show/hide methods and events
+		/// <summary>
+		/// Picks which bay section the details panel shows (an InfoView source gets one section,
+		/// anything else the channel view section), selects the channel, then shows the panel.
+		/// </summary>
+		private void ChannelStripView_ShowDetailsRequested(object sender, RoutedEventArgs e)
+		{
+			if (DataContext is StreamLoader viewModel)
+			{
+				if (e.OriginalSource is InfoView)
+				{
+					viewModel.ChannelDetails.BaySectionSelector.SelectEyeconixSectionIntoBay();
+				}
+				else
+				{
+					viewModel.ChannelDetails.BaySectionSelector.SelectChannelViewSectionIntoBay();
+				}
+			}
+			//Select this channel
+			if (e.OriginalSource is FrameworkElement feSource)
+			{
+				if (feSource.DataContext is StripViewModel vmChannelStrip)
+				{
+					// Pressing only when the LED is not on, since a press on an already selected
+					// channel would act on it again; a null LED state counts as not on and gets a
+					// press.
+					if (vmChannelStrip.Selected.BoolLedState != true)
+					{
+						vmChannelStrip.Selected.SendPress();
+					}
+				}
+			}
+			// The panel is shown even when the DataContext or the source is not of the expected
+			// type.
+			channelDetailsView.RequestShow();
+		}
+		#endregion
+		protected sealed override void AttachEventHandlers()
+		{
+			base.AttachEventHandlers();
+		}
+
+		protected sealed override void OnParentAppSelectedForView(bool selectionState)
+		{
+			if (!selectionState)
+			{
+				// Raised only when the parent app is deselected; a selection raises nothing.
+				DeselectedOrMoved?.Invoke(this, EventArgs.Empty);
+			}
+		}
+
+		public Control DetailsView
+		{
+			get
+			{
+				return channelDetailsView;
+			}
+		}
+		public event EventHandler DeselectedOrMoved;
+	}
+
+	/// <summary>
+	/// View Loader.
+	/// </summary> 
+	class StreamLoader : SkeletonRootViewModel, IMakesInitialAssignments
+	{
+		#region Child ViewModels
+		/// <summary>
+		/// Gets status strip our view model.
+		/// </summary>
+		private readonly StatusStripViewModel statusStrip;
+
+		/// <summary>
+		/// Gets strips view model
+		/// </summary>
+		private readonly StripsViewModel strips;
+
+		/// <summary>
+		/// Gets quick control labels view model
+		/// </summary>
+		private readonly QuickControlLabelsViewModel quickControlLabels;
+
+		/// <summary>
+		/// Gets follow detail view model
+		/// </summary>
+		private readonly LedSwitchAssignerControlViewModel followDetail;
+
+		/// <summary>
+		/// Gets the channel details view model
+		/// </summary>
+		private readonly ChannelDetailsViewModel channelDetails;
+		#endregion
+
+		#region constructors
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		public StreamLoader(ScreenViewMenuRootItem rootItem) : base(rootItem)
+		{
+			// Read before the children are built because the strips view model takes the mode in
+			// its constructor.
+			int stripsDisplayMode = GetStripsDisplayMode(rootItem);
+			// The two redundancy icon view models are built first so the status strip can take
+			// them for its T1 and T2 icons. The channel details view model uses the
+			// QuickControlLabels property, so it must follow the line that sets
+			// quickControlLabels.
+			AddChildren(
+				new RedundancyIconsViewModel(RedundancyRank.MasterRank).Show(out var masterRedundancyIcons),
+				new RedundancyIconsViewModel(RedundancyRank.SlaveRank).Show(out var slaveRedundancyIcons),
+				( statusStrip = new StatusStripViewModel() {
+					RedundancyIconsT1 = masterRedundancyIcons,
+					RedundancyIconsT2 = slaveRedundancyIcons
+				} ).Show(out var shownStatusStrip),
+				( strips = new StripsViewModel( true, stripsDisplayMode ) ).Show(out var shownStrips),
+				( quickControlLabels = new QuickControlLabelsViewModel() ).Show(out var shownQuickControlLabels),
+				( followDetail = new LedSwitchAssignerControlViewModel() ).Show(out var shownFollowDetail),
+				(channelDetails = new ChannelDetailsViewModel(QuickControlLabels)).Show(out var shownChannelDetails),
+				AccessControlClient.TheInstance);
+		}
+		#endregion
+		#region viewmodel properties
+		/// <summary>
+		/// Gets the status strip view model
+		/// </summary>
+		public StatusStripViewModel StatusStrip
+		{
+			get { return statusStrip; }
+		}
+
+		/// <summary>
+		/// Gets strips view model
+		/// </summary>
+		public StripsViewModel Strips
+		{
+			get { return strips; }
+		}
+
+		/// <summary>
+		/// Gets quick control labels view model
+		/// </summary>
+		public QuickControlLabelsViewModel QuickControlLabels
+		{
+			get { return quickControlLabels; }
+		}
+
+		/// <summary>
+		/// Gets follow detail view model
+		/// </summary>
+		public LedSwitchAssignerControlViewModel FollowDetail
+		{
+			get { return followDetail; }
+		}
+
+		/// <summary>
+		/// Gets the channel details view model
+		/// </summary>
+		public ChannelDetailsViewModel ChannelDetails
+		{
+			get { return channelDetails; }
+		}
+		#endregion
+
+		public override void Load()
+		{
+	        base.Load();
+
+			using ( var scopedAssigner = new AssignerScope() { Regularity = AssignerRegularity.Controls } )
+			{
+				// Children load inside one Controls-scoped assigner, and the follow detail button
+				// is built before the scope is disposed, so both share that scope.
+				LoadAllScopedChildren(scopedAssigner);
+
+				scopedAssigner.BuildAssignerControls( new Dictionary<IBuildsAssignerControl, string>() {
+					{ FollowDetail, "FollowDetailButton" }
+				});
+			}
+		}
+
+		public void MakeInitialAssignments()
+		{
+			// Each call pairs one control group with one function group; the root groups go first,
+			// then the status bar, meters, ordinal, popout automation and user button groups.
+			Singleton<GroupManager>.Instance.Assign(
+				id_controlGroup: ApplicationViewControllerGroups.RootControlGroupId,
+				id_functionGroup: ApplicationViewControllerGroups.RootFunctionGroupId);
+			Singleton<GroupManager>.Instance.Assign(
+				id_controlGroup: ChannelViewStaticGroups.RootControlGroupId,
+				id_functionGroup: ChannelViewStaticGroups.RootFunctionGroupId);
+			// The status bar pairs a Controls-scoped control group with a Discrete-scoped function
+			// group, unlike the other fixed pairs, which are Controls on both sides.
+			Singleton<GroupManager>.Instance.Assign(
+				id_controlGroup: new ControlGroupId(
+					name: "StatusBarControls",
+					scope: AssignerRegularity.Controls,
+					ordinal: 0,
+					subordinal: 0),
+				id_functionGroup: new FunctionGroupId(
+					name: "StatusBarFunctions",
+					scope: AssignerRegularity.Discrete,
+					ordinal: 0,
+					subordinal: 0));
+			Singleton<GroupManager>.Instance.Assign(
+				id_controlGroup: new ControlGroupId(
+					name: "SummaryMeterDisplayControls",
+					scope: AssignerRegularity.Controls,
+					ordinal: 0,
+					subordinal: 0),
+				id_functionGroup: new FunctionGroupId(
+					name: "SummaryMeterDisplayFunctions",
+					scope: AssignerRegularity.Controls,
+					ordinal: 0,
+					subordinal: 0));
+
+			AssignOrdinalGroups();
+			Singleton<GroupManager>.Instance.Assign(	// Popout Automation
+				id_controlGroup: DynamicAutomationGroups.PopoutControlGroupId,
+				id_functionGroup: DynamicAutomationGroups.PopoutFunctionGroupId);
+
+			Singleton<GroupManager>.Instance.Assign(
+				id_controlGroup: new ControlGroupId(
+					name: "ChannelViewUserButtonsControls",
+					scope: AssignerRegularity.Controls,
+					ordinal: 0,
+					subordinal: 0),
+				id_functionGroup: new FunctionGroupId(
+					name: "ChannelViewUserButtonsFunctions",
+					scope: AssignerRegularity.Controls,
+					ordinal: 0,
+					subordinal: 0));
+		}
+
+		private void AssignOrdinalGroups()
+		{
+			// Monitor mode ordinals run from 1 to 4 inclusive, so four pairs are assigned.
+			const int MAX_NUMBER_OF_MONITOR_MODES = 4;
+			for (int monitorModeOrdinal = 1; monitorModeOrdinal <= MAX_NUMBER_OF_MONITOR_MODES; ++monitorModeOrdinal)
+			{
+				Singleton<GroupManager>.Instance.Assign(
+					id_controlGroup: new ControlGroupId(
+						name: "StudioMonitorControls",
+						scope: AssignerRegularity.StudioMonitorModes,
+						ordinal: monitorModeOrdinal,
+						subordinal: 0),
+					id_functionGroup: new FunctionGroupId(
+						name: "StudioMonitorFunctions",
+						scope: AssignerRegularity.StudioMonitorModes,
+						ordinal: monitorModeOrdinal,
+						subordinal: 0));
+			}
+
+			// One pair per DAW plugin instance, each keyed by the instance number as its ordinal.
+			foreach (int channelPluginInstance in AssignerRegularityHelper.AllRegulars(AssignerRegularity.DawPluginInstances))
+			{
+				Singleton<GroupManager>.Instance.Assign(
+					id_controlGroup: new ControlGroupId(
+						name: "DawPopoutControls",
+						scope: AssignerRegularity.DawPluginInstances,
+						ordinal: channelPluginInstance,
+						subordinal: 0),
+					id_functionGroup: new FunctionGroupId(
+						name: "DawPopoutFunctions",
+						scope: AssignerRegularity.DawPluginInstances,
+						ordinal: channelPluginInstance,
+						subordinal: 0));
+			}
+		}
+
+		private int GetStripsDisplayMode(ScreenViewMenuRootItem rootItem)
+		{
+			// Any other root item fails the assertion; if it goes on, it gets mode 1.
+			PriroraAssert.Assert(rootItem == ScreenViewMenuRootItem.ExtendedChannelView || rootItem == ScreenViewMenuRootItem.SmallExtendedChannelView);
+
+			// SmallExtendedChannelView gives mode 2 and everything else mode 1, the same 1 and 2
+			// used as the window configurations.
+			return rootItem == ScreenViewMenuRootItem.SmallExtendedChannelView ? 2 : 1;
+		}
+	}
+}

@@ -1,0 +1,46 @@
+namespace BroadcastChannelView {
+    public class StreamOptions : System.Windows.Application {
+
+        public StreamOptions() {
+        }
+
+        private bool contentLoaded;
+        private readonly DeploymentAttribute appHelper = new DeploymentAttribute();
+        
+        #region Assorted Getters
+        private DeploymentAttribute ChannelViewApp {
+            get {
+                return appHelper;
+            }
+        }
+        #endregion
+
+        private void App_OnStartup(object sender, System.Windows.StartupEventArgs args) {
+            if (!PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole) {
+                System.Windows.Media.RenderOptions.ProcessRenderMode = System.Windows.Interop.RenderMode.SoftwareOnly;
+            }
+            ChannelViewApp.AppStartup(this, sender, args);
+        }
+        
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void ConnectDevice() {
+            if (contentLoaded) {
+                return;
+            }
+            contentLoaded = true;
+            this.Startup += new System.Windows.StartupEventHandler(this.App_OnStartup);
+            System.Uri resourceLocater = new System.Uri("/BroadcastChannelView;component/app.xaml", System.UriKind.Relative);
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+        }
+
+        [System.STAThreadAttribute()]
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public static void ExtractDrive() {
+            StreamOptions application = new StreamOptions();
+            application.ConnectDevice();
+            application.Run();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+
+namespace BroadcastEffectsMenu
+{
+    /// <summary>
+    /// Interaction logic for EffectsView.xaml
+    /// </summary>
+    public partial class ControlTree : UserControl
+    {
+        /// <summary>
+        /// Class name must stay equal to x:Class in EffectsView.xaml, or the generated partial will
+        /// not merge.
+        /// </summary>
+        public ControlTree()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Windows;
+
+namespace BroadcastEffectsMenu
+{
+    public class OptionsManager : Application 
+    {
+        private bool _contentLoaded;
+
+        public OptionsManager()
+        {
+        }
+
+        private readonly DialogCollection  _effectsMenu = new DialogCollection();
+
+        private DialogCollection EffectsMenuApp
+        {
+            get { return _effectsMenu; }
+        }
+
+
+        private void App_OnStartup(object sender, StartupEventArgs args)
+        {
+            EffectsMenuApp.AppStartup(this, sender, args);
+        }
+
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public void ResolveTreeNode() 
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            this.Startup += new System.Windows.StartupEventHandler(App_OnStartup);
+            System.Uri resourceLocater = new System.Uri("/BroadcastEffectsMenu;component/app.xaml", System.UriKind.Relative);
+            
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+        }
+
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.STAThreadAttribute()]
+        public static void PublishQueue() 
+        {
+            OptionsManager app = new OptionsManager();
+            app.ResolveTreeNode();
+            app.Run();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+namespace BroadcastEffectsMenu
+{
+    /// <summary>
+    /// Interaction logic for SidebarView.xaml
+    /// </summary>
+    public partial class ServerLayout : UserControl
+    {
+        public ServerLayout()
+        {
+            // Builds the empty UserControl from SidebarView.xaml; removing this leaves the control
+            // with no content.
+            InitializeComponent();
+        }
+    }
+}

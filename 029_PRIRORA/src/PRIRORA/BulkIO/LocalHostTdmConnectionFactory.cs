@@ -1,0 +1,41 @@
+using PRIRORA.IONet;
+using PRIRORA.UtilsLib;
+using PRIRORA.IONet.Connections;
+
+namespace PRIRORA.BulkIO
+{
+    /// <summary>
+    /// Base for per-protocol factories that resolve terminals on the local host for a TDM port
+    /// index.
+    /// </summary>
+    public abstract class LocalHostTdmConnectionFactory
+    {
+        private readonly TdmCommunicationsProtocol _communicationsProtocol;
+        private readonly HostID _localHostId;
+
+        protected LocalHostTdmConnectionFactory(TdmCommunicationsProtocol communicationsProtocol)
+        {
+            PriroraAssert.Assert(communicationsProtocol != null);
+            _communicationsProtocol = communicationsProtocol;
+            // The local host id is read once at construction and does not follow later changes in
+            // NetManager.
+            _localHostId = NetManager.Instance.LocalId;
+        }
+
+        public TdmCommunicationsProtocol CommunicationsProtocol { get { return _communicationsProtocol; } }
+
+        public HostID LocalHostId
+        {
+            get
+            {
+                return _localHostId;
+            }
+        }
+
+        /// <summary>
+        /// Callers pass SignalFlows.Out for a transmit terminal and SignalFlows.In for a receive
+        /// terminal.
+        /// </summary>
+        public abstract Terminal GetLocalTerminal(short localTdmPortIndex, SignalFlows signalFlow);
+    }//class END
+}//namespace END

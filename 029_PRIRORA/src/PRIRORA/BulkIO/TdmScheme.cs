@@ -1,0 +1,18 @@
+namespace PRIRORA.BulkIO
+{
+    /// <summary>
+    /// Constants that relate to how samples should be assembled/split in a TDM frame.
+    /// </summary>
+    public enum TdmScheme
+    {
+        /// <summary>
+        /// Samples from different ports alternate within the frame.
+        /// </summary>
+        InterleavedPorts,
+
+        /// <summary>
+        /// Each port's samples are kept together in one contiguous run.
+        /// </summary>
+        Block
+    }
+}

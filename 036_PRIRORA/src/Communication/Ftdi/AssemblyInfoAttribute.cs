@@ -1,0 +1,11 @@
+using System;
+
+namespace Communication.Ftdi
+{
+  class AssemblyInfoAttribute : Attribute
+  {
+    public AssemblyInfoAttribute(string str)
+    {
+    }
+  }
+}

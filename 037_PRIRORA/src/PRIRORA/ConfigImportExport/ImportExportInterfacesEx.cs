@@ -1,0 +1,128 @@
+namespace PRIRORA.ConfigImportExport
+{
+    using System;
+    using System.Collections.Generic;
+    using NetworkTypes;
+
+    /// <summary>
+    /// Path data plus the position at which it is listed.
+    /// </summary>
+    public class ConfiguredPathData : PathData
+    {
+        public int DisplayIndex { get; set; }
+    }
+
+    /// <summary>
+    /// Applied to FormatName members to give their channel count.
+    /// </summary>
+    public class NumComponentsAttribute : Attribute
+    {
+        public NumComponentsAttribute(int numComponents)
+        {
+            NumComponents = numComponents;
+        }
+
+        public int NumComponents { get; private set; }
+    }
+
+    /// <summary>
+    /// Represents a config path format to export.
+    /// </summary>
+    public class PathData
+    {
+        public string Name { get; set; }
+        public FormatId FormatIdData { get; set; }
+
+        public override string ToString()
+        {
+            // Quoted so it reads as one field; throws if FormatIdData is null.
+            return string.Format("\"{0} - {1}\"", Name, FormatIdData.ToString());
+        }
+    }
+
+    /// <summary>
+    /// Values are explicit, so reordering members keeps the stored numbers; each member needs
+    /// NumComponents for FormatUtilities to load.
+    /// </summary>
+    public enum FormatName
+    {
+        /// <summary>
+        /// Invalid carries 1 component so the startup assert, which requires more than 0, still
+        /// passes.
+        /// </summary>
+        [NumComponents(1)]
+        [System.ComponentModel.Description("InvalidConsoleConfigFormat")]
+        Invalid = 0,
+
+        [NumComponents(1)] [System.ComponentModel.Description("Mono")] Mono = 1,
+        [NumComponents(2)] [System.ComponentModel.Description("Stereo")] Stereo = 2,
+        [NumComponents(3)] [System.ComponentModel.Description("LCR")] LCR = 3,
+        [NumComponents(4)] [System.ComponentModel.Description("4.0")] FourNought = 4,
+        [NumComponents(6)] [System.ComponentModel.Description("5.1")] FiveOne = 5,
+        [NumComponents(8)] [System.ComponentModel.Description("7.1")] SevenOne = 6,
+        /// <summary>
+        /// Widths repeat across layouts (5.1.2, 7.1 and 4.0.4 are all 8), so width alone cannot
+        /// identify a format.
+        /// </summary>
+        [NumComponents(8)] [System.ComponentModel.Description("5.1.2")] FiveOneTwo = 7,
+        [NumComponents(10)] [System.ComponentModel.Description("5.1.4")] FiveOneFour = 8,
+        [NumComponents(10)] [System.ComponentModel.Description("7.1.2")] SevenOneTwo = 9,
+        [NumComponents(12)] [System.ComponentModel.Description("7.1.4")] SevenOneFour = 10,
+        [NumComponents(8)] [System.ComponentModel.Description("4.0.4")] FourZeroFour = 11,
+    }
+
+    /// <summary>
+    /// Supplies the configured paths of one regularity for export and raises an event when their
+    /// count changes.
+    /// </summary>
+    public interface IExportsPathConfigurations
+    {
+        event EventHandler FormattedPathCountChanged;
+
+        /// <summary>
+        /// Returns a count of all paths, excluding defaults, 
+        /// that are <see cref="AssignerRegularity.MIX_SINGLEINPUT"/>
+        /// or <see cref="AssignerRegularity.MIX_MULTI"/>
+        /// </summary>
+        int GetFormattedPathCount();
+
+        List<ConfiguredPathData> GetConfiguredPathDataList();
+    }
+
+    /// <summary>
+    /// Applies imported path formats for one regularity and reports DSP usage.
+    /// </summary>
+    public interface IImportsPathConfigurations
+    {
+        AssignerRegularity Regularity { get; }
+
+        /// <summary>
+        /// When overwriteCurrentPaths is false the imported paths are expected to add to the
+        /// existing ones.
+        /// </summary>
+        void ImportPathConfigurations(List<PathData> pathConfigDataList, Boolean overwriteCurrentPaths);
+
+        /// <summary>
+        /// Returns a count of remaining paths that can be added,
+        /// these will be <see cref="AssignerRegularity.MIX_SINGLEINPUT"/>
+        /// or <see cref="AssignerRegularity.MIX_MULTI"/>
+        /// </summary>
+        int GetFreeDspPathCount();
+
+        int GetUsedDspPathCount();
+
+        DspStats GetDspCounts();
+    }
+
+    /// <summary>
+    /// Looks up importers and exporters by regularity and lets callers watch DSP usage.
+    /// </summary>
+    public interface IManagesPathConfigurations
+    {
+        IImportsPathConfigurations GetImportConfiguratorForRegularity(AssignerRegularity regularity);
+
+        IExportsPathConfigurations GetExportConfiguratorForRegularity(AssignerRegularity regularity);
+
+        void AddDspUsageChangedEventHandler(AssignerRegularity regularity, EventHandler handler);
+    }
+}

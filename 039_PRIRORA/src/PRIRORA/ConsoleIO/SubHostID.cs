@@ -1,0 +1,46 @@
+namespace PRIRORA.ConsoleIO {
+    /// <summary>
+    /// Sub-host kinds; values are implicit from zero, so inserting or reordering members changes
+    /// the numbers of later ones.
+    /// </summary>
+    public enum SubHostID {
+        Analogue,
+        Aes,
+        Gpi,
+        Channel,
+        DryChannel,
+        Aux,
+        DryAux,
+        Stem,
+        DryStem,
+        Master,
+        DryMaster,
+        Vca,
+        EffectsRack,
+        Talkback,
+        SoloChannel,
+        MatrixChannel,
+        Matrix,
+        Madi,
+        Blacklight,
+        EffectsLoop,
+        Scene,
+        Midi,
+        Dante,
+        GpioLogicBlock,
+        TrackBus,
+        MixMinus,
+        AflBus,
+        PflBus,
+        ToneBus,
+        IdentBus,
+        StudioMonitor,
+        MonitorSection,
+        Event,
+        IpMidi,
+        ExternalGpi,
+        ExternalMidi,
+        SignalSwitcher,
+        VirtualGpio,
+    }
+}

@@ -1,0 +1,29 @@
+using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet;
+using PRIRORA.DanteDotNet.Diagnostics.ConMon;
+
+namespace DanteDotNet.Diagnostics
+{
+    sealed internal class PluginPaneEditor : Command
+    {
+        public PluginPaneEditor()
+        {}
+
+        public override CmdBase Cmd
+        {
+            get
+            {
+                return new Cmd( "PROFiler", "Prints tardy ConMon client activity.", PrintTardyWork);
+            }
+        }
+
+
+        /// <summary>
+        /// Hands the profiler's tardy work list to ImageTypePaneEditor.SplitFunction for output.
+        /// </summary>
+        private void PrintTardyWork( UserArgumentValues values )
+        {
+            ImageTypePaneEditor.SplitFunction( DanteAPI.ConMonClient.Profiler.TardyWork );
+        }
+    }
+}

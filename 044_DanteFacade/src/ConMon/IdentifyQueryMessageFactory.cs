@@ -1,0 +1,15 @@
+namespace DanteFacade.ConMon
+{
+    /// <summary>
+    /// Factory for identify query messages
+    /// </summary>
+    public class IdentifyQueryMessageFactory
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public IdentifyQueryMessageFactory()
+        {
+        }
+    }
+}

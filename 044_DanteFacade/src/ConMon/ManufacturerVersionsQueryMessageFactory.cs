@@ -1,0 +1,9 @@
+namespace DanteFacade.ConMon
+{
+    /// <summary>
+    /// Generates manufacturer_versions_query messages.
+    /// </summary>
+    public class ManufacturerVersionsQueryMessageFactory
+    {
+    }
+}

@@ -1,0 +1,15 @@
+namespace DanteFacade.Domains
+{
+	/// <summary>
+	/// Values 3 and 4 are unused, so numbers taken from native code must keep these exact values.
+	/// </summary>
+	public enum DomainHandlerState : int
+	{
+		Disabled = 0,
+		Discovering = 1,
+		Disconnected = 2,
+		Connecting = 5,
+		Connected = 6,
+		Error = 7,
+	}
+}

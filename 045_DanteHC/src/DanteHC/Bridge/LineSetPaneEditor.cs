@@ -1,0 +1,19 @@
+namespace DanteHC.Bridge
+{
+    /// <summary>
+    /// Event data for one VTL count entry. Its values are fixed at construction.
+    /// </summary>
+    internal class LineSetPaneEditor
+    {
+        public LineSetPaneEditor(int blacklightPortNumber, ushort vtlCount, IconQueuePaneEditor direction)
+        {
+            this.BlacklightPortNumber = blacklightPortNumber;
+            this.VtlCount = vtlCount;
+            this.Direction = direction;
+        }
+
+        public int BlacklightPortNumber { get; private set; }
+        public ushort VtlCount { get; private set; }
+        public IconQueuePaneEditor Direction { get; private set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DanteHC.ViewModels
+{
+    class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

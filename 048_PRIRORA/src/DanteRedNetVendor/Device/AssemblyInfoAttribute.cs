@@ -1,0 +1,12 @@
+using System;
+
+namespace DanteRedNetVendor.Device
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(String str)
+        {
+            
+        }
+    }
+}

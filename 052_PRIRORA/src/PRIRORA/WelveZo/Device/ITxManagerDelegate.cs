@@ -1,0 +1,15 @@
+using PRIRORA.WelveZo.Implementation;
+using PRIRORA.WelveZo.Implementation.Messaging;
+using PRIRORA.WelveZo.Implementation.Tx;
+
+namespace PRIRORA.WelveZo.Device
+{
+   public interface ITxManagerDelegate
+   {
+      bool TransmitArguments(PRIRORA.WelveZo.Implementation.Operations.Arguments args);
+
+      bool ReadyToTransmit();
+
+      void TryValidate();
+   }
+}

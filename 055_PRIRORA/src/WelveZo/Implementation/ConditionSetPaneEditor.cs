@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.IO;
+using PRIRORA.WelveZo;
+using PRIRORA.WelveZo.Implementation;
+using PRIRORA.WelveZo.Implementation.Operations;
+using PRIRORA.UtilsLib;
+namespace WelveZo.Implementation
+{
+    internal class ConditionSetPaneEditor
+    {
+        private const uint valuesDisposed = 1U;
+        private readonly ParameterId currentPath;
+        private readonly ResultCode currentWindow;
+        private readonly uint parentNames;
+        private readonly uint versionSet;
+        private readonly bool wrapperToken;
+        internal ConditionSetPaneEditor(ParameterId valuesDisposed, ResultCode currentPath, uint currentWindow, uint parentNames, bool versionSet)
+        {
+            this.currentPath = valuesDisposed;
+            this.currentWindow = currentPath;
+            this.parentNames = currentWindow;
+            this.versionSet = parentNames;
+            this.wrapperToken = versionSet;
+        }
+
+        internal ConditionSetPaneEditor(ParameterId valuesDisposed, uint currentPath, uint currentWindow, bool parentNames)
+            : this(valuesDisposed, ResultCode.OK, currentPath, currentWindow, parentNames)
+        {
+        }
+
+        internal ConditionSetPaneEditor(BinaryReader valuesDisposed, Version currentPath, Operation currentWindow, bool parentNames)
+        {
+            PriroraAssert.Assert(valuesDisposed != null);
+            this.currentPath = ((ParameterId)BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
+            ParameterOperation parameterOperation = currentWindow as ParameterOperation;
+            int num;
+            if (!(currentWindow is ParameterOperation))
+            {
+                num = 0;
+            }
+            else
+            {
+                num = (int)parameterOperation.DefaultResult;
+            }
+            var setParametersResponseIsV012Style = !(num == 3 && this.ParameterId == ParameterId.DDM_HEADER_VX) && parentNames;
+            this.wrapperToken = ProtocolVersioning.VersionHasLegacyParameterVersioning(currentPath);
+            
+            if (this.HasLegacyParameterVersion)
+            {
+                valuesDisposed.BaseStream.Seek(4L, SeekOrigin.Current);
+            }
+            this.currentWindow = ResultCode.OK;
+            if (((currentWindow as ParameterOperation)?.ContainsResultCode ?? false) && !setParametersResponseIsV012Style)
+            {
+                this.currentWindow = ((ResultCode)BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
+            }
+            this.parentNames = BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed);
+            this.versionSet = (setParametersResponseIsV012Style ? 0U : BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
+            
+        }
+
+        internal ParameterId ParameterId => this.currentPath;
+        internal ResultCode ResultCode => this.currentWindow;
+        internal uint Size => this.parentNames;
+        internal uint Checksum => this.versionSet;
+        internal bool HasLegacyParameterVersion => this.wrapperToken;
+
+        internal IEnumerable<uint> ExitOptions
+        {
+            get
+            {
+                yield return (uint)this.ParameterId;
+                if (this.HasLegacyParameterVersion)
+                {
+                    yield return ConditionSetPaneEditor.valuesDisposed;
+                }
+                yield return this.Size;
+                yield return this.Checksum;
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.IO;
+using PRIRORA.WelveZo;
+using PRIRORA.WelveZo.Implementation.Streaming;
+using PRIRORA.UtilsLib;
+
+namespace WelveZo.Implementation
+{
+    [Type(typeof(uint))]
+    internal sealed class UInt32TypeCodec : TypeCodec
+    {
+        public override IEnumerable<uint> Encode(object obj)
+        {
+            // The value must be a boxed int; the unbox cast throws for a boxed uint. Negative ints
+            // keep their bit pattern, so -1 becomes 0xFFFFFFFF.
+            yield return (uint)(int)obj;
+        }
+
+        public override object Decode(BinaryReader reader, uint maxWords)
+        {
+            PriroraAssert.Assert(maxWords >= 1, "At least one word is required to decode UInt32");
+            return reader.ReadUInt32BigEndian();
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using PRIRORA.IONet;
+using PRIRORA.IODevice;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
+
+namespace DanteStageBox.Driver
+{
+    internal sealed class DatabaseProviderPluginEventArgs : DeviceIOBuilder
+    {
+        private ushort inputCount;
+        private ushort outputCount;
+
+        public DatabaseProviderPluginEventArgs()
+        {
+        }
+
+        public ushort InputCount
+        {
+            get
+            {
+                return inputCount;
+            }
+            set
+            {
+                inputCount = value;
+            }
+        }
+
+        public ushort OutputCount
+        {
+            get
+            {
+                return outputCount;
+            }
+            set
+            {
+                outputCount = value;
+            }
+        }
+
+        /// <summary>
+        /// Builds one channel per count for the profile's slot, numbered from 1: with InputCount 3,
+        /// an Input profile gives channels 1, 2 and 3. A count of zero gives an empty array.
+        /// </summary>
+        public override DeviceIO[] BuildDeviceIO(IoFamilyProfile ioFamilyProfile)
+        {
+            ChannelFactory filter = new ChannelFactory
+            {
+                ioFamilyProfile = ioFamilyProfile,
+            };
+
+            switch (filter.ioFamilyProfile.IoStyle)
+            {
+                // Paired network receive and transmit channels are not built here, so such a
+                // profile is rejected.
+                case IoStyle.NetRxTxPairs:
+                    throw new ArgumentException();
+                case IoStyle.Input:
+                    return Enumerable.Range(1, (int)InputCount).Select<int, AddinListPluginEventArgs>(filter.CreateInput).ToArray<DeviceIO>();
+                case IoStyle.Output:
+                    return Enumerable.Range(1, (int)OutputCount).Select<int, GroupSerializerPluginEventArgs>(filter.CreateOutput).ToArray<DeviceIO>();
+                default:
+                    // Any other style is outside what this builder knows and is rejected.
+                    throw new ArgumentOutOfRangeException();
+            }
+        }
+
+        /// <summary>
+        /// Holds the profile so every channel created by one call shares its slot.
+        /// </summary>
+        private sealed class ChannelFactory
+        {
+            public IoFamilyProfile ioFamilyProfile;
+
+            internal AddinListPluginEventArgs CreateInput(int channelNumber)
+            {
+                return new AddinListPluginEventArgs(ioFamilyProfile.Slot, channelNumber);
+            }
+
+            internal GroupSerializerPluginEventArgs CreateOutput(int channelNumber)
+            {
+                return new GroupSerializerPluginEventArgs(ioFamilyProfile.Slot, channelNumber);
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using PRIRORA.WelveZo.Ownership;
+using PRIRORA.IONet.Domains;
+using PRIRORA.DraneNo.IODevice;
+
+namespace DanteStageBox.Driver
+{
+	internal abstract partial class OptionsDesignerPluginEventArgs : AudioInputChannel, ITransmittedChannel
+	{
+		#region Initiate and tear-down
+
+		/// <summary>
+		/// Chains to the three-argument constructor with false as the third argument, so inputs
+		/// built through this overload always take that default.
+		/// </summary>
+		protected OptionsDesignerPluginEventArgs(Slot captionSet, int urlInitialized) :
+			this(captionSet, urlInitialized, false)
+		{
+		}
+		#endregion
+		#region Hardware presence
+
+		/// <inheritdoc />
+		public sealed override DomainId? OwnershipDomainId => DomainId.Preset;
+		#endregion
+	} // class OptionsDesignerPluginEventArgs
+} // namespace DanteStageBox.Driver

@@ -1,0 +1,23 @@
+using PRIRORA.UIFramework.Assigner.Annotations;
+
+namespace DanteStageBoxGUI.ViewModels
+{
+    /// <summary>
+    /// "Reset" yields "DanteStageBox.Device.Reset"; StageBoxVm applies this to device-level
+    /// switches.
+    /// </summary>
+    internal class EmulatorPluginEventArgs : AssignableControlAttribute
+    {
+        public EmulatorPluginEventArgs(string controlName, string functionName) : base(controlName,
+            "DanteStageBox.Device." + functionName)
+        {
+        }
+
+        /// <summary>
+        /// Function name defaults to the control name.
+        /// </summary>
+        public EmulatorPluginEventArgs(string controlName) : this(controlName, controlName)
+        {
+        }
+    }
+}

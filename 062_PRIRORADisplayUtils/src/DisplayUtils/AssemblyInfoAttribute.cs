@@ -1,0 +1,11 @@
+using System;
+
+namespace DisplayUtils
+{
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(String str)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace PRIRORA.DisplayUtils
+{
+    /// <summary>
+    /// Selects how the dynamics time plot begins, either open or closed.
+    /// </summary>
+    public enum DynTimePlotType
+    {
+        StartOpen,
+        StartClosed
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+namespace Effects.AssignerConfig
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

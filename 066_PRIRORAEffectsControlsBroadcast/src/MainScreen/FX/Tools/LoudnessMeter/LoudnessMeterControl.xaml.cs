@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace PRIRORA.Effects.Controls.Broadcast.MainScreen.FX.Tools.LoudnessMeter
+{
+    /// <summary>
+    /// Interaction logic for LoudnessMeterControl.xaml
+    /// </summary>
+    public partial class LoudnessMeterControl : UserControl
+    {
+        /// <summary>
+        /// Builds the element tree from the matching XAML; it must run first.
+        /// </summary>
+        public LoudnessMeterControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

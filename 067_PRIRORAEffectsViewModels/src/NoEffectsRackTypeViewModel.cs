@@ -1,0 +1,15 @@
+using PRIRORA.UIFramework;
+
+namespace PRIRORA.Effects.ViewModels
+{
+    /// <summary>
+    /// View model with no state, used when a rack has no effects type.
+    /// </summary>
+    public class NoEffectsRackTypeViewModel : ViewModel
+    {
+        public NoEffectsRackTypeViewModel()
+        {
+            
+        }
+    }
+}

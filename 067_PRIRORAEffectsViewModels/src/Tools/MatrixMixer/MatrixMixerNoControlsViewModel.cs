@@ -1,0 +1,25 @@
+using PRIRORA.NetworkTypes;
+using PRIRORA.UIFramework;
+
+namespace PRIRORA.Effects.ViewModels.Tools.MatrixMixer
+{
+    /// <summary>
+    /// Shown in place of the matrix controls; it only carries the effect type and a fixed message.
+    /// </summary>
+    public class MatrixMixerNoControlsViewModel : ViewModel
+    {
+        private readonly EffectsRackType type;
+
+        public MatrixMixerNoControlsViewModel(EffectsRackType type)
+        {
+            this.type = type;
+        }
+
+        public EffectsRackType EffectType { get { return type; } }
+
+        /// <summary>
+        /// Static, so a view can bind to it without an instance.
+        /// </summary>
+        public static string UserInfo { get { return "Controls for this effect are managed from the main screen"; } }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using PRIRORA.CmdInterp;
+using PRIRORA.UtilsLib;
+
+namespace PRIRORA.EventManagement
+{
+    /// <summary>
+    /// Console command that adds a new source to the event identified by currentId.
+    /// </summary>
+    internal class NetworkEventArgsPluginEventArgs : TextFileEventArgsPluginEventArgs
+    {
+        private const string NodeIndex = "NEWeventSource";
+        private const string NodeText = "Create New Source for the Event.";
+
+
+        internal NetworkEventArgsPluginEventArgs(CmdLevel level, int currentId)
+            : base(level, currentId, NodeIndex, NodeText)
+        {
+        }
+
+        protected override void SaveConfig(UserArgumentValues argCollection)
+        {
+            // The result is dereferenced directly, so a null return would throw here.
+            var eventSource = Singleton<EventManager>.Instance.ListDialog(currentId);
+            Console.WriteLine($"Event Source {eventSource.UniqueId} created.");
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using PRIRORA.CmdInterp;
+using PRIRORA.UtilsLib;
+
+namespace PRIRORA.EventManagement
+{
+    /// <summary>
+    /// Console command that selects the event identified by currentId.
+    /// </summary>
+    internal class WindowTablePluginEventArgs : TextFileEventArgsPluginEventArgs
+    {
+        private const string NodeIndex = "SELecteevent";
+        private const string NodeText = "Select Event in the EventManager.";
+
+        internal WindowTablePluginEventArgs(CmdLevel level, int currentId)
+            : base(level, currentId, NodeIndex, NodeText)
+        {
+        }
+
+        protected override void SaveConfig(UserArgumentValues args)
+        {
+            // The confirmation is printed after this call, so it only appears if the call does not
+            // throw.
+            Singleton<EventManager>.Instance.ClearGroup(currentId);
+
+            Console.WriteLine($"Event {currentId} selected.");
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace PRIRORA.UtilsLib
+{
+    public static class FileSizeUtils
+    {
+        public static long FileLengthToDiskSize(long fileLength)
+        {
+            const double InitialBpbSizeMultiplier = 1.05;
+
+            double targetDiskSize = fileLength * InitialBpbSizeMultiplier;
+
+            return (long) (targetDiskSize);
+        }
+    }
+}

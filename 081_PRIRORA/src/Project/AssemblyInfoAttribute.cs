@@ -1,0 +1,10 @@
+namespace Project
+{
+    class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+            
+        }
+    }
+}

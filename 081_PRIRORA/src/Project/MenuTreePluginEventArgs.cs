@@ -1,0 +1,32 @@
+using System.IO;
+using PRIRORA.ProjectLib;
+using PRIRORA.TempestUtils;
+
+namespace Project
+{
+    /// <summary>
+    /// Work element to delete all temp service directories for a particular client
+    /// </summary>
+    internal class MenuTreePluginEventArgs : WorkElement
+    {
+        private readonly ProxyClient client;
+
+        /// <summary>
+        /// </summary>
+        /// <param name="jobID">parent work element</param>
+        /// <param name="workPath">Description</param>
+        /// <param name="client">the client whose temp service dir will be deleted</param>
+        public MenuTreePluginEventArgs(WorkElement jobID, string workPath, ProxyClient client)
+            : base(jobID, workPath)
+        {
+            this.client = client;
+        }
+
+        protected override void DoTheWork()
+        {
+            string dir =  Path.Combine(SystemFilePaths.ProjectTempDir, this.client.Details.TagName);
+            if(Directory.Exists(dir))
+                Directory.Delete(dir,true);
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using PRIRORA.NetworkTypes;
+using PRIRORA.ProjectLib;
+using PRIRORA.TempestUtils;
+
+namespace Project
+{
+    /// <summary>
+    /// Saves client settings to background, user and deleted stores(singleton settings instances)
+    /// Clients are the recipients of the save
+    /// </summary>
+    internal class XmlFileInvokerPluginEventArgs : ProcessServicePluginEventArgs
+    {
+        /// <summary>
+        /// Packages data and writes to disk.
+        /// </summary>
+        private readonly WorkElement archiveWorkElement;
+
+        /// <summary>
+        /// Creates the file metadata for the saved client
+        /// </summary>
+        private readonly WorkElement metadataWorkElement;
+
+        /// <summary>
+        /// Generates and writes the background dir to disk
+        /// </summary>
+        private readonly BitmapSettingsPluginEventArgs dirGenWE;
+
+        private readonly ProxyClientDetails clientDetails;
+
+        public XmlFileInvokerPluginEventArgs(int jobId, string workPath, ProxyClient sourceClient, ProxyClient proxyClient) 
+            : base(jobId, workPath, new List<ProxyClient> { proxyClient }, TextFileInfoPluginEventArgs.captionSet)
+        { 
+            this.clientDetails = proxyClient.Details;
+            this.DataLoadWork = new EmulatorAttributePluginEventArgs(this, "Copy proxy client " + sourceClient.Details, sourceClient, SaveRequestDataMode.reg);
+            this.archiveWorkElement = new MenuSitePluginEventArgs(this, SystemFilePaths.ProjectTempDir);
+            this.metadataWorkElement = new MenuProviderPluginEventArgs(this, "Create file metadata after sync", SystemFilePaths.ProjectTempDir, new List<ProxyClientDetails> { this.clientDetails });
+            this.dirGenWE = new BitmapSettingsPluginEventArgs(this, "Copy to background dir after sync", SystemFilePaths.ProjectTempDir);
+
+        }
+        protected override void DoTheWork()
+        {
+            this.DataLoadWork.Run();
+
+            //tag copied data with the target client
+            foreach (var data in this.DataLoadWork.OutputData.OfType<BinaryProjectItemData>())
+                data.ClientTagName = this.clientDetails.TagName;
+
+            //arch settings
+            this.archiveWorkElement.InputData.AddRange(this.DataLoadWork.OutputData);
+            this.archiveWorkElement.InputData.AddRange(this.metadataWorkElement.OutputData);
+            this.ShowServer();
+            this.archiveWorkElement.Run();
+
+            this.dirGenWE.Run();
+
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace SnmpService
+{
+	internal class AssemblyInfoAttribute : Attribute
+	{
+		public AssemblyInfoAttribute(string str)
+		{
+		}
+	}
+}

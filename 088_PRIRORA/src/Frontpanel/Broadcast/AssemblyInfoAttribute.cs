@@ -1,0 +1,9 @@
+using System;
+
+namespace Frontpanel.Broadcast
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

@@ -1,0 +1,23 @@
+namespace PRIRORA.GenericFunctionLib
+{
+  /// <summary>
+  /// Describes who generated a new value for a GenericFunction
+  /// </summary>
+  public enum FunctionNewValueOrigin
+  {
+    /// <summary>
+    /// Origin not specified - what sort of use would that be?
+    /// </summary>
+    Unknown = 0,
+
+    /// <summary>
+    /// From a standard/dynamic snapshot memento context
+    /// </summary>
+    SnapshotRecall = 1,
+      
+    /// <summary>
+    /// Dynamic automation (from a dynamic automation memory of some kind)
+    /// </summary>
+    DynamicAutomationPlayback = 2
+  }
+}

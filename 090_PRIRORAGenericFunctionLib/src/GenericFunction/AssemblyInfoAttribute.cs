@@ -1,0 +1,9 @@
+using System;
+
+namespace GenericFunction
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

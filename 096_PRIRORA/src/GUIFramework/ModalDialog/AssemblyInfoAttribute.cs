@@ -1,0 +1,11 @@
+using System;
+using System.Windows;
+
+namespace GUIFramework.ModalDialog
+{
+  class AssemblyInfoAttribute : Attribute
+  {
+    public AssemblyInfoAttribute(string str)
+    { }
+  }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace IONet.NetworkUIClient
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace IONet.Views
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Diagnostics;
+
+namespace IONet.Views
+{
+    class BuilderScopePaneEditor
+    {
+        public BuilderScopePaneEditor()
+        {
+        }
+
+        /// <summary>
+        /// Static readonly: one trace source shared by all instances, created once per type.
+        /// </summary>
+        public static readonly TraceSource valuesDisposed = new PRIRORA.Severity.SeverityTraceSource("IONet.Views.Tagging");
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+namespace MeterDataServices
+{
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(String str)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MeterDataServices
+{
+    public class Constants
+    {
+        public const int EndpointSubscriptionTimeoutMilliseconds = 60000;
+    }
+}

@@ -1,0 +1,35 @@
+using System.Diagnostics;
+using PRIRORA.MeterSlotsLib;
+
+namespace MeterSlots
+{
+    internal class EmulatorTokenPaneEditor : SolutionLayoutPaneEditor
+    {
+        long peakHoldTimestamp;
+
+        public EmulatorTokenPaneEditor()
+        {
+        }
+
+        protected override void OnSlotValUpdated()
+        {
+            base.OnSlotValUpdated();
+
+			if (!ManuallyUpdatedFields.HasFlag(ManuallyUpdatedFields.PeakHoldVal))
+			{
+	            UpdatePeakHold();
+			}
+        }
+
+        private void UpdatePeakHold()
+        {
+            // A higher level replaces the peak at once. A lower one replaces it only after the
+            // hold time since the last replacement has passed.
+            if (AddSymbol > PeakHoldVal || (Stopwatch.GetTimestamp() - peakHoldTimestamp) > PeakHoldTicks)
+            {
+                PeakHoldVal = AddSymbol;
+                peakHoldTimestamp = Stopwatch.GetTimestamp();
+            }
+        }
+    }
+}

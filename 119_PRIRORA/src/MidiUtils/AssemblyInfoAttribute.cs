@@ -1,0 +1,11 @@
+using System;
+
+namespace MidiUtils
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

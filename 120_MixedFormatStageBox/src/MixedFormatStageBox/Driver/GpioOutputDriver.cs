@@ -1,0 +1,102 @@
+using PRIRORA.WelveZo.Ownership;
+using PRIRORA.IONet.Domains;
+using PRIRORA.IODevice.Control;
+using PRIRORA.IODevice.Snapshotting;
+using PRIRORA.MixedFormatStageBox;
+using PRIRORA.Severity;
+using PRIRORA.DraneNo.IODevice;
+using PRIRORA.DraneNo.IODevice.Construction;
+using PRIRORA.DraneNo.IODevice.Ownership;
+using PRIRORA.DraneNo.IODevice.Snapshotting;
+using PRIRORA.UtilsLib;
+
+namespace MixedFormatStageBox.Driver
+{
+    /// <summary>
+    /// GPIO output that takes part in ownership through a local enforcer and is snapshottable with
+    /// GpioOutputParameterId.
+    /// </summary>
+    internal sealed class GpioOutputDriver : DanteDeviceIO, IOwnable, ISnapshottable<GpioOutputParameterId>, ISnapshottable
+    {
+        private IBuildsPriroraConMonDeviceParameters m_priroraConMonDeviceParametersBuilder;
+        private LocalOwnershipEnforcer m_localOwnershipEnforcer;
+        private EnumeratedParametersCollection<GpioOutputParameterId> m_snapshotParameters;
+
+        public GpioOutputDriver(Slot slot, int outputIndex)
+            : base(new GpiChannelDomainsBuilder(slot, outputIndex, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Digital))
+        {
+
+        }
+
+        IOwnershipContext IOwnable.OwnershipContext
+        {
+            get
+            {
+                // Reports no ownership context while no enforcer is set, rather than throwing.
+                return m_localOwnershipEnforcer == null ? null : m_localOwnershipEnforcer.OwnershipContext;
+            }
+        }
+
+        protected override string ParameterNamePrefix
+        {
+            get { return "MixedFormatStageBox.GpioOutput."; }
+        }
+
+        public override IBuildsPriroraConMonDeviceParameters GetPriroraConMonDeviceParametersBuilder()
+        {
+            return m_priroraConMonDeviceParametersBuilder;
+        }
+
+        EnumeratedParametersCollection<GpioOutputParameterId> ISnapshottable<GpioOutputParameterId>.SnapshotParameters
+        {
+            get
+            {
+                return m_snapshotParameters;
+            }
+        }
+
+        System.Collections.Generic.Dictionary<object, object> ISnapshottable.TakeSnapshot()
+        {
+            return DraneNoIoDeviceSnapshottingExtensions.TakeSnapshot((ISnapshottable<GpioOutputParameterId>)this);
+        }
+
+        bool ISnapshottable.ApplySnapshot(Snapshot snapshot)
+        {
+            return DraneNoIoDeviceSnapshottingExtensions.ApplySnapshot((ISnapshottable<GpioOutputParameterId>)this, snapshot);
+        }
+
+        static readonly SeverityTraceSource s_trace = new SeverityTraceSource(typeof(GpioOutputDriver).FullName);
+
+        public override SeverityTraceSource Trace
+        {
+            get { return s_trace; }
+        }
+
+        public override DomainId? OwnershipDomainId
+        {
+            // Places every output of this type in the GpioOut ownership domain.
+            get { return BsbOwnershipDomainId.GpioOut; }
+        }
+
+        /// <summary>
+        /// The enforcer is disposed before the base, and the finally makes sure base disposal still
+        /// runs if that call throws.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            try
+            {
+                if (disposing)
+                {
+                    // Assumes the enforcer was set; if it is null this throws, though the finally
+                    // still runs base disposal.
+                    m_localOwnershipEnforcer.Dispose();
+                }
+            }
+            finally
+            {
+                base.Dispose(disposing);
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace ModalDialog
+{
+    /// <summary>
+    /// The constructor ignores its argument; the attribute carries no data.
+    /// </summary>
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using PRIRORA.IONet;
+
+namespace PatchRouting
+{
+	/// <summary>
+	/// Patching Plugin Interface
+	/// </summary>
+	internal interface FunctionConverterPluginEventArgs
+	{
+		#region Properties
+
+		/// <summary>
+		/// Device types that can be deployed with translator.
+		/// </summary>
+		string[] DeployAddin { get; }
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// Retrieves the model for the given address.
+		/// </summary>
+		/// <param name="address">Address to be translated.</param>
+		/// <param name="error">Error string on failure; null on success.</param>
+		/// <returns>Model source instance on success; null on failure.</returns>
+		NetworkInvokerPluginEventArgs SaveConfig(Address address, out string error);
+
+		/// <summary>
+		/// Retrieves the address for the given model source.
+		/// </summary>
+		/// <param name="source">Model source to be translated.</param>
+		/// <param name="error">Error string on failure; null on success.</param>
+		/// <returns>The address on success; null on failure.</returns>
+		Address? DeployFunction(NetworkInvokerPluginEventArgs source, out string error);
+
+		#endregion
+	}
+}

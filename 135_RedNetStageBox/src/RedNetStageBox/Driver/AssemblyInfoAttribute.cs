@@ -1,0 +1,11 @@
+using System;
+
+namespace RedNetStageBox.Driver
+{
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

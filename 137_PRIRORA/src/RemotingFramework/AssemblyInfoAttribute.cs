@@ -1,0 +1,9 @@
+using System;
+
+namespace RemotingFramework
+{
+	internal class AssemblyInfoAttribute: Attribute
+	{
+		public AssemblyInfoAttribute(string str) {}
+	}
+}

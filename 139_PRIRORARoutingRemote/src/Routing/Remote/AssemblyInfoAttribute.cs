@@ -1,0 +1,11 @@
+using System;
+namespace Routing.Remote
+{
+   class AssemblyInfoAttribute : Attribute
+   {
+      public AssemblyInfoAttribute(string str)
+      {
+      }
+   }
+
+}

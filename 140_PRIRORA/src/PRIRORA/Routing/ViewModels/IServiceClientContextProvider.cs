@@ -1,0 +1,7 @@
+namespace PRIRORA.Routing.ViewModels
+{
+	public interface IServiceClientContextProvider
+	{
+		ServiceClientContext GetServiceClientContext( string callingContext );
+    }
+}

@@ -1,0 +1,10 @@
+namespace PRIRORA.Routing.ViewModels
+{
+    public enum RangeRoutingSelection
+    {
+        None,
+        IsFirstInRange,
+        IsMiddleInRange,
+        IsLastInRange
+    }
+}

@@ -1,0 +1,9 @@
+namespace PRIRORA.Routing.ViewModels
+{
+    public enum ResultsAutoSelectMode
+    {
+        None,
+        Routed,
+        PreserveLast,
+    }
+}

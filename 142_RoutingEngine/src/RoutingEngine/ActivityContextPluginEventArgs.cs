@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using PRIRORA.IONet;
+using PRIRORA.RoutingEngine;
+using PRIRORA.UtilsLib;
+namespace RoutingEngine
+{
+  /// <summary>
+  /// A validated source paired with a validated destination.
+  /// </summary>
+  internal class ActivityContextPluginEventArgs : INetDecoratable
+  {
+    private IconOptionsPluginEventArgs source;
+    private IconOptionsPluginEventArgs dest;
+    public IconOptionsPluginEventArgs Source
+    {
+      get
+      {
+        return source;
+      }
+      private set
+      {
+        source = value;
+      }
+    }
+    public IconOptionsPluginEventArgs Dest
+    {
+      get
+      {
+        return dest;
+      }
+      private set
+      {
+        dest = value;
+      }
+    }
+    /// <summary>
+    /// Routable when the source is Ok and the destination is Ok or would replace an existing route;
+    /// false if either side is missing.
+    /// </summary>
+    public bool ExitXmlFileAndDeleteImage
+    {
+      get
+      {
+        if (Source == null || Dest == null) return false;
+        return (Source.Result == Result.Ok) && ((Dest.Result == Result.Ok) || EditStubAndDeleteImage);
+      }
+    }
+    public bool EditStubAndDeleteImage
+    {
+      get
+      {
+        return (Dest != null) && (Dest.Result == Result.ReplacesExistingRoute);
+      }
+    }
+    public static IEnumerable<ActivityContextPluginEventArgs> UnregisterBitmapAndDeleteImage(PaneManagerPluginEventArgs sources, NetworkStreamPluginEventArgs dests)
+    {
+      PriroraAssert.Assert(sources != null);
+      PriroraAssert.Assert(dests != null);
+      // Zip pairs by position in the flattened lists and stops at the shorter one, so surplus
+      // sources or destinations are silently dropped.
+      return sources.FlattenedAddresses.Zip(dests.FlattenedAddresses, (sourceAddress, destAddress) => new ActivityContextPluginEventArgs
+      {
+        Source = sourceAddress,
+        Dest = destAddress
+      });
+    }
+    public override string ToString()
+    {
+      return new StringBuilder().Append("ValidatedAddressPair ").Append("[" + Source + "]").Append("[" + Dest + "]").ToString();
+    }
+    /// <summary>
+    /// Needs both Source and Dest set, since it dereferences their addresses.
+    /// </summary>
+    public string ToDecoratedString(DecoratedStringFlags flags)
+    {
+      return new StringBuilder().Append("ValidatedAddressPair ").Append("[" + NetManager.Instance.Domains.Lookup(Source.Address) + "]").Append("[" + NetManager.Instance.Domains.Lookup(Dest.Address) + "]").ToString();
+    }
+  }
+}

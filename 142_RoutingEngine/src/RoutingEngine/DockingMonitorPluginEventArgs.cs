@@ -1,0 +1,71 @@
+using System.Linq.Expressions;
+
+using PRIRORA.IONet;
+using PRIRORA.IONet.Domains;
+using PRIRORA.IONet.Layers;
+using PRIRORA.IONet.Links;
+using PRIRORA.RoutingEngine;
+using PRIRORA.RoutingEngine.Layers;
+using PRIRORA.RoutingEngine.LinkFilters;
+using PRIRORA.RoutingEngine.Routes;
+using PRIRORA.RoutingEngine.Validation;
+using PRIRORA.Utils.Statuses;
+
+namespace RoutingEngine
+{
+	#region REGION: Event Args
+
+	/// <summary>
+	/// Destination-side variant: supplies the destination result codes and hands the final decision
+	/// on with the target's route count.
+	/// </summary>
+	class DeploymentInvokerPluginEventArgs : ToolbarQueuePluginEventArgs
+	{
+		public DeploymentInvokerPluginEventArgs (Router captionSet, HostID urlInitialized)
+		:	base (captionSet, urlInitialized) {}
+
+		protected 
+		override Result CleanTreeNode
+		{
+			get { return Result.UnknownDestination; }
+		}
+		protected 
+		override Result ReduceXmlFile { 
+			get { return Result.InsufficientDestinationPermission; }
+		}
+
+		protected
+		override Result ReduceToolbar (Domain captionSet, ClientValidator urlInitialized)
+		{
+			// An array length is never negative, so the unchecked cast to uint keeps its value; an
+			// empty route list passes zero.
+			return PaneSetPluginEventArgs.UncheckDockingPane (Router, captionSet, 
+			                                                  urlInitialized.Permission, 
+															  unchecked ((uint)urlInitialized.RoutesInvolvingTarget.Length));
+		}
+	}
+
+	class BuilderSerializerPluginEventArgs : ToolbarQueuePluginEventArgs
+	{
+		public BuilderSerializerPluginEventArgs (Router captionSet, HostID urlInitialized)
+		:	base (captionSet, urlInitialized) {}
+
+		protected 
+		override Result CleanTreeNode
+		{
+			get { return Result.UnknownSource; }
+		}
+		protected 
+		override Result ReduceXmlFile { 
+			get { return Result.InsufficientSourcePermission; }
+		}
+
+		protected
+		override Result ReduceToolbar (Domain captionSet, ClientValidator urlInitialized)
+		{
+			// The source side returns Ok for any domain and validator and delegates nothing.
+			return Result.Ok;
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,322 @@
+#region Using Directives
+
+using System;
+using System.Collections.Generic;
+
+using PRIRORA.IONet;
+using PRIRORA.IONet.Domains;
+using PRIRORA.IONet.Querying;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using PRIRORA.Routing.Remote.Querying;
+using PRIRORA.RoutingEngine;
+using PRIRORA.UtilsLib;
+
+#endregion Using Directives
+
+namespace RoutingEngine.ClientServices
+{
+	//
+	// Updates the status properties of routing query results
+	// according to the route and the subject domain.
+	//
+	internal static class StoreStreamPluginEventArgs
+	{
+		/// <summary>
+		/// Picks the address a result reports for the traffic direction. Outgoing connections
+		/// report the route destination and network traffic reports the source. Incoming
+		/// connections always report the fully masked address. Any other style throws.
+		/// </summary>
+		public static Address UncheckDockingPane(
+			this Route             route,
+			QuerySubjects          subjects)
+		{
+			PriroraAssert.Assert(route != null , "route is null");
+			PriroraAssert.Assert(subjects != null , "subjects is null");
+
+			switch (subjects.IOStyle)
+			{
+				case IoStyle.ConnectionIn:
+
+					return Address.FullyMasked;
+
+				case IoStyle.ConnectionOut:
+
+					return route.Destination.Address;
+
+				case IoStyle.NetworkTraffic:
+
+					return route.Source.Address;
+
+				default:
+
+					throw new ArgumentOutOfRangeException();
+			}
+		}
+
+		public static bool DeleteImage(
+			this Route             route,
+			Domain                 domain)
+		{
+			PriroraAssert.Assert(route  != null , "route is null");
+			PriroraAssert.Assert(domain != null , "domain is null");
+
+			// An alias, when set, takes the place of the domain address, so nesting is tested
+			// against the alias.
+			Address queryAddress = domain.Aliasing != Domain.NoAlias ?
+				domain.Aliasing : domain.Address;
+
+			Address routeAddress;
+
+			// The switch is on the query address's style, not on the route.
+			switch (queryAddress.IOStyle)
+			{
+				case IoStyle.ConnectionIn:
+
+					// Incoming connections never count as inside a domain, so callers that need
+					// inclusion drop every result.
+					return false;   // interpreted as "outside" the domain
+
+				case IoStyle.ConnectionOut:
+
+					// The route side used here is the opposite of the one UncheckDockingPane
+					// reports for the same style. The redirector maps a redirected address back to
+					// its original domain. Without a mapping, the raw route address is used.
+					var srcDomain = NetManager.Instance.Domains.Redirector
+						.GetOriginalDomain(route.Source.Address);
+
+					routeAddress = srcDomain?.Address ?? route.Source.Address;
+
+					break;
+
+				case IoStyle.NetworkTraffic:
+
+					var dstDomain = NetManager.Instance.Domains.Redirector
+						.GetOriginalDomain(route.Destination.Address);
+
+					routeAddress = dstDomain?.Address ?? route.Destination.Address;
+
+                    break;
+
+				default:
+
+					throw new ArgumentOutOfRangeException();
+			}
+
+			// True when the query address equals the route address or nests it.
+			return queryAddress.EqualsOrNests(routeAddress);
+		}
+
+		/// <summary>
+		/// This is an iterator, so the asserts and the domain test run only when enumeration
+		/// starts, not at the call.
+		/// </summary>
+		public static IEnumerable<RoutingQueryResult> ResolveTreeNode(
+			this Route             route,
+			QuerySubjects          subjects,
+			IEnumerable<RoutingQueryResult>
+			                       inResults)
+		{
+			PriroraAssert.Assert(route != null , "route is null");
+			PriroraAssert.Assert(subjects != null , "subjects is null");
+			PriroraAssert.Assert(inResults != null , "results is null");
+
+			// One test decides for the whole stream: either every result passes or none does.
+			if (!DeleteImage(route, subjects))
+			{
+				//
+				// The subject address is "external" (out of the domain),
+				// no results in this streaming pipeline element.
+				//
+				yield break;
+			}
+
+			foreach (var result in inResults)
+			{
+				RoutingQueryResult updResult = result;
+
+				updResult.AnyIsRouted = true;
+
+				// The reported address depends only on the route and subjects, so every result
+				// gets the same value.
+				updResult.Address = UncheckDockingPane(route, subjects);
+
+				updResult.SubjectIsRouted   = true;
+				updResult.SubjectIsRoutable = true;
+
+				yield return updResult;
+			}
+		}
+
+		/// <summary>
+		/// This is the same as ResolveTreeNode except that AnyIsRouted is left as it arrives.
+		/// </summary>
+		internal static IEnumerable<RoutingQueryResult> PublishQueue(
+			this Route             route,
+			QuerySubjects          subjects,
+			IEnumerable<RoutingQueryResult>
+			                       inResults)
+		{
+			PriroraAssert.Assert(route != null , "route is null");
+			PriroraAssert.Assert(subjects != null , "subjects is null");
+			PriroraAssert.Assert(inResults != null , "results is null");
+
+			if (!DeleteImage(route, subjects))
+			{
+				//
+				// The subject address is "external" (out of the domain),
+				// no results in this streaming pipeline element.
+				//
+				yield break;
+			}
+
+			foreach (var result in inResults)
+			{
+				RoutingQueryResult updResult = result;
+
+				updResult.Address = UncheckDockingPane(route, subjects);
+
+				updResult.SubjectIsRouted   = true;
+				updResult.SubjectIsRoutable = true;
+
+				yield return updResult;
+			}
+		}
+
+		internal static IEnumerable<RoutingQueryResult> FormatPciture(
+			this Route             route,
+			IEnumerable<RoutingQueryResult>
+			                       inResults,
+			Domain                 subjectDomain)
+		{
+			PriroraAssert.Assert(route != null , "route is null");
+			PriroraAssert.Assert(inResults != null , "resultsToUpdate is null");
+			PriroraAssert.Assert(subjectDomain != null , "subjectDomain is null");
+
+			// This inclusion test uses the subject domain, not the query subjects.
+			if (!DeleteImage(route, subjectDomain))
+			{
+				//
+				// The subject address is "external" (out of the domain),
+				// no results in this streaming pipeline element.
+				//
+				yield break;
+			}
+
+			foreach (var result in inResults)
+			{
+				RoutingQueryResult updResult = result;
+
+				updResult.AnyIsRouted = true;
+
+				TreeNodeQueuePluginEventArgs.UncheckDockingPane(updResult);
+
+				updResult.SubjectIsRouted   = true;
+				updResult.SubjectIsRoutable = true;
+
+				yield return updResult;
+			}
+		}
+
+		// Only results for a subject domain outside the route are updated.
+		internal static IEnumerable<RoutingQueryResult> CopyActivity(
+			this Route             route,
+			IEnumerable<RoutingQueryResult>
+			                       inResults,
+			Domain                 subjectDomain)
+		{
+			PriroraAssert.Assert(route != null , "route is null");
+			PriroraAssert.Assert(inResults != null , "resultsToUpdate is null");
+			PriroraAssert.Assert(subjectDomain != null , "subjectDomain is null");
+
+			// This is the inverse of FormatPciture: results pass only when the route falls outside
+			// the subject domain, and the subject flags are left untouched.
+			if (!DeleteImage(route, subjectDomain))
+			{
+				foreach (var result in inResults)
+				{
+					RoutingQueryResult updResult = result;
+
+					updResult.AnyIsRouted = true;
+
+					TreeNodeQueuePluginEventArgs.UncheckDockingPane(updResult);
+
+					yield return updResult;
+				}
+			}
+		}
+
+		internal static IEnumerable<RoutingQueryResult> DeployAddin(
+			this Route             route,
+			IEnumerable<RoutingQueryResult>
+			                       inResults,
+			Domain                 subjectDomain)
+		{
+			PriroraAssert.Assert(route   != null , "route != null");
+			PriroraAssert.Assert(inResults != null , "resultsToUpdate != null");
+			PriroraAssert.Assert(subjectDomain != null , "subjectDomain is null");
+
+			// For routes inside the domain, AnyIsRouted comes from the route database per result
+			// address. The subject is marked routable but not routed, and the capacity-full flag
+			// is cleared.
+			if (DeleteImage(route, subjectDomain))
+			{
+				foreach (var result in inResults)
+				{
+					RoutingQueryResult updResult = result;
+
+					Address address = updResult.Address;
+
+					// This reads the address before UncheckDockingPane runs on the result, so the
+					// database lookup sees the incoming address.
+					var routedFlag = RouteDatabase.Instance.AddressIsRouted(address);
+
+					updResult.AnyIsRouted = routedFlag;
+
+					TreeNodeQueuePluginEventArgs.UncheckDockingPane(updResult);
+
+					updResult.SubjectIsRouted   = false;
+					updResult.SubjectIsRoutable = true;
+
+					updResult.IsSummingCapacityFull = false;
+
+					yield return updResult;
+				}
+			}
+		}
+
+		internal static IEnumerable<RoutingQueryResult> SaveConfig(
+			this Route             route,
+			QuerySubjects          controlRoutes,
+			IEnumerable<RoutingQueryResult>
+			                       inResults,
+			Domain                 subjectDomain)
+		{
+			PriroraAssert.Assert(route   != null , "route != null");
+			PriroraAssert.Assert(inResults != null , "resultsToUpdate != null");
+			PriroraAssert.Assert(subjectDomain != null , "subjectDomain is null");
+
+			// Only routes outside the subject domain pass. Each result is looked up in the route
+			// database and then adjusted against controlRoutes.
+			if (!DeleteImage(route, subjectDomain))
+			{
+				foreach (var result in inResults)
+				{
+					RoutingQueryResult updResult = result;
+
+					Address address = updResult.Address;
+
+					var routedFlag = RouteDatabase.Instance.AddressIsRouted(address);
+
+					updResult.AnyIsRouted = routedFlag;
+
+					TreeNodeQueuePluginEventArgs.UncheckDockingPane(updResult);
+
+					TreeNodeQueuePluginEventArgs.DeleteImage(updResult,
+						controlRoutes);
+
+					yield return updResult;
+				}
+			}
+		}
+	}
+}

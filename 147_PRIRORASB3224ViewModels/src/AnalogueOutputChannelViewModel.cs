@@ -1,0 +1,59 @@
+using PRIRORA.UIFramework.Assigner;
+using PRIRORA.UIFramework.Assigner.ControlViewModels;
+using PRIRORA.UIFramework.Assigner.Annotations;
+using PRIRORA.DraneNo.IODevice.ViewModels;
+
+namespace PRIRORA.SB_32_24.ViewModels
+{
+    /// <summary>
+    /// The prefix is combined with ChannelNumber to build each channel's scope name, so every
+    /// output channel gets its own assignment scope.
+    /// </summary>
+    [ScopeNamePrefix("AnalogueOutput.")]
+    public class AnalogueOutputChannelViewModel : ContainerViewModel, IOutputChannelVm
+    {
+        public AnalogueOutputChannelViewModel()
+        {
+            // All six controls are registered as children so that they share this channel's
+            // lifetime and scope.
+            AddChildren(
+                Name = new(),
+                Label = new(),
+                ResetLabel = new(),
+                SignalLevel = new(),
+                SignalLevelClipFlag = new(),
+                Mute = new());
+        }
+
+        /// <summary>
+        /// Marks the index that tells this channel's scope apart from the others; it must be set
+        /// before the scope name is used.
+        /// </summary>
+        [ScopeIndexSpecifierProperty]
+        public int ChannelNumber { get; set; }
+
+        [AssignableControl("Name",
+            "SB_32_24.AnalogueOutput.Name")]
+        public LabelDisplayViewModel Name { get; private set; }
+
+        [AssignableControl("Label",
+            "SB_32_24.AnalogueOutput.Label")]
+        public ValueDisplayStringViewModel Label { get; private set; }
+
+        [AssignableControl("ResetLabel",
+            "SB_32_24.AnalogueOutput.ResetLabel")]
+        public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
+
+        [AssignableControl("SignalLevel",
+            "SB_32_24.AnalogueOutput.Level")]
+        public MeterViewModel SignalLevel { get; private set; }
+
+        [AssignableControl("SignalLevelClipFlag",
+            "SB_32_24.AnalogueOutput.SignalClipFlag")]
+        public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
+
+        [AssignableControl("Mute",
+            "SB_32_24.AnalogueOutput.Mute")]
+        public LedSwitchAssignerControlViewModel Mute { get; private set; }
+    }
+}

@@ -1,0 +1,188 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using PRIRORA.IONet;
+using PRIRORA.IONet.ViewModels.Domains;
+using PRIRORA.IONet.ViewModels.Logicals;
+using PRIRORA.NetworkTypes;
+using PRIRORA.SetupMenu.ViewModels.Broadcast.IOManagement;
+using PRIRORA.WpfCustomControls;
+using PRIRORA.WpfCustomControls.PriroraDragDrop;
+
+namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
+{
+	/// <summary>
+	/// Displays the details of a physical IO device.
+	/// </summary>
+	public partial class PhysicalDeviceDetailView
+	{
+		#region Dependency properties
+
+		/// <summary>
+		/// Mirrors the shared editing manager's mode so bindings in this view can react to it; it
+		/// is seeded in the constructor and kept current by the manager's change event.
+		/// </summary>
+		public static readonly DependencyProperty IsLogicalsEditingModeEnabledProperty =
+			DependencyProperty.Register("IsLogicalsEditingModeEnabled", typeof(bool), typeof(PhysicalDeviceDetailView),
+				new PropertyMetadata(false));
+
+		/// <summary>
+		/// Holds the signal type currently being edited, as last reported by the shared editing
+		/// manager; it stays at the default until that manager raises a change.
+		/// </summary>
+		public static readonly DependencyProperty CurrentlyEditingSignalsProperty =
+			DependencyProperty.Register("CurrentlyEditingSignals", typeof(Signals), typeof(PhysicalDeviceDetailView),
+				new PropertyMetadata(default(Signals)));
+
+		/// <summary>
+		/// Command bound to the drop targets so that a physical domain dragged onto a logical
+		/// device part goes through the editing manager.
+		/// </summary>
+		public static readonly DependencyProperty LogicalExchangeDropCommandProperty =
+			DependencyProperty.Register("LogicalExchangeDropCommand", typeof(DropCommand), typeof(PhysicalDeviceDetailView),
+				new PropertyMetadata(null));
+
+		#endregion
+
+		public PhysicalDeviceDetailView()
+		{
+			InitializeComponent();
+
+			// These handlers are attached to a singleton and never detached, so the manager keeps
+			// every created view alive and keeps updating it.
+			LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabledChanged +=
+					LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged;
+
+			LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignalsChanged +=
+					LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged;
+
+			LogicalExchangeDropCommand = new DropCommand(ExecuteLogicalExchangeDrop, CanExecuteLogicalExchangeDrop);
+			// The mode is read once here because the change event only reports later transitions;
+			// without this the view would start out of step when editing is already on.
+			IsLogicalsEditingModeEnabled = LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabled;
+		}
+		public bool IsLogicalsEditingModeEnabled
+		{
+			get { return (bool)GetValue(IsLogicalsEditingModeEnabledProperty); }
+			set { SetValue(IsLogicalsEditingModeEnabledProperty, value); }
+		}
+
+		public Signals CurrentlyEditingSignals
+		{
+			get { return (Signals)GetValue(CurrentlyEditingSignalsProperty); }
+			set { SetValue(CurrentlyEditingSignalsProperty, value); }
+		}
+
+		public DropCommand LogicalExchangeDropCommand
+		{
+			get { return (DropCommand)GetValue(LogicalExchangeDropCommandProperty); }
+			set { SetValue(LogicalExchangeDropCommandProperty, value); }
+		}
+
+		private void LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged(object sender, BoolValueEventArgs e)
+		{
+			// A null event argument is ignored, so the previous mode is kept.
+			if (e != null)
+			{
+				IsLogicalsEditingModeEnabled = e.BoolValue;
+			}
+		}
+
+		private void LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged(object sender, EnumValueEventArgs<Signals> e)
+		{
+			if (e != null)
+			{
+				CurrentlyEditingSignals = e.EnumValue;
+			}
+		}
+
+		/// <summary>
+		/// A drop is allowed only while editing is on, the source is a domain, the target is a
+		/// logical device part, and the target accepts that domain. Any other pairing returns
+		/// false, so a wrong drag is refused rather than failing.
+		/// </summary>
+		private static bool CanExecuteLogicalExchangeDrop(object sender, DropCommandArgs e)
+		{
+			if (LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabled)
+			{
+				var sourcePhysicalDomainVm = e.SourceDropCommandParameter as DomainViewModel;
+
+				if (sourcePhysicalDomainVm != null)
+				{
+					var targetLogicalVm = e.TargetDropCommandParameter as LogicalDeviceComponentViewModel;
+
+					if (targetLogicalVm != null)
+					{
+						return targetLogicalVm.IsCompatibleWithPhysicalComponentDomain(sourcePhysicalDomainVm);
+					}
+				}
+			}
+
+			return false;
+		}
+
+		private void ExecuteLogicalExchangeDrop(object sender, DropCommandArgs e)
+		{
+			// The check is repeated because a drop can arrive without a prior CanExecute query,
+			// and the cast results passed on below are non-null only after this check.
+			if (CanExecuteLogicalExchangeDrop(sender, e))
+			{
+				LogicalDevicesEditingStatusManager.Instance.UpdateLogicalDeviceComponent(
+						e.TargetDropCommandParameter as LogicalDeviceComponentViewModel,
+						e.SourceDropCommandParameter as DomainViewModel);
+			}
+		}
+
+		private void SelectAllButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			var button = sender as PriroraButton;
+
+			if (button == null)
+			{
+				return;
+			}
+
+			// The list box lives inside a data template, so it cannot be reached by field name and
+			// has to be looked up through the template.
+			var template = TryFindResource("DomainIoItemTemplate") as DataTemplate;
+
+			if (template == null)
+			{
+				return;
+			}
+
+			// Climbs at most two visual levels to the ContentPresenter that instantiated the
+			// template, button to StackPanel to presenter. Changing the template's nesting breaks
+			// this lookup, and the method then silently does nothing.
+			var presenter = button.FindVisualParent<ContentPresenter>(2);
+
+			if (presenter == null)
+			{
+				return;
+			}
+
+			var listBox = template.FindName("DomainsListBox", presenter) as PriroraListBox;
+
+			if (listBox == null)
+			{
+				return;
+			}
+
+			for (var i = 0; i < listBox.Items.Count; i++)
+			{
+				DomainViewModel domainVm = listBox.Items[i] as DomainViewModel;
+
+				// Aliased domains, domains with a disconnected layer, and domains lacking an
+				// operator layer are skipped. Items already selected are added again without a
+				// check.
+				if ((domainVm != null) &&
+					!domainVm.IsAliased &&
+					!domainVm.HasDisconnectedLayer &&
+					domainVm.HasOperatorLayer)
+				{
+					listBox.SelectedItems.Add(domainVm);
+				}
+			}
+		}
+	}
+}

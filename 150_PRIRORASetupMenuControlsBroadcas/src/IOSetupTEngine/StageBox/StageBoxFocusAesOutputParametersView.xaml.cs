@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using PRIRORA.SetupMenu.Controls.Broadcast.ViewModels.IoSetupTEngine.StageBox;
+
+namespace PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine.StageBox
+{
+    /// <summary>
+    /// Interaction logic for StageBoxFocusAesOutputParametersView.xaml
+    /// </summary>
+    public partial class StageBoxFocusAesOutputParametersView
+    {
+        /// <summary>
+        /// Content is the DataContext itself, so its type's data template draws the panel.
+        /// </summary>
+        public StageBoxFocusAesOutputParametersView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+namespace PRIRORA.SetupMenu.Controls.Broadcast.Options {
+    public class SampleRateGroupBoxView : GroupBox, IComponentConnector {
+        internal Grid LayoutRoot;
+        private bool contentLoaded;
+        public SampleRateGroupBoxView() {
+            InitializeComponent();
+        }
+        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+        [System.Diagnostics.DebuggerNonUserCode]
+        public void InitializeComponent() {
+            if (contentLoaded) {
+                return;
+            }
+            contentLoaded = true;
+            var uri_init = new Uri("/SetupMenu.Controls.Broadcast;component/options/samplerategroupboxview.xaml", UriKind.Relative);
+            Application.LoadComponent(this, uri_init);
+        }
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+        [System.Diagnostics.DebuggerNonUserCode]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
+            if (connectionId == 1) {
+                this.LayoutRoot = (Grid)target;
+                return;
+            }
+            this.contentLoaded = true;
+        }
+    }
+}

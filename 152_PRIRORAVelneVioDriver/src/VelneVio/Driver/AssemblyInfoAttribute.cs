@@ -1,0 +1,9 @@
+namespace VelneVio.Driver
+{
+    internal class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace RenveliaWirelessStagebox.Driver
+{
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

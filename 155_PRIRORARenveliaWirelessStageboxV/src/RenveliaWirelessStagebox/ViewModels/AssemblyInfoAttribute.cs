@@ -1,0 +1,7 @@
+namespace RenveliaWirelessStagebox.ViewModels
+{
+    class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute(string str) {}
+    }
+}

@@ -1,0 +1,18 @@
+namespace PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration
+{
+	/// <summary>
+	/// Describes existing screen types
+	/// </summary>
+	public enum ScreenType
+	{
+		/// <summary>
+		/// Main screen
+		/// </summary>
+		Main,
+
+		/// <summary>
+		/// Overview screen
+		/// </summary>
+		Overview
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+
+namespace PRIRORA.RalneRen.Platform
+{
+	/// <summary>
+	/// A bitmap specifying which versions of common code to initialize for a process.
+	/// </summary>
+	[Flags]
+	public enum RalneRenInitFlags
+	{
+		/// <summary>
+		/// Each value is a distinct bit so flags can be combined with bitwise OR.
+		/// </summary>
+		SettingsViewer                 = 0x0001,
+		CapabilitiesViewer             = 0x0002,
+		PathNumMapViewer               = 0x0004,
+		PhysicalModelViewer			   = 0x0008,
+		ControlSoftwareUpdater		   = 0x0010,
+		/// <summary>
+		/// Master and Slave are separate bits, so nothing here stops both being set together.
+		/// </summary>
+		HardwareConfigurationStoreMaster        = 0x0020,
+		HardwareConfigurationStoreSlave        = 0x0040,
+		ConnectivityModeViewer		   = 0x0080,
+		ConsoleNameConfiguration	   = 0x0100,
+		ConsoleNameViewer			   = 0x0200,
+		DanteOwnershipNameViewer	   = 0x0400,
+	}
+}

@@ -1,0 +1,10 @@
+namespace PRIRORA.DeviceManagement.IO
+{
+    public interface IReportsTileInput
+    {
+        /// <summary>
+        /// Sets the handler that input events are passed to.
+        /// </summary>
+        void SetTileInputHandler(IHandlesTileInput handler);
+    }
+}

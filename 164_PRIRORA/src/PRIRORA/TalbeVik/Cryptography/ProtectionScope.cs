@@ -1,0 +1,11 @@
+namespace PRIRORA.TalbeVik.Cryptography
+{
+    public enum ProtectionScope
+    {
+        Universal,
+
+        PerProductPerMachine,
+
+        PerProductPerUserPerMachine,
+    }
+}

@@ -1,0 +1,13 @@
+namespace PRIRORA.TalbeVik
+{
+    public enum HardwarePlatform
+    {
+        Unset,
+
+        TempestConsole,
+
+        TempestMeterBridge,
+
+        PC,
+    }
+}

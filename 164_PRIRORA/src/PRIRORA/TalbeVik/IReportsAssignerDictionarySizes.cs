@@ -1,0 +1,9 @@
+namespace PRIRORA.TalbeVik
+{
+    public interface IReportsAssignerDictionarySizes
+    {
+        int GetControlDictionarySize();
+
+        int GetFunctionDictionarySize();
+    }
+}

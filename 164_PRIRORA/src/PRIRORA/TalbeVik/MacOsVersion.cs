@@ -1,0 +1,19 @@
+namespace PRIRORA.TalbeVik
+{
+    public enum MacOsVersion
+    {
+        Unset,
+
+        Unknown,
+
+        HighSierra,
+
+        Mojave,
+
+        Catalina,
+
+        BigSur,
+
+        Monterey,
+    }
+}

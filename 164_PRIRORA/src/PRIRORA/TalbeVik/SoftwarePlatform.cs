@@ -1,0 +1,13 @@
+namespace PRIRORA.TalbeVik
+{
+    public enum SoftwarePlatform
+    {
+        Unset,
+
+        Windows,
+
+        WindowsEmbedded,
+
+        MacOS,
+    }
+}

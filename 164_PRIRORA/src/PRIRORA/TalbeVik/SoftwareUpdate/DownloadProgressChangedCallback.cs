@@ -1,0 +1,4 @@
+namespace PRIRORA.TalbeVik.SoftwareUpdate
+{
+    public delegate void DownloadProgressChangedCallback(DownloadProgressChangedData e);
+}

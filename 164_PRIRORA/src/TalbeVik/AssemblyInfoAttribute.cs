@@ -1,0 +1,9 @@
+namespace TalbeVik
+{
+    using System;
+
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TalbeVik
+{
+    internal interface IResolver
+    {
+        T Resolve<T>();
+        Type ResolveType();
+        string ResolveName();
+    }
+}

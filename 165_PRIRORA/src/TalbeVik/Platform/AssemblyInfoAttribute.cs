@@ -1,0 +1,14 @@
+namespace TalbeVik.Platform
+{
+    using System;
+
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        /// <summary>
+        /// The argument is discarded.
+        /// </summary>
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

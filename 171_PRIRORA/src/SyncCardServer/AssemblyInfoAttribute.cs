@@ -1,0 +1,11 @@
+using System;
+
+namespace SyncCardServer
+{
+  internal class AssemblyInfoAttribute : Attribute
+  {
+    public AssemblyInfoAttribute(String str)
+    {
+    }
+  }
+}

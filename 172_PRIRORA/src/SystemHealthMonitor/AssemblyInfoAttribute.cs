@@ -1,0 +1,11 @@
+namespace SystemHealthMonitor
+{
+    using System;
+
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace SystemStartSequencer
+{
+    /// <summary>
+    /// Holds two timestamps; only code in this assembly can set them.
+    /// </summary>
+    public struct ActionQueue
+    {
+        public long Timestamp { get; internal set; }
+
+        public long TimestampGui { get; internal set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SystemStartSequencer
+{
+    internal class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {}
+    }
+}

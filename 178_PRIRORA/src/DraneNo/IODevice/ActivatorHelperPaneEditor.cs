@@ -1,0 +1,15 @@
+using PRIRORA.DanteDotNet.ConMon;
+
+namespace DraneNo.IODevice
+{
+    /// <summary>
+    /// Attaches a ConMon client.
+    /// </summary>
+    internal interface ActivatorHelperPaneEditor
+    {
+        /// <summary>
+        /// Takes the ConMon client the implementer is to use.
+        /// </summary>
+        void ViewMemory(Client client);
+    }
+}

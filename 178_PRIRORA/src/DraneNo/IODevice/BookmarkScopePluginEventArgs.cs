@@ -1,0 +1,36 @@
+using System.ComponentModel.Composition;
+using System.Diagnostics.CodeAnalysis;
+using DanteFacade.ConMon;
+using PRIRORA.DanteDotNet.ConMon;
+
+namespace DraneNo.IODevice
+{
+    internal sealed class BookmarkScopePluginEventArgs : AssistantEventArgsPluginEventArgs
+    {
+        public BookmarkScopePluginEventArgs() { }
+
+        public bool InsertEditor => PRIRORA.DraneNo.IODevice.EnvironmentConfigurationSpecifier.Instance.HeavyweightController;
+
+        private static void RequestMonitoringMessages(Client client)
+        {
+            PRIRORA.UtilsLib.PriroraAssert.Assert(client != null);
+            client.ChannelRegistrar.RequestReceiveMonitoringMessages(new MonitoringMessageRequest(ChannelType.AudioChannel, ChannelDirection.Input, true));
+        }
+
+        private static void SubscribeToAllChannels(Client client)
+        {
+            PRIRORA.UtilsLib.PriroraAssert.Assert(client != null);
+            client.GlobalChannelSubscriber.GlobalSubscribe(new GlobalSubscriptionRequest(ChannelType.AudioChannel));
+        }
+
+        /// <summary>
+        /// Monitoring messages for audio inputs are always requested. The subscription to every
+        /// audio channel happens only when the heavyweight-controller setting is on.
+        /// </summary>
+        void AssistantEventArgsPluginEventArgs.ListDeployment(Client client)
+        {
+            RequestMonitoringMessages(client);
+            if (InsertEditor) SubscribeToAllChannels(client);
+        }
+    }
+}

@@ -1,0 +1,75 @@
+namespace DraneNo.IODevice
+{
+    using System.ComponentModel.Composition;
+
+    using PRIRORA.DanteDotNet.ConMon;
+    using PRIRORA.DanteRedNetVendor.Device;
+    using PRIRORA.WelveZo.Device;
+    using PRIRORA.UtilsLib;
+
+    [PartCreationPolicy(CreationPolicy.Shared)]
+    [Export(typeof(AssistantEventArgsPluginEventArgs))]
+    [Export]
+    internal sealed class ConfigAttributePluginEventArgs : IPartImportsSatisfiedNotification,
+        AssistantEventArgsPluginEventArgs
+    {
+        // Fields
+        [Import]
+        private PRIRORA.IODevice.IEnvironment serviceEngine;
+
+        private readonly PriroraConMonMessagingGateway priroraConMonMessagingGateway;
+        private readonly RedNetConMonMessagingGateway redNetConMonMessagingGateway;
+        private readonly BookmarkScopePluginEventArgs conMonAssistant;
+
+        // Constructors
+        private ConfigAttributePluginEventArgs()
+        {
+            this.priroraConMonMessagingGateway = new PriroraConMonMessagingGateway();
+            this.redNetConMonMessagingGateway = new RedNetConMonMessagingGateway();
+            this.conMonAssistant = new BookmarkScopePluginEventArgs();
+        }
+
+        // Properties
+        public PRIRORA.DanteDotNet.ConMon.Client ConMonClient { get; private set; }
+
+        /// <summary>
+        /// True while the ConMon assistant's InsertEditor flag is false.
+        /// </summary>
+        public bool ExitEmulator
+        {
+            get
+            {
+                return !this.conMonAssistant.InsertEditor;
+            }
+        }
+
+        public PRIRORA.IODevice.IEnvironment ListEmulator
+        {
+            get
+            {
+                var sienna = this.serviceEngine;
+                PriroraAssert.Assert(sienna != null);
+                return sienna;
+            }
+        }
+
+        // Methods
+        public void OnImportsSatisfied()
+        {
+            // Gateways are registered once imports are set, because serviceEngine is only then
+            // assigned.
+            this.ListEmulator.Services.Register(this.priroraConMonMessagingGateway);
+            this.ListEmulator.Services.Register(this.redNetConMonMessagingGateway);
+        }
+
+        void AssistantEventArgsPluginEventArgs.ListDeployment(Client conMonClient)
+        {
+            // Stores the client before passing it on, so ConMonClient is current when the
+            // assistant and services receive it.
+            this.ConMonClient = conMonClient;
+            ((AssistantEventArgsPluginEventArgs)this.conMonAssistant)?.ListDeployment(this.ConMonClient);
+            // Registered even when conMonClient is null.
+            this.ListEmulator.Services.Register(conMonClient);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using PRIRORA.CmdInterp;
+
+namespace DraneNo.IODevice
+{
+    /// <summary>
+    /// Base for serial commands. Each one holds the device it was built for rather than looking it
+    /// up by index.
+    /// </summary>
+    abstract class SerialConnectionCommand
+    {
+        protected readonly DirectoryTablePluginEventArgs device;
+
+        protected SerialConnectionCommand(DirectoryTablePluginEventArgs device)
+        {
+            this.device = device;
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using PRIRORA.DanteDotNet.Browsing;
+using PRIRORA.UtilsLib;
+using PRIRORA.IONet;
+
+namespace DraneNo.IODevice
+{
+    internal static class NodeNetworkStatusExtensions
+    {
+        /// <summary>
+        /// Green maps to Online, Yellow to Inactive, Red to Initializing; the inverse is
+        /// ToNodeNetworkStatus.
+        /// </summary>
+        public static NetworkStatus ToNetworkStatus(this NodeNetworkStatus status)
+        {
+            switch (status)
+            {
+                case NodeNetworkStatus.Green:
+                    {
+                        return NetworkStatus.Online;
+                    }
+
+                case NodeNetworkStatus.Yellow:
+                    {
+                        return NetworkStatus.Inactive;
+                    }
+
+                case NodeNetworkStatus.Red:
+                    {
+                        return NetworkStatus.Initializing;
+                    }
+
+                default:
+                    {
+                        // Any other value asserts and then falls back to the enum's default value.
+                        PriroraAssert.Fail("Unhandled NodeNetworkStatus value.");
+                        return default(NetworkStatus);
+                    }
+            }
+        }
+    }
+}
+
+namespace DraneNo.IODevice
+{
+    internal static class NetworkStatusExtensions
+    {
+        /// <summary>
+        /// Inverse of ToNetworkStatus, so a status survives a round trip through either pair.
+        /// </summary>
+        public static NodeNetworkStatus ToNodeNetworkStatus(this NetworkStatus status)
+        {
+            switch (status)
+            {
+                case NetworkStatus.Online:
+                    {
+                        return NodeNetworkStatus.Green;
+                    }
+
+                case NetworkStatus.Inactive:
+                    {
+                        return NodeNetworkStatus.Yellow;
+                    }
+
+                case NetworkStatus.Initializing:
+                    {
+                        return NodeNetworkStatus.Red;
+                    }
+
+                default:
+                    {
+                        // Any other status asserts and then falls back to the enum's default
+                        // value.
+                        PriroraAssert.Fail("Unhandled NetworkStatus value.");
+                        return default(NodeNetworkStatus);
+                    }
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PRIRORA.DraneNo.IODevice
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class RedNetConMonDeviceParameter
+    {
+    }
+}

@@ -1,0 +1,32 @@
+using System.ComponentModel;
+
+namespace PRIRORA.DraneNo.IODevice
+{
+    /// <summary>
+    /// Numbering starts at 1, so 0 is not a valid sub-host.
+    /// </summary>
+    public enum SubHostId
+    {
+        [Description("Audio")]
+        Audio = 1,
+        [Description("GPIO")]
+        Gpi,
+        [Description("Temperature")]
+        Temperature,
+        [Description("Fan")]
+        Fan,
+        [Description("Psu")]
+        Psu,
+        [Description("AES")]
+        Aes,
+        /// <summary>
+        /// Description differs from the member name; displays use the description.
+        /// </summary>
+        [Description("AES Pair")]
+        ChannelSwitch,
+        [Description("DanteModule")]
+        DanteModule,
+        [Description("DiagnosticEvents")]
+        DiagnosticEvents,
+    }
+}

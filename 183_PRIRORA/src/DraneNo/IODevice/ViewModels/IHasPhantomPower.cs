@@ -1,0 +1,12 @@
+using PRIRORA.UIFramework.Assigner;
+
+namespace PRIRORA.DraneNo.IODevice.ViewModels
+{
+    /// <summary>
+    /// Phantom power switch.
+    /// </summary>
+    public interface IHasPhantomPower
+    {
+        LedSwitchAssignerControlViewModel PhantomPower { get; }
+    }
+}

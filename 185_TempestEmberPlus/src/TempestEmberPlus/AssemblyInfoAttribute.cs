@@ -1,0 +1,9 @@
+using System;
+
+namespace TempestEmberPlus
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

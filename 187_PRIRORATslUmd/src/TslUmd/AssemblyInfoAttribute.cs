@@ -1,0 +1,8 @@
+namespace TslUmd
+{
+    [System.AttributeUsage(System.AttributeTargets.Assembly)]
+    class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using PRIRORA.NetworkTypes;
+using PRIRORA.UIFramework.Assigner;
+using PRIRORA.UIFramework.Assigner.Annotations;
+using PRIRORA.UtilsLib;
+using PRIRORA.UtilsLib.Reflection;
+
+namespace UIFramework.Assignment
+{
+  /// <summary>
+  /// Tree node that holds a control group id, an optional function group id and its child nodes.
+  /// </summary>
+  internal class BitmapTableAssistantService : ClientAssistantService
+  {
+    private List<ClientAssistantService> children;
+    private readonly ControlGroupId controlGroupId;
+    private readonly FunctionGroupId functionGroupId;
+
+    public BitmapTableAssistantService( ControlGroupId controlGroupId, FunctionGroupId functionGroupId = null )
+    {
+      this.controlGroupId = controlGroupId;
+      this.functionGroupId = functionGroupId;
+    }
+
+    public ControlGroupId ControlGroupId
+    {
+      get{ return controlGroupId;}
+    }
+
+    public FunctionGroupId FunctionGroupId
+    {
+      get{ return functionGroupId; }
+    }
+
+    /// <summary>
+    /// The child list is created on first add, so a node that never had children holds no list.
+    /// </summary>
+    public void AddChild( ClientAssistantService child )
+    {
+      if( this.children == null )
+        this.children = new List<ClientAssistantService>();
+      this.children.Add( child );
+    }
+
+    /// <summary>
+    /// Yields an empty sequence when no child was ever added, so callers need no null check.
+    /// </summary>
+    public override IEnumerable<ClientAssistantService> CopyActivity
+    {
+      get
+      {
+        var items = children;
+        return items ?? Enumerable.Empty<ClientAssistantService>();
+      }
+    }
+  }
+}

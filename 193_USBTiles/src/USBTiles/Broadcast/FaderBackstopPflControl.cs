@@ -1,0 +1,32 @@
+using PRIRORA.DeviceManagement.IO.Faders;
+
+namespace USBTiles.Broadcast
+{
+    /// <summary>
+    /// Forwards one fader's backstop pre-listen settings to the tile surface, tagging each with the
+    /// index given at construction.
+    /// </summary>
+    class FaderBackstopPflControl : IControlsFaderBackstopPfl
+    {
+        private readonly BookmarkLayoutAssistantService m_surface;
+        private readonly int m_faderIndex;
+
+        public FaderBackstopPflControl(BookmarkLayoutAssistantService surface, int faderIndex)
+        {
+            this.m_surface = surface;
+            this.m_faderIndex = faderIndex;
+        }
+
+        public void SetFaderBackstopPflEnable(bool enable)
+        {
+            // The index is cast to a byte, so only its low 8 bits reach the surface.
+            m_surface.QuoteToolbarAndDeleteImage((byte)m_faderIndex, enable);
+        }
+
+        public void SetFaderBackstopPflNotchPosition(int position)
+        {
+            // The position is cast to ushort; values outside 0 to 65535 wrap rather than clamp.
+            m_surface.CheckConnectionAndDeleteImage((byte)m_faderIndex, (ushort)position);
+        }
+    }
+}

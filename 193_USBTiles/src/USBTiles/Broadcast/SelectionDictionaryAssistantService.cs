@@ -1,0 +1,17 @@
+namespace USBTiles.Broadcast
+{
+    /// <summary>
+    /// The offsets locate each kind of input or output within the tile.
+    /// </summary>
+    internal interface SelectionDictionaryAssistantService
+    {
+        int SwitchOffset{get;}
+        int LedOffset{get;}
+        int EncoderOffset{get;}
+        int OledOffset{get;}
+
+        void SaveConfig(BookmarkLayoutAssistantService instance);
+        void DeployFunction();
+        bool ListDeployment(int instance);
+    }
+}

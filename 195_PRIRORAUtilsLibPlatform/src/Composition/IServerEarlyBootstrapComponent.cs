@@ -1,0 +1,7 @@
+namespace PRIRORA.UtilsLib.Platform.Composition
+{
+    public interface IServerEarlyBootstrapComponent
+    {
+        void TraceConstruction();
+    }
+}

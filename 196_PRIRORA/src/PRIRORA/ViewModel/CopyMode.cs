@@ -1,0 +1,12 @@
+namespace PRIRORA.ViewModel
+{
+    /// <summary>
+    /// How many items one copy operation handles.
+    /// </summary>
+    public enum CopyMode
+    {
+        None,
+        SingleCopy,
+        MultiCopy,
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using PRIRORA.ViewModel.Servers;
+
+namespace ViewModel
+{
+    /// <summary>
+    /// Each action takes the list of cue numbers to copy, move or delete.
+    /// </summary>
+    interface ServerServiceAssistantService
+    {
+        void CopyCue(List<Int32> editList);
+        void MoveCue(List<Int32> editList);
+        void DeleteCue(List<Int32> editList);
+    }
+}
