@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace PRIRORA.UtilsLib
+{
+    public static class EnumerableExtensions
+    {
+        /// <summary>
+        ///     Joins the items' strings with <paramref name="separator"/>, e.g. "[a,b,c]"; with
+        ///     <paramref name="addSpaces"/> the brackets are padded: "[ a,b,c ]".
+        /// </summary>
+        /// <param name="nullValue">Text for a null item; "null" when not given.</param>
+        /// <param name="modifier">Applied to each item's text.</param>
+        public static string AsString<T>(this IEnumerable<T> items, bool outerBrackets = true, bool addSpaces = false,
+                                         string separator = ",", string nullValue = null,
+                                         Func<string, string> modifier = null)
+        {
+            var builder = new StringBuilder();
+            if (outerBrackets)
+                builder.Append(addSpaces ? "[ " : "[");
+            if (items != null)
+                builder.Append(string.Join(separator, items.Select(item =>
+                {
+                    var text = item == null ? nullValue ?? "null" : item.ToString();
+                    return modifier == null ? text : modifier(text);
+                })));
+            if (outerBrackets)
+                builder.Append(addSpaces ? " ]" : "]");
+            return builder.ToString();
+        }
+    }
+}

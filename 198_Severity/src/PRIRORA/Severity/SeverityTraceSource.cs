@@ -1,0 +1,21 @@
+using System.Diagnostics;
+using PRIRORA.UtilsLib;
+
+namespace PRIRORA.Severity
+{
+    /// <summary>
+    ///     A named trace source whose lines at or above its level go to the process's console and log file
+    ///     (see <see cref="SeveritySetter"/>).
+    /// </summary>
+    public class SeverityTraceSource : TraceSource
+    {
+        /// <param name="register">False leaves the source unwritten (e.g. in a designer).</param>
+        public SeverityTraceSource(string name, SourceLevels defaultLevel = SourceLevels.Warning, bool register = true)
+            : base(name, defaultLevel)
+        {
+            Listeners.Clear();
+            if (register)
+                Singleton<SeveritySetter>.Instance.Add(this);
+        }
+    }
+}
