@@ -30,5 +30,28 @@ namespace PRIRORA.UtilsLib
                 builder.Append(addSpaces ? " ]" : "]");
             return builder.ToString();
         }
+
+        public static V TryGetValueOrDefault<K, V>(this IDictionary<K, V> dictionary, K key, V defaultValue = default(V))
+        {
+            return dictionary.TryGetValue(key, out var value) ? value : defaultValue;
+        }
+
+        /// <summary>A hash of the items in their order.</summary>
+        public static int GetHashCodeOfEnumerable<T>(this IEnumerable<T> items)
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (var item in items)
+                    hash = hash * 31 + (item == null ? 0 : item.GetHashCode());
+                return hash;
+            }
+        }
+
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            foreach (var item in items)
+                action(item);
+        }
     }
 }

@@ -1,0 +1,14 @@
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
+    public enum EffectsRackType
+    {
+        NA,
+        BbcPpm,
+        FFTAnalyser,
+        JellyfishPhaseScope,
+        LissajousPhaseScope,
+        LoudnessMeter,
+        TruePeakMeter,
+    }
+}

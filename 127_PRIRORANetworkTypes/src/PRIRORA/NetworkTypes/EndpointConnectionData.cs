@@ -1,0 +1,72 @@
+using System;
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>
+    /// Who is at one end of a connection between processes: the kind of component, the machine it
+    /// runs on and the address it was reached at.
+    /// </summary>
+    [DataContract]
+    [ProtoContract]
+    [KnownType(typeof(ServerConnectionData))]
+    [KnownType(typeof(ClientConnectionData))]
+    [ProtoInclude(100, typeof(ServerConnectionData))]
+    [ProtoInclude(101, typeof(ClientConnectionData))]
+    public class EndpointConnectionData
+    {
+        public EndpointConnectionData(ComponentType type, string machineName)
+        {
+            EndpointType = type;
+            EndpointMachineName = machineName;
+        }
+
+        public EndpointConnectionData(EndpointConnectionData e)
+        {
+            EndpointType = e.EndpointType;
+            EndpointMachineName = e.EndpointMachineName;
+            Address = e.Address;
+            EndPointIpAddress = e.EndPointIpAddress;
+            IsLocal = e.IsLocal;
+        }
+
+        public EndpointConnectionData()
+        {
+        }
+
+        [DataMember]
+        [ProtoMember(1)]
+        public ComponentType EndpointType { get; set; }
+
+        [DataMember]
+        [ProtoMember(2)]
+        public string EndpointMachineName { get; set; }
+
+        [DataMember]
+        [ProtoMember(3)]
+        public string Address { get; set; }
+
+        [DataMember]
+        [ProtoMember(4)]
+        public string EndPointIpAddress { get; set; }
+
+        [DataMember]
+        [ProtoMember(5)]
+        public bool IsLocal { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format("Type={0} Machine={1} Local={2}", EndpointType, EndpointMachineName, IsLocal);
+        }
+
+        public virtual void Show(string preamble)
+        {
+            Console.WriteLine("{0}EndpointType {1}", preamble, EndpointType);
+            Console.WriteLine("{0}EndpointMachineName {1}", preamble, EndpointMachineName);
+            Console.WriteLine("{0}Address {1}", preamble, Address);
+            Console.WriteLine("{0}EndPointIpAddress {1}", preamble, EndPointIpAddress);
+            Console.WriteLine("{0}IsLocal {1}", preamble, IsLocal);
+        }
+    }
+}

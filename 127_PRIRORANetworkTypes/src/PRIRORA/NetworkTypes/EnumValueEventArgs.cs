@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace PRIRORA.NetworkTypes
+{
+    [DataContract, ProtoContract]
+    public class EnumValueEventArgs<TEnum> : ValueEventArgs where TEnum : struct
+    {
+        public EnumValueEventArgs() { }
+
+        public EnumValueEventArgs(TEnum enumValue)
+        {
+            EnumValue = enumValue;
+        }
+
+        [DataMember, ProtoMember(1)]
+        public TEnum EnumValue { get; private set; }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as EnumValueEventArgs<TEnum>;
+            return other != null && other.GetType() == GetType() && EqualityComparer<TEnum>.Default.Equals(EnumValue, other.EnumValue);
+        }
+
+        public override int GetHashCode()
+        {
+            return EnumValue.GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return base.ToString() + " " + EnumValue;
+        }
+
+        public override string ToDisplayString()
+        {
+            return EnumValue.ToString();
+        }
+    }
+}

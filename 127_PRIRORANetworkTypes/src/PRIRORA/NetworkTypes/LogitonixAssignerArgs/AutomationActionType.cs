@@ -1,0 +1,8 @@
+namespace PRIRORA.NetworkTypes.LogitonixAssignerArgs
+{
+    /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
+    public enum AutomationActionType
+    {
+        // Members are added by the parts that name them.
+    }
+}

@@ -1,0 +1,9 @@
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
+    public enum LoudnessMeterScaleMax
+    {
+        Plus9,
+        Plus18,
+    }
+}

@@ -1,0 +1,11 @@
+namespace PRIRORA.NetworkTypes.MsgAssignerArgs
+{
+    /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
+    public enum StatusMessageDuration
+    {
+        Persistent,
+        Short,
+        Standard,
+        Long,
+    }
+}

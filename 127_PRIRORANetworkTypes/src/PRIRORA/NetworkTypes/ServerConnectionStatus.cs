@@ -1,0 +1,16 @@
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
+    public enum ServerConnectionStatus
+    {
+        Disconnected,
+        ConnectedNegotiating,
+        ConnectedRequiresPassword,
+        ConnectedSuccessfully,
+        RejectedConnection,
+        Full,
+        IncompatibleVersions,
+        DoesNotRecogniseUs,
+        InvalidOrError,
+    }
+}

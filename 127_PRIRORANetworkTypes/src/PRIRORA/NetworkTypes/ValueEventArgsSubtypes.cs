@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace PRIRORA.NetworkTypes
+{
+    // Value messages that the first commit's classes list among their subtypes.
+
+    [DataContract, ProtoContract]
+    public class DisplayRealValueEventArgs : RealValueEventArgs { }
+
+    [DataContract, ProtoContract]
+    public class InputRealValueEventArgs : RealValueEventArgs { }
+
+    [DataContract, ProtoContract]
+    public class CustomStringRealValueEventArgs : RealValueEventArgs { }
+
+    [DataContract, ProtoContract]
+    public class TileSwitchValueEventArgs : SwitchValueEventArgs { }
+
+    [DataContract, ProtoContract]
+    public class FunctionLabelStringListValueEventArgs : StringListValueEventArgs { }
+
+    [DataContract, ProtoContract]
+    [KnownType(typeof(RegularityIntListValueEventArgs))]
+    [ProtoInclude(100, typeof(RegularityIntListValueEventArgs))]
+    public class IntListValueEventArgs : ValueEventArgs
+    {
+        public IntListValueEventArgs()
+        {
+            IntListValue = new List<int>();
+        }
+
+        public IntListValueEventArgs(List<int> intListValue)
+        {
+            IntListValue = intListValue ?? new List<int>();
+        }
+
+        [DataMember, ProtoMember(1)]
+        public List<int> IntListValue { get; private set; }
+
+        public override string ToString()
+        {
+            return base.ToString() + " [" + ToDisplayString() + "]";
+        }
+
+        public override string ToDisplayString()
+        {
+            return IntListValue == null ? string.Empty : string.Join(",", IntListValue.Select(i => i.ToString()));
+        }
+    }
+
+    /// <summary>A path's long and short names, each with how far it has been edited.</summary>
+    [DataContract, ProtoContract]
+    [KnownType(typeof(ChannelNameOptionDisplayValueEventArgs))]
+    [ProtoInclude(100, typeof(ChannelNameOptionDisplayValueEventArgs))]
+    public class NameDisplayValueEventArgs : ValueEventArgs
+    {
+        public NameDisplayValueEventArgs() { }
+
+        public NameDisplayValueEventArgs(NameEditStatus longNameEditStatus, string longName, NameEditStatus shortNameEditStatus, string shortName)
+        {
+            LongNameEditStatus = longNameEditStatus;
+            LongName = longName;
+            ShortNameEditStatus = shortNameEditStatus;
+            ShortName = shortName;
+        }
+
+        [DataMember, ProtoMember(1)] public NameEditStatus LongNameEditStatus { get; private set; }
+        [DataMember, ProtoMember(2)] public string LongName { get; private set; }
+        [DataMember, ProtoMember(3)] public NameEditStatus ShortNameEditStatus { get; private set; }
+        [DataMember, ProtoMember(4)] public string ShortName { get; private set; }
+
+        public override string ToString()
+        {
+            return base.ToString() + " \"" + LongName + "\" \"" + ShortName + "\"";
+        }
+
+        public override string ToDisplayString()
+        {
+            return LongName ?? string.Empty;
+        }
+    }
+
+    [DataContract, ProtoContract]
+    public class SetSceneFilterValueEventArgs : ValueEventArgs { }
+
+    [DataContract, ProtoContract]
+    public class SetTransitionBypassValueEventArgs : AllCueCmdValueEventArgs
+    {
+        [DataMember, ProtoMember(1)]
+        private bool m_transitionBypass;
+
+        public SetTransitionBypassValueEventArgs(bool transitionBypass)
+        {
+            m_transitionBypass = transitionBypass;
+        }
+
+        public SetTransitionBypassValueEventArgs() { }
+
+        public bool TransitionBypass
+        {
+            get { return m_transitionBypass; }
+        }
+    }
+
+    [DataContract, ProtoContract]
+    public class ProjectNavigatorAssignerArgs : FileNavigatorAssignerArgs { }
+}
