@@ -20,6 +20,12 @@ namespace PRIRORA.CmdInterp
             => switches.Where( s => s.Length > 2 && s[1] == ' ' );
 
         /// <summary>
+        /// The capital letters of a name: "DataLogging" gives "DL"
+        /// </summary>
+        internal static string JustUpper( this string name )
+            => new string( name.Where( char.IsUpper ).ToArray() );
+
+        /// <summary>
         /// Test if a switch is present
         /// </summary>
         internal static bool SwitchIsPresent( this IEnumerable<string> switches, char switchFlag )

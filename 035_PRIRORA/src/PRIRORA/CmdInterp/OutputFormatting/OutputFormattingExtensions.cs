@@ -1,0 +1,24 @@
+namespace PRIRORA.CmdInterp.OutputFormatting
+{
+    /// <summary>
+    /// Short forms of values for table cells
+    /// </summary>
+    public static class OutputFormattingExtensions
+    {
+        /// <summary>
+        /// "X" for true, nothing for false
+        /// </summary>
+        public static string ToCheckMarkString( this bool value )
+        {
+            return value ? "X" : string.Empty;
+        }
+
+        /// <summary>
+        /// "Y" or "N"
+        /// </summary>
+        public static string ToYNString( this bool value )
+        {
+            return value ? "Y" : "N";
+        }
+    }
+}
