@@ -15,7 +15,7 @@ namespace PRIRORA.TempestSerialProtocol
 
         /// <summary>
         /// The length travels in one header byte at lengthOffset, after the code at codeOffset, so
-        /// 255 is the largest payload.
+        /// 255 is the largest payload. The payload buffer holds it and the checksum byte after it.
         /// </summary>
         private const int maxPayloadLength = 255;
         private const int headerLength = 2;
@@ -61,7 +61,7 @@ namespace PRIRORA.TempestSerialProtocol
 
         #endregion
 
-        public RxMessage() : base(headerLength, maxPayloadLength, codeOffset, lengthOffset) { }
+        public RxMessage() : base(headerLength, maxPayloadLength + 1, codeOffset, lengthOffset) { }
 
         #region CRC
 
