@@ -3,7 +3,7 @@ namespace DanteFacade
     /// <summary>
     /// Clock grandmaster identity taken from an SDP's clock reference.
     /// </summary>
-    public class DanteClockGrandmasterUuid : ByteArrayId
+    public partial class DanteClockGrandmasterUuid : ByteArrayId
     {
         private DanteClockGrandmasterUuid(byte[] bytes) : base(bytes)
         {

@@ -34,7 +34,7 @@ namespace DanteFacade
             {
                 return false;
             }
-            dapi_delete(pDapi);
+            Module1.dapi_delete(pDapi);
             // Clearing the id after the delete makes later Dapi reads return null instead of a
             // freed pointer.
             nullId = new System.IntPtr(0);

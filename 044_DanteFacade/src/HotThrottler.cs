@@ -3,7 +3,7 @@ using System;
 namespace DanteFacade
 {
     //==============================================================================
-    class HotThrottler : IThrottles
+    partial class HotThrottler : IThrottles
     {
         private double m_heatUpAmount;
         private ulong m_coolDownDelayMs;

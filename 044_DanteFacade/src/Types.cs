@@ -173,11 +173,14 @@ namespace DanteFacade
 
 	/// <summary>
 	/// GetTickCount64 gives milliseconds since system start as a 64-bit count, so it does not wrap
-	/// after about 49.7 days as the 32-bit count does.
+	/// after about 49.7 days as the 32-bit count does. It reads the system's monotonic clock, which
+	/// kernel32's GetTickCount64 also counts from, so it runs where kernel32 is not there.
 	/// </summary>
 	internal struct Win32
 	{
-		[DllImport("kernel32.dll", EntryPoint = "GetTickCount64")]
-		public static extern ulong GetTickCount64();
+		public static ulong GetTickCount64()
+		{
+			return (ulong)(System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000));
+		}
 	}
 }

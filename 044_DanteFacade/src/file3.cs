@@ -63,7 +63,7 @@ namespace DanteFacade
             get
             {
                 Result result = this.m_result;
-                return Result_to_String(result);
+                return Module1.ResultToString(result);
             }
         }
         

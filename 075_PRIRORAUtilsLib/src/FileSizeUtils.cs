@@ -2,7 +2,7 @@ namespace PRIRORA.UtilsLib
 {
     public static class FileSizeUtils
     {
-        public static long FileLengthToDiskSize(long fileLength)
+        public static long FileLengthToDiskSize(this long fileLength)
         {
             const double InitialBpbSizeMultiplier = 1.05;
 

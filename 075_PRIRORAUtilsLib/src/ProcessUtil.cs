@@ -32,5 +32,31 @@ namespace PRIRORA.UtilsLib
         }
 
         public static OperatingSystem OSVersion => Environment.OSVersion;
+
+        /// <summary>The executable's file name without its extension (the process name when there is no entry assembly).</summary>
+        public static string ExecutableName
+        {
+            get
+            {
+                var entry = Assembly.GetEntryAssembly();
+                return entry != null ? Path.GetFileNameWithoutExtension(entry.Location) : Process.GetCurrentProcess().ProcessName;
+            }
+        }
+
+        /// <summary>The build types that a log file's name ends in (e.g. "App_Debug.log").</summary>
+        public static readonly string[] BuildTypes = { "Debug", "Release" };
+
+        /// <summary>True in a Debug build: development aids (extra tracing, telnet local echo...) are on.</summary>
+        public static bool IsInDevelopmentMode
+        {
+            get
+            {
+#if DEBUG
+                return true;
+#else
+                return false;
+#endif
+            }
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace DanteFacade.Browsing
     /// Base for managed browsers over one native browse handle. Subclasses receive node added,
     /// modified and removed callbacks from HandleNodeChanged and must implement all four hooks.
     /// </summary>
-    public abstract class Browser : IDisposable
+    public abstract partial class Browser : IDisposable
     {
         /// <summary>
         /// Shared by every Browser instance; it stays null until a subclass calls SetTrace, and

@@ -14,7 +14,7 @@ namespace DanteFacade.ConMon
     /// bookkeeping are meaningful only while the handle is non-zero, that is, before Invalidate
     /// runs.
     /// </summary>
-    public abstract class Client : IDisposable
+    public abstract partial class Client : IDisposable
     {
         public static TraceSource Trace => s_traceSource;
 
@@ -260,7 +260,7 @@ namespace DanteFacade.ConMon
                 m_requests.Remove(request);
             }
 
-            var result = (isTimeOut) ? Result.AUD_ERROR_TIMEOUT_RESPONSE : Result.AUD_ERROR_CANCELED;
+            var result = (isTimeOut) ? Result.PRIRORA_ERR_CANCELLED_TIMEDOUT : Result.PRIRORA_ERR_CANCELLED;
             request.ProcessResponse(result);
         }
 
@@ -277,7 +277,7 @@ namespace DanteFacade.ConMon
                 // Auto-connect is only configured from the Disconnected state. In any other state
                 // the request still completes with AUD_SUCCESS, so callers cannot tell that it was
                 // skipped except through the warning trace.
-                if (m_connectionState != ClientState.Disconnected)
+                if (m_connectionState != ClientState.NoConnection)
                 {
                     Trace.TraceEvent(TraceEventType.Warning, 0, "EnableClientAutoConnect: cannot configure auto-connection unless there is no current connection.");
                     request.ProcessResponse(Result.AUD_SUCCESS);
@@ -288,7 +288,7 @@ namespace DanteFacade.ConMon
 
                     if (ret != (uint)Result.AUD_SUCCESS)
                     {
-                        Trace.TraceEvent(TraceEventType.Error, 0, "Failed requesting client auto-connect: {0}", Module1.hl((Result)ret));
+                        Trace.TraceEvent(TraceEventType.Error, 0, "Failed requesting client auto-connect: {0}", Module1.ResultToString((Result)ret));
                     }
 
 			        // The native result code is passed to the request unchanged, including on
@@ -380,7 +380,7 @@ namespace DanteFacade.ConMon
 
         /// <summary>
         /// Runs on every real transition. Body sizes are refreshed on entering Connected. Leaving
-        /// Connected cancels every tracked request with AUD_ERROR_CANCELED.
+        /// Connected cancels every tracked request with PRIRORA_ERR_CANCELLED.
         /// </summary>
         protected virtual unsafe void HandleStateChanged(ClientState oldState)
         {
@@ -587,7 +587,7 @@ namespace DanteFacade.ConMon
             {
                 Trace.TraceEvent(TraceEventType.Error, 0, "Null config.");
             }
-            else if (m_connectionState != ClientState.Disconnected)
+            else if (m_connectionState != ClientState.NoConnection)
             {
                 Trace.TraceEvent(TraceEventType.Error, 0, "Request limit can not be reconfigured once client is connected or connecting.");
             }

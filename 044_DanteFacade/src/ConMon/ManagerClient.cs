@@ -279,7 +279,7 @@ namespace DanteFacade.ConMon
                 uint ret = Module1.cmm_client_cancel_active_request(client);
                 if (0 != ret)
                 {
-                    string str = Module1.ResultCodeToString((Result)ret);
+                    string str = Module1.ResultToString((Result)ret);
                     s_traceSource.TraceEvent(TraceEventType.Error, 0, "Failed to cancel request to set system config: {0}", str);
                     return false;
                 }
@@ -319,7 +319,7 @@ namespace DanteFacade.ConMon
                 // Nonzero is a native result code; it is logged as text and reported as false.
                 if (0 != ret)
                 {
-                    string str = Module1.ResultCodeToString((Result)ret);
+                    string str = Module1.ResultToString((Result)ret);
                     s_traceSource.TraceEvent(TraceEventType.Error, 0, string.Format("Error connecting CMM Client: {0}", str));
                     return false;
                 }

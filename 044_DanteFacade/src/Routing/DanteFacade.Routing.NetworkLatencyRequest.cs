@@ -5,7 +5,7 @@ namespace DanteFacade.Routing
 	/// Carries the latency to apply and whether flows that already exist should be reconfigured to
 	/// use it.
 	/// </summary>
-	public class NetworkLatencyRequest : global::DanteFacade.Routing.RequestWithCallback<global::DanteFacade.Routing.NetworkLatencyRequest>
+	public class NetworkLatencyRequest : global::DanteFacade.RequestWithCallback<global::DanteFacade.Routing.NetworkLatencyRequest>
 	{
 		uint m_latency;
 		/// <summary>

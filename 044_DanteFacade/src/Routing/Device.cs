@@ -1232,7 +1232,7 @@ namespace DanteFacade.Routing
                     {
                         // AUD_SUCCESS is reported whenever the device is closed or not in the
                         // Error state.
-                        return CInterop.dr_dapi.dr_dapi.ResultToString (Result.AUD_SUCCESS);
+                        return Module1.ResultToString (Result.AUD_SUCCESS);
                     }
                 }
 
@@ -1240,7 +1240,7 @@ namespace DanteFacade.Routing
                 // error is read for the new state.
                 if (m_state != DeviceState.Error)
                 {
-                    return CInterop.dr_dapi.dr_dapi.ResultToString (Result.AUD_SUCCESS);
+                    return Module1.ResultToString (Result.AUD_SUCCESS);
                 }
 
                 CInterop.dr_dapi.dr_dapi.dr_device* handle
@@ -1251,7 +1251,7 @@ namespace DanteFacade.Routing
                     throw new ObjectDisposedException ("Routing device");
                 }
 
-                return CInterop.dr_dapi.dr_dapi.ResultToString ((Result) CInterop.dr_dapi.dr_dapi.dr_device_get_error_state_error(handle));
+                return Module1.ResultToString ((Result) CInterop.dr_dapi.dr_dapi.dr_device_get_error_state_error(handle));
             }
         }
 
@@ -1328,41 +1328,41 @@ namespace DanteFacade.Routing
             {
                 // DeviceChangeFlag values index the counter array and must stay below
                 // ChangeFlagTypeCount (17).
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_TXCHANNEL]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.TxChannels]++;
                 RefreshTxChannels();
             }
 
             if ((ChangeFlagRxChannel & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_RXCHANNEL]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.RxChannels]++;
                 RefreshRxChannels();
             }
 
             if ((ChangeFlagTxLabel & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_TXLABEL]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.TxLabels]++;
                 RefreshTxLabels();
             }
 
             if ((ChangeFlagTxFlow & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_TXFLOW]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.TxFlows]++;
             }
 
             if ((ChangeFlagRxFlow & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_RXFLOW]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.RxFlows]++;
             }
 
             if ((ChangeFlagProperties & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_PROPERTIES]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.Properties]++;
                 RefreshProperties ();
             }
 
             if ((ChangeFlagName & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_NAME]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.Name]++;
                 TraceEvent (TraceEventType.Information, 0, string.Format ("DR_DEVICE_CHANGE_FLAG_NAME {0}: {1}.", DebugName, ChangeFlagsToString ((int) changeFlags)));
                 // The name set is refreshed on its own here; a Properties flag refreshes it too,
                 // through RefreshProperties.
@@ -1371,55 +1371,55 @@ namespace DanteFacade.Routing
 
             if ((ChangeFlagState & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_STATE]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.State]++;
                 RefreshDeviceStateFromDapi ();
             }
 
             if ((ChangeFlagStale & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_STALE]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.Stale]++;
             }
 
             if ((ChangeFlagStatus & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_STATUS]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.Status]++;
                 RefreshStatus ();
             }
 
             if ((ChangeFlagAddresses & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_ADDRESSES]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.Addresses]++;
             }
 
             if ((ChangeFlagRxFlowErrorFlags & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_RXFLOW_ERROR_FLAGS]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.RxFlowError]++;
                 TraceEvent (TraceEventType.Information, 0, string.Format ("DR_DEVICE_CHANGE_FLAG_RXFLOW_ERROR_FLAGS {0}: {1}.", DebugName, ChangeFlagsToString ((int) changeFlags)));
             }
 
             if ((ChangeFlagRxFlowEarlyPacket & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_RXFLOW_EARLY_PACKET]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.RxFlowEarlyPackets]++;
             }
 
             if ((ChangeFlagRxFlowLatePacket & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_RXFLOW_LATE_PACKET]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.RxFlowLatePackets]++;
             }
 
             if ((ChangeFlagRxFlowDroppedPacket & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_RXFLOW_DROPPED_PACKET]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.RxFlowDroppedPackets]++;
             }
 
             if ((ChangeFlagRxFlowOutOfOrderPacket & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_RXFLOW_OUT_OF_ORDER_PACKET]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.RxFlowOutOfOrderPackets]++;
             }
 
             if ((ChangeFlagRxFlowMaxLatency & changeFlags) != 0)
             {
-                m_changeFlagCount[(uint)DeviceChangeFlag.DR_DEVICE_CHANGE_FLAG_RXFLOW_MAX_LATENCY]++;
+                m_changeFlagCount[(uint)DeviceChangeFlag.RxFlowLatency]++;
                 // Only the Rx properties are refreshed for a max-latency change.
                 m_rxProperties.Refresh ();
             }
@@ -1664,7 +1664,7 @@ namespace DanteFacade.Routing
 
                         if (result != 0)
                         {
-                            var dbgResultString = CInterop.dr_dapi.dr_dapi.ResultToString ((Result) result);
+                            var dbgResultString = Module1.ResultToString ((Result) result);
                             TraceEvent (TraceEventType.Error, 0, string.Format ("CancelRequest {0}: failed to cancel active request {1}: {2}.", DebugName, request, dbgResultString));
                         }
                     }
@@ -1677,9 +1677,9 @@ namespace DanteFacade.Routing
             }
 
             // The caller always gets a response, even when the handle is zero or the native cancel
-            // fails: a timeout becomes AUD_ERROR_TIMEOUT and anything else becomes
-            // AUD_ERROR_WRONG_STATE.
-            var result2 = isTimeOut ? Result.AUD_ERROR_TIMEOUT : Result.AUD_ERROR_WRONG_STATE;
+            // fails: a timeout becomes AUD_ERR_TIMEDOUT and anything else becomes
+            // AUD_ERR_INVALIDSTATE.
+            var result2 = isTimeOut ? Result.AUD_ERR_TIMEDOUT : Result.AUD_ERR_INVALIDSTATE;
             request.ProcessResponse (result2);
         }
 
@@ -1765,7 +1765,7 @@ namespace DanteFacade.Routing
 
             foreach (var request in requestsToDrop)
             {
-                // Each dropped request is answered with AUD_ERROR_WRONG_STATE, because the timeout
+                // Each dropped request is answered with AUD_ERR_INVALIDSTATE, because the timeout
                 // flag is false here.
                 CancelRequest (request, false);
             }

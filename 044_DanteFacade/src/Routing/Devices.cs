@@ -5,7 +5,7 @@ using DanteFacade.Runtime;
 namespace DanteFacade.Routing
 {
     /// \brief Abstract base class for Device and DeviceCopy.
-    public abstract class Devices : IDisposable
+    public abstract partial class Devices : IDisposable
     {
         /// <summary>
         /// Returns the raw native handle without taking the handle lock. It is null once dr_dispose

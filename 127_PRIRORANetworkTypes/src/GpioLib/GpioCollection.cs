@@ -79,6 +79,15 @@ namespace PRIRORA.NetworkTypes.GpioLib
             return gpio == null ? Gpio.State.Unknown : gpio.Status;
         }
 
+        /// <summary>
+        /// True when any entry of the other collection has the same number and the same state as
+        /// an entry here; a GPI input action fires on such an overlap.
+        /// </summary>
+        public bool ContainsAnyOfThese(GpioCollection other)
+        {
+            return other != null && other.m_gpioList.Any(g => g.Status == GetGpioState(g.Number) && m_gpioList.Exists(p => p.Number == g.Number));
+        }
+
         #region IComparable Membersires
 
         public int CompareTo(object obj)

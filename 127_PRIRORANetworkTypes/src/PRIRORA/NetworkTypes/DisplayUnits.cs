@@ -4,5 +4,11 @@ namespace PRIRORA.NetworkTypes
     public enum DisplayUnits
     {
         DisplayUnitsUnknown,
+        // The unit that a value's DisplayAs implies (ms for times).
+        Native,
+        minutes,
+        seconds,
+        Hz,
+        BPM,
     }
 }

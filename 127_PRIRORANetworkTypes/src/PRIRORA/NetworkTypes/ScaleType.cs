@@ -6,5 +6,9 @@ namespace PRIRORA.NetworkTypes
         Linear,
         Quadratic,
         Log2,
+        LOG,
+        POWER,
+        BACKEMF,
+        SPACEMAP,
     }
 }

@@ -153,6 +153,12 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(170, typeof(TextValueEventArgs))]
     [KnownType(typeof(TouchValueEventArgs))]
     [ProtoInclude(171, typeof(TouchValueEventArgs))]
+    [KnownType(typeof(BoolValueEventArgs))]
+    [ProtoInclude(172, typeof(BoolValueEventArgs))]
+    [KnownType(typeof(TimecodeLib.TimecodeValueEventArgs))]
+    [ProtoInclude(173, typeof(TimecodeLib.TimecodeValueEventArgs))]
+    [KnownType(typeof(TimecodeLib.TimecodeSourceValueEventArgs))]
+    [ProtoInclude(174, typeof(TimecodeLib.TimecodeSourceValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

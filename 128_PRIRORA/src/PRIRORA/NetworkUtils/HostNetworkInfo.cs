@@ -103,6 +103,11 @@ namespace PRIRORA.NetworkUtils
         }
 
         /// <summary>
+        /// The main IP address; GetMainIpAddress already falls back to loopback.
+        /// </summary>
+        public string GetMainOrLoopbackIpAddress() => GetMainIpAddress();
+
+        /// <summary>
         /// Obsolete, previous implementation, which just returned loopback address.
         /// </summary>
         /// <param name="args"></param>

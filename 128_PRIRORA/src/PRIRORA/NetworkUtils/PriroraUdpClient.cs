@@ -118,6 +118,14 @@ namespace PRIRORA.NetworkUtils
         }
 
         /// <summary>
+        /// Constructor for a client whose port is given later through SetPort.
+        /// </summary>
+        public PriroraUdpClient(IHostNetworkInfoProvider adapterConfig, string description)
+            : this(null, adapterConfig, description)
+        {
+        }
+
+        /// <summary>
         /// Setting either flag, true or false, signals the Rx thread so it can start binding or
         /// stop and release the socket.
         /// </summary>

@@ -137,7 +137,7 @@ namespace PRIRORA.TalbeVik
             {
                 // We don't want any unhandled exception.
                 TalbeVikTrace.TraceEvent(TraceEventType.Error, 0, "Failed to store collection sizes {0}", exception);
-                if (ProcessUtil.UnhandledExceptionsTerminateProcess)
+                if (UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess)
                 {
                     // Rethrowing from a timer callback is unhandled on the pool thread and ends
                     // the process; otherwise the error is only logged.

@@ -26,7 +26,7 @@ namespace PRIRORA.TalbeVik
         public static IniFile GetProcessIniFile()
         {
             // Each process gets its own file, named from the executable name plus ".ini".
-            return GetIniFile(ProcessUtil.ExecutableName + ".ini");
+            return GetIniFile(UtilsLib.ProcessUtil.ExecutableName + ".ini");
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace PRIRORA.TalbeVik
                     catch (Exception e)
                     {
                         IniFileTraceSource.TraceEvent(TraceEventType.Error, 0, "IniFileManager: SaveIniFiles: Exception: {0}", e);
-                        if (ProcessUtil.UnhandledExceptionsTerminateProcess)
+                        if (UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess)
                         {
                             // A rethrow inside Task.Run is stored on the task, which nobody
                             // observes, so the process is not ended here.

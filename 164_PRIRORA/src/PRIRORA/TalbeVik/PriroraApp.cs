@@ -110,7 +110,7 @@ namespace PRIRORA.TalbeVik
 			}
 
 			// Add this thread to the known thread pool.
-			ThreadManager.Add(null);
+			ThreadManager.Add((string)null);
 
 			// Name this thread.
 			Thread.CurrentThread.Name = threadName;
@@ -142,7 +142,7 @@ namespace PRIRORA.TalbeVik
 			parameters.TryGetParameter("InitTelnetAndSeverity.ExtraLogIdentifier", out string extraLogIdentifier);
 
 			// Engage the command line interface.
-			TelnetAndSeverityInit.InitTelnetAndSeverity(telnetPrompt, ProcessUtil.IsInDevelopmentMode, telnetPort,
+			TelnetAndSeverityInit.InitTelnetAndSeverity(telnetPrompt, UtilsLib.ProcessUtil.IsInDevelopmentMode, telnetPort,
 			                                            readFromConsole, extraLogIdentifier);
 
 			// Record a successful initialisation.

@@ -9,14 +9,14 @@ namespace PRIRORA.TalbeVik
         {
             // Desktop tools and test hosts are always PC on Windows; others stay Unset until a
             // setter or InitFromProductHardwarePlatform runs.
-            if (PRIRORA.Options.Options.IsDanteControllerFamily ||
-                PRIRORA.Options.Options.IsNetworkIoUpdaterFamily ||
-                PRIRORA.Options.Options.IsXlDeskFirmwareUpdaterFamily ||
-                PRIRORA.Options.Options.IsExercisesFamily ||
-                PRIRORA.Options.Options.IsGroupSnoopFamily ||
-                PRIRORA.Options.Options.IsDanteDotNetTestFamily ||
-                PRIRORA.Options.Options.IsDanteUpdateTestFamily ||
-                PRIRORA.Options.Options.IsATestHarness)
+            if (Options.Options.IsDanteControllerFamily ||
+                Options.Options.IsNetworkIoUpdaterFamily ||
+                Options.Options.IsXlDeskFirmwareUpdaterFamily ||
+                Options.Options.IsExercisesFamily ||
+                Options.Options.IsGroupSnoopFamily ||
+                Options.Options.IsDanteDotNetTestFamily ||
+                Options.Options.IsDanteUpdateTestFamily ||
+                Options.Options.IsATestHarness)
             {
                 SetHardwarePlatform(HardwarePlatform.PC);
                 SetSoftwarePlatform(SoftwarePlatform.Windows);

@@ -7,8 +7,8 @@ namespace PRIRORA.Severity
 {
     /// <summary>
     ///     Holds the process's trace sources and writes their lines, one line each, to the console writer and to
-    ///     the process's log file. A log file that grows past <see cref="MaxLogFileSize"/> is closed, a new one
-    ///     is opened, and the closed one is offered for archiving.
+    ///     the process's log file ("name_time_Debug.log"). A log file that grows past <see cref="MaxLogFileSize"/> is
+    ///     closed, a new one is opened ("..._Cont.log"), and the closed one is offered for archiving.
     /// </summary>
     public class SeveritySetter
     {
@@ -69,7 +69,8 @@ namespace PRIRORA.Severity
 
         private void OpenLogFile()
         {
-            m_logFilePath = Path.Combine(m_logDir, $"{m_logName}_{DateTime.Now:yyyyMMdd_HHmmss_fff}.log");
+            var buildType = ProcessUtil.IsInDevelopmentMode ? "Debug" : "Release";
+            m_logFilePath = Path.Combine(m_logDir, $"{m_logName}_{DateTime.Now:yyyyMMdd_HHmmss_fff}_{buildType}{(m_logFile == null ? "" : "_Cont")}.log");
             m_logFile = new StreamWriter(new FileStream(m_logFilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite)) { AutoFlush = true };
             Singleton<FileSizeMonitor>.Instance.StartMonitoringFile(m_logFilePath, MaxLogFileSize, (s, e) => RollLogFile());
         }

@@ -17,5 +17,17 @@ namespace PRIRORA.Severity
             if (register)
                 Singleton<SeveritySetter>.Instance.Add(this);
         }
+
+        /// <summary>TraceEvent with event id 0.</summary>
+        public void TraceEvent(TraceEventType eventType, string format, params object[] args)
+        {
+            TraceEvent(eventType, 0, format, args);
+        }
+
+        /// <summary>Traces that the process's start is complete and how long it took since startTime.</summary>
+        public void StatupComplete(System.DateTime startTime)
+        {
+            TraceEvent(TraceEventType.Information, 0, "Startup complete in {0:F1} s", (System.DateTime.Now - startTime).TotalSeconds);
+        }
     }
 }

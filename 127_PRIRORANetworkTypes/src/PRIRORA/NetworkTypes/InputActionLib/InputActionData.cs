@@ -1,11 +1,21 @@
+using System;
 using System.Runtime.Serialization;
 using ProtoBuf;
 
 namespace PRIRORA.NetworkTypes.InputActionLib
 {
-    /// <summary>Data that an input action matches against, such as a set of GPIs.</summary>
-    public interface IInputActionData
+    /// <summary>
+    /// Data that an input action matches against, such as a set of GPIs. Input actions sort and
+    /// match on it, so it is comparable.
+    /// </summary>
+    public interface IInputActionData : IComparable
     {
+    }
+
+    /// <summary>Something that carries the data an input action matches against.</summary>
+    public interface ISpecifiesInputActionData
+    {
+        IInputActionData Data { get; }
     }
 
     /// <summary>An edit to one input action of a cue, as OutputActionCmdData is for output actions.</summary>

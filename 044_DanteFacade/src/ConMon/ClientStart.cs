@@ -1,0 +1,135 @@
+using System;
+using System.Diagnostics;
+
+namespace DanteFacade.ConMon
+{
+    /// <summary>
+    /// Settings a client is built with.
+    /// </summary>
+    public class ClientConfig
+    {
+        private string m_name;
+
+        public ClientConfig(string name)
+        {
+            m_name = name;
+        }
+
+        public string Name
+        {
+            get { return m_name; }
+        }
+
+        /// <summary>
+        /// Null keeps the native default limit of requests in flight.
+        /// </summary>
+        public uint? RequestLimit { get; set; }
+    }
+
+    public abstract partial class Client
+    {
+        /// <summary>
+        /// Makes the native client, registers it under its handle and applies the config while it
+        /// is still disconnected.
+        /// </summary>
+        protected unsafe Client(ClientConfig config, DapiEnvironment dapiEnvironment)
+        {
+            if (dapiEnvironment == null)
+            {
+                throw new ArgumentNullException("dapiEnvironment");
+            }
+
+            m_requestLock = new object();
+            m_diagnosticSummaryLock = new object();
+            m_requests = new RequestCollection<Request>();
+            m_connectionState = ClientState.NoConnection;
+
+            using (msclr.interop.marshal_context context = new msclr.interop.marshal_context())
+            {
+                string name = config != null ? config.Name : string.Empty;
+                m_dapiResourceId = new IntPtr(Module1.conmon_client_new(dapiEnvironment.Dapi, context.marshal_as(name)));
+            }
+            if (m_dapiResourceId == IntPtr.Zero)
+            {
+                throw new ApplicationException("Failed to create ConMon client.");
+            }
+
+            Instances.Register(m_dapiResourceId, this);
+            IntPtr id = m_dapiResourceId;
+            Module1.conmon_client_set_connection_state_changed_callback((conmon_client*)id.ToPointer(), () => OnConnectionStateChanged(id));
+
+            ConfigureRequestLimit(config);
+            m_activeRequestsLimit = Module1.conmon_client_request_limit((conmon_client*)id.ToPointer());
+        }
+
+        private static void OnConnectionStateChanged(IntPtr id)
+        {
+            Client client = Instances.Get(id);
+            if (client != null)
+            {
+                client.ProcessConnectionStateChanged();
+            }
+        }
+    }
+
+    /// <summary>
+    /// A client's subscription to a device's channel. Built for a channel type and device name it
+    /// reads the native subscription afresh each time, so it may find none.
+    /// </summary>
+    public class ClientSubscription
+    {
+        private IntPtr m_clientId;
+        private IntPtr m_subscriptionId;
+        private ChannelType m_channelType;
+        private string m_deviceName;
+
+        internal unsafe ClientSubscription(IntPtr subscriptionId)
+        {
+            conmon_client_subscription* subscription = (conmon_client_subscription*)subscriptionId.ToPointer();
+            m_subscriptionId = subscriptionId;
+            m_channelType = (ChannelType)Module1.conmon_client_subscription_get_channel_type(subscription);
+            m_deviceName = new string(Module1.conmon_client_subscription_get_device_name(subscription));
+        }
+
+        internal ClientSubscription(IntPtr clientId, ChannelType channelType, string deviceName)
+        {
+            m_clientId = clientId;
+            m_channelType = channelType;
+            m_deviceName = deviceName;
+        }
+
+        public ChannelType Channel
+        {
+            get { return m_channelType; }
+        }
+
+        public string DeviceName
+        {
+            get { return m_deviceName; }
+        }
+
+        /// <summary>
+        /// RxStatus.None when the client holds no such subscription.
+        /// </summary>
+        public unsafe RxStatus Status
+        {
+            get
+            {
+                conmon_client_subscription* subscription = (conmon_client_subscription*)m_subscriptionId.ToPointer();
+                if (m_clientId != IntPtr.Zero)
+                {
+                    using (msclr.interop.marshal_context context = new msclr.interop.marshal_context())
+                    {
+                        subscription = Module1.conmon_client_get_subscription((conmon_client*)m_clientId.ToPointer(), (ushort)m_channelType, context.marshal_as(m_deviceName));
+                    }
+                }
+                return subscription == null ? RxStatus.None : (RxStatus)Module1.conmon_client_subscription_get_rxstatus(subscription);
+            }
+        }
+
+        public override string ToString()
+        {
+            return string.Format("[{0}@{1}: {2}]", NamedChannelType.GetName(m_channelType), m_deviceName, Status);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Diagnostics;
+
+namespace PRIRORA.UtilsLib
+{
+    /// <summary>Converts between Stopwatch timestamp ticks and milliseconds.</summary>
+    public static class StopwatchHelperFunctions
+    {
+        public static float TimestampTicksToMilliseconds(long timestampTicks)
+        {
+            return (float)(timestampTicks * 1000.0 / Stopwatch.Frequency);
+        }
+    }
+}

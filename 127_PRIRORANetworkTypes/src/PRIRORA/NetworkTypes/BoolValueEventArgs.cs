@@ -1,0 +1,25 @@
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>An on/off value sent between processes (also needs its KnownType/ProtoInclude line on ValueEventArgs).</summary>
+    [DataContract, ProtoContract]
+    public class BoolValueEventArgs : ValueEventArgs
+    {
+        public BoolValueEventArgs() { }
+
+        public BoolValueEventArgs(bool boolValue)
+        {
+            BoolValue = boolValue;
+        }
+
+        [DataMember, ProtoMember(1)]
+        public bool BoolValue { get; private set; }
+
+        public override string ToDisplayString()
+        {
+            return BoolValue.ToString();
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace PRIRORA.NetworkTypes.TimecodeLib
+{
+    /// <summary>A timecode frame rate: whole frames per second and whether it is drop-frame.</summary>
+    [DataContract, ProtoContract]
+    public class CFrameRate
+    {
+        /// <summary>25 fps, non drop-frame.</summary>
+        public static readonly CFrameRate DefaultFrameRate = new CFrameRate(25);
+
+        public CFrameRate() { }
+
+        public CFrameRate(int framesPerSecond, bool dropFrame = false)
+        {
+            FramesPerSecond = framesPerSecond;
+            DropFrame = dropFrame;
+        }
+
+        [DataMember, ProtoMember(1)] public int FramesPerSecond { get; private set; }
+        [DataMember, ProtoMember(2)] public bool DropFrame { get; private set; }
+
+        public override bool Equals(object obj)
+        {
+            return obj is CFrameRate other && other.FramesPerSecond == FramesPerSecond && other.DropFrame == DropFrame;
+        }
+
+        public override int GetHashCode()
+        {
+            return FramesPerSecond * 2 + (DropFrame ? 1 : 0);
+        }
+
+        public override string ToString()
+        {
+            return FramesPerSecond + (DropFrame ? " DF" : "") + " fps";
+        }
+    }
+}

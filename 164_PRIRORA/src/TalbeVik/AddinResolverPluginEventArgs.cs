@@ -1,0 +1,17 @@
+using System;
+
+namespace TalbeVik
+{
+    /// <summary>
+    /// Untyped access to one stored initialisation parameter, as InitParameters keeps them;
+    /// ParameterValue implements it.
+    /// </summary>
+    internal interface AddinResolverPluginEventArgs
+    {
+        T DeleteImage<T>();
+
+        Type ResolveTreeNode();
+
+        string PublishQueue();
+    }
+}

@@ -1,0 +1,252 @@
+// Stand-in for the native ConMon client API (conmon_client and its messages and subscriptions)
+// and the CMM manager client API (cmm_client). A client connects to nothing: auto-connect moves it
+// to connected, and its state changes reach the facade through the runtime.
+using System;
+using System.Collections.Generic;
+using DanteApi;
+
+namespace DanteApi
+{
+    public unsafe class SimConMonClient
+    {
+        public SimRuntime Runtime;
+        public string Name;
+        public int State;                 // 0 no connection, 1 connecting, 2 connected
+        public uint RequestLimit = 64;
+        public readonly List<IntPtr> PendingRequests = new List<IntPtr>();
+        public readonly SimSubscription[] Subscriptions = new SimSubscription[32];
+        public readonly bool[] GlobalSubscriptions = new bool[9];
+        public ushort ControlMaxBodySize = 1448, MonitoringMaxBodySize = 1448;
+        public Action ConnectionStateChanged;
+        public readonly NativeCache Cache = new NativeCache();
+        public void* Handle;
+
+        public void SetState(int state)
+        {
+            if (State == state) return;
+            State = state;
+            Action changed = ConnectionStateChanged;
+            if (changed != null) Runtime.Post(changed);
+        }
+    }
+
+    public unsafe class SimSubscription
+    {
+        public ushort ChannelType;
+        public string DeviceName;
+        public int Status = 2;            // resolved
+        public void* Handle;
+        public readonly NativeCache Cache = new NativeCache();
+    }
+
+    public unsafe class SimManagerClient
+    {
+        public string ProcessName;
+        public int State;
+        public bool ActiveRequest;
+    }
+}
+
+public abstract unsafe partial class DanteApiNative
+{
+    static readonly byte[] s_audinate = { 0x41, 0x75, 0x64, 0x69, 0x6e, 0x61, 0x74, 0x65 };
+
+    public static readonly conmon_vendor_id_t* CONMON_VENDOR_ID_AUDINATE =
+        (conmon_vendor_id_t*)new NativeCache().Bytes("audinate", s_audinate, 8);
+
+    static SimConMonClient ConMon(conmon_client* client) { return Handles.Get<SimConMonClient>(client); }
+
+    public static conmon_client* conmon_client_new(NativeDapi* dapi, sbyte* name)
+    {
+        SimRuntime runtime = RuntimeOf(dapi);
+        if (runtime == null) return null;
+        SimConMonClient c = new SimConMonClient { Runtime = runtime, Name = new string(name) };
+        c.Handle = Handles.New(c);
+        return (conmon_client*)c.Handle;
+    }
+
+    public static void conmon_client_set_connection_state_changed_callback(conmon_client* client, Action callback)
+    {
+        ConMon(client).ConnectionStateChanged = callback;
+    }
+
+    public static void conmon_client_delete(conmon_client* client)
+    {
+        SimConMonClient c = ConMon(client);
+        if (c == null) return;
+        foreach (SimSubscription s in c.Subscriptions) if (s != null) Handles.Free(s.Handle);
+        Handles.Free(client);
+    }
+
+    public static int conmon_client_state(conmon_client* client) { return ConMon(client).State; }
+
+    public static uint conmon_client_auto_connect(conmon_client* client)
+    {
+        SimConMonClient c = ConMon(client);
+        if (c == null) return 3;
+        c.SetState(2);
+        return 0;
+    }
+
+    public static uint conmon_client_request_limit(conmon_client* client) { return ConMon(client).RequestLimit; }
+
+    /// <summary>Limits above 256 are not granted; the limit achieved is returned.</summary>
+    public static uint conmon_client_set_request_limit(conmon_client* client, uint limit)
+    {
+        SimConMonClient c = ConMon(client);
+        c.RequestLimit = Math.Min(limit, 256u);
+        return c.RequestLimit;
+    }
+
+    public static uint conmon_client_requests_pending(conmon_client* client)
+    {
+        SimConMonClient c = ConMon(client);
+        return c == null ? 0 : (uint)c.PendingRequests.Count;
+    }
+
+    public static uint conmon_client_request_cancel(conmon_client* client, void* requestId)
+    {
+        SimConMonClient c = ConMon(client);
+        if (c == null) return 3;
+        return c.PendingRequests.Remove(new IntPtr(requestId)) ? 0u : 11u;
+    }
+
+    public static ushort conmon_client_max_subscriptions(conmon_client* client) { return (ushort)ConMon(client).Subscriptions.Length; }
+
+    public static conmon_client_subscription* conmon_client_subscription_at_index(conmon_client* client, ushort index)
+    {
+        SimSubscription s = ConMon(client).Subscriptions[index];
+        return s == null ? null : (conmon_client_subscription*)s.Handle;
+    }
+
+    public static conmon_client_subscription* conmon_client_get_subscription(conmon_client* client, ushort channelType, sbyte* deviceName)
+    {
+        string name = new string(deviceName);
+        foreach (SimSubscription s in ConMon(client).Subscriptions)
+        {
+            if (s != null && s.ChannelType == channelType && s.DeviceName == name) return (conmon_client_subscription*)s.Handle;
+        }
+        return null;
+    }
+
+    public static ushort conmon_client_subscription_get_channel_type(conmon_client_subscription* subscription)
+    {
+        return Handles.Get<SimSubscription>(subscription).ChannelType;
+    }
+
+    public static sbyte* conmon_client_subscription_get_device_name(conmon_client_subscription* subscription)
+    {
+        SimSubscription s = Handles.Get<SimSubscription>(subscription);
+        return s.Cache.String("name", s.DeviceName);
+    }
+
+    public static int conmon_client_subscription_get_rxstatus(conmon_client_subscription* subscription)
+    {
+        SimSubscription s = Handles.Get<SimSubscription>(subscription);
+        return s == null ? 0 : s.Status;
+    }
+
+    public static int conmon_client_is_subscribed_global(conmon_client* client, ushort channelType)
+    {
+        bool[] global = ConMon(client).GlobalSubscriptions;
+        return channelType < global.Length && global[channelType] ? 1 : 0;
+    }
+
+    public static int conmon_client_is_metering_channel_active(conmon_client* client)
+    {
+        return conmon_client_is_subscribed_global(client, 1);
+    }
+
+    public static dante_version* conmon_client_get_server_version(conmon_client* client)
+    {
+        SimConMonClient c = ConMon(client);
+        if (c.State != 2) return null;
+        return (dante_version*)c.Cache.Bytes("server", new byte[] { 4, 0, 0, 0 }, 4);
+    }
+
+    public static dante_instance_id* conmon_client_get_instance_id(conmon_client* client) { return null; }
+
+    public static sbyte* conmon_client_get_dante_device_name(conmon_client* client)
+    {
+        SimConMonClient c = ConMon(client);
+        return c.Cache.String("device", Environment.MachineName);
+    }
+
+    public static sbyte* conmon_client_get_dns_domain_name(conmon_client* client)
+    {
+        return ConMon(client).Cache.String("dns", "local.");
+    }
+
+    public static int conmon_client_get_ddm_is_connected(conmon_client* client) { return 0; }
+
+    public static ushort conmon_client_control_message_max_body_size(conmon_client* client) { return ConMon(client).ControlMaxBodySize; }
+
+    public static ushort conmon_client_monitoring_message_max_body_size(conmon_client* client) { return ConMon(client).MonitoringMaxBodySize; }
+
+    public static uint conmon_client_event_get_flags(conmon_client_event* ev) { return *(uint*)ev; }
+
+    public static conmon_vendor_id_t* conmon_message_head_get_vendor_id(conmon_message_head* head) { return (conmon_vendor_id_t*)head; }
+
+    public static int conmon_vendor_id_equals(conmon_vendor_id_t* a, conmon_vendor_id_t* b)
+    {
+        for (int i = 0; i < 8; i++) if (((byte*)a)[i] != ((byte*)b)[i]) return 0;
+        return 1;
+    }
+
+    // Message bodies of the Audinate status messages: clocking status and audio interface.
+    public static ushort conmon_audinate_clocking_status_get_clock_source(conmon_message_body_t* body) { return *(ushort*)body; }
+    public static uint conmon_audinate_clocking_status_is_clock_preferred(conmon_message_body_t* body) { return ((byte*)body)[2]; }
+    public static ushort conmon_audinate_audio_interface_get_chans_per_tdm(conmon_message_body_t* body) { return *(ushort*)body; }
+    public static ushort conmon_audinate_audio_interface_get_framing(conmon_message_body_t* body) { return ((ushort*)body)[1]; }
+    public static ushort conmon_audinate_audio_interface_get_alignment(conmon_message_body_t* body) { return ((ushort*)body)[2]; }
+    public static ushort conmon_audinate_audio_interface_get_channel_mapping(conmon_message_body_t* body) { return ((ushort*)body)[3]; }
+
+    // -------- CMM manager client
+
+    static SimManagerClient Cmm(cmm_client* client) { return Handles.Get<SimManagerClient>(client); }
+
+    public static cmm_client* cmm_client_new(NativeDapi* dapi, sbyte* processName)
+    {
+        return (cmm_client*)Handles.New(new SimManagerClient { ProcessName = new string(processName) });
+    }
+
+    /// <summary>There is no Dante manager here: a connect attempt stays connecting.</summary>
+    public static uint cmm_client_connect(cmm_client* client) { Cmm(client).State = 1; return 0; }
+    public static void cmm_client_disconnect(cmm_client* client) { Cmm(client).State = 0; }
+    public static void cmm_client_terminate(cmm_client* client) { Cmm(client).State = 0; }
+    public static void cmm_client_delete(cmm_client* client) { Handles.Free(client); }
+    public static cmm_connection_state_t cmm_client_get_connection_state(cmm_client* client) { return (cmm_connection_state_t)Cmm(client).State; }
+    public static uint cmm_client_has_active_request(cmm_client* client) { return Cmm(client).ActiveRequest ? 1u : 0u; }
+    public static uint cmm_client_cancel_active_request(cmm_client* client) { Cmm(client).ActiveRequest = false; return 0; }
+    public static cmm_info* cmm_client_get_system_info(cmm_client* client) { return null; }
+    public static cmm_options* cmm_client_get_system_options(cmm_client* client) { return null; }
+    public static cmm_state* cmm_client_get_system_state(cmm_client* client) { return null; }
+    public static dante_version* cmm_client_get_manager_version(cmm_client* client) { return null; }
+    public static ushort cmm_info_max_dante_networks(cmm_info* info) { return 0; }
+    public static ushort cmm_options_num_interfaces(cmm_options* options) { return 0; }
+    public static cmm_interface* cmm_options_interface_at_index(cmm_options* options, ushort index) { return null; }
+    public static cmm_config* cmm_state_get_current_config(cmm_state* state) { return null; }
+    public static ushort cmm_config_num_interfaces(cmm_config* config) { return 0; }
+    public static cmm_interface* cmm_config_interface_at_index(cmm_config* config, ushort index) { return null; }
+
+    // -------- Domain handler
+
+    public static int dante_domain_handler_get_state(dante_domain_handler* handler) { return 0; }
+    public static void dante_domain_handler_stop_discovery(dante_domain_handler* handler) { }
+    public static void dante_domain_handler_disconnect(dante_domain_handler* handler) { }
+}
+
+public abstract unsafe partial class DanteApiNative
+{
+    public static sbyte* cmm_interface_get_name(cmm_interface* iface) { return null; }
+    public static int cmm_interface_get_index(cmm_interface* iface) { return -1; }
+    public static byte* cmm_interface_get_mac_address(cmm_interface* iface) { return null; }
+}
+
+public abstract unsafe partial class DanteApiNative
+{
+    // A message head: vendor id (8 bytes), source device id (8), type (2), body size (2).
+    public static dante_id64* conmon_message_head_get_source_device_id(conmon_message_head* head) { return (dante_id64*)((byte*)head + 8); }
+    public static ushort conmon_message_head_get_type(conmon_message_head* head) { return *(ushort*)((byte*)head + 16); }
+    public static ushort conmon_message_head_get_body_size(conmon_message_head* head) { return *(ushort*)((byte*)head + 18); }
+}

@@ -1,0 +1,110 @@
+using System;
+using System.Diagnostics;
+using DanteApi;
+using DanteFacade.Routing;
+using Xunit;
+
+namespace DanteFacade.Tests
+{
+    public class RoutingTests
+    {
+        class TestDevices : Devices
+        {
+            public TestDevices(DapiEnvironment environment) : base(environment, 8)
+            {
+                SetTrace(new TraceSource("DanteFacade.Tests"));
+            }
+
+            public void SetLimit(ValueRequest<uint> request) => SetRequestLimit(request);
+        }
+
+        class TestDevice : Device
+        {
+            public int CanCommunicateChanges;
+
+            public TestDevice(Devices devices) : base(new int[0], devices) { }
+
+            public void Open(OpenRemoteRequest request) => OpenRemote(request);
+
+            protected override void HandleCanCommunicateChanged() => CanCommunicateChanges++;
+            protected override void RefreshTxChannels() { }
+            protected override void RefreshRxChannels() { }
+            protected override void RefreshTxLabels() { }
+            protected override void TxChannelMarkStale(uint index) { }
+            protected override void RxChannelMarkStale(uint index) { }
+            protected override void InvalidateAllChannels() { }
+            protected override void TraceEvent(Enum level, int id, string message) { }
+            protected override void QueryCapabilities() { }
+            protected override void UpdateStaleComponent(DeviceComponentId deviceComponentId) { }
+        }
+
+        [Fact]
+        public void DeviceOpenedBeforeItAppearsBecomesActiveAndCloses()
+        {
+            using (var environment = new DapiEnvironment())
+            using (var devices = new TestDevices(environment))
+            {
+                var runtime = new TestRuntime(environment);
+                var device = new TestDevice(devices);
+                var request = new OpenRemoteRequest("amp-1", false);
+                device.Open(request);
+
+                Assert.True(request.WasSuccessful);
+                Assert.True(device.IsOpen);
+                Assert.Equal(DeviceState.Resolving, device.State);
+                Assert.False(device.CanCommunicate);
+                Assert.Same(device, Device.GetByHandle(device.DapiResourceId));
+
+                var sim = new SimDevice { Name = "amp-1", TxChannels = 16, RxChannels = 8, RxLatencyUs = 2000 };
+                DanteNetwork.Add(sim);
+                runtime.Pump();
+
+                Assert.Equal(DeviceState.Active, device.State);
+                Assert.True(device.CanCommunicate);
+                Assert.Equal(1, device.CanCommunicateChanges);
+                Assert.Equal(16, device.TxChannelCount);
+                Assert.Equal(8, device.RxChannelCount);
+                Assert.Equal(2000u, device.RxProperties.DefaultLatency);
+                Assert.Equal(1u, device.ChangeFlagCount(DeviceChangeFlag.State));
+
+                IntPtr handle = device.DapiResourceId;
+                device.Dispose();
+                Assert.False(device.IsOpen);
+                Assert.Null(Device.GetByHandle(handle));
+                DanteNetwork.Remove(sim);
+            }
+        }
+
+        [Fact]
+        public void RequestLimitNotGrantedIsOutOfRangeAndKeepsTheLimit()
+        {
+            using (var environment = new DapiEnvironment())
+            using (var devices = new TestDevices(environment))
+            {
+                var granted = new ValueRequest<uint>(64);
+                devices.SetLimit(granted);
+                var refused = new ValueRequest<uint>(500);
+                devices.SetLimit(refused);
+
+                Assert.Equal(Result.AUD_SUCCESS, granted.Result);
+                Assert.Equal(Result.AUD_ERR_RANGE, refused.Result);
+                Assert.Equal(64u, devices.RequestLimit);
+            }
+        }
+
+        [Fact]
+        public void ComponentIsNotMarkedStaleBeforeCapabilitiesAreQueried()
+        {
+            using (var environment = new DapiEnvironment())
+            using (var devices = new TestDevices(environment))
+            {
+                var device = new TestDevice(devices);
+                device.Open(new OpenRemoteRequest("amp-2", false));
+
+                Assert.False(device.MarkComponentAsStale(DeviceComponentId.Properties, new uint[0]));
+                Assert.Equal(0u, device.MarkedComponentStaleCount(DeviceComponentId.Properties));
+                device.Dispose();
+            }
+        }
+    }
+}
