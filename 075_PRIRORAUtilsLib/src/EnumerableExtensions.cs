@@ -31,6 +31,15 @@ namespace PRIRORA.UtilsLib
             return builder.ToString();
         }
 
+        public static string AsString(this System.Collections.IEnumerable items, bool outerBrackets = true, bool addSpaces = false,
+                                      string separator = ",", string nullValue = null,
+                                      Func<string, string> modifier = null)
+        {
+            return AsString(items?.Cast<object>(), outerBrackets, addSpaces, separator, nullValue, modifier);
+        }
+
+        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> items) where T : class => items.Where(item => item != null);
+
         public static V TryGetValueOrDefault<K, V>(this IDictionary<K, V> dictionary, K key, V defaultValue = default(V))
         {
             return dictionary.TryGetValue(key, out var value) ? value : defaultValue;
@@ -52,6 +61,22 @@ namespace PRIRORA.UtilsLib
         {
             foreach (var item in items)
                 action(item);
+        }
+    }
+
+    public static class Enumerables
+    {
+        /// <summary>The sequences' items one after another; null sequences are skipped.</summary>
+        public static IEnumerable<T> Flatten<T>(params IEnumerable<T>[] sequences) => sequences.Where(s => s != null).SelectMany(s => s);
+    }
+
+    public static class DisposableExtensions
+    {
+        /// <summary>Disposes each item that is not null.</summary>
+        public static void DisposeAll<T>(this IEnumerable<T> items) where T : IDisposable
+        {
+            foreach (T item in items.ToList())
+                item?.Dispose();
         }
     }
 }

@@ -58,5 +58,8 @@ namespace PRIRORA.UtilsLib
 #endif
             }
         }
+
+        /// <summary>Folder of the process's executable, where its config files lie (same as ExecutableDirectory).</summary>
+        public static string OuterExecutableDirectory => ExecutableDirectory;
     }
 }

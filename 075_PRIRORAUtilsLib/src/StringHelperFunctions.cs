@@ -13,5 +13,11 @@ namespace PRIRORA.UtilsLib
             var s = text.Replace(" ", "");
             return s.Length <= maxChars ? s : s.Substring(0, maxChars);
         }
+
+        /// <summary>The text cut to at most maxLength characters.</summary>
+        public static string Truncate(this string text, int maxLength)
+        {
+            return text == null || text.Length <= maxLength ? text : text.Substring(0, maxLength);
+        }
     }
 }

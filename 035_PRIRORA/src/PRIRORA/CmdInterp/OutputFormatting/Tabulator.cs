@@ -10,7 +10,7 @@ namespace PRIRORA.CmdInterp.OutputFormatting
     /// <summary>
     /// Lays rows out as a text table under column headings, each column as wide as its widest cell.
     /// </summary>
-    public class Tabulator<T>
+    public class Tabulator<T> : IDisposable
     {
         const string ColumnSeparator = "  ";
 
@@ -49,6 +49,11 @@ namespace PRIRORA.CmdInterp.OutputFormatting
         static void AppendLine( StringBuilder table, IEnumerable<string> cells, int[] widths )
         {
             table.AppendLine( string.Join( ColumnSeparator, cells.Select( ( cell, i ) => cell.PadRight( widths[i] ) ) ).TrimEnd() );
+        }
+
+        /// <summary>Nothing is held between calls; callers may still wrap a tabulator in a using block.</summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace PRIRORA.UtilsLib
+{
+    /// <summary>
+    ///     Reads attributes from enum entries and types.
+    /// </summary>
+    public static class AttributeHelpers
+    {
+        /// <summary>
+        ///     Every entry of <typeparamref name="TEnum"/> with its <typeparamref name="TAttribute"/>, or null for an
+        ///     entry that has none.
+        /// </summary>
+        public static Dictionary<TEnum, TAttribute> GetFromEnumEntries<TEnum, TAttribute>() where TEnum : struct where TAttribute : Attribute
+        {
+            return GetMultiFromEnumEntries<TEnum, TAttribute>().ToDictionary(pair => pair.Key, pair => pair.Value?.First());
+        }
+
+        /// <summary>
+        ///     Every entry of <typeparamref name="TEnum"/> with all its <typeparamref name="TAttribute"/>s, or null for
+        ///     an entry that has none.
+        /// </summary>
+        public static Dictionary<TEnum, TAttribute[]> GetMultiFromEnumEntries<TEnum, TAttribute>() where TEnum : struct where TAttribute : Attribute
+        {
+            var entries = new Dictionary<TEnum, TAttribute[]>();
+            foreach (var field in typeof(TEnum).GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                var attributes = field.GetCustomAttributes(typeof(TAttribute), false).Cast<TAttribute>().ToArray();
+                entries[(TEnum)field.GetValue(null)] = attributes.Length == 0 ? null : attributes;
+            }
+            return entries;
+        }
+
+        /// <summary>
+        ///     The <typeparamref name="TAttribute"/>s on a type (and its base types when <paramref name="inherit"/>).
+        /// </summary>
+        public static IEnumerable<TAttribute> GetAttributes<TAttribute>(this Type type, bool inherit) where TAttribute : Attribute
+        {
+            return type.GetCustomAttributes(typeof(TAttribute), inherit).Cast<TAttribute>();
+        }
+    }
+}
