@@ -1,5 +1,3 @@
-using Computus.Protocol.Attributes;
-using Computus.Protocol.Types;
 
 using PRIRORA.WelveZo.Annotations;
 

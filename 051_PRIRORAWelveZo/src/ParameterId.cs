@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using Computus.Protocol.Attributes;
-using Computus.Protocol.Domain;
-using Computus.Protocol.Types;
 
 using PRIRORA.WelveZo.Annotations;
 using PRIRORA.WelveZo.Ownership;

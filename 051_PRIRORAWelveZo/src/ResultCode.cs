@@ -1,4 +1,3 @@
-using Computus.Protocol.Attributes;
 
 using PRIRORA.WelveZo.Annotations;
 
@@ -13,7 +12,7 @@ namespace PRIRORA.WelveZo
         /// <summary>
         ///     Operation succeeded.
         /// </summary>
-        Ok,
+        Success,
 
         /// <summary>
         ///     The paramater ID was not correct or referred to a parameter which was not supported by the device.

@@ -1,4 +1,3 @@
-using Computus.Protocol.Domain;
 
 namespace PRIRORA.WelveZo
 {

@@ -1,7 +1,5 @@
 using System;
 
-using Computus.Protocol.Attributes;
-using Computus.Protocol.Domain;
 
 using PRIRORA.WelveZo.Annotations;
 
