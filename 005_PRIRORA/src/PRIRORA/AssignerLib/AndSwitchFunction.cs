@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
 
 namespace PRIRORA.AssignerLib
@@ -12,6 +13,17 @@ namespace PRIRORA.AssignerLib
     private readonly bool m_lockSwitchesWhenCombinedInactive;
 
     private bool m_combinedActive = false;
+
+    public AndSwitchFunction( string name, AssignerRegularity regularity, int regular, int index,
+      string[] legends, IReadOnlyList<NetworkFunctionId> functionIdsToCombine,
+      bool switchesShareInputWhenActive = false, bool lockSwitchesWhenCombinedInactive = false, bool outputAlwaysValid = false,
+      LedColourType baseColour = LedColourType.Red, bool[] desiredStates = null, bool[] switchContributesToCombinedState = null )
+      : base( name, regularity, regular, index, legends, functionIdsToCombine, outputAlwaysValid, baseColour, desiredStates, switchContributesToCombinedState )
+    {
+      m_switchesShareInputWhenActive = switchesShareInputWhenActive;
+      m_lockSwitchesWhenCombinedInactive = lockSwitchesWhenCombinedInactive;
+      DoInitialUpdate();
+    }
 
 
     protected override void ControlDisplayed() // a child control has indicated its state has changed

@@ -108,7 +108,7 @@ namespace PRIRORA.AssignerLib
 		{
 			// Only user input triggers this call; programmatic input skips it.
 			if (!e.IsProgrammaticInput)
-				Assigner.TheAssigner.FreeVector("CONTROL: " + this.Name);
+				Assigner.TheAssigner.PutLatency("CONTROL: " + this.Name);
 
 			AssignableFunction assignedKeywords;
 			// The function is copied under the lock and then called outside it, so a concurrent

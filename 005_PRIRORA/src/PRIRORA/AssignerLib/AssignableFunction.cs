@@ -606,7 +606,7 @@ namespace PRIRORA.AssignerLib
                     _toggleVerboseOutput = false;
                     _saveLastFunction = this;
                 }
-                Assigner.TheAssigner.FreeVector(@"FUNCTION: " + Name);
+                Assigner.TheAssigner.PutLatency(@"FUNCTION: " + Name);
             }
 
             // Set before queueing, so SendMessage targets this control even while its input is

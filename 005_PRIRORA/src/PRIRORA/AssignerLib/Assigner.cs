@@ -578,13 +578,13 @@ namespace PRIRORA.AssignerLib
         {
             CmdLevel = new CmdLevel("ASSigner", "Assigner diagnostics");
             CmdLevel.AddCmd(new Cmd("STats", "Show some interesting stats.", StatsCmd));
-            CmdLevel.AddCmd(new LocalFunctionsCmd("LFuncs", "[options] List LOCAL functions (case sensitive). Help for options.", ListLocalFunctions).Cmd);
-            CmdLevel.AddCmd(new ListAssignerControlsCmd("LCons", "[options] List LOCAL controls (case sensitive). Help for options", ListLocalControls).Cmd);
+            CmdLevel.AddCmd(new ListAllFunctionsCommand("LFuncs", "[options] List LOCAL functions (case sensitive). Help for options.", ListLocalFunctions).Cmd);
+            CmdLevel.AddCmd(new ListAllControlsCommand("LCons", "[options] List LOCAL controls (case sensitive). Help for options", ListLocalControls).Cmd);
             CmdLevel.AddCmd(new Cmd("FCHist", "Show function control histogram.", FunctionControlHistogramCmd));
             CmdLevel.AddCmd(new Cmd("LAtency", "Set the latency mode",
                 new CmdArgsDelegate(LatencyCmd),
                 new Argument[] { new MandatoryArgument("latency mode", "Latency Mode") }));
-            CmdLevel.AddCmd(new WhatsIn().Cmd);
+            CmdLevel.AddCmd(new AssignFunctionCommand().Cmd);
             CmdLevel.AddCmd(new Cmd("MESSage", "<message> Send a message using the Assigner's status event", MessageCmd));
             CmdLevel.AddCmd(new Cmd("Touch", "[-e exclude last] Cause the next function actioned to output its details",
                 new CmdArgsDelegate(TouchCmd),
@@ -632,7 +632,7 @@ namespace PRIRORA.AssignerLib
         {
             string message = Singleton<Interp>.Instance.RestOfLine();
             Console.WriteLine("Sending message \"{0}\"", message);
-            ReportStatus(new MsgEventArgs(message, MsgAssignerArgs.StatusMessageDuration.Medium));
+            ReportStatus(new MsgEventArgs(message, NetworkTypes.MsgAssignerArgs.StatusMessageDuration.Medium));
         }
 
         protected virtual void StatsCmd()

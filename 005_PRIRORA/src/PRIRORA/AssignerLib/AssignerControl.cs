@@ -21,7 +21,7 @@ namespace PRIRORA.AssignerLib
 		{
 			// Registration happens inside the base constructor, before any derived constructor
 			// body has run.
-			Assigner.TheAssigner.NavigateBuilder(this);
+			Assigner.TheAssigner.AddControl(this);
 			// Takes the static default as it stands now; later calls to
 			// SetDefaultDefaultMessageDisplay do not affect controls already built.
 			defaultMessageDisplay = defaultDefaultMessageDisplay;
@@ -98,7 +98,7 @@ namespace PRIRORA.AssignerLib
 		public void PrepareForDestroy()
 		{
 			DeassignFunction();
-			Assigner.TheAssigner.RegisterDockingPane(this);
+			Assigner.TheAssigner.RemoveControl(this);
 		}
 
 		public override void DisplayMessage(MsgEventArgs m)

@@ -39,7 +39,7 @@ namespace PRIRORA.AssignerLib
                 m_Function = AssignerVariable.s_assignerFunctions[name] as global::Assigner.PageQueue<T>;
                 if (m_Function != null)
                 {
-                    m_Function.activeNames += SetValue;
+                    m_Function.PageReady += SetValue;
                     // Seeds the value from the last one shown, so a late-created variable starts
                     // with the current shared value instead of default(T).
                     if ((m_Function.LastDisplayedValue as GenericValueEventArgs) != null)

@@ -49,7 +49,7 @@ namespace PRIRORA.AssignerLib
       OutputValidity outputValid = OutputValidity.OutputValid, 
       DisplayUnits displayUnits = DisplayUnits.None,
       LedColourType baseColour = LedColourType.Normal)
-      : base(functionId, displayAs, initialValue, inputValid, outputValid, displayUnits, baseColour, defaultEnablement: true)
+      : base(functionId, displayAs, initialValue, inputValid, outputValid, displayUnits, baseColour, addFunction: true)
     {
       _inputValidity = inputValid;
       _outputValidity = outputValid;

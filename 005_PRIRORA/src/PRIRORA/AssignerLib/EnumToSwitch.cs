@@ -33,7 +33,7 @@ namespace PRIRORA.AssignerLib
 		public EnumToSwitch(string enumFunctionName, AssignerRegularity enumFunctionRegularity, int enumFunctionRegular, int enumFunctionIndex, string switchFunctionName, string[] switchFunctionLegends, TEnum enumValue, AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.ThisContainer, LedColourType? switchFunctionBaseColour = null, TEnum? switchOffValue = null, bool allowSwitchOnOff = true, bool displayOnly = false)
 			//Use FunctionId constructor.
 			: this(
-					new FunctionId(enumFunctionName, enumFunctionRegularity, enumFunctionRegular, enumFunctionIndex), switchFunctionName, switchFunctionLegends, enumValue, enumFunctionLocation, switchFunctionBaseColour, switchOffValue, allowSwitchOnOff, displayOnly)
+					new FunctionId(enumFunctionName, enumFunctionRegularity, enumFunctionRegular, enumFunctionIndex), switchFunctionName, switchFunctionLegends, new List<TEnum> { enumValue }, null, enumFunctionLocation, switchFunctionBaseColour, enumValue, switchOffValue, allowSwitchOnOff, displayOnly)
 		{
 		}
 

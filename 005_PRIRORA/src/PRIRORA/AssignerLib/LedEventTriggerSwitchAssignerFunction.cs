@@ -21,12 +21,13 @@ namespace PRIRORA.AssignerLib
       LedStatus pressedLedStatus = LedStatus.On,
       LedStatus releasedLedStatus = LedStatus.Off,
       LedColourType baseColour = LedColourType.Normal)
-      : this(
+      : base(
         new FunctionId(name, regularity, regular, index),
         legends,
         triggerAction,
         pressedLedStatus,
         releasedLedStatus,
+        null,
         baseColour)
     {
     }

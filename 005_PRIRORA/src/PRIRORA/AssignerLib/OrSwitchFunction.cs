@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 
 using PRIRORA.NetworkTypes;
@@ -18,6 +19,17 @@ namespace PRIRORA.AssignerLib
 
     private readonly SwitchInputBehaviour m_switchInputBehaviour;
     private readonly bool m_switchesShareInputWhenActive;
+
+    public OrSwitchFunction( string name, AssignerRegularity regularity, int regular, int index,
+      string[] legends, IReadOnlyList<NetworkFunctionId> functionIdsToCombine,
+      SwitchInputBehaviour switchInputBehaviour = SwitchInputBehaviour.InputToFirstFunction, LedColourType baseColour = LedColourType.Red,
+      bool switchesShareInputWhenActive = false, bool outputAlwaysValid = false, bool[] desiredStates = null, bool[] switchContributesToCombinedState = null )
+      : base( name, regularity, regular, index, legends, functionIdsToCombine, outputAlwaysValid, baseColour, desiredStates, switchContributesToCombinedState )
+    {
+      m_switchInputBehaviour = switchInputBehaviour;
+      m_switchesShareInputWhenActive = switchesShareInputWhenActive;
+      DoInitialUpdate();
+    }
     private bool m_combinedActive = false;
 
 

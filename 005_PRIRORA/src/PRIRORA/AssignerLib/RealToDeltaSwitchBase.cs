@@ -202,7 +202,7 @@ namespace PRIRORA.AssignerLib
 			{
 				// Prepare data goes to the switch before it is stored and before OnControlPrepared
 				// runs. Validity set there then overrides whatever validity was passed on here.
-				HelperFunctions.PassOnPrepareData(e, owner.deltaSwitchFunction, owner.PassLegendsThrough, passBaseColoursThrough:true, bufferOutput:true, disableDestruction:false);
+				HelperFunctions.PassOnPrepareData(e, owner.deltaSwitchFunction, owner.PassLegendsThrough, true, true, false);
 				LatestPrepareEventArgs = e;
 				owner.OnControlPrepared();
 			}
@@ -218,7 +218,7 @@ namespace PRIRORA.AssignerLib
 			private readonly RealToDeltaSwitchBase owner;
 
 			public DeltaSwitchFunction(string functionToCreateName, AssignerRegularity functionToCreateRegularity, int functionToCreateRegular, int functionToCreateIndex, string[] legends, RealToDeltaSwitchBase adaptor)
-				: base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex, backingColour:LedColourType.Black)
+				: base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex, DisplayAs.Switch, baseColour:LedColourType.Black)
 			{
 				owner = adaptor;
 				AddLegends(legends);

@@ -145,7 +145,7 @@ namespace PRIRORA.AssignerLib
 			public override void Prepare(PrepareEventArgs e)
 			{
 				// Just pass it on to the function
-				HelperFunctions.PassOnPrepareData(e, owner.ledFunction, passLegendsThrough:false, passBaseColoursThrough:true, bufferOutput:true, disableDestruction:true);
+				HelperFunctions.PassOnPrepareData(e, owner.ledFunction, false, true, true, true);
 			}
 
 			#endregion
@@ -167,7 +167,7 @@ namespace PRIRORA.AssignerLib
 			private readonly RealToLed owner;
 
 			public RealLedFunction(string functionToCreateName, AssignerRegularity functionToCreateRegularity, int functionToCreateRegular, int functionToCreateIndex, string[] legends, RealToLed adaptor)
-				: base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex, backingColour:LedColourType.Black)
+				: base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex, DisplayAs.Led, baseColour:LedColourType.Black)
 			{
 				owner = adaptor;
 				AddLegends(legends);

@@ -264,7 +264,7 @@ namespace PRIRORA.AssignerLib
 			public override void Prepare(PrepareEventArgs e)
 			{
 				// Just pass it on to the function
-				HelperFunctions.PassOnPrepareData(e, owner.switchFunction, passLegendsThrough:false, passBaseColoursThrough:owner.PassBaseColourThrough, bufferOutput: true, disableDestruction: !owner.DisplayOnly);
+				HelperFunctions.PassOnPrepareData(e, owner.switchFunction, false, owner.PassBaseColourThrough, true, !owner.DisplayOnly);
 			}
 			#endregion
 		}
@@ -284,7 +284,7 @@ namespace PRIRORA.AssignerLib
 			private bool isOn;
 
 			public RealSwitchFunction(FunctionId functionToCreateId, string[] legends, RealToSwitch adaptor, LedColourType baseColour)
-				: base(functionToCreateId, backingColour:baseColour)
+				: base(functionToCreateId, DisplayAs.Switch, baseColour:baseColour)
 			{
 				owner = adaptor;
 				AddLegends(legends);

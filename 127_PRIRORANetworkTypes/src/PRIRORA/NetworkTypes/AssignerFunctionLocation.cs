@@ -3,6 +3,14 @@ namespace PRIRORA.NetworkTypes
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum AssignerFunctionLocation
     {
-        // Members are added by the parts that name them.
+        Default,
+        Local,
+        Remote,
+        Cue,
+        This,
+        ThisContainer,
+        ThisSlot,
+        UserArea,
+        BaseScreen,
     }
 }

@@ -4,5 +4,11 @@ namespace PRIRORA.NetworkTypes
     public enum AssignerRegularity
     {
         NotSet,
+        Global,
+        Automatic,
+        Button,
+        Dynamic,
+        OneShot,
+        Periodic,
     }
 }

@@ -7,6 +7,10 @@ namespace PRIRORA.NetworkTypes
     [DataContract, ProtoContract]
     public class BoolValueEventArgs : ValueEventArgs
     {
+        /// <summary>Shared instances; nobody may change them.</summary>
+        public static readonly BoolValueEventArgs True = new BoolValueEventArgs(true);
+        public static readonly BoolValueEventArgs False = new BoolValueEventArgs(false);
+
         public BoolValueEventArgs() { }
 
         public BoolValueEventArgs(bool boolValue)

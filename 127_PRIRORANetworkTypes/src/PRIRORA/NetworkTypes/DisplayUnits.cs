@@ -10,5 +10,16 @@ namespace PRIRORA.NetworkTypes
         seconds,
         Hz,
         BPM,
+        None,
+        Normal,
+        All,
+        EventNonNumeric,
+        Generic,
+        Index,
+        Integer,
+        Normalised,
+        OneBased,
+        ShowValue,
+        U0,
     }
 }

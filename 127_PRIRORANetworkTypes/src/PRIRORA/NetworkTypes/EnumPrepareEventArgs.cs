@@ -12,5 +12,8 @@ namespace PRIRORA.NetworkTypes
     [DataContract, ProtoContract]
     public class EnumPrepareEventArgs<TEnum> : EnumPrepareEventArgs where TEnum : struct
     {
+        /// <summary>The entries a control may offer, in order; null means every entry of TEnum.</summary>
+        [DataMember, ProtoMember(1)]
+        public TEnum[] ValidEnumEntries { get; set; }
     }
 }

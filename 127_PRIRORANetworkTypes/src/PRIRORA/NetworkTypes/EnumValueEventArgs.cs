@@ -14,6 +14,12 @@ namespace PRIRORA.NetworkTypes
             EnumValue = enumValue;
         }
 
+        public EnumValueEventArgs(TEnum enumValue, short surfaceId)
+            : this(enumValue)
+        {
+            SurfaceId = surfaceId;
+        }
+
         [DataMember, ProtoMember(1)]
         public TEnum EnumValue { get; private set; }
 

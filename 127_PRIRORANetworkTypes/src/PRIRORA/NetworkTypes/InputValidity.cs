@@ -4,5 +4,24 @@ namespace PRIRORA.NetworkTypes
     public enum InputValidity
     {
         InputValidUnknown,
+        InputValid,
+        InputInvalid,
+        // Other names the callers give the same three states.
+        Undetermined = InputValidUnknown,
+        Unknown = InputValidUnknown,
+        Indifferent = InputValidUnknown,
+        Valid = InputValid,
+        Enabled = InputValid,
+        Accept = InputValid,
+        On = InputValid,
+        Defined = InputValid,
+        App = InputValid,
+        DisplayAndApp = InputValid,
+        When_valid = InputValid,
+        Valid_SystemFunctionDependent = InputValid,
+        ValueCompulsory = InputValid,
+        Invalid = InputInvalid,
+        Disabled = InputInvalid,
+        NoInput = InputInvalid,
     }
 }

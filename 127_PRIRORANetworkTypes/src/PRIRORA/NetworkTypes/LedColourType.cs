@@ -4,5 +4,14 @@ namespace PRIRORA.NetworkTypes
     public enum LedColourType
     {
         NotSet,
+        None,
+        Normal,
+        Off,
+        Red,
+        Black,
+        Automatic,
+        ColourNone = None,
+        Default,
+        GreenRedAmber,
     }
 }

@@ -4,5 +4,25 @@ namespace PRIRORA.NetworkTypes
     public enum OutputValidity
     {
         OutputValidUnknown,
+        OutputValid,
+        OutputInvalid,
+        // Valid only while pressed: a reset switch shows its press and falls back.
+        Momentary,
+        // Other names the callers give the same states.
+        Undetermined = OutputValidUnknown,
+        Unknown = OutputValidUnknown,
+        Indifferent = OutputValidUnknown,
+        Valid = OutputValid,
+        Enabled = OutputValid,
+        On = OutputValid,
+        Defined = OutputValid,
+        App = OutputValid,
+        DisplayAndApp = OutputValid,
+        When_valid = OutputValid,
+        Valid_SystemFunctionDependent = OutputValid,
+        ValueAndLegendCompulsory = OutputValid,
+        Invalid = OutputInvalid,
+        Disabled = OutputInvalid,
+        Off = OutputInvalid,
     }
 }

@@ -7,7 +7,12 @@ namespace PRIRORA.NetworkTypes
     // by the parts that fill them in.
 
     [DataContract, ProtoContract]
-    public class IntPrepareEventArgs : PrepareEventArgs { }
+    public class IntPrepareEventArgs : PrepareEventArgs
+    {
+        /// <summary>The range an int function holds its input to.</summary>
+        [DataMember, ProtoMember(1)] public int TravelMin { get; set; }
+        [DataMember, ProtoMember(2)] public int TravelMax { get; set; }
+    }
 
     [DataContract, ProtoContract]
     public class MeterPrepareEventArgs : PrepareEventArgs

@@ -5,5 +5,7 @@ namespace PRIRORA.NetworkTypes
     {
         TouchOff,
         TouchOn,
+        Release = TouchOff,
+        Press = TouchOn,
     }
 }

@@ -159,6 +159,20 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(173, typeof(TimecodeLib.TimecodeValueEventArgs))]
     [KnownType(typeof(TimecodeLib.TimecodeSourceValueEventArgs))]
     [ProtoInclude(174, typeof(TimecodeLib.TimecodeSourceValueEventArgs))]
+    [KnownType(typeof(LedValueEventArgs))]
+    [ProtoInclude(175, typeof(LedValueEventArgs))]
+    [KnownType(typeof(IntValueEventArgs))]
+    [ProtoInclude(176, typeof(IntValueEventArgs))]
+    [KnownType(typeof(IpSettingsValueEventArgs))]
+    [ProtoInclude(177, typeof(IpSettingsValueEventArgs))]
+    [KnownType(typeof(IpSettingsListValueEventArgs))]
+    [ProtoInclude(178, typeof(IpSettingsListValueEventArgs))]
+    [KnownType(typeof(AdaptersConnectionStatusListValueEventArgs))]
+    [ProtoInclude(179, typeof(AdaptersConnectionStatusListValueEventArgs))]
+    [KnownType(typeof(DeltaValueEventArgs))]
+    [ProtoInclude(180, typeof(DeltaValueEventArgs))]
+    [KnownType(typeof(GenericValueEventArgs))]
+    [ProtoInclude(181, typeof(GenericValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -14,7 +14,24 @@ namespace PRIRORA.NetworkTypes
     public class InputRealValueEventArgs : RealValueEventArgs { }
 
     [DataContract, ProtoContract]
-    public class CustomStringRealValueEventArgs : RealValueEventArgs { }
+    public class CustomStringRealValueEventArgs : RealValueEventArgs
+    {
+        public CustomStringRealValueEventArgs() { }
+
+        /// <summary>A real value shown as the given text instead of the number.</summary>
+        public CustomStringRealValueEventArgs(double realValue, string customString)
+            : base(realValue)
+        {
+            CustomString = customString;
+        }
+
+        [DataMember, ProtoMember(1)] public string CustomString { get; private set; }
+
+        public override string ToDisplayString()
+        {
+            return CustomString ?? string.Empty;
+        }
+    }
 
     [DataContract, ProtoContract]
     public class TileSwitchValueEventArgs : SwitchValueEventArgs { }

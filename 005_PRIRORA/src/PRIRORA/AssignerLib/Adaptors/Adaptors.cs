@@ -121,7 +121,7 @@ namespace PRIRORA.AssignerLib.Adaptors
             private readonly int holdDurationMs;
 
             public HoldFunction(string name, AssignerRegularity regularity, int regular, int index, PressHoldSwitch owner, string[] legends, int? msHoldDuration ) :
-                base(name, regularity, regular, index, DisplayAs.LedSteady, null, InputValidity.DisplayAndApp,OutputValidity.DisplayAndApp, DisplayUnits.Generic, LedColourType.Automatic, storeable:true)
+                base(name, regularity, regular, index, DisplayAs.LedSteady, null, InputValidity.DisplayAndApp,OutputValidity.DisplayAndApp, DisplayUnits.Generic, LedColourType.Automatic, addFunction:true)
             {
                 this.owner = owner;
                 // A null hold duration means 500 ms.
@@ -345,7 +345,7 @@ namespace PRIRORA.AssignerLib.Adaptors
             private SwitchEventType lastSentValue;
 
             public ReleaseFunction(string name, AssignerRegularity regularity, int regular, int index, PressReleaseSwitch owner, string[] legends) :
-                base(name, regularity, regular, index, DisplayAs.LedSteady, null, InputValidity.DisplayAndApp,OutputValidity.DisplayAndApp,DisplayUnits.Generic, LedColourType.Automatic, storeable:true)
+                base(name, regularity, regular, index, DisplayAs.LedSteady, null, InputValidity.DisplayAndApp,OutputValidity.DisplayAndApp,DisplayUnits.Generic, LedColourType.Automatic, addFunction:true)
             {
                 this.owner = owner;
                 AddLegends(legends);
@@ -435,7 +435,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         }
 
         public RealLinkedAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, NetworkFunctionId primaryFunctionId, Dictionary<NetworkFunctionId,LinkBehaviour> linkedFunctions) :
-            base(name, regularity, regular, index,DefaultPrepareData.DisplayAs, null, InputValidity.DisplayAndApp ,OutputValidity.DisplayAndApp, DisplayUnits.Generic, LedColourType.Automatic, storeable: true)
+            base(name, regularity, regular, index,DefaultPrepareData.DisplayAs, null, InputValidity.DisplayAndApp ,OutputValidity.DisplayAndApp, DisplayUnits.Generic, LedColourType.Automatic, addFunction: true)
         {
             PriroraAssert.Assert(linkedFunctions!=null);
 

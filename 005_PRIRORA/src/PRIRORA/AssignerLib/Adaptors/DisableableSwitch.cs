@@ -63,7 +63,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         {
             // Disabling goes through the function's enable state, not through its validity, so the
             // prepare data passed on can still carry validity unchanged.
-            adapterFunction.SetEnable(disabled ? FunctionEnableState.Disable : FunctionEnableState.Enable);
+            adapterFunction.SetEnable(disabled ? FunctionEnableState.Disabled : FunctionEnableState.Enabled);
         }
 
         protected void ControlDisplayValueChanged(ValueEventArgs valueEventArgs)

@@ -70,17 +70,17 @@ namespace PRIRORA.AssignerLib.Adaptors
 
                 HelperFunctions.PassOnPrepareData(e,
                                                   _handlerSet.OnSwitchFunction,
-                                                  passOnLegends: false,
-                                                  passOnBaseColour: _handlerSet.PassBaseColourThroughToOnSwitch,
-                                                  passOnLegendColour: true,
-                                                  passOnDisplayUnits: true);
+                                                  false,
+                                                  _handlerSet.PassBaseColourThroughToOnSwitch,
+                                                  true,
+                                                  true);
 
                 HelperFunctions.PassOnPrepareData(e,
                                                   _handlerSet.OffSwitchFunction,
-                                                  passOnLegends: false,
-                                                  passOnBaseColour: _handlerSet.PassBaseColourThroughToOffSwitch,
-                                                  passOnLegendColour: true,
-                                                  passOnDisplayUnits: true);
+                                                  false,
+                                                  _handlerSet.PassBaseColourThroughToOffSwitch,
+                                                  true,
+                                                  true);
             }
 
            

@@ -173,12 +173,12 @@ namespace PRIRORA.AssignerLib.Adaptors
                     regular:     regular,
                     index:       index,
                     displayAs:   DisplayAs.Scroll,
-                    input:       null,
+                    initialValue: null,
                     inputValid:  InputValidity.Defined,
                     outputValid: OutputValidity.Undetermined,
-                    displayUnit: DisplayUnits.U0,
+                    displayUnits: DisplayUnits.U0,
                     baseColour:  initialBaseColour,
-                    regularLock: true)
+                    addFunction: true)
             {
                 this.adaptor = adaptor;
                 AddLegends (legends);

@@ -110,7 +110,7 @@ namespace PRIRORA.AssignerLib.Adaptors
             // The changeover control must be assigned to the changeover function at that
             // function's own location, so LED status from there drives the source selection.
             Assigner.TheAssigner.AssignById (
-                assignableControl: twoToOneSwitchControl, 
+                control: twoToOneSwitchControl, 
                 functionId: changeoverFunctionId, 
                 functionLocation: changeoverFunctionId.Location);
         }

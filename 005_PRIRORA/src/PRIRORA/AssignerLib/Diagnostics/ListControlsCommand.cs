@@ -4,6 +4,7 @@ using System.Linq;
 using PRIRORA.AssignerLib;
 using PRIRORA.AssignerLib.Diagnostics;
 using PRIRORA.CmdInterp;
+using PRIRORA.CmdInterp.ResultOutput;
 using PRIRORA.CmdInterp.Csv;
 using PRIRORA.NetworkTypes;
 

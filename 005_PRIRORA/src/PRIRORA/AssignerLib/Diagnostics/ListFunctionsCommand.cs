@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.AssignerLib;
 using PRIRORA.CmdInterp;
+using PRIRORA.CmdInterp.ResultOutput;
 using PRIRORA.CmdInterp.Csv;
 using PRIRORA.NetworkTypes;
 

@@ -3,11 +3,17 @@ using System.Collections.Generic;
 
 namespace PRIRORA.CmdInterp.ResultOutput
 {
+    /// <summary>Narrows a listing's items; a listing command passes one to its results source.</summary>
+    public delegate IEnumerable<T> Filter<T>(IEnumerable<T> items);
+
     /// <summary>
     /// Prints a listing command's results.
     /// </summary>
     public static class ResultOutput
     {
+        /// <summary>Gives the items a listing command lists, narrowed by the filter (none when null).</summary>
+        public delegate T[] GetResults<T>(Filter<T> filter);
+
         /// <summary>
         /// Results printed between two flushes of the console, so a long listing reaches a telnet
         /// client while it is being printed

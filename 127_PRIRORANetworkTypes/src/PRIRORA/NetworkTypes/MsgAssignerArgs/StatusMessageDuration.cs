@@ -7,5 +7,6 @@ namespace PRIRORA.NetworkTypes.MsgAssignerArgs
         Short,
         Standard,
         Long,
+        Medium = Standard,
     }
 }

@@ -1,0 +1,10 @@
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>Where an assigner control lives.</summary>
+    public enum AssignerControlLocation
+    {
+        Local,
+        Main,
+        PhysicalLedButton,
+    }
+}

@@ -1,0 +1,15 @@
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>What an LED shows: off, lit or flashing.</summary>
+    public enum LedStatus
+    {
+        Off,
+        On,
+        Flash,
+        FixedOn = On,
+        Repeated = On,
+        LedOn = On,
+        LedSteadilyOff = Off,
+        Valid = On,
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using PRIRORA.AssignerLib;
+using PRIRORA.AssignerLib.Adaptors;
+using PRIRORA.NetworkTypes;
+using PRIRORA.UtilsLib;
+using Xunit;
+
+namespace Assigner.Tests
+{
+    /// <summary>The one assigner a process may hold, shared by every test.</summary>
+    internal sealed class TestAssigner : LocalAssigner
+    {
+        private TestAssigner() : base(64, 64) { }
+
+        public static readonly TestAssigner Instance = new TestAssigner();
+    }
+
+    internal sealed class RecordingFunction : AssignerFunction
+    {
+        public readonly List<ValueEventArgs> Inputs = new List<ValueEventArgs>();
+
+        public RecordingFunction(string name) : base(name, AssignerRegularity.Global, 0, 0, DisplayAs.Switch) { }
+
+        protected override void Input(ValueEventArgs e)
+        {
+            Inputs.Add(e);
+        }
+    }
+
+    internal sealed class RecordingControl : EventAssignerControl
+    {
+        public readonly List<ValueEventArgs> Displays = new List<ValueEventArgs>();
+        public readonly List<PrepareEventArgs> Prepares = new List<PrepareEventArgs>();
+
+        public RecordingControl(string name) : base(name, AssignerRegularity.Global, 0, 0)
+        {
+            DisplayChanged += (s, e) => Displays.Add(e);
+            PrepareChanged += (s, e) => Prepares.Add(e);
+        }
+    }
+
+    public class AssignerTests
+    {
+        private static readonly PRIRORA.AssignerLib.Assigner TheAssigner = TestAssigner.Instance;
+
+        [Fact]
+        public void AssignedControlGetsTheFunctionsValuesAndSendsItInput()
+        {
+            var function = new RecordingFunction("Dispatch");
+            var control = new RecordingControl("DispatchControl");
+
+            TheAssigner.AssignById(control, function.Id, AssignerFunctionLocation.Local);
+            function.SendToDisplays(LedValueEventArgs.On);
+            control.Send(SwitchValueEventArgs.Press);
+
+            Assert.Equal(DisplayAs.Switch, Assert.Single(control.Prepares).DisplayAs);
+            Assert.Equal(LedStatus.On, ((LedValueEventArgs)Assert.Single(control.Displays)).LedStatus);
+            Assert.Same(SwitchValueEventArgs.Press, Assert.Single(function.Inputs));
+            Assert.Equal(1, function.NumControls);
+        }
+
+        [Fact]
+        public void ALateControlIsShownTheLastValueAtOnce()
+        {
+            var function = new RecordingFunction("LastValue");
+            function.SendToDisplays(LedValueEventArgs.Flash);
+            var control = new RecordingControl("LastValueControl");
+
+            TheAssigner.AssignByName(control, "LastValue", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Local);
+
+            Assert.Equal(LedStatus.Flash, ((LedValueEventArgs)Assert.Single(control.Displays)).LedStatus);
+        }
+
+        [Fact]
+        public void UnassignedControlGetsNoMoreValuesAndItsIdIsFreed()
+        {
+            var function = new RecordingFunction("Unassign");
+            var control = new RecordingControl("UnassignControl");
+            TheAssigner.AssignById(control, function.Id, AssignerFunctionLocation.Local);
+
+            control.PrepareForDestroy();
+            function.SendToDisplays(LedValueEventArgs.On);
+
+            Assert.Empty(control.Displays);
+            Assert.Equal(0, function.NumControls);
+            Assert.False(control.FunctionAssigned);
+            new RecordingControl("UnassignControl");
+        }
+
+        [Fact]
+        public void ReassigningMovesTheControlToTheNewFunction()
+        {
+            var first = new RecordingFunction("ReassignFirst");
+            var second = new RecordingFunction("ReassignSecond");
+            var control = new RecordingControl("ReassignControl");
+
+            TheAssigner.AssignById(control, first.Id, AssignerFunctionLocation.Local);
+            TheAssigner.AssignById(control, second.Id, AssignerFunctionLocation.Local);
+            control.Send(SwitchValueEventArgs.Release);
+
+            Assert.Equal(0, first.NumControls);
+            Assert.Empty(first.Inputs);
+            Assert.Single(second.Inputs);
+        }
+
+        [Fact]
+        public void DuplicateAndRetiredNamesAreRefused()
+        {
+            new RecordingFunction("Duplicate");
+            Assert.Throws<InvalidOperationException>(() => new RecordingFunction("Duplicate"));
+
+            new RecordingControl("DuplicateControl");
+            Assert.Throws<InvalidOperationException>(() => new RecordingControl("DuplicateControl"));
+
+            TheAssigner.DeprecateFunctionName("Retired");
+            Assert.Throws<InvalidOperationException>(() => new RecordingFunction("Retired"));
+        }
+
+        [Fact]
+        public void AnAssignmentMadeBeforeItsFunctionExistsIsMadeWhenStartUpEnds()
+        {
+            var control = new RecordingControl("DeferredControl");
+            TheAssigner.AssignByName(control, "Deferred", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Local);
+            var function = new RecordingFunction("Deferred");
+            Assert.False(control.FunctionAssigned);
+
+            LifetimeManagement.InformEndInit();
+
+            Assert.Equal(1, function.NumControls);
+        }
+
+        [Fact]
+        public void AnInvertSwitchStandsBetweenTheSurfaceAndTheOriginalFunction()
+        {
+            var original = new RecordingFunction("Inverted");
+            original.SendToDisplays(LedValueEventArgs.On);
+            var invert = new InvertSwitch(original.Id, "InvertedInvert", new[] { "Inv" }, true, AssignerFunctionLocation.Local);
+            var surface = new RecordingControl("InvertedSurface");
+
+            TheAssigner.AssignByName(surface, "InvertedInvert", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Local);
+            surface.Send(SwitchValueEventArgs.Press);
+
+            Assert.Equal(LedStatus.Off, ((LedValueEventArgs)surface.Displays[surface.Displays.Count - 1]).LedStatus);
+            Assert.Same(SwitchValueEventArgs.Press, Assert.Single(original.Inputs));
+        }
+    }
+}
