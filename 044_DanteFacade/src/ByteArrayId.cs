@@ -63,7 +63,7 @@ namespace DanteFacade
 
         public bool Equals(ByteArrayId other)
         {
-            if (ReferenceEquals(other, null) || other.GetType() != GetType() || other.m_bytes.Length != m_bytes.Length)
+            if (ReferenceEquals(other, null) || other.IdType != IdType || other.m_bytes.Length != m_bytes.Length)
             {
                 return false;
             }
@@ -80,6 +80,12 @@ namespace DanteFacade
         public override bool Equals(object obj)
         {
             return Equals(obj as ByteArrayId);
+        }
+
+        /// <summary>Ids of the same kind with the same bytes are equal.</summary>
+        protected virtual Type IdType
+        {
+            get { return GetType(); }
         }
 
         public override int GetHashCode()
@@ -121,20 +127,40 @@ namespace DanteFacade
     }
 
     /// <summary>
+    /// The eight-byte id of a Dante device.
+    /// </summary>
+    public class DeviceId : Id64
+    {
+        public DeviceId(byte[] bytes) : base(bytes)
+        {
+        }
+
+        internal unsafe DeviceId(byte* bytes) : base(bytes)
+        {
+        }
+
+        /// <summary>A device id is an eight-byte id like any other.</summary>
+        protected override Type IdType
+        {
+            get { return typeof(Id64); }
+        }
+    }
+
+    /// <summary>
     /// A Dante device id with the id of the process on it.
     /// </summary>
     public class InstanceId
     {
-        private Id64 m_danteDeviceId;
+        private DeviceId m_danteDeviceId;
         private ushort m_processId;
 
         internal unsafe InstanceId(dante_instance_id instanceId)
         {
-            m_danteDeviceId = new Id64(instanceId.device_id.data);
+            m_danteDeviceId = new DeviceId(instanceId.device_id.data);
             m_processId = instanceId.process_id;
         }
 
-        public Id64 DanteDeviceId
+        public DeviceId DanteDeviceId
         {
             get { return m_danteDeviceId; }
         }

@@ -118,6 +118,10 @@ namespace DanteFacade
 		AUD_DR_ERR_OTHER_CANONICAL_NAME = 337,
 		AUD_DR_ERR_LABEL_EXISTS = 338,
 		AUD_DR_ERR_LABEL_DOESNT_EXIST = 339,
+		/// <summary>
+		/// What is asked for is there already, so the request needs no retry.
+		/// </summary>
+		AlreadyExists = AUD_ERR_ALREADY,
 	}
 
 	/// <summary>

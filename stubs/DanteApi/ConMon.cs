@@ -17,6 +17,9 @@ namespace DanteApi
         public readonly SimSubscription[] Subscriptions = new SimSubscription[32];
         public readonly bool[] GlobalSubscriptions = new bool[9];
         public ushort ControlMaxBodySize = 1448, MonitoringMaxBodySize = 1448;
+        public bool ReceivesControlMessages;
+        public readonly HashSet<string> MonitoringRegistrations = new HashSet<string>();
+        public uint SentMessages;
         public Action ConnectionStateChanged;
         public readonly NativeCache Cache = new NativeCache();
         public void* Handle;
@@ -249,4 +252,111 @@ public abstract unsafe partial class DanteApiNative
     public static dante_id64* conmon_message_head_get_source_device_id(conmon_message_head* head) { return (dante_id64*)((byte*)head + 8); }
     public static ushort conmon_message_head_get_type(conmon_message_head* head) { return *(ushort*)((byte*)head + 16); }
     public static ushort conmon_message_head_get_body_size(conmon_message_head* head) { return *(ushort*)((byte*)head + 18); }
+}
+
+public abstract unsafe partial class DanteApiNative
+{
+    /// <summary>A domain handler with no Dante domain manager to find: it stays disabled.</summary>
+    public static dante_domain_handler* dante_domain_handler_new(NativeDapi* dapi)
+    {
+        return RuntimeOf(dapi) == null ? null : (dante_domain_handler*)Handles.New(new object());
+    }
+}
+
+public abstract unsafe partial class DanteApiNative
+{
+    static uint Connected(SimConMonClient c) { return c == null ? 3u : c.State != 2 ? 40u /* not connected */ : 0u; }
+
+    /// <summary>Takes a free subscription slot; subscribing again to the same channel is no change.</summary>
+    public static uint conmon_client_subscribe(conmon_client* client, ushort channelType, sbyte* deviceName)
+    {
+        SimConMonClient c = ConMon(client);
+        uint result = Connected(c);
+        if (result != 0) return result;
+        string name = new string(deviceName);
+        if (name.Length == 0) return 3;
+        if (conmon_client_get_subscription(client, channelType, deviceName) != null) return 0;
+        for (int i = 0; i < c.Subscriptions.Length; i++)
+        {
+            if (c.Subscriptions[i] != null) continue;
+            SimSubscription s = new SimSubscription { ChannelType = channelType, DeviceName = name };
+            s.Status = DanteNetwork.Find(name) != null ? 2 : 16;
+            s.Handle = Handles.New(s);
+            c.Subscriptions[i] = s;
+            return 0;
+        }
+        return 6;
+    }
+
+    public static uint conmon_client_unsubscribe(conmon_client* client, ushort channelType, sbyte* deviceName)
+    {
+        SimConMonClient c = ConMon(client);
+        uint result = Connected(c);
+        if (result != 0) return result;
+        string name = new string(deviceName);
+        for (int i = 0; i < c.Subscriptions.Length; i++)
+        {
+            SimSubscription s = c.Subscriptions[i];
+            if (s == null || s.ChannelType != channelType || s.DeviceName != name) continue;
+            c.Subscriptions[i] = null;
+            Handles.Free(s.Handle);
+            return 0;
+        }
+        return 11;
+    }
+
+    public static uint conmon_client_subscribe_global(conmon_client* client, ushort channelType, int enable)
+    {
+        SimConMonClient c = ConMon(client);
+        uint result = Connected(c);
+        if (result != 0) return result;
+        if (channelType >= c.GlobalSubscriptions.Length) return 3;
+        c.GlobalSubscriptions[channelType] = enable != 0;
+        return 0;
+    }
+
+    public static uint conmon_client_register_control_messages(conmon_client* client, int enable)
+    {
+        SimConMonClient c = ConMon(client);
+        uint result = Connected(c);
+        if (result == 0) c.ReceivesControlMessages = enable != 0;
+        return result;
+    }
+
+    public static uint conmon_client_register_monitoring_messages(conmon_client* client, ushort channelType, ushort direction, int enable)
+    {
+        SimConMonClient c = ConMon(client);
+        uint result = Connected(c);
+        if (result != 0) return result;
+        string key = channelType + "/" + direction;
+        if (enable != 0) c.MonitoringRegistrations.Add(key); else c.MonitoringRegistrations.Remove(key);
+        return 0;
+    }
+
+    /// <summary>
+    /// A message goes to a named device that is on the network (monitoring messages may name
+    /// none); the device takes it and sends no answer here. Bodies over the limit are refused.
+    /// </summary>
+    public static uint conmon_client_send_message(conmon_client* client, ushort channelType, sbyte* deviceName, conmon_vendor_id_t* vendorId, byte* body, ushort size)
+    {
+        SimConMonClient c = ConMon(client);
+        uint result = Connected(c);
+        if (result != 0) return result;
+        if (size > (channelType == 0 ? c.ControlMaxBodySize : c.MonitoringMaxBodySize)) return 31;
+        string name = deviceName == null ? string.Empty : new string(deviceName);
+        if (channelType == 0 && DanteNetwork.Find(name) == null) return 11;
+        c.SentMessages++;
+        return 0;
+    }
+}
+
+public abstract unsafe partial class DanteApiNative
+{
+    /// <summary>With no manager connected, a config request cannot be made.</summary>
+    public static uint cmm_client_set_active_interfaces(cmm_client* client, sbyte** names, ushort count)
+    {
+        return Cmm(client).State == 2 ? 0u : 40u;
+    }
+
+    public static uint cmm_client_has_pending_config_change(cmm_client* client) { return 0; }
 }

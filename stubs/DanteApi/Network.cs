@@ -24,6 +24,40 @@ namespace DanteApi
         public ushort TxFpp = 16, RxFpp = 16, RxFppMin = 4;
         public bool Loopback, LoopbackEnabled, RtpSupported, RtpEnabled, Unlicensed, Lockdown;
         public string ClockSubdomainName = string.Empty;
+        public readonly List<SimChannel> Tx = new List<SimChannel>();
+        public readonly List<SimChannel> Rx = new List<SimChannel>();
+
+        public SimChannel AddTxChannel(string name)
+        {
+            SimChannel channel = new SimChannel { Id = (ushort)(Tx.Count + 1), Name = name, DefaultName = name };
+            Tx.Add(channel);
+            TxChannels = (ushort)Tx.Count;
+            return channel;
+        }
+
+        public SimChannel AddRxChannel(string name)
+        {
+            SimChannel channel = new SimChannel { Id = (ushort)(Rx.Count + 1), Name = name, DefaultName = name };
+            Rx.Add(channel);
+            RxChannels = (ushort)Rx.Count;
+            return channel;
+        }
+    }
+
+    /// <summary>
+    /// One audio channel of a device. A transmit channel may carry labels; a receive channel
+    /// holds its subscription, to a Dante channel or to a slot of an AES67 session.
+    /// </summary>
+    public class SimChannel
+    {
+        public ushort Id;
+        public string Name, DefaultName;
+        public bool Muted, Enabled = true;
+        public readonly List<string> Labels = new List<string>();
+        public string SubscribedDevice, SubscribedChannel;
+        public ulong Aes67SessionId;
+        public ushort Aes67Slot;
+        public uint LatencyUs = 1000;
     }
 
     public class SimSdp

@@ -27,11 +27,16 @@ namespace DanteApi
         public Action<object, db_node_change_t> Listener;
         public readonly NativeCache Cache = new NativeCache();
         public dr_device* Handle;
+        public readonly Dictionary<int, IntPtr> TxHandles = new Dictionary<int, IntPtr>();
+        public readonly Dictionary<int, IntPtr> RxHandles = new Dictionary<int, IntPtr>();
 
         public void Notify(uint flags)
         {
-            dr_device_changed_fn changed = Changed;
-            if (changed != null) Devices.Runtime.Post(() => changed(Handle, flags));
+            Devices.Runtime.Post(() =>
+            {
+                dr_device_changed_fn changed = Changed;
+                if (changed != null) changed(Handle, flags);
+            });
         }
 
         public void OnNetwork(object node, db_node_change_t change)
@@ -49,7 +54,8 @@ namespace DanteApi
                 bool appeared = Device == null;
                 Device = device;
                 State = 5;
-                Notify(appeared ? 0x80u | 0x20u : 0x20u);
+                // A device that appears reports its state, properties, channels and labels.
+                Notify(appeared ? 0x80u | 0x20u | 0x01u | 0x02u | 0x04u : 0x20u);
             }
         }
     }
@@ -58,7 +64,11 @@ namespace DanteApi
     {
         public dr_device* Device;
         public ushort Id;
-        public bool Muted, Enabled = true, Stale;
+        public SimChannel State;
+        public bool Stale;
+        public bool Muted { get { return State.Muted; } }
+        public bool Enabled { get { return State.Enabled; } }
+        public readonly NativeCache Cache = new NativeCache();
     }
 }
 
@@ -113,6 +123,8 @@ public abstract unsafe partial class DanteApiNative
         DanteNetwork.NodeChanged += r.Listener;
         d.Open.Add(r);
         *device = r.Handle;
+        // An open device that is there already reports its channels once it is set up.
+        if (r.Device != null) r.Notify(0x01 | 0x02 | 0x04);
         return 0;
     }
 
@@ -122,6 +134,8 @@ public abstract unsafe partial class DanteApiNative
         if (r == null) return;
         DanteNetwork.NodeChanged -= r.Listener;
         r.Devices.Open.Remove(r);
+        foreach (IntPtr channel in r.TxHandles.Values) Handles.Free(channel.ToPointer());
+        foreach (IntPtr channel in r.RxHandles.Values) Handles.Free(channel.ToPointer());
         Handles.Free(device);
     }
 

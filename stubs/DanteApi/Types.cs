@@ -24,6 +24,7 @@ public struct dante_domain_handler { }
 public struct dr_devices { }
 public struct dr_device { }
 public struct dr_txchannel { }
+public struct dr_rxchannel { }
 
 [StructLayout(LayoutKind.Sequential)]
 public struct dante_version { public byte major; public byte minor; public ushort bugfix; }

@@ -32,6 +32,18 @@ namespace DanteFacade.Browsing
             }
         }
 
+        /// <summary>
+        /// Browses on the given network interfaces; a browse already running counts as started.
+        /// </summary>
+        public virtual unsafe bool Start(int[] networkInterfaceIndices)
+        {
+            m_interfaceIndices = networkInterfaceIndices;
+            uint result = Module1.db_browse_start((db_browse*)m_dapiResourceId.ToPointer());
+            return result == (uint)Result.AUD_SUCCESS || result == (uint)Result.AUD_ERR_ALREADY;
+        }
+
+        private int[] m_interfaceIndices;
+
         private static unsafe void OnNodeChanged(db_browse* browse, db_node_t* node, db_node_change_t change)
         {
             Browser browser = Instances.Get(new IntPtr(browse));

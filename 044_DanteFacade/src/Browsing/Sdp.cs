@@ -102,6 +102,7 @@ namespace DanteFacade.Browsing
             public uint ClockOffset { get { return this.m_clockOffset; } }
             public string Title { get { return this.m_title; } }
             public ushort Port { get { return this.m_port; } }
+            public System.Net.IPAddress ConnectionAddress { get { return new System.Net.IPAddress(this.m_connectionAddress); } }
         }
 
         internal static SdpRegistry Instances = new SdpRegistry();

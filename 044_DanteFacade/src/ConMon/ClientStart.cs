@@ -6,7 +6,7 @@ namespace DanteFacade.ConMon
     /// <summary>
     /// Settings a client is built with.
     /// </summary>
-    public class ClientConfig
+    public class ClientConfig : IDisposable
     {
         private string m_name;
 
@@ -24,6 +24,19 @@ namespace DanteFacade.ConMon
         /// Null keeps the native default limit of requests in flight.
         /// </summary>
         public uint? RequestLimit { get; set; }
+
+        /// <summary>
+        /// A config holds no native resource; subclasses release what they hold.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
     }
 
     public abstract partial class Client
@@ -76,7 +89,7 @@ namespace DanteFacade.ConMon
     /// A client's subscription to a device's channel. Built for a channel type and device name it
     /// reads the native subscription afresh each time, so it may find none.
     /// </summary>
-    public class ClientSubscription
+    public partial class ClientSubscription
     {
         private IntPtr m_clientId;
         private IntPtr m_subscriptionId;

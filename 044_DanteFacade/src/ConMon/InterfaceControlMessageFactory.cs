@@ -5,5 +5,9 @@ namespace DanteFacade.ConMon
     /// </summary>
     public class InterfaceControlMessageFactory
     {
+        public TxMessage BuildMessage(string deviceName)
+        {
+            return AudinateMessage.Build(deviceName, AudinateMessage.InterfaceQuery, "interface query");
+        }
     }
 }

@@ -5,5 +5,9 @@ namespace DanteFacade.ConMon
     /// </summary>
     public class ManufacturerVersionsQueryMessageFactory
     {
+        public TxMessage BuildMessage(string deviceName)
+        {
+            return AudinateMessage.Build(deviceName, AudinateMessage.ManufacturerVersionsQuery, "manufacturer versions query");
+        }
     }
 }

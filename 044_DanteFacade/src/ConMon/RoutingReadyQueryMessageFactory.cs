@@ -5,5 +5,9 @@ namespace DanteFacade.ConMon
     /// </summary>
     public class RoutingReadyQueryMessageFactory
     {
+        public TxMessage BuildMessage(string deviceName)
+        {
+            return AudinateMessage.Build(deviceName, AudinateMessage.RoutingReadyQuery, "routing ready query");
+        }
     }
 }

@@ -5,20 +5,20 @@ namespace DanteFacade.ConMon
     /// </summary>
     public class RxMessageHead
     {
-        private Id64 m_sourceDeviceId;
+        private DeviceId m_sourceDeviceId;
         private VendorId m_vendorId;
         private ushort m_type;
         private ushort m_bodySize;
 
         internal unsafe RxMessageHead(conmon_message_head* head)
         {
-            m_sourceDeviceId = new Id64((byte*)Module1.conmon_message_head_get_source_device_id(head));
+            m_sourceDeviceId = new DeviceId((byte*)Module1.conmon_message_head_get_source_device_id(head));
             m_vendorId = new VendorId(Module1.conmon_message_head_get_vendor_id(head));
             m_type = Module1.conmon_message_head_get_type(head);
             m_bodySize = Module1.conmon_message_head_get_body_size(head);
         }
 
-        public Id64 SourceDeviceId { get { return m_sourceDeviceId; } }
+        public DeviceId SourceDeviceId { get { return m_sourceDeviceId; } }
         public VendorId VendorId { get { return m_vendorId; } }
         public ushort Type { get { return m_type; } }
         public ushort BodySize { get { return m_bodySize; } }
@@ -58,28 +58,61 @@ namespace DanteFacade.ConMon
     }
 
     /// <summary>
-    /// Takes the Audinate messages that are not metering: clocking and audio interface status go
-    /// to their hooks, others are left.
+    /// Takes the Audinate messages that are not metering and hands each status to its hook with
+    /// the id of the device that sent it; types it does not know are left.
     /// </summary>
     public abstract class AudinateVendorMessagesHandler
     {
         internal const ushort ClockingStatusType = 0x20;
         internal const ushort AudioInterfaceStatusType = 0x40;
+        internal const ushort TopologyChangeType = 0x41;
+        internal const ushort RxFlowErrorChangeType = 0x42;
 
-        protected virtual void ProcessClockingStatus(RxMessage message, ClockingStatus clockingStatus) { }
+        protected virtual void ProcessDeviceInterfacesUpdate(DeviceId deviceId, NetworkInterfaceStatus[] networkInterfaces) { }
 
-        protected virtual void ProcessAudioInterfaceStatus(RxMessage message, AudioInterfaceStatus audioInterfaceStatus) { }
+        protected virtual void ProcessDeviceSwitchVlanStatusUpdate(DeviceId deviceId, SwitchVlanConfig[] configs, SwitchVlanId current, SwitchVlanId onReboot) { }
+
+        protected virtual void ProcessClockingStatus(DeviceId deviceId, ClockingStatus clockingStatus) { }
+
+        protected virtual void ProcessAudioInterfaceStatus(DeviceId deviceId, AudioInterfaceStatus audioInterfaceStatus) { }
+
+        protected virtual void ProcessInterfaceStatsStatus(DeviceId deviceId, IfStatsStatus ifStatsStatus) { }
+
+        protected virtual void ProcessMasterStatus(DeviceId deviceId, MasterStatus masterStatus) { }
+
+        protected virtual void ProcessRxChannelRxError(DeviceId deviceId, RxChannelRxErrorMessage rxChannelRxErrorMessage) { }
+
+        protected virtual void ProcessRxFlowErrorChange(DeviceId deviceId) { }
+
+        protected virtual void ProcessTopologyChange(DeviceId deviceId) { }
+
+        protected virtual void ProcessUnicastClockingStatus(DeviceId deviceId, UnicastClockingStatus unicastClockingStatus) { }
+
+        protected virtual void ProcessRoutingDeviceComponentChange(DeviceId deviceId, Routing.DeviceComponentId componentId, byte[] indices) { }
+
+        protected virtual void ProcessDeviceRoutingReadyUpdate(DeviceId deviceId, RoutingReadyStatus routingReadyStatus) { }
+
+        protected virtual void ProcessDeviceManufacturerVersionsUpdate(DeviceId deviceId, DeviceManufacturerVersionsStatus status) { }
+
+        protected virtual void ProcessDeviceSampleRateUpdate(DeviceId deviceId, DeviceSampleRateStatus deviceSampleRateStatus) { }
 
         internal unsafe void ProcessMessage(ChannelType channelType, ChannelDirection channelDirection, conmon_message_head* head, conmon_message_body_t* body)
         {
             RxMessage message = new RxMessage(head, body);
+            DeviceId deviceId = message.Head.SourceDeviceId;
             switch (message.Head.Type)
             {
                 case ClockingStatusType:
-                    ProcessClockingStatus(message, new ClockingStatus(message.Head.BodySize, body));
+                    ProcessClockingStatus(deviceId, new ClockingStatus(message.Head.BodySize, body));
                     break;
                 case AudioInterfaceStatusType:
-                    ProcessAudioInterfaceStatus(message, new AudioInterfaceStatus(message.Head.BodySize, body));
+                    ProcessAudioInterfaceStatus(deviceId, new AudioInterfaceStatus(message.Head.BodySize, body));
+                    break;
+                case TopologyChangeType:
+                    ProcessTopologyChange(deviceId);
+                    break;
+                case RxFlowErrorChangeType:
+                    ProcessRxFlowErrorChange(deviceId);
                     break;
             }
         }

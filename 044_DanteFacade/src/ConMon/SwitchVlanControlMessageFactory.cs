@@ -5,5 +5,14 @@ namespace DanteFacade.ConMon
     /// </summary>
     public class SwitchVlanControlMessageFactory
     {
+        public TxMessage BuildQueryMessage(string deviceName)
+        {
+            return AudinateMessage.Build(deviceName, AudinateMessage.SwitchVlanQuery, "switch VLAN query");
+        }
+
+        public TxMessage BuildControlMessage(string deviceName, SwitchVlanId switchVlanId)
+        {
+            return AudinateMessage.Build(deviceName, AudinateMessage.SwitchVlanControl, "switch VLAN " + switchVlanId, (uint)switchVlanId);
+        }
     }
 }

@@ -5,5 +5,9 @@ namespace DanteFacade.ConMon
     /// </summary>
     public class SystemResetControlMessageFactory
     {
+        public TxMessage BuildControlMessage(string deviceName, SystemResetMode mode)
+        {
+            return AudinateMessage.Build(deviceName, AudinateMessage.SystemResetControl, "system reset " + mode, (uint)mode);
+        }
     }
 }

@@ -41,6 +41,17 @@ namespace DanteFacade.ConMon
             }
         }
 
+        /// <summary>
+        /// A message to the named device; the name is kept as native chars for the send.
+        /// </summary>
+        public unsafe TxMessage(string destinationDeviceName, VendorId vendorId, MessagePayload payload, string description)
+            : this(vendorId, payload, description)
+        {
+            m_destinationDeviceName = destinationDeviceName ?? string.Empty;
+            m_marshalContext = new marshal_context();
+            m_destinationDeviceNameChars = m_marshalContext.marshal_as(m_destinationDeviceName);
+        }
+
         public string DestinationDeviceName
         {
             get { return m_destinationDeviceName; }

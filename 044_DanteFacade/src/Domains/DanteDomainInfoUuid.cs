@@ -355,6 +355,32 @@ namespace DanteFacade.Domains
     /// </summary>
     public abstract class DomainHandler : IDisposable
     {
+        /// <summary>
+        /// Makes the native domain handler and registers it under its handle.
+        /// </summary>
+        protected unsafe DomainHandler(DapiEnvironment dapiEnvironment)
+        {
+            if (dapiEnvironment == null)
+            {
+                throw new ArgumentNullException("dapiEnvironment");
+            }
+            m_id = new IntPtr(Module1.dante_domain_handler_new(dapiEnvironment.Dapi));
+            if (m_id == IntPtr.Zero)
+            {
+                throw new ApplicationException("Failed to create Dante domain handler.");
+            }
+            Instances.Register(m_id, this);
+            CheckForStateChanged();
+        }
+
+        /// <summary>
+        /// The handler's state as the native handler reports it now.
+        /// </summary>
+        public DomainHandlerState State
+        {
+            get { return CheckForStateChanged(); }
+        }
+
         protected DomainHandlerState LastKnownState
         {
             get { return m_lastKnownState; }

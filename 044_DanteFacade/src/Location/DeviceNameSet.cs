@@ -30,6 +30,21 @@ namespace DanteFacade.Location
             get { return m_name; }
         }
 
+        public bool HasProvisionalName
+        {
+            get { return !string.IsNullOrEmpty(m_provisionalName); }
+        }
+
+        public override string ToString()
+        {
+            return m_name ?? m_provisionalName;
+        }
+
+        public string ToFullString()
+        {
+            return string.Format("provisional: \"{0}\", reported: \"{1}\"", m_provisionalName, m_name);
+        }
+
         /// <summary>
         /// Re-reads the reported name; after Invalidate the last name is kept.
         /// </summary>

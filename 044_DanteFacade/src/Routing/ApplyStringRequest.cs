@@ -9,6 +9,11 @@ namespace DanteFacade.Routing
     /// Objects can be constructed and used with Device::ApplyStringAsync() method().
     public class ApplyStringRequest : RequestWithCallback<ApplyStringRequest>
     {
+        public ApplyStringRequest(string value)
+        {
+            m_string = value;
+        }
+
         /// <summary>
         /// Holds the managed form of the configuration string.
         /// </summary>

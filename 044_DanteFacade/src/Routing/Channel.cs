@@ -91,7 +91,7 @@ namespace DanteFacade.Routing
         /// <summary>
         /// Flags the channel as stale so that IsStale reports true.
         /// </summary>
-        internal abstract void MarkChannelAsStale();
+        public abstract void MarkChannelAsStale();
 
 
         //==============================================================================

@@ -199,7 +199,7 @@ namespace DanteFacade.Routing
 				}
 			}
 		}
-		internal override void MarkChannelAsStale()
+		public override void MarkChannelAsStale()
 		{
 			using (Lock lock16 = new Lock(m_lock))
 			{

@@ -117,7 +117,7 @@ namespace PRIRORA.DanteDotNet
         /// </summary>
         public static void StartConMonClient()
         {
-            ConMonClient.EnableClientAutoConnect(new BlankRequest {Callback = ClientAutoConnectRequestCallback}, false);
+            ConMonClient.RequestEnableClientAutoConnect(new BlankRequest {Callback = ClientAutoConnectRequestCallback}, false);
         }
         
         public static NetworkInterfaceManager NetworkInterfaceManager => NetworkInterfaceManager.Instance;
@@ -367,7 +367,7 @@ namespace PRIRORA.DanteDotNet
                     request.ResetForResubmission();
                     // This uses the field directly and takes no lock. It also assumes the request
                     // is a BlankRequest; otherwise the as-cast gives null.
-                    conMonClient.EnableClientAutoConnect(request as BlankRequest, true);
+                    conMonClient.RequestEnableClientAutoConnect(request as BlankRequest, true);
                 }
                 else
                 {

@@ -50,8 +50,8 @@ namespace PRIRORA.DanteDotNet.Browsing
             runtime = danteRuntime;
             // Queued work registered here runs on the runtime's thread. Dispose removes both
             // registrations in the matching order.
-            DanteRuntime.ListDeployment(DanteRuntime.LineLoaderPluginEventArgs.previousLog, ProcessQueuedWork);
-            DanteRuntime.UpdateReference(HasQueuedWork);
+            DanteRuntime.AddWorkCallback(DanteRuntime.WorkComponent.Browsing, ProcessQueuedWork);
+            DanteRuntime.AddWorkChecker(HasQueuedWork);
         }
 
         private DanteRuntime DanteRuntime => runtime;
@@ -344,7 +344,7 @@ namespace PRIRORA.DanteDotNet.Browsing
 
             // When InsertEditor returns false, disposal is handed to the runtime so that it runs
             // on the right thread.
-            if (DanteRuntime.InsertEditor())
+            if (DanteRuntime.IsCurrentThreadEventLoop())
             {
                 try
                 {
@@ -362,8 +362,8 @@ namespace PRIRORA.DanteDotNet.Browsing
                         activityQueue?.Dispose();
                         activityCancellation?.Dispose();
 
-                        DanteRuntime.CopyOptions(HasQueuedWork);
-                        DanteRuntime.TestNode(DanteRuntime.LineLoaderPluginEventArgs.previousLog);
+                        DanteRuntime.RemoveWorkChecker(HasQueuedWork);
+                        DanteRuntime.RemoveWorkCallback(DanteRuntime.WorkComponent.Browsing);
                     }
                 }
                 finally
@@ -373,7 +373,7 @@ namespace PRIRORA.DanteDotNet.Browsing
             }
             else
             {
-                DanteRuntime.ResolveStream(this); // when we destruct during application lifetime we need to run this stuff on the right thread - and not having a valid runtime domain.
+                DanteRuntime.DestroyBrowser(this); // when we destruct during application lifetime we need to run this stuff on the right thread - and not having a valid runtime domain.
             }
         }
 

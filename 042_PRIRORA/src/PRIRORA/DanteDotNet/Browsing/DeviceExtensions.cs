@@ -16,7 +16,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         /// Returns the first valid device whose name matches exactly and case-sensitively, or null
         /// if none matches.
         /// </summary>
-        public static Device GetDevice(string deviceName)
+        public static Device GetDevice(this string deviceName)
         {
             PriroraAssert.Assert(deviceName != null);
             return Device.GetAllValidDevices().FirstOrDefault(d => deviceName.Equals(d.Name));

@@ -30,7 +30,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         /// later lock has the same list object to take.
         /// </summary>
         readonly System.Collections.Generic.Dictionary<ChannelDirection, System.Collections.Generic.List<ChannelType>> synchedChannels =
-            new[] { ChannelDirection.Inbound, ChannelDirection.Outbound }
+            new[] { ChannelDirection.RX, ChannelDirection.TX }
             .ToDictionary(channelDirection => channelDirection, channelDirection => new System.Collections.Generic.List<ChannelType>());
 
         internal ChannelRegistrar(Client client)
@@ -50,7 +50,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             {
                 // This is the shared live list, not a copy, so it is locked here and only a
                 // snapshot array leaves the lock.
-                var activeChannels = CopyActivity(ChannelDirection.Inbound);
+                var activeChannels = CopyActivity(ChannelDirection.RX);
                 lock (activeChannels) { return activeChannels.ToArray(); }
             }
         }
@@ -58,7 +58,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             get
             {
-                var activeChannels = CopyActivity(ChannelDirection.Outbound);
+                var activeChannels = CopyActivity(ChannelDirection.TX);
                 lock (activeChannels) { return activeChannels.ToArray(); }
             }
         }
@@ -86,7 +86,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             // The state flag changes only in the callback, after the request succeeds, not when it
             // is sent.
             request.Callback += ReceiveControlMessagesRequestCallback;
-            Client.ResolveForm(request, false);
+            Client.RequestRegisterForControlMessages(request, false);
         }
 
         public void RequestReceiveMonitoringMessages(MonitoringMessageRequest request)
@@ -122,7 +122,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             // The channel list is updated only after success, in the callback, which also handles
             // retries.
             request.Callback += ResubmitMonitoringMessageRegistration;
-            Client.SearchDevice(request, false);
+            Client.RequestRegisterForMonitoringMessages(request, false);
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             if (ReceivingControlMessages)
             {
                 var request = new ValueRequest<bool>(true) { Callback = ReceiveControlMessagesRequestCallback };
-                Client.ResolveForm(request, false);
+                Client.RequestRegisterForControlMessages(request, false);
             }
 
             foreach (var direction in synchedChannels)
@@ -151,7 +151,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                     foreach (var channel in channels)
                     {
                         var request = new MonitoringMessageRequest(channel, direction.Key, true) { Callback = ResubmitMonitoringMessageRegistration };
-                        Client.SearchDevice(request, false);
+                        Client.RequestRegisterForMonitoringMessages(request, false);
                     }
                 }
             }
@@ -172,7 +172,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             {
                 SeverityTraceSource.TraceEvent(TraceEventType.Warning, 0, "ReceiveControlMessagesRequestCallback({0}): request failed ({1}), resubmitting ({2})", request.Value, request.ResultString, request.ResponseCount);
                 request.ResetForResubmission();
-                Client.ResolveForm(request, true);
+                Client.RequestRegisterForControlMessages(request, true);
                 return;
             }
 
@@ -214,7 +214,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                 {
                     SeverityTraceSource.TraceEvent(TraceEventType.Warning, 0, "ReceiveMonitoringMessagesRequestCallback({0} {1} {2}): request failed ({3}), resubmitting ({4})", request.Channel, request.Direction, request.Status, request.ResultString, request.ResponseCount);
                     request.ResetForResubmission();
-                    Client.SearchDevice(request, true);
+                    Client.RequestRegisterForMonitoringMessages(request, true);
                     return;
                 }
 

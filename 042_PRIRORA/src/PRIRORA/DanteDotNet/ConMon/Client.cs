@@ -76,8 +76,8 @@ namespace PRIRORA.DanteDotNet.ConMon
 
             // From here on the runtime may call ProcessWork and WorkIsAvailable, so every field
             // they read must already be set above.
-            DanteRuntime.AddWorkMethod( DanteRuntime.WorkMethodIds.ConMonClient, ProcessWork );
-            DanteRuntime.AddWorkIsAvailable( WorkIsAvailable );
+            DanteRuntime.AddWorkCallback( DanteRuntime.WorkComponent.ConMon, ProcessWork );
+            DanteRuntime.AddWorkChecker( WorkIsAvailable );
         }
 
         private DanteRuntime DanteRuntime => danteRuntime;
@@ -115,8 +115,8 @@ namespace PRIRORA.DanteDotNet.ConMon
         /// Retry entries are always dequeued before new work, so a failed request is resent ahead
         /// of later ones.
         /// </summary>
-        readonly ConcurrentQueue<MenuItemPluginEventArgs> workQueue = new ConcurrentQueue<MenuItemPluginEventArgs>();
-        readonly ConcurrentQueue<MenuItemPluginEventArgs> retryQueue = new ConcurrentQueue<MenuItemPluginEventArgs>();
+        readonly ConcurrentQueue<ContextualAction> workQueue = new ConcurrentQueue<ContextualAction>();
+        readonly ConcurrentQueue<ContextualAction> retryQueue = new ConcurrentQueue<ContextualAction>();
 #pragma warning restore IDE1006 // Naming Styles
 #pragma warning restore SA1401 // Fields must be private
 
@@ -235,7 +235,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         /// </summary>
         void QueueWork( Action workMethod, bool isRetry = false, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "" )
         {
-            ( isRetry ? retryQueue : workQueue ).Enqueue( new MenuItemPluginEventArgs( workMethod, memberName ) );
+            ( isRetry ? retryQueue : workQueue ).Enqueue( new ContextualAction( workMethod, memberName ) );
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         /// </summary>
         private int QueuedWorkCount => retryQueue.Count + workQueue.Count;
 
-        private bool TryDequeueWork( out MenuItemPluginEventArgs entry )
+        private bool TryDequeueWork( out ContextualAction entry )
         {
             return retryQueue.TryDequeue( out entry ) || workQueue.TryDequeue( out entry );
         }
@@ -279,7 +279,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             }
 
             // If we're not connected to the device don't do anything.
-            if ( State != ClientState.ClientConnected )
+            if ( State != ClientState.Connected )
             {
                 // Queued work is kept rather than dropped while disconnected. It is submitted
                 // after reconnection.
@@ -334,7 +334,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                     break;
                 }
 
-                Profiler.StartSynchronousScope( () => CancelRequest( r, userInitiated ), "SubmitCancelWork" );
+                Profiler.ProfileAction( () => CancelRequest( r, userInitiated ), "SubmitCancelWork" );
                 requestsCancelled++;
             }
 
@@ -380,13 +380,13 @@ namespace PRIRORA.DanteDotNet.ConMon
 
                 // The result is ignored because the loop condition already saw a non-empty queue,
                 // and only this thread dequeues.
-                TryDequeueWork( out MenuItemPluginEventArgs entry );
+                TryDequeueWork( out ContextualAction entry );
 
                 try
                 {
                     // Exceptions from a request are logged and do not stop the loop, so one bad
                     // request cannot block the ones behind it.
-                    Profiler.StartSynchronousScope( entry.Action, $"SubmitRequestWork ({entry.Context})" );
+                    Profiler.ProfileAction( entry.Action, $"SubmitRequestWork ({entry.Context})" );
                 }
                 catch (Exception ex)
                 {
@@ -424,7 +424,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             base.ProcessSubscriptionChanges( changedSubscriptions );
 
             // Save local subscriptions (so we can restore them if we next connect to the same device)
-            DeviceChannelSubscriber.SaveConfig( changedSubscriptions );
+            DeviceChannelSubscriber.HandleStoredSubscriptions( changedSubscriptions );
         }
 
         /// <summary>
@@ -440,7 +440,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 
             // The event is raised after the vendor handler, and only through the profiler, so slow
             // subscribers are measured.
-            Profiler.StartSynchronousScope( () => ReceivedControlMessage?.Invoke( this, new ControlMessageEventArgs( message ) ), $"{nameof( ProcessControlMessage )}" );
+            Profiler.ProfileAction( () => ReceivedControlMessage?.Invoke( this, new ControlMessageEventArgs( message ) ), $"{nameof( ProcessControlMessage )}" );
         }
 
         /// <summary>
@@ -456,7 +456,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             // Give message to the handler, if there is one.
             HandleMonitoringMessage( channelType, channelDirection, message );
 
-            Profiler.StartSynchronousScope( () => ReceivedMonitoringMessage?.Invoke( this, new MonitoringMessageEventArgs( message, channelType, channelDirection ) ), $"{nameof( ProcessMonitoringMessage )}" );
+            Profiler.ProfileAction( () => ReceivedMonitoringMessage?.Invoke( this, new MonitoringMessageEventArgs( message, channelType, channelDirection ) ), $"{nameof( ProcessMonitoringMessage )}" );
         }
         
         /// <summary>
@@ -489,7 +489,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         /// </summary>
         protected virtual void OnReceivedMeteringMessage( MeteringMessageEventArgs e )
         {
-            Profiler.StartSynchronousScope( () => ReceivedMeteringMessage?.Invoke( this, e ), $"{nameof( OnReceivedMeteringMessage )}" );
+            Profiler.ProfileAction( () => ReceivedMeteringMessage?.Invoke( this, e ), $"{nameof( OnReceivedMeteringMessage )}" );
         }
 
         #region Client State
@@ -502,13 +502,13 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             base.HandleStateChanged( oldState );
 
-            bool isConnected = State == ClientState.ClientConnected;
+            bool isConnected = State == ClientState.Connected;
 
             // The first connection only marks the client valid. Restoration runs only on later
             // transitions, so the first connect does not replay empty state.
             if ( clientValid )
             {
-                bool wasConnected = oldState == ClientState.ClientConnected;
+                bool wasConnected = oldState == ClientState.Connected;
 
                 if ( isConnected && !wasConnected )
                 {
@@ -573,11 +573,11 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             traceSource.TraceEvent( TraceEventType.Verbose, 0, "Restoring channel registrations and subscriptions because {0}", reason );
 
-            ChannelRegistrar.RestoreRequests();
-            GlobalChannelSubscriber.RestoreRequests();
+            ChannelRegistrar.RemakeRegistrations();
+            GlobalChannelSubscriber.FormatPciture();
             // Device subscriptions are enqueued rather than restored directly, so they go through
             // the worker queue.
-            DeviceChannelSubscriber.EnqueueRestoreRequests();
+            DeviceChannelSubscriber.RemakeInvalidatedSubscriptions();
         }
 
         /// <summary>
@@ -588,7 +588,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             traceSource.TraceEvent( TraceEventType.Verbose, 0, "Invalidating channel subscriptions because {0}", reason );
 
-            DeviceChannelSubscriber.Invalidate();
+            DeviceChannelSubscriber.InvalidateSubscriptions();
         }
 
         #endregion
@@ -675,7 +675,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             // Teardown must run on the worker thread. On any other thread, the object is handed to
             // the runtime, which is expected to dispose it there.
-            if ( DanteRuntime.IsWorkerThread() )
+            if ( DanteRuntime.IsCurrentThreadEventLoop() )
             {
                 try
                 {
@@ -689,8 +689,8 @@ namespace PRIRORA.DanteDotNet.ConMon
 
                         // Unregistering stops the runtime from calling back into a disposed
                         // client.
-                        DanteRuntime.RemoveWorkIsAvailable( WorkIsAvailable );
-                        DanteRuntime.RemoveWorkMethod( DanteRuntime.WorkMethodIds.ConMonClient );
+                        DanteRuntime.RemoveWorkChecker( WorkIsAvailable );
+                        DanteRuntime.RemoveWorkCallback( DanteRuntime.WorkComponent.ConMon );
 
                         Profiler.Dispose();
                     }
@@ -703,7 +703,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             }
             else
             {
-                DanteRuntime.Spawn( this );
+                DanteRuntime.DestroyConMonClient( this );
             }
         }
         #endregion

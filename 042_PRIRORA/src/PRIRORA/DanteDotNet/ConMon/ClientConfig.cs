@@ -57,13 +57,13 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             // As in the client, disposal is deferred to the runtime's worker thread when called
             // from any other thread.
-            if ( DanteAPI.DanteRuntime.IsWorkerThread() )
+            if ( DanteAPI.DanteRuntime.IsCurrentThreadEventLoop() )
             {
                 base.Dispose( canDisposeManagedResources );
             }
             else
             {
-                DanteAPI.DanteRuntime.Spawn( this );
+                DanteAPI.DanteRuntime.DestroyConMonClientConfig( this );
             }
         }
     }

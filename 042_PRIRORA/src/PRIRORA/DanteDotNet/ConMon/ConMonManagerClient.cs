@@ -42,9 +42,9 @@ namespace PRIRORA.DanteDotNet.ConMon
       // The queue is drained on each runtime callback; ConnectionPending tells the runtime whether
       // work is waiting.
       this.DanteRuntime
-        .ListDeployment(DanteRuntime.LineLoaderPluginEventArgs.urlInitialized, ProcessQueuedWork);
+        .AddWorkCallback(DanteRuntime.WorkComponent.ConMonManager, ProcessQueuedWork);
       this.DanteRuntime
-        .UpdateReference(ConnectionPending);
+        .AddWorkChecker(ConnectionPending);
     }
 
 
@@ -244,14 +244,14 @@ namespace PRIRORA.DanteDotNet.ConMon
     {
       // Unhook from the runtime only on its own thread; from any other thread, disposal is handed
       // to the runtime.
-      if (DanteRuntime.InsertEditor())
+      if (DanteRuntime.IsCurrentThreadEventLoop())
       {
         try
         {
           if (canDisposeManagedResources)
           {
-            DanteRuntime.CopyOptions(ConnectionPending);
-            DanteRuntime.TestNode(DanteRuntime.LineLoaderPluginEventArgs.urlInitialized);
+            DanteRuntime.RemoveWorkChecker(ConnectionPending);
+            DanteRuntime.RemoveWorkCallback(DanteRuntime.WorkComponent.ConMonManager);
           }
         }
         finally
@@ -261,7 +261,7 @@ namespace PRIRORA.DanteDotNet.ConMon
       }
       else
       {
-        DanteRuntime.ExitEmulator(this);
+        DanteRuntime.DestroyConMonManagerClient(this);
       }
     }
 
@@ -280,7 +280,7 @@ namespace PRIRORA.DanteDotNet.ConMon
     {
       // Already on the runtime thread: runs directly. Queuing here would deadlock, because this
       // thread is the one that drains the queue.
-      if (DanteRuntime.InsertEditor())
+      if (DanteRuntime.IsCurrentThreadEventLoop())
       {
         return function();
       }
@@ -320,13 +320,13 @@ namespace PRIRORA.DanteDotNet.ConMon
 
     private bool GetSystemOptionsValid()
     {
-      return base.SystemOptionsValid;
+      return base.SystemOptionsValid();
     }
 
 
     private bool GetSystemStateValid()
     {
-      return base.SystemStateValid;
+      return base.SystemStateValid();
     }
 
 

@@ -75,7 +75,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 			// The handler attaches before sending, so a response that arrives at once is still
 			// handled.
 			request.Callback += ProcessSubscribeResponse;
-			Client.SendSubscribeRequest(request);
+			Client.RequestSubscribe(request);
 
 			return true;
 		}
@@ -90,7 +90,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 			tracer.TraceEvent(TraceEventType.Verbose, (int)TracingEvent.Miscellaneous, "Unsubscribe({0})", request);
 
 			request.Callback += ProcessUnsubscribeResponse;
-			Client.SendUnsubscribeRequest(request);
+			Client.RequestUnsubscribe(request);
 
 			return true;
 		}
@@ -173,7 +173,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 				request.ResetForResubmission();
 				// replaceExisting makes the client resend this same request object in place of the
 				// pending one instead of adding a second copy.
-				Client.SendSubscribeRequest(request, replaceExisting: true);
+				Client.RequestSubscribe(request, isRetry: true);
 			}
 			else
 			{
@@ -207,7 +207,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 			{
 				tracer.TraceEvent(TraceEventType.Warning, (int)TracingEvent.Miscellaneous, "ProcessUnsubscribeResponse({0}): request failed ({1}), resubmitting ({2})", request, request.ResultString, request.ResponseCount);
 				request.ResetForResubmission();
-				Client.SendUnsubscribeRequest(request, resubmittingRequest: true);
+				Client.RequestUnsubscribe(request, isRetry: true);
 			}
 			else
 			{

@@ -55,7 +55,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 
     public bool IsGloballySubscribedToChannel(ChannelType channelType)
     {
-      return Client.ChangeAssistant(channelType);
+      return Client.IsOnSubscribedChannel(channelType);
     }
 
 
@@ -67,7 +67,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 
       // The callback is attached before the request is sent, so a quick response is not missed.
       request.Callback += ProcessGlobalSubscribeResponse;
-      Client.ResolveStream(request, false);
+      Client.RequestGlobalSubscribe(request, false);
     }
 
 
@@ -78,7 +78,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         0, $"{nameof(GlobalUnsubscribe)}({request})");
 
       request.Callback += ProcessGlobalUnsubscribeResponse;
-      Client.HideFunction(request, false);
+      Client.RequestGlobalUnsubscribe(request, false);
     }
 
 
@@ -132,7 +132,7 @@ namespace PRIRORA.DanteDotNet.ConMon
           // The same request object is sent again, with its callback still attached, so the retry
           // comes back to this handler.
           request.ResetForResubmission();
-          Client.ResolveStream(request, true);
+          Client.RequestGlobalSubscribe(request, true);
         }
         else
         {
@@ -166,7 +166,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             $"request failed ({request.ResultString}), resubmitting ({request.ResponseCount})");
 
           request.ResetForResubmission();
-          Client.HideFunction(request, true);
+          Client.RequestGlobalUnsubscribe(request, true);
         }
         else
         {

@@ -204,7 +204,7 @@ namespace PRIRORA.DanteDotNet.Network
         {
             try
             {
-                var adapterNames = global::DanteDotNet.XmlFileScopePluginEventArgs.DeployAddin();
+                var adapterNames = global::DanteDotNet.NetworkInterfaceConfigurationFileParser.ReadNetworkAdapterNames();
                 if (adapterNames == null)
                 {
                     return false;

@@ -66,7 +66,7 @@ namespace PRIRORA.DanteDotNet.Routing
                                                                              conn => conn.RemoteInterfaceStatus);
                         TraceSource.TraceEvent(TraceEventType.Verbose, 0,
                                                "Dante network interface(s) update for {0}: {1}.", m_parentDevice.DebugName,
-                                               global::DanteDotNet.ActivityEditorPluginEventArgs.UncheckDockingPane(updatedConnections));
+                                               global::DanteDotNet.EnumerableExtensions.ToCommaSeparatedString(updatedConnections));
                     }
                     OnStatusChanged();
 
@@ -81,14 +81,15 @@ namespace PRIRORA.DanteDotNet.Routing
                         // Current address has changed for at least one network; notify parent device
                         switch (m_parentDevice.State)
                         {
-                            case DeviceState.Unknown:
-                            case DeviceState.Offline:
-                            case DeviceState.Online:
+                            case DeviceState.Closed:
+                            case DeviceState.Deleting:
+                            case DeviceState.Error:
+                            case DeviceState.Resolving:
                                 break;
 
-                            case DeviceState.Rebooting:
-                            case DeviceState.Restarting:
-                            case DeviceState.WaitingForReboot:
+                            case DeviceState.Resolved:
+                            case DeviceState.Querying:
+                            case DeviceState.Active:
                                 m_parentDevice.OrderMenu(modifiedNetworks);
                                 break;
 

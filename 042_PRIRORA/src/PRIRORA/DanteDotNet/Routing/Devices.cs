@@ -1,11 +1,8 @@
 using DanteFacade;
 using DanteFacade.Browsing;
 using DanteFacade.Routing;
-using DanteFacade.Routing.Port;
-using DanteFacade.Routing.Port.Resource.Binaural;
-using DanteFacade.Routing.Port.Resource.Channel;
-using DanteFacade.Routing.Port.Resource.Contact;
 using PRIRORA.DanteDotNet.Browsing;
+using Device = DanteFacade.Browsing.Device;
 using PRIRORA.Severity;
 using System;
 using System.Collections.Concurrent;
@@ -81,8 +78,8 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             // RefreshTimedOutRequests becomes the periodic callback, and WorkIsAvailable lets the
             // runtime tell whether there is anything to wake for.
-            danteRuntime.ListDeployment(DanteRuntime.LineLoaderPluginEventArgs.rootManager, RefreshTimedOutRequests); 
-            danteRuntime.UpdateReference(this.WorkIsAvailable); 
+            danteRuntime.AddWorkCallback(DanteRuntime.WorkComponent.Routing, RefreshTimedOutRequests); 
+            danteRuntime.AddWorkChecker(this.WorkIsAvailable); 
         }
 
         /// <summary>
@@ -603,7 +600,7 @@ namespace PRIRORA.DanteDotNet.Routing
 
             if (routingDevice != null)
             {
-                routingDevice.UnregisterSolution(PRIRORA.DanteDotNet.Browsing.Browser.BitmapTablePluginEventArgs.captionSet, device);
+                routingDevice.UnregisterSolution(PRIRORA.DanteDotNet.Browsing.Browser.ActivityType.NodeAdded, device);
             }
         }
 
@@ -623,7 +620,7 @@ namespace PRIRORA.DanteDotNet.Routing
 
             if (routingDevice != null)
             {
-                routingDevice.UnregisterSolution(PRIRORA.DanteDotNet.Browsing.Browser.BitmapTablePluginEventArgs.urlInitialized, device);
+                routingDevice.UnregisterSolution(PRIRORA.DanteDotNet.Browsing.Browser.ActivityType.NodeModified, device);
             }
         }
 
@@ -637,7 +634,7 @@ namespace PRIRORA.DanteDotNet.Routing
             RoutingDevice routingDevice = CheckExistingRoutingDevice(device.NetworkNodeId);
             if (routingDevice != null)
             {
-                routingDevice.UnregisterSolution(PRIRORA.DanteDotNet.Browsing.Browser.BitmapTablePluginEventArgs.generatorID, device);
+                routingDevice.UnregisterSolution(PRIRORA.DanteDotNet.Browsing.Browser.ActivityType.NodeRemoved, device);
             }
         }
 
@@ -708,13 +705,13 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             // Only when InsertEditor returns true does the base dispose run here; otherwise
             // disposal is handed to ResolveForm with this instance.
-            if (DanteAPI.DanteRuntime.InsertEditor())
+            if (DanteAPI.DanteRuntime.IsCurrentThreadEventLoop())
             {
                 base.Dispose(canDisposeManagedResources);
             }
             else
             {
-                DanteAPI.DanteRuntime.ResolveForm(this);
+                DanteAPI.DanteRuntime.DestroyDevices(this);
             }
         }
         #endregion

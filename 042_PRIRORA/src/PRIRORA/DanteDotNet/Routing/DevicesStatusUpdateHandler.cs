@@ -85,7 +85,7 @@ namespace PRIRORA.DanteDotNet.Routing
             // view.
             UpdateDeviceStatus(deviceId,
                 routingDevice =>
-                    routingDevice.NetworkInterfacesHandler.DeployView(
+                    routingDevice.NetworkInterfacesHandler.UpdateStatus(
                         PerNetworkResources<NetworkInterfaceStatus>.BuildFrom(networkInterfaces)));
         }
 
@@ -102,35 +102,35 @@ namespace PRIRORA.DanteDotNet.Routing
             AudioInterfaceStatus audioInterfaceStatus)
         {
             UpdateDeviceStatus(deviceId,
-                routingDevice => routingDevice.AudioInterfaceStatusHandler.DeployView(audioInterfaceStatus));
+                routingDevice => routingDevice.AudioInterfaceStatusHandler.UpdateStatus(audioInterfaceStatus));
         }
 
         protected override void ProcessClockingStatus(DeviceId deviceId,
             ClockingStatus clockingStatus)
         {
-            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.ClockingStatusHandler.DeployView(clockingStatus));
+            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.ClockingStatusHandler.UpdateStatus(clockingStatus));
         }
 
         protected override void ProcessInterfaceStatsStatus(DeviceId deviceId,
             IfStatsStatus ifStatsStatus)
         {
-            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.InterfaceStatsHandler.DeployView(ifStatsStatus));
+            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.InterfaceStatsHandler.UpdateStatus(ifStatsStatus));
         }
 
         protected override void ProcessMasterStatus(DeviceId deviceId,
             MasterStatus masterStatus)
         {
-            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.MasterStatusHandler.DeployView(masterStatus));
+            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.MasterStatusHandler.UpdateStatus(masterStatus));
         }
 
         protected override void ProcessRxChannelRxError(DeviceId deviceId, RxChannelRxErrorMessage rxChannelRxErrorMessage)
         {
-            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.RxChannelRxErrorHandler.DeployView(rxChannelRxErrorMessage));
+            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.RxChannelRxErrorHandler.UpdateStatus(rxChannelRxErrorMessage));
         }
 
         protected override void ProcessRxFlowErrorChange(DeviceId deviceId)
         {
-            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.RxFlowErrorChangeHandler.DeployView());
+            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.RxFlowErrorChangeHandler.UpdateStatus());
         }
 
         protected override void ProcessTopologyChange(DeviceId deviceId)
@@ -190,14 +190,14 @@ namespace PRIRORA.DanteDotNet.Routing
         protected override void ProcessDeviceRoutingReadyUpdate(DeviceId deviceId,
             RoutingReadyStatus routingReadyStatus)
         {
-            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.RoutingReadyHandler.DeployView(routingReadyStatus));
+            UpdateDeviceStatus(deviceId, routingDevice => routingDevice.RoutingReadyHandler.UpdateStatus(routingReadyStatus));
         }
 
         protected override void ProcessDeviceManufacturerVersionsUpdate(DeviceId deviceId,
             DeviceManufacturerVersionsStatus deviceManufacturerVersionsStatus)
         {
             UpdateDeviceStatus(deviceId,
-                routingDevice => routingDevice.ManufacturerVersionsHandler.DeployView(deviceManufacturerVersionsStatus));
+                routingDevice => routingDevice.ManufacturerVersionsHandler.UpdateStatus(deviceManufacturerVersionsStatus));
         }
 
         protected override void ProcessDeviceSampleRateUpdate(DeviceId deviceId,

@@ -10,7 +10,7 @@ using DanteFacade.ConMon;
 using DanteFacade.Routing;
 using global::DanteDotNet;
 using PRIRORA.DanteDotNet.Browsing;
-using PRIRORA.DanteDotNet.Browsing.Browser;
+using static PRIRORA.DanteDotNet.Browsing.Browser;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteDotNet.Network;
 using PRIRORA.UtilsLib;
@@ -79,19 +79,19 @@ namespace PRIRORA.DanteDotNet.Routing
 			deviceRxChannels = new DeviceRxChannels(GetRxChannels);
 			deviceStatusHandlers = new List<IDeviceStatusHandler>
 			{
-				networkInterfacesHandler = new DeviceNetworkInterfacesHandler(this, traceSource),
-				manufacturerVersionsHandler = new DeviceManufacturerVersionsHandler(this, traceSource),
-				routingReadyHandler = new DeviceRoutingReadyHandler(this, traceSource),
-				sampleRateHandler = new DeviceSampleRateHandler(this, traceSource),
-				switchVlanConfigHandler = new DeviceSwitchVlanConfigHandler(this, traceSource),
-				audioInterfaceStatusHandler = new DeviceAudioInterfaceStatusHandler(this, traceSource),
-				clockingStatusHandler = new DeviceClockingStatusHandler(this, traceSource),
-				interfaceStatsHandler = new DeviceInterfaceStatsHandler(this, traceSource),
-				masterStatusHandler = new DeviceMasterStatusHandler(this, traceSource),
-				rxChannelRxErrorHandler = new DeviceRxChannelRxErrorHandler(this, traceSource),
-				rxFlowErrorChangeHandler = new DeviceRxFlowErrorChangeHandler(this, traceSource),
-				topologyChangeHandler = new DeviceTopologyChangeHandler(this, traceSource),
-				unicastClockingStatusHandler = new DeviceUnicastClockingStatusHandler(this, traceSource)
+				(networkInterfacesHandler = new DeviceNetworkInterfacesHandler(this, traceSource)),
+				(manufacturerVersionsHandler = new DeviceManufacturerVersionsHandler(this, traceSource)),
+				(routingReadyHandler = new DeviceRoutingReadyHandler(this, traceSource)),
+				(sampleRateHandler = new DeviceSampleRateHandler(this, traceSource)),
+				(switchVlanConfigHandler = new DeviceSwitchVlanConfigHandler(this, traceSource)),
+				(audioInterfaceStatusHandler = new DeviceAudioInterfaceStatusHandler(this, traceSource)),
+				(clockingStatusHandler = new DeviceClockingStatusHandler(this, traceSource)),
+				(interfaceStatsHandler = new DeviceInterfaceStatsHandler(this, traceSource)),
+				(masterStatusHandler = new DeviceMasterStatusHandler(this, traceSource)),
+				(rxChannelRxErrorHandler = new DeviceRxChannelRxErrorHandler(this, traceSource)),
+				(rxFlowErrorChangeHandler = new DeviceRxFlowErrorChangeHandler(this, traceSource)),
+				(topologyChangeHandler = new DeviceTopologyChangeHandler(this, traceSource)),
+				(unicastClockingStatusHandler = new DeviceUnicastClockingStatusHandler(this, traceSource))
 			};
 			DeviceRxChannels.HasObtainedChannelsChanged += HandleRxChannelsObtainedChanged;
 			DeviceTxChannels.HasObtainedChannelsChanged += HandleTxChannelsObtainedChanged;
@@ -238,13 +238,13 @@ namespace PRIRORA.DanteDotNet.Routing
 
 		public void RequestTraceRxFlows()
 		{
-			Devices.EnqueueRequestWork(new Action(base.TraceRxFlows), 0, false);
+			Devices.EnqueueRequestWork(new Action(base.TraceRxFlows), IntPtr.Zero, false);
 		}
 
 		internal void OrderMenu(PerNetworkResources<DeviceConnection> connections)
 		{
 			PriroraAssert.Assert(connections != null);
-			TraceDeviceEvent(TraceEventType.Verbose, 0, "Reopening connection to Dante device " + DebugName + " because connections are stale: " + connections.UncheckDockingPane() + ".", Array.Empty<object>());
+			TraceDeviceEvent(TraceEventType.Verbose, 0, "Reopening connection to Dante device " + DebugName + " because connections are stale: " + connections.ToCommaSeparatedString() + ".", Array.Empty<object>());
 			RequestReopenRemote(null, "HandleNetworkConnectionsBecomeStale");
 		}
 
@@ -261,13 +261,13 @@ namespace PRIRORA.DanteDotNet.Routing
 				// own handler here and removes it in the handler or in Dispose.
 				deviceStateRefreshTimer.Elapsed += DeviceStateRefreshTimerElapsedHandler;
 				break;
-			case DeviceState.Ready:
+			case DeviceState.Active:
 				foreach (IDeviceStatusHandler statusHandler in DeviceStatusHandlers)
 				{
 					statusHandler.ValidateStatus();
 				}
 				break;
-			case DeviceState.Opened:
+			case DeviceState.Error:
 			{
 				bool? flag = IsOnline;
 				bool flag2 = true;
@@ -282,8 +282,8 @@ namespace PRIRORA.DanteDotNet.Routing
 			}
 			// Keepalive and component polling run only while Ready; every other state, including
 			// Opened and Resolved, stops both timers.
-			keepaliveTimer.Enabled = newState == DeviceState.Ready;
-			componentUpdateTimer.Enabled = newState == DeviceState.Ready;
+			keepaliveTimer.Enabled = newState == DeviceState.Active;
+			componentUpdateTimer.Enabled = newState == DeviceState.Active;
 		}
 
 		private void KeepaliveTimerElapsed(object sender, ElapsedEventArgs e)
@@ -298,7 +298,7 @@ namespace PRIRORA.DanteDotNet.Routing
 					bool flag2 = true;
 					// Pings are sent only to a device known online and in Ready; null IsOnline
 					// counts as not online.
-					if (flag.GetValueOrDefault() == flag2 & flag.HasValue && State == DeviceState.Ready)
+					if (flag.GetValueOrDefault() == flag2 & flag.HasValue && State == DeviceState.Active)
 					{
 						PingRequest pingRequest = new PingRequest { Callback = HandlePingResult };
 						Devices.EnqueueRequestWork(() => Ping(pingRequest), GetResourceId(), false);
@@ -331,7 +331,7 @@ namespace PRIRORA.DanteDotNet.Routing
 				{
 					bool? flag = IsOnline;
 					bool flag2 = true;
-					if (flag.GetValueOrDefault() == flag2 & flag.HasValue && State == DeviceState.Ready)
+					if (flag.GetValueOrDefault() == flag2 & flag.HasValue && State == DeviceState.Active)
 					{
 						foreach (KeyValuePair<DeviceComponentId, uint[]> current in GetComponentsForUpdating())
 						{
@@ -395,7 +395,7 @@ namespace PRIRORA.DanteDotNet.Routing
 		internal bool CheckTreeNode(Func<TxMessage> messageFactory, [CallerMemberName]string callerName = "")
 		{
 			PriroraAssert.Assert(messageFactory != null);
-			Client conMonClient = DanteAPI.ConMonClient;
+			ConMon.Client conMonClient = DanteAPI.ConMonClient;
 			if (conMonClient == null)
 			{
 				TraceDeviceEvent(TraceEventType.Warning, 0, string.Format("{0}: no ConMon Client for comms ({1}).", callerName, this), Array.Empty<object>());
@@ -415,11 +415,11 @@ namespace PRIRORA.DanteDotNet.Routing
 			return true;
 		}
 
-		internal void UnregisterSolution(BitmapTablePluginEventArgs browsingEvent, DanteFacade.Browsing.Device browsedDevice)
+		internal void UnregisterSolution(ActivityType browsingEvent, DanteFacade.Browsing.Device browsedDevice)
 		{
 			switch (browsingEvent)
 			{
-			case BitmapTablePluginEventArgs.captionSet:
+			case ActivityType.NodeAdded:
 				// A reopen is requested only when the browsed name differs, by ordinal comparison,
 				// from the current provisional name; devices without a provisional name are
 				// ignored.
@@ -430,7 +430,7 @@ namespace PRIRORA.DanteDotNet.Routing
 					RequestReopenRemote(browsedDevice.Name, "HandleBrowsingEvent");
 				}
 				break;
-			case BitmapTablePluginEventArgs.urlInitialized:
+			case ActivityType.NodeModified:
 				if (Names.HasProvisionalName && !browsedDevice.Name.Equals(Names.ProvisionalName, StringComparison.Ordinal))
 				{
 					TraceDeviceEvent(TraceEventType.Information, 0, "Routing device \"" + DebugName + "\" has changed its name to \"" + browsedDevice.Name + "\"", Array.Empty<object>());
@@ -532,7 +532,7 @@ namespace PRIRORA.DanteDotNet.Routing
 				HasValidChannels = false;
 				return;
 			}
-			if (State < DeviceState.Ready)
+			if (State < DeviceState.Active)
 			{
 				HasValidChannels = false;
 				return;
@@ -574,34 +574,34 @@ namespace PRIRORA.DanteDotNet.Routing
 
 		protected override void RefreshTxChannels()
 		{
-			DeviceTxChannels.DeployAddin();
+			DeviceTxChannels.RefreshChannels();
 		}
 
 		protected override void RefreshTxLabels()
 		{
-			DeviceTxChannels.ListDeployment();
+			DeviceTxChannels.RefreshLabels();
 		}
 
 		protected override void RefreshRxChannels()
 		{
-			DeviceRxChannels.DeployAddin();
+			DeviceRxChannels.RefreshChannels();
 		}
 
 		protected override void InvalidateAllChannels()
 		{
 			HasValidChannels = false;
-			DeviceTxChannels.SaveConfig();
-			DeviceRxChannels.SaveConfig();
+			DeviceTxChannels.ClearChannels();
+			DeviceRxChannels.ClearChannels();
 		}
 
 		protected override void TxChannelMarkStale(uint index)
 		{
-			DeviceTxChannels.DeployFunction(index);
+			DeviceTxChannels.MarkChannelAsStale(index);
 		}
 
 		protected override void RxChannelMarkStale(uint index)
 		{
-			DeviceRxChannels.DeployFunction(index);
+			DeviceRxChannels.MarkChannelAsStale(index);
 		}
 
 		protected override void QueryCapabilities()
@@ -649,7 +649,7 @@ namespace PRIRORA.DanteDotNet.Routing
 			// CheckImage queues it again.
 			if (resubmitOnTimeout)
 			{
-				request.ReSubmissionCallback = () => Devices.ResubmitRequestWork(() => submitRequestCallback(request), 0);
+				request.ReSubmissionCallback = () => Devices.ResubmitRequestWork(() => submitRequestCallback(request), IntPtr.Zero);
 			}
 			Devices.EnqueueRequestWork(() => submitRequestCallback(request), GetResourceId());
 		}
@@ -665,7 +665,7 @@ namespace PRIRORA.DanteDotNet.Routing
 			{
 				result = true;
 				TraceDeviceEvent(TraceEventType.Verbose, 0, string.Format("RefreshTimedOutRequests {0}: cancelling {1}", DebugName, request), Array.Empty<object>());
-				Devices.EnqueueCancelWork(() => CancelRequest(request));
+				Devices.EnqueueCancelWork(() => CancelRequest(request, true));
 				cancelledCount += 1u;
 				// Cancellation is queued first, then the request is resubmitted through the
 				// callback set by DisconnectPath; requests without one are only cancelled.

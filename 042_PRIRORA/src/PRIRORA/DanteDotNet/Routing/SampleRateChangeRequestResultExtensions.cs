@@ -7,7 +7,7 @@ namespace PRIRORA.DanteDotNet.Routing
         /// </summary>
         public static bool IsError(this SampleRateChangeRequestResult result)
         {
-            return result != SampleRateChangeRequestResult.Success;
+            return result != SampleRateChangeRequestResult.Ok;
         }
     }
 }

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+
+namespace DanteFacade.ConMon
+{
+    /// <summary>The state of one network interface of a device: its link and address.</summary>
+    public class NetworkInterfaceStatus : IEquatable<NetworkInterfaceStatus>
+    {
+        /// <summary>An interface with nothing known of it.</summary>
+        public static readonly NetworkInterfaceStatus None = new NetworkInterfaceStatus(false, IPAddress.None);
+
+        public NetworkInterfaceStatus(bool linkUp, IPAddress ipAddress)
+        {
+            LinkUp = linkUp;
+            IpAddress = ipAddress ?? IPAddress.None;
+        }
+
+        public bool LinkUp { get; }
+
+        public IPAddress IpAddress { get; }
+
+        public bool Equals(NetworkInterfaceStatus other) => other != null && other.LinkUp == LinkUp && other.IpAddress.Equals(IpAddress);
+
+        public override bool Equals(object obj) => Equals(obj as NetworkInterfaceStatus);
+
+        public override int GetHashCode() => IpAddress.GetHashCode() ^ (LinkUp ? 1 : 0);
+
+        public override string ToString() => string.Format("[{0} {1}]", IpAddress, LinkUp ? "up" : "down");
+    }
+
+    /// <summary>One switch/VLAN configuration that a device supports.</summary>
+    public class SwitchVlanConfig : IEquatable<SwitchVlanConfig>
+    {
+        public SwitchVlanConfig(SwitchVlanId id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
+        public SwitchVlanId Id { get; }
+
+        public string Name { get; }
+
+        public bool Equals(SwitchVlanConfig other) => other != null && other.Id == Id && other.Name == Name;
+
+        public override bool Equals(object obj) => Equals(obj as SwitchVlanConfig);
+
+        public override int GetHashCode() => (int)Id;
+
+        public override string ToString() => string.Format("{0} ({1})", Name, Id);
+    }
+
+    /// <summary>A device's sample rate, the rates it supports and how a change takes effect.</summary>
+    public class DeviceSampleRateStatus : IEquatable<DeviceSampleRateStatus>
+    {
+        public DeviceSampleRateStatus(uint currentRate, IEnumerable<uint> availableRates, DeviceSampleRateMode mode)
+        {
+            CurrentRate = currentRate;
+            AvailableRates = availableRates.ToArray();
+            Mode = mode;
+        }
+
+        public uint CurrentRate { get; }
+
+        public uint[] AvailableRates { get; }
+
+        public DeviceSampleRateMode Mode { get; }
+
+        public bool Equals(DeviceSampleRateStatus other) => other != null && other.CurrentRate == CurrentRate && other.Mode == Mode && other.AvailableRates.SequenceEqual(AvailableRates);
+
+        public override bool Equals(object obj) => Equals(obj as DeviceSampleRateStatus);
+
+        public override int GetHashCode() => (int)CurrentRate;
+
+        public override string ToString() => string.Format("[{0} Hz of {1}, {2}]", CurrentRate, string.Join("/", AvailableRates), Mode);
+    }
+
+    /// <summary>Whether a device's routing is ready.</summary>
+    public class RoutingReadyStatus
+    {
+        public RoutingReadyStatus(bool isReady)
+        {
+            IsReady = isReady;
+        }
+
+        public bool IsReady { get; }
+    }
+
+    /// <summary>A device's manufacturer software and firmware versions.</summary>
+    public class DeviceManufacturerVersionsStatus : IEquatable<DeviceManufacturerVersionsStatus>
+    {
+        public DeviceManufacturerVersionsStatus(Version softwareVersion, Version firmwareVersion)
+        {
+            SoftwareVersion = softwareVersion;
+            FirmwareVersion = firmwareVersion;
+        }
+
+        public Version SoftwareVersion { get; }
+
+        public Version FirmwareVersion { get; }
+
+        public bool Equals(DeviceManufacturerVersionsStatus other) => other != null && Equals(other.SoftwareVersion?.ToString(), SoftwareVersion?.ToString()) && Equals(other.FirmwareVersion?.ToString(), FirmwareVersion?.ToString());
+
+        public override bool Equals(object obj) => Equals(obj as DeviceManufacturerVersionsStatus);
+
+        public override int GetHashCode() => (SoftwareVersion?.GetHashCode() ?? 0) ^ (FirmwareVersion?.GetHashCode() ?? 0);
+
+        public override string ToString() => string.Format("[software {0}, firmware {1}]", SoftwareVersion, FirmwareVersion);
+    }
+
+    /// <summary>
+    /// A status message that is only shown: its text is the message body, byte by byte.
+    /// </summary>
+    public abstract class DescribedStatus
+    {
+        private readonly string m_description;
+
+        protected DescribedStatus(RxMessage message)
+        {
+            m_description = message == null ? null : message.Body.GetDataAsString();
+        }
+
+        public string Description()
+        {
+            return m_description;
+        }
+    }
+
+    public class IfStatsStatus : DescribedStatus
+    {
+        public IfStatsStatus(RxMessage message) : base(message) { }
+    }
+
+    public class MasterStatus : DescribedStatus
+    {
+        public MasterStatus(RxMessage message) : base(message) { }
+    }
+
+    public class RxChannelRxErrorMessage : DescribedStatus
+    {
+        public RxChannelRxErrorMessage(RxMessage message) : base(message) { }
+    }
+
+    public class UnicastClockingStatus : DescribedStatus
+    {
+        public UnicastClockingStatus(RxMessage message) : base(message) { }
+    }
+}
