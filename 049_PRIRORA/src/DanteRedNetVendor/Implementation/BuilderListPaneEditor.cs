@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using PRIRORA.DanteRedNetVendor.Implementation;
-using PRIRORA.DanteRedNetVendor.Implementation.Constants;
+using static PRIRORA.DanteRedNetVendor.Implementation.Constants;
 using Type = PRIRORA.DanteRedNetVendor.Implementation.Constants.Type;
 
 namespace DanteRedNetVendor.Implementation
@@ -34,7 +34,7 @@ namespace DanteRedNetVendor.Implementation
         {
             // The payload is read-only. A body too short for its type throws instead of returning
             // partial data.
-            BinaryReader reader = new BinaryReader(new MemoryStream(message.Body.Payload.Data, writable: false));
+            BinaryReader reader = new BinaryReader(new MemoryStream(message.Body.Data, writable: false));
 
             MessageHeader header = ReadHeader(reader);
 

@@ -10,7 +10,7 @@ namespace PRIRORA.DanteRedNetVendor.Implementation
     public class CommandMessageEventArgs : MessageEventArgs {
         private readonly CommandMessage body;
         
-        public CommandMessageEventArgs(MessageHeader header, CommandMessage body, DeviceId deviceId, ChannelType channelType, ChannelDirection direction = ChannelDirection.Rx) : base(header, deviceId, channelType, direction) {
+        public CommandMessageEventArgs(MessageHeader header, CommandMessage body, DeviceId deviceId, ChannelType channelType, ChannelDirection direction = ChannelDirection.RX) : base(header, deviceId, channelType, direction) {
             this.body = body;
         }
 

@@ -15,7 +15,7 @@ namespace PRIRORA.DanteRedNetVendor.Implementation {
         /// <summary>
         /// Direction defaults to Rx, the value used for control-channel replies.
         /// </summary>
-        public MessageEventArgs(MessageHeader header, DeviceId deviceId, ChannelType channelType, ChannelDirection direction = ChannelDirection.Rx) {
+        public MessageEventArgs(MessageHeader header, DeviceId deviceId, ChannelType channelType, ChannelDirection direction = ChannelDirection.RX) {
             this.deviceId = deviceId;
             this.channelType = channelType;
             this.direction = direction;

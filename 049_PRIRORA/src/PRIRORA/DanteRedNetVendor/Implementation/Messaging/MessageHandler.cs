@@ -34,7 +34,7 @@ namespace PRIRORA.DanteRedNetVendor.Implementation.Messaging
         
         protected override void HandleControlMessage(RxMessage message) {
             // Control messages are always reported as Control and Rx.
-            HandleMessage(message, ChannelType.Control, ChannelDirection.Rx);
+            HandleMessage(message, ChannelType.Control, ChannelDirection.RX);
         }
 
         protected override void HandleMonitoringMessage(RxMessage message, ChannelType channel, ChannelDirection direction) {
