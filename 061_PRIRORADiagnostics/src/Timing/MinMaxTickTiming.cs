@@ -141,7 +141,7 @@ namespace PRIRORA.Diagnostics.Timing
         /// <param name="allTimes">List of time values (in ms).</param>
         /// <param name="durationGroupMs">The bucket widths.</param>
         /// <returns>String representation of the buckets.</returns>
-        public static string GetDetailedTimingString(List<float> allTimes, float durationGroupMs)
+        public static string GetDetailedTimingString(List<float> allTimes, float durationGroupMs = 5.0f)
         {
             // Buckets are cumulative upper bounds: with width 5 and times 2, 3 and 12, the lines
             // read "Less than 5.00ms (2 entries)" and "Less than 15.00ms (1 entries)", and the
