@@ -9,6 +9,32 @@ namespace DanteFacade
     /// </summary>
     public class ByteArrayId : IEquatable<ByteArrayId>
     {
+        /// <summary>
+        /// False for the all-zero id, which names nothing.
+        /// </summary>
+        public bool IsValid
+        {
+            get
+            {
+                foreach (byte b in m_bytes)
+                {
+                    if (b != 0)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// A copy of the id's bytes.
+        /// </summary>
+        public byte[] Bytes
+        {
+            get { return (byte[])m_bytes.Clone(); }
+        }
+
         private readonly byte[] m_bytes;
 
         public ByteArrayId(byte[] bytes)

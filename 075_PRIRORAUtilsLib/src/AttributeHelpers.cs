@@ -41,5 +41,22 @@ namespace PRIRORA.UtilsLib
         {
             return type.GetCustomAttributes(typeof(TAttribute), inherit).Cast<TAttribute>();
         }
+
+        /// <summary>
+        ///     The first <typeparamref name="TAttribute"/> on a type (and its base types when <paramref name="inherit"/>),
+        ///     or null when it has none.
+        /// </summary>
+        public static TAttribute GetAttribute<TAttribute>(this Type type, bool inherit) where TAttribute : Attribute
+        {
+            return type.GetAttributes<TAttribute>(inherit).FirstOrDefault();
+        }
+
+        /// <summary>
+        ///     The first <typeparamref name="TAttribute"/> on the object's class, or null when it has none.
+        /// </summary>
+        public static TAttribute GetAttribute<TAttribute>(this object obj, bool inherit) where TAttribute : Attribute
+        {
+            return obj.GetType().GetAttribute<TAttribute>(inherit);
+        }
     }
 }

@@ -38,7 +38,17 @@ namespace DanteApi
         public ushort ChannelType;
         public string DeviceName;
         public int Status = 2;            // resolved
+        public uint ConnectionsAvailable = 1;   // bit per network: 1 primary, 2 secondary
+        public readonly uint[] Addresses = new uint[2]; // local IPv4 address per network, 0 for none
         public void* Handle;
+        public readonly NativeCache Cache = new NativeCache();
+    }
+
+    public class SimDomainHandler
+    {
+        public int State;                 // 0 disabled, 1 discovering, 2 disconnected, 7 error
+        public string Host;
+        public ushort Port;
         public readonly NativeCache Cache = new NativeCache();
     }
 
@@ -149,6 +159,31 @@ public abstract unsafe partial class DanteApiNative
         return s == null ? 0 : s.Status;
     }
 
+    public static uint conmon_client_subscription_get_connections_available(conmon_client_subscription* subscription)
+    {
+        SimSubscription s = Handles.Get<SimSubscription>(subscription);
+        return s == null ? 0 : s.ConnectionsAvailable;
+    }
+
+    public static uint conmon_client_subscription_get_address(conmon_client_subscription* subscription, int network)
+    {
+        SimSubscription s = Handles.Get<SimSubscription>(subscription);
+        return s == null || network < 0 || network >= s.Addresses.Length ? 0 : s.Addresses[network];
+    }
+
+    /// <summary>The instance id of the subscribed device, when a device of that name is on the network.</summary>
+    public static dante_instance_id* conmon_client_subscription_get_instance_id(conmon_client_subscription* subscription)
+    {
+        SimSubscription s = Handles.Get<SimSubscription>(subscription);
+        SimDevice d = s == null ? null : DanteNetwork.Find(s.DeviceName);
+        if (d == null || d.DeviceId == null) return null;
+        byte[] bytes = new byte[sizeof(dante_instance_id)];
+        Array.Copy(d.DeviceId, bytes, 8);
+        bytes[8] = (byte)d.ProcessId;
+        bytes[9] = (byte)(d.ProcessId >> 8);
+        return (dante_instance_id*)s.Cache.Bytes("instance", bytes, bytes.Length);
+    }
+
     public static int conmon_client_is_subscribed_global(conmon_client* client, ushort channelType)
     {
         bool[] global = ConMon(client).GlobalSubscriptions;
@@ -234,9 +269,38 @@ public abstract unsafe partial class DanteApiNative
 
     // -------- Domain handler
 
-    public static int dante_domain_handler_get_state(dante_domain_handler* handler) { return 0; }
-    public static void dante_domain_handler_stop_discovery(dante_domain_handler* handler) { }
-    public static void dante_domain_handler_disconnect(dante_domain_handler* handler) { }
+    // No Dante domain manager exists here: discovery finds none, and connecting to a manual
+    // address fails, so the handler is never connected.
+    public static int dante_domain_handler_get_state(dante_domain_handler* handler) { return Handles.Get<SimDomainHandler>(handler).State; }
+    public static void dante_domain_handler_stop_discovery(dante_domain_handler* handler) { SimDomainHandler h = Handles.Get<SimDomainHandler>(handler); if (h.State == 1) h.State = 0; }
+    public static void dante_domain_handler_disconnect(dante_domain_handler* handler) { SimDomainHandler h = Handles.Get<SimDomainHandler>(handler); if (h.State > 1) h.State = 2; }
+    public static uint dante_domain_handler_start_discovery(dante_domain_handler* handler) { Handles.Get<SimDomainHandler>(handler).State = 1; return 0; }
+
+    public static uint dante_domain_handler_set_manual_ddm(dante_domain_handler* handler, sbyte* host, ushort port)
+    {
+        SimDomainHandler h = Handles.Get<SimDomainHandler>(handler);
+        if (host == null || port == 0) return 3;  // invalid parameter
+        h.Host = new string(host);
+        h.Port = port;
+        h.State = 2;                               // disconnected, with an address
+        return 0;
+    }
+
+    public static sbyte* dante_domain_handler_get_ddm_host(dante_domain_handler* handler)
+    {
+        SimDomainHandler h = Handles.Get<SimDomainHandler>(handler);
+        return h.Host == null ? null : h.Cache.String("host", h.Host);
+    }
+
+    public static ushort dante_domain_handler_get_ddm_port(dante_domain_handler* handler) { return Handles.Get<SimDomainHandler>(handler).Port; }
+
+    public static uint dante_domain_handler_connect(dante_domain_handler* handler, sbyte* username, sbyte* password)
+    {
+        SimDomainHandler h = Handles.Get<SimDomainHandler>(handler);
+        if (h.Host == null) return 5;              // invalid state: no manager address
+        h.State = 7;                               // error: the manager cannot be reached
+        return 11;                                 // not found
+    }
 }
 
 public abstract unsafe partial class DanteApiNative
@@ -259,7 +323,7 @@ public abstract unsafe partial class DanteApiNative
     /// <summary>A domain handler with no Dante domain manager to find: it stays disabled.</summary>
     public static dante_domain_handler* dante_domain_handler_new(NativeDapi* dapi)
     {
-        return RuntimeOf(dapi) == null ? null : (dante_domain_handler*)Handles.New(new object());
+        return RuntimeOf(dapi) == null ? null : (dante_domain_handler*)Handles.New(new SimDomainHandler());
     }
 }
 

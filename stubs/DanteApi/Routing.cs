@@ -144,6 +144,13 @@ public abstract unsafe partial class DanteApiNative
         RoutingDevice(device).Changed = callback;
     }
 
+    /// <summary>The routing protocol (ARCP) major version of the device; zero while it is not resolved.</summary>
+    public static ushort dr_device_get_protocol_version(dr_device* device)
+    {
+        SimRoutingDevice r = RoutingDevice(device);
+        return r.Device == null ? (ushort)0 : r.Device.ArcpVersion.major;
+    }
+
     public static sbyte* dr_device_get_name(dr_device* device)
     {
         SimRoutingDevice r = RoutingDevice(device);

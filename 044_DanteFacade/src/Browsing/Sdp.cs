@@ -62,6 +62,8 @@ namespace DanteFacade.Browsing
             public string OriginatorUserName { get { return this.m_originatorUserName; } }
             public UInt64 Id { get { return this.m_id; } }
             public string Name { get { return this.m_name; } }
+            public System.Net.IPAddress OriginatorIpAddress { get { return new System.Net.IPAddress(this.m_originatorIpAddress); } }
+            public System.Net.IPAddress ConnectionAddress { get { return new System.Net.IPAddress(this.m_connectionAddress); } }
             public string Information { get { return this.m_information; } }
             public DanteClockGrandmasterUuid NetworkClockReference { get { return this.m_networkClockReference; } }
             public string NetworkClockSubdomain { get { return this.m_networkClockSubdomain; } }

@@ -19,6 +19,7 @@ namespace DanteFacade.ConMon
         internal const ushort ManufacturerVersionsQuery = 0x1009;
         internal const ushort RoutingReadyQuery = 0x100a;
         internal const ushort SystemResetControl = 0x100b;
+        internal const ushort IdentifyQuery = 0x100c;
 
         internal static unsafe VendorId Audinate
         {

@@ -128,15 +128,56 @@ namespace DanteFacade.ConMon
         {
             get
             {
-                conmon_client_subscription* subscription = (conmon_client_subscription*)m_subscriptionId.ToPointer();
-                if (m_clientId != IntPtr.Zero)
-                {
-                    using (msclr.interop.marshal_context context = new msclr.interop.marshal_context())
-                    {
-                        subscription = Module1.conmon_client_get_subscription((conmon_client*)m_clientId.ToPointer(), (ushort)m_channelType, context.marshal_as(m_deviceName));
-                    }
-                }
+                conmon_client_subscription* subscription = Native();
                 return subscription == null ? RxStatus.None : (RxStatus)Module1.conmon_client_subscription_get_rxstatus(subscription);
+            }
+        }
+
+        /// <summary>
+        /// The networks the subscription is available on and its local address on each; null when
+        /// the client holds no such subscription.
+        /// </summary>
+        public unsafe MultiNetworkEndpoint Addresses
+        {
+            get
+            {
+                conmon_client_subscription* subscription = Native();
+                if (subscription == null)
+                {
+                    return null;
+                }
+                System.Net.IPAddress[] addresses = new System.Net.IPAddress[2];
+                for (int network = 0; network < addresses.Length; network++)
+                {
+                    uint address = Module1.conmon_client_subscription_get_address(subscription, network);
+                    addresses[network] = address == 0 ? null : new System.Net.IPAddress(address);
+                }
+                return new MultiNetworkEndpoint(Module1.conmon_client_subscription_get_connections_available(subscription), addresses);
+            }
+        }
+
+        /// <summary>
+        /// The instance of the subscribed device; null while it is not known.
+        /// </summary>
+        public unsafe InstanceId InstanceId
+        {
+            get
+            {
+                conmon_client_subscription* subscription = Native();
+                dante_instance_id* instanceId = subscription == null ? null : Module1.conmon_client_subscription_get_instance_id(subscription);
+                return instanceId == null ? null : new InstanceId(*instanceId);
+            }
+        }
+
+        private unsafe conmon_client_subscription* Native()
+        {
+            if (m_clientId == IntPtr.Zero)
+            {
+                return (conmon_client_subscription*)m_subscriptionId.ToPointer();
+            }
+            using (msclr.interop.marshal_context context = new msclr.interop.marshal_context())
+            {
+                return Module1.conmon_client_get_subscription((conmon_client*)m_clientId.ToPointer(), (ushort)m_channelType, context.marshal_as(m_deviceName));
             }
         }
 

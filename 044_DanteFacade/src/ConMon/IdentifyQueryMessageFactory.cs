@@ -11,5 +11,10 @@ namespace DanteFacade.ConMon
         public IdentifyQueryMessageFactory()
         {
         }
+
+        public TxMessage BuildMessage(string deviceName)
+        {
+            return AudinateMessage.Build(deviceName, AudinateMessage.IdentifyQuery, "identify query");
+        }
     }
 }

@@ -3,14 +3,14 @@ namespace DanteFacade.ConMon
     /// <summary>
     /// Head of a received message: who sent it, under which vendor, and its type.
     /// </summary>
-    public class RxMessageHead
+    public class MessageHead
     {
         private DeviceId m_sourceDeviceId;
         private VendorId m_vendorId;
         private ushort m_type;
         private ushort m_bodySize;
 
-        internal unsafe RxMessageHead(conmon_message_head* head)
+        internal unsafe MessageHead(conmon_message_head* head)
         {
             m_sourceDeviceId = new DeviceId((byte*)Module1.conmon_message_head_get_source_device_id(head));
             m_vendorId = new VendorId(Module1.conmon_message_head_get_vendor_id(head));
@@ -25,21 +25,38 @@ namespace DanteFacade.ConMon
     }
 
     /// <summary>
+    /// Body of a received message: its payload bytes.
+    /// </summary>
+    public class RxMessageBody
+    {
+        private MessagePayload m_payload;
+
+        internal RxMessageBody(MessagePayload payload)
+        {
+            m_payload = payload;
+        }
+
+        public MessagePayload Payload { get { return m_payload; } }
+
+        public override string ToString() { return m_payload.ToString(); }
+    }
+
+    /// <summary>
     /// A received control or monitoring message, copied out of the native buffers.
     /// </summary>
     public class RxMessage
     {
-        private RxMessageHead m_head;
-        private MessagePayload m_body;
+        private MessageHead m_head;
+        private RxMessageBody m_body;
 
         internal unsafe RxMessage(conmon_message_head* head, conmon_message_body_t* body)
         {
-            m_head = new RxMessageHead(head);
-            m_body = new MessagePayload((byte*)body, m_head.BodySize);
+            m_head = new MessageHead(head);
+            m_body = new RxMessageBody(new MessagePayload((byte*)body, m_head.BodySize));
         }
 
-        public RxMessageHead Head { get { return m_head; } }
-        public MessagePayload Body { get { return m_body; } }
+        public MessageHead Head { get { return m_head; } }
+        public RxMessageBody Body { get { return m_body; } }
 
         public override string ToString()
         {

@@ -11,13 +11,28 @@ namespace DanteFacade.ConMon
         /// <summary>An interface with nothing known of it.</summary>
         public static readonly NetworkInterfaceStatus None = new NetworkInterfaceStatus(false, IPAddress.None);
 
-        public NetworkInterfaceStatus(bool linkUp, IPAddress ipAddress)
+        public NetworkInterfaceStatus(bool linkUp, IPAddress ipAddress, bool isStatic = false, IPAddress netMask = null, IPAddress gateway = null, uint linkSpeedMbps = 0)
         {
             LinkUp = linkUp;
             IpAddress = ipAddress ?? IPAddress.None;
+            IsStatic = isStatic;
+            NetMask = netMask ?? IPAddress.None;
+            Gateway = gateway ?? IPAddress.None;
+            LinkSpeedMbps = linkSpeedMbps;
         }
 
         public bool LinkUp { get; }
+
+        public bool IsUp => LinkUp;
+
+        /// <summary>True when the address is configured statically rather than by DHCP or link-local.</summary>
+        public bool IsStatic { get; }
+
+        public IPAddress NetMask { get; }
+
+        public IPAddress Gateway { get; }
+
+        public uint LinkSpeedMbps { get; }
 
         public IPAddress IpAddress { get; }
 
@@ -33,11 +48,15 @@ namespace DanteFacade.ConMon
     /// <summary>One switch/VLAN configuration that a device supports.</summary>
     public class SwitchVlanConfig : IEquatable<SwitchVlanConfig>
     {
-        public SwitchVlanConfig(SwitchVlanId id, string name)
+        public SwitchVlanConfig(SwitchVlanId id, string name, IEnumerable<uint> vlanPortMasks = null)
         {
             Id = id;
             Name = name;
+            VlanPortMasks = vlanPortMasks?.ToArray() ?? new uint[0];
         }
+
+        /// <summary>Per VLAN, a bit mask of the switch ports in it.</summary>
+        public uint[] VlanPortMasks { get; }
 
         public SwitchVlanId Id { get; }
 
@@ -55,14 +74,18 @@ namespace DanteFacade.ConMon
     /// <summary>A device's sample rate, the rates it supports and how a change takes effect.</summary>
     public class DeviceSampleRateStatus : IEquatable<DeviceSampleRateStatus>
     {
-        public DeviceSampleRateStatus(uint currentRate, IEnumerable<uint> availableRates, DeviceSampleRateMode mode)
+        public DeviceSampleRateStatus(uint currentRate, IEnumerable<uint> availableRates, DeviceSampleRateMode mode, uint newRate = 0)
         {
             CurrentRate = currentRate;
             AvailableRates = availableRates.ToArray();
             Mode = mode;
+            NewRate = newRate;
         }
 
         public uint CurrentRate { get; }
+
+        /// <summary>The rate a pending change will set; zero when no change is pending.</summary>
+        public uint NewRate { get; }
 
         public uint[] AvailableRates { get; }
 
@@ -91,11 +114,38 @@ namespace DanteFacade.ConMon
     /// <summary>A device's manufacturer software and firmware versions.</summary>
     public class DeviceManufacturerVersionsStatus : IEquatable<DeviceManufacturerVersionsStatus>
     {
-        public DeviceManufacturerVersionsStatus(Version softwareVersion, Version firmwareVersion)
+        public DeviceManufacturerVersionsStatus(Version softwareVersion, Version firmwareVersion,
+            uint softwareVersionBuild = 0, uint firmwareVersionBuild = 0, string manufacturerName = null, string modelName = null,
+            string modelVersionString = null, Id64 manufacturerId = null, string serialId = null, uint capabilities = 0)
         {
             SoftwareVersion = softwareVersion;
             FirmwareVersion = firmwareVersion;
+            SoftwareVersionBuild = softwareVersionBuild;
+            FirmwareVersionBuild = firmwareVersionBuild;
+            ManufacturerName = manufacturerName;
+            ModelName = modelName;
+            ModelVersionString = modelVersionString;
+            ManufacturerId = manufacturerId;
+            SerialId = serialId;
+            Capabilities = capabilities;
         }
+
+        public uint SoftwareVersionBuild { get; }
+
+        public uint FirmwareVersionBuild { get; }
+
+        public string ManufacturerName { get; }
+
+        public string ModelName { get; }
+
+        public string ModelVersionString { get; }
+
+        public Id64 ManufacturerId { get; }
+
+        public string SerialId { get; }
+
+        /// <summary>The manufacturer's capability flags.</summary>
+        public uint Capabilities { get; }
 
         public Version SoftwareVersion { get; }
 
@@ -119,7 +169,7 @@ namespace DanteFacade.ConMon
 
         protected DescribedStatus(RxMessage message)
         {
-            m_description = message == null ? null : message.Body.GetDataAsString();
+            m_description = message == null ? null : message.Body.Payload.GetDataAsString();
         }
 
         public string Description()

@@ -353,7 +353,7 @@ namespace DanteFacade.Domains
     /// <summary>
     /// Abstract base class for DomainHandler representing a CMF Domain handler instance.
     /// </summary>
-    public abstract class DomainHandler : IDisposable
+    public abstract partial class DomainHandler : IDisposable
     {
         /// <summary>
         /// Makes the native domain handler and registers it under its handle.

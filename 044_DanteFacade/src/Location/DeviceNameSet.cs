@@ -30,6 +30,14 @@ namespace DanteFacade.Location
             get { return m_name; }
         }
 
+        /// <summary>
+        /// The name the device itself reports; the provisional name until it has reported one.
+        /// </summary>
+        public string ActualName
+        {
+            get { return m_name; }
+        }
+
         public bool HasProvisionalName
         {
             get { return !string.IsNullOrEmpty(m_provisionalName); }

@@ -6,6 +6,19 @@ namespace DanteFacade.Routing
 {
     public abstract partial class Device
     {
+        /// <summary>
+        /// The routing protocol version the device speaks; zero once the device is closed or
+        /// before it is resolved.
+        /// </summary>
+        public unsafe ushort ProtocolVersion
+        {
+            get
+            {
+                dr_device* device = (dr_device*)m_dapiResourceId.ToPointer();
+                return device == null ? (ushort)0 : Module1.dr_device_get_protocol_version(device);
+            }
+        }
+
         private static readonly unsafe dr_device_changed_fn s_deviceChanged = OnDeviceChanged;
 
         /// <summary>

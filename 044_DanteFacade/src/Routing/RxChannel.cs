@@ -128,6 +128,11 @@ namespace DanteFacade.Routing
                 {
                     return;
                 }
+                m_refreshPropertiesCount += 1u;
+                if (Module1.dr_rxchannel_is_stale(Handle) == 1u)
+                {
+                    m_foundStaleCount += 1u;
+                }
                 m_name = ToString(Module1.dr_rxchannel_get_name(Handle));
                 m_subscriptionDeviceName = ToString(Module1.dr_rxchannel_get_subscription_device(Handle));
                 m_subscriptionChannelName = ToString(Module1.dr_rxchannel_get_subscription_channel(Handle));
@@ -223,9 +228,28 @@ namespace DanteFacade.Routing
             {
                 if (!Invalidated)
                 {
+                    m_markedChannelStaleCount += 1u;
                     Module1.dr_rxchannel_mark_stale(Handle);
                 }
             }
+        }
+
+        uint m_markedChannelStaleCount;
+        uint m_refreshPropertiesCount;
+        uint m_foundStaleCount;
+
+        /// <summary>Times the channel was marked stale, refreshed, and found stale when refreshed.</summary>
+        public uint MarkedStaleCount { get { return m_markedChannelStaleCount; } }
+
+        public uint RefreshPropertiesCount { get { return m_refreshPropertiesCount; } }
+
+        public uint FoundStaleCount { get { return m_foundStaleCount; } }
+
+        public void ResetDiagnosticCounts()
+        {
+            m_foundStaleCount = 0u;
+            m_refreshPropertiesCount = 0u;
+            m_markedChannelStaleCount = 0u;
         }
 
         protected TraceSource TraceSource

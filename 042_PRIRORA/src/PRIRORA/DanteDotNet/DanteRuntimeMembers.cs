@@ -44,6 +44,14 @@ namespace PRIRORA.DanteDotNet
         }
 
         /// <summary>
+        /// The address of the remote (device) interface.
+        /// </summary>
+        public System.Net.IPAddress RemoteEndpoint
+        {
+            get { return status.IpAddress; }
+        }
+
+        /// <summary>
         /// Status of the remote interface.
         /// </summary>
         public DanteFacade.ConMon.NetworkInterfaceStatus RemoteInterfaceStatus

@@ -3,6 +3,7 @@ using DanteFacade.Domains;
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet.Diagnostics.Domains;
 using PRIRORA.DanteDotNet.Domains;
+using DomainHandler = PRIRORA.DanteDotNet.Domains.DomainHandler;
 
 namespace DanteDotNet.Diagnostics
 {

@@ -1,6 +1,6 @@
 using DanteFacade.ConMon;
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 using PRIRORA.UtilsLib;
 using System;
 using System.Collections.Generic;
@@ -58,25 +58,25 @@ namespace DanteDotNet.Diagnostics
         static readonly EnumSwitchArgumentsHelper<RxStatus> statusSwitches = new EnumSwitchArgumentsHelper<RxStatus>
             (new Dictionary<char, RxStatus>
                 {
-                    {'o', RxStatus.ActiveMulticast}
+                    {'o', RxStatus.Multicast}
                     ,
-                    {'i', RxStatus.ActiveMatch}
+                    {'i', RxStatus.Unicast}
                     ,
-                    {'t', RxStatus.Timeout}
+                    {'t', RxStatus.TxNoChannel}
                     ,
-                    {'n', RxStatus.ActiveMismatch}
+                    {'n', RxStatus.None}
                     ,
-                    {'z', RxStatus.Unsubscribed}
+                    {'z', RxStatus.NoConnection}
                     ,
-                    {'p', RxStatus.Pending}
+                    {'p', RxStatus.Preparing}
                     ,
-                    {'r', RxStatus.Resolving}
+                    {'r', RxStatus.Resolved}
                     ,
-                    {'x', RxStatus.Failed}
+                    {'x', RxStatus.CommsError}
                     ,
-                    {'u', RxStatus.Underflow}
+                    {'u', RxStatus.Unresolved}
                     ,
-                    {'d', RxStatus.Subscribed}
+                    {'d', RxStatus.Domain}
                 }
             );
 
@@ -135,7 +135,7 @@ namespace DanteDotNet.Diagnostics
             if (status.Length > 0)
             {
                 Console.WriteLine("Filtering by rx status {0}.", status.AsString(false, false));
-                o = o.Where(c => status.Contains(c.RxStatus));
+                o = o.Where(c => status.Contains(c.Status));
             }
 
             // The device filter is a case-insensitive substring match, so a partial name such as

@@ -1,5 +1,5 @@
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 using System;
 using ConMon = PRIRORA.DanteDotNet.Diagnostics.ConMon;
 

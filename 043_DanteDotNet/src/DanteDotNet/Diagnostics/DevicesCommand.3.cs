@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.Diagnostics;
 using PRIRORA.DanteDotNet.Diagnostics.Routing;
 using PRIRORA.DanteDotNet.Routing;
 using PRIRORA.UtilsLib;
@@ -122,7 +123,7 @@ namespace DanteDotNet.Diagnostics
             
             if (arguments.ArgumentIsPresent(staleArgument.Name))
             {
-                TemplateConverterPaneEditor.OpenSolution(devices, verbose, zero);
+                RoutingDiagnostics.PrintStatistics(devices, verbose, zero);
                 printed = true;
             }
             

@@ -187,7 +187,7 @@ namespace DanteDotNet.Diagnostics
             // are built lazily, so a TX channel with no host throws during enumeration.
             var pairsByDevice = rxChannels.Zip(txChannels.Select(CreateSubscription),
                     (rxChannel, subscription) =>
-                        new DeviceSettingsPaneEditor<RxChannel, DanteFacade.Routing.DanteSubscription>(rxChannel, subscription))
+                        new { rxChannel, subscription })
                 .GroupBy(pair => pair.rxChannel.HostDevice);
             foreach (var group in pairsByDevice)
             {

@@ -122,7 +122,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Routing
             DanteFacade.RxStatus status = channel.SubscriptionStatus;
             switch (status)
             {
-                case DanteFacade.RxStatus.RXS_UNUSED:
+                case DanteFacade.RxStatus.None:
                     return null;
                 default:
                     return status;

@@ -1,6 +1,6 @@
 using DanteFacade.ConMon;
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 using PRIRORA.DanteDotNet.Diagnostics;
 using System.Diagnostics;
 using ConMon = PRIRORA.DanteDotNet.Diagnostics.ConMon;

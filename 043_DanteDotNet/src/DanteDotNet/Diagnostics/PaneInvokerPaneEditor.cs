@@ -21,7 +21,7 @@ namespace DanteDotNet.Diagnostics {
             routingLevel.AddCmd(new GroupAttributePaneEditor().Cmd);
             routingLevel.AddCmd(new NodeTablePaneEditor().Cmd);
             routingLevel.AddCmd(new EditorTablePaneEditor().Cmd);
-            routingLevel.AddCmd(new ViewTablePaneEditor().Cmd);
+            routingLevel.AddCmd(new DevicesCommand().Cmd);
             routingLevel.AddCmd(new AssistantQueuePaneEditor().Cmd);
             routingLevel.AddCmd(new NodePaneEditor().Cmd);
             routingLevel.AddCmd(new SolutionResolverPaneEditor().Cmd);

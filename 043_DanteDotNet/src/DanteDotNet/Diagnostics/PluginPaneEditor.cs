@@ -1,4 +1,5 @@
 using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.Diagnostics;
 using PRIRORA.DanteDotNet;
 using PRIRORA.DanteDotNet.Diagnostics.ConMon;
 

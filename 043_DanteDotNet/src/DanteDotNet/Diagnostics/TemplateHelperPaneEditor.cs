@@ -22,8 +22,8 @@ namespace DanteDotNet.Diagnostics
             menu = new CmdLevel("RXMONitoring", "Commands that configure the reception of monitoring messages.");
 
             // The two child commands are registered in this order.
-            menu.AddCmd(new MemoryContextPaneEditor().Cmd);
-            menu.AddCmd(new ActionEventArgsPaneEditor().Cmd);
+            menu.AddCmd(new StartMonitoringCommand().Cmd);
+            menu.AddCmd(new StopMonitoringCommand().Cmd);
         }
 
         /// <summary>

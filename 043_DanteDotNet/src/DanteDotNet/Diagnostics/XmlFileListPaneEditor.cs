@@ -3,6 +3,8 @@ using DanteFacade.Routing;
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet.Routing;
 using PRIRORA.Severity;
+using RxChannel = PRIRORA.DanteDotNet.Routing.RxChannel;
+using TxChannel = PRIRORA.DanteDotNet.Routing.TxChannel;
 
 namespace DanteDotNet.Diagnostics
 {

@@ -34,7 +34,7 @@ namespace DanteRedNetVendor.Implementation
         {
             // The payload is read-only. A body too short for its type throws instead of returning
             // partial data.
-            BinaryReader reader = new BinaryReader(new MemoryStream(message.Body.Data, writable: false));
+            BinaryReader reader = new BinaryReader(new MemoryStream(message.Body.Payload.Data, writable: false));
 
             MessageHeader header = ReadHeader(reader);
 

@@ -106,7 +106,7 @@ namespace DanteRedNetVendor.Implementation {
         
         public MessageEventArgs DeserializeMessage(RxMessage message, ChannelType channelType, ChannelDirection direction) {
             // Reader is never disposed; it only wraps an in-memory array.
-            var binaryReader = new BinaryReader(new MemoryStream(message.Body.Data, false));
+            var binaryReader = new BinaryReader(new MemoryStream(message.Body.Payload.Data, false));
             
             var header = ParseMessageHeader(binaryReader);
 

@@ -20,5 +20,13 @@ namespace PRIRORA.CmdInterp.OutputFormatting
         {
             return value ? "Y" : "N";
         }
+
+        /// <summary>
+        /// "Y" or "N"; nothing while the value is not known
+        /// </summary>
+        public static string ToYNString( this bool? value )
+        {
+            return value.HasValue ? value.Value.ToYNString() : string.Empty;
+        }
     }
 }

@@ -24,7 +24,7 @@ namespace PRIRORA.CmdInterp.OutputFormatting
 
         /// <param name="columns">Always shown</param>
         /// <param name="verboseColumns">Added after them when tabulating verbosely</param>
-        public Tabulator( ColumnDefinition<T>[] columns, ColumnDefinition<T>[] verboseColumns )
+        public Tabulator( ColumnDefinition<T>[] columns, params ColumnDefinition<T>[] verboseColumns )
         {
             PriroraAssert.Assert( columns != null && verboseColumns != null, "Tabulator: columns must not be null!" );
             m_columns = columns;

@@ -39,6 +39,8 @@ namespace PRIRORA.DanteDotNet.Network
             return new PerNetworkResources<T>(source.Select(pair => new KeyValuePair<NetworkId, T>(pair.Key, selector(pair.Value))));
         }
 
+        public bool HasResourceForNetwork(NetworkId networkId) => resources.ContainsKey(networkId);
+
         public T this[NetworkId networkId] => resources.TryGetValue(networkId, out T resource) ? resource : default;
 
         /// <summary>

@@ -1,9 +1,11 @@
 using System;
 using PRIRORA.CmdInterp;
+using DanteDotNet.Diagnostics;
 using CommonDiagnostics = PRIRORA.DanteDotNet.Diagnostics.CommonDiagnostics;
 using PRIRORA.DanteDotNet.Routing;
 using DanteFacade.Routing;
 using DanteFacade.Browsing;
+using RxChannel = PRIRORA.DanteDotNet.Routing.RxChannel;
 
 namespace PRIRORA.DanteDotNet.Diagnostics
 {

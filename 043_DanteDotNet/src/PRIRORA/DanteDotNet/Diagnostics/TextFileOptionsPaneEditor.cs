@@ -1,5 +1,5 @@
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 
 namespace PRIRORA.DanteDotNet.Diagnostics
 {
@@ -19,7 +19,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics
         private void PrintProfile()
         {
             // Printing is left to the runtime; this command only forwards the call.
-            DanteRuntime.PrintProfileData();
+            DanteAPI.DanteRuntime.PrintProfileData();
         }
 
         #endregion

@@ -1,9 +1,10 @@
 using System;
 using DanteFacade.ConMon;
 using PRIRORA.DanteDotNet.ConMon;
-using PRIRORA.DanteRedNetVendor.Implementation.Constants;
+using static PRIRORA.DanteRedNetVendor.Implementation.Constants;
 using PRIRORA.DanteRedNetVendor.Implementation.Messaging;
 using PRIRORA.UtilsLib;
+using Client = PRIRORA.DanteDotNet.ConMon.Client;
 
 namespace PRIRORA.DanteRedNetVendor.Device
 {

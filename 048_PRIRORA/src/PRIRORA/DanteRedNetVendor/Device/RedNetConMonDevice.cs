@@ -5,7 +5,7 @@ using System.Threading;
 using DanteFacade;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteRedNetVendor.Implementation;
-using PRIRORA.DanteRedNetVendor.Implementation.Constants;
+using static PRIRORA.DanteRedNetVendor.Implementation.Constants;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.DanteRedNetVendor.Device

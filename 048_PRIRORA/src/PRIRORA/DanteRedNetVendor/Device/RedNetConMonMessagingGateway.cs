@@ -6,6 +6,7 @@ using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteRedNetVendor.Implementation;
 using PRIRORA.DanteRedNetVendor.Implementation.Messaging;
 using PRIRORA.UtilsLib;
+using MessageEventArgs = PRIRORA.DanteRedNetVendor.Implementation.MessageEventArgs;
 
 namespace PRIRORA.DanteRedNetVendor.Device
 {
@@ -49,7 +50,7 @@ namespace PRIRORA.DanteRedNetVendor.Device
 
                 // Only unit-change messages are forwarded; other message types are traced and then
                 // dropped.
-                if (e.Header.Type == Implementation.Constants.Type.UnitChangeMessage)
+                if (e.Header.Type == Implementation.Constants.Type.UnitChange)
                 {
                     var unitChangeEventArgs = e as UnitChangeMessageEventArgs;
 

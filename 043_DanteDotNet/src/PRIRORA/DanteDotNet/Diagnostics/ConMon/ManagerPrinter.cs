@@ -26,8 +26,8 @@ namespace PRIRORA.DanteDotNet.Diagnostics.ConMon
                     new ColumnDefinition<DanteFacade.ConMon.ManagerInterface>("index", m => m.Index),
                     new ColumnDefinition<DanteFacade.ConMon.ManagerInterface>("usage", m => configuredInterfaces.IndexOf(m) switch
                     {
-                        0 => Network.NetworkId.Primary,
-                        1 => Network.NetworkId.Secondary,
+                        0 => PRIRORA.DanteDotNet.Network.NetworkId.Primary,
+                        1 => PRIRORA.DanteDotNet.Network.NetworkId.Secondary,
                         _ => null
                     })).Tabulate(availableInterfaces));
             }
