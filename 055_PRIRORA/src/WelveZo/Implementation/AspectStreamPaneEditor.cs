@@ -5,7 +5,7 @@ using System.Linq;
 using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UtilsLib;
 
-namespace WelveZo.Implementation
+namespace PRIRORA.WelveZo.Implementation
 {
     /// <summary>
     /// An OwnerName is sent as 32 ASCII bytes packed into 8 words.

@@ -24,7 +24,7 @@ namespace WelveZo.Implementation
         }
 
         internal ConditionSetPaneEditor(ParameterId valuesDisposed, uint currentPath, uint currentWindow, bool parentNames)
-            : this(valuesDisposed, ResultCode.OK, currentPath, currentWindow, parentNames)
+            : this(valuesDisposed, ResultCode.Success, currentPath, currentWindow, parentNames)
         {
         }
 
@@ -42,14 +42,14 @@ namespace WelveZo.Implementation
             {
                 num = (int)parameterOperation.DefaultResult;
             }
-            var setParametersResponseIsV012Style = !(num == 3 && this.ParameterId == ParameterId.DDM_HEADER_VX) && parentNames;
+            var setParametersResponseIsV012Style = !(num == 3 && this.ParameterId == ParameterId.BulkStatus) && parentNames;
             this.wrapperToken = ProtocolVersioning.VersionHasLegacyParameterVersioning(currentPath);
             
             if (this.HasLegacyParameterVersion)
             {
                 valuesDisposed.BaseStream.Seek(4L, SeekOrigin.Current);
             }
-            this.currentWindow = ResultCode.OK;
+            this.currentWindow = ResultCode.Success;
             if (((currentWindow as ParameterOperation)?.ContainsResultCode ?? false) && !setParametersResponseIsV012Style)
             {
                 this.currentWindow = ((ResultCode)BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using PRIRORA.UtilsLib;
 
-namespace WelveZo.Implementation
+namespace PRIRORA.WelveZo.Implementation
 {
     /// <summary>
     /// Owner level travels as a single word, unchanged.

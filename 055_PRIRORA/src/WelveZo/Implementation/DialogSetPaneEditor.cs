@@ -9,7 +9,7 @@ using PRIRORA.WelveZo.Implementation.Streaming;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
-namespace WelveZo.Implementation
+namespace PRIRORA.WelveZo.Implementation
 {
     [Type(typeof(Owner))]
     internal sealed class DialogSetPaneEditor : TypeCodec

@@ -5,7 +5,7 @@ using System.Linq;
 using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UtilsLib;
 
-namespace WelveZo.Implementation
+namespace PRIRORA.WelveZo.Implementation
 {
     /// <summary>
     /// An OwnerId is sent as two words, high half first.

@@ -9,7 +9,7 @@ namespace PRIRORA.WelveZo.Implementation
     public class InstructionEventArgs : EventArgs
     {
         public InstructionEventArgs(Instruction instruction, ChannelType channelType, ChannelDirection direction =
-ChannelDirection.Rx)
+ChannelDirection.RX)
         {
             // The instruction is not checked and may be null.
             this.instruction = instruction;

@@ -12,7 +12,7 @@ namespace PRIRORA.WelveZo.Implementation
         /// Builds an owner ID from the device ID bytes in reversed order, read as a little-endian
         /// 64-bit value.
         /// </summary>
-        public static OwnerId ToOwnerId(InstanceId instanceId)
+        public static OwnerId ToOwnerId(this InstanceId instanceId)
         {
             // Stays null when the instance, its device ID or the device ID bytes are null.
             byte[] m;

@@ -39,7 +39,7 @@ namespace PRIRORA.WelveZo.Implementation.Streaming
             }
             if (ParameterIdHelpers.IsDereferencedByOwnershipDomain(parameterId))
             {
-                OwnershipDomain = global::WelveZo.Implementation.ProcessContextPluginEventArgs.ResolveTreeNode(reader);
+                OwnershipDomain = global::WelveZo.Implementation.BookmarkLayoutPaneEditor.ConnectDevice(reader);
             }
         }
 
@@ -61,7 +61,7 @@ namespace PRIRORA.WelveZo.Implementation.Streaming
                 }
                 if (OwnershipDomain != null)
                 {
-                    foreach (uint num in global::WelveZo.Implementation.ProcessContextPluginEventArgs.DeleteImage(OwnershipDomain))
+                    foreach (uint num in global::WelveZo.Implementation.BookmarkLayoutPaneEditor.SplitFunction(OwnershipDomain))
                     {
                         yield return num;
                     }
