@@ -13,9 +13,9 @@ namespace PRIRORA.DisplayUtils
         {
             switch (clockSelection)
             {
-                case AesOutputPairSettings.ClockSelection.clockInternal:
+                case AesOutputPairSettings.ClockSelection.Internal:
                     return "Internal";
-                case AesOutputPairSettings.ClockSelection.clockInput:
+                case AesOutputPairSettings.ClockSelection.Incoming:
                     return "Input";
                 default:
                     throw new ArgumentOutOfRangeException(nameof(clockSelection));

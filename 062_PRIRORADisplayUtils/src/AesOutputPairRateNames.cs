@@ -13,13 +13,13 @@ namespace PRIRORA.DisplayUtils
         {
             switch (rate)
             {
-                case AesOutputPairSettings.Rate.ratedefault:
+                case AesOutputPairSettings.Rate.Default:
                     return "Default";
-                case AesOutputPairSettings.Rate.rate1x:
+                case AesOutputPairSettings.Rate.X1:
                     return "x1";
-                case AesOutputPairSettings.Rate.rate2x:
+                case AesOutputPairSettings.Rate.X2:
                     return "x2";
-                case AesOutputPairSettings.Rate.rate4x:
+                case AesOutputPairSettings.Rate.X4:
                     return "x4";
                 default:
                     throw new ArgumentOutOfRangeException(nameof(rate));

@@ -6,6 +6,7 @@ namespace PRIRORA.DisplayUtils
     public enum DynTimePlotType
     {
         StartOpen,
-        StartClosed
+        StartClosed,
+        Release
     }
 }

@@ -99,7 +99,7 @@ namespace PRIRORA.DisplayUtils
             {
                 // Resolving is done after summing, since the summed phase can exceed the limit
                 // even when no single band does.
-                EQGraphCalc.ResolveStream(curvePlotPoints, MaxPlottedPhaseDegrees);
+                EQGraphCalc.WrapPhaseValues(curvePlotPoints, MaxPlottedPhaseDegrees);
             }
 
             return curvePlotPoints;
@@ -116,7 +116,7 @@ namespace PRIRORA.DisplayUtils
 
             if (plotType == EQGraphPlotType.phase)
             {
-                EQGraphCalc.ResolveStream(curvePlotPoints, MaxPlottedPhaseDegrees);
+                EQGraphCalc.WrapPhaseValues(curvePlotPoints, MaxPlottedPhaseDegrees);
             }
 
             return curvePlotPoints;

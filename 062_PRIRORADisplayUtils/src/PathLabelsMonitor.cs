@@ -56,7 +56,7 @@ namespace PRIRORA.DisplayUtils
                             assignableControl.DisplayChanged += OnPathLabelChanged;
 
                             var functionId = new FunctionId("PathLabel", regularity, regular, 0);
-                            Assigner.TheAssigner.AssignById(assignableControl, functionId, AssignerFunctionLocation.BeginningOfChain);
+                            AssignerLib.Assigner.TheAssigner.AssignById(assignableControl, functionId, AssignerFunctionLocation.BeginningOfChain);
                         }
                     }
                 }

@@ -167,14 +167,14 @@ namespace PRIRORA.DisplayUtils
                 return new ValueDisplayText((valueEventArgs as EnumValueEventArgs<SyncSource>).EnumValue.FullDisplayName());
             }
 
-            if (valueEventArgs is EnumValueEventArgs<IODevice.AesOutputPairSettings.ClockSelection>)
+            if (valueEventArgs is EnumValueEventArgs<NetworkTypes.IODevice.AesOutputPairSettings.ClockSelection>)
             {
-                return new ValueDisplayText((valueEventArgs as EnumValueEventArgs<IODevice.AesOutputPairSettings.ClockSelection>).EnumValue.FullDisplayName());
+                return new ValueDisplayText((valueEventArgs as EnumValueEventArgs<NetworkTypes.IODevice.AesOutputPairSettings.ClockSelection>).EnumValue.FullDisplayName());
             }
 
-            if (valueEventArgs is EnumValueEventArgs<IODevice.AesOutputPairSettings.Rate>)
+            if (valueEventArgs is EnumValueEventArgs<NetworkTypes.IODevice.AesOutputPairSettings.Rate>)
             {
-                return new ValueDisplayText((valueEventArgs as EnumValueEventArgs<IODevice.AesOutputPairSettings.Rate>).EnumValue.FullDisplayName());
+                return new ValueDisplayText((valueEventArgs as EnumValueEventArgs<NetworkTypes.IODevice.AesOutputPairSettings.Rate>).EnumValue.FullDisplayName());
             }
 
             if (valueEventArgs is EffectsRackDspUsageValueEventArgs)

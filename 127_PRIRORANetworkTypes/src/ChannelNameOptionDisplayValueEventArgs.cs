@@ -54,6 +54,8 @@ namespace PRIRORA.NetworkTypes {
                     return IoPhysicalDevice;
                 case ChannelNameOption.PathNumber:
                     return PathNumber;
+                case ChannelNameOption.ChannelNameData:
+                    return LongName;
                 default:
                     throw new NotImplementedException();
             }

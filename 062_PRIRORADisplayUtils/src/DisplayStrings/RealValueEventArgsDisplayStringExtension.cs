@@ -245,7 +245,7 @@ namespace PRIRORA.DisplayUtils.DisplayStrings
         #endregion Internal Methods
         #region Public Methods
 
-        public static ValueDisplayText PercentDisplayString(double percentValue) => FixedDecimalDisplayString(percentValue, "%");
+        public static ValueDisplayText PercentDisplayString(this double percentValue) => FixedDecimalDisplayString(percentValue, "%");
 
         #endregion Public Methods
 

@@ -48,7 +48,7 @@ namespace PRIRORA.DisplayUtils.DisplayStrings
                 {
                     // The out value is passed on even when TryParse returns false, because the
                     // caller still receives whatever args the real parser produced.
-                    string_parsed = global::DisplayUtils.RealValueStringParser.TryParse(valueString, prepareEventArgs as RealPrepareEventArgs, out RealValueEventArgs valueEventArgs);
+                    string_parsed = global::DisplayUtils.RealValueEventArgsParseHelper.RealParseString(valueString, prepareEventArgs as RealPrepareEventArgs, out RealValueEventArgs valueEventArgs);
 
                     if (valueEventArgs != null)
                         newValueEventArgs = valueEventArgs;

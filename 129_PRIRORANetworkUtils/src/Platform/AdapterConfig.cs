@@ -271,7 +271,7 @@ namespace PRIRORA.NetworkUtils.Platform
             // loop use the latest caller's choice.
             m_shouldTryToFixBadStatus = fixBadStatus;
             // Extract the hardware status info every 10 sec
-            if (PRIRORA.TalbeVik.ProcessUtil.HardwarePlatform == HardwarePlatform.WindowsX86)
+            if (PRIRORA.TalbeVik.ProcessUtil.HardwarePlatform == HardwarePlatform.PC)
             {
                 CheckAvailabilityStatus();
                 s_trace.TraceEvent(TraceEventType.Information, 0, "CheckAvailabilityStatus performed for {0}({1})",

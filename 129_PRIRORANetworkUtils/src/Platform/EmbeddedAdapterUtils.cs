@@ -4,7 +4,7 @@ using Options;
 using PRIRORA.Severity;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
-using PriroraNetworkTypes;
+using PRIRORA.NetworkTypes;
 using PRIRORA.TalbeVik;
 
 namespace PRIRORA.NetworkUtils.Platform

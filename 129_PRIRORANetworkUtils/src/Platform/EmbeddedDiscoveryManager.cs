@@ -158,7 +158,7 @@ namespace PRIRORA.NetworkUtils.Platform
                 s_trace.TraceEvent(TraceEventType.Error,
                     0,
                     "DoDiscoveryPollingLoop threw {0}", exc);
-                if (ProcessUtil.UnhandledExceptionsTerminateProcess)
+                if (UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess)
                     throw;
             }
         }

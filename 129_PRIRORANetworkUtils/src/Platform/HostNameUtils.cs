@@ -106,7 +106,7 @@ namespace PRIRORA.NetworkUtils.Platform
             if ( TempestUtils.ProcessUtil.IsOnAConsole )
             {
                 // Snapshots the current machine name so it can be reapplied after reinstall.
-                SaveMemento(new Memento {Name = ProcessUtil.MachineName}, m_restoreFilePath );
+                SaveMemento(new Memento {Name = UtilsLib.ProcessUtil.MachineName}, m_restoreFilePath );
             }
         }
 
@@ -190,7 +190,7 @@ namespace PRIRORA.NetworkUtils.Platform
 
             // The current name is saved even when it is not changed, so the save file tracks the
             // live name.
-            string newHostName = ProcessUtil.MachineName;
+            string newHostName = UtilsLib.ProcessUtil.MachineName;
 
             // A default name takes priority over the restore archive. The restore name is applied
             // only when the machine is not on the default name.

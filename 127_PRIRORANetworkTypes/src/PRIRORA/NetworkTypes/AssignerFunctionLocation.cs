@@ -12,5 +12,6 @@ namespace PRIRORA.NetworkTypes
         ThisSlot,
         UserArea,
         BaseScreen,
+        BeginningOfChain,
     }
 }

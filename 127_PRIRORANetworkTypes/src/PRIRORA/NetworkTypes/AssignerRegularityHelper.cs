@@ -1,12 +1,61 @@
+using System.Collections.Generic;
+
 namespace PRIRORA.NetworkTypes
 {
     /// <summary>Helpers over AssignerRegularity; members are added by the parts that call them.</summary>
     public static class AssignerRegularityHelper
     {
+        /// <summary>First and last regular of each regularity that has regulars.</summary>
+        private static readonly Dictionary<AssignerRegularity, KeyValuePair<int, int>> ranges = new Dictionary<AssignerRegularity, KeyValuePair<int, int>>();
+
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>
         public static string Label(AssignerRegularity regularity)
         {
             return regularity.ToString();
+        }
+
+        /// <summary>Lowest valid regular; a regularity without regulars gives 0.</summary>
+        public static int Min(AssignerRegularity regularity)
+        {
+            return ranges.TryGetValue(regularity, out var range) ? range.Key : 0;
+        }
+
+        /// <summary>Highest valid regular; a regularity without regulars gives Min - 1.</summary>
+        public static int Max(AssignerRegularity regularity)
+        {
+            return ranges.TryGetValue(regularity, out var range) ? range.Value : -1;
+        }
+
+        /// <summary>Every valid regular, Min to Max.</summary>
+        public static IEnumerable<int> AllRegulars(AssignerRegularity regularity)
+        {
+            for (int regular = Min(regularity); regular <= Max(regularity); regular++)
+                yield return regular;
+        }
+
+        /// <summary>Each slave regularity and the master regularity it follows.</summary>
+        private static readonly Dictionary<AssignerRegularity, AssignerRegularity> masters = new Dictionary<AssignerRegularity, AssignerRegularity>
+        {
+            { AssignerRegularity.BasicPortGroupSlave, AssignerRegularity.BasicPortGroup },
+            { AssignerRegularity.MixMinusPortGroupSlave, AssignerRegularity.MixMinusPortGroup },
+            { AssignerRegularity.SimpleBasicPortGroupSlave, AssignerRegularity.SimpleBasicPortGroup },
+            { AssignerRegularity.SimpleMixMinusPortGroupSlave, AssignerRegularity.SimpleMixMinusPortGroup },
+        };
+
+        public static bool IsSlaveRegularity(this AssignerRegularity regularity)
+        {
+            return masters.ContainsKey(regularity);
+        }
+
+        /// <summary>The master of a slave regularity; any other regularity is its own master.</summary>
+        public static AssignerRegularity GetMasterRegularity(this AssignerRegularity regularity)
+        {
+            return masters.TryGetValue(regularity, out var master) ? master : regularity;
+        }
+
+        public static bool AnyValidRegulars(AssignerRegularity regularity)
+        {
+            return Max(regularity) >= Min(regularity);
         }
     }
 }

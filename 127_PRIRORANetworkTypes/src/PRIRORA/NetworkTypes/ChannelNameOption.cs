@@ -8,5 +8,6 @@ namespace PRIRORA.NetworkTypes
         IoLogicalDevice,
         IoPhysicalDevice,
         PathNumber,
+        ChannelNameData,
     }
 }

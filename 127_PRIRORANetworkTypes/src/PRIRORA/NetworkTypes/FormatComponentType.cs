@@ -4,5 +4,7 @@ namespace PRIRORA.NetworkTypes
     public enum FormatComponentType
     {
         Xyz,
+        Lcr,
+        Lfe,
     }
 }

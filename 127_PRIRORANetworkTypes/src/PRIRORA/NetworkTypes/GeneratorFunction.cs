@@ -3,6 +3,9 @@ namespace PRIRORA.NetworkTypes
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum GeneratorFunction
     {
-        // Members are added by the parts that name them.
+        Noise,
+        PassThrough,
+        Sine,
+        Square,
     }
 }

@@ -13,5 +13,16 @@ namespace PRIRORA.NetworkTypes
         ColourNone = None,
         Default,
         GreenRedAmber,
+        Blink,
+        Gblue,
+        Green,
+        Lblue,
+        Magenta,
+        Mblue,
+        Mgray,
+        Orange,
+        Unlit,
+        White,
+        Yellow,
     }
 }

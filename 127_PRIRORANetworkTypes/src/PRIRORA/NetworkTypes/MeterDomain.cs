@@ -4,5 +4,6 @@ namespace PRIRORA.NetworkTypes
     public enum MeterDomain
     {
         UnSpecified,
+        Daw,
     }
 }

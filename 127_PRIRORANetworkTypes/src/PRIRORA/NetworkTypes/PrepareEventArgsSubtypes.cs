@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ProtoBuf;
 
@@ -19,6 +20,25 @@ namespace PRIRORA.NetworkTypes
     {
         [DataContract, ProtoContract]
         public class DspPeakSourceInfo { }
+
+        /// <summary>One metered source: its meter and where it sits in the path's format.</summary>
+        [DataContract, ProtoContract]
+        public class SourceInfo
+        {
+            public SourceInfo() { }
+
+            public SourceInfo(MeterEntry meterEntry, MeterSourceFormattingInfo formattingInfo)
+            {
+                MeterEntry = meterEntry;
+                FormattingInfo = formattingInfo;
+            }
+
+            [DataMember, ProtoMember(1)] public MeterEntry MeterEntry { get; private set; }
+            [DataMember, ProtoMember(2)] public MeterSourceFormattingInfo FormattingInfo { get; private set; }
+        }
+
+        /// <summary>The sources in source order.</summary>
+        [DataMember, ProtoMember(1)] public List<SourceInfo> SourceInfoList { get; set; } = new List<SourceInfo>();
     }
 
     [DataContract, ProtoContract]

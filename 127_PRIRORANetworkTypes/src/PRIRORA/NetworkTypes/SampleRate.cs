@@ -3,6 +3,37 @@ namespace PRIRORA.NetworkTypes
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum SampleRate
     {
-        // Members are added by the parts that name them.
+        None,
+        Rate32KHZ,
+        Rate38_4KHZ,
+        Rate44_1KHZ,
+        Rate48KHZ,
+        Rate64KHZ,
+        Rate88_2KHZ,
+        Rate96KHZ,
+        Rate176_4KHZ,
+        Rate192KHZ,
+        Hz44100 = Rate44_1KHZ,
+    }
+
+    public static class SampleRateExtensions
+    {
+        /// <summary>The rate in Hz, e.g. 44100 for Rate44_1KHZ; 0 for None.</summary>
+        public static double Rate(this SampleRate sampleRate)
+        {
+            switch (sampleRate)
+            {
+                case SampleRate.Rate32KHZ: return 32000;
+                case SampleRate.Rate38_4KHZ: return 38400;
+                case SampleRate.Rate44_1KHZ: return 44100;
+                case SampleRate.Rate48KHZ: return 48000;
+                case SampleRate.Rate64KHZ: return 64000;
+                case SampleRate.Rate88_2KHZ: return 88200;
+                case SampleRate.Rate96KHZ: return 96000;
+                case SampleRate.Rate176_4KHZ: return 176400;
+                case SampleRate.Rate192KHZ: return 192000;
+                default: return 0;
+            }
+        }
     }
 }

@@ -173,6 +173,16 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(180, typeof(DeltaValueEventArgs))]
     [KnownType(typeof(GenericValueEventArgs))]
     [ProtoInclude(181, typeof(GenericValueEventArgs))]
+    [KnownType(typeof(CueValueEventArgs))]
+    [ProtoInclude(182, typeof(CueValueEventArgs))]
+    [KnownType(typeof(CueNavigatorValueEventArgs))]
+    [ProtoInclude(183, typeof(CueNavigatorValueEventArgs))]
+    [KnownType(typeof(BusFeedValueEventArgs))]
+    [ProtoInclude(184, typeof(BusFeedValueEventArgs))]
+    [KnownType(typeof(EffectsRackDspUsageValueEventArgs))]
+    [ProtoInclude(185, typeof(EffectsRackDspUsageValueEventArgs))]
+    [KnownType(typeof(LongNameSetValueEventArgs))]
+    [ProtoInclude(186, typeof(LongNameSetValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -8,7 +8,20 @@ namespace PRIRORA.NetworkTypes
     // Value messages that the first commit's classes list among their subtypes.
 
     [DataContract, ProtoContract]
-    public class DisplayRealValueEventArgs : RealValueEventArgs { }
+    public class DisplayRealValueEventArgs : RealValueEventArgs
+    {
+        public DisplayRealValueEventArgs() { }
+
+        /// <summary>The stored value together with the value in effect now (after any offset or
+        /// modulation); the two are the same when nothing acts on the value.</summary>
+        public DisplayRealValueEventArgs(double realValue, double effectiveValue)
+            : base(realValue)
+        {
+            EffectiveValue = effectiveValue;
+        }
+
+        [DataMember, ProtoMember(1)] public double EffectiveValue { get; private set; }
+    }
 
     [DataContract, ProtoContract]
     public class InputRealValueEventArgs : RealValueEventArgs { }
@@ -88,6 +101,8 @@ namespace PRIRORA.NetworkTypes
         [DataMember, ProtoMember(2)] public string LongName { get; private set; }
         [DataMember, ProtoMember(3)] public NameEditStatus ShortNameEditStatus { get; private set; }
         [DataMember, ProtoMember(4)] public string ShortName { get; private set; }
+        /// <summary>The path's format component (e.g. "L", "Ls"), shown after the name; empty when the path has one leg.</summary>
+        [DataMember, ProtoMember(5)] public string FormatCompString { get; set; } = string.Empty;
 
         public override string ToString()
         {

@@ -9,5 +9,7 @@ namespace PRIRORA.TalbeVik
         TempestMeterBridge,
 
         PC,
+
+        Linux,
     }
 }

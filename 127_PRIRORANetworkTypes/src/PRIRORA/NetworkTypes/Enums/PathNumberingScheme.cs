@@ -3,6 +3,7 @@ namespace PRIRORA.NetworkTypes.Enums
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum PathNumberingScheme
     {
-        // Members are added by the parts that name them.
+        AutoRenumber,
+        Default,
     }
 }

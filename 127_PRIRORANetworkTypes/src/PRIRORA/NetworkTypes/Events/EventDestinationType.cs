@@ -3,6 +3,11 @@ namespace PRIRORA.NetworkTypes.Events
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum EventDestinationType
     {
-        // Members are added by the parts that name them.
+        Afv,
+        AutomationInput,
+        ConsoleFunction,
+        FaderFunction,
+        GpOutput,
+        MidiOutput,
     }
 }

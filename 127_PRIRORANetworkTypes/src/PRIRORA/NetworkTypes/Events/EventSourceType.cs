@@ -3,6 +3,14 @@ namespace PRIRORA.NetworkTypes.Events
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum EventSourceType
     {
-        // Members are added by the parts that name them.
+        AutomationOutput,
+        ConsoleFunction,
+        FaderClose,
+        FaderFunction,
+        FaderOpen,
+        GpInput,
+        MidiInput,
+        PathControls,
+        UserKey,
     }
 }

@@ -3,6 +3,9 @@ namespace PRIRORA.NetworkTypes.Events
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum EventType
     {
-        // Members are added by the parts that name them.
+        AutomationInput,
+        AutomationOutput,
+        ConsoleFunction,
+        UserKey,
     }
 }

@@ -3,6 +3,7 @@ namespace PRIRORA.NetworkTypes.Events
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum GpiInputAction
     {
-        // Members are added by the parts that name them.
+        LatchOnHold,
+        MomentaryOnHold,
     }
 }

@@ -8,6 +8,16 @@ namespace PRIRORA.NetworkTypes.MidiLib
     [DataContract, ProtoContract]
     public class MidiMessage : IInputActionData, OutputActionLib.IOutputActionData
     {
+        /// <summary>A channel message's kind: the high nibble of its status byte.</summary>
+        public enum Command : byte
+        {
+            NoteOff = 0x80,
+            NoteOn = 0x90,
+            ControlChange = 0xB0,
+            ControllerChange = ControlChange,
+            ProgramChange = 0xC0,
+        }
+
         public MidiMessage() { }
 
         public MidiMessage(byte[] bytes)

@@ -12,6 +12,19 @@ namespace PRIRORA.NetworkTypes.TimecodeLib
 
         public CFrameRate() { }
 
+        /// <summary>24, 25, 30 drop-frame or 30 frames per second.</summary>
+        public CFrameRate(eFrameRate frameRate)
+            : this(frameRate == eFrameRate.e24FPS ? 24 : frameRate == eFrameRate.e25FPS ? 25 : 30,
+                   frameRate == eFrameRate.e30DFFPS)
+        {
+        }
+
+        /// <summary>Frames per second as a number, e.g. 25.0.</summary>
+        public double AsDouble()
+        {
+            return FramesPerSecond;
+        }
+
         public CFrameRate(int framesPerSecond, bool dropFrame = false)
         {
             FramesPerSecond = framesPerSecond;

@@ -3,6 +3,10 @@ namespace PRIRORA.NetworkTypes.TimecodeLib
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum eFrameRate
     {
-        // Members are added by the parts that name them.
+        e24FPS,
+        e25FPS,
+        e30DFFPS,
+        e30FPS,
+        Set25Fps = e25FPS,
     }
 }

@@ -7,5 +7,7 @@ namespace PRIRORA.TalbeVik.Cryptography
         PerProductPerMachine,
 
         PerProductPerUserPerMachine,
+
+        LocalMachine,
     }
 }

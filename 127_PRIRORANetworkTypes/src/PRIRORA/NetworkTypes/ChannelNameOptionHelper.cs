@@ -1,0 +1,19 @@
+namespace PRIRORA.NetworkTypes
+{
+    public static class ChannelNameOptionHelper
+    {
+        /// <summary>
+        /// The order in which switched-on name options are tried; ChannelNameData (the path's own
+        /// name) comes last, as the fallback that is always on.
+        /// </summary>
+        public static readonly ChannelNameOption[] PriorityOrder =
+        {
+            ChannelNameOption.UserLabel,
+            ChannelNameOption.InheritedLabel,
+            ChannelNameOption.IoLogicalDevice,
+            ChannelNameOption.IoPhysicalDevice,
+            ChannelNameOption.PathNumber,
+            ChannelNameOption.ChannelNameData,
+        };
+    }
+}

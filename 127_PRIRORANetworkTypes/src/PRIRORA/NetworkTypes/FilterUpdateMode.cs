@@ -1,0 +1,10 @@
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
+    public enum FilterUpdateMode
+    {
+        SingleScene,
+        GroupScenes,
+        AllScenes,
+    }
+}

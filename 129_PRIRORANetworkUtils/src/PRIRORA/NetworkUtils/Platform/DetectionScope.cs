@@ -1,0 +1,11 @@
+namespace PRIRORA.NetworkUtils.Platform
+{
+    /// <summary>
+    /// Which adapter roles a program detects and tracks: all of them, or the LAN adapter only.
+    /// </summary>
+    public enum DetectionScope
+    {
+        LocalOnly,
+        All
+    }
+}
