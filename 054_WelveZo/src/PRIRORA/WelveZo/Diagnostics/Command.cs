@@ -22,7 +22,7 @@ namespace PRIRORA.WelveZo.Diagnostics
         /// Optional form of the destination, given with -d; commands that take it treat an absent
         /// destination as no specific device.
         /// </summary>
-        public static SwitchArgument SwitchedDeviceNameArgument = new SwitchArgument('d', DestinationDeviceNameArgumentName, DestinationDeviceNameArgumentHelp);
+        public static SwitchValueArgument SwitchedDeviceNameArgument = new SwitchValueArgument('d', DestinationDeviceNameArgumentName, DestinationDeviceNameArgumentHelp);
 
         public abstract CmdBase BuildCmd { get; }
     }
