@@ -246,6 +246,14 @@ namespace PRIRORA.WelveZo
         CompensatedInputClip = 28,
 
         /// <summary>
+        ///     The password that unlocks a protected device (see <see cref="DeviceProtect"/>); a value requested
+        ///     while the device was offline is never replayed.
+        /// </summary>
+        [Description("Device secure password")]
+        [Type(typeof(byte[]))]
+        DeviceSecurePassword = 29,
+
+        /// <summary>
         /// Raw serial data.
         /// </summary>
         [Description("Serial data")]
