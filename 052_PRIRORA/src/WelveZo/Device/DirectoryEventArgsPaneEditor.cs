@@ -5,12 +5,12 @@ namespace WelveZo.Device
     /// <summary>
     /// Contract for components that carry their own trace source.
     /// </summary>
-    interface DirectoryEventArgsPaneEditor
+    interface ActivatorStackPluginEventArgs
     {
-        TraceSource ClearReference { get; }
+        TraceSource ResolveStream { get; }
 
-        string EnableContext { get; }
+        string HideFunction { get; }
 
-        bool CopyEditor { get; }
+        bool ResolveForm { get; }
     }
 }

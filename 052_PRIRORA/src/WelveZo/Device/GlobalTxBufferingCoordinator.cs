@@ -6,7 +6,6 @@ using PRIRORA.WelveZo.Device;
 using PRIRORA.WelveZo.Device.TxBuffering;
 using PRIRORA.WelveZo.Implementation;
 using PRIRORA.WelveZo.Implementation.Operations;
-using PRIRORA.WelveZo.Implementation.Tx;
 using PRIRORA.UtilsLib.Platform.Composition;
 
 namespace WelveZo.Device

@@ -5,6 +5,8 @@ using System.Linq;
 using PRIRORA.WelveZo;
 using PRIRORA.WelveZo.Device;
 using PRIRORA.WelveZo.Implementation;
+using PRIRORA.WelveZo.Ownership;
+using Ownership = PRIRORA.WelveZo.Ownership;
 
 namespace WelveZo.Device
 {

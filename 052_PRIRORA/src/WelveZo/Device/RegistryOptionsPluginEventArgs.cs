@@ -133,7 +133,7 @@ namespace WelveZo.Device
             {
                 // Returns null for an unknown ID, which ClearMethod relies on to skip states for
                 // components this device does not hold.
-                return DictionaryHelperFunctions.TryGetValueOrDefault(componentsById, componentId, null);
+                return componentsById.TryGetValueOrDefault(componentId, null);
             }
         }
 
@@ -167,7 +167,7 @@ namespace WelveZo.Device
 
                     // persistenceFile is only null after ResolveForm, so joining after disposal is
                     // not supported.
-                    component.JoinFunction(persistenceFile!);
+                    component.Integrate(persistenceFile!);
                 }
 
                 // Validity is evaluated once everything is joined, so a contract already agreed
@@ -254,7 +254,7 @@ namespace WelveZo.Device
 
             // Each entry pairs a component with its state, and the component is null when the ID
             // is unknown; such entries are kept in the list but skipped below.
-            var components = AspectEditorPluginEventArgs.ResolveTreeNode(arguments).Select(s => new KeyValuePair<PriroraConMonDeviceComponent, ParameterData>(GetComponent(s.Key), s.Value)).ToList();
+            var components = ParameterStateExtensions.OrderForTree(arguments).Select(s => new KeyValuePair<PriroraConMonDeviceComponent, ParameterData>(GetComponent(s.Key), s.Value)).ToList();
 
             #region Disable activity checking from this thread
 
@@ -278,7 +278,7 @@ namespace WelveZo.Device
 
                 if (component != null)
                 {
-                    component.DetachForm(pair.Value, force);
+                    component.ProcessReceivedState(pair.Value, force);
                     // Each component is released as soon as its own state is applied; the loop
                     // after this one clears any that were left tagged.
                     component.SetReceivedStateDependencyThread(null);

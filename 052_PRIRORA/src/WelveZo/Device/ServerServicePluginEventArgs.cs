@@ -41,8 +41,8 @@ namespace WelveZo.Device
         // The states are packed and logged before clearing, all under one lock, so no state added
         // meanwhile is lost or pulled twice.
         result = new Arguments(
-          Result.UserSpecifiedValueMask,
-          AspectEditorPluginEventArgs.DeployAddin(
+          Result.Set,
+          ParameterStateExtensions.ToParameterStateCollections(
             bufferedStates,
             false));
 
@@ -75,8 +75,8 @@ namespace WelveZo.Device
         var pull = bufferedStates.Skip(index).ToList();
 
         result = new Arguments(
-          Result.UserSpecifiedValueMask,
-          AspectEditorPluginEventArgs.DeployAddin(
+          Result.Set,
+          ParameterStateExtensions.ToParameterStateCollections(
             retained,
             false));
 

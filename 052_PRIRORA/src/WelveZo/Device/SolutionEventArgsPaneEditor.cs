@@ -7,20 +7,20 @@ namespace WelveZo.Device
     /// <summary>
     /// Contract for device settings, single-value changes and bulk changes.
     /// </summary>
-    interface SolutionEventArgsPaneEditor
+    interface XmlFileTablePluginEventArgs
     {
-        bool CopyEditor { get; }
-        bool DetachMethod { get; }
+        bool ResolveForm { get; }
+        bool SearchDevice { get; }
 
         bool AllowsOfflineChanges { get; }
 
-        bool UncheckDeployment(PriroraConMonDeviceComponent component, object value);
+        bool RemoveVector(PriroraConMonDeviceComponent component, object value);
 
         /// <summary>
         /// Takes a batch of component and value pairs in one call.
         /// </summary>
-        bool EditStore(IEnumerable<KeyValuePair<PriroraConMonDeviceComponent, object>> changes);
+        bool HideServer(IEnumerable<KeyValuePair<PriroraConMonDeviceComponent, object>> changes);
 
-        event EventHandler wrapperToken;
+        event EventHandler previousLog;
     }
 }

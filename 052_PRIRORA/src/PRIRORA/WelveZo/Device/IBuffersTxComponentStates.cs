@@ -1,5 +1,4 @@
 using WelveZo.Device;
-using ConMonMessage = PRIRORA.DanteDotNet.ConMon.ConMonMessage;
 
 namespace PRIRORA.WelveZo.Device
 {

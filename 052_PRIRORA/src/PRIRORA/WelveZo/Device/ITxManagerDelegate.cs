@@ -1,6 +1,5 @@
 using PRIRORA.WelveZo.Implementation;
 using PRIRORA.WelveZo.Implementation.Messaging;
-using PRIRORA.WelveZo.Implementation.Tx;
 
 namespace PRIRORA.WelveZo.Device
 {

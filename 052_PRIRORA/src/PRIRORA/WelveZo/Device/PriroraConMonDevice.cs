@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using PRIRORA.DanteDotNet.ConMon;
 using WelveZo.Device;
 using PRIRORA.WelveZo.Implementation.Operations;
@@ -25,7 +26,7 @@ namespace PRIRORA.WelveZo.Device
 			Context = args.DeviceContext;
 
 			_serverService = new ServerServicePluginEventArgs();
-			_renderingService = new SelectionAttributePluginEventArgs(_serverService, this);
+			_renderingService = new TxManager(_serverService, this);
 
 			// Order matters: each service takes the ones built before it, so the contract service
 			// must exist before lookup, and lookup before state and synchroniser.
@@ -55,7 +56,7 @@ namespace PRIRORA.WelveZo.Device
 			// Going online validates only the device-level state; component states are validated
 			// later as parameter states arrive.
 			if (IsOnline)
-				State.Validate(validateComponentStates: false);
+				State.Validate(forceValidate: false);
 			else
 				State.Invalidate();
 
@@ -123,7 +124,7 @@ namespace PRIRORA.WelveZo.Device
 		private void UpdateState()
 		{
 			if (IsOnline)
-				State.Validate(validateComponentStates: false);
+				State.Validate(forceValidate: false);
 		}
 
 		internal void ProcessResponse([NotNull] Instruction response)
@@ -131,24 +132,24 @@ namespace PRIRORA.WelveZo.Device
 			PriroraAssert.Assert(response != null);
 			Arguments responseOperationArgs = response.OperationArguments;
 
-			// Ok and SessionTransit carry nothing further to process; the listed transport and
+			// None and Set (a command, not a status) carry nothing further to process; the listed transport and
 			// decode errors are traced and recorded in LastMonitoringError but otherwise dropped.
 			switch (responseOperationArgs.Result)
 			{
-				case Result.Ok:
-				case Result.SessionTransit:
+				case Result.None:
+				case Result.Set:
 					return;
 
-				case Result.TransportInUse:
-				case Result.ServerTooBusy:
-				case Result.SequenceError:
-				case Result.DecodeError:
+				case Result.BadChecksum:
+				case Result.DataAssumedCorrupt:
+				case Result.UnhandledResultCode:
+				case Result.UndefinedParameter:
 					// Serious enough to warn about.
 					TraceMessage(TraceEventType.Warning, "Encountered error {0}.", responseOperationArgs.Result);
 					LastMonitoringError = responseOperationArgs.Result;
 					break;
 
-				case Result.ProtocolVersionRejected:
+				case Result.UnsupportedProtocolVersion:
 					_contractService.CheckImage();
 					return;
 
@@ -211,7 +212,7 @@ namespace PRIRORA.WelveZo.Device
 			// Components that bypass buffering are sent at once as a SessionTransit operation; all
 			// others go through the server service.
 			if (priroraConMonDeviceComponent.ShouldBypassBuffering)
-				return ((ITxManagerDelegate)this).TransmitArguments(new Arguments(Result.SessionTransit, AspectEditorPluginEventArgs.CopyActivity(priroraConMonDeviceComponent, state)));
+				return ((ITxManagerDelegate)this).TransmitArguments(new Arguments(Result.Set, ParameterStateExtensions.ToParameterStates(priroraConMonDeviceComponent, state)));
 
 			return _serverService.ResolveMenuItem(priroraConMonDeviceComponent, state);
 		}
@@ -229,7 +230,7 @@ namespace PRIRORA.WelveZo.Device
 			var statesByComponentToBypassBuffering
 				= statesByComponentList.Where(statesByComponentItem => statesByComponentItem.Key.ShouldBypassBuffering).ToList();
 			if (statesByComponentToBypassBuffering.Count > 0)
-				result |= ((ITxManagerDelegate)this).TransmitArguments(new Arguments(Result.SessionTransit, AspectEditorPluginEventArgs.DeployAddin(statesByComponentToBypassBuffering, ignored: false)));
+				result |= ((ITxManagerDelegate)this).TransmitArguments(new Arguments(Result.Set, ParameterStateExtensions.ToParameterStateCollections(statesByComponentToBypassBuffering, grouped: false)));
 
 			var statesByComponentToUseStreaming
 				= statesByComponentList.Where(statesByComponentItem => !statesByComponentItem.Key.ShouldBypassBuffering).ToList();
@@ -353,7 +354,7 @@ namespace PRIRORA.WelveZo.Device
 		private readonly ServerServicePluginEventArgs _serverService;
 
 		[NotNull]
-		private readonly SelectionAttributePluginEventArgs _renderingService;
+		private readonly TxManager _renderingService;
 
 		[NotNull]
 		private readonly TemplateTypePluginEventArgs _synchroniserService;

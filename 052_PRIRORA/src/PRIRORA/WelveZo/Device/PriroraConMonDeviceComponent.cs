@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using WelveZo.Device;
 using PRIRORA.WelveZo.Implementation;
 using PRIRORA.WelveZo.Ownership;

@@ -75,7 +75,7 @@ namespace PRIRORA.WelveZo.Device
       {
          // Responses and other directions are dropped here, so only incoming requests ever reach a
          // device.
-         if (e.Direction == ChannelDirection.Request)
+         if (e.Direction == ChannelDirection.RX)
          {
             ProcessInstruction(e);
          }
@@ -94,11 +94,11 @@ namespace PRIRORA.WelveZo.Device
          //
          switch (instructionArgs.ChannelType)
          {
-            // Only the three signal-filter channel types are forwarded; every other channel type
+            // Only the three channel types that carry vendor replies are forwarded; every other channel type
             // is silently ignored.
-            case ChannelType.SignalFilterActive:
-            case ChannelType.DanteSignalFilterType:
-            case ChannelType.DanteSignalFilterHighPassFrequency:
+            case ChannelType.Control:
+            case ChannelType.VendorBroadcast:
+            case ChannelType.Monitoring:
                ForwardMonitoringInstruction(instructionArgs.Instruction);
                break;
          }
@@ -142,7 +142,7 @@ namespace PRIRORA.WelveZo.Device
             TraceEvent(TraceEventType.Verbose, $"{nameof(PriroraConMonMessagingGateway)}.{nameof(ForwardMonitoringInstruction)}({deviceId}): forwarding instruction to {conMonDevice}.");
             // When several devices share the id, each receives the same instruction object in
             // registry order.
-            conMonDevice.CheckMethod(instruction);
+            conMonDevice.ProcessResponse(instruction);
          }
       }
 
@@ -164,7 +164,7 @@ namespace PRIRORA.WelveZo.Device
       /// </summary>
       /// <param name="conMonClient">To pass to the controller.</param>
       /// <returns>A new device controller.</returns>
-      protected override DevicesController BuildDeviceController(Client conMonClient)
+      protected override DevicesController BuildDeviceController(PRIRORA.DanteDotNet.ConMon.Client conMonClient)
       {
          PriroraAssert.Assert(conMonClient != null);
 

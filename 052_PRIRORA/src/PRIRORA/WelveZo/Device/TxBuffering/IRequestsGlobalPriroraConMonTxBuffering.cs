@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using PRIRORA.WelveZo.Implementation;
 using PRIRORA.UtilsLib;
-using PRIRORA.WelveZo.Implementation.Tx;
-using PRIRORA.WelveZo.Device.Exceptions;
 using DanteDotNet;
 
 
