@@ -47,7 +47,7 @@ namespace PRIRORA.WelveZo.Device.Diagnostics
         {
             var componentId = component.Id;
             var paramId = componentId.ParameterId;
-            if (paramId == ParameterId.WriteNotificationEvent) {
+            if (paramId == ParameterId.EventCount) {
                 return ((EventId)componentId.Channel).ToDescription();
             }
             else if (paramId.IsDereferencedByChannel())

@@ -81,7 +81,7 @@ namespace PRIRORA.WelveZo.Device.Diagnostics
         /// A successful result yields null so the error cell stays blank; only real failures are
         /// printed.
         /// </summary>
-        private static object FormatError(PriroraConMonDevice device) => device.LastMonitoringError == Operations.Result.Success ? null : (object) device.LastMonitoringError;
+        private static object FormatError(PriroraConMonDevice device) => device.LastMonitoringError == Implementation.Operations.Result.None ? null : (object) device.LastMonitoringError;
         /// <summary>
         /// The table is built once and shared, so Print adds no per-call column setup.
         /// </summary>
