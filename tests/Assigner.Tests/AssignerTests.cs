@@ -61,6 +61,22 @@ namespace Assigner.Tests
         }
 
         [Fact]
+        public void ScrollStepsAreHeldWithinTheFunctionsLimits()
+        {
+            var function = new ScrollInputRealOutputAssignerFunction("Scroll", AssignerRegularity.Global, 0, 0,
+                                                                       DisplayAs.X, 0, 0, 10);
+            var control = new RecordingControl("ScrollControl");
+            TheAssigner.AssignById(control, function.Id, AssignerFunctionLocation.Local);
+            control.Displays.Clear();
+
+            control.Send(new ScrollValueEventArgs(9));
+            control.Send(new ScrollValueEventArgs(3));
+            control.Send(new ScrollValueEventArgs(-20));
+
+            Assert.Equal(new[] { 9.0, 10.0, 0.0 }, control.Displays.ConvertAll(e => ((RealValueEventArgs)e).RealValue));
+        }
+
+        [Fact]
         public void ALateControlIsShownTheLastValueAtOnce()
         {
             var function = new RecordingFunction("LastValue");
