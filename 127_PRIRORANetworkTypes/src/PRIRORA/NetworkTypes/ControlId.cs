@@ -31,23 +31,8 @@ namespace PRIRORA.NetworkTypes
         [DataMember, ProtoMember(3)] public int Regular { get; private set; }
         [DataMember, ProtoMember(4)] public int Index { get; private set; }
 
-        public ulong HashU64 => GetHashCodeU64(Name, Regularity, Regular, Index);
-
-        /// <summary>
-        /// FNV-1a over the name's characters, then the regularity, regular and index; the same
-        /// four parts always give the same key.
-        /// </summary>
-        public static ulong GetHashCodeU64(string name, AssignerRegularity regularity, int regular, int index)
-        {
-            const ulong prime = 1099511628211UL;
-            ulong hash = 14695981039346656037UL;
-            foreach (var c in name ?? string.Empty)
-                hash = (hash ^ c) * prime;
-            hash = (hash ^ (uint)regularity) * prime;
-            hash = (hash ^ (uint)regular) * prime;
-            hash = (hash ^ (uint)index) * prime;
-            return hash;
-        }
+        /// <summary>The same 64-bit hash as a function id of the same four parts.</summary>
+        public ulong HashU64 => FunctionId.GetHashCodeU64(Name, Regularity, Regular, Index);
 
         public bool Equals(ControlId other)
         {
