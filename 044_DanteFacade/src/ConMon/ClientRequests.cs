@@ -17,26 +17,24 @@ namespace DanteFacade.ConMon
         /// <summary>Subscribes to the device's channel; the changed subscription is then reported.</summary>
         protected void Subscribe(SubscriptionRequest request)
         {
-            uint result;
-            using (msclr.interop.marshal_context context = new msclr.interop.marshal_context())
-            {
-                result = Module1.conmon_client_subscribe(Native, (ushort)request.Channel, context.marshal_as(request.DeviceName ?? string.Empty));
-            }
-            Respond(request, result, "Subscribe");
-            if (result == 0)
-            {
-                ProcessSubscriptionChanges(new[] { GetSubscription(request.Channel, request.DeviceName) });
-            }
+            ChangeSubscription(request, "Subscribe", (channel, deviceName) => Module1.conmon_client_subscribe(Native, channel, deviceName));
         }
 
         protected void Unsubscribe(SubscriptionRequest request)
         {
+            ChangeSubscription(request, "Unsubscribe", (channel, deviceName) => Module1.conmon_client_unsubscribe(Native, channel, deviceName));
+        }
+
+        private delegate uint SubscriptionChange(ushort channel, sbyte* deviceName);
+
+        private void ChangeSubscription(SubscriptionRequest request, string action, SubscriptionChange change)
+        {
             uint result;
             using (msclr.interop.marshal_context context = new msclr.interop.marshal_context())
             {
-                result = Module1.conmon_client_unsubscribe(Native, (ushort)request.Channel, context.marshal_as(request.DeviceName ?? string.Empty));
+                result = change((ushort)request.Channel, context.marshal_as(request.DeviceName ?? string.Empty));
             }
-            Respond(request, result, "Unsubscribe");
+            Respond(request, result, action);
             if (result == 0)
             {
                 ProcessSubscriptionChanges(new[] { GetSubscription(request.Channel, request.DeviceName) });
