@@ -33,6 +33,9 @@ namespace PRIRORA.UtilsLib
 
         public static OperatingSystem OSVersion => Environment.OSVersion;
 
+        /// <summary>X64 in a 64-bit process, else X86.</summary>
+        public static Architecture Architecture => Environment.Is64BitProcess ? Architecture.X64 : Architecture.X86;
+
         /// <summary>The executable's file name without its extension (the process name when there is no entry assembly).</summary>
         public static string ExecutableName
         {

@@ -9,5 +9,11 @@ namespace PRIRORA.UtilsLib
         {
             return (float)(timestampTicks * 1000.0 / Stopwatch.Frequency);
         }
+
+        /// <summary>Milliseconds from a Stopwatch timestamp until now.</summary>
+        public static float MillisecondsSinceTimestamp(long timestamp)
+        {
+            return TimestampTicksToMilliseconds(Stopwatch.GetTimestamp() - timestamp);
+        }
     }
 }

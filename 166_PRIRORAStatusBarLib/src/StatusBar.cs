@@ -7,6 +7,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.CmdInterp;
 using PRIRORA.UtilsLib;
 using PRIRORA.AssignerLib;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 
 namespace PRIRORA.StatusBarLib
@@ -217,7 +218,7 @@ namespace PRIRORA.StatusBarLib
     }   // end class StatusBar
 }   // end namespace PRIRORA.StatusBarLib
 
-namespace StatusBar
+namespace PRIRORA.StatusBarLib
 {
     internal class AssemblyInfoAttribute : Attribute
     {

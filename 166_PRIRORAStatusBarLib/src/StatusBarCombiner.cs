@@ -27,7 +27,7 @@ namespace PRIRORA.StatusBarLib
                 // The list is static, so it holds proxies from every combiner instance. A ready
                 // signal on any combiner retests all of them.
                 sm_AllElms.Add(prox);   // keep track so we can test
-                Assigner.TheAssigner.AssignById(prox, n, n.Location);   // the StatusBarCombiner_Proxy is the assignment proxy
+                AssignerLib.Assigner.TheAssigner.AssignById(prox, n, n.Location);   // the StatusBarCombiner_Proxy is the assignment proxy
 
             }
         }

@@ -20,12 +20,12 @@ namespace PRIRORA.StatusBarLib
         {
             AutoEventAssignerControl msgDisplayControl = new AutoEventAssignerControl("StatusBarReporterControl", AssignerRegularity.Measured, 0, 0); // dummy regular and offset
 
-            Assigner.TheAssigner.AssignByName(msgDisplayControl, "StatusBarListener", AssignerRegularity.PerSecond, 0, 0, AssignerFunctionLocation.Server); // dummy regular and offset
+            AssignerLib.Assigner.TheAssigner.AssignByName(msgDisplayControl, "StatusBarListener", AssignerRegularity.PerSecond, 0, 0, AssignerFunctionLocation.Server); // dummy regular and offset
 
             MessageForwardingControl menuNextRepeaterControl = new MessageForwardingControl("StatusBarListenerControl", msgDisplayControl);
             // msgDisplayControl must already be assigned here, because the forwarder sends through
             // it as soon as a message arrives.
-            Assigner.TheAssigner.AssignByName(menuNextRepeaterControl, "Combined Status", AssignerRegularity.OnChange, 0, 0, AssignerFunctionLocation.Local);
+            AssignerLib.Assigner.TheAssigner.AssignByName(menuNextRepeaterControl, "Combined Status", AssignerRegularity.OnChange, 0, 0, AssignerFunctionLocation.Local);
         }
         #endregion
         private class MessageForwardingControl : AssignerControl

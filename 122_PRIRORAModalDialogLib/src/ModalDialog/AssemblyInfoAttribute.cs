@@ -1,6 +1,6 @@
 using System;
 
-namespace ModalDialog
+namespace PRIRORA.ModalDialogLib
 {
     /// <summary>
     /// The constructor ignores its argument; the attribute carries no data.

@@ -46,6 +46,14 @@ namespace PRIRORA.AssignerLib
         {
         }
 
+        /// <summary>
+        /// A function that sets no DisplayAs (one that carries messages rather than a value).
+        /// </summary>
+        protected AssignerFunction(string name, AssignerRegularity regularity, int regular, int index) :
+                    this(name, regularity, regular, index, DisplayAs.DisplayAsUnknown)
+        {
+        }
+
         protected AssignerFunction(FunctionId functionId, DisplayAs displayAs,
                                    ValueEventArgs initialValue = null,
                                    InputValidity inputValid = DefaultInputValidity,

@@ -13,5 +13,9 @@ namespace PRIRORA.NetworkTypes
         UserArea,
         BaseScreen,
         BeginningOfChain,
+        Server,
+        CircuitCard,
+        HybridTestPoint3,
+        Test,
     }
 }

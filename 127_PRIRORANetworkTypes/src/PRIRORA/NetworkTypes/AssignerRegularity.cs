@@ -94,5 +94,14 @@ namespace PRIRORA.NetworkTypes
         TrackBus,
         UsbInPortRegularity,
         VCA,
+        Network,
+        // Matches any regularity where mementos are compared.
+        WildcardValue,
+        Measured,
+        OnChange,
+        PerSecond,
+        Tenth,
+        BothGroupAndSelectSpecific,
+        OwnerGroupSingle,
     }
 }

@@ -35,5 +35,6 @@ namespace PRIRORA.NetworkTypes
         stemBusDry,
         trackBus,
         vcaGroup,
+        None,
     }
 }

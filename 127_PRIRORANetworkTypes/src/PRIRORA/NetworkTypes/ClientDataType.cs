@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum ClientDataType
     {
         // Members are added by the parts that name them.
+        AudioDatabase,
+        TempestEngine,
+        ControlSurface,
     }
 }

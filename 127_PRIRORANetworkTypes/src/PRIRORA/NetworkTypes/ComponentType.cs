@@ -5,5 +5,8 @@ namespace PRIRORA.NetworkTypes
     {
         Main,
         NativeFrontPanel,
+        OnAir,
+        Setup,
+        Hub,
     }
 }

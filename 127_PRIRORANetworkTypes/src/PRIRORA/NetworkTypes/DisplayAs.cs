@@ -117,5 +117,17 @@ namespace PRIRORA.NetworkTypes
         Time0,
         Time30,
         TwinLedRingIntensity,
+        BargraphOrEnum,
+        NumBox5,
+        RegularityRegular,
+        FunctionId,
+        Vs5,
+        Encrypted,
+        NoFunction,
+        PushSwitch,
+        BoolController,
+        Quality,
+        Decibels = dB,
+        DecibelsAsLimitedPercentageOfMaxRating,
     }
 }

@@ -6,6 +6,7 @@ namespace PRIRORA.NetworkTypes
         DisplayUnitsUnknown,
         // The unit that a value's DisplayAs implies (ms for times).
         Native,
+        Auto = Native,
         minutes,
         seconds,
         Hz,
@@ -42,5 +43,15 @@ namespace PRIRORA.NetworkTypes
         Minutes,
         Plain,
         Seconds,
+        Off,
+        Unknown = DisplayUnitsUnknown,
+        Default = Native,
+        NONE = None,
+        SECONDS = Seconds,
+        MILLISECONDS = Milliseconds,
+        METERS = Metres,
+        CENTIMETERS = Centimetres,
+        FEET = Feet,
+        INCHES = Inches,
     }
 }

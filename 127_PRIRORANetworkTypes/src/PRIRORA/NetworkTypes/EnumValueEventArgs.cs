@@ -23,6 +23,9 @@ namespace PRIRORA.NetworkTypes
         [DataMember, ProtoMember(1)]
         public TEnum EnumValue { get; private set; }
 
+        /// <summary>The name of the value, as the enum spells it.</summary>
+        public string EnumValueName => EnumValue.ToString();
+
         public override bool Equals(object obj)
         {
             var other = obj as EnumValueEventArgs<TEnum>;

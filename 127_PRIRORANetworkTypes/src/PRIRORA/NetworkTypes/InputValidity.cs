@@ -23,5 +23,9 @@ namespace PRIRORA.NetworkTypes
         Invalid = InputInvalid,
         Disabled = InputInvalid,
         NoInput = InputInvalid,
+        Both = InputValid,
+        CompleteAndValid = InputValid,
+        CompleteButInvalid = InputInvalid,
+        Empty = InputValidUnknown,
     }
 }

@@ -6,6 +6,8 @@ namespace PRIRORA.NetworkTypes
         Off,
         On,
         Flash,
+        // No status given.
+        Unknown,
         FixedOn = On,
         Repeated = On,
         LedOn = On,

@@ -4,5 +4,12 @@ namespace PRIRORA.NetworkTypes
     public enum NoteValue
     {
         // Members are added by the parts that name them.
+        Whole,
+        Half,
+        Quarter,
+        Eighth,
+        Sixteenth,
+        Dotted,
+        Triplet,
     }
 }

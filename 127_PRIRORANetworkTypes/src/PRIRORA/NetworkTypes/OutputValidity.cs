@@ -24,5 +24,9 @@ namespace PRIRORA.NetworkTypes
         Invalid = OutputInvalid,
         Disabled = OutputInvalid,
         Off = OutputInvalid,
+        Both = OutputValid,
+        Ready = OutputValid,
+        Error = OutputInvalid,
+        NotReady = OutputValidUnknown,
     }
 }

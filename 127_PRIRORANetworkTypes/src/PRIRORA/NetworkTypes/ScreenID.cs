@@ -4,5 +4,12 @@ namespace PRIRORA.NetworkTypes
     public enum ScreenID
     {
         NotDefined,
+        Internal1,
+        Internal2,
+        Main,
+        Small,
+        External,
+        Tool,
+        Procedure,
     }
 }

@@ -183,6 +183,14 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(185, typeof(EffectsRackDspUsageValueEventArgs))]
     [KnownType(typeof(LongNameSetValueEventArgs))]
     [ProtoInclude(186, typeof(LongNameSetValueEventArgs))]
+    [KnownType(typeof(FunctionIdValueEventArgs))]
+    [ProtoInclude(187, typeof(FunctionIdValueEventArgs))]
+    [KnownType(typeof(IntHashSetValueEventArgs))]
+    [ProtoInclude(188, typeof(IntHashSetValueEventArgs))]
+    [KnownType(typeof(TileValueEventArgs))]
+    [ProtoInclude(189, typeof(TileValueEventArgs))]
+    [KnownType(typeof(TileListValueEventArgs))]
+    [ProtoInclude(190, typeof(TileListValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -9,6 +9,7 @@ namespace TalbeVik.Platform
     using PRIRORA.TalbeVik;
     using PRIRORA.Severity;
     using PRIRORA.UtilsLib;
+    using ProcessUtil = PRIRORA.TalbeVik.ProcessUtil;
 
     /// <summary>
     /// Maps each drive to a short name such as HD, HD2, USB1, NET1 or CD1 and tracks availability.
@@ -56,7 +57,7 @@ namespace TalbeVik.Platform
             {
                 systemDrive = allDrives[index];
 
-                if (ProcessUtil.SoftwarePlatform == SoftwarePlatform.Linux)
+                if (ProcessUtil.SoftwarePlatform == SoftwarePlatform.WindowsEmbedded)
                 {
                     // Takes the next enumerated drive as the data drive; this throws if C: is the
                     // last drive.
@@ -187,7 +188,7 @@ namespace TalbeVik.Platform
             int num = CountDrivesOfType(drive.DriveType) + 1;
             if (drive.DriveType == DriveType.Fixed)
             {
-                if (ProcessUtil.SoftwarePlatform == SoftwarePlatform.Linux && drive.Name == this.SystemDriveName)
+                if (ProcessUtil.SoftwarePlatform == SoftwarePlatform.WindowsEmbedded && drive.Name == this.SystemDriveName)
                 {
                     return SystemDriveUserName;
                 }
@@ -219,7 +220,7 @@ namespace TalbeVik.Platform
                 // data drive, or, elsewhere, if their root is writable.
                 bool flag = drive.DriveType == DriveType.Removable;
                 bool flag2;
-                if (ProcessUtil.SoftwarePlatform == SoftwarePlatform.Linux)
+                if (ProcessUtil.SoftwarePlatform == SoftwarePlatform.WindowsEmbedded)
                 {
                     flag2 = (drive.DriveType == DriveType.Fixed && drive.Name == dataDrive.Name);
                 }

@@ -112,9 +112,10 @@ namespace TalbeVik.Platform
             {
                 case ProtectionScope.Universal:
                     throw new ArgumentOutOfRangeException("protectionScope", "Universal protection scope not supported");
-                case ProtectionScope.Global:
+                case ProtectionScope.PerProductPerMachine:
+                case ProtectionScope.LocalMachine:
                     return DataProtectionScope.LocalMachine;
-                case ProtectionScope.Local:
+                case ProtectionScope.PerProductPerUserPerMachine:
                 default:
                     return DataProtectionScope.CurrentUser;
             }

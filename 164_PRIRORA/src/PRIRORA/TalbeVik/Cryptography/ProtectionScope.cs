@@ -9,5 +9,8 @@ namespace PRIRORA.TalbeVik.Cryptography
         PerProductPerUserPerMachine,
 
         LocalMachine,
+
+        // The data protection scope of the current user: per user, per machine.
+        DATAPROTECTION_SCOPE_CURRENT_USER = PerProductPerUserPerMachine,
     }
 }

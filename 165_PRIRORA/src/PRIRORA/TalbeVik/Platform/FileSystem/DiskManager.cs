@@ -10,6 +10,7 @@ using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
 using TalbeVik.Platform;
+using LifetimeManagement = PRIRORA.UtilsLib.LifetimeManagement;
 
 namespace PRIRORA.TalbeVik.Platform.FileSystem
 {
@@ -63,10 +64,10 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 
         #endregion
 
-        private readonly ConditionSite diskConditions = new ConditionSite();
+        private readonly CurrentDrives diskConditions = new CurrentDrives();
 
-        public string SystemDataDriveName => diskConditions.ReplaceOptions;
-        public string UserDataDriveName => diskConditions.FindSolution;
+        public string SystemDataDriveName => diskConditions.SystemDriveName;
+        public string UserDataDriveName => diskConditions.DataDriveName;
 
         private readonly Dictionary<string, long> existingDriveCapacity = new Dictionary<string, long>();
         private readonly Timer checkTimer;
@@ -95,8 +96,8 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
             LifetimeManagement.OnShutDown += OnShutDown;
             // Both calls run before the watcher and timer start, so the drive label lookups are
             // ready before the first event or check.
-            diskConditions.UpdateGroup();
-            diskConditions.TestConfig();
+            diskConditions.InitialiseSystemDrives();
+            diskConditions.RefreshDrives();
             // Hook WMI device change events..
             watcher = new WmiWatcher("SELECT * FROM Win32_VolumeChangeEvent", OnDeviceChangedEvent, logger);
 
@@ -145,7 +146,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 
         public List<DriveItem> GetAvailableDrives()
         {
-            return diskConditions.DeleteOptions().Select(d => new DriveItem(d.SystemDriveInfo) { UserName = d.UserName }).ToList();
+            return diskConditions.GetAvailableDrives().Select(d => new DriveItem(d.SystemDriveInfo) { UserName = d.UserName }).ToList();
         }
 
         #endregion
@@ -163,7 +164,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
             // alone yields "?", while "C:\data" becomes the label followed by "\data".
             if (windowsPath.Length > 2) // >2: We need to chop off Drive Letter & ":"
             {
-                return diskConditions.CloneReference(windowsPath) + windowsPath.Substring(2);
+                return diskConditions.GetDriveUserName(windowsPath) + windowsPath.Substring(2);
             }
             return "?";
         }
@@ -175,7 +176,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
         /// <returns>Root directory with drive letter replaced by user letter.</returns>
         public string GetDriveUserName(string windowsDriveName)
         {
-            return diskConditions.CloneReference(windowsDriveName);
+            return diskConditions.GetDriveUserName(windowsDriveName);
         }
 
         #endregion
@@ -345,7 +346,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 
                 // The drive state is refreshed before the handlers run, so a handler looking up
                 // labels sees the new drive set.
-                diskConditions.TestConfig();    // A change of drives
+                diskConditions.RefreshDrives();    // A change of drives
                 if (driveEvent == 2) // Drive insert event.
                 {
                     logger.TraceEvent(TraceEventType.Information, 0, "DiskManager: Drive {0} was inserted", diskName);

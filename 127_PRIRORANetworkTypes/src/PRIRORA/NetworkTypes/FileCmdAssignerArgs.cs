@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>A file browser command with its paths (also needs its KnownType/ProtoInclude line on ValueEventArgs).</summary>
+    [DataContract, ProtoContract]
+    public class FileCmdAssignerArgs : ValueEventArgs
+    {
+        [DataMember, ProtoMember(1)]
+        public FileCommand FileCmd { get; set; }
+
+        [DataMember, ProtoMember(2)]
+        public BrowserPaneType PaneType { get; set; }
+
+        /// <summary>The paths the command acts on; commands on one path use the first.</summary>
+        [DataMember, ProtoMember(3)]
+        public List<string> FirstArgument { get; set; }
+
+        /// <summary>The destination folder, new name or item to highlight, as the command needs.</summary>
+        [DataMember, ProtoMember(4)]
+        public string SecondArgument { get; set; }
+
+        [DataMember, ProtoMember(5)]
+        public FileAttributes Attributes { get; set; }
+    }
+}

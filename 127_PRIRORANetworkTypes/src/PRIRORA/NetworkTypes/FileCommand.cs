@@ -1,0 +1,22 @@
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>A file browser command, carried in FileCmdAssignerArgs; declared here because part 122 names it.</summary>
+    public enum FileCommand
+    {
+        // Members are added by the parts that name them.
+        CutViaCopy,
+        PasteViaCopy,
+        ChangeDir,
+        ChangeDisk,
+        ExitDir,
+        NavigateSysTemplates,
+        NavigateUserTemplates,
+        NavigateUserData,
+        Delete,
+        Copy,
+        Move,
+        NewFolder,
+        Rename,
+        SetAttributes,
+    }
+}

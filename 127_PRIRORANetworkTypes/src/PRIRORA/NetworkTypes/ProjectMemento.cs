@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>
+    /// Base of the data that a project item saves into the project and gets back on load; each
+    /// item derives its own memento and hands its type to the serializer as a known type.
+    /// </summary>
+    [DataContract]
+    public abstract class ProjectMemento
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>The kind of a control surface tile; declared here because part 041 names it.</summary>
+    public enum TileType
+    {
+        // Members are added by the parts that name them.
+    }
+}
