@@ -62,6 +62,28 @@ namespace PRIRORA.UtilsLib
             foreach (var item in items)
                 action(item);
         }
+
+        /// <summary>
+        ///     Splits the items into <paramref name="blocks"/> consecutive blocks of one length (the last may be
+        ///     shorter) and takes one item of each block in turn: 1,2,3,4,5,6 in 2 blocks gives 1,4,2,5,3,6.
+        /// </summary>
+        public static IEnumerable<T> SelfInterleave<T>(this IEnumerable<T> items, int blocks)
+        {
+            var list = items.ToList();
+            var blockLength = (list.Count + blocks - 1) / blocks;
+            var result = new List<T>(list.Count);
+            for (var i = 0; i < blockLength; i++)
+            {
+                for (var block = 0; block < blocks; block++)
+                {
+                    var index = block * blockLength + i;
+                    if (index < list.Count)
+                        result.Add(list[index]);
+                }
+            }
+
+            return result;
+        }
     }
 
     public static class Enumerables

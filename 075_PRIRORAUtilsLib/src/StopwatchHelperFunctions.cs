@@ -10,6 +10,11 @@ namespace PRIRORA.UtilsLib
             return (float)(timestampTicks * 1000.0 / Stopwatch.Frequency);
         }
 
+        public static long MillisecondsToTimestampTicks(double milliseconds)
+        {
+            return (long)(milliseconds * Stopwatch.Frequency / 1000.0);
+        }
+
         /// <summary>Milliseconds from a Stopwatch timestamp until now.</summary>
         public static float MillisecondsSinceTimestamp(long timestamp)
         {

@@ -24,13 +24,13 @@ namespace ScreenConfigurationLib
             uint sourceId)
         {
             var targetNames = new Win32API.DisplayConfigSourceDeviceName();
-            targetNames.header.type = Win32API.DisplayConfigDeviceInfoType.SourceName;
+            targetNames.header.infoType = Win32API.DisplayConfigDeviceInfoType.GetSourceName;
             // The size must match the full struct being filled, not just the header, or the
             // display configuration call rejects the request.
             targetNames.header.size = (uint)Marshal.SizeOf(typeof(Win32API.DisplayConfigSourceDeviceName));
             targetNames.header.adapterId = adapterId;
             targetNames.header.id = sourceId;
-            var returncode = Win32API.DisplayConfigGetSourceDeviceName(ref targetNames);
+            var returncode = Win32API.DisplayConfigGetDeviceInfo(ref targetNames);
             if (Win32API.ERROR_SUCCESS != returncode)
             {
                 log.TraceEvent(TraceEventType.Error, 0,
@@ -51,11 +51,11 @@ namespace ScreenConfigurationLib
         internal static Win32API.DisplayConfigTargetDeviceName ChangeAspect(Win32API.LUID adapterId, uint targetId)
         {
             var deviceName = new Win32API.DisplayConfigTargetDeviceName();
-            deviceName.header.type = Win32API.DisplayConfigDeviceInfoType.TargetName;
+            deviceName.header.infoType = Win32API.DisplayConfigDeviceInfoType.GetTargetName;
             deviceName.header.size = (uint) Marshal.SizeOf(typeof (Win32API.DisplayConfigTargetDeviceName));
             deviceName.header.adapterId = adapterId;
             deviceName.header.id = targetId;
-            var returncode = Win32API.DisplayConfigGetTargetDeviceName(ref deviceName);
+            var returncode = Win32API.DisplayConfigGetDeviceInfo(ref deviceName);
             if (Win32API.ERROR_SUCCESS != returncode)
             {
                 log.TraceEvent(TraceEventType.Error, 0, "Error in GetTargetDeviceName error code {0}",
@@ -74,11 +74,11 @@ namespace ScreenConfigurationLib
             uint id)
         {
             var adapterName = new Win32API.DisplayConfigAdapterName();
-            adapterName.header.type = Win32API.DisplayConfigDeviceInfoType.AdapterName;
+            adapterName.header.infoType = Win32API.DisplayConfigDeviceInfoType.GetAdapterName;
             adapterName.header.size = (uint)Marshal.SizeOf(typeof(Win32API.DisplayConfigAdapterName));
             adapterName.header.adapterId = adapterId;
             adapterName.header.id = id;
-            var returncode = Win32API.DisplayConfigGetAdapterName(ref adapterName);
+            var returncode = Win32API.DisplayConfigGetDeviceInfo(ref adapterName);
             if (Win32API.ERROR_SUCCESS != returncode)
             {
                 log.TraceEvent(TraceEventType.Error, 0, "Error in GetAdapterName error code {0}", returncode);
@@ -97,11 +97,11 @@ namespace ScreenConfigurationLib
             uint targetId)
         {
             var preferredMode = new Win32API.DisplayConfigTargetPreferredMode();
-            preferredMode.header.type = Win32API.DisplayConfigDeviceInfoType.TargetPrefferedMode;
+            preferredMode.header.infoType = Win32API.DisplayConfigDeviceInfoType.GetTargetPreferredMode;
             preferredMode.header.size = (uint)Marshal.SizeOf(typeof(Win32API.DisplayConfigTargetPreferredMode));
             preferredMode.header.adapterId = adapterId;
             preferredMode.header.id = targetId;
-            var returncode = Win32API.DisplayConfigGetTargetPreferredMode(ref preferredMode);
+            var returncode = Win32API.DisplayConfigGetDeviceInfo(ref preferredMode);
             if (Win32API.ERROR_SUCCESS != returncode)
             {
                 log.TraceEvent(TraceEventType.Error, 0, "Error in GetPreferredMode error code {0}",
@@ -151,7 +151,7 @@ namespace ScreenConfigurationLib
         /// stay 0 unless the read succeeds; returns false when the display is not found, the index
         /// is out of range or a call fails.
         /// </summary>
-        internal static bool SaveLine(string deviceName, uint deviceIndex, int vcpCode, out uint currentValue,
+        internal static bool SaveLine(string deviceName, uint deviceIndex, uint vcpCode, out uint currentValue,
             out uint maximumValue)
         {
             currentValue = 0;
@@ -242,7 +242,7 @@ namespace ScreenConfigurationLib
         /// Writes one VCP feature; returns true only after SetVCPFeature succeeds, with handles
         /// released before returning.
         /// </summary>
-        internal static bool ReplaceOptions(string deviceName, uint deviceIndex, int vcpCode, uint newValue)
+        internal static bool ReplaceOptions(string deviceName, uint deviceIndex, uint vcpCode, uint newValue)
         {
             var monitorFindStruct = new Win32API.MonitorFindStruct() {deviceName = deviceName, hMonitor = IntPtr.Zero};
             Win32API.EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero,

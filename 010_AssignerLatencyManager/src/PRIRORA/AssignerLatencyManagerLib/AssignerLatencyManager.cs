@@ -13,7 +13,7 @@ namespace PRIRORA.AssignerLatencyManagerLib {
         private static readonly String traceSourceName = "AssignerLatencyManager";
         private static readonly SeverityTraceSource trace = new SeverityTraceSource(AssignerLatencyManager.traceSourceName);
         private bool IsSwitchable {
-            get { return this.latencyMode == AssignerLatencyMode.ULTRA_LOW_LATENCY || this.latencyMode == AssignerLatencyMode.LOW_LATENCY; }
+            get { return this.latencyMode == AssignerLatencyMode.SustainedLowWhenThingsChange || this.latencyMode == AssignerLatencyMode.AlwaysSustainedLow; }
         }
         private void SetGcLatencyMode(System.Runtime.GCLatencyMode gcLatencyMode) {
             // Under high memory use the requested mode is dropped rather than queued.
@@ -37,13 +37,13 @@ namespace PRIRORA.AssignerLatencyManagerLib {
         public void SetAssignerLatencyMode(AssignerLatencyMode defaultLatencyMode) {
             this.latencyMode = defaultLatencyMode;
             switch (defaultLatencyMode) {
-            case (AssignerLatencyMode.INTERACTIVE):
+            case (AssignerLatencyMode.Normal):
                 this.SetGcLatencyMode(GCLatencyMode.Interactive); return;
-            case (AssignerLatencyMode.LOW_LATENCY):
+            case (AssignerLatencyMode.AlwaysSustainedLow):
                 this.SetGcLatencyMode(GCLatencyMode.SustainedLowLatency); return;
-            // ULTRA_LOW_LATENCY starts out Interactive and only reaches SustainedLowLatency
+            // SustainedLowWhenThingsChange starts out Interactive and only reaches SustainedLowLatency
             // through LowLatency requests, which the background loop later undoes.
-            case (AssignerLatencyMode.ULTRA_LOW_LATENCY):
+            case (AssignerLatencyMode.SustainedLowWhenThingsChange):
                 this.SetGcLatencyMode(GCLatencyMode.Interactive); return;
             }
         }
@@ -53,7 +53,7 @@ namespace PRIRORA.AssignerLatencyManagerLib {
         private Int64 lastLowLatencyRequestTicks;
         private String lastLowLatencyRequester;
         void IAssignerLatencyManager.LowLatency(String requester) {
-            // Requests are ignored in INTERACTIVE mode and during initialisation. The switch-back
+            // Requests are ignored in Normal mode and during initialisation. The switch-back
             // thread only starts on OnEndInit, so nothing would undo a switch made earlier.
             if (this.IsSwitchable && !LifetimeManagement.ApplicationIsInitialising) {
                 // The GC setting is written and traced only on the first request of a burst. Later
@@ -69,7 +69,7 @@ namespace PRIRORA.AssignerLatencyManagerLib {
         private AssignerLatencyMode latencyMode;
         private Boolean highMemoryUse;
 
-        public AssignerLatencyManager(AssignerLatencyMode defaultLatencyMode = AssignerLatencyMode.INTERACTIVE) {
+        public AssignerLatencyManager(AssignerLatencyMode defaultLatencyMode = AssignerLatencyMode.Normal) {
             this.latencyMode = defaultLatencyMode;
 
             GarbageTest.HighMemoryUse += this.OnHighMemoryUse;
@@ -82,12 +82,11 @@ namespace PRIRORA.AssignerLatencyManagerLib {
             try {
                 // actively manage latency - this routine gets latency mode back to interactive a bit after the last low latency mode request
                 while (!LifetimeManagement.ApplicationIsShuttingDown) {
-                    // LOW_LATENCY mode is left alone here, so only ULTRA_LOW_LATENCY falls back to
+                    // AlwaysSustainedLow mode is left alone here, so only SustainedLowWhenThingsChange falls back to
                     // Interactive once 5000 ms have passed since the last LowLatency request.
-                    // Environment.TickCount wraps after about 24.9 days, so the sum can overflow
-                    // into negative values and the comparison is then briefly true or false early.
-                    if (this.latencyMode != AssignerLatencyMode.LOW_LATENCY &&
-                       Environment.TickCount >= (this.lastLowLatencyRequestTicks + AssignerLatencyManager.switchBackDelay) &&
+                    // The difference is taken in Int32 so that it stays right when Environment.TickCount wraps.
+                    if (this.latencyMode != AssignerLatencyMode.AlwaysSustainedLow &&
+                       unchecked(Environment.TickCount - (Int32)this.lastLowLatencyRequestTicks) >= AssignerLatencyManager.switchBackDelay &&
                        GCSettings.LatencyMode != GCLatencyMode.Interactive) {
                         this.SetGcLatencyMode(GCLatencyMode.Interactive);
                         AssignerLatencyManager.trace.TraceEvent(TraceEventType.Information, 0, "Leave low latency mode...");

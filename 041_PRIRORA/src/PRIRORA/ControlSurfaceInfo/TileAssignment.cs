@@ -26,7 +26,7 @@ public abstract class TileAssignment
         // Control room core family systems take the test mode from the circuit card; others use
         // hybrid test point 3.
         AssignerFunctionLocation functionLocation = Options.Options.IsControlRoomCoreFamily ? AssignerFunctionLocation.CircuitCard : AssignerFunctionLocation.HybridTestPoint3;
-        Assigner.TheAssigner.AssignByName(control, @"TileTestMode", AssignerRegularity.Tenth, 0, 0, functionLocation);
+        AssignerLib.Assigner.TheAssigner.AssignByName(control, @"TileTestMode", AssignerRegularity.Tenth, 0, 0, functionLocation);
     }
 
     #endregion

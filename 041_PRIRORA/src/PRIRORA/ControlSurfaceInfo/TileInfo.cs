@@ -5,10 +5,9 @@ using System.Threading.Tasks;
 using PRIRORA.AssignerLib;
 using PRIRORA.CmdInterp;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
-using Options = PRIRORA.Options.Options;
 
 namespace PRIRORA.ControlSurfaceInfo;
 
@@ -120,7 +119,7 @@ public class TileInfo
         // Outside the control room core family, the tile list is taken from the test location
         // instead of the circuit card.
         AssignerFunctionLocation functionLocation = Options.Options.IsControlRoomCoreFamily ? AssignerFunctionLocation.CircuitCard : AssignerFunctionLocation.Test;
-        Assigner.TheAssigner.AssignByName(control, @"Tile Information", AssignerRegularity.Tenth, 0, 0, functionLocation);
+        AssignerLib.Assigner.TheAssigner.AssignByName(control, @"Tile Information", AssignerRegularity.Tenth, 0, 0, functionLocation);
     }
     #endregion
 

@@ -23,6 +23,11 @@ namespace PRIRORA.GenericFunctionLib
         /// <summary>
         ///     PRIRORA_12 config file
         /// </summary>
-        Prirora12 = 3
+        Prirora12 = 3,
+
+        /// <summary>
+        ///     The main config file: the file of any regularity that registers none of its own
+        /// </summary>
+        Master = 4
     }
 }

@@ -103,5 +103,6 @@ namespace PRIRORA.NetworkTypes
         Tenth,
         BothGroupAndSelectSpecific,
         OwnerGroupSingle,
+        None,
     }
 }

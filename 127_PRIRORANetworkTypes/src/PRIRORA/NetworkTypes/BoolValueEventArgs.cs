@@ -13,6 +13,12 @@ namespace PRIRORA.NetworkTypes
 
         public BoolValueEventArgs() { }
 
+        /// <summary>The shared instance for the value.</summary>
+        public static BoolValueEventArgs GetBoolValueEventArgs(bool boolValue)
+        {
+            return boolValue ? True : False;
+        }
+
         public BoolValueEventArgs(bool boolValue)
         {
             BoolValue = boolValue;

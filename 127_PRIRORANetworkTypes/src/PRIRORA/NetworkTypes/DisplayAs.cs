@@ -127,7 +127,7 @@ namespace PRIRORA.NetworkTypes
         PushSwitch,
         BoolController,
         Quality,
-        Decibels = dB,
         DecibelsAsLimitedPercentageOfMaxRating,
+        Decibels = dB,
     }
 }

@@ -177,8 +177,8 @@ namespace PRIRORA.NetworkTypes
         Vibrato,
         VocalChorus,
         XfadeGain,
-        EffectsRackNone = None,
         Eyeconix,
         SL8082GChannelStrip,
+        EffectsRackNone = None,
     }
 }

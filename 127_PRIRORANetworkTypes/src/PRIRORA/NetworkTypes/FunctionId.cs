@@ -66,6 +66,12 @@ namespace PRIRORA.NetworkTypes
             return HashU64.GetHashCode();
         }
 
+        /// <summary>The key under which the function's value is saved: name, regularity, regular and index.</summary>
+        public string SignatureString()
+        {
+            return string.Format("{0}:{1}:{2}:{3}", Name, Regularity, Regular, Index);
+        }
+
         public override string ToString()
         {
             return string.Format("{0} {1} {2} {3}", Name, Regularity, Regular, Index);

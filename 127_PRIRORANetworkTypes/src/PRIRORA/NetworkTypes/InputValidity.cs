@@ -6,6 +6,8 @@ namespace PRIRORA.NetworkTypes
         InputValidUnknown,
         InputValid,
         InputInvalid,
+        // Takes no input, but is not shown greyed out.
+        NotGreyed,
         // Other names the callers give the same three states.
         Undetermined = InputValidUnknown,
         Unknown = InputValidUnknown,
@@ -27,5 +29,7 @@ namespace PRIRORA.NetworkTypes
         CompleteAndValid = InputValid,
         CompleteButInvalid = InputInvalid,
         Empty = InputValidUnknown,
+        LocalDimension = InputValid,
+        NoFunction = InputInvalid,
     }
 }

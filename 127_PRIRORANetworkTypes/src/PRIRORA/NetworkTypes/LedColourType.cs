@@ -25,7 +25,6 @@ namespace PRIRORA.NetworkTypes
         White,
         Yellow,
         Combo,
-        Unspecified = NotSet,
         Blue,
         Cyan,
         Purple,
@@ -37,6 +36,7 @@ namespace PRIRORA.NetworkTypes
         StreamOff,
         Unknown,
         RegularityFilterSource,
+        Unspecified = NotSet,
         Green_Light = LightGreen,
         Blue_Light = LightBlue,
     }

@@ -8,6 +8,8 @@ namespace PRIRORA.NetworkTypes
         OutputInvalid,
         // Valid only while pressed: a reset switch shows its press and falls back.
         Momentary,
+        // Not valid, but not shown greyed out.
+        NotGreyed,
         // Other names the callers give the same states.
         Undetermined = OutputValidUnknown,
         Unknown = OutputValidUnknown,
@@ -28,5 +30,7 @@ namespace PRIRORA.NetworkTypes
         Ready = OutputValid,
         Error = OutputInvalid,
         NotReady = OutputValidUnknown,
+        LocalDimension = OutputValid,
+        NoGrouping = OutputInvalid,
     }
 }

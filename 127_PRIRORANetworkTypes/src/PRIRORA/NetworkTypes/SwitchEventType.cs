@@ -17,6 +17,8 @@ namespace PRIRORA.NetworkTypes
         Option1,
         Option2,
         Triggered,
+        // Puts a switch back to its initial state.
+        Reset,
         // Other names the callers give the same events.
         Closed = Press,
         KeyDown = Press,
@@ -31,5 +33,10 @@ namespace PRIRORA.NetworkTypes
         SwitchOn = On,
         SwitchOff = Off,
         MouseToggle = Toggle,
+        SWITCH_ON = On,
+        SWITCH_OFF = Off,
+        Insert = On,
+        Remove = Off,
+        NoAction = NotSet,
     }
 }

@@ -7,5 +7,6 @@ namespace PRIRORA.NetworkTypes
         TouchOn,
         Release = TouchOff,
         Press = TouchOn,
+        Unpress = Release,
     }
 }

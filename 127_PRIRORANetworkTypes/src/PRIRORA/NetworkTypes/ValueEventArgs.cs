@@ -187,10 +187,14 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(187, typeof(FunctionIdValueEventArgs))]
     [KnownType(typeof(IntHashSetValueEventArgs))]
     [ProtoInclude(188, typeof(IntHashSetValueEventArgs))]
+    [KnownType(typeof(AutomationReplayValueEventArgs))]
+    [ProtoInclude(189, typeof(AutomationReplayValueEventArgs))]
+    [KnownType(typeof(AutomationWriteValueEventArgs))]
+    [ProtoInclude(190, typeof(AutomationWriteValueEventArgs))]
     [KnownType(typeof(TileValueEventArgs))]
-    [ProtoInclude(189, typeof(TileValueEventArgs))]
+    [ProtoInclude(191, typeof(TileValueEventArgs))]
     [KnownType(typeof(TileListValueEventArgs))]
-    [ProtoInclude(190, typeof(TileListValueEventArgs))]
+    [ProtoInclude(192, typeof(TileListValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

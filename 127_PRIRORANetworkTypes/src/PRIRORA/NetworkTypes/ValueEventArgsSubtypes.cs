@@ -24,7 +24,27 @@ namespace PRIRORA.NetworkTypes
     }
 
     [DataContract, ProtoContract]
-    public class InputRealValueEventArgs : RealValueEventArgs { }
+    public class InputRealValueEventArgs : RealValueEventArgs
+    {
+        public InputRealValueEventArgs() { }
+
+        public InputRealValueEventArgs(double realValue, RealValueLinkingMode linkingMode)
+            : base(realValue)
+        {
+            LinkingMode = linkingMode;
+        }
+
+        /// <summary>How a function linked to the one that gets this input takes it on.</summary>
+        [DataMember, ProtoMember(1)] public RealValueLinkingMode LinkingMode { get; private set; }
+    }
+
+    /// <summary>How an input real value reaches linked functions: as a change (Relative) or as the
+    /// value itself (Absolute).</summary>
+    public enum RealValueLinkingMode
+    {
+        Relative,
+        Absolute,
+    }
 
     [DataContract, ProtoContract]
     public class CustomStringRealValueEventArgs : RealValueEventArgs

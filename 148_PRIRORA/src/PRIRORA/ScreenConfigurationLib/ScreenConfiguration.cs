@@ -486,6 +486,7 @@ namespace PRIRORA.ScreenConfigurationLib
 
 							screen.TouchEnabled = configuredSettings.TouchEnabled;
 							screen.DigitizerFilters = configuredSettings.DigitizerFilters;
+							screen.SkipForceNativeResolution = configuredSettings.SkipForceNativeResolution;
 
 							screen.BrightnessEnabled = configuredSettings.BrightnessEnabled;
 							screen.BrightnessDelay = configuredSettings.BrightnessDelay;
@@ -529,7 +530,7 @@ namespace PRIRORA.ScreenConfigurationLib
 							{
 								// Touch id ranges are 1000 apart per path, for example 1000 for
 								// the first path and 2000 for the second.
-								screen.StartTouchId = (pathIndex + 1) * 1000;
+								screen.StartTouchId = (int)(pathIndex + 1) * 1000;
 							}
 
 							if (string.IsNullOrEmpty(screen.DeviceId) && screen.Id == ScreenID.Internal2)

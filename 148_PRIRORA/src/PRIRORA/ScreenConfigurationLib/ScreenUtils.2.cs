@@ -8,6 +8,7 @@ using PRIRORA.Severity;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
 using ToolboxSet = ScreenConfigurationLib.ToolboxSet;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.ScreenConfigurationLib
 {

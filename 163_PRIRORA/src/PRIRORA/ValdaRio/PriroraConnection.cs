@@ -519,7 +519,7 @@ namespace PRIRORA.ValdaRio
         /// <returns> True if we're running on Windows. False otherwise.</returns>
         private bool IsOperatingSystemLikelyToBeMicrosoftWindows()
         {
-            return ProcessUtil.SoftwarePlatform.IsWindowsVariant();
+            return TalbeVik.ProcessUtil.SoftwarePlatform.IsWindowsVariant();
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace PRIRORA.ValdaRio
 					return selfTimedOut ? ReceiveStatus.TimeOut : ReceiveStatus.ReadError;
 				}
 				// Read the payload (this will also read the CRC)
-				if (!ReadWhenReady(rxMessage.PayloadBuffer, rxMessage.PayloadLength + 1, out selfTimedOut, timeOutMilliseconds))
+				if (!ReadWhenReady(rxMessage.PayloadBuffer, rxMessage.PayloadLength + 1u, out selfTimedOut, timeOutMilliseconds))
 				{
 					RxMessage.Return(rxMessage);
 					rxMessage = null;

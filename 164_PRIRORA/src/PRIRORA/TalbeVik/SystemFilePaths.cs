@@ -250,5 +250,26 @@ namespace PRIRORA.TalbeVik {
 		/// Fixed subfolder under LogFiles holding the logs of the running session.
 		/// </summary>
 		public static string CurrentLogFileDir => Path.Combine(BaseLogFileDir, CurrentLogFileDirName);
+
+		/// <summary>
+		/// The images that the screens load, one folder for each image category, e.g.
+		/// ProgramData\PRIRORA\L500\Images\Fx.
+		/// </summary>
+		private static string ImagesDir => Path.Combine(ProductApplicationDataDir, "Images");
+
+		public static string UncategorisedImagesDir => Path.Combine(ImagesDir, "Uncategorised");
+		public static string AutomationImagesDir => Path.Combine(ImagesDir, "Automation");
+		public static string EyeconixDir => Path.Combine(ImagesDir, "Eyeconix");
+		public static string FxImagesDir => Path.Combine(ImagesDir, "Fx");
+		public static string IoSetupImagesDir => Path.Combine(ImagesDir, "IoSetup");
+		public static string StatusBarImagesDir => Path.Combine(ImagesDir, "StatusBar");
+		public static string ManualRoutingImagesDir => Path.Combine(ImagesDir, "ManualRouting");
+		public static string InteropImagesDir => Path.Combine(ImagesDir, "Interop");
+		public static string ChannelStripImagesDir => Path.Combine(ImagesDir, "ChannelStrip");
+		public static string ModalDialogImagesDir => Path.Combine(ImagesDir, "ModalDialog");
+		public static string EventsImagesDir => Path.Combine(ImagesDir, "Events");
+		public static string IoSetupRedundancyImagesDir => Path.Combine(ImagesDir, "IoSetupRedundancy");
+		public static string ButtonsImagesDir => Path.Combine(ImagesDir, "Buttons");
+		public static string ExternalControlImagesDir => Path.Combine(ImagesDir, "ExternalControl");
 	}
 }

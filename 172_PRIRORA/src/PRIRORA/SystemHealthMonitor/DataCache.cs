@@ -76,7 +76,7 @@ namespace PRIRORA.SystemHealthMonitor
         private void RegisterConsoleCommands()
         {
             Interp interp = Singleton< Interp >.Instance;
-            ConsoleLevel               rootLevel               = interp.FindOrAddLevel( m_debugLevelName );
+            CmdLevel                   rootLevel               = interp.FindOrAddLevel( m_debugLevelName );
             Cmd                        displayDataCacheCommand = new Cmd( m_debugCommandName, m_debugCommandHelp, DisplayDataCacheContents );
 
             rootLevel.AddCmd( displayDataCacheCommand );

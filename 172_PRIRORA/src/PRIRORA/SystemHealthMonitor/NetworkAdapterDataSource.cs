@@ -18,7 +18,7 @@ namespace PRIRORA.SystemHealthMonitor
             m_displayControl.DisplayIfValidChanged += ResolveTreeNode;
             // This assignment passes no regularity or index, while those values go only into the
             // control's own name.
-            Assigner.TheAssigner.AssignByName( m_displayControl, functionName, AssignerRegularity.None, 0, 0, functionLocation );
+            AssignerLib.Assigner.TheAssigner.AssignByName( m_displayControl, functionName, AssignerRegularity.None, 0, 0, functionLocation );
         }
 
         #endregion construction & destruction

@@ -16,7 +16,7 @@ namespace PRIRORA.SystemHealthMonitor
         {
             m_displayControl = new DisplayIfValidEventAssignerControl( "PsuDataSource." + functionName, regularity, regular, index );
             m_displayControl.DisplayIfValidChanged += ResolveTreeNode;
-            Assigner.TheAssigner.AssignByName( m_displayControl, functionName, regularity, regular, index, functionLocation );
+            AssignerLib.Assigner.TheAssigner.AssignByName( m_displayControl, functionName, regularity, regular, index, functionLocation );
         }
 
         #endregion construction & destruction

@@ -12,5 +12,7 @@ namespace PRIRORA.TalbeVik.Cryptography
 
         // The data protection scope of the current user: per user, per machine.
         DATAPROTECTION_SCOPE_CURRENT_USER = PerProductPerUserPerMachine,
+
+        Machine = LocalMachine,
     }
 }
