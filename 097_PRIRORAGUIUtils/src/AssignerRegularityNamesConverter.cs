@@ -38,7 +38,7 @@ namespace PRIRORA.GUIUtils
             // traced and left unset.
             if (value.GetType() != typeof(AssignerRegularity))
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "AssignerRegularityNamesConverter.Convert: Unexpected value type");
                 return DependencyProperty.UnsetValue;
             }
@@ -62,7 +62,7 @@ namespace PRIRORA.GUIUtils
 
             if (value.GetType() != typeof(string))
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "AssignerRegularityNamesConverter.ConvertBack: Unexpected value type");
                 return DependencyProperty.UnsetValue;
             }

@@ -50,7 +50,7 @@ namespace PRIRORA.GUIUtils
             // Guards the indexing below; extra values beyond four are ignored.
             if(values.Length < 4)
             {
-                GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToBroadcastFileBrowserColumnWidthConverter: There should be 4 value inputs to this converter");
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToBroadcastFileBrowserColumnWidthConverter: There should be 4 value inputs to this converter");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -94,7 +94,7 @@ namespace PRIRORA.GUIUtils
                         }
                         return new GridLength(SummaryColumnStdWidth.Value);
                     default:
-                        GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, String.Format("BoolToBroadcastFileBrowserColumnWidthConverter.Convert: Cannot convert non-string value to GridLength. value is {0}", parameter));
+                        ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, String.Format("BoolToBroadcastFileBrowserColumnWidthConverter.Convert: Cannot convert non-string value to GridLength. value is {0}", parameter));
                         return DependencyProperty.UnsetValue;
                 }
             }
@@ -106,7 +106,7 @@ namespace PRIRORA.GUIUtils
             {
                 return DependencyProperty.UnsetValue;
             }
-            GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, String.Format("BoolToBroadcastFileBrowserColumnWidthConverter.Convert: Cannot convert the values array to GridLength. Values array is {0}", (object)values));
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, String.Format("BoolToBroadcastFileBrowserColumnWidthConverter.Convert: Cannot convert the values array to GridLength. Values array is {0}", (object)values));
             return DependencyProperty.UnsetValue;
             
         }
@@ -116,7 +116,7 @@ namespace PRIRORA.GUIUtils
         /// </summary>
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToBroadcastFileBrowserColumnWidthConverter: ConvertBack not supported");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToBroadcastFileBrowserColumnWidthConverter: ConvertBack not supported");
             return new object[] {DependencyProperty.UnsetValue, DependencyProperty.UnsetValue};            
         }
         #endregion

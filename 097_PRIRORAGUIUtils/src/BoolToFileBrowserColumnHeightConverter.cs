@@ -29,7 +29,7 @@ namespace PRIRORA.GUIUtils
 
             // A non-bool value is traced and gets UnsetValue, which leaves the row at its default
             // height.
-            global::GUIUtils.GuiTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error,
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error,
                                                  0,
                                                  string.Format(
                                                      "BoolToFileBrowserColumnHeightConverter.Convert: Cannot convert non-bool value to double. value is {0}",
@@ -41,7 +41,7 @@ namespace PRIRORA.GUIUtils
         public object ConvertBack(object value, Type targetType
             , object parameter, CultureInfo culture)
         {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error,
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error,
                                                  0,
                                                  "BoolToFileBrowserColumnHeightConverter: ConvertBack not supported");
 

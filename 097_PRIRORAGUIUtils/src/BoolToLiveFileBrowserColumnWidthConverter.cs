@@ -72,7 +72,7 @@ namespace PRIRORA.GUIUtils
                             }
                             return new GridLength(0);
                         default:
-                            GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnWidthConverter.Convert: Cannot convert non-string value to GridLength. value is {0}", parameter));
+                            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnWidthConverter.Convert: Cannot convert non-string value to GridLength. value is {0}", parameter));
                             return DependencyProperty.UnsetValue;
                     }
                 }
@@ -80,7 +80,7 @@ namespace PRIRORA.GUIUtils
 
             // Reached when either value is not a bool (for example UnsetValue while bindings
             // resolve) or the parameter is not a string.
-            GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnWidthConverter.Convert: Cannot convert the values array to GridLength. Values array is {0}", (object)values));
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnWidthConverter.Convert: Cannot convert the values array to GridLength. Values array is {0}", (object)values));
             return DependencyProperty.UnsetValue;
             
         }
@@ -90,7 +90,7 @@ namespace PRIRORA.GUIUtils
         /// </summary>
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToFileBrowserColumnWidthConverter: ConvertBack not supported");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToFileBrowserColumnWidthConverter: ConvertBack not supported");
             // Returns two UnsetValue entries, matching the two bound inputs read by Convert.
             return new object[] {DependencyProperty.UnsetValue, DependencyProperty.UnsetValue};            
         }

@@ -51,13 +51,13 @@ namespace PRIRORA.GUIUtils
                     }
                     else
                     {
-                        DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                        ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                             "BoolToVisibleConverter: Converter instance is read-only");
                     }
                 }
                 else
                 {
-                    DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                    ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                         "BoolToVisibleConverter: invalid Visibility value");
                 }
             }
@@ -78,7 +78,7 @@ namespace PRIRORA.GUIUtils
             // Skipped in the designer, where bindings often have no bool value yet.
             if (ProcessUtil.IsInDesignMode == false)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     String.Format("BoolToVisibleConverter: Cannot convert non-bool value to Visibility. value is {0}", value));
             }
 
@@ -95,7 +95,7 @@ namespace PRIRORA.GUIUtils
 
             if (ProcessUtil.IsInDesignMode == false)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     String.Format("BoolToVisibleConverter: Cannot convert back non-Visibility value to bool. value is {0}", value));
             }
 

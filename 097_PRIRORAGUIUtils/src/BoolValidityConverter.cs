@@ -26,7 +26,7 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "BoolValidityConverter.Convert: value must be non-null");
                 return DependencyProperty.UnsetValue;
             }
@@ -46,7 +46,7 @@ namespace PRIRORA.GUIUtils
                                          OutputValidity.Error;
                 }
 
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "BoolValidityConverter.Convert: Unsupported target type");
                 return DependencyProperty.UnsetValue;
             }
@@ -60,7 +60,7 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "BoolValidityConverter.ConvertBack: value must be non-null");
                 return DependencyProperty.UnsetValue;
             }
@@ -68,7 +68,7 @@ namespace PRIRORA.GUIUtils
             // Only bool or object targets are accepted, because every result below is a bool.
             if (targetType != typeof(object) && targetType != typeof(bool))
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "BoolValidityConverter.ConvertBack: Unsupported target type");
                 return DependencyProperty.UnsetValue;
             }
@@ -85,7 +85,7 @@ namespace PRIRORA.GUIUtils
                         return true;
                     // Covers numbers cast to the enum that have no named member.
                     default:
-                        DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                        ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                             "BoolValidityConverter.ConvertBack: value out of range");
                         return DependencyProperty.UnsetValue;
                 }
@@ -102,13 +102,13 @@ namespace PRIRORA.GUIUtils
                     case OutputValidity.Ready:
                         return true;
                     default:
-                        DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                        ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                             "BoolValidityConverter.ConvertBack: value out of range");
                         return DependencyProperty.UnsetValue;
                 }
             }
 
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "BoolValidityConverter.ConvertBack: Unsupported value type");
             return DependencyProperty.UnsetValue;
         }

@@ -32,7 +32,7 @@ namespace PRIRORA.GUIUtils {
          }
 
          // A null or non-bool value is traced with its text and gets UnsetValue.
-         global::GUIUtils.GuiTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error,
+         global::GUIUtils.ConverterTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error,
                                               0,
                                               $"BooleanToStyleConverter.Convert: Cannot convert non-bool value to Style. value is {value}");
 
@@ -42,7 +42,7 @@ namespace PRIRORA.GUIUtils {
       public object ConvertBack(object value, Type targetType
          , object parameter, CultureInfo culture)
       {
-         global::GUIUtils.GuiTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error,
+         global::GUIUtils.ConverterTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error,
                                               0,
                                               "BooleanToStyleConverter: ConvertBack not supported");
 

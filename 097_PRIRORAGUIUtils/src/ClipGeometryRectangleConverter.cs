@@ -25,7 +25,7 @@ namespace PRIRORA.GUIUtils
         {
             if (values == null || values.Length != 4)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "ClipGeometryRectangleConverter: Wrong number of input values");
                 return DependencyProperty.UnsetValue;
             }
@@ -52,7 +52,7 @@ namespace PRIRORA.GUIUtils
                 }
                 catch (Exception e)
                 {
-                    DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                    ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                         "ClipGeometryRectangleConverter: Exception during conversion: {0}", e);
                     return DependencyProperty.UnsetValue;
                 }
@@ -62,7 +62,7 @@ namespace PRIRORA.GUIUtils
             // not double are traced.
             if (values.Any(value => (value != DependencyProperty.UnsetValue && !(value is double))))
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "ClipGeometryRectangleConverter: Bad input values: {0} {1} {2} {3}",
                     values[0], values[1], values[2], values[3]);
             }
@@ -72,7 +72,7 @@ namespace PRIRORA.GUIUtils
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "ClipGeometryRectangleConverter: ConvertBack not supported");
             return null;
         }

@@ -12,7 +12,7 @@ namespace PRIRORA.GUIUtils
     /// Runs the single-touch action on every touch up, then also the double-touch action when the
     /// same device touches up again within the system double-click time.
     /// </summary>
-    public class DeriveIfDoubleTouchUpFromTouchUp : InteractionEventTranslator
+    public class DeriveIfDoubleTouchUpFromTouchUp : ITouchUpActions
     {
         private readonly SeverityTraceSource _trace;
 

@@ -45,13 +45,13 @@ namespace PRIRORA.GUIUtils
                 }
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "DisplayUnitsConverter: Cannot convert non-DisplayUnits value");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "DisplayUnitsConverter: Cannot convert non-DisplayUnits value");
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "DisplayUnitsConverter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "DisplayUnitsConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
     }

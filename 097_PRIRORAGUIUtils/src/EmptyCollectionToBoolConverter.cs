@@ -28,7 +28,7 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "EmptyCollectionToBoolConverter.Convert: value must be non-null");
                 return DependencyProperty.UnsetValue;
             }
@@ -47,14 +47,14 @@ namespace PRIRORA.GUIUtils
                 return (nonGenericCollection.Count == 0);
             }
 
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "EmptyCollectionToBoolConverter.Convert: Unsupported type");
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "EmptyCollectionToBoolConverter.ConvertBack: Unsupported");
             return DependencyProperty.UnsetValue;
         }

@@ -24,21 +24,21 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "EnumValueToBoolConverter.Convert: value must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
             if (value is Enum == false)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "EnumValueToBoolConverter.Convert: value {0} provided is not an Enum entry.", value);
                 return DependencyProperty.UnsetValue;
             }
 
             if (parameter is Enum == false)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "EnumValueToBoolConverter.Convert: parameter {0} is invalid.", parameter);
                 return DependencyProperty.UnsetValue;
             }
@@ -47,7 +47,7 @@ namespace PRIRORA.GUIUtils
             // false even when their numbers match.
             if (value.GetType() != parameter.GetType())
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "EnumValueToBoolConverter.Convert: value {0} and parameter {1} are different enum type.", value, parameter);
                 return DependencyProperty.UnsetValue;
             }
@@ -58,7 +58,7 @@ namespace PRIRORA.GUIUtils
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "EnumValueToBoolConverter.ConvertBack: Unsupported value type");
             return DependencyProperty.UnsetValue;
         }

@@ -28,7 +28,7 @@ namespace PRIRORA.GUIUtils
             var enumerableValue = value as IEnumerable<object>;
             if (enumerableValue == null)
             {
-                GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "{0}: conversion requires an enumerable value argument", typeof(EnumerableToPagedEnumerableConverter));
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "{0}: conversion requires an enumerable value argument", typeof(EnumerableToPagedEnumerableConverter));
                 return DependencyProperty.UnsetValue;
             }
 
@@ -37,7 +37,7 @@ namespace PRIRORA.GUIUtils
             var count = GetPageSize(parameter);
             if (count <= 0)
             {
-                GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumerableToPagedEnumerableConverter: Page size must be greater than 0");
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumerableToPagedEnumerableConverter: Page size must be greater than 0");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -61,7 +61,7 @@ namespace PRIRORA.GUIUtils
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "{0}: convert-back is not supported", typeof(EnumerableToPagedEnumerableConverter));
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "{0}: convert-back is not supported", typeof(EnumerableToPagedEnumerableConverter));
             return DependencyProperty.UnsetValue;
         }
 
@@ -70,7 +70,7 @@ namespace PRIRORA.GUIUtils
             int pageSize = 0;
             if (parameter == null)
             {
-                GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumerableToPagedEnumerableConverter: Page size must be specified in parameter");
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumerableToPagedEnumerableConverter: Page size must be specified in parameter");
                 return 0;
             }
             var parameterAsString = parameter as string;
@@ -78,7 +78,7 @@ namespace PRIRORA.GUIUtils
             {
                 if (!int.TryParse(parameterAsString, out pageSize))
                 {
-                    GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumerableToPagedEnumerableConverter: Parameter must specify the page size. \"" + parameter + "\" cannot be cast to int");
+                    ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumerableToPagedEnumerableConverter: Parameter must specify the page size. \"" + parameter + "\" cannot be cast to int");
                 }
             }
             else
@@ -91,7 +91,7 @@ namespace PRIRORA.GUIUtils
                 }
                 catch (InvalidCastException)
                 {
-                    GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumerableToPagedEnumerableConverter: Parameter must specify the page size as a value that can be cast to int");
+                    ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumerableToPagedEnumerableConverter: Parameter must specify the page size as a value that can be cast to int");
                 }
             }
             return pageSize;

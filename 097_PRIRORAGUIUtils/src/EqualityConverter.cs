@@ -19,7 +19,7 @@ namespace PRIRORA.GUIUtils
         {
             if (values.Length < 2)
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "EqualityConverter: There should be 2 or more value inputs to this converter");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "EqualityConverter: There should be 2 or more value inputs to this converter");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -66,7 +66,7 @@ namespace PRIRORA.GUIUtils
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "EqualityConverter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "EqualityConverter: ConvertBack not supported");
             return null;
         }
     }

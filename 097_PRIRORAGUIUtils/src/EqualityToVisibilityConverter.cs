@@ -23,7 +23,7 @@ namespace PRIRORA.GUIUtils
             // Only the first two values are compared; any extra bindings are ignored.
             if (values.Length < 2)
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "EqualityToVisibilityConverter: Must have 2 values to compare.");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "EqualityToVisibilityConverter: Must have 2 values to compare.");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -39,7 +39,7 @@ namespace PRIRORA.GUIUtils
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "EqualityToVisibilityConverter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "EqualityToVisibilityConverter: ConvertBack not supported");
             return null;
         }
     }

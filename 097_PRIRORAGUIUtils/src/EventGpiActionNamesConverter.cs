@@ -38,14 +38,14 @@ namespace PRIRORA.GUIUtils
                 return EventGpiOutputActionNames.FullDisplayName((GpiOutputAction)value);
             }
 
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "EventGpiActionNamesConverter: Unexpected value type");
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "EventGpiActionNamesConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }

@@ -43,14 +43,14 @@ namespace PRIRORA.GUIUtils
                 return EventDestinationTypeNames.FullDisplayName((EventDestinationType)value);
             }
 
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "EventTypeNamesConverter: Unexpected value type");
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "EventTypeNamesConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }

@@ -42,7 +42,7 @@ namespace PRIRORA.GUIUtils
                 // and any higher value pass through unchanged, boxed as they came in.
                 return (doubleValue < -85) ? double.NegativeInfinity : value;
             }
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "FaderGainConverter: Cannot convert non-double value to fader gain");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "FaderGainConverter: Cannot convert non-double value to fader gain");
             return DependencyProperty.UnsetValue;
         }
 
@@ -51,7 +51,7 @@ namespace PRIRORA.GUIUtils
                                   object                           parameter,
                                   CultureInfo                      culture)
         {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "FaderGainConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "FaderGainConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
         #endregion // Methods - IValueConverter members

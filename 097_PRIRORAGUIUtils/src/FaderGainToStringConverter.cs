@@ -39,7 +39,7 @@ namespace PRIRORA.GUIUtils
                 // current-thread culture's ToString, not the culture parameter.
                 return (double.IsInfinity(doubleValue)) ? "∞" : value.ToString();
             }
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "FaderGainToStringConverter: Cannot convert non-double value to fader gain string");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "FaderGainToStringConverter: Cannot convert non-double value to fader gain string");
             return DependencyProperty.UnsetValue;
         }
 
@@ -48,7 +48,7 @@ namespace PRIRORA.GUIUtils
                                   object                           parameter,
                                   CultureInfo                      culture)
         {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "FaderGainToStringConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "FaderGainToStringConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
         #endregion // Methods - IValueConverter members

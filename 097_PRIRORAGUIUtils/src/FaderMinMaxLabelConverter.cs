@@ -35,7 +35,7 @@ namespace PRIRORA.GUIUtils
         {
             if (values == null || values.Length == 0)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "FaderMinMaxLabelConverter: must have a value supplied");
                 return DependencyProperty.UnsetValue;
             }
@@ -48,7 +48,7 @@ namespace PRIRORA.GUIUtils
 
             if (!(values[0] is double))
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "FaderMinMaxLabelConverter: Unsupported conversion type");
                 return DependencyProperty.UnsetValue;
             }
@@ -79,7 +79,7 @@ namespace PRIRORA.GUIUtils
                         var displayUnits = (DisplayUnits)values[2];
                         if (!displayAs.GetDisplayValue(value, displayUnits, out value))
                         {
-                            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                                 "FaderMinMaxLabelConverter: Display Units Converter failed");
                             return DependencyProperty.UnsetValue;
                         }
@@ -125,7 +125,7 @@ namespace PRIRORA.GUIUtils
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "FaderMinMaxLabelConverter: ConvertBack not supported");
             return null;
         }

@@ -25,7 +25,7 @@ namespace PRIRORA.GUIUtils
         {
             if (values == null || values.Length == 0)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "FaderMinMaxLabelValueSignConverter: must have a value supplied");
                 return DependencyProperty.UnsetValue;
             }
@@ -37,7 +37,7 @@ namespace PRIRORA.GUIUtils
 
             if (!(values[0] is double))
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                     "FaderMinMaxLabelValueSignConverter: Unsupported conversion type");
                 return DependencyProperty.UnsetValue;
             }
@@ -55,7 +55,7 @@ namespace PRIRORA.GUIUtils
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "FaderMinMaxLabelValueSignConverter: ConvertBack not supported");
             return null;
         }

@@ -46,14 +46,14 @@ namespace PRIRORA.GUIUtils
                     : DefaultBrushResource;
             }
 
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "FileMetadataToBrushConverter: Cannot convert this type {0}", value?.GetType());
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0,
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
                 "FileMetadataToBrushConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }

@@ -97,7 +97,7 @@ namespace PRIRORA.GUIUtils
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "IntStringFormatter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "IntStringFormatter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
     }

@@ -36,7 +36,7 @@ namespace PRIRORA.GUIUtils
             // then set to Transparent, so every colour in the lookup has some brush.
             s_gradientBrushesByLedColour = AppResourceHelpers.ToAppResourceLookup(
                                                BroadcastFills.BrushResourceKeyByLedColour,
-                                               Brushes.White
+                                               (Brush)Brushes.White
                                            );
             s_gradientBrushesByLedColour[LedColourType.None] = Brushes.Transparent;
 
@@ -132,7 +132,7 @@ namespace PRIRORA.GUIUtils
             // without tracing.
             if (value != DependencyProperty.UnsetValue)
             {
-                global::GUIUtils.GuiTrace.Source.TraceEvent(
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(
                     TraceEventType.Error,
                     0,
                     "LedColourToFillBrushConverter: Cannot convert value '{0}' to a {1}",
@@ -176,7 +176,7 @@ namespace PRIRORA.GUIUtils
 
             if (value != DependencyProperty.UnsetValue)
             {
-                global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "LedColourToFillBrushConverter: Cannot convert " +
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LedColourToFillBrushConverter: Cannot convert " +
                         (brushSetOption == null ? "brush" : brushSetOption + " brush") +
                         " back to a LedColourType.");
             }

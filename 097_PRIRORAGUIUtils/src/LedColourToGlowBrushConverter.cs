@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using PRIRORA.NetworkTypes;
-using static GUIUtils.Tracing;
+using GUIUtils;
 
 namespace PRIRORA.GUIUtils
 {
@@ -60,14 +60,14 @@ namespace PRIRORA.GUIUtils
             }
             // Reached for non-LedColourType values, for enum values with no case, and for keys
             // with no resource.
-            trace.TraceEvent(TraceEventType.Error, 0, "LedColourToGlowBrushConverter: Cannot convert value '{0}' to a brush", value);
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LedColourToGlowBrushConverter: Cannot convert value '{0}' to a brush", value);
             return System.Windows.DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // This is a one-way converter, so a two-way binding never writes back.
-            trace.TraceEvent(TraceEventType.Error, 0, "LedColourToGlowBrushConverter: ConvertBack not supported");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LedColourToGlowBrushConverter: ConvertBack not supported");
             return System.Windows.DependencyProperty.UnsetValue;
         }
     }

@@ -72,7 +72,7 @@ namespace PRIRORA.GUIUtils
                 }
             }
 
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "ColorNameConverter: Cannot convert value to a colour name.");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "ColorNameConverter: Cannot convert value to a colour name.");
             return DependencyProperty.UnsetValue;
         }
 
@@ -81,7 +81,7 @@ namespace PRIRORA.GUIUtils
                                   object                           parameter,
                                   CultureInfo                      culture)
         {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "ColorNameConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "ColorNameConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
 

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using PRIRORA.NetworkTypes;
-using static GUIUtils.Tracing;
+using GUIUtils;
 
 namespace PRIRORA.GUIUtils
 {
@@ -61,13 +61,13 @@ namespace PRIRORA.GUIUtils
 
             // Reached for non-LedColourType values, for enum values with no case, and for keys
             // with no resource.
-            trace.TraceEvent(TraceEventType.Error, 0, "LedColourToPathGlowBrushConverter: Cannot convert value to a brush.");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LedColourToPathGlowBrushConverter: Cannot convert value to a brush.");
             return System.Windows.DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            trace.TraceEvent(TraceEventType.Error, 0, "LedColourToPathGlowBrushConverter: ConvertBack not supported");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LedColourToPathGlowBrushConverter: ConvertBack not supported");
             return System.Windows.DependencyProperty.UnsetValue;
         }
     }

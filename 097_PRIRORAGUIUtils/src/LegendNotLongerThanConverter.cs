@@ -52,7 +52,7 @@ namespace PRIRORA.GUIUtils
             // Check the parameter was set
             if (parameter == null)
             {
-                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "LegendNotLongerThanConverter: max characters must be specified in parameter");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LegendNotLongerThanConverter: max characters must be specified in parameter");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -67,14 +67,14 @@ namespace PRIRORA.GUIUtils
             }
             catch (InvalidCastException)
             {
-                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "LegendNotLongerThanConverter: value must specify legend strings that can be cast to string[]");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LegendNotLongerThanConverter: value must specify legend strings that can be cast to string[]");
                 return DependencyProperty.UnsetValue;
             }
 
             // Convert the parameter
             if (!Int32.TryParse(parameter.ToString(), out int maxNumberOfChars))
             {
-                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "LegendNotLongerThanConverter: parameter must specify a max number of characters that can be parsed to int");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LegendNotLongerThanConverter: parameter must specify a max number of characters that can be parsed to int");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -93,7 +93,7 @@ namespace PRIRORA.GUIUtils
         /// converter is one way only.</returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "LegendNotLongerThanConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LegendNotLongerThanConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
 

@@ -46,7 +46,7 @@ namespace PRIRORA.GUIUtils
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "ListContainsValueConverter: ConvertBack not supported");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "ListContainsValueConverter: ConvertBack not supported");
             return null;
         }
     }

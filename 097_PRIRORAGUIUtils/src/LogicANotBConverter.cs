@@ -61,7 +61,7 @@ namespace PRIRORA.GUIUtils
                                   object                           parameter,
                                   CultureInfo                      culture)
         {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "LogicANotBConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LogicANotBConverter: ConvertBack not supported");
             return null;
         }
         #endregion // Methods - IMultiValueConverter members

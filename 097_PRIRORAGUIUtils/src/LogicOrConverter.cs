@@ -48,7 +48,7 @@ namespace PRIRORA.GUIUtils
                                   object                           parameter,
                                   CultureInfo                      culture)
         {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "LogicOrConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LogicOrConverter: ConvertBack not supported");
             return null;
         }
         #endregion // Methods - IMultiValueConverter members

@@ -54,7 +54,7 @@ namespace PRIRORA.GUIUtils
             }
             else if (value.GetType() != typeof(MidiMessage.Command))
             {
-                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "MidiMessageCommandNamesConverter: Unexpected value type");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "MidiMessageCommandNamesConverter: Unexpected value type");
                 // The type is compared exactly, so only a boxed MidiMessage.Command is accepted.
                 return System.Windows.DependencyProperty.UnsetValue;
             }
@@ -65,7 +65,7 @@ namespace PRIRORA.GUIUtils
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "MidiMessageCommandNamesConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "MidiMessageCommandNamesConverter: ConvertBack not supported");
             return System.Windows.DependencyProperty.UnsetValue;
         }
     }

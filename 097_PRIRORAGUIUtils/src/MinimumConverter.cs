@@ -21,7 +21,7 @@ namespace PRIRORA.GUIUtils
             // An empty values array is the only case logged as having no input.
             if (values.Length < 1)
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "MinimumConverter: No value input to this converter");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "MinimumConverter: No value input to this converter");
                 return DependencyProperty.UnsetValue;
             }
             else if (values.Length < 2)
@@ -38,13 +38,13 @@ namespace PRIRORA.GUIUtils
                 return Math.Min(all_0, all_1);
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "MinimumConverter: Cannot find the minimum of non-double values");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "MinimumConverter: Cannot find the minimum of non-double values");
             return DependencyProperty.UnsetValue; // Displayed blank
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "MinimumConverter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "MinimumConverter: ConvertBack not supported");
             return null;
         }
     }

@@ -54,7 +54,7 @@ namespace PRIRORA.GUIUtils
                 }
                 else
                 {
-                    global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "MultiVisibleToMultiBoolConverter: value[{0}] should be a bool or Visibility", i);
+                    global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "MultiVisibleToMultiBoolConverter: value[{0}] should be a bool or Visibility", i);
                     return DependencyProperty.UnsetValue;
                 }
             }
@@ -66,7 +66,7 @@ namespace PRIRORA.GUIUtils
                                      object                          parameter,
                                      CultureInfo                     culture)
         {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "MultiVisibleToMultiBoolConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "MultiVisibleToMultiBoolConverter: ConvertBack not supported");
             return null;
         }
         #endregion // Methods - IMultiValueConverter members

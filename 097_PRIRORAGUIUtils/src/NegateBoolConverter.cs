@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Data;
-using static GUIUtils.Tracing;
+using GUIUtils;
 
 namespace PRIRORA.GUIUtils
 {
@@ -26,7 +26,7 @@ namespace PRIRORA.GUIUtils
             }
 
             // Non-bool input, including null, yields UnsetValue.
-            trace.TraceEvent(TraceEventType.Error, 0, "NegateBoolConverter: cannot Convert non-bool value");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "NegateBoolConverter: cannot Convert non-bool value");
             return System.Windows.DependencyProperty.UnsetValue;
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -36,7 +36,7 @@ namespace PRIRORA.GUIUtils
                 return !((bool)value);
             }
 
-            trace.TraceEvent(TraceEventType.Error, 0, "NegateBoolConverter: cannot ConvertBack non-bool value");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "NegateBoolConverter: cannot ConvertBack non-bool value");
             return System.Windows.DependencyProperty.UnsetValue;
         }
     }

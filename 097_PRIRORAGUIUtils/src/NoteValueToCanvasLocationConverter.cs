@@ -6,6 +6,7 @@ namespace PRIRORA.GUIUtils
     using System.Windows;
     using System.Windows.Data;
 
+    using PRIRORA.NetworkTypes;
     using PRIRORA.NetworkTypes.Enums;
 
     /// <summary>
@@ -24,7 +25,7 @@ namespace PRIRORA.GUIUtils
             // exactly.
             if (value.GetType() != typeof(NoteValue))            
             {
-                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "NoteValueToCanvasLocationConverter: value must be a NoteValue entry.");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "NoteValueToCanvasLocationConverter: value must be a NoteValue entry.");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -102,13 +103,13 @@ namespace PRIRORA.GUIUtils
             }
 
             // Also reached when "Top" is used with a value that contains none of the five names.
-            global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "NoteValueToCanvasLocationConverter: parameter not recognised. Must be \"Left\" or \"Top\".");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "NoteValueToCanvasLocationConverter: parameter not recognised. Must be \"Left\" or \"Top\".");
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "NoteValueToCanvasLocationConverter: ConvertBack not supported.");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "NoteValueToCanvasLocationConverter: ConvertBack not supported.");
             return DependencyProperty.UnsetValue;
         }
     }

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Media;
 using PRIRORA.NetworkTypes;
-using static GUIUtils.Tracing;
+using GUIUtils;
 
 namespace PRIRORA.GUIUtils
 {
@@ -65,13 +65,13 @@ namespace PRIRORA.GUIUtils
                 return brush;
             }
 
-            trace.TraceEvent(TraceEventType.Error, 0, "PathLineConverter: Cannot convert value to a brush.");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "PathLineConverter: Cannot convert value to a brush.");
             return System.Windows.DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            trace.TraceEvent(TraceEventType.Error, 0, "PathLineConverter: ConvertBack not supported");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "PathLineConverter: ConvertBack not supported");
             return System.Windows.DependencyProperty.UnsetValue;
         }
     }

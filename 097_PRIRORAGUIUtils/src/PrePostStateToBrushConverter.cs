@@ -48,7 +48,7 @@ namespace PRIRORA.GUIUtils
             {
                 return !isOn ? s_offBrush : s_onBrush;
             }
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "PrePostStateToBrushConverter: Cannot convert a non-bool value");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "PrePostStateToBrushConverter: Cannot convert a non-bool value");
             return DependencyProperty.UnsetValue;
         }
 
@@ -57,7 +57,7 @@ namespace PRIRORA.GUIUtils
                                   object                           parameter,
                                   CultureInfo                      culture)
         {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "PrePostStateToBrushConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "PrePostStateToBrushConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
         #endregion // Methods - IValueConverter members

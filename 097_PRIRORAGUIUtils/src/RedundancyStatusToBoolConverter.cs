@@ -22,7 +22,7 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "RedundancyStatusToBoolConverter.Convert: value must be non-null");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "RedundancyStatusToBoolConverter.Convert: value must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -34,7 +34,7 @@ namespace PRIRORA.GUIUtils
                 return redundancy_status.IsActive();
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "RedundancyStatusToBoolConverter.Convert: Unsupported target type");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "RedundancyStatusToBoolConverter.Convert: Unsupported target type");
             return DependencyProperty.UnsetValue;
         }
 
@@ -42,7 +42,7 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "RedundancyStatusToBoolConverter.ConvertBack: value must be non-null");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "RedundancyStatusToBoolConverter.ConvertBack: value must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -53,7 +53,7 @@ namespace PRIRORA.GUIUtils
                 return active.ToRedundancyStatus();
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "RedundancyStatusToBoolConverter.ConvertBack: Cannot convert back value");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "RedundancyStatusToBoolConverter.ConvertBack: Cannot convert back value");
             return DependencyProperty.UnsetValue;
         }
     }
@@ -84,14 +84,14 @@ namespace PRIRORA.GUIUtils
         {
             if (values.Length < 2)
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "ColumnSpanToVisiblityMeterBridgeConverter: Must have 2 values to compare.");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "ColumnSpanToVisiblityMeterBridgeConverter: Must have 2 values to compare.");
                 return DependencyProperty.UnsetValue;
             }
 
             // Checks every value, not only the first two, so a null third binding also fails.
             if (Enumerable.Any(values, so => so == null))
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "ColumnSpanToVisiblityMeterBridgeConverter: Must have 2 non-null values to compare.");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "ColumnSpanToVisiblityMeterBridgeConverter: Must have 2 non-null values to compare.");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -109,7 +109,7 @@ namespace PRIRORA.GUIUtils
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "ColumnSpanToVisiblityMeterBridgeConverter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "ColumnSpanToVisiblityMeterBridgeConverter: ConvertBack not supported");
             // Returns one UnsetValue however many targets the binding has.
             return new[] { DependencyProperty.UnsetValue };
         }

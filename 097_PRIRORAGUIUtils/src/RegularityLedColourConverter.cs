@@ -61,7 +61,7 @@ namespace PRIRORA.GUIUtils
                 }
             }
 
-            global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "RegularityLedColourConverter: Cannot convert a non-AssignerRegularity value");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "RegularityLedColourConverter: Cannot convert a non-AssignerRegularity value");
             // Null or any non-AssignerRegularity value leaves the target unset.
             return DependencyProperty.UnsetValue;
 
@@ -80,7 +80,7 @@ namespace PRIRORA.GUIUtils
         /// converter is one way only.</returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "RegularityLedColourConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "RegularityLedColourConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
     }

@@ -39,7 +39,7 @@ namespace PRIRORA.GUIUtils
                 }
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "SampleRateConverter: ConvertBack unexpected value type");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "SampleRateConverter: ConvertBack unexpected value type");
             return System.Windows.DependencyProperty.UnsetValue;
         }
     }

@@ -40,7 +40,7 @@ namespace PRIRORA.GUIUtils
                                   object                           parameter,
                                   CultureInfo                      culture)
         {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error, 0, "SimpleEqualityConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "SimpleEqualityConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
         #endregion // Methods - IValueConverter members

@@ -40,13 +40,13 @@ namespace PRIRORA.GUIUtils
                 return SoloFeedNames.FullDisplayName(solo_feed);
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloBusConverter: Unexpected value type '{0}'", value.GetType());
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloBusConverter: Unexpected value type '{0}'", value.GetType());
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloBusConverter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloBusConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
 

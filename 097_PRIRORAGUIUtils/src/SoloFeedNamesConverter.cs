@@ -26,7 +26,7 @@ namespace PRIRORA.GUIUtils
             // checked.
             if (targetType != typeof(string))
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloFeedNamesConverter: Expecting to convert to string");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloFeedNamesConverter: Expecting to convert to string");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -39,7 +39,7 @@ namespace PRIRORA.GUIUtils
             // Exact type match, so a derived or differently boxed type is rejected.
             if (value.GetType() != typeof(PathMainSoloFeedPoint))
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloFeedNamesConverter: Unexpected value type");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloFeedNamesConverter: Unexpected value type");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -48,7 +48,7 @@ namespace PRIRORA.GUIUtils
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloFeedNamesConverter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "SoloFeedNamesConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
     }

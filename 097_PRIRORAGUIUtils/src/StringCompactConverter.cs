@@ -43,7 +43,7 @@ namespace PRIRORA.GUIUtils
             // Exactly two inputs are required: the text and the Visual used to measure it.
             if (values.Length != 2)
             {
-                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "StringCompactConverter: incorrect number of input values");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringCompactConverter: incorrect number of input values");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -51,7 +51,7 @@ namespace PRIRORA.GUIUtils
             Visual visual = values[1] as Visual;
             if (visual == null)
             {
-                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "StringCompactConverter: a Visual must be specified");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringCompactConverter: a Visual must be specified");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -84,7 +84,7 @@ namespace PRIRORA.GUIUtils
                         {
                             // A bad format string leaves the text unformatted and the conversion
                             // goes on.
-                            global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Information, 0, $"StringCompactConverter: Invalid format string: {formatString}");
+                            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Information, 0, $"StringCompactConverter: Invalid format string: {formatString}");
                         }
                     }
 
@@ -102,7 +102,7 @@ namespace PRIRORA.GUIUtils
                             default:
                                 // Only "Bold" and "Regular" are recognised; anything else,
                                 // including an empty field, keeps Normal.
-                                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Information, 0, $"StringCompactConverter: Font weight of {parameters[2]} not handled, defaulting to Normal");
+                                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Information, 0, $"StringCompactConverter: Font weight of {parameters[2]} not handled, defaulting to Normal");
                                 break;
                         }
                     }
@@ -120,7 +120,7 @@ namespace PRIRORA.GUIUtils
                     }
                     else
                     {
-                        global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Warning, 0, "StringCompactConverter: wrong number of parameters supplied");
+                        global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Warning, 0, "StringCompactConverter: wrong number of parameters supplied");
                     }
 
                     //// Do the conversion
@@ -148,7 +148,7 @@ namespace PRIRORA.GUIUtils
             }
             catch (Exception)
             {
-                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Information, 0, $"StringCompactConverter: {name} of {value} not handled, defaulting to {defaultValue}");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Information, 0, $"StringCompactConverter: {name} of {value} not handled, defaulting to {defaultValue}");
             }
             return defaultValue;
         }
@@ -227,7 +227,7 @@ namespace PRIRORA.GUIUtils
         /// <returns>The unset value.</returns>
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "StringCompactConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringCompactConverter: ConvertBack not supported");
             // Returns a one-element array whatever the number of target types.
             return new[] { DependencyProperty.UnsetValue };
         }

@@ -24,7 +24,7 @@ namespace PRIRORA.GUIUtils {
             // Unpack converter arguments
             if (values.Length < 2 || values.Length > 3)
             {
-                global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                                      0,
                                                      "StringOverflowingTextConverter: incorrect number of input values"
                 );
@@ -156,7 +156,7 @@ namespace PRIRORA.GUIUtils {
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter
                                     , CultureInfo culture) {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                                  0,
                                                  "StringOverflowingTextConverter: ConvertBack not supported"
             );

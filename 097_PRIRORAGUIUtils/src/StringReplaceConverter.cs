@@ -30,13 +30,13 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter | value must be non-null.");
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter | value must be non-null.");
                 return DependencyProperty.UnsetValue;
             }
 
             if (!(parameter is string))
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter | parameter must be a non-null string.");
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter | parameter must be a non-null string.");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -44,7 +44,7 @@ namespace PRIRORA.GUIUtils
             var parameterStrings = ((string)parameter).Split(new char[] { '|' });
             if (parameterStrings.Count() < 2)
             {
-                DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter | parameter must contain old and new values separated by '|'.");
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter | parameter must contain old and new values separated by '|'.");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -56,7 +56,7 @@ namespace PRIRORA.GUIUtils
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter: ConvertBack not supported");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
     }

@@ -43,13 +43,13 @@ namespace PRIRORA.GUIUtils
                 return valueString.Substring(start, end - start);
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, string.Format("StringToSubStringConverter.Convert: Cannot convert non-string value. value is {0}", value));
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, string.Format("StringToSubStringConverter.Convert: Cannot convert non-string value. value is {0}", value));
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "StringToSubStringConverter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "StringToSubStringConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
     }

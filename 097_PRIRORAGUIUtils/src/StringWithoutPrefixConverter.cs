@@ -56,7 +56,7 @@ namespace PRIRORA.GUIUtils
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "StringToPrefixConverter: ConvertBack not supported");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringToPrefixConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
     }

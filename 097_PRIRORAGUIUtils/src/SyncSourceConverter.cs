@@ -30,7 +30,7 @@ namespace PRIRORA.GUIUtils
                 }
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "SyncSourceConverter: Cannot convert value to a SyncSource string");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "SyncSourceConverter: Cannot convert value to a SyncSource string");
             return DependencyProperty.UnsetValue;
         }
 
@@ -41,7 +41,7 @@ namespace PRIRORA.GUIUtils
                 return sync_source;
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "SyncSourceConverter: Cannot convert back value to a SyncSource");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "SyncSourceConverter: Cannot convert back value to a SyncSource");
             return DependencyProperty.UnsetValue;
         }
     }

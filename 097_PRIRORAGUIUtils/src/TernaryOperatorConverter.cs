@@ -32,14 +32,14 @@ namespace PRIRORA.GUIUtils {
           result = ((bool) condition) ? trueValue : falseValue;
         }
         else {
-          global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+          global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                                0,
                                                "TernaryOperatorConverter: 1st value must be a bool"
           );
         }
       }
       else {
-        global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+        global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                              0,
                                              "TernaryOperatorConverter: invalid values specified"
         );
@@ -50,7 +50,7 @@ namespace PRIRORA.GUIUtils {
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter
                                 , CultureInfo culture) {
-      global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+      global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                            0,
                                            "TernaryOperatorConverter: ConvertBack not supported"
       );

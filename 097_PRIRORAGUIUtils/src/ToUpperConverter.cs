@@ -30,13 +30,13 @@ namespace PRIRORA.GUIUtils
                 return ((string)value).ToUpper();
             }
 
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "ToUpperConverter: Cannot convert value '{0}' to string", value.GetType());
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "ToUpperConverter: Cannot convert value '{0}' to string", value.GetType());
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "ToUpperConverter: ConvertBack not supported");
+            ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "ToUpperConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
     }

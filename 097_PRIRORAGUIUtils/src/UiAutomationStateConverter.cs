@@ -10,14 +10,14 @@ namespace PRIRORA.GUIUtils {
 
         protected static bool ShowReadyAndSafeAsOffAndInReadyOrSafe(object parameter, UiAutomationState state) {
             return
-                (state == UiAutomationState.Ready || state == UiAutomationState.Safe)
+                (state == UiAutomationState.ReadyToWrite || state == UiAutomationState.Safe)
                 && StringParameterExists(parameter, nameof(UiAutomationStateParametersEnum.ShowReadyAndSafeAsOff));
         }
 
         protected static bool ShowProtectAsOffAndInProtect(object parameter, UiAutomationState state) {
-            // Applies only in Protect or ProtectInsert, and only when the parameter names
+            // Applies only in Protect or ProtectWithBlockedWrites, and only when the parameter names
             // ShowProtectAsOff.
-            return (state == UiAutomationState.Protect || state == UiAutomationState.ProtectInsert)
+            return (state == UiAutomationState.Protect || state == UiAutomationState.ProtectWithBlockedWrites)
                    && StringParameterExists(parameter,
                 nameof(UiAutomationStateParametersEnum.ShowProtectAsOff));
         }

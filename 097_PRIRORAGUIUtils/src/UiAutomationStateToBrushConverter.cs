@@ -34,20 +34,20 @@ namespace PRIRORA.GUIUtils {
         private static readonly Dictionary<UiAutomationState, string>
             s_bgndFillResourceKeysByUiAutomationState = new Dictionary<UiAutomationState, string> {
                 {UiAutomationState.Off, BroadcastFills.TransparentKey},
-                {UiAutomationState.Ready, BroadcastFills.GrassGreenKey},
-                {UiAutomationState.On, BroadcastFills.RedKey},
+                {UiAutomationState.ReadyToWrite, BroadcastFills.GrassGreenKey},
+                {UiAutomationState.InWrite, BroadcastFills.RedKey},
                 {UiAutomationState.Protect, BroadcastFills.PurpleKey},
-                {UiAutomationState.ProtectInsert, BroadcastFills.OrangeKey},
+                {UiAutomationState.ProtectWithBlockedWrites, BroadcastFills.OrangeKey},
                 {UiAutomationState.Safe, BroadcastFills.BlueKey}
             };
 
         private static readonly Dictionary<UiAutomationState, string>
             s_fgndBrushResourceKeysByUiAutomationState = new Dictionary<UiAutomationState, string> {
                 {UiAutomationState.Off, "StandardForegroundTextBrush"},
-                {UiAutomationState.Ready, "SolidBrush.MediumDarkGrey"},
-                {UiAutomationState.On, "SolidBrush.MediumDarkGrey"},
+                {UiAutomationState.ReadyToWrite, "SolidBrush.MediumDarkGrey"},
+                {UiAutomationState.InWrite, "SolidBrush.MediumDarkGrey"},
                 {UiAutomationState.Protect, "SolidBrush.MediumDarkGrey"},
-                {UiAutomationState.ProtectInsert, "SolidBrush.MediumDarkGrey"},
+                {UiAutomationState.ProtectWithBlockedWrites, "SolidBrush.MediumDarkGrey"},
                 {UiAutomationState.Safe, "SolidBrush.MediumDarkGrey"}
             };
 
@@ -134,7 +134,7 @@ namespace PRIRORA.GUIUtils {
                     return brush;
                 }
 
-                global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                    0,
                                    string.Format(
                                        "UiAutomationStateToBrushConverter: cannot find brush for value {0} in {1} converter.",
@@ -143,14 +143,14 @@ namespace PRIRORA.GUIUtils {
                 return DependencyProperty.UnsetValue;
             }
 
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                0,
                                "UiAutomationStateToBrushConverter: Cannot convert this input value to a brush.");
             return DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                0,
                                "UiAutomationStateToBrushConverter: Cannot convert back.");
             return null;

@@ -33,18 +33,18 @@ namespace PRIRORA.GUIUtils {
                 switch (state) {
                     case UiAutomationState.Off:
                         return "";
-                    // Ready shares the "A" badge with On; the two states differ only in colour.
-                    case UiAutomationState.Ready:
-                    case UiAutomationState.On:
+                    // ReadyToWrite shares the "A" badge with InWrite; the two states differ only in colour.
+                    case UiAutomationState.ReadyToWrite:
+                    case UiAutomationState.InWrite:
                         return DynAutoOnStr;
                     case UiAutomationState.Protect:
-                    case UiAutomationState.ProtectInsert:
+                    case UiAutomationState.ProtectWithBlockedWrites:
                         return DynAutoProtectStr;
                     case UiAutomationState.Safe:
                         return DynAutoSafeStr;
                     // An unknown state gets a visible "?" so the gap shows on screen.
                     default:
-                        global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+                        global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                                              0,
                                                              string.Format("UiAutomationStateToTextConverter: cannot find text for value {0}.",
                                                                            state)
@@ -53,7 +53,7 @@ namespace PRIRORA.GUIUtils {
                 }
             }
 
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                                  0,
                                                  "UiAutomationStateToTextConverter: Cannot convert this input value to a text string."
             );
@@ -61,7 +61,7 @@ namespace PRIRORA.GUIUtils {
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
-            global::GUIUtils.GuiTrace.Source.TraceEvent(TraceEventType.Error,
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error,
                                                  0,
                                                  "UiAutomationStateToTextConverter: Cannot convert back.");
             return null;

@@ -21,7 +21,7 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "ValueSignConverter: value must be non-null");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "ValueSignConverter: value must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -63,13 +63,13 @@ namespace PRIRORA.GUIUtils
                     "+";
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "ValueSignConverter: Cannot find the sign of the value");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "ValueSignConverter: Cannot find the sign of the value");
             return DependencyProperty.UnsetValue; // Displayed blank
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "ValueSignConverter: ConvertBack not supported");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "ValueSignConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
     }

@@ -73,7 +73,7 @@ namespace PRIRORA.GUIUtils
 
             if (value is List<int> listValue == false)
             {
-                global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "VcaIntListToStringConverter: Cannot convert this value '{0}' to string", value.GetType());
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "VcaIntListToStringConverter: Cannot convert this value '{0}' to string", value.GetType());
                 return DependencyProperty.UnsetValue;
             }
 
@@ -107,7 +107,7 @@ namespace PRIRORA.GUIUtils
                 // If it was provided as a string then we try parsing it into an int 
                 if (Int32.TryParse(stringParameter, out calculatedMaxDisplayCount) == false)
                 {
-                    global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, $"VcaIntListToStringConverter: Parameter must specify the page size. \"{parameter}\" cannot be cast to int");
+                    global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, $"VcaIntListToStringConverter: Parameter must specify the page size. \"{parameter}\" cannot be cast to int");
                 }
             }
             else
@@ -122,7 +122,7 @@ namespace PRIRORA.GUIUtils
                 }
                 catch (InvalidCastException)
                 {
-                    global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "VcaIntListToStringConverter: Parameter must specify the page size as a value that can be cast to int");
+                    global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "VcaIntListToStringConverter: Parameter must specify the page size as a value that can be cast to int");
                 }
             }
 
@@ -181,7 +181,7 @@ namespace PRIRORA.GUIUtils
         /// converter is one way only.</returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            global::GUIUtils.ConvertersTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "VcaIntListToStringConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "VcaIntListToStringConverter: ConvertBack not supported");
             return DependencyProperty.UnsetValue;
         }
 

@@ -35,7 +35,7 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.Convert: value must be non-null");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.Convert: value must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -55,7 +55,7 @@ namespace PRIRORA.GUIUtils
                     return validity == Visibility.Visible ? OutputValidity.Valid : OutputValidity.Invalid;
                 }
 
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.Convert: Unsupported target type");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.Convert: Unsupported target type");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -66,14 +66,14 @@ namespace PRIRORA.GUIUtils
         {
             if (value == null)
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.ConvertBack: value must be non-null");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.ConvertBack: value must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
             // Validity only ever converts to Visibility.
             if (targetType != typeof(Visibility))
             {
-                ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.ConvertBack: Unsupported target type");
+                ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.ConvertBack: Unsupported target type");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -98,7 +98,7 @@ namespace PRIRORA.GUIUtils
                     return Visibility.Visible;
             }
 
-            ((TraceSource)global::GUIUtils.GUIUtilsTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.ConvertBack: Cannot convert back value");
+            ((TraceSource)global::GUIUtils.ConverterTrace.Source).TraceEvent(TraceEventType.Error, 0, "VisibilityValidityConverter.ConvertBack: Cannot convert back value");
             return DependencyProperty.UnsetValue;
         }
     }

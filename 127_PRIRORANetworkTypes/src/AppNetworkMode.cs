@@ -8,6 +8,7 @@ namespace PRIRORA.NetworkTypes
     {
         Local,
         Remote,
-        StandAlone
+        StandAlone,
+        AppControlled
     }
 }

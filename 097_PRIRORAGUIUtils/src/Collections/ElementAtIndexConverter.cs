@@ -46,7 +46,7 @@ namespace PRIRORA.GUIUtils.Collections
 			var enumerable = value as IEnumerable<TElementValueType>;
 			if (enumerable == null)
 			{
-				global::GUIUtils.DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "{0}: conversion requires an enumerable value argument", "GetType");
+				global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "{0}: conversion requires an enumerable value argument", "GetType");
 				return DependencyProperty.UnsetValue;
 			}
 
@@ -62,7 +62,7 @@ namespace PRIRORA.GUIUtils.Collections
 				}
 				else
 				{
-					global::GUIUtils.DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "{0}: {1} must be specified in parameter", "GetType", "Int16");
+					global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "{0}: {1} must be specified in parameter", "GetType", "Int16");
 					return DependencyProperty.UnsetValue;
 				}
 			}
@@ -80,7 +80,7 @@ namespace PRIRORA.GUIUtils.Collections
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			global::GUIUtils.DialogStreamPluginEventArgs.captionSet.TraceEvent(TraceEventType.Error, 0, "ElementAtIndexConverter: convert-back is not supported");
+			global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "ElementAtIndexConverter: convert-back is not supported");
 			return DependencyProperty.UnsetValue;
 		}
 	}

@@ -7,6 +7,7 @@ using System.Windows.Media.Imaging;
 using PRIRORA.GUIUtils.HelperClasses;
 using PRIRORA.Severity;
 using PRIRORA.TempestUtils;
+using PRIRORA.TalbeVik;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.GUIUtils.Images

@@ -103,7 +103,7 @@ namespace PRIRORA.GUIUtils.Images
     /// </summary>
     public object[] ConvertBack(object value, Type[] targetType, object parameter, CultureInfo culture)
     {
-      GuiUtils.ConverterSeverityTraceSource.TraceEvent(TraceEventType.Error, 0,
+      global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0,
         "BitmapImageMultiValueConverter: ConvertBack not supported");
       var result = new object[targetType.Length];
       for (var i = 0; i < result.Length; i++)

@@ -5,7 +5,6 @@ namespace PRIRORA.GUIUtils.Operator
     using System.Windows;
     using System.Windows.Data;
     using System.Linq;
-    using DebugTraceSource = global::GUIUtils.DebugTraceSource;
 
     /// <summary>
     /// Converter that adds a list of values together.
@@ -43,7 +42,7 @@ namespace PRIRORA.GUIUtils.Operator
 
             if (values == null)
             {
-                DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "AdditionConverter: values must be non-null");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "AdditionConverter: values must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -67,7 +66,7 @@ namespace PRIRORA.GUIUtils.Operator
         /// <returns>Nothing.</returns>
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "AdditionConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "AdditionConverter: ConvertBack not supported");
             // Returning null from ConvertBack means no source values are updated.
             return null;
         }

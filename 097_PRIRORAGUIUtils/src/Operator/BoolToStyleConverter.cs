@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Controls;
-using DebugTraceSource = global::GUIUtils.DebugTraceSource;
 
 
 namespace PRIRORA.GUIUtils.Operator
@@ -62,7 +61,7 @@ namespace PRIRORA.GUIUtils.Operator
             }
             else
             {
-                DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | value must be non-null.");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | value must be non-null.");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -70,14 +69,14 @@ namespace PRIRORA.GUIUtils.Operator
             // reported whichever way the value goes.
             if (this.TrueStyle == null)
             {
-                DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | TrueStyle must be non-null.");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | TrueStyle must be non-null.");
                 return DependencyProperty.UnsetValue;
             }
 
 
             if (this.FalseStyle == null)
             {
-                DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | FalseStyle must be non-null.");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | FalseStyle must be non-null.");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -96,7 +95,7 @@ namespace PRIRORA.GUIUtils.Operator
         /// <returns>Nothing.</returns>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter: ConvertBack not supported");
             // Returning UnsetValue leaves the source unchanged in a two-way binding.
             return DependencyProperty.UnsetValue;
         }

@@ -3,7 +3,6 @@ namespace PRIRORA.GUIUtils.Operator
     using System;
     using System.Diagnostics;
     using System.Windows;
-    using DebugTraceSource = global::GUIUtils.DebugTraceSource;
 
     /// <summary>
     /// Utilities for converting from a enum type to string and vice versa.
@@ -25,7 +24,7 @@ namespace PRIRORA.GUIUtils.Operator
 
             if (!(value is Enum))
             {
-                DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.EnumToString: value {0} provided is not an Enum entry.", value);
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.EnumToString: value {0} provided is not an Enum entry.", value);
                 return enumOut;
             }
 
@@ -64,12 +63,12 @@ namespace PRIRORA.GUIUtils.Operator
                 }
                 catch (Exception ex)
                 {
-                    DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.StringToEnum: Conversion failed with {0}", ex.ToString());
+                    global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.StringToEnum: Conversion failed with {0}", ex.ToString());
                 }
             }
             else
             {
-                DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.StringToEnum: Cannot convert non-Enum type to Enum");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.StringToEnum: Cannot convert non-Enum type to Enum");
             }
 
             // Every failure path ends here, so callers only ever see a parsed enum or UnsetValue.

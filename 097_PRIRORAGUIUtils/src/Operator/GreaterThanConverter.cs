@@ -4,7 +4,6 @@ namespace PRIRORA.GUIUtils.Operator
     using System.Diagnostics;
     using System.Windows;
     using System.Windows.Data;
-    using DebugTraceSource = global::GUIUtils.DebugTraceSource;
 
     /// <summary>
     /// Converter to determine whether one value is greater than another - the values are passed through as an array and indexed.
@@ -39,7 +38,7 @@ namespace PRIRORA.GUIUtils.Operator
         {
             if (values == null)
             {
-                DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: values must be non-null");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: values must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -63,7 +62,7 @@ namespace PRIRORA.GUIUtils.Operator
         /// <returns>Nothing.</returns>
         object[] IMultiValueConverter.ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: ConvertBack not supported");
             return null;
         }
 
@@ -85,7 +84,7 @@ namespace PRIRORA.GUIUtils.Operator
             // ConverterParameter 3 gives true.
             if ((value == null) || (parameter == null))
             {
-                DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: values must be non-null");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: values must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -107,7 +106,7 @@ namespace PRIRORA.GUIUtils.Operator
         /// <returns>Nothing.</returns>
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: ConvertBack not supported");
+            global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: ConvertBack not supported");
             return null;
         }
 

@@ -4,7 +4,6 @@ namespace PRIRORA.GUIUtils.Operator
     using System.Diagnostics;
     using System.Windows.Data;
     using System.Windows;
-    using DebugTraceSource = global::GUIUtils.DebugTraceSource;
 
     /// <summary>
     /// Converter that allows a binding source value to be an enum and the binding target value to be a string.
@@ -39,7 +38,7 @@ namespace PRIRORA.GUIUtils.Operator
         {
             if (parameter == null)
             {
-                DebugTraceSource.Instance.TraceEvent(TraceEventType.Error, 0, "StringToEnumConverter: Enum type passed in parameter cannot be null.");
+                global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringToEnumConverter: Enum type passed in parameter cannot be null.");
                 return DependencyProperty.UnsetValue;
             }
 

@@ -13,12 +13,12 @@ namespace PRIRORA.GUIUtils.Text
 		{
 			if (value == null)
 			{
-				global::GUIUtils.DialogStreamPluginEventArgs.captionSet.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "StringContainsConverter | value must be non-null.");
+				global::GUIUtils.ConverterTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "StringContainsConverter | value must be non-null.");
 				return System.Windows.DependencyProperty.UnsetValue;
 			}
 			if (parameter == null)
 			{
-				global::GUIUtils.DialogStreamPluginEventArgs.captionSet.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "StringContainsConverter | parameter must be non-null.");
+				global::GUIUtils.ConverterTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "StringContainsConverter | parameter must be non-null.");
 				return System.Windows.DependencyProperty.UnsetValue;
 			}
 			// Enums are compared by their name; any other non-string type throws on the cast.
@@ -30,7 +30,7 @@ namespace PRIRORA.GUIUtils.Text
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			global::GUIUtils.DialogStreamPluginEventArgs.captionSet.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "StringContainsConverter: ConvertBack not supported");
+			global::GUIUtils.ConverterTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "StringContainsConverter: ConvertBack not supported");
 			return System.Windows.DependencyProperty.UnsetValue;
 		}
 	}

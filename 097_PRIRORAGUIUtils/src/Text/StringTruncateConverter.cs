@@ -50,7 +50,7 @@ namespace PRIRORA.GUIUtils.Text
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			global::GUIUtils.DialogStreamPluginEventArgs.captionSet.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "StringTruncateConverter: ConvertBack not supported");
+			global::GUIUtils.ConverterTrace.Source.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "StringTruncateConverter: ConvertBack not supported");
 			return System.Windows.DependencyProperty.UnsetValue;
 		}
 

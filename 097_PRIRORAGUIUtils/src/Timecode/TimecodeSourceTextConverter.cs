@@ -34,7 +34,7 @@ namespace PRIRORA.GUIUtils.Timecode
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-			global::GUIUtils.DialogStreamPluginEventArgs.captionSet.TraceEvent( System.Diagnostics.TraceEventType.Error, 0, "TimecodeSourceTextConverter: ConvertBack not supported" );
+			global::GUIUtils.ConverterTrace.Source.TraceEvent( System.Diagnostics.TraceEventType.Error, 0, "TimecodeSourceTextConverter: ConvertBack not supported" );
 			return DependencyProperty.UnsetValue;
         }
     }

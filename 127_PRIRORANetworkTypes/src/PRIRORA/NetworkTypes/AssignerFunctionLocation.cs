@@ -17,5 +17,10 @@ namespace PRIRORA.NetworkTypes
         CircuitCard,
         HybridTestPoint3,
         Test,
+        Config,
+        ConsoleAssigner,
+        Ned,
+        RalneRen,
+        ServerPc,
     }
 }

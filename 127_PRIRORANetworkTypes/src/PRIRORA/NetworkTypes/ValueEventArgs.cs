@@ -195,6 +195,12 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(191, typeof(TileValueEventArgs))]
     [KnownType(typeof(TileListValueEventArgs))]
     [ProtoInclude(192, typeof(TileListValueEventArgs))]
+    [KnownType(typeof(VersionListValueEventArgs))]
+    [ProtoInclude(193, typeof(VersionListValueEventArgs))]
+    [KnownType(typeof(AppNetworkModeValueEventArgs))]
+    [ProtoInclude(194, typeof(AppNetworkModeValueEventArgs))]
+    [KnownType(typeof(LicenceManagerArgs.LicensedFeaturesValueEventArgs))]
+    [ProtoInclude(195, typeof(LicenceManagerArgs.LicensedFeaturesValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>
