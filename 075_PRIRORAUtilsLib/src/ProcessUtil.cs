@@ -31,6 +31,19 @@ namespace PRIRORA.UtilsLib
             }
         }
 
+        /// <summary>The version resource of the process's executable; null when there is no entry assembly.</summary>
+        public static FileVersionInfo ExecutableVersionInfo
+        {
+            get
+            {
+                var entry = Assembly.GetEntryAssembly();
+                return entry != null ? FileVersionInfo.GetVersionInfo(entry.Location) : null;
+            }
+        }
+
+        /// <summary>The executable's file version ("1.2.3.4"); null when it has none.</summary>
+        public static string ExecutableFileVersion => ExecutableVersionInfo?.FileVersion;
+
         public static OperatingSystem OSVersion => Environment.OSVersion;
 
         /// <summary>X64 in a 64-bit process, else X86.</summary>

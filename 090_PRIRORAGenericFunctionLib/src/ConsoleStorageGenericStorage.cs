@@ -7,6 +7,7 @@ using PRIRORA.Severity;
 using PRIRORA.TalbeVik;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace PRIRORA.GenericFunctionLib
 {

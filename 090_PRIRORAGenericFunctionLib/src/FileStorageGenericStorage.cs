@@ -264,7 +264,7 @@ namespace PRIRORA.GenericFunctionLib
                   // Loading is raised around the apply so the storage can tell this value came
                   // from the file and not from a user change.
                   fsgs.Loading = true;
-                  fsgs.GenericFunction.SplitNetwork( value, false, FunctionNewValueOrigin.Unknown );
+                  fsgs.GenericFunction.SetUngroupedValue( value, false, FunctionNewValueOrigin.Unknown );
                   fsgs.Loading = false;
                 }
               }

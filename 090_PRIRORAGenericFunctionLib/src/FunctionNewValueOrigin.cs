@@ -9,6 +9,7 @@ namespace PRIRORA.GenericFunctionLib
     /// Origin not specified - what sort of use would that be?
     /// </summary>
     Unknown = 0,
+    None = Unknown,
 
     /// <summary>
     /// From a standard/dynamic snapshot memento context

@@ -185,7 +185,7 @@ namespace PRIRORA.GenericFunctionLib
                     // the touch after replay has begun.
                     if (ShouldStartReplayOnPress()) {
                         var mRec = new AutomationReplayValueEventArgs(evRaw.SurfaceId);
-                        base.Input(mRec);
+                        Input(mRec);
                     }
                 }
                 // Groups are copied under the lock and called outside it, so SetTouchState never
@@ -211,7 +211,7 @@ namespace PRIRORA.GenericFunctionLib
                     // been cleared.
                     if (ShouldWriteOnUnpress()) {
                         var mWrite = new AutomationWriteValueEventArgs(evRaw.SurfaceId);
-                        base.Input(mWrite);
+                        Input(mWrite);
                     }
                 }
             }
@@ -300,7 +300,7 @@ namespace PRIRORA.GenericFunctionLib
             // While snap mode is active, a press starts replay unless a link group reports this
             // function as listening.
             var toReturn = false;
-            var recallable = genericFunction.EditFunction();
+            var recallable = genericFunction.GetAutomatedEntity();
             if (recallable != null && recallable.SnapModeCurrentlyActive()) {
                 toReturn = true;
                 lock (linkGroupLock)
@@ -323,18 +323,17 @@ namespace PRIRORA.GenericFunctionLib
         private bool ShouldWriteOnUnpress()
         {
             var toReturn = false;
-            var recallable = genericFunction.EditFunction();
+            var recallable = genericFunction.GetAutomatedEntity();
             if ((recallable != null) && recallable.WriteOnTouchCurrentlyActive()) {
                 toReturn = true;
             }
             return toReturn;
         }
         /// <summary>
-        /// Sends the value through the base input path, skipping the touch and linking handling in
-        /// Input.
+        /// Sends the value through Input, as if it came from a control.
         /// </summary>
         public void FakeAssignerInput(ValueEventArgs inputVal) {
-            base.Input(inputVal);
+            Input(inputVal);
         }
     }
 }

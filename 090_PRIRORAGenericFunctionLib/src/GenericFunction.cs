@@ -31,6 +31,9 @@ namespace PRIRORA.GenericFunctionLib {
 
         static readonly SeverityTraceSource  traceSource = new SeverityTraceSource( "GenericFunction" );
 
+        // The display units an assigner function gets when its maker names none.
+        public const DisplayUnits DefaultDisplayUnits = DisplayUnits.Default;
+
         private GenericAssignerFunction  genericAssignerFunction;
         public GenericAssignerFunction GenericAssignerFunction
         {

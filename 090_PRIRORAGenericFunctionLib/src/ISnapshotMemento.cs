@@ -3,7 +3,6 @@ using ProtoBuf;
 using System;
 using System.Collections.Generic;
 using PRIRORA.Severity;
-using PRIRORA.Options;
 
 namespace PRIRORA.GenericFunctionLib
 {

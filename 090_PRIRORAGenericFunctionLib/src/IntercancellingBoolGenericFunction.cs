@@ -14,7 +14,7 @@ public abstract class IntercancellingBoolGenericFunction : BoolGenericFunction
 			this.intercancelSet.AddFunction(this);
 	}
 
-	internal override void UncheckComponent(ValueEventArgs value)
+	internal override void ApplyDisplayValue(ValueEventArgs value)
 	{
 		bool canUpdateValue;
 		if (intercancelSet is null)
@@ -38,6 +38,6 @@ public abstract class IntercancellingBoolGenericFunction : BoolGenericFunction
 			}
 		}
 		if (canUpdateValue)
-			base.UncheckComponent(value);
+			base.ApplyDisplayValue(value);
 	}
 }

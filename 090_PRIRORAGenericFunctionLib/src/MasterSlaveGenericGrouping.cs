@@ -103,7 +103,7 @@ namespace PRIRORA.GenericFunctionLib
                             newMaster.CurrentValue, GenericFunction.CurrentUngroupedValue);
                         if (requiredUngroupedVal != null)
                         {
-                            GenericFunction.DisposeNetwork(requiredUngroupedVal);
+                            GenericFunction.StoreUngroupedValue(requiredUngroupedVal);
                         }
                     }
                     else
@@ -117,14 +117,14 @@ namespace PRIRORA.GenericFunctionLib
                         if (linkUngroupedToMaster && !suspendAsSlave)
                         {
                             // The slave takes on the master's ungrouped value.
-                            GenericFunction.DisposeNetwork(newMaster.CurrentUngroupedValue);
+                            GenericFunction.StoreUngroupedValue(newMaster.CurrentUngroupedValue);
                         }
                         else
                         {
                             // Turn off the offsets, so that the master change causes the outputs to match remotely, and declare a 
                             // show change, so that all of the slaves and the master/slaves of those slaves get the update.  Split 
                             // the vca to ensure the functions have different values and are thus out of sync.
-                            GenericFunction.SplitNetwork(GenericFunction.InitValue, splitVca: true, FunctionNewValueOrigin.Unknown);
+                            GenericFunction.SetUngroupedValue(GenericFunction.InitValue, storeValue: true, FunctionNewValueOrigin.Unknown);
                         }
                     }
 
@@ -167,7 +167,7 @@ namespace PRIRORA.GenericFunctionLib
                             function.CurrentValue, GenericFunction.CurrentUngroupedValue);
                         if (requiredUngroupedVal != null)
                         {
-                            GenericFunction.DisposeNetwork(requiredUngroupedVal);
+                            GenericFunction.StoreUngroupedValue(requiredUngroupedVal);
                         }
 
                         (function.GenericGrouping as MasterSlaveGenericGrouping).RemoveSlave(GenericFunction);
@@ -292,7 +292,7 @@ namespace PRIRORA.GenericFunctionLib
             }
 
             // Called outside the lock, with the combined display value of all masters.
-            GenericFunction.UncheckComponent(displayVal);
+            GenericFunction.ApplyDisplayValue(displayVal);
 
             GenericFunction[] slaveFunctions = null;
 
@@ -307,7 +307,7 @@ namespace PRIRORA.GenericFunctionLib
                         {
                             // Slaves linked by ungrouped value take on this function's ungrouped
                             // value directly.
-                            function.DisposeNetwork(ungroupedVal);
+                            function.StoreUngroupedValue(ungroupedVal);
                         }
 
                         // A slave whose control is being touched, or which asks to cancel master
@@ -321,7 +321,7 @@ namespace PRIRORA.GenericFunctionLib
                                 ValueEventArgs slaveUngroupedVal = slaveGrouping.FindUngroupedVal(slaveDisplayVal, respectLockout: false);
                                 if (slaveUngroupedVal != null)
                                 {
-                                    function.DisposeNetwork(slaveUngroupedVal);
+                                    function.StoreUngroupedValue(slaveUngroupedVal);
                                 }
                             }
                         }
@@ -366,14 +366,14 @@ namespace PRIRORA.GenericFunctionLib
         #region Interface provided to ReferenceDesigner plug-ins
 
         /// <summary>
-        /// Options can only be copied when the function has no grouping links at all.
+        /// The grouping can only be replaced when the function has no grouping links at all.
         /// </summary>
-        internal override bool CopyOptions()
+        internal override bool CanBeReplaced()
         {
             return GetMasterFunctions().Count == 0 && GetSlaveFunctions().Count == 0;
         }
 
-        internal override void InsertEditor(GenericGrouping other)
+        internal override void ReplacePrevious(GenericGrouping other)
         {
             if (((other as MasterSlaveGenericGrouping)?.SuspendAsSlave).HasValue)
             {

@@ -168,7 +168,7 @@ namespace PRIRORA.GenericFunctionLib
                 {
                     // Clear-only storages are reset as well; IsClearOnly only excludes a storage
                     // from saving and loading.
-                    gs.GenericFunction.SplitNetwork(gs.GenericFunction.InitValue, false, FunctionNewValueOrigin.Unknown);
+                    gs.GenericFunction.SetUngroupedValue(gs.GenericFunction.InitValue, false, FunctionNewValueOrigin.Unknown);
                 }
                 m_unsavedDataPresent = false;
             }

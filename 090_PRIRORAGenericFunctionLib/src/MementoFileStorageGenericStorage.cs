@@ -75,10 +75,10 @@ namespace PRIRORA.GenericFunctionLib
                 // Values equal to the current one are skipped, so no network update is sent.
                 if (!this.GenericFunction.CurrentUngroupedValue.Equals(loadedValue))
                 {
-                    // Loading stays set during SplitNetwork so the resulting change can be
+                    // Loading stays set during SetUngroupedValue so the resulting change can be
                     // recognised as a load rather than a user edit.
                     this.Loading = true;
-                    this.GenericFunction.SplitNetwork(loadedValue, false, FunctionNewValueOrigin.Unknown);
+                    this.GenericFunction.SetUngroupedValue(loadedValue, false, FunctionNewValueOrigin.Unknown);
                 }
             }
             catch (Exception exception)

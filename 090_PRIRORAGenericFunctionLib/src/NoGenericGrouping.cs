@@ -20,9 +20,9 @@ namespace PRIRORA.GenericFunctionLib
         public override ValueEventArgs FindUngroupedVal(ValueEventArgs desiredDisplayVal, bool respectLockout = true) => desiredDisplayVal;
 
         /// <summary>
-        /// Ungrouped value is same as output value, so just call <see cref="GenericFunction.UncheckComponent"/>.
+        /// Ungrouped value is same as output value, so just call <see cref="GenericFunction.ApplyDisplayValue"/>.
         /// </summary>
-        public override void ProcessGrouping(ValueEventArgs ungroupedVal) => GenericFunction.UncheckComponent(ungroupedVal);
+        public override void ProcessGrouping(ValueEventArgs ungroupedVal) => GenericFunction.ApplyDisplayValue(ungroupedVal);
 
         /// <summary>
         /// Returns the same value.

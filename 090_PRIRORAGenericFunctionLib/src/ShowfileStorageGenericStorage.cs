@@ -67,12 +67,12 @@ namespace PRIRORA.GenericFunctionLib
             {
                 this.Loading = true;
                 // ShowfileClearing lets handlers tell a clear apart from a normal load while
-                // SplitNetwork runs.
+                // SetUngroupedValue runs.
                 this.ShowfileClearing = clearing;
 
-                this.GenericFunction.SplitNetwork(loadedValue, false, FunctionNewValueOrigin.Unknown);
+                this.GenericFunction.SetUngroupedValue(loadedValue, false, FunctionNewValueOrigin.Unknown);
 
-                // The flags are not reset in a finally block, so an exception from SplitNetwork
+                // The flags are not reset in a finally block, so an exception from SetUngroupedValue
                 // leaves both set.
                 this.ShowfileClearing = false;
                 this.Loading = false;

@@ -10,7 +10,6 @@ using ProtoBuf;
 
 using PRIRORA.CmdInterp;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.AssignerLib;
@@ -403,17 +402,17 @@ namespace PRIRORA.GenericFunctionLib
 
             if (playout)
             {
-                // Equal values are not sent on, which avoids a redundant SplitNetwork and its
+                // Equal values are not sent on, which avoids a redundant SetUngroupedValue and its
                 // StoreEvent. For a recall, the automated entity may still need to be told about
                 // the value.
                 if (!GenericFunction.CurrentUngroupedValue.Equals(ungroupedVal))
                 {
                     Loading = true;
-                    // Loading stays true across SplitNetwork so the resulting StoreEvent call
+                    // Loading stays true across SetUngroupedValue so the resulting StoreEvent call
                     // knows the value came from playout; under dynamic automation playback it then
-                    // adds no automation event unless the entity is writing. If SplitNetwork
+                    // adds no automation event unless the entity is writing. If SetUngroupedValue
                     // throws, Loading is left true.
-                    GenericFunction.SplitNetwork(ungroupedVal, true, valueOrigin);          // this needs to support undo otherwise when user tries to undo settings this does not fire where it needs to
+                    GenericFunction.SetUngroupedValue(ungroupedVal, true, valueOrigin);          // this needs to support undo otherwise when user tries to undo settings this does not fire where it needs to
                     Loading = false;
                 }
                 else if (valueOrigin == FunctionNewValueOrigin.SnapshotRecall)
@@ -467,7 +466,7 @@ namespace PRIRORA.GenericFunctionLib
                     // The held value is played out before it is cleared. StoreEvent in that window
                     // still sees storage as suspended, so it adds no automation event for the
                     // replay.
-                    GenericFunction.SplitNetwork(m_suspendedStorageValue, false, FunctionNewValueOrigin.Unknown);
+                    GenericFunction.SetUngroupedValue(m_suspendedStorageValue, false, FunctionNewValueOrigin.Unknown);
                     lock (s_suspendLock)
                     {
                         m_suspendedStorageValue = null;
@@ -1469,7 +1468,7 @@ namespace PRIRORA.GenericFunctionLib
 
                 // Looks up the stored name and index with the requested regular and regularity.
                 // This is how a memento is rebound to a different channel.
-                if (((IAssignerInternals)Assigner.TheAssigner).FindFunctionLocally(m_name, regularity, regular, m_index) is GenericAssignerFunction genericFunction)
+                if (((IAssignerInternals)AssignerLib.Assigner.TheAssigner).FindFunctionLocally(m_name, regularity, regular, m_index) is GenericAssignerFunction genericFunction)
                 {
                     m_snapshotGenericStorage = genericFunction.GenericFunction.GenericStorage as SnapshotStorageGenericStorage;
                 }

@@ -16,7 +16,7 @@ public static class SnapshotStorageObsoleteMementoUpgrader
 	public static void RegisterObsoleteMemento(string name, AssignerRegularity? regularity = null)
 	{
 		SnapshotStorageGenericStorage.RegisterUpgrader(upgrader, name, regularity);
-		Assigner.TheAssigner.DeprecateFunctionName(name);
+		AssignerLib.Assigner.TheAssigner.DeprecateFunctionName(name);
 	}
 
 	/// <summary>

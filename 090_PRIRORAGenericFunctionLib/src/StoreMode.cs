@@ -45,7 +45,11 @@ namespace PRIRORA.GenericFunctionLib {
     ///   Updates the CURRENT snapshot content - this function has the added rule to be careful about record button state on
     ///   users behalf
     /// </summary>
-    StoreModifyCurAbs
+    StoreModifyCurAbs,
+    /// <summary>
+    ///   Stores into a new snapshot the automated parameters that are no longer at their initial values
+    /// </summary>
+    StoreNewDefault
 
   }
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Diagnostics;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.Options;
 
 namespace PRIRORA.GenericFunctionLib
 {

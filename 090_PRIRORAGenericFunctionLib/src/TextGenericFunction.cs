@@ -1,5 +1,4 @@
 using PRIRORA.NetworkTypes;
-using PRIRORA.Utils;
 
 namespace PRIRORA.GenericFunctionLib
 {

@@ -583,6 +583,24 @@ namespace PRIRORA.NetworkServiceManagerLib
             }
         }
 
+        /// <summary>True from OpenService until CloseService.</summary>
+        public bool ServiceOpen => m_userWantsServiceOpened;
+
+        /// <summary>
+        /// Closes the service at the user's request, with any pending automatic restart; OpenService opens
+        /// it again.
+        /// </summary>
+        public void CloseService()
+        {
+            lock (m_accessLock)
+            {
+                m_userWantsServiceOpened = false;
+                m_restartTimer?.Dispose();
+                m_restartTimer = null;
+                CloseServiceHost();
+            }
+        }
+
         public void RestartService()
         {
             lock (m_accessLock)
@@ -619,7 +637,7 @@ namespace PRIRORA.NetworkServiceManagerLib
                     s_trace.TraceEvent(TraceEventType.Information, 0,
                         "RestartService: Restarting service {0}", ServiceTypeName);
 
-                    CloseService();
+                    CloseServiceHost();
                     MyOpenService();
                 }
                 catch (Exception restartServiceException)
@@ -701,7 +719,7 @@ namespace PRIRORA.NetworkServiceManagerLib
             }
         }
 
-        private void CloseService()
+        private void CloseServiceHost()
         {
             lock (m_accessLock)
             {
@@ -767,7 +785,7 @@ namespace PRIRORA.NetworkServiceManagerLib
                         m_restartTimer.Dispose();
                         m_restartTimer = null;
                     }
-                    CloseService();
+                    CloseServiceHost();
                 }
             }
             m_disposed = true;

@@ -16,7 +16,7 @@ namespace EmberPlus
 		/// The clients column shows whether any client is connected and how many. It reads Clients
 		/// twice, so under concurrent connects the two values can differ.
 		/// </summary>
-		private static readonly Tabulator<EmberPlusService> servicesTable = new Tabulator<EmberPlusService>(new ColumnDefinition<EmberPlusService>("id", service => EmberPlusServiceManager.Instance.DeployDeployment(service)), new ColumnDefinition<EmberPlusService>("port", service => service.PortNumber), new ColumnDefinition<EmberPlusService>("running", service => service.IsRunning.ToCheckMarkString()), new ColumnDefinition<EmberPlusService>("clients", service => string.Format("{0} ({1})", service.Clients.Any().ToCheckMarkString(), service.Clients.Count())), new ColumnDefinition<EmberPlusService>("root node", service => service.RootNode.GetType().Name));
+		private static readonly Tabulator<MemoryCollectionPluginEventArgs> servicesTable = new Tabulator<MemoryCollectionPluginEventArgs>(new ColumnDefinition<MemoryCollectionPluginEventArgs>("id", service => EmberPlusServiceManager.Instance.FormatPciture(service)), new ColumnDefinition<MemoryCollectionPluginEventArgs>("port", service => service.PortNumber), new ColumnDefinition<MemoryCollectionPluginEventArgs>("running", service => service.DeployFunction.ToCheckMarkString()), new ColumnDefinition<MemoryCollectionPluginEventArgs>("clients", service => string.Format("{0} ({1})", service.CopyOptions.Any().ToCheckMarkString(), service.CopyOptions.Count())), new ColumnDefinition<MemoryCollectionPluginEventArgs>("root node", service => service.RootNode.GetType().Name));
 
 		private const string Description = "List the Ember+ Services.";
 
@@ -28,7 +28,7 @@ namespace EmberPlus
 
 		private void ListServices(UserArgumentValues arguments)
 		{
-			System.Console.WriteLine(servicesTable.Tabulate(EmberPlusServiceManager.Instance.ExtractDrive, false));
+			System.Console.WriteLine(servicesTable.Tabulate(EmberPlusServiceManager.Instance.PublishQueue, false));
 		}
 	}
 }

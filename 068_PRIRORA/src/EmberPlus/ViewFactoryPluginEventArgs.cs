@@ -84,7 +84,7 @@ namespace EmberPlus
                     bool send = true;
                     if (!param.Hidden)
                     {
-                        if (param.Access == (int)ParameterAccess.readWrite || param.Access == (int)ParameterAccess.write)
+                        if (param.Access == (int)ParameterAccessLevel.ReadWrite || param.Access == (int)ParameterAccessLevel.WriteOnly)
                         {
                             // A true result means the request was accepted, so no immediate reply
                             // is sent here.

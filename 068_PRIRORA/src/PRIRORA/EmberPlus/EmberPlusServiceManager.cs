@@ -272,7 +272,7 @@ namespace PRIRORA.EmberPlus
             EmberPlusElement element = this.CopyActivity(id)?.RootNode.EditXmlFile(nodePath);
             if (element != null)
             {
-                element.HiddenChanged += handler;
+                element.versionCache += handler;
             }
         }
 
@@ -281,7 +281,7 @@ namespace PRIRORA.EmberPlus
             EmberPlusElement element = this.CopyActivity(id)?.RootNode.EditXmlFile(nodePath);
             if (element != null)
             {
-                element.HiddenChanged -= handler;
+                element.versionCache -= handler;
             }
         }
 

@@ -130,5 +130,6 @@ namespace PRIRORA.NetworkTypes
         ControlRoomMonitorOutputs,
         ToneBusBlock,
         MatrixOutput,
+        Midi,
     }
 }

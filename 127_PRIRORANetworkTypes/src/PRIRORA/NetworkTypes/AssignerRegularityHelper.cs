@@ -6,7 +6,14 @@ namespace PRIRORA.NetworkTypes
     public static class AssignerRegularityHelper
     {
         /// <summary>First and last regular of each regularity that has regulars.</summary>
-        private static readonly Dictionary<AssignerRegularity, KeyValuePair<int, int>> ranges = new Dictionary<AssignerRegularity, KeyValuePair<int, int>>();
+        private static readonly Dictionary<AssignerRegularity, KeyValuePair<int, int>> ranges = new Dictionary<AssignerRegularity, KeyValuePair<int, int>>
+        {
+            // The channel bays of the control surface layouts, and the one whole-console regular.
+            { AssignerRegularity.Channel, new KeyValuePair<int, int>(0, 5) },
+            { AssignerRegularity.Total, new KeyValuePair<int, int>(0, 0) },
+            // The IP MIDI ports, 1 to 20.
+            { AssignerRegularity.Midi, new KeyValuePair<int, int>(1, 20) },
+        };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>
         public static string Label(AssignerRegularity regularity)
@@ -24,6 +31,17 @@ namespace PRIRORA.NetworkTypes
         public static int Max(AssignerRegularity regularity)
         {
             return ranges.TryGetValue(regularity, out var range) ? range.Value : -1;
+        }
+
+        /// <summary>The regular at a zero-based position of a regularity's range.</summary>
+        public static int ToRegular(AssignerRegularity regularity, int position)
+        {
+            return Min(regularity) + position;
+        }
+
+        public static bool IsRegularValid(AssignerRegularity regularity, int regular)
+        {
+            return regular >= Min(regularity) && regular <= Max(regularity);
         }
 
         /// <summary>Every valid regular, Min to Max.</summary>

@@ -15,5 +15,11 @@ namespace PRIRORA.NetworkTypes
             ChannelNameOption.PathNumber,
             ChannelNameOption.ChannelNameData,
         };
+
+        /// <summary>The name of the setting function that switches a name option on or off.</summary>
+        public static string GetSettingFunctionName(ChannelNameOption option)
+        {
+            return "ChannelNameOption" + option;
+        }
     }
 }

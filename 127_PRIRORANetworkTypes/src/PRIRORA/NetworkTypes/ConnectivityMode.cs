@@ -4,5 +4,6 @@ namespace PRIRORA.NetworkTypes
     public enum ConnectivityMode
     {
         Internal,
+        Online,
     }
 }

@@ -129,5 +129,8 @@ namespace PRIRORA.NetworkTypes
         Quality,
         DecibelsAsLimitedPercentageOfMaxRating,
         Decibels = dB,
+        InformationList,
+        LedHalfBrightness,
+        ProgressPopup,
     }
 }

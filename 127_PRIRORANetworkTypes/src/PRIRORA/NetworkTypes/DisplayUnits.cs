@@ -53,5 +53,7 @@ namespace PRIRORA.NetworkTypes
         CENTIMETERS = Centimetres,
         FEET = Feet,
         INCHES = Inches,
+        Blank,
+        LedBrightness,
     }
 }

@@ -31,5 +31,10 @@ namespace PRIRORA.NetworkTypes
         Empty = InputValidUnknown,
         LocalDimension = InputValid,
         NoFunction = InputInvalid,
+        Simple,
+        TwoPress,
+        InvalidStateful,
+        InvalidStateless,
+        PositiveButton,
     }
 }

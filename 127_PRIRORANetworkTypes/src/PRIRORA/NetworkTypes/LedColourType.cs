@@ -39,5 +39,6 @@ namespace PRIRORA.NetworkTypes
         Unspecified = NotSet,
         Green_Light = LightGreen,
         Blue_Light = LightBlue,
+        Amber,
     }
 }

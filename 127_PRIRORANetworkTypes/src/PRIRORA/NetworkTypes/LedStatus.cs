@@ -13,5 +13,9 @@ namespace PRIRORA.NetworkTypes
         LedOn = On,
         LedSteadilyOff = Off,
         Valid = On,
+        LedOff = Off,
+        SolidOn = On,
+        Flashing = Flash,
+        Heartbeat,
     }
 }

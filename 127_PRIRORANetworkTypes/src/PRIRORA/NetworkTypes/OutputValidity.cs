@@ -32,5 +32,9 @@ namespace PRIRORA.NetworkTypes
         NotReady = OutputValidUnknown,
         LocalDimension = OutputValid,
         NoGrouping = OutputInvalid,
+        Simple,
+        TwoPress,
+        Stateful,
+        InvalidStateless,
     }
 }

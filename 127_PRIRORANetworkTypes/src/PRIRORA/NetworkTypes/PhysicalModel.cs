@@ -4,5 +4,20 @@ namespace PRIRORA.NetworkTypes
     public enum PhysicalModel
     {
         // Members are added by the parts that name them.
+        Invalid,
+        TV_T200,
+        TV_T100,
+        London_L200,
+        London_L100,
+        Vienna_V200,
+        Live_L100,
+        Radio_J100,
+        Vienna_V100,
+        Radio_R200,
+        S500_Full,
+        S300,
+        Tcr,
+        DCP12,
+        RP120,
     }
 }

@@ -14,9 +14,10 @@ namespace PRIRORA.NetworkTypes
         Rate176_4KHZ,
         Rate192KHZ,
         Hz44100 = Rate44_1KHZ,
+        _48k = Rate48KHZ,
     }
 
-    public static class SampleRateExtensions
+    public static class SampleRateHelper
     {
         /// <summary>The rate in Hz, e.g. 44100 for Rate44_1KHZ; 0 for None.</summary>
         public static double Rate(this SampleRate sampleRate)

@@ -38,5 +38,12 @@ namespace PRIRORA.NetworkTypes
         Insert = On,
         Remove = Off,
         NoAction = NotSet,
+        Pressed = Press,
+        Released = Release,
+        LongPress,
+        Pulse,
+        TwoPressStart,
+        TwoPressComplete,
+        TwoPressCancelled,
     }
 }

@@ -4,5 +4,20 @@ namespace PRIRORA.NetworkTypes
     public enum TileType
     {
         // Members are added by the parts that name them.
+        Invalid,
+        Fader,
+        Control,
+        Master,
+        MasterMix,
+        AuxBusMasterMix,
+        CompositeMasterSlave,
+        ControlDeprecated,
+        MasterDeprecated,
+        MasterCentre,
+        MiscFunctionCardDeprecated,
+        ModernStudioFullMasterMix,
+        Fader500,
+        Control500,
+        Master500,
     }
 }

@@ -35,7 +35,7 @@ namespace PRIRORA.EmberPlus.Diagnostics
             var cmdNodeHide = new NodeHideCommand();
             cmdNodeHide.AddToLevel(EmberPlusLevel);
 
-            var cmdList = new GroupListPluginEventArgs();
+            var cmdList = new ServicesCommand();
             cmdList.AddToLevel(EmberPlusLevel);
 
             var cmdServicePortChange = new ServicePortChangeCommand();

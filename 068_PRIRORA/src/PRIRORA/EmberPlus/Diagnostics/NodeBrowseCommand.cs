@@ -26,9 +26,9 @@ namespace PRIRORA.EmberPlus.Diagnostics {
 		private static readonly Tabulator<EmberPlusParameter> parameterTabulator = new Tabulator<EmberPlusParameter>(
 			new ColumnDefinition<EmberPlusParameter>("index", s => s.Index),
 			new ColumnDefinition<EmberPlusParameter>("name", s => s.Name),
-			new ColumnDefinition<EmberPlusParameter>("data-type", s => s.ParameterType),
+			new ColumnDefinition<EmberPlusParameter>("data-type", s => s.ChangeAssistant),
 			new ColumnDefinition<EmberPlusParameter>("access", s => s.Access),
-			new ColumnDefinition<EmberPlusParameter>("value", s => s.Value),
+			new ColumnDefinition<EmberPlusParameter>("value", s => s.DisposeSymbol),
 			new ColumnDefinition<EmberPlusParameter>("hidden", s => s.Hidden.ToCheckMarkString()));
 
 		#endregion //private fields
@@ -56,11 +56,11 @@ namespace PRIRORA.EmberPlus.Diagnostics {
 			else treePath = rootString.Split('.').Select(ushort.Parse).ToArray();
 
 			// The id is read as a 32-bit value but truncated here, so 65537 selects service 1.
-			var data = EmberPlusServiceManager.Instance.GetService((ushort)serviceIndex);
+			var data = EmberPlusServiceManager.Instance.CopyActivity((ushort)serviceIndex);
 			if (data == null) return;
 
 			// Unlike the hide command, the result is not checked for null before it is printed.
-			var target = treePath == null ? data.RootNode : data.RootNode.GetElement(treePath);
+			var target = treePath == null ? data.RootNode : data.RootNode.EditXmlFile(treePath);
 
 			Console.WriteLine("Element Summary: " + target);
 			var node = target as EmberPlusNode;

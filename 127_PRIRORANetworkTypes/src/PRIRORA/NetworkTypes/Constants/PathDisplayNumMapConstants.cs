@@ -30,16 +30,16 @@ namespace PRIRORA.NetworkTypes.Constants
             new MapConfigData(AssignerRegularity.ToneBusBlock),
             new MapConfigData(AssignerRegularity.MatrixOutput),
         };
-    }
 
-    /// <summary>One path regularity that has a display number map.</summary>
-    public class MapConfigData
-    {
-        public MapConfigData(AssignerRegularity regularity)
+        /// <summary>One path regularity that has a display number map.</summary>
+        public class MapConfigData
         {
-            Regularity = regularity;
-        }
+            public MapConfigData(AssignerRegularity regularity)
+            {
+                Regularity = regularity;
+            }
 
-        public AssignerRegularity Regularity { get; }
+            public AssignerRegularity Regularity { get; }
+        }
     }
 }

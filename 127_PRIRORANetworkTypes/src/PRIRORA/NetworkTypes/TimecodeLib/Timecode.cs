@@ -7,7 +7,7 @@ namespace PRIRORA.NetworkTypes.TimecodeLib
 {
     /// <summary>A timecode value as it travels between processes; a timecode input action fires on it.</summary>
     [DataContract, ProtoContract]
-    public class Timecode : IInputActionData
+    public class Timecode : IInputActionData, ICloneable
     {
         public Timecode() { }
 
@@ -25,6 +25,51 @@ namespace PRIRORA.NetworkTypes.TimecodeLib
         [DataMember, ProtoMember(3)] public byte Minutes { get; private set; }
         [DataMember, ProtoMember(4)] public byte Seconds { get; private set; }
         [DataMember, ProtoMember(5)] public byte Frames { get; private set; }
+
+        /// <summary>A copy whose frame steps leave this one as it is.</summary>
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
+
+        // Drop-frame (30 fps) skips frame numbers 0 and 1 at the start of each minute but every tenth.
+        private bool IsFirstFrameOfDroppedMinute
+        {
+            get { return FrameRate.DropFrame && Seconds == 0 && Minutes % 10 != 0 && Frames == 2; }
+        }
+
+        /// <summary>Steps one frame on at the frame rate, carrying into seconds, minutes and hours; 23:59:59 wraps to 00.</summary>
+        public void ForwardOneFrame()
+        {
+            if (++Frames < FrameRate.FramesPerSecond) return;
+            Frames = 0;
+            if (++Seconds == 60)
+            {
+                Seconds = 0;
+                if (++Minutes == 60)
+                {
+                    Minutes = 0;
+                    Hours = (byte) ((Hours + 1) % 24);
+                }
+                if (FrameRate.DropFrame && Minutes % 10 != 0) Frames = 2;
+            }
+        }
+
+        /// <summary>Steps one frame back at the frame rate; 00:00:00:00 wraps to the last frame of 23:59:59.</summary>
+        public void BackOneFrame()
+        {
+            if (Frames > 0 && !IsFirstFrameOfDroppedMinute)
+            {
+                Frames--;
+                return;
+            }
+            Frames = (byte) (FrameRate.FramesPerSecond - 1);
+            if (Seconds-- > 0) return;
+            Seconds = 59;
+            if (Minutes-- > 0) return;
+            Minutes = 59;
+            Hours = (byte) ((Hours + 23) % 24);
+        }
 
         // Orders by position in the day; the frame rate takes no part.
         public int CompareTo(object obj)

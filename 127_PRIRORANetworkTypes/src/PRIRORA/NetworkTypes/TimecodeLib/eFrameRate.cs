@@ -8,5 +8,6 @@ namespace PRIRORA.NetworkTypes.TimecodeLib
         e30DFFPS,
         e30FPS,
         Set25Fps = e25FPS,
+        _30fps = e30FPS,
     }
 }
