@@ -5,6 +5,7 @@ using System.Linq;
 
 using PRIRORA.UtilsLib;
 using PRIRORA.TalbeVik;
+using ProcessUtil = PRIRORA.TalbeVik.ProcessUtil;
 
 namespace PRIRORA.MidiUtilsLib
 {
@@ -25,7 +26,7 @@ namespace PRIRORA.MidiUtilsLib
         /// message is encoded as a four-byte UMP word.
         /// </summary>
         public static readonly MidiProtocolVersion MidiVersion =
-            ((ProcessUtil.MacOsVersion >= OsVersion.OSX_10_14) ? MidiProtocolVersion.VersionTwo : MidiProtocolVersion.VersionOne);
+            ((ProcessUtil.MacOsVersion >= MacOsVersion.Mojave) ? MidiProtocolVersion.VersionTwo : MidiProtocolVersion.VersionOne);
 
         private static readonly bool _isUmpLittleEndian;
 

@@ -13,7 +13,7 @@ namespace PRIRORA.MidiUtilsLib.MidiTimecode
     private readonly Timecode timecode;
     private readonly bool isDynamicTimeline;
 
-    public TimecodeAndFrameRateEventArgs(CFrameRate frameRate, Timecode timecode, bool isPositionalLocate)
+    public TimecodeAndFrameRateEventArgs(CFrameRate frameRate, Timecode timecode, bool isPositionalLocate = false)
     {
       this.frameRate = frameRate;
       this.timecode = timecode;

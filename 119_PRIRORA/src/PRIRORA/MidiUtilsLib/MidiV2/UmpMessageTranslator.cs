@@ -130,8 +130,8 @@ namespace PRIRORA.MidiUtilsLib.MidiV2
         {
           // The UMP payload carries no F0/F7 framing, so both are added here to form a MIDI 1.0
           // sys. ex. message.
-          tmpMidiV1Bytes.AddFirst(MidiUtils.SysExStart);
-          tmpMidiV1Bytes.AddLast(MidiUtils.SysExEnd);
+          tmpMidiV1Bytes.AddFirst(MidiMsgIdEx.SysexStatusByte);
+          tmpMidiV1Bytes.AddLast(MidiMsgIdEx.EndOfSysexByte);
           // A count of 2 means only the added framing bytes are present, which happens when every
           // packet had zero data bytes.
           if (tmpMidiV1Bytes.Count <= 2)
