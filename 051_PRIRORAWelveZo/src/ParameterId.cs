@@ -20,6 +20,12 @@ namespace PRIRORA.WelveZo
         BulkStatus = 0,
 
         /// <summary>
+        /// No specific parameter: a request for every parameter, which is the bulk status.
+        /// </summary>
+        [Description("Bulk status")]
+        NoParameterId = BulkStatus,
+
+        /// <summary>
         ///     Data signal clip status for an analogue input channel.
         /// </summary>
         [Description("ADC signal clip")]

@@ -200,7 +200,7 @@ namespace PRIRORA.NetworkUtils
                 // restore finish.
                 conf.CheckAvailabilityStatus(shouldTryToFixBadStatus);
                 
-                conf.SetAdapterPcbOrder(m_adapterUtils.AdapterDetectionInfo?.IdentifyAdapterPcbOrder(conf.HardwareName, conf.PnpDeviceId) ?? 0);
+                conf.SetAdapterPcbOrder(m_adapterUtils.AdapterDetectionInfo.IdentifyAdapterPcbOrder(conf.HardwareName, conf.PnpDeviceId));
 
                 if (m_shouldRestore)
                 {

@@ -160,5 +160,29 @@ namespace Assigner.Tests
             Assert.Equal(LedStatus.Off, ((LedValueEventArgs)surface.Displays[surface.Displays.Count - 1]).LedStatus);
             Assert.Same(SwitchValueEventArgs.Press, Assert.Single(original.Inputs));
         }
+
+        /// <summary>A real function whose input is not valid.</summary>
+        private sealed class InvalidSourceFunction : AssignerFunction
+        {
+            public InvalidSourceFunction(string name)
+                : base(name, AssignerRegularity.Global, 0, 0, DisplayAs.X, null, InputValidity.Invalid) { }
+
+            protected override void Input(ValueEventArgs e) { }
+        }
+
+        [Fact]
+        public void ADisplayOnlySwitchTakesNoInputValidityFromItsRealFunction()
+        {
+            var real = new InvalidSourceFunction("Level");
+            new RealToSwitch(real.Id, "LevelSwitch", new[] { "Lvl" }, 1.0, realFunctionLocation: AssignerFunctionLocation.Local, displayOnly: true);
+            new RealToSwitch(real.Id, "LevelPress", new[] { "Lvl" }, 1.0, realFunctionLocation: AssignerFunctionLocation.Local);
+            var displayOnly = new RecordingControl("LevelSwitchSurface");
+            var pressable = new RecordingControl("LevelPressSurface");
+            TheAssigner.AssignByName(displayOnly, "LevelSwitch", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Local);
+            TheAssigner.AssignByName(pressable, "LevelPress", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Local);
+
+            Assert.Equal(InputValidity.Valid, displayOnly.Prepares[displayOnly.Prepares.Count - 1].InputValid);
+            Assert.Equal(InputValidity.Invalid, pressable.Prepares[pressable.Prepares.Count - 1].InputValid);
+        }
     }
 }

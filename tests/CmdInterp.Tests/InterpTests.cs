@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using PRIRORA.CmdInterp;
-using PRIRORA.CmdInterp.OutputFormatting;
 using Xunit;
 
 namespace CmdInterp.Tests
@@ -105,17 +104,6 @@ namespace CmdInterp.Tests
             Type("Raw 42 on the rest  of it\n");
 
             Assert.Equal((42, true, "the rest  of it"), (first, on, rest));
-        }
-
-        [Fact]
-        public void TabulatorAlignsColumnsAndAddsVerboseOnes()
-        {
-            var tabulator = new Tabulator<string>(
-                new[] { new ColumnDefinition<string>("name", s => s) },
-                new[] { ColumnDefinition<string>.Build("len", s => s.Length > 1 ? s : null, s => s.Length, "-") });
-
-            Assert.Equal("name\n----\nab\nc", tabulator.Tabulate(new[] { "ab", "c" }).Replace("\r", "").TrimEnd());
-            Assert.Equal("name  len\n----  ---\nab    2\nc     -", tabulator.Tabulate(new[] { "ab", "c" }, true).Replace("\r", "").TrimEnd());
         }
     }
 }

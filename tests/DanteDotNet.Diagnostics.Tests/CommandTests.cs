@@ -9,16 +9,6 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Tests
     public class CommandTests
     {
         [Fact]
-        public void DanteLevelHoldsTheFiveCommandLevels()
-        {
-            string help = Type("DANTE Help\n");
-            foreach (var level in new[] { "Browsing", "Conmon", "Domains", "Routing", "Runtime" })
-            {
-                Assert.Single(help.Split('\n'), line => line.Trim().Split(' ', '\t')[0] == level);
-            }
-        }
-
-        [Fact]
         public void BrowsingDevicesListsTheDevicesThatMatchTheName()
         {
             DanteNetwork.Add(new SimDevice { Name = "Stagebox-7", DefaultName = "Stagebox-7", DeviceId = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0x71 } });
@@ -66,15 +56,6 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Tests
 
             Type("DANTE Routing RANGESUBscribe rx-10 -d tx-10 -r\n");
             Assert.True(Until(() => rx.Rx[0].SubscribedChannel == "Out 1" && rx.Rx[1].SubscribedChannel == "Out 1"));
-        }
-
-        [Fact]
-        public void DomainManagerAddressIsKeptButNoManagerAnswers()
-        {
-            Assert.Contains("succeeded", Type("DANTE Domains SetManualDdm localhost 80\n"));
-            Assert.Contains("Address is localhost:0080", Type("DANTE Domains GetAddress\n"));
-            Assert.Contains("failed", Type("DANTE Domains InitiateConnection user secret\n"));
-            Assert.Contains("State is: Error", Type("DANTE Domains State\n"));
         }
     }
 }

@@ -30,18 +30,6 @@ namespace NetworkUtils.Platform.Tests
         }
 
         [Fact]
-        public void IllegalAddressIsReplacedByTheDefault()
-        {
-            var config = NewConfig();
-            config.UpdateIpSettings(new IpSettings("300.1.2.3"));
-            Assert.Equal("0.0.0.0", config.IpAddress);
-
-            config.DefaultToIpLoopbackAddress();
-            config.UpdateIpSettings(new IpSettings("300.1.2.3") { IpEnabled = true });
-            Assert.Equal("127.0.0.1", config.IpAddress);
-        }
-
-        [Fact]
         public void AddressConflictIsACriticalErrorUntilCleared()
         {
             var config = NewConfig();

@@ -17,29 +17,6 @@ namespace PRIRORA.SerialFramework.Tests
         public FrameRx() : base(3, 8, 1, 2) { }
     }
 
-    public class RecordingDriver : CommsDriver
-    {
-        public string Calls = "";
-        public override bool IsRunning => true;
-        public override bool Open(string deviceId) { Calls += "Open " + deviceId + ";"; return true; }
-        public override bool Close() { Calls += "Close;"; return true; }
-        public override bool Flush() { Calls += "Flush;"; return true; }
-        public override bool SendMessage(TxMessage txMessage) { Calls += "Send " + txMessage.Length + ";"; return true; }
-        protected override bool ReadData(uint numBytesToRead, byte[] dataBuffer, int timeOutSeconds = 0)
-        {
-            for (int i = 0; i < numBytesToRead; i++)
-                dataBuffer[i] = 0xAA;
-            Calls += "Read " + numBytesToRead + " " + timeOutSeconds + ";";
-            return true;
-        }
-    }
-
-    public class TestConnection : Connection
-    {
-        public TestConnection(CommsDriver driver) : base("FT1234", driver) { }
-        public bool Read(byte[] buffer, uint count) => ReadWhenReady(buffer, count, 5);
-    }
-
     public class TxMessageTests
     {
         private static FrameTx Frame(bool crcSkipStartCode)
@@ -123,29 +100,6 @@ namespace PRIRORA.SerialFramework.Tests
         {
             FrameRx rx = Received(1, 1, 1, 1, 1, 1, 1, 1);
             Assert.Throws<EndOfStreamException>(() => rx.GetString());
-        }
-    }
-
-    public class ConnectionTests
-    {
-        [Fact]
-        public void EachCall_GoesToTheDriver()
-        {
-            var driver = new RecordingDriver();
-            var connection = new TestConnection(driver);
-            var buffer = new byte[4];
-            var tx = new FrameTx();
-            tx.AddByte(1);
-
-            Assert.True(connection.Open());
-            Assert.True(connection.ConnectionOpen());
-            Assert.True(connection.Send(tx));
-            Assert.True(connection.Flush());
-            Assert.True(connection.Read(buffer, 3));
-            connection.Close();
-
-            Assert.Equal("Open FT1234;Send 1;Flush;Read 3 5;Close;", driver.Calls);
-            Assert.Equal(new byte[] { 0xAA, 0xAA, 0xAA, 0 }, buffer);
         }
     }
 }

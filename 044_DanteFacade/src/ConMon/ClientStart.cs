@@ -124,7 +124,7 @@ namespace DanteFacade.ConMon
         /// <summary>
         /// RxStatus.None when the client holds no such subscription.
         /// </summary>
-        public unsafe RxStatus Status
+        public unsafe RxStatus RxStatus
         {
             get
             {
@@ -183,7 +183,7 @@ namespace DanteFacade.ConMon
 
         public override string ToString()
         {
-            return string.Format("[{0}@{1}: {2}]", NamedChannelType.GetName(m_channelType), m_deviceName, Status);
+            return string.Format("[{0}@{1}: {2}]", NamedChannelType.GetName(m_channelType), m_deviceName, RxStatus);
         }
     }
 }

@@ -1,5 +1,8 @@
 namespace DanteFacade.ConMon
 {
+    /// <summary>
+    /// Has no state; creating one does nothing.
+    /// </summary>
     public class ClockingStatusControlMessageFactory
     {
         public ClockingStatusControlMessageFactory()

@@ -4,6 +4,10 @@ namespace DanteFacade.ConMon
 	{
 		TX = 0,
 		RX = 1,
+		/// <summary>
+		/// A request that reaches this client is an incoming (RX) message.
+		/// </summary>
+		Request = RX,
 	}
 
 	public enum ChannelType : int
@@ -22,6 +26,15 @@ namespace DanteFacade.ConMon
 		/// types.
 		/// </summary>
 		None = 65535,
+		/// <summary>
+		/// Other names the WelveZo code gives the channels that carry vendor messages: the three a device's replies
+		/// come on, and the ones a monitoring message goes on to all devices and to a named one.
+		/// </summary>
+		SignalFilterActive = Control,
+		DanteSignalFilterType = VendorBroadcast,
+		DanteSignalFilterHighPassFrequency = Monitoring,
+		Multicast = VendorBroadcast,
+		Unicast = Monitoring,
 	}
 
 	public enum ClientEvent : int
@@ -78,6 +91,22 @@ namespace DanteFacade.ConMon
 		InvalidReply = 259,
 		Policy = 260,
 		TxNoChannel = 272,
+		/// <summary>
+		/// Statuses that the diagnostics name and that no native library here reports.
+		/// </summary>
+		Resolving = 3,
+		ActiveMatch = 20,
+		Subscribed = 21,
+		Timeout = 273,
+		ActiveMismatch = 274,
+		Failed = 275,
+		Underflow = 276,
+		/// <summary>
+		/// Other names the diagnostics give the same statuses.
+		/// </summary>
+		ActiveMulticast = Multicast,
+		Unsubscribed = None,
+		Pending = Preparing,
 	}
 
 	public enum SwitchVlanId : int

@@ -373,7 +373,7 @@ namespace DanteFacade.ConMon
 
             // Reached even when options were null above; the summary is built only when connected
             // and both option and state checks pass.
-            if ((ConMonManagerClientConnectionState.Connected == ConnectionState) && (SystemOptionsValid() && SystemStateValid()))
+            if ((ConMonManagerClientConnectionState.Connected == ConnectionState) && (SystemOptionsValid && SystemStateValid))
             {
                 s_traceSource.TraceEvent(TraceEventType.Verbose, 0, "Options changed; interfaces now: {0}.", GetInterfacesSummary(true));
             }

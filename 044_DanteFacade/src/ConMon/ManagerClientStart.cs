@@ -36,14 +36,14 @@ namespace DanteFacade.ConMon
             return new ManagerInterface(name != null ? new string(name) : string.Empty, Module1.cmm_interface_get_index(iface), Module1.cmm_interface_get_mac_address(iface));
         }
 
-        protected unsafe bool SystemOptionsValid()
+        protected unsafe bool SystemOptionsValid
         {
-            return Module1.cmm_client_get_system_options((cmm_client*)m_id.ToPointer()) != null;
+            get { return Module1.cmm_client_get_system_options((cmm_client*)m_id.ToPointer()) != null; }
         }
 
-        protected unsafe bool SystemStateValid()
+        protected unsafe bool SystemStateValid
         {
-            return Module1.cmm_client_get_system_state((cmm_client*)m_id.ToPointer()) != null;
+            get { return Module1.cmm_client_get_system_state((cmm_client*)m_id.ToPointer()) != null; }
         }
 
         /// <summary>Asks the manager to use the named interfaces, primary first.</summary>

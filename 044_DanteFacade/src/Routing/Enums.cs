@@ -37,7 +37,7 @@ namespace DanteFacade.Routing
 	public enum DeviceState : int
 	{
 		/// <summary>
-		/// Closed is the only negative state; the others run upward from Deleting to Active.
+		/// Closed and the states below it are negative; the others run upward from Deleting to Active.
 		/// </summary>
 		Closed = -1,
 		Deleting = 0,
@@ -46,5 +46,20 @@ namespace DanteFacade.Routing
 		Resolved = 3,
 		Querying = 4,
 		Active = 5,
+		/// <summary>
+		/// States that the routing device's handlers name and that no native library here reports; being below
+		/// Active, none of them counts as ready.
+		/// </summary>
+		Opened = -2,
+		Unknown = -3,
+		Offline = -4,
+		Online = -5,
+		Rebooting = -6,
+		Restarting = -7,
+		WaitingForReboot = -8,
+		/// <summary>
+		/// Ready is Active: the device is up and takes requests.
+		/// </summary>
+		Ready = Active,
 	}
 }

@@ -202,7 +202,7 @@ namespace PRIRORA.AssignerLib
 			{
 				// Prepare data goes to the switch before it is stored and before OnControlPrepared
 				// runs. Validity set there then overrides whatever validity was passed on here.
-				HelperFunctions.PassOnPrepareData(e, owner.deltaSwitchFunction, owner.PassLegendsThrough, true, true, false);
+				HelperFunctions.PassOnPrepareData(e, owner.deltaSwitchFunction, owner.PassLegendsThrough, passBaseColoursThrough:true, bufferOutput:true, disableDestruction:false);
 				LatestPrepareEventArgs = e;
 				owner.OnControlPrepared();
 			}

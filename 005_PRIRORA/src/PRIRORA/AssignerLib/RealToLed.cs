@@ -145,7 +145,7 @@ namespace PRIRORA.AssignerLib
 			public override void Prepare(PrepareEventArgs e)
 			{
 				// Just pass it on to the function
-				HelperFunctions.PassOnPrepareData(e, owner.ledFunction, false, true, true, true);
+				HelperFunctions.PassOnPrepareData(e, owner.ledFunction, passLegendsThrough:false, passBaseColoursThrough:true, bufferOutput:true, disableDestruction:true);
 			}
 
 			#endregion

@@ -264,7 +264,7 @@ namespace PRIRORA.AssignerLib
 			public override void Prepare(PrepareEventArgs e)
 			{
 				// Just pass it on to the function
-				HelperFunctions.PassOnPrepareData(e, owner.switchFunction, false, owner.PassBaseColourThrough, true, !owner.DisplayOnly);
+				HelperFunctions.PassOnPrepareData(e, owner.switchFunction, passLegendsThrough:false, passBaseColoursThrough:owner.PassBaseColourThrough, bufferOutput: true, disableDestruction: !owner.DisplayOnly);
 			}
 			#endregion
 		}

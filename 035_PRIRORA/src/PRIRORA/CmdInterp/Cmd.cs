@@ -18,13 +18,13 @@ namespace PRIRORA.CmdInterp
         /// <summary>
         /// Constructor for a command with zero arguments
         /// </summary>
-        public Cmd( string name, string desc, CmdDelegate cmdDelegate )
-            : base( name, desc )
+        public Cmd( string name, string help, CmdDelegate cmd )
+            : base( name, help )
         {
-            PriroraAssert.Assert( cmdDelegate != null );
+            PriroraAssert.Assert( cmd != null );
             PriroraAssert.Assert( !name.Contains( ' ' ), "Command names must not have spaces" );
 
-            m_callback = cmdDelegate;
+            m_callback = cmd;
             m_callbackWithArgs = null;
             m_argumentDefs = null;
         }
@@ -32,18 +32,18 @@ namespace PRIRORA.CmdInterp
         /// <summary>
         /// Constructor for a command with argument definitions
         /// </summary>
-        public Cmd( string name, string desc, CmdArgsDelegate cmdDelegate, params Argument[] args )
-            : base( name, desc )
+        public Cmd( string name, string help, CmdArgsDelegate cmd, params Argument[] argumentDefs )
+            : base( name, help )
         {
-            PriroraAssert.Assert( cmdDelegate != null );
-            PriroraAssert.Assert( args != null );
+            PriroraAssert.Assert( cmd != null );
+            PriroraAssert.Assert( argumentDefs != null );
             PriroraAssert.Assert( !name.Contains( ' ' ), "Command names must not have spaces" );
 
             m_callback = null;
-            m_callbackWithArgs = cmdDelegate;
+            m_callbackWithArgs = cmd;
             // An empty params list still takes the argument path, so the callback runs only after
             // UserArgumentValues reports Valid.
-            m_argumentDefs = args;
+            m_argumentDefs = argumentDefs;
         }
 
         /// <summary>

@@ -58,25 +58,25 @@ namespace DanteDotNet.Diagnostics
         static readonly EnumSwitchArgumentsHelper<RxStatus> statusSwitches = new EnumSwitchArgumentsHelper<RxStatus>
             (new Dictionary<char, RxStatus>
                 {
-                    {'o', RxStatus.Multicast}
+                    {'o', RxStatus.ActiveMulticast}
                     ,
-                    {'i', RxStatus.Unicast}
+                    {'i', RxStatus.ActiveMatch}
                     ,
-                    {'t', RxStatus.TxNoChannel}
+                    {'t', RxStatus.Timeout}
                     ,
-                    {'n', RxStatus.None}
+                    {'n', RxStatus.ActiveMismatch}
                     ,
-                    {'z', RxStatus.NoConnection}
+                    {'z', RxStatus.Unsubscribed}
                     ,
-                    {'p', RxStatus.Preparing}
+                    {'p', RxStatus.Pending}
                     ,
-                    {'r', RxStatus.Resolved}
+                    {'r', RxStatus.Resolving}
                     ,
-                    {'x', RxStatus.CommsError}
+                    {'x', RxStatus.Failed}
                     ,
-                    {'u', RxStatus.Unresolved}
+                    {'u', RxStatus.Underflow}
                     ,
-                    {'d', RxStatus.Domain}
+                    {'d', RxStatus.Subscribed}
                 }
             );
 
@@ -135,7 +135,7 @@ namespace DanteDotNet.Diagnostics
             if (status.Length > 0)
             {
                 Console.WriteLine("Filtering by rx status {0}.", status.AsString(false, false));
-                o = o.Where(c => status.Contains(c.Status));
+                o = o.Where(c => status.Contains(c.RxStatus));
             }
 
             // The device filter is a case-insensitive substring match, so a partial name such as

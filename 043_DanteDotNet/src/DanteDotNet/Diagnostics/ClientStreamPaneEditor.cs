@@ -24,7 +24,7 @@ namespace DanteDotNet.Diagnostics
 			(
 				new ColumnDefinition<ClientSubscription>( "device",     cs => cs.DeviceName ),
 				new ColumnDefinition<ClientSubscription>( "channel",    cs => cs.Channel ),
-				new ColumnDefinition<ClientSubscription>( "status",     cs => cs.Status ),
+				new ColumnDefinition<ClientSubscription>( "status",     cs => cs.RxStatus ),
 				new ColumnDefinition<ClientSubscription>( "valid",      cs => cs.IsValid.ToCheckMarkString() ),
 				new ColumnDefinition<ClientSubscription>( "inst. id",   cs => cs.InstanceId ),
 				Build<MultiNetworkEndpoint>( "availability",    cs => cs.Addresses, ep => GetAvailableNetworks( ep ).AsString( false, false, " " ), null ),

@@ -133,7 +133,7 @@ namespace WelveZo.Device
             {
                 // Returns null for an unknown ID, which ClearMethod relies on to skip states for
                 // components this device does not hold.
-                return componentsById.TryGetValueOrDefault(componentId, null);
+                return DictionaryHelperFunctions.TryGetValueOrDefault(componentsById, componentId, null);
             }
         }
 

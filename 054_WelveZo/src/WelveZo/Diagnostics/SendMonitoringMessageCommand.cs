@@ -36,7 +36,7 @@ namespace WelveZo.Diagnostics
             arguments.GetValueForArgument(DestinationDeviceNameArgumentName, out string destination);
             var payloads = PRIRORA.WelveZo.Implementation.Messaging.MessageComposer.Instance.ComposeMessagePayloads(operation, args, false);
             // A null destination means multicast to all devices; a named one is sent unicast.
-            DanteFacade.ConMon.ChannelType channelType = destination == null ? DanteFacade.ConMon.ChannelType.VendorBroadcast : DanteFacade.ConMon.ChannelType.Monitoring;
+            DanteFacade.ConMon.ChannelType channelType = destination == null ? DanteFacade.ConMon.ChannelType.Multicast : DanteFacade.ConMon.ChannelType.Unicast;
             // Each payload is sent separately with the same channel type and null or named
             // destination.
             foreach(var payload in payloads)

@@ -37,7 +37,6 @@ namespace PRIRORA.NetworkTypes
         IconFromList,
         IntListReadonly,
         Led,
-        LED = Led,
         LedGroup,
         LedSteady,
         None,
@@ -128,9 +127,13 @@ namespace PRIRORA.NetworkTypes
         BoolController,
         Quality,
         DecibelsAsLimitedPercentageOfMaxRating,
-        Decibels = dB,
         InformationList,
         LedHalfBrightness,
         ProgressPopup,
+        FormattedText,
+        ColourFullWidth,
+        ToggleSwitch,
+        LED = Led,
+        Decibels = dB,
     }
 }

@@ -6,7 +6,6 @@ namespace PRIRORA.NetworkTypes
         DisplayUnitsUnknown,
         // The unit that a value's DisplayAs implies (ms for times).
         Native,
-        Auto = Native,
         minutes,
         seconds,
         Hz,
@@ -44,6 +43,10 @@ namespace PRIRORA.NetworkTypes
         Plain,
         Seconds,
         Off,
+        Blank,
+        LedBrightness,
+        Words,
+        Auto = Native,
         Unknown = DisplayUnitsUnknown,
         Default = Native,
         NONE = None,
@@ -53,7 +56,5 @@ namespace PRIRORA.NetworkTypes
         CENTIMETERS = Centimetres,
         FEET = Feet,
         INCHES = Inches,
-        Blank,
-        LedBrightness,
     }
 }

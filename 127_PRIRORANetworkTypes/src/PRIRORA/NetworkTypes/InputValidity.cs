@@ -8,8 +8,15 @@ namespace PRIRORA.NetworkTypes
         InputInvalid,
         // Takes no input, but is not shown greyed out.
         NotGreyed,
+        // Neither valid nor invalid yet: set on purpose (PassOnPrepareData), unlike the uncollated Unknown.
+        Undetermined,
+        Simple,
+        TwoPress,
+        InvalidStateful,
+        InvalidStateless,
+        PositiveButton,
+        InstantsOnly,
         // Other names the callers give the same three states.
-        Undetermined = InputValidUnknown,
         Unknown = InputValidUnknown,
         Indifferent = InputValidUnknown,
         Valid = InputValid,
@@ -31,10 +38,6 @@ namespace PRIRORA.NetworkTypes
         Empty = InputValidUnknown,
         LocalDimension = InputValid,
         NoFunction = InputInvalid,
-        Simple,
-        TwoPress,
-        InvalidStateful,
-        InvalidStateless,
-        PositiveButton,
+        AlwaysValid = InputValid,
     }
 }

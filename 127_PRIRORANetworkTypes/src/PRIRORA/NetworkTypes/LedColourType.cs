@@ -10,7 +10,6 @@ namespace PRIRORA.NetworkTypes
         Red,
         Black,
         Automatic,
-        ColourNone = None,
         Default,
         GreenRedAmber,
         Blink,
@@ -36,9 +35,11 @@ namespace PRIRORA.NetworkTypes
         StreamOff,
         Unknown,
         RegularityFilterSource,
+        Amber,
+        Dark,
+        ColourNone = None,
         Unspecified = NotSet,
         Green_Light = LightGreen,
         Blue_Light = LightBlue,
-        Amber,
     }
 }

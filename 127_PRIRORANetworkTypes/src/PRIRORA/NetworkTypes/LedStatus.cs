@@ -8,6 +8,7 @@ namespace PRIRORA.NetworkTypes
         Flash,
         // No status given.
         Unknown,
+        Heartbeat,
         FixedOn = On,
         Repeated = On,
         LedOn = On,
@@ -16,6 +17,5 @@ namespace PRIRORA.NetworkTypes
         LedOff = Off,
         SolidOn = On,
         Flashing = Flash,
-        Heartbeat,
     }
 }

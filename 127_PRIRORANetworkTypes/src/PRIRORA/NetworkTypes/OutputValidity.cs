@@ -10,8 +10,13 @@ namespace PRIRORA.NetworkTypes
         Momentary,
         // Not valid, but not shown greyed out.
         NotGreyed,
+        // Neither valid nor invalid yet: set on purpose (PassOnPrepareData), unlike the uncollated Unknown.
+        Undetermined,
+        Simple,
+        TwoPress,
+        Stateful,
+        InvalidStateless,
         // Other names the callers give the same states.
-        Undetermined = OutputValidUnknown,
         Unknown = OutputValidUnknown,
         Indifferent = OutputValidUnknown,
         Valid = OutputValid,
@@ -32,9 +37,7 @@ namespace PRIRORA.NetworkTypes
         NotReady = OutputValidUnknown,
         LocalDimension = OutputValid,
         NoGrouping = OutputInvalid,
-        Simple,
-        TwoPress,
-        Stateful,
-        InvalidStateless,
+        Undefined = OutputValidUnknown,
+        ValueValid = OutputValid,
     }
 }

@@ -19,6 +19,11 @@ namespace PRIRORA.NetworkTypes
         Triggered,
         // Puts a switch back to its initial state.
         Reset,
+        LongPress,
+        Pulse,
+        TwoPressStart,
+        TwoPressComplete,
+        TwoPressCancelled,
         // Other names the callers give the same events.
         Closed = Press,
         KeyDown = Press,
@@ -40,10 +45,9 @@ namespace PRIRORA.NetworkTypes
         NoAction = NotSet,
         Pressed = Press,
         Released = Release,
-        LongPress,
-        Pulse,
-        TwoPressStart,
-        TwoPressComplete,
-        TwoPressCancelled,
+        SwitchedOn = On,
+        SwitchedOff = Off,
+        SwitchOpened = Release,
+        Toggled = Toggle,
     }
 }

@@ -18,6 +18,8 @@ namespace PRIRORA.Telnet
         private const byte Iac = 255;
         private const byte Sb = 250;
         private const byte Se = 240;
+        private const byte Will = 251;
+        private const byte Dont = 254;
 
         private static readonly object s_lock = new object();
         private static readonly List<TcpClient> s_clients = new List<TcpClient>();
@@ -113,8 +115,8 @@ namespace PRIRORA.Telnet
                         int command = stream.ReadByte();
                         if (command == Sb)
                             while ((b = stream.ReadByte()) >= 0 && b != Se) { }
-                        else if (command != Iac && command >= Se)
-                            stream.ReadByte();
+                        else if (command >= Will && command <= Dont)
+                            stream.ReadByte(); // WILL, WONT, DO and DONT carry an option byte
                         if (command != Iac)
                             continue;
                     }

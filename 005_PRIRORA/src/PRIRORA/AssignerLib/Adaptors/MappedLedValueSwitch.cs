@@ -61,9 +61,9 @@ namespace PRIRORA.AssignerLib.Adaptors
                 HelperFunctions.PassOnPrepareData(e,
                                                   _handlerSet._function,
                                                   _handlerSet.PassLegendsThrough,
-                                                  true,
-                                                  true,
-                                                  true);
+                                                  passOnBaseColour: true,
+                                                  passOnLegendColour: true,
+                                                  passOnDisplayUnits: true);
             }
         }
 

@@ -57,9 +57,9 @@ namespace PRIRORA.AssignerLib.Adaptors
                 HelperFunctions.PassOnPrepareData(e,
                                                   _handlerSet._function,
                                                   _handlerSet.PassLegendsThrough,
-                                                  true,
-                                                  true,
-                                                  true);
+                                                  passOnBaseColour: true,
+                                                  passOnLegendColour: true,
+                                                  passOnDisplayUnits: true);
 
                 // The validity is recorded after the prepare data has been passed on.
                 // CanToggleControl reads it on the next release. Until the first Prepare it holds

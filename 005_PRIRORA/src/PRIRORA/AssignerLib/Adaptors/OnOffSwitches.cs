@@ -70,17 +70,17 @@ namespace PRIRORA.AssignerLib.Adaptors
 
                 HelperFunctions.PassOnPrepareData(e,
                                                   _handlerSet.OnSwitchFunction,
-                                                  false,
-                                                  _handlerSet.PassBaseColourThroughToOnSwitch,
-                                                  true,
-                                                  true);
+                                                  passOnLegends: false,
+                                                  passOnBaseColour: _handlerSet.PassBaseColourThroughToOnSwitch,
+                                                  passOnLegendColour: true,
+                                                  passOnDisplayUnits: true);
 
                 HelperFunctions.PassOnPrepareData(e,
                                                   _handlerSet.OffSwitchFunction,
-                                                  false,
-                                                  _handlerSet.PassBaseColourThroughToOffSwitch,
-                                                  true,
-                                                  true);
+                                                  passOnLegends: false,
+                                                  passOnBaseColour: _handlerSet.PassBaseColourThroughToOffSwitch,
+                                                  passOnLegendColour: true,
+                                                  passOnDisplayUnits: true);
             }
 
            

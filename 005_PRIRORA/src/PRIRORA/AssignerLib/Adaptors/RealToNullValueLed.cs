@@ -108,12 +108,12 @@ namespace PRIRORA.AssignerLib.Adaptors
             // Legends are not copied, so the LED keeps its own legends, while the regular is
             // copied and validity is set to undetermined.
             HelperFunctions.PassOnPrepareData (
-                e,
-                this.ledFunction,
-                false,
-                true,
-                true,
-                false);
+                from:                     e,
+                to:                       this.ledFunction,
+                passOnLegends:            false,
+                passOnRegular:            true,
+                setValidityToUndetermined: true,
+                setValidityToInvalid:     false);
 
             // Stored so that later display values can be judged against the range and format of
             // this prepare.

@@ -104,12 +104,12 @@ namespace PRIRORA.AssignerLib.Adaptors
                 // Legends are copied only when none were supplied, so explicit legends are never
                 // overwritten by the input switch.
                 HelperFunctions.PassOnPrepareData(
-                    e,
-                    parent.ledFunction,
-                    parent.PassLegendsThrough,
-                    true,
-                    true,
-                    false);
+                    from:            e,
+                    to:              parent.ledFunction,
+                    passOnLegends:   parent.PassLegendsThrough,
+                    passOnRegular:   true,
+                    setValidityToUndetermined: true,
+                    setValidityToInvalid: false);
             }
 
             public override void Display (ValueEventArgs e)

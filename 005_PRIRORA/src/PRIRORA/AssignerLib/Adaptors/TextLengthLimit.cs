@@ -65,12 +65,12 @@ namespace PRIRORA.AssignerLib.Adaptors
         private void PassOnPrepare (PrepareEventArgs context)
         {
             HelperFunctions.PassOnPrepareData (
-                context,
-                lengthLimitedFunctionCopy,
-                true,
-                true,
-                true,
-                false);
+                from:                      context,
+                to:                        lengthLimitedFunctionCopy,
+                passOnLegends:             true,
+                passOnRegular:             true,
+                setValidityToUndetermined: true,
+                setValidityToInvalid:      false);
         }
 
         /// <summary>

@@ -320,13 +320,13 @@ namespace PRIRORA.DanteDotNet.ConMon
 
     private bool GetSystemOptionsValid()
     {
-      return base.SystemOptionsValid();
+      return base.SystemOptionsValid;
     }
 
 
     private bool GetSystemStateValid()
     {
-      return base.SystemStateValid();
+      return base.SystemStateValid;
     }
 
 

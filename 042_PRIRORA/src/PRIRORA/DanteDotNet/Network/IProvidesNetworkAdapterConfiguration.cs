@@ -11,7 +11,9 @@ namespace PRIRORA.DanteDotNet.Network
         None,
         CmmDefaults,
         StandardConfigFile,
-        ToSpecification
+        ToSpecification,
+        // Named by a configuration provider; no configuration applies it.
+        Primary
     }
 
     /// <summary>

@@ -81,15 +81,14 @@ namespace PRIRORA.DanteDotNet.Routing
                         // Current address has changed for at least one network; notify parent device
                         switch (m_parentDevice.State)
                         {
-                            case DeviceState.Closed:
-                            case DeviceState.Deleting:
-                            case DeviceState.Error:
-                            case DeviceState.Resolving:
+                            case DeviceState.Unknown:
+                            case DeviceState.Offline:
+                            case DeviceState.Online:
                                 break;
 
-                            case DeviceState.Resolved:
-                            case DeviceState.Querying:
-                            case DeviceState.Active:
+                            case DeviceState.Rebooting:
+                            case DeviceState.Restarting:
+                            case DeviceState.WaitingForReboot:
                                 m_parentDevice.OrderMenu(modifiedNetworks);
                                 break;
 

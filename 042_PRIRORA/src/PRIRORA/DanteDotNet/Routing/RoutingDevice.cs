@@ -261,13 +261,13 @@ namespace PRIRORA.DanteDotNet.Routing
 				// own handler here and removes it in the handler or in Dispose.
 				deviceStateRefreshTimer.Elapsed += DeviceStateRefreshTimerElapsedHandler;
 				break;
-			case DeviceState.Active:
+			case DeviceState.Ready:
 				foreach (IDeviceStatusHandler statusHandler in DeviceStatusHandlers)
 				{
 					statusHandler.ValidateStatus();
 				}
 				break;
-			case DeviceState.Error:
+			case DeviceState.Opened:
 			{
 				bool? flag = IsOnline;
 				bool flag2 = true;
@@ -282,8 +282,8 @@ namespace PRIRORA.DanteDotNet.Routing
 			}
 			// Keepalive and component polling run only while Ready; every other state, including
 			// Opened and Resolved, stops both timers.
-			keepaliveTimer.Enabled = newState == DeviceState.Active;
-			componentUpdateTimer.Enabled = newState == DeviceState.Active;
+			keepaliveTimer.Enabled = newState == DeviceState.Ready;
+			componentUpdateTimer.Enabled = newState == DeviceState.Ready;
 		}
 
 		private void KeepaliveTimerElapsed(object sender, ElapsedEventArgs e)
@@ -298,7 +298,7 @@ namespace PRIRORA.DanteDotNet.Routing
 					bool flag2 = true;
 					// Pings are sent only to a device known online and in Ready; null IsOnline
 					// counts as not online.
-					if (flag.GetValueOrDefault() == flag2 & flag.HasValue && State == DeviceState.Active)
+					if (flag.GetValueOrDefault() == flag2 & flag.HasValue && State == DeviceState.Ready)
 					{
 						PingRequest pingRequest = new PingRequest { Callback = HandlePingResult };
 						Devices.EnqueueRequestWork(() => Ping(pingRequest), GetResourceId(), false);
@@ -331,7 +331,7 @@ namespace PRIRORA.DanteDotNet.Routing
 				{
 					bool? flag = IsOnline;
 					bool flag2 = true;
-					if (flag.GetValueOrDefault() == flag2 & flag.HasValue && State == DeviceState.Active)
+					if (flag.GetValueOrDefault() == flag2 & flag.HasValue && State == DeviceState.Ready)
 					{
 						foreach (KeyValuePair<DeviceComponentId, uint[]> current in GetComponentsForUpdating())
 						{
@@ -532,7 +532,7 @@ namespace PRIRORA.DanteDotNet.Routing
 				HasValidChannels = false;
 				return;
 			}
-			if (State < DeviceState.Active)
+			if (State < DeviceState.Ready)
 			{
 				HasValidChannels = false;
 				return;

@@ -76,7 +76,7 @@ namespace PRIRORA.WelveZo.Device
 
             // NoResult and NoParameterId name no specific parameter, which is what lets the
             // composer build a request for everything.
-            return new Arguments(Result.None, ParameterId.BulkStatus) { CommsContract = commsContract };
+            return new Arguments(Result.NoResult, ParameterId.NoParameterId) { CommsContract = commsContract };
         }
 
         /// <summary>

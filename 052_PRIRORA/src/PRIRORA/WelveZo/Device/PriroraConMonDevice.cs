@@ -132,24 +132,24 @@ namespace PRIRORA.WelveZo.Device
 			PriroraAssert.Assert(response != null);
 			Arguments responseOperationArgs = response.OperationArguments;
 
-			// None and Set (a command, not a status) carry nothing further to process; the listed transport and
+			// Ok and SessionTransit carry nothing further to process; the listed transport and
 			// decode errors are traced and recorded in LastMonitoringError but otherwise dropped.
 			switch (responseOperationArgs.Result)
 			{
-				case Result.None:
-				case Result.Set:
+				case Result.Ok:
+				case Result.SessionTransit:
 					return;
 
-				case Result.BadChecksum:
-				case Result.DataAssumedCorrupt:
-				case Result.UnhandledResultCode:
-				case Result.UndefinedParameter:
+				case Result.TransportInUse:
+				case Result.ServerTooBusy:
+				case Result.SequenceError:
+				case Result.DecodeError:
 					// Serious enough to warn about.
 					TraceMessage(TraceEventType.Warning, "Encountered error {0}.", responseOperationArgs.Result);
 					LastMonitoringError = responseOperationArgs.Result;
 					break;
 
-				case Result.UnsupportedProtocolVersion:
+				case Result.ProtocolVersionRejected:
 					_contractService.CheckImage();
 					return;
 
@@ -212,7 +212,7 @@ namespace PRIRORA.WelveZo.Device
 			// Components that bypass buffering are sent at once as a SessionTransit operation; all
 			// others go through the server service.
 			if (priroraConMonDeviceComponent.ShouldBypassBuffering)
-				return ((ITxManagerDelegate)this).TransmitArguments(new Arguments(Result.Set, ParameterStateExtensions.ToParameterStates(priroraConMonDeviceComponent, state)));
+				return ((ITxManagerDelegate)this).TransmitArguments(new Arguments(Result.SessionTransit, ParameterStateExtensions.ToParameterStates(priroraConMonDeviceComponent, state)));
 
 			return _serverService.ResolveMenuItem(priroraConMonDeviceComponent, state);
 		}
@@ -230,7 +230,7 @@ namespace PRIRORA.WelveZo.Device
 			var statesByComponentToBypassBuffering
 				= statesByComponentList.Where(statesByComponentItem => statesByComponentItem.Key.ShouldBypassBuffering).ToList();
 			if (statesByComponentToBypassBuffering.Count > 0)
-				result |= ((ITxManagerDelegate)this).TransmitArguments(new Arguments(Result.Set, ParameterStateExtensions.ToParameterStateCollections(statesByComponentToBypassBuffering, grouped: false)));
+				result |= ((ITxManagerDelegate)this).TransmitArguments(new Arguments(Result.SessionTransit, ParameterStateExtensions.ToParameterStateCollections(statesByComponentToBypassBuffering, grouped: false)));
 
 			var statesByComponentToUseStreaming
 				= statesByComponentList.Where(statesByComponentItem => !statesByComponentItem.Key.ShouldBypassBuffering).ToList();

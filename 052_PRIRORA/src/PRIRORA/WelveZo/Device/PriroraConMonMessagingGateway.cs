@@ -75,7 +75,7 @@ namespace PRIRORA.WelveZo.Device
       {
          // Responses and other directions are dropped here, so only incoming requests ever reach a
          // device.
-         if (e.Direction == ChannelDirection.RX)
+         if (e.Direction == ChannelDirection.Request)
          {
             ProcessInstruction(e);
          }
@@ -94,11 +94,11 @@ namespace PRIRORA.WelveZo.Device
          //
          switch (instructionArgs.ChannelType)
          {
-            // Only the three channel types that carry vendor replies are forwarded; every other channel type
+            // Only the three signal-filter channel types are forwarded; every other channel type
             // is silently ignored.
-            case ChannelType.Control:
-            case ChannelType.VendorBroadcast:
-            case ChannelType.Monitoring:
+            case ChannelType.SignalFilterActive:
+            case ChannelType.DanteSignalFilterType:
+            case ChannelType.DanteSignalFilterHighPassFrequency:
                ForwardMonitoringInstruction(instructionArgs.Instruction);
                break;
          }

@@ -44,8 +44,8 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Network
 
         public IEnumerable<ConfigurationMode> GetConfigurationModes()
         {
-            // Only configuration to the specified adapters is ever reported.
-            yield return ConfigurationMode.ToSpecification;
+            // Only the primary network is ever reported.
+            yield return ConfigurationMode.Primary;
         }
 
         public event EventHandler SpecificationBecameReady;

@@ -20,5 +20,20 @@ namespace PRIRORA.WelveZo.Implementation.Operations
 		UnhandledResultCode,
 		UndefinedParameter,
 		UnsupportedProtocolVersion,
+		/// <summary>
+		/// Results that the device code names and that no decoder here produces.
+		/// </summary>
+		TransportInUse,
+		ServerTooBusy,
+		SequenceError,
+		DecodeError,
+		Ok = -1,
+		/// <summary>
+		/// Other names the device code gives the same results: no result, the operation that sets states on a
+		/// device, and a rejected protocol version.
+		/// </summary>
+		NoResult = None,
+		SessionTransit = Set,
+		ProtocolVersionRejected = UnsupportedProtocolVersion,
 	}
 }
