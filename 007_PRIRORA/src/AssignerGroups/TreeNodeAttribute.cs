@@ -88,7 +88,7 @@ namespace AssignerGroups
 							var controlId = pair.Value.ControlId;
 							var pluginId = pair.Value.FunctionId;
 
-							Assigner.TheAssigner.AssignById (controlId, controlId.Location, pluginId, pluginId.Location);
+							PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById (controlId, controlId.Location, pluginId, pluginId.Location);
 						}
 						catch (Exception ex)
 						{

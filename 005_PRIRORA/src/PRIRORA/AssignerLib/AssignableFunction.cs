@@ -101,6 +101,9 @@ namespace PRIRORA.AssignerLib
 
         public ValueEventArgs LastDisplayedValue => _lastDisplayedValue;
 
+        /// <summary>Whether a newly assigned control is sent the last displayed value at once.</summary>
+        protected bool SentToDisplaysOnAssignment { get; set; } = true;
+
         internal static bool EnableOptions
         {
             set { _toggleVerboseOutput = value; }
@@ -308,7 +311,7 @@ namespace PRIRORA.AssignerLib
                     // shared prepare data.
                     control.AddTemplate((PrepareEventArgs)PrepareData.Clone());
 
-                    if (_lastDisplayedValue != null)
+                    if (_lastDisplayedValue != null && SentToDisplaysOnAssignment)
                     {
                         // A new control also gets the last value at once, so it does not wait for
                         // the next send.

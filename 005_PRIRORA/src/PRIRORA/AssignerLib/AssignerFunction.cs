@@ -77,6 +77,18 @@ namespace PRIRORA.AssignerLib
             }
         }
 
+        /// <summary>
+        /// As above; with sentToDisplaysOnAssignment false a newly assigned control is not sent the
+        /// last displayed value at once.
+        /// </summary>
+        protected AssignerFunction(FunctionId functionId, DisplayAs displayAs, ValueEventArgs initialValue, InputValidity inputValid,
+                                   OutputValidity outputValid, DisplayUnits displayUnits, LedColourType baseColour,
+                                   bool sentToDisplaysOnAssignment, bool addFunction = true)
+                    : this(functionId, displayAs, initialValue, inputValid, outputValid, displayUnits, baseColour, addFunction)
+        {
+            SentToDisplaysOnAssignment = sentToDisplaysOnAssignment;
+        }
+
         protected InputValidity InputValid
         {
             get { return _inputValid; }

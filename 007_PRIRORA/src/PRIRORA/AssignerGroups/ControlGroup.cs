@@ -44,7 +44,7 @@ namespace PRIRORA.AssignerGroups
 		private static readonly SeverityTraceSource _tracer = new SeverityTraceSource ("ControlGroup");
 
 		private static readonly NetworkFunctionId _noFunction =
-			new NetworkFunctionId ("No Function", AssignerRegularity.Any, 0, 0, AssignerFunctionLocation.Local);
+			new NetworkFunctionId (CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.Local);
 		private static readonly NetworkControlId _dummyControlId = new NetworkControlId ("ControlGroup.DummyControlId", AssignerRegularity.Any, 0, 0, AssignerControlLocation.Local);
 
 		public ControlGroupId Id => _controlGroupId;
@@ -194,7 +194,7 @@ namespace PRIRORA.AssignerGroups
 					DisposeSymbol ();
 
 					_functionGroup = functionGroup;
-					_functionGroup.CheckDialog (this);
+					_functionGroup.RegisterControlGroup (this);
 				}
 			}
 		}
@@ -205,7 +205,7 @@ namespace PRIRORA.AssignerGroups
 			{
 				if (_functionGroup != null)
 				{
-					_functionGroup.CheckMethod (this);
+					_functionGroup.UnregisterControlGroup (this);
 					_functionGroup = null;
 				}
 			}
@@ -258,7 +258,7 @@ namespace PRIRORA.AssignerGroups
 				// connected while bound.
 				if (currentlyDisconnected && !disconnect && _functionGroup != null)
 				{
-					_functionGroup.CheckTemplate (this);
+					_functionGroup.RegisterAssignment (this);
 				}
             
 				DeployView ();

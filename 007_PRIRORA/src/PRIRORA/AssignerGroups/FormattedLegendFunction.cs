@@ -31,7 +31,7 @@ namespace PRIRORA.AssignerGroups
             var helper = new AutoEventAssignerControl(name + "_HelperCtrl");
             helper.PrepareChanged += OnPrepareChanged;
             AddLegends(legendNames);
-            Assigner.TheAssigner.AssignByName (helper, originalFunctionName, regularity, regular, index, originalFunctionLocation);
+            AssignerLib.Assigner.TheAssigner.AssignByName (helper, originalFunctionName, regularity, regular, index, originalFunctionLocation);
         }
 
         #endregion

@@ -16,7 +16,7 @@ namespace PRIRORA.AssignerGroups
         // Static Members
         //
 
-        private static readonly NetworkFunctionId _noFunctionId = new NetworkFunctionId("No Function", AssignerRegularity.Unassignable, 0, 0, AssignerFunctionLocation.Internal);
+        private static readonly NetworkFunctionId _noFunctionId = new NetworkFunctionId(AssignerLib.CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.Internal);
         public static readonly FunctionGroupId BlankFunctionGroupId = new FunctionGroupId("BlankFunctionGroup", AssignerRegularity.Unassignable, 0, 0);
         /// <summary>
         /// This id must stay declared above BlankFunctionGroup. Static fields initialise in text
@@ -283,7 +283,7 @@ namespace PRIRORA.AssignerGroups
             }
             if (!controlGroup.DisconnectedFromControls)
             {
-                var controlIds = controlGroup.GetNetworkControlIds();
+                var controlIds = controlGroup.ChangeAssistant();
                 // Mapped ids are taken once, so index i lines up with control i.
                 var functionIdsArray = blankFunctionGroup ? null : GetMappedFunctionIds().ToArray();
                 for (int i = 0; i < controlIds.Count; ++i)
@@ -291,9 +291,9 @@ namespace PRIRORA.AssignerGroups
                     var controlId = controlIds[i];
                     // A disconnected control is skipped but still uses up its index, so later
                     // controls keep their matching function.
-                    if (!ControlGroup.IsControlDisconnected(controlId))
+                    if (!ControlGroup.TestNode(controlId))
                     {
-                        Singleton<GroupManager>.Instance.GroupContentAssigner.AssignNetworkFunctionToControl(controlId, blankFunctionGroup ? _noFunctionId : functionIdsArray[i]);
+                        Singleton<GroupManager>.Instance.GroupContentAssigner.FormatPciture(controlId, blankFunctionGroup ? _noFunctionId : functionIdsArray[i]);
                     }
                 }
             }
@@ -310,7 +310,7 @@ namespace PRIRORA.AssignerGroups
                 TraceSource.TraceEvent(TraceEventType.Error, 0, "FunctionGroup {0} has {1} group(s), ControlGroup {2} needs {3}", Id, NumFunctionGroups, controlGroup.Id, controlGroup.NumControlGroups);
                 return;
             }
-            IReadOnlyList<ControlGroup> containedControlGroups = controlGroup.GetContainedControlGroups();
+            IReadOnlyList<ControlGroup> containedControlGroups = controlGroup.EnableDatabase();
             if (blankFunctionGroup)
             {
                 foreach (var containedControlGroup in containedControlGroups)

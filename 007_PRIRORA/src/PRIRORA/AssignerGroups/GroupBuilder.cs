@@ -116,7 +116,7 @@ namespace PRIRORA.AssignerGroups
         /// <summary>
         /// Function group which will overload Assigner action controls to perform no actions.
         /// </summary>
-        public static readonly NetworkFunctionId NoFunctionId = new NetworkFunctionId("No Function", AssignerRegularity.All, 0, 0, AssignerFunctionLocation.Assigner);
+        public static readonly NetworkFunctionId NoFunctionId = new NetworkFunctionId(CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.Assigner);
 
         /// <summary>
         /// Helper function id for switching an LED on.

@@ -80,7 +80,7 @@ namespace PRIRORA.AssignerGroups
 			{
 				// Assignment waits until every swapper is filled, because an assigned StubStack
 				// can swap as soon as its LED reports on.
-				Assigner.TheAssigner.AssignById(
+				AssignerLib.Assigner.TheAssigner.AssignById(
 					kvp.Key, kvp.Value, kvp.Value.Location);
 			}
 		}

@@ -24,7 +24,7 @@ namespace PRIRORA.AssignerGroups
             AddLegends(legendNames);
             // Uses this function's own regularity, regular and index, so the source function must
             // exist at that same position.
-            Assigner.TheAssigner.AssignByName(helper, originalFunctionName, functionId.Regularity, functionId.Regular, functionId.Index, originalFunctionLocation);
+            AssignerLib.Assigner.TheAssigner.AssignByName(helper, originalFunctionName, functionId.Regularity, functionId.Regular, functionId.Index, originalFunctionLocation);
         }
         #endregion
 

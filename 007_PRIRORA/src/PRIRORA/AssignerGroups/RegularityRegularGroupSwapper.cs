@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Threading;
 
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerLib.LedPatterns;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 
@@ -93,7 +92,7 @@ namespace PRIRORA.AssignerGroups
 			stub.DisplayIfValidChanged += HandleRegularityRegularChanged;
 			// No need to store it, as we don't need to interact with it
 
-			Assigner.TheAssigner.AssignById(
+			AssignerLib.Assigner.TheAssigner.AssignById(
 				stub, 
 				regularityRegularFunctionId,
 				regularityRegularFunctionId.Location

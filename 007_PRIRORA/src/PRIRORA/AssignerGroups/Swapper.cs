@@ -88,7 +88,7 @@ namespace PRIRORA.AssignerGroups
             // The control is named from the function id plus the suffix and assigned to that id,
             // so values shown on the function arrive in SwapperControl.Display.
             var assignerControl = new SwapperControl(functionId.Name + controlNameSuffix, functionId.Regularity, functionId.Regular, functionId.Index, this);
-            Assigner.TheAssigner.AssignById(assignerControl, functionId, functionId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(assignerControl, functionId, functionId.Location);
         }
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("EnumDrivenGroupSwapper", SourceLevels.Warning);
 

@@ -3,9 +3,9 @@ namespace AssignerGroups.Debugger
     /// <summary>
     /// Exposes two read-only integer values; nothing shown sets them.
     /// </summary>
-    internal interface AspectScope
+    internal interface IconSerializer
     {
-        int ClearReference { get; }
-        int EnableContext { get; }
+        int ResolveStream { get; }
+        int HideFunction { get; }
     }
 }

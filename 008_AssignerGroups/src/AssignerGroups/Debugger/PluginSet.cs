@@ -11,7 +11,7 @@ namespace AssignerGroups.Debugger
 	/// Tree node for a set of function groups that share everything up to the first field where
 	/// they differ. Its children split the set by that field.
 	/// </summary>
-	internal class PluginSet : FileStream, ViewList, AspectScope
+	internal class ActivityStack : AssistantLoader, ViewTree, IconSerializer
 	{
 		private bool clearReferenceComputed;
 		private int clearReference;
@@ -20,7 +20,7 @@ namespace AssignerGroups.Debugger
 		private bool viewDrive;
 		private bool sortAddin;
 
-		public PluginSet(int treeEditor, IEnumerable<FunctionGroupId> functionGroupIds) :
+		public ActivityStack(int treeEditor, IEnumerable<FunctionGroupId> functionGroupIds) :
 			base(treeEditor)
 		{
 			Allocate(functionGroupIds);
@@ -32,18 +32,18 @@ namespace AssignerGroups.Debugger
 		public HashSet<int> Regulars { get; private set; }
 		public HashSet<int> Indices { get; private set; }
 
-		public int ClearReference {
+		public int ResolveStream {
 			get {
 				if (!clearReferenceComputed) {
 					PopulateChildren();
 
-					var childrenAsTreeNodes = Children.OfType<AspectScope>().ToList();
+					var childrenAsTreeNodes = Children.OfType<IconSerializer>().ToList();
 					if (childrenAsTreeNodes.Count > 0) {
-						// The most common ClearReference among the children wins. Example:
+						// The most common ResolveStream among the children wins. Example:
 						// children with 3, 3 and 5 give 3. On a tie, the first group to appear is
 						// kept, because OrderByDescending is a stable sort.
 						clearReference = childrenAsTreeNodes
-							.Select(x => x.ClearReference)
+							.Select(x => x.ResolveStream)
 							.GroupBy(c => c, c => c)
 							.OrderByDescending(g => g.Count())
 							.First().Key;
@@ -59,16 +59,16 @@ namespace AssignerGroups.Debugger
 				return clearReference;
 			}
 		}
-		public int EnableContext {
+		public int HideFunction {
 			get {
 				if (!enableContextComputed) {
 					PopulateChildren();
 
-					var childrenAsTreeNodes = Children.OfType<AspectScope>().ToList();
+					var childrenAsTreeNodes = Children.OfType<IconSerializer>().ToList();
 					if (childrenAsTreeNodes.Count > 0) {
-						// Same majority vote as ClearReference, applied to EnableContext.
+						// Same majority vote as ResolveStream, applied to HideFunction.
 						enableContext = childrenAsTreeNodes
-							.Select(x => x.EnableContext)
+							.Select(x => x.HideFunction)
 							.GroupBy(c => c, c => c)
 							.OrderByDescending(g => g.Count())
 							.First().Key;
@@ -83,7 +83,7 @@ namespace AssignerGroups.Debugger
 			}
 		}
 
-		public event EventHandler firstManager;
+		public event EventHandler managerInitialized;
 
 		public bool ViewDrive {
 			get { return viewDrive; }
@@ -105,50 +105,50 @@ namespace AssignerGroups.Debugger
 			}
 		}
 
-		public bool DetachMethod() {
+		public bool SearchDevice() {
 			// True when this node or any of its descendants is flagged.
 			return viewDrive || sortAddin;
 		}
 
-		public void UncheckDeployment()
+		public void RemoveVector()
 		{
 			// Cleared first so that the flag only reflects the children's current values.
 			ViewDrive = false;
 
 			PopulateChildren();
 
-			var childrenAsTreeNodes = Children.OfType<AspectScope>().ToList();
+			var childrenAsTreeNodes = Children.OfType<IconSerializer>().ToList();
 			// With one child or none, nothing can disagree, so the node stays unflagged.
 			if (childrenAsTreeNodes.Count > 1)
 			{
-				var wrappedAs = childrenAsTreeNodes[0].ClearReference;
-				// Set when any child's ClearReference differs from the first child's. Example:
+				var wrappedAs = childrenAsTreeNodes[0].ResolveStream;
+				// Set when any child's ResolveStream differs from the first child's. Example:
 				// children with 1, 1 and 2 flag this node.
-				ViewDrive |= childrenAsTreeNodes.Any(x => x.ClearReference != wrappedAs);
+				ViewDrive |= childrenAsTreeNodes.Any(x => x.ResolveStream != wrappedAs);
 
-				var instanceAs = childrenAsTreeNodes[0].EnableContext;
-				ViewDrive |= childrenAsTreeNodes.Any(x => x.EnableContext != instanceAs);
+				var instanceAs = childrenAsTreeNodes[0].HideFunction;
+				ViewDrive |= childrenAsTreeNodes.Any(x => x.HideFunction != instanceAs);
 			}
 
 			// Recurses so that every descendant recomputes its own flag too.
-			foreach (var child in Children.OfType<ViewList>())
+			foreach (var child in Children.OfType<ViewTree>())
 			{
-				child.UncheckDeployment();
+				child.RemoveVector();
 			}
 		}
 
-		public override GtNodeChildData OpenAction()
+		public override GtNodeChildData ConnectSolution()
 		{
 			// Children are only built on demand, so they must exist before the base type opens the
 			// node.
 			PopulateChildren();
-			return base.OpenAction();
+			return base.ConnectSolution();
 		}
 
 		/// <summary>
 		/// Returns data about this node, as a group tree node. Used in the Debugger.
 		/// </summary>
-		public override GroupTreeNodeData InsertPage()
+		public override GroupTreeNodeData EnableDatabase()
 		{
 			return new GtFuncGroupsSimpleNodeData(Guid, Name, Regularities, Regulars, Indices);
 		}
@@ -245,19 +245,19 @@ namespace AssignerGroups.Debugger
 				fnames.Sort();
 
 				// Each distinct value becomes one child, in sorted order. A single match gives a
-				// leaf, and several give a nested PluginSet that splits on the next differing
+				// leaf, and several give a nested ActivityStack that splits on the next differing
 				// field.
 				foreach (var group in fnames.Select(fname => FunctionGroupIds.Where(fg => fg.Name == fname).ToList())) {
 					if (group.Count == 1)
 					{
-						var groupNode = new ActionService(GroupDebugger.Instance.ProcessTemplate(), group[0], string.Empty);
-						groupNode.firstManager += Child_CheckedChanged;
+						var groupNode = new ConditionQueue(GroupDebugger.Instance.OrderStream(), group[0], string.Empty);
+						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 					else
 					{
-						var groupNode = new PluginSet(GroupDebugger.Instance.ProcessTemplate(), group);
-						groupNode.firstManager += Child_CheckedChanged;
+						var groupNode = new ActivityStack(GroupDebugger.Instance.OrderStream(), group);
+						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 				}
@@ -272,14 +272,14 @@ namespace AssignerGroups.Debugger
 				{
 					if (group.Count == 1)
 					{
-						var groupNode = new ActionService(GroupDebugger.Instance.ProcessTemplate(), group[0], string.Empty);
-						groupNode.firstManager += Child_CheckedChanged;
+						var groupNode = new ConditionQueue(GroupDebugger.Instance.OrderStream(), group[0], string.Empty);
+						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 					else
 					{
-						var groupNode = new PluginSet(GroupDebugger.Instance.ProcessTemplate(), group);
-						groupNode.firstManager += Child_CheckedChanged;
+						var groupNode = new ActivityStack(GroupDebugger.Instance.OrderStream(), group);
+						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 				}
@@ -294,14 +294,14 @@ namespace AssignerGroups.Debugger
 				{
 					if (group.Count == 1)
 					{
-						var groupNode = new ActionService(GroupDebugger.Instance.ProcessTemplate(), group[0], string.Empty);
-						groupNode.firstManager += Child_CheckedChanged;
+						var groupNode = new ConditionQueue(GroupDebugger.Instance.OrderStream(), group[0], string.Empty);
+						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 					else
 					{
-						var groupNode = new PluginSet(GroupDebugger.Instance.ProcessTemplate(), group);
-						groupNode.firstManager += Child_CheckedChanged;
+						var groupNode = new ActivityStack(GroupDebugger.Instance.OrderStream(), group);
+						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 				}
@@ -319,8 +319,8 @@ namespace AssignerGroups.Debugger
 					}
 					foreach (var g in tree)
 					{
-						var groupNode = new ActionService(GroupDebugger.Instance.ProcessTemplate(), g.Value, string.Empty);
-						groupNode.firstManager += Child_CheckedChanged;
+						var groupNode = new ConditionQueue(GroupDebugger.Instance.OrderStream(), g.Value, string.Empty);
+						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 					break;
@@ -334,7 +334,7 @@ namespace AssignerGroups.Debugger
 		private void Child_CheckedChanged(object sender, EventArgs e)
 		{
 			// The sort state of this node is the same as the sorted state of the children.
-			SortAddin = Children.OfType<ViewList>().Any(c => c.DetachMethod());
+			SortAddin = Children.OfType<ViewTree>().Any(c => c.SearchDevice());
 		}
 
 		/// <summary>
@@ -343,7 +343,7 @@ namespace AssignerGroups.Debugger
 		private void OnChanged() {
 			// The delegate is copied to a local before the null check, so the handler seen by the
 			// check is the one invoked.
-			var changed = firstManager;
+			var changed = managerInitialized;
 			if (changed != null)
 				changed(this, null);
 		}

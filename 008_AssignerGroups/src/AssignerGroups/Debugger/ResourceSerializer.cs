@@ -3,9 +3,9 @@ namespace AssignerGroups.Debugger
 	/// <summary>
 	/// A command that can be executed
 	/// </summary>
-	internal interface ResourceSerializer
+	internal interface XmlFileInfo
 	{
 		/// <summary>Execute the command</summary>
-		void ConnectDevice();
+		void ResolveTreeNode();
 	}
 }

@@ -5,10 +5,10 @@ namespace AssignerGroups.Debugger
     /// <summary>
     /// Exposes an event plus a query and an action.
     /// </summary>
-    internal interface ViewList
+    internal interface ViewTree
     {
-        event EventHandler firstManager;
-        bool DetachMethod();
-        void UncheckDeployment();
+        event EventHandler managerInitialized;
+        bool SearchDevice();
+        void RemoveVector();
     }
 }

@@ -293,7 +293,7 @@ namespace PRIRORA.AssignerGroups
         {
             NetworkFunctionId = networkFunctionId;
 
-            AssignableFunction assignableFunction = ((IAssignerInternals)Assigner.TheAssigner).FindFunctionLocally(networkFunctionId.Name,
+            AssignableFunction assignableFunction = ((IAssignerInternals)AssignerLib.Assigner.TheAssigner).FindFunctionLocally(networkFunctionId.Name,
                                                                                                                    networkFunctionId.Regularity,
                                                                                                                    networkFunctionId.Regular,
                                                                                                                    networkFunctionId.Index);

@@ -12,9 +12,15 @@ namespace PRIRORA.NetworkTypes
     [KnownType(typeof(CreateProxyControlBatchElem))]
     [KnownType(typeof(EpireProxyControlBatchElem))]
     [KnownType(typeof(ReturnExpiredFunctionHandleBatchElem))]
+    [KnownType(typeof(ReturnProxyDisplayBatchElem))]
+    [KnownType(typeof(ReturnProxyPrepareAndControlInfoBatchElem))]
+    [KnownType(typeof(ReturnNewFunctionAddedElem))]
     [ProtoInclude(100, typeof(CreateProxyControlBatchElem))]
     [ProtoInclude(101, typeof(EpireProxyControlBatchElem))]
     [ProtoInclude(102, typeof(ReturnExpiredFunctionHandleBatchElem))]
+    [ProtoInclude(103, typeof(ReturnProxyDisplayBatchElem))]
+    [ProtoInclude(104, typeof(ReturnProxyPrepareAndControlInfoBatchElem))]
+    [ProtoInclude(105, typeof(ReturnNewFunctionAddedElem))]
     public abstract class AssignerBatchElem
     {
         /// <summary>
@@ -110,5 +116,75 @@ namespace PRIRORA.NetworkTypes
         [DataMember]
         [ProtoMember(2)]
         public int ControlHandle { get; set; }
+    }
+
+    /// <summary>
+    /// Service to client: the function's display value for its proxy control.
+    /// </summary>
+    [DataContract]
+    [ProtoContract]
+    public class ReturnProxyDisplayBatchElem : AssignerBatchElem
+    {
+        public ReturnProxyDisplayBatchElem()
+        {
+        }
+
+        public ReturnProxyDisplayBatchElem(int functionHandle, ValueEventArgs display)
+        {
+            FunctionHandle = functionHandle;
+            Display = display;
+        }
+
+        [DataMember]
+        [ProtoMember(1)]
+        public int FunctionHandle { get; set; }
+
+        [DataMember]
+        [ProtoMember(2)]
+        public ValueEventArgs Display { get; set; }
+    }
+
+    /// <summary>
+    /// Service to client: the function's prepare data and the handle of the proxy control made
+    /// for it.
+    /// </summary>
+    [DataContract]
+    [ProtoContract]
+    public class ReturnProxyPrepareAndControlInfoBatchElem : AssignerBatchElem
+    {
+        public ReturnProxyPrepareAndControlInfoBatchElem()
+        {
+        }
+
+        public ReturnProxyPrepareAndControlInfoBatchElem(int functionHandle, int controlHandle, PrepareEventArgs prepare)
+        {
+            FunctionHandle = functionHandle;
+            ControlHandle = controlHandle;
+            Prepare = prepare;
+        }
+
+        [DataMember]
+        [ProtoMember(1)]
+        public int FunctionHandle { get; set; }
+
+        [DataMember]
+        [ProtoMember(2)]
+        public int ControlHandle { get; set; }
+
+        [DataMember]
+        [ProtoMember(3)]
+        public PrepareEventArgs Prepare { get; set; }
+    }
+
+    /// <summary>
+    /// Service to client: a function has been added to the assigner.
+    /// </summary>
+    [DataContract]
+    [ProtoContract]
+    public class ReturnNewFunctionAddedElem : AssignerBatchElem
+    {
+        [DataMember]
+        [ProtoMember(1)]
+        public FunctionId FunctionId { get; set; }
     }
 }

@@ -6,5 +6,6 @@ namespace PRIRORA.NetworkTypes
         Local,
         Main,
         PhysicalLedButton,
+        Assigner = Local,
     }
 }

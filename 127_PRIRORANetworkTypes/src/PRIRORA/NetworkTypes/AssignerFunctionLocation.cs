@@ -22,5 +22,8 @@ namespace PRIRORA.NetworkTypes
         Ned,
         RalneRen,
         ServerPc,
+        // Other names the callers give the function in this process's own assigner.
+        Internal = Local,
+        Assigner = Local,
     }
 }

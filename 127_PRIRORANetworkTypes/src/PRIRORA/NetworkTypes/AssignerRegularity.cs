@@ -131,5 +131,10 @@ namespace PRIRORA.NetworkTypes
         ToneBusBlock,
         MatrixOutput,
         Midi,
+        Unassignable,
+        Singular,
+        Led,
+        Any = Global,
+        All = Global,
     }
 }

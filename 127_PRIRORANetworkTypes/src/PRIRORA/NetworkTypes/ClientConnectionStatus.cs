@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum ClientConnectionStatus
     {
         // Members are added by the parts that name them.
+        Connected,
+        Disconnected,
+        Stopped,
     }
 }

@@ -8,5 +8,6 @@ namespace PRIRORA.NetworkTypes
         OnAir,
         Setup,
         Hub,
+        AxpManager,
     }
 }

@@ -29,6 +29,9 @@ namespace PRIRORA.NetworkTypes
             Address = e.Address;
             EndPointIpAddress = e.EndPointIpAddress;
             IsLocal = e.IsLocal;
+            InstanceId = e.InstanceId;
+            Index = e.Index;
+            ConnectivityMode = e.ConnectivityMode;
         }
 
         public EndpointConnectionData()
@@ -54,6 +57,26 @@ namespace PRIRORA.NetworkTypes
         [DataMember]
         [ProtoMember(5)]
         public bool IsLocal { get; set; }
+
+        /// <summary>The id the service gave this client when it connected.</summary>
+        [DataMember]
+        [ProtoMember(6)]
+        public int InstanceId { get; set; }
+
+        /// <summary>The client's surface: its connection index and connectivity mode name.</summary>
+        [DataMember]
+        [ProtoMember(7)]
+        public int? Index { get; set; }
+
+        [DataMember]
+        [ProtoMember(8)]
+        public string ConnectivityMode { get; set; }
+
+        /// <summary>Machine, type and instance id, for traces.</summary>
+        public string DiagName()
+        {
+            return EndpointMachineName + "|" + EndpointType + "|" + InstanceId;
+        }
 
         public override string ToString()
         {

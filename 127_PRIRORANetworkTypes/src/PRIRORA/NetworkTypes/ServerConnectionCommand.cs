@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum ServerConnectionCommand
     {
         // Members are added by the parts that name them.
+        Connect,
+        Disconnect,
+        UpdateSurfaceId,
     }
 }

@@ -201,6 +201,8 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(194, typeof(AppNetworkModeValueEventArgs))]
     [KnownType(typeof(LicenceManagerArgs.LicensedFeaturesValueEventArgs))]
     [ProtoInclude(195, typeof(LicenceManagerArgs.LicensedFeaturesValueEventArgs))]
+    [KnownType(typeof(IODevice.ClassificationsValueEventArgs))]
+    [ProtoInclude(196, typeof(IODevice.ClassificationsValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -18,7 +18,7 @@ namespace RalneRen.Platform
 		private readonly PRIRORA.RalneRen.Platform.Backup.IPerformsStackDumps stackDumper;
 
 		public BackupDataAssignerFunction(PRIRORA.RalneRen.Platform.Backup.IReportsDataTransferProgress progressReporter, PRIRORA.RalneRen.Platform.Backup.IPerformsStackDumps stackDumper)
-			: base("BackupLogs", PRIRORA.NetworkTypes.AssignerRegularity.Quanta)
+			: base("BackupLogs", PRIRORA.NetworkTypes.AssignerRegularity.Quanta, 0, 0)
 		{
 			this.progressReporter = progressReporter;
 			this.stackDumper = stackDumper;

@@ -11,13 +11,15 @@ using PRIRORA.RalneRen.Platform.SoftwareUpdate;
 using PRIRORA.SystemStartSequencerClientLib;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace RalneRen.Platform
 {
     internal sealed class ControlSoftwareUpdateFunction : AssignerFunction
     {
         public ControlSoftwareUpdateFunction()
-            : base("ControlSoftwareUpdate", AssignerRegularity.SystemStart, displayOutputLocation: DisplayAs.ProgressPopup)
+            : base("ControlSoftwareUpdate", AssignerRegularity.SystemStart, 0, 0, displayAs: DisplayAs.ProgressPopup)
         {
         }
 

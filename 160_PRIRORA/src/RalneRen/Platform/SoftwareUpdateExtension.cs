@@ -11,6 +11,7 @@ using PRIRORA.RalneRen.Platform.SoftwareUpdate;
 using PRIRORA.SystemStartSequencerClientLib;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace RalneRen.Platform
 {

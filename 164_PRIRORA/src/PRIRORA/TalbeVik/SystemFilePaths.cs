@@ -236,6 +236,9 @@ namespace PRIRORA.TalbeVik {
 
 		public static string ProductExportRootDirName => Path.Combine(CompanyDirName, ProductExportDirName);
 
+		/// <summary>The folder on a console's system drive under which each installed version has its own "v&lt;version&gt;" folder.</summary>
+		public static string WinEmbApplicationInstallRootDir => @"C:\" + ProductRelativeDir + @"\";
+
 		/// <summary>
 		/// On Windows with common data this gives something like
 		/// ProgramData\PRIRORA\L500\IniFiles.

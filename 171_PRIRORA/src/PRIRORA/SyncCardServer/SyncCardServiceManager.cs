@@ -75,7 +75,7 @@ namespace PRIRORA.SyncCardServer
 
     public void StartSyncCardService()
     {
-      new PerSessionManagedService(typeof(SyncCardService), typeof(ISyncCardService), new Binding[] { Bindings.MakeSyncCardNetPipeBinding() }).OpenService();
+      new PerSessionManagedService(typeof(SyncCardService), typeof(ISyncCardService), new Binding[] { DefaultBindings.MakeSyncCardNetPipeBinding() }).OpenService();
     }
 
 

@@ -6,5 +6,8 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         None,
         Source,
         Destination,
+        Input,
+        Output,
+        System,
     }
 }

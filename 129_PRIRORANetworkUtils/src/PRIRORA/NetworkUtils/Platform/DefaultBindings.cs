@@ -21,6 +21,12 @@ namespace PRIRORA.NetworkUtils.Platform
             return new NetNamedPipeBinding(NetNamedPipeSecurityMode.None);
         }
 
+        /// <summary>The pipe between the sync card's program and the sync card service on the same machine.</summary>
+        public static Binding MakeSyncCardNetPipeBinding()
+        {
+            return MakeDefaultNetPipeBinding();
+        }
+
         public static Binding MakeLargeMessageTcpBinding()
         {
             var binding = new NetTcpBinding(SecurityMode.None);

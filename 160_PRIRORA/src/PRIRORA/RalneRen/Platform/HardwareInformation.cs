@@ -7,6 +7,7 @@ using System.Management;
 using PRIRORA.Severity;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib.Platform;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.RalneRen.Platform
 {

@@ -2,7 +2,7 @@ using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
-using PRIRORA.RalneRen.Platform.ConsoleName;
+using ConsoleNameConfiguration = PRIRORA.NetworkUtils.Platform.HostNameUtils;
 using PRIRORA.RalneRen.Platform.DisplayStrings;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.UtilsLib;
@@ -43,15 +43,15 @@ namespace PRIRORA.RalneRen.Platform
 			{
 				// Kept in a field so that SetControlSoftwareUpdatersVersionDataName can reach it
 				// later; the other viewers are created without keeping a reference.
-				controlSoftwareUpdater = new global::RalneRen.Platform.ControlSoftwareUpdater();
+				controlSoftwareUpdater = new global::RalneRen.Platform.SoftwareUpdateExtension();
 			}
 			if (initOptions.HasFlag(RalneRenInitFlags.HardwareConfigurationStoreMaster))
 			{
-				ConsoleHardwareConfigStore.JoinFunction(true);
+				ConsoleHardwareConfigStore.Initialise(true);
 			}
 			else if (initOptions.HasFlag(RalneRenInitFlags.HardwareConfigurationStoreSlave))
 			{
-				ConsoleHardwareConfigStore.JoinFunction(false);
+				ConsoleHardwareConfigStore.Initialise(false);
 			}
 			if (initOptions.HasFlag(RalneRenInitFlags.ConnectivityModeViewer))
 			{
@@ -81,7 +81,7 @@ namespace PRIRORA.RalneRen.Platform
 		{
 			if (controlSoftwareUpdater != null)
 			{
-				controlSoftwareUpdater.SetVersionDataName(name);
+				controlSoftwareUpdater.StartUpdateWithVersionData(name);
 			}
 			else
 			{
@@ -93,7 +93,7 @@ namespace PRIRORA.RalneRen.Platform
 
 		#region Private members
 
-        private static global::RalneRen.Platform.ControlSoftwareUpdater controlSoftwareUpdater;
+        private static global::RalneRen.Platform.SoftwareUpdateExtension controlSoftwareUpdater;
 
         private static SeverityTraceSource traceSource = new SeverityTraceSource("RalneRenInit", SourceLevels.Information);
 

@@ -9,6 +9,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.TalbeVik;
 using PRIRORA.UtilsLib;
 using ConsoleProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration
 {

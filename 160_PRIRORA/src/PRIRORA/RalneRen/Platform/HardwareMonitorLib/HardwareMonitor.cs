@@ -70,7 +70,7 @@ namespace PRIRORA.RalneRen.Platform.HardwareMonitorLib
             else if (Options.IsBroadcastFamily)
             {
                 // The thresholds below depend on whether this is the venue machine.
-                bool onVenueMachine = MotherboardUtils.IsOnVenueMachine;
+                bool onVenueMachine = global::RalneRen.Platform.KnownProcessorCheck.IsExpectedProcessor();
 
                 s_trace.TraceEvent(TraceEventType.Information, 0, "We are " + 
                     (onVenueMachine ? "" : "not ") + 

@@ -127,7 +127,7 @@ namespace PRIRORA.RalneRen.Platform.SettingsViewer
             // A null text default means CurrentName falls back to the console name until an
             // ownership name is received.
             m_danteOwnershipNameSetting = new FunctionViewerControl(danteOwnershipNameSettingId,
-                new TextValueEventArgs(null));
+                new TextValueEventArgs((string)null));
             // The handlers are attached after both controls exist, because either event recomputes
             // CurrentName, and that reads both controls.
             ConsoleNameSetting.ValueChanged += ConsoleNameSettingValueChanged;

@@ -17,8 +17,8 @@ namespace PRIRORA.RalneRen.Platform.SoftwareUpdate
         static readonly SeverityTraceSource s_trace = new SeverityTraceSource("ControlSoftwareVersionListFunction", SourceLevels.Information);
 
         public ControlSoftwareVersionListFunction()
-            : base("ControlSoftwareVersionData", AssignerRegularity.SystemStart, displayOutputLocation: DisplayAs.InformationList, inputValidity: InputValidity.PositiveButton,
-                   defaultValue: null)
+            : base("ControlSoftwareVersionData", AssignerRegularity.SystemStart, 0, 0, displayAs: DisplayAs.InformationList, inputValid: InputValidity.PositiveButton,
+                   initialValue: null)
         {
             RefreshSendInformationToDisplays();
 

@@ -8,11 +8,11 @@ namespace PRIRORA.RalneRen.Platform.Telnet
 {
     public class TelnetAccessControl
     {
-        public TelnetAccessControl(Assigner assigner)
+        public TelnetAccessControl(AssignerLib.Assigner assigner)
         {
             var assignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Hidden, 0);
             assignerControl.DisplayChanged += DisplayChanged;
-            assigner.AssignByName(assignerControl, "TelnetAccess", AssignerRegularity.SystemStart, location: AssignerFunctionLocation.RalneRen);
+            assigner.AssignByName(assignerControl, "TelnetAccess", AssignerRegularity.SystemStart, 0, 0, functionLocation: AssignerFunctionLocation.RalneRen);
         }
 
         static readonly SeverityTraceSource s_trace = new SeverityTraceSource("TelnetAccessControl", SourceLevels.Information);

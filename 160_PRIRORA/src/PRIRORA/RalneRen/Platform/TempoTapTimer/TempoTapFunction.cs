@@ -27,7 +27,7 @@ namespace PRIRORA.RalneRen.Platform.TempoTapTimer
 			// The handler is subscribed before AssignByName, so a prepare event raised during
 			// assignment is not lost.
 			helperCtrl.PrepareChanged += GenerateQueue;
-			Assigner.TheAssigner.AssignByName(helperCtrl, originalFunctionName, regularity, regular, index, originalFunctionLocation);
+			AssignerLib.Assigner.TheAssigner.AssignByName(helperCtrl, originalFunctionName, regularity, regular, index, originalFunctionLocation);
 		}
 
         private readonly AutoEventAssignerControl helperCtrl;

@@ -1,0 +1,24 @@
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace PRIRORA.NetworkTypes.IODevice
+{
+    /// <summary>The device classifications a server supports.</summary>
+    [DataContract, ProtoContract]
+    public class ClassificationsValueEventArgs : ValueEventArgs
+    {
+        public ClassificationsValueEventArgs() { }
+
+        public ClassificationsValueEventArgs(Classification[] classifications)
+        {
+            Classifications = classifications;
+        }
+
+        [DataMember, ProtoMember(1)] public Classification[] Classifications { get; set; }
+
+        public override string ToDisplayString()
+        {
+            return string.Join(", ", (object[])Classifications ?? new object[0]);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace PRIRORA.IONet.Domains
+{
+    /// <summary>
+    /// One channel of an I/O (e.g. left or right of a stereo input); it shares the I/O's style.
+    /// </summary>
+    public class Component : Domain
+    {
+        public Component(Io io, ushort number, string name, Signals carriedSignals, uint summingCount)
+            : base(io, number, name, io.IOStyle)
+        {
+            CarriedSignals = carriedSignals;
+            SummingCount = summingCount;
+        }
+
+        public Signals CarriedSignals { get; }
+
+        public uint SummingCount { get; }
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PRIRORA.IONet.Parameters;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
+
+namespace PRIRORA.IONet.Domains
+{
+    /// <summary>
+    /// A node of the I/O network's tree: a host, and below it sub hosts, slots, I/Os and their
+    /// components. Each domain knows its parent, the domains below it and the network parameters
+    /// associated with it; its address follows from its place in the tree.
+    /// </summary>
+    public abstract class Domain : INameable, IDisposable
+    {
+        private readonly List<Domain> subDomains = new List<Domain>();
+        private readonly List<Parameter> parameters = new List<Parameter>();
+        private string name;
+
+        protected Domain(Domain parent, ushort number, string name, IoStyle ioStyle)
+        {
+            Parent = parent;
+            Number = number;
+            IOStyle = ioStyle;
+            this.name = name;
+            if (parent != null)
+            {
+                lock (parent.subDomains) { parent.subDomains.Add(this); }
+            }
+        }
+
+        public Domain Parent { get; }
+
+        /// <summary>
+        /// The domain's number under its parent.
+        /// </summary>
+        public ushort Number { get; }
+
+        public IoStyle IOStyle { get; }
+
+        public virtual Address Address => Parent.Address.CreateNested(Number, IOStyle);
+
+        public string Name
+        {
+            get { return name; }
+            set
+            {
+                var oldName = name;
+                if (oldName == value) { return; }
+                name = value;
+                NameChanged?.Invoke(this, new NameChangedEventArgs(oldName, value));
+            }
+        }
+
+        public event EventHandler<NameChangedEventArgs> NameChanged;
+
+        public IEnumerable<Domain> SubDomains
+        {
+            get { lock (subDomains) { return subDomains.ToArray(); } }
+        }
+
+        /// <summary>
+        /// The domain at <paramref name="address"/> in the tree from this one, or null.
+        /// </summary>
+        public Domain Get(Address address)
+        {
+            if (Address.Equals(address)) { return this; }
+            return SubDomains.Select(sub => sub.Get(address)).FirstOrDefault(found => found != null);
+        }
+
+        public IEnumerable<Parameter> Parameters
+        {
+            get { lock (parameters) { return parameters.ToArray(); } }
+        }
+
+        /// <summary>
+        /// Publishes network parameters for this domain; a parameter already associated is not
+        /// added again.
+        /// </summary>
+        public void AssociateParameters(params Parameter[] newParameters)
+        {
+            lock (parameters)
+            {
+                parameters.AddRange(newParameters.Where(p => !parameters.Contains(p)).Distinct());
+            }
+        }
+
+        public void ClearParameters()
+        {
+            lock (parameters) { parameters.Clear(); }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
+        /// Drops the domain's parameters and takes it out of its parent's tree.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!disposing) { return; }
+            NameChanged = null;
+            ClearParameters();
+            if (Parent != null)
+            {
+                lock (Parent.subDomains) { Parent.subDomains.Remove(this); }
+            }
+        }
+
+        public override string ToString() => $"{Name} [{Address}]";
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.IODevice;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
+
+namespace PRIRORA.IONet.Domains
+{
+    /// <summary>
+    /// The top domain of a device or machine on the network. Its <see cref="HostID"/> is given
+    /// when the domains manager registers it.
+    /// </summary>
+    public class Host : Domain
+    {
+        public Host(string name, DeviceID deviceId, Classification classification)
+            : base(null, 0, name, IoStyle.System)
+        {
+            DeviceID = deviceId;
+            Classification = classification;
+        }
+
+        public HostID HostID { get; internal set; }
+
+        public override Address Address => new Address(HostID);
+
+        public DeviceID DeviceID { get; internal set; }
+
+        public Classification Classification { get; }
+
+        public SampleRate AudioSampleRate { get; set; }
+
+        public NetworkStatus NetStatus { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Globalization;
+
+namespace PRIRORA.IONet
+{
+    /// <summary>
+    /// The number the network gives a host when it is registered; <see cref="Default"/> (zero)
+    /// stands for no host.
+    /// </summary>
+    public struct HostID : IEquatable<HostID>
+    {
+        public static readonly HostID Default = default(HostID);
+
+        public HostID(ushort value)
+        {
+            Value = value;
+        }
+
+        public ushort Value { get; }
+
+        public bool Equals(HostID other) => Value == other.Value;
+        public override bool Equals(object obj) => obj is HostID other && Equals(other);
+        public override int GetHashCode() => Value;
+        public static bool operator ==(HostID a, HostID b) => a.Equals(b);
+        public static bool operator !=(HostID a, HostID b) => !a.Equals(b);
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+
+namespace PRIRORA.IONet.Parameters
+{
+    /// <summary>
+    /// A parameter's new value and the one it replaces; <see cref="IsFromDevice"/> tells a value
+    /// received from the device from one requested here.
+    /// </summary>
+    public class ParameterValueUpdatedEventArgs<T> : EventArgs
+    {
+        public ParameterValueUpdatedEventArgs(T value, T oldValue, bool isFromDevice)
+        {
+            Value = value;
+            OldValue = oldValue;
+            IsFromDevice = isFromDevice;
+        }
+
+        public T Value { get; }
+        public T OldValue { get; }
+        public bool IsFromDevice { get; }
+    }
+
+    /// <summary>
+    /// Raised before the value changes; a handler may stop the value going out to the device.
+    /// </summary>
+    public class ParameterValueUpdatedPreviewEventArgs<T> : ParameterValueUpdatedEventArgs<T>
+    {
+        public ParameterValueUpdatedPreviewEventArgs(T value, T oldValue, bool isFromDevice)
+            : base(value, oldValue, isFromDevice)
+        {
+        }
+
+        public bool WillPushOutToDevice { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace PRIRORA.IONet
+{
+    /// <summary>
+    /// The kinds of signal that a connection, protocol or domain carries; a set of flags.
+    /// </summary>
+    [Flags]
+    public enum Signals
+    {
+        None = 0,
+        Audio = 1 << 0,
+        Metering = 1 << 1,
+        Serial = 1 << 2,
+        UDP = 1 << 3,
+    }
+
+    public static class SignalsExtensions
+    {
+        /// <summary>
+        /// The signals that both sets hold.
+        /// </summary>
+        public static Signals IntersectionWith(this Signals signals, Signals other)
+        {
+            return signals & other;
+        }
+    }
+}
