@@ -73,6 +73,11 @@ namespace PRIRORA.GenericFunctionLib
     /// <summary>
     /// Snapshot memento storage for dynamic automation.
     /// </summary>
-    DynamicAutomation
+    DynamicAutomation,
+
+    /// <summary>
+    /// Input time-outs (hibernation and screen saver times) kept in the showfile.
+    /// </summary>
+    FilterSystem
   }
 }

@@ -362,6 +362,7 @@ namespace PRIRORA.GenericFunctionLib
             Auto,
             Factor,
             Offset,
+            UpdateWhileDragging,
         }
 
         /// <summary>

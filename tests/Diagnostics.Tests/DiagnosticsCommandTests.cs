@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using PRIRORA.CmdInterp;
 using PRIRORA.Diagnostics;
+using PRIRORA.Diagnostics.Platform;
 using PRIRORA.Diagnostics.Reflection;
 using PRIRORA.Diagnostics.Timing;
 using PRIRORA.UtilsLib;
@@ -163,6 +166,38 @@ namespace Diagnostics.Tests
             var buckets = UsingStopwatch.GetDetailedTimingString(new List<float> { 2, 3, 12 }, 5);
             Assert.Equal(" Less than 5.00ms (2 entries, Total: 2/3 = 66.67%)" + Environment.NewLine +
                          " Less than 15.00ms (1 entries, Total: 3/3 = 100.00%)" + Environment.NewLine, buckets);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void WaitInBlockedThread(ManualResetEvent release)
+        {
+            ThreadManager.Add("Blocked");
+            release.WaitOne();
+        }
+
+        [Fact]
+        public void ThreadsListShowsRegisteredThreadsAndStackDumpLogsEachStack()
+        {
+            ListThreads.Init();
+            ListThreads.AddCommands();
+            var release = new ManualResetEvent(false);
+            var blocked = new Thread(() => WaitInBlockedThread(release)) { IsBackground = true };
+            blocked.Start();
+            while ((blocked.ThreadState & ThreadState.WaitSleepJoin) == 0) Thread.Sleep(10);
+            try
+            {
+                var text = Type("Threads List\nThreads StackDump\n");
+
+                Assert.Matches($"{blocked.ManagedThreadId,5} Blocked \\[WaitSleepJoin, Normal, background\\]", text);
+                Assert.Matches($"{Thread.CurrentThread.ManagedThreadId,5} .* \\(main\\)", text);
+                // Mono reads no other thread's stack; the calling thread's stack is always there.
+                Assert.Matches($"ListThreads: Thread {blocked.ManagedThreadId,5} Blocked \\[.*\\]:{Environment.NewLine}.*({nameof(WaitInBlockedThread)}|stack not available)", text);
+                Assert.Contains(nameof(ThreadsListShowsRegisteredThreadsAndStackDumpLogsEachStack), text);
+            }
+            finally
+            {
+                release.Set();
+            }
         }
     }
 }

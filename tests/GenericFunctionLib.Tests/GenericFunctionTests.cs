@@ -58,6 +58,20 @@ namespace GenericFunctionLib.Tests
         {
             KnownTypes.AddRange(knownTypes);
         }
+
+        // The rest of the project link: not used by these tests.
+        public IEnumerable<string> GetPermanentProjectItemsNames() => throw new NotSupportedException();
+        public void LoadProjectItem(string projectItemName, byte[] projectItemWithData) => throw new NotSupportedException();
+        public void WaitForLoadCompletion(string projectItemName) => throw new NotSupportedException();
+        public byte[] SaveProjectItem(string projectItemName, SaveRequestDataMode mode) => throw new NotSupportedException();
+        public void ClearProjectItem(string projectItemName) => throw new NotSupportedException();
+        public void SafeShutdownProjectItem(string projectItemName) => throw new NotSupportedException();
+        public void NotifyCommandModeChange(CommandMode mode) => throw new NotSupportedException();
+        public void SetInteractiveGcMode() => throw new NotSupportedException();
+        public void SetLowLatencyGcMode() => throw new NotSupportedException();
+        public void ClearUnsavedStatusFlag(string projectItemName) => throw new NotSupportedException();
+        public bool GetUnsavedStatus(string projectItemName) => throw new NotSupportedException();
+        public IEnumerable<ItemStatusData> GetAllProjectItemsStatus(bool mergeRequests) => throw new NotSupportedException();
     }
 
     /// <summary>The automation side's snapshot: a list of the mementos stored into it.</summary>

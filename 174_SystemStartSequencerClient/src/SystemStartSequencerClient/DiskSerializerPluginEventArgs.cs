@@ -10,7 +10,7 @@ using PRIRORA.Severity;
 using PRIRORA.SystemStartSequencerService;
 using PRIRORA.UtilsLib;
 
-namespace SystemStartSequencerClient
+namespace PRIRORA.SystemStartSequencerClientLib
 {
 	#region Callback handler for log messages and events.
 	/// <summary>
@@ -19,7 +19,7 @@ namespace SystemStartSequencerClient
 	/// is not held up while the host's handler runs.
 	/// </summary>
 	[CallbackBehavior(UseSynchronizationContext = false)]
-	internal class DiskSerializerPluginEventArgs : ISystemStartSequencerCallback
+	internal class SystemStartSequencerCallback : ISystemStartSequencerCallback
 	{
 		private static readonly SeverityTraceSource trace = new SeverityTraceSource("SystemStartSequencerCallbackHandler");
 		/// <summary>
@@ -38,7 +38,7 @@ namespace SystemStartSequencerClient
 		/// <summary>
 		/// Initialise with actions for all callback back types.
 		/// </summary>
-		public DiskSerializerPluginEventArgs(Action captionSet, Action urlInitialized, Action generatorID, Action<int> rootManager,
+		public SystemStartSequencerCallback(Action captionSet, Action urlInitialized, Action generatorID, Action<int> rootManager,
 			Action<DetailedProgressEventArgs> versionCache, Action previousLog, Action generatorCollection)
 		{
 			// The constructor arguments map to the actions by position only: close, print stack

@@ -38,6 +38,14 @@ namespace PRIRORA.AssignerLib
     }
 
     /// <summary>
+    /// A function that sets no DisplayAs (one that carries messages rather than a value).
+    /// </summary>
+    protected DisableableAssignerFunction(string name, AssignerRegularity regularity, int regular, int index)
+      : this(name, regularity, regular, index, DisplayAs.DisplayAsUnknown)
+    {
+    }
+
+    /// <summary>
     /// The base is always built with default enablement true; enablement here is kept by this class
     /// through the enable state.
     /// </summary>

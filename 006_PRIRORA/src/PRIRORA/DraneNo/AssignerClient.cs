@@ -15,6 +15,7 @@ namespace PRIRORA.DraneNo
     using PRIRORA.NetworkUtils.Platform;
     using PRIRORA.Severity;
     using PRIRORA.UtilsLib;
+    using MemoryPool = PRIRORA.UtilsLib.MemoryPool;
 
     /// <summary>
     /// This is the part of the client that runs with a client application and
@@ -309,7 +310,7 @@ namespace PRIRORA.DraneNo
 
                 var connectToServerRequest = new ClientSubscriptionRequestArgs
                 {
-                    Command = subscribeOnConnection ? ServerConnectionCommand.Subscribe : ServerConnectionCommand.Ping,
+                    Command = subscribeOnConnection ? ServerConnectionCommand.Connect : ServerConnectionCommand.Ping,
                     ServerLocationFromClient = this.connectionInfo.ServerLocation,
                     ClientDetails = this.connectionInfo.ClientDetails,
                 };
@@ -424,7 +425,7 @@ namespace PRIRORA.DraneNo
                 lock (this.channel)
                 {
                     args.Address = this.channel.CurrentEndpoint;
-                    args.Connected = connectionInfo.ServerStatus == ServerConnectionStatus.Subscribed;
+                    args.Connected = connectionInfo.ServerStatus == ServerConnectionStatus.ConnectedSuccessfully;
                     args.EndpointMacAddress = connectionInfo.ServerDetails.EndpointMacAddress;
                 }
 
@@ -535,9 +536,9 @@ namespace PRIRORA.DraneNo
                         this.GetServerTickOffset();
                         // This is set after the subscribe call returns, whether or not the service
                         // actually replied with a subscribed status. UpdateServerStatus swallows
-                        // its own exceptions, so the status can read Subscribed after a failed
+                        // its own exceptions, so the status can read ConnectedSuccessfully after a failed
                         // subscribe.
-                        this.connectionInfo.ServerStatus = ServerConnectionStatus.Subscribed;
+                        this.connectionInfo.ServerStatus = ServerConnectionStatus.ConnectedSuccessfully;
 
                         this.infoTraceSource.TraceEvent(
                             TraceEventType.Information,
@@ -557,7 +558,7 @@ namespace PRIRORA.DraneNo
                 }
                 else
                 {
-                    this.connectionInfo.ServerStatus = ServerConnectionStatus.NotSubscribed;
+                    this.connectionInfo.ServerStatus = ServerConnectionStatus.Disconnected;
                     this.connectionInfo.ClientDetails.InstanceId = -1;
                     // The service handles are only valid for this connection, so they are cleared
                     // on disconnect and recreated through reassignment after reconnecting.
@@ -814,7 +815,7 @@ namespace PRIRORA.DraneNo
         {
             lock (this.channel)
             {
-                return this.channel.Connected() && this.connectionInfo.ServerStatus == ServerConnectionStatus.Subscribed;
+                return this.channel.Connected() && this.connectionInfo.ServerStatus == ServerConnectionStatus.ConnectedSuccessfully;
             }
         }
 
@@ -830,7 +831,7 @@ namespace PRIRORA.DraneNo
         {
             // Reads the status without taking the channel lock or checking the connection, so the
             // result can be out of date unless the caller holds the channel lock.
-            return this.connectionInfo.ServerStatus == ServerConnectionStatus.Subscribed;
+            return this.connectionInfo.ServerStatus == ServerConnectionStatus.ConnectedSuccessfully;
         }
 
         /// <summary>

@@ -178,7 +178,7 @@ namespace PRIRORA.IODevice
                 return null;
             }
 
-            device.ReduceEditorAndDeleteImage();
+            device.BuildSettings();
             // This flag marks a device that a later Forced request may treat as auto-detected.
             device.WasAutoDetected = origin == DeviceOrigin.Detected;
 

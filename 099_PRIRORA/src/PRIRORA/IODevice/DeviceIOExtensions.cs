@@ -6,6 +6,7 @@ using PRIRORA.IODevice.Parameter;
 using PRIRORA.IONet.Parameters;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.IODevice
 {

@@ -6,6 +6,7 @@ using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.IODevice
 {

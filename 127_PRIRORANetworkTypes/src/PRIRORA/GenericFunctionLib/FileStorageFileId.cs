@@ -28,6 +28,11 @@ namespace PRIRORA.GenericFunctionLib
         /// <summary>
         ///     The main config file: the file of any regularity that registers none of its own
         /// </summary>
-        Master = 4
+        Master = 4,
+
+        /// <summary>
+        ///     A config file that no id is defined for: the unknown file
+        /// </summary>
+        UndefinedConfigFileId = Unknown
     }
 }

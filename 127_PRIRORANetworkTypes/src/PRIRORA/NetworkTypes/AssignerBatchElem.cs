@@ -1,5 +1,6 @@
 using System.Runtime.Serialization;
 using ProtoBuf;
+using PRIRORA.UtilsLib.MemoryPool;
 
 namespace PRIRORA.NetworkTypes
 {
@@ -15,12 +16,16 @@ namespace PRIRORA.NetworkTypes
     [KnownType(typeof(ReturnProxyDisplayBatchElem))]
     [KnownType(typeof(ReturnProxyPrepareAndControlInfoBatchElem))]
     [KnownType(typeof(ReturnNewFunctionAddedElem))]
+    [KnownType(typeof(SendProxyInputBatchElem))]
+    [KnownType(typeof(MakeAssignmentBatchElem))]
     [ProtoInclude(100, typeof(CreateProxyControlBatchElem))]
     [ProtoInclude(101, typeof(EpireProxyControlBatchElem))]
     [ProtoInclude(102, typeof(ReturnExpiredFunctionHandleBatchElem))]
     [ProtoInclude(103, typeof(ReturnProxyDisplayBatchElem))]
     [ProtoInclude(104, typeof(ReturnProxyPrepareAndControlInfoBatchElem))]
     [ProtoInclude(105, typeof(ReturnNewFunctionAddedElem))]
+    [ProtoInclude(106, typeof(SendProxyInputBatchElem))]
+    [ProtoInclude(107, typeof(MakeAssignmentBatchElem))]
     public abstract class AssignerBatchElem
     {
         /// <summary>
@@ -186,5 +191,57 @@ namespace PRIRORA.NetworkTypes
         [DataMember]
         [ProtoMember(1)]
         public FunctionId FunctionId { get; set; }
+    }
+
+    /// <summary>
+    /// Client to service: an operator's input value for the proxy control. Taken from and given
+    /// back to a shared pool, as inputs come often.
+    /// </summary>
+    [DataContract]
+    [ProtoContract]
+    public class SendProxyInputBatchElem : AssignerBatchElem, IMemoryPoolable
+    {
+        public static MemoryPool<SendProxyInputBatchElem> MemoryPool { get; } = new MemoryPool<SendProxyInputBatchElem>(true);
+
+        [DataMember]
+        [ProtoMember(1)]
+        public int ControlHandle { get; set; }
+
+        [DataMember]
+        [ProtoMember(2)]
+        public ValueEventArgs Value { get; set; }
+
+        public void Reset()
+        {
+            AddTime = 0;
+            SequenceNo = 0;
+            ControlHandle = 0;
+            Value = null;
+        }
+
+        public void Free()
+        {
+            MemoryPool.Free(this);
+        }
+    }
+
+    /// <summary>
+    /// Client to service: assign the function at its location to the control.
+    /// </summary>
+    [DataContract]
+    [ProtoContract]
+    public class MakeAssignmentBatchElem : AssignerBatchElem
+    {
+        [DataMember]
+        [ProtoMember(1)]
+        public FunctionId FunctionId { get; set; }
+
+        [DataMember]
+        [ProtoMember(2)]
+        public AssignerFunctionLocation FunctionLocation { get; set; }
+
+        [DataMember]
+        [ProtoMember(3)]
+        public ControlId ControlId { get; set; }
     }
 }

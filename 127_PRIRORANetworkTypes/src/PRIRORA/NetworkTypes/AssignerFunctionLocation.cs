@@ -22,6 +22,10 @@ namespace PRIRORA.NetworkTypes
         Ned,
         RalneRen,
         ServerPc,
+        ControlRoom,
+        User,
+        Network,
+        Client,
         // Other names the callers give the function in this process's own assigner.
         Internal = Local,
         Assigner = Local,

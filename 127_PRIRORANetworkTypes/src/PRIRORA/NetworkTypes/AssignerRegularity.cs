@@ -134,6 +134,14 @@ namespace PRIRORA.NetworkTypes
         Unassignable,
         Singular,
         Led,
+        // The lists of allocated device indices, one function named after each device regularity.
+        IntegerList,
+        // The regularity of the "TileTestMode" function (041), as the input managers (158) name it.
+        RegularInstance = Tenth,
+        // The same functions as 158 reads them (it makes them RegularInstance).
+        Continuous = RegularInstance,
+        // The regularity of the assigner's "LedOn" function.
+        EdgeTriggered = Global,
         Any = Global,
         All = Global,
     }

@@ -9,5 +9,16 @@ namespace PRIRORA.NetworkTypes
         Setup,
         Hub,
         AxpManager,
+        AudioServer,
+        FrontPanel,
+        FPUI,
+        DSP,
+        MSP,
+        ACP,
+        Host,
+        Emulator,
+        NetworkClient,
+        ChannelsClient,
+        MeterBridgeClient,
     }
 }

@@ -133,6 +133,9 @@ namespace PRIRORA.NetworkTypes
         FormattedText,
         ColourFullWidth,
         ToggleSwitch,
+        DisplayBrightness,
+        FileSystemEntryList,
+        Time,
         LED = Led,
         Decibels = dB,
     }

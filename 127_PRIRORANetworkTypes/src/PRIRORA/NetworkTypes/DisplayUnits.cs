@@ -46,6 +46,7 @@ namespace PRIRORA.NetworkTypes
         Blank,
         LedBrightness,
         Words,
+        Percentage,
         Auto = Native,
         Unknown = DisplayUnitsUnknown,
         Default = Native,

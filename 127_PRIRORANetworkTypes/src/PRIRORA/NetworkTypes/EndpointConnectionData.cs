@@ -32,6 +32,8 @@ namespace PRIRORA.NetworkTypes
             InstanceId = e.InstanceId;
             Index = e.Index;
             ConnectivityMode = e.ConnectivityMode;
+            EndpointNetworkComponentType = e.EndpointNetworkComponentType;
+            EndpointUserName = e.EndpointUserName;
         }
 
         public EndpointConnectionData()
@@ -71,6 +73,16 @@ namespace PRIRORA.NetworkTypes
         [DataMember]
         [ProtoMember(8)]
         public string ConnectivityMode { get; set; }
+
+        /// <summary>The name of the network component type the client connects to.</summary>
+        [DataMember]
+        [ProtoMember(9)]
+        public string EndpointNetworkComponentType { get; set; }
+
+        /// <summary>The name the client goes by.</summary>
+        [DataMember]
+        [ProtoMember(10)]
+        public string EndpointUserName { get; set; }
 
         /// <summary>Machine, type and instance id, for traces.</summary>
         public string DiagName()

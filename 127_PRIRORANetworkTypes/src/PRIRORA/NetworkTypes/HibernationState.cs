@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes
     public enum HibernationState
     {
         // Members are added by the parts that name them.
+        // In order of depth: an input monitor tests the deepest first, and the manager takes the
+        // least of its sources.
+        None,
+        Partial,
+        Full,
     }
 }

@@ -11,5 +11,34 @@ namespace PRIRORA.NetworkTypes
 
         /// <summary>The memento types the item's data holds, for the LZ4-compressed data contract serializer.</summary>
         void AddDataContractLz4Serialization(IProjectItem item, List<Type> knownTypes);
+
+        /// <summary>The names of the registered items that are not indexed child items.</summary>
+        IEnumerable<string> GetPermanentProjectItemsNames();
+
+        /// <summary>Loads stored data (header and body) into the named item; null data clears it.</summary>
+        void LoadProjectItem(string projectItemName, byte[] projectItemWithData);
+
+        void WaitForLoadCompletion(string projectItemName);
+
+        /// <summary>The named item's data with its header, or null when there is none to save.</summary>
+        byte[] SaveProjectItem(string projectItemName, SaveRequestDataMode mode);
+
+        void ClearProjectItem(string projectItemName);
+
+        void SafeShutdownProjectItem(string projectItemName);
+
+        /// <summary>Tells the client the server's mode for it is about to change.</summary>
+        void NotifyCommandModeChange(CommandMode mode);
+
+        void SetInteractiveGcMode();
+
+        void SetLowLatencyGcMode();
+
+        void ClearUnsavedStatusFlag(string projectItemName);
+
+        bool GetUnsavedStatus(string projectItemName);
+
+        /// <summary>The status of every item; mergeRequests folds in pending indexed item adds and removes.</summary>
+        IEnumerable<ItemStatusData> GetAllProjectItemsStatus(bool mergeRequests);
     }
 }

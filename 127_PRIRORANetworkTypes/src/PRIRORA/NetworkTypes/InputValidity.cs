@@ -19,6 +19,7 @@ namespace PRIRORA.NetworkTypes
         // Other names the callers give the same three states.
         Unknown = InputValidUnknown,
         Indifferent = InputValidUnknown,
+        DontCare = InputValidUnknown,
         Valid = InputValid,
         Enabled = InputValid,
         Accept = InputValid,

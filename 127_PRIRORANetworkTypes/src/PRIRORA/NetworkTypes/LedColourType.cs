@@ -37,6 +37,7 @@ namespace PRIRORA.NetworkTypes
         RegularityFilterSource,
         Amber,
         Dark,
+        Singular,
         ColourNone = None,
         Unspecified = NotSet,
         Green_Light = LightGreen,

@@ -5,5 +5,11 @@ namespace PRIRORA.NetworkTypes
     {
         /// <summary>Data contract serialization, LZ4 compressed.</summary>
         Lz4Compressed,
+
+        /// <summary>protobuf-net serialization with the item's own type model.</summary>
+        ProtoBuf,
+
+        /// <summary>Raw data of a version 1 show file, stored as it was read.</summary>
+        BinaryV1,
     }
 }

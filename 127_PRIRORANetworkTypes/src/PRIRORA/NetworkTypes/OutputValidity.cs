@@ -19,6 +19,7 @@ namespace PRIRORA.NetworkTypes
         // Other names the callers give the same states.
         Unknown = OutputValidUnknown,
         Indifferent = OutputValidUnknown,
+        DontCare = OutputValidUnknown,
         Valid = OutputValid,
         Enabled = OutputValid,
         On = OutputValid,

@@ -13,6 +13,8 @@ namespace PRIRORA.NetworkTypes
         Rate96KHZ,
         Rate176_4KHZ,
         Rate192KHZ,
+        /// <summary>No rate of its own: a device driver set to AUTO takes its network host's rate.</summary>
+        AUTO,
         Hz44100 = Rate44_1KHZ,
         _48k = Rate48KHZ,
     }

@@ -10,5 +10,6 @@ namespace PRIRORA.NetworkTypes
         POWER,
         BACKEMF,
         SPACEMAP,
+        LowerBounded,
     }
 }

@@ -7,5 +7,6 @@ namespace PRIRORA.NetworkTypes
         Connect,
         Disconnect,
         UpdateSurfaceId,
+        Ping,
     }
 }

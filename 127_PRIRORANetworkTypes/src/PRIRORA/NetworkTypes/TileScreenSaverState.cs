@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum TileScreenSaverState
     {
         // Members are added by the parts that name them.
+        // The manager takes the least of its sources, so Disabled comes first.
+        Disabled,
+        On,
     }
 }

@@ -7,5 +7,6 @@ namespace PRIRORA.NetworkTypes
         Test,
         Soak,
         WhackAMole,
+        DebugRenderTestModeNone = Off,
     }
 }

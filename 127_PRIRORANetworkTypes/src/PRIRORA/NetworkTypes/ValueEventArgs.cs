@@ -203,6 +203,12 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(195, typeof(LicenceManagerArgs.LicensedFeaturesValueEventArgs))]
     [KnownType(typeof(IODevice.ClassificationsValueEventArgs))]
     [ProtoInclude(196, typeof(IODevice.ClassificationsValueEventArgs))]
+    [KnownType(typeof(ProjectSaveStatusEventArgs))]
+    [ProtoInclude(197, typeof(ProjectSaveStatusEventArgs))]
+    [KnownType(typeof(CommandDetailsValueEventArgs))]
+    [ProtoInclude(198, typeof(CommandDetailsValueEventArgs))]
+    [KnownType(typeof(ProjectCmdAssignerArgs))]
+    [ProtoInclude(199, typeof(ProjectCmdAssignerArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -1457,8 +1457,8 @@ namespace PRIRORA.SystemStartSequencerClientLib
 		#region Pings to tell System Start Sequencer this app is alive
 		protected override void OnRun()
 		{
-			// Registers the ping thread with ThreadManager; the null argument is passed as is.
-			ThreadManager.Add(null);
+			// Registers the ping thread with ThreadManager from the thread itself, with no name of its own.
+			ThreadManager.Add((string)null);
 			// Each wait on StopEvent doubles as the ping period: a stop request ends the loop
 			// within at most PING_INTERVAL_MS (3000 ms), and every pass that is not stopped sends
 			// one Ping and one PingGui.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
@@ -9,7 +10,7 @@ namespace PRIRORA.IONet
     /// each level below it (sub host, slot, I/O, component).
     /// <see cref="FullyMasked"/> is the address of no particular domain.
     /// </summary>
-    public sealed class Address : IEquatable<Address>
+    public sealed class Address : IEquatable<Address>, INetDecoratable
     {
         public static readonly Address FullyMasked = new Address(HostID.Default);
 
@@ -27,6 +28,90 @@ namespace PRIRORA.IONet
         }
 
         public HostID HostID { get; }
+
+        /// <summary>
+        /// The level of the network tree that the address reaches (a host's address reaches
+        /// <see cref="Qualification.None"/>).
+        /// </summary>
+        public Qualification QualifiedTo => IsFullyMasked ? Qualification.FullyMasked : (Qualification)Depth;
+
+        public bool IsFullyMasked => HostID == HostID.Default && steps.Length == 0;
+
+        /// <summary>True for the address of a host itself.</summary>
+        public bool IsHostID => HostID != HostID.Default && steps.Length == 0;
+
+        public bool IsIO => QualifiedTo == Qualification.IO;
+
+        public bool IsComponent => QualifiedTo == Qualification.Component;
+
+        /// <summary>The address of an IO that sends signals (or of something below one).</summary>
+        public bool IsSource => IoStep is Step io && (io.IoStyle == IoStyle.Source || io.IoStyle == IoStyle.Output);
+
+        /// <summary>The address of an IO that takes signals in (or of something below one).</summary>
+        public bool IsDestination => IoStep is Step io && (io.IoStyle == IoStyle.Destination || io.IoStyle == IoStyle.Input);
+
+        /// <summary>The number of the component the address reaches (from 1), or 0 if it reaches none.</summary>
+        public ushort Component => IsComponent ? steps[steps.Length - 1].Number : (ushort)0;
+
+        private Step? IoStep => steps.Length > (int)Qualification.IO - 1 ? steps[(int)Qualification.IO - 1] : (Step?)null;
+
+        /// <summary>
+        /// The address one level above this one (the domain this one nests in); a host's address
+        /// stays as it is.
+        /// </summary>
+        /// <summary>
+        /// <paramref name="address"/> with its first levels (as deep as this address reaches)
+        /// replaced by this address: the same place under another domain.
+        /// </summary>
+        public Address SuperimposeOn(Address address)
+        {
+            return new Address(HostID, steps.Concat(address.steps.Skip(steps.Length)).ToArray());
+        }
+
+        public Address CreateNester()
+        {
+            return steps.Length == 0 ? this : new Address(HostID, steps.Take(steps.Length - 1).ToArray());
+        }
+
+        /// <summary>
+        /// Reads an address written as <see cref="ToString"/> writes it.
+        /// </summary>
+        public static bool TryParse(string text, out Address address)
+        {
+            address = null;
+            if (string.IsNullOrWhiteSpace(text)) { return false; }
+            var parts = text.Trim().Split('.');
+            if (!ushort.TryParse(parts[0], NumberStyles.None, CultureInfo.InvariantCulture, out var hostId)) { return false; }
+            var parsedSteps = new Step[parts.Length - 1];
+            for (int i = 1; i < parts.Length; i++)
+            {
+                var part = parts[i];
+                var digits = new string(part.TakeWhile(char.IsDigit).ToArray());
+                var letter = part.Substring(digits.Length);
+                if (!ushort.TryParse(digits, NumberStyles.None, CultureInfo.InvariantCulture, out var number)) { return false; }
+                var styles = Enum.GetValues(typeof(IoStyle)).Cast<IoStyle>()
+                    .Where(style => letter.Length == 0 ? style == IoStyle.System : style != IoStyle.System && style.ToString().Substring(0, 1) == letter)
+                    .ToArray();
+                if (styles.Length != 1) { return false; }
+                parsedSteps[i - 1] = new Step(number, styles[0]);
+            }
+            address = new Address(new HostID(hostId), parsedSteps);
+            return true;
+        }
+
+        /// <summary>
+        /// The address for people: the name of its domain where one is published and asked for,
+        /// else the address itself.
+        /// </summary>
+        public string ToDecoratedString(DecoratedStringFlags flags = DecoratedStringFlags.Defaults)
+        {
+            if (flags.HasFlag(DecoratedStringFlags.NameIfPossible) && NetManager.Instance.Domains.GetDomain(this) != null)
+            {
+                var name = NetManager.Instance.Domains.Lookup(this).ToString();
+                return flags.HasFlag(DecoratedStringFlags.NetAddresses) ? $"{name} [{this}]" : name;
+            }
+            return ToString();
+        }
 
         /// <summary>
         /// How many levels below its host the address lies (0 for a host).
@@ -49,6 +134,9 @@ namespace PRIRORA.IONet
             if (ReferenceEquals(null, other) || HostID != other.HostID || steps.Length < other.steps.Length) { return false; }
             return other.steps.Select((step, i) => step.Equals(steps[i])).All(same => same);
         }
+
+        public static bool operator ==(Address a, Address b) => ReferenceEquals(a, b) || (!ReferenceEquals(null, a) && a.Equals(b));
+        public static bool operator !=(Address a, Address b) => !(a == b);
 
         public bool Equals(Address other) => !ReferenceEquals(null, other) && HostID == other.HostID && steps.SequenceEqual(other.steps);
         public override bool Equals(object obj) => Equals(obj as Address);
@@ -75,5 +163,22 @@ namespace PRIRORA.IONet
             public override int GetHashCode() => (Number * 31) ^ (int)IoStyle;
             public override string ToString() => IoStyle == IoStyle.System ? Number.ToString() : $"{Number}{IoStyle.ToString()[0]}";
         }
+    }
+}
+
+namespace PRIRORA.IONet
+{
+    /// <summary>
+    /// How far down the network tree an address reaches: a host (None), sub host, slot, IO or
+    /// component; FullyMasked for the address of no particular domain.
+    /// </summary>
+    public enum Qualification
+    {
+        FullyMasked = -1,
+        None = 0,
+        SubHost = 1,
+        Slot = 2,
+        IO = 3,
+        Component = 4,
     }
 }

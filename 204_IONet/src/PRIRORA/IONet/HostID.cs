@@ -18,6 +18,12 @@ namespace PRIRORA.IONet
 
         public ushort Value { get; }
 
+        /// <summary>False for <see cref="Default"/>, which stands for no host.</summary>
+        public bool IsSet => Value != 0;
+
+        /// <summary>The host's name where one is published and asked for, else its ID.</summary>
+        public string ToDecoratedString(DecoratedStringFlags flags = DecoratedStringFlags.Defaults) => new Address(this).ToDecoratedString(flags);
+
         public bool Equals(HostID other) => Value == other.Value;
         public override bool Equals(object obj) => obj is HostID other && Equals(other);
         public override int GetHashCode() => Value;

@@ -1,28 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PRIRORA.IONet.Connections;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Permissions;
+using PRIRORA.NetworkTypes;
 
 namespace PRIRORA.IONet
 {
     /// <summary>
-    /// One machine's view of the I/O network: its hosts, published domains and permissions, and
-    /// the ID of its own host.
+    /// One machine's view of the I/O network: its hosts, published domains, connections and
+    /// permissions, and the ID of its own host. The machine's program uses the one
+    /// <see cref="Instance"/>.
     /// </summary>
     public sealed class NetManager
     {
+        private static readonly Lazy<NetManager> instance = new Lazy<NetManager>(() => new NetManager());
+
         public NetManager()
         {
             Hosts = new HostsManager();
             Domains = new DomainsManager(Hosts);
             Permissions = new PermissionsManager(Domains);
+            Connections = new ConnectionsManager();
+            AllowedDevicesDatabase = new AllowedDevicesDatabase();
         }
+
+        /// <summary>The network as this machine's program sees it.</summary>
+        public static NetManager Instance => instance.Value;
 
         public HostsManager Hosts { get; }
         public DomainsManager Domains { get; }
         public PermissionsManager Permissions { get; }
+        public ConnectionsManager Connections { get; }
+        public AllowedDevicesDatabase AllowedDevicesDatabase { get; }
 
         /// <summary>
         /// The ID of this machine's own host, set once that host is registered.
         /// </summary>
         public HostID LocalId { get; set; }
+
+        /// <summary>
+        /// The name of this machine's own host, or the text of its ID while no host is published
+        /// under it.
+        /// </summary>
+        public string LocalName => Domains.GetDomain(new Address(LocalId))?.Name ?? LocalId.ToString();
+
+        /// <summary>
+        /// The audio sample rate that the hosts of all <paramref name="domains"/> run at, or
+        /// <see cref="SampleRate.None"/> if they differ; <paramref name="sampleRates"/> gets each
+        /// host's rate, in the order of the domains.
+        /// </summary>
+        public SampleRate GetCommonAudioSampleRate(IEnumerable<Domain> domains, out SampleRate[] sampleRates)
+        {
+            sampleRates = domains.Select(domain => HostOf(domain)?.AudioSampleRate ?? SampleRate.None).ToArray();
+            var distinct = sampleRates.Distinct().ToArray();
+            return distinct.Length == 1 ? distinct[0] : SampleRate.None;
+        }
+
+        private static Host HostOf(Domain domain)
+        {
+            while (domain != null && !(domain is Host)) { domain = domain.Parent; }
+            return (Host)domain;
+        }
     }
 }

@@ -9,5 +9,11 @@ namespace PRIRORA.IONet
         Online,
         /// <summary>Held by another machine; seen here, not driven from here.</summary>
         Remote,
+        /// <summary>Online and reachable over every connection it has.</summary>
+        FullyReachable,
+        /// <summary>Taken off the network; it will not come back.</summary>
+        Removed,
+        /// <summary>Destroyed; whatever used it must let go.</summary>
+        Destroyed,
     }
 }

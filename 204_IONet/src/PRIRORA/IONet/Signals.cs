@@ -24,5 +24,17 @@ namespace PRIRORA.IONet
         {
             return signals & other;
         }
+
+        /// <summary>True when every signal of <paramref name="signal"/> is in the set.</summary>
+        public static bool HasBitFlag(this Signals signals, Signals signal) => (signals & signal) == signal;
+    }
+}
+
+namespace PRIRORA.IONet
+{
+    /// <summary>A domain whose signal is summed from (or split to) several others.</summary>
+    public interface ISumsSignals
+    {
+        uint SummingCount { get; }
     }
 }

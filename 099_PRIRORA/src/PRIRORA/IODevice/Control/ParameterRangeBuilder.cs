@@ -15,9 +15,9 @@ namespace PRIRORA.IODevice.Control
     public sealed class ParameterRangeBuilder
     {
         /// <summary>
-        /// Supplies, through DeleteImage, the per-member info that each parameter is built from.
+        /// Supplies, through GetBehavioursByEnumEntry, the per-member info that each parameter is built from.
         /// </summary>
-        private readonly EditorProviderPluginEventArgs m_profiler = new EditorProviderPluginEventArgs();
+        private readonly EnumParameterBehaviours m_profiler = new EnumParameterBehaviours();
 
         /// <summary>
         /// The private constructor leaves Instance as the only way to obtain a builder.
@@ -61,7 +61,7 @@ namespace PRIRORA.IODevice.Control
 
             // ToDictionary throws on a duplicate key, and an entry whose info has no Factory is
             // stored as null rather than skipped.
-            return new EnumeratedParametersCollection<TEnum>(m_profiler.DeleteImage<TEnum>()
+            return new EnumeratedParametersCollection<TEnum>(m_profiler.GetBehavioursByEnumEntry<TEnum>()
                                           .ToDictionary(x => x.Key,
                                             closure.CreateFromPair));
         }
@@ -70,7 +70,7 @@ namespace PRIRORA.IODevice.Control
         {
             public IHostsDeviceParameters host;
 
-            public Func<T0, MenuItemDictionaryPluginEventArgs, DeviceParameter> parameterCreator;
+            public Func<T0, ParameterBehaviours, DeviceParameter> parameterCreator;
 
             public string namePrefix;
 
@@ -78,21 +78,21 @@ namespace PRIRORA.IODevice.Control
             /// Each parameter gets its own shallow copy of the behaviours array, so one parameter
             /// cannot reorder or replace another's entries.
             /// </summary>
-            public DeviceParameter CreateParameter(T0 key, MenuItemDictionaryPluginEventArgs info)
+            public DeviceParameter CreateParameter(T0 key, ParameterBehaviours info)
             {
                 if (info.Factory == null)
                 {
                     return null;
                 }
 
-                return info.Factory.DeleteImage(new ParameterContext
+                return info.Factory.Create(new ParameterContext
                 {
                     Host = this.host,
                     Name = this.namePrefix + key.ToString()
                 }, (object[])info.Behaviours.Clone());
             }
 
-            public DeviceParameter CreateFromPair(KeyValuePair<T0, MenuItemDictionaryPluginEventArgs> pair)
+            public DeviceParameter CreateFromPair(KeyValuePair<T0, ParameterBehaviours> pair)
             {
                 return parameterCreator(pair.Key, pair.Value);
             }

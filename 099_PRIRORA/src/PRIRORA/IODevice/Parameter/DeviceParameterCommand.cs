@@ -83,7 +83,7 @@ namespace PRIRORA.IODevice.Parameter
         {
             get
             {
-                return new[]
+                return new Argument[]
                 {
                     CommandArgument.DeviceIoName.BuildSwitchValueArgument('d'),
                     CommandArgument.IoStyle.BuildSwitchValueArgument('s'),

@@ -8,6 +8,7 @@ namespace PRIRORA.IODevice.Snapshotting
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
     /// <summary>
     /// Snapshotting extensions for types in the IODevice namespace.
@@ -20,7 +21,7 @@ namespace PRIRORA.IODevice.Snapshotting
         /// </summary>
         private static readonly RoutingAssignerArgs.IoStyle[] snapshottableIoStyles = new RoutingAssignerArgs.IoStyle[]
         {
-            RoutingAssignerArgs.IoStyle.BasicIo, RoutingAssignerArgs.IoStyle.AdvancedIo,
+            RoutingAssignerArgs.IoStyle.Input, RoutingAssignerArgs.IoStyle.Output,
         };
 
         /// <summary>

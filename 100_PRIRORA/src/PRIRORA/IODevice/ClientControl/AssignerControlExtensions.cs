@@ -11,7 +11,7 @@ namespace PRIRORA.IODevice.ClientControl
         /// </summary>
         public static void AssignToNoFunction(this AssignableControl control, AssignerFunctionLocation functionLocation = AssignerFunctionLocation.Local)
         {
-            Assigner.TheAssigner.AssignById(control, CommonFunctionIds.NoFunctionId, functionLocation);
+            AssignerLib.Assigner.TheAssigner.AssignById(control, CommonFunctionIds.NoFunctionId, functionLocation);
         }
 
         public static void AssignToCorrespondingFunction(this AssignableControl control,
@@ -22,7 +22,7 @@ namespace PRIRORA.IODevice.ClientControl
             // control pairs with the function that mirrors it.
             FunctionId functionId = new FunctionId(controlId.Name, controlId.Regularity, controlId.Regular, controlId.Index);
 
-            Assigner.TheAssigner.AssignById(control, functionId, functionLocation);
+            AssignerLib.Assigner.TheAssigner.AssignById(control, functionId, functionLocation);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace PRIRORA.IODevice.ClientControl
             // controls before any change event arrives.
             this.UpdateControlAssignments();
 
-            ClassificationHandlerContainer.Instance.FormatPciture(this);
+            ClassificationHandlerContainer.Instance.AttachMonitor(this);
         }
 
         private void DeviceIndex_Changed(object sender, EventArgs e) 

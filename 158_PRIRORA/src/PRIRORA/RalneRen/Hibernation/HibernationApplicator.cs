@@ -22,7 +22,7 @@ namespace PRIRORA.RalneRen.Hibernation
 
 			var control = new EventAssignerControl("HibernationStateCtrl", AssignerRegularity.RegularInstance, 0, 0);
 			control.DisplayChanged += UpdateHibernationState;
-			Assigner.TheAssigner.AssignByName(control, "InputManager.HibernationState.State", AssignerRegularity.RegularInstance, 0, 0, functionLocation);
+			AssignerLib.Assigner.TheAssigner.AssignByName(control, "InputManager.HibernationState.State", AssignerRegularity.RegularInstance, 0, 0, functionLocation);
 
 			s_trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Created HibernationApplicator");
 		}

@@ -22,7 +22,7 @@ namespace PRIRORA.RalneRen.Hibernation
             shouldHibernateCtrl.DisplayChanged += OnShouldHibernateChanged;
             // Binds the internal control to the network function so enable/disable changes arrive
             // through OnShouldHibernateChanged.
-            Assigner.TheAssigner.AssignByName(shouldHibernateCtrl, "HibernateScreensOnTimeout",
+            AssignerLib.Assigner.TheAssigner.AssignByName(shouldHibernateCtrl, "HibernateScreensOnTimeout",
                     AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.Network);
         }
 

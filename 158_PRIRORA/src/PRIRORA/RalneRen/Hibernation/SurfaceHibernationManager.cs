@@ -16,7 +16,7 @@ namespace PRIRORA.RalneRen.Hibernation
             // The 'TileScreenSaver' function is defined differently for control rooms
             if (Options.Options.IsControlRoomCoreFamily)
             {
-                Assigner.TheAssigner.AssignByName(m_inputManagerEnabledCtrl, "TileScreenSaverEnabled",
+                AssignerLib.Assigner.TheAssigner.AssignByName(m_inputManagerEnabledCtrl, "TileScreenSaverEnabled",
                     AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.Local);
             }
             // Only for the broadcast platform
@@ -24,7 +24,7 @@ namespace PRIRORA.RalneRen.Hibernation
             {
                 // Broadcast enables the manager from an edge-triggered LED function rather than a
                 // continuous one.
-                Assigner.TheAssigner.AssignByName(m_inputManagerEnabledCtrl, "LedOn",
+                AssignerLib.Assigner.TheAssigner.AssignByName(m_inputManagerEnabledCtrl, "LedOn",
                     AssignerRegularity.EdgeTriggered, 0, 0, AssignerFunctionLocation.Local);
             }
         }

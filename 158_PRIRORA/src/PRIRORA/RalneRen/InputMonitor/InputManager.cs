@@ -47,7 +47,7 @@ namespace PRIRORA.RalneRen.InputMonitor
 
 			var testModeCtrl = new EventAssignerControl("InputManager." + m_enumName + ".TileTestModeMonitor", AssignerRegularity.RegularInstance, 0, 0);
 			testModeCtrl.DisplayChanged += TestModeMonitor;
-			Assigner.TheAssigner.AssignByName(testModeCtrl, "TileTestMode", AssignerRegularity.RegularInstance, 0, 0, functionLocation);
+			AssignerLib.Assigner.TheAssigner.AssignByName(testModeCtrl, "TileTestMode", AssignerRegularity.RegularInstance, 0, 0, functionLocation);
 
 			RegisterTestCommands();
 
@@ -64,8 +64,7 @@ namespace PRIRORA.RalneRen.InputMonitor
 				return;
 			}
 
-			// The LED reading is inverted: LedStatus.On means disabled here.
-			IsEnabled = ledArgs.LedStatus != LedStatus.On;
+			IsEnabled = ledArgs.LedStatus == LedStatus.On;
 			s_trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, string.Format("User enabled state changed to {0}", IsEnabled));
 			UpdateDisplay();
 		}
@@ -76,7 +75,7 @@ namespace PRIRORA.RalneRen.InputMonitor
 			var plugin = new InputSourceListener { This = this, Source = inputSource };
 			var eventControl = new EventAssignerControl(string.Format("InputManager.{0}.{1}.InputMonitorCtrl", m_enumName, plugin.Source), AssignerRegularity.RegularInstance, 0, 0);
 			eventControl.DisplayChanged += plugin.OnStateChanged;
-			Assigner.TheAssigner.AssignById(eventControl, inputMonitorFuncId, functionLocation);
+			AssignerLib.Assigner.TheAssigner.AssignById(eventControl, inputMonitorFuncId, functionLocation);
 		}
 
 		void UpdateDisplay()

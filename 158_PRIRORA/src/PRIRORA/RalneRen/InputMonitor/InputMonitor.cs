@@ -49,7 +49,7 @@ namespace PRIRORA.RalneRen.InputMonitor
 
 			// Follows the manager's enabled LED, so this monitor stops when the manager is
 			// disabled.
-			Assigner.TheAssigner.AssignByName(inputMonitorCtrl, "InputManager." + m_enumName + ".InputMonitorEnabledLed",
+			AssignerLib.Assigner.TheAssigner.AssignByName(inputMonitorCtrl, "InputManager." + m_enumName + ".InputMonitorEnabledLed",
 				AssignerRegularity.RegularInstance, 0, 0, functionLocation);
 		}
 
@@ -58,7 +58,7 @@ namespace PRIRORA.RalneRen.InputMonitor
 			var inputTimeCtrl = new InputTimeControl(
 				string.Format("InputMonitor.{0}.{1}.TimeCtrl", m_enumName, enumState), AssignerRegularity.RegularInstance, 0, 0, m_inputInactivityMonitor.ResetInactivityCount);
 
-			Assigner.TheAssigner.AssignById(inputTimeCtrl, networkFunctionId, networkFunctionId.Location);
+			AssignerLib.Assigner.TheAssigner.AssignById(inputTimeCtrl, networkFunctionId, networkFunctionId.Location);
 
 			// Registering a state again replaces its control in the map, though the earlier
 			// assignment is not removed.
@@ -75,8 +75,7 @@ namespace PRIRORA.RalneRen.InputMonitor
 				return;
 			}
 
-			// Inverted as in InputManager: an LED reading of On means disabled.
-			bool newState = led.LedStatus != LedStatus.On;
+			bool newState = led.LedStatus == LedStatus.On;
 			s_trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, string.Format("InputMonitor enabled set to {0} currently {1}", led.LedStatus, m_enabled));
 
 			if (m_enabled != newState)

@@ -11,7 +11,7 @@ namespace PRIRORA.RalneRen.TileScreenSaver
 		{
 			// Binds the enabled control to the admin switch, so toggling "TileScreenSaverEnabled"
 			// reaches InputManagerEnabled with LED args.
-			Assigner.TheAssigner.AssignByName(m_inputManagerEnabledCtrl, "TileScreenSaverEnabled", AssignerRegularity.RegularInstance, 0, 0, AssignerFunctionLocation.ControlRoom);
+			AssignerLib.Assigner.TheAssigner.AssignByName(m_inputManagerEnabledCtrl, "TileScreenSaverEnabled", AssignerRegularity.RegularInstance, 0, 0, AssignerFunctionLocation.ControlRoom);
 		}
 	}
 }

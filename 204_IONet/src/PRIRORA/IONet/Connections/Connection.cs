@@ -28,6 +28,10 @@ namespace PRIRORA.IONet.Connections
 
         public NetworkStatus NetStatus { get; set; }
 
+        public Terminal FromTerminal => NetID.FromTerminal;
+        public Terminal ToTerminal => NetID.ToTerminal;
+        public SignalFlows SignalFlows => NetID.SignalFlows;
+
         public override string ToString() => $"{Classification} {NetID}";
     }
 }

@@ -24,5 +24,10 @@ namespace PRIRORA.IONet.Connections
         public override bool Equals(object obj) => Equals(obj as ConnectionID);
         public override int GetHashCode() => (FromTerminal.GetHashCode() * 397) ^ (ToTerminal.GetHashCode() * 31) ^ (int)SignalFlows;
         public override string ToString() => $"{FromTerminal} -> {ToTerminal} ({SignalFlows})";
+
+        public string ToDecoratedString(DecoratedStringFlags flags) =>
+            flags.HasBitFlag(DecoratedStringFlags.Signal)
+                ? $"{FromTerminal.ToDecoratedString(flags)} -> {ToTerminal.ToDecoratedString(flags)} ({SignalFlows})"
+                : $"{FromTerminal.ToDecoratedString(flags)} -> {ToTerminal.ToDecoratedString(flags)}";
     }
 }

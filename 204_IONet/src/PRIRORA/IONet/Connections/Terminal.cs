@@ -20,5 +20,8 @@ namespace PRIRORA.IONet.Connections
         public override bool Equals(object obj) => Equals(obj as Terminal);
         public override int GetHashCode() => (HostID.GetHashCode() * 397) ^ Port;
         public override string ToString() => $"{HostID}:{Port}";
+
+        /// <summary>The terminal with its host's name where one is published and asked for.</summary>
+        public string ToDecoratedString(DecoratedStringFlags flags) => $"{HostID.ToDecoratedString(flags)}:{Port}";
     }
 }

@@ -16,6 +16,7 @@ namespace PRIRORA.IONet.Domains
         private readonly List<Domain> subDomains = new List<Domain>();
         private readonly List<Parameter> parameters = new List<Parameter>();
         private string name;
+        private NetworkStatus netStatus;
 
         protected Domain(Domain parent, ushort number, string name, IoStyle ioStyle)
         {
@@ -37,6 +38,30 @@ namespace PRIRORA.IONet.Domains
         public ushort Number { get; }
 
         public IoStyle IOStyle { get; }
+
+        /// <summary>
+        /// The aliasing of a domain that stands for no other.
+        /// </summary>
+        public static readonly Address NoAlias = Address.FullyMasked;
+
+        /// <summary>
+        /// The address of the domain this one stands for, or <see cref="NoAlias"/>.
+        /// </summary>
+        public Address Aliasing { get; set; } = NoAlias;
+
+        public NetworkStatus NetStatus
+        {
+            get { return netStatus; }
+            set
+            {
+                var oldStatus = netStatus;
+                if (oldStatus == value) { return; }
+                netStatus = value;
+                NetStatusChanged?.Invoke(this, new NetworkStatusEventArgs<Address>(Address, oldStatus, value));
+            }
+        }
+
+        internal event EventHandler<NetworkStatusEventArgs<Address>> NetStatusChanged;
 
         public virtual Address Address => Parent.Address.CreateNested(Number, IOStyle);
 

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.IONet.Domains
 {
@@ -15,7 +17,91 @@ namespace PRIRORA.IONet.Domains
         public DomainsManager(HostsManager hosts)
         {
             this.hosts = hosts;
+            Redirector = new DomainRedirector(this);
         }
+
+        /// <summary>
+        /// Finds the domain that stands at an address now (see <see cref="DomainRedirector"/>).
+        /// </summary>
+        public DomainRedirector Redirector { get; }
+
+        /// <summary>
+        /// Raised before a published domain (and, one by one, those below it) is withdrawn.
+        /// </summary>
+        public event EventHandler<RegistrationEventArgs<Address>> DomainToBeDeregistered;
+
+        /// <summary>
+        /// Raised when a published domain's network status changes.
+        /// </summary>
+        public event EventHandler<NetworkStatusEventArgs<Address>> DomainNetworkStatusChanged;
+
+        /// <summary>
+        /// The name of the domain at <paramref name="address"/>: the names from its host down to
+        /// it. An address where nothing is published keeps its own text as its name.
+        /// </summary>
+        public DomainName Lookup(Address address)
+        {
+            var domain = GetDomain(address);
+            if (domain == null) { return new DomainName(new[] { address.ToString() }); }
+            var names = new List<string>();
+            for (var current = domain; current != null; current = current.Parent)
+            {
+                names.Insert(0, current.Name);
+            }
+            return new DomainName(names.ToArray());
+        }
+
+        /// <summary>
+        /// The address of the published domain with <paramref name="name"/> (of that IO style,
+        /// unless <see cref="IoStyle.None"/>), or <see cref="Address.FullyMasked"/>.
+        /// </summary>
+        public Address Resolve(DomainName name, IoStyle ioStyle = IoStyle.None)
+        {
+            Domain[] all;
+            lock (domains) { all = domains.Values.ToArray(); }
+            var found = all.FirstOrDefault(domain => (ioStyle == IoStyle.None || domain.IOStyle == ioStyle) && Lookup(domain.Address).Equals(name));
+            return found?.Address ?? Address.FullyMasked;
+        }
+
+        /// <summary>
+        /// The published domains one level below <paramref name="address"/>, of the IO style and
+        /// carrying the signals asked for (None: any).
+        /// </summary>
+        public Domain[] GetSubDomains(Address address, IoStyle ioStyle = IoStyle.None, Signals signals = Signals.None)
+        {
+            return Below(address, ioStyle, signals).Where(domain => domain.Address.Depth == address.Depth + 1).ToArray();
+        }
+
+        /// <summary>
+        /// The published domains at any level below <paramref name="address"/>, of the IO style
+        /// and carrying the signals asked for (None: any).
+        /// </summary>
+        public Domain[] GetNestedDomains(Address address, IoStyle ioStyle = IoStyle.None, Signals signals = Signals.None)
+        {
+            return Below(address, ioStyle, signals).ToArray();
+        }
+
+        private IEnumerable<Domain> Below(Address address, IoStyle ioStyle, Signals signals)
+        {
+            Domain[] all;
+            lock (domains) { all = domains.Values.ToArray(); }
+            return all.Where(domain => domain.Address.Depth > address.Depth && domain.Address.EqualsOrNests(address)
+                                       && (ioStyle == IoStyle.None || domain.IOStyle == ioStyle)
+                                       && (signals == Signals.None || CarriedSignals(domain).IntersectionWith(signals) != Signals.None))
+                      .OrderBy(domain => domain.Address.Depth).ThenBy(domain => domain.Number);
+        }
+
+        private static Signals CarriedSignals(Domain domain)
+        {
+            switch (domain)
+            {
+                case Component component: return component.CarriedSignals;
+                case Io io: return io.CarriedSignals;
+                default: return Signals.None;
+            }
+        }
+
+        private void OnNetStatusChanged(object sender, NetworkStatusEventArgs<Address> e) => DomainNetworkStatusChanged?.Invoke(this, e);
 
         /// <summary>
         /// Publishes the domains in order (parents first); returns those refused: a domain whose
@@ -50,6 +136,7 @@ namespace PRIRORA.IONet.Domains
                         refused.Add(domain);
                         continue;
                     }
+                    if (existing == null) { domain.NetStatusChanged += OnNetStatusChanged; }
                     domains[address] = domain;
                 }
             }
@@ -62,11 +149,21 @@ namespace PRIRORA.IONet.Domains
         /// </summary>
         public bool Deregister(Address address)
         {
+            Address[] withdrawn;
             lock (domains)
             {
                 if (!domains.ContainsKey(address)) { return false; }
-                foreach (var nested in domains.Keys.Where(key => key.EqualsOrNests(address)).ToArray())
+                withdrawn = domains.Keys.Where(key => key.EqualsOrNests(address)).OrderByDescending(key => key.Depth).ToArray();
+            }
+            foreach (var nested in withdrawn)
+            {
+                DomainToBeDeregistered?.Invoke(this, new RegistrationEventArgs<Address>(nested));
+            }
+            lock (domains)
+            {
+                foreach (var nested in withdrawn)
                 {
+                    if (domains.TryGetValue(nested, out var domain)) { domain.NetStatusChanged -= OnNetStatusChanged; }
                     domains.Remove(nested);
                 }
                 if (address.Depth == 0) { hosts.Remove(address.HostID); }

@@ -27,7 +27,5 @@ namespace PRIRORA.IONet.Domains
         public Classification Classification { get; }
 
         public SampleRate AudioSampleRate { get; set; }
-
-        public NetworkStatus NetStatus { get; set; }
     }
 }

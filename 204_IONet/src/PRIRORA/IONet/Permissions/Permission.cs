@@ -2,11 +2,35 @@ using PRIRORA.IONet.Domains;
 
 namespace PRIRORA.IONet.Permissions
 {
-    public enum OwnerLevel { None, Full }
+    public enum OwnerLevel
+    {
+        None,
+        Full,
+        /// <summary>The client owns the target domain.</summary>
+        Owned,
+        /// <summary>The client uses the target domain as a guest of its owner.</summary>
+        Guest,
+        /// <summary>The client is the owner of the whole target domain (its host).</summary>
+        DomainOwner,
+    }
 
-    public enum Priority { None, High }
+    public enum Priority
+    {
+        None,
+        High,
+        Normal,
+        /// <summary>Overrides the routes of permissions of normal priority.</summary>
+        Overriding,
+    }
 
-    public enum ControlLevel { None, Full }
+    public enum ControlLevel
+    {
+        None,
+        Full,
+        Default,
+        /// <summary>Full control, which no other client may share.</summary>
+        FullControl,
+    }
 
     /// <summary>
     /// What a client domain may do with a target domain: how far it owns it, with what

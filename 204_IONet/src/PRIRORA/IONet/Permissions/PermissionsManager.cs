@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PRIRORA.IONet.Domains;
 
 namespace PRIRORA.IONet.Permissions
@@ -36,6 +37,56 @@ namespace PRIRORA.IONet.Permissions
             this.domains = domains;
         }
 
+        /// <summary>Raised after a registered permission's levels were adjusted.</summary>
+        public event EventHandler<RegistrationEventArgs<Permission>> PermissionAdjusted;
+
+        /// <summary>Raised before a registered permission is withdrawn.</summary>
+        public event EventHandler<RegistrationEventArgs<Permission>> PermissionToBeDeregistered;
+
+        /// <summary>The registered permissions.</summary>
+        public IEnumerable<Permission> Permissions
+        {
+            get { lock (permissions) { return permissions.Values.Select(entry => entry.Permission).ToArray(); } }
+        }
+
+        /// <summary>
+        /// <paramref name="address"/> with the permission that governs the client at
+        /// <paramref name="clientAddress"/> over it: of those covering both, the one for the
+        /// narrowest target and client (null if none).
+        /// </summary>
+        public AuthenticatedAddress GetAuthenticatedAddress(Address address, Address clientAddress)
+        {
+            var permission = Permissions.TargetingDomainsWithin(address).ApplyingTo(clientAddress).OrderByDomain().FirstOrDefault();
+            return new AuthenticatedAddress(address, permission);
+        }
+
+        /// <summary>
+        /// The domain that owns the domain at <paramref name="address"/>: the client of the
+        /// owning permission over it, or null.
+        /// </summary>
+        public Domain GetOwnerOf(Address address)
+        {
+            var owning = Permissions.TargetingDomainsWithin(address)
+                .Where(permission => permission.OwnerLevel == OwnerLevel.Owned || permission.OwnerLevel == OwnerLevel.DomainOwner)
+                .OrderByDomain().FirstOrDefault();
+            return owning == null ? null : domains.GetDomain(owning.Client);
+        }
+
+        /// <summary>
+        /// Withdraws the permission between the same client and target; false if there is none.
+        /// </summary>
+        public bool Deregister(Permission permission)
+        {
+            Entry entry;
+            lock (permissions)
+            {
+                if (!permissions.TryGetValue(Key(permission), out entry)) { return false; }
+            }
+            PermissionToBeDeregistered?.Invoke(this, new RegistrationEventArgs<Permission>(entry.Permission));
+            lock (permissions) { permissions.Remove(Key(permission)); }
+            return true;
+        }
+
         public Result Register(Permission permission)
         {
             if (!AreDomainsPublished(permission)) { return Result.NodeNotFound; }
@@ -63,8 +114,9 @@ namespace PRIRORA.IONet.Permissions
                 if (!permissions.TryGetValue(Key(permission), out var entry)) { return Result.None; }
                 entry.Permission = permission;
                 entry.WasAdjusted = true;
-                return Result.Ok;
             }
+            PermissionAdjusted?.Invoke(this, new RegistrationEventArgs<Permission>(permission));
+            return Result.Ok;
         }
 
         private bool AreDomainsPublished(Permission permission) =>

@@ -4,5 +4,15 @@ namespace PRIRORA.NetworkTypes.Project.Commands
     public enum CommandType
     {
         // Members are added by the parts that name them.
+        None,
+        CheckClientsUnSavedConfig,
+        LoadAllClientsConfiguration,
+        RestoreClientsConfiguration,
+        SaveConfigurationAs,
+        SaveAllClientsConfiguration,
+        ClearAllClientsConfiguration,
+        SafeShutdownAllClients,
+        CopyClientConfig,
+        ConsoleConfigurationWaitCommand,
     }
 }

@@ -1,0 +1,17 @@
+using PRIRORA.NetworkTypes.Redundancy;
+
+namespace PRIRORA.NetworkTypes.IODevice
+{
+    /// <summary>
+    /// The redundancy of a redundant component (e.g. a MADI port): whether it is enabled, the component's rank in
+    /// its pair and its current status.
+    /// </summary>
+    public struct Redundancy
+    {
+        public bool IsEnabled { get; set; }
+
+        public RedundancyRank Rank { get; set; }
+
+        public RedundancyStatus RedundancyStatus { get; set; }
+    }
+}

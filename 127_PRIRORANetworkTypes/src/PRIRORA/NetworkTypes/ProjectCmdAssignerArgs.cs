@@ -1,0 +1,39 @@
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>A show file command from the project browser.</summary>
+    public enum ProjectCommand
+    {
+        SaveAll,
+        LoadAll,
+        ResetAll,
+        SetNotes,
+    }
+
+    /// <summary>A show file command with the show's path, the notes text and where the command came from.</summary>
+    [DataContract, ProtoContract]
+    public class ProjectCmdAssignerArgs : ValueEventArgs
+    {
+        [DataMember, ProtoMember(1)]
+        public ProjectCommand ProjCmd { get; set; }
+
+        [DataMember, ProtoMember(2)]
+        public string PathArgument { get; set; }
+
+        /// <summary>The notes to set, or the load argument of a load.</summary>
+        [DataMember, ProtoMember(3)]
+        public string StringArgument { get; set; }
+
+        [DataMember, ProtoMember(4)]
+        public string OriginInfoStr { get; set; }
+    }
+
+    /// <summary>Adds or removes the client slot tags of a remote machine.</summary>
+    public enum SlotAssignmentCommand
+    {
+        AddClients,
+        Remove,
+    }
+}

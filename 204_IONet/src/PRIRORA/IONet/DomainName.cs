@@ -1,0 +1,49 @@
+using System;
+using System.Linq;
+
+namespace PRIRORA.IONet
+{
+    /// <summary>
+    /// The name of a domain as people use it: the names of the domains from its host down to it,
+    /// joined by dots ("Stagebox.IO.Input.1"). A name may be written qualified (the whole path) or
+    /// short (the domain's own name only).
+    /// </summary>
+    public sealed class DomainName : IEquatable<DomainName>
+    {
+        public const char Separator = '.';
+
+        private readonly string[] parts;
+
+        public DomainName(string name)
+            : this((name ?? string.Empty).Split(new[] { Separator }, StringSplitOptions.RemoveEmptyEntries))
+        {
+        }
+
+        /// <summary>
+        /// The same name, qualified (its whole path) or short (its last part).
+        /// </summary>
+        public DomainName(DomainName name, bool qualified)
+            : this(qualified || name.parts.Length == 0 ? name.parts : new[] { name.parts.Last() })
+        {
+        }
+
+        internal DomainName(string[] parts)
+        {
+            this.parts = parts.Select(part => part.Trim()).ToArray();
+        }
+
+        public static implicit operator DomainName(string name) => new DomainName(name);
+
+        internal string[] Parts => parts;
+
+        public bool Equals(DomainName other) =>
+            !ReferenceEquals(null, other) && parts.SequenceEqual(other.parts, StringComparer.OrdinalIgnoreCase);
+
+        public override bool Equals(object obj) => Equals(obj as DomainName);
+
+        public override int GetHashCode() =>
+            parts.Aggregate(17, (hash, part) => (hash * 397) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(part));
+
+        public override string ToString() => string.Join(Separator.ToString(), parts);
+    }
+}

@@ -1,0 +1,22 @@
+namespace PRIRORA.IONet
+{
+    /// <summary>
+    /// The layer of control a route or request belongs to, from the operator's own routes to
+    /// those made by the transport or the system below them.
+    /// </summary>
+    public enum Layers
+    {
+        /// <summary>Routes whose layer is not known (e.g. read from data that has none).</summary>
+        Unclassified_Controlled = 0,
+        /// <summary>Routes the operator makes; these are kept in snapshots.</summary>
+        Operator,
+        /// <summary>Routes made for a signal by the console's own routing.</summary>
+        Signal,
+        /// <summary>Routes of the second layer of control.</summary>
+        Two,
+        /// <summary>Routes made by the third machine-level (ML3) routing.</summary>
+        ML3,
+        /// <summary>Routes of the local transport.</summary>
+        TransportLocal,
+    }
+}

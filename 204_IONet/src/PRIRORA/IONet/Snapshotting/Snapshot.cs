@@ -1,0 +1,65 @@
+using System.Linq;
+using System.Runtime.Serialization;
+using PRIRORA.IONet.Domains;
+
+namespace PRIRORA.IONet
+{
+    /// <summary>
+    /// The hosts published on the network at one moment, kept so that what was made on them can
+    /// be found again later.
+    /// </summary>
+    [DataContract]
+    public sealed class Snapshot
+    {
+        internal Snapshot(SnapshottedHostEntry[] hosts)
+        {
+            Hosts = hosts;
+        }
+
+        [DataMember(Order = 1)]
+        public SnapshottedHostEntry[] Hosts { get; private set; }
+    }
+
+    /// <summary>One host as a <see cref="Snapshot"/> keeps it: its ID and name.</summary>
+    [DataContract]
+    public sealed class SnapshottedHostEntry
+    {
+        public SnapshottedHostEntry(HostID hostId, string name)
+        {
+            HostIdValue = hostId.Value;
+            Name = name;
+        }
+
+        [DataMember(Order = 1)]
+        public ushort HostIdValue { get; private set; }
+
+        [DataMember(Order = 2)]
+        public string Name { get; private set; }
+
+        public HostID HostID => new HostID(HostIdValue);
+    }
+}
+
+namespace PRIRORA.IONet.Snapshotting
+{
+    /// <summary>
+    /// Takes snapshots of the network; its version counts the changes to the published domains.
+    /// </summary>
+    public sealed class Snapshotter
+    {
+        private readonly HostsManager hosts;
+        private readonly DomainsManager domains;
+
+        internal Snapshotter(HostsManager hosts, DomainsManager domains)
+        {
+            this.hosts = hosts;
+            this.domains = domains;
+        }
+
+        public Snapshot GetCurrentSnapshot(out ulong networkVersion)
+        {
+            networkVersion = domains.Version;
+            return new Snapshot(hosts.AllHosts.Select(host => new SnapshottedHostEntry(host.HostID, host.Name)).ToArray());
+        }
+    }
+}
