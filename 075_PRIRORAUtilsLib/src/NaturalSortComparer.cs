@@ -8,6 +8,9 @@ namespace PRIRORA.UtilsLib
     public class NaturalSortComparer : IComparer<string>
     {
         public static readonly NaturalSortComparer Ascending = new NaturalSortComparer(true, false);
+        public static readonly NaturalSortComparer AscendingCaseSensitive = new NaturalSortComparer(true, true);
+        public static readonly NaturalSortComparer Descending = new NaturalSortComparer(false, false);
+        public static readonly NaturalSortComparer DescendingCaseSensitive = new NaturalSortComparer(false, true);
 
         private readonly bool m_ascending;
         private readonly bool m_caseSensitive;

@@ -77,5 +77,9 @@ namespace PRIRORA.UtilsLib
 
         /// <summary>Folder of the process's executable, where its config files lie (same as ExecutableDirectory).</summary>
         public static string OuterExecutableDirectory => ExecutableDirectory;
+
+        /// <summary>A path given relative to the executable's folder, made absolute.</summary>
+        public static string ExecutableRelativePathToAbsolute(string relativePath) =>
+            Path.GetFullPath(Path.Combine(ExecutableDirectory, relativePath));
     }
 }

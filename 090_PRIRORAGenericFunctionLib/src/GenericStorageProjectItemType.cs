@@ -78,6 +78,11 @@ namespace PRIRORA.GenericFunctionLib
     /// <summary>
     /// Input time-outs (hibernation and screen saver times) kept in the showfile.
     /// </summary>
-    FilterSystem
+    FilterSystem,
+
+    /// <summary>
+    /// A group selection function's value kept in the showfile.
+    /// </summary>
+    Function
   }
 }

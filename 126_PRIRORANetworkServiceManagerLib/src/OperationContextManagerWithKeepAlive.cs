@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 using PRIRORA.NetworkUtils.Platform;
 
 namespace PRIRORA.NetworkServiceManagerLib
@@ -14,6 +15,58 @@ namespace PRIRORA.NetworkServiceManagerLib
     public class OperationContextManagerWithKeepAlive<TKey, TCallback> where TCallback : class, IKeepAlive
     {
         private readonly Dictionary<TKey, OperationContext> m_contexts = new Dictionary<TKey, OperationContext>();
+        private readonly Timer m_keepAliveTimer;
+
+        public OperationContextManagerWithKeepAlive()
+        {
+        }
+
+        /// <summary>
+        /// Made with the session timeout of the subscribers' channels: each stored subscriber then gets
+        /// a one-way keep-alive call every half timeout, so an idle session does not time out.
+        /// </summary>
+        public OperationContextManagerWithKeepAlive(TimeSpan keepAliveTimeout)
+        {
+            TimeSpan period = TimeSpan.FromTicks(keepAliveTimeout.Ticks / 2);
+            m_keepAliveTimer = new Timer(_ => SendKeepAlives(), null, period, period);
+        }
+
+        /// <summary>Stores a context under the key, in place of any before.</summary>
+        public void StoreOperationContext(TKey key, OperationContext context)
+        {
+            if (context == null)
+            {
+                return;
+            }
+            lock (m_contexts)
+            {
+                m_contexts[key] = context;
+            }
+        }
+
+        public void RemoveOperationContext(TKey key)
+        {
+            lock (m_contexts)
+            {
+                m_contexts.Remove(key);
+            }
+        }
+
+        private void SendKeepAlives()
+        {
+            foreach (KeyValuePair<TKey, OperationContext> pair in GetOperationContexts())
+            {
+                try
+                {
+                    GetCallbackChannel(pair.Key)?.OneWayKeepAlive("KeepAlive");
+                }
+                catch (Exception)
+                {
+                    // A subscriber that cannot be reached is dropped.
+                    RemoveOperationContext(pair.Key);
+                }
+            }
+        }
 
         /// <summary>Stores the context of the service call now running under the key, in place of any before.</summary>
         public void StoreCurrentOperationContext(TKey key)

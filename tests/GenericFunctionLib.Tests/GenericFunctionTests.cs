@@ -63,6 +63,8 @@ namespace GenericFunctionLib.Tests
         public IEnumerable<string> GetPermanentProjectItemsNames() => throw new NotSupportedException();
         public void LoadProjectItem(string projectItemName, byte[] projectItemWithData) => throw new NotSupportedException();
         public void WaitForLoadCompletion(string projectItemName) => throw new NotSupportedException();
+        public void CheckProjectItemDataVersion(string projectItemName, byte[] dataBytes) => throw new NotSupportedException();
+        public void WaitForSafeShutdownCompletion(string projectItemName) => throw new NotSupportedException();
         public byte[] SaveProjectItem(string projectItemName, SaveRequestDataMode mode) => throw new NotSupportedException();
         public void ClearProjectItem(string projectItemName) => throw new NotSupportedException();
         public void SafeShutdownProjectItem(string projectItemName) => throw new NotSupportedException();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PRIRORA.IODevice.Snapshotting;
+using Snapshot = PRIRORA.IODevice.Snapshotting.Snapshot;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes.IODevice;

@@ -34,7 +34,7 @@ namespace Project
         {
             var items = new List<WorkElement>()
                             {
-                                new ClientWorkElement(this, Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.RunTime)),
+                                new ClientWorkElement(this, Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.Shutdown)),
                             };
 
             //get names to be used in safeshutdown work elements
@@ -45,7 +45,7 @@ namespace Project
             items.AddRange(this.CreateWaitForShutdownElements(itemsToShutdown));
                 
             //once all items are disconnected, go back to config mode
-            items.Add(new ClientWorkElement(this, Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.ConfigNoAutoConnect)));
+            items.Add(new ClientWorkElement(this, Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.Reset)));
 
             return items;
         }

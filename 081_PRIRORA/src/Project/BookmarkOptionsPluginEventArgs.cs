@@ -132,7 +132,7 @@ namespace Project
             {
                 // The lookup goes through each record's own name resolution, so a child name such
                 // as "Test#3" is found through its parent record.
-                FormManagerPluginEventArgs projectItemData = this.registeredItems.Find(data => data.ListDeployment(itemName) != null);
+                FormManagerPluginEventArgs projectItemData = this.registeredItems.Find(data => data.GetInstance(itemName) != null);
 
                 if (projectItemData != null)
                 {
@@ -165,7 +165,7 @@ namespace Project
         {
             lock (this.syncObject)
             {
-                FormManagerPluginEventArgs projectItemData = this.registeredItems.Find(data => data.ListDeployment(itemName) != null);
+                FormManagerPluginEventArgs projectItemData = this.registeredItems.Find(data => data.GetInstance(itemName) != null);
 
                 if (projectItemData != null)
                 {
@@ -265,7 +265,7 @@ namespace Project
             {
                 foreach (FormManagerPluginEventArgs projectItemData in this.registeredItems)
                 {
-                    IProjectItem projectItem = projectItemData.ListDeployment(itemName);
+                    IProjectItem projectItem = projectItemData.GetInstance(itemName);
 
                     if (projectItem != null)
                     {
@@ -307,7 +307,7 @@ namespace Project
 
             lock (this.syncObject)
             {
-                this.registeredItems.ForEach(data => dataList.AddRange(data.TestNode()));
+                this.registeredItems.ForEach(data => dataList.AddRange(data.GetTreeNodes()));
             }
 
             return dataList;
@@ -340,7 +340,7 @@ namespace Project
             SerializationSchemeDelegate result;
             lock (this.syncObject)
             {
-                FormManagerPluginEventArgs projectItemData = this.registeredItems.Find(data => data.ListDeployment(item.Name()) != null);
+                FormManagerPluginEventArgs projectItemData = this.registeredItems.Find(data => data.GetInstance(item.Name()) != null);
 
                 if (projectItemData != null && projectItemData.SerializationSchemeCallback != null)
                 {

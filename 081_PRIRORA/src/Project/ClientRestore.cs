@@ -11,6 +11,9 @@ namespace Project
   using PRIRORA.StatusBarLib;
   using PRIRORA.TempestUtils;
   using PRIRORA.UtilsLib;
+  using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
+  using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
+  using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
   /// <summary>
   /// Provides the Server some with tools to coordinate the restoration of showfiles to 
@@ -22,8 +25,8 @@ namespace Project
     /// <summary>
     /// Marks and unmarks the 'Restoring' indicator file
     /// </summary>
-    private readonly RestoringFileMarker marker =
-      new RestoringFileMarker();
+    private readonly FlagFile marker =
+      new FlagFile();
 
     /// <summary>
     /// now using some base rather than fixed paths for this
@@ -172,7 +175,7 @@ namespace Project
       {
         // The marker file persists across restarts, so a crash during the local restore blocks the
         // next attempt until the file is unmarked or deleted.
-        this.marker.Mark(this.restoringFilePath);
+        this.marker.SetFlagFile(this.restoringFilePath);
       }
       else
       {
@@ -216,7 +219,7 @@ namespace Project
     {
       if (this.IsLocalAudioServer(details))
       {
-        this.marker.Unmark(this.restoringFilePath);
+        this.marker.DeleteFlagFile(this.restoringFilePath);
       }
       else
       {

@@ -14,8 +14,8 @@ namespace Project
     /// </summary>
     internal class ClientTagAssignments
     {
-     public EventHandler<AspectDictionaryPluginEventArgs> ClientTagAdded;
-     public EventHandler<AspectDictionaryPluginEventArgs> ClientTagRemoved;
+     public EventHandler<TagAssignmentEventArgs> ClientTagAdded;
+     public EventHandler<TagAssignmentEventArgs> ClientTagRemoved;
 
      private string _currentServerIpAddress;
 
@@ -275,12 +275,12 @@ namespace Project
      }
 
 
-     private void OnAssignmentChanged(EventHandler<AspectDictionaryPluginEventArgs> tagEvent, string tagString, TagAssignmentData tagData)
+     private void OnAssignmentChanged(EventHandler<TagAssignmentEventArgs> tagEvent, string tagString, TagAssignmentData tagData)
      {
-      EventHandler<AspectDictionaryPluginEventArgs> eventHandler = tagEvent;
+      EventHandler<TagAssignmentEventArgs> eventHandler = tagEvent;
       if (eventHandler != null)
       {
-       eventHandler(this, new AspectDictionaryPluginEventArgs
+       eventHandler(this, new TagAssignmentEventArgs
        {
         Tag = tagString,
         Data = new TagAssignmentData(tagData.AppType, tagData.MachineIpAddr, tagData.NetworkGroupName, tagData.SlotIndex, -1)

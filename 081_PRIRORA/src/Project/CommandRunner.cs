@@ -220,7 +220,7 @@ namespace Project
             // Publishes the queue contents to displays under this name; starts with an empty list.
             queueContentsFunction =
                 new ProjectStatusAssignerFunction<ServerCommandInfoListValueEventArgs>("ShowfileCommandQueueContents",
-                    AssignerRegularity.GlobalRegularity, 0, 0, new ServerCommandInfoListValueEventArgs(),
+                    AssignerRegularity.Global, 0, 0, new ServerCommandInfoListValueEventArgs(),
                     DisplayAs.BaseType);
 
             queue.ContentsChanged += OnQueueContentsChanged;

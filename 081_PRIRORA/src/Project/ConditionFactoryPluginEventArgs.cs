@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using PRIRORA.ProjectLib;
-using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 
 namespace Project

@@ -50,7 +50,7 @@ namespace Project
             _autoControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.ConsoleConfigProgressFunction, 0,
                                       0);
             _autoControl.DisplayChanged += ConsoleConfigStateChanged;
-            Assigner.TheAssigner.AssignById(_autoControl, new FunctionId("Console Config In Progress",
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(_autoControl, new FunctionId("Console Config In Progress",
                 AssignerRegularity.ConfigurationFunction, 0, 0), AssignerFunctionLocation.LedFunction);
         }
 

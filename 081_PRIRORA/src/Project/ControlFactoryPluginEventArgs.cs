@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace Project
 {
@@ -64,7 +65,7 @@ namespace Project
             {
                 // If the client already has a folder in the temp dir, the existing data types are
                 // reused; otherwise fresh data is requested from the client.
-                SaveRequestDataMode mode = Directory.Exists(Path.Combine(SystemFilePaths.ProjectTempDir, client.Details.TagName)) ? SaveRequestDataMode.UseExistingDataTypesForClient : SaveRequestDataMode.TakeNewDataFromClient;
+                SaveRequestDataMode mode = Directory.Exists(Path.Combine(SystemFilePaths.ProjectTempDir, client.Details.TagName)) ? SaveRequestDataMode.SaveIfDirty : SaveRequestDataMode.ClearDirtyFlag;
                 saveClientElements.Add(new EmulatorAttributePluginEventArgs(this, "Save proxy client " + client.Details?.ToString(), client, mode));
             }
         }

@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
-using PRIRORA.NetworkConnectionManager;
-using PRIRORA.NetworkDatabase;
+using PRIRORA.NetworkConnectionManagerLib;
+using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.ProjectLib;
 using PRIRORA.TempestUtils;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace Project
 {
@@ -38,7 +39,7 @@ namespace Project
       // Child elements are only built here; they all run in the loop below. GetItemsStatus is the
       // exception, because it runs at once.
       workElements.Add(new SelectionTokenPluginEventArgs(this, CallbackOpType.SaveStart, activeProvider.Details));
-      workElements.Add(new ClientWorkElement(this, activeProvider, new CommandModeWorkRequest(activeProvider.Details.TagName, CommandMode.DontShowWindowWaitForOutput)));
+      workElements.Add(new ClientWorkElement(this, activeProvider, new CommandModeWorkRequest(activeProvider.Details.TagName, CommandMode.Save)));
       // Sorting must come before the save elements are added, because it fills the lists they
       // read.
       SortItems();
@@ -48,7 +49,7 @@ namespace Project
       // elements run.
       DeleteUnsavedTempFiles();
       workElements.Add(new SelectionTokenPluginEventArgs(this, CallbackOpType.SaveEnd, activeProvider.Details));
-      workElements.Add(new ClientWorkElement(this, activeProvider, new CommandModeWorkRequest(activeProvider.Details.TagName, CommandMode.ShowWindow)));
+      workElements.Add(new ClientWorkElement(this, activeProvider, new CommandModeWorkRequest(activeProvider.Details.TagName, CommandMode.Reset)));
 
 
       foreach (WorkElement we in workElements)
@@ -77,7 +78,7 @@ namespace Project
     {
       foreach (ProjectItemStatusData pifsd in missingItemData)
       {
-        var w = new ClientWorkElement(this, activeProvider, new SaveWorkRequest(pifsd.ItemName, activeProvider.Details.TagName, SaveRequestDataMode.CommandedProgram));
+        var w = new ClientWorkElement(this, activeProvider, new SaveWorkRequest(pifsd.ItemName, activeProvider.Details.TagName, SaveRequestDataMode.SaveCurrentDataIfAny));
         workElements.Add(w);
       }
     }
@@ -106,7 +107,7 @@ namespace Project
         bool exists = pifd.ExistsInFileSystem(tempDirPath);
         // The branches are checked in order, so each item lands in at most one list. Unsaved items
         // go to deletion unless the mode is TemporaryPrograms.
-        if (pifsd.ModStatus == ModificationStatus.Unsaved && currentDataMode != SaveRequestDataMode.TemporaryPrograms)
+        if (pifsd.ModStatus == ModificationStatus.Unsaved && currentDataMode != SaveRequestDataMode.ClearDirtyFlag)
         {
           unsavedFileData.Add(pifd);
         }
@@ -126,9 +127,9 @@ namespace Project
     {
       // The TemporaryPrograms mode asks for all user items; every other mode asks only for
       // unchanged ones.
-      ItemsGetMode igm = currentDataMode == SaveRequestDataMode.TemporaryPrograms ?
-        ItemsGetMode.GetUserItemsOnly :
-        ItemsGetMode.GetUnchangedUserItemsOnly;
+      ItemsGetMode igm = currentDataMode == SaveRequestDataMode.ClearDirtyFlag ?
+        ItemsGetMode.MergeRequests :
+        ItemsGetMode.NoMergeRequests;
       var simd = new ClientWorkElement(this, activeProvider, new GetItemsStatusWorkRequest(activeProvider.Details.TagName, igm));
       simd.Run();
       return simd.OutputData.OfType<ProjectItemStatusData>();
@@ -140,7 +141,7 @@ namespace Project
     /// </summary>
     private bool ShouldSave(ProjectItemStatusData pifsd)
     {
-      return currentDataMode == SaveRequestDataMode.ModifiedPrograms ?
+      return currentDataMode == SaveRequestDataMode.SaveIfDirty ?
         pifsd.ModStatus == ModificationStatus.Modified :
         pifsd.ModStatus != ModificationStatus.Unsaved;
     }

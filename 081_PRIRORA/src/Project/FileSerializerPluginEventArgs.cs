@@ -1,7 +1,9 @@
 using PRIRORA.TempestUtils;
+using PRIRORA.ProjectLib;
 using PRIRORA.UtilsLib;
 using System.Collections.Generic;
 using System.Threading;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace Project
 {

@@ -32,7 +32,7 @@ namespace Project
             // The direct matches come first, in the order they appear in the input.
             var rtnVal = dataList.Where(val => NameAndMachineNameMatch(val, itemStatusData.ItemName)).ToList();
 
-            if (itemStatusData.ItemType == ProjectItemType.Showfile)
+            if (itemStatusData.ItemType == ProjectItemType.PackageData)
             {
                 // Showfile children share the show name as a prefix. For "Show1", "Show1_a" is
                 // included, while "Show1" itself is excluded because it was already matched.

@@ -94,7 +94,7 @@ namespace Project
 					   ClientName = "",
 					   ItemName = item.Name(),
 					   ItemType = dataNodeType,
-					   ModStatus = item.UnsavedData() ? ModificationStatus.UnsavedData : ModificationStatus.AlreadySaved
+					   ModStatus = item.UnsavedData() ? ModificationStatus.Modified : ModificationStatus.None
 				   };
 		}
 	}

@@ -7,6 +7,9 @@ using PRIRORA.Severity;
 using PRIRORA.StatusBarLib;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace Project
 {
@@ -22,15 +25,15 @@ namespace Project
     const int MaxRetries = 3;
 
     readonly string m_stagingRestoringDir = Path.Combine(SystemFilePaths.ProjectBackgroundDir, "Restoring");
-    readonly ViewPluginEventArgs m_restoreIndicatorPluginEventArgs = new ViewPluginEventArgs();
+    readonly FlagFile m_restoreIndicatorPluginEventArgs = new FlagFile();
     static readonly SeverityTraceSource s_restoring = new SeverityTraceSource("ClientRestore", SourceLevels.Information);
 
-    readonly ServerSitePluginEventArgs m_restorePluginEventArgs = new ServerSitePluginEventArgs();
+    readonly ServerConnections m_restorePluginEventArgs = new ServerConnections();
 
     public FormPluginEventArgs()
     {
       // Wire the restore complete event
-      m_restorePluginEventArgs.urlInitialized += OnRestoreComplete;
+      m_restorePluginEventArgs.ActiveRestoreChanged += OnRestoreComplete;
     }
 
     /// <summary>
@@ -49,7 +52,7 @@ namespace Project
     public bool DeployAddin(ProxyClientDetails client)
     {
       // A non-zero attempt count means restore work is already under way for this client.
-      return m_restorePluginEventArgs.DeployFunction(client.TagName) > 0;
+      return m_restorePluginEventArgs.GetRestoreCount(client.TagName) > 0;
     }
 
     /// <summary>
@@ -115,7 +118,7 @@ namespace Project
         logMessage = "Not restoring data to client '" + client.TagName + "' as the last attempt failed.";
         stsMessage = "Cannot restore the last showfile as the previous attempt failed.";
       }
-      else if (m_restorePluginEventArgs.DeployFunction(client.TagName) >= MaxRetries)
+      else if (m_restorePluginEventArgs.GetRestoreCount(client.TagName) >= MaxRetries)
       {
         logMessage = string.Format("Not restoring data to client '{0}' as the last {1} attempts failed.", client.TagName, MaxRetries);
         stsMessage = string.Format("Cannot restore the last showfile to this client as {0} previous attempts failed.", MaxRetries);
@@ -140,23 +143,23 @@ namespace Project
       if (CopyFailureDueToRemErrRetrySymbol(client))
       {
         // Set indicator file showing single shot restore has failed
-        m_restoreIndicatorPluginEventArgs.PublishQueue(m_stagingRestoringDir);
+        m_restoreIndicatorPluginEventArgs.SetFlagFile(m_stagingRestoringDir);
       }
       else
       {
         // Start background wait for completion
-        if (!m_restorePluginEventArgs.CopyActivity(client.TagName))
+        if (!m_restorePluginEventArgs.HasServer(client.TagName))
         {
-          m_restorePluginEventArgs.FormatPciture(client.TagName);
+          m_restorePluginEventArgs.AddServer(client.TagName);
         }
 
-        m_restorePluginEventArgs.DeployAddin(client.TagName);
+        m_restorePluginEventArgs.IncrementRestoreCount(client.TagName);
       }
     }
 
     public string UpdateReference(ProxyClientDetails client)
     {
-      return CopyFailureDueToRemErrRetrySymbol(client) ? "single attempt" : $"attempt {m_restorePluginEventArgs.DeployFunction(client.TagName)} of {MaxRetries} ({client.TagName})";
+      return CopyFailureDueToRemErrRetrySymbol(client) ? "single attempt" : $"attempt {m_restorePluginEventArgs.GetRestoreCount(client.TagName)} of {MaxRetries} ({client.TagName})";
     }
 
     /// <summary>
@@ -167,11 +170,11 @@ namespace Project
       // On completion the local Audio Server's indicator is handled instead of the remote counter.
       if (CopyFailureDueToRemErrRetrySymbol(client))
       {
-        m_restoreIndicatorPluginEventArgs.FormatPciture(m_stagingRestoringDir);
+        m_restoreIndicatorPluginEventArgs.DeleteFlagFile(m_stagingRestoringDir);
         return;
       }
 
-      m_restorePluginEventArgs.SaveConfig(client.TagName);
+      m_restorePluginEventArgs.ResetRestoreCount(client.TagName);
     }
 
     /// <summary>
@@ -212,7 +215,7 @@ namespace Project
       }
 
       // Fail and stop trying if audio did not work the maximum number of times 
-      return remoteRestoreIndicatorClear && m_restorePluginEventArgs.DeployFunction(client.TagName) < MaxRetries;
+      return remoteRestoreIndicatorClear && m_restorePluginEventArgs.GetRestoreCount(client.TagName) < MaxRetries;
     }
 
     bool CopyFailureDueToLocalErr()

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Options;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace Project
 {

@@ -21,7 +21,7 @@ namespace Project
             : base(client)
         {
             // Only the project GUI client may be local to the service; any other type throws.
-            if (client.Details.Type != ComponentType.ProjectGui)
+            if (client.Details.Type != ComponentType.AudioServer)
             {
                 throw new InvalidOperationException("Non-audio server clients should not be local to server");
             }
@@ -47,7 +47,7 @@ namespace Project
 
         protected override void SendRequestReplyToServer(ClientWorkRequest workRequest)
         {
-            m_server.ReturnRequestReply(ProjectClient.UniqueId, workRequest);
+            ((IProjectService)m_server).ReturnRequestReply(ProjectClient.UniqueId, workRequest);
         }
 
         private void OnReadyStateChanged(object sender, EventArgs e)

@@ -45,7 +45,7 @@ namespace Project
             statusElement.Run();
 
             // Database queue items are left out, so they are neither loaded nor waited on.
-            return statusElement.OutputData.OfType<ProjectItemStatusData>().Where(item => item.ItemType != ProjectItemType.DatabaseQueue).ToList();
+            return statusElement.OutputData.OfType<ProjectItemStatusData>().Where(item => item.ItemType != ProjectItemType.PackageOutsideScope).ToList();
         }
     }
 }

@@ -4,6 +4,8 @@ using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.TempestUtils;
 using System.Collections.Generic;
 using PRIRORA.UtilsLib;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace Project
 {

@@ -1,6 +1,7 @@
 using System.IO;
 using PRIRORA.ProjectLib;
 using PRIRORA.TempestUtils;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace Project
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using PRIRORA.Utils;
 using PRIRORA.ProjectLib;
 using PRIRORA.UtilsLib;
 using PRIRORA.Severity;
@@ -17,7 +16,7 @@ namespace Project
 
 
         private static readonly SeverityTraceSource ts = new SeverityTraceSource("LoadClientsFromFileWorkElement", SourceLevels.Information);
-        private PartitionDesignerPluginEventArgs loadMetaData;
+        private ReadMetadataWorkElement loadMetaData;
 
         private readonly List<ProxyClient> clientsToLoad;
 
@@ -76,7 +75,7 @@ namespace Project
 
         private ProjectMetadata LoadMetadata()
         {
-            loadMetaData = new PartitionDesignerPluginEventArgs (this, DataDirectoryPath);
+            loadMetaData = new ReadMetadataWorkElement (this, DataDirectoryPath);
             loadMetaData.Run();
             
             var metadataW = loadMetaData.OutputData.OfType<XmlMetadataWrapper>().FirstOrDefault();

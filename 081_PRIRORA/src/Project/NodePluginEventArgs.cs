@@ -14,9 +14,9 @@ namespace Project
     {
         private readonly ClientWorkElement checkDataVersionWorkElement;
 
-        private readonly ContextStackPluginEventArgs curNode;
+        private readonly FilterClientDataByTypeCommand curNode;
 
-        public NodePluginEventArgs(WorkElement jobID, string workPath, ProxyClient client, ContextStackPluginEventArgs cur)
+        public NodePluginEventArgs(WorkElement jobID, string workPath, ProxyClient client, FilterClientDataByTypeCommand cur)
             : base(jobID, workPath, client)
         {
             this.checkDataVersionWorkElement
@@ -29,7 +29,7 @@ namespace Project
             foreach (var statusData in this.EditRegistry().Where(notMetadata=>
                 notMetadata.ItemType != ProjectItemType.File))
             {
-                var item = this.curNode.ResolveTreeNode(this.InputData.OfType<BinaryProjectItemData>(), statusData).
+                var item = this.curNode.Execute(this.InputData.OfType<BinaryProjectItemData>(), statusData).
                     FirstOrDefault();
                 if (item != null)
                 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using PRIRORA.TempestUtils;
 using PRIRORA.ProjectLib;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace Project
 {

@@ -76,16 +76,16 @@ namespace Project
         /// </summary>
         /// <param name="client">Proxy client to check data for.</param>
         /// <returns>The new data check work element.</returns>
-		private ContextStackPluginEventArgs CreateDataCheck(ProxyClient client)
+		private FilterClientDataByTypeCommand CreateDataCheck(ProxyClient client)
         {
             // Only CheckDataVersion gets an outline loader; every other check type falls back to a
             // project tree check.
             if (this.dataCheckType == TextFileInfoPluginEventArgs.CheckDataVersion)
             {
-                return new OutlineLoaderPluginEventArgs(client.Details);
+                return new FilterClientDataByNameTypeCommand(client.Details);
             }
 
-            return new ProjectTreePluginEventArgs(client.Details);
+            return new FilterClientDataByTypeNameCommand(client.Details);
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using PRIRORA.ProjectLib;
 using PRIRORA.Severity;
 using PRIRORA.StatusBarLib;
 using PRIRORA.UtilsLib;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace Project
 {

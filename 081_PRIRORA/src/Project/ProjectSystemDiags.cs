@@ -10,6 +10,8 @@ using PRIRORA.RalneRen;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace Project
 {
@@ -109,7 +111,7 @@ namespace Project
 				Console.WriteLine("Bad clients for copy");
 				return;
 			}
-			Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.HideFunction(cltSrc, cltDst);
+			Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.CopyClient(cltSrc, cltDst);
 		}
 
 		private void ToggleDiagFeedback()
@@ -186,8 +188,8 @@ namespace Project
 		{
 			var progFeedbacker = new ProgressFeedbackData { Handler = OnProgress };
 
-			// force is set so the save runs now, even if no background save is due.
-			Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.BackgroundSaveAll(ThreadPriority.Normal, progFeedbacker, force: true);
+			// Queued at the front so the save runs now, ahead of queued commands.
+			Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.BackgroundSaveAll(ThreadPriority.Normal, progFeedbacker, addToFrontOfQueue: true);
 
 			Console.WriteLine(@"Waiting for command...");
 			// This blocks the console thread until the save signals completion. If the completion

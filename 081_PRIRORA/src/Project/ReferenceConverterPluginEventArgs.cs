@@ -5,6 +5,7 @@ using System.Diagnostics;
 using PRIRORA.ProjectLib;
 using PRIRORA.Severity;
 using PRIRORA.TempestUtils;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace Project
 {
@@ -73,7 +74,7 @@ namespace Project
         private void RestoreFromSavedData(ContextLoaderPluginEventArgs fileInfo)
         {
             this.TraceRestoreSource(fileInfo);
-            if (fileInfo.Source == ContextLoaderPluginEventArgs.ConnectionStackPluginEventArgs.generatorID)
+            if (fileInfo.Source == ContextLoaderPluginEventArgs.ConnectionStackPluginEventArgs.LoadException)
             {
                 DataDirectoryPath = SystemFilePaths.ProjectTempDir;
                 this.UnzipArchive(fileInfo.CurZipDataPath);
@@ -91,7 +92,7 @@ namespace Project
         {
             string saveType;
             string pathStr;
-            if (fileInfo.Source == ContextLoaderPluginEventArgs.ConnectionStackPluginEventArgs.urlInitialized)
+            if (fileInfo.Source == ContextLoaderPluginEventArgs.ConnectionStackPluginEventArgs.CrashRecovery)
             {
                 saveType = "background";
                 pathStr = fileInfo.CurBgndPath + " \"" + fileInfo.CurZipDataPath + "\"";

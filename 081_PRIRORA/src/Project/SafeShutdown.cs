@@ -52,7 +52,7 @@ namespace Project
 
             progressData.Handler = StateChanged;
 
-            Singleton<Project>.Instance.Server.StartSafeShutdown(progressData);
+            Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.StartSafeShutdown(progressData);
 
             // Blocks until the server signals the completion event; if it never does, this never
             // returns.

@@ -18,15 +18,15 @@ namespace Project
     {
         static readonly SeverityTraceSource trace = new SeverityTraceSource("ProxyClients", SourceLevels.Warning);
 
-        PackageLayoutPluginEventArgs dataAssignments;
-        PackageLayoutPluginEventArgs DataAssignments
+        ClientTagAssignments dataAssignments;
+        ClientTagAssignments DataAssignments
         {
             get => dataAssignments;
             set => dataAssignments = value;
         }
 
-        DeviceSitePluginEventArgs connectedProxies;
-        DeviceSitePluginEventArgs ConnectedProxies
+        ProxyClientConnections connectedProxies;
+        ProxyClientConnections ConnectedProxies
         {
             get => connectedProxies;
             set => connectedProxies = value;
@@ -42,14 +42,14 @@ namespace Project
         /// </summary>
         public event EventHandler SaveConfig
         {
-            add => ConnectedProxies.versionCache += value;
-            remove => ConnectedProxies.versionCache -= value;
+            add => ConnectedProxies.ProxyClientAdded += value;
+            remove => ConnectedProxies.ProxyClientAdded -= value;
         }
 
         public event EventHandler DeployFunction
         {
-            add => ConnectedProxies.previousLog += value;
-            remove => ConnectedProxies.previousLog -= value;
+            add => ConnectedProxies.ProxyClientRemoved += value;
+            remove => ConnectedProxies.ProxyClientRemoved -= value;
         }
 
         FormPluginEventArgs restoreInfo;
@@ -79,16 +79,16 @@ namespace Project
                 // hostIpAddress is passed on even when registration failed, so the tag table
                 // starts with whatever the out parameter holds. OnIpAddressChange corrects it
                 // later through UpdateReference.
-                DataAssignments = new PackageLayoutPluginEventArgs(hostIpAddress);
+                DataAssignments = new ClientTagAssignments(hostIpAddress);
 
-                ConnectedProxies = new DeviceSitePluginEventArgs();
-                ConnectedProxies.versionCache += OnProxyClientAdded;
-                ConnectedProxies.previousLog += OnProxyClientRemoved;
+                ConnectedProxies = new ProxyClientConnections();
+                ConnectedProxies.ProxyClientAdded += OnProxyClientAdded;
+                ConnectedProxies.ProxyClientRemoved += OnProxyClientRemoved;
 
-                ConnectedProxies.generatorCollection += OnProxyClientCommsDown;
+                ConnectedProxies.ProxyClientCommsDown += OnProxyClientCommsDown;
 
-                DataAssignments.urlInitialized += OnTagAssignmentChanged;
-                DataAssignments.generatorID += OnTagAssignmentChanged;
+                DataAssignments.ClientTagAdded += OnTagAssignmentChanged;
+                DataAssignments.ClientTagRemoved += OnTagAssignmentChanged;
             }
 
             // RestoreInfo is created outside the lock, after the handlers are attached.
@@ -106,9 +106,9 @@ namespace Project
         {
             lock (syncRoot)
             {
-                List<ProxyClient> proxyClients = ConnectedProxies.DeployFunction();
+                List<ProxyClient> proxyClients = ConnectedProxies.GetActiveProxyClients();
 
-                // When retrieving proxy clients from DeviceSite,
+                // When retrieving proxy clients from ConnectedProxies,
                 // reset the 'in sync with loaded data' state to false
                 // so that the GUI can determine that unaccounted for disk slots are no longer in sync.
                 proxyClients.ForEach(c => c.InSyncWithLoadedData = false);
@@ -121,7 +121,7 @@ namespace Project
         {
             lock (syncRoot)
             {
-                List<ProxyClient> proxyClients = (from p in ConnectedProxies.DeployFunction()
+                List<ProxyClient> proxyClients = (from p in ConnectedProxies.GetActiveProxyClients()
                                                   where IsUnassignedShowfileFollower(p)
                                                   select p).ToList();
 
@@ -132,7 +132,7 @@ namespace Project
         {
             lock (syncRoot)
             {
-                IEnumerable<ProxyClient> proxyClients = ConnectedProxies.DeployFunction();
+                IEnumerable<ProxyClient> proxyClients = ConnectedProxies.GetActiveProxyClients();
                 return CloneAll(proxyClients);
             }
         }
@@ -141,7 +141,7 @@ namespace Project
         {
             lock (syncRoot)
             {
-                return (from p in ConnectedProxies.DeployFunction()
+                return (from p in ConnectedProxies.GetActiveProxyClients()
                         where p.Details.TagName == "LocalFrontPanel1"
                         select p).Any();
             }
@@ -164,7 +164,7 @@ namespace Project
         {
             lock (syncRoot)
             {
-                return (from p in ConnectedProxies.DeployFunction()
+                return (from p in ConnectedProxies.GetActiveProxyClients()
                         where IsOnHostAddress(p)
                         select p)
                         .All(c => c.InSyncWithLoadedData);
@@ -178,7 +178,7 @@ namespace Project
         {
             lock (syncRoot)
             {
-                var proxyClient = (from p in ConnectedProxies.DeployFunction()
+                var proxyClient = (from p in ConnectedProxies.GetActiveProxyClients()
                                    where tagName.Equals(p.Details.TagName)
                                    select p).FirstOrDefault();
                 // Show what the system believes it has received, the IP address could have changed.
@@ -189,7 +189,7 @@ namespace Project
         {
             lock (syncRoot)
             {
-                return ConnectedProxies.SaveConfig(uniqueId);
+                return ConnectedProxies.GetProxyClientFromGuid(uniqueId);
             }
         }
         /// <summary>
@@ -202,14 +202,14 @@ namespace Project
             {
                 bool useGroupDuplicateIps = client.Details.NetworkGroup == NetworkGroupManager.Instance.GetNetworkGroup();
 
-                // Add then tell DeviceSite about the proxy client details.
+                // Add then tell ConnectedProxies about the proxy client details.
                 ProxyClientDetails proxyClientDetails = new ProxyClientDetails(client.Details, Singleton<HostNetworkInfo>.Instance.GetMainOrLoopbackIpAddress(), useGroupDuplicateIps);
                 WindowHelperPluginEventArgs proxyClient = new WindowHelperPluginEventArgs(proxyClientDetails, client.UniqueId, callback, ThreadPriority.BelowNormal);
 
                 trace.TraceEvent(TraceEventType.Information, 0, "AddAppLocalProxyClient called with client {0}", proxyClient);
 
                 // Add this proxy client to the proxy clients collection.
-                ConnectedProxies.ExitEmulator(proxyClient);
+                ConnectedProxies.AddProxyClient(proxyClient);
             }
         }
         internal void DisposeTemplate(ToolbarSettingsPluginEventArgs proxyClient)
@@ -219,14 +219,14 @@ namespace Project
                 trace.TraceEvent(TraceEventType.Information, 0, "AddRemoteProxyClient called with client {0}", proxyClient);
 
                 // Add this proxy client to the proxy clients collection.
-                ConnectedProxies.ExitEmulator(proxyClient);
+                ConnectedProxies.AddProxyClient(proxyClient);
             }
         }
         internal void ChangeAssistant(IContextChannel channel)
         {
             lock (syncRoot)
             {
-                ConnectedProxies.UpdateReference(channel);
+                ConnectedProxies.FireProxyClientCommsDown(channel);
             }
         }
         /// <summary>
@@ -239,17 +239,17 @@ namespace Project
             {
                 trace.TraceEvent(TraceEventType.Information, 0, "ClientIsUnsubscribed called with client {0}", uniqueId);
 
-                ProxyClient proxyClient = ConnectedProxies.SaveConfig(uniqueId);
+                ProxyClient proxyClient = ConnectedProxies.GetProxyClientFromGuid(uniqueId);
 
                 if (proxyClient != null)
                 {
                     // Get the proxy client with this guid and remove it from the collection.
-                    ConnectedProxies.CopyOptions(uniqueId);
+                    ConnectedProxies.RemoveProxyClientWithGuid(uniqueId);
 
                     // If this is a local front panel from Manager_host, when it goes away then open an assignment slot, indicating that the panel device is absent.
                     if (proxyClient.Details.IpAddress == ListDeployment && proxyClient.Details.Type == ComponentType.FrontPanel && proxyClient.Details.NetworkIndex == 1u)
                     {
-                        foreach (ProxyClient client in from p in ConnectedProxies.ListDeployment() where p.Details.Type != ComponentType.Host select p)
+                        foreach (ProxyClient client in from p in ConnectedProxies.GetAllProxyClients() where p.Details.Type != ComponentType.Host select p)
                         {
                             UpdateTagAssignment(client, string.Empty);
                         }
@@ -269,7 +269,7 @@ namespace Project
 
                 // Update the tag relations table with the options, and when a match is made the proxy client will
                 // be updated by the observer.
-                return DataAssignments.CopyActivity(tagData, true);
+                return DataAssignments.AddTag(tagData, true);
             }
         }
 
@@ -280,7 +280,7 @@ namespace Project
                 trace.TraceEvent(TraceEventType.Information, 0, "RemoveTag called with App={0} Slot={1}",
                     tagData.MachineIpAddr, tagData.AppType, tagData.SlotIndex);
                 // Remove the specified slot.
-                return DataAssignments.DeployAddin(tagData);
+                return DataAssignments.RemoveTag(tagData);
             }
 
         }
@@ -294,9 +294,9 @@ namespace Project
             {
                 // Lock these collections because their contents are being enumerated.
                 Console.WriteLine("Connections:");
-                ConnectedProxies.DisposeSymbol();
+                ConnectedProxies.DumpProxyClients();
                 Console.WriteLine("Data assignments:");
-                DataAssignments.DeployView();
+                DataAssignments.DisplayTagAssignments();
             }
         }
         /// <summary>
@@ -308,19 +308,19 @@ namespace Project
             trace.TraceEvent(TraceEventType.Warning, 0, "IpAddressChange called, remaking local client assignments with IP address {0}", ipAddress);
             lock (syncRoot)
             {
-                foreach (WindowHelperPluginEventArgs c in ConnectedProxies.ListDeployment().OfType<WindowHelperPluginEventArgs>())
+                foreach (WindowHelperPluginEventArgs c in ConnectedProxies.GetAllProxyClients().OfType<WindowHelperPluginEventArgs>())
                 {
                     c.Details.IpAddress = ipAddress;
                 }
 
-                ConnectedProxies.InsertEditor();
+                ConnectedProxies.RemoveAllNetworkClients();
             }
         }
-        void OnTagAssignmentChanged(object sender, AspectDictionaryPluginEventArgs e)
+        void OnTagAssignmentChanged(object sender, TagAssignmentEventArgs e)
         {
             lock (syncRoot)
             {
-                foreach (var p in ConnectedProxies.ListDeployment())
+                foreach (var p in ConnectedProxies.GetAllProxyClients())
                 {
                     if (p.CommsReady &&
                         p.Details.Type == e.Data.AppType &&
@@ -393,7 +393,7 @@ namespace Project
                 if (proxyClient.Details.IsLocal)
                 {
                     // Remove the tag from Manager_host if a local panel has disconnected.
-                    DataAssignments.DeployAddin(new TagAssignmentData(proxyClient.Details.Type,
+                    DataAssignments.RemoveTag(new TagAssignmentData(proxyClient.Details.Type,
                         proxyClient.Details.IpAddress,
                         proxyClient.Details.NetworkGroup,
                         proxyClient.Details.NetworkIndex,
@@ -413,7 +413,7 @@ namespace Project
                 // joined to the showfile.
                 if (proxyClient.Details.IsLocal)
                 {
-                    var combinedTags = DataAssignments.CopyActivity(new TagAssignmentData(proxyClient.Details.Type,
+                    var combinedTags = DataAssignments.AddTag(new TagAssignmentData(proxyClient.Details.Type,
                                                             proxyClient.Details.IpAddress,
                                                             proxyClient.Details.NetworkGroup,
                                                             proxyClient.Details.NetworkIndex,
@@ -435,7 +435,7 @@ namespace Project
 
                 // The tag is looked up only after the local slot may have been added above, so a
                 // newly created slot can be found. An empty result leaves the client untagged.
-                string tagName = DataAssignments.DeployFunction(proxyClient.Details);
+                string tagName = DataAssignments.GetAssignedTag(proxyClient.Details);
                 if (tagName != string.Empty)
                 {
                     trace.TraceEvent(TraceEventType.Information, 0, "OnProxyClientAdded Assigning tag for client \"{0}\"", proxyClient);
@@ -458,7 +458,7 @@ namespace Project
             {
                 trace.TraceEvent(TraceEventType.Information, 0, "OnProxyClientCommsDown called with {0}", proxyClient);
 
-                ConnectedProxies.CopyOptions(proxyClient.UniqueId);
+                ConnectedProxies.RemoveProxyClientWithGuid(proxyClient.UniqueId);
             }
         }
         /// <summary>
@@ -475,7 +475,7 @@ namespace Project
                     trace.TraceEvent(TraceEventType.Information, 0, $"DisableRelatedClientsCommandStatus on {p}");
                     p.DisabledForServerCommands = true;
                 }
-                var slotNumber = DataAssignments.ListDeployment(proxyClient.Details);
+                var slotNumber = DataAssignments.GetSlotIndex(proxyClient.Details);
                 StatusBar.SendMessage(new WarningMsgEventArgs(
                     $"Disabling showfile clients in {(proxyClient.Details.IsLocal ? "local" : "remote")} slot {slotNumber} due to a network disconnection."));
             }
@@ -494,7 +494,7 @@ namespace Project
                     trace.TraceEvent(TraceEventType.Information, 0, $"EnableRelatedClientsCommandStatus on {p}");
                     p.DisabledForServerCommands = false;
                 }
-                var slotNumber = DataAssignments.ListDeployment(proxyClient.Details);
+                var slotNumber = DataAssignments.GetSlotIndex(proxyClient.Details);
                 StatusBar.SendMessage(new WarningMsgEventArgs(
                     $"Re-enabling showfile clients in {(proxyClient.Details.IsLocal ? "local" : "remote")} slot {slotNumber} now that their network connection is OK."));
             }
@@ -506,9 +506,9 @@ namespace Project
         /// </summary>
         IEnumerable<ProxyClient> GetRelatedClients(ProxyClient proxyClient)
         {
-            List<string> clientNamesWithTags = DataAssignments.InsertEditor(proxyClient.Details);
+            List<string> clientNamesWithTags = DataAssignments.TagsOfSameAssignment(proxyClient.Details);
 
-            return from p in ConnectedProxies.DeployFunction()
+            return from p in ConnectedProxies.GetActiveProxyClients()
                    where clientNamesWithTags.Contains(p.Details.TagName) && p.CommsReady == true
                    select p;
         }
@@ -579,9 +579,9 @@ namespace Project
                     ResolveForm(e.NewIpAddress);
 
                     // Client tag name connection relations between Manager_host IP address and 127.0.0.1
-                    // are not retained by DeviceSite. When restarting tag assigner with an
+                    // are not retained by ConnectedProxies. When restarting tag assigner with an
                     // existing set of settings, replace the 'nulled' tags with the right value.
-                    DataAssignments.UpdateReference(e.NewIpAddress);
+                    DataAssignments.UpdateLocalServerIp(e.NewIpAddress);
                 }
             }
         }
@@ -606,7 +606,7 @@ namespace Project
         /// </summary>
         bool IsUnassignedShowfileFollower(ProxyClient proxyClient)
         {
-            return proxyClient.Details.CommandBehaviour == CommandBehaviourType.ShowfileFollower && !RestoreInfo.DeployAddin(proxyClient.Details);
+            return proxyClient.Details.CommandBehaviour == ClientDataBehaviour.DataOriginator && !RestoreInfo.DeployAddin(proxyClient.Details);
         }
         bool IsOnHostAddress(ProxyClient proxyClient)
         {

@@ -38,7 +38,7 @@ namespace Project
         /// </summary>
         protected override void DoTheWork()
         {
-            var c = Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Callbacks.ResolveTreeNode(this.callbackType);
+            var c = Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Callbacks.GetCallbacks(this.callbackType);
 
             ts.TraceEvent(TraceEventType.Information, 0, "DoTheWork calling for client {0} callback type {1}", this.clientDetails.TagName, this.callbackType);
 

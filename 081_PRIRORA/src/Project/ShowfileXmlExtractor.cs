@@ -4,6 +4,7 @@ using PRIRORA.TalbeVik.Platform.FileSystem;
 using LZ4;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
+using PRIRORA.ProjectLib;
 
 namespace Project
 {
@@ -136,7 +137,7 @@ namespace Project
                 // Any exception reading the header is treated as a file not in LZ4 format.
                 MementoSerializationScheme serializationScheme;
                 return (ClientDataHeader.GetSerializationScheme(buffer, out serializationScheme) && 
-                        (serializationScheme == MementoSerializationScheme.LZ4Xml));
+                        (serializationScheme == MementoSerializationScheme.Lz4Compressed));
             }
             catch (Exception)
             {

@@ -40,10 +40,10 @@ namespace Project
       var list = new List<WorkElement>();
 
       bool waitClear = clearWaitBehaviour == ClearWaitBehaviour.WaitForAsyncTasks;
-      var clearStart = waitClear ? CallbackOpType.ClearStartWaitForAsyncTasks :
-                                   CallbackOpType.ClearStartNoWaitForAsyncTasks;
+      var clearStart = waitClear ? CallbackOpType.ClearStart :
+                                   CallbackOpType.PreLoadClearStart;
       list.Add(new SelectionTokenPluginEventArgs(this, clearStart, this.Proxy.Details));
-      list.Add(new ClientWorkElement(this, this.Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.DontShowWindowDoNotWaitForOutput)));
+      list.Add(new ClientWorkElement(this, this.Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.Load)));
 
       if (waitClear)
       {
@@ -57,8 +57,8 @@ namespace Project
 
       list.AddRange(CreateClearWorkElements(unsavedTempPrograms));
 
-      var clearEnd = waitClear ? CallbackOpType.ClearEndWaitForAsyncTasks :
-                                   CallbackOpType.ClearEndNoWaitForAsyncTasks;
+      var clearEnd = waitClear ? CallbackOpType.ClearEnd :
+                                   CallbackOpType.PreLoadClearEnd;
       list.Add(new SelectionTokenPluginEventArgs(this, clearEnd, this.Proxy.Details));
 
       // When waiting, the partition steps and the low latency GC mode come after the end callback,
@@ -69,7 +69,7 @@ namespace Project
         list.Add(new ClientWorkElement(this, this.Proxy, new SetLowLatencyGcModeWorkRequest(Proxy.Details.TagName)));
       }
 
-      list.Add(new ClientWorkElement(this, this.Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.ShowWindow)));
+      list.Add(new ClientWorkElement(this, this.Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.Reset)));
 
       return list;
     }

@@ -27,7 +27,7 @@ namespace Project
         {
             urlInitialized.TraceEvent (TraceEventType.Information, 0, "LoadAllVersion1ClientData called for {0}", this.Metadata.FullPathOnDisk);
             this.Metadata.SavedClients.Clear ();
-            this.Metadata.SavedClients.Add (new ProxyClientDetails (new ClientDetails (ComponentType.Audio, "localhost", "dummy", 1), "127.0.0.1", isLocal: true) { TagName = "LocalAudioServer1" });
+            this.Metadata.SavedClients.Add (new ProxyClientDetails (new ClientDetails (ComponentType.AudioServer, "localhost", "dummy", 1), "127.0.0.1", isLocal: true) { TagName = "LocalAudioServer1" });
             this.Metadata.SavedClients.Add (new ProxyClientDetails (new ClientDetails (ComponentType.FrontPanel, "localhost", "dummy", 1), "127.0.0.1", isLocal: true) { TagName = "LocalFrontPanel1" });
         }
 

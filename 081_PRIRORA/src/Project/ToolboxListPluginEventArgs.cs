@@ -11,9 +11,9 @@ namespace Project
     /// </summary>
     class ToolboxListPluginEventArgs : MenuHelperPluginEventArgs
     {
-        private readonly ContextStackPluginEventArgs loadDataCache;
+        private readonly FilterClientDataByTypeCommand loadDataCache;
 
-        public ToolboxListPluginEventArgs(WorkElement parent, string description, ProxyClient proxy, ContextStackPluginEventArgs cache) : base(parent, description, proxy)
+        public ToolboxListPluginEventArgs(WorkElement parent, string description, ProxyClient proxy, FilterClientDataByTypeCommand cache) : base(parent, description, proxy)
         {
             loadDataCache = cache;
         }
@@ -44,7 +44,7 @@ namespace Project
 
             // load cmds
             workElements.Add(new SelectionTokenPluginEventArgs(this, CallbackOpType.LoadStart, Proxy.Details));
-            workElements.Add(new ClientWorkElement(this, Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.SetLoadMode)));
+            workElements.Add(new ClientWorkElement(this, Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.Load)));
             workElements.Add(new ClientWorkElement(this, Proxy, new SetInteractiveGcModeWorkRequest(Proxy.Details.TagName)));
 
             // Asks the client itself for its current items, so only items it reports get loaded or
@@ -59,7 +59,7 @@ namespace Project
 
             // (return to)configure
             workElements.Add(new ClientWorkElement(this, Proxy, new SetLowLatencyGcModeWorkRequest(Proxy.Details.TagName)));
-            workElements.Add(new ClientWorkElement(this, Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.Configure)));
+            workElements.Add(new ClientWorkElement(this, Proxy, new CommandModeWorkRequest(Proxy.Details.TagName, CommandMode.Reset)));
 
             return workElements;
         }
@@ -75,7 +75,7 @@ namespace Project
             {
                 trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "GenerateLoadRequests: dealing with project item '{0}'", item);
 
-                List<BinaryProjectItemData> children = loadDataCache.ResolveTreeNode(cachedItems, item).ToList();
+                List<BinaryProjectItemData> children = loadDataCache.Execute(cachedItems, item).ToList();
                 // An empty resolve result means nothing cached for this item, so the client is
                 // asked to load it from a file named after the item.
                 if (children.FirstOrDefault() == null)

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
 using PRIRORA.StatusBarLib;
 using PRIRORA.ModalDialogLib;
+using PRIRORA.ProjectLib;
 using PRIRORA.UtilsLib;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace Project
 {
@@ -34,7 +36,7 @@ namespace Project
             SendStatusMessage(commandData);
 
             // A HashSet ignores a duplicate Executing id and a Remove for an unknown id.
-            if (commandData.State == CommandState.Executing)
+            if (commandData.State == CommandState.CommandExecuting)
                 activeIds.Add(commandData.Id);
             else if (commandData.State == CommandState.CommandFinished ||
                      commandData.State == CommandState.RemovedFromQueue)
@@ -53,13 +55,23 @@ namespace Project
                 {
                     string operationTitle = "Showfile " + commandData.CmdType.ToDescription();
                     dialog = Singleton<ModalDialog>.Instance.DialogManager.ShowDialog(
-                        new RequestData(DialogType.ProgressBar, operationTitle, commandData.LastMessage,
+                        new RequestData(DialogType.Progress, operationTitle, commandData.LastMessage,
                                         commandData.TargetClientIpAddresses()));
                 }
             }
             else if (dialog != null)
             {
                 // Hidden once the last active command finishes or leaves the queue.
+                Singleton<ModalDialog>.Instance.DialogManager.HideDialog(dialog.Value);
+                dialog = null;
+            }
+        }
+
+        /// <summary>Takes down the progress dialog, if one is showing.</summary>
+        internal void HideDialog()
+        {
+            if (dialog != null)
+            {
                 Singleton<ModalDialog>.Instance.DialogManager.HideDialog(dialog.Value);
                 dialog = null;
             }

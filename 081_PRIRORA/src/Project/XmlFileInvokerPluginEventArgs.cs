@@ -3,6 +3,7 @@ using System.Linq;
 using PRIRORA.NetworkTypes;
 using PRIRORA.ProjectLib;
 using PRIRORA.TempestUtils;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace Project
 {
@@ -33,7 +34,7 @@ namespace Project
             : base(jobId, workPath, new List<ProxyClient> { proxyClient }, TextFileInfoPluginEventArgs.captionSet)
         { 
             this.clientDetails = proxyClient.Details;
-            this.DataLoadWork = new EmulatorAttributePluginEventArgs(this, "Copy proxy client " + sourceClient.Details, sourceClient, SaveRequestDataMode.reg);
+            this.DataLoadWork = new EmulatorAttributePluginEventArgs(this, "Copy proxy client " + sourceClient.Details, sourceClient, SaveRequestDataMode.SaveCurrentDataIfAny);
             this.archiveWorkElement = new MenuSitePluginEventArgs(this, SystemFilePaths.ProjectTempDir);
             this.metadataWorkElement = new MenuProviderPluginEventArgs(this, "Create file metadata after sync", SystemFilePaths.ProjectTempDir, new List<ProxyClientDetails> { this.clientDetails });
             this.dirGenWE = new BitmapSettingsPluginEventArgs(this, "Copy to background dir after sync", SystemFilePaths.ProjectTempDir);

@@ -4,10 +4,8 @@ using System.Windows.Input;
 
 using AttachedCommandBehavior;
 using PRIRORA.NetworkTypes;
-using PRIRORA.UIFramework.ModuleLifecycle;
 using PRIRORA.Severity;
 using PRIRORA.GUIUtils.HelperClasses;
-using PRIRORA.UIFramework.API.ModuleLifecycle;
 
 namespace PRIRORA.UIFramework.FileBrowser
 {

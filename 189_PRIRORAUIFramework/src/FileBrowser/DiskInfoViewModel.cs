@@ -1,5 +1,4 @@
 using PRIRORA.NetworkTypes;
-using PRIRORA.Utils.Platform;
 
 namespace PRIRORA.UIFramework.FileBrowser
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using PRIRORA.NetworkTypes;
-using PRIRORA.UIFramework.Windowing;
 
 namespace PRIRORA.UIFramework.FileBrowser
 {

@@ -5,7 +5,6 @@ using System.IO;
 
 using PRIRORA.Severity;
 using PRIRORA.GUIUtils.HelperClasses;
-using PRIRORA.UIFramework.ModuleLifecycle;
 
 namespace PRIRORA.UIFramework.FileBrowser
 {

@@ -2,8 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Files;
-using PRIRORA.UIFramework.Interaction;
 
 namespace PRIRORA.UIFramework.FileBrowser
 {

@@ -17,7 +17,7 @@ namespace PRIRORA.UIFramework.FileBrowser
             _nodeCreator = nodeCreator;
             // The browser is created as the left-hand pane, and MakeNewDirectory accepts only that
             // pane.
-            AddChildren(FileBrowser = new FileBrowserViewModel(BrowserPaneType.Lhs, false, ""));
+            AddChildren(FileBrowser = new FileBrowserViewModel(BrowserPaneType.Left, false, ""));
             FileBrowser.SetNodeFilter(filter);
             // Handlers must be attached after FileBrowser is assigned, because they subscribe to
             // its events.
@@ -77,7 +77,7 @@ namespace PRIRORA.UIFramework.FileBrowser
 
         private void MakeNewDirectory(BrowserPaneType browserPane)
         {
-            if (browserPane != BrowserPaneType.Lhs) return;
+            if (browserPane != BrowserPaneType.Left) return;
             _cmdHandler.MakeDirectory(browserPane, FileBrowser.CurrentDirectoryNode.Path,
                     FileBrowser.NewDirectoryName);
         }

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using PRIRORA.UIFramework;
 using PRIRORA.NetworkTypes;
 using PRIRORA.GUIUtils;
-using PRIRORA.UIFramework.ModuleLifecycle;
 using AttachedCommandBehavior;
 
 namespace PRIRORA.UIFramework.FileBrowser

@@ -4,6 +4,7 @@ using System.IO;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik;
 using PRIRORA.UtilsLib;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace PRIRORA.UIFramework.Sorter;
 

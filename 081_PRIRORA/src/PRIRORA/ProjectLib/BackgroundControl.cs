@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Project.Commands;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Ranges;
@@ -340,13 +341,13 @@ namespace PRIRORA.ProjectLib
             {
                 ClientModificationLogData mfd = null;
                 // Handle the response to a check for unsaved command.
-                if (commandTaskArgs.Data.CmdType == CommandType.CheckForUnsaved)
+                if (commandTaskArgs.Data.CmdType == CommandType.CheckClientsUnSavedConfig)
                 {
                     // This also releases checkUnsavedDone even if the command did not finish its
                     // main phase, so the waiter reads the previous unsaved flag.
                     DoCheckForUnsavedFinished(commandTaskArgs.Data);
                 }
-                else if (commandTaskArgs.Data.CmdType == CommandType.BackgroundSaveAll)
+                else if (commandTaskArgs.Data.CmdType == CommandType.SaveAllClientsConfiguration)
                 {
                     var handler = bgndSaveProgressChanged;
                     if (handler != null)
@@ -360,9 +361,9 @@ namespace PRIRORA.ProjectLib
                 }
 
                 // Look for user clear data signal
-                else if (commandTaskArgs.Data.CmdType == CommandType.GetLastModified)
+                else if (commandTaskArgs.Data.CmdType == CommandType.ClearAllClientsConfiguration)
                 {
-                    // For GetLastModified the first log entry is taken whatever its type, so a
+                    // For a clear the first log entry is taken whatever its type, so a
                     // user clear also resets the save state.
                     mfd = commandTaskArgs.Data.Result
                         .OfType<ClientModificationLogData>()
@@ -391,7 +392,7 @@ namespace PRIRORA.ProjectLib
                 // Update save status - may have changed
                 UpdateSavedStatus();
             }
-            else if (commandTaskArgs.Data.CmdType == CommandType.BackgroundSaveAll)
+            else if (commandTaskArgs.Data.CmdType == CommandType.SaveAllClientsConfiguration)
             {
                 var l = bgndSaveProgressChanged;
                 if (l != null)

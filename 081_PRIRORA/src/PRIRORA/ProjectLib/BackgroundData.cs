@@ -6,6 +6,7 @@ using System.Linq;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.TempestUtils;
 using PRIRORA.Severity;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace PRIRORA.ProjectLib
 {

@@ -5,8 +5,6 @@ using PRIRORA.NetworkTypes;
 
 namespace PRIRORA.ProjectLib
 {
-  public enum ClearWaitBehaviour { WaitForAsyncTasks, NoWaitForAsyncTasks };
-  public enum ClearDataBehaviour { ClearClientAndFsData, ClearClientDataOnly };
 
   /// <summary>Clear the data of the proxy clients</summary>
   public class ClearClientsWorkElement : WorkElement
@@ -58,7 +56,7 @@ namespace PRIRORA.ProjectLib
       {
         // File data is cleared only for clients in WindowAndOutput mode, and only when file system
         // clearing is requested. Its element is created before the client clear, so it runs first.
-        if (clearDataBehaviour == ClearDataBehaviour.ClearClientAndFsData && client.Details.CommandBehaviour == CommandOutputBehaviour.WindowAndOutput)
+        if (clearDataBehaviour == ClearDataBehaviour.ClearClientAndFsData && client.Details.CommandBehaviour == ClientDataBehaviour.DataOriginator)
         {
           new global::Project.MenuTreePluginEventArgs(this, $"Clear file data for {client.Details?.ToString()}", client);
         }

@@ -29,7 +29,7 @@ namespace PRIRORA.ProjectLib
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public ClientDetails(ComponentType appType, string machineName, string networkGroup, uint networkIndex, int processId)
+		public ClientDetails(ComponentType appType, string machineName, string networkGroup, uint networkIndex, int processId = -1)
 		{
 			Type = appType;
 			MachineName = machineName;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Timers;
 using System.Windows.Forms;
-using PRIRORA.NetworkUtils.Common;
 using PRIRORA.TempestUtils;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkUtils;

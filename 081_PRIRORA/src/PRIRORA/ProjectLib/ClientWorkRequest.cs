@@ -8,7 +8,6 @@ using System.Threading;
 using ProtoBuf;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.Utils;
 
 namespace PRIRORA.ProjectLib
 {

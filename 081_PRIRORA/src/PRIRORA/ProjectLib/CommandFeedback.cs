@@ -2,8 +2,8 @@ using System;
 using System.Diagnostics;
 using Project;
 using PRIRORA.AssignerLib;
-using PRIRORA.CmdInterpLib;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Project.Commands;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
@@ -29,7 +29,7 @@ namespace PRIRORA.ProjectLib {
                 AssignerRegularity.RareUserAction, 0, 0,
                 new CommandDetailsValueEventArgs());
 
-        private readonly FunctionHelperPluginEventArgs funcHelper = new FunctionHelperPluginEventArgs(Trace);
+        private readonly global::Project.CommandFeedbackHelper funcHelper = new global::Project.CommandFeedbackHelper(Trace);
 
         /// <summary>
         /// Guards the feedback handlers, display state, commandInProgress and savedStatus across
@@ -58,7 +58,7 @@ namespace PRIRORA.ProjectLib {
 
         public void RegisterCommandIdFeedbackHandler(int commandId, ProgressFeedbackData data) {
             lock (monitor) {
-                funcHelper.RegisterFeedbackHandler(commandId, data);
+                funcHelper.AddFeedbackHandler(commandId, data);
             }
         }
 
@@ -71,9 +71,9 @@ namespace PRIRORA.ProjectLib {
                 Trace.TraceEvent(TraceEventType.Information, 0,
                     "OnCommandStatusChange: called with command {0}", e.Data);
                 lock (monitor) {
-                    funcHelper.CheckFeedbackHandler(e.Data.Id, e.Data);
+                    funcHelper.TakeNewProgressFeedback(e.Data.Id, e.Data);
                     RaiseCommandExecutionStatechanged(new ServerCommandDataEventArgs(e.Data));
-                    UI.CopyActivity(e.Data);
+                    UI.UpdateClientList(e.Data);
                     UpdateDisplays(e.Data);
                 }
             }
@@ -85,7 +85,7 @@ namespace PRIRORA.ProjectLib {
 
         private void UpdateDisplays(ServerCommandData commandData) {
             // Created and removed-from-queue states never reach the displays.
-            if (commandData.State == CommandState.CommandCreated || commandData.State == CommandState.RemovedFromQueue)
+            if (commandData.State == CommandState.CommandPending || commandData.State == CommandState.RemovedFromQueue)
                 return;
 
             var commandType = commandData.CmdType;

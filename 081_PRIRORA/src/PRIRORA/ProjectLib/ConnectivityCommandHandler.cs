@@ -21,7 +21,7 @@ namespace PRIRORA.ProjectLib
                 0);
             // Subscribe before assigning so a value pushed during AssignByName is not missed.
             m_connectivityCommand.DisplayChanged += OnConnectivityCommandChanged;
-            Assigner.TheAssigner.AssignByName(m_connectivityCommand, "PendingConnectivityCommand",
+            AssignerLib.Assigner.TheAssigner.AssignByName(m_connectivityCommand, "PendingConnectivityCommand",
                 AssignerRegularity.P5_Always, 0, 0, AssignerFunctionLocation.System);
         }
 

@@ -18,7 +18,7 @@ namespace PRIRORA.ProjectLib
 
         protected override void DoTheWork()
         {
-            for (int seconds = 0; Singleton<Project>.Instance.Server.ConfigMonitor.FormatPciture && seconds < this.maxWaitSeconds; seconds++)
+            for (int seconds = 0; Singleton<Project>.Instance.Server.ConfigMonitor.ConsoleConfigInProgress && seconds < this.maxWaitSeconds; seconds++)
             {
                 Thread.Sleep(TimeSpan.FromSeconds(1));
             }

@@ -11,7 +11,7 @@ namespace PRIRORA.ProjectLib
     public class DriveSpaceInfoAssignerFunction : AssignerFunction
     {
         public DriveSpaceInfoAssignerFunction(string name)
-            : base(name, AssignerRegularity.P5_Always, 0, 0, DisplayAs.NotApplicable, null, InputValidity.NotApplicable, OutputValidity.NotApplicable, DisplayUnits.NotApplicable, LedColourType.Standard, true)
+            : base(name, AssignerRegularity.P5_Always, 0, 0, DisplayAs.None, null, InputValidity.NotGreyed, OutputValidity.NotGreyed, DisplayUnits.None, LedColourType.Normal, true)
         {
             FileSystemFuncs.DiskMgr.DriveSpaceChanged += OnDriveSpaceChanged;
             // Requests a drive space update right after subscribing so displays get a value

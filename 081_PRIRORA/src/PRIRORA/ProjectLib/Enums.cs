@@ -1,4 +1,3 @@
-using PRIRORA.NetworkUtils.Platform.ProtobuffCustomTypes;
 using System.Diagnostics.CodeAnalysis;
 
 namespace PRIRORA.ProjectLib

@@ -20,7 +20,7 @@ namespace PRIRORA.ProjectLib
         /// <value> The current latency mode. </value>
         public AssignerLatencyMode CurLatencyMode
         {
-            get { lock (setLockObject) return ((IAssignerInternals)Assigner.TheAssigner).GetAssignerLatencyMode(); }
+            get { lock (setLockObject) return ((IAssignerInternals)AssignerLib.Assigner.TheAssigner).GetAssignerLatencyMode(); }
         }
 
         /// <summary> Sets the latency mode to interactive for more responsive user interface behavior. </summary>
@@ -32,10 +32,10 @@ namespace PRIRORA.ProjectLib
                 // Interactive itself.
                 if (!oldGcLatencyMode.HasValue)
                 {
-                    var currentAssignerLatencyMode = ((IAssignerInternals)Assigner.TheAssigner).GetAssignerLatencyMode();
+                    var currentAssignerLatencyMode = ((IAssignerInternals)AssignerLib.Assigner.TheAssigner).GetAssignerLatencyMode();
                     oldGcLatencyMode = currentAssignerLatencyMode;
                     traceSource.TraceEvent(TraceEventType.Verbose, 0, "SetInteractiveGcMode called");
-                    ((IAssignerInternals)Assigner.TheAssigner).SetAssignerLatencyMode(AssignerLatencyMode.Interactive);
+                    ((IAssignerInternals)AssignerLib.Assigner.TheAssigner).SetAssignerLatencyMode(AssignerLatencyMode.Normal);
                 }
             }
         }
@@ -56,7 +56,7 @@ namespace PRIRORA.ProjectLib
                     // forced collections to finish.
                     Diagnostics.GarbageTest.ForceGc2("Project System", true);
 
-                    ((IAssignerInternals)Assigner.TheAssigner).SetAssignerLatencyMode(oldGcLatencyMode.Value);
+                    ((IAssignerInternals)AssignerLib.Assigner.TheAssigner).SetAssignerLatencyMode(oldGcLatencyMode.Value);
                     oldGcLatencyMode = null;
                 }
             }

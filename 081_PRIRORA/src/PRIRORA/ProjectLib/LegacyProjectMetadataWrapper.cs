@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.ProjectLib

@@ -11,7 +11,7 @@ namespace PRIRORA.ProjectLib {
         private readonly string archivePath;
 
         public LoadAllClientsCommand(string archivePath)
-            : base("Load from file: '" + Path.GetFileName(archivePath) + "'", Singleton<Project>.Instance.Server.Clients.ToList()) {
+            : base("Load from file: '" + Path.GetFileName(archivePath) + "'", Singleton<Project>.Instance.Server.Clients.TestNode()) {
             CommandFilePath = this.archivePath = archivePath;
             NeedsModalDialog = true;
             NeedsStatusBarIndicator = true;
@@ -28,7 +28,7 @@ namespace PRIRORA.ProjectLib {
         /// </summary>
         protected override void CreateErrorRecoveryWorkElement() {
             ErrorRecoveryWorkElement =
-                new PaneTablePluginEventArgs(JobId, "Clear all after load error", TargetProxies);
+                new DatabasePaneEditor(JobId, "Clear all after load error", TargetProxies);
         }
     }
 }

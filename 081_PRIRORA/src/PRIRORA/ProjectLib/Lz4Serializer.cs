@@ -32,7 +32,7 @@ namespace PRIRORA.ProjectLib
 
     MementoSerializationScheme IMementoSerializer.Scheme
     {
-      get { return MementoSerializationScheme.Lz4; }
+      get { return MementoSerializationScheme.Lz4Compressed; }
     }
 
     public byte[] Serialize(ProjectItemMemento theMemento)
@@ -57,7 +57,7 @@ namespace PRIRORA.ProjectLib
     }
     public ProjectItemMemento Deserialize(byte[] data)
     {
-      var resolver = new global::Project.DirectoryTypePluginEventArgs();
+      var resolver = new global::Project.NetworkTypesDataContractResolver();
       int tickCount = Environment.TickCount;
       // The Int32.MaxValue item limit lifts the serializer's default cap on object graph size, and
       // the resolver maps extra types.

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.FileUtils;
 using System.IO;
 
 namespace PRIRORA.ProjectLib

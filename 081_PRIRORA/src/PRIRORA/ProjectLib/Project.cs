@@ -10,6 +10,7 @@ using PRIRORA.UtilsLib;
 using PRIRORA.NetworkConnectionManagerLib;
 using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.Severity;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace PRIRORA.ProjectLib
 {
@@ -41,8 +42,8 @@ namespace PRIRORA.ProjectLib
             InitPaths();
             Server = new Server();
             new RemoteSyncStatusHandler();
-            new global::Project.ServerProjectCommandHandler();
-            new global::Project.ServerProjectFileHandler();
+            new global::Project.ProjectSystemDiags();
+            new global::Project.UsbDiskHandlingPlugin();
             // Slot assignments take the server just built, so this must run after the Server
             // property is set.
             ServerSlotAssignments = new RemoteClientDataAssignments(Server);
@@ -118,7 +119,7 @@ namespace PRIRORA.ProjectLib
             {
                 PriroraAssert.Assert(Server != null);
 
-                CallbackHandler = new global::Project.ServerAppServiceCallbackHandler(Client, Server.TheService);
+                CallbackHandler = new global::Project.LocalServiceCallbackHandler(Client, Server.TheService);
             }
 
         }
@@ -134,7 +135,7 @@ namespace PRIRORA.ProjectLib
 
             _clientInit.DoLateInitTasks(Client);
 
-            Client.HideFunction();
+            Client.SetReadyForLoad();
         }
 
         public void CreateClientConnectivityHandler()
@@ -153,7 +154,7 @@ namespace PRIRORA.ProjectLib
 
             new DriveSpaceInfoAssignerFunction("System Drive Space");
 
-            Server.ConfigMonitor.CopyActivity();
+            Server.ConfigMonitor.AssignConsoleConfigFunction();
 
         }
         #endregion Server and Client

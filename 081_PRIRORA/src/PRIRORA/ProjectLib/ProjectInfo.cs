@@ -241,7 +241,7 @@ namespace PRIRORA.ProjectLib
 				if (m_minorVersion < 1)
 				{
 					//No Hardware? Use model 2
-					SystemModel = (Hardware == null || Hardware.Model == Model.None) ? Model.UDB : Hardware.Model;
+					SystemModel = (Hardware == null || Hardware.Model == Model.Unspecified) ? Model.UDB : Hardware.Model;
 				}
 
 				if (m_proxyClients == null)
@@ -367,7 +367,7 @@ namespace PRIRORA.ProjectLib
 			m_clients = new List<ClientInfo>();
 			m_proxyClients = new List<ProxyClientDetails>();
 			m_hardware = null;
-			m_systemModel = Model.Unknown;
+			m_systemModel = Model.Unspecified;
 
 			m_allSoftwareVersions = "";
 			m_controlSoftwareVersion = "";

@@ -6,10 +6,10 @@ using System.Text;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.UtilsLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Tempest;
 using DisplayNames = PRIRORA.DisplayUtils.DisplayNames.SampleRateDisplayNames;
 using PRIRORA.Severity;
 using PRIRORA.TempestUtils;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace PRIRORA.ProjectLib
 {
@@ -268,7 +268,7 @@ namespace PRIRORA.ProjectLib
                 SystemSoftwareVersionsStr = legacyData.SystemSoftwareVersion,
                 FullPathOnDisk = legacyData.FullPath,
                 IsTemplateFile = legacyData.IsSystemTemplate,
-                SystemInfoStr = ProjectMetadata.MakeSystemInfoStr(legacyData.SystemModel.ToString(), PRIRORA.DisplayUtils.DisplayNames.SampleRateDisplayNames.ToDisplayName(SampleRate.Kilo48))
+                SystemInfoStr = ProjectMetadata.MakeSystemInfoStr(legacyData.SystemModel.ToString(), PRIRORA.DisplayUtils.DisplayNames.SampleRateDisplayNames.ToDisplayName(SampleRate.Rate48KHZ))
             };
         }
 
@@ -319,7 +319,7 @@ namespace PRIRORA.ProjectLib
                     else if (frontEndInfo.SystemModel.IsInLiveFamily())
                         metadata.Product = FileMetadata.ProductFamily.Live;
                     else
-                        metadata.Product = FileMetadata.ProductFamily.None;
+                        metadata.Product = FileMetadata.ProductFamily.Unknown;
 
                     if (results.ContainsKey(userNotesId))
                     {
@@ -331,9 +331,9 @@ namespace PRIRORA.ProjectLib
                 else if (results.ContainsKey(legacyInfoId))
                 {
                     ProjectInfo names = (ProjectInfo)results[legacyInfoId].TheObject;
-                    metadata.SystemInfo = ProjectMetadata.MakeSystemInfoStr(names.SystemModel.ToDescription(), PRIRORA.DisplayUtils.DisplayNames.SampleRateDisplayNames.ToDisplayName(SampleRate.Kilo48));
+                    metadata.SystemInfo = ProjectMetadata.MakeSystemInfoStr(names.SystemModel.ToDescription(), PRIRORA.DisplayUtils.DisplayNames.SampleRateDisplayNames.ToDisplayName(SampleRate.Rate48KHZ));
                     metadata.ModelStr = names.SystemModel.ToDescription();
-                    metadata.SampleRateStr = PRIRORA.DisplayUtils.DisplayNames.SampleRateDisplayNames.ToDisplayName(SampleRate.Kilo48);
+                    metadata.SampleRateStr = PRIRORA.DisplayUtils.DisplayNames.SampleRateDisplayNames.ToDisplayName(SampleRate.Rate48KHZ);
                     metadata.ModTime = File.GetLastWriteTime(fullPath).ToString();
                     metadata.DataVersionInfo = "V" + names.MajorVersion + "." + names.MinorVersion;
                     metadata.SystemVersionInfo = names.SystemSoftwareVersion;

@@ -1,9 +1,11 @@
 using PRIRORA.AssignerLib;
 using PRIRORA.ModalDialogLib;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Project.Commands;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.StatusBarLib;
 using PRIRORA.UtilsLib;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace PRIRORA.ProjectLib
 {
@@ -71,7 +73,7 @@ namespace PRIRORA.ProjectLib
             {
                 // After a commit or save, the file just written is highlighted and the browser is
                 // turned back on.
-                if ((commandData.CmdType == CommandType.CommitClient || commandData.CmdType == CommandType.SaveClient))
+                if ((commandData.CmdType == CommandType.SaveConfigurationAs || commandData.CmdType == CommandType.LoadAllClientsConfiguration))
                 {
                     _projectBrowser.SetHighlightedFilePath(commandData.FilePath);
                     _projectBrowser.SetBrowserUiEnabled(true);

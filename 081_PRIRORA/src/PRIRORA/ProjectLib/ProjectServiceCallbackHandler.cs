@@ -176,7 +176,7 @@ namespace PRIRORA.ProjectLib
                 Trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0,
                     "SendRequestReplyToServer: exception {0}", e);
                 // If the reply cannot be sent, the client is moved back to browser mode.
-                ProjectClient.NotifyCommandModeChange(CommandMode.Browser);
+                ((IProjectClient)ProjectClient).NotifyCommandModeChange(CommandMode.Browser);
             }
         }
 

@@ -1,5 +1,6 @@
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Project.Commands;
 using PRIRORA.StatusBarLib;
 
 using System;
@@ -11,6 +12,8 @@ using System.Linq;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.UtilsLib;
 using PRIRORA.TempestUtils;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace PRIRORA.ProjectLib
 {
@@ -42,7 +45,7 @@ namespace PRIRORA.ProjectLib
 
             _currentProjectPathAssigner = new ProjectStatusAssignerFunction<TextValueEventArgs>("CurrentShowfilePath",
                 AssignerRegularity.Regular, 0, 0,
-                new TextValueEventArgs(string.Empty), DisplayAs.Textbox);
+                new TextValueEventArgs(string.Empty), DisplayAs.Text);
 
             FileSystemFuncs.UserCopyOperationEvent += OnUserCopyFinishFileChange;
 
@@ -72,7 +75,7 @@ namespace PRIRORA.ProjectLib
                 {
                     if (a.Contains(ProjectPath))
                     {
-                        if (_currentProjectSaveStatus != SaveStatus.Saved)
+                        if (_currentProjectSaveStatus != SaveStatus.FullCompleted)
                         {
                             StatusBar.SendMessage(new WarningMsgEventArgs("The current show was copied, but the latest changes have not been saved to it.",
                                 MsgAssignerArgs.StatusMessageDuration.Long));
@@ -316,8 +319,8 @@ namespace PRIRORA.ProjectLib
         private void CheckForProjectPathChange(ServerCommandDataEventArgs e)
         {
             _trace.TraceEvent(TraceEventType.Information, 0, "CheckForProjectPathChange: {0}", e);
-            if (e.Data.CmdType == CommandType.CommitClient || e.Data.CmdType == CommandType.SaveClient
-                || e.Data.CmdType == CommandType.LoadProject)
+            if (e.Data.CmdType == CommandType.SaveConfigurationAs || e.Data.CmdType == CommandType.LoadAllClientsConfiguration
+                || e.Data.CmdType == CommandType.ClearAllClientsConfiguration)
             {
                 // A main phase with both a zip log and metadata sets the new show. A clear
                 // modification with no archive empties it.
@@ -338,7 +341,7 @@ namespace PRIRORA.ProjectLib
                         }
                     }
                 }
-                else if (e.Data.CmdType == CommandType.SaveClient || e.Data.CmdType == CommandType.LoadProject)
+                else if (e.Data.CmdType == CommandType.LoadAllClientsConfiguration || e.Data.CmdType == CommandType.ClearAllClientsConfiguration)
                 {
                     ClearProjectData();
                 }

@@ -1,9 +1,7 @@
 using System;
 using PRIRORA.NetworkTypes;
 using PRIRORA.AssignerLib;
-using PRIRORA.NetworkUtils.Common;
 using PRIRORA.TalbeVik.Platform.FileSystem;
-using PRIRORA.DiagnosticsUtils;
 
 namespace PRIRORA.ProjectLib
 {
@@ -20,12 +18,15 @@ namespace PRIRORA.ProjectLib
             int regular,
             int index, 
             ValueEventArgs initialValue,
-            DisplayAs displayAs)
-            : base(name, regularity, regular, index, displayAs, initialValue, InputValidity.Any,  OutputValidity.Any, DisplayUnits.None, LedColourType.Off, true)
+            DisplayAs displayAs = DisplayAs.BaseType)
+            : base(name, regularity, regular, index, displayAs, initialValue, InputValidity.Valid,  OutputValidity.Valid, DisplayUnits.None, LedColourType.Off, true)
         {
         }
 
         #endregion
+
+        /// <summary>The value last sent to the displays, at first the initial value.</summary>
+        public TArg CurValue => (TArg)LastDisplayedValue;
 
         public override void SendToDisplays(ValueEventArgs e)
         {

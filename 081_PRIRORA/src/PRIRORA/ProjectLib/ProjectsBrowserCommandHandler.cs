@@ -9,6 +9,7 @@ using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 // ReSharper disable InconsistentNaming
 
@@ -41,8 +42,8 @@ namespace PRIRORA.ProjectLib
             m_guiData = new ProjectNavigatorAssignerArgs { BrowserIsEnabled = true };        
             UserTopLevelDir = SystemFilePaths.UserProjectsDir;
 
-            ChangeDisk(BrowserPaneType.Primary, FileSystemFuncs.DiskMgr.UserDataDriveName);
-            ChangeDisk(BrowserPaneType.Secondary, FileSystemFuncs.DiskMgr.UserDataDriveName);
+            ChangeDisk(BrowserPaneType.Left, FileSystemFuncs.DiskMgr.UserDataDriveName);
+            ChangeDisk(BrowserPaneType.Right, FileSystemFuncs.DiskMgr.UserDataDriveName);
 
             MdReader = new ProjectMetadataReader();
             CommandInProgressChanged += OnCommandInProgress;

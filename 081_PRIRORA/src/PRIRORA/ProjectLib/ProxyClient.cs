@@ -166,7 +166,7 @@ namespace PRIRORA.ProjectLib {
                     request.UpdateResult(new System.Collections.Generic.List<WorkElementData>(),
                         RequestStatus.ExecutedWithError, "External cancel of command.", "");
                 }
-                if (request.Status == RequestStatus.NotExecuted) {
+                if (request.Status == RequestStatus.Pending) {
                     Trace.TraceEvent(TraceEventType.Error, 0,
                         "ProcessRequest: Client failed to execute the request properly");
                     throw new InvalidOperationException("Client request failed: Client could not complete the request");

@@ -38,8 +38,8 @@ namespace PRIRORA.ProjectLib
         /// Both helpers read Details without a null check, so every client must have Details set.
         /// </summary>
         private static bool IsAudioServer(ProxyClient component)
-        { return component.Details.Type == ComponentType.AudioEngine; }
+        { return component.Details.Type == ComponentType.AudioServer; }
         private static bool IsPanelUi(ProxyClient component)
-        { return component.Details.Type == ComponentType.PanelUi; }
+        { return component.Details.Type == ComponentType.FPUI; }
     }
 }

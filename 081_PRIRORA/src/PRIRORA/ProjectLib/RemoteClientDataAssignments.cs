@@ -4,7 +4,6 @@ using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.NetworkServiceManagerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.Utils;
 
 namespace PRIRORA.ProjectLib
 {

@@ -4,6 +4,7 @@ using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkUtils;
 using PRIRORA.UtilsLib;
+using Project;
 
 namespace PRIRORA.ProjectLib
 {
@@ -52,7 +53,7 @@ namespace PRIRORA.ProjectLib
                         // Each call on the channel proxy is serialised through ClientLock.
                         lock (m_connectedManagedClient.ClientLock)
                             m_connectedManagedClient.Client.Unsubscribe(ProjectClient.UniqueId);
-                        ProjectClient.AddIcon();
+                        ProjectClient.NotifyIsUnsubscribed();
                     }
                     catch (Exception e)
                     {
@@ -124,7 +125,7 @@ namespace PRIRORA.ProjectLib
                     Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "OnClientConnectionStateChanged: Comms down for Project Client");
                     // On loss the client returns to browser mode, since no more commands can
                     // arrive.
-                    ProjectClient.NotifyCommandModeChange(CommandMode.Browser);
+                    ((IProjectClient)ProjectClient).NotifyCommandModeChange(CommandMode.Browser);
                 }
             }
             // Raised outside the lock so subscribers can call back into this handler without

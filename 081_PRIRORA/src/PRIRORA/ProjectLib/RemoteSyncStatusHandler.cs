@@ -5,6 +5,7 @@ using System.Linq;
 using Project;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Project.Commands;
 using PRIRORA.ProjectLib;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
@@ -88,7 +89,7 @@ namespace PRIRORA.ProjectLib
             {
                 var state = ClientConnected && !SyncInProgress;
                 Log.TraceEvent(TraceEventType.Information, 0, "UpdateFuncValidity call with {0} for {1}", state, tagName);
-                syncFunction.SetInputValidity(state ? InputValidity.Valid : InputValidity.Inactive, true);
+                syncFunction.SetInputValidity(state ? InputValidity.Valid : InputValidity.Invalid, true);
             }
 
             private void SyncRemoteFrontPanel()
@@ -103,7 +104,7 @@ namespace PRIRORA.ProjectLib
                     var remoteFrontPanelClient = openClients.FirstOrDefault(IsRemoteFrontPanel);
                     // The hide request needs both the local emulator and this panel's client; if
                     // either is missing, the press does nothing.
-                    if (remoteEmulator != null && remoteFrontPanelClient != null ) Singleton<Project>.Instance.Server.HideFunction(remoteEmulator, remoteFrontPanelClient);
+                    if (remoteEmulator != null && remoteFrontPanelClient != null ) Singleton<Project>.Instance.Server.CopyClient(remoteEmulator, remoteFrontPanelClient);
                 }
             }
 
@@ -136,7 +137,7 @@ namespace PRIRORA.ProjectLib
 
         private void OnCommandExecutionStateChanged(object sender, ServerCommandDataEventArgs e)
         {
-            if (e.Data.CmdType == CommandType.Sync)
+            if (e.Data.CmdType == CommandType.RestoreClientsConfiguration)
             {
                 // A pending sync counts as in progress, so panels are locked from the moment the
                 // sync is queued, not only while it runs.

@@ -28,7 +28,7 @@ namespace PRIRORA.ProjectLib
 
         protected override void CreateErrorRecoveryWorkElement()
         {
-            this.ErrorRecoveryWorkElement = new global::Project.PaneTablePluginEventArgs(this.JobId, "Clear after restore error", this.TargetProxies);
+            this.ErrorRecoveryWorkElement = new global::Project.DatabasePaneEditor(this.JobId, "Clear after restore error", this.TargetProxies);
         }
     }
 }

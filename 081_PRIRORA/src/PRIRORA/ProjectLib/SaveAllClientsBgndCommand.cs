@@ -1,5 +1,4 @@
 using System.Threading;
-using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.ProjectLib

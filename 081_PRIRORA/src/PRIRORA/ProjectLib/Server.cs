@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace PRIRORA.ProjectLib
 {
@@ -25,7 +26,7 @@ namespace PRIRORA.ProjectLib
         {
             // Subscribed before anything else is built so no command status change can be raised
             // without feedback receiving it.
-            commandQueue.rootManager += feedback.OnCommandStatusChange;
+            commandQueue.CommandStatusChanged += feedback.OnCommandStatusChange;
             Clients = new SelectionLoaderPluginEventArgs();
             State = new ProjectState(notesHelper);
             Background = new BackgroundData();
@@ -40,7 +41,7 @@ namespace PRIRORA.ProjectLib
             BackgroundCtrl.SavedStatusChanged += State.OnSavedStatusChange;
             BackgroundCtrl.BgndSaveProgressChanged += feedback.OnBgndSaveProgressChanged;
             Actions = new ClientActions(this);
-            configMonitor = new SolutionScopePluginEventArgs(this);
+            configMonitor = new ConsoleConfigMonitor(this);
 
             // Temp storage is cleaned before the service opens, so no client request can meet a
             // half-cleaned temp directory.
@@ -155,7 +156,7 @@ namespace PRIRORA.ProjectLib
             }
         }
 
-        internal SolutionScopePluginEventArgs ConfigMonitor => configMonitor;
+        internal ConsoleConfigMonitor ConfigMonitor => configMonitor;
 
         public ProjectState State
         {
@@ -202,7 +203,7 @@ namespace PRIRORA.ProjectLib
             {
                 throw new ProjectCommandException("The load file is invalid.");
             }
-            return commandQueue.ListDeployment(new LoadAllClientsCommand(archivePath), false);
+            return commandQueue.QueueCommand(new LoadAllClientsCommand(archivePath), false);
         }
 
         public int UserSaveAll(string archivePath, string originInfoStr)
@@ -213,7 +214,7 @@ namespace PRIRORA.ProjectLib
             string directoryName = Path.GetDirectoryName(archivePath);
             if (directoryName != null && Directory.Exists(directoryName))
             {
-                return commandQueue.ListDeployment(new SaveAllClientsZipCommand(archivePath), false);
+                return commandQueue.QueueCommand(new SaveAllClientsZipCommand(archivePath), false);
             }
             throw new ProjectCommandException("Save directory does not exist.");
         }
@@ -226,7 +227,7 @@ namespace PRIRORA.ProjectLib
         {
             SaveAllClientsBgndCommand saveAllBgndCommand = new SaveAllClientsBgndCommand(priority);
             RegisterFeedback(saveAllBgndCommand, feedbackData);
-            return commandQueue.ListDeployment(saveAllBgndCommand, addToFrontOfQueue);
+            return commandQueue.QueueCommand(saveAllBgndCommand, addToFrontOfQueue);
         }
 
         public int UserClearAll(string originInfoStr = "Local Server Code")
@@ -235,18 +236,18 @@ namespace PRIRORA.ProjectLib
 			{
 				originInfoStr
 			});
-            return commandQueue.ListDeployment(new ClearAllClientsCommand(), false);
+            return commandQueue.QueueCommand(new ClearAllClientsCommand(), false);
         }
 
         internal int CopyClient(ProxyClient source, ProxyClient target)
         {
             trace.TraceEvent(TraceEventType.Information, 0, "CopyClients called.");
-            return commandQueue.ListDeployment(new CopyClientCommand(source, target), false);
+            return commandQueue.QueueCommand(new CopyClientCommand(source, target), false);
         }
 
         public int CheckForUnsaved()
         {
-            return commandQueue.ListDeployment(new CheckClientsUnsavedCommand(), false);
+            return commandQueue.QueueCommand(new CheckClientsUnsavedCommand(), false);
         }
 
         public int StartSafeShutdown(ProgressFeedbackData feedbackData = null)
@@ -254,14 +255,14 @@ namespace PRIRORA.ProjectLib
             SafeShutdownAllClientsCommand safeShutdownAllClientsCommand = new SafeShutdownAllClientsCommand();
             RegisterFeedback(safeShutdownAllClientsCommand, feedbackData);
             // Shutdown goes to the front of the queue, ahead of user work already waiting.
-            return commandQueue.ListDeployment(safeShutdownAllClientsCommand, true);
+            return commandQueue.QueueCommand(safeShutdownAllClientsCommand, true);
         }
 
         internal int RestoreClient(ProxyClient proxy)
         {
             // Restores also jump the queue so a client is brought back before other queued
             // commands run against it.
-            return commandQueue.ListDeployment(new RestoreClientCommand(proxy), true);
+            return commandQueue.QueueCommand(new RestoreClientCommand(proxy), true);
         }
 
         public void UserSetProjectNotes(string projectFilePath, string newNotes, string originInfoStr)
@@ -303,9 +304,15 @@ namespace PRIRORA.ProjectLib
             }
         }
 
+        /// <summary>Takes down the modal dialog of a running command, such as the safe shutdown's.</summary>
+        internal void ExitModalDialog()
+        {
+            feedback.UI.HideDialog();
+        }
+
         public CancelRequestState CancelQueuedCommand(int commandId)
         {
-            return commandQueue.DisposeSymbol(commandId);
+            return commandQueue.TryCancelCommand(commandId);
         }
 
         /// <summary>
@@ -359,7 +366,7 @@ namespace PRIRORA.ProjectLib
             trace.TraceEvent(TraceEventType.Information, 0, "SystemClearAll called.");
             ClearAllClientsCommand clearAllClientsCommand = new ClearAllClientsCommand();
             RegisterFeedback(clearAllClientsCommand, feedbackData);
-            return commandQueue.ListDeployment(clearAllClientsCommand, true);
+            return commandQueue.QueueCommand(clearAllClientsCommand, true);
         }
 
         /// <summary>
@@ -377,7 +384,7 @@ namespace PRIRORA.ProjectLib
         {
             trace.TraceEvent(TraceEventType.Information, 0, "SystemWaitForConsoleConfig called.");
             ConsoleConfigurationWaitCommand command = new ConsoleConfigurationWaitCommand();
-            return commandQueue.ListDeployment(command, true);
+            return commandQueue.QueueCommand(command, true);
         }
 
         private void RegisterFeedback(ServerCommand command, ProgressFeedbackData feedbackData)
@@ -388,7 +395,7 @@ namespace PRIRORA.ProjectLib
             }
         }
 
-        private readonly PluginLoaderPluginEventArgs commandQueue = new PluginLoaderPluginEventArgs();
+        private readonly CommandRunner commandQueue = new CommandRunner();
 
         private readonly CommandFeedback feedback = new CommandFeedback();
 
@@ -406,7 +413,7 @@ namespace PRIRORA.ProjectLib
 
         private SelectionLoaderPluginEventArgs clients;
 
-        private readonly SolutionScopePluginEventArgs configMonitor;
+        private readonly ConsoleConfigMonitor configMonitor;
 
         private ProjectState state;
 

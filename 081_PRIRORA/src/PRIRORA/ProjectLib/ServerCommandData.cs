@@ -40,7 +40,7 @@ namespace PRIRORA.ProjectLib {
         public CommandState State { get; set; }
         public WorkPhase ExecPhase { get; set; }
         public WorkStatus ExecStatus { get; set; }
-        public NetworkTypes.CommandType CmdType { get; set; }
+        public NetworkTypes.Project.Commands.CommandType CmdType { get; set; }
         public int CompletionPercent { get; set; }
         public List<WorkElementData> Result { get; private set; }
         public List<ProxyClientDetails> TargetClientDetails { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Project.Commands;
 
 // ReSharper disable once CheckNamespace
 namespace PRIRORA.ProjectLib

@@ -54,7 +54,7 @@ namespace PRIRORA.ProjectLib
             clTest.AddCmd(new Cmd("REM", "Remove test index item", PrintDiskAndDeleteImage, new MandatoryArgument("item index", "item index")));
             clTest.AddCmd(new Cmd("ADD", "Add test index item", ViewStoreAndDeleteImage, new MandatoryArgument("item index", "item index")));
             // Sends the value to every current child. Each map value is assumed to be a
-            // ReferenceTypePluginEventArgs, which holds because AddItem is the only place that
+            // TestProjectIndexItem, which holds because AddItem is the only place that
             // adds them.
             clTest.AddCmd(new Cmd("Set", "Set data on indexed items", JoinDisk, new MandatoryArgument("item value", "item value")));
             clTest.AddCmd(new Cmd("SHOW", "Show items", ExtractGroup));
@@ -62,7 +62,7 @@ namespace PRIRORA.ProjectLib
 
         void ExtractGroup()
         {
-            List<ItemStatusData> datalist = ((IProjectClient)Singleton<Project>.Instance.Client).GetAllProjectItemsStatus(false);
+            IEnumerable<ItemStatusData> datalist = ((IProjectClient)Singleton<Project>.Instance.Client).GetAllProjectItemsStatus(false);
             foreach (ItemStatusData data in datalist)
             {
                 Console.WriteLine("{0}", data);
@@ -92,7 +92,7 @@ namespace PRIRORA.ProjectLib
 
             foreach (KeyValuePair<int, IProjectItem> pair in testItemMap)
             {
-                (pair.Value as global::Project.ReferenceTypePluginEventArgs).ReduceClientAndDeleteImage(testVal);
+                (pair.Value as global::Project.TestProjectIndexItem).SetStringToSave(testVal);
             }
         }
 
@@ -109,7 +109,7 @@ namespace PRIRORA.ProjectLib
                     throw new InvalidOperationException("Cannot add duplicate item");
                 }
 
-                global::Project.ReferenceTypePluginEventArgs info = new global::Project.ReferenceTypePluginEventArgs(itemIndex);
+                global::Project.TestProjectIndexItem info = new global::Project.TestProjectIndexItem(itemIndex);
 
                 testItemMap.Add(itemIndex, info);
 

@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using ProtoBuf;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.Utils;
 
 namespace PRIRORA.ProjectLib
 {

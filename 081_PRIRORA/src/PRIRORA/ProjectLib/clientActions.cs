@@ -13,8 +13,8 @@ namespace PRIRORA.ProjectLib
 		public ClientActions(Server server)
 		{
 			_server = server;
-			_server.Clients.ClientUnsubscribed += HandleClientUnsubscriptions;
-			_server.Clients.ClientSubscribed += HandleClientSubscriptions;
+			_server.Clients.DeployFunction += HandleClientUnsubscriptions;
+			_server.Clients.SaveConfig += HandleClientSubscriptions;
 		}
 
 		/// <summary>
@@ -67,7 +67,7 @@ namespace PRIRORA.ProjectLib
 			{
 				// This goes through the Project singleton rather than the server passed to the
 				// constructor.
-				UtilsLib.Singleton<Project>.Instance.Server.ConfigureClient(subscribedClient);
+				UtilsLib.Singleton<Project>.Instance.Server.RestoreClient(subscribedClient);
 			}
 		}
 	}

@@ -1,4 +1,3 @@
-using PRIRORA.ProjectLib.ClientWorkElements;
 
 // ReSharper disable once CheckNamespace
 namespace PRIRORA.ProjectLib
@@ -13,7 +12,7 @@ namespace PRIRORA.ProjectLib
         /// </summary>
         public SafeShutdownAllClientsCommand()
             : base("Safe shutdown all clients",
-                    UtilsLib.Singleton<Project>.Instance.Server.Clients.GetClientCount())
+                    UtilsLib.Singleton<Project>.Instance.Server.Clients.TestNode())
         {
             // The shutdown shows a modal dialog and a status bar indicator while it runs.
             // ConsoleConfigMonitor closes the modal dialog when configuration starts.

@@ -6,6 +6,9 @@ namespace PRIRORA.NetworkTypes
         Local,
         Main,
         PhysicalLedButton,
+        // The two channel view programs (ChannelView1 and ChannelView2) and their controls.
+        ChannelView1,
+        ChannelView2,
         Assigner = Local,
     }
 }

@@ -26,6 +26,9 @@ namespace PRIRORA.NetworkTypes
         User,
         Network,
         Client,
+        ViewTab,
+        LedFunction,
+        System,
         // Other names the callers give the function in this process's own assigner.
         Internal = Local,
         Assigner = Local,

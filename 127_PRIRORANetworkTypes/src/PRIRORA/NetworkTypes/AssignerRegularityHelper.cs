@@ -13,6 +13,9 @@ namespace PRIRORA.NetworkTypes
             { AssignerRegularity.Total, new KeyValuePair<int, int>(0, 0) },
             // The IP MIDI ports, 1 to 20.
             { AssignerRegularity.Midi, new KeyValuePair<int, int>(1, 20) },
+            // The project's client slots, from 1: the one local slot and the remote slots.
+            { AssignerRegularity.LocalClient, new KeyValuePair<int, int>(1, 1) },
+            { AssignerRegularity.RemoteClient, new KeyValuePair<int, int>(1, 2) },
         };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>
@@ -74,6 +77,28 @@ namespace PRIRORA.NetworkTypes
         public static bool AnyValidRegulars(AssignerRegularity regularity)
         {
             return Max(regularity) >= Min(regularity);
+        }
+
+        /// <summary>The slave regularity that follows a master regularity; NotSet for a regularity without one.</summary>
+        public static AssignerRegularity GetSlaveRegularity(this AssignerRegularity regularity)
+        {
+            foreach (var pair in masters)
+                if (pair.Value == regularity)
+                    return pair.Key;
+            return AssignerRegularity.NotSet;
+        }
+
+        /// <summary>The dry path kinds; callers leave them out where the console has no dry paths.</summary>
+        private static readonly HashSet<AssignerRegularity> dryRegularities = new HashSet<AssignerRegularity>
+        {
+            AssignerRegularity.DryInputChannel, AssignerRegularity.DryAux, AssignerRegularity.DryStem, AssignerRegularity.DryMaster,
+            AssignerRegularity.DryMixMaster, AssignerRegularity.OcpDryInputChannel, AssignerRegularity.OcpDryAux,
+            AssignerRegularity.OcpDryStem, AssignerRegularity.OcpDryMaster,
+        };
+
+        public static bool IsDry(this AssignerRegularity regularity)
+        {
+            return dryRegularities.Contains(regularity);
         }
     }
 }

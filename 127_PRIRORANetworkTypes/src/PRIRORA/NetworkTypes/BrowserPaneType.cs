@@ -6,5 +6,10 @@ namespace PRIRORA.NetworkTypes
         Left,
         Right,
         Navigator,
+        PluginBrowser,
+        FileBrowser,
+        // The two panes of a browser as the config import/export (037) names them.
+        Main = Left,
+        Shadow = Right,
     }
 }

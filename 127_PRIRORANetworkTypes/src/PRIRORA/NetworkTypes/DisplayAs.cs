@@ -136,6 +136,13 @@ namespace PRIRORA.NetworkTypes
         DisplayBrightness,
         FileSystemEntryList,
         Time,
+        GenericMeter,
+        GroupSelectionEnumGenericFunction,
+        FileBrowser,
+        BaseType,
+        // A two-state display (DraneNo's Dante subscriptions function).
+        TwoState,
+        Button_File_Tree_SiSy,
         LED = Led,
         Decibels = dB,
     }

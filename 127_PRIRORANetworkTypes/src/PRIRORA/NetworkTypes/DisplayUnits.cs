@@ -47,6 +47,9 @@ namespace PRIRORA.NetworkTypes
         LedBrightness,
         Words,
         Percentage,
+        // Units of a two-state value.
+        Boolean,
+        Raw,
         Auto = Native,
         Unknown = DisplayUnitsUnknown,
         Default = Native,

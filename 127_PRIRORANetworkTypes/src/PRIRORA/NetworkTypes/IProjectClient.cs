@@ -20,12 +20,17 @@ namespace PRIRORA.NetworkTypes
 
         void WaitForLoadCompletion(string projectItemName);
 
+        /// <summary>Checks that the item can load stored data of the version in the data's header; throws when it cannot.</summary>
+        void CheckProjectItemDataVersion(string projectItemName, byte[] dataBytes);
+
         /// <summary>The named item's data with its header, or null when there is none to save.</summary>
         byte[] SaveProjectItem(string projectItemName, SaveRequestDataMode mode);
 
         void ClearProjectItem(string projectItemName);
 
         void SafeShutdownProjectItem(string projectItemName);
+
+        void WaitForSafeShutdownCompletion(string projectItemName);
 
         /// <summary>Tells the client the server's mode for it is about to change.</summary>
         void NotifyCommandModeChange(CommandMode mode);

@@ -16,6 +16,7 @@ namespace PRIRORA.NetworkTypes
         InvalidStateless,
         PositiveButton,
         InstantsOnly,
+        TextOnly,
         // Other names the callers give the same three states.
         Unknown = InputValidUnknown,
         Indifferent = InputValidUnknown,
@@ -40,5 +41,8 @@ namespace PRIRORA.NetworkTypes
         LocalDimension = InputValid,
         NoFunction = InputInvalid,
         AlwaysValid = InputValid,
+        CompleteInput = InputValid,
+        InvalidInput = InputInvalid,
+        Everything = InputValid,
     }
 }

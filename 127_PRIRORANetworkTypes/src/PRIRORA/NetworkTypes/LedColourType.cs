@@ -42,5 +42,6 @@ namespace PRIRORA.NetworkTypes
         Unspecified = NotSet,
         Green_Light = LightGreen,
         Blue_Light = LightBlue,
+        PriroraRed_KeyBoardEtc = Red,
     }
 }

@@ -5,5 +5,6 @@ namespace PRIRORA.NetworkTypes
     {
         UnSpecified,
         Daw,
+        Core,
     }
 }

@@ -16,6 +16,7 @@ namespace PRIRORA.NetworkTypes
         TwoPress,
         Stateful,
         InvalidStateless,
+        TextOnly,
         // Other names the callers give the same states.
         Unknown = OutputValidUnknown,
         Indifferent = OutputValidUnknown,
@@ -40,5 +41,6 @@ namespace PRIRORA.NetworkTypes
         NoGrouping = OutputInvalid,
         Undefined = OutputValidUnknown,
         ValueValid = OutputValid,
+        Everything = OutputValid,
     }
 }

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using ProtoBuf;
 
 namespace PRIRORA.NetworkTypes
 {
@@ -6,9 +7,14 @@ namespace PRIRORA.NetworkTypes
     /// One project item's saved data (Memento, null for an item that saves none) with the item's
     /// name, file name and the data version it was written in.
     /// </summary>
-    [DataContract]
+    [DataContract, ProtoContract]
     public class ProjectItemMemento
     {
+        /// <summary>For the protobuf serializer.</summary>
+        private ProjectItemMemento()
+        {
+        }
+
         public ProjectItemMemento(ProjectMemento memento, string name, string filename, int mementoMajorVersion, int mementoMinorVersion, bool unsavedData)
         {
             Memento = memento;
@@ -19,12 +25,12 @@ namespace PRIRORA.NetworkTypes
             UnsavedData = unsavedData;
         }
 
-        [DataMember] public ProjectMemento Memento { get; private set; }
-        [DataMember] public string Name { get; private set; }
-        [DataMember] public string Filename { get; private set; }
-        [DataMember] public int MementoMajorVersion { get; private set; }
-        [DataMember] public int MementoMinorVersion { get; private set; }
+        [DataMember, ProtoMember(1)] public ProjectMemento Memento { get; private set; }
+        [DataMember, ProtoMember(2)] public string Name { get; private set; }
+        [DataMember, ProtoMember(3)] public string Filename { get; private set; }
+        [DataMember, ProtoMember(4)] public int MementoMajorVersion { get; private set; }
+        [DataMember, ProtoMember(5)] public int MementoMinorVersion { get; private set; }
         /// <summary>Whether the item held unsaved data when it was saved.</summary>
-        [DataMember] public bool UnsavedData { get; private set; }
+        [DataMember, ProtoMember(6)] public bool UnsavedData { get; private set; }
     }
 }

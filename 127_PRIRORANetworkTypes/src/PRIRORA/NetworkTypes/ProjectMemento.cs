@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using ProtoBuf;
 
 namespace PRIRORA.NetworkTypes
 {
@@ -6,7 +7,7 @@ namespace PRIRORA.NetworkTypes
     /// Base of the data that a project item saves into the project and gets back on load; each
     /// item derives its own memento and hands its type to the serializer as a known type.
     /// </summary>
-    [DataContract]
+    [DataContract, ProtoContract]
     public abstract class ProjectMemento
     {
     }

@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum ServerConnectivityCommand
     {
         // Members are added by the parts that name them.
+        RemotelyConnect,
+        AutoConnect,
+        RemotelyDisconnect,
     }
 }

@@ -157,6 +157,14 @@ namespace PRIRORA.NetworkTypes
         }
     }
 
+    /// <summary>The show file browser's state, with the show last loaded or saved.</summary>
     [DataContract, ProtoContract]
-    public class ProjectNavigatorAssignerArgs : FileNavigatorAssignerArgs { }
+    public class ProjectNavigatorAssignerArgs : FileNavigatorAssignerArgs
+    {
+        /// <summary>Whether the current show's file exists; CurrentProject is then that file.</summary>
+        [DataMember, ProtoMember(1)] public bool CurrentProjectValid { get; set; }
+        [DataMember, ProtoMember(2)] public DirItem CurrentProject { get; set; }
+        /// <summary>Whether the current show lies in a system or user template folder.</summary>
+        [DataMember, ProtoMember(3)] public bool CurrentProjectIsTemplate { get; set; }
+    }
 }

@@ -4,8 +4,8 @@ using ProtoBuf;
 namespace PRIRORA.NetworkTypes
 {
     /// <summary>
-    /// One row of a version list: a component's current and available versions, its status text and whether
-    /// its update button may be used.
+    /// One row of a version list: a component's current and required versions, its status text and whether
+    /// an update is required (its update button may be used).
     /// </summary>
     [DataContract, ProtoContract]
     public class VersionData
@@ -13,35 +13,35 @@ namespace PRIRORA.NetworkTypes
         /// <summary> Serialization constructor (empty) </summary>
         public VersionData() { }
 
-        public VersionData(string name, string currentVersion, string availableVersion, string status, bool canUpdate,
-            string buttonText, int connector = 0, int daisyChainIndex = 0, int index = 0, string serial = null)
+        public VersionData(string name, string currentVersion, string requiredVersion, string status, bool updateRequired,
+            string buttonLabel, int connector = 0, int daisyChainIndex = 0, int card = 0, string serial = null)
         {
             Name = name;
             CurrentVersion = currentVersion;
-            AvailableVersion = availableVersion;
+            RequiredVersion = requiredVersion;
             Status = status;
-            CanUpdate = canUpdate;
-            ButtonText = buttonText;
+            UpdateRequired = updateRequired;
+            ButtonLabel = buttonLabel;
             Connector = connector;
             DaisyChainIndex = daisyChainIndex;
-            Index = index;
+            Card = card;
             Serial = serial;
         }
 
         [DataMember, ProtoMember(1)] public string Name { get; private set; }
         [DataMember, ProtoMember(2)] public string CurrentVersion { get; private set; }
-        [DataMember, ProtoMember(3)] public string AvailableVersion { get; private set; }
+        [DataMember, ProtoMember(3)] public string RequiredVersion { get; private set; }
         [DataMember, ProtoMember(4)] public string Status { get; private set; }
-        [DataMember, ProtoMember(5)] public bool CanUpdate { get; private set; }
-        [DataMember, ProtoMember(6)] public string ButtonText { get; private set; }
+        [DataMember, ProtoMember(5)] public bool UpdateRequired { get; private set; }
+        [DataMember, ProtoMember(6)] public string ButtonLabel { get; private set; }
         [DataMember, ProtoMember(7)] public int Connector { get; private set; }
         [DataMember, ProtoMember(8)] public int DaisyChainIndex { get; private set; }
-        [DataMember, ProtoMember(9)] public int Index { get; private set; }
+        [DataMember, ProtoMember(9)] public int Card { get; private set; }
         [DataMember, ProtoMember(10)] public string Serial { get; private set; }
 
         public override string ToString()
         {
-            return Name + " " + CurrentVersion + " " + AvailableVersion + " " + Status;
+            return Name + " " + CurrentVersion + " " + RequiredVersion + " " + Status;
         }
     }
 }

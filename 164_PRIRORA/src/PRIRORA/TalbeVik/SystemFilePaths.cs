@@ -234,6 +234,30 @@ namespace PRIRORA.TalbeVik {
 
 		public static string ProductApplicationDataDir => Path.Combine(ApplicationDataDir, ProductRelativeDir);
 
+		/// <summary>The project server's own folder, holding its Temp folder (the show being saved or
+		/// loaded) and its Background folder (the last background save).</summary>
+		public static string ProjectDir => Path.Combine(ProductApplicationDataDir, "Project");
+
+		public static string ProjectTempDir => Path.Combine(ProjectDir, "Temp");
+
+		public static string ProjectBackgroundDir => Path.Combine(ProjectDir, "Background");
+
+		/// <summary>The template shows that come with the software, one folder for each console model.</summary>
+		public static string SystemProjectsDir => Path.Combine(ProductApplicationDataDir, "SystemShows");
+
+		/// <summary>The user's show files.</summary>
+		public static string UserProjectsDir => Path.Combine(ProductPerUserVisibleDataDir, "Shows");
+
+		/// <summary>The user's template shows, one folder for each console model.</summary>
+		public static string UserTemplateProjectsDir => Path.Combine(ProductPerUserVisibleDataDir, "Templates");
+
+		/// <summary>The user's folder of exported and importable path configurations (CSV files).</summary>
+		public static string UserConfigImportExportDir => Path.Combine(ProductPerUserVisibleDataDir, "ConfigImportExport");
+
+		/// <summary>Whether the path names a show file (".show", in any case).</summary>
+		public static bool ProjectExtensionValid(string path) =>
+			string.Equals(Path.GetExtension(path), ".show", StringComparison.OrdinalIgnoreCase);
+
 		public static string ProductExportRootDirName => Path.Combine(CompanyDirName, ProductExportDirName);
 
 		/// <summary>The folder on a console's system drive under which each installed version has its own "v&lt;version&gt;" folder.</summary>

@@ -48,7 +48,7 @@ namespace PRIRORA.SyncCardClient
         {
             // The callback handler is kept so the diagnostic command can show what the server last
             // sent.
-            m_connectedClient = new ConnectedDuplexManagedClient<ISyncCardService, ISyncCardServiceCallback>(m_callbackHandler = new SyncCardServiceCallbackHandler(syncCard), networkComponentType, typeof(ISyncCardService).ToString(), false, Bindings.MakeSyncCardNetPipeBinding());
+            m_connectedClient = new ConnectedDuplexManagedClient<ISyncCardService, ISyncCardServiceCallback>(m_callbackHandler = new SyncCardServiceCallbackHandler(syncCard), networkComponentType, typeof(ISyncCardService).ToString(), false, DefaultBindings.MakeSyncCardNetPipeBinding());
 
             m_connectedClient.ConnectionStateHasChanged += OnConnectionStateHasChanged;
 

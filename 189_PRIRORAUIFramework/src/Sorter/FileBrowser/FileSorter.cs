@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using PRIRORA.Severity;
 using PRIRORA.UIFramework.FileBrowser;
-using PRIRORA.UIFramework.Windowing;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.UIFramework.Sorter.FileBrowser

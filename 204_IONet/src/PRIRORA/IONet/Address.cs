@@ -127,12 +127,12 @@ namespace PRIRORA.IONet
         }
 
         /// <summary>
-        /// True if this address is <paramref name="other"/> or lies below it.
+        /// True if <paramref name="other"/> is this address or lies below it (this address nests it).
         /// </summary>
         public bool EqualsOrNests(Address other)
         {
-            if (ReferenceEquals(null, other) || HostID != other.HostID || steps.Length < other.steps.Length) { return false; }
-            return other.steps.Select((step, i) => step.Equals(steps[i])).All(same => same);
+            if (ReferenceEquals(null, other) || HostID != other.HostID || other.steps.Length < steps.Length) { return false; }
+            return steps.Select((step, i) => step.Equals(other.steps[i])).All(same => same);
         }
 
         public static bool operator ==(Address a, Address b) => ReferenceEquals(a, b) || (!ReferenceEquals(null, a) && a.Equals(b));

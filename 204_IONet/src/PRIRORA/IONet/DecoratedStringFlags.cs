@@ -51,7 +51,7 @@ namespace PRIRORA.IONet
     /// </summary>
     public interface INetDecoratable
     {
-        string ToDecoratedString(DecoratedStringFlags flags);
+        string ToDecoratedString(DecoratedStringFlags flags = DecoratedStringFlags.Defaults);
     }
 
     public static class DecoratedStringFlagsExtensions

@@ -7,7 +7,7 @@ namespace PRIRORA.IONet
     /// The number the network gives a host when it is registered; <see cref="Default"/> (zero)
     /// stands for no host.
     /// </summary>
-    public struct HostID : IEquatable<HostID>
+    public struct HostID : IEquatable<HostID>, INetDecoratable
     {
         public static readonly HostID Default = default(HostID);
 

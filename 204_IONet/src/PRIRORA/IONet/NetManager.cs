@@ -24,6 +24,7 @@ namespace PRIRORA.IONet
             Permissions = new PermissionsManager(Domains);
             Connections = new ConnectionsManager();
             AllowedDevicesDatabase = new AllowedDevicesDatabase();
+            Snapshotter = new Snapshotting.Snapshotter(Hosts, Domains);
         }
 
         /// <summary>The network as this machine's program sees it.</summary>
@@ -34,6 +35,7 @@ namespace PRIRORA.IONet
         public PermissionsManager Permissions { get; }
         public ConnectionsManager Connections { get; }
         public AllowedDevicesDatabase AllowedDevicesDatabase { get; }
+        public Snapshotting.Snapshotter Snapshotter { get; }
 
         /// <summary>
         /// The ID of this machine's own host, set once that host is registered.

@@ -13,6 +13,12 @@ namespace PRIRORA.IONet
         Metering = 1 << 1,
         Serial = 1 << 2,
         UDP = 1 << 3,
+        /// <summary>Audio over an I2S bus, inside a host.</summary>
+        I2SAudio = 1 << 4,
+        /// <summary>Audio over AES3, inside a host.</summary>
+        AES3Audio = 1 << 5,
+        /// <summary>Audio over MADI, inside a host.</summary>
+        MADI = 1 << 6,
     }
 
     public static class SignalsExtensions
@@ -36,5 +42,11 @@ namespace PRIRORA.IONet
     public interface ISumsSignals
     {
         uint SummingCount { get; }
+    }
+
+    /// <summary>A domain that carries signals (an IO or a component).</summary>
+    public interface ICarriesSignals
+    {
+        Signals CarriedSignals { get; }
     }
 }

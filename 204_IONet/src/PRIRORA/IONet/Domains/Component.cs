@@ -3,7 +3,7 @@ namespace PRIRORA.IONet.Domains
     /// <summary>
     /// One channel of an I/O (e.g. left or right of a stereo input); it shares the I/O's style.
     /// </summary>
-    public class Component : Domain, ISumsSignals
+    public class Component : Domain, ISumsSignals, ICarriesSignals
     {
         public Component(Io io, ushort number, string name, Signals carriedSignals, uint summingCount)
             : base(io, number, name, io.IOStyle)

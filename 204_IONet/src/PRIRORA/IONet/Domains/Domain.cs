@@ -11,7 +11,7 @@ namespace PRIRORA.IONet.Domains
     /// components. Each domain knows its parent, the domains below it and the network parameters
     /// associated with it; its address follows from its place in the tree.
     /// </summary>
-    public abstract class Domain : INameable, IDisposable
+    public abstract class Domain : INameable, IDisposable, INetDecoratable
     {
         private readonly List<Domain> subDomains = new List<Domain>();
         private readonly List<Parameter> parameters = new List<Parameter>();
@@ -136,5 +136,9 @@ namespace PRIRORA.IONet.Domains
         }
 
         public override string ToString() => $"{Name} [{Address}]";
+
+        /// <summary>The domain's name, with its address where addresses are asked for.</summary>
+        public string ToDecoratedString(DecoratedStringFlags flags = DecoratedStringFlags.Defaults) =>
+            flags.HasBitFlag(DecoratedStringFlags.NetAddresses) ? ToString() : Name;
     }
 }

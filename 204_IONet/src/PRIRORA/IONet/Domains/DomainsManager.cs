@@ -35,6 +35,9 @@ namespace PRIRORA.IONet.Domains
         /// </summary>
         public event EventHandler<NetworkStatusEventArgs<Address>> DomainNetworkStatusChanged;
 
+        /// <summary>Counts the changes to the published domains.</summary>
+        internal ulong Version { get; private set; }
+
         /// <summary>
         /// The name of the domain at <paramref name="address"/>: the names from its host down to
         /// it. An address where nothing is published keeps its own text as its name.
@@ -85,20 +88,10 @@ namespace PRIRORA.IONet.Domains
         {
             Domain[] all;
             lock (domains) { all = domains.Values.ToArray(); }
-            return all.Where(domain => domain.Address.Depth > address.Depth && domain.Address.EqualsOrNests(address)
+            return all.Where(domain => domain.Address.Depth > address.Depth && address.EqualsOrNests(domain.Address)
                                        && (ioStyle == IoStyle.None || domain.IOStyle == ioStyle)
-                                       && (signals == Signals.None || CarriedSignals(domain).IntersectionWith(signals) != Signals.None))
+                                       && (signals == Signals.None || ((domain as ICarriesSignals)?.CarriedSignals ?? Signals.None).IntersectionWith(signals) != Signals.None))
                       .OrderBy(domain => domain.Address.Depth).ThenBy(domain => domain.Number);
-        }
-
-        private static Signals CarriedSignals(Domain domain)
-        {
-            switch (domain)
-            {
-                case Component component: return component.CarriedSignals;
-                case Io io: return io.CarriedSignals;
-                default: return Signals.None;
-            }
         }
 
         private void OnNetStatusChanged(object sender, NetworkStatusEventArgs<Address> e) => DomainNetworkStatusChanged?.Invoke(this, e);
@@ -138,6 +131,7 @@ namespace PRIRORA.IONet.Domains
                     }
                     if (existing == null) { domain.NetStatusChanged += OnNetStatusChanged; }
                     domains[address] = domain;
+                    Version++;
                 }
             }
             return refused;
@@ -153,7 +147,7 @@ namespace PRIRORA.IONet.Domains
             lock (domains)
             {
                 if (!domains.ContainsKey(address)) { return false; }
-                withdrawn = domains.Keys.Where(key => key.EqualsOrNests(address)).OrderByDescending(key => key.Depth).ToArray();
+                withdrawn = domains.Keys.Where(key => address.EqualsOrNests(key)).OrderByDescending(key => key.Depth).ToArray();
             }
             foreach (var nested in withdrawn)
             {
@@ -165,6 +159,7 @@ namespace PRIRORA.IONet.Domains
                 {
                     if (domains.TryGetValue(nested, out var domain)) { domain.NetStatusChanged -= OnNetStatusChanged; }
                     domains.Remove(nested);
+                    Version++;
                 }
                 if (address.Depth == 0) { hosts.Remove(address.HostID); }
                 return true;

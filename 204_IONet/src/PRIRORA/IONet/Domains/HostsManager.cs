@@ -37,6 +37,12 @@ namespace PRIRORA.IONet.Domains
         /// The ID of the registered host whose device has <paramref name="deviceId"/>, or
         /// <see cref="HostID.Default"/>.
         /// </summary>
+        /// <summary>The registered hosts.</summary>
+        public Host[] AllHosts
+        {
+            get { lock (hosts) { return hosts.Values.ToArray(); } }
+        }
+
         public HostID GetHostId(DeviceID deviceId)
         {
             lock (hosts)

@@ -5,7 +5,7 @@ namespace PRIRORA.IONet.Domains
     /// <summary>
     /// One input or output of a slot, carrying some signals over one or more components.
     /// </summary>
-    public class Io : Domain, ISumsSignals
+    public class Io : Domain, ISumsSignals, ICarriesSignals
     {
         public Io(Slot slot, ushort number, IoStyle ioStyle, string name, Signals carriedSignals, uint summingCount)
             : base(slot, number, name, ioStyle)

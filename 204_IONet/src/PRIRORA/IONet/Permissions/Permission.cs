@@ -19,6 +19,7 @@ namespace PRIRORA.IONet.Permissions
         None,
         High,
         Normal,
+        Low,
         /// <summary>Overrides the routes of permissions of normal priority.</summary>
         Overriding,
     }

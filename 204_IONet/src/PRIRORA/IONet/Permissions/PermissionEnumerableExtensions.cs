@@ -23,11 +23,11 @@ namespace PRIRORA.IONet.Permissions
     {
         /// <summary>Those whose client is <paramref name="clientAddress"/> or a domain above it.</summary>
         public static IEnumerable<Permission> ApplyingTo(this IEnumerable<Permission> permissions, Address clientAddress) =>
-            permissions.Where(permission => clientAddress.EqualsOrNests(permission.Client));
+            permissions.Where(permission => permission.Client.EqualsOrNests(clientAddress));
 
         /// <summary>Those whose target is <paramref name="address"/> or a domain above it (the domain lies within the target).</summary>
         public static IEnumerable<Permission> TargetingDomainsWithin(this IEnumerable<Permission> permissions, Address address) =>
-            permissions.Where(permission => address.EqualsOrNests(permission.Target));
+            permissions.Where(permission => permission.Target.EqualsOrNests(address));
 
         public static IEnumerable<Permission> WithOwnerLevel(this IEnumerable<Permission> permissions, OwnerLevel ownerLevel) =>
             permissions.Where(permission => permission.OwnerLevel == ownerLevel);
