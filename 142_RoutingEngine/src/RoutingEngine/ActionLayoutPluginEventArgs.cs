@@ -5,7 +5,7 @@ using PRIRORA.UtilsLib;
 
 namespace RoutingEngine
 {
-    internal class ActionLayoutPluginEventArgs : Singleton<ActionLayoutPluginEventArgs>
+    internal class TestVector : Singleton<TestVector>
     {
         private const string RestrictionReason = "restricted by the Allowed Devices list";
 

@@ -12,10 +12,10 @@ namespace RoutingEngine
     /// per-call state.
     /// </summary>
     [Export, PartCreationPolicy(CreationPolicy.Shared)]
-    internal sealed class AddinServicePluginEventArgs
+    internal sealed class RouterStateMachine
     {
         [ImportingConstructor]
-        private AddinServicePluginEventArgs(SignalTypeStreamerRegistry signalTypeStreamerRegistry)
+        private RouterStateMachine(SignalTypeStreamerRegistry signalTypeStreamerRegistry)
         {
             streamerRegistry = signalTypeStreamerRegistry;
         }
@@ -54,7 +54,7 @@ namespace RoutingEngine
                 case Signals.MADI:
                     var streamer = streamerRegistry.GetInternalSignalStreamer(internalStream, out _);
                     return streamer != null ? streamer.ConfigureInternal(action, internalStream) : Result.NotSupported;
-                case Signals.LevelMeters:
+                case Signals.Metering:
                     return Result.Ok;
                 default:
                     return Result.NotSupported;

@@ -6,7 +6,7 @@ namespace RoutingEngine
 	/// <summary>
 	/// Simple pairing of two hosts: source and destination.
 	/// </summary>
-	internal class AspectListPaneEditor
+	internal class RouteRecord : System.IEquatable<RouteRecord>
 	{
 		#region Construction
 
@@ -14,7 +14,7 @@ namespace RoutingEngine
 		/// The route name generator is captured at construction, so later changes to the provider
 		/// do not affect this instance.
 		/// </summary>
-		public AspectListPaneEditor(Address origin, Address target)
+		public RouteRecord(Address origin, Address target)
 		{
 			this.source = origin;
 			this.destination = target;
@@ -33,6 +33,12 @@ namespace RoutingEngine
 			// The name is produced on each call from the stored source and destination.
 			return this.generator.GenerateRouteName(this.source, this.destination);
 		}
+
+		public bool Equals(RouteRecord other) => other != null && this.source.Equals(other.source) && this.destination.Equals(other.destination);
+
+		public override bool Equals(object obj) => Equals(obj as RouteRecord);
+
+		public override int GetHashCode() => (this.source.GetHashCode() * 397) ^ this.destination.GetHashCode();
 
 		#endregion Operations
 

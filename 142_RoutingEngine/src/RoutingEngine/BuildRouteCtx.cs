@@ -104,20 +104,19 @@ namespace RoutingEngine
                 if(linkResult != Result.Ok)
                     return Tuple.Create(linkResult, default(Route));
 
-                Route route = Route.DisableFunctionAndDeleteImage(m_routeInfo.ClientId,
+                Route route = Route.Create(m_routeInfo.ClientId,
                                             source,
                                             dest,
                                             linkSignals,
                                             m_routeInfo.Layer,
                                             Router);
 
-                // When this flag is set, the behaviour decides between AddedReplacedRoute and
-                // AddedRoute; otherwise the result is plain Ok.
+                // When this flag is set, the behaviour decides between ReplacesExistingRoute and
+                // DstAlreadyTaken; otherwise the result is plain Ok.
                 if(res.EditStubAndDeleteImage)
                 {
-                    // Behaviour is used here without a null check, although the trace on the next
-                    // line guards it with ?. .
-                    Result result = m_routeInfo.Behaviour.ShouldReplace(route) ? Result.AddedReplacedRoute : Result.AddedRoute;
+                    // No behaviour given means the default one, as the routing server reads it.
+                    Result result = (m_routeInfo.Behaviour ?? RoutingBehaviour.DefaultBehaviour).ShouldReplace(route) ? Result.ReplacesExistingRoute : Result.DstAlreadyTaken;
                     Router.Trace.TraceEvent(TraceEventType.Verbose, 0, string.Format("BuildRoute route: {0}, replace: {1}, result: {2}", route, m_routeInfo.Behaviour?.ReplaceMode, result));
                     return Tuple.Create(result, route);
                 }

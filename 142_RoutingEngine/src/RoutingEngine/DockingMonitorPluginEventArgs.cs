@@ -2,14 +2,8 @@ using System.Linq.Expressions;
 
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
-using PRIRORA.IONet.Layers;
-using PRIRORA.IONet.Links;
 using PRIRORA.RoutingEngine;
-using PRIRORA.RoutingEngine.Layers;
-using PRIRORA.RoutingEngine.LinkFilters;
-using PRIRORA.RoutingEngine.Routes;
 using PRIRORA.RoutingEngine.Validation;
-using PRIRORA.Utils.Statuses;
 
 namespace RoutingEngine
 {

@@ -8,17 +8,17 @@ using PRIRORA.UtilsLib;
 namespace RoutingEngine
 {
   // Builds the streams of a given node and stores them through the given delegate.
-  internal sealed class DomainListPaneEditor
+  internal sealed class QueueProviderPluginEventArgs
   {
     // The particular node we are considering
     private readonly StreamingNode _ParentNode;
     // Stores a created stream
     private readonly DiskTreePaneEditor _StoreStream;
     // Finds protocols and allocates streaming resources
-    private readonly BuilderEditorPaneEditor _GlobalStreamingResourceAllocator;
+    private readonly GlobalStreamingResourceAllocator _GlobalStreamingResourceAllocator;
 
     // The storeStream delegate and the globalStreamingResourceAllocator must not be null
-    private DomainListPaneEditor(StreamingNode parentNode, DiskTreePaneEditor storeStream, BuilderEditorPaneEditor globalStreamingResourceAllocator)
+    private QueueProviderPluginEventArgs(StreamingNode parentNode, DiskTreePaneEditor storeStream, GlobalStreamingResourceAllocator globalStreamingResourceAllocator)
     {
       // parentNode is not checked here; the factory below asserts it before construction.
       PriroraAssert.Assert(storeStream != null, "storeStream is null");
@@ -62,7 +62,7 @@ namespace RoutingEngine
       PriroraAssert.Assert(sourceConnection != null, "txConnection is null");
 
       // Find out the protocol of the connection
-      var protocol = _GlobalStreamingResourceAllocator.ConnectDevice(sourceConnection);
+      var protocol = _GlobalStreamingResourceAllocator.GetProtocol(sourceConnection);
 
       // First specify the terminal of the stream.
       var terminalSpecifier = new TerminalSpecifier(sourceConnection.FromTerminal, requestorStreamId, protocol, path.Source);
@@ -95,7 +95,7 @@ namespace RoutingEngine
       var sourceResourceSpecification = new StreamingResourceSpecification(_ParentNode, path.Signal, sourceConnection);
 
       // The slot reserved by the allocator becomes the slot of the new origin stream's terminal.
-      if (_GlobalStreamingResourceAllocator.ExtractDrive(sourceResourceSpecification, path.Source))
+      if (_GlobalStreamingResourceAllocator.AllocateForOriginStream(sourceResourceSpecification, path.Source))
         return DeployDeployment(uniqueSourceId, path, sourceConnection, sourceResourceSpecification.Slot, null, out originStream);
 
       // On failed allocation nothing is created or stored.
@@ -117,7 +117,7 @@ namespace RoutingEngine
       PriroraAssert.Assert(targetConnection != null, "rxConnection is null");
 
       // Find out the protocol of the connection
-      var protocol = _GlobalStreamingResourceAllocator.ConnectDevice(targetConnection);
+      var protocol = _GlobalStreamingResourceAllocator.GetProtocol(targetConnection);
 
       // Start with the terminal specification
       var terminalSpecifier = new TerminalSpecifier(targetConnection.ToTerminal, introducingStreamId, protocol, path.Destination);
@@ -136,25 +136,25 @@ namespace RoutingEngine
 
     // Exported factory of node-specific stream builders
     [PartCreationPolicy(CreationPolicy.Shared), Export]
-    public class SymbolQueuePaneEditor
+    public class EmulatorSetPluginEventArgs
     {
       /// <summary>
       /// One shared allocator is passed to every builder this factory makes.
       /// </summary>
-      readonly BuilderEditorPaneEditor _GlobalStreamingResourceAllocator;
+      readonly GlobalStreamingResourceAllocator _GlobalStreamingResourceAllocator;
 
       [ImportingConstructor]
-      SymbolQueuePaneEditor([Import] BuilderEditorPaneEditor globalStreamingResourceAllocator)
+      EmulatorSetPluginEventArgs([Import] GlobalStreamingResourceAllocator globalStreamingResourceAllocator)
       {
         _GlobalStreamingResourceAllocator = globalStreamingResourceAllocator;
       }
 
-      public DomainListPaneEditor SplitFunction(StreamingNode parentNode, DiskTreePaneEditor storeStream)
+      public QueueProviderPluginEventArgs SplitFunction(StreamingNode parentNode, DiskTreePaneEditor storeStream)
       {
         // Each builder belongs to one node; its LocalID becomes the destination of internal
         // streams.
         PriroraAssert.Assert(parentNode != null, "targetNode is null");
-        return new DomainListPaneEditor(parentNode, storeStream, _GlobalStreamingResourceAllocator);
+        return new QueueProviderPluginEventArgs(parentNode, storeStream, _GlobalStreamingResourceAllocator);
       }
     }
   }

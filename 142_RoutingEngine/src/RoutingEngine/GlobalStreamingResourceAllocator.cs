@@ -33,7 +33,7 @@ namespace RoutingEngine
          PriroraAssert.Assert(connection != null);
 
          // An unknown classification throws an ArgumentException instead of returning null.
-         CommunicationsProtocol protocol = protocols.GetProtocol(connection.Classification.Title);
+         CommunicationsProtocol protocol = protocols.GetProtocol(connection.Classification.Name);
          if (protocol == null)
             throw new ArgumentException(
                "Connection is of a classification for which there is no known protocol."

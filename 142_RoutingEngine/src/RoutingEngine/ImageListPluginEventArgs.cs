@@ -6,7 +6,7 @@ using PRIRORA.UtilsLib;
 
 namespace RoutingEngine
 {
-    internal sealed class ImageListPluginEventArgs : ConfigTreePluginEventArgs
+    internal sealed class ImageListPluginEventArgs : PathAllocator
     {
         public ImageListPluginEventArgs(Path path)
             : base(path) {
@@ -24,7 +24,7 @@ namespace RoutingEngine
 
             // An existing origin stream on the origin node is reused before any new stream is
             // built.
-            originStream = originNode.FormatPciture(Path, originConnection);
+            originStream = originNode.FindOriginStream(Path, originConnection);
             if (originStream != null) {
                 return Result.Ok;
             }
@@ -43,9 +43,9 @@ namespace RoutingEngine
             // For a non-virtual connection, the destination's incoming stream is tried first and
             // its receive slot number is passed to the builder.
             if (!originConnection.IsVirtual) {
-                if (destinationNode.CopyActivity(Path, originConnection, targetConnection) is {} streamIn) {
+                if (destinationNode.FindInputStream(Path, originConnection, targetConnection) is {} streamIn) {
                     short slotNumber = streamIn.Rx.SlotNumber;
-                    return dynamicThroughNode.StreamBuilder.FormatPciture(NetManager.Instance.LocalId, Path, originConnection, slotNumber, streamIn, out originStream);
+                    return dynamicThroughNode.StreamBuilder.DeployDeployment(NetManager.Instance.LocalId, Path, originConnection, slotNumber, streamIn, out originStream);
                 }
             }
 
@@ -53,7 +53,7 @@ namespace RoutingEngine
             // static.
             return destinationNode is StaticStreamingNode
                 ? Result.NoStream
-                : dynamicThroughNode.StreamBuilder.CopyActivity(NetManager.Instance.LocalId, Path, originConnection, out originStream);
+                : dynamicThroughNode.StreamBuilder.OpenSolution(NetManager.Instance.LocalId, Path, originConnection, out originStream);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace RoutingEngine
 
             // An existing stream published by the node is preferred. Only dynamic nodes can build
             // a new one on demand.
-            InternalStream internalStream = streamingNode.PublishQueue(Path);
+            InternalStream internalStream = streamingNode.FindInternalStream(Path);
             if (internalStream == null)
             {
                 var dynamicStreamingNode = streamingNode as DynamicStreamingNode;
@@ -38,7 +38,7 @@ namespace RoutingEngine
                 }
 
                 var localId = NetManager.Instance.LocalId;
-                var result = dynamicStreamingNode.StreamBuilder.PublishQueue(localId, Path, out internalStream);
+                var result = dynamicStreamingNode.StreamBuilder.ExtractDrive(localId, Path, out internalStream);
                 if (!result.IsOk())
                 {
                     return result;

@@ -65,12 +65,12 @@ namespace RoutingEngine
 				{
 					var namedRoutes = new NamedRoutesSpecifier(new DomainName(sourceName), new DomainName(destinationName))
 					{
-						ClientName = new DomainName(clientName), Layer = Layers.Signal, ReplaceMode = replace ? ReplaceMode.ExistingConflicting : ReplaceMode.NoConflictOnly,
+						ClientName = new DomainName(clientName), Layer = Layers.Signal, ReplaceMode = replace ? ReplaceMode.All : ReplaceMode.None,
 					};
 					// Name resolution turns the named specifier into addressed routes and applies
 					// the client, the signal layer and the replace mode. Only Ok lets the make go
 					// ahead.
-					var result = PartitionInfoPluginEventArgs.DeployAddin(router, namedRoutes, out routes);
+					var result = RouterExtensions.ResolveToAddressedRoutesSpecifier(router, namedRoutes, out routes);
 					if (result != Result.Ok)
 					{
 						Console.WriteLine(@" Failed to resolve {0} and {1} for {2}; returned: {3}", sourceName, destinationName, clientName, result);

@@ -32,5 +32,13 @@ namespace RoutingEngine {
             var redirected = netManager.GetRedirectedDomain(address) as Component;
             if (redirected != null) yield return redirected;
         }
+
+        /// <summary>
+        /// The domains one level below the IO at <paramref name="address"/>, each as a component
+        /// (null for one that is not).
+        /// </summary>
+        private static IEnumerable<Component> ResolveTreeNode(NetManager netManager, Address address) {
+            foreach (var domain in netManager.Domains.GetSubDomains(address)) yield return domain as Component;
+        }
     }
 }

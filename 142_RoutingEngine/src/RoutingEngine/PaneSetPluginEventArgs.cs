@@ -4,6 +4,7 @@ using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Permissions;
 using PRIRORA.NetworkTypes;
 using PRIRORA.RoutingEngine;
+using Result = PRIRORA.RoutingEngine.Result;
 namespace RoutingEngine
 {
   internal static class PaneSetPluginEventArgs
@@ -33,7 +34,7 @@ namespace RoutingEngine
       {
       case OwnerLevel.None:
         return Result.InsufficientDestinationPermission;
-      case OwnerLevel.Owner:
+      case OwnerLevel.Owned:
         switch (permission.Priority)
         {
         case Priority.Low:

@@ -41,9 +41,9 @@ namespace RoutingEngine
             }
         }
 
-        public Terminal FormatPciture => ConnectionIds[0].From;
+        public Terminal FormatPciture => ConnectionIds[0].FromTerminal;
 
-        public Terminal CopyActivity => ConnectionIds[ConnectionIds.Length - 1].To;
+        public Terminal CopyActivity => ConnectionIds[ConnectionIds.Length - 1].ToTerminal;
 
         /// <summary>
         /// True only while none of the path's connections is marked Removed.

@@ -169,13 +169,13 @@ namespace RoutingEngine
                 // no key and leg 0.
                 switch (address.QualifiedTo)
                 {
-                    case DomainField.Signal:
+                    case Qualification.IO:
                         return keysByAddress.TryGetValue(address,
                             out key)
                                ? key
                                : default(TKey);
 
-                    case DomainField.Component:
+                    case Qualification.Component:
                         if (keysByAddress.TryGetValue(address,
                             out key))
                         {
@@ -214,13 +214,13 @@ namespace RoutingEngine
             {
                 switch (address.QualifiedTo)
                 {
-                    case DomainField.Signal:
+                    case Qualification.IO:
                         return keysByAddress.TryGetValue(address,
                             out key)
                                ? key
                                : default(TKey);
 
-                    case DomainField.Component:
+                    case Qualification.Component:
                         if (keysByAddress.TryGetValue(address,
                             out key))
                         {

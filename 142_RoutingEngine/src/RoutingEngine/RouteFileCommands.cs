@@ -3,7 +3,6 @@ using PRIRORA.CmdInterp;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.Diagnostics;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.BlockSerializer.SupportedSerializers;
 
 namespace RoutingEngine
 {
@@ -39,19 +38,19 @@ namespace RoutingEngine
 
 					// A new route file object is made and disposed on every call, and it works on
 					// this router's routes.
-					using var routeFile = new PcitureTablePluginEventArgs(this.router);
+					using var routeFile = new RouteTableFile(this.router);
 					switch (action)
 					{
 						case "r":
 							// A false return is only reported on the console, and the command
 							// still ends normally.
-							if (!routeFile.ResolveTreeNode(filepath))
+							if (!routeFile.LoadRoutes(filepath))
 								Console.WriteLine("Failed to load routes from path \"{0}\"", filepath);
 
 							break;
 
 						case "w":
-							if (!routeFile.DeleteImage(filepath))
+							if (!routeFile.SaveRoutes(filepath))
 								Console.WriteLine("Failed to write routes to path \"{0}\"", filepath);
 
 							break;

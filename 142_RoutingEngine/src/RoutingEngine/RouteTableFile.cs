@@ -30,7 +30,7 @@ namespace RoutingEngine {
                 if (routes == null) {
                     throw new System.Exception(string.Format("No routes found in file {0}", path));
                 }
-                this.router.RoutingServer.UpdateReference(routes);
+                this.router.RoutingServer.RemakeRoutes(routes);
             }
             return true;
         }

@@ -24,7 +24,7 @@ namespace RoutingEngine
 
         public static IEnumerable<Stream> GetStreams(this Router router)
         {
-            return router.GetStreamingNodes().SelectMany(node => StreamingNodeExtensions.UncheckDockingPane(node));
+            return router.GetStreamingNodes().SelectMany(node => StreamingNodeExtensions.GetAllStreams(node));
         }
 
         public static Stream FindStream(this Router router, uint runtimeUid)
@@ -107,7 +107,7 @@ namespace RoutingEngine
             }
             else
             {
-                Address clientAddress = NetManager.Instance.Domains.Resolve(clientName, RoutingAssignerArgs.IoStyle.Generic);
+                Address clientAddress = NetManager.Instance.Domains.Resolve(clientName, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.None);
                 clientId = clientAddress.HostID;
                 if (!clientId.IsSet)
                 {
@@ -120,10 +120,10 @@ namespace RoutingEngine
             {
                 try
                 {
-                    Address sourceAddress = NetManager.Instance.Domains.Resolve(source, RoutingAssignerArgs.IoStyle.Outgoing);
+                    Address sourceAddress = NetManager.Instance.Domains.Resolve(source, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source);
                     // An address not resolved at least to interface level counts as unknown, even
                     // though no exception was thrown.
-                    if (sourceAddress.QualifiedTo < AddressLevel.Interface)
+                    if (sourceAddress.QualifiedTo < Qualification.IO)
                     {
                         router.Trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ResolveToAddressedRoutesSpecifier: unknown source domain '{0}'", source);
                         return Result.UnknownSource;
@@ -142,8 +142,8 @@ namespace RoutingEngine
             {
                 try
                 {
-                    Address destinationAddress = NetManager.Instance.Domains.Resolve(destination, RoutingAssignerArgs.IoStyle.Incoming);
-                    if (destinationAddress.QualifiedTo < AddressLevel.Interface)
+                    Address destinationAddress = NetManager.Instance.Domains.Resolve(destination, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Destination);
+                    if (destinationAddress.QualifiedTo < Qualification.IO)
                     {
                         router.Trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ResolveToAddressedRoutesSpecifier: unknown destination domain '{0}'", destination);
                         return Result.UnknownDestination;

@@ -6,7 +6,6 @@ using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.Streaming;
-using PRIRORA.RoutingEngine.Streaming.Data;
 using PRIRORA.UtilsLib;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 

@@ -83,7 +83,7 @@ namespace RoutingEngine
                 ColumnDefinition<Stream>.Build<IStreamsIn>("from", s => s as IStreamsIn,
                     source =>
                     {
-                        var stream = PartitionInfoPluginEventArgs.FormatPciture(source);
+                        var stream = RouterExtensions.GetFeedingStream(source);
                         if (stream == null) return null;
 
                         return stream.RuntimeUid;
@@ -100,7 +100,7 @@ namespace RoutingEngine
                         if ((destination as Stream).UsageCount == 0) return null;
 
                         // Several onward streams are joined by single spaces into one cell.
-                        return PartitionInfoPluginEventArgs.PublishQueue(router, destination)
+                        return RouterExtensions.GetFedStreams(router, destination)
                             .Select(s => s.RuntimeUid)
                             .AsString(false, false, " ", null, null);
                     },

@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.Snapshotting;
 

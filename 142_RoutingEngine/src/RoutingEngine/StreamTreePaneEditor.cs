@@ -46,7 +46,7 @@ namespace RoutingEngine
             {
                 // Without "-a" the candidates are narrowed by every supplied filter, so the
                 // filters combine with AND.
-                var candidates = RouteDatabase.Instance.All;
+                IEnumerable<Route> candidates = RouteDatabase.Instance.All;
                 if (!arguments.ArgumentIsPresent("all"))
                 {
                     candidates = FilterRoutes(candidates, arguments);

@@ -84,7 +84,7 @@ namespace RoutingEngine
 
             if (throughStream == null)
             {
-                throughStream = dynamicStreamingNode.ExitEmulator(rxConnection, txSlotNumber, txConnection, stream, Path);
+                throughStream = dynamicStreamingNode.GetThroughStream(rxConnection, txSlotNumber, txConnection, stream, Path);
             }
 
             // Reaching this check means the dynamic node could not provide a stream, which is

@@ -54,7 +54,7 @@ namespace RoutingEngine
       var addressArray = addresses.ToArray();
       // Rejects the whole batch up front so no partial results are yielded before an invalid
       // address is found.
-      if (addressArray.Any(address => (address.QualifiedTo < DomainField.IO))) throw new ArgumentException("One or more addresses are invalid", "addresses");
+      if (addressArray.Any(address => (address.QualifiedTo < Qualification.IO))) throw new ArgumentException("One or more addresses are invalid", "addresses");
       foreach (var address in addressArray)
       {
         if (address.IsIO)
@@ -79,7 +79,7 @@ namespace RoutingEngine
     }
     private IconOptionsPluginEventArgs BuildValidatedAddress(Address componentAddress)
     {
-      PriroraAssert.Assert(componentAddress.QualifiedTo == DomainField.Component, "BuildValidatedAddress: componentAddress.QualifiedTo is not DomainField.Component");
+      PriroraAssert.Assert(componentAddress.QualifiedTo == Qualification.Component, "BuildValidatedAddress: componentAddress.QualifiedTo is not DomainField.Component");
       Result result;
       var domain = ResolveDomain(componentAddress);
       if (domain == null)
@@ -94,7 +94,7 @@ namespace RoutingEngine
       }
       // An inactive domain is only traced; validation carries on and may still report it as
       // usable.
-      if (domain.NetStatus != NetworkStatus.Active)
+      if (domain.NetStatus != NetworkStatus.Online)
       {
         Router.Trace.TraceEvent(TraceEventType.Verbose, 0, "'{0}' is not online", domain.ToDecoratedString());
       }

@@ -82,7 +82,7 @@ namespace RoutingEngine
             if (!argv.GetInt32ValueForArgument(streamIdArgument, out var streamRuntimeUid)
             ) return false;
 
-            var stream = PartitionInfoPluginEventArgs.ResolveTreeNode(this.router, (uint) streamRuntimeUid);
+            var stream = RouterExtensions.FindStream(this.router, (uint) streamRuntimeUid);
             if (stream == null)
             {
                 Console.WriteLine("Failed to find any stream with ID {0}.", streamRuntimeUid);
@@ -99,7 +99,7 @@ namespace RoutingEngine
                     return true;
                 }
 
-                var pathways = PartitionInfoPluginEventArgs.CopyActivity(this.router, nominalStream).ToArray();
+                var pathways = RouterExtensions.GetStreamChains(this.router, nominalStream).ToArray();
                 if (pathways.Length == 0)
                 {
                     Console.WriteLine("No pathways from stream {0}.", streamRuntimeUid);
@@ -150,7 +150,7 @@ namespace RoutingEngine
 
         private void ShowAllNodeStreams(UserArgumentValues argv)
         {
-            foreach (var node in PartitionInfoPluginEventArgs.UncheckDockingPane(this.router))
+            foreach (var node in RouterExtensions.GetStreamingNodes(this.router))
             {
                 var nodeForClosure = node;
                 this.streamTabulator.CopyActivity(node, SelectStreams(nodeForClosure, argv));
@@ -167,7 +167,7 @@ namespace RoutingEngine
 
             IEnumerable<Stream> streams = streamKinds.Length > 0
                 ? streamKinds.SelectMany(kind => kind.ToArray())
-                : node.UncheckDockingPane();
+                : node.GetAllStreams();
 
             return FilterByTerminal(argv, streams);
         }

@@ -135,8 +135,8 @@ namespace PRIRORA.RoutingEngine
                                     ReplaceMode = replaceMode ? ReplaceMode.All : ReplaceMode.None
                                 };
 
-                                var result = WindowSetPaneEditor
-                                    .ConnectNetwork(router, specifier, out routesSpecifier);
+                                var result = global::RoutingEngine.RouterExtensions
+                                    .ResolveToAddressedRoutesSpecifier(router, specifier, out routesSpecifier);
 
                                 if (result != Result.Ok)
                                 {

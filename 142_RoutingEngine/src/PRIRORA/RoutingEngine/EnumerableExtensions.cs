@@ -25,12 +25,12 @@ namespace PRIRORA.RoutingEngine {
             throw new ArgumentException("Address is not valid", "address");
         }
 
-        public static Route[] WithinDomain(this IEnumerable<Route> routes, Address address, RoutingAssignerArgs.IoStyle ioStyle = RoutingAssignerArgs.IoStyle.Any) {
+        public static Route[] WithinDomain(this IEnumerable<Route> routes, Address address, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.None) {
             // Null routes are dropped before any endpoint is read.
             var nonNullRoutes = routes.WhereNotNull().ToArray();
             switch (ioStyle) {
-                case RoutingAssignerArgs.IoStyle.In:  return nonNullRoutes.Where(route => address.EqualsOrNests(route.Source.Address)).ToArray();
-                case RoutingAssignerArgs.IoStyle.Out: return nonNullRoutes.Where(route => address.EqualsOrNests(route.Destination.Address)).ToArray();
+                case PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source:  return nonNullRoutes.Where(route => address.EqualsOrNests(route.Source.Address)).ToArray();
+                case PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Destination: return nonNullRoutes.Where(route => address.EqualsOrNests(route.Destination.Address)).ToArray();
                 // Any covers both sides; a route whose source and destination both fall under the
                 // address appears twice.
                 default: return Enumerables.Flatten(new[] { nonNullRoutes.Where(route => address.EqualsOrNests(route.Source.Address)), nonNullRoutes.Where(route => address.EqualsOrNests(route.Destination.Address)) }).ToArray();
@@ -44,7 +44,7 @@ namespace PRIRORA.RoutingEngine {
         public static Route[] CrossReferenceByClient(this IEnumerable<Route> routes, IEnumerable<Permission> permissions) {
             // This is an inner join, so a route appears once for each permission on its client and
             // routes with no permission are left out.
-            return routes.Join(permissions, route => route.ClientID, permission => permission.AppliesTo.HostID, (route, permission) => route).ToArray();
+            return routes.Join(permissions, route => route.ClientID, permission => permission.Client.HostID, (route, permission) => route).ToArray();
         }
 
         public static ValidationCodes CheckExclusivity(this IEnumerable<Permission> permissions, Address clientAddress) {

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
-using NetworkTypes;
+using PRIRORA.NetworkTypes;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Permissions;
@@ -511,7 +511,7 @@ namespace PRIRORA.RoutingEngine
 		public bool UsesAddress(Address address)
 		{
 			// A route without a Path uses no address.
-			return Path?.CheckNodeAndDeleteImage(address) ?? false;
+			return Path?.NestsHostAddress(address) ?? false;
 		}
 		#endregion
 		#region Public Enums

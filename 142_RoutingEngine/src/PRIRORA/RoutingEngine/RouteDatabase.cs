@@ -21,7 +21,7 @@ namespace PRIRORA.RoutingEngine
     {
         private readonly SeverityTraceSource m_trace = RoutingTraceSource.Trace;
         private readonly HashSet<Route> m_routes = new HashSet<Route>();
-        private readonly global::RoutingEngine.ActivatorInfoPluginEventArgs m_db = new global::RoutingEngine.ActivatorInfoPluginEventArgs();
+        private readonly global::RoutingEngine.DomainToAddressActivations m_db = new global::RoutingEngine.DomainToAddressActivations();
         private readonly ReaderWriterLockSlim m_rwLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
         private bool m_dataChanged;
 
@@ -79,17 +79,17 @@ namespace PRIRORA.RoutingEngine
                 if(m_routes.Contains(route))
                 {
                     if(m_trace.Switch.ShouldTrace(TraceEventType.Error))
-                     m_trace.TraceEvent(TraceEventType.Error, 0, "Add: route \"" + global::RoutingEngine.EditorDictionaryPluginEventArgs.UncheckDockingPane(network, route, ref str) + "\" already exists");
+                     m_trace.TraceEvent(TraceEventType.Error, 0, "Add: route \"" + global::RoutingEngine.NetManagerExtensions.GetCachedDisplayString(network, route, ref str) + "\" already exists");
 
                     return Result.DuplicateRoute;
                 }
 
                 if(!m_routes.Add(route))
-                    PriroraAssert.Assert(false, "Failed to add \"" + global::RoutingEngine.EditorDictionaryPluginEventArgs.UncheckDockingPane(network, route, ref str) + "\" to database");
+                    PriroraAssert.Assert(false, "Failed to add \"" + global::RoutingEngine.NetManagerExtensions.GetCachedDisplayString(network, route, ref str) + "\" to database");
 
                 // The index is updated under the same write lock as the set, so readers never see
                 // one without the other.
-                m_db.FormatPciture(route);
+                m_db.AddRoute(route);
             }
 
             // The flag is set and the event raised after the lock is released, so handlers may
@@ -111,15 +111,15 @@ namespace PRIRORA.RoutingEngine
             {
                 if(!m_routes.Contains(route))
                 {
-                    m_trace.TraceEvent(TraceEventType.Error, 0, "Remove: route {0} is unknown", global::RoutingEngine.EditorDictionaryPluginEventArgs.UncheckDockingPane(network, route, ref str));
+                    m_trace.TraceEvent(TraceEventType.Error, 0, "Remove: route {0} is unknown", global::RoutingEngine.NetManagerExtensions.GetCachedDisplayString(network, route, ref str));
                     return Result.UnknownRoute;
                 }
 
                 if(!m_routes.Remove(route))
-                    PriroraAssert.Assert(false, "Failed to remove '" + global::RoutingEngine.EditorDictionaryPluginEventArgs.UncheckDockingPane(network, route, ref str) + "' from database");
+                    PriroraAssert.Assert(false, "Failed to remove '" + global::RoutingEngine.NetManagerExtensions.GetCachedDisplayString(network, route, ref str) + "' from database");
 
                 // The index entry is dropped while still under the write lock, matching Add.
-                m_db.CopyActivity(route);
+                m_db.RemoveRoute(route);
             }
 
             // Unlike Add, the event is raised before the dirty flag is set, so a handler reading
@@ -151,7 +151,7 @@ namespace PRIRORA.RoutingEngine
                 return m_routes.Contains(route);
         }
 
-        public Route[] GetRoutesWithinDomain(Address addressOfDomain, RoutingAssignerArgs.IoStyle ioStyle = RoutingAssignerArgs.IoStyle.Unspecified)
+        public Route[] GetRoutesWithinDomain(Address addressOfDomain, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.None)
         {
             using(m_rwLock.Read())
                 return m_routes.WithinDomain(addressOfDomain, ioStyle);
@@ -169,19 +169,19 @@ namespace PRIRORA.RoutingEngine
         public bool AddressIsRouted(Address address)
         {
             using(m_rwLock.Read())
-                return m_db.ResolveTreeNode(address);
+                return m_db.HasLinks(address);
         }
 
         public Address[] GetRoutedAddresses(Address address)
         {
             using(m_rwLock.Read())
-                return m_db.DeleteImage(address);
+                return m_db.GetLinkedAddresses(address);
         }
 
         public uint GetNumRoutes(Address address)
         {
             using(m_rwLock.Read())
-                return m_db.PublishQueue(address);
+                return m_db.GetLinkCount(address);
         }
 
         public Route[] GetRoutesOfClient(HostID clientId)
@@ -198,7 +198,7 @@ namespace PRIRORA.RoutingEngine
         {
             Func<Stream, bool> inHostsStreams = s => s.NodeID == nodeId;
             using(m_rwLock.Read())
-                return m_routes.Where(r => r.Source.Address.HostID == nodeId || r.Destination.Address.HostID == nodeId || r.AddPcitureAndDeleteImage.Any(inHostsStreams)).ToArray();
+                return m_routes.Where(r => r.Source.Address.HostID == nodeId || r.Destination.Address.HostID == nodeId || r.Streams.Any(inHostsStreams)).ToArray();
         }
 
         /// <summary>
@@ -212,13 +212,13 @@ namespace PRIRORA.RoutingEngine
             var domains = NetManager.Instance.Domains;
             using(m_rwLock.Read())
                 return m_routes
-                    .Select(r => new global::RoutingEngine.ReferenceTokenPluginEventArgs<Route, Address>(r, domains.Redirector.GetOriginalDomain(r.Source.Address).Address))
-                    .Select(r => new global::RoutingEngine.DevicePluginEventArgs<global::RoutingEngine.ReferenceTokenPluginEventArgs<Route, Address>, Address>(r, domains.Redirector.GetOriginalDomain(r.route.Destination.Address).Address))
+                    .Select(r => new global::RoutingEngine.PackageInvokerPaneEditor<Route, Address>(r, domains.Redirector.GetOriginalDomain(r.Source.Address).Address))
+                    .Select(r => new global::RoutingEngine.ProjectConverterPaneEditor<global::RoutingEngine.PackageInvokerPaneEditor<Route, Address>, Address>(r, domains.Redirector.GetOriginalDomain(r.route.Destination.Address).Address))
                     .Where(r =>
-                        permission.AppliesTo.EqualsOrNests(new Address(r.al().route.ClientID)) ||
-                            permission.Target.EqualsOrNests(r.al().sourceAddress) ||
+                        permission.Client.EqualsOrNests(new Address(r.transparentIdentifier.route.ClientID)) ||
+                            permission.Target.EqualsOrNests(r.transparentIdentifier.sourceAddress) ||
                             permission.Target.EqualsOrNests(r.destAddress))
-                    .Select(r => r.al().route).ToArray();
+                    .Select(r => r.transparentIdentifier.route).ToArray();
         }
         #endregion
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RoutingEngine;
 using System.Linq;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;

@@ -33,7 +33,7 @@ namespace PRIRORA.RoutingEngine
             {
                 return result;
             }
-            return router.NotifyClientRegistry(route, RoutingClientRegistry.ResolveTreeNode);
+            return router.NotifyClientRegistry(route, RoutingClientRegistry.HandleRouteUnmade);
         }
         ///////////////////////////////////////////////////////////////////////////
         // remaking route
@@ -47,7 +47,7 @@ namespace PRIRORA.RoutingEngine
         internal static Result RemakeRoute(this Router router, Route route)
         {
             PriroraAssert.Assert(route != null);
-            Route rebuilt = Route.DisableFunctionAndDeleteImage(route.ClientID, route.Source.Address, route.Destination.Address, route.RoutedSignal, route.Layer, router);
+            Route rebuilt = Route.Create(route.ClientID, route.Source.Address, route.Destination.Address, route.RoutedSignal, route.Layer, router);
             // When the rebuilt route has the same source and destination, the original stays
             // active and in the database, and the client is not notified.
             if (rebuilt.Source.Equals(route.Source) && rebuilt.Destination.Equals(route.Destination))
@@ -83,7 +83,7 @@ namespace PRIRORA.RoutingEngine
             }
             // The original route object is passed, not the rebuilt one, so an orphaned ownership
             // mark lands on the original.
-            return router.NotifyClientRegistry(route, RoutingClientRegistry.FormatPciture);
+            return router.NotifyClientRegistry(route, RoutingClientRegistry.HandleRouteAdjusted);
         }
         ///////////////////////////////////////////////////////////////////////////
         // receiving to new client
@@ -108,12 +108,12 @@ namespace PRIRORA.RoutingEngine
                     return addResult;
                 }
             }
-            // Only the first notification's result is returned. The PublishQueue call below runs
+            // Only the first notification's result is returned. The initialised notification below runs
             // only for routes that are not Inactive, and its result is discarded.
-            Result notifyResult = router.NotifyClientRegistry(route, RoutingClientRegistry.DeleteImage);
-            if (route.ActivityStatus != Route.ActivityStatuses.Inactive)
+            Result notifyResult = router.NotifyClientRegistry(route, RoutingClientRegistry.HandleRouteMade);
+            if (route.ActivityStatus != Route.Activity.Uninitialised)
             {
-                router.NotifyClientRegistry(route, RoutingClientRegistry.PublishQueue);
+                router.NotifyClientRegistry(route, RoutingClientRegistry.HandleRouteInitialised);
             }
             return notifyResult;
         }
@@ -124,12 +124,12 @@ namespace PRIRORA.RoutingEngine
         internal static Result RefindRoute(this Router router, Route route)
         {
             PriroraAssert.Assert(route != null);
-            Result result = route.DeployGroupAndDeleteImage(router);
+            Result result = route.TryInitialise(router);
             if (result != Result.Ok)
             {
                 return result;
             }
-            return router.NotifyClientRegistry(route, RoutingClientRegistry.PublishQueue);
+            return router.NotifyClientRegistry(route, RoutingClientRegistry.HandleRouteInitialised);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace PRIRORA.RoutingEngine
         {
             // Ok means the endpoints were found. Any other result is passed back through the out
             // parameter even when the policy lets the caller go on.
-            result = route.DeployGroupAndDeleteImage(router);
+            result = route.TryInitialise(router);
             if (result == Result.Ok)
             {
                 return true;
@@ -162,13 +162,13 @@ namespace PRIRORA.RoutingEngine
 
         private static Result AddRouteToDatabase(this Router router, Route route)
         {
-            Result result = RouteDatabase.Instance.PrintPciture(route, NetManager.Instance);
+            Result result = RouteDatabase.Instance.Add(route, NetManager.Instance);
             if (result != Result.Ok)
             {
                 router.Trace.TraceEvent(TraceEventType.Error, 0, "AddRouteToDatabase {0}: failed to add to database: {1}", route.ToDecoratedString(), result.ToDescription());
                 // On failure, the result is handed to the client registry before being returned to
                 // the caller.
-                RoutingClientRegistry.CopyActivity(route, result);
+                RoutingClientRegistry.HandleMakeRouteFailed(route, result);
             }
             return result;
         }
@@ -177,8 +177,8 @@ namespace PRIRORA.RoutingEngine
         {
             // The route is deactivated first, and this happens even if the database removal below
             // then fails.
-            route.FindMethodAndDeleteImage(router);
-            Result result = RouteDatabase.Instance.OpenActivity(route, NetManager.Instance);
+            route.TryDeactivate(router);
+            Result result = RouteDatabase.Instance.Remove(route, NetManager.Instance);
             if (result != Result.Ok)
             {
                 router.Trace.TraceEvent(TraceEventType.Error, 0, "DeactivateRouteAndRemoveFromDatabase {0}: failed to remove from database: {1}", route.ToDecoratedString(), result.ToDescription());

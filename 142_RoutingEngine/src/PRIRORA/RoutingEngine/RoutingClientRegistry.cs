@@ -19,7 +19,7 @@ namespace PRIRORA.RoutingEngine {
         }
 
         public static bool Deregister(HostID hostID) {
-            return Registry.DeleteImage(hostID);
+            return Registry.Unregister(hostID);
         }
 
         public static ClientValidator AuthenticateClientWithRespectToAddress(Address clientAddress, Address targetAddress) {

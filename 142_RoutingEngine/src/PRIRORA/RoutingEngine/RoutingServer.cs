@@ -217,7 +217,7 @@ namespace PRIRORA.RoutingEngine
                     case Result.Ok: break;
                 }
 
-                shadowRoute = Route.DisableFunctionAndDeleteImage(routesSpecifier.ClientId, source, destination, signalType, routesSpecifier.Layer, _router);
+                shadowRoute = Route.Create(routesSpecifier.ClientId, source, destination, signalType, routesSpecifier.Layer, _router);
                 if (shadowRoute != null)
                 {
                     var fullname = shadowRoute.ToDecoratedString(DecoratedStringFlags.NetAddresses);
@@ -225,7 +225,7 @@ namespace PRIRORA.RoutingEngine
                     _router.Trace.TraceEvent(ProcessUtil.IsInDevelopmentMode ? TraceEventType.Verbose : TraceEventType.Information, 0, "Registering shadow route: " + fullname);
 #pragma warning restore 162
 
-                    retVal = RouteDatabase.Instance.PrintPciture(shadowRoute, NetManager.Instance);
+                    retVal = RouteDatabase.Instance.Add(shadowRoute, NetManager.Instance);
                 }
             }
             // The event is raised after the lock is released, so handlers that call back into this
@@ -256,13 +256,13 @@ namespace PRIRORA.RoutingEngine
                     if (!_threadsMakingRoutes.Contains(threadId))
                         _threadsMakingRoutes.Add(threadId);
 
-                    using (var routesMaker = new PageDictionaryPluginEventArgs(_router, routesSpecifier))
+                    using (var routesMaker = new BuildRouteCtx(_router, routesSpecifier))
                     {
                         var routesToMake = new List<Route>();
                         // Each candidate route comes with a pre-check result. Only routes
                         // collected into routesToMake are actually made, and that happens after
                         // every candidate has been classified.
-                        foreach ((var operationResult, var thisRoute) in routesMaker.SelectConfig)
+                        foreach ((var operationResult, var thisRoute) in routesMaker.Results)
                         {
                             // Being told to replace an existing route: unmake the existing route quietly before continuing.
                             if (operationResult == Result.ReplacesExistingRoute)
@@ -361,7 +361,7 @@ namespace PRIRORA.RoutingEngine
                 return Result.Inhibited;
             }
 
-            var result = _router.ResolveTreeNode(route, failurePolicy);
+            var result = _router.MakeRoute(route, failurePolicy);
             NotifyIfRouteMade(route, result);
 
             return result;
@@ -378,7 +378,7 @@ namespace PRIRORA.RoutingEngine
             {
                 foreach (var route in routes)
                 {
-                    var currentTransfer = _router.ResolveTreeNode(route, FailurePolicy.Abort);
+                    var currentTransfer = _router.MakeRoute(route, FailurePolicy.Abort);
                     NotifyIfRouteMade(route, currentTransfer);
 
                     result.Add(currentTransfer);
@@ -430,8 +430,8 @@ namespace PRIRORA.RoutingEngine
             PriroraAssert.Assert(destination.IsIO || destination.IsComponent);
             // Domains are expanded before the lock is taken. Only the route lookup inside the
             // callback runs under the lock.
-            var sourceDomains = Network.PublishQueue(source).ToArray();
-            var destinationDomains = Network.PublishQueue(destination).ToArray();
+            var sourceDomains = Network.GetComponents(source).ToArray();
+            var destinationDomains = Network.GetComponents(destination).ToArray();
             return CommonUnmakeRoutes(() =>
                              {
                                  var routes = new List<Route>();
@@ -545,7 +545,7 @@ namespace PRIRORA.RoutingEngine
                         }
                     }
 
-                    var selloResult = _router.UncheckDockingPane(route, generatorID);
+                    var selloResult = _router.UnmakeRoute(route, generatorID);
                     // Both results mean the route is gone, so RouteUnmade is raised once, with a
                     // copy. Other results leave listeners uninformed.
                     if (selloResult == Result.Ok || selloResult == Result.UnknownClient)
@@ -566,7 +566,7 @@ namespace PRIRORA.RoutingEngine
             {
                 // A route that is no longer recorded is not reapplied. The check and the reapply
                 // happen under one lock, so the route cannot be removed in between.
-                return RouteDatabase.Instance.HasRoute(route) ? _router.DeleteImage(route) : Result.UnknownRoute;
+                return RouteDatabase.Instance.HasRoute(route) ? _router.RemakeRoute(route) : Result.UnknownRoute;
             }
         }
         #endregion

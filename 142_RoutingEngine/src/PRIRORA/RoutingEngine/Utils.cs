@@ -195,7 +195,7 @@ namespace PRIRORA.RoutingEngine {
             Trace.TraceEvent(TraceEventType.Information, activity, "Starting to unmake all routes belonging to the local routing client (current: {0}).", count);
             // The routes are counted before and after disposal only for the trace. The count uses
             // the local host id, while disposal uses the client id taken at construction.
-            _rootManager.RoutingServer.DisposeSymbol(_localClientId, nameof(UnmakeAllRoutes));
+            _rootManager.RoutingServer.UnmakeAllRoutesOfClient(_localClientId, nameof(UnmakeAllRoutes));
             count = RouteDatabase.Instance.GetRoutesOfClient(NetManager.Instance.LocalId).Length;
             Trace.TraceEvent(TraceEventType.Information, activity, "Finished unmaking all routes belonging to the local routing client (current: {0}).", count);
         }

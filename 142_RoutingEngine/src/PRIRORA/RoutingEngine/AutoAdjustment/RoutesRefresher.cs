@@ -5,14 +5,8 @@ using System.Text;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
-using PRIRORA.NetworkTypes.Routing.Constraint;
-using PRIRORA.NetworkTypes.RoutingAssignerArgs.DependentArg;
-using PRIRORA.NetworkTypes.RoutingAssignerArgs.IndependentArg;
-using PRIRORA.NetworkTypes.SdnPlugin.ActionHandler;
-using PRIRORA.RoutingEngine.Database;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.SediDebug.Collections;
 using PRIRORA.UtilsLib.Timing;
 using PRIRORA.IONet.Permissions;
 
@@ -108,7 +102,7 @@ namespace PRIRORA.RoutingEngine.AutoAdjustment
 				return;
 			}
 
-			Router.Instance.RoutingServer.ExitEmulator(redirectedAddress, "Domains_DomainToBeDeregistered");
+			Router.Instance.RoutingServer.DropAllRoutesWithinDomain(redirectedAddress, "Domains_DomainToBeDeregistered");
 			if (item.IsHostID)
 			{
 				DeregisterHostServices(item.HostID);
@@ -135,7 +129,7 @@ namespace PRIRORA.RoutingEngine.AutoAdjustment
 			// governs.
 			foreach (Route route in RouteDatabase.Instance.GetRoutesGovernedByPermission(e.Item))
 			{
-				Router.Instance.RoutingServer.DeployView(route);
+				Router.Instance.RoutingServer.ReapplyRoute(route);
 			}
 		}
 
@@ -154,7 +148,7 @@ namespace PRIRORA.RoutingEngine.AutoAdjustment
 			var targetOwnershipStatus = host.NetStatus ==
 			                            NetworkStatus.FullyReachable
 				? Route.Ownership.Owned
-				: Route.Ownership.NotOwned;
+				: Route.Ownership.Orphaned;
 			Route[] routesOfClient = RouteDatabase.Instance.GetRoutesOfClient(clientId)
 				.Where(r => r.OwnershipStatus != targetOwnershipStatus).ToArray();
 			int routesOfClientCount = routesOfClient.Length;
@@ -229,10 +223,10 @@ namespace PRIRORA.RoutingEngine.AutoAdjustment
             Route.Activity activityStatus = route.ActivityStatus;
             if (activityStatus != Route.Activity.Uninitialised)
             {
-                // Route.Activity is an enum, so this subtraction selects Dormant and the member
+                // Route.Activity is an enum, so this subtraction selects Active and the member
                 // after it. A change is traced only when processing actually altered the status.
-                if (activityStatus - Route.Activity.Dormant <= 1 &&
-                    route.ProcessAddinAndDeleteImage(Router.Instance) != activityStatus)
+                if (activityStatus - Route.Activity.Active <= 1 &&
+                    route.UpdateActivityStatus(Router.Instance) != activityStatus)
                 {
                     s_traceSource.TraceEvent(TraceEventType.Information, m_traceEventId,
                         $"Route {route.ToDecoratedString(DecoratedStringFlags.ExcludeSubnetFormatting)} is now {route.ActivityStatus}.");
@@ -242,7 +236,7 @@ namespace PRIRORA.RoutingEngine.AutoAdjustment
             {
                 // Uninitialised routes are queued for publishing instead of being processed in
                 // place.
-                Router.Instance.PublishQueue(route);
+                Router.Instance.RefindRoute(route);
             }
         }
 
@@ -281,7 +275,7 @@ namespace PRIRORA.RoutingEngine.AutoAdjustment
 					string.Format("Attempting to initialise {0} routes.", routeCount));
 				foreach (Route route in routesToInitialise)
 				{
-					Router.Instance.PublishQueue(route);
+					Router.Instance.RefindRoute(route);
 				}
 			}
 		}
@@ -306,7 +300,7 @@ namespace PRIRORA.RoutingEngine.AutoAdjustment
 					$"Attempting to deinitialise {routeCount} routes because of loss of resource at [{address.ToDecoratedString()}].");
 				foreach (Route route in routesToDeinitialise)
 				{
-					route.CheckBookmarkAndDeleteImage(Router.Instance);
+					route.TryDeinitialise(Router.Instance);
 				}
 			}
 		}

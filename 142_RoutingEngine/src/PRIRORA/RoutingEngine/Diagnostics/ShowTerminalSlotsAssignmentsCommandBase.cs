@@ -89,7 +89,7 @@ namespace PRIRORA.RoutingEngine.Diagnostics
         private Terminal[] GetTerminals(UserArgumentValues argVals) {
             // Each connection names two terminals, and one terminal can sit on several
             // connections, so Distinct removes repeats.
-            var allTerminals = Net.Connections.AllConnections.SelectMany(connection => new[] { connection.TerminalA, connection.TerminalB }).Distinct();
+            var allTerminals = Net.Connections.AllConnections.SelectMany(connection => new[] { connection.FromTerminal, connection.ToTerminal }).Distinct();
 
             string hostFilter;
             if (argVals.GetValueForArgument(HostArgumentName, out hostFilter)) {

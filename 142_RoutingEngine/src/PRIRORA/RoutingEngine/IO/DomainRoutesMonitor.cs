@@ -1,7 +1,6 @@
 using System;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
-using PRIRORA.RoutingEngine.Database;
 
 namespace PRIRORA.RoutingEngine.IO
 {

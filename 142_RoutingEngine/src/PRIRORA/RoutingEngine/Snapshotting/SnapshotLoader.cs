@@ -101,7 +101,7 @@ namespace PRIRORA.RoutingEngine.Snapshotting
 
             // An invalid snapshot makes this method return false, which Snapshotter turns into an
             // InvalidOperationException.
-            if (!snapshot.Valid)
+            if (!snapshot.IsValid)
             {
                 severityTraceSource.TraceEvent(TraceEventType.Error, 0, "Snapshot is not valid for loading.");
                 return false;

@@ -36,7 +36,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         {
             // AddStream is handed over as the registration callback, so streams built through this
             // object end up in this node's lists.
-            apiInstance = routerServixes.StreamBuilderFactory.DeleteImage(this, AddStream);
+            apiInstance = routerServixes.StreamBuilderFactory.SplitFunction(this, AddStream);
 
             signalTypeStreamerRegistry = routerServixes.SignalTypeStreamerRegistry;
         }
@@ -146,7 +146,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             PriroraAssert.Assert(inputConnection != null);
 
             // Grab all appropriate through streams (which will have global connections).
-            var streams = ThroughStreams.UncheckDockingPane().WhereBetween(virtualInput, inputConnection);
+            var streams = ThroughStreams.ToArray().WhereBetween(virtualInput, inputConnection);
 
             // With a virtual entry, a stream is nominated from the feeding stream. If nothing is
             // nominated, the unfiltered candidates are used with no slot check.
@@ -202,7 +202,7 @@ namespace PRIRORA.RoutingEngine.Streaming
                 return null;
             }
 
-            var candidates = ThroughStreams.UncheckDockingPane().WhereBetween(rxConnection, txConnection);
+            var candidates = ThroughStreams.ToArray().WhereBetween(rxConnection, txConnection);
             // The cast to IEnumerable<IStreamsIn> picks the feeding-stream overload. A result that
             // is not a ThroughStream is treated as no nomination, and nothing is registered here.
             var newStream = nominator.NominateStream((IEnumerable<IStreamsIn>) candidates, feedingStream) as ThroughStream;
@@ -237,7 +237,7 @@ namespace PRIRORA.RoutingEngine.Streaming
                 return null;
             }
 
-            var candidates = ThroughStreams.UncheckDockingPane().WhereBetween(rxConnection, txConnection);
+            var candidates = ThroughStreams.ToArray().WhereBetween(rxConnection, txConnection);
             var newStream = nominator.NominateStream((IEnumerable<IStreamsOut>) candidates, destination) as ThroughStream;
             if (newStream == null)
             {

@@ -245,8 +245,8 @@ namespace PRIRORA.RoutingEngine.Streaming
                 Streams.Add(streamTailThroughStream);
                 return Result.Ok;
             }
-            ActivatorLoaderPluginEventArgs optionsStreamFactory = new ActivatorLoaderPluginEventArgs(Path, Streams);
-            Result res = optionsStreamFactory.CopyActivity(inConnection, outConnection, out ThroughStream throughStream);
+            ThroughStreamAllocator optionsStreamFactory = new ThroughStreamAllocator(Path, Streams);
+            Result res = optionsStreamFactory.AllocateThroughStream(inConnection, outConnection, out ThroughStream throughStream);
 
             if (!res.IsOk())
             {
@@ -264,10 +264,10 @@ namespace PRIRORA.RoutingEngine.Streaming
         private Result AddDestinationStream(Connection inConnection)
         {
             PriroraAssert.Assert(inConnection != null, "inConnection is null");
-            DockingPaneDictionaryPluginEventArgs destinationStreamFactory =
-                new DockingPaneDictionaryPluginEventArgs(Path, Streams);
+            TerminalStreamAllocator destinationStreamFactory =
+                new TerminalStreamAllocator(Path, Streams);
 
-            Result res = destinationStreamFactory.PublishQueue(inConnection, out TerminalStream destinationStream);
+            Result res = destinationStreamFactory.AllocateTerminalStream(inConnection, out TerminalStream destinationStream);
 
             if (!res.IsOk())
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition;
 using PRIRORA.IONet;
 using PRIRORA.Severity;
@@ -48,7 +49,7 @@ namespace PRIRORA.RoutingEngine.Streaming
 
             // Removal must succeed because registration was checked just above; a failure here is
             // treated as a broken invariant.
-            if (!Nodes.DeleteImage(nodeHostId))
+            if (!Nodes.Unregister(nodeHostId))
             {
                 PriroraAssert.Assert(false);
             }
@@ -80,10 +81,10 @@ namespace PRIRORA.RoutingEngine.Streaming
         {
             foreach (var stream in route.Path.Streams)
             {
-                Nodes.Get(stream.NodeID)?.TestNode(stream);
+                Nodes.Get(stream.NodeID)?.DecrementStreamUsage(stream);
             }
 
-            route.Path.DetachMenuAndDeleteImage();
+            route.Path.Clear();
 
             return Result.Ok;
         }

@@ -240,8 +240,8 @@ namespace PRIRORA.RoutingEngine.Streaming
       {
          ConnectionID cid = e.Item;
 
-         ClearAssociationsWithTerminal(cid.From);
-         ClearAssociationsWithTerminal(cid.To);
+         ClearAssociationsWithTerminal(cid.FromTerminal);
+         ClearAssociationsWithTerminal(cid.ToTerminal);
       }
    }
 }

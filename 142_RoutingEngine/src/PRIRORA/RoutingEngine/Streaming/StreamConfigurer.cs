@@ -56,7 +56,7 @@ namespace PRIRORA.RoutingEngine.Streaming
                 result = IncrementUsageOfStreams();
                 if (result.IsOk())
                 {
-                    Path.CopyDialogAndDeleteImage(Streams);
+                    Path.SetContents(Streams);
                     VerifyStreamLinks();
                     Trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "{0} ConfigureStreaming: successfully configured and stored streams.", this);
                     return result;
@@ -103,7 +103,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         /// <summary>
         /// Each node receives its stream together with the stream added before it, so the list
         /// order must follow the signal flow. On the first failure, every stream already
-        /// incremented is passed back through TestNode; for example, if the third of three fails,
+        /// incremented is passed back through DecrementStreamUsage; for example, if the third of three fails,
         /// the first two are passed back.
         /// </summary>
         private Result IncrementUsageOfStreams()
@@ -121,7 +121,7 @@ namespace PRIRORA.RoutingEngine.Streaming
                     break;
                 }
 
-                result = sn.ListDeployment(stream, previouslyAddedStream);
+                result = sn.IncrementStreamUsage(stream, previouslyAddedStream);
                 if (!result.IsOk())
                 {
                     Trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "IncrementUsageOfStreams: failed at \"{0}\": {1}",
@@ -137,7 +137,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             {
                 foreach (var kvp in successfullyIncremented)
                 {
-                    kvp.Value.TestNode(kvp.Key);
+                    kvp.Value.DecrementStreamUsage(kvp.Key);
                 }
             }
 

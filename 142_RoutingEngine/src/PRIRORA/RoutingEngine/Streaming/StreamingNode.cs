@@ -8,6 +8,7 @@ using PRIRORA.IONet;
 using PRIRORA.IONet.Connections;
 using PRIRORA.IONet.Domains;
 using PRIRORA.Severity;
+using PRIRORA.UtilsLib;
 
 // ReSharper disable once CheckNamespace
 namespace PRIRORA.RoutingEngine.Streaming

@@ -119,7 +119,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         }
 
         /// <summary>
-        /// Returns null for any flow other than Out or In. Only the port is compared, so streams on
+        /// Returns null for any flow other than Tx or Rx. Only the port is compared, so streams on
         /// every terminal of that port are counted. Duplicate slot numbers are kept.
         /// </summary>
         public static short[] GetSlotsAllocatedOnConnection(this StreamingNode node, Connection connection)
@@ -128,11 +128,11 @@ namespace PRIRORA.RoutingEngine.Streaming
             PriroraAssert.Assert(connection != null, "connection is null");
             switch (connection.SignalFlows)
             {
-                case SignalFlows.Out:
+                case SignalFlows.Tx:
                     return node.GetOutputStreams()
                         .Where(stream => stream.Tx.Terminal.Port == connection.FromTerminal.Port)
                         .Select(stream => stream.Tx.SlotNumber).ToArray();
-                case SignalFlows.In:
+                case SignalFlows.Rx:
                     return node.GetInputStreams()
                         .Where(stream => stream.Rx.Terminal.Port == connection.ToTerminal.Port)
                         .Select(stream => stream.Rx.SlotNumber).ToArray();

@@ -7,7 +7,7 @@ namespace PRIRORA.RoutingEngine.Templating
     public static class RoutingEngineTemplatingExtensions
     {
         public static AddressedRoutesSpecifier[] SpecifyTemplatedRoutes(this Router router, HostID routingClientId, Address originalDomain, Address targetDomain, RoutingBehaviour routingBehaviour = null, HostID? clientFilter = null) {
-            Route[] routes = RouteDatabase.Instance.GetRoutesWithinDomain(originalDomain, default(RoutingAssignerArgs.IoStyle));
+            Route[] routes = RouteDatabase.Instance.GetRoutesWithinDomain(originalDomain, default(PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle));
             if (clientFilter.HasValue) {
                 // The client filter is applied before grouping, so layers with no matching routes
                 // produce no specifier.

@@ -1,0 +1,104 @@
+using PRIRORA.IONet;
+using PRIRORA.IONet.Domains;
+
+namespace PRIRORA.RoutingEngine
+{
+    /// <summary>
+    /// The outcome of a routing operation. UnknownClient is the default value, so an array of
+    /// results that nothing filled in reads as UnknownClient.
+    /// </summary>
+    public enum Result
+    {
+        UnknownClient = 0,
+        Ok,
+        GeneralError,
+        NotSupported,
+        Inhibited,
+        InvalidRoute,
+        UnknownRoute,
+        DuplicateRoute,
+        ReplacesExistingRoute,
+        ReplacesExistingOrShadowRoute,
+        UnknownNode,
+        UnknownSource,
+        UnknownDestination,
+        RestrictedDestination,
+        DstAlreadyTaken,
+        InsufficientSourcePermission,
+        InsufficientDestinationPermission,
+        InsufficientResources,
+        InsufficientSourceResources,
+        InsufficientDestinationResources,
+        IncompatibleSignals,
+        MismatchedSampleRates,
+        NoPath,
+        InvalidPath,
+        NoStream,
+        InvalidStream,
+        UnknownStream,
+        StreamInUse,
+    }
+
+    /// <summary>What to do when one of several routes being made fails.</summary>
+    public enum FailurePolicy
+    {
+        /// <summary>The failed route is left out; the others go ahead.</summary>
+        Abort,
+        /// <summary>The route is kept even though it failed.</summary>
+        PersistData,
+    }
+
+    /// <summary>Which existing routes a new route may replace.</summary>
+    public enum ReplaceMode
+    {
+        None,
+        All,
+        ExternalOnly,
+    }
+
+    /// <summary>Lets a component refuse the making of a route.</summary>
+    public interface IInhibitsRouting
+    {
+        void HandlePrepare();
+        bool IsRouteInhibited(Route route);
+        void HandleInhibitedRoute(Route route);
+        void HandleCleanup();
+    }
+
+    /// <summary>Lets a component refuse the unmaking of an existing route.</summary>
+    public interface IInhibitsUnrouting
+    {
+        bool InhibitsUnmakingExistingRoute(Route route);
+        void HandleInhibitedUnmakingExistingRoute(Route route);
+    }
+
+    /// <summary>A client of the router, told what happens to its routes.</summary>
+    public interface IRoutingClient
+    {
+        HostID ClientId { get; }
+        void HandleRouteMade(Route route);
+        void HandleRouteInitialised(Route route);
+        void HandleRouteUnmade(Route route);
+        void HandleRouteAdjusted(Route route);
+        void HandleMakeRouteFailed(Route failedRoute, Result failureResult);
+    }
+
+    /// <summary>Gives routes their display names.</summary>
+    public interface IGeneratesRouteName
+    {
+        string GenerateRouteName(Address sourceAddress, Address destinationAddress);
+        string GenerateRouteName(Route route);
+    }
+
+    /// <summary>Gives the host that this router runs on.</summary>
+    public interface IProvidesLocalHost
+    {
+        Host LocalHost { get; }
+    }
+
+    /// <summary>Something whose data may change and be saved again.</summary>
+    public interface IHasMutableData
+    {
+        bool DataChanged { get; }
+    }
+}

@@ -1,0 +1,28 @@
+using PRIRORA.CmdInterp;
+using PRIRORA.RoutingEngine;
+
+namespace RoutingEngine
+{
+    /// <summary>
+    /// The command that lists the routes the router holds, one table row per route.
+    /// </summary>
+    internal sealed class StoreContextPluginEventArgs
+    {
+        private readonly Router router;
+
+        public StoreContextPluginEventArgs(Router router)
+        {
+            this.router = router;
+        }
+
+        public Cmd TestNode
+        {
+            get { return new Cmd("LIST", "List all routes.", OnList); }
+        }
+
+        private void OnList()
+        {
+            new SelectionTypePaneEditor().DeployDeployment(RouteDatabase.Instance.All);
+        }
+    }
+}
