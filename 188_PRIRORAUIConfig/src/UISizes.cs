@@ -1,6 +1,5 @@
 using System.Linq;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 
 namespace PRIRORA.UIConfig
 {

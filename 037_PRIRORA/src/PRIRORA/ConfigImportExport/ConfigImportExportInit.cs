@@ -48,7 +48,7 @@ namespace PRIRORA.ConfigImportExport
             var assigner = new AutoEventAssignerControl("Automatic", AssignerRegularity.AUX_STIP_GLOBAL_NODE, 0, 0);
             // Subscribed before AssignById so a value pushed during assignment is not missed.
             assigner.DisplayChanged += HandleShowFilePathChanged;
-            Assigner.TheAssigner.AssignById(assigner, new FunctionId("CurrentShowfilePath", AssignerRegularity.Glo, 0, 0), AssignerFunctionLocation.Local);
+            Assigner.TheAssigner.AssignById(assigner, new FunctionId("CurrentShowfilePath", AssignerRegularity.Regular, 0, 0), AssignerFunctionLocation.Local);
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ namespace PRIRORA.ConfigImportExport
     using NetworkTypes;
     using AssignerLib;
     using TalbeVik.Platform.FileSystem;
+    using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 
     /// <summary>

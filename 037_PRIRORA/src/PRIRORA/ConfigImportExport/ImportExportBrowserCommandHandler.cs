@@ -7,6 +7,7 @@ using PRIRORA.TalbeVik.Platform.FileSystem;
 using System.Diagnostics;
 using PRIRORA.UtilsLib;
 using PRIRORA.TempestUtils;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 
 namespace PRIRORA.ConfigImportExport

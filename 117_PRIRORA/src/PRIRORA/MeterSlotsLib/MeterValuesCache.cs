@@ -11,7 +11,7 @@ namespace PRIRORA.MeterSlotsLib
   public class MeterValuesCache : IStoresMeterValues
   {
     private readonly MeteringProfile meteringProfile;
-    private readonly StubResolverPluginEventArgs[,] slotArray;
+    private readonly SolutionLayoutPaneEditor[,] slotArray;
     private const int SlotArrayMeterTypeOffset = 0;
 
     /// <summary>
@@ -28,7 +28,7 @@ namespace PRIRORA.MeterSlotsLib
 
       // The first dimension is the meter type and the second the slot number, so a profile with 3
       // types and 16 slots holds 48 entries.
-      this.slotArray = new StubResolverPluginEventArgs[(int)meteringProfile.MaxTypes, meteringProfile.MaxSlots];
+      this.slotArray = new SolutionLayoutPaneEditor[(int)meteringProfile.MaxTypes, meteringProfile.MaxSlots];
       for (var i = 0; i < meteringProfile.MaxTypes; i++)
       {
         for (var j = 0; j < meteringProfile.MaxSlots; j++)
@@ -66,7 +66,7 @@ namespace PRIRORA.MeterSlotsLib
         for (var j = 0; j < this.meteringProfile.MaxSlots; j++)
         {
           // Every slot is cleared, over the same bounds the constructor allocated.
-          this.slotArray[i, j].DeployView();
+          this.slotArray[i, j].GenerateDevice();
         }
       }
     }
@@ -76,7 +76,7 @@ namespace PRIRORA.MeterSlotsLib
     {
       if (this.meteringProfile.MeterSpecificationIsInRange(meterEntry))
       {
-        return this.slotArray[(int)meterEntry.MeterType, meterEntry.MeterNum].ListEmulator;
+        return this.slotArray[(int)meterEntry.MeterType, meterEntry.MeterNum].AddSymbol;
       }
 
       trace.TraceEvent(
@@ -97,7 +97,7 @@ namespace PRIRORA.MeterSlotsLib
       {
         var contents = this.slotArray[(int)meterEntry.MeterType, meterEntry.MeterNum];
         // Level comes first and peak second, as the interface documents.
-        return new double[] { contents.ListEmulator, contents.PeakHoldVal };
+        return new double[] { contents.AddSymbol, contents.PeakHoldVal };
       }
 
       trace.TraceEvent(
@@ -117,7 +117,7 @@ namespace PRIRORA.MeterSlotsLib
       if (this.meteringProfile.MeterSpecificationIsInRange(meterEntry))
       {
         var contents = this.slotArray[(int)meterEntry.MeterType, meterEntry.MeterNum];
-        return new MeterSlotContents(contents.ListEmulator, contents.PeakHoldVal, contents.Overload);
+        return new MeterSlotContents(contents.AddSymbol, contents.PeakHoldVal, contents.Overload);
       }
 
       trace.TraceEvent(
@@ -195,7 +195,7 @@ namespace PRIRORA.MeterSlotsLib
       if (this.meteringProfile.MeterSpecificationIsInRange(meterType, slot, 0))
       {
         var sample = this.slotArray[meterType, slot];
-        sample.ListEmulator = value;
+        sample.AddSymbol = value;
         // A false overload clears the flag only when latching is off; with latching on, a set flag
         // persists until ResetLatchedOverload or Reset clears it.
         if (overload)
@@ -239,7 +239,7 @@ namespace PRIRORA.MeterSlotsLib
       if (this.meteringProfile.MeterSpecificationIsInRange(meterType, slot, 0))
       {
         var slotEntry = this.slotArray[meterType, slot];
-        slotEntry.ListEmulator = value;
+        slotEntry.AddSymbol = value;
         slotEntry.PeakHoldVal = peak;
         // Unlike UpdateMeter, this assigns the overload as given, so a false value clears a
         // latched overload whatever the latching option.
@@ -272,7 +272,7 @@ namespace PRIRORA.MeterSlotsLib
       {
         // Only the level changes; peak, overload and the updated-field marks are left as they
         // were.
-        this.slotArray[meterType, slot].ListEmulator = value;
+        this.slotArray[meterType, slot].AddSymbol = value;
         return;
       }
 

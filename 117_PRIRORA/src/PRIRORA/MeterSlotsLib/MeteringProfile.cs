@@ -81,21 +81,21 @@ namespace PRIRORA.MeterSlotsLib
         /// the profile's SignalFormat.
         /// </summary>
         /// <returns>Factory for meter slot values.</returns>
-        internal Func<StubResolverPluginEventArgs> DeployAddin()
+        internal Func<SolutionLayoutPaneEditor> DeployAddin()
         {
             // The format is read once when the factory is made, so a later format change does not
             // affect factories already returned.
             switch (SignalFormat)
             {
                 case SignalFormat.Logarithmic:
-                    return () => new LogarithmicMeterSlotValues();
+                    return () => new EmulatorTokenPaneEditor();
 
                 case SignalFormat.Linear:
-                    return () => new LinearMeterSlotValues();
+                    return () => new AssistantDesignerPaneEditor();
 
                 default:
                     // Other formats get the base values with no peak hold or overload updates.
-                    return () => new StubResolverPluginEventArgs();
+                    return () => new SolutionLayoutPaneEditor();
             }
         }
     }

@@ -9,6 +9,8 @@ namespace PRIRORA.NetworkTypes
         // The two channel view programs (ChannelView1 and ChannelView2) and their controls.
         ChannelView1,
         ChannelView2,
+        // Where the TSL UMD protocol setting (187) is assigned to the control that follows it.
+        S1,
         Assigner = Local,
     }
 }

@@ -29,6 +29,7 @@ namespace PRIRORA.NetworkTypes
         ViewTab,
         LedFunction,
         System,
+        F1,
         // Other names the callers give the function in this process's own assigner.
         Internal = Local,
         Assigner = Local,

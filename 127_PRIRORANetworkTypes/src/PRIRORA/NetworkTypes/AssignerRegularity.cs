@@ -199,6 +199,9 @@ namespace PRIRORA.NetworkTypes
         AUX_STIP_GLOBAL_NODE,
         MIX_MULTI,
         MIX_SINGLEINPUT,
+        // The TSL UMD settings (187) and the assigner control of its protocol setting.
+        Permanent,
+        Active,
         RegularInstance = Tenth,
         // The same functions as 158 reads them (it makes them RegularInstance).
         Continuous = RegularInstance,

@@ -143,6 +143,8 @@ namespace PRIRORA.NetworkTypes
         // A two-state display (DraneNo's Dante subscriptions function).
         TwoState,
         Button_File_Tree_SiSy,
+        // The TSL UMD port and screen id knobs (187).
+        Integer,
         LED = Led,
         Decibels = dB,
     }
