@@ -7,6 +7,7 @@ namespace PRIRORA.NetworkTypes
     public enum AdapterAddressMode
     {
         Dhcp,
-        Fixed
+        Fixed,
+        DHCP = Dhcp,
     }
 }

@@ -25,6 +25,30 @@ namespace DanteFacade.ConMon
         /// </summary>
         public uint? RequestLimit { get; set; }
 
+        private readonly System.Collections.Generic.HashSet<ChannelType> m_enabledChannels = new System.Collections.Generic.HashSet<ChannelType>();
+
+        public void SetMeteringChannelEnabled(bool enabled) { SetChannelEnabled(ChannelType.Metering, enabled); }
+
+        public void SetVendorBroadcastChannelEnabled(bool enabled) { SetChannelEnabled(ChannelType.VendorBroadcast, enabled); }
+
+        public void SetSerialChannelEnabled(bool enabled) { SetChannelEnabled(ChannelType.Serial, enabled); }
+
+        /// <summary>
+        /// Whether the client built with this config takes the optional channel; none is until set.
+        /// </summary>
+        public bool IsChannelEnabled(ChannelType channel)
+        {
+            lock (m_enabledChannels) { return m_enabledChannels.Contains(channel); }
+        }
+
+        private void SetChannelEnabled(ChannelType channel, bool enabled)
+        {
+            lock (m_enabledChannels)
+            {
+                if (enabled) { m_enabledChannels.Add(channel); } else { m_enabledChannels.Remove(channel); }
+            }
+        }
+
         /// <summary>
         /// A config holds no native resource; subclasses release what they hold.
         /// </summary>

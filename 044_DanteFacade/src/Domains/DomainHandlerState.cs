@@ -11,5 +11,9 @@ namespace DanteFacade.Domains
 		Connecting = 5,
 		Connected = 6,
 		Error = 7,
+		/// <summary>
+		/// Not a native state, so no handler reports it; DraneNo's domain state machine names it.
+		/// </summary>
+		NotSet = -1,
 	}
 }

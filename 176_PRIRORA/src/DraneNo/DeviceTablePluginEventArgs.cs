@@ -302,7 +302,7 @@ namespace DraneNo
 
             ddmNameOrIpAddressFunction.queryEnabledAndgeneratorID += OnDdmNameOrIpAddressChanged;
             userNameFunction.queryEnabledAndgeneratorID += OnUserNameChanged;
-            userPasswordFunction.queryEnabledAndgeneratorID += OnUserPasswordChanged;
+            userPasswordFunction.PropertyChanged += OnUserPasswordChanged;
             selectedDomainFunction.queryEnabledAndgeneratorID += OnSelectedDomainChanged;
 
             if (HaveAllDetails())
@@ -385,11 +385,11 @@ namespace DraneNo
             switch (handlerState)
             {
                 case DomainHandlerState.Connecting:
-                    ledState = LedValueEventArgs.Create(LedStatus.Flashing, LedColourType.Amber_Yellow, LedColourType.Off);
+                    ledState = LedValueEventArgs.Create(LedStatus.Flashing, LedColourType.Amber, LedColourType.Off);
                     break;
 
                 case DomainHandlerState.Connected:
-                    ledState = LedValueEventArgs.Create(LedStatus.On, LedColourType.Amber_Yellow, LedColourType.Off);
+                    ledState = LedValueEventArgs.Create(LedStatus.On, LedColourType.Amber, LedColourType.Off);
                     break;
 
                 default:
@@ -541,7 +541,7 @@ namespace DraneNo
                                     // new pass.
                                     if (reconnectionWanted &&
                                         (!DanteAPI.ConMonClientExists ||
-                                         DanteAPI.ConMonClient.State == ClientState.NotConnected) &&
+                                         DanteAPI.ConMonClient.State == ClientState.NoConnection) &&
                                         reconnectionAttempts < maxReconnectionAttempts)
                                     {
                                         traceSource.TraceEvent(TraceEventType.Error,
@@ -767,8 +767,8 @@ namespace DraneNo
                               DanteAPI.DomainHandler.State != DomainHandlerState.Connected &&
                               DanteAPI.DomainHandler.State != DomainHandlerState.Connecting;
             attemptReconnectionFunction.SetInputValidity(showButton
-                                         ? InputValidity.InputValid_LedOff
-                                         : InputValidity.InputInvalid_LedOn,
+                                         ? InputValidity.InputValid
+                                         : InputValidity.InputInvalid,
                                      true);
         }
 

@@ -55,13 +55,13 @@ namespace DraneNo
                     
                     return;
                 }
-                environment.CheckLine();
+                environment.StartBrowsing();
             }
         }
 
         private void Shutdown()
         {
-            environment.InsertDatabase();
+            environment.StopBrowsing();
             Stop();
         }
 
@@ -73,19 +73,19 @@ namespace DraneNo
             
             isStarted = true;
 
-            environment.FindAspect();
-            environment.UnregisterConfig();
-            environment.UpdateProcess();
-            environment.ListConnection();
+            environment.Initialise();
+            environment.InitialiseDevices();
+            environment.StartConMon();
+            environment.SubscribeBrowserEvents();
         }
 
         private void Stop()
         {
-            environment.InsertPage();
-            environment.GenerateDevice();
+            environment.UnsubscribeBrowserEvents();
+            environment.StopConMon();
 
-            environment.AttachToolbox();
-            environment.ExitTemplate();
+            environment.TerminateDevices();
+            environment.Terminate();
             
             isStarted = false;
         }

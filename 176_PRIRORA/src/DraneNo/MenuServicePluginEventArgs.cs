@@ -9,7 +9,7 @@ namespace DraneNo
 	internal class MenuServicePluginEventArgs : AssignerFunction
 	{
 		public MenuServicePluginEventArgs()
-			: base("DanteSubscriptionsFunction", AssignerRegularity.Frequent, 0, 0, DisplayAs.TwoState, null, InputValidity.ShowedButIgnored, OutputValidity.ShowedButIgnored, DisplayUnits.Boolean, LedColourType.Red, true)
+			: base("DanteSubscriptionsFunction", AssignerRegularity.Frequent, 0, 0, DisplayAs.TwoState, null, InputValidity.NotGreyed, OutputValidity.NotGreyed, DisplayUnits.Boolean, LedColourType.Red, true)
 		{
 		}
 		

@@ -199,6 +199,11 @@ namespace PRIRORA.NetworkTypes
         AUX_STIP_GLOBAL_NODE,
         MIX_MULTI,
         MIX_SINGLEINPUT,
+        // The network adapter set-up (124) and the offline configuration browser (130).
+        Actual,
+        Supplementary,
+        AlwaysOnOther,
+        AlwaysOnDisplay,
         // The TSL UMD settings (187) and the assigner control of its protocol setting.
         Permanent,
         Active,

@@ -11,5 +11,8 @@ namespace PRIRORA.NetworkTypes
         // The two panes of a browser as the config import/export (037) names them.
         Main = Left,
         Shadow = Right,
+        // The two panes of the offline configuration browser (130).
+        SystemBrowser = Left,
+        UserBrowser = Right,
     }
 }

@@ -145,7 +145,10 @@ namespace PRIRORA.NetworkTypes
         Button_File_Tree_SiSy,
         // The TSL UMD port and screen id knobs (187).
         Integer,
+        // A network adapter's subnet clash state (124).
+        AdapterSubnetValidationControl,
         LED = Led,
+        FileNavigator = FileBrowser,
         Decibels = dB,
     }
 }

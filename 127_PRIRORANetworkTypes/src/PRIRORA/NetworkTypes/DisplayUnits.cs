@@ -54,6 +54,7 @@ namespace PRIRORA.NetworkTypes
         Unknown = DisplayUnitsUnknown,
         Default = Native,
         NONE = None,
+        No = None,
         SECONDS = Seconds,
         MILLISECONDS = Milliseconds,
         METERS = Metres,

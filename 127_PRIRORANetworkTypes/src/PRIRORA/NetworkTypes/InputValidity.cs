@@ -17,6 +17,9 @@ namespace PRIRORA.NetworkTypes
         PositiveButton,
         InstantsOnly,
         TextOnly,
+        Analogue,
+        // A file browser that only asks to confirm a delete (130).
+        ConfirmDeleteOnly,
         // Other names the callers give the same three states.
         Unknown = InputValidUnknown,
         Indifferent = InputValidUnknown,
@@ -44,5 +47,6 @@ namespace PRIRORA.NetworkTypes
         CompleteInput = InputValid,
         InvalidInput = InputInvalid,
         Everything = InputValid,
+        ReadOnlyInput = InputInvalid,
     }
 }

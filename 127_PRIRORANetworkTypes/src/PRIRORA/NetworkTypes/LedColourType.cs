@@ -43,5 +43,6 @@ namespace PRIRORA.NetworkTypes
         Green_Light = LightGreen,
         Blue_Light = LightBlue,
         PriroraRed_KeyBoardEtc = Red,
+        OFF = Off,
     }
 }

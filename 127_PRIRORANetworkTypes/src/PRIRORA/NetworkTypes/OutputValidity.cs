@@ -17,6 +17,9 @@ namespace PRIRORA.NetworkTypes
         Stateful,
         InvalidStateless,
         TextOnly,
+        Digital,
+        // A file browser that only asks to confirm a delete (130).
+        ConfirmDeleteOnly,
         // Other names the callers give the same states.
         Unknown = OutputValidUnknown,
         Indifferent = OutputValidUnknown,
@@ -42,5 +45,6 @@ namespace PRIRORA.NetworkTypes
         Undefined = OutputValidUnknown,
         ValueValid = OutputValid,
         Everything = OutputValid,
+        ReadOnlyOutput = OutputValid,
     }
 }

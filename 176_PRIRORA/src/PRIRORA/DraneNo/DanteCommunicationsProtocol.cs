@@ -4,6 +4,7 @@ using PRIRORA.IONet;
 using PRIRORA.IONet.Connections;
 using IONetSignals = PRIRORA.IONet.Signals;
 using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 #endregion
 namespace PRIRORA.DraneNo
 {
@@ -58,7 +59,7 @@ namespace PRIRORA.DraneNo
         /// <param name="id">The connection id</param>
         /// <param name="redundancy">The connection redundancy</param>
         /// <returns>A Dante connection</returns>
-        public override Connection BuildConnection(ConnectionID id, RedundancyRank redundancy = RedundancyRank.Primary)
+        public override Connection BuildConnection(ConnectionID id, RedundancyRank redundancy = RedundancyRank.Main)
         {
             // This overload always builds a virtual connection that carries every supported
             // signal.
@@ -76,7 +77,7 @@ namespace PRIRORA.DraneNo
         /// connection will be same all all supported dante signals.</param>
         /// <returns>A Dante connection</returns>
         public Connection BuildConnection(ConnectionID id, bool isVirtual = true,
-            RedundancyRank redundancy = RedundancyRank.Primary, IONetSignals? supportedSignalsSubSet = null)
+            RedundancyRank redundancy = RedundancyRank.Main, IONetSignals? supportedSignalsSubSet = null)
         {
             IONetSignals supportedSignals = ValidateSignalsSubSet(supportedSignalsSubSet);
             return new Connection(id, classification, supportedSignals, redundancy, isVirtual);

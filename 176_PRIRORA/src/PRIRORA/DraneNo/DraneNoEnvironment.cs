@@ -113,6 +113,8 @@ namespace PRIRORA.DraneNo
             internal void StartBrowsing()
             {
                 DanteAPI.StartBrowsing();
+                // StopBrowsing stops the periodic service discovery timer; it starts here.
+                ServiceDiscoveryManager.Instance.BrowseStartTimer();
             }
             internal void StopBrowsing()
             {

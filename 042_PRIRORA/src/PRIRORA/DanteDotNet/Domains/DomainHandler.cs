@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using DanteFacade.Domains;
 using PRIRORA.Severity;
@@ -30,6 +31,24 @@ namespace PRIRORA.DanteDotNet.Domains
         public bool IsInUnmanagedDomain()
         {
             return !IsInManagedDomain();
+        }
+
+        /// <summary>Raised when a read of the state finds it changed.</summary>
+        public event EventHandler StateChanged;
+
+        /// <summary>Raised when the domains or the current domain change.</summary>
+        public event EventHandler DomainDataChanged;
+
+        protected override void HandleStateChanged(DomainHandlerState oldState, DomainHandlerState newState)
+        {
+            base.HandleStateChanged(oldState, newState);
+            StateChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override void HandleDomainDataChanged()
+        {
+            base.HandleDomainDataChanged();
+            DomainDataChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -4,6 +4,7 @@ using PRIRORA.DanteDotNet.Network;
 using PRIRORA.NetworkUtils.Platform;
 using PRIRORA.TalbeVik;
 using PRIRORA.UtilsLib;
+using ProcessUtil = PRIRORA.TalbeVik.ProcessUtil;
 
 namespace PRIRORA.DraneNo.Network
 {
@@ -55,7 +56,7 @@ namespace PRIRORA.DraneNo.Network
 
 		private static bool IsWindowsOrWindowsCe =>
 			ProcessUtil.SoftwarePlatform == SoftwarePlatform.Windows ||
-			ProcessUtil.SoftwarePlatform == SoftwarePlatform.WindowsCe;
+			ProcessUtil.SoftwarePlatform == SoftwarePlatform.WindowsEmbedded;
 
 		void ClearAdaptersAndSubscriptions()
 		{
