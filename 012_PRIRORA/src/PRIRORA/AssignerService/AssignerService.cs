@@ -854,7 +854,7 @@ namespace PRIRORA.AssignerService
         
         private void SetupNicAdapter(ComponentType type)
         {
-            var adapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.Primary);
+            var adapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.Lan);
 
             if (adapterConfig != null)
             {
@@ -924,7 +924,7 @@ namespace PRIRORA.AssignerService
 
                 foreach (var subscriber in GetSubscribersCopy())
                 {
-                    subscriber.ExitEmulator(functionId);
+                    subscriber.BatchSpecificReturnNewFunctionAdded(functionId);
                 }
             }
             catch (Exception p)
@@ -1407,7 +1407,7 @@ namespace PRIRORA.AssignerService
                             var clientConnection = ConnectClient(request);
 
                             // set up the reply
-                            connectionStatus.ServerStatus = ServerConnectionStatus.Connected;
+                            connectionStatus.ServerStatus = ServerConnectionStatus.ConnectedSuccessfully;
                             connectionStatus.ServerMessage = connectedMessage;
                             connectionStatus.ClientId = clientConnection.InstanceId;
                         }
@@ -1446,12 +1446,12 @@ namespace PRIRORA.AssignerService
                             if (subscriberInfo == null || !IsCurrentSession(subscriberInfo.Context))
                             {
                                 traceSource.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "UpdateSubscription: Could not find subscriber to update Surface ID.");
-                                connectionStatus.ServerStatus = ServerConnectionStatus.Error;
+                                connectionStatus.ServerStatus = ServerConnectionStatus.InvalidOrError;
                                 connectionStatus.ServerMessage = updateErrorMessage;
                             }
                             else
                             {
-                                connectionStatus.ServerStatus = ServerConnectionStatus.Connected;
+                                connectionStatus.ServerStatus = ServerConnectionStatus.ConnectedSuccessfully;
                                 connectionStatus.ServerMessage = connectedMessage;
                                 connectionStatus.ClientId = subscriberInfo.ClientInstanceId;
 
@@ -1473,7 +1473,7 @@ namespace PRIRORA.AssignerService
                         else
                         {
                             traceSource.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "UpdateSubscription: Invalid command {0}", request.Command);
-                            connectionStatus.ServerStatus = ServerConnectionStatus.Error;
+                            connectionStatus.ServerStatus = ServerConnectionStatus.InvalidOrError;
                             connectionStatus.ServerMessage = "Invalid connection call";
                         }
 
@@ -1484,7 +1484,7 @@ namespace PRIRORA.AssignerService
                 catch (Exception p)
                 {
                     traceSource.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Exception during UpdateSubscription '{0}'", p);
-                    connectionStatus.ServerStatus = ServerConnectionStatus.Error;
+                    connectionStatus.ServerStatus = ServerConnectionStatus.InvalidOrError;
                     connectionStatus.ServerMessage = "Exception during server update: '" + p.Message + "'";
                 }
 
@@ -1512,7 +1512,7 @@ namespace PRIRORA.AssignerService
         long IAssignerService.GetServerTicks(long clientTicks)
         {
             int lStartTicks = Environment.TickCount;
-            long ticks = EnvironmentEx.TickCount64;
+            long ticks = (long)EnvironmentEx.TickCount64;
 
             try
             {

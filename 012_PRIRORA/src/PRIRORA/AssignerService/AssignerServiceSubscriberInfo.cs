@@ -8,6 +8,7 @@ namespace PRIRORA.AssignerService
     using AssignerInterface;
     using Severity;
     using System.Threading;
+    using UtilsLib;
 
     /// <summary>
     /// Per-client state for one connected subscriber, owning the background batcher that sends its

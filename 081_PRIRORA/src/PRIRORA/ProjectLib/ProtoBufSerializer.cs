@@ -19,13 +19,14 @@ namespace PRIRORA.ProjectLib
         {
             typedModel = model;
 
-            // Every enum in an assembly that contributes a model type is added to the model; this
-            // protobuf-net passes every enum through as its raw value.
+            // Every enum in an assembly that contributes a model type is passed through as its raw
+            // value.
             foreach (var assembly in GetAssemblies())
                 foreach (var type in assembly.GetTypes())
                     if (type.IsEnum)
                     {
                         var metaType = typedModel[type];
+                        if (metaType != null) metaType.EnumPassthru = true;
                     }
         }
 

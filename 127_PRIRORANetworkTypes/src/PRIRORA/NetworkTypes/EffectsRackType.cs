@@ -179,6 +179,8 @@ namespace PRIRORA.NetworkTypes
         XfadeGain,
         Eyeconix,
         SL8082GChannelStrip,
+        // The D95 style EQ rack (190 EqControlViewModel).
+        SE,
         EffectsRackNone = None,
     }
 }

@@ -20,6 +20,8 @@ namespace PRIRORA.NetworkTypes
         Analogue,
         // A file browser that only asks to confirm a delete (130).
         ConfirmDeleteOnly,
+        // No input validity applies (a label whose labelled function is not known yet, a display only function).
+        NotApplicable,
         // Other names the callers give the same three states.
         Unknown = InputValidUnknown,
         Indifferent = InputValidUnknown,

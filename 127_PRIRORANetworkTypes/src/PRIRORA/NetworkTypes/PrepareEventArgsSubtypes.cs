@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ProtoBuf;
@@ -42,7 +43,33 @@ namespace PRIRORA.NetworkTypes
     }
 
     [DataContract, ProtoContract]
-    public class MeterGraphPrepareEventArgs : PrepareEventArgs { }
+    public class MeterGraphPrepareEventArgs : PrepareEventArgs
+    {
+        /// <summary>One graphed source: the first of its meters (the rest follow it) and where it sits in the
+        /// path's format.</summary>
+        [DataContract, ProtoContract]
+        public class SourceInfo : ICloneable
+        {
+            public SourceInfo() { }
+
+            public SourceInfo(MeterEntry firstMeter, MeterSourceFormattingInfo formattingInfo)
+            {
+                FirstMeter = firstMeter;
+                FormattingInfo = formattingInfo;
+            }
+
+            [DataMember, ProtoMember(1)] public MeterEntry FirstMeter { get; private set; }
+            [DataMember, ProtoMember(2)] public MeterSourceFormattingInfo FormattingInfo { get; private set; }
+
+            public object Clone()
+            {
+                return MemberwiseClone();
+            }
+        }
+
+        /// <summary>The sources in source order.</summary>
+        [DataMember, ProtoMember(1)] public List<SourceInfo> SourceInfoList { get; set; } = new List<SourceInfo>();
+    }
 
     [DataContract, ProtoContract]
     public class ProcessingOrderPrepareEventArgs : PrepareEventArgs { }

@@ -209,6 +209,10 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(198, typeof(CommandDetailsValueEventArgs))]
     [KnownType(typeof(ProjectCmdAssignerArgs))]
     [ProtoInclude(199, typeof(ProjectCmdAssignerArgs))]
+    [KnownType(typeof(BoolListValueEventArgs))]
+    [ProtoInclude(200, typeof(BoolListValueEventArgs))]
+    [KnownType(typeof(RemoteMachineCommandValueEventArgs))]
+    [ProtoInclude(201, typeof(RemoteMachineCommandValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

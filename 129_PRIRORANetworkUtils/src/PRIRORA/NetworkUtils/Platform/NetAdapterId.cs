@@ -10,6 +10,8 @@ namespace PRIRORA.NetworkUtils.Platform
         OcpSecondary,
         DantePrimary,
         DanteSecondary,
-        StudioIntegration
+        StudioIntegration,
+        // The adapter the TSL UMD listeners (187) bind to.
+        Net2
     }
 }

@@ -1,0 +1,24 @@
+using System;
+using System.Linq;
+using System.Reflection;
+
+namespace PRIRORA.UtilsLib.Reflection
+{
+    /// <summary>
+    ///     Reads the values of properties marked with an attribute.
+    /// </summary>
+    public static class PropertyAttributeHelpers
+    {
+        /// <summary>
+        ///     The value of the first property of the object that carries <typeparamref name="TAttribute"/>, or null
+        ///     when no property carries it.
+        /// </summary>
+        public static TValue? GetPropertyValue<TAttribute, TValue>(this object obj) where TAttribute : Attribute where TValue : struct
+        {
+            PropertyInfo property = obj.GetType()
+                .GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .FirstOrDefault(p => p.IsDefined(typeof(TAttribute), true));
+            return property == null ? (TValue?)null : (TValue)property.GetValue(obj, null);
+        }
+    }
+}
