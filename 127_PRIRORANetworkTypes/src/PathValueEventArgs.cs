@@ -111,7 +111,9 @@ namespace PRIRORA.NetworkTypes
         {
             Replace,
             Add,
-            Remove
+            Remove,
+            // Replace the list with the given paths (190).
+            Set = Replace
         }
 
         public override string ToString()

@@ -1,4 +1,5 @@
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.Routing.Remote
 {
@@ -9,12 +10,12 @@ namespace PRIRORA.Routing.Remote
       /// </summary>
       public static bool SubjectsAreSources(this IProvidesSubjects subjectsProvider)
       {
-         return subjectsProvider.SubjectsHaveIOStyle(RoutingAssignerArgs.IoStyle.SourceToDest);
+         return subjectsProvider.SubjectsHaveIOStyle(RoutingAssignerArgs.IoStyle.Source);
       }
 
       public static bool SubjectsAreDests(this IProvidesSubjects subjectsProvider)
       {
-         return subjectsProvider.SubjectsHaveIOStyle(RoutingAssignerArgs.IoStyle.DestFromSource);
+         return subjectsProvider.SubjectsHaveIOStyle(RoutingAssignerArgs.IoStyle.Destination);
       }
 
       /// <summary>

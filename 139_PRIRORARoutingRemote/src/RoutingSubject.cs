@@ -1,7 +1,7 @@
 using System;
 using PRIRORA.NetworkTypes;
 using ProtoBuf;
-using static PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 using Subject = PRIRORA.Routing.Remote.Subject;
 using System.Runtime.Serialization;

@@ -1,5 +1,5 @@
 using System;
-using static PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 using PRIRORA.UtilsLib;
 using ProtoBuf;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes;
+using IODevice = PRIRORA.IONet.Domains;
 using PRIRORA.Routing.Remote.EnumerableExtensions;
 using PRIRORA.UtilsLib;
 

@@ -4,13 +4,11 @@ using System.Diagnostics;
 using System.Linq;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.StronglyTyped;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using IODevice = PRIRORA.IONet.Domains;
 using System.Runtime.Serialization;
-using PRIRORA.Options;
 using PRIRORA.Severity;
-using PRIRORA.TheWiseGuy.Interface.BooleanValueSetting;
 using PRIRORA.UtilsLib;
-using PRIRORA.NetworkTypes.Extension;
 using ProtoBuf;
 
 namespace PRIRORA.Routing.Remote.Querying

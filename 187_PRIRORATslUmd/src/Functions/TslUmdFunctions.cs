@@ -30,7 +30,7 @@ namespace PRIRORA.TslUmd.Functions
 
             assignerControl.DisplayChanged += ProtocolSettingDisplayChanged;
 
-            Assigner.TheAssigner.AssignById(
+            AssignerLib.Assigner.TheAssigner.AssignById(
                 assignerControl.Id, AssignerControlLocation.S1,
                 TslUmdProtocolSettingFunction.GenericAssignerFunction.Id, AssignerFunctionLocation.F1);
         }

@@ -8,6 +8,9 @@ namespace PRIRORA.NetworkTypes
     [DataContract, ProtoContract]
     public class IpSettingsValueEventArgs : ValueEventArgs
     {
+        /// <summary>The address shown while none is set.</summary>
+        public const string DefaultIpAddrStr = "0.0.0.0";
+
         [DataMember, ProtoMember(1)] public string UniqueAdapterIdentifier { get; set; }
         [DataMember, ProtoMember(2)] public string ConnectionName { get; set; }
         [DataMember, ProtoMember(3)] public AdapterAddressMode Mode { get; set; }

@@ -11,6 +11,8 @@ namespace PRIRORA.NetworkTypes
         ChannelView2,
         // Where the TSL UMD protocol setting (187) is assigned to the control that follows it.
         S1,
+        // A control in another process, assigned through the network (190).
+        Remote,
         Assigner = Local,
     }
 }

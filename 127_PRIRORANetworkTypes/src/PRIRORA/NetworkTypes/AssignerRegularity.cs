@@ -204,9 +204,19 @@ namespace PRIRORA.NetworkTypes
         Supplementary,
         AlwaysOnOther,
         AlwaysOnDisplay,
+        // The SNMP agent's MIB export (156).
+        Trigger,
         // The TSL UMD settings (187) and the assigner control of its protocol setting.
         Permanent,
         Active,
+        // The Dante device refresh switch (085).
+        Analogue,
+        // A path selection that is not known yet (190 RegularityRegularAssignerControlViewModel).
+        Unknown,
+        // The scope of a standalone control (190), a list of paths of mixed regularity, a function with no input.
+        Never,
+        Variable,
+        OutputOnly,
         RegularInstance = Tenth,
         // The same functions as 158 reads them (it makes them RegularInstance).
         Continuous = RegularInstance,

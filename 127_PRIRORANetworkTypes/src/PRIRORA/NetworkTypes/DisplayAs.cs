@@ -147,6 +147,9 @@ namespace PRIRORA.NetworkTypes
         Integer,
         // A network adapter's subnet clash state (124).
         AdapterSubnetValidationControl,
+        // A name the user edits in place (190 ValueDisplayStringViewModel).
+        NameEditable,
+        Percent = Percentage,
         LED = Led,
         FileNavigator = FileBrowser,
         Decibels = dB,

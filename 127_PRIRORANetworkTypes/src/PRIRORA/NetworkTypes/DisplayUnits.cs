@@ -54,6 +54,7 @@ namespace PRIRORA.NetworkTypes
         Unknown = DisplayUnitsUnknown,
         Default = Native,
         NONE = None,
+        NoUnits = None,
         No = None,
         SECONDS = Seconds,
         MILLISECONDS = Milliseconds,

@@ -181,6 +181,8 @@ namespace PRIRORA.NetworkTypes
         SL8082GChannelStrip,
         // The D95 style EQ rack (190 EqControlViewModel).
         SE,
+        // The 10 band EQ rack (190 EqControlViewModel).
+        SSXT,
         EffectsRackNone = None,
     }
 }

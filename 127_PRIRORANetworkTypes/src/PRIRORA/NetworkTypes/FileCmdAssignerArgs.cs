@@ -9,6 +9,32 @@ namespace PRIRORA.NetworkTypes
     [DataContract, ProtoContract]
     public class FileCmdAssignerArgs : ValueEventArgs
     {
+        public FileCmdAssignerArgs() { }
+
+        public FileCmdAssignerArgs(FileCommand fileCmd)
+        {
+            FileCmd = fileCmd;
+        }
+
+        /// <summary>A command on one path.</summary>
+        public FileCmdAssignerArgs(FileCommand fileCmd, string path)
+            : this(fileCmd, new List<string> { path })
+        {
+        }
+
+        public FileCmdAssignerArgs(FileCommand fileCmd, List<string> paths, string secondArgument = null)
+        {
+            FileCmd = fileCmd;
+            FirstArgument = paths;
+            SecondArgument = secondArgument;
+        }
+
+        public FileCmdAssignerArgs(FileCommand fileCmd, List<string> paths, FileAttributes attributes)
+            : this(fileCmd, paths)
+        {
+            Attributes = attributes;
+        }
+
         [DataMember, ProtoMember(1)]
         public FileCommand FileCmd { get; set; }
 

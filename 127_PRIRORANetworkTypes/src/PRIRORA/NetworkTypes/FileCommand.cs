@@ -18,5 +18,12 @@ namespace PRIRORA.NetworkTypes
         NewFolder,
         Rename,
         SetAttributes,
+        // Other names the file browser view model (190) gives the same commands.
+        SetCurrentDirectoryPath = ChangeDir,
+        SelectDrive = ChangeDisk,
+        MakeDirectory = NewFolder,
+        SetSystemTemplatesMode = NavigateSysTemplates,
+        SetUserTemplatesMode = NavigateUserTemplates,
+        SetNormalMode = NavigateUserData,
     }
 }

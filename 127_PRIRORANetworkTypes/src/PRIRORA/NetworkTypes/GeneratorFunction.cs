@@ -7,5 +7,10 @@ namespace PRIRORA.NetworkTypes
         PassThrough,
         Sine,
         Square,
+        // The function generator plus graph's shapes (190).
+        NonFunction,
+        Wobble,
+        SmoothPink,
+        RealPink,
     }
 }

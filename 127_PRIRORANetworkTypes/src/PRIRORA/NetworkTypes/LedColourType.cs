@@ -38,6 +38,9 @@ namespace PRIRORA.NetworkTypes
         Amber,
         Dark,
         Singular,
+        // The plain LED colour of the Dante device refresh switch (085).
+        Led,
+        Grey,
         ColourNone = None,
         Unspecified = NotSet,
         Green_Light = LightGreen,

@@ -9,6 +9,18 @@ namespace PRIRORA.NetworkTypes
         // No status given.
         Unknown,
         Heartbeat,
+        // Fast flashing, and the lit and flashing states in the user defined colours (190 LED view models).
+        FlashOnOffFast,
+        NotFlashing_UserDefinedColour_1,
+        NotFlashing_UserDefinedColour_2,
+        FlashOnOff_UserDefinedColour_1,
+        FlashOnOffFast_UserDefinedColour_1,
+        // Lit to show a stored user setting; the switch it lights counts as off.
+        OnUserStore,
+        // A two-colour LED lit green (the Dante device refresh switch, 085).
+        Green,
+        NotFlashing = On,
+        FlashOnOff = Flash,
         FixedOn = On,
         Repeated = On,
         LedOn = On,

@@ -20,6 +20,8 @@ namespace PRIRORA.NetworkTypes
         Digital,
         // A file browser that only asks to confirm a delete (130).
         ConfirmDeleteOnly,
+        // Valid, but of a regularity that varies from value to value (190 RegularityIntListViewModel).
+        Variable,
         // Other names the callers give the same states.
         Unknown = OutputValidUnknown,
         Indifferent = OutputValidUnknown,

@@ -40,6 +40,8 @@ namespace PRIRORA.NetworkTypes
 
         /// <summary>The sources in source order.</summary>
         [DataMember, ProtoMember(1)] public List<SourceInfo> SourceInfoList { get; set; } = new List<SourceInfo>();
+
+        [DataMember, ProtoMember(2)] public MeterOverloadDisplayMode MeterOverloadDisplayMode { get; set; }
     }
 
     [DataContract, ProtoContract]
@@ -52,14 +54,16 @@ namespace PRIRORA.NetworkTypes
         {
             public SourceInfo() { }
 
-            public SourceInfo(MeterEntry firstMeter, MeterSourceFormattingInfo formattingInfo)
+            public SourceInfo(MeterEntry firstMeter, int numMeters, MeterSourceFormattingInfo formattingInfo)
             {
                 FirstMeter = firstMeter;
+                NumMeters = numMeters;
                 FormattingInfo = formattingInfo;
             }
 
             [DataMember, ProtoMember(1)] public MeterEntry FirstMeter { get; private set; }
             [DataMember, ProtoMember(2)] public MeterSourceFormattingInfo FormattingInfo { get; private set; }
+            [DataMember, ProtoMember(3)] public int NumMeters { get; private set; }
 
             public object Clone()
             {
@@ -78,7 +82,11 @@ namespace PRIRORA.NetworkTypes
     public class BusFeedPrepareEventArgs : PrepareEventArgs { }
 
     [DataContract, ProtoContract]
-    public class TimecodeSourcePrepareEventArgs : PrepareEventArgs { }
+    public class TimecodeSourcePrepareEventArgs : PrepareEventArgs
+    {
+        /// <summary>The timecode sources a control may offer.</summary>
+        [DataMember, ProtoMember(1)] public List<TimecodeLib.TimecodeSource> ValidSources { get; set; } = new List<TimecodeLib.TimecodeSource>();
+    }
 
     [DataContract, ProtoContract]
     public class LissajousGraphPrepareEventArgs : PrepareEventArgs { }

@@ -7,5 +7,8 @@ namespace PRIRORA.NetworkTypes
         RemotelyConnect,
         AutoConnect,
         RemotelyDisconnect,
+        // Attach to the remote server's console with a password, and leave it (190 RemoteConnectionsViewModel).
+        AttachToConsole,
+        Disconnect,
     }
 }

@@ -4,5 +4,7 @@ namespace PRIRORA.NetworkTypes
     public enum SnmpAuthenticationProtocol
     {
         // Members are added by the parts that name them.
+        Md5,
+        Sha1,
     }
 }

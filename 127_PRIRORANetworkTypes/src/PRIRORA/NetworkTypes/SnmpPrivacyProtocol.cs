@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes
     public enum SnmpPrivacyProtocol
     {
         // Members are added by the parts that name them.
+        Des,
+        TripleDes,
+        Aes128,
+        Aes192,
+        Aes256,
     }
 }

@@ -213,6 +213,14 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(200, typeof(BoolListValueEventArgs))]
     [KnownType(typeof(RemoteMachineCommandValueEventArgs))]
     [ProtoInclude(201, typeof(RemoteMachineCommandValueEventArgs))]
+    [KnownType(typeof(LayerPositionValueEventArgs))]
+    [ProtoInclude(202, typeof(LayerPositionValueEventArgs))]
+    [KnownType(typeof(BankCopyContainerValueEventArgs))]
+    [ProtoInclude(203, typeof(BankCopyContainerValueEventArgs))]
+    [KnownType(typeof(TileDeleteContainerValueEventArgs))]
+    [ProtoInclude(204, typeof(TileDeleteContainerValueEventArgs))]
+    [KnownType(typeof(DoubleListValueEventArgs))]
+    [ProtoInclude(205, typeof(DoubleListValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -44,6 +44,8 @@ namespace PRIRORA.NetworkTypes
     {
         Relative,
         Absolute,
+        // As the display shows it (190 InputRealValueDisplayStringViewModel).
+        MatchDisplay,
     }
 
     [DataContract, ProtoContract]
@@ -70,7 +72,11 @@ namespace PRIRORA.NetworkTypes
     public class TileSwitchValueEventArgs : SwitchValueEventArgs { }
 
     [DataContract, ProtoContract]
-    public class FunctionLabelStringListValueEventArgs : StringListValueEventArgs { }
+    public class FunctionLabelStringListValueEventArgs : StringListValueEventArgs
+    {
+        /// <summary>The input validity of the function the labels name.</summary>
+        [DataMember, ProtoMember(1)] public InputValidity LabelledFunctionInputValidity { get; set; } = InputValidity.NotApplicable;
+    }
 
     [DataContract, ProtoContract]
     [KnownType(typeof(RegularityIntListValueEventArgs))]

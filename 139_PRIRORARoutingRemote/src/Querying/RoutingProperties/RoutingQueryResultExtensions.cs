@@ -1,4 +1,5 @@
 using PRIRORA.NetworkTypes;
+using IODevice = PRIRORA.IONet.Domains;
 using System.Collections.Generic;
 
 namespace PRIRORA.Routing.Remote.Querying.RoutingProperties

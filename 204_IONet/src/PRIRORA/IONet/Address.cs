@@ -50,6 +50,9 @@ namespace PRIRORA.IONet
         /// <summary>The address of an IO that takes signals in (or of something below one).</summary>
         public bool IsDestination => IoStep is Step io && (io.IoStyle == IoStyle.Destination || io.IoStyle == IoStyle.Input);
 
+        /// <summary>The style of the IO the address reaches (or is below), or None if it reaches no IO.</summary>
+        public IoStyle IOStyle => IoStep?.IoStyle ?? IoStyle.None;
+
         /// <summary>The number of the component the address reaches (from 1), or 0 if it reaches none.</summary>
         public ushort Component => IsComponent ? steps[steps.Length - 1].Number : (ushort)0;
 

@@ -8,6 +8,10 @@ namespace PRIRORA.IONet.Domains
     public enum Arrangement
     {
         Full,
+        // How routing query results lay out their nested results (139).
+        Contiguous,
+        Stripe,
+        Series,
     }
 
     /// <summary>
