@@ -16,6 +16,11 @@ namespace PRIRORA.UtilsLib
         /// </summary>
         public static bool UnhandledExceptionsTerminateProcess => Debugger.IsAttached;
 
+        /// <summary>
+        ///     Whether the code runs inside a designer rather than in a program.
+        /// </summary>
+        public static bool IsInDesignMode => System.ComponentModel.LicenseManager.UsageMode == System.ComponentModel.LicenseUsageMode.Designtime;
+
         public static string MachineName => Environment.MachineName;
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace PRIRORA.UtilsLib
     /// <summary>Converts between Stopwatch timestamp ticks and milliseconds.</summary>
     public static class StopwatchHelperFunctions
     {
-        public static float TimestampTicksToMilliseconds(long timestampTicks)
+        public static float TimestampTicksToMilliseconds(this long timestampTicks)
         {
             return (float)(timestampTicks * 1000.0 / Stopwatch.Frequency);
         }

@@ -19,6 +19,9 @@ namespace PRIRORA.GenericFunctionLib
     /// <summary>
     /// Dynamic automation (from a dynamic automation memory of some kind)
     /// </summary>
-    DynamicAutomationPlayback = 2
+    DynamicAutomationPlayback = 2,
+
+    // A value that the hardware side forces (the SNMP agent on hardware without SNMP, 156).
+    Downstream = 3
   }
 }

@@ -21,7 +21,14 @@ namespace PRIRORA.ModalDialogLib
         UserPrompt = 2,
         PasswordPrompt = 3,
         SurfaceLock = 4,
-        BlockingOperation = 5
+        BlockingOperation = 5,
+        // A message, and an error, that the user only acknowledges (the SNMP agent's MIB export, 156).
+        Information = 6,
+        Error = 7,
+        // Other names the firmware update view model (190) gives a message shown while an operation runs, and a
+        // prompt the user acknowledges.
+        Alert = BlockingOperation,
+        Confirmation = UserPrompt
     }
 
     public enum ResponseType
@@ -39,7 +46,8 @@ namespace PRIRORA.ModalDialogLib
         Ok = 1,
         Cancel = 2,
         OkCancel = 3,
-        YesNo = 4
+        YesNo = 4,
+        OK = Ok
     }
 
     /// <summary>
@@ -51,6 +59,18 @@ namespace PRIRORA.ModalDialogLib
         LocalNetworkGroup = 1,
         SystemWide = 2,
         IpAddressSpecific = 3,
+        // Shown in none of the menus (the SNMP agent's MIB export, 156).
+        ShowInNoMenus = 4,
+
+        /// <summary>
+        /// Other names the network dialog manager gives the same scopes: this machine, its network group, every
+        /// machine, and the machines of the address list.
+        /// </summary>
+        IP = LocalMachine,
+        Group = LocalNetworkGroup,
+        Global = SystemWide,
+        IpList = IpAddressSpecific,
+        This = LocalMachine,
     }
 
     public interface IModalDialogDisplay

@@ -580,7 +580,7 @@ namespace PRIRORA.NetworkAdapterSetup
                     autoEventAssignerControl.DisplayChanged +=
                         (sender, e) => AdapterSelectionControlOnDisplayChanged(sender, e, adapterOrder);
 
-                    Assigner.TheAssigner.AssignByName(autoEventAssignerControl,
+                    AssignerLib.Assigner.TheAssigner.AssignByName(autoEventAssignerControl,
                         adapterOrder + " AdapterSelection",
                         AssignerRegularity.Actual,
                         0, 0,

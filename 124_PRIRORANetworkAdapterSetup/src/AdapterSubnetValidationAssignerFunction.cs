@@ -10,7 +10,7 @@ namespace PRIRORA.NetworkAdapterSetup
     /// </summary>
     public class AdapterSubnetValidationAssignerFunction : AssignerFunction
     {
-        private AdapterSubnetValidation m_adapterSubnetValidation;
+        private AdapterConfig m_adapterSubnetValidation;
 
         public AdapterSubnetValidationAssignerFunction(NetAdapterId adapterId)
         :
@@ -31,7 +31,7 @@ namespace PRIRORA.NetworkAdapterSetup
         /// Only one validation source is followed at a time; the previous source's handler is
         /// detached before the new one is attached.
         /// </summary>
-        public void AssignAdapterSubnetValidationSetup(AdapterSubnetValidation asnv)
+        public void AssignAdapterSubnetValidationSetup(AdapterConfig asnv)
         {
             // detach in case it's reassigned a second time
             if (m_adapterSubnetValidation != null)
@@ -46,8 +46,8 @@ namespace PRIRORA.NetworkAdapterSetup
             SendToDisplays(
                 new SubnetValidationValueEventArgs()
                 {
-                    SubnetIsClashing   = m_adapterSubnetValidation.SubnetValidationState,
-                    SubnetClashErrorStr = m_adapterSubnetValidation.SubnetValidationMessage
+                    SubnetIsClashing   = m_adapterSubnetValidation.IpSubnetIsClashing,
+                    SubnetClashErrorStr = m_adapterSubnetValidation.IpSubnetClashErrorStr
                 });
         }
 

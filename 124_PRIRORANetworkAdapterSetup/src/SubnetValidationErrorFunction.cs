@@ -6,7 +6,7 @@ namespace PRIRORA.NetworkAdapterSetup
 {
     public class SubnetValidationErrorFunction : AssignerFunction
     {
-        private AdapterSubnetValidation m_adapterSubnetValidation;
+        private AdapterConfig m_adapterSubnetValidation;
 
         public SubnetValidationErrorFunction(NetAdapterId id) : 
             base(id + ".SubnetValidationErrorStatus",
@@ -24,7 +24,7 @@ namespace PRIRORA.NetworkAdapterSetup
 
         }
 
-        public void AssignAdapterSubnetValidationInstance(AdapterSubnetValidation asnv)
+        public void AssignAdapterSubnetValidationInstance(AdapterConfig asnv)
         {
             if (m_adapterSubnetValidation != null)
             {

@@ -8,6 +8,7 @@ using PRIRORA.OfflineConfig.Network.Data;
 using System.IO;
 using System;
 using PRIRORA.Severity;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace PRIRORA.OfflineConfig
 {

@@ -2,6 +2,7 @@ using PRIRORA.AssignerLib;
 using PRIRORA.ModalDialogLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.TalbeVik.Platform.FileSystem;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace PRIRORA.OfflineConfig
 {

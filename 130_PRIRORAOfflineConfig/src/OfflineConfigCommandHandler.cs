@@ -6,15 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using PRIRORA.ModalDialogLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Browser;
-using PRIRORA.NetworkTypes.FileAssignerArgs.Command.Confirm;
-using PRIRORA.NetworkTypes.FileAssignerArgs.Command.Confirm.Unconditional;
-using PRIRORA.NetworkTypes.FileAssignerArgs.Command.Modal.Cancel;
-using PRIRORA.NetworkTypes.FileAssignerArgs.Command.Modal.Containable.SaveBrowser;
-using PRIRORA.NetworkTypes.FileAssignerArgs.Command.Modal.Containable.SingleExtnOpenBrowser;
-using PRIRORA.NetworkTypes.FileAssignerArgs.Command.Modal.SaveFile;
-using PRIRORA.NetworkTypes.FileAssignerArgs.Command.Modal.SingleExtnOpenFile;
-using PRIRORA.NetworkTypes.FileAssignerArgs.Command.Plain;
 using PRIRORA.NetworkTypes.OfflineConfig;
 using PRIRORA.OfflineConfig.Browser;
 using PRIRORA.OfflineConfig.Network.Data;
@@ -23,6 +14,8 @@ using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.StatusBarLib;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace PRIRORA.OfflineConfig
 {
@@ -39,7 +32,7 @@ namespace PRIRORA.OfflineConfig
 		private string m_lastCommandUserErrorStr;
 
 		public OfflineConfigCommandHandler( IFileBrowserDisplayHandler handler, DisplayNameCreator dnc, OfflineConfigService service )
-			: base(handler, dnc)
+			: base(handler, dnc, true)
 		{
 			m_utils = new MementoUtils(s_trace);
 			m_dialogLauncher = new FileCommandBlockingDialogLauncher();

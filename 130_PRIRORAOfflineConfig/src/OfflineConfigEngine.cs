@@ -54,7 +54,7 @@ namespace PRIRORA.OfflineConfig
 			showfilePathControl.DisplayChanged += ShowfilePathOnDisplayChanged;
 			// Links this control to the current showfile path function so that its path changes
 			// reach the browser as banned paths.
-			Assigner.TheAssigner.AssignById(showfilePathControl, new FunctionId("CurrentShowfilePath", AssignerRegularity.AlwaysOnOther, 0, 0));
+			AssignerLib.Assigner.TheAssigner.AssignById(showfilePathControl, new FunctionId("CurrentShowfilePath", AssignerRegularity.Regular, 0, 0));
 		}
 
 		private void ShowfilePathOnDisplayChanged( object sender, ValueEventArgs valueEventArgs )

@@ -219,7 +219,7 @@ namespace PRIRORA.OfflineConfig
             {
                 s_trace.TraceEvent(TraceEventType.Error, 0, String.Format("Subscribe: Failed with {0}", e));
                 // Swallowed unless the process is set to terminate on unhandled exceptions.
-                if (ProcessUtil.UnhandledExceptionsTerminateProcess)
+                if (UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess)
                 {
                     throw;
                 }

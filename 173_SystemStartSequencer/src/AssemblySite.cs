@@ -47,7 +47,7 @@ namespace SystemStartSequencer
             Suspended = false;
             Faulted = false;
             PercentStarted = 0;
-            ProcessBitness = DialogAttribute.optionsDisposed;
+            ProcessBitness = DialogAttribute.AnyCpu;
             StackDumping = false;
         }
 
@@ -152,12 +152,12 @@ namespace SystemStartSequencer
         /// Both elapsed values are read under the same lock that guards their restarts, so a sample
         /// never mixes a value from before a reset with one from after it.
         /// </summary>
-        public ServerList PrintEditor
+        public ActionQueue PrintEditor
         {
             get
             {
-                ServerList timestamps;
-                timestamps = new ServerList();
+                ActionQueue timestamps;
+                timestamps = new ActionQueue();
                 lock (this)
                 {
                     timestamps.Timestamp = stopwatch.ElapsedTicks;

@@ -1,12 +1,10 @@
 using PRIRORA.CmdInterp;
-using PRIRORA.NetworkDatabase;
+using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.SystemStartSequencerLib;
 using PRIRORA.SystemStartSequencerLib.Properties;
 using PRIRORA.SystemStartSequencerService;
-using PRIRORA.Utils;
-using PRIRORA.Utils.Platform;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
 using System;
@@ -15,6 +13,7 @@ using System.IO;
 using System.ServiceModel;
 using System.Threading;
 using PRIRORA.NetworkUtils.Platform;
+using LifetimeManagement = PRIRORA.UtilsLib.Platform.LifetimeManagement;
 
 #pragma warning disable 1591
 
@@ -274,7 +273,7 @@ namespace SystemStartSequencer
 
         protected override void UpdateMethod()
         {
-            ThreadManager.Add(null);
+            ThreadManager.Add((string)null);
 
             // Waits out the configured start delay once, then zeroes it so a later restart of this
             // monitor thread begins monitoring without waiting again.
@@ -283,7 +282,7 @@ namespace SystemStartSequencer
 
             while (Monitoring)
             {
-                idToken.WaitOne(monitorIntervalMs);
+                _shutdownEvent.WaitOne(monitorIntervalMs);
 
                 if (Monitoring)
                 {
@@ -400,7 +399,7 @@ namespace SystemStartSequencer
                                 NavigateDeployment.AttachMenu();
                                 appState.FindForm();
                             }
-                            else if (RestartOnUnresponsive && tick.TimestampGui > Settings.Default.PingTimeoutMS * 10000)
+                            else if (RestartOnUnresponsive && tick.TimestampGui > Settings.Default.PingTimeoutGuiMS * 10000)
                             {
                                 trace.TraceEvent(TraceEventType.Error, 0, "OnMonitor: restarting process due to GUI timeout: {0}, {1}, {2}, Timestamp[sec] = {3}, TimestampGUI[sec] = {4}", appState.Id, processName, NavigateDeployment.FileName, TimeSpan.FromTicks(tick.Timestamp).TotalSeconds, TimeSpan.FromTicks(tick.TimestampGui).TotalSeconds);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using FK.Utils;
 using System.Management;
 using System.Windows.Media.Animation;
 
@@ -16,7 +15,7 @@ namespace SystemStartSequencer
     /// </summary>
     public interface ControlResolver
     {
-        ServerList PrintEditor { get; }
+        ActionQueue PrintEditor { get; }
 
         String Id { get; }
         Boolean Suspended { get; set; }

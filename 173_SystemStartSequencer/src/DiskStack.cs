@@ -15,6 +15,7 @@ using PRIRORA.SystemStartSequencerSynergyLib;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
 using PRIRORA.CmdInterp;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 #endregion
 
@@ -216,7 +217,7 @@ namespace SystemStartSequencer
                 var app = GetOrAddApp(appId);
                 // Bitness from a ping always overwrites the stored value, while ClearDevice leaves
                 // it unchanged for EitherBit.
-                app.ProcessBitness = is64BitProcess ? DialogAttribute.Process64Bit : DialogAttribute.Process32Bit;
+                app.ProcessBitness = is64BitProcess ? DialogAttribute.X64 : DialogAttribute.X86;
                 app.SearchAssembly();
             }
             catch (Exception exception)
@@ -253,7 +254,7 @@ namespace SystemStartSequencer
                     trace.TraceEvent(TraceEventType.Error, 0, "StartProgress: Received start progress of {0}% from {1} whilst stopping!", percent, appId);
                     return;
                 }
-                ClearDevice(appId, is64BitProcess ? DialogAttribute.Process64Bit : DialogAttribute.Process32Bit, percent);
+                ClearDevice(appId, is64BitProcess ? DialogAttribute.X64 : DialogAttribute.X86, percent);
             }
             catch (Exception exception)
             {
@@ -353,7 +354,7 @@ namespace SystemStartSequencer
             app.PercentStarted = percent;
 
             trace.TraceEvent(TraceEventType.Information, 0, "Application {0} reports {1}% started{2}", appId, percent, app.IncludeInProgress ? "" : " (but is excluded from progress)");
-            if (bitness != DialogAttribute.EitherBit)
+            if (bitness != DialogAttribute.AnyCpu)
             {
                 app.ProcessBitness = bitness;
             }

@@ -665,7 +665,7 @@ namespace SystemStartSequencer
                 {
                     CreateNoWindow = true,
                     UseShellExecute = false,
-                    FileName = optionsInstance.ProcessBitness == DialogAttribute.filterID ? "StackDumpx86.exe" : "StackDumpx64.exe",
+                    FileName = optionsInstance.ProcessBitness == DialogAttribute.X86 ? "StackDumpx86.exe" : "StackDumpx64.exe",
                     Arguments = activeCaption.Id.ToString(CultureInfo.InvariantCulture),
                     RedirectStandardOutput = true,
                     RedirectStandardInput = false,

@@ -21,15 +21,17 @@ using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using Rectangle = System.Drawing.Rectangle;
 using Timer = System.Windows.Forms.Timer;
-using CmdInterp = PRIRORA.CmdInterp;
-using Diagnostics = PRIRORA.Diagnostics;
-using Severity = PRIRORA.Severity;
-using TalbeVik = PRIRORA.TalbeVik;
-using TempestUtils = PRIRORA.TempestUtils;
-using UtilsLib = PRIRORA.UtilsLib;
 
 namespace SystemStartSequencer
 {
+    using CmdInterp = PRIRORA.CmdInterp;
+    using Diagnostics = PRIRORA.Diagnostics;
+    using Severity = PRIRORA.Severity;
+    using TalbeVik = PRIRORA.TalbeVik;
+    using TempestUtils = PRIRORA.TempestUtils;
+    using UtilsLib = PRIRORA.UtilsLib;
+    using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
+
     /// <summary>
     /// This class controls start-up and shut-down.
     /// </summary>
@@ -155,7 +157,7 @@ namespace SystemStartSequencer
 
                 IdStartupTimer.Init("Detect Adapters", () =>
                 {
-                    Singleton<NetworkAdapters>.Instance.DetectAdapters(DetectionScope.DetectLocalDevices, false, false, false);
+                    Singleton<NetworkAdapters>.Instance.DetectAdapters(DetectionScope.LocalOnly, false, false, false);
                 });
 
                 IdStartupTimer.Init("Start Network Database Discovery", () =>
@@ -450,7 +452,7 @@ namespace SystemStartSequencer
 
                     switch ( op )
                     {
-                        case ScreenOperation.ScreenAdded:
+                        case ScreenOperation.Add:
                         {
                             if(ShowForScreen(screen))
                             {
@@ -464,7 +466,7 @@ namespace SystemStartSequencer
 
                             break;
                         }
-                        case ScreenOperation.ScreenRemoved:
+                        case ScreenOperation.Remove:
                         {
                             // existingWindows is a copy, so removing from _splashWindows while
                             // looping is allowed.
@@ -476,7 +478,7 @@ namespace SystemStartSequencer
 
                             break;
                         }
-                        case ScreenOperation.ScreenUpdated:
+                        case ScreenOperation.Change:
                         {
                             foreach(NetworkToken win in existingWindows)
                             {

@@ -8,8 +8,6 @@ using PRIRORA.TalbeVik.Platform;
 using PRIRORA.SystemStartSequencerService;
 using PRIRORA.SystemStartSequencerSynergyLib;
 using PRIRORA.TempestUtils;
-using PRIRORA.Utils;
-using PRIRORA.Utils.Platform;
 
 namespace SystemStartSequencer
 {
@@ -30,11 +28,11 @@ namespace SystemStartSequencer
             // they are connected.
             service.version += versionHandler;
             service.firstCancel += firstCancelHandler;
-            var baseAddress = new Uri("net.pipe://localhost/SSS");
+            var baseAddress = SystemStartSequencerAddress.BaseAddress;
             // The host is given this instance rather than a type, so every client call runs on
             // this one object; WCF accepts that only for a single-instance service.
             service.serviceHost = new ServiceHost(service, baseAddress);
-            var binding = DefaultBindings.MakeLargeMessageNetPipeBinding();
+            var binding = SystemStartSequencerAddress.MakeBinding();
             binding.Name = "SSSPipe";
             service.serviceHost.AddServiceEndpoint(typeof(PRIRORA.SystemStartSequencerService.ISystemStartSequencer),
                 binding, "pipe");

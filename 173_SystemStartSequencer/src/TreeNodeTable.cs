@@ -68,7 +68,7 @@ namespace SystemStartSequencer
         [System.STAThreadAttribute()]
         [System.Diagnostics.DebuggerNonUserCode()]
         [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public static void SearchBitmap()
+        public static void Main()
         {
             var app = new TreeNodeTable();
             app.ViewDockingPane();

@@ -20,6 +20,8 @@ using PRIRORA.UtilsLib.Platform;
 using PRIRORA.Diagnostics.Platform;
 using PRIRORA.UtilsLib;
 using TempestProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
+using LifetimeManagement = PRIRORA.UtilsLib.Platform.LifetimeManagement;
 
 namespace SystemStartSequencer
 {
@@ -810,7 +812,7 @@ namespace SystemStartSequencer
         {
             lock (this)
             {
-                service?.ClearDevice(appId, DialogAttribute.optionsDisposed, 100);
+                service?.ClearDevice(appId, DialogAttribute.AnyCpu, 100);
             }
         }
         internal void BuildClient(string appId)

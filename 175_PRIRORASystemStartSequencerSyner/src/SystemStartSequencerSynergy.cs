@@ -12,7 +12,7 @@ using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.NetworkUtils.Platform;
 using PRIRORA.UtilsLib;
 using PRIRORA.CmdInterp;
-using PRIRORA.NetworkClientManagerLib;
+using PRIRORA.NetworkConnectedClientManagerLib;
 using PRIRORA.NetworkServiceManagerLib;
 using Severity = PRIRORA.Severity;
 using PRIRORA.TalbeVik;

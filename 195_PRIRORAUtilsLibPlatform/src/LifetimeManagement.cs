@@ -130,13 +130,15 @@ namespace PRIRORA.UtilsLib.Platform
 
         /// <summary>
         /// True once SessionEnding has been seen or while the system metric reports a shutdown in
-        /// progress, so it also covers shutdowns that began before this class subscribed.
+        /// progress, so it also covers shutdowns that began before this class subscribed. The metric is Windows' own:
+        /// elsewhere (Mono) only SessionEnding counts.
         /// </summary>
         public static bool SessionIsEnding
         {
             get
             {
-                bool sessionIsEnding = User32.GetSystemMetrics(User32.SystemMetrics.SM_SHUTTINGDOWN) != 0;
+                bool sessionIsEnding = Environment.OSVersion.Platform == PlatformID.Win32NT &&
+                                       User32.GetSystemMetrics(User32.SystemMetrics.SM_SHUTTINGDOWN) != 0;
                 return m_sessionEnding || sessionIsEnding;
             }
         }

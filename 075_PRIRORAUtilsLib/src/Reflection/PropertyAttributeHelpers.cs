@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace PRIRORA.UtilsLib.Reflection
 {
@@ -10,15 +11,15 @@ namespace PRIRORA.UtilsLib.Reflection
     public static class PropertyAttributeHelpers
     {
         /// <summary>
-        ///     The value of the first property of the object that carries <typeparamref name="TAttribute"/>, or null
-        ///     when no property carries it.
+        ///     The value of the first property of the object that carries <typeparamref name="TAttribute"/>, boxed, or
+        ///     null when no property carries it.
         /// </summary>
-        public static TValue? GetPropertyValue<TAttribute, TValue>(this object obj) where TAttribute : Attribute where TValue : struct
+        public static StrongBox<TValue> GetPropertyValue<TAttribute, TValue>(this object obj) where TAttribute : Attribute
         {
             PropertyInfo property = obj.GetType()
                 .GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 .FirstOrDefault(p => p.IsDefined(typeof(TAttribute), true));
-            return property == null ? (TValue?)null : (TValue)property.GetValue(obj, null);
+            return property == null ? null : new StrongBox<TValue>((TValue)property.GetValue(obj, null));
         }
     }
 }

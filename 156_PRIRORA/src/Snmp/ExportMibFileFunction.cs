@@ -9,6 +9,7 @@ using PRIRORA.Severity;
 using PRIRORA.TalbeVik;
 using PRIRORA.StatusBarLib;
 using PRIRORA.UtilsLib;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 
 namespace Snmp
@@ -76,7 +77,7 @@ namespace Snmp
                 // Broadcast and live consoles ship different MIB files; the name is the same on
                 // source and destination.
                 string mibFileName = Options.Options.IsBroadcastFamily ? broadcastMibFileName : liveMibFileName;
-                string sourcePath = Path.Combine(ProcessUtil.ExecutableDirectory, "SNMP", mibFileName);
+                string sourcePath = Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, "SNMP", mibFileName);
                 string destinationPath = Path.Combine(exportDirectory, mibFileName);
                 
                 if (File.Exists(destinationPath))

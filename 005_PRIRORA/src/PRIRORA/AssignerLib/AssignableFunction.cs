@@ -44,7 +44,9 @@ namespace PRIRORA.AssignerLib
         protected enum PrepareDisplayAction
         {
             CallDisplay,
-            DontCallDisplay
+            DontCallDisplay,
+            // Prepares the controls only; their display comes with the next value.
+            PrepareControl = DontCallDisplay
         }
 
         private static readonly SeverityTraceSource ClassTraceSource =

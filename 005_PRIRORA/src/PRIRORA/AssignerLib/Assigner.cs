@@ -275,6 +275,14 @@ namespace PRIRORA.AssignerLib
             AssignById(control, new FunctionId(functionName, functionRegularity, functionRegular, functionIndex), functionLocation);
         }
 
+        /// <summary>
+        /// The function named, with FunctionId's own defaults for the rest, wherever the assigner finds it.
+        /// </summary>
+        public void AssignByName(AssignableControl control, string functionName)
+        {
+            AssignById(control, new FunctionId(functionName), AssignerFunctionLocation.Default);
+        }
+
         public void AssignByName(string controlName, AssignerRegularity controlRegularity, int controlRegular, int controlIndex, AssignerControlLocation controlLocation, FunctionId functionId, AssignerFunctionLocation functionLocation)
         {
             AssignById(new ControlId(controlName, controlRegularity, controlRegular, controlIndex), controlLocation, functionId, functionLocation);
@@ -311,6 +319,14 @@ namespace PRIRORA.AssignerLib
         public void AssignById(AssignableControl control, FunctionId functionId, AssignerFunctionLocation functionLocation)
         {
             AssignByIdOrByReference(control.Id, AssignerControlLocation.Local, functionId, functionLocation, control);
+        }
+
+        /// <summary>
+        /// The function wherever the assigner finds it.
+        /// </summary>
+        public void AssignById(AssignableControl control, FunctionId functionId)
+        {
+            AssignById(control, functionId, AssignerFunctionLocation.Default);
         }
 
         /// <summary>

@@ -11,6 +11,9 @@ namespace PRIRORA.AssignerLib
 	{
 		public EventAssignerControl(ControlId controlId) : base(controlId) {}
 
+		/// <summary>A control with ControlId's own defaults for all but the name.</summary>
+		public EventAssignerControl(string name) : this(new ControlId(name)) {}
+
 		public EventAssignerControl(string name, AssignerRegularity regularity, int regular, int index)
 			: this(new ControlId(name, regularity, regular, index))
 		{

@@ -33,5 +33,7 @@ namespace PRIRORA.NetworkTypes
         // Other names the callers give the function in this process's own assigner.
         Internal = Local,
         Assigner = Local,
+        // A subscriber asking for a function of this assigner back through a proxy control.
+        Back = Local,
     }
 }

@@ -1,11 +1,35 @@
+using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ProtoBuf;
 
 namespace PRIRORA.NetworkTypes
 {
+    /// <summary>An enum value of any enum type, as callers that do not know the type read and build it.</summary>
+    [DataContract]
+    public abstract class EnumValueEventArgs : ValueEventArgs
+    {
+        public abstract int EnumValueAsInt { get; }
+
+        public abstract string EnumValueName { get; }
+
+        /// <summary>A value of the EnumValueEventArgs&lt;TEnum&gt; type given, from the entry's number.</summary>
+        public static EnumValueEventArgs BuildEnumValueEventArgs(Type enumValueEventArgsType, int enumValue)
+        {
+            Type enumType = enumValueEventArgsType.GetGenericArguments()[0];
+            return (EnumValueEventArgs)Activator.CreateInstance(enumValueEventArgsType, Enum.ToObject(enumType, enumValue));
+        }
+
+        /// <summary>A value of the EnumValueEventArgs&lt;TEnum&gt; type given, from the entry's name.</summary>
+        public static EnumValueEventArgs BuildEnumValueEventArgs(Type enumValueEventArgsType, string enumValueName)
+        {
+            Type enumType = enumValueEventArgsType.GetGenericArguments()[0];
+            return (EnumValueEventArgs)Activator.CreateInstance(enumValueEventArgsType, Enum.Parse(enumType, enumValueName));
+        }
+    }
+
     [DataContract, ProtoContract]
-    public class EnumValueEventArgs<TEnum> : ValueEventArgs where TEnum : struct
+    public class EnumValueEventArgs<TEnum> : EnumValueEventArgs where TEnum : struct
     {
         public EnumValueEventArgs() { }
 
@@ -24,7 +48,9 @@ namespace PRIRORA.NetworkTypes
         public TEnum EnumValue { get; private set; }
 
         /// <summary>The name of the value, as the enum spells it.</summary>
-        public string EnumValueName => EnumValue.ToString();
+        public override string EnumValueName => EnumValue.ToString();
+
+        public override int EnumValueAsInt => Convert.ToInt32(EnumValue);
 
         public override bool Equals(object obj)
         {

@@ -79,7 +79,11 @@ namespace PRIRORA.NetworkTypes
     public class ProcessingOrderPrepareEventArgs : PrepareEventArgs { }
 
     [DataContract, ProtoContract]
-    public class BusFeedPrepareEventArgs : PrepareEventArgs { }
+    public class BusFeedPrepareEventArgs : PrepareEventArgs
+    {
+        /// <summary>The feed points a control may offer.</summary>
+        [DataMember, ProtoMember(1)] public List<BusFeedPoint> AvailableFeedPoints { get; set; } = new List<BusFeedPoint>();
+    }
 
     [DataContract, ProtoContract]
     public class TimecodeSourcePrepareEventArgs : PrepareEventArgs

@@ -5,5 +5,8 @@ namespace PRIRORA.NetworkTypes
     {
         Fader,
         Pan,
+        // The second fader of a path, and no stage (190 processing order view models).
+        Fader2,
+        NoSetting,
     }
 }

@@ -8,5 +8,7 @@ namespace PRIRORA.NetworkTypes
         Release = TouchOff,
         Press = TouchOn,
         Unpress = Release,
+        Off = TouchOff,
+        On = TouchOn,
     }
 }

@@ -221,6 +221,8 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(204, typeof(TileDeleteContainerValueEventArgs))]
     [KnownType(typeof(DoubleListValueEventArgs))]
     [ProtoInclude(205, typeof(DoubleListValueEventArgs))]
+    [KnownType(typeof(ProcessingOrderValueEventArgs))]
+    [ProtoInclude(206, typeof(ProcessingOrderValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -73,23 +73,23 @@ namespace PRIRORA.Snmp
             // assignment is not missed.
             var username = new EventAssignerControl("SnmpManager.Username");
             username.DisplayChanged += UsernameChanged;
-            Assigner.TheAssigner.AssignByName(username, "Snmp.Username");
+            AssignerLib.Assigner.TheAssigner.AssignByName(username, "Snmp.Username");
 
             var privacy = new EventAssignerControl("SnmpManager.Privacy");
             privacy.DisplayChanged += PrivacyChanged;
-            Assigner.TheAssigner.AssignByName(privacy, "Snmp.Privacy");
+            AssignerLib.Assigner.TheAssigner.AssignByName(privacy, "Snmp.Privacy");
 
             var authentication = new EventAssignerControl("SnmpManager.Authentication");
             authentication.DisplayChanged += AuthenticationChanged;
-            Assigner.TheAssigner.AssignByName(authentication, "Snmp.Authentication");
+            AssignerLib.Assigner.TheAssigner.AssignByName(authentication, "Snmp.Authentication");
 
             var authenticationProtocol = new EventAssignerControl("SnmpManager.AuthProtocol");
             authenticationProtocol.DisplayChanged += AuthenticationProtocolChanged;
-            Assigner.TheAssigner.AssignByName(authenticationProtocol, "Snmp.AuthProtocol");
+            AssignerLib.Assigner.TheAssigner.AssignByName(authenticationProtocol, "Snmp.AuthProtocol");
 
             var privacyProtocol = new EventAssignerControl("SnmpManager.PrivProtocol");
             privacyProtocol.DisplayChanged += PrivacyProtocolChanged;
-            Assigner.TheAssigner.AssignByName(privacyProtocol, "Snmp.PrivProtocol");
+            AssignerLib.Assigner.TheAssigner.AssignByName(privacyProtocol, "Snmp.PrivProtocol");
         }
 
         #endregion

@@ -11,5 +11,7 @@ namespace PRIRORA.TalbeVik
         PC,
 
         Linux,
+
+        Pc = PC,
     }
 }

@@ -254,6 +254,9 @@ namespace PRIRORA.TalbeVik {
 		/// <summary>The user's folder of exported and importable path configurations (CSV files).</summary>
 		public static string UserConfigImportExportDir => Path.Combine(ProductPerUserVisibleDataDir, "ConfigImportExport");
 
+		/// <summary>Where the offline configuration browser and its OLC commands keep exported client data.</summary>
+		public static string UserOfflineConfigDir => Path.Combine(ProductPerUserVisibleDataDir, "OfflineConfig");
+
 		/// <summary>Whether the path names a show file (".show", in any case).</summary>
 		public static bool ProjectExtensionValid(string path) =>
 			string.Equals(Path.GetExtension(path), ".show", StringComparison.OrdinalIgnoreCase);

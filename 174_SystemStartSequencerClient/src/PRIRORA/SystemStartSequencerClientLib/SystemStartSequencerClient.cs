@@ -1528,12 +1528,7 @@ namespace PRIRORA.SystemStartSequencerClientLib
 									if (guiTestingStartDelayMs <= 0 && guiIsResponsive)
 									{
 										guiIsResponsive = false;
-										var current = System.Windows.Application.Current;
-										if (current != null && current.Dispatcher != null)
-										{
-											System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(CompleteTestingStart));
-										}
-										else
+										if (!BeginGuiProbe())
 										{
 											// Without an Application or Dispatcher there is
 											// nothing to probe, so the flag is restored at once
@@ -1585,6 +1580,21 @@ namespace PRIRORA.SystemStartSequencerClientLib
 					tracer.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "OnRun: Main thread exception: " + ex);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Queues CompleteTestingStart on the WPF dispatcher; false without an Application or Dispatcher. Apart from
+		/// OnRun, so that the ping loop of a program without WPF (under Mono) never loads it.
+		/// </summary>
+		private bool BeginGuiProbe()
+		{
+			var current = System.Windows.Application.Current;
+			if (current != null && current.Dispatcher != null)
+			{
+				System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(CompleteTestingStart));
+				return true;
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -1657,9 +1667,9 @@ namespace PRIRORA.SystemStartSequencerClientLib
                     return;
                }
 
-               Binding namedPipeBinding = DefaultBindings.MakeLargeMessageNetPipeBinding();
+               Binding namedPipeBinding = SystemStartSequencerAddress.MakeBinding();
 
-               var endpointAddress = new EndpointAddress("net.pipe://localhost/SSS/pipe");
+               var endpointAddress = new EndpointAddress(SystemStartSequencerAddress.EndpointAddress);
                // The InstanceContext wraps the single callback object created in the constructor,
                // so every channel rebuilt here routes service callbacks to the same handlers.
                var propsFac =

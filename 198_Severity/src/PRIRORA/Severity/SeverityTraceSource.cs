@@ -29,5 +29,18 @@ namespace PRIRORA.Severity
         {
             TraceEvent(TraceEventType.Information, 0, "Startup complete in {0:F1} s", (System.DateTime.Now - startTime).TotalSeconds);
         }
+
+        /// <summary>Traces the start of the process's run, with a line about the system it runs on.</summary>
+        public void Begin(string systemInformation)
+        {
+            TraceEvent(TraceEventType.Information, 0, "Begin: {0}", systemInformation);
+        }
+
+        /// <summary>Traces the end of the process's run and flushes the source.</summary>
+        public void End()
+        {
+            TraceEvent(TraceEventType.Information, 0, "End");
+            Flush();
+        }
     }
 }
