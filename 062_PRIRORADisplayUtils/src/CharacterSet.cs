@@ -8,6 +8,10 @@ namespace PRIRORA.DisplayUtils
         Numeric,
         Alphanumeric,
         Common,
-        NumericOnly
+        NumericOnly,
+        // Digits with signs and symbols (a real value with its units), and no restriction (190).
+        Symbols,
+        None,
+        Numbers = Numeric
     }
 }

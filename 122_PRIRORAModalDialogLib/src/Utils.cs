@@ -28,7 +28,12 @@ namespace PRIRORA.ModalDialogLib
         // Other names the firmware update view model (190) gives a message shown while an operation runs, and a
         // prompt the user acknowledges.
         Alert = BlockingOperation,
-        Confirmation = UserPrompt
+        Confirmation = UserPrompt,
+        // The names the main screen's dialog windows (096) give a prompt answered with its buttons, a message shown
+        // while an operation runs, and the password prompt.
+        Input = UserPrompt,
+        Message = BlockingOperation,
+        Login = PasswordPrompt
     }
 
     public enum ResponseType

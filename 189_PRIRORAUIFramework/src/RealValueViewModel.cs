@@ -43,6 +43,9 @@ namespace PRIRORA.UIFramework
       public const double MaxControlPosition = 10d;
       public const double ControlPositionRange = 10d;
 
+      /// <summary>The steps into which a server divides a real function's travel; delta inputs are sent in them.</summary>
+      public const int ServerDiscreteResolution = 1000;
+
       public RealValueViewModel(bool serverValueUnclamped = false)
       {
          ServerValueUnclamped = serverValueUnclamped;

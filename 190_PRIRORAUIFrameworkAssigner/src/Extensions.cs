@@ -148,5 +148,16 @@ namespace PRIRORA.UIFramework.Assigner
 
             return scope;
         }
+
+        /// <summary>
+        /// Instructs the builders to build controls under their names within the supplied scope (the same as the
+        /// scope's BuildAssignerControls, called on the dictionary).
+        /// </summary>
+        public static AssignerScope BuildAssignerControls(
+            this Dictionary<IBuildsAssignerControl, string> controlNameByBuilder,
+            AssignerScope scope)
+        {
+            return scope.BuildAssignerControls(controlNameByBuilder);
+        }
     }
 }

@@ -1,5 +1,5 @@
 using PRIRORA.AssignerLib;
-using PRIRORA.AttachedCommandBehavior;
+using AttachedCommandBehavior;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 using System.Windows.Input;

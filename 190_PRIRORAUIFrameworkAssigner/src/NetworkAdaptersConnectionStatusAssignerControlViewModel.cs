@@ -30,12 +30,12 @@ namespace PRIRORA.UIFramework.Assigner
                 // A fresh list is built on every display, so the setter's reference check always
                 // sees a change and notifies.
                 List<ConnectivityLedControlExtendedViewModel> connectionLedViewModelList = new List<ConnectivityLedControlExtendedViewModel>();
-                foreach (AdapterConnectionStatusLedValueEventArgs connectionStatus in connectionStatusList.AdaptersConnectionStatus)
+                foreach (AdapterConnectionStatusLedValueEventArgs connectionStatus in connectionStatusList.ConnectionStatusList)
                 {
                     // Each LED view model is keyed by the adapter identifier, and its colour and
                     // status come from the same entry.
-                    ConnectivityLedControlExtendedViewModel connectionLedStatus = new ConnectivityLedControlExtendedViewModel(connectionStatus.AdapterUniqueIdentifier);
-                    connectionLedStatus.UpdateLedSettings(connectionStatus.LedValue.MainColour, connectionStatus.LedValue.LedStatus);
+                    ConnectivityLedControlExtendedViewModel connectionLedStatus = new ConnectivityLedControlExtendedViewModel(connectionStatus.AdapterIdentifier);
+                    connectionLedStatus.UpdateLedSettings(connectionStatus.MainColour, connectionStatus.LedStatus);
                     connectionLedViewModelList.Add(connectionLedStatus);
                 }
 

@@ -74,7 +74,7 @@ namespace PRIRORA.UIFramework.Assigner
             if (args is IpSettingsListValueEventArgs adapterSettingsList)
             {
                 List<IpAddressSettingsListItemViewModel> adapterListLocal = new List<IpAddressSettingsListItemViewModel>();
-                foreach (IpSettingsValueEventArgs adapterSetting in adapterSettingsList.AdapterSettingsData)
+                foreach (IpSettingsValueEventArgs adapterSetting in adapterSettingsList.IpSettingsList)
                 {
                     // Each item gets the event assigner control, so edits made on it can be sent
                     // from the item.

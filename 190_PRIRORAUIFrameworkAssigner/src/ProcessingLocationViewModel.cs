@@ -1,4 +1,3 @@
-using PRIRORA.UIFramework.Converters;
 using PRIRORA.NetworkTypes;
 using PRIRORA.AssignerLib;
 using PRIRORA.UtilsLib;

@@ -1,7 +1,7 @@
 using System.Windows.Input;
 using AttachedCommandBehavior;
 using PRIRORA.NetworkTypes;
-using PRIRORA.RalneRen.Platform;
+using TempoTapTimer = PRIRORA.RalneRen.Platform.TempoTapTimer;
 
 namespace PRIRORA.UIFramework.Assigner
 {

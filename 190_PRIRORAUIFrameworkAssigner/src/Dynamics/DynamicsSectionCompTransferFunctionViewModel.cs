@@ -194,7 +194,7 @@ namespace PRIRORA.UIFramework.Assigner.Dynamics
             {
                 // Named argument: only the threshold is passed, and the calculator is expected to
                 // keep the other values.
-                CompGraphCalculator.SetValues( thresholdDb: _thresholdRealVm.Value.InputValue );
+                CompGraphCalculator.SetValues( threshold: _thresholdRealVm.Value.InputValue );
             }
         }
 
@@ -210,7 +210,7 @@ namespace PRIRORA.UIFramework.Assigner.Dynamics
         {
             if(_kneeRealVm != null)
             {
-                CompGraphCalculator.SetValues( kneeDb: _kneeRealVm.Value.InputValue );
+                CompGraphCalculator.SetValues( knee: _kneeRealVm.Value.InputValue );
             }
         }
 
@@ -218,7 +218,7 @@ namespace PRIRORA.UIFramework.Assigner.Dynamics
         {
             if(_makeUpRealVm != null)
             {
-                CompGraphCalculator.SetValues( makeUpDb: _makeUpRealVm.Value.InputValue );
+                CompGraphCalculator.SetValues( makeupGain: _makeUpRealVm.Value.InputValue );
             }
         }
 

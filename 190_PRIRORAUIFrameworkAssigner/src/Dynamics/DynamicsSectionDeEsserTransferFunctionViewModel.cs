@@ -161,7 +161,7 @@ namespace PRIRORA.UIFramework.Assigner.Dynamics
         /// </summary>
         private void HandleThresholdInputValueChanged( object sender, EventArgs e )
         {
-            CompGraphCalculator.SetValues( thresholdDb: _thresholdRealVm.Value.InputValue );
+            CompGraphCalculator.SetValues( threshold: _thresholdRealVm.Value.InputValue );
         }
 
         private void HandleRatioInputValueChanged( object sender, EventArgs e )
@@ -171,7 +171,7 @@ namespace PRIRORA.UIFramework.Assigner.Dynamics
 
         private void HandleKneeInputValueChanged( object sender, EventArgs e )
         {
-            CompGraphCalculator.SetValues( kneeDb: _kneeRealVm.Value.InputValue );
+            CompGraphCalculator.SetValues( knee: _kneeRealVm.Value.InputValue );
         }
 
         #endregion

@@ -242,24 +242,24 @@ namespace PRIRORA.UIFramework.Assigner.Dynamics
 
         private void HandleThresholdInputValueChanged( object sender, EventArgs e )
         {
-            GateGraphCalculator.SetValues( thresholdDb: ThresholdRealVm.Value.InputValue );
+            GateGraphCalculator.SetValues( threshold: ThresholdRealVm.Value.InputValue );
         }
 
         private void HandleKneeInputValueChanged( object sender, EventArgs e )
         {
-            GateGraphCalculator.SetValues( kneeDb: KneeRealVm.Value.InputValue );
+            GateGraphCalculator.SetValues( knee: KneeRealVm.Value.InputValue );
         }
 
         private void HandleDepthInputValueChanged( object sender, EventArgs e )
         {
-            GateGraphCalculator.SetValues( depthDb: DepthRealVm.Value.InputValue );
+            GateGraphCalculator.SetValues( range: DepthRealVm.Value.InputValue );
         }
 
         private void HandleRatioInputValueChanged( object sender, EventArgs e )
         {
             // The display ratio is refreshed before the calculator gets the new raw ratio.
             UpdateEffectiveRatio();
-            GateGraphCalculator.SetValues( ratio: RatioRealVm.Value.InputValue );
+            GateGraphCalculator.SetValues( slope: RatioRealVm.Value.InputValue );
         }
 
         private void HandleInvertModeStateChanged( object sender, EventArgs e )
@@ -267,7 +267,7 @@ namespace PRIRORA.UIFramework.Assigner.Dynamics
             UpdateEffectiveRatio();
             // Only the flag is sent; the calculator applies the inversion to the ratio it already
             // holds.
-            GateGraphCalculator.SetValues( invertRatio: _invertModeSwitchVm.BoolLedState );
+            GateGraphCalculator.SetValues( invert: _invertModeSwitchVm.BoolLedState );
         }
 
         #endregion

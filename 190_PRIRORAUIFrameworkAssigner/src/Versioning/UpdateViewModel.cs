@@ -12,6 +12,7 @@ using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Versioning;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 using UIFramework.Assigner;
 
 namespace PRIRORA.UIFramework.Assigner.Versioning

@@ -49,9 +49,9 @@ namespace PRIRORA.SnmpService
 
 			m_SnmpClient.BehaviorReplacer = new ProtoBufBehaviourReplacer();
 			m_SnmpClient.ConnectionStateHasChanged += ConnectionStatusHasChanged;
-			m_SnmpClient.StartConnecting();
-
 			m_SnmpUpdateTimer = new Timer(PollDataSources, null, 0, Timeout.Infinite);
+
+			m_SnmpClient.StartConnecting();
 		}
 
 		private Dictionary<SysHealthInfoType, GetDataDelegate> GetDataSources()

@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using System.Resources;
 
-using ModalDialog.Network;
+using PRIRORA.ModalDialogLib.Network;
 
 // General Information about an assembly is controlled through the following 
 // set of attributes. Change these attribute values to modify the information
@@ -18,7 +18,7 @@ using ModalDialog.Network;
 // Project-wide assembly attributes
 [assembly: AssemblyInfo("ML White Board PC Screen")]
 
-namespace ModalDialog.Network
+namespace PRIRORA.ModalDialogLib.Network
 {
     internal class AssemblyInfoAttribute : Attribute
     {

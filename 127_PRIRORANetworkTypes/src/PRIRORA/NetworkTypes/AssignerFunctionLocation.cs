@@ -30,6 +30,10 @@ namespace PRIRORA.NetworkTypes
         LedFunction,
         System,
         F1,
+        // A function of the front panel program (the "Call To Screen Left" function, 088, that 093 assigns).
+        Front,
+        // The console's own server (190 quick-load slots).
+        Console,
         // Other names the callers give the function in this process's own assigner.
         Internal = Local,
         Assigner = Local,

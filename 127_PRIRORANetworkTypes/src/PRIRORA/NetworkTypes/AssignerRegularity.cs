@@ -217,12 +217,18 @@ namespace PRIRORA.NetworkTypes
         Never,
         Variable,
         OutputOnly,
+        // The regularity of the press and hold duration function (093).
+        Engine,
+        // The show file functions (190 quick-load slots).
+        Showfile,
         RegularInstance = Tenth,
         // The same functions as 158 reads them (it makes them RegularInstance).
         Continuous = RegularInstance,
         // The regularity of the assigner's "LedOn" function.
         EdgeTriggered = Global,
         Any = Global,
+        // The regularity the front panel window (093) names the "Call To Screen Left" function by (088 registers it All).
+        Primary = Global,
         All = Global,
         // The short names the capability table (188) and its callers give the path kinds.
         Chan = InputChannel,

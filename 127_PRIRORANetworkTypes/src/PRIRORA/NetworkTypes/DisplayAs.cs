@@ -149,6 +149,8 @@ namespace PRIRORA.NetworkTypes
         AdapterSubnetValidationControl,
         // A name the user edits in place (190 ValueDisplayStringViewModel).
         NameEditable,
+        // A rotary encoder slot (093 press and hold duration).
+        EncoderSlot,
         Percent = Percentage,
         LED = Led,
         FileNavigator = FileBrowser,

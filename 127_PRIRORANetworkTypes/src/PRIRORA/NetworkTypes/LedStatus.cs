@@ -20,6 +20,8 @@ namespace PRIRORA.NetworkTypes
         // A two-colour LED lit green (the Dante device refresh switch, 085).
         Green,
         NotFlashing = On,
+        // A two-colour switch LED lit green (the "Call To Screen Left" switch, 088 and 093).
+        GreenOnRedOff = On,
         FlashOnOff = Flash,
         FixedOn = On,
         Repeated = On,

@@ -11,5 +11,9 @@ namespace PRIRORA.NetworkTypes
         External,
         Tool,
         Procedure,
+        // The optional left preview screen (093).
+        PreviewLeft,
+        // No screen (003, 093).
+        None = NotDefined,
     }
 }

@@ -82,5 +82,7 @@ namespace PRIRORA.NetworkTypes
         WidgetServiceServer,
         ZBiscuit,
         ZBouncer,
+        // The front panel program, as the function location Front names it.
+        Front = FrontPanel,
     }
 }

@@ -18,7 +18,7 @@ namespace PRIRORA.RemotingFramework
         /// </summary>
         private readonly TraceSource traceSource;                           // 로그를 남길 TraceSource
         private readonly PcActionQueue actionQueue;               // 작업을 순서대로 처리하는 큐
-        private readonly DrivePluginEventArgs clients = new DrivePluginEventArgs();       // 우리와 연결된 클라이언트들을 보관할 리스트
+        private readonly OperationContextList clients = new OperationContextList();       // 우리와 연결된 클라이언트들을 보관할 리스트
         private volatile bool disposed;
         protected ServiceWithCallback(string name,                                                 // 서비스 이름
             TraceSource traceSource)                                                 // 우리를 찍을 때 사용할 TraceSource
@@ -40,7 +40,7 @@ namespace PRIRORA.RemotingFramework
         {
             lock (clients)
             {
-                clients.ResolveTreeNode(OperationContext.Current);
+                clients.Add(OperationContext.Current);
             }
         }
 
@@ -48,7 +48,7 @@ namespace PRIRORA.RemotingFramework
         {
             lock (clients)
             {
-                clients.PublishQueue(OperationContext.Current);
+                clients.Remove(OperationContext.Current);
             }
         }
 
@@ -101,7 +101,7 @@ namespace PRIRORA.RemotingFramework
             PriroraAssert.Assert(announcementAction != null, "announcementAction is null");
             // Failed clients are collected here and removed only after the loop, since changing
             // the clients collection while enumerating it would break the foreach.
-            using (DrivePluginEventArgs clientsToRemove = new DrivePluginEventArgs())
+            using (OperationContextList clientsToRemove = new OperationContextList())
             {
                 // Holding the clients lock for the whole pass keeps subscribe and unsubscribe
                 // calls from changing the collection while it is enumerated or pruned.
@@ -123,7 +123,7 @@ namespace PRIRORA.RemotingFramework
                                 "Client of {0} has been disposed.",
                                 this
                                 );
-                            clientsToRemove.ResolveTreeNode(clientContext);
+                            clientsToRemove.Add(clientContext);
                         }
                         catch (TimeoutException)
                         {
@@ -133,7 +133,7 @@ namespace PRIRORA.RemotingFramework
                                 "Client of {0} has timed-out.",
                                 this
                                 );
-                            clientsToRemove.ResolveTreeNode(clientContext);
+                            clientsToRemove.Add(clientContext);
                         }
                         catch (CommunicationException e)
                         {
@@ -144,7 +144,7 @@ namespace PRIRORA.RemotingFramework
                                 this,
                                 e.Message
                                 );
-                            clientsToRemove.ResolveTreeNode(clientContext);
+                            clientsToRemove.Add(clientContext);
                         }
                         catch (Exception e)
                         {
@@ -161,12 +161,12 @@ namespace PRIRORA.RemotingFramework
                             {
                                 throw;
                             }
-                            clientsToRemove.ResolveTreeNode(clientContext);
+                            clientsToRemove.Add(clientContext);
                         }
                     }
                     foreach (OperationContext clientContext in clientsToRemove)
                     {
-                        clients.PublishQueue(clientContext);
+                        clients.Remove(clientContext);
                     }
                 }
             }
@@ -229,7 +229,7 @@ namespace PRIRORA.RemotingFramework
             if (disposing)
             {
                 disposed = true;
-                ((PcQueue)this.actionQueue).Dispose();
+                ((PcDataQueue<Action>)this.actionQueue).Dispose();
                 // Dispose clients to clean-up callback proxies.
                 lock (clients)
                 {

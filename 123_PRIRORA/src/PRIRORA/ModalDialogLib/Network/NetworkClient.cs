@@ -1,4 +1,4 @@
-using ModalDialog.Network;
+using PRIRORA.ModalDialogLib.Network;
 
 using PRIRORA.NetworkConnectedClientManagerLib;
 using PRIRORA.NetworkConnectionManagerLib;

@@ -1,0 +1,60 @@
+using System;
+using PRIRORA.NetworkTypes;
+
+namespace PRIRORA.UIFramework.Assigner
+{
+    /// <summary>
+    /// Shows the path (regularity and regular) that a control selects; the values change only when a display event
+    /// comes back.
+    /// </summary>
+    public class RegularityRegularAssignerControlViewModel : AssignerControlViewModel
+    {
+        private AssignerRegularity regularityValue = AssignerRegularity.Unknown;
+        private int regularValue;
+
+        public event EventHandler RegularityValueChanged;
+        public event EventHandler RegularValueChanged;
+        public event EventHandler RegularityRegularValueChanged;
+
+        public AssignerRegularity RegularityValue
+        {
+            get { return regularityValue; }
+            private set
+            {
+                if (value == regularityValue)
+                {
+                    return;
+                }
+                regularityValue = value;
+                OnPropertyChanged(nameof(RegularityValue));
+                RegularityValueChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public int RegularValue
+        {
+            get { return regularValue; }
+            private set
+            {
+                if (value == regularValue)
+                {
+                    return;
+                }
+                regularValue = value;
+                OnPropertyChanged(nameof(RegularValue));
+                RegularValueChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        protected override void HandleDisplay(ValueEventArgs e)
+        {
+            var args = e as RegularityRegularValueEventArgs;
+            if (args != null && (args.Regularity != RegularityValue || args.Regular != RegularValue))
+            {
+                RegularityValue = args.Regularity;
+                RegularValue = args.Regular;
+                RegularityRegularValueChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+    }
+}
