@@ -9,7 +9,7 @@ using PRIRORA.CmdInterp;
 using PRIRORA.NetworkTypes;
 using PRIRORA.AssignerLib;
 using PRIRORA.AssignerService;
-using PRIRORA.NetworkDatabase;
+using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.MemoryPool;
@@ -450,7 +450,7 @@ namespace PRIRORA.AssignerNetworked
                             // AddTime is compared against the 64-bit tick count here, while the
                             // grace-period test on the next line uses the 32-bit
                             // Environment.TickCount. Keep each comparison on its own clock.
-                            long now = EnvironmentEx.TickCount64;
+                            long now = (long)EnvironmentEx.TickCount64;
 
                             // Stale-input discarding only starts once InputTimeoutGraceMs (60000
                             // ms) has passed since EnableInputTimeoutAfterDelay ran, and never for
@@ -856,7 +856,7 @@ namespace PRIRORA.AssignerNetworked
         /// </summary>
         private void PublishCmds()
         {
-            m_cmdLevel.AddCmd(new OutlineDesigner("LPCons", "[options] List PROXY controls (case sensitive). Help for options", GetSubscribersByComponentType, null).Cmd);
+            m_cmdLevel.AddCmd(new ListProxyControlsCommand("LPCons", "[options] List PROXY controls (case sensitive). Help for options", GetSubscribersByComponentType, null).Cmd);
             m_cmdLevel.AddCmd(new Cmd("SINFO", "Show info on what the server did last", CmdShowServerInfo));
             m_cmdLevel.AddCmd(m_subscribersCmdLevel = new CmdLevel("SUBscribers", "Subscriber diagnostics."));
             m_subscribersCmdLevel.AddCmd(new Cmd("List", "List all the subscribers to our service.", CmdListSubscribers));

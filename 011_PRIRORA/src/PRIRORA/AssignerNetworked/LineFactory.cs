@@ -13,6 +13,8 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.AssignerNetworked
 {
+    using AssignerClient = PRIRORA.DraneNo.AssignerClient;
+
     /// <summary>
     /// Holds one AssignerRemoteServerInfo per ServerLocation and routes each location-based request
     /// to it. A request for an unregistered location is logged or ignored; it never throws here.
@@ -390,10 +392,10 @@ namespace PRIRORA.AssignerNetworked
                     }
                     else
                     {
-                        // TestMenu must be set before QuoteFile so the prepare data is applied
+                        // ControlHandle must be set before SetPrepareData so the prepare data is applied
                         // with this control handle.
-                        proxyFunction.TestMenu = controlHandle;
-                        proxyFunction.QuoteFile(prepareArgs, true);
+                        proxyFunction.ControlHandle = controlHandle;
+                        proxyFunction.SetPrepareData(prepareArgs, true);
                     }
                              
                 }

@@ -1,6 +1,7 @@
 using PRIRORA.AssignerLib;
 using PRIRORA.AssignerLib.Diagnostics;
 using PRIRORA.CmdInterp;
+using PRIRORA.CmdInterp.ResultOutput;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 using System;
@@ -64,10 +65,10 @@ namespace PRIRORA.AssignerNetworked
             if (args.ArgumentIsPresent(DisconnectedArgName))
             {
                 // OfType drops every function that is not a ProxyAssignerFunction, so this switch
-                // also limits the list to proxy functions. A function is kept when TestMenu is -1
-                // or InsertConfig() returns true.
+                // also limits the list to proxy functions. A function is kept when ControlHandle is -1
+                // or IsClientDetached() returns true.
                 query.AddFilter(functions => functions.OfType<ProxyAssignerFunction>()
-                                                      .Where(function => function.TestMenu == -1 || function.InsertConfig()));
+                                                      .Where(function => function.ControlHandle == -1 || function.IsClientDetached()));
             }
 
             if (args.ArgumentIsPresent(UnassignedArgName))

@@ -7,6 +7,8 @@ using PRIRORA.UtilsLib.MemoryPool;
 
 namespace PRIRORA.AssignerNetworked
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
+
     /// <summary>
     /// Local control that stands in for a remote surface's control, returning display, prepare and
     /// message data to its subscriber.

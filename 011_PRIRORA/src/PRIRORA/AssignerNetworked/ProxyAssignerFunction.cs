@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Text;
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerService.Core;
+using PRIRORA.AssignerService;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib.MemoryPool;
@@ -229,6 +229,22 @@ namespace PRIRORA.AssignerNetworked
         internal void CheckSequence(AssignerArgs args)
         {
             client.ResolveStream.CheckSequence(args.SequenceNo);
+        }
+
+        /// <summary>
+        /// Whether the function has been expired; data still arriving for it reaches no control.
+        /// </summary>
+        internal bool AddTreeNode()
+        {
+            return functionHandle == ExpiredHandle;
+        }
+
+        /// <summary>
+        /// Data arriving for an expired function is dropped.
+        /// </summary>
+        internal void FormatWindow(AssignerArgs args)
+        {
+            trace.TraceEvent(TraceEventType.Warning, 0, "Dropped {0} for expired function {1}", args, this);
         }
 
         internal bool NeedsPrepareData()

@@ -1,5 +1,5 @@
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerService.Core;
+using PRIRORA.AssignerService;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib.MemoryPool;
 
