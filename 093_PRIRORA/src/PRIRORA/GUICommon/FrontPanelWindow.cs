@@ -356,7 +356,7 @@ namespace PRIRORA.GUICommon
                 case ScreenOperation.Add:
                 // Both adding the screen and changing its settings re-run positioning with the new
                 // bounds.
-                case ScreenOperation.Setting:
+                case ScreenOperation.Change:
                     if (operation == ScreenOperation.Add)
                     {
                         this.ScreenAdded(this.ScreenID);

@@ -32,7 +32,7 @@ namespace GUIFramework.ModalDialog
 						dialog = new LoginDialogWindow(displayData);
 						break;
 					case DialogType.SurfaceLock:
-						dialog = new SurfaceLockWindow(displayData);
+						dialog = new SurfaceLockWindow(displayData, false);
 						break;
 					// Unknown dialog types still get a dialog, so callers always receive a
 					// wrapper, but the gap is logged as a warning.
