@@ -9,6 +9,8 @@ namespace PRIRORA.NetworkTypes
         Local,
         Remote,
         StandAlone,
-        AppControlled
+        AppControlled,
+        // The mode in which the front panel's "Connectivity Main" switch takes no input (038).
+        Server,
     }
 }

@@ -13,6 +13,10 @@ namespace PRIRORA.NetworkTypes
         S1,
         // A control in another process, assigned through the network (190).
         Remote,
+        // A control of this process, assigned to a function of a server it is a client of (114).
+        Client,
         Assigner = Local,
+        // A control in this process's own assigner (019 builds its app manager groups with it).
+        AppLocal = Local,
     }
 }

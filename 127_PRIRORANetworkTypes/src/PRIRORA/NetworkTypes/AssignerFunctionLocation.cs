@@ -34,10 +34,14 @@ namespace PRIRORA.NetworkTypes
         Front,
         // The console's own server (190 quick-load slots).
         Console,
+        // A function that the whole network shares, reached through the server of that name (114).
+        NetworkWide,
         // Other names the callers give the function in this process's own assigner.
         Internal = Local,
         Assigner = Local,
         // A subscriber asking for a function of this assigner back through a proxy control.
         Back = Local,
+        // A function in this process's own assigner (019 builds its app manager groups with it).
+        AppLocal = Local,
     }
 }

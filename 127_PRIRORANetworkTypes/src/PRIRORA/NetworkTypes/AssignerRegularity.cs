@@ -221,6 +221,16 @@ namespace PRIRORA.NetworkTypes
         Engine,
         // The show file functions (190 quick-load slots).
         Showfile,
+        // The meter data manager (114): its meter source address controls and the functions they follow.
+        Partner,
+        NotifyIfChange,
+        // The connectivity functions (038): "ConnectivityMode" and "ConnectionActive" as 160 and 114 read them
+        // (Global), "AppNetworkMode" as 160 reads it (SystemStart), the server's client lists and commands, and
+        // the front panel's connectivity switches.
+        DiscreteControl,
+        RegularOne,
+        ON_CHANGE = Global,
+        EachTriggerEvent = SystemStart,
         RegularInstance = Tenth,
         // The same functions as 158 reads them (it makes them RegularInstance).
         Continuous = RegularInstance,

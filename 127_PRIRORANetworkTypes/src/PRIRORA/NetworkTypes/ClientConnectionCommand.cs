@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum ClientConnectionCommand
     {
         // Members are added by the parts that name them.
+            // Let a remote client into a slot, or disconnect it (038 ServerToClientConnectivity).
+        Connect,
+        Disconnect,
     }
 }

@@ -7,5 +7,8 @@ namespace PRIRORA.NetworkTypes
         Connected,
         Disconnected,
         Stopped,
+        // A remote client's state as the server shows it (038 ServerToClientConnectivity): connected, or not.
+        Applying,
+        Removing,
     }
 }

@@ -20,5 +20,25 @@ namespace PRIRORA.NetworkTypes
         NetworkClient,
         ChannelsClient,
         MeterBridgeClient,
+        Commtone,
+        Node,
+        // Not yet known (038 ConnectivityDiscovery, a new server connection).
+        NotSet,
+        // The meter data clients, each with its own meter data UDP port (038 MeterDestinations).
+        ControlKeyFunction,
+        ControlConsoleFunction,
+        ApplicationFunctionPanel,
+        MeterControlPanel,
+        MeterSurface,
+        SystemControlPanel,
+        ScreenDisplay,
+        MeteringPowerTerminal,
+        MeteringPowerInterface,
+        MeteringPowerIDR,
+        MeteringPowerIP,
+        MeteringCompact,
+        MeteringCompactGeneric,
+        MeteringCompactCore,
+        MeteringBridge,
     }
 }

@@ -5,5 +5,15 @@ namespace PRIRORA.NetworkTypes
     {
         Internal,
         Online,
+        Standard,
+        Normal = Standard,
+        OnlyDataManager,
+        Isolated,
+        // The front panel's own server and a remote one (038 FrontPanelConnectivityFunctions, its "Connectivity Main"
+        // and "Connectivity Remote" switches); Connectivity (038) names the same two modes MAIN and Remote.
+        Local,
+        Preview,
+        MAIN = Local,
+        Remote = Preview,
     }
 }

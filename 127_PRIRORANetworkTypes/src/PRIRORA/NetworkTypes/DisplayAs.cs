@@ -151,6 +151,17 @@ namespace PRIRORA.NetworkTypes
         NameEditable,
         // A rotary encoder slot (093 press and hold duration).
         EncoderSlot,
+        // The app manager's (004) launch button, lit while held; its LED switch showing an app's start state; its
+        // 0 to 100 loading bars.
+        PushButton,
+        LedSwitch,
+        DetailedBar,
+        // The connectivity functions (038): an on/off value, a drop-down list, a function not shown, a slot
+        // assignment notice.
+        Boolean,
+        DropList,
+        Unused,
+        ServerToClientSlotAssignmentValueEventArgs,
         Percent = Percentage,
         LED = Led,
         FileNavigator = FileBrowser,

@@ -50,6 +50,12 @@ namespace PRIRORA.NetworkTypes
         // Units of a two-state value.
         Boolean,
         Raw,
+        // A switch whose value is on or off (004's app manager buttons).
+        On,
+        // The connectivity functions (038): an enum value, a slot notice, no units given.
+        Enum,
+        SignalsText,
+        Unspecified,
         Auto = Native,
         Unknown = DisplayUnitsUnknown,
         Default = Native,

@@ -45,5 +45,8 @@ namespace PRIRORA.NetworkTypes
 
         /// <summary>The status of every item; mergeRequests folds in pending indexed item adds and removes.</summary>
         IEnumerable<ItemStatusData> GetAllProjectItemsStatus(bool mergeRequests);
+
+        /// <summary>Waits up to maxWaitTime for the client's initial restore; false on timeout.</summary>
+        bool WaitForInitialClientRestore(TimeSpan maxWaitTime);
     }
 }

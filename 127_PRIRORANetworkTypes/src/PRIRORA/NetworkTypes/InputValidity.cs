@@ -23,6 +23,11 @@ namespace PRIRORA.NetworkTypes
         // No input validity applies (a label whose labelled function is not known yet, a display only function).
         NotApplicable,
         // Other names the callers give the same three states.
+        // The connectivity functions (038).
+        Switch,
+        ConnectWithOneInput,
+        Enable = InputValid,
+        Disable = InputInvalid,
         Unknown = InputValidUnknown,
         Indifferent = InputValidUnknown,
         DontCare = InputValidUnknown,
@@ -49,6 +54,7 @@ namespace PRIRORA.NetworkTypes
         CompleteInput = InputValid,
         InvalidInput = InputInvalid,
         Everything = InputValid,
+        Secure = InputValid,
         ReadOnlyInput = InputInvalid,
     }
 }

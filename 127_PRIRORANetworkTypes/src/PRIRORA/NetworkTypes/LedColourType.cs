@@ -41,6 +41,9 @@ namespace PRIRORA.NetworkTypes
         // The plain LED colour of the Dante device refresh switch (085).
         Led,
         Grey,
+        // The connectivity functions (038).
+        Active,
+        Plain,
         ColourNone = None,
         Unspecified = NotSet,
         Green_Light = LightGreen,

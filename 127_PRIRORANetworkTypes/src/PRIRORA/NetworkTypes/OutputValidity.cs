@@ -23,6 +23,10 @@ namespace PRIRORA.NetworkTypes
         // Valid, but of a regularity that varies from value to value (190 RegularityIntListViewModel).
         Variable,
         // Other names the callers give the same states.
+        // The connectivity functions (038).
+        Switch,
+        ConnectWithArrayOrByGroup,
+        Enable = OutputValid,
         Unknown = OutputValidUnknown,
         Indifferent = OutputValidUnknown,
         DontCare = OutputValidUnknown,
@@ -47,6 +51,7 @@ namespace PRIRORA.NetworkTypes
         Undefined = OutputValidUnknown,
         ValueValid = OutputValid,
         Everything = OutputValid,
+        Secure = OutputValid,
         ReadOnlyOutput = OutputValid,
     }
 }

@@ -19,5 +19,7 @@ namespace PRIRORA.NetworkTypes
         Tcr,
         DCP12,
         RP120,
+        // The model whose front panel starts in the remote mode (038 FrontPanelConnectivityFunctions).
+        N5,
     }
 }

@@ -35,5 +35,7 @@ namespace PRIRORA.NetworkTypes
     {
         AddClients,
         Remove,
+        // 038 ServerToClientConnectivity applies a client's slot with the command 081 adds the slot tags for.
+        Apply = AddClients,
     }
 }

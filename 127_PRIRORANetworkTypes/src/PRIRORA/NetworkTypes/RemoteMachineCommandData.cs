@@ -8,6 +8,8 @@ namespace PRIRORA.NetworkTypes
     [ProtoContract]
     [KnownType(typeof(RemoteServerCommandData))]
     [ProtoInclude(100, typeof(RemoteServerCommandData))]
+    [KnownType(typeof(RemoteClientCommandData))]
+    [ProtoInclude(101, typeof(RemoteClientCommandData))]
     public class RemoteMachineCommandData
     {
         public RemoteMachineCommandData(RemoteMachineData machine)
@@ -38,5 +40,9 @@ namespace PRIRORA.NetworkTypes
     [ProtoContract]
     public class RemoteClientData : RemoteMachineData
     {
+        /// <summary>The name of the user at the client (038 ServerToClientConnectivity).</summary>
+        [DataMember]
+        [ProtoMember(1)]
+        public string UserName { get; set; }
     }
 }

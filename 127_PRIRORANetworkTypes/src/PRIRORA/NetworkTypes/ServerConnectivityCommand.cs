@@ -10,5 +10,14 @@ namespace PRIRORA.NetworkTypes
         // Attach to the remote server's console with a password, and leave it (190 RemoteConnectionsViewModel).
         AttachToConsole,
         Disconnect,
+        // The front panel's server commands (038 ClientToServerConnectivity): connect to a remote server, its
+        // "Disconnect" action (which 081 reads as the remote disconnect), the password for it, and back to the local
+        // server (FrontPanelConnectivityFunctions names it ConnectToLocalServer).
+        LocalSoftware,
+        DisconnectLocalServer,
+        Connect = RemotelyConnect,
+        Refresh = RemotelyDisconnect,
+        ServerPassword = AttachToConsole,
+        ConnectToLocalServer = LocalSoftware,
     }
 }

@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum ServerDiscoveryStatus
     {
         // Members are added by the parts that name them.
+        // A server no longer advertised, or one found (038 ConnectivityDiscovery).
+        Undiscovered,
+        Discovered,
     }
 }

@@ -82,6 +82,9 @@ namespace PRIRORA.NetworkTypes
         WidgetServiceServer,
         ZBiscuit,
         ZBouncer,
+        // The servers the meter data manager (114) reaches the Server and NetworkWide functions through.
+        Server,
+        NetworkWide,
         // The front panel program, as the function location Front names it.
         Front = FrontPanel,
     }

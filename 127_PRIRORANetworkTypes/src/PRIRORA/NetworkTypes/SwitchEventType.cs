@@ -49,5 +49,7 @@ namespace PRIRORA.NetworkTypes
         SwitchedOff = Off,
         SwitchOpened = Release,
         Toggled = Toggle,
+        // A switch let go (038's connectivity switches).
+        Up = Release,
     }
 }

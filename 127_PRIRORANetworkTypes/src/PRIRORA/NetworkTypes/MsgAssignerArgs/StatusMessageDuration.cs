@@ -7,6 +7,8 @@ namespace PRIRORA.NetworkTypes.MsgAssignerArgs
         Short,
         Standard,
         Long,
+        // Shown until the user has seen it (038's "cannot connect" error).
+        Wait,
         Medium = Standard,
     }
 }
