@@ -4,7 +4,7 @@ using PRIRORA.NetworkTypes;
 
 using PRIRORA.StatusBarLib;
 
-using PRIRORA.UtilsLib.SingletonPatternBase;
+using PRIRORA.UtilsLib;
 
 namespace ConnectivityDiscovery
 {

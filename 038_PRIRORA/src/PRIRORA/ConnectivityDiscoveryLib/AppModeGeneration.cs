@@ -343,12 +343,12 @@ namespace PRIRORA.ConnectivityDiscoveryLib
             lock (accessLock)
             {
                 // Changing only on a real transition keeps repeated calls from re-raising events.
-                if (currentAppMode != AppNetworkMode.localMode)
+                if (currentAppMode != AppNetworkMode.Local)
                 {
                     // The remote index is cleared because, in local mode, GetCurrentValue reports
                     // serverIndex instead.
                     remoteClientIndex = null;
-                    currentAppMode = AppNetworkMode.localMode;
+                    currentAppMode = AppNetworkMode.Local;
                     ListDeployment();
                 }
 
@@ -361,7 +361,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
             {
                 // Only leaves remote mode; a node that is local or already standalone is left
                 // untouched.
-                if (currentAppMode == AppNetworkMode.remoteMode)
+                if (currentAppMode == AppNetworkMode.Remote)
                     SetStandAloneMode();
             }
         }
@@ -370,10 +370,10 @@ namespace PRIRORA.ConnectivityDiscoveryLib
         {
             lock (accessLock)
             {
-                if (currentAppMode != AppNetworkMode.standAlone)
+                if (currentAppMode != AppNetworkMode.StandAlone)
                 {
                     remoteClientIndex = null;
-                    currentAppMode = AppNetworkMode.standAlone;
+                    currentAppMode = AppNetworkMode.StandAlone;
                     ListDeployment();
                 }
             }
@@ -386,9 +386,9 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                 // A null or non-positive index fails the lifted comparison and is ignored. For
                 // example, null > 0 and 0 > 0 are both false. While already remote, a new index is
                 // also ignored; leave remote mode first to change it.
-                if (currentAppMode != AppNetworkMode.remoteMode && remoteIndex > 0)
+                if (currentAppMode != AppNetworkMode.Remote && remoteIndex > 0)
                 {
-                    currentAppMode = AppNetworkMode.remoteMode;
+                    currentAppMode = AppNetworkMode.Remote;
                     remoteClientIndex = remoteIndex;
                     ListDeployment();
                 }
@@ -402,7 +402,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                 // Local mode reports this node's own network index. Remote mode reports the
                 // assigned client index, and standalone reports null because that index was
                 // cleared.
-                int? index = currentAppMode == AppNetworkMode.localMode ? serverIndex : remoteClientIndex;
+                int? index = currentAppMode == AppNetworkMode.Local ? serverIndex : remoteClientIndex;
                 return new AppNetworkModeValueEventArgs
                 {
                     Mode = currentAppMode,

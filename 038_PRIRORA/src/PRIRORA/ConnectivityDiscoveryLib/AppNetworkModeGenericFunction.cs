@@ -12,6 +12,8 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.ConnectivityDiscoveryLib
 {
+    using GenericFunction = PRIRORA.GenericFunctionLib.GenericFunction;
+
     public class AppNetworkModeGenericFunction : GenericFunction
     {
         public AppNetworkModeGenericFunction(string name, AssignerRegularity regularity, int regular, int index, ValueEventArgs initValue) : base(initValue, false) =>

@@ -25,10 +25,12 @@ using PRIRORA.TempestUtils;
 
 using PRIRORA.UtilsLib;
 
-using PRIRORA.UtilsLib.SingletonPatternBase;
+using PRIRORA.UtilsLib;
 
 namespace PRIRORA.ConnectivityDiscoveryLib
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
+
     public class AudioServerConnectivityFunctions
     {
         public const string ServerPasswdFuncName = "Connectivity Server Password";

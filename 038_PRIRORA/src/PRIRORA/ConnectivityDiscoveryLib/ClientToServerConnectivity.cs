@@ -17,6 +17,8 @@ using PRIRORA.CmdInterp;
 
 namespace PRIRORA.ConnectivityDiscoveryLib
 {
+    using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
+
     /// <summary>
     /// Tracks discovered servers, publishes the displayable list to the front panel and carries out
     /// connection commands from the GUI or the assigner command function.
@@ -157,7 +159,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                                 // Connect then fails the version check or logs an error,
                                 // Disconnect only resets the component types, and ServerPassword
                                 // dereferences the null.
-                                var scd = _allServerConnectionData.FirstOrDefault(s => s.EndPointIpAddress == e.CommandData.MachineIpAddr);
+                                var scd = _allServerConnectionData.FirstOrDefault(s => s.EndPointIpAddress == e.CommandData.MachineIpAddress);
 
                                 DoServerConnectionCommand(localData.ConnectionCommand, scd, localData.ConnectionPassword);
                             }

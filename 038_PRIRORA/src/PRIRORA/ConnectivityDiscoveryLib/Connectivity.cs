@@ -1,12 +1,12 @@
 using System;
 using PRIRORA.AssignerLib;
 using PRIRORA.CmdInterp;
-using PRIRORA.NetworkAuthenticationLib;
-using PRIRORA.NetworkClientManagerLib;
+using PRIRORA.NetworkAuthentication;
+using PRIRORA.NetworkConnectedClientManagerLib;
 using PRIRORA.NetworkConnectionManagerLib;
 using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.TempestUtilsLib;
+using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
 
 

@@ -6,7 +6,7 @@ using System.Threading;
 using Options;
 using PRIRORA.CmdInterp;
 using PRIRORA.NetworkAuthentication;
-using PRIRORA.NetworkClientManagerLib;
+using PRIRORA.NetworkConnectedClientManagerLib;
 using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkUtils;
@@ -94,15 +94,14 @@ namespace PRIRORA.ConnectivityDiscoveryLib
         }
 
         /// <summary>
-        /// Matches by reference through List.Remove. A copy from CopyConnections or from the event
-        /// does not match unless ServerConnectionData overrides Equals.
+        /// Matches by Address, as callers hold copies (from CopyConnections or from the event).
         /// </summary>
         public bool RemoveConnection(ServerConnectionData connection)
         {
             TraceLog.TraceEvent(TraceEventType.Information, 0, $"RemoveConnection: called with '{connection.EndpointMachineName}' {connection.ServerStatus} {connection.DiscoveryStatus}" );
             lock (_connectionsLock)
             {
-                bool res = _connectionArray.Remove(connection);
+                bool res = _connectionArray.RemoveAll(conn => conn.Address == connection.Address) > 0;
 
                 if (res)
                 {
@@ -199,7 +198,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                             {
                                 // Remote mode is only set from this path when the app is not in
                                 // LocalMode.
-                                if (Singleton<Connectivity>.Instance.NetworkMode.AppMode != AppNetworkMode.LocalMode)
+                                if (Singleton<Connectivity>.Instance.NetworkMode.AppMode != AppNetworkMode.Local)
                                 {
                                     TraceLog.TraceEvent(TraceEventType.Information, 0, $"Marking Server at {connection.EndPointIpAddress} as remotely connected to with index {connection.Index.Value}");
 

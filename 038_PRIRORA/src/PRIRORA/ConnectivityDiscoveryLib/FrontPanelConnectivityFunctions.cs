@@ -18,10 +18,12 @@ using PRIRORA.TempestUtils;
 
 using PRIRORA.UtilsLib;
 
-using PRIRORA.UtilsLib.SingletonPatternBase;
+using PRIRORA.UtilsLib;
 
 namespace PRIRORA.ConnectivityDiscoveryLib
 {
+    using AssignerClient = PRIRORA.DraneNo.AssignerClient;
+
     public class
         FrontPanelConnectivityFunctions : ConnectivitySetter
     {

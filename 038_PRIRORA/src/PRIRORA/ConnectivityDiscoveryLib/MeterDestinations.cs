@@ -13,6 +13,8 @@ using PRIRORA.NetworkTypes;
 
 namespace PRIRORA.ConnectivityDiscoveryLib
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
+
     // This class listens for client connection changes and publishes the list of
     // meter data destinations (address:port) of the connected clients that want meter data.
 

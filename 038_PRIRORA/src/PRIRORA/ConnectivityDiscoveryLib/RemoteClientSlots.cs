@@ -10,6 +10,8 @@ using System.Linq;
 
 namespace PRIRORA.ConnectivityDiscoveryLib
 {
+    using Project = PRIRORA.ProjectLib.Project;
+
     /// <summary>
     /// There isn't really any association with connectivity, but this
     /// class gets passed the same way as the app mode data from the

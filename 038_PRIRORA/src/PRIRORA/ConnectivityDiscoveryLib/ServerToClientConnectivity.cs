@@ -19,6 +19,8 @@ using PRIRORA.TempestUtils;
 
 namespace PRIRORA.ConnectivityDiscoveryLib
 {
+    using Project = PRIRORA.ProjectLib.Project;
+
     /// <summary>
     /// Tracks remote clients that are authenticating, assigns them connection slots, publishes
     /// their list, status and available commands to control displays, and acts on the connect or
@@ -300,12 +302,12 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                     MyTraceSource.TraceEvent(TraceEventType.Information, 0, "OnConnectionCommandReceive: Called with {0}", rcd);
                     if (rcd.ConnectionCommand == ClientConnectionCommand.Connect)
                     {
-                        AuthenticateAndAssignSlotToClient(rcd.MachineIpAddr, rcd.MachineComponentType, rcd.SlotAssignmentIndex);
+                        AuthenticateAndAssignSlotToClient(rcd.MachineIpAddress, rcd.MachineComponentType, rcd.SlotAssignmentIndex);
                         return;
                     }
                     if (rcd.ConnectionCommand == ClientConnectionCommand.Disconnect)
                     {
-                        DisconnectAndDeassignClientSlot(rcd.MachineIpAddr, rcd.MachineComponentType, rcd.SlotAssignmentIndex);
+                        DisconnectAndDeassignClientSlot(rcd.MachineIpAddress, rcd.MachineComponentType, rcd.SlotAssignmentIndex);
                     }
                 }
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
@@ -164,6 +165,22 @@ namespace PRIRORA.NetworkUtils
             }
             
             return m_mainNetworkInterface.MacAddress;
+        }
+
+        /// <summary>
+        /// True when the host (an address, "localhost" or this machine's name) is this machine.
+        /// </summary>
+        public static bool IsLocalHost(string host)
+        {
+            if (!IPAddress.TryParse(host, out IPAddress address))
+            {
+                return string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase) ||
+                       string.Equals(host, Dns.GetHostName(), StringComparison.OrdinalIgnoreCase);
+            }
+
+            return IPAddress.IsLoopback(address) ||
+                   System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+                       .Any(i => i.GetIPProperties().UnicastAddresses.Any(u => u.Address.Equals(address)));
         }
     };
 }

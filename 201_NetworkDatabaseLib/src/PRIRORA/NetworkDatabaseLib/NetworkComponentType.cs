@@ -71,7 +71,8 @@ namespace PRIRORA.NetworkDatabaseLib
         BROADCAST_ASSIGNER = GraphicsControl,
         MeterDataManagerService = 1L << 25,
         MeterDataStorageService = 1L << 26,
-        MDM = 1L << 27,
+        // The meter data manager program, as the other version of its start names it.
+        MDM = MeterDataManagerService,
         AccessControlManager = 1L << 28,
         NetworkDisplay = AccessControlManager,
         Derived_System_Start_Synergy = 1L << 29,

@@ -19,7 +19,7 @@ namespace PRIRORA.NetworkDatabaseLib
         }
 
         /// <summary>The id under which the system start sequencer knows the program of that kind.</summary>
-        public static string GetSystemStartSequencerId(NetworkComponentType networkComponentType)
+        public static string GetSystemStartSequencerId(this NetworkComponentType networkComponentType)
         {
             return CanonicalName(networkComponentType);
         }
