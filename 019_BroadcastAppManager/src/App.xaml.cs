@@ -60,7 +60,7 @@ namespace BroadcastAppManager
 		[DebuggerNonUserCode]
 		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
 		[STAThread]
-		public static void PublishQueue()
+		public static void Main()
 		{
 			DomainSite app = new DomainSite();
 			app.ResolveTreeNode();

@@ -58,7 +58,7 @@ namespace BroadcastAppManager
 		protected override void ConfigureInitParameters()
 		{
 			base.ConfigureInitParameters();
-			// Runs as a non-server assigner; CreateAssigner below returns the local FileSite.
+			// Runs as a non-server assigner; CreateAssigner below returns the local TreeNodeSite.
 			base.InitParameters.AddParameter("AddWpfInitSections.IsAssignerServer", false);
 			base.InitParameters.AddParameter("InitTelnetAndSeverity.Prompt", "BroadcastAppManager");
 			base.InitParameters.AddParameter("InitTelnetAndSeverity.TelnetPort", 2449);
@@ -88,9 +88,9 @@ namespace BroadcastAppManager
 			AssignerControlViewModel.SetSurfaceIdProvider(Singleton<SurfaceIdProvider>.Instance);
 		}
 
-		protected override Assigner CreateAssigner(InitParameters parameters)
+		protected override PRIRORA.AssignerLib.Assigner CreateAssigner(InitParameters parameters)
 		{
-			return new FileSite();
+			return new TreeNodeSite();
 		}
 
 		private void ConfigureBeginSection(InitSection section)

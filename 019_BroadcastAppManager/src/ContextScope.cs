@@ -18,8 +18,8 @@ namespace BroadcastAppManager
 
         private static readonly SeverityTraceSource s_trace = new SeverityTraceSource("BroadcastAppManagerGroups");
 
-        public static readonly ControlGroupId sessionToken = new ControlGroupId("BroadcastAppManagerControls", AssignerRegularity.Instance, 0, 0);
-        public static readonly FunctionGroupId versionCollection = new FunctionGroupId("BroadcastAppManagerFunctions", AssignerRegularity.Instance, 0, 0);
+        public static readonly ControlGroupId sessionToken = new ControlGroupId("BroadcastAppManagerControls", AssignerRegularity.Local, 0, 0);
+        public static readonly FunctionGroupId versionCollection = new FunctionGroupId("BroadcastAppManagerFunctions", AssignerRegularity.Local, 0, 0);
 
         /// <summary>
         /// Must list the same apps as SolutionTable.CopyActivity; the control and function names

@@ -2,10 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
-using PRIRORA.UIFramework.Data;
-using PRIRORA.UIFramework.Graphics;
 using PRIRORA.NetworkDatabaseLib;
-using PRIRORA.RalneRenLib.UI;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework;
 using PRIRORA.GenericFunctionLib;
@@ -14,7 +11,6 @@ using PRIRORA.RalneRen;
 using PRIRORA.AppManager.Data;
 using PRIRORA.UtilsLib;
 using PRIRORA.AssignerGroups;
-using PRIRORA.Assigner;
 
 namespace BroadcastAppManager
 {
@@ -61,9 +57,9 @@ namespace BroadcastAppManager
         {
             base.Load();
             // Children are loaded and the assigner controls built inside this one scope, so both
-            // use the App Manager regularity with Regular and Index 0; disposal happens only after
+            // use the Local regularity with Regular and Index 0; disposal happens only after
             // both finish.
-            using (var assignerScope = new AssignerScope { Regularity = AssignerRegularity.AppManager, Regular = 0, Index = 0 })
+            using (var assignerScope = new AssignerScope { Regularity = AssignerRegularity.Local, Regular = 0, Index = 0 })
             {
                 // base.Load runs first, then the children load before the assigner controls are
                 // built.

@@ -3,7 +3,7 @@ namespace BroadcastAppManager
     using PRIRORA.AssignerLib;
 
     /// <summary>
-    /// Built by ServerOptions.CreateAssigner; the same fixed base arguments are used for every
+    /// Built by AssistantDictionary.CreateAssigner; the same fixed base arguments are used for every
     /// instance.
     /// </summary>
     internal class TreeNodeSite : LocalAssigner

@@ -71,6 +71,7 @@ namespace GenericFunctionLib.Tests
         public void NotifyCommandModeChange(CommandMode mode) => throw new NotSupportedException();
         public void SetInteractiveGcMode() => throw new NotSupportedException();
         public void SetLowLatencyGcMode() => throw new NotSupportedException();
+        public bool WaitForInitialClientRestore(TimeSpan maxWaitTime) => throw new NotSupportedException();
         public void ClearUnsavedStatusFlag(string projectItemName) => throw new NotSupportedException();
         public bool GetUnsavedStatus(string projectItemName) => throw new NotSupportedException();
         public IEnumerable<ItemStatusData> GetAllProjectItemsStatus(bool mergeRequests) => throw new NotSupportedException();

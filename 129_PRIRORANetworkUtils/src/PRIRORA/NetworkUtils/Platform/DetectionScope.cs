@@ -6,6 +6,8 @@ namespace PRIRORA.NetworkUtils.Platform
     public enum DetectionScope
     {
         LocalOnly,
-        All
+        All,
+        // All the machine's physical adapters, as the app manager (019) names the scope.
+        Physical = All,
     }
 }

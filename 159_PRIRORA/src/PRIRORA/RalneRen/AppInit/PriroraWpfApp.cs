@@ -9,6 +9,7 @@ using PRIRORA.RalneRen.Platform;
 using PRIRORA.Diagnostics.Platform.DispatcherWork;
 using System.Windows.Threading;
 using PRIRORA.Diagnostics.Platform.DispatcherWork.Commands;
+using DispatcherUtils = PRIRORA.GUIUtils.DispatcherUtils;
 
 namespace PRIRORA.RalneRen.AppInit
 {

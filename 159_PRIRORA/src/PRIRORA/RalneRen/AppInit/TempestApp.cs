@@ -11,7 +11,6 @@ using PRIRORA.SystemStartSequencerClientLib;
 using PRIRORA.TempestUtils;
 using PRIRORA.Utils.NativeInterop.Win32;
 using PRIRORA.RalneRen.Platform;
-using PRIRORA.RalneRen.Platform.Cryptography;
 using PRIRORA.RalneRen.Platform.Telnet;
 using PRIRORA.TalbeVik;
 using PRIRORA.TalbeVik.Cryptography;
@@ -27,9 +26,12 @@ using Exception = System.Exception;
 using Thread = System.Threading.Thread;
 using Environment = System.Environment;
 using ServerLocation = PRIRORA.NetworkTypes.ServerLocation;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace PRIRORA.RalneRen.AppInit
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
+
     public partial class TempestApp : PriroraApp
     {
         private Assigner assigner;
@@ -55,7 +57,7 @@ namespace PRIRORA.RalneRen.AppInit
             // name. It only makes a difference on Windows Embedded; a PC build is always reported
             // as Pc.
             var isMeterbridge = UtilsLib.ProcessUtil.ExecutableName.IndexOf("meterbridge", StringComparison.InvariantCultureIgnoreCase) >= 0;
-            TalbeVik.ProcessUtil.SetHardwarePlatform(UtilsLib.Platform.ProcessUtil.IsRunningOnWindowsEmbedded ? isMeterbridge ? HardwarePlatform.Meterbridge : HardwarePlatform.Console : HardwarePlatform.Pc);
+            TalbeVik.ProcessUtil.SetHardwarePlatform(UtilsLib.Platform.ProcessUtil.IsRunningOnWindowsEmbedded ? isMeterbridge ? HardwarePlatform.TempestMeterBridge : HardwarePlatform.TempestConsole : HardwarePlatform.Pc);
             TalbeVik.ProcessUtil.SetSoftwarePlatform(UtilsLib.Platform.ProcessUtil.IsRunningOnWindowsEmbedded ? SoftwarePlatform.WindowsEmbedded : SoftwarePlatform.Windows);
 
             ListThreads.Init();
@@ -118,6 +120,11 @@ namespace PRIRORA.RalneRen.AppInit
             s_trace.TraceEvent(TraceEventType.Information, 0, "TempestApp.DoBeginShutDownTasks");
         }
 
+        protected virtual void DoShutDownTasks(object sender, EventArgs eventArgs)
+        {
+            s_trace.TraceEvent(TraceEventType.Information, 0, "TempestApp.DoShutDownTasks");
+        }
+
         protected InitProgressReporter CreateInitProgressReporter(int progress)
         {
             return new InitProgressReporter(s_trace, progress);
@@ -164,9 +171,15 @@ namespace PRIRORA.RalneRen.AppInit
             bool includeDispatcherExceptions;
             if (parameters.TryGetParameter("RegisterForUnhandledExceptions.IncludeDispatcherExceptions", out includeDispatcherExceptions) && includeDispatcherExceptions)
             {
-                System.Windows.Application.Current.Dispatcher.UnhandledException += Dispatcher_UnhandledException;
+                RegisterForDispatcherExceptions();
             }
             System.Threading.Tasks.TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
+        }
+
+        // Apart, so that a console program (under Mono, which has no WPF) never loads WPF.
+        private static void RegisterForDispatcherExceptions()
+        {
+            System.Windows.Application.Current.Dispatcher.UnhandledException += Dispatcher_UnhandledException;
         }
 
         private void SetThreadCulture(InitParameters parameters)
@@ -398,7 +411,7 @@ namespace PRIRORA.RalneRen.AppInit
             var threadTest = new ThreadTest(80, true);
             threadTest.ThreadTestMessageCallback += (s, e) =>
             {
-                StatusBarLib.StatusBar.SendMessage(new NetworkTypes.DebugErrorMsgEventArgs(e.Message, MsgAssignerArgs.StatusMessageDuration.High));
+                StatusBarLib.StatusBar.SendMessage(new NetworkTypes.DebugErrorMsgEventArgs(e.Message, MsgAssignerArgs.StatusMessageDuration.Long));
             };
         }
 
@@ -435,7 +448,7 @@ namespace PRIRORA.RalneRen.AppInit
 
             GarbageTest.GarbageTestMessageCallback += (s, e) =>
             {
-                StatusBarLib.StatusBar.SendMessage(new NetworkTypes.DebugErrorMsgEventArgs(e.Message, MsgAssignerArgs.StatusMessageDuration.High));
+                StatusBarLib.StatusBar.SendMessage(new NetworkTypes.DebugErrorMsgEventArgs(e.Message, MsgAssignerArgs.StatusMessageDuration.Long));
             };
 
 #pragma warning disable 168
@@ -538,7 +551,7 @@ namespace PRIRORA.RalneRen.AppInit
             // original exception is marked handled.
             try
             {
-                StatusBarLib.StatusBar.SendMessage(new WarningMsgEventArgs("An unexpected event occurred.", MsgAssignerArgs.StatusMessageDuration.High));
+                StatusBarLib.StatusBar.SendMessage(new WarningMsgEventArgs("An unexpected event occurred.", MsgAssignerArgs.StatusMessageDuration.Long));
 
                 s_trace.TraceEvent(TraceEventType.Critical, 0, "Unhandled Dispatcher exception: {0}", e.Exception);
 
@@ -582,6 +595,7 @@ namespace PRIRORA.RalneRen.AppInit
         private void OnSssBeginClose()
         {
             s_trace.TraceEvent(TraceEventType.Critical, 0, "SSS BeginClose request.");
+            ShutdownViaSssRequested = true;
             // The progress subscription is added on BeginClose and removed on Close, so shutdown
             // progress is forwarded to the sequencer only between the two requests.
             UtilsLib.LifetimeManagement.OnBeginShutDownProgressCombiner.ProgressChanged += OnBeginShutDownProgressChanged;

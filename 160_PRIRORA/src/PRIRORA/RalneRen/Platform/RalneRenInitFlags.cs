@@ -25,5 +25,10 @@ namespace PRIRORA.RalneRen.Platform
 		ConsoleNameConfiguration	   = 0x0100,
 		ConsoleNameViewer			   = 0x0200,
 		DanteOwnershipNameViewer	   = 0x0400,
+		/// <summary>
+		/// Named by the app manager (019); RalneRenInit.Init starts nothing for them.
+		/// </summary>
+		ApplicationLoggingMask		   = 0x0800,
+		DatabaseLoggingMask			   = 0x1000,
 	}
 }
