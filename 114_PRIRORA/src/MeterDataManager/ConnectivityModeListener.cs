@@ -5,6 +5,8 @@ using System;
 
 namespace MeterDataManager
 {
+	using Assigner = PRIRORA.AssignerLib.Assigner;
+
 	internal class ConnectivityModeListener : Singleton<ConnectivityModeListener>
 	{
 		internal event EventHandler ConnectivityModeChanged;

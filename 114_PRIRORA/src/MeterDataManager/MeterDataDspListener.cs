@@ -10,7 +10,7 @@ using PRIRORA.UtilsLib;
 
 namespace MeterDataManager
 {
-	internal class MeterDataDspListener
+	internal class UdpMeterDataReceiver
 	{
 		private static readonly SeverityTraceSource Log = new SeverityTraceSource("MeterDataDspListener", SourceLevels.Information);
 
@@ -269,7 +269,7 @@ namespace MeterDataManager
 		private bool noDataReported;
 		private bool dataArrivingReported;
 
-		public MeterDataDspListener(ForwardedMeterSource source, MeterDataForwarder forwarder)
+		public UdpMeterDataReceiver(ForwardedMeterSource source, MeterDataForwarder forwarder)
 		{
 			meterSource = source;
 			this.forwarder = forwarder;

@@ -55,6 +55,14 @@ namespace PRIRORA.AssignerNetworked
 
         public bool HasClients => clients.HideServer() > 0;
 
+        /// <summary>
+        /// The client of the server at that location, or null when this assigner has none there.
+        /// </summary>
+        public AssignerClient ClientForServerLocation(ServerLocation serverLocation)
+        {
+            return clients.DeployAddin(serverLocation);
+        }
+
         public void OpenService()
         {
             serviceManager.Open();

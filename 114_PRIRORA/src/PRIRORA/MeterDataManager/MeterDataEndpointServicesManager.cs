@@ -24,7 +24,7 @@ namespace PRIRORA.MeterDataManager
 		private PRIRORA.NetworkServiceManagerLib.SingletonManagedService<PRIRORA.MeterDataServices.IMeterDataDistributorService> distributorManagedService;
 		private PRIRORA.MeterDataManager.Services.RawMeterDataService rawMeterDataService;
 		private PRIRORA.MeterDataManager.Services.MeterDataForwarderService forwarderService;
-		private global::MeterDataManager.SelectionInfoPluginEventArgs distributorService;
+		private MeterDataDistributorService distributorService;
 		private static readonly Tabulator<(string Name,bool IsOpen,bool IsAvailable,string MeterDataEndpoints)> ServicesTable = new Tabulator<(string, bool, bool, string)>(
 			new ColumnDefinition<(string, bool, bool, string)>("Name", x => x.Item1),
 			new ColumnDefinition<(string, bool, bool, string)>("Is Open", x => x.Item2),
@@ -99,7 +99,7 @@ namespace PRIRORA.MeterDataManager
 		{
 			rawMeterDataService = new PRIRORA.MeterDataManager.Services.RawMeterDataService();
 			forwarderService = new PRIRORA.MeterDataManager.Services.MeterDataForwarderService();
-			distributorService = new global::MeterDataManager.SelectionInfoPluginEventArgs();
+			distributorService = new MeterDataDistributorService();
 			endpointServices = new MeterDataEndpointService[]
 			{
 				rawMeterDataService,

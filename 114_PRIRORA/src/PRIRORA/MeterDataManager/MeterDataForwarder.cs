@@ -61,8 +61,8 @@ namespace PRIRORA.MeterDataManager
             // The handlers are attached before the receivers exist, so an event raised during
             // construction could find _receivers partly filled.
             _meterDataEndpointMgr = PRIRORA.UtilsLib.Singleton<MeterDataEndpointServicesManager>.Instance;
-            _meterDataEndpointMgr.MeterDataEndpointsChangedEvent += MeterDataEndpointsChangedHandler;
-            _meterDataEndpointMgr.LocalMeterDataEndpointPortReadyEvent += LocalMeterDataEndpointPortReadyHandler;
+            _meterDataEndpointMgr.MeterDataEndpointsChanged += MeterDataEndpointsChangedHandler;
+            _meterDataEndpointMgr.ConfigurationChanged += LocalMeterDataEndpointPortReadyHandler;
             // Receivers are created only for the sources the options enable. Later lookups treat a
             // missing receiver as "unsupported source".
             MakeReceiver(ForwardedMeterSource.MeterDataManager);
@@ -77,7 +77,7 @@ namespace PRIRORA.MeterDataManager
             }
             // This call is needed because the ready event may already have fired before the
             // handler was attached, and it would not fire again.
-            ReceiveAddressesUpdate(); // In case LocalMeterDataEndpointPortReadyEvent is already active, eg LCCsims.
+            ReceiveAddressesUpdate(); // In case ConfigurationChanged has already fired, eg LCCsims.
 
             RegisterCommands();
         }
@@ -92,24 +92,24 @@ namespace PRIRORA.MeterDataManager
         /// </summary>
         private void ReceiveAddressesUpdate()
         {
-            bool localEndpointActive = PRIRORA.UtilsLib.Singleton<MeterDataEndpointServicesManager>.Instance.IsLocalMeterDataEndpointActive;
+            bool localEndpointActive = PRIRORA.UtilsLib.Singleton<MeterDataEndpointServicesManager>.Instance.RawMeterDataServiceOpen;
             UdpMeterDataReceiver receiver;
 
             if (_receivers.TryGetValue(ForwardedMeterSource.DawControl, out receiver))
             {
-                receiver.Enabled = localEndpointActive;
+                receiver.ShouldReceiveMeterData = localEndpointActive;
             }
             if (_receivers.TryGetValue(ForwardedMeterSource.DspPrimary, out receiver))
             {
-                receiver.Enabled = localEndpointActive;
+                receiver.ShouldReceiveMeterData = localEndpointActive;
             }
             if (_receivers.TryGetValue(ForwardedMeterSource.DspSecondary, out receiver))
             {
-                receiver.Enabled = localEndpointActive;
+                receiver.ShouldReceiveMeterData = localEndpointActive;
             }
             if (_receivers.TryGetValue(ForwardedMeterSource.MeterDataManager, out receiver))
             {
-                receiver.Enabled = !localEndpointActive;
+                receiver.ShouldReceiveMeterData = !localEndpointActive;
             }
         }
 
@@ -141,7 +141,7 @@ namespace PRIRORA.MeterDataManager
             {
                 address = IPAddress.None;
             }
-            receiver.UpdateReceivingAddress(address);
+            receiver.SetSenderAddress(address);
         }
 
 
@@ -159,13 +159,13 @@ namespace PRIRORA.MeterDataManager
                 _severityTraceSource.TraceEvent(TraceEventType.Error, 0, "SetNewMeterSourceIpAddress given unsupported meter source {0}.", forwardedMeterSource);
                 return;
             }
-            receiver.UpdateReceivingAddress(remoteSenderIpAddress);
+            receiver.SetSenderAddress(remoteSenderIpAddress);
         }
         #endregion
 
         #region MeterDataEndpointsChangedHandler and Interface to SetNewForwardEndPointList
 
-        void MeterDataEndpointsChangedHandler(object sender, MeterDataEndpointsArgs e)
+        void MeterDataEndpointsChangedHandler(object sender, MeterDataEndpointsChangedEventArgs e)
         {
             SetNewForwardEndPointList(e.MeterDataEndpoints);
         }
@@ -294,7 +294,7 @@ namespace PRIRORA.MeterDataManager
                     {
                         // The socket is closed before the entry is dropped, so no sender is left
                         // with an open port.
-                        _forwarders[endpoint].ClosePort();
+                        _forwarders[endpoint].Close();
                         _forwarders.Remove(endpoint);
                         _forwardersCopy = _forwarders.Values.ToList<UdpMeterDataSender>();
                     }
@@ -315,7 +315,7 @@ namespace PRIRORA.MeterDataManager
                 {
                     foreach(KeyValuePair<String, UdpMeterDataSender> s in _forwarders)
                     {
-                        s.Value.ClosePort();
+                        s.Value.Close();
                     }
                     _forwarders.Clear();
                     _forwardersCopy = _forwarders.Values.ToList<UdpMeterDataSender>();
@@ -461,7 +461,7 @@ namespace PRIRORA.MeterDataManager
                 foreach (KeyValuePair<String, UdpMeterDataSender> s in _forwarders)
                 {
                     Console.WriteLine("Forwarder: \"{0}\": ", s.Key);
-                    s.Value.ShowSocketState();
+                    s.Value.ShowConnection();
                 }
             }
         }
@@ -473,7 +473,7 @@ namespace PRIRORA.MeterDataManager
             {
                 Console.WriteLine("  {0}: \"{1}\" ({2})",
                     kp.Key,
-                    kp.Value.RemoteSenderIpAddress == null ? "NULL!" : kp.Value.RemoteSenderIpAddress.ToString(),
+                    kp.Value.SenderAddress == null ? "NULL!" : kp.Value.SenderAddress.ToString(),
                     kp.Key == ForwardedMeterSource.DspPrimary || kp.Key == ForwardedMeterSource.DspSecondary ? (kp.Key == _activeSender ? "in use" : "fallback") : "only source");
             }
         }
@@ -647,14 +647,14 @@ namespace PRIRORA.MeterDataManager
             foreach (KeyValuePair<String, UdpMeterDataSender> kv in _forwarders)
             {
                 Console.WriteLine(tabs + "  Forwarder for " + kv.Key);
-                kv.Value.ShowConfiguration(tabs + "    ");
+                kv.Value.Dump(tabs + "    ");
             }
             Console.WriteLine(tabs + "Listeners:");
             foreach (KeyValuePair<ForwardedMeterSource, UdpMeterDataReceiver> kv in _receivers)
             {
                 Console.WriteLine(string.Format("{0}  Listener for {1}", tabs, kv.Key));
 
-                kv.Value.ShowConfiguration(tabs + "    ");
+                kv.Value.PrintStatus(tabs + "    ");
             }
             Console.WriteLine(string.Format("{0}Active DSP meter source: {1}", tabs, _activeSender));
             // A result of 0 is reported as "Never", even if it is a real tick value.
@@ -671,7 +671,7 @@ namespace PRIRORA.MeterDataManager
 
             public void Forward(UdpMeterDataSender sender)
             {
-                sender.Send(Data);
+                sender.SendData(Data);
             }
         }
     }

@@ -14,9 +14,13 @@ using MeterDataServices;
 using PRIRORA.MeterDataManager;
 using PRIRORA.UtilsLib;
 using PRIRORA;
+using PRIRORA.NetworkDatabaseLib;
+using PRIRORA.NetworkUtils;
 
 namespace PRIRORA.MeterDataManager
 {
+    using AssignerClient = PRIRORA.DraneNo.AssignerClient;
+
     public class MeterDataManagerAssigner : ConnectedAssigner, IReportsAssignerDictionarySizes
     {
         private static readonly SeverityTraceSource _severityTraceSource = new SeverityTraceSource("MeterDataManagerAssigner");
@@ -27,6 +31,41 @@ namespace PRIRORA.MeterDataManager
         private const String DspMeterSourceIpAddrControlName = "DspMeterSourceIpAddresses";
         private const String DawMeterSourceIpAddrControlName = "DawMeterSourceIpAddress";
         private readonly MeterDataForwarder _meterDataForwarder;
+
+        /// <summary>
+        /// A client of the audio server, whose functions give the DSP and DAW meter sources (Server) and the
+        /// connectivity mode (NetworkWide). The sources' addresses, and the host of the meter data service this
+        /// manager takes its data from, go to the forwarder.
+        /// </summary>
+        public MeterDataManagerAssigner()
+            : base(ServerLocation.Local, NetworkComponentTypeHelper.ToComponentType(NetworkDatabase.Instance.ComponentType),
+                Singleton<HostNetworkInfo>.Instance,
+                AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
+                AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(),
+                null, false, false, false,
+                new[]
+                {
+                    new ClientCreationInfo { ServerLocation = ServerLocation.Server, ServerNetworkComponentType = NetworkComponentType.AudioServer },
+                    new ClientCreationInfo { ServerLocation = ServerLocation.NetworkWide, ServerNetworkComponentType = NetworkComponentType.AudioServer },
+                })
+        {
+            // Made once this assigner exists: the forwarder's endpoint services assign their controls through it.
+            _meterDataForwarder = new MeterDataForwarder();
+            _assignerDictionarySizeManager = new AssignerDictionarySizeManager(this);
+
+            EventAssignerControl dspControl = new EventAssignerControl(DspMeterSourceIpAddrControlName, AssignerRegularity.Partner, 0, 0);
+            dspControl.DisplayChanged += DspMeterSourceIpAddrCtrlOnDisplayChanged;
+            if (Options.Options.HasDawControl)
+            {
+                EventAssignerControl dawControl = new EventAssignerControl(DawMeterSourceIpAddrControlName, AssignerRegularity.Partner, 0, 0);
+                dawControl.DisplayChanged += DawMeterSourceIpAddrCtrlOnDisplayChanged;
+            }
+            ClientForServerLocation(ServerLocation.Server).ConnectionChanged += AssignerOnConnectionChanged;
+
+            MeterDataServiceClientsManager clientsManager = UtilsLib.Singleton<MeterDataServiceClientsManager>.Instance;
+            clientsManager.RawMeterServiceHostIpChanged += MeterDataServiceEndpointHostChangedEventHandler;
+            clientsManager.MeterDataForwarderServiceHostIpChanged += MeterDataForwarderServiceEndpointHostChangedEventHandler;
+        }
 
         /// <summary>
         /// The raw meter data service takes precedence. The source is cleared to None only when

@@ -131,7 +131,7 @@ namespace PRIRORA.MeterDataManager
                             m_MeterDataForwarderServiceClient.DisconnectFromService();
                         }
 
-                        ConnectivityMode connectivityMode = Singleton<MeterDataManagerSettings>.Instance.ConnectivityMode;
+                        ConnectivityMode connectivityMode = Singleton<global::MeterDataManager.ConnectivityModeListener>.Instance.ConnectivityMode;
                         if (connectivityMode == ConnectivityMode.Normal)
                         {
                             if (!m_rawMeterDataServiceClient.ConnectionStarted)

@@ -12,7 +12,7 @@ namespace PRIRORA.MeterDataManager
     /// Sends byte buffers as UDP datagrams to one fixed address and port, without blocking the
     /// caller.
     /// </summary>
-    class UdpDataForwarder
+    class UdpMeterDataSender
     {
         static private readonly SeverityTraceSource s_trace = new SeverityTraceSource("UdpDataForwarder");
 
@@ -24,7 +24,7 @@ namespace PRIRORA.MeterDataManager
 
         private UdpClient m_udpclient;
 
-        public UdpDataForwarder(string Destination, int port)
+        public UdpMeterDataSender(string Destination, int port)
         {
             // A malformed address throws here, outside the try, so the constructor fails. A socket
             // error inside the try is only logged and leaves the instance unable to send.
@@ -91,7 +91,7 @@ namespace PRIRORA.MeterDataManager
         {
             try
             {
-                UdpDataForwarder dataForwarder = (UdpDataForwarder)ar.AsyncState;
+                UdpMeterDataSender dataForwarder = (UdpMeterDataSender)ar.AsyncState;
                 UdpClient udpclient = dataForwarder.m_udpclient;
                 if (udpclient != null)
                 {
