@@ -2,6 +2,7 @@ using PRIRORA.AssignerLib;
 using PRIRORA.MeterDataManager;
 using PRIRORA.NetworkConnectionManagerLib;
 using PRIRORA.NetworkDatabaseLib;
+using PRIRORA.NetworkUtils.Platform;
 using PRIRORA.RalneRen.AppInit;
 using PRIRORA.TalbeVik;
 using PRIRORA.UtilsLib;

@@ -127,12 +127,34 @@ namespace PRIRORA.NetworkServiceManagerLib
                 m_addressesAndBindings = m_bindings
                     .Select(binding => new AddressAndBinding(GetAddressForScheme(binding.Scheme), binding))
                     .ToList();
+                ReplaceNamedPipesUnderMono();
                 return;
             }
 
             if (m_schemes != null)
             {
                 m_addressesAndBindings = GetAddressesAndBindingsForSchemes(m_schemes).ToList();
+                ReplaceNamedPipesUnderMono();
+            }
+        }
+
+        /// <summary>
+        /// Under Mono, whose WCF carries no duplex session over named pipes and whose pipe listener spins printing to
+        /// the console, a service offers TCP instead of named pipes (on this machine's main address, as its other TCP
+        /// endpoints), so its clients take TCP.
+        /// </summary>
+        private void ReplaceNamedPipesUnderMono()
+        {
+            if (Type.GetType("Mono.Runtime") == null || !m_addressesAndBindings.Any(a => a.Binding.Scheme == Uri.UriSchemeNetPipe))
+            {
+                return;
+            }
+            bool hasTcp = m_addressesAndBindings.Any(a => a.Binding.Scheme == Uri.UriSchemeNetTcp);
+            m_addressesAndBindings = m_addressesAndBindings.Where(a => a.Binding.Scheme != Uri.UriSchemeNetPipe).ToList();
+            if (!hasTcp)
+            {
+                m_addressesAndBindings.Add(new AddressAndBinding(GetAddressForScheme(Uri.UriSchemeNetTcp),
+                    DefaultBindings.MakeLargeMessageTcpBinding()));
             }
         }
 

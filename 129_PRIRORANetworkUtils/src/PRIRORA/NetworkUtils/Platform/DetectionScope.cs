@@ -9,5 +9,7 @@ namespace PRIRORA.NetworkUtils.Platform
         All,
         // All the machine's physical adapters, as the app manager (019) names the scope.
         Physical = All,
+        // Any of the machine's adapters, as the meter data manager (027) names the scope.
+        Any = All,
     }
 }
