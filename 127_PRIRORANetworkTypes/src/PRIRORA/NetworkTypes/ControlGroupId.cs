@@ -1,4 +1,3 @@
-using System;
 using System.Runtime.Serialization;
 
 namespace PRIRORA.NetworkTypes
@@ -8,39 +7,11 @@ namespace PRIRORA.NetworkTypes
     /// manager finds groups by it, and the group debugger sends it to its viewer.
     /// </summary>
     [DataContract]
-    public class ControlGroupId : IEquatable<ControlGroupId>
+    public class ControlGroupId : AssignerGroupId<ControlGroupId>
     {
         public ControlGroupId(string name, AssignerRegularity regularity, int regular = 0, int index = 0)
+            : base(name, regularity, regular, index)
         {
-            Name = name;
-            Regularity = regularity;
-            Regular = regular;
-            Index = index;
-        }
-
-        [DataMember] public string Name { get; private set; }
-        [DataMember] public AssignerRegularity Regularity { get; private set; }
-        [DataMember] public int Regular { get; private set; }
-        [DataMember] public int Index { get; private set; }
-
-        public bool Equals(ControlGroupId other)
-        {
-            return !ReferenceEquals(other, null) && Name == other.Name && Regularity == other.Regularity && Regular == other.Regular && Index == other.Index;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return Equals(obj as ControlGroupId);
-        }
-
-        public override int GetHashCode()
-        {
-            return FunctionId.GetHashCodeU64(Name, Regularity, Regular, Index).GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return string.Format("{0} {1} {2} {3}", Name, Regularity, Regular, Index);
         }
     }
 }
