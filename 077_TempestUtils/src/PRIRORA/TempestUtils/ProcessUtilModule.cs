@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using PRIRORA.CmdInterp;
 using PRIRORA.UtilsLib.Platform.Composition;
-using TempestUtils;
 
 namespace PRIRORA.TempestUtils
 {
@@ -15,10 +14,7 @@ namespace PRIRORA.TempestUtils
     {
         public ProcessUtilModule()
         {
-            CmdLevel level = Interp.Instance.FindOrAddLevel("ProcessUtil", "Process settings of TempestUtils and UtilsLib.");
-            level.AddCmd(new TempestUtilsShowCommand().Cmd);
-            level.AddCmd(new UtilsLibShowCommand().Cmd);
-            level.AddCmd(new WriteSettingsCommand().Command);
+            CommandsBuilder.AddCommands(Interp.Instance.FindOrAddLevel(CommandsBuilder.LevelName, CommandsBuilder.LevelHelp));
         }
     }
 }
