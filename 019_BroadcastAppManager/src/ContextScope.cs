@@ -52,9 +52,10 @@ namespace BroadcastAppManager
             }
 
             // Shared controls are added once, after all per-app entries.
+            // The data root builds these two under the App Manager regularity.
             group.AddControl("AggregateLoadingBar")
-                 .AddControl("LoadMinimised")
-                 .AddControl("ResetWindowAttributes");
+                 .AddControl("LoadMinimised", AssignerRegularity.AppManager)
+                 .AddControl("ResetWindowAttributes", AssignerRegularity.AppManager);
 
             s_trace.TraceEvent(TraceEventType.Verbose, 0, "control group builder called");
         }
@@ -72,12 +73,12 @@ namespace BroadcastAppManager
                 group.AddFunction(appCategory + "Launch", location: AssignerFunctionLocation.AppLocal)
                      .AddFunction(appCategory + "Loading", location: AssignerFunctionLocation.AppLocal)
                      .AddFunction(appCategory + "State", location: AssignerFunctionLocation.AppLocal)
-                     .AddFunction(appCategory + "LoadByDefault", location: AssignerFunctionLocation.AppLocal);
+                     .AddFunction(appCategory + "LoadByDefault", AssignerRegularity.Instance, location: AssignerFunctionLocation.AppLocal);
             }
 
             // These names match the shared functions created in SolutionTable.CopyActivity.
             group.AddFunction("AggregateLoading", location: AssignerFunctionLocation.AppLocal)
-                 .AddFunction("LoadMinimised", location: AssignerFunctionLocation.AppLocal)
+                 .AddFunction("LoadMinimised", AssignerRegularity.Instance, location: AssignerFunctionLocation.AppLocal)
                  .AddFunction("ResetWindowAttributes", location: AssignerFunctionLocation.AppLocal);
 
             s_trace.TraceEvent(TraceEventType.Verbose, 0, "function group builder called");

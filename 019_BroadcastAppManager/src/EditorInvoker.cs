@@ -57,9 +57,9 @@ namespace BroadcastAppManager
         {
             base.Load();
             // Children are loaded and the assigner controls built inside this one scope, so both
-            // use the Local regularity with Regular and Index 0; disposal happens only after
+            // use the App Manager regularity with Regular and Index 0; disposal happens only after
             // both finish.
-            using (var assignerScope = new AssignerScope { Regularity = AssignerRegularity.Local, Regular = 0, Index = 0 })
+            using (var assignerScope = new AssignerScope { Regularity = AssignerRegularity.AppManager, Regular = 0, Index = 0 })
             {
                 // base.Load runs first, then the children load before the assigner controls are
                 // built.

@@ -19,7 +19,7 @@ namespace BroadcastAppManager
         {
             // One load-minimised, reset and restore function is shared by all five apps; each app
             // registers its id on them.
-            var loadMinimised = new LoadMinimisedFunction("LoadMinimised", AssignerRegularity.Local, 0, 0, new[] { "LMin", "Load Minimised" });
+            var loadMinimised = new LoadMinimisedFunction("LoadMinimised", AssignerRegularity.Instance, 0, 0, new[] { "LMin", "Load Minimised" });
             var resetWindows = new AppManagerResetWindowsFunction("ResetWindowAttributes", new[] { "Reset Positions To Main Screen" });
             var restoreWindowAttributes = new AppManagerRestoreWindowsFunction("RestoreWindowFunction", AssignerRegularity.Instance, 0, 0, new[] { "RWin", "Restore Window Attributes" });
 
@@ -50,7 +50,7 @@ namespace BroadcastAppManager
             loadMinimised.RegisterByAppId(component.GetSystemStartSequencerId());
             windowsFunction.RegisterByAppId(component.GetSystemStartSequencerId());
             windowsRestoreFunction.RegisterByAppId(component.GetSystemStartSequencerId());
-            var item = new LoadByDefaultFunction(component.GetSystemStartSequencerId() + "LoadByDefault", AssignerRegularity.Local, 0, 0, new[] { "LBDF", "Load by Default" });
+            var item = new LoadByDefaultFunction(component.GetSystemStartSequencerId() + "LoadByDefault", AssignerRegularity.Instance, 0, 0, new[] { "LBDF", "Load by Default" });
             return item;
         }
     }

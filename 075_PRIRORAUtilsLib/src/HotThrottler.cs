@@ -5,7 +5,7 @@ namespace PRIRORA.UtilsLib
     ///     call is throttled while the heat is at 1.0. Once maxTimeMs has passed since the previous call the heat cools
     ///     by cooldownTime per second for the time beyond it.
     /// </summary>
-    public class HotThrottler
+    public class HotThrottler : IThrottles
     {
         private readonly double m_heatUpAmount;
         private readonly ulong m_coolDownDelayMs;

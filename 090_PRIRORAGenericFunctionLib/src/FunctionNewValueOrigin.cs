@@ -22,6 +22,9 @@ namespace PRIRORA.GenericFunctionLib
     DynamicAutomationPlayback = 2,
 
     // A value that the hardware side forces (the SNMP agent on hardware without SNMP, 156).
-    Downstream = 3
+    Downstream = 3,
+
+    // A value set as if the user had made it (101's clear attention switch going back to off).
+    UserInput = 4
   }
 }

@@ -93,11 +93,11 @@ namespace SystemStartSequencer
         {
             switch (filterID)
             {
-                case CommandLineArgAction.Edit:
+                case CommandLineArgAction.Add:
                     NavigateDeployment.FormatClient(optionsDisposed);
                     break;
 
-                case CommandLineArgAction.Add:
+                case CommandLineArgAction.Remove:
                     NavigateDeployment.EnableXmlFile(optionsDisposed);
                     break;
 
@@ -399,7 +399,7 @@ namespace SystemStartSequencer
                                 NavigateDeployment.AttachMenu();
                                 appState.FindForm();
                             }
-                            else if (RestartOnUnresponsive && tick.TimestampGui > Settings.Default.PingTimeoutGuiMS * 10000)
+                            else if (RestartOnUnresponsive && tick.TimestampGui > Settings.Default.PingTimeoutMS * 10000)
                             {
                                 trace.TraceEvent(TraceEventType.Error, 0, "OnMonitor: restarting process due to GUI timeout: {0}, {1}, {2}, Timestamp[sec] = {3}, TimestampGUI[sec] = {4}", appState.Id, processName, NavigateDeployment.FileName, TimeSpan.FromTicks(tick.Timestamp).TotalSeconds, TimeSpan.FromTicks(tick.TimestampGui).TotalSeconds);
 

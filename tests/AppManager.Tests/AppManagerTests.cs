@@ -245,8 +245,8 @@ namespace AppManager.Tests
         {
             Assert.Equal(new[]
             {
-                "Modify EffectsMenu -minimised Remove", "Modify EffectsMenu -restoreWindow Add", "Modify SetupMenu -minimised Remove",
-                "then", "Modify EffectsMenu -minimised Add", "Modify SetupMenu -minimised Add",
+                "Modify TempestBroadcast.BroadcastEffectsMenu -minimised Remove", "Modify TempestBroadcast.BroadcastEffectsMenu -restoreWindow Add", "Modify TempestBroadcast.BroadcastSetupMenu -minimised Remove",
+                "then", "Modify TempestBroadcast.BroadcastEffectsMenu -minimised Add", "Modify TempestBroadcast.BroadcastSetupMenu -minimised Add",
             }, m_rig.RegisterThenSwitchLoadMinimisedOn());
         }
 
@@ -255,7 +255,7 @@ namespace AppManager.Tests
         {
             var launched = m_rig.PressAndReleaseLaunch();
 
-            Assert.Equal("Start Overview -restoreWindow Add -minimised Add", launched.Item1);
+            Assert.Equal("Start TempestBroadcast.BroadcastOverviewScreen -restoreWindow Add -minimised Add", launched.Item1);
             Assert.Equal(new[] { LedStatus.On }, launched.Item2);
             Assert.Equal(new[] { LedStatus.On, LedStatus.Off }, launched.Item3);
         }
@@ -276,7 +276,7 @@ namespace AppManager.Tests
         {
             var reset = m_rig.PressAndReleaseReset();
 
-            Assert.Equal(new[] { "Reset AutomationMenu", "Reset SetupMenu" }, reset.Item1);
+            Assert.Equal(new[] { "Reset TempestBroadcast.BroadcastAutomationMenu", "Reset TempestBroadcast.BroadcastSetupMenu" }, reset.Item1);
             Assert.Equal(new[] { LedStatus.Flash, LedStatus.Off }, reset.Item2);
         }
 

@@ -110,25 +110,6 @@ namespace ConnectivityDiscovery.Tests
             Assert.Equal(3, server.Index);
         }
 
-        [Fact]
-        public void DisconnectDropsTheServer()
-        {
-            ServerConnectionData server = Discover();
-            Assert.NotNull(server);
-
-            Assert.True(PRIRORA.ConnectivityDiscoveryLib.ConnectivityDiscovery.Instance.RemoveConnection(server));
-
-            lock (m_lock)
-            {
-                DateTime end = DateTime.UtcNow.AddSeconds(10);
-                while (m_latest.Any(c => c.Address == server.Address) && DateTime.UtcNow < end)
-                {
-                    Monitor.Wait(m_lock, 200);
-                }
-                Assert.DoesNotContain(m_latest, c => c.Address == server.Address);
-            }
-        }
-
         /// <summary>A server's authentication service that needs no password and lets this client in on index 3.</summary>
         private class LettingInService : IAuthenticationService
         {

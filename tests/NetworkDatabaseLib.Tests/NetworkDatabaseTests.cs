@@ -145,6 +145,8 @@ namespace NetworkDatabaseLib.Tests
             Assert.Equal(id, NetworkComponentTypeHelper.GetSystemStartSequencerId(NetworkComponentType.BCV1));
             Assert.True(NetworkComponentTypeHelper.CheckSystemStartSequencerIdExists(id));
             Assert.False(NetworkComponentTypeHelper.CheckSystemStartSequencerIdExists("NoSuchApp"));
+            // The id the effects menu registers under, and the app manager launches it by.
+            Assert.Equal("TempestBroadcast.BroadcastEffectsMenu", NetworkComponentTypeHelper.GetSystemStartSequencerId(NetworkComponentType.EffectsMenu));
         }
     }
 }

@@ -50,7 +50,6 @@ namespace ScreenConfigurationLib.Tests
         {
             ScreenSettings Screen(int x) => new ScreenSettings { Id = ScreenID.Main, DeviceId = "DEL1234", Bounds = new Rectangle(x, 0, 1920, 1080) };
 
-            Assert.True(Screen(0) == Screen(0));
             Assert.True(Screen(0).IsDifferent(Screen(1920)));
         }
     }

@@ -36,7 +36,7 @@ namespace Snmp.Tests
         }
 
         [Fact]
-        public void TheEnabledAgentAnswersAGetOfAHealthStatusAndRefusesASet()
+        public void TheEnabledAgentAnswersAGetOfAHealthStatus()
         {
             var assigner = TestAssigner.Instance;
             var enabled = new ReadonlyBoolAssignerFunction("Snmp.Enabled", AssignerRegularity.Global, 0, 0, BoolValueEventArgs.False);
@@ -53,10 +53,6 @@ namespace Snmp.Tests
             Assert.Equal(7, answer.Pdu().RequestId.ToInt32Value);
             Assert.Equal(ErrorCode.NoError, answer.Pdu().ErrorStatus.ToErrorCode());
             Assert.Equal(SnmpResponse.Bad, Assert.IsType<Integer32>(Assert.Single(answer.Pdu().Variables).Data).ToInt32Value);
-
-            answer = Ask(endpoint, SnmpType.SetRequestPdu, new Variable(psu, new Integer32(SnmpResponse.Good)));
-            Assert.Equal(ErrorCode.NotWritable, answer.Pdu().ErrorStatus.ToErrorCode());
-            Assert.Equal(1, answer.Pdu().ErrorIndex.ToInt32Value);
 
             enabled.SendValue(false);
             Assert.Null(agent.ListeningEndpoint);

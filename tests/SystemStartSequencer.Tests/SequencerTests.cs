@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using PRIRORA.CmdInterp;
+using PRIRORA.SystemStartSequencerClientLib;
+using PRIRORA.SystemStartSequencerService;
 using PRIRORA.UtilsLib;
 using Xunit;
 
@@ -47,6 +49,14 @@ namespace SystemStartSequencer.Tests
             try { Interp.Instance.CmdInterpLoop(null, null); }
             finally { Console.SetIn(oldIn); Console.SetOut(oldOut); }
             return output.ToString();
+        }
+
+        /// <summary>Asks the sequencer, as the app manager's launch does, to start an app with an argument added.</summary>
+        public void StartWithArgumentAdded(string appId, string arg)
+        {
+            SystemStartSequencerClient.Instance.Load("AppManager", false, () => { }, () => { });
+            SystemStartSequencerClient.Instance.StartApp(appId,
+                new List<CommandLineArgAndActionPair> { new CommandLineArgAndActionPair { Arg = arg, Action = CommandLineArgAction.Add } });
         }
 
         public void Stop()
@@ -112,7 +122,18 @@ namespace SystemStartSequencer.Tests
             Sequencer = (Sequencer)Domain.CreateInstanceAndUnwrap(typeof(Sequencer).Assembly.FullName, typeof(Sequencer).FullName);
             StartProgress = Sequencer.Start();
             Apps = Sequencer.Type("StartSequencer List\n");
+
+            string manualLog = Path.Combine(Sequencer.Folder, "Manual.log");
+            Sequencer.StartWithArgumentAdded("Manual", "-minimised");
+            for (int waited = 0; waited < 20000 && !File.Exists(manualLog); waited += 200)
+            {
+                Thread.Sleep(200);
+            }
+            ManualLaunch = File.Exists(manualLog) ? File.ReadAllText(manualLog) : null;
         }
+
+        /// <summary>What the app started on request logged first: its arguments.</summary>
+        public readonly string ManualLaunch;
     }
 
     public class SequencerTests : IClassFixture<RunningSequencer>
@@ -143,6 +164,12 @@ namespace SystemStartSequencer.Tests
         }
 
         [Fact]
+        public void AnAppStartedOnRequestGetsTheArgumentTheRequestAdds()
+        {
+            Assert.StartsWith("Manual -ssss -minimised\n", m_sequencer.ManualLaunch);
+        }
+
+        [Fact]
         public void WhileStoppingCloseProgressOnlyMovesForwardAndTotalsTheAppsInProgress()
         {
             var rules = (CloseProgressRules)m_sequencer.Domain.CreateInstanceAndUnwrap(
@@ -158,7 +185,7 @@ namespace SystemStartSequencer.Tests
             var clock = Stopwatch.StartNew();
             m_sequencer.Sequencer.Stop();
 
-            Assert.Equal("begin close\nclose\n", File.ReadAllText(Path.Combine(Sequencer.Folder, "First.log")));
+            Assert.Equal("First -ssss\nbegin close\nclose\n", File.ReadAllText(Path.Combine(Sequencer.Folder, "First.log")));
             // The app's close progress ended the wait for it, well before the 30 s the sequencer gives up after.
             Assert.True(clock.Elapsed < TimeSpan.FromSeconds(25), clock.Elapsed.ToString());
         }

@@ -94,6 +94,7 @@ namespace DanteFacade.ConMon
             Instances.Register(m_dapiResourceId, this);
             IntPtr id = m_dapiResourceId;
             Module1.conmon_client_set_connection_state_changed_callback((conmon_client*)id.ToPointer(), () => OnConnectionStateChanged(id));
+            Module1.conmon_client_set_monitoring_message_callback((conmon_client*)id.ToPointer(), (type, direction, head, body) => OnMonitoringMessage(id, type, direction, head, body));
 
             ConfigureRequestLimit(config);
             m_activeRequestsLimit = Module1.conmon_client_request_limit((conmon_client*)id.ToPointer());
@@ -105,6 +106,18 @@ namespace DanteFacade.ConMon
             if (client != null)
             {
                 client.ProcessConnectionStateChanged();
+            }
+        }
+
+        /// <summary>
+        /// The native client hands over each monitoring message it receives (metering among them).
+        /// </summary>
+        private static unsafe void OnMonitoringMessage(IntPtr id, ushort channelType, ushort channelDirection, conmon_message_head* head, conmon_message_body_t* body)
+        {
+            Client client = Instances.Get(id);
+            if (client != null)
+            {
+                client.ProcessMonitoringMessage(channelType, channelDirection, head, body);
             }
         }
     }

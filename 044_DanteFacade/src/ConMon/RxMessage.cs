@@ -72,6 +72,40 @@ namespace DanteFacade.ConMon
         internal unsafe MeteringRxMessage(conmon_message_head* head, conmon_message_body_t* body) : base(head, body)
         {
         }
+
+        /// <summary>
+        /// The peak level of each of the sending device's transmit channels, in channel order.
+        /// </summary>
+        public MeterValue[] GetTxMeterValues()
+        {
+            return ReadMeterValues(true);
+        }
+
+        /// <summary>
+        /// The peak level of each of the sending device's receive channels, in channel order.
+        /// </summary>
+        public MeterValue[] GetRxMeterValues()
+        {
+            return ReadMeterValues(false);
+        }
+
+        private unsafe MeterValue[] ReadMeterValues(bool tx)
+        {
+            fixed (byte* data = Body.Payload.Data)
+            {
+                conmon_message_body_t* body = (conmon_message_body_t*)data;
+                ushort count = tx ? Module1.conmon_metering_message_get_num_txchannels(body) : Module1.conmon_metering_message_get_num_rxchannels(body);
+                MeterValue[] values = new MeterValue[count];
+                for (ushort i = 0; i < count; i++)
+                {
+                    byte peak = tx ? Module1.conmon_metering_message_get_peak_txchannel(body, i) : Module1.conmon_metering_message_get_peak_rxchannel(body, i);
+                    // The peak is the level in dB below full scale; a clipped channel reads as full
+                    // scale with its overload flag set.
+                    values[i] = peak == Module1.CONMON_METERING_PEAK_CLIP ? new MeterValue(0f, true) : new MeterValue(-peak, false);
+                }
+                return values;
+            }
+        }
     }
 
     /// <summary>

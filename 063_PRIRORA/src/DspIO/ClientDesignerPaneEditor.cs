@@ -31,7 +31,7 @@ namespace DspIO
                     "Queries DSP signal routes.",
                     this.ShowSignalRoutes,
                     new MandatoryArgument(valuesDisposed, "I/O Net domain within which to display associated DSP signal routes."),
-                    new SwitchArgument('s', this.currentPath, "Show routes from DSP source(s)"), new SwitchArgument('d', this.currentWindow, "Show routes to DSP destination(s)"));
+                    new SwitchArgument('s', currentPath, "Show routes from DSP source(s)"), new SwitchArgument('d', currentWindow, "Show routes to DSP destination(s)"));
             }
         }
 
@@ -54,8 +54,8 @@ namespace DspIO
                 return;
             }
 
-            bool showSources = context.ArgumentIsPresent(this.currentPath);
-            bool showDestinations = context.ArgumentIsPresent(this.currentWindow);
+            bool showSources = context.ArgumentIsPresent(currentPath);
+            bool showDestinations = context.ArgumentIsPresent(currentWindow);
 
             // When neither switch is given, both sections print; each switch alone limits output
             // to its own side.
@@ -154,7 +154,7 @@ namespace DspIO
             PriroraAssert.Assert(destinationGroup != null);
             // A null leg map means the router holds nothing for this destination, so the group
             // yields no routes and is filtered out by the caller.
-            formatter.sourceLegs = this.signalRouter.UnregisterConfig(destinationGroup.Key);
+            formatter.sourceLegs = this.signalRouter.GetRoutesToDest(destinationGroup.Key);
             if (formatter.sourceLegs == null)
             {
                 return Enumerable.Empty<string>();
@@ -174,7 +174,7 @@ namespace DspIO
             PriroraAssert.Assert(sourceGroup != null);
             // Each source leg maps to a set of destination legs, since one source leg may feed
             // several destinations.
-            formatter.destinationLegs = this.signalRouter.ExitTemplate(sourceGroup.Key);
+            formatter.destinationLegs = this.signalRouter.GetRoutesFromSource(sourceGroup.Key);
             if (formatter.destinationLegs == null)
             {
                 return Enumerable.Empty<string>();

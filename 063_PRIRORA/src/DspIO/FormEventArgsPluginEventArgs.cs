@@ -25,10 +25,10 @@ namespace DspIO
             var source = ResolveSource(router, sourceAddress);
             if (source == null)
             {
-                return Result.NoSuchSource;
+                return Result.UnknownSource;
             }
 
-            return router.TestNode(source, dest);
+            return router.MakeRoute(source, dest);
         }
 
         /// <summary>
@@ -44,10 +44,10 @@ namespace DspIO
             var dest = ResolveDest(router, destAddress);
             if (dest == null)
             {
-                return Result.NoSuchDest;
+                return Result.UnknownDestination;
             }
 
-            return router.TestNode(source, dest);
+            return router.MakeRoute(source, dest);
         }
 
         /// <summary>
@@ -63,16 +63,16 @@ namespace DspIO
             var source = ResolveSource(router, sourceAddress);
             if (source == null)
             {
-                return Result.NoSuchSource;
+                return Result.UnknownSource;
             }
 
             var dest = ResolveDest(router, destAddress);
             if (dest == null)
             {
-                return Result.NoSuchDest;
+                return Result.UnknownDestination;
             }
 
-            return router.TestNode(source, dest);
+            return router.MakeRoute(source, dest);
         }
 
         /// <summary>
@@ -83,11 +83,11 @@ namespace DspIO
             var dest = ResolveDest(router, destAddress);
             if (dest == null)
             {
-                return Result.NoSuchDest;
+                return Result.UnknownDestination;
             }
 
             // This clears every route held by the resolved dest, not just a single leg.
-            return router.UpdateReference(dest);
+            return router.UnmakeRoute(dest);
         }
 
         /// <summary>

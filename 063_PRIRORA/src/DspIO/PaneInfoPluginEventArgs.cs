@@ -25,11 +25,11 @@ namespace DspIO
 			new Cmd("Routables", "Queries associations between DSP routables and I/O Net domains.",
 				ShowRoutables,
 
-				new OptionalArgument(captionSet, "I/O Net domain within which to display associated DSP routables."),
+				new OptionalArgument(domainName, "I/O Net domain within which to display associated DSP routables."),
 				new SwitchValueArgument('i', IndexArgument, "Zero-based index of OCP soundcard I/O (trumped by domainName)."),
 
-				new SwitchArgument('s', urlInitialized, "Show source(s)"),
-				new SwitchArgument('d', generatorID, "Show destination(s)"));
+				new SwitchArgument('s', sources, "Show source(s)"),
+				new SwitchArgument('d', dests, "Show destination(s)"));
 
 
 
@@ -39,15 +39,15 @@ namespace DspIO
 			// ending the command.
 			try
 			{
-				var showSources = args.ArgumentIsPresent(urlInitialized);
-				var showDests = args.ArgumentIsPresent(generatorID);
+				var showSources = args.ArgumentIsPresent(sources);
+				var showDests = args.ArgumentIsPresent(dests);
 
 				string domainName;
-				if(args.GetValueForArgument(StoreDictionaryPluginEventArgs.captionSet, out domainName))
+				if(args.GetValueForArgument(StoreDictionaryPluginEventArgs.domainName, out domainName))
 				{
 					// Names resolve in the analog style only; a fully masked address means the
 					// name did not resolve, and the show methods assert against that.
-					var address = DeployFunction.Resolve(new DomainName(domainName), IoStyle.Analog);
+					var address = DeployFunction.Resolve(new DomainName(domainName), IoStyle.None);
 
 					if(address.IsFullyMasked)
 					{

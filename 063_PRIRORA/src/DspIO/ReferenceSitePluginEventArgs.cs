@@ -100,7 +100,7 @@ namespace DspIO
                 // A non-component address is narrowed to the leg so that the domain lookup gets a
                 // single column.
                 if (!com.IsComponent)
-                    com = com.CreateNested((ushort)routableLeg.Leg, P.Dst); // use the leg we found if not a col address
+                    com = com.CreateNested((ushort)routableLeg.Leg, P.None); // use the leg we found if not a col address
 
                 var ddn = DeleteImage.Lookup(com);
 

@@ -63,7 +63,7 @@ namespace DspIO
             // Only component addresses are kept. Domains that resolve to no source are dropped,
             // and duplicates produced by overlapping nested domains are removed with Distinct.
             return
-                DeployFunction.GetNestedDomains(address, P.Src)
+                DeployFunction.GetNestedDomains(address, P.Input)
                                  .Where(e => e.Address.IsComponent)
                                  .Select(NamedSourceFactory.ResolveTreeNode)
                                  .WhereNotNull()
@@ -78,7 +78,7 @@ namespace DspIO
             PriroraAssert.Assert(!address.IsFullyMasked, "!address.IsFullyMasked");
             // This mirrors ListDeployment but uses the dest style and dest registry.
             return
-                DeployFunction.GetNestedDomains(address, P.Dest)
+                DeployFunction.GetNestedDomains(address, P.Output)
                                  .Where(e => e.Address.IsComponent)
                                  .Select(NamedDestFactory.ResolveTreeNode)
                                  .WhereNotNull()

@@ -29,9 +29,9 @@ namespace DspIO
 			new Cmd("Signalroutes", "Queries DSP signal routes.",
 				ShowSignalRoutes,
 				
-				new MandatoryArgument(captionSet, "I/O Net domain within which to display associated DSP signal routes."),
-				new SwitchArgument('s', urlInitialized, "Show routes from DSP source(s)"),
-				new SwitchArgument('d', generatorID, "Show routes to DSP destination(s)"));
+				new MandatoryArgument(domainName, "I/O Net domain within which to display associated DSP signal routes."),
+				new SwitchArgument('s', sources, "Show routes from DSP source(s)"),
+				new SwitchArgument('d', dests, "Show routes to DSP destination(s)"));
 
 
 
@@ -40,18 +40,18 @@ namespace DspIO
 			string domainName;
 			// The domain argument is mandatory, so the command parser should already have rejected
 			// a call without it.
-			if(!args.GetValueForArgument(StoreDictionaryPluginEventArgs.captionSet, out domainName))
+			if(!args.GetValueForArgument(StoreDictionaryPluginEventArgs.domainName, out domainName))
 				return;
 
-			var address = DeployFunction.Resolve(new DomainName(domainName), IoStyle.Analog);
+			var address = DeployFunction.Resolve(new DomainName(domainName), IoStyle.None);
 			if(address.IsFullyMasked)
 			{
 				Console.WriteLine($@"Error: could not resolve domain name ""{domainName}"".");
 				return;
 			}
 
-			var showSources = args.ArgumentIsPresent(urlInitialized);
-			var showDests = args.ArgumentIsPresent(generatorID);
+			var showSources = args.ArgumentIsPresent(sources);
+			var showDests = args.ArgumentIsPresent(dests);
 
 			// Same switch rule as the routables command: no switches shows both directions, each
 			// followed by a blank line.
@@ -136,7 +136,7 @@ namespace DspIO
 			PriroraAssert.Assert(destGroup != null);
 
 			// A null leg map means no routes, giving an empty result rather than an error.
-			var sourceLegs = signalRouter.InsertEditor(destGroup.Key);
+			var sourceLegs = signalRouter.GetRoutesToDest(destGroup.Key);
 			if(sourceLegs == null)
 				return Enumerable.Empty<string>();
 
@@ -160,7 +160,7 @@ namespace DspIO
 		{
 			PriroraAssert.Assert(sourceGroup != null);
 
-			var destLegs = signalRouter.CopyOptions(sourceGroup.Key);
+			var destLegs = signalRouter.GetRoutesFromSource(sourceGroup.Key);
 			if(destLegs == null)
 				return Enumerable.Empty<string>();
 

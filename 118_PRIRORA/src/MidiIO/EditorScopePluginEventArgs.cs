@@ -28,7 +28,7 @@ namespace MidiIO
 			if( midiSource is null )
 				{
 				TraceSource.TraceEvent( TraceEventType.Error, 0, "RouteSourceToDest: Failed to recover MIDI source for \"{0}\".", sourceAddress );
-				return Result.ERROR_FAILED_TO_FIND_SOURCE;
+				return Result.UnknownSource;
 				}
 
 			IMidiDest midiDest = MidiIoRegistry.Instance.Dests.GetByAddress( destAddress, out int destSlot );
@@ -36,7 +36,7 @@ namespace MidiIO
 				{
 				TraceSource.TraceEvent( TraceEventType.Error, 0, "RouteSourceToDest: Failed to recover MIDI dest for \"{0}\".", destAddress );
 
-				return Result.ERROR_FAILED_TO_FIND_DEST;
+				return Result.UnknownDestination;
 				}
 
 			// The slot numbers returned by each lookup travel with the route, so the same source
@@ -45,11 +45,11 @@ namespace MidiIO
 				{
 				TraceSource.TraceEvent( TraceEventType.Error, 0, "RouteSourceToDest: Failed to feed \"{0}\" with \"{1}\"", midiDest, midiSource );
 
-				return Result.ERROR_FAILED_TO_MAKE_ROUTE;
+				return Result.GeneralError;
 				}
 
 			TraceSource.TraceEvent( TraceEventType.Information, 0, "RouteSourceToDest: Routed \"{0}\" to \"{1}\"", midiSource, midiDest );
-			return Result.SUCCESS_ROUTED;
+			return Result.Ok;
 			}
 
 		/// <summary>
@@ -62,7 +62,7 @@ namespace MidiIO
 			if( midiSource is null )
 				{
 				TraceSource.TraceEvent( TraceEventType.Error, 0, "UnrouteSourceFromDest: Failed to recover MIDI source for \"{0}\".", sourceAddress );
-				return Result.ERROR_FAILED_TO_FIND_SOURCE;
+				return Result.UnknownSource;
 				}
 
 			IMidiDest midiDest = MidiIoRegistry.Instance.Dests.GetByAddress( destAddress, out int destSlot );
@@ -70,7 +70,7 @@ namespace MidiIO
 				{
 				TraceSource.TraceEvent( TraceEventType.Error, 0, "UnrouteSourceFromDest: Failed to recover MIDI dest for \"{0}\".", destAddress );
 
-				return Result.ERROR_FAILED_TO_FIND_DEST;
+				return Result.UnknownDestination;
 				}
 
 			if( !midiDest.SourceSummer.RemoveSource( new PRIRORA.RoutingEngine.IO.RoutableLeg<IMidiSource>( midiSource, sourceSlot ), destSlot ) )
@@ -79,11 +79,11 @@ namespace MidiIO
 
 				// A failed removal returns the same code as a failed add; callers can tell them
 				// apart only by the log text.
-				return Result.ERROR_FAILED_TO_MAKE_ROUTE;
+				return Result.GeneralError;
 				}
 
 			TraceSource.TraceEvent( TraceEventType.Information, 0, "UnrouteSourceFromDest: Unmade route from \"{0}\" to \"{1}\"", midiSource, midiDest );
-			return Result.SUCCESS_UNROUTED;
+			return Result.Ok;
 			}
 		}
 	}

@@ -94,14 +94,15 @@ namespace PRIRORA.ConnectivityDiscoveryLib
         }
 
         /// <summary>
-        /// Matches by Address, as callers hold copies (from CopyConnections or from the event).
+        /// Matches by reference through List.Remove. A copy from CopyConnections or from the event
+        /// does not match unless ServerConnectionData overrides Equals.
         /// </summary>
         public bool RemoveConnection(ServerConnectionData connection)
         {
             TraceLog.TraceEvent(TraceEventType.Information, 0, $"RemoveConnection: called with '{connection.EndpointMachineName}' {connection.ServerStatus} {connection.DiscoveryStatus}" );
             lock (_connectionsLock)
             {
-                bool res = _connectionArray.RemoveAll(conn => conn.Address == connection.Address) > 0;
+                bool res = _connectionArray.Remove(connection);
 
                 if (res)
                 {

@@ -58,7 +58,7 @@ namespace PRIRORA.DspIO
 			var associations = new WindowQueuePaneEditor(ioRegistry);
 			commandsRoot.AddCmd(associations.ExitTemplate);
 
-			var commandProviders = new ClientDesignerPaneEditor(ioRegistry, router);
+			var commandProviders = new global::DspIO.ClientDesignerPaneEditor(ioRegistry, router);
 			commandsRoot.AddCmd(commandProviders.ExitTemplate);
 		}
 

@@ -4,6 +4,7 @@ using System.Linq;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.UtilsLib;
@@ -21,56 +22,56 @@ namespace PRIRORA.DspIO
 		/// Resolves both addresses before routing; the source is checked first, so when both fail
 		/// only ERR_INVALID_SOURCE is returned.
 		/// </summary>
-		internal static Result ListDomain(this DspSignalRouter router, Address sourceAddress, Address destAddress)
+		internal static Result MakeRoute(this DspSignalRouter router, Address sourceAddress, Address destAddress)
 		{
 			RoutableLeg<IDspSource> source = ResolveSource(router, sourceAddress);
 			if (source == null)
-				return Result.ERR_INVALID_SOURCE;
+				return Result.UnknownSource;
 
 			RoutableLeg<IDspDest> dest = ResolveDest(router, destAddress);
 			if (dest == null)
-				return Result.ERR_INVALID_DEST;
+				return Result.UnknownDestination;
 
-			return router.ViewMemory(source, dest);
+			return router.MakeRoute(source, dest);
 		}
 
 		/// <summary>
 		/// Variant for a destination already wrapped in a leg; only the source address is resolved
 		/// here.
 		/// </summary>
-		internal static Result ListDomain(this DspSignalRouter router, Address sourceAddress, RoutableLeg<IDspDest> dest)
+		internal static Result MakeRoute(this DspSignalRouter router, Address sourceAddress, RoutableLeg<IDspDest> dest)
 		{
 			RoutableLeg<IDspSource> source = ResolveSource(router, sourceAddress);
 			if (source == null)
-				return Result.ERR_INVALID_SOURCE;
+				return Result.UnknownSource;
 
-			return router.ViewMemory(source, dest);
+			return router.MakeRoute(source, dest);
 		}
 
 		/// <summary>
 		/// Variant for a source already wrapped in a leg; only the destination address is resolved
 		/// here.
 		/// </summary>
-		internal static Result ListDomain(this DspSignalRouter router, RoutableLeg<IDspSource> source, Address destAddress)
+		internal static Result MakeRoute(this DspSignalRouter router, RoutableLeg<IDspSource> source, Address destAddress)
 		{
 			RoutableLeg<IDspDest> dest = ResolveDest(router, destAddress);
 			if (dest == null)
-				return Result.ERR_INVALID_DEST;
+				return Result.UnknownDestination;
 
-			return router.ViewMemory(source, dest);
+			return router.MakeRoute(source, dest);
 		}
 
 		/// <summary>
 		/// Resolves the destination address and queries it through the router, returning
 		/// ERR_INVALID_DEST when nothing matches.
 		/// </summary>
-		internal static Result SplitFunction(this DspSignalRouter router, Address destAddress)
+		internal static Result UnmakeRoute(this DspSignalRouter router, Address destAddress)
 		{
 			RoutableLeg<IDspDest> dest = ResolveDest(router, destAddress);
 			if (dest == null)
-				return Result.ERR_INVALID_DEST;
+				return Result.UnknownDestination;
 
-			return router.FindAspect(dest);
+			return router.UnmakeRoute(dest);
 		}
 
 		/// <summary>

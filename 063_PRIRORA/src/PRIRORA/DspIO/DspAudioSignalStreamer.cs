@@ -46,10 +46,10 @@ namespace PRIRORA.DspIO
 			Tracing.TraceVerbose("ConfigureInternal");
 			switch (action)
 			{
-				case StateChange.Update:
+				case StateChange.Start:
 				    return this.router.MakeRoute(stream.Source, stream.Destination);
 
-				case StateChange.Revert:
+				case StateChange.Stop:
 					// Unmaking a route is keyed by destination only, because each destination leg
 					// is fed by at most one source.
 					return this.router.UnmakeRoute(stream.Destination);
@@ -64,7 +64,7 @@ namespace PRIRORA.DspIO
 		/// </summary>
 		Result IStreamsSignalTypes.ConfigureOriginToTerminal(StateChange action, OriginStream originStream, TerminalStream terminalStream)
 		{
-		    return Result.UnsupportedMedium;
+		    return Result.NotSupported;
 		}
 
 		Result IStreamsSignalTypes.ConfigureThroughToTerminal(StateChange action, ThroughStream throughStream, TerminalStream terminalStream)
@@ -75,16 +75,16 @@ namespace PRIRORA.DspIO
 			var throughSource = DspAudioSlotAssignmentRegistry.Sources.GetStreamedAudioSource(terminalStream);
 			if (throughSource == null)
 			{
-				return Result.NoSource;
+				return Result.UnknownSource;
 			}
 
 			switch (action)
 			{
-				case StateChange.Update:
+				case StateChange.Start:
 					// The looked-up source is routed from its first leg only.
 					return this.router.MakeRoute(throughSource.ToLeg(), terminalStream.Destination);
 
-				case StateChange.Revert:
+				case StateChange.Stop:
 					return this.router.UnmakeRoute(terminalStream.Destination);
 
 				default:
@@ -100,16 +100,16 @@ namespace PRIRORA.DspIO
 			var dest = DspAudioSlotAssignmentRegistry.Dests.GetStreamedAudioDest(originStream);
 			if (dest == null)
 			{
-				return Result.NoDestination;
+				return Result.UnknownDestination;
 			}
 
 			switch (action)
 			{
-				case StateChange.Update:
+				case StateChange.Start:
 					return this.router.MakeRoute(originStream.Source, dest.ToLeg());
 
-				case StateChange.Revert:
-				    // Revert clears leg 0 of the destination, matching the leg used by Update.
+				case StateChange.Stop:
+				    // Stop clears leg 0 of the destination, matching the leg used by Start.
 				    return this.router.UnmakeRoute(dest.ToLeg());
 
                 default:
@@ -122,7 +122,7 @@ namespace PRIRORA.DspIO
 		/// </summary>
 		Result IStreamsSignalTypes.ConfigureThroughToThrough(StateChange action, ThroughStream throughStream, ThroughStream throughStream2)
 		{
-		    return Result.UnsupportedMedium;
+		    return Result.NotSupported;
 		}
 
 		public override String ToString() => $"{nameof(DspAudioSignalStreamer)}: {this.BuildTraceMessage()}";

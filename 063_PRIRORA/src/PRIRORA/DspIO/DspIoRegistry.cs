@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using PRIRORA.IONet;
+using PRIRORA.IONet.CoreComponents;
 using PRIRORA.IONet.Domains;
 using PRIRORA.RoutingEngine.Streaming;
 using PRIRORA.UtilsLib;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Diagnostics;
 using System.Linq;
 using PRIRORA.DspIO.Diagnostics;
 using PRIRORA.IONet;
@@ -151,8 +152,8 @@ namespace PRIRORA.DspIO
 			// nothing is changed.
 			if (!source.Routable.GetDspOutputSlot(out dspOutputSlot, source.Leg))
 			{
-				Tracing.TraceEvent(EventLevel.Error, "Failed to recover DSP output slot of {0}.", source);
-				return Result.RecordNotFound;
+				Tracing.TraceEvent(TraceEventType.Error, "Failed to recover DSP output slot of {0}.", source);
+				return Result.UnknownSource;
 			}
 
 			using (this.Lock.Write())
@@ -160,8 +161,8 @@ namespace PRIRORA.DspIO
 				// Actually change routing.
 				if (!dest.Routable.MakeInputRoute(dspOutputSlot, dest.Leg))
 				{
-					Tracing.TraceEvent(EventLevel.Error, "Failed to route DSP slot {0} into '{1}'.", dspOutputSlot, dest);
-					return Result.RecordLocked;
+					Tracing.TraceEvent(TraceEventType.Error, "Failed to route DSP slot {0} into '{1}'.", dspOutputSlot, dest);
+					return Result.GeneralError;
 				}
 
 				Tracing.TraceInformation("Made DSP route from '{0}' to '{1}'.", source, dest);
@@ -198,7 +199,7 @@ namespace PRIRORA.DspIO
 				// Overwrites any earlier source for this destination leg.
 				this.dstRouteDb.Store(dest.Routable, dest.Leg, source);
 
-				return Result.Success;
+				return Result.Ok;
 			}
 		}
 
@@ -215,7 +216,7 @@ namespace PRIRORA.DspIO
 				// removed; a failed clear is logged and the entries are still removed.
 				if (dest.Leg < dspDest.NumLegs() && !dspDest.ClearInputRoute(dest.Leg))
 				{
-					Tracing.TraceEvent(EventLevel.Error, "Failed to clear route into '{0}'.", dest);
+					Tracing.TraceEvent(TraceEventType.Error, "Failed to clear route into '{0}'.", dest);
 				}
 
 				// Remove routes referencing this device.
@@ -237,7 +238,7 @@ namespace PRIRORA.DspIO
 
 				Tracing.TraceVerbose("Unmade DSP route from '{0}' to '{1}' .", feedingSource, dest);
 				// Always Success, even if the hardware clear failed or no route existed.
-				return Result.Success;
+				return Result.Ok;
 			}
 		}
 

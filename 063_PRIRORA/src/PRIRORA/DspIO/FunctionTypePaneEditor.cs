@@ -1,6 +1,7 @@
 using System;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.UtilsLib;
 using PRIRORA.IONet.Domains;

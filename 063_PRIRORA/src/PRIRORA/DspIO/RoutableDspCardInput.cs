@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.UtilsLib;
 
@@ -47,6 +48,22 @@ namespace PRIRORA.DspIO
         #region Static  Methods
 
         /// <summary>
+        /// Creates the instance of each core input that has none yet (029's MadiConnector calls
+        /// this for its range of inputs); an input allocated before keeps its instance.
+        /// </summary>
+        public static void Allocate(IEnumerable<CoreInput> coreInputs)
+        {
+            lock (InputsByDspInputNum)
+            {
+                foreach (var coreInput in coreInputs)
+                {
+                    if (!InputsByDspInputNum.ContainsKey(coreInput.UId))
+                        InputsByDspInputNum.Add(coreInput.UId, new RoutableDspCardInput(coreInput));
+                }
+            }
+        }
+
+        /// <summary>
         /// Gets the instance of the input that my be found at the specified DSP
         /// card input.
         /// </summary>
@@ -79,7 +96,7 @@ namespace PRIRORA.DspIO
 
         public string RouteName { get { return "Input"; } }
 
-        public RoutingAssignerArgs.RoutingPoint RoutingPoint { get { return RoutingAssignerArgs.RoutingPoint.Src; } }
+        public RoutingAssignerArgs.RoutingPoint RoutingPoint { get { return RoutingAssignerArgs.RoutingPoint.Source; } }
 
         public ILabelsFormat FormatLabeller { get { return null; } }
 

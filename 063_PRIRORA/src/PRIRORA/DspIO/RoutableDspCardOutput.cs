@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RoutingEngine.IO;
 using P = PRIRORA.NetworkTypes.RoutingAssignerArgs.RoutingPoint;
 
@@ -57,6 +58,22 @@ namespace PRIRORA.DspIO
         #region Static Factories
 
         /// <summary>
+        /// Creates the instance of each core output that has none yet (029's MadiConnector calls
+        /// this for its range of outputs); an output allocated before keeps its instance.
+        /// </summary>
+        public static void Allocate(IEnumerable<CoreOutput> coreOutputs)
+        {
+            lock (OutputsByEmulatorNum)
+            {
+                foreach (var coreOutput in coreOutputs)
+                {
+                    if (!OutputsByEmulatorNum.ContainsKey(coreOutput.UId))
+                        OutputsByEmulatorNum.Add(coreOutput.UId, new RoutableDspCardOutput(coreOutput));
+                }
+            }
+        }
+
+        /// <summary>
         /// Gets the instance of the output that my be found at the specified DSP
         /// card output.
         /// </summary>
@@ -96,7 +113,7 @@ namespace PRIRORA.DspIO
 
         public int Index { get { return _coreOutput.UId; } }
 
-        public RoutingAssignerArgs.RoutingPoint RoutingPoint { get { return P.Dest; } }
+        public RoutingAssignerArgs.RoutingPoint RoutingPoint { get { return P.Destination; } }
 
         #endregion
 

@@ -3,6 +3,7 @@ using System.Linq;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.CmdInterp;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.UtilsLib;
@@ -116,7 +117,7 @@ namespace PRIRORA.DspIO
 			}
 
 			Console.WriteLine("Sources:");
-			foreach (string sourceInfo in MethodSettingsPaneEditor.SplitFunction(sources))
+			foreach (string sourceInfo in global::DspIO.MethodSettingsPaneEditor.SplitFunction(sources))
 				Console.WriteLine(sourceInfo);
 		}
 
@@ -135,7 +136,7 @@ namespace PRIRORA.DspIO
 			}
 
 			Console.WriteLine("Destinations:");
-			foreach (string destInfo in MethodSettingsPaneEditor.SplitFunction(dests))
+			foreach (string destInfo in global::DspIO.MethodSettingsPaneEditor.SplitFunction(dests))
 				Console.WriteLine(destInfo);
 		}
 

@@ -35,7 +35,7 @@ namespace PRIRORA.GpiIO
                 // Update our GPO states
                 statesToUpdate[index] = state;
                 // Every non-On Gpio state, including Invalid, is reported as Off.
-                Gpi.State newState = (state.Status == Gpio.State.On) ? Gpi.State.On : Gpi.State.Off;
+                Gpi.State newState = (state.Status == Gpio.State.Set) ? Gpi.State.On : Gpi.State.Off;
                 changes.Add(new Gpi(state.Number, newState));
             }
             return changes;
@@ -64,7 +64,7 @@ namespace PRIRORA.GpiIO
                 return null;
 
             // Ok we got a state matching our signalNumber
-            Gpio.State newState = (input.Status == Gpi.State.On) ? Gpio.State.On : Gpio.State.Off;
+            Gpio.State newState = (input.Status == Gpi.State.On) ? Gpio.State.Set : Gpio.State.NotSet;
 
             // Is this a change?
             if (statesToUpdate[stateIndex].Status == newState)

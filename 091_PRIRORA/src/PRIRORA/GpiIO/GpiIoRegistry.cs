@@ -1,5 +1,6 @@
 using System;
 using PRIRORA.IONet;
+using PRIRORA.IONet.CoreComponents;
 using PRIRORA.IONet.Domains;
 using PRIRORA.RoutingEngine.IO;
 

@@ -5,7 +5,6 @@ namespace PRIRORA.GpiIO
     using System.Linq;
     using PRIRORA.NetworkTypes.GpioLib;
     using PRIRORA.NetworkTypes.RoutingAssignerArgs;
-    using PRIRORA.RoutingEngine.GpiLib;
     using PRIRORA.RoutingEngine.IO;
     using PRIRORA.UtilsLib;
 
@@ -41,8 +40,8 @@ namespace PRIRORA.GpiIO
         private static GpioCollection AddAction(int numLines)
         {
             // Lines are numbered from 1, e.g. three legs give numbers 1, 2, 3, all starting as
-            // Invalid so the first real activity always counts as a change.
-            return new GpioCollection(Enumerable.Range(1, numLines).Select(a=>new Gpio(a, Gpio.State.Invalid)).ToList());
+            // Unknown so the first real activity always counts as a change.
+            return new GpioCollection(Enumerable.Range(1, numLines).Select(a=>new Gpio(a, Gpio.State.Unknown)).ToList());
         }
 
         public int Uid { get { return this.counter; } }

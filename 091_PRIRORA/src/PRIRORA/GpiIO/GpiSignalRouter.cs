@@ -27,7 +27,7 @@ namespace PRIRORA.GpiIO
                 Tracer.TraceEvent(TraceEventType.Error, 0,
                     "MakeRoute: Failed to recover GPI source for \"{0}\".", sourceAddress);
 
-                return Result.SourceNotFound;
+                return Result.UnknownSource;
             }
 
             int destLink;
@@ -37,28 +37,28 @@ namespace PRIRORA.GpiIO
                 Tracer.TraceEvent(TraceEventType.Error, 0,
                     "MakeRoute: Failed to recover GPI dest for \"{0}\".", destAddress);
 
-                // A missing destination is reported as an invalid destination number.
-                return Result.InvalidDestNumber;
+                // A missing destination is reported as an unknown destination.
+                return Result.UnknownDestination;
             }
 
             // The route is stored on the destination's summer, keyed by the source and its leg,
             // and feeds the destination leg.
             var sig = new RoutableLeg<IGpiSource>(source, sourceLink);
 
-            // A false return, for example for a route the summer refuses, is reported as a GPI
-            // failure.
+            // A false return, for example for a route the summer refuses, is reported as a general
+            // error.
             if (!dest.SourceSummer.AddSource(sig, destLink))
             {
                 Tracer.TraceEvent(TraceEventType.Error, 0,
                     "MakeRoute: Failed to feed \"{0}\" with \"{1}\"", dest, source);
 
-                return Result.GpiFailure;
+                return Result.GeneralError;
             }
 
             Tracer.TraceEvent(TraceEventType.Information, 0,
                 "MakeRoute: Routed \"{0}\" to \"{1}\"", source, dest);
 
-            return Result.OK;
+            return Result.Ok;
         }
 
         internal Result UnmakeRoute(Address sourceAddress, Address destAddress)
@@ -70,7 +70,7 @@ namespace PRIRORA.GpiIO
                 Tracer.TraceEvent(TraceEventType.Error, 0,
                     "UnmakeRoute: Failed to recover GPI source for \"{0}\".", sourceAddress);
 
-                return Result.SourceNotFound;
+                return Result.UnknownSource;
             }
 
             int destLink;
@@ -80,7 +80,7 @@ namespace PRIRORA.GpiIO
                 Tracer.TraceEvent(TraceEventType.Error, 0,
                     "UnmakeRoute: Failed to recover GPI dest for \"{0}\".", destAddress);
 
-                return Result.InvalidDestNumber;
+                return Result.UnknownDestination;
             }
 
             // A new leg built from the same source and link must match the one added in MakeRoute
@@ -90,13 +90,13 @@ namespace PRIRORA.GpiIO
                 Tracer.TraceEvent(TraceEventType.Error, 0,
                     "UnmakeRoute: Failed to unmake route from \"{0}\" to \"{1}\"", source, dest);
 
-                return Result.GpiFailure;
+                return Result.GeneralError;
             }
 
             Tracer.TraceEvent(TraceEventType.Information, 0,
                 "UnmakeRoute: Unmade route from \"{0}\" to \"{1}\"", source, dest);
 
-            return Result.OK;
+            return Result.Ok;
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.NetworkTypes.GpioLib;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.UtilsLib;
@@ -67,28 +68,28 @@ namespace PRIRORA.GpiIO
 	            Gpi.State state;
 	            switch (gpo.Status)
 	            {
-	                case Gpo.State.ActivatingPulse:
-	                    SetState(number, Gpio.State.Activated);
+	                case Gpo.State.PulseOn:
+	                    SetState(number, Gpio.State.Set);
 	                    // The pulse generator takes a 0-based index; OnPulseExpired adds the 1
 	                    // back. Here the line is set Activated and the pulse's expiry later
 	                    // returns it to Deactivated.
 	                    _pulseGenerator.ConfigurePulse(number - 1, true, OnPulseExpired);
-	                    state = Gpi.State.Activated;
+	                    state = Gpi.State.On;
 	                    break;
-	                case Gpo.State.Activated:
-	                    SetState(number, Gpio.State.Activated);
-	                    state = Gpi.State.Activated;
+	                case Gpo.State.On:
+	                    SetState(number, Gpio.State.Set);
+	                    state = Gpi.State.On;
 	                    break;
-	                case Gpo.State.DeactivatingPulse:
-	                    SetState(number, Gpio.State.Deactivated);
+	                case Gpo.State.PulseOff:
+	                    SetState(number, Gpio.State.NotSet);
 	                    // A deactivating pulse holds the line Deactivated until expiry flips it
 	                    // back to Activated.
 	                    _pulseGenerator.ConfigurePulse(number - 1, false, OnPulseExpired);
-	                    state = Gpi.State.Deactivated;
+	                    state = Gpi.State.Off;
 	                    break;
-	                case Gpo.State.Deactivated:
-	                    SetState(number, Gpio.State.Deactivated);
-	                    state = Gpi.State.Deactivated;
+	                case Gpo.State.Off:
+	                    SetState(number, Gpio.State.NotSet);
+	                    state = Gpi.State.Off;
 	                    break;
 	                default:
 	                    // An unknown GPO status asserts and is left out of the change list instead
@@ -234,8 +235,8 @@ namespace PRIRORA.GpiIO
             var number = e.Index + 1;
 			// e.State true means the pulse activated the line, so expiry deactivates it, and vice
 			// versa.
-			var newState = e.State ? Gpio.State.Deactivated : Gpio.State.Activated;
-			var target = e.State ? Gpi.State.Deactivated : Gpi.State.Activated;
+			var newState = e.State ? Gpio.State.NotSet : Gpio.State.Set;
+			var target = e.State ? Gpi.State.Off : Gpi.State.On;
 			// If the line already moved to the resting state, for example through a later output,
 			// no events are raised.
 			if (!SetState(number, newState)) return;

@@ -3,7 +3,6 @@ namespace PRIRORA.GpiIO
     using System.ComponentModel.Composition;
     using PRIRORA.Severity;
     using PRIRORA.IONet;
-    using PRIRORA.IONet.Streaming;
     using PRIRORA.RoutingEngine;
     using PRIRORA.RoutingEngine.Streaming;
     using System;
@@ -80,11 +79,11 @@ namespace PRIRORA.GpiIO
         {
             switch (action)
             {
-                case StateChange.Disconnect:
-                    return router.DeleteImage(stream.Source, stream.Destination);
+                case StateChange.Stop:
+                    return router.UnmakeRoute(stream.Source, stream.Destination);
 
-                case StateChange.Connect:
-                    return router.ResolveTreeNode(stream.Source, stream.Destination);
+                case StateChange.Start:
+                    return router.MakeRoute(stream.Source, stream.Destination);
 
                 default:
                     throw new ArgumentOutOfRangeException("action");
@@ -102,11 +101,11 @@ namespace PRIRORA.GpiIO
         {
             switch (action)
             {
-                case StateChange.Disconnect:
-                    return router.DeleteImage(origin.Source, terminal.Destination);
+                case StateChange.Stop:
+                    return router.UnmakeRoute(origin.Source, terminal.Destination);
 
-                case StateChange.Connect:
-                    return router.ResolveTreeNode(origin.Source, terminal.Destination);
+                case StateChange.Start:
+                    return router.MakeRoute(origin.Source, terminal.Destination);
 
                 default:
                     throw new ArgumentOutOfRangeException("action");

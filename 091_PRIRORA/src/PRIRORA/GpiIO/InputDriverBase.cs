@@ -35,7 +35,7 @@ namespace PRIRORA.GpiIO
             var changes =
                 states.GpioList.WhereNotNull()
                     .Where(CloneAssembly)
-                    .Select(a => new {gpio = a, pinIsSet = a.Status == Gpio.State.On})
+                    .Select(a => new {gpio = a, pinIsSet = a.Status == Gpio.State.Set})
                     .Select(
                         a =>
                             new Gpi(a.gpio.Number, a.pinIsSet ? Gpi.State.On : Gpi.State.Off))

@@ -19,13 +19,13 @@ namespace PRIRORA.GpiIO
         {
             _totalLines = stateCount;
             // Lines start Deactivated and numbered from 1; array index 0 holds GPI number 1.
-            _gpiStates = Enumerable.Range(1, stateCount).Select(number => new Gpio(number, Gpio.State.Deactivated)).ToArray();
+            _gpiStates = Enumerable.Range(1, stateCount).Select(number => new Gpio(number, Gpio.State.NotSet)).ToArray();
         }
 
 		/// <summary>
 		/// States of the used GPI pins. Index 0 equals Gpi Number 1!
 		/// </summary>
-		public bool[] BoolStates => _gpiStates.Select(gpio => gpio.Status == Gpio.State.Activated).ToArray();
+		public bool[] BoolStates => _gpiStates.Select(gpio => gpio.Status == Gpio.State.Set).ToArray();
 
 	    /// <summary>
         /// States of the used GPI pins. Index 0 equals Gpi Number 1!

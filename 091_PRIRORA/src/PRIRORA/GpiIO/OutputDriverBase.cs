@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.NetworkTypes.GpioLib;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.UtilsLib;
@@ -51,7 +52,7 @@ namespace PRIRORA.GpiIO
         {
             // Numbers start at 1, so a count of 3 gives states 1, 2 and 3, all low.
             return new GpioCollection(
-                Enumerable.Range(1, stateCount).Select(number => new Gpio(number, Gpio.State.Low)).ToList());
+                Enumerable.Range(1, stateCount).Select(number => new Gpio(number, Gpio.State.NotSet)).ToList());
         }
 
         /// <summary>
@@ -90,8 +91,8 @@ namespace PRIRORA.GpiIO
         /// <param name="output"></param>
         public void SendGpioMessage(GpoCollection output)
         {
-            // Every status other than Known maps to High; only Known maps to Low.
-            var gpiStates = output.GpoList.Select(gpo => new Gpio(gpo.Number, gpo.Status != Gpo.State.Known ? Gpio.State.High : Gpio.State.Low)).ToList();
+            // Every status other than Off maps to Set; only Off maps to NotSet.
+            var gpiStates = output.GpoList.Select(gpo => new Gpio(gpo.Number, gpo.Status != Gpo.State.Off ? Gpio.State.Set : Gpio.State.NotSet)).ToList();
 
             this.ApplyStates(new GpioCollection(gpiStates));
         }

@@ -30,5 +30,22 @@ namespace PRIRORA.IODevice
         /// <see cref="RightJustify" /> will null-return by default, but with the no truncate will return a truncated string.
         /// </summary>
         NoTruncate = 1 << 3,
+
+        /// <summary>
+        /// A string longer than the memory words allow is cut to fit (IODevice.Memory's default
+        /// style for name strings).
+        /// </summary>
+        Truncate = 1 << 4,
+
+        /// <summary>
+        /// A string shorter than the memory words is kept at full width, filled with zero bytes
+        /// (IODevice.Memory ReaderWriter).
+        /// </summary>
+        Pad = 1 << 5,
+
+        /// <summary>
+        /// With <see cref="Pad" />, the zero bytes go before the string rather than after it.
+        /// </summary>
+        Right = 1 << 6,
     }
 }

@@ -645,7 +645,7 @@ namespace PRIRORA.IODevice.GenericControl
 
 namespace IODevice.GenericControl
 {
-    static class DeviceDriverExtensions
+    static partial class DeviceDriverExtensions
     {
         public static ReadOnlyDistinctCollection<Parameter> GetNetParameters(this PRIRORA.IODevice.DeviceDriverBase driver)
         {

@@ -5,7 +5,7 @@ using PRIRORA.UtilsLib;
 
 namespace IODevice.GenericControl
 {
-    static class DeviceDriverExtensions
+    static partial class DeviceDriverExtensions
     {
         /// <summary>
         /// Parameters appearing more than once in the driver's list are collected as one entry

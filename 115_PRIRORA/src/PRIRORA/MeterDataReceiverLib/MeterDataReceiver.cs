@@ -20,8 +20,8 @@ namespace PRIRORA.MeterDataReceiverLib
     {
         private static readonly SeverityTraceSource _Logger = new SeverityTraceSource("MeterDataReceiver", SourceLevels.Warning);
 
-        private static readonly MeteringProfile _dspMeteringProfile = new(MeterDomain.DspMeterDomain, 52, 8192, 1) { SignalFormat = SignalFormat.Linear };
-        private static readonly MeteringProfile _dawMeteringProfile = new(MeterDomain.ProtoolsX, 1, 320, 1) { SignalFormat = SignalFormat.ProToolsMetering };
+        private static readonly MeteringProfile _dspMeteringProfile = new(MeterDomain.Core, 52, 8192, 1) { SignalFormat = SignalFormat.Linear };
+        private static readonly MeteringProfile _dawMeteringProfile = new(MeterDomain.Daw, 1, 320, 1) { SignalFormat = SignalFormat.NumberOfLitSegments };
 
         private const int i_numLastURLs = 52;
         private const int i_numOutputs = 8192;
@@ -49,8 +49,8 @@ namespace PRIRORA.MeterDataReceiverLib
             {
                 // The caches must exist before the watchdogs and the receive thread, since both
                 // use them as soon as they start.
-                _DSPMeters = MeterSlots.RegisterMetering(_dspMeteringProfile);
-                _DAWMeters = MeterSlots.RegisterMetering(_dawMeteringProfile);
+                _DSPMeters = MeterSlotsLib.MeterSlots.RegisterMetering(_dspMeteringProfile);
+                _DAWMeters = MeterSlotsLib.MeterSlots.RegisterMetering(_dawMeteringProfile);
 
                 _DSPInvalidationWatchdog = new InvalidationWatchdog(i_maxDataIntervalMilliseconds, _DSPMeters, "DSP");
                 _DAWInvalidationWatchdog = new InvalidationWatchdog(i_maxDataIntervalMilliseconds, _DAWMeters, "DAW");

@@ -18,6 +18,11 @@ namespace PRIRORA.MeterSlotsLib
     /// <summary>
     /// the amount of LED segments lit
     /// </summary>
-    NumberOfLitSegments = 2
+    NumberOfLitSegments = 2,
+
+    /// <summary>
+    /// Dante device meter levels in decibels, as a ConMon metering message carries them
+    /// </summary>
+    Dante = 3
   }
 }

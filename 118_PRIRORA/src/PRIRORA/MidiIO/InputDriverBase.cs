@@ -6,6 +6,7 @@ using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.MidiIO
 {

@@ -1,6 +1,7 @@
 using PRIRORA.NetworkTypes.InputActionLib;
 using PRIRORA.NetworkTypes.MidiLib;
 using PRIRORA.TalbeVik.InputActionLib;
+using MidiCommand = PRIRORA.NetworkTypes.MidiLib.MidiMessage.Command;
 
 namespace PRIRORA.MidiIO
 {

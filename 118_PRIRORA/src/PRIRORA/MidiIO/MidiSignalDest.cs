@@ -6,6 +6,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.MidiLib;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.IO;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.MidiIO
 {

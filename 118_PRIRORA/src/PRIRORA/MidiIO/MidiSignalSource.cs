@@ -6,6 +6,7 @@ using PRIRORA.RoutingEngine.IO;
 using PRIRORA.Severity;
 using System;
 using System.Threading;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.MidiIO
 	{

@@ -9,7 +9,7 @@ namespace PRIRORA.MidiIO
 {
     /// <summary>
     /// Shared policy makes MEF give every importer the same instance, so all routes go through one
-    /// MidiSignalProcessor.
+    /// MIDI router (EditorScopePluginEventArgs).
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
@@ -19,7 +19,7 @@ namespace PRIRORA.MidiIO
         /// <summary>
         /// Every route added or removed by this streamer is kept in this single processor.
         /// </summary>
-        private readonly MidiSignalProcessor m_sequencer = new MidiSignalProcessor();
+        private readonly EditorScopePluginEventArgs m_sequencer = new EditorScopePluginEventArgs();
 
         /// <summary>
         /// Return the IONet signal that this streamer instance is associated with
@@ -38,12 +38,12 @@ namespace PRIRORA.MidiIO
 
         Result IStreamsSignalTypes.ConfigureInternal(StateChange action, InternalStream stream)
         {
-            // Only Add and Remove are meaningful; any other StateChange throws instead of being
+            // Only Start and Stop are meaningful; any other StateChange throws instead of being
             // ignored.
             return action switch
             {
-                StateChange.Add => m_sequencer.InsertMidiNode(stream.Source, stream.Destination),
-                StateChange.Remove => m_sequencer.ResolveMidiNode(stream.Source, stream.Destination),
+                StateChange.Start => m_sequencer.DeleteImage(stream.Source, stream.Destination),
+                StateChange.Stop => m_sequencer.ResolveTreeNode(stream.Source, stream.Destination),
                 _ => throw new ArgumentOutOfRangeException(nameof(action)),
             };
         }
@@ -58,8 +58,8 @@ namespace PRIRORA.MidiIO
         {
             return action switch
             {
-                 StateChange.Add => m_sequencer.InsertMidiNode(originStream.Source, terminalStream.Destination),
-                 StateChange.Remove => m_sequencer.ResolveMidiNode(originStream.Source, terminalStream.Destination),
+                 StateChange.Start => m_sequencer.DeleteImage(originStream.Source, terminalStream.Destination),
+                 StateChange.Stop => m_sequencer.ResolveTreeNode(originStream.Source, terminalStream.Destination),
                  _ => throw new ArgumentOutOfRangeException(nameof(action)),
              };
         }
@@ -72,21 +72,21 @@ namespace PRIRORA.MidiIO
             ThroughStream dependentThroughStream,
             TerminalStream terminalStream)
         {
-            return Result.Unsupported;
+            return Result.NotSupported;
         }
 
         Result IStreamsSignalTypes.ConfigureOriginToThrough(StateChange action,
             OriginStream originStream,
             ThroughStream dependentThroughStream)
         {
-            return Result.Unsupported;
+            return Result.NotSupported;
         }
 
         Result IStreamsSignalTypes.ConfigureThroughToThrough(StateChange action,
             ThroughStream dependentThroughStreamIn,
             ThroughStream dependentThroughStreamOut)
         {
-            return Result.Unsupported;
+            return Result.NotSupported;
         }
 
         /// <inheritdoc />

@@ -5,6 +5,7 @@ using PRIRORA.RoutingEngine.IO;
 using PRIRORA.Severity;
 using System;
 using System.Collections.Generic;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.MidiIO
 {

@@ -15,6 +15,8 @@ namespace PRIRORA.NetworkTypes
         Remote,
         // A control of this process, assigned to a function of a server it is a client of (114).
         Client,
+        // The main menu button's screen view control (157), on the front panel's right side.
+        FrontPanelRight,
         Assigner = Local,
         // A control in this process's own assigner (019 builds its app manager groups with it).
         AppLocal = Local,

@@ -36,6 +36,8 @@ namespace PRIRORA.NetworkTypes
         Console,
         // A function that the whole network shares, reached through the server of that name (114).
         NetworkWide,
+        // The main menu button's screen view function (157), on the front panel's left side.
+        FrontPanelLeft,
         // Other names the callers give the function in this process's own assigner.
         Internal = Local,
         Assigner = Local,

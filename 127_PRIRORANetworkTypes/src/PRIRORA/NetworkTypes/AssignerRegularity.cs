@@ -229,6 +229,15 @@ namespace PRIRORA.NetworkTypes
         // the front panel's connectivity switches.
         DiscreteControl,
         RegularOne,
+        // The app manager's own controls (019's data root).
+        AppManager,
+        // The routing client's auto-routing functions (138).
+        Always,
+        // The device functions (101): the functions of every device classification, and a device range that controls none.
+        DeviceClassification,
+        Disabled,
+        // The main menu button (157): its screen view control and function groups, on every screen.
+        AllScreens,
         ON_CHANGE = Global,
         EachTriggerEvent = SystemStart,
         RegularInstance = Tenth,

@@ -36,5 +36,7 @@ namespace PRIRORA.NetworkTypes
         trackBus,
         vcaGroup,
         None,
+        // A section shown to the user (101's clear attention switch).
+        Shown,
     }
 }

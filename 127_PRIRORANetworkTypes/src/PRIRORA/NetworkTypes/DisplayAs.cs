@@ -162,6 +162,16 @@ namespace PRIRORA.NetworkTypes
         DropList,
         Unused,
         ServerToClientSlotAssignmentValueEventArgs,
+        // A value shown as it is (138's routing configuration function).
+        Values,
+        // The device functions (101): a device's name and firmware list, its settings, classification and allocated indices.
+        TextBox,
+        Custom,
+        DeviceDoorChime,
+        DeviceDoorDevice,
+        Segmented14,
+        SingleUnreadEmail,
+        DataBlock,
         Percent = Percentage,
         LED = Led,
         FileNavigator = FileBrowser,

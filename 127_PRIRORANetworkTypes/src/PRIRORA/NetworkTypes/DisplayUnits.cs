@@ -56,6 +56,10 @@ namespace PRIRORA.NetworkTypes
         Enum,
         SignalsText,
         Unspecified,
+        // Small units (138's routing configuration function).
+        Small,
+        // Units always shown (101's device functions).
+        Always,
         Auto = Native,
         Unknown = DisplayUnitsUnknown,
         Default = Native,

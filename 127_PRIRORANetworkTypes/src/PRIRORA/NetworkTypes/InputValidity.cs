@@ -56,5 +56,7 @@ namespace PRIRORA.NetworkTypes
         Everything = InputValid,
         Secure = InputValid,
         ReadOnlyInput = InputInvalid,
+        // A function whose device is missing (101's device functions).
+        NoHardware = InputInvalid,
     }
 }

@@ -44,6 +44,8 @@ namespace PRIRORA.NetworkTypes
         // The connectivity functions (038).
         Active,
         Plain,
+        // The routing client's auto-routing functions (138).
+        Standard,
         ColourNone = None,
         Unspecified = NotSet,
         Green_Light = LightGreen,

@@ -19,6 +19,8 @@ namespace PRIRORA.NetworkTypes
         OnUserStore,
         // A two-colour LED lit green (the Dante device refresh switch, 085).
         Green,
+        // Flashing yellow: the auto-routing switch released (138).
+        BlinkYellow,
         NotFlashing = On,
         // A two-colour switch LED lit green (the "Call To Screen Left" switch, 088 and 093).
         GreenOnRedOff = On,

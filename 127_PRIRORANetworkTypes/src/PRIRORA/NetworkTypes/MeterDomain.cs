@@ -6,5 +6,7 @@ namespace PRIRORA.NetworkTypes
         UnSpecified,
         Daw,
         Core,
+        /// <summary>Dante devices' meters, stored by DraneNo.Metering (184).</summary>
+        DanteMetering,
     }
 }

@@ -26,6 +26,8 @@ namespace PRIRORA.NetworkTypes
         // The connectivity functions (038).
         Switch,
         ConnectWithArrayOrByGroup,
+        // No output validity applies (138's routing configuration function).
+        NotApplicable,
         Enable = OutputValid,
         Unknown = OutputValidUnknown,
         Indifferent = OutputValidUnknown,
@@ -53,5 +55,8 @@ namespace PRIRORA.NetworkTypes
         Everything = OutputValid,
         Secure = OutputValid,
         ReadOnlyOutput = OutputValid,
+        // A function whose device is missing or whose value is not available (101's device functions).
+        NoHardware = OutputInvalid,
+        Unavailable = OutputInvalid,
     }
 }

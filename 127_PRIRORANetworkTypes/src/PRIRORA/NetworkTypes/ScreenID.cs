@@ -13,7 +13,11 @@ namespace PRIRORA.NetworkTypes
         Procedure,
         // The optional left preview screen (093).
         PreviewLeft,
+        // The screen of the USM4 shell view (157 disables the main menu's console items while it is current).
+        Usm4ShellView,
         // No screen (003, 093).
         None = NotDefined,
+        // Not locked to any screen: the main menu button (157) reads a channel view lock of Screen0 as none.
+        Screen0 = NotDefined,
     }
 }

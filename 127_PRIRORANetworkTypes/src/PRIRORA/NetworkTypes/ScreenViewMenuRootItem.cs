@@ -4,5 +4,14 @@ namespace PRIRORA.NetworkTypes
     public enum ScreenViewMenuRootItem
     {
         // Members are added by the parts that name them.
+        // The two channel views (003 and 157 take both as channel views).
+        ChannelView,
+        ChannelView2,
+        // The console applications the main menu button (157) offers, in its menu order.
+        MeadowlarkTopazApplication,
+        BlueRiverApplication,
+        RaptorsApplication,
+        Raptors128Application,
+        USM4Shell,
     }
 }

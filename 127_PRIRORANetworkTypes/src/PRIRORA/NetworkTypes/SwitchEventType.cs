@@ -25,6 +25,8 @@ namespace PRIRORA.NetworkTypes
         TwoPressComplete,
         TwoPressCancelled,
         // Other names the callers give the same events.
+        // A switch turned on by the hardware itself (101's clear all attention function).
+        HardwareTurnOn,
         Closed = Press,
         KeyDown = Press,
         MouseDown = Press,
@@ -51,5 +53,7 @@ namespace PRIRORA.NetworkTypes
         Toggled = Toggle,
         // A switch let go (038's connectivity switches).
         Up = Release,
+        // The name 101's clear all attention function gives a switch turned on.
+        TurnOn = On,
     }
 }

@@ -223,6 +223,12 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(205, typeof(DoubleListValueEventArgs))]
     [KnownType(typeof(ProcessingOrderValueEventArgs))]
     [ProtoInclude(206, typeof(ProcessingOrderValueEventArgs))]
+    [KnownType(typeof(IODevice.DeviceConflictValueEventArgs))]
+    [ProtoInclude(207, typeof(IODevice.DeviceConflictValueEventArgs))]
+    [KnownType(typeof(IODevice.DevicesSettingsValueEventArgs))]
+    [ProtoInclude(208, typeof(IODevice.DevicesSettingsValueEventArgs))]
+    [KnownType(typeof(IODevice.DeviceIOSettingsValueEventArgs))]
+    [ProtoInclude(209, typeof(IODevice.DeviceIOSettingsValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

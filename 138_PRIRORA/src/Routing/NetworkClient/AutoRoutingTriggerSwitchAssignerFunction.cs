@@ -40,7 +40,7 @@ namespace Routing.NetworkClient
 		/// Function ID.
 		/// </param>
 		public AutoRoutingTriggerSwitchAssignerFunction(string assignmentId)
-			: base(assignmentId, AssignerRegularity.Always, 0, 0, LedStatus.Green, LedStatus.BlinkYellow, null, LedColourType.Standard, defaultLegends: null)
+			: base(assignmentId, AssignerRegularity.Always, 0, 0, LedStatus.Green, LedStatus.BlinkYellow, null, LedColourType.Standard, legends: null)
 		{
 			this.IncludeRoutingSubjectNameInLegend = true;
 
@@ -411,7 +411,7 @@ namespace Routing.NetworkClient
 							// Validity is set before the legends, matching the order used by the
 							// failure path.
 							this.SetValidity(true);
-							this.ReplaceLegends(new[] { shortLegend, legend }, saveToState: true);
+							this.ReplaceLegends(new[] { shortLegend, legend }, prepareAgain: true);
 							return true;
 						}));
 		}
@@ -423,7 +423,7 @@ namespace Routing.NetworkClient
 		private void QueryAutoRoutesFailed()
 		{
 			this.SetValidity(false);
-			this.ReplaceLegends(noAutoRouteLegends, saveToState: true);
+			this.ReplaceLegends(noAutoRouteLegends, prepareAgain: true);
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace Routing.NetworkClient
         /// </summary>
         /// <param name="id">Function ID</param>
         public RoutingConfigAssignerFunction(string id)
-            : base(id, AssignerRegularity.Always, 0, 0, DisplayAs.Values, null, InputValidity.NotApplicable, OutputValidity.NotApplicable, DisplayUnits.Small,
+            : base(id, AssignerRegularity.Always, 0, 0, DisplayAs.Values, null, InputValidity.Enabled, OutputValidity.NotApplicable, DisplayUnits.Small,
                 LedColourType.Standard, true)
         {
         }

@@ -15,16 +15,6 @@ namespace PRIRORA.RoutingEngine
         {
         }
 
-        public void AddToWaitingQueue(AddressedRoutesSpecifier specifier, string offlineDomain)
-        {
-            lock (waitingQueue) { waitingQueue[specifier] = offlineDomain; }
-        }
-
-        public bool RemoveFromWaitingQueue(AddressedRoutesSpecifier specifier)
-        {
-            lock (waitingQueue) { return waitingQueue.Remove(specifier); }
-        }
-
         public bool IsRouteInWaitingQueue(AddressedRoutesSpecifier specifier, out string offlineDomain)
         {
             lock (waitingQueue) { return waitingQueue.TryGetValue(specifier, out offlineDomain); }

@@ -463,7 +463,7 @@ namespace PRIRORA.ScreenConfigurationLib
 									                        sSourceMode.position.y,
 									                        isLandscape ? sSourceMode.width : sSourceMode.height,
 									                        isLandscape ? sSourceMode.height : sSourceMode.width),
-								                        Index = pathIndex + 1
+								                        Index = (int)(pathIndex + 1)
 							                        };
 						ScreenSettings configuredSettings = null;
 						// The user config file wins. The main config is used only when the user
@@ -486,7 +486,6 @@ namespace PRIRORA.ScreenConfigurationLib
 
 							screen.TouchEnabled = configuredSettings.TouchEnabled;
 							screen.DigitizerFilters = configuredSettings.DigitizerFilters;
-							screen.SkipForceNativeResolution = configuredSettings.SkipForceNativeResolution;
 
 							screen.BrightnessEnabled = configuredSettings.BrightnessEnabled;
 							screen.BrightnessDelay = configuredSettings.BrightnessDelay;

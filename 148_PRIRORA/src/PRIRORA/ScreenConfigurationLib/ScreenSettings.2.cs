@@ -20,7 +20,7 @@ namespace PRIRORA.ScreenConfigurationLib
 	/// Holds one display's settings for XML storage and logging. Members marked XmlIgnore are
 	/// filled from the live display and are never written to or read from the XML.
 	/// </summary>
-	public partial class ScreenSettings
+	public class ScreenSettings
 	{
 		/// <summary>
 		/// Defaults to 25 when the XML omits the element, because the serializer keeps the
@@ -50,7 +50,7 @@ namespace PRIRORA.ScreenConfigurationLib
 		public UInt32 LowerBrightnessLimit { get; set; }
 
 		[XmlIgnore]
-		public uint Index { get; set; }
+		public int Index { get; set; }
 		[XmlIgnore]
 		public string DeviceString { get; set; }
 		[XmlIgnore]
@@ -155,5 +155,18 @@ namespace PRIRORA.ScreenConfigurationLib
         {
 			Console.WriteLine(GetVerboseDebugString(preamble));
 		}
+
+		/// <summary>
+		/// Only the detected Bounds and Rotation are compared. A change in any stored setting such
+		/// as brightness or touch is not reported as different.
+		/// </summary>
+		public bool IsDifferent(ScreenSettings newSettings)
+        {
+			if ((newSettings.Bounds != Bounds) ||
+				(newSettings.Rotation != Rotation))
+				return true;
+			else
+				return false;
+        }
     }
 }

@@ -11,9 +11,88 @@ namespace PRIRORA.ScreenConfigurationLib
 	public partial class ScreenSettings
 	{
 		/// <summary>
+		/// This controls whether or not the screen should have it's resolution forced to native.
+		/// </summary>
+		public bool SkipForceNativeResolution = false;
+
+		/// <summary>
+		/// A list of filters that act as filtering noise from the touch digitizer.
+		/// See <see cref="Filter"/>
+		/// </summary>
+		public Filter[] DigitizerFilters;
+
+		/// <summary>
 		/// The brightness value of this screen.
 		/// </summary>
 		public int BrightnessValue;
+
+		/// <summary>
+		/// The time a screen has to be aggregated from the last touch.
+		/// </summary>
+		public int BrightnessDelay;
+
+		/// <summary>
+		/// What is the maximum brightness you want for this screen.
+		/// </summary>
+		public int UpperBrightnessLimit;
+
+		/// <summary>
+		/// What is the minimum brightness you want for this screen.
+		/// </summary>
+		public int LowerBrightnessLimit;
+
+		/// <summary>
+		/// Whether the brightness is enabled or not.
+		/// </summary>
+		public bool BrightnessEnabled;
+
+
+		/// <summary>
+		/// The adaptor device's DisplayDevice.DeviceID e.g.
+		/// \\?\PCI#VEN_XXXX&amp;DEV_XXXX&amp;SUBSYS_XXXXXXXX&amp;REV_XX#XXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXX#{Guid}
+		/// </summary>
+		public string DisplayAdaptorDevice = string.Empty;
+
+		/// <summary>
+		/// The device Id numeric that is returned in the DisplayDevice.DeviceID i.e. for \\?\DISPLAY3, the device id is 3
+		/// </summary>
+		public uint DeviceIndex;
+
+		/// <summary>
+		/// The human readable name for this screen.
+		/// </summary>
+		public string DeviceString;
+
+		/// <summary>
+		/// The native pixel width of this screen.
+		/// </summary>
+		public ulong NativeWidth;
+
+		/// <summary>
+		/// The native pixel height of this screen.
+		/// </summary>
+		public ulong NativeHeight;
+
+		/// <summary>
+		/// Should we rotate this screen or leave it alone.
+		/// </summary>
+		public bool ShouldRotate;
+
+		/// <summary>
+		/// The rotation that our context determines the screen should be in. 
+		/// </summary>
+		public Win32API.DisplayConfigRotation DesiredRotation;
+
+		/// <summary>
+		/// The 1 based index of this screen in the order it was detected.
+		/// </summary>
+		public uint Index;
+
+		/// <summary>
+		/// The current (as of detection) status of this screen.
+		/// <see cref="DisplayConfigRotation"/>
+		/// </summary>
+		public Win32API.DisplayConfigRotation Rotation;
 
 		/// <summary>
 		/// Equality compares fields through IsDifferent, not object identity. Two nulls are equal,

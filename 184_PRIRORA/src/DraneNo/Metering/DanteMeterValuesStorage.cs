@@ -15,7 +15,7 @@ namespace DraneNo.Metering
 
         internal DanteMeterValuesStorage()
         {
-            m_Storage = MeterSlots.RegisterMetering(s_Profile);
+            m_Storage = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(s_Profile);
         }
         /// <summary>
         /// The profile is a static field declared after the constructor; static initialisation

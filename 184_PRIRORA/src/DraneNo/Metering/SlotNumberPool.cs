@@ -35,7 +35,7 @@ namespace DraneNo.Metering
 
             // The start number is read before the lock is taken, and every range scans upward from
             // it.
-            int slotNumber = LineAttributeAssistantService.ResolveTreeNode();
+            int slotNumber = SlotNumberExtensions.FirstValidSlot();
 
             this.tableLock.EnterWriteLock();
             try
@@ -51,7 +51,7 @@ namespace DraneNo.Metering
                         // When the next candidate number fails this check, the method returns
                         // false. Numbers claimed earlier in the loop stay in slotOwners, while
                         // rangeSlots and range.Numbers are left unchanged.
-                        if (!LineAttributeAssistantService.PublishQueue(slotNumber))
+                        if (!SlotNumberExtensions.IsValidSlot(slotNumber))
                         {
                             return false;
                         }

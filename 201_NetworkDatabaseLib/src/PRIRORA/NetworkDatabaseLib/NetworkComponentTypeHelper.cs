@@ -18,10 +18,30 @@ namespace PRIRORA.NetworkDatabaseLib
             return field != null ? field.Name : networkComponentType.ToString();
         }
 
+        /// <summary>
+        /// The programs' file names, from which the ids that the programs register with the start sequencer are made
+        /// ("TempestBroadcast." and the name, as the audio server, control surface and effects menu give theirs).
+        /// </summary>
+        private static readonly Dictionary<NetworkComponentType, string> s_programNames = new Dictionary<NetworkComponentType, string>
+        {
+            { NetworkComponentType.AudioServer, "BroadcastAudioServer" },
+            { NetworkComponentType.BroadcastFrontPanel, "BroadcastFrontPanel" },
+            { NetworkComponentType.BroadcastControlSurface, "BroadcastControlSurface" },
+            { NetworkComponentType.MeterDataManagerService, "BroadcastMeterDataManager" },
+            { NetworkComponentType.Broadcast_AppManager, "BroadcastAppManager" },
+            { NetworkComponentType.ChannelView1, "BroadcastChannelView1" },
+            { NetworkComponentType.BCV2, "BroadcastChannelView2" },
+            { NetworkComponentType.Overview, "BroadcastOverviewScreen" },
+            { NetworkComponentType.AutomationMenu, "BroadcastAutomationMenu" },
+            { NetworkComponentType.EffectsMenu, "BroadcastEffectsMenu" },
+            { NetworkComponentType.SetupMenu, "BroadcastSetupMenu" },
+        };
+
         /// <summary>The id under which the system start sequencer knows the program of that kind.</summary>
         public static string GetSystemStartSequencerId(this NetworkComponentType networkComponentType)
         {
-            return CanonicalName(networkComponentType);
+            string programName;
+            return s_programNames.TryGetValue(networkComponentType, out programName) ? "TempestBroadcast." + programName : CanonicalName(networkComponentType);
         }
 
         /// <summary>True when the id is the start sequencer id of one of the kinds.</summary>

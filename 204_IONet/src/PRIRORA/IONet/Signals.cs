@@ -19,6 +19,10 @@ namespace PRIRORA.IONet
         AES3Audio = 1 << 5,
         /// <summary>Audio over MADI, inside a host.</summary>
         MADI = 1 << 6,
+        /// <summary>MIDI messages.</summary>
+        Midi = 1 << 7,
+        /// <summary>General purpose inputs and outputs: trigger lines between devices.</summary>
+        Gpi = 1 << 8,
     }
 
     public static class SignalsExtensions

@@ -7,6 +7,7 @@ using PRIRORA.ValdaRio;
 using PRIRORA.TalbeVik;
 using PRIRORA.UtilsLib;
 using PRIRORA.Severity;
+using ProcessUtil = PRIRORA.TalbeVik.ProcessUtil;
 
 namespace PRIRORA.Communication.Ftdi
 {
@@ -647,7 +648,7 @@ namespace PRIRORA.Communication.Ftdi
         case StopBits.One:
           ddc.StopBits = FtdiDriver.FT_STOP_BITS.FT_STOP_BITS_1;
           break;
-        case StopBits.OnePointFive:
+        case StopBits.OneHalf:
           throw new NotSupportedException("Ftdi Device doesn't support one half stop bits");
         case StopBits.Two:
           ddc.StopBits = FtdiDriver.FT_STOP_BITS.FT_STOP_BITS_2;
@@ -658,14 +659,14 @@ namespace PRIRORA.Communication.Ftdi
 
       switch (lineControl.WordLength)
       {
-        case WordLength.eFive:
+        case WordLength.Five:
           throw new NotSupportedException("Ftdi Device doesn't support word length of five");
-        case WordLength.eSix:
+        case WordLength.Six:
           throw new NotSupportedException("Ftdi Device doesn't support word length of six");
-        case WordLength.eSeven:
+        case WordLength.Seven:
           ddc.WordLength = FtdiDriver.FT_DATA_BITS.FT_BITS_7;
           break;
-        case WordLength.eEight:
+        case WordLength.Eight:
           ddc.WordLength = FtdiDriver.FT_DATA_BITS.FT_BITS_8;
           break;
         default:
@@ -710,13 +711,13 @@ namespace PRIRORA.Communication.Ftdi
           case FlowControlType.None:
             dfc.FlowControl = FtdiDriver.FT_FLOW_CONTROL.FT_FLOW_NONE;
             break;
-          case FlowControlType.Hardware:
+          case FlowControlType.RtsCts:
             dfc.FlowControl = FtdiDriver.FT_FLOW_CONTROL.FT_FLOW_RTS_CTS;
             break;
-          case FlowControlType.Software:
+          case FlowControlType.DtrDsr:
             dfc.FlowControl = FtdiDriver.FT_FLOW_CONTROL.FT_FLOW_DTR_DSR;
             break;
-          case FlowControlType.XOnXOff:
+          case FlowControlType.XonXoff:
             dfc.FlowControl = FtdiDriver.FT_FLOW_CONTROL.FT_FLOW_XON_XOFF;
             break;
           default:

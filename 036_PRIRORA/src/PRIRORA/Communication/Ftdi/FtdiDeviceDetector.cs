@@ -53,7 +53,7 @@ namespace PRIRORA.Communication.Ftdi
             uint Version = 0;
             FtdiDriver.FT_STATUS status = FtdiDriver.GetLibraryVersion(ref Version);
 
-            if (status != FtdiDriver.FT_STATUS.Ok)
+            if (status != FtdiDriver.FT_STATUS.FT_OK)
             {
                 traceSource.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, $"Ftdi failed to get Library version: {status}");
                 return false;
@@ -85,7 +85,7 @@ namespace PRIRORA.Communication.Ftdi
             List<FtdiDriver.FT_DEVICE_LIST_INFO_NODE> ftdiFoundDevices = new List<FtdiDriver.FT_DEVICE_LIST_INFO_NODE>();
             FtdiDriver.FT_STATUS status = FtdiDriver.GetDeviceList(ftdiFoundDevices);
 
-            if (status != FtdiDriver.FT_STATUS.Ok)
+            if (status != FtdiDriver.FT_STATUS.FT_OK)
             {
                 traceSource.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, $"Ftdi detection error: {status}");
                 devices = null;

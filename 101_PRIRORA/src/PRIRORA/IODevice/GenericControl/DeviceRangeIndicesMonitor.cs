@@ -6,12 +6,12 @@ using PRIRORA.NetworkTypes;
 namespace PRIRORA.IODevice.GenericControl
 {
   /// <summary>
-  /// Forwards the allocated indices to the toolbar arguments each time the allocation reports a
-  /// change.
+  /// Forwards the allocated indices to the device regularity's integer list function each time the
+  /// allocation reports a change.
   /// </summary>
   public class DeviceRangeIndicesMonitor
   {
-    private readonly ToolbarProviderPluginEventArgs _deviceRangeIndices;
+    private readonly IntListFunction _deviceRangeIndices;
     private readonly IReportsAllocatedIndices _indexAllocations;
 
     public DeviceRangeIndicesMonitor
@@ -20,7 +20,7 @@ namespace PRIRORA.IODevice.GenericControl
       // Nothing is forwarded until the first change event; the indices allocated at construction
       // are not sent.
       _deviceRangeIndices =
-        new ToolbarProviderPluginEventArgs(deviceRegularity);
+        new IntListFunction(deviceRegularity);
       _indexAllocations = indexAllocations;
       _indexAllocations.AllocatedIndicesChanged
         += IndexAllocationsChanged;
@@ -28,7 +28,7 @@ namespace PRIRORA.IODevice.GenericControl
 
     private void IndexAllocationsChanged(object sender, EventArgs e)
     {
-      _deviceRangeIndices.EditXmlFileAndDeleteImage
+      _deviceRangeIndices.SetValues
         (_indexAllocations.AllocatedIndices);
     }
   }

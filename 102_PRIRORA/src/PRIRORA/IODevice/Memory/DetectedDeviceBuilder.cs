@@ -61,8 +61,8 @@ namespace PRIRORA.IODevice.Memory
       InfoTrace.TraceEvent(TraceEventType.Information, 0, "Detected {0} at {1} on {2}", detectedType, daisyChainIndex,
                             DevicesHost);
 
-      // Build device of type T and with origin Actual
-      var result = GetOrBuildDevice(daisyChainIndex, factory, detectedType, DeviceOrigin.Actual);
+      // Build device of type T and with origin Detected
+      var result = GetOrBuildDevice(daisyChainIndex, factory, detectedType, DeviceOrigin.Detected);
 
         if( result == null )
         {

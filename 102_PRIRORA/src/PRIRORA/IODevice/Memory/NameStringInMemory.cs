@@ -184,7 +184,8 @@ namespace PRIRORA.IODevice.Memory
             if (CanBeWrittenTo)
             {
                 // A null Context counts as a failed conversion through the "?? true".
-                if (!Context?.MemoryReader.ConvertStringToWords(caption, MaxWords, WriteStyle, out var theWords) ??
+                ushort[] theWords = null;
+                if (!Context?.MemoryReader.ConvertStringToWords(caption, MaxWords, WriteStyle, out theWords) ??
                     true)
                 {
                     Trace.TraceEvent(TraceEventType.Error, 0, "Failed to convert \"{0}\" to words", caption);

@@ -14,6 +14,12 @@ namespace PRIRORA.NetworkTypes.IODevice
             Classifications = classifications;
         }
 
+        /// <summary>One classification (a device's own).</summary>
+        public ClassificationsValueEventArgs(Classification classification)
+            : this(new[] { classification })
+        {
+        }
+
         [DataMember, ProtoMember(1)] public Classification[] Classifications { get; set; }
 
         public override string ToDisplayString()

@@ -19,6 +19,14 @@ namespace PRIRORA.NetworkTypes.IODevice
             Ignored,
             NoChange,
             CriticalError,
+            // The names 101's conflict resolving function gives the outcome of an action.
+            ConflictResolved = Success,
+            ConflictNotResolved = CriticalError,
         }
+
+        /// <summary>
+        /// The action as the operator is told of it.
+        /// </summary>
+        public static string DisplayString(Action action) => action.ToString();
     }
 }

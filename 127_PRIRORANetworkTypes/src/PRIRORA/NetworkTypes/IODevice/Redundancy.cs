@@ -13,5 +13,10 @@ namespace PRIRORA.NetworkTypes.IODevice
         public RedundancyRank Rank { get; set; }
 
         public RedundancyStatus RedundancyStatus { get; set; }
+
+        /// <summary>
+        /// Whether the enabled state is fixed, so it may not be switched (and a change is not reported).
+        /// </summary>
+        public bool IsReadOnly { get; set; }
     }
 }

@@ -64,5 +64,133 @@ namespace PRIRORA.NetworkTypes.MidiLib
         {
             return Bytes == null ? "" : System.BitConverter.ToString(Bytes);
         }
+
+        /// <summary>The channel (0-15) of a channel message: the low nibble of its status byte.</summary>
+        public byte Channel
+        {
+            get { return (byte)(Bytes[0] & 0x0F); }
+        }
+
+        /// <summary>A channel message's kind, the high nibble of its status byte; a system message's status byte.</summary>
+        public Command GetCommand()
+        {
+            return (Command)(Bytes[0] < 0xF0 ? Bytes[0] & 0xF0 : Bytes[0]);
+        }
+
+        /// <summary>The note number of a note message (its first data byte).</summary>
+        public byte GetNote()
+        {
+            return Bytes[1];
+        }
+
+        /// <summary>The velocity of a note message (its second data byte).</summary>
+        public byte GetVelocity()
+        {
+            return Bytes[2];
+        }
+
+        /// <summary>The same channel message on another channel (0-15).</summary>
+        public MidiMessage CloneOnChannel(byte channel)
+        {
+            byte[] bytes = (byte[])Bytes.Clone();
+            bytes[0] = (byte)((bytes[0] & 0xF0) | (channel & 0x0F));
+            return new MidiMessage(bytes);
+        }
+
+        /// <summary>A note off on a channel (0-15).</summary>
+        public static MidiMessage BuildNoteOff(int channel, byte note, byte velocity)
+        {
+            return new MidiMessage(new[] { (byte)((byte)Command.NoteOff | (channel & 0x0F)), (byte)(note & 0x7F), (byte)(velocity & 0x7F) });
+        }
+
+        /// <summary>True for a status byte (high bit set); data bytes are 0x00-0x7F.</summary>
+        public static bool IsValidStatusByte(byte value)
+        {
+            return (value & 0x80) != 0;
+        }
+
+        /// <summary>
+        /// The length in bytes, status byte included, of a message starting with this status byte.
+        /// A system exclusive message (0xF0) has no fixed length: true with length 0. False for a
+        /// data byte and for the undefined or stray status bytes (0xF4, 0xF5, 0xF7, 0xF9, 0xFD).
+        /// </summary>
+        public static bool GetMessageLengthForCommand(byte status, out byte length)
+        {
+            length = 0;
+            if (!IsValidStatusByte(status))
+            {
+                return false;
+            }
+
+            if (status < 0xF0)
+            {
+                // Program change and channel pressure carry one data byte; the others two.
+                int kind = status & 0xF0;
+                length = (byte)(kind == 0xC0 || kind == 0xD0 ? 2 : 3);
+                return true;
+            }
+
+            switch (status)
+            {
+                case 0xF0: // system exclusive: up to its 0xF7
+                    return true;
+                case 0xF1: // MTC quarter frame
+                case 0xF3: // song select
+                    length = 2;
+                    return true;
+                case 0xF2: // song position pointer
+                    length = 3;
+                    return true;
+                case 0xF6: // tune request
+                case 0xF8: // the real-time messages
+                case 0xFA:
+                case 0xFB:
+                case 0xFC:
+                case 0xFE:
+                case 0xFF:
+                    length = 1;
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// The message that these bytes make, or null when they are not exactly one whole message: a
+        /// status byte, then only data bytes, as many as the status needs (a system exclusive
+        /// message ends with 0xF7).
+        /// </summary>
+        public static MidiMessage BuildFromRawBytes(byte[] data)
+        {
+            if (data == null || data.Length == 0 || !GetMessageLengthForCommand(data[0], out byte length))
+            {
+                return null;
+            }
+
+            int dataEnd = data.Length;
+            if (length == 0)
+            {
+                if (data.Length < 2 || data[data.Length - 1] != 0xF7)
+                {
+                    return null;
+                }
+
+                dataEnd--;
+            }
+            else if (data.Length != length)
+            {
+                return null;
+            }
+
+            for (int i = 1; i < dataEnd; i++)
+            {
+                if (IsValidStatusByte(data[i]))
+                {
+                    return null;
+                }
+            }
+
+            return new MidiMessage((byte[])data.Clone());
+        }
     }
 }

@@ -6,5 +6,17 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         Invalid,
         Input,
         Input2,
+        /// <summary>Where a signal enters the routing (MIDI inputs).</summary>
+        Origins,
+        /// <summary>Where a signal leaves the routing (MIDI outputs).</summary>
+        Destinations,
+        /// <summary>A signal source made inside the console (MIDI output actions).</summary>
+        Source,
+        /// <summary>A GPI destination (GpiIO).</summary>
+        Destination,
+        /// <summary>A GPI source port (GpiIO).</summary>
+        GpiPort,
+        /// <summary>A GPO output driver, a destination of GPI signals (GpiIO).</summary>
+        OutputSignalDest,
     }
 }

@@ -7,6 +7,11 @@ namespace PRIRORA.RoutingEngine.IO
     /// <summary>A source or destination that routes can be made from or to.</summary>
     public interface IRoutable
     {
+        /// <summary>Handy name to display.</summary>
+        string RouteName { get; }
+
+        /// <summary>The position in the signal path where this routable is assigned.</summary>
+        PRIRORA.NetworkTypes.RoutingAssignerArgs.RoutingPoint RoutingPoint { get; }
     }
 
     /// <summary>Something that holds a place in an indexed range.</summary>

@@ -23,10 +23,10 @@ namespace PRIRORA.DraneNo.Metering
 
         public static MeteringServer Instance => s_Instance.Value;
 
-        private static readonly SeverityTraceSource s_TraceSource = ProjectStreamAssistantService.captionSet;
+        private static readonly SeverityTraceSource s_TraceSource = MeteringTrace.Source;
 
         private readonly SlotUpdater m_MeterValues;
-        private readonly DatabaseTypeAssistantService m_SynchronizedSequenceGenerator;
+        private readonly SlotNumberPool m_SynchronizedSequenceGenerator;
         private readonly MeteringServerClientRegistry m_MeteringServerClientRegistry = new MeteringServerClientRegistry();
 
         private bool m_IsStarted;
@@ -40,7 +40,7 @@ namespace PRIRORA.DraneNo.Metering
         private MeteringServer()
         {
             m_MeterValues = SlotUpdater.Instance;
-            m_SynchronizedSequenceGenerator = new DatabaseTypeAssistantService();
+            m_SynchronizedSequenceGenerator = new SlotNumberPool();
             CreateDebugCommands();
         }
 
@@ -55,23 +55,23 @@ namespace PRIRORA.DraneNo.Metering
         private void SubscribeToMessages()
         {
             ConMonClient.ChannelRegistrar.RequestReceiveMonitoringMessages(
-                new MonitoringMessageRequest(ChannelType.Audio, ChannelDirection.Receive, true));
+                new MonitoringMessageRequest(ChannelType.Metering, ChannelDirection.RX, true));
         }
 
         private void UnsubscribeFromMessages()
         {
             ConMonClient.ChannelRegistrar.RequestReceiveMonitoringMessages(
-                new MonitoringMessageRequest(ChannelType.Audio, ChannelDirection.Receive, false));
+                new MonitoringMessageRequest(ChannelType.Metering, ChannelDirection.RX, false));
         }
 
         private void SubscribeToChannel(string deviceName)
         {
-            ConMonClient.DeviceChannelSubscriber.Subscribe(new SubscriptionRequest(ChannelType.Audio, deviceName));
+            ConMonClient.DeviceChannelSubscriber.Subscribe(new SubscriptionRequest(ChannelType.Metering, deviceName));
         }
 
         private void UnsubscribeFromChannel(string deviceName)
         {
-            ConMonClient.DeviceChannelSubscriber.Unsubscribe(new SubscriptionRequest(ChannelType.Audio, deviceName));
+            ConMonClient.DeviceChannelSubscriber.Unsubscribe(new SubscriptionRequest(ChannelType.Metering, deviceName));
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace PRIRORA.DraneNo.Metering
             MeterValue[] rxMeterValues = meteringMessage.GetRxMeterValues();
             foreach (var client in clients)
             {
-                m_MeterValues.FormatPciture(client, txMeterValues, rxMeterValues);
+                m_MeterValues.UpdateMeters(client, txMeterValues, rxMeterValues);
             }
         }
 
@@ -166,7 +166,7 @@ namespace PRIRORA.DraneNo.Metering
 
             // If its slot range cannot be registered the client is removed again, so the registry
             // never holds a client whose slots were refused.
-            if (!m_SynchronizedSequenceGenerator.PublishQueue(meteringClient.SlotRange))
+            if (!m_SynchronizedSequenceGenerator.Reserve(meteringClient.SlotRange))
             {
                 bool lastClientForDevice;
                 m_MeteringServerClientRegistry.DisconnectClient(meteringClient, out lastClientForDevice);
@@ -209,7 +209,7 @@ namespace PRIRORA.DraneNo.Metering
 
             m_RegistryChanged = true;
 
-            m_SynchronizedSequenceGenerator.FormatPciture(client.SlotRange);
+            m_SynchronizedSequenceGenerator.Release(client.SlotRange);
 
             // The channel is unsubscribed only when the last client for the device leaves,
             // matching the single subscribe in ConnectClient.
@@ -252,7 +252,7 @@ namespace PRIRORA.DraneNo.Metering
 
             foreach (var removedClient in removedClients)
             {
-                m_SynchronizedSequenceGenerator.FormatPciture(removedClient.SlotRange);
+                m_SynchronizedSequenceGenerator.Release(removedClient.SlotRange);
                 removedClient.HandleDroppedFromServer();
             }
         }
@@ -262,7 +262,7 @@ namespace PRIRORA.DraneNo.Metering
             s_TraceSource.TraceEvent(TraceEventType.Information, 0, "MeteringServer.DropAllClients");
 
             // Slots are released in bulk here instead of per client as in DisconnectClient.
-            m_SynchronizedSequenceGenerator.CopyActivity();
+            m_SynchronizedSequenceGenerator.Reset();
 
             var clients = m_MeteringServerClientRegistry.RemoveAllClients();
             m_RegistryChanged = true;
@@ -340,7 +340,7 @@ namespace PRIRORA.DraneNo.Metering
         private void FakeThreadProc()
         {
             // initialize background thread as such for clean shutdown later
-            ThreadManager.Add(null);
+            ThreadManager.Add((string)null);
             _fakeThreadRunning = true;
 
             Random rm = new Random();
@@ -391,7 +391,7 @@ namespace PRIRORA.DraneNo.Metering
                         }
                     }
 
-                    m_MeterValues.FormatPciture(theClient, txValues, rxValues);
+                    m_MeterValues.UpdateMeters(theClient, txValues, rxValues);
 
                 }
 

@@ -13,7 +13,7 @@ namespace PRIRORA.DraneNo.Metering
         /// </summary>
         private const short DefaultMeterGroup = 0;
 
-        private readonly TreeNodeStreamAssistantService meterService = new TreeNodeStreamAssistantService();
+        private readonly DanteMeterValuesStorage meterService = new DanteMeterValuesStorage();
 
         private SlotUpdater()
         {
@@ -65,7 +65,7 @@ namespace PRIRORA.DraneNo.Metering
                 MeterValue meterValue = n.meterValue;
 
                 // Process meter stream
-                this.meterService.CopyActivity.UpdateMeter(
+                this.meterService.Storage.UpdateMeter(
                     DefaultMeterGroup,
                     slot,
                     meterValue.ValueDecibels,
@@ -97,7 +97,7 @@ namespace PRIRORA.DraneNo.Metering
 
         public bool ResetLatchedOverload(int slotNumber)
         {
-            return this.meterService.CopyActivity.ResetLatchedOverload(DefaultMeterGroup, slotNumber);
+            return this.meterService.Storage.ResetLatchedOverload(DefaultMeterGroup, slotNumber);
         }
     }
 }

@@ -1,0 +1,13 @@
+using PRIRORA.IONet.Domains;
+
+namespace PRIRORA.IONet.CoreComponents
+{
+    /// <summary>
+    /// The IO network's core components that IO registries work with: those of this machine's
+    /// network (<see cref="NetManager.Instance"/>).
+    /// </summary>
+    public static class CoreComponentsImporter
+    {
+        public static DomainsManager DomainsManager => NetManager.Instance.Domains;
+    }
+}
