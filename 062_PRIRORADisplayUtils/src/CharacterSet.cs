@@ -12,6 +12,8 @@ namespace PRIRORA.DisplayUtils
         // Digits with signs and symbols (a real value with its units), and no restriction (190).
         Symbols,
         None,
+        // The whole on-screen keyboard, its alphanumeric layout first (197 Behaviours' default).
+        TouchKeyboard,
         Numbers = Numeric
     }
 }

@@ -83,6 +83,12 @@ namespace PRIRORA.GenericFunctionLib
     /// <summary>
     /// A group selection function's value kept in the showfile.
     /// </summary>
-    Function
+    Function,
+
+    /// <summary>
+    /// The application view controller's settings (003: restrict channel view, user key screen,
+    /// channel view anchor) kept in the showfile.
+    /// </summary>
+    Show
   }
 }

@@ -12,5 +12,8 @@ namespace PRIRORA.NetworkTypes
         AppControlled,
         // The mode in which the front panel's "Connectivity Main" switch takes no input (038).
         Server,
+        // The server mode, as the application view controller (003) names it when it picks the KVM
+        // command function's regularity (109 does the same with Server).
+        AnalogueSwitch = Server,
     }
 }

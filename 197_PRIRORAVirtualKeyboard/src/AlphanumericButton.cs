@@ -58,7 +58,7 @@ namespace PRIRORA.VirtualKeyboard
         {
             // TogglePlugin returns the control that receives keys, or null when there is none;
             // with no target nothing is sent and shift stays pending.
-            Control target = KeyboardWindow.Instance.TogglePlugin();
+            Control target = KeyboardWindow.Instance.GetInputControl();
             if (target != null)
             {
                 // Sends the displayed Content rather than LowercaseKey or UppercaseKey, so the

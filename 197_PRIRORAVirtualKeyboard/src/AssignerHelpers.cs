@@ -15,7 +15,7 @@ namespace PRIRORA.VirtualKeyboard
             NetworkFunctionId networkFunctionId =
                 functionSpecifier.ToNetworkFunctionId();
             // Assigns by the converted id plus its location, both taken from the same network id.
-            Assigner.TheAssigner.AssignById(control, (FunctionId)networkFunctionId,
+            AssignerLib.Assigner.TheAssigner.AssignById(control, (FunctionId)networkFunctionId,
                 networkFunctionId.Location);
         }
 

@@ -69,7 +69,7 @@ namespace PRIRORA.VirtualKeyboard
         /// </summary>
         public override void SendKey()
         {
-            var target = KeyboardWindow.Instance.TogglePlugin();
+            var target = KeyboardWindow.Instance.GetInputControl();
             // An empty Key is the default, so unconfigured buttons send nothing; a missing target
             // skips the send as well.
             if (target != null && string.IsNullOrEmpty(Key) == false)

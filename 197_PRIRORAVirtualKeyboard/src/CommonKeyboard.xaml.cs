@@ -11,6 +11,7 @@ using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
 using PRIRORA.WpfCustomControls;
+using ProcessUtil = PRIRORA.UtilsLib.Platform.ProcessUtil;
 
 namespace PRIRORA.VirtualKeyboard
 {
@@ -124,12 +125,12 @@ namespace PRIRORA.VirtualKeyboard
 
     internal PriroraTextBox KeyboardTextBox
     {
-      get { return textDisplay.versionCache; }
+      get { return textDisplay.KeyboardTextBox; }
     }
 
     internal PasswordBox PasswordBox
     {
-      get { return textDisplay.previousLog; }
+      get { return textDisplay.PasswordTextBox; }
     }
 
     public CapsLockState CapsLockStatus
@@ -207,7 +208,7 @@ namespace PRIRORA.VirtualKeyboard
 
     internal void HideMemory()
     {
-      var uiTargetControl = KeyboardWindow.Instance.GenerateForm();
+      var uiTargetControl = KeyboardWindow.Instance.GetTarget();
       if (uiTargetControl != null)
       {
         uiTargetControl.RemoveHandler(Context.KeyboardTitleChangedEvent, new RoutedEventHandler(UpdateKeyboardTitle));
@@ -359,7 +360,7 @@ namespace PRIRORA.VirtualKeyboard
 
     private void ConfirmClose_Click(object sender, RoutedEventArgs e)
     {
-      var okCancelButtons = KeyboardWindow.Instance.OpenVector();
+      var okCancelButtons = KeyboardWindow.Instance.GetActiveEnterButton();
       // Confirm does nothing while the OK button is missing or disabled, for example on an invalid
       // value. The keyboard then stays open.
       if (okCancelButtons == null || !okCancelButtons.IsEnabled)
@@ -368,7 +369,7 @@ namespace PRIRORA.VirtualKeyboard
       }
 
       // The edited value has to be committed before HideMemory raises CloseRequested.
-      KeyboardWindow.Instance.CopyAssembly();
+      KeyboardWindow.Instance.ApplyTextToTarget();
 
       HideMemory();
     }
@@ -615,7 +616,7 @@ namespace PRIRORA.VirtualKeyboard
 
     private void Navigate(bool previous)
     {
-      var okButton = KeyboardWindow.Instance.OpenVector();
+      var okButton = KeyboardWindow.Instance.GetActiveEnterButton();
       if (okButton == null || !okButton.IsEnabled)
       {
         return;
@@ -627,7 +628,7 @@ namespace PRIRORA.VirtualKeyboard
       if (doIt)
       {
         // Commit before moving, so the value still goes to the field being left.
-        KeyboardWindow.Instance.CopyAssembly();
+        KeyboardWindow.Instance.ApplyTextToTarget();
 
         if (previous)
         {
@@ -639,22 +640,22 @@ namespace PRIRORA.VirtualKeyboard
         }
 
         // Selecting everything in the new field's text lets typing replace it.
-        textDisplay.versionCache.SelectAll();
+        textDisplay.KeyboardTextBox.SelectAll();
       }
     }
 
     private void Navigate(AssignerControl executerControl)
     {
-      var okButton = KeyboardWindow.Instance.OpenVector();
+      var okButton = KeyboardWindow.Instance.GetActiveEnterButton();
       if (okButton == null || !okButton.IsEnabled)
       {
         return;
       }
 
       // Commit before the injected press, which may move the form to another field.
-      KeyboardWindow.Instance.CopyAssembly();
+      KeyboardWindow.Instance.ApplyTextToTarget();
       AssignerHelpers.InjectSwitchPressInputToAssignerControl(executerControl);
-      textDisplay.versionCache.SelectAll();
+      textDisplay.KeyboardTextBox.SelectAll();
     }
 
     internal void ReduceSymbol(CultureInfo culture)
@@ -754,7 +755,7 @@ namespace PRIRORA.VirtualKeyboard
     private void UpdateKeyboardTitle(object sender, RoutedEventArgs e)
     {
       // The title is read from the form's current control, not from the sender.
-      string title = Context.GetKeyboardTitle(KeyboardWindow.Instance.GenerateForm()!);
+      string title = Context.GetKeyboardTitle(KeyboardWindow.Instance.GetTarget()!);
       BatchBuildToolbox(title);
     }
     #endregion

@@ -520,7 +520,7 @@ namespace PRIRORA.VirtualKeyboard
             if (useAdorner && myAdornerLayer != null)
             {
                 MyAdornerLayer = myAdornerLayer;
-                RectangleAdorner = new global::VirtualKeyboard.DockingPaneFactoryAssistantService(Target);
+                RectangleAdorner = new global::VirtualKeyboard.AnimAdorner(Target);
                 MyAdornerLayer.Add(RectangleAdorner);
             }
 
@@ -557,7 +557,7 @@ namespace PRIRORA.VirtualKeyboard
 
             commonKeyboard.JoinBitmap(textBox, Context.GetBehaviour(textBox), defaultText);
 
-            numericOnlyKeyboard.ReduceClient(Behaviours.GetRealValueMode(textBox));
+            numericOnlyKeyboard.SetRealValueMode(Behaviours.GetRealValueMode(textBox));
         }
 
         private BindingBase SetTextBoxBinding()

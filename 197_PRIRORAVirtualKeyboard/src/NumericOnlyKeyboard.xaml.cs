@@ -70,7 +70,7 @@ namespace PRIRORA.VirtualKeyboard
             // reconnected in the chosen mode.
             absButton.Checked = true;
             relButton.Checked = false;
-            KeyboardWindow.Instance.ConnectTreeNode(RealValueLinkingMode.Absolute);
+            KeyboardWindow.Instance.SetRealValueMode(RealValueLinkingMode.Absolute);
         }
 
         private void RelButton_Click(object sender, RoutedEventArgs e)
@@ -78,7 +78,7 @@ namespace PRIRORA.VirtualKeyboard
             // Mirror of the absolute handler; keep the two in step.
             absButton.Checked = false;
             relButton.Checked = true;
-            KeyboardWindow.Instance.ConnectTreeNode(RealValueLinkingMode.Relative);
+            KeyboardWindow.Instance.SetRealValueMode(RealValueLinkingMode.Relative);
         }
 
         private void TogglePlusMinus_Click(object sender, RoutedEventArgs e) {

@@ -1,3 +1,4 @@
+using System.Linq;
 using PRIRORA.NetworkTypes.GpioLib;
 using PRIRORA.NetworkTypes.MidiLib;
 using PRIRORA.TalbeVik.InputActionLib;
@@ -10,27 +11,25 @@ namespace TalbeVik.Tests
     {
         sealed class GpiInput : InputDataEventArgs
         {
-            readonly GpioCollection gpis;
-            public GpiInput(GpioCollection gpis) { this.gpis = gpis; }
+            readonly GpiCollection gpis;
+            public GpiInput(GpiCollection gpis) { this.gpis = gpis; }
             public override PRIRORA.NetworkTypes.InputActionLib.IInputActionData Data => gpis;
         }
 
-        static GpioCollection Gpis(params (int number, Gpio.State state)[] gpis)
+        static GpiCollection Gpis(params (int number, Gpi.State state)[] gpis)
         {
-            var collection = new GpioCollection();
-            foreach (var g in gpis) collection.AddGpio(new Gpio(g.number, g.state));
-            return collection;
+            return new GpiCollection(gpis.Select(g => new Gpi(g.number, g.state)).ToList());
         }
 
         [Fact]
         public void OneShotGpiActionFiresOnAnOverlapThenDisarms()
         {
             int fired = 0;
-            var action = new GpiInputAction(1, Gpis((3, Gpio.State.Set), (4, Gpio.State.Set)), (o, e) => fired++, true, true);
-            var incoming = Gpis((4, Gpio.State.Set), (9, Gpio.State.NotSet));
+            var action = new GpiInputAction(1, Gpis((3, Gpi.State.On), (4, Gpi.State.On)), (o, e) => fired++, true, true);
+            var incoming = Gpis((4, Gpi.State.On), (9, Gpi.State.Off));
 
             Assert.True(action.ShouldFire(incoming));
-            Assert.False(action.ShouldFire(Gpis((4, Gpio.State.NotSet))));
+            Assert.False(action.ShouldFire(Gpis((4, Gpi.State.Off))));
             action.Fire(new GpiInput(incoming));
             action.Fire(new GpiInput(incoming));
 

@@ -26,7 +26,7 @@ namespace DawControl
                 case DawControlMessage.BanksBankLeft:
                 case DawControlMessage.BanksChanRight:
                 case DawControlMessage.BanksBankRight:
-                    return OutgoingMessagePortBehaviour.SendOnFirstPort;
+                    return OutgoingMessagePortBehaviour.MasterOnlyPort;
                 case DawControlMessage.CsMute:
                 case DawControlMessage.CsDefault:
                 case DawControlMessage.CsFlip:
@@ -44,9 +44,9 @@ namespace DawControl
                 case DawControlMessage.AmOff:
                 case DawControlMessage.AmWrite:
                 case DawControlMessage.AmTouch:
-                    return OutgoingMessagePortBehaviour.SendOnAllPorts;
+                    return OutgoingMessagePortBehaviour.AllPortsOnSameDaw;
                 default:
-                    return OutgoingMessagePortBehaviour.StraightThrough;
+                    return OutgoingMessagePortBehaviour.SingleSourcePort;
             }
         }
 

@@ -79,11 +79,11 @@ namespace DawControl
             {
                 if (ShouldProcessHandshakeMessages)
                 {
-                    byte messageTypeByte = ResourceDesignerPluginEventArgs.SaveDomain(data);
-                    if (ResourceDesignerPluginEventArgs.JoinFunction(messageTypeByte))
+                    byte messageTypeByte = McuSysExMessage.GetMessageId(data);
+                    if (McuSysExMessage.IsConnectionMessage(messageTypeByte))
                     {
                         lastMessageType = messageTypeByte;
-                        challengeReply = ResourceDesignerPluginEventArgs.CleanBitmap(data);
+                        challengeReply = McuSysExMessage.GetPayload(data);
                         lastReplyReceivedTime = EnvironmentEx.TickCount64;
                         UpdateTimer();
                     }
@@ -108,7 +108,7 @@ namespace DawControl
                 ThreadManager.AddAndSetDebugName($"MCU Connection Manager thread port {midiPortIndex}");
                 lock (stateLock)
                 {
-                    if (ResourceDesignerPluginEventArgs.JoinFunction(lastMessageType))
+                    if (McuSysExMessage.IsConnectionMessage(lastMessageType))
                     {
                         if (lastMessageType == DeviceQueryMessageType)
                         {

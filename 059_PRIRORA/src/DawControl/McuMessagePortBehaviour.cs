@@ -24,17 +24,17 @@ namespace DawControl
                 case PRIRORA.DawControl.DawControlMessage.RecRdyAll:
                 case PRIRORA.DawControl.DawControlMessage.AllFaderToZero:
                 case PRIRORA.DawControl.DawControlMessage.SelFadersToZero:
-                    return PRIRORA.DawControl.OutgoingMessagePortBehaviour.StraightThrough;
+                    return PRIRORA.DawControl.OutgoingMessagePortBehaviour.SingleSourcePort;
 
                 case PRIRORA.DawControl.DawControlMessage.EdShift:
                     // Cubase takes EdShift on the port given by its MIDI port index; other DAWs
                     // take it on the first MIDI port.
                     return (dawType == DawType.Cubase) ? 
-                        PRIRORA.DawControl.OutgoingMessagePortBehaviour.SendOnMidiPortIndex : 
-                        PRIRORA.DawControl.OutgoingMessagePortBehaviour.SendOnFirstMidiPort;
+                        PRIRORA.DawControl.OutgoingMessagePortBehaviour.SingleSourcePort : 
+                        PRIRORA.DawControl.OutgoingMessagePortBehaviour.MasterOnlyPort;
 
                 default:
-                    return PRIRORA.DawControl.OutgoingMessagePortBehaviour.SendOnFirstPort;
+                    return PRIRORA.DawControl.OutgoingMessagePortBehaviour.MasterOnlyPort;
             }
         }
 
@@ -63,7 +63,7 @@ namespace DawControl
                     var outgoingBehaviour = GetOutgoingMessagePortBehaviour(dawType, message);
                     // A message sent only on the first port also fans out from the first port to
                     // all ports when it comes back, so every unit stays in step.
-                    return firstPortIsMaster && outgoingBehaviour == PRIRORA.DawControl.OutgoingMessagePortBehaviour.SendOnFirstPort 
+                    return firstPortIsMaster && outgoingBehaviour == PRIRORA.DawControl.OutgoingMessagePortBehaviour.MasterOnlyPort 
                         ? PRIRORA.DawControl.IncomingMessagePortBehaviour.FirstPortUpdatesAll 
                         : PRIRORA.DawControl.IncomingMessagePortBehaviour.StraightThrough;
             }

@@ -3,7 +3,7 @@ using PRIRORA.TalbeVik.InputActionLib;
 
 namespace IOActionManagement
 {
-    sealed class ContextInvokerPluginEventArgs : ConfigDesignerPluginEventArgs<EventInputAction>
+    sealed class ContextInvokerPluginEventArgs : InputActionRegistry<EventInputAction>
     {
         /// <summary>
         /// Private; use ExitEmulator to get the instance.

@@ -4,7 +4,7 @@ using System;
 
 namespace IOActionManagement
 {
-    class DockingPaneScopePluginEventArgs : SelectionOptionsPluginEventArgs<EventOutputAction>
+    class DockingPaneScopePluginEventArgs : OutputActionManagerBase<EventOutputAction>
     {
         /// <summary>
         /// Private constructor keeps the instance unique.

@@ -26,6 +26,6 @@ namespace IOActionManagement
         /// <summary>
         /// No routing destination exists for this host.
         /// </summary>
-        internal override ITriggerSignalDest DeployFunction => null;
+        internal override ITriggerSignalDest TriggerSignalDest => null;
     }
 }

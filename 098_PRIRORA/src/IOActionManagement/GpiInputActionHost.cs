@@ -34,7 +34,7 @@ namespace IOActionManagement
             set { port = value; }
         }
 
-        internal override ITriggerSignalDest DeployFunction
+        internal override ITriggerSignalDest TriggerSignalDest
         {
             get { return Port; }
         }

@@ -7,7 +7,7 @@ namespace IOActionManagement
     /// Single shared store of GPI input actions, created lazily and thread-safely.
     /// </summary>
     internal sealed class GpiInputActionManager :
-        ConfigDesignerPluginEventArgs<GpiInputAction>
+        InputActionRegistry<GpiInputAction>
     {
         private GpiInputActionManager()
         { }

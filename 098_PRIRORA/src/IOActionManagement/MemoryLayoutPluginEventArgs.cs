@@ -4,7 +4,7 @@ using System;
 
 namespace IOActionManagement
 {
-    class MemoryLayoutPluginEventArgs : SelectionOptionsPluginEventArgs<GpiOutputAction>
+    class MemoryLayoutPluginEventArgs : OutputActionManagerBase<GpiOutputAction>
     {
         /// <summary>
         /// Private so that the only instance is the shared one.

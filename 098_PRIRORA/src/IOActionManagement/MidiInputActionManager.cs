@@ -9,7 +9,7 @@ namespace IOActionManagement
     /// Single shared store of MIDI input actions, created lazily on first access.
     /// </summary>
     internal sealed class MidiInputActionManager :
-        ConfigDesignerPluginEventArgs<MidiInputAction>
+        InputActionRegistry<MidiInputAction>
     {
         private MidiInputActionManager()
         { }

@@ -6,7 +6,7 @@ namespace IOActionManagement
     /// Common base for output action stores, restricting U to OutputAction.
     /// </summary>
     internal abstract class OutputActionManagerBase<U> :
-        EditorResolverPluginEventArgs<U>
+        ActionRegistry<U>
         where U : OutputAction
     {
         protected OutputActionManagerBase()

@@ -12,7 +12,7 @@ namespace IOActionManagement
     /// Keeps timecode input actions and finds those matching each incoming timecode, caching the
     /// zones just before and after the last match.
     /// </summary>
-    internal sealed class TimecodeInputActionManager : ConfigDesignerPluginEventArgs<TimecodeInputAction>
+    internal sealed class TimecodeInputActionManager : InputActionRegistry<TimecodeInputAction>
     {
         private Zone prevZone;
         private Zone nextZone;
@@ -34,7 +34,7 @@ namespace IOActionManagement
         /// Called when an action is added: the list is re-snapshotted from the store and the cached
         /// zones cleared because indexes may have shifted.
         /// </summary>
-        protected override void SaveConfig(TimecodeInputAction input)
+        protected override void OnRegistered(TimecodeInputAction input)
         {
             if (input == null)
             {
@@ -45,7 +45,7 @@ namespace IOActionManagement
             {
                 // The lookup code assumes this list is ordered by timecode; zone stepping and
                 // SetNewLookupIndex rely on that order.
-                InputAcitonList = new List<TimecodeInputAction>(ListDeployment);
+                InputAcitonList = new List<TimecodeInputAction>(Actions);
             }
 
             Singleton<TimecodePortManager>.Instance.AttachInputActionListener(InputDetected);
@@ -55,13 +55,13 @@ namespace IOActionManagement
         /// <summary>
         /// Called when an action is removed; the listener is detached once no actions remain.
         /// </summary>
-        protected override void DeployFunction(TimecodeInputAction input)
+        protected override void OnUnregistered(TimecodeInputAction input)
         {
             bool hasActions;
 
             lock (MapLock)
             {
-                InputAcitonList = new List<TimecodeInputAction>(ListDeployment);
+                InputAcitonList = new List<TimecodeInputAction>(Actions);
                 // True when the list is empty, despite the variable name.
                 hasActions = InputAcitonList.Count == 0;
             }

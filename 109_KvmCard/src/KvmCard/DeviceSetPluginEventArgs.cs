@@ -11,7 +11,7 @@ namespace KvmCard
     /// Maps the physical card's two 16-bit line words to inputs 1-32 and packs outputs 1-32 back
     /// into two words for the card.
     /// </summary>
-    internal class DeviceSetPluginEventArgs : RegistryLoaderPluginEventArgs
+    internal class DeviceSetPluginEventArgs : KvmCardGpio
     {
         private readonly PRIRORA.KvmCard.PhysicalKvmCard m_kvmCard;
 
@@ -23,11 +23,11 @@ namespace KvmCard
             this.m_kvmCard = kvmCard;
         }
 
-        public override int TestNode(
+        public override int WriteRegister(
             ushort eventGpiOffset,
             ushort eventGpiState)
         {
-            generatorID.TraceEvent(
+            m_trace.TraceEvent(
                 TraceEventType.Verbose,
                 0,
                 "Got GPI data {0} 0x{1:x4}",
@@ -61,32 +61,32 @@ namespace KvmCard
             // 19 are High and 18, 20-32 are Low.
             for (var i = first; i <= second; ++i)
             {
-                Gpio.State gpiState = (eventGpiState & 1) == 0 ? Gpio.State.Low : Gpio.State.High;
+                Gpio.State gpiState = (eventGpiState & 1) == 0 ? Gpio.State.NotSet : Gpio.State.Set;
                 states.Add(new Gpio(i, gpiState));
                 eventGpiState>>= 1;
             }
 
-            this.CopyOptions(new GpioCollection(states));
+            this.SendInputStates(new GpioCollection(states));
             // Each call always decodes exactly 16 inputs, whatever the state value.
             return 16;
         }
 
-        internal override void ListDeployment(GpioCollection states)
+        internal override void SetOutputStates(GpioCollection states)
         {
             // Send the first block of 16 states first
             ushort stateMask = 0;
             // Walking from 16 down to 1 while shifting left leaves input 1 in bit 0, mirroring the
-            // decoding in TestNode; if only inputs 1 and 3 are High the word is 0x0005.
+            // decoding in WriteRegister; if only inputs 1 and 3 are High the word is 0x0005.
             for (var i = 16; i >= 1; --i)
             {
                 stateMask <<= 1;
-                if (states.GetGpioState(i) == Gpio.State.High)
+                if (states.GetGpioState(i) == Gpio.State.Set)
                 {
                     stateMask |= 1;
                 }
             }
 
-            generatorID.TraceEvent(
+            m_trace.TraceEvent(
                 TraceEventType.Verbose,
                 0,
                 "Updating KVM GPO states {0} 0x{1:x4}",
@@ -105,13 +105,13 @@ namespace KvmCard
             {
                 stateMask <<= 1;
 
-                if (states.GetGpioState(i) == Gpio.State.High)
+                if (states.GetGpioState(i) == Gpio.State.Set)
                 {
                     stateMask |= 1;
                 }
             }
 
-            generatorID.TraceEvent(
+            m_trace.TraceEvent(
                 TraceEventType.Verbose,
                 0,
                 "Updating KVM GPO states {0} 0x{1:x4}",

@@ -61,8 +61,8 @@ namespace KvmCard
                 AssignerRegularity ar = surfaceId.ConnectivityMode == ConnectivityMode.Network
                     ? AssignerRegularity.OutputsBase
                     : AssignerRegularity.OutputsBase + 1;
-                Assigner.TheAssigner.AssignByName(m_inputsDriver.Id, AssignerControlLocation.Client, "KvmCardInputsDriver", ar, (int)surfaceId.ConnectionIndex, 0, AssignerFunctionLocation.Surface);
-                Assigner.TheAssigner.AssignByName(m_outputsListener.Id, AssignerControlLocation.Client, "KvmCardOutputsDriver", ar, (int)surfaceId.ConnectionIndex, 0, AssignerFunctionLocation.Surface);
+                PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName(m_inputsDriver.Id, AssignerControlLocation.Client, "KvmCardInputsDriver", ar, (int)surfaceId.ConnectionIndex, 0, AssignerFunctionLocation.Surface);
+                PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName(m_outputsListener.Id, AssignerControlLocation.Client, "KvmCardOutputsDriver", ar, (int)surfaceId.ConnectionIndex, 0, AssignerFunctionLocation.Surface);
                 m_assigned = true;
             }
         }

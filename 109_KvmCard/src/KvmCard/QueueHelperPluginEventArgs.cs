@@ -9,7 +9,7 @@ namespace KvmCard
     /// Port for the virtual card; it keeps the output states in memory and never produces input
     /// events.
     /// </summary>
-    internal class QueueHelperPluginEventArgs : RegistryLoaderPluginEventArgs
+    internal class QueueHelperPluginEventArgs : KvmCardGpio
     {
         private readonly PRIRORA.KvmCard.VirtualKvmCard m_kvmCard;
         private GpioCollection m_states;
@@ -27,7 +27,7 @@ namespace KvmCard
         /// <summary>
         /// Stores the GPIO output states.
         /// </summary>
-        internal override void ListDeployment(GpioCollection states)
+        internal override void SetOutputStates(GpioCollection states)
         {
             s_trace.TraceEvent(
                 TraceEventType.Verbose,
@@ -39,7 +39,7 @@ namespace KvmCard
             this.m_states = states;
         }
 
-        public override int TestNode(ushort eventGpiOffset, ushort eventGpiState)
+        public override int WriteRegister(ushort eventGpiOffset, ushort eventGpiState)
         {
             // Returns 0 and decodes no inputs, unlike the physical port, which always reports 16.
             return 0;

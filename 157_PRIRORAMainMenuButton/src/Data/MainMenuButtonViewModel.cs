@@ -11,6 +11,7 @@ using PRIRORA.UtilsLib;
 using PRIRORA.AssignerGroups;
 using PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 using PRIRORA.MainMenuButton.AssignerConfig;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 
 namespace PRIRORA.MainMenuButton.Data

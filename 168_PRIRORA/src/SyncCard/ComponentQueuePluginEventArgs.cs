@@ -50,7 +50,7 @@ namespace SyncCard
 			///     Setup.
 			/// </summary>
 			public ServerFactoryPluginEventArgs() :
-				base("SyncCardCoreFirmwareVersionData", AssignerRegularity.RegularlyUpdated, 0, 0, DisplayAs.DisplayTextWithoutChecking)
+				base("SyncCardCoreFirmwareVersionData", AssignerRegularity.Singular, 0, 0, DisplayAs.DisplayTextWithoutChecking)
 			{
 			}
 

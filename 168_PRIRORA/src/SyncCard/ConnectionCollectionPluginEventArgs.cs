@@ -884,7 +884,7 @@ namespace SyncCard
 
             // STX + type + data + CRC
 
-            uint numOfBytesToRead = 1 + 1 + SyncCardMessageCodes.MaxBytesInMessage(messageType) + 1;
+            uint numOfBytesToRead = 1u + 1 + SyncCardMessageCodes.MaxBytesInMessage(messageType) + 1;
             if (dataCount < numOfBytesToRead)
             {
                 uint bytesToRead = numOfBytesToRead - dataCount;
@@ -978,7 +978,7 @@ namespace SyncCard
             // The smallest frame without a length byte is STX, type, minimum payload and CRC. The
             // extra byte allows the byte after the CRC to be peeked at for a following STX or
             // type.
-            uint numOfBytesToRead = 1 + 1 + SyncCardMessageCodes.MinBytesInMessage(messageType) + 1 + 1;
+            uint numOfBytesToRead = 1u + 1 + SyncCardMessageCodes.MinBytesInMessage(messageType) + 1 + 1;
             if (dataCount < numOfBytesToRead)
             {
                 uint bytesToRead = numOfBytesToRead - dataCount;

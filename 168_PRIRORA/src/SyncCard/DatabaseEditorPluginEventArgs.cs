@@ -218,19 +218,19 @@ namespace SyncCard
                 connection.OrderBitmap(0x80, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ProcessMainStatus));
                 connection.OrderBitmap(0x81, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ProcessConfigData));
                 connection.OrderBitmap(0x82, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(DisposeTemplate.ProcessGpioData));
-                connection.OrderBitmap(0x83, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.EditXmlFile));
-                connection.OrderBitmap(0x84, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.DisposeTemplate));
-                connection.OrderBitmap(0x85, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ChangeAssistant));
-                connection.OrderBitmap(0x86, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.EnableDatabase));
+                connection.OrderBitmap(0x83, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ProcessTcReaderPosition));
+                connection.OrderBitmap(0x84, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ProcessTcGeneratorPosition));
+                connection.OrderBitmap(0x85, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ProcessRs422MachinePosition));
+                connection.OrderBitmap(0x86, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ProcessRs422MachineIdName));
                 connection.OrderBitmap(0x87, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ProcessLastErrorMessage));
-                connection.OrderBitmap(0x88, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ConnectSolution));
-                connection.OrderBitmap(0x89, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ResolveStream));
-                connection.OrderBitmap(0x8a, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ChangeAssistant.DeployFunction));
+                connection.OrderBitmap(0x88, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ProcessGenTrackArmData));
+                connection.OrderBitmap(0x89, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ProcessRs422TrackArmData));
+                connection.OrderBitmap(0x8a, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ChangeAssistant.ProcessTrackArmRxData));
                 connection.OrderBitmap(0x8b, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ProcessGeneralStatusData));
-                connection.OrderBitmap(0x8d, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ChangeAssistant.SaveConfig));
-                connection.OrderBitmap(0x90, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.DeployView));
+                connection.OrderBitmap(0x8d, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ChangeAssistant.ProcessRawMidiRxData));
+                connection.OrderBitmap(0x90, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ProcessOncePerFrameData));
                 connection.OrderBitmap(0x91, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ProcessRawData));
-                connection.OrderBitmap(0x93, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.HideFunction));
+                connection.OrderBitmap(0x93, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(EnableDatabase.ProcessQuarterFrameTimingData));
                 connection.OrderBitmap(0xf0, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ProcessFirmwareChange));
                 connection.OrderBitmap(0xff, new ConnectionCollectionPluginEventArgs.ProjectListPluginEventArgs(ProcessSystemCommand));
                 // Unhandled-message warnings are switched on only after every handler is
@@ -1135,7 +1135,7 @@ namespace SyncCard
             if (!GetConfigData(0, out configData))
             {
                 // The text printed here is the managerInitialized value.
-                Console.WriteLine("Unable to get config data for {0}", managerInitialized);
+                Console.WriteLine("Unable to get config data for {0}", OrderOptions);
                 return;
             }
 

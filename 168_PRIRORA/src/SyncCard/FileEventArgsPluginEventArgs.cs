@@ -182,7 +182,7 @@ namespace SyncCard
 
 				// The output is set through the manager and not through the card object found
 				// above; that lookup only serves as a presence check.
-				m_syncCardMgr.SendSingleGpiOututState(new Gpio(num, (state == 1) ? Gpio.State.Asserted : Gpio.State.Deasserted));
+				m_syncCardMgr.SendSingleGpiOututState(new Gpio(num, (state == 1) ? Gpio.State.Set : Gpio.State.NotSet));
 			}
 		}
 

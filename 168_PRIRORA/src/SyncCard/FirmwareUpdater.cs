@@ -12,7 +12,7 @@ namespace SyncCard
    #region PackageHelperPluginEventArgs
    /// <summary>
    /// Holds one card connection and its description. All access to the connection goes through
-   /// m_lock, because the finalizer and callers on other threads can close it.
+   /// categorySet, because the finalizer and callers on other threads can close it.
    /// </summary>
    abstract class PackageHelperPluginEventArgs
    {
@@ -43,40 +43,40 @@ namespace SyncCard
       {
          get
          {
-            lock( m_lock )
+            lock( categorySet )
             {
                // This only reads true while a connection object exists and reports itself open. A
                // closed or never-opened card reads false.
-               return ( m_versionCollection != null && m_versionCollection.ConnectionOpen );
+               return ( versionCollection != null && versionCollection.ConnectionOpen );
             }
          }
       }
 
       public virtual void ListEmulator( string indent )
       {
-         Console.WriteLine( indent + string.Format( CultureInfo.CurrentCulture, DescriptionFormat, m_firstName == null ? "No description. Not Connected?" : m_firstName ) );
+         Console.WriteLine( indent + string.Format( CultureInfo.CurrentCulture, DescriptionFormat, firstName == null ? "No description. Not Connected?" : firstName ) );
          // UpdatingFirmwareFormat uses {1}, so the indent is put in front as {0} to fill its two
          // slots.
-         Console.WriteLine( string.Format( CultureInfo.CurrentCulture, "{0}" + UpdatingFirmwareFormat, indent, m_updateFirmware ) );
+         Console.WriteLine( string.Format( CultureInfo.CurrentCulture, "{0}" + UpdatingFirmwareFormat, indent, sessionToken ) );
 
-         lock( m_lock )
+         lock( categorySet )
          {
-            if( m_versionCollection == null )
+            if( versionCollection == null )
             {
                Console.WriteLine( indent + ConnectionNullMessage );
                return;
             }
 
             Console.WriteLine( indent + ConnectionHeader );
-            m_versionCollection.Show( indent + "  " );
+            versionCollection.Show( indent + "  " );
          }
       }
 
       internal void ClearAssembly()
       {
-         lock( m_lock )
+         lock( categorySet )
          {
-            if( m_versionCollection == null )
+            if( versionCollection == null )
             {
                // A second close only logs and returns. It never throws, which lets the finalizer
                // run after an explicit close.
@@ -84,12 +84,12 @@ namespace SyncCard
                return;
             }
 
-            traceSource.TraceEvent( System.Diagnostics.TraceEventType.Information, 0, ClosingConnectionFormat, m_versionCollection.DeviceCommunication.Identifier );
-            m_versionCollection.Close();
+            traceSource.TraceEvent( System.Diagnostics.TraceEventType.Information, 0, ClosingConnectionFormat, versionCollection.DeviceCommunication.Identifier );
+            versionCollection.Close();
             // The connection and description are cleared together, so ListEmulator shows "Not
             // Connected?" once the connection is closed.
-            m_versionCollection = null;
-            m_firstName                 = null;
+            versionCollection = null;
+            firstName                 = null;
          }
       }
 
@@ -101,11 +101,11 @@ namespace SyncCard
          }
       }
 
-      protected bool m_updateFirmware;
-      protected ConnectionCollectionPluginEventArgs m_versionCollection;
+      protected bool sessionToken;
+      protected ConnectionCollectionPluginEventArgs versionCollection;
       protected readonly string m_name;
-      protected string m_firstName;
-      protected readonly object m_lock = new object();
+      protected string firstName;
+      protected readonly object categorySet = new object();
    }
    #endregion PackageHelperPluginEventArgs
 
@@ -197,7 +197,7 @@ namespace SyncCard
 
       private sealed class FirmwareVersionFunction : AssignerFunction
       {
-         public FirmwareVersionFunction() : base( FunctionName, AssignerRegularity.SET_VALUE_ALWAYS, 0, 0, DisplayAs.SYNCCARD_FIRMWARE_VERSION, null, InputValidity.Integer, OutputValidity.None, DisplayUnits.None, LedColourType.RED_GREEN, true )
+         public FirmwareVersionFunction() : base( FunctionName, AssignerRegularity.Singular, 0, 0, DisplayAs.SYNCCARD_FIRMWARE_VERSION, null, InputValidity.Integer, OutputValidity.None, DisplayUnits.None, LedColourType.RED_GREEN, true )
          {
          }
 
@@ -221,7 +221,7 @@ namespace SyncCard
          private readonly string m_firmwareFile;
          private readonly DiskSetPluginEventArgs m_firmwareUpdater;
 
-         public FirmwareUpdateFunction( string firmwareFile, DiskSetPluginEventArgs firmwareUpdater ) : base( FunctionName, AssignerRegularity.SET_VALUE_ALWAYS, 0, 0, DisplayAs.SYNCCARD_FIRMWARE_UPDATE, null, InputValidity.Trigger, OutputValidity.None, DisplayUnits.None, LedColourType.RED_GREEN, true )
+         public FirmwareUpdateFunction( string firmwareFile, DiskSetPluginEventArgs firmwareUpdater ) : base( FunctionName, AssignerRegularity.Singular, 0, 0, DisplayAs.SYNCCARD_FIRMWARE_UPDATE, null, InputValidity.Trigger, OutputValidity.None, DisplayUnits.None, LedColourType.RED_GREEN, true )
          {
             m_firmwareFile = firmwareFile;
             m_firmwareUpdater = firmwareUpdater;

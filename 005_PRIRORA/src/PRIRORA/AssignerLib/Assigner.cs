@@ -276,6 +276,22 @@ namespace PRIRORA.AssignerLib
         }
 
         /// <summary>
+        /// Index 0 of the function named, wherever the assigner finds it (109 KvmCardManager).
+        /// </summary>
+        public void AssignByName(ControlId controlId, AssignerControlLocation controlLocation, string functionName, AssignerRegularity functionRegularity, int functionRegular)
+        {
+            AssignByName(controlId, controlLocation, functionName, functionRegularity, functionRegular, 0, AssignerFunctionLocation.Default);
+        }
+
+        /// <summary>
+        /// Index 0 of the function named, wherever the assigner finds it (109 KvmCardManager).
+        /// </summary>
+        public void AssignByName(AssignableControl control, string functionName, AssignerRegularity functionRegularity, int functionRegular)
+        {
+            AssignByName(control, functionName, functionRegularity, functionRegular, 0, AssignerFunctionLocation.Default);
+        }
+
+        /// <summary>
         /// The function named, with FunctionId's own defaults for the rest, wherever the assigner finds it.
         /// </summary>
         public void AssignByName(AssignableControl control, string functionName)

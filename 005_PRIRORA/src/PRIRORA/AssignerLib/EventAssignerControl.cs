@@ -19,6 +19,12 @@ namespace PRIRORA.AssignerLib
 		{
 		}
 
+		/// <summary>Index 0 (109 KvmCardManager's card proxy information listener).</summary>
+		public EventAssignerControl(string name, AssignerRegularity regularity, int regular)
+			: this(name, regularity, regular, 0)
+		{
+		}
+
 		/// <summary>
 		/// The add and remove accessors use a compare-exchange loop so concurrent subscribe and
 		/// unsubscribe calls never lose a handler.

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using PRIRORA.MidiUtilsLib;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 

@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-using PRIRORA.DawControl.MidiUtils;
+using PRIRORA.MidiUtilsLib;
 using PRIRORA.Severity;
 
 namespace PRIRORA.DawControl
@@ -252,9 +252,9 @@ namespace PRIRORA.DawControl
                         // DO nothing 
                         break;
                     case 2:
-                        // The timecode mode toggle is only honoured when ExitDevice is set on the
-                        // handler; otherwise the press is dropped.
-                        if (!_huiProtocolHandler.ExitDevice)
+                        // The timecode mode toggle is only honoured when the handler is the transport
+                        // master; otherwise the press is dropped.
+                        if (!_huiProtocolHandler.IsTransportMaster)
                             break;
 
                         // The state bit picks the counter mode: pressed selects bars and beats,

@@ -17,7 +17,7 @@ namespace PRIRORA.DawControl
             // The protocol handler is created before the connection manager. The connection
             // manager is given this interface and may look up the protocol handler through it.
             DawProtocolHandler = new HuiProtocolHandler(this, isMaster);
-            DawControlProtocolConnectionManager = new DirectoryAttributePluginEventArgs(this)
+            DawControlProtocolConnectionManager = new HuiConnectionManager(this)
             {
                 ShouldProcessHandshakeMessages = useHandshaking
             };

@@ -150,7 +150,7 @@ namespace PRIRORA.DawControl
             }
             int dataLength = data.Length;
             if (dataLength >= 6
-                && data[2] == global::DawControl.ResourceDesignerPluginEventArgs.versionCache[3]
+                && data[2] == global::DawControl.McuSysExMessage.SysExHeaderBytes[3]
                 && data[3] == DeviceResponseCode
                 && data[4] == HostId)
             {

@@ -7,6 +7,8 @@ using System.Linq;
 
 namespace PRIRORA.DawControl
 {
+    using MidiUtils = PRIRORA.MidiUtilsLib.MidiUtils;
+
     /// <summary>
     /// Specialisation of SysEx Message for MCU specifics.  In MIDI v2 protocol it uses Device ID 0
     /// and splits the payload into UMP SysEx fragments.
@@ -29,11 +31,11 @@ namespace PRIRORA.DawControl
 
         public override byte[] ToBinary()
         {
-            if (MidiUtils.MidiVersion == MidiUtils.MidiProtocolVersion.MidiProtocol1)
+            if (MidiUtils.MidiVersion == MidiUtils.MidiProtocolVersion.VersionOne)
             {
                 return MakeMidiV1SysExMessage();
             }
-            if (MidiUtils.MidiVersion == MidiUtils.MidiProtocolVersion.MidiProtocol2)
+            if (MidiUtils.MidiVersion == MidiUtils.MidiProtocolVersion.VersionTwo)
             {
                 return MakeMidiV2SysExMessage();
             }
@@ -42,9 +44,9 @@ namespace PRIRORA.DawControl
 
         private byte[] MakeMidiV1SysExMessage()
         {
-            var message = global::DawControl.McuSysExHeaderBuilder.MakePriroraMcuHeader(isMaster, dawType, SysExMessageId);
+            var message = global::DawControl.McuSysExMessage.BuildMessageStart(isMaster, dawType, SysExMessageId);
             message.AddRange(Payload);
-            return global::DawControl.McuSysExHeaderBuilder.AddSysEx(message);
+            return global::DawControl.McuSysExMessage.FinishMessage(message);
         }
 
         private byte[] MakeMidiV2SysExMessage()
@@ -54,9 +56,9 @@ namespace PRIRORA.DawControl
             var payloadSize = Payload.Count;
             // A UMP SysEx fragment holds 6 payload bytes; 6 or fewer go as one Single message,
             // more as Start, Continue, End.
-            var status = payloadSize <= umpSysExFragmentPayloadSize ? UmpSysExStatus.SingleMessage : UmpSysExStatus.StartMessage;
+            var status = payloadSize <= umpSysExFragmentPayloadSize ? UmpSysExStatus.Complete : UmpSysExStatus.Start;
 
-            if (status == UmpSysExStatus.SingleMessage)
+            if (status == UmpSysExStatus.Complete)
             {
                 // The full payload fits into one message.
                 byte[] message = UmpSysExMessageBuilder.MakeUmpSysExMessage(generatorID, status, Payload.Count, 0, Payload);
@@ -79,10 +81,10 @@ namespace PRIRORA.DawControl
 
                     // Becomes Continue only if more than 6 bytes remain after this one; with 7 to
                     // 12 bytes there is just Start then End.
-                    if (status == UmpSysExStatus.StartMessage && Payload.Count - currentMessageOffsetInPayload > umpSysExFragmentPayloadSize)
+                    if (status == UmpSysExStatus.Start && Payload.Count - currentMessageOffsetInPayload > umpSysExFragmentPayloadSize)
                     {
                         // More full fragments follow, so switch to the Continue status.
-                        status = UmpSysExStatus.ContinueMessage;
+                        status = UmpSysExStatus.Continue;
                     }
                 }
 
@@ -90,7 +92,7 @@ namespace PRIRORA.DawControl
                 var payloadBytesLeft = Payload.Count - currentMessageOffsetInPayload;
                 // With 12 bytes the loop ends with 6 left, and the asserted range is 1 to 5.
                 PriroraAssert.Assert(payloadBytesLeft >= 1 && payloadBytesLeft <= umpSysExFragmentPayloadSize - 1, "payloadBytesLeft should be between 1 and 5 only.");
-                var lastMessage = UmpSysExMessageBuilder.MakeUmpSysExMessage(generatorID, UmpSysExStatus.EndMessage, payloadBytesLeft, currentMessageOffsetInPayload, Payload);
+                var lastMessage = UmpSysExMessageBuilder.MakeUmpSysExMessage(generatorID, UmpSysExStatus.End, payloadBytesLeft, currentMessageOffsetInPayload, Payload);
 
                 messages.Add(lastMessage);
             }

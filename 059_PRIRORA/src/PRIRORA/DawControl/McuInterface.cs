@@ -23,7 +23,7 @@ namespace PRIRORA.DawControl
         /// </summary>
         private static readonly Dictionary<DawType, McuNoteOnMidiCodeLookup> mcuProtocolMidiCodeLookupByDaw = new Dictionary<DawType, McuNoteOnMidiCodeLookup>
         {
-            { DawType.Logic, new McuNoteOnMidiCodeLookup(mcuMidiCodeDictionary, new LogicProMidiCodeDictionaryAdditions()) },
+            { DawType.LogicPro, new McuNoteOnMidiCodeLookup(mcuMidiCodeDictionary, new LogicProMidiCodeDictionaryAdditions()) },
             { DawType.Cubase, new McuNoteOnMidiCodeLookup(mcuMidiCodeDictionary, new CubaseMidiCodeDictionaryAdditions()) },
             { DawType.Ableton, new McuNoteOnMidiCodeLookup(mcuMidiCodeDictionary, new AbletonMidiCodeDictionaryAdditions()) },
             { DawType.StudioOne, new McuNoteOnMidiCodeLookup(mcuMidiCodeDictionary, new StudioOneMidiCodeDictionaryAdditions()) }
@@ -40,7 +40,7 @@ namespace PRIRORA.DawControl
             DawProtocolHandler = new McuProtocolHandler(this, GetMidiCodeLookupForDawType(dawType), dawType, isMaster);
             // Handshake messages are only processed when useMcuHandshaking is true; the manager is
             // still created and disposed either way.
-            DawControlProtocolConnectionManager = new global::DawControl.McuHandshakeAndPingManager(this) { ShouldProcessHandshakeMessages = useMcuHandshaking };
+            DawControlProtocolConnectionManager = new global::DawControl.McuConnectionManager(this) { ShouldProcessHandshakeMessages = useMcuHandshaking };
         }
 
         private static McuNoteOnMidiCodeLookup GetMidiCodeLookupForDawType(DawType dawType)

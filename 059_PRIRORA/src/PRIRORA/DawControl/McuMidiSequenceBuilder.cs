@@ -6,6 +6,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik;
 using PRIRORA.UtilsLib;
+using ProcessUtil = PRIRORA.TalbeVik.ProcessUtil;
 
 namespace PRIRORA.DawControl
 {
@@ -61,7 +62,7 @@ namespace PRIRORA.DawControl
 
           case DawControlMessage.Fader:
             // Pyramix and Pro Tools don't do SetIfChanged and produce a fader move message back to us in response.
-            tallyExpected = _dawType != DawType.PYR && _dawType != DawType.PT;
+            tallyExpected = _dawType != DawType.PYR && _dawType != DawType.ProTools;
             result = new MidiSequence(GetFaderPositionMidiMessage(channel, value, out var required));
             valueForTally = required;
             break;
@@ -81,15 +82,15 @@ namespace PRIRORA.DawControl
             break;
 
           case DawControlMessage.QueryResponseOk:
-            result = new MidiSequence(new McuDawSysExMessage(ResourceDesignerPluginEventArgs.SearchPartition(_mcuProtocolHandler.DetachForm).ToArray(), 3, _mcuProtocolHandler.IsMaster, _mcuProtocolHandler.DawType));
+            result = new MidiSequence(new McuDawSysExMessage(McuSysExMessage.BuildSerialNumber(_mcuProtocolHandler.PortIndex).ToArray(), 3, _mcuProtocolHandler.IsMaster, _mcuProtocolHandler.DawType));
             break;
 
           case DawControlMessage.QueryResponseError:
-            result = new MidiSequence(new McuDawSysExMessage(ResourceDesignerPluginEventArgs.SearchPartition(_mcuProtocolHandler.DetachForm).ToArray(), 4, _mcuProtocolHandler.IsMaster, _mcuProtocolHandler.DawType));
+            result = new MidiSequence(new McuDawSysExMessage(McuSysExMessage.BuildSerialNumber(_mcuProtocolHandler.PortIndex).ToArray(), 4, _mcuProtocolHandler.IsMaster, _mcuProtocolHandler.DawType));
             break;
 
           case DawControlMessage.FirmwareVersionReply:
-            result = new MidiSequence(new McuDawSysExMessage(ResourceDesignerPluginEventArgs.rootManager.ToArray(), 20, _mcuProtocolHandler.IsMaster, _mcuProtocolHandler.DawType));
+            result = new MidiSequence(new McuDawSysExMessage(McuSysExMessage.VersionString.ToArray(), 20, _mcuProtocolHandler.IsMaster, _mcuProtocolHandler.DawType));
             break;
         }
       }
@@ -322,9 +323,9 @@ namespace PRIRORA.DawControl
 
     private byte[] BuildConnectQueryReplyData()
     {
-      // The reply data is the partition bytes followed by the DetachForm bytes, in that order.
-      var result = ResourceDesignerPluginEventArgs.SearchPartition(_mcuProtocolHandler.DetachForm);
-      var ch = ResourceDesignerPluginEventArgs.DetachForm();
+      // The reply data is the serial number bytes followed by the challenge bytes, in that order.
+      var result = McuSysExMessage.BuildSerialNumber(_mcuProtocolHandler.PortIndex);
+      var ch = McuSysExMessage.GetFirmwareVersion();
       result.AddRange(ch);
       return result.ToArray();
     }
@@ -361,7 +362,7 @@ namespace PRIRORA.DawControl
 
           // The last argument makes the ten-bit split differ for PT. The pitch-wheel message takes
           // LSB before MSB.
-          HuiMidiSequenceBuilder.TenBitValueToSevenBitMsbLsb(position, out var msb, out var lsb, _dawType == DawType.PT);
+          HuiMidiSequenceBuilder.TenBitValueToSevenBitMsbLsb(position, out var msb, out var lsb, _dawType == DawType.ProTools);
 
           McuMidiSequenceBuilder.Logger.TraceEvent(TraceEventType.Verbose, "GetFaderPositionMidiMessage building PitchWheel MidiSequence with position value {0}, msb 0x{1:x}, lsb 0x{2:x}", position, msb, lsb);
           return new PitchWheelMessage(channel, lsb, msb);

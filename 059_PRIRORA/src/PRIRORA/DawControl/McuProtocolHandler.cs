@@ -126,13 +126,13 @@ namespace PRIRORA.DawControl
 
         public override OutgoingMessagePortBehaviour GetOutgoingMessagePortBehaviour(DawControlMessage msg)
         {
-            return FormListPluginEventArgs.UncheckDockingPane(DawType, msg);
+            return McuMessagePortBehaviour.GetOutgoingMessagePortBehaviour(DawType, msg);
         }
 
 
         public override IncomingMessagePortBehaviour GetIncomingMessagePortBehaviour(DawControlMessage msg)
         {
-            return FormListPluginEventArgs.DeleteImage(DawType, msg);
+            return McuMessagePortBehaviour.GetIncomingMessagePortBehaviour(DawType, msg);
         }
 
 

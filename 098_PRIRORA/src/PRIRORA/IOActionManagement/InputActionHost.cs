@@ -327,11 +327,11 @@ namespace PRIRORA.IOActionManagement
                 case ActionType.Timecode:
                     // Finding the kind by uid and then calling Get checks the registries twice. A
                     // concurrent Delete in between makes Get return null.
-                    return global::IOActionManagement.DockingPaneLoaderPluginEventArgs.ExitEmulator.Get(uid);
+                    return global::IOActionManagement.TimecodeInputActionManager.ExitEmulator.Get(uid);
                 case ActionType.Midi:
-                    return global::IOActionManagement.PcitureSitePluginEventArgs.ExitEmulator.Get(uid);
+                    return global::IOActionManagement.MidiInputActionManager.ExitEmulator.Get(uid);
                 case ActionType.Gpio:
-                    return global::IOActionManagement.DialogConverterPluginEventArgs.ExitEmulator.Get(uid);
+                    return global::IOActionManagement.GpiInputActionManager.ExitEmulator.Get(uid);
                 case ActionType.Event:
                     return global::IOActionManagement.ContextInvokerPluginEventArgs.ExitEmulator.Get(uid);
                 default:
@@ -355,15 +355,15 @@ namespace PRIRORA.IOActionManagement
             {
                 case ActionType.Timecode:
                     TimecodeInputAction timecodeAction = CreateAction(uid, args as TimecodeInputActionEventArgs, handle);
-                    global::IOActionManagement.DockingPaneLoaderPluginEventArgs.ExitEmulator.Register(timecodeAction);
+                    global::IOActionManagement.TimecodeInputActionManager.ExitEmulator.Register(timecodeAction);
                     return timecodeAction;
                 case ActionType.Midi:
                     MidiInputAction midiAction = CreateAction(uid, args as MidiInputActionEventArgs, handle);
-                    global::IOActionManagement.PcitureSitePluginEventArgs.ExitEmulator.Register(midiAction);
+                    global::IOActionManagement.MidiInputActionManager.ExitEmulator.Register(midiAction);
                     return midiAction;
                 case ActionType.Gpio:
                     GpiInputAction gpiAction = CreateAction(uid, args as GpioInputActionEventArgs, handle);
-                    global::IOActionManagement.DialogConverterPluginEventArgs.ExitEmulator.Register(gpiAction);
+                    global::IOActionManagement.GpiInputActionManager.ExitEmulator.Register(gpiAction);
                     return gpiAction;
                 case ActionType.Event:
                     EventInputAction eventAction = CreateAction(uid, args as EventInputActionEventArgs, handle);
@@ -380,13 +380,13 @@ namespace PRIRORA.IOActionManagement
             switch (GetActionType(uid))
             {
                 case ActionType.Timecode:
-                    global::IOActionManagement.DockingPaneLoaderPluginEventArgs.ExitEmulator.Unregister(uid);
+                    global::IOActionManagement.TimecodeInputActionManager.ExitEmulator.Unregister(uid);
                     break;
                 case ActionType.Midi:
-                    global::IOActionManagement.PcitureSitePluginEventArgs.ExitEmulator.Unregister(uid);
+                    global::IOActionManagement.MidiInputActionManager.ExitEmulator.Unregister(uid);
                     break;
                 case ActionType.Gpio:
-                    global::IOActionManagement.DialogConverterPluginEventArgs.ExitEmulator.Unregister(uid);
+                    global::IOActionManagement.GpiInputActionManager.ExitEmulator.Unregister(uid);
                     break;
                 case ActionType.Event:
                     global::IOActionManagement.ContextInvokerPluginEventArgs.ExitEmulator.Unregister(uid);
@@ -411,31 +411,31 @@ namespace PRIRORA.IOActionManagement
             switch (GetActionType(args))
             {
                 case ActionType.Timecode:
-                    global::IOActionManagement.DockingPaneLoaderPluginEventArgs.ExitEmulator.Unregister(uid, out fireHandler);
+                    global::IOActionManagement.TimecodeInputActionManager.ExitEmulator.Unregister(uid, out fireHandler);
                     // A null handler means the uid was not registered in this kind's registry, so
                     // nothing is recreated and null is returned.
                     if (fireHandler != null)
                     {
                         TimecodeInputAction timecodeAction = CreateAction(uid, args as TimecodeInputActionEventArgs, fireHandler);
-                        global::IOActionManagement.DockingPaneLoaderPluginEventArgs.ExitEmulator.Register(timecodeAction);
+                        global::IOActionManagement.TimecodeInputActionManager.ExitEmulator.Register(timecodeAction);
                         return timecodeAction;
                     }
                     break;
                 case ActionType.Midi:
-                    global::IOActionManagement.PcitureSitePluginEventArgs.ExitEmulator.Unregister(uid, out fireHandler);
+                    global::IOActionManagement.MidiInputActionManager.ExitEmulator.Unregister(uid, out fireHandler);
                     if (fireHandler != null)
                     {
                         MidiInputAction midiAction = CreateAction(uid, args as MidiInputActionEventArgs, fireHandler);
-                        global::IOActionManagement.PcitureSitePluginEventArgs.ExitEmulator.Register(midiAction);
+                        global::IOActionManagement.MidiInputActionManager.ExitEmulator.Register(midiAction);
                         return midiAction;
                     }
                     break;
                 case ActionType.Gpio:
-                    global::IOActionManagement.DialogConverterPluginEventArgs.ExitEmulator.Unregister(uid, out fireHandler);
+                    global::IOActionManagement.GpiInputActionManager.ExitEmulator.Unregister(uid, out fireHandler);
                     if (fireHandler != null)
                     {
                         GpiInputAction gpiAction = CreateAction(uid, args as GpioInputActionEventArgs, fireHandler);
-                        global::IOActionManagement.DialogConverterPluginEventArgs.ExitEmulator.Register(gpiAction);
+                        global::IOActionManagement.GpiInputActionManager.ExitEmulator.Register(gpiAction);
                         return gpiAction;
                     }
                     break;
@@ -513,17 +513,17 @@ namespace PRIRORA.IOActionManagement
         /// </summary>
         private static ActionType GetActionType(int uid)
         {
-            if (global::IOActionManagement.DockingPaneLoaderPluginEventArgs.ExitEmulator.Contains(uid))
+            if (global::IOActionManagement.TimecodeInputActionManager.ExitEmulator.Contains(uid))
             {
                 return ActionType.Timecode;
             }
 
-            if (global::IOActionManagement.PcitureSitePluginEventArgs.ExitEmulator.Contains(uid))
+            if (global::IOActionManagement.MidiInputActionManager.ExitEmulator.Contains(uid))
             {
                 return ActionType.Midi;
             }
 
-            if (global::IOActionManagement.DialogConverterPluginEventArgs.ExitEmulator.Contains(uid))
+            if (global::IOActionManagement.GpiInputActionManager.ExitEmulator.Contains(uid))
             {
                 return ActionType.Gpio;
             }

@@ -437,7 +437,7 @@ namespace PRIRORA.IOActionManagement
 			InputActionHost host = GetActionHost(actionIndex);
 			if (host == null)
 				return null;
-			return host.DeployFunction;
+			return host.TriggerSignalDest;
 		}
 
 		public InputAction.FireHandler InputActionFireHandler
@@ -455,11 +455,11 @@ namespace PRIRORA.IOActionManagement
 				return null;
 
 			if (actionSettings is GpioInputActionEventArgs)
-				return new GpioInputActionHost(actionIndex, inputActionFireHandler);
+				return new GpiInputActionHost(actionIndex, inputActionFireHandler);
 			if (actionSettings is MidiInputActionEventArgs)
 				return new MidiInputActionHost(actionIndex, inputActionFireHandler);
 			if (actionSettings is EventInputActionEventArgs)
-				return new EventInputActionHost(inputActionFireHandler);
+				return new EmulatorSitePluginEventArgs(inputActionFireHandler);
 
 			throw new NotSupportedException("Unknown input action settings type");
 		}
@@ -529,11 +529,11 @@ namespace PRIRORA.IOActionManagement
 		protected override OutputActionHost BuildActionHost(int actionIndex, OutputActionEventArgs actionSettings)
 		{
 			if (actionSettings is GpioOutputActionEventArgs)
-				return new GpioOutputActionHost(actionIndex);
+				return new TextFileQueuePluginEventArgs(actionIndex);
 			if (actionSettings is MidiOutputActionEventArgs)
 				return new MidiOutputActionHost(actionIndex);
 			if (actionSettings is EventOutputActionEventArgs)
-				return new EventOutputActionHost();
+				return new BitmapEditorPluginEventArgs();
 
 			throw new NotSupportedException("Unknown input action settings type");
 		}

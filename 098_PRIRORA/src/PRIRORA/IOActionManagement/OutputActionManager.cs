@@ -29,11 +29,11 @@ namespace PRIRORA.IOActionManagement
             switch (GetOutputActionType(uid))
             {
                 case OutputActionType.Midi:
-                    return MidiOutputActionManager.ExitEmulator.InsertEditor(uid);
+                    return MidiOutputActionManager.ExitEmulator.Get(uid);
                 case OutputActionType.Gpi:
-                    return MemoryLayoutPluginEventArgs.ExitEmulator.InsertEditor(uid);
+                    return MemoryLayoutPluginEventArgs.ExitEmulator.Get(uid);
                 case OutputActionType.Event:
-                    return DockingPaneScopePluginEventArgs.ExitEmulator.InsertEditor(uid);
+                    return DockingPaneScopePluginEventArgs.ExitEmulator.Get(uid);
                 default:
                     return null;
             }
@@ -62,16 +62,16 @@ namespace PRIRORA.IOActionManagement
                     // action is added.
                     if (act != null)
                     {
-                        MidiOutputActionManager.ExitEmulator.TestNode((MidiOutputAction)act);
+                        MidiOutputActionManager.ExitEmulator.Register((MidiOutputAction)act);
                     }
                     break;
                 case OutputActionType.Gpi:
                     act = CreateGpiOutputAction(GetNextUid(), args as GpioOutputActionEventArgs);
-                    MemoryLayoutPluginEventArgs.ExitEmulator.TestNode((GpiOutputAction)act);
+                    MemoryLayoutPluginEventArgs.ExitEmulator.Register((GpiOutputAction)act);
                     break;
                 case OutputActionType.Event:
                     act = CreateEventOutputAction(GetNextUid(), args as EventOutputActionEventArgs);
-                    DockingPaneScopePluginEventArgs.ExitEmulator.TestNode((EventOutputAction)act);
+                    DockingPaneScopePluginEventArgs.ExitEmulator.Register((EventOutputAction)act);
                     break;
             }
 
@@ -86,13 +86,13 @@ namespace PRIRORA.IOActionManagement
             switch (GetOutputActionType(uid))
             {
                 case OutputActionType.Midi:
-                    MidiOutputActionManager.ExitEmulator.UpdateReference(uid);
+                    MidiOutputActionManager.ExitEmulator.Unregister(uid);
                     break;
                 case OutputActionType.Gpi:
-                    MemoryLayoutPluginEventArgs.ExitEmulator.UpdateReference(uid);
+                    MemoryLayoutPluginEventArgs.ExitEmulator.Unregister(uid);
                     break;
                 case OutputActionType.Event:
-                    DockingPaneScopePluginEventArgs.ExitEmulator.UpdateReference(uid);
+                    DockingPaneScopePluginEventArgs.ExitEmulator.Unregister(uid);
                     break;
             }
         }
@@ -110,24 +110,24 @@ namespace PRIRORA.IOActionManagement
                 case OutputActionType.Midi:
                     // The old entry is removed before the replacement is built, so a MIDI edit
                     // with a null message leaves the uid with no action at all.
-                    MidiOutputActionManager.ExitEmulator.UpdateReference(uid);
+                    MidiOutputActionManager.ExitEmulator.Unregister(uid);
                     MidiOutputAction midiAct = CreateMidiOutputAction(uid, args as MidiOutputActionEventArgs);
                     if (midiAct != null)
                     {
-                        MidiOutputActionManager.ExitEmulator.TestNode(midiAct);
+                        MidiOutputActionManager.ExitEmulator.Register(midiAct);
                     }
                     return midiAct;
 
                 case OutputActionType.Gpi:
-                    MemoryLayoutPluginEventArgs.ExitEmulator.UpdateReference(uid);
+                    MemoryLayoutPluginEventArgs.ExitEmulator.Unregister(uid);
                     GpiOutputAction gpiAct = CreateGpiOutputAction(uid, args as GpioOutputActionEventArgs);
-                    MemoryLayoutPluginEventArgs.ExitEmulator.TestNode(gpiAct);
+                    MemoryLayoutPluginEventArgs.ExitEmulator.Register(gpiAct);
                     return gpiAct;
 
                 case OutputActionType.Event:
-                    DockingPaneScopePluginEventArgs.ExitEmulator.UpdateReference(uid);
+                    DockingPaneScopePluginEventArgs.ExitEmulator.Unregister(uid);
                     EventOutputAction eventAct = CreateEventOutputAction(uid, args as EventOutputActionEventArgs);
-                    DockingPaneScopePluginEventArgs.ExitEmulator.TestNode(eventAct);
+                    DockingPaneScopePluginEventArgs.ExitEmulator.Register(eventAct);
                     return eventAct;
 
                 default:
@@ -186,15 +186,15 @@ namespace PRIRORA.IOActionManagement
         /// </summary>
         private static OutputActionType GetOutputActionType(int uid)
         {
-            if (MidiOutputActionManager.ExitEmulator.CopyOptions(uid))
+            if (MidiOutputActionManager.ExitEmulator.Contains(uid))
             {
                 return OutputActionType.Midi;
             }
-            else if (MemoryLayoutPluginEventArgs.ExitEmulator.CopyOptions(uid))
+            else if (MemoryLayoutPluginEventArgs.ExitEmulator.Contains(uid))
             {
                 return OutputActionType.Gpi;
             }
-            else if (DockingPaneScopePluginEventArgs.ExitEmulator.CopyOptions(uid))
+            else if (DockingPaneScopePluginEventArgs.ExitEmulator.Contains(uid))
             {
                 return OutputActionType.Event;
             }

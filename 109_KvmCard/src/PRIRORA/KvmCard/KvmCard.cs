@@ -53,12 +53,12 @@ namespace PRIRORA.KvmCard
         }
 
         /// <summary>
-        /// Concrete cards decide how enabling, resetting and sending KVM functions reach the
-        /// hardware.
+        /// Concrete cards decide how GPI data requests, KVM state requests and KVM functions reach
+        /// the hardware.
         /// </summary>
-        internal abstract void SetEnabled(bool enabled);
-        internal abstract void Reset();
-        internal abstract bool SendKvmFunctions(KvmFunctions functions);
+        internal abstract void ListEmulator(bool showOnTerminal);
+        internal abstract void DeployView();
+        internal abstract bool EditXmlFile(KvmFunctions functions);
 
         /// <summary>Assigns to server.</summary>
         /// <param name="surfaceId">The surface id.</param>

@@ -43,7 +43,7 @@ namespace PRIRORA.KvmCard
         private readonly KvmScreenPositionAssignerFunction primaryScreenPositionAssignerFunction;
         private readonly KvmScreenPositionAssignerFunction secondaryScreenPositionAssignerFunction;
         private readonly KvmCardInformationAssignerControl kvmCardInformationAssignerControl;
-        private readonly PackageTreePluginEventArgs kvmCardFirmwareUpdater;
+        private readonly KvmCardFirmwareUpdater kvmCardFirmwareUpdater;
         private readonly KvmFunctionAssignerControl kvmFunctionAssigner;
         private readonly KvmConnectionAssignerControl kvmConnectionAssigner;
 
@@ -76,15 +76,15 @@ namespace PRIRORA.KvmCard
             kvmCardInformationAssignerControl = new KvmCardInformationAssignerControl();
 
             // KVM card information
-            Assigner.TheAssigner.AssignByName(((AssignableControl)KvmCardInformationAssignerControl).Id, AssignerControlLocation.Local, "Kvm Card Information", AssignerRegularity.KvmCardInformation, AssignerRegularityHelper.Min(AssignerRegularity.KvmCardInformation));
+            AssignerLib.Assigner.TheAssigner.AssignByName(((AssignableControl)KvmCardInformationAssignerControl).Id, AssignerControlLocation.Local, "Kvm Card Information", AssignerRegularity.KvmCardInformation, AssignerRegularityHelper.Min(AssignerRegularity.KvmCardInformation));
 
             // Local event control that receives the card proxy list. It only needs its
             // DisplayChanged handler, so it is not kept in a field.
             EventAssignerControl kvmCardProxyInfoAssigner = new EventAssignerControl("Kvm Card Proxy Information", AssignerRegularity.Boolean, AssignerRegularityHelper.Min(AssignerRegularity.Boolean));
             kvmCardProxyInfoAssigner.DisplayChanged += KvmCardProxyEventAssignerControlOnDisplayChanged;
-            Assigner.TheAssigner.AssignByName(((AssignableControl)kvmCardProxyInfoAssigner).Id, AssignerControlLocation.Local, "Kvm Card Proxy Information", AssignerRegularity.KvmCardInformation, AssignerRegularityHelper.Min(AssignerRegularity.KvmCardInformation));
+            AssignerLib.Assigner.TheAssigner.AssignByName(((AssignableControl)kvmCardProxyInfoAssigner).Id, AssignerControlLocation.Local, "Kvm Card Proxy Information", AssignerRegularity.KvmCardInformation, AssignerRegularityHelper.Min(AssignerRegularity.KvmCardInformation));
 
-            kvmCardFirmwareUpdater = new PackageTreePluginEventArgs();
+            kvmCardFirmwareUpdater = new KvmCardFirmwareUpdater();
 
             // Commands are registered before any card exists, so every command handler must cope
             // with a null card.
@@ -107,7 +107,7 @@ namespace PRIRORA.KvmCard
         internal KvmScreenPositionAssignerFunction PrimaryScreenPositionAssignerFunction => primaryScreenPositionAssignerFunction;
         internal KvmScreenPositionAssignerFunction SecondaryScreenPositionAssignerFunction => secondaryScreenPositionAssignerFunction;
         internal KvmCardInformationAssignerControl KvmCardInformationAssignerControl => kvmCardInformationAssignerControl;
-        internal PackageTreePluginEventArgs KvmCardFirmwareUpdater => kvmCardFirmwareUpdater;
+        internal KvmCardFirmwareUpdater KvmCardFirmwareUpdater => kvmCardFirmwareUpdater;
 
         /// <summary>
         /// Re-targets the function and connection controls whenever the app switches between Server
@@ -131,8 +131,8 @@ namespace PRIRORA.KvmCard
 
                 traceSource.TraceEvent(TraceEventType.Verbose, TraceId, "AppModeDataOnValueChanged: Connecting to regularity {0} regular {1}", regularity, regular);
 
-                Assigner.TheAssigner.AssignByName(kvmFunctionAssigner, "KVM Command Function", regularity, regular);
-                Assigner.TheAssigner.AssignByName(kvmConnectionAssigner, "KVM Connection Function", regularity, regular);
+                AssignerLib.Assigner.TheAssigner.AssignByName(kvmFunctionAssigner, "KVM Command Function", regularity, regular);
+                AssignerLib.Assigner.TheAssigner.AssignByName(kvmConnectionAssigner, "KVM Connection Function", regularity, regular);
             }
         }
 
@@ -191,7 +191,7 @@ namespace PRIRORA.KvmCard
 
                         if (SurfaceId.TryParse(cardValue.HostSurfaceId, out surfaceId))
                         {
-                            card.DisposeTemplate(surfaceId);
+                            card.AssignToServer(surfaceId);
                         }
                         else
                         {
@@ -438,7 +438,7 @@ namespace PRIRORA.KvmCard
             // Convert.ToInt32 throws FormatException on non-numeric input. Any state other than 0
             // counts as Active, so "2" drives the output high.
             int gpiNum = Convert.ToInt32(num);
-            Gpio.State gpiState = (Convert.ToInt32(state) == 0) ? Gpio.State.Inactive : Gpio.State.Active;
+            Gpio.State gpiState = (Convert.ToInt32(state) == 0) ? Gpio.State.NotSet : Gpio.State.Set;
 
             Gpio gpio = new Gpio(gpiNum, gpiState);
 
@@ -446,7 +446,7 @@ namespace PRIRORA.KvmCard
 
             if (card != null)
             {
-                card.KvmCardGpioPort.ListDeployment(new GpioCollection(gpio));
+                card.KvmCardGpioPort.SetOutputStates(new GpioCollection(gpio));
             }
             else
             {
@@ -459,12 +459,12 @@ namespace PRIRORA.KvmCard
         /// </summary>
         private void FakeGpiCmd(UserArgumentValues args)
         {
-            // Any nonzero state is treated as Active. GpioPort's CopyOptions injects input data
+            // Any nonzero state is treated as Active. GpioPort's SendInputStates injects input data
             // instead of driving an output.
             int num; args.GetInt32ValueForArgument("num", out num);
             int state; args.GetInt32ValueForArgument("state", out state);
 
-            Gpio.State gpiState = state == 0 ? Gpio.State.Inactive : Gpio.State.Active;
+            Gpio.State gpiState = state == 0 ? Gpio.State.NotSet : Gpio.State.Set;
 
             Gpio gpio = new Gpio(num, gpiState);
 
@@ -472,7 +472,7 @@ namespace PRIRORA.KvmCard
 
             if (card != null)
             {
-                card.KvmCardGpioPort.CopyOptions(new GpioCollection(gpio));
+                card.KvmCardGpioPort.SendInputStates(new GpioCollection(gpio));
             }
             else
             {
@@ -542,7 +542,7 @@ namespace PRIRORA.KvmCard
         /// </summary>
         private void CurrAndReqdVersion()
         {
-            Console.WriteLine("KVM Card Current Version: {0}, Required Version {1}", KvmCardFirmwareUpdater.DeployAddin, KvmCardFirmwareUpdater.SaveConfig);
+            Console.WriteLine("KVM Card Current Version: {0}, Required Version {1}", KvmCardFirmwareUpdater.CurrentVersion, KvmCardFirmwareUpdater.RequiredVersion);
         }
 
         /// <summary>
@@ -556,7 +556,7 @@ namespace PRIRORA.KvmCard
 
             // A null filename is passed when the optional argument is omitted. Progress is
             // reported through the callback and printed to the console.
-            KvmCardFirmwareUpdater.DeployFunction(filename, UpdateProgressChanged);
+            KvmCardFirmwareUpdater.UpdateFirmware(filename, UpdateProgressChanged);
         }
 
         private static void UpdateProgressChanged(bool inProgress, string progressInfo, int progressPercent)

@@ -403,7 +403,7 @@ namespace PRIRORA.KvmCard
     {
       // Resets the GPIO state, then replays the last KVM function so the card matches the host
       // after a connect or an error.
-      KvmCardGpioPort.DisposeSymbol();
+      KvmCardGpioPort.RefreshOutputs();
 
       // Reprogram the last sent KVM function
       EditXmlFile(m_lastSentKvmFunctions);
@@ -440,7 +440,7 @@ namespace PRIRORA.KvmCard
 
           RxMessage msg;
           PriroraDeviceProtocol.ReceiveStatus status = connection.Receive(1000, out msg);
-          if (status != PriroraDeviceProtocol.ReceiveStatus.Success)
+          if (status != PriroraDeviceProtocol.ReceiveStatus.Successful)
             ts.TraceEvent(TraceEventType.Verbose, 0, string.Format("KVM ReceiverThread: ReceiveStatus was not successful: {0}. Connection open: {1}", status, connection.ConnectionOpen));
 
           // An empty receive on a closed connection triggers a disconnect. A failed transfer on an
@@ -454,7 +454,7 @@ namespace PRIRORA.KvmCard
             }
             else
             {
-              if (status == PriroraDeviceProtocol.ReceiveStatus.TransferFailed)
+              if (status == PriroraDeviceProtocol.ReceiveStatus.ReadError)
                 Thread.Sleep(ReceiveRetryDelay);
             }
 
@@ -521,7 +521,7 @@ namespace PRIRORA.KvmCard
         // The version string is parsed as a number and truncated to UInt16; text that does not
         // parse is logged and ignored.
         UInt16 version = (UInt16)Convert.ToDouble(ver);
-        Singleton<KvmCardManager>.Instance.KvmCardFirmwareUpdater.DeployAddin = version;
+        Singleton<KvmCardManager>.Instance.KvmCardFirmwareUpdater.CurrentVersion = version;
         ts.TraceEvent(TraceEventType.Verbose, 0, "KVM received firmware version {0}", version);
       }
       catch (Exception exc)
@@ -604,11 +604,11 @@ namespace PRIRORA.KvmCard
 
       int primaryColumn, primaryRow;
       DecodePosition(primaryPos, out primaryColumn, out primaryRow);
-      Singleton<KvmCardManager>.Instance.PrimaryScreenPositionAssignerFunction.EditRegistryAndDeleteImage(primaryColumn, primaryRow);
+      Singleton<KvmCardManager>.Instance.PrimaryScreenPositionAssignerFunction.SendScreenPosition(primaryColumn, primaryRow);
 
       int secondaryColumn, secondaryRow;
       DecodePosition(secondaryPos, out secondaryColumn, out secondaryRow);
-      Singleton<KvmCardManager>.Instance.SecondaryScreenPositionAssignerFunction.EditRegistryAndDeleteImage(secondaryColumn, secondaryRow);
+      Singleton<KvmCardManager>.Instance.SecondaryScreenPositionAssignerFunction.SendScreenPosition(secondaryColumn, secondaryRow);
 
       ts.TraceEvent(TraceEventType.Verbose, 0, "KVM received do display position message: primary 0x{0:x2} ({1}, {2}), secondary 0x{3:x2} ({4}, {5})", primaryPos, primaryColumn, primaryRow, secondaryPos, secondaryColumn, secondaryRow);
     }
@@ -638,12 +638,12 @@ namespace PRIRORA.KvmCard
       UInt16 onMask = msg.GetUShort();
       UInt16 offMask = msg.GetUShort();
 
-      int handled = KvmCardGpioPort.TestNode(onMask, offMask);
+      int handled = KvmCardGpioPort.WriteRegister(onMask, offMask);
 
       if (gpiReportsPending > 0)
       {
         Console.WriteLine("GPI Status: {0}, 0x{1:x4}", onMask, offMask);
-        // Each GPI report decreases the remaining count by the number of entries that TestNode
+        // Each GPI report decreases the remaining count by the number of entries that WriteRegister
         // handled, so the printing stops once the requested reports have been shown.
         gpiReportsPending -= handled;
       }
@@ -903,7 +903,7 @@ namespace PRIRORA.KvmCard
             continue;
           }
 
-          if (status == PriroraDeviceProtocol.ReceiveStatus.TransferFailed)
+          if (status == PriroraDeviceProtocol.ReceiveStatus.ReadError)
             Thread.Sleep(ReceiveRetryDelay);
         }
         while (Environment.TickCount - startSendingTime < 60000);

@@ -123,6 +123,12 @@ namespace PRIRORA.MeterSlotsLib
     /// <summary>
     /// the gain reduction meter from the Dynamics section of the Primary Source Expander
     /// </summary>
-    PrimarySourceExpanderGainReduction = 23
+    PrimarySourceExpanderGainReduction = 23,
+
+    /// <summary>
+    /// a tile's physical signal meter (DeviceManagement's SignalMeterAssignerControl), smoothed with the plain
+    /// attack and release deltas, which no change-point table scales
+    /// </summary>
+    Ballistic = 24
   }
 }

@@ -17,8 +17,12 @@ namespace PRIRORA.NetworkTypes
         Client,
         // The main menu button's screen view control (157), on the front panel's right side.
         FrontPanelRight,
+        // The controls of the application view controller's groups (003).
+        CrosspointPanel,
         Assigner = Local,
         // A control in this process's own assigner (019 builds its app manager groups with it).
         AppLocal = Local,
+        // A control of this process that the application view controller (003) assigns by name.
+        Glue = Local,
     }
 }

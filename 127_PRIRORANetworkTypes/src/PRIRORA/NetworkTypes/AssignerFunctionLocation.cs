@@ -38,6 +38,16 @@ namespace PRIRORA.NetworkTypes
         NetworkWide,
         // The main menu button's screen view function (157), on the front panel's left side.
         FrontPanelLeft,
+        // A global setting: the on-screen keyboard's input language function (197 KeyboardWindow).
+        Global,
+        // A function of the control surface that a KVM card's GPIO drivers are assigned to (109).
+        Surface,
+        // The application view controller (003): the user key screen switches, the screen page menu's
+        // root and setup switches, and the functions its groups list without showing them.
+        PriroraNetwork,
+        ScreenView,
+        ScreenViewSetup,
+        Unseen,
         // Other names the callers give the function in this process's own assigner.
         Internal = Local,
         Assigner = Local,

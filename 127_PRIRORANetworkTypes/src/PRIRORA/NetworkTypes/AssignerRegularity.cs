@@ -238,6 +238,26 @@ namespace PRIRORA.NetworkTypes
         Disabled,
         // The main menu button (157): its screen view control and function groups, on every screen.
         AllScreens,
+        // The KVM card (109): its GPIO outputs and inputs drivers (a surface that is not networked
+        // takes the regularity after OutputsBase, so OutputsBase + 1 is left free), its screen
+        // positions, card information, command functions from the server or a client, firmware
+        // update, and the card proxy information it listens to.
+        OutputsBase = 1000,
+        InputsBase = 1002,
+        KVM_Screen_Position,
+        KvmCardInformation,
+        KVM_Card_Command_Control_From_Server,
+        KVM_Card_Command_Control_From_A_Client,
+        UpdateProgress,
+        Boolean,
+        // The scope of the on-screen keyboard's input language setting (197 KeyboardWindowViewModel).
+        Configuration,
+        // The application view controller (003): an app window's visibility function, its view
+        // models' controls, its groups, and its screen page menu.
+        Occasional,
+        SystemIrregular,
+        Transitory,
+        Supplied,
         ON_CHANGE = Global,
         EachTriggerEvent = SystemStart,
         RegularInstance = Tenth,
@@ -258,5 +278,20 @@ namespace PRIRORA.NetworkTypes
         Ident = IdentBus,
         Vca = VCA,
         Glo = Global,
+        // The DAW control ports a DAW action handler serves (059 CallbackDawActionHandler), 1 to 8.
+        BccTransportSocket = 1100,
+        // The tiles (162): the test mode monitor and the soak fader move count, which belong to no module; the tile information sent when asked.
+        NotModuleSpecific,
+        OnRequest,
+        // Other names the application view controller (003) gives: its own functions and the "Call To
+        // Screen Left" function it assigns (088 registers it All), and its controls that 025
+        // assigns by Any (Digital, Anchored); the channel tile bays of its call-to-screen tile
+        // controls (TileBank); the KVM command function's regularity in the server and the client
+        // network modes, as 109 assigns it (AnalogueSwitch, DigitalSwitch).
+        Digital = Global,
+        Anchored = Global,
+        TileBank = Channel,
+        AnalogueSwitch = KVM_Card_Command_Control_From_Server,
+        DigitalSwitch = KVM_Card_Command_Control_From_A_Client,
     }
 }

@@ -13,6 +13,8 @@ namespace PRIRORA.NetworkTypes
             { AssignerRegularity.Total, new KeyValuePair<int, int>(0, 0) },
             // The IP MIDI ports, 1 to 20.
             { AssignerRegularity.Midi, new KeyValuePair<int, int>(1, 20) },
+            // The DAW control ports, 1 to 8 (059 CallbackDawActionHandler).
+            { AssignerRegularity.BccTransportSocket, new KeyValuePair<int, int>(1, 8) },
             // The project's client slots, from 1: the one local slot and the remote slots.
             { AssignerRegularity.LocalClient, new KeyValuePair<int, int>(1, 1) },
             { AssignerRegularity.RemoteClient, new KeyValuePair<int, int>(1, 2) },

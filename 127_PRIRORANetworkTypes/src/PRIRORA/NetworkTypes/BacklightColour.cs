@@ -4,5 +4,7 @@ namespace PRIRORA.NetworkTypes
     public enum BacklightColour
     {
         // Members are added by the parts that name them.
+        // The surface backlight of the tiles (162), the second row of their backlight colour table.
+        White = 1,
     }
 }

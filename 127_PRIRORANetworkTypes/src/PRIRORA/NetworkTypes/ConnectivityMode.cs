@@ -13,6 +13,8 @@ namespace PRIRORA.NetworkTypes
         // and "Connectivity Remote" switches); Connectivity (038) names the same two modes MAIN and Remote.
         Local,
         Preview,
+        // A surface reached over the network (109's KVM card GPIO assignment).
+        Network,
         MAIN = Local,
         Remote = Preview,
     }

@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes
     public enum DawAutoMode
     {
         // Members are added by the parts that name them.
+        // The automation modes a HUI channel strip reports (059 HuiControllerMessageProcessor).
+        Read,
+        Write,
+        Trim,
+        Touch,
     }
 }

@@ -172,6 +172,32 @@ namespace PRIRORA.NetworkTypes
         Segmented14,
         SingleUnreadEmail,
         DataBlock,
+        // The KVM card (109): its firmware version row, firmware update card, and screen positions
+        // that no display shows.
+        SubTableErrors,
+        ApplyUpdateCard,
+        Ignored,
+        // The sync card (168): its main firmware version row and update card, and its core firmware version text.
+        SYNCCARD_FIRMWARE_VERSION,
+        SYNCCARD_FIRMWARE_UPDATE,
+        DisplayTextWithoutChecking,
+        // The tiles (162): its test functions (a counter, an encoder percentage, a fader meter, flag labels, an unlit switch key), an encoder's LED, a meter prepared for its test colour, and the tiles' firmware version list.
+        Counter,
+        Encoder,
+        Fader,
+        FlagLabel,
+        Regular,
+        SwitchUnlitKey,
+        Test,
+        VersionList,
+        // The application view controller's functions (003): the display list and registration
+        // functions, the select, setup, visibility and user key screen functions, and its anchor switch.
+        Complicated,
+        ApplicationViewSelect,
+        ApplicationViewSetup,
+        ApplicationViewVisibility,
+        ApplicationViewToggle,
+        DiscreteRange,
         Percent = Percentage,
         LED = Led,
         FileNavigator = FileBrowser,

@@ -60,6 +60,11 @@ namespace PRIRORA.NetworkTypes
         Small,
         // Units always shown (101's device functions).
         Always,
+        // Plain text (109's KVM card firmware functions).
+        Text,
+        // The application view controller's functions (003).
+        Units,
+        Quanta,
         Auto = Native,
         Unknown = DisplayUnitsUnknown,
         Default = Native,
@@ -72,5 +77,7 @@ namespace PRIRORA.NetworkTypes
         CENTIMETERS = Centimetres,
         FEET = Feet,
         INCHES = Inches,
+        // The tiles' test functions (162).
+        Sec = Seconds,
     }
 }

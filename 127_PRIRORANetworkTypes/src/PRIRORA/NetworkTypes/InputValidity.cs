@@ -26,6 +26,13 @@ namespace PRIRORA.NetworkTypes
         // The connectivity functions (038).
         Switch,
         ConnectWithOneInput,
+        // The KVM card (109): the firmware update function takes an input when one comes; the
+        // screen position functions need none.
+        InputOptional,
+        NotRequired,
+        // The sync card (168): its firmware version display takes a number, its update function a trigger.
+        Integer,
+        Trigger,
         Enable = InputValid,
         Disable = InputInvalid,
         Unknown = InputValidUnknown,
@@ -58,5 +65,11 @@ namespace PRIRORA.NetworkTypes
         ReadOnlyInput = InputInvalid,
         // A function whose device is missing (101's device functions).
         NoHardware = InputInvalid,
+        // Valid input as the tiles (162) name it: the LED handlers' local control, the test functions' switch input and their input while testing.
+        LocalControl = InputValid,
+        SwitchEventInput = InputValid,
+        Validating = InputValid,
+        // Not valid, as the application view controller's display list function (003) names it.
+        NotValid = InputInvalid,
     }
 }

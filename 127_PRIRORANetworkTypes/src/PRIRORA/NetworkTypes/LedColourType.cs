@@ -46,11 +46,17 @@ namespace PRIRORA.NetworkTypes
         Plain,
         // The routing client's auto-routing functions (138).
         Standard,
+        // The sync card's firmware functions (168).
+        RED_GREEN,
+        // The screen page menu's shortcut switches (003).
+        OffWhite,
         ColourNone = None,
         Unspecified = NotSet,
         Green_Light = LightGreen,
         Blue_Light = LightBlue,
         PriroraRed_KeyBoardEtc = Red,
         OFF = Off,
+        // The white the tiles' test functions (162) light.
+        BrightWhite = White,
     }
 }

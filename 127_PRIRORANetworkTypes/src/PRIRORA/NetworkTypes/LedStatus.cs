@@ -21,6 +21,11 @@ namespace PRIRORA.NetworkTypes
         Green,
         // Flashing yellow: the auto-routing switch released (138).
         BlinkYellow,
+        // A tile LED (162): pulsing, pulsing fast, lit dimmed; and a two-colour LED lit red (its fine adjust switch, 162; 003).
+        PulseDisplayStatusOff,
+        PulseFastDisplayStatusOff,
+        SolidDisplayStatusDim,
+        Red,
         NotFlashing = On,
         // A two-colour switch LED lit green (the "Call To Screen Left" switch, 088 and 093).
         GreenOnRedOff = On,
@@ -33,5 +38,9 @@ namespace PRIRORA.NetworkTypes
         LedOff = Off,
         SolidOn = On,
         Flashing = Flash,
+        // The flashing a tile LED shows (162), and a mono LED lit dimmed (162 MonoLed).
+        FlashDisplayStatusOn = Flash,
+        FlashFastDisplayStatusOn = FlashOnOffFast,
+        Soaking = SolidDisplayStatusDim,
     }
 }

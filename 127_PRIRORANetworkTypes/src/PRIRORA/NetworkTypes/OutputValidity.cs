@@ -28,6 +28,15 @@ namespace PRIRORA.NetworkTypes
         ConnectWithArrayOrByGroup,
         // No output validity applies (138's routing configuration function).
         NotApplicable,
+        // The KVM card (109): the firmware functions' optional output, and the screen position
+        // functions that send on request only or on every state change.
+        OutputOptional,
+        OnRequest,
+        OnStateChange,
+        // The sync card's firmware functions (168), which send nothing back.
+        None,
+        // A function whose output goes only to the controls of this program, not to panel displays (003).
+        InternalOnly,
         Enable = OutputValid,
         Unknown = OutputValidUnknown,
         Indifferent = OutputValidUnknown,
@@ -58,5 +67,13 @@ namespace PRIRORA.NetworkTypes
         // A function whose device is missing or whose value is not available (101's device functions).
         NoHardware = OutputInvalid,
         Unavailable = OutputInvalid,
+        // Valid output as the tiles (162) name it: the LED handlers' local control, the test functions' LED status, a meter's valid output, an encoder LED that follows a valid input, and the test functions' output while testing.
+        LocalControl = OutputValid,
+        LedStatusOutput = OutputValid,
+        Okay = OutputValid,
+        Controllable = OutputValid,
+        Validating = OutputValid,
+        // Not valid, as the application view controller's registration function (003) names it.
+        NotValid = OutputInvalid,
     }
 }

@@ -21,5 +21,8 @@ namespace PRIRORA.NetworkTypes
         RP120,
         // The model whose front panel starts in the remote mode (038 FrontPanelConnectivityFunctions).
         N5,
+        // The virtual models, which have no sync card (168 Discovery).
+        VirtualTenFiveOne,
+        VirtualTenTwo,
     }
 }

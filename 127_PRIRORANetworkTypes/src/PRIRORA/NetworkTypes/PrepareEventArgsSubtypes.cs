@@ -42,6 +42,16 @@ namespace PRIRORA.NetworkTypes
         [DataMember, ProtoMember(1)] public List<SourceInfo> SourceInfoList { get; set; } = new List<SourceInfo>();
 
         [DataMember, ProtoMember(2)] public MeterOverloadDisplayMode MeterOverloadDisplayMode { get; set; }
+
+        /// <summary>The values already carry their ballistics (a DAW's meters, 060), so a display must not apply
+        /// them again (162 MeterAssignerControl).</summary>
+        [DataMember, ProtoMember(3)] public bool BallisticsAlreadyApplied { get; set; }
+
+        /// <summary>The meter values are already in dB, not linear.</summary>
+        [DataMember, ProtoMember(4)] public bool ValuesAlreadydB { get; set; }
+
+        /// <summary>How many metered sources the prepare lists.</summary>
+        public int NumMeterSources => SourceInfoList.Count;
     }
 
     [DataContract, ProtoContract]
@@ -102,7 +112,12 @@ namespace PRIRORA.NetworkTypes
     public class DeltaPrepareEventArgs : PrepareEventArgs { }
 
     [DataContract, ProtoContract]
-    public class DelayedValueRealPrepareEventArgs : RealPrepareEventArgs { }
+    public class DelayedValueRealPrepareEventArgs : RealPrepareEventArgs
+    {
+        /// <summary>How long (ms) a moved value likely takes to come back (a DAW's echo, 060), which a motor fader
+        /// waits before following values again after a touch release (162).</summary>
+        [DataMember, ProtoMember(1)] public int LikelyValueDelayMs { get; set; }
+    }
 
     /// <summary>Marks prepare data whose control sends scroll steps instead of absolute values.</summary>
     public interface IRequiresScrollInput { }

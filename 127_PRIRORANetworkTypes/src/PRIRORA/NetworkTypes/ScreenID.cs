@@ -15,9 +15,22 @@ namespace PRIRORA.NetworkTypes
         PreviewLeft,
         // The screen of the USM4 shell view (157 disables the main menu's console items while it is current).
         Usm4ShellView,
+        // The console's second internal screen, on the right (003's application view controller
+        // places the applications on Internal1, Internal3 and External).
+        Internal3,
+        // A fifth screen; an app window (003) that does not find it reports that only as information.
+        Five,
         // No screen (003, 093).
         None = NotDefined,
         // Not locked to any screen: the main menu button (157) reads a channel view lock of Screen0 as none.
         Screen0 = NotDefined,
+        // Other names 003 gives the same screens: no screen (ScreenNone, Unknown); the first screen,
+        // where an app window starts (One); the two screens the user key selection can point at,
+        // bound to its left and right switches (AppView, UserKeyScreen).
+        ScreenNone = NotDefined,
+        Unknown = NotDefined,
+        One = Internal1,
+        AppView = Internal1,
+        UserKeyScreen = Internal3,
     }
 }

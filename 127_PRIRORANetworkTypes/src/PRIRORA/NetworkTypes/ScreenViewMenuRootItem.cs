@@ -3,7 +3,8 @@ namespace PRIRORA.NetworkTypes
     /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
     public enum ScreenViewMenuRootItem
     {
-        // Members are added by the parts that name them.
+        // Members are added by the parts that name them. No two names may share a value: the
+        // application view controller (003) keys a dictionary on every value of this enum.
         // The two channel views (003 and 157 take both as channel views).
         ChannelView,
         ChannelView2,
@@ -13,5 +14,17 @@ namespace PRIRORA.NetworkTypes
         RaptorsApplication,
         Raptors128Application,
         USM4Shell,
+        // The menu views the application view controller (003) places on the screens, and the item
+        // its screen page menu starts on before any view is picked.
+        Overview,
+        Automation,
+        Effects,
+        Setup,
+        Root,
+        // Views 003 offers only while a connection is active.
+        AllApplications,
+        FirmwareMonitor,
+        ProductionTest,
+        ArguementViewer,
     }
 }

@@ -27,6 +27,9 @@ namespace PRIRORA.NetworkTypes
         // Other names the callers give the same events.
         // A switch turned on by the hardware itself (101's clear all attention function).
         HardwareTurnOn,
+        // A tile switch test (162 TestPushSwitchFunction): the switch reports it is being polled, then that polling stopped.
+        Polled,
+        StoppedPolling,
         Closed = Press,
         KeyDown = Press,
         MouseDown = Press,
@@ -55,5 +58,9 @@ namespace PRIRORA.NetworkTypes
         Up = Release,
         // The name 101's clear all attention function gives a switch turned on.
         TurnOn = On,
+        // The tiles' switch presses (162): a push, the switch going active, and a single (short) press.
+        Push = Press,
+        SwitchActive = Press,
+        Short = Press,
     }
 }

@@ -13,6 +13,20 @@ namespace PRIRORA.NetworkTypes
 
         [DataMember, ProtoMember(2)]
         public TileType TileType { get; set; }
+
+        // What the device manager (162) tells of each tile: whether it is connected, the controls it holds, its
+        // serial number and whether its firmware is being updated.
+        [DataMember, ProtoMember(3)]
+        public bool IsConnected { get; set; }
+
+        [DataMember, ProtoMember(4)]
+        public List<ControlId> ControlList { get; set; }
+
+        [DataMember, ProtoMember(5)]
+        public string TileSerial { get; set; }
+
+        [DataMember, ProtoMember(6)]
+        public bool IsDoingFirmwareUpdate { get; set; }
     }
 
     /// <summary>The list of tiles the control surface has found (also needs its KnownType/ProtoInclude line on ValueEventArgs).</summary>

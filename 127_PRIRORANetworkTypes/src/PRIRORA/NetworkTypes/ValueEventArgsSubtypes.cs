@@ -69,7 +69,19 @@ namespace PRIRORA.NetworkTypes
     }
 
     [DataContract, ProtoContract]
-    public class TileSwitchValueEventArgs : SwitchValueEventArgs { }
+    public class TileSwitchValueEventArgs : SwitchValueEventArgs
+    {
+        /// <summary> Serialization constructor (empty) </summary>
+        public TileSwitchValueEventArgs() { }
+
+        /// <summary>A switch event from the tile with this ID (162's press mode controls).</summary>
+        public TileSwitchValueEventArgs(SwitchEventType switchValue, int tileId) : base(switchValue)
+        {
+            TileId = tileId;
+        }
+
+        [DataMember, ProtoMember(1)] public int TileId { get; private set; }
+    }
 
     [DataContract, ProtoContract]
     public class FunctionLabelStringListValueEventArgs : StringListValueEventArgs

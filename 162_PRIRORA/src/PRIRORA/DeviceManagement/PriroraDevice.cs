@@ -666,7 +666,7 @@ namespace PRIRORA.DeviceManagement
         {
             TraceReceiver.TraceEvent(TraceEventType.Information, 0,
                                      string.Format("ReceiverThread 0x{0:X4}: Started", TileId));
-            ThreadManager.Add(null);
+            ThreadManager.Add();
             int errorCount = 0;
             // Exits only on shutdown. Each iteration catches and traces its own exceptions, so one
             // bad message does not end the thread.
@@ -791,7 +791,7 @@ namespace PRIRORA.DeviceManagement
                             }
 
                             StatusBarLib.StatusBar.SendMessage(new DebugErrorMsgEventArgs($"USB RX took {elapsed} to process {rxMessage.Code}",
-                                MsgAssignerArgs.StatusMessageDuration.Standard));
+                                NetworkTypes.MsgAssignerArgs.StatusMessageDuration.Standard));
                         }
                     }
                 }
@@ -920,7 +920,7 @@ namespace PRIRORA.DeviceManagement
             TraceTransmitter.TraceEvent(TraceEventType.Information, 0,
                                         string.Format("Transmitter Thread 0x{0:X4}: Started", TileId));
             var stopWatch = new Stopwatch();
-            ThreadManager.Add(null);
+            ThreadManager.Add();
             // Exits on ApplicationIsShuttingDown, while the receiver exits on
             // ApplicationHasBegunShuttingDown.
             while (!LifetimeManagement.ApplicationIsShuttingDown)
@@ -1370,7 +1370,7 @@ namespace PRIRORA.DeviceManagement
         /// Updates every module in turn. Returns true only if every step for every module
         /// succeeded; all failures are reported through progressAction and the trace, never thrown.
         /// </summary>
-        internal bool UpdateFirmware(Action<ProjectOptionsPluginEventArgs> progressAction)
+        internal bool UpdateFirmware(Action<DeploymentFactoryPaneEditor> progressAction)
         {
             PriroraDeviceProtocol priroraDeviceConnection = null;
             const string updatingFirmwarePart1Message  = "Updating tile firmware";
@@ -1383,7 +1383,7 @@ namespace PRIRORA.DeviceManagement
                 Dictionary<byte, byte[]> moduleIndexToFirmwareDataMap = GetFirmwareDataForAllModules();
 
                 // Send update message and handle the errors straight away
-                progressAction(new ProjectOptionsPluginEventArgs(updatingFirmwarePart1Message, 0, interruptedByTile: true, failed: failed));
+                progressAction(new DeploymentFactoryPaneEditor(updatingFirmwarePart1Message, 0, inProgress: true, hasFailed: failed));
 
                 // Needs a live Connection; a null one throws here and ends as a reported failure.
                 string serial = Connection.DeviceCommunication.Identifier;
@@ -1409,9 +1409,9 @@ namespace PRIRORA.DeviceManagement
 
                     int progress = GetProgressPercentage(0.25f, progressForStartingModuleFw, fractionPerModule);
 
-                    progressAction(new ProjectOptionsPluginEventArgs(
+                    progressAction(new DeploymentFactoryPaneEditor(
                         $"Sending tile firmware for module {moduleIndex}", progress, true,
-                        failed: failed));
+                        hasFailed: failed));
 
                     try
                     {
@@ -1441,10 +1441,10 @@ namespace PRIRORA.DeviceManagement
                         // module.
                         progress = GetProgressPercentage(0.5f, progressForStartingModuleFw, fractionPerModule);
 
-                        progressAction(new ProjectOptionsPluginEventArgs(
+                        progressAction(new DeploymentFactoryPaneEditor(
                             $"Processing tile firmware for module {moduleIndex}",
                             progress, true,
-                            failed: failed));
+                            hasFailed: failed));
 
                         // At this point make sure the tile receives the hash. If this fails then we can't continue.
                         s_firmwareTrace.TraceEvent(TraceEventType.Information, 0, $"Transmitting firmware checksum for {serial}, module {moduleIndex}");
@@ -1466,11 +1466,11 @@ namespace PRIRORA.DeviceManagement
                         // Restart the tile into new firmware.
                         progress = GetProgressPercentage(0.75f, progressForStartingModuleFw, fractionPerModule);
 
-                        progressAction(new ProjectOptionsPluginEventArgs(
+                        progressAction(new DeploymentFactoryPaneEditor(
                                         $"Restarting tile module {moduleIndex}",
                                         progress,
                                         true,
-                                        failed: failed));
+                                        hasFailed: failed));
 
                         s_firmwareTrace.TraceEvent(TraceEventType.Information, 0, $"Restarting tile firmware {serial}, module {moduleIndex}");
                         if (!RequestFirmwareRestart(priroraDeviceConnection))
@@ -1496,8 +1496,8 @@ namespace PRIRORA.DeviceManagement
                     {
                         progress = GetProgressPercentage(1, progressForStartingModuleFw, fractionPerModule);
 
-                        progressAction(new ProjectOptionsPluginEventArgs($"Tile firmware for module {moduleIndex} complete.",
-                            progress, true, failed: failed));
+                        progressAction(new DeploymentFactoryPaneEditor($"Tile firmware for module {moduleIndex} complete.",
+                            progress, true, hasFailed: failed));
                     }
 
                     moduleCounter++;
@@ -1511,14 +1511,14 @@ namespace PRIRORA.DeviceManagement
                 }
 
                 int totalProgress = 100;
-                progressAction(new ProjectOptionsPluginEventArgs("Tile firmware update complete",
+                progressAction(new DeploymentFactoryPaneEditor("Tile firmware update complete",
                     totalProgress, false, false));
                 return true;
             }
             catch (Exception e)
             {
                 int totalProgress = 0;
-                progressAction(new ProjectOptionsPluginEventArgs("Tile firmware update error", totalProgress, false,
+                progressAction(new DeploymentFactoryPaneEditor("Tile firmware update error", totalProgress, false,
                     true));
 
                 s_firmwareTrace.TraceEvent(TraceEventType.Error, 0, $"UpdateFirmware failed with {e}");
@@ -1677,7 +1677,7 @@ namespace PRIRORA.DeviceManagement
                     messageFromTile = null;
                     var firstReceiveStatus = priroraDeviceConnection.Receive(waitTimeoutMilliseconds, out messageFromTile);
 
-                    if (firstReceiveStatus != PriroraDeviceProtocol.ReceiveStatus.SUCCESS && firstReceiveStatus != PriroraDeviceProtocol.ReceiveStatus.TIMED_OUT)
+                    if (firstReceiveStatus != PriroraDeviceProtocol.ReceiveStatus.Successful && firstReceiveStatus != PriroraDeviceProtocol.ReceiveStatus.TimeOut)
                     {
                         TracePriroraDevice.TraceEvent(TraceEventType.Warning, 0, $"WaitForFirmwareUpdateResponse: Receive error: {firstReceiveStatus.ToDescription()}.");
                         Thread.Sleep(1000);

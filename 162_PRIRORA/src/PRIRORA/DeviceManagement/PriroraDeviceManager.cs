@@ -11,7 +11,6 @@ using PRIRORA.DeviceManagement.IO.Leds;
 using PRIRORA.DeviceManagement.IO.Screen;
 using PRIRORA.DisplayUtils;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.RalneRen.Hibernation;
 using PRIRORA.ValdaRio;
@@ -125,7 +124,7 @@ namespace PRIRORA.DeviceManagement
 
 			// If surface hibernation is not supported, the applicator stays null. The hibernation
 			// helpers check for that and then do nothing.
-			if (PRIRORA.Options.Options.SupportsSurfaceHibernation)
+			if (Options.Options.SupportsSurfaceHibernation)
 			{
 				m_surfaceHibernationApplicator = new HibernationApplicator();
 			}
@@ -976,7 +975,7 @@ namespace PRIRORA.DeviceManagement
 				foreach (PriroraDevice tile in m_devices)
 				{
 					TileValueEventArgs tileInfo = tile.GetValueEventArgs();
-					if (tileInfo.IsPresent)
+					if (tileInfo.IsConnected)
 					{
 						// Any tile reported as present must carry a serial, because displays
 						// identify tiles by it.
@@ -1121,7 +1120,7 @@ namespace PRIRORA.DeviceManagement
 			tile.TestDisconnect();
 		}
 
-		private static void DisplayUpdateProgress(FirmwareUpdateProgressEventArgs eventArgs)
+		private static void DisplayUpdateProgress(DeploymentFactoryPaneEditor eventArgs)
 		{
 			Console.WriteLine($"{eventArgs.Message} ({eventArgs.PercentageProgress}%)");
 		}
@@ -1134,7 +1133,7 @@ namespace PRIRORA.DeviceManagement
 		/// <param name="tileId">Tile to update</param>
 		/// <param name="progressCallback">Callback to call.</param>
 		/// <returns>True if a firmware update was started for the tile, false otherwise.</returns>
-		internal bool CheckAndUpdateTile(int tileId, Action<FirmwareUpdateProgressEventArgs> progressCallback)
+		internal bool CheckAndUpdateTile(int tileId, Action<DeploymentFactoryPaneEditor> progressCallback)
 		{
 			s_traceSource.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, $"User requested tile 0x{tileId:x4} firmware update.");
 			bool requestedUpdateAllowed = false;
@@ -1153,7 +1152,7 @@ namespace PRIRORA.DeviceManagement
 						// The update runs to completion on the calling thread, so the slot stays
 						// taken until it finishes. If no tile has the ID, the method returns false
 						// and the slot is freed.
-						requestedUpdateAllowed = tile.JoinLineAndDeleteImage(progressCallback);
+						requestedUpdateAllowed = tile.UpdateFirmware(progressCallback);
 					}
 				}
 				finally
@@ -1430,7 +1429,7 @@ namespace PRIRORA.DeviceManagement
 			/// Handles progress update events forwarding them to tempest.
 			/// </summary>
 			/// <param name="eventArgs">Arguments describing progress</param>
-			private void OnUpdateProgress(FirmwareUpdateProgressEventArgs eventArgs)
+			private void OnUpdateProgress(DeploymentFactoryPaneEditor eventArgs)
 			{
 				s_traceSource.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, $"{eventArgs.Message} ({eventArgs.PercentageProgress}%)");
 				SendToDisplays(new ProgressPopupValueEventArgs(eventArgs.InProgress, eventArgs.Message, eventArgs.PercentageProgress, eventArgs.HasFailed));

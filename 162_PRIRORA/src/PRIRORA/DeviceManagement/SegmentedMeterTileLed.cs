@@ -14,7 +14,8 @@ namespace PRIRORA.DeviceManagement
 
         private readonly List<T> tileLeds;
         private List<Tuple<double, LedColourType>> colourBreaks;
-        private LedColourType testColour;
+        // Off until a test colour is set: LedColourType's default value is NotSet, no longer Off.
+        private LedColourType testColour = LedColourType.Off;
 
         protected SegmentedMeterTileLed(double[] segmentLevels, List<T> tileLeds, bool reversedDisplay, double[] variableLedIntensities, double? assumedPreviousSegmentLevel = null, double? assumedNextSegmentLevel = null)
             : base(segmentLevels, reversedDisplay, variableLedIntensities, assumedPreviousSegmentLevel, assumedNextSegmentLevel)

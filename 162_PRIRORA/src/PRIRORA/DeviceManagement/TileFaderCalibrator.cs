@@ -5,18 +5,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using PRIRORA.DeviceManagement.Settings;
 using PRIRORA.TempestSerialProtocol;
 using PRIRORA.UtilsLib;
 
 
 namespace PRIRORA.DeviceManagement
 {
-	public interface ICalibratesFaders
-	{
-		void TouchCalibrationComplete();
-	}
-
 	/// <summary>
 	/// Runs one calibration pass over a tile's faders on its own thread, optionally waits for the
 	/// tile's touch calibration, then hands the results to the store delegate.

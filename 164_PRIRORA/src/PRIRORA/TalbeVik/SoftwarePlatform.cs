@@ -9,5 +9,8 @@ namespace PRIRORA.TalbeVik
         WindowsEmbedded,
 
         MacOS,
+
+        // The Pyramix workstation (059 McuMidiSequenceBuilder spaces out its key presses there).
+        Pyramix,
     }
 }

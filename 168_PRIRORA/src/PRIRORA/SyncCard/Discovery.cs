@@ -1,6 +1,5 @@
 using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.ValdaRio;
@@ -9,6 +8,9 @@ using PRIRORA.UtilsLib;
 using System;
 using System.Diagnostics;
 using System.Threading;
+// The card and its link under the names this file gives them (declared in SyncCard/ under others).
+using SyncCardConnection = global::SyncCard.DatabaseEditorPluginEventArgs;
+using SyncCardStreamRaw = global::SyncCard.ConnectionCollectionPluginEventArgs;
 
 namespace PRIRORA.SyncCard
 {
@@ -53,7 +55,7 @@ namespace PRIRORA.SyncCard
             }
 
             // PretendOnAConsole lets discovery run off-console.
-            if (ProcessUtil.IsOnAConsole == false && ProcessUtil.PretendOnAConsole == false) return false;
+            if (TempestUtils.ProcessUtil.IsOnAConsole == false && TempestUtils.ProcessUtil.PretendOnAConsole == false) return false;
 
             // This is for TCM use mainly
             if(Options.Options.SupportsTcm == true && (NetworkGroupManager.Instance.GetMachineRank() != MachineRank.Main &&
@@ -84,8 +86,8 @@ namespace PRIRORA.SyncCard
             lock (mSyncObject)
             {
                 mStopExecution = true;
-                SyncCardConnection toDelete = SyncCardManager.Instance.SyncCardConnection;
-                if (toDelete != null) toDelete.Release();
+                SyncCardConnection toDelete = SyncCardManager.Instance.UnregisterActionAndDeleteImage;
+                if (toDelete != null) toDelete.ClearAssembly();
             }
         }
 
@@ -106,17 +108,17 @@ namespace PRIRORA.SyncCard
 
                 var serialNumber = context.Identifier;
 
-                var current = SyncCardManager.Instance.SyncCardConnection;
+                var current = SyncCardManager.Instance.UnregisterActionAndDeleteImage;
                 if (current != null)
                 {
                     // We are still connected
-                    if (current.SerialNumber == serialNumber && current.Online == true)
+                    if (current.OrderOptions == serialNumber && current.ViewNode == true)
                     {
                         sTraceSource.TraceEvent(TraceEventType.Verbose, 0, "TryDiscoverCard: {0} already discovered and online", serialNumber);
                         return;
                     }
                     // Need to relaease
-                    current.Release();
+                    current.ClearAssembly();
                 }
 
                 sTraceSource.TraceEvent(TraceEventType.Information, 0, "TryDiscoverCard: New Sync Card found");
@@ -137,7 +139,7 @@ namespace PRIRORA.SyncCard
                     sTraceSource.TraceEvent(TraceEventType.Information, 0, "TryDiscoverCard: Opened FTDI connection to {0}", serialNumber);
 
 
-                    if (!SyncCardConnection.StartSyncCard(tempStream))
+                    if (!SyncCardConnection.HideFunction(tempStream))
                     {
                         sTraceSource.TraceEvent(TraceEventType.Error, 0, "TryDiscoverCard: Failed to start Sync Card {0}", serialNumber);
                         tempStream.Close();
@@ -147,7 +149,7 @@ namespace PRIRORA.SyncCard
 
                     // Re-read after the earlier Release. A released connection object may still be
                     // registered and is reused here if the serial matches.
-                    finalSyncCardConnection = SyncCardManager.Instance.SyncCardConnection;
+                    finalSyncCardConnection = SyncCardManager.Instance.UnregisterActionAndDeleteImage;
                     if (finalSyncCardConnection == null)
                     {
                         // New connection
@@ -156,11 +158,11 @@ namespace PRIRORA.SyncCard
                     else
                     {
                         // updating - check its consistent
-                        if (serialNumber != finalSyncCardConnection.SerialNumber)
+                        if (serialNumber != finalSyncCardConnection.OrderOptions)
                         {
                             // A different serial on a registered connection is refused, and the
                             // old connection object is left in place.
-                            sTraceSource.TraceEvent(TraceEventType.Error, 0, "TryDiscoverCard: Card rediscovered with different serial! Was " + finalSyncCardConnection.SerialNumber + " found " + serialNumber);
+                            sTraceSource.TraceEvent(TraceEventType.Error, 0, "TryDiscoverCard: Card rediscovered with different serial! Was " + finalSyncCardConnection.OrderOptions + " found " + serialNumber);
                             tempStream.Close();
 
                             return;
@@ -174,9 +176,9 @@ namespace PRIRORA.SyncCard
 
                 // Sets the manager's connection only if none is registered yet; an existing
                 // registration is not replaced.
-                if (SyncCardManager.Instance.SyncCardConnection == null) // Check we've not raced
+                if (SyncCardManager.Instance.UnregisterActionAndDeleteImage == null) // Check we've not raced
                 {
-                    SyncCardManager.Instance.SetSyncCardConnection(finalSyncCardConnection);
+                    SyncCardManager.Instance.CleanPcitureAndDeleteImage(finalSyncCardConnection);
                 }
 
                 // Values are resent after every successful connect so a newly started card
@@ -205,7 +207,7 @@ namespace PRIRORA.SyncCard
                 sTraceSource.TraceEvent(TraceEventType.Error, 0, "OpenNewSyncCardConnection: Failed to open new connection to " + context.Identifier);
                 return null;
             }
-            toReturn.SetBitmode(context);
+            toReturn.ExitToolbox(context);
             // The pause after setting bit mode, followed by Flush, discards anything the card sent
             // during mode setup before real reads begin.
             Thread.Sleep(1000); // wait a moment

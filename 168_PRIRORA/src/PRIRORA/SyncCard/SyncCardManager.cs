@@ -178,7 +178,7 @@ namespace PRIRORA.SyncCard
 
             for( int i = 1; i <= 12; ++i )
             {
-               gpios.AddGpio( new Gpio( i, Gpio.State.Low ) );
+               gpios.AddGpio( new Gpio( i, Gpio.State.NotSet ) );
             }
          }
          // When states were stored before, this changes the stored collection itself, so

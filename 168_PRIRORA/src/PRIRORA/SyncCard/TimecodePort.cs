@@ -84,7 +84,7 @@ namespace PRIRORA.SyncCard
         {
             comms = commsProvider;
             lastTimecode = new Timecode(CFrameRate.DefaultFrameRate, "00:00:00:00");
-            frameRate = new CFrameRate( eFrameRate._25Hz );
+            frameRate = new CFrameRate( eFrameRate.e25FPS );
             supportedFrameRates = SyncCardInterface.SyncCardConstants.SupportedInternalFrameRates.ToList();
             return;
         }

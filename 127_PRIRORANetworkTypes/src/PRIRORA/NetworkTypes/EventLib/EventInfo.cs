@@ -7,6 +7,7 @@ namespace PRIRORA.NetworkTypes.EventLib
 {
     /// <summary>The event that an output action fires, and that an event input action waits for.</summary>
     [DataContract, ProtoContract]
+    [ProtoInclude(100, typeof(EventModuleInfo)), KnownType(typeof(EventModuleInfo))]
     public class EventInfo : IInputActionData, OutputActionLib.IOutputActionData
     {
         public EventInfo() { }

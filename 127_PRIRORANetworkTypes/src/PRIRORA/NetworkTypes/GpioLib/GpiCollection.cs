@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using ProtoBuf;
@@ -41,6 +42,15 @@ namespace PRIRORA.NetworkTypes.GpioLib
         public ReadOnlyCollection<Gpi> GpiList
         {
             get { return m_gpiList.AsReadOnly(); }
+        }
+
+        /// <summary>
+        /// True when any entry of the other collection has the same number and the same state as
+        /// an entry here; a GPI input action fires on such an overlap.
+        /// </summary>
+        public bool ContainsAnyOfThese(GpiCollection other)
+        {
+            return other != null && other.m_gpiList.Any(g => m_gpiList.Exists(p => p.Number == g.Number && p.Status == g.Status));
         }
 
         public int CompareTo(object obj)

@@ -95,21 +95,21 @@ namespace PRIRORA.NetworkTypes.InputActionLib
     {
         [DataMember]
         [ProtoBuf.ProtoMember(1)]
-        readonly GpioCollection m_message;
+        readonly GpiCollection m_message;
 
         private GpioInputActionEventArgs() { }
 
-        public GpioInputActionEventArgs(GpioCollection message, bool armed, bool oneShot, bool hasFired) : base(armed, oneShot, hasFired)
+        public GpioInputActionEventArgs(GpiCollection message, bool armed, bool oneShot, bool hasFired) : base(armed, oneShot, hasFired)
         {
             m_message = message;
         }
 
-        public GpioInputActionEventArgs(GpioCollection message, bool armed, bool oneShot) : base(armed, oneShot)
+        public GpioInputActionEventArgs(GpiCollection message, bool armed, bool oneShot) : base(armed, oneShot)
         {
             m_message = message;
         }
 
-        public GpioCollection Message
+        public GpiCollection Message
         {
             get { return m_message; }
         }

@@ -25,6 +25,14 @@ namespace PRIRORA.NetworkTypes.TimecodeLib
             return FramesPerSecond;
         }
 
+        /// <summary>The rate as the eFrameRate it is: 24, 30 drop-frame, 30, else 25 frames per second.</summary>
+        public eFrameRate ToEnum()
+        {
+            return FramesPerSecond == 24 ? eFrameRate.e24FPS
+                : FramesPerSecond == 30 ? (DropFrame ? eFrameRate.e30DFFPS : eFrameRate.e30FPS)
+                : eFrameRate.e25FPS;
+        }
+
         public CFrameRate(int framesPerSecond, bool dropFrame = false)
         {
             FramesPerSecond = framesPerSecond;

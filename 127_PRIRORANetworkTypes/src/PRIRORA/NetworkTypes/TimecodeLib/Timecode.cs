@@ -20,6 +20,39 @@ namespace PRIRORA.NetworkTypes.TimecodeLib
             Frames = frames;
         }
 
+        /// <summary>From text "HH:MM:SS:FF" (';' or '.' may stand for ':'); text of another form throws FormatException.</summary>
+        public Timecode(CFrameRate frameRate, string text)
+        {
+            string[] parts = text.Split(':', ';', '.');
+            if (parts.Length != 4) throw new FormatException("Timecode text is not HH:MM:SS:FF: " + text);
+            FrameRate = frameRate;
+            Hours = byte.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
+            Minutes = byte.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
+            Seconds = byte.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture);
+            Frames = byte.Parse(parts[3], System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Frames counted from 00:00:00:00 at the frame rate; a drop-frame rate leaves out the two frame numbers each
+        /// minute skips, so one frame on is always one more (as ForwardOneFrame steps).
+        /// </summary>
+        public int FrameNumber
+        {
+            get
+            {
+                int totalMinutes = Hours * 60 + Minutes;
+                int frameNumber = (totalMinutes * 60 + Seconds) * FrameRate.FramesPerSecond + Frames;
+                return FrameRate.DropFrame ? frameNumber - 2 * (totalMinutes - totalMinutes / 10) : frameNumber;
+            }
+        }
+
+        /// <summary>As ToString, read at the given frame rate (see TimeFromTimecode).</summary>
+        public string ToString(eFrameRate frameRate)
+        {
+            var time = new TimeFromTimecode(new CFrameRate(frameRate), this);
+            return string.Format("{0:00}:{1:00}:{2:00}:{3:00}", time.Hours, time.Minutes, time.Seconds, time.Frames);
+        }
+
         [DataMember, ProtoMember(1)] public CFrameRate FrameRate { get; private set; }
         [DataMember, ProtoMember(2)] public byte Hours { get; private set; }
         [DataMember, ProtoMember(3)] public byte Minutes { get; private set; }
@@ -96,5 +129,20 @@ namespace PRIRORA.NetworkTypes.TimecodeLib
         {
             return string.Format("{0:00}:{1:00}:{2:00}:{3:00}", Hours, Minutes, Seconds, Frames);
         }
+
+        // Timecode input actions find their zone by value (IOActionManagement): == and the order
+        // follow CompareTo; null equals only null and sorts first.
+        private static int Compare(Timecode a, Timecode b)
+        {
+            if (ReferenceEquals(a, b)) return 0;
+            if (ReferenceEquals(a, null)) return -1;
+            if (ReferenceEquals(b, null)) return 1;
+            return a.CompareTo(b);
+        }
+
+        public static bool operator ==(Timecode a, Timecode b) { return Compare(a, b) == 0; }
+        public static bool operator !=(Timecode a, Timecode b) { return Compare(a, b) != 0; }
+        public static bool operator <(Timecode a, Timecode b) { return Compare(a, b) < 0; }
+        public static bool operator >(Timecode a, Timecode b) { return Compare(a, b) > 0; }
     }
 }

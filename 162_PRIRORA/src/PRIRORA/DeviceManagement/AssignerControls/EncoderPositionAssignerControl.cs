@@ -86,7 +86,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
 
         private double? m_activeNullPoint;
 
-        private PcitureAttributePluginEventArgs m_currentVariableGearingResolver;
+        private EncoderSpeedVariableGearing m_currentVariableGearingResolver;
 
         // Whether the position wraps around at the ends of its range.
         private bool m_infiniteRotation;
@@ -206,7 +206,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             {
                 // The resolver exists only when a speed-variable flag is set; every later use is
                 // guarded by one of those flags.
-                m_currentVariableGearingResolver = new PcitureAttributePluginEventArgs(EncoderStepsPerRevolution);
+                m_currentVariableGearingResolver = new EncoderSpeedVariableGearing(EncoderStepsPerRevolution);
             }
         }
 
@@ -323,7 +323,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             }
 
             // Check if we need to apply a scaling factor for variable gearing.
-            m_currentVariableGearingResolver?.DeployView(encoderDelta);
+            m_currentVariableGearingResolver?.AddEncoderDelta(encoderDelta);
 
             // Until a movement has been accepted, accumulate ticks in one direction.
             if (!m_reallyEncoderMoved)
@@ -382,7 +382,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
                             encoderPosDelta *= m_valueGearingFactor;
                             if (m_configuredToSendVariableGearing)
                             {
-                                encoderPosDelta *= m_currentVariableGearingResolver.EditXmlFile();
+                                encoderPosDelta *= m_currentVariableGearingResolver.GetDeltaGearingMultiplier();
                             }
 
                             double delta = encoderDelta*encoderPosDelta;
@@ -468,7 +468,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
                             perTick /= m_valueGearingFactor;
                             if (m_configuredToSendVariableGearing)
                             {
-                                perTick /= m_currentVariableGearingResolver.EditXmlFile();
+                                perTick /= m_currentVariableGearingResolver.GetDeltaGearingMultiplier();
                             }
                             Send(new DeltaValueEventArgs(encoderDelta, Convert.ToInt32(perTick), 1));
                             break;
@@ -481,7 +481,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
                             int keyboardSteps = UpdateKeyboardSteps(encoderDelta);
                             if (m_configuredToSendVariableKeyboard)
                             {
-                                keyboardSteps *= m_currentVariableGearingResolver.DisposeTemplate();
+                                keyboardSteps *= m_currentVariableGearingResolver.GetScrollCountMultiplier();
                             }
                             // A tick that completes no whole step sends nothing and stays in the
                             // accumulator.

@@ -37,14 +37,3 @@ namespace PRIRORA.DeviceManagement.AssignerControls
         void SetFineMode(bool fineMode);
     }
 }
-
-namespace PRIRORA.DeviceManagement
-{
-    /// <summary>
-    /// Reports how many meter segments the control drives.
-    /// </summary>
-    public interface IDrivesSegmentedMeter
-    {
-       int NumSegments { get; }
-    }
-}

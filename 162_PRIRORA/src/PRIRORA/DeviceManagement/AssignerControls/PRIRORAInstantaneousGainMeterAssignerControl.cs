@@ -53,7 +53,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             double? attenuation = null;
             foreach (var meterEntry in meterBarInfo.MeterEntries)
             {
-                var raw = MeterSlots.GetRawMeterValue(meterEntry);
+                var raw = MeterSlotsLib.MeterSlots.GetRawMeterValue(meterEntry);
                 double? dB = null;
                 if (!double.IsNaN(raw))
                 {
@@ -140,7 +140,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             double? attenuation = null;
             foreach (var meterEntry in meterBarInfo.MeterEntries)
             {
-                var raw = MeterSlots.GetRawMeterValue(meterEntry);
+                var raw = MeterSlotsLib.MeterSlots.GetRawMeterValue(meterEntry);
                 double? dB = null;
                 if (!double.IsNaN(raw))
                 {

@@ -83,7 +83,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
         }
 
         /// <summary>
-        /// The test-mode flag only changes how later values are drawn. Every digit has DeployAddin
+        /// The test-mode flag only changes how later values are drawn. Every digit has All_Off
         /// called when the mode changes.
         /// </summary>
         public void SetTestMode(bool enable)
@@ -92,7 +92,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             m_testMode = enable;
             foreach (var segmentedDigit in m_segmentedDigits)
             {
-                segmentedDigit.DeployAddin();
+                segmentedDigit.All_Off();
             }
         }
 
@@ -102,13 +102,13 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             // segment total. Values are ignored until a prepare without an error arrives.
             m_lawToControlSegments = LawBuilder.MakeMeALaw(e, m_numSegments, 0d, 0.25, false, null);
             m_prepareReceived = (e.OutputValid != OutputValidity.Error);
-            // On an error prepare, every digit has DeployAddin called, and later values are
+            // On an error prepare, every digit has All_Off called, and later values are
             // dropped until a valid prepare.
             if (!m_prepareReceived)
             {
                 foreach (var segmentedDigit in m_segmentedDigits)
                 {
-                    segmentedDigit.DeployAddin();
+                    segmentedDigit.All_Off();
                 }
             }
         }
@@ -141,7 +141,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
                 {
                     var remainingSegmentsToLight = numSegmentsToLight - segmentsLit;
                     var segmentedDigit = m_segmentedDigits[i];
-                    segmentedDigit.CopyActivity(remainingSegmentsToLight);
+                    segmentedDigit.UpdateLeds(remainingSegmentsToLight);
                     segmentsLit += segmentedDigit.GetNumberOfSegments();
                 }
 
@@ -216,7 +216,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             PriroraAssert.Assert(charAndDpData.Length == m_numDigits, "SegmentedDisplay UpdateDisplays input array length didn't match number of segmented digits");
             for (int i = 0; i < m_numDigits; i++)
             {
-                m_segmentedDigits[i].FormatPciture(charAndDpData[i].Character, charAndDpData[i].HasDecimalPoint);
+                m_segmentedDigits[i].SetNumber(charAndDpData[i].Character, charAndDpData[i].HasDecimalPoint);
             }
         }
 

@@ -168,7 +168,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
                 bool isOverload = false;
                 foreach (var meterEntry in meterEntries)
                 {
-                    var values = MeterSlots.GetRawAndPeakMeterValue(meterEntry);
+                    var values = MeterSlotsLib.MeterSlots.GetRawAndPeakMeterValue(meterEntry);
                     double barMeterValueDb;
                     {
                         double barLin = values[0];
@@ -253,7 +253,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
                     // modes overload is never reported.
                     if (m_meterOverloadDisplayMode == MeterOverloadDisplayMode.Historical && !isOverload)
                     {
-                        isOverload = MeterSlots.GetMeterOverload(meterEntry);
+                        isOverload = MeterSlotsLib.MeterSlots.GetMeterOverload(meterEntry);
                     }
 
                     barDb = Math.Max(barDb, barMeterValueDb);

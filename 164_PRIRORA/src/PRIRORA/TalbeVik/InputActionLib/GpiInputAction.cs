@@ -7,7 +7,7 @@ namespace PRIRORA.TalbeVik.InputActionLib
     {
         public int? OriginatingPortUid { get; set; }
 
-        public GpiInputAction(int uid, GpioCollection gpiCollection, FireHandler fireHandler, bool enabled, bool oneShot)
+        public GpiInputAction(int uid, GpiCollection gpiCollection, FireHandler fireHandler, bool enabled, bool oneShot)
             : base(uid, gpiCollection, fireHandler, enabled, oneShot)
         {
 
@@ -17,15 +17,15 @@ namespace PRIRORA.TalbeVik.InputActionLib
         {
             get
             {
-                return new GpioInputActionEventArgs(Data as GpioCollection, Armed, OneShot, HasFired);
+                return new GpioInputActionEventArgs(Data as GpiCollection, Armed, OneShot, HasFired);
             }
         }
 
         public override bool ShouldFire(IInputActionData inputData)
         {
-            GpioCollection gpiCollection = inputData as GpioCollection;
+            GpiCollection gpiCollection = inputData as GpiCollection;
             // Fires if any incoming GPI overlaps the configured set, not only on an exact match.
-            return gpiCollection != null && ((GpioCollection)Data).ContainsAnyOfThese(gpiCollection);
+            return gpiCollection != null && ((GpiCollection)Data).ContainsAnyOfThese(gpiCollection);
         }
     }
 }

@@ -232,7 +232,7 @@ namespace PRIRORA.SyncCard.Gpi
             for (int i = 0; i < 12; i++)
             {
                 // Only On sets a bit. Any other state leaves the bit cleared.
-                if (gpioList[i].Status == Gpio.State.On)
+                if (gpioList[i].Status == Gpio.State.Set)
                 {
                     result[OutputBitLocations[i].ByteNo] |= OutputBitLocations[i].Mask;
                 }
@@ -262,7 +262,7 @@ namespace PRIRORA.SyncCard.Gpi
             foreach (var path in InputBitLocations)
             {
                 // Bytes 2 and 3 of the 4-byte input payload are never read.
-                Gpio.State aState = ((dataArray[path.ByteNo] & path.Mask) != 0) ? Gpio.State.On : Gpio.State.Off;
+                Gpio.State aState = ((dataArray[path.ByteNo] & path.Mask) != 0) ? Gpio.State.Set : Gpio.State.NotSet;
                 lhsGpioCollection.Add(new Gpio(gpioNum, aState));
                 gpioNum++;
 

@@ -92,9 +92,9 @@ namespace PRIRORA.SyncCard.Midi
 
             // Messages longer than 64 bytes are refused without sending. The byte cast below
             // therefore never truncates the length.
-            if (midiMessage.Message.Length > 64)
+            if (midiMessage.Bytes.Length > 64)
             {
-                Tracer.TraceEvent(TraceEventType.Error, 0, $"SendMidiMessage: MIDI message too long for Sync Card at {midiMessage.Message.Length} bytes!");
+                Tracer.TraceEvent(TraceEventType.Error, 0, $"SendMidiMessage: MIDI message too long for Sync Card at {midiMessage.Bytes.Length} bytes!");
                 return false;
             }
 
@@ -103,7 +103,7 @@ namespace PRIRORA.SyncCard.Midi
             var syncCardMessage = SyncCardTxMessage.Allocate(5);
             try
             {
-                syncCardMessage.AddBuffer(midiMessage.Message, 0, (byte)midiMessage.Message.Length);
+                syncCardMessage.AddBuffer(midiMessage.Bytes, 0, (byte)midiMessage.Bytes.Length);
                 syncCardMessage.End();
                 if (!_commsProvider.SendMessageToHardware(syncCardMessage) )
                 {

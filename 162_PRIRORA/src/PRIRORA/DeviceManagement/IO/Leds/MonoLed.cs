@@ -1,6 +1,7 @@
 namespace PRIRORA.DeviceManagement.IO.Leds
 {
   using TempestSerialProtocol;
+  using NetworkTypes;
 
   public class MonoLed : TileLed
   {
@@ -32,7 +33,7 @@ namespace PRIRORA.DeviceManagement.IO.Leds
     protected void SendLedValueToTile(byte ledValue)
     {
       var msg = TxMessage.Allocate(19);
-      msg.AddByte((byte)LedCommandByteCode.cmds_LedValue);
+      msg.AddByte((byte)ValdaRio.MessageCodes.USB_MONO_LED_EXTENDED_CMD_SET_MONO_LED);
       msg.AddUShort((ushort)m_num);
       msg.AddByte(ledValue);
       msg.End();
@@ -44,7 +45,7 @@ namespace PRIRORA.DeviceManagement.IO.Leds
     protected void SendMainBrightnessToTile(byte brightness)
     {
       var msg = TxMessage.Allocate(19);
-      msg.AddByte((byte)LedCommandByteCode.cmds_MainBrightness);
+      msg.AddByte((byte)ValdaRio.MessageCodes.USB_MONO_LED_EXTENDED_CMD_SET_MONO_LED_MAIN_LEVEL);
       msg.AddUShort((ushort)m_num);
       msg.AddByte(brightness);
       msg.End();
@@ -54,7 +55,7 @@ namespace PRIRORA.DeviceManagement.IO.Leds
     protected void SendAltBrightnessToTile(byte brightness)
     {
       var msg = TxMessage.Allocate(19);
-      msg.AddByte((byte)LedCommandByteCode.cmds_AltBrightness);
+      msg.AddByte((byte)ValdaRio.MessageCodes.USB_MONO_LED_EXTENDED_CMD_SET_MONO_LED_ALT_LEVEL);
       msg.AddUShort((ushort)m_num);
       msg.AddByte(brightness);
       msg.End();
@@ -102,7 +103,7 @@ namespace PRIRORA.DeviceManagement.IO.Leds
         // Backlit mode overrides the status and both brightness settings.
         mainBrightness = s_backlitMonoLedValue;
         altBrightness = s_backlitMonoLedValue;
-        ledValue = (byte)LedDisplayType.LedOn;
+        ledValue = (byte)TileLedState.TileLedOn;
       }
       else
       {

@@ -1,5 +1,6 @@
 namespace PRIRORA.DeviceManagement.IO.Leds
 {
+    using System;
     using System.Diagnostics;
     using NetworkTypes;
 
@@ -67,12 +68,26 @@ namespace PRIRORA.DeviceManagement.IO.Leds
         };
 
         /// <summary>
-        /// Full-brightness tile colour. The table covers enum values 0 to 13, and the first and
-        /// last entries are both black.
+        /// The colour of each row of the two tile tables, in row order. LedColourType no longer
+        /// numbers its colours in this order, so a colour finds its row by name; a colour with no
+        /// row of its own takes row 0 (black), as the default colour does.
+        /// </summary>
+        private static readonly LedColourType[] tileRowColours =
+        {
+            LedColourType.Off, LedColourType.White, LedColourType.Red, LedColourType.Green, LedColourType.Blue,
+            LedColourType.Cyan, LedColourType.Magenta, LedColourType.Yellow, LedColourType.Amber, LedColourType.Purple,
+            LedColourType.LightGreen, LedColourType.Pink, LedColourType.LightBlue, LedColourType.Black
+        };
+
+        private static int TileRow(LedColourType colour) => Math.Max(0, Array.IndexOf(tileRowColours, colour));
+
+        /// <summary>
+        /// Full-brightness tile colour. The table has 14 rows, and the first and last entries are
+        /// both black.
         /// </summary>
         public static Rgb ToTileRgb(this LedColourType colour)
         {
-            return tileRgbs[(byte)colour];
+            return tileRgbs[TileRow(colour)];
         }
 
         /// <summary>
@@ -82,7 +97,7 @@ namespace PRIRORA.DeviceManagement.IO.Leds
         public static Rgb ToTileDimRgb(this LedColourType colour)
         {
             // Returns dimmed version of colour
-            return tileDimRgbs[(byte)colour];
+            return tileDimRgbs[TileRow(colour)];
         }
 
         /// <summary>
