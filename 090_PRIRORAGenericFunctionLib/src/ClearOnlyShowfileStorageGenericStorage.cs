@@ -12,5 +12,10 @@ namespace PRIRORA.GenericFunctionLib
         public ClearOnlyShowfileStorageGenericStorage(GenericFunction genericFunction, GenericStorageProjectItemType storageType) 
             : base(genericFunction, storageType, true, false)
         { }
+
+        /// <summary>Stored with the miscellaneous project items (the graphics assigner's, 092, bus select).</summary>
+        public ClearOnlyShowfileStorageGenericStorage(GenericFunction genericFunction)
+            : this(genericFunction, GenericStorageProjectItemType.Misc)
+        { }
     }
 }

@@ -25,6 +25,8 @@ namespace PRIRORA.GenericFunctionLib
     Downstream = 3,
 
     // A value set as if the user had made it (101's clear attention switch going back to off).
-    UserInput = 4
+    UserInput = 4,
+    // Named by the graphics assigner (092).
+    Local = 5,
   }
 }

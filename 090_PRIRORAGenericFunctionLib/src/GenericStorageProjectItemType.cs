@@ -89,6 +89,8 @@ namespace PRIRORA.GenericFunctionLib
     /// The application view controller's settings (003: restrict channel view, user key screen,
     /// channel view anchor) kept in the showfile.
     /// </summary>
-    Show
+    Show,
+    // Named by the graphics assigner (092).
+    PathLock,
   }
 }

@@ -19,6 +19,11 @@ namespace PRIRORA.GenericFunctionLib
             :this(genericFunction, storageType, false, false)
         {}
 
+        /// <summary>Stored with the miscellaneous project items (the graphics assigner's, 092, functions).</summary>
+        public ShowfileStorageGenericStorage(GenericFunction genericFunction)
+            : this(genericFunction, GenericStorageProjectItemType.Misc)
+        {}
+
         protected ShowfileStorageGenericStorage(GenericFunction genericFunction, GenericStorageProjectItemType storageType, bool clearOnly, bool legacyLoadOnly)
         :base(genericFunction)
         {

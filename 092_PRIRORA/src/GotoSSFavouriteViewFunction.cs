@@ -23,7 +23,7 @@ public class GotoSSFavouriteViewFunction : AssignerFunction
         eventAssignerCtrl.DisplayChanged += SelectedFavouriteDisplayChanged;
         // Each change of the selected favourite reassigns the send-only control to the function
         // named by the new text value.
-        Assigner.TheAssigner.AssignByName(eventAssignerCtrl, "SelectedSSFavoriteView", _regularity, _regular, _index);
+        PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName(eventAssignerCtrl, "SelectedSSFavoriteView", _regularity, _regular, _index);
     }
 
     private void SelectedFavouriteDisplayChanged(object sender, ValueEventArgs e)
@@ -33,7 +33,7 @@ public class GotoSSFavouriteViewFunction : AssignerFunction
         {
             // Until a favourite arrives the send-only control may be unassigned, which Input
             // checks through InputValid.
-            Assigner.TheAssigner.AssignByName(_sendFavCtrl, favView.TxtValue, _regularity, _regular, _index);
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName(_sendFavCtrl, favView.TxtValue, _regularity, _regular, _index);
         }
         else
         {

@@ -21,7 +21,7 @@ public class SetSSFavouriteViewFunction : AssignerFunction
         _eventAssignerCtrl.DisplayChanged += SelectedFavouriteDisplayChanged;
         // Listening to SelectedSSFavoriteView keeps every favourite switch lit in step, whichever
         // switch or client changed it.
-        Assigner.TheAssigner.AssignByName(_eventAssignerCtrl, "SelectedSSFavoriteView", regularity, regular, index);
+        PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName(_eventAssignerCtrl, "SelectedSSFavoriteView", regularity, regular, index);
     }
 
     private void SelectedFavouriteDisplayChanged(object sender, ValueEventArgs e)

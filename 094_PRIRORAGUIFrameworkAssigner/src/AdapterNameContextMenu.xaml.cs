@@ -17,14 +17,14 @@ namespace PRIRORA.GUIFramework.Assigner
 
         /// <summary>
         /// Called with the menu item the user picked; does nothing unless the DataContext is a
-        /// NetworkAdapterInfoAndSelectionViewModel.
+        /// NetworkAdapterSelectionViewModel.
         /// </summary>
         protected override void SelectValueFromMenuItem(MenuItem menuItem)
         {
-            if (DataContext is NetworkAdapterInfoAndSelectionViewModel vm)
+            if (DataContext is NetworkAdapterSelectionViewModel vm)
             {
                 // A CommandParameter that is not a string reaches the view model as null.
-                vm.DoSelectHardwareName(menuItem.CommandParameter as string);
+                vm.DoSelectAdapter(menuItem.CommandParameter as string);
             }
         }
     }

@@ -30,7 +30,7 @@ namespace PRIRORA.GUIFramework.Assigner
 				presetText = "Rename '" + context.RenameStr + "'";
 			}
 			// The keyboard writes into RenameTextBox and is positioned relative to it.
-			KeyboardWindow.ShowKeyboard(RenameTextBox, null, KeyboardWindow.VirtualKeyboardPositioningMode.RelativeToTextBox, presetText, false);
+			KeyboardWindow.ShowKeyboard(RenameTextBox, null, KeyboardWindow.VirtualKeyboardPositioningMode.AttachToControl, presetText, false);
 		}
 	}
 }

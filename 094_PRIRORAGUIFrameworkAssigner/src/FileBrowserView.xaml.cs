@@ -79,7 +79,7 @@ namespace PRIRORA.GUIFramework.Assigner
             KeyboardWindow.ShowKeyboard(
                 NewDirNameTextBox,
                 null,
-                KeyboardWindow.VirtualKeyboardPositioningMode.FollowAlongDetached,
+                KeyboardWindow.VirtualKeyboardPositioningMode.Center,
                 null,
                 false);
         }

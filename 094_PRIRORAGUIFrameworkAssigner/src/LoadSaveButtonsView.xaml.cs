@@ -65,7 +65,7 @@ namespace PRIRORA.GUIFramework.Assigner
             KeyboardWindow.ShowKeyboard(
                 SaveAsFileNameTextbox,
                 textForTextbox,
-                KeyboardWindow.VirtualKeyboardPositioningMode.FollowAlongDetached,
+                KeyboardWindow.VirtualKeyboardPositioningMode.Center,
                 title,
                 false);
         }

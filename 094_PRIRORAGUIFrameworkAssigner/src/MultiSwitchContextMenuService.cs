@@ -201,7 +201,7 @@ namespace PRIRORA.GUIFramework.Assigner
         /// </summary>
         private void Item_TouchUp(object sender, TouchEventArgs e)
         {
-            if (ProcessUtil.ShouldHandleTouchEvents)
+            if (TempestUtils.ProcessUtil.ShouldHandleTouchEvents)
             {
                 PerformMenuOption((MenuItem)sender);
             }

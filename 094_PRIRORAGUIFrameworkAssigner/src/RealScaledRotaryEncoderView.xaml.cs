@@ -1,5 +1,4 @@
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Assigner.EventArguments;
 using PRIRORA.WpfCustomControls.ScaledRotaryEncoder;
 using System.Windows;
 using System.Windows.Controls;

@@ -2,10 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Assigner.MachineConfigs;
-using PRIRORA.UIFramework.EventArguments;
 using PRIRORA.Utils;
-using PRIRORA.Utils.BroadcastedSetupEvents;
 
 namespace PRIRORA.GUIFramework.Assigner
 {

@@ -49,7 +49,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 nameof(DisplayType),
                 typeof(MeterDisplayType),
                 typeof(AutoMixMeterBar),
-                new PropertyMetadata(MeterDisplayType.DisplayOff));
+                new PropertyMetadata(MeterDisplayType.PathAutoMix));
 
         public MeterDisplayType DisplayType
         {

@@ -32,7 +32,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         private double m_proportionComputed = 0.0;
         private double m_proportionOnBars = 0.0;
         private double m_lastProportion;
-        private MeterDisplayType m_meterDisplayType = MeterDisplayType.hmd_True_Peak;
+        private MeterDisplayType m_meterDisplayType = MeterDisplayType.PathAutoMix;
         private IHandlesMeterBarUpdates m_meterBarVisual = null;
         private double m_lastWidthRendered;
         private double m_lastHeightRendered;
@@ -41,7 +41,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         static AutoMixMeterBarVisualHostInterface()
         {
-            if (!ProcessUtil.IsInDesignMode)
+            if (!UtilsLib.Platform.ProcessUtil.IsInDesignMode)
             {
                 updateMeterTimer = Singleton<MetersVisualCreator>.Instance.CreateDispatcherTimer(MeterSettings.MeterUpdateMs);
             }
@@ -54,7 +54,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             // AutoMix doesn't restore it's display from the layout, because I don't know what channel it is supposed
             // to be displaying. Just go for the most common use case: track count shows crest factor.
-            m_meterDisplayType = MeterDisplayType.hmd_Track_Count;
+            m_meterDisplayType = MeterDisplayType.PathAutoMix;
         }
 
         private SingleMeterBarInfo MeterBarInfo
@@ -174,7 +174,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             {
                 foreach (var meterEntry in MeterBarInfo.MeterEntries)
                 {
-                    double raw = MeterSlots.GetRawMeterValue(meterEntry);
+                    double raw = MeterSlotsLib.MeterSlots.GetRawMeterValue(meterEntry);
 
                     // Zero, negative and NaN readings are skipped because the logarithm is not
                     // defined for them.

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
 using PRIRORA.DisplayUtils;
-using PRIRORA.UIFramework.Controls;
 using PRIRORA.WpfCustomControls;
 using SingleMeterBarInfo = PRIRORA.DisplayUtils.MeterFormatConverter.SingleMeterBarInfo;
 

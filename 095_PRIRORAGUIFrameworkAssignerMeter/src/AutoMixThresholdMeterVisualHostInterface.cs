@@ -34,7 +34,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
 		static AutoMixThresholdMeterVisualHostInterface()
 		{
-			if (!ProcessUtil.IsInDesignMode)
+			if (!UtilsLib.Platform.ProcessUtil.IsInDesignMode)
 			{
 				// One timer shared by all instances, created in the designer only outside design
 				// mode.

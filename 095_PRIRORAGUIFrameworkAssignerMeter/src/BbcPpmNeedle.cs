@@ -8,7 +8,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
     {
         public BbcPpmNeedle()
         {
-            ScaleType = MeterDisplayType.BbcPpmScale;
+            ScaleType = MeterDisplayType.BbcPpm;
             MeterTableMaxAngle = 54.4;
             MeterTableMinAngle = -MeterTableMaxAngle;
             // Starts at the lower stop, not the table minimum, so the needle rests where

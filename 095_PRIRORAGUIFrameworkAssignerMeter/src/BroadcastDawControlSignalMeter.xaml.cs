@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters
 {

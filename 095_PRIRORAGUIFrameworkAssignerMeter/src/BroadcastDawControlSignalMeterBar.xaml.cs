@@ -20,7 +20,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             IsVisibleChanged += OnControlVisibleChanged;
             // Must come after InitializeComponent, because meterBarVisual is created by the XAML;
             // this bar is passed as the overload handler.
-            BarVisualHostInterface = new DawSignalMeterBarVisualHostInterface(NumMeterSegments, meterBarVisual, this) as MeterVisualHostInterface;
+            BarVisualHostInterface = new DawSignalMeterBarVisualHostInterface(NumMeterSegments, meterBarVisual, this);
         }
         #endregion
 

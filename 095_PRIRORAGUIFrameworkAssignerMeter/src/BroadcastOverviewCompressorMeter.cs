@@ -15,7 +15,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// Small tile whose background colour tracks the compressor level. It uses only the first
         /// entry of SingleMeterBars and collapses when that list is null or empty.
         /// </summary>
-        protected const MeterDisplayType DisplayType = MeterDisplayType.MainBusStereo;
+        protected const MeterDisplayType DisplayType = MeterDisplayType.CompressorSmall;
         private const double DefaultDisplayDbVal = 0.0;
         private const double CompressorMeterHeight = 9.0;
         private const double CompressorMeterZoomModeHeight = 18.0;

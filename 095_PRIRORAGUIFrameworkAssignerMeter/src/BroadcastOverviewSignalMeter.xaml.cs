@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.MeterSlotsLib;
@@ -144,7 +144,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                         {
                             foreach (MeterEntry entry in meter.MeterEntries)
                             {
-                                if (MeterSlots.GetMeterOverload(entry))
+                                if (MeterSlotsLib.MeterSlots.GetMeterOverload(entry))
                                 {
                                     foundOverload = true;
                                     break;

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Media;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.WpfCustomControls;
@@ -113,7 +113,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// </summary>
         private MeterDisplayType GetMeterDisplayType()
         {
-            return MeterDisplayType.VerticalStereoZeroAtBottom;
+            return MeterDisplayType.SignalOverview;
         }
 
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)

@@ -172,7 +172,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// </summary>
         private static MeterDisplayType GetOldMeterDisplayType()
         {
-            return MeterDisplayType.MeterDisplayType_DRGUIGrey;
+            return MeterDisplayType.BroadcastSignal;
         }
 
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)

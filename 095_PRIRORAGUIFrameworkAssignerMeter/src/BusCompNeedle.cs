@@ -14,10 +14,10 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// </summary>
         public BusCompNeedle()
         {
-            ScaleType = MeterDisplayType.GRTanScalable;
+            ScaleType = MeterDisplayType.BusComp;
             // This meter does GR needle averaging, not metering-level averaging, so prevent picking
             //  the middle of a stereo pair when metering stereo GR.
-            m_signalLevel.CombinationMethod = MeteredValue.MultiSlotCombinationMethod.Maximum;
+            m_signalLevel.CombinationMethod = MeteredValue.MultiSlotCombinationMethod.Max;
             // With no input the value falls to 1.
             m_signalLevel.NullValue = 1;
         }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.WpfCustomControls;
 
@@ -75,7 +75,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         }
 
         public static readonly DependencyProperty DisplayTypeProperty =
-            DependencyProperty.Register("DisplayType", typeof(MeterDisplayType), typeof(CompressorMeterBar), new PropertyMetadata(MeterDisplayType.GainReductionDb, (d,e) => ((CompressorMeterBar) d).OnDisplayTypeChanged()));
+            DependencyProperty.Register("DisplayType", typeof(MeterDisplayType), typeof(CompressorMeterBar), new PropertyMetadata(MeterDisplayType.CompressorSmall, (d,e) => ((CompressorMeterBar) d).OnDisplayTypeChanged()));
 
         #endregion
 

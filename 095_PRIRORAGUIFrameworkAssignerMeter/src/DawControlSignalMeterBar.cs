@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using PRIRORA.WpfCustomControls;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters

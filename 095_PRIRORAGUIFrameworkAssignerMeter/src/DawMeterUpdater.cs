@@ -1,5 +1,5 @@
 using System.Diagnostics;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.Severity;
 

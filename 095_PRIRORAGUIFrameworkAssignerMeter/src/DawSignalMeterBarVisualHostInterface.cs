@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
@@ -19,7 +20,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// </summary>
         static DawSignalMeterBarVisualHostInterface()
         {
-            if ( !ProcessUtil.IsInDesignMode )
+            if ( !UtilsLib.Platform.ProcessUtil.IsInDesignMode )
             {
                 m_Timer = Singleton<MetersVisualCreator>.Instance.CreateDispatcherTimer(MeterSettings.MeterUpdateMs);
             }

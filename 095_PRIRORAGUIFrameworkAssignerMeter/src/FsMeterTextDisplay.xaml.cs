@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework.Assigner;
@@ -196,7 +196,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters {
             var maxValue = INIT_DISPLAY_DB_VAL;
             if (MeterInfo != null) {
                 foreach (var meterEntry in MeterInfo.MeterEntries) {
-                    double rawVal = MeterSlots.GetRawMeterValue(meterEntry);
+                    double rawVal = MeterSlotsLib.MeterSlots.GetRawMeterValue(meterEntry);
 
                     double reference;
 

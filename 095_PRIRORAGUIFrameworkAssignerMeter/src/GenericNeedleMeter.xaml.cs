@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using PRIRORA.GUIUtilsPlatform.Colours;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.DisplayUtils.Meters;
 using PRIRORA.UtilsLib.Ranges;
@@ -30,7 +29,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         public static readonly DependencyProperty SlotValueConversionMethodProperty =
             DependencyProperty.Register("SlotValueConversionMethod", typeof(MeteredValue.SlotValueConversionMethod),
-            typeof(GenericNeedleMeter), new PropertyMetadata(MeteredValue.SlotValueConversionMethod.RmsToDb,
+            typeof(GenericNeedleMeter), new PropertyMetadata(MeteredValue.SlotValueConversionMethod.LinearToDb,
             (c, e) => ((GenericNeedleMeter)c).OnSlotValueConversionMethodChanged()));
 
         public static readonly DependencyProperty MultiSlotCombinationMethodProperty =
@@ -39,7 +38,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             (c, e) => ((GenericNeedleMeter)c).OnMultiSlotCombinationMethodChanged()));
 
         public static readonly DependencyProperty MeterTypeProperty =
-            DependencyProperty.Register("MeterType", typeof(MeterDisplayType), typeof(GenericNeedleMeter), new PropertyMetadata(MeterDisplayType.Vpk_Meter_iecType2, (c, e) => ((GenericNeedleMeter)c).OnMeterTypeChanged()));
+            DependencyProperty.Register("MeterType", typeof(MeterDisplayType), typeof(GenericNeedleMeter), new PropertyMetadata(MeterDisplayType.BbcPpm, (c, e) => ((GenericNeedleMeter)c).OnMeterTypeChanged()));
 
         public static readonly DependencyProperty UseAbsValueScaleLabelsProperty =
             DependencyProperty.Register("UseAbsValueScaleLabels", typeof(bool),

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UtilsLib.Ranges;
 using TextBlock = System.Windows.Controls.TextBlock;
@@ -14,7 +14,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters;
 /// <summary>
 ///     Bar and level meter for loudness, reliant on <see cref="TargetedMeterScale" />
 ///     <para />
-///     Expected Scale Types: <see cref="MeterDisplayType.LufsShortBars" />,
+///     Expected Scale Types: <see cref="MeterDisplayType.LoudnessPlus9" />,
 ///     <see cref="MeterDisplayType.LufsShortBarsRelative" />
 /// </summary>
 public partial class LoudnessMSIBarMeter : MeterBarControl
@@ -184,7 +184,7 @@ public partial class LoudnessMSIBarMeter : MeterBarControl
         nameof(ScaleType),
         typeof(MeterDisplayType),
         typeof(LoudnessMSIBarMeter),
-        new(MeterDisplayType.LufsShortBars, (dependencyObject, _) => ((LoudnessMSIBarMeter)dependencyObject).UpdateScaleLayout()));
+        new(MeterDisplayType.LoudnessPlus9, (dependencyObject, _) => ((LoudnessMSIBarMeter)dependencyObject).UpdateScaleLayout()));
 
     public static readonly DependencyProperty ScaleTextLabelValuesProperty = DependencyProperty.Register(
         nameof(ScaleTextLabelValues),

@@ -15,7 +15,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 			{
 				NullValue = -1.0,
 				ConversionMethod = MeteredValue.SlotValueConversionMethod.None,
-				CombinationMethod = MeteredValue.MultiSlotCombinationMethod.Maximum
+				CombinationMethod = MeteredValue.MultiSlotCombinationMethod.Max
 			})
 		{
 		}

@@ -14,8 +14,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 			: base(new MeteredValue
 			{
 				NullValue = -999.0,
-				ConversionMethod = MeteredValue.SlotValueConversionMethod.Loudness,
-				CombinationMethod = MeteredValue.MultiSlotCombinationMethod.Maximum
+				ConversionMethod = MeteredValue.SlotValueConversionMethod.PowerToLoudness,
+				CombinationMethod = MeteredValue.MultiSlotCombinationMethod.Max
 			})
 		{
 		}

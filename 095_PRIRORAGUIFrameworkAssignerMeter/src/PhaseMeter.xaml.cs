@@ -9,7 +9,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using PRIRORA.NetworkTypes;
 using PRIRORA.DisplayUtils;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.MeterSlotsLib;
 
@@ -191,7 +191,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             // and redrawn unchanged.
             if (null != MeterInfo && IsVisible && 1 == MeterInfo.MeterEntries.Count)
             {
-                double phaseDeg = MeterSlots.GetRawMeterValue(MeterInfo.MeterEntries[0]);
+                double phaseDeg = MeterSlotsLib.MeterSlots.GetRawMeterValue(MeterInfo.MeterEntries[0]);
                 // A NaN reading is shown as zero, which also gives the black marker.
                 meterValue = double.IsNaN(phaseDeg) ? 0 : phaseDeg;
 

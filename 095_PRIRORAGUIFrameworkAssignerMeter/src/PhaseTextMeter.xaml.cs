@@ -35,8 +35,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         public static readonly DependencyProperty MeterReadingProperty = DependencyProperty.Register("MeterReading", typeof(double), typeof(PhaseTextMeter), new PropertyMetadata(0.0));
         public static readonly DependencyProperty MeterReadingColourProperty = DependencyProperty.Register("MeterReadingColour", typeof( LedColourType), typeof(PhaseTextMeter), new PropertyMetadata(LedColourType.Black));
-        public static readonly DependencyProperty PositiveColourProperty = DependencyProperty.Register("PositiveColour", typeof(LedColourType), typeof(PhaseTextMeter), new PropertyMetadata(LedColourType.YellowLed));
-        public static readonly DependencyProperty NegativeColourProperty = DependencyProperty.Register("NegativeColour", typeof(LedColourType), typeof(PhaseTextMeter), new PropertyMetadata(LedColourType.PinkLed));
+        public static readonly DependencyProperty PositiveColourProperty = DependencyProperty.Register("PositiveColour", typeof(LedColourType), typeof(PhaseTextMeter), new PropertyMetadata(LedColourType.Yellow));
+        public static readonly DependencyProperty NegativeColourProperty = DependencyProperty.Register("NegativeColour", typeof(LedColourType), typeof(PhaseTextMeter), new PropertyMetadata(LedColourType.Pink));
 
         public PhaseTextMeter()
         {
@@ -126,7 +126,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             if (MeterInfo != null && IsVisible && MeterInfo.MeterEntries.Count == 1)
             {
-                double rawValue = MeterSlots.GetRawMeterValue(MeterInfo.MeterEntries[0]);
+                double rawValue = MeterSlotsLib.MeterSlots.GetRawMeterValue(MeterInfo.MeterEntries[0]);
                 displayValue = double.IsNaN(rawValue) ? InitDisplayVal : rawValue;
                 if (Math.Abs(displayValue) < MinSignalLevel)
                 {

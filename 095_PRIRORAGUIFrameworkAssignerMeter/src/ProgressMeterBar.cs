@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UIFramework.Assigner;
 
@@ -19,7 +19,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         private static DispatcherTimer s_refreshTimer;
 
         // Meter display type used for the metered progress.
-        protected const MeterDisplayType DisplayType = MeterDisplayType.Progress;
+        protected const MeterDisplayType DisplayType = MeterDisplayType.BlitsProgressBar;
 
         /// <summary>
         /// Default zero display time for the metered progress.

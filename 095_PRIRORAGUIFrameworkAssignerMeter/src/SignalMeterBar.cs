@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters
@@ -169,7 +169,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         public SignalMeterBar()
         {
-            _signalLevel.SetMeterDisplayType(MeterDisplayType.Level);
+            _signalLevel.SetMeterDisplayType(MeterDisplayType.SignalSmall);
             InitializeComponent();
         }
 
@@ -205,7 +205,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             // Switches the dB scale the level maps onto and redraws at once so the fill matches
             // the new scale.
-            _signalLevel.SetMeterDisplayType(LargeScale ? MeterDisplayType.Level20dB : MeterDisplayType.Level);
+            _signalLevel.SetMeterDisplayType(LargeScale ? MeterDisplayType.SignalLarge : MeterDisplayType.SignalSmall);
             SignalChanged();
         }
 

@@ -15,8 +15,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             PriroraAssert.Assert(signal != null);
 
-            // Starts in DeadStereo display type until a display type is set.
-            signalMeterBarRenderUpdater = new SignalMeterBarUpdater(MeterDisplayType.DeadStereo);
+            // Starts in SignalSmall display type until a display type is set.
+            signalMeterBarRenderUpdater = new SignalMeterBarUpdater(MeterDisplayType.SignalSmall);
             rendererSupplier = new SignalMeterRenderObjectSupplier();
 
             // Create signal meter bar and peak hold renderers

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using PRIRORA.DisplayUtils;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.NetworkTypes;
 
@@ -30,7 +30,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// rather than at 0 dB.
         /// </summary>
         private const  double                           INIT_DISPLAY_FS_DB_VAL  = -120.0;
-        private        MeterDisplayType                 _meterType = MeterDisplayType.MeterPostGainSPL;
+        private        MeterDisplayType                 _meterType = MeterDisplayType.Spl;
         /// <summary>
         /// Shared by every SplMeterBar, so all bars refresh on the same tick; each instance only
         /// adds or removes its own Tick handler.
@@ -144,7 +144,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             // Full-scale mode switches both the scale used for the fill and the floor used for
             // invalid readings.
             sender._meterVisible = sender.FsMode;
-            sender._meterType = sender._meterVisible ? MeterDisplayType.MeterOutput : MeterDisplayType.MeterPostGainSPL;
+            sender._meterType = sender._meterVisible ? MeterDisplayType.SplFs : MeterDisplayType.Spl;
             sender._lastValidLevel = sender._meterVisible ? INIT_DISPLAY_FS_DB_VAL : INIT_DISPLAY_SPL_DB_VAL;
             sender.MeterBarUpdate();
         }
@@ -183,7 +183,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 double[] levels;
                 foreach (MeterEntry entry in MeterInfo.MeterEntries)
                 {
-                    levels = MeterSlots.GetRawAndPeakMeterValue(entry);
+                    levels = MeterSlotsLib.MeterSlots.GetRawAndPeakMeterValue(entry);
                     double temp1;
                     double temp2;
                     if (double.IsNaN(levels[0]) || levels[0] <= 0)

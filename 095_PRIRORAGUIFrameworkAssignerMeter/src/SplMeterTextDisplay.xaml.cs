@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Data;
 using PRIRORA.DisplayUtils;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.NetworkTypes;
 using System.Windows.Threading;
@@ -195,7 +195,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                     double gridLevel;
                     foreach (MeterEntry meters in MeterInfo.MeterEntries)
                     {
-                        industryRaw = MeterSlots.GetRawMeterValue(meters);
+                        industryRaw = MeterSlotsLib.MeterSlots.GetRawMeterValue(meters);
                         if (double.IsNaN(industryRaw) || industryRaw <= 0)
                         {
                             gridLevel = INIT_DISPLAY_DB_VAL;

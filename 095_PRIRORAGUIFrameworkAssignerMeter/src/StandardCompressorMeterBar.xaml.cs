@@ -1,4 +1,3 @@
-using PRIRORA.Utils.PRIRORAMemory;
 using System;
 using System.Windows;
 using System.Windows.Controls;

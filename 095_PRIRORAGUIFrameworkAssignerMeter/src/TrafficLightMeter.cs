@@ -31,11 +31,11 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 					MeterSlotsLib.IMeteredGateTrafficLightLevel level = null;
 					if (this._type is not null)
 					{
-						if (this._type.Equals(MeterSlotsLib.GateTrafficLightMeterStyle.DrawmerStyle))
+						if (this._type.Equals(MeterSlotsLib.GateTrafficLightMeterStyle.Drawmer))
 						{
 							level = new MeterSlotsLib.MeteredDrawmerGateTrafficLightLevel();
 						}
-						else if (this._type.Equals(MeterSlotsLib.GateTrafficLightMeterStyle.CStyle))
+						else if (this._type.Equals(MeterSlotsLib.GateTrafficLightMeterStyle.CSeries))
 						{
 							level = new MeterSlotsLib.MeteredCSeriesGateTrafficLightLevel();
 						}

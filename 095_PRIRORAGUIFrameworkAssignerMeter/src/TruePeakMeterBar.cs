@@ -15,7 +15,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 		/// 154: The initial level sits 3 dB below the bottom of the dBFS scale, so a fresh bar
 		/// starts out fully empty.
 		/// </summary>
-		private const MeterSlotsLib.MeterDisplayType _ScaleType = MeterSlotsLib.MeterDisplayType.DecibelsFS;
+		private const MeterSlotsLib.MeterDisplayType _ScaleType = MeterSlotsLib.MeterDisplayType.TruePeak;
 		private static readonly double _s_initValueDb = MeterSlotsLib.MeterTableScale.MinScaleVal(_ScaleType) - 3.0;
 		/// <summary>
 		/// Peak hold levels strictly above the top of the scale raise IsOverloaded.
@@ -268,7 +268,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 		{
 			this.xTargetLine.Height = new GridLength(
 				this.MeterFillHeight(MeterSlotsLib.MeterTableScale.GetMeterFill(this.TargetValueDb,
-					MeterSlotsLib.MeterDisplayType.DecibelsFS)));
+					MeterSlotsLib.MeterDisplayType.TruePeak)));
 		}
 
 		private void ResizeMeterFills()

@@ -113,7 +113,10 @@ namespace PRIRORA.NetworkTypes
             Add,
             Remove,
             // Replace the list with the given paths (190).
-            Set = Replace
+            Set = Replace,
+            // Named by the graphics assigner (092).
+            None = 3,
+            Status,
         }
 
         public override string ToString()

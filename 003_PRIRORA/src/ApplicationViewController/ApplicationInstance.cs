@@ -5,6 +5,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.ApplicationViewController;
 using PRIRORA.UtilsLib;
+using ApplicationViewControllerArgs = PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 
 namespace ApplicationViewController
 {

@@ -5,13 +5,14 @@ using PRIRORA.AssignerLib;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
+using ApplicationViewControllerArgs = PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 
 namespace ApplicationViewController
 {
     /// <summary>
     /// Assigner function that allows a user to anchor the system editors to the current active's screen
     /// </summary>
-    internal class ApplicationViewAnchorChannelViewAssignerFunction : GenericFunction
+    internal class ApplicationViewAnchorChannelViewAssignerFunction : PRIRORA.GenericFunctionLib.GenericFunction
     {
         #region constructors
         /// <summary>
@@ -31,7 +32,7 @@ namespace ApplicationViewController
             this.applicationViewController = applicationViewController;
 
             // Short names are given in order, shortest first.
-            SetFunctions(new AnchorChannelViewSwitchAssignerFunction(name, type, index, subIndex, new[] { "ACV1", "AncCV", "Anchor CV" }, this), new ShowfileStorageGenericStorage(this), new NoGenericGrouping(this));
+            SetFunctions(new AnchorChannelViewSwitchAssignerFunction(name, type, index, subIndex, new[] { "ACV1", "AncCV", "Anchor CV" }, this), new ShowfileStorageGenericStorage(this, GenericStorageProjectItemType.Show), new NoGenericGrouping(this));
 
             // The assigner is referenced only through the event handlers it holds.
             var screenAssigner = new AutoEventAssignerControl("RestrictChannelViewControl", AssignerRegularity.Anchored, 0, 0);
@@ -127,7 +128,7 @@ namespace ApplicationViewController
             else
             {
                 // Turning the LED off resets the stored value to not anchored.
-                SetValue(notAnchoredValue, false, FunctionNewValueOrigin.User);
+                SetValue(notAnchoredValue, false, FunctionNewValueOrigin.UserInput);
             }
 
             ViewStructureSource.TraceEvent(TraceEventType.Verbose, 0,

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
+using ApplicationViewControllerArgs = PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 
 namespace ApplicationViewController
 {

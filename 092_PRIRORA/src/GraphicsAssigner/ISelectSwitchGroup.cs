@@ -15,6 +15,6 @@ namespace GraphicsAssigner
 
         PRIRORA.GraphicsAssignerLib.SelectSwitchManager.SelectSwitchManager Manager { get; }
 
-        List<NodeTokenPluginEventArgs> Switches { get; }
+        List<SelectSwitch> Switches { get; }
     }
 }

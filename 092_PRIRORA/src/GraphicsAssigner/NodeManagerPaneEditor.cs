@@ -116,7 +116,7 @@ namespace GraphicsAssigner {
             } else {
                 // Any mode other than Local or Remote clears the control by assigning the empty
                 // function.
-                Assigner.TheAssigner.AssignById(this.layerBankSelectId, AssignerControlLocation.Normal, Assigner.TheAssigner.NoFunction.Id, AssignerFunctionLocation.Normal);
+                PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(this.layerBankSelectId, AssignerControlLocation.Normal, PRIRORA.AssignerLib.Assigner.TheAssigner.NoFunction.Id, AssignerFunctionLocation.Normal);
             }
         }
 
@@ -130,7 +130,7 @@ namespace GraphicsAssigner {
                 $"to {this.layerBankSelectId.Name} regular {this.bayRegular}");
             // The control is always the one built in the constructor; only the function regular
             // depends on bay and mode.
-            Assigner.TheAssigner.AssignById(this.layerBankSelectId, AssignerControlLocation.Normal, functionId, AssignerFunctionLocation.ContributionHeader);
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(this.layerBankSelectId, AssignerControlLocation.Normal, functionId, AssignerFunctionLocation.ContributionHeader);
         }
     }
 }

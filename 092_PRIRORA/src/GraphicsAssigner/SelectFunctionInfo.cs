@@ -9,7 +9,7 @@ namespace GraphicsAssigner
     /// </summary>
     internal class SelectFunctionInfo
     {
-        private NodeTokenPluginEventArgs lastSwitchPressed;
+        private SelectSwitch lastSwitchPressed;
 
         public SelectFunctionInfo(string functionName, int index, bool getSelectFunction, SelectSwitchManager.SelectSwitchMode selectMode, AssignerFunctionLocation functionLocation, SelectSwitchManager.DeAssignSelectSwitchFn deAssignFunction = null, SelectSwitchManager.IsInvalidRegularityRegularAssignment invalidRegularityRegularDelegate = null)
         {
@@ -24,7 +24,7 @@ namespace GraphicsAssigner
             IsInvalidRegularityRegular = invalidRegularityRegularDelegate;
         }
 
-        public NodeTokenPluginEventArgs LastSwitchPressed
+        public SelectSwitch LastSwitchPressed
         {
             get { return lastSwitchPressed; }
             set { lastSwitchPressed = value; }

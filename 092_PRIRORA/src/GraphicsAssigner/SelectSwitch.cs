@@ -19,10 +19,10 @@ namespace GraphicsAssigner
         private readonly int defaultValue;
         private readonly SelectSwitchFunction selectSwitch;
         private readonly SelectManagerControl selectManager;
-        private readonly DomainProviderPluginEventArgs eventArgs;
+        private readonly ISelectSwitchGroup eventArgs;
 
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "Checked in constructor."), SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "1", Justification = "Checked in constructor.")]
-        public SelectSwitch(FunctionId functionId, int regular, DomainProviderPluginEventArgs eventArgs)
+        public SelectSwitch(FunctionId functionId, int regular, ISelectSwitchGroup eventArgs)
         {
             this.eventArgs = eventArgs;
 
@@ -36,7 +36,7 @@ namespace GraphicsAssigner
             selectSwitch = new SelectSwitchFunction(functionId, this);
         }
 
-        public DomainProviderPluginEventArgs Group
+        public ISelectSwitchGroup Group
         {
             get
             {
@@ -75,7 +75,7 @@ namespace GraphicsAssigner
 
             // manage the indexer here in this instance because it doesn't unregister itself like the
             // indicator does
-            if (Group.Manager.ListDeployment && IsOn)
+            if (Group.Manager.IsBaseFuncsAssigned && IsOn)
             {
                 Group.Manager.SelectedIndexFunction.SelectedIndex = defaultValue;
             }
@@ -88,7 +88,7 @@ namespace GraphicsAssigner
             if (switchValueEventArgs != null)
             {
                 // Only switch events are forwarded to the manager. Any other input is dropped.
-                Group.Manager.ExitEmulator(this, switchValueEventArgs);
+                Group.Manager.HandleSwitchEvent(this, switchValueEventArgs);
             }
         }
 #endregion
@@ -114,7 +114,7 @@ namespace GraphicsAssigner
         public int CompareTo(SelectSwitch other)
         {
             // Sorts by bay first, then by offset within the bay.
-            var bayCompare = Group.DeployAddin.CompareTo(other.Group.DeployAddin);
+            var bayCompare = Group.Id.CompareTo(other.Group.Id);
             if (bayCompare == 0)
             {
                 return defaultValue.CompareTo(other.defaultValue);

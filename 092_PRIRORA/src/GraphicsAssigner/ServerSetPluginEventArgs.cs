@@ -45,7 +45,7 @@ namespace GraphicsAssigner
                 var fnControl = new AutoEventAssignerControl("GroupAssignerSpillHelper.TileCalledToScreen", AssignerRegularity.Group, 0, tileIndex);
                 fnControl.DisplayChanged += TileCallToScreenDisplayChanged;
 
-                Assigner.TheAssigner.AssignByName(fnControl, "TileIdCalledToScreen", AssignerRegularity.Tile, 0, tileIndex, AssignerFunctionLocation.TileClient);
+                PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName(fnControl, "TileIdCalledToScreen", AssignerRegularity.Tile, 0, tileIndex, AssignerFunctionLocation.TileClient);
             }
         }
 
@@ -58,9 +58,9 @@ namespace GraphicsAssigner
         private void AssignSpillInfo(int? targetTileId)
         {
             if (targetTileId.HasValue)
-                Assigner.TheAssigner.AssignByName(spillInfoCtrl, "SpillInfo", AssignerRegularity.Location, 0, targetTileId.Value, AssignerFunctionLocation.TileClient);
+                PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName(spillInfoCtrl, "SpillInfo", AssignerRegularity.Location, 0, targetTileId.Value, AssignerFunctionLocation.TileClient);
             else
-                Assigner.TheAssigner.AssignById(spillInfoCtrl, CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.TileRuntime);
+                PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(spillInfoCtrl, CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.TileRuntime);
         }
 
         private void TileCallToScreenDisplayChanged(object sender, ValueEventArgs e)

@@ -54,7 +54,7 @@ namespace GraphicsAssigner
                 {
                     // Every registered group is given the same new database index; values that are
                     // not IntValueEventArgs are ignored.
-                    effectFunctionGroup.AttachDatabase(newDbIndexEvent.IntValue);
+                    effectFunctionGroup.SetSlotSlaveRegular(newDbIndexEvent.IntValue);
                 }
             }
         }

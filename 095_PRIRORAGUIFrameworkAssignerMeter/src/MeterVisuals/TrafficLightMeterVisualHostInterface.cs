@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
@@ -31,7 +31,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters.MeterVisuals
 
         static TrafficLightMeterVisualHostInterface()
         {
-            if (!ProcessUtil.IsInDesignMode)
+            if (!UtilsLib.Platform.ProcessUtil.IsInDesignMode)
             {
                 // The timer is created with an interval of 40.0 through the shared creator.
                 TrafficLightMeterRefreshTimer = Singleton<MetersVisualCreator>.Instance.CreateDispatcherTimer(40.0);

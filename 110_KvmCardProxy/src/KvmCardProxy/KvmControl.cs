@@ -12,7 +12,7 @@ namespace KvmCardProxy
     {
         private class  KvmCommandFunction : AssignerFunction
         {
-            public KvmCommandFunction(AssignerRegularity regularity, int regular) : base("KVM Command Function", regularity, regular, 0, DisplayAs.Button, new EnumValueEventArgs<KvmFunctions>(KvmFunctions.None), InputValidity.Forbidden, OutputValidity.Allowed, DisplayUnits.OneValuePerSetLevel, LedColourType.None, true)
+            public KvmCommandFunction(AssignerRegularity regularity, int regular) : base("KVM Command Function", regularity, regular, 0, DisplayAs.Button, new EnumValueEventArgs<KvmFunctions>(KvmFunctions.TwoInternalInputs1AtLeft2AtRight), InputValidity.Forbidden, OutputValidity.Allowed, DisplayUnits.OneValuePerSetLevel, LedColourType.None, true)
             {
             }
 
@@ -157,7 +157,7 @@ namespace KvmCardProxy
             
             // Runs last because it reads kvmCommandFunction and externalFunctions, which the
             // earlier steps create. With leftScreen still unset, the first push hits the invalid
-            // branch and sends None.
+            // branch and sends TwoInternalInputs1AtLeft2AtRight.
             UpdateTheKvm();
         }
 
@@ -194,8 +194,8 @@ namespace KvmCardProxy
             severity.TraceInformation("Got value {0} from the KVM", connections.EnumValue);
 
             bool auxConnected = connections.EnumValue.HasFlag(KvmDisplayConnections.Aux);
-            bool pc1Connected = connections.EnumValue.HasFlag(KvmDisplayConnections.Pc1);
-            bool pc2Connected = connections.EnumValue.HasFlag(KvmDisplayConnections.Pc2);
+            bool pc1Connected = connections.EnumValue.HasFlag(KvmDisplayConnections.User1);
+            bool pc2Connected = connections.EnumValue.HasFlag(KvmDisplayConnections.User2);
 
             // Only an active external selection can be showing an external source, so losses are
             // not checked without one.
@@ -289,34 +289,35 @@ namespace KvmCardProxy
         {
             severity.TraceEvent(TraceEventType.Information, 0, "UpdateTheKvm: Screens: [L:{0}] | [R:{1}]", leftScreen, rightScreen);
 
-            KvmFunctions function = KvmFunctions.None;
+            KvmFunctions function = KvmFunctions.TwoInternalInputs1AtLeft2AtRight;
 
             // Every pair maps to exactly one KvmFunctions value. Any pair not listed, such as both
-            // screens on the same source or two external sources, is logged and sent as None.
+            // screens on the same source or two external sources, is logged and sent as
+            // TwoInternalInputs1AtLeft2AtRight.
             if (leftScreen == KvmVideoInputType.KvmComputer && rightScreen == KvmVideoInputType.Overlay)
             {
                 // With both screens on the defaults, only the keyboard and mouse option changes
                 // what is sent.
                 if (externalOption != null && externalOption.Value == ExtSwitchingOption.KeyboardAndMouseToUserPc1)
                 {
-                    function = KvmFunctions.KeyboardAndMouseToUserPc1;
+                    function = KvmFunctions.InternalInputToOneAndExtInputToTwo;
                 }
                 else
                 {
-                    function = KvmFunctions.None;
+                    function = KvmFunctions.TwoInternalInputs1AtLeft2AtRight;
                 }
             }
             else if (leftScreen == KvmVideoInputType.KvmComputer && rightScreen == KvmVideoInputType.NamedSource4)
             {
-                function = KvmFunctions.Aux4Left;
+                function = KvmFunctions.InternalToLeftAndExt1ToRight;
             }
             else if (leftScreen == KvmVideoInputType.KvmComputer && rightScreen == KvmVideoInputType.NamedSource2)
             {
-                function = KvmFunctions.UserPc2Left;
+                function = KvmFunctions.InternalToLeftAndUser1ToRight;
             }
             else if (leftScreen == KvmVideoInputType.KvmComputer && rightScreen == KvmVideoInputType.NamedSource3)
             {
-                function = KvmFunctions.UserPc3Left;
+                function = KvmFunctions.InternalToLeftAndUser2ToRight;
             }
             else if (leftScreen == KvmVideoInputType.Overlay && rightScreen == KvmVideoInputType.KvmComputer)
             {
@@ -324,48 +325,48 @@ namespace KvmCardProxy
                 // have been taken to PC1.
                 if (externalOption != null && externalOption.Value == ExtSwitchingOption.KeyboardAndMouseToUserPc1)
                 {
-                    function = KvmFunctions.KeyboardAndMouseSplitToUserPc1Right;
+                    function = KvmFunctions.InternalInputToTwoAndExtInputToOne;
                 }
                 else
                 {
-                    function = KvmFunctions.TwoSourceSplit34;
+                    function = KvmFunctions.TwoInternalInputs1AtRight2AtLeft;
                 }
             }
             else if (leftScreen == KvmVideoInputType.Overlay && rightScreen == KvmVideoInputType.NamedSource4)
             {
-                function = KvmFunctions.Aux4Right;
+                function = KvmFunctions.Ext1InputToOneAndOtherInternalToTwo;
             }
             else if (leftScreen == KvmVideoInputType.Overlay && rightScreen == KvmVideoInputType.NamedSource2)
             {
-                function = KvmFunctions.UserPc2Right;
+                function = KvmFunctions.User1ToLeftAndOtherInternalToRight;
             }
             else if (leftScreen == KvmVideoInputType.Overlay && rightScreen == KvmVideoInputType.NamedSource3)
             {
-                function = KvmFunctions.UserPc3Right;
+                function = KvmFunctions.User2ToLeftAndOtherInternalToRight;
             }
             else if (leftScreen == KvmVideoInputType.NamedSource4 && rightScreen == KvmVideoInputType.KvmComputer)
             {
-                function = KvmFunctions.UserPc4Left;
+                function = KvmFunctions.Ext1ToLeftAndOtherInternalToRight;
             }
             else if (leftScreen == KvmVideoInputType.NamedSource2 && rightScreen == KvmVideoInputType.KvmComputer)
             {
-                function = KvmFunctions.UserPc1Left;
+                function = KvmFunctions.User1ToLeftAndInternalToRight;
             }
             else if (leftScreen == KvmVideoInputType.NamedSource3 && rightScreen == KvmVideoInputType.KvmComputer)
             {
-                function = KvmFunctions.UserPc2ToLeft;
+                function = KvmFunctions.User2ToLeftAndInternalToRight;
             }
             else if (leftScreen == KvmVideoInputType.NamedSource4 && rightScreen == KvmVideoInputType.Overlay)
             {
-                function = KvmFunctions.UserPc4Right;
+                function = KvmFunctions.Ext1ToLeftAndInternalToRight;
             }
             else if (leftScreen == KvmVideoInputType.NamedSource2 && rightScreen == KvmVideoInputType.Overlay)
             {
-                function = KvmFunctions.UserPc1Right;
+                function = KvmFunctions.User1ToLeftAndOtherExtToRight;
             }
             else if (leftScreen == KvmVideoInputType.NamedSource3 && rightScreen == KvmVideoInputType.Overlay)
             {
-                function = KvmFunctions.UserPc2ToRight;
+                function = KvmFunctions.User2ToLeftAndOtherExtToRight;
             }
             else
             {
@@ -373,7 +374,8 @@ namespace KvmCardProxy
             }
 
             severity.TraceEvent(TraceEventType.Information, 0, "UpdateTheKvm: Sending Value {0} to the KVM.", function);
-            // The command is sent even after an invalid pair, so the KVM always receives None
+            // The command is sent even after an invalid pair, so the KVM always receives
+            // TwoInternalInputs1AtLeft2AtRight
             // rather than a stale function.
             kvmCommandFunction.SendToDisplays(new EnumValueEventArgs<KvmFunctions>(function));
             UpdateTheExternalScreenLights();

@@ -21,9 +21,9 @@ namespace KvmCardProxy
         public SelectionManagerPluginEventArgs(SurfaceId surfaceId)
             : base(12)
         {
-            // The function's regularity depends on whether the surface connection is secure; the
+            // The function's regularity depends on whether the surface is networked; the
             // connection index becomes the regular number and the sub-regular is 0.
-            function = new InputsFunction(this, "KvmCardInputsDriver", surfaceId.ConnectivityMode == ConnectivityMode.SECURE ? AssignerRegularity.KVM_CARD_INPUTS_SECURE : AssignerRegularity.KVM_CARD_INPUTS_INSECURE, surfaceId.ConnectionIndex, 0);
+            function = new InputsFunction(this, "KvmCardInputsDriver", surfaceId.ConnectivityMode == ConnectivityMode.Network ? AssignerRegularity.KVM_CARD_INPUTS_SECURE : AssignerRegularity.KVM_CARD_INPUTS_INSECURE, surfaceId.ConnectionIndex, 0);
         }
 
         public override int Index => 1;

@@ -22,8 +22,8 @@ namespace KvmCardProxy
             : base(12)
         {
             // Uses the same KVM_CARD_INPUTS regularity pair as the input driver, also selected by
-            // whether the connection is secure.
-            function = new OutputsFunction("KvmCardOutputsDriver", surfaceId.ConnectivityMode == ConnectivityMode.SECURE ? AssignerRegularity.KVM_CARD_INPUTS_SECURE : AssignerRegularity.KVM_CARD_INPUTS_INSECURE, surfaceId.ConnectionIndex, 0);
+            // whether the surface is networked.
+            function = new OutputsFunction("KvmCardOutputsDriver", surfaceId.ConnectivityMode == ConnectivityMode.Network ? AssignerRegularity.KVM_CARD_INPUTS_SECURE : AssignerRegularity.KVM_CARD_INPUTS_INSECURE, surfaceId.ConnectionIndex, 0);
         }
 
         public override int Index => 1;

@@ -50,5 +50,43 @@ namespace PRIRORA.NetworkTypes.MiscAssignerArgs
         {
             get { return m_shorthandName; }
         }
+
+        // Members the graphics assigner's soft key managers (092) use.
+
+        /// <summary>The assigner function's name.</summary>
+        public string Name
+        {
+            get { return m_fnName; }
+        }
+
+        public AssignerRegularity Regularity
+        {
+            get { return m_regularity; }
+        }
+
+        public int Regular
+        {
+            get { return m_regular; }
+        }
+
+        /// <summary>
+        /// The function this item assigns: its name, regularity and regular, with the extra value as index.
+        /// </summary>
+        public NetworkFunctionId GetFunctionId()
+        {
+            return new NetworkFunctionId(m_fnName, m_regularity, m_regular, m_extra, m_functionLocation);
+        }
+
+        /// <summary>The context text shown before the name, such as the path label of the item's regular.</summary>
+        [DataMember]
+        public string ContextDisplay { get; set; }
+
+        /// <summary>The display name to show when a context is shown with it; empty to use DisplayName.</summary>
+        [DataMember]
+        public string DisplayNameWithContext { get; set; }
+
+        /// <summary>True when the context is the path label of the item's regular rather than a text label.</summary>
+        [DataMember]
+        public bool IsDisplayNumber { get; set; }
     }
 }

@@ -18,9 +18,16 @@ using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.SystemStartSequencerClientLib;
 using PRIRORA.SystemStartSequencerService;
 using PRIRORA.TempestUtils;
+using MethodTable = ApplicationViewController.ApplicationInstance;
+using AddinLoader = ApplicationViewController.ApplicationViewListAssignerFunction;
+using WindowToken = ApplicationViewController.ApplicationViewAnchorChannelViewAssignerFunction;
+using LineLoader = ApplicationViewController.ApplicationViewRegistrationAssignerFunction;
+using BuilderInfo = ApplicationViewController.ApplicationViewFilter;
 
 namespace PRIRORA.ApplicationViewController
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
+
     /// <summary>
     ///     The Singleton that controls the physical application screens.
     ///     For example, it recieves App registrations, commands and publishes information.
@@ -294,7 +301,7 @@ namespace PRIRORA.ApplicationViewController
                         // The || keeps needUpdating true once any app has been hidden;
                         // ExitEmulator is still called for every entry because it is on the left
                         // of the ||.
-                        needUpdating = abc.Value.ExitEmulator(id) || needUpdating;
+                        needUpdating = abc.Value.Hide(id) || needUpdating;
                     }
                 }
             }
@@ -568,15 +575,15 @@ namespace PRIRORA.ApplicationViewController
             {
                 // The else-if chain credits each view to only one screen, checked in the order
                 // Internal1, Internal3, External.
-                if (applicationView.EditXmlFile(ScreenID.Internal1))
+                if (applicationView.ShouldKill(ScreenID.Internal1))
                 {
                     rightblank = false;
                 }
-                else if (categorySet && applicationView.EditXmlFile(ScreenID.Internal3))
+                else if (categorySet && applicationView.ShouldKill(ScreenID.Internal3))
                 {
                     mainblank = false;
                 }
-                else if (managerInitialized && applicationView.EditXmlFile(ScreenID.External))
+                else if (managerInitialized && applicationView.ShouldKill(ScreenID.External))
                 {
                     leftblank = false;
                 }
@@ -606,17 +613,17 @@ namespace PRIRORA.ApplicationViewController
                 {
                     if (applicationView.ApplicationName == ScreenViewMenuRootItem.ChannelView)
                     {
-                        cv1Registered = applicationView.ListDeployment;
+                        cv1Registered = applicationView.IsSystemDeployerPresent;
                     }
 
                     if (applicationView.ApplicationName == ScreenViewMenuRootItem.ChannelView2)
                     {
-                        cv2Registered = applicationView.ListDeployment;
+                        cv2Registered = applicationView.IsSystemDeployerPresent;
                     }
 
                     if (applicationView.ApplicationName == lastCancel)
                     {
-                        defaultRegistered = applicationView.ListDeployment;
+                        defaultRegistered = applicationView.IsSystemDeployerPresent;
                     }
                 }
             }
@@ -678,9 +685,9 @@ namespace PRIRORA.ApplicationViewController
                         {
                             // Every view is hidden from the requested screen except the requested
                             // view when it is already there, so that view is not flickered.
-                            if (otherApp.ApplicationName != appName || !otherApp.EditXmlFile(screenId))
+                            if (otherApp.ApplicationName != appName || !otherApp.ShouldKill(screenId))
                             {
-                                needUpdating = otherApp.ExitEmulator(screenId) || needUpdating;
+                                needUpdating = otherApp.Hide(screenId) || needUpdating;
                             }
                         }
 
@@ -692,16 +699,16 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 // A channel view already on the screen is not shown again; the
                                 // other views are always re-shown, even on their current screen.
-                                if (!app.EditXmlFile(screenId))
+                                if (!app.ShouldKill(screenId))
                                 {
-                                    needUpdating = app.InsertEditor(screenId) || needUpdating;
+                                    needUpdating = app.Show(screenId) || needUpdating;
                                     SessionToken.TraceEvent(TraceEventType.Information, 0, "Application {0} visible {1}", app.ApplicationName,
                                                             app.IsVisible);
                                 }
                             }
                             else
                             {
-                                needUpdating = app.InsertEditor(screenId) || needUpdating;
+                                needUpdating = app.Show(screenId) || needUpdating;
                                 SessionToken.TraceEvent(TraceEventType.Information, 0, "Application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
                         }
@@ -827,7 +834,7 @@ namespace PRIRORA.ApplicationViewController
                 {
                     // A call to screen while locked works only if channel view is hidden; it is
                     // always shown on the locked screen, whatever the LED.
-                    if (!app.IsVisible && app.InsertEditor(fontHandle))
+                    if (!app.IsVisible && app.Show(fontHandle))
                     {
                         AllocateDialog(fontHandle);
                         return true;
@@ -859,7 +866,7 @@ namespace PRIRORA.ApplicationViewController
                     MethodTable app;
                     if (HideLine(out app, ScreenViewMenuRootItem.ChannelView, "CallToScreenControlDisplayChanged1"))
                     {
-                        hideNow = app.InsertEditor(dialogValue);
+                        hideNow = app.Show(dialogValue);
                         SessionToken.TraceEvent(TraceEventType.Information, 0, "Application '{0}' got call to screen left {1} to screen {2}.", app.ApplicationName, val1.LedStatus, dialogValue);
                     }
                 }
@@ -868,7 +875,7 @@ namespace PRIRORA.ApplicationViewController
                     MethodTable app;
                     if (HideLine(out app, ScreenViewMenuRootItem.ChannelView, "CallToScreenControlDisplayChanged2"))
                     {
-                        hideNow = app.InsertEditor(dialogValue);
+                        hideNow = app.Show(dialogValue);
                         SessionToken.TraceEvent(TraceEventType.Information, 0, "Application '{0}' got call to screen left {1} to screen {2}.", app.ApplicationName, val1.LedStatus, dialogValue);
                     }
                 }
@@ -882,7 +889,7 @@ namespace PRIRORA.ApplicationViewController
                         MethodTable app;
                         if (HideLine(out app, ScreenViewMenuRootItem.ChannelView2, "CallToScreenControlDisplayChanged3"))
                         {
-                            hideNow = app.InsertEditor(dialogValue);
+                            hideNow = app.Show(dialogValue);
                             SessionToken.TraceEvent(TraceEventType.Information, 0, "Application '{0}' got call to screen left {1} to screen {2}.", app.ApplicationName, val1.LedStatus, dialogValue);
                         }
                     }
@@ -891,7 +898,7 @@ namespace PRIRORA.ApplicationViewController
                         MethodTable app;
                         if (HideLine(out app, ScreenViewMenuRootItem.ChannelView, "CallToScreenControlDisplayChanged4"))
                         {
-                            hideNow = app.InsertEditor(dialogValue);
+                            hideNow = app.Show(dialogValue);
                             SessionToken.TraceEvent(TraceEventType.Information, 0, "Application '{0}' got call to screen left {1} to screen {2}.", app.ApplicationName, val1.LedStatus, dialogValue);
                         }
                     }
@@ -917,9 +924,9 @@ namespace PRIRORA.ApplicationViewController
                 // make room.
                 if (pair.Value.ApplicationName != ScreenViewMenuRootItem.ChannelView && pair.Value.ApplicationName != ScreenViewMenuRootItem.ChannelView2)
                 {
-                    if (pair.Value.EditXmlFile(val1))
+                    if (pair.Value.ShouldKill(val1))
                     {
-                        pair.Value.ExitEmulator(val1);
+                        pair.Value.Hide(val1);
                     }
                 }
             }
@@ -939,7 +946,7 @@ namespace PRIRORA.ApplicationViewController
                 return false;
             }
 
-            int? tileRegular = ConsoleHardwareConfigStore.FindTileUnderScreenBayRegular(impliedValue == ScreenID.Internal1 ? ScreenType.Internal1 : ScreenType.Internal3);
+            int? tileRegular = ConsoleHardwareConfigStore.FindTileUnderScreenBayRegular(impliedValue == ScreenID.Internal1 ? ScreenType.Main : ScreenType.Overview);
             if (tileRegular.HasValue)
             {
                 int commandVal = tileRegular.Value;
@@ -1078,16 +1085,16 @@ namespace PRIRORA.ApplicationViewController
                                     {
                                         if (applicationView.ApplicationName != ScreenViewMenuRootItem.ChannelView)
                                         {
-                                            result = applicationView.ExitEmulator(fontHandle) || result;
+                                            result = applicationView.Hide(fontHandle) || result;
 
                                             if (fontHandle == ScreenID.Internal3)
                                             {
-                                                result = applicationView.ExitEmulator(ScreenID.Internal1) || result;
+                                                result = applicationView.Hide(ScreenID.Internal1) || result;
                                             }
                                         }
                                     }
 
-                                    result = app.InsertEditor(fontHandle) || result;
+                                    result = app.Show(fontHandle) || result;
 
                                     if (fontHandle == ScreenID.Internal3)
                                     {
@@ -1097,7 +1104,7 @@ namespace PRIRORA.ApplicationViewController
                                             MethodTable defaultApp;
                                             if (versionCollection.TryGetValue(lastCancel, out defaultApp))
                                             {
-                                                result = defaultApp.InsertEditor(ScreenID.Internal1) || result;
+                                                result = defaultApp.Show(ScreenID.Internal1) || result;
                                             }
                                         }
                                         else
@@ -1107,7 +1114,7 @@ namespace PRIRORA.ApplicationViewController
                                             if (UpdateCommand(new List<ScreenViewMenuRootItem>(), out defaultAppToShow)
                                                 && versionCollection.TryGetValue(defaultAppToShow, out defaultApp))
                                             {
-                                                result = defaultApp.InsertEditor(ScreenID.Internal1) || result;
+                                                result = defaultApp.Show(ScreenID.Internal1) || result;
                                             }
                                         }
                                     }
@@ -1118,7 +1125,7 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     if (applicationView.ApplicationName != ScreenViewMenuRootItem.ChannelView)
                                     {
-                                        result = applicationView.ExitEmulator(app.ScreenId) || result;
+                                        result = applicationView.Hide(app.ScreenId) || result;
                                     }
                                 }
 
@@ -1126,11 +1133,11 @@ namespace PRIRORA.ApplicationViewController
                                 // by a call to screen, not the screen it last reported.
                                 if (addressToken && rootLock != ScreenID.None)
                                 {
-                                    result = app.InsertEditor(rootLock) || result;
+                                    result = app.Show(rootLock) || result;
                                     break;
                                 }
 
-                                result = app.InsertEditor(app.ScreenId) || result;
+                                result = app.Show(app.ScreenId) || result;
                                 break;
 
                             case ScreenViewMenuRootItem.ChannelView2:
@@ -1138,29 +1145,29 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     // This assigns result rather than OR-ing it, so the change
                                     // flag starts from this show.
-                                    result = app.InsertEditor(app.ScreenId);
+                                    result = app.Show(app.ScreenId);
                                     MethodTable channelView1App;
                                     // Despite the variable name, this fetches the default view and
                                     // hides it from channel view 2's screen.
                                     if (versionCollection.TryGetValue(lastCancel, out channelView1App))
                                     {
-                                        result = channelView1App.ExitEmulator(app.ScreenId) || result;
+                                        result = channelView1App.Hide(app.ScreenId) || result;
                                     }
 
                                     MethodTable defaultApp;
                                     // Channel view 1 is moved from Internal3 to Internal1 only
                                     // when Internal1 is empty, so it never covers another view.
-                                    if (versionCollection.TryGetValue(ScreenViewMenuRootItem.ChannelView, out defaultApp) && defaultApp.EditXmlFile(ScreenID.Internal3)
-                                        && versionCollection.Values.All(applicationView => !applicationView.EditXmlFile(ScreenID.Internal1)))
+                                    if (versionCollection.TryGetValue(ScreenViewMenuRootItem.ChannelView, out defaultApp) && defaultApp.ShouldKill(ScreenID.Internal3)
+                                        && versionCollection.Values.All(applicationView => !applicationView.ShouldKill(ScreenID.Internal1)))
                                     {
-                                        result = defaultApp.InsertEditor(ScreenID.Internal1) || result;
+                                        result = defaultApp.Show(ScreenID.Internal1) || result;
                                     }
                                     break;
                                 }
 
                                 // While restricted to one channel view, channel view 2 is always
                                 // hidden on registration.
-                                result = app.ExitEmulator(app.ScreenId);
+                                result = app.Hide(app.ScreenId);
                                 break;
                             case ScreenViewMenuRootItem.Setup:
                             case ScreenViewMenuRootItem.Automation:
@@ -1174,12 +1181,12 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     if (app.ApplicationName == lastCancel)
                                     {
-                                        result = app.InsertEditor(ScreenID.External);
+                                        result = app.Show(ScreenID.External);
                                     }
                                     // if we're on channel view 2, hide the app
                                     else if (UncheckStub())
                                     {
-                                        result = app.ExitEmulator(app.ScreenId);
+                                        result = app.Hide(app.ScreenId);
                                     }
                                     else
                                     {
@@ -1188,16 +1195,16 @@ namespace PRIRORA.ApplicationViewController
                                         {
                                             if (nextMessage && fontHandle == ScreenID.Internal3)
                                             {
-                                                result = app.InsertEditor(ScreenID.Internal1);
+                                                result = app.Show(ScreenID.Internal1);
                                             }
                                             else
                                             {
-                                                result = app.InsertEditor(ScreenID.Internal3);
+                                                result = app.Show(ScreenID.Internal3);
                                             }
                                         }
                                         else
                                         {
-                                            result = app.ExitEmulator(app.ScreenId);
+                                            result = app.Hide(app.ScreenId);
                                         }
                                     }
                                     break;
@@ -1207,11 +1214,11 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     if (app.ApplicationName == lastCancel)
                                     {
-                                        result = app.InsertEditor(ScreenID.External);
+                                        result = app.Show(ScreenID.External);
                                     }
                                     else
                                     {
-                                        result = app.ExitEmulator(app.ScreenId);
+                                        result = app.Hide(app.ScreenId);
                                     }
                                     break;
                                 }
@@ -1220,7 +1227,7 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     if (UncheckStub())
                                     {
-                                        result = app.ExitEmulator(app.ScreenId);
+                                        result = app.Hide(app.ScreenId);
                                     }
                                     else
                                     {
@@ -1228,23 +1235,23 @@ namespace PRIRORA.ApplicationViewController
                                         {
                                             if (nextMessage && fontHandle == ScreenID.Internal3)
                                             {
-                                                result = app.InsertEditor(ScreenID.Internal1);
+                                                result = app.Show(ScreenID.Internal1);
                                             }
                                             else
                                             {
-                                                result = app.InsertEditor(ScreenID.Internal3);
+                                                result = app.Show(ScreenID.Internal3);
                                             }
                                         }
                                         else
                                         {
-                                            result = app.ExitEmulator(app.ScreenId);
+                                            result = app.Hide(app.ScreenId);
                                         }
                                     }
                                     break;
                                 }
                                 // With only Internal1, a menu view is hidden on registration; the
                                 // default layout fills Internal1 afterwards.
-                                result = app.ExitEmulator(app.ScreenId);
+                                result = app.Hide(app.ScreenId);
                                 break;
                             default:
                                 SessionToken.TraceEvent(TraceEventType.Error, 0,
@@ -1286,7 +1293,7 @@ namespace PRIRORA.ApplicationViewController
             {
                 foreach (KeyValuePair<ScreenViewMenuRootItem, MethodTable> applicationView in versionCollection)
                 {
-                    if (applicationView.Value.EditXmlFile(nameID))
+                    if (applicationView.Value.ShouldKill(nameID))
                     {
                         app = applicationView.Key;
                         found = true;
@@ -1332,7 +1339,7 @@ namespace PRIRORA.ApplicationViewController
 
                 foreach (MethodTable applicationView in versionCollection.Values)
                 {
-                    if (applicationView.EditXmlFile(ScreenID.Internal1))
+                    if (applicationView.ShouldKill(ScreenID.Internal1))
                     {
                         currentApp = applicationView.ApplicationName;
                         internal1Blank = false;
@@ -1356,7 +1363,7 @@ namespace PRIRORA.ApplicationViewController
                 MethodTable defaultApp;
                 if (HideLine(out defaultApp, ScreenViewMenuRootItem.ChannelView, "UpdateDefaultScreensConfiguration1"))
                 {
-                    defaultApp.InsertEditor(ScreenID.Internal1);
+                    defaultApp.Show(ScreenID.Internal1);
                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                             "Screen Internal1 set to application {0} visible {1}", defaultApp.ApplicationName, defaultApp.IsVisible);
                 }
@@ -1366,7 +1373,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (HideLine(out defaultApp, currentApp, "UpdateDefaultScreensConfiguration1"))
                         {
-                            defaultApp.InsertEditor(ScreenID.Internal1);
+                            defaultApp.Show(ScreenID.Internal1);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal1 set to application {0} visible {1}", defaultApp.ApplicationName, defaultApp.IsVisible);
                         }
@@ -1407,12 +1414,12 @@ namespace PRIRORA.ApplicationViewController
                 {
                     // The else-if means a view reported on External is not also counted for
                     // Internal1.
-                    if (applicationView.EditXmlFile(ScreenID.External))
+                    if (applicationView.ShouldKill(ScreenID.External))
                     {
                         externalCurrentApp = applicationView.ApplicationName;
                         externalBlank = false;
                     }
-                    else if (applicationView.EditXmlFile(ScreenID.Internal1))
+                    else if (applicationView.ShouldKill(ScreenID.Internal1))
                     {
                         internal1CurrentApp = applicationView.ApplicationName;
                         internal1Blank = false;
@@ -1442,7 +1449,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (HideLine(out app, ScreenViewMenuRootItem.ChannelView, "UpdateDefaultScreensConfiguration2"))
                         {
-                            app.InsertEditor(ScreenID.Internal1);
+                            app.Show(ScreenID.Internal1);
                             internal1Blank = false;
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
@@ -1451,7 +1458,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration2"))
                             {
-                                app.InsertEditor(ScreenID.Internal1);
+                                app.Show(ScreenID.Internal1);
                                 internal1Blank = false;
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
@@ -1470,7 +1477,7 @@ namespace PRIRORA.ApplicationViewController
                         // open external onto last cancel
                         if (HideLine(out app, lastCancel, "UpdateDefaultScreensConfiguration2"))
                         {
-                            app.InsertEditor(ScreenID.External);
+                            app.Show(ScreenID.External);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -1488,7 +1495,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration2"))
                                 {
-                                    app.InsertEditor(ScreenID.External);
+                                    app.Show(ScreenID.External);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -1509,7 +1516,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (HideLine(out app, ScreenViewMenuRootItem.ChannelView, "UpdateDefaultScreensConfiguration2"))
                         {
-                            app.InsertEditor(ScreenID.Internal1);
+                            app.Show(ScreenID.Internal1);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -1517,7 +1524,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration2"))
                             {
-                                app.InsertEditor(ScreenID.Internal1);
+                                app.Show(ScreenID.Internal1);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -1553,7 +1560,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration2"))
                         {
-                            app.InsertEditor(ScreenID.External);
+                            app.Show(ScreenID.External);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -1561,7 +1568,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration2"))
                             {
-                                app.InsertEditor(ScreenID.External);
+                                app.Show(ScreenID.External);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -1607,12 +1614,12 @@ namespace PRIRORA.ApplicationViewController
                 ScreenViewMenuRootItem internal3CurrentApp = ScreenViewMenuRootItem.ChannelView2;
                 foreach (MethodTable applicationView in versionCollection.Values)
                 {
-                    if (applicationView.EditXmlFile(ScreenID.Internal3))
+                    if (applicationView.ShouldKill(ScreenID.Internal3))
                     {
                         internal3CurrentApp = applicationView.ApplicationName;
                         internal3Blank = false;
                     }
-                    else if (applicationView.EditXmlFile(ScreenID.Internal1))
+                    else if (applicationView.ShouldKill(ScreenID.Internal1))
                     {
                         internal1Blank = false;
                         internal1CurrentApp = applicationView.ApplicationName;
@@ -1643,7 +1650,7 @@ namespace PRIRORA.ApplicationViewController
                         // view; either way Internal1 is then counted as filled.
                         if (!OrderContext(ScreenID.Internal1))
                         {
-                            app.InsertEditor(ScreenID.Internal1);
+                            app.Show(ScreenID.Internal1);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -1661,7 +1668,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration3"))
                             {
-                                app.InsertEditor(ScreenID.Internal1);
+                                app.Show(ScreenID.Internal1);
                                 internal1Blank = false;
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
@@ -1685,7 +1692,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (!OrderContext(ScreenID.Internal3))
                         {
-                            app.InsertEditor(ScreenID.Internal3);
+                            app.Show(ScreenID.Internal3);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -1703,7 +1710,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration3"))
                             {
-                                app.InsertEditor(ScreenID.Internal3);
+                                app.Show(ScreenID.Internal3);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -1744,12 +1751,12 @@ namespace PRIRORA.ApplicationViewController
                 ScreenViewMenuRootItem internal3CurrentApp = ScreenViewMenuRootItem.Overview;
                 foreach (MethodTable applicationView in versionCollection.Values)
                 {
-                    if (applicationView.EditXmlFile(ScreenID.Internal3))
+                    if (applicationView.ShouldKill(ScreenID.Internal3))
                     {
                         internal3Blank = false;
                         internal3CurrentApp = applicationView.ApplicationName;
                     }
-                    else if (applicationView.EditXmlFile(ScreenID.Internal1))
+                    else if (applicationView.ShouldKill(ScreenID.Internal1))
                     {
                         internal1Blank = false;
                         internal1CurrentApp = applicationView.ApplicationName;
@@ -1791,7 +1798,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (!OrderContext(hideScreen))
                             {
-                                app.InsertEditor(hideScreen);
+                                app.Show(hideScreen);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen {0} set to application {1} visible {2}", hideScreen,
                                                         app.ApplicationName, app.IsVisible);
@@ -1802,7 +1809,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration4"))
                             {
-                                app.InsertEditor(hideScreen);
+                                app.Show(hideScreen);
                                 internal1Blank = false;
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen {0} set to application {1} visible {2}", hideScreen,
@@ -1824,7 +1831,7 @@ namespace PRIRORA.ApplicationViewController
 
                         if (HideLine(out app, lastCancel, "UpdateDefaultScreensConfiguration4"))
                         {
-                            app.InsertEditor(otherScreen);
+                            app.Show(otherScreen);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen {0} set to application {1} visible {2}", otherScreen, app.ApplicationName, app.IsVisible);
                         }
@@ -1840,7 +1847,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration4"))
                                 {
-                                    app.InsertEditor(otherScreen);
+                                    app.Show(otherScreen);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen {0} set to application {1} visible {2}", otherScreen, app.ApplicationName, app.IsVisible);
                                 }
@@ -1882,7 +1889,7 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration4"))
                                     {
-                                        app.InsertEditor(ScreenID.Internal1);
+                                        app.Show(ScreenID.Internal1);
                                         SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                                 "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                     }
@@ -1902,7 +1909,7 @@ namespace PRIRORA.ApplicationViewController
                             }
                             else if (!OrderContext(ScreenID.Internal1))
                             {
-                                app.InsertEditor(ScreenID.Internal1);
+                                app.Show(ScreenID.Internal1);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -1924,7 +1931,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration4"))
                                 {
-                                    app.InsertEditor(ScreenID.Internal1);
+                                    app.Show(ScreenID.Internal1);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -1946,7 +1953,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (HideLine(out app, lastCancel, "UpdateDefaultScreensConfiguration4"))
                         {
-                            app.InsertEditor(ScreenID.Internal1);
+                            app.Show(ScreenID.Internal1);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -1954,7 +1961,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration4"))
                             {
-                                app.InsertEditor(ScreenID.Internal1);
+                                app.Show(ScreenID.Internal1);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -1995,7 +2002,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration4"))
                                 {
-                                    app.InsertEditor(ScreenID.Internal3);
+                                    app.Show(ScreenID.Internal3);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -2015,7 +2022,7 @@ namespace PRIRORA.ApplicationViewController
                         }
                         else if (!OrderContext(ScreenID.Internal3))
                         {
-                            app.InsertEditor(ScreenID.Internal3);
+                            app.Show(ScreenID.Internal3);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -2024,7 +2031,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration4"))
                         {
-                            app.InsertEditor(ScreenID.Internal3);
+                            app.Show(ScreenID.Internal3);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -2045,7 +2052,7 @@ namespace PRIRORA.ApplicationViewController
                 {
                     if (HideLine(out app, lastCancel, "UpdateDefaultScreensConfiguration4"))
                     {
-                        app.InsertEditor(ScreenID.Internal3);
+                        app.Show(ScreenID.Internal3);
                         SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                 "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                     }
@@ -2053,7 +2060,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration4"))
                         {
-                            app.InsertEditor(ScreenID.Internal3);
+                            app.Show(ScreenID.Internal3);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Interal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -2095,16 +2102,16 @@ namespace PRIRORA.ApplicationViewController
                 ScreenViewMenuRootItem externalCurrentApp = lastCancel;
                 foreach (MethodTable applicationView in versionCollection.Values)
                 {
-                    if (applicationView.EditXmlFile(ScreenID.External))
+                    if (applicationView.ShouldKill(ScreenID.External))
                     {
                         externalBlank = false;
                     }
-                    else if (applicationView.EditXmlFile(ScreenID.Internal1))
+                    else if (applicationView.ShouldKill(ScreenID.Internal1))
                     {
                         internal1Blank = false;
                         internal1CurrentApp = applicationView.ApplicationName;
                     }
-                    else if (applicationView.EditXmlFile(ScreenID.Internal3))
+                    else if (applicationView.ShouldKill(ScreenID.Internal3))
                     {
                         internal3Blank = false;
                         internal3CurrentApp = applicationView.ApplicationName;
@@ -2134,7 +2141,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (!OrderContext(ScreenID.Internal1))
                         {
-                            app.InsertEditor(ScreenID.Internal1);
+                            app.Show(ScreenID.Internal1);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -2152,7 +2159,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration5"))
                             {
-                                app.InsertEditor(ScreenID.Internal1);
+                                app.Show(ScreenID.Internal1);
                                 internal1Blank = false;
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
@@ -2176,7 +2183,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (!OrderContext(ScreenID.Internal3))
                         {
-                            app.InsertEditor(ScreenID.Internal3);
+                            app.Show(ScreenID.Internal3);
                             internal3Blank = false;
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
@@ -2195,7 +2202,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration5"))
                             {
-                                app.InsertEditor(ScreenID.Internal3);
+                                app.Show(ScreenID.Internal3);
                                 internal3Blank = false;
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
@@ -2221,7 +2228,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (HideLine(out app, lastCancel, "UpdateDefaultScreensConfiguration5"))
                         {
-                            app.InsertEditor(ScreenID.External);
+                            app.Show(ScreenID.External);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -2230,7 +2237,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration5"))
                             {
-                                app.InsertEditor(ScreenID.External);
+                                app.Show(ScreenID.External);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -2263,7 +2270,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration5"))
                             {
-                                app.InsertEditor(ScreenID.External);
+                                app.Show(ScreenID.External);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -2296,7 +2303,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration5"))
                             {
-                                app.InsertEditor(ScreenID.External);
+                                app.Show(ScreenID.External);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -2331,7 +2338,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration5"))
                             {
-                                app.InsertEditor(ScreenID.External);
+                                app.Show(ScreenID.External);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -2349,7 +2356,7 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration5"))
                                     {
-                                        app.InsertEditor(ScreenID.External);
+                                        app.Show(ScreenID.External);
                                         SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                                 "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                     }
@@ -2400,17 +2407,17 @@ namespace PRIRORA.ApplicationViewController
                 ScreenViewMenuRootItem internal3CurrentApp = (lastCancel == ScreenViewMenuRootItem.Overview ? ScreenViewMenuRootItem.Automation : ScreenViewMenuRootItem.Overview);
                 foreach (MethodTable applicationView in versionCollection.Values)
                 {
-                    if (applicationView.EditXmlFile(ScreenID.External))
+                    if (applicationView.ShouldKill(ScreenID.External))
                     {
                         externalBlank = false;
                         externalCurrentApp = applicationView.ApplicationName;
                     }
-                    else if (applicationView.EditXmlFile(ScreenID.Internal1))
+                    else if (applicationView.ShouldKill(ScreenID.Internal1))
                     {
                         internal1Blank = false;
                         internal1CurrentApp = applicationView.ApplicationName;
                     }
-                    else if (applicationView.EditXmlFile(ScreenID.Internal3))
+                    else if (applicationView.ShouldKill(ScreenID.Internal3))
                     {
                         internal3Blank = false;
                         internal3CurrentApp = applicationView.ApplicationName;
@@ -2458,7 +2465,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (!OrderContext(internal1))
                                 {
-                                    app.InsertEditor(internal1);
+                                    app.Show(internal1);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen {0} set to application {1} visible {2}", internal1, app.ApplicationName, app.IsVisible);
                                 }
@@ -2468,7 +2475,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration6"))
                                 {
-                                    app.InsertEditor(internal1);
+                                    app.Show(internal1);
                                     internal1Blank = false;
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen {0} set to application {1} visible {2}", internal1, app.ApplicationName, app.IsVisible);
@@ -2489,7 +2496,7 @@ namespace PRIRORA.ApplicationViewController
 
                             if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration6"))
                             {
-                                app.InsertEditor(internal3);
+                                app.Show(internal3);
                                 internal3Blank = false;
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen {0} set to application {1} visible {2}", internal3, app.ApplicationName, app.IsVisible);
@@ -2509,7 +2516,7 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration6"))
                                     {
-                                        app.InsertEditor(internal3);
+                                        app.Show(internal3);
                                         internal3Blank = false;
                                         SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                                 "Screen {0} set to application {1} visible {2}", internal3, app.ApplicationName, app.IsVisible);
@@ -2531,7 +2538,7 @@ namespace PRIRORA.ApplicationViewController
                             // open external onto last cancel
                             if (HideLine(out app, lastCancel, "UpdateDefaultScreensConfiguration6"))
                             {
-                                app.InsertEditor(ScreenID.External);
+                                app.Show(ScreenID.External);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -2552,7 +2559,7 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration6"))
                                     {
-                                        app.InsertEditor(ScreenID.External);
+                                        app.Show(ScreenID.External);
                                         SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                                 "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                     }
@@ -2599,7 +2606,7 @@ namespace PRIRORA.ApplicationViewController
                                     // press can place it; other views are shown directly.
                                     if (internal3CurrentApp != ScreenViewMenuRootItem.ChannelView || !OrderContext(ScreenID.Internal3))
                                     {
-                                        app.InsertEditor(ScreenID.Internal3);
+                                        app.Show(ScreenID.Internal3);
                                         SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                                 "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                     }
@@ -2617,7 +2624,7 @@ namespace PRIRORA.ApplicationViewController
                                     {
                                         if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration6"))
                                         {
-                                            app.InsertEditor(ScreenID.Internal3);
+                                            app.Show(ScreenID.Internal3);
                                             internal3Blank = false;
                                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                                     "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
@@ -2648,7 +2655,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (internal1CurrentApp != ScreenViewMenuRootItem.ChannelView || !OrderContext(ScreenID.Internal1))
                                 {
-                                    app.InsertEditor(ScreenID.Internal1);
+                                    app.Show(ScreenID.Internal1);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -2665,7 +2672,7 @@ namespace PRIRORA.ApplicationViewController
                                 {
                                     if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration6"))
                                     {
-                                        app.InsertEditor(ScreenID.Internal1);
+                                        app.Show(ScreenID.Internal1);
                                         SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                                 "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                     }
@@ -2703,7 +2710,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration6"))
                             {
-                                app.InsertEditor(ScreenID.Internal1);
+                                app.Show(ScreenID.Internal1);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -2711,7 +2718,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration6"))
                                 {
-                                    app.InsertEditor(ScreenID.Internal1);
+                                    app.Show(ScreenID.Internal1);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -2738,7 +2745,7 @@ namespace PRIRORA.ApplicationViewController
 
                         if (HideLine(out app, lastCancel, "UpdateDefaultScreensConfiguration6"))
                         {
-                            app.InsertEditor(ScreenID.External);
+                            app.Show(ScreenID.External);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -2746,7 +2753,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration6"))
                             {
-                                app.InsertEditor(ScreenID.External);
+                                app.Show(ScreenID.External);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -2801,7 +2808,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (internal1CurrentApp != ScreenViewMenuRootItem.ChannelView || !OrderContext(ScreenID.Internal1))
                                 {
-                                    app.InsertEditor(ScreenID.Internal1);
+                                    app.Show(ScreenID.Internal1);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -2810,7 +2817,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, internal1CurrentApp, "UpdateDefaultScreensConfiguration6"))
                                 {
-                                    app.InsertEditor(ScreenID.Internal1);
+                                    app.Show(ScreenID.Internal1);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -2880,7 +2887,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (internal3CurrentApp != ScreenViewMenuRootItem.ChannelView || !OrderContext(ScreenID.Internal3))
                                 {
-                                    app.InsertEditor(ScreenID.Internal3);
+                                    app.Show(ScreenID.Internal3);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -2889,7 +2896,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration6"))
                                 {
-                                    app.InsertEditor(ScreenID.Internal3);
+                                    app.Show(ScreenID.Internal3);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -2918,7 +2925,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration6"))
                             {
-                                app.InsertEditor(ScreenID.External);
+                                app.Show(ScreenID.External);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -2929,7 +2936,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration6"))
                                 {
-                                    app.InsertEditor(ScreenID.External);
+                                    app.Show(ScreenID.External);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -2985,7 +2992,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (internal3CurrentApp != ScreenViewMenuRootItem.ChannelView || !OrderContext(ScreenID.Internal3))
                                 {
-                                    app.InsertEditor(ScreenID.Internal3);
+                                    app.Show(ScreenID.Internal3);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -2994,7 +3001,7 @@ namespace PRIRORA.ApplicationViewController
                             {
                                 if (HideLine(out app, internal3CurrentApp, "UpdateDefaultScreensConfiguration6"))
                                 {
-                                    app.InsertEditor(ScreenID.Internal3);
+                                    app.Show(ScreenID.Internal3);
                                     SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                             "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                                 }
@@ -3039,7 +3046,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration6"))
                         {
-                            app.InsertEditor(ScreenID.External);
+                            app.Show(ScreenID.External);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -3047,7 +3054,7 @@ namespace PRIRORA.ApplicationViewController
                         {
                             if (HideLine(out app, externalCurrentApp, "UpdateDefaultScreensConfiguration6"))
                             {
-                                app.InsertEditor(ScreenID.External);
+                                app.Show(ScreenID.External);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen External set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                             }
@@ -3101,7 +3108,7 @@ namespace PRIRORA.ApplicationViewController
             DigitizerUsbEventWatcher.OnTouchChanged += DisableNetwork;
             // Changes from captionInstance republish the display list, which carries its per-view
             // flag.
-            captionInstance.generatorID += ReplaceRegistry;
+            captionInstance.FilterChanged += ReplaceRegistry;
         }
 
         public void UpdateApplicationList(ApplicationViewDisplayValueEventArgs applicationView)
@@ -3121,7 +3128,7 @@ namespace PRIRORA.ApplicationViewController
                 MethodTable app;
                 if (versionCollection.TryGetValue(applicationView.ApplicationName, out app))
                 {
-                    firstRegistration = app.TestNode(applicationView, out reRegistration);
+                    firstRegistration = app.ProcessRegistration(applicationView, out reRegistration);
                 }
                 else
                 {
@@ -3231,7 +3238,7 @@ namespace PRIRORA.ApplicationViewController
                     MethodTable app;
                     if (versionCollection.TryGetValue(order.ApplicationName, out app))
                     {
-                        app.DeployView(order);
+                        app.ChangeVisibility(order);
                     }
                     else
                     {
@@ -3247,11 +3254,11 @@ namespace PRIRORA.ApplicationViewController
                     {
                         if (xmlEdit.ApplicationName == order.ApplicationName)
                         {
-                            needUpdating = xmlEdit.DeployView(order) || needUpdating;
+                            needUpdating = xmlEdit.ChangeVisibility(order) || needUpdating;
                         }
-                        else if (order.IsVisible && xmlEdit.EditXmlFile(updateScreenId))
+                        else if (order.IsVisible && xmlEdit.ShouldKill(updateScreenId))
                         {
-                            needUpdating = xmlEdit.ExitEmulator(updateScreenId) || needUpdating;
+                            needUpdating = xmlEdit.Hide(updateScreenId) || needUpdating;
                         }
                     }
                     if (SessionToken.Switch.ShouldTrace(TraceEventType.Information))
@@ -3293,11 +3300,11 @@ namespace PRIRORA.ApplicationViewController
             SessionToken.TraceEvent(TraceEventType.Information, 0, "ScreenOperation {0} was {1}", screen.Name,
                                     operation);
 
-            if (operation == ScreenOperation.ScreenConnected)
+            if (operation == ScreenOperation.Add)
             {
                 PRIRORA.StatusBarLib.StatusBar.SendMessage(new StatusMsgEventArgs("Screen " + screen.Name + " connected.", StatusMessageDuration.Short));
             }
-            else if (operation == ScreenOperation.ScreenDisconnected)
+            else if (operation == ScreenOperation.Remove)
             {
                 PRIRORA.StatusBarLib.StatusBar.SendMessage(new WarningMsgEventArgs("Screen " + screen.Name + " disconnected.", StatusMessageDuration.Short, Guid.Empty));
 
@@ -3306,9 +3313,9 @@ namespace PRIRORA.ApplicationViewController
                 {
                     foreach (MethodTable app in versionCollection.Values)
                     {
-                        if (app.EditXmlFile(screen.Id))
+                        if (app.ShouldKill(screen.Id))
                         {
-                            app.ExitEmulator(screen.Id);
+                            app.Hide(screen.Id);
                         }
                     }
                 }
@@ -3392,11 +3399,11 @@ namespace PRIRORA.ApplicationViewController
                     
                     MethodTable app;
                     // Is the channel view on the wrong screen?
-                    if (HideLine(out app, ScreenViewMenuRootItem.ChannelView, "AnchorChannelViewToScreen") && app.ListDeployment)
+                    if (HideLine(out app, ScreenViewMenuRootItem.ChannelView, "AnchorChannelViewToScreen") && app.IsSystemDeployerPresent)
                     {
                         // Channel view is moved only when it neither last reported the locked
                         // screen nor is on it now.
-                        if (!app.ScreenId.Equals(fontHandle) && !app.EditXmlFile(fontHandle))
+                        if (!app.ScreenId.Equals(fontHandle) && !app.ShouldKill(fontHandle))
                         {
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Channel view is currently on {0} but is locked to {1}. Attempting to move it", app.ScreenId,
@@ -3405,7 +3412,7 @@ namespace PRIRORA.ApplicationViewController
                             // Channel view is not on the correct screen so attempt to move it there if there's room.
                             if (!OrderContext(fontHandle))
                             {
-                                app.InsertEditor(fontHandle);
+                                app.Show(fontHandle);
                                 SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                         "Screen {0} set to application {1} visible {2}", fontHandle, app.ApplicationName, app.IsVisible);
                             }
@@ -3487,9 +3494,9 @@ namespace PRIRORA.ApplicationViewController
                 {
                     if (HideLine(out app, ScreenViewMenuRootItem.ChannelView2, "RestrictToOneChannelView"))
                     {
-                        if (app.EditXmlFile(ScreenID.Internal3))
+                        if (app.ShouldKill(ScreenID.Internal3))
                         {
-                            needUpdating = app.ExitEmulator(ScreenID.Internal3);
+                            needUpdating = app.Hide(ScreenID.Internal3);
                         }
                     }
                     else
@@ -3508,9 +3515,9 @@ namespace PRIRORA.ApplicationViewController
                 {
                     if (HideLine(out app, ScreenViewMenuRootItem.ChannelView, "RestrictToOneChannelView"))
                     {
-                        if (app.EditXmlFile(ScreenID.Internal3))
+                        if (app.ShouldKill(ScreenID.Internal3))
                         {
-                            needUpdating = app.ExitEmulator(ScreenID.Internal3);
+                            needUpdating = app.Hide(ScreenID.Internal3);
                         }
                     }
                     else
@@ -3526,11 +3533,11 @@ namespace PRIRORA.ApplicationViewController
                 
                 if (HideLine(out app, ScreenViewMenuRootItem.ChannelView, "RestrictToOneChannelView"))
                 {
-                    if (app.EditXmlFile(ScreenID.Internal1))
+                    if (app.ShouldKill(ScreenID.Internal1))
                     {
                         if (!OrderContext(ScreenID.Internal1))
                         {
-                            app.InsertEditor(ScreenID.Internal1);
+                            app.Show(ScreenID.Internal1);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal1 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -3549,11 +3556,11 @@ namespace PRIRORA.ApplicationViewController
 
                 if (HideLine(out app, ScreenViewMenuRootItem.ChannelView2, "RestrictToOneChannelView"))
                 {
-                    if (app.EditXmlFile(ScreenID.Internal3))
+                    if (app.ShouldKill(ScreenID.Internal3))
                     {
                         if (!OrderContext(ScreenID.Internal3))
                         {
-                            app.InsertEditor(ScreenID.Internal3);
+                            app.Show(ScreenID.Internal3);
                             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                                     "Screen Internal3 set to application {0} visible {1}", app.ApplicationName, app.IsVisible);
                         }
@@ -3583,9 +3590,9 @@ namespace PRIRORA.ApplicationViewController
             {
                 return;
             }
-            // Records whether a project save is in progress; the liveness sweep is skipped while
-            // saving.
-            generatorHeader = args.CurrentSaveStatus == SaveStatus.Saving;
+            // Records whether a project command (a save among them) is in progress; the liveness
+            // sweep is skipped meanwhile.
+            generatorHeader = args.CurrentSaveStatus == SaveStatus.CommandInProgress;
             SessionToken.TraceEvent(TraceEventType.Information, 0,
                                     "ShowFileCommandStatusControl_DisplayChanged: Args {0}, Project Busy {1}",
                                     val1, generatorHeader);
@@ -3695,7 +3702,7 @@ namespace PRIRORA.ApplicationViewController
                     {
                         // The registration is dropped before the refresh so the layout no longer
                         // counts this view.
-                        app.CopyOptions();
+                        app.Kill();
                     }
                     else
                     {
@@ -3793,7 +3800,7 @@ namespace PRIRORA.ApplicationViewController
                 {
                     // Every view is checked even after one returns true, so all are updated in one
                     // sweep.
-                    if (applicationView.UpdateReference())
+                    if (applicationView.ProcessTimerElapsed())
                     {
                         updateApplicationVisiblity = true;
                     }
@@ -3865,7 +3872,7 @@ namespace PRIRORA.ApplicationViewController
                 {
                     // The display entry carries captionInstance's per-view flag together with the
                     // lock screen, so listeners see the lock in every entry.
-                    bool showOld = captionInstance.FormatPciture(applicationView.ApplicationName);
+                    bool showOld = captionInstance.IsApplicationAvailable(applicationView.ApplicationName);
                     ApplicationViewDisplayValueEventArgs knownEntry = new ApplicationViewDisplayValueEventArgs(applicationView.ApplicationUniqueId,
                                                                                                                     applicationView.ApplicationName,
                                                                                                                     applicationView.IsAlive, showOld,

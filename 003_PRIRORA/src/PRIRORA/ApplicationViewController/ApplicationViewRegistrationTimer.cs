@@ -8,6 +8,7 @@ using PRIRORA.Utils.NativeInterop.Win32;
 using PRIRORA.ApplicationViewController.Data;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.UtilsLib;
+using ApplicationViewControllerArgs = PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 
 namespace PRIRORA.ApplicationViewController
 {

@@ -25,6 +25,19 @@ namespace PRIRORA.AssignerLib
       DoInitialUpdate();
     }
 
+    /// <summary>
+    /// As above, with the base colour given before the output validity, as the screen page menus (003) and the
+    /// front panel's special functions (088) give them.
+    /// </summary>
+    public AndSwitchFunction( string name, AssignerRegularity regularity, int regular, int index,
+      string[] legends, IReadOnlyList<NetworkFunctionId> functionIdsToCombine,
+      bool switchesShareInputWhenActive, bool lockSwitchesWhenCombinedInactive, LedColourType baseColour, bool outputAlwaysValid,
+      bool[] desiredStates = null, bool[] switchContributesToCombinedState = null )
+      : this( name, regularity, regular, index, legends, functionIdsToCombine, switchesShareInputWhenActive, lockSwitchesWhenCombinedInactive,
+        outputAlwaysValid, baseColour, desiredStates, switchContributesToCombinedState )
+    {
+    }
+
 
     protected override void ControlDisplayed() // a child control has indicated its state has changed
     {

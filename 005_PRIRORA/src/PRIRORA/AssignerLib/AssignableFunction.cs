@@ -46,7 +46,9 @@ namespace PRIRORA.AssignerLib
             CallDisplay,
             DontCallDisplay,
             // Prepares the controls only; their display comes with the next value.
-            PrepareControl = DontCallDisplay
+            PrepareControl = DontCallDisplay,
+            // Named by the graphics assigner (092).
+            InvalidateData,
         }
 
         private static readonly SeverityTraceSource ClassTraceSource =

@@ -54,6 +54,14 @@ namespace PRIRORA.AssignerLib
         {
         }
 
+        /// <summary>
+        /// The function of an id that sets no DisplayAs (the graphics assigner's, 092, path switches).
+        /// </summary>
+        protected AssignerFunction(FunctionId functionId) :
+                    this(functionId, DisplayAs.DisplayAsUnknown)
+        {
+        }
+
         protected AssignerFunction(FunctionId functionId, DisplayAs displayAs,
                                    ValueEventArgs initialValue = null,
                                    InputValidity inputValid = DefaultInputValidity,

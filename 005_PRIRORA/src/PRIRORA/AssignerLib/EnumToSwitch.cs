@@ -38,6 +38,15 @@ namespace PRIRORA.AssignerLib
 		}
 
 		/// <summary>
+		///     As the constructor above, for a target enum function given by its id (the screen page menus, 003 and 078):
+		///     one switch that selects enumValue.
+		/// </summary>
+		public EnumToSwitch(FunctionId enumFunctionId, string switchFunctionName, string[] switchFunctionLegends, TEnum enumValue, AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.ThisContainer, LedColourType? switchFunctionBaseColour = null, TEnum? switchOffValue = null, bool allowSwitchOnOff = true, bool displayOnly = false)
+			: this(enumFunctionId, switchFunctionName, switchFunctionLegends, new List<TEnum> { enumValue }, null, enumFunctionLocation, switchFunctionBaseColour, enumValue, switchOffValue, allowSwitchOnOff, displayOnly)
+		{
+		}
+
+		/// <summary>
 		///     Override of the Constructor allow a minimalistic definition by using the default CaptionSet ({"----"}), but requestion a CaptionSet to make the scope strictly for Displays.
 		/// </summary>
 		/// <param name="enumFunctionName">The Fucntion name for the target TC enum function.</param>

@@ -3,7 +3,10 @@ namespace PRIRORA.AssignerLib
     public enum FunctionEnableState
     {
         Disabled,
-        Enabled
+        Enabled,
+        // Named by the graphics assigner (092).
+        DisableHidden,
+        Enable = Enabled,
     }
 
     /// <summary>

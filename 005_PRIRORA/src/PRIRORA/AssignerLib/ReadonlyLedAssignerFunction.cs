@@ -68,6 +68,14 @@ namespace PRIRORA.AssignerLib
         baseColour)
     {
     }
+
+    /// <summary>
+    /// Index 0, starting off (the graphics assigner's, 092, strip and bay LEDs).
+    /// </summary>
+    public ReadonlyLedAssignerFunction(string name, AssignerRegularity regularity, int regular)
+      : this(name, regularity, regular, 0)
+    {
+    }
     #endregion Constructors
 
     #region Methods

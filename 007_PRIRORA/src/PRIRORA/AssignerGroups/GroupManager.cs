@@ -116,6 +116,30 @@ namespace PRIRORA.AssignerGroups
             }
         }
 
+        /// <summary>A control group to the function group of an id (the graphics assigner's, 092, group assigners).</summary>
+        public void Assign(ControlGroup controlGroup, FunctionGroupId functionGroupId)
+        {
+            var functionGroup = FindFunctionGroup(functionGroupId);
+            if (functionGroup == null)
+            {
+                trace.TraceEvent(TraceEventType.Error, 0, "Cannot assign {0} to {1}: FunctionGroup not found", functionGroupId, controlGroup);
+                return;
+            }
+            Assign(controlGroup, functionGroup);
+        }
+
+        /// <summary>The control group of an id to a function group (the graphics assigner's, 092, group assigners).</summary>
+        public void Assign(ControlGroupId controlGroupId, FunctionGroup functionGroup)
+        {
+            var controlGroup = FindControlGroup(controlGroupId);
+            if (controlGroup == null)
+            {
+                trace.TraceEvent(TraceEventType.Error, 0, "Cannot assign {0} to {1}: ControlGroup not found", functionGroup, controlGroupId);
+                return;
+            }
+            Assign(controlGroup, functionGroup);
+        }
+
         public void AssignNoFunctions(ControlGroupId controlGroupId)
         {
             var controlGroup = FindControlGroup(controlGroupId);

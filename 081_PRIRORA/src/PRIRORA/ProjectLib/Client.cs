@@ -345,6 +345,15 @@ namespace PRIRORA.ProjectLib
 
 
         /// <summary>
+        /// An item saved with the DataContract LZ4 scheme, the one that its AddDataContractLz4Serialization call
+        /// registers (the graphics assigner's, 092, layer manager).
+        /// </summary>
+        public void AddProjectItem(IProjectItem projectItem)
+        {
+            AddProjectItem(projectItem, MementoSerializationScheme.Lz4Compressed);
+        }
+
+        /// <summary>
         /// Adds a new IProjectItem to item collection
         /// </summary>
         /// <param name="projectItem">IProject to add</param>

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using PRIRORA.AssignerLib;
 using PRIRORA.GraphicsAssignerLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 
 #endregion
@@ -40,20 +39,20 @@ namespace PRIRORA.GraphicsAssignerLib
             if (Options.Options.HasKvmCard)
             {
                 moveScreenToTileCtrl = new AutoEventAssignerControl("MoveScreenToTileCtrl", AssignerRegularity.Group);
-                Assigner.TheAssigner.AssignByName(moveScreenToTileCtrl, "Call To Screen", AssignerRegularity.Bay, bayNumber, location: AssignerFunctionLocation.TileClient);
+                AssignerLib.Assigner.TheAssigner.AssignByName(moveScreenToTileCtrl, "Call To Screen", AssignerRegularity.Bay, bayNumber, location: AssignerFunctionLocation.TileClient);
             }
 
             bankFunction = new AutoEventAssignerControl("BankToScreenctrl", AssignerRegularity.Group);
             bankFunction.PrepareChanged += BankToScreenCtrl_PrepareChanged;
             bankFunction.DisplayChanged += BankToScreenCtrl_DisplayChanged;
 
-            Assigner.TheAssigner.AssignByName(bankFunction, "BankToScreen", AssignerRegularity.Bay, bayNumber);
+            AssignerLib.Assigner.TheAssigner.AssignByName(bankFunction, "BankToScreen", AssignerRegularity.Bay, bayNumber);
 
             var bankFollowNetwork = new NetworkFunctionId("ScreenFollowSelectMode", AssignerRegularity.Location, location: AssignerFunctionLocation.TileClient);
             var buttonAttachmentCtrl = new AutoEventAssignerControl("ScreenButtonLightCtrl", AssignerRegularity.Group);
             buttonAttachmentCtrl.DisplayChanged += ScreenButtonLightCtrl_DisplayChanged;
 
-            Assigner.TheAssigner.AssignById(buttonAttachmentCtrl, bankFollowNetwork, bankFollowNetwork.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(buttonAttachmentCtrl, bankFollowNetwork, bankFollowNetwork.Location);
 
             // Set last; it is only used in Input, on a Down press.
             this.layerManager = layerManager;

@@ -28,7 +28,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 var applicationViewSelectListControl = new EventAssignerControl("ApplicationViewSelectFunction", AssignerRegularity.Channel, bayRegular, 0);
                 applicationViewSelectListControl.DisplayChanged += SearchDeployment;
 
-                Assigner.TheAssigner.AssignByName(applicationViewSelectListControl, "ApplicationViewSelectFunction", AssignerRegularity.Extra, 0, 0, AssignerFunctionLocation.Invisible);
+                AssignerLib.Assigner.TheAssigner.AssignByName(applicationViewSelectListControl, "ApplicationViewSelectFunction", AssignerRegularity.Extra, 0, 0, AssignerFunctionLocation.Invisible);
             }
             else
             {

@@ -14,8 +14,8 @@ namespace PRIRORA.GraphicsAssignerLib
         {
             this.channelViewNumber = channelViewNumber;
             this.layerManager = layerManager;
-            this.control = new AutoEventAssignerControl("AssignGuiBankToScreenControl", AssignerRegularity.Gui, 0, 0);
-            Assigner.TheAssigner.AssignByName(this.control, "AssignBankToScreen", AssignerRegularity.AllLayers, 0, channelViewNumber, AssignerFunctionLocation.DirectlyAssigned);
+            this.control = new AutoEventAssignerControl("AssignGuiBankToScreenControl", AssignerRegularity.Gui, 0, channelViewNumber);
+            AssignerLib.Assigner.TheAssigner.AssignByName(this.control, "AssignBankToScreen", AssignerRegularity.AllLayers, 0, channelViewNumber, AssignerFunctionLocation.DirectlyAssigned);
         }
 
         protected override void Input(ValueEventArgs e)

@@ -12,6 +12,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.GraphicsAssignerLib
 {
+    using Project = PRIRORA.ProjectLib.Project;
     /// <summary>
     /// Singleton class to provide an assignable on the master screen saver for
     /// displaying the currently focused fader path.

@@ -57,7 +57,7 @@ namespace PRIRORA.GraphicsAssignerLib
             backfeedGroupControl.PrepareChanged += GroupBackfeedBusControlOnPrepareChanged;
             backfeedGroupControl.DisplayChanged += GroupBackfeedBusControlOnDisplayChanged;
 
-            Assigner.TheAssigner.AssignById(backfeedGroupControl,
+            AssignerLib.Assigner.TheAssigner.AssignById(backfeedGroupControl,
                                                             new FunctionId("BackfeedBus",
                                                             Id.Regularity,
                                                             Id.Regular),

@@ -1,14 +1,9 @@
 using System;
 using PRIRORA.CmdInterp;
-using PRIRORA.Network;
 using PRIRORA.RalneRen.Platform;
-using PRIRORA.Project;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.NetworkTypes;
-using PRIRORA.GenericFunction;
 using PRIRORA.AssignerGroups;
-using PRIRORA.CmdInterp.Controls;
 
 namespace PRIRORA.GraphicsAssignerLib
 {

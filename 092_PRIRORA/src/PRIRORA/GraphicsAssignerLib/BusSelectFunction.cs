@@ -50,7 +50,7 @@ namespace PRIRORA.GraphicsAssignerLib
         /// </summary>
         static readonly SeverityTraceSource trace = new SeverityTraceSource("BusSelectFunction");
 
-        readonly Dictionary<RegularAndRegularity, CommandCollectionPluginEventArgs> selectSwitchCommands = new Dictionary<RegularAndRegularity, CommandCollectionPluginEventArgs>();
+        readonly Dictionary<RegularAndRegularity, BusSelectSwitchFunction> selectSwitchCommands = new Dictionary<RegularAndRegularity, BusSelectSwitchFunction>();
 
         /// <summary>
         /// Placeholder for no selection.
@@ -103,7 +103,7 @@ namespace PRIRORA.GraphicsAssignerLib
                     {
                         selectSwitchCommands.Add(
                             new RegularAndRegularity(validRegularity, busRegular),
-                            new CommandCollectionPluginEventArgs(selectSwitchFunctionsName, validRegularity, busRegular, 0, this));
+                            new BusSelectSwitchFunction(selectSwitchFunctionsName, validRegularity, busRegular, 0, this));
                     }
                 }
             }
@@ -215,14 +215,14 @@ namespace PRIRORA.GraphicsAssignerLib
             RegularAndRegularity selection = new RegularAndRegularity(regularity, regular);
             previousSelection = selection;
 
-            CommandCollectionPluginEventArgs previousCommand;
+            BusSelectSwitchFunction previousCommand;
             if (selectSwitchCommands.TryGetValue(previous, out previousCommand))
             {
-                previousCommand.OpenCondition();
+                previousCommand.UpdateSelectedState();
             }
-            if (selectSwitchCommands.TryGetValue(selection, out CommandCollectionPluginEventArgs newCommand))
+            if (selectSwitchCommands.TryGetValue(selection, out BusSelectSwitchFunction newCommand))
             {
-                newCommand.OpenCondition();
+                newCommand.UpdateSelectedState();
             }
 
             // Let the paging functions follow the new bus.

@@ -5,7 +5,6 @@ using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
 using PRIRORA.AssignerLib;
 using PRIRORA.GraphicsAssignerLib.Query;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.UIConfig;
 using PRIRORA.UtilsLib;
 
@@ -77,21 +76,21 @@ namespace PRIRORA.GraphicsAssignerLib
                 : channelShown
                     ? new NetworkFunctionId("App.Visible", AssignerRegularity.Location, location: functionLocation)
                     : noFunctionId;
-            Assigner.TheAssigner.AssignById(m_channelViewActiveControl, channelViewActiveId, channelViewActiveId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_channelViewActiveControl, channelViewActiveId, channelViewActiveId.Location);
 
             // Follow-channel mode is assigned whenever any location is set, including the combined
             // app.
             var followChannelModeId = associatedAppServerLocation.HasValue
                 ? new NetworkFunctionId("CombinedFollowChannel", AssignerRegularity.Tile, location: AssignerFunctionLocation.TileClient)
                 : noFunctionId;
-            Assigner.TheAssigner.AssignById(m_followChannelModeControl, followChannelModeId, followChannelModeId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_followChannelModeControl, followChannelModeId, followChannelModeId.Location);
             //screen query view
             if (Options.Options.HasScreenQuery)
             {
                 var screenQueryViewActiveId = managedVisible || channelShown
                     ? new NetworkFunctionId("ScreenPageRootItem.ScreenQuery", AssignerRegularity.Location, location: AssignerFunctionLocation.TileClient)
                     : noFunctionId;
-                Assigner.TheAssigner.AssignById(m_screenQueryViewActiveControl, screenQueryViewActiveId, screenQueryViewActiveId.Location);
+                AssignerLib.Assigner.TheAssigner.AssignById(m_screenQueryViewActiveControl, screenQueryViewActiveId, screenQueryViewActiveId.Location);
             }
             //talkback view
             if (Options.Options.HasTalkbackGroups)
@@ -99,37 +98,37 @@ namespace PRIRORA.GraphicsAssignerLib
                 var talkbackGroupsViewActiveId = managedVisible || channelShown
                     ? new NetworkFunctionId("ScreenPageFullSetupItemTalkbackGroups", AssignerRegularity.Location, location: AssignerFunctionLocation.TileClient)
                     : noFunctionId;
-                Assigner.TheAssigner.AssignById(m_talkbackGroupsViewActiveControl, talkbackGroupsViewActiveId, talkbackGroupsViewActiveId.Location);
+                AssignerLib.Assigner.TheAssigner.AssignById(m_talkbackGroupsViewActiveControl, talkbackGroupsViewActiveId, talkbackGroupsViewActiveId.Location);
             }
             // The Fx rack also follows the combined app, which the channel-view-only controls do
             // not.
             var fxRackVisibleId = managedVisible || combinedAppVisible
                 ? new NetworkFunctionId("App.Visible", AssignerRegularity.Location, location: functionLocation)
                 : noFunctionId;
-            Assigner.TheAssigner.AssignById(m_fxRackVisibleControl, fxRackVisibleId, fxRackVisibleId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_fxRackVisibleControl, fxRackVisibleId, fxRackVisibleId.Location);
 
             if (Options.Options.HasMatrices)
             {
                 var matrixVisibleId = managedVisible
                     ? new NetworkFunctionId("Matrix.Visible", AssignerRegularity.Tile, location: functionLocation)
                     : noFunctionId;
-                Assigner.TheAssigner.AssignById(m_matrixVisibleControl, matrixVisibleId, matrixVisibleId.Location);
+                AssignerLib.Assigner.TheAssigner.AssignById(m_matrixVisibleControl, matrixVisibleId, matrixVisibleId.Location);
             }
 
             var detailsInsertPageSelectedId = managedVisible || channelShown
                 ? new NetworkFunctionId("Bay.SelectInsert", AssignerRegularity.Location, location: AssignerFunctionLocation.TileClient)
                 : noFunctionId;
-            Assigner.TheAssigner.AssignById(m_detailsInsertPageSelectedControl, detailsInsertPageSelectedId, detailsInsertPageSelectedId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_detailsInsertPageSelectedControl, detailsInsertPageSelectedId, detailsInsertPageSelectedId.Location);
 
             var channelPopupVisibleId = managedVisible || channelShown
                 ? new NetworkFunctionId(new FunctionId("ChannelDetails.Visible", AssignerRegularity.Location), functionLocation)
                 : noFunctionId;
-            Assigner.TheAssigner.AssignById(m_channelPopupVisibleControl, channelPopupVisibleId, channelPopupVisibleId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_channelPopupVisibleControl, channelPopupVisibleId, channelPopupVisibleId.Location);
 
             var selectedPathId = managedVisible || channelShown
                 ? new NetworkFunctionId("MasterSelectedPath", AssignerRegularity.Location, location: AssignerFunctionLocation.TileClient)
                 : noFunctionId;
-            Assigner.TheAssigner.AssignById(m_selectedPathControl, selectedPathId, selectedPathId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_selectedPathControl, selectedPathId, selectedPathId.Location);
 
             if (Options.Options.HasMatrices)
             {
@@ -137,7 +136,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 var matrixBankToScreenId = managedVisibleBool
                     ? new NetworkFunctionId("MatrixBankToScreen", AssignerRegularity.Location, location: functionLocation)
                     : noFunctionId;
-                Assigner.TheAssigner.AssignById(m_matrixBankToScreenControl, matrixBankToScreenId, matrixBankToScreenId.Location);
+                AssignerLib.Assigner.TheAssigner.AssignById(m_matrixBankToScreenControl, matrixBankToScreenId, matrixBankToScreenId.Location);
 
                 // Every global regular needs a crosspoint control; a missing entry asserts and
                 // leaves that regular unassigned.
@@ -148,7 +147,7 @@ namespace PRIRORA.GraphicsAssignerLib
                         var matrixSelectedCrosspointId = managedVisibleBool
                             ? new NetworkFunctionId("MatrixSelectedCrosspoint", AssignerRegularity.GlobalRegulars, regular, location: functionLocation)
                             : noFunctionId;
-                        Assigner.TheAssigner.AssignById(matrixSelectedCrosspointControl, matrixSelectedCrosspointId, matrixSelectedCrosspointId.Location);
+                        AssignerLib.Assigner.TheAssigner.AssignById(matrixSelectedCrosspointControl, matrixSelectedCrosspointId, matrixSelectedCrosspointId.Location);
                     }
                     else
                         PriroraAssert.Assert(false, $"{nameof(ConnectingFlipAndFollowGroupAssigner)} failed to find {nameof(m_matrixSelectedCrosspointControl)} entry for regular {regular}");
@@ -192,7 +191,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 // Parks the slot control when neither the rack nor the insert details are visible.
                 fnId = new NetworkFunctionId(CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.TileRuntime);
             }
-            Assigner.TheAssigner.AssignById(m_selectedFxSlotCtrl, fnId, fnId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_selectedFxSlotCtrl, fnId, fnId.Location);
         }
     }
 

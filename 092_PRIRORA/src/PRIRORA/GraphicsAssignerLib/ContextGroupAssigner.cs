@@ -67,14 +67,14 @@ namespace PRIRORA.GraphicsAssignerLib
 				var selectedAssignerControl = new AutoEventAssignerControl(controlGroupName + ".SelectedPathListener", AssignerRegularity.Local);
 				selectedAssignerControl.DisplayChanged += this.OnSelectedPathChanged;
 
-				Assigner.TheAssigner.AssignByName(selectedAssignerControl, "MasterSelectedPath", AssignerRegularity.Master, 0, 0, AssignerFunctionLocation.UToS);
+				AssignerLib.Assigner.TheAssigner.AssignByName(selectedAssignerControl, "MasterSelectedPath", AssignerRegularity.Master, 0, 0, AssignerFunctionLocation.UToS);
 
 				if (global::Options.Options.HasMatrices)
 				{
 					var matrixAssignerControl = new AutoEventAssignerControl(controlGroupName + ".MatrixBankToScreenListener", AssignerRegularity.Local);
 					matrixAssignerControl.DisplayChanged += this.OnMatrixBankChanged;
 
-					Assigner.TheAssigner.AssignByName(matrixAssignerControl, "MatrixBankToScreen", AssignerRegularity.Master, 0, 0, AssignerFunctionLocation.UToS);
+					AssignerLib.Assigner.TheAssigner.AssignByName(matrixAssignerControl, "MatrixBankToScreen", AssignerRegularity.Master, 0, 0, AssignerFunctionLocation.UToS);
 
 					// Registers one crosspoint listener per matrix screen.
 					// OnMatrixCrosspointChanged takes the screen from the event's MatrixNum.
@@ -83,7 +83,7 @@ namespace PRIRORA.GraphicsAssignerLib
 						var crosspointAssignerControl = new EventAssignerControl(controlGroupName + ".SelectedMatrixCrosspointListener", AssignerRegularity.Matrix, screenNum);
 						crosspointAssignerControl.DisplayChanged += this.OnMatrixCrosspointChanged;
 
-						Assigner.TheAssigner.AssignByName(crosspointAssignerControl, "MatrixSelectedCrosspoint", AssignerRegularity.Matrix, screenNum, 0, AssignerFunctionLocation.UToS);
+						AssignerLib.Assigner.TheAssigner.AssignByName(crosspointAssignerControl, "MatrixSelectedCrosspoint", AssignerRegularity.Matrix, screenNum, 0, AssignerFunctionLocation.UToS);
 					}
 				}
 			}
@@ -93,7 +93,7 @@ namespace PRIRORA.GraphicsAssignerLib
 				var visibleAssignerControl = new AutoEventAssignerControl(controlGroupName + ".MatrixVisibleListener", AssignerRegularity.Local);
 				visibleAssignerControl.DisplayChanged += this.OnMatrixVisibleChanged;
 
-				Assigner.TheAssigner.AssignByName(visibleAssignerControl, "Matrix.Visible", AssignerRegularity.Screen, 0, 0, AssignerFunctionLocation.UToS);
+				AssignerLib.Assigner.TheAssigner.AssignByName(visibleAssignerControl, "Matrix.Visible", AssignerRegularity.Screen, 0, 0, AssignerFunctionLocation.UToS);
 			}
 
 			// Queues an initial assignment. Before any event, the path regularity is still its

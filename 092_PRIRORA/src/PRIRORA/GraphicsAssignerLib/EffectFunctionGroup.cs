@@ -62,7 +62,7 @@ namespace PRIRORA.GraphicsAssignerLib {
             // Assigned only on first creation; a reused control is already bound to
             // FXRackSlotContent and only needs this instance's handlers.
             if (created)
-                Assigner.TheAssigner.AssignByName(cachedStub, "FXRackSlotContent", groupId.Regularity, groupId.Regular, 0, AssignerFunctionLocation.Display);
+                AssignerLib.Assigner.TheAssigner.AssignByName(cachedStub, "FXRackSlotContent", groupId.Regularity, groupId.Regular, 0, AssignerFunctionLocation.Display);
         }
 
         public static InsertRackObjectBuilder RackObjectBuilder {

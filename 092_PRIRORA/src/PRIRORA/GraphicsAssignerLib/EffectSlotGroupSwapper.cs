@@ -40,7 +40,7 @@ namespace PRIRORA.GraphicsAssignerLib
             var ctrlSlotContentDisplay = new EventAssignerControl(parentGroupName + ".EffectSlotGroupSwapperContentControl", m_slotContentFunctionId, slotRegular, 0);
             ctrlSlotContentDisplay.PrepareChanged += ctrlSlot_PrepareChanged;
             ctrlSlotContentDisplay.DisplayChanged += HandleSlotContentDisplay;
-            Assigner.TheAssigner.AssignByName(ctrlSlotContentDisplay, "FXRackSlotContent", AssignerRegularity.EffectSlot, slotRegular, 0, AssignerFunctionLocation.EffectsRack);
+            AssignerLib.Assigner.TheAssigner.AssignByName(ctrlSlotContentDisplay, "FXRackSlotContent", AssignerRegularity.EffectSlot, slotRegular, 0, AssignerFunctionLocation.EffectsRack);
         }
 
         private void ctrlSlot_PrepareChanged(object sender, PrepareEventArgs e)

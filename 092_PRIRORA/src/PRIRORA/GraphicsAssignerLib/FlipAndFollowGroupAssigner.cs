@@ -5,12 +5,10 @@ using System.Threading;
 using System.Collections.Generic;
 using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerLib;
-using PRIRORA.DisplayUtilsLib;
 using PRIRORA.GraphicsAssignerLib.Layers;
 using PRIRORA.GraphicsAssignerLib.Query;
 using PRIRORA.GraphicsAssignerLib.Swap;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
@@ -206,16 +204,16 @@ namespace PRIRORA.GraphicsAssignerLib
             // strip.
             var flipToFaderPressedControl = new EventAssignerControl($"Tile.Bay.FlipAndFollow.FlipToFader", AssignerRegularity.BayGroup, bayRegular);
             flipToFaderPressedControl.DisplayChanged += this.OnFlipToFaderPress;
-            Assigner.TheAssigner.AssignByName(flipToFaderPressedControl, "FlipToFaderState.FlipToFaderFunc", AssignerRegularity.BayGroup, bayRegular, 0);
+            AssignerLib.Assigner.TheAssigner.AssignByName(flipToFaderPressedControl, "FlipToFaderState.FlipToFaderFunc", AssignerRegularity.BayGroup, bayRegular, 0);
             
 
             LeftGroup_ShowFadersFunc = new ReadonlyLedAssignerFunction(
                 "TileShowFollowDetailFn", AssignerRegularity.BayGroup, bayRegular);
             m_panPageCtrl = new AutoEventAssignerControl("QueryPanPage", AssignerRegularity.BayGroup_ScreenHighlight);
-            Assigner.TheAssigner.AssignByName(m_panPageCtrl, "PanPage.QueryPanLeftRightFunction()", AssignerRegularity.Global, 0, 0);
+            AssignerLib.Assigner.TheAssigner.AssignByName(m_panPageCtrl, "PanPage.QueryPanLeftRightFunction()", AssignerRegularity.Global, 0, 0);
 
             m_gainPageCtrl = new AutoEventAssignerControl("QueryGainPage", AssignerRegularity.BayGroup_ScreenHighlight);
-            Assigner.TheAssigner.AssignByName(m_gainPageCtrl, "GainPage.QueryPanLeftRightFunction()", AssignerRegularity.Global, 0, 0);
+            AssignerLib.Assigner.TheAssigner.AssignByName(m_gainPageCtrl, "GainPage.QueryPanLeftRightFunction()", AssignerRegularity.Global, 0, 0);
 
             _allInstances.Add(this);
 
@@ -234,7 +232,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             EventAssignerControl bankToScreen = new AutoEventAssignerControl("AssignBankToTileCtl", AssignerRegularity.BayGroup_ScreenHighlight);
             bankToScreen.DisplayChanged += OnBankToTileChanged;
-            Assigner.TheAssigner.AssignByName(bankToScreen, "AssignBankToTile", AssignerRegularity.BayGroup, bayRegular, 0);
+            AssignerLib.Assigner.TheAssigner.AssignByName(bankToScreen, "AssignBankToTile", AssignerRegularity.BayGroup, bayRegular, 0);
 
             var functionGroupNamePrefix = "FlipAndFollowGroupAssigner." + tileId;
 
@@ -315,7 +313,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             EventAssignerControl currentShowModeCtrl = new AutoEventAssignerControl(functionGroupNamePrefix + ".Query.ShowMode", AssignerRegularity.BayGroup_ScreenHighlight);
             currentShowModeCtrl.DisplayChanged += this.OnCurrentShowModeChanged;
-            Assigner.TheAssigner.AssignByName(currentShowModeCtrl, "QueryManager.Query.CurrentShowMode", AssignerRegularity.Global, 0, 0);
+            AssignerLib.Assigner.TheAssigner.AssignByName(currentShowModeCtrl, "QueryManager.Query.CurrentShowMode", AssignerRegularity.Global, 0, 0);
 
             queryInterface.OnQueryEvent += OnQueryWindowOpened;
             queryInterface.OnUnQueryEvent += OnQueryWindowClosed;

@@ -11,6 +11,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.GraphicsAssignerLib
 {
+    using Project = PRIRORA.ProjectLib.Project;
     /// <summary>
     /// Application-wide focused fader, cleared when it leaves the overview layer after a layer
     /// change.

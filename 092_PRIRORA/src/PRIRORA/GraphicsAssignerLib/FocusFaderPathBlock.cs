@@ -25,7 +25,7 @@ namespace PRIRORA.GraphicsAssignerLib
             _focusFaderPathControl = new AutoEventAssignerControl("FocusFaderPathBlockCtrl", AssignerRegularity.BlockSlave, 0, 0);
             _focusFaderPathControl.DisplayChanged += OnPortValueChanged;
             _focusFaderPathControl.PrepareChanged += OnProjectLoadStateChange;
-            Assigner.TheAssigner.AssignByName(_focusFaderPathControl, "FocusFaderPath", AssignerRegularity.Application, 0, 0, AssignerFunctionLocation.SymetrixLayer1);
+            AssignerLib.Assigner.TheAssigner.AssignByName(_focusFaderPathControl, "FocusFaderPath", AssignerRegularity.Application, 0, 0, AssignerFunctionLocation.SymetrixLayer1);
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // Each switch is bound to the function that publishes the state it monitors, at the
             // location carried in that id.
-            Assigner.TheAssigner.AssignById(
+            AssignerLib.Assigner.TheAssigner.AssignById(
                 this.mIsFollowingSwitch,
                 optionLinkFunctionId,
                 optionLinkFunctionId.Location);
@@ -91,7 +91,7 @@ namespace PRIRORA.GraphicsAssignerLib
             this.mIsFocusFaderLockedSwitch.DisplayChanged += this.IsFocusFaderLockedChanged;
 
             // Binds the lock monitor to the focus fader lock function at its own location.
-            Assigner.TheAssigner.AssignById(
+            AssignerLib.Assigner.TheAssigner.AssignById(
                 this.mIsFocusFaderLockedSwitch,
                 focusFaderLockedFunctionId,
                 focusFaderLockedFunctionId.Location);
@@ -108,7 +108,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // Binds the assign-mode monitor to the function whose id is passed as the third
             // argument.
-            Assigner.TheAssigner.AssignById(
+            AssignerLib.Assigner.TheAssigner.AssignById(
                 this.mIsOverviewAssignModeSwitch,
                 focusAssignModeFunctionId,
                 focusAssignModeFunctionId.Location);

@@ -39,7 +39,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // The block's selection is exchanged with other localities through the
             // "<name>.SelectedRegular" assignment.
-            Assigner.TheAssigner.AssignByName( control, name + ".SelectedRegular",
+            AssignerLib.Assigner.TheAssigner.AssignByName( control, name + ".SelectedRegular",
                                     AssignerRegularity.BusFaderControl, 0, forwardLog, location );
         }
 

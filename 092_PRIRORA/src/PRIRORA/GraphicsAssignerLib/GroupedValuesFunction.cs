@@ -55,7 +55,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 foreach (int connectedSlaveRegular in groupSlaveRegularity.AllRegulars())
                 {
                     var eac = new EventAssignerControl("GroupedValueHelperCtl", groupSlaveRegularity, connectedSlaveRegular, 0);
-                    Assigner.TheAssigner.AssignByName(eac, originalFunctionName, groupSlaveRegularity, connectedSlaveRegular);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(eac, originalFunctionName, groupSlaveRegularity, connectedSlaveRegular);
                     helperControls[connectedSlaveRegular] = eac;
                 }
                 helperControlsByRegularity[groupSlaveRegularity] = helperControls;

@@ -126,12 +126,12 @@ namespace PRIRORA.GraphicsAssignerLib
             AutoEventAssignerControl assignToScreenCtrl = new AutoEventAssignerControl("GUIBankGroupAssigner.AssignToScreen", AssignerRegularity.Ctl, 0, 0);
             assignToScreenCtrl.DisplayChanged += new EventHandler<ValueEventArgs>(AssignToScreenCtrl_DisplayChanged);
             // The channel view number selects which screen's layer changes this bank follows.
-            Assigner.TheAssigner.AssignByName(assignToScreenCtrl, "AssignBankToScreen", AssignerRegularity.GuiControlRegularity, 0, m_channelViewNumber, AssignerFunctionLocation.System);
+            AssignerLib.Assigner.TheAssigner.AssignByName(assignToScreenCtrl, "AssignBankToScreen", AssignerRegularity.GuiControlRegularity, 0, m_channelViewNumber, AssignerFunctionLocation.System);
 
             // Add assigner control so that we are notified when the layer spills (should be spillable)
             AutoEventAssignerControl spillCtrl = new AutoEventAssignerControl("GUIBankGroupAssigner.SpillInfo", AssignerRegularity.Ctl, 0, 0);
             spillCtrl.DisplayChanged += new EventHandler<ValueEventArgs>(SpillCtrl_DisplayChanged);
-            Assigner.TheAssigner.AssignByName(spillCtrl, "SpillInfo", AssignerRegularity.GuiControlRegularity, 0, m_channelViewNumber, AssignerFunctionLocation.System);
+            AssignerLib.Assigner.TheAssigner.AssignByName(spillCtrl, "SpillInfo", AssignerRegularity.GuiControlRegularity, 0, m_channelViewNumber, AssignerFunctionLocation.System);
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ namespace PRIRORA.GraphicsAssignerLib
         /// </summary>
         private void DoAssignBankThread()
         {
-            ThreadManager.Add(null);        // marks thread as critical thread
+            ThreadManager.Add((string)null);        // marks thread as critical thread
             UpdateInfo l_updateInfo = new UpdateInfo();
             while (m_doAssignBankResetEvent.WaitOne()) // wait for signal to assign control groups to function groups
             {

@@ -41,7 +41,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             var slotFunctionName = "InsertRackSlot" + insert;
 
-            Assigner.TheAssigner.AssignByName(slotHelperControl, slotFunctionName, regularity, regular, 0, AssignerFunctionLocation.ActiveFunction);
+            AssignerLib.Assigner.TheAssigner.AssignByName(slotHelperControl, slotFunctionName, regularity, regular, 0, AssignerFunctionLocation.ActiveFunction);
         }
 
         #region Overridden/Allowed methods
@@ -56,11 +56,11 @@ namespace PRIRORA.GraphicsAssignerLib
                 // no status event will arrive for it.
                 if (effectsRackSlotId.Regularity != AssignerRegularity.Empty)
                 {
-                    Assigner.TheAssigner.AssignByName(rackHelperControl, "DSPDeallocated", effectsRackSlotId.Regularity, effectsRackSlotId.Regular, 0, AssignerFunctionLocation.ActiveFunction);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(rackHelperControl, "DSPDeallocated", effectsRackSlotId.Regularity, effectsRackSlotId.Regular, 0, AssignerFunctionLocation.ActiveFunction);
                 }
                 else
                 {
-                    Assigner.TheAssigner.AssignByName(rackHelperControl, "No Function", AssignerRegularity.None, 0, 0, AssignerFunctionLocation.Display);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(rackHelperControl, "No Function", AssignerRegularity.None, 0, 0, AssignerFunctionLocation.Display);
                     SendToDisplays(LedOff);
                 }
             }

@@ -44,7 +44,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             var slotFunctionName = "InsertRackSlot" + insert;
 
-            Assigner.TheAssigner.AssignByName(slotHelperControl, slotFunctionName, regularity, regular, 0, AssignerFunctionLocation.ActiveFunction);
+            AssignerLib.Assigner.TheAssigner.AssignByName(slotHelperControl, slotFunctionName, regularity, regular, 0, AssignerFunctionLocation.ActiveFunction);
         }
 
         #region Overridden/Allowed methods
@@ -59,11 +59,11 @@ namespace PRIRORA.GraphicsAssignerLib
                 // released and the icon blanked explicitly, as no content event will follow.
                 if (effectsRackSlotId.Regularity != AssignerRegularity.Empty)
                 {
-                    Assigner.TheAssigner.AssignByName(rackHelperControl, "FXRackSlotContent", effectsRackSlotId.Regularity, effectsRackSlotId.Regular, 0, AssignerFunctionLocation.ActiveFunction);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(rackHelperControl, "FXRackSlotContent", effectsRackSlotId.Regularity, effectsRackSlotId.Regular, 0, AssignerFunctionLocation.ActiveFunction);
                 }
                 else
                 {
-                    Assigner.TheAssigner.AssignByName(rackHelperControl, "No Function", AssignerRegularity.None, 0, 0, AssignerFunctionLocation.Display);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(rackHelperControl, "No Function", AssignerRegularity.None, 0, 0, AssignerFunctionLocation.Display);
                     SendToDisplays(BlankSlotContent);
                 }
             }

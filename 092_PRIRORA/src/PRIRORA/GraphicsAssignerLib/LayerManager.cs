@@ -14,9 +14,10 @@ using PRIRORA.ProjectLib;
 using PRIRORA.RalneRen.Platform;
 using PRIRORA.Severity;
 using GraphicsAssigner;
-using PRIRORA.Options;
+using PRIRORA.NetworkTypes.Project.Commands;
 namespace PRIRORA.GraphicsAssignerLib
 {
+    using Project = PRIRORA.ProjectLib.Project;
     public class LayerManager : Singleton<LayerManager>, IProjectItem
     {
         public delegate void TileLayerReceivedDelegate(List<string> layerNames);
@@ -173,7 +174,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 m_tileLayersCtrl = new AutoEventAssignerControl("TileLayersCtrl", AssignerRegularity.Opto, 0, 0);
                 m_tileLayersCtrl.PrepareChanged += TileLayers_OnPrepareChanged;
                 m_tileLayersCtrl.DisplayChanged += TileLayers_OnDisplayChanged;
-                Assigner.TheAssigner.AssignByName(m_tileLayersCtrl, "LayerPush",
+                AssignerLib.Assigner.TheAssigner.AssignByName(m_tileLayersCtrl, "LayerPush",
                     AssignerRegularity.GraphicsAssigner, 0, 0, AssignerFunctionLocation.Screens);
             }
             if ((Flags & LayerManagerFlags.CreateOverviewLayer) != 0)
@@ -184,7 +185,7 @@ namespace PRIRORA.GraphicsAssignerLib
                     AutoEventAssignerControl showfileListener = new AutoEventAssignerControl(
                         "LayerManagerShowfileCommandStatusListener", AssignerRegularity.Opto, 0, 0);
                     showfileListener.DisplayChanged += OnShowfileCommandStatusChanged;
-                    Assigner.TheAssigner.AssignByName(showfileListener, "ShowfileCommandDetails",
+                    AssignerLib.Assigner.TheAssigner.AssignByName(showfileListener, "ShowfileCommandDetails",
                         AssignerRegularity.Rst, 0, 0, AssignerFunctionLocation.Pafl);
                     m_overviewLayer.OnLayerChanged += OnOverviewLayerChanged;
                     m_overviewLayer.OnLayerChanged += RefreshQueryLayer;
@@ -275,7 +276,7 @@ namespace PRIRORA.GraphicsAssignerLib
             m_tileInfoCtrl = new AutoEventAssignerControl("TileInfo_HelperCtrl",
                 AssignerRegularity.Opto, 0, 0);
             m_tileInfoCtrl.DisplayChanged += TileInfo_OnDisplayChanged;
-            Assigner.TheAssigner.AssignByName(
+            AssignerLib.Assigner.TheAssigner.AssignByName(
                 m_tileInfoCtrl, "Tile Information",
                 AssignerRegularity.Bypass, 0, 0, AssignerFunctionLocation.Tiles);
             m_configuredChanTiles = new List<Tuple<int, string>>();
@@ -331,7 +332,7 @@ namespace PRIRORA.GraphicsAssignerLib
                     lock (m_connectedTileIds)
                         tileIds = new List<int>(m_connectedTileIds);
                     if (tileId != null) tileIds.Remove(tileId.Value);
-                    Assigner.TheAssigner.AssignByName(m_queryPathLabelCtrl,
+                    AssignerLib.Assigner.TheAssigner.AssignByName(m_queryPathLabelCtrl,
                         "PathLabel",
                         regularity, regular, 0, AssignerFunctionLocation.Pafl);
                     List<LayerMetadata> queryLayers = CreateQueryLayerMetadata(queryResult, tileIds);
@@ -1700,6 +1701,10 @@ namespace PRIRORA.GraphicsAssignerLib
         public static readonly string s_systemLayerMetadataName = "FACT";
         public static readonly string s_userLayerMetadataName = "USER";
         public const int InvalidBayRegular = -1;
+        /// <summary>
+        /// The layer index a layer change names when the whole layer changed, from its top (layers raise it with -1).
+        /// </summary>
+        public const int Top = -1;
         private readonly AutoEventAssignerControl m_queryPathLabelCtrl;
         private readonly AutoEventAssignerControl m_restrictToSingleChannelViewCtrl;
         private bool m_restrictCtrlValid = false;

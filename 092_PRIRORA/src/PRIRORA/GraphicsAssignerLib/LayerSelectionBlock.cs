@@ -110,7 +110,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // The handler is attached before the assignment, so the control's first value after
             // Assign is not missed.
             m_layerBankSelectionCtrl.DisplayChanged += m_layerBankSelectionCtrl_DisplayChanged;
-            Assigner.TheAssigner.Assign(m_layerBankSelectionCtrl, m_getLayerBankFunc);
+            AssignerLib.Assigner.TheAssigner.Assign(m_layerBankSelectionCtrl, m_getLayerBankFunc);
 
             // Set the initial state
             HideServer();

@@ -11,6 +11,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.GraphicsAssignerLib
 {
+    using Project = PRIRORA.ProjectLib.Project;
     /// <summary>
     /// A class to display the currently-selected Path.
     /// </summary>

@@ -63,7 +63,7 @@ namespace PRIRORA.GraphicsAssignerLib
             _masterSelectedPathBlockCtrlAutoEventAssignerControl = new AutoEventAssignerControl("MasterSelectedPathBlockCtrl", AssignerRegularity.System, 0, 0);
             _masterSelectedPathBlockCtrlAutoEventAssignerControl.DisplayChanged += DeselectPreviousFunctionAndSelectFunction;
             _masterSelectedPathBlockCtrlAutoEventAssignerControl.PrepareChanged += OnPrepareChanged;
-            Assigner.TheAssigner.AssignByName(_masterSelectedPathBlockCtrlAutoEventAssignerControl, "MasterSelectedPath",
+            AssignerLib.Assigner.TheAssigner.AssignByName(_masterSelectedPathBlockCtrlAutoEventAssignerControl, "MasterSelectedPath",
                 AssignerRegularity.Extra, 0, 0, AssignerFunctionLocation.Invisible);
 
             // One invisible control per channel tile, so a tile selection is forwarded to every
@@ -74,7 +74,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 _pathSelectScreenSelectCtrlAutoEventAssignerControl =
                     new AutoEventAssignerControl(controlName, AssignerRegularity.System, 0, 0);
                 _pathSelectScreenSelectCtrlAutoEventAssignerControlList.Add(_pathSelectScreenSelectCtrlAutoEventAssignerControl);
-                Assigner.TheAssigner.AssignByName(_pathSelectScreenSelectCtrlAutoEventAssignerControl,
+                AssignerLib.Assigner.TheAssigner.AssignByName(_pathSelectScreenSelectCtrlAutoEventAssignerControl,
                     "PathSelectToScreenSelect",
                     AssignerRegularity.Channel, tileConfig.Regular, 0, AssignerFunctionLocation.Invisible);
             }

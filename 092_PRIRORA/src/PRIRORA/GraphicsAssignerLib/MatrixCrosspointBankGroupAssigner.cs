@@ -95,7 +95,7 @@ namespace PRIRORA.GraphicsAssignerLib
             AutoEventAssignerControl aeac = new AutoEventAssignerControl(ctrlGroupName + ".MatrixBankToScreenListener",
                 AssignerRegularity.Button, 0, 0);
             aeac.DisplayChanged += OnMatrixBankToScreen;
-            Assigner.TheAssigner.AssignByName(aeac, "MatrixBankToScreen",
+            AssignerLib.Assigner.TheAssigner.AssignByName(aeac, "MatrixBankToScreen",
                 AssignerRegularity.Toggled, 0, 0, AssignerFunctionLocation.ScreenA);
 
             for (int matrixOutput = AssignerRegularityHelper.Min(AssignerRegularity.Matrix);
@@ -108,7 +108,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 selectedCrosspointControls[index] = new EventAssignerControl(ctrlGroupName + ".SelectedMatrixCrosspointCtrl",
                     AssignerRegularity.Matrix, matrixOutput, 0);
                 selectedCrosspointControls[index].DisplayChanged += OnSelectedCrosspoint;
-                Assigner.TheAssigner.AssignByName(selectedCrosspointControls[index], "MatrixSelectedCrosspoint",
+                AssignerLib.Assigner.TheAssigner.AssignByName(selectedCrosspointControls[index], "MatrixSelectedCrosspoint",
                     AssignerRegularity.Matrix, matrixOutput, 0, AssignerFunctionLocation.ScreenA);
             }
         }

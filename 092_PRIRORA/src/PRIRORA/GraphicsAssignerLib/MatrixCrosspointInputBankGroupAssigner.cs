@@ -95,7 +95,7 @@ namespace PRIRORA.GraphicsAssignerLib
             AutoEventAssignerControl aeac = new AutoEventAssignerControl(ctrlGroupName + ".MatrixBankToScreenListener",
                 AssignerRegularity.Button, 0, 0);
             aeac.DisplayChanged += OnMatrixBankToScreen;
-            Assigner.TheAssigner.AssignByName(aeac, "MatrixBankToScreen",
+            AssignerLib.Assigner.TheAssigner.AssignByName(aeac, "MatrixBankToScreen",
                 AssignerRegularity.Toggled, 0, 0, AssignerFunctionLocation.ScreenA);
         }
 

@@ -72,7 +72,7 @@ namespace PRIRORA.GraphicsAssignerLib
 				AssignerRegularity.PerLocality, 0, 0 );
 		    assigner.DisplayChanged += OnOutputChannelsChanged;
 
-			Assigner.TheAssigner.AssignByName( assigner, "OutputChannels",
+			AssignerLib.Assigner.TheAssigner.AssignByName( assigner, "OutputChannels",
 				AssignerRegularity.PerMatrix, MatrixNum, 0,
 				AssignerFunctionLocation.Graphics );
 
@@ -82,7 +82,7 @@ namespace PRIRORA.GraphicsAssignerLib
 				AssignerRegularity.PerLocality, 0, 0 );
 		    assigner.DisplayChanged += OnNumInputsChanged;
 
-			Assigner.TheAssigner.AssignByName( assigner, "NumInputs",
+			AssignerLib.Assigner.TheAssigner.AssignByName( assigner, "NumInputs",
 				AssignerRegularity.PerMatrix, MatrixNum, 0,
 				AssignerFunctionLocation.Graphics );
 		}

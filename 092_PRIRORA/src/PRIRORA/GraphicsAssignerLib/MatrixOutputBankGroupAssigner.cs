@@ -90,7 +90,7 @@ namespace PRIRORA.GraphicsAssignerLib
             AutoEventAssignerControl aeac = new AutoEventAssignerControl(ctrlGroupName + ".MatrixBankToScreenListener",
                 AssignerRegularity.Button, 0, 0);
             aeac.DisplayChanged += OnMatrixBankToScreen;
-            Assigner.TheAssigner.AssignByName(aeac, "MatrixBankToScreen",
+            AssignerLib.Assigner.TheAssigner.AssignByName(aeac, "MatrixBankToScreen",
                 AssignerRegularity.Toggled, 0, 0, AssignerFunctionLocation.ScreenA);
 
             // Selection listeners are only needed when the function index follows the selected
@@ -102,7 +102,7 @@ namespace PRIRORA.GraphicsAssignerLib
                     EventAssignerControl eac = new EventAssignerControl(ctrlGroupName + ".SelectedMatrixCrosspointCtrl",
                         AssignerRegularity.Matrix, matrixOutput, 0);
                     eac.DisplayChanged += OnSelectedCrosspoint;
-                    Assigner.TheAssigner.AssignByName(eac, "MatrixSelectedCrosspoint",
+                    AssignerLib.Assigner.TheAssigner.AssignByName(eac, "MatrixSelectedCrosspoint",
                         AssignerRegularity.Matrix, matrixOutput, 0, AssignerFunctionLocation.ScreenA);
                 }
             }

@@ -84,7 +84,7 @@ namespace PRIRORA.GraphicsAssignerLib
             this.channel1Switch.DisplayChanged += this.Channel1SwitchChanged;
 
             // The first path is bound to the function id passed as path A.
-            Assigner.TheAssigner.AssignById(
+            AssignerLib.Assigner.TheAssigner.AssignById(
                 this.channel1Switch,
                 pathAFunctionId,
                 pathAFunctionId.Location);
@@ -100,7 +100,7 @@ namespace PRIRORA.GraphicsAssignerLib
             this.channel2Switch.DisplayChanged += this.Channel2SwitchChanged;
 
             // The second path is bound to the function id passed as path B.
-            Assigner.TheAssigner.AssignById(
+            AssignerLib.Assigner.TheAssigner.AssignById(
                 this.channel2Switch,
                 pathBFunctionId,
                 pathBFunctionId.Location);
@@ -117,7 +117,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // The selector switch reads an on or off light value from the function given as the
             // path selector.
-            Assigner.TheAssigner.AssignById(
+            AssignerLib.Assigner.TheAssigner.AssignById(
                 this.channelSelectSwitch,
                 pathSelectorFuntionId,
                 pathSelectorFuntionId.Location);

@@ -3,7 +3,6 @@ using System.Threading;
 using PRIRORA.AssignerGroups;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.Options;
 using PRIRORA.AssignerLib;
 using PRIRORA.UtilsLib;
 using PRIRORA.GraphicsAssignerLib;

@@ -6,7 +6,6 @@ using System.Threading;
 using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
@@ -60,7 +59,7 @@ namespace PRIRORA.GraphicsAssignerLib
 			// Create a resolver for selecting the function group.
 			m_selectedRegularityRegularControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Monitoring, 0, 0);
 			m_selectedRegularityRegularControl.DisplayChanged += OnSelectedRegularityRegularDisplayChanged;
-			Assigner.TheAssigner.AssignById(m_selectedRegularityRegularControl, selectedRegularityRegularFunctionId, selectedRegularityRegularFunctionId.Location);
+			AssignerLib.Assigner.TheAssigner.AssignById(m_selectedRegularityRegularControl, selectedRegularityRegularFunctionId, selectedRegularityRegularFunctionId.Location);
 		}
 
 		private void OnSelectedRegularityRegularDisplayChanged(object sender, ValueEventArgs v)

@@ -257,11 +257,11 @@ namespace PRIRORA.GraphicsAssignerLib
             int busRegular;
             if ( GetBusRegularAt( busIndex, out busRegular ) )
             {
-                pageFunctionGroup.SendPageFunctionGroupUpdate( currentBusRegularity, busRegular );
+                pageFunctionGroup.NavigateBuilder( currentBusRegularity, busRegular );
             } 
             else
             {
-                pageFunctionGroup.SendPageFunctionGroupUpdate( AssignerRegularity.Reserved, -1 );
+                pageFunctionGroup.NavigateBuilder( AssignerRegularity.Reserved, -1 );
             }
         }
 

@@ -68,7 +68,7 @@ namespace PRIRORA.GraphicsAssignerLib
             {
                 ThreadManager.AddAndSetDebugName("FunctionConnect");
                 // Assign the control
-                Assigner.TheAssigner.AssignByName(m_nameCtrl, m_forwardingFunctionName, AssignerRegularity.CoreIndex);
+                AssignerLib.Assigner.TheAssigner.AssignByName(m_nameCtrl, m_forwardingFunctionName, AssignerRegularity.CoreIndex);
             }
             catch(Exception ex)
             {
@@ -94,16 +94,16 @@ namespace PRIRORA.GraphicsAssignerLib
                 // a path without a meter, and those fall back to "No Function" too.
                 if (RegularityValid(data.Regularity))
                 {
-                    Assigner.TheAssigner.AssignByName(m_valueCtrl, m_displayFunctionName, data.Regularity, data.Regular, 0, AssignerFunctionLocation.SourcePath);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(m_valueCtrl, m_displayFunctionName, data.Regularity, data.Regular, 0, AssignerFunctionLocation.SourcePath);
                 }
                 else
                 {
-                    Assigner.TheAssigner.AssignByName(m_valueCtrl, "No Function", AssignerRegularity.Void, 0, 0, AssignerFunctionLocation.None);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(m_valueCtrl, "No Function", AssignerRegularity.Void, 0, 0, AssignerFunctionLocation.None);
                 }
             }
             else
             {
-                Assigner.TheAssigner.AssignByName(m_valueCtrl, "No Function", AssignerRegularity.Void, 0, 0, AssignerFunctionLocation.None);
+                AssignerLib.Assigner.TheAssigner.AssignByName(m_valueCtrl, "No Function", AssignerRegularity.Void, 0, 0, AssignerFunctionLocation.None);
             }
         }
 
@@ -326,7 +326,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Only the last path reported by the helper is kept; values of other argument types
             // are ignored.
             helper.DisplayChanged += OnFaderPathChanged;
-            Assigner.TheAssigner.AssignByName(helper, "MasterFaderPath", AssignerRegularity.CoreIndex);        
+            AssignerLib.Assigner.TheAssigner.AssignByName(helper, "MasterFaderPath", AssignerRegularity.CoreIndex);        
         }        
         #endregion
 
@@ -354,7 +354,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Looks up the selection function for the stored path and selects it, so pressing the
             // button selects the fader's path.
             MasterSelectedPathBlock block = MasterSelectedPathBlock.GetBlock();
-            DisableableAssignerFunction selectedfunc= block.GetIsSelectedFunction(m_Regularity, m_Regular);            
+            PathSelectFunction selectedfunc = block.GetIsSelectedFunction(m_Regularity, m_Regular);            
             selectedfunc.InputSelect(true);
         }
         #endregion
@@ -384,7 +384,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Create invisible helper control to track the path on the focus fader
             AssignerLib.EventAssignerControl helper = new EventAssignerControl("SelectFocusFaderPathFn.Helper", regularity, regular, index);
             helper.DisplayChanged += OnFaderPathChanged;
-            Assigner.TheAssigner.AssignByName(helper, "FocusFaderPath", AssignerRegularity.CoreIndex);
+            AssignerLib.Assigner.TheAssigner.AssignByName(helper, "FocusFaderPath", AssignerRegularity.CoreIndex);
         }
         #endregion
 
@@ -411,7 +411,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // Same selection block as the master button; only the tracked path differs.
             MasterSelectedPathBlock block = MasterSelectedPathBlock.GetBlock();
-            DisableableAssignerFunction selectedfunc = block.GetIsSelectedFunction(m_Regularity, m_Regular);
+            PathSelectFunction selectedfunc = block.GetIsSelectedFunction(m_Regularity, m_Regular);
             selectedfunc.InputSelect(true);
         }
         #endregion
@@ -433,7 +433,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // Follows the "<route> Route Names" function on the source path; the LED is lit while
             // that route has any name.
-            Assigner.TheAssigner.AssignByName(m_nameCtrl, route + " Route Names", regularity, regular, index, AssignerFunctionLocation.SourcePath);
+            AssignerLib.Assigner.TheAssigner.AssignByName(m_nameCtrl, route + " Route Names", regularity, regular, index, AssignerFunctionLocation.SourcePath);
         }
         #endregion
 

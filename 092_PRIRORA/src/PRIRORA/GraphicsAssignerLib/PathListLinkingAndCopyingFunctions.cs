@@ -11,6 +11,7 @@ using PathNumMapViewer = PRIRORA.RalneRen.Platform.PathNumberMapViewer.PathNumMa
 
 namespace PRIRORA.GraphicsAssignerLib
 {
+    using Project = PRIRORA.ProjectLib.Project;
     /// <summary>
     /// Path list switch functions with linking and copying modes.
     /// 
@@ -216,11 +217,11 @@ namespace PRIRORA.GraphicsAssignerLib
             m_suspendLinkControl.PrepareChanged += SuspendLinkState;
             m_suspendLinkControl.DisplayChanged += SuspendLinkChanged;
 
-            Assigner.TheAssigner.AssignById(m_selectedPathControl, MasterSelectedPath.FunctionId, MasterSelectedPath.FunctionId.Location);
-            Assigner.TheAssigner.AssignById(m_channelCopyControl, channelCopyFunctionId, channelCopyFunctionId.Location);
-            Assigner.TheAssigner.AssignById(m_busFeedCopyControl, busFeedCopyFunctionId, busFeedCopyFunctionId.Location);
-            Assigner.TheAssigner.AssignById(m_layerMetadataControl, layerMetadataFunctionId, layerMetadataFunctionId.Location);
-            Assigner.TheAssigner.Assign(m_suspendLinkControl, Assigner.TheAssigner.NoFunction);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_selectedPathControl, MasterSelectedPath.FunctionId, MasterSelectedPath.FunctionId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_channelCopyControl, channelCopyFunctionId, channelCopyFunctionId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_busFeedCopyControl, busFeedCopyFunctionId, busFeedCopyFunctionId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_layerMetadataControl, layerMetadataFunctionId, layerMetadataFunctionId.Location);
+            AssignerLib.Assigner.TheAssigner.Assign(m_suspendLinkControl, AssignerLib.Assigner.TheAssigner.NoFunction);
 
             // banks on screen
             m_bankOnScreenControlArgs = new Dictionary<EventAssignerControl, LayerPositionValueEventArgs>();
@@ -232,7 +233,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 var control = new EventAssignerControl("PathList.AssignBankToScreenCtrl", (AssignerRegularity)regularity, 0, screen);
                 m_bankOnScreenControlArgs.Add(control, null);
                 control.DisplayChanged += BankOnScreenControlDisplayChanged;
-                Assigner.TheAssigner.AssignById(control, id, id.Location);
+                AssignerLib.Assigner.TheAssigner.AssignById(control, id, id.Location);
             }
 
             // Disconnecting from the network server forces the mode to Disabled, which also clears
@@ -260,7 +261,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
         public void AssignToSuspendLinkFunction(NetworkFunctionId suspendFunctionId)
         {
-            Assigner.TheAssigner.AssignById(m_suspendLinkControl, suspendFunctionId, suspendFunctionId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_suspendLinkControl, suspendFunctionId, suspendFunctionId.Location);
         }
 
         private void SuspendLinkCommand()

@@ -49,7 +49,7 @@ namespace PRIRORA.GraphicsAssignerLib
             => m_switchFunctions.Values.SelectMany(pathDictionary => pathDictionary.Values);
 
         public void AssignToFunction(NetworkFunctionId pathListFunctionId)
-            => Assigner.TheAssigner.AssignById(m_pathListControl, pathListFunctionId, pathListFunctionId.Location);
+            => AssignerLib.Assigner.TheAssigner.AssignById(m_pathListControl, pathListFunctionId, pathListFunctionId.Location);
 
         protected void SetSwitchState(bool switchActive)
         {

@@ -66,7 +66,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 // called, so LastKnownLockStates follows what the control reports.
                 func.DisplayChanged += HandleLockPathDisplayChanged;
 
-                Assigner.TheAssigner.AssignByName(func,
+                AssignerLib.Assigner.TheAssigner.AssignByName(func,
                     function: "PathLockFunctions.PathLockedFunc",
                     regularity: AssignerRegularity.PhysicalSurface, regular: screenRegular, part: 0, location: AssignerFunctionLocation.AllWalls);
 

@@ -60,12 +60,12 @@ namespace PRIRORA.GraphicsAssignerLib
             {
                 // Assigning the control to the locked path's PathInUse makes that function's LED
                 // state reach SelectAssembly.
-                Assigner.TheAssigner.AssignByName(pathLockedControl, "PathInUse", CurrentRegularityRegularValue.Regularity, CurrentRegularityRegularValue.Regular, 0, AssignerFunctionLocation.System);
+                AssignerLib.Assigner.TheAssigner.AssignByName(pathLockedControl, "PathInUse", CurrentRegularityRegularValue.Regularity, CurrentRegularityRegularValue.Regular, 0, AssignerFunctionLocation.System);
             }
             else
             {
                 // Unlocking parks the control on NoFunction, so it stops receiving path displays.
-                Assigner.TheAssigner.AssignById(pathLockedControl, Assigner.TheAssigner.NoFunction.Id, AssignerFunctionLocation.Physical);
+                AssignerLib.Assigner.TheAssigner.AssignById(pathLockedControl, AssignerLib.Assigner.TheAssigner.NoFunction.Id, AssignerFunctionLocation.Physical);
             }
         }
     }

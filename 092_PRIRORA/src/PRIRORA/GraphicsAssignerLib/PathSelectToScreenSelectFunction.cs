@@ -23,14 +23,14 @@ namespace PRIRORA.GraphicsAssignerLib
             // (bay 0).
             var tileBankToScreenFunction = new NetworkFunctionId("ActualTileBankToScreen", bankToScreenRegularity, bayNumber, 0, AssignerFunctionLocation.Bay);
             _bankToScreenControl = new AutoEventAssignerControl("ActualTileBankToScreenTileCtrl", AssignerRegularity.SubFunctionBlock, 0, 0);
-            Assigner.TheAssigner.AssignById(_bankToScreenControl, tileBankToScreenFunction, tileBankToScreenFunction.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(_bankToScreenControl, tileBankToScreenFunction, tileBankToScreenFunction.Location);
 
             var screenFollowSelectMode = new NetworkFunctionId("ScreenFollowSelectMode", AssignerRegularity.AudioFluxBlock, 0, 0, AssignerFunctionLocation.Global);
             var screenSelectSelect = new AutoEventAssignerControl("ScreenFollowSelectButtonCtrl", AssignerRegularity.SubFunctionBlock, 0, 0);
             // Hooked before AssignById so a display update sent during assignment already sets
             // _enabled.
             screenSelectSelect.DisplayChanged += AttachAddin;
-            Assigner.TheAssigner.AssignById(screenSelectSelect, screenFollowSelectMode, screenFollowSelectMode.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(screenSelectSelect, screenFollowSelectMode, screenFollowSelectMode.Location);
 
             _destinationId= tileId;
             _screenSelectSelectButton = bankToScreenFunction;
@@ -65,7 +65,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // Only switches from the tile this function was built for are passed on; all others
             // are dropped.
-            if (tileSwitchValueEventArgs.OriginatingTileInfo.TileId == _destinationId)
+            if (tileSwitchValueEventArgs.TileId == _destinationId)
             {
                 _bankToScreenControl.Send(e);
             }

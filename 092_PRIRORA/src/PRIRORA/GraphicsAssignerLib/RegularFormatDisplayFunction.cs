@@ -41,7 +41,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 AutoEventAssignerControl masterRegularControl = new AutoEventAssignerControl("MasterRegularCtl", AssignerRegularity.UpDown, 0, 0);
                 masterRegularControl.DisplayChanged += OnMasterRegularDisplayChanged;
                 // The callback may fire during this call, so formatString is set first.
-                Assigner.TheAssigner.AssignByName(masterRegularControl, "FormatMaster", regularity, regular, 0, AssignerFunctionLocation.ActiveFunction);
+                AssignerLib.Assigner.TheAssigner.AssignByName(masterRegularControl, "FormatMaster", regularity, regular, 0, AssignerFunctionLocation.ActiveFunction);
             }
             else
             {

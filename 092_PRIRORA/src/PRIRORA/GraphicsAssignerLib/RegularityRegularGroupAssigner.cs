@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Threading;
 using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerLib;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.NetworkTypes;
@@ -46,7 +45,7 @@ namespace PRIRORA.GraphicsAssignerLib
 			m_selectedRegularityRegularControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Monitoring, 0, 0);
 			m_selectedRegularityRegularControl.PrepareChanged += m_selectedRegularityRegularControl_PrepareChanged;
 			m_selectedRegularityRegularControl.DisplayChanged += OnSelectedRegularityRegularDisplayChanged;
-			Assigner.TheAssigner.AssignById(m_selectedRegularityRegularControl, selectedRegularityRegularFunctionId, selectedRegularityRegularFunctionId.Location);
+			AssignerLib.Assigner.TheAssigner.AssignById(m_selectedRegularityRegularControl, selectedRegularityRegularFunctionId, selectedRegularityRegularFunctionId.Location);
 
 			if (startAssignmentThread)
 			{

@@ -12,7 +12,7 @@ namespace PRIRORA.GraphicsAssignerLib
         public SelectedRegularityRegularFunction(string functionName, AssignerRegularity functionRegularity = AssignerRegularity.Global,
             int functionRegular = 0, int functionIndex = 0) : base(functionName,
                 functionRegularity, functionRegular, functionIndex, DisplayAs.PathDisplay, _value, InputValidity.OnOff, OutputValidity.OnOff, DisplayUnits.None,
-            LedColourType.NoDisplay, supportsControllableLeds: true)
+            LedColourType.NoDisplay, addFunction: true)
         {
             this.AddLegend("Sel");
         }

@@ -24,8 +24,9 @@ namespace PRIRORA.GraphicsAssignerLib
         /// <param name="toggleSelect">if set to <c>true</c> [toggle select].</param>
         /// <param name="baseColour">The base colour.</param>
         /// <param name="allowSwitchOff">Whether a switch-off input deselects the function; defaults to <paramref name="toggleSelect"/>.</param>
+        /// <param name="persisted">Whether the owner restores the selection with the project.</param>
         public SelectionFunction(string name, int regular, AssignerRegularity regularity, int index, bool selected = false,
-        bool toggleSelect = false, LedColourType baseColour = LedColourType.NoDisplay, bool? allowSwitchOff = null) : base(name, regularity, regular, index, DisplayAs.BistableLed,
+        bool toggleSelect = false, LedColourType baseColour = LedColourType.NoDisplay, bool? allowSwitchOff = null, bool persisted = false) : base(name, regularity, regular, index, DisplayAs.BistableLed,
             selected ? (ValueEventArgs)LedValueEventArgs.On : LedValueEventArgs.Off, InputValidity.OnOff, OutputValidity.OnOff, DisplayUnits.None, baseColour, true)
         {
             m_Selected = selected;
@@ -34,6 +35,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // When allowSwitchOff is left null it follows toggleSelect, so toggle buttons accept
             // switch-off inputs by default and momentary ones ignore them.
             m_allowSwitchOff = allowSwitchOff ?? toggleSelect;
+            Persisted = persisted;
 
         }
 
@@ -43,6 +45,11 @@ namespace PRIRORA.GraphicsAssignerLib
         /// Occurs when [on select].
         /// </summary>
         public event OnSelectDelegate OnSelect;
+
+        /// <summary>
+        /// Whether the owner restores the selection with the project (the focus fader path's selections).
+        /// </summary>
+        public bool Persisted { get; }
 
         /// <summary>
         /// Occurs when the selection state changes.

@@ -110,7 +110,7 @@ namespace PRIRORA.GraphicsAssignerLib
             assigner.DisplayChanged += this.SelectionSwitchChanged;
 
             // Bound locally, because the selector function is created in this process.
-            Assigner.TheAssigner.AssignById(
+            AssignerLib.Assigner.TheAssigner.AssignById(
                 assigner,
                 this.pathSelectorFunction.Id,
                 AssignerFunctionLocation.Local);

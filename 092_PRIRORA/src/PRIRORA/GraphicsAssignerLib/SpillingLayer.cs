@@ -183,7 +183,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // Unassigning first stops further member-list callbacks from repopulating the slots
             // after they are cleared below.
-            Assigner.TheAssigner.AssignByName(spillHelperControl, "No Function", AssignerRegularity.None, 0, 0, AssignerFunctionLocation.Display);
+            AssignerLib.Assigner.TheAssigner.AssignByName(spillHelperControl, "No Function", AssignerRegularity.None, 0, 0, AssignerFunctionLocation.Display);
 
             lock (spilledSlaves)
             {
@@ -229,7 +229,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             if (AssignerRegularityHelper.IsMasterRegularity(spilledRegularity))
             {
-                Assigner.TheAssigner.AssignByName(spillHelperControl, "FormatSlaves", spilledRegularity, spilledRegular, 0, AssignerFunctionLocation.ActiveFunction);
+                AssignerLib.Assigner.TheAssigner.AssignByName(spillHelperControl, "FormatSlaves", spilledRegularity, spilledRegular, 0, AssignerFunctionLocation.ActiveFunction);
             }
             else
             {

@@ -10,7 +10,7 @@ namespace PRIRORA.GraphicsAssignerLib
     {
         public StoredSwitchFunction(string name, AssignerRegularity regularity, int regular, int index, string[] legends,
             bool initValue)
-            : base(new BoolValueEventArgs(initValue), storeArgs: false)
+            : base(new BoolValueEventArgs(initValue), excludeFromLinking: false)
         {
             SetFunctions(
                 new SwitchGenericAssignerFunction(name, regularity, regular, index, legends, this),

@@ -123,11 +123,11 @@ namespace PRIRORA.GraphicsAssignerLib
             }
 
             // set up 'AssignBankToTile' to this object by sending standard event
-            AutoEventAssignerControl assignBankCtrl = new AutoEventAssignerControl("AssignBankToTileCtl", AssignerRegularity.Ctl, 0, 0);
+            AutoEventAssignerControl assignBankCtrl = new AutoEventAssignerControl("AssignBankToTileCtl", AssignerRegularity.Ctl, tileBayNumber, 0);
             assignBankCtrl.DisplayChanged += GuiBankAssignBankToTile_DisplayChanged;
             // The bay number is the regular, so each bay receives only its own AssignBankToTile
             // updates.
-            Assigner.TheAssigner.AssignByName(assignBankCtrl, "AssignBankToTile", AssignerRegularity.DecIncRegularity, tileBayNumber, 0, AssignerFunctionLocation.System);
+            AssignerLib.Assigner.TheAssigner.AssignByName(assignBankCtrl, "AssignBankToTile", AssignerRegularity.DecIncRegularity, tileBayNumber, 0, AssignerFunctionLocation.System);
         }
 
         #endregion
@@ -329,7 +329,7 @@ namespace PRIRORA.GraphicsAssignerLib
         /// </summary>
         private void DoAssignBankThread()
         {
-            ThreadManager.Add(null);        // marks thread as critical thread
+            ThreadManager.Add((string)null);        // marks thread as critical thread
             UpdateInfo l_updateInfo = new UpdateInfo();
             // WaitOne without a timeout only returns true, so this background thread loops for the
             // life of the process.

@@ -1054,7 +1054,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 bankToScreenControl = new AutoEventAssignerControl(tileConfigBlock.name + "BankToScreenControl",
                     AssignerRegularity.None, 0, 0);
                 bankToScreenControl.DisplayChanged += OnControlDisplayChanged;
-                Assigner.TheAssigner.AssignByName(bankToScreenControl, "AssignGuiBankToScreen",
+                AssignerLib.Assigner.TheAssigner.AssignByName(bankToScreenControl, "AssignGuiBankToScreen",
                     AssignerRegularity.Any, 0, tileConfigBlock.channelViewNum,
                     AssignerFunctionLocation.SignalNameDictionary);
             }

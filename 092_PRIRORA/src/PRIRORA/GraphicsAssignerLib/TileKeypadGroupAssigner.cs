@@ -50,7 +50,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             var keyboardVisibleCtrl = new AutoEventAssignerControl(ctrlGroup.Name + ".KeyboardVisibleListener", AssignerRegularity.All);
             keyboardVisibleCtrl.DisplayChanged += HandleKeyboardVisibleDisplay;
-            Assigner.TheAssigner.AssignByName(keyboardVisibleCtrl, "Keyboard.Visible", AssignerRegularity.Keyboard, 0, 0, AssignerFunctionLocation.All);
+            AssignerLib.Assigner.TheAssigner.AssignByName(keyboardVisibleCtrl, "Keyboard.Visible", AssignerRegularity.Keyboard, 0, 0, AssignerFunctionLocation.All);
             // Lock state starts unknown and unlocked; the lock LED is ignored until a prepare
             // event reports the output as valid.
             m_keypadSoftlockMode = OutputValidity.Unknown;
@@ -58,7 +58,7 @@ namespace PRIRORA.GraphicsAssignerLib
             var keypadLockCtrl = new AutoEventAssignerControl(ctrlGroup.Name + ".KeypadLockToUserKeysListener", AssignerRegularity.All);
             keypadLockCtrl.PrepareChanged += HandleKeypadSoftlockModePrepared;
             keypadLockCtrl.DisplayChanged += HandleKeypadSoftlockModeDisplay;
-            Assigner.TheAssigner.AssignByName(keypadLockCtrl, "KeypadLockMode", AssignerRegularity.Console, 0, 0, AssignerFunctionLocation.Core);
+            AssignerLib.Assigner.TheAssigner.AssignByName(keypadLockCtrl, "KeypadLockMode", AssignerRegularity.Console, 0, 0, AssignerFunctionLocation.Core);
         }
 
         /// <summary>

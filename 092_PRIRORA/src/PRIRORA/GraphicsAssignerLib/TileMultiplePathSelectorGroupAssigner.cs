@@ -77,19 +77,19 @@ namespace PRIRORA.GraphicsAssignerLib
 			var selectedPathAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
 			selectedPathAssignerControl.DisplayChanged += this.OnSelectedPathChanged;
 
-			Assigner.TheAssigner.AssignById(selectedPathAssignerControl, selectedPathFunctionId, selectedPathFunctionId.Location);
+			AssignerLib.Assigner.TheAssigner.AssignById(selectedPathAssignerControl, selectedPathFunctionId, selectedPathFunctionId.Location);
 
 
 			var assignedPathAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
 			assignedPathAssignerControl.DisplayChanged += this.OnAssignedPathChanged;
 
-			Assigner.TheAssigner.AssignById(assignedPathAssignerControl, assignedPathFunctionId, assignedPathFunctionId.Location);
+			AssignerLib.Assigner.TheAssigner.AssignById(assignedPathAssignerControl, assignedPathFunctionId, assignedPathFunctionId.Location);
 
 
 			var inAssignModeAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
 			inAssignModeAssignerControl.DisplayChanged += this.OnInAssignModeChanged;
 
-			Assigner.TheAssigner.AssignById(inAssignModeAssignerControl, inAssignModeFunctionId, inAssignModeFunctionId.Location);
+			AssignerLib.Assigner.TheAssigner.AssignById(inAssignModeAssignerControl, inAssignModeFunctionId, inAssignModeFunctionId.Location);
 
 			if (faderLockStateFunctionId != null)
 			{
@@ -97,7 +97,7 @@ namespace PRIRORA.GraphicsAssignerLib
 				var faderLockStateAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
 				faderLockStateAssignerControl.DisplayChanged += this.OnFaderLockStateChanged;
 
-				Assigner.TheAssigner.AssignById(faderLockStateAssignerControl, faderLockStateFunctionId, faderLockStateFunctionId.Location);
+				AssignerLib.Assigner.TheAssigner.AssignById(faderLockStateAssignerControl, faderLockStateFunctionId, faderLockStateFunctionId.Location);
 			}
 
 			if (queryEvents != null)
@@ -108,7 +108,7 @@ namespace PRIRORA.GraphicsAssignerLib
 				var queryAssignableControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
 				queryAssignableControl.DisplayChanged += this.OnShowQueryOnFocusFaderChanged;
 
-				Assigner.TheAssigner.AssignByName(queryAssignableControl, "ShowQueryOnFocusFader", AssignerRegularity.Master, 0, 0, AssignerFunctionLocation.UToS);
+				AssignerLib.Assigner.TheAssigner.AssignByName(queryAssignableControl, "ShowQueryOnFocusFader", AssignerRegularity.Master, 0, 0, AssignerFunctionLocation.UToS);
 			}
 		}
 

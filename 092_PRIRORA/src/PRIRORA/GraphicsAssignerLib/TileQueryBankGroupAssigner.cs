@@ -36,7 +36,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             var ctrlFocus = new AutoEventAssignerControl("TileQueryBankAssigner.QueryToFocusCtrl", AssignerRegularity.All);
             ctrlFocus.DisplayChanged += HandleQueryToFocusCtrl;
-            Assigner.TheAssigner.AssignByName(ctrlFocus, "ShowQueryOnFocusFader", AssignerRegularity.Console, 0, 0, AssignerFunctionLocation.All);
+            AssignerLib.Assigner.TheAssigner.AssignByName(ctrlFocus, "ShowQueryOnFocusFader", AssignerRegularity.Console, 0, 0, AssignerFunctionLocation.All);
         }
 
         private void HandleQueryToFocusCtrl(object sender, ValueEventArgs args)

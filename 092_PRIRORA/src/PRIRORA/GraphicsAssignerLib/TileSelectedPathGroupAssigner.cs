@@ -80,7 +80,7 @@ namespace PRIRORA.GraphicsAssignerLib
             m_keyControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.All);
             m_keyControl.DisplayChanged += HandleKeyValueRegularityRegularDisplay;
 
-            Assigner.TheAssigner.AssignById(m_keyControl, selectedPathFunctionId, selectedPathFunctionId.Location);
+            AssignerLib.Assigner.TheAssigner.AssignById(m_keyControl, selectedPathFunctionId, selectedPathFunctionId.Location);
         }
 
         public void SetTestMode(bool inTestMode)

@@ -1,3 +1,4 @@
+using System;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.UtilsLib;
@@ -21,6 +22,15 @@ namespace PRIRORA.IODevice
         /// Maps the usual start number of eight inputs/outputs to most devices.
         /// </summary>
         public const ushort FirstIONumber = 1;
+
+        /// <summary>
+        /// The domain already published at <paramref name="address"/>, so a rebuild reuses it;
+        /// else the one <paramref name="create"/> makes (the KVM card proxy's builder, 110).
+        /// </summary>
+        protected static T UnregisterControl<T>(Address address, Func<T> create) where T : Domain
+        {
+            return NetManager.Instance.Domains.GetDomain(address) as T ?? create();
+        }
     }
 }
 

@@ -19,6 +19,7 @@ using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
 
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 #endregion
 
@@ -267,7 +268,7 @@ namespace PRIRORA.KvmCardProxy
         /// </returns>
         public HashSet<KvmCardProxy> ForceMainSurfaceKvmCardProxies(HashSet<short> connectionIds)
         {
-            // Ensures a proxy exists for every given connection on the live connection mode; IDs
+            // Ensures a proxy exists for every given connection in the network connectivity mode; IDs
             // already in the table are left untouched.
             logger.TraceEvent(TraceEventType.Information, 0, "Forcing main surface KVM card proxies for connection IDs: {0}.", connectionIds.AsString(false, false, ",", null, null));
             Func<SurfaceId, string, KvmCardProxy> addCardAction;
@@ -286,7 +287,7 @@ namespace PRIRORA.KvmCardProxy
             List<KvmCardProxy> newOrChangedcards;
             lock (classObject)
             {
-                Func<short, SurfaceId> resolve = (short i) => new SurfaceId(ConnectivityMode.LiveConnectionMode, i);
+                Func<short, SurfaceId> resolve = (short i) => new SurfaceId(ConnectivityMode.Network, i);
 
                 // Snapshot of the keys taken before adding, so the query does not test against a
                 // table it is modifying.
@@ -341,7 +342,7 @@ namespace PRIRORA.KvmCardProxy
         private global::KvmCardProxy.VirtualKvmCardProxy AddVirtualKvmCardProxy(short connectionIndex, [CallerMemberName]string method = null)
         {
             // Check that a card for this index does not already exist.
-            var hostSurfaceId = new SurfaceId(ConnectivityMode.LiveConnectionMode, connectionIndex);
+            var hostSurfaceId = new SurfaceId(ConnectivityMode.Network, connectionIndex);
             if (cardTable.ContainsKey(hostSurfaceId))
             {
                 throw new ArgumentException("A KVM is already registered against the provided conection index for the main surface.", nameof(connectionIndex));
@@ -514,7 +515,7 @@ namespace KvmCardProxy
         protected override void BuildAndRegisterGpiIO(IEnvironment environment, SubHost gpiSubHostDomain, ushort ioNumber)
         {
             // Register GPI IO hardware.
-            if (surfaceId.ConnectivityMode == ConnectivityMode.LiveConnectionMode)
+            if (surfaceId.ConnectivityMode == ConnectivityMode.Network)
             {
                 gpiIo.PublishQueue(environment, gpiSubHostDomain, ioNumber);
             }
@@ -604,7 +605,7 @@ namespace KvmCardProxy
             // One component per channel, numbered from 1, e.g. 12 channels give ports 1 to 12.
             Component[] components = Enumerable.Range(1, GetChannelCount(ioFamilyProfile))
                 .Select(i => (ushort)i)
-                .Select(i => UnregisterControl(io.Address.CreateNested(i, IoStyle.Gpo), () => CreateComponent(io, i)))
+                .Select(i => UnregisterControl(io.Address.CreateNested(i, IoStyle.None), () => CreateComponent(io, i)))
                 .ToArray();
 
             return new[] { new DeviceIO(io, components) };           
@@ -618,14 +619,14 @@ namespace KvmCardProxy
         {
             PriroraAssert.Assert(ioFamilyProfile != null);
 
-            return new Io(ioFamilyProfile.Slot, this.ioKey, ioFamilyProfile.IoStyle, this.ioKey.ToString(CultureInfo.InvariantCulture), Signals.LogOnly, IO_FIRMWARE_VERSION);
+            return new Io(ioFamilyProfile.Slot, this.ioKey, ioFamilyProfile.IoStyle, this.ioKey.ToString(CultureInfo.InvariantCulture), Signals.Gpi, IO_FIRMWARE_VERSION);
         }
 
         private Component CreateComponent(Io controlHost, ushort portNo)
         {
             PriroraAssert.Assert(controlHost != null);
 
-            return new Component(controlHost, portNo, portNo.ToString(CultureInfo.InvariantCulture), Signals.LogOnly, IO_FIRMWARE_VERSION);
+            return new Component(controlHost, portNo, portNo.ToString(CultureInfo.InvariantCulture), Signals.Gpi, IO_FIRMWARE_VERSION);
         }
 
         public const int IO_FIRMWARE_VERSION = int.MaxValue;
@@ -659,8 +660,8 @@ namespace KvmCardProxy
             {
                 // Only these two styles have a channel count; any other style throws, so a profile
                 // of another style cannot be built.
-                case IoStyle.ScreenTally: return 12;
-                case IoStyle.ClockLinkOut: return 12;
+                case IoStyle.Input: return 12;
+                case IoStyle.Output: return 12;
             }
 
             throw new InvalidOperationException("Invalid I/O style");

@@ -16,7 +16,11 @@ namespace PRIRORA.MeterSlotsLib
         // maximum of the two)
         public enum MultiSlotCombinationMethod
         {
-            Min, Max
+            Min, Max,
+            /// <summary>The mean of the entries' values.</summary>
+            Average,
+            /// <summary>The value of the first entry that has a reading; NullValue when none has.</summary>
+            FirstOfVisibleInputs
         }
 
         // Conversion methods for raw meter values:
@@ -32,7 +36,13 @@ namespace PRIRORA.MeterSlotsLib
             PowerToLoudness,
             /// <summary>If m is an input value, converted value is 20*m/ln(10)</summary>
             /// <remarks>Used for converting input values in the natural logarithm to decibels</remarks>
-            NaturalLogToDb
+            NaturalLogToDb,
+            /// <summary>If m is an input value, converted value is 10*log(m)</summary>
+            /// <remarks>Used for input values taken as power</remarks>
+            ConvertDb10,
+            /// <summary>The sum, the maximum, the mean and the highest of an entry's slot values: each entry is
+            /// one slot, so its value is taken as it is</summary>
+            Sum, Max, Mean, MaxSlot
         }
 
         private SingleMeterBarInfo _meterInfo = null;
@@ -108,6 +118,9 @@ namespace PRIRORA.MeterSlotsLib
                     // For example, a power of 0.01 gives -0.691 - 20 = -20.691.
                     return -0.691 + 10.0 * Math.Log10(rawValue);
 
+                case SlotValueConversionMethod.ConvertDb10:
+                    return 10.0 * Math.Log10(rawValue);
+
                 case SlotValueConversionMethod.NaturalLogToDb:
                     // Scales natural-log units by 20/ln(10), about 8.686; for example, 1.0 becomes
                     // about 8.686 dB.
@@ -127,6 +140,9 @@ namespace PRIRORA.MeterSlotsLib
             // Because the combined value starts at NullValue, Min never reports above it and Max
             // never below it; an unread meter gives NullValue.
             double max = NullValue;    // Combined level
+            double sum = 0.0;          // Average: the values added up, and how many
+            int count = 0;
+            bool firstFound = false;   // FirstOfVisibleInputs: an entry with a reading was taken
 
             var meterInfo = MeterInfo;
             if (meterInfo != null  &&  meterInfo.MeterEntries != null)
@@ -149,7 +165,23 @@ namespace PRIRORA.MeterSlotsLib
                     {
                         max = convertedValue;
                     }
+                    else if (CombinationMethod == MultiSlotCombinationMethod.Average)
+                    {
+                        sum += convertedValue;
+                        count++;
+                    }
+                    else if ((CombinationMethod == MultiSlotCombinationMethod.FirstOfVisibleInputs) &&
+                             !firstFound && !double.IsNaN(newValue))
+                    {
+                        max = convertedValue;
+                        firstFound = true;
+                    }
                 }
+            }
+
+            if (CombinationMethod == MultiSlotCombinationMethod.Average && count > 0)
+            {
+                max = sum / count;
             }
 
             Value = max;

@@ -24,5 +24,14 @@ namespace PRIRORA.NetworkTypes
         AppLocal = Local,
         // A control of this process that the application view controller (003) assigns by name.
         Glue = Local,
+        // Named by the graphics assigner (092).
+        DisplayConsole = 10,
+        EtmsMachineLocation,
+        Nominal,
+        None,
+        Normal,
+        Stpd,
+        // The access control screens' controls (002).
+        OnScreen,
     }
 }

@@ -16,5 +16,11 @@ namespace PRIRORA.NetworkTypes
         {
             return channelViewControlLocations;
         }
+
+        /// <summary>True for the control location of a channel view (the graphics assigner, 092).</summary>
+        public static bool IsAChannelViewLocation(this AssignerControlLocation location)
+        {
+            return System.Array.IndexOf(channelViewControlLocations, location) >= 0;
+        }
     }
 }

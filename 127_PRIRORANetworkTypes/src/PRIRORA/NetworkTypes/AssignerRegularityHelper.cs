@@ -15,9 +15,23 @@ namespace PRIRORA.NetworkTypes
             { AssignerRegularity.Midi, new KeyValuePair<int, int>(1, 20) },
             // The DAW control ports, 1 to 8 (059 CallbackDawActionHandler).
             { AssignerRegularity.BccTransportSocket, new KeyValuePair<int, int>(1, 8) },
+            // The channels of the DAW control ports (060 DawPortChanMapping), 8 on each of the 8 ports.
+            { AssignerRegularity.JogDawControlMidiPorts, new KeyValuePair<int, int>(0, 63) },
             // The project's client slots, from 1: the one local slot and the remote slots.
             { AssignerRegularity.LocalClient, new KeyValuePair<int, int>(1, 1) },
             { AssignerRegularity.RemoteClient, new KeyValuePair<int, int>(1, 2) },
+            // The graphics assigner's (092) layers of a tile and banks of a layer, 1 to 5 each (the layer
+            // manager menu, 196, pages 5 layers by 5 banks), under each name it uses for them.
+            { AssignerRegularity.Bank, new KeyValuePair<int, int>(1, 5) },
+            { AssignerRegularity.Layer, new KeyValuePair<int, int>(1, 5) },
+            { AssignerRegularity.RegularInBank, new KeyValuePair<int, int>(1, 5) },
+            { AssignerRegularity.BankIndex, new KeyValuePair<int, int>(1, 5) },
+            { AssignerRegularity.BankDisplay, new KeyValuePair<int, int>(1, 5) },
+            // The KVM controls (110 KvmControlManager, 109's KVM command function), one per connection
+            // index: in the server network mode the node's own (the one local slot), in the client
+            // mode the remote client slots.
+            { AssignerRegularity.KVM_Card_Command_Control_From_Server, new KeyValuePair<int, int>(1, 1) },
+            { AssignerRegularity.KVM_Card_Command_Control_From_A_Client, new KeyValuePair<int, int>(1, 2) },
         };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>
@@ -101,6 +115,66 @@ namespace PRIRORA.NetworkTypes
         public static bool IsDry(this AssignerRegularity regularity)
         {
             return dryRegularities.Contains(regularity);
+        }
+
+        /// <summary>The zero-based position of a regular in its regularity's range; the inverse of ToRegular.</summary>
+        public static int ToIndex(AssignerRegularity regularity, int regular)
+        {
+            return regular - Min(regularity);
+        }
+
+        /// <summary>How many valid regulars a regularity has; 0 for one without regulars.</summary>
+        public static int NumRegulars(AssignerRegularity regularity)
+        {
+            return Max(regularity) - Min(regularity) + 1;
+        }
+
+        /// <summary>Long label of a regularity: its name with a space before each inner capital, such as "Input Channel".</summary>
+        public static string LongLabel(AssignerRegularity regularity)
+        {
+            var name = regularity.ToString();
+            var label = new System.Text.StringBuilder(name.Length + 4);
+            for (int i = 0; i < name.Length; i++)
+            {
+                if (i > 0 && char.IsUpper(name[i]) && char.IsLower(name[i - 1]))
+                    label.Append(' ');
+                label.Append(name[i]);
+            }
+            return label.ToString();
+        }
+
+        /// <summary>True for a regularity that other (slave) regularities follow.</summary>
+        public static bool IsMasterRegularity(AssignerRegularity regularity)
+        {
+            return masters.ContainsValue(regularity);
+        }
+
+        /// <summary>Each wet path kind and its dry form.</summary>
+        private static readonly Dictionary<AssignerRegularity, AssignerRegularity> dryForms = new Dictionary<AssignerRegularity, AssignerRegularity>
+        {
+            { AssignerRegularity.InputChannel, AssignerRegularity.DryInputChannel },
+            { AssignerRegularity.Aux, AssignerRegularity.DryAux },
+            { AssignerRegularity.Stem, AssignerRegularity.DryStem },
+            { AssignerRegularity.Master, AssignerRegularity.DryMaster },
+            { AssignerRegularity.OcpInputChannel, AssignerRegularity.OcpDryInputChannel },
+            { AssignerRegularity.OcpAux, AssignerRegularity.OcpDryAux },
+            { AssignerRegularity.OcpStem, AssignerRegularity.OcpDryStem },
+            { AssignerRegularity.OcpMaster, AssignerRegularity.OcpDryMaster },
+        };
+
+        /// <summary>The dry form of a wet path kind; any other regularity is returned as it is.</summary>
+        public static AssignerRegularity ToDry(AssignerRegularity regularity)
+        {
+            return dryForms.TryGetValue(regularity, out var dry) ? dry : regularity;
+        }
+
+        /// <summary>The wet form of a dry path kind; any other regularity is returned as it is.</summary>
+        public static AssignerRegularity FromDry(AssignerRegularity regularity)
+        {
+            foreach (var pair in dryForms)
+                if (pair.Value == regularity)
+                    return pair.Key;
+            return regularity;
         }
     }
 }

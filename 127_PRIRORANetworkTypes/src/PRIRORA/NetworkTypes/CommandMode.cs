@@ -13,6 +13,10 @@ namespace PRIRORA.NetworkTypes
         Save,
         Shutdown,
         Browser,
+        // Named by the graphics assigner (092).
+        CommandGraphics,
+        Disconnected,
+        HardwareControl,
     }
 
     public class CommandModeChangedEventArgs : EventArgs

@@ -17,5 +17,7 @@ namespace PRIRORA.NetworkTypes
         Network,
         MAIN = Local,
         Remote = Preview,
+        // Named by the graphics assigner (092).
+        ISOLATING = Isolated,
     }
 }

@@ -65,6 +65,9 @@ namespace PRIRORA.NetworkTypes
         // The application view controller's functions (003).
         Units,
         Quanta,
+        // The KVM card proxy (110): its KVM functions, and its card and proxy information functions.
+        OneValuePerSetLevel,
+        Square,
         Auto = Native,
         Unknown = DisplayUnitsUnknown,
         Default = Native,
@@ -79,5 +82,19 @@ namespace PRIRORA.NetworkTypes
         INCHES = Inches,
         // The tiles' test functions (162).
         Sec = Seconds,
+        // The KVM card proxy's GPIO drivers (110).
+        AUTO = Native,
+        // Named by the graphics assigner (092).
+        Any = 56,
+        Discrete,
+        Hex,
+        Int,
+        Led,
+        Num,
+        Numbers,
+        NO_UNITS = None,
+        // The keyboard and mouse emulation functions (161): a soft key's on/off, and a mouse scroll's clicks.
+        Bool = Boolean,
+        Scroll = 200,
     }
 }

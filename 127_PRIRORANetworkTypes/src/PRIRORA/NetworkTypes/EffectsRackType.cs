@@ -184,5 +184,9 @@ namespace PRIRORA.NetworkTypes
         // The 10 band EQ rack (190 EqControlViewModel).
         SSXT,
         EffectsRackNone = None,
+        // Named by the graphics assigner (092).
+        Empty = 178,
+        NotSet,
+        Other,
     }
 }

@@ -71,5 +71,34 @@ namespace PRIRORA.NetworkTypes
         Validating = InputValid,
         // Not valid, as the application view controller's display list function (003) names it.
         NotValid = InputInvalid,
+        // The KVM card proxy (110): its KVM command function takes no input, its connection function
+        // and GPI driver need it, and its GPO driver's function may be written.
+        Forbidden = InputInvalid,
+        Required = InputValid,
+        ANY = InputValid,
+        WRITEABLE_FUNCTION = InputValid,
+        // Named by the graphics assigner (092).
+        AlwaysInvalid = InputInvalid,
+        AnySwitch = InputValid,
+        Control = InputValid,
+        Fixed = InputValid,
+        InputOff = InputInvalid,
+        InputOn = InputValid,
+        Int = InputValid,
+        InvalidAlwaysWrite = InputValid,
+        InvalidInputSignal = InputInvalid,
+        NoValidation = InputValid,
+        None = InputValid,
+        NotUsed = InputInvalid,
+        Number = InputValid,
+        OnOff = InputValid,
+        Optional = InputOptional,
+        Real = InputValid,
+        Speed = InputValid,
+        String = InputValid,
+        WRITE_VALID = InputValid,
+        // The kinds of input the keyboard and mouse emulation functions (161) take: a soft key's push, a mouse scroll.
+        Pot = InputValid,
+        Scroll = InputValid,
     }
 }

@@ -58,5 +58,21 @@ namespace PRIRORA.NetworkTypes
         OFF = Off,
         // The white the tiles' test functions (162) light.
         BrightWhite = White,
+        // The KVM card proxy (110): its GPIO drivers' functions, and its card and proxy information
+        // functions.
+        DEFAULT = Default,
+        Undefined = NotSet,
+        // Named by the graphics assigner (092).
+        BarBright = 42,
+        Bicolour,
+        DarkClear,
+        FixColour,
+        FromLedStatus,
+        Unused,
+        Webserver,
+        LED_COLOUR_DEFAULT = Default,
+        LedOff = Off,
+        NoColour = None,
+        NoDisplay = None,
     }
 }

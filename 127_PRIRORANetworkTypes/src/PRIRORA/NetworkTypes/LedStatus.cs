@@ -42,5 +42,18 @@ namespace PRIRORA.NetworkTypes
         FlashDisplayStatusOn = Flash,
         FlashFastDisplayStatusOn = FlashOnOffFast,
         Soaking = SolidDisplayStatusDim,
+        // Named by the graphics assigner (092).
+        FlashB = 17,
+        FlashC,
+        PressRelease,
+        BlinkFast = FlashOnOffFast,
+        Enabled = On,
+        FlashingOn = Flash,
+        LEDFlash = Flash,
+        LEDOn = On,
+        LED_OFF = Off,
+        Light = On,
+        OFF = Off,
+        ON = On,
     }
 }

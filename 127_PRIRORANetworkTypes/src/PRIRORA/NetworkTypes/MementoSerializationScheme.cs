@@ -11,5 +11,10 @@ namespace PRIRORA.NetworkTypes
 
         /// <summary>Raw data of a version 1 show file, stored as it was read.</summary>
         BinaryV1,
+        // Named by the graphics assigner (092).
+        DataContractSerialization = Lz4Compressed,
+        NotSpecified = Lz4Compressed,
+        ProgObjectFlag = Lz4Compressed,
+        Xml = Lz4Compressed,
     }
 }

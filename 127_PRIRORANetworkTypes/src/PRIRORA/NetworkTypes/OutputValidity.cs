@@ -37,6 +37,10 @@ namespace PRIRORA.NetworkTypes
         None,
         // A function whose output goes only to the controls of this program, not to panel displays (003).
         InternalOnly,
+        // A level's output that is there but muted, or that carries no signal (094's pan width bar draws it at
+        // its narrowest).
+        Muted,
+        NotSignal,
         Enable = OutputValid,
         Unknown = OutputValidUnknown,
         Indifferent = OutputValidUnknown,
@@ -75,5 +79,36 @@ namespace PRIRORA.NetworkTypes
         Validating = OutputValid,
         // Not valid, as the application view controller's registration function (003) names it.
         NotValid = OutputInvalid,
+        // As the assigner's level and pan views (094) name them: a complete (valid) output, and the undefined
+        // state before any output.
+        Complete = OutputValid,
+        UnderDefined = OutputValidUnknown,
+        // The KVM card proxy (110): its KVM command function and GPIO drivers send, its connection
+        // function does not.
+        Allowed = OutputValid,
+        Forbidden = OutputInvalid,
+        ANY = OutputValid,
+        // Named by the graphics assigner (092).
+        DeepReadOnly = 24,
+        Int,
+        InvalidAlwaysWrite,
+        LatchOnly,
+        LedSwitch,
+        LongTrue,
+        Mandatory,
+        Number,
+        NumberNoRange,
+        OnOff,
+        Passive,
+        Real,
+        String,
+        WRITE_READ_VALUE,
+        NOT_VALID = OutputInvalid,
+        OutputOff = OutputInvalid,
+        OutputOn = OutputValid,
+        Yes = OutputValid,
+        // The keyboard and mouse emulation functions (161): a soft key's on/off LED, a mouse scroll.
+        Bool = OutputValid,
+        Scroll = OutputValid,
     }
 }

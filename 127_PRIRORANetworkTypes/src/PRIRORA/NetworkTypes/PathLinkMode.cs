@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes
     public enum PathLinkMode
     {
         // Members are added by the parts that name them.
+        // Named by the graphics assigner (092).
+        Disabled,
+        BusFeedCopy,
+        LayerMetadata,
+        SourcePath,
     }
 }

@@ -4,5 +4,11 @@ namespace PRIRORA.NetworkTypes
     public enum PathSelectMode
     {
         // Members are added by the parts that name them.
+        // Named by the graphics assigner (092).
+        Nothing,
+        Bank,
+        Folding,
+        LayerMetadata,
+        Rank,
     }
 }

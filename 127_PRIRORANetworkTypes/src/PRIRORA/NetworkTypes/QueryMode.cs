@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum QueryMode
     {
         // Members are added by the parts that name them.
+        // Named by the graphics assigner (092).
+        Compressed,
+        Expanded,
     }
 }

@@ -32,5 +32,9 @@ namespace PRIRORA.NetworkTypes
         One = Internal1,
         AppView = Internal1,
         UserKeyScreen = Internal3,
+        // Named by the graphics assigner (092).
+        PlatformCountdownClock = 12,
+        PlatformLedSignShort,
+        Invalid = NotDefined,
     }
 }

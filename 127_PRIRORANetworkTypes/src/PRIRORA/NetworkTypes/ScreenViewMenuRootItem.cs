@@ -26,5 +26,9 @@ namespace PRIRORA.NetworkTypes
         FirmwareMonitor,
         ProductionTest,
         ArguementViewer,
+        // Named by the graphics assigner (092).
+        ChannelApp,
+        ChannelAppWithU9,
+        Graphics,
     }
 }

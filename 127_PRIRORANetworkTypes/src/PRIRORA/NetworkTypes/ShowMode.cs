@@ -4,5 +4,12 @@ namespace PRIRORA.NetworkTypes
     public enum ShowMode
     {
         // Members are added by the parts that name them.
+        // Named by the graphics assigner (092).
+        Fader,
+        Faders,
+        Presets,
+        Quick,
+        Routes,
+        Talkback,
     }
 }

@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes
     public enum SwapMode
     {
         // Members are added by the parts that name them.
+        // Named by the graphics assigner (092).
+        Bank,
+        Move,
+        ProxySwap,
+        Tile,
     }
 }

@@ -17,5 +17,26 @@ namespace PRIRORA.WpfCustomControls
             get { return (bool)GetValue(CheckedProperty); }
             set { SetValue(CheckedProperty, value); }
         }
+
+        /// <summary>
+        /// Raised on this button each time <see cref="Checked"/> changes, whoever changed it.
+        /// </summary>
+        public static readonly RoutedEvent CheckedChangedEvent =
+            EventManager.RegisterRoutedEvent(nameof(CheckedChanged), RoutingStrategy.Direct, typeof(RoutedEventHandler), typeof(PriroraButton));
+
+        public event RoutedEventHandler CheckedChanged
+        {
+            add { AddHandler(CheckedChangedEvent, value); }
+            remove { RemoveHandler(CheckedChangedEvent, value); }
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == CheckedProperty)
+            {
+                RaiseEvent(new RoutedEventArgs(CheckedChangedEvent, this));
+            }
+        }
     }
 }

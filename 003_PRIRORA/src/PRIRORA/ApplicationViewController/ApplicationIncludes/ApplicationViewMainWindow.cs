@@ -36,6 +36,7 @@ using PRIRORA.UtilsLib;
 using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 using Rectangle = System.Drawing.Rectangle;
 using StatusBar = PRIRORA.StatusBarLib.StatusBar;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 #endregion
 
 namespace PRIRORA.ApplicationViewController.ApplicationIncludes
@@ -690,7 +691,7 @@ namespace PRIRORA.ApplicationViewController.ApplicationIncludes
             this.traceSource.TraceEvent(TraceEventType.Verbose, 0, "ApplicationViewMainWindow::ScreenConfiguration_OnScreenChanged() " + $"Screen={screenSettings.Name}, Window={Title}, operation {screenOperation}");
             switch (screenOperation)
             {
-                case ScreenOperation.Removed:
+                case ScreenOperation.Remove:
                     ScreenRemoved(ScreenID, screenSettings.DeviceId);
                     // notify the status bar that a screen has been disconnected
                     StatusBar.SendMessage(new WarningMsgEventArgs("Screen " + screenSettings.Name + " disconnected.", MsgAssignerArgs.StatusMessageDuration.Medium, default(Guid)));
@@ -706,9 +707,9 @@ namespace PRIRORA.ApplicationViewController.ApplicationIncludes
 
                 // A flip and a newly added screen both re-run SetScreen to put the window back on
                 // the new bounds; only an add reports ScreenAdded and a status message.
-                case ScreenOperation.Flipped:
-                case ScreenOperation.ScheduleAdded:
-                    if (screenOperation == ScreenOperation.ScheduleAdded)
+                case ScreenOperation.Change:
+                case ScreenOperation.Add:
+                    if (screenOperation == ScreenOperation.Add)
                     {
                         // notify the status bar that a screen has come up
                         ScreenAdded(ScreenID);

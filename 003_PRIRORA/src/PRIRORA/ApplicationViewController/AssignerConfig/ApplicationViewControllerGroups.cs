@@ -31,9 +31,9 @@ namespace PRIRORA.ApplicationViewController.AssignerConfig
             var rootFunctionGroup = new FunctionGroup(RootFunctionGroupId);
             // The functions are registered as Unseen, so they are reached through their controls
             // and not listed on their own.
-            rootFunctionGroup.AddFunction("ApplicationViewDisplayFunction", functionLocation: AssignerFunctionLocation.Unseen);
-            rootFunctionGroup.AddFunction("ApplicationViewVisibilityFunction", functionLocation: AssignerFunctionLocation.Unseen);
-            rootFunctionGroup.AddFunction("ApplicationViewRegistrationFunction", functionLocation: AssignerFunctionLocation.Unseen);
+            rootFunctionGroup.AddFunction("ApplicationViewDisplayFunction", location: AssignerFunctionLocation.Unseen);
+            rootFunctionGroup.AddFunction("ApplicationViewVisibilityFunction", location: AssignerFunctionLocation.Unseen);
+            rootFunctionGroup.AddFunction("ApplicationViewRegistrationFunction", location: AssignerFunctionLocation.Unseen);
         }
     }
 }

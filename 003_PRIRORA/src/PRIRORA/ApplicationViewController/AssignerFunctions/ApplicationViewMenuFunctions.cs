@@ -2,7 +2,6 @@ using PRIRORA.AssignerLib;
 using PRIRORA.FrontPanel.Shared.ScreenPageMenu;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.ApplicationViewController.Functions;
 
 namespace PRIRORA.ApplicationViewController.AssignerFunctions
 {

@@ -9,6 +9,7 @@ using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
+using ApplicationViewControllerArgs = PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 
 namespace PRIRORA.ApplicationViewController.Data
 {

@@ -2,6 +2,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.AssignerLib;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.UIFramework.Assigner;
+using ApplicationViewControllerArgs = PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 
 namespace PRIRORA.ApplicationViewController.Data
 {

@@ -1,4 +1,5 @@
 using PRIRORA.NetworkTypes;
+using ApplicationViewControllerArgs = PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 
 namespace PRIRORA.ApplicationViewController.Data
 {

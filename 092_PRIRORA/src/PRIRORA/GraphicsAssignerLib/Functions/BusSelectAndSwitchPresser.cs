@@ -34,7 +34,7 @@ namespace PRIRORA.GraphicsAssignerLib.Functions
             // function's own, so it appears like the bus select.
             m_busSelectWrapper.PrepareChanged += PassOnPrepareData;
             m_busSelectWrapper.DisplayChanged += PassOnMessage;
-            Assigner.TheAssigner.AssignById(m_busSelectWrapper, busSelectFunctionId,
+            AssignerLib.Assigner.TheAssigner.AssignById(m_busSelectWrapper, busSelectFunctionId,
                 busSelectFunctionId.Location);
 
             // Grab the wrapper for the function being pressed on input
@@ -44,7 +44,7 @@ namespace PRIRORA.GraphicsAssignerLib.Functions
             // whether input presses it.
             m_controlWrapper.PrepareChanged += OnPrepareChanged;
             m_controlWrapper.DisplayChanged += OnControlChanged;
-            Assigner.TheAssigner.AssignById(m_controlWrapper, functionIdToPressOnInput,
+            AssignerLib.Assigner.TheAssigner.AssignById(m_controlWrapper, functionIdToPressOnInput,
                 functionIdToPressOnInput.Location);
         }
 

@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -7,7 +8,6 @@ using PRIRORA.AssignerLib;
 using PRIRORA.DisplayUtils;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
 using PRIRORA.UtilsLib;
@@ -70,7 +70,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupAssigners
             applicationSelectControl.DisplayChanged += ApplicationViewSelectCtrl_DisplayChanged;
             // This binds the control to ApplicationViewSelectFunction at the user interface
             // location, which is the source of those display changes.
-            Assigner.TheAssigner.AssignByName(applicationSelectControl, "ApplicationViewSelectFunction", AssignerRegularity.Regular, 0, 0,
+            AssignerLib.Assigner.TheAssigner.AssignByName(applicationSelectControl, "ApplicationViewSelectFunction", AssignerRegularity.Regular, 0, 0,
                                               AssignerFunctionLocation.UserInterfaceLocation);
 		}
 

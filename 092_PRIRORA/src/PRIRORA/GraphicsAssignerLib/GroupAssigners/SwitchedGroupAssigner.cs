@@ -5,7 +5,6 @@ using System.Threading;
 using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
@@ -65,7 +64,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupAssigners
 
                 // This binds each event control to its switch function at that function's own
                 // location, so the switch's LED state reaches SwitchControl_DisplayChanged.
-                Assigner.TheAssigner.AssignById(newSwitchFunction.Id, AssignerControlLocation.EtmsMachineLocation, networkFunctionId,
+                AssignerLib.Assigner.TheAssigner.AssignById(newSwitchFunction.Id, AssignerControlLocation.EtmsMachineLocation, networkFunctionId,
                                                 networkFunctionId.Location);
 			}
 		}

@@ -4,7 +4,6 @@ using System.Threading;
 using PRIRORA.AssignerGroups;
 using PRIRORA.DisplayUtils;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
 using PRIRORA.UtilsLib;

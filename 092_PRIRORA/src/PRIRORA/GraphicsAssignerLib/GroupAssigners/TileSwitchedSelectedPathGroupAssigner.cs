@@ -105,7 +105,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupAssigners
             // Subscribe before AssignById so the initial display value sent on assignment is not
             // missed.
             m_selectedPathControl.DisplayChanged += OnSelectedPathChanged;
-            Assigner.TheAssigner.AssignById(m_selectedPathControl.Id, AssignerControlLocation.Nominal,
+            AssignerLib.Assigner.TheAssigner.AssignById(m_selectedPathControl.Id, AssignerControlLocation.Nominal,
                 selectedPathFunctionId, selectedPathFunctionId.Location);
 
             foreach (var kvp in switchFunctionsAndGroups)
@@ -117,7 +117,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupAssigners
                 // here, so every switch gets its own entry.
                 m_lookup.Add(functionControl, kvp.Value);
                 functionControl.DisplayChanged += OnSwitchControlChanged;
-                Assigner.TheAssigner.AssignById(functionControl.Id,
+                AssignerLib.Assigner.TheAssigner.AssignById(functionControl.Id,
                     AssignerControlLocation.Nominal,
                     new FunctionId(functionName, AssignerRegularity.Assignable, 0, 0),
                     AssignerFunctionLocation.Alt);

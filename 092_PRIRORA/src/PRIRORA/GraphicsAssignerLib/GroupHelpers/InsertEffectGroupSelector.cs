@@ -64,13 +64,13 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
                 // A real slot id points the monitor at that slot's content; otherwise it is
                 // unassigned, and its Prepare clears the effect type.
                 if (rackSlotId != null && rackSlotId.Regularity != 0) {
-                    Assigner.TheAssigner.AssignById(slotMonitor,
+                    AssignerLib.Assigner.TheAssigner.AssignById(slotMonitor,
                         new FunctionId("FXRackSlotContent", rackSlotId.Regularity, rackSlotId.Regular, 0),
                         AssignerFunctionLocation.DeviceFunctionGroups);
                     return;
                 }
 
-                Assigner.TheAssigner.AssignById(slotMonitor, CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.Console);
+                AssignerLib.Assigner.TheAssigner.AssignById(slotMonitor, CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.Console);
             }
         }
 

@@ -55,7 +55,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
 
             var insertAActiveCtrl = new AutoEventAssignerControl("InsertGroupSelector.InsertAActiveCtrl", AssignerRegularity.Command, 0, 0);
             insertAActiveCtrl.DisplayChanged += OnInsertAActiveChanged;
-            Assigner.TheAssigner.AssignById(insertAActiveCtrl, insertAActiveFunctionId,
+            AssignerLib.Assigner.TheAssigner.AssignById(insertAActiveCtrl, insertAActiveFunctionId,
                 insertAActiveFunctionId.Location);
 
             // The B bank is optional; with no B control, insertBActive stays false, so only bank A
@@ -63,7 +63,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
             if (insertBActiveFunctionId != null) {
                 var insertBActiveCtrl = new AutoEventAssignerControl("InsertGroupSelector.InsertBActiveCtrl", AssignerRegularity.Command, 0, 0);
                 insertBActiveCtrl.DisplayChanged += OnInsertBActiveChanged;
-                Assigner.TheAssigner.AssignById(insertBActiveCtrl, insertBActiveFunctionId,
+                AssignerLib.Assigner.TheAssigner.AssignById(insertBActiveCtrl, insertBActiveFunctionId,
                     insertBActiveFunctionId.Location);
             }
         }
@@ -159,7 +159,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
 
             public void AssignRackSlot(NetworkFunctionId functionId)
             {
-                Assigner.TheAssigner.AssignById(helperControl.Id, AssignerControlLocation.DisplayConsole, functionId,
+                AssignerLib.Assigner.TheAssigner.AssignById(helperControl.Id, AssignerControlLocation.DisplayConsole, functionId,
                     functionId.Location);
             }
 

@@ -28,7 +28,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
             }
         }
 
-        public class InsertRackObjectBuilderEventArgs : AssignerRegularityRegularEventArgs
+        public class InsertRackObjectBuilderEventArgs : RegularityRegularValueEventArgs
         {
             private readonly EffectsRackType rackType;
 

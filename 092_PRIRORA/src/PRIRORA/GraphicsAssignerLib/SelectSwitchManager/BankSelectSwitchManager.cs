@@ -35,14 +35,14 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
             // bay.
             trackergroup.Switches.Sort();
 
-            trackergroup.Manager.DisposeSymbol(trackergroup);
+            trackergroup.Manager.DoAssign(trackergroup);
         }
 
         /// <summary>
         /// One bay's switches, bound to its bank assigner. It tracks the leftmost layer index shown
         /// on the switches.
         /// </summary>
-        private class BankSwitchGroup : DomainProviderPluginEventArgs
+        private class BankSwitchGroup : ISelectSwitchGroup
         {
             private readonly int bayRegular;
             private readonly BankGroupAssigner bankAssigner;
@@ -55,7 +55,7 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
 
                 this.bayRegular = bayRegular;
                 this.bankAssigner = bankAssigner;
-                // Seeded from the assigner so the first CopyActivity before any event uses the
+                // Seeded from the assigner so the first GetRegulars before any event uses the
                 // current layer.
                 leftLayerIndex = this.bankAssigner.LayerIndex;
 
@@ -64,14 +64,14 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
 
                 // The constructor refreshes the group before any switches are added, and AddBank
                 // refreshes it again afterwards.
-                manager.DisposeSymbol(this);
+                manager.DoAssign(this);
             }
 
             public SelectSwitchManager Manager { get; private set; }
 
             public List<SelectSwitch> Switches { get; private set; }
 
-            public int DeployAddin => bayRegular;
+            public int Id => bayRegular;
 
             /// <summary>
             /// A window of 16 starts at the current layer index. A layer event whose previous
@@ -94,7 +94,7 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
                         leftLayerIndex = layerIndex;
 
                         // select button update does not update if left button area is reset
-                        Manager.DisposeSymbol(this);
+                        Manager.DoAssign(this);
                     }
                 }
             }
@@ -105,14 +105,14 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
             private void HandleBankChanged(int regular)
             {
                 leftLayerIndex = regular;
-                Manager.DisposeSymbol(this);
+                Manager.DoAssign(this);
             }
 
             /// <summary>
             /// Reads the regular and regularity for up to 16 consecutive layer positions, starting
             /// at the left index clamped to at least 0.
             /// </summary>
-            public List<RegularAndRegularity> CopyActivity()
+            public List<RegularAndRegularity> GetRegulars()
             {
                 // the layer that is farthest to the left
                 IAssignerLayer layer = bankAssigner.Layer;

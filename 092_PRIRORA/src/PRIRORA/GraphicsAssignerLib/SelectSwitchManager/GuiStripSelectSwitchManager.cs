@@ -1,5 +1,4 @@
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.BankGroupAssignerArgs;
 using PRIRORA.Severity;
 
 namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager

@@ -1,6 +1,5 @@
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.NetworkTypes.BankGroupAssignerArgs;
 
 namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
 {

@@ -13,6 +13,7 @@ using PRIRORA.Severity;
 
 namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
 {
+    using Project = PRIRORA.ProjectLib.Project;
     /// <summary>
     /// Hands the select switches of every registered switch group either a base function or a
     /// temporary one that replaces it until it is deassigned or the base is set again.
@@ -34,7 +35,7 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
             MultiSelectWithRange,
         }
 
-        private readonly List<DomainProviderPluginEventArgs> switchGroups;
+        private readonly List<ISelectSwitchGroup> switchGroups;
 
         private SelectFunctionInfo baseFuncs;
 
@@ -46,13 +47,13 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
 
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("SelectSwitchManager");
         private ValueEventArgs onArgs;
-        private readonly ImageLayoutPluginEventArgs nameInfo;
+        private readonly SelectIndexFunction nameInfo;
 
         protected SelectSwitchManager(bool shouldFollowSelect=true)
         {
             this.shouldFollowSelect = shouldFollowSelect;
-            switchGroups = new List<DomainProviderPluginEventArgs>();
-            nameInfo = new ImageLayoutPluginEventArgs(GetType().Name);
+            switchGroups = new List<ISelectSwitchGroup>();
+            nameInfo = new SelectIndexFunction(GetType().Name);
 
 
             // With no client yet the handler is never subscribed, so leaving hardware control then
@@ -65,7 +66,7 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
         }
 
 
-        internal List<DomainProviderPluginEventArgs> SwitchGroups { get { return switchGroups; } }
+        internal List<ISelectSwitchGroup> SwitchGroups { get { return switchGroups; } }
         internal ValueEventArgs OnArgs
         {
             get { return onArgs; }
@@ -77,7 +78,7 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
         /// </summary>
         internal bool IsBaseFuncsAssigned { get { return currentFuncs == baseFuncs; } }
 
-        internal ImageLayoutPluginEventArgs SelectedIndexFunction { get { return nameInfo; } }
+        internal SelectIndexFunction SelectedIndexFunction { get { return nameInfo; } }
 
         
         public void RegisterQueryManager(IUsesQueryFunctions queryFunctions)
@@ -181,10 +182,10 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
         /// Needs currentFuncs set by SetBaseFuncs or Assign first. Switch i is paired with activity
         /// entry i, so the activity copy must be no longer than Switches.
         /// </summary>
-        internal void DoAssign(DomainProviderPluginEventArgs switchGroup)
+        internal void DoAssign(ISelectSwitchGroup switchGroup)
         {
             var switches = switchGroup.Switches;
-            var copyActivity = switchGroup.CopyActivity();
+            var copyActivity = switchGroup.GetRegulars();
 
             traceSource.TraceEvent(    TraceEventType.Verbose, 0, string.Format("DoAssign called for {0} {1}, count={2}", GetType(), currentFuncs.FunctionName, copyActivity.Count));
 
@@ -192,14 +193,14 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
             {
                 var regular = copyActivity[index].Regular;
                 var regularity = copyActivity[index].Regularity;
-                var assignables = switches[index].FormatPciture;
+                var assignables = switches[index].Control;
 
                 // An invalid regularity, a negative regular or a path the delegate rejects gets
                 // "No Function" before any other rule.
                 if (regularity == AssignerRegularity.Invalid || regular < 0 || currentFuncs.IsInvalidPath(copyActivity[index]))
                 {
                     traceSource.TraceEvent(    TraceEventType.Verbose, 0, "DoAssign (Invalid) assigning \"NoFunction\" to \"" + assignables.Name + "\"");
-                    Assigner.TheAssigner.AssignByName(assignables, "No Function", AssignerRegularity.NoRegularity);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(assignables, "No Function", AssignerRegularity.NoRegularity);
                 }
                 else if (currentFuncs.GetSelectFunction)
                 {
@@ -217,14 +218,14 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
                         }
 
                         traceSource.TraceEvent(TraceEventType.Verbose, 0, string.Format("DoAssign Select Function {0} to \"{1}\"", functionId, assignables.Name));
-                        Assigner.TheAssigner.AssignById(assignables.Id, AssignerControlLocation.Stpd, functionId, AssignerFunctionLocation.Current);
+                        AssignerLib.Assigner.TheAssigner.AssignById(assignables.Id, AssignerControlLocation.Stpd, functionId, AssignerFunctionLocation.Current);
                     } 
                     else if (currentFuncs.FunctionName == "FocusFaderPath" || currentFuncs.FunctionName == "MasterFaderPath")
                     {
                         AssignableFunction selectFunction;
                         // Slave paths get no fader select function.
                         if (AssignerRegularityHelper.IsSlaveRegularity(regularity))
-                            selectFunction = Assigner.TheAssigner.NoFunction;
+                            selectFunction = AssignerLib.Assigner.TheAssigner.NoFunction;
                         else if (currentFuncs.FunctionName == "FocusFaderPath")
                             selectFunction = Singleton<FocusFaderPathBlock>.Instance.GetSelectedFunction(regularity, regular, false);
                         else
@@ -232,19 +233,19 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
 
                         traceSource.TraceEvent(TraceEventType.Verbose, 0, "DoAssign (Master/Focus fader) assigning Ctrl \"" + assignables.Name +
                                        "\" to Fn \"" + selectFunction.Name + "\" for \"" + currentFuncs.FunctionName + "\"");
-                        Assigner.TheAssigner.Assign(assignables, selectFunction);
+                        AssignerLib.Assigner.TheAssigner.Assign(assignables, selectFunction);
                     }
                     else if (currentFuncs.FunctionName == "QuerySelectRouteInFunction()" && queryFunctions != null)
                     {
                         var functionId = queryFunctions.GetMappedQueryRouteIn(regularity, regular); 
                         traceSource.TraceEvent(TraceEventType.Verbose, 0, string.Format("DoAssign (Query) assigning Ctrl \"{0}\" to Fn ID \"{1}\" for \"{2}\"", assignables.Name, functionId, currentFuncs.FunctionName));
-                        Assigner.TheAssigner.AssignById(assignables, functionId, functionId.Location);
+                        AssignerLib.Assigner.TheAssigner.AssignById(assignables, functionId, functionId.Location);
                     }
                     else
                     {
                         var selectFunction = FxSlotSelectionBlock.GetSelectedFunction(currentFuncs.FunctionName, regularity, regular, currentFuncs.Index, currentFuncs.FunctionLocation);
                         traceSource.TraceEvent(TraceEventType.Verbose, 0, string.Format("DoAssign (FxSlotSelectionBlock) assigning Ctrl \"{0}\" to Fn ID \"{1}\" for \"{2}\"", assignables.Name, selectFunction, currentFuncs.FunctionName));
-                        Assigner.TheAssigner.Assign(assignables, selectFunction);
+                        AssignerLib.Assigner.TheAssigner.Assign(assignables, selectFunction);
                     }
                 }
                 else
@@ -252,7 +253,7 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
                     traceSource.TraceEvent(    TraceEventType.Verbose, 0, "DoAssign (GetSelectFunction == false) assigning Ctrl \"" + assignables.Name +
                                    "\" to Fn ID \"" + currentFuncs.FunctionName + "\"");
 
-                    Assigner.TheAssigner.AssignByName(assignables, currentFuncs.FunctionName, regularity, regular, currentFuncs.Index, currentFuncs.FunctionLocation);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(assignables, currentFuncs.FunctionName, regularity, regular, currentFuncs.Index, currentFuncs.FunctionLocation);
                 }
             }
 
@@ -267,19 +268,19 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
         /// Single select passes the event straight to the switch; the multi modes react only to
         /// presses and use releases just to clear the range anchor.
         /// </summary>
-        internal void HandleSwitchEvent(NodeTokenPluginEventArgs pressedSwitch, SwitchValueEventArgs switchValue)
+        internal void HandleSwitchEvent(SelectSwitch pressedSwitch, SwitchValueEventArgs switchValue)
         {
             PriroraAssert.Assert(pressedSwitch != null);
             PriroraAssert.Assert(switchValue != null);
 
             var mode = currentFuncs.SelectMode;
             traceSource.TraceEvent(    TraceEventType.Verbose, 0, string.Format("HandleSwitchEvent called by {0} for {1} Event={2} IsOn={3}",
-                                                    GetType(), pressedSwitch.FormatPciture.Id, switchValue.SwitchValue, pressedSwitch.CopyActivity));
+                                                    GetType(), pressedSwitch.Control.Id, switchValue.SwitchValue, pressedSwitch.IsOn));
 
 
             if (mode == SelectSwitchMode.SingleSelect)
             {
-                pressedSwitch.ListDeployment(switchValue);
+                pressedSwitch.SimulateInput(switchValue);
                 return;
             }
 
@@ -317,16 +318,16 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
 
                         for (var index = startIndex; index <= endIndex; ++index)
                         {
-                            allSwitches[index].ListDeployment(lastSwitchValue);
+                            allSwitches[index].SimulateInput(lastSwitchValue);
                         }
                     }
                     else
                     {
                         // Toggles: a switch that is on is sent Off and one that is off is sent On,
                         // and that value is kept for later ranges.
-                        lastSwitchValue = pressedSwitch.CopyActivity ? SwitchValueEventArgs.Off : SwitchValueEventArgs.On;
+                        lastSwitchValue = pressedSwitch.IsOn ? SwitchValueEventArgs.Off : SwitchValueEventArgs.On;
 
-                        pressedSwitch.ListDeployment(lastSwitchValue);
+                        pressedSwitch.SimulateInput(lastSwitchValue);
 
                         if (mode == SelectSwitchMode.MultiSelectWithRange)
                         {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using PRIRORA.AssignerGroups;
 using PRIRORA.NetworkTypes;
+using MiscAssignerArgs = PRIRORA.NetworkTypes.MiscAssignerArgs;
 
 namespace PRIRORA.GraphicsAssignerLib.SoftKeys
 {

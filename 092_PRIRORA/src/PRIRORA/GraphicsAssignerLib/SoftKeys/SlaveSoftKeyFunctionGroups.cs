@@ -65,14 +65,14 @@ namespace PRIRORA.GraphicsAssignerLib.SoftKeys
                     replacementControl.DisplayChanged += (sender, args) => HandleReplaceFunction(args, @group);
                     // The name built here must equal the group plus the replacement suffix on the
                     // sending side, or the control never receives updates.
-                    Assigner.TheAssigner.AssignByName(replacementControl, @group + SoftKeyFunctionGroupManager.SoftKeyReplacementTrackerNameSuffix, AssignerRegularity.FRONT_PANEL, 0, index, AssignerFunctionLocation.MCP);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(replacementControl, @group + SoftKeyFunctionGroupManager.SoftKeyReplacementTrackerNameSuffix, AssignerRegularity.FRONT_PANEL, 0, index, AssignerFunctionLocation.MCP);
 
                     AutoEventAssignerControl renameControl = new AutoEventAssignerControl(
                         @group + "_TrackSoftKeysRename", AssignerRegularity.PRIRORA_RTR_ANY, 0, index);
                     renameControl.DisplayChanged += (sender, args) => HandleRenameFunctionSlot(args, @group);
                     // Uses the rename suffix; swapping it with the replacement suffix would route
                     // renames to the replacement handler, where the type check drops them.
-                    Assigner.TheAssigner.AssignByName(renameControl, @group + SoftKeyFunctionGroupManager.SoftKeyRenameTrackerNameSuffix, AssignerRegularity.FRONT_PANEL, 0, index, AssignerFunctionLocation.MCP);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(renameControl, @group + SoftKeyFunctionGroupManager.SoftKeyRenameTrackerNameSuffix, AssignerRegularity.FRONT_PANEL, 0, index, AssignerFunctionLocation.MCP);
                 }
             }
         }

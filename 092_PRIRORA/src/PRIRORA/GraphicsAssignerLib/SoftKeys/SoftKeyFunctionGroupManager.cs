@@ -7,13 +7,13 @@ using PRIRORA.AssignerLib;
 using PRIRORA.FrontPanel.AssignerConfig;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.MiscAssignerArgs;
-using PRIRORA.Options;
 using PRIRORA.ProjectLib;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.GraphicsAssignerLib.SoftKeys
 {
+    using Project = PRIRORA.ProjectLib.Project;
     /// <summary>
     /// SoftKeyFunctionGroupManager class
     /// </summary>
@@ -171,7 +171,7 @@ namespace PRIRORA.GraphicsAssignerLib.SoftKeys
                         if (curSoftKeyFunction.IsDisplayNumber || curSoftKeyFunction.Regularity == AssignerRegularity.PRIRORA_RTR_LOGIC_ON || curSoftKeyFunction.Regularity == AssignerRegularity.PRIRORA_RTR_LOGIC_OFF)
                         {
                             //Update theDockingPane states
-                            GraphicsAssigner.TemplateServicePluginEventArgs.UncheckDockingPane(curSoftKeyFunction, contextLabels);
+                            GraphicsAssigner.SoftKeyFunctionMenuItemExtensions.UpdateContextDisplay(curSoftKeyFunction, contextLabels);
                         }
                         changedFunctions[groupAndIndexTuple] = curSoftKeyFunction;
                     }

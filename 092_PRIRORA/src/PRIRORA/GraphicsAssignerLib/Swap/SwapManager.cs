@@ -5,13 +5,10 @@ using System.Linq;
 using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerLib;
 using PRIRORA.CmdInterp;
-using PRIRORA.ConnectivityDiscovery;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Project;
 using PRIRORA.Severity;
 using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
-using PRIRORA.RalneRen.Platform.ControlSurfaceTypes;
 using PRIRORA.UIConfig;
 using PRIRORA.UtilsLib;
 
@@ -101,7 +98,7 @@ namespace PRIRORA.GraphicsAssignerLib.Swap
             var swapModeControl = new AutoEventAssignerControl("SwapModeControl", AssignerRegularity.Game, 0, 0);
             swapModeControl.DisplayChanged += OnSwapModeChanged;
 
-            var assigner = Assigner.TheAssigner;
+            var assigner = AssignerLib.Assigner.TheAssigner;
             assigner.Assign(swapModeControl, swapModeInputFunction.GenericAssignerFunction);
         }
 

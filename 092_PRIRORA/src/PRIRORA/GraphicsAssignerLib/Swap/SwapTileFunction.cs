@@ -45,7 +45,7 @@ namespace PRIRORA.GraphicsAssignerLib.Swap
                     return;
             }
 
-            Singleton<SwapManager>.Instance.SwapFromTile(swapActive, switchValueEventArgs.OriginatingTileInfo.TileId);
+            Singleton<SwapManager>.Instance.SwapFromTile(swapActive, switchValueEventArgs.TileId);
         }
     }
 }

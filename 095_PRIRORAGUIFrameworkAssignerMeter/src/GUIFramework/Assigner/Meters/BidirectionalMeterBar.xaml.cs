@@ -25,7 +25,7 @@ namespace GUIFramework.Assigner.Meters
 		private double m_rawMeterValueDB = INIT_DISPLAY_DB_VAL;
 		private double m_proportionComputed = 0.0;
 		private double m_proportionOnBars = 0.0;
-		private MeterDisplayType m_meterDisplayType = MeterDisplayType.hmd_RMS_Meter;
+		private MeterDisplayType m_meterDisplayType = MeterDisplayType.BiDirectional;
 		private bool m_valueChanged = false;
 		private double m_topMaskSize = 0.0;
 		private double m_bottomMaskSize = 0.0;
@@ -164,7 +164,7 @@ namespace GUIFramework.Assigner.Meters
 			{
 				foreach (MeterEntry meterEntry in m_MeterInfo.MeterEntries)
 				{
-					double raw = MeterSlots.GetRawMeterValue(meterEntry);
+					double raw = PRIRORA.MeterSlotsLib.MeterSlots.GetRawMeterValue(meterEntry);
 
 					double db;
 

@@ -201,7 +201,7 @@ namespace GUIFramework.Assigner.Meters
                 foreach (MeterEntry meter in MeterInfo.MeterEntries)
                 {
                     // Expose the meter values in dB.
-                    double[] result = MeterSlots.GetRawAndPeakMeterValue(meter);
+                    double[] result = PRIRORA.MeterSlotsLib.MeterSlots.GetRawAndPeakMeterValue(meter);
                     double value;
                     // NaN, zero and negative readings show as the floor value, because Log10 would
                     // give NaN or negative infinity for them. The level is clamped to the scale's
@@ -223,7 +223,7 @@ namespace GUIFramework.Assigner.Meters
                     // Once any entry reports an overload, the rest are not asked, so the clip flag
                     // is an OR over all entries.
                     if (!m_overload0dB)
-                        m_overload0dB = MeterSlots.GetMeterOverload(meter) ? true : false;
+                        m_overload0dB = PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(meter) ? true : false;
                 }
             }
 
@@ -451,7 +451,7 @@ namespace GUIFramework.Assigner.Meters
         private readonly double m_minDb = Math.Pow(10.0, (0.05 * MeterTableScale.MinScaleVal(DISPLAY_TYPE)));
         private readonly double m_maxDb = Math.Pow(10.0, (0.05 * MeterTableScale.MaxScaleVal(DISPLAY_TYPE)));
 
-        private const MeterDisplayType DISPLAY_TYPE = MeterDisplayType.RMS;
+        private const MeterDisplayType DISPLAY_TYPE = MeterDisplayType.SignalOverloadable;
         /// <summary>
         /// Floor value in dB. It is used for silent or invalid readings and as the reset value of
         /// the level and the peak.

@@ -14,5 +14,7 @@ namespace PRIRORA.NetworkTypes.Project.Commands
         SafeShutdownAllClients,
         CopyClientConfig,
         ConsoleConfigurationWaitCommand,
+        // A command that failed (the graphics assigner, 092, stops cleaning user layers on it).
+        Fail,
     }
 }

@@ -13,6 +13,8 @@ namespace PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration
 		/// <summary>
 		/// Overview screen
 		/// </summary>
-		Overview
+		Overview,
+		// Named by the graphics assigner (092).
+		PopUp,
 	}
 }

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using PRIRORA.AssignerGroups;
+using PRIRORA.AssignerLib;
+using PRIRORA.GraphicsAssignerLib;
+using PRIRORA.NetworkTypes;
+using PRIRORA.UtilsLib;
+using Xunit;
+
+namespace GraphicsAssigner.Tests
+{
+    internal sealed class TestAssigner : LocalAssigner
+    {
+        private TestAssigner() : base(64, 64) { }
+
+        public static readonly TestAssigner Instance = new TestAssigner();
+    }
+
+    /// <summary>Plays a function of another program: whatever it sends reaches the controls assigned to it.</summary>
+    internal sealed class SourceFunction : AssignerFunction
+    {
+        public SourceFunction(string name, AssignerRegularity regularity, int regular)
+            : base(name, regularity, regular, 0, DisplayAs.Switch) { }
+
+        protected override void Input(ValueEventArgs e) { }
+    }
+
+    /// <summary>
+    /// A bay's tiles follow the layer and bank that the bay's AssignBankToTile function names: each tile's control
+    /// group is given the function group of the layer entry at the bank index plus the tile's place in the bay.
+    /// Layers arrive as the LayerPush function pushes them to the layer manager.
+    /// </summary>
+    public class BankAndLayerSwitchingTests
+    {
+        private const string TileGroup = "TileStrip";
+        private const string PathGroup = "PathFG";
+        private const string TestGroup = "TestFG";
+        private static readonly object SetupLock = new object();
+        private static SourceFunction layerPush;
+
+        private static PRIRORA.AssignerLib.Assigner TheAssigner => TestAssigner.Instance;
+
+        private static GroupManager Groups => Singleton<GroupManager>.Instance;
+
+        private static List<RegularAndRegularity> Paths(AssignerRegularity regularity, int count)
+            => Enumerable.Range(1, count).Select(regular => new RegularAndRegularity(regularity, regular)).ToList();
+
+        /// <summary>
+        /// A bay of 16 tile control groups with its TileBankGroupAssigner, the bay's AssignBankToTile source, and the
+        /// named layers pushed to the layer manager with a function group for each of their paths.
+        /// </summary>
+        private static (TileBankGroupAssigner assigner, SourceFunction assignBank) MakeBay(int bay, params (string name, List<RegularAndRegularity> paths)[] layers)
+        {
+            lock (SetupLock)
+            {
+                if (layerPush == null)
+                {
+                    Assert.NotNull(TheAssigner);
+                    LayerManager.Flags = LayerManagerFlags.CreateTileLayersControl;
+                    layerPush = new SourceFunction("LayerPush", AssignerRegularity.GraphicsAssigner, 0);
+                    Assert.NotNull(LayerManager.Instance);
+                }
+            }
+            int first = (bay - 1) * 16 + 1;
+            for (int regular = first; regular < first + 16; regular++)
+                Groups.AddControlGroup(new ControlGroup(TileGroup, AssignerRegularity.Strip, regular, 0));
+            foreach (var layer in layers)
+            {
+                foreach (var path in layer.paths)
+                    if (Groups.FindFunctionGroup(new FunctionGroupId(PathGroup, path.Regularity, path.Regular, 0)) == null)
+                        Groups.AddFunctionGroup(new FunctionGroup(PathGroup, path.Regularity, path.Regular, 0));
+                layerPush.SendToDisplays(new TileLayerEventArgs(layer.name, bay, layer.paths));
+                Assert.True(Eventually(() => LayerManager.Instance.GetLayer(layer.name) != null));
+            }
+            var assignBank = new SourceFunction("AssignBankToTile", AssignerRegularity.DecIncRegularity, bay);
+            var assigner = new TileBankGroupAssigner(TileGroup, AssignerRegularity.Strip, PathGroup, bay, 0x1000 + bay, TestGroup);
+            return (assigner, assignBank);
+        }
+
+        private static FunctionGroupId AssignedTo(int tileRegular)
+            => Groups.FindControlGroup(new ControlGroupId(TileGroup, AssignerRegularity.Strip, tileRegular, 0))?.GetAssignedFunctionGroup()?.Id;
+
+        private static bool Eventually(Func<bool> condition, double seconds = 5)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > deadline)
+                    return false;
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        private static bool AssignedEventually(int tileRegular, AssignerRegularity regularity, int regular)
+            => Eventually(() => Equals(AssignedTo(tileRegular), new FunctionGroupId(PathGroup, regularity, regular, 0)));
+
+        [Fact]
+        public void SwitchingLayerGivesTheBaysTilesTheOtherLayersPaths()
+        {
+            var (assigner, assignBank) = MakeBay(1, ("LayerA", Paths(AssignerRegularity.InputChannel, 16)), ("LayerB", Paths(AssignerRegularity.Aux, 16)));
+            int layerChanges = 0;
+            assigner.OnLayerChanged += (from, to) => Interlocked.Increment(ref layerChanges);
+
+            assignBank.SendToDisplays(new LayerPositionValueEventArgs("LayerA", 0));
+            Assert.True(AssignedEventually(1, AssignerRegularity.InputChannel, 1));
+            Assert.True(AssignedEventually(16, AssignerRegularity.InputChannel, 16));
+
+            assignBank.SendToDisplays(new LayerPositionValueEventArgs("LayerB", 0));
+            Assert.True(AssignedEventually(1, AssignerRegularity.Aux, 1));
+            Assert.True(AssignedEventually(16, AssignerRegularity.Aux, 16));
+            Assert.Equal("LayerB", assigner.LayerName);
+            Assert.Equal(2, layerChanges);
+        }
+
+        [Fact]
+        public void SwitchingBankMovesTheBaysTilesAlongTheLayer()
+        {
+            var (assigner, assignBank) = MakeBay(2, ("LayerC", Paths(AssignerRegularity.Stem, 32)));
+            var banks = new List<int>();
+            assigner.OnBankChanged += index => { lock (banks) banks.Add(index); };
+
+            assignBank.SendToDisplays(new LayerPositionValueEventArgs("LayerC", 0));
+            Assert.True(AssignedEventually(17, AssignerRegularity.Stem, 1));
+
+            assignBank.SendToDisplays(new LayerPositionValueEventArgs("LayerC", 16));
+            Assert.True(AssignedEventually(17, AssignerRegularity.Stem, 17));
+            Assert.True(AssignedEventually(32, AssignerRegularity.Stem, 32));
+            Assert.Equal(16, assigner.LayerIndex);
+            lock (banks)
+                Assert.Equal(new[] { 0, 16 }, banks);
+        }
+
+        [Fact]
+        public void TilesPastTheLayersEndAreLeftWithNoFunctions()
+        {
+            var (assigner, assignBank) = MakeBay(3, ("LayerD", Paths(AssignerRegularity.Master, 20)));
+
+            assignBank.SendToDisplays(new LayerPositionValueEventArgs("LayerD", 0));
+            Assert.True(AssignedEventually(48, AssignerRegularity.Master, 16));
+
+            // Index 16 reaches entries 16 to 31: only the first four tiles (entries 16 to 19) have a path.
+            assignBank.SendToDisplays(new LayerPositionValueEventArgs("LayerD", 16));
+            Assert.True(AssignedEventually(36, AssignerRegularity.Master, 20));
+            Assert.True(Eventually(() => AssignedTo(37) == null));
+        }
+
+        [Fact]
+        public void TestModeGivesEachTileItsTestGroupAndLeavingItRestoresTheLayer()
+        {
+            var (assigner, assignBank) = MakeBay(4, ("LayerE", Paths(AssignerRegularity.VCA, 16)));
+            for (int regular = 49; regular <= 64; regular++)
+                Groups.AddFunctionGroup(new FunctionGroup(TestGroup, AssignerRegularity.Strip, regular, 0));
+
+            assignBank.SendToDisplays(new LayerPositionValueEventArgs("LayerE", 0));
+            Assert.True(AssignedEventually(49, AssignerRegularity.VCA, 1));
+
+            assigner.SetTestMode(true);
+            Assert.True(Eventually(() => Equals(AssignedTo(50), new FunctionGroupId(TestGroup, AssignerRegularity.Strip, 50, 0))));
+
+            assigner.SetTestMode(false);
+            Assert.True(AssignedEventually(50, AssignerRegularity.VCA, 2));
+        }
+
+        [Fact]
+        public void SettingABankFillsThatBanksSixteenEntriesOfTheLayer()
+        {
+            var layer = new HeterogeneousLayer(Paths(AssignerRegularity.InputChannel, 48));
+            layer.SetBank(new BankMetadata { BankRegular = 2, Regulars = Paths(AssignerRegularity.Aux, 16) });
+
+            Assert.True(layer.GetRegular(15, out int regular, out AssignerRegularity regularity));
+            Assert.Equal((AssignerRegularity.InputChannel, 16), (regularity, regular));
+            Assert.True(layer.GetRegular(16, out regular, out regularity));
+            Assert.Equal((AssignerRegularity.Aux, 1), (regularity, regular));
+            Assert.True(layer.GetRegular(32, out regular, out regularity));
+            Assert.Equal((AssignerRegularity.InputChannel, 33), (regularity, regular));
+        }
+    }
+}
