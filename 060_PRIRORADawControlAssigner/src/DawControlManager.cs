@@ -155,7 +155,7 @@ namespace PRIRORA.DawControl.Assigner
             {
                 // With no interface, the port is reset to DawControl mode instead of configured,
                 // leaving no protocol handler attached.
-                if (!TryResetPort(portNum, MidiPortMode.DawControl))
+                if (!TryResetPort(portNum, MidiPortMode.Daw))
                 {
                     s_trace.TraceEvent(TraceEventType.Error, 0, $"Could not reset the MidiPortMode of port number {portNum}");
                 }
@@ -168,9 +168,9 @@ namespace PRIRORA.DawControl.Assigner
 
                 // If configuration fails, this only asserts; handshaking still starts and the
                 // interface is still stored below.
-                if (!TryConfigurePort(portNum, MidiPortMode.DawControl, dawControlInterface.DawProtocolHandler))
+                if (!TryConfigurePort(portNum, MidiPortMode.Daw, dawControlInterface.DawProtocolHandler))
                 {
-                    PriroraAssert.Assert(false, $"Failed to set IP MIDI port to {MidiPortMode.DawControl}");
+                    PriroraAssert.Assert(false, $"Failed to set IP MIDI port to {MidiPortMode.Daw}");
                 }
 
                 // Handshaking starts before the interface is published in the dictionary, so a
@@ -429,7 +429,7 @@ namespace PRIRORA.DawControl.Assigner
         /// </summary>
         public const bool UseHandshakingDefaultValue = true;
 
-        private const MidiPortMode DawControlPortMode = MidiPortMode.DawControl;
+        private const MidiPortMode DawControlPortMode = MidiPortMode.Daw;
 
         /// <summary>
         /// Dictionaries set up on construction, the key in all cases being a 1-based

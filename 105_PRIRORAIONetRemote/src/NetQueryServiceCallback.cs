@@ -6,8 +6,6 @@ using System.Linq;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Labelling;
 using PRIRORA.IONet.Tagging;
-using PRIRORA.IONet.Tagging.SerialisableTypes;
-using PRIRORA.Remoting.MasterServer;
 using PRIRORA.RemotingFramework;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;

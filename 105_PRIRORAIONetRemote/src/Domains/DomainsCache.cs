@@ -139,9 +139,9 @@ namespace PRIRORA.IONet.Remote.Domains
             lock (domainDatabase)
             {
                 Address ancestor = domainDatabase.GetClosestUnknownAncestor(id);
-                // Fetches only when the missing ancestor sits at host level or below, so domains
-                // under hosts not yet loaded stay unfetched.
-                if (ancestor.QualifiedTo >= AddressLevel.Host)
+                // Fetches when an ancestor is missing (at host level or below); a domain under a
+                // host not yet loaded brings that whole host.
+                if (ancestor.QualifiedTo >= Qualification.None)
                     FetchDomain(ancestor);
             }
         }
@@ -168,7 +168,7 @@ namespace PRIRORA.IONet.Remote.Domains
             lock (domainDatabase)
                 domain = domainDatabase.Get(e.Id);
             if (domain != null)
-                domain.NetStatus = e.Status;
+                domain.NetStatus = e.NewStatus;
         }
 
         private void HandleDomainLayersChanged(object sender, LayersEventArgs<Address> e)

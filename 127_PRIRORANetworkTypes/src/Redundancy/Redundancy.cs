@@ -5,7 +5,9 @@ namespace PRIRORA.NetworkTypes.Redundancy
     public enum RedundancyRank
     {
         Main = 0,
-        Backup
+        Backup,
+        /// <summary>Takes no part in a redundant DSP core.</summary>
+        NonRedundant
     }
 
     public static class RedundancyRankEx

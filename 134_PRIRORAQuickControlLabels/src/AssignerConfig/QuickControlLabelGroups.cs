@@ -67,7 +67,7 @@ namespace PRIRORA.QuickControlLabels.AssignerConfig {
             var quickControlGroup = new ControlGroup(emulatorGroup + "QuickControlLabelControls", AssignerRegularity.All, 0, 0, controlLocation);
 
             // Sixteen strip groups per location, one per quick control, numbered 1 to 16 by row.
-            foreach (var stripSpecifier in GetControlGroupSpecifiers(AssignerRegularity.ByRow, 1, 16))
+            foreach (var stripSpecifier in GetControlGroupSpecifiers(AssignerRegularity.ByRow, minRegular: 1, maxRegular: 16))
             {
                 var quickControlStripGroup = new ControlGroup(stripSpecifier.ToControlGroupId(emulatorGroup + "StripQuickControlLabelControls"), controlLocation);
 

@@ -53,7 +53,7 @@ namespace PRIRORA.QuickControlLabels.Data {
                 new StripEncoderLabelGroupAssigner(new ControlGroupId("Here.QuickControlLabelControls"), "QuickControlLabelFunctions", new FunctionGroupId("BlankQuickControlLabelFunctions"));
             }
             
-            Assigner.TheAssigner.AssignByName("QuickControlViewTypeControl.ShowPathName", functionKey: "QuickControlOptions.ShowPathName");
+            AssignerLib.Assigner.TheAssigner.AssignByName("QuickControlViewTypeControl.ShowPathName", functionKey: "QuickControlOptions.ShowPathName");
         }
 
         public void LoadInScope(AssignerScope assignerScope)

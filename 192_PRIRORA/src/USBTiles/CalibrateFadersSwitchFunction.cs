@@ -37,7 +37,7 @@ namespace USBTiles
         {
             // The status message and trace are posted on every press, even while a calibration is
             // already running.
-            StatusBar.SendMessage(new DebugMsgEventArgs("Calibrating faders.", MsgAssignerArgs.StatusMessageDuration.Medium));
+            StatusBar.SendMessage(new DebugMsgEventArgs("Calibrating faders.", PRIRORA.NetworkTypes.MsgAssignerArgs.StatusMessageDuration.Medium));
             s_trace.TraceEvent(TraceEventType.Information, 0, "User requested fader calibration");
 
             if (_functionRunning)

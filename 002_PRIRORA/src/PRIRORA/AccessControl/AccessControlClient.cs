@@ -227,7 +227,7 @@ namespace PRIRORA.AccessControl
 
         private void SubscribeToAccessLevel()
         {
-            AutoEventAssignerControl subscriptionControl = new AutoEventAssignerControl("AccessControlClient.CurrentAccessLevel", AssignerRegularity.OnChange, 0, 0);
+            AutoEventAssignerControl subscriptionControl = new AutoEventAssignerControl("AccessControlClient.CurrentAccessLevel", AssignerRegularity.Global, 0, 0);
             subscriptionControl.DisplayChanged += OnAccessLevelDisplayChanged;
             subscriptionControl.PrepareChanged += OnAccessLevelPrepareChanged;
         }
@@ -263,28 +263,28 @@ namespace PRIRORA.AccessControl
         /// </summary>
         public void UpdateAllowedFeatures()
         {
-            IsTemplateManagerModeAllowed = IsFeatureAllowed(AccessControlledFeature.TemplateManager);
+            IsTemplateManagerModeAllowed = IsFeatureAllowed(AccessControlledFeature.TemplateManagerMode);
             IsRoutingPhysicalViewAllowed = IsFeatureAllowed(AccessControlledFeature.RoutingPhysicalView);
             IsRoutingAccessAllowed = IsFeatureAllowed(AccessControlledFeature.RoutingAccess);
-            IsLoadPatchRoutingAllowed = IsFeatureAllowed(AccessControlledFeature.LoadPatchRouting);
+            IsLoadPatchRoutingAllowed = IsFeatureAllowed(AccessControlledFeature.PatchRouting);
             IsLoadWithoutExternalRoutesAllowed = IsFeatureAllowed(AccessControlledFeature.LoadWithoutExternalRoutes);
             IsSystemTimeAllowed = IsFeatureAllowed(AccessControlledFeature.SystemTime);
             IsOptionsNetworkIpSetupAllowed = IsFeatureAllowed(AccessControlledFeature.OptionsNetworkIpSetup);
             IsRemoteWithoutDiscoverySettingsAllowed = IsFeatureAllowed(AccessControlledFeature.RemoteWithoutDiscoverySettings);
             IsConsoleConfigurationAllowed = IsFeatureAllowed(AccessControlledFeature.ConsoleConfiguration);
-            IsIoManagementAllowed = IsFeatureAllowed(AccessControlledFeature.IOManagement);
-            IsIoSetupAllowed = IsFeatureAllowed(AccessControlledFeature.IOSetup);
+            IsIoManagementAllowed = IsFeatureAllowed(AccessControlledFeature.IoManagement);
+            IsIoSetupAllowed = IsFeatureAllowed(AccessControlledFeature.IoSetup);
             IsConfigLoadExportAllowed = IsFeatureAllowed(AccessControlledFeature.ConfigLoadExport);
-            IsOptionsPaAllowed = IsFeatureAllowed(AccessControlledFeature.OptionsPA);
+            IsOptionsPaAllowed = IsFeatureAllowed(AccessControlledFeature.OptionsPa);
             IsServicePagesAllowed = IsFeatureAllowed(AccessControlledFeature.ServicePages);
             IsEventManagerAllowed = IsFeatureAllowed(AccessControlledFeature.EventManager);
             IsMeterBridgeConfigAllowed= IsFeatureAllowed(AccessControlledFeature.MeterBridgeConfig);
             IsMonitorSetupAllowed = IsFeatureAllowed(AccessControlledFeature.MonitorSetup);
-            IsDormantSurfaceModeConfigAllowed = IsFeatureAllowed(AccessControlledFeature.DormantsSurfaceModeConfig);
-            IsDanteDomainManagerConfigAllowed = IsFeatureAllowed(AccessControlledFeature.DanteDomainManagerConfig);
+            IsDormantSurfaceModeConfigAllowed = IsFeatureAllowed(AccessControlledFeature.OptionsDormantSurfaceModeConfig);
+            IsDanteDomainManagerConfigAllowed = IsFeatureAllowed(AccessControlledFeature.OptionsDanteDomainManagerConfig);
             IsPowerOfAllowed = IsFeatureAllowed(AccessControlledFeature.PowerOff);
-            IsHcCardConfigAllowed = IsFeatureAllowed(AccessControlledFeature.HcCardConfig);
-            IsSystemModelIdAllowed= IsFeatureAllowed(AccessControlledFeature.SystemModelID);
+            IsHcCardConfigAllowed = IsFeatureAllowed(AccessControlledFeature.OptionsHcCardConfig);
+            IsSystemModelIdAllowed= IsFeatureAllowed(AccessControlledFeature.SystemModelId);
             IsSystemSampleRateAllowed = IsFeatureAllowed(AccessControlledFeature.SystemSampleRate);
         }
 

@@ -47,6 +47,25 @@ namespace PRIRORA.AssignerLib
         }
 
         /// <summary>
+        /// A function whose input is a hardware button rather than its controls (192's TileLatchSwitchAssignerFunction,
+        /// fed by a tile switch); IsAButtonInput tells it.
+        /// </summary>
+        protected AssignerFunction(string name, AssignerRegularity regularity, int regular, int index, DisplayAs displayAs,
+                                   ValueEventArgs initialValue, InputValidity inputValid, OutputValidity outputValid,
+                                   DisplayUnits displayUnits, LedColourType baseColour, bool isAButtonInput,
+                                   bool addFunction = true) :
+                    this(name, regularity, regular, index, displayAs, initialValue, inputValid, outputValid, displayUnits,
+                    baseColour, addFunction)
+        {
+            IsAButtonInput = isAButtonInput;
+        }
+
+        /// <summary>
+        /// True for a function fed by a hardware button rather than by its controls.
+        /// </summary>
+        public bool IsAButtonInput { get; }
+
+        /// <summary>
         /// A function that sets no DisplayAs (one that carries messages rather than a value).
         /// </summary>
         protected AssignerFunction(string name, AssignerRegularity regularity, int regular, int index) :

@@ -149,6 +149,15 @@ namespace PRIRORA.AssignerGroups
             return this;
         }
 
+        /// <summary>
+        /// The function of a name at this group's regularity, regular and index, at the location given (134's quick
+        /// control label groups name it functionLocation).
+        /// </summary>
+        public FunctionGroup AddFunction(string functionName, AssignerFunctionLocation functionLocation)
+        {
+            return AddFunction(functionName, null, null, null, functionLocation);
+        }
+
         public FunctionGroup AddFunction(NetworkFunctionId functionId)
         {
             lock (GroupManager.GroupContentLock)

@@ -33,5 +33,13 @@ namespace PRIRORA.NetworkTypes
         Stpd,
         // The access control screens' controls (002).
         OnScreen,
+        // Where the quick control label strips (134) stand: the selected strip surfaces and the wave tile
+        // with separate channel views, else the button panel's chan tile strips.
+        ButtonPanelSelectedStripControl,
+        ButtonPanelSelectedStripFader,
+        ButtonPanelSelectedStripTouchControl,
+        ButtonPanelSelectedStripTouchFader,
+        WaveChanTile,
+        ButtonPanelChanTileStrips,
     }
 }

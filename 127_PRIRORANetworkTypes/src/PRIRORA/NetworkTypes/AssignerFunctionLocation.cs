@@ -94,5 +94,11 @@ namespace PRIRORA.NetworkTypes
         UserInterfaceLocation,
         // The access control screens' current access level function (002).
         WithinView,
+        // A function held by a display client (192's surface lock function).
+        DisplayClient,
+        // The quick control label strips (134): their label functions come from the strip flip function
+        // panel, their flip and path lock functions from all devices.
+        StripFlipFunctionPanel,
+        AllDevices,
     }
 }

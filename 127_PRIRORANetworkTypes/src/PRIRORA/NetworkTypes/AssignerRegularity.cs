@@ -452,5 +452,21 @@ namespace PRIRORA.NetworkTypes
         DawControlMidiPort1 = BccTransportSocket,
         // A function that stands once in the system (161's mouse scroll, 013's firmware functions).
         Once = 1500,
+        // The USB tiles (192): the tile manager's event functions and controls (calibration state,
+        // brightness, backlight colour, hardware config rebuild), the surface lock state, a bank
+        // tile's name control and the quad bank tile's logical bank controls (1 to 4).
+        Event,
+        Static,
+        Logical,
+        SingleControl,
+        // The bank of sixteen strips of the quick control label functions (134), the bay regular that the
+        // strip encoder label assigners (092) look their function groups up by.
+        ByColumn = PartiallyRegular,
+        // The quick control label strips (134): the strip number, 1 to 16, of a strip's label controls
+        // (ByRow in its groups, ChannelIndependent in its view models) and of its strip functions.
+        ChannelIndependent = ByRow,
+        ByRow = 1600,
+        // The MADI port ranges of the bulk I/O (029): ranges 1 and 2 hold group A's devices, 3 and 4 group B's.
+        BulkIO,
     }
 }

@@ -32,6 +32,11 @@ namespace PRIRORA.NetworkTypes
             // mode the remote client slots.
             { AssignerRegularity.KVM_Card_Command_Control_From_Server, new KeyValuePair<int, int>(1, 1) },
             { AssignerRegularity.KVM_Card_Command_Control_From_A_Client, new KeyValuePair<int, int>(1, 2) },
+            // The banks of sixteen quick control label strips (134): bank 1 from strip 1, bank 2 from strip 17,
+            // bank 3 from strip 33.
+            { AssignerRegularity.ByColumn, new KeyValuePair<int, int>(1, 3) },
+            // The MADI port ranges of the bulk I/O (029 BulkIODevicesHost), 1 to 4.
+            { AssignerRegularity.BulkIO, new KeyValuePair<int, int>(1, 4) },
         };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>

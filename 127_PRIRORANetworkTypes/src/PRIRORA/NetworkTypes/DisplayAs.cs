@@ -266,5 +266,33 @@ namespace PRIRORA.NetworkTypes
         SwitchNotification,
         // A soft key that sends keyboard keys (161).
         AnalogPushbutton,
+        // The USB tiles (192): a latching switch fed by a tile switch, a function shown as a function
+        // button (the hardware config rebuild), and the value kinds a strip tile draws as a bar: gain,
+        // proportion, EQ and dot panner bars, panner bars, and the panner width bars.
+        Latch,
+        Function,
+        Bar,
+        DotProperties,
+        EqBarProperties,
+        EqBarPropWithF,
+        EqualityBereichProperties,
+        EqualityBereichPropertiesMic,
+        FBar,
+        PropFBar,
+        Proportion,
+        QPropFBar,
+        Resistance,
+        TrimProportion,
+        DotPanner,
+        DotQuadPanner,
+        DotQuadPannerWidth,
+        PanButtons,
+        GainBar,
+        PannerBar,
+        QPannerBar,
+        PannerWidthMc,
+        PannerBarWidth,
+        PannerWidthMi,
+        QPannerBarWidth,
     }
 }

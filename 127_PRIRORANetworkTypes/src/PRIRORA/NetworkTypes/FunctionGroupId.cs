@@ -13,5 +13,12 @@ namespace PRIRORA.NetworkTypes
             : base(name, regularity, regular, index)
         {
         }
+
+        /// <summary>A group named only: regularity All (Global), regular 0, index 0, as 134 builds its quick
+        /// control label groups.</summary>
+        public FunctionGroupId(string name)
+            : this(name, AssignerRegularity.All)
+        {
+        }
     }
 }

@@ -100,5 +100,14 @@ namespace PRIRORA.NetworkTypes
         // The kinds of input the keyboard and mouse emulation functions (161) take: a soft key's push, a mouse scroll.
         Pot = InputValid,
         Scroll = InputValid,
+        // The DAW control functions (060): input taken only from functions that send to the DAW,
+        // and any input for the switch notification senders.
+        Permitted = InputValid,
+        NotPermitted = InputInvalid,
+        AnyValue = InputValid,
+        // The USB tiles (192): a latch that needs its input, and a valid input as the strip menu
+        // wrapper names it.
+        InputRequired = Required,
+        Ok = InputValid,
     }
 }

@@ -74,5 +74,11 @@ namespace PRIRORA.NetworkTypes
         LedOff = Off,
         NoColour = None,
         NoDisplay = None,
+        // The gray of a flipped quick control label's bottom line (134).
+        GrayColour = Grey,
+        // The USB tiles (192): a latch switch's plain LED, and the colour of the environment
+        // functions (the hardware config rebuild).
+        StandardLed = Led,
+        Environment = Webserver + 1,
     }
 }

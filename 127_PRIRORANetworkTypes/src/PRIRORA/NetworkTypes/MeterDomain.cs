@@ -8,5 +8,7 @@ namespace PRIRORA.NetworkTypes
         Core,
         /// <summary>Dante devices' meters, stored by DraneNo.Metering (184).</summary>
         DanteMetering,
+        // The domain the DAW meter functions (060) give their meter entries, which no reader uses.
+        Output,
     }
 }

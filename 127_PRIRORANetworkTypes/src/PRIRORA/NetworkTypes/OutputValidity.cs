@@ -110,5 +110,17 @@ namespace PRIRORA.NetworkTypes
         // The keyboard and mouse emulation functions (161): a soft key's on/off LED, a mouse scroll.
         Bool = OutputValid,
         Scroll = OutputValid,
+        // The DAW control functions (060): output only from functions that receive from the DAW,
+        // and any output from the switch notification senders.
+        NormalOutputPermitted = OutputValid,
+        NotEnabled = OutputInvalid,
+        AnyValue = OutputValid,
+        // The USB tiles (192): a function whose output is disabled (a latch fed by a tile switch), a
+        // prepare that says the control has been disconnected from its function, and one sent while
+        // the function resets; Ok as the strip menu wrapper names a valid output.
+        OutputDisabled = Disabled,
+        Ok = OutputValid,
+        Disconnected = WRITE_READ_VALUE + 1,
+        Resetting,
     }
 }

@@ -7,5 +7,7 @@ namespace PRIRORA.NetworkTypes
         None,
         Post,
         Pre,
+        // No solo feed (192's strip tile clears the solo bus legend).
+        Off = None,
     }
 }

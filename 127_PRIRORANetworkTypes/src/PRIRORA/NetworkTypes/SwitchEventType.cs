@@ -88,5 +88,7 @@ namespace PRIRORA.NetworkTypes
         ButtonOn = On,
         ButtonUp = Release,
         Down = Press,
+        // A single press of a switch (192's hardware config rebuild acts on it).
+        Click = Press,
     }
 }

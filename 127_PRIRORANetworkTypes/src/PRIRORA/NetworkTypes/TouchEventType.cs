@@ -10,5 +10,8 @@ namespace PRIRORA.NetworkTypes
         Unpress = Release,
         Off = TouchOff,
         On = TouchOn,
+        // The fader touch the DAW fader function (060) sends on.
+        Touched = TouchOn,
+        Untouched = TouchOff,
     }
 }

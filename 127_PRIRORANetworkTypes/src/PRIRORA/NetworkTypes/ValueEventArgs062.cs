@@ -9,6 +9,11 @@ namespace PRIRORA.NetworkTypes
     {
         /// <summary>Set on a cue that navigation passes over unless SkipBypass is on.</summary>
         [DataMember, ProtoMember(1)] public bool Skip { get; set; }
+
+        // The cue's identity and text as the automation tile (192) shows them: "number scene".
+        [DataMember, ProtoMember(2)] public int UniqueId { get; set; }
+        [DataMember, ProtoMember(3)] public string CueNumber { get; set; }
+        [DataMember, ProtoMember(4)] public string SceneName { get; set; }
     }
 
     /// <summary>The cumulative cue list since the last navigation command.</summary>
@@ -19,6 +24,15 @@ namespace PRIRORA.NetworkTypes
 
         /// <summary>When set, cues marked Skip are not passed over.</summary>
         [DataMember, ProtoMember(2)] public bool SkipBypass { get; set; }
+
+        // The cues the automation tile (192) marks: the selected cue, the cue loaded on the hardware
+        // (current) and whether it has changes since it was stored, and the cue previewed while
+        // preview mode is on.
+        [DataMember, ProtoMember(3)] public int SelectedCueId { get; set; }
+        [DataMember, ProtoMember(4)] public int CurrentCueId { get; set; }
+        [DataMember, ProtoMember(5)] public bool CurrentHasChanges { get; set; }
+        [DataMember, ProtoMember(6)] public bool PreviewModeActive { get; set; }
+        [DataMember, ProtoMember(7)] public int PreviewActiveCueId { get; set; }
     }
 
     [DataContract, ProtoContract]

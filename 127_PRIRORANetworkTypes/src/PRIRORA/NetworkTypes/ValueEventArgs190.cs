@@ -133,5 +133,7 @@ namespace PRIRORA.NetworkTypes
     {
         Meter,
         Historical,
+        // Across the whole width of the meter (the DAW meter functions, 060).
+        EntireWidth,
     }
 }

@@ -177,7 +177,7 @@ namespace PRIRORA.NorsaRo
 
             // The LED follows the physical key even in multi-command mode, where only the press
             // sends keys.
-            this.SendToDisplays(switchValue.SwitchValue == SwitchEventType.SwitchAsserted
+            this.SendToDisplays(switchValue.SwitchValue == SwitchEventType.Press
                     ? LedValueEventArgs.On
                     : LedValueEventArgs.Off);
 
@@ -190,10 +190,10 @@ namespace PRIRORA.NorsaRo
 
                 switch (switchValue.SwitchValue)
                 {
-                    case SwitchEventType.SwitchAsserted:
+                    case SwitchEventType.Press:
                         this.QueueKeySendRequest(keyCommandBlahBlah);
                         break;
-                    case SwitchEventType.SwitchDeasserted:
+                    case SwitchEventType.Release:
                         this.QueueKeySendRequest(null);
                         break;
                     default:
@@ -203,7 +203,7 @@ namespace PRIRORA.NorsaRo
             else
             {
                 // Multiple keypress pressed - send each keypress, then the deasserted
-                if (switchValue.SwitchValue == SwitchEventType.SwitchAsserted)
+                if (switchValue.SwitchValue == SwitchEventType.Press)
                 {
                     // Each command is followed by a release so the host sees discrete taps.
                     // Example: a sequence of 3 queues 6 sends, each at least 10 ms after the

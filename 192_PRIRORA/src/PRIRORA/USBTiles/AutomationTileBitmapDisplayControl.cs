@@ -145,7 +145,7 @@ namespace PRIRORA.USBTiles
 
             if (selectedCueIndex >= 0)
             {
-                var prevCueIndex = cueArgs.GetPreviousCue(selectedCueIndex);
+                var prevCueIndex = CueNavigatorValueEventArgsHelper.GetPreviousCue(cueArgs, selectedCueIndex);
                 if (prevCueIndex != null)
                 {
                     AddCueNameToList(cueNames, cueArgs.SelectedCueId, cueArgs.CurrentCueId, prevCueIndex, cueArgs.CurrentHasChanges, cueArgs.PreviewModeActive, cueArgs.PreviewActiveCueId);
@@ -159,7 +159,7 @@ namespace PRIRORA.USBTiles
 
                 AddCueNameToList(cueNames, cueArgs.SelectedCueId, cueArgs.CurrentCueId, cueArgs.CueList[selectedCueIndex], cueArgs.CurrentHasChanges, cueArgs.PreviewModeActive, cueArgs.PreviewActiveCueId);
 
-                var nextCueIndex = cueArgs.GetNextCue(selectedCueIndex);
+                var nextCueIndex = CueNavigatorValueEventArgsHelper.GetNextCue(cueArgs, selectedCueIndex);
                 if (nextCueIndex != null)
                 {
                     AddCueNameToList(cueNames, cueArgs.SelectedCueId, cueArgs.CurrentCueId, nextCueIndex, cueArgs.CurrentHasChanges, cueArgs.PreviewModeActive, cueArgs.PreviewActiveCueId);

@@ -48,7 +48,7 @@ namespace PRIRORA.USBTiles {
             // Names past the third are never drawn, since only three rows fit.
             int currentLayer = System.Math.Min(3, args.LayerNames.Count);
             for (int i = 0; i < currentLayer; i++) {
-                BitmapDisplay.Bitmap.DrawString(args.LayerNames[i], 0, nextLayerNameY, BitmapDisplay.BitmapWidth, adjustedYSpacing, i == args.SelectedLayer ? TileBitmapDisplayFonts.FontList.UARTSmallBold : TileBitmapDisplayFonts.FontList.UARTSmallRegular, true, StringAlignment.Center, StringAlignment.Center, true, reverseImage: false, StickyProtoclValues: false);
+                BitmapDisplay.Bitmap.DrawString(args.LayerNames[i], 0, nextLayerNameY, BitmapDisplay.BitmapWidth, adjustedYSpacing, i == args.CuedLayerIndex ? TileBitmapDisplayFonts.FontList.UARTSmallBold : TileBitmapDisplayFonts.FontList.UARTSmallRegular, true, StringAlignment.Center, StringAlignment.Center, true, reverseImage: false, StickyProtoclValues: false);
                 nextLayerNameY += adjustedYSpacing;
             }
         }

@@ -1,15 +1,15 @@
 using System;
 using System.Drawing;
 using System.Collections.Concurrent;
-using PRIRORA.CmdInterpLib;
+using PRIRORA.CmdInterp;
 using PRIRORA.DisplayUtils;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkConnectionManagerLib;
 using PRIRORA.StatusBarLib;
-using PRIRORA.OptionsLib;
+using Options;
 using PRIRORA.AssignerLib;
 using PRIRORA.UtilsLib;
-using PRIRORA.DeviceManagementLib;
+using PRIRORA.DeviceManagement;
 
 namespace PRIRORA.USBTiles
 {

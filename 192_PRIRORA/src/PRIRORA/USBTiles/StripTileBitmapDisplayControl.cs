@@ -7,7 +7,7 @@ using PRIRORA.AssignerLib.FunctionViewer;
 using PRIRORA.DeviceManagement;
 using PRIRORA.DisplayUtils;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.TalbeVik;
 using PRIRORA.TalbeVik.Laws;
@@ -444,7 +444,7 @@ namespace PRIRORA.USBTiles
 			if (strdispargs != null)
 			{
 				// A null derived string leaves the current path name unchanged.
-				string displayString = DisplayStrings.ChannelNameOptionPriorityStack.GetChannelNameOptionDerivedString(strdispargs);
+				string displayString = DisplayUtils.DisplayStrings.ChannelNameOptionPriorityStack.GetChannelNameOptionDerivedString(strdispargs);
 				if (displayString != null)
 				{
 					// A non-empty format component is appended after a space, for example "Vox"

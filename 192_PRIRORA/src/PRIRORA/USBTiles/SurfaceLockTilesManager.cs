@@ -16,7 +16,7 @@ namespace PRIRORA.USBTiles
             // delivered during AssignByName is not missed.
             controlSurfaceLockDisplay = new EventAssignerControl("ControlSurfaceLockState", AssignerRegularity.Static, 0, 0);
             controlSurfaceLockDisplay.DisplayChanged += ChangeControlSurfaceLockState;
-            Assigner.TheAssigner.AssignByName(controlSurfaceLockDisplay, "TileSurfaceLockMode", AssignerRegularity.Static, 0, 0, AssignerFunctionLocation.DisplayClient);
+            AssignerLib.Assigner.TheAssigner.AssignByName(controlSurfaceLockDisplay, "TileSurfaceLockMode", AssignerRegularity.Static, 0, 0, AssignerFunctionLocation.DisplayClient);
         }
         private static readonly SeverityTraceSource tileModalDisplayTS = new SeverityTraceSource("LockTilesModalDialogDisplay", SourceLevels.Information);
         private void ChangeControlSurfaceLockState(object sender, ValueEventArgs e)

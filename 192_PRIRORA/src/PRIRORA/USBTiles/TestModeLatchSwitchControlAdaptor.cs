@@ -19,7 +19,7 @@ namespace PRIRORA.USBTiles
         {
             // The ".Internal" suffix keeps the inner control's name distinct from this adaptor's.
             m_latchEvent = new EventAssignerControl($"{name}.Internal", regularity, regular, index);
-            Assigner.TheAssigner.Assign(m_latchEvent, testFunction);
+            AssignerLib.Assigner.TheAssigner.Assign(m_latchEvent, testFunction);
         }
 
         // Let tile test function know current switch state

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using PRIRORA.DeviceManagement.IO;
 using PRIRORA.TempestSerialProtocol;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.OperatingSystemAbstractions;
-using PRIRORA.SerialFramework;
 
 namespace PRIRORA.USBTiles
 {

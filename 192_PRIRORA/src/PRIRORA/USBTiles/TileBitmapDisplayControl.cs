@@ -46,6 +46,22 @@ namespace PRIRORA.USBTiles
         public override void Prepare(PrepareEventArgs e) { }
 
         /// <summary>
+        ///     The display every subclass falls back on: a bitmap sent by a function is shown as it is, and an inverse
+        ///     event inverts the tile's display (a selected bank call); other values are not shown here.
+        /// </summary>
+        public override void Display(ValueEventArgs e)
+        {
+            if (e is TileBitmapDisplayValueEventArgs bitmapEvent)
+            {
+                BitmapDisplay.Send(bitmapEvent.Bitmap);
+            }
+            else if (e is InverseTileBitmapDisplayValueEventArgs inverseEvent)
+            {
+                BitmapDisplay.InverseDisplay(inverseEvent.Inverse);
+            }
+        }
+
+        /// <summary>
         ///     Returns the longest string from the list that fits in the given area, or null if none fits
         /// </summary>
         protected string FindStringToFit(List<string> stringList, int x, int y, int width, int height,

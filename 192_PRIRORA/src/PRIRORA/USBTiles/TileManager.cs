@@ -67,11 +67,11 @@ namespace PRIRORA.USBTiles
             TestFaderAndMetersFunction.CreateSoakModeFaderMoveCountFunction();
 
             var calibrationStateCtrl = new AutoEventAssignerControl("TileCalibrationStateCtrl", AssignerRegularity.Event, 0, 0);
-            Assigner.TheAssigner.AssignByName(calibrationStateCtrl, "TileCalibrationState", AssignerRegularity.Event, 0, 0,
+            AssignerLib.Assigner.TheAssigner.AssignByName(calibrationStateCtrl, "TileCalibrationState", AssignerRegularity.Event, 0, 0,
                                               AssignerFunctionLocation.Local);
             calibrationStateCtrl.DisplayChanged += CalibrationStateCtrl_DisplayChanged;
 
-            new global::USBTiles.CalibrateFadersFunction("CalibrateFaders", AssignerRegularity.Continuous, 0, 0, this);
+            new global::USBTiles.CalibrateFadersSwitchFunction("CalibrateFaders", AssignerRegularity.Continuous, 0, 0, this);
             new BrightnessAssignerControl(SetSurfaceIntensity, "SurfaceBrightnessCtrl", AssignerRegularity.Event, 0, 0);
             new BrightnessAssignerControl(SetScreenIntensity, "SmallScreenBrightnessCtrl", AssignerRegularity.Event, 0, 0);
             new BacklightColourAssignerControl(SetBacklightColour, "BacklightColourCtrl", AssignerRegularity.Event, 0, 0);
@@ -373,7 +373,7 @@ namespace PRIRORA.USBTiles
 
                 // Rethrow only when unhandled exceptions are meant to end the process; otherwise
                 // the failure is just traced.
-                if (ProcessUtil.UnhandledExceptionsTerminateProcess)
+                if (UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess)
                 {
                     throw;
                 }
@@ -564,7 +564,7 @@ namespace PRIRORA.USBTiles
                 LedColourType.Environment,
                 true)
             {
-                AddLegends("Rebuild", "Rebuild Hardware Config");
+                AddLegends(new[] { "Rebuild", "Rebuild Hardware Config" });
                 _tileManager = tileManager;
             }
 

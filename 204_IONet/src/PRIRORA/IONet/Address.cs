@@ -10,6 +10,7 @@ namespace PRIRORA.IONet
     /// each level below it (sub host, slot, I/O, component).
     /// <see cref="FullyMasked"/> is the address of no particular domain.
     /// </summary>
+    [Serializable] // travels to the network clients (WCF)
     public sealed class Address : IEquatable<Address>, INetDecoratable
     {
         public static readonly Address FullyMasked = new Address(HostID.Default);
@@ -150,6 +151,7 @@ namespace PRIRORA.IONet
             return string.Join(".", new[] { HostID.ToString() }.Concat(steps.Select(step => step.ToString())));
         }
 
+        [Serializable]
         private struct Step : IEquatable<Step>
         {
             public Step(ushort number, IoStyle ioStyle)

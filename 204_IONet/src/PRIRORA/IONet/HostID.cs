@@ -7,6 +7,7 @@ namespace PRIRORA.IONet
     /// The number the network gives a host when it is registered; <see cref="Default"/> (zero)
     /// stands for no host.
     /// </summary>
+    [Serializable] // travels to the network clients (WCF)
     public struct HostID : IEquatable<HostID>, INetDecoratable
     {
         public static readonly HostID Default = default(HostID);

@@ -18,5 +18,7 @@ namespace PRIRORA.IONet
         ML3,
         /// <summary>Routes of the local transport.</summary>
         TransportLocal,
+        /// <summary>Laid over a domain's layer: the domain is available to every client application.</summary>
+        Application1 = 1 << 6,
     }
 }

@@ -15,5 +15,7 @@ namespace PRIRORA.IONet
         Removed,
         /// <summary>Destroyed; whatever used it must let go.</summary>
         Destroyed,
+        /// <summary>Online, but one of its redundant resources is lost.</summary>
+        OkDegraded,
     }
 }

@@ -27,6 +27,16 @@ namespace PRIRORA.IONet
             NewStatus = newStatus;
         }
 
+        /// <summary>
+        /// The item's status is now <paramref name="status"/>; what it was before is not known
+        /// (<see cref="OldStatus"/> is the default).
+        /// </summary>
+        public NetworkStatusEventArgs(T id, NetworkStatus status)
+        {
+            Id = id;
+            NewStatus = status;
+        }
+
         public T Id { get; }
         public NetworkStatus OldStatus { get; }
         public NetworkStatus NewStatus { get; }

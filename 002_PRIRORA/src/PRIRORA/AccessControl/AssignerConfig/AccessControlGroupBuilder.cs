@@ -108,15 +108,15 @@ namespace PRIRORA.AccessControl.AssignerConfig
 
             switch (modeData.Mode)
             {
-                case AppNetworkMode.LocalClient:
+                case AppNetworkMode.Local:
                     regularity = AssignerRegularity.LocalClient;
                     break;
 
-                case AppNetworkMode.QpcClient:
-                    regularity = AssignerRegularity.QpcClient;
+                case AppNetworkMode.Remote:
+                    regularity = AssignerRegularity.RemoteClient;
                     break;
 
-                case AppNetworkMode.Standalone:
+                case AppNetworkMode.StandAlone:
                 // Any unrecognised mode is treated as standalone.
                 default:
                     regularity = AssignerRegularity.Standalone;
@@ -144,9 +144,9 @@ namespace PRIRORA.AccessControl.AssignerConfig
 
             // One group is built per index for both client regularities, so any later mode change
             // finds a prebuilt group to swap in.
-            for (var local = AssignerRegularityHelper.Min(AssignerRegularity.QpcClient); local <= AssignerRegularityHelper.Max(AssignerRegularity.QpcClient); local++)
+            for (var local = AssignerRegularityHelper.Min(AssignerRegularity.RemoteClient); local <= AssignerRegularityHelper.Max(AssignerRegularity.RemoteClient); local++)
             {
-                BuildRegularityFunctionGroup(AssignerRegularity.QpcClient, local);
+                BuildRegularityFunctionGroup(AssignerRegularity.RemoteClient, local);
             }
 
             for (var local = AssignerRegularityHelper.Min(AssignerRegularity.LocalClient); local <= AssignerRegularityHelper.Max(AssignerRegularity.LocalClient); local++)

@@ -9,7 +9,7 @@ namespace PRIRORA.NetworkTypes.IODevice
     /// differ. <see cref="None"/> is no kind (an empty slot).
     /// </summary>
     [DataContract, ProtoContract]
-    public sealed class Classification : IEquatable<Classification>
+    public class Classification : IEquatable<Classification>
     {
         public static readonly Classification None = new Classification(string.Empty);
 
@@ -23,6 +23,9 @@ namespace PRIRORA.NetworkTypes.IODevice
 
         [DataMember, ProtoMember(1)] public string Name { get; private set; }
         [DataMember, ProtoMember(2)] public bool IsInput { get; private set; }
+
+        /// <summary>Whether devices of this kind can be daisy-chained on one port (029).</summary>
+        [DataMember, ProtoMember(3)] public bool IsDaisyChainable { get; set; }
 
         public bool Equals(Classification other) =>
             !ReferenceEquals(null, other) && string.Equals(Name, other.Name, StringComparison.Ordinal) && IsInput == other.IsInput;

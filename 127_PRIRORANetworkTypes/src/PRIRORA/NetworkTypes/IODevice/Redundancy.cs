@@ -18,5 +18,15 @@ namespace PRIRORA.NetworkTypes.IODevice
         /// Whether the enabled state is fixed, so it may not be switched (and a change is not reported).
         /// </summary>
         public bool IsReadOnly { get; set; }
+
+        /// <summary>
+        /// How the component is backed up.
+        /// </summary>
+        public RedundancyScheme Scheme { get; set; }
+
+        /// <summary>
+        /// The state of the resources of the pair the component belongs to.
+        /// </summary>
+        public RedundantResourcesStatus ResourcesStatus { get; set; }
     }
 }

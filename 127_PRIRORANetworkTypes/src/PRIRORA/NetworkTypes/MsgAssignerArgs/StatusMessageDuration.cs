@@ -10,5 +10,7 @@ namespace PRIRORA.NetworkTypes.MsgAssignerArgs
         // Shown until the user has seen it (038's "cannot connect" error).
         Wait,
         Medium = Standard,
+        // A short-lived message (192's misconfigured tile notice).
+        Temporary = Short,
     }
 }

@@ -114,7 +114,7 @@ namespace PRIRORA.USBTiles.Broadcast
         /// <param name="tileBitmapDisplay">the bitmap this control can draw on</param>
         /// <param name="displayLegend">Whether this control displays legends on screen</param>
         /// <param name="createLabelControl">Whether to create a label control to include in network</param>
-        public EncoderLabelTileBitmapDisplayControl(Tile tile, string name, AssignerRegularity regularity, int regular, int index, TileBitmapDisplay tileBitmapDisplay,
+        public EncoderLabelTileBitmapDisplayControl(USBTiles.Tile tile, string name, AssignerRegularity regularity, int regular, int index, TileBitmapDisplay tileBitmapDisplay,
             bool displayLegend = true, bool createLabelControl = false)
             : base(name, regularity, regular, index, tileBitmapDisplay)
         {

@@ -23,6 +23,12 @@ namespace PRIRORA.IONet.Connections
             }
         }
 
+        /// <summary>Registers the connections in order; returns those refused (their ID is taken).</summary>
+        public IEnumerable<Connection> Register(params Connection[] newConnections)
+        {
+            return newConnections.Where(connection => !Register(connection)).ToArray();
+        }
+
         /// <summary>Raised before a registered connection is withdrawn.</summary>
         public event EventHandler<RegistrationEventArgs<ConnectionID>> ConnectionToBeDeregistered;
 

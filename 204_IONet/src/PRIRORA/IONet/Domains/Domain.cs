@@ -11,7 +11,7 @@ namespace PRIRORA.IONet.Domains
     /// components. Each domain knows its parent, the domains below it and the network parameters
     /// associated with it; its address follows from its place in the tree.
     /// </summary>
-    public abstract class Domain : INameable, IDisposable, INetDecoratable
+    public abstract class Domain : NetEntity, INameable, IDisposable, INetDecoratable
     {
         private readonly List<Domain> subDomains = new List<Domain>();
         private readonly List<Parameter> parameters = new List<Parameter>();

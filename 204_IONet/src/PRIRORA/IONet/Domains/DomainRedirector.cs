@@ -1,9 +1,11 @@
+using System.Collections.Generic;
+
 namespace PRIRORA.IONet.Domains
 {
     /// <summary>
     /// Finds the domain that stands at an address now, and the domain an address first stood
-    /// for. No domain is redirected to another in this network, so both are the domain published
-    /// at the address (null where none is).
+    /// for. An address that is not redirected (see <see cref="StartRedirection"/>) stands for the
+    /// domain published at it (null where none is).
     /// </summary>
     public sealed class DomainRedirector
     {
@@ -14,7 +16,31 @@ namespace PRIRORA.IONet.Domains
             this.domains = domains;
         }
 
-        public Domain GetRedirectedDomain(Address address) => domains.GetDomain(address);
+        /// <summary>Each redirected address and the address it now leads to.</summary>
+        private readonly Dictionary<Address, Address> redirections = new Dictionary<Address, Address>();
+
+        public Domain GetRedirectedDomain(Address address)
+        {
+            lock (redirections)
+            {
+                return domains.GetDomain(redirections.TryGetValue(address, out var target) ? target : address);
+            }
+        }
+
+        /// <summary>
+        /// From now on each key address leads to its value address (e.g. a device's channels to
+        /// the host port channels that carry them); a later redirection of the same address wins.
+        /// </summary>
+        public void StartRedirection(Dictionary<Address, Address> redirectionMap)
+        {
+            lock (redirections)
+            {
+                foreach (var redirection in redirectionMap)
+                {
+                    redirections[redirection.Key] = redirection.Value;
+                }
+            }
+        }
 
         public Domain GetOriginalDomain(Address address) => domains.GetDomain(address);
     }

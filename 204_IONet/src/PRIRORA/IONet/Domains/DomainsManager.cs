@@ -167,6 +167,26 @@ namespace PRIRORA.IONet.Domains
         }
 
         /// <summary>
+        /// Withdraws the domains at the addresses (and those below them); returns the addresses at
+        /// which nothing was published.
+        /// </summary>
+        public IEnumerable<Address> Deregister(params Address[] addresses)
+        {
+            return addresses.Where(address => !Deregister(address)).ToArray();
+        }
+
+        /// <summary>
+        /// Puts the host published at <paramref name="hostAddress"/> in the group; false if no host
+        /// is published there.
+        /// </summary>
+        public bool AssignToGroup(Address hostAddress, Groups.GroupingID groupingId)
+        {
+            if (!(GetDomain(hostAddress) is Host host)) { return false; }
+            host.GroupingID = groupingId;
+            return true;
+        }
+
+        /// <summary>
         /// The domain published at <paramref name="address"/>, or null.
         /// </summary>
         public Domain GetDomain(Address address)

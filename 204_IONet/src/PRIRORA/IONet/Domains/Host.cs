@@ -27,5 +27,8 @@ namespace PRIRORA.IONet.Domains
         public Classification Classification { get; }
 
         public SampleRate AudioSampleRate { get; set; }
+
+        /// <summary>The group the host belongs to; see <see cref="DomainsManager.AssignToGroup"/>.</summary>
+        public Groups.GroupingID GroupingID { get; set; }
     }
 }

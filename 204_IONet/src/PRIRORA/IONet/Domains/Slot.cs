@@ -12,6 +12,8 @@ namespace PRIRORA.IONet.Domains
         Contiguous,
         Stripe,
         Series,
+        /// <summary>The I/Os of a physical port (e.g. a MADI port) in their order on it.</summary>
+        Physical,
     }
 
     /// <summary>
@@ -26,5 +28,8 @@ namespace PRIRORA.IONet.Domains
         }
 
         public Arrangement ArrangementOfSubDomains { get; set; }
+
+        /// <summary>Whether the physical port the slot stands for is connected (e.g. a MADI port carrying channels).</summary>
+        public bool IsConnected { get; set; }
     }
 }

@@ -24,6 +24,32 @@ namespace PRIRORA.IONet.Parameters
         public string Name { get; }
 
         public Families Family { get; set; }
+
+        /// <summary>
+        /// How a client shows the value (e.g. <see cref="PRIRORA.NetworkTypes.DisplayAs.Text"/> for an owner name).
+        /// </summary>
+        public PRIRORA.NetworkTypes.DisplayAs DisplayAs { get; set; }
+
+        private static readonly System.Collections.Generic.HashSet<Type> knownTypes = new System.Collections.Generic.HashSet<Type>();
+
+        /// <summary>
+        /// Registers parameter types that a serializer of parameters must accept besides the ones
+        /// it is given; repeats are ignored.
+        /// </summary>
+        public static void AddKnownTypes(params Type[] types)
+        {
+            lock (knownTypes)
+            {
+                foreach (var type in types)
+                    knownTypes.Add(type);
+            }
+        }
+
+        /// <summary>The parameter types registered through <see cref="AddKnownTypes"/>.</summary>
+        public static Type[] KnownTypes
+        {
+            get { lock (knownTypes) { return new System.Collections.Generic.List<Type>(knownTypes).ToArray(); } }
+        }
     }
 
     /// <summary>
@@ -50,6 +76,21 @@ namespace PRIRORA.IONet.Parameters
             this.valueSetter = valueSetter ?? throw new ArgumentNullException(nameof(valueSetter));
             valueSetter.ValueUpdated += (sender, e) => ValueUpdated?.Invoke(this, e);
         }
+
+        /// <summary>
+        /// A copy of <paramref name="other"/>: the same name, family, display and value holder.
+        /// </summary>
+        protected Parameter(Parameter<T> other)
+            : this(other.Name, other.valueSetter)
+        {
+            Family = other.Family;
+            DisplayAs = other.DisplayAs;
+        }
+
+        /// <summary>
+        /// A copy of this parameter of the same type; subclasses return their own copies.
+        /// </summary>
+        public virtual object DeepClone() => new Parameter<T>(this);
 
         public T Value => valueSetter.FormattedValue;
 

@@ -1,0 +1,23 @@
+using System.Runtime.Serialization;
+
+namespace PRIRORA.IONet.Groups
+{
+    /// <summary>
+    /// The group a host belongs to (e.g. local or remote devices); the network query service sends
+    /// it to clients.
+    /// </summary>
+    [DataContract]
+    public struct GroupingID
+    {
+        public GroupingID(string name)
+        {
+            Name = name;
+        }
+
+        /// <summary>The group's name (e.g. "Remote"); null for no group.</summary>
+        [DataMember]
+        public string Name { get; private set; }
+
+        public override string ToString() => Name ?? string.Empty;
+    }
+}
