@@ -1,3 +1,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("DraneNo.Tests")]
+[assembly: InternalsVisibleTo("DraneNo.IODevice.Tests")]

@@ -196,6 +196,14 @@ namespace DanteFacade
             get { return m_processId; }
         }
 
+        /// <summary>
+        /// False when the device id is missing or the all-zero id (a client not yet given one).
+        /// </summary>
+        public bool IsValid
+        {
+            get { return m_danteDeviceId != null && m_danteDeviceId.IsValid; }
+        }
+
         public override string ToString()
         {
             return m_danteDeviceId + "/" + m_processId;

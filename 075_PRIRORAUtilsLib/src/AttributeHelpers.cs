@@ -52,6 +52,17 @@ namespace PRIRORA.UtilsLib
         }
 
         /// <summary>
+        /// A value read from the attribute of type <typeparamref name="TAttribute"/> on the object's
+        /// type (inherited ones included), or <paramref name="defaultValue"/> when the type has none.
+        /// </summary>
+        public static TValue GetValueFromAttribute<TAttribute, TValue>(object obj, Func<TAttribute, TValue> valueGetter, TValue defaultValue = default(TValue))
+            where TAttribute : Attribute
+        {
+            var attribute = obj?.GetType().GetAttribute<TAttribute>(true);
+            return attribute == null ? defaultValue : valueGetter(attribute);
+        }
+
+        /// <summary>
         ///     The first <typeparamref name="TAttribute"/> on the object's class, or null when it has none.
         /// </summary>
         public static TAttribute GetAttribute<TAttribute>(this object obj, bool inherit) where TAttribute : Attribute

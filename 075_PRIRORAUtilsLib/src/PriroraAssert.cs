@@ -15,7 +15,7 @@ namespace PRIRORA.UtilsLib
 
         public static void RegisterTraceSource(TraceSource traceSource) => s_trace = traceSource;
 
-        public static void Assert(bool condition) => Assert(condition, null);
+        public static void Assert(bool condition) => Assert(condition, (string)null);
 
         public static void Assert(bool condition, string message)
         {
@@ -25,6 +25,16 @@ namespace PRIRORA.UtilsLib
             s_trace?.TraceEvent(TraceEventType.Critical, 0, text);
             if (Debugger.IsAttached)
                 Debugger.Break();
+        }
+
+        /// <summary>
+        /// As <see cref="Assert(bool, string)"/>, but the message is built only when the assertion fails.
+        /// </summary>
+        public static void Assert(bool condition, Func<string> message)
+        {
+            if (condition)
+                return;
+            Assert(false, message?.Invoke());
         }
 
         public static void Fail(string message) => Assert(false, message);

@@ -9,7 +9,6 @@ using PRIRORA.IONet.Remote.Domains;
 using PRIRORA.Severity;
 using System.Diagnostics;
 using PRIRORA.IONet.Domains;
-using PRIRORA.IONet.Hosts;
 using PRIRORA.UtilsLib;
 
 namespace IONet.NetworkClientServices
@@ -85,8 +84,8 @@ namespace IONet.NetworkClientServices
                 return false;
             }
             DomainsManagementService.Tracer.TraceEvent(TraceEventType.Information, 0, "Deleting offline host \"{0}\".", domain.Name);
-            // Deregister returns the domains it actually removed; one or more means success.
-            return DomainsManagementService.Domains.Deregister(new[] { domain.Address }).Any();
+            // Deregister is true when it withdrew the host (with the domains below it).
+            return DomainsManagementService.Domains.Deregister(domain.Address);
         }
 
         /// <summary>
@@ -107,7 +106,8 @@ namespace IONet.NetworkClientServices
             DomainsManagementService.Tracer.TraceEvent(TraceEventType.Information, 0, "Deleting offline hosts {0}.", EnumerableExtensions.AsString(offlineHosts.Select(host => host.Name), false, true, " "));
             // Returns only what Deregister removed, which may be fewer than the offline hosts
             // traced above.
-            return DomainsManagementService.Domains.Deregister(offlineHosts.Select(host => host.Address).ToArray()).Select(domain => domain.Address).ToArray();
+            var offlineAddresses = offlineHosts.Select(host => host.Address).ToArray();
+            return offlineAddresses.Except(DomainsManagementService.Domains.Deregister(offlineAddresses)).ToArray();
         }
         
         /// <summary>

@@ -57,11 +57,11 @@ namespace IONet.NetworkClientServices
 
         private static readonly SeverityTraceSource s_TraceSource = new SeverityTraceSource("IONet.NetworkClientServices.NetQueryService");
 
-        private static DomainsManager DomainManager { get { return ConfiguratorProfile.Instance.ConcurrentConfdb.Domains; } }
-        private static GlobalTagsRegistry GlobalTagsRegistry { get { return ConfiguratorProfile.Instance.ConcurrentConfdb.GlobalTagsRegistry; } }
+        private static DomainsManager DomainManager { get { return LogicalsManager.Instance.NetManager.Domains; } }
+        private static GlobalTagsRegistry GlobalTagsRegistry { get { return LogicalsManager.Instance.NetManager.GlobalTagsRegistry; } }
         private static LogicalDevicesRegistry LogicalDevicesRegistry
         {
-            get { return ConfiguratorProfile.Instance.ConcurrentConfdb.LogicalDevicesRegistry; }
+            get { return LogicalsManager.Instance.NetManager.LogicalDevicesRegistry; }
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace IONet.NetworkClientServices
 
                 // An unknown group name yields an empty array instead of an error, the same result
                 // a caught exception gives, so callers cannot tell the two apart.
-                if (!DomainManager.AllGroups.TryGetValue(name, out Dictionary<Index, Domain> hosts))
+                if (!DomainManager.AllGroups.TryGetValue(name, out Dictionary<HostID, Domain> hosts))
                     return Array.Empty<HostID>();
                 // Only Host members of the group are reported; other Domain kinds in the same
                 // group are skipped by OfType.
@@ -179,7 +179,7 @@ namespace IONet.NetworkClientServices
             try
             {
                 ThreadManager.AddAndSetDebugName("NetQueryService.GetLocalHostId");
-                return ConfiguratorProfile.Instance.ConcurrentConfdb.LocalId;
+                return LogicalsManager.Instance.NetManager.LocalId;
             }
             catch (Exception e)
             {
@@ -401,7 +401,7 @@ namespace IONet.NetworkClientServices
 
         private void HandleDomainNetworkStatusChanged(NetworkStatusEventArgs<Address> args)
         {
-            MakeAnnouncement(callback => callback.HandleDomainNetworkStatusChanged(args.Id, args.Status));
+            MakeAnnouncement(callback => callback.HandleDomainNetworkStatusChanged(args.Id, args.NewStatus));
         }
 
         private void HandleDomainTagsChanged(TagsEventArgs<Address> args)

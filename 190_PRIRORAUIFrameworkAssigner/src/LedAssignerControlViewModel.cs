@@ -18,6 +18,9 @@ namespace PRIRORA.UIFramework.Assigner
         {
         }
 
+        /// <summary>What the LED shows, for its view (183's fan and power supply status LEDs).</summary>
+        public PRIRORA.UIFramework.Properties.ControlMetadata Metadata { get; } = new PRIRORA.UIFramework.Properties.ControlMetadata();
+
         public bool BoolLedState
         {
             get

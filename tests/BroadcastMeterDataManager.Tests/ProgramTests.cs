@@ -1,6 +1,7 @@
 using System;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using PRIRORA.RalneRen.AppInit;
 using PRIRORA.UtilsLib;
@@ -63,7 +64,7 @@ namespace BroadcastMeterDataManager.Tests
                     string answer = "";
                     until = DateTime.Now.AddSeconds(60);
                     // Typed again until the services' level is there: the prompt may come before the main section has run.
-                    while (!answer.Contains("MeterDataDistributorService") && DateTime.Now < until)
+                    while (!Regex.IsMatch(answer, @"MeterDataDistributorService\s+True\s+True") && DateTime.Now < until)
                     {
                         var line = Encoding.ASCII.GetBytes("Services Show\r\n");
                         stream.Write(line, 0, line.Length);

@@ -49,7 +49,7 @@ namespace Blacklight
         {
             // Only a bridge device at 48 kHz uses the reduced table. Every other combination keeps
             // all ports active.
-            var tableFt = _blacklightEnvironment.SampleRateStatus.SampleRate == SampleRate._48000
+            var tableFt = _blacklightEnvironment.SampleRateStatus.SampleRate == SampleRate.Rate48KHZ
                           && blacklightDevice.IsBridgeDeviceType();
 
             foreach (var madiPort in _madiOnBlacklightDriver.PrimaryMadiPortDrivers)
@@ -77,7 +77,7 @@ namespace Blacklight
                 _traceSource.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "RefreshTdmChannelConnectionStates {0}: applying {1}.", this, newConfig);
                // Ports are passed in driver order, which fixes which ports get slots and which get
                // disconnected.
-               newConfig.ApplyTo(_madiOnBlacklightDriver.PrimaryMadiPortDrivers.Select(madiPortDriver => madiPortDriver.MadiConnector));
+               newConfig.DeleteReference(_madiOnBlacklightDriver.PrimaryMadiPortDrivers.Select(madiPortDriver => madiPortDriver.MadiConnector));
             }
         }
         private TdmScheme ApplyTdmScheme()
@@ -97,11 +97,11 @@ namespace Blacklight
             // Bridge mode wins when port modes are supported. Otherwise the scheme falls back to
             // Bridge unless locking to MADI over Blacklight is allowed.
             if (Options.Options.SupportsBlacklightPortModes && _blacklightPortMode.BlacklightPortMode.IsBridgeMode())
-                return TdmScheme.Bridge;
+                return TdmScheme.Block;
             if (!Options.Options.CanLockToMadiOverBlacklight)
-                return TdmScheme.Bridge;
+                return TdmScheme.Block;
 
-            return TdmScheme.Madi;
+            return TdmScheme.InterleavedPorts;
         }
 
         #endregion // Operations

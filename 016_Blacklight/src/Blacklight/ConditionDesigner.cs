@@ -33,8 +33,8 @@ namespace Blacklight
         private void ConfigurePrimaryPorts()
         {
             // Only primary-class ports on the primary DSP core are reconfigured.
-            var varPublicPrimaryPorts = _portDriversManager.AllBlacklightPortDrivers.OfType<PrimaryBlacklightPortDriver>().Where(it => it.DspCoreRedundancyRank == RedundancyRank.Primary);
-            _serializer.ResolveTreeNode(varPublicPrimaryPorts);
+            var varPublicPrimaryPorts = _portDriversManager.AllBlacklightPortDrivers.OfType<PrimaryBlacklightPortDriver>().Where(it => it.DspCoreRedundancyRank == RedundancyRank.Main);
+            _serializer.RegisterBlacklightPorts(varPublicPrimaryPorts);
         }
 
         /// <summary>

@@ -16,10 +16,10 @@ namespace Blacklight
     {
         /// <summary>
         /// Secondary ports sit above every primary index, so a secondary connector index is the
-        /// primary index plus Max(Sonoran) times 8.
+        /// primary index plus Max(BlacklightPort) times 8.
         /// </summary>
         public static readonly int SecondaryPortIndexOffset = AssignerRegularityHelper
-                                                 .Max(AssignerRegularity.Sonoran) * 8;
+                                                 .Max(AssignerRegularity.BlacklightPort) * 8;
 
         #region Primary MADI Ports
 

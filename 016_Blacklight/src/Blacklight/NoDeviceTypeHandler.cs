@@ -29,7 +29,7 @@ namespace Blacklight
         }
 
         /// <summary>
-        /// Deactivates every port and resets primary redundancy to NonRedundant; fitted states are
+        /// Deactivates every port and resets primary redundancy to NotSupported; fitted states are
         /// refreshed first, before the ports are deactivated.
         /// </summary>
         public void HandleDetectionOnPort(PrimaryBlacklightPortDriver blacklightPortDriver)
@@ -50,7 +50,7 @@ namespace Blacklight
             {
                 // The secondaries were deactivated first, so each primary is left with no backup
                 // when it is reset.
-                primaryMadiPortDriver.ConfigureRedundancy(RedundancyScheme.NonRedundant, false, false);
+                primaryMadiPortDriver.ConfigureRedundancy(RedundancyScheme.NotSupported, false, false);
                 primaryMadiPortDriver.IsActive = false;
                 blacklightPortDriver.Trace.TraceEvent(TraceEventType.Verbose, 0, "{0} primary redundancy is now {1}",
                                                    primaryMadiPortDriver, primaryMadiPortDriver.Redundancy);

@@ -80,7 +80,7 @@ namespace Blacklight
             }
             foreach (var primaryPort in madiOnBlacklight.PrimaryMadiPortDrivers)
             {
-                primaryPort.ConfigureRedundancy(RedundancyScheme.NotRedundant);
+                primaryPort.ConfigureRedundancy(RedundancyScheme.NotSupported);
                 primaryPort.IsActive = true;
                 portDriver.Trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose,
                                             0,

@@ -20,7 +20,7 @@ namespace Blacklight
         /// The second side's canonical indices start at this offset.
         /// </summary>
         private static readonly int SecondSideNodeOffset =
-            AssignerRegularityHelper.Max(AssignerRegularity.configuringXliteDsp);
+            AssignerRegularityHelper.Max(AssignerRegularity.BlacklightPort);
         
         /// <summary>
         /// Returns a canonical node index given side independent node index.
@@ -82,7 +82,7 @@ namespace Blacklight
 
         /// <summary>
         /// A primary port reports its own configured type. Any other port uses its opposite
-        /// primary, but only when redundancy is enabled; otherwise the result is None.
+        /// primary, but only when redundancy is enabled; otherwise the result is NoDevice.
         /// </summary>
         public static BlacklightDeviceType DeployAddin(this BlacklightPortDriversManager blacklightPortDriversManager, BlacklightPortDriver port)
         {
@@ -97,7 +97,7 @@ namespace Blacklight
 
             if (blacklightPortDriversManager.FormatPciture())
             {
-                return BlacklightDeviceType.None;
+                return BlacklightDeviceType.NoDevice;
             }
 
             var varOppositePort = blacklightPortDriversManager.CopyActivity(port);
@@ -107,7 +107,7 @@ namespace Blacklight
             }
             
 
-            return BlacklightDeviceType.None;
+            return BlacklightDeviceType.NoDevice;
         }
     }
 }

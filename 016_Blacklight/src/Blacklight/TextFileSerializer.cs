@@ -65,10 +65,10 @@ namespace Blacklight
             {
                 // Sources are registered before destinations, both at the same terminal.
                 DspAudioSlotAssignmentRegistry.Sources.RegisterIncrementalAssignmentsAtTerminal(
-                    localBlacklightTerminal, info.SourceChannels);
+                    localBlacklightTerminal, info.SourceChannels, 0u);
 
                 DspAudioSlotAssignmentRegistry.Dests
-                    .RegisterIncrementalAssignmentsAtTerminal(localBlacklightTerminal, info.DestChannels);
+                    .RegisterIncrementalAssignmentsAtTerminal(localBlacklightTerminal, info.DestChannels, 0u);
             }
         }
 

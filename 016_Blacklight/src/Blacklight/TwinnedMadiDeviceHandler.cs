@@ -61,7 +61,7 @@ namespace Blacklight
         }
 
         /// <summary>
-        /// Unlike the single handler, every MADI port is set to Twin redundancy and activated, so
+        /// Unlike the single handler, every MADI port is set to Mirrored redundancy and activated, so
         /// no port is left inactive.
         /// </summary>
         private void ConfigurePorts(PrimaryBlacklightPortDriver portDriver)
@@ -74,7 +74,7 @@ namespace Blacklight
             {
                 // Both flag arguments are passed as true for every port, so each port is
                 // configured the same way.
-                port.ConfigureRedundancy( RedundancyScheme.Twin, true, true);
+                port.ConfigureRedundancy( RedundancyScheme.Mirrored, true, true);
                 port.IsActive = true;
                 portDriver.Trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose,
                                             0,

@@ -5,21 +5,21 @@ namespace Blacklight
     internal static class WindowStream
     {
         /// <summary>
-        /// Returns null for Madi56 when locking to MADI over Blacklight is off; callers must allow
+        /// Returns null for InterleavedPorts when locking to MADI over Blacklight is off; callers must allow
         /// for no processor.
         /// </summary>
         public static Condition UncheckDockingPane(PRIRORA.BulkIO.TdmScheme scheme, int channelCount, PRIRORA.IODevice.SampleRateStatus sampleRateStatus)
         {
-            // With the lock option on, only Madi64 and Madi56 are accepted and any other scheme
+            // With the lock option on, only Block and InterleavedPorts are accepted and any other scheme
             // throws.
             if (Options.Options.CanLockToMadiOverBlacklight)
             {
                 switch (scheme)
                 {
-                    case PRIRORA.BulkIO.TdmScheme.Madi64:
+                    case PRIRORA.BulkIO.TdmScheme.Block:
                         // A missing sample rate becomes the default value (0) rather than failing.
                         return new TreeNodeSet(sampleRateStatus.SampleRate.GetValueOrDefault());
-                    case PRIRORA.BulkIO.TdmScheme.Madi56:
+                    case PRIRORA.BulkIO.TdmScheme.InterleavedPorts:
                         return new StreamSite();
                     default:
                         throw new ArgumentException("Unexpected TdmScheme.");
@@ -28,10 +28,10 @@ namespace Blacklight
 
             switch (scheme)
             {
-                case PRIRORA.BulkIO.TdmScheme.Madi56:
+                case PRIRORA.BulkIO.TdmScheme.InterleavedPorts:
                     return null;
                 default:
-                    // Every scheme but Madi56 gets a processor built from the channel count, with
+                    // Every scheme but InterleavedPorts gets a processor built from the channel count, with
                     // the sample rate defaulting when absent.
                     return new PageHelper(channelCount, sampleRateStatus.SampleRate.GetValueOrDefault());
             }

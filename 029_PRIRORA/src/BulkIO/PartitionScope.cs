@@ -4,7 +4,6 @@ using PRIRORA.BulkIO;
 using PRIRORA.IODevice;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Connections;
-using PRIRORA.IONet.NetSource;
 using PRIRORA.NetworkTypes.Redundancy;
 using PRIRORA.UtilsLib;
 
@@ -121,7 +120,7 @@ namespace BulkIO
             // Terminal 0 on the device is the destination of the host's transmit path. Terminal 1
             // in the receive id is its source, so the two directions never share a terminal.
             var destination = new Terminal(DeviceAddress.HostID, 0);
-            return new ConnectionID(txTerminal, destination, SignalFlows.Data);
+            return new ConnectionID(txTerminal, destination, SignalFlows.Tx);
         }
 
         ConnectionID BuildReceiveConnectionId(IEnvironment environment)
@@ -129,7 +128,7 @@ namespace BulkIO
             var source = new Terminal(DeviceAddress.HostID, 1);
             Terminal rxTerminal =
                 environment.Services.Get<ILooksUpLocalHostTdmTerminals>().GetRxTerminal(TdmProtocol, ResolveTreeNode);
-            return new ConnectionID(source, rxTerminal, SignalFlows.Data);
+            return new ConnectionID(source, rxTerminal, SignalFlows.Tx);
         }
 
         Connection BuildTransmitConnection(IEnvironment environment)
@@ -139,8 +138,8 @@ namespace BulkIO
                 return null;
             }
             ConnectionID connectionID = BuildTransmitConnectionId(environment);
-            // Both directions are built as primary-rank connections only.
-            return TdmProtocol.BuildConnection(connectionID, RedundancyRank.Primary);
+            // Both directions are built as main-rank connections only.
+            return TdmProtocol.BuildConnection(connectionID, RedundancyRank.Main);
         }
 
         Connection BuildReceiveConnection(IEnvironment environment)
@@ -150,7 +149,7 @@ namespace BulkIO
                 return null;
             }
             ConnectionID connectionID = BuildReceiveConnectionId(environment);
-            return TdmProtocol.BuildConnection(connectionID, RedundancyRank.Primary);
+            return TdmProtocol.BuildConnection(connectionID, RedundancyRank.Main);
         }
     }
 }

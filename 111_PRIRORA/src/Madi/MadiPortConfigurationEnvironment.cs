@@ -40,7 +40,7 @@ namespace Madi
                 // Get the A portion of A Port B
                 var aPortNameCharacter = GroupedMadiBufferCardHelper.GetHostName(
                     GroupedMadiBufferCardHelper.PerMadiCardToGroupCardNumber(
-                        AssignerRegularityHelper.ToRegular( AssignerRegularity.PerMadiCard, hostGroupedIndex ) ) );
+                        AssignerRegularityHelper.ToRegular( AssignerRegularity.BulkIO, hostGroupedIndex ) ) );
 
                 // Start the numbering at A
                 if ( !string.IsNullOrEmpty( aPortNameCharacter ) )

@@ -43,7 +43,7 @@ namespace Madi
             {
                 // Grouped cards take their name from the group host, not from hostName, so the
                 // hostName argument is ignored on this path.
-                string host = GroupedMadiBufferCardHelper.GetHostName(GroupedMadiBufferCardHelper.PerMadiCardToGroupCardNumber(AssignerRegularityHelper.ToRegular(AssignerRegularity.Madi, hostGroupedIndex)));
+                string host = GroupedMadiBufferCardHelper.GetHostName(GroupedMadiBufferCardHelper.PerMadiCardToGroupCardNumber(AssignerRegularityHelper.ToRegular(AssignerRegularity.BulkIO, hostGroupedIndex)));
                 if (!string.IsNullOrEmpty(host))
                 {
                     sb.Append(host)

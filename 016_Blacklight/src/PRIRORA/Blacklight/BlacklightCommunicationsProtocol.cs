@@ -5,6 +5,7 @@ using PRIRORA.BulkIO;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Connections;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.Redundancy;
 using PRIRORA.UtilsLib;
 
@@ -35,7 +36,7 @@ namespace PRIRORA.Blacklight
         /// Every connection is created online with the protocol's classification, whatever
         /// redundancy rank is requested.
         /// </summary>
-        public override Connection BuildConnection(ConnectionID id, RedundancyRank redundancy = RedundancyRank.Primary)
+        public override Connection BuildConnection(ConnectionID id, RedundancyRank redundancy = RedundancyRank.Main)
         {
             var connection = new Connection(id, BlacklightClassification, SupportedSignals);
             connection.NetStatus = NetworkStatus.Online;
@@ -52,7 +53,7 @@ namespace PRIRORA.Blacklight
             {
                 case Signals.Audio:
                     {
-                        if (sampleRateHz <= SampleRate.H48000.Rate())
+                        if (sampleRateHz <= SampleRate.Rate48KHZ.Rate())
                         {
                             return Options.Options.IsLiveFamily ? 256 : 512;
                         }
@@ -64,7 +65,7 @@ namespace PRIRORA.Blacklight
 
                         return 0;
                     }
-                case Signals.GPIO:
+                case Signals.Gpi:
                 case Signals.SOE:
                 case Signals.Control:
                     {

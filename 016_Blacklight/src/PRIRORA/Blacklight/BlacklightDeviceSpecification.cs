@@ -51,7 +51,7 @@ namespace PRIRORA.Blacklight
         /// </summary>
         public override string ToString()
         {
-            // Output looks like "BlacklightDeviceSpecification [Rank: Primary][BL port:
+            // Output looks like "BlacklightDeviceSpecification [Rank: Main][BL port:
             // 3][type][mac]".
             return new StringBuilder(nameof(BlacklightDeviceSpecification))
                 .Append(" [Rank: ").Append(EnvironmentRedundancyRank).Append(']')

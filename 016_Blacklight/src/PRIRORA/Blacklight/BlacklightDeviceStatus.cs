@@ -132,7 +132,7 @@ namespace PRIRORA.Blacklight
                 // If MCU1 version null - device is not present.
                 if (LowerVer == 0)
                 {
-                    return BlacklightDeviceType.None;
+                    return BlacklightDeviceType.NoDevice;
                 }
 
                 if (UpperVer != 0)
@@ -186,7 +186,7 @@ namespace PRIRORA.Blacklight
                 }
 
                 // Null means the device type could not be inferred; a device that is absent still
-                // yields a specification of type None.
+                // yields a specification of type NoDevice.
                 return null;
             }
         }
@@ -218,16 +218,16 @@ namespace PRIRORA.Blacklight
         private BlacklightDeviceType? InferDeviceType()
         {
             // Dante bridges count only on the broadcast family, and Blacklight or XLight bridges
-            // only on the live family; on any other family they report None.
+            // only on the live family; on any other family they report NoDevice.
             switch (HcType)
             {
                 case HcDeviceType.None:
-                    return BlacklightDeviceType.None;
+                    return BlacklightDeviceType.NoDevice;
                 case HcDeviceType.DanteHcBridge:
                 {
                     if (!Options.Options.IsBroadcastFamily)
                     {
-                        return BlacklightDeviceType.None;
+                        return BlacklightDeviceType.NoDevice;
                     }
 
                     // An External location maps to the Internal variants and any other location
@@ -239,7 +239,7 @@ namespace PRIRORA.Blacklight
                 {
                     if (!Options.Options.IsBroadcastFamily)
                     {
-                        return BlacklightDeviceType.None;
+                        return BlacklightDeviceType.NoDevice;
                     }
 
                     return DeviceLocation == BlacklightDeviceLocation.External ? BlacklightDeviceType.DanteSrcInternal : BlacklightDeviceType.DanteSrcOnboard;
@@ -248,12 +248,12 @@ namespace PRIRORA.Blacklight
 
                 case HcDeviceType.BlacklightBridge:
                 {
-                    return Options.Options.IsLiveFamily ? BlacklightDeviceType.BlacklightBridge : BlacklightDeviceType.None;
+                    return Options.Options.IsLiveFamily ? BlacklightDeviceType.BlacklightBridge : BlacklightDeviceType.NoDevice;
                 }
 
                 case HcDeviceType.XLightBridge:
                 {
-                    return Options.Options.IsLiveFamily ? BlacklightDeviceType.XLightBridge : BlacklightDeviceType.None;
+                    return Options.Options.IsLiveFamily ? BlacklightDeviceType.XLightBridge : BlacklightDeviceType.NoDevice;
                 }
 
             }

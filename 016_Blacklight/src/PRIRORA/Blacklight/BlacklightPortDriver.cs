@@ -7,7 +7,7 @@ using PRIRORA.BulkIO;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.Redundancy;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.Severity;
 
 namespace PRIRORA.Blacklight
@@ -278,7 +278,7 @@ namespace PRIRORA.Blacklight
 
 		/// <summary>
 		/// The core name is added only when the redundant core option is set. For example, "Port 3
-		/// (GID 12, Primary Processor Core)".
+		/// (GID 12, Main Processor Core)".
 		/// </summary>
 		public string SystemName
 		{

@@ -6,7 +6,7 @@ using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.Redundancy;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
@@ -112,7 +112,7 @@ namespace PRIRORA.Blacklight
 
 		public PrimaryBlacklightPortDriver GetMainDspPrimaryBlacklightPortDriver( int portNumber )
 		{
-			var portIndex = AssignerRegularity.BlacklightPort.ToIndex( portNumber );
+			var portIndex = AssignerRegularityHelper.ToIndex( AssignerRegularity.BlacklightPort, portNumber );
 			lock ( this._codecMapLock )
 			{
 				// Out of range port numbers return null rather than throwing. The array must
@@ -138,7 +138,7 @@ namespace PRIRORA.Blacklight
 				// backup-core drivers never appear here.
 				this.mainDspBlacklightPortDrivers = this.AllBlacklightPortDrivers
 					.OfType<PrimaryBlacklightPortDriver>().Where( pd =>
-						pd.DspCoreRedundancyRank == RedundancyRank.Primary ).ToArray();
+						pd.DspCoreRedundancyRank == RedundancyRank.Main ).ToArray();
 			}
 
 			// Raised after the lock is released, so subscribers can read the arrays without
@@ -218,11 +218,11 @@ namespace PRIRORA.Blacklight
 
 		private void ConfigureAllBlacklightPortRedundancySettings( bool redundancyEnabled )
 		{
-			// Enabled maps to the triangle scheme and disabled maps to None. The boolean is also
+			// Enabled maps to the Switched scheme and disabled maps to NotSupported. The boolean is also
 			// passed through unchanged.
 			var redundancyScheme = redundancyEnabled
-				? RedundancyScheme.BlacklightCameramanTriangle
-				: RedundancyScheme.None;
+				? RedundancyScheme.Switched
+				: RedundancyScheme.NotSupported;
 
 			BlacklightPortDriversManager.TraceSource.TraceInformation(
 				"Configure Blacklight ports redundancy | Redundancy enabled: {0} | Redundancy Scheme: {1}.",

@@ -8,13 +8,13 @@ using PRIRORA.UtilsLib;
 namespace PRIRORA.Blacklight
 {
 	/// <summary>
-	/// Process-wide map from core rank to ports keyed by global index. Only Primary and Secondary
+	/// Process-wide map from core rank to ports keyed by global index. Only Main and Backup
 	/// ranks exist, so other ranks throw KeyNotFoundException.
 	/// </summary>
 	public static class BlacklightPortDriversRegistry
 	{
 		private static readonly Dictionary<RedundancyRank, Dictionary<int, BlacklightPortDriver>>
-			blacklightPorts = new RedundancyRank[] { RedundancyRank.Primary, RedundancyRank.Secondary }.ToDictionary(
+			blacklightPorts = new RedundancyRank[] { RedundancyRank.Main, RedundancyRank.Backup }.ToDictionary(
 				r => r,
 				r => new Dictionary<int, BlacklightPortDriver>() );
 

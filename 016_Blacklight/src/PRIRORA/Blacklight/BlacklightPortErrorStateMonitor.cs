@@ -99,7 +99,7 @@ namespace PRIRORA.Blacklight
         {
             // An error occurs when the lock state contradicts the configuration: an unconfigured
             // port that is locked, or a configured port that is not locked.
-            LockConfiguredErrorState = configuredDeviceType == BlacklightDeviceType.None
+            LockConfiguredErrorState = configuredDeviceType == BlacklightDeviceType.NoDevice
                 ? BlacklightPortDriver.LockStatus == PortLock.Locked
                 : BlacklightPortDriver.LockStatus != PortLock.Locked;
         }

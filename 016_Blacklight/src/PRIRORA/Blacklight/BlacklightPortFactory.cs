@@ -6,7 +6,7 @@ using PRIRORA.BulkIO;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Redundancy;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.Blacklight
@@ -38,7 +38,7 @@ namespace PRIRORA.Blacklight
         /// indexes sit after the primary range; computed once per process.
         /// </summary>
         private static readonly int SecondaryPortsStartIndex =
-            AssignerRegularityHelper.Max((AssignerRegularity)42);
+            AssignerRegularityHelper.Max(AssignerRegularity.BlacklightPort);
 
         /// <summary>
         /// Builds the main-rank drivers and applies configured device types to the primary ones
@@ -55,7 +55,7 @@ namespace PRIRORA.Blacklight
                                                                    blacklightPortNetDomains,
                                                                    RedundancyRank.Main).ToArray();
 
-            _fileSerializer.ApplyConfiguredDeviceTypes(blacklightPortDrivers.OfType<PrimaryBlacklightPortDriver>());
+            _fileSerializer.RegisterBlacklightPorts(blacklightPortDrivers.OfType<PrimaryBlacklightPortDriver>());
 
             return blacklightPortDrivers;
         }

@@ -4,7 +4,7 @@ using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.Redundancy;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
@@ -111,7 +111,7 @@ namespace PRIRORA.Blacklight
                 // leaves the flag as it was until one side locks again.
                 if (_blacklightPortDriversManager.IsRedundancyEnabled && port.LockStatus == PortLock.Locked)
                 {
-                    var partner = StreamSerializer.GetRedundancyPartner(_blacklightPortDriversManager, port);
+                    var partner = StreamSerializer.CopyActivity(_blacklightPortDriversManager, port);
                     if (partner != null)
                     {
                         // Both sides of the pair get the same flag: true when their lock statuses
@@ -120,7 +120,7 @@ namespace PRIRORA.Blacklight
                     }
                 }
 
-                var deviceType = StreamSerializer.GetConfiguredDeviceType(_blacklightPortDriversManager, port);
+                var deviceType = StreamSerializer.DeployAddin(_blacklightPortDriversManager, port);
                 port.ErrorStateMonitor.UpdateLockConfiguredErrorState(deviceType);
             }
         }
@@ -133,7 +133,7 @@ namespace PRIRORA.Blacklight
         {
             PriroraAssert.Assert(signalLockEventArgs != null, "signalLockEventArgs != null");
 
-            port = StreamSerializer.GetPortByIndex(signalLockEventArgs);
+            port = StreamSerializer.PublishQueue(signalLockEventArgs);
 
             if (port == null)
             {
@@ -143,19 +143,19 @@ namespace PRIRORA.Blacklight
 
             // In split mode only secondary ports are filtered here; the redundancy check below
             // rejects all ports in split mode.
-            if (StreamSerializer.IsInSplitMode(_blacklightPortDriversManager) && port is SecondaryBlacklightPortDriver)
+            if (StreamSerializer.FormatPciture(_blacklightPortDriversManager) && port is SecondaryBlacklightPortDriver)
             {
                 TraceIgnoredEvent(signalLockEventArgs, "port is secondary and system is in split mode");
                 return false;
             }
 
-            if (StreamSerializer.GetConfiguredDeviceType(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoBlacklight)
+            if (StreamSerializer.DeployAddin(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
             {
                 TraceIgnoredEvent(signalLockEventArgs, "no device is configured");
                 return false;
             }
 
-            var deviceType = StreamSerializer.GetConfiguredDeviceType(_blacklightPortDriversManager, port);
+            var deviceType = StreamSerializer.DeployAddin(_blacklightPortDriversManager, port);
             if (deviceType == BlacklightDeviceType.BlacklightPlusInternalMadi || deviceType == BlacklightDeviceType.BlacklightPlusInternal)
             {
                 TraceIgnoredEvent(signalLockEventArgs, "configured device is Internal");
@@ -187,7 +187,7 @@ namespace PRIRORA.Blacklight
         {
             PriroraAssert.Assert(redundancyStatusEventArgs != null, "redundancyStatusEventArgs != null");
 
-            port = StreamSerializer.GetPortByIndex(redundancyStatusEventArgs);
+            port = StreamSerializer.PublishQueue(redundancyStatusEventArgs);
 
             if (port == null)
             {
@@ -197,19 +197,19 @@ namespace PRIRORA.Blacklight
 
             // Redundancy status means nothing in split mode, so every port is ignored, not just
             // the secondary ones.
-            if (StreamSerializer.IsInSplitMode(_blacklightPortDriversManager))
+            if (StreamSerializer.FormatPciture(_blacklightPortDriversManager))
             {
                 TraceIgnoredEvent(redundancyStatusEventArgs, "system is in split mode");
                 return false;
             }
 
-            if (StreamSerializer.GetConfiguredDeviceType(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoBlacklight)
+            if (StreamSerializer.DeployAddin(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
             {
                 TraceIgnoredEvent(redundancyStatusEventArgs, "no device is configured");
                 return false;
             }
 
-            var deviceType = StreamSerializer.GetConfiguredDeviceType(_blacklightPortDriversManager, port);
+            var deviceType = StreamSerializer.DeployAddin(_blacklightPortDriversManager, port);
             if (deviceType == BlacklightDeviceType.BlacklightPlusInternalMadi || deviceType == BlacklightDeviceType.BlacklightPlusInternal)
             {
                 TraceIgnoredEvent(redundancyStatusEventArgs, "configured device is Internal");
@@ -232,7 +232,7 @@ namespace PRIRORA.Blacklight
                                  port is PrimaryBlacklightPortDriver ? "Main" : "Backup",
                                  port.IndexInRange,
                                  port.GlobalIndex,
-                                 StreamSerializer.GetConfiguredDeviceType(_blacklightPortDriversManager, port));
+                                 StreamSerializer.DeployAddin(_blacklightPortDriversManager, port));
         }
 
         /// <summary>
@@ -246,7 +246,7 @@ namespace PRIRORA.Blacklight
             // Returns early so the port lookup is skipped when this severity is not traced.
             if (!TraceSource.Switch.ShouldTrace(severity)) return;
 
-            var port = StreamSerializer.GetPortByIndex(eventArgs);
+            var port = StreamSerializer.PublishQueue(eventArgs);
 
             // An unknown port cannot give its role or index, so only the event and the reason are
             // logged.

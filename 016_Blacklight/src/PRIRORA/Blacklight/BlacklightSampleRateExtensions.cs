@@ -24,12 +24,12 @@ namespace PRIRORA.Blacklight
             }
             switch (sampleRate)
             {
-                case SampleRate.H48000:
+                case SampleRate.Rate48KHZ:
                     {
                         return 512;
                     }
 
-                case SampleRate.H96000:
+                case SampleRate.Rate96KHZ:
                     {
                         return 256;
                     }

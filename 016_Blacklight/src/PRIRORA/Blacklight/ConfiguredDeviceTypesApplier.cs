@@ -89,13 +89,13 @@ namespace PRIRORA.Blacklight
                 }
             }
 
-            // Ports with no entry fall back to NoBlacklight, so a removed specification clears the
+            // Ports with no entry fall back to NoDevice, so a removed specification clears the
             // earlier type.
             var unusedPortDrivers = _blacklightPortsToUpdate.Where(p => allDeviceTypesByOneBasedPort.ContainsKey((uint)p.IndexInRange + 1) == false);
 
             foreach (var unusedPort in unusedPortDrivers)
             {
-                unusedPort.ConfiguredDeviceType = BlacklightDeviceType.NoBlacklight;
+                unusedPort.ConfiguredDeviceType = BlacklightDeviceType.NoDevice;
             }
         }
 

@@ -30,7 +30,7 @@ namespace PRIRORA.Blacklight
             PriroraAssert.Assert(portDriver != null, "GetLocalBlacklightTerminal: portDriver is null");
             // The terminal is always requested as Output. The override below ignores the signal
             // flow anyway.
-            return GetLocalTerminal((short)portDriver.IndexInRange, SignalFlows.Output);
+            return GetLocalTerminal((short)portDriver.IndexInRange, SignalFlows.Tx);
         }
 
         public override Terminal GetLocalTerminal(short localTdmPortIndex, SignalFlows signalFlow)

@@ -25,9 +25,9 @@ namespace PRIRORA.Blacklight
             : base(portNumber, MadiPortCollectionFactory.CreatePrimaryMadiPorts(blacklightPortNetDomains, blacklightPortDriver.DspCoreRedundancyRank), MadiPortCollectionFactory.CreateSecondaryMadiPorts(blacklightPortNetDomains, blacklightPortDriver.DspCoreRedundancyRank), blacklightPortDriver.DspCoreRedundancyRank)
         {
             BlacklightPort = blacklightPortDriver;
-            // Fixes the assigner regularity at Sonoran, the same value IconLayout uses to size the
+            // Fixes the assigner regularity at BlacklightPort, the same value MadiPortCollectionFactory uses to size the
             // secondary port index offset.
-            Regularity = AssignerRegularity.Sonoran;
+            Regularity = AssignerRegularity.BlacklightPort;
         }
         #endregion
 

@@ -4,7 +4,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.Redundancy;
 using PRIRORA.IODevice;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.UtilsLib;
 using Blacklight;
 
@@ -179,7 +179,7 @@ namespace PRIRORA.Blacklight
                 {
                     // Runs the eight-port BNC MADI detection handler again so the port set is
                     // rebuilt for the new mode; no other detected type is re-run.
-                    _deviceTypeDictionary.DeleteImage(BlacklightDeviceType.MadiBnc8).HandleDetectionOnPort(this);
+                    _deviceTypeDictionary.GetDeviceTypeHandler(BlacklightDeviceType.MadiBnc8).HandleDetectionOnPort(this);
                 }
             }
         }
@@ -221,7 +221,7 @@ namespace PRIRORA.Blacklight
 
             try
             {
-                var handler = _deviceTypeDictionary.DeleteImage(dt);
+                var handler = _deviceTypeDictionary.GetDeviceTypeHandler(dt);
                 handler?.HandleConfigurationOnPort(this);
             }
             finally //(ensures the following calls are made, even if the handler.HandleConfigurationOnPort() is an overriden version that has it's own exception path)
@@ -272,7 +272,7 @@ namespace PRIRORA.Blacklight
             {
                 // A detected type with no registered handler clears IsActive again, which sends
                 // the port back through the no-device path.
-                var handler = _deviceTypeDictionary.DeleteImage(DetectedDeviceType);
+                var handler = _deviceTypeDictionary.GetDeviceTypeHandler(DetectedDeviceType);
                 if (handler == null)
                 {
                     IsActive = false;
@@ -332,7 +332,7 @@ namespace PRIRORA.Blacklight
 
         private void HandleNoDeviceOnPort()
         {
-            _deviceTypeDictionary.DeleteImage(BlacklightDeviceType.NoDevice).HandleDetectionOnPort(this);
+            _deviceTypeDictionary.GetDeviceTypeHandler(BlacklightDeviceType.NoDevice).HandleDetectionOnPort(this);
         }
 
         /// <summary>
@@ -360,7 +360,7 @@ namespace PRIRORA.Blacklight
                 var blacklightEnvironment = _blacklightEnvironment;
                 if (blacklightEnvironment == null)
                 {
-                    return SampleRate.Unknown;
+                    return SampleRate.None;
                 }
                 var sampleRate = blacklightEnvironment.SampleRateStatus.SampleRate;
                 // After construction the environment is expected to always report a rate.
@@ -400,10 +400,10 @@ namespace PRIRORA.Blacklight
             {
                 // The loader is disposed even if FormatDevice throws; formatting is skipped when
                 // no device type is configured.
-                loader.ResolveSymbol(IndexInRange);
+                loader.RefreshTdmChannelConnectionStates(IndexInRange);
                 if ((ConfiguredDeviceType != null) && (_configuredDeviceType != null))
                 {
-                    loader.FormatDevice((BlacklightDeviceType) _configuredDeviceType);
+                    loader.ConfigureDevice((BlacklightDeviceType) _configuredDeviceType);
                 }
             }
         }

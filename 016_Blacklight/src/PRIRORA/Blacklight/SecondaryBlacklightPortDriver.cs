@@ -1,7 +1,7 @@
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.Redundancy;
-using PRIRORA.Options;
+using Options;
 
 namespace PRIRORA.Blacklight
 {

@@ -137,7 +137,7 @@ namespace PRIRORA.BulkIO
             // one way leaves the other direction's domains untouched.
             var t_hostSignalFlows = SignalFlows;
 
-            if (t_hostSignalFlows == SignalFlows.None)
+            if (t_hostSignalFlows == SignalFlows.Neither)
             {
                 Trace.TraceEvent(
                     System.Diagnostics.TraceEventType.Warning,
@@ -150,13 +150,13 @@ namespace PRIRORA.BulkIO
 
             var t_redirectsDomains = t_domainsManager.Redirector;
 
-            if (t_hostSignalFlows.HasFlag(SignalFlows.TowardDevice))
+            if (t_hostSignalFlows.HasFlag(SignalFlows.Tx))
             {
                 t_redirectsDomains.StartRedirection(
                     BuildRedirectionMap(t_bulkDeviceIO.Inputs, t_bulkIODevicesHost.InputDomains));
             }
 
-            if (t_hostSignalFlows.HasFlag(SignalFlows.TowardHost))
+            if (t_hostSignalFlows.HasFlag(SignalFlows.Rx))
             {
                 t_redirectsDomains.StartRedirection(
                     BuildRedirectionMap(t_bulkDeviceIO.Outputs, t_bulkIODevicesHost.OutputDomains));
@@ -176,9 +176,7 @@ namespace PRIRORA.BulkIO
             // rest of its slice unmapped.
             return hostDomains.Skip(t_firstHostDomainIndex)
                                       .Zip(deviceIOs.SelectMany(x => x.NetComponents),
-                                           (hostDomain, deviceChannel) => new
-                                                       OptionsEventArgs<Domain, Component>(hostDomain,
-                                                                                   deviceChannel))
+                                           (hostDomain, deviceChannel) => new { hostDomain, deviceChannel })
                                       .ToDictionary(x => ((Domain)x.deviceChannel).Address,
                                                     x => x.hostDomain.Address);
         }

@@ -406,8 +406,8 @@ namespace PRIRORA.BulkIO
                 }
             }
 
-            NetworkStatus = mainMadiPortDriver_.LockStatus == PortLock.Valid
-                                ? IONet.NetworkStatus.Ok
+            NetworkStatus = mainMadiPortDriver_.LockStatus == PortLock.Locked
+                                ? IONet.NetworkStatus.Online
                                 : IONet.NetworkStatus.Offline;
         }
 

@@ -1,6 +1,7 @@
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.Memory;
 using PRIRORA.IONet;
+using PRIRORA.IONet.CoreComponents;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Groups;
 using PRIRORA.NetworkTypes.IODevice;
@@ -123,7 +124,7 @@ namespace PRIRORA.BulkIO
             }
             DeviceDriverBase deviceDriverBase =
                  new DeviceBuilder(devicesHost).GetOrBuildDevice(deviceSettings,
-                    DeviceFactoryRegistry.Instance, DeviceOrigin.Remote);
+                    DeviceFactoryRegistry.Instance, DeviceOrigin.Loaded);
             return deviceDriverBase != null;
         }
 
@@ -143,10 +144,10 @@ namespace PRIRORA.BulkIO
             {
                 return false;
             }
-            // Differs from LoadDevice only in marking the device with DeviceOrigin.Local.
+            // Differs from LoadDevice only in marking the device with DeviceOrigin.Forced.
             DeviceDriverBase deviceDriverBase =
                  new DeviceBuilder(devicesHost).GetOrBuildDevice(deviceSettings,
-                    DeviceFactoryRegistry.Instance, DeviceOrigin.Local);
+                    DeviceFactoryRegistry.Instance, DeviceOrigin.Forced);
             return deviceDriverBase != null;
         }
 
@@ -173,7 +174,7 @@ namespace PRIRORA.BulkIO
 
             DeviceDriverBase deviceDriverBase =
                 new DeviceBuilder(devicesHost).GetOrBuildDevice((ushort) indexOnHost, deviceDriverFactory, deviceType,
-                    DeviceOrigin.Local);
+                    DeviceOrigin.Forced);
             return deviceDriverBase != null;
         }
 
@@ -235,10 +236,10 @@ namespace PRIRORA.BulkIO
 
         DevicesHost GetDevicesHost(int globalPortIndex)
         {
-            // The port driver for a global index comes from SaveConfig. A null result means the
+            // The port driver for a global index comes from GetPortByGlobalIndex. A null result means the
             // index has no port and throws, while a port that cannot host devices just returns
             // null.
-            MadiPortDriver madiPortDriver = MadiPortRangeDrivers.SaveConfig(globalPortIndex);
+            MadiPortDriver madiPortDriver = MadiPortRangeDrivers.GetPortByGlobalIndex(globalPortIndex);
             if (madiPortDriver == null)
             {
                 throw new ArgumentOutOfRangeException("globalPortIndex", "No port associated with index");
@@ -285,13 +286,13 @@ namespace PRIRORA.BulkIO
                         device, Environment, ex.Message);
                     // On failure, the device is taken off its host so a half-integrated device
                     // does not stay listed. It is disposed only when the collection reports the
-                    // removal went through with Result.Added.
+                    // removal went through with Result.Success.
                     var hosting = device.Host as DevicesHost;
                     if (hosting == null)
                     {
                         return;
                     }
-                    if (hosting.HostedDevices.Remove(device, DeviceCollection.RemovalPolicy.Normal) == DeviceCollection.Result.Added)
+                    if (hosting.HostedDevices.Remove(device, DeviceCollection.RemovalPolicy.Try) == DeviceCollection.Result.Success)
                     {
                         device.Dispose();
                     }
@@ -319,9 +320,9 @@ namespace PRIRORA.BulkIO
         /// </summary>
         /// <param name="globalPortIndex">The index of the port to which this device is attached.</param>
         /// <param name="indexOnHost">The index of the device to remove.</param>
-        /// <param name="policy">If ForceClear, the device will always be cleared even if clearing it fails.</param>
+        /// <param name="policy">If Force, the device will always be cleared even if clearing it fails.</param>
         /// <returns>False if the port does not support devices or no device was cleared.</returns>
-        public bool ClearDevice(int globalPortIndex, ushort indexOnHost, DeviceCollection.RemovalPolicy policy = DeviceCollection.RemovalPolicy.ForceClear)
+        public bool ClearDevice(int globalPortIndex, ushort indexOnHost, DeviceCollection.RemovalPolicy policy = DeviceCollection.RemovalPolicy.Force)
         {
             // Uses GetDevicesHost rather than GetAttachableDevicesHost, so devices can be cleared
             // even from a host that no longer accepts attachments.
@@ -331,19 +332,19 @@ namespace PRIRORA.BulkIO
                 return false;
             }
             DeviceDriverBase deviceDriverBase;
-            // Result.Added marks a successful removal here. Only then is the removed driver
-            // disposed. NotFound and Failed leave it alone, and any other result throws.
+            // Result.Success marks a successful removal here. Only then is the removed driver
+            // disposed. NoDevice and ActionInhibited leave it alone, and any other result throws.
             switch (devicesHost.HostedDevices.RemoveAtIndex(indexOnHost, out deviceDriverBase, policy))
             {
-                case DeviceCollection.Result.NotFound:
+                case DeviceCollection.Result.NoDevice:
                     Tracer.TraceEvent(TraceEventType.Information, 0, "No device to clear at index {0} on \"{1}\"",
                         indexOnHost, devicesHost);
                     return false;
-                case DeviceCollection.Result.Failed:
+                case DeviceCollection.Result.ActionInhibited:
                     Tracer.TraceEvent(TraceEventType.Warning, 0, "Failed to clear \"{0}\" at index {1} on \"{2}\"",
                         deviceDriverBase, indexOnHost, devicesHost);
                     return false;
-                case DeviceCollection.Result.Added:
+                case DeviceCollection.Result.Success:
                     Tracer.TraceEvent(TraceEventType.Information, 0, "Cleared device \"{0}\"", deviceDriverBase);
                     break;
                 default:
@@ -360,7 +361,7 @@ namespace PRIRORA.BulkIO
         /// </summary>
         /// <param name="globalPortIndex">The index of the port to which the cleared devices are attached.</param>
         /// <returns>False only if the port does not support devices.</returns>
-        public bool ClearAllDevices(int globalPortIndex, DeviceCollection.RemovalPolicy policy = DeviceCollection.RemovalPolicy.ForceClear)
+        public bool ClearAllDevices(int globalPortIndex, DeviceCollection.RemovalPolicy policy = DeviceCollection.RemovalPolicy.Force)
         {
             DevicesHost devicesHost = GetDevicesHost(globalPortIndex);
             if (devicesHost == null)
@@ -410,19 +411,19 @@ namespace PRIRORA.BulkIO
         void OnRegistrationClosed(object sender, EventArgs eventArgs)
         {
             this.registry.RemoveRegistrationClosedHandler(OnRegistrationClosed);
-            // Subscribes before asking for the re-announce, so the current primary lock statuses
+            // Subscribes before asking for the re-announce, so the current main lock statuses
             // reach every port rather than only later changes.
             SignalLockUpdateHandler.SignalLockStatusChanged += OnSignalLockStatusChanged;
-            SignalLockUpdateHandler.ReAnnounceAllSignalLockStatuses(RedundancyRank.Primary);
+            SignalLockUpdateHandler.ReAnnounceAllSignalLockStatuses(RedundancyRank.Main);
         }
 
         void OnSignalLockStatusChanged(object sender, SignalLockEventArgs eventArgs)
         {
             Tracer.TraceEvent(TraceEventType.Information, 0, "Got lock status={0} on {1}",
                 eventArgs.Status, eventArgs.Index);
-            // DeployFunction maps the hardware index to a port driver. Unknown indices are traced
+            // GetPortByLockStatusIndex maps the hardware index to a port driver. Unknown indices are traced
             // and dropped rather than thrown.
-            MadiPortDriver madiPortDriver = this.registry.DeployFunction(eventArgs.Index);
+            MadiPortDriver madiPortDriver = this.registry.GetPortByLockStatusIndex(eventArgs.Index);
             if (madiPortDriver == null)
             {
                 Tracer.TraceEvent(TraceEventType.Warning, 0, "Got lock status={0} on invalid index {1}",
@@ -479,9 +480,9 @@ namespace PRIRORA.BulkIO
         {
             Tracer.TraceEvent(TraceEventType.Information, 0, "Got redundancy status={0} for port index {1}",
                 redundancyStatus, portIndex);
-            // ListDeployment maps the reported index back to a port. Unknown indices are traced
+            // GetPortByRedundancyStatusIndex maps the reported index back to a port. Unknown indices are traced
             // and dropped.
-            IHasConfigurableHardwareRedundancy redundancy = this.registry.ListDeployment(portIndex);
+            IHasConfigurableHardwareRedundancy redundancy = this.registry.GetPortByRedundancyStatusIndex(portIndex);
             if (redundancy == null)
             {
                 Tracer.TraceEvent(TraceEventType.Warning, 0, "Got redundancy status={0} on invalid index {1}",

@@ -33,7 +33,7 @@ namespace PRIRORA.BulkIO
         }
 
         /// <summary>
-        /// Callers pass SignalFlows.Out for a transmit terminal and SignalFlows.In for a receive
+        /// Callers pass SignalFlows.Tx for a transmit terminal and SignalFlows.Rx for a receive
         /// terminal.
         /// </summary>
         public abstract Terminal GetLocalTerminal(short localTdmPortIndex, SignalFlows signalFlow);

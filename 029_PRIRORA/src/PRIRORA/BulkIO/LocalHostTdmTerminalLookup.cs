@@ -35,7 +35,7 @@ namespace PRIRORA.BulkIO
             // The port index is cast to short without a range check, so values outside
             // -32768..32767 wrap, e.g. 32768 becomes -32768.
             return localHostTdmConnectionFactory.GetLocalTerminal(
-                    (short)localTdmPortIndex, SignalFlows.Out);
+                    (short)localTdmPortIndex, SignalFlows.Tx);
         }//method end
 
         Terminal ILooksUpLocalHostTdmTerminals.GetRxTerminal(TdmCommunicationsProtocol communicationsProtocol, int localTdmPortIndex)
@@ -47,7 +47,7 @@ namespace PRIRORA.BulkIO
                     "Unsupported protocol", "communicationsProtocol");
             }
             return localHostTdmConnectionFactory.GetLocalTerminal(
-                (short)localTdmPortIndex, SignalFlows.In);
+                (short)localTdmPortIndex, SignalFlows.Rx);
         }//method end
 
     }//class END

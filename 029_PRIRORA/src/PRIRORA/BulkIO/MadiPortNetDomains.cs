@@ -328,8 +328,8 @@ namespace PRIRORA.BulkIO
         {
             var allIODomains = new[]
             {
-                _mappedInputIOs?.Values ?? Enumerable.Empty<Domain>(),
-                _mappedOutputIOs?.Values ?? Enumerable.Empty<Domain>()
+                _mappedInputIOs?.Values ?? Enumerable.Empty<Io>(),
+                _mappedOutputIOs?.Values ?? Enumerable.Empty<Io>()
             };
 
             foreach (var domain in allIODomains.Flatten())

@@ -3,6 +3,7 @@ using PRIRORA.IONet.Remote;
 using PRIRORA.IONet.ViewModels;
 using PRIRORA.RemotingFramework;
 using PRIRORA.UtilsLib;
+using Imports = PRIRORA.IONet.ViewModels.Imports;
 
 namespace IONet.ViewModels
 {

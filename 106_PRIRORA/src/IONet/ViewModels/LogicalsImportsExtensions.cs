@@ -10,6 +10,7 @@ using PRIRORA.IONet.ViewModels.Domains;
 using PRIRORA.IONet.ViewModels.Logicals;
 using PRIRORA.IONet.ViewModels.Tagging;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RemotingFramework;
 using PRIRORA.UtilsLib;
 using Imports = PRIRORA.IONet.ViewModels.Imports;
@@ -18,7 +19,7 @@ namespace IONet.ViewModels
 {
     internal static class LogicalsImportsExtensions
     {
-        public static Slot[] GetLogicalDeviceSlots(this Imports imports, FilterArguments filterArguments, RoutingAssignerArgs.IoStyle ioStyle = RoutingAssignerArgs.IoStyle.NotSet)
+        public static Slot[] GetLogicalDeviceSlots(this Imports imports, FilterArguments filterArguments, RoutingAssignerArgs.IoStyle ioStyle = RoutingAssignerArgs.IoStyle.None)
         {
             PriroraAssert.Assert(imports != null, "imports is null");
             PriroraAssert.Assert(filterArguments != null, "filterArguments is null");

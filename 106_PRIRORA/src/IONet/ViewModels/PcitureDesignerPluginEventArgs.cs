@@ -1,5 +1,6 @@
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Logicals;
+using PRIRORA.IONet.Domains.Slots;
 using PRIRORA.IONet.ViewModels.Domains;
 using PRIRORA.NetworkTypes;
 using System.Collections.Generic;
@@ -23,7 +24,7 @@ namespace IONet.ViewModels
 
             // The chunk path needs a positive component count, because DeployAddin divides the
             // domain count by it and a zero count would throw.
-            if (formatId.NumComponents > 0  &&  groups.Count == 1  &&  groups[ 0 ].Signal == PRIRORA.IONet.Signals.AddDomain)
+            if (formatId.NumComponents > 0  &&  groups.Count == 1  &&  groups[ 0 ].Signal == PRIRORA.IONet.Signals.Audio)
             {
                 return groups.CreateDevicePerChunk( name, formatId );
             }
@@ -44,7 +45,7 @@ namespace IONet.ViewModels
                                                        )
         {
             return new LogicalDevice( name
-                                    , groups.Select( group => group.Domains.ToAddressSet( group.Signal == PRIRORA.IONet.Signals.AddDomain ? formatId : FormatId.NoFormatId ) ).ToArray(),
+                                    , groups.Select( group => group.Domains.ToAddressSet( group.Signal == PRIRORA.IONet.Signals.Audio ? formatId : FormatId.NoFormatId ) ).ToArray(),
                                       default( PRIRORA.IONet.HostID )
                                     );
         }

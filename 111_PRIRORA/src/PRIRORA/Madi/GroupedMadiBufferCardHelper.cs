@@ -20,8 +20,8 @@ namespace PRIRORA.Madi
 		/// <returns></returns>
 		public static int PerMadiCardToGroupCardNumber( int cardRegular )
 		{
-			PriroraAssert.Assert( AssignerRegularityHelper.IsRegularValid( AssignerRegularity.PerMadiCard, cardRegular ),
-				string.Format( "AssignerRegularity.PerMadiCard.RegularIsValid({0})", cardRegular ) );
+			PriroraAssert.Assert( AssignerRegularityHelper.IsRegularValid( AssignerRegularity.BulkIO, cardRegular ),
+				string.Format( "AssignerRegularity.BulkIO.RegularIsValid({0})", cardRegular ) );
 
 			// Card regulars 1 and 2 give group 1, 3 and 4 give group 2, e.g. (3 + 1) / 2 = 2.
 			return ( cardRegular + 1 ) / MadiCardsPerGroup;

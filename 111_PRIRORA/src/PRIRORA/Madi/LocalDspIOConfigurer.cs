@@ -52,12 +52,12 @@ namespace PRIRORA.Madi
 			// Receive terminals map to the port's routable inputs and transmit terminals to its
 			// routable outputs.
 			DspAudioSlotAssignmentRegistry.Sources.RegisterIncrementalAssignmentsAtTerminal(
-				connectionFactory.GetLocalMadiTerminal( madiPort, SignalFlows.RxFlow ),
-				madiPort.MadiConnector.AllRoutableInputs );
+				connectionFactory.GetLocalMadiTerminal( madiPort, SignalFlows.Rx ),
+				madiPort.MadiConnector.AllRoutableInputs, 0u );
 
 			DspAudioSlotAssignmentRegistry.Dests.RegisterIncrementalAssignmentsAtTerminal(
-				connectionFactory.GetLocalMadiTerminal( madiPort, SignalFlows.TxFlow ),
-				madiPort.MadiConnector.AllRoutableOutputs );
+				connectionFactory.GetLocalMadiTerminal( madiPort, SignalFlows.Tx ),
+				madiPort.MadiConnector.AllRoutableOutputs, 0u );
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace PRIRORA.Madi
 			PriroraAssert.Assert (connectorPair != null, "GetLocalTerminal: connectorPair is null");
 			// Transmit uses the connector's Tx index and receive its Rx index, so the two flows
 			// get different terminals.
-			var device = signalFlow == SignalFlows.TxFlow ? connectorPair.TxIndex : connectorPair.RxIndex;
+			var device = signalFlow == SignalFlows.Tx ? connectorPair.TxIndex : connectorPair.RxIndex;
 
 			// MADI terminals start at 100 to keep them apart from other TDM terminal numbers, e.g.
 			// device 3 gives terminal 103.

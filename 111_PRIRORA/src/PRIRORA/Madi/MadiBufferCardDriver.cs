@@ -23,18 +23,18 @@ namespace PRIRORA.Madi
 		/// <param name="index">The index of the port driver on the host</param>
 		/// <param name="madiConnectors">The collection of connector pairs on this card (typically 4).</param>
 		public MadiBufferCardDriver( int index, IEnumerable<MadiConnector> madiConnectors )
-			: base( index, CreatePortDrivers( madiConnectors ), RedundancyRank.A
+			: base( index, CreatePortDrivers( madiConnectors ), RedundancyRank.Main
 		          )
 		{
 			// Per-card regularity drives the grouped naming in the port environment.
-			Regularity = AssignerRegularity.PerMadiCard;
+			Regularity = AssignerRegularity.BulkIO;
 
 			// Note: port independent redundancy.
 			foreach ( MadiPortDriver madiPort in MadiPorts )
 			{
-				// Every port is set to network A redundancy on its own, and none is paired with
+				// Every port is set up on its own with no redundancy, and none is paired with
 				// another port.
-				madiPort.ConfigureRedundancy( RedundancyScheme.NetworkAStandard, false );
+				madiPort.ConfigureRedundancy( RedundancyScheme.NotSupported, false );
 			}
 		}
 

@@ -2,6 +2,7 @@ using System;
 using PRIRORA.BulkIO;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Connections;
+using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.Redundancy;
 
 namespace PRIRORA.Madi
@@ -62,7 +63,7 @@ namespace PRIRORA.Madi
 				case Signals.Relays:
 					return 16;
 
-				case Signals.GPIO:
+				case Signals.Gpi:
 					return 16;
 
 				default:
@@ -70,12 +71,12 @@ namespace PRIRORA.Madi
 			}
 		}
 
-		public override Connection BuildConnection( ConnectionID id, RedundancyRank redundancy = RedundancyRank.A )
+		public override Connection BuildConnection( ConnectionID id, RedundancyRank redundancy = RedundancyRank.Main )
 		{
 			var conn = new Connection( id, MadiClassification, this.SupportedSignals, redundancy, false );
 			// New MADI connections are marked as up as soon as they are built, without waiting for
 			// a link check.
-			conn.NetStatus = NetworkStatus.Up;
+			conn.NetStatus = NetworkStatus.Online;
 
 			return conn;
 		}

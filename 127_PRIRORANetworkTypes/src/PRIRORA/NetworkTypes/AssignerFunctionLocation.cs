@@ -100,5 +100,10 @@ namespace PRIRORA.NetworkTypes
         // panel, their flip and path lock functions from all devices.
         StripFlipFunctionPanel,
         AllDevices,
+        // Functions of the whole Dante device set, held once by the program that hosts the devices
+        // (179's recalibrate-all switch and the device health subscriptions).
+        Centralised,
+        // The broadcast tile manager (193): the KVM card's functions in this same program.
+        Tempest = Local,
     }
 }

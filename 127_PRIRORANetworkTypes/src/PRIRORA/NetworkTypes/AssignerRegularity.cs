@@ -468,5 +468,33 @@ namespace PRIRORA.NetworkTypes
         ByRow = 1600,
         // The MADI port ranges of the bulk I/O (029): ranges 1 and 2 hold group A's devices, 3 and 4 group B's.
         BulkIO,
+        // All the Dante devices (179's DanteDevicesMonitor): the allocated device index list, each index's
+        // classification and device functions ("DeviceName", ...), and the "RecalibrateAllOwned" function of all owned
+        // devices; 183's device classifications monitor, device view models and Dante environment view model reach them.
+        DanteDevices,
+        // The SDP device list function (178's SdpDeviceListAssignerFunction, 183's SdpDeviceMonitor).
+        Low,
+        // The client's own controls of 183's view models: the "Recalibrate all owned" switch's control and the SDP
+        // device list monitor's control.
+        Utility,
+        AssureOrdering,
+        // The Blacklight ports of a DSP core (016, 017): a port's drivers and functions, and the range of its MADI ports.
+        BlacklightPort,
+        // The broadcast tiles (193): the regularity each tile gives its one-off controls (the control tile, the
+        // master tile, the TS300 control panel, the power tile and the shared monitor display), the bank regulars
+        // of the broadcast channel tile (0 to 4: bank displays 17 to 21), the fader tiles' regulars and the fader
+        // feel function; the KVM screen positions (109's KVM_Screen_Position) and the TS300 channel tile's
+        // strips, bays and banks under the names that tile gives them.
+        Solo = 1700,
+        arOncePerFrame,
+        STATELESS,
+        Constant,
+        Broadcast,
+        Medium,
+        Min,
+        VeryHigh = KVM_Screen_Position,
+        S1 = Strip,
+        S16 = Bay,
+        S16Bank = Bank,
     }
 }

@@ -37,6 +37,11 @@ namespace PRIRORA.NetworkTypes
             { AssignerRegularity.ByColumn, new KeyValuePair<int, int>(1, 3) },
             // The MADI port ranges of the bulk I/O (029 BulkIODevicesHost), 1 to 4.
             { AssignerRegularity.BulkIO, new KeyValuePair<int, int>(1, 4) },
+            // The Blacklight ports of a DSP core, 1 to 4 (016's port drivers; 017's port controllers).
+            { AssignerRegularity.BlacklightPort, new KeyValuePair<int, int>(1, 4) },
+            // The bank regulars of the broadcast channel tile (193), 0 to 4: its bank displays are 17 + regular of its
+            // 22 displays, its bank call and flag LEDs count down from 149 and 143.
+            { AssignerRegularity.Broadcast, new KeyValuePair<int, int>(0, 4) },
         };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>

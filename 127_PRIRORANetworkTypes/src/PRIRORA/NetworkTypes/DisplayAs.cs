@@ -294,5 +294,7 @@ namespace PRIRORA.NetworkTypes
         PannerBarWidth,
         PannerWidthMi,
         QPannerBarWidth,
+        // The power tile's screen stowed function (193).
+        OffOn,
     }
 }

@@ -4,5 +4,9 @@ namespace PRIRORA.NetworkTypes
     public enum FaderFeelMode
     {
         // Members are added by the parts that name them.
+        // The fader feel settings, each with its fader resistance in the broadcast tile manager (193).
+        Light,
+        Medium,
+        Heavy,
     }
 }

@@ -80,5 +80,11 @@ namespace PRIRORA.NetworkTypes
         // functions (the hardware config rebuild).
         StandardLed = Led,
         Environment = Webserver + 1,
+        // The broadcast tiles (193): the signal meter colour breaks, and the gate LED's mid level (the rose row of
+        // the tile colour table).
+        PURPLE = Purple,
+        GREEN = Green,
+        RED = Red,
+        Rose = Pink,
     }
 }

@@ -122,5 +122,7 @@ namespace PRIRORA.NetworkTypes
         Ok = OutputValid,
         Disconnected = WRITE_READ_VALUE + 1,
         Resetting,
+        // The shared monitor display (193) draws only once a prepare is flagged good.
+        Good = OutputValid,
     }
 }

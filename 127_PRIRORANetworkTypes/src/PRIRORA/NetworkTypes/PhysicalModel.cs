@@ -24,5 +24,9 @@ namespace PRIRORA.NetworkTypes
         // The virtual models, which have no sync card (168 Discovery).
         VirtualTenFiveOne,
         VirtualTenTwo,
+        // The broadcast tile manager (193): the TS300 console, and the default broadcast model it writes when
+        // no tile is found (ConsoleHardwareConfigStore.DefaultBroadcastTileConfigPhysicalModel).
+        Ts = S300,
+        TcrSpecific = S500_Full,
     }
 }

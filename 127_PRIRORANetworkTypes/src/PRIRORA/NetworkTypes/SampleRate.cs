@@ -21,6 +21,20 @@ namespace PRIRORA.NetworkTypes
 
     public static class SampleRateHelper
     {
+        /// <summary>
+        /// The sample rate of a rate in hertz (e.g. a Dante device's or an SDP stream's), or null for
+        /// a rate that is none of them.
+        /// </summary>
+        public static SampleRate? ConvertToSampleRate(uint rateInHertz)
+        {
+            foreach (SampleRate sampleRate in System.Enum.GetValues(typeof(SampleRate)))
+            {
+                if (sampleRate != SampleRate.None && sampleRate != SampleRate.AUTO && sampleRate.Rate() == rateInHertz)
+                    return sampleRate;
+            }
+            return null;
+        }
+
         /// <summary>The rate in Hz, e.g. 44100 for Rate44_1KHZ; 0 for None.</summary>
         public static double Rate(this SampleRate sampleRate)
         {

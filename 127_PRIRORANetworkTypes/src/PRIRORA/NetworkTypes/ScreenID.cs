@@ -36,5 +36,7 @@ namespace PRIRORA.NetworkTypes
         PlatformCountdownClock = 12,
         PlatformLedSignShort,
         Invalid = NotDefined,
+        // The broadcast tile manager (193): the mini screen of a TS300 console.
+        Mini = Small,
     }
 }

@@ -26,5 +26,15 @@ namespace PRIRORA.NetworkTypes
     [DataContract, ProtoContract]
     public class ChanTileValueEventArgs : TileValueEventArgs
     {
+        // The strips a channel tile holds, as the broadcast channel tiles (193) fill them in: its bay regular, its
+        // number of strips and the number of its first strip.
+        [DataMember, ProtoMember(1)]
+        public int BayRegular { get; set; }
+
+        [DataMember, ProtoMember(2)]
+        public int NumStrips { get; set; }
+
+        [DataMember, ProtoMember(3)]
+        public int StripOffset { get; set; }
     }
 }

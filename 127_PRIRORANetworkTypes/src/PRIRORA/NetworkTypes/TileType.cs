@@ -19,5 +19,20 @@ namespace PRIRORA.NetworkTypes
         Fader500,
         Control500,
         Master500,
+        // The broadcast tiles (193): the tile types BroadcastTileManager reads from a tile ID (Unknown for an ID it
+        // does not know, as ConsoleHardwareConfigStore gives Invalid), and the names the tiles give themselves: the
+        // channel strip tile (a fader tile), the TS300 boom, centre and joystick (power) tiles, the TCR300 centre
+        // (16 strip) and studio monitor tiles and the TS300 fader tile.
+        Unknown = Invalid,
+        ChannelStrip = Fader,
+        BroadcastChannelTile = ChannelStrip,
+        Ts300Boom = 1700,
+        Ts300Centre,
+        Ts300Joystick,
+        Tcr300Centre,
+        Tcr300StudioMonitor,
+        Ts300Fader,
+        Operational = Ts300Joystick,
+        Strip16 = Tcr300Centre,
     }
 }

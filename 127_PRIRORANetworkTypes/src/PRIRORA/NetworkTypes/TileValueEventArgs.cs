@@ -6,6 +6,8 @@ namespace PRIRORA.NetworkTypes
 {
     /// <summary>One tile of the control surface: its ID and type (also needs its KnownType/ProtoInclude line on ValueEventArgs).</summary>
     [DataContract, ProtoContract]
+    // A channel tile's args (193 fills them in) travel as themselves.
+    [KnownType(typeof(ChanTileValueEventArgs)), ProtoInclude(100, typeof(ChanTileValueEventArgs))]
     public class TileValueEventArgs : ValueEventArgs
     {
         [DataMember, ProtoMember(1)]

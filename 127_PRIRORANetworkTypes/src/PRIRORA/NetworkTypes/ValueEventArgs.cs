@@ -229,6 +229,10 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(208, typeof(IODevice.DevicesSettingsValueEventArgs))]
     [KnownType(typeof(IODevice.DeviceIOSettingsValueEventArgs))]
     [ProtoInclude(209, typeof(IODevice.DeviceIOSettingsValueEventArgs))]
+    [KnownType(typeof(IODevice.SdpDeviceListValueEventArgs))]
+    [ProtoInclude(210, typeof(IODevice.SdpDeviceListValueEventArgs))]
+    [KnownType(typeof(IODevice.DanteDeviceListValueEventArgs))]
+    [ProtoInclude(211, typeof(IODevice.DanteDeviceListValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -24,13 +24,14 @@ namespace PRIRORA.RemotingFramework
 			binding.MaxBufferPoolSize = Int32.MaxValue;
 			binding.MaxBufferSize = Int32.MaxValue;
 			binding.MaxReceivedMessageSize = Int32.MaxValue;
-			// Ordered reliable session; a session with no traffic for 10 minutes is faulted.
-			binding.ReliableSession = new OptionalReliableSession
+			// Ordered reliable session; a session with no traffic for 10 minutes is faulted. Set on the binding's own
+			// session: Mono's binding has none (and no setter), so there the binding stays a plain net.tcp one.
+			if (binding.ReliableSession != null)
 			{
-				Enabled = true,
-				Ordered = true,
-				InactivityTimeout = TimeSpan.FromMinutes(10)
-			};
+				binding.ReliableSession.Enabled = true;
+				binding.ReliableSession.Ordered = true;
+				binding.ReliableSession.InactivityTimeout = TimeSpan.FromMinutes(10);
+			}
 
 			binding.ReaderQuotas = MakeReaderQuotas();
 			return binding;

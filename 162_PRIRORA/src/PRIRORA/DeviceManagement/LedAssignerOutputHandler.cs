@@ -29,6 +29,10 @@ namespace PRIRORA.DeviceManagement
             /// while not in test mode.
             /// </summary>
             IgnoreDisplayUpdates = 0x2,
+            // The broadcast channel tiles (193) name the flag of their menu arrow keys, whose LEDs the tile drives
+            // itself, by what the keys do.
+            UpdateDuringHold = IgnoreDisplayUpdates,
+            TreatMomentaryAsTimed = IgnoreDisplayUpdates,
         }
 
         private readonly TileLed tileLed;

@@ -36,6 +36,8 @@ namespace PRIRORA.DeviceManagement
         {
             Switches           = 1,
             EncoderTouch       = 2,
+            // The power tile (193) asks for the states of its switches (its latching stowed switch).
+            PersistenceRequest = Switches,
         }
 
         private const byte MsgCode_USB_GET_DESCRIPTOR = 1;

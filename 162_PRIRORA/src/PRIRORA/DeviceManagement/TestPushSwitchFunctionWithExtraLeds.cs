@@ -16,6 +16,15 @@ namespace PRIRORA.DeviceManagement
 
     private readonly List<TestPushSwitchFunction> m_extraLeds = new List<TestPushSwitchFunction>();
 
+    /// <summary>
+    /// A test with one extra LED, as the broadcast channel tile (193) makes it without a count (its other version
+    /// passes 1).
+    /// </summary>
+    public TestPushSwitchFunctionWithExtraLeds(string name, AssignerRegularity regularity, int regular, int index)
+      : this(name, regularity, regular, index, 1)
+    {
+    }
+
     public TestPushSwitchFunctionWithExtraLeds(string name, AssignerRegularity regularity, int regular, int index, 
       int numExtraLeds) : base(name, regularity, regular, index)
     {

@@ -115,7 +115,7 @@ namespace DraneNo.IODevice
         }
 
         private string DecorateAddress(Address address) =>
-            address.ToDecoratedString(DecoratedStringFlags.AddEndpointNumbers);
+            address.ToDecoratedString(DecoratedStringFlags.NetAddresses);
 
         private void GainLocalOwnership(Address address)
         {
@@ -124,22 +124,22 @@ namespace DraneNo.IODevice
             var withOwnershipOverride = Singleton<PRIRORA.ProjectLib.Project>.Instance?.Server?.HasLoadArgument("WithOwnershipOverride") ?? false;
             var auth = new List<OwnershipState>
             {
-                OwnershipState.LocalHostShared,
-                OwnershipState.OwnerElsewhere
+                OwnershipState.NotOwned,
+                OwnershipState.Error
             };
 
             if (withOwnershipOverride)
             {
-                auth.Add(OwnershipState.OwnershipOverridden);
+                auth.Add(OwnershipState.OwnedByOther);
             }
 
-            SetOwnershipStateAutomatically(address, OwnershipState.LocalHostOwnership, auth.ToArray());
+            SetOwnershipStateAutomatically(address, OwnershipState.Mine, auth.ToArray());
         }
 
         private void ReleaseLocalOwnership(Address address)
         {
             // Only gives back ownership this host holds; any other state is left as it is.
-            SetOwnershipStateAutomatically(address, OwnershipState.LocalHostShared, OwnershipState.LocalHostOwnership);
+            SetOwnershipStateAutomatically(address, OwnershipState.NotOwned, OwnershipState.Mine);
         }
 
         #endregion

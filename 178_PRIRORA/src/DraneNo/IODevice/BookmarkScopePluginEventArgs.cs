@@ -2,10 +2,11 @@ using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using DanteFacade.ConMon;
 using PRIRORA.DanteDotNet.ConMon;
+using Client = PRIRORA.DanteDotNet.ConMon.Client;
 
 namespace DraneNo.IODevice
 {
-    internal sealed class BookmarkScopePluginEventArgs : AssistantEventArgsPluginEventArgs
+    internal sealed class BookmarkScopePluginEventArgs : ActivatorHelperPaneEditor
     {
         public BookmarkScopePluginEventArgs() { }
 
@@ -14,20 +15,20 @@ namespace DraneNo.IODevice
         private static void RequestMonitoringMessages(Client client)
         {
             PRIRORA.UtilsLib.PriroraAssert.Assert(client != null);
-            client.ChannelRegistrar.RequestReceiveMonitoringMessages(new MonitoringMessageRequest(ChannelType.AudioChannel, ChannelDirection.Input, true));
+            client.ChannelRegistrar.RequestReceiveMonitoringMessages(new MonitoringMessageRequest(ChannelType.VendorBroadcast, ChannelDirection.RX, true));
         }
 
         private static void SubscribeToAllChannels(Client client)
         {
             PRIRORA.UtilsLib.PriroraAssert.Assert(client != null);
-            client.GlobalChannelSubscriber.GlobalSubscribe(new GlobalSubscriptionRequest(ChannelType.AudioChannel));
+            client.GlobalChannelSubscriber.GlobalSubscribe(new GlobalSubscriptionRequest(ChannelType.VendorBroadcast));
         }
 
         /// <summary>
         /// Monitoring messages for audio inputs are always requested. The subscription to every
         /// audio channel happens only when the heavyweight-controller setting is on.
         /// </summary>
-        void AssistantEventArgsPluginEventArgs.ListDeployment(Client client)
+        void ActivatorHelperPaneEditor.ViewMemory(Client client)
         {
             RequestMonitoringMessages(client);
             if (InsertEditor) SubscribeToAllChannels(client);

@@ -20,7 +20,7 @@ namespace DraneNo.IODevice
                                                                   SourceLevels.Warning);
 
         [Import]
-        private VectorInvokerPluginEventArgs DeviceDriverIntegrator { get; set; }
+        private DeviceDriverIntegrator DeviceDriverIntegrator { get; set; }
 
 
         [Import]
@@ -83,7 +83,7 @@ namespace DraneNo.IODevice
             // Stays at the default status when the device id no longer resolves to a device.
             NodeNetworkStatus browsedDeviceNetworkStatus = default(NodeNetworkStatus);
 
-            var browsedDevice = browsedDeviceProperties.DeviceId.GetDevice();
+            var browsedDevice = DeviceExtensions.GetDevice(browsedDeviceProperties.DeviceId);
             if (browsedDevice != null)
             {
                 browsedDeviceNetworkStatus = DanteAPI.Browser.GetNetworkNodeNetworkStatus(browsedDevice);
@@ -97,11 +97,11 @@ namespace DraneNo.IODevice
                 // integrator queue instead.
                 if (deviceDriver.HasBeenBrowsed)
                 {
-                    deviceDriver.LoadOutlineAndDeleteImage(browsedDeviceProperties);
+                    deviceDriver.UpdateBrowsedProperties(browsedDeviceProperties);
                 }
                 else
                 {
-                    DeviceDriverIntegrator.PublishQueue(deviceDriver, browsedDeviceProperties);
+                    DeviceDriverIntegrator.ApplyBrowsedProperties(deviceDriver, browsedDeviceProperties);
                 }
 
                 // Adopts the browsed name unless a local rename to the current name is still in

@@ -46,7 +46,7 @@ namespace DraneNo.IODevice
 
 
             // Build the browsed device properties
-            var browsedDeviceProperties = BrowsedDeviceProperties.FormatPciture(browsedDevice);
+            var browsedDeviceProperties = BrowsedDeviceProperties.FromBrowsedDevice(browsedDevice);
             // Property building returns null until browsing has supplied everything; a later
             // browse event retries.
             if (browsedDeviceProperties == null)

@@ -106,7 +106,7 @@ namespace DraneNo.IODevice
 
                     // Offline devices have no real clock, so a fixed 48 kHz rate is forced for
                     // them.
-                    deviceDriver.ForceOfflineSampleRate(SampleRate.Sr48000);
+                    deviceDriver.ForceOfflineSampleRate(SampleRate.Rate48KHZ);
 
                     return;
                 }

@@ -8,10 +8,10 @@ namespace DraneNo.IODevice
     using PRIRORA.UtilsLib;
 
     [PartCreationPolicy(CreationPolicy.Shared)]
-    [Export(typeof(AssistantEventArgsPluginEventArgs))]
+    [Export(typeof(ActivatorHelperPaneEditor))]
     [Export]
     internal sealed class ConfigAttributePluginEventArgs : IPartImportsSatisfiedNotification,
-        AssistantEventArgsPluginEventArgs
+        ActivatorHelperPaneEditor
     {
         // Fields
         [Import]
@@ -62,12 +62,12 @@ namespace DraneNo.IODevice
             this.ListEmulator.Services.Register(this.redNetConMonMessagingGateway);
         }
 
-        void AssistantEventArgsPluginEventArgs.ListDeployment(Client conMonClient)
+        void ActivatorHelperPaneEditor.ViewMemory(Client conMonClient)
         {
             // Stores the client before passing it on, so ConMonClient is current when the
             // assistant and services receive it.
             this.ConMonClient = conMonClient;
-            ((AssistantEventArgsPluginEventArgs)this.conMonAssistant)?.ListDeployment(this.ConMonClient);
+            ((ActivatorHelperPaneEditor)this.conMonAssistant)?.ViewMemory(this.ConMonClient);
             // Registered even when conMonClient is null.
             this.ListEmulator.Services.Register(conMonClient);
         }

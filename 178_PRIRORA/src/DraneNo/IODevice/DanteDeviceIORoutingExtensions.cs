@@ -78,10 +78,10 @@ namespace DraneNo.IODevice
 
             // Each network device is visited once, whatever the number of its changed channels. A
             // device with mixed sub-domain states keeps its previous connection flag.
-            foreach (var netIO in changedChannelDrivers.Select(o => o.NetIO).GroupBy(o => o.NetID).Select(o => o.First()))
+            foreach (var netIO in changedChannelDrivers.Select(o => o.NetIO).GroupBy(o => o.Address).Select(o => o.First()))
             {
-                if (netIO.SubDomains.All(o => o.IsConnected)) netIO.IsConnected = true;
-                else if (netIO.SubDomains.All(o => !o.IsConnected)) netIO.IsConnected = false;
+                if (netIO.SubDomains.OfType<PRIRORA.IONet.Domains.Component>().All(o => o.IsConnected)) netIO.IsConnected = true;
+                else if (netIO.SubDomains.OfType<PRIRORA.IONet.Domains.Component>().All(o => !o.IsConnected)) netIO.IsConnected = false;
             }
 
             return changedChannelDrivers;

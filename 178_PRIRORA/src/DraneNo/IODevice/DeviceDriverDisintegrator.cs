@@ -78,7 +78,7 @@ namespace DraneNo.IODevice
             {
                 // Unsubscribes the audio channel subscription under the device's name, and only
                 // when ExitEmulator is set.
-                if (configuration.ExitEmulator) configuration.ConMonClient.DeviceChannelSubscriber.Unsubscribe(new SubscriptionRequest(ChannelType.AudioChannel, deviceDriver.Name));
+                if (configuration.ExitEmulator) configuration.ConMonClient.DeviceChannelSubscriber.Unsubscribe(new SubscriptionRequest(ChannelType.VendorBroadcast, deviceDriver.Name));
             }
 
             protected override void Dispose(bool canDisposeManagedResources)

@@ -78,7 +78,7 @@ namespace DraneNo.IODevice
 
             // The browsed properties are applied before metering connects, because Connect does
             // nothing until the driver reports HasBeenBrowsed.
-            deviceDriver.DeleteOutlineAndDeleteImage(browsedDeviceProperties);
+            deviceDriver.ApplyLateBrowsedProperties(browsedDeviceProperties);
 
             using (var meteringConnector = new MeteringConnector(deviceDriver, environment))
             {
@@ -183,7 +183,7 @@ namespace DraneNo.IODevice
                 // gets no unicast transmitter channel subscription.
                 if (environment.ExitEmulator)
                 {
-                    environment.ConMonClient.DeviceChannelSubscriber.Subscribe(new SubscriptionRequest(ChannelType.UnicastTransmitter, driver.Name));
+                    environment.ConMonClient.DeviceChannelSubscriber.Subscribe(new SubscriptionRequest(ChannelType.VendorBroadcast, driver.Name));
                 }
             }
 
@@ -274,7 +274,7 @@ namespace DraneNo.IODevice
                 var danteDeviceId = driver.DanteDeviceId;
                 PriroraAssert.Assert(danteDeviceId != null, "danteDeviceId != null");
                 // A failed connect is only traced, so the integration carries on.
-                if (!MeteringServer.Instance.ConnectClient(new MenuTypePluginEventArgs(driver, danteDeviceId, driver.DanteChannelRanges)))
+                if (!MeteringServer.Instance.ConnectClient(new MeteringClient(driver, danteDeviceId, driver.DanteChannelRanges)))
                 {
                     traceSource.TraceEvent(TraceEventType.Error, 0, @"Failed to configure channel metering for Dante device ""{0}"".", driver.Name);
                 }

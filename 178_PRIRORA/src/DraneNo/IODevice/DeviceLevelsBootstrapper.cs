@@ -104,8 +104,8 @@ namespace DraneNo.IODevice
 				deviceDriver.IndexOnHost, cmdLevel);
 
 			// The serial connection level is added only for drivers of this type.
-			DirectoryTablePluginEventArgs danteDevice =
-				 deviceDriver as DirectoryTablePluginEventArgs;
+			IHostsConfigurableSerialConnection danteDevice =
+				 deviceDriver as IHostsConfigurableSerialConnection;
 
 			if (null != danteDevice)
 			{

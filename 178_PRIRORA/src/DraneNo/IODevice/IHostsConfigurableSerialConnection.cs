@@ -7,7 +7,7 @@ namespace DraneNo.IODevice
         /// <summary>
         /// Adds an editable endpoint and diagnostics to a serial connection.
         /// </summary>
-        MenuStackPluginEventArgs ProcessSescConfigReport { get; }
+        SerialConnection ProcessSescConfigReport { get; }
         string ConnectionAddress { get; set; }
         int ConnectionPort { get; set; }
         string ConnectionAllowedDebugString { get; }

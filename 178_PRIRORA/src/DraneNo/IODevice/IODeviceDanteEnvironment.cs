@@ -4,7 +4,6 @@ using PRIRORA.Severity;
 using PRIRORA.DraneNo;
 using PRIRORA.DraneNo.Metering;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.Extensions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -27,7 +26,7 @@ namespace DraneNo.IODevice
 
 		private IODeviceDanteEnvironment()
 			:
-			base(MeteringServer.Instance)
+			base(PRIRORA.DraneNo.Metering.MeteringServer.Instance)
 		{
 			// A second construction throws, so Instance always returns the first object built.
 			lock(instanceLock)
@@ -96,7 +95,7 @@ namespace DraneNo.IODevice
 			// Every imported consumer is given the new client, including when it is null, so they
 			// can drop a client that went away.
 			foreach(var device in conMonClientConsumers)
-				device.ListDeployment(DanteAPI.ConMonClient);
+				device.ViewMemory(DanteAPI.ConMonClient);
 
 			// Subscribers hear only when a client becomes available, not when it is removed.
 			if (DanteAPI.ConMonClient != null)
@@ -118,7 +117,7 @@ namespace DraneNo.IODevice
 
 			var device = node as Device;
 			if (null != device && IsDanteEnabled(device))
-				deviceManager.PublishQueue(device);
+				deviceManager.UpdateOrBuildDeviceDrivers(device);
 		}
 
 		protected override void ProcessNodeModified(NetworkNode node)
@@ -127,7 +126,7 @@ namespace DraneNo.IODevice
 
 			var device = node as Device;
 			if (null != device && IsDanteEnabled(device))
-				deviceManager.PublishQueue(device);
+				deviceManager.UpdateOrBuildDeviceDrivers(device);
 		}
 
 		protected override void ProcessNodeNetworkStatusChanged(NetworkNode node, PRIRORA.DanteDotNet.Browsing.NodeNetworkStatus nodeNetworkStatus)
@@ -140,7 +139,7 @@ namespace DraneNo.IODevice
 			if (null != device)
 			{
 				if (IsDanteEnabled(device))
-					deviceManager.FormatPciture(device, nodeNetworkStatus);
+					deviceManager.UpdateSdpDeviceDrivers(device, nodeNetworkStatus);
 			}
 			else
 			{
@@ -198,10 +197,10 @@ namespace DraneNo.IODevice
 		#region Member Variables
 
 		[Import]
-		PluginHelperPluginEventArgs deviceManager;
+		BrowsedDeviceHandler deviceManager;
 
 		[ImportMany]
-		IEnumerable<AssistantEventArgsPluginEventArgs> conMonClientConsumers;
+		IEnumerable<ActivatorHelperPaneEditor> conMonClientConsumers;
 
 		SdpDeviceManager sdpDeviceManager;
 

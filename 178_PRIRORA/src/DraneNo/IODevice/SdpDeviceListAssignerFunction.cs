@@ -18,13 +18,13 @@ namespace DraneNo.IODevice
 
         public SdpDeviceListAssignerFunction()
             : base("SdpDeviceList", 
-                AssignerRegularity.Low, 
-                AssignerRegularityHelper.Min(AssignerRegularity.Low), 
+                AssignerRegularity.Slow, 
+                AssignerRegularityHelper.Min(AssignerRegularity.Slow), 
                 0, 
-                DisplayAs.Hidden,
+                DisplayAs.None,
                 (ValueEventArgs) SdpDeviceListValueEventArgs.Empty, 
                 InputValidity.None, 
-                OutputValidity.Fixed, 
+                OutputValidity.OutputValid, 
                 DisplayUnits.Any, 
                 LedColourType.None, 
                 true)

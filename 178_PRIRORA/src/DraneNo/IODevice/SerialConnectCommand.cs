@@ -16,7 +16,7 @@ namespace DraneNo.IODevice
         private static readonly SwitchValueArgument serverPortArgument =
             new SwitchValueArgument('p', "serverPort", "Port of the Server");
 
-        public SerialConnectCommand(DirectoryTablePluginEventArgs device, CmdLevel cmdLevel) :
+        public SerialConnectCommand(IHostsConfigurableSerialConnection device, CmdLevel cmdLevel) :
             base (device)
         {
             cmdLevel.AddCmd(new Cmd("Connect", "Attempt to make a serial connection.", connect, 
@@ -48,7 +48,7 @@ namespace DraneNo.IODevice
             {
                 System.Console.WriteLine("Disconnecting from {0}:{1}",
                     device.ConnectionAddress, device.ConnectionPort);
-                device.SaveVectorAndDeleteImage.ResolveStream(false);
+                device.ProcessSescConfigReport.Disconnect(false);
             }
 
             System.Console.WriteLine("Connecting to {0}:{1}.", address, port);
@@ -56,7 +56,7 @@ namespace DraneNo.IODevice
             // fails.
             device.ConnectionAddress = address;
             device.ConnectionPort = port;
-            device.SaveVectorAndDeleteImage.ConnectSolution(address, port);
+            device.ProcessSescConfigReport.Connect(address, port);
         }
      }
 }

@@ -6,7 +6,7 @@ namespace DraneNo.IODevice
     {
         readonly CmdLevel cmdLevel;
 
-        internal SerialConnectionCmdLevel(DirectoryTablePluginEventArgs device)
+        internal SerialConnectionCmdLevel(IHostsConfigurableSerialConnection device)
         {
             // The level and its commands are created once per device, when the device level is
             // built.

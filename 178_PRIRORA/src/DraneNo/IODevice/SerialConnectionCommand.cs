@@ -8,9 +8,9 @@ namespace DraneNo.IODevice
     /// </summary>
     abstract class SerialConnectionCommand
     {
-        protected readonly DirectoryTablePluginEventArgs device;
+        protected readonly IHostsConfigurableSerialConnection device;
 
-        protected SerialConnectionCommand(DirectoryTablePluginEventArgs device)
+        protected SerialConnectionCommand(IHostsConfigurableSerialConnection device)
         {
             this.device = device;
         }

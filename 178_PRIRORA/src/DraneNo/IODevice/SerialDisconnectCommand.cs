@@ -4,7 +4,7 @@ namespace DraneNo.IODevice
 {
     sealed class SerialDisconnectCommand : SerialConnectionCommand
     {
-        public SerialDisconnectCommand(DirectoryTablePluginEventArgs device,
+        public SerialDisconnectCommand(IHostsConfigurableSerialConnection device,
             CmdLevel cmdLevel)
             : base(device)
         {
@@ -21,7 +21,7 @@ namespace DraneNo.IODevice
             {
                 System.Console.WriteLine("Disconnecting from {0}:{1}",
                     device.ConnectionAddress, device.ConnectionPort);
-                device.SaveVectorAndDeleteImage.ResolveStream(false);
+                device.ProcessSescConfigReport.Disconnect(false);
             }
         }
     }

@@ -9,7 +9,7 @@ namespace DraneNo.IODevice
         private static readonly MandatoryArgument parameterArgument =
             new MandatoryArgument(parameter, "Parameter to query");
 
-        public SerialGetCommand(DirectoryTablePluginEventArgs device,
+        public SerialGetCommand(IHostsConfigurableSerialConnection device,
             CmdLevel cmdLevel)
             : base(device)
         {

@@ -13,7 +13,7 @@ namespace DraneNo.IODevice
         private static readonly MandatoryArgument valueArgument =
             new MandatoryArgument(optionValue, "Value to apply");
 
-        public SerialSetCommand(DirectoryTablePluginEventArgs device,
+        public SerialSetCommand(IHostsConfigurableSerialConnection device,
             CmdLevel cmdLevel)
             : base(device)
         {

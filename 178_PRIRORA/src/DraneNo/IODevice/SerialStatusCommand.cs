@@ -4,7 +4,7 @@ namespace DraneNo.IODevice
 {
     sealed class SerialStatusCommand : SerialConnectionCommand
     {
-        public SerialStatusCommand(DirectoryTablePluginEventArgs device, CmdLevel cmdLevel) : 
+        public SerialStatusCommand(IHostsConfigurableSerialConnection device, CmdLevel cmdLevel) : 
             base (device)
         {
             cmdLevel.AddCmd(new Cmd("STatus", "Show serial connection state.", printNetworkStatus));
@@ -19,9 +19,9 @@ namespace DraneNo.IODevice
                 device.IsConnected ? "Connected" : "Not Connected",
                 device.ConnectionAddress, device.ConnectionPort);
 
-            // The retry line is printed only when SaveVectorAndDeleteImage exists, and the null
+            // The retry line is printed only when ProcessSescConfigReport exists, and the null
             // check comes first.
-            if (device.SaveVectorAndDeleteImage != null && device.SaveVectorAndDeleteImage.RemoveVector())
+            if (device.ProcessSescConfigReport != null && device.ProcessSescConfigReport.IsClientReconnecting())
             {
                 System.Console.WriteLine(
                     "Serial Connection Retry is In Progress");

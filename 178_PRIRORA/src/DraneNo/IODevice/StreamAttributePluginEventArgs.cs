@@ -7,24 +7,24 @@ namespace DraneNo.IODevice
     internal static class NodeNetworkStatusExtensions
     {
         /// <summary>
-        /// Green maps to Online, Yellow to Inactive, Red to Initializing; the inverse is
+        /// Online maps to Online, Offline to Offline, Unknown to Initializing; the inverse is
         /// ToNodeNetworkStatus.
         /// </summary>
         public static NetworkStatus ToNetworkStatus(this NodeNetworkStatus status)
         {
             switch (status)
             {
-                case NodeNetworkStatus.Green:
+                case NodeNetworkStatus.Online:
                     {
                         return NetworkStatus.Online;
                     }
 
-                case NodeNetworkStatus.Yellow:
+                case NodeNetworkStatus.Offline:
                     {
-                        return NetworkStatus.Inactive;
+                        return NetworkStatus.Offline;
                     }
 
-                case NodeNetworkStatus.Red:
+                case NodeNetworkStatus.Unknown:
                     {
                         return NetworkStatus.Initializing;
                     }
@@ -53,17 +53,17 @@ namespace DraneNo.IODevice
             {
                 case NetworkStatus.Online:
                     {
-                        return NodeNetworkStatus.Green;
+                        return NodeNetworkStatus.Online;
                     }
 
-                case NetworkStatus.Inactive:
+                case NetworkStatus.Offline:
                     {
-                        return NodeNetworkStatus.Yellow;
+                        return NodeNetworkStatus.Offline;
                     }
 
                 case NetworkStatus.Initializing:
                     {
-                        return NodeNetworkStatus.Red;
+                        return NodeNetworkStatus.Unknown;
                     }
 
                 default:

@@ -18,7 +18,7 @@ namespace DraneNo.IODevice
         {
             PriroraAssert.Assert(deviceDriverFactories != null, "deviceDriverFactories != null");
             // ToDictionary throws if two factories share a classification.
-            return deviceDriverFactories.ToDictionary(ddf => ddf.DeviceClassification, ddf => ddf.DeviceType);
+            return deviceDriverFactories.ToDictionary(ddf => (Classification)ddf.DeviceClassification, ddf => ddf.DeviceType);
         }
 
         public static DeviceDriverFactory[] DeleteImage(this IEnumerable<DeviceDriverFactory> deviceDriverFactories,

@@ -25,12 +25,12 @@ namespace DraneNo.IODevice
         private static readonly SeverityTraceSource Tracer =
             new SeverityTraceSource("DraneNo.IODevice.Construction.BrowsedDeviceDriverBuilder", SourceLevels.Warning);
 
-        private const DeviceOrigin BrowsedDeviceOrigin = DeviceOrigin.BuiltForBrowsedDevice;
-        private readonly VectorInvokerPluginEventArgs integrationProvider;
+        private const DeviceOrigin BrowsedDeviceOrigin = DeviceOrigin.Detected;
+        private readonly DeviceDriverIntegrator integrationProvider;
 
         // Constructors
         [ImportingConstructor]
-        private TextFileInvokerPluginEventArgs(VectorInvokerPluginEventArgs integrationProvider)
+        private TextFileInvokerPluginEventArgs(DeviceDriverIntegrator integrationProvider)
         {
             this.integrationProvider = integrationProvider;
         }
@@ -48,7 +48,7 @@ namespace DraneNo.IODevice
 
             // One driver per candidate type accepted by shouldBuildDriverType; types that fail to
             // build give null and are dropped, so the set may be empty.
-            var drivers = new HashSet<DanteDeviceDriver>(GlobalDanteDeviceDriversFactory.Instance.CopyActivity(browsedDeviceProperties)
+            var drivers = new HashSet<DanteDeviceDriver>(GlobalDanteDeviceDriversFactory.Instance.GetAvailableDeviceTypes(browsedDeviceProperties)
                 .Where(shouldBuildDriverType)
                 .Select(dt => BuildDriverOfType(browsedDeviceProperties, dt))
                 .WhereNotNull());
@@ -70,7 +70,7 @@ namespace DraneNo.IODevice
 
             // The factory must first confirm the type can be built for this device; if not, no
             // hosting index is taken.
-            if (!GlobalDanteDeviceDriversFactory.Instance.FormatPciture(browsedDeviceProperties, deviceDriverType))
+            if (!GlobalDanteDeviceDriversFactory.Instance.CanCreateDeviceDriver(browsedDeviceProperties, deviceDriverType))
             {
                 Tracer.TraceEvent(TraceEventType.Warning, 0,
                     "BuildDriverForBrowsedDevice({0}, {1}): not safe to build a driver of the provided type.",
@@ -117,11 +117,11 @@ namespace DraneNo.IODevice
             try
             {
                 // Properties are applied before integration, which may depend on them.
-                deviceDriver.PublishProjectAndDeleteImage(browsedDeviceProperties);
+                deviceDriver.ApplyPreIntegrationBrowsedProperties(browsedDeviceProperties);
 
                 // A failed integration returns null, but the driver already built is not removed
                 // here.
-                if (!this.integrationProvider.ResolveTreeNode(deviceDriver, DeviceOrigin.BuiltForBrowsedDevice))
+                if (!this.integrationProvider.Integrate(deviceDriver, DeviceOrigin.Detected))
                 {
                     Tracer.TraceEvent(TraceEventType.Error, 0,
                         "BuildDriverForBrowsedDevice({0}, {1}): Failed during integration ({2}).",
@@ -138,7 +138,7 @@ namespace DraneNo.IODevice
                     deviceDriver.LoadConfigData(configMemento);
                 }
 
-                var browsedDevice = browsedDeviceProperties.DeviceId.GetDevice();
+                var browsedDevice = DeviceExtensions.GetDevice(browsedDeviceProperties.DeviceId);
                 // The network status is left unchanged when the browsed device can no longer be
                 // resolved.
                 if (browsedDevice != null)

@@ -23,10 +23,10 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 		{
 			switch (ownershipState)
 			{
-				case OwnershipState.UnOwned:
+				case OwnershipState.NotOwned:
 					// An unowned device offers no action, so the label is blank.
 					return string.Empty;
-				case OwnershipState.OwnedBySelf:
+				case OwnershipState.Mine:
 					return "Own";
 				case OwnershipState.OwnedByOther:
 					return "Take";

@@ -37,6 +37,79 @@ namespace PRIRORA.USBTiles
         public int OneQuarterHeight => Height / 4;
         public int ThreeQuarterHeight => Height * 3 / 4;
 
+        /// <summary>
+        /// The padlock a strip display (193) draws before a locked path's label: 5 x 7, lit where '#', the rest
+        /// transparent.
+        /// </summary>
+        public static readonly Bitmap PadlockBitmap = MakeImage(new[]
+        {
+            " ### ",
+            "#   #",
+            "#   #",
+            "#####",
+            "## ##",
+            "## ##",
+            "#####",
+        });
+
+        /// <summary>
+        /// The hatching a strip display (193) draws under the name of a path whose DSP is not allocated: a diagonal
+        /// line every fourth pixel across a 96 x 32 area, the rest transparent.
+        /// </summary>
+        public static readonly Bitmap HatchingBitmap = MakeImage(Enumerable.Range(0, 32)
+            .Select(y => new string(Enumerable.Range(0, 96).Select(x => (x + y) % 4 == 0 ? '#' : ' ').ToArray()))
+            .ToArray());
+
+        private static Bitmap MakeImage(string[] rows)
+        {
+            var image = new Bitmap(rows[0].Length, rows.Length, PixelFormat.Format32bppArgb);
+            for (var y = 0; y < rows.Length; y++)
+            {
+                for (var x = 0; x < rows[y].Length; x++)
+                {
+                    image.SetPixel(x, y, rows[y][x] == '#' ? PixelOn : Color.Transparent);
+                }
+            }
+            return image;
+        }
+
+        /// <summary>
+        /// Lights the pixels that are lit (opaque and dark) in <paramref name="image"/>, its top left corner at x, y;
+        /// the rest of the display is left as it is, and what falls outside it is dropped.
+        /// </summary>
+        public void DrawImage(Bitmap image, int x, int y)
+        {
+            lock (m_lock)
+            {
+                for (var iy = 0; iy < image.Height; iy++)
+                {
+                    for (var ix = 0; ix < image.Width; ix++)
+                    {
+                        var px = x + ix;
+                        var py = y + iy;
+                        var colour = image.GetPixel(ix, iy);
+                        if (px >= 0 && py >= 0 && px < Width && py < Height && colour.A != 0 && IsOn(colour.ToArgb()))
+                        {
+                            m_bitmap.SetPixel(px, py, PixelOn);
+                        }
+                    }
+                }
+            }
+        }
+
+        public void DrawRectangle(Pen pen, int x, int y, int width, int height)
+        {
+            WithGraphics(g => g.DrawRectangle(pen, x, y, width, height));
+        }
+
+        /// <summary>
+        /// Draws the text over the whole display, centred, as DrawString does in an area (193's OLED gamma display).
+        /// </summary>
+        public bool DrawString(string text, bool toUpper, FontList font)
+        {
+            return DrawString(text, 0, 0, Width, Height, font, toUpper, StringAlignment.Center, StringAlignment.Center, true);
+        }
+
         /// <summary>True when the pixel is lit (dark).</summary>
         public bool IsPixelOn(int x, int y)
         {

@@ -15,7 +15,7 @@ namespace USBTiles.Broadcast
     using PRIRORA.USBTiles.Broadcast;
     using PRIRORA.UtilsLib;
 
-    internal class ActivityListAssistantService : BookmarkLayoutAssistantService, ICanConfigureOledDisplays, IHibernates, ITileSetsScreenIntensity
+    internal class ActivityListAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates, ITileSetsScreenIntensity
     {
         private readonly SelectionDictionaryAssistantService expansion;
 
@@ -44,7 +44,7 @@ namespace USBTiles.Broadcast
         private const int ExpansionUnused = -1;
         private const int ExpansionCount = 8;
         /// <summary>
-        /// This is the ratio applied to flag LEDs against the global intensity in SelectSymbol.
+        /// This is the ratio applied to flag LEDs against the global intensity in SetLedIntensityPercentage.
         /// </summary>
         private const float FlagIntensityScale = 0.25f; // 25%
 
@@ -55,13 +55,13 @@ namespace USBTiles.Broadcast
         {
             // The expansion is created with base index 32, offset 0, unused marker -1 and 8
             // entries. IsValidOledIndex asks it about OLED indices from 8 upward.
-            this.expansion = new AssemblyStreamAssistantService(ExpansionBaseIndex, ExpansionOffset, ExpansionUnused, ExpansionCount);
+            this.expansion = new ControlTs300Service(ExpansionBaseIndex, ExpansionOffset, ExpansionUnused, ExpansionCount);
 
             // The I/O arrays must be sized before CreateControls runs. Every Get* lookup indexes
             // m_rgbLeds and m_pushSwitches directly, so the highest mapped LED (95) and switch
             // (30) must stay under these counts.
-            base.AttachConnectionAndDeleteImage(RgbLedCount, 0);
-            base.BatchBuildServerAndDeleteImage(ResourceBlockCount);
+            base.AddBroadcastRgbLed(RgbLedCount, 0);
+            base.AddFaderModules(ResourceBlockCount);
             base.AddSwitches(SwitchCount);
             base.AddEncoders(EncoderCount);
 
@@ -75,7 +75,7 @@ namespace USBTiles.Broadcast
 
             // The expansion is configured only after all controls exist. It is then deployed
             // before the screen intensity is sent.
-            this.FormatContextAndDeleteImage();
+            this.UpdateMeterColourBreaks();
 
             this.expansion.SaveConfig(this);
 
@@ -111,11 +111,11 @@ namespace USBTiles.Broadcast
         /// This sets the global LED and bitmap brightness. Switches and the main light bar get the
         /// full value, and flags get the scaled one.
         /// </summary>
-        public override void SelectSymbol(ushort intensity)
+        public override void SetLedIntensityPercentage(ushort intensity)
         {
             foreach (TileOenId childElement in FullIntensityElements)
             {
-                base.RebuildActionAndDeleteImage(childElement, intensity);
+                base.OemRgbLedMessage(childElement, intensity);
             }
 
             foreach (TileOenId childElement in ReducedIntensityElements)
@@ -123,7 +123,7 @@ namespace USBTiles.Broadcast
                 // Flags get a quarter of the requested level, rounded to the nearest step. For
                 // example, an intensity of 255 gives 255 * 0.25 = 63.75, which is sent as 64, and
                 // 2 gives 0.5, which rounds to 0 under banker's rounding.
-                base.RebuildActionAndDeleteImage(childElement, (ushort)System.Math.Round(intensity * FlagIntensityScale));
+                base.OemRgbLedMessage(childElement, (ushort)System.Math.Round(intensity * FlagIntensityScale));
             }
 
             base.SetBitmapDisplayGlobalIntensity(intensity);
@@ -407,7 +407,7 @@ namespace USBTiles.Broadcast
             }
 
             // Focus
-            var focusOledBitmapDisplayControl = new OutlineManagerAssistantService(this, base.TileType.ToString() + ".Focus.Display", AssignerRegularity.Regular, 0, 0, this.GetOled(FocusElement.Display));
+            var focusOledBitmapDisplayControl = new BroadcastStatusLabelPushDualLedDisplayControl(this, base.TileType.ToString() + ".Focus.Display", AssignerRegularity.Regular, 0, 0, this.GetOled(FocusElement.Display));
             base.AddPressModesAssignerControlCreator
             (
                 new PressModesAssignerControlCreator
@@ -525,11 +525,11 @@ namespace USBTiles.Broadcast
                     AssignerRegularity.Regular,
                     0,
                     0,
-                    BookmarkLayoutAssistantService.urlCacheAndgeneratorID,
+                    BroadcastTile.LowActive,
                     new SegmentedMeterRgbLed
                     (
-                        BookmarkLayoutAssistantService.urlCacheAndgeneratorID.Segments,
-                        Enumerable.Reverse(Enumerable.Range(0, BookmarkLayoutAssistantService.urlCacheAndgeneratorID.Segments.Length)).Select(index => this.GetAutoMixMeterLed(index)).ToList(),
+                        BroadcastTile.LowActive.Segments,
+                        Enumerable.Reverse(Enumerable.Range(0, BroadcastTile.LowActive.Segments.Length)).Select(index => this.GetAutoMixMeterLed(index)).ToList(),
                         false
                     )
                 )
@@ -543,21 +543,21 @@ namespace USBTiles.Broadcast
                     AssignerRegularity.Regular,
                     0,
                     0,
-                    BookmarkLayoutAssistantService.rootContainerAndgeneratorID,
+                    BroadcastTile.OemActive,
                     new AutoMixGateLedMeterDriver(this.GetLed(FocusElement.AutoMixGateMeter))
                 )
             );
 
             var monitorSignalMeterLederver = new SegmentedMeterRgbLed
                 (
-                    BookmarkLayoutAssistantService.idListAndgeneratorID.Segments,
-                    Enumerable.Reverse(Enumerable.Range(0, BookmarkLayoutAssistantService.idListAndgeneratorID.Segments.Length)).Select(index => this.GetSignalMeterLed(index)).ToList(),
+                    BroadcastTile.Active.Segments,
+                    Enumerable.Reverse(Enumerable.Range(0, BroadcastTile.Active.Segments.Length)).Select(index => this.GetSignalMeterLed(index)).ToList(),
                     false
                 );
-            // This driver is also kept in childQueryAndgeneratorID alongside being given to the
+            // This driver is also kept in m_meters alongside being given to the
             // meter control below.
-            this.childQueryAndgeneratorID.Add(monitorSignalMeterLederver);
-            monitorSignalMeterLederver.SetColourBreaks(BookmarkLayoutAssistantService.activeCancelAndgeneratorID);
+            this.m_meters.Add(monitorSignalMeterLederver);
+            monitorSignalMeterLederver.SetColourBreaks(BroadcastTile.REVAMP_BREAKS);
 
             base.AddControl
             (
@@ -567,7 +567,7 @@ namespace USBTiles.Broadcast
                     AssignerRegularity.Regular,
                     0,
                     0,
-                     BookmarkLayoutAssistantService.idListAndgeneratorID, monitorSignalMeterLederver
+                     BroadcastTile.Active, monitorSignalMeterLederver
                 )
             );
 
@@ -575,13 +575,13 @@ namespace USBTiles.Broadcast
             // the same LED. The same applies to the second pair.
             var monitorDe1LedMeterDriver = new CompLedMeterDriver(this.GetLed(FocusElement.Comp1Meter));
             base.AddControl(new DeEsserModeAssignerControl(base.TileType.ToString() + ".Focus.Meter.DeEsser1Mode", AssignerRegularity.Regular, 0, 0, monitorDe1LedMeterDriver));
-            base.AddControl(new CompMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Comp1", AssignerRegularity.Regular, 0, 0, BookmarkLayoutAssistantService.optionsInitializedAndgeneratorID, monitorDe1LedMeterDriver));
-            base.AddControl(new GateStatusMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Gate1", AssignerRegularity.Regular, 0, 0, BookmarkLayoutAssistantService.parentFilterAndgeneratorID, new GateLedMeterDriver(this.GetLed(FocusElement.Gate1Meter), GateLedMeterDriver.Style.CSeries)));
+            base.AddControl(new CompMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Comp1", AssignerRegularity.Regular, 0, 0, BroadcastTile.OtherActive, monitorDe1LedMeterDriver));
+            base.AddControl(new GateStatusMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Gate1", AssignerRegularity.Regular, 0, 0, BroadcastTile.UnknownActive, new GateLedMeterDriver(this.GetLed(FocusElement.Gate1Meter), GateLedMeterDriver.Style.CSeries)));
 
             var monitorDe2LedMeterDriver = new CompLedMeterDriver(this.GetLed(FocusElement.Comp2Meter));
             base.AddControl(new DeEsserModeAssignerControl(base.TileType.ToString() + ".Focus.Meter.DeEsser2Mode", AssignerRegularity.Regular, 0, 0, monitorDe2LedMeterDriver));
-            base.AddControl(new CompMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Comp2", AssignerRegularity.Regular, 0, 0, BookmarkLayoutAssistantService.syncObjectPositionAndgeneratorID, monitorDe2LedMeterDriver));
-            base.AddControl(new GateStatusMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Gate2", AssignerRegularity.Regular, 0, 0, BookmarkLayoutAssistantService.wrapperLengthAndgeneratorID, new GateLedMeterDriver(this.GetLed(FocusElement.Gate2Meter), GateLedMeterDriver.Style.CSeries)));
+            base.AddControl(new CompMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Comp2", AssignerRegularity.Regular, 0, 0, BroadcastTile.OtherActive2, monitorDe2LedMeterDriver));
+            base.AddControl(new GateStatusMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Gate2", AssignerRegularity.Regular, 0, 0, BroadcastTile.UnknownActive2, new GateLedMeterDriver(this.GetLed(FocusElement.Gate2Meter), GateLedMeterDriver.Style.CSeries)));
 
             var tileMeteringMainBmdlocalMeteringLedDriver = new LedAssignerControl
                 (
@@ -650,7 +650,7 @@ namespace USBTiles.Broadcast
             testMode.AddFunction(new TestPushSwitchFunctionWithExtraLeds(base.TileType.ToString() + ".Focus.TestPushSwitchFunction.Lock", AssignerRegularity.Regular, 0, 0, 1));
             testMode.AddFunction(new TestPushSwitchFunction(base.TileType.ToString() + ".Focus.TestPushSwitchFunction.Call", AssignerRegularity.Regular, 0, 0));
             testMode.AddFunction(new TestPushSwitchFunction(base.TileType.ToString() + ".Focus.TestPushSwitchFunction.Mute", AssignerRegularity.Regular, 0, 0));
-            testMode.AddFunction(new TestFaderAndMetersFunction(base.TileType.ToString() + ".Focus.TestFaderFunction", AssignerRegularity.Regular, 0, 0, this.firstCancelAndgeneratorID, true));
+            testMode.AddFunction(new TestFaderAndMetersFunction(base.TileType.ToString() + ".Focus.TestFaderFunction", AssignerRegularity.Regular, 0, 0, this.m_testModeMeterCollection, true));
             testMode.AddFunction(new TestPushSwitchFunction(base.TileType.ToString() + ".Focus.TestPushSwitchFunction.BackstopPfl", AssignerRegularity.Regular, 0, 0));
             testMode.AddFunction(new TestPushSwitchFunction(base.TileType.ToString() + ".Focus.TestPushSwitchFunction.Pfl", AssignerRegularity.Regular, 0, 0));
 
@@ -726,7 +726,7 @@ namespace USBTiles.Broadcast
         private LineFactoryAssistantService GetOled(FocusElement element)
         {
             int counter = GetOledIndex(element);
-            return (this.nodeCollectionAndgeneratorID[counter]);
+            return (this.m_controls[counter]);
         }
 
         /// <summary>
@@ -848,7 +848,7 @@ namespace USBTiles.Broadcast
         private LineFactoryAssistantService GetOled(StudioElement element)
         {
             int counter = GetOledIndex(element);
-            return (this.nodeCollectionAndgeneratorID[counter]);
+            return (this.m_controls[counter]);
         }
 
         private static int GetSwitchIndex(StudioElement element, int index)
@@ -974,7 +974,7 @@ namespace USBTiles.Broadcast
         private LineFactoryAssistantService GetOled(MonitorElement element)
         {
             int counter = GetOledIndex(element);
-            return (this.nodeCollectionAndgeneratorID[counter]);
+            return (this.m_controls[counter]);
         }
 
         private static int GetSwitchIndex(MonitorElement element)
@@ -1094,7 +1094,7 @@ namespace USBTiles.Broadcast
         private LineFactoryAssistantService GetOled(UserKeyElement element)
         {
             int counter = GetOledIndex(element);
-            return (this.nodeCollectionAndgeneratorID[counter]);
+            return (this.m_controls[counter]);
         }
 
         /// <summary>

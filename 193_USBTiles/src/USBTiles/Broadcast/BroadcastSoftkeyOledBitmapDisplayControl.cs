@@ -11,6 +11,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 using PRIRORA.USBTiles;
 using PRIRORA.USBTiles.TileBitmapDisplayFonts;
+using Tile = PRIRORA.USBTiles.Tile;
 
 namespace USBTiles.Broadcast
 {

@@ -11,7 +11,7 @@ namespace USBTiles.Broadcast
 {
     class BroadcastStatusLabelPushDualLedDisplayControl: StripTileBitmapDisplayControl
     {
-        public BroadcastStatusLabelPushDualLedDisplayControl(BookmarkLayoutAssistantService tile, string path, AssignerRegularity regularity, int fileType, int uniqueMapID, TileBitmapDisplay tileBitmapDisplay) : base(tile, path, regularity, fileType, uniqueMapID, tileBitmapDisplay)
+        public BroadcastStatusLabelPushDualLedDisplayControl(BroadcastTile tile, string path, AssignerRegularity regularity, int fileType, int uniqueMapID, TileBitmapDisplay tileBitmapDisplay) : base(tile, path, regularity, fileType, uniqueMapID, tileBitmapDisplay)
         {}
 
         #region Overridden methods

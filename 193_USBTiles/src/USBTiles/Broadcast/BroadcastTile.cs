@@ -21,11 +21,12 @@ using PRIRORA.RalneRen.Platform;
 using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
 using PRIRORA.RalneRen.Platform.PowerStatus;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
+using Tile = PRIRORA.USBTiles.Tile;
 
 
 namespace USBTiles.Broadcast
 {
-    abstract class BroadcastTile : Tile, IUniversalBroadcastTileAssignmentMonitor
+    abstract partial class BroadcastTile : Tile, OptionsAttributeAssistantService
     {
         private static readonly SeverityTraceSource Severity =  new SeverityTraceSource("BroadcastTile", SourceLevels.Warning);
         const int TYPE_OENG = 120;
@@ -41,9 +42,9 @@ namespace USBTiles.Broadcast
         /// </summary>
         static readonly Dictionary<HibernationState, byte> hibernationStateDictionary = new Dictionary<HibernationState, byte>
         {
-            { HibernationState.OFF, 0xFF },
-            { HibernationState.ON, 0x19 },
-            { HibernationState.STRICT, 0x00 }
+            { HibernationState.None, 0xFF },
+            { HibernationState.Partial, 0x19 },
+            { HibernationState.Full, 0x00 }
         };
 
         // The colour breaks.
@@ -89,7 +90,7 @@ namespace USBTiles.Broadcast
 
         protected bool m_isLightweight;
 
-        protected List<FaderModule> m_controls = new List<FaderModule>();
+        protected List<LineFactoryAssistantService> m_controls = new List<LineFactoryAssistantService>();
 
         protected List<SegmentedMeterRgbLed> m_meters = new List<SegmentedMeterRgbLed>();
 
@@ -146,7 +147,7 @@ namespace USBTiles.Broadcast
             {
                 foreach (RgbLed led in m_rgbLeds)
                     led.Resend();
-                foreach (FaderModule module in m_controls)
+                foreach (LineFactoryAssistantService module in m_controls)
                     module.Resend();
                 foreach (FaderPositionOutput faderPositionOutput in m_faderPositionOutputs)
                     faderPositionOutput.Resend();
@@ -345,7 +346,7 @@ namespace USBTiles.Broadcast
             {
                 for(int num = 0; num < numModules; num++)
                 {
-                    m_controls.Add(new FaderModule(this, num));
+                    m_controls.Add(new LineFactoryAssistantService(this, num));
                 }
             }
         }
@@ -508,7 +509,7 @@ namespace USBTiles.Broadcast
                 return -1;
             }
             
-            return m_controls[whichBiscuit].GetGamma();
+            return m_controls[whichBiscuit].GenerateActivity();
         }
 
 
@@ -558,7 +559,7 @@ namespace USBTiles.Broadcast
         {
             // Entering configuration mode refreshes every display once per module; leaving it
             // clears each module's display with a null bitmap.
-            foreach (FaderModule meter in m_controls)
+            foreach (LineFactoryAssistantService meter in m_controls)
             {
                 if (configurationMode)
                 {
@@ -574,12 +575,12 @@ namespace USBTiles.Broadcast
 
         void UpdateDisplayGamma()
         {
-            foreach (FaderModule meter in m_controls)
+            foreach (LineFactoryAssistantService meter in m_controls)
             {
                 // Marks only the currently selected module and resends every module's gamma, so
                 // all displays reflect the latest values.
-                meter.SetSelected(meter.Num == m_moduleId);
-                CheckCrosspointStatus((byte)meter.Num, (byte)meter.GetGamma());
+                meter.TestMemory(meter.Num == m_moduleId);
+                CheckCrosspointStatus((byte)meter.Num, (byte)meter.GenerateActivity());
             }
         }
 
@@ -649,9 +650,9 @@ namespace USBTiles.Broadcast
                         // Zeroes every module's gamma and then resends them all.
                         if (index == icco.ResetAllDisplaysSwitch)
                         {
-                            foreach (FaderModule meter in m_controls)
+                            foreach (LineFactoryAssistantService meter in m_controls)
                             {
-                                meter.Zero();
+                                meter.NavigateBuilder();
                             }
 
                             this.UpdateDisplayGamma();
@@ -714,14 +715,14 @@ namespace USBTiles.Broadcast
                         case 0:
                             // m_moduleId is only changed by the wrap-around loop, so it stays
                             // below m_controls.Count as long as modules are not removed.
-                            m_controls[m_moduleId].HandleDelta(delta);
+                            m_controls[m_moduleId].AttachDatabase(delta);
                             this.UpdateDisplayGamma();
                             return;
 
                         case 1:
-                            foreach (FaderModule meter in m_controls)
+                            foreach (LineFactoryAssistantService meter in m_controls)
                             {
-                                meter.HandleDelta(delta);
+                                meter.AttachDatabase(delta);
                             }
 
                             this.UpdateDisplayGamma();
@@ -804,7 +805,7 @@ namespace USBTiles.Broadcast
             byte gamma = tileRxMessage.GetByte();
             if (displayIndex < m_controls.Count)
             {
-                m_controls[displayIndex].SetGamma(gamma);
+                m_controls[displayIndex].RegisterDockingPane(gamma);
             }
         }
 
@@ -934,44 +935,44 @@ namespace USBTiles.Broadcast
         /// <summary>
         /// These accessors do no range check, so an index past the list throws.
         /// </summary>
-        TileInput IUniversalBroadcastTileAssignmentMonitor.PushButtonSwitch(int index)
+        TileInput OptionsAttributeAssistantService.CloseImage(int index)
         {
             return m_pushSwitches[index];
         }
 
 
-        TileInput IUniversalBroadcastTileAssignmentMonitor.EncoderPosition(int index)
+        TileInput OptionsAttributeAssistantService.RemoveProcess(int index)
         {
             return m_encoderTouches[index];
         }
 
 
-        TileInput IUniversalBroadcastTileAssignmentMonitor.EncoderDelta(int index)
+        TileInput OptionsAttributeAssistantService.DisconnectFunction(int index)
         {
             return m_encoderDeltas[index];
         }
 
 
-        TileInput IUniversalBroadcastTileAssignmentMonitor.FaderPosition(int index)
+        TileInput OptionsAttributeAssistantService.SelectPlugin(int index)
         {
             return m_faderTouches[index];
         }
 
 
-        TileInput IUniversalBroadcastTileAssignmentMonitor.FaderBackstop(int index)
+        TileInput OptionsAttributeAssistantService.ChangeAddin(int index)
         {
             return m_faderBackstops[index];
         }
 
 
         // Returns an RGB LED interface
-        RgbLed IUniversalBroadcastTileAssignmentMonitor.SourceRgbLED(int index)
+        RgbLed OptionsAttributeAssistantService.DisposeWindow(int index)
         {
             return m_rgbLeds[index];
         }
 
         
-        FaderModule IUniversalBroadcastTileAssignmentMonitor.FaderLine(int index)
+        LineFactoryAssistantService OptionsAttributeAssistantService.EditActivity(int index)
         {
             return m_controls[index];
         }

@@ -11,7 +11,7 @@ using PRIRORA.USBTiles;
 
 namespace USBTiles.Broadcast
 {
-    class ControlTs300Service : TileService
+    class ControlTs300Service : SelectionDictionaryAssistantService
     {
         private enum Element
         {
@@ -57,7 +57,7 @@ namespace USBTiles.Broadcast
         public int EncoderOffset => encoderOffset;
         public int OledOffset => oledOffset;
 
-        public void SaveConfig(ProjectFlags tile)
+        public void SaveConfig(BroadcastTile tile)
         {
             // The redundancy and power switches each use index 0 and are told apart only by name.
             // Each pairs the switch with the LED of the same element.
@@ -222,25 +222,25 @@ namespace USBTiles.Broadcast
             }
         }
 
-        private TileBitmapDisplay GetOled(ProjectFlags tile, Element element)
+        private TileBitmapDisplay GetOled(BroadcastTile tile, Element element)
         {
             int oledIndex = GetOLedIndex(element);
-            return tile.EditActivity(oledIndex);
+            return ((OptionsAttributeAssistantService)tile).EditActivity(oledIndex);
         }
 
         /// <summary>
         /// Index defaults to 1, so single elements such as the power switch ignore it.
         /// </summary>
-        private TileInput GetSwitch(ProjectFlags tile, Element element, int index = 1)
+        private TileInput GetSwitch(BroadcastTile tile, Element element, int index = 1)
         {
             int switchIndex = GetSwitchIndex(element, index);
-            return tile.CloseImage(switchIndex);
+            return ((OptionsAttributeAssistantService)tile).CloseImage(switchIndex);
         }
 
-        private RgbLed GetLed(ProjectFlags tile, Element element, int index = 1)
+        private RgbLed GetLed(BroadcastTile tile, Element element, int index = 1)
         {
             int ledIndex = GetLedIndex(element, index);
-            return tile.DisposeWindow(ledIndex);
+            return ((OptionsAttributeAssistantService)tile).DisposeWindow(ledIndex);
         }
 
         /// <summary>

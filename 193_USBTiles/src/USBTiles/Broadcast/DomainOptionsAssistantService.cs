@@ -5,7 +5,7 @@ namespace USBTiles.Broadcast {
     using PRIRORA.DeviceManagement.IO;
     using PRIRORA.DeviceManagement.IO.Leds;
     using PRIRORA.DeviceManagement.IO.Screen;
-    using PRIRORA.DeviceManagement.LedAssignerOutputHandler;
+    using static PRIRORA.DeviceManagement.LedAssignerOutputHandler;
     using PRIRORA.NetworkTypes;
     using PRIRORA.RalneRen.Hibernation;
     using PRIRORA.ValdaRio;
@@ -18,7 +18,7 @@ namespace USBTiles.Broadcast {
     using System.Linq;
 
     //================================================================
-    internal class DomainOptionsAssistantService : BookmarkLayoutAssistantService, ICanConfigureOledDisplays, IHibernates, ITileSetsScreenIntensity {
+    internal class DomainOptionsAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates, ITileSetsScreenIntensity {
         //=================================
         // Members
         enum Element { InputSolo, InputPhase, InputAtt, InputSelect, InputEncoder, TimeIn, TimeSelect,
@@ -39,7 +39,7 @@ namespace USBTiles.Broadcast {
                                     UserKeyDisplay, UserKeySwitch};
 
         /// <summary>
-        /// Passed to AttachConnectionAndDeleteImage in the constructor together with 0.
+        /// Passed to AddBroadcastRgbLed in the constructor together with 0.
         /// </summary>
         public const int dataInitializedAndgeneratorID               = 128;
         /// <summary>
@@ -85,11 +85,11 @@ namespace USBTiles.Broadcast {
         // Construction
         //
         public DomainOptionsAssistantService(int tileId, TileManager tileManager) : base(tileId, (TileType)10, tileManager, 1.0, 1.0, 1.0) {
-            AttachConnectionAndDeleteImage(dataInitializedAndgeneratorID, 0);
+            AddBroadcastRgbLed(dataInitializedAndgeneratorID, 0);
 
             // Allocates all eight OLED slots, including unused slots 4 to 6, so that slot 7 exists
             // for the fourth user key.
-            BatchBuildServerAndDeleteImage(OledDisplayCount);
+            AddFaderModules(OledDisplayCount);
             base.AddSwitches(SwitchCount);
             base.AddEncoders(EncoderCount);
 
@@ -128,9 +128,9 @@ namespace USBTiles.Broadcast {
 
         //-----------------------------------
         // Interface contract - ITileSetsScreenIntensity
-        public override void SelectSymbol(ushort intensity) {
+        public override void SetLedIntensityPercentage(ushort intensity) {
             foreach (TileOenId choice in IntensityOenIds) {
-                RebuildActionAndDeleteImage(choice, intensity);
+                OemRgbLedMessage(choice, intensity);
             }
             SetBitmapDisplayGlobalIntensity(intensity);
         }
@@ -153,7 +153,7 @@ namespace USBTiles.Broadcast {
             // Indexes the display collection directly, so the index must be below OledDisplayCount
             // (8).
             int index = GetOledIndex(element, userKey);
-            return nodeCollectionAndgeneratorID[index];
+            return m_controls[index];
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace USBTiles.Broadcast {
                 for (int i = 0; i < pair.Value.Length; ++i) {
                     var ssw = i + 1;
                     var element = pair.Value[i];
-                    DualDisplayEncoderPositionAssignerControl enc = new DualDisplayEncoderPositionAssignerControl("ControlTile." + group + ".Encoder.Position", AssignerRegularity.Solo, 0, ssw, GetEncoderDelta(element), GetLed(element), null);
+                    DualDisplayEncoderPositionAssignerControl enc = new DualDisplayEncoderPositionAssignerControl("ControlTile." + group + ".Encoder.Position", AssignerRegularity.Solo, 0, ssw, GetEncoderDelta(element), GetLed(element), (IDisplaysLegendOrValue)null);
                     base.AddControl(enc);
                     base.AddControl(new EncoderTouchAssignerControl("ControlTile." + group + ".Encoder.Touch", AssignerRegularity.Solo, 0, ssw, GetEncoderTouch(element), enc));
                     // The switch is momentary and receives the encoder position control, so a
@@ -296,7 +296,7 @@ namespace USBTiles.Broadcast {
             // User keys are numbered 1 to 4, never 0. Each key gets a display and a switch with
             // its LED, and all of them share one name, told apart by sswKeypad.
             for (int sswKeypad = 1; sswKeypad <= 4; ++sswKeypad) {
-                base.AddControl(new EmulatorLayoutAssistantService(this, "ControlTile.UserKeys.Display", AssignerRegularity.Solo, 0, sswKeypad, GetOledDisplay(Element.UserKeyDisplay, sswKeypad)));
+                base.AddControl(new BroadcastSoftkeyOledBitmapDisplayControl(this, "ControlTile.UserKeys.Display", AssignerRegularity.Solo, 0, sswKeypad, GetOledDisplay(Element.UserKeyDisplay, sswKeypad)));
                 base.AddPressModesAssignerControlCreator(new PressModesAssignerControlCreator(this, "ControlTile.UserKeys.Switch", AssignerRegularity.Solo, 0, sswKeypad, GetSwitch(Element.UserKeySwitch, sswKeypad), GetLed(Element.UserKeySwitch, sswKeypad)));
             }
 

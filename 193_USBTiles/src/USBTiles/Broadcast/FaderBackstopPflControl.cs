@@ -8,10 +8,10 @@ namespace USBTiles.Broadcast
     /// </summary>
     class FaderBackstopPflControl : IControlsFaderBackstopPfl
     {
-        private readonly BookmarkLayoutAssistantService m_surface;
+        private readonly BroadcastTile m_surface;
         private readonly int m_faderIndex;
 
-        public FaderBackstopPflControl(BookmarkLayoutAssistantService surface, int faderIndex)
+        public FaderBackstopPflControl(BroadcastTile surface, int faderIndex)
         {
             this.m_surface = surface;
             this.m_faderIndex = faderIndex;
@@ -20,13 +20,13 @@ namespace USBTiles.Broadcast
         public void SetFaderBackstopPflEnable(bool enable)
         {
             // The index is cast to a byte, so only its low 8 bits reach the surface.
-            m_surface.QuoteToolbarAndDeleteImage((byte)m_faderIndex, enable);
+            m_surface.SetGpi1Status((byte)m_faderIndex, enable);
         }
 
         public void SetFaderBackstopPflNotchPosition(int position)
         {
             // The position is cast to ushort; values outside 0 to 65535 wrap rather than clamp.
-            m_surface.CheckConnectionAndDeleteImage((byte)m_faderIndex, (ushort)position);
+            m_surface.SetGpi2Status((byte)m_faderIndex, (ushort)position);
         }
     }
 }

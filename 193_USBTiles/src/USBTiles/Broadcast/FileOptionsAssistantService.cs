@@ -17,7 +17,7 @@ namespace USBTiles.Broadcast
     /// <summary>
     /// Sixteen Channel Tile Firmware. 
     /// </summary>
-    internal class FileOptionsAssistantService : BookmarkLayoutAssistantService, ICanConfigureOledDisplays, IHibernates
+    internal class FileOptionsAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates
     {
         /// <summary>
         /// Trace source shared by every instance of this tile; FillTileValueEventArgs reports a
@@ -106,8 +106,8 @@ namespace USBTiles.Broadcast
         public FileOptionsAssistantService(int tileId, TileManager tileManager, int bayRegular) :
             base(tileId, TileType.Strip16, tileManager, 1.0, 1.0, 1.0)
         {
-            AttachConnectionAndDeleteImage(NumLeds, (byte)0);
-            BatchBuildServerAndDeleteImage((byte)3);
+            AddBroadcastRgbLed(NumLeds, (byte)0);
+            AddFaderModules((byte)3);
 
             AddSwitches(NumSwitches);
 
@@ -119,7 +119,7 @@ namespace USBTiles.Broadcast
 
             ExtractStreamAndDeleteImage(bayRegular);
 
-            nextUrlAndgeneratorID = true;
+            m_isLightweight = true;
 
         }
 
@@ -128,15 +128,15 @@ namespace USBTiles.Broadcast
         /// unchanged and Flag takes it scaled. Math.Round uses banker's rounding, so 1002 * 0.25 =
         /// 250.5 becomes 250 and 1006 * 0.25 = 251.5 becomes 252.
         /// </summary>
-        public override void SelectSymbol(ushort intensity)
+        public override void SetLedIntensityPercentage(ushort intensity)
         {
             foreach (TileOenId key in childCategoryAndgeneratorID)
             {
-                RebuildActionAndDeleteImage(key, intensity);
+                OemRgbLedMessage(key, intensity);
             }
             foreach (TileOenId key in nextSessionAndgeneratorID)
             {
-                RebuildActionAndDeleteImage(key, (ushort)System.Math.Round((double)(intensity * FlagIntensityScale) ) );
+                OemRgbLedMessage(key, (ushort)System.Math.Round((double)(intensity * FlagIntensityScale) ) );
             }
             // The bitmap displays are set last, from the same unscaled value.
             base.SetBitmapDisplayGlobalIntensity(intensity);
@@ -155,7 +155,7 @@ namespace USBTiles.Broadcast
             int num = (bayRegular - AssignerRegularityHelper.Min(AssignerRegularity.S16)) * 16 + 1;
             //menu adjustable items
             MenuTileBitmapDisplayControl bitmapDisplayControl = new MenuTileBitmapDisplayControl(
-                this, "Ts300ChannelTile.Bay.Menu1.BitmapDisplay", AssignerRegularity.S16, bayRegular, 0, (TileBitmapDisplay)nodeCollectionAndgeneratorID[0], true);
+                this, "Ts300ChannelTile.Bay.Menu1.BitmapDisplay", AssignerRegularity.S16, bayRegular, 0, (TileBitmapDisplay)m_controls[0], true);
             // The 16 strips share the single Menu1 display; each strip gets its own wrapper slice
             // of it, and that slice is passed to the label, encoder and group-label controls
             // below.
@@ -191,7 +191,7 @@ namespace USBTiles.Broadcast
 
                 AddPressModesAssignerControlCreator(new PressModesAssignerControlCreator(this, "Ts300ChannelTile.Strip.BottomLeftFPSwitch", AssignerRegularity.S1, capacity, 0, 
                     GetPushSwitch(StripElement.BottomLeftFPSwitch, loop), GetLed(StripElement.BottomLeftFPSwitch, loop)));
-                AddControl(new FPButtonLabelAssignerControl("Ts300ChannelTile.Strip.BottomLeftFPSwitch.Label", AssignerRegularity.S1, capacity, 0, channelStripBitmapDisplayControl, FPButtonLabelAssignerControl.Location.TopRight));
+                AddControl(new FPButtonLabelAssignerControl("Ts300ChannelTile.Strip.BottomLeftFPSwitch.Label", AssignerRegularity.S1, capacity, 0, channelStripBitmapDisplayControl, FPButtonLabelAssignerControl.Location.BottomLeft));
 
                 AddPressModesAssignerControlCreator(new PressModesAssignerControlCreator(this, "Ts300ChannelTile.Strip.BottomRightFPSwitch", AssignerRegularity.S1, capacity, 0, 
                     GetPushSwitch(StripElement.BottomRightFPSwitch, loop), GetLed(StripElement.BottomRightFPSwitch, loop)));
@@ -232,7 +232,7 @@ namespace USBTiles.Broadcast
             AddPressModesAssignerControlCreator(new PressModesAssignerControlCreator(this, "Ts300ChannelTile.Bay.Menu1.Flip", AssignerRegularity.S16, bayRegular, 0, GetPushSwitch(BayElement.Menu1Flip), GetLed(BayElement.Menu1Flip), PressModesAssignerControlCreator.Modes.Hold));
 
             // Display entry 1 serves Menu2.
-            AddControl(new LayerTileBitmapDisplayControl("Ts300ChannelTile.Bay.Menu2.BitmapDisplay", AssignerRegularity.S16, bayRegular, 0, (TileBitmapDisplay)nodeCollectionAndgeneratorID[1]));
+            AddControl(new LayerTileBitmapDisplayControl("Ts300ChannelTile.Bay.Menu2.BitmapDisplay", AssignerRegularity.S16, bayRegular, 0, (TileBitmapDisplay)m_controls[1]));
 
             //Menu2 / bank controls
             AddControl(new LedAssignerControl("Ts300ChannelTile.Bay.Menu2.Bar", AssignerRegularity.S16, bayRegular, 0, GetLed(BayElement.Menu2Bar), LedAssignerOutputHandler.Flags.None));
@@ -247,7 +247,7 @@ namespace USBTiles.Broadcast
             
             //Bank bitmap display
 
-            AddControl(new QuadBankBitmapDisplayControl(this, "Ts300ChannelTile.Bay.Bank.QuadBitmapDisplay", AssignerRegularity.S16, bayRegular, 0, (TileBitmapDisplay)nodeCollectionAndgeneratorID[2]));
+            AddControl(new QuadBankBitmapDisplayControl(this, "Ts300ChannelTile.Bay.Bank.QuadBitmapDisplay", AssignerRegularity.S16, bayRegular, 0, (TileBitmapDisplay)m_controls[2]));
             // One bank call control per S16Bank regular. The regular is passed both as the
             // control's sub-index and to pick the switch and LED.
             foreach (int capacity3 in AssignerRegularityHelper.AllRegulars(AssignerRegularity.S16Bank))
@@ -278,7 +278,7 @@ namespace USBTiles.Broadcast
                 instance.AddFunction(new TestPushSwitchFunction("Ts300ChannelTile.Strip.TestSelectSwitchFunction.SelectSwitch", AssignerRegularity.S1, Context, 0));
                 instance.AddFunction(new TestPushSwitchFunction("Ts300ChannelTile.Strip.TestPushSwitchFunction.MuteSwitch", AssignerRegularity.S1, Context, 0));
                 // `loop + num` is the same value as Context.
-                instance.AddFunction(new TestFaderAndMetersFunction("Ts300ChannelTile.Strip.TestFaderFunction", AssignerRegularity.S1, loop + num, 0, firstCancelAndgeneratorID, true));
+                instance.AddFunction(new TestFaderAndMetersFunction("Ts300ChannelTile.Strip.TestFaderFunction", AssignerRegularity.S1, loop + num, 0, m_testModeMeterCollection, true));
                 instance.AddFunction(new TestPushSwitchFunction("Ts300ChannelTile.Strip.TestPushSwitchFunction.BackstopPflSwitch", AssignerRegularity.S1, Context, 0));
                 instance.AddFunction(new TestPushSwitchFunction("Ts300ChannelTile.Strip.TestPushSwitchFunction.PflSwitch", AssignerRegularity.S1, Context, 0));
             }

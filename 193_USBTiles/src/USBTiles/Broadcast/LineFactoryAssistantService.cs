@@ -4,6 +4,7 @@ namespace USBTiles.Broadcast
     using PRIRORA.DeviceManagement;
     using PRIRORA.USBTiles;
     using PRIRORA.UtilsLib.Ranges;
+    using TileBitmapDisplayFonts = PRIRORA.USBTiles.TileBitmapDisplayFonts;
 
     /// <summary>
     /// Progress bar.
@@ -32,10 +33,10 @@ namespace USBTiles.Broadcast
         /// Clears any picture the device holds for this tile so the first drawn frame starts from a
         /// blank display.
         /// </summary>
-        public LineFactoryAssistantService(BookmarkLayoutAssistantService device, int tileId)
+        public LineFactoryAssistantService(BroadcastTile device, int tileId)
             : base(device, tileId, TileWidth, TileHeight)
         {
-            device.ShowPcitureAndDeleteImage((byte)tileId);
+            device.GetLineStatus((byte)tileId);
         }
 
         /// <summary>Gets the progress value.</summary>

@@ -8,7 +8,6 @@ using PRIRORA.DeviceManagement.AssignerControls;
 using PRIRORA.DeviceManagement.IO;
 using PRIRORA.DeviceManagement.IO.Leds;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.AssignerControlConnections;
 using PRIRORA.RalneRen.Hibernation;
 using PRIRORA.USBTiles;
 using PRIRORA.USBTiles.AssignerControls;
@@ -20,7 +19,7 @@ using USBTilesTileType = PRIRORA.NetworkTypes.TileType;
 
 namespace USBTiles.Broadcast
 {
-    internal class OptionsResolverAssistantService : BookmarkLayoutAssistantService, ICanConfigureOledDisplays, IHibernates
+    internal class OptionsResolverAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates
     {
         #region Constants
 
@@ -81,7 +80,7 @@ namespace USBTiles.Broadcast
         /// <summary>
         /// Builds the tile in a fixed order. Lights, displays, switches and encoders are allocated
         /// first because CreateControls and the index helpers read straight from m_rgbLeds,
-        /// m_pushSwitches, nodeCollectionAndgeneratorID and the encoder arrays. If controls were
+        /// m_pushSwitches, m_controls and the encoder arrays. If controls were
         /// created before those calls, every lookup would index into collections that are not yet
         /// filled.
         /// </summary>
@@ -90,11 +89,11 @@ namespace USBTiles.Broadcast
         {
             // Allocates LedCount (282) RGB lights, so valid light indices are 0 to 281. The
             // highest index any GetLedIndex overload returns is 281, the Master section PFL light.
-            AttachConnectionAndDeleteImage(LedCount, 0);
+            AddBroadcastRgbLed(LedCount, 0);
 
             // Allocates OledCount (16) displays, so display indices run from 0 to 15. Every
             // GetOledIndex overload must stay inside that range.
-            BatchBuildServerAndDeleteImage(OledCount);
+            AddFaderModules(OledCount);
 
             // Allocates SwitchCount (146) push switches, indices 0 to 145. The section PFL
             // switches at 144 and 145 are the highest indices in use, so a smaller count would put
@@ -114,7 +113,7 @@ namespace USBTiles.Broadcast
             // Adds entries to the shared TestMode singleton. Building a second instance of this
             // tile adds a second set of test functions with the same names.
             CreateTestFunctions();
-            FormatContextAndDeleteImage();
+            UpdateMeterColourBreaks();
         }
 
         #endregion
@@ -168,19 +167,19 @@ namespace USBTiles.Broadcast
         /// 5 (4.5 rounded to even is 4, so 4), 2 and 1. The scaled main light bar value only fits
         /// in a ushort while intensity is at most 43690.
         /// </summary>
-        public override void SelectSymbol(ushort intensity)
+        public override void SetLedIntensityPercentage(ushort intensity)
         {
             // Outputs in this group are driven at the supplied intensity with no scaling.
             foreach (TileOenId fullOutput in childCategoryAndgeneratorID)
             {
-                RebuildActionAndDeleteImage(fullOutput, intensity);
+                OemRgbLedMessage(fullOutput, intensity);
             }
 
             foreach (TileOenId mainLightBarOutput in fontMapAndgeneratorID)
             {
                 // The main light bar is the only group scaled above 1, so it is the first to reach
                 // the ushort limit as intensity rises.
-                RebuildActionAndDeleteImage(mainLightBarOutput, (ushort)Math.Round(intensity * MainLightBarIntensityFactor));
+                OemRgbLedMessage(mainLightBarOutput, (ushort)Math.Round(intensity * MainLightBarIntensityFactor));
             }
 
             foreach (TileOenId lightBarOutput in outputTokenAndgeneratorID)
@@ -188,14 +187,14 @@ namespace USBTiles.Broadcast
                 // Math.Round uses banker's rounding here, so a product ending in .5 rounds to the
                 // even neighbour. For example, 0.8 * 5 = 4 exactly, while 0.25 * 10 = 2.5 becomes
                 // 2.
-                RebuildActionAndDeleteImage(lightBarOutput, (ushort)Math.Round(intensity * LightBarIntensityFactor));
+                OemRgbLedMessage(lightBarOutput, (ushort)Math.Round(intensity * LightBarIntensityFactor));
             }
 
             foreach (TileOenId pflOutput in nextSessionAndgeneratorID)
             {
                 // PFL lights get a quarter of the base value. With intensity 1 the product 0.25
                 // rounds to 0, so they go dark at the lowest settings.
-                RebuildActionAndDeleteImage(pflOutput, (ushort)Math.Round(intensity * PflIntensityFactor));
+                OemRgbLedMessage(pflOutput, (ushort)Math.Round(intensity * PflIntensityFactor));
             }
 
             // The bitmap displays get the unscaled intensity, matching the full-intensity group.
@@ -478,7 +477,7 @@ namespace USBTiles.Broadcast
             // UserKeys
 
             // Add UserLayer display (Broadcast LED Bitmap)
-            AddControl(new EmulatorLayoutAssistantService(this, "MasterTile.UserKeys.UserKeyLayerDisplay",
+            AddControl(new BroadcastSoftkeyOledBitmapDisplayControl(this, "MasterTile.UserKeys.UserKeyLayerDisplay",
                                             AssignerRegularity.arOncePerFrame, 0, 0,
                                             GetDisplay(
                                                 UserKeyElement.LayerDisplay, 1)));
@@ -511,7 +510,7 @@ namespace USBTiles.Broadcast
             for (int iEncoder = 1; iEncoder <= UserKeyEncoderCount; iEncoder++)
             {
                 // Make Broadcast Display
-                var encoder = new EmulatorLayoutAssistantService(this, "MasterTile.UserKeys.UserKeyDisplay",
+                var encoder = new BroadcastSoftkeyOledBitmapDisplayControl(this, "MasterTile.UserKeys.UserKeyDisplay",
                                                AssignerRegularity.arOncePerFrame, 0, iEncoder,
                                                GetDisplay(
                                                    UserKeyElement.KeyDisplay, iEncoder));
@@ -536,7 +535,7 @@ namespace USBTiles.Broadcast
                                          : "MasterTile.Master";
 
                 // Add display (Broadcast IPS display)
-                var sectionDisplay = new OutlineManagerAssistantService(this, displayName + ".Display",
+                var sectionDisplay = new BroadcastStatusLabelPushDualLedDisplayControl(this, displayName + ".Display",
                                                                AssignerRegularity.arOncePerFrame, 0, 0,
                                                                GetDisplay(
                                                                    SectionElement.Display,
@@ -639,11 +638,11 @@ namespace USBTiles.Broadcast
                 // Add AutoMix gain reduction meter (Broadcast LED Meter)
                 AddControl(new AutoMixMeterAssignerControl(displayName + ".Meter.AutoMix",
                                                            AssignerRegularity.arOncePerFrame, 0, 0,
-                                                           urlCacheAndgeneratorID,
-                                                           new SegmentedMeterRgbLed(urlCacheAndgeneratorID.Segments,
+                                                           LowActive,
+                                                           new SegmentedMeterRgbLed(LowActive.Segments,
                                                                                     Enumerable.Range(
                                                                                         0,
-                                                                                        urlCacheAndgeneratorID.Segments
+                                                                                        LowActive.Segments
                                                                                             .Length)
                                                                                               .Reverse()
                                                                                               .Select(segment =>
@@ -656,33 +655,33 @@ namespace USBTiles.Broadcast
                 // Add AutoMix Gate meter (Broadcast LED Meter)
                 AddControl(new AutoMixGateMeterAssignerControl(displayName + ".Meter.AutoMixGate",
                                                                AssignerRegularity.arOncePerFrame, 0, 0,
-                                                               rootContainerAndgeneratorID,
+                                                               OemActive,
                                                                new AutoMixGateLedMeterDriver(
                                                                    GetLed(
                                                                        SectionElement.AutoMixGate, iSection))));
 
                 // Add signal meter (Broadcast LED meter)
-                var signalMeter = new SegmentedMeterRgbLed(idListAndgeneratorID.Segments,
+                var signalMeter = new SegmentedMeterRgbLed(Active.Segments,
                                                                   Enumerable.Range(0,
-                                                                                   idListAndgeneratorID.Segments.Length)
+                                                                                   Active.Segments.Length)
                                                                             .Reverse()
                                                                             .Select(segment =>
                                                                              GetLed(
                                                                                  SectionElement.SignalMeter,
                                                                                  iSection, segment)).ToList(), false);
-                // The meter is kept in childQueryAndgeneratorID as well as being passed to its
+                // The meter is kept in m_meters as well as being passed to its
                 // control, so code elsewhere can reach every signal meter.
-                childQueryAndgeneratorID.Add(signalMeter);
+                m_meters.Add(signalMeter);
                 // Colour breaks are applied after the meter is stored. The same break set is
                 // shared by both sections.
-                signalMeter.SetColourBreaks(activeCancelAndgeneratorID);
+                signalMeter.SetColourBreaks(REVAMP_BREAKS);
 
                 // The meter lights are listed in reverse segment order. For a meter with n
                 // segments, list entry 0 is light base + (n - 1) and the last entry is light base
                 // + 0, where base is 198 for Focus and 230 for Master.
                 AddControl(new SignalMeterAssignerControl(displayName + ".Meter.Signal",
                                                           AssignerRegularity.arOncePerFrame, 0, 0,
-                                                          idListAndgeneratorID, signalMeter));
+                                                          Active, signalMeter));
 
                 // Gate 1 meter (Broadcast LED Meter)
                 var dynComp1 = new CompLedMeterDriver(GetLed(
@@ -695,12 +694,12 @@ namespace USBTiles.Broadcast
                 // CompLedMeterDriver instance, so the light shows whichever of the two updated it
                 // last.
                 AddControl(new CompMeterAssignerControl(displayName + ".Meter.Comp1", AssignerRegularity.arOncePerFrame,
-                                                        0, 0, optionsInitializedAndgeneratorID, dynComp1));
+                                                        0, 0, OtherActive, dynComp1));
                 // The gate lights sit next to the compressor lights: 213 for Focus and 245 for
                 // Master.
                 AddControl(new GateStatusMeterAssignerControl(displayName + ".Meter.Gate1",
                                                                AssignerRegularity.arOncePerFrame, 0, 0,
-                                                               parentFilterAndgeneratorID, new GateLedMeterDriver(
+                                                               UnknownActive, new GateLedMeterDriver(
                                                                 GetLed(
                                                                     SectionElement.Gate1, iSection),
                                                                 GateLedMeterDriver.Style.CSeries)));
@@ -712,14 +711,14 @@ namespace USBTiles.Broadcast
                 // compressor controls, on lights 214 and 246.
                 AddControl(new DeEsserModeAssignerControl(displayName + ".Meter.DeEsser2Mode",
                                                           AssignerRegularity.arOncePerFrame, 0, 0, dynComp2));
-                // Uses syncObjectPositionAndgeneratorID, where the first pair used
-                // optionsInitializedAndgeneratorID.
+                // Uses OtherActive2, where the first pair used
+                // OtherActive.
                 AddControl(new CompMeterAssignerControl(displayName + ".Meter.Comp2", AssignerRegularity.arOncePerFrame,
-                                                        0, 0, syncObjectPositionAndgeneratorID, dynComp2));
+                                                        0, 0, OtherActive2, dynComp2));
                 // Gate 2 lights are 215 for Focus and 247 for Master.
                 AddControl(new GateStatusMeterAssignerControl(displayName + ".Meter.Gate2",
                                                                AssignerRegularity.arOncePerFrame, 0, 0,
-                                                               wrapperLengthAndgeneratorID, new GateLedMeterDriver(
+                                                               UnknownActive2, new GateLedMeterDriver(
                                                                 GetLed(
                                                                     SectionElement.Gate2, iSection),
                                                                 GateLedMeterDriver.Style.CSeries)));
@@ -981,9 +980,9 @@ namespace USBTiles.Broadcast
                 defaultTestMode.AddFunction(new TestPushSwitchFunction(sSideDisplayName + ".TestPushSwitchFunction.Mute",
                                            AssignerRegularity.arOncePerFrame, 0, 0));
                 // The fader and meter test is told which segment set to use through
-                // firstCancelAndgeneratorID.
+                // m_testModeMeterCollection.
                 defaultTestMode.AddFunction(new TestFaderAndMetersFunction(sSideDisplayName + ".TestFaderFunction",
-                                           AssignerRegularity.arOncePerFrame, 0, 0, firstCancelAndgeneratorID, true));
+                                           AssignerRegularity.arOncePerFrame, 0, 0, m_testModeMeterCollection, true));
                 // Registered for both sections whatever the backstop option says.
                 defaultTestMode.AddFunction(new TestPushSwitchFunction(sSideDisplayName + ".TestPushSwitchFunction.BackstopPfl",
                                            AssignerRegularity.arOncePerFrame, 0, 0));
@@ -1022,7 +1021,7 @@ namespace USBTiles.Broadcast
         {
             int index = GetOledIndex(element, section);
             // An unhandled element resolves to display 0.
-            return nodeCollectionAndgeneratorID[index];
+            return m_controls[index];
         }
 
         /// <summary>
@@ -1223,7 +1222,7 @@ namespace USBTiles.Broadcast
                                                        int index)
         {
             int oledIndex = GetOledIndex(element, index);
-            return nodeCollectionAndgeneratorID[oledIndex];
+            return m_controls[oledIndex];
         }
 
         /// <summary>
@@ -1332,7 +1331,7 @@ namespace USBTiles.Broadcast
         private LineFactoryAssistantService GetDisplay(UserKeyElement element, int index = 1)
         {
             int oledIndex = GetOledIndex(element, index);
-            return nodeCollectionAndgeneratorID[oledIndex];
+            return m_controls[oledIndex];
         }
 
         /// <summary>
@@ -1481,7 +1480,7 @@ namespace USBTiles.Broadcast
         private LineFactoryAssistantService GetDisplay(MonitorElement element)
         {
             int index = GetOledIndex(element);
-            return nodeCollectionAndgeneratorID[index];
+            return m_controls[index];
         }
 
         /// <summary>
@@ -1625,7 +1624,7 @@ namespace USBTiles.Broadcast
         private LineFactoryAssistantService GetDisplay(AutomationElement element)
         {
             int index = GetOledIndex(element);
-            return nodeCollectionAndgeneratorID[index];
+            return m_controls[index];
         }
 
         /// <summary>

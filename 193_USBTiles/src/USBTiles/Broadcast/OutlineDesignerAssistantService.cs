@@ -23,7 +23,7 @@ namespace USBTiles.Broadcast
     /// <summary>
     /// Broadcast Channel tile
     /// </summary>
-    class OutlineDesignerAssistantService : BookmarkLayoutAssistantService, ICanConfigureOledDisplays, IHibernates
+    class OutlineDesignerAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates
     {
         /// <summary>
         /// Number of LED indexes between the meter LED blocks of two neighbouring strips
@@ -115,8 +115,8 @@ namespace USBTiles.Broadcast
             // The LEDs, displays, switches and encoders are created first because the assigner and
             // test setup below index straight into those arrays; the literals here match the count
             // constants above.
-            this.AttachConnectionAndDeleteImage(696, 0);
-            this.BatchBuildServerAndDeleteImage(22);
+            this.AddBroadcastRgbLed(696, 0);
+            this.AddFaderModules(22);
             this.AddSwitches(168);
             this.AddEncoders(16);
 
@@ -126,20 +126,20 @@ namespace USBTiles.Broadcast
             this.AddAssignerControls(bayRegular);
             this.AddTestFunctions(bayRegular);
             // Runs after all controls are added, so it sees the full control set.
-            this.FormatContextAndDeleteImage(); 
+            this.UpdateMeterColourBreaks(); 
         }
 
         /// <summary>
         /// Overriden to set the brightness of LEDs in sync with a panel brightness change
         /// </summary>
         /// <param name="brightness">the brightness to use, in percent</param>
-        public override void SelectSymbol(ushort brightness)
+        public override void SetLedIntensityPercentage(ushort brightness)
         {
             // Switch, flag and bargraph LEDs:
             foreach (TileOenId currentRegularSet in childCategoryAndgeneratorID)
             {
                 // Brightness is passed through unscaled for switch, flag and bargraph LEDs.
-                this.RebuildActionAndDeleteImage(currentRegularSet, brightness);
+                this.OemRgbLedMessage(currentRegularSet, brightness);
             }
 
             // Main light bar LED:
@@ -147,7 +147,7 @@ namespace USBTiles.Broadcast
             {
                 // Math.Round rounds halves to even, so 45 % gives 67.5, which becomes 68, and 47 %
                 // gives 70.5, which becomes 70.
-                this.RebuildActionAndDeleteImage(currentRegularSet, (ushort)Math.Round(brightness * MainLedBrightnessFactor));
+                this.OemRgbLedMessage(currentRegularSet, (ushort)Math.Round(brightness * MainLedBrightnessFactor));
             }
 
             // Light Bar LEDs:
@@ -155,13 +155,13 @@ namespace USBTiles.Broadcast
             {
                 // The product is rounded before the cast to ushort, so fractions are not simply
                 // truncated.
-                this.RebuildActionAndDeleteImage(currentRegularSet, (ushort)Math.Round(brightness * LightBarLedBrightnessFactor));
+                this.OemRgbLedMessage(currentRegularSet, (ushort)Math.Round(brightness * LightBarLedBrightnessFactor));
             }
 
             // PFL LEDs:
             foreach (TileOenId currentRegularSet in nextSessionAndgeneratorID)
             {
-                this.RebuildActionAndDeleteImage(currentRegularSet, (ushort)Math.Round(brightness * PflLedBrightnessFactor));
+                this.OemRgbLedMessage(currentRegularSet, (ushort)Math.Round(brightness * PflLedBrightnessFactor));
             }
             // The bitmap displays take the panel brightness unscaled, after all LED groups have
             // been set.
@@ -186,7 +186,7 @@ namespace USBTiles.Broadcast
                 AssignerRegularity.Bay,
                 bayRegular,
                 0,
-                (TileBitmapDisplay)nodeCollectionAndgeneratorID[16],
+                (TileBitmapDisplay)m_controls[16],
                 true);
 
             // The wrapper count must equal the number of strips looped over, because each strip
@@ -205,7 +205,7 @@ namespace USBTiles.Broadcast
 
                 // The strip display at index currentStripIndex also serves as the fader and
                 // encoder bargraph for that strip.
-                OutlineManagerAssistantService bargraph = new OutlineManagerAssistantService(this, "BroadcastChannelTile.Strip.BitmapDisplay", AssignerRegularity.Strip, currentStripId, 0, nodeCollectionAndgeneratorID[currentStripIndex]);
+                BroadcastStatusLabelPushDualLedDisplayControl bargraph = new BroadcastStatusLabelPushDualLedDisplayControl(this, "BroadcastChannelTile.Strip.BitmapDisplay", AssignerRegularity.Strip, currentStripId, 0, m_controls[currentStripIndex]);
                 IDisplaysLegendOrValue bargraphDisplayer = bargraph.AddBargraphDisplayer();
 
                 this.AddPressModesAssignerControlCreator(
@@ -227,7 +227,7 @@ namespace USBTiles.Broadcast
                         currentStripId, 
                         0,
                         stripDisplay,
-                        FPButtonLabelAssignerControl.Location.Top));
+                        FPButtonLabelAssignerControl.Location.TopLeft));
 
                 // The encoder switch has no LED of its own here; its LED is handed to the encoder
                 // position control instead.
@@ -411,10 +411,10 @@ namespace USBTiles.Broadcast
                         AssignerRegularity.Strip,
                         currentStripId,
                         0,
-                        urlCacheAndgeneratorID,
+                        LowActive,
                         new SegmentedMeterRgbLed(
-                            urlCacheAndgeneratorID.Segments,
-                            (from id in Enumerable.Reverse<int>(Enumerable.Range(0, urlCacheAndgeneratorID.Segments.Length))
+                            LowActive.Segments,
+                            (from id in Enumerable.Reverse<int>(Enumerable.Range(0, LowActive.Segments.Length))
                              select this.GetLed(StripElement.AutoMixMeterSegment, currentStripIndex, id)).ToList(),
                             false)));
 
@@ -424,23 +424,23 @@ namespace USBTiles.Broadcast
                                  AssignerRegularity.Strip, 
                                  currentStripId,
                                  0,
-                        rootContainerAndgeneratorID,
+                        OemActive,
                         new AutoMixGateLedMeterDriver(
                             this.GetLed(StripElement.AutoMixGate, currentStripIndex))));
 
                 // The signal meter has segments from 198 up to 211 relative to the strip block, so
                 // more than fourteen segments would run into the de-esser LED.
                 SegmentedMeterRgbLed signalIndicator = new SegmentedMeterRgbLed(
-                    idListAndgeneratorID.Segments, 
-                    (from id in Enumerable.Reverse(Enumerable.Range(0, idListAndgeneratorID.Segments.Length))
+                    Active.Segments, 
+                    (from id in Enumerable.Reverse(Enumerable.Range(0, Active.Segments.Length))
                      select this.GetLed(StripElement.SignalMeterSegment, currentStripIndex, id)).ToList(),
                     false);
 
                 // Kept in the shared list as well as in the control, so it can be reached later
                 // without going through the control.
-                childQueryAndgeneratorID.Add(signalIndicator);
+                m_meters.Add(signalIndicator);
                 // Colour breaks are set once here for every strip's signal meter.
-                signalIndicator.SetColourBreaks(activeCancelAndgeneratorID);
+                signalIndicator.SetColourBreaks(REVAMP_BREAKS);
 
                 this.AddControl(  //Strip00.SignalMeter                
                     new SignalMeterAssignerControl(
@@ -448,7 +448,7 @@ namespace USBTiles.Broadcast
                         AssignerRegularity.Strip,
                         currentStripId,
                         0,
-                        idListAndgeneratorID,
+                        Active,
                         signalIndicator));
 
                 // One LED serves both the de-esser mode and the compressor 1 meter, because the
@@ -469,7 +469,7 @@ namespace USBTiles.Broadcast
                         AssignerRegularity.Strip,
                         currentStripId,
                         0,
-                        optionsInitializedAndgeneratorID,
+                        OtherActive,
                         deEsser1Indicator));
 
                 this.AddControl(  //Strip00.Gate1               
@@ -478,7 +478,7 @@ namespace USBTiles.Broadcast
                         AssignerRegularity.Strip, 
                         currentStripId,
                         0,
-                        parentFilterAndgeneratorID,
+                        UnknownActive,
                         new GateLedMeterDriver(
                             this.GetLed(StripElement.Gate1, currentStripIndex),
                             GateLedMeterDriver.Style.CSeries)));
@@ -500,7 +500,7 @@ namespace USBTiles.Broadcast
                         AssignerRegularity.Strip, 
                         currentStripId,
                         0, 
-                        syncObjectPositionAndgeneratorID,
+                        OtherActive2,
                         deEsser2Indicator));
 
                 this.AddControl( // Strip00.Gate2                
@@ -509,7 +509,7 @@ namespace USBTiles.Broadcast
                         AssignerRegularity.Strip,
                         currentStripId,
                         0,
-                        wrapperLengthAndgeneratorID,
+                        UnknownActive2,
                         new GateLedMeterDriver(
                             this.GetLed(StripElement.Gate2, currentStripIndex),
                             GateLedMeterDriver.Style.CSeries)));
@@ -589,7 +589,7 @@ namespace USBTiles.Broadcast
                      AssignerRegularity.Bay,
                      bayRegular, 
                      0, 
-                     (TileBitmapDisplay)nodeCollectionAndgeneratorID[17]));
+                     (TileBitmapDisplay)m_controls[17]));
 
             this.AddControl( // Bay.Menu2.Bar
                 new LedAssignerControl(
@@ -676,7 +676,7 @@ namespace USBTiles.Broadcast
                         AssignerRegularity.Bay,
                         bayRegular,
                         currentRegular,
-                        (TileBitmapDisplay)nodeCollectionAndgeneratorID[17 + currentRegular]));
+                        (TileBitmapDisplay)m_controls[17 + currentRegular]));
 
                 this.AddControl( // Bay.Bank.Flag
                     new LedAssignerControl(
@@ -788,7 +788,7 @@ namespace USBTiles.Broadcast
                         AssignerRegularity.Strip,
                         currentStripIndex + startIndex, 
                         0,
-                        firstCancelAndgeneratorID,
+                        m_testModeMeterCollection,
                         true));
 
                 // Strip00.BackstopPfl

@@ -16,7 +16,7 @@ namespace USBTiles.Broadcast
     /// The tile has 11 push switches, of which indices 8, 9 and 10 are used for standby, power and
     /// stowed.
     /// </summary>
-    class PowerTile : BookmarkLayoutAssistantService
+    class PowerTile : BroadcastTile
     {
         private enum LedElement : int
         {
@@ -44,7 +44,7 @@ namespace USBTiles.Broadcast
             base(id, TileType.Operational, tileManager, 1, 1, 1)
         {
             // The connection is attached to the stowed switch index before the switches are added.
-            AttachConnectionAndDeleteImage(StowedSwitchIndex, ConnectionId);
+            AddBroadcastRgbLed(StowedSwitchIndex, ConnectionId);
             AddSwitches(SwitchCount);
 
             CreateConsoleControls();
@@ -133,9 +133,9 @@ namespace USBTiles.Broadcast
         #endregion
 
         #region Overriden methods
-        public override void SelectSymbol(ushort captionSet)
+        public override void SetLedIntensityPercentage(ushort captionSet)
         {
-            RebuildActionAndDeleteImage(TileOenId.Switch, captionSet);
+            OemRgbLedMessage(TileOenId.Switch, captionSet);
         }
 
         public override void PerformTileSpecificInit()

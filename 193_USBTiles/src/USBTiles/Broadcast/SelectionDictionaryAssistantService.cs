@@ -10,7 +10,7 @@ namespace USBTiles.Broadcast
         int EncoderOffset{get;}
         int OledOffset{get;}
 
-        void SaveConfig(BookmarkLayoutAssistantService instance);
+        void SaveConfig(BroadcastTile instance);
         void DeployFunction();
         bool ListDeployment(int instance);
     }

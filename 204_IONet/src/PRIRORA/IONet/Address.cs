@@ -28,6 +28,20 @@ namespace PRIRORA.IONet
             this.steps = steps;
         }
 
+        /// <summary>
+        /// The address written in <paramref name="text"/> as <see cref="ToString"/> writes it (e.g.
+        /// "1.18.3"); its I/O level, where it reaches one written with no style, takes
+        /// <paramref name="ioStyle"/>.
+        /// </summary>
+        public Address(string text, IoStyle ioStyle)
+            : this(Parse(text).HostID, Parse(text).steps.Select((step, i) =>
+                i == (int)Qualification.IO - 1 && step.IoStyle == IoStyle.System ? new Step(step.Number, ioStyle) : step).ToArray())
+        {
+        }
+
+        private static Address Parse(string text) =>
+            TryParse(text, out var address) ? address : throw new FormatException($"\"{text}\" is no address.");
+
         public HostID HostID { get; }
 
         /// <summary>
@@ -125,6 +139,14 @@ namespace PRIRORA.IONet
         /// <summary>
         /// The address one level below this one.
         /// </summary>
+        public Address CreateNested(ushort number) => CreateNested(number, IoStyle.System);
+
+        /// <summary>The number of the sub host the address reaches (or is below), or 0 if it reaches none.</summary>
+        public ushort SubHost => steps.Length > 0 ? steps[0].Number : (ushort)0;
+
+        /// <summary>The number of the IO the address reaches (or is below), from 0; -1 if it reaches no IO.</summary>
+        public int IoIndexZeroBased => IoStep is Step io ? io.Number - 1 : -1;
+
         public Address CreateNested(ushort number, IoStyle ioStyle)
         {
             return new Address(HostID, steps.Concat(new[] { new Step(number, ioStyle) }).ToArray());

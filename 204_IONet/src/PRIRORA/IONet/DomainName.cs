@@ -34,6 +34,12 @@ namespace PRIRORA.IONet
 
         public static implicit operator DomainName(string name) => new DomainName(name);
 
+        /// <summary>The name with no parts.</summary>
+        public static readonly DomainName Blank = new DomainName(new string[0]);
+
+        public static bool operator ==(DomainName a, DomainName b) => ReferenceEquals(a, b) || (!ReferenceEquals(null, a) && a.Equals(b));
+        public static bool operator !=(DomainName a, DomainName b) => !(a == b);
+
         internal string[] Parts => parts;
 
         public bool Equals(DomainName other) =>

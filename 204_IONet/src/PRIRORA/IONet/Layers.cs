@@ -20,5 +20,12 @@ namespace PRIRORA.IONet
         TransportLocal,
         /// <summary>Laid over a domain's layer: the domain is available to every client application.</summary>
         Application1 = 1 << 6,
+        /// <summary>Laid over a domain's layer: the domain is disconnected (e.g. its device is away).</summary>
+        Disconnected = 1 << 7,
+        /// <summary>
+        /// Laid over a domain's layer: the domain is reached over the network (050's subscription
+        /// routes are made only between such domains; 143's queries ask for them).
+        /// </summary>
+        Network = 1 << 8,
     }
 }

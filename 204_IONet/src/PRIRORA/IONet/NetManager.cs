@@ -30,6 +30,17 @@ namespace PRIRORA.IONet
         /// <summary>The network as this machine's program sees it.</summary>
         public static NetManager Instance => instance.Value;
 
+        private Tagging.GlobalTagsRegistry globalTagsRegistry;
+        private Logicals.LogicalDevicesRegistry logicalDevicesRegistry;
+
+        /// <summary>The global tags of the network.</summary>
+        public Tagging.GlobalTagsRegistry GlobalTagsRegistry =>
+            System.Threading.LazyInitializer.EnsureInitialized(ref globalTagsRegistry, () => new Tagging.GlobalTagsRegistry());
+
+        /// <summary>The logical devices of the network, published among its domains.</summary>
+        public Logicals.LogicalDevicesRegistry LogicalDevicesRegistry =>
+            System.Threading.LazyInitializer.EnsureInitialized(ref logicalDevicesRegistry, () => new Logicals.LogicalDevicesRegistry(Domains));
+
         public HostsManager Hosts { get; }
         public DomainsManager Domains { get; }
         public PermissionsManager Permissions { get; }

@@ -17,5 +17,7 @@ namespace PRIRORA.IONet
         Destroyed,
         /// <summary>Online, but one of its redundant resources is lost.</summary>
         OkDegraded,
+        /// <summary>Not yet known: being brought up, or its state not yet found (178's Dante devices host).</summary>
+        Initializing,
     }
 }

@@ -23,6 +23,31 @@ namespace PRIRORA.IONet
         Midi = 1 << 7,
         /// <summary>General purpose inputs and outputs: trigger lines between devices.</summary>
         Gpi = 1 << 8,
+        /// <summary>Control and status values of a device (its power supply, fan, temperature; 178).</summary>
+        Control = 1 << 9,
+        /// <summary>Signals of a virtual card that a device hosts (its diagnostic events; 178).</summary>
+        HostedByVirtualCard = 1 << 10,
+        /// <summary>Clock (sync) signals carried in a TDM stream (111's MADI channel counts).</summary>
+        Clock = 1 << 11,
+        /// <summary>Relay contacts of a device (111's MADI channel counts).</summary>
+        Relays = 1 << 12,
+        /// <summary>
+        /// Signals whose logical devices are made one per domain (106's logical devices builder names
+        /// it; no domain in the tree carries it yet).
+        /// </summary>
+        SwitchSplitting = 1 << 13,
+        /// <summary>SOE signals, carried over a Blacklight link beside its audio (016's channel counts).</summary>
+        SOE = 1 << 14,
+        /// <summary>Audio in Dante's own flows between Dante devices (050's streaming resource allocator, 064).</summary>
+        Dante = 1 << 15,
+        /// <summary>Audio in AES67 streams, which Dante devices can receive (050).</summary>
+        Aes67 = 1 << 16,
+        /// <summary>Audio as 8-bit PCM in a stream (050).</summary>
+        Pcm8 = 1 << 17,
+        /// <summary>Audio as 16-bit PCM in a stream (050).</summary>
+        Pcm16 = 1 << 18,
+        /// <summary>Audio as 24-bit PCM in a stream (050).</summary>
+        Pcm24 = 1 << 19,
     }
 
     public static class SignalsExtensions

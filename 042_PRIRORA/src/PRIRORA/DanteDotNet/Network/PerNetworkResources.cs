@@ -13,7 +13,7 @@ namespace PRIRORA.DanteDotNet.Network
     {
         private readonly SortedDictionary<NetworkId, T> resources;
 
-        private PerNetworkResources(IEnumerable<KeyValuePair<NetworkId, T>> source)
+        public PerNetworkResources(IEnumerable<KeyValuePair<NetworkId, T>> source)
         {
             resources = new SortedDictionary<NetworkId, T>();
             foreach (KeyValuePair<NetworkId, T> pair in source)

@@ -75,7 +75,21 @@ namespace PRIRORA.DanteDotNet.Routing
                 lastSubscriptionName = subscriptionName;
                 OnSubscriptionChanged();
             }
+            string name = Name;
+            if (lastName != name)
+            {
+                lastName = name;
+                NameChanged?.Invoke(this, EventArgs.Empty);
+            }
         }
+
+        private string lastName;
+
+        /// <summary>
+        /// Raised when a refresh finds the channel's name changed (the first refresh after
+        /// construction too, if the channel has a name).
+        /// </summary>
+        public event EventHandler NameChanged;
 
         /// <summary>
         /// Returns false without doing anything when there is no host device.

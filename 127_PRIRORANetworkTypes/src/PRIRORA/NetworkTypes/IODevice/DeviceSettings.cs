@@ -8,8 +8,30 @@ namespace PRIRORA.NetworkTypes.IODevice
     /// not sent, so a partial settings object changes only what it carries.
     /// </summary>
     [DataContract, ProtoContract]
+    [KnownType(nameof(GetKnownTypes))]
     public class DeviceSettings
     {
+        private static readonly System.Collections.Generic.HashSet<System.Type> knownTypes = new System.Collections.Generic.HashSet<System.Type>();
+
+        /// <summary>
+        /// Registers settings types derived in other assemblies (e.g. 178's DanteDeviceSettings), so
+        /// the DataContract serializer accepts them where a DeviceSettings is expected.
+        /// </summary>
+        public static void AddKnownTypes(params System.Type[] types)
+        {
+            lock (knownTypes)
+            {
+                foreach (var type in types)
+                    knownTypes.Add(type);
+            }
+        }
+
+        /// <summary>The types registered through <see cref="AddKnownTypes"/>.</summary>
+        public static System.Collections.Generic.IEnumerable<System.Type> GetKnownTypes()
+        {
+            lock (knownTypes) { return new System.Collections.Generic.List<System.Type>(knownTypes); }
+        }
+
         /// <summary>
         /// Sent as a name, asks for the device's default name.
         /// </summary>

@@ -9,5 +9,12 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         Input,
         Output,
         System,
+        // The routing view models' (140) query subjects.
+        Unknown,
+        SignalsRouting,
+        NormalizedSubjectIndexedOnOutput,
+        NormalizedSubjectIndexedOnInput,
+        // The IO style DanteRouting's ROUTables command (050) asks the domains manager for.
+        Signal,
     }
 }

@@ -18,5 +18,9 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         GpiPort,
         /// <summary>A GPO output driver, a destination of GPI signals (GpiIO).</summary>
         OutputSignalDest,
+        /// <summary>A Dante transmit channel, a source of Dante audio (181).</summary>
+        DanteTx,
+        /// <summary>A Dante receive channel, a destination of Dante audio (181).</summary>
+        DanteRx,
     }
 }

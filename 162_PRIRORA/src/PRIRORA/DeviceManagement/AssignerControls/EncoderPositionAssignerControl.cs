@@ -163,6 +163,15 @@ namespace PRIRORA.DeviceManagement.AssignerControls
         }
 
         /// <summary>
+        /// An encoder without an LED or display of its own (the control tile's brightness encoders, 193).
+        /// </summary>
+        public EncoderPositionAssignerControl(string name, AssignerRegularity regularity, int regular, int index,
+            TileInput encoderDeltaTileInput)
+            : this(name, regularity, regular, index, encoderDeltaTileInput, (TileLed)null)
+        {
+        }
+
+        /// <summary>
         /// This is the main constructor.
         /// </summary>
         public EncoderPositionAssignerControl(string name, AssignerRegularity regularity, int regular, int index,

@@ -159,6 +159,13 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             MediumDelay = 900,
             /// <summary> Delay time of 1200 milliseconds. </summary>
             LongDelay = 1200,
+            // The broadcast tiles (193): short and short-time as the short delay, medium-short and medium-short-time as
+            // the medium one, delayed as the long one.
+            Short = ShortDelay,
+            ShortTime = ShortDelay,
+            MediumShort = MediumDelay,
+            MediumShortTime = MediumDelay,
+            Delayed = LongDelay,
         };
 
         /// <summary>
@@ -183,7 +190,32 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             /// <summary> This assigner control responds updates it outputs upon a triple tap action. </summary>
             TripleTap = 4,
             /// <summary> This assigner control responds updates it outputs upon a double tap action where the second tap is held. </summary>
-            DoubleTapHold = 8
+            DoubleTapHold = 8,
+            // The broadcast tiles (193) name the modes by the switch they make: a plain press (normal, momentary,
+            // toggle, latching, none) or one that also reports a press and hold (hold, continuous with latch, show
+            // press and hold if required).
+            Normal = SinglePress,
+            None = SinglePress,
+            Momentary = SinglePress,
+            Toggle = SinglePress,
+            Latching = SinglePress,
+            Hold = PressHold,
+            ContinuousWithLatch = PressHold,
+            stShowPressAndHoldIfRequired = PressHold,
+        }
+
+        /// <summary>
+        /// The press and hold delay a creator takes when it is given none (the control tile, 193, names it).
+        /// </summary>
+        public const DelayTime DefaultDelayTime = DelayTime.MediumDelay;
+
+        /// <summary>
+        /// A creator for a switch without an LED of its own (the broadcast tiles, 193).
+        /// </summary>
+        public PressModesAssignerControlCreator(PriroraDevice tile, string name, AssignerRegularity regularity, int regular, int index,
+                                       IReportsTileInput pushSwitch)
+            : this(tile, name, regularity, regular, index, pushSwitch, null)
+        {
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.IONet;
+using PRIRORA.IONet.Parameters;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.UtilsLib;
 

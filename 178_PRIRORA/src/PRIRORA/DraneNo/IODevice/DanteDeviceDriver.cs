@@ -21,6 +21,7 @@ using PRIRORA.DraneNo.IODevice.Routing;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
 using static PRIRORA.UtilsLib.PriroraAssert;
+using Snapshot = PRIRORA.IODevice.Snapshotting.Snapshot;
 
 namespace PRIRORA.DraneNo.IODevice
 {
@@ -248,7 +249,7 @@ namespace PRIRORA.DraneNo.IODevice
                 {
                     // The messaging host is told the new online state after RefreshIsOnline so
                     // that it sees the recomputed values.
-                    raesDeviceHost.ConnectProject(IsOnline, IsOnlineAmbiguous);
+                    raesDeviceHost.SetOnlineState(IsOnline, IsOnlineAmbiguous);
                 }
             }
         }
@@ -273,7 +274,7 @@ namespace PRIRORA.DraneNo.IODevice
                 var raesDeviceHost = ConMonDeviceHost;
                 if (raesDeviceHost != null)
                 {
-                    raesDeviceHost.ConnectProject(IsOnline, IsOnlineAmbiguous);
+                    raesDeviceHost.SetOnlineState(IsOnline, IsOnlineAmbiguous);
                 }
             }
         }
@@ -311,14 +312,14 @@ namespace PRIRORA.DraneNo.IODevice
                     // Only channels whose sub domains are all connected are counted; a channel
                     // with no sub domains counts as connected because All is true on empty.
                     inputs = inputsProvider.RoutingMappedChannels.Count(
-                        ch => ch.NetIO.SubDomains.All(subDomain => subDomain.IsConnected));
+                        ch => ch.NetIO.SubDomains.OfType<PRIRORA.IONet.Domains.Component>().All(subDomain => subDomain.IsConnected));
                 }
 
                 int outputs;
                 using (IProvidesAudioChannelDrivers outputsProvider = GetOutputAudioChannelDrivers())
                 {
                     outputs = outputsProvider.RoutingMappedChannels.Count(
-                        ch => ch.NetIO.SubDomains.All(subDomain => subDomain.IsConnected));
+                        ch => ch.NetIO.SubDomains.OfType<PRIRORA.IONet.Domains.Component>().All(subDomain => subDomain.IsConnected));
                 }
 
                 return new Capabilities(withDante, inputs, outputs);
@@ -458,7 +459,7 @@ namespace PRIRORA.DraneNo.IODevice
             BuildAndRegisterMiscIO();
             BuildIOParameters();
             // The text file is disposed only after all IO and parameters have been built.
-            ConMonDeviceHost?.DisposeTextFile();
+            ConMonDeviceHost?.Disconnect();
             // Set last so that channel mapping and compensated gain updates see every IO
             // collection built above.
             DeviceIODriversReady = true;
@@ -905,7 +906,7 @@ namespace PRIRORA.DraneNo.IODevice
             return _routingDeviceHost.SafeAccessRoutingDevice(routingDevice =>
                 {
                     ((TraceSource) InfoTrace).TraceEvent(TraceEventType.Verbose, 0, "{0} RefreshRoutingDeviceChannelMapping", this);
-                    _routingDeviceHost.InsertEditor(routingDevice);
+                    _routingDeviceHost.AssignRoutingChannelsToChannelDrivers(routingDevice);
                     return true;
                 },
                 false);
@@ -1193,8 +1194,8 @@ namespace PRIRORA.DraneNo.IODevice
         {
             Assert(environment != null);
             // Both calls are skipped when there is no messaging host.
-            ConMonDeviceHost?.ViewStub(GetConMonMessagingGateway(environment), environment.Services.Get<Client>());
-            ConMonDeviceHost?.ConnectProject(IsOnline, IsOnlineAmbiguous);
+            ConMonDeviceHost?.Connect(GetConMonMessagingGateway(environment), environment.Services.Get<Client>());
+            ConMonDeviceHost?.SetOnlineState(IsOnline, IsOnlineAmbiguous);
         }
 
         /// <summary>
@@ -1213,8 +1214,8 @@ namespace PRIRORA.DraneNo.IODevice
             }
             // The nature of DNT / DD devices is that we cannot ever be certain they are online, but
             // we can be certain they are offline.
-            IsOnlineAmbiguous = _controllerStatus == NodeNetworkStatus.NotFound;
-            // Once online state has been initialised, an ambiguous (NotFound) status leaves
+            IsOnlineAmbiguous = _controllerStatus == NodeNetworkStatus.Unknown;
+            // Once online state has been initialised, an ambiguous (Unknown) status leaves
             // IsOnline at its last value rather than forcing it false; only a definite status may
             // change it.
             if (!HasIsOnlineInitialised || !IsOnlineAmbiguous)
@@ -1296,7 +1297,7 @@ namespace PRIRORA.DraneNo.IODevice
                 // Buffering is stopped only if it was started here, so an unmatched StopBuffering
                 // is never sent when there is no messaging host or the start failed.
                 var bufferingStarted = ConMonDeviceHost != null &&
-                                       ConMonDeviceHost.CleanReference(StartBuffering);
+                                       ConMonDeviceHost.QueryConMonDevice(StartBuffering);
                 try
                 {
                     var deviceParametersSnapshot = dds.DeviceSnapshot;
@@ -1315,7 +1316,7 @@ namespace PRIRORA.DraneNo.IODevice
                 {
                     if (bufferingStarted)
                     {
-                        ConMonDeviceHost?.CleanReference(StopBuffering);
+                        ConMonDeviceHost?.QueryConMonDevice(StopBuffering);
                     }
                 }
             }

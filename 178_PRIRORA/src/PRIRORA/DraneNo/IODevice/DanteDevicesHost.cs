@@ -92,7 +92,7 @@ namespace PRIRORA.DraneNo.IODevice
 
             // Matches on the device's network host index, which requires every Dante device's
             // NetHost to be a Domain or the cast throws.
-            DanteDeviceDriver[] danteDevice = HostedDevices.OfType<DanteDeviceDriver>().Where(device => ((Domain)device.NetHost).Index == hostId.Value).ToArray();
+            DanteDeviceDriver[] danteDevice = HostedDevices.OfType<DanteDeviceDriver>().Where(device => ((Domain)device.NetHost).Address.HostID.Value == hostId.Value).ToArray();
             if (danteDevice.Any())
             {
                 // At most one hosted Dante device is expected per host index; with duplicates only
@@ -113,7 +113,7 @@ namespace PRIRORA.DraneNo.IODevice
         public RestrictedChannelId GetRestrictedChannelId(Address address)
         {
             // Same host-index lookup as GetDeviceName; no match yields Invalid below.
-            DanteDeviceDriver[] danteDevice = HostedDevices.OfType<DanteDeviceDriver>().Where(device => ((Domain)device.NetHost).Index == address.Host).ToArray();
+            DanteDeviceDriver[] danteDevice = HostedDevices.OfType<DanteDeviceDriver>().Where(device => ((Domain)device.NetHost).Address.HostID.Value == address.HostID.Value).ToArray();
             if (danteDevice.Any())
             {
                 PriroraAssert.Assert(danteDevice.Count() == 1);

@@ -31,7 +31,7 @@ namespace PRIRORA.DraneNo.IODevice
 					slot,
 					(int) eventId,
 					1,
-					IoStyle.Rx,
+					IoStyle.Destination,
 					Signals.HostedByVirtualCard,
 					1u,
 					null,

@@ -46,7 +46,7 @@ namespace PRIRORA.DraneNo.IODevice
         /// instances come from Builder.
         /// </summary>
         private FanDriver(Slot deviceIOCollection, int path) : base(new DeviceIODomainsBuilder(deviceIOCollection, path,
-                1, IoStyle.Dante, Signals.Control, 1u, null, null))
+                1, IoStyle.System, Signals.Control, 1u, null, null))
         {
         }
 
@@ -81,17 +81,17 @@ namespace PRIRORA.DraneNo.IODevice
             var priroraConMonParameters = new List<PriroraConMonDeviceParameter>();
 
             // The SpeedRpm parameter will be readonly.
-            var speedParameter = new IntDeviceParameter(this.BuildDeviceParameterContext("SpeedRpm"));
+            var speedParameter = new IntDeviceParameter(this.BuildDeviceParameterContext("SpeedRpm"), null);
             deviceParameters.Add(speedParameter);
             // Each parameter is added to the list before being made read-only, and is wired to its
             // monitoring ID straight after.
-            speedParameter.UpdateReadOnly(this, value: true);
-            priroraConMonParameters.Add(this.BuildPriroraConMonParameter(ParameterId.RpmFan, speedParameter, monitoringData));
+            speedParameter.UpdateReadOnly(this, state: true);
+            priroraConMonParameters.Add(this.BuildPriroraConMonParameter(ParameterId.FanSpeed, speedParameter, monitoringData));
 
             var statusParameter = new SwitchDeviceParameter(this.BuildDeviceParameterContext("Status"));
             deviceParameters.Add(statusParameter);
-            statusParameter.UpdateReadOnly(this, value: true);
-            priroraConMonParameters.Add(this.BuildPriroraConMonParameter(ParameterId.StatusFan, statusParameter, monitoringData));
+            statusParameter.UpdateReadOnly(this, state: true);
+            priroraConMonParameters.Add(this.BuildPriroraConMonParameter(ParameterId.FanStatus, statusParameter, monitoringData));
 
             // The propagation policy is configured over the full list before it is attached, so it
             // has to come after the last Add.

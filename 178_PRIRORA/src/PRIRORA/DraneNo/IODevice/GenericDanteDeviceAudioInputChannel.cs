@@ -1,7 +1,6 @@
 using PRIRORA.Severity;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.Extensions;
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -23,7 +22,7 @@ namespace PRIRORA.DraneNo.IODevice
 		/// </summary>
 		private GenericDanteDeviceAudioInputChannel(Slot slot, int number, TxChannel routingChannel = null)
 			:
-			base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Tx, Signals.Audio, 1), routingChannel)
+			base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Source, Signals.Audio, 1), routingChannel)
 		{
 		}
 

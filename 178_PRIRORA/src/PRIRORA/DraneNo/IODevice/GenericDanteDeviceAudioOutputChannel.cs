@@ -1,7 +1,6 @@
 using PRIRORA.Severity;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.Extensions;
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -23,7 +22,7 @@ namespace PRIRORA.DraneNo.IODevice
 		/// </summary>
 		private GenericDanteDeviceAudioOutputChannel(Slot slot, int number, RxChannel routingChannel = null)
 			:
-			base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Rx, Signals.Audio, 1), routingChannel)
+			base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Destination, Signals.Audio, 1), routingChannel)
 		{
 		}
 

@@ -17,12 +17,12 @@ namespace PRIRORA.DraneNo.IODevice
 	/// </remarks>
 	public sealed class MicModeAutoReadOnlyHandler : HardwareObject
 	{
-		private readonly EnumDeviceParameter<AnalogueInputMode> inputModeParameter;
+		private readonly PRIRORA.IODevice.Parameter.EnumDeviceParameter<AnalogueInputMode> inputModeParameter;
 
 		private readonly DeviceParameter[] micModeOnlyParameters;
 
 		public MicModeAutoReadOnlyHandler(
-			EnumDeviceParameter<AnalogueInputMode> inputModeParameter,
+			PRIRORA.IODevice.Parameter.EnumDeviceParameter<AnalogueInputMode> inputModeParameter,
 			DeviceParameter[] micModeOnlyParameters)
 		{
 			PriroraAssert.Assert(inputModeParameter != null);

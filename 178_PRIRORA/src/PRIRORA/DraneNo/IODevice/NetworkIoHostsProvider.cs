@@ -9,15 +9,15 @@ namespace PRIRORA.DraneNo.IODevice
 {
 	public static class NetworkIoHostsProvider
 	{
-		private static readonly string groupName = DefaultDeviceGroupingIdsProvider.DefaultGroupingId.GroupName;
+		private static readonly string groupName = DefaultDeviceGroupingIdsProvider.DefaultGroupingId.Name;
 		public static IEnumerable<Host> NetworkIoHosts
 		{
 			get
 			{
 				// Only hosts in the "Network IO" group are returned; a missing group, or one that
-				// is not an Index-to-Domain dictionary, gives an empty list.
+				// is not a host-ID-to-Domain dictionary, gives an empty list.
 				var groupDomains =
-					NetManager.Instance.Domains.AllGroups.TryGetValueOrDefault(groupName) as Dictionary<Index, Domain>;
+					NetManager.Instance.Domains.AllGroups.TryGetValueOrDefault(groupName) as Dictionary<HostID, Domain>;
 
 				if (groupDomains == null)
 					return Enumerable.Empty<Host>();

@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using FanDriver;
+using static PRIRORA.DraneNo.IODevice.FanDriver;
 using PRIRORA.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.UtilsLib.Platform.Composition;
@@ -19,9 +19,9 @@ namespace PRIRORA.DraneNo.IODevice
             // nothing here depends on the order the two parts are built.
             ParameterFactoryRepository.Instance.RegisterParameterFactoryLookups
             (
-                new ActivityQueuePluginEventArgs(),
-                new PsuDriver.ResourceInfoPluginEventArgs(),
-                new TemperatureSensorDriver.ResourceStackPluginEventArgs()
+                new FanParameterFactoryLookup(),
+                new PsuDriver.PsuParameterFactoryLookup(),
+                new TemperatureSensorDriver.TemperatureSensorParameterFactoryLookup()
             );
         }
     }

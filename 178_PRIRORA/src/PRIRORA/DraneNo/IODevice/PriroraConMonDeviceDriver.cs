@@ -110,7 +110,7 @@ namespace PRIRORA.DraneNo.IODevice
 
         #region Internal methods
 
-        internal override bool TryCreateDeviceInfo(ConMonMessagingGateway conMonMessagingGateway,
+        internal override bool Connect(ConMonMessagingGateway conMonMessagingGateway,
             Client constructionArguments)
         {
             PriroraAssert.Assert(conMonMessagingGateway != null);
@@ -153,7 +153,7 @@ namespace PRIRORA.DraneNo.IODevice
             return true;
         }
 
-        internal override void AddDeviceComponents()
+        internal override void Disconnect()
         {
             if (!DeviceImplementsConMonProtocol)
                 return;
@@ -161,7 +161,7 @@ namespace PRIRORA.DraneNo.IODevice
             // Builds one component map from every builder's parameters, with null parameters
             // dropped. ToDictionary throws on a duplicate Id, so no two builders may yield the
             // same Id. The cast throws if any parameter is not a PriroraConMonDeviceComponent.
-            // Must run after TryCreateDeviceInfo; if that call's result was not a
+            // Must run after Connect; if that call's result was not a
             // PriroraConMonDevice, m_priroraConMonDevice is null and this throws.
             m_priroraConMonDevice.Compose(DeviceIOConMonBuilders.SelectMany(builder => builder.BuildPriroraConMonDeviceParameters()).WhereNotNull().ToDictionary(param => param.Id,
                 param => (PriroraConMonDeviceComponent) param));
@@ -173,7 +173,7 @@ namespace PRIRORA.DraneNo.IODevice
 
         private void OnNameChanged(object sender, System.EventArgs e)
         {
-            // Read once into a local; the device is null before TryCreateDeviceInfo succeeds and
+            // Read once into a local; the device is null before Connect succeeds and
             // after Dispose, and renames in those states are ignored.
             var devinf = m_priroraConMonDevice;
             if(devinf != null)

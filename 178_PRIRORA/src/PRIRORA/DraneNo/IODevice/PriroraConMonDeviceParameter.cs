@@ -4,7 +4,6 @@ using PRIRORA.IODevice.Parameter;
 using PRIRORA.Severity;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.Extensions;
 
 using System.Diagnostics;
 

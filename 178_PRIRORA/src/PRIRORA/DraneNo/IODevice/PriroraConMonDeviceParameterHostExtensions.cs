@@ -58,11 +58,11 @@ namespace PRIRORA.DraneNo.IODevice
 			VersionedActionHistory versionHistory,
 			uint numberOffset = 0)
 		{
-			// The driver itself uses DomainId.None; a channel uses its own ownership domain; any
+			// The driver itself uses DomainId.Device; a channel uses its own ownership domain; any
 			// other host gets null.
 			DomainId? ownershipDomainId =
 				host is DanteDeviceDriver
-					? (DomainId?) DomainId.None
+					? (DomainId?) DomainId.Device
 					: (host as DanteDeviceIO)?.OwnershipDomainId;
 
 			// Ownership id is the channel number plus the offset, e.g. channel 3 with offset 64

@@ -71,7 +71,7 @@ namespace PRIRORA.DraneNo.IODevice
         /// Single control-signal IO at the given path on the slot; reached only through Builder.
         /// </summary>
         private PsuDriver(Slot deviceIOCollection, int path) : base(new DeviceIODomainsBuilder(deviceIOCollection, path,
-                1, IoStyle.Dante, Signals.Control, 1u, null, null))
+                1, IoStyle.System, Signals.Control, 1u, null, null))
         {
         }
 
@@ -108,8 +108,8 @@ namespace PRIRORA.DraneNo.IODevice
             // null once this has run.
             var statusParameter = new SwitchDeviceParameter(this.BuildDeviceParameterContext("Status"));
             deviceParameters.Add(statusParameter);
-            statusParameter.UpdateReadOnly(this, value: true);
-            priroraConMonParameters.Add(this.BuildPriroraConMonParameter(ParameterId.PsuState, statusParameter, monitoringData));
+            statusParameter.UpdateReadOnly(this, state: true);
+            priroraConMonParameters.Add(this.BuildPriroraConMonParameter(ParameterId.PsuStatus, statusParameter, monitoringData));
 
             // Must follow the last Add so the policy covers the status parameter.
             deviceParameters.ConfigureStatePropagationPolicy();

@@ -1,5 +1,4 @@
 using PRIRORA.DanteDotNet.ConMon;
-using PRIRORA.DanteDotNet.Devices;
 using PRIRORA.DanteRedNetVendor.Device;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.UtilsLib;
@@ -47,7 +46,7 @@ namespace PRIRORA.DraneNo.IODevice
         /// Returns false only when the device does not implement the protocol; otherwise true, even
         /// if the built device is not a RedNetConMonDevice.
         /// </summary>
-        internal override bool Initialize (ConMonMessagingGateway messagingGateway, Client client)
+        internal override bool Connect (ConMonMessagingGateway messagingGateway, Client client)
         {
             PriroraAssert.Assert(messagingGateway != null);
             PriroraAssert.Assert(client != null);
@@ -65,7 +64,7 @@ namespace PRIRORA.DraneNo.IODevice
 
             ConMonDevice builtDevice = (deviceId != null) ? messagingGateway.BuildOnlineDevice(deviceId, deviceConstructionArguments) : messagingGateway.BuildOfflineDevice(deviceConstructionArguments);
             
-            // Stays null when the gateway builds some other ConMonDevice type; RequestDeviceState
+            // Stays null when the gateway builds some other ConMonDevice type; Disconnect
             // then dereferences null.
             m_conMonDevice = builtDevice as RedNetConMonDevice;
 
@@ -78,14 +77,14 @@ namespace PRIRORA.DraneNo.IODevice
             return true;
         }
 
-        internal override void RequestDeviceState()
+        internal override void Disconnect()
         {
             if (DeviceImplementsConMonProtocol == false)
             { 
                 return;
             }
 
-            // Assumes Initialize has already run and produced a RedNetConMonDevice.
+            // Assumes Connect has already run and produced a RedNetConMonDevice.
             m_conMonDevice.RequestDeviceState();
         }
 

@@ -2,7 +2,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using DraneNo.IODevice;
-using DraneNo.PriroraVendor;
+using PRIRORA.DraneNo.PriroraVendor;
 using DanteFacade.Browsing;
 using PRIRORA.DanteDotNet;
 using PRIRORA.DanteDotNet.Browsing;
@@ -31,7 +31,7 @@ namespace PRIRORA.DraneNo.IODevice
             host = GetOrCreateHost(sdp.Session.Name, new DeviceID(sdp.Guid), sdp.Session.StreamNumChannels);
             // A host built from a session description starts out disconnected; only UpdateFromSdp
             // later sets the status from the subscription.
-            Host.NetStatus = NetworkStatus.Disconnected;
+            Host.NetStatus = NetworkStatus.Offline;
             var sampleRate = SampleRateHelper.ConvertToSampleRate(sdp.Session.StreamSampleRate);
             // An unsupported rate is logged and the host keeps whatever rate it already had, so
             // construction still goes on to save the grouping.
@@ -54,7 +54,7 @@ namespace PRIRORA.DraneNo.IODevice
         {
             Log.TraceEvent(TraceEventType.Verbose, "Integrating from host {0}", host );
             this.host = host;
-            Host.NetStatus = NetworkStatus.Connected;
+            Host.NetStatus = NetworkStatus.Online;
 
             SaveConfig();
         }
@@ -95,7 +95,7 @@ namespace PRIRORA.DraneNo.IODevice
                     Host.AudioSampleRate = sampleRate.Value;
                 }
             }
-            Host.NetStatus = nodeNetworkStatus.CheckSubscriptionStatus();
+            Host.NetStatus = nodeNetworkStatus.ToNetworkStatus();
         }
 
 
@@ -175,13 +175,13 @@ namespace PRIRORA.DraneNo.IODevice
         private static void CreateSlot(SubHost subHost, int channelCount, NewDomains newDomains)
         {
             ushort slotNumber = 1;
-            var slotName = DeviceIOCollection.IoSlotId.Slot1.ToString();
+            var slotName = DeviceIOCollection.IoSlotId.Input.ToString();
             var slotAddress = subHost.Address.CreateNested(slotNumber);
             var slot = subHost.Get(slotAddress) as Slot;
 
             if ( slot == null )
             {
-                slot = new Slot(subHost, slotNumber, slotName, Arrangement.Medium);
+                slot = new Slot(subHost, slotNumber, slotName, Arrangement.Full);
             }
             newDomains.Slots.Add( slot );
 

@@ -147,7 +147,7 @@ namespace PRIRORA.DraneNo.IODevice
             this.routingIntegration?.IntegrateIntoRouting(sdpDevice);
             // The host's network status is converted to a node status before the routing data is
             // updated.
-            this.routingIntegration?.UpdateRoutingData(sdpDevice, global::DraneNo.IODevice.VectorTokenPluginEventArgs.UncheckDockingPane(host.NetStatus));
+            this.routingIntegration?.UpdateRoutingData(sdpDevice, global::DraneNo.IODevice.NetworkStatusExtensions.ToNodeNetworkStatus(host.NetStatus));
             this.SdpDeviceListFunction.SendDeviceList(this.SdpDevicesByIndex);
         }
     }

@@ -16,10 +16,10 @@ namespace PRIRORA.DraneNo.IODevice
     /// <summary>
     /// Base implementation of a Dante device driver that is controlled over a text based connection.
     /// </summary>
-	public abstract class SerialDanteDeviceDriver : DanteDeviceDriver, DirectoryTablePluginEventArgs, IHostsSerialConnection
+	public abstract class SerialDanteDeviceDriver : DanteDeviceDriver, IHostsConfigurableSerialConnection, IHostsSerialConnection
 	{
  
-		private readonly MenuStackPluginEventArgs serialConnection = new MenuStackPluginEventArgs();
+		private readonly SerialConnection serialConnection = new SerialConnection();
 		private readonly Dictionary<string, PRIRORA.IODevice.Parameter.DeviceParameter> registeredParameters=
 			new Dictionary<string, PRIRORA.IODevice.Parameter.DeviceParameter>();
 		//----------------------------------------------------------------------------------------------------------------------------
@@ -74,8 +74,8 @@ namespace PRIRORA.DraneNo.IODevice
 		{
 			// Routes every chunk of received text into ProcessData and then
 			// ParseAndProcessMessage; Dispose passes null here to detach the handler.
-			serialConnection.CloseMenu(HandleDataReceived);
-			serialConnection.sessionToken += HandleSerialConnectionStateChanged;
+			serialConnection.SetClientMessageRecievedDelegate(HandleDataReceived);
+			serialConnection.ConnectionStateChanged += HandleSerialConnectionStateChanged;
 		}
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace PRIRORA.DraneNo.IODevice
 					serialParameters.AddRange(device.DeviceParameters.Where(sub => sub is ISerialDeviceParameter));
 				}
 			}
-			stateApplier.isConnected = serialConnection.DisposeTemplate;
+			stateApplier.isConnected = serialConnection.Connected;
 			// Read-only is applied under the "IsSerialConnected" reason, so other read-only
 			// reasons on the same parameter are left as they are.
 			serialParameters.ForEach(stateApplier.ApplyReadOnly);
@@ -164,12 +164,12 @@ namespace PRIRORA.DraneNo.IODevice
 			UpdateSerialParameterStates();
 		}
 
-		bool IHostsSerialConnection.IsConnected => serialConnection.DisposeTemplate;
+		bool IHostsSerialConnection.IsConnected => serialConnection.Connected;
 
 		private void HandleSerialConnectionStateChanged(object sender, EventArgs e)
 		{
 			// A missing connection counts as disconnected.
-			HandleConnectionStateChanged(serialConnection?.DisposeTemplate ?? false);
+			HandleConnectionStateChanged(serialConnection?.Connected ?? false);
 		}
 		
         /// <summary>
@@ -228,12 +228,12 @@ namespace PRIRORA.DraneNo.IODevice
 		{
 			// The existing connection is always closed first, so a change of address, port or
 			// permission never leaves the old link open.
-			serialConnection?.ResolveStream(false);
+			serialConnection?.Disconnect(false);
 
             // Connects only when allowed, online and given a non-blank address; otherwise the
             // driver stays disconnected.
             if (IsConnectionAllowed && IsOnline && !string.IsNullOrWhiteSpace(ConnectionAddress))
-				serialConnection?.ConnectSolution(ConnectionAddress, ConnectionPort);
+				serialConnection?.Connect(ConnectionAddress, ConnectionPort);
 		}
 
 		/// <summary>
@@ -242,7 +242,7 @@ namespace PRIRORA.DraneNo.IODevice
 
 		protected void SendData(string dataToSend)
 		{
-			serialConnection?.HideServer(dataToSend);
+			serialConnection?.SendData(dataToSend);
 		}
 
 		/// <summary>
@@ -257,11 +257,11 @@ namespace PRIRORA.DraneNo.IODevice
 					// Teardown order: clear lookups, detach the state and data handlers, clear the
 					// endpoint, then close, so closing raises no callbacks into this driver.
 					registeredParameters.Clear();
-					serialConnection.sessionToken -= HandleSerialConnectionStateChanged;
-					serialConnection?.CloseMenu(null);
+					serialConnection.ConnectionStateChanged -= HandleSerialConnectionStateChanged;
+					serialConnection?.SetClientMessageRecievedDelegate(null);
 					ConnectionAddress = null;
 					ConnectionPort = 0;
-					serialConnection?.ResolveStream(false);
+					serialConnection?.Disconnect(false);
 				}
 			}
 			finally
@@ -294,10 +294,10 @@ namespace PRIRORA.DraneNo.IODevice
 
 		#region Thin Interface for Plugins 
 
-		string DirectoryTablePluginEventArgs.ConnectionAllowedDebugString => ConnectionAllowedDebugString;
-		MenuStackPluginEventArgs DirectoryTablePluginEventArgs.SaveVectorAndDeleteImage => serialConnection;
-		string DirectoryTablePluginEventArgs.ConnectionAddress { get => ConnectionAddress; set => ConnectionAddress = value; }
-		int DirectoryTablePluginEventArgs.ConnectionPort { get => ConnectionPort; set => ConnectionPort = value; }
+		string IHostsConfigurableSerialConnection.ConnectionAllowedDebugString => ConnectionAllowedDebugString;
+		SerialConnection IHostsConfigurableSerialConnection.ProcessSescConfigReport => serialConnection;
+		string IHostsConfigurableSerialConnection.ConnectionAddress { get => ConnectionAddress; set => ConnectionAddress = value; }
+		int IHostsConfigurableSerialConnection.ConnectionPort { get => ConnectionPort; set => ConnectionPort = value; }
 
 		#endregion
 	}

@@ -27,7 +27,7 @@ namespace PRIRORA.DraneNo.IODevice
 		/// </summary>
 		public TemperatureSensorDriver(Slot slot, int number)
 			:
-			base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Tx, Signals.Control, 1))
+			base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Source, Signals.Control, 1))
 		{
 		}
 
@@ -114,10 +114,10 @@ namespace PRIRORA.DraneNo.IODevice
 
 			// The reading comes only from the device, so it is read-only and tied to the monitored
 			// temperature.
-			valueInCelsiusParameter = new IntDeviceParameter(this.BuildDeviceParameterContext("ValueInCelsius"));
+			valueInCelsiusParameter = new IntDeviceParameter(this.BuildDeviceParameterContext("ValueInCelsius"), null);
 			parameters.Add(valueInCelsiusParameter);
 			valueInCelsiusParameter.UpdateReadOnly(this, true);
-			conMonParameterQueue.Add(this.BuildPriroraConMonParameter(ParameterId.TemperatureInCelsius, valueInCelsiusParameter, versionedActionHistory));
+			conMonParameterQueue.Add(this.BuildPriroraConMonParameter(ParameterId.Temperature, valueInCelsiusParameter, versionedActionHistory));
 
 			// The threshold allows the single value 72 and defaults to 72; it is read-only and not
 			// tied to a monitored value.

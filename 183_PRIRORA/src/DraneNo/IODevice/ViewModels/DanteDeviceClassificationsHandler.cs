@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using PRIRORA.IODevice.ClientControl;
-using PRIRORA.NetworkTypes.Network;
 using PRIRORA.Severity;
 using PRIRORA.UIFramework.Assignment;
 using PRIRORA.UtilsLib;

@@ -44,7 +44,7 @@ namespace PRIRORA.DraneNo.IODevice.ViewModels
         #region Instance Fields
 
         #region Assigner
-        protected const AssignerRegularity Regularity = AssignerRegularity.Individual;
+        protected const AssignerRegularity Regularity = AssignerRegularity.DanteDevices;
         #endregion Assigner
 
         private readonly LedAssignerControlViewModel IsOnlineViewModel;

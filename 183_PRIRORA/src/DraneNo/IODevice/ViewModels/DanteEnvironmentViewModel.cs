@@ -35,9 +35,9 @@ namespace PRIRORA.DraneNo.IODevice.ViewModels
             {
                 RecalibrateAllOwned.BuildAssignerControl(functionIdScope, "RecalibrateAllOwned");
             }
-            // The function is addressed with EnumId regularity, unlike the Utility scope used to
+            // The function is addressed with DanteDevices regularity, unlike the Utility scope used to
             // build the control.
-            RecalibrateAllOwned.AssignControlToFunction(new NetworkFunctionId(new FunctionId("RecalibrateAllOwned", AssignerRegularity.EnumId, 0, 0), AssignerFunctionsHelper.FunctionsLocation));
+            RecalibrateAllOwned.AssignControlToFunction(new NetworkFunctionId(new FunctionId("RecalibrateAllOwned", AssignerRegularity.DanteDevices, 0, 0), AssignerFunctionsHelper.FunctionsLocation));
         }
     }
 }

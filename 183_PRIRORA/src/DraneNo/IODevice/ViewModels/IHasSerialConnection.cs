@@ -1,6 +1,5 @@
 using PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceFeatures;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.DraneNo.PriroraVendor.Devices.Features;
 
 namespace PRIRORA.DraneNo.IODevice.ViewModels
 {

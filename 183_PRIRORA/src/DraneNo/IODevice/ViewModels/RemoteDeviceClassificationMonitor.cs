@@ -16,7 +16,7 @@ namespace PRIRORA.DraneNo.IODevice.ViewModels
         /// Initializes a new instance of the <see cref="RemoteDeviceClassificationMonitor"/> class.
         /// </summary>
         public RemoteDeviceClassificationMonitor()
-            : base(AssignerRegularity.AssureNonEmptiness, AssignerFunctionsHelper.FunctionsLocation)
+            : base(AssignerRegularity.DanteDevices, AssignerFunctionsHelper.FunctionsLocation)
         {
         }
     }

@@ -113,7 +113,7 @@ namespace PRIRORA.DraneNo.IODevice.ViewModels
             // This control receives display change events carrying the remote SDP device list.
             AutoEventAssignerControl autoEventAssignerControl = new AutoEventAssignerControl("SdpDeviceListMonitor", AssignerRegularity.AssureOrdering, 0, 0);
             autoEventAssignerControl.DisplayChanged += OnSdpDevicesUpdated;
-            FunctionId functionId = new FunctionId("SdpDeviceList", AssignerRegularity.AssureKindness, AssignerRegularityHelper.Min(AssignerRegularity.AssureKindness), 0);
+            FunctionId functionId = new FunctionId("SdpDeviceList", AssignerRegularity.Low, AssignerRegularityHelper.Min(AssignerRegularity.Low), 0);
             // The list lives remotely; nothing arrives until this assignment is made, so
             // Initialise must run before any updates.
             PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(autoEventAssignerControl, functionId, AssignerFunctionLocation.Remote);

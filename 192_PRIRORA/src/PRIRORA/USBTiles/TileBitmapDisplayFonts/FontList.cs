@@ -23,6 +23,15 @@ namespace PRIRORA.USBTiles.TileBitmapDisplayFonts
         UARTSmallRegular = 16,
         /// <summary>The small font, each stroke one pixel wider (the selected layer or bank).</summary>
         UARTSmallBold = 32,
+        /// <summary>The large font, each stroke one pixel wider (the broadcast tiles' legends and softkeys, 193).</summary>
+        LargeFontBold = 64,
+        // The names the broadcast tiles (193) give the fonts above: the tiny font (labels) is the 3 x 5 one, the
+        // small font (path names) and the 11 point one (the shared monitor legends) the 5 x 7 one, the 12 point
+        // one (an OLED's gamma) the 10 x 14 one.
+        TinyFont = Small,
+        SmallFont = Medium,
+        Font_11PtComic = Medium,
+        Arial_12 = Large,
     }
 
     /// <summary>
@@ -38,6 +47,7 @@ namespace PRIRORA.USBTiles.TileBitmapDisplayFonts
             { FontList.MediumBold, MakeFont(MediumGlyphs(), 3, 1, 1, 1, true) },
             { FontList.UARTSmallRegular, MakeFont(SmallGlyphs(), 3, 1, 2, 1, false) },
             { FontList.UARTSmallBold, MakeFont(SmallGlyphs(), 3, 1, 2, 1, true) },
+            { FontList.LargeFontBold, MakeFont(MediumGlyphs(), 6, 2, 2, 2, true) },
         };
 
         /// <summary>

@@ -19,6 +19,8 @@ using PRIRORA.TempestUtils;
 using PRIRORA.USBTiles;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Ranges;
+using ScreenConfig = PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration.ScreenConfig;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.USBTiles.Broadcast
 {
@@ -43,7 +45,7 @@ namespace PRIRORA.USBTiles.Broadcast
             {FaderFeelMode.Heavy, 175}
         };
 
-        internal IEnumerable<BookmarkLayoutAssistantService> FaderGroupTiles => Devices().OfType<BookmarkLayoutAssistantService>();
+        internal IEnumerable<BroadcastTile> FaderGroupTiles => Devices().OfType<BroadcastTile>();
 
         #region Private Fields
 
@@ -179,14 +181,14 @@ namespace PRIRORA.USBTiles.Broadcast
             eventAssignerControl.DisplayChanged += OnPrimaryScreenPositionChanged;
             // Both listeners bind to the same "KVM Screen Position" function. Regular 0 feeds the
             // primary screen and regular 1 feeds the secondary screen.
-            Assigner.TheAssigner.AssignByName(eventAssignerControl, "KVM Screen Position",
+            AssignerLib.Assigner.TheAssigner.AssignByName(eventAssignerControl, "KVM Screen Position",
                 AssignerRegularity.VeryHigh,
                 AssignerRegularityHelper.ToRegular(AssignerRegularity.VeryHigh, 0), 0,
                 AssignerFunctionLocation.Tempest);
             eventAssignerControl = new EventAssignerControl("SecondaryScreenPositionListener", AssignerRegularity.Low,
                 AssignerRegularityHelper.Min(AssignerRegularity.Low), 0);
             eventAssignerControl.DisplayChanged += OnSecondaryScreenPositionChanged;
-            Assigner.TheAssigner.AssignByName(eventAssignerControl, "KVM Screen Position",
+            AssignerLib.Assigner.TheAssigner.AssignByName(eventAssignerControl, "KVM Screen Position",
                 AssignerRegularity.VeryHigh,
                 AssignerRegularityHelper.ToRegular(AssignerRegularity.VeryHigh, 1), 0,
                 AssignerFunctionLocation.Tempest);
@@ -194,7 +196,7 @@ namespace PRIRORA.USBTiles.Broadcast
             //Added for FadersFeel
             var faderFeelModeControl = new AutoEventAssignerControl("FaderFeelModeCtrl", AssignerRegularity.Low, 0, 0);
             faderFeelModeControl.DisplayChanged += OnFaderFeelModeChanged;
-            Assigner.TheAssigner.AssignByName(faderFeelModeControl, "FaderFeelGenericFunction", AssignerRegularity.Min,
+            AssignerLib.Assigner.TheAssigner.AssignByName(faderFeelModeControl, "FaderFeelGenericFunction", AssignerRegularity.Min,
                 0, 0, AssignerFunctionLocation.Surface);
         }
 
@@ -230,10 +232,10 @@ namespace PRIRORA.USBTiles.Broadcast
             Trace.TraceEvent(TraceEventType.Verbose, 0,
                 "Got resistance {0} for value {1}", resistanceSetting, faderFeelMode.EnumValue);
 
-            // Only tiles that are BookmarkLayoutAssistantService get the setting. Other tile types
+            // Only tiles that are BroadcastTile get the setting. Other tile types
             // are skipped.
             foreach (var faderGroup in FaderGroupTiles)
-                faderGroup.IncreaseAssemblyAndDeleteImage(resistanceSetting);
+                faderGroup.SetUnmixingInHardware(resistanceSetting);
         }
 
         /// <summary>
@@ -707,7 +709,7 @@ namespace PRIRORA.USBTiles.Broadcast
                     result = new DomainOptionsAssistantService(tileId, this);
                     break;
                 case 112:
-                    result = new ServerAttributeAssistantService(tileId, this);
+                    result = new PowerTile(tileId, this);
                     break;
                 case 104:
                     result = new ActivityListAssistantService(tileId, this);
@@ -726,16 +728,16 @@ namespace PRIRORA.USBTiles.Broadcast
         protected override void SetInitialTileParameters(Tile tile)
         {
             // The base parameters are applied first. The broadcast-specific step then runs only
-            // for BookmarkLayoutAssistantService tiles.
+            // for BroadcastTile tiles.
             base.SetInitialTileParameters(tile);
-            (tile as BookmarkLayoutAssistantService)?.DisposeGroupAndDeleteImage();
+            (tile as BroadcastTile)?.UpdateFaderNotchParameters();
         }
 
         /// <summary>
         /// Returns null both when no tile matches the arguments and when the tile is of another
         /// type. In the second case a message is printed.
         /// </summary>
-        private BookmarkLayoutAssistantService GetBroadcastTileFromArgs(UserArgumentValues userArgs)
+        private BroadcastTile GetBroadcastTileFromArgs(UserArgumentValues userArgs)
         {
             PriroraDevice tileFromArgs = GetTileFromArgs(userArgs);
             if (tileFromArgs == null)
@@ -743,8 +745,8 @@ namespace PRIRORA.USBTiles.Broadcast
                 return null;
             }
 
-            var broadcastTile = tileFromArgs as BookmarkLayoutAssistantService;
-            if (!(tileFromArgs is BookmarkLayoutAssistantService))
+            var broadcastTile = tileFromArgs as BroadcastTile;
+            if (!(tileFromArgs is BroadcastTile))
             {
                 Console.WriteLine("Could not cast the Tile to a BroadcastTile.");
             }
@@ -790,7 +792,7 @@ namespace PRIRORA.USBTiles.Broadcast
                 return;
             }
 
-            bc.EnablePluginAndDeleteImage(result, result2);
+            bc.ResetModuleGpi(result, result2);
             Console.WriteLine("Set tile 0x{0:x4}, register offset 0x{1:x8} to value 0x{2:x4} ({3} dec)", bc.TileId,
                 result, result2, result2);
         }
@@ -817,7 +819,7 @@ namespace PRIRORA.USBTiles.Broadcast
             }
 
             Console.WriteLine("Getting tile 0x{0:x4}, register offset 0x{1:x8}", bc.TileId, result);
-            bc.CloseStubAndDeleteImage(result);
+            bc.GetModuleGpi(result);
         }
 
         private void SetTileFramRegister(UserArgumentValues userArgs)
@@ -856,7 +858,7 @@ namespace PRIRORA.USBTiles.Broadcast
                 return;
             }
 
-            bc.DetachOutlineAndDeleteImage(result, result2);
+            bc.MuteOnCurrentCrash(result, result2);
             Console.WriteLine("Set tile 0x{0:x4}, register offset 0x{1:x4} to value 0x{2:x2} ({3} dec)", bc.TileId,
                 result, result2, result2);
         }
@@ -883,7 +885,7 @@ namespace PRIRORA.USBTiles.Broadcast
             }
 
             Console.WriteLine("Getting tile 0x{0:x4}, FRAM register offset 0x{1:x4}", bc.TileId, result);
-            bc.CleanPathAndDeleteImage(result);
+            bc.MuteOffCurrentCrash(result);
         }
 
         private void SetTileHibernation(UserArgumentValues userArgs)
@@ -945,7 +947,7 @@ namespace PRIRORA.USBTiles.Broadcast
             value4 = Math.Min(value4, 255);
             // The RGB type is cast without clamping, so only its low 8 bits are kept. For example,
             // 257 becomes 1.
-            bc.ClearImageAndDeleteImage((byte) value, (byte) value2, (byte) value3, (byte) value4);
+            bc.ConfigureHardModuleRgb((byte) value, (byte) value2, (byte) value3, (byte) value4);
         }
 
         private void SetTileGammaOled(UserArgumentValues userArgs)
@@ -972,7 +974,7 @@ namespace PRIRORA.USBTiles.Broadcast
             value2 = Math.Min(value2, 255);
             // The OLED index is cast to a byte without clamping, while the gamma value was clamped
             // above.
-            bc.InsertAndDeleteImage((byte) value, (byte) value2);
+            bc.CheckCrosspointStatus((byte) value, (byte) value2);
         }
 
         private void GetTileStoredGammaOled(UserArgumentValues userArgs)
@@ -989,7 +991,7 @@ namespace PRIRORA.USBTiles.Broadcast
                 return;
             }
 
-            int num = bc.ToggleAddinAndDeleteImage(value);
+            int num = bc.RequestSoftwareVersion(value);
             // A negative result means the stored gamma could not be read.
             if (num < 0)
             {
@@ -1017,7 +1019,7 @@ namespace PRIRORA.USBTiles.Broadcast
             else
             {
                 // The fader index is cast to a byte without range checking.
-                bc.NavigatePluginAndDeleteImage((byte) value2, value);
+                bc.SetLineInHardware((byte) value2, value);
             }
         }
 
@@ -1037,7 +1039,7 @@ namespace PRIRORA.USBTiles.Broadcast
             {
                 // The resistance is clamped to 0 to 2047, so 3000 is sent as 2047.
                 value = RangeLimitHelper.RangeLimit(value, 0, 2047);
-                bc.IncreaseAssemblyAndDeleteImage((ushort) value);
+                bc.SetUnmixingInHardware((ushort) value);
             }
         }
 
@@ -1055,7 +1057,7 @@ namespace PRIRORA.USBTiles.Broadcast
             }
             else
             {
-                bc.SearchDriveAndDeleteImage(value);
+                bc.AddPowerSamplingDevice(value);
             }
         }
 
@@ -1073,7 +1075,7 @@ namespace PRIRORA.USBTiles.Broadcast
             }
             else
             {
-                bc.OpenOptionsAndDeleteImage(value);
+                bc.EnableSmartCardFans(value);
             }
         }
 
@@ -1082,7 +1084,7 @@ namespace PRIRORA.USBTiles.Broadcast
             var bc = GetBroadcastTileFromArgs(userArgs);
             if (bc != null)
             {
-                var flag = bc.SortVectorAndDeleteImage();
+                var flag = bc.EnableDac();
                 Console.WriteLine($"Requested software version: success: {flag}");
             }
         }

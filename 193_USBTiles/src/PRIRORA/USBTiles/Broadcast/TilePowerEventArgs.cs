@@ -1,5 +1,6 @@
 using System;
-using PRIRORA.RalneRen.Platform;
+using ConsoleHardwareConfiguration = PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
+using PowerStatus = PRIRORA.RalneRen.Platform.PowerStatus;
 
 #nullable enable
 namespace PRIRORA.USBTiles.Broadcast

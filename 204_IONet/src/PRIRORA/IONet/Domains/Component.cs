@@ -15,5 +15,8 @@ namespace PRIRORA.IONet.Domains
         public Signals CarriedSignals { get; }
 
         public uint SummingCount { get; }
+
+        /// <summary>Whether the component is connected to what it stands for (e.g. a Dante channel).</summary>
+        public bool IsConnected { get; set; }
     }
 }

@@ -11,7 +11,7 @@ namespace PRIRORA.IONet.Domains
     /// components. Each domain knows its parent, the domains below it and the network parameters
     /// associated with it; its address follows from its place in the tree.
     /// </summary>
-    public abstract class Domain : NetEntity, INameable, IDisposable, INetDecoratable
+    public abstract class Domain : NetEntity, INameable, IDisposable, INetDecoratable, IHasSubDomains
     {
         private readonly List<Domain> subDomains = new List<Domain>();
         private readonly List<Parameter> parameters = new List<Parameter>();
@@ -47,7 +47,21 @@ namespace PRIRORA.IONet.Domains
         /// <summary>
         /// The address of the domain this one stands for, or <see cref="NoAlias"/>.
         /// </summary>
-        public Address Aliasing { get; set; } = NoAlias;
+        public Address Aliasing
+        {
+            get { return aliasing; }
+            set
+            {
+                if (aliasing == value) { return; }
+                aliasing = value;
+                AliasingConfigurationChanged?.Invoke(this, new AliasingConfigurationEventArgs(new AliasingConfiguration(Address, value)));
+            }
+        }
+
+        private Address aliasing = NoAlias;
+
+        /// <summary>Raised when the domain comes to stand for another domain, or for none.</summary>
+        public event EventHandler<AliasingConfigurationEventArgs> AliasingConfigurationChanged;
 
         public NetworkStatus NetStatus
         {
@@ -62,6 +76,31 @@ namespace PRIRORA.IONet.Domains
         }
 
         internal event EventHandler<NetworkStatusEventArgs<Address>> NetStatusChanged;
+
+        /// <summary>Raised when <see cref="NetStatus"/> changes.</summary>
+        public event EventHandler<NetworkStatusEventArgs<Address>> NetworkStatusChanged
+        {
+            add { NetStatusChanged += value; }
+            remove { NetStatusChanged -= value; }
+        }
+
+        /// <summary>
+        /// The address of the domain that stands for this one (whose <see cref="Aliasing"/> is this
+        /// domain), or <see cref="NoAlias"/>.
+        /// </summary>
+        public Address AliasedBy { get; set; } = NoAlias;
+
+        /// <summary>The domain's number under its parent (its index among the domains there).</summary>
+        public ushort Index => Number;
+
+        /// <summary>
+        /// Whether the domain is connected to what it stands for: an I/O, slot or component says so;
+        /// any other domain is not.
+        /// </summary>
+        public bool IsConnected =>
+            this is Io io ? io.IsConnected : this is Slot slot ? slot.IsConnected : this is Component component && component.IsConnected;
+
+        protected override Address EntityAddress => Address;
 
         public virtual Address Address => Parent.Address.CreateNested(Number, IOStyle);
 

@@ -71,6 +71,7 @@ namespace PRIRORA.IONet.Domains
             [DataMember] private NetworkStatus netStatus;
             [DataMember] private Layers layers;
             [DataMember] private Address aliasing;
+            [DataMember] private Address aliasedBy;
             [DataMember] private ITag[] tags;
             [DataMember] private ushort hostId;
             [DataMember] private string deviceId;
@@ -90,6 +91,7 @@ namespace PRIRORA.IONet.Domains
                 netStatus = domain.NetStatus;
                 layers = domain.Layers;
                 aliasing = domain.Aliasing;
+                aliasedBy = domain.AliasedBy;
                 tags = domain.Tags;
                 switch (domain)
                 {
@@ -117,6 +119,7 @@ namespace PRIRORA.IONet.Domains
                         kind = Kind.Component;
                         carriedSignals = component.CarriedSignals;
                         summingCount = component.SummingCount;
+                        isConnected = component.IsConnected;
                         break;
                     default:
                         throw new NotSupportedException($"{domain.GetType()} is no kind of domain that travels.");
@@ -146,12 +149,13 @@ namespace PRIRORA.IONet.Domains
                         domain = new Io((Slot)parent, number, ioStyle, name, carriedSignals, summingCount) { IsConnected = isConnected };
                         break;
                     default:
-                        domain = new Component((Io)parent, number, name, carriedSignals, summingCount);
+                        domain = new Component((Io)parent, number, name, carriedSignals, summingCount) { IsConnected = isConnected };
                         break;
                 }
                 domain.NetStatus = netStatus;
                 domain.Layers = layers;
                 domain.Aliasing = aliasing;
+                domain.AliasedBy = aliasedBy ?? Domain.NoAlias;
                 domain.ReplaceTags(tags);
                 foreach (var sub in subDomains) { sub.Build(domain); }
                 return domain;

@@ -9,7 +9,7 @@ namespace PRIRORA.IONet.Domains
     /// The domains published on the network, by address. A host is given its ID when it is
     /// registered; any other domain is published only below a registered parent.
     /// </summary>
-    public sealed class DomainsManager
+    public sealed partial class DomainsManager
     {
         private readonly Dictionary<Address, Domain> domains = new Dictionary<Address, Domain>();
         private readonly HostsManager hosts;
@@ -29,6 +29,27 @@ namespace PRIRORA.IONet.Domains
         /// Raised before a published domain (and, one by one, those below it) is withdrawn.
         /// </summary>
         public event EventHandler<RegistrationEventArgs<Address>> DomainToBeDeregistered;
+
+        /// <summary>
+        /// Raised after a published domain (and, one by one, those below it) has been withdrawn.
+        /// </summary>
+        public event EventHandler<RegistrationEventArgs<Address>> DomainUnregistered;
+
+        /// <summary>
+        /// The published hosts of each group, by group name and host ID (hosts in no group are left out).
+        /// </summary>
+        public Dictionary<string, Dictionary<HostID, Domain>> AllGroups
+        {
+            get
+            {
+                lock (domains)
+                {
+                    return domains.Values.OfType<Host>().Where(host => host.GroupingID.Name != null)
+                        .GroupBy(host => host.GroupingID.Name)
+                        .ToDictionary(group => group.Key, group => group.ToDictionary(host => host.HostID, host => (Domain)host));
+                }
+            }
+        }
 
         /// <summary>
         /// Raised when a published domain's network status changes.
@@ -104,6 +125,7 @@ namespace PRIRORA.IONet.Domains
         public IEnumerable<Domain> Register(params Domain[] newDomains)
         {
             var refused = new List<Domain>();
+            var published = new List<Domain>();
             lock (domains)
             {
                 foreach (var domain in newDomains)
@@ -129,10 +151,14 @@ namespace PRIRORA.IONet.Domains
                         refused.Add(domain);
                         continue;
                     }
-                    if (existing == null) { domain.NetStatusChanged += OnNetStatusChanged; }
+                    if (existing == null) { domain.NetStatusChanged += OnNetStatusChanged; Follow(domain); published.Add(domain); }
                     domains[address] = domain;
                     Version++;
                 }
+            }
+            foreach (var domain in published)
+            {
+                DomainRegistered?.Invoke(this, new RegistrationEventArgs<Address>(domain.Address));
             }
             return refused;
         }
@@ -162,8 +188,12 @@ namespace PRIRORA.IONet.Domains
                     Version++;
                 }
                 if (address.Depth == 0) { hosts.Remove(address.HostID); }
-                return true;
             }
+            foreach (var nested in withdrawn)
+            {
+                DomainUnregistered?.Invoke(this, new RegistrationEventArgs<Address>(nested));
+            }
+            return true;
         }
 
         /// <summary>
@@ -183,6 +213,7 @@ namespace PRIRORA.IONet.Domains
         {
             if (!(GetDomain(hostAddress) is Host host)) { return false; }
             host.GroupingID = groupingId;
+            DomainGroupChanged?.Invoke(this, new Groups.DomainGroupingEventArgs(hostAddress));
             return true;
         }
 

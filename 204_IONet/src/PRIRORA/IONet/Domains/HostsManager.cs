@@ -43,6 +43,12 @@ namespace PRIRORA.IONet.Domains
             get { lock (hosts) { return hosts.Values.ToArray(); } }
         }
 
+        /// <summary>The registered host with <paramref name="hostId"/>, or null.</summary>
+        public Host GetHostById(HostID hostId)
+        {
+            lock (hosts) { return hosts.TryGetValue(hostId, out var host) ? host : null; }
+        }
+
         public HostID GetHostId(DeviceID deviceId)
         {
             lock (hosts)

@@ -14,6 +14,10 @@ namespace PRIRORA.IONet.Domains
         Series,
         /// <summary>The I/Os of a physical port (e.g. a MADI port) in their order on it.</summary>
         Physical,
+        // How the routing view models (140) read routing query results' nested results.
+        Serial,
+        Parent,
+        SingleChainRing,
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ namespace PRIRORA.IONet.GenericControl
     /// Joins a generic function to a network parameter: the parameter's value is shown by the
     /// function, and a value applied to the function is requested of the parameter.
     /// </summary>
-    public abstract class ParameterController
+    public abstract partial class ParameterController : IMapsToParameter
     {
         /// <summary>The function that shows and sets the parameter's value.</summary>
         public abstract PRIRORA.GenericFunctionLib.GenericFunction GenericFunction { get; }
@@ -23,12 +23,15 @@ namespace PRIRORA.IONet.GenericControl
 
         /// <summary>Leaves the mapped parameter, if any.</summary>
         public abstract void Unmap();
+
+        /// <summary>The id of the assigner function that shows and sets the parameter.</summary>
+        public PRIRORA.NetworkTypes.FunctionId MappingKey => GenericFunction?.GenericAssignerFunction?.Id;
     }
 
     /// <summary>
     /// A <see cref="ParameterController"/> for parameters of type <typeparamref name="T"/>.
     /// </summary>
-    public abstract class ParameterController<T> : ParameterController
+    public abstract partial class ParameterController<T> : ParameterController, IControlsParameter<T>
     {
         private readonly IParameterControllerFunction<T> function;
         private readonly object syncRoot = new object();
@@ -55,10 +58,17 @@ namespace PRIRORA.IONet.GenericControl
                 UnmapLocked();
                 parameter = typedParameter;
                 typedParameter.ValueUpdated += OnParameterValueUpdated;
+                typedParameter.SetMapped(this, true);
+                typedParameter.IsEnabledChanged += OnParameterIsEnabledChanged;
             }
 
-            // The function shows the parameter's value from the moment it is mapped.
-            ShowValue(typedParameter.Value);
+            UpdateOutputEnabled();
+            // The function shows the parameter's value from the moment it is mapped; a function
+            // that recalls its own state applies that state to the parameter instead.
+            if (AppliesOwnValueUponAttachment)
+                RequestFunctionValue(typedParameter);
+            else
+                ShowValue(typedParameter.Value);
             return true;
         }
 
@@ -68,6 +78,7 @@ namespace PRIRORA.IONet.GenericControl
             {
                 UnmapLocked();
             }
+            UpdateOutputEnabled();
         }
 
         private void UnmapLocked()
@@ -75,6 +86,8 @@ namespace PRIRORA.IONet.GenericControl
             if (parameter == null)
                 return;
             parameter.ValueUpdated -= OnParameterValueUpdated;
+            parameter.SetMapped(this, false);
+            parameter.IsEnabledChanged -= OnParameterIsEnabledChanged;
             parameter = null;
         }
 
@@ -90,7 +103,7 @@ namespace PRIRORA.IONet.GenericControl
         private void ShowValue(T value)
         {
             if (!EqualityComparer<T>.Default.Equals(function.CurrentValue, value))
-                function.SetValue(value);
+                (MonoSlaveMasterFunction ?? function).SetValue(value);
         }
 
         /// <summary>
@@ -98,6 +111,8 @@ namespace PRIRORA.IONet.GenericControl
         /// </summary>
         private void OnFunctionValueApplied(T value)
         {
+            if (!MayEnterInputProcessingMode(CurrentInputProcessingMode))
+                return;
             var mapped = parameter;
             if (mapped != null && !EqualityComparer<T>.Default.Equals(mapped.Value, value))
                 mapped.RequestSet(value);

@@ -9,6 +9,9 @@ namespace PRIRORA.IONet.Groups
     [DataContract]
     public struct GroupingID
     {
+        /// <summary>No group.</summary>
+        public static readonly GroupingID None = default(GroupingID);
+
         public GroupingID(string name)
         {
             Name = name;

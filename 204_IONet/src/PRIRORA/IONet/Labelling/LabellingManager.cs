@@ -23,6 +23,47 @@ namespace PRIRORA.IONet.Labelling
             LabellingDatabase.GetOrAddLabellingSystem(labellingSystemId).UpdateLabel(label);
         }
 
+        /// <summary>Raised when an address is associated with a label, in any labelling system.</summary>
+        public event EventHandler<LabelAssociationEventArgs> LabelAssociationRegistered;
+
+        /// <summary>Raised when an address is associated with another label, in any labelling system.</summary>
+        public event EventHandler<LabelAssociationEventArgs> LabelAssociationChanged;
+
+        /// <summary>Raised when an address loses its label association, in any labelling system.</summary>
+        public event EventHandler<RegistrationEventArgs<Address>> LabelAssociationDeregistered;
+
+        /// <summary>
+        /// Associates the address with the label in <paramref name="labellingSystemId"/> (adding
+        /// the system if it is not there yet); false if the address has an association there already.
+        /// </summary>
+        public bool TryRegisterLabelAssociation(LabellingSystemId labellingSystemId, LabelAssociation labelAssociation)
+        {
+            if (!LabellingDatabase.GetOrAddLabellingSystem(labellingSystemId).TryRegisterLabelAssociation(labelAssociation)) { return false; }
+            LabelAssociationRegistered?.Invoke(this, new LabelAssociationEventArgs(labelAssociation));
+            return true;
+        }
+
+        /// <summary>
+        /// Associates the address with another label in <paramref name="labellingSystemId"/>; false
+        /// if the address has no association there.
+        /// </summary>
+        public bool TryUpdateLabelAssociation(LabellingSystemId labellingSystemId, LabelAssociation labelAssociation)
+        {
+            if (!LabellingDatabase.TryGetLabellingSystem(labellingSystemId, out var labellingSystem)
+                || !labellingSystem.TryUpdateLabelAssociation(labelAssociation)) { return false; }
+            LabelAssociationChanged?.Invoke(this, new LabelAssociationEventArgs(labelAssociation));
+            return true;
+        }
+
+        /// <summary>Drops the address's label association in <paramref name="labellingSystemId"/>; false if it has none there.</summary>
+        public bool TryDeregisterLabelAssociation(LabellingSystemId labellingSystemId, Address address)
+        {
+            if (!LabellingDatabase.TryGetLabellingSystem(labellingSystemId, out var labellingSystem)
+                || !labellingSystem.TryDeregisterLabelAssociation(address)) { return false; }
+            LabelAssociationDeregistered?.Invoke(this, new RegistrationEventArgs<Address>(address));
+            return true;
+        }
+
         public bool TryGetLabel(LabellingSystemId labellingSystemId, ushort labelId, out Label label)
         {
             label = null;

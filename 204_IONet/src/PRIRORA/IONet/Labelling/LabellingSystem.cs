@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace PRIRORA.IONet.Labelling
 {
@@ -18,6 +19,42 @@ namespace PRIRORA.IONet.Labelling
         {
             lock (labels)
                 return labels.TryGetValue(labelId, out label);
+        }
+
+        private readonly Dictionary<Address, ushort> associations = new Dictionary<Address, ushort>();
+
+        /// <summary>The label associations of the system: each address with its label id.</summary>
+        public LabelAssociation[] AllLabelAssociations
+        {
+            get { lock (associations) { return associations.Select(association => new LabelAssociation(association.Key, association.Value)).ToArray(); } }
+        }
+
+        /// <summary>Associates the address with the label id; false if the address has an association already.</summary>
+        internal bool TryRegisterLabelAssociation(LabelAssociation association)
+        {
+            lock (associations)
+            {
+                if (associations.ContainsKey(association.Address)) { return false; }
+                associations.Add(association.Address, association.LabelId);
+                return true;
+            }
+        }
+
+        /// <summary>Gives the address's association the new label id; false if the address has no association.</summary>
+        internal bool TryUpdateLabelAssociation(LabelAssociation association)
+        {
+            lock (associations)
+            {
+                if (!associations.ContainsKey(association.Address)) { return false; }
+                associations[association.Address] = association.LabelId;
+                return true;
+            }
+        }
+
+        /// <summary>Drops the address's association; false if it has none.</summary>
+        internal bool TryDeregisterLabelAssociation(Address address)
+        {
+            lock (associations) { return associations.Remove(address); }
         }
 
         /// <summary>Adds the label, or replaces the one with its id.</summary>

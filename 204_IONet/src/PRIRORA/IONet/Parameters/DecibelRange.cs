@@ -1,17 +1,51 @@
+using System;
+
 namespace PRIRORA.IONet.Parameters
 {
     /// <summary>
-    /// The span of a gain parameter, in decibels.
+    /// The span of a gain parameter, in decibels. Its limits may change (e.g. a pad shifts a mic
+    /// gain's range); <see cref="RangeChanged"/> tells of it.
     /// </summary>
     public sealed class DecibelRange
     {
-        public DecibelRange(float minimum, float maximum)
+        private double lowerLimitDecibels;
+        private double upperLimitDecibels;
+
+        public DecibelRange()
         {
-            Minimum = minimum;
-            Maximum = maximum;
         }
 
-        public float Minimum { get; }
-        public float Maximum { get; }
+        public DecibelRange(float minimum, float maximum)
+        {
+            lowerLimitDecibels = minimum;
+            upperLimitDecibels = maximum;
+        }
+
+        public float Minimum => (float)LowerLimitDecibels;
+        public float Maximum => (float)UpperLimitDecibels;
+
+        public double LowerLimitDecibels
+        {
+            get { return lowerLimitDecibels; }
+            set
+            {
+                if (lowerLimitDecibels == value) { return; }
+                lowerLimitDecibels = value;
+                RangeChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public double UpperLimitDecibels
+        {
+            get { return upperLimitDecibels; }
+            set
+            {
+                if (upperLimitDecibels == value) { return; }
+                upperLimitDecibels = value;
+                RangeChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler RangeChanged;
     }
 }

@@ -30,6 +30,25 @@ namespace PRIRORA.IONet.Parameters
         /// </summary>
         public PRIRORA.NetworkTypes.DisplayAs DisplayAs { get; set; }
 
+        private readonly System.Collections.Generic.List<IMapsToParameter> mappedObjects = new System.Collections.Generic.List<IMapsToParameter>();
+
+        /// <summary>What is mapped to this parameter now (its controllers), in the order they were mapped.</summary>
+        public IMapsToParameter[] MappedObjects
+        {
+            get { lock (mappedObjects) { return mappedObjects.ToArray(); } }
+        }
+
+        /// <summary>Called by <paramref name="mapper"/> as it maps to this parameter or leaves it.</summary>
+        internal void SetMapped(IMapsToParameter mapper, bool isMapped)
+        {
+            lock (mappedObjects)
+            {
+                mappedObjects.Remove(mapper);
+                if (isMapped)
+                    mappedObjects.Add(mapper);
+            }
+        }
+
         private static readonly System.Collections.Generic.HashSet<Type> knownTypes = new System.Collections.Generic.HashSet<Type>();
 
         /// <summary>
@@ -93,6 +112,50 @@ namespace PRIRORA.IONet.Parameters
         public virtual object DeepClone() => new Parameter<T>(this);
 
         public T Value => valueSetter.FormattedValue;
+
+        /// <summary>The value, as an object.</summary>
+        public object ValueAsObject => Value;
+
+        /// <summary>
+        /// Whether the value's holder is enabled; a holder that has no enabled state always is.
+        /// </summary>
+        public bool IsEnabled => !(valueSetter is IHasEnabledState enabledState) || enabledState.IsEnabled;
+
+        /// <summary>
+        /// Gives the value; false while the parameter is disabled (the value is then not to be used).
+        /// </summary>
+        public bool GetValue(out T value)
+        {
+            value = Value;
+            return IsEnabled;
+        }
+
+        private EventHandler isEnabledChanged;
+
+        /// <summary>Raised, by this parameter, when its holder is enabled or disabled.</summary>
+        public event EventHandler IsEnabledChanged
+        {
+            add
+            {
+                lock (this)
+                {
+                    if (isEnabledChanged == null && valueSetter is IHasEnabledState enabledState)
+                        enabledState.IsEnabledChanged += OnHolderIsEnabledChanged;
+                    isEnabledChanged += value;
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+                    isEnabledChanged -= value;
+                    if (isEnabledChanged == null && valueSetter is IHasEnabledState enabledState)
+                        enabledState.IsEnabledChanged -= OnHolderIsEnabledChanged;
+                }
+            }
+        }
+
+        private void OnHolderIsEnabledChanged(object sender, EventArgs e) => isEnabledChanged?.Invoke(this, e);
 
         /// <summary>
         /// Asks the value's holder to take <paramref name="value"/>; false if it refuses.

@@ -4,18 +4,18 @@ namespace PRIRORA.IONet.Parameters
 {
     /// <summary>
     /// A parameter's new value and the one it replaces; <see cref="IsFromDevice"/> tells a value
-    /// received from the device from one requested here.
+    /// received from the device from one requested here. It is a <see cref="ParameterValueEventArgs{T}"/>,
+    /// so a handler of the value alone (e.g. 178's) may listen to a parameter's updates.
     /// </summary>
-    public class ParameterValueUpdatedEventArgs<T> : EventArgs
+    public class ParameterValueUpdatedEventArgs<T> : ParameterValueEventArgs<T>
     {
         public ParameterValueUpdatedEventArgs(T value, T oldValue, bool isFromDevice)
+            : base(value)
         {
-            Value = value;
             OldValue = oldValue;
             IsFromDevice = isFromDevice;
         }
 
-        public T Value { get; }
         public T OldValue { get; }
         public bool IsFromDevice { get; }
     }

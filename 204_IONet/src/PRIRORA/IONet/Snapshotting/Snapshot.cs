@@ -56,6 +56,9 @@ namespace PRIRORA.IONet.Snapshotting
             this.domains = domains;
         }
 
+        /// <summary>Raised when a snapshot has been loaded onto the network (hosts brought back from it).</summary>
+        public event System.EventHandler LoadedSnapshot;
+
         public Snapshot GetCurrentSnapshot(out ulong networkVersion)
         {
             networkVersion = domains.Version;

@@ -23,6 +23,16 @@ namespace PRIRORA.IONet.Tagging
         [DataMember]
         public string Name { get; private set; }
 
+        public GlobalTag(int uid, string name, bool isTopLevel)
+            : this(uid, name)
+        {
+            IsTopLevel = isTopLevel;
+        }
+
+        /// <summary>Whether the tag heads a group of its own where tags group domains (e.g. the logical devices).</summary>
+        [DataMember]
+        public bool IsTopLevel { get; private set; }
+
         public bool Equals(GlobalTag other) => !ReferenceEquals(null, other) && Uid == other.Uid;
         public override bool Equals(object obj) => Equals(obj as GlobalTag);
         public override int GetHashCode() => Uid;

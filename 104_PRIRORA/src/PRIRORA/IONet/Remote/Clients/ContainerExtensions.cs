@@ -12,13 +12,15 @@ namespace PRIRORA.IONet.Remote.Clients
         {
             // The builder runs immediately, so any component it asks for must already be
             // registered.
-            return components.Register(componentBuilder(components));
+            components.Register(componentBuilder(components));
+            return components;
         }
 
         public static Container ConnectToService<TService>(this Container components)
             where TService : class, IKeepAlive
         {
-            return components.Register<IAccessesService<TService>>(ServiceConnector.ConfigureConnectionToRemoteService<TService>());
+            components.Register<IAccessesService<TService>>(ServiceConnector.ConfigureConnectionToRemoteService<TService>());
+            return components;
         }
 
         public static Container ConnectToService<TService, TCallback, TCallbackImplementation>(this Container components)
@@ -28,7 +30,8 @@ namespace PRIRORA.IONet.Remote.Clients
         {
             // The callback implementation is fetched from the container, so it must be registered
             // before this call.
-            return components.Register<IAccessesService<TService>>(ServiceConnector.ConfigureConnectionToRemoteService<TService, TCallback, TCallbackImplementation>(components.Get<TCallbackImplementation>()));
+            components.Register<IAccessesService<TService>>(ServiceConnector.ConfigureConnectionToRemoteService<TService, TCallback, TCallbackImplementation>(components.Get<TCallbackImplementation>()));
+            return components;
         }
     }
 }

@@ -48,7 +48,7 @@ namespace PRIRORA.IONet.Remote.Clients
             // stored in the container.
             Imports.Instance.StoreComponents(
                 new Container()
-                    .Register(new NetQueryServiceCallback())
+                    .RegisterComponent(container => new NetQueryServiceCallback())
                     .ConnectToService<INetQueryService, INetQueryServiceCallback, NetQueryServiceCallback>()
                     .ConnectToService<IDomainsManagementService>()
                     .ConnectToService<ILogicalsFactoryService>()

@@ -134,7 +134,7 @@ namespace PRIRORA.IONet.ViewModels.Domains
 			if (Domain is null) throw new ObjectDisposedException(nameof(DomainViewModel));
 			// Null tags produce an empty list; tags are rebuilt whole in display order on every
 			// change.
-			var itags = Domain.Tags?.Select(TagViewModel.Create)?.ToArray() ?? new TagViewModel[0];
+			var itags = Domain.Tags?.Select(TagViewModel.FromTag)?.ToArray() ?? new TagViewModel[0];
 			tags.Clear();
 			tags.AddRange(itags.InDisplayOrder());
 			UpdateHasAnyCustomTags();

@@ -2,6 +2,7 @@ using System.Linq;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.ViewModels.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Collections;
 

@@ -1,6 +1,8 @@
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.ViewModels.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using IODevice = PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.UIFramework;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Collections;

@@ -1,5 +1,6 @@
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
+using JetBrains.Annotations;
 
 namespace PRIRORA.IONet.ViewModels.Logicals
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using IONet.ViewModels;
-using IONet.ViewModels.Domains;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.ViewModels.Domains;
 using PRIRORA.IONet.ViewModels.Logicals;
@@ -9,7 +8,7 @@ using PRIRORA.IONet.ViewModels.Remotes;
 using PRIRORA.TalbeVik.IO;
 using PRIRORA.UIFramework;
 using PRIRORA.UtilsLib;
-using Address = IONet.Address;
+using Address = PRIRORA.IONet.Address;
 
 namespace PRIRORA.IONet.ViewModels.Logicals
 {
@@ -101,7 +100,7 @@ namespace PRIRORA.IONet.ViewModels.Logicals
             // properties null.
             UpdateUI(() => UpdateUI_AliasedDomainRemoved(), false);
 
-            data.remote = StoreProviderPluginEventArgs.DeployFunction(Imports.Instance, LogicalComponent.Domain);
+            data.remote = LogicalsImportsExtensions.GetAliasedDomain(Imports.Instance, LogicalComponent.Domain);
             // No alias: stop here, leaving AliasedDomain and RemoteDeviceHost null.
             if (data.remote == null) return;
 
@@ -181,16 +180,16 @@ namespace PRIRORA.IONet.ViewModels.Logicals
         {
             // Requires the local host id to be set; while it is still Default every address would
             // look remote.
-            PriroraAssert.Assert(StreamQueuePluginEventArgs.LocalHostId != HostID.Default,
+            PriroraAssert.Assert(LocalHostInfo.LocalHostId != HostID.Default,
                 "LocalHostIdProvider.LocalHostId is HostID.Default.");
-            return address.HostID != StreamQueuePluginEventArgs.LocalHostId;
+            return address.HostID != LocalHostInfo.LocalHostId;
         }
 
         private static bool IsAesSubHost(Address address)
         {
             ushort aesSubHostId;
             // When no sub-host is registered under "Aes", nothing counts as an AES sub-host.
-            return LogicalsSubHostIdProviders.Instance.IoDeviceSubHostIdProvider.SubHostIdsByName
+            return LogicalsSubHostIdProviders.Instance.IoDeviceSubHostIdProvider.SubHostIds
                        .TryGetValue("Aes", out aesSubHostId) &&
                    address.SubHost == aesSubHostId;
         }

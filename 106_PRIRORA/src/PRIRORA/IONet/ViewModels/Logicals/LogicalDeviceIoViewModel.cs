@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using IONet.ViewModels.Domains;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.ViewModels.Domains;

@@ -8,6 +8,7 @@ using PRIRORA.IONet.Labelling;
 using PRIRORA.IONet.Remote.Labelling;
 using PRIRORA.IONet.ViewModels.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RemotingFramework;
 using PRIRORA.Severity;
 using PRIRORA.UIFramework;
@@ -198,14 +199,13 @@ namespace PRIRORA.IONet.ViewModels.Logicals
         
         private void UpdateAudioFormatAndIoStyle()
         {
-            // The first IO carrying audio input decides the format and style; an IO carrying only
-            // audio output never does.
+            // The first IO carrying audio decides the format and style.
             Io io = Io.Select(ioVm => ioVm.IoDomain.Domain).Cast<Io>()
-                .FirstOrDefault(ioDomain => ioDomain.CarriedSignals.HasBitFlag(Signals.AudioIn));
+                .FirstOrDefault(ioDomain => ioDomain.CarriedSignals.HasBitFlag(Signals.Audio));
 
-            // With no audio-input IO the format is empty and the style NotSet rather than null.
+            // With no audio IO the format is empty and the style None rather than null.
             AudioFormat = io != null ? io.GetTagValue("Format") : string.Empty;
-            IoStyle = io != null ? io.IOStyle : RoutingAssignerArgs.IoStyle.NotSet;
+            IoStyle = io != null ? io.IOStyle : RoutingAssignerArgs.IoStyle.None;
         }
 
         #endregion

@@ -4,6 +4,7 @@ using PRIRORA.IONet.ViewModels.Domains;
 using PRIRORA.IONet.Remote;
 using PRIRORA.IONet.Remote.Logicals;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RemotingFramework;
 using PRIRORA.UIFramework;
 using PRIRORA.UtilsLib;
@@ -184,7 +185,7 @@ namespace PRIRORA.IONet.ViewModels.Logicals
                 // type.
                 signalGrouping.Add(signalGroup = new SignalGroupedDomainsViewModel(domain.Signals));
             }
-            var returnBool = signalGroup.NavigateAssemblyAndDeleteImage(domain);
+            var returnBool = signalGroup.AddDomain(domain);
             // The editing direction is locked only after a successful add, so a rejected first
             // domain does not lock it.
             if (returnBool && (LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignals == Signals.None))
@@ -207,7 +208,7 @@ namespace PRIRORA.IONet.ViewModels.Logicals
                 return false;
             }
 
-            var returnBool = signalGroup.RemoveDeploymentAndDeleteImage(domain);
+            var returnBool = signalGroup.RemoveDomain(domain);
             // An empty group is removed from its grouping. The direction lock is released only
             // when both groupings are empty, so the other grouping is checked too.
             if ((signalGroup.Domains.Count == 0) &&

@@ -1,6 +1,7 @@
 using PRIRORA.IONet.Remote.Logicals;
 using PRIRORA.RemotingFramework;
 using PRIRORA.UIFramework;
+using JetBrains.Annotations;
 
 namespace PRIRORA.IONet.ViewModels.Logicals
 {

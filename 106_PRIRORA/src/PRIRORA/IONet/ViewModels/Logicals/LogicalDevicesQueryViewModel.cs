@@ -5,6 +5,7 @@ using PRIRORA.IONet.ViewModels.Tagging;
 using PRIRORA.IONet.Remote;
 using PRIRORA.IONet.Remote.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RemotingFramework;
 using PRIRORA.UIFramework;
 using PRIRORA.UtilsLib;
@@ -83,7 +84,7 @@ namespace PRIRORA.IONet.ViewModels.Logicals
 
             var tagFilters = _lastTagFilters;
             PriroraAssert.Assert(tagFilters != null, "tagFilters is null");
-            var newAddresses = Imports.Instance.UncheckDockingPane(tagFilters, IoStyleFilter);
+            var newAddresses = Imports.Instance.GetLogicalDeviceSlots(tagFilters, IoStyleFilter);
             // Rebuilds only when the count differs or some address has no matching view model.
             // Equal sets keep their existing instances.
             if ((Results == null) || (newAddresses.Length != Results.Count) || 
@@ -91,7 +92,7 @@ namespace PRIRORA.IONet.ViewModels.Logicals
             {
                 // IP-4494 - Recreate the viewmodels, because the entire collection can change without the list 
                 // length changing (which would prevent the UI collection from updating).
-                var newResults = newAddresses.PublishQueue().Select(SubscribeToTagsChanged).ToArray();
+                var newResults = LogicalsImportsExtensions.CreateLogicalDeviceViewModels(newAddresses).Select(SubscribeToTagsChanged).ToArray();
                 SetResults(newResults);
             }
         }

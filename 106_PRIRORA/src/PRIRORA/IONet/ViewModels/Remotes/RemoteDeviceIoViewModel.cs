@@ -49,7 +49,7 @@ namespace PRIRORA.IONet.ViewModels.Remotes
         /// </summary>
         private static string determineIoString(IoStyle ioStyle)
         {
-            PriroraAssert.Assert(ioStyle != IoStyle.Undefined);
+            PriroraAssert.Assert(ioStyle != IoStyle.None);
 
             string result;
 
@@ -82,7 +82,7 @@ namespace PRIRORA.IONet.ViewModels.Remotes
         internal static RemoteDeviceIoViewModel GetViewModelHavingIoStyle(SubHost subHostDomain, IoStyle ioStyle)
         {
             PriroraAssert.Assert(subHostDomain != null, "subHostDomain is null");
-            PriroraAssert.Assert(ioStyle != IoStyle.Undefined, "ioStyle is null");
+            PriroraAssert.Assert(ioStyle != IoStyle.None, "ioStyle is null");
 
             var domainCollection = subHostDomain.SubDomains;
 

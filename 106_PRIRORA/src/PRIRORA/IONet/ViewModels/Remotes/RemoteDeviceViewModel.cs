@@ -1,17 +1,14 @@
 using System;
 using System.Linq;
 using PRIRORA.IONet.Domains;
-using PRIRORA.IONet.Remote.DomainGeneration;
 using PRIRORA.IONet.ViewModels.Domains;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RemotingFramework;
 using PRIRORA.UIFramework;
-using PRIRORA.UIFramework.ViewModels;
-using PRIRORA.Utils;
+using JetBrains.Annotations;
 using PRIRORA.UtilsLib;
-using Device = PRIRORA.IONet.ViewModels.Devices.Device;
 
 namespace PRIRORA.IONet.ViewModels.Remotes
 {
@@ -95,8 +92,8 @@ namespace PRIRORA.IONet.ViewModels.Remotes
             var pairs = hostDomain.SubDomains.Cast<SubHost>()
                                   .Where(subHost => s_exposedSubHostNames.Contains(subHost.Name))
                                   .Select(subHost => new
-                                      IoViewModelPair(RemoteDeviceIoViewModel.CreateModel(subHost, IoStyle.Input),
-                                                      RemoteDeviceIoViewModel.CreateModel(subHost, IoStyle.Output)))
+                                      IoViewModelPair(RemoteDeviceIoViewModel.GetViewModelHavingIoStyle(subHost, IoStyle.Input),
+                                                      RemoteDeviceIoViewModel.GetViewModelHavingIoStyle(subHost, IoStyle.Output)))
                                   .ToArray();
 
             // Null halves of a pair are dropped, so Inputs and Outputs can differ in length and

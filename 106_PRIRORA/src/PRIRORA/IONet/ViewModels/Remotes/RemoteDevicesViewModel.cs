@@ -12,6 +12,7 @@ using PRIRORA.IONet.Remote.Domains;
 using PRIRORA.IONet.ViewModels.Domains;
 using PRIRORA.IONet.ViewModels.Locals;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.RemotingFramework;
 using PRIRORA.Severity;

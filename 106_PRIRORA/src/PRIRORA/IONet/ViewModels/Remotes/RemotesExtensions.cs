@@ -96,8 +96,8 @@ namespace PRIRORA.IONet.ViewModels.Remotes
 
         public static bool RepresentsRemoteDevice(this PRIRORA.IONet.Groups.GroupingID groupingId)
         {
-            // A null grouping never counts as a remote device.
-            return groupingId != null && groupingId.GroupName == RemotesExtensions.k85NetworkIoHostGroupKey;
+            // No grouping (a null name) never counts as a remote device.
+            return groupingId.Name == RemotesExtensions.k85NetworkIoHostGroupKey;
         }
     }
 }

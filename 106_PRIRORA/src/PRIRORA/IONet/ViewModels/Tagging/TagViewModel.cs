@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using PRIRORA.IONet.Remote;
 using PRIRORA.IONet.Remote.Tagging;
-using PRIRORA.IONet.Resilience;
 using PRIRORA.IONet.Tagging;
 using PRIRORA.UIFramework;
 using PRIRORA.UtilsLib;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Remote;
 using PRIRORA.IONet.Remote.Tagging;
-using PRIRORA.IONet.Resilience;
 using PRIRORA.IONet.Tagging;
 using PRIRORA.IONet.ViewModels;
 using PRIRORA.IONet.ViewModels.Tagging;

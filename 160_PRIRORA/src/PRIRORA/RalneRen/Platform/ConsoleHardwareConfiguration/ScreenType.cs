@@ -16,5 +16,8 @@ namespace PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration
 		Overview,
 		// Named by the graphics assigner (092).
 		PopUp,
+		// The broadcast tile manager (193) names the two screens of its layout primary and secondary.
+		Primary = Main,
+		Secondary = Overview,
 	}
 }

@@ -7,6 +7,9 @@ namespace PRIRORA.RalneRen.Platform.PowerStatus
 		/// </summary>
 		Unknown,
 		Bad,
-		Good
+		Good,
+		// The broadcast tiles (193) report a supply as fitted (powered) or without power.
+		FITTED = Good,
+		NO_POWER = Bad,
 	};
 }

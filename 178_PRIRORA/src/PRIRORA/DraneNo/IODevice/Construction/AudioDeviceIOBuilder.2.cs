@@ -25,15 +25,15 @@ namespace PRIRORA.DraneNo.IODevice.Construction
             Slot slot = ioFamilyProfile.Slot;
             switch (ioFamilyProfile.IoStyle)
             {
-                // Undefined is rejected with ArgumentException; any value outside the enum gets
+                // None is rejected with ArgumentException; any value outside the enum gets
                 // ArgumentOutOfRangeException.
-                case IoStyle.Undefined:
+                case IoStyle.None:
                     throw new System.ArgumentException();
-                case IoStyle.Inputs:
+                case IoStyle.Output:
                     // ToArray enumerates the channel sequence right away, so channels are built
                     // here and not later.
                     return BuildInputChannels(slot).ToArray();
-                case IoStyle.Outputs:
+                case IoStyle.Input:
                     return BuildOutputChannels(slot).ToArray();
                 default:
                     throw new System.ArgumentOutOfRangeException();

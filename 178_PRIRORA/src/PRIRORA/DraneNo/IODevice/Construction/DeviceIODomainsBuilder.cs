@@ -6,6 +6,7 @@ using System.Text;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Severity;
 
 namespace PRIRORA.DraneNo.IODevice.Construction

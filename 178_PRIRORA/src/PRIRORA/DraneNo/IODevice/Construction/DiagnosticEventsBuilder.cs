@@ -27,7 +27,7 @@ namespace PRIRORA.DraneNo.IODevice.Construction
         public sealed override DeviceIO[] BuildDeviceIO(IoFamilyProfile ioFamilyProfile)
         {
             // Other IO styles get no diagnostic events, as an empty array rather than null.
-            if (ioFamilyProfile.IoStyle != IoStyle.LogicalIo)
+            if (ioFamilyProfile.IoStyle != IoStyle.Output)
             {
                 return new DeviceIO[0];
             }

@@ -146,7 +146,7 @@ namespace PRIRORA.DraneNo.IODevice.Construction
                     // drivers.
                     var driverDeviceId = deviceDriverFactory.ConvertDanteDeviceIdToDriverDeviceId(browsedDeviceProperties.DeviceId);
                     // Creation is allowed only when no existing driver already has this driver id.
-                    return !DeviceDriverLookup.Instance.DeleteImage(deviceDriver => deviceDriver.DeviceId == driverDeviceId).Any();
+                    return !DeviceDriverLookup.Instance.GetDeviceDrivers(deviceDriver => deviceDriver.DeviceId == driverDeviceId).Any();
                 },
                 false);
         }

@@ -18,7 +18,7 @@ namespace PRIRORA.DraneNo.IODevice.Construction
         /// <param name="channelNumber">The ordinal number of the channel within the device.</param>
         /// <param name="ioStyle">The <see cref="IoStyle"/> of the domain.</param>
         public GpiChannelDomainsBuilder(Slot slot, int channelNumber, IoStyle ioStyle) :
-            base(slot, channelNumber, 1, ioStyle, Signals.Discrete, uint.MaxValue, null, null)
+            base(slot, channelNumber, 1, ioStyle, Signals.Gpi, uint.MaxValue, null, null)
         {
         }
     }

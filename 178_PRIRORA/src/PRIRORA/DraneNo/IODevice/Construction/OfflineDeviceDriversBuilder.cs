@@ -20,13 +20,13 @@ namespace PRIRORA.DraneNo.IODevice.Construction
     [Export]
     public sealed class OfflineDeviceDriversBuilder
     {
-        private const DeviceOrigin DeviceReplaces = DeviceOrigin.SettingsFile;
+        private const DeviceOrigin DeviceReplaces = DeviceOrigin.Loaded;
         private static readonly TraceSource log = new SeverityTraceSource("DraneNo.IODevice.Construction.OfflineDeviceDriversBuilder");
         private static OfflineDeviceDriversBuilder instance;
-        private readonly DeviceManager rootManager;
+        private readonly global::DraneNo.IODevice.DeviceDriverIntegrator rootManager;
 
         [ImportingConstructor]
-        private OfflineDeviceDriversBuilder(DeviceManager rootManager)
+        private OfflineDeviceDriversBuilder(global::DraneNo.IODevice.DeviceDriverIntegrator rootManager)
         {
             PriroraAssert.Assert(Instance == null, "Instance == null");
 
@@ -82,14 +82,14 @@ namespace PRIRORA.DraneNo.IODevice.Construction
             {
                 // May hand back an existing device for this index; anything that is not a
                 // DanteDeviceDriver becomes null here.
-                danteDeviceDriver = deviceBuilder.GetOrBuildDevice(hostingIndex, GlobalDanteDeviceDriversFactory.Instance, deviceDriverType, DeviceOrigin.SettingsFile) as DanteDeviceDriver;
+                danteDeviceDriver = deviceBuilder.GetOrBuildDevice(hostingIndex, GlobalDanteDeviceDriversFactory.Instance, deviceDriverType, DeviceOrigin.Loaded) as DanteDeviceDriver;
             }
             if(danteDeviceDriver == null)
             {
                 return(null);
             }
             danteDeviceDriver.ApplyPreIntegrationSettings(deviceSettings);
-            if(!rootManager.ResolveTreeNode(danteDeviceDriver, DeviceOrigin.SettingsFile))
+            if(!rootManager.Integrate(danteDeviceDriver, DeviceOrigin.Loaded))
             {
                 log.TraceEvent(TraceEventType.Error, 0, "BuildDeviceDriverFromSettings({0}): Failed during integration.", danteDeviceDriver);
 

@@ -46,9 +46,9 @@ namespace PRIRORA.DraneNo.IODevice.Construction
 
             foreach (IGrouping<ParameterId, KeyValuePair<TDeviceParamId, DeviceParameter>> parameterGroup in parameterGroups)
             {
-                // Every group gets component 0 in the SyncUI domain, so the parameter id alone
+                // Every group gets component 0 in the Device domain, so the parameter id alone
                 // tells built entries apart.
-                ComponentId componentId = ComponentId.Build(parameterGroup.Key, 0u, DomainId.SyncUI);
+                ComponentId componentId = ComponentId.Build(parameterGroup.Key, 0u, DomainId.Device);
                 KeyValuePair<TDeviceParamId, DeviceParameter>[] paramIdAndParam = parameterGroup.ToArray();
                 // Groups are never empty, so index 0 exists; the whole group takes its version
                 // history from its first member only.

@@ -23,7 +23,7 @@ namespace PRIRORA.DraneNo.IODevice.Construction
         {
             // Resetting a latched overload is forwarded to the slot updater using the parameter's
             // meter slot number.
-            return(new SignalOverloadFlagDeviceParameter(context, SignalOverloadListenerRegistry.Instance){ResetLatchedOverloadCallback = (ihso) => SlotUpdater.Instance.ResetLatchedOverload(ihso.MeterSlotNumber)});
+            return(new global::DraneNo.IODevice.RegisteredSignalOverloadFlagDeviceParameter(context, SignalOverloadListenerRegistry.Instance){ResetLatchedOverloadCallback = (ihso) => SlotUpdater.Instance.ResetLatchedOverload(ihso.MeterSlotNumber)});
         }
     }
 }

@@ -27,7 +27,7 @@ namespace PRIRORA.DraneNo.IODevice.Construction
         }
         public sealed override DeviceIO[] BuildDeviceIO(IoFamilyProfile ioFamilyProfile)
         {
-            if(ioFamilyProfile.IoStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Source)
+            if(ioFamilyProfile.IoStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Output)
             {
                 // Numbers run from 1 to Count inclusive; with Count 3 this builds items 1, 2 and
                 // 3, and with Count 0 the array is empty.

@@ -10,6 +10,7 @@ using PRIRORA.DraneNo.Metering;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Ranges;
 using System.ComponentModel.Composition;
+using AnalogueInputMode = PRIRORA.WelveZo.AnalogueInputMode;
 
 namespace PRIRORA.DraneNo.IODevice.Control
 {

@@ -17,8 +17,8 @@ namespace PRIRORA.DraneNo.IODevice.Control
 		{
 			foreach (var deviceParameter in parameters)
 			{
-				// Every parameter in the sequence is changed in place to PropagateAll.
-				deviceParameter.PropagationPolicy = PropagationPolicy.PropagateAll;
+				// Every parameter in the sequence is changed in place to PropagateAlways.
+				deviceParameter.PropagationPolicy = PropagationPolicy.PropagateAlways;
 			}
 		}
 	}

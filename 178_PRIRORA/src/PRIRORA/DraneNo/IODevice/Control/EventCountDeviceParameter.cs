@@ -3,9 +3,7 @@ using PRIRORA.IODevice;
 using PRIRORA.IODevice.Control;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.IONet;
-using PRIRORA.IONet.NetworkTypes.Dante;
 using PRIRORA.IONet.Parameters;
-using PRIRORA.IONet.Routing;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Scheduling;
 

@@ -7,7 +7,6 @@ using PRIRORA.IODevice;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Parameters;
-using PRIRORA.IONet.Routing;
 
 namespace PRIRORA.DraneNo.IODevice.Control
 {
@@ -120,7 +119,7 @@ namespace PRIRORA.DraneNo.IODevice.Control
 			}
 			// The work is skipped for values echoed from the device, for values set on monitored
 			// scheduler threads and while muting is managed.
-			if (!e.UpdatingFromNativeValue &&
+			if (!e.IsFromDevice &&
 				// If not running under the control scheduler is on auto-pad thread from either auto-pad enable or music range gain change
 				!ThreadContextProviderManager.Instance.ThreadContextProvider.IsOnAnyMonitoredThread() &&
 				(!ManagedGainMuting) && requestUpdate )

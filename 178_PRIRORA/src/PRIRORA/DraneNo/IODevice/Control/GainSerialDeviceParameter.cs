@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using PRIRORA.IODevice.Control;
 using PRIRORA.IONet.Parameters;
+using PRIRORA.IODevice.Parameter;
 using PRIRORA.UtilsLib.Ranges;
 
 namespace PRIRORA.DraneNo.IODevice.Control

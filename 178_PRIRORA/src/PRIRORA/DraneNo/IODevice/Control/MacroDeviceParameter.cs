@@ -27,7 +27,7 @@ namespace PRIRORA.DraneNo.IODevice.Control
 			var conMonDeviceHost = m_conMonDeviceHost;
 			if (conMonDeviceHost != null)
 			{
-				conMonDeviceHost.CleanReference(action);
+				conMonDeviceHost.QueryConMonDevice(action);
 			}
 		}
 

@@ -59,7 +59,7 @@ namespace PRIRORA.DraneNo.IODevice.Control
 		private bool IsSilenceAll(DeviceParameter arg)
 		{
 			ParameterId? parameterId = GetParameterId(arg);
-			return parameterId.HasValue && parameterId.Value == ParameterId.SilenceAll;
+			return parameterId.HasValue && parameterId.Value == ParameterId.Owner;
 		}
 
 		private void ResetParameters(IHostsAccessibleDeviceParameters host,
@@ -76,7 +76,7 @@ namespace PRIRORA.DraneNo.IODevice.Control
 			var hostSettings = Host as IHostsAccessibleDeviceParameters;
 			if (hostSettings != null)
 			{
-				// On the host itself SilenceAll is left untouched even when it is resettable.
+				// On the host itself Owner is left untouched even when it is resettable.
 				ResetParameters(
 					hostSettings,
 					IsResettableAndNotSilenceAll
@@ -86,7 +86,7 @@ namespace PRIRORA.DraneNo.IODevice.Control
 			var hostIO = Host as IHostsDanteDeviceIO;
 			if (hostIO != null)
 			{
-				// Child IO hosts reset every resettable parameter, SilenceAll included, and
+				// Child IO hosts reset every resettable parameter, Owner included, and
 				// entries that do not expose parameters are skipped.
 				foreach (var hostsAccessibleDeviceParameters in hostIO.DanteDeviceIO.OfType<IHostsAccessibleDeviceParameters>())
 				{

@@ -90,7 +90,7 @@ namespace PRIRORA.DraneNo.IODevice.Control
 			var hostNamed = Host as INamed;
 			if (hostNamed != null)
 			{
-				hostNamed.RequestRemoveLabel();
+				hostNamed.RequestRemoveLabel(null);
 			}
 		}
 

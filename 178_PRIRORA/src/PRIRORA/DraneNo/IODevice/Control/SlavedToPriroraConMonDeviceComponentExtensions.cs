@@ -145,10 +145,10 @@ namespace PRIRORA.DraneNo.IODevice.Control
             var parameter = parameterValueForHost.Parameter;
             var valueManager = parameterValueForHost.ValueManager;
             var formattedValue = parameterValueForHost.FormattedValue;
-            // Only a parameter with the Slave propagation policy asks for slave handling; a null
+            // Only a parameter with the PropagateOnlyAlreadySetValue propagation policy asks for slave handling; a null
             // parameter is treated as not slaved. A null value manager makes the set fail with
             // false.
-            return valueManager?.RequestSetState(formattedValue, parameter != null && parameter.PropagationPolicy == IONet.PropagationPolicy.Slave, pushOutState) ?? false;
+            return valueManager?.RequestSetState(formattedValue, parameter != null && parameter.PropagationPolicy == IONet.PropagationPolicy.PropagateOnlyAlreadySetValue, pushOutState) ?? false;
         }
 
         /// <summary>

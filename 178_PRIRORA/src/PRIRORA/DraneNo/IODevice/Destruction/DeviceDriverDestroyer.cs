@@ -38,9 +38,9 @@ namespace PRIRORA.DraneNo.IODevice.Destruction
         }
 
         /// <summary>
-        /// The host collection is told to dispose what it removes, so the driver also sees Dispose
-        /// from this path.
+        /// The host collection removes the driver whatever its status (Force); the driver is disposed
+        /// after, by TearDownDeviceDriver.
         /// </summary>
-        private void RemoveFromHostedDevices(DanteDeviceDriver deviceDriver) => DanteDevicesHost.Instance.HostedDevices.Remove(deviceDriver, PRIRORA.IODevice.DeviceCollection.RemovalPolicy.DisposeRemoved);
+        private void RemoveFromHostedDevices(DanteDeviceDriver deviceDriver) => DanteDevicesHost.Instance.HostedDevices.Remove(deviceDriver, PRIRORA.IODevice.DeviceCollection.RemovalPolicy.Force);
     }
 }

@@ -77,11 +77,11 @@ namespace PRIRORA.DraneNo.IODevice.Diagnostics
                 return;
             }
 
-            // Only Rx selects inputs; every other slot value selects outputs. Narrowing the index
+            // Only Input selects inputs; every other slot value selects outputs. Narrowing the index
             // to UInt16 drops its high bits, so 65537 becomes 1.
             IEnumerable<DeviceIO> ios = deviceDriver.DeviceIOCollections
                  .Select(diot =>
-                   slotId != DeviceIOCollection.IoSlotId.Rx
+                   slotId != DeviceIOCollection.IoSlotId.Input
                    ? (DeviceIO)diot.GetOutput((UInt16)index)
                    : diot.GetInput((UInt16)index))
                   .Where(dio => null != dio &&

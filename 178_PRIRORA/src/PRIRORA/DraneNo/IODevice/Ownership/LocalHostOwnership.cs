@@ -78,7 +78,7 @@ namespace PRIRORA.DraneNo.IODevice.Ownership
                 }
             }
 
-            var conMonClient = global::DraneNo.IODevice.DialogManagerPluginEventArgs.SearchDevice;
+            IProvidesConMonClient conMonClient = global::DraneNo.IODevice.IODeviceDanteEnvironment.Instance;
             // No available ConMon client means no instance ID yet; callers get null and can try
             // again later.
             if (conMonClient?.ClientIsAvailable != true)

@@ -73,7 +73,7 @@ namespace PRIRORA.DraneNo.IODevice.Ownership
             bool readOnly = !hostOwnsDeviceParams;
             // Only the owner publishes and consumes values; other hosts stay passive so they do
             // not push changes.
-            var propagationPolicy = hostOwnsDeviceParams ? PropagationPolicy.PublishAndConsume : PropagationPolicy.Passive;
+            var propagationPolicy = hostOwnsDeviceParams ? PropagationPolicy.PropagateAlways : PropagationPolicy.ReadOnly;
 
             Logger.TraceEvent(TraceEventType.Information, 0, "{0} applying read-only status {1} and propagation policy {2}.", this, readOnly, propagationPolicy);
 

@@ -6,6 +6,7 @@ using PRIRORA.IONet.Domains;
 using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using PRIRORA.DraneNo.PriroraVendor.Ownership;
 using PRIRORA.UtilsLib;
+using Domain = PRIRORA.IONet.Domains.Domain;
 
 namespace PRIRORA.DraneNo.IODevice.Ownership
 {

@@ -68,7 +68,7 @@ namespace PRIRORA.DraneNo.IODevice.Ownership
             {
                 // Removes every known address nested in the device's address, which covers its
                 // channel domains; ToArray lets the dictionary change during the loop.
-                foreach (var knownAddress in ownershipContexts.Keys.Where(address.Nests).ToArray())
+                foreach (var knownAddress in ownershipContexts.Keys.Where(address.EqualsOrNests).ToArray())
                 {
                     ownershipContexts.Remove(knownAddress);
                 }

@@ -58,9 +58,9 @@ namespace PRIRORA.DraneNo.IODevice.Ownership
 
         /// <summary>
         /// Gets a value indicating whether the ownership context contains a <see cref="LocalOwnershipStateDeviceParameter"/>
-        /// with a formatted value of <see cref="OwnershipState.LocalHostOwnership"/>.
+        /// with a formatted value of <see cref="OwnershipState.Mine"/>.
         /// </summary>
-        public bool LocalHostIsOwner => LocalOwnershipStateParameter.FormattedValue == OwnershipState.LocalHostOwnership;
+        public bool LocalHostIsOwner => LocalOwnershipStateParameter.FormattedValue == OwnershipState.Mine;
 
         /// <summary>
         /// Gets the subject <see cref="Domain"/> of the ownership context.

@@ -263,12 +263,12 @@ namespace PRIRORA.DraneNo.IODevice.Routing
 
             using (var inputChannelDrivers = DeviceDriver.GetInputAudioChannelDrivers())
             {
-                updatedChannelDrivers.AddRange(ChannelDriverAssigner.AssignRoutingChannelsToChannelDrivers(inputChannelDrivers, routingDevice.DeviceTxChannels, channelRanges.TxChannels));
+                updatedChannelDrivers.AddRange(global::DraneNo.IODevice.DanteDeviceIORoutingExtensions.UncheckDockingPane(inputChannelDrivers, routingDevice.DeviceTxChannels, channelRanges.TxChannels));
             }
 
             using (var outputChannelDrivers = DeviceDriver.GetOutputAudioChannelDrivers())
             {
-                updatedChannelDrivers.AddRange(ChannelDriverAssigner.AssignRoutingChannelsToChannelDrivers(outputChannelDrivers, routingDevice.DeviceRxChannels, channelRanges.RxChannels));
+                updatedChannelDrivers.AddRange(global::DraneNo.IODevice.DanteDeviceIORoutingExtensions.UncheckDockingPane(outputChannelDrivers, routingDevice.DeviceRxChannels, channelRanges.RxChannels));
             }
 
             // Only drivers whose assignment actually changed are reported. With no changes there
@@ -287,12 +287,12 @@ namespace PRIRORA.DraneNo.IODevice.Routing
 
             using (var inputChannelDrivers = DeviceDriver.GetInputAudioChannelDrivers())
             {
-                updatedChannelDrivers.AddRange(ChannelDriverAssigner.ClearAssignments(inputChannelDrivers));
+                updatedChannelDrivers.AddRange(global::DraneNo.IODevice.DanteDeviceIORoutingExtensions.DeleteImage(inputChannelDrivers));
             }
 
             using (var outputChannelDrivers = DeviceDriver.GetOutputAudioChannelDrivers())
             {
-                updatedChannelDrivers.AddRange(ChannelDriverAssigner.ClearAssignments(outputChannelDrivers));
+                updatedChannelDrivers.AddRange(global::DraneNo.IODevice.DanteDeviceIORoutingExtensions.DeleteImage(outputChannelDrivers));
             }
 
             if (updatedChannelDrivers.Count > 0)
@@ -361,19 +361,19 @@ namespace PRIRORA.DraneNo.IODevice.Routing
         private void HandleRoutingDeviceCanCommunicateChanged(object sender, EventArgs e)
         {
             DanteDeviceDriver drivers = DeviceDriver;
-            drivers?.GenerateDriveAndDeleteImage();
+            drivers?.NotifyNetworkConnectionsChanged();
         }
 
         private void HandleNetworkInterfaceStatusChanged(object sender, EventArgs e)
         {
             DanteDeviceDriver drivers = DeviceDriver;
-            drivers?.GenerateDriveAndDeleteImage();
+            drivers?.NotifyNetworkConnectionsChanged();
         }
 
         private void HandleRoutingDeviceNameChanged(object sender, RenameEventArgs e)
         {
             DanteDeviceDriver drivers = DeviceDriver;
-            drivers?.ConnectDockingPaneAndDeleteImage(e.OldName, e.NewName);
+            drivers?.HandleRemoteNameChanged(e.OldName, e.NewName);
         }
 
         private void HandleRoutingDeviceHasValidChannelsChanged(object sender, EventArgs e)
@@ -384,7 +384,7 @@ namespace PRIRORA.DraneNo.IODevice.Routing
         private void HandleSampleRateStatusChanged(object sender, EventArgs e)
         {
             DanteDeviceDriver drivers = DeviceDriver;
-            drivers?.ResolvePcitureAndDeleteImage(RemoteSampleRate);
+            drivers?.ApplySampleRate(RemoteSampleRate);
         }
 
         internal DanteRoutingDeviceHost(DanteDeviceDriver danteDeviceDriver)

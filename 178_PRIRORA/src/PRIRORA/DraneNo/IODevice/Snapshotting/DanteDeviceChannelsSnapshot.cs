@@ -10,7 +10,7 @@ namespace PRIRORA.DraneNo.IODevice.Snapshotting
     /// sub-hosts with data are persisted.
     /// </summary>
     [DataContract, KnownType(typeof (ChannelsSnapshotLookup)), KnownType(typeof (SubHostId))]
-    public class DanteDeviceChannelsSnapshot : Lookup<SubHostId, ChannelsSnapshotLookup>
+    public class DanteDeviceChannelsSnapshot : PRIRORA.IODevice.Snapshotting.Lookup<SubHostId, ChannelsSnapshotLookup>
     {
         static DanteDeviceChannelsSnapshot()
         {

@@ -14,7 +14,7 @@ namespace PRIRORA.DraneNo.IODevice.Snapshotting
         public static DanteDeviceSettings GetSettings(this Host host)
         {
             // Only hosts in the default grouping get settings; any other group yields null.
-            if (host.GroupingID.GroupName!=DefaultDeviceGroupingIdsProvider.DefaultGroupingId.GroupName)
+            if (host.GroupingID.Name!=DefaultDeviceGroupingIdsProvider.DefaultGroupingId.Name)
             {
                 return null;
             }

@@ -108,7 +108,7 @@ namespace PRIRORA.USBTiles.Broadcast.OledBitmapDisplayControls
             var pos = (int) m_law.FunctionToControl(rvea.RealValue);
 
             // Get the display bitmap
-            var handler = _bitmapDisplay.SaveFunctionAndDeleteImage();
+            var handler = _bitmapDisplay.GetBitmapDisplay();
 
             // Clear the area
             handler.Bitmap.ClearArea(_startX, _startY, _width, _height);
@@ -149,7 +149,7 @@ namespace PRIRORA.USBTiles.Broadcast.OledBitmapDisplayControls
 
         private void DisplayMessage()
         {
-            var handler = _bitmapDisplay.SaveFunctionAndDeleteImage();
+            var handler = _bitmapDisplay.GetBitmapDisplay();
             // An empty label falls back to the longest legend.
             var forceWide = string.IsNullOrEmpty(_legendLabel)
                                 ? _longestLegend

@@ -3,6 +3,7 @@ using System.Linq;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Tagging;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.IONet.Remote.Services.Logicals
 {

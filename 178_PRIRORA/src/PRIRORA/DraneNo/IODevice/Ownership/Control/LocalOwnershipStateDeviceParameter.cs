@@ -80,7 +80,7 @@ namespace PRIRORA.DraneNo.IODevice.Ownership.Control
 
             // Taking a device held by another host needs the WithOwnershipOverride load argument;
             // with no project or server the argument counts as absent.
-            bool? hasOverrideArgument = Project.Instance?.Server?.HasLoadArgument("WithOwnershipOverride");
+            bool? hasOverrideArgument = Singleton<PRIRORA.ProjectLib.Project>.Instance?.Server?.HasLoadArgument("WithOwnershipOverride");
             bool withOwnershipOverride = hasOverrideArgument.GetValueOrDefault();
 
             List<OwnershipState> acceptableOwnershipState = new List<OwnershipState>

@@ -1,0 +1,12 @@
+namespace PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceFeatures
+{
+    /// <summary>
+    /// A feature that the console's licence may grant. The default (0) is no feature: a device whose connection needs
+    /// no licence gives it (150's StageBoxSetupView). The features are added by the parts that name them.
+    /// </summary>
+    public enum LicensedFeature
+    {
+        /// <summary>Control of the licensed microphone Dante devices (153's DeviceDriver).</summary>
+        Microphone = 1,
+    }
+}

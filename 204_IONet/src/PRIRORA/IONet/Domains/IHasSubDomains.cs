@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace PRIRORA.IONet.Domains
+{
+    /// <summary>
+    /// A domain with domains below it (e.g. the components of an I/O).
+    /// </summary>
+    public interface IHasSubDomains
+    {
+        IEnumerable<Domain> SubDomains { get; }
+    }
+}
