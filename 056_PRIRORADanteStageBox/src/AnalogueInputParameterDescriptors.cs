@@ -45,7 +45,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Muted state (bool)
         /// </summary>
-        [ParameterId(ParameterId.Mute)]
+        [ParameterId(ParameterId.InputMute)]
         [SubjectToOwnership]
         [Snapshotted]
         [Colour(LedColourType.Bright)]
@@ -54,7 +54,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Mic or line mode state (bool)
         /// </summary>
-        [ParameterId(ParameterId.MicLine)]
+        [ParameterId(ParameterId.AnalogueInputMode)]
         [SubjectToOwnership]
         [ReadOnlyDuringAudition]
         [Snapshotted]
@@ -85,7 +85,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Phantom power on or off
         /// </summary>
-        [ParameterId(ParameterId.PhantomPower)]
+        [ParameterId(ParameterId.PhantomPowerState)]
         [SubjectToOwnership]
         [Snapshotted]
         [MicModeOnly]
@@ -95,7 +95,7 @@ namespace PRIRORA.DanteStageBox
         /// Pad On or off
         /// This property is only accessible when the device is in mic mode.
         /// </summary>
-        [ParameterId(ParameterId.Pad)]
+        [ParameterId(ParameterId.PadState)]
         [SubjectToOwnership]
         [Snapshotted]
         [ReadOnlyDuringAudition]
@@ -123,7 +123,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Sidechain limiter in or not.
         /// </summary>
-        [ParameterId(ParameterId.LimiterIn)]
+        [ParameterId(ParameterId.LimiterEnable)]
         [SubjectToOwnership]
         [Snapshotted]
         [VersionOneStageBoxFeature]
@@ -140,7 +140,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Displays the attention LED, colour is set to parameter value
         /// </summary>
-        [ParameterId(ParameterId.Attention)]
+        [ParameterId(ParameterId.InputAttention)]
         [Colour(LedColourType.Dim)]
         Attention,
         
@@ -148,7 +148,7 @@ namespace PRIRORA.DanteStageBox
         /// Puts the channel into audition mode
         /// This property is only accessible when the device is in mic mode.
         /// </summary>
-        [ParameterId(ParameterId.Audition)]
+        [ParameterId(ParameterId.AuditionState)]
         [SubjectToOwnership]
         [Colour(LedColourType.Dim)]
         [MicModeOnly]
@@ -159,7 +159,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Device owner name
         /// </summary>
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [VersionOneStageBoxFeature]
         OwnerName,
 
@@ -167,7 +167,7 @@ namespace PRIRORA.DanteStageBox
         /// Device local ownership status
         /// </summary>
         [ProvidesLocalOwnershipState]
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [Snapshotted]
         [ReadOnlyDuringAudition]
         [VersionOneStageBoxFeature]
@@ -176,7 +176,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Microphone gain compensation position
         /// </summary>
-        [ParameterId(ParameterId.GainCompensationPoint)]
+        [ParameterId(ParameterId.MicCompensation)]
         [SubjectToOwnership]
         [MicGainCompensationRange]
         [VersionOneStageBoxFeature]
@@ -194,7 +194,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// If gain compensation is engaged, the extra trim applied above the operating level
         /// </summary>
-        [ParameterId(ParameterId.GainCompensationTrim)]
+        [ParameterId(ParameterId.MicTrim)]
         [GainCompensatingTrimRange]
         [GainCompensationNullOffset(10f)]
         [ReadOnly(true)]
@@ -204,7 +204,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Line gain compensation position
         /// </summary>
-        [ParameterId(ParameterId.LineGainCompensationPoint)]
+        [ParameterId(ParameterId.LineCompensation)]
         [SubjectToOwnership]
         [LineGainRange]
         [VersionOneStageBoxFeature]
@@ -214,7 +214,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// If gain compensation is engaged, the extra trim applied above the operating level
         /// </summary>
-        [ParameterId(ParameterId.LineGainCompensationTrim)]
+        [ParameterId(ParameterId.LineTrim)]
         [GainCompensatingTrimRange]
         [ReadOnly(true)]
         [VersionOneStageBoxFeature]
@@ -231,14 +231,14 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Indicates whether the uncompensated signal before the gain compensation is clipping
         /// </summary>
-        [ParameterId(ParameterId.UncompensatedSignalClipFlag)]
+        [ParameterId(ParameterId.AdcClip)]
         [VersionOnePointOneStageBoxFeature]
         UncompensatedSignalClipFlag,
 
         /// <summary>
         /// Indicates whether the compensated signal is clipping.
         /// </summary>
-        [ParameterId(ParameterId.CompensatedSignalClipFlag)]
+        [ParameterId(ParameterId.CompensatedInputClip)]
         [VersionOnePointOneStageBoxFeature]
         CompensatedSignalClipFlag,
     }
@@ -279,7 +279,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.Mute"/>
         /// </summary>
-        [ParameterId(ParameterId.Mute)]
+        [ParameterId(ParameterId.InputMute)]
         [ReadOnly(true)]
         [Colour(LedColourType.Bright)]
         Mute,
@@ -287,7 +287,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.Mode"/>
         /// </summary>
-        [ParameterId(ParameterId.MicLine)]
+        [ParameterId(ParameterId.AnalogueInputMode)]
         [ReadOnly(true)]
         Mode,
 
@@ -311,14 +311,14 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.PhantomPower"/>
         /// </summary>
-        [ParameterId(ParameterId.PhantomPower)]
+        [ParameterId(ParameterId.PhantomPowerState)]
         [ReadOnly(true)]
         PhantomPower,
 
         /// <summary>
         /// <see cref="AnalogueInputParameterId.Pad"/>
         /// </summary>
-        [ParameterId(ParameterId.Pad)]
+        [ParameterId(ParameterId.PadState)]
         [ReadOnly(true)]
         Pad,
 
@@ -330,7 +330,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.LimiterIn"/>
         /// </summary>
-        [ParameterId(ParameterId.LimiterIn)]
+        [ParameterId(ParameterId.LimiterEnable)]
         [ReadOnly(true)]
         LimiterIn,
 
@@ -344,7 +344,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.Attention"/>
         /// </summary>
-        [ParameterId(ParameterId.Attention)]
+        [ParameterId(ParameterId.InputAttention)]
         [Colour(LedColourType.Dim)]
         [ReadOnly(true)]
         Attention,
@@ -352,21 +352,21 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.OwnerName"/>
         /// </summary>
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         OwnerName,
 
         /// <summary>
         /// <see cref="AnalogueInputParameterId.LocalOwnership"/>
         /// </summary>
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         LocalOwnership,
 
         /// <summary>
         /// <see cref="AnalogueInputParameterId.MicGainCompensationPoint"/>
         /// </summary>
-        [ParameterId(ParameterId.GainCompensationPoint)]
+        [ParameterId(ParameterId.MicCompensation)]
         [MicGainCompensationRange]
         [ReadOnly(true)]
         MicGainCompensationPoint,
@@ -374,7 +374,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.MicGainCompensatingTrim"/>
         /// </summary>
-        [ParameterId(ParameterId.GainCompensationTrim)]
+        [ParameterId(ParameterId.MicTrim)]
         [GainCompensatingTrimRange]
         [ReadOnly(true)]
         MicGainCompensatingTrim,
@@ -382,7 +382,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.LineGainCompensationPoint"/>
         /// </summary>
-        [ParameterId(ParameterId.LineGainCompensationPoint)]
+        [ParameterId(ParameterId.LineCompensation)]
         [LineGainRange]
         [ReadOnly(true)]
         LineGainCompensationPoint,
@@ -390,7 +390,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.LineGainCompensatingTrim"/>
         /// </summary>
-        [ParameterId(ParameterId.LineGainCompensationTrim)]
+        [ParameterId(ParameterId.LineTrim)]
         [GainCompensatingTrimRange]
         [ReadOnly(true)]
         LineGainCompensatingTrim,
@@ -398,7 +398,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="AnalogueInputParameterId.CompensatedSignalClipFlag"/>
         /// </summary>
-        [ParameterId(ParameterId.CompensatedSignalClipFlag)]
+        [ParameterId(ParameterId.CompensatedInputClip)]
         [VersionOnePointOneStageBoxFeature]
         CompensatedSignalClipFlag,
     }

@@ -19,7 +19,7 @@ namespace PRIRORA.DanteStageBox
         /// </summary>
         [Snapshotted]
         [OperatingLevels]
-        [ParameterId(ParameterId.OpLevel)]
+        [ParameterId(ParameterId.OperatingLevel)]
         [SubjectToOwnership]
         OperatingLevel,
 
@@ -28,7 +28,7 @@ namespace PRIRORA.DanteStageBox
         /// </summary>
         [Snapshotted]
         [SubjectToOwnership]
-        [ParameterId(ParameterId.GlobalAutopadEnable)]
+        [ParameterId(ParameterId.AutoPadEnable)]
         AutoPadEnable,
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Display the owner name for all channels (optional feature)
         /// </summary>
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [VersionOneStageBoxFeature]
         OwnerName,
 	    
@@ -61,7 +61,7 @@ namespace PRIRORA.DanteStageBox
         /// </summary>
         [ProvidesLocalOwnershipState]
         [VersionOneStageBoxFeature]
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [Snapshotted]
         LocalOwnership,
         
@@ -125,7 +125,7 @@ namespace PRIRORA.DanteStageBox
         /// Device protect state
         /// </summary>
         [ReadOnly(true)]
-        [ParameterId(ParameterId.ProtectState)]
+        [ParameterId(ParameterId.DeviceProtect)]
         DeviceProtect,
         
         /// <summary>
@@ -144,7 +144,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="DeviceParameterId.OperatingLevel"/>
         /// </summary>
-        [ParameterId(ParameterId.OpLevel)]
+        [ParameterId(ParameterId.OperatingLevel)]
         [ReadOnly(true)]
         [OperatingLevels]
         OperatingLevel = 0,
@@ -152,7 +152,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// <see cref="DeviceParameterId.AutoPadEnable"/>
         /// </summary>
-        [ParameterId(ParameterId.GlobalAutopadEnable)]
+        [ParameterId(ParameterId.AutoPadEnable)]
         [ReadOnly(true)]
         AutoPadEnable = 1,
         
@@ -171,7 +171,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// The owner name for all channels
         /// </summary>
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         OwnerName = 4,
 	    
@@ -179,7 +179,7 @@ namespace PRIRORA.DanteStageBox
         /// Local ownership status
         /// </summary>
         [ProvidesLocalOwnershipState]
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         LocalOwnership = 5,
         
@@ -187,7 +187,7 @@ namespace PRIRORA.DanteStageBox
         /// Device protect state
         /// </summary>
         [ReadOnly(true)]
-        [ParameterId(ParameterId.ProtectState)]
+        [ParameterId(ParameterId.DeviceProtect)]
         DeviceProtect = 6,
     }
 }

@@ -17,7 +17,7 @@ namespace PRIRORA.DanteStageBox
         /// Count.
         /// </summary>
         [ReadOnly(true)]
-        [ParameterId(ParameterId.Count)]
+        [ParameterId(ParameterId.EventCount)]
         Count,
     }
 }

@@ -17,7 +17,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// GPI input port state status (current state read from hardware) (byte)
         /// </summary>
-        [ParameterId(ParameterId.Current)]
+        [ParameterId(ParameterId.GpiState)]
         [ReadOnly(true)]
         State
     }
@@ -31,7 +31,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// GPI output state setting (byte)
         /// </summary>
-        [ParameterId(ParameterId.Target)]
+        [ParameterId(ParameterId.GpoState)]
         [SubjectToOwnership]
         [Snapshotted]
         State,
@@ -40,7 +40,7 @@ namespace PRIRORA.DanteStageBox
         /// Owner Name (string)
         /// </summary>
         [VersionOneStageBoxFeature]
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         OwnerName,
 	    
@@ -48,7 +48,7 @@ namespace PRIRORA.DanteStageBox
         /// Local ownership status (bool)
         /// </summary>
         [VersionOneStageBoxFeature]
-        [ParameterId(ParameterId.EngineName)]
+        [ParameterId(ParameterId.Owner)]
         [Snapshotted]
         [ProvidesLocalOwnershipState]
         LocalOwnership,

@@ -7,5 +7,7 @@ namespace PRIRORA.Routing.Remote
     {
         NotSet,
         Single,
+        // Subjects named in full (the XY routing grid, 140).
+        FullName,
     }
 }

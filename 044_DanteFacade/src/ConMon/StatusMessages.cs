@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 
 namespace DanteFacade.ConMon
 {
@@ -20,6 +21,19 @@ namespace DanteFacade.ConMon
             Gateway = gateway ?? IPAddress.None;
             LinkSpeedMbps = linkSpeedMbps;
         }
+
+        /// <summary>An interface whose physical (MAC) address is known.</summary>
+        public NetworkInterfaceStatus(bool linkUp, IPAddress ipAddress, PhysicalAddress macAddress)
+            : this(linkUp, ipAddress)
+        {
+            MacAddress = macAddress ?? PhysicalAddress.None;
+        }
+
+        /// <summary>
+        /// The interface's physical address; <see cref="PhysicalAddress.None"/> when the device has
+        /// no physical connection on it (or it is not known).
+        /// </summary>
+        public PhysicalAddress MacAddress { get; } = PhysicalAddress.None;
 
         public bool LinkUp { get; }
 

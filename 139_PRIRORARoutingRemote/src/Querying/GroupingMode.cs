@@ -6,5 +6,9 @@ namespace PRIRORA.Routing.Remote.Querying
     public enum GroupingMode
     {
         Logical,
+        // Asked for by the routing view models (140).
+        Linear,
+        Explicit,
+        CommonPathPrefix,
     }
 }

@@ -20,7 +20,7 @@ namespace PRIRORA.SB_32_24
         Level = 3,
         LevelClipFlag = 4,
 
-        [WelveZo.ParameterId(ParameterId.Mute)]
+        [WelveZo.ParameterId(ParameterId.InputMute)]
         [SubjectToOwnership]
         [Snapshotted]
         [Colour(LedColourType.Red)]
@@ -46,13 +46,13 @@ namespace PRIRORA.SB_32_24
         LineGain = 8,
 
         [MicModeOnly]
-        [WelveZo.ParameterId(ParameterId.PhantomPower)]
+        [WelveZo.ParameterId(ParameterId.PhantomPowerState)]
         [SubjectToOwnership]
         [Snapshotted]
         PhantomPower = 9,
 
         [MicModeOnly]
-        [WelveZo.ParameterId(ParameterId.Pad)]
+        [WelveZo.ParameterId(ParameterId.PadState)]
         [SubjectToOwnership]
         [Snapshotted]
         Pad = 10,
@@ -62,14 +62,14 @@ namespace PRIRORA.SB_32_24
         [MicModeOnly]
         PadAmount = 11,
 
-        [WelveZo.ParameterId(ParameterId.Attention)]
+        [WelveZo.ParameterId(ParameterId.InputAttention)]
         [Colour(LedColourType.Green)]
         Attention = 12,
 
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         OwnerName = 13,
 
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         [ProvidesLocalOwnershipState]
         [Snapshotted]
         LocalOwnership = 14,
@@ -80,14 +80,14 @@ namespace PRIRORA.SB_32_24
         [MicGainCompensationRange]
         [SubjectToOwnership]
         [Snapshotted]
-        [WelveZo.ParameterId(ParameterId.MicGainCompensationPoint)]
+        [WelveZo.ParameterId(ParameterId.MicCompensation)]
         MicGainCompensationPoint = 15,
 
         /// <summary>
         /// The value 17 is placed ahead of ResetMicGainCompensation, which is 16; the numbers are
         /// what count, not the declaration order.
         /// </summary>
-        [WelveZo.ParameterId(ParameterId.MicGainCompensatingTrim)]
+        [WelveZo.ParameterId(ParameterId.MicTrim)]
         [ReadOnly(true)]
         [GainCompensationNullOffset(10)]
         [GainCompensatingTrimRange]
@@ -97,13 +97,13 @@ namespace PRIRORA.SB_32_24
         [GainCompensationResetter(AnalogueInputParameterId.MicGain, AnalogueInputParameterId.MicGainCompensationPoint, defaultNullOffset: 10)]
         ResetMicGainCompensation = 16,
 
-        [WelveZo.ParameterId(ParameterId.LineGainCompensationPoint)]
+        [WelveZo.ParameterId(ParameterId.LineCompensation)]
         [LineGainRange]
         [SubjectToOwnership]
         [Snapshotted]
         LineGainCompensationPoint = 18,
 
-        [WelveZo.ParameterId(ParameterId.LineGainCompensatingTrim)]
+        [WelveZo.ParameterId(ParameterId.LineTrim)]
         [ReadOnly(true)]
         [GainCompensatingTrimRange]
         LineGainCompensatingTrim = 19,
@@ -112,10 +112,10 @@ namespace PRIRORA.SB_32_24
         [GainCompensationResetter(AnalogueInputParameterId.LineGain, AnalogueInputParameterId.LineGainCompensationPoint, defaultNullOffset: 0)]
         ResetLineGainCompensation = 20,
 
-        [WelveZo.ParameterId(ParameterId.UncompensatedSignalClipFlag)]
+        [WelveZo.ParameterId(ParameterId.AdcClip)]
         UncompensatedSignalClipFlag = 21,
 
-        [WelveZo.ParameterId(ParameterId.CompensatedSignalClipFlag)]
+        [WelveZo.ParameterId(ParameterId.CompensatedInputClip)]
         CompensatedSignalClipFlag = 22
     }
 
@@ -129,7 +129,7 @@ namespace PRIRORA.SB_32_24
         SignalClipFlag = 4,
 
         [Snapshotted]
-        [WelveZo.ParameterId(ParameterId.AnalogueOutputMute)]
+        [WelveZo.ParameterId(ParameterId.OutputMute)]
         [Colour(LedColourType.Red)]
         Mute = 5,
     }
@@ -139,12 +139,12 @@ namespace PRIRORA.SB_32_24
     {
         [SubjectToOwnership]
         [Snapshotted]
-        [WelveZo.ParameterId(ParameterId.ChannelSwitchEnable)]
+        [WelveZo.ParameterId(ParameterId.DigitalInputEnable)]
         Enable = 0,
 
         [SubjectToOwnership]
         [Snapshotted]
-        [WelveZo.ParameterId(ParameterId.ChannelSwitchSrc)]
+        [WelveZo.ParameterId(ParameterId.InputSrc)]
         SrcInput = 1,
     }
 
@@ -162,7 +162,7 @@ namespace PRIRORA.SB_32_24
         LevelClipFlag = 4,
 
         [ReadOnly(true)]
-        [WelveZo.ParameterId(ParameterId.Mute)]
+        [WelveZo.ParameterId(ParameterId.InputMute)]
         [Colour(LedColourType.Red)]
         Mute = 5,
 
@@ -182,10 +182,10 @@ namespace PRIRORA.SB_32_24
         LineGain = 8,
 
         [ReadOnly(true)]
-        [WelveZo.ParameterId(ParameterId.PhantomPower)]
+        [WelveZo.ParameterId(ParameterId.PhantomPowerState)]
         PhantomPower = 9,
 
-        [WelveZo.ParameterId(ParameterId.Pad)]
+        [WelveZo.ParameterId(ParameterId.PadState)]
         [ReadOnly(true)]
         Pad = 10,
 
@@ -193,39 +193,39 @@ namespace PRIRORA.SB_32_24
         /// Takes 11 here, where the main input enum uses 11 for PadAmount, which this enum lacks.
         /// </summary>
         [ReadOnly(true)]
-        [WelveZo.ParameterId(ParameterId.Attention)]
+        [WelveZo.ParameterId(ParameterId.InputAttention)]
         [Colour(LedColourType.Green)]
         Attention = 11,
 
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         OwnerName = 12,
 
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         LocalOwnership = 13,
 
         [ReadOnly(true)]
-        [WelveZo.ParameterId(ParameterId.MicGainCompensationPoint)]
+        [WelveZo.ParameterId(ParameterId.MicCompensation)]
         [MicGainCompensationRange]
         MicGainCompensationPoint = 14,
 
-        [WelveZo.ParameterId(ParameterId.MicGainCompensatingTrim)]
+        [WelveZo.ParameterId(ParameterId.MicTrim)]
         [ReadOnly(true)]
         [GainCompensatingTrimRange]
         MicGainCompensatingTrim = 15,
 
-        [WelveZo.ParameterId(ParameterId.LineGainCompensationPoint)]
+        [WelveZo.ParameterId(ParameterId.LineCompensation)]
         [ReadOnly(true)]
         [LineGainRange]
         LineGainCompensationPoint = 16,
 
-        [WelveZo.ParameterId(ParameterId.LineGainCompensatingTrim)]
+        [WelveZo.ParameterId(ParameterId.LineTrim)]
         [ReadOnly(true)]
         [GainCompensatingTrimRange]
         LineGainCompensatingTrim = 17,
 
-        [WelveZo.ParameterId(ParameterId.CompensatedSignalClipFlag)]
+        [WelveZo.ParameterId(ParameterId.CompensatedInputClip)]
         CompensatedSignalClipFlag = 18
     }
 
@@ -246,11 +246,11 @@ namespace PRIRORA.SB_32_24
         [ReadOnly(true)]
         AnyAttentionEngaged = 2,
 
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         OwnerName = 3,
 
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         [ProvidesLocalOwnershipState]
         LocalOwnership = 4,
@@ -295,7 +295,7 @@ namespace PRIRORA.SB_32_24
     public enum DanteModuleParameterId
     {
         [ReadOnly(true)]
-        [WelveZo.ParameterId(ParameterId.Fitted)]
+        [WelveZo.ParameterId(ParameterId.BrooklynFitted)]
         Fitted = 0,
     }
 
@@ -307,14 +307,14 @@ namespace PRIRORA.SB_32_24
     {
         [ReadOnly(true)]
         [InitialVersionFeature]
-        [WelveZo.ParameterId(ParameterId.Fitted)]
+        [WelveZo.ParameterId(ParameterId.BrooklynFitted)]
         Fitted = 0,
 
         /// <summary>
         /// Added in contract 3.0, so it is absent when talking to devices on earlier contracts.
         /// </summary>
         [VersionThreePointZeroStageBoxFeature]
-        [WelveZo.ParameterId(ParameterId.DanteSrcSlotSrcEnable)]
+        [WelveZo.ParameterId(ParameterId.DeviceSrc)]
         [SubjectToOwnership]
         SrcEnabled = 1
     }
@@ -341,12 +341,12 @@ namespace PRIRORA.SB_32_24
         AnyAttentionEngaged = 3,
 
         /// <summary>
-        /// Shares the LocalOwnership vendor id with the member below.
+        /// Shares the Owner vendor id with the member below.
         /// </summary>
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         OwnerName = 4,
 
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         [ProvidesLocalOwnershipState]
         [Snapshotted]
         LocalOwnership = 5,
@@ -381,7 +381,7 @@ namespace PRIRORA.SB_32_24
     public enum DiagnosticEventParameterId
     {
         [ReadOnly(true)]
-        [WelveZo.ParameterId(ParameterId.DiagnosticEventCount)]
+        [WelveZo.ParameterId(ParameterId.EventCount)]
         Count = 0
     }
 
@@ -400,10 +400,10 @@ namespace PRIRORA.SB_32_24
         [Colour(LedColourType.Red)]
         Mute = 5,
 
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         OwnerName = 6,
 
-        [WelveZo.ParameterId(ParameterId.LocalOwnership)]
+        [WelveZo.ParameterId(ParameterId.Owner)]
         [ProvidesLocalOwnershipState]
         [Snapshotted]
         LocalOwnership = 7

@@ -6,7 +6,6 @@ using PRIRORA.IODevice.Behaviours;
 using PRIRORA.MixedFormatStageBox.Annotations;
 using PRIRORA.NetworkTypes;
 using PRIRORA.DraneNo.PriroraVendor.Annotations;
-using PRIRORA.DraneNo.PriroraVendor.Behaviours;
 
 namespace PRIRORA.MixedFormatStageBox
 {
@@ -31,14 +30,14 @@ namespace PRIRORA.MixedFormatStageBox
         [ReadOnly(true)]
         AnySignalClipped = 1,
 
-        [ParameterId(ParameterId.OwnerName)]
+        [ParameterId(ParameterId.Owner)]
         OwnerName = 2,
 
         /// <summary>
-        /// Shares the OwnerName protocol id with OwnerName but supplies the local ownership state,
+        /// Shares the Owner protocol id with OwnerName but supplies the local ownership state,
         /// and only this one is snapshotted.
         /// </summary>
-        [Snapshotted, ParameterId(ParameterId.OwnerName), ProvidesLocalOwnershipState]
+        [Snapshotted, ParameterId(ParameterId.Owner), ProvidesLocalOwnershipState]
         LocalOwnership = 3,
 
         /// <summary>
@@ -114,19 +113,19 @@ namespace PRIRORA.MixedFormatStageBox
         Level,
         LevelClipFlag,
         
-        [ParameterId(ParameterId.MuteToggle), Snapshotted,
+        [ParameterId(ParameterId.InputMute), Snapshotted,
          SubjectToOwnership,
          Colour(LedColourType.Red)]
         Mute,
 
-        [ParameterId(ParameterId.OwnerName)]
+        [ParameterId(ParameterId.Owner)]
         OwnerName,
 
-        [ParameterId(ParameterId.OwnerName), ProvidesLocalOwnershipState,
+        [ParameterId(ParameterId.Owner), ProvidesLocalOwnershipState,
          Snapshotted]
         LocalOwnership,
         
-        [ParameterId(ParameterId.SignalClipping)]
+        [ParameterId(ParameterId.AdcClip)]
         SignalClipFlag
     }
 
@@ -151,13 +150,13 @@ namespace PRIRORA.MixedFormatStageBox
         Level,
         LevelClipFlag,
 
-        [ParameterId(ParameterId.MuteToggle), Snapshotted,
+        [ParameterId(ParameterId.InputMute), Snapshotted,
          SubjectToOwnership,
          Colour(LedColourType.Red)]
         Mute,
 
         [Snapshotted, SubjectToOwnership,
-         ProvidesAnalogueInputMode, ParameterId(ParameterId.MicMode)]
+         ProvidesAnalogueInputMode, ParameterId(ParameterId.AnalogueInputMode)]
         Mode,
 
         [ParameterId(ParameterId.MicGain), Snapshotted, SubjectToOwnership, MicGainRange,
@@ -167,10 +166,10 @@ namespace PRIRORA.MixedFormatStageBox
         /// <summary>
         /// MicModeOnly ties this setting to the mic position of Mode.
         /// </summary>
-        [ParameterId(ParameterId.Phantom), Snapshotted, SubjectToOwnership, MicModeOnly]
+        [ParameterId(ParameterId.PhantomPowerState), Snapshotted, SubjectToOwnership, MicModeOnly]
         PhantomPower,
 
-        [ParameterId(ParameterId.GainPad), Snapshotted, SubjectToOwnership, MicModeOnly]
+        [ParameterId(ParameterId.PadState), Snapshotted, SubjectToOwnership, MicModeOnly]
         Pad,
 
         /// <summary>
@@ -179,13 +178,13 @@ namespace PRIRORA.MixedFormatStageBox
         [ReadOnly(true), MicGainPadAmount, MicModeOnly]
         PadAmount,
 
-        [ParameterId(ParameterId.OwnerName)]
+        [ParameterId(ParameterId.Owner)]
         OwnerName,
 
-        [ParameterId(ParameterId.OwnerName), ProvidesLocalOwnershipState, Snapshotted]
+        [ParameterId(ParameterId.Owner), ProvidesLocalOwnershipState, Snapshotted]
         LocalOwnership,
         
-        [ParameterId(ParameterId.SignalClipping)]
+        [ParameterId(ParameterId.AdcClip)]
         SignalClipFlag
     }
 
@@ -213,7 +212,7 @@ namespace PRIRORA.MixedFormatStageBox
         Level,
         LevelClipFlag,
 
-        [ParameterId(ParameterId.MuteToggle), Snapshotted,
+        [ParameterId(ParameterId.InputMute), Snapshotted,
          SubjectToOwnership,
          Colour(LedColourType.Red)]
         Mute,
@@ -224,13 +223,13 @@ namespace PRIRORA.MixedFormatStageBox
         [ParameterId(ParameterId.LineGain), Snapshotted, SubjectToOwnership, LineGainRange]
         LineGain,
 
-        [ParameterId(ParameterId.OwnerName)]
+        [ParameterId(ParameterId.Owner)]
         OwnerName,
 
-        [ParameterId(ParameterId.OwnerName), ProvidesLocalOwnershipState, Snapshotted]
+        [ParameterId(ParameterId.Owner), ProvidesLocalOwnershipState, Snapshotted]
         LocalOwnership,
         
-        [ParameterId(ParameterId.SignalClipping)]
+        [ParameterId(ParameterId.AdcClip)]
         SignalClipFlag
     }
     #endregion Analogue Inputs
@@ -262,10 +261,10 @@ namespace PRIRORA.MixedFormatStageBox
         /// Here the clip flag comes before Mute, so Mute is 5; it is snapshotted but not subject to
         /// ownership.
         /// </summary>
-        [ParameterId(ParameterId.SignalClipping)]
+        [ParameterId(ParameterId.AdcClip)]
         SignalClipFlag,
 
-        [ParameterId(ParameterId.OutputMuteToggle), Snapshotted, Colour(LedColourType.Red)]
+        [ParameterId(ParameterId.OutputMute), Snapshotted, Colour(LedColourType.Red)]
         Mute
     }
 
@@ -279,7 +278,7 @@ namespace PRIRORA.MixedFormatStageBox
     [InitialVersionFeature]
     public enum GpioInputParameterId
     {
-        [ParameterId(ParameterId.GpioState), ReadOnly(true)]
+        [ParameterId(ParameterId.GpiState), ReadOnly(true)]
         State = 0
     }
 
@@ -293,13 +292,13 @@ namespace PRIRORA.MixedFormatStageBox
         /// Output GPIO state is ownership-checked; its OwnerName below is read-only, unlike the
         /// channel enums.
         /// </summary>
-        [Snapshotted, SubjectToOwnership, ParameterId(ParameterId.SetGpioState)]
+        [Snapshotted, SubjectToOwnership, ParameterId(ParameterId.GpoState)]
         State = 0,
 
-        [ParameterId(ParameterId.OwnerName), ReadOnly(true)]
+        [ParameterId(ParameterId.Owner), ReadOnly(true)]
         OwnerName,
 
-        [ParameterId(ParameterId.OwnerName), ProvidesLocalOwnershipState, Snapshotted]
+        [ParameterId(ParameterId.Owner), ProvidesLocalOwnershipState, Snapshotted]
         LocalOwnership
     }
 
@@ -312,7 +311,7 @@ namespace PRIRORA.MixedFormatStageBox
         /// <summary>
         /// Same State value 0 with no ownership check, for outputs that have no owner.
         /// </summary>
-        [Snapshotted, ParameterId(ParameterId.SetGpioState)]
+        [Snapshotted, ParameterId(ParameterId.GpoState)]
         State = 0
     }
 
@@ -346,15 +345,15 @@ namespace PRIRORA.MixedFormatStageBox
         SignalClipFlag,
 
         /// <summary>
-        /// Uses InputMute rather than the MuteToggle used by the analogue inputs.
+        /// Uses InputMute, the protocol id of the analogue inputs' Mute too.
         /// </summary>
         [ParameterId(ParameterId.InputMute), Snapshotted, SubjectToOwnership, Colour(LedColourType.Red)]
         Mute,
 
-        [ParameterId(ParameterId.OwnerName)]
+        [ParameterId(ParameterId.Owner)]
         OwnerName,
 
-        [ParameterId(ParameterId.OwnerName), ProvidesLocalOwnershipState, Snapshotted]
+        [ParameterId(ParameterId.Owner), ProvidesLocalOwnershipState, Snapshotted]
         LocalOwnership
     }
 
@@ -399,9 +398,9 @@ namespace PRIRORA.MixedFormatStageBox
     public enum DigitalInputPairParameterId
     {
         /// <summary>
-        /// A single selectable source per input pair, snapshotted and ownership-checked.
+        /// The input pair's SRC switch, snapshotted and ownership-checked.
         /// </summary>
-        [Snapshotted, SubjectToOwnership, ParameterId(ParameterId.DigitalInputPairSource)]
+        [Snapshotted, SubjectToOwnership, ParameterId(ParameterId.InputSrc)]
         SrcInput = 0
     }
 

@@ -48,7 +48,7 @@ namespace PRIRORA.MixedFormatStageBox
         public sealed class InitialVersionFeatureAttribute : VersionActionAttribute
         {
             public InitialVersionFeatureAttribute()
-                : base(ContractVersions.InitialVersion, VersionedAction.Include)
+                : base(ContractVersions.InitialVersion, VersionedAction.Add)
             { }
         }
     }

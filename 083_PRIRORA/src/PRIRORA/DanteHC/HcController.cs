@@ -92,10 +92,10 @@ namespace PRIRORA.DanteHC
         State,
 
         /// <summary>
-        /// Shares the GpoOwner vendor id with LocalOwnership, giving two views of the same
+        /// Shares the Owner vendor id with LocalOwnership, giving two views of the same
         /// underlying value.
         /// </summary>
-        [ParameterId(ParameterId.GpoOwner)]
+        [ParameterId(ParameterId.Owner)]
         [VersionTwoPointZeroDanteHcFeature]
         OwnerName,
 
@@ -104,7 +104,7 @@ namespace PRIRORA.DanteHC
         /// the owner's name.
         /// </summary>
         [ProvidesLocalOwnershipState]
-        [ParameterId(ParameterId.GpoOwner)]
+        [ParameterId(ParameterId.Owner)]
         [VersionTwoPointZeroDanteHcFeature]
         [Snapshotted]
         LocalOwnership

@@ -103,7 +103,11 @@ namespace PRIRORA.NetworkTypes
         // Functions of the whole Dante device set, held once by the program that hosts the devices
         // (179's recalibrate-all switch and the device health subscriptions).
         Centralised,
+        // The patch routing screen's functions (140): the current show file path and the patch file browser.
+        Dispatcher,
         // The broadcast tile manager (193): the KVM card's functions in this same program.
         Tempest = Local,
+        // The program's own assigner, where 179's ownership switches find their ownership functions.
+        Main = Local,
     }
 }

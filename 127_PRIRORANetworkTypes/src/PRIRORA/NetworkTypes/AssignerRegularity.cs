@@ -492,6 +492,11 @@ namespace PRIRORA.NetworkTypes
         Broadcast,
         Medium,
         Min,
+        // The switches that choose, per Dante device, whether its health is published over SNMP (179's
+        // IsDevicePublishingSnmpFunction); the regular is the device's.
+        SetAndClearFullUpdate,
+        // The patch routing file browser function (133 creates it, 140's patch routing screen reads it).
+        Caption,
         VeryHigh = KVM_Screen_Position,
         S1 = Strip,
         S16 = Bay,

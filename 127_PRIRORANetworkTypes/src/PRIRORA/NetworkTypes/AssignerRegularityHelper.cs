@@ -42,6 +42,9 @@ namespace PRIRORA.NetworkTypes
             // The bank regulars of the broadcast channel tile (193), 0 to 4: its bank displays are 17 + regular of its
             // 22 displays, its bank call and flag LEDs count down from 149 and 143.
             { AssignerRegularity.Broadcast, new KeyValuePair<int, int>(0, 4) },
+            // The Dante devices (host indices 0 to 65534), from 1: a device's functions have the regular of its host index + 1 (101's
+            // DeviceController, 179's health info).
+            { AssignerRegularity.DanteDevices, new KeyValuePair<int, int>(1, ushort.MaxValue) },
         };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>

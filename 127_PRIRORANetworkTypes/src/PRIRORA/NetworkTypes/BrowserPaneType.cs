@@ -8,6 +8,9 @@ namespace PRIRORA.NetworkTypes
         Navigator,
         PluginBrowser,
         FileBrowser,
+        // The two panes of the patch routing screen (140), whose names key their settings.
+        PatchRoutingMain,
+        PatchRoutingEdit,
         // The two panes of a browser as the config import/export (037) names them.
         Main = Left,
         Shadow = Right,

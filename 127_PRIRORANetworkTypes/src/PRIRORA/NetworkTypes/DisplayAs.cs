@@ -296,5 +296,9 @@ namespace PRIRORA.NetworkTypes
         QPannerBarWidth,
         // The power tile's screen stowed function (193).
         OffOn,
+        // The Dante device functions (179): a device's list of IP addresses, and the number of an
+        // ownership state.
+        StringList,
+        Numeric,
     }
 }

@@ -96,5 +96,7 @@ namespace PRIRORA.NetworkTypes
         // The keyboard and mouse emulation functions (161): a soft key's on/off, and a mouse scroll's clicks.
         Bool = Boolean,
         Scroll = 200,
+        // A plain value (179's device IP address list).
+        PlainValue = Plain,
     }
 }

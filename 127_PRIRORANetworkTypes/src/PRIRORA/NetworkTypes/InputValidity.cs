@@ -109,5 +109,11 @@ namespace PRIRORA.NetworkTypes
         // wrapper names it.
         InputRequired = Required,
         Ok = InputValid,
+        // The Dante device functions (179): input while the device is there (and online), none while
+        // it is missing; a text function that takes input; a function whose input is supported.
+        InputOutputAvailable = InputValid,
+        NoInputOutputPresent = NoHardware,
+        AcceptingInput = InputValid,
+        InputValiditySupported = InputValid,
     }
 }

@@ -80,11 +80,20 @@ namespace PRIRORA.NetworkTypes
         // functions (the hardware config rebuild).
         StandardLed = Led,
         Environment = Webserver + 1,
+        // The Dante device functions (179): the standard LED colour of the IP address list, and the
+        // single colour of the sample rate function.
+        StandardLedColour = StandardLed,
+        Mono = Environment + 1,
         // The broadcast tiles (193): the signal meter colour breaks, and the gate LED's mid level (the rose row of
         // the tile colour table).
         PURPLE = Purple,
         GREEN = Green,
         RED = Red,
         Rose = Pink,
+        // The Dante stage box (056): the dim and bright LED levels of its attention, gain and mute
+        // parameters; and the high amber of the mixed-format stage box's mic gain LED (074).
+        Dim = Mono + 1,
+        Bright,
+        AmberHigh,
     }
 }

@@ -124,5 +124,11 @@ namespace PRIRORA.NetworkTypes
         Resetting,
         // The shared monitor display (193) draws only once a prepare is flagged good.
         Good = OutputValid,
+        // The Dante device functions (179): output while the device is there, none while it is
+        // missing; a grouped ownership action display whose slave has output or has none.
+        InputOutputAvailable = OutputValid,
+        NoInputOutputPresent = NoHardware,
+        AcceptingOutput = OutputValid,
+        RejectingOutput = OutputInvalid,
     }
 }

@@ -17,6 +17,8 @@ namespace PRIRORA.NetworkTypes
         AUTO,
         Hz44100 = Rate44_1KHZ,
         _48k = Rate48KHZ,
+        // No rate yet (179's device sample rate function before a device is known).
+        NONE = None,
     }
 
     public static class SampleRateHelper

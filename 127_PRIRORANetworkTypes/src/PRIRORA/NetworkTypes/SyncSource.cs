@@ -19,5 +19,9 @@ namespace PRIRORA.NetworkTypes
         Video,
         Word,
         Wordclock,
+        /// <summary>No sync source given (e.g. a clock select with no Blacklight source).</summary>
+        Invalid,
+        /// <summary>An external clock input.</summary>
+        External,
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.IONet;
+using IODevice = PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Routing.Remote.Querying;
 using PRIRORA.Routing.ViewModels;

@@ -1,5 +1,6 @@
 using System.Linq;
 using PRIRORA.IONet;
+using IODevice = PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using PRIRORA.IONet;
+using IODevice = PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Routing.Remote.Querying;
 using PRIRORA.Routing.ViewModels;
@@ -86,7 +87,7 @@ namespace Routing.ViewModels
                 // on the same host, subhost and IO index.
                 AddressingScope addressingScope = AddressingScope.Build(
                                                                         rootResult.Nested.GetMostNestedChildren(nested => nested.Nested)
-                                                                         .Where(nested => nested.Address.Host.Equals(queryResult.Address.Host) &&
+                                                                         .Where(nested => nested.Address.HostID.Equals(queryResult.Address.HostID) &&
                                                                                           nested.Address.SubHost.Equals(queryResult.Address.SubHost) &&
                                                                                           nested.Address.IOIndex.Equals(queryResult.Address.IOIndex) &&
                                                                                           nested.Address.IsComponent)

@@ -37,6 +37,17 @@ namespace PRIRORA.RoutingEngine
         InvalidStream,
         UnknownStream,
         StreamInUse,
+        // The outcomes of Dante routing (050).
+        /// <summary>The dest to subscribe has no receive channel, or its channel no device.</summary>
+        BadDst,
+        /// <summary>The signal streamer could not configure the route (a stream of the wrong signal, or through to through).</summary>
+        ErrInternalErrorConfiguringRoute,
+        /// <summary>The route is asked of the device and will stand once the device has applied it.</summary>
+        RouteConfigureInProgress,
+        /// <summary>An address that resolves to no routable.</summary>
+        InvalidAddress,
+        /// <summary>The route was already made, but its client could not be told.</summary>
+        RouteAlreadyMadeClientUpdateFailed,
     }
 
     /// <summary>What to do when one of several routes being made fails.</summary>
@@ -46,6 +57,8 @@ namespace PRIRORA.RoutingEngine
         Abort,
         /// <summary>The route is kept even though it failed.</summary>
         PersistData,
+        /// <summary>The route stands until the device's own state replaces it (050's subscription routes).</summary>
+        ReversionRouteTransitory,
     }
 
     /// <summary>Which existing routes a new route may replace.</summary>

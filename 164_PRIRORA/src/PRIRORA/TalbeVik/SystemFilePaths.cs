@@ -33,6 +33,13 @@ namespace PRIRORA.TalbeVik {
 		public const string CsvFileSuffix = ".csv";
 		public const string HtmlFileSuffix = ".html";
 		public const string HtmFileSuffix = ".htm";
+
+		/// <summary>
+		/// The characters a project (or patch) file name may not hold beyond those the file system
+		/// refuses; the file browser's own default (the routing view models, 140, and the show file
+		/// browser, 196, name it).
+		/// </summary>
+		public const string ProjectFileNameIllegalChars = "@";
 		
 		private const string CompanyDirName = "PRIRORA";
 		/// <summary>

@@ -161,6 +161,54 @@ namespace PRIRORA.IONet
             return steps.Select((step, i) => step.Equals(other.steps[i])).All(same => same);
         }
 
+        /// <summary>The number of the IO the address reaches (or is below), from 1; 0 if it reaches no IO.</summary>
+        public ushort IOIndex => IoStep is Step io ? io.Number : (ushort)0;
+
+        /// <summary>
+        /// The number the address holds at a level: the host ID for <see cref="Qualification.None"/>,
+        /// else the number of that level's step; 0xFFFF (masked) where the address does not reach
+        /// the level.
+        /// </summary>
+        public ushort this[Qualification field]
+        {
+            get
+            {
+                if (field == Qualification.None) { return HostID.Value; }
+                return field > Qualification.None && (int)field <= steps.Length ? steps[(int)field - 1].Number : (ushort)0xFFFF;
+            }
+        }
+
+        /// <summary>
+        /// The deepest level down to which the two addresses are the same: FullyMasked when their
+        /// hosts differ, None when only their host is shared.
+        /// </summary>
+        public static Qualification LowestCommonQualification(Address a, Address b)
+        {
+            if (a.HostID != b.HostID) { return Qualification.FullyMasked; }
+            var shared = 0;
+            while (shared < a.steps.Length && shared < b.steps.Length && a.steps[shared].Equals(b.steps[shared])) { shared++; }
+            return (Qualification)shared;
+        }
+
+        /// <summary>
+        /// The address of a sub host of a host (the routing view models, 140, and the routing
+        /// engine's query services, 143, name sub hosts so).
+        /// </summary>
+        public Address(HostID hostId, ushort subHost)
+            : this(hostId, new[] { new Step(subHost, IoStyle.System) })
+        {
+        }
+
+        /// <summary>The number of the slot the address reaches (or is below), or 0 if it reaches none.</summary>
+        public ushort Slot => steps.Length > 1 ? steps[1].Number : (ushort)0;
+
+        public bool IsSlot => QualifiedTo == Qualification.Slot;
+
+        /// <summary>
+        /// True if <paramref name="other"/> lies below this address (not this address itself).
+        /// </summary>
+        public bool Nests(Address other) => EqualsOrNests(other) && !Equals(other);
+
         public static bool operator ==(Address a, Address b) => ReferenceEquals(a, b) || (!ReferenceEquals(null, a) && a.Equals(b));
         public static bool operator !=(Address a, Address b) => !(a == b);
 

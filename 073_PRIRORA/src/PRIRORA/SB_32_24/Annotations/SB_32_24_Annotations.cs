@@ -146,7 +146,7 @@ namespace PRIRORA.SB_32_24.Annotations
     public sealed class VersionThreePointZeroStageBoxFeatureAttribute : VersionActionAttribute
     {
         internal VersionThreePointZeroStageBoxFeatureAttribute()
-        : base(ContractVersions.VersionThreePointZero, VersionedAction.AddOrRetain)
+        : base(ContractVersions.VersionThreePointZero, VersionedAction.Add)
         {
         }
     }
@@ -154,7 +154,7 @@ namespace PRIRORA.SB_32_24.Annotations
     public sealed class VersionTwoPointZeroFeatureAttribute : VersionActionAttribute
     {
         public VersionTwoPointZeroFeatureAttribute()
-        : base(ContractVersions.VersionTwoPointZero, VersionedAction.AddOrRetain)
+        : base(ContractVersions.VersionTwoPointZero, VersionedAction.Add)
         {
         }
     }
@@ -186,7 +186,7 @@ namespace PRIRORA.SB_32_24.Annotations
     public sealed class InitialVersionFeatureAttribute : VersionActionAttribute
     {
         public InitialVersionFeatureAttribute()
-        : base(ContractVersions.VersionOnePointZero, VersionedAction.AddOrRetain)
+        : base(ContractVersions.VersionOnePointZero, VersionedAction.Add)
         {
         }
     }

@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes.PatchRoutingArgs
     public enum PatchRoutingCommand
     {
         // Members are added by the parts that name them.
+        // The patch routing screen's load, save as and save (140); 133's patch file browser function names
+        // the same commands Import, ExportAs and Export.
+        OpenFile,
+        SaveAs,
+        Save,
     }
 }

@@ -14,5 +14,11 @@ namespace PRIRORA.Routing.Remote
         /// </summary>
         [OperationContract]
         bool StartSession(SubjectCollection subjects, int sessionId);
+
+        /// <summary>
+        /// Ends session sessionId; nothing more is reported for it.
+        /// </summary>
+        [OperationContract]
+        void StopSession(int sessionId);
     }
 }

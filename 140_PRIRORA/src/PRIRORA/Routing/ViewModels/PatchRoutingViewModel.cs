@@ -6,6 +6,7 @@ using System.Windows.Input;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.PatchRoutingArgs;
+using PRIRORA.TalbeVik;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.TempestUtils;
 using PRIRORA.UIFramework;
@@ -44,7 +45,7 @@ namespace PRIRORA.Routing.ViewModels
             var dualPaneFileBrowser =
                 new DualPaneFileBrowserViewModel(
                     this, _fsCreator, SystemFilePaths.ProjectFileNameIllegalChars, null, true,
-                    BrowserPaneType.PatchRoutingMain, true, BrowserPaneType.PatchRoutingEdit);
+                    BrowserPaneType.PatchRoutingMain.ToString(), true, BrowserPaneType.PatchRoutingEdit.ToString());
             _fileBrowser = dualPaneFileBrowser;
             children[idx] = _fileBrowser;
 
@@ -101,7 +102,7 @@ namespace PRIRORA.Routing.ViewModels
                 AssignerRegularity.OnChange, 0, 0);
             currentShowFilePathListener.DisplayChanged += OnCurrentShowFilePathChanged;
             AssignerLib.Assigner.TheAssigner.AssignById(currentShowFilePathListener,
-                new FunctionId("CurrentShowfilePath", AssignerRegularity.Normal, 0, 0), AssignerFunctionLocation.Dispatcher);
+                new FunctionId("CurrentShowfilePath", AssignerRegularity.Regular, 0, 0), AssignerFunctionLocation.Dispatcher);
         }
 
         private void OnCurrentShowFilePathChanged(object sender, EventArgs e)
@@ -155,7 +156,7 @@ namespace PRIRORA.Routing.ViewModels
         {
             scope.BuildAssignerControl(this, "PatchRoutingAssignerControl");
             AssignerLib.Assigner.TheAssigner.AssignByName(EventAssignerControl, "PatchRoutingFileBrowserFunction", 
-                AssignerRegularity.Normal, 0, 0, AssignerFunctionLocation.Dispatcher);
+                AssignerRegularity.Caption, 0, 0, AssignerFunctionLocation.Dispatcher);
         }
 
         /// <summary>

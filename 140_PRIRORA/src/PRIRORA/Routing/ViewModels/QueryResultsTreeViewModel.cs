@@ -8,6 +8,7 @@ using Routing.ViewModels;
 using PRIRORA.DisplayUtils;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 

@@ -5,6 +5,7 @@ using System.Threading;
 using PRIRORA.DisplayUtils.Routing;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Routing.Remote.Querying;
 using PRIRORA.UIFramework;
 using PRIRORA.UtilsLib;
@@ -433,11 +434,11 @@ namespace PRIRORA.Routing.ViewModels
 
 		public bool AllChildrenAreRouted
 		{
-			get => this.HasFlag(QueryResultFlags.AllChildrenAreRouted);
+			get => this.HasFlag(QueryResultFlags.AllChildrenRouted);
 
 			internal set
 			{
-				if (this.SetFlag(QueryResultFlags.AllChildrenAreRouted, value) != true)
+				if (this.SetFlag(QueryResultFlags.AllChildrenRouted, value) != true)
 				{
 					return;
 				}
@@ -464,11 +465,11 @@ namespace PRIRORA.Routing.ViewModels
 
 		public bool AllRoutesInAreLocal
 		{
-			get => this.HasFlag(QueryResultFlags.AllRoutesInAreLocal);
+			get => this.HasFlag(QueryResultFlags.AllInRouteClientsAreLocal);
 
 			set
 			{
-				if (this.SetFlag(QueryResultFlags.AllRoutesInAreLocal, value) == true)
+				if (this.SetFlag(QueryResultFlags.AllInRouteClientsAreLocal, value) == true)
 				{
 					this.OnPropertyChanged("AllRoutesInAreLocal");
 				}

@@ -47,6 +47,21 @@ namespace PRIRORA.RoutingEngine.IO
                     assignments[new TerminalSlot(terminal, checked((short)slot++))] = routable;
                 }
             }
+
+            OnItemsRegistered(terminal, routables);
+        }
+
+        /// <summary>
+        /// Raised after slots of a terminal are assigned, with each routable at the address of the
+        /// terminal's host (050's routes reinitialiser listens).
+        /// </summary>
+        public event EventHandler<PRIRORA.IONet.RegistrationEventArgs<AddressedRoutables<TRoutable>>> ItemsRegistered;
+
+        private void OnItemsRegistered(Terminal terminal, IEnumerable<TRoutable> routables)
+        {
+            var hostAddress = new PRIRORA.IONet.Address(terminal.HostID);
+            var registered = new AddressedRoutables<TRoutable>(routables.Select(routable => new AddressedRoutable<TRoutable>(routable, hostAddress)).ToArray());
+            ItemsRegistered?.Invoke(this, new PRIRORA.IONet.RegistrationEventArgs<AddressedRoutables<TRoutable>>(registered));
         }
 
         /// <summary>The routable assigned to the slot, or null.</summary>

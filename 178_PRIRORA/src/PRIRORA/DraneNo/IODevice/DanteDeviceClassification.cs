@@ -33,6 +33,16 @@ namespace PRIRORA.DraneNo.IODevice
         }
 
         /// <summary>
+        /// The name a device of this classification goes by when it has no name of its own (the
+        /// Prirora models' classifications name theirs); none by default.
+        /// </summary>
+        [CanBeNull]
+        public virtual string DefaultName
+        {
+            get { return null; }
+        }
+
+        /// <summary>
         /// A classification with no model ids counts as generic.
         /// </summary>
         public virtual bool IsGeneric

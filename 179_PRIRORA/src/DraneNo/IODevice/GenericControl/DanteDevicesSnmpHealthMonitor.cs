@@ -228,7 +228,7 @@ namespace DraneNo.IODevice.GenericControl
         {
             var myLevel = Singleton<Interp>.Instance.FindOrAddLevel("DanteDeviceSnmp", "Diagnostics for Dante Device SNMP.");
             // The diagnostics command toggles publishing for every existing health info entry.
-            myLevel.AddCmd(new PluginEventArgsAssistantService(UpdateEnable).Cmd);
+            myLevel.AddCmd(new SetAllDevicesPublishingSnmpCommand(UpdateEnable).Cmd);
         }
 
         /// <summary>

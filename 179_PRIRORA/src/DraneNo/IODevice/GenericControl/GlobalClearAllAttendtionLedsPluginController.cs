@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.GenericControl;
@@ -35,7 +36,7 @@ namespace DraneNo.IODevice.GenericControl
         /// <summary>
         /// The controller that was initialised—responsible for the Dante device specific operations.
         /// </summary>
-        [CanBeNull] private SymbolLayoutPluginEventArgs controller;
+        [CanBeNull] private DanteDevicesMonitor controller;
 
         /// <summary>
         /// private constructor for singleton behaviour
@@ -67,7 +68,7 @@ namespace DraneNo.IODevice.GenericControl
         /// <param name="controller">
         /// The controller to take ownership of.
         /// </param>
-        internal void PublishQueue(SymbolLayoutPluginEventArgs controller)
+        internal void PublishQueue(DanteDevicesMonitor controller)
         {
             // Only one controller may be attached; a second call would subscribe the integration
             // handler a second time and register devices twice.

@@ -12,6 +12,9 @@ namespace PRIRORA.IONet.Connections
     {
         private readonly Dictionary<ConnectionID, Connection> connections = new Dictionary<ConnectionID, Connection>();
 
+        /// <summary>The terminals that devices open while they run, with their protocols.</summary>
+        public DynamicPortsRegistry DynamicPortsRegistry { get; } = new DynamicPortsRegistry();
+
         /// <summary>False if a connection with the same ID is registered.</summary>
         public bool Register(Connection connection)
         {

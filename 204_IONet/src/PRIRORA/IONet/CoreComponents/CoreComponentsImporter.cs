@@ -9,5 +9,8 @@ namespace PRIRORA.IONet.CoreComponents
     public static class CoreComponentsImporter
     {
         public static DomainsManager DomainsManager => NetManager.Instance.Domains;
+
+        /// <summary>The connections of this machine's network (181 registers its Dante terminals there).</summary>
+        public static PRIRORA.IONet.Connections.ConnectionsManager ConnectionsManager => NetManager.Instance.Connections;
     }
 }

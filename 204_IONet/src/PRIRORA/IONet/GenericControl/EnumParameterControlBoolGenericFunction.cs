@@ -21,6 +21,7 @@ namespace PRIRORA.IONet.GenericControl
         private readonly IConvertsBoolToEnum<TEnum> converter;
         private Action<TEnum> updateHardwareHandler;
         private bool showingParameterValue;
+        private TEnum? shownValue;
 
         protected EnumParameterControlBoolGenericFunction(FunctionId functionId, string[] legends, AutoSection autoSection,
                                                           IConvertsBoolToEnum<TEnum> converter, TEnum defaultValue,
@@ -70,7 +71,10 @@ namespace PRIRORA.IONet.GenericControl
 
         ParameterController IParameterControllerFunction.ParameterController { get; set; }
 
-        TEnum IParameterControllerFunction<TEnum>.CurrentValue => converter.ToEnum(CurrentBoolValue.BoolValue);
+        /// <summary>
+        /// The parameter's value the switch shows, until the switch applies a value of its own.
+        /// </summary>
+        TEnum IParameterControllerFunction<TEnum>.CurrentValue => shownValue ?? converter.ToEnum(CurrentBoolValue.BoolValue);
 
         /// <summary>
         /// Shows the parameter's value. The switch holds less than the enum (several values may read
@@ -78,6 +82,7 @@ namespace PRIRORA.IONet.GenericControl
         /// </summary>
         void IParameterControllerFunction<TEnum>.SetValue(TEnum value)
         {
+            shownValue = value;
             showingParameterValue = true;
             try
             {
@@ -100,8 +105,10 @@ namespace PRIRORA.IONet.GenericControl
         /// </summary>
         protected override void UpdateHardware()
         {
-            if (!showingParameterValue)
-                updateHardwareHandler?.Invoke(converter.ToEnum(CurrentBoolValue.BoolValue));
+            if (showingParameterValue)
+                return;
+            shownValue = null;
+            updateHardwareHandler?.Invoke(converter.ToEnum(CurrentBoolValue.BoolValue));
         }
     }
 }

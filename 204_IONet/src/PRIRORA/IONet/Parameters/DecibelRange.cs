@@ -46,6 +46,17 @@ namespace PRIRORA.IONet.Parameters
             }
         }
 
+        /// <summary>
+        /// Sets the limits to the span from <paramref name="minimumDecibels"/> to
+        /// <paramref name="maximumDecibels"/> moved by <paramref name="shiftDecibels"/> (the pad and
+        /// operating level shift of a stage box's gain range); the maximum comes first.
+        /// </summary>
+        public void Configure(float maximumDecibels, float minimumDecibels, float shiftDecibels)
+        {
+            UpperLimitDecibels = maximumDecibels + shiftDecibels;
+            LowerLimitDecibels = minimumDecibels + shiftDecibels;
+        }
+
         public event EventHandler RangeChanged;
     }
 }

@@ -9,6 +9,8 @@ namespace PRIRORA.IONet.Parameters
     {
         None,
         Device,
+        /// <summary>A Dante device's own parameters (135's MP8R driver).</summary>
+        Dante,
     }
 
     /// <summary>

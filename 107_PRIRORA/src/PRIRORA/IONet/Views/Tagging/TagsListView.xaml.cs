@@ -127,7 +127,7 @@ namespace PRIRORA.IONet.Views.Tagging
                 {
                     // A DataContext of the wrong type is traced and treated like no context, so
                     // callers only need a null check.
-                    DeploymentLayoutPluginEventArgs.TraceSource.TraceEvent(TraceEventType.Error, 0, "DataContext is {0} but expected {1}.", dataContext.GetType(), typeof(TaggingContextViewModel));
+                    ViewsTrace.Source.TraceEvent(TraceEventType.Error, 0, "DataContext is {0} but expected {1}.", dataContext.GetType(), typeof(TaggingContextViewModel));
                     return null;
                 }
 

@@ -8,5 +8,8 @@ namespace PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceFeatures
     {
         /// <summary>Control of the licensed microphone Dante devices (153's DeviceDriver).</summary>
         Microphone = 1,
+
+        /// <summary>Control of the RedNet MP8R stage box (135's Mp8rDeviceDriver): unlicensed, its parameters are read-only.</summary>
+        RedNetMp8r = 2,
     }
 }

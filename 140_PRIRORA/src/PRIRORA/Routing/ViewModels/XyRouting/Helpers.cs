@@ -44,7 +44,7 @@ namespace PRIRORA.Routing.ViewModels.XyRouting
 
         public static Address GetBlacklightVtlAddress()
         {
-            if (!blacklightVtlAddress.Equals(default(Address)))
+            if (blacklightVtlAddress != default(Address))
             {
                 return blacklightVtlAddress;
             }
@@ -56,7 +56,7 @@ namespace PRIRORA.Routing.ViewModels.XyRouting
 
         public static Address GetSignalSwitcherAddress()
         {
-            if (signalSwitcherAddress.Equals(default(Address)))
+            if (signalSwitcherAddress == default(Address))
             {
                 signalSwitcherAddress = new Address(GetLocalHostId(), SignalSwitcherSubHost);
             }

@@ -122,9 +122,9 @@ namespace PRIRORA.Routing.ViewModels.XyRouting
                                 var destination = new XyRoutingDestination(
                                     routingQueryResultViewModel, subjectXyIndex, destinationIndex++);
                                 destination.IsSelectedChanged +=
-                                    m_arrRefParentQueriesViewModel.UpdateXyRoutingAgainstNextColumnAndShuffle;
+                                    m_arrRefParentQueriesViewModel.ListRegistryAndDeleteImage;
                                 destination.ToggleRequested +=
-                                    m_arrRefParentQueriesViewModel.OnToggleXyRoutingShuffle;
+                                    m_arrRefParentQueriesViewModel.SortCommandAndDeleteImage;
                                 destinations.Add(destination);
                             }
 
@@ -251,7 +251,7 @@ namespace PRIRORA.Routing.ViewModels.XyRouting
                     results.Add(new List<XyRoutingDestination>(m_subjectToDestinationDictionary[(AddressedSubject)subject]));
                 }
             }
-            m_arrRefParentQueriesViewModel.ReduceTemplateAndUpdateQueryResultsWithoutShuffle(results);
+            m_arrRefParentQueriesViewModel.ReduceTemplateAndDeleteImage(results);
         }
         public override void RefreshSubjects(SubjectCollection subjects)
         {

@@ -33,7 +33,7 @@ namespace PRIRORA.Routing.ViewModels.XyRouting
 
             var nested = new XyRoutableDomainsViewModel[nestedResults.Length];
             for (var i = 0; i < nestedResults.Length; i++)
-                nested[i] = global::Routing.ViewModels.DockingPaneDesignerPluginEventArgs.DeleteImage(nestedResults[i], fullRoutingQueryResult);
+                nested[i] = global::Routing.ViewModels.XyRoutableDomainsViewModelFactory.Build(nestedResults[i], fullRoutingQueryResult);
 
             foreach (var xyRoutableDomainsViewModel in nested)
             {

@@ -139,7 +139,7 @@ namespace PRIRORA.Routing.ViewModels.XyRouting
 
         public IEnumerable<RoutingQueryResult> GetQueryResultsForRouting(bool exhaustive)
         {
-            ResultContext resultContext = new ResultContext(SelectedResults);
+            SelectedQueryResultsPicker resultContext = new SelectedQueryResultsPicker(SelectedResults);
             return resultContext.PickResults(new PickResultsOptions { Exhaustive = exhaustive, Routable = true, SingleRouteOnly = false });
         }
     }

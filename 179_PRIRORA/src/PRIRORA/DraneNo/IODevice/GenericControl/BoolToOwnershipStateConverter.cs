@@ -23,13 +23,13 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
     {
       switch (ownershipState)
       {
-        // Only OwnedExternal is true; the other three states all read false, so the bool-to-enum
+        // Only Mine is true; the other three states all read false, so the bool-to-enum
         // round trip is lossy.
-        case OwnershipState.OwnedExternal:
+        case OwnershipState.Mine:
           return true;
-        case OwnershipState.OwnedInternally:
-        case OwnershipState.ReleasedAutomatic:
-        case OwnershipState.ReleasedExternal:
+        case OwnershipState.Error:
+        case OwnershipState.NotOwned:
+        case OwnershipState.OwnedByOther:
           return false;
         default:
           throw new ArgumentOutOfRangeException("ownershipState");
@@ -37,14 +37,14 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
     }
 
     /// <summary>
-    /// Convert boolean status to ownership state, translating to Owned External or ReleasedAutomatic
+    /// Convert boolean status to ownership state, translating to Mine or NotOwned
     /// </summary>
     /// <param name="status"></param>
     /// <returns></returns>
     public OwnershipState ToEnum(bool status)
     {
-      // false always becomes ReleasedAutomatic, never OwnedInternally or ReleasedExternal.
-      return status ? OwnershipState.OwnedExternal : OwnershipState.ReleasedAutomatic;
+      // false always becomes NotOwned, never Error or OwnedByOther.
+      return status ? OwnershipState.Mine : OwnershipState.NotOwned;
     }
     #endregion IConvertsBoolToEnum<OwnershipState>
   }

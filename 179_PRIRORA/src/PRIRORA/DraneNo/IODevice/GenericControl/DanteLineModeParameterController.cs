@@ -1,9 +1,11 @@
 using System;
+using JetBrains.Annotations;
 using PRIRORA.WelveZo;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.IONet.GenericControl;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
+using AnalogueInputMode = PRIRORA.WelveZo.AnalogueInputMode;
 
 namespace PRIRORA.DraneNo.IODevice.GenericControl
 {

@@ -27,7 +27,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
 
         private List<SwitchDeviceParameter> GetStatusParameters(DanteDeviceDriver deviceDriver)
         {
-            var statusCollection = deviceDriver?.GetDeviceIOCollection(SubHostId.Status);
+            var statusCollection = deviceDriver?.GetDeviceIOCollection(SubHostId.Psu);
             if (statusCollection == null) return null;
 
             // Each status input gives at most one parameter whose name contains "Status"; inputs

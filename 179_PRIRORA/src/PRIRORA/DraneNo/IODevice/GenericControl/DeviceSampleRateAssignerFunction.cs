@@ -101,10 +101,10 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
                 var result
                     = sampleRateHandler.RequestSetSampleRate((uint)SampleRateHelper.Rate((sampleRateArgs.EnumValue)));
 
-                // In dynamic mode a successful request is accepted but takes effect only after a
+                // In reboot mode a successful request is accepted but takes effect only after a
                 // reboot, so the user is warned.
-                if (result == SampleRateChangeRequestResult.Success
-                    && sampleRateHandler.LatestStatus.Mode == DeviceSampleRateMode.Dynamic)
+                if (result == SampleRateChangeRequestResult.Ok
+                    && sampleRateHandler.LatestStatus.Mode == DeviceSampleRateMode.Reboot)
                 {
                     StatusBar.SendMessage(new WarningMsgEventArgs(
                         "This device must be rebooted from Dante Controller for the changes to take effect."));

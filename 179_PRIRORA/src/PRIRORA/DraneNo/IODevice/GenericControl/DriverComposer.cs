@@ -38,7 +38,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
             // Registering GetHealthData as a delegate means the data cache pulls health data on
             // demand rather than being pushed updates.
             DanteDevicesSnmpHealthMonitor snmpHealthMonitor = new DanteDevicesSnmpHealthMonitor(danteDevicesMonitor);
-            PRIRORA.UtilsLib.Singleton<PRIRORA.SystemHealthMonitor.DataCache>.Instance.RegisterLocalDataSource(PRIRORA.SystemHealthMonitor.SysHealthInfoType.DanteDevicesSnmp, new DataCache.GetDataDelegate(snmpHealthMonitor.GetHealthData));
+            PRIRORA.UtilsLib.Singleton<PRIRORA.SystemHealthMonitor.DataCache>.Instance.RegisterLocalDataSource(PRIRORA.SystemHealthMonitor.SysHealthInfoType.NetworkIOStatus, new DataCache.GetDataDelegate(snmpHealthMonitor.GetHealthData));
         }        
 
         private static void RegisterParameterControllerFactories()

@@ -118,7 +118,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
             }
         }
 
-        public GroupedLocalOwnershipStateParameterController(FunctionId functionId, AutoSection autoSection = AutoSection.NoAuto)
+        public GroupedLocalOwnershipStateParameterController(FunctionId functionId, AutoSection autoSection = AutoSection.None)
             : base(new GroupedLocalOwnershipStateGenericFunction(functionId, autoSection))
         {
             ((GroupedLocalOwnershipStateGenericFunction) GenericFunction).InitialiseMasterDisplay();

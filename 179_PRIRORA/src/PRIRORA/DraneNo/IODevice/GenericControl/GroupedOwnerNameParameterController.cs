@@ -8,6 +8,8 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.DraneNo.IODevice.GenericControl
 {
+  using PRIRORA.GenericFunctionLib;
+
   /// <summary>
   /// Owner-name controller whose master shows the owner names of its enabled slaves merged into one
   /// text.

@@ -70,12 +70,12 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
       if (IsSlave)
       {
         var newState = IsOutputEnabled;
-        // A disabled slave falls back to ReleasedAutomatic so a later re-enable does not show an
+        // A disabled slave falls back to NotOwned so a later re-enable does not show an
         // old state.
         if (!newState)
         {
           // We know we're shutting down output of this function, clear out the displayed/requested value.
-          LastDisplayedState = OwnershipState.ReleasedAutomatic;
+          LastDisplayedState = OwnershipState.NotOwned;
         }
 
         // Masters are refreshed only on a real change, because only enabled slaves count in their
@@ -117,18 +117,18 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
     }
 
     /// <summary>
-    /// No slaves gives ReleasedAutomatic; all OwnedExternal gives OwnedExternal; any
-    /// ReleasedExternal wins next; any other mix reads OwnedInternally. For example OwnedExternal
-    /// and ReleasedAutomatic give OwnedInternally.
+    /// No slaves gives NotOwned; all Mine gives Mine; any
+    /// OwnedByOther wins next; any other mix reads Error. For example Mine
+    /// and NotOwned give Error.
     /// </summary>
     private OwnershipState ComputeMasterState()
     {
       var values = SlaveStates;
-      if (values.Length == 0) return OwnershipState.ReleasedAutomatic;
+      if (values.Length == 0) return OwnershipState.NotOwned;
 
-      if (values.All(state => state == OwnershipState.OwnedExternal)) return OwnershipState.OwnedExternal;
-      if (values.Any(state => state == OwnershipState.ReleasedExternal)) return OwnershipState.ReleasedExternal;
-      return OwnershipState.OwnedInternally;
+      if (values.All(state => state == OwnershipState.Mine)) return OwnershipState.Mine;
+      if (values.Any(state => state == OwnershipState.OwnedByOther)) return OwnershipState.OwnedByOther;
+      return OwnershipState.Error;
     }
 
     private bool IsSlave => AssignerRegularityHelper.IsSlaveRegularity(Regularity);

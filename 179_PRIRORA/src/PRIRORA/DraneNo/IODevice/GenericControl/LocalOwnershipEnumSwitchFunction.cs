@@ -12,15 +12,15 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
   public class LocalOwnershipEnumSwitchFunction : EnumToSwitch<OwnershipState>
   {
     /// <summary>
-    /// Only OwnedExternal maps to the switch LED on, and the switch toggles between OwnedExternal
-    /// and ReleasedAutomatic.
+    /// Only Mine maps to the switch LED on, and the switch toggles between Mine
+    /// and NotOwned.
     /// </summary>
     public LocalOwnershipEnumSwitchFunction(FunctionId enumFunctionId, string switchFunctionName)
       : base(enumFunctionId,
         switchFunctionName,
         new[]{"OwnS", "Ownership Switch"},
-        new List<OwnershipState>{ OwnershipState.OwnedExternal, OwnershipState.ReleasedAutomatic},
-        new Dictionary<OwnershipState, LedValueEventArgs>{{ OwnershipState.OwnedExternal, LedValueEventArgs.On } },
+        new List<OwnershipState>{ OwnershipState.Mine, OwnershipState.NotOwned},
+        new Dictionary<OwnershipState, LedValueEventArgs>{{ OwnershipState.Mine, LedValueEventArgs.On } },
         AssignerFunctionLocation.Main,
         null,
         null,
@@ -42,8 +42,8 @@ namespace DraneNo.IODevice.GenericControl
 {
   using PRIRORA.DraneNo.PriroraVendor.Ownership;
   /// <summary>
-  /// Legend pairs are short then long text; ReleasedAutomatic deliberately shares the "Own" legends
-  /// with OwnedInternally.
+  /// Legend pairs are short then long text; NotOwned deliberately shares the "Own" legends
+  /// with Error.
   /// </summary>
   internal static class OwnershipStateLegends
   {
@@ -56,10 +56,10 @@ namespace DraneNo.IODevice.GenericControl
     {
       switch (state)
       {
-        case OwnershipState.ReleasedAutomatic: return ReleasedAutomaticLegends;
-        case OwnershipState.OwnedInternally: return OwnLegends;
-        case OwnershipState.ReleasedExternal: return TakeLegends;
-        case OwnershipState.OwnedExternal: return ReleaseLegends;
+        case OwnershipState.NotOwned: return ReleasedAutomaticLegends;
+        case OwnershipState.Error: return OwnLegends;
+        case OwnershipState.OwnedByOther: return TakeLegends;
+        case OwnershipState.Mine: return ReleaseLegends;
         // Any state without legends throws here, so a new OwnershipState needs an entry here.
         default: throw new System.ArgumentOutOfRangeException();
       }

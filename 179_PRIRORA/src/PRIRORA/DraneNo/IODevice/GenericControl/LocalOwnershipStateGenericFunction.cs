@@ -17,7 +17,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
   /// </summary>
   public class LocalOwnershipStateGenericFunction : EnumParameterControlBoolGenericFunction<OwnershipState>
   {
-    private const OwnershipState DefaultState = OwnershipState.ReleasedAutomatic;
+    private const OwnershipState DefaultState = OwnershipState.NotOwned;
 
     public LocalOwnershipStateGenericFunction(
       FunctionId functionId, 
@@ -41,7 +41,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
     }
 
     /// <summary>
-    /// Falls back to ReleasedAutomatic when no parameter is attached or it holds no value.
+    /// Falls back to NotOwned when no parameter is attached or it holds no value.
     /// </summary>
     public OwnershipState CurrentEnumValue
     {

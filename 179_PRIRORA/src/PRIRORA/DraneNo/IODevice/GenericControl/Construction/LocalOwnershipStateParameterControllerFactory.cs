@@ -19,13 +19,13 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Construction
         /// <inheritdoc/>
         protected override ParameterController Build(Args args)
         {
-            // Starts as Unowned until a real ownership value is set; "Own " and "Ownership" are
+            // Starts as NotOwned until a real ownership value is set; "Own " and "Ownership" are
             // the names it can be shown under.
             EnumParameterControlEnumGenericFunction<OwnershipState> pcf = new EnumParameterControlEnumGenericFunction<OwnershipState>(
                 args.FunctionId,
                 new[] { "Own ", "Ownership" },
                 default(AutoSection),
-                new EnumValueEventArgs<OwnershipState>(OwnershipState.Unowned));
+                new EnumValueEventArgs<OwnershipState>(OwnershipState.NotOwned));
 
             // The switch function is not kept here, so this line is only for what its constructor
             // does; its name is derived from the function id, e.g. "Input1" gives "Input1.Switch".

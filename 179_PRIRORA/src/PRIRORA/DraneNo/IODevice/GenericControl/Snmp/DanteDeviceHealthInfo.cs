@@ -40,7 +40,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Snmp
             int regularIndex = AssignerRegularityHelper.ToRegular(DEVICE_REGULAR, indexOnHost);
 
             this.InitFunctions(regularIndex, psuCount);
-            m_isPublishingSnmpCurValue = new ViewQueueAssistantService(regularIndex);
+            m_isPublishingSnmpCurValue = new IsDevicePublishingSnmpFunction(regularIndex);
         }
 
         private static readonly SeverityTraceSource s_Trace = new SeverityTraceSource("DanteDeviceHealthInfo", SourceLevels.Information);
@@ -75,7 +75,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Snmp
 
         public void SetIsDevicePublishingSnmpValue(bool isDevicePublishingSnmp)
         {
-            m_isPublishingSnmpCurValue.LoadProcessAndDeleteImage(isDevicePublishingSnmp);
+            m_isPublishingSnmpCurValue.SetPublishingSnmp(isDevicePublishingSnmp);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Snmp
 
             AutoEventAssignerControl deviceNameMonitor = new AutoEventAssignerControl("DeviceNameMonitor", DEVICE_REGULAR, regularIndex, 0);
             deviceNameMonitor.DisplayChanged += DeviceNameChangedEventHandler;
-            Assigner.TheAssigner.AssignByName(deviceNameMonitor, "DeviceName", DEVICE_REGULAR, regularIndex, 0, FUNCTION_LOCATION);
+            AssignerLib.Assigner.TheAssigner.AssignByName(deviceNameMonitor, "DeviceName", DEVICE_REGULAR, regularIndex, 0, FUNCTION_LOCATION);
             s_Trace.TraceEvent(TraceEventType.Verbose, 0, string.Format("Subscribing to 'DeviceName' Regular {0}", regularIndex));
 
             // The offset counts from 1, so psuCount caps how many PSU monitors are created. For
@@ -137,7 +137,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Snmp
                 {
                     AutoEventAssignerControl psuStatusMonitor = new AutoEventAssignerControl("PsuStatusMonitor", DEVICE_REGULAR, regularIndex, psuIdx);
                     psuStatusMonitor.DisplayChanged += PsuStatusChangedEventHandler;
-                    Assigner.TheAssigner.AssignByName(psuStatusMonitor, "Tempest.Psu.Status", DEVICE_REGULAR, regularIndex, psuIdx, FUNCTION_LOCATION);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(psuStatusMonitor, "Tempest.Psu.Status", DEVICE_REGULAR, regularIndex, psuIdx, FUNCTION_LOCATION);
                 }
                 idxOffset++;
                 // This trace runs even for indices that were skipped.
@@ -146,7 +146,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Snmp
 
             AutoEventAssignerControl deviceIpAddressesMonitor = new AutoEventAssignerControl("DeviceIpAddressesMonitor", DEVICE_REGULAR, regularIndex, 0);
             deviceIpAddressesMonitor.DisplayChanged += DeviceIpAddressesChangedEventHandler;
-            Assigner.TheAssigner.AssignByName(deviceIpAddressesMonitor, "DeviceIpAddresses", DEVICE_REGULAR, regularIndex, 0, FUNCTION_LOCATION);
+            AssignerLib.Assigner.TheAssigner.AssignByName(deviceIpAddressesMonitor, "DeviceIpAddresses", DEVICE_REGULAR, regularIndex, 0, FUNCTION_LOCATION);
             s_Trace.TraceEvent(TraceEventType.Verbose, 0, string.Format("Subscribing to 'DeviceIpAddresses' Regular {0}", regularIndex));
         }
 
@@ -198,17 +198,17 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Snmp
             {
                 // currently, the only time we publish a Trap is if psu has failed, and then we want to do so within a minute.
                 SysHealthStatus newValue = SysHealthStatus.Unknown;
-                // A PSU LED that is off means normal; on is an alert; any other state stays
+                // A PSU LED that is off means normal (Good); on is an alert (Bad); any other state stays
                 // Unknown.
                 if (valueEventArgs.LedStatus == LedStatus.Off)
                 {
-                    newValue = SysHealthStatus.Information;
+                    newValue = SysHealthStatus.Good;
                 }
                 else if (valueEventArgs.LedStatus == LedStatus.On)
                 {
                     // Usually if your lights are on, something's wrong, it's on DC but not AC perhaps, e.g. if it's off AC, then it's "on" DC anyway.
                     // so we'll consider that an alert condition.
-                    newValue = SysHealthStatus.Alert;
+                    newValue = SysHealthStatus.Bad;
                 }
                 else
                 {
@@ -256,12 +256,12 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Snmp
                         if (i == 0)
                         {
                             // The first address maps to link 1 and the second to link 2. An empty
-                            // address is an alert; a present one is information.
-                            m_netStatus1 = string.IsNullOrEmpty(ipAddress) ? SysHealthStatus.Alert : SysHealthStatus.Information;
+                            // address is Bad; a present one is Good.
+                            m_netStatus1 = string.IsNullOrEmpty(ipAddress) ? SysHealthStatus.Bad : SysHealthStatus.Good;
                         }
                         else if (i == 1)
                         {
-                            m_netStatus2 = string.IsNullOrEmpty(ipAddress) ? SysHealthStatus.Alert : SysHealthStatus.Information;
+                            m_netStatus2 = string.IsNullOrEmpty(ipAddress) ? SysHealthStatus.Bad : SysHealthStatus.Good;
                         }
                         else
                         {
@@ -298,6 +298,6 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Snmp
         private SysHealthStatus m_psuStatus2;
         private SysHealthStatus m_netStatus1;
         private SysHealthStatus m_netStatus2;
-        private readonly ViewQueueAssistantService m_isPublishingSnmpCurValue;
+        private readonly IsDevicePublishingSnmpFunction m_isPublishingSnmpCurValue;
     }
 }

@@ -1,0 +1,18 @@
+using PRIRORA.IONet.Domains;
+
+namespace PRIRORA.IONet
+{
+    public static class AddressExtensions
+    {
+        /// <summary>
+        /// True when the host domain of the address is published and online; an unknown host
+        /// counts as offline. (Written for the build: 050's routes reinitialiser leaves routes alone
+        /// when a resource goes with its host.)
+        /// </summary>
+        public static bool IsHostOnline(this Address address)
+        {
+            Domain host = NetManager.Instance.Domains.GetDomain(new Address(address.HostID));
+            return host != null && host.NetStatus == NetworkStatus.Online;
+        }
+    }
+}
