@@ -15,6 +15,7 @@ namespace PRIRORA.NetworkTypes
         /// <summary>
         ///     The FHK Neumann KU 100 HRTF dataset.
         /// </summary>
-        [Description("FHK Neumann KU 100")] FhkNeumannKu100 = 1
+        [Description("FHK Neumann KU 100")] FhkNeumannKu100 = 1,
+        DiodeRelaxed,
     }
 }

@@ -41,6 +41,7 @@ namespace PRIRORA.NetworkTypes
         /// <summary>
         ///     3D array of 12 loudspeakers positioned at the corners of an icosahedron.
         /// </summary>
-        [Description("3D 12 (Icosahedron)")] ThreeDimRegular12 = 6
+        [Description("3D 12 (Icosahedron)")] ThreeDimRegular12 = 6,
+        Diode8SpeakerIrregular,
     }
 }

@@ -24,6 +24,7 @@ namespace PRIRORA.NetworkTypes
         ///     The preferred alternative mode - it's L &amp; R speakers can be less widely spread than other decoders by setting
         ///     AmbisonicsDecoderSpeakerPairWidth.
         /// </summary>
-        [Description("In-Phase")] InPhase = 1
+        [Description("In-Phase")] InPhase = 1,
+        Mode0NormalOps,
     }
 }

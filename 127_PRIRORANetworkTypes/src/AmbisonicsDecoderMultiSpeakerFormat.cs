@@ -45,6 +45,7 @@ namespace PRIRORA.NetworkTypes
         /// <summary>
         ///     7.1.4 channels.
         /// </summary>
-        [Description("7.1.4")] Standard714 = 7
+        [Description("7.1.4")] Standard714 = 7,
+        Cube8SpeakerCentred,
     }
 }

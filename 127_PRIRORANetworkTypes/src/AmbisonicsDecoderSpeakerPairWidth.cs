@@ -24,6 +24,7 @@ namespace PRIRORA.NetworkTypes
         /// <summary>
         ///     Higher L/R sound source coherence.
         /// </summary>
-        [Description("Wide")] Wide = 2
+        [Description("Wide")] Wide = 2,
+        Degrees90,
     }
 }

@@ -20,6 +20,7 @@ namespace PRIRORA.NetworkTypes
         /// <summary>
         ///     Wigware decoder algorithm.
         /// </summary>
-        [Description("Wigware")] Wigware = 2
+        [Description("Wigware")] Wigware = 2,
+        Panner,
     }
 }

@@ -181,11 +181,20 @@ public abstract unsafe partial class DanteApiNative
         return r == null ? 256u : r.Device == null ? 5u /* invalid state: not resolved */ : 0u;
     }
 
-    /// <summary>A resolved device answers; its channels and properties are reported as changed.</summary>
+    /// <summary>
+    /// A resolved device answers and becomes active: its state is reported, then its channels and
+    /// properties as changed.
+    /// </summary>
     public static uint dr_device_query_capabilities(dr_device* device)
     {
         uint result = Resolved(device);
-        if (result == 0) RoutingDevice(device).Notify(0x01 | 0x02 | 0x04 | 0x20);
+        if (result == 0)
+        {
+            SimRoutingDevice r = RoutingDevice(device);
+            r.State = 5;
+            r.Notify(0x80);
+            r.Notify(0x01 | 0x02 | 0x04 | 0x20);
+        }
         return result;
     }
 

@@ -399,7 +399,8 @@ public abstract unsafe partial class DanteApiNative
 
     /// <summary>
     /// A message goes to a named device that is on the network (monitoring messages may name
-    /// none); the device takes it and sends no answer here. Bodies over the limit are refused.
+    /// none); the device takes it, keeping a control message's body, and sends no answer here.
+    /// Bodies over the limit are refused.
     /// </summary>
     public static uint conmon_client_send_message(conmon_client* client, ushort channelType, sbyte* deviceName, conmon_vendor_id_t* vendorId, byte* body, ushort size)
     {
@@ -409,6 +410,14 @@ public abstract unsafe partial class DanteApiNative
         if (size > (channelType == 0 ? c.ControlMaxBodySize : c.MonitoringMaxBodySize)) return 31;
         string name = deviceName == null ? string.Empty : new string(deviceName);
         if (channelType == 0 && DanteNetwork.Find(name) == null) return 11;
+        if (channelType == 0)
+        {
+            SimControlMessage taken = new SimControlMessage { VendorId = new byte[8], Body = new byte[size] };
+            if (vendorId != null) for (int i = 0; i < 8; i++) taken.VendorId[i] = ((byte*)vendorId)[i];
+            for (int i = 0; i < size; i++) taken.Body[i] = body[i];
+            SimDevice device = DanteNetwork.Find(name);
+            lock (device.ControlMessages) device.ControlMessages.Add(taken);
+        }
         c.SentMessages++;
         return 0;
     }

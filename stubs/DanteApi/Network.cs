@@ -27,6 +27,9 @@ namespace DanteApi
         public readonly List<SimChannel> Tx = new List<SimChannel>();
         public readonly List<SimChannel> Rx = new List<SimChannel>();
 
+        /// <summary>The ConMon control messages the device has taken, oldest first.</summary>
+        public readonly List<SimControlMessage> ControlMessages = new List<SimControlMessage>();
+
         public SimChannel AddTxChannel(string name)
         {
             SimChannel channel = new SimChannel { Id = (ushort)(Tx.Count + 1), Name = name, DefaultName = name };
@@ -58,6 +61,12 @@ namespace DanteApi
         public ulong Aes67SessionId;
         public ushort Aes67Slot;
         public uint LatencyUs = 1000;
+    }
+
+    /// <summary>A ConMon control message as a device takes it: its vendor's id and its body.</summary>
+    public class SimControlMessage
+    {
+        public byte[] VendorId, Body;
     }
 
     public class SimSdp

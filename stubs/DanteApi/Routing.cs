@@ -20,7 +20,7 @@ namespace DanteApi
         public SimDevices Devices;
         public string Name;
         public SimDevice Device;
-        public int State;                  // DeviceState values: 2 resolving, 5 active
+        public int State;                  // DeviceState values: 2 resolving, 3 resolved, 5 active
         public readonly bool[] Stale = new bool[6];
         public readonly List<IntPtr> ActiveRequests = new List<IntPtr>();
         public dr_device_changed_fn Changed;
@@ -53,9 +53,10 @@ namespace DanteApi
             {
                 bool appeared = Device == null;
                 Device = device;
-                State = 5;
-                // A device that appears reports its state, properties, channels and labels.
-                Notify(appeared ? 0x80u | 0x20u | 0x01u | 0x02u | 0x04u : 0x20u);
+                if (appeared) State = 3;
+                // A device that appears is resolved and reports its state and properties; it becomes
+                // active, with its channels and labels, once its capabilities are queried.
+                Notify(appeared ? 0x80u | 0x20u : 0x20u);
             }
         }
     }
@@ -117,14 +118,14 @@ public abstract unsafe partial class DanteApiNative
         if (name == null || *name == 0) return 3;
         SimRoutingDevice r = new SimRoutingDevice { Devices = d, Name = new string(name) };
         r.Device = DanteNetwork.Find(r.Name);
-        r.State = r.Device != null ? 5 : 2;
+        r.State = r.Device != null ? 3 : 2;
         r.Handle = (dr_device*)Handles.New(r);
         r.Listener = r.OnNetwork;
         DanteNetwork.NodeChanged += r.Listener;
         d.Open.Add(r);
         *device = r.Handle;
-        // An open device that is there already reports its channels once it is set up.
-        if (r.Device != null) r.Notify(0x01 | 0x02 | 0x04);
+        // An open device that is there already is resolved; it reports its channels once its
+        // capabilities are queried.
         return 0;
     }
 

@@ -34,7 +34,8 @@ namespace DanteFacade.Tests
             protected override void RxChannelMarkStale(uint index) { }
             protected override void InvalidateAllChannels() { }
             protected override void TraceEvent(Enum level, int id, string message) { }
-            protected override void QueryCapabilities() { }
+            // A resolved device is queried for its capabilities, as the device layer does, which makes it active.
+            protected override void QueryCapabilities() => QueryCapabilities(new QueryCapabilitiesRequest());
             protected override void UpdateStaleComponent(DeviceComponentId deviceComponentId) { }
         }
 
@@ -65,7 +66,8 @@ namespace DanteFacade.Tests
                 Assert.Equal(16, device.TxChannelCount);
                 Assert.Equal(8, device.RxChannelCount);
                 Assert.Equal(2000u, device.RxProperties.DefaultLatency);
-                Assert.Equal(1u, device.ChangeFlagCount(DeviceChangeFlag.State));
+                // Resolved, then active.
+                Assert.Equal(2u, device.ChangeFlagCount(DeviceChangeFlag.State));
 
                 IntPtr handle = device.DapiResourceId;
                 device.Dispose();

@@ -30,8 +30,8 @@ namespace DanteRouting
 
             // Reached only when neither registry knows the source address; no subscription request
             // is made.
-            TraceFailure(source, Result.BadSrcAddress);
-            return Result.BadSrcAddress;
+            TraceFailure(source, Result.UnknownSource);
+            return Result.UnknownSource;
         }
 
         public static Result RouteSourceToDest(Address source, IDanteAudioDest dest)
@@ -42,20 +42,20 @@ namespace DanteRouting
             var aes67AudioSource = GetAes67AudioSource(source);
             if (aes67AudioSource != null) return RouteSourceToDest(aes67AudioSource, dest);
 
-            TraceFailure(source, Result.BadSrcAddress);
-            return Result.BadSrcAddress;
+            TraceFailure(source, Result.UnknownSource);
+            return Result.UnknownSource;
         }
 
         /// <summary>
-        /// A null destination lookup returns BadDstAddress before any subscription is attempted.
+        /// A null destination lookup returns UnknownDestination before any subscription is attempted.
         /// </summary>
         public static Result RouteSourceToDest(IDanteAudioSource source, Address dest)
         {
             var danteAudioDest = GetDanteAudioDest(dest);
             if (danteAudioDest == null)
             {
-                TraceFailure(dest, Result.BadDstAddress);
-                return Result.BadDstAddress;
+                TraceFailure(dest, Result.UnknownDestination);
+                return Result.UnknownDestination;
             }
 
             return RouteSourceToDest(source, danteAudioDest);
@@ -66,8 +66,8 @@ namespace DanteRouting
             var danteAudioDest = GetDanteAudioDest(dest);
             if (danteAudioDest == null)
             {
-                TraceFailure(dest, Result.BadDstAddress);
-                return Result.BadDstAddress;
+                TraceFailure(dest, Result.UnknownDestination);
+                return Result.UnknownDestination;
             }
 
             return RouteSourceToDest(source, danteAudioDest);
@@ -75,7 +75,7 @@ namespace DanteRouting
 
         /// <summary>
         /// Dante source and destination are both resolved here; failures inside return
-        /// BadSrcAddress or BadDst instead of throwing.
+        /// UnknownSource or BadDst instead of throwing.
         /// </summary>
         private static Result RouteSourceToDest(IDanteAudioSource source, IDanteAudioDest dest)
         {
@@ -88,7 +88,7 @@ namespace DanteRouting
         }
 
         /// <summary>
-        /// Uses the same lookup order as routing: Dante first, then AES67, else BadSrcAddress.
+        /// Uses the same lookup order as routing: Dante first, then AES67, else UnknownSource.
         /// </summary>
         public static Result UnrouteSourceFromDest(Address source, Address dest)
         {
@@ -98,8 +98,8 @@ namespace DanteRouting
             var aes67AudioSource = GetAes67AudioSource(source);
             if (aes67AudioSource != null) return UnrouteSourceFromDest(aes67AudioSource, dest);
 
-            TraceFailure(source, Result.BadSrcAddress);
-            return Result.BadSrcAddress;
+            TraceFailure(source, Result.UnknownSource);
+            return Result.UnknownSource;
         }
 
         public static Result UnrouteSourceFromDest(Address source, IDanteAudioDest dest)
@@ -110,8 +110,8 @@ namespace DanteRouting
             var aes67AudioSource = GetAes67AudioSource(source);
             if (aes67AudioSource != null) return UnrouteSourceFromDest(aes67AudioSource, dest);
 
-            TraceFailure(source, Result.BadSrcAddress);
-            return Result.BadSrcAddress;
+            TraceFailure(source, Result.UnknownSource);
+            return Result.UnknownSource;
         }
 
         public static Result UnrouteSourceFromDest(IDanteAudioSource source, Address dest)
@@ -119,8 +119,8 @@ namespace DanteRouting
             var danteAudioDest = GetDanteAudioDest(dest);
             if (danteAudioDest == null)
             {
-                TraceFailure(dest, Result.BadDstAddress);
-                return Result.BadDstAddress;
+                TraceFailure(dest, Result.UnknownDestination);
+                return Result.UnknownDestination;
             }
 
             return UnrouteSourceFromDest(source, danteAudioDest);
@@ -131,8 +131,8 @@ namespace DanteRouting
             var danteAudioDest = GetDanteAudioDest(dest);
             if (danteAudioDest == null)
             {
-                TraceFailure(dest, Result.BadDstAddress);
-                return Result.BadDstAddress;
+                TraceFailure(dest, Result.UnknownDestination);
+                return Result.UnknownDestination;
             }
 
             return UnrouteSourceFromDest(source, danteAudioDest);

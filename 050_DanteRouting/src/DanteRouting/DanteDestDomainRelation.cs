@@ -8,7 +8,6 @@ using PRIRORA.DanteRouting;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Routing;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.UtilsLib;
 namespace DanteRouting;

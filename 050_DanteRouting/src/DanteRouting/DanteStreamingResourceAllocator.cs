@@ -28,7 +28,7 @@ namespace DanteRouting
             {
                 // Unknown and native Dante signals are declined so that another allocator may take
                 // them; any signal value not listed throws.
-                case Signals.Unknown:
+                case Signals.None:
                 case Signals.Dante:
                     return false;
                 case Signals.Aes67:

@@ -9,6 +9,9 @@ using System;
 using System.Linq;
 using PRIRORA.DanteDotNet.Routing;
 using DanteFacade.Routing;
+using TxChannel = PRIRORA.DanteDotNet.Routing.TxChannel;
+using RxChannel = PRIRORA.DanteDotNet.Routing.RxChannel;
+using Devices = PRIRORA.DanteDotNet.Routing.Devices;
 
 namespace DanteRouting
 {

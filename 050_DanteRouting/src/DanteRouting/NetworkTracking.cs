@@ -14,7 +14,7 @@ namespace DanteRouting
     /// </summary>
     internal static class NetworkTracking
     {
-        private const ReplaceMode SubscriptionReplaceMode = ReplaceMode.ReplaceExisting;
+        private const ReplaceMode SubscriptionReplaceMode = ReplaceMode.All;
 
         /// <summary>
         /// Subscription routes replace any existing route at the destination.
@@ -84,7 +84,7 @@ namespace DanteRouting
             var makeResult = router.RoutingServer.RecordShadowRoute(routesSpecifier, Signals.Dante, out route);
             switch (makeResult)
             {
-                case Result.RouteAlreadyMade:
+                case Result.DuplicateRoute:
                 {
                     traceSource.TraceEvent(TraceEventType.Information, 0, "{0} Router already has route from {1} to {2}.", "DanteRouting.NetworkTracking.MakeSubscriptionShadowRoute:", source, dest);
                     break;
@@ -96,7 +96,7 @@ namespace DanteRouting
                     break;
                 }
 
-                case Result.RouteMade:
+                case Result.Ok:
                 {
                     traceSource.TraceEvent(TraceEventType.Verbose, 0, "{0} routed {1} to {2} OK.", "DanteRouting.NetworkTracking.MakeSubscriptionShadowRoute:", source, dest);
                     break;

@@ -20,7 +20,7 @@ namespace DanteRouting
         static readonly SeverityTraceSource Log = new SeverityTraceSource(@"StreamingNodesNominator", SourceLevels.Information);
 
         readonly DanteIoRegistry registry = DanteIoRegistry.Instance;
-        readonly DriveDictionaryPaneEditor streamMatcher = Singleton<DriveDictionaryPaneEditor>.Instance;
+        readonly ThroughStreamLookup streamMatcher = Singleton<ThroughStreamLookup>.Instance;
 
         public DynamicStreamingNode NominateThroughNode(DynamicStreamingNode[] dynamicStreamingNodes, Path path)
         {
@@ -59,7 +59,7 @@ namespace DanteRouting
             // Nodes are tried in the given order and the first match wins.
             foreach (var node in nodes)
             {
-                if (streamMatcher.HideAspect(node.ThroughStreams, source) != null)
+                if (streamMatcher.Lookup(node.ThroughStreams, source) != null)
                 {
                     Log.TraceEvent(TraceEventType.Verbose, "Found DynamicStreamingNode {0}", node);
                     return node;
@@ -74,7 +74,7 @@ namespace DanteRouting
             Log.TraceEvent(TraceEventType.Verbose, "Nominating DynamicStreamingNode for AES67 audio source {0}", source);
             foreach (var node in nodes)
             {
-                if (streamMatcher.HideAspect(node.ThroughStreams, source) != null)
+                if (streamMatcher.Lookup(node.ThroughStreams, source) != null)
                 {
                     Log.TraceEvent(TraceEventType.Verbose, "Found DynamicStreamingNode {0}", node);
                     return node;
@@ -89,7 +89,7 @@ namespace DanteRouting
             Log.TraceEvent(TraceEventType.Verbose, "Nominating DynamicStreamingNode for dest {0}", dest);
             foreach (var node in nodes)
             {
-                if (streamMatcher.HideAspect(node.ThroughStreams, dest) != null)
+                if (streamMatcher.Lookup(node.ThroughStreams, dest) != null)
                 {
                     Log.TraceEvent(TraceEventType.Verbose, "Found DynamicStreamingNode {0}", node);
                     return node;

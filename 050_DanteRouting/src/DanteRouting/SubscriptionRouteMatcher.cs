@@ -49,7 +49,7 @@ namespace DanteRouting
 
             if (Log.Switch.ShouldTrace(TraceEventType.Information))
             {
-                // Summarises the outcomes as counts per result value, e.g. "3 result: RouteMade".
+                // Summarises the outcomes as counts per result value, e.g. "3 result: Ok".
                 var s = matchingResults.GroupBy(result => result).Select(group => string.Format("{0} result: {1}", group.Count(), group.Key)).AsString(false, true, " ");
                 Log.TraceEvent(TraceEventType.Information, 0, "SubscriptionRouteMatcher.RefreshAllRoutesFromSources {0}.", s);
             }
@@ -70,7 +70,7 @@ namespace DanteRouting
             Address subscriptionDestAddress;
             var result = danteAudioDest.GetAddressesEquivalentToSubscription(Log, out subscriptionSourceAddress, out subscriptionDestAddress);
 
-            if (result != Result.RouteMade)
+            if (result != Result.Ok)
             {
                 // An invalid address on an unsubscribed destination means the subscription went
                 // away. Any shadow routes in that destination's domain are dropped.
@@ -80,7 +80,7 @@ namespace DanteRouting
                     {
                         // A non-network destination has nothing to drop and is reported as
                         // success.
-                        return Result.RouteMade;
+                        return Result.Ok;
                     }
 
                     var hostId = NetworkTracking.GetClientHostId(subscriptionDestAddress);
@@ -88,7 +88,7 @@ namespace DanteRouting
 
                     if (droppedRoutes.Count == 0)
                     {
-                        return Result.RouteMade;
+                        return Result.Ok;
                     }
 
                     activityHandler?.HandleRoutesUnmade(droppedRoutes, hostId);
@@ -105,7 +105,7 @@ namespace DanteRouting
             if (!router.CanMakeSubscriptionRoute(subscriptionSourceAddress, subscriptionDestAddress))
             {
                 Log.TraceEvent(TraceEventType.Verbose, 0, "{0} not making a new route ({1} to {2}) to match subscription.", "SubscriptionRouteMatcher.UpdateRouterUsingCurrentSubscription:", subscriptionSourceAddress, subscriptionDestAddress);
-                return Result.RouteMade;
+                return Result.Ok;
             }
 
             Log.TraceEvent(TraceEventType.Verbose, 0, "{0} making Route ({1} to {2}) to match valid subscription.", "SubscriptionRouteMatcher.UpdateRouterUsingCurrentSubscription:", subscriptionSourceAddress, subscriptionDestAddress);

@@ -23,7 +23,7 @@ namespace DanteRouting
             // A source whose device or channel name cannot be resolved is reported as a bad
             // source, not a bad destination.
             var danteSubscription = CreateSubscription(source);
-            if (danteSubscription == null) return Result.BadSrcAddress;
+            if (danteSubscription == null) return Result.UnknownSource;
 
             var result = SetSubscription(dest, danteSubscription);
             // Ok means the request was queued, or skipped while suppressed; it does not mean the
@@ -45,7 +45,7 @@ namespace DanteRouting
         public static Result MakeSubscription(Aes67AudioSource source, IDanteAudioDest dest)
         {
             var aes67Subscription = CreateSubscription(source);
-            if (aes67Subscription == null) return Result.BadSrcAddress;
+            if (aes67Subscription == null) return Result.UnknownSource;
 
             var result = SetSubscription(dest, aes67Subscription);
             if (result == Result.Ok)

@@ -33,6 +33,16 @@ namespace PRIRORA.Blacklight
         /// <summary>
         ///     Device type is XLHC
         /// </summary>
-        XLightBridge
+        XLightBridge,
+        Cedar,
+        Altertwist,
+        Smartfader,
+        Cloneshift,
+        Brooklyn,
+        UnknownHc,
+        NoHostController,
+        EmberPlus,
+        Aes67,
+        Dante,
     }
 }

@@ -51,11 +51,11 @@ namespace PRIRORA.DanteRouting
 
         public INominatesStreams StreamsNominator
         {
-            get { return Singleton<DanteLocalStreamsNominator>.Instance; }
+            get { return Singleton<DanteAudioSignalStreamsNominator>.Instance; }
         }
 
         /// <summary>
-        /// Only Create and Destroy are handled; any other state change throws instead of returning
+        /// Only Start and Stop are handled; any other state change throws instead of returning
         /// a Result.
         /// </summary>
         Result IStreamsSignalTypes.ConfigureInternal(StateChange action, InternalStream internalStream)
@@ -64,10 +64,10 @@ namespace PRIRORA.DanteRouting
 
             switch (action)
             {
-                case StateChange.Destroy:
-                    return internalStream.Source.BreakRoute(internalStream.Destination);
-                case StateChange.Create:
-                    return internalStream.Source.MakeRoute(internalStream.Destination);
+                case StateChange.Stop:
+                    return DanteAudioSignalRouter.UnrouteSourceFromDest(internalStream.Source, internalStream.Destination);
+                case StateChange.Start:
+                    return DanteAudioSignalRouter.RouteSourceToDest(internalStream.Source, internalStream.Destination);
                 default:
                     throw new ArgumentOutOfRangeException("action");
             }
@@ -86,10 +86,10 @@ namespace PRIRORA.DanteRouting
 
             switch (action)
             {
-                case StateChange.Destroy:
-                    return originStream.Source.BreakRoute(terminalStream.Destination);
-                case StateChange.Create:
-                    return originStream.Source.MakeRoute(terminalStream.Destination);
+                case StateChange.Stop:
+                    return DanteAudioSignalRouter.UnrouteSourceFromDest(originStream.Source, terminalStream.Destination);
+                case StateChange.Start:
+                    return DanteAudioSignalRouter.RouteSourceToDest(originStream.Source, terminalStream.Destination);
                 default:
                     throw new ArgumentOutOfRangeException("action");
             }
@@ -105,21 +105,21 @@ namespace PRIRORA.DanteRouting
             }
 
             // The through stream's transmit slot must already be assigned a Dante source.
-            // Otherwise the route fails with ErrSourceNotFound and nothing is changed.
+            // Otherwise the route fails with UnknownSource and nothing is changed.
             IDanteAudioSource source = DanteAudioSlotAssignmentRegistry.Sources.GetAudioSource(throughStream);
 
             if (source == null)
             {
                 ((TraceSource)trace).TraceEvent(TraceEventType.Verbose, 0, string.Format("Could not find audio source for Terminal {0}, Slot {1}", throughStream.Tx.Terminal, throughStream.Tx.SlotNumber));
-                return Result.ErrSourceNotFound;
+                return Result.UnknownSource;
             }
 
             switch (action)
             {
-                case StateChange.Destroy:
-                    return source.BreakRoute(terminalStream.Destination);
-                case StateChange.Create:
-                    return source.MakeRoute(terminalStream.Destination);
+                case StateChange.Stop:
+                    return DanteAudioSignalRouter.UnrouteSourceFromDest(source, terminalStream.Destination);
+                case StateChange.Start:
+                    return DanteAudioSignalRouter.RouteSourceToDest(source, terminalStream.Destination);
                 default:
                     throw new ArgumentOutOfRangeException("action");
             }
@@ -139,15 +139,15 @@ namespace PRIRORA.DanteRouting
             IDanteAudioDest dest = DanteAudioSlotAssignmentRegistry.Dests.GetAudioDest(throughStream);
             if (dest == null)
             {
-                return Result.ErrDestinationNotFound;
+                return Result.UnknownDestination;
             }
 
             switch (action)
             {
-                case StateChange.Destroy:
-                    return originStream.Source.BreakRoute(dest);
-                case StateChange.Create:
-                    return originStream.Source.MakeRoute(dest);
+                case StateChange.Stop:
+                    return DanteAudioSignalRouter.UnrouteSourceFromDest(originStream.Source, dest);
+                case StateChange.Start:
+                    return DanteAudioSignalRouter.RouteSourceToDest(originStream.Source, dest);
                 default:
                     throw new ArgumentOutOfRangeException("action");
             }

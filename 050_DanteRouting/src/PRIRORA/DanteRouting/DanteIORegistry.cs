@@ -1,7 +1,7 @@
 using System;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
-using PRIRORA.IONet.Protocols;
+using PRIRORA.IONet.CoreComponents;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.RoutingEngine.Streaming;
 

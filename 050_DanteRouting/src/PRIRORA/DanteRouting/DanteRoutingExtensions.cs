@@ -172,7 +172,7 @@ namespace PRIRORA.DanteRouting
             if (destDomain == null)
             {
                 traceSource.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, "{0} no domain known for Dante audio dest {1}.", "GetAddressesEquivalentToSubscription:", danteAudioDest);
-                return Result.ErrDestinationNotFound;
+                return Result.UnknownDestination;
             }
 
             destAddress = destDomain.Address;
@@ -180,7 +180,7 @@ namespace PRIRORA.DanteRouting
             IDanteAudioSource danteAudioSource = danteAudioDest.GetSubscriptionDanteAudioSource(traceSource);
             if (danteAudioSource == null)
             {
-                return Result.ErrSourceNotFound;
+                return Result.UnknownSource;
             }
 
             Domain sourceDomain = DanteIoRegistry.Instance.Sources.GetDomain(danteAudioSource);
@@ -188,7 +188,7 @@ namespace PRIRORA.DanteRouting
             if (sourceDomain == null)
             {
                 traceSource.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, "{0} no domain known for Dante audio source {1}.", "GetAddressesEquivalentToSubscription:", danteAudioSource);
-                return Result.ErrSourceNotFound;
+                return Result.UnknownSource;
             }
 
             sourceAddress = sourceDomain.Address;

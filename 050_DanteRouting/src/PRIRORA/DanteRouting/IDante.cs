@@ -1,6 +1,5 @@
 using PRIRORA.DanteDotNet.Routing;
 using PRIRORA.IONet;
-using PRIRORA.IONet.Subscriptions;
 using PRIRORA.NetworkTypes;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.IO;

@@ -501,5 +501,11 @@ namespace PRIRORA.NetworkTypes
         S1 = Strip,
         S16 = Bay,
         S16Bank = Bank,
+        Device,
+        DisplayUpdateIndex1,
+        HardwareControl,
+        Singles,
+        Standard,
+        advanced,
     }
 }

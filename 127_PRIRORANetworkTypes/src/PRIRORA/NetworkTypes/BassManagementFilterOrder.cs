@@ -4,5 +4,7 @@ namespace PRIRORA.NetworkTypes
     public enum BassManagementFilterOrder
     {
         // Members are added by the parts that name them.
+        Butt12,
+        LR24,
     }
 }

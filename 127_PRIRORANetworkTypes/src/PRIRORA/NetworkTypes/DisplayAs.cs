@@ -300,5 +300,17 @@ namespace PRIRORA.NetworkTypes
         // ownership state.
         StringList,
         Numeric,
+        D124FirmwareUpdate,
+        D124Versions,
+        DspLoadData,
+        MOMENTARY,
+        PmciSoftwareUpdate,
+        StatusPushButtonCtrl,
+        VERSION_LIST,
+        Version,
+        VersionDataCtrl,
+        VersionListLedOrButtonAction,
+        VersionListLedOrButtonValue,
+        deviceSoftware,
     }
 }

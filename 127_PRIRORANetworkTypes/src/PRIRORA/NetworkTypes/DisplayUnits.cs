@@ -98,5 +98,10 @@ namespace PRIRORA.NetworkTypes
         Scroll = 200,
         // A plain value (179's device IP address list).
         PlainValue = Plain,
+        False,
+        FirstUnitIndex,
+        NotTemperature,
+        Unity,
+        noUnits,
     }
 }

@@ -4,5 +4,6 @@ namespace PRIRORA.NetworkTypes
     public enum DynamicEqTriggerMode
     {
         // Members are added by the parts that name them.
+        SIDECHAIN,
     }
 }

@@ -4,5 +4,13 @@ namespace PRIRORA.NetworkTypes
     public enum DynamicsFilterType
     {
         // Members are added by the parts that name them.
+        Lp12,
+        Lp18,
+        Lp24,
+        Hp12,
+        Hp18,
+        Hp24,
+        Bp,
+        Bs,
     }
 }

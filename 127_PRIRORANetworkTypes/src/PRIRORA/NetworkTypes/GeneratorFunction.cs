@@ -12,5 +12,9 @@ namespace PRIRORA.NetworkTypes
         Wobble,
         SmoothPink,
         RealPink,
+        Off,
+        Silence,
+        Tone,
+        VariableTone,
     }
 }

@@ -115,5 +115,14 @@ namespace PRIRORA.NetworkTypes
         NoInputOutputPresent = NoHardware,
         AcceptingInput = InputValid,
         InputValiditySupported = InputValid,
+        AlwaysUsedAsInput,
+        Button,
+        NONE,
+        Never,
+        RequireLiveModel,
+        RequireMomentaryAction,
+        Store,
+        ValueOnly,
+        dsp,
     }
 }

@@ -95,5 +95,9 @@ namespace PRIRORA.NetworkTypes
         Dim = Mono + 1,
         Bright,
         AmberHigh,
+        BlueRedSwitch,
+        NONE,
+        NoLight,
+        OneColour,
     }
 }

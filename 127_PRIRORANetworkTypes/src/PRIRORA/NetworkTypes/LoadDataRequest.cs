@@ -4,5 +4,7 @@ namespace PRIRORA.NetworkTypes
     public enum LoadDataRequest
     {
         None,
+        Get,
+        Render,
     }
 }

@@ -4,5 +4,9 @@ namespace PRIRORA.NetworkTypes
     public enum MultiBandCompSoloSource
     {
         // Members are added by the parts that name them.
+        BYPASS,
+        LOW,
+        MID,
+        HIGH,
     }
 }

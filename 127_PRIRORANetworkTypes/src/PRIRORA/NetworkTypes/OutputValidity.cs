@@ -130,5 +130,12 @@ namespace PRIRORA.NetworkTypes
         NoInputOutputPresent = NoHardware,
         AcceptingOutput = OutputValid,
         RejectingOutput = OutputInvalid,
+        AlwaysWantedAsOutput,
+        InputOutputValidityAny,
+        SourceCount,
+        Store,
+        ValueOnly,
+        WhenChanged,
+        database,
     }
 }

@@ -4,5 +4,6 @@ namespace PRIRORA.NetworkTypes
     public enum PrimarySourceExpanderDetectorMode
     {
         // Members are added by the parts that name them.
+        LOWPASS_DETECTOR,
     }
 }

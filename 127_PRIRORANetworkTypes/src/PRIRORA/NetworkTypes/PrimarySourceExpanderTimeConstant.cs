@@ -4,5 +4,6 @@ namespace PRIRORA.NetworkTypes
     public enum PrimarySourceExpanderTimeConstant
     {
         // Members are added by the parts that name them.
+        TC_200_MS,
     }
 }

@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes
     public enum ReverbHallERType
     {
         // Members are added by the parts that name them.
+        Delay,
+        HERa,
+        HERc,
+        HERd,
+        RevLong3,
     }
 }

@@ -4,5 +4,6 @@ namespace PRIRORA.NetworkTypes
     public enum StereoIdentType
     {
         // Members are added by the parts that name them.
+        StereoLr,
     }
 }

@@ -107,9 +107,11 @@ namespace PRIRORA.IONet
                 var digits = new string(part.TakeWhile(char.IsDigit).ToArray());
                 var letter = part.Substring(digits.Length);
                 if (!ushort.TryParse(digits, NumberStyles.None, CultureInfo.InvariantCulture, out var number)) { return false; }
+                // A letter names the first style declared with it: the styles an address carries come first, the
+                // query subjects' styles (which share letters with them) after.
                 var styles = Enum.GetValues(typeof(IoStyle)).Cast<IoStyle>()
                     .Where(style => letter.Length == 0 ? style == IoStyle.System : style != IoStyle.System && style.ToString().Substring(0, 1) == letter)
-                    .ToArray();
+                    .Take(1).ToArray();
                 if (styles.Length != 1) { return false; }
                 parsedSteps[i - 1] = new Step(number, styles[0]);
             }

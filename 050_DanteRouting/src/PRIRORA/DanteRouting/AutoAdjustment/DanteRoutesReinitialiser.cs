@@ -54,10 +54,10 @@ namespace PRIRORA.DanteRouting.AutoAdjustment
             if (array.Length > 1)
             {
                 var commonField = IONet.Address.LowestCommonQualification(array[0], array[1]);
-                // Only when the first two addresses share a qualification above Port is there a
+                // Only when the first two addresses share a qualification above IO is there a
                 // next field to span; otherwise the range text is skipped and an empty string
                 // results.
-                if (commonField != IONet.DomainField.FullyMasked && commonField < IONet.DomainField.Port)
+                if (commonField != IONet.Qualification.FullyMasked && commonField < IONet.Qualification.IO)
                 {
                     var field = commonField + 1;
                     // A masked value (0xFFFF) in the spanned field on any address means no range

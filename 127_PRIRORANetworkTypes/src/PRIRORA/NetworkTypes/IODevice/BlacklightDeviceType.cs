@@ -60,6 +60,14 @@ namespace PRIRORA.NetworkTypes.IODevice
 
         /// <summary>An internal Blacklight Plus MADI device.</summary>
         BlacklightPlusInternalMadi,
+        Single,
+        Twin,
+        Sapphire,
+        TonoscoteMk5,
+        UltritaMK3,
+        UltritaMk4,
+        BlademasterVideoMaster,
+        BlademasterVideoSlave,
     }
 
     public static class BlacklightDeviceTypeExtensions

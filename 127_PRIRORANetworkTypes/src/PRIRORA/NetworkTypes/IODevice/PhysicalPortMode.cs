@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes.IODevice
     public enum PhysicalPortMode
     {
         // Members are added by the parts that name them.
+        None,
+        BlackLight,
+        Dante,
     }
 }

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using PRIRORA.IODevice;
 using PRIRORA.IONet;
-using PRIRORA.IONet.CommunicationsProtocolRouting;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.RoutingEngine.Streaming;

@@ -37,7 +37,7 @@ namespace DraneNo.IODevice.Routing
             PriroraAssert.Assert(danteDeviceDriver != null);
             var terminal = DanteConnectionFactory.BuildDanteTerminal(danteDeviceDriver);
             // The terminal is registered as a dynamic port before streamers are linked to it.
-            PRIRORA.IONet.CoreComponentsImporter.ConnectionsManager.DynamicPortsRegistry.Register(terminal, DanteCommunicationsProtocol.Instance);
+            PRIRORA.IONet.CoreComponents.CoreComponentsImporter.ConnectionsManager.DynamicPortsRegistry.Register(terminal, DanteCommunicationsProtocol.Instance);
             foreach (var streamer in signalStreamerImporter.SignalStreamers)
             {
                 try

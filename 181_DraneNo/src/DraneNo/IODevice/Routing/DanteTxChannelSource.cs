@@ -2,6 +2,7 @@ using System;
 using PRIRORA.DanteDotNet.Routing;
 using PRIRORA.DanteRouting;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RoutingEngine.IO;
 
 namespace DraneNo.IODevice.Routing

@@ -5,6 +5,7 @@ using System.Linq;
 using DanteFacade.Routing;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.Severity;
 using PRIRORA.DraneNo.IODevice;

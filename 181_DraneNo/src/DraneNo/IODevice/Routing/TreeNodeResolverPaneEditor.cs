@@ -23,11 +23,11 @@ namespace DraneNo.IODevice.Routing
         /// Keyed by channel rather than device, so lookups from a channel need no device; entries
         /// for a device exist only while that device is in registeredDevices.
         /// </summary>
-        readonly Dictionary<TxChannel, AddinQueuePaneEditor> audioSources =
-            new Dictionary<TxChannel, AddinQueuePaneEditor>();
+        readonly Dictionary<TxChannel, DanteTxChannelSource> audioSources =
+            new Dictionary<TxChannel, DanteTxChannelSource>();
 
-        readonly Dictionary<RxChannel, AddinHelperPaneEditor> audioDests =
-            new Dictionary<RxChannel, AddinHelperPaneEditor>();
+        readonly Dictionary<RxChannel, DanteRxChannelDest> audioDests =
+            new Dictionary<RxChannel, DanteRxChannelDest>();
 
         private static readonly SeverityTraceSource traceSource =
             new SeverityTraceSource("RoutableAudioSourcesAndDestsAutoBuilder");
@@ -143,9 +143,9 @@ namespace DraneNo.IODevice.Routing
                 // Indexer assignment overwrites any entry already held for the same channel
                 // instead of throwing.
                 foreach (var txChannel in routingDevice.DeviceTxChannels.AllChannels)
-                    audioSources[txChannel] = new AddinQueuePaneEditor(txChannel);
+                    audioSources[txChannel] = new DanteTxChannelSource(txChannel);
                 foreach (var rxChannel in routingDevice.DeviceRxChannels.AllChannels)
-                    audioDests[rxChannel] = new AddinHelperPaneEditor(rxChannel);
+                    audioDests[rxChannel] = new DanteRxChannelDest(rxChannel);
 
 
                 registeredDevices.Add(routingDevice);
@@ -172,15 +172,13 @@ namespace DraneNo.IODevice.Routing
                 registeredDevices.Remove(routingDevice);
                 foreach (var txChannel in routingDevice.DeviceTxChannels.AllChannels)
                 {
-                    // An entry is removed only when DisconnectImage returns true for it; otherwise
-                    // it stays in the map after its device is unregistered.
-                    if (AddinQueuePaneEditor.DisconnectImage(
-                        audioSources.TryGetValueOrDefault(txChannel), null))
+                    // An entry is removed only when there is one for the channel.
+                    if (audioSources.TryGetValueOrDefault(txChannel) != null)
                         audioSources.Remove(txChannel);
                 }
                 foreach (var rxChannel in routingDevice.DeviceRxChannels.AllChannels)
                 {
-                    if (AddinHelperPaneEditor.DisconnectImage(audioDests.TryGetValueOrDefault(rxChannel), null))
+                    if (audioDests.TryGetValueOrDefault(rxChannel) != null)
                         audioDests.Remove(rxChannel);
                 }
             }

@@ -29,7 +29,7 @@ namespace DraneNo.IODevice.Routing
             var getOriginalDomain = domain;
 
             // An aliased domain is resolved to the domain it aliases before checking its host.
-            if (domain.Aliasing != PRIRORA.IONet.Domains.AliasingConfiguration.NoAlias)
+            if (domain.Aliasing != PRIRORA.IONet.Domains.Domain.NoAlias)
                 getOriginalDomain = PRIRORA.IONet.NetManager.Instance.Domains.GetDomain(domain.Aliasing);
 
             var originalDomain = PRIRORA.IONet.NetManager.Instance.Domains.Redirector.GetOriginalDomain(getOriginalDomain.Address);

@@ -10,7 +10,9 @@ namespace PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration
 		[Description("020")] Mezz020,
 		[Description("D020X1")] D020X1,
 		[Description("D120")] D120,
-		[Description("D020X3")] D020X3
+		[Description("D020X3")] D020X3,
+		/// <summary>No sound card reported (yet).</summary>
+		NotPresent
 	}
 
 }

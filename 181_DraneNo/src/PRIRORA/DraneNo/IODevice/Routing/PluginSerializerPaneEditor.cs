@@ -5,11 +5,12 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.Linq;
 using DanteFacade.Routing;
+using DraneNo.IODevice.Routing;
 using PRIRORA.DanteRouting;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Severity;
-using PRIRORA.RoutingEngine.Assigners;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.UtilsLib;
@@ -94,8 +95,8 @@ namespace PRIRORA.DraneNo.IODevice.Routing
 
             var danteDeviceDriver = danteRoutingDeviceHost.DeviceDriver;
 
-            var changedSources = QueueServicePaneEditor.SplitFunction(channelDrivers, RoutingAssignerArgs.IoStyle.Input, DanteIoRegistry.Instance.Sources, GetSourceForChannel).ToArray();
-            var changedDests = QueueServicePaneEditor.SplitFunction(channelDrivers, RoutingAssignerArgs.IoStyle.Output, DanteIoRegistry.Instance.Dests, GetDestForChannel).ToArray();
+            var changedSources = RoutingChannelAssignmentExtensions.UpdateRoutableRegistrations(channelDrivers, RoutingAssignerArgs.IoStyle.Input, DanteIoRegistry.Instance.Sources, GetSourceForChannel).ToArray();
+            var changedDests = RoutingChannelAssignmentExtensions.UpdateRoutableRegistrations(channelDrivers, RoutingAssignerArgs.IoStyle.Output, DanteIoRegistry.Instance.Dests, GetDestForChannel).ToArray();
 
             traceSource.TraceEvent(TraceEventType.Verbose, 0, $"Processed changed routing channel assignments for {danteDeviceDriver.Name}, changed sources count: {changedSources.Length}, changed dests count: {changedDests.Length}");
 

@@ -11,6 +11,7 @@ using PRIRORA.UtilsLib;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using PRIRORA.IONet;
+using PRIRORA.IONet.CoreComponents;
 using DraneNo.IODevice.Routing;
 
 namespace PRIRORA.DraneNo.IODevice.Routing.Construction
@@ -30,7 +31,7 @@ namespace PRIRORA.DraneNo.IODevice.Routing.Construction
         [SuppressMessage("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
         private SdpDeviceRoutingManager()
         {
-            QueryFilters.RegisterQueryFilter(new QueueFactoryAssistantService());
+            QueryFilters.RegisterQueryFilter(new SdpRtpQueryFilter());
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Connections;
-using PRIRORA.IONet.CommunicationsProtocolRouting;
 using PRIRORA.IONet.Domains;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.Streaming;

@@ -6,14 +6,12 @@ using PRIRORA.IONet.Domains;
 using PRIRORA.UtilsLib;
 
 using PRIRORA.IODevice;
-using PRIRORA.IONet.Device;
 using PRIRORA.NetworkTypes.IODevice;
-using PRIRORA.NetworkTypes.IODevice.Managers;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.Streaming;
 using PRIRORA.DraneNo.IODevice.Construction;
 
-using Map = System.Collections.Concurrent.ConcurrentDictionary<String, Int32>;
+using Map = System.Collections.Concurrent.ConcurrentDictionary<System.String, System.Int32>;
 
 namespace PRIRORA.DraneNo.IODevice.Routing.Construction
 {

@@ -85,7 +85,7 @@ namespace PRIRORA.DraneNo.IODevice.Routing.Construction
 		private StreamingNode PublishQueue( DanteDeviceDriver danteDeviceDriver )
 		{
 			DynamicStreamingNode dynamicStreamingNode = CreateDynamicStreamingNode( danteDeviceDriver.NetHost );
-			Stream[] primedStreams = streamingHandlers.DeleteImage( danteDeviceDriver );
+			Stream[] primedStreams = streamingHandlers.GetStaticAudioStreams( danteDeviceDriver );
 			// Static streams are added only when the provider returns any; an empty array yields a
 			// node with no static streams.
 			if ( primedStreams.Length != 0 ) dynamicStreamingNode.AddStaticStreams( primedStreams );
