@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PRIRORA.WelveZo;
 
 namespace PRIRORA.DanteStageBox
@@ -18,5 +19,20 @@ namespace PRIRORA.DanteStageBox
         public static readonly Version VersionOnePointOne = new Version(1, 1);
 
         public static readonly Version VersionTwoPointZero = new Version(2, 0);
+
+        /// <summary>
+        /// Every contract version, oldest first (the stage box driver's StageBoxDeviceContracts
+        /// attribute declares them all).
+        /// </summary>
+        public static IEnumerable<Version> History
+        {
+            get
+            {
+                yield return PreContractsImplicitVersion;
+                yield return VersionOnePointZero;
+                yield return VersionOnePointOne;
+                yield return VersionTwoPointZero;
+            }
+        }
     }
 }

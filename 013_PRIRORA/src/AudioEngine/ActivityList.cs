@@ -290,7 +290,7 @@ namespace AudioEngine
 				// Only the first removable drive the system lists is used, even if several are
 				// attached.
 				DriveInfo usbDrive = DriveInfo.GetDrives()
-					.FirstOrDefault(drive => drive.DriveType == DriveType.Removable);
+					.FirstOrDefault(drive => drive.DriveType == System.IO.DriveType.Removable);
 				if (usbDrive == null)
 				{
 					// complete with failure

@@ -67,7 +67,7 @@ namespace AudioEngine
         {
             switch (bl.DeviceType)
             {
-                case BlacklightDeviceType.Unfitted:
+                case BlacklightDeviceType.NoDevice:
                     ResetCurrentVersion();
                     break;
 

@@ -6,6 +6,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using System.Diagnostics;
 using PRIRORA.RalneRen.Platform;
+using ConsoleHardwareConfiguration = PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
 using PRIRORA.AssignerLib;
 
 namespace AudioEngine
@@ -32,9 +33,9 @@ namespace AudioEngine
         /// </summary>
         private static readonly Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, string> s_fileNameMap = new Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, string>
         {
-            { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Variant020, "DanteBrooklynSoftware_020_Mezzanine_version.txt" },
-            { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Variant020X1, "DanteBrooklynSoftware_D020X1_version.txt" },
-            { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Variant020X3, "DanteBrooklynSoftware_D020X3_version.txt" },
+            { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Mezz020, "DanteBrooklynSoftware_020_Mezzanine_version.txt" },
+            { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X1, "DanteBrooklynSoftware_D020X1_version.txt" },
+            { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X3, "DanteBrooklynSoftware_D020X3_version.txt" },
         };
         private string DspDisplayName { get { return _displayName; } }
 

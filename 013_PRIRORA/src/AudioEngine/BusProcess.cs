@@ -46,14 +46,14 @@ namespace PRIRORA.AudioEngineLib
     {
         public const int MaxNumInputs = 880;
         private const int maxMessageSize = 1024;
-        private readonly List<AudioEngine.BusInputParams> m_inputs = new List<AudioEngine.BusInputParams>();
+        private readonly List<global::AudioEngine.BusInputParams> m_inputs = new List<global::AudioEngine.BusInputParams>();
 
         public BusProcess(ISendsToConnections connections, int busNum)
             : base(connections, busNum)
         {
             for (var i = 0; i < MaxNumInputs; i++)
             {
-                m_inputs.Add(new AudioEngine.BusInputParams());
+                m_inputs.Add(new global::AudioEngine.BusInputParams());
             }
             Init();
         }

@@ -95,28 +95,28 @@ namespace AudioEngine
         /// </summary>
         private static readonly Dictionary<SyncSource, int> s_toDspClockSource = new Dictionary<SyncSource, int>
         {
-            { SyncSource.Internal, DspClockSourceInternal },
-            { SyncSource.WordClock, DspClockSourceWordClock },
+            { SyncSource.Int, DspClockSourceInternal },
+            { SyncSource.Wordclock, DspClockSourceWordClock },
             { SyncSource.Madi, DspClockSourceMadi },
-            { SyncSource.Blacklight, DspClockSourceBlacklight },
+            { SyncSource.Blii, DspClockSourceBlacklight },
             { SyncSource.Ocp, DspClockSourceOcp },
             { SyncSource.Video, DspClockSourceVideo },
-            { SyncSource.MadiOnBlacklight, DspClockSourceMadiOnBlacklight },
-            { SyncSource.Aes, DspClockSourceAes },
+            { SyncSource.BliiMadi, DspClockSourceMadiOnBlacklight },
+            { SyncSource.AES, DspClockSourceAes },
             { SyncSource.Dante, DspClockSourceDante },
             { SyncSource.External, DspClockSourceExternal },
         };
 
         private static readonly Dictionary<int, SyncSource> s_fromDspClockSource = new Dictionary<int, SyncSource>
         {
-            { DspClockSourceInternal, SyncSource.Internal },
-            { DspClockSourceWordClock, SyncSource.WordClock },
+            { DspClockSourceInternal, SyncSource.Int },
+            { DspClockSourceWordClock, SyncSource.Wordclock },
             { DspClockSourceMadi, SyncSource.Madi },
-            { DspClockSourceBlacklight, SyncSource.Blacklight },
+            { DspClockSourceBlacklight, SyncSource.Blii },
             { DspClockSourceOcp, SyncSource.Ocp },
             { DspClockSourceVideo, SyncSource.Video },
-            { DspClockSourceMadiOnBlacklight, SyncSource.MadiOnBlacklight },
-            { DspClockSourceAes, SyncSource.Aes },
+            { DspClockSourceMadiOnBlacklight, SyncSource.BliiMadi },
+            { DspClockSourceAes, SyncSource.AES },
             { DspClockSourceDante, SyncSource.Dante },
             { DspClockSourceExternal, SyncSource.External },
         };

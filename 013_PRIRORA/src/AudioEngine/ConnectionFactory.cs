@@ -115,7 +115,7 @@ namespace AudioEngine
 		/// Order of checks matters: hardware variant first, then missing update file, then missing
 		/// card version, so only a Madi120 card with both versions known is compared.
 		/// </summary>
-		internal override void InsertEditor(
+		internal override void Initialise(
 			DspSoundCardHardwareVariant hardwareVariant,
 			uint currentVersion)
 		{
@@ -123,7 +123,7 @@ namespace AudioEngine
 			this.CurrentVersion = currentVersion;
 
 			// Report firmware installed info - if needed
-			if (hardwareVariant != DspSoundCardHardwareVariant.Madi120) // should never happen
+			if (hardwareVariant != DspSoundCardHardwareVariant.D120) // should never happen
 			{
 				ConnectionFactory.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, this.DspDisplayName + " unsupported sound card hardware variant: " + this.HardwareVariant.ToDescription());
 
@@ -183,7 +183,7 @@ namespace AudioEngine
 		/// <summary>
 		/// Clears the versions from the line, keeping only the lost-connection status.
 		/// </summary>
-		internal override void DisposeSymbol()
+		internal override void Refresh()
 		{
 			// Send version information to the Nerve
 			this.versionFunction.SendVersion(
@@ -342,7 +342,7 @@ namespace AudioEngine
 				this.SendProgress(true, "Beginning D120 firmware export");
 
 				DriveInfo usbDrive = DriveInfo.GetDrives()
-					.FirstOrDefault(drive => drive.DriveType == DriveType.Removable);
+					.FirstOrDefault(drive => drive.DriveType == System.IO.DriveType.Removable);
 				if (usbDrive == null)
 				{
 					// complete with failure

@@ -223,13 +223,13 @@ namespace AudioEngine
 
                 case WindowResolver.urlInitialized:
                     cardText = "023 A";
-                    requiredComponent = (local ? VersionedComponent.Card023A_local : VersionedComponent.Card023A_master);
+                    requiredComponent = (local ? VersionedComponent.Card023Local : VersionedComponent.Card023External);
                     break;
 
                 case WindowResolver.generatorID:
                     cardText = "023 B";
                     // This case uses the same Card023A components as the A card.
-                    requiredComponent = (local ? VersionedComponent.Card023A_local : VersionedComponent.Card023A_master);
+                    requiredComponent = (local ? VersionedComponent.Card023Local : VersionedComponent.Card023External);
                     break;
 
                 case WindowResolver.rootManager:

@@ -10,6 +10,7 @@ using PRIRORA.AudioEngineLib.UsbBlaster;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.RalneRen.Platform;
+using ConsoleHardwareConfiguration = PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
 
@@ -32,9 +33,9 @@ namespace AudioEngine
         /// </summary>
         private static readonly Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, string> programmerFileName = new Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, string>
                                                                                                                                   {
-                                                                                                                                      { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020, "MADIMax.cdf" },
-                                                                                                                                      { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020B, "MADIMax_5CGXFC9E7F31C8N.cdf" },
-                                                                                                                                      { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020C, "MADIMax_5CGXFC9E7F31C8N.cdf" }
+                                                                                                                                      { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Mezz020, "MADIMax.cdf" },
+                                                                                                                                      { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X1, "MADIMax_5CGXFC9E7F31C8N.cdf" },
+                                                                                                                                      { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X3, "MADIMax_5CGXFC9E7F31C8N.cdf" }
                                                                                                                                   };
 
         /// <summary>
@@ -43,9 +44,9 @@ namespace AudioEngine
         /// </summary>
         private static readonly Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, string> versionListFileName = new Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, string>
                                                                                                                                     {
-                                                                                                                                        { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020, "MADIMax_version.txt" },
-                                                                                                                                        { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020B, "MADIMax_version_5CGXFC9E7F31C8N.txt" },
-                                                                                                                                        { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020C, "MADIMax_version_5CGXFC9E7F31C8N.txt" }
+                                                                                                                                        { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Mezz020, "MADIMax_version.txt" },
+                                                                                                                                        { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X1, "MADIMax_version_5CGXFC9E7F31C8N.txt" },
+                                                                                                                                        { ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X3, "MADIMax_version_5CGXFC9E7F31C8N.txt" }
                                                                                                                                     };
 
         /// <summary>
@@ -56,20 +57,20 @@ namespace AudioEngine
         private static readonly Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, List<string[]>> deviceTypesToFind = new Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, List<string[]>>
                                                                                                                                            {
                                                                                                                                                {
-                                                                                                                                                   ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020, new List<string[]>
+                                                                                                                                                   ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Mezz020, new List<string[]>
                                                                                                                                                                                                                     {
                                                                                                                                                                                                                         new[] { "EP4CGX75", "5M1270Z/EPM1270" },
                                                                                                                                                                                                                         new[] { "EP4CGX50", "5M1270Z/EPM1270" }
                                                                                                                                                                                                                     }
                                                                                                                                                },
                                                                                                                                                {
-                                                                                                                                                   ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020B, new List<string[]>
+                                                                                                                                                   ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X1, new List<string[]>
                                                                                                                                                                                                                      {
                                                                                                                                                                                                                          new[] { "5CGTFD9(A5|C5|D5|E5)/..", "5M1270Z/EPM1270" }
                                                                                                                                                                                                                      }
                                                                                                                                                },
                                                                                                                                                {
-                                                                                                                                                   ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020C, new List<string[]>
+                                                                                                                                                   ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X3, new List<string[]>
                                                                                                                                                                                                                      {
                                                                                                                                                                                                                          new[] { "5CGTFD9(A5|C5|D5|E5)/..", "5M1270Z/EPM1270" }
                                                                                                                                                                                                                      }
@@ -89,14 +90,14 @@ namespace AudioEngine
         {
             namesToken = urlInitialized;
 
-            HardwareVariant = ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020;
+            HardwareVariant = ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Mezz020;
 
             CurrentVersion = 0;
             RequiredVersion = 0;
 
             generatorCollection = new RegistrySettings(captionSet, this);
             // Show a disconnected state straight away so the display has a value before
-            // InsertEditor is first called.
+            // Initialise is first called.
             generatorCollection.CleanDrive(string.Empty, string.Empty, "Error: Not connected", false);
 
             optionsDisposed = new PartitionTree(captionSet, this);
@@ -118,7 +119,7 @@ namespace AudioEngine
         /// first, so a failed check never leaves an older required version behind for the update
         /// button to use.
         /// </summary>
-        internal override void InsertEditor(ConsoleHardwareConfiguration.DspSoundCardHardwareVariant captionSet, uint urlInitialized)
+        internal override void Initialise(ConsoleHardwareConfiguration.DspSoundCardHardwareVariant captionSet, uint urlInitialized)
         {
             HardwareVariant = captionSet;
             CurrentVersion = urlInitialized;
@@ -168,9 +169,9 @@ namespace AudioEngine
         /// Connection lost: go back to the default variant and zero both versions, so a later
         /// button press is refused by the version check in ReduceStub.
         /// </summary>
-        internal override void DisposeSymbol()
+        internal override void Refresh()
         {
-            HardwareVariant = ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Dsp020;
+            HardwareVariant = ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Mezz020;
             CurrentVersion = 0;
             RequiredVersion = 0;
             generatorCollection.CleanDrive(string.Empty, string.Empty, "Error: Connection lost", false);
@@ -284,7 +285,7 @@ namespace AudioEngine
                 // The shared lockError flag goes 0 to 1 here and back down in ReduceStub's finally
                 // block. While it is 1, every other press is ignored, including presses for
                 // another card that uses the same flag.
-                if (Interlocked.CompareExchange(ref Dsp020CardFirmwareUpdateRoutine.lockError, 1, 0) == 0)
+                if (Interlocked.CompareExchange(ref PackageResolver.captionSet, 1, 0) == 0)
                 {
                     var updateThread = new Thread(ReduceStub)
                                        {
@@ -347,7 +348,7 @@ namespace AudioEngine
                     return;
                 }
 
-                // This rejects only 0. A current version of 1 was turned down by InsertEditor, not
+                // This rejects only 0. A current version of 1 was turned down by Initialise, not
                 // here.
                 if ((driveStack.CurrentVersion == 0) || (driveStack.RequiredVersion == 0))
                 {
@@ -383,7 +384,7 @@ namespace AudioEngine
 
                     RebuildDirectory(true, "Updating " + textOutput + " firmware", 50);
 
-                    if (XmlFileDictionary.FormatPciture(cableName, Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, materialKey, fileName)))
+                    if (ServerSet.DeployDeployment(cableName, Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, materialKey, fileName)))
                     {
                         log.TraceEvent(TraceEventType.Information, 0, "Update of " + textOutput + " firmware finished.");
                         RebuildDirectory(false, "Firmware update of " + textOutput + " finished (power cycle required)", 100);
@@ -408,7 +409,7 @@ namespace AudioEngine
                 {
                     // Releases the flag taken in Input, so another update can start once this one
                     // ends in success, failure or an exception.
-                    Interlocked.Decrement(ref Dsp020CardFirmwareUpdateRoutine.lockError);
+                    Interlocked.Decrement(ref PackageResolver.captionSet);
                 }
             }
 
@@ -421,7 +422,7 @@ namespace AudioEngine
             private static string PublishView(List<string[]> captionSet)
             {
                 Dictionary<string, List<string>> cableInfo;
-                if (!XmlFileDictionary.PublishQueue(out cableInfo))
+                if (!ServerSet.ExtractDrive(out cableInfo))
                     throw new CableException("Could not read USB Blaster info.");
 
                 foreach (var CableQueue in cableInfo)

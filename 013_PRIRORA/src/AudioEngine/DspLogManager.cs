@@ -48,22 +48,22 @@ namespace AudioEngine
                 TxMessage message = TxMessage.Allocate((int)MessageCode.GetFwAlertLogBlock, 128);
                 // A null reply means the DSP did not answer; null is returned instead of any
                 // partial log, and the completion message is not sent.
-                RxMessage m = dsp.SendAndWaitForReply(message, true);
+                ActivatorManager m = dsp.ExitDevice(message, true);
                 if (m == null)
                 {
                     return null;
                 }
 
                 // validate response
-                if (m.GetBool())
+                if (m.ExitDevice())
                 {
                     // log(error): Receiving logs failed with error from {0} DSP: {1}
-                    string errorMessage = m.GetString();
+                    string errorMessage = m.CheckTreeNode();
                     Source.TraceEvent(TraceEventType.Error, 0, "Receiving logs failed with error from {0} DSP: {1}", dspName, errorMessage);                         
                 }
                 else
                 {
-                    string retString = m.GetString();
+                    string retString = m.CheckTreeNode();
                     // An empty block is the end marker, so it is neither appended nor counted.
                     if (retString == "")
                     {
@@ -82,7 +82,7 @@ namespace AudioEngine
 
                 // The reply is released on both the error and success paths before the cap is
                 // checked.
-                RxMessage.Release(m);
+                ActivatorManager.AddIcon(m);
 
                 // If a DSP is reporting blocks of logs non-stop, assume that it is not shutting down normally or it has crashed. 
                 if (logCount > MaximumLogBlocks)

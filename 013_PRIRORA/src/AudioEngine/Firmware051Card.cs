@@ -19,8 +19,8 @@ namespace AudioEngine
 		public EmulatorInvoker(AspectFactory card) :
 			base (
 			"External051CardFirmwareUpdate",
-			AssignerRegularity.Connector,
-			AssignerRegularityHelper.ToRegular(AssignerRegularity.Connector, card.BlacklightPortIndex),
+			AssignerRegularity.BlacklightPort,
+			AssignerRegularityHelper.ToRegular(AssignerRegularity.BlacklightPort, card.BlacklightPortIndex),
 			(int)card.CardIndex,
 			DisplayAs.MOMENTARY,
 			null,
@@ -74,7 +74,7 @@ namespace AudioEngine
 		    RequiredVersion051Twin = ReadRequiredVersion(Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, UPDATE_FOLDER_NAME_051_TWIN, VERSION_FILE_NAME_051_TWIN));
 
 		    // One editor per connector index, so a port index equals its array position.
-		    int numCards = AssignerRegularityHelper.NumRegulars(AssignerRegularity.Connector);
+		    int numCards = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort);
 			m_cards = new DomainEditor[numCards];
 			for (int cardIdx = 0; cardIdx < numCards; ++cardIdx)
 			{
@@ -179,8 +179,8 @@ namespace AudioEngine
 		public DockingPaneAttribute(AspectFactory card) :
 			base(
 			"External051CardVersionData",
-			AssignerRegularity.Connector,
-			AssignerRegularityHelper.ToRegular(AssignerRegularity.Connector, card.BlacklightPortIndex),
+			AssignerRegularity.BlacklightPort,
+			AssignerRegularityHelper.ToRegular(AssignerRegularity.BlacklightPort, card.BlacklightPortIndex),
 			(int)card.CardIndex,
 			DisplayAs.VERSION_LIST,
 			null,

@@ -24,21 +24,21 @@ namespace AudioEngine
             // never handled.
             if (Options.Options.UsesLiveDsp)
             {
-                m_dspConnections.RegisterStub(77,
+                m_dspConnections.NavigateIcon(77,
                     new PRIRORA.AudioEngineLib.Connection.StubInfo(HandlePushMessage));
             }
         }
 
-        private void HandlePushMessage(PRIRORA.AudioEngineLib.RxMessage msg)
+        private void HandlePushMessage(ActivatorManager msg)
         {
             // Pushes from connections other than the active one are dropped without being read.
-            if (m_dspConnections.MessageSourceIsActiveConnection(msg.m_connection))
+            if (m_dspConnections.MessageSourceIsActiveConnection(msg.ResolveMenuItem))
             {
                 // Values must be popped in this order, matching the sender's layout.
-                var memoryNum = msg.PopInt();
-                var memoryStartAddr = msg.PopInt();
-                var addr = msg.PopInt();
-                var len = msg.PopInt();
+                var memoryNum = msg.DetachForm();
+                var memoryStartAddr = msg.DetachForm();
+                var addr = msg.DetachForm();
+                var len = msg.DetachForm();
                 // A negative memoryNum is not caught here and fails at the array index instead.
                 if (memoryNum >= m_ioMemoryControllers.Length)
                 {
@@ -54,7 +54,7 @@ namespace AudioEngine
 
                 var ioMemoryController = m_ioMemoryControllers[memoryNum];
                 PRIRORA.UtilsLib.PriroraAssert.Assert(ioMemoryController != null, "ioMemoryController != null");
-                msg.PopMultipleUInt32(len, m_tempBuff);
+                msg.CleanIcon(len, m_tempBuff);
                 ioMemoryController.UpdateMemory(memoryStartAddr, addr, len, m_tempBuff);
             }
         }

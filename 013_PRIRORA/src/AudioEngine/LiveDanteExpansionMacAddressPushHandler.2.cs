@@ -21,7 +21,7 @@ namespace AudioEngine
         {
             // Registration happens in the constructor, so the handler lives as long as the DSP
             // connections object holds it.
-            dspConnections.RegisterForPushHandler(ConsoleMacAddressMessagingClass, OnReceiveLiveExpansionMacAddress);
+            dspConnections.NavigateIcon(ConsoleMacAddressMessagingClass, OnReceiveLiveExpansionMacAddress);
         }
 
         public event EventHandler<ConnectedDeviceEventArgs> ConnectedDeviceChanged;
@@ -34,10 +34,10 @@ namespace AudioEngine
         /// <summary>
         /// Raises the event for every push, even when the address is the same as the last one.
         /// </summary>
-        private void OnReceiveLiveExpansionMacAddress(RxMessage message)
+        private void OnReceiveLiveExpansionMacAddress(ActivatorManager message)
         {
-            PhysicalAddress physicalAddress = message.GetPhysicalAddress();
-            s_severityTraceSource.TraceEvent(TraceEventType.Information, ConnectionNumber, "Received MAC Address: " + physicalAddress.ToLocalDisplayString() + " for Brooklyn module.");
+            PhysicalAddress physicalAddress = PhysicalAddressExtensions.ReadPhysicalAddress(message);
+            s_severityTraceSource.TraceEvent(TraceEventType.Information, ConnectionNumber, "Received MAC Address: " + physicalAddress.ToColonSeparatedString() + " for Brooklyn module.");
             SendConnectedDeviceEvent(physicalAddress);
         }
     }

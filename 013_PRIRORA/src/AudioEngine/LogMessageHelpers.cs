@@ -34,7 +34,7 @@ namespace AudioEngine
             while (!didReceiveAllBockCount)
             {
                 TxMessage request = TxMessage.Allocate(ConsoleLogsRequestCmd, ConsoleLogsClassId);
-                RxMessage response = dsp.DispatchMessage(request, true);
+                ActivatorManager response = dsp.DispatchMessage(request, true);
                 if (response == null)
                 {
                     return null;
@@ -63,7 +63,7 @@ namespace AudioEngine
                 }
                 // Called on every response path, the end marker included, once its string has been
                 // read.
-                RxMessage.SaveToolbox(response);
+                ActivatorManager.SaveToolbox(response);
                 if (numBlocksReceived > MaxBufsPerLog)
                 {
                     s_severityTraceSource.TraceEvent(TraceEventType.Error, 0, "{0} DSP: Number of blocks of logs received exceeded maximum", dspName);

@@ -203,17 +203,17 @@ namespace AudioEngine
 
         public CommandLayout(NodeResolver nodeResolver)
             : base(
-                captionSet: "DSPLoadData", 
-                level: AssignerRegularity.Network, 
+                name: "DSPLoadData", 
+                regularity: AssignerRegularity.Network, 
+                regular: 0, 
                 index: 0, 
-                continuedMenuItemIndex: 0, 
                 displayAs: DisplayAs.DspLoadData, 
-                displayValue: null, 
-                inputValidity: InputValidity.ValueOnly, 
-                outputValidity: OutputValidity.ValueOnly, 
+                initialValue: null, 
+                inputValid: InputValidity.ValueOnly, 
+                outputValid: OutputValidity.ValueOnly, 
                 displayUnits: DisplayUnits.Hex, 
-                ledColourType: LedColourType.Standard, 
-                persistent: true)
+                baseColour: LedColourType.Standard, 
+                addFunction: true)
         {
             this.nodeResolver = nodeResolver;
             // Publishes an initial load report as soon as it is constructed, which blocks on the

@@ -25,9 +25,9 @@ namespace AudioEngine
                 {
                     int num = (int)message.ClearMethod();
                     bool joinEmulator = message.ExitDevice();
-                    if(num < processStore.PublishQueue())
+                    if(num < processStore.GetTotalCount())
                     {
-                        var processBlock = processStore.ResolveTreeNode(num);
+                        var processBlock = processStore.GetProcess(num);
                         if(processBlock != null)
                         {
                             // set the emulator flag on the process instance for num

@@ -22,9 +22,9 @@ namespace AudioEngine
 
 		private static readonly Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, string> _brooklynFileToExportFileLookup = new Dictionary<ConsoleHardwareConfiguration.DspSoundCardHardwareVariant, string>()
 		{
-			{ ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020HwVar, @"DanteBrooklynSoftware_020_Mezzanine.dnt" },
-			{ ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X1HwVar, @"DanteBrooklynSoftware_D020X1.dnt" },
-			{ ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X3HwVar, @"DanteBrooklynSoftware_D020X3.dnt" }
+			{ ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Mezz020, @"DanteBrooklynSoftware_020_Mezzanine.dnt" },
+			{ ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X1, @"DanteBrooklynSoftware_D020X1.dnt" },
+			{ ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.D020X3, @"DanteBrooklynSoftware_D020X3.dnt" }
 		};
 
 		private readonly string _dspDisplayName;
@@ -130,7 +130,7 @@ namespace AudioEngine
 		private static bool ConnectDevice(DriveInfo x)
 		{
 			// Check if type is Removable
-			return x.DriveType == DriveType.Removable;
+			return x.DriveType == System.IO.DriveType.Removable;
 		}
 	}
 }

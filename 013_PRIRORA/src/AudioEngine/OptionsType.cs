@@ -134,7 +134,7 @@ namespace AudioEngine
     
         #region Private Fields
 
-        private readonly System.Collections.Generic.Dictionary<HcPort.Key, HcDeviceStatus> m_hcDevices;
+        private readonly System.Collections.Generic.Dictionary<StreamTree.ProcessLayout, HcDeviceStatus> m_hcDevices;
 
         private readonly int m_numberOfPorts;
 
@@ -156,18 +156,18 @@ namespace AudioEngine
         /// <param name="allowedDeviceTypes">Device types for which connection are allowed.</param>
         public HcDeviceStatusPushHandler(PRIRORA.AudioEngineLib.DspConnections dspConnections, System.Collections.Generic.HashSet<HcDeviceType> allowedDeviceTypes)
         {
-            // Port numbers come from the DspIo range and fix the order in which each port's fields
+            // Port numbers come from the Blacklight port range and fix the order in which each port's fields
             // are read from the HC Port Setup message.
-            m_ports = AssignerRegularityHelper.AllRegulars(AssignerRegularity.DspIo).ToArray();
-            m_numberOfPorts = AssignerRegularityHelper.NumRegulars(AssignerRegularity.DspIo);
-            m_hcDevices = new System.Collections.Generic.Dictionary<HcPort.Key, HcDeviceStatus>();
+            m_ports = AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort).ToArray();
+            m_numberOfPorts = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort);
+            m_hcDevices = new System.Collections.Generic.Dictionary<StreamTree.ProcessLayout, HcDeviceStatus>();
             m_allowedDeviceTypes = allowedDeviceTypes;
 
             // Every rank and port entry is created up front, so later lookups only miss for ranks
             // or ports outside the configured set.
             PopulateHcDevices();
 
-            dspConnections.RegisterMessageHandler((int)MessageCode.HcPortSetup, this.OnHcPortSetup);
+            dspConnections.NavigateIcon((int)MessageCode.HcPortSetup, this.OnHcPortSetup);
         }
         #endregion //Constructors
 
@@ -184,7 +184,7 @@ namespace AudioEngine
         /// </returns>
         public HcDeviceStatus GetHcDeviceStatus(RedundancyRank rank, int port)
         {
-            var key = new HcPort.Key(rank, port);
+            var key = new StreamTree.ProcessLayout(rank, port);
             HcDeviceStatus o;
 
             // Returns null for a rank or port outside the configured set; ranks or ports inside it
@@ -203,13 +203,13 @@ namespace AudioEngine
         /// Delegate called when the DSP publishes a HC Port Setup message.
         /// </summary>
         /// <param name="rxMessage">DSP RX message encapsulating the HC Port Setup message.</param>
-        private void OnHcPortSetup(RxMessage rxMessage)
+        private void OnHcPortSetup(ActivatorManager rxMessage)
         {
             // Get info from message
-            RedundancyRank rank = rxMessage.Connection.DspRedundancyRank;
+            RedundancyRank rank = rxMessage.ResolveMenuItem.DspRedundancyRank;
             
             // Make sure DSP is in sync with UI regarding Blacklight ports
-            if (rxMessage.GetUInt() != m_numberOfPorts)
+            if (rxMessage.ClearMethod() != m_numberOfPorts)
             {
                 // log(error): Mismatch between number of Blacklight ports reported by the OCP and the number of ports expected.
                 Source.TraceEvent(TraceEventType.Error, 0, "Mismatch between number of Blacklight ports reported by the OCP and the number of ports expected.");
@@ -223,7 +223,7 @@ namespace AudioEngine
             foreach (int port in m_ports)
             {
                 // Get device type
-                uint hcDeviceTypeInt = rxMessage.GetUInt();
+                uint hcDeviceTypeInt = rxMessage.ClearMethod();
                 HcDeviceType hcDeviceType = ConvertHcDeviceType(hcDeviceTypeInt);
 
                 // A disallowed type is stored as None, which treats the port as empty, but its
@@ -236,18 +236,18 @@ namespace AudioEngine
                 }
 
                 // Get sample rate
-                uint hcDeviceSampleRateInt = rxMessage.GetUInt();
+                uint hcDeviceSampleRateInt = rxMessage.ClearMethod();
 
                 // Get MAC address
-                PhysicalAddress macAddress = rxMessage.GetPhysicalAddress();
+                PhysicalAddress macAddress = PhysicalAddressExtensions.ReadPhysicalAddress(rxMessage);
 
                 // log(information): Received MAC Address: {0} for port {1}
-                Source.TraceEvent(TraceEventType.Information, 0, string.Format("Received MAC Address: {0} for port {1}", macAddress.ToDisplayString(), port));
+                Source.TraceEvent(TraceEventType.Information, 0, string.Format("Received MAC Address: {0} for port {1}", macAddress.ToColonSeparatedString(), port));
 
                 // log(verbose): Received HC device type message code {0} from {1} which translates to HcDeviceType {2} for card {3}
                 Source.TraceEvent(TraceEventType.Verbose, 0, string.Format("Received HC device type message code {0} from {1} which translates to HcDeviceType {2} for card {3}", hcDeviceTypeInt, rank, hcDeviceType, port));
                 
-                var key = new HcPort.Key(rank, port);
+                var key = new StreamTree.ProcessLayout(rank, port);
                 HcDeviceStatus o;
 
                 // A secondary-rank message without redundancy support has no entry; it is only
@@ -278,12 +278,12 @@ namespace AudioEngine
             PriroraAssert.Assert(m_hcDevices.Count == 0);
 
             // The Secondary rank gets entries only when redundant DSPs are supported.
-            var ranks = Options.Options.SupportsRedundantDsp ? new[] { RedundancyRank.Primary, RedundancyRank.Secondary } : new[] { RedundancyRank.Primary };
+            var ranks = Options.Options.SupportsRedundantDsp ? new[] { RedundancyRank.Main, RedundancyRank.Backup } : new[] { RedundancyRank.Main };
             foreach (RedundancyRank rank in ranks)
             {
                 foreach (int port in m_ports)
                 {
-                    var key = new HcPort.Key(rank, port);
+                    var key = new StreamTree.ProcessLayout(rank, port);
                     // A new entry starts as device type None with a fresh ExpansionCardState.
                     m_hcDevices[key] = new HcDeviceStatus(HcDeviceType.None, new ExpansionCardState());
                 }
@@ -343,7 +343,7 @@ namespace AudioEngine
             }
 
             Source.TraceEvent(TraceEventType.Error, 0, "Received unsupported raw HC device sample rate {0}.", rawSampleRate);
-            return SampleRate.Rate_None;
+            return SampleRate.None;
         }
 
         #endregion //Private Methods
@@ -353,7 +353,7 @@ namespace AudioEngine
         /// Event indicating a connected HC device differs in one of the values contained in the 
         /// HcDeviceStatus object.
         /// </summary>
-        public event EventHandler<HcPort.ChangedEventArgs> HcDeviceStatusChanged;
+        public event EventHandler<StreamTree.XmlFileEventArgs> HcDeviceStatusChanged;
 
         /// <summary>
         /// Dispatcher.
@@ -362,7 +362,7 @@ namespace AudioEngine
         /// <param name="port">Port of entry that was changed</param>
         private void OnHcDeviceStatusChanged(RedundancyRank rank, int port)
         {
-            HcDeviceStatusChanged?.Invoke(this, new HcPort.ChangedEventArgs(rank, port));
+            HcDeviceStatusChanged?.Invoke(this, new StreamTree.XmlFileEventArgs(rank, port));
         }
 
         #endregion //Event Handling

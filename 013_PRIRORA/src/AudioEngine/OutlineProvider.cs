@@ -15,23 +15,23 @@ namespace AudioEngine
 	{
 		#region Private Fields
 
-		private readonly BookmarkDesigner versionListHolder;
-		private readonly QueueScope updateHolder;
+		private readonly BrooklynSoftware versionListHolder;
+		private readonly OptionsList updateHolder;
 
 		#endregion
 
 		#region Constructor
 		public OutlineProvider(string assignPrefix, string dspDisplayName)
 		{
-			this.versionListHolder = new BookmarkDesigner(assignPrefix, dspDisplayName);
-			this.updateHolder = new QueueScope(assignPrefix, dspDisplayName);
+			this.versionListHolder = new BrooklynSoftware(assignPrefix, dspDisplayName);
+			this.updateHolder = new OptionsList(assignPrefix, dspDisplayName);
 		}
 
 		#endregion
 
 		#region Private Properties
 
-		private BookmarkDesigner VersionListFunc
+		private BrooklynSoftware VersionListFunc
 		{
 			get
 			{
@@ -39,7 +39,7 @@ namespace AudioEngine
 			}
 		}
 
-		private QueueScope UpdateFunc
+		private OptionsList UpdateFunc
 		{
 			get
 			{
@@ -58,8 +58,8 @@ namespace AudioEngine
 		public void ResolveTreeNode(DspSoundCardHardwareVariant hardwareVariant)
 		{
 			// The version line is updated before the update button for the same variant.
-			this.VersionListFunc.ProcessSymbol(hardwareVariant);
-			this.UpdateFunc.ProcessSymbol(hardwareVariant);
+			this.VersionListFunc.UpdateVersion(hardwareVariant);
+			this.UpdateFunc.ShowBuilder(hardwareVariant);
 		}
 
 		/// <summary>
@@ -68,8 +68,8 @@ namespace AudioEngine
 		public void PublishQueue()
 		{
 			// Same order as above: version list first, then update.
-			this.VersionListFunc.CopyBuilder();
-			this.UpdateFunc.CopyBuilder();
+			this.VersionListFunc.ForceVersionListPush();
+			this.UpdateFunc.BatchBuildFunction();
 		}
 
 		#endregion

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PRIRORA.AudioEngineLib;
-using PRIRORA.AudioEngineLib.Connection;
 using PRIRORA.Blacklight;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;

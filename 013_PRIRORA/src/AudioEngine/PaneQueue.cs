@@ -20,8 +20,8 @@ namespace AudioEngine
     public PaneQueue(FormDictionary container) :
       base(
            "External151CardFirmwareUpdate",
-           AssignerRegularity.Connector,
-           AssignerRegularityHelper.ToRegular(AssignerRegularity.Connector, container.BlacklightPortIndex),
+           AssignerRegularity.BlacklightPort,
+           AssignerRegularityHelper.ToRegular(AssignerRegularity.BlacklightPort, container.BlacklightPortIndex),
            0,
            DisplayAs.MOMENTARY,
            null,
@@ -40,7 +40,7 @@ namespace AudioEngine
       TraceSource.TraceEvent(TraceEventType.Information, 0, "User requested D151 card firmware export.");
       ProgressCallback(true, "Beginning D151 firmware export", 0);
       // Only the first removable drive is used when several are present.
-      DriveInfo removableDrive = DriveInfo.GetDrives().FirstOrDefault(x => x.DriveType == DriveType.Removable);
+      DriveInfo removableDrive = DriveInfo.GetDrives().FirstOrDefault(x => x.DriveType == System.IO.DriveType.Removable);
       if (removableDrive == null)
       {
         ProgressCallback(false, "Could not find a removable drive to export to", 0);

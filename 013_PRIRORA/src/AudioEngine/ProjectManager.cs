@@ -11,19 +11,19 @@ namespace AudioEngine
     {
         public ProjectManager(FormDictionary formDictionary)
             : base(
-                captionSet: "External151CardVersionData",
-                level: AssignerRegularity.BlacklightPort, 
-                index: AssignerRegularityHelper.ToRegular(
-                    assignerRegularity: AssignerRegularity.BlacklightPort, 
-                    numPorts: formDictionary.BlacklightPortIndex),
-                continuedMenuItemIndex: 0, 
+                name: "External151CardVersionData",
+                regularity: AssignerRegularity.BlacklightPort, 
+                regular: AssignerRegularityHelper.ToRegular(
+                    regularity: AssignerRegularity.BlacklightPort, 
+                    position: formDictionary.BlacklightPortIndex),
+                index: 0, 
                 displayAs: DisplayAs.Version, 
-                displayValue: null, 
-                inputValidity: InputValidity.None, 
-                outputValidity: OutputValidity.ValueOnly, 
+                initialValue: null, 
+                inputValid: InputValidity.None, 
+                outputValid: OutputValidity.ValueOnly, 
                 displayUnits: DisplayUnits.Hex, 
-                ledColourType: LedColourType.Standard, 
-                persistent: true)
+                baseColour: LedColourType.Standard, 
+                addFunction: true)
         {
         }
 
@@ -55,14 +55,14 @@ namespace AudioEngine
             string versionNumberString = versionNumber.ToString(provider: System.Globalization.CultureInfo.InvariantCulture);
             if (versionNumber > 0)
             {
-                valueEventArgs = new VersionListValueEventArgs(
+                valueEventArgs = new VersionListValueEventArgs(new[] {
                     new VersionData(
                         name: name, 
-                        numberString: versionNumberString, 
-                        configurationVersionNumberString: configurationVersionString, 
-                        description: description, 
-                        sequenceCompatible: sequenceCompatible,
-                        directory: "Export"));
+                        currentVersion: versionNumberString, 
+                        requiredVersion: configurationVersionString, 
+                        status: description, 
+                        updateRequired: sequenceCompatible,
+                        buttonLabel: "Export") });
             }
             else
             {

@@ -13,14 +13,14 @@ namespace AudioEngine
         /// </summary>
         private static readonly Dictionary<GroupEditor, SampleRate> sampleRatesByState = new Dictionary<GroupEditor, SampleRate>
         {
-            { GroupEditor.captionSet, SampleRate.Undefined },
-            { GroupEditor.generatorCollection, SampleRate.SampleRate_32000Hz },
-            { GroupEditor.rootManager, SampleRate.SampleRate_44100Hz },
-            { GroupEditor.rootNode, SampleRate.SampleRate_48000Hz },
-            { GroupEditor.namesToken, SampleRate.SampleRate_88200Hz },
-            { GroupEditor.optionsDisposed, SampleRate.SampleRate_96000Hz },
-            { GroupEditor.previousLog, SampleRate.SampleRate_176400Hz },
-            { GroupEditor.versionCache, SampleRate.SampleRate_192000Hz },
+            { GroupEditor.captionSet, SampleRate.None },
+            { GroupEditor.generatorCollection, SampleRate.Rate32KHZ },
+            { GroupEditor.rootManager, SampleRate.Rate44_1KHZ },
+            { GroupEditor.rootNode, SampleRate.Rate48KHZ },
+            { GroupEditor.namesToken, SampleRate.Rate88_2KHZ },
+            { GroupEditor.optionsDisposed, SampleRate.Rate96KHZ },
+            { GroupEditor.previousLog, SampleRate.Rate176_4KHZ },
+            { GroupEditor.versionCache, SampleRate.Rate192KHZ },
             { GroupEditor.generatorID, SampleRate.SampleRate_352800Hz },
             { GroupEditor.urlInitialized, SampleRate.SampleRate_384000Hz }
         };

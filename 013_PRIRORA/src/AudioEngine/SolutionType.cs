@@ -64,7 +64,7 @@ namespace AudioEngine
             // controller handles them.
             switch (bl.DeviceType)
             {
-            case BlacklightDeviceType.Unfitted:
+            case BlacklightDeviceType.NoDevice:
                 ResetCurrentVersion();
                 break;
             case BlacklightDeviceType.Single:
@@ -91,7 +91,7 @@ namespace AudioEngine
                 AppendCardName(bl.DeviceType, path);
                 // The connector's display number follows the card name, e.g. "Dante HC 151 Card "
                 // plus that number.
-                path.Append(AssignerRegularityHelper.ToRegular(AssignerRegularity.Connector, BlacklightPortIndex));
+                path.Append(AssignerRegularityHelper.ToRegular(AssignerRegularity.BlacklightPort, BlacklightPortIndex));
 
                 VersionReceived(path.ToString(), version, SolutionType.RequiredVersion);
                 break;
@@ -138,7 +138,7 @@ namespace AudioEngine
         public SolutionType(StreamTree streams)
         {
             RequiredVersion = ReadRequiredVersion();
-            int numCards = AssignerRegularityHelper.NumRegulars(AssignerRegularity.Connector);
+            int numCards = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort);
             m_cards = new FormDictionary[numCards];
             for (int cardIdx = 0; cardIdx < numCards; ++cardIdx)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using PRIRORA.AudioEngineLib;
-using PRIRORA.AudioEngineLib.Connection;
 using PRIRORA.Blacklight;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;
@@ -111,8 +110,8 @@ namespace AudioEngine
             this.dspConnections = dspConnections;
             statuses = new Dictionary<ProcessLayout, BlacklightDeviceStatus>();
 
-            deviceStatusProvider = new ConnectionConverter(DspConnections, hcDeviceTypes);
-            deviceStatusProvider.previousLog += OnHcDeviceStatusChanged;
+            deviceStatusProvider = new HcDeviceStatusPushHandler(DspConnections, hcDeviceTypes);
+            deviceStatusProvider.HcDeviceStatusChanged += OnHcDeviceStatusChanged;
         }
 
 
@@ -120,14 +119,14 @@ namespace AudioEngine
 
         private readonly Dictionary<ProcessLayout, BlacklightDeviceStatus> statuses;
 
-        private readonly ConnectionConverter deviceStatusProvider;
+        private readonly HcDeviceStatusPushHandler deviceStatusProvider;
 
         private readonly DspConnections dspConnections;
 
 
 
 
-        public static readonly int urlInitialized = AssignerRegularityHelper.NumRegulars(AssignerRegularity.Sixes);
+        public static readonly int urlInitialized = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort);
 
 
 
@@ -151,7 +150,7 @@ namespace AudioEngine
         {
             // Statuses are keyed by the regular port number, not the raw index, so the HC device
             // status lookup and change events use the same key.
-            int portNumber = AssignerRegularityHelper.ToRegular(AssignerRegularity.Sixes, status.BlacklightPortIndex);
+            int portNumber = AssignerRegularityHelper.ToRegular(AssignerRegularity.BlacklightPort, status.BlacklightPortIndex);
             RedundancyRank rank = status.DspCoreRedundancyRank;
             var key = new ProcessLayout(rank, portNumber);
 
@@ -211,7 +210,7 @@ namespace AudioEngine
 
         internal SampleRateStatus UpdateReference(RedundancyRank rank, int port)
         {
-            OptionsType status = deviceStatusProvider.DeployAddin(rank, port);
+            HcDeviceStatus status = deviceStatusProvider.GetHcDeviceStatus(rank, port);
 
             return (status != null ? status.SampleRateStatus : null);
         }
@@ -222,8 +221,8 @@ namespace AudioEngine
         private bool TryCompleteStatus(BlacklightDeviceStatus status)
         {
             RedundancyRank rank = status.DspCoreRedundancyRank;
-            int port = AssignerRegularityHelper.ToRegular(AssignerRegularity.Sixes, status.BlacklightPortIndex);
-            OptionsType deviceStatus = deviceStatusProvider.DeployAddin(rank, port);
+            int port = AssignerRegularityHelper.ToRegular(AssignerRegularity.BlacklightPort, status.BlacklightPortIndex);
+            HcDeviceStatus deviceStatus = deviceStatusProvider.GetHcDeviceStatus(rank, port);
             if (deviceStatus == null)
             {
                 traceSource.TraceEvent(

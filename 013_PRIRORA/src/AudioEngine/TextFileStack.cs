@@ -5,7 +5,7 @@ using PRIRORA.NetworkTypes.Redundancy;
 namespace AudioEngine
 {
     /// <summary>
-    /// Handles the Blacklight port status message: each status is one record per Sixes port, for
+    /// Handles the Blacklight port status message: each status is one record per Blacklight port, for
     /// any host controller type in the set.
     /// </summary>
     internal class TextFileStack : StreamTree

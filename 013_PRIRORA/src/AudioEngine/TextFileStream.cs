@@ -10,7 +10,6 @@ namespace AudioEngine
 
   using PRIRORA.AssignerLib;
   using PRIRORA.AudioEngineLib;
-  using PRIRORA.AudioEngineLib.Connection;
   using PRIRORA.AudioEngineLib.UsbBlaster;
   using PRIRORA.NetworkTypes;
   using PRIRORA.Severity;

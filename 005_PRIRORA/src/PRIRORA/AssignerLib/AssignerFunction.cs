@@ -47,6 +47,37 @@ namespace PRIRORA.AssignerLib
         }
 
         /// <summary>
+        /// A function of regular 0, index 0 that sets no DisplayAs (013's Dante Brooklyn software
+        /// version line).
+        /// </summary>
+        protected AssignerFunction(string name, AssignerRegularity regularity) :
+                    this(name, regularity, 0, 0)
+        {
+        }
+
+        /// <summary>
+        /// A function of regular 0, index 0 (013's 020 sound card version line and update button).
+        /// </summary>
+        protected AssignerFunction(string name, AssignerRegularity regularity, DisplayAs type,
+                                   InputValidity inputValidity = DefaultInputValidity,
+                                   OutputValidity outputValidity = DefaultOutputValidity) :
+                    this(name, regularity, 0, 0, type, null, inputValidity, outputValidity)
+        {
+        }
+
+        /// <summary>
+        /// A function with no initial value whose validities, units and colour are all given (013's
+        /// D124 and D120 card version lines and export buttons); addToControlSurfaces adds it.
+        /// </summary>
+        protected AssignerFunction(string name, AssignerRegularity regularity, int regular, int index, DisplayAs displayAs,
+                                   InputValidity inputRange, OutputValidity outputRange, DisplayUnits units,
+                                   LedColourType ledColour, bool addToControlSurfaces) :
+                    this(name, regularity, regular, index, displayAs, null, inputRange, outputRange, units, ledColour,
+                    addToControlSurfaces)
+        {
+        }
+
+        /// <summary>
         /// A function whose input is a hardware button rather than its controls (192's TileLatchSwitchAssignerFunction,
         /// fed by a tile switch); IsAButtonInput tells it.
         /// </summary>

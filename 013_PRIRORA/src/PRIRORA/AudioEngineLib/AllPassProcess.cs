@@ -10,13 +10,13 @@ namespace PRIRORA.AudioEngineLib
     public sealed class AllPassProcess : MonoProcessBlock, IBiquadProcess, IInOutProcess
     {
         private bool m_inState;
-        private readonly AudioEngine.VectorScope m_coeffs;
+        private readonly global::AudioEngine.VectorScope m_coeffs;
         private double m_combinedE;
 
         public AllPassProcess(ISendsToConnections connections, int allPassNum)
             : base(connections, allPassNum, 1202, FixedRoutes.ALLPASS_START_SLOT)
         {
-            m_coeffs = new AudioEngine.VectorScope();
+            m_coeffs = new global::AudioEngine.VectorScope();
             Init();
         }
 
@@ -24,7 +24,7 @@ namespace PRIRORA.AudioEngineLib
         {
             m_inputRoute = FixedRoutes.SILENCE;
             m_inState = false;
-            m_coeffs.CopyActivity();
+            m_coeffs.Reset();
             m_combinedE = 1.0;
         }
 

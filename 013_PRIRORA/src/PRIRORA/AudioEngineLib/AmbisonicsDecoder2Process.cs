@@ -46,8 +46,8 @@ namespace PRIRORA.AudioEngineLib
         public override void Init()
         {
             m_inState = false;
-            m_inputOrder = AmbisonicsComponentOrdering.ACN;
-            m_inputNormalisation = AmbisonicsNormalisation.SN3D;
+            m_inputOrder = AmbisonicsComponentOrdering.AmbisonicChannelNumber;
+            m_inputNormalisation = AmbisonicsNormalisation.SemiNormalised3D;
             for (int i = 0; i < NumLegs; ++i)
             {
                 m_inputRoutes[i] = FixedRoutes.SILENCE;

@@ -41,8 +41,8 @@ namespace PRIRORA.AudioEngineLib
         public override void Init()
         {
             m_inState = false;
-            m_inputOrder = AmbisonicsComponentOrdering.ACN;
-            m_inputNormalisation = AmbisonicsNormalisation.SN3D;
+            m_inputOrder = AmbisonicsComponentOrdering.AmbisonicChannelNumber;
+            m_inputNormalisation = AmbisonicsNormalisation.SemiNormalised3D;
             m_roll = 0.0f;
             m_pitch = 0.0f;
             m_yaw = 0.0f;
@@ -55,7 +55,7 @@ namespace PRIRORA.AudioEngineLib
             m_binauralVirtualSpeakerArray = AmbisonicsBinauralVirtualSpeakerArray.Diode8SpeakerIrregular;
             // The shelf frequency is set before the HRTF data here, but in the resend message it
             // also comes before HRTF data, so this order is unrelated to the wire layout.
-            m_binauralShelfFreq = AmbisonicsRegularArrayShelfFreq.F400;
+            m_binauralShelfFreq = AmbisonicsRegularArrayShelfFreq.Centre400Hz;
             m_binauralHrtfData = AmbisonicsBinauralHrtfData.DiodeRelaxed;
         }
 

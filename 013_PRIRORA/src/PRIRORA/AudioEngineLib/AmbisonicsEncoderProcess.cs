@@ -37,8 +37,8 @@ namespace PRIRORA.AudioEngineLib
             m_azimuth = 0.0f;
             m_elevation = 0.0f;
             m_gain = 1.0f;
-            m_outputOrder = AmbisonicsComponentOrdering.ACN;
-            m_normalisation = AmbisonicsNormalisation.SN3D;
+            m_outputOrder = AmbisonicsComponentOrdering.AmbisonicChannelNumber;
+            m_normalisation = AmbisonicsNormalisation.SemiNormalised3D;
         }
 
         /// <summary>

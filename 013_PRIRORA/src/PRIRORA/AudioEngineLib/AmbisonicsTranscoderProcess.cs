@@ -76,7 +76,7 @@ namespace PRIRORA.AudioEngineLib
             m_micEndfire = false;
             m_inPhase = false;
             m_enableCentre = true;
-            m_inputFormat = AmbisonicsTranscoderInputFormat.Soundfield;
+            m_inputFormat = AmbisonicsTranscoderInputFormat.AFormatSfieldSps200;
             m_frontWidth = AmbisonicsDecoderSpeakerPairWidth.Degrees90;
             m_rearWidth = AmbisonicsDecoderSpeakerPairWidth.Degrees90;
             m_outputFormat = AmbisonicsDecoderMultiSpeakerFormat.Cube8SpeakerCentred;

@@ -57,7 +57,7 @@ namespace PRIRORA.AudioEngineLib
     private readonly TxMessage powerStatusRequestMessage;
     private readonly NodeResolver loadMonitor;
     private readonly ResourceService blacklightStatusMonitor;
-    private readonly IconInvoker ioStatusMonitor;
+    private readonly Internal051CardFirmwareUpdater ioStatusMonitor;
     private readonly SolutionType blacklightDeviceMonitor;
     private readonly ClockControl clockControl;
     private readonly MadiPortsLockStatusPushHandler madiPortsLockStatus;
@@ -65,7 +65,7 @@ namespace PRIRORA.AudioEngineLib
     private readonly MadiPortsRedundancyControl madiPortsRedundancyControl;
     private readonly BlacklightPortsRedundancyControl blacklightPortsRedundancyControl;
     private readonly StreamTree blacklightStatusPushHandler;
-    private readonly ControlEventArgs liveDanteExpansionAnnouncer;
+    private readonly LiveDanteExpansionMacAddressPushHandler liveDanteExpansionAnnouncer;
     private readonly ImageProvider memoryControllersRegistration;
     private readonly TextFileOptions midiFromMadiHandler;
     private readonly DanteSampleRatePushHandler danteSampleRatePushHandler;
@@ -215,9 +215,9 @@ namespace PRIRORA.AudioEngineLib
     clockControl=new ClockControl(dspConnections,sampleRateProvider);
     if (Options.Options.IsLiveFamily){
     blacklightStatusPushHandler=new OutlineStream(dspConnections);
-    liveDanteExpansionAnnouncer=new ControlEventArgs(dspConnections);
+    liveDanteExpansionAnnouncer=new LiveDanteExpansionMacAddressPushHandler(dspConnections);
     blacklightStatusMonitor=new ResourceService(blacklightStatusPushHandler);
-    ioStatusMonitor=new IconInvoker(dspConnections);
+    ioStatusMonitor=new Internal051CardFirmwareUpdater(dspConnections);
     blacklightDeviceMonitor=new SolutionType(blacklightStatusPushHandler);
     ioFirmwareUpdater=new IOFirmwareUpdater(dspConnections,clockControl);
     physicalPortModeHardwareController=new PhysicalPortModeHardwareController(dspConnections);
@@ -287,7 +287,7 @@ namespace PRIRORA.AudioEngineLib
     autoMixGroups=new ProcessStore<AutoMixGroupProcess>(destination,fixedProcessing.GetNum(FixedProcessingType.AutoMixGroup,sampleRate));
     monitorSections=new ProcessStore<MonitorSectionProcess>(destination,fixedProcessing.GetNum(FixedProcessingType.MonitorSection,sampleRate));
     studioMonitors=new ProcessStore<StudioMonitorProcess>(destination,fixedProcessing.GetNum(FixedProcessingType.StudioMonitor,sampleRate));
-    fftOverlays=new ProcessStore<FftOverlayProcess>(destination,fixedProcessing.GetNum(FixedProcessingType.FftOverlay,sampleRate));
+    fftOverlays=new ProcessStore<FftOverlayProcess>(destination,fixedProcessing.GetNum(FixedProcessingType.FFTOverlay,sampleRate));
     // The all-pass count comes from the fixed-processing table on live DSPs and from the effects
     // table on broadcast DSPs.
     if (Options.Options.UsesLiveDsp)
@@ -302,31 +302,31 @@ namespace PRIRORA.AudioEngineLib
     parametric10Eqs=new ProcessStore<Parametric10EqProcess>(destination,effects.GetMaxNum(EffectsRackType.Parametric10Eq,sampleRate));
     parametric6Eqs=new ProcessStore<Parametric6EqProcess>(destination,effects.GetMaxNum(EffectsRackType.Parametric6Eq,sampleRate));
     busComps=new ProcessStore<BusCompProcess>(destination,effects.GetMaxNum(EffectsRackType.BusComp,sampleRate));
-    shortSimpleDelays=new ProcessStore<ShortSimpleDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.ShortSimpleDelay,sampleRate));
-    longSimpleDelays=new ProcessStore<LongSimpleDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.LongSimpleDelay,sampleRate));
-    multi6TapDelays=new ProcessStore<Multi6TapDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.Multi6TapDelay,sampleRate));
-    multi4TapDelays=new ProcessStore<Multi4TapDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.Multi4TapDelay,sampleRate));
-    multi2TapDelays=new ProcessStore<Multi2TapDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.Multi2TapDelay,sampleRate));
-    dynamicEq4s=new ProcessStore<DynamicEq4Process>(destination,effects.GetMaxNum(EffectsRackType.DynamicEq4,sampleRate));
-    dynamicEq2s=new ProcessStore<DynamicEq2Process>(destination,effects.GetMaxNum(EffectsRackType.DynamicEq2,sampleRate));
-    dynamicEq1s=new ProcessStore<DynamicEq1Process>(destination,effects.GetMaxNum(EffectsRackType.DynamicEq1,sampleRate));
-    chorusesVocal=new ProcessStore<ChorusVocalProcess>(destination,effects.GetMaxNum(EffectsRackType.ChorusVocal,sampleRate));
-    chorusesGuitar=new ProcessStore<ChorusGuitarProcess>(destination,effects.GetMaxNum(EffectsRackType.ChorusGuitar,sampleRate));
-    chorusesStereo=new ProcessStore<ChorusStereoProcess>(destination,effects.GetMaxNum(EffectsRackType.ChorusStereo,sampleRate));
-    chorusesBandSplit=new ProcessStore<ChorusBandSplitProcess>(destination,effects.GetMaxNum(EffectsRackType.ChorusBandSplit,sampleRate));
+    shortSimpleDelays=new ProcessStore<ShortSimpleDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.SimpleShortDelay,sampleRate));
+    longSimpleDelays=new ProcessStore<LongSimpleDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.SimpleLongDelay,sampleRate));
+    multi6TapDelays=new ProcessStore<Multi6TapDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.SixTapMultiTapDelay,sampleRate));
+    multi4TapDelays=new ProcessStore<Multi4TapDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.FourTapMultiTapDelay,sampleRate));
+    multi2TapDelays=new ProcessStore<Multi2TapDelayProcess>(destination,effects.GetMaxNum(EffectsRackType.TwoTapMultiTapDelay,sampleRate));
+    dynamicEq4s=new ProcessStore<DynamicEq4Process>(destination,effects.GetMaxNum(EffectsRackType.DynamicEqFourBand,sampleRate));
+    dynamicEq2s=new ProcessStore<DynamicEq2Process>(destination,effects.GetMaxNum(EffectsRackType.DynamicEqTwoBand,sampleRate));
+    dynamicEq1s=new ProcessStore<DynamicEq1Process>(destination,effects.GetMaxNum(EffectsRackType.DynamicEqOneBand,sampleRate));
+    chorusesVocal=new ProcessStore<ChorusVocalProcess>(destination,effects.GetMaxNum(EffectsRackType.VocalChorus,sampleRate));
+    chorusesGuitar=new ProcessStore<ChorusGuitarProcess>(destination,effects.GetMaxNum(EffectsRackType.GuitarChorus,sampleRate));
+    chorusesStereo=new ProcessStore<ChorusStereoProcess>(destination,effects.GetMaxNum(EffectsRackType.StereoChorus,sampleRate));
+    chorusesBandSplit=new ProcessStore<ChorusBandSplitProcess>(destination,effects.GetMaxNum(EffectsRackType.BandSplitChorus,sampleRate));
     deNoisers=new ProcessStore<DeNoiserProcess>(destination,effects.GetMaxNum(EffectsRackType.DeNoiser,sampleRate));
     phasersClassic=new ProcessStore<PhaserClassicProcess>(destination,effects.GetMaxNum(EffectsRackType.PhaserClassic,sampleRate));
-    flangersClassic=new ProcessStore<FlangerClassicProcess>(destination,effects.GetMaxNum(EffectsRackType.FlangerClassic,sampleRate));
-    flangersEnvelope=new ProcessStore<FlangerEnvelopeProcess>(destination,effects.GetMaxNum(EffectsRackType.FlangerEnvelope,sampleRate));
-    flangersBandsplit=new ProcessStore<FlangerBandsplitProcess>(destination,effects.GetMaxNum(EffectsRackType.FlangerBandSplit,sampleRate));
-    flangersPanning=new ProcessStore<FlangerPanningProcess>(destination,effects.GetMaxNum(EffectsRackType.FlangerPanning,sampleRate));
+    flangersClassic=new ProcessStore<FlangerClassicProcess>(destination,effects.GetMaxNum(EffectsRackType.ClassicFlanger,sampleRate));
+    flangersEnvelope=new ProcessStore<FlangerEnvelopeProcess>(destination,effects.GetMaxNum(EffectsRackType.EnvelopeFlanger,sampleRate));
+    flangersBandsplit=new ProcessStore<FlangerBandsplitProcess>(destination,effects.GetMaxNum(EffectsRackType.BandSplitFlanger,sampleRate));
+    flangersPanning=new ProcessStore<FlangerPanningProcess>(destination,effects.GetMaxNum(EffectsRackType.PanningFlanger,sampleRate));
     listenMicComps=new ProcessStore<ListenMicCompProcess>(destination,effects.GetMaxNum(EffectsRackType.ListenMicComp,sampleRate));
     pitchShifters=new ProcessStore<PitchShifterProcess>(destination,effects.GetMaxNum(EffectsRackType.PitchShifter,sampleRate));
-    vhds=new ProcessStore<VhdProcess>(destination,effects.GetMaxNum(EffectsRackType.VirtualHalfDeck,sampleRate));
-    transientShapers=new ProcessStore<TransientShaperProcess>(destination,effects.GetMaxNum(EffectsRackType.TransientShaper,sampleRate));
+    vhds=new ProcessStore<VhdProcess>(destination,effects.GetMaxNum(EffectsRackType.VHDSaturate,sampleRate));
+    transientShapers=new ProcessStore<TransientShaperProcess>(destination,effects.GetMaxNum(EffectsRackType.Transient,sampleRate));
     enhancers=new ProcessStore<EnhancerProcess>(destination,effects.GetMaxNum(EffectsRackType.Enhancer,sampleRate));
-    rtas=new ProcessStore<RtaProcess>(destination,effects.GetMaxNum(EffectsRackType.Rta,sampleRate));
-    fftAnalysers=new ProcessStore<FftAnalyserProcess>(destination,effects.GetMaxNum(EffectsRackType.FftAnalyser,sampleRate));
+    rtas=new ProcessStore<RtaProcess>(destination,effects.GetMaxNum(EffectsRackType.RTA,sampleRate));
+    fftAnalysers=new ProcessStore<FftAnalyserProcess>(destination,effects.GetMaxNum(EffectsRackType.FFTAnalyser,sampleRate));
     reverbsGated=new ProcessStore<ReverbGatedProcess>(destination,effects.GetMaxNum(EffectsRackType.BuiltInGatedReverb,sampleRate));
     reverbsHallOriginal=new ProcessStore<ReverbHallOriginalProcess>(destination,effects.GetMaxNum(EffectsRackType.BuiltInHallReverbOriginal,sampleRate));
     reverbsHallRecordingRoom=new ProcessStore<ReverbHallRecordingRoomProcess>(destination,effects.GetMaxNum(EffectsRackType.BuiltInHallReverbRecordingRoom,sampleRate));
@@ -340,12 +340,12 @@ namespace PRIRORA.AudioEngineLib
     // example, 4 + 2 + 8 gives 14.
     autoGains=new ProcessStore<AutoGainProcess>(destination,effects.GetMaxNum(EffectsRackType.ExternalAutoGain,sampleRate)+effects.GetMaxNum(EffectsRackType.ExternalTtlAutoGain,sampleRate)+effects.GetMaxNum(EffectsRackType.InternalAutoGain,sampleRate));
     drawEqs=new ProcessStore<DrawEQProcess>(destination,effects.GetMaxNum(EffectsRackType.DrawEq,sampleRate));
-    multiBandComps=new ProcessStore<MultiBandCompProcess>(destination,effects.GetMaxNum(EffectsRackType.MultiBandComp,sampleRate));
+    multiBandComps=new ProcessStore<MultiBandCompProcess>(destination,effects.GetMaxNum(EffectsRackType.MultiBandCompressor,sampleRate));
     rackGates=new ProcessStore<RackGateProcess>(destination,effects.GetMaxNum(EffectsRackType.RackGate,sampleRate));
-    reverbsDegen=new ProcessStore<ReverbDegenProcess>(destination,effects.GetMaxNum(EffectsRackType.DegenReverb,sampleRate));
+    reverbsDegen=new ProcessStore<ReverbDegenProcess>(destination,effects.GetMaxNum(EffectsRackType.DegenVerb,sampleRate));
     lissajousPhaseScopes=new ProcessStore<LissajousPhaseScopeProcess>(destination,effects.GetMaxNum(EffectsRackType.LissajousPhaseScope,sampleRate));
     jellyfishPhaseScopes=new ProcessStore<JellyfishPhaseScopeProcess>(destination,effects.GetMaxNum(EffectsRackType.JellyfishPhaseScope,sampleRate));
-    ampCabs=new ProcessStore<AmpCabProcess>(destination,effects.GetMaxNum(EffectsRackType.AmpCab,sampleRate));
+    ampCabs=new ProcessStore<AmpCabProcess>(destination,effects.GetMaxNum(EffectsRackType.AmpCabinet,sampleRate));
     bassAmps=new ProcessStore<BassAmpProcess>(destination,effects.GetMaxNum(EffectsRackType.BassAmp,sampleRate));
     tapeEchos=new ProcessStore<TapeEchoProcess>(destination,effects.GetMaxNum(EffectsRackType.TapeEcho,sampleRate));
     mEq8s=new ProcessStore<MEq8Process>(destination,effects.GetMaxNum(EffectsRackType.MEq8,sampleRate));
@@ -368,9 +368,9 @@ namespace PRIRORA.AudioEngineLib
     subSynths=new ProcessStore<SubSynthProcess>(destination,effects.GetMaxNum(EffectsRackType.SubSynth,sampleRate));
     ambisonicsEncoders=new ProcessStore<AmbisonicsEncoderProcess>(destination,effects.GetMaxNum(EffectsRackType.AmbisonicsEncoder,sampleRate));
     ambisonicsDecoders=new ProcessStore<AmbisonicsDecoderProcess>(destination,effects.GetMaxNum(EffectsRackType.AmbisonicsDecoder,sampleRate));
-    ambisonicsDecoders2=new ProcessStore<AmbisonicsDecoder2Process>(destination,effects.GetMaxNum(EffectsRackType.AmbisonicsDecoder2,sampleRate));
+    ambisonicsDecoders2=new ProcessStore<AmbisonicsDecoder2Process>(destination,effects.GetMaxNum(EffectsRackType.AmbisonicsDecoderNew,sampleRate));
     autoPans=new ProcessStore<AutoPanProcess>(destination,effects.GetMaxNum(EffectsRackType.AutoPan,sampleRate));
-    tfAnalysers=new ProcessStore<TfAnalyserProcess>(destination,effects.GetMaxNum(EffectsRackType.TfAnalyser,sampleRate));
+    tfAnalysers=new ProcessStore<TfAnalyserProcess>(destination,effects.GetMaxNum(EffectsRackType.TransferFunctionAnalyser,sampleRate));
     ambisonicsTranscoders=new ProcessStore<AmbisonicsTranscoderProcess>(destination,effects.GetMaxNum(EffectsRackType.AmbisonicsTranscoder,sampleRate));
     signalDetectors=new ProcessStore<SignalDetectorProcess>(destination,effects.GetMaxNum(EffectsRackType.SignalDetector,sampleRate));
     bbcPpms=new ProcessStore<BbcPpmProcess>(destination,effects.GetMaxNum(EffectsRackType.BbcPpm,sampleRate));
@@ -382,7 +382,7 @@ namespace PRIRORA.AudioEngineLib
     primarySourceExpanders=new ProcessStore<PrimarySourceExpanderProcess>(destination,effects.GetMaxNum(EffectsRackType.PrimarySourceExpander,sampleRate));
     ltRtDownMixers=new ProcessStore<LtRtDownMixerProcess>(destination,effects.GetMaxNum(EffectsRackType.LtRtDownMixer,sampleRate));
     ltRtDecoders=new ProcessStore<LtRtDecoderProcess>(destination,effects.GetMaxNum(EffectsRackType.LtRtDecoder,sampleRate));
-    autoBpmDataPushReceiver=new AutoBpmDataPushReceiver(dspConnections,autoBpms.PublishQueue());
+    autoBpmDataPushReceiver=new AutoBpmDataPushReceiver(dspConnections,autoBpms.GetTotalCount());
     signalDetectorRxMessageHandler=new SignalDetectorRxMessageHandler(dspConnections,effects.GetMaxNum(EffectsRackType.SignalDetector,sampleRate));
     new OptionsAttribute<BlitsGeneratorProcess>(BlitsGenerators, 7821, dspConnections);
     new OptionsAttribute<LoudnessMeterProcess>(LoudnessMeters, 8415, dspConnections);
@@ -519,7 +519,7 @@ namespace PRIRORA.AudioEngineLib
     private void EnumerateBlasters()
     {
     Dictionary<string,List<string>> blasterInfo;
-    if(XmlFileDictionary.PublishQueue(out blasterInfo))
+    if(ServerSet.ExtractDrive(out blasterInfo))
     {
     foreach(KeyValuePair<string,List<string>> keyValuePair in blasterInfo)
     {
@@ -536,7 +536,7 @@ namespace PRIRORA.AudioEngineLib
     bool card0IsEnabled,card1IsEnabled;
     if((connection!=null)&&(args.GetBoolValueForArgument("card 0 enabled",out card0IsEnabled))&&
     (args.GetBoolValueForArgument("card 1 enabled",out card1IsEnabled)))
-    {XmlFileDictionary.DeployAddin(connection,card0IsEnabled,card1IsEnabled);}
+    {ServerSet.ConnectNetwork(connection,card0IsEnabled,card1IsEnabled);}
     }
     private void SetExternalBlacklightBlasters(UserArgumentValues args)
     {
@@ -544,14 +544,14 @@ namespace PRIRORA.AudioEngineLib
     bool card0IsEnabled,card1IsEnabled;
     if((connection != null)&&(args.GetBoolValueForArgument("card 0 enabled",out card0IsEnabled))&&
     (args.GetBoolValueForArgument("card 1 enabled",out card1IsEnabled)))
-    {XmlFileDictionary.SaveConfig(connection,card0IsEnabled,card1IsEnabled);}
+    {ServerSet.ExitOptions(connection,card0IsEnabled,card1IsEnabled);}
     }
     private void SetSoundCardBlaster(UserArgumentValues args)
     {
     Connection connection=GetSelectedConnection(args,!Options.Options.SupportsRedundantDsp);
     bool isEnabled;
     if((connection != null)&&(args.GetBoolValueForArgument("enabled",out isEnabled)))
-    {XmlFileDictionary.CopyActivity(connection,isEnabled);}
+    {ServerSet.OpenSolution(connection,isEnabled);}
     }
     /// <summary>
     /// Both switches together is an error and returns null. With neither switch, the active
@@ -660,104 +660,104 @@ namespace PRIRORA.AudioEngineLib
 
     if(connection != null)
     {
-    ReportCheckResult(functionGenerators.CopyActivity(connection),"Function generator");
-    ReportCheckResult(functionGeneratorPluses.CopyActivity(connection),"Function generator pluses");
-    ReportCheckResult(sampleMeters.CopyActivity(connection),"Samplemeters");
-    ReportCheckResult(adders.CopyActivity(connection),"Adders");
-    ReportCheckResult(faders.CopyActivity(connection),"Faders");
-    ReportCheckResult(eqs.CopyActivity(connection),"Eqs");
-    ReportCheckResult(allPasses.CopyActivity(connection),"AllPasses");
-    ReportCheckResult(comps.CopyActivity(connection),"Comps");
-    ReportCheckResult(gates.CopyActivity(connection),"Gates");
-    ReportCheckResult(longDelays.CopyActivity(connection),"Long delays");
-    ReportCheckResult(buses.CopyActivity(connection),"Buses");
-    ReportCheckResult(dynamics1.CopyActivity(connection),"Dynamics1");
-    ReportCheckResult(dynamics2.CopyActivity(connection),"Dynamics2");
-    ReportCheckResult(autoFaders.CopyActivity(connection),"AutoFaders");
-    ReportCheckResult(autoMixMembers.CopyActivity(connection),"AutoMixMembers");
-    ReportCheckResult(autoMixGroups.CopyActivity(connection),"AutoMixGroups");
-    ReportCheckResult(monitorSections.CopyActivity(connection),"MonitorSections");
-    ReportCheckResult(studioMonitors.CopyActivity(connection),"StudioMonitors");
+    ReportCheckResult(functionGenerators.CheckAll(connection),"Function generator");
+    ReportCheckResult(functionGeneratorPluses.CheckAll(connection),"Function generator pluses");
+    ReportCheckResult(sampleMeters.CheckAll(connection),"Samplemeters");
+    ReportCheckResult(adders.CheckAll(connection),"Adders");
+    ReportCheckResult(faders.CheckAll(connection),"Faders");
+    ReportCheckResult(eqs.CheckAll(connection),"Eqs");
+    ReportCheckResult(allPasses.CheckAll(connection),"AllPasses");
+    ReportCheckResult(comps.CheckAll(connection),"Comps");
+    ReportCheckResult(gates.CheckAll(connection),"Gates");
+    ReportCheckResult(longDelays.CheckAll(connection),"Long delays");
+    ReportCheckResult(buses.CheckAll(connection),"Buses");
+    ReportCheckResult(dynamics1.CheckAll(connection),"Dynamics1");
+    ReportCheckResult(dynamics2.CheckAll(connection),"Dynamics2");
+    ReportCheckResult(autoFaders.CheckAll(connection),"AutoFaders");
+    ReportCheckResult(autoMixMembers.CheckAll(connection),"AutoMixMembers");
+    ReportCheckResult(autoMixGroups.CheckAll(connection),"AutoMixGroups");
+    ReportCheckResult(monitorSections.CheckAll(connection),"MonitorSections");
+    ReportCheckResult(studioMonitors.CheckAll(connection),"StudioMonitors");
 
-    ReportCheckResult(graphics.CopyActivity(connection),"Graphics");
-    ReportCheckResult(reverbs.CopyActivity(connection),"Reverbs");
-    ReportCheckResult(deEssers.CopyActivity(connection),"DeEssers");
-    ReportCheckResult(parametric10Eqs.CopyActivity(connection),"10-biquad Parametric eqs");
-    ReportCheckResult(parametric6Eqs.CopyActivity(connection),"6-biquad Parametric eqs");
-    ReportCheckResult(busComps.CopyActivity(connection),"Bus comps");
-    ReportCheckResult(shortSimpleDelays.CopyActivity(connection),"Short simple delays");
-    ReportCheckResult(longSimpleDelays.CopyActivity(connection),"Long simple delays");
-    ReportCheckResult(multi6TapDelays.CopyActivity(connection),"6-tap delays");
-    ReportCheckResult(multi4TapDelays.CopyActivity(connection),"4-tap delays");
-    ReportCheckResult(multi2TapDelays.CopyActivity(connection),"2-tap delays");
-    ReportCheckResult(dynamicEq4s.CopyActivity(connection),"4-Band Dynamic EQs");
-    ReportCheckResult(dynamicEq2s.CopyActivity(connection),"2-Band Dynamic EQs");
-    ReportCheckResult(dynamicEq1s.CopyActivity(connection),"1-Band Dynamic EQs");
-    ReportCheckResult(chorusesVocal.CopyActivity(connection),"Vocal choruses");
-    ReportCheckResult(chorusesGuitar.CopyActivity(connection),"Guitar choruses");
-    ReportCheckResult(chorusesStereo.CopyActivity(connection),"Stereo choruses");
-    ReportCheckResult(chorusesBandSplit.CopyActivity(connection),"Band Split choruses");
-    ReportCheckResult(phasersClassic.CopyActivity(connection),"Classic phasers");
-    ReportCheckResult(flangersClassic.CopyActivity(connection),"Classic flangers");
-    ReportCheckResult(flangersEnvelope.CopyActivity(connection),"Envelope flangers");
-    ReportCheckResult(flangersBandsplit.CopyActivity(connection),"Band Split flangers");
-    ReportCheckResult(listenMicComps.CopyActivity(connection),"Listen Mic Compressors");
-    ReportCheckResult(pitchShifters.CopyActivity(connection),"Pitch Shifters");
-    ReportCheckResult(vhds.CopyActivity(connection),"VHDs");
-    ReportCheckResult(transientShapers.CopyActivity(connection),"Transient Shapers");
-    ReportCheckResult(enhancers.CopyActivity(connection),"Enhancers");
-    ReportCheckResult(rtas.CopyActivity(connection),"RTAs");
-    ReportCheckResult(fftAnalysers.CopyActivity(connection),"FFT Analysers");
-    ReportCheckResult(reverbsGated.CopyActivity(connection),"Gated Reverbs");
-    ReportCheckResult(reverbsHallOriginal.CopyActivity(connection),"Original Hall Reverbs");
-    ReportCheckResult(reverbsHallRecordingRoom.CopyActivity(connection),"Recording Room Hall Reverbs");
-    ReportCheckResult(reverbsHallStadium.CopyActivity(connection),"Stadium Hall Reverbs");
-    ReportCheckResult(reverbsHallCathedral.CopyActivity(connection),"Cathedral Hall Reverbs");
-    ReportCheckResult(reverbsHallTight.CopyActivity(connection),"Tight Hall Reverbs");
-    ReportCheckResult(reverbsHallAmbient.CopyActivity(connection),"Ambient Hall Reverbs");
-    ReportCheckResult(reverbsPlate.CopyActivity(connection),"Plate Reverbs");
-    ReportCheckResult(splMeters.CopyActivity(connection),"SPL Meters");
-    ReportCheckResult(autoGains.CopyActivity(connection),"Auto Gains");
-    ReportCheckResult(drawEqs.CopyActivity(connection),"Draw EQs");
-    ReportCheckResult(multiBandComps.CopyActivity(connection),"Multi-Band Comps");
-    ReportCheckResult(rackGates.CopyActivity(connection),"Rack Gates");
-    ReportCheckResult(reverbsDegen.CopyActivity(connection),"Degenerative reverbs");
-    ReportCheckResult(lissajousPhaseScopes.CopyActivity(connection),"Lissajous phase scopes");
-    ReportCheckResult(jellyfishPhaseScopes.CopyActivity(connection),"Jellyfish phase scopes");
-    ReportCheckResult(ampCabs.CopyActivity(connection),"Amp Cabs");
-    ReportCheckResult(bassAmps.CopyActivity(connection),"Bass Amps");
-    ReportCheckResult(tapeEchos.CopyActivity(connection),"Tape Echos");
-    ReportCheckResult(mEq8s.CopyActivity(connection),"8-biquad M-EQs");
-    ReportCheckResult(mEq16s.CopyActivity(connection),"16-biquad M-EQs");
-    ReportCheckResult(mEq24s.CopyActivity(connection),"24-biquad M-EQs");
-    ReportCheckResult(pingPongDelays.CopyActivity(connection),"Ping Pong Delays");
-    ReportCheckResult(stereoMonitorings.CopyActivity(connection),"Stereo Monitorings");
-    ReportCheckResult(multiFormatMonitorings.CopyActivity(connection),"Multi Format Monitorings");
-    ReportCheckResult(autoBpms.CopyActivity(connection),"Auto BPMs");
-    ReportCheckResult(blitsGenerators.CopyActivity(connection),"BLITS Generators");
-    ReportCheckResult(stereoIdentGenerators.CopyActivity(connection),"Stereo Ident Generators");
-    ReportCheckResult(upMixers.CopyActivity(connection),"Up-Mixers");
-    ReportCheckResult(downMixers.CopyActivity(connection),"Down-Mixers");
-    ReportCheckResult(shortBasicDelays.CopyActivity(connection),"Short Basic Delays");
-    ReportCheckResult(longBasicDelays.CopyActivity(connection),"Long Basic Delays");
-    ReportCheckResult(loudnessMeters.CopyActivity(connection),"Loudness Meters");
-    ReportCheckResult(truePeakMeters.CopyActivity(connection),"True Peak Meters");
-    ReportCheckResult(summers.CopyActivity(connection),"Summers");
-    ReportCheckResult(subSynths.CopyActivity(connection),"Sub Synths");
-    ReportCheckResult(ambisonicsEncoders.CopyActivity(connection),"Ambisonics Encoders");
-    ReportCheckResult(ambisonicsDecoders.CopyActivity(connection),"Ambisonics Decoders");
-    ReportCheckResult(ambisonicsDecoders2.CopyActivity(connection),"Ambisonics Decoders v2");
-    ReportCheckResult(autoPans.CopyActivity(connection),"Auto Pan");
-    ReportCheckResult(tfAnalysers.CopyActivity(connection),"Transfer Function Analysers");
-    ReportCheckResult(ambisonicsTranscoders.CopyActivity(connection),"Ambisonics Transcoders");
-    ReportCheckResult(signalDetectors.CopyActivity(connection),"Signal Detectors");
-    ReportCheckResult(bbcPpms.CopyActivity(connection),"BBC PPM");
-    ReportCheckResult(binauralRenderers.CopyActivity(connection),"Binaural Renderers");
-    ReportCheckResult(matrixMixers.CopyActivity(connection),"Matrix Mixers");
-    ReportCheckResult(blitzers.CopyActivity(connection),"Blitzers");
-    ReportCheckResult(primarySourceExpanders.CopyActivity(connection),"PSEs");
-    ReportCheckResult(ltRtDownMixers.CopyActivity(connection),"Lt Rt Down-Mixers");
-    ReportCheckResult(ltRtDecoders.CopyActivity(connection),"Lt Rt Decoders");
+    ReportCheckResult(graphics.CheckAll(connection),"Graphics");
+    ReportCheckResult(reverbs.CheckAll(connection),"Reverbs");
+    ReportCheckResult(deEssers.CheckAll(connection),"DeEssers");
+    ReportCheckResult(parametric10Eqs.CheckAll(connection),"10-biquad Parametric eqs");
+    ReportCheckResult(parametric6Eqs.CheckAll(connection),"6-biquad Parametric eqs");
+    ReportCheckResult(busComps.CheckAll(connection),"Bus comps");
+    ReportCheckResult(shortSimpleDelays.CheckAll(connection),"Short simple delays");
+    ReportCheckResult(longSimpleDelays.CheckAll(connection),"Long simple delays");
+    ReportCheckResult(multi6TapDelays.CheckAll(connection),"6-tap delays");
+    ReportCheckResult(multi4TapDelays.CheckAll(connection),"4-tap delays");
+    ReportCheckResult(multi2TapDelays.CheckAll(connection),"2-tap delays");
+    ReportCheckResult(dynamicEq4s.CheckAll(connection),"4-Band Dynamic EQs");
+    ReportCheckResult(dynamicEq2s.CheckAll(connection),"2-Band Dynamic EQs");
+    ReportCheckResult(dynamicEq1s.CheckAll(connection),"1-Band Dynamic EQs");
+    ReportCheckResult(chorusesVocal.CheckAll(connection),"Vocal choruses");
+    ReportCheckResult(chorusesGuitar.CheckAll(connection),"Guitar choruses");
+    ReportCheckResult(chorusesStereo.CheckAll(connection),"Stereo choruses");
+    ReportCheckResult(chorusesBandSplit.CheckAll(connection),"Band Split choruses");
+    ReportCheckResult(phasersClassic.CheckAll(connection),"Classic phasers");
+    ReportCheckResult(flangersClassic.CheckAll(connection),"Classic flangers");
+    ReportCheckResult(flangersEnvelope.CheckAll(connection),"Envelope flangers");
+    ReportCheckResult(flangersBandsplit.CheckAll(connection),"Band Split flangers");
+    ReportCheckResult(listenMicComps.CheckAll(connection),"Listen Mic Compressors");
+    ReportCheckResult(pitchShifters.CheckAll(connection),"Pitch Shifters");
+    ReportCheckResult(vhds.CheckAll(connection),"VHDs");
+    ReportCheckResult(transientShapers.CheckAll(connection),"Transient Shapers");
+    ReportCheckResult(enhancers.CheckAll(connection),"Enhancers");
+    ReportCheckResult(rtas.CheckAll(connection),"RTAs");
+    ReportCheckResult(fftAnalysers.CheckAll(connection),"FFT Analysers");
+    ReportCheckResult(reverbsGated.CheckAll(connection),"Gated Reverbs");
+    ReportCheckResult(reverbsHallOriginal.CheckAll(connection),"Original Hall Reverbs");
+    ReportCheckResult(reverbsHallRecordingRoom.CheckAll(connection),"Recording Room Hall Reverbs");
+    ReportCheckResult(reverbsHallStadium.CheckAll(connection),"Stadium Hall Reverbs");
+    ReportCheckResult(reverbsHallCathedral.CheckAll(connection),"Cathedral Hall Reverbs");
+    ReportCheckResult(reverbsHallTight.CheckAll(connection),"Tight Hall Reverbs");
+    ReportCheckResult(reverbsHallAmbient.CheckAll(connection),"Ambient Hall Reverbs");
+    ReportCheckResult(reverbsPlate.CheckAll(connection),"Plate Reverbs");
+    ReportCheckResult(splMeters.CheckAll(connection),"SPL Meters");
+    ReportCheckResult(autoGains.CheckAll(connection),"Auto Gains");
+    ReportCheckResult(drawEqs.CheckAll(connection),"Draw EQs");
+    ReportCheckResult(multiBandComps.CheckAll(connection),"Multi-Band Comps");
+    ReportCheckResult(rackGates.CheckAll(connection),"Rack Gates");
+    ReportCheckResult(reverbsDegen.CheckAll(connection),"Degenerative reverbs");
+    ReportCheckResult(lissajousPhaseScopes.CheckAll(connection),"Lissajous phase scopes");
+    ReportCheckResult(jellyfishPhaseScopes.CheckAll(connection),"Jellyfish phase scopes");
+    ReportCheckResult(ampCabs.CheckAll(connection),"Amp Cabs");
+    ReportCheckResult(bassAmps.CheckAll(connection),"Bass Amps");
+    ReportCheckResult(tapeEchos.CheckAll(connection),"Tape Echos");
+    ReportCheckResult(mEq8s.CheckAll(connection),"8-biquad M-EQs");
+    ReportCheckResult(mEq16s.CheckAll(connection),"16-biquad M-EQs");
+    ReportCheckResult(mEq24s.CheckAll(connection),"24-biquad M-EQs");
+    ReportCheckResult(pingPongDelays.CheckAll(connection),"Ping Pong Delays");
+    ReportCheckResult(stereoMonitorings.CheckAll(connection),"Stereo Monitorings");
+    ReportCheckResult(multiFormatMonitorings.CheckAll(connection),"Multi Format Monitorings");
+    ReportCheckResult(autoBpms.CheckAll(connection),"Auto BPMs");
+    ReportCheckResult(blitsGenerators.CheckAll(connection),"BLITS Generators");
+    ReportCheckResult(stereoIdentGenerators.CheckAll(connection),"Stereo Ident Generators");
+    ReportCheckResult(upMixers.CheckAll(connection),"Up-Mixers");
+    ReportCheckResult(downMixers.CheckAll(connection),"Down-Mixers");
+    ReportCheckResult(shortBasicDelays.CheckAll(connection),"Short Basic Delays");
+    ReportCheckResult(longBasicDelays.CheckAll(connection),"Long Basic Delays");
+    ReportCheckResult(loudnessMeters.CheckAll(connection),"Loudness Meters");
+    ReportCheckResult(truePeakMeters.CheckAll(connection),"True Peak Meters");
+    ReportCheckResult(summers.CheckAll(connection),"Summers");
+    ReportCheckResult(subSynths.CheckAll(connection),"Sub Synths");
+    ReportCheckResult(ambisonicsEncoders.CheckAll(connection),"Ambisonics Encoders");
+    ReportCheckResult(ambisonicsDecoders.CheckAll(connection),"Ambisonics Decoders");
+    ReportCheckResult(ambisonicsDecoders2.CheckAll(connection),"Ambisonics Decoders v2");
+    ReportCheckResult(autoPans.CheckAll(connection),"Auto Pan");
+    ReportCheckResult(tfAnalysers.CheckAll(connection),"Transfer Function Analysers");
+    ReportCheckResult(ambisonicsTranscoders.CheckAll(connection),"Ambisonics Transcoders");
+    ReportCheckResult(signalDetectors.CheckAll(connection),"Signal Detectors");
+    ReportCheckResult(bbcPpms.CheckAll(connection),"BBC PPM");
+    ReportCheckResult(binauralRenderers.CheckAll(connection),"Binaural Renderers");
+    ReportCheckResult(matrixMixers.CheckAll(connection),"Matrix Mixers");
+    ReportCheckResult(blitzers.CheckAll(connection),"Blitzers");
+    ReportCheckResult(primarySourceExpanders.CheckAll(connection),"PSEs");
+    ReportCheckResult(ltRtDownMixers.CheckAll(connection),"Lt Rt Down-Mixers");
+    ReportCheckResult(ltRtDecoders.CheckAll(connection),"Lt Rt Decoders");
     }
     }
     /// <summary>
@@ -778,104 +778,104 @@ namespace PRIRORA.AudioEngineLib
     {
     // Because && stops at the first false, each pass stops at the first failing store. The loop
     // ends only then, and only that store is reported.
-    while(ReportCheckFailure(functionGenerators.CopyActivity(connection),"Function generator")&&
-    ReportCheckFailure(functionGeneratorPluses.CopyActivity(connection),"Function generator pluses")&&
-    ReportCheckFailure(sampleMeters.CopyActivity(connection),"Samplemeters")&&
-    ReportCheckFailure(adders.CopyActivity(connection),"Adders")&&
-    ReportCheckFailure(faders.CopyActivity(connection),"Faders")&&
-    ReportCheckFailure(eqs.CopyActivity(connection),"Eqs")&&
-    ReportCheckFailure(allPasses.CopyActivity(connection),"AllPasses")&&
-    ReportCheckFailure(comps.CopyActivity(connection),"Comps")&&
-    ReportCheckFailure(gates.CopyActivity(connection),"Gates")&&
-    ReportCheckFailure(longDelays.CopyActivity(connection),"Long delays")&&
-    ReportCheckFailure(buses.CopyActivity(connection),"Buses")&&
-    ReportCheckFailure(dynamics1.CopyActivity(connection),"Dynamics1")&&
-    ReportCheckFailure(dynamics2.CopyActivity(connection),"Dynamics2")&&
-    ReportCheckFailure(autoFaders.CopyActivity(connection),"AutoFaders")&&
-    ReportCheckFailure(autoMixMembers.CopyActivity(connection),"AutoMixMembers")&&
-    ReportCheckFailure(autoMixGroups.CopyActivity(connection),"AutoMixGroups")&&
-    ReportCheckFailure(monitorSections.CopyActivity(connection),"MonitorSections")&&
-    ReportCheckFailure(studioMonitors.CopyActivity(connection),"StudioMonitors")&&
+    while(ReportCheckFailure(functionGenerators.CheckAll(connection),"Function generator")&&
+    ReportCheckFailure(functionGeneratorPluses.CheckAll(connection),"Function generator pluses")&&
+    ReportCheckFailure(sampleMeters.CheckAll(connection),"Samplemeters")&&
+    ReportCheckFailure(adders.CheckAll(connection),"Adders")&&
+    ReportCheckFailure(faders.CheckAll(connection),"Faders")&&
+    ReportCheckFailure(eqs.CheckAll(connection),"Eqs")&&
+    ReportCheckFailure(allPasses.CheckAll(connection),"AllPasses")&&
+    ReportCheckFailure(comps.CheckAll(connection),"Comps")&&
+    ReportCheckFailure(gates.CheckAll(connection),"Gates")&&
+    ReportCheckFailure(longDelays.CheckAll(connection),"Long delays")&&
+    ReportCheckFailure(buses.CheckAll(connection),"Buses")&&
+    ReportCheckFailure(dynamics1.CheckAll(connection),"Dynamics1")&&
+    ReportCheckFailure(dynamics2.CheckAll(connection),"Dynamics2")&&
+    ReportCheckFailure(autoFaders.CheckAll(connection),"AutoFaders")&&
+    ReportCheckFailure(autoMixMembers.CheckAll(connection),"AutoMixMembers")&&
+    ReportCheckFailure(autoMixGroups.CheckAll(connection),"AutoMixGroups")&&
+    ReportCheckFailure(monitorSections.CheckAll(connection),"MonitorSections")&&
+    ReportCheckFailure(studioMonitors.CheckAll(connection),"StudioMonitors")&&
 
-    ReportCheckFailure(graphics.CopyActivity(connection),"Graphics")&&
-    ReportCheckFailure(reverbs.CopyActivity(connection),"Reverbs")&&
-    ReportCheckFailure(deEssers.CopyActivity(connection),"DeEssers")&&
-    ReportCheckFailure(parametric10Eqs.CopyActivity(connection),"10-biquad Parametric eqs")&&
-    ReportCheckFailure(parametric6Eqs.CopyActivity(connection),"6-biquad Parametric eqs")&&
-    ReportCheckFailure(busComps.CopyActivity(connection),"Bus comps")&&
-    ReportCheckFailure(shortSimpleDelays.CopyActivity(connection),"Short simple delays")&&
-    ReportCheckFailure(longSimpleDelays.CopyActivity(connection),"Long simple delays")&&
-    ReportCheckFailure(multi6TapDelays.CopyActivity(connection),"6-tap delays")&&
-    ReportCheckFailure(multi4TapDelays.CopyActivity(connection),"4-tap delays")&&
-    ReportCheckFailure(multi2TapDelays.CopyActivity(connection),"2-tap delays")&&
-    ReportCheckFailure(dynamicEq4s.CopyActivity(connection),"4-Band Dynamic EQs")&&
-    ReportCheckFailure(dynamicEq2s.CopyActivity(connection),"2-Band Dynamic EQs")&&
-    ReportCheckFailure(dynamicEq1s.CopyActivity(connection),"1-Band Dynamic EQs")&&
-    ReportCheckFailure(chorusesVocal.CopyActivity(connection),"Vocal choruses")&&
-    ReportCheckFailure(chorusesGuitar.CopyActivity(connection),"Guitar choruses")&&
-    ReportCheckFailure(chorusesStereo.CopyActivity(connection),"Stereo choruses")&&
-    ReportCheckFailure(chorusesBandSplit.CopyActivity(connection),"Band Split choruses")&&
-    ReportCheckFailure(phasersClassic.CopyActivity(connection),"Classic phasers")&&
-    ReportCheckFailure(flangersClassic.CopyActivity(connection),"Classic flangers")&&
-    ReportCheckFailure(flangersEnvelope.CopyActivity(connection),"Envelope flangers")&&
-    ReportCheckFailure(flangersBandsplit.CopyActivity(connection),"Band Split flangers")&&
-    ReportCheckFailure(listenMicComps.CopyActivity(connection),"Listen Mic Compressors")&&
-    ReportCheckFailure(pitchShifters.CopyActivity(connection),"Pitch Shifters")&&
-    ReportCheckFailure(vhds.CopyActivity(connection),"VHDs")&&
-    ReportCheckFailure(transientShapers.CopyActivity(connection),"Transient Shapers")&&
-    ReportCheckFailure(enhancers.CopyActivity(connection),"Enhancers")&&
-    ReportCheckFailure(rtas.CopyActivity(connection),"RTAs")&&
-    ReportCheckFailure(fftAnalysers.CopyActivity(connection),"FFT Analysers")&&
-    ReportCheckFailure(reverbsGated.CopyActivity(connection),"Gated Reverbs")&&
-    ReportCheckFailure(reverbsHallOriginal.CopyActivity(connection),"Original Hall Reverbs")&&
-    ReportCheckFailure(reverbsHallRecordingRoom.CopyActivity(connection),"Recording Room Hall Reverbs")&&
-    ReportCheckFailure(reverbsHallStadium.CopyActivity(connection),"Stadium Hall Reverbs")&&
-    ReportCheckFailure(reverbsHallCathedral.CopyActivity(connection),"Cathedral Hall Reverbs")&&
-    ReportCheckFailure(reverbsHallTight.CopyActivity(connection),"Tight Hall Reverbs")&&
-    ReportCheckFailure(reverbsHallAmbient.CopyActivity(connection),"Ambient Hall Reverbs")&&
-    ReportCheckFailure(reverbsPlate.CopyActivity(connection),"Plate Reverbs")&&
-    ReportCheckFailure(splMeters.CopyActivity(connection),"SPL Meters")&&
-    ReportCheckFailure(autoGains.CopyActivity(connection),"Auto Gains")&&
-    ReportCheckFailure(drawEqs.CopyActivity(connection),"Draw EQs")&&
-    ReportCheckFailure(multiBandComps.CopyActivity(connection),"Multi-Band Comps")&&
-    ReportCheckFailure(rackGates.CopyActivity(connection),"Rack Gates")&&
-    ReportCheckFailure(reverbsDegen.CopyActivity(connection),"Degenerative Reverbs")&&
-    ReportCheckFailure(lissajousPhaseScopes.CopyActivity(connection),"Lissajous phase scopes")&&
-    ReportCheckFailure(jellyfishPhaseScopes.CopyActivity(connection),"Jellyfish phase scopes")&&
-    ReportCheckFailure(ampCabs.CopyActivity(connection),"Amp Cabs")&&
-    ReportCheckFailure(bassAmps.CopyActivity(connection),"Bass Amps")&&
-    ReportCheckFailure(tapeEchos.CopyActivity(connection),"Tape Echos")&&
-    ReportCheckFailure(mEq8s.CopyActivity(connection),"8-biquad M-EQs")&&
-    ReportCheckFailure(mEq16s.CopyActivity(connection),"16-biquad M-EQs")&&
-    ReportCheckFailure(mEq24s.CopyActivity(connection),"24-biquad M-EQs")&&
-    ReportCheckFailure(pingPongDelays.CopyActivity(connection),"Ping Pong Delays")&&
-    ReportCheckFailure(stereoMonitorings.CopyActivity(connection),"Stereo Monitorings")&&
-    ReportCheckFailure(multiFormatMonitorings.CopyActivity(connection),"Multi Format Monitorings")&&
-    ReportCheckFailure(autoBpms.CopyActivity(connection),"Auto BPMs")&&
-    ReportCheckFailure(blitsGenerators.CopyActivity(connection),"BLITS Generators")&&
-    ReportCheckFailure(stereoIdentGenerators.CopyActivity(connection),"Stereo Ident Generators")&&
-    ReportCheckFailure(upMixers.CopyActivity(connection),"Up-Mixers")&&
-    ReportCheckFailure(downMixers.CopyActivity(connection),"Down-Mixers")&&
-    ReportCheckFailure(shortBasicDelays.CopyActivity(connection),"Short Basic Delays")&&
-    ReportCheckFailure(longBasicDelays.CopyActivity(connection),"Long Basic Delays")&&
-    ReportCheckFailure(loudnessMeters.CopyActivity(connection),"Loudness Meters")&&
-    ReportCheckFailure(truePeakMeters.CopyActivity(connection),"True Peak Meters")&&
-    ReportCheckFailure(summers.CopyActivity(connection),"Summers")&&
-    ReportCheckFailure(subSynths.CopyActivity(connection),"Sub Synths")&&
-    ReportCheckFailure(ambisonicsEncoders.CopyActivity(connection),"Ambisonics Encoders")&&
-    ReportCheckFailure(ambisonicsDecoders.CopyActivity(connection),"Ambisonics Decoders")&&
-    ReportCheckFailure(ambisonicsDecoders2.CopyActivity(connection),"Ambisonics Decoders v2")&&
-    ReportCheckFailure(autoPans.CopyActivity(connection),"Auto Pan")&&
-    ReportCheckFailure(tfAnalysers.CopyActivity(connection),"Transfer Function Analysers")&&
-    ReportCheckFailure(ambisonicsTranscoders.CopyActivity(connection),"Ambisonics Transcoders")&&
-    ReportCheckFailure(signalDetectors.CopyActivity(connection),"Signal Detectors")&&
-    ReportCheckFailure(bbcPpms.CopyActivity(connection),"BBC PPM")&&
-    ReportCheckFailure(binauralRenderers.CopyActivity(connection),"Binaural Renderers")&&
-    ReportCheckFailure(matrixMixers.CopyActivity(connection),"Matrix Mixers")&&
-    ReportCheckFailure(blitzers.CopyActivity(connection),"Blitzers")&&
-    ReportCheckFailure(primarySourceExpanders.CopyActivity(connection),"PSEs")&&
-    ReportCheckFailure(ltRtDownMixers.CopyActivity(connection),"Lt Rt Down-Mixers")&&
-    ReportCheckFailure(ltRtDecoders.CopyActivity(connection),"Lt Rt Decoders"));
+    ReportCheckFailure(graphics.CheckAll(connection),"Graphics")&&
+    ReportCheckFailure(reverbs.CheckAll(connection),"Reverbs")&&
+    ReportCheckFailure(deEssers.CheckAll(connection),"DeEssers")&&
+    ReportCheckFailure(parametric10Eqs.CheckAll(connection),"10-biquad Parametric eqs")&&
+    ReportCheckFailure(parametric6Eqs.CheckAll(connection),"6-biquad Parametric eqs")&&
+    ReportCheckFailure(busComps.CheckAll(connection),"Bus comps")&&
+    ReportCheckFailure(shortSimpleDelays.CheckAll(connection),"Short simple delays")&&
+    ReportCheckFailure(longSimpleDelays.CheckAll(connection),"Long simple delays")&&
+    ReportCheckFailure(multi6TapDelays.CheckAll(connection),"6-tap delays")&&
+    ReportCheckFailure(multi4TapDelays.CheckAll(connection),"4-tap delays")&&
+    ReportCheckFailure(multi2TapDelays.CheckAll(connection),"2-tap delays")&&
+    ReportCheckFailure(dynamicEq4s.CheckAll(connection),"4-Band Dynamic EQs")&&
+    ReportCheckFailure(dynamicEq2s.CheckAll(connection),"2-Band Dynamic EQs")&&
+    ReportCheckFailure(dynamicEq1s.CheckAll(connection),"1-Band Dynamic EQs")&&
+    ReportCheckFailure(chorusesVocal.CheckAll(connection),"Vocal choruses")&&
+    ReportCheckFailure(chorusesGuitar.CheckAll(connection),"Guitar choruses")&&
+    ReportCheckFailure(chorusesStereo.CheckAll(connection),"Stereo choruses")&&
+    ReportCheckFailure(chorusesBandSplit.CheckAll(connection),"Band Split choruses")&&
+    ReportCheckFailure(phasersClassic.CheckAll(connection),"Classic phasers")&&
+    ReportCheckFailure(flangersClassic.CheckAll(connection),"Classic flangers")&&
+    ReportCheckFailure(flangersEnvelope.CheckAll(connection),"Envelope flangers")&&
+    ReportCheckFailure(flangersBandsplit.CheckAll(connection),"Band Split flangers")&&
+    ReportCheckFailure(listenMicComps.CheckAll(connection),"Listen Mic Compressors")&&
+    ReportCheckFailure(pitchShifters.CheckAll(connection),"Pitch Shifters")&&
+    ReportCheckFailure(vhds.CheckAll(connection),"VHDs")&&
+    ReportCheckFailure(transientShapers.CheckAll(connection),"Transient Shapers")&&
+    ReportCheckFailure(enhancers.CheckAll(connection),"Enhancers")&&
+    ReportCheckFailure(rtas.CheckAll(connection),"RTAs")&&
+    ReportCheckFailure(fftAnalysers.CheckAll(connection),"FFT Analysers")&&
+    ReportCheckFailure(reverbsGated.CheckAll(connection),"Gated Reverbs")&&
+    ReportCheckFailure(reverbsHallOriginal.CheckAll(connection),"Original Hall Reverbs")&&
+    ReportCheckFailure(reverbsHallRecordingRoom.CheckAll(connection),"Recording Room Hall Reverbs")&&
+    ReportCheckFailure(reverbsHallStadium.CheckAll(connection),"Stadium Hall Reverbs")&&
+    ReportCheckFailure(reverbsHallCathedral.CheckAll(connection),"Cathedral Hall Reverbs")&&
+    ReportCheckFailure(reverbsHallTight.CheckAll(connection),"Tight Hall Reverbs")&&
+    ReportCheckFailure(reverbsHallAmbient.CheckAll(connection),"Ambient Hall Reverbs")&&
+    ReportCheckFailure(reverbsPlate.CheckAll(connection),"Plate Reverbs")&&
+    ReportCheckFailure(splMeters.CheckAll(connection),"SPL Meters")&&
+    ReportCheckFailure(autoGains.CheckAll(connection),"Auto Gains")&&
+    ReportCheckFailure(drawEqs.CheckAll(connection),"Draw EQs")&&
+    ReportCheckFailure(multiBandComps.CheckAll(connection),"Multi-Band Comps")&&
+    ReportCheckFailure(rackGates.CheckAll(connection),"Rack Gates")&&
+    ReportCheckFailure(reverbsDegen.CheckAll(connection),"Degenerative Reverbs")&&
+    ReportCheckFailure(lissajousPhaseScopes.CheckAll(connection),"Lissajous phase scopes")&&
+    ReportCheckFailure(jellyfishPhaseScopes.CheckAll(connection),"Jellyfish phase scopes")&&
+    ReportCheckFailure(ampCabs.CheckAll(connection),"Amp Cabs")&&
+    ReportCheckFailure(bassAmps.CheckAll(connection),"Bass Amps")&&
+    ReportCheckFailure(tapeEchos.CheckAll(connection),"Tape Echos")&&
+    ReportCheckFailure(mEq8s.CheckAll(connection),"8-biquad M-EQs")&&
+    ReportCheckFailure(mEq16s.CheckAll(connection),"16-biquad M-EQs")&&
+    ReportCheckFailure(mEq24s.CheckAll(connection),"24-biquad M-EQs")&&
+    ReportCheckFailure(pingPongDelays.CheckAll(connection),"Ping Pong Delays")&&
+    ReportCheckFailure(stereoMonitorings.CheckAll(connection),"Stereo Monitorings")&&
+    ReportCheckFailure(multiFormatMonitorings.CheckAll(connection),"Multi Format Monitorings")&&
+    ReportCheckFailure(autoBpms.CheckAll(connection),"Auto BPMs")&&
+    ReportCheckFailure(blitsGenerators.CheckAll(connection),"BLITS Generators")&&
+    ReportCheckFailure(stereoIdentGenerators.CheckAll(connection),"Stereo Ident Generators")&&
+    ReportCheckFailure(upMixers.CheckAll(connection),"Up-Mixers")&&
+    ReportCheckFailure(downMixers.CheckAll(connection),"Down-Mixers")&&
+    ReportCheckFailure(shortBasicDelays.CheckAll(connection),"Short Basic Delays")&&
+    ReportCheckFailure(longBasicDelays.CheckAll(connection),"Long Basic Delays")&&
+    ReportCheckFailure(loudnessMeters.CheckAll(connection),"Loudness Meters")&&
+    ReportCheckFailure(truePeakMeters.CheckAll(connection),"True Peak Meters")&&
+    ReportCheckFailure(summers.CheckAll(connection),"Summers")&&
+    ReportCheckFailure(subSynths.CheckAll(connection),"Sub Synths")&&
+    ReportCheckFailure(ambisonicsEncoders.CheckAll(connection),"Ambisonics Encoders")&&
+    ReportCheckFailure(ambisonicsDecoders.CheckAll(connection),"Ambisonics Decoders")&&
+    ReportCheckFailure(ambisonicsDecoders2.CheckAll(connection),"Ambisonics Decoders v2")&&
+    ReportCheckFailure(autoPans.CheckAll(connection),"Auto Pan")&&
+    ReportCheckFailure(tfAnalysers.CheckAll(connection),"Transfer Function Analysers")&&
+    ReportCheckFailure(ambisonicsTranscoders.CheckAll(connection),"Ambisonics Transcoders")&&
+    ReportCheckFailure(signalDetectors.CheckAll(connection),"Signal Detectors")&&
+    ReportCheckFailure(bbcPpms.CheckAll(connection),"BBC PPM")&&
+    ReportCheckFailure(binauralRenderers.CheckAll(connection),"Binaural Renderers")&&
+    ReportCheckFailure(matrixMixers.CheckAll(connection),"Matrix Mixers")&&
+    ReportCheckFailure(blitzers.CheckAll(connection),"Blitzers")&&
+    ReportCheckFailure(primarySourceExpanders.CheckAll(connection),"PSEs")&&
+    ReportCheckFailure(ltRtDownMixers.CheckAll(connection),"Lt Rt Down-Mixers")&&
+    ReportCheckFailure(ltRtDecoders.CheckAll(connection),"Lt Rt Decoders"));
     }
     }
     /// <summary>
@@ -1058,11 +1058,11 @@ namespace PRIRORA.AudioEngineLib
     int totalNumXps = 0;
     int numActiveBuses = 0;
 
-    // The loop bound is the store's PublishQueue value, and entries are fetched by position with
-    // ResolveTreeNode.
-    for (int i = 0; i < Buses.PublishQueue(); ++i)
+    // The loop bound is the store's GetTotalCount value, and entries are fetched by position with
+    // GetProcess.
+    for (int i = 0; i < Buses.GetTotalCount(); ++i)
     {
-    BusProcess processingBlock = Buses.ResolveTreeNode(i);
+    BusProcess processingBlock = Buses.GetProcess(i);
 
     int busNumXps = 0;
     for (int j = 0; j < processingBlock.NumInputs; ++j)
@@ -1124,7 +1124,7 @@ namespace PRIRORA.AudioEngineLib
     }
     if (ioStatusMonitor != null)
     {
-    ioStatusMonitor.ListDeployment();
+    ioStatusMonitor.ResetVersions();
     }
     if (blacklightDeviceMonitor != null)
     {
@@ -1221,106 +1221,106 @@ namespace PRIRORA.AudioEngineLib
     }
 
     // Propagate to all the Processes.
-    functionGenerators.FormatPciture(destination);
-    functionGeneratorPluses.FormatPciture(destination);
-    sampleMeters.FormatPciture(destination);
-    adders.FormatPciture(destination);
-    faders.FormatPciture(destination);
-    eqs.FormatPciture(destination);
-    allPasses.FormatPciture(destination);
-    comps.FormatPciture(destination);
-    gates.FormatPciture(destination);
-    longDelays.FormatPciture(destination);
-    buses.FormatPciture(destination);
-    dynamics1.FormatPciture(destination);
-    dynamics2.FormatPciture(destination);
-    autoFaders.FormatPciture(destination);
-    autoMixMembers.FormatPciture(destination);
-    autoMixGroups.FormatPciture(destination);
-    monitorSections.FormatPciture(destination);
-    studioMonitors.FormatPciture(destination);
-    fftOverlays.FormatPciture(destination);
-    graphics.FormatPciture(destination);
-    reverbs.FormatPciture(destination);
-    deEssers.FormatPciture(destination);
-    parametric10Eqs.FormatPciture(destination);
-    parametric6Eqs.FormatPciture(destination);
-    busComps.FormatPciture(destination);
-    shortSimpleDelays.FormatPciture(destination);
-    longSimpleDelays.FormatPciture(destination);
-    multi6TapDelays.FormatPciture(destination);
-    multi4TapDelays.FormatPciture(destination);
-    multi2TapDelays.FormatPciture(destination);
-    dynamicEq4s.FormatPciture(destination);
-    dynamicEq2s.FormatPciture(destination);
-    dynamicEq1s.FormatPciture(destination);
-    chorusesVocal.FormatPciture(destination);
-    chorusesGuitar.FormatPciture(destination);
-    chorusesStereo.FormatPciture(destination);
-    chorusesBandSplit.FormatPciture(destination);
-    deNoisers.FormatPciture(destination);
-    phasersClassic.FormatPciture(destination);
-    flangersClassic.FormatPciture(destination);
-    flangersEnvelope.FormatPciture(destination);
-    flangersBandsplit.FormatPciture(destination);
-    flangersPanning.FormatPciture(destination);
-    listenMicComps.FormatPciture(destination);
-    pitchShifters.FormatPciture(destination);
-    vhds.FormatPciture(destination);
-    transientShapers.FormatPciture(destination);
-    enhancers.FormatPciture(destination);
-    rtas.FormatPciture(destination);
-    fftAnalysers.FormatPciture(destination);
-    reverbsGated.FormatPciture(destination);
-    reverbsHallOriginal.FormatPciture(destination);
-    reverbsHallRecordingRoom.FormatPciture(destination);
-    reverbsHallStadium.FormatPciture(destination);
-    reverbsHallCathedral.FormatPciture(destination);
-    reverbsHallTight.FormatPciture(destination);
-    reverbsHallAmbient.FormatPciture(destination);
-    reverbsPlate.FormatPciture(destination);
-    splMeters.FormatPciture(destination);
-    autoGains.FormatPciture(destination);
-    drawEqs.FormatPciture(destination);
-    multiBandComps.FormatPciture(destination);
-    rackGates.FormatPciture(destination);
-    reverbsDegen.FormatPciture(destination);
-    lissajousPhaseScopes.FormatPciture(destination);
-    jellyfishPhaseScopes.FormatPciture(destination);
-    ampCabs.FormatPciture(destination);
-    bassAmps.FormatPciture(destination);
-    tapeEchos.FormatPciture(destination);
-    mEq8s.FormatPciture(destination);
-    mEq16s.FormatPciture(destination);
-    mEq24s.FormatPciture(destination);
-    pingPongDelays.FormatPciture(destination);
-    stereoMonitorings.FormatPciture(destination);
-    multiFormatMonitorings.FormatPciture(destination);
-    autoBpms.FormatPciture(destination);
-    blitsGenerators.FormatPciture(destination);
-    stereoIdentGenerators.FormatPciture(destination);
-    upMixers.FormatPciture(destination);
-    downMixers.FormatPciture(destination);
-    shortBasicDelays.FormatPciture(destination);
-    longBasicDelays.FormatPciture(destination);
-    loudnessMeters.FormatPciture(destination);
-    truePeakMeters.FormatPciture(destination);
-    summers.FormatPciture(destination);
-    subSynths.FormatPciture(destination);
-    ambisonicsEncoders.FormatPciture(destination);
-    ambisonicsDecoders.FormatPciture(destination);
-    ambisonicsDecoders2.FormatPciture(destination);
-    autoPans.FormatPciture(destination);
-    tfAnalysers.FormatPciture(destination);
-    ambisonicsTranscoders.FormatPciture(destination);
-    signalDetectors.FormatPciture(destination);
-    bbcPpms.FormatPciture(destination);
-    binauralRenderers.FormatPciture(destination);
-    matrixMixers.FormatPciture(destination);
-    blitzers.FormatPciture(destination);
-    primarySourceExpanders.FormatPciture(destination);
-    ltRtDownMixers.FormatPciture(destination);
-    ltRtDecoders.FormatPciture(destination);
+    functionGenerators.ResendAllMessages(destination);
+    functionGeneratorPluses.ResendAllMessages(destination);
+    sampleMeters.ResendAllMessages(destination);
+    adders.ResendAllMessages(destination);
+    faders.ResendAllMessages(destination);
+    eqs.ResendAllMessages(destination);
+    allPasses.ResendAllMessages(destination);
+    comps.ResendAllMessages(destination);
+    gates.ResendAllMessages(destination);
+    longDelays.ResendAllMessages(destination);
+    buses.ResendAllMessages(destination);
+    dynamics1.ResendAllMessages(destination);
+    dynamics2.ResendAllMessages(destination);
+    autoFaders.ResendAllMessages(destination);
+    autoMixMembers.ResendAllMessages(destination);
+    autoMixGroups.ResendAllMessages(destination);
+    monitorSections.ResendAllMessages(destination);
+    studioMonitors.ResendAllMessages(destination);
+    fftOverlays.ResendAllMessages(destination);
+    graphics.ResendAllMessages(destination);
+    reverbs.ResendAllMessages(destination);
+    deEssers.ResendAllMessages(destination);
+    parametric10Eqs.ResendAllMessages(destination);
+    parametric6Eqs.ResendAllMessages(destination);
+    busComps.ResendAllMessages(destination);
+    shortSimpleDelays.ResendAllMessages(destination);
+    longSimpleDelays.ResendAllMessages(destination);
+    multi6TapDelays.ResendAllMessages(destination);
+    multi4TapDelays.ResendAllMessages(destination);
+    multi2TapDelays.ResendAllMessages(destination);
+    dynamicEq4s.ResendAllMessages(destination);
+    dynamicEq2s.ResendAllMessages(destination);
+    dynamicEq1s.ResendAllMessages(destination);
+    chorusesVocal.ResendAllMessages(destination);
+    chorusesGuitar.ResendAllMessages(destination);
+    chorusesStereo.ResendAllMessages(destination);
+    chorusesBandSplit.ResendAllMessages(destination);
+    deNoisers.ResendAllMessages(destination);
+    phasersClassic.ResendAllMessages(destination);
+    flangersClassic.ResendAllMessages(destination);
+    flangersEnvelope.ResendAllMessages(destination);
+    flangersBandsplit.ResendAllMessages(destination);
+    flangersPanning.ResendAllMessages(destination);
+    listenMicComps.ResendAllMessages(destination);
+    pitchShifters.ResendAllMessages(destination);
+    vhds.ResendAllMessages(destination);
+    transientShapers.ResendAllMessages(destination);
+    enhancers.ResendAllMessages(destination);
+    rtas.ResendAllMessages(destination);
+    fftAnalysers.ResendAllMessages(destination);
+    reverbsGated.ResendAllMessages(destination);
+    reverbsHallOriginal.ResendAllMessages(destination);
+    reverbsHallRecordingRoom.ResendAllMessages(destination);
+    reverbsHallStadium.ResendAllMessages(destination);
+    reverbsHallCathedral.ResendAllMessages(destination);
+    reverbsHallTight.ResendAllMessages(destination);
+    reverbsHallAmbient.ResendAllMessages(destination);
+    reverbsPlate.ResendAllMessages(destination);
+    splMeters.ResendAllMessages(destination);
+    autoGains.ResendAllMessages(destination);
+    drawEqs.ResendAllMessages(destination);
+    multiBandComps.ResendAllMessages(destination);
+    rackGates.ResendAllMessages(destination);
+    reverbsDegen.ResendAllMessages(destination);
+    lissajousPhaseScopes.ResendAllMessages(destination);
+    jellyfishPhaseScopes.ResendAllMessages(destination);
+    ampCabs.ResendAllMessages(destination);
+    bassAmps.ResendAllMessages(destination);
+    tapeEchos.ResendAllMessages(destination);
+    mEq8s.ResendAllMessages(destination);
+    mEq16s.ResendAllMessages(destination);
+    mEq24s.ResendAllMessages(destination);
+    pingPongDelays.ResendAllMessages(destination);
+    stereoMonitorings.ResendAllMessages(destination);
+    multiFormatMonitorings.ResendAllMessages(destination);
+    autoBpms.ResendAllMessages(destination);
+    blitsGenerators.ResendAllMessages(destination);
+    stereoIdentGenerators.ResendAllMessages(destination);
+    upMixers.ResendAllMessages(destination);
+    downMixers.ResendAllMessages(destination);
+    shortBasicDelays.ResendAllMessages(destination);
+    longBasicDelays.ResendAllMessages(destination);
+    loudnessMeters.ResendAllMessages(destination);
+    truePeakMeters.ResendAllMessages(destination);
+    summers.ResendAllMessages(destination);
+    subSynths.ResendAllMessages(destination);
+    ambisonicsEncoders.ResendAllMessages(destination);
+    ambisonicsDecoders.ResendAllMessages(destination);
+    ambisonicsDecoders2.ResendAllMessages(destination);
+    autoPans.ResendAllMessages(destination);
+    tfAnalysers.ResendAllMessages(destination);
+    ambisonicsTranscoders.ResendAllMessages(destination);
+    signalDetectors.ResendAllMessages(destination);
+    bbcPpms.ResendAllMessages(destination);
+    binauralRenderers.ResendAllMessages(destination);
+    matrixMixers.ResendAllMessages(destination);
+    blitzers.ResendAllMessages(destination);
+    primarySourceExpanders.ResendAllMessages(destination);
+    ltRtDownMixers.ResendAllMessages(destination);
+    ltRtDecoders.ResendAllMessages(destination);
     };
     action(destination);
     }
@@ -2162,7 +2162,7 @@ namespace PRIRORA.AudioEngineLib
     private readonly OutlineProvider brooklynSoftwareExporter;
     private readonly ActivityList d124CardFirmwareUpdater;
     private readonly DspRedundancyControl dspRedundancyControl;
-    private readonly DriveInvoker dspHardwareVariant;
+    private readonly DspHardwareVariantFunction dspHardwareVariant;
     private string dspSoftwareBuildDate;
     private int reconnectionCount;
     private readonly Connection connection;
@@ -2189,17 +2189,17 @@ namespace PRIRORA.AudioEngineLib
     Connection.ResolveMenuItem(24, HandleDspUpdateResult);
     Connection.ResolveMenuItem(5, HandleDisconnectingForNewConnection);
 
-    if (PRIRORA.Options.Options.Has020SoundCard)
+    if (Options.Options.Has020SoundCard)
     {
-    dspSoundCardFirmwareUpdater = new StreamList(Connection.DspRedundancyRank.ToString(), Connection.DisplayName);
+    dspSoundCardFirmwareUpdater = new Dsp020CardFirmwareUpdater(Connection.DspRedundancyRank.ToString(), Connection.DisplayName);
     brooklynSoftwareExporter = new OutlineProvider(Connection.DspRedundancyRank.ToString(), Connection.DisplayName);
     }
-    else if (PRIRORA.Options.Options.Has120SoundCard)
+    else if (Options.Options.Has120SoundCard)
     {
     dspSoundCardFirmwareUpdater = new ConnectionFactory(Connection.DspRedundancyRank.ToString(), Connection.DisplayName);
     }
 
-    dspHardwareVariant = new DriveInvoker(Connection.DspRedundancyRank.ToString());
+    dspHardwareVariant = new DspHardwareVariantFunction(Connection.DspRedundancyRank.ToString());
     // TypeH is the value reported whenever no DSP is connected; HandleConnectionLost puts it back.
     CurrentDspHardwareVariant = DspHardwareVariant.TypeH;
 
@@ -2219,7 +2219,7 @@ namespace PRIRORA.AudioEngineLib
 
     internal DspRedundancyControl DspRedundancyControl { get { return dspRedundancyControl; } }
 
-    private DriveInvoker DspHardwareVariantFunction { get { return dspHardwareVariant; } }
+    private DspHardwareVariantFunction DspHardwareVariantFunction { get { return dspHardwareVariant; } }
 
     internal DspHardwareVariant CurrentDspHardwareVariant
     {
@@ -2505,7 +2505,7 @@ namespace PRIRORA.AudioEngineLib
     DspSoftwareUpdater.CopyOptions(dspSoftwareVersion, CurrentDspHardwareVariant);
     DspSoftwareBuildDate = dspSoftwareBuildDate;
     DspSoundCardHardwareVariant soundCardVariant = (DspSoundCardHardwareVariant)((int)soundCardHardwareVariant);
-    DspSoundCardFirmwareUpdater.InsertEditor(soundCardVariant, soundCardFirmwareVersion);
+    DspSoundCardFirmwareUpdater.Initialise(soundCardVariant, soundCardFirmwareVersion);
     if (null != BrooklynSoftwareExporter) BrooklynSoftwareExporter.ResolveTreeNode(soundCardVariant);
 
     m_managementTrace.TraceEvent(TraceEventType.Information, 0,
@@ -2551,7 +2551,7 @@ namespace PRIRORA.AudioEngineLib
     }
     AudioEngine.SetDspTime(Connection);
 
-    PluginFactory.PublishQueue(connectionDisplayName, PluginFactory.ResolveTreeNode(Connection));
+    DspLogManager.PublishLogs(connectionDisplayName, DspLogManager.RetrieveLogs(Connection));
 
     AudioEngine.trace.TraceEvent(TraceEventType.Information, 0, "Sending coeffs to dsp engine...");
     Stopwatch stopwatch = new Stopwatch();
@@ -2636,7 +2636,7 @@ namespace PRIRORA.AudioEngineLib
     private void HandleConnectionLost()
     {
     DspSoftwareUpdater.ListDeployment();
-    DspSoundCardFirmwareUpdater.DisposeSymbol();
+    DspSoundCardFirmwareUpdater.Refresh();
     if (null != BrooklynSoftwareExporter) BrooklynSoftwareExporter.PublishQueue();
     CurrentDspHardwareVariant = DspHardwareVariant.TypeH;
     OnConnectedStateChanged();

@@ -1,4 +1,3 @@
-using PRIRORA.NetworkLib.MessageFormatLib;
 
 namespace PRIRORA.AudioEngineLib
 {

@@ -1,6 +1,5 @@
 using System;
-using PRIRORA.AudioEngineLib.Options;
-using PRIRORA.AudioEngineLib.Preferences;
+using AudioEngine;
 
 namespace PRIRORA.AudioEngineLib
 {

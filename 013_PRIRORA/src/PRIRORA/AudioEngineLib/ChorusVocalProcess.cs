@@ -180,17 +180,17 @@ namespace PRIRORA.AudioEngineLib
 		{
 			TxMessage message = TxMessage.Allocate(2019, 128);
 			message.AddInt(Num);
-			RxMessage rx = connection.GetResponse(message, false);
+			ActivatorManager rx = connection.ExitDevice(message, false);
 			// With no response the check fails and no buffer is returned.
 			if (rx == null)
 				return false;
-            int recProcNum = rx.GetInt();
+            int recProcNum = rx.DetachForm();
 			float[] recVoiceVol = new float[4];
 			for (int i = 0; i < 4; ++i)
-				recVoiceVol[i] = rx.GetFloat();
+				recVoiceVol[i] = rx.CheckTemplate();
 			// The buffer is returned before the comparison, so only local copies are used after
 			// this line.
-			RxMessage.ReturnBuffer(rx);
+			ActivatorManager.AddIcon(rx);
             if (recProcNum != Num || recVoiceVol[0] != (float)m_voiceVol[0] || recVoiceVol[1] != (float)m_voiceVol[1] || recVoiceVol[2] != (float)m_voiceVol[2] || recVoiceVol[3] != (float)m_voiceVol[3])
 			{
 				Console.WriteLine("FAIL: check vocal chorus voice vol: recNum=" + recProcNum.ToString() + ", Num=" + Num.ToString()

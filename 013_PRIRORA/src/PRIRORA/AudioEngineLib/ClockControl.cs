@@ -1,7 +1,7 @@
 using PRIRORA.AudioEngineLib.Misc;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Redundancy;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using System;
@@ -36,11 +36,11 @@ namespace PRIRORA.AudioEngineLib
         /// </summary>
         public const int NoMadiOverBlacklightInput = int.MaxValue;
 
-        private readonly ServerTree m_redundantClockServer;
-        private readonly ServerTree m_nonredundantClockServer;
+        private readonly ClockStateMachine m_redundantClockServer;
+        private readonly ClockStateMachine m_nonredundantClockServer;
         private readonly DspConnections m_connections;
-        private readonly EditorTree m_primaryClock;
-        private readonly EditorTree m_secondaryClock;
+        private readonly ClockLayout m_primaryClock;
+        private readonly ClockLayout m_secondaryClock;
         /// <summary>
         /// Tracks per clock level whether the last chosen source was MADI over Blacklight, since
         /// that choice is sent as the Blacklight source and can't be recovered from the stored
@@ -59,8 +59,8 @@ namespace PRIRORA.AudioEngineLib
         /// </summary>
         private readonly Dictionary<RedundancyRank, List<IClockSelectListener>> m_eventListeners = new Dictionary<RedundancyRank,List<IClockSelectListener>>
             {
-                {RedundancyRank.Primary, new List<IClockSelectListener>()},
-                {RedundancyRank.Secondary, new List<IClockSelectListener>()}
+                {RedundancyRank.Main, new List<IClockSelectListener>()},
+                {RedundancyRank.Backup, new List<IClockSelectListener>()}
             };
 
         internal ClockControl(DspConnections connectionsToSend, ISystemSampleRateProvider systemSampleRate)
@@ -78,10 +78,10 @@ namespace PRIRORA.AudioEngineLib
             SampleRate = SampleRateHelper.Rate(systemSampleRate.CurrentSampleRate);
 
             // Create the server trees that contain the current Clock Source/Input settings
-            m_redundantClockServer = new ServerTree();
-            m_nonredundantClockServer = new ServerTree();
-            m_primaryClock = new EditorTree(RedundancyRank.Primary);
-            m_secondaryClock = new EditorTree(RedundancyRank.Secondary);
+            m_redundantClockServer = new ClockStateMachine();
+            m_nonredundantClockServer = new ClockStateMachine();
+            m_primaryClock = new ClockLayout(RedundancyRank.Main);
+            m_secondaryClock = new ClockLayout(RedundancyRank.Backup);
             m_clockToMadiOverBlacklight = new Dictionary<ClockLevel, bool>();
             // Every clock level starts as not MADI over Blacklight, so the lookup in
             // SendClockSelect always finds a key.
@@ -137,7 +137,7 @@ namespace PRIRORA.AudioEngineLib
         public void SendClockSelect(ClockLevel clockLevel, ISendsToConnections connectionsToSend)
         {
             TxMessage msg;
-            ServerTree clockServerTree;
+            ClockStateMachine clockServerTree;
             switch (clockLevel)
             {
                 case ClockLevel.Redundant:
@@ -155,15 +155,15 @@ namespace PRIRORA.AudioEngineLib
             int clockInput = 0;
             uint clockSubInput = NoSubInput;
             // Any source not listed here is sent with input 0 and no subinput.
-            switch ((SyncSource)clockServerTree.ClockSource)
+            switch (clockServerTree.ClockSource)
             {
-                case SyncSource.SYNC_OCP1:
+                case SyncSourceHelpers.DspClockSourceOcp:
                     clockInput = clockServerTree.ClockOcpInput;
                     break;
-                case SyncSource.SYNC_MADI_1:
+                case SyncSourceHelpers.DspClockSourceMadi:
                     clockInput = clockServerTree.ClockMadiInput;
                     break;
-                case SyncSource.SYNC_BLACKLIGHT_F1:
+                case SyncSourceHelpers.DspClockSourceBlacklight:
                     clockInput = clockServerTree.ClockBlacklightInput;
                     // The subinput is only sent when the level was last set to MADI over
                     // Blacklight; otherwise NoSubInput tells the processor to use the plain
@@ -172,23 +172,23 @@ namespace PRIRORA.AudioEngineLib
                         ? (uint) clockServerTree.MadiOnBlacklightInput
                         : NoSubInput;
                     break;
-                case SyncSource.SYNC_VIDEO:
+                case SyncSourceHelpers.DspClockSourceVideo:
                     clockInput = clockServerTree.ClockVideoFormat;
                     break;
-                case SyncSource.SYNC_INT_WC:
+                case SyncSourceHelpers.DspClockSourceInternal:
                     // On broadcast-family systems, word clock is sent as a video source with the
                     // legacy word-clock code as its input. This rewrites the stored source, so
-                    // later sends see SYNC_VIDEO. On other systems the input stays 0.
+                    // later sends see the video source. On other systems the input stays 0.
                     if (Options.Options.IsBroadcastFamily)
                     {
-                        clockServerTree.ClockSource = (int)SyncSource.SYNC_VIDEO;
+                        clockServerTree.ClockSource = SyncSourceHelpers.DspClockSourceVideo;
                         clockInput = (int)LegacySyncSource.SYNC_INT_WC;
                     }
                     break;
-                case SyncSource.SYNC_EXT_WC:
+                case SyncSourceHelpers.DspClockSourceWordClock:
                     if (Options.Options.IsBroadcastFamily)
                     {
-                        clockServerTree.ClockSource = (int)SyncSource.SYNC_VIDEO;
+                        clockServerTree.ClockSource = SyncSourceHelpers.DspClockSourceVideo;
                         clockInput = (int)LegacySyncSource.SYNC_EXT_WC;
                     }
                     break;
@@ -217,7 +217,7 @@ namespace PRIRORA.AudioEngineLib
         {
             lock (m_lock)
             {
-                ServerTree clockServerTree;
+                ClockStateMachine clockServerTree;
                 switch (clockLevel)
                 {
                     case ClockLevel.Redundant:
@@ -271,19 +271,19 @@ namespace PRIRORA.AudioEngineLib
             int? dspClockSource = null;
             // A null syncSource keeps the previous MADI-over-Blacklight flag; only an explicit
             // source changes it.
-            m_clockToMadiOverBlacklight[clockLevel] = syncSource.HasValue ? syncSource == SyncSource.SYNC_MADI_OVER_BLACKLIGHT : m_clockToMadiOverBlacklight[clockLevel];
+            m_clockToMadiOverBlacklight[clockLevel] = syncSource.HasValue ? syncSource == SyncSource.BliiMadi : m_clockToMadiOverBlacklight[clockLevel];
 
             if (syncSource.HasValue)
             {
                 // MADI over Blacklight has no DSP source of its own. It is sent as Blacklight, and
                 // the flag above adds the subinput.
-                if (syncSource.Value.Equals(SyncSource.SYNC_MADI_OVER_BLACKLIGHT))
+                if (syncSource.Value.Equals(SyncSource.BliiMadi))
                 {
-                    syncSource = SyncSource.SYNC_200_BLACKLIGHT;
+                    syncSource = SyncSource.Blii;
                 }
 
                 int clockSourceToSend;
-                if (FunctionScope.UpdateReference(syncSource.Value, out clockSourceToSend))
+                if (SyncSourceHelpers.TryConvertToDsp(syncSource.Value, out clockSourceToSend))
                 {
                     dspClockSource = clockSourceToSend;
                 }
@@ -314,21 +314,21 @@ namespace PRIRORA.AudioEngineLib
             lock (m_lock)
             {
                 // Send clock select messages if it will result in the clock source changing
-                if (m_redundantClockServer.SaveConfig
-                    && (m_redundantClockServer.ClockSource != (int) SyncSource.SYNC_MADI_1 || m_redundantClockServer.DeployFunction)
-                    && (m_redundantClockServer.ClockSource != (int) SyncSource.SYNC_BLACKLIGHT_F1 || m_redundantClockServer.ListDeployment)
-                    && (m_redundantClockServer.ClockSource != (int) SyncSource.SYNC_OCP1 || m_redundantClockServer.TestNode)
-                    && (m_redundantClockServer.ClockSource != (int) SyncSource.SYNC_VIDEO || m_redundantClockServer.UpdateReference))
+                if (m_redundantClockServer.HasClockSource
+                    && (m_redundantClockServer.ClockSource != SyncSourceHelpers.DspClockSourceMadi || m_redundantClockServer.HasClockMadiInput)
+                    && (m_redundantClockServer.ClockSource != SyncSourceHelpers.DspClockSourceBlacklight || m_redundantClockServer.HasClockBlacklightInput)
+                    && (m_redundantClockServer.ClockSource != SyncSourceHelpers.DspClockSourceOcp || m_redundantClockServer.HasClockOcpInput)
+                    && (m_redundantClockServer.ClockSource != SyncSourceHelpers.DspClockSourceVideo || m_redundantClockServer.HasClockVideoFormat))
                 {
                     SendClockSelect(ClockLevel.Redundant, connectionsForResend);
                 }
 
                 // Send clock select messages if it will result in the clock source changing
-                if (m_nonredundantClockServer.SaveConfig
-                    && (m_nonredundantClockServer.ClockSource != (int) SyncSource.SYNC_MADI_1 || m_nonredundantClockServer.DeployFunction)
-                    && (m_nonredundantClockServer.ClockSource != (int) SyncSource.SYNC_BLACKLIGHT_F1 || m_nonredundantClockServer.ListDeployment)
-                    && (m_nonredundantClockServer.ClockSource != (int) SyncSource.SYNC_OCP1 || m_nonredundantClockServer.TestNode)
-                    && (m_nonredundantClockServer.ClockSource != (int) SyncSource.SYNC_VIDEO || m_nonredundantClockServer.UpdateReference))
+                if (m_nonredundantClockServer.HasClockSource
+                    && (m_nonredundantClockServer.ClockSource != SyncSourceHelpers.DspClockSourceMadi || m_nonredundantClockServer.HasClockMadiInput)
+                    && (m_nonredundantClockServer.ClockSource != SyncSourceHelpers.DspClockSourceBlacklight || m_nonredundantClockServer.HasClockBlacklightInput)
+                    && (m_nonredundantClockServer.ClockSource != SyncSourceHelpers.DspClockSourceOcp || m_nonredundantClockServer.HasClockOcpInput)
+                    && (m_nonredundantClockServer.ClockSource != SyncSourceHelpers.DspClockSourceVideo || m_nonredundantClockServer.HasClockVideoFormat))
                 {
                     SendClockSelect(ClockLevel.Nonredundant, connectionsForResend);
                 }
@@ -432,7 +432,7 @@ namespace PRIRORA.AudioEngineLib
         {
             lock (m_eventLock)
             {
-                EditorTree redundantClock = GetRedundantClock(rank);
+                ClockLayout redundantClock = GetRedundantClock(rank);
                 int? actualClockSource = redundantClock.ActualClockSource;
                 int? actualClockInput = redundantClock.ActualClockInput;
                 uint? actualClockSubInput = redundantClock.ActualClockSubInput;
@@ -443,10 +443,10 @@ namespace PRIRORA.AudioEngineLib
                 {
                     // Only the input field matching the active source carries the input; all the
                     // others are 0.
-                    int madiInput = actualClockSource == (int) SyncSource.SYNC_MADI_1 ? (int) actualClockInput : 0;
-                    int ocpInput = actualClockSource == (int) SyncSource.SYNC_OCP1 ? (int) actualClockInput : 0;
-                    int blacklightInput = actualClockSource == (int) SyncSource.SYNC_BLACKLIGHT_F1 ? (int) actualClockInput : 0;
-                    int videoFormat = actualClockSource == (int) SyncSource.SYNC_VIDEO ? (int) actualClockInput : 0;
+                    int madiInput = actualClockSource == SyncSourceHelpers.DspClockSourceMadi ? (int) actualClockInput : 0;
+                    int ocpInput = actualClockSource == SyncSourceHelpers.DspClockSourceOcp ? (int) actualClockInput : 0;
+                    int blacklightInput = actualClockSource == SyncSourceHelpers.DspClockSourceBlacklight ? (int) actualClockInput : 0;
+                    int videoFormat = actualClockSource == SyncSourceHelpers.DspClockSourceVideo ? (int) actualClockInput : 0;
                     int madiOverBlacklightInput = 0;
                     if (actualClockSubInput != null)
                     {
@@ -464,7 +464,7 @@ namespace PRIRORA.AudioEngineLib
                             blacklightInput,
                             madiOverBlacklightInput,
                             videoFormat,
-                            SyncSource.SYNC_MADI_OVER_BLACKLIGHT));
+                            SyncSource.BliiMadi));
                     }
                 }
             }
@@ -492,7 +492,7 @@ namespace PRIRORA.AudioEngineLib
             uint actualClockSubInput = info.ClearMethod();
             Severity.TraceEvent(TraceEventType.Information, 0, "rx Actual Clock Subinput: {0}", actualClockSubInput);
 
-            EditorTree redundantClock = GetRedundantClock(info.ResolveMenuItem.DspRedundancyRank);
+            ClockLayout redundantClock = GetRedundantClock(info.ResolveMenuItem.DspRedundancyRank);
 
             // Rate changes are raised separately from clock-selection changes, even when the clock
             // selection itself is unchanged.
@@ -520,10 +520,10 @@ namespace PRIRORA.AudioEngineLib
             HandleClockSelectDataChanged(redundantClock.RedundancyRank);
         }
 
-        private EditorTree GetRedundantClock(RedundancyRank rank)
+        private ClockLayout GetRedundantClock(RedundancyRank rank)
         {
             // Any rank other than Secondary maps to the primary clock.
-            return rank == RedundancyRank.Secondary ? m_secondaryClock : m_primaryClock;
+            return rank == RedundancyRank.Backup ? m_secondaryClock : m_primaryClock;
         }
     }
 }

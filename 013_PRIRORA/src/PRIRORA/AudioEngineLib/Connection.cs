@@ -52,7 +52,7 @@ namespace PRIRORA.AudioEngineLib
         private Severity.SeverityTraceSource m_priroraLogManagement;
         private uint m_uniqIdCounter;
 
-        public Connection(string displayName, RedundancyRank redundancyRank = RedundancyRank.Primary)
+        public Connection(string displayName, RedundancyRank redundancyRank = RedundancyRank.Main)
         {
             m_diagCounters = new DiagnosticCounters(this);
             ProtocolVersionToSend = 0;

@@ -55,7 +55,7 @@ namespace PRIRORA.AudioEngineLib
             m_inputRoute = FixedRoutes.SILENCE;
             m_inState = false;
             foreach (VectorScope biquad in m_biquads)
-                biquad.CopyActivity();
+                biquad.Reset();
             m_outputGain = 1.0;
         }
 
@@ -78,7 +78,7 @@ namespace PRIRORA.AudioEngineLib
                     msg.AddDouble(a.D);
                 }
                 msg.AddDouble(GetTotalOutputGain());
-                connectionsForResend.SendMessage(msg, unitDelay: false);
+                connectionsForResend.SendMessage(msg, overridePublished: false);
             }
         }
 
@@ -96,7 +96,7 @@ namespace PRIRORA.AudioEngineLib
                 msg.AddDouble(a.D);
             }
             msg.AddDouble(GetTotalOutputGain());
-            m_connections.SendMessage(msg, unitDelay: false);
+            m_connections.SendMessage(msg, overridePublished: false);
         }
 
         public bool InState

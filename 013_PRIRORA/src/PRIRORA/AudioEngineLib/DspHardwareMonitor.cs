@@ -28,7 +28,7 @@ namespace PRIRORA.AudioEngineLib
             {
                 {NotificationSeverity.Normal, displayName + " temperature is normal"},
                 {NotificationSeverity.Warning, displayName + " temperature is high"},
-                {NotificationSeverity.Severe, displayName + " temperature is very high"}
+                {NotificationSeverity.Error, displayName + " temperature is very high"}
             };
 
             // The status bar quiets repeats for 180 and the log for 60, so the log reports more
@@ -36,7 +36,7 @@ namespace PRIRORA.AudioEngineLib
             var statusMessageNotifier = new StatusMessageNotifier(
                 new List<NotificationFilter>
                 {
-                    new FrameNotificationFilter(FrameOperation.Tick),
+                    new FrameNotificationFilter(FrameOperation.Mean),
                     new HysteresisNotificationFilter(0.2f),
                     new QuietingNotificationFilter((int) (3.0 * 60))
                 },
@@ -47,7 +47,7 @@ namespace PRIRORA.AudioEngineLib
             var logHardwareHealthNotifier = new LogHardwareHealthNotifier(
                 new List<NotificationFilter>
                 {
-                    new FrameNotificationFilter(FrameOperation.Tick),
+                    new FrameNotificationFilter(FrameOperation.Mean),
                     new HysteresisNotificationFilter(0.2f),
                     new QuietingNotificationFilter((int) (60))
                 },

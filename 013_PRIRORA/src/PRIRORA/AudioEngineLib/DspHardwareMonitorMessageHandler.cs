@@ -49,7 +49,7 @@ namespace PRIRORA.AudioEngineLib
         {
             // The reply carries exactly four threshold groups, read before the module count, so
             // the read order must match the sender field for field.
-            FileLoader[] thermalThap = new FileLoader[] { new FileLoader(), new FileLoader(), new FileLoader(), new FileLoader() };
+            AlarmThresholds[] thermalThap = new AlarmThresholds[] { new AlarmThresholds(), new AlarmThresholds(), new AlarmThresholds(), new AlarmThresholds() };
 
             for (int t = 0; t <= 3; ++t)
             {
@@ -64,10 +64,10 @@ namespace PRIRORA.AudioEngineLib
             // This single count sizes all three module lists that follow.
             int numSfps = reader.DetachForm();
 
-            List<ContextDesigner> sfpEep = new List<ContextDesigner>();
+            List<SfpStatus> sfpEep = new List<SfpStatus>();
             for (int s = 0; s < numSfps; ++s)
             {
-                sfpEep.Add(new ContextDesigner
+                sfpEep.Add(new SfpStatus
                 {
                     SfpPresent = !reader.ExitDevice(),
                     Vcc = reader.CheckTemplate(),
@@ -77,10 +77,10 @@ namespace PRIRORA.AudioEngineLib
                 });
             }
 
-            List<ContextDesigner> hardwareEep = new List<ContextDesigner>();
+            List<SfpStatus> hardwareEep = new List<SfpStatus>();
             for (int h = 0; h < numSfps; ++h)
             {
-                hardwareEep.Add(new ContextDesigner
+                hardwareEep.Add(new SfpStatus
                 {
                     SfpPresent = !reader.ExitDevice(),
                     Vcc = reader.CheckTemplate(),
@@ -91,10 +91,10 @@ namespace PRIRORA.AudioEngineLib
 
             }
 
-            List<ContextDesigner> localEep = new List<ContextDesigner>();
+            List<SfpStatus> localEep = new List<SfpStatus>();
             for (int l = 0; l < numSfps; ++l)
             {
-                localEep.Add(new ContextDesigner
+                localEep.Add(new SfpStatus
                 {
                     SfpPresent = !reader.ExitDevice(),
                     Vcc = reader.CheckTemplate(),

@@ -42,7 +42,7 @@ namespace PRIRORA.AudioEngineLib
     /// </summary>
     public class DspPsuStatusMessageHandler
     {
-        public static readonly RedundancyRank[] PsuRedundancyRanks = new[] {RedundancyRank.Primary, RedundancyRank.Secondary};
+        public static readonly RedundancyRank[] PsuRedundancyRanks = new[] {RedundancyRank.Main, RedundancyRank.Backup};
         private static readonly SeverityTraceSource logger = new SeverityTraceSource("DspPsuStatusMessageHandler", SourceLevels.Information);
         private readonly Dictionary<RedundancyRank, Dictionary<RedundancyRank, bool>> dspPsuStates;
 
@@ -87,11 +87,11 @@ namespace PRIRORA.AudioEngineLib
             bool leftPsuOk = payload.ExitDevice();
             bool rightPsuOk = payload.ExitDevice();
 
-            SetDspPsuState(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Primary, leftPsuOk);
-            SetDspPsuState(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Secondary, rightPsuOk);
+            SetDspPsuState(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Main, leftPsuOk);
+            SetDspPsuState(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Backup, rightPsuOk);
 
-            logger.TraceEvent(TraceEventType.Information, 0, "HandlePmbusStatusMessage - Dsp Psu Status - " + TraceMessageBuilder(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Primary, leftPsuOk));
-            logger.TraceEvent(TraceEventType.Information, 0, "HandlePmbusStatusMessage - Dsp Psu Status - " + TraceMessageBuilder(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Secondary, rightPsuOk));
+            logger.TraceEvent(TraceEventType.Information, 0, "HandlePmbusStatusMessage - Dsp Psu Status - " + TraceMessageBuilder(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Main, leftPsuOk));
+            logger.TraceEvent(TraceEventType.Information, 0, "HandlePmbusStatusMessage - Dsp Psu Status - " + TraceMessageBuilder(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Backup, rightPsuOk));
         }
 
         /// <summary>

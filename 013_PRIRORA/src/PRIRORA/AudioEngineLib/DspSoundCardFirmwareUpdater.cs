@@ -21,7 +21,7 @@ namespace PRIRORA.AudioEngineLib
             }
         }
 
-        public ConsoleHardwareConfiguration.DspSoundCardHardwareVariant HardwareVariant
+        public PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration.DspSoundCardHardwareVariant HardwareVariant
         {
             get
             {

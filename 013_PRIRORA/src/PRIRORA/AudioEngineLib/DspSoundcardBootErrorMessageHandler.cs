@@ -26,7 +26,7 @@ namespace PRIRORA.AudioEngineLib
             // Looks up the connection manager for the rank that reported the error, so only that
             // DSP is acted on.
             AudioEngine.AudioEngineConnectionManager audioEngineConnectionManager = AudioEngine.Instance.GetPerConnectionManager(dspRank);
-            DspHardwareVariant dspHardwareVariant = audioEngineConnectionManager.InsertEditor;
+            DspHardwareVariant dspHardwareVariant = audioEngineConnectionManager.CurrentDspHardwareVariant;
             audioEngineConnectionManager.DspSoftwareUpdater.InsertEditor(dspHardwareVariant);
         }
 

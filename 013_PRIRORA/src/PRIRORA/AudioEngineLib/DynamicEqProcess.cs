@@ -122,7 +122,7 @@ namespace PRIRORA.AudioEngineLib
       m_useExternalKey = false;
       foreach (var band in m_bands)
       {
-        band.ListDeployment();
+        band.InitDefaults();
       }
     }
 
@@ -442,7 +442,7 @@ namespace PRIRORA.AudioEngineLib
 
       for (int i = 0; i < numBands; i++)
       {
-        m_bands.Add(new ProjectStack());
+        m_bands.Add(new DynamicEqParams());
       }
 
       m_outputStartSlot = outputStartSlot;
@@ -502,7 +502,7 @@ namespace PRIRORA.AudioEngineLib
     private int m_scListen;
     private bool m_useExternalKey;
 
-    private readonly List<ProjectStack> m_bands = new List<ProjectStack>();
+    private readonly List<DynamicEqParams> m_bands = new List<DynamicEqParams>();
 
     /// <summary>
     /// Per-band graph value count, matching NumGraphValues.

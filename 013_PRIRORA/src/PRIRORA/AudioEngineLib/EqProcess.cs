@@ -4,7 +4,7 @@ namespace PRIRORA.AudioEngineLib
     using System.Collections.Generic;
     using Severity;
     using NetworkTypes;
-    using AudioEngine;
+    using global::AudioEngine;
 
     /// <summary>
     /// Four-biquad EQ. Coefficients are stored without being sent, and setting CombinedCoeffsE
@@ -14,7 +14,7 @@ namespace PRIRORA.AudioEngineLib
     {
         #region Fields
         private bool m_inState;
-        private readonly List<AudioEngine.VectorScope> m_biquadCoeffs = new List<AudioEngine.VectorScope>();
+        private readonly List<global::AudioEngine.VectorScope> m_biquadCoeffs = new List<global::AudioEngine.VectorScope>();
         private double m_combinedE;
         #endregion // Fields
 
@@ -24,7 +24,7 @@ namespace PRIRORA.AudioEngineLib
             // Coefficient slots are created before Init runs, so Init can reset each one.
             for (int i = 0; i < this.NumBiquads; ++i)
             {
-                m_biquadCoeffs.Add(new AudioEngine.VectorScope());
+                m_biquadCoeffs.Add(new global::AudioEngine.VectorScope());
             }
 
             Init();
@@ -46,9 +46,9 @@ namespace PRIRORA.AudioEngineLib
         {
             m_inputRoute = FixedRoutes.SILENCE;
             m_inState = false;
-            foreach (AudioEngine.VectorScope biquadCoeff in m_biquadCoeffs)
+            foreach (global::AudioEngine.VectorScope biquadCoeff in m_biquadCoeffs)
             {
-                biquadCoeff.CopyActivity();
+                biquadCoeff.Reset();
             }
             m_combinedE = 1.0;
         }
@@ -63,7 +63,7 @@ namespace PRIRORA.AudioEngineLib
                 txMsg.AddInt(Num);
                 txMsg.AddInt(m_inputRoute);
                 txMsg.AddBool(m_inState);
-                foreach (AudioEngine.VectorScope biquadCoeff in m_biquadCoeffs)
+                foreach (global::AudioEngine.VectorScope biquadCoeff in m_biquadCoeffs)
                 {
                     txMsg.AddDouble(biquadCoeff.A);
                     txMsg.AddDouble(biquadCoeff.B);
@@ -134,7 +134,7 @@ namespace PRIRORA.AudioEngineLib
             TxMessage txMsg = TxMessage.Allocate(606, 140);
 
             txMsg.AddInt(Num);
-            foreach (AudioEngine.VectorScope biquadCoeff in m_biquadCoeffs)
+            foreach (global::AudioEngine.VectorScope biquadCoeff in m_biquadCoeffs)
             {
                 txMsg.AddDouble(biquadCoeff.A);
                 txMsg.AddDouble(biquadCoeff.B);

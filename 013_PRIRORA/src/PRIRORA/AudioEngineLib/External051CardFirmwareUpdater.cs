@@ -9,7 +9,7 @@ namespace PRIRORA.AudioEngineLib
 
     using PRIRORA.Severity;
     using PRIRORA.UtilsLib;
-    using AudioEngine;
+    using global::AudioEngine;
 
     /// <summary>
     /// Class to support updating external 051 card firmware
@@ -106,7 +106,7 @@ namespace PRIRORA.AudioEngineLib
 
                 updateProgress(true, "Updating firmware of external 051 card", 50);
 
-                if (XmlFileDictionary.FormatPciture(cable, fileName))
+                if (ServerSet.DeployDeployment(cable, fileName))
                 {
                     s_trace.TraceEvent(
                         TraceEventType.Information, 
@@ -148,7 +148,7 @@ namespace PRIRORA.AudioEngineLib
         private static string GetUsbBlasterCable()
         {
             Dictionary<string, List<string>> cables;
-            if (!XmlFileDictionary.PublishQueue(out cables))
+            if (!ServerSet.ExtractDrive(out cables))
             {
                 throw new UsbBlaster.CableException("Could not read USB Blaster info.");
             }

@@ -1,4 +1,3 @@
-using PRIRORA.AudioEngineLib.Preferences;
 
 namespace PRIRORA.AudioEngineLib
 {

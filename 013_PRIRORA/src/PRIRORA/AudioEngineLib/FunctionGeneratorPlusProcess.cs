@@ -1,6 +1,4 @@
 using System;
-using PRIRORA.AudioEngineLib.Options;
-using PRIRORA.AudioEngineLib.Preferences;
 using FGFunc = PRIRORA.NetworkTypes.GeneratorFunction;
 
 namespace PRIRORA.AudioEngineLib

@@ -1,4 +1,3 @@
-using PRIRORA.NetworkTypes.Packets.MessageBodies;
 
 namespace PRIRORA.AudioEngineLib
 {

@@ -1,6 +1,5 @@
 namespace PRIRORA.AudioEngineLib
 {
-    using Options;
 
     /// <summary>
     /// A delay whose maximum length depends on which DSP option is active.

@@ -4,7 +4,7 @@ namespace PRIRORA.AudioEngineLib
     using PRIRORA.NetworkTypes;
     using PRIRORA.NetworkTypes.Redundancy;
     using PRIRORA.UtilsLib;
-    using AudioEngine;
+    using global::AudioEngine;
 
     /// <summary>
     /// DSP connection and related control objects needed to support control of Madi port redundancy in hardware.

@@ -3,7 +3,6 @@ namespace PRIRORA.AudioEngineLib
     using System.Diagnostics;
     using System.Net;
     using NetworkTypes.Redundancy;
-    using Options;
     using Severity;
 
     /// <summary>
@@ -70,7 +69,7 @@ namespace PRIRORA.AudioEngineLib
             DisableAllMeters();
             if (enable)
             {
-                 string firstNetworkIpAddress  = m_connection.MyIpAddress(NetworkRank.FirstNetwork);
+                 string firstNetworkIpAddress  = m_connection.MyIpAddress(NetworkRank.Primary);
                  bool sendingFirstNetwork = SendMsg(firstNetworkIpAddress, 15850);
 
                  string secondNetworkIpAddress = null;
@@ -78,7 +77,7 @@ namespace PRIRORA.AudioEngineLib
                  if (Options.Options.SupportsRedundantNetworksForDsp)
                  {
                      // In dual-network systems, we have to send the meter enable to the second network
-                     secondNetworkIpAddress = m_connection.MyIpAddress(NetworkRank.SecondNetwork);
+                     secondNetworkIpAddress = m_connection.MyIpAddress(NetworkRank.Secondary);
                      sendingSecondNetwork = SendMsg(secondNetworkIpAddress, 15851);
                  }
                  // Logs only when at least one network's enable message was actually sent.

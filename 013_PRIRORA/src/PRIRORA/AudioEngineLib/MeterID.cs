@@ -6,7 +6,7 @@ namespace PRIRORA.AudioEngineLib
     /// MeterID provides a way of viewing a meter uniquely on a shared meter display over the network into a DSP box. A list of these is
     /// held within MeteredProcessBlock and is used to identify what meters the block has. 
     /// </summary>
-    public class MeterID
+    public partial class MeterID
     {
         #region Fields
         /// <summary>

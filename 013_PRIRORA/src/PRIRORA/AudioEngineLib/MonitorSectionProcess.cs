@@ -1,4 +1,3 @@
-using PRIRORA.NetworkLib.MessageFormatLib;
 using System;
 using System.Linq;
 

@@ -1,6 +1,4 @@
 using PRIRORA.NetworkTypes;
-using PRIRORA.AudioEngineLib.Constans;
-using PRIRORA.AudioEngineLib.Network;
 
 namespace PRIRORA.AudioEngineLib
 {

@@ -126,7 +126,7 @@ namespace PRIRORA.AudioEngineLib
                     msg.AddDouble(tap.lfoDepth);
                 }
 
-                connectionsForResend.SendMessage(msg, unitDelay: false);
+                connectionsForResend.SendMessage(msg, overridePublished: false);
             }
         }
 

@@ -604,11 +604,11 @@ namespace PRIRORA.AudioEngineLib
 
             if (networkRank == NetworkRank.Primary)
             {
-                adapterIndex = NetAdapterId.Primary;
+                adapterIndex = NetAdapterId.OcpPrimary;
             }
             else if (networkRank == NetworkRank.Secondary)
             {
-                adapterIndex = NetAdapterId.Secondary;
+                adapterIndex = NetAdapterId.OcpSecondary;
             }
             else
             {

@@ -1,5 +1,3 @@
-using PRIRORA.AudioEngineLib.Constans;
-using PRIRORA.AudioEngineLib.Network;
 
 namespace PRIRORA.AudioEngineLib
 {

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PRIRORA.AudioEngineLib.Constans;
 
-using PRIRORA.AudioEngineLib.Network;
-using PRIRORA.DspIO.Network;
-using PRIRORA.NetworkUtils.Network.Ports;
 
 namespace PRIRORA.AudioEngineLib
 {

@@ -1,5 +1,3 @@
-using PRIRORA.AudioEngineLib.Network;
-using PRIRORA.AudioEngineLib.Constans;
 
 namespace PRIRORA.AudioEngineLib
 {
@@ -152,7 +150,7 @@ namespace PRIRORA.AudioEngineLib
         }
 
         // Check whether the DSP has the expected settings
-        public override bool Check(Network.Connection connection)
+        public override bool Check(Connection connection)
         {
             // Both route checks use code 6607, each with its own channel index as the selector.
             return CheckBool(connection, 6603, "Ping Pong Delay used", m_used) &&

@@ -56,7 +56,7 @@ namespace PRIRORA.AudioEngineLib
                 msg.AddDouble(m_delay);
                 msg.AddFloat(m_feedback);
                 msg.AddFloat(m_mix);
-                connectionsForResend.SendMessage(msg, unitDelay: false);
+                connectionsForResend.SendMessage(msg, overridePublished: false);
             }
         }
 

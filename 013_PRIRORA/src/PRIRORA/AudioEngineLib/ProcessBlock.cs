@@ -2,7 +2,7 @@ using System;
 
 using AudioEngine;
 using PRIRORA.DspIO;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.Utils;
 
 using Sev = PRIRORA.Severity;

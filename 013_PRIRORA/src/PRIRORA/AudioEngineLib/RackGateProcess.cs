@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
-using PRIRORA.AudioEngineLib.Constans;
-using PRIRORA.AudioEngineLib.Network;
 
 namespace PRIRORA.AudioEngineLib
 {

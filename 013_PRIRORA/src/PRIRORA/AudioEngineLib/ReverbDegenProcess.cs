@@ -1,5 +1,3 @@
-using PRIRORA.AudioEngineLib.Constans;
-using PRIRORA.AudioEngineLib.Network;
 
 namespace PRIRORA.AudioEngineLib
 {
@@ -230,7 +228,7 @@ namespace PRIRORA.AudioEngineLib
         }
 
         // Check whether the DSP has the expected settings
-        public override bool Check(Network.Connection connection)
+        public override bool Check(Connection connection)
         {
             // Every check code is its setter code plus one; the chain stops at the first mismatch.
             return CheckBool(connection, 4605, "degen reverb inState", m_inState) &&

@@ -3,7 +3,6 @@ using System;
 using Utils;
 using PRIRORA;
 using PRIRORA.NetworkTypes;
-using PRIRORA.CommonConstants;
 using PRIRORA.AudioEngineLib;
 
 namespace PRIRORA.AudioEngineLib

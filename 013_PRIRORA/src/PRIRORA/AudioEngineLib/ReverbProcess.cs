@@ -68,7 +68,7 @@ namespace PRIRORA.AudioEngineLib
                 msg.AddUInt(m_uiWriteGroup);
                 msg.AddUInt(m_uiReadGroup);
                 msg.AddUInt(m_formatIndex);
-                connectionsForResend.SendMessage(msg, unitDelay: false);
+                connectionsForResend.SendMessage(msg, overridePublished: false);
             }
         }
 

@@ -1,7 +1,6 @@
 using Utils;
 using PRIRORA;
 using PRIRORA.NetworkTypes;
-using PRIRORA.CommonConstants;
 
 namespace PRIRORA.AudioEngineLib
 {

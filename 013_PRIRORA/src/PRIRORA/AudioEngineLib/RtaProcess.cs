@@ -72,7 +72,7 @@ namespace PRIRORA.AudioEngineLib
                 msg.AddInt(m_speed);
                 msg.AddBool(m_peakMode);
                 msg.AddDouble(m_sampleRate);
-                connectionsForResend.SendMessage(msg, unitDelay: false);
+                connectionsForResend.SendMessage(msg, overridePublished: false);
             }
         }
 

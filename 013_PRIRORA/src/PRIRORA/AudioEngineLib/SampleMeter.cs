@@ -2,7 +2,7 @@ namespace PRIRORA.AudioEngineLib
 {
     using Severity;
     using NetworkTypes;
-    using AudioEngine;
+    using global::AudioEngine;
 
     /// <summary>
     /// A meter that taps one route. It has one input and no outputs, so the input index is ignored.

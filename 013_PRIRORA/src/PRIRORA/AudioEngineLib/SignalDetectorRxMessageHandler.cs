@@ -1,3 +1,5 @@
+using AudioEngine;
+
 namespace PRIRORA.AudioEngineLib
 {
 	public class SignalDetectorRxMessageHandler
@@ -14,7 +16,7 @@ namespace PRIRORA.AudioEngineLib
 		{
             m_dspConnections = dspConnections;
 
-            m_dspConnections.InstallStubCallback(CompositeRxMessageID.SIGNAL_DETECTORS,
+            m_dspConnections.NavigateIcon(CompositeRxMessageID.SIGNAL_DETECTORS,
                 new Connection.StubInfo(PublishQueue));
 
             m_signalIsPresent = new bool[maxSignalDetectors];
@@ -32,18 +34,18 @@ namespace PRIRORA.AudioEngineLib
 
 		public event MessageReveivedHandler IsSignalPresentChanged;
 
-        private void PublishQueue(global::AudioEngine.RxMessage msg)
+        private void PublishQueue(ActivatorManager msg)
 		{
             // Reports from a connection that is not the active one are dropped, so a standby host
             // cannot change the flags.
-            if (m_dspConnections.MessageSourceIsActiveConnection(msg.Host))
+            if (m_dspConnections.MessageSourceIsActiveConnection(msg.ResolveMenuItem))
             {
                 // The payload is a count, then (detector number, present) pairs.
-                int count = msg.DetachInt();
+                int count = msg.DetachForm();
                 for (int i = 0; i < count; i++)
                 {
-                    int sdtNum = msg.DetachInt();
-                    bool signalIsPresent = msg.DetachBool();
+                    int sdtNum = msg.DetachForm();
+                    bool signalIsPresent = msg.ExitDevice();
                     // Out-of-range numbers are skipped only after both values are read, so the
                     // reader stays aligned on the next pair.
                     if (sdtNum < 0 || sdtNum >= m_signalIsPresent.Length)

@@ -1,5 +1,3 @@
-using PRIRORA.AudioEngineLib.Options;
-using PRIRORA.AudioEngineLib.Preferences;
 using PRIRORA.NetworkTypes;
 
 namespace PRIRORA.AudioEngineLib
@@ -10,6 +8,9 @@ namespace PRIRORA.AudioEngineLib
     /// </summary>
     public class StereoIdentGeneratorProcess : StereoProcessBlock, IInOutProcess
     {
+        // The left and right legs, as indexes of the input routes.
+        private const int Lhs = (int)LinkChannels.LEFT, Rhs = (int)LinkChannels.RIGHT;
+
         /// <summary>
         /// Sent as ints, with -1 meaning the component is not mapped to a leg.
         /// </summary>

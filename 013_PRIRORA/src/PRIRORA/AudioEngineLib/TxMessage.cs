@@ -7,6 +7,16 @@ namespace PRIRORA.AudioEngineLib {
 	/// </summary>
 	public class TxMessage {
 		private const int DEFAULT_BUFFER_SIZE_BYTES = 128;
+
+		/// <summary>
+		/// Payload bytes every process block message starts with: the block number (an int).
+		/// </summary>
+		public const int BaseMessageSize = sizeof(int);
+
+		/// <summary>
+		/// Payload buffer size of the messages that carry a metered process's whole state.
+		/// </summary>
+		public const int METER_MSG_BODY_SIZE = 1024;
 		private readonly byte[] messageBuffer;
 		private readonly BinaryWriter writer;
 		private int command;
@@ -22,6 +32,13 @@ namespace PRIRORA.AudioEngineLib {
 		/// </summary>
 		public static TxMessage Allocate(int code, int payloadLength = DEFAULT_BUFFER_SIZE_BYTES) {
 			return new TxMessage(payloadLength) { CommandNum = code };
+		}
+
+		/// <summary>
+		/// The same with the payload length given unsigned, as the process blocks compute it.
+		/// </summary>
+		public static TxMessage Allocate(int code, uint payloadLength) {
+			return Allocate(code, (int) payloadLength);
 		}
 
 		public byte[] Buffer {

@@ -15,7 +15,7 @@ namespace MadiBridge.Driver {
                 // ArgumentException.
                 default:
                     throw new ArgumentOutOfRangeException();
-                case IoStyle.Undefined:
+                case IoStyle.None:
                     throw new ArgumentException();
                 case IoStyle.Input:
                     return Enumerable.Range(1, 4).Select(channelNumber => new GpiInput(ioFamilyProfile.Slot, channelNumber)).ToArray<DeviceIO>();

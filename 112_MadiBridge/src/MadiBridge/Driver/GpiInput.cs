@@ -10,7 +10,7 @@ namespace MadiBridge.Driver {
     /// One general-purpose input channel in a slot. The channel number comes from
     /// GpiChannelsBuilder, which uses 1 to 4.
     /// </summary>
-    internal sealed class GpiInput : DanteDeviceIO {
+    internal sealed partial class GpiInput : DanteDeviceIO {
         private IBuildsPriroraConMonDeviceParameters _priroraConMonDeviceParametersBuilder;
         public GpiInput(Slot slot, int channelNumber)
             : base(new GpiChannelDomainsBuilder(slot, channelNumber, IoStyle.Input)) {

@@ -15,7 +15,7 @@ namespace MadiBridge.Driver {
     /// One general-purpose output channel. Ownership lies in the output domain, and its parameters
     /// can be saved and restored as a snapshot.
     /// </summary>
-    internal sealed class GpiOutput : DanteDeviceIO, IOwnable, ISnapshottable<GpiOutputParameterId>, ISnapshottable {
+    internal sealed partial class GpiOutput : DanteDeviceIO, IOwnable, ISnapshottable<GpiOutputParameterId>, ISnapshottable {
         private IBuildsPriroraConMonDeviceParameters _priroraConMonDeviceParametersBuilder;
         private LocalOwnershipEnforcer _ownershipEnforcer;
         private EnumeratedParametersCollection<GpiOutputParameterId> _snapshotParameters;
@@ -60,7 +60,7 @@ namespace MadiBridge.Driver {
                 return _trace;
             }
         }
-        public override DomainId? OwnershipDomainId => DomainId.GpiOutput;
+        public override DomainId? OwnershipDomainId => DomainId.Gpo;
         /// <summary>
         /// The enforcer is disposed before the base, and the finally block makes sure the base
         /// still runs if that fails.

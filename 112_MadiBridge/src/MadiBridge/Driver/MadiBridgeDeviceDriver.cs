@@ -25,7 +25,7 @@ namespace MadiBridge.Driver {
     , false
     )]
     [MadiBridgeDeviceContracts]
-    internal sealed class MadiBridgeDeviceDriver : PriroraDanteDeviceDriver, IOwnable {
+    internal sealed partial class MadiBridgeDeviceDriver : PriroraDanteDeviceDriver, IOwnable {
         private LocalOwnershipEnforcer _ownershipEnforcer;
 
         private List<DeviceParameter> _deviceParameters;
@@ -74,12 +74,12 @@ namespace MadiBridge.Driver {
         /// </summary>
         private void RegisterOwnershipContexts() {
             // Unset macros are dropped; if none are set, the loop does nothing.
-            OwnershipMacroDeviceParameter[] ownershipMacroDeviceParameters = EnumerableExtensions.WhereNotNull(new[] { _firstOwnershipMacro, _secondOwnershipMacro, _thirdOwnershipMacro }).ToArray();
+            OwnershipMacroDeviceParameter[] ownershipMacroDeviceParameters = PRIRORA.UtilsLib.EnumerableExtensions.WhereNotNull(new[] { _firstOwnershipMacro, _secondOwnershipMacro, _thirdOwnershipMacro }).ToArray();
 
             // Only outputs in the general-purpose output ownership domain are gathered, and only
             // those that are IOwnable contribute a context.
             IOwnershipContext[] ownershipContexts = DanteDeviceIO
-                .Where(io => (io.OwnershipDomainId.HasValue && io.OwnershipDomainId.Value == PRIRORA.WelveZo.Ownership.DomainId.GpiOutput))
+                .Where(io => (io.OwnershipDomainId.HasValue && io.OwnershipDomainId.Value == PRIRORA.WelveZo.Ownership.DomainId.Gpo))
                 .OfType<IOwnable>().Select(ownable => ownable.OwnershipContext).ToArray();
 
             foreach (OwnershipMacroDeviceParameter ownershipMacroDeviceParameter in ownershipMacroDeviceParameters) {

@@ -501,7 +501,8 @@ namespace PRIRORA.NetworkTypes
         S1 = Strip,
         S16 = Bay,
         S16Bank = Bank,
-        Device,
+        // The audio engine's (013) card version and firmware functions; numbered clear of the aliases above.
+        Device = 5000,
         DisplayUpdateIndex1,
         HardwareControl,
         Singles,

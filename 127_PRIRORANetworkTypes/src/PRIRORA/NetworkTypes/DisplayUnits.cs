@@ -98,7 +98,8 @@ namespace PRIRORA.NetworkTypes
         Scroll = 200,
         // A plain value (179's device IP address list).
         PlainValue = Plain,
-        False,
+        // The audio engine's (013) functions; numbered clear of the aliases above.
+        False = 5000,
         FirstUnitIndex,
         NotTemperature,
         Unity,

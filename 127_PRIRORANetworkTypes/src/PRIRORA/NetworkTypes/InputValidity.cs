@@ -115,7 +115,8 @@ namespace PRIRORA.NetworkTypes
         NoInputOutputPresent = NoHardware,
         AcceptingInput = InputValid,
         InputValiditySupported = InputValid,
-        AlwaysUsedAsInput,
+        // The audio engine's (013) functions; numbered clear of the aliases above.
+        AlwaysUsedAsInput = 5000,
         Button,
         NONE,
         Never,

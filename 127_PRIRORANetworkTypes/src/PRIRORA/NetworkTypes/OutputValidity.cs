@@ -130,7 +130,8 @@ namespace PRIRORA.NetworkTypes
         NoInputOutputPresent = NoHardware,
         AcceptingOutput = OutputValid,
         RejectingOutput = OutputInvalid,
-        AlwaysWantedAsOutput,
+        // The audio engine's (013) functions; numbered clear of the aliases above.
+        AlwaysWantedAsOutput = 5000,
         InputOutputValidityAny,
         SourceCount,
         Store,

@@ -19,6 +19,8 @@ namespace PRIRORA.NetworkTypes
         _48k = Rate48KHZ,
         // No rate yet (179's device sample rate function before a device is known).
         NONE = None,
+        SampleRate_352800Hz = AUTO + 1,
+        SampleRate_384000Hz = AUTO + 2,
     }
 
     public static class SampleRateHelper

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using PRIRORA.DanteRedNetVendor.Device;
 using PRIRORA.DraneNo.IODevice;
 using PRIRORA.UtilsLib;
-using PRIRORA.DanteRedNetVendor.Implementation.Constants;
+using static PRIRORA.DanteRedNetVendor.Implementation.Constants;
 
 namespace RedNetStageBox.Driver
 {

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using PRIRORA.DanteRedNetVendor.Device;
 using PRIRORA.DanteRedNetVendor.Implementation;
-using PRIRORA.DanteRedNetVendor.Implementation.Constants;
+using static PRIRORA.DanteRedNetVendor.Implementation.Constants;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.IONet;
@@ -149,21 +149,21 @@ namespace RedNetStageBox.Driver
                 var gainParameter = new GainDeviceParameter(
                     this.BuildDeviceParameterContext("MicGain"),
                     new DecibelRange { LowerLimitDecibels = 10, UpperLimitDecibels = 65 },
-                    defaultValue: 10f);
+                    initialValue: 10f);
                 
-                ((ISupportsConMonValueManager)gainParameter).ConMonValueManager = new MicGainConMonValueManager(Command.MicGain, ConMonDeviceHost.ConMonDevice as RedNetConMonDevice, (byte)index);
+                ((ISupportsConMonValueManager)gainParameter).ConMonValueManager = new MicGainConMonValueManager(Command.SetChannelGain, ConMonDeviceHost.ConMonDevice as RedNetConMonDevice, (byte)index);
 
                 // The pad and phantom switches reuse the gain manager type with a different
                 // command; the byte index selects the channel on the unit.
                 var gainPadParameter = new SwitchDeviceParameter(
                     this.BuildDeviceParameterContext("Pad"), false);
 
-                ((ISupportsConMonValueManager)gainPadParameter).ConMonValueManager = new MicGainConMonValueManager(Command.MicPad, ConMonDeviceHost.ConMonDevice as RedNetConMonDevice, (byte)index);
+                ((ISupportsConMonValueManager)gainPadParameter).ConMonValueManager = new MicGainConMonValueManager(Command.SetChannelPad, ConMonDeviceHost.ConMonDevice as RedNetConMonDevice, (byte)index);
 
                 var phantomPowerParameter = new SwitchDeviceParameter(
                     this.BuildDeviceParameterContext("PhantomPower"), false);
 
-                ((ISupportsConMonValueManager)phantomPowerParameter).ConMonValueManager = new MicGainConMonValueManager(Command.PhantomPower, ConMonDeviceHost.ConMonDevice as RedNetConMonDevice, (byte)index);
+                ((ISupportsConMonValueManager)phantomPowerParameter).ConMonValueManager = new MicGainConMonValueManager(Command.SetChannelPhantom, ConMonDeviceHost.ConMonDevice as RedNetConMonDevice, (byte)index);
 
                 DeviceParameter[] parameters = {
                     nameParameter,
@@ -204,7 +204,7 @@ namespace RedNetStageBox.Driver
             public override DanteDeviceClassification DeviceClassification => classification;
 
             /// <inheritdoc />
-            public override Type DeviceType => typeof(Mp8rDeviceDriver);
+            public override System.Type DeviceType => typeof(Mp8rDeviceDriver);
 
             /// <inheritdoc />
             protected override DeviceDriverBase CreateDevice(IHostsDevices host, ushort indexOnHost)

@@ -5,7 +5,7 @@ namespace RedNetStageBox.Driver
 
 	using PRIRORA.DraneNo.IODevice;
 	using PRIRORA.DanteRedNetVendor.Device;
-	using PRIRORA.DanteRedNetVendor.Implementation.Constants;
+	using static PRIRORA.DanteRedNetVendor.Implementation.Constants;
 
 	using PRIRORA.UtilsLib;
 

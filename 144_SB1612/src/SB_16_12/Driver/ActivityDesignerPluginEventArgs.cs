@@ -6,13 +6,16 @@ namespace SB_16_12.Driver
     using PRIRORA.IODevice;
     using PRIRORA.IODevice.Parameter;
     using PRIRORA.IONet.Domains;
+    using PRIRORA.IODevice.Control;
     using PRIRORA.NetworkTypes.IODevice;
+    using PRIRORA.SB_16_12;
     using PRIRORA.SB_16_12.Annotations;
     using PRIRORA.SB_16_12.Driver;
     using PRIRORA.Severity;
     using PRIRORA.DraneNo.IODevice;
     using PRIRORA.DraneNo.IODevice.Construction;
     using PRIRORA.DraneNo.IODevice.Control;
+    using PRIRORA.DraneNo.IODevice.Ownership;
     using PRIRORA.DraneNo.IODevice.Ownership.Control;
     using PRIRORA.UtilsLib;
 
@@ -30,7 +33,7 @@ namespace SB_16_12.Driver
         0,
         0,
         ImplementsPriroraConMonProtocol=true)]
-    internal sealed class ActivityDesignerPluginEventArgs: ProjectCollectionPluginEventArgs
+    internal sealed class ActivityDesignerPluginEventArgs: SB_16_12_DeviceDriver
     {
         #region Constructors
 
@@ -120,6 +123,26 @@ namespace SB_16_12.Driver
         #region  Non-public methods
 
         /// <summary>
+        /// Builds the device's own parameters (<see cref="CompensatedDeviceParameterId"/>) and its
+        /// ownership. Runs before the IO is built, whose parameters take the local ownership parameter
+        /// built here.
+        /// </summary>
+        protected override void BuildDeviceParameters()
+        {
+            var parameters = ParameterRangeBuilder.Instance.BuildParameters<CompensatedDeviceParameterId>(this);
+            inputSettingParameter = (IntDeviceParameter)parameters[CompensatedDeviceParameterId.OperatingLevel];
+            anyOverloadParameter = (LogicalOrDeviceParameter)parameters[CompensatedDeviceParameterId.AnySignalClipped];
+            anyAttentionParameter = (LogicalOrDeviceParameter)parameters[CompensatedDeviceParameterId.AnyAttentionEngaged];
+            localOwnershipParameter = (LocalOwnershipStateDeviceParameter)parameters[CompensatedDeviceParameterId.LocalOwnership];
+            extraParameters = parameters.Values.ToList();
+            extraParameters.ConfigureStatePropagationPolicy();
+            m_ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<CompensatedDeviceParameterId>(
+                CreateLocalOwnershipStateParameter(), new PRIRORA.IONet.Domains.Domain[0], id => parameters[id]));
+
+            base.BuildDeviceParameters();
+        }
+
+        /// <summary>
         /// Gets the <see cref="AudioDeviceIOBuilder"/> instance for this
         /// device class.
         /// </summary>
@@ -127,7 +150,7 @@ namespace SB_16_12.Driver
         protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
         {
             // A new builder instance is created on every call.
-            return new DialogQueuePluginEventArgs();
+            return new PrimaryAnalogueIOBuilder();
         }
 
         /// <summary>
@@ -151,7 +174,7 @@ namespace SB_16_12.Driver
         {
             // The collection is fetched here rather than kept in a field, since this variant has
             // no handler that needs it after build.
-            var collection = GetDeviceIOCollection(SubHostId.Io);
+            var collection = GetDeviceIOCollection(SubHostId.Audio);
             // The input setting is applied before the switches are gathered. Unlike the A variant,
             // there are no clear-all, recalibrate or ownership macro registrations.
             CheckSymbolAndDeleteImage(collection);
@@ -188,7 +211,7 @@ namespace SB_16_12.Driver
         /// <returns>A <see cref="LocalOwnershipStateDeviceParameter"/> instance
         /// used for locking device IO, or <c>null</c> if no such parameter
         /// exists.</returns>
-        protected override LocalOwnershipStateDeviceParameter ShowEditorAndDeleteImage()
+        protected override LocalOwnershipStateDeviceParameter CreateLocalOwnershipStateParameter()
         {
             return localOwnershipParameter;
         }
@@ -199,11 +222,11 @@ namespace SB_16_12.Driver
         public void CheckSymbolAndDeleteImage(DeviceIOCollection collection)
         {
             PriroraAssert.Assert(collection != null);
-            // The cast throws unless every input is a LineServicePluginEventArgs, so the inputs
+            // The cast throws unless every input is a CompensatedInputChannelDriver, so the inputs
             // must come from the matching builder.
-            foreach (var input in collection.Inputs.Cast<LineServicePluginEventArgs>())
+            foreach (var input in collection.Inputs.Cast<CompensatedInputChannelDriver>())
             {
-                input.UpdateAndDeleteImage(inputSettingParameter);
+                input.UpdateDeviceGainRange(inputSettingParameter);
             }
         }
 
@@ -213,8 +236,8 @@ namespace SB_16_12.Driver
             // Here attention switches feed only the any-attention aggregate, because this variant
             // has no clear-all parameter.
             var attentionSwitches = Enumerables.Flatten(
-                collection.Inputs.Cast<LineServicePluginEventArgs>().Select(
-                    input => input.JoinWindowAndDeleteImage)).ToArray();
+                collection.Inputs.Cast<CompensatedInputChannelDriver>().Select(
+                    input => input.MuteSwitch)).ToArray();
 
             anyAttentionParameter.RegisterSwitchParameters(attentionSwitches);
         }
@@ -228,8 +251,8 @@ namespace SB_16_12.Driver
             PriroraAssert.Assert(collection != null);
             // Only input overload flags are registered, since this variant's specification
             // declares no outputs. Example: 16 inputs with 2 flags each gives 32 switches.
-            var overloadSwitches = collection.Inputs.Cast<LineServicePluginEventArgs>().SelectMany(
-                    input => input.EditVectorAndDeleteImage).ToArray();
+            var overloadSwitches = collection.Inputs.Cast<CompensatedInputChannelDriver>().SelectMany(
+                    input => input.SignalOverloadFlags).ToArray();
 
             anyOverloadParameter.RegisterSwitchParameters(overloadSwitches);
         }
@@ -238,7 +261,7 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Creates instances of this device class.
         /// </summary>
-        internal sealed class MenuSetPluginEventArgs : MenuTokenPluginEventArgs<ActivityDesignerPluginEventArgs>
+        internal sealed class MenuSetPluginEventArgs : SB_16_12_DriverFactory<ActivityDesignerPluginEventArgs>
         {
             /// <summary>
             /// Initializes a new instance of the <see cref="MenuSetPluginEventArgs"/> class.

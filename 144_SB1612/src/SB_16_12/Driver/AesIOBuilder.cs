@@ -7,20 +7,20 @@ namespace SB_16_12.Driver
 	/// <summary>
 	/// Builds the AES digital inputs and outputs, numbered from 1 up to the configured counts.
 	/// </summary>
-	internal sealed class AesIOBuilder : AudioDeviceIOBuilder<FunctionResolverPluginEventArgs, ComponentInvokerPluginEventArgs>
+	internal sealed class AesIOBuilder : AudioDeviceIOBuilder<DigitalInputChannelDriver, DigitalOutputChannelDriver>
 	{
 		public AesIOBuilder()
 		{
 		}
 
-		protected override IEnumerable<FunctionResolverPluginEventArgs> BuildInputChannels(Slot slot)
+		protected override IEnumerable<DigitalInputChannelDriver> BuildInputChannels(Slot slot)
 		{
-			return FunctionResolverPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, base.InputCount);
+			return DigitalInputChannelDriver.CreateChannels(slot, 1, base.InputCount);
 		}
 
-		protected override IEnumerable<ComponentInvokerPluginEventArgs> BuildOutputChannels(Slot slot)
+		protected override IEnumerable<DigitalOutputChannelDriver> BuildOutputChannels(Slot slot)
 		{
-			return ComponentInvokerPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, base.OutputCount);
+			return DigitalOutputChannelDriver.CreateChannels(slot, 1, base.OutputCount);
 		}
 	}
 }

@@ -17,6 +17,7 @@ using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
 
@@ -73,7 +74,7 @@ namespace SB_16_12.Driver {
 		public BoolDeviceParameter<bool> MuteSwitch => micMuteSwitchParameter;
 
 		[NotNull]
-		public EnumDeviceParameter<AnalogueInputMode> InputLevelSwitch => inputLevelMapParameter;
+		public PRIRORA.DraneNo.IODevice.Control.EnumDeviceParameter<AnalogueInputMode> InputLevelSwitch => inputLevelMapParameter;
 
 		[NotNull]
 		protected sealed override string ParameterNamePrefix => "SB_16_12.AnalogueInput.";
@@ -93,7 +94,7 @@ namespace SB_16_12.Driver {
 			return this.TakeSnapshot();
 		}
 
-		bool ISnapshottable.ApplySnapshot(Snapshot snapshot) {
+		bool ISnapshottable.ApplySnapshot(PRIRORA.IODevice.Snapshotting.Snapshot snapshot) {
 			return this.ApplySnapshot(snapshot);
 		}
 
@@ -174,9 +175,53 @@ namespace SB_16_12.Driver {
 			lineSignalOverloadFlagParameter
 		};
 
+		/// <summary>
+		/// Builds the channel's parameters (<see cref="AnalogueInputParameterId"/>): its mic and line
+		/// gains with their compensation points and the resets between them, the mic-only switches that
+		/// line mode makes read-only, and the channel's own ownership of the parameters subject to it.
+		/// </summary>
+		public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter) {
+			var built = ParameterRangeBuilder.Instance.BuildParameters<AnalogueInputParameterId>(this).ToDictionary(p => p.Key, p => p.Value);
+			alternativeNameStringParameter = (StringDeviceParameter)built[AnalogueInputParameterId.Name];
+			labelStringParameter = (StringDeviceParameter)built[AnalogueInputParameterId.Label];
+			MeterSlotParameter = (MeterSlotDeviceParameter)built[AnalogueInputParameterId.Level];
+			SignalOverloadFlagParameter = micSignalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)built[AnalogueInputParameterId.LevelClipFlag];
+			micSignalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+			lineSignalOverloadFlagParameter = (LatchingFlagDeviceParameter)built[AnalogueInputParameterId.CompensatedSignalClipFlag];
+			micMuteSwitchParameter = (SwitchDeviceParameter)built[AnalogueInputParameterId.Mute];
+			inputLevelMapParameter = (AnalogueInputModeDeviceParameter)built[AnalogueInputParameterId.Mode];
+			MicGainParameter = (GainDeviceParameter)built[AnalogueInputParameterId.MicGain];
+			LineGainParameter = (GainDeviceParameter)built[AnalogueInputParameterId.LineGain];
+			PadParameter = (SwitchDeviceParameter)built[AnalogueInputParameterId.Pad];
+			MicGainCompensationPointParameter = (CompensatedGainDeviceParameter)built[AnalogueInputParameterId.MicGainCompensationPoint];
+			LineGainCompensationPointParameter = (CompensatedGainDeviceParameter)built[AnalogueInputParameterId.LineGainCompensationPoint];
+			// A reset puts the mic compensation point 10 dB below the mic gain (the SB 32.24's null offset, 073),
+			// the line one at the line gain.
+			built[AnalogueInputParameterId.ResetMicGainCompensation] = micModeGainParameter = new DirectResetGainCompensationDeviceParameter(
+				this.BuildDeviceParameterContext(nameof(AnalogueInputParameterId.ResetMicGainCompensation)), micGainParameter, micGainCompensationPointParameter, 10);
+			built[AnalogueInputParameterId.ResetLineGainCompensation] = lineModeGainParameter = new DirectResetGainCompensationDeviceParameter(
+				this.BuildDeviceParameterContext(nameof(AnalogueInputParameterId.ResetLineGainCompensation)), lineGainParameter, lineGainCompensationPointParameter, 0);
+			propStore = new EnumeratedParametersCollection<AnalogueInputParameterId>(built);
+
+			micGainAdjustmentHandler = new GainAdjustmentHandler(micGainParameter);
+			lineGainAdjustmentHandler = new GainAdjustmentHandler(lineGainParameter);
+			micModeReadOnlyProjector = new MicModeAutoReadOnlyHandler(inputLevelMapParameter,
+				AttributeHelpers.GetFromEnumEntries<AnalogueInputParameterId, PRIRORA.DraneNo.PriroraVendor.Annotations.MicModeOnlyAttribute>()
+					.Where(entry => entry.Value != null).Select(entry => built[entry.Key]).ToArray());
+			ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<AnalogueInputParameterId>(
+				(LocalOwnershipStateDeviceParameter)built[AnalogueInputParameterId.LocalOwnership], NetDomains, id => propStore[id]));
+			priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<AnalogueInputParameterId>(propStore, Number, OwnershipDomainId);
+
+			var parameters = propStore.Values.ToList();
+			parameters.ConfigureStatePropagationPolicy();
+			AttachParameters(parameters.ToArray());
+			RefreshName();
+			base.BuildParameters(localOwnershipParameter);
+		}
+
 		public override SeverityTraceSource Trace => TraceSource;
 
-		public override DomainId? OwnershipDomainId => DomainId.MicPreamp;
+		public override DomainId? OwnershipDomainId => DomainId.AnalogueInputChannel;
 
 		protected sealed override void Dispose(bool disposing) {
 			try {
@@ -196,7 +241,7 @@ namespace SB_16_12.Driver {
 		/// BuildFrom.
 		/// </summary>
 		private AnalogueInputChannelDriver([NotNull] Slot slot, int number)
-		: base(new AudioChannelDomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Mic)) {
+		: base(new AudioChannelDomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Input)) {
 		}
 
 		private sealed class ChannelFactory {

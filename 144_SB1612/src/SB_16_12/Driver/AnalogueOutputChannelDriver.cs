@@ -11,6 +11,7 @@ using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace SB_16_12.Driver {
@@ -58,7 +59,7 @@ namespace SB_16_12.Driver {
 			return this.TakeSnapshot();
 		}
 
-		bool ISnapshottable.ApplySnapshot(Snapshot snapshot) {
+		bool ISnapshottable.ApplySnapshot(PRIRORA.IODevice.Snapshotting.Snapshot snapshot) {
 			return this.ApplySnapshot(snapshot);
 		}
 
@@ -68,6 +69,23 @@ namespace SB_16_12.Driver {
 		[NotNull]
 		public sealed override StringDeviceParameter LabelParameter => labelStringParameter;
 
+		/// <summary>Builds the channel's parameters (<see cref="AnalogueOutputParameterId"/>).</summary>
+		public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter) {
+			propStore = ParameterRangeBuilder.Instance.BuildParameters<AnalogueOutputParameterId>(this);
+			alternativeNameStringParameter = (StringDeviceParameter)propStore[AnalogueOutputParameterId.Name];
+			labelStringParameter = (StringDeviceParameter)propStore[AnalogueOutputParameterId.Label];
+			MeterSlotParameter = (MeterSlotDeviceParameter)propStore[AnalogueOutputParameterId.Level];
+			SignalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)propStore[AnalogueOutputParameterId.SignalClipFlag];
+			SignalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+			priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<AnalogueOutputParameterId>(propStore, Number);
+
+			var parameters = propStore.Values.ToList();
+			parameters.ConfigureStatePropagationPolicy();
+			AttachParameters(parameters.ToArray());
+			RefreshName();
+			base.BuildParameters(localOwnershipParameter);
+		}
+
 		public override SeverityTraceSource Trace => TraceSource;
 
 		/// <summary>
@@ -75,7 +93,7 @@ namespace SB_16_12.Driver {
 		/// BuildFrom.
 		/// </summary>
 		private AnalogueOutputChannelDriver([NotNull] Slot slot, int number)
-		: base(new AudioChannelDomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Line)) {
+		: base(new AudioChannelDomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Output)) {
 		}
 
 		private sealed class ChannelFactory {

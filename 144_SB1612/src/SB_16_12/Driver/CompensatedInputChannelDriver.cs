@@ -12,6 +12,9 @@ using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.UtilsLib;
+using PRIRORA.IODevice.Control;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
+using PRIRORA.SB_16_12;
 
 namespace SB_16_12.Driver {
 	/// <summary>
@@ -112,7 +115,36 @@ namespace SB_16_12.Driver {
 			// ReSharper restore AssignNullToNotNullAttribute
 		}
 
-		public override DomainId? OwnershipDomainId => DomainId.MicPreamp;
+		/// <summary>
+		/// Builds the channel's parameters (<see cref="CompensatedAnalogueInputParameterId"/>): the gains
+		/// and compensation points that the box compensates, which the channel shows.
+		/// </summary>
+		public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter) {
+			var parameters = ParameterRangeBuilder.Instance.BuildParameters<CompensatedAnalogueInputParameterId>(this);
+			alternativeNameStringParameter = (StringDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Name];
+			labelStringParameter = (StringDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Label];
+			MeterSlotParameter = (MeterSlotDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Level];
+			SignalOverloadFlagParameter = micSignalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)parameters[CompensatedAnalogueInputParameterId.LevelClipFlag];
+			micSignalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+			lineSignalOverloadFlagParameter = (LatchingFlagDeviceParameter)parameters[CompensatedAnalogueInputParameterId.CompensatedSignalClipFlag];
+			micMuteSwitchParameter = (SwitchDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Mute];
+			MicGainParameter = (GainDeviceParameter)parameters[CompensatedAnalogueInputParameterId.MicGain];
+			LineGainParameter = (GainDeviceParameter)parameters[CompensatedAnalogueInputParameterId.LineGain];
+			PadParameter = (SwitchDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Pad];
+			MicGainCompensationPointParameter = (CompensatedGainDeviceParameter)parameters[CompensatedAnalogueInputParameterId.MicGainCompensationPoint];
+			LineGainCompensationPointParameter = (CompensatedGainDeviceParameter)parameters[CompensatedAnalogueInputParameterId.LineGainCompensationPoint];
+			micGainAdjustmentHandler = new GainAdjustmentHandler(micGainParameter);
+			lineGainAdjustmentHandler = new GainAdjustmentHandler(lineGainParameter);
+			priroraParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<CompensatedAnalogueInputParameterId>(parameters, Number, OwnershipDomainId);
+
+			var attached = parameters.Values.ToList();
+			attached.ConfigureStatePropagationPolicy();
+			AttachParameters(attached.ToArray());
+			RefreshName();
+			base.BuildParameters(localOwnershipParameter);
+		}
+
+		public override DomainId? OwnershipDomainId => DomainId.AnalogueInputChannel;
 
 		/// <summary>
 		/// Returns flags that will be set when a signal overload occurs on
@@ -131,7 +163,7 @@ namespace SB_16_12.Driver {
 		/// builder.
 		/// </summary>
 		private CompensatedInputChannelDriver([NotNull] Slot slot, int number)
-		: base(new CompensatedAudioChannelDomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Mic)) {
+		: base(new CompensatedAudioChannelDomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Input)) {
 		}
 
 		private sealed class ChannelFactory {

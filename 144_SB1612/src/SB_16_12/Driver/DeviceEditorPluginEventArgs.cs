@@ -20,6 +20,7 @@ namespace SB_16_12.Driver
     using PRIRORA.DanteDotNet.Routing;
     using PRIRORA.Severity;
     using PRIRORA.DraneNo.IODevice;
+    using PRIRORA.DraneNo.IODevice.Ownership;
     using PRIRORA.DraneNo.IODevice.Ownership.Control;
     using PRIRORA.DraneNo.IODevice.Construction;
     using PRIRORA.DraneNo.IODevice.Control;
@@ -40,7 +41,7 @@ namespace SB_16_12.Driver
         4,
         2,
         ImplementsPriroraConMonProtocol = true)]
-    internal sealed class DeviceEditorPluginEventArgs: ProjectCollectionPluginEventArgs, IHasRecalibrateAllParameter
+    internal sealed class DeviceEditorPluginEventArgs: SB_16_12_DeviceDriver, IHasRecalibrateAllParameter
     {
         #region Constructors
 
@@ -188,7 +189,7 @@ namespace SB_16_12.Driver
         protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
         {
             // A new builder is created on every call, so no builder state is shared between calls.
-            return new ActivityScopePluginEventArgs();
+            return new SecondaryAnalogueIOBuilder();
         }
 
         /// <summary>
@@ -265,8 +266,8 @@ namespace SB_16_12.Driver
                 thirdOwnershipMacroParameter
             }.WhereNotNull().ToArray();
             // The same macro set is applied once for each of the two domains.
-            NodeTypePluginEventArgs.UncheckDockingPane(this, parameters, DomainId.FocusrightDaw);
-            NodeTypePluginEventArgs.UncheckDockingPane(this, parameters, DomainId.BroadcastMixingController);
+            OwnershipMacroExtensions.RegisterDomainOwnershipContexts(this, parameters, DomainId.AnalogueInputChannel);
+            OwnershipMacroExtensions.RegisterDomainOwnershipContexts(this, parameters, DomainId.DigitalInputChannel);
 
             // The base handler is called only after all switches are registered, so anything it
             // triggers sees complete aggregates.
@@ -274,11 +275,37 @@ namespace SB_16_12.Driver
         }
 
         /// <summary>
+        /// Builds the device's own parameters (<see cref="DeviceParameterId"/>) and its ownership of
+        /// those subject to it. Runs before the IO is built, whose parameters take the local ownership
+        /// parameter built here.
+        /// </summary>
+        protected override void BuildDeviceParameters()
+        {
+            enumeratedParameters = ParameterRangeBuilder.Instance.BuildParameters<DeviceParameterId>(this);
+            inputSettingParameter = (IntDeviceParameter)enumeratedParameters[DeviceParameterId.OperatingLevel];
+            anyOverloadParameter = (LogicalOrDeviceParameter)enumeratedParameters[DeviceParameterId.AnySignalClipped];
+            clearAllAttentionParameter = (MultiSwitchStateDeviceParameter)enumeratedParameters[DeviceParameterId.AttentionClearAll];
+            anyAttentionParameter = (LogicalOrDeviceParameter)enumeratedParameters[DeviceParameterId.AnyAttentionEngaged];
+            localOwnershipParameter = (LocalOwnershipStateDeviceParameter)enumeratedParameters[DeviceParameterId.LocalOwnership];
+            firstOwnershipMacroParameter = (OwnershipMacroDeviceParameter)enumeratedParameters[DeviceParameterId.OwnAllUnownedChannels];
+            secondOwnershipMacroParameter = (OwnershipMacroDeviceParameter)enumeratedParameters[DeviceParameterId.OwnOrTakeAllChannels];
+            thirdOwnershipMacroParameter = (OwnershipMacroDeviceParameter)enumeratedParameters[DeviceParameterId.ReleaseAllOwnedChannels];
+            recalibrateAllParameter = (MultiSwitchStateDeviceParameter)enumeratedParameters[DeviceParameterId.RecalibrateAll];
+            extraParameters = enumeratedParameters.Values.ToList();
+            extraParameters.ConfigureStatePropagationPolicy();
+            priroraConMonParametersBuilder = new PriroraConMonDeviceParametersBuilder<DeviceParameterId>(enumeratedParameters);
+            m_ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<DeviceParameterId>(
+                CreateLocalOwnershipStateParameter(), new PRIRORA.IONet.Domains.Domain[0], id => enumeratedParameters[id]));
+
+            base.BuildDeviceParameters();
+        }
+
+        /// <summary>
         /// Builds the DeviceParameters of this instance.
         /// </summary>
         protected override void BuildIOParameters()
         {
-            ioCollection = GetDeviceIOCollection(SubHostId.Io);
+            ioCollection = GetDeviceIOCollection(SubHostId.Audio);
             // ioCollection must be assigned before the base builds the IO, because the handlers
             // that run afterwards depend on it.
             base.BuildIOParameters();
@@ -330,7 +357,7 @@ namespace SB_16_12.Driver
         /// <returns>A <see cref="LocalOwnershipStateDeviceParameter"/> instance
         /// used for locking device IO, or <c>null</c> if no such parameter
         /// exists.</returns>
-        protected override LocalOwnershipStateDeviceParameter ShowEditorAndDeleteImage()
+        protected override LocalOwnershipStateDeviceParameter CreateLocalOwnershipStateParameter()
         {
             return localOwnershipParameter;
         }
@@ -341,11 +368,11 @@ namespace SB_16_12.Driver
         public void CheckSymbolAndDeleteImage(DeviceIOCollection collection)
         {
             PriroraAssert.Assert(collection != null);
-            // The cast throws if any input is not a WindowSettingsPluginEventArgs, so the IO
+            // The cast throws if any input is not a AnalogueInputChannelDriver, so the IO
             // builder must only produce inputs of that type.
-            foreach (var input in collection.Inputs.Cast<WindowSettingsPluginEventArgs>())
+            foreach (var input in collection.Inputs.Cast<AnalogueInputChannelDriver>())
             {
-                input.UpdateAndDeleteImage(inputSettingParameter);
+                input.UpdateDeviceGainRange(inputSettingParameter);
             }
         }
 
@@ -355,8 +382,8 @@ namespace SB_16_12.Driver
             // One switch array is shared by both the clear-all and the any-attention aggregates,
             // so they always cover the same switches.
             var attentionSwitches = Enumerables.Flatten(
-                collection.Inputs.Cast<WindowSettingsPluginEventArgs>().Select(
-                    input => input.JoinWindowAndDeleteImage)).ToArray();
+                collection.Inputs.Cast<AnalogueInputChannelDriver>().Select(
+                    input => input.MuteSwitch)).ToArray();
 
             clearAllAttentionParameter.RegisterSwitchParameters(attentionSwitches);
             anyAttentionParameter.RegisterSwitchParameters(attentionSwitches);
@@ -374,8 +401,8 @@ namespace SB_16_12.Driver
             UpdateRecalibrateAllSwitches();
 
             foreach (var param in Enumerables.Flatten(
-                ioCollection.Inputs.Cast<WindowSettingsPluginEventArgs>().Select(
-                    input => input.CheckDriveAndDeleteImage)).ToArray())
+                ioCollection.Inputs.Cast<AnalogueInputChannelDriver>().Select(
+                    input => input.InputLevelSwitch)).ToArray())
             {
                 // Subscriptions are added with no matching removal, so calling this more than once
                 // would make each mode change trigger several rebuilds.
@@ -391,8 +418,8 @@ namespace SB_16_12.Driver
         private void UpdateRecalibrateAllSwitches()
         {
             var recalibrateSwitches = Enumerables.Flatten(
-               ioCollection.Inputs.Cast<WindowSettingsPluginEventArgs>().Select(
-               input => input.GenerateMenuAndDeleteImage)).ToArray();
+               ioCollection.Inputs.Cast<AnalogueInputChannelDriver>().Select(
+               input => input.GainParameter)).ToArray();
 
             // Deregistering everything first stops switches from an earlier input mode from
             // building up across updates.
@@ -409,9 +436,9 @@ namespace SB_16_12.Driver
             // Inputs can add several overload flags each, while each output adds exactly one.
             // Example: 16 inputs with 2 flags each plus 8 outputs gives 40 switches.
             var overloadSwitches = Enumerables.Flatten(
-                collection.Inputs.Cast<WindowSettingsPluginEventArgs>().SelectMany(
-                    input => input.EditVectorAndDeleteImage),
-                collection.Outputs.Cast<MemorySettingsPluginEventArgs>().Select(
+                collection.Inputs.Cast<AnalogueInputChannelDriver>().SelectMany(
+                    input => input.SignalOverloadFlags),
+                collection.Outputs.Cast<AnalogueOutputChannelDriver>().Select(
                     output => output.SignalOverloadFlagParameter)).ToArray();
 
             anyOverloadParameter.RegisterSwitchParameters(overloadSwitches);
@@ -443,7 +470,7 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Creates instances of this device class.
         /// </summary>
-        internal sealed class PaneTokenPluginEventArgs: MenuTokenPluginEventArgs<DeviceEditorPluginEventArgs>
+        internal sealed class PaneTokenPluginEventArgs: SB_16_12_DriverFactory<DeviceEditorPluginEventArgs>
         {
             /// <summary>
             /// Initializes a new instance of the <see cref="PaneTokenPluginEventArgs"/> class.

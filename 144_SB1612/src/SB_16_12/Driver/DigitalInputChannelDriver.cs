@@ -14,6 +14,7 @@ using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 
 namespace SB_16_12.Driver
@@ -95,6 +96,23 @@ namespace SB_16_12.Driver
                 channelInPair => new DigitalInputChannelDriver(provider.GetDomainsProvider(channelInPair)));
         }
 
+        /// <summary>Builds the channel's parameters (<see cref="DigitalInputParameterId"/>) and its ownership of those subject to it.</summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            parameters = ParameterRangeBuilder.Instance.BuildParameters<DigitalInputParameterId>(this);
+            nameParameter = (StringDeviceParameter)parameters[DigitalInputParameterId.Name];
+            labelParameter = (StringDeviceParameter)parameters[DigitalInputParameterId.Label];
+            ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<DigitalInputParameterId>(
+                (LocalOwnershipStateDeviceParameter)parameters[DigitalInputParameterId.LocalOwnership], NetDomains, id => parameters[id]));
+            priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<DigitalInputParameterId>(parameters, Number, OwnershipDomainId);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
+        }
+
         public override ushort Number
         {
             get { return number; }
@@ -120,7 +138,7 @@ namespace SB_16_12.Driver
         /// </summary>
         public sealed override DomainId? OwnershipDomainId
         {
-            get { return DomainId.Channel; }
+            get { return DomainId.DigitalInputChannel; }
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 
 namespace SB_16_12.Driver
@@ -80,9 +81,24 @@ namespace SB_16_12.Driver
         {
             // Dest IO style marks these channels as outputs, which is the only difference from the
             // input pair factory.
-            var provider = new AesAudioChannelDomainsProvider(slot, (uint) pairIndex, IoStyle.Dest, 1u);
+            var provider = new AesAudioChannelDomainsProvider(slot, (uint) pairIndex, IoStyle.Destination, 1u);
             return AesAudioHelpers.NumbersInPair.Select(
                 channelInPair => new DigitalOutputChannelDriver(provider.GetDomainsProvider(channelInPair)));
+        }
+
+        /// <summary>Builds the channel's parameters (<see cref="DigitalOutputParameterId"/>).</summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            parameters = ParameterRangeBuilder.Instance.BuildParameters<DigitalOutputParameterId>(this);
+            nameParameter = (StringDeviceParameter)parameters[DigitalOutputParameterId.Name];
+            labelParameter = (StringDeviceParameter)parameters[DigitalOutputParameterId.Label];
+            priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<DigitalOutputParameterId>(parameters, Number);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
         }
 
         public override ushort Number

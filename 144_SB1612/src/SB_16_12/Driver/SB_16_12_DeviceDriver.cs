@@ -9,7 +9,6 @@ using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.WelveZo.Device;
 using PRIRORA.UtilsLib;
 using PRIRORA.IODevice;
-using PRIRORA.IODevice.Triggers;
 using PRIRORA.IONet.Domains;
 
 namespace SB_16_12.Driver
@@ -59,7 +58,7 @@ namespace SB_16_12.Driver
 			if (switchInputCount != 0)
 			{
 				using (ChannelSwitchInputIOBuilder channelSwitchInputIOBuilder = new ChannelSwitchInputIOBuilder() { Count = switchInputCount })
-					BuildAndAttachDeviceIOCollection(SubHostId.Control, channelSwitchInputIOBuilder);
+					BuildAndAttachDeviceIOCollection(SubHostId.ChannelSwitch, channelSwitchInputIOBuilder);
 			}
 		}
 
@@ -71,7 +70,7 @@ namespace SB_16_12.Driver
 			if (value != 0)
 			{
 				using (DanteModuleIOBuilder danteModuleDeviceIOBuilder = new DanteModuleIOBuilder() { Count = value })
-					BuildAndAttachDeviceIOCollection(SubHostId.Misc, danteModuleDeviceIOBuilder);
+					BuildAndAttachDeviceIOCollection(SubHostId.DanteModule, danteModuleDeviceIOBuilder);
 			}
 		}
 

@@ -7,7 +7,7 @@ namespace SB_16_12.Driver
 	/// <summary>
 	/// Same output type as the primary builder, but its inputs use a different channel type.
 	/// </summary>
-	internal sealed class SecondaryAnalogueIOBuilder : AudioDeviceIOBuilder<WindowSettingsPluginEventArgs, MemorySettingsPluginEventArgs>
+	internal sealed class SecondaryAnalogueIOBuilder : AudioDeviceIOBuilder<AnalogueInputChannelDriver, AnalogueOutputChannelDriver>
 	{
 		public SecondaryAnalogueIOBuilder()
 		{
@@ -16,14 +16,14 @@ namespace SB_16_12.Driver
 		/// <summary>
 		/// Input numbering starts at 1 here as well.
 		/// </summary>
-		protected override IEnumerable<WindowSettingsPluginEventArgs> BuildInputChannels(Slot slot)
+		protected override IEnumerable<AnalogueInputChannelDriver> BuildInputChannels(Slot slot)
 		{
-			return WindowSettingsPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, base.InputCount);
+			return AnalogueInputChannelDriver.BuildFrom(slot, 1, base.InputCount);
 		}
 
-		protected override IEnumerable<MemorySettingsPluginEventArgs> BuildOutputChannels(Slot slot)
+		protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)
 		{
-			return MemorySettingsPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, base.OutputCount);
+			return AnalogueOutputChannelDriver.BuildFrom(slot, 1, base.OutputCount);
 		}
 	}
 }

@@ -10,8 +10,8 @@ namespace SB_32_24.Driver
     /// </summary>
     internal sealed class AesAudioIOBuilder
         : AudioDeviceIOBuilder<
-            ActivatorTokenPluginEventArgs,
-            SymbolTokenPluginEventArgs
+            DigitalInputChannelDriver,
+            DigitalOutputChannelDriver
           >
     {
         #region Constructors
@@ -25,15 +25,15 @@ namespace SB_32_24.Driver
         /// <summary>
         /// AES inputs are numbered from 1 through InputCount; a count of zero yields none.
         /// </summary>
-        protected override IEnumerable<ActivatorTokenPluginEventArgs> BuildInputChannels(Slot slot)
+        protected override IEnumerable<DigitalInputChannelDriver> BuildInputChannels(Slot slot)
         {
-            return ActivatorTokenPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, InputCount);
+            return DigitalInputChannelDriver.CreateInstances(slot, 1, InputCount);
         }
 
-        protected override IEnumerable<SymbolTokenPluginEventArgs> BuildOutputChannels(Slot slot)
+        protected override IEnumerable<DigitalOutputChannelDriver> BuildOutputChannels(Slot slot)
         {
             // AES outputs are numbered from 1 through OutputCount.
-            return SymbolTokenPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, OutputCount);
+            return DigitalOutputChannelDriver.CreateInstances(slot, 1, OutputCount);
         }
         #endregion
     }

@@ -10,8 +10,8 @@ namespace SB_32_24.Driver
     /// </summary>
     internal sealed class AnalogueAudioIOBuilder
         : AudioDeviceIOBuilder<
-            GroupEventArgsPluginEventArgs,
-            ViewLoaderPluginEventArgs
+            CompensatedInputChannelDriver,
+            AnalogueOutputChannelDriver
           >
     {
         #region Constructors
@@ -28,15 +28,15 @@ namespace SB_32_24.Driver
         /// <summary>
         /// Inputs are numbered from 1 through InputCount; a count of zero yields none.
         /// </summary>
-        protected override IEnumerable<GroupEventArgsPluginEventArgs> BuildInputChannels(Slot slot)
+        protected override IEnumerable<CompensatedInputChannelDriver> BuildInputChannels(Slot slot)
         {
-            return GroupEventArgsPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, InputCount);
+            return CompensatedInputChannelDriver.Create(slot, InputCount);
         }
 
-        protected override IEnumerable<ViewLoaderPluginEventArgs> BuildOutputChannels(Slot slot)
+        protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)
         {
             // Outputs are numbered from 1, in the same way as the inputs.
-            return ViewLoaderPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, OutputCount);
+            return AnalogueOutputChannelDriver.Create(slot, OutputCount);
         }
         #endregion
     }

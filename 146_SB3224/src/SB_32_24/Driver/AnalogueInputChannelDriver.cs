@@ -15,6 +15,10 @@ using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.IODevice.Parameter;
+using PRIRORA.SB_32_24.Annotations;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
+using PRIRORA.DraneNo.PriroraVendor.Annotations;
 
 namespace SB_32_24.Driver
 {
@@ -47,7 +51,7 @@ namespace SB_32_24.Driver
         }
 
         /// <summary>Enum parameter to control input mode (Mic/Line)</summary>
-        public EnumDeviceParameter<AnalogueInputMode> InputModeParameter
+        public PRIRORA.DraneNo.IODevice.Control.EnumDeviceParameter<AnalogueInputMode> InputModeParameter
         {
             get { return inputModeParameter; }
         }
@@ -214,6 +218,59 @@ namespace SB_32_24.Driver
 
 #endregion
 
+#region build
+
+		/// <summary>
+		/// Builds the channel's parameters (<see cref="AnalogueInputParameterId"/>): its mic and line gains with
+		/// their compensation points and the resets between them (paired as each reset's
+		/// <see cref="GainCompensationResetterAttribute"/> names them), the mic-only switches that line mode
+		/// makes read-only, and the channel's own ownership of the parameters subject to it.
+		/// </summary>
+		public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+		{
+			var built = ParameterRangeBuilder.Instance.BuildParameters<AnalogueInputParameterId>(this).ToDictionary(p => p.Key, p => p.Value);
+			foreach (var resetter in AttributeHelpers.GetFromEnumEntries<AnalogueInputParameterId, GainCompensationResetterAttribute>().Where(e => e.Value != null))
+			{
+				built[resetter.Key] = new DirectResetGainCompensationDeviceParameter(this.BuildDeviceParameterContext(resetter.Key.ToString()),
+					(DecibelValueDeviceParameter)built[resetter.Value.CompensatedGainParameterId],
+					(DecibelValueDeviceParameter)built[resetter.Value.CompensationPointParameterId], resetter.Value.DefaultNullOffset);
+			}
+			var parameters = controlParameters = new EnumeratedParametersCollection<AnalogueInputParameterId>(built);
+
+			nameParameter = (StringDeviceParameter)parameters[AnalogueInputParameterId.Name];
+			labelParameter = (StringDeviceParameter)parameters[AnalogueInputParameterId.Label];
+			MeterSlotParameter = (MeterSlotDeviceParameter)parameters[AnalogueInputParameterId.Level];
+			SignalOverloadFlagParameter = signalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)parameters[AnalogueInputParameterId.LevelClipFlag];
+			signalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+			latchingFlagParameter = (LatchingFlagDeviceParameter)parameters[AnalogueInputParameterId.CompensatedSignalClipFlag];
+			disableParameter = (SwitchDeviceParameter)parameters[AnalogueInputParameterId.Attention];
+			inputModeParameter = (AnalogueInputModeDeviceParameter)parameters[AnalogueInputParameterId.Mode];
+			MicGainParameter = (GainDeviceParameter)parameters[AnalogueInputParameterId.MicGain];
+			LineGainParameter = (GainDeviceParameter)parameters[AnalogueInputParameterId.LineGain];
+			PadParameter = (SwitchDeviceParameter)parameters[AnalogueInputParameterId.Pad];
+			MicGainCompensationPointParameter = (CompensatedGainDeviceParameter)parameters[AnalogueInputParameterId.MicGainCompensationPoint];
+			LineGainCompensationPointParameter = (CompensatedGainDeviceParameter)parameters[AnalogueInputParameterId.LineGainCompensationPoint];
+			resetMicGainParameter = (ResetGainCompensationDeviceParameter)parameters[AnalogueInputParameterId.ResetMicGainCompensation];
+			resetLineGainParameter = (ResetGainCompensationDeviceParameter)parameters[AnalogueInputParameterId.ResetLineGainCompensation];
+
+			micGainAdjustmentHandler = new GainAdjustmentHandler(MicGainParameter);
+			lineGainAdjustmentHandler = new GainAdjustmentHandler(LineGainParameter);
+			micModeAutoReadOnlyHandler = new MicModeAutoReadOnlyHandler(inputModeParameter,
+				AttributeHelpers.GetFromEnumEntries<AnalogueInputParameterId, MicModeOnlyAttribute>()
+					.Where(entry => entry.Value != null).Select(entry => parameters[entry.Key]).ToArray());
+			localOwnershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<AnalogueInputParameterId>(
+				(LocalOwnershipStateDeviceParameter)parameters[AnalogueInputParameterId.LocalOwnership], NetDomains, id => parameters[id]));
+			priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<AnalogueInputParameterId>(parameters, Number, OwnershipDomainId);
+
+			var attached = parameters.Values.ToList();
+			attached.ConfigureStatePropagationPolicy();
+			AttachParameters(attached.ToArray());
+			RefreshName();
+			base.BuildParameters(localOwnershipParameter);
+		}
+
+#endregion
+
 #region implicit stuff
 
 		/// <summary> Provide the trace source that will be used by this driver instance </summary>
@@ -229,7 +286,7 @@ namespace SB_32_24.Driver
 		/// <summary> Provide the ownership domain ID that should be used by a new <see cref="LocalOwnershipEnforcer"/>. </summary>
 		public override DomainId? OwnershipDomainId
 		{
-			get { return DomainId.Audio; }
+			get { return DomainId.AnalogueInputChannel; }
 		}
 #endregion
 

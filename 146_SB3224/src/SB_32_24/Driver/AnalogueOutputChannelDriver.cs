@@ -11,6 +11,7 @@ using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 
 namespace SB_32_24.Driver
 {
@@ -110,6 +111,24 @@ namespace SB_32_24.Driver
         }
 
  #endregion
+
+        /// <summary>Builds the channel's parameters (<see cref="AnalogueOutputParameterId"/>).</summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = controlParameters = ParameterRangeBuilder.Instance.BuildParameters<AnalogueOutputParameterId>(this);
+            nameParameter = (StringDeviceParameter)parameters[AnalogueOutputParameterId.Name];
+            labelParameter = (StringDeviceParameter)parameters[AnalogueOutputParameterId.Label];
+            MeterSlotParameter = (MeterSlotDeviceParameter)parameters[AnalogueOutputParameterId.Level];
+            SignalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)parameters[AnalogueOutputParameterId.SignalClipFlag];
+            SignalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+            priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<AnalogueOutputParameterId>(parameters, Number);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
+        }
 
         /// <summary> Used by the device for generic debug/info/error logging </summary>
         public override SeverityTraceSource Trace

@@ -10,6 +10,9 @@ using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.UtilsLib;
+using PRIRORA.IODevice.Control;
+using PRIRORA.SB_32_24;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 
 namespace SB_32_24.Driver
 {
@@ -125,7 +128,7 @@ namespace SB_32_24.Driver
 		{
 			// Ownership of these channels falls in the audio domain, the same as the other
 			// analogue drivers.
-			get { return DomainId.Audio; }
+			get { return DomainId.AnalogueInputChannel; }
 		}
 #endregion
 
@@ -145,6 +148,40 @@ namespace SB_32_24.Driver
 				};
 				
 			}
+		}
+
+#endregion
+
+#region build
+
+		/// <summary>
+		/// Builds the channel's parameters (<see cref="CompensatedAnalogueInputParameterId"/>): the gains,
+		/// compensation points and switches that the box reports, which the channel shows.
+		/// </summary>
+		public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+		{
+			var parameters = ParameterRangeBuilder.Instance.BuildParameters<CompensatedAnalogueInputParameterId>(this);
+			nameParameter = (StringDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Name];
+			labelParameter = (StringDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Label];
+			MeterSlotParameter = (MeterSlotDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Level];
+			SignalOverloadFlagParameter = signalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)parameters[CompensatedAnalogueInputParameterId.LevelClipFlag];
+			signalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+			latchingFlagParameter = (LatchingFlagDeviceParameter)parameters[CompensatedAnalogueInputParameterId.CompensatedSignalClipFlag];
+			disableParameter = (SwitchDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Attention];
+			MicGainParameter = (GainDeviceParameter)parameters[CompensatedAnalogueInputParameterId.MicGain];
+			LineGainParameter = (GainDeviceParameter)parameters[CompensatedAnalogueInputParameterId.LineGain];
+			PadParameter = (SwitchDeviceParameter)parameters[CompensatedAnalogueInputParameterId.Pad];
+			MicGainCompensationPointParameter = (CompensatedGainDeviceParameter)parameters[CompensatedAnalogueInputParameterId.MicGainCompensationPoint];
+			LineGainCompensationPointParameter = (CompensatedGainDeviceParameter)parameters[CompensatedAnalogueInputParameterId.LineGainCompensationPoint];
+			micGainAdjustmentHandler = new GainAdjustmentHandler(MicGainParameter);
+			lineGainAdjustmentHandler = new GainAdjustmentHandler(LineGainParameter);
+			priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<CompensatedAnalogueInputParameterId>(parameters, Number, OwnershipDomainId);
+
+			var attached = parameters.Values.ToList();
+			attached.ConfigureStatePropagationPolicy();
+			AttachParameters(attached.ToArray());
+			RefreshName();
+			base.BuildParameters(localOwnershipParameter);
 		}
 
 #endregion

@@ -23,6 +23,8 @@ using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
 using PRIRORA.IONet;
+using PRIRORA.DraneNo.IODevice.Ownership;
+using Snapshot = PRIRORA.IODevice.Snapshotting.Snapshot;
 
 namespace SB_32_24.Driver
 {
@@ -33,7 +35,7 @@ namespace SB_32_24.Driver
     [SB_32_24_Specification(32, 16, 0, 0, 8, 8, 2, 4, ImplementsPriroraConMonProtocol = true)]
     [DeviceContracts]
     [DeviceClassification("SB 32.24", false)]
-    internal sealed class ContextEditorPluginEventArgs : MethodEditorPluginEventArgs,
+    internal sealed class ContextEditorPluginEventArgs : SB_32_24_DeviceDriverBase,
         IHasRecalibrateAllParameter
     {
         #region Private Static Fields
@@ -113,7 +115,7 @@ namespace SB_32_24.Driver
 
         public override DeviceParameter? GetClearAllAttentionDeviceParameter() => _clearAllAttentionCombinedParameter;
 
-        protected override AudioDeviceIOBuilder? GetAudioDeviceIOBuilder() => new SolutionHelperPluginEventArgs();
+        protected override AudioDeviceIOBuilder? GetAudioDeviceIOBuilder() => new SecondaryAudioIOBuilder();
 
         /// <summary>
         /// Detaches the handlers from the previous routing device before taking the new one, so a
@@ -201,8 +203,8 @@ namespace SB_32_24.Driver
                 _interfaceStatusUnknownParameter,
             }.WhereNotNull().ToArray();
 
-            ComponentManagerPluginEventArgs.UncheckDockingPane(this, macroParameters, DomainId.NetInterface);
-            ComponentManagerPluginEventArgs.UncheckDockingPane(this, macroParameters, DomainId.ConfigurationManagement);
+            OwnershipMacroExtensions.RegisterOwnershipMacros(this, macroParameters, DomainId.AnalogueInputChannel);
+            OwnershipMacroExtensions.RegisterOwnershipMacros(this, macroParameters, DomainId.DigitalInputChannel);
 
             SetUpTxCompleteParameter();
 
@@ -212,12 +214,39 @@ namespace SB_32_24.Driver
         }
 
         /// <summary>
+        /// Builds the device's own parameters (<see cref="DeviceParameterId"/>) and its ownership of those
+        /// subject to it. Runs before the IO is built, whose parameters take the local ownership parameter
+        /// built here.
+        /// </summary>
+        protected override void BuildDeviceParameters()
+        {
+            var parameters = _deviceParameterValueCollection = ParameterRangeBuilder.Instance.BuildParameters<DeviceParameterId>(this);
+            _notSupportedSampleRateParameter = (IntDeviceParameter)parameters[DeviceParameterId.OperatingLevel];
+            _inputConfigurationTrackingUpdateReceivedParameter = (LogicalOrDeviceParameter)parameters[DeviceParameterId.AnySignalClipped];
+            _clearAllAttentionCombinedParameter = (MultiSwitchStateDeviceParameter)parameters[DeviceParameterId.AttentionClearAll];
+            _inputAttentionParameter = (LogicalOrDeviceParameter)parameters[DeviceParameterId.AnyAttentionEngaged];
+            _localOwnershipStateParameter = (LocalOwnershipStateDeviceParameter)parameters[DeviceParameterId.LocalOwnership];
+            _erroneousTxChannelsParameter = (OwnershipMacroDeviceParameter)parameters[DeviceParameterId.OwnAllUnownedChannels];
+            _interfaceErrorParameter = (OwnershipMacroDeviceParameter)parameters[DeviceParameterId.OwnOrTakeAllChannels];
+            _interfaceStatusUnknownParameter = (OwnershipMacroDeviceParameter)parameters[DeviceParameterId.ReleaseAllOwnedChannels];
+            _txCompleteParameter = (ComparisonDeviceParameter)parameters[DeviceParameterId.ChannelSwitchesEnabled];
+            _recalibrateAllParameter = (MultiSwitchStateDeviceParameter)parameters[DeviceParameterId.RecalibrateAll];
+            _deviceParameters = parameters.Values.ToList();
+            _deviceParameters.ConfigureStatePropagationPolicy();
+            _deviceParametersBuilder = new PriroraConMonDeviceParametersBuilder<DeviceParameterId>(parameters);
+            localOwnershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<DeviceParameterId>(
+                _localOwnershipStateParameter, new PRIRORA.IONet.Domains.Domain[0], id => parameters[id]));
+
+            base.BuildDeviceParameters();
+        }
+
+        /// <summary>
         /// The input sub-host collection is captured before the base build so the later setup steps
         /// can use it. The setup steps assert that it is not null.
         /// </summary>
         protected override void BuildIOParameters()
         {
-            _deviceIOCollections = GetDeviceIOCollection(SubHostId.Input);
+            _deviceIOCollections = GetDeviceIOCollection(SubHostId.Audio);
 
             base.BuildIOParameters();
         }
@@ -269,15 +298,15 @@ namespace SB_32_24.Driver
             }
         }
 
-        protected override LocalOwnershipStateDeviceParameter? ShowEditorAndDeleteImage() => _localOwnershipStateParameter;
+        protected override LocalOwnershipStateDeviceParameter? GetLocalOwnershipStateParameter() => _localOwnershipStateParameter;
 
         public void CheckSymbolAndDeleteImage(DeviceIOCollection? inputs)
         {
             PriroraAssert.Assert(inputs is not null);
 
-            foreach (StubSitePluginEventArgs input in inputs.Inputs.Cast<StubSitePluginEventArgs>())
+            foreach (AnalogueInputChannelDriver input in inputs.Inputs.Cast<AnalogueInputChannelDriver>())
             {
-                input.UpdateAndDeleteImage(_notSupportedSampleRateParameter);
+                input.ConfigureGainRangeModifiers(_notSupportedSampleRateParameter);
             }
         }
 
@@ -289,8 +318,8 @@ namespace SB_32_24.Driver
             // attention OR, so the two stay in step.
             BoolDeviceParameter<bool>[] channelEnables = Enumerables.Flatten(new IEnumerable<BoolDeviceParameter<bool>>[]
                 {
-                    inputs.Inputs.Cast<StubSitePluginEventArgs>()
-                        .Select(input => input.JoinWindowAndDeleteImage)
+                    inputs.Inputs.Cast<AnalogueInputChannelDriver>()
+                        .Select(input => input.DisableParameter)
                 })
                 .ToArray();
 
@@ -308,11 +337,11 @@ namespace SB_32_24.Driver
             UpdateGainCompDevice();
 
             foreach (
-                EnumDeviceParameter<AnalogueInputMode> inputConfigurationTrackingParameter in
-                Enumerables.Flatten(new IEnumerable<EnumDeviceParameter<AnalogueInputMode>>[]
+                PRIRORA.DraneNo.IODevice.Control.EnumDeviceParameter<AnalogueInputMode> inputConfigurationTrackingParameter in
+                Enumerables.Flatten(new IEnumerable<PRIRORA.DraneNo.IODevice.Control.EnumDeviceParameter<AnalogueInputMode>>[]
                     {
-                        _deviceIOCollections.Inputs.Cast<StubSitePluginEventArgs>()
-                            .Select(input => input.CheckDriveAndDeleteImage)
+                        _deviceIOCollections.Inputs.Cast<AnalogueInputChannelDriver>()
+                            .Select(input => input.InputModeParameter)
                     })
                     .ToArray())
             {
@@ -334,8 +363,8 @@ namespace SB_32_24.Driver
             ResetGainCompensationDeviceParameter[] fromAnalogInputGainCompensationEnableParameters =
                 Enumerables.Flatten(new IEnumerable<ResetGainCompensationDeviceParameter>[]
                     {
-                        _deviceIOCollections!.Inputs.Cast<StubSitePluginEventArgs>()
-                            .Select(input => input.GenerateMenuAndDeleteImage)
+                        _deviceIOCollections!.Inputs.Cast<AnalogueInputChannelDriver>()
+                            .Select(input => input.ResetGainParameter)
                     })
                     .ToArray();
 
@@ -410,9 +439,9 @@ namespace SB_32_24.Driver
             BoolDeviceParameter<bool>[] macroEnableParameters =
                 Enumerables.Flatten(new IEnumerable<BoolDeviceParameter<bool>>[]
                     {
-                        inputs.Inputs.Cast<StubSitePluginEventArgs>()
-                            .SelectMany(input => input.EditVectorAndDeleteImage),
-                        inputs.Outputs.Cast<ViewLoaderPluginEventArgs>()
+                        inputs.Inputs.Cast<AnalogueInputChannelDriver>()
+                            .SelectMany(input => input.FlagParameters),
+                        inputs.Outputs.Cast<AnalogueOutputChannelDriver>()
                             .Select(output => ((AudioChannel)output).SignalOverloadFlagParameter)
                     })
                     .ToArray();
@@ -465,7 +494,7 @@ namespace SB_32_24.Driver
 
         #region Public Classes
 
-        internal sealed class AspectListPluginEventArgs : ToolbarManagerPluginEventArgs<ContextEditorPluginEventArgs>
+        internal sealed class AspectListPluginEventArgs : SB_32_24_DeviceDriverFactory<ContextEditorPluginEventArgs>
         {
             internal AspectListPluginEventArgs(SB_32_24_A_DeviceClassification classification) : base(classification)
             {

@@ -3,7 +3,7 @@ using PRIRORA.WelveZo.Ownership;
 using PRIRORA.IODevice.Control;
 using PRIRORA.IODevice.Snapshotting;
 using PRIRORA.IONet.Domains;
-using PRIRORA.IONet.Signals;
+using static PRIRORA.IONet.Signals;
 using PRIRORA.SB_32_24;
 using PRIRORA.SB_32_24.Driver;
 using PRIRORA.Severity;
@@ -14,6 +14,7 @@ using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using System.Collections.Generic;
 using System.Linq;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
@@ -57,7 +58,7 @@ namespace SB_32_24.Driver
             // channels.
             DigitalInputChannelDriver[] result = Enumerable.Range(index, count / 2) // counting from `index`
                 .SelectMany((number) => AesAudioHelpers.NumbersInPair // yielding 2 channel instances per incremented index value
-                    .Select((number1_2) => new DigitalInputChannelDriver(new AesAudioChannelDomainsProvider(slot, (uint)number, IoStyle.Store1, 1u).GetDomainsProvider(number1_2)))
+                    .Select((number1_2) => new DigitalInputChannelDriver(new AesAudioChannelDomainsProvider(slot, (uint)number, IoStyle.Input, 1u).GetDomainsProvider(number1_2)))
                     )
                 .ToArray();
             PriroraAssert.Assert(result.Length == count, "returnValue.Length == count");
@@ -104,6 +105,26 @@ namespace SB_32_24.Driver
 
         #endregion Audio-specific stuffs
 
+        /// <summary>Builds the channel's parameters (<see cref="DigitalInputParameterId"/>) and its ownership of those subject to it.</summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = snapshotParameters = ParameterRangeBuilder.Instance.BuildParameters<DigitalInputParameterId>(this);
+            nameParameter = (StringDeviceParameter)parameters[DigitalInputParameterId.Name];
+            labelParameter = (StringDeviceParameter)parameters[DigitalInputParameterId.Label];
+            MeterSlotParameter = (MeterSlotDeviceParameter)parameters[DigitalInputParameterId.Level];
+            SignalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)parameters[DigitalInputParameterId.SignalClipFlag];
+            SignalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+            ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<DigitalInputParameterId>(
+                (LocalOwnershipStateDeviceParameter)parameters[DigitalInputParameterId.LocalOwnership], NetDomains, id => parameters[id]));
+            parametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<DigitalInputParameterId>(parameters, Number, OwnershipDomainId);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
+        }
+
         public override SeverityTraceSource Trace { get { return trace; } }
 
         #region OWNERSHIP
@@ -112,7 +133,7 @@ namespace SB_32_24.Driver
         /// Digital inputs take ownership in the DigitalIo domain, unlike the analogue inputs, which
         /// use AesAudio.
         /// </summary>
-        public override DomainId? OwnershipDomainId { get { return DomainId.DigitalIo; } }
+        public override DomainId? OwnershipDomainId { get { return DomainId.DigitalInputChannel; } }
 
         #endregion OWNERSHIP
     }

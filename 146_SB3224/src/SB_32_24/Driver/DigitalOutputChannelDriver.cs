@@ -1,10 +1,9 @@
 using PRIRORA.WelveZo.Device;
 using PRIRORA.WelveZo.Ownership;
 using PRIRORA.IODevice.Control;
-using PRIRORA.IODevice.Parameter.WellKnown;
 using PRIRORA.IODevice.Snapshotting;
 using PRIRORA.IONet.Domains;
-using PRIRORA.IONet.Signals;
+using static PRIRORA.IONet.Signals;
 using PRIRORA.SB_32_24;
 using PRIRORA.SB_32_24.Driver;
 using PRIRORA.Severity;
@@ -14,6 +13,7 @@ using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using System.Collections.Generic;
 using System.Linq;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
@@ -47,12 +47,12 @@ namespace SB_32_24.Driver
             PriroraAssert.Assert(slot != null, "slot != null");
 
             // This follows the same pairing as the inputs: an odd count drops its last channel and
-            // fails the length assertion. Outputs use the TransmittedPrimary IO style.
+            // fails the length assertion. Outputs use the Output IO style.
             DigitalOutputChannelDriver[] result
                 = Enumerable.Range(index, count / 2) // counting from `index`
                 .SelectMany((number) => AesAudioHelpers.NumbersInPair // yielding 2 channel instances per incremented index value
                     .Select((number1_2) => new
-                        DigitalOutputChannelDriver(new AesAudioChannelDomainsProvider(slot, (uint)number, IoStyle.TransmittedPrimary, 1u).GetDomainsProvider(number1_2)))
+                        DigitalOutputChannelDriver(new AesAudioChannelDomainsProvider(slot, (uint)number, IoStyle.Output, 1u).GetDomainsProvider(number1_2)))
                     )
                 .ToArray();
             PriroraAssert.Assert(result.Length == count, "returnValue.Length == count");
@@ -92,6 +92,24 @@ namespace SB_32_24.Driver
         #endregion PROPERTIES
 
         #endregion Audio-specific stuffs
+
+        /// <summary>Builds the channel's parameters (<see cref="DigitalOutputParameterId"/>).</summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = snapshotParameters = ParameterRangeBuilder.Instance.BuildParameters<DigitalOutputParameterId>(this);
+            nameParameter = (StringDeviceParameter)parameters[DigitalOutputParameterId.Name];
+            labelParameter = (StringDeviceParameter)parameters[DigitalOutputParameterId.Label];
+            MeterSlotParameter = (MeterSlotDeviceParameter)parameters[DigitalOutputParameterId.Level];
+            SignalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)parameters[DigitalOutputParameterId.SignalClipFlag];
+            SignalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+            parametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<DigitalOutputParameterId>(parameters, Number);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
+        }
 
         public override SeverityTraceSource Trace { get { return trace; } }
     }

@@ -14,7 +14,7 @@ namespace SB_32_24.Driver
     {
         public static void RegisterOwnershipMacros(this ContextEditorPluginEventArgs driver,
             OwnershipMacroDeviceParameter[] ownershipMacros,
-            DomainId domainId = DomainId.Audio)
+            DomainId domainId = DomainId.AnalogueInputChannel)
         {
             // An empty array is still passed to every macro when no IO matches.
             IOwnershipContext[] ownershipContexts = driver.DanteDeviceIO

@@ -12,6 +12,9 @@ using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.UtilsLib;
+using PRIRORA.IODevice.Control;
+using PRIRORA.SB_32_24;
+using PRIRORA.DraneNo.IODevice.Ownership;
 
 namespace SB_32_24.Driver
 {
@@ -86,6 +89,25 @@ namespace SB_32_24.Driver
         }
 
         /// <summary>
+        /// Builds the device's own parameters (<see cref="CompensatedDeviceParameterId"/>), which the box
+        /// reports, and its ownership. Runs before the IO is built.
+        /// </summary>
+        protected override void BuildDeviceParameters()
+        {
+            var parameters = ParameterRangeBuilder.Instance.BuildParameters<CompensatedDeviceParameterId>(this);
+            inputIntParameter = (IntDeviceParameter)parameters[CompensatedDeviceParameterId.OperatingLevel];
+            inputSwitchesLogicalOr = (LogicalOrDeviceParameter)parameters[CompensatedDeviceParameterId.AnySignalClipped];
+            inputSwitchLogicalOr = (LogicalOrDeviceParameter)parameters[CompensatedDeviceParameterId.AnyAttentionEngaged];
+            localOwnershipStateParameter = (LocalOwnershipStateDeviceParameter)parameters[CompensatedDeviceParameterId.LocalOwnership];
+            deviceParameters = parameters.Values.ToList();
+            deviceParameters.ConfigureStatePropagationPolicy();
+            localOwnershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<CompensatedDeviceParameterId>(
+                localOwnershipStateParameter, new Domain[0], id => parameters[id]));
+
+            base.BuildDeviceParameters();
+        }
+
+        /// <summary>
         /// Null entries in deviceParameters are skipped, so unset slots in the list do not reach
         /// AttachParameter.
         /// </summary>
@@ -104,15 +126,15 @@ namespace SB_32_24.Driver
         }
 
         /// <summary>
-        /// Every audio input must be a GroupEventArgsPluginEventArgs; Cast throws
+        /// Every audio input must be a CompensatedInputChannelDriver; Cast throws
         /// InvalidCastException on any other type.
         /// </summary>
         public void UpdateInputChannels(DeviceIOCollection audioIO)
         {
             PriroraAssert.Assert(audioIO != null);
-            foreach (var inputChannel in audioIO.Inputs.Cast<GroupEventArgsPluginEventArgs>())
+            foreach (var inputChannel in audioIO.Inputs.Cast<CompensatedInputChannelDriver>())
             {
-                inputChannel.UpdateAndDeleteImage(inputIntParameter);
+                inputChannel.ConfigureGainRangeModifiers(inputIntParameter);
             }
         }
 
@@ -126,8 +148,8 @@ namespace SB_32_24.Driver
             BoolDeviceParameter<bool>[] parameters = Enumerables.Flatten(new[]
                 {
                     audioIO.Inputs
-                        .Cast<GroupEventArgsPluginEventArgs>()
-                        .Select(c => c.JoinWindowAndDeleteImage)
+                        .Cast<CompensatedInputChannelDriver>()
+                        .Select(c => c.DisableParameter)
                 })
                 .ToArray();
             inputSwitchLogicalOr.RegisterSwitchParameters(parameters);
@@ -141,8 +163,8 @@ namespace SB_32_24.Driver
         {
             PriroraAssert.Assert(audioIO != null);
             BoolDeviceParameter<bool>[] parameters = audioIO.Inputs
-                .Cast<GroupEventArgsPluginEventArgs>()
-                .SelectMany(c => c.EditVectorAndDeleteImage)
+                .Cast<CompensatedInputChannelDriver>()
+                .SelectMany(c => c.FlagParameters)
                 .ToArray();
             inputSwitchesLogicalOr.RegisterSwitchParameters(parameters);
         }

@@ -79,7 +79,7 @@ namespace SB_32_24.Driver
                 using (var builder =
                     new ChannelSwitchInputBuilder { Count = channelSwitchCount })
                 {
-                    BuildAndAttachDeviceIOCollection(SubHostId.Dante, builder);
+                    BuildAndAttachDeviceIOCollection(SubHostId.ChannelSwitch, builder);
                 }
             }
         }
@@ -93,7 +93,7 @@ namespace SB_32_24.Driver
             {
                 using (var builder = new DanteModuleBuilder { Count = danteModuleCount })
                 {
-                    BuildAndAttachDeviceIOCollection(SubHostId.AudioToDante, builder);
+                    BuildAndAttachDeviceIOCollection(SubHostId.DanteModule, builder);
                 }
             }
         }

@@ -6,12 +6,12 @@ using PRIRORA.DraneNo.IODevice.Construction;
 namespace SB_32_24.Driver
 {
     /// <summary>
-    /// Builds the <see cref="StubSitePluginEventArgs"/> and <see cref="ViewLoaderPluginEventArgs"/> audio IO.
+    /// Builds the <see cref="AnalogueInputChannelDriver"/> and <see cref="AnalogueOutputChannelDriver"/> audio IO.
     /// </summary>
     internal sealed class SecondaryAudioIOBuilder
         : AudioDeviceIOBuilder<
-            StubSitePluginEventArgs,
-            ViewLoaderPluginEventArgs
+            AnalogueInputChannelDriver,
+            AnalogueOutputChannelDriver
           >
     {
         #region Constructors
@@ -25,16 +25,16 @@ namespace SB_32_24.Driver
         #endregion
 
         #region Overrides of AudioDeviceIOBuilder
-        protected override IEnumerable<StubSitePluginEventArgs> BuildInputChannels(Slot slot)
+        protected override IEnumerable<AnalogueInputChannelDriver> BuildInputChannels(Slot slot)
         {
             // Inputs are numbered from 1 through InputCount.
-            return StubSitePluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, InputCount);
+            return AnalogueInputChannelDriver.Create(slot, InputCount);
         }
 
-        protected override IEnumerable<ViewLoaderPluginEventArgs> BuildOutputChannels(Slot slot)
+        protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)
         {
             // Outputs are numbered from 1 through OutputCount.
-            return ViewLoaderPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, OutputCount);
+            return AnalogueOutputChannelDriver.Create(slot, OutputCount);
         }
         #endregion
     }

@@ -52,7 +52,7 @@ namespace PRIRORA.AudioEngineLib.IO
             // can be sized straight away.
             this.numberOfBlPorts = numberOfBlPorts;
 
-            dspConnections.RegisterMessageHandler((int)MessageCode.ReportOcpPortsAoIPLockStatus, this.OnLockStatusReceived);
+            dspConnections.NavigateIcon((int)MessageCode.ReportOcpPortsAoIPLockStatus, this.OnLockStatusReceived);
         }
         #endregion //Public Instance Constructor
 
@@ -85,7 +85,7 @@ namespace PRIRORA.AudioEngineLib.IO
         /// Handles incoming messages about locks from Blacklight.
         /// </summary>
         /// <param name="rxMessage"><see cref="RxMessage"/> containing data for all ports.</param>
-        private void OnLockStatusReceived(RxMessage rxMessage)
+        private void OnLockStatusReceived(ActivatorManager rxMessage)
         {
             // The message holds one boolean per port, in port order, starting at connector index
             // 0.
@@ -93,14 +93,14 @@ namespace PRIRORA.AudioEngineLib.IO
             {
                 // Each flag is read even when no handler is attached, so later ports are read from
                 // the correct place in the message.
-                bool lockStatus = rxMessage.GetBool();
+                bool lockStatus = rxMessage.ExitDevice();
 
                 // Until a handler is attached, lock reports are read but discarded.
                 if (HardwareRangeSignalLockUpdateHandler != null)
                 {
                     // log(information): Received status for BL port. Connector index: {0}, Is locked: {1}, DSP redundancy rank: {2}
-                    Source.TraceEvent(TraceEventType.Information, 0, string.Format("Received status for BL port. Connector index: {0}, Is locked: {1}, DSP redundancy rank: {2}", portNumber, lockStatus, rxMessage.Connection.DspRedundancyRank));
-                    HardwareRangeSignalLockUpdateHandler.ProcessStatusReportedByHardware(portNumber, lockStatus, rxMessage.Connection.DspRedundancyRank);
+                    Source.TraceEvent(TraceEventType.Information, 0, string.Format("Received status for BL port. Connector index: {0}, Is locked: {1}, DSP redundancy rank: {2}", portNumber, lockStatus, rxMessage.ResolveMenuItem.DspRedundancyRank));
+                    HardwareRangeSignalLockUpdateHandler.ProcessStatusReportedByHardware(portNumber, lockStatus, rxMessage.ResolveMenuItem.DspRedundancyRank);
                 }
             }
         }

@@ -1,5 +1,4 @@
 using AudioEngine;
-using PRIRORA.AudioEngineLib.Connection;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Redundancy;
@@ -125,10 +124,10 @@ namespace PRIRORA.AudioEngineLib.IO
         /// </summary>
         private void ProcessRedundancyState(ActivatorManager message)
         {
-            // Reads twice the Sixes maximum, one half for primary interfaces and one for
+            // Reads twice the Blacklight port maximum, one half for primary interfaces and one for
             // secondary, matching the split in GetPrimarySecondaryPortIndicesPair. If Max were 8,
             // that would be 16 booleans.
-            int numServedItems = AssignerRegularityHelper.Max(AssignerRegularity.Sixes) * 2;
+            int numServedItems = AssignerRegularityHelper.Max(AssignerRegularity.BlacklightPort) * 2;
 
             for (int index = 0; index < (int)numServedItems; ++index)
             {
@@ -166,7 +165,7 @@ namespace PRIRORA.AudioEngineLib.IO
         {
             // With a half-size of N, index i below N pairs with i + N; any other index pairs with
             // i - N. For N = 8, index 3 gives (3, 11) and index 11 gives (3, 11).
-            int result = AssignerRegularityHelper.Max(AssignerRegularity.Sixes);
+            int result = AssignerRegularityHelper.Max(AssignerRegularity.BlacklightPort);
 
             if (index < result)
             {

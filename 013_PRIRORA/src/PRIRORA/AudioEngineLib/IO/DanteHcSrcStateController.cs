@@ -92,10 +92,10 @@ namespace PRIRORA.AudioEngineLib.IO
 
             // all ranks and ports currently use the same value
             // in future, this could be modified to send different values for each rank/port but it is currently not required
-            foreach (int port in AssignerRegularityHelper.AllRegulars(AssignerRegularity.DspIo))
+            foreach (int port in AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort))
             {
                 TxMessage txMessage = TxMessage.Allocate((int)MessageCode.CtrlOverBlacklight, 128);
-                // DspIo ports are numbered from 1, while the DSP expects a 0-based index, so port
+                // Blacklight ports are numbered from 1, while the DSP expects a 0-based index, so port
                 // 1 is sent as 0.
                 txMessage.AddInt(port - 1);   // port index is 0-based
                 // The fixed value 1 matches ControlOverBlacklight.Enabled.

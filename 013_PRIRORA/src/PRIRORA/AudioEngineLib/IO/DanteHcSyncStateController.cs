@@ -88,7 +88,7 @@ namespace PRIRORA.AudioEngineLib.IO
 
             // all ranks and ports currently use the same value
             // in future, this could be modified to send different values for each rank/port but it is currently not required
-            foreach (int port in AssignerRegularityHelper.AllRegulars(AssignerRegularity.DspIo))
+            foreach (int port in AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort))
             {
                 TxMessage txMessage = TxMessage.Allocate((int)MessageCode.DanteHcSyncSource, 128);
                 // Port 1 is sent as index 0, because the DSP index is 0-based.

@@ -1,6 +1,5 @@
 using System;
 using AudioEngine;
-using PRIRORA.AudioEngineLib.Connection;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Threading;
 using AudioEngine;
-using Connection;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.RalneRen.Platform.IO;
@@ -36,14 +35,14 @@ namespace PRIRORA.AudioEngineLib.IO
 		public IOFirmwareUpdater(DspConnections dspConnections, ClockControl clockControl)
 		{
 			this.dspConnections = dspConnections;
-			new DirectoryEventArgs();
+			new ToggleInternal023CardFirmwareFunction();
 
 			var versionCatalogue = new RequiredVersionsCatalogue();
 			versionDataBuilder = new StubInvoker(versionCatalogue);
 			deviceVersions = new DriveList(versionCatalogue, this.dspConnections, clockControl);
 			updateProgress = new ActionToken(deviceVersions);
 
-			this.dspConnections.NavigateIcon(FirmwareUpdateMessageId, new StubInfo(OnFirmwareUpdateMessage));
+			this.dspConnections.NavigateIcon(FirmwareUpdateMessageId, new Connection.StubInfo(OnFirmwareUpdateMessage));
 		}
 
 		/// <summary>

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using AudioEngine;
-using PRIRORA.AudioEngineLib.Connection;
 using PRIRORA.Blacklight;
 using PRIRORA.IODevice;
 using PRIRORA.Severity;

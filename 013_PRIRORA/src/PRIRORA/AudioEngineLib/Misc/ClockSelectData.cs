@@ -36,7 +36,7 @@ namespace PRIRORA.AudioEngineLib.Misc
 		{
 			// Unknown sync values fall back to Internal, so a bad value still gives a usable clock
 			// source, and the error is traced.
-			if (SyncSourceHelpers.TryGetSyncSource(clockSource, out var source))
+			if (SyncSourceHelpers.TryConvertFromDsp(clockSource, out var source))
 			{
 				actualClockSource = source;
 			}
@@ -45,7 +45,7 @@ namespace PRIRORA.AudioEngineLib.Misc
 				Tracer.TraceEvent(System.Diagnostics.TraceEventType.Error,
 					0, "Failed to find SyncSource for sync value {0}", clockSource);
 
-				actualClockSource = SyncSource.Internal;
+				actualClockSource = SyncSource.Int;
 			}
 
 			actualClockMadiInput = clockMadiInput;

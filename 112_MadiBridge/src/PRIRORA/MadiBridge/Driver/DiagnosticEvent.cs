@@ -7,7 +7,7 @@ namespace PRIRORA.MadiBridge.Driver {
     /// Diagnostic event for this device, created only by MadiBridgeDiagnosticEventsBuilder through
     /// its internal constructor.
     /// </summary>
-    public sealed class DiagnosticEvent : DraneNo.IODevice.DiagnosticEvent {
+    public sealed partial class DiagnosticEvent : DraneNo.IODevice.DiagnosticEvent {
         private IBuildsPriroraConMonDeviceParameters _priroraConMonDeviceParametersBuilder;
 
         internal DiagnosticEvent(EventId eventId, Slot slot)

@@ -12,7 +12,7 @@ using PRIRORA.UtilsLib;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceFeatures;
 using PRIRORA.DanteRedNetVendor.Implementation;
-using PRIRORA.DanteRedNetVendor.Implementation.Constants;
+using static PRIRORA.DanteRedNetVendor.Implementation.Constants;
 
 namespace PRIRORA.RedNetStageBox.Driver
 {

@@ -7,6 +7,9 @@ using PRIRORA.IODevice.Snapshotting;
 using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Ownership;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
+using PRIRORA.DraneNo.IODevice.Control;
+using System.Linq;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
@@ -34,7 +37,7 @@ namespace PRIRORA.SB_16_12.Driver {
 		/// Takes one mic-style routing position carrying a single audio stream.
 		/// </summary>
 		public ChannelSwitchInput([NotNull] Slot slot, int number)
-			: base(new DeviceIODomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Mic, IONet.Signals.AudioStreams, 1)) {
+			: base(new DeviceIODomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Input, IONet.Signals.Audio, 1)) {
 		}
 
 		[NotNull]
@@ -48,8 +51,24 @@ namespace PRIRORA.SB_16_12.Driver {
 			return this.TakeSnapshot();
 		}
 
-		bool ISnapshottable.ApplySnapshot(Snapshot snapshot) {
+		bool ISnapshottable.ApplySnapshot(PRIRORA.IODevice.Snapshotting.Snapshot snapshot) {
 			return this.ApplySnapshot(snapshot);
+		}
+
+		/// <summary>
+		/// Builds the switch's parameters (<see cref="ChannelSwitchInputParameterId"/>) and their ownership,
+		/// which is the device's.
+		/// </summary>
+		public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter) {
+			childpropStore = ParameterRangeBuilder.Instance.BuildParameters<ChannelSwitchInputParameterId>(this);
+			ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<ChannelSwitchInputParameterId>(
+				localOwnershipParameter, NetDomains, id => childpropStore[id]));
+			priroraParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<ChannelSwitchInputParameterId>(childpropStore, Number);
+
+			var parameters = childpropStore.Values.ToList();
+			parameters.ConfigureStatePropagationPolicy();
+			AttachParameters(parameters.ToArray());
+			base.BuildParameters(localOwnershipParameter);
 		}
 
 		public override Severity.SeverityTraceSource Trace => TraceSource;

@@ -24,7 +24,7 @@ namespace PRIRORA.SB_16_12.Driver {
 		protected override string ParameterNamePrefix { get; } = "SB_16_12.DanteModule.";
 
 		public DanteModule([NotNull] Slot slot, int number)
-			: base(new DeviceIODomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Mic, Signals.AudioStreams, 1)) {
+			: base(new DeviceIODomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Input, Signals.Audio, 1)) {
 		}
 
 		[NotNull]

@@ -9,6 +9,8 @@ using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
+using System.Linq;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 
 namespace PRIRORA.SB_16_12.Driver
@@ -29,7 +31,7 @@ namespace PRIRORA.SB_16_12.Driver
         private IBuildsPriroraConMonDeviceParameters priroraConMonDeviceParametersBuilder;
 
         public DanteModuleWithSrc(Slot slot, int number)
-            : base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Source, IONet.Signals.Analog, 1u))
+            : base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Source, IONet.Signals.Audio, 1u))
         {
         }
 
@@ -45,6 +47,23 @@ namespace PRIRORA.SB_16_12.Driver
             // Parameter names for this module start with this prefix, keeping them apart from
             // other channel groups on the device.
             get { return "SB_16_12.DanteModuleSrc."; }
+        }
+
+        /// <summary>
+        /// Builds the module's parameters (<see cref="DanteModuleWithSrcParameterId"/>) and their ownership,
+        /// which is the device's.
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = ParameterRangeBuilder.Instance.BuildParameters<DanteModuleWithSrcParameterId>(this);
+            ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<DanteModuleWithSrcParameterId>(
+                localOwnershipParameter, NetDomains, id => parameters[id]));
+            priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<DanteModuleWithSrcParameterId>(parameters, Number);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            base.BuildParameters(localOwnershipParameter);
         }
 
         public override IBuildsPriroraConMonDeviceParameters GetPriroraConMonDeviceParametersBuilder()

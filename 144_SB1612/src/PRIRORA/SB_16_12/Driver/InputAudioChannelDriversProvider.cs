@@ -29,7 +29,7 @@ namespace PRIRORA.SB_16_12.Driver
 
             // Either subhost may be missing; a null collection is skipped and leaves no channels
             // from that subhost.
-            var networkAudio = deviceDriver.GetDeviceIOCollection(SubHostId.NetworkAudio);
+            var networkAudio = deviceDriver.GetDeviceIOCollection(SubHostId.Audio);
             if (networkAudio != null)
             {
                 // OfType drops inputs that are not DanteDeviceIO without raising an error.
@@ -37,7 +37,7 @@ namespace PRIRORA.SB_16_12.Driver
                 channelDrivers.AddRange(networkInputChannels);
             }
 
-            var audioInterface = deviceDriver.GetDeviceIOCollection(SubHostId.AudioInterface);
+            var audioInterface = deviceDriver.GetDeviceIOCollection(SubHostId.Aes);
             if (audioInterface != null)
             {
                 IEnumerable<DanteDeviceIO> interfaceInputChannels = audioInterface.Inputs.OfType<DanteDeviceIO>();
@@ -56,14 +56,14 @@ namespace PRIRORA.SB_16_12.Driver
         {
             var channels = new List<DanteDeviceIO>();
 
-            var networkAudio = deviceDriver.GetDeviceIOCollection(SubHostId.NetworkAudio);
+            var networkAudio = deviceDriver.GetDeviceIOCollection(SubHostId.Audio);
             if (networkAudio != null)
             {
                 IEnumerable<DanteDeviceIO> networkInputChannels = networkAudio.Inputs.OfType<DanteDeviceIO>();
                 channels.AddRange(networkInputChannels);
             }
 
-            var audioInterface = deviceDriver.GetDeviceIOCollection(SubHostId.AudioInterface);
+            var audioInterface = deviceDriver.GetDeviceIOCollection(SubHostId.Aes);
             if (audioInterface != null)
             {
                 IEnumerable<DanteDeviceIO> interfaceInputChannels = audioInterface.Inputs.OfType<DanteDeviceIO>();

@@ -26,14 +26,14 @@ namespace PRIRORA.SB_16_12.Driver
 
             // Collected in order of network audio outputs, then audio interface outputs; a missing
             // subhost adds nothing.
-            var networkAudio = deviceDriver.GetDeviceIOCollection(SubHostId.NetworkAudio);
+            var networkAudio = deviceDriver.GetDeviceIOCollection(SubHostId.Audio);
             if (networkAudio != null)
             {
                 IEnumerable<DanteDeviceIO> networkOutputChannels = networkAudio.Outputs.OfType<DanteDeviceIO>();
                 channelDrivers.AddRange(networkOutputChannels);
             }
 
-            var audioInterface = deviceDriver.GetDeviceIOCollection(SubHostId.AudioInterface);
+            var audioInterface = deviceDriver.GetDeviceIOCollection(SubHostId.Aes);
             if (audioInterface != null)
             {
                 IEnumerable<DanteDeviceIO> interfaceOutputChannels = audioInterface.Outputs.OfType<DanteDeviceIO>();

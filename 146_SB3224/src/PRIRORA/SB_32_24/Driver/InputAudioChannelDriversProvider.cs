@@ -28,14 +28,14 @@ namespace PRIRORA.SB_32_24.Driver
         {
             List<DanteDeviceIO> allChannels = new List<DanteDeviceIO>();
 
-            var analogueInputs = deviceDriver.GetDeviceIOCollection(SubHostId.AnalogueAndDigitalIOHub);
+            var analogueInputs = deviceDriver.GetDeviceIOCollection(SubHostId.Audio);
             if (analogueInputs != null)
             {
                 IEnumerable<DanteDeviceIO> audioInputs = analogueInputs.Inputs.OfType<DanteDeviceIO>();
                 allChannels.AddRange(audioInputs);
             }
 
-            var aesInputs = deviceDriver.GetDeviceIOCollection(SubHostId.AesDigitalIOHub);
+            var aesInputs = deviceDriver.GetDeviceIOCollection(SubHostId.Aes);
             if (aesInputs != null)
             {
                 IEnumerable<DanteDeviceIO> digitalInputs = aesInputs.Inputs.OfType<DanteDeviceIO>();
@@ -58,15 +58,15 @@ namespace PRIRORA.SB_32_24.Driver
                 // hub's input list is reused and enabled digital pairs are written over its tail.
                 if (rrd.DeviceTxChannels.AllChannels.Count() < requestedAudioChannelCount + requestedAesChannelCount)
                 {
-                    var audioInputCollection = deviceDriver.GetDeviceIOCollection(SubHostId.AnalogueAndDigitalIOHub);
+                    var audioInputCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Audio);
                     DanteDeviceIO[] audioChannels = audioInputCollection?.Inputs?.OfType<DanteDeviceIO>().ToArray();
 
                     if (audioChannels != null)
                     {
-                        var aesInputCollection = deviceDriver.GetDeviceIOCollection(SubHostId.AesDigitalIOHub);
+                        var aesInputCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Aes);
                         DanteDeviceIO[] aesChannels = aesInputCollection?.Inputs?.OfType<DanteDeviceIO>().ToArray();
 
-                        var aesChannelSwitchCollection = deviceDriver.GetDeviceIOCollection(SubHostId.RoutingChannelSwitch);
+                        var aesChannelSwitchCollection = deviceDriver.GetDeviceIOCollection(SubHostId.ChannelSwitch);
                         BoolDeviceParameter<bool>[] aesChannelSwitches = aesChannelSwitchCollection?.Inputs?.OfType<ChannelSwitchInput>().Select(csi => csi.EnabledParameter).ToArray();
 
                         if (aesChannels != null && aesChannelSwitches != null)

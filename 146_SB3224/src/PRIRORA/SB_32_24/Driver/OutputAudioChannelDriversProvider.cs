@@ -24,14 +24,14 @@ namespace PRIRORA.SB_32_24.Driver
         {
             List<DanteDeviceIO> allChannels = new List<DanteDeviceIO>();
 
-            var deviceIO = deviceDriver.GetDeviceIOCollection(SubHostId.AnalogueAndDigitalIOHub);
+            var deviceIO = deviceDriver.GetDeviceIOCollection(SubHostId.Audio);
             if (deviceIO != null)
             {
                 IEnumerable<DanteDeviceIO> audioOutputs = deviceIO.Outputs.OfType<DanteDeviceIO>();
                 allChannels.AddRange(audioOutputs);
             }
 
-            deviceIO = deviceDriver.GetDeviceIOCollection(SubHostId.AesDigitalIOHub);
+            deviceIO = deviceDriver.GetDeviceIOCollection(SubHostId.Aes);
             if (deviceIO != null)
             {
                 IEnumerable<DanteDeviceIO> digitalOutputs = deviceIO.Outputs.OfType<DanteDeviceIO>();

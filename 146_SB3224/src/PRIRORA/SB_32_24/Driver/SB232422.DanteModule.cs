@@ -1,4 +1,7 @@
+using System.Linq;
 using SB_32_24.Driver;
+using PRIRORA.IODevice.Control;
+using PRIRORA.IONet;
 using PRIRORA.WelveZo.Device;
 using PRIRORA.IONet.Domains;
 using PRIRORA.Severity;
@@ -6,6 +9,8 @@ using PRIRORA.TalbeVik.IO;
 using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Construction;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
+using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 
 namespace PRIRORA.SB_32_24.Driver
 {
@@ -28,7 +33,7 @@ namespace PRIRORA.SB_32_24.Driver
         /// builder.
         /// </summary>
         public DanteModule(Slot slot, int number)
-            : base(new DeviceIODomainsBuilder(slot, number))
+            : base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Source, Signals.Audio))
         {
         }
 
@@ -39,5 +44,16 @@ namespace PRIRORA.SB_32_24.Driver
         #endregion instance
 
         public override IBuildsPriroraConMonDeviceParameters GetPriroraConMonDeviceParametersBuilder() { return parametersBuilder; }
+
+        /// <summary>Builds the module's parameters (<see cref="DanteModuleParameterId"/>): whether it is fitted.</summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = ParameterRangeBuilder.Instance.BuildParameters<DanteModuleParameterId>(this);
+            parametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<DanteModuleParameterId>(parameters, Number);
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            base.BuildParameters(localOwnershipParameter);
+        }
     }
 }

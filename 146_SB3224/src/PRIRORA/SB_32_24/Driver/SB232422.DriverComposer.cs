@@ -6,6 +6,7 @@ using PRIRORA.Severity;
 using PRIRORA.TalbeVik.IO;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.UtilsLib;
+using PRIRORA.IODevice.Control;
 
 namespace PRIRORA.SB_32_24.Driver
 {
@@ -30,7 +31,7 @@ namespace PRIRORA.SB_32_24.Driver
 
         private static void RegisterParameters()
         {
-            // nothing for now
+            ParameterFactoryRepository.Instance.RegisterParameterFactoryLookups(ParameterFactoryLookups.All);
         }
 
         private static void RegisterOwnership()
@@ -42,7 +43,7 @@ namespace PRIRORA.SB_32_24.Driver
         {
             // Two factories are registered, one for each hardware classification, A and B.
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(new ContextEditorPluginEventArgs.AspectListPluginEventArgs(new SB_32_24_A_DeviceClassification()),
-                                                                                new OutlineSerializerPluginEventArgs.PcitureDictionaryPluginEventArgs(new SB_32_24_B_DeviceClassification())
+                                                                                new SB_32_24_B_DeviceDriver.Factory(new SB_32_24_B_DeviceClassification())
                                                                                 );
         }
     }

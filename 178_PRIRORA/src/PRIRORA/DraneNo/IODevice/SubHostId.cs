@@ -28,5 +28,10 @@ namespace PRIRORA.DraneNo.IODevice
         DanteModule,
         [Description("DiagnosticEvents")]
         DiagnosticEvents,
+        /// <summary>
+        /// A device's analogue IO on XLR4 connectors, beside its Audio IO (<see cref="Hal.Xlr4AnalogueIo"/>).
+        /// </summary>
+        [Description("Audio XLR4")]
+        Audio4,
     }
 }

@@ -38,7 +38,7 @@ namespace DraneNo.IODevice.Gpio {
       base.HandleDeviceIntegrated(danteDeviceDriver);
 
       // Get the collection for GPI/O
-      var subHostDeviceIO = danteDeviceDriver.GetDeviceIOCollection(SubHostId.GpioHost);
+      var subHostDeviceIO = danteDeviceDriver.GetDeviceIOCollection(SubHostId.Gpi);
       // Devices with no GPIO sub-host return null and get no drivers.
       if (subHostDeviceIO != null) {
         // The port driver is not stored; the registry registrations are what keep its drivers

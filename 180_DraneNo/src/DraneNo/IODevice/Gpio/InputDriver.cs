@@ -79,7 +79,7 @@ namespace DraneNo.IODevice.Gpio {
       return new GpioCollection(
           new Gpio(
             1,
-            this.StateParameter.FormattedValue ? Gpio.State.on : Gpio.State.off));
+            this.StateParameter.FormattedValue ? Gpio.State.Set : Gpio.State.NotSet));
     }
   }
 }

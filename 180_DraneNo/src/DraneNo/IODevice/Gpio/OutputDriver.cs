@@ -62,7 +62,7 @@ namespace DraneNo.IODevice.Gpio {
         // The driver has one pin, so only offset 0 passes; any other pin number is ignored.
         if (iGpioNumber >= 0 && iGpioNumber < 1) {
           // The on state is written as true and every other state as false.
-          this.StateParameter.RequestSet(gpio.Status == Gpio.State.on);
+          this.StateParameter.RequestSet(gpio.Status == Gpio.State.Set);
         }
       }
     }
