@@ -28,5 +28,8 @@ namespace PRIRORA.GenericFunctionLib
     UserInput = 4,
     // Named by the graphics assigner (092).
     Local = 5,
+    // A value copied from the function's twin: a MADI port's main or backup redundancy switch
+    // taking the other's value (030).
+    FromGemini = 6,
   }
 }

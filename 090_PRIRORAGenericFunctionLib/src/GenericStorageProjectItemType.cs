@@ -92,5 +92,15 @@ namespace PRIRORA.GenericFunctionLib
     Show,
     // Named by the graphics assigner (092).
     PathLock,
+
+    /// <summary>
+    /// Values kept in the showfile per panel (030's MADI port redundancy switches).
+    /// </summary>
+    ByPanelID,
+
+    /// <summary>
+    /// A global setting kept in the showfile (030's SRC in switch).
+    /// </summary>
+    GlobalSetting,
   }
 }

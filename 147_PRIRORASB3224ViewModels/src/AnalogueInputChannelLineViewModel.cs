@@ -39,7 +39,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Text shown for the line gain, separate from the gain control itself.
         /// </summary>
-        [AssignableControl("GainLabel", "SB_32_24.AnalogueInput.LineGain")]
+        [AssignableControl("GainLabel", "PRIRORA.SB_32_24.AnalogueInputParameterId.LineGain")]
         public ValueDisplayStringViewModel GainLabel
         {
             get { return gainLabel; }

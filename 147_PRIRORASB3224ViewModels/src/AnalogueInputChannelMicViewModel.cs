@@ -47,7 +47,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             private set { gain = value; }
         }
 
-        [AssignableControl("GainLabel", "SB_32_24.AnalogueInput.MicGain")]
+        [AssignableControl("GainLabel", "PRIRORA.SB_32_24.AnalogueInputParameterId.MicGain")]
         public ValueDisplayStringViewModel GainLabel
         {
             get { return gainLabel; }
@@ -57,7 +57,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Switch with an LED that turns phantom power on and off for this input.
         /// </summary>
-        [AssignableControl("PhantomPower", "SB_32_24.AnalogueInput.PhantomPower")]
+        [AssignableControl("PhantomPower", "PRIRORA.SB_32_24.AnalogueInputParameterId.PhantomPower")]
         public LedSwitchAssignerControlViewModel PhantomPower
         {
             get { return phantomPower; }

@@ -27,7 +27,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             });
         }
 
-        [AssignableControl("OwnerName", "SB_32_24.AnalogueInput.OwnerName")]
+        [AssignableControl("OwnerName", "PRIRORA.SB_32_24.AnalogueInputParameterId.OwnerName")]
         public LabelDisplayViewModel OwnerName
         {
             get { return ownerName; }
@@ -37,7 +37,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Ownership state of this channel as seen locally, given as an OwnershipState value.
         /// </summary>
-        [AssignableControl("LocalOwnership", "SB_32_24.AnalogueInput.LocalOwnership")]
+        [AssignableControl("LocalOwnership", "PRIRORA.SB_32_24.AnalogueInputParameterId.LocalOwnership")]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
             get { return localOwnership; }
@@ -48,7 +48,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// Switch for changing this channel's local ownership; it sits next to the state display
         /// above.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", "SB_32_24.AnalogueInput.LocalOwnership.Switch")]
+        [AssignableControl("LocalOwnershipSwitch", "PRIRORA.SB_32_24.AnalogueInputParameterId.LocalOwnership.Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
             get { return localOwnershipSwitch; }

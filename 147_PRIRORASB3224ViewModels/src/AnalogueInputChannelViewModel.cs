@@ -1,4 +1,5 @@
 using PRIRORA.DraneNo.IODevice.ViewModels;
+using PRIRORA.DraneNo.IODevice.ViewModels.Interfaces;
 using PRIRORA.UIFramework.Assigner;
 using System.ComponentModel;
 using PRIRORA.UIFramework.Assigner.Annotations;
@@ -13,7 +14,8 @@ namespace PRIRORA.SB_32_24.ViewModels
     public class AnalogueInputChannelViewModel: 
         ContainerViewModel, 
         IOwnable,
-        IInputChannelVm
+        IInputChannelVm,
+        IHasCompensationSignalClipFlags
     {
         public AnalogueInputChannelViewModel()
         {
@@ -57,40 +59,40 @@ namespace PRIRORA.SB_32_24.ViewModels
         [ScopeIndexSpecifierProperty]
         public int ChannelNumber { get; set; }
 
-        [AssignableControl("Name", "SB_32_24.AnalogueInput.Name")]
+        [AssignableControl("Name", "PRIRORA.SB_32_24.AnalogueInputParameterId.Name")]
         public LabelDisplayViewModel Name { get; private set; }
 
-        [AssignableControl("Label", "SB_32_24.AnalogueInput.Label")]
+        [AssignableControl("Label", "PRIRORA.SB_32_24.AnalogueInputParameterId.Label")]
         public ValueDisplayStringViewModel Label { get; private set; }
 
-        [AssignableControl("ResetLabel", "SB_32_24.AnalogueInput.ResetLabel")]
+        [AssignableControl("ResetLabel", "PRIRORA.SB_32_24.AnalogueInputParameterId.ResetLabel")]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         [AssignableComponent("Ownership")]
         public IOwnership Ownership { get; private set; }
 
-        [AssignableControl("Attention", "SB_32_24.AnalogueInput.Attention")]
+        [AssignableControl("Attention", "PRIRORA.SB_32_24.AnalogueInputParameterId.Attention")]
         public LedSwitchAssignerControlViewModel Attention { get; private set; }
 
-        [AssignableControl("Pad", "SB_32_24.AnalogueInput.Pad")]
+        [AssignableControl("Pad", "PRIRORA.SB_32_24.AnalogueInputParameterId.Pad")]
         public LedSwitchAssignerControlViewModel PadEnable { get; private set; }
 
-        [AssignableControl("Mode", "SB_32_24.AnalogueInput.Mode")]
+        [AssignableControl("Mode", "PRIRORA.SB_32_24.AnalogueInputParameterId.Mode")]
         public EnumValueNameAssignerControlViewModel MicLineSelect { get; private set; }
 
-        [AssignableControl("Mute", "SB_32_24.AnalogueInput.Mute")]
+        [AssignableControl("Mute", "PRIRORA.SB_32_24.AnalogueInputParameterId.Mute")]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-        [AssignableControl("SignalLevel", "SB_32_24.AnalogueInput.Level")]
+        [AssignableControl("SignalLevel", "PRIRORA.SB_32_24.AnalogueInputParameterId.Level")]
         public MeterViewModel SignalLevel { get; private set; }
 
-        [AssignableControl("SignalLevelClipFlag", "SB_32_24.AnalogueInput.LevelClipFlag")]
+        [AssignableControl("SignalLevelClipFlag", "PRIRORA.SB_32_24.AnalogueInputParameterId.LevelClipFlag")]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
-        [AssignableControl("UncompensatedSignalClipFlag", "SB_32_24.AnalogueInput.UncompensatedSignalClipFlag")]
+        [AssignableControl("UncompensatedSignalClipFlag", "PRIRORA.SB_32_24.AnalogueInputParameterId.UncompensatedSignalClipFlag")]
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
 
-        [AssignableControl("CompensatedSignalClipFlag", "SB_32_24.AnalogueInput.CompensatedSignalClipFlag")]
+        [AssignableControl("CompensatedSignalClipFlag", "PRIRORA.SB_32_24.AnalogueInputParameterId.CompensatedSignalClipFlag")]
         public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag { get; private set; }
 
         [AssignableComponent("Mic")]

@@ -1,5 +1,4 @@
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Assigner.ControlViewModels;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 
@@ -33,27 +32,27 @@ namespace PRIRORA.SB_32_24.ViewModels
         public int ChannelNumber { get; set; }
 
         [AssignableControl("Name",
-            "SB_32_24.AnalogueOutput.Name")]
+            "PRIRORA.SB_32_24.AnalogueOutputParameterId.Name")]
         public LabelDisplayViewModel Name { get; private set; }
 
         [AssignableControl("Label",
-            "SB_32_24.AnalogueOutput.Label")]
+            "PRIRORA.SB_32_24.AnalogueOutputParameterId.Label")]
         public ValueDisplayStringViewModel Label { get; private set; }
 
         [AssignableControl("ResetLabel",
-            "SB_32_24.AnalogueOutput.ResetLabel")]
+            "PRIRORA.SB_32_24.AnalogueOutputParameterId.ResetLabel")]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         [AssignableControl("SignalLevel",
-            "SB_32_24.AnalogueOutput.Level")]
+            "PRIRORA.SB_32_24.AnalogueOutputParameterId.Level")]
         public MeterViewModel SignalLevel { get; private set; }
 
         [AssignableControl("SignalLevelClipFlag",
-            "SB_32_24.AnalogueOutput.SignalClipFlag")]
+            "PRIRORA.SB_32_24.AnalogueOutputParameterId.SignalClipFlag")]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
         [AssignableControl("Mute",
-            "SB_32_24.AnalogueOutput.Mute")]
+            "PRIRORA.SB_32_24.AnalogueOutputParameterId.Mute")]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
     }
 }

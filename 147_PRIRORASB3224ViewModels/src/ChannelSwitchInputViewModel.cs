@@ -30,7 +30,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// </summary>
         [ScopeIndexSpecifierProperty] public int Index { get; set; }
 
-        [AssignableControl("Enabled", "SB_32_24.ChannelSwitch.Enabled")]
+        [AssignableControl("Enabled", "PRIRORA.SB_32_24.ChannelSwitchInputParameterId.Enable")]
         public LedSwitchAssignerControlViewModel Enabled
         {
             get => _enabled;

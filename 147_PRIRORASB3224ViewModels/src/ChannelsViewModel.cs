@@ -63,13 +63,13 @@ namespace PRIRORA.SB_32_24.ViewModels
 
         #region Properties
 
-        [AssignableControl("AnySignalClipped", "SB_32_24.DeviceA.AnySignalClipped")]
+        [AssignableControl("AnySignalClipped", "PRIRORA.SB_32_24.DeviceParameterId.AnySignalClipped")]
         public LedAssignerControlViewModel AnySignalClipped { get; private set; }
 
-        [AssignableControl("AttentionClearAll", "SB_32_24.DeviceA.AttentionClearAll")]
+        [AssignableControl("AttentionClearAll", "PRIRORA.SB_32_24.DeviceParameterId.AttentionClearAll")]
         public LedSwitchAssignerControlViewModel ClearAllChannelAttentions { get; private set; }
 
-        [AssignableControl("AnyAttentionEngaged", "SB_32_24.DeviceA.AnyAttentionEngaged")]
+        [AssignableControl("AnyAttentionEngaged", "PRIRORA.SB_32_24.DeviceParameterId.AnyAttentionEngaged")]
         public LedAssignerControlViewModel AnyAttentionEngaged { get; private set; }
 
         [AssignableComponent("Inputs")] public ReadOnlyObservableCollection<IChannelVm> Inputs { get; private set; }

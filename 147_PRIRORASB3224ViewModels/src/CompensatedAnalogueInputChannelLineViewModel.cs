@@ -34,7 +34,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// The control id differs from the mic path's, so line and mic gain labels can be assigned
         /// separately.
         /// </summary>
-        [AssignableControl("GainLabel", "SB_32_24.CompensatedAnalogueInput.LineGain")]
+        [AssignableControl("GainLabel", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.LineGain")]
         public ValueDisplayStringViewModel GainLabel
         {
             get => _gainLabel;

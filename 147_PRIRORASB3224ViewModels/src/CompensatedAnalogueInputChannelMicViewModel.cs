@@ -44,7 +44,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             private set => _gain = value;
         }
     
-        [AssignableControl("GainLabel", "SB_32_24.CompensatedAnalogueInput.MicGain")]
+        [AssignableControl("GainLabel", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.MicGain")]
         public ValueDisplayStringViewModel GainLabel
         {
             get => _gainLabel;
@@ -54,7 +54,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Phantom power exists only on the mic path. The line view model has no such control.
         /// </summary>
-        [AssignableControl("PhantomPower", "SB_32_24.CompensatedAnalogueInput.PhantomPower")]
+        [AssignableControl("PhantomPower", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.PhantomPower")]
         public LedSwitchAssignerControlViewModel PhantomPower
         {
             get => _phantomPower;

@@ -35,7 +35,7 @@ namespace PRIRORA.SB_32_24.ViewModels
 
         #region Properties
 
-        [AssignableControl("OwnerName", "SB_32_24.CompensatedAnalogueInput.OwnerName")]
+        [AssignableControl("OwnerName", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.OwnerName")]
         public LabelDisplayViewModel OwnerName
         {
             get => _ownerName;
@@ -46,7 +46,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// The control holds an OwnershipState value, while LocalOwnershipSwitch is a separate
         /// on/off control.
         /// </summary>
-        [AssignableControl("LocalOwnership", "SB_32_24.CompensatedAnalogueInput.LocalOwnership")]
+        [AssignableControl("LocalOwnership", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.LocalOwnership")]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
             get => _localOwnership;
@@ -57,7 +57,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// The id extends the LocalOwnership id with ".Switch", so the two controls keep distinct
         /// assignable names.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", "SB_32_24.CompensatedAnalogueInput.LocalOwnership.Switch")]
+        [AssignableControl("LocalOwnershipSwitch", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.LocalOwnership.Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
             get => _localOwnershipSwitch;

@@ -58,34 +58,34 @@ namespace PRIRORA.SB_32_24.ViewModels
         [ScopeIndexSpecifierProperty]
         public int ChannelNumber { get; set; }
 
-        [AssignableControl("Name", "SB_32_24.CompensatedAnalogueInput.Name")]
+        [AssignableControl("Name", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.Name")]
         public LabelDisplayViewModel Name { get; private set; }
 
-        [AssignableControl("Label", "SB_32_24.CompensatedAnalogueInput.Label")]
+        [AssignableControl("Label", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.Label")]
         public ValueDisplayStringViewModel Label { get; private set; }
 
-        [AssignableControl("ResetLabel", "SB_32_24.CompensatedAnalogueInput.ResetLabel")]
+        [AssignableControl("ResetLabel", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.ResetLabel")]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         [AssignableComponent("Ownership")]
         public IOwnership Ownership { get; private set; }
 
-        [AssignableControl("Attention", "SB_32_24.CompensatedAnalogueInput.Attention")]
+        [AssignableControl("Attention", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.Attention")]
         public LedSwitchAssignerControlViewModel Attention { get; private set; }
 
-        [AssignableControl("Pad", "SB_32_24.CompensatedAnalogueInput.Pad")]
+        [AssignableControl("Pad", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.Pad")]
         public LedSwitchAssignerControlViewModel PadEnable { get; private set; }
 
-        [AssignableControl("Mode", "SB_32_24.CompensatedAnalogueInput.Mode")]
+        [AssignableControl("Mode", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.Mode")]
         public EnumValueNameAssignerControlViewModel MicLineSelect { get; private set; }
 
-        [AssignableControl("Mute", "SB_32_24.CompensatedAnalogueInput.Mute")]
+        [AssignableControl("Mute", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.Mute")]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-        [AssignableControl("Level", "SB_32_24.CompensatedAnalogueInput.Level")]
+        [AssignableControl("Level", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.Level")]
         public  MeterViewModel SignalLevel { get; private set; }
 
-        [AssignableControl("LevelClipFlag", "SB_32_24.CompensatedAnalogueInput.LevelClipFlag")]
+        [AssignableControl("LevelClipFlag", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.LevelClipFlag")]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// clip control is exposed for this input.
         /// </summary>
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; } = null;
-        [AssignableControl("CompensatedSignalClipFlag", "SB_32_24.CompensatedAnalogueInput.CompensatedSignalClipFlag")]
+        [AssignableControl("CompensatedSignalClipFlag", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.CompensatedSignalClipFlag")]
         public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag { get; private set; }
 
         [AssignableComponent("Mic")]

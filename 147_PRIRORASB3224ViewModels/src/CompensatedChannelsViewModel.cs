@@ -41,10 +41,10 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// </summary>
         public LedSwitchAssignerControlViewModel ClearAllChannelAttentions => null;
 
-        [AssignableControl("AnySignalClipped", "SB_32_24.DeviceB.AnySignalClipped")]
+        [AssignableControl("AnySignalClipped", "PRIRORA.SB_32_24.CompensatedDeviceParameterId.AnySignalClipped")]
         public LedAssignerControlViewModel AnySignalClipped { get; private set; }
 
-        [AssignableControl("AnyAttentionEngaged", "SB_32_24.DeviceB.AnyAttentionEngaged")]
+        [AssignableControl("AnyAttentionEngaged", "PRIRORA.SB_32_24.CompensatedDeviceParameterId.AnyAttentionEngaged")]
         public LedAssignerControlViewModel AnyAttentionEngaged { get; private set; }
 
         [AssignableComponent("Inputs")]

@@ -19,17 +19,17 @@ namespace PRIRORA.SB_32_24.ViewModels
                 LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
         }
 
-        [AssignableControl("OwnerName", "SB_32_24.DeviceB.OwnerName")]
+        [AssignableControl("OwnerName", "PRIRORA.SB_32_24.CompensatedDeviceParameterId.OwnerName")]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
-        [AssignableControl("LocalOwnership", "SB_32_24.DeviceB.LocalOwnership")]
+        [AssignableControl("LocalOwnership", "PRIRORA.SB_32_24.CompensatedDeviceParameterId.LocalOwnership")]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
         /// <summary>
         /// This scope id adds a ".Switch" suffix, so it stays distinct from the LocalOwnership
         /// control's id.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", "SB_32_24.DeviceB.LocalOwnership.Switch")]
+        [AssignableControl("LocalOwnershipSwitch", "PRIRORA.SB_32_24.CompensatedDeviceParameterId.LocalOwnership.Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
     }
 }

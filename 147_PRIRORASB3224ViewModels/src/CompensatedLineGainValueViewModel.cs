@@ -33,12 +33,12 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// ISelectableRealValue contract.
         /// </summary>
         public RealAssignerControlViewModel SecondaryRealValueViewModel => CompensationGainPoint;
-        [AssignableControl("LineGain", "SB_32_24.CompensatedAnalogueInput.LineGain")]
+        [AssignableControl("LineGain", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.LineGain")]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
         public IHasCompensationSignalClipFlags SignalClipFlags { get; private set; }
-        [AssignableControl("LineGainCompensationPoint", "SB_32_24.CompensatedAnalogueInput.LineGainCompensationPoint")]
+        [AssignableControl("LineGainCompensationPoint", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.LineGainCompensationPoint")]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
-        [AssignableControl("LineGainCompensatingTrim", "SB_32_24.CompensatedAnalogueInput.LineGainCompensatingTrim")]
+        [AssignableControl("LineGainCompensatingTrim", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.LineGainCompensatingTrim")]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         protected override void Dispose(bool disposing)

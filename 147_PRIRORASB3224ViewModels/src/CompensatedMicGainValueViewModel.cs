@@ -54,7 +54,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             get { return CompensationGainPoint; }
         }
 
-        [AssignableControl("MicGain", "SB_32_24.CompensatedAnalogueInput.MicGain")]
+        [AssignableControl("MicGain", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.MicGain")]
         public RealAssignerControlViewModel RealValueViewModel
         {
             get { return realValueViewModel; }
@@ -67,14 +67,14 @@ namespace PRIRORA.SB_32_24.ViewModels
             private set { clipFlags = value; }
         }
 
-        [AssignableControl("MicGainCompensationPoint", "SB_32_24.CompensatedAnalogueInput.MicGainCompensationPoint")]
+        [AssignableControl("MicGainCompensationPoint", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.MicGainCompensationPoint")]
         public RealAssignerControlViewModel CompensationGainPoint
         {
             get { return compensationGainPoint; }
             private set { compensationGainPoint = value; }
         }
 
-        [AssignableControl("MicGainCompensatingTrim", "SB_32_24.CompensatedAnalogueInput.MicGainCompensatingTrim")]
+        [AssignableControl("MicGainCompensatingTrim", "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.MicGainCompensatingTrim")]
         public LabelDisplayViewModel CompensatingTrim
         {
             get { return compensatingTrim; }

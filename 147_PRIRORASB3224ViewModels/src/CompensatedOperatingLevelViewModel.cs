@@ -30,7 +30,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             get { return supportedValues; }
         }
 
-        [AssignableControl("OperatingLevel", "SB_32_24.DeviceB.OperatingLevel")]
+        [AssignableControl("OperatingLevel", "PRIRORA.SB_32_24.CompensatedDeviceParameterId.OperatingLevel")]
         public RealAsIntAssignerControlViewModel Value
         {
             get { return valueControl; }

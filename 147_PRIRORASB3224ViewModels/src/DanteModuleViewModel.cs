@@ -33,7 +33,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             set { number = value; }
         }
 
-        [AssignableControl("IsFitted", "SB_32_24.DanteModule.Fitted")]
+        [AssignableControl("IsFitted", "PRIRORA.SB_32_24.DanteModuleParameterId.Fitted")]
         public LedAssignerControlViewModel IsFitted
         {
             get { return isFitted; }

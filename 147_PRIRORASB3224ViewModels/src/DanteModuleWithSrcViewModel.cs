@@ -35,7 +35,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             set { number = value; }
         }
 
-        [AssignableControl("IsFitted", "SB_32_24.DanteModuleSrc.Fitted")]
+        [AssignableControl("IsFitted", "PRIRORA.SB_32_24.DanteModuleWithSrcParameterId.Fitted")]
         public LedAssignerControlViewModel IsFitted
         {
             get { return isFitted; }
@@ -45,7 +45,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Switch with an LED that reflects and toggles SRC on this module.
         /// </summary>
-        [AssignableControl("SrcEnabled", "SB_32_24.DanteModuleSrc.SrcEnabled")]
+        [AssignableControl("SrcEnabled", "PRIRORA.SB_32_24.DanteModuleWithSrcParameterId.SrcEnabled")]
         public LedSwitchAssignerControlViewModel SrcEnabled
         {
             get { return srcEnabled; }

@@ -33,7 +33,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             });
         }
 
-        [AssignableControl("OwnerName", "SB_32_24.DeviceA.OwnerName")]
+        [AssignableControl("OwnerName", "PRIRORA.SB_32_24.DeviceParameterId.OwnerName")]
         public LabelDisplayViewModel OwnerName
         {
             get { return ownerName; }
@@ -43,14 +43,14 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Local ownership as an OwnershipState value, shown alongside the switch that changes it.
         /// </summary>
-        [AssignableControl("LocalOwnership", "SB_32_24.DeviceA.LocalOwnership")]
+        [AssignableControl("LocalOwnership", "PRIRORA.SB_32_24.DeviceParameterId.LocalOwnership")]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
             get { return localOwnership; }
             private set { localOwnership = value; }
         }
 
-        [AssignableControl("LocalOwnershipSwitch", "SB_32_24.DeviceA.LocalOwnership.Switch")]
+        [AssignableControl("LocalOwnershipSwitch", "PRIRORA.SB_32_24.DeviceParameterId.LocalOwnership.Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
             get { return localOwnershipSwitch; }
@@ -60,7 +60,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Bulk action over the channels that have no owner at present.
         /// </summary>
-        [AssignableControl("OwnAllUnownedChannels", "SB_32_24.DeviceA.OwnAllUnownedChannels")]
+        [AssignableControl("OwnAllUnownedChannels", "PRIRORA.SB_32_24.DeviceParameterId.OwnAllUnownedChannels")]
         public LedSwitchAssignerControlViewModel OwnAllUnownedChannels
         {
             get { return ownAllUnownedChannels; }
@@ -70,7 +70,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Bulk action over every channel, including ones another party owns.
         /// </summary>
-        [AssignableControl("OwnOrTakeAllChannels", "SB_32_24.DeviceA.OwnOrTakeAllChannels")]
+        [AssignableControl("OwnOrTakeAllChannels", "PRIRORA.SB_32_24.DeviceParameterId.OwnOrTakeAllChannels")]
         public LedSwitchAssignerControlViewModel OwnOrTakeAllChannels
         {
             get { return ownOrTakeAllChannels; }
@@ -80,7 +80,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Bulk action that gives up the channels this panel owns.
         /// </summary>
-        [AssignableControl("ReleaseAllOwnedChannels", "SB_32_24.DeviceA.ReleaseAllOwnedChannels")]
+        [AssignableControl("ReleaseAllOwnedChannels", "PRIRORA.SB_32_24.DeviceParameterId.ReleaseAllOwnedChannels")]
         public LedSwitchAssignerControlViewModel ReleaseAllOwnedChannels
         {
             get { return releaseAllOwnedChannels; }

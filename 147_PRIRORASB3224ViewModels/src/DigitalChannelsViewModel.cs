@@ -3,6 +3,7 @@ using System.Linq;
 using PRIRORA.UIFramework;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UIFramework.Assigner;
+using JetBrains.Annotations;
 using PRIRORA.UIFramework.Assigner.Annotations;
 
 namespace PRIRORA.SB_32_24.ViewModels

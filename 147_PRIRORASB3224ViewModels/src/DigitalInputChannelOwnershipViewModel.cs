@@ -23,13 +23,13 @@ namespace PRIRORA.SB_32_24.ViewModels
                 LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
         }
 
-        [AssignableControl("OwnerName", "SB_32_24.DigitalInput.OwnerName")]
+        [AssignableControl("OwnerName", "PRIRORA.SB_32_24.DigitalInputParameterId.OwnerName")]
         public LabelDisplayViewModel OwnerName { get; private set;}
 
-        [AssignableControl("LocalOwnership", "SB_32_24.DigitalInput.LocalOwnership")]
+        [AssignableControl("LocalOwnership", "PRIRORA.SB_32_24.DigitalInputParameterId.LocalOwnership")]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
-        [AssignableControl("LocalOwnershipSwitch", "SB_32_24.DigitalInput.LocalOwnership.Switch")]
+        [AssignableControl("LocalOwnershipSwitch", "PRIRORA.SB_32_24.DigitalInputParameterId.LocalOwnership.Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
     }
 }

@@ -16,7 +16,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         [ScopeIndexSpecifierProperty]
         public int Index { get; set; }
 
-        [AssignableControl("SrcInput", "SB_32_24.ChannelSwitch.SrcInput")]
+        [AssignableControl("SrcInput", "PRIRORA.SB_32_24.ChannelSwitchInputParameterId.SrcInput")]
         public LedSwitchAssignerControlViewModel SrcInput { get; private set; }
 
         public IChannelVm First { get; private set; }

@@ -17,13 +17,13 @@ namespace PRIRORA.SB_32_24.ViewModels
         [ScopeIndexSpecifierProperty]
         public int ChannelNumber { get; set; }
 
-        [AssignableControl("Name", "SB_32_24.DigitalInput.Name")]
+        [AssignableControl("Name", "PRIRORA.SB_32_24.DigitalInputParameterId.Name")]
         public LabelDisplayViewModel Name { get; private set; }
 
-        [AssignableControl("Label", "SB_32_24.DigitalInput.Label")]
+        [AssignableControl("Label", "PRIRORA.SB_32_24.DigitalInputParameterId.Label")]
         public ValueDisplayStringViewModel Label { get; private set; }
 
-        [AssignableControl("ResetLabel", "SB_32_24.DigitalInput.ResetLabel")]
+        [AssignableControl("ResetLabel", "PRIRORA.SB_32_24.DigitalInputParameterId.ResetLabel")]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         /// <summary>
@@ -33,13 +33,13 @@ namespace PRIRORA.SB_32_24.ViewModels
         [AssignableComponent("Ownership")]
         public IOwnership Ownership { get; private set; }
 
-        [AssignableControl("Mute", "SB_32_24.DigitalInput.Mute")]
+        [AssignableControl("Mute", "PRIRORA.SB_32_24.DigitalInputParameterId.Mute")]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-        [AssignableControl("SignalLevel", "SB_32_24.DigitalInput.Level")]
+        [AssignableControl("SignalLevel", "PRIRORA.SB_32_24.DigitalInputParameterId.Level")]
         public MeterViewModel SignalLevel { get; private set; }
 
-        [AssignableControl("SignalLevelClipFlag", "SB_32_24.DigitalInput.SignalClipFlag")]
+        [AssignableControl("SignalLevelClipFlag", "PRIRORA.SB_32_24.DigitalInputParameterId.SignalClipFlag")]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
         /// <summary>

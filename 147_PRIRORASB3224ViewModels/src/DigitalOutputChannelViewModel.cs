@@ -18,22 +18,22 @@ namespace PRIRORA.SB_32_24.ViewModels
         [ScopeIndexSpecifierProperty]
         public int ChannelNumber { get; set; }
 
-        [AssignableControl("Name", "SB_32_24.DigitalOutput.Name")]
+        [AssignableControl("Name", "PRIRORA.SB_32_24.DigitalOutputParameterId.Name")]
         public LabelDisplayViewModel Name { get; private set; }
 
-        [AssignableControl("Label", "SB_32_24.DigitalOutput.Label")]
+        [AssignableControl("Label", "PRIRORA.SB_32_24.DigitalOutputParameterId.Label")]
         public ValueDisplayStringViewModel Label { get; private set; }
 
-        [AssignableControl("ResetLabel", "SB_32_24.DigitalOutput.ResetLabel")]
+        [AssignableControl("ResetLabel", "PRIRORA.SB_32_24.DigitalOutputParameterId.ResetLabel")]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
-        [AssignableControl("Mute", "SB_32_24.DigitalOutput.Mute")]
+        [AssignableControl("Mute", "PRIRORA.SB_32_24.DigitalOutputParameterId.Mute")]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-        [AssignableControl("SignalLevel", "SB_32_24.DigitalOutput.Level")]
+        [AssignableControl("SignalLevel", "PRIRORA.SB_32_24.DigitalOutputParameterId.Level")]
         public MeterViewModel SignalLevel { get; private set; }
 
-        [AssignableControl("SignalLevelClipFlag", "SB_32_24.DigitalOutput.SignalClipFlag")]
+        [AssignableControl("SignalLevelClipFlag", "PRIRORA.SB_32_24.DigitalOutputParameterId.SignalClipFlag")]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
         /// <summary>

@@ -23,27 +23,27 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// </summary>
         public RealAssignerControlViewModel SecondaryRealValueViewModel => CompensationGainPoint;
 
-        [AssignableControl("LineGain", "SB_32_24.AnalogueInput.LineGain")]
+        [AssignableControl("LineGain", "PRIRORA.SB_32_24.AnalogueInputParameterId.LineGain")]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         public IHasCompensationSignalClipFlags SignalClipFlags { get; private set; }
 
-        [AssignableControl("NudgeDecrement", "SB_32_24.AnalogueInput.LineGainCompensationPoint.NudgeDecrement")]
+        [AssignableControl("NudgeDecrement", "PRIRORA.SB_32_24.AnalogueInputParameterId.LineGainCompensationPoint.NudgeDecrement")]
         public LedSwitchAssignerControlViewModel NudgeDecrement { get; private set; }
 
-        [AssignableControl("NudgeIncrement", "SB_32_24.AnalogueInput.LineGainCompensationPoint.NudgeIncrement")]
+        [AssignableControl("NudgeIncrement", "PRIRORA.SB_32_24.AnalogueInputParameterId.LineGainCompensationPoint.NudgeIncrement")]
         public LedSwitchAssignerControlViewModel NudgeIncrement { get; private set; }
 
-        [AssignableControl("TrimLedStatus", "SB_32_24.AnalogueInput.LineGainCompensatingTrim.LedStatus")]
+        [AssignableControl("TrimLedStatus", "PRIRORA.SB_32_24.AnalogueInputParameterId.LineGainCompensatingTrim.LedStatus")]
         public LedAssignerControlViewModel TrimLedStatus { get; private set; }
 
-        [AssignableControl("LineGainCompensationPoint", "SB_32_24.AnalogueInput.LineGainCompensationPoint")]
+        [AssignableControl("LineGainCompensationPoint", "PRIRORA.SB_32_24.AnalogueInputParameterId.LineGainCompensationPoint")]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-        [AssignableControl("ResetLineGainCompensation", "SB_32_24.AnalogueInput.ResetLineGainCompensation")]
+        [AssignableControl("ResetLineGainCompensation", "PRIRORA.SB_32_24.AnalogueInputParameterId.ResetLineGainCompensation")]
         public LedSwitchAssignerControlViewModel CompensationGainReCal { get; private set; }
 
-        [AssignableControl("LineGainCompensatingTrim", "SB_32_24.AnalogueInput.LineGainCompensatingTrim")]
+        [AssignableControl("LineGainCompensatingTrim", "PRIRORA.SB_32_24.AnalogueInputParameterId.LineGainCompensatingTrim")]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         public LineGainValueViewModel(IHasCompensationSignalClipFlags signalClipFlags)

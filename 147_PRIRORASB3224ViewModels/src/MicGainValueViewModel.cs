@@ -1,6 +1,5 @@
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Assigner.ControlViewModels;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UtilsLib;
 using PRIRORA.DraneNo.IODevice.ViewModels.Interfaces;
@@ -47,27 +46,27 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// </summary>
         public RealAssignerControlViewModel SecondaryRealValueViewModel => CompensationGainPoint;
 
-        [AssignableControl("MicGain", "SB_32_24.AnalogueInput.MicGain")]
+        [AssignableControl("MicGain", "PRIRORA.SB_32_24.AnalogueInputParameterId.MicGain")]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         public IHasCompensationSignalClipFlags SignalClipFlags { get; private set; }
 
-        [AssignableControl("NudgeDecrement", "SB_32_24.AnalogueInput.MicGainCompensationPoint.NudgeDecrement")]
+        [AssignableControl("NudgeDecrement", "PRIRORA.SB_32_24.AnalogueInputParameterId.MicGainCompensationPoint.NudgeDecrement")]
         public LedSwitchAssignerControlViewModel NudgeDecrement { get; private set; }
 
-        [AssignableControl("NudgeIncrement", "SB_32_24.AnalogueInput.MicGainCompensationPoint.NudgeIncrement")]
+        [AssignableControl("NudgeIncrement", "PRIRORA.SB_32_24.AnalogueInputParameterId.MicGainCompensationPoint.NudgeIncrement")]
         public LedSwitchAssignerControlViewModel NudgeIncrement { get; private set; }
 
-        [AssignableControl("TrimLedStatus", "SB_32_24.AnalogueInput.MicGainCompensatingTrim.LedStatus")]
+        [AssignableControl("TrimLedStatus", "PRIRORA.SB_32_24.AnalogueInputParameterId.MicGainCompensatingTrim.LedStatus")]
         public LedAssignerControlViewModel TrimLedStatus { get; private set; }
 
-        [AssignableControl("ResetMicGainCompensation", "SB_32_24.AnalogueInput.ResetMicGainCompensation")]
+        [AssignableControl("ResetMicGainCompensation", "PRIRORA.SB_32_24.AnalogueInputParameterId.ResetMicGainCompensation")]
         public LedSwitchAssignerControlViewModel CompensationGainReCal { get; private set; }
 
-        [AssignableControl("MicGainCompensationPoint", "SB_32_24.AnalogueInput.MicGainCompensationPoint")]
+        [AssignableControl("MicGainCompensationPoint", "PRIRORA.SB_32_24.AnalogueInputParameterId.MicGainCompensationPoint")]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-        [AssignableControl("MicGainCompensatingTrim", "SB_32_24.AnalogueInput.MicGainCompensatingTrim")]
+        [AssignableControl("MicGainCompensatingTrim", "PRIRORA.SB_32_24.AnalogueInputParameterId.MicGainCompensatingTrim")]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
         
         protected override void Dispose(bool disposing)

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Assigner.ControlViewModels;
 
 namespace PRIRORA.SB_32_24.ViewModels
 {
@@ -21,7 +20,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         }
         public ReadOnlyObservableCollection<int> SupportedValues => _supportedValues;
 
-        [AssignableControl("OperatingLevel", "SB_32_24.DeviceA.OperatingLevel")]
+        [AssignableControl("OperatingLevel", "PRIRORA.SB_32_24.DeviceParameterId.OperatingLevel")]
         public RealAsIntAssignerControlViewModel Value { get; private set; }
     }
 }

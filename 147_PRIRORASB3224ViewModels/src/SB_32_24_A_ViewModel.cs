@@ -4,13 +4,12 @@ using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Assigner.ControlViewModels;
 using PRIRORA.DraneNo.IODevice.ViewModels.Interfaces.Device;
 
 namespace PRIRORA.SB_32_24.ViewModels
 {
     [DeviceClassification("SB 32.24", false)]
-    [ScopeRegularity(AssignerRegularity.Regular)]
+    [ScopeRegularity(Regularity)]
     [ScopeNamePrefix("NetIoSB3224A.")]
     public class SB_32_24_A_ViewModel
         : SB_32_24_ViewModel, IOwnable, IHasChannels, IHasAesChannels, IHasChannelSwitches,
@@ -62,16 +61,16 @@ namespace PRIRORA.SB_32_24.ViewModels
         [AssignableComponent("ChannelSwitches")]
         public IChannelSwitchesVm ChannelSwitches { get; private set; }
 
-        [AssignableControl("ChannelSwitchesEnabled", "SB_32_24.DeviceA.ChannelSwitchesEnabled")]
+        [AssignableControl("ChannelSwitchesEnabled", "PRIRORA.SB_32_24.DeviceParameterId.ChannelSwitchesEnabled")]
         public LedAssignerControlViewModel ChannelSwitchesEnabled { get; private set; }
 
         [AssignableComponent("DanteModules")]
         public IDanteModulesVm DanteModules { get; private set; }
 
-        [AssignableControl("RecalibrateAll", "SB_32_24.DeviceA.RecalibrateAll")]
+        [AssignableControl("RecalibrateAll", "PRIRORA.SB_32_24.DeviceParameterId.RecalibrateAll")]
         public LedSwitchAssignerControlViewModel RecalibrateAll { get; private set; }
 
-        [AssignableControl("Reset", "SB_32_24.DeviceA.DeviceReset")]
+        [AssignableControl("Reset", "PRIRORA.SB_32_24.DeviceParameterId.DeviceReset")]
         public LedSwitchAssignerControlViewModel Reset { get; private set; }
 
         /// <summary>

@@ -4,13 +4,12 @@ using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Assigner.ControlViewModels;
 using PRIRORA.DraneNo.IODevice.ViewModels.Interfaces.Device;
 
 namespace PRIRORA.SB_32_24.ViewModels
 {
     [DeviceClassification("SB 32.24 B", false)]
-    [ScopeRegularity(AssignerRegularity.Regular)]
+    [ScopeRegularity(Regularity)]
     [ScopeNamePrefix("NetIoSB3224B.")]
     public class SB_32_24_B_ViewModel
         : SB_32_24_ViewModel, IOwnable, IHasChannels, IHasOperatingLevel
@@ -21,7 +20,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// Uses the named base arguments 2, 2 and 1, the same values that the A variant passes by
         /// position.
         /// </summary>
-        private SB_32_24_B_ViewModel(int analogueInputChannelCount) : base(digitalChannelCount: 2, danteTxChannelCount: 2, danteRxChannelCount: 1)
+        private SB_32_24_B_ViewModel(int analogueInputChannelCount) : base(fanCount: 2, psuCount: 2, temperatureSensorCount: 1)
         {
             // Uses the compensated operating level, ownership and channel view models. It has no
             // channel switches, digital channels, network modules, recalibration or reset.

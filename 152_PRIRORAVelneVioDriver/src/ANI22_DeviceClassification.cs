@@ -6,7 +6,6 @@ using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.IODevice;
-using PRIRORA.DraneNo.IODevice.Skinning;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DanteFacade;
 using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Construction;
-using PRIRORA.DraneNo.IODevice.SubHost;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.VelneVio.Driver

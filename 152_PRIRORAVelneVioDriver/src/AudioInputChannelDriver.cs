@@ -93,7 +93,7 @@ namespace PRIRORA.VelneVio.Driver
             parameters.Add(gainSerialParam);
             // Registering the host is what lets the parameter send its command over the serial
             // connection.
-            gainSerialParam.RegisterSerialConnectionHost(SerialConnectionHost);
+            ((ISerialDeviceParameter)gainSerialParam).RegisterSerialConnectionHost(SerialConnectionHost);
             gainSerialParam.Colour = LedColourType.Green;
             gainSerialParam.IsSnapshottable = true;
 
@@ -101,7 +101,7 @@ namespace PRIRORA.VelneVio.Driver
             var phantomPowerSerialParam = new BoolSerialDeviceParameter(this.BuildDeviceParameterContext("PhantomPower"), $"{Number} PHANTOM_PWR_ENABLE", "on", "off");
 
             parameters.Add(phantomPowerSerialParam);
-            phantomPowerSerialParam.RegisterSerialConnectionHost(SerialConnectionHost);
+            ((ISerialDeviceParameter)phantomPowerSerialParam).RegisterSerialConnectionHost(SerialConnectionHost);
             phantomPowerSerialParam.IsSnapshottable = true;
 
             // The propagation policy is set on the whole list before it is attached.

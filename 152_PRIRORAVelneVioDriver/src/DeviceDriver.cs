@@ -99,12 +99,13 @@ namespace PRIRORA.VelneVio.Driver
         }
 
         /// <summary>
-        /// These empty overrides stop the base from building its own parameters. Subclasses build
-        /// theirs themselves.
+        /// Builds each channel's own parameters (nothing else builds a serial device's channel
+        /// parameters); the empty BuildDeviceParameters stops the base from building its own
+        /// parameters. Subclasses build theirs themselves.
         /// </summary>
         protected override void BuildIOParameters()
         {
-
+            this.DanteDeviceIO.ForEach(io => io.BuildParameters(null));
         }
 
         protected override void BuildDeviceParameters()
@@ -119,7 +120,7 @@ namespace PRIRORA.VelneVio.Driver
             base.HandleConnectionStateChanged(isConnected);
         }
 
-        private void OnConnectionAddressChanged(object sender, IONet.ParameterValueUpdatedEventArgs<string> e)
+        private void OnConnectionAddressChanged(object sender, ParameterValueUpdatedEventArgs<string> e)
         {
             HandleConnectionAddressChanged();
         }

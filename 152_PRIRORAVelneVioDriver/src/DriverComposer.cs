@@ -15,8 +15,8 @@ namespace PRIRORA.VelneVio.Driver
         {
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(
                 new ANI22_DeviceDriver.ANI22_DeviceDriverFactory(new ANI22_DeviceClassification()),
-                new ANI4IN_DeviceDriver.ANI4IN_DeviceDriverFactory(new ANI4IN_DeviceClassification()),
-                new ANI4OUT_DeviceDriver.ANI4OUT_DeviceDriverFactory(new ANI4OUT_DeviceClassification()));
+                new ANI4IN_DeviceDriver.FactoryCtr(new ANI4IN_DeviceClassification()),
+                new ANI4OUT_DeviceDriver.FactoryCtr(new ANI4OUT_DeviceClassification()));
         }
     }
 }

@@ -1,7 +1,6 @@
 using DanteFacade;
 using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Construction;
-using PRIRORA.DraneNo.IODevice.SubHost;
 
 namespace PRIRORA.VelneVio.Driver
 {

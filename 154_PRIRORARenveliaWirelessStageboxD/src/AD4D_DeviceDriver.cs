@@ -12,7 +12,7 @@ namespace PRIRORA.RenveliaWirelessStagebox.Driver
     /// Two generic inputs match the receiver's two wireless channels, plus one output; changing
     /// these counts changes how many channel drivers the console expects.
     /// </summary>
-    [DeviceSpecification(exportsGenericInputs: 2, exportsGenericOutputs: 1, exportsMicLines: 0, exportsMicLinks: 0, exportsTalkbackLines: 0, exportsTalkbackLinks: 0, ImplementsPriroraConMonProtocol = false)]
+    [DeviceSpecification(audioInputCount: 2, audioOutputCount: 1, ImplementsPriroraConMonProtocol = false)]
     [DeviceClassification("AD4D", false)]
     public class AD4D_DeviceDriver : AxientDeviceDriver
     {

@@ -12,7 +12,7 @@ namespace PRIRORA.RenveliaWirelessStagebox.Driver
     /// Four generic inputs match the receiver's four wireless channels, plus one output; changing
     /// these counts changes how many channel drivers the console expects.
     /// </summary>
-    [DeviceSpecification(exportsGenericInputs: 4, exportsGenericOutputs: 1, exportsMicLines: 0, exportsMicLinks: 0, exportsTalkbackLines: 0, exportsTalkbackLinks: 0, ImplementsPriroraConMonProtocol = false)]
+    [DeviceSpecification(audioInputCount: 4, audioOutputCount: 1, ImplementsPriroraConMonProtocol = false)]
     [DeviceClassification("AD4Q", false)]
     public class AD4Q_DeviceDriver : AxientDeviceDriver
     {

@@ -7,6 +7,7 @@ using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Parameters;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using PRIRORA.RenveliaWirelessStagebox.Driver.Parameters;
 using PRIRORA.Severity;
 using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Construction;

@@ -7,15 +7,11 @@ using System.Text.RegularExpressions;
 using System.Timers;
 
 using PRIRORA.IODevice;
-using PRIRORA.IODevice.AudioShare;
-using PRIRORA.IODevice.IOConnections;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
-using PRIRORA.IONet.IODeviceFamily;
 using PRIRORA.IONet.Parameters;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.StatusData;
 using PRIRORA.RenveliaDanteDevice;
 using PRIRORA.RenveliaWirelessStagebox.Driver.Construction;
 using PRIRORA.RenveliaWirelessStagebox.Driver.Parameters;
@@ -194,7 +190,7 @@ using PRIRORA.DraneNo.IODevice.Snapshotting;
                 if (res)
                 {
                     // Update local state with new info
-                    var input = GetDeviceIOCollection(SubHostId.Inputs).GetInput((ushort)(channel - 1));
+                    var input = GetDeviceIOCollection(SubHostId.Audio).GetInput((ushort)(channel - 1));
                     if (input != null)
                     {
                         // Inputs of any other driver type are skipped without error.

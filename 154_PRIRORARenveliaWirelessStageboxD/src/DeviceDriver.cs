@@ -4,17 +4,12 @@ using System.Net.Sockets;
 using System.Timers;
 
 using PRIRORA.IODevice;
-using PRIRORA.IODevice.AudioShare;
-using PRIRORA.IODevice.IOConnections;
 using PRIRORA.IODevice.Parameter;
-using PRIRORA.IODevice.Refactoring;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
-using PRIRORA.IONet.IODeviceFamily;
 using PRIRORA.IONet.Parameters;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceFeatures;
-using PRIRORA.NetworkTypes.StatusData;
 using PRIRORA.RenveliaDanteDevice;
 using PRIRORA.RenveliaWirelessStagebox.Driver.Construction;
 using PRIRORA.RenveliaWirelessStagebox.Driver.Parameters;
@@ -23,7 +18,6 @@ using PRIRORA.UtilsLib;
 
 using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Construction;
-using PRIRORA.DraneNo.IODevice.Configuration;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
@@ -96,10 +90,12 @@ namespace PRIRORA.RenveliaWirelessStagebox.Driver
         #region DeviceBase Overrides
 
         /// <summary>
-        /// Left empty so the base type adds no IO parameters of its own.
+        /// Builds each channel's own parameters (nothing else builds a serial device's channel parameters); the
+        /// base type adds no IO parameters of its own.
         /// </summary>
         protected override void BuildIOParameters()
         {
+            this.DanteDeviceIO.ForEach(io => io.BuildParameters(null));
         }
 
         /// <summary>
@@ -127,8 +123,8 @@ namespace PRIRORA.RenveliaWirelessStagebox.Driver
             this.HandleConnectionAddressChanged();
         }
 
-        protected abstract StringDeviceParameter GetConnectionAddressParameter();
-        protected abstract BoolDeviceParameter GetConnectionStatusParameter();
+        protected abstract override StringDeviceParameter GetConnectionAddressParameter();
+        protected abstract override BoolDeviceParameter GetConnectionStatusParameter();
 
                 #region IHostsDeviceParameters Members
 

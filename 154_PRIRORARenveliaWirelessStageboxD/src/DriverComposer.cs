@@ -24,8 +24,8 @@ namespace PRIRORA.RenveliaWirelessStagebox.Driver
             // Each factory is paired with its own classification, which supplies the model id and
             // the default name.
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(
-                new AD4D_DeviceDriver.AspectLoaderPluginEventArgs( new AD4D_DeviceClassification() )
-                , new AD4Q_DeviceDriver.SolutionInvokerPluginEventArgs( new AD4Q_DeviceClassification() )
+                new AD4D_DeviceDriver.Factory( new AD4D_DeviceClassification() )
+                , new AD4Q_DeviceDriver.Factory( new AD4Q_DeviceClassification() )
                 , new ULXD4D_DeviceDriver.DriverFactory( new ULXD4D_DeviceClassification() )
                 , new ULXD4Q_DeviceDriver.DriverFactory( new ULXD4Q_DeviceClassification() )
             );

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DanteFacade;
 
 using PRIRORA.IODevice;
-using PRIRORA.NetworkTypes.StatusData.DeviceVersioning;
 using PRIRORA.UtilsLib;
 
 using PRIRORA.DraneNo.IODevice;

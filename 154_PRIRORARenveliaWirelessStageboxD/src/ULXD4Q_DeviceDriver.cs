@@ -6,8 +6,6 @@ using DanteFacade;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
-using PRIRORA.NetworkTypes.StatusData.DeviceVersioning;
-using PRIRORA.NetworkTypes.StatusData.DigitalMediaActivation;
 using PRIRORA.RenveliaWirelessStagebox.Driver.Parameters;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;

@@ -5,6 +5,8 @@ using PRIRORA.IODevice.Parameter;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Parameters;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using PRIRORA.RenveliaWirelessStagebox.Driver.Parameters;
 using PRIRORA.Severity;
 using PRIRORA.RenveliaWirelessStagebox.Driver;
 using PRIRORA.DraneNo.IODevice;

@@ -4,6 +4,7 @@ using System.Linq;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Severity;
 using PRIRORA.RenveliaWirelessStagebox.Driver;
 using PRIRORA.DraneNo.IODevice;

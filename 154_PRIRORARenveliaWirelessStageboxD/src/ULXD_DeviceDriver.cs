@@ -156,7 +156,7 @@ namespace PRIRORA.RenveliaWirelessStagebox.Driver
 
 				if (hasFormatted)
 				{
-					(GetDeviceIOCollection(SubHostId.Default).GetInput((ushort) (index - 1)) as ULXD_AudioInputChannelDriver)
+					(GetDeviceIOCollection(SubHostId.Audio).GetInput((ushort) (index - 1)) as ULXD_AudioInputChannelDriver)
 						?.UpdateFromMeterData(stringChunks);
 				}
 

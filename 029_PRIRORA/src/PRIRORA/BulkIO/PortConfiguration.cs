@@ -1,5 +1,6 @@
 namespace PRIRORA.BulkIO
 {
+    using System.Linq;
     using NetworkTypes.IODevice;
 
     /// <summary>
@@ -20,6 +21,28 @@ namespace PRIRORA.BulkIO
         public Redundancy Redundancy { get; set; }
 
         public DeviceSettings[] DevicesSettings { get; set; }
+
+        /// <summary>
+        /// Equal when the index, the redundancy and the device settings (each by its own Equals)
+        /// are: 030's port controller tells a changed port by comparing two configurations read at
+        /// different times.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var other = obj as PortConfiguration;
+            return other != null && other.IndexInRange == IndexInRange && other.Redundancy.Equals(Redundancy)
+                && SameItems(other.DevicesSettings, DevicesSettings);
+        }
+
+        public override int GetHashCode()
+        {
+            return IndexInRange;
+        }
+
+        internal static bool SameItems<T>(T[] first, T[] second)
+        {
+            return first == null ? second == null : second != null && first.SequenceEqual(second);
+        }
     }
 
     /// <summary>
@@ -39,5 +62,21 @@ namespace PRIRORA.BulkIO
         public string Name { get; private set; }
 
         public PortConfiguration[] PortConfigurations { get; private set; }
+
+        /// <summary>
+        /// Equal when the index, the name and every port's configuration are (030's card
+        /// controller tells a changed card this way).
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var other = obj as CardConfiguration;
+            return other != null && other.Index == Index && other.Name == Name
+                && PortConfiguration.SameItems(other.PortConfigurations, PortConfigurations);
+        }
+
+        public override int GetHashCode()
+        {
+            return Index;
+        }
     }
 }

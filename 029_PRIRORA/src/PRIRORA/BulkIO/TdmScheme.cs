@@ -13,6 +13,12 @@ namespace PRIRORA.BulkIO
         /// <summary>
         /// Each port's samples are kept together in one contiguous run.
         /// </summary>
-        Block
+        Block,
+
+        /// <summary>
+        /// No scheme: the connector's connections are not rewired on a sample rate change, only
+        /// by explicit calls (030's MadiIoRange gives it by default).
+        /// </summary>
+        None
     }
 }

@@ -136,7 +136,7 @@ namespace BulkIO.GenericControl {
 
 namespace PRIRORA.BulkIO.GenericControl
 {
-	using global::PRIRORA.UtilsLib; using global::PRIRORA.IONet; using global::PRIRORA.Options; using global::PRIRORA.BulkIO; using global::PRIRORA.IODevice; using global::PRIRORA.IONet.GenericControl; using global::PRIRORA.Assigner; using global::PRIRORA.DspIO; using global::PRIRORA.AudioEngine.InputCtrl; using global::PRIRORA.GenericFunction; using global::PRIRORA.GenericFunction.Function; using global::PRIRORA.GenericFunction.AppRegistry; using global::PRIRORA.GenericFunction.LearnMode; using global::PRIRORA.GenericFunction.GenericFunction; using global::PRIRORA.NetworkTypes; using global::PRIRORA.NetworkTypes.Common; using global::PRIRORA.NetworkTypes.AppRegistry; using global::PRIRORA.NetworkTypes.IODevice; using global::PRIRORA.NetworkTypes.IODevice.Memory; using global::PRIRORA.NetworkTypes.IODevice.Common; using global::PRIRORA.IODevice.GenericControl; using global::PRIRORA.UtilsLib.DisplayUtils; using global::PRIRORA.Severity; using global::PRIRORA.UtilsLib.Platform; using global::PRIRORA.UtilsLib.Platform.Composition; using global::TempestUtils.StatusDisplay; using global::System.ComponentModel.Composition;
+	using global::PRIRORA.UtilsLib; using global::PRIRORA.IONet; using global::Options; using global::PRIRORA.BulkIO; using global::PRIRORA.IODevice; using global::PRIRORA.IONet.GenericControl; using global::PRIRORA.DspIO; using global::PRIRORA.NetworkTypes; using global::PRIRORA.NetworkTypes.IODevice; using global::PRIRORA.IODevice.GenericControl; using global::PRIRORA.Severity; using global::PRIRORA.UtilsLib.Platform; using global::PRIRORA.UtilsLib.Platform.Composition; using global::System.ComponentModel.Composition;
 	using global::PRIRORA.BulkIO.GenericControl.Functions;
 	
 	public abstract class Controller
@@ -290,18 +290,18 @@ namespace PRIRORA.BulkIO.GenericControl
 			new HardwareIsFittedAssignerFunction(new FunctionId(FunctionNamePrefix + "CardIsFitted", regularity, index, 0), this.MadiPortRangeDriver);
 			foreach (RedundantMadiPortPairDriver redundantMadiPortPairDriver in this.MadiPortRangeDriver.RedundantMadiPortPairs)
 			{
-				new global::BulkIO.GenericControl.EditorSet(regularity, index, redundantMadiPortPairDriver, FunctionNamePrefix);
+				new global::BulkIO.GenericControl.RedundantPairStatusFunction(regularity, index, redundantMadiPortPairDriver, FunctionNamePrefix);
 			}
 			foreach (MadiPortController madiPortController in this.AllMadiPortControllers)
 			{
-				madiPortController.InitControl();
+				madiPortController.MakeRootsSetable();
 			}
 			MadiPortController[] allMadiPortControllers = this.AllMadiPortControllers.ToArray<MadiPortController>();
 			// The tree node is resolved only when the combined number of primary and secondary
 			// controllers is even; with an odd count this step is skipped.
 			if (allMadiPortControllers.Length % 2 == 0)
 			{
-				global::BulkIO.GenericControl.VectorProvider.ResolveTreeNode(allMadiPortControllers);
+				global::BulkIO.GenericControl.RedundancyEnabledStateFunctionFactory.LinkMainAndBackupFunctions(allMadiPortControllers);
 			}
 			// Both the reference and the last read snapshot start from the same configuration, so
 			// DataChanged is false straight after initialisation.

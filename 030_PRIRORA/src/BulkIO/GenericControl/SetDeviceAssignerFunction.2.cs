@@ -5,10 +5,12 @@ using PRIRORA.BulkIO;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using IODevice = PRIRORA.NetworkTypes.IODevice;
 
 namespace BulkIO.GenericControl
 {
+    using IODevice = PRIRORA.NetworkTypes.IODevice;
+    using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
+
     internal sealed class SetDeviceAssignerFunction : AssignerFunction
     {
         /// <summary>

@@ -17,7 +17,7 @@ namespace DanteHC.Driver
     /// Shared driver for both models: wires the sync switch to the DHCP sub-host and gives
     /// ownership macros the control-owned IO.
     /// </summary>
-    internal abstract class DanteHcDeviceDriverBase : PriroraDanteDeviceDriver, IOwnable
+    internal abstract partial class DanteHcDeviceDriverBase : PriroraDanteDeviceDriver, IOwnable
     {
         private LocalOwnershipEnforcer localOwnershipEnforcer;
 
@@ -83,13 +83,13 @@ namespace DanteHC.Driver
             }
         }
         /// <summary>
-        /// Every non-null macro gets the ownership contexts of all IO in the DanteCtl domain; if
+        /// Every non-null macro gets the ownership contexts of all IO in the Gpo domain; if
         /// none match, each gets an empty array.
         /// </summary>
         private void RegisterOwnershipContexts()
         {
             var ownershipMacroDeviceParameters = new[] { gpiDisableMacroParameter, gpiEnableMacroParameter, gpiDisableOrOnMacroParameter }.WhereNotNull().ToArray();
-            IOwnershipContext[] ownershipContexts = this.DanteDeviceIO.Where(io => io.OwnershipDomainId == DomainId.DanteCtl).OfType<IOwnable>().Select(ownable => ownable.OwnershipContext).ToArray();
+            IOwnershipContext[] ownershipContexts = this.DanteDeviceIO.Where(io => io.OwnershipDomainId == DomainId.Gpo).OfType<IOwnable>().Select(ownable => ownable.OwnershipContext).ToArray();
             foreach (OwnershipMacroDeviceParameter ownershipMacroDeviceParameter in ownershipMacroDeviceParameters)
             {
                 ownershipMacroDeviceParameter.RegisterOwnershipContexts(ownershipContexts);

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using PRIRORA.DanteFacade;
+using DanteFacade;
 
 namespace DanteHC.Driver
 {

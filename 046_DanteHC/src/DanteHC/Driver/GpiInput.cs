@@ -14,7 +14,7 @@ namespace DanteHC.Driver
     /// <summary>
     /// GPI input channel, built as a source at the given slot and index.
     /// </summary>
-    internal sealed class GpiInput : DanteDeviceIO
+    internal sealed partial class GpiInput : DanteDeviceIO
     {
         private static readonly SeverityTraceSource traceSource = new("DanteHC.Driver.GpiInput");
 

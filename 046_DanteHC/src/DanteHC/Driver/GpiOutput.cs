@@ -15,10 +15,10 @@ using PRIRORA.UtilsLib;
 namespace DanteHC.Driver
 {
     /// <summary>
-    /// GPI output channel, built as a sink; it is owned in the DanteCtl domain and can be
+    /// GPI output channel, built as a destination; it is owned in the Gpo domain and can be
     /// snapshotted.
     /// </summary>
-    internal sealed class GpiOutput : DanteDeviceIO, IOwnable, ISnapshottable<GpiOutputParameterId>
+    internal sealed partial class GpiOutput : DanteDeviceIO, IOwnable, ISnapshottable<GpiOutputParameterId>
     {
         private static readonly SeverityTraceSource traceSource = new("DanteHC.Driver.GpiOutput");
 
@@ -28,7 +28,7 @@ namespace DanteHC.Driver
 
         private EnumeratedParametersCollection<GpiOutputParameterId> gpiOutputParameters;
 
-        public GpiOutput(Slot slot, int i) : base(new GpiChannelDomainsBuilder(slot, i, IoStyle.Sink))
+        public GpiOutput(Slot slot, int i) : base(new GpiChannelDomainsBuilder(slot, i, IoStyle.Destination))
         {
         }
 
@@ -67,7 +67,7 @@ namespace DanteHC.Driver
         /// <summary>
         /// This domain is what makes RegisterOwnershipContexts include the output in the macros.
         /// </summary>
-        public override DomainId? OwnershipDomainId => DomainId.DanteCtl;
+        public override DomainId? OwnershipDomainId => DomainId.Gpo;
 
         protected override void Dispose(bool disposing)
         {

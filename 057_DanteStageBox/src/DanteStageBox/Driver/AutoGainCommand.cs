@@ -26,9 +26,9 @@ namespace DanteStageBox.Driver
 
 		AutomatedGainChangeProgramme programme;
 
-		IEnumerable<MenuTablePluginEventArgs> StageBoxes
+		IEnumerable<UncompensatedDeviceDriverBase> StageBoxes
 		{
-			get { return DanteDevicesHost.Instance.HostedDevices.OfType<MenuTablePluginEventArgs>(); }
+			get { return DanteDevicesHost.Instance.HostedDevices.OfType<UncompensatedDeviceDriverBase>(); }
 		}
 
 		public void AddToLevel(CmdLevel level)
@@ -102,7 +102,7 @@ namespace DanteStageBox.Driver
 			Console.WriteLine("Programme stopped.");
 		}
 
-		MenuTablePluginEventArgs[] GetDevices(UserArgumentValues args)
+		UncompensatedDeviceDriverBase[] GetDevices(UserArgumentValues args)
 		{
 			string deviceNames;
 			// With no device list, every hosted stage box is used.
@@ -123,6 +123,6 @@ namespace DanteStageBox.Driver
 			return splitDeviceNames.Select(FindDevice).WhereNotNull().ToArray();
 		}
 
-		MenuTablePluginEventArgs FindDevice(string name) { return StageBoxes.FirstOrDefault(device => device.Name == name); }
+		UncompensatedDeviceDriverBase FindDevice(string name) { return StageBoxes.FirstOrDefault(device => device.Name == name); }
 	}
 }

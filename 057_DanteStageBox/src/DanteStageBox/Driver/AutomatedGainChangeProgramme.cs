@@ -14,7 +14,7 @@ namespace DanteStageBox.Driver
 	{
 		static readonly SeverityTraceSource trace = new SeverityTraceSource(nameof(AutomatedGainChangeProgramme));
 		public const uint SampleDuration = 1000; // Sample duration of 1s.
-		readonly MenuTablePluginEventArgs[] devices;
+		readonly UncompensatedDeviceDriverBase[] devices;
 		float lowGain;
 		readonly Timer timer;
 
@@ -26,7 +26,7 @@ namespace DanteStageBox.Driver
 
 		volatile bool disposed;
 
-		public AutomatedGainChangeProgramme(System.Collections.Generic.IEnumerable<MenuTablePluginEventArgs> devices)
+		public AutomatedGainChangeProgramme(System.Collections.Generic.IEnumerable<UncompensatedDeviceDriverBase> devices)
 		{
 			PriroraAssert.Assert(devices != null);
 			PriroraAssert.Assert(PriroraAssert.ForAll(devices, item => item != null));

@@ -52,14 +52,13 @@ namespace DanteStageBox.Driver
 
             switch (filter.ioFamilyProfile.IoStyle)
             {
-                // Paired network receive and transmit channels are not built here, so such a
-                // profile is rejected.
-                case IoStyle.NetRxTxPairs:
+                // A profile with no style is rejected.
+                case IoStyle.None:
                     throw new ArgumentException();
                 case IoStyle.Input:
-                    return Enumerable.Range(1, (int)InputCount).Select<int, AddinListPluginEventArgs>(filter.CreateInput).ToArray<DeviceIO>();
+                    return Enumerable.Range(1, (int)InputCount).Select<int, GpiInput>(filter.CreateInput).ToArray<DeviceIO>();
                 case IoStyle.Output:
-                    return Enumerable.Range(1, (int)OutputCount).Select<int, GroupSerializerPluginEventArgs>(filter.CreateOutput).ToArray<DeviceIO>();
+                    return Enumerable.Range(1, (int)OutputCount).Select<int, GpiOutput>(filter.CreateOutput).ToArray<DeviceIO>();
                 default:
                     // Any other style is outside what this builder knows and is rejected.
                     throw new ArgumentOutOfRangeException();
@@ -73,14 +72,14 @@ namespace DanteStageBox.Driver
         {
             public IoFamilyProfile ioFamilyProfile;
 
-            internal AddinListPluginEventArgs CreateInput(int channelNumber)
+            internal GpiInput CreateInput(int channelNumber)
             {
-                return new AddinListPluginEventArgs(ioFamilyProfile.Slot, channelNumber);
+                return new GpiInput(ioFamilyProfile.Slot, channelNumber);
             }
 
-            internal GroupSerializerPluginEventArgs CreateOutput(int channelNumber)
+            internal GpiOutput CreateOutput(int channelNumber)
             {
-                return new GroupSerializerPluginEventArgs(ioFamilyProfile.Slot, channelNumber);
+                return new GpiOutput(ioFamilyProfile.Slot, channelNumber);
             }
         }
     }

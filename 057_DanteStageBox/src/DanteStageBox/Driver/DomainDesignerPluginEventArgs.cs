@@ -22,7 +22,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Analogue input channel driver. 
     /// </summary>
-    internal sealed class DomainDesignerPluginEventArgs : OptionsDesignerPluginEventArgs, IOwnable, AddinTablePluginEventArgs, ISnapshottable<AnalogueInputParameterId>, ISnapshottable
+    internal sealed partial class DomainDesignerPluginEventArgs : OptionsDesignerPluginEventArgs, IOwnable, AddinTablePluginEventArgs, ISnapshottable<AnalogueInputParameterId>, ISnapshottable
     {
         #region Construction
 
@@ -202,10 +202,9 @@ namespace DanteStageBox.Driver
         /// <inheritdoc />
         Dictionary<Object, Object> ISnapshottable.TakeSnapshot()
         {
-            // This forwards to the generic interface so both snapshot interfaces share one
-            // implementation. The cast is needed because the generic members are reachable only
-            // through that interface.
-            return ((ISnapshottable<AnalogueInputParameterId>)this).TakeSnapshot();
+            // This forwards to the generic interface's snapshot extension so both snapshot
+            // interfaces share one implementation.
+            return DraneNoIoDeviceSnapshottingExtensions.TakeSnapshot<AnalogueInputParameterId>(this);
         }
 
         /// <summary>
@@ -215,7 +214,7 @@ namespace DanteStageBox.Driver
 		Boolean ISnapshottable.ApplySnapshot(Snapshot slot)
         {
             // This delegates to the generic implementation, in the same way as taking a snapshot.
-            return ((ISnapshottable<AnalogueInputParameterId>)this).ApplySnapshot(slot);
+            return DraneNoIoDeviceSnapshottingExtensions.ApplySnapshot<AnalogueInputParameterId>(this, slot);
         }
 
         #endregion
@@ -278,7 +277,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// Gets analogue input configuration parameter.
         /// </summary>
-        public EnumDeviceParameter<AnalogueInputMode> CheckDriveAndDeleteImage
+        public PRIRORA.DraneNo.IODevice.Control.EnumDeviceParameter<AnalogueInputMode> CheckDriveAndDeleteImage
         {
             get { return m_analogueInputMode; }
         }

@@ -13,7 +13,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// GPI input for a slot; only the name prefix, builder and trace source are specific to it.
     /// </summary>
-    internal sealed class GpiInput : DanteDeviceIO
+    internal sealed partial class GpiInput : DanteDeviceIO
     {
         private IBuildsPriroraConMonDeviceParameters priroraConMonDeviceParametersBuilder;
 

@@ -18,7 +18,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// GPI output that can be owned locally and snapshotted through its GpiOutputParameterId set.
     /// </summary>
-    internal sealed class GpiOutput : DanteDeviceIO, IOwnable, ISnapshottable<GpiOutputParameterId>, ISnapshottable
+    internal sealed partial class GpiOutput : DanteDeviceIO, IOwnable, ISnapshottable<GpiOutputParameterId>, ISnapshottable
     {
         private IBuildsPriroraConMonDeviceParameters priroraConMonDeviceParametersBuilder;
 
@@ -50,9 +50,9 @@ namespace DanteStageBox.Driver
         public override SeverityTraceSource Trace => traceSource;
 
         /// <summary>
-        /// Ownership is kept in the IO domain.
+        /// Ownership is kept in the GPO domain.
         /// </summary>
-        public override DomainId? OwnershipDomainId => DomainId.Io;
+        public override DomainId? OwnershipDomainId => DomainId.Gpo;
 
         /// <summary>
         /// Disposes the enforcer, then always calls base disposal through finally, even if the

@@ -20,7 +20,7 @@ namespace DanteStageBox.Driver
 		#region Hardware presence
 
 		/// <inheritdoc />
-		public sealed override DomainId? OwnershipDomainId => DomainId.Preset;
+		public sealed override DomainId? OwnershipDomainId => DomainId.AnalogueInputChannel;
 		#endregion
 	} // class OptionsDesignerPluginEventArgs
 } // namespace DanteStageBox.Driver

@@ -11,10 +11,10 @@ namespace DanteStageBox.Driver
 	{
 		/// <summary>
 		/// Collects the ownership contexts of channels whose ownership domain equals domainId,
-		/// which defaults to Client1. The same set is registered with every ownership parameter,
+		/// which defaults to AnalogueInputChannel. The same set is registered with every ownership parameter,
 		/// and channels without a domain are skipped.
 		/// </summary>
-		public static void RegisterOwnedContexts(this MenuTablePluginEventArgs driver, OwnershipMacroDeviceParameter[] ownershipParameters, DomainId domainId = DomainId.Client1)
+		public static void RegisterOwnedContexts(this UncompensatedDeviceDriverBase driver, OwnershipMacroDeviceParameter[] ownershipParameters, DomainId domainId = DomainId.AnalogueInputChannel)
 		{
 			var ownernshipDomainId = domainId;
 			var ownedItems = driver.DanteDeviceIO

@@ -23,7 +23,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Analogue output channel that supports snapshots of its AnalogueOutputParameterId set.
     /// </summary>
-    internal sealed class PaneSitePluginEventArgs : AudioOutputChannel, ISnapshottable<AnalogueOutputParameterId>, ISnapshottable
+    internal sealed partial class PaneSitePluginEventArgs : AudioOutputChannel, ISnapshottable<AnalogueOutputParameterId>, ISnapshottable
     {
         private IBuildsPriroraConMonDeviceParameters priroraConMonDeviceParametersBuilder;
 

@@ -6,6 +6,7 @@ using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.IODevice;
 using PRIRORA.DraneNo;
 using PRIRORA.DraneNo.IODevice.Construction;
+using PRIRORA.DanteStageBox.Driver;
 
 namespace DanteStageBox.Driver
 {
@@ -18,15 +19,15 @@ namespace DanteStageBox.Driver
 		public override DeviceIO[] BuildDeviceIO(IoFamilyProfile ioFamilyProfile)
 		{
 			var slot = ioFamilyProfile.Slot;
-			// Only RxAndTx builds channels, numbered from 1 up to InputCount within channelRanges.
-			// TxOnly yields none, and NoIo is rejected.
+			// Only the Output profile (the device's transmitted channels) builds channels, numbered
+			// from 1 up to InputCount within channelRanges; Input yields none, and None is rejected.
 			switch (ioFamilyProfile.IoStyle)
 			{
-				case IoStyle.NoIo:
+				case IoStyle.None:
 					throw new ArgumentException();
-				case IoStyle.RxAndTx:
-					return PartitionSettingsPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, InputCount, channelRanges).ToArray();
-				case IoStyle.TxOnly:
+				case IoStyle.Output:
+					return CompensatedInputChannelDriver.createArray(slot, InputCount, channelRanges).ToArray();
+				case IoStyle.Input:
 					return new DeviceIO[0];
 				default:
 					throw new ArgumentOutOfRangeException();

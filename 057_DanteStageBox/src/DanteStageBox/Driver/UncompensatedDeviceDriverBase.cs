@@ -21,7 +21,7 @@ using PRIRORA.UtilsLib;
 
 namespace DanteStageBox.Driver
 {
-    internal abstract class UncompensatedDeviceDriverBase : StageBoxDeviceDriverBase, IProvidesAnalogueGainConditioning, IHasRecalibrateAllParameter
+    internal abstract partial class UncompensatedDeviceDriverBase : DeviceDriver, IProvidesAnalogueGainConditioning, IHasRecalibrateAllParameter
     {
         private DeviceIOCollection? _deviceIoCollection;
         private List<DeviceParameter?>? _deviceIoParameters;
@@ -60,7 +60,7 @@ namespace DanteStageBox.Driver
 
         protected override DeviceIOBuilder GetGpiChannelsBuilder()
         {
-            return new GpiChannelsBuilder()
+            return new DatabaseProviderPluginEventArgs()
             {
                 InputCount = DeviceSpecificationAttribute.GetValue(this, ds => ds.GpiInputCount),
                 OutputCount = DeviceSpecificationAttribute.GetValue(this, ds => ds.GpiOutputCount),
@@ -69,7 +69,7 @@ namespace DanteStageBox.Driver
 
         protected override DeviceIOBuilder GetDiagnosticEventsBuilder()
         {
-            return new DiagnosticEventsBuilder();
+            return new StageBoxDiagnosticEventsBuilder();
         }
 
         public override IBuildsPriroraConMonDeviceParameters GetPriroraConMonDeviceParametersBuilder()
@@ -84,10 +84,10 @@ namespace DanteStageBox.Driver
         /// </summary>
         protected override void HandleBuiltAndRegisteredIO()
         {
-            // Inputs are cast to AnalogueInput here and to MicInputChannel below, so every input
-            // built for the audio-streaming host must be both types or the cast throws when
+            // Inputs are cast to AddinTablePluginEventArgs here and to DomainDesignerPluginEventArgs
+            // below, so every input built for the audio host must be both types or the cast throws when
             // enumerated.
-            AnalogueInputRegistration.Register(_deviceIoCollection!.Inputs.Cast<AnalogueInput>(), this);
+            AssistantHelperPluginEventArgs.UncheckDockingPane(_deviceIoCollection!.Inputs.Cast<AddinTablePluginEventArgs>(), this);
             RegisterClipSwitches();
             // Subscribes to each input's mic mode so the recalibrate-all group is rebuilt on every
             // mode change.
@@ -97,7 +97,7 @@ namespace DanteStageBox.Driver
 
             // Macros never assigned stay null and are dropped here, so a model may register only
             // some or none of them.
-            var inputOwnershipMacros = EnumerableExtensions
+            var inputOwnershipMacros = PRIRORA.UtilsLib.EnumerableExtensions
                 .WhereNotNull(new[]
                         {
                             _setPreampGain,
@@ -106,11 +106,11 @@ namespace DanteStageBox.Driver
                         }
                     )
                 .ToArray();
-            // Input macros go to the input domain and output macros to the output domain; a macro
+            // Input macros go to the analogue input domain and output macros to the GPO domain; a macro
             // in the wrong array would be tied to the wrong domain.
-            OwnershipMacroRegistration.Register(this, inputOwnershipMacros, DomainId.Input);
+            OwnershipExtensions.RegisterOwnedContexts(this, inputOwnershipMacros, DomainId.AnalogueInputChannel);
 
-            var outputOwnershipMacros = EnumerableExtensions
+            var outputOwnershipMacros = PRIRORA.UtilsLib.EnumerableExtensions
                 .WhereNotNull(new[]
                         {
                             _setSignalGain,
@@ -119,7 +119,7 @@ namespace DanteStageBox.Driver
                         }
                     )
                 .ToArray();
-            OwnershipMacroRegistration.Register(this, outputOwnershipMacros, DomainId.Output);
+            OwnershipExtensions.RegisterOwnedContexts(this, outputOwnershipMacros, DomainId.Gpo);
 
             base.HandleBuiltAndRegisteredIO();
         }
@@ -128,7 +128,7 @@ namespace DanteStageBox.Driver
         {
             // Must be set before the base builds parameters, because the registration steps later
             // read this collection without a null check.
-            _deviceIoCollection = GetDeviceIOCollection(SubHostId.AudioStreaming);
+            _deviceIoCollection = GetDeviceIOCollection(SubHostId.Audio);
             base.BuildIOParameters();
         }
 
@@ -155,8 +155,8 @@ namespace DanteStageBox.Driver
             var parameters = Enumerables
                 .Flatten<BoolDeviceParameter<bool>>(new IEnumerable<BoolDeviceParameter<bool>>[]
                         {
-                            _deviceIoCollection!.Inputs.Cast<MicInputChannel>().Select(m => m.ClipParameter),
-                            _deviceIoCollection.Outputs.Cast<LineOutputChannel>().Select(l => l.ClipParameter),
+                            _deviceIoCollection!.Inputs.Cast<DomainDesignerPluginEventArgs>().Select(m => m.JoinWindowAndDeleteImage),
+                            _deviceIoCollection.Outputs.Cast<PaneSitePluginEventArgs>().Select(l => l.JoinWindowAndDeleteImage),
                         }
                     )
                 .ToArray();
@@ -169,8 +169,8 @@ namespace DanteStageBox.Driver
         {
             RegisterGainCompensationResetSwitches();
             foreach (var micMode in Enumerables
-                .Flatten<EnumDeviceParameter<AnalogueInputMode>>(new IEnumerable<EnumDeviceParameter<AnalogueInputMode>>[]
-                        { _deviceIoCollection!.Inputs.Cast<MicInputChannel>().Select(mic => mic.MicModeParameter) }
+                .Flatten<PRIRORA.DraneNo.IODevice.Control.EnumDeviceParameter<AnalogueInputMode>>(new IEnumerable<PRIRORA.DraneNo.IODevice.Control.EnumDeviceParameter<AnalogueInputMode>>[]
+                        { _deviceIoCollection!.Inputs.Cast<DomainDesignerPluginEventArgs>().Select(mic => mic.CheckDriveAndDeleteImage) }
                 )
                 .ToArray())
             {
@@ -192,7 +192,7 @@ namespace DanteStageBox.Driver
             var resetSwitches = Enumerables
                 .Flatten<ResetGainCompensationDeviceParameter>(new IEnumerable<ResetGainCompensationDeviceParameter>[]
                         {
-                            _deviceIoCollection!.Inputs.Cast<MicInputChannel>().Select(m => m.GainCompensationResetParameter)
+                            _deviceIoCollection!.Inputs.Cast<DomainDesignerPluginEventArgs>().Select(m => m.GenerateMenuAndDeleteImage)
                         }
                     )
                 .ToArray();
@@ -212,8 +212,8 @@ namespace DanteStageBox.Driver
             var switches = Enumerables
                 .Flatten<BoolDeviceParameter<bool>>(new IEnumerable<BoolDeviceParameter<bool>>[]
                         {
-                            deviceIoCollection.Inputs.Cast<MicInputChannel>().SelectMany(m => m.OverloadSwitches),
-                            deviceIoCollection.Outputs.Cast<LineOutputChannel>().Select(l => ((AudioChannel)l).SignalOverloadFlagParameter),
+                            deviceIoCollection.Inputs.Cast<DomainDesignerPluginEventArgs>().SelectMany(m => m.EditVectorAndDeleteImage),
+                            deviceIoCollection.Outputs.Cast<PaneSitePluginEventArgs>().Select(l => ((AudioChannel)l).SignalOverloadFlagParameter),
                         }
                     )
                 .ToArray();
@@ -223,7 +223,7 @@ namespace DanteStageBox.Driver
 
         public void RegisterSnapshotRecallSwitches(DeviceIOCollection deviceIoCollection)
         {
-            var switches = deviceIoCollection.Inputs.Cast<MicInputChannel>().SelectMany(m => m.SnapshotRecallSwitches).ToArray();
+            var switches = deviceIoCollection.Inputs.Cast<DomainDesignerPluginEventArgs>().SelectMany(m => m.RebuildBitmapAndDeleteImage).ToArray();
 
             _recallCurrentSnapshot!.RegisterSwitchParameters(switches);
         }
@@ -241,7 +241,7 @@ namespace DanteStageBox.Driver
 
         protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
         {
-            return new AudioChannelsBuilder();
+            return new StageBoxChannelBuilder();
         }
     }
 

@@ -20,7 +20,7 @@ namespace DanteStageBox.Driver
     /// </summary>
     [DeviceClassification("8 I/O Dante Stage Box", false)]
     [StageBoxDeviceContracts]
-    [StageBoxSpecification(channelsIn: 8, channelsOut: 8, gpiIn: 4, gpiOut: 4)]
+    [StageBoxSpecification(audioInputCount: 8, audioOutputCount: 8, gpiInputCount: 4, gpiOutputCount: 4)]
     internal sealed class UncompensatedEightInOutDeviceDriver : UncompensatedDeviceDriverBase
     {
         public const ushort NumMics = 8;
@@ -55,7 +55,7 @@ namespace DanteStageBox.Driver
         /// Unlike the compensated exporters, this one does not override Dante device id conversion
         /// and keeps the base behaviour.
         /// </summary>
-        internal sealed class Exporter : DeviceDriverExporter<UncompensatedEightInOutDeviceDriver>
+        internal sealed class Exporter : WindowTypePluginEventArgs<UncompensatedEightInOutDeviceDriver>
         {
             public Exporter(UncompensatedEightInOutClassification classification)
                 : base(classification)

@@ -15,7 +15,7 @@ namespace DanteStageBox.Driver
     [StageBoxDeviceContracts]
     [DeviceClassification("16 In Dante Stage Box", false)]
     [StageBoxSpecification(ModelNumber, 0, 4, 4)]
-    sealed class UncompensatedSixteenInDeviceDriver : MenuTablePluginEventArgs
+    sealed class UncompensatedSixteenInDeviceDriver : UncompensatedDeviceDriverBase
     {
         public const ushort ModelNumber = 16;
 

@@ -35,7 +35,14 @@ namespace PRIRORA.IODevice
             /// <summary>
             /// Indicates to remove devices regardless of status
             /// </summary>
-            Force
+            Force,
+
+            // The names the MADI port controls (030) give the same two policies: clearing a port's
+            // snapshot data keeps its online auto-detected devices, clearing all its devices
+            // cleans them out, and the SetDevice function clears a device even if initialised.
+            KeepDevice = Try,
+            CleanDevice = Force,
+            EvenIfInitialised = Force
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace MixedFormatStageBox.Driver
         protected override IEnumerable<DigitalInputChannelDriver> BuildInputChannels(Slot slot)
         {
             // The 1 is passed as the starting number for the input channels.
-            return DigitalInputChannelDriver.CreateChannels(slot, 1, InputCount);
+            return DigitalInputChannelDriver.CreateForSlot(slot, 1, InputCount);
         }
 
         protected override IEnumerable<DigitalOutputChannelDriver> BuildOutputChannels(Slot slot)

@@ -26,25 +26,25 @@ namespace MixedFormatStageBox.Driver
         {
             // Input numbers start at 1, so InputsWithMic must list 1-based numbers.
             return Enumerable.Range(1, InputCount)
-                .SelectMany(
+                .SelectMany<int, DanteDeviceIO>(
                     _ =>
                     {
                         // A null InputsWithMic means no input has a mic.
                         if (InputsWithMic != null && Array.Exists(InputsWithMic, c => c == (ushort)_))
                         {
                             // This input has a mic.
-                            return AnalogueInputWithMicChannelDriver.CreateChannels(slot, 1, (UInt16)_);
+                            return AnalogueInputWithMicChannelDriver.AddAndAddress(slot, 1, (UInt16)_);
                         }
                         else if (LineOnlyInputsHaveGain)
                         {
                             // This input is line only
-                            return AnalogueInputWithLineGainChannelDriver.CreateChannels(slot, 1, (UInt16)_);
+                            return AnalogueInputWithLineGainChannelDriver.AddAndAddress(slot, 1, (UInt16)_);
 
                         }
                         else
                         {
                             // This input has no gain control
-                            return AnalogueInputChannelDriver.CreateChannels(slot, 1, (UInt16)_);
+                            return AnalogueInputChannelDriver.AddAndAddress(slot, 1, (UInt16)_);
                         }
 
                     })
@@ -53,7 +53,7 @@ namespace MixedFormatStageBox.Driver
 
         protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)
         {
-            return AnalogueOutputChannelDriver.CreateChannels(slot, OutputCount);
+            return AnalogueOutputChannelDriver.AddAndAddress(slot, OutputCount);
         }
     }
 }

@@ -16,6 +16,7 @@ using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -41,7 +42,7 @@ namespace MixedFormatStageBox.Driver
         }
 
         private AnalogueInputChannelDriver(Slot slot, int subIndex)
-            : base(new AudioChannelDomainsBuilder(slot, subIndex))
+            : base(new AudioChannelDomainsBuilder(slot, subIndex, 1, IoStyle.Input))
         {
         }
 
@@ -100,6 +101,30 @@ namespace MixedFormatStageBox.Driver
             get { return new BoolDeviceParameter<Boolean>[] { _signalPresentParameter, _overloadLatchParameter }; }
         }
 
+        /// <summary>
+        /// Builds the channel's parameters (<see cref="AnalogueInputParameterId"/>): its clip flags on its
+        /// level, and its own ownership of the parameters subject to it.
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = _snapshotParams = ParameterRangeBuilder.Instance.BuildParameters<AnalogueInputParameterId>(this);
+            _nameParameter = (StringDeviceParameter)parameters[AnalogueInputParameterId.Name];
+            _labelParameter = (StringDeviceParameter)parameters[AnalogueInputParameterId.Label];
+            MeterSlotParameter = (MeterSlotDeviceParameter)parameters[AnalogueInputParameterId.Level];
+            SignalOverloadFlagParameter = _signalPresentParameter = (SignalOverloadFlagDeviceParameter)parameters[AnalogueInputParameterId.LevelClipFlag];
+            _signalPresentParameter.MeterSlotParameter = MeterSlotParameter;
+            _overloadLatchParameter = (LatchingFlagDeviceParameter)parameters[AnalogueInputParameterId.SignalClipFlag];
+            _ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<AnalogueInputParameterId>(
+                (LocalOwnershipStateDeviceParameter)parameters[AnalogueInputParameterId.LocalOwnership], NetDomains, id => parameters[id]));
+            _paramsBuilder = new PriroraConMonDeviceChannelParametersBuilder<AnalogueInputParameterId>(parameters, Number, OwnershipDomainId);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
+        }
+
         public override SeverityTraceSource Trace
         {
             get { return _trace; }
@@ -108,7 +133,7 @@ namespace MixedFormatStageBox.Driver
         public override DomainId? OwnershipDomainId
         {
             // Every channel of this type reports the same fixed ownership domain.
-            get { return DomainId.DanteController; }
+            get { return DomainId.AnalogueInputChannel; }
         }
 
         protected override void Dispose(Boolean disposing)

@@ -16,6 +16,7 @@ using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -41,7 +42,7 @@ namespace MixedFormatStageBox.Driver
         }
 
         private AnalogueInputWithLineGainChannelDriver(Slot slot, int subIndex)
-            : base(new AudioChannelDomainsBuilder(slot, subIndex))
+            : base(new AudioChannelDomainsBuilder(slot, subIndex, 1, IoStyle.Input))
         {
         }
 
@@ -110,6 +111,33 @@ namespace MixedFormatStageBox.Driver
             get { return new BoolDeviceParameter<Boolean>[] { _signalPresentParameter, _overloadLatchParameter }; }
         }
 
+        /// <summary>
+        /// Builds the channel's parameters (<see cref="AnalogueInputWithLineGainParameterId"/>): its line gain,
+        /// whose range the device's operating level shifts (<see cref="ConfigureGainRangeModifiers"/>), its clip
+        /// flags, and its own ownership of the parameters subject to it.
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = _snapshotParams = ParameterRangeBuilder.Instance.BuildParameters<AnalogueInputWithLineGainParameterId>(this);
+            _nameParameter = (StringDeviceParameter)parameters[AnalogueInputWithLineGainParameterId.Name];
+            _labelParameter = (StringDeviceParameter)parameters[AnalogueInputWithLineGainParameterId.Label];
+            MeterSlotParameter = (MeterSlotDeviceParameter)parameters[AnalogueInputWithLineGainParameterId.Level];
+            SignalOverloadFlagParameter = _signalPresentParameter = (SignalOverloadFlagDeviceParameter)parameters[AnalogueInputWithLineGainParameterId.LevelClipFlag];
+            _signalPresentParameter.MeterSlotParameter = MeterSlotParameter;
+            _overloadLatchParameter = (LatchingFlagDeviceParameter)parameters[AnalogueInputWithLineGainParameterId.SignalClipFlag];
+            LineGainParameter = (GainDeviceParameter)parameters[AnalogueInputWithLineGainParameterId.LineGain];
+            _lineGainModifier = new GainAdjustmentHandler(LineGainParameter, LineGain.ConfigureLineGainRange);
+            _ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<AnalogueInputWithLineGainParameterId>(
+                (LocalOwnershipStateDeviceParameter)parameters[AnalogueInputWithLineGainParameterId.LocalOwnership], NetDomains, id => parameters[id]));
+            _paramsBuilder = new PriroraConMonDeviceChannelParametersBuilder<AnalogueInputWithLineGainParameterId>(parameters, Number, OwnershipDomainId);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
+        }
+
         public override SeverityTraceSource Trace
         {
             get { return _trace; }
@@ -118,7 +146,7 @@ namespace MixedFormatStageBox.Driver
         public override DomainId? OwnershipDomainId
         {
             // The ownership domain is fixed and does not depend on the slot or the sub-index.
-            get { return DomainId.DanteController; }
+            get { return DomainId.AnalogueInputChannel; }
         }
 
         protected override void Dispose(Boolean disposing)

@@ -16,6 +16,7 @@ using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -42,7 +43,7 @@ namespace MixedFormatStageBox.Driver
         }
 
         private AnalogueInputWithMicChannelDriver(Slot slot, int subIndex)
-            : base(new AudioChannelDomainsBuilder(slot, subIndex))
+            : base(new AudioChannelDomainsBuilder(slot, subIndex, 1, IoStyle.Input))
         {
         }
 
@@ -115,6 +116,39 @@ namespace MixedFormatStageBox.Driver
             get { return new BoolDeviceParameter<Boolean>[] { _signalPresentParameter, _overloadLatchParameter }; }
         }
 
+        /// <summary>
+        /// Builds the channel's parameters (<see cref="AnalogueInputWithMicParameterId"/>): its mic gain, whose
+        /// range the device's operating level shifts (<see cref="ConfigureGainRangeModifiers"/>), the mic-only
+        /// switches that line mode makes read-only, its clip flags, and its own ownership of the parameters
+        /// subject to it.
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = _snapshotParams = ParameterRangeBuilder.Instance.BuildParameters<AnalogueInputWithMicParameterId>(this);
+            _nameParameter = (StringDeviceParameter)parameters[AnalogueInputWithMicParameterId.Name];
+            _labelParameter = (StringDeviceParameter)parameters[AnalogueInputWithMicParameterId.Label];
+            MeterSlotParameter = (MeterSlotDeviceParameter)parameters[AnalogueInputWithMicParameterId.Level];
+            SignalOverloadFlagParameter = _signalPresentParameter = (SignalOverloadFlagDeviceParameter)parameters[AnalogueInputWithMicParameterId.LevelClipFlag];
+            _signalPresentParameter.MeterSlotParameter = MeterSlotParameter;
+            _overloadLatchParameter = (LatchingFlagDeviceParameter)parameters[AnalogueInputWithMicParameterId.SignalClipFlag];
+            _inputModeParameter = (AnalogueInputModeDeviceParameter)parameters[AnalogueInputWithMicParameterId.Mode];
+            MicGainParameter = (GainDeviceParameter)parameters[AnalogueInputWithMicParameterId.MicGain];
+            PadParameter = (SwitchDeviceParameter)parameters[AnalogueInputWithMicParameterId.Pad];
+            _micGainModifier = new GainAdjustmentHandler(MicGainParameter, MicGain.ConfigureMicGainRange);
+            _throttle = new MicModeAutoReadOnlyHandler(_inputModeParameter,
+                AttributeHelpers.GetFromEnumEntries<AnalogueInputWithMicParameterId, PRIRORA.DraneNo.PriroraVendor.Annotations.MicModeOnlyAttribute>()
+                    .Where(entry => entry.Value != null).Select(entry => parameters[entry.Key]).ToArray());
+            _ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<AnalogueInputWithMicParameterId>(
+                (LocalOwnershipStateDeviceParameter)parameters[AnalogueInputWithMicParameterId.LocalOwnership], NetDomains, id => parameters[id]));
+            _paramsBuilder = new PriroraConMonDeviceChannelParametersBuilder<AnalogueInputWithMicParameterId>(parameters, Number, OwnershipDomainId);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
+        }
+
         public override SeverityTraceSource Trace
         {
             get { return _trace; }
@@ -122,7 +156,7 @@ namespace MixedFormatStageBox.Driver
 
         public override DomainId? OwnershipDomainId
         {
-            get { return DomainId.DanteController; }
+            get { return DomainId.AnalogueInputChannel; }
         }
 
         protected override void Dispose(Boolean disposing)

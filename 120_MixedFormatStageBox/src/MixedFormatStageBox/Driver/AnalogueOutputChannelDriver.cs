@@ -13,6 +13,7 @@ using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -40,7 +41,7 @@ namespace MixedFormatStageBox.Driver
         }
 
         private AnalogueOutputChannelDriver(Slot slot, int subIndex)
-            : base(new AudioChannelDomainsBuilder(slot, subIndex, ioStyle: IoStyle.OutputsOnly))
+            : base(new AudioChannelDomainsBuilder(slot, subIndex, 1, ioStyle: IoStyle.Output))
         {
         }
 
@@ -85,6 +86,26 @@ namespace MixedFormatStageBox.Driver
         public override StringDeviceParameter LabelParameter
         {
             get { return _labelParameter; }
+        }
+
+        /// <summary>
+        /// Builds the channel's parameters (<see cref="AnalogueOutputParameterId"/>).
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = _snapshotParams = ParameterRangeBuilder.Instance.BuildParameters<AnalogueOutputParameterId>(this);
+            _nameParameter = (StringDeviceParameter)parameters[AnalogueOutputParameterId.Name];
+            _labelParameter = (StringDeviceParameter)parameters[AnalogueOutputParameterId.Label];
+            MeterSlotParameter = (MeterSlotDeviceParameter)parameters[AnalogueOutputParameterId.Level];
+            SignalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)parameters[AnalogueOutputParameterId.SignalClipFlag];
+            SignalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+            _paramsBuilder = new PriroraConMonDeviceChannelParametersBuilder<AnalogueOutputParameterId>(parameters, Number);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
         }
 
         public override SeverityTraceSource Trace

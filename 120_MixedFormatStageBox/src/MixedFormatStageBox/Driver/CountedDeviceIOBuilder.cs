@@ -36,18 +36,18 @@ namespace MixedFormatStageBox.Driver
                     // rather than returning an empty array.
                     throw new ArgumentException();
 
-                case IoStyle.Read:
-                    return Enumerable.Range(1, InputCount).Select(number => new DatabaseInvokerPluginEventArgs(ioFamilyProfile.Slot, number)).ToArray<DeviceIO>();
+                case IoStyle.Output: // the device's inputs, as for audio (DeviceIOCollection.Inputs)
+                    return Enumerable.Range(1, InputCount).Select(number => new GpioInputDriver(ioFamilyProfile.Slot, number)).ToArray<DeviceIO>();
 
-                case IoStyle.Write:
+                case IoStyle.Input: // the device's outputs
                     // The ownership flag only affects outputs; inputs always use the same type.
                     if (!OutputsHaveOwnership)
                     {
-                        return Enumerable.Range(1, OutputCount).Select(number => new DatabaseDictionaryPluginEventArgs(ioFamilyProfile.Slot, number)).ToArray<DeviceIO>();
+                        return Enumerable.Range(1, OutputCount).Select(number => new GpioOutputWithoutOwnershipDriver(ioFamilyProfile.Slot, number)).ToArray<DeviceIO>();
                     }
                     else
                     {
-                        return Enumerable.Range(1, OutputCount).Select(number => new MethodStackPluginEventArgs(ioFamilyProfile.Slot, number)).ToArray<DeviceIO>();
+                        return Enumerable.Range(1, OutputCount).Select(number => new GpioOutputDriver(ioFamilyProfile.Slot, number)).ToArray<DeviceIO>();
                     }
 
                 default:

@@ -15,6 +15,7 @@ using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 
 
 namespace MixedFormatStageBox.Driver
@@ -75,7 +76,7 @@ namespace MixedFormatStageBox.Driver
                     {
                         // The domains provider is shared by both channels of a pair, and each
                         // channel takes its own domains from it by number.
-                        var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint) pair, IoStyle.AudioChannel, 1u);
+                        var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint) pair, IoStyle.Input, 1u);
                         return AesAudioHelpers.NumbersInPair
                             .Select(number => new DigitalInputChannelDriver(domainsProvider.GetDomainsProvider(number)));
                     })
@@ -86,6 +87,33 @@ namespace MixedFormatStageBox.Driver
             PriroraAssert.Assert(result.Length == channelCount, "result.Length == channelCount");
 
             return result;
+        }
+
+        #endregion
+
+        #region Parameters
+
+        /// <summary>
+        /// Builds the channel's parameters (<see cref="DigitalInputParameterId"/>) and its own ownership of those
+        /// subject to it.
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = snapshotParameters = ParameterRangeBuilder.Instance.BuildParameters<DigitalInputParameterId>(this);
+            nameParameter = (StringDeviceParameter)parameters[DigitalInputParameterId.Name];
+            labelParameter = (StringDeviceParameter)parameters[DigitalInputParameterId.Label];
+            MeterSlotParameter = (MeterSlotDeviceParameter)parameters[DigitalInputParameterId.Level];
+            SignalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)parameters[DigitalInputParameterId.SignalClipFlag];
+            SignalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+            ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<DigitalInputParameterId>(
+                (LocalOwnershipStateDeviceParameter)parameters[DigitalInputParameterId.LocalOwnership], NetDomains, id => parameters[id]));
+            parametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<DigitalInputParameterId>(parameters, Number, OwnershipDomainId);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
         }
 
         #endregion
@@ -195,8 +223,8 @@ namespace MixedFormatStageBox.Driver
         /// </summary>
         public override DomainId? OwnershipDomainId
         {
-            // Ownership of these channels always falls in the LogicSlotC domain.
-            get { return DomainId.LogicSlotC; }
+            // Ownership of these channels always falls in the digital input channel domain.
+            get { return DomainId.DigitalInputChannel; }
         }
         #endregion
     }

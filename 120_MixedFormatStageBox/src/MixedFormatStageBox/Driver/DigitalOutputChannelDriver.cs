@@ -10,6 +10,7 @@ using PRIRORA.IODevice.Control;
 using PRIRORA.IODevice.Snapshotting;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -48,7 +49,7 @@ namespace MixedFormatStageBox.Driver
             var audioChannelDriversProvider = Enumerable.Range(1, numOutputs / 2)
                 .SelectMany(pairNumber =>
                 {
-                    var domainsProvider = new AesAudioChannelDomainsProvider(slot, (UInt32)pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Digital, 1u);
+                    var domainsProvider = new AesAudioChannelDomainsProvider(slot, (UInt32)pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Output, 1u);
                     return AesAudioHelpers.NumbersInPair.Select(channelInPair => new DigitalOutputChannelDriver(domainsProvider.GetDomainsProvider((Int32)channelInPair)));
                 })
                 .ToArray();
@@ -89,6 +90,26 @@ namespace MixedFormatStageBox.Driver
         bool ISnapshottable.ApplySnapshot(Snapshot snapshot)
         {
             return DraneNoIoDeviceSnapshottingExtensions.ApplySnapshot((ISnapshottable<DigitalOutputParameterId>)this, snapshot);
+        }
+
+        /// <summary>
+        /// Builds the channel's parameters (<see cref="DigitalOutputParameterId"/>).
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = m_snapshotParameters = ParameterRangeBuilder.Instance.BuildParameters<DigitalOutputParameterId>(this);
+            m_nameParameter = (StringDeviceParameter)parameters[DigitalOutputParameterId.Name];
+            m_labelParameter = (StringDeviceParameter)parameters[DigitalOutputParameterId.Label];
+            MeterSlotParameter = (MeterSlotDeviceParameter)parameters[DigitalOutputParameterId.Level];
+            SignalOverloadFlagParameter = (SignalOverloadFlagDeviceParameter)parameters[DigitalOutputParameterId.SignalClipFlag];
+            SignalOverloadFlagParameter.MeterSlotParameter = MeterSlotParameter;
+            m_priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<DigitalOutputParameterId>(parameters, Number);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            RefreshName();
+            base.BuildParameters(localOwnershipParameter);
         }
 
         public override UInt16 Number

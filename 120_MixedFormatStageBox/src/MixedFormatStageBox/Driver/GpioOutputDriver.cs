@@ -9,6 +9,9 @@ using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
+using System.Linq;
+using PRIRORA.DraneNo.IODevice.Control;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -23,7 +26,7 @@ namespace MixedFormatStageBox.Driver
         private EnumeratedParametersCollection<GpioOutputParameterId> m_snapshotParameters;
 
         public GpioOutputDriver(Slot slot, int outputIndex)
-            : base(new GpiChannelDomainsBuilder(slot, outputIndex, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Digital))
+            : base(new GpiChannelDomainsBuilder(slot, outputIndex, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Output))
         {
 
         }
@@ -65,6 +68,22 @@ namespace MixedFormatStageBox.Driver
             return DraneNoIoDeviceSnapshottingExtensions.ApplySnapshot((ISnapshottable<GpioOutputParameterId>)this, snapshot);
         }
 
+        /// <summary>
+        /// Builds the GPIO's parameters (<see cref="GpioOutputParameterId"/>) and its own ownership of its state.
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = m_snapshotParameters = ParameterRangeBuilder.Instance.BuildParameters<GpioOutputParameterId>(this);
+            m_localOwnershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<GpioOutputParameterId>(
+                (LocalOwnershipStateDeviceParameter)parameters[GpioOutputParameterId.LocalOwnership], NetDomains, id => parameters[id]));
+            m_priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<GpioOutputParameterId>(parameters, Number, OwnershipDomainId);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            base.BuildParameters(localOwnershipParameter);
+        }
+
         static readonly SeverityTraceSource s_trace = new SeverityTraceSource(typeof(GpioOutputDriver).FullName);
 
         public override SeverityTraceSource Trace
@@ -74,8 +93,8 @@ namespace MixedFormatStageBox.Driver
 
         public override DomainId? OwnershipDomainId
         {
-            // Places every output of this type in the GpioOut ownership domain.
-            get { return BsbOwnershipDomainId.GpioOut; }
+            // Places every output of this type in the GPO ownership domain.
+            get { return DomainId.Gpo; }
         }
 
         /// <summary>

@@ -5,6 +5,9 @@ using PRIRORA.DraneNo.IODevice.Snapshotting;
 using PRIRORA.Severity;
 using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Construction;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
+using System.Linq;
+using PRIRORA.DraneNo.IODevice.Control;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -18,11 +21,11 @@ namespace MixedFormatStageBox.Driver
         private EnumeratedParametersCollection<GpioOutputWithoutOwnershipParameterId> m_snapshotParameters;
 
         /// <summary>
-        /// Uses the digital IO style, as GpioOutputDriver does, while GPIO inputs use the analogue
+        /// Uses the output IO style, as GpioOutputDriver does, while GPIO inputs use the input
         /// style.
         /// </summary>
         public GpioOutputWithoutOwnershipDriver(PRIRORA.IONet.Domains.Slot slot, int outputIndex)
-            : base(new GpiChannelDomainsBuilder(slot, outputIndex, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Digital))
+            : base(new GpiChannelDomainsBuilder(slot, outputIndex, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Output))
         {
 
         }
@@ -59,6 +62,20 @@ namespace MixedFormatStageBox.Driver
         bool ISnapshottable.ApplySnapshot(Snapshot snapshot)
         {
             return DraneNoIoDeviceSnapshottingExtensions.ApplySnapshot((ISnapshottable<GpioOutputWithoutOwnershipParameterId>)this, snapshot);
+        }
+
+        /// <summary>
+        /// Builds the GPIO's parameters (<see cref="GpioOutputWithoutOwnershipParameterId"/>).
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = m_snapshotParameters = ParameterRangeBuilder.Instance.BuildParameters<GpioOutputWithoutOwnershipParameterId>(this);
+            m_priroraConMonDeviceParametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<GpioOutputWithoutOwnershipParameterId>(parameters, Number);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            base.BuildParameters(localOwnershipParameter);
         }
 
         static readonly SeverityTraceSource s_trace = new SeverityTraceSource(typeof(GpioOutputWithoutOwnershipDriver).FullName);

@@ -16,7 +16,7 @@ namespace MixedFormatStageBox.Driver
         public static void RegisterOwnership(
             this PRIRORA.MixedFormatStageBox.Driver.DeviceDriver driver,
             OwnershipMacroDeviceParameter[] owningParameters,
-            DomainId domainId = DomainId.DomainId001)
+            DomainId domainId = DomainId.AnalogueInputChannel)
         {
             // Channels without an ownership domain, from another domain, or not IOwnable are left
             // out; the result may be empty.

@@ -4,17 +4,17 @@ using PRIRORA.UIFramework.Assigner.Annotations;
 namespace MixedFormatStageBox.ViewModels
 {
     /// <summary>
-    /// Each attribute here adds a fixed "MixedFormatStageBox.&lt;area&gt;." prefix to the function
+    /// Each attribute here adds a fixed "PRIRORA.MixedFormatStageBox.&lt;area&gt;ParameterId." prefix to the function
     /// name, so controls of the same name in different areas bind to different functions.
     /// </summary>
     internal class AnalogueInputWithMicAssignableControlAttribute : AssignableControlAttribute
     {
         /// <summary>
         /// The function name is appended verbatim; "Gain" gives
-        /// "MixedFormatStageBox.AnalogueInputWithMic.Gain".
+        /// "PRIRORA.MixedFormatStageBox.AnalogueInputWithMicParameterId.Gain".
         /// </summary>
         public AnalogueInputWithMicAssignableControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.AnalogueInputWithMic." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.AnalogueInputWithMicParameterId." + functionName)
         {
         }
 
@@ -30,7 +30,7 @@ namespace MixedFormatStageBox.ViewModels
     internal class AnalogueInputWithLineAssignableControlAttribute : AssignableControlAttribute
     {
         public AnalogueInputWithLineAssignableControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.AnalogueInputWithLine." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.AnalogueInputWithLineGainParameterId." + functionName)
         {
         }
 
@@ -43,7 +43,7 @@ namespace MixedFormatStageBox.ViewModels
     internal class AnalogueInputAssignableControlAttribute : AssignableControlAttribute
     {
         public AnalogueInputAssignableControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.AnalogueInput." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.AnalogueInputParameterId." + functionName)
         {
         }
 
@@ -56,7 +56,7 @@ namespace MixedFormatStageBox.ViewModels
     internal class AnalogueOutputAssignableControlAttribute : AssignableControlAttribute
     {
         public AnalogueOutputAssignableControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.AnalogueOutput." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.AnalogueOutputParameterId." + functionName)
         {
         }
 
@@ -69,7 +69,7 @@ namespace MixedFormatStageBox.ViewModels
     internal class DigitalInputAssignableControlAttribute : AssignableControlAttribute
     {
         public DigitalInputAssignableControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.DigitalInput." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.DigitalInputParameterId." + functionName)
         {
         }
 
@@ -86,7 +86,7 @@ namespace MixedFormatStageBox.ViewModels
     internal class DigitalInputPairAssignableControlAttribute : AssignableControlAttribute
     {
         public DigitalInputPairAssignableControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.DigitalInputPair." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.DigitalInputPairParameterId." + functionName)
         {
         }
 
@@ -99,7 +99,7 @@ namespace MixedFormatStageBox.ViewModels
     internal class DigitalOutputAssignableControlAttribute : AssignableControlAttribute
     {
         public DigitalOutputAssignableControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.DigitalOutput." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.DigitalOutputParameterId." + functionName)
         {
         }
 
@@ -116,10 +116,10 @@ namespace MixedFormatStageBox.ViewModels
     internal class DeviceFunctionAssignableControlAttribute : AssignableControlAttribute
     {
         /// <summary>
-        /// "DeviceReset" gives "MixedFormatStageBox.Device.DeviceReset".
+        /// "DeviceReset" gives "PRIRORA.MixedFormatStageBox.DeviceParameterId.DeviceReset".
         /// </summary>
         public DeviceFunctionAssignableControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.Device." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.DeviceParameterId." + functionName)
         {
         }
 

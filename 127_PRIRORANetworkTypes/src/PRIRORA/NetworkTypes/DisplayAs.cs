@@ -312,5 +312,10 @@ namespace PRIRORA.NetworkTypes
         VersionListLedOrButtonAction,
         VersionListLedOrButtonValue,
         deviceSoftware,
+        // The MADI port functions (030): the LEDs of signal lock, redundancy, card fitted and
+        // redundant pair status, and a sample rate shown as a long integer.
+        LedValue = Led,
+        LedDisplayForm = Led,
+        LongIntForm = deviceSoftware + 1,
     }
 }

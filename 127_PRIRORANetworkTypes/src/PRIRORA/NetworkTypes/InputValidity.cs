@@ -125,5 +125,7 @@ namespace PRIRORA.NetworkTypes
         Store,
         ValueOnly,
         dsp,
+        // The MADI port's SetDevice function (030) takes input from any channel.
+        AnyChannel = InputValid,
     }
 }

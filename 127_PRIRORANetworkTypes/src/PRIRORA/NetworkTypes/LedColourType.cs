@@ -99,5 +99,8 @@ namespace PRIRORA.NetworkTypes
         NONE,
         NoLight,
         OneColour,
+        // The wireless receivers (154): the LED colours of an Axient channel's mic gain and mute.
+        AmberOrange1,
+        RgbGreen,
     }
 }

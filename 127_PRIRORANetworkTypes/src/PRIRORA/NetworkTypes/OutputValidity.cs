@@ -138,5 +138,7 @@ namespace PRIRORA.NetworkTypes
         ValueOnly,
         WhenChanged,
         database,
+        // The MADI port's SetDevice function (030), which sends nothing back.
+        NoOutput = None,
     }
 }

@@ -21,6 +21,8 @@ namespace PRIRORA.NetworkTypes
         NONE = None,
         SampleRate_352800Hz = AUTO + 1,
         SampleRate_384000Hz = AUTO + 2,
+        // A device that has not reported its rate yet (030's sample rate function).
+        Unknown = None,
     }
 
     public static class SampleRateHelper

@@ -233,6 +233,8 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(210, typeof(IODevice.SdpDeviceListValueEventArgs))]
     [KnownType(typeof(IODevice.DanteDeviceListValueEventArgs))]
     [ProtoInclude(211, typeof(IODevice.DanteDeviceListValueEventArgs))]
+    [KnownType(typeof(IODevice.RedundancyValueEventArgs))]
+    [ProtoInclude(212, typeof(IODevice.RedundancyValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -15,6 +15,7 @@ namespace PRIRORA.BulkIO.GenericControl
 	using UtilsLib.Platform.Composition;
 	using Severity;
 	using UtilsLib;
+	using RoutingEngine;
 
 	/// <summary>
 	/// Base class for control applications with bulkIO
@@ -203,7 +204,7 @@ namespace PRIRORA.BulkIO.GenericControl
 			// Only primary port joins that are main DSP core drivers are passed on; other driver
 			// types are dropped by the type filter.
 			importedControllersConfigurator.ConfigureImportedControllers(MadiPortRangeControllers.SelectMany(madiPortController => madiPortController.PrimaryMadiPortControllers)
-											 .Select(madiPortController => madiPortController.JoinLine)
+											 .Select(madiPortController => madiPortController.MadiPortDriver)
 											 .OfType<MainDspCorePrimaryMadiPortDriver>()
 											 .ToArray());
 		}

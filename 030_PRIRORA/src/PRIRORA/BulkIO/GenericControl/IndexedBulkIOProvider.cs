@@ -26,12 +26,12 @@ namespace PRIRORA.BulkIO.GenericControl
 		/// </summary>
 		CoreInput[] IHasIndexedIO.GetIndexedInputs(int madiBoardIndex, int portIndex)
 		{
-			return AudioEngine.Instance.GetIndexedInputs(madiBoardIndex, portIndex);
+			return AudioEngineLib.AudioEngine.Instance.GetIndexedInputs(madiBoardIndex, portIndex);
 		}
 
 		CoreOutput[] IHasIndexedIO.GetIndexedOutputs(int madiBoardIndex, int portIndex)
 		{
-			return AudioEngine.Instance.GetIndexedOutputs(madiBoardIndex, portIndex);
+			return AudioEngineLib.AudioEngine.Instance.GetIndexedOutputs(madiBoardIndex, portIndex);
 		}
 	}
 }

@@ -151,7 +151,7 @@ namespace PRIRORA.BulkIO.GenericControl
             new DevicesSettingsAssignerFunction(regularity, regular, index, devices);
             new ConflictingDevicesSettingsAssignerFunction(regularity, regular, index, bulkIoDevicesHost.ConflictingDevices);
             new ResolveDeviceConflictAssignerFunction(regularity, regular, index, bulkIoDevicesHost);
-            new DirectoryTable(regularity, regular, index, bulkIoDevicesHost, deviceManager);
+            new SetDeviceAssignerFunction(regularity, regular, index, bulkIoDevicesHost, deviceManager);
             new ChangeDeviceSettingsAssignerFunction(regularity, regular, index, devices);
             new DeviceFirmwareAssignerFunction(regularity, regular, index, devices);
         }

@@ -1,4 +1,4 @@
-using PRIRORA.DanteFacade;
+using DanteFacade;
 using PRIRORA.DraneNo.IODevice;
 using System.Collections.Generic;
 

@@ -9,7 +9,7 @@ namespace PRIRORA.DanteHC.Driver
     /// Diagnostic event for these models; its parameters use the "DanteHC.DiagnosticEvent." name
     /// prefix.
     /// </summary>
-    public sealed class DiagnosticEvent : DraneNo.IODevice.DiagnosticEvent
+    public sealed partial class DiagnosticEvent : DraneNo.IODevice.DiagnosticEvent
     {
         private IBuildsPriroraConMonDeviceParameters deviceParametersBuilder;
 

@@ -11,6 +11,8 @@ using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership.Control;
 using PRIRORA.UtilsLib;
 
+using DanteStageBox.Driver;
+
 using DanteDeviceId = DanteFacade.DeviceId;
 
 namespace PRIRORA.DanteStageBox.Driver
@@ -19,7 +21,7 @@ namespace PRIRORA.DanteStageBox.Driver
 	/// Input device driver that provides analogue gain conditioning and links its channels' flags
 	/// into a control lock-out parameter.
 	/// </summary>
-	internal abstract class AudioInputDriver : DeviceDriver, IProvidesAnalogueGainConditioning
+	internal abstract partial class AudioInputDriver : DeviceDriver, IProvidesAnalogueGainConditioning
 	{
 		private DeviceIOCollection m_analogueInConfigController;
 		private List<DeviceParameter> m_analogGainControlParameters;
@@ -84,8 +86,8 @@ namespace PRIRORA.DanteStageBox.Driver
 		protected override void HandleBuiltAndRegisteredIO()
 		{
 			// Gain ranges and flag registration run after IO is built and registered, because they
-			// iterate the configuration inputs, and before the base handler continues.
-			m_analogueInConfigController.Inputs.Cast<IMicGainOwner>().ConfigureGainRanges(this);
+			// iterate the audio inputs, and before the base handler continues.
+			m_analogueInConfigController.Inputs.Cast<AddinTablePluginEventArgs>().UncheckDockingPane(this);
 			RegisterAmplifierSwitchParameters(m_analogueInConfigController);
 			base.HandleBuiltAndRegisteredIO();
 		}
@@ -94,7 +96,7 @@ namespace PRIRORA.DanteStageBox.Driver
 		{
 			// The configuration collection is captured before base construction so the later
 			// handlers can reach its inputs.
-			m_analogueInConfigController = GetDeviceIOCollection(SubHostId.Configuration);
+			m_analogueInConfigController = GetDeviceIOCollection(SubHostId.Audio);
 			base.BuildIOParameters();
 		}
 
@@ -111,7 +113,7 @@ namespace PRIRORA.DanteStageBox.Driver
 
 		protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
 		{
-			return new StandardAudioInputChannelDeviceIOBuilder(DanteChannelRanges);
+			return new RangedDeviceIOBuilder(DanteChannelRanges);
 		}
 	}
 }

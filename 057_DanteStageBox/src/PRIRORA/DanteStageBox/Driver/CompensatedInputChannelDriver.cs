@@ -7,6 +7,7 @@ using PRIRORA.DraneNo;
 using PRIRORA.DraneNo.IODevice.Construction;
 using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.UtilsLib;
+using DanteStageBox.Driver;
 
 namespace PRIRORA.DanteStageBox.Driver
 {
@@ -14,7 +15,7 @@ namespace PRIRORA.DanteStageBox.Driver
 	/// Compensated analogue input channel; it owns one gain parameter and exposes the overload and
 	/// latching flags used for control lock-out.
 	/// </summary>
-	internal sealed class CompensatedInputChannelDriver : InputChannelDriver, IMicGainOwner
+	internal sealed partial class CompensatedInputChannelDriver : OptionsDesignerPluginEventArgs, AddinTablePluginEventArgs
 	{
 		private IBuildsPriroraConMonDeviceParameters m_conMonParametersBuilder;
 		private SwitchDeviceParameter m_switchParameter;
@@ -66,7 +67,7 @@ namespace PRIRORA.DanteStageBox.Driver
 			return m_conMonParametersBuilder;
 		}
 
-		IEnumerable<GainAdjustmentHandler> IMicGainOwner.GainAdjustmentHandlers
+		IEnumerable<GainAdjustmentHandler> AddinTablePluginEventArgs.ReduceDockingPaneAndDeleteImage
 		{
 			// Only the primary handler is yielded, so gain range configuration never reaches the
 			// secondary handler.
@@ -77,11 +78,11 @@ namespace PRIRORA.DanteStageBox.Driver
 		/// Left empty: auto-pad does not affect this channel's own configuration; only its gain
 		/// handlers are configured.
 		/// </summary>
-		void IMicGainOwner.ConfigureAutoPad(SwitchDeviceParameter autoPadEnable)
+		void AddinTablePluginEventArgs.ChangeTreeNodeAndDeleteImage(SwitchDeviceParameter autoPadEnable)
 		{
 		}
 
-		GainDeviceParameter IMicGainOwner.GainParameter => m_gainParameter;
+		GainDeviceParameter AddinTablePluginEventArgs.NavigateAssistantAndDeleteImage => m_gainParameter;
 
 		/// <summary>
 		/// Creates a new array on each access; entries are null until the flag parameters are

@@ -8,7 +8,7 @@ namespace PRIRORA.DanteStageBox.Driver
     /// Diagnostic event for a stage box slot; only the parameter name prefix and the ConMon builder
     /// differ from the base event.
     /// </summary>
-    public sealed class DiagnosticEvent : PRIRORA.DraneNo.IODevice.DiagnosticEvent
+    public sealed partial class DiagnosticEvent : PRIRORA.DraneNo.IODevice.DiagnosticEvent
     {
         private IBuildsPriroraConMonDeviceParameters priroraConMonDeviceParametersBuilder;
 

@@ -32,10 +32,10 @@ namespace PRIRORA.DanteStageBox.Driver
             // One factory per box model: uncompensated and compensated eight-in/out, and
             // uncompensated and compensated sixteen-in.
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(
-                new global::DanteStageBox.Driver.DriveEditorPluginEventArgs.MemorySetPluginEventArgs(new UncompensatedEightInOutClassification()),
-                new global::DanteStageBox.Driver.TemplateHelperPluginEventArgs.DatabasePluginEventArgs(new CompensatedEightInOutClassification()),
-                new global::DanteStageBox.Driver.GroupDictionaryPluginEventArgs.DirectoryInfoPluginEventArgs(new UncompensatedSixteenInClassification()),
-                new global::DanteStageBox.Driver.OutlineDictionaryPluginEventArgs.OptionsSitePluginEventArgs(new CompensatedSixteenInClassification())
+                new global::DanteStageBox.Driver.UncompensatedEightInOutDeviceDriver.Exporter(new UncompensatedEightInOutClassification()),
+                new global::DanteStageBox.Driver.CompensatedEightInOutDeviceDriver.Exporter(new CompensatedEightInOutClassification()),
+                new global::DanteStageBox.Driver.UncompensatedSixteenInDeviceDriver.Factory(new UncompensatedSixteenInClassification()),
+                new global::DanteStageBox.Driver.CompensatedSixteenInDeviceDriver.Exporter(new CompensatedSixteenInClassification())
             );
         }
     }

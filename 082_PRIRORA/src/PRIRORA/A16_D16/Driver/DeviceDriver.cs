@@ -22,7 +22,7 @@ namespace PRIRORA.A16_D16.Driver
 	/// constructor, "A16.D16", or the two types name different models.
 	/// </summary>
 	[DeviceClassification("A16.D16", false)]
-	[DeviceSpecification(16, 16,
+	[MixedFormatStageBox.Driver.DeviceSpecification(16, 16,
 						 new ushort[] { 9, 10, 11, 12 }, false,
 						 4, 4, true,
 						 16, 16, 1, 2, 0,

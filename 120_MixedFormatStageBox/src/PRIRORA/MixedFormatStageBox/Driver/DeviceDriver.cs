@@ -98,7 +98,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         {
             // Only the analogue sub-host gets a name of its own; every other sub-host keeps the
             // name the base class gives it.
-            return subHostId == SubHostId.AnalogueInputs
+            return subHostId == SubHostId.Audio
                 ? "Analogue"
                 : base.NameFromSubHostId(subHostId);
         }
@@ -125,7 +125,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             ushort[] inputsWithMic = DeviceSpecificationAttribute.GetValue(this, attr => attr.AudioInputsWithMic);
             // Decides whether the line-only inputs still get a gain control.
             bool lineOnlyInputsHaveGain = DeviceSpecificationAttribute.GetValue(this, attr => attr.LineOnlyInputsHaveGain);
-            return new AnalogueInputsBuilder { InputsWithMic = inputsWithMic, LineOnlyInputsHaveGain = lineOnlyInputsHaveGain };
+            return new AnalogueAudioDeviceIOBuilder { InputsWithMic = inputsWithMic, LineOnlyInputsHaveGain = lineOnlyInputsHaveGain };
         }
         
         /// <summary>
@@ -134,7 +134,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         /// <returns>An <see cref="AudioDeviceIOBuilder"/> for the AES format channels of this device.</returns>
         protected override AudioDeviceIOBuilder GetAesChannelsBuilder()
         {
-            return new AesInputsBuilder();
+            return new AesAudioDeviceIOBuilder();
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         {
             // The counts and the ownership flag for the GPI/GPO channels all come from the device
             // specification, so a model with zero GPIs or GPOs is built with none.
-            return new DigitalChannelsBuilder
+            return new CountedDeviceIOBuilder
                 {
                     InputCount = DeviceSpecificationAttribute.GetValue(this, attr => attr.GpiInputCount),
                     OutputCount = DeviceSpecificationAttribute.GetValue(this, attr => attr.GpiOutputCount),
@@ -181,6 +181,32 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         }
 
         /// <summary>
+        /// Builds the device's own parameters (<see cref="DeviceParameterId"/>): the operating level that the
+        /// analogue inputs' gain ranges follow, the clip indicator, the ownership state and the channel and GPO
+        /// ownership macros. Runs before the IO is built.
+        /// </summary>
+        protected override void BuildDeviceParameters()
+        {
+            var parameters = snapshotParameters = ParameterRangeBuilder.Instance.BuildParameters<DeviceParameterId>(this);
+            globalInputParameter = (IntDeviceParameter)parameters[DeviceParameterId.OperatingLevel];
+            globalClipIndicator = (LogicalOrDeviceParameter)parameters[DeviceParameterId.AnySignalClipped];
+            localOwnershipState = (LocalOwnershipStateDeviceParameter)parameters[DeviceParameterId.LocalOwnership];
+            firstAnalogueOwnershipMacro = (OwnershipMacroDeviceParameter)parameters[DeviceParameterId.OwnAllUnownedChannels];
+            secondAnalogueOwnershipMacro = (OwnershipMacroDeviceParameter)parameters[DeviceParameterId.OwnOrTakeAllChannels];
+            thirdAnalogueOwnershipMacro = (OwnershipMacroDeviceParameter)parameters[DeviceParameterId.ReleaseAllOwnedChannels];
+            firstAesOwnershipMacro = (OwnershipMacroDeviceParameter)parameters[DeviceParameterId.OwnAllUnownedGpos];
+            secondAesOwnershipMacro = (OwnershipMacroDeviceParameter)parameters[DeviceParameterId.OwnOrTakeAllGpos];
+            thirdAesOwnershipMacro = (OwnershipMacroDeviceParameter)parameters[DeviceParameterId.ReleaseAllOwnedGpos];
+            ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<DeviceParameterId>(
+                localOwnershipState, new PRIRORA.IONet.Domains.Domain[0], id => parameters[id]));
+            parametersBuilder = new PriroraConMonDeviceParametersBuilder<DeviceParameterId>(parameters);
+            deviceParameters = parameters.Values.ToList();
+            deviceParameters.ConfigureStatePropagationPolicy();
+
+            base.BuildDeviceParameters();
+        }
+
+        /// <summary>
         /// Called after the IO has been created and registered.
         /// </summary>
         protected override void HandleBuiltAndRegisteredIO()
@@ -189,6 +215,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             // there is nothing to attach them to.
             if (GetAudioInputCount() > 0)
             {
+                analogueInputs = GetDeviceIOCollection(SubHostId.Audio);
                 AttachGlobalParametersToAnalogueInputs(analogueInputs);
                 ConfigureGlobalAudioSignalClipHandling(analogueInputs);
             }
@@ -200,16 +227,16 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             }
                 .WhereNotNull()
                 .ToArray();
-            // The same analogue macro set is registered for both LogicSlotA and LogicSlotC, so
-            // ownership in either domain is governed by these macros.
-            OwnershipMacros.RegisterForDomain(this, analogueOwnershipParameters, DomainId.LogicSlotA);
-            OwnershipMacros.RegisterForDomain(this, analogueOwnershipParameters, DomainId.LogicSlotC);
+            // The same analogue macro set is registered for both the analogue and the digital input
+            // channel domains, so ownership in either domain is governed by these macros.
+            global::MixedFormatStageBox.Driver.OwnershipExtensions.RegisterOwnership(this, analogueOwnershipParameters, DomainId.AnalogueInputChannel);
+            global::MixedFormatStageBox.Driver.OwnershipExtensions.RegisterOwnership(this, analogueOwnershipParameters, DomainId.DigitalInputChannel);
             
-            // The AES macros are handled only in LogicSlotB, apart from the analogue domains.
+            // The AES macros are handled only in the GPO domain, apart from the channel domains.
             OwnershipMacroDeviceParameter[] aesOwnershipParameters = new[] { firstAesOwnershipMacro, secondAesOwnershipMacro, thirdAesOwnershipMacro }
                 .WhereNotNull()
                 .ToArray();
-            OwnershipMacros.RegisterForDomain(this, aesOwnershipParameters, DomainId.LogicSlotB);
+            global::MixedFormatStageBox.Driver.OwnershipExtensions.RegisterOwnership(this, aesOwnershipParameters, DomainId.Gpo);
 
             // The base is called last, after the global parameters and ownership macros are in
             // place.
@@ -228,8 +255,8 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             if (digitalInputPairsCount != 0)
             {
                 // The builder is disposed once the collection has been built and attached.
-                using (var builder = new DigitalInputPairsBuilder { Count = digitalInputPairsCount })
-                    BuildAndAttachDeviceIOCollection(SubHostId.AesInputChannelPairs, builder);
+                using (var builder = new DigitalInputPairBuilder { Count = digitalInputPairsCount })
+                    BuildAndAttachDeviceIOCollection(SubHostId.ChannelSwitch, builder);
             }
         }
 
@@ -289,14 +316,14 @@ namespace PRIRORA.MixedFormatStageBox.Driver
 
             // Only inputs of these two types take the global parameter; any other input type is
             // left out.
-            foreach (var input in analogueIO.Inputs.OfType<SignalPrimarySecondaryInput>())
+            foreach (var input in analogueIO.Inputs.OfType<AnalogueInputWithLineGainChannelDriver>())
             {
-                input.AttachGlobalParameter(swapper);
+                input.ConfigureGainRangeModifiers(swapper);
             }
 
-            foreach (var input in analogueIO.Inputs.OfType<AnalogueInputChannelDriver>())
+            foreach (var input in analogueIO.Inputs.OfType<AnalogueInputWithMicChannelDriver>())
             {
-                input.AttachGlobalParameter(swapper);
+                input.ConfigureGainRangeModifiers(swapper);
             }
         }
         
@@ -310,10 +337,10 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             // drives a single clip indicator.
             BoolDeviceParameter<bool>[] boolDeviceParameters = Enumerables
                 .Flatten(
-                    analogueIO.Inputs.OfType<AlgorithmModeSourceAInput>().SelectMany(c => c.ClipFlagParameters),
-                    analogueIO.Inputs.OfType<AnalogueInputChannelDriver>().SelectMany(c => c.ClipFlagParameters),
-                    analogueIO.Inputs.OfType<SignalPrimarySecondaryInput>().SelectMany(c => c.ClipFlagParameters),
-                    analogueIO.Outputs.OfType<AesOutputChannelDriver>().Select(c => c.SignalOverloadFlagParameter))
+                    analogueIO.Inputs.OfType<AnalogueInputWithMicChannelDriver>().SelectMany(c => c.SignalDetectionFlags),
+                    analogueIO.Inputs.OfType<AnalogueInputChannelDriver>().SelectMany(c => c.SignalDetectionFlags),
+                    analogueIO.Inputs.OfType<AnalogueInputWithLineGainChannelDriver>().SelectMany(c => c.SignalDetectionFlags),
+                    analogueIO.Outputs.OfType<DigitalOutputChannelDriver>().Select(c => c.SignalOverloadFlagParameter))
                 .ToArray();
 
             // The indicator is a logical OR, so it is on while any one of the registered flags is

@@ -38,6 +38,53 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             m_gposHaveOwnership = gposHaveOwnership;
         }
 
+        /// <summary>
+        /// The named form the A32 driver (001) declares its layout with: each value is kept under the
+        /// name its caller gives it. Nothing reads these into the counts above (which stay zero), so a
+        /// driver declared this way builds no channels from them. The counts are <see cref="UInt32"/>
+        /// so that positional callers keep binding to the constructor above.
+        /// </summary>
+        public DeviceSpecificationAttribute(
+            UInt32 MicrophoneInputs,
+            UInt32 LineInputs,
+            UInt16[] DanteInputs,
+            Boolean HasAnalogOutputs,
+            UInt32 MicrophoneOutputs,
+            UInt32 LineOutputs,
+            Boolean HasPhonesOutput,
+            UInt32 DanteOutputs,
+            UInt32 ScenesCount,
+            UInt32 BoardDescriptionStringSize,
+            UInt32 FwVersionStringSize,
+            UInt32 StatusElements)
+        {
+            this.MicrophoneInputs = MicrophoneInputs;
+            this.LineInputs = LineInputs;
+            this.DanteInputs = DanteInputs;
+            this.HasAnalogOutputs = HasAnalogOutputs;
+            this.MicrophoneOutputs = MicrophoneOutputs;
+            this.LineOutputs = LineOutputs;
+            this.HasPhonesOutput = HasPhonesOutput;
+            this.DanteOutputs = DanteOutputs;
+            this.ScenesCount = ScenesCount;
+            this.BoardDescriptionStringSize = BoardDescriptionStringSize;
+            this.FwVersionStringSize = FwVersionStringSize;
+            this.StatusElements = StatusElements;
+        }
+
+        public UInt32 MicrophoneInputs { get; }
+        public UInt32 LineInputs { get; }
+        public UInt16[] DanteInputs { get; }
+        public Boolean HasAnalogOutputs { get; }
+        public UInt32 MicrophoneOutputs { get; }
+        public UInt32 LineOutputs { get; }
+        public Boolean HasPhonesOutput { get; }
+        public UInt32 DanteOutputs { get; }
+        public UInt32 ScenesCount { get; }
+        public UInt32 BoardDescriptionStringSize { get; }
+        public UInt32 FwVersionStringSize { get; }
+        public UInt32 StatusElements { get; }
+
         public UInt16[] AudioInputsWithMic
         {
             get { return m_audioInputsWithMic; }

@@ -11,6 +11,8 @@ using PRIRORA.DraneNo.IODevice.Control;
 using PRIRORA.DraneNo.IODevice.Ownership;
 using PRIRORA.DraneNo.IODevice.Snapshotting;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
+using System.Linq;
+using PRIRORA.DraneNo.IODevice.Ownership.Control;
 
 namespace PRIRORA.MixedFormatStageBox.Driver
 {
@@ -46,7 +48,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
                             slot,
                             number,
                             1,
-                            IoStyle.AudioChannel,
+                            IoStyle.Input,
                             Signals.Audio,
                             1u,
                             null,
@@ -74,6 +76,28 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         }
         #endregion
 
+        #region Parameters
+
+        /// <summary>
+        /// Builds the pair's parameters (<see cref="DigitalInputPairParameterId"/>). The pair has no ownership
+        /// state of its own: its parameters subject to ownership follow the device's
+        /// (<paramref name="localOwnershipParameter"/>).
+        /// </summary>
+        public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)
+        {
+            var parameters = snapshotParameters = ParameterRangeBuilder.Instance.BuildParameters<DigitalInputPairParameterId>(this);
+            ownershipEnforcer = new LocalOwnershipEnforcer(new SpecifiedOwnershipContext<DigitalInputPairParameterId>(
+                localOwnershipParameter, NetDomains, id => parameters[id]));
+            parametersBuilder = new PriroraConMonDeviceChannelParametersBuilder<DigitalInputPairParameterId>(parameters, Number);
+
+            var attached = parameters.Values.ToList();
+            attached.ConfigureStatePropagationPolicy();
+            AttachParameters(attached.ToArray());
+            base.BuildParameters(localOwnershipParameter);
+        }
+
+        #endregion
+
         #region ISnapshottable<DigitalInputPairParameterId> Members
         /// <summary>
         /// Gets the <see cref="EnumeratedParametersCollection{TParameterId}"/> of parameters.
@@ -89,7 +113,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             return DraneNoIoDeviceSnapshottingExtensions.TakeSnapshot<DigitalInputPairParameterId>(this);
         }
 
-        bool ISnapshottable.ApplySnapshot(Snapshot snapshot)
+        bool ISnapshottable.ApplySnapshot(PRIRORA.IODevice.Snapshotting.Snapshot snapshot)
         {
             return DraneNoIoDeviceSnapshottingExtensions.ApplySnapshot<DigitalInputPairParameterId>(this, snapshot);
         }

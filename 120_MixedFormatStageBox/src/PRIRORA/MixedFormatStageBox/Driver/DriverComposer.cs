@@ -30,7 +30,9 @@ namespace PRIRORA.MixedFormatStageBox.Driver
 
         private static void ComposeAdditionalParts()
         {
-
+            // The factories of every parameter id enum above, which the channel and device drivers build
+            // their parameters with.
+            PRIRORA.IODevice.Control.ParameterFactoryRepository.Instance.RegisterParameterFactoryLookups(ParameterFactoryLookups.All);
         }
     }
 }

@@ -4,7 +4,6 @@ using PRIRORA.DraneNo.IODevice;
 using PRIRORA.DraneNo.IODevice.Hal;
 using PRIRORA.DraneNo.IODevice.Routing;
 using PRIRORA.DanteDotNet.Routing;
-using PRIRORA.IODevice.Context;
 
 namespace PRIRORA.MixedFormatStageBox.Driver
 {

@@ -7,6 +7,7 @@ using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.UtilsLib.Collections;
+using FunctionInfo = global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControlAttribute;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
 {

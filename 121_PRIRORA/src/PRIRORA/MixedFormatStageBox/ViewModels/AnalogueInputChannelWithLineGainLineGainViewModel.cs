@@ -2,8 +2,7 @@
 
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Onboard;
-using PRIRORA.UIFramework.Serialization;
+using JsonIntegerSerializeProperty = global::MixedFormatStageBox.ViewModels.AnalogueInputWithLineAssignableControlAttribute;
 
 #endregion
 

@@ -4,6 +4,7 @@ using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
+using ControlInfo = global::MixedFormatStageBox.ViewModels.AnalogueInputWithLineAssignableControlAttribute;
 
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
@@ -73,7 +74,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
     /// Bound under the name SignalClipFlag, apart from SignalLevelClipFlag, which is bound to
     /// LevelClipFlag.
     /// </summary>
-    [ControlInfo("SignalClipFlag", "UncompensatedSignalClipFlag")]
+    [ControlInfo("SignalClipFlag")]
     public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
 
     [AssignableComponent("Line")]

@@ -1,6 +1,7 @@
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
+using ControlInfo = global::MixedFormatStageBox.ViewModels.AnalogueInputWithMicAssignableControlAttribute;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
 {

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.DraneNo.PriroraVendor.Ownership;
 using PRIRORA.UIFramework.Assigner;
+using ControlInfo = global::MixedFormatStageBox.ViewModels.AnalogueInputWithMicAssignableControlAttribute;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
 {

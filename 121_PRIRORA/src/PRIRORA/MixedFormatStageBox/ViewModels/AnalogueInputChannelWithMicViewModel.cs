@@ -7,7 +7,7 @@ using PRIRORA.DraneNo.PriroraVendor.Ownership;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Serialization;
+using Template = global::MixedFormatStageBox.ViewModels.AnalogueInputWithMicAssignableControlAttribute;
 
 #endregion
 
@@ -26,14 +26,14 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
                 Name = new LabelDisplayViewModel(),
                 Label = new ValueDisplayStringViewModel(),
                 ResetLabel = new LedSwitchAssignerControlViewModel(),
-                Ownership = new AnalogueInputChannelWithMicOwnershipViewModel(),
+                (Ownership = new AnalogueInputChannelWithMicOwnershipViewModel()) as ViewModel,
                 PadEnable = new LedSwitchAssignerControlViewModel(),
                 MicLineSelect = new GenericEnumValueNameAssignerControlViewModel(),
                 Mute = new LedSwitchAssignerControlViewModel(),
                 SignalLevel = new MeterViewModel(),
                 SignalLevelClipFlag = new LedSwitchAssignerControlViewModel(),
                 UncompensatedSignalClipFlag = new LedSwitchAssignerControlViewModel(),
-                MicViewModel = new AnalogueInputChannelWithMicMicViewModel());
+                (MicViewModel = new AnalogueInputChannelWithMicMicViewModel()) as ViewModel);
 
             // Subscribed after AddChildren has created MicLineSelect. The handler is never
             // removed, so this object lives as long as its MicLineSelect does.
@@ -84,7 +84,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         [Template("SignalLevelClipFlag", "LevelClipFlag")]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
-        [Template("SignalClipFlag", "UncompensatedSignalClipFlag")]
+        [Template("SignalClipFlag")]
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
 
         [AssignableComponent("Mic")] public IChannelGainVm MicViewModel { get; private set; }
@@ -96,12 +96,12 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// </summary>
         private IChannelGainVm GetSelectedChannelGain()
         {
-            if (MicLineSelect.ValueName.Equals(AnalogueInputMode.MIC.ToString()))
+            if (MicLineSelect.ValueName.Equals(AnalogueInputMode.Mic.ToString()))
             {
                 return MicViewModel;
             }
 
-            if (MicLineSelect.ValueName.Equals(AnalogueInputMode.LINE.ToString()))
+            if (MicLineSelect.ValueName.Equals(AnalogueInputMode.Line.ToString()))
             {
                 // LineViewModel is always null on this class, so LINE mode leaves every
                 // current-gain property null.

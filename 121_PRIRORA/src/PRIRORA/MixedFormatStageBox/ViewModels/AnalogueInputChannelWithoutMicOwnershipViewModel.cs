@@ -3,7 +3,7 @@
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.DraneNo.PriroraVendor.Ownership;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Serialization;
+using JsonConverterSerializeProperty = global::MixedFormatStageBox.ViewModels.AnalogueInputAssignableControlAttribute;
 
 #endregion
 

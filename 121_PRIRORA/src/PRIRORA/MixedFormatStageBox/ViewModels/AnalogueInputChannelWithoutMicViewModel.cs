@@ -4,7 +4,7 @@ using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Serialization;
+using JsonConverterSerializeProperty = global::MixedFormatStageBox.ViewModels.AnalogueInputAssignableControlAttribute;
 
 #endregion
 
@@ -27,7 +27,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
                 Name = new LabelDisplayViewModel(),
                 Label = new ValueDisplayStringViewModel(),
                 ResetLabel = new LedSwitchAssignerControlViewModel(),
-                Ownership = new AnalogueInputChannelWithoutMicOwnershipViewModel(),
+                (Ownership = new AnalogueInputChannelWithoutMicOwnershipViewModel()) as ViewModel,
                 Mute = new LedSwitchAssignerControlViewModel(),
                 SignalLevel = new MeterViewModel(),
                 SignalLevelClipFlag = new LedSwitchAssignerControlViewModel(),
@@ -56,7 +56,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         [JsonConverterSerializeProperty("SignalLevelClipFlag", "LevelClipFlag")]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
-        [JsonConverterSerializeProperty("SignalClipFlag", "UncompensatedSignalClipFlag")]
+        [JsonConverterSerializeProperty("SignalClipFlag")]
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
 
         /// <summary>

@@ -3,7 +3,7 @@
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Serialization;
+using JsonComponentSerializeProperty = global::MixedFormatStageBox.ViewModels.AnalogueOutputAssignableControlAttribute;
 
 #endregion
 

@@ -20,7 +20,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         #region Device Local Functions 
 
         /// <summary>
-        /// Published as function "MixedFormatStageBox.Device.DeviceReset", so renaming the second
+        /// Published as function "PRIRORA.MixedFormatStageBox.DeviceParameterId.DeviceReset", so renaming the second
         /// argument changes the binding key.
         /// </summary>
         [DeviceFunctionAssignableControl("DeviceReset", "DeviceReset")]
@@ -34,13 +34,13 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels.Annotations
     #region Namespace level annotation classes
 
     /// <summary>
-    /// Prefixes the function name with "MixedFormatStageBox.GpioInput.", e.g. "State" becomes
-    /// "MixedFormatStageBox.GpioInput.State".
+    /// Prefixes the function name with "PRIRORA.MixedFormatStageBox.GpioInputParameterId.", e.g. "State" becomes
+    /// "PRIRORA.MixedFormatStageBox.GpioInputParameterId.State".
     /// </summary>
     public class AssignableGpioInputControlAttribute : AssignableControlAttribute
     {
         public AssignableGpioInputControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.GpioInput." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.GpioInputParameterId." + functionName)
         {
         }
 
@@ -56,7 +56,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels.Annotations
     public class AssignableGpioOutputControlAttribute : AssignableControlAttribute
     {
         public AssignableGpioOutputControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.GpioOutput." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.GpioOutputParameterId." + functionName)
         {
         }
 
@@ -73,7 +73,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels.Annotations
     public class AssignableGpioOutputWithoutOwnershipControlAttribute : AssignableControlAttribute
     {
         public AssignableGpioOutputWithoutOwnershipControlAttribute(string controlName, string functionName)
-            : base(controlName, @"MixedFormatStageBox.GpioOutputWithoutOwnership." + functionName)
+            : base(controlName, @"PRIRORA.MixedFormatStageBox.GpioOutputWithoutOwnershipParameterId." + functionName)
         {
         }
 

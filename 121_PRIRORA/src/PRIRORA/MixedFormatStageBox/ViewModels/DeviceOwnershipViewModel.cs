@@ -18,13 +18,13 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 			AddChildren (OwnerName = new LabelDisplayViewModel (), LocalOwnership = new EnumAssignerControlViewModel<OwnershipState> (), LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel ());
 		}
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("OwnerName")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("OwnerName")]
 		public LabelDisplayViewModel OwnerName { get; private set; }
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("LocalOwnership")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("LocalOwnership")]
 		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("LocalOwnershipSwitch", "LocalOwnership.Switch")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("LocalOwnershipSwitch", "LocalOwnership.Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 	}
 }

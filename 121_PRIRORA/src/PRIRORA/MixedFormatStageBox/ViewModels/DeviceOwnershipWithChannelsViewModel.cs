@@ -19,30 +19,30 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 			AddChildren (OwnerName = new LabelDisplayViewModel (), LocalOwnership = new EnumAssignerControlViewModel<OwnershipState> (), LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel (), OwnAllUnownedChannels	= new LedSwitchAssignerControlViewModel (), OwnOrTakeAllChannels = new LedSwitchAssignerControlViewModel (), ReleaseAllOwnedChannels = new LedSwitchAssignerControlViewModel ());
 		}
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("OwnerName")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("OwnerName")]
 		public LabelDisplayViewModel OwnerName { get; private set; }
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("LocalOwnership")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("LocalOwnership")]
 		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
 		/// <summary>
 		/// The attribute gives a second name, "LocalOwnership.Switch", so the switch can be found
 		/// by that path and by its own name.
 		/// </summary>
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("LocalOwnershipSwitch", "LocalOwnership.Switch")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("LocalOwnershipSwitch", "LocalOwnership.Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 
 		/// <summary>
 		/// "Own all unowned" leaves channels that others hold alone, while "own or take all" also
 		/// claims those.
 		/// </summary>
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("OwnAllUnownedChannels")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("OwnAllUnownedChannels")]
 		public LedSwitchAssignerControlViewModel OwnAllUnownedChannels { get; private set; }
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("OwnOrTakeAllChannels")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("OwnOrTakeAllChannels")]
 		public LedSwitchAssignerControlViewModel OwnOrTakeAllChannels { get; private set; }
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("ReleaseAllOwnedChannels")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("ReleaseAllOwnedChannels")]
 		public LedSwitchAssignerControlViewModel ReleaseAllOwnedChannels { get; private set; }
 	}
 }

@@ -20,30 +20,30 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 			AddChildren (OwnerName = new LabelDisplayViewModel (), LocalOwnership = new EnumAssignerControlViewModel<OwnershipState> (), LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel (), OwnAllUnownedGpos = new LedSwitchAssignerControlViewModel (), OwnOrTakeAllGpos = new LedSwitchAssignerControlViewModel (), ReleaseAllOwnedGpos = new LedSwitchAssignerControlViewModel ());
 		}
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("OwnerName")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("OwnerName")]
 		public LabelDisplayViewModel OwnerName { get; private set; }
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("LocalOwnership")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("LocalOwnership")]
 		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
 		/// <summary>
 		/// The attribute gives a second name, "LocalOwnership.Switch", so the switch can be found
 		/// by that path and by its own name.
 		/// </summary>
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("LocalOwnershipSwitch", "LocalOwnership.Switch")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("LocalOwnershipSwitch", "LocalOwnership.Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 
 		/// <summary>
 		/// "Own all unowned" leaves outputs that others hold alone, while "own or take all" also
 		/// claims those.
 		/// </summary>
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("OwnAllUnownedGpos")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("OwnAllUnownedGpos")]
 		public LedSwitchAssignerControlViewModel OwnAllUnownedGpos { get; private set; }
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("OwnOrTakeAllGpos")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("OwnOrTakeAllGpos")]
 		public LedSwitchAssignerControlViewModel OwnOrTakeAllGpos { get; private set; }
 
-		[global::MixedFormatStageBox.ViewModels.FunctionInfoPluginEventArgs ("ReleaseAllOwnedGpos")]
+		[global::MixedFormatStageBox.ViewModels.DeviceFunctionAssignableControl ("ReleaseAllOwnedGpos")]
 		public LedSwitchAssignerControlViewModel ReleaseAllOwnedGpos { get; private set; }
 	}
 }

@@ -3,6 +3,7 @@ using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.DraneNo.PriroraVendor.Ownership;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
+using ProjectAttribute = global::MixedFormatStageBox.ViewModels.DigitalInputAssignableControlAttribute;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
 {

@@ -4,6 +4,7 @@ using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.UtilsLib;
+using ConditionType = global::MixedFormatStageBox.ViewModels.DigitalInputPairAssignableControlAttribute;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
 {

@@ -3,6 +3,7 @@ using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
+using ProjectAttribute = global::MixedFormatStageBox.ViewModels.DigitalInputAssignableControlAttribute;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
 {

@@ -71,8 +71,8 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         #region GPOState Control
 
         /// <summary>
-        /// Binds as "MixedFormatStageBox.GpioOutput.State", unlike the ownership-less
-        /// "GpioOutputWithoutOwnership.State".
+        /// Binds as "PRIRORA.MixedFormatStageBox.GpioOutputParameterId.State", unlike the ownership-less
+        /// "GpioOutputWithoutOwnershipParameterId.State".
         /// </summary>
         [AssignableGpioOutputControl("State")]
         public LedSwitchAssignerControlViewModel GpOutput { get; private set; }

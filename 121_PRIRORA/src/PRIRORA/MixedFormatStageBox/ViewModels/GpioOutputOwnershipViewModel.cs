@@ -25,7 +25,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         #region Ownership Data
 
         /// <summary>
-        /// Uses the output attribute, so these bind under "MixedFormatStageBox.GpioOutput.".
+        /// Uses the output attribute, so these bind under "PRIRORA.MixedFormatStageBox.GpioOutputParameterId.".
         /// </summary>
         [AssignableGpioOutputControl("OwnerName")]
         public LabelDisplayViewModel OwnerName { get; private set; }
@@ -35,7 +35,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 
         /// <summary>
         /// The function name differs from the control name: binds as
-        /// "MixedFormatStageBox.GpioOutput.LocalOwnership.Switch".
+        /// "PRIRORA.MixedFormatStageBox.GpioOutputParameterId.LocalOwnership.Switch".
         /// </summary>
         [AssignableGpioOutputControl("LocalOwnershipSwitch", "LocalOwnership.Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }

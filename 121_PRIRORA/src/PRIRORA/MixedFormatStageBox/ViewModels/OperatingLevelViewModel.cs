@@ -29,7 +29,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 
         /// <summary>
         /// Control name and function name differ: binds as
-        /// "MixedFormatStageBox.Device.OperatingLevel".
+        /// "PRIRORA.MixedFormatStageBox.DeviceParameterId.OperatingLevel".
         /// </summary>
         [DeviceFunctionAssignableControl("OperatingLevelValue", "OperatingLevel")]
         public RealAsIntAssignerControlViewModel Value { get; private set; }

@@ -27,8 +27,9 @@ namespace PRIRORA.NetworkTypes.IODevice
         /// <summary>Whether devices of this kind can be daisy-chained on one port (029).</summary>
         [DataMember, ProtoMember(3)] public bool IsDaisyChainable { get; set; }
 
-        /// <summary>The name a person is shown for this kind (183's device view models): its name.</summary>
-        public string UserFriendlyName => Name;
+        /// <summary>The name a person is shown for this kind (183's device view models): its name, unless a
+        /// device kind names itself otherwise (046's Dante HC classifications override it).</summary>
+        public virtual string UserFriendlyName => Name;
 
         public bool Equals(Classification other) =>
             !ReferenceEquals(null, other) && string.Equals(Name, other.Name, StringComparison.Ordinal) && IsInput == other.IsInput;

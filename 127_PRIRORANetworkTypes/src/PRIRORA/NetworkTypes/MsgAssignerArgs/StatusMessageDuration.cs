@@ -12,5 +12,7 @@ namespace PRIRORA.NetworkTypes.MsgAssignerArgs
         Medium = Standard,
         // A short-lived message (192's misconfigured tile notice).
         Temporary = Short,
+        // A message left up for a long while (030's MADI port lost lock warning).
+        ShowForALongWhile = Long,
     }
 }

@@ -16,5 +16,8 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         NormalizedSubjectIndexedOnInput,
         // The IO style DanteRouting's ROUTables command (050) asks the domains manager for.
         Signal,
+        // The styles the ULX-D receivers' channels (154) are built with: analogue inputs, digital outputs.
+        Analog,
+        Digital,
     }
 }

@@ -33,5 +33,10 @@ namespace PRIRORA.DraneNo.IODevice
         /// </summary>
         [Description("Audio XLR4")]
         Audio4,
+        /// <summary>
+        /// A device's DHCP sub-host, whose connection 046's Dante HC drivers keep in step with the device's sync switch.
+        /// </summary>
+        [Description("DHCP")]
+        Dhcp,
     }
 }

@@ -11,5 +11,8 @@ namespace PRIRORA.IONet.Domains
             : base(host, number, name, IoStyle.System)
         {
         }
+
+        /// <summary>Whether the part the sub-host stands for is connected (046's Dante HC drivers set a sub-host's from a device switch).</summary>
+        public new bool IsConnected { get; set; }
     }
 }

@@ -11,6 +11,8 @@ namespace PRIRORA.IONet.Parameters
         Device,
         /// <summary>A Dante device's own parameters (135's MP8R driver).</summary>
         Dante,
+        /// <summary>A wireless receiver's own parameters (154's DeviceDriver).</summary>
+        HAL,
     }
 
     /// <summary>

@@ -4,6 +4,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
 using System;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.BulkIO.GenericControl.Functions
 {

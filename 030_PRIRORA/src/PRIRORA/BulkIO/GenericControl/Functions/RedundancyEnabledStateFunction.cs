@@ -82,12 +82,12 @@ namespace PRIRORA.BulkIO.GenericControl.Functions
 			// instead of sending false to hardware.
 			if (ForcingRedundancyOn && !CurrentBoolValue.BoolValue)
 			{
-				Trace.TraceEvent(TraceEventType.Verbose, (int)TraceId.Unspecified, "UpdateHardware forcing {0} to true", RedundantComponent.SystemName);
+				Trace.TraceEvent(TraceEventType.Verbose, (int)TraceEvent.General, "UpdateHardware forcing {0} to true", RedundantComponent.SystemName);
 				SetValue(BoolValueEventArgs.True, true);
 			}
 			else
 			{
-				Trace.TraceEvent(TraceEventType.Verbose, (int)TraceId.Unspecified, "UpdateHardware setting {0} to {1}", RedundantComponent.SystemName, CurrentBoolValue.BoolValue);
+				Trace.TraceEvent(TraceEventType.Verbose, (int)TraceEvent.General, "UpdateHardware setting {0} to {1}", RedundantComponent.SystemName, CurrentBoolValue.BoolValue);
 				RequestRedundancyEnabled();
 			}
 		}
@@ -110,7 +110,7 @@ namespace PRIRORA.BulkIO.GenericControl.Functions
 		private void CheckRedundancyEnabled()
 		{
 			var expectedEnabled = CurrentBoolValue.BoolValue;
-			Trace.TraceEvent(TraceEventType.Verbose, (int)TraceId.Unspecified, "Processing {0} redundancy, expecting status={1}", RedundantComponent, expectedEnabled);
+			Trace.TraceEvent(TraceEventType.Verbose, (int)TraceEvent.General, "Processing {0} redundancy, expecting status={1}", RedundantComponent, expectedEnabled);
 
 			// Only a mismatch between hardware and the current value triggers a new request, so
 			// matching reports cause no further requests.
@@ -119,7 +119,7 @@ namespace PRIRORA.BulkIO.GenericControl.Functions
 				return;
 			}
 
-			Trace.TraceEvent(TraceEventType.Verbose, (int)TraceId.Unspecified, "{0} redundancy status not as expected; correcting to {1}", RedundantComponent, expectedEnabled);
+			Trace.TraceEvent(TraceEventType.Verbose, (int)TraceEvent.General, "{0} redundancy status not as expected; correcting to {1}", RedundantComponent, expectedEnabled);
 			RequestRedundancyEnabled();
 		}
 
@@ -139,7 +139,7 @@ namespace PRIRORA.BulkIO.GenericControl.Functions
 					"Redundancy Status"
 				};
 
-			public RedundancyAssignerFunction(FunctionId functionId, GenericFunction toggleFunction)
+			public RedundancyAssignerFunction(FunctionId functionId, PRIRORA.GenericFunctionLib.GenericFunction toggleFunction)
 				: base(functionId, ButtonDisplayValues, toggleFunction)
 			{
 			}
@@ -159,7 +159,7 @@ namespace PRIRORA.BulkIO.GenericControl.Functions
 				// Only actions the base did not ignore are traced.
 				if (ignoreAction == false)
 				{
-					Trace.TraceEvent(TraceEventType.Information, (int)TraceId.Unspecified,
+					Trace.TraceEvent(TraceEventType.Information, (int)TraceEvent.General,
 						"Processed Assigner action from {0}; value was {1}, now {2}.",
 						Id, currentUngroupedValue, result);
 				}

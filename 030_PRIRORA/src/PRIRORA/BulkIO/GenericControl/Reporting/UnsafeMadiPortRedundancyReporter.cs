@@ -1,11 +1,11 @@
 using System.Diagnostics;
 using PRIRORA.BulkIO;
 using PRIRORA.IODevice;
-using PRIRORA.IONet.Reporting;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.Severity;
 using PRIRORA.StatusBarLib;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace PRIRORA.BulkIO.GenericControl.Reporting
 {

@@ -3,6 +3,7 @@ using DanteHC.Driver;
 using PRIRORA.IODevice;
 using PRIRORA.IONet;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.DanteHC.Driver.Construction
 {
@@ -16,15 +17,17 @@ namespace PRIRORA.DanteHC.Driver.Construction
             {
                 case RoutingAssignerArgs.IoStyle.None:
                     throw new System.ArgumentException();
-                case RoutingAssignerArgs.IoStyle.Button:
+                // The device's buttons (its GPI inputs) come on the Output profile, its status
+                // outputs (GPOs) on the Input one, as the device IO collection asks for them.
+                case RoutingAssignerArgs.IoStyle.Output:
                     // Channels are numbered 1 through 12, not from zero, so the returned array
                     // holds channel n at index n-1.
                     return Enumerable.Range(1, 12)
-                        .Select(channel => new ResourceSettingsPluginEventArgs(ioFamilyProfile.Slot, channel))
+                        .Select(channel => new GpiInput(ioFamilyProfile.Slot, channel))
                         .ToArray<DeviceIO>();
-                case RoutingAssignerArgs.IoStyle.Status:
+                case RoutingAssignerArgs.IoStyle.Input:
                     return Enumerable.Range(1, 12)
-                        .Select(channel => new IconScopePluginEventArgs(ioFamilyProfile.Slot, channel))
+                        .Select(channel => new GpiOutput(ioFamilyProfile.Slot, channel))
                         .ToArray<DeviceIO>();
                 default:
                     throw new System.ArgumentOutOfRangeException();

@@ -38,8 +38,8 @@ namespace DanteStageBox.Driver
     /// </summary>
     [DeviceClassification("8 I/O Dante Stage Box (Compensated)", false)]
     [StageBoxDeviceContracts]
-    [StageBoxSpecification(channelsIn: 8, channelsOut: 0, gpiIn: 0, gpiOut: 0)]
-    internal sealed class CompensatedEightInOutDeviceDriver : CompensatedDeviceDriverBase
+    [StageBoxSpecification(audioInputCount: 8, audioOutputCount: 0, gpiInputCount: 0, gpiOutputCount: 0)]
+    internal sealed class CompensatedEightInOutDeviceDriver : AudioInputDriver
     {
         public const ushort NumLines = 8;
 
@@ -67,7 +67,7 @@ namespace DanteStageBox.Driver
 
         public override SeverityTraceSource? InfoTrace { get { return InfoTraceSource; } }
 
-        internal sealed class Exporter : DeviceDriverExporter<CompensatedEightInOutDeviceDriver>
+        internal sealed class Exporter : WindowTypePluginEventArgs<CompensatedEightInOutDeviceDriver>
         {
             internal Exporter(CompensatedEightInOutClassification classification)
                 : base(classification)
@@ -83,7 +83,7 @@ namespace DanteStageBox.Driver
             }
             
             public override string? ConvertDanteDeviceIdToDriverDeviceId(DanteFacade.DeviceId danteDeviceId) 
-                => ConvertDanteDeviceIdToDriverDeviceIdInternal(danteDeviceId);
+                => BuildCompensatedDeviceId(danteDeviceId);
         }
     }
 }

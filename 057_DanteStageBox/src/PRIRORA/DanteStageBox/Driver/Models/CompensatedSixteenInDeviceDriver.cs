@@ -38,8 +38,8 @@ namespace DanteStageBox.Driver
     /// </summary>
     [DeviceClassification("16 In Dante Stage Box (Compensated)", false)]
     [StageBoxDeviceContracts]
-    [StageBoxSpecification(channelsIn: 16, channelsOut: 0, gpiIn: 0, gpiOut: 0)]
-    internal sealed class CompensatedSixteenInDeviceDriver : CompensatedDeviceDriverBase
+    [StageBoxSpecification(audioInputCount: 16, audioOutputCount: 0, gpiInputCount: 0, gpiOutputCount: 0)]
+    internal sealed class CompensatedSixteenInDeviceDriver : AudioInputDriver
     {
         public const ushort NumMic = 16;
         
@@ -69,7 +69,7 @@ namespace DanteStageBox.Driver
 
         public override SeverityTraceSource? InfoTrace { get { return InfoTraceSource; } }
 
-        internal sealed class Exporter : DeviceDriverExporter<CompensatedSixteenInDeviceDriver>
+        internal sealed class Exporter : WindowTypePluginEventArgs<CompensatedSixteenInDeviceDriver>
         {
             internal Exporter(CompensatedSixteenInClassification classification)
                 : base(classification)
@@ -86,7 +86,7 @@ namespace DanteStageBox.Driver
             /// way as the others.
             /// </summary>
             public override string? ConvertDanteDeviceIdToDriverDeviceId(DanteFacade.DeviceId danteDeviceId) 
-                => ConvertDanteDeviceIdToDriverDeviceIdInternal(danteDeviceId);
+                => BuildCompensatedDeviceId(danteDeviceId);
         }
     }
 }

@@ -11,5 +11,8 @@ namespace PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceFeatures
 
         /// <summary>Control of the RedNet MP8R stage box (135's Mp8rDeviceDriver): unlicensed, its parameters are read-only.</summary>
         RedNetMp8r = 2,
+
+        /// <summary>Remote control of the wireless receivers (154's DeviceDriver): unlicensed, no control connection is made.</summary>
+        RemoteControl = 3,
     }
 }
