@@ -7,6 +7,9 @@ namespace PRIRORA.DisplayUtils
     {
         StartOpen,
         StartClosed,
-        Release
+        Release,
+        // The gate's plots (196 GateViewModel): its gain reduction, and its output while ducking.
+        GainReduction,
+        GateOutput,
     }
 }

@@ -43,7 +43,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <value>
         /// The name of the channel.
         /// </value>
-        [AssignableControl("Name", "SB_16_12.DigitalOutput.Name")]
+        [AssignableControl("Name", "PRIRORA.SB_16_12.DigitalOutputParameterId.Name")]
         public LabelDisplayViewModel Name
         {
             get { return _name; }
@@ -53,7 +53,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// Gets the label of the channel.
         /// </summary>
-        [AssignableControl("Label", "SB_16_12.DigitalOutput.Label")]
+        [AssignableControl("Label", "PRIRORA.SB_16_12.DigitalOutputParameterId.Label")]
         public ValueDisplayStringViewModel Label
         {
             get { return _label; }
@@ -73,7 +73,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// Gets the control that controls Mute.
         /// </summary>
-        [AssignableControl("Mute", "SB_16_12.DigitalOutput.Mute")]
+        [AssignableControl("Mute", "PRIRORA.SB_16_12.DigitalOutputParameterId.Mute")]
         public LedSwitchAssignerControlViewModel Mute
         {
             get { return _mute; }

@@ -55,7 +55,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             get { return CompensationGainPoint; }
         }
 
-        [AssignableControl("LineGain", "SB_16_12.AnalogueInput.LineGain")]
+        [AssignableControl("LineGain", "PRIRORA.SB_16_12.AnalogueInputParameterId.LineGain")]
         public RealAssignerControlViewModel RealValueViewModel
         {
             get { return _realValue; }
@@ -93,7 +93,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             private set { _trimLedStatus = value; }
         }
 
-        [AssignableControl("LineGainCompensationPoint", "SB_16_12.AnalogueInput.LineGainCompensationPoint")]
+        [AssignableControl("LineGainCompensationPoint", "PRIRORA.SB_16_12.AnalogueInputParameterId.LineGainCompensationPoint")]
         public RealAssignerControlViewModel CompensationGainPoint
         {
             get { return _compensationGainPoint; }

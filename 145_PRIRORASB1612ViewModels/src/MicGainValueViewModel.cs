@@ -51,7 +51,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             get { return CompensationGainPoint; }
         }
 
-        [AssignableControl("MicGain", "SB_16_12.AnalogueInput.MicGain")]
+        [AssignableControl("MicGain", "PRIRORA.SB_16_12.AnalogueInputParameterId.MicGain")]
         public RealAssignerControlViewModel RealValueViewModel
         {
             get { return _realValue; }
@@ -96,7 +96,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             private set { _compensationGainReCal = value; }
         }
 
-        [AssignableControl("MicGainCompensationPoint", "SB_16_12.AnalogueInput.MicGainCompensationPoint")]
+        [AssignableControl("MicGainCompensationPoint", "PRIRORA.SB_16_12.AnalogueInputParameterId.MicGainCompensationPoint")]
         public RealAssignerControlViewModel CompensationGainPoint
         {
             get { return _compensationGainPoint; }

@@ -15,8 +15,8 @@ namespace PRIRORA.SB_16_12.ViewModels
             // The supported levels are copied once at construction into a read-only collection, so
             // later changes to OperatingLevels.Values do not reach this list.
             _supportedValues = new ReadOnlyObservableCollection<int>(new ObservableCollection<int>((IEnumerable<int>)OperatingLevels.Values));
-            // Value is the single child. Its scope string uses DeviceA, so it is published under
-            // the device rather than a channel.
+            // Value is the single child. Its function is a device parameter (DeviceParameterId), so
+            // it is published under the device rather than a channel.
             AddChildren(Value = new RealAsIntAssignerControlViewModel());
         }
 
@@ -30,7 +30,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <value>
         /// The value.
         /// </value>
-        [AssignableControl("OperatingLevel", "SB_16_12.DeviceA.OperatingLevel")]
+        [AssignableControl("OperatingLevel", "PRIRORA.SB_16_12.DeviceParameterId.OperatingLevel")]
         public RealAsIntAssignerControlViewModel Value
         {
             get { return _value; }

@@ -14,7 +14,7 @@ namespace PRIRORA.SB_16_12.ViewModels
     /// </summary>
     [DeviceClassification("SB 16.12", false)]
     [ScopeNamePrefix("NetIoSB1612A.")]
-    [ScopeRegularity(AssignerRegularity.Irregular | AssignerRegularity.Fixed | AssignerRegularity.Extensible2 | AssignerRegularity.Extensible3 | AssignerRegularity.Extensible5 | AssignerRegularity.Extensible6 | AssignerRegularity.Extensible7)]
+    [ScopeRegularity(Regularity)]
     public class SB_16_12_A_ViewModel : SB_16_12_ViewModel, IOwnable, IHasChannels, IHasAesChannels, IHasOperatingLevel, IHasDanteModules, IHasSrcOnSecondDanteModule, IHasRecalibrateAll, IResettable
     {
         private const int ChannelsPerLine = 16;
@@ -24,8 +24,8 @@ namespace PRIRORA.SB_16_12.ViewModels
         private const int VersionsPerModule = 2;
 
         /// <summary>
-        /// The public constructor fixes the layout: 16 channels per line over 8 lines, and 4
-        /// digital modules of 4 AES channels each, giving 16 AES channels.
+        /// The public constructor fixes the layout, as the box has it: 16 analogue inputs and 8
+        /// analogue outputs, 4 AES inputs and 4 AES outputs, and 2 Dante modules.
         /// </summary>
         public SB_16_12_A_ViewModel() : this(ChannelsPerLine, NumberOfAnalogLines, AudioChannelsPerDigitalModule, DigitalModules, VersionsPerModule)
         {
@@ -44,7 +44,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             Channels = channels;
             var aesChannels = new DigitalChannelsViewModel(audioChannelsPerDigitalModule, digitalModules);
             AesChannels = aesChannels;
-            // Two versions per module are passed on to the Dante modules view model.
+            // VersionsPerModule (2) is the Dante modules view model's module count: the box has two.
             var danteModules = new DanteModulesViewModel(versionsPerModule);
             DanteModules = danteModules;
 
@@ -106,7 +106,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// Gets the display and control that manages recalibrating all controls.
         /// </summary>
-        [AssignableControl("RecalibrateAll", "SB_16_12.DeviceA.RecalibrateAll")]
+        [AssignableControl("RecalibrateAll", "PRIRORA.SB_16_12.DeviceParameterId.RecalibrateAll")]
         public LedSwitchAssignerControlViewModel RecalibrateAll
         {
             get { return _recalibrateAll; }

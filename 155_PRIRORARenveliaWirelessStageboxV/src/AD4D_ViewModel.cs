@@ -9,7 +9,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.RenveliaWirelessStagebox.ViewModels
 {
-    [ScopeRegularity(AssignerRegularity.A | AssignerRegularity.B | AssignerRegularity.C | AssignerRegularity.D | AssignerRegularity.F)]
+    [ScopeRegularity(Regularity)]
     [DeviceClassification("AD4D")]
     [ScopeNamePrefix("NetIoAD4D.")]
     public class AD4D_ViewModel : RenveliaWirelessStagebox_ViewModel, IHasChannels

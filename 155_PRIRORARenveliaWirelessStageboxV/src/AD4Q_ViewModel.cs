@@ -9,7 +9,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.RenveliaWirelessStagebox.ViewModels
 {
-    [ScopeRegularity(AssignerRegularity.A | AssignerRegularity.B | AssignerRegularity.C | AssignerRegularity.D | AssignerRegularity.F)]
+    [ScopeRegularity(Regularity)]
     [DeviceClassification("AD4Q")]
     [ScopeNamePrefix("NetIoAD4Q.")]
     public class AD4Q_ViewModel : RenveliaWirelessStagebox_ViewModel, IHasChannels

@@ -33,6 +33,6 @@ namespace PRIRORA.RenveliaWirelessStagebox.ViewModels
         /// <summary>
         /// The same licence feature applies to every receiver type derived from this class.
         /// </summary>
-        public LicensedFeature RequiredLicenceForConnection => LicensedFeature.BroadcastPix;
+        public LicensedFeature RequiredLicenceForConnection => LicensedFeature.RemoteControl;
     }
 }

@@ -10,7 +10,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.RenveliaWirelessStagebox.ViewModels
 {
-    [ScopeRegularity(AssignerRegularity.A | AssignerRegularity.B | AssignerRegularity.C | AssignerRegularity.D | AssignerRegularity.F)]
+    [ScopeRegularity(Regularity)]
     [DeviceClassification("ULXD4D")]
     [ScopeNamePrefix("NetIoULXD4D.")]
     public class ULXD4D_ViewModel : RenveliaWirelessStagebox_ViewModel, IHasChannels

@@ -9,7 +9,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.RenveliaWirelessStagebox.ViewModels
 {
-    [ScopeRegularity(AssignerRegularity.A | AssignerRegularity.B | AssignerRegularity.C | AssignerRegularity.D | AssignerRegularity.F)]
+    [ScopeRegularity(Regularity)]
     [DeviceClassification("ULXD4Q")]
     [ScopeNamePrefix("NetIoULXD4Q.")]
     public class ULXD4Q_ViewModel : RenveliaWirelessStagebox_ViewModel, IHasChannels

@@ -3,11 +3,9 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using PRIRORA.DraneNo.IODevice.ViewModels;
-using PRIRORA.DraneNo.IODevice.ViewModels.PopupSettings;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UtilsLib.DelegateCommands;
 
 namespace PRIRORA.RenveliaWirelessStagebox.ViewModels
 {

@@ -1,5 +1,4 @@
 using PRIRORA.DraneNo.IODevice.ViewModels;
-using PRIRORA.DraneNo.IODevice.ViewModels.PopupSettings;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;

@@ -81,6 +81,8 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl.Tests
 
         public IEnumerable<IMasterSlaveGroupingComponent> Masters => MastersList;
         public IEnumerable<IMasterSlaveGroupingComponent> Slaves => SlavesList;
+
+        public event EventHandler SlavesChanged;
     }
 
     /// <summary>The audio server's start-up of its Dante device functions, done once.</summary>

@@ -10,5 +10,9 @@ namespace PRIRORA.Routing.Remote.Querying
         Linear,
         Explicit,
         CommonPathPrefix,
+        // Asked for by the routing view models of 196: subjects grouped by type (the default), or each
+        // subject on its own.
+        ByType,
+        BySubjectId,
     }
 }

@@ -260,7 +260,7 @@ namespace PRIRORA.MadiBridge.ViewModels
 	/// <summary>
 	/// Classification handler for the MADI Bridge
 	/// </summary>
-	[DeviceClassification(classification: "MADI Bridge", isNative: false)]
+	[DeviceClassification(name: "MADI Bridge", isInput: false)]
 	public sealed class MadiBridgeClassificationHandler : DanteDeviceClassificationsHandler
 	{
 		#region Public Constructors

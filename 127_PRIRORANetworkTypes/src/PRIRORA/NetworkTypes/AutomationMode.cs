@@ -4,5 +4,16 @@ namespace PRIRORA.NetworkTypes
     public enum AutomationMode
     {
         // Members are added by the parts that name them.
+        // The automation modes the shared view models' automation menus (196) offer.
+        None,
+        Read,
+        Write,
+        Touch,
+        Latch,
+        Trim,
+        ToClose,
+        Enabled,
+        FollowPlugin,
+        SnapReadback,
     }
 }

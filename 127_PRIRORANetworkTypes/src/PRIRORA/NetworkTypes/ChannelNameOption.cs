@@ -9,5 +9,7 @@ namespace PRIRORA.NetworkTypes
         IoPhysicalDevice,
         PathNumber,
         ChannelNameData,
+        // No name option (196's channel name menu skips it).
+        Unknown,
     }
 }

@@ -10,5 +10,10 @@ namespace PRIRORA.NetworkTypes
         // A remote client's state as the server shows it (038 ServerToClientConnectivity): connected, or not.
         Applying,
         Removing,
+        // The one status a connections indicator shows for a set of clients (196's connectivity and
+        // tablet status view models): some client good, else some bad, else none connected.
+        Good,
+        Bad,
+        NoConnection,
     }
 }

@@ -140,5 +140,7 @@ namespace PRIRORA.NetworkTypes
         database,
         // The MADI port's SetDevice function (030), which sends nothing back.
         NoOutput = None,
+        // Valid output as the recall protect indicator (196) names it.
+        VALID = OutputValid,
     }
 }

@@ -10,6 +10,10 @@ namespace PRIRORA.NetworkTypes
         LoadAll,
         ResetAll,
         SetNotes,
+        // Other names the show files page (196) gives the same commands.
+        LoadProject = LoadAll,
+        SaveProject = SaveAll,
+        SaveProjectNotes = SetNotes,
     }
 
     /// <summary>A show file command with the show's path, the notes text and where the command came from.</summary>

@@ -23,6 +23,8 @@ namespace PRIRORA.NetworkTypes
         SampleRate_384000Hz = AUTO + 2,
         // A device that has not reported its rate yet (030's sample rate function).
         Unknown = None,
+        // The rate at which a D64 (086's view model) has only half its AES pairs enabled.
+        Four = SampleRate_384000Hz + 1,
     }
 
     public static class SampleRateHelper

@@ -235,6 +235,8 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(211, typeof(IODevice.DanteDeviceListValueEventArgs))]
     [KnownType(typeof(IODevice.RedundancyValueEventArgs))]
     [ProtoInclude(212, typeof(IODevice.RedundancyValueEventArgs))]
+    [KnownType(typeof(RecallProtectFilterValueEventArgs))]
+    [ProtoInclude(213, typeof(RecallProtectFilterValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -51,5 +51,15 @@ namespace PRIRORA.IONet
             parts.Aggregate(17, (hash, part) => (hash * 397) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(part));
 
         public override string ToString() => string.Join(Separator.ToString(), parts);
+
+        /// <summary>The field of the name's last part (<see cref="DomainField.None"/> for a blank name).</summary>
+        public DomainField QualifiedTo => parts.Length == 0 ? DomainField.None : (DomainField)((int)DomainField.Stage1 + parts.Length - 1);
+
+        /// <summary>The part of the name in <paramref name="field"/>; empty where the name has no such part.</summary>
+        public string GetDomainFieldAsString(DomainField field)
+        {
+            var index = (int)field - (int)DomainField.Stage1;
+            return index >= 0 && index < parts.Length ? parts[index] : string.Empty;
+        }
     }
 }

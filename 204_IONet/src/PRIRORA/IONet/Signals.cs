@@ -48,6 +48,12 @@ namespace PRIRORA.IONet
         Pcm16 = 1 << 18,
         /// <summary>Audio as 24-bit PCM in a stream (050).</summary>
         Pcm24 = 1 << 19,
+        /// <summary>
+        /// Every signal but those carried inside a host (I2S, AES3, MADI): the signals a domain
+        /// carries to or from other hosts (039's I/O domain lookup).
+        /// </summary>
+        NotConnectingToLocalHost = Audio | Metering | Serial | UDP | Midi | Gpi | Control | HostedByVirtualCard | Clock | Relays
+            | SwitchSplitting | SOE | Dante | Aes67 | Pcm8 | Pcm16 | Pcm24,
     }
 
     public static class SignalsExtensions

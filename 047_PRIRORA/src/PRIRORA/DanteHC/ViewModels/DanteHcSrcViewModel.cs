@@ -10,7 +10,7 @@ namespace PRIRORA.DanteHC.ViewModels
     /// </summary>
     [DeviceClassification("Dante HC SRC", false)]
     [ScopeNamePrefix("NetIoDanteHCSRC.")]
-    [ScopeRegularity(AssignerRegularity.ModulesAtUmcc | AssignerRegularity.Panels)]
+    [ScopeRegularity(Regularity)]
     public sealed class DanteHcSrcViewModel : DanteHcBaseViewModel
     {
     }

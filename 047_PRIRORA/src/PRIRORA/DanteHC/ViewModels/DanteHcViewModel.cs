@@ -10,7 +10,7 @@ namespace PRIRORA.DanteHC.ViewModels
     /// </summary>
     [DeviceClassification("DanteHC", false)]
     [ScopeNamePrefix("NetIoDanteHC.")]
-    [ScopeRegularity(AssignerRegularity.ModulesAtUmcc | AssignerRegularity.Panels)]
+    [ScopeRegularity(Regularity)]
     public sealed class DanteHcViewModel : DanteHcBaseViewModel
     {
     }

@@ -11,7 +11,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     /// below must carry the same classification text.
     /// </summary>
     [ScopeNamePrefix("NetIoStageBoxCompEightInOut.")]
-    [ScopeRegularity(AssignerRegularity.ChannelSpecific)]
+    [ScopeRegularity(Regularity)]
     [DeviceClassification("8 I/O Dante Stage Box (Compensated)")]
     public sealed class CompensatedEightInOutStageBoxViewModel : CompensatedStageBoxVm
     {

@@ -1,4 +1,5 @@
 using DanteStageBoxGUI.ViewModels;
+using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.DraneNo.IODevice.ViewModels.Interfaces;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;

@@ -9,7 +9,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 	/// <summary>
 	/// Implies that this class is a container for scope name annotations.
 	/// </summary>
-	[ScopeRegularity(AssignerRegularity.Full)]
+	[ScopeRegularity(Regularity)]
 	[DeviceClassification("16 In Dante Stage Box (Compensated)", false)]
 	[ScopeNamePrefix("NetIoStageBoxCompSixteenIn.")]
 	public sealed class CompensatedSixteenInStageBoxViewModel : CompensatedStageBoxVm {

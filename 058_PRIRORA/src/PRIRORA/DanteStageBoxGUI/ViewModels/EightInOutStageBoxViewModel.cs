@@ -12,8 +12,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     /// </summary>
     [DeviceClassification("8 I/O Dante Stage Box", false)]
     [ScopeNamePrefix("NetIoStageBoxEightInOut.")]
-    [ScopeRegularity(AssignerRegularity.BaseZero1 | AssignerRegularity.BaseZero2 |
-                     AssignerRegularity.BaseZero4 | AssignerRegularity.BaseZero5 | AssignerRegularity.BaseZero6)]
+    [ScopeRegularity(Regularity)]
     // ReSharper disable once InconsistentNaming
     public sealed class EightInOutStageBoxViewModel : StageBoxVm
     {

@@ -1,6 +1,5 @@
 using DanteStageBoxGUI.ViewModels;
-using PRIRORA.LocalisationResources.ViewModels;
-using PRIRORA.DanteStageBoxGUI.Preferences;
+using ResourceHelperPlugin = DanteStageBoxGUI.ViewModels.ResourceHelperPluginEventArgs;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;

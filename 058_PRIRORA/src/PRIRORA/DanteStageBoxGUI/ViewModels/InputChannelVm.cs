@@ -1,11 +1,10 @@
 using System.ComponentModel;
 using DanteStageBoxGUI.ViewModels;
-using PRIRORA.DanteStageBoxGUI.Preferences;
+using ResourceHelperPlugin = DanteStageBoxGUI.ViewModels.ResourceHelperPluginEventArgs;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.LocalisationResources.ViewModels;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.DraneNo.IODevice.ViewModels.Interfaces;
 

@@ -1,9 +1,8 @@
 using DanteStageBoxGUI.ViewModels;
-using PRIRORA.DanteStageBoxGUI.Preferences;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.LocalisationResources.ViewModels;
+using OutputResourceHelperPlugin = DanteStageBoxGUI.ViewModels.PackageTokenPluginEventArgs;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 
 namespace PRIRORA.DanteStageBoxGUI.ViewModels

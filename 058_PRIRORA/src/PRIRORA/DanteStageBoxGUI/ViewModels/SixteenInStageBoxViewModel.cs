@@ -7,12 +7,10 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 #pragma warning disable 1591
     
     /// <summary>
-    /// The scope name prefix and regularity flags decide how the assigner addresses this device's
+    /// The scope name prefix and regularity decide how the assigner addresses this device's
     /// controls; changing them renames every control the device binds.
     /// </summary>
-    [ScopeRegularity(AssignerRegularity.NetIoInput | 
-                     AssignerRegularity.NetIoMicAmp |
-                     AssignerRegularity.GainAssign)]
+    [ScopeRegularity(Regularity)]
     [ScopeNamePrefix("NetIoStageBoxSixteenIn.")]
     [DeviceClassification("16 In Dante Stage Box", false)]
     public sealed class SixteenInStageBoxViewModel : StageBoxVm

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using DanteStageBoxGUI.ViewModels;
-using PRIRORA.DanteStageBoxGUI.ViewModels.StageBoxes;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.DraneNo.IODevice.ViewModels.Interfaces.Device;
 using PRIRORA.UIFramework.Assigner;

@@ -13,8 +13,7 @@ namespace PRIRORA.A16_D16.ViewModels
 {
 	/// <inheritdoc />
 	[DeviceClassification("A16.D16", false)]
-	[ScopeRegularity(AssignerRegularity.RegularisableType | AssignerRegularity.TopLevelRegularisableType |
-					 AssignerRegularity.SimpleLeaf | AssignerRegularity.ComplexLeaf)]
+	[ScopeRegularity(Regularity)]
 	[ScopeNamePrefix("NetIoA16D16.")]
 	public class A16_D16_ViewModel
 		: MixedFormatStageBoxViewModel, IOwnable, INotifyPropertyChanged,

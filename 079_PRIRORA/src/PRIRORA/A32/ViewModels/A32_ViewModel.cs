@@ -10,7 +10,7 @@ namespace PRIRORA.A32.ViewModels
     /// <inheritdoc />
     [DeviceClassification("A32")]
     [ScopeNamePrefix("NetIoA32." )]
-    [ScopeRegularity(AssignerRegularity.All)]
+    [ScopeRegularity(Regularity)]
     public class A32_ViewModel : MixedFormatStageBoxViewModel
     {
         /// <inheritdoc />

@@ -11,7 +11,7 @@ namespace PRIRORA.GPIO32.ViewModels
 	
 	[DeviceClassification("GPIO32", false)]
 	[ScopeNamePrefix("NetIoGPIO32.")]
-	[ScopeRegularity(AssignerRegularity.GpioScopedFinite)]
+	[ScopeRegularity(Regularity)]
 	public class GPIO32_ViewModel : MixedFormatStageBoxViewModel, IOwnable, IHasPsus, IHasGpio
 	{
 		/// <summary>

@@ -9,7 +9,7 @@ using PRIRORA.UIFramework.Assigner.Annotations;
 namespace PRIRORA.D64.ViewModels
 {
 	[DeviceClassification("D64", false)]
-	[ScopeRegularity(AssignerRegularity.Input | AssignerRegularity.Output | AssignerRegularity.PsuTempGen)]
+	[ScopeRegularity(Regularity)]
 	[ScopeNamePrefix("NetIoD64.")]
 	public class D64_ViewModel : MixedFormatStageBoxViewModel, IOwnable, IHasPsus, IHasAesChannels
 	{

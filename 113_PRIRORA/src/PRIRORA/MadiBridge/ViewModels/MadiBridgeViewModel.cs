@@ -11,13 +11,12 @@ using Annotations = PRIRORA.UIFramework.Assigner.Annotations;
 namespace PRIRORA.MadiBridge.ViewModels
 {
 	/// <summary>
-	/// Marks the device scope as regular in object, control and instance identity, so every bridge
-	/// instance has the same control layout.
+	/// Scoped in the Dante devices' regularity, so every bridge instance has the same control layout.
 	/// </summary>
-	[ScopeRegularity((PRIRORA.NetworkTypes.AssignerRegularity)(PRIRORA.NetworkTypes.AssignerRegularity.ObjectIdentity | PRIRORA.NetworkTypes.AssignerRegularity.ControlIdentity | PRIRORA.NetworkTypes.AssignerRegularity.ControlConiform | PRIRORA.NetworkTypes.AssignerRegularity.InstanceIdentity | PRIRORA.NetworkTypes.AssignerRegularity.InstanceConiform))]
+	[ScopeRegularity(Regularity)]
 	[ScopeNamePrefix("NetIoMadiBridge.")]
 
-	[DeviceClassification(classification: "MADI Bridge", isNative: false)]
+	[DeviceClassification(name: "MADI Bridge", isInput: false)]
 	public sealed class MadiBridgeViewModel : DanteDeviceViewModel, IOwnable, System.ComponentModel.INotifyPropertyChanged, IHasGpio, IHasPsus
 	, IResettable
 	{
@@ -48,8 +47,8 @@ namespace PRIRORA.MadiBridge.ViewModels
 			AddChildren(
 				Psus =
 					BuildCollection<PsuViewModel>(
-						totalNumber: 2,
-				produce:
+						count: 2,
+				buildOne:
 					number => new PsuViewModel()
 					{
 						Number = number

@@ -78,9 +78,22 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 			// AnalogueOutputChannelViewModel.
 			AddChildren(from output in tmpOutputs select (AnalogueOutputChannelViewModel) output);        
 		}
+
+		/// <summary>
+		/// As above, for a box that says whether its inputs' headroom may be changed (the A16.D16 says not).
+		/// </summary>
+		public AnalogueChannelsViewModel(UInt16 analogueInputCount, UInt16 analogueOutputCount, UInt16[] analogueInputsWithMic,
+		                                 Boolean allowsHeadroomChange, Boolean lineOnlyInputsHaveGain = false)
+			: this(analogueInputCount, analogueOutputCount, analogueInputsWithMic, lineOnlyInputsHaveGain)
+		{
+			AllowsHeadroomChange = allowsHeadroomChange;
+		}
 		#endregion
 
 		#region Public Properties
+		/// <summary>Whether the inputs' headroom may be changed: yes unless the box says not.</summary>
+		public Boolean AllowsHeadroomChange { get; } = true;
+
 		[FunctionInfo("AnySignalClipped")]
 		public LedAssignerControlViewModel AnySignalClipped
 		{

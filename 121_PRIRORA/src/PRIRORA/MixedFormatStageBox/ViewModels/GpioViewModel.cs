@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.MixedFormatStageBox.ViewModels.Annotations;
 using PRIRORA.UIFramework;
@@ -23,6 +24,21 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
                 Fitted = new LedSwitchAssignerControlViewModel { BoolLedState = true }
             );
         }
+
+        /// <summary>
+        /// As above, for a box that says whether its GPIOs' source and operating level can be configured (the A16.D16
+        /// says so). A call that fits both constructors takes the one above.
+        /// </summary>
+        [OverloadResolutionPriority(-1)]
+        public GpioViewModel(ushort gpioInputCount, ushort gpioOutputCount, bool allowsSourceAndOperatingLevelConfiguration,
+                             bool gpioOutputsHaveOwnership = true, Func<int, bool, string> gpioLabeller = null)
+            : this(gpioInputCount, gpioOutputCount, gpioOutputsHaveOwnership, gpioLabeller)
+        {
+            AllowsSourceAndOperatingLevelConfiguration = allowsSourceAndOperatingLevelConfiguration;
+        }
+
+        /// <summary>Whether the GPIOs' source and operating level can be configured: no unless the box says so.</summary>
+        public bool AllowsSourceAndOperatingLevelConfiguration { get; }
 
         [AssignableComponent("IO")]
         public IGpioRangeVm GpioAll { get { return gpios; } }

@@ -4,5 +4,7 @@ namespace PRIRORA.NetworkTypes.AudioProcessingAssignerArgs
     public enum MonitorSectionMainMonitorSource
     {
         // Members are added by the parts that name them.
+        // The external main monitor source (196's monitor menus).
+        Ext,
     }
 }

@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes.TabletBridge
     public enum TabletConnectionCommand
     {
         // Members are added by the parts that name them.
+        // Asks for a connection to a tablet controller (196's tablet connections menu).
+        RequestConnection,
+        // The aux menu (196): assign the chosen route, or assign nothing (a group header).
+        AssignRoute,
+        NoConnectionAssignment,
     }
 }

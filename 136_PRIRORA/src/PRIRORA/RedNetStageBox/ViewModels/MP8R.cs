@@ -13,12 +13,12 @@ namespace PRIRORA.RedNetStageBox.ViewModels
 {
     #region ViewModels
     /// <summary>
-    /// The regularity flags and prefix together define how assigner scope names for this device are
+    /// The regularity and prefix together define how assigner scope names for this device are
     /// formed.
     /// </summary>
     [ScopeNamePrefix("NetIoRedNetMP8R.")]
     [DeviceClassification("MP8R", false)]
-    [ScopeRegularity(AssignerRegularity.Transceiver | AssignerRegularity.Serial | AssignerRegularity.Parallel | AssignerRegularity.Indexed | AssignerRegularity.Regular)]
+    [ScopeRegularity(Regularity)]
     public class MP8R_ViewModel : DanteDeviceViewModel, IHasChannels
     {
         private readonly IChannelsVm _channels;

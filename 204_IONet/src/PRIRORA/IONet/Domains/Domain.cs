@@ -118,6 +118,17 @@ namespace PRIRORA.IONet.Domains
 
         public event EventHandler<NameChangedEventArgs> NameChanged;
 
+        /// <summary>Puts the sub domains in the order <paramref name="order"/> gives them.</summary>
+        protected void ReorderSubDomains(Func<List<Domain>, List<Domain>> order)
+        {
+            lock (subDomains)
+            {
+                var ordered = order(subDomains.ToList());
+                subDomains.Clear();
+                subDomains.AddRange(ordered);
+            }
+        }
+
         public IEnumerable<Domain> SubDomains
         {
             get { lock (subDomains) { return subDomains.ToArray(); } }

@@ -18,6 +18,9 @@ namespace PRIRORA.IONet.Domains
         /// </summary>
         public event EventHandler<EventArgs> DomainPropertyChanged;
 
+        /// <summary>Raised when a published domain's name changes.</summary>
+        public event EventHandler<NameChangedEventArgs<Address>> DomainNameChanged;
+
         /// <summary>Raised when a published host is put in a group.</summary>
         public event EventHandler<Groups.DomainGroupingEventArgs> DomainGroupChanged;
 
@@ -28,6 +31,10 @@ namespace PRIRORA.IONet.Domains
         private void Follow(Domain domain)
         {
             domain.NameChanged += (sender, e) => TellPropertyChanged(domain, () => new NameChangedEventArgs<Address>(domain.Address, e.OldName, e.NewName));
+            domain.NameChanged += (sender, e) =>
+            {
+                if (IsPublished(domain)) { DomainNameChanged?.Invoke(this, new NameChangedEventArgs<Address>(domain.Address, e.OldName, e.NewName)); }
+            };
             domain.NetStatusChanged += (sender, e) => TellPropertyChanged(domain, () => e);
             domain.TagsChanged += (sender, e) => TellPropertyChanged(domain, () => new TagsEventArgs<Address>(domain.Address, domain.Tags));
             domain.AliasingConfigurationChanged += (sender, e) => TellPropertyChanged(domain, () => e);

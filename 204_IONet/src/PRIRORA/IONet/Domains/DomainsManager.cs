@@ -206,6 +206,26 @@ namespace PRIRORA.IONet.Domains
         }
 
         /// <summary>
+        /// Withdraws the domains published below <paramref name="address"/> (not the domain there);
+        /// returns them.
+        /// </summary>
+        public Domain[] DeregisterNestedDomains(Address address)
+        {
+            var nested = GetSubDomains(address);
+            foreach (var domain in nested)
+            {
+                Deregister(domain.Address);
+            }
+            return nested;
+        }
+
+        private AffinityRegistry affinityRegistry;
+
+        /// <summary>The pairs of published domains that belong together.</summary>
+        public AffinityRegistry AffinityRegistry =>
+            System.Threading.LazyInitializer.EnsureInitialized(ref affinityRegistry, () => new AffinityRegistry(this));
+
+        /// <summary>
         /// Puts the host published at <paramref name="hostAddress"/> in the group; false if no host
         /// is published there.
         /// </summary>

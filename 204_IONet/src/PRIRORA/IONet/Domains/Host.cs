@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
@@ -30,5 +31,18 @@ namespace PRIRORA.IONet.Domains
 
         /// <summary>The group the host belongs to; see <see cref="DomainsManager.AssignToGroup"/>.</summary>
         public Groups.GroupingID GroupingID { get; set; }
+
+        /// <summary>
+        /// Puts the host's sub hosts in the order <paramref name="order"/> gives them (it is given
+        /// them by number, in their order now); other sub domains keep their places after them.
+        /// </summary>
+        public void ReOrderSubHosts(Func<System.Collections.Generic.Dictionary<int, SubHost>, System.Collections.Generic.Dictionary<int, SubHost>> order)
+        {
+            ReorderSubDomains(subDomains =>
+            {
+                var subHosts = subDomains.OfType<SubHost>().ToDictionary(subHost => (int)subHost.Number, subHost => subHost);
+                return order(subHosts).Values.Cast<Domain>().Concat(subDomains.Where(domain => !(domain is SubHost))).ToList();
+            });
+        }
     }
 }

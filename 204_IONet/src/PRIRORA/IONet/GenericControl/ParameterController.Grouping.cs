@@ -135,6 +135,7 @@ namespace PRIRORA.IONet.GenericControl
         {
             var mapped = parameter;
             SetOutputEnabled(mapped != null && mapped.IsEnabled);
+            SetInputEnabled(mapped != null);
         }
     }
 }

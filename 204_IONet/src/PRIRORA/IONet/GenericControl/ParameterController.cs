@@ -94,6 +94,7 @@ namespace PRIRORA.IONet.GenericControl
         private void OnParameterValueUpdated(object sender, ParameterValueUpdatedEventArgs<T> e)
         {
             ShowValue(e.Value);
+            ApplyParameterValuesToGroupingMasters();
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace PRIRORA.IONet.Labelling
 {
@@ -20,7 +21,25 @@ namespace PRIRORA.IONet.Labelling
         /// </summary>
         public void UpdateLabel(LabellingSystemId labellingSystemId, Label label)
         {
-            LabellingDatabase.GetOrAddLabellingSystem(labellingSystemId).UpdateLabel(label);
+            var labellingSystem = LabellingDatabase.GetOrAddLabellingSystem(labellingSystemId);
+            labellingSystem.UpdateLabel(label);
+            foreach (var association in labellingSystem.AllLabelAssociations)
+            {
+                if (association.LabelId == label.Id)
+                    LabelWithAssociationChanged?.Invoke(this, new LabelAssociationEventArgs(association));
+            }
+        }
+
+        /// <summary>Raised, for each address associated with it, when a label changes.</summary>
+        public event EventHandler<LabelAssociationEventArgs> LabelWithAssociationChanged;
+
+        /// <summary>The label association of <paramref name="address"/> in <paramref name="labellingSystemId"/>; false if it has none.</summary>
+        public bool TryGetLabelAssociationByAddress(LabellingSystemId labellingSystemId, Address address, out LabelAssociation labelAssociation)
+        {
+            labelAssociation = null;
+            if (!LabellingDatabase.TryGetLabellingSystem(labellingSystemId, out var labellingSystem)) { return false; }
+            labelAssociation = labellingSystem.AllLabelAssociations.FirstOrDefault(association => association.Address == address);
+            return labelAssociation != null;
         }
 
         /// <summary>Raised when an address is associated with a label, in any labelling system.</summary>

@@ -25,6 +25,20 @@ namespace PRIRORA.IONet.Logicals
             this.domains = domains;
         }
 
+        /// <summary>The logical devices of this machine's network (<see cref="NetManager.LogicalDevicesRegistry"/>).</summary>
+        public static LogicalDevicesRegistry Instance => NetManager.Instance.LogicalDevicesRegistry;
+
+        /// <summary>The host of the logical devices that belong to no host of their own.</summary>
+        public Host LogicalsHost => logicalsHost;
+
+        /// <summary>
+        /// The logical device (its slot) at <paramref name="address"/> or holding it, or null.
+        /// </summary>
+        public Slot GetLogicalDeviceContainingAddress(Address address)
+        {
+            lock (logicals) { return logicals.FirstOrDefault(logical => logical.Address.EqualsOrNests(address)); }
+        }
+
         public event EventHandler<RegistrationEventArgs<Address>> LogicalDeviceRegistered;
         public event EventHandler<RegistrationEventArgs<Address>> LogicalDeviceDeregistered;
 

@@ -13,6 +13,11 @@ namespace PRIRORA.IONet.Parameters
         Dante,
         /// <summary>A wireless receiver's own parameters (154's DeviceDriver).</summary>
         HAL,
+        /// <summary>
+        /// The family shown where no one family stands (039's I/O parameters family function: a
+        /// master whose slaves' families differ, a connected slave).
+        /// </summary>
+        Vector,
     }
 
     /// <summary>

@@ -14,5 +14,11 @@ namespace PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceFeatures
 
         /// <summary>Remote control of the wireless receivers (154's DeviceDriver): unlicensed, no control connection is made.</summary>
         RemoteControl = 3,
+
+        /// <summary>Dynamic automation (196's LicensedFeaturesViewModel).</summary>
+        DynamicAutomation = 4,
+
+        /// <summary>A console that can run as a backup (196's LicensedFeaturesViewModel).</summary>
+        BackupModeCapable = 5,
     }
 }

@@ -22,7 +22,32 @@ namespace PRIRORA.IONet.GenericControl.GenericFunctions
         {
             SetFunctions(new SwitchGenericAssignerFunction(functionId, legends, this),
                          BuildStorage(StorageAttribute.Check(this, "None"), autoSection),
-                         BuildGrouping(GroupingAttribute.Check(this, "None")));
+                         BuildGrouping());
+        }
+
+        /// <summary>
+        /// The function's grouping: by default the one its class's <see cref="GroupingAttribute"/>
+        /// names; a subclass whose grouping no name gives builds its own (039's clip flag).
+        /// </summary>
+        protected virtual GenericGrouping BuildGrouping()
+        {
+            return BuildGrouping(GroupingAttribute.Check(this, "None"));
+        }
+
+        /// <summary>The controller that drives this function (null until one takes it).</summary>
+        public ParameterController ParameterController => ((IParameterControllerFunction)this).ParameterController;
+
+        /// <summary>
+        /// Sets the value as <see cref="GenericFunction.SetValue"/> does, from
+        /// <paramref name="origin"/> (a <see cref="FunctionNewValueOrigin"/>); the function's
+        /// display is prepared again for it only if <paramref name="prepareAgain"/> (else the
+        /// value shows at its next prepare).
+        /// </summary>
+        public void SetValue(ValueEventArgs value, bool prepareAgain, int origin)
+        {
+            base.SetValue(value, false, (FunctionNewValueOrigin)origin);
+            if (prepareAgain)
+                GenericAssignerFunction.PrepareAgain();
         }
 
         private GenericStorage BuildStorage(string storage, AutoSection autoSection)

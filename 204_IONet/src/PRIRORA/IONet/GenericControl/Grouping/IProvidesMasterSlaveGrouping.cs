@@ -10,5 +10,8 @@ namespace PRIRORA.IONet.GenericControl.Grouping
         IEnumerable<IMasterSlaveGroupingComponent> Masters { get; }
 
         IEnumerable<IMasterSlaveGroupingComponent> Slaves { get; }
+
+        /// <summary>Raised when the component's slaves change (039's I/O parameters family function).</summary>
+        event System.EventHandler SlavesChanged;
     }
 }

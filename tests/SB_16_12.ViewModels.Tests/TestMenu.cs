@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Threading;
+using PRIRORA.AssignerLib;
+using PRIRORA.NetworkTypes;
+using PRIRORA.UIFramework.Assigner;
+using Xunit;
+
+namespace SB_16_12.ViewModels.Tests
+{
+    /// <summary>The one assigner a process may hold.</summary>
+    internal sealed class TestAssigner : LocalAssigner
+    {
+        private TestAssigner() : base(64, 64) { }
+        public static readonly TestAssigner Instance = new TestAssigner();
+    }
+
+    /// <summary>
+    /// Stands in for a function of the audio server's Dante devices host: it shows a value on its controls and keeps
+    /// what the controls send it.
+    /// </summary>
+    internal sealed class ServerFunction : AssignerFunction
+    {
+        private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
+        private int joined;
+
+        public ServerFunction(FunctionId id) : base(id, DisplayAs.TextBox) { }
+
+        /// <summary>Whether a control has been assigned to it.</summary>
+        public bool Joined => Volatile.Read(ref joined) > 0;
+
+        public ValueEventArgs[] Received { get { lock (received) return received.ToArray(); } }
+
+        protected override void ControlAdded() => Interlocked.Increment(ref joined);
+
+        protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
+    }
+
+    /// <summary>A menu with no control surface: no surface id.</summary>
+    internal sealed class NoSurface : IProvidesSurfaceId
+    {
+        public event EventHandler SurfaceIdChanged { add { } remove { } }
+
+        public SurfaceId? GetSurfaceId() => null;
+    }
+
+    /// <summary>
+    /// A menu program as its start joins it: the assigner and the WPF application, whose dispatcher runs on a thread
+    /// of its own. Mono's dispatcher cannot queue a delegate with arguments, as the controls do with what reaches them
+    /// on another thread; so what they are to show is sent from the dispatcher's thread, where they take it at once.
+    /// </summary>
+    internal static class TestMenu
+    {
+        public static readonly Dispatcher Ui;
+
+        static TestMenu()
+        {
+            Assert.NotNull(TestAssigner.Instance);
+            Dispatcher ui = null;
+            var ready = new ManualResetEventSlim();
+            new Thread(() =>
+            {
+                new System.Windows.Application();
+                ui = Dispatcher.CurrentDispatcher;
+                ready.Set();
+                Dispatcher.Run();
+            }) { IsBackground = true }.Start();
+            ready.Wait();
+            Ui = ui;
+            AssignerControlViewModel.SetSurfaceIdProvider(new NoSurface());
+        }
+
+        public static void Start() { }
+
+        /// <summary>Runs the action on the dispatcher's thread and waits for it (Mono's Dispatcher.Invoke never returns).</summary>
+        public static void OnUi(Action action)
+        {
+            var done = new ManualResetEventSlim();
+            Exception failure = null;
+            Ui.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
+            {
+                try { action(); }
+                catch (Exception e) { failure = e; }
+                finally { done.Set(); }
+            }));
+            Assert.True(done.Wait(5000));
+            if (failure != null)
+                throw new Exception("On the dispatcher's thread", failure);
+        }
+
+        /// <summary>Waits up to five seconds for the condition, letting the dispatcher's queue run first.</summary>
+        public static bool Eventually(Func<bool> condition)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(5);
+            while (true)
+            {
+                OnUi(() => { });
+                if (condition())
+                    return true;
+                if (DateTime.UtcNow > deadline)
+                    return false;
+                Thread.Sleep(20);
+            }
+        }
+    }
+}
