@@ -14,6 +14,10 @@ namespace PRIRORA.DisplayUtils
         None,
         // The whole on-screen keyboard, its alphanumeric layout first (197 Behaviours' default).
         TouchKeyboard,
-        Numbers = Numeric
+        Numbers = Numeric,
+        // Latin letters and digits, and any character (196's property view models).
+        // Numbered clear of the aliases above, so no member below takes an existing member's value.
+        Latin = 100,
+        Unicode,
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using PRIRORA.NetworkTypes;
 using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Routing.Remote.Querying;
@@ -67,6 +68,23 @@ namespace PRIRORA.Routing.Remote
             SubjectStyle.Single, totalComponentCount, groupingMode: groupingMode)
       {
          PriroraAssert.Assert(ioStyle != RoutingAssignerArgs.IoStyle.None);
+      }
+
+      /// <summary>
+      /// One subject, of the subject's own I/O style (196's event modules).
+      /// </summary>
+      public SubjectCollection(Subject subject)
+         : this(subject, subject.IOStyle)
+      {
+      }
+
+      /// <summary>
+      /// Subjects taken as one selection (Single), of the first subject's I/O style (196's event
+      /// modules).
+      /// </summary>
+      public SubjectCollection(IEnumerable<Subject> subjects)
+         : this(subjects, subjects.First().IOStyle, SubjectStyle.Single)
+      {
       }
 
       /// <summary>

@@ -9,5 +9,7 @@ namespace PRIRORA.Routing.Remote
         Single,
         // Subjects named in full (the XY routing grid, 140).
         FullName,
+        // A subject that stands for a whole domain (196's event destinations).
+        SubjectIsDomain,
     }
 }

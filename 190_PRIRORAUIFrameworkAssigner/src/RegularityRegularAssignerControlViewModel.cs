@@ -46,6 +46,14 @@ namespace PRIRORA.UIFramework.Assigner
             }
         }
 
+        /// <summary>
+        /// The number the selected path is shown by, from the path number map.
+        /// </summary>
+        public int MappedDisplayNumber
+        {
+            get { return RalneRen.Platform.PathNumberMapViewer.PathNumMapViewer.TheViewer.GetDisplayNumber(RegularityValue, RegularValue); }
+        }
+
         protected override void HandleDisplay(ValueEventArgs e)
         {
             var args = e as RegularityRegularValueEventArgs;

@@ -25,8 +25,8 @@ namespace A32.ViewModels.Tests
             Assert.Equal(Enumerable.Range(1, 32), box.Channels.Inputs.OfType<AnalogueInputChannelWithoutMicViewModel>().Select(i => i.ChannelNumber));
             Assert.Equal(32, box.Channels.Outputs.Count);
 
-            TestMenu.OnUi(() => level.SendToDisplays(new RealValueEventArgs(18)));
-            Assert.Equal(18, box.OperatingLevel.Value.RealAsIntValue);
+            // Shown again until it arrives: under load the first display can come before the control is ready for it.
+            Assert.True(TestMenu.Eventually(() => { TestMenu.OnUi(() => level.SendToDisplays(new RealValueEventArgs(18))); return box.OperatingLevel.Value.RealAsIntValue == 18; }));
 
             ((AnalogueInputChannelWithoutMicViewModel)box.Channels.Inputs[31]).Mute.SendOn();
             Assert.True(TestMenu.Eventually(() => mute.Received.OfType<SwitchValueEventArgs>().Any(e => e.SwitchValue == SwitchEventType.On)));

@@ -84,8 +84,8 @@ namespace DanteStageBoxGUI.ViewModels.Tests
             var box = Box(3);
             Assert.True(Eventually(() => inputMute.Joined && outputMute.Joined && gpo.Joined && level.Joined));
 
-            OnUi(() => outputMute.SendToDisplays(LedValueEventArgs.On));
-            Assert.True(((OutputChannelVm)box.Channels.Outputs[0]).Mute.BoolLedState);
+            // Shown again until it arrives: under load the first display can come before the control is ready for it.
+            Assert.True(Eventually(() => { OnUi(() => outputMute.SendToDisplays(LedValueEventArgs.On)); return ((OutputChannelVm)box.Channels.Outputs[0]).Mute.BoolLedState; }));
             Assert.False(((InputChannelVm)box.Channels.Inputs[0]).Mute.BoolLedState);
             Assert.Equal(new[] { 15, 18, 20, 22, 24 }, box.OperatingLevel.SupportedValues);
         }

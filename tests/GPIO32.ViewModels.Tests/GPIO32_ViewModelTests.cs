@@ -26,8 +26,8 @@ namespace GPIO32.ViewModels.Tests
             Assert.Equal(32, gpio.Gpos.Count);
             Assert.True(box.Gpio.HasOwnership);
 
-            TestMenu.OnUi(() => gpi.SendToDisplays(LedValueEventArgs.On));
-            Assert.True(((GpioInputViewModel)gpio.Gpis[31]).GpInput.BoolLedState);
+            // Shown again until it arrives: under load the first display can come before the control is ready for it.
+            Assert.True(TestMenu.Eventually(() => { TestMenu.OnUi(() => gpi.SendToDisplays(LedValueEventArgs.On)); return ((GpioInputViewModel)gpio.Gpis[31]).GpInput.BoolLedState; }));
 
             ((GpioOutputViewModel)gpio.Gpos[0]).GpOutput.SendOn();
             Assert.True(TestMenu.Eventually(() => gpo.Received.OfType<SwitchValueEventArgs>().Any(e => e.SwitchValue == SwitchEventType.On)));

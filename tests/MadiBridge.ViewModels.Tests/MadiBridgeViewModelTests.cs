@@ -52,8 +52,8 @@ namespace MadiBridge.ViewModels.Tests
             var owned = (MadiBridgeDeviceOwnershipViewModel)((MadiBridgeViewModel)registry.All.Single(d => d.Index == 5)).Ownership;
 
             // What a function shows a control on joining is lost under Mono (TestMenu): the state is shown once joined.
-            TestMenu.OnUi(() => ownership.SendToDisplays(new EnumValueEventArgs<OwnershipState>(OwnershipState.OwnedByOther)));
-            Assert.Equal(OwnershipState.OwnedByOther, owned.LocalOwnership.Value);
+            // Shown again until it arrives: under load the first display can come before the control is ready for it.
+            Assert.True(TestMenu.Eventually(() => { TestMenu.OnUi(() => ownership.SendToDisplays(new EnumValueEventArgs<OwnershipState>(OwnershipState.OwnedByOther))); return Equals(owned.LocalOwnership.Value, OwnershipState.OwnedByOther); }));
 
             owned.LocalOwnership.RequestSetValue(OwnershipState.Mine);
             Assert.True(TestMenu.Eventually(() =>

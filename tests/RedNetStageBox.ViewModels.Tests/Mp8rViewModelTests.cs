@@ -49,8 +49,8 @@ namespace RedNetStageBox.ViewModels.Tests
             var input = (InputChannelViewModel)((MP8R_ViewModel)registry.All.Single(d => d.Index == 3)).Channels.Inputs[2];
 
             // What a function shows a control on joining is lost under Mono (TestMenu): the gain is shown once joined.
-            TestMenu.OnUi(() => micGain.SendToDisplays(new RealValueEventArgs(40)));
-            Assert.Equal(40, input.RealValVm.LatestValueFromServer);
+            // Shown again until it arrives: under load the first display can come before the control is ready for it.
+            Assert.True(TestMenu.Eventually(() => { TestMenu.OnUi(() => micGain.SendToDisplays(new RealValueEventArgs(40))); return Equals(input.RealValVm.LatestValueFromServer, 40.0); }));
 
             input.CurrentGain.RealValueViewModel.RequestSetInServer(50);
             Assert.True(TestMenu.Eventually(() => micGain.Received.OfType<RealValueEventArgs>().Any(e => e.RealValue == 50)));

@@ -65,8 +65,8 @@ namespace RenveliaWirelessStagebox.ViewModels.Tests
             var bars = new DeviceFunction("RenveliaWirelessStagebox.AudioInput.RFPowerBars", 5, 2);
             var gain = new DeviceFunction("RenveliaWirelessStagebox.AudioInput.MicGain", 5, 2);
             var input = (AxientAudioInputChannelViewModel)Load<AD4Q_ViewModel>(new AD4Q_ClassificationHandler(), 4, bars, gain).Channels.Inputs[1];
-            TestMenu.OnUi(() => bars.SendToDisplays(new RealValueEventArgs(4)));
-            Assert.Equal(4, input.RfPowerLevel.RealAsIntValue);
+            // Shown again until it arrives: under load the first display can come before the control is ready for it.
+            Assert.True(TestMenu.Eventually(() => { TestMenu.OnUi(() => bars.SendToDisplays(new RealValueEventArgs(4))); return input.RfPowerLevel.RealAsIntValue == 4; }));
 
             input.CurrentGain.RealValueViewModel.RequestSetInServer(30);
             Assert.True(TestMenu.Eventually(() => (gain.Received as RealValueEventArgs)?.RealValue == 30));

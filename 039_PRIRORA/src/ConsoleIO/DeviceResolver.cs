@@ -3,7 +3,6 @@
 using PRIRORA.CmdInterp;
 using PRIRORA.ConsoleIO.Control;
 using PRIRORA.IONet.Parameters;
-using PRIRORA.IONet.Routing;
 using PRIRORA.NetworkTypes;
 using System;
 using System.Linq;

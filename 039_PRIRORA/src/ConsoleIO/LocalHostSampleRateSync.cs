@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using PRIRORA.ConsoleIO;
 using PRIRORA.IONet;
+using PRIRORA.RoutingEngine;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform.Composition;
 

@@ -25,7 +25,7 @@ namespace ConsoleIO
 			{
 			// Every controller number is passed straight through to the audio engine singleton;
 			// this class keeps no state of its own.
-			return AudioEngine.Instance.GetMidiController(num);
+			return PRIRORA.AudioEngineLib.AudioEngine.Instance.GetMidiController(num);
 			}
 
 		#endregion

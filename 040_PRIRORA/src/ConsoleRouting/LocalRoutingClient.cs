@@ -97,10 +97,10 @@ namespace ConsoleRouting
         /// </summary>
         /// <param name="failedRoute">A Route that specifies the source and destination addresses and the routed signal that failed to be made</param>
         /// <param name="failureResult">A Result that specifies the reason for failure</param>
-        public void HandleMakeRouteFailed(Route failedRoute, Result failureResult)
+        public void HandleMakeRouteFailed(Route failedRoute, PRIRORA.RoutingEngine.Result failureResult)
         {
             // A failed make shows a timed, low-priority warning. No controllers are attached.
-            StatusBar.SendMessage(new WarningMsgEventArgs(String.Format("Failed to make {0}: {1}.", DescribeRoute(failedRoute), failureResult.ToDescription()), MsgAssignerArgs.StatusMessageDuration.TimedLow));
+            StatusBar.SendMessage(new WarningMsgEventArgs(String.Format("Failed to make {0}: {1}.", DescribeRoute(failedRoute), failureResult.ToDescription()), PRIRORA.NetworkTypes.MsgAssignerArgs.StatusMessageDuration.TimedLow));
         }
 
         /// <summary>

@@ -21,13 +21,13 @@ namespace ConsoleRouting
             // A result other than Passed is only traced at information level. The second direction
             // is still attempted.
             ParameterControlResult controllersAttached = ParameterControlManager.Attach(route.Destination.Address, route.Source);
-            if (controllersAttached != ParameterControlResult.Passed)
+            if (controllersAttached != ParameterControlResult.Ok)
             {
                 SourceTraceSource.TraceEvent(TraceEventType.Information, 0, @"Attempt to attach controllers at ""{0}"" to parameters at ""{1}"" returned {2}.", route.Destination.Address, route.Source.Address, controllersAttached);
             }
             // This is the reverse direction; it runs even if the first attach did not pass.
             controllersAttached = ParameterControlManager.Attach(route.Source.Address, route.Destination);
-            if (controllersAttached != ParameterControlResult.Passed)
+            if (controllersAttached != ParameterControlResult.Ok)
             {
                 SourceTraceSource.TraceEvent(TraceEventType.Information, 0, @"Attempt to attach controllers at ""{0}"" to parameters at ""{1}"" returned {2}.", route.Source.Address, route.Destination.Address, controllersAttached);
             }

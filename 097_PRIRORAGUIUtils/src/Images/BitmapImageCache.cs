@@ -141,7 +141,9 @@ namespace PRIRORA.GUIUtils.Images
       Events,
       IoSetupRedundancy,
       Buttons,
-      ExternalControl
+      ExternalControl,
+      // The monitor screen images of the screen query controls (196).
+      MonitorScreens,
     }
 
     public enum FxImageType

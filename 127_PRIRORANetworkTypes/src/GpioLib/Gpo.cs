@@ -31,6 +31,8 @@ namespace PRIRORA.NetworkTypes.GpioLib
             Off = 2,
             PulseOn = 3,
             PulseOff = 4,
+            /// <summary>A cue output action's default GPO mode: the output is left as it is (196).</summary>
+            GpoIdle = 5,
         }
         
         // Default constructor used by serialization

@@ -9,7 +9,7 @@ namespace PRIRORA.NetworkTypes.MiscAssignerArgs
     public class SoftKeyFunctionMenuItem
     {
         [DataMember]
-        readonly string m_displayName;
+        string m_displayName;
         [DataMember]
         readonly string m_fnName;
         [DataMember]
@@ -38,9 +38,42 @@ namespace PRIRORA.NetworkTypes.MiscAssignerArgs
             m_shorthandName = shorthandName;
         }
 
+        /// <summary>
+        /// An item of the shared view models' menus (196) that names only some of the function's
+        /// address: the rest is 0, the default location, shown.
+        /// </summary>
+        public SoftKeyFunctionMenuItem(string displayName, string fnName, AssignerRegularity assignerRegularity, int regular = 0, int extra = 0,
+                                       AssignerFunctionLocation functionLocation = AssignerFunctionLocation.Default)
+            : this(displayName, fnName, assignerRegularity, regular, extra, functionLocation, false)
+        {
+        }
+
+        /// <summary>
+        /// An item of the shared view models' menus (196) with a description of what it sets and the
+        /// label of the logical button it makes (such as "TB IN", or the path label and the function).
+        /// </summary>
+        public SoftKeyFunctionMenuItem(string displayName, string fnName, AssignerRegularity assignerRegularity, int regular, int extra,
+                                       AssignerFunctionLocation functionLocation, bool hideFromEzUi, string shorthandName,
+                                       string description = null, string logicalButtonLabel = null)
+            : this(displayName, fnName, assignerRegularity, regular, extra, functionLocation, hideFromEzUi, shorthandName)
+        {
+            Description = description;
+            LogicalButtonLabel = logicalButtonLabel;
+        }
+
+        /// <summary>What the item sets, when the menu gives it; else null.</summary>
+        [DataMember]
+        public string Description { get; private set; }
+
+        /// <summary>The label of the logical button the item makes, when the menu gives it; else null.</summary>
+        [DataMember]
+        public string LogicalButtonLabel { get; private set; }
+
         public string DisplayName
         {
             get { return m_displayName; }
+            // The shared view models' event menu (196) renames an event's item when its label changes.
+            set { m_displayName = value; }
         }
 
         /// <summary>

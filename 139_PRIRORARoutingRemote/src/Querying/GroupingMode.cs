@@ -14,5 +14,7 @@ namespace PRIRORA.Routing.Remote.Querying
         // subject on its own.
         ByType,
         BySubjectId,
+        // All the connected routes of the subjects in one response (196's event destinations).
+        ConnectedGroupingMode,
     }
 }

@@ -1,10 +1,8 @@
 using System;
-using PRIRORA.Assigner;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Events;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.FlowDescriptions;
 using PRIRORA.UtilsLib;
 using MiscAssignerArgs = PRIRORA.NetworkTypes.MiscAssignerArgs;
 

@@ -27,7 +27,7 @@ namespace ViewModel
             control.DisplayChanged += FormatPciture;
             var fnId = new FunctionId(fnName: "EventManagerUserKeys", assignerRegularity: AssignerRegularity.CommandCardDisplaySelectItem, 
                 regular: 0, extra: 0);
-            Assigner.TheAssigner.AssignById(control, fnId, AssignerFunctionLocation.MainPrirora);
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(control, fnId, AssignerFunctionLocation.MainPrirora);
             // The flag is set only after AssignById returns, so if that throws a later call can
             // try again.
             captionSet = true;

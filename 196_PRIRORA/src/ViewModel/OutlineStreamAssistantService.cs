@@ -28,11 +28,11 @@ namespace ViewModel
             0));
 
         /// <summary>
-        /// Creates a plain menu node titled with captionSet and an empty second argument.
+        /// Creates a plain menu node titled with caption and an empty second argument.
         /// </summary>
-        public static MenuListNode NavigateBuilder(string captionSet)
+        public static MenuListNode NavigateBuilder(string caption)
         {
-            return new MenuListNode(captionSet, "");
+            return new MenuListNode(caption, "");
         }
     }
 }

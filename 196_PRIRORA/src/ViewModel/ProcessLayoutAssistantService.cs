@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.MiscAssignerArgs;
 using PRIRORA.UIFramework;
-using PRIRORA.UIFramework.MenuLists;
 using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel.MenuLists;
 
@@ -77,8 +76,8 @@ namespace ViewModel
                         regularNode.AddChild(txMode);
                     }
                     // Mic Live and the combined live and transmission commands appear only in the
-                    // EventProcessLayout menu. Other types get only Tx Mode.
-                    if (menuType == MenuListsManager.EventMenuType.EventProcessLayout)
+                    // EventSource menu. Other types get only Tx Mode.
+                    if (menuType == MenuListsManager.EventMenuType.EventSource)
                     {
                         MenuListNode channelMenu = NavigateBuilder("Mic Live");
                         var menuItemMicLive = new SoftKeyFunctionMenuItem("Mic Live", "PathLive", regularity, regularIndex, 0, AssignerFunctionLocation.Event, false, null, null, nodeName + ": Mic Live");

@@ -3,8 +3,8 @@ using PRIRORA.NetworkTypes.Events;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
-using PRIRORA.Assigner;
 using Options;
+using MiscAssignerArgs = PRIRORA.NetworkTypes.MiscAssignerArgs;
 
 namespace ViewModel
 {

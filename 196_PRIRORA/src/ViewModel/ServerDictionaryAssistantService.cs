@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.MiscAssignerArgs;
 using PRIRORA.UIFramework;
-using PRIRORA.UIFramework.MenuLists;
 using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel.MenuLists;
 

@@ -6,6 +6,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.MiscAssignerArgs;
 using PRIRORA.RalneRen.Platform.PathNumberMapViewer;
 using PRIRORA.UIFramework;
+using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel.MenuLists;
 
 namespace ViewModel

@@ -19,6 +19,12 @@ namespace PRIRORA.BulkIO
         /// No scheme: the connector's connections are not rewired on a sample rate change, only
         /// by explicit calls (030's MadiIoRange gives it by default).
         /// </summary>
-        None
+        None,
+
+        /// <summary>
+        /// The FX loop's scheme (039's GlobalFxLoopController); as with <see cref="Block"/>, the
+        /// connector's connections are not rewired on a sample rate change.
+        /// </summary>
+        Dual
     }
 }

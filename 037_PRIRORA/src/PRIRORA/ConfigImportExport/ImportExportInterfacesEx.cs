@@ -69,6 +69,14 @@ namespace PRIRORA.ConfigImportExport
         [NumComponents(10)] [System.ComponentModel.Description("7.1.2")] SevenOneTwo = 9,
         [NumComponents(12)] [System.ComponentModel.Description("7.1.4")] SevenOneFour = 10,
         [NumComponents(8)] [System.ComponentModel.Description("4.0.4")] FourZeroFour = 11,
+        /// <summary>
+        /// Formats that need official group names and whose channels cannot be renamed (196's
+        /// ConsoleConfigurationUtils restricts the PFL, studio monitor and matrix output paths to them);
+        /// known here by name only, so each carries 1 component, as Invalid does.
+        /// </summary>
+        [NumComponents(1)] [System.ComponentModel.Description("Pandora")] Pandora = 12,
+        [NumComponents(1)] [System.ComponentModel.Description("QMaster")] QMaster = 13,
+        [NumComponents(1)] [System.ComponentModel.Description("Studer_NMOS")] Studer_NMOS = 14,
     }
 
     /// <summary>

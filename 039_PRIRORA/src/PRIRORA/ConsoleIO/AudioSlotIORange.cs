@@ -3,9 +3,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using PRIRORA.IONet.Signals;
 using PRIRORA.DspIO;
-using PRIRORA.IONet.Signals.Analogue;
 
 
 #endregion

@@ -5,7 +5,6 @@ using System.ComponentModel.Composition;
 using PRIRORA.AudioEngineLib;
 using PRIRORA.AudioEngineLib.IO;
 using PRIRORA.BulkIO;
-using PRIRORA.BulkIO.Ins;
 using PRIRORA.DspIO;
 using PRIRORA.GpiIO;
 using PRIRORA.IODevice;
@@ -75,7 +74,7 @@ namespace PRIRORA.ConsoleIO
 
         // The firmware version builder is registered only when the engine has an updater, so
         // editors may find no such service.
-        IOFirmwareUpdater ioFirmwareUpdater = AudioEngine.Instance.IoFirmwareUpdater;
+        IOFirmwareUpdater ioFirmwareUpdater = AudioEngineLib.AudioEngine.Instance.IoFirmwareUpdater;
         if (ioFirmwareUpdater != null)
         {
           container.Register<IBuildsFirmwareVersionData>(ioFirmwareUpdater.VersionDataBuilder);

@@ -1,4 +1,5 @@
 using PRIRORA.IONet;
+using PRIRORA.IONet.CoreComponents;
 using PRIRORA.NetworkTypes;
 using System;
 using System.Collections.Generic;

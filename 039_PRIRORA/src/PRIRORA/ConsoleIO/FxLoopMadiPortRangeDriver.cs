@@ -25,7 +25,7 @@ namespace PRIRORA.ConsoleIO
             IEnumerable<MadiConnector> madiConnectors, 
             AssignerRegularity regularity, 
             string shortClassification)
-            : base(index, CreatePortDrivers(madiConnectors), RedundancyRank.Zero)
+            : base(index, CreatePortDrivers(madiConnectors), RedundancyRank.Main)
         {
             #region Sanity checks
 

@@ -8,6 +8,7 @@ namespace PRIRORA.ConsoleIO
     using PRIRORA.BulkIO;
     using PRIRORA.BulkIO.GenericControl;
     using PRIRORA.IONet;
+    using PRIRORA.RoutingEngine;
     using PRIRORA.IONet.Domains;
     using PRIRORA.IONet.Parameters;
     using PRIRORA.NetworkTypes;
@@ -64,11 +65,11 @@ namespace PRIRORA.ConsoleIO
         #region Constants
 
         private const string DefaultTitle = "FX Loop";
-        private static readonly int[] MadiConnectorIndices = AudioEngine.FxLoopMadiConnectorIndices.ToArray();
+        private static readonly int[] MadiConnectorIndices = AudioEngineLib.AudioEngine.FxLoopMadiConnectorIndices.ToArray();
         private const string DefaultShortName = "FX";
         private const SubHostID FxLoopSubHostId = SubHostID.EffectsLoop;
-        private static readonly int[] LockStatusIndices = AudioEngine.FxLoopLockStatusIndices.ToArray();
-        private static readonly int[] RedundancyStatusIndices = AudioEngine.FxLoopRedundancyStatusIndices.ToArray();
+        private static readonly int[] LockStatusIndices = AudioEngineLib.AudioEngine.FxLoopLockStatusIndices.ToArray();
+        private static readonly int[] RedundancyStatusIndices = AudioEngineLib.AudioEngine.FxLoopRedundancyStatusIndices.ToArray();
         private const bool IsActiveByDefault = true;
 
         #endregion // Constants
@@ -93,7 +94,7 @@ namespace PRIRORA.ConsoleIO
             {
                 this.SetConnectionStatus(0, eventArgs.BoolValue);
 
-                Domain subHostDomain = this.GetSubHostDomain();
+                var subHostDomain = this.GetSubHostDomain() as SubHost;
                 if (subHostDomain != null)
                 {
                     subHostDomain.IsConnected = eventArgs.BoolValue;

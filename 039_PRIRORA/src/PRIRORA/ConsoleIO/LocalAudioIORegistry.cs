@@ -193,13 +193,13 @@ namespace PRIRORA.ConsoleIO
 
 			switch (args.ChangeStyle)
 			{
-				case LegsConfigChangeStyle.ResetToSpecified:
+				case LegsConfigChangeStyle.Rebuilt:
 					// A failed rebuild or resize is only traced, so the affinity step below still
 					// runs against whatever components exist.
 					if (!RebuildIODomain(io, args.Count, dspSource.FormatLabeller))
 						Trace.TraceEvent(TraceEventType.Error, 0, "Failed to rebuild \"{0}\".", io);
 					break;
-				case LegsConfigChangeStyle.IncreaseOrDecrease:
+				case LegsConfigChangeStyle.Adjusted:
 					if (!AdjustNumberOfComponentDomains(io, args.Count, dspSource.FormatLabeller))
 						Trace.TraceEvent(TraceEventType.Error, 0, "Failed to resize \"{0}\".", io);
 					break;
@@ -234,7 +234,7 @@ namespace PRIRORA.ConsoleIO
 
 			switch (args.ChangeStyle)
 			{
-				case LegsConfigChangeStyle.ResetToSpecified:
+				case LegsConfigChangeStyle.Rebuilt:
 					int count = args.Count;
 
 					if (!RebuildIODomain(io, count, dspDest.FormatLabeller))
@@ -248,7 +248,7 @@ namespace PRIRORA.ConsoleIO
 						dspDest.MakeInputRoute(FixedRoutes.SILENCE, i);
 					}
 					break;
-				case LegsConfigChangeStyle.IncreaseOrDecrease:
+				case LegsConfigChangeStyle.Adjusted:
 					if (!AdjustNumberOfComponentDomains(io, args.Count, dspDest.FormatLabeller))
 						Trace.TraceEvent(TraceEventType.Error, 0, "Failed to resize \"{0}\".", io);
 					break;

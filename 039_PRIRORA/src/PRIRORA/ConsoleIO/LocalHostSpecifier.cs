@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using PRIRORA.IODevice;
 using PRIRORA.IONet;
+using PRIRORA.RoutingEngine;
 using PRIRORA.IONet.Domains;
 using PRIRORA.UtilsLib;
 

@@ -156,7 +156,7 @@ namespace PRIRORA.ConsoleIO
 			ushort slotIndex = (ushort)slotIORange.SlotIndex;
 			// The slot address is the sub-host address with the slot index nested under it, so the
 			// same SubHostId and SlotIndex always resolve to the same slot.
-			Address slotAddress = subHost.Address.CreateNested(slotIndex, IoStyle.None);
+			Address slotAddress = subHost.Address.CreateNested(slotIndex, IoStyle.System);
 			Slot slot = DomainsManager.GetDomain(slotAddress) as Slot;
 			// A slot already registered by an earlier range is reused, so several ranges that
 			// share a slot end up under one slot domain.
@@ -173,7 +173,7 @@ namespace PRIRORA.ConsoleIO
 		private void Reduce<TKey>(  Dictionary<TKey, Io> domainsByRoutable)
 		    {
 		    List<Domain> rejectedIODomains = 
-				DomainsManager.Register(domainsByRoutable.Values.Cast<Domain>().ToArray());
+				DomainsManager.Register(domainsByRoutable.Values.Cast<Domain>().ToArray()).ToList();
 
 			// Rejection is treated as unexpected, but the code still goes on when the assert does
 			// not stop it.
@@ -298,7 +298,7 @@ namespace PRIRORA.ConsoleIO
 				{
 				// Deregister and dispose the components beyond the new component count
 				Address[] redundantAddresses = queue.Skip(newComponentCount).Select(c => c.Address).ToArray();
-				List<Domain> removedDomains = DomainsManager.Deregister(redundantAddresses);
+				List<Domain> removedDomains = queue.Skip(newComponentCount).Where(c => DomainsManager.Deregister(c.Address)).ToList();
 				if (removedDomains.Count > 0)
 					removedDomains.DisposeAll();
 				}
@@ -327,7 +327,7 @@ namespace PRIRORA.ConsoleIO
 					       new Component(ioDomain, (ushort) componentIndex, componentIndex.ToString(CultureInfo.InvariantCulture), carriedSignals, 1)). // Create a component for carried signals at this component index value
 				ToArray();
 
-			var rejectedIODomains = DomainsManager.Register(components);
+			var rejectedIODomains = DomainsManager.Register(components).ToList();
 			if (rejectedIODomains.Count > 0)
 				{
 				Trace.TraceEvent(TraceEventType.Error, 0,

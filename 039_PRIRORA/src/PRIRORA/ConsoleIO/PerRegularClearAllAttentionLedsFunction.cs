@@ -2,10 +2,9 @@ using System;
 using System.ComponentModel.Composition;
 using PRIRORA.AssignerLib;
 using PRIRORA.AssignerLib.FunctionViewer;
-using PRIRORA.AudioEngine;
+using PRIRORA.AudioEngineLib;
 using PRIRORA.BulkIO;
 using PRIRORA.ConsoleIO.Control;
-using PRIRORA.ConsoleIO.IO;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.GenericControl;
 using PRIRORA.IONet;
@@ -13,7 +12,7 @@ using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.GenericControl;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkUtils.Platform;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
@@ -21,7 +20,6 @@ using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform.Composition;
 using ConsoleIO;
-using Assigner = PRIRORA.GenericFunction.Assigner;
 
 namespace PRIRORA.ConsoleIO
 {
@@ -63,7 +61,7 @@ namespace PRIRORA.ConsoleIO
         {
             if (attentionParameterController_ != null)
             {
-                SetInputValidity(attentionParameterController_.InputEnabled ? InputValidity.Enabled : InputValidity.Unavailable, true);
+                SetInputValidity(attentionParameterController_.InputEnabled ? InputValidity.Enabled : InputValidity.Disabled, true);
             }
         }
 
@@ -89,7 +87,7 @@ namespace PRIRORA.ConsoleIO
             var switchValue = eventArgs.SwitchValue;
             // Both a direct hit and a radiated press clear the LEDs; other switch events such as
             // releases do nothing.
-            if (switchValue == SwitchEventType.SwitchHit || switchValue == SwitchEventType.SwitchRadiated)
+            if (switchValue == SwitchEventType.SwitchPressed || switchValue == SwitchEventType.SwitchRadiated)
             {
                 GlobalClearAllAttentionLedsFunction.Instance.ClearAllAttentionLeds();
             }

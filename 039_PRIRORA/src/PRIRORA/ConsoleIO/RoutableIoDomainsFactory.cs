@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using PRIRORA.AssignerLib.FunctionViewer;
-using PRIRORA.AudioEngine;
+using PRIRORA.AudioEngineLib;
 using PRIRORA.BulkIO;
 using PRIRORA.ConsoleIO.Control;
-using PRIRORA.ConsoleIO.IO;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.GenericControl;
 using PRIRORA.IONet;
@@ -14,7 +13,7 @@ using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.GenericControl;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkUtils.Platform;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
@@ -22,7 +21,6 @@ using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform.Composition;
 using ConsoleIO;
-using Assigner = PRIRORA.GenericFunction.Assigner;
 
 namespace PRIRORA.ConsoleIO
 {
@@ -79,7 +77,7 @@ namespace PRIRORA.ConsoleIO
                 throw new InvalidOperationException("Sources have already been built and registered by the current instance");
             }
 
-            SourcesByRoutable = CreateIoDomains(sources, RoutingAssignerArgs.IoStyle.Source);
+            SourcesByRoutable = CreateIoDomains(sources, NetworkTypes.RoutingAssignerArgs.IoStyle.Source);
         }
 
         public void BuildDestDomains(TRoutableDest[] dests)
@@ -89,7 +87,7 @@ namespace PRIRORA.ConsoleIO
                 throw new InvalidOperationException("Destinations have already been built and registered by the current instance");
             }
 
-            DestsByRoutable = CreateIoDomains(dests, RoutingAssignerArgs.IoStyle.Dest);
+            DestsByRoutable = CreateIoDomains(dests, NetworkTypes.RoutingAssignerArgs.IoStyle.Destination);
         }
         #endregion
 
@@ -99,11 +97,11 @@ namespace PRIRORA.ConsoleIO
         /// Null entries are skipped. Index is cast to ushort, so values above 65535 wrap. A
         /// repeated routable makes ToDictionary throw.
         /// </summary>
-        private Dictionary<TRoutable, Io> CreateIoDomains<TRoutable>(TRoutable[] routables, RoutingAssignerArgs.IoStyle ioStyle) where TRoutable : class, IRoutable
+        private Dictionary<TRoutable, Io> CreateIoDomains<TRoutable>(TRoutable[] routables, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle) where TRoutable : class, IRoutable
         {
             return routables
                 .Where(routable => routable != null)
-                .ToDictionary(routable => routable, routable => new Io(slotDomain_, (ushort) routable.Index, ioStyle, routable.RouteName, signals_, summingCount_));
+                .ToDictionary(routable => routable, routable => new Io(slotDomain_, (ushort) ((IIndexed<int>) routable).Index, ioStyle, routable.RouteName, signals_, summingCount_));
         }
         #endregion
     }

@@ -7,7 +7,7 @@ namespace PRIRORA.ConsoleIO
     /// <summary>
     /// IO range tied to one sub-host slot, with a display name that falls back to the slot index.
     /// </summary>
-    public class RoutableSlotIORange<TSource, TDest> : RoutableIORange<TSource, TDest>, global::ConsoleIO.ConditionInvoker
+    public class RoutableSlotIORange<TSource, TDest> : RoutableIORange<TSource, TDest>, global::ConsoleIO.IIdentifiesSlot
         where TSource : IRoutable
         where TDest : IRoutable
     {

@@ -3,10 +3,9 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Text;
 using PRIRORA.AssignerLib.FunctionViewer;
-using PRIRORA.AudioEngine;
+using PRIRORA.AudioEngineLib;
 using PRIRORA.BulkIO;
 using PRIRORA.ConsoleIO.Control;
-using PRIRORA.ConsoleIO.IO;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.GenericControl;
 using PRIRORA.IONet;
@@ -14,7 +13,7 @@ using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.GenericControl;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkUtils.Platform;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
@@ -22,7 +21,6 @@ using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform.Composition;
 using ConsoleIO;
-using Assigner = PRIRORA.GenericFunction.Assigner;
 
 namespace PRIRORA.ConsoleIO
 {
@@ -38,8 +36,8 @@ namespace PRIRORA.ConsoleIO
         {
             // A default-constructed address on either end marks the route as invalid, and no name
             // lookup is tried.
-            if (sourceAddress.Equals(new Address()) ||
-                destinationAddress.Equals(new Address()))
+            if (sourceAddress.Equals(Address.FullyMasked) ||
+                destinationAddress.Equals(Address.FullyMasked))
                 return InvalidRouteName;
 
             bool isSourceUnknown = false;

@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using PRIRORA.AssignerLib.FunctionViewer;
-using PRIRORA.AudioEngine;
+using PRIRORA.AudioEngineLib;
 using PRIRORA.BulkIO;
 using PRIRORA.ConsoleIO.Control;
-using PRIRORA.ConsoleIO.IO;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.GenericControl;
 using PRIRORA.IONet;
@@ -13,7 +12,7 @@ using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.GenericControl;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkUtils.Platform;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.IO;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
@@ -21,7 +20,6 @@ using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform.Composition;
 using ConsoleIO;
-using Assigner = PRIRORA.GenericFunction.Assigner;
 
 namespace PRIRORA.ConsoleIO
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.ConsoleIO

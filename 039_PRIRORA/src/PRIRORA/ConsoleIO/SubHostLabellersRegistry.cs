@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using PRIRORA.IONet.Domains;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.ConsoleIO

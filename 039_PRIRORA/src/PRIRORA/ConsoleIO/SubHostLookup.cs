@@ -3,6 +3,8 @@
 using ConsoleIO;
 using PRIRORA.BulkIO.GenericControl;
 using PRIRORA.IONet;
+using PRIRORA.RoutingEngine;
+using PRIRORA.IONet.CoreComponents;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
@@ -39,7 +41,7 @@ namespace PRIRORA.ConsoleIO
             using (GroupContext groupContext = new GroupContext(host))
             {
                 return
-                    SubHostIdExtensions.AllInCurrentProduct.Select(groupContext.SearchToolbar).ToDictionary(
+                    SubHostIdExtensions.AllInCurrentProduct.Select(groupContext.GetSubHost).ToDictionary(
                         subHost => (SubHostID)subHost.Index,
                         subHost => subHost);
             }

@@ -86,7 +86,7 @@ namespace PRIRORA.ConsoleIO
                 {
                     // The event flag is true only for Offline exactly, so statuses between Online
                     // and Offline are reported as not offline, unlike IsHostIdOffline.
-                    this.OnOfflineStatusChanged(new OfflineStatusEventArgs(e.Id.HostID, e.Status == NetworkStatus.Offline));
+                    this.OnOfflineStatusChanged(new OfflineStatusEventArgs(e.Id.HostID, e.NewStatus == NetworkStatus.Offline));
                 }
             }
         }

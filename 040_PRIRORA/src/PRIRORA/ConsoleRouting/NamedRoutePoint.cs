@@ -14,7 +14,7 @@ namespace PRIRORA.ConsoleRouting
         public readonly string Name;
 
         /// <summary> The routing point type.</summary>
-        public readonly RoutingAssignerArgs.RoutingPoint RoutingPoint;
+        public readonly NetworkTypes.RoutingAssignerArgs.RoutingPoint RoutingPoint;
 
         /// <summary> The index of the routing point on its routing point type.</summary>
         public readonly int Index;
@@ -23,12 +23,12 @@ namespace PRIRORA.ConsoleRouting
         /// <param name="name">Name of the routing point</param>
         /// <param name="routingPoint">Routing point type.</param>
         /// <param name="index">Index of the routing point.</param>
-        public NamedRoutePoint(string name, RoutingAssignerArgs.RoutingPoint routingPoint, int index = 0)
+        public NamedRoutePoint(string name, NetworkTypes.RoutingAssignerArgs.RoutingPoint routingPoint, int index = 0)
         {
             // The name must be non-empty and the type not Invalid. Index is not checked and
             // defaults to 0.
             PriroraAssert.Assert(!string.IsNullOrEmpty(name), "!String.IsNullOrEmpty(name)");
-            PriroraAssert.Assert(routingPoint != RoutingAssignerArgs.RoutingPoint.Invalid, "routingPoint != RoutingPoint.Invalid");
+            PriroraAssert.Assert(routingPoint != NetworkTypes.RoutingAssignerArgs.RoutingPoint.Invalid, "routingPoint != RoutingPoint.Invalid");
             Name = name;
             RoutingPoint = routingPoint;
             Index = index;

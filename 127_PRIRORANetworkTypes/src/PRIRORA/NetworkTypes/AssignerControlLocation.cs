@@ -41,5 +41,17 @@ namespace PRIRORA.NetworkTypes
         ButtonPanelSelectedStripTouchFader,
         WaveChanTile,
         ButtonPanelChanTileStrips,
+        // 196's licence, query setup and updater view models.
+        OnConnectedConsole,
+        StaticDirectory,
+        ViewModel,
+        // The cue automation, event and switch following view models (196).
+        Cfg,
+        Control,
+        Here,
+        PanelSettings,
+        SimplSharpOrHost,
+        kMainArea,
+        ui,
     }
 }

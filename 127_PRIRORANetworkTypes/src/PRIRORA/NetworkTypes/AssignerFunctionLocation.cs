@@ -105,9 +105,53 @@ namespace PRIRORA.NetworkTypes
         Centralised,
         // The patch routing screen's functions (140): the current show file path and the patch file browser.
         Dispatcher,
+        // The DSP processor card, whose software and firmware versions the console updater shows (196).
+        ProcessorCard,
         // The broadcast tile manager (193): the KVM card's functions in this same program.
         Tempest = Local,
         // The program's own assigner, where 179's ownership switches find their ownership functions.
         Main = Local,
+        // The shared view models' menu builders and screens (196).
+        // Numbered clear of the aliases above, so no member below takes an existing member's value.
+        ApplicationMenu = 7000,
+        Basic,
+        BreakAssignerMonitorDimNumber,
+        BreakAssignerMonitorPanelNumber,
+        ConsoleOptionsControlSettings,
+        Event,
+        MainPrirora,
+        OwnSoftKey,
+        SelectPathFaderLevel,
+        Showfile,
+        SignalProcessing,
+        SoftKey2,
+        SoftKeyArrayAndHardwarePrirora,
+        SoftKeyScreen,
+        Strip,
+        StripNeverLatch,
+        UserAssignmentDialog,
+        // 196's connectivity, routing, licence, clock, rehearse and updater view models (numbered clear of the values after the aliases above).
+        AssignmentAndSubscription = 300,
+        Body = 301,
+        ConsoleConnectedAssigner = 302,
+        Engine = 303,
+        Hardware = 304,
+        SourcePort = 305,
+        TileFirmware = 306,
+        Top = 307,
+        // The cue automation, event and menu list view models (196) (numbered clear of the values after the aliases above).
+        AutomixAndFilters = 400,
+        Device = 401,
+        Embedded = 402,
+        EventAssignerModule = 403,
+        LocalMachine = 404,
+        Master = 405,
+        Right = 406,
+        TopLeft = 407,
+        TopLevelGadget = 408,
+        ViewPersistedAssigns = 409,
+        engine = 410,
+        kValueProvider = 411,
+        standardUserFolder = 412,
     }
 }

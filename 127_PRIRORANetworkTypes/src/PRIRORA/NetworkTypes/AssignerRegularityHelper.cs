@@ -45,6 +45,11 @@ namespace PRIRORA.NetworkTypes
             // The Dante devices (host indices 0 to 65534), from 1: a device's functions have the regular of its host index + 1 (101's
             // DeviceController, 179's health info).
             { AssignerRegularity.DanteDevices, new KeyValuePair<int, int>(1, ushort.MaxValue) },
+            // The four matrices, A to D, from 1 (196 BackingDataMatricesViewModel sizes each one).
+            { AssignerRegularity.InputsOutputs, new KeyValuePair<int, int>(1, 4) },
+            // The sync source ports of the clock setup (196 ClockSetupViewModel counts them as its Blacklight
+            // ports, and sizes its per-port sync source controls by them), one per Blacklight port, 1 to 4.
+            { AssignerRegularity.DanteChannel, new KeyValuePair<int, int>(1, 4) },
         };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>

@@ -10,5 +10,13 @@ namespace PRIRORA.NetworkTypes
         Fader,
         Automatic,
         Auto = Automatic,
+        // 196's console configuration view models (numbered clear of the alias above).
+        UNDEFINED = 100,
+        Invalid = 101,
+        Input = 102,
+        Effect1 = 103,
+        PRE_FADER = 104,
+        POST_FADER = 105,
+        AFTER_MASTER_FADER = 106,
     }
 }

@@ -16,6 +16,12 @@ namespace PRIRORA.NetworkTypes
             ChannelNameOption.ChannelNameData,
         };
 
+        /// <summary>The caption of a name option's soft key menu item: its name in words ("User Label").</summary>
+        public static string GetSoftKeyFunctionMenuItemName(ChannelNameOption option)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(option.ToString(), "(?<=[a-z])(?=[A-Z])", " ");
+        }
+
         /// <summary>The name of the setting function that switches a name option on or off.</summary>
         public static string GetSettingFunctionName(ChannelNameOption option)
         {

@@ -19,5 +19,7 @@ namespace PRIRORA.NetworkTypes
         Remote = Preview,
         // Named by the graphics assigner (092).
         ISOLATING = Isolated,
+        // 196's connectivity settings view model (numbered clear of the aliases above).
+        SpinnerOnAndEngineControlledManageSpinners = 100,
     }
 }

@@ -1,8 +1,24 @@
+using System.Runtime.Serialization;
+using ProtoBuf;
+
 namespace PRIRORA.NetworkTypes
 {
-    /// <summary>Carried in the messages between processes; declared here because part 127 names it.</summary>
-    public enum CueGroupId
+    /// <summary>
+    /// A cue's edit group, as the cue view models (196) build it from a number and read it back;
+    /// carried in the messages between processes.
+    /// </summary>
+    [DataContract, ProtoContract]
+    public class CueGroupId
     {
-        // Members are added by the parts that name them.
+        public CueGroupId()
+        {
+        }
+
+        public CueGroupId(int groupId)
+        {
+            GroupId = groupId;
+        }
+
+        [DataMember, ProtoMember(1)] public int GroupId { get; set; }
     }
 }

@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum CueLockMode
     {
         // Members are added by the parts that name them.
+        // The cue list details (196): no cue locked, every cue locked.
+        Unlocked,
+        Locked,
     }
 }

@@ -4,5 +4,7 @@ namespace PRIRORA.NetworkTypes
     public enum CueOutputActionFirePoint
     {
         // Members are added by the parts that name them.
+        // An output action fired as the cue's fade overlaps (196's default).
+        Overlap,
     }
 }

@@ -317,5 +317,13 @@ namespace PRIRORA.NetworkTypes
         LedValue = Led,
         LedDisplayForm = Led,
         LongIntForm = deviceSoftware + 1,
+        // The console I/O (039): a wireless battery status knob shown on a fine four-point, 64-segment
+        // LED ring, and a function whose display the function handles itself (per-regular clear attention).
+        Knob_FineFourPointLed_64Segment = LongIntForm + 1,
+        HandledInternally,
+        // The console routing's remote client functions (040): a list of domain names to choose among, and a list
+        // of coloured states (the routed hosts' offline statuses).
+        MultipleChoice,
+        Coloured,
     }
 }

@@ -22,6 +22,12 @@ namespace PRIRORA.NetworkTypes
         {
         }
 
+        /// <summary>A command on one path with a second argument (196's show files page).</summary>
+        public FileCmdAssignerArgs(FileCommand fileCmd, string path, string secondArgument)
+            : this(fileCmd, new List<string> { path }, secondArgument)
+        {
+        }
+
         public FileCmdAssignerArgs(FileCommand fileCmd, List<string> paths, string secondArgument = null)
         {
             FileCmd = fileCmd;

@@ -25,5 +25,8 @@ namespace PRIRORA.NetworkTypes
         SetSystemTemplatesMode = NavigateSysTemplates,
         SetUserTemplatesMode = NavigateUserTemplates,
         SetNormalMode = NavigateUserData,
+        // The show files page (196) locates the current show with it: it leaves to the show's folder and
+        // highlights the show.
+        RenameFile = ExitDir,
     }
 }

@@ -6,5 +6,8 @@ namespace PRIRORA.NetworkTypes
         SingleScene,
         GroupScenes,
         AllScenes,
+        // The automation filter view models (196): a store/recall filter edited as one, the crossfade filter.
+        Identical,
+        Automation,
     }
 }

@@ -127,5 +127,14 @@ namespace PRIRORA.NetworkTypes
         dsp,
         // The MADI port's SetDevice function (030) takes input from any channel.
         AnyChannel = InputValid,
+        // 196's IO and query view models (numbered clear of the values above).
+        Alphanumeric = 6000,
+        Local = 6001,
+        ValidationRequest = 6002,
+        WillBeAcquired = 6003,
+        // The console routing's remote client functions (040): input taken only from the assigner manager, and a
+        // function that takes pulses only.
+        AssignerManager,
+        Pulse,
     }
 }

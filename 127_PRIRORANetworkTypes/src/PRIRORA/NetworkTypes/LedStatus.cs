@@ -55,5 +55,8 @@ namespace PRIRORA.NetworkTypes
         Light = On,
         OFF = Off,
         ON = On,
+        // A one-colour LED flashing red (196's path copy).
+        // Numbered clear of the aliases above, so no member below takes an existing member's value.
+        OneColourFlashRed = 7000,
     }
 }

@@ -142,5 +142,9 @@ namespace PRIRORA.NetworkTypes
         NoOutput = None,
         // Valid output as the recall protect indicator (196) names it.
         VALID = OutputValid,
+        // 196's query mode view model (numbered clear of the values above).
+        Remote = 6000,
+        // A slave whose parameter is not connected (039's I/O parameters family function).
+        NotConnected = 6100,
     }
 }

@@ -9,5 +9,7 @@ namespace PRIRORA.NetworkTypes
         BusFeedCopy,
         LayerMetadata,
         SourcePath,
+        // The strip switch combiner (196): select links the selected path.
+        Select,
     }
 }

@@ -28,5 +28,8 @@ namespace PRIRORA.NetworkTypes
         // no tile is found (ConsoleHardwareConfigStore.DefaultBroadcastTileConfigPhysicalModel).
         Ts = S300,
         TcrSpecific = S500_Full,
+        // 196's connectivity settings and physical model view models (numbered clear of the aliases above).
+        Leveler = 100,
+        Simulation = 101,
     }
 }

@@ -20,6 +20,18 @@ namespace PRIRORA.NetworkTypes
     [DataContract, ProtoContract]
     public class ProjectCmdAssignerArgs : ValueEventArgs
     {
+        public ProjectCmdAssignerArgs()
+        {
+        }
+
+        /// <summary>A command on a show (the show files page, 196): its path, and the notes or load argument.</summary>
+        public ProjectCmdAssignerArgs(ProjectCommand projCmd, string pathArgument, string stringArgument = null)
+        {
+            ProjCmd = projCmd;
+            PathArgument = pathArgument;
+            StringArgument = stringArgument;
+        }
+
         [DataMember, ProtoMember(1)]
         public ProjectCommand ProjCmd { get; set; }
 

@@ -7,5 +7,8 @@ namespace PRIRORA.NetworkTypes
         // Named by the graphics assigner (092).
         Compressed,
         Expanded,
+        // 196's query mode view model.
+        Area,
+        InPlace,
     }
 }

@@ -11,5 +11,8 @@ namespace PRIRORA.NetworkTypes
         Quick,
         Routes,
         Talkback,
+        // 196's show mode view model.
+        Procursus,
+        QuClear,
     }
 }

@@ -90,5 +90,7 @@ namespace PRIRORA.NetworkTypes
         Down = Press,
         // A single press of a switch (192's hardware config rebuild acts on it).
         Click = Press,
+        // A press that reaches a switch from another one (039's per-regular clear attention function acts on it).
+        SwitchRadiated = TOGGLE_FUNCTION_TOGGLE + 1,
     }
 }

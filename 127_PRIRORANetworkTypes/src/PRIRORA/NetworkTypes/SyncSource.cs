@@ -23,5 +23,12 @@ namespace PRIRORA.NetworkTypes
         Invalid,
         /// <summary>An external clock input.</summary>
         External,
+        // 196's clock view models.
+        Blacklight,
+        Fallback,
+        Internal,
+        MadiOverBlacklight,
+        StreamingRemote,
+        Unknown,
     }
 }

@@ -34,5 +34,7 @@ namespace PRIRORA.NetworkTypes
         Ts300Fader,
         Operational = Ts300Joystick,
         Strip16 = Tcr300Centre,
+        // No tile at a position (196 AutomationCrossfadeFilterViewModel); numbered clear of the values above.
+        NoTile = 1800,
     }
 }

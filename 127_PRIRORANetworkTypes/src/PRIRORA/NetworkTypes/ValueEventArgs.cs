@@ -237,6 +237,38 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(212, typeof(IODevice.RedundancyValueEventArgs))]
     [KnownType(typeof(RecallProtectFilterValueEventArgs))]
     [ProtoInclude(213, typeof(RecallProtectFilterValueEventArgs))]
+    [KnownType(typeof(Events.EventListValueEventArgs))]
+    [ProtoInclude(214, typeof(Events.EventListValueEventArgs))]
+    [KnownType(typeof(Events.EventCueActionValueEventArgs))]
+    [ProtoInclude(215, typeof(Events.EventCueActionValueEventArgs))]
+    [KnownType(typeof(Events.EventCueActionListValueEventArgs))]
+    [ProtoInclude(216, typeof(Events.EventCueActionListValueEventArgs))]
+    [KnownType(typeof(Events.EventModulePathValueEventArgs))]
+    [ProtoInclude(217, typeof(Events.EventModulePathValueEventArgs))]
+    [KnownType(typeof(Events.EventModulePathListValueEventArgs))]
+    [ProtoInclude(218, typeof(Events.EventModulePathListValueEventArgs))]
+    [KnownType(typeof(CueListValueEventArgs))]
+    [ProtoInclude(219, typeof(CueListValueEventArgs))]
+    [KnownType(typeof(CueNavigatorCrossfadeTransitionProgressValueEventArgs))]
+    [ProtoInclude(220, typeof(CueNavigatorCrossfadeTransitionProgressValueEventArgs))]
+    [KnownType(typeof(SceneFilterValueEventArgs))]
+    [ProtoInclude(221, typeof(SceneFilterValueEventArgs))]
+    [KnownType(typeof(InputActionsListValueEventArgs))]
+    [ProtoInclude(222, typeof(InputActionsListValueEventArgs))]
+    [KnownType(typeof(ChannelCopyCmdAssignerArgs))]
+    [ProtoInclude(223, typeof(ChannelCopyCmdAssignerArgs))]
+    [KnownType(typeof(PresetCmdAssignerArgs))]
+    [ProtoInclude(224, typeof(PresetCmdAssignerArgs))]
+    [KnownType(typeof(SnapshotFilterValueEventArgs))]
+    [ProtoInclude(225, typeof(SnapshotFilterValueEventArgs))]
+    [KnownType(typeof(SetGlobalStoreValueEventArgs))]
+    [ProtoInclude(226, typeof(SetGlobalStoreValueEventArgs))]
+    [KnownType(typeof(SetGlobalRecallValueEventArgs))]
+    [ProtoInclude(227, typeof(SetGlobalRecallValueEventArgs))]
+    [KnownType(typeof(SetCrossfadeFilterValueEventArgs))]
+    [ProtoInclude(228, typeof(SetCrossfadeFilterValueEventArgs))]
+    [KnownType(typeof(GpioLib.GpoSetStatesValueEventArgs))]
+    [ProtoInclude(229, typeof(GpioLib.GpoSetStatesValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>
@@ -255,6 +287,23 @@ namespace PRIRORA.NetworkTypes
         public virtual string ToDisplayString()
         {
             return ToString();
+        }
+
+        private static readonly System.Collections.Generic.HashSet<System.Type> knownTypes = new System.Collections.Generic.HashSet<System.Type>();
+
+        /// <summary>
+        /// Registers subtypes from other assemblies (039's domain names) that a serializer of values
+        /// must accept besides those listed above; repeats are kept once.
+        /// </summary>
+        public static void AddKnownTypes(params System.Type[] types)
+        {
+            lock (knownTypes) { knownTypes.UnionWith(types); }
+        }
+
+        /// <summary>The subtypes registered through <see cref="AddKnownTypes"/>.</summary>
+        public static System.Type[] KnownTypes
+        {
+            get { lock (knownTypes) { return new System.Collections.Generic.List<System.Type>(knownTypes).ToArray(); } }
         }
     }
 }

@@ -14,6 +14,20 @@ namespace PRIRORA.NetworkTypes
         [DataMember, ProtoMember(2)] public int UniqueId { get; set; }
         [DataMember, ProtoMember(3)] public string CueNumber { get; set; }
         [DataMember, ProtoMember(4)] public string SceneName { get; set; }
+
+        /// <summary>The regular of the cue's "FireScene" function (196's cue list menu).</summary>
+        [DataMember, ProtoMember(5)] public int RoutingId { get; set; }
+
+        // The rest of a cue as the cue list view models (196) show and edit it: its fade (crossfade)
+        // time in seconds, the time of its auto transition, its edit group, its scene notes, its own
+        // lock, and its input and output actions by 0-based index.
+        [DataMember, ProtoMember(6)] public double CrossfadeTime { get; set; }
+        [DataMember, ProtoMember(7)] public TimecodeLib.Timecode AutoTransitionTime { get; set; }
+        [DataMember, ProtoMember(8)] public CueGroupId GroupId { get; set; }
+        [DataMember, ProtoMember(9)] public string Notes { get; set; }
+        [DataMember, ProtoMember(10)] public bool Locked { get; set; }
+        [DataMember, ProtoMember(11)] public Dictionary<int, InputActionLib.InputActionEventArgs> InputActions { get; set; } = new Dictionary<int, InputActionLib.InputActionEventArgs>();
+        [DataMember, ProtoMember(12)] public Dictionary<int, OutputActionLib.OutputActionEventArgs> OutputActions { get; set; } = new Dictionary<int, OutputActionLib.OutputActionEventArgs>();
     }
 
     /// <summary>The cumulative cue list since the last navigation command.</summary>
@@ -33,6 +47,19 @@ namespace PRIRORA.NetworkTypes
         [DataMember, ProtoMember(5)] public bool CurrentHasChanges { get; set; }
         [DataMember, ProtoMember(6)] public bool PreviewModeActive { get; set; }
         [DataMember, ProtoMember(7)] public int PreviewActiveCueId { get; set; }
+
+        // The rest of the navigation state the cue navigator (196) reads: the next cue, the lock mode,
+        // and the bypasses and modifiers of GO, scene ids, skipping, transitions, crossfades and group
+        // edits.
+        [DataMember, ProtoMember(8)] public int NextCueId { get; set; }
+        [DataMember, ProtoMember(9)] public CueLockMode LockMode { get; set; }
+        [DataMember, ProtoMember(10)] public bool GoBypass { get; set; }
+        [DataMember, ProtoMember(11)] public bool SceneIdBypass { get; set; }
+        [DataMember, ProtoMember(12)] public bool AllSkipped { get; set; }
+        [DataMember, ProtoMember(13)] public bool TransitionBypass { get; set; }
+        [DataMember, ProtoMember(14)] public bool CrossfadeBypass { get; set; }
+        [DataMember, ProtoMember(15)] public bool GroupEditBypass { get; set; }
+        [DataMember, ProtoMember(16)] public bool GroupEditAll { get; set; }
     }
 
     [DataContract, ProtoContract]

@@ -154,6 +154,10 @@ namespace PRIRORA.NetworkTypes
     }
 
     [DataContract, ProtoContract]
+    [KnownType(typeof(SetSceneStoreValueEventArgs))]
+    [ProtoInclude(100, typeof(SetSceneStoreValueEventArgs))]
+    [KnownType(typeof(SetSceneRecallValueEventArgs))]
+    [ProtoInclude(101, typeof(SetSceneRecallValueEventArgs))]
     public class SetSceneFilterValueEventArgs : ValueEventArgs { }
 
     [DataContract, ProtoContract]

@@ -8,7 +8,7 @@ namespace PRIRORA.NetworkTypes
     /// an update is required (its update button may be used).
     /// </summary>
     [DataContract, ProtoContract]
-    public class VersionData
+    public class VersionData : System.IEquatable<VersionData>
     {
         /// <summary> Serialization constructor (empty) </summary>
         public VersionData() { }
@@ -42,6 +42,19 @@ namespace PRIRORA.NetworkTypes
         public override string ToString()
         {
             return Name + " " + CurrentVersion + " " + RequiredVersion + " " + Status;
+        }
+
+        /// <summary>
+        /// Every field equal (196's ConsoleVersionDataCache keeps a component's versions only when
+        /// they change).
+        /// </summary>
+        public bool Equals(VersionData other)
+        {
+            return other != null && Name == other.Name && CurrentVersion == other.CurrentVersion &&
+                   RequiredVersion == other.RequiredVersion && Status == other.Status &&
+                   UpdateRequired == other.UpdateRequired && ButtonLabel == other.ButtonLabel &&
+                   Connector == other.Connector && DaisyChainIndex == other.DaisyChainIndex &&
+                   Card == other.Card && Serial == other.Serial;
         }
     }
 }

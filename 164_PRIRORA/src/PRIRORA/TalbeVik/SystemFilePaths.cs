@@ -40,6 +40,12 @@ namespace PRIRORA.TalbeVik {
 		/// browser, 196, name it).
 		/// </summary>
 		public const string ProjectFileNameIllegalChars = "@";
+
+		/// <summary>
+		/// The characters a preset file name may not hold beyond those the file system refuses: the
+		/// file browser's same default (the preset browsers, 190 and 196, name it).
+		/// </summary>
+		public const string PresetFileNameIllegalChars = ProjectFileNameIllegalChars;
 		
 		private const string CompanyDirName = "PRIRORA";
 		/// <summary>

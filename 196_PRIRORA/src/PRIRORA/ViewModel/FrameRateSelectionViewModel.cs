@@ -33,11 +33,11 @@ namespace PRIRORA.ViewModel
             base.Load();
             eventEssigner = new AutoEventAssignerControl("Frame Rate Control", AssignerRegularity.SessionInfo, 0, 0);
             eventEssigner.DisplayChanged += OnFrameRateChanged;
-            Assigner.TheAssigner.AssignByName(eventEssigner, "FrameRate", AssignerRegularity.SessionInfo, 0, 0, AssignerFunctionLocation.SignalProcessing);
+            AssignerLib.Assigner.TheAssigner.AssignByName(eventEssigner, "FrameRate", AssignerRegularity.SessionInfo, 0, 0, AssignerFunctionLocation.SignalProcessing);
 
             AutoEventAssignerControl actualFrameRateEssigner = new AutoEventAssignerControl("Actual Frame Rate Control", AssignerRegularity.SessionInfo, 0, 0);
             actualFrameRateEssigner.DisplayChanged += OnActualFrameRateChanged;
-            Assigner.TheAssigner.AssignByName(actualFrameRateEssigner, "ReceivedFrameRate", AssignerRegularity.SessionInfo, 0, 0, AssignerFunctionLocation.SignalProcessing);
+            AssignerLib.Assigner.TheAssigner.AssignByName(actualFrameRateEssigner, "ReceivedFrameRate", AssignerRegularity.SessionInfo, 0, 0, AssignerFunctionLocation.SignalProcessing);
 
         }
         public eFrameRate DesiredFrameRate

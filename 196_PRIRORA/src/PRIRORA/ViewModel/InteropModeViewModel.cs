@@ -2,7 +2,7 @@ using System;
 using PRIRORA.AssignerLib.FunctionViewer;
 using PRIRORA.Commands.Logic;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
@@ -69,7 +69,7 @@ namespace PRIRORA.ViewModel
 
          // In the designer, the switch exists but is never bound, so no event handler ever runs
          // there.
-         if (ProcessUtil.IsInDesignMode) return;
+         if (UtilsLib.Platform.ProcessUtil.IsInDesignMode) return;
 
          InteropMode.BuildAssignerControl(new AssignerScope { Regularity = AssignerRegularity.ReadWrite | AssignerRegularity.FpSurface }, "InteropMode");
          // Binds to the single global InteropMode function, indices zero and zero.

@@ -13,6 +13,6 @@ namespace PRIRORA.ViewModel
         /// <param name="pathArgs">The path to check.</param>
         /// <returns><see langword="true"/> if the path is present and its regularity is set. <see langword="false"/> otherwise.</returns>
         public static bool DescribesValidPathForCopyPaste(this RegularityRegularValueEventArgs pathArgs) 
-            => pathArgs != null && pathArgs.Regularity != default(Regularity);
+            => pathArgs != null && pathArgs.Regularity != default(AssignerRegularity);
     }
 }

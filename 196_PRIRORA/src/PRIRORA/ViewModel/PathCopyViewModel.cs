@@ -167,13 +167,13 @@ namespace PRIRORA.ViewModel
             var sourcePath = SourcePath;
             if (PathCopyPasteUtils.DescribesValidPathForCopyPaste(sourcePath))
             {
-                Assigner.TheAssigner.AssignByName(SourcePathNameControl, "PathLabel", sourcePath.Regularity, sourcePath.Regular, 0, AssignerFunctionLocation.Strip);
+                AssignerLib.Assigner.TheAssigner.AssignByName(SourcePathNameControl, "PathLabel", sourcePath.Regularity, sourcePath.Regular, 0, AssignerFunctionLocation.Strip);
             }
             else
             {
                 // An invalid source is bound to the no-function id so the name control stops
                 // reporting the previous path's label.
-                Assigner.TheAssigner.AssignById(SourcePathNameControl, new FunctionId("No Function", AssignerRegularity.NoFunction, 0, 0), AssignerFunctionLocation.StripNeverLatch);
+                AssignerLib.Assigner.TheAssigner.AssignById(SourcePathNameControl, new FunctionId("No Function", AssignerRegularity.NoFunction, 0, 0), AssignerFunctionLocation.StripNeverLatch);
             }
         }
 
@@ -241,7 +241,7 @@ namespace PRIRORA.ViewModel
             if (CopyMode == CopyMode.SingleCopy)
                 EndCopy();
 
-            if (BusFeedCopyPaste.DisposeTreeNodeAndDeleteImage(busRoutingSourceRegularities, destPath) == false)
+            if (BusFeedCopyPaste.PasteBusFeeds(busRoutingSourceRegularities, destPath) == false)
                 return false;
 
             return true;

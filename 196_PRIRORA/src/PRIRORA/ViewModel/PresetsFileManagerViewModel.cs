@@ -6,6 +6,7 @@ using PRIRORA.TempestUtils;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.FileBrowser;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace PRIRORA.ViewModel
 {

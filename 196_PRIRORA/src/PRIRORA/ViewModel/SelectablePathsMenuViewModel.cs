@@ -22,7 +22,7 @@ namespace PRIRORA.ViewModel
         {
             // In the designer the constructor stops here: no service is created and the instance
             // is not registered, so Load and the static accessor are not usable there.
-            if (ProcessUtil.IsInDesignMode)
+            if (UtilsLib.Platform.ProcessUtil.IsInDesignMode)
             {
                 return;
             }
@@ -32,7 +32,7 @@ namespace PRIRORA.ViewModel
             // The list is filled before subscribing, so the first data is present before any
             // change notification can arrive.
             Update();
-            _tsas.DataChanged += GetUpdateData;
+            _tsas.generatorCollection += GetUpdateData;
             // The instance is registered last, after construction has succeeded.
             _this = this;
         }
@@ -76,11 +76,11 @@ namespace PRIRORA.ViewModel
         /// </summary>
         private List<MenuListNode> GetData()
         {
-            _tsas.RefreshServiceTargets();
+            _tsas.DisconnectNetwork();
             return new List<MenuListNode>
             {
-                TemplateStreamAssistantService.MenuSource,
-                _tsas.BuildServiceStream()
+                TemplateStreamAssistantService.captionSet,
+                _tsas.DisconnectPath()
             };
         }
 

@@ -12,6 +12,8 @@ using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.TempestUtils;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.FileBrowser;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace PRIRORA.ViewModel
 {

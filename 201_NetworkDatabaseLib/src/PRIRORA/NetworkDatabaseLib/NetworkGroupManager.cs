@@ -33,6 +33,9 @@ namespace PRIRORA.NetworkDatabaseLib
 
         public string GetNetworkGroup() => m_networkGroup;
 
+        /// <summary>The program's settings give this machine a network group (196's network group information).</summary>
+        public bool NetworkGroupValid() => m_networkGroup.Length > 0;
+
         public MachineRank GetMachineRank() => m_machineRank;
 
         public int GetNetworkIndex() => m_networkIndex;

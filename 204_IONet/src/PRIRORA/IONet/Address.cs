@@ -125,7 +125,8 @@ namespace PRIRORA.IONet
         /// </summary>
         public string ToDecoratedString(DecoratedStringFlags flags = DecoratedStringFlags.Defaults)
         {
-            if (flags.HasFlag(DecoratedStringFlags.NameIfPossible) && NetManager.Instance.Domains.GetDomain(this) != null)
+            if ((flags.HasFlag(DecoratedStringFlags.NameIfPossible) || flags.HasFlag(DecoratedStringFlags.IncludeComponentNameToDeviceNameMapping))
+                && NetManager.Instance.Domains.GetDomain(this) != null)
             {
                 var name = NetManager.Instance.Domains.Lookup(this).ToString();
                 return flags.HasFlag(DecoratedStringFlags.NetAddresses) ? $"{name} [{this}]" : name;

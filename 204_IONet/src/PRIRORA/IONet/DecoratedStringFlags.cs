@@ -39,6 +39,13 @@ namespace PRIRORA.IONet
         AdditionalInformation = 1 << 13,
         /// <summary>Lists on one line, tab-separated, rather than one item a line.</summary>
         MultilineList = 1 << 14,
+        /// <summary>A domain's full name (the names from its host down), with its address (039's trace logs).</summary>
+        UseFullNames = 1 << 15,
+        /// <summary>
+        /// The name of the domain with the name of the device it lies on (its qualified name; 040's
+        /// lock-down warnings).
+        /// </summary>
+        IncludeComponentNameToDeviceNameMapping = 1 << 16,
 
         Minimal = NameIfPossible,
         Defaults = NameIfPossible | Signal,

@@ -27,5 +27,9 @@ namespace PRIRORA.IONet
         /// routes are made only between such domains; 143's queries ask for them).
         /// </summary>
         Network = 1 << 8,
+        /// <summary>Laid over a domain's layer: the domain is on the console's analogue layer (039's sub hosts).</summary>
+        Analogue = 1 << 9,
+        /// <summary>Laid over a domain's layer: the domain is on the console's AES layer (039's sub hosts).</summary>
+        Aes = 1 << 10,
     }
 }

@@ -12,7 +12,7 @@ namespace PRIRORA.ConsoleIO.Control
 
         public static IEnumerable<IONet.Domains.Domain> GetControllableDomains (IONet.Address address)
         {
-            var domain = IONet.CoreComponentsImporter.DomainsManager.GetDomain (address);
+            var domain = IONet.CoreComponents.CoreComponentsImporter.DomainsManager.GetDomain (address);
 
             // An unknown address yields an empty sequence and a warning, not an exception.
             if (domain == null)
@@ -26,7 +26,7 @@ namespace PRIRORA.ConsoleIO.Control
 
             if (!address.IsHostID)
             {
-                var hostDomain = IONet.CoreComponentsImporter.DomainsManager.GetDomain (new IONet.Address (address.HostID));
+                var hostDomain = IONet.CoreComponents.CoreComponentsImporter.DomainsManager.GetDomain (new IONet.Address (address.HostID));
 
                 // A missing host domain is skipped and nothing is logged.
                 if (hostDomain != null)

@@ -13,7 +13,7 @@ namespace PRIRORA.ConsoleIO.Control
             // A press-hold switch is created only when a function name is given. Its instance is
             // not kept here.
             if (! string.IsNullOrEmpty (pressHoldFunctionName))
-                new AssignerLib.Adaptors.PressHoldSwitch (functionId, NetworkTypes.AssignerFunctionLocation.Inner, pressHoldFunctionName, true, false);
+                new AssignerLib.Adaptors.PressHoldSwitch (functionId, NetworkTypes.AssignerFunctionLocation.Internal, pressHoldFunctionName, true, false);
         }
 
         [GenericFunctionLib.ActionLinkable (true)]

@@ -21,7 +21,7 @@ namespace PRIRORA.ConsoleIO.Control {
                 : base(0, int.MinValue, int.MaxValue) {
                 // The assigner, storage and grouping functions are set explicitly rather than
                 // through attributes on a bool base.
-                this.SetFunctions(new KnobGenericAssignerFunction(functionId, DisplayAs.integer, ConstructionOrder, this),
+                this.SetFunctions(new KnobGenericAssignerFunction(functionId, DisplayAs.Integer, ConstructionOrder, this),
                                   new NoGenericStorage(this),
                                   new NoGenericGrouping(this));
             }

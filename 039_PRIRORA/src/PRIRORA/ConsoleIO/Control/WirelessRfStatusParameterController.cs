@@ -26,7 +26,7 @@ namespace PRIRORA.ConsoleIO.Control {
             public RfStatusFunction(FunctionId functionId)
                 : base(0, 0, 255) {
                 this.isSlave = AssignerRegularityHelper.IsSlaveRegularity(functionId.Regularity);
-                this.SetFunctions(new KnobGenericAssignerFunction(functionId, DisplayAs.integer, ConstructionOrder, this),
+                this.SetFunctions(new KnobGenericAssignerFunction(functionId, DisplayAs.Integer, ConstructionOrder, this),
                                   new NoGenericStorage(this),
                                   new PRIRORA.GenericFunctionLib.GenericFunctionLib.NoGroupingMasterSlaveGenericGrouping(this));
             }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using PRIRORA.IONet;
+using PRIRORA.IONet.CoreComponents;
 using PRIRORA.IONet.Domains;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;

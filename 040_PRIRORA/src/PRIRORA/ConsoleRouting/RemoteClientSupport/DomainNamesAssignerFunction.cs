@@ -13,7 +13,7 @@ namespace PRIRORA.ConsoleRouting.RemoteClientSupport
         /// is disallowed.
         /// </summary>
         public DomainNamesAssignerFunction(FunctionId functionId)
-            : base(functionId, DisplayAs.MultipleChoice, new StringListValueEventArgs(), InputValidity.Disallowed, OutputValidity.Allowed, DisplayUnits.Unspecified)
+            : base(functionId, DisplayAs.MultipleChoice, new StringListValueEventArgs(), InputValidity.Forbidden, OutputValidity.Allowed, DisplayUnits.Unspecified)
         {
             SetInputValidity(InputValidity.AssignerManager, true);
         }

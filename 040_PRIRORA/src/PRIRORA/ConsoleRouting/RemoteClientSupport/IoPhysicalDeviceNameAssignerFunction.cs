@@ -15,7 +15,7 @@ namespace PRIRORA.ConsoleRouting.RemoteClientSupport
         /// manager may write it.
         /// </summary>
         public IoPhysicalDeviceNameAssignerFunction(FunctionId functionId)
-            : base(functionId, DisplayAs.MultipleChoice, new DomainNamesValueEventArgs(), InputValidity.Disallowed, OutputValidity.Allowed, DisplayUnits.Unspecified)
+            : base(functionId, DisplayAs.MultipleChoice, new DomainNamesValueEventArgs(), InputValidity.Forbidden, OutputValidity.Allowed, DisplayUnits.Unspecified)
         {
             SetInputValidity(InputValidity.AssignerManager, true);
         }

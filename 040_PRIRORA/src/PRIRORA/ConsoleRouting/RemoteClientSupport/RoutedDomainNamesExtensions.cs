@@ -31,7 +31,7 @@ namespace PRIRORA.ConsoleRouting.RemoteClientSupport
 			}
 
 			ILabelsFormat labelsFormat = legs.FormatLabeller;
-			string[] componentLabels = labelsFormat != null ? labelsFormat.ComponentLabels : null;
+			string[] componentLabels = labelsFormat != null ? System.Linq.Enumerable.ToArray(labelsFormat.ComponentLabels) : null;
 			// Labels are 1-based: component 2 takes ComponentLabels[1]; without enough labels the
 			// number itself is used, giving "2: name". A component number of 0 or less would index
 			// out of range when labels exist.

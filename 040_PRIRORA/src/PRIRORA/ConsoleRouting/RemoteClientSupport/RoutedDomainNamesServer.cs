@@ -270,8 +270,8 @@ namespace PRIRORA.ConsoleRouting.RemoteClientSupport
         // nothing.
         if (Options.Options.HasChannelNameOptionSetting)
         {
-          if (routePoint.RoutingPoint == RoutingAssignerArgs.RoutingPoint.InputDest 
-              || routePoint.RoutingPoint == RoutingAssignerArgs.RoutingPoint.InsertOutput)
+          if (routePoint.RoutingPoint == NetworkTypes.RoutingAssignerArgs.RoutingPoint.InputDest 
+              || routePoint.RoutingPoint == NetworkTypes.RoutingAssignerArgs.RoutingPoint.InsertOutput)
           {
             slavesChannel = context.Slaves.Select(i => i.destRouteNames).ToArray();
             slavesChannel.Select(m => m.GetChannelFunction(routePoint)).ClearNames();

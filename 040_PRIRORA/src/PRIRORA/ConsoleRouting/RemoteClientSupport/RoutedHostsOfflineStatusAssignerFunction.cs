@@ -14,7 +14,7 @@ namespace PRIRORA.ConsoleRouting.RemoteClientSupport
         /// the value, which is a list of booleans shown as colours.
         /// </summary>
         public RoutedHostsOfflineStatusAssignerFunction(FunctionId functionId)
-            : base(functionId, DisplayAs.Coloured, new BoolListValueEventArgs(), InputValidity.Disallowed, OutputValidity.Allowed, DisplayUnits.Unspecified)
+            : base(functionId, DisplayAs.Coloured, new BoolListValueEventArgs(), InputValidity.Forbidden, OutputValidity.Allowed, DisplayUnits.Unspecified)
         {
             SetInputValidity(InputValidity.AssignerManager, true);
         }

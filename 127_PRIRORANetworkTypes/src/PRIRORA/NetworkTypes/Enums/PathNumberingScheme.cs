@@ -5,5 +5,10 @@ namespace PRIRORA.NetworkTypes.Enums
     {
         AutoRenumber,
         Default,
+        // 196's path numbering and path collection view models.
+        FORMATTED_PATH,
+        PATH_LEGS,
+        NoNumbers,
+        UseBusNumbersForGroups,
     }
 }

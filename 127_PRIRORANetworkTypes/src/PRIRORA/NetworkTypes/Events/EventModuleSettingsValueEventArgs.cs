@@ -63,6 +63,18 @@ namespace PRIRORA.NetworkTypes.Events
     /// <summary>Settings of an event's destination; the kinds of destination derive from it.</summary>
     [ProtoContract]
     [DataContract]
+    [ProtoInclude(100, typeof(AfvEventDestinationSettingsValueEventArgs))]
+    [KnownType(typeof(AfvEventDestinationSettingsValueEventArgs))]
+    [ProtoInclude(101, typeof(CueEventDestinationSettingsValueEventArgs))]
+    [KnownType(typeof(CueEventDestinationSettingsValueEventArgs))]
+    [ProtoInclude(102, typeof(FaderEventDestinationSettingsValueEventArgs))]
+    [KnownType(typeof(FaderEventDestinationSettingsValueEventArgs))]
+    [ProtoInclude(103, typeof(FunctionEventDestinationSettingsValueEventArgs))]
+    [KnownType(typeof(FunctionEventDestinationSettingsValueEventArgs))]
+    [ProtoInclude(104, typeof(GpiEventDestinationSettingsValueEventArgs))]
+    [KnownType(typeof(GpiEventDestinationSettingsValueEventArgs))]
+    [ProtoInclude(105, typeof(MidiEventDestinationSettingsValueEventArgs))]
+    [KnownType(typeof(MidiEventDestinationSettingsValueEventArgs))]
     public abstract class EventDestinationSettingsValueEventArgs : EventModuleSettingsValueEventArgs
     {
         protected EventDestinationSettingsValueEventArgs(int eventRoutingId, int destinationRoutingId, bool isEnabled, bool state,

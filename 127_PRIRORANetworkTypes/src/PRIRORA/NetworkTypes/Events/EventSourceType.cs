@@ -12,5 +12,7 @@ namespace PRIRORA.NetworkTypes.Events
         MidiInput,
         PathControls,
         UserKey,
+        // A source with no type yet (196 EventSource).
+        None,
     }
 }

@@ -26,6 +26,11 @@ namespace PRIRORA.NetworkTypes.GpioLib
             Unknown = 0,
             On = 1,
             Off = 2,
+            /// <summary>
+            /// A cue input action's GPI mode: the GPI's status is only reported, and the GPIO
+            /// router is not changed (196).
+            /// </summary>
+            Status = 3,
         }
 
         // Default constructor used by serialization

@@ -39,6 +39,14 @@ namespace PRIRORA.NetworkTypes.GpioLib
             m_gpiList.Sort();
         }
 
+        /// <summary>Adds a GPI; one already held with the same number is replaced.</summary>
+        public void AddGpi(Gpi gpi)
+        {
+            m_gpiList.RemoveAll(p => p.Number == gpi.Number);
+            m_gpiList.Add(gpi);
+            m_gpiList.Sort();
+        }
+
         public ReadOnlyCollection<Gpi> GpiList
         {
             get { return m_gpiList.AsReadOnly(); }

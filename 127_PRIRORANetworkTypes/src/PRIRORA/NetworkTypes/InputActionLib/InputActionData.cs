@@ -20,6 +20,14 @@ namespace PRIRORA.NetworkTypes.InputActionLib
 
     /// <summary>An edit to one input action of a cue, as OutputActionCmdData is for output actions.</summary>
     [DataContract, ProtoContract]
+    [ProtoInclude(100, typeof(InputActionCmdDataSet))]
+    [ProtoInclude(101, typeof(InputActionCmdDataDelete))]
+    [ProtoInclude(102, typeof(InputActionCmdDataSetEnabled))]
+    [ProtoInclude(103, typeof(InputActionCmdDataSetOneShot))]
+    [KnownType(typeof(InputActionCmdDataSet))]
+    [KnownType(typeof(InputActionCmdDataDelete))]
+    [KnownType(typeof(InputActionCmdDataSetEnabled))]
+    [KnownType(typeof(InputActionCmdDataSetOneShot))]
     public abstract class InputActionCmdData
     {
     }

@@ -16,6 +16,10 @@ namespace PRIRORA.NetworkTypes.MidiLib
             ControlChange = 0xB0,
             ControllerChange = ControlChange,
             ProgramChange = 0xC0,
+            // The names the cue output actions (196) use.
+            On = NoteOn,
+            Off = NoteOff,
+            Controller = ControlChange,
         }
 
         public MidiMessage() { }
@@ -101,6 +105,70 @@ namespace PRIRORA.NetworkTypes.MidiLib
         public static MidiMessage BuildNoteOff(int channel, byte note, byte velocity)
         {
             return new MidiMessage(new[] { (byte)((byte)Command.NoteOff | (channel & 0x0F)), (byte)(note & 0x7F), (byte)(velocity & 0x7F) });
+        }
+
+        /// <summary>A note off on a channel (0-15), with velocity 0.</summary>
+        public static MidiMessage BuildNoteOff(int channel, byte note)
+        {
+            return BuildNoteOff(channel, note, 0);
+        }
+
+        /// <summary>A note on on a channel (0-15).</summary>
+        public static MidiMessage BuildNoteOn(int channel, byte note, byte velocity)
+        {
+            return new MidiMessage(new[] { (byte)((byte)Command.NoteOn | (channel & 0x0F)), (byte)(note & 0x7F), (byte)(velocity & 0x7F) });
+        }
+
+        /// <summary>A program change on a channel (0-15), to a program 0-127.</summary>
+        public static MidiMessage BuildProgramChange(int channel, byte program)
+        {
+            return new MidiMessage(new[] { (byte)((byte)Command.ProgramChange | (channel & 0x0F)), (byte)(program & 0x7F) });
+        }
+
+        /// <summary>A control change on a channel (0-15): a controller number and its value.</summary>
+        public static MidiMessage BuildControlChange(int channel, byte controllerNumber, byte value)
+        {
+            return new MidiMessage(new[] { (byte)((byte)Command.ControlChange | (channel & 0x0F)), (byte)(controllerNumber & 0x7F), (byte)(value & 0x7F) });
+        }
+
+        /// <summary>
+        /// The channel message (channel 0-15) of a command, from whichever of the values that
+        /// command carries; null for a command that is not a note, program or control change.
+        /// </summary>
+        public static MidiMessage BuildCommonMessage(Command command, int channel, byte note, byte velocity, byte program,
+                                                     byte controllerNumber, byte controllerValue)
+        {
+            switch (command)
+            {
+                case Command.NoteOff:
+                    return BuildNoteOff(channel, note, velocity);
+                case Command.NoteOn:
+                    return BuildNoteOn(channel, note, velocity);
+                case Command.ProgramChange:
+                    return BuildProgramChange(channel, program);
+                case Command.ControlChange:
+                    return BuildControlChange(channel, controllerNumber, controllerValue);
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>The program of a program change (its data byte).</summary>
+        public byte GetProgram()
+        {
+            return Bytes[1];
+        }
+
+        /// <summary>The controller number of a control change (its first data byte).</summary>
+        public byte GetControllerNumber()
+        {
+            return Bytes[1];
+        }
+
+        /// <summary>The controller value of a control change (its second data byte).</summary>
+        public byte GetControllerValue()
+        {
+            return Bytes[2];
         }
 
         /// <summary>True for a status byte (high bit set); data bytes are 0x00-0x7F.</summary>

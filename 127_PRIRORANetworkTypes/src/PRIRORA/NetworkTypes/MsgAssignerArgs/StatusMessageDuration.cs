@@ -14,5 +14,9 @@ namespace PRIRORA.NetworkTypes.MsgAssignerArgs
         Temporary = Short,
         // A message left up for a long while (030's MADI port lost lock warning).
         ShowForALongWhile = Long,
+        // A timed message of low priority (040's failed route warning).
+        TimedLow = Wait + 1,
+        // A notice to the user (196's show files page: a read-only show cannot be saved); shown for the standard time.
+        Notification,
     }
 }

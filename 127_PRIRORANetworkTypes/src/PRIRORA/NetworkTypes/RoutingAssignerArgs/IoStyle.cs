@@ -19,5 +19,7 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         // The styles the ULX-D receivers' channels (154) are built with: analogue inputs, digital outputs.
         Analog,
         Digital,
+        // The external I/O the event modules route from and to (196).
+        ExternalIo,
     }
 }

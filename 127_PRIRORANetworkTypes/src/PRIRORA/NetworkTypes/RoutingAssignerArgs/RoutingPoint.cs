@@ -22,5 +22,31 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         DanteTx,
         /// <summary>A Dante receive channel, a destination of Dante audio (181).</summary>
         DanteRx,
+        // The routing points 196's default routing point label generator names.
+        Analog1,
+        Analog2,
+        CascadeALoop2,
+        CascadeALoop3,
+        CascadeALoop4,
+        CascadeALoop5,
+        DefaultInput,
+        FxInsertA,
+        FxInsertB,
+        GateCompKey,
+        GateKey,
+        KeyIn,
+        MainOut,
+        MainRecord,
+        MonitorOut,
+        ReturnFromEq,
+        SideChainIn1,
+        SideChainIn2,
+        TalkbackScSend,
+        // The routing points whose dest route names 040's routed domain names server also sends as
+        // channel names: a channel's input and its insert output.
+        InputDest,
+        InsertOutput,
+        // An event module's input, a destination of GPI and MIDI signals (196).
+        EventInput,
     }
 }

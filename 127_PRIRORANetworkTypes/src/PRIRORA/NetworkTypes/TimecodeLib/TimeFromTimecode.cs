@@ -20,5 +20,11 @@ namespace PRIRORA.NetworkTypes.TimecodeLib
         public byte Minutes { get; }
         public byte Seconds { get; }
         public byte Frames { get; }
+
+        /// <summary>"HH:MM:SS:FF", as the cue view models (196) show a cue's transition time.</summary>
+        public override string ToString()
+        {
+            return string.Format("{0:00}:{1:00}:{2:00}:{3:00}", Hours, Minutes, Seconds, Frames);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PRIRORA.Routing.Remote;
 using PRIRORA.Routing.Remote.Querying;
 using PRIRORA.UIFramework;
 using PRIRORA.UtilsLib;
@@ -37,6 +38,33 @@ namespace PRIRORA.Routing.ViewModels
             PriroraAssert.Assert(contextProvider != null, "contextProvider is null");
             this.queryResultsProvider = queryResultsProvider;
             this.contextProvider = contextProvider;
+        }
+
+        // The router's own session on the manual routing service (the event modules of 196 route
+        // through it).
+        private readonly ManualRoutingServiceClient serviceClient = new ManualRoutingServiceClient();
+        private const int SessionId = 1;
+        private int lastOperationId;
+
+        /// <summary>
+        /// Starts (or restarts) the router's session on the manual routing service for the
+        /// subjects; the routes made later are made for them.
+        /// </summary>
+        public void SetSubjects(SubjectCollection subjects)
+        {
+            PriroraAssert.Assert(subjects != null, "subjects is null");
+            serviceClient.EnsureConnected(contextProvider.GetServiceClientContext(nameof(ManualRoutingViewModel)));
+            serviceClient.AccessService(service => service.StartSession(subjects, SessionId));
+        }
+
+        /// <summary>
+        /// Routes the subjects to the addresses they were last routed to. Nothing is sent before
+        /// the subjects are set.
+        /// </summary>
+        public void MakeRoutesToMostRecentAddresses()
+        {
+            var operationId = System.Threading.Interlocked.Increment(ref lastOperationId);
+            serviceClient.AccessService(service => service.MakeRoutesToMostRecentAddresses(operationId, SessionId));
         }
     }
 }

@@ -9,7 +9,7 @@ namespace PRIRORA.ViewModel.Auxes
     {
         #region Private Properties
 
-        private readonly global::ViewModel.ServerProviderAssistantService auxSelectionService;
+        private readonly global::ViewModel.AuxMenuBuilder auxSelectionService;
 
         /// <summary>
         /// Static, so every instance shares one list and the latest refresh from any instance
@@ -25,11 +25,11 @@ namespace PRIRORA.ViewModel.Auxes
 
         public AuxAuthoriseViewModel()
         {
-            auxSelectionService = new global::ViewModel.ServerProviderAssistantService();
+            auxSelectionService = new global::ViewModel.AuxMenuBuilder();
             // The list is built before the handler is attached, so the first display needs no
             // event.
             RefreshAuxSelectorDisplayList();
-            auxSelectionService.optionsDisposed +=
+            auxSelectionService.MenuChanged +=
                 OnAuxSelectionsChanged;
         }
 
@@ -93,7 +93,7 @@ namespace PRIRORA.ViewModel.Auxes
         /// </summary>
         public void NewAuxSelected(NetworkTypes.RegularAndRegularity regular)
         {
-            auxSelectionService.DisposeSymbol(regular);
+            auxSelectionService.AddRecentSelection(regular);
             RefreshAuxSelectorDisplayList();
         }
         #endregion //Public Methods

@@ -78,7 +78,7 @@ namespace PRIRORA.ViewModel.Auxes
 
 				// Save failures are swallowed unless the process is set to terminate on unhandled
 				// exceptions, so by default the in-memory list stays ahead of the file.
-				if (ProcessUtil.UnhandledExceptionsTerminateProcess) {
+				if (UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess) {
 					throw;
 				}
 			}

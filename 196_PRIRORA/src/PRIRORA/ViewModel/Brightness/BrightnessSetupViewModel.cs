@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using PRIRORA.UIFramework.Assigner;
 
 using PRIRORA.UIFramework;
-using PRIRORA.UIFramework.OptionsElements;
 
 namespace PRIRORA.ViewModel.Brightness
 {

@@ -1,5 +1,4 @@
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Assigner.SafeCollections;
 using PRIRORA.NetworkTypes;
 using PRIRORA.IONet.Parameters;
 using static PRIRORA.UIFramework.Assigner.Extensions;

@@ -1,6 +1,5 @@
 using PRIRORA.IONet.Parameters;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Assigner.SafeCollections;
 using System.Collections.Generic;
 
 namespace PRIRORA.ViewModel.Channel

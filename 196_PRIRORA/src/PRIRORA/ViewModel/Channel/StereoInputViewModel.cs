@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using PRIRORA.NetworkTypes.TypesAndExtensions;
-using PRIRORA.ViewModel.Assigner;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.ViewModelExtensions;
 using PRIRORA.UIFramework;
 
 namespace PRIRORA.ViewModel.Channel

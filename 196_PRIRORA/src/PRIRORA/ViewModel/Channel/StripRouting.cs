@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using PRIRORA.NetworkTypes.Extensions.UIFramework;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.ViewModelExtensions;
 
 namespace PRIRORA.ViewModel.Channel
 {

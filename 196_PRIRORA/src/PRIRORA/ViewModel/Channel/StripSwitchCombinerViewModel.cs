@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Extensions.UIFramework;
-using PRIRORA.NetworkTypes.TypesAndExtensions;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.ViewModelExtensions;
 using PRIRORA.NetworkTypes.Enums;
 using PRIRORA.ViewModel;
 
@@ -18,7 +15,7 @@ namespace PRIRORA.ViewModel.Channel
 	public class StripSwitchCombinerViewModel : ContainerViewModel,ILoadsInAssignerScope
     {
 	    public StripSwitchCombinerViewModel(LedColourType defaultColour =
-                                          LedColourType.SolidGreen)
+                                          LedColourType.Green)
 	    {
 	        _defaultColour = defaultColour;
             // The handlers are attached right after the children are created, so the combined
@@ -64,7 +61,7 @@ namespace PRIRORA.ViewModel.Channel
 	                             ? SelectSwitch.MainColour
 	                             : SpillSwitch.MainColour;
 
-                // Black is swapped for the default colour, SolidGreen unless one is passed in. A
+                // Black is swapped for the default colour, Green unless one is passed in. A
                 // combined colour of Black is never returned.
                 if (colour == LedColourType.Black)
                     return _defaultColour;

@@ -4,14 +4,9 @@ using PRIRORA.DanteStageBoxGUI.ViewModels;
 using PRIRORA.IONet.Parameters;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.ViewModelExtensions;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Extensions.UIFramework;
-using PRIRORA.NetworkTypes.TypesAndExtensions;
-using PRIRORA.Options;
 using PRIRORA.ViewModel;
 using PRIRORA.TempestUtils;
-using PRIRORA.TempestUtils.Enums;
 
 
 namespace PRIRORA.ViewModel.Channel

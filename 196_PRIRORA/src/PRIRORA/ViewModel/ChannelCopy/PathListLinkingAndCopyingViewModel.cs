@@ -486,22 +486,22 @@ namespace PRIRORA.ViewModel.ChannelCopy
                     switch (lPar)
                     {
                         case FastLinkCommandParam.InputTrimToZero:
-                            InputTrim.RequestSetInServer(FaderUnityDb, RealValueLinkingMode.Direct);
+                            InputTrim.RequestSetInServer(FaderUnityDb, RealValueLinkingMode.Absolute);
                             break;
                         case FastLinkCommandParam.FaderGainToOff:
                             // -10000 is the value sent for "off". The stem and aux "to off"
                             // actions send the same value.
-                            FaderGain.RequestSetInServer(-10000, RealValueLinkingMode.Direct);
+                            FaderGain.RequestSetInServer(-10000, RealValueLinkingMode.Absolute);
                             break;
                         case FastLinkCommandParam.FaderGainToZero:
-                            FaderGain.RequestSetInServer(FaderUnityDb, RealValueLinkingMode.Direct);
+                            FaderGain.RequestSetInServer(FaderUnityDb, RealValueLinkingMode.Absolute);
                             break;
                         case FastLinkCommandParam.PanLeft:
                             // Pan is sent on a -1..1 scale: -1 is hard left and 1 is hard right.
-                            PanLeftRight.RequestSetInServer(-1, RealValueLinkingMode.Direct);
+                            PanLeftRight.RequestSetInServer(-1, RealValueLinkingMode.Absolute);
                             break;
                         case FastLinkCommandParam.PanRight:
-                            PanLeftRight.RequestSetInServer(1, RealValueLinkingMode.Direct);
+                            PanLeftRight.RequestSetInServer(1, RealValueLinkingMode.Absolute);
                             break;
                         case FastLinkCommandParam.PanReset:
                             // Reset actions are sent as momentary presses. In/Out pairs share one
@@ -578,10 +578,10 @@ namespace PRIRORA.ViewModel.ChannelCopy
                             StemBusInOut.SendOn();
                             break;
                         case FastLinkCommandParam.StemSendsAllToOff:
-                            ((RealAssignerControlViewModel)StemBusLevel).RequestSetInServer(-10000, RealValueLinkingMode.Direct);
+                            ((RealAssignerControlViewModel)StemBusLevel).RequestSetInServer(-10000, RealValueLinkingMode.Absolute);
                             break;
                         case FastLinkCommandParam.StemSendsAllToZero:
-                            ((RealAssignerControlViewModel)StemBusLevel).RequestSetInServer(FaderUnityDb, RealValueLinkingMode.Direct);
+                            ((RealAssignerControlViewModel)StemBusLevel).RequestSetInServer(FaderUnityDb, RealValueLinkingMode.Absolute);
                             break;
                         case FastLinkCommandParam.AuxSendsAllOut:
                             AuxBusInOut.SendOff();
@@ -590,10 +590,10 @@ namespace PRIRORA.ViewModel.ChannelCopy
                             AuxBusInOut.SendOn();
                             break;
                         case FastLinkCommandParam.AuxSendsAllToOff:
-                            ((RealAssignerControlViewModel)AuxBusLevel).RequestSetInServer(-10000, RealValueLinkingMode.Direct);
+                            ((RealAssignerControlViewModel)AuxBusLevel).RequestSetInServer(-10000, RealValueLinkingMode.Absolute);
                             break;
                         case FastLinkCommandParam.AuxSendsAllToZero:
-                            ((RealAssignerControlViewModel)AuxBusLevel).RequestSetInServer(FaderUnityDb, RealValueLinkingMode.Direct);
+                            ((RealAssignerControlViewModel)AuxBusLevel).RequestSetInServer(FaderUnityDb, RealValueLinkingMode.Absolute);
                             break;
                         case FastLinkCommandParam.MastersAllOut:
                             MasterBusInOut.SendOff();

@@ -41,7 +41,7 @@ namespace PRIRORA.ViewModel.Connectivity
         "UiConnModeCtrl", AssignerRegularity.ProcessAssignerControl, 0, 0);
       ConnectivitySettings.DisplayChanged += OnConnectivityMode;
 
-      Assigner.TheAssigner.AssignByName (
+      AssignerLib.Assigner.TheAssigner.AssignByName (
         ConnectivitySettings, "ConnectivityMode", AssignerRegularity.Global, 0, 0,
         AssignerFunctionLocation.AssignmentAndSubscription);
 
@@ -49,7 +49,7 @@ namespace PRIRORA.ViewModel.Connectivity
         "UiConnActiveCtrl", AssignerRegularity.ProcessAssignerControl, 0, 0);
       _connectivityActive.DisplayChanged += OnConnectionActive;
 
-      Assigner.TheAssigner.AssignByName (
+      AssignerLib.Assigner.TheAssigner.AssignByName (
         _connectivityActive, "ConnectionActive", AssignerRegularity.Global, 0, 0,
         AssignerFunctionLocation.AssignmentAndSubscription);
 

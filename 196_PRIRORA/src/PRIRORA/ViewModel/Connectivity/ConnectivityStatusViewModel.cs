@@ -39,9 +39,9 @@ namespace PRIRORA.ViewModel.Connectivity
         if (connection == null) continue;
 
         var connection1 = connection;
-        noOkConnectionsCount += connection1.ClientStatus == ClientConnectionStatus.Good ? 1 : 0;
+        noOkConnectionsCount += connection1.ClientStatus == ClientConnectionStatus.Applying ? 1 : 0;
         noProblemsConnectionsCount +=
-          connection1.ClientStatus == ClientConnectionStatus.Bad ? 1 : 0;
+          connection1.ClientStatus == ClientConnectionStatus.Removing ? 1 : 0;
       }
 
       // Counts are taken on the calling thread; only the status write goes through UpdateUI.

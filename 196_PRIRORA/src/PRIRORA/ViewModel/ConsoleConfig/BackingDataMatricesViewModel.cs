@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.ConsoleConfig;
 using PRIRORA.Severity;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
@@ -51,21 +50,21 @@ namespace PRIRORA.ViewModel.ConsoleConfig
                 sb.Append(_kinputsOutputsReg).Append("_input_control_").Append(i.ToString());
                 // Assigner numbers start at 1 while the loop index starts at 0, so matrix i is
                 // assigned with number i + 1.
-                AutoEventAssignerControl iss = new AutoEventAssignerControl(sb.ToString(), AssignerRegularity.NoRegular, i + 1, 0);
+                AutoEventAssignerControl iss = new AutoEventAssignerControl(sb.ToString(), AssignerRegularity.NoRegularity, i + 1, 0);
                 iss.DisplayChanged += IntValueChanged;
                 sb.Clear();
                 sb.Append(_kinputsOutputsReg).Append("Inputs").Append(i.ToString());
                 Matrices.Add(new ValueStorage<int>(iss, sb.ToString(), feedback));
-                Assigner.TheAssigner.AssignByName(iss, "NumInputs", _kinputsOutputsReg, i + 1, 0);
+                AssignerLib.Assigner.TheAssigner.AssignByName(iss, "NumInputs", _kinputsOutputsReg, i + 1, 0);
 
                 sb.Clear();
                 sb.Append(_kinputsOutputsReg).Append("_output_control_").Append(i.ToString());
-                iss = new AutoEventAssignerControl(sb.ToString(), AssignerRegularity.NoRegular, i + 1, 0);
+                iss = new AutoEventAssignerControl(sb.ToString(), AssignerRegularity.NoRegularity, i + 1, 0);
                 iss.DisplayChanged += IntValueChanged;
                 sb.Clear();
                 sb.Append(_kinputsOutputsReg).Append("Outputs").Append(i.ToString());
                 Matrices.Add(new ValueStorage<int>(iss, sb.ToString(), feedback));
-                Assigner.TheAssigner.AssignByName(iss, "NumOutputs", _kinputsOutputsReg, i + 1, 0);
+                AssignerLib.Assigner.TheAssigner.AssignByName(iss, "NumOutputs", _kinputsOutputsReg, i + 1, 0);
             }
         }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using PRIRORA.AssignerLib.FunctionViewer;
 using PRIRORA.ConfigImportExport;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.ConsoleConfig;
 using PRIRORA.Severity;
 using PRIRORA.RalneRen.Platform.PathNumberMapViewer;
 using PRIRORA.UIFramework;

@@ -22,7 +22,7 @@ namespace PRIRORA.ViewModel.ConsoleConfig
         private LedValueEventArgs lastLedValue;
 
         public ConsoleConfigInProgressAssignerControl(string optionalPrefix = "")
-            : base($"{optionalPrefix}Console Config In Progress", AssignerRegularity.Switch) { }
+            : base($"{optionalPrefix}Console Config In Progress", AssignerRegularity.Switch, 0) { }
 
         public event EventHandler<ConsoleConfigInProgressEventArgs> ConsoleConfigStatusChanged;
         public event EventHandler ControlPrepared;

@@ -28,7 +28,7 @@ namespace PRIRORA.ViewModel.ConsoleConfig
             consoleConfigInProgressControl.ControlPrepared += OnControlPrepared;
             // Assigned as a trigger by the control's own name, so the name built in its
             // constructor must match the network's entry.
-            Assigner.TheAssigner.AssignByName(consoleConfigInProgressControl,
+            AssignerLib.Assigner.TheAssigner.AssignByName(consoleConfigInProgressControl,
                                               consoleConfigInProgressControl.Name, AssignerRegularity.Trigger);
         }
 

@@ -586,6 +586,26 @@ namespace PRIRORA.ViewModel.ConsoleConfig
                    regularity == AssignerRegularity.ControlRoomMonitorOutputs;
         }
 
+        /// <summary>
+        /// Whether paths of the regularity have a format (PathTypeDetailsViewModel.HasFormat): the
+        /// formatted paths.
+        /// </summary>
+        internal static bool DeleteImage(AssignerRegularity regularity)
+        {
+            return PathRegularityConfig.IsFormattedPath(regularity);
+        }
+
+        /// <summary>
+        /// Whether the path type's paths take a numbering scheme (PathCollectionViewModel); the other
+        /// types always use NoNumbers. Numbering by formatted path or by path legs needs formatted
+        /// paths, so these are the types of formatted paths.
+        /// </summary>
+        internal static bool ResolveTreeNode(PathTypeName pathTypeName)
+        {
+            return PathTypeRegularityByName.TryGetValue(pathTypeName, out var regularity) &&
+                   PathRegularityConfig.IsFormattedPath(regularity);
+        }
+
         internal static bool UsesAlternativeInputChannelNumbering(PathTypeName pathTypeName)
         {
             // All three conditions must hold: a live console, the option enabled, and a Channel or

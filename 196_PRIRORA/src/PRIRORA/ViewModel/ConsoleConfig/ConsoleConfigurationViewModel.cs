@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using PRIRORA.AssignerGroups;
 using PRIRORA.ConfigImportExport;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
 using PRIRORA.Severity;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
@@ -311,8 +310,8 @@ namespace PRIRORA.ViewModel.ConsoleConfig
 
             if (Options.Options.HasMatrices)
             {
-                Matrices.UpdateMatrixOutputsCollectionFromMain(_pathCollections[ConsoleConfigurationUtils.PathTypeName.MatrixOutputs]);
-                Matrices.RefreshFromBackingData(_backingData.Matrices);
+                Matrices.SetMatrixOutputPathCollection(_pathCollections[ConsoleConfigurationUtils.PathTypeName.MatrixOutputs]);
+                Matrices.UpdateFromBackingData(_backingData.Matrices);
             }
         }
 
@@ -473,10 +472,10 @@ namespace PRIRORA.ViewModel.ConsoleConfig
         public void MakeInitialAssignments()
         {
             var controlGroupId = new ControlGroupId("ConsoleConfigurationControls",
-                AssignerRegularity.CONSOLECONFIGCONTROLS, 0, 0);
+                AssignerRegularity.Title, 0, 0);
 
             var functionGroupId =
-                new FunctionGroupId("ConsoleConfigurationFunctions", AssignerRegularity.CONSOLECONFIGFUNCTIONS, 0, 0);
+                new FunctionGroupId("ConsoleConfigurationFunctions", AssignerRegularity.UserFunctions, 0, 0);
 
             Singleton<GroupManager>.Instance.Assign(controlGroupId, functionGroupId);
 

@@ -5,7 +5,6 @@ using System.Linq;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.NetworkTypes.Enums;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.RemoteControl.Assigner;
 using PRIRORA.Severity;
 using PRIRORA.DisplayUtils.ConsoleConfig;
 using PRIRORA.UtilsLib;

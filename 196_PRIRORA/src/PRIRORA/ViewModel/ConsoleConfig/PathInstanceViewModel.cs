@@ -342,11 +342,11 @@ namespace PRIRORA.ViewModel.ConsoleConfig
                 // Each supported feature gets its own control, bound by function name to this
                 // regularity and regular. Its DisplayChanged handler updates the stored value, and
                 // the ValueStorage sends through the same control.
-                var formatControl = new EventAssignerControl(assignerName: "PathInstance_FormatControl", function: PathInstanceType.Regularity,
-                    primaryInstance: regular);
+                var formatControl = new EventAssignerControl(name: "PathInstance_FormatControl", regularity: PathInstanceType.Regularity,
+                    regular: regular);
                 formatControl.DisplayChanged += HandleLocationStateUpdate;
                 StorageFormat = new ValueStorage<FormatId>(formatControl, associationId, feedback);
-                Assigner.TheAssigner.AssignByName(formatControl, "Format", PathInstanceType.Regularity, regular);
+                AssignerLib.Assigner.TheAssigner.AssignByName(formatControl, "Format", PathInstanceType.Regularity, regular);
             }
             else
             {
@@ -355,14 +355,14 @@ namespace PRIRORA.ViewModel.ConsoleConfig
 
             if (PathInstanceType.HasFeedPoint)
             {
-                var feedPointControl = new EventAssignerControl(assignerName: "PathInstance_FeedTypeControl",
-                    function: PathInstanceType.Regularity, primaryInstance: regular);
+                var feedPointControl = new EventAssignerControl(name: "PathInstance_FeedTypeControl",
+                    regularity: PathInstanceType.Regularity, regular: regular);
                 // The prepare handler is attached before AssignByName, so the validity flag can be
                 // set by the first prepare event.
                 feedPointControl.PrepareChanged += FeedPointControl_PrepareChanged;
                 feedPointControl.DisplayChanged += HandleLocationStateUpdate;
                 StorageFeedType = new ValueStorage<BusFeedPoint>(feedPointControl, associationId, feedback);
-                Assigner.TheAssigner.AssignByName(feedPointControl, "DefaultRouteFeed",
+                AssignerLib.Assigner.TheAssigner.AssignByName(feedPointControl, "DefaultRouteFeed",
                     PathInstanceType.Regularity, regular);
             }
             else
@@ -372,14 +372,14 @@ namespace PRIRORA.ViewModel.ConsoleConfig
 
             if (PathRegularityConfig.HasNameFunction(PathInstanceType.Regularity))
             {
-                var nameControl = new EventAssignerControl(assignerName: "PathInstance_NameControl",
-                    function: PathInstanceType.Regularity, primaryInstance: regular);
+                var nameControl = new EventAssignerControl(name: "PathInstance_NameControl",
+                    regularity: PathInstanceType.Regularity, regular: regular);
                 // The prepare handler is attached before the control is assigned, for the same
                 // reason as the feed control.
                 nameControl.PrepareChanged += NameControl_PrepareChanged;
                 nameControl.DisplayChanged += HandleLocationStateUpdate;
                 StorageName = new ValueStorage<string>(nameControl, associationId, feedback);
-                Assigner.TheAssigner.AssignByName(nameControl, "PathLabel", PathInstanceType.Regularity, regular);
+                AssignerLib.Assigner.TheAssigner.AssignByName(nameControl, "PathLabel", PathInstanceType.Regularity, regular);
 
                 if (PathRegularityConfig.HasChannelNameOption(PathInstanceType.Regularity))
                 {
@@ -401,13 +401,13 @@ namespace PRIRORA.ViewModel.ConsoleConfig
 
             if (PathInstanceType.IsDspApplicable)
             {
-                var hasNoDspControl = new EventAssignerControl(assignerName: "PathInstance_HasNoDspControl",
-                    function: PathInstanceType.Regularity, primaryInstance: regular);
+                var hasNoDspControl = new EventAssignerControl(name: "PathInstance_HasNoDspControl",
+                    regularity: PathInstanceType.Regularity, regular: regular);
                 // DSP and bus-control states use their own handlers because their values arrive as
                 // LED states, not as location values.
                 hasNoDspControl.DisplayChanged += HandleHasNoDspStateUpdate;
                 StorageHasNoDsp = new ValueStorage<bool>(hasNoDspControl, associationId, feedback);
-                Assigner.TheAssigner.AssignByName(hasNoDspControl, "DSPDeallocated", PathInstanceType.Regularity, regular);
+                AssignerLib.Assigner.TheAssigner.AssignByName(hasNoDspControl, "DSPDeallocated", PathInstanceType.Regularity, regular);
             }
             else
             {
@@ -416,11 +416,11 @@ namespace PRIRORA.ViewModel.ConsoleConfig
 
             if (PathInstanceType.BusControlAsRoutingDestEnabled)
             {
-                var busControlAsRoutingDestControl = new EventAssignerControl(assignerName: "PathInstance_BusControlAsRoutingDestEnabled",
-                    function: PathInstanceType.Regularity, primaryInstance: regular);
+                var busControlAsRoutingDestControl = new EventAssignerControl(name: "PathInstance_BusControlAsRoutingDestEnabled",
+                    regularity: PathInstanceType.Regularity, regular: regular);
                 busControlAsRoutingDestControl.DisplayChanged += HandleBusControlAsRoutingDestStateUpdate;
                 StorageBusControlAsRoutingDestEnabled = new ValueStorage<bool>(busControlAsRoutingDestControl, associationId, feedback);
-                Assigner.TheAssigner.AssignByName(busControlAsRoutingDestControl, "PerBusControlEnabled", PathInstanceType.Regularity, regular);
+                AssignerLib.Assigner.TheAssigner.AssignByName(busControlAsRoutingDestControl, "PerBusControlEnabled", PathInstanceType.Regularity, regular);
             }
             else
             {

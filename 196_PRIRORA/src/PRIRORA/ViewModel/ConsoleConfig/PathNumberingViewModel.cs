@@ -1,14 +1,5 @@
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Enums;
-using PRIRORA.NetworkTypes.RemoteControl;
-using PRIRORA.NetworkTypes.RemoteControl.Assigner;
-using PRIRORA.NetworkTypes.RemoteControl.General;
-using PRIRORA.NetworkTypes.RemoteControl.RadioActiveLabels.GeneralCommands;
-using PRIRORA.NetworkTypes.RemoteControl.RadioButtonCommands;
-using PRIRORA.NetworkTypes.RemoteControl.Routing.RoutingCommands.GeneralCommands;
-using PRIRORA.NetworkTypes.RemoteControl.Routing.RoutingCommands.PathCommands;
-using PRIRORA.NetworkTypes.RemoteControl.RoutingUi.GeneralCommands;
-using PRIRORA.NetworkTypes.RemoteControl.StringValueCommands;
 using PRIRORA.UIFramework;
 using System;
 using PRIRORA.UIFramework.Assigner;
@@ -141,7 +132,7 @@ namespace PRIRORA.ViewModel.ConsoleConfig
         {
             NumberByFormattedPath = (NumberingScheme == PathNumberingScheme.FORMATTED_PATH);
             NumberByPathLegs = (NumberingScheme == PathNumberingScheme.PATH_LEGS);
-            NumberingSchemeInfo = DisplayNames.PathNumberingSchemeNames.FullDisplayName(NumberingScheme);
+            NumberingSchemeInfo = DisplayUtils.DisplayNames.PathNumberingSchemeNames.FullDisplayName(NumberingScheme);
             // Pending means the local choice differs from the last value the server reported.
             HasPendingChanges = !(NumberingScheme == serverNumberingScheme);
         }

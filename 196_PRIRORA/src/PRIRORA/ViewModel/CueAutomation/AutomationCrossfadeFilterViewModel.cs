@@ -22,6 +22,7 @@ using Timer = System.Timers.Timer;
 
 namespace PRIRORA.ViewModel.CueAutomation
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// Grid of crossfade timings per path type and section, with an expandable per-regular details
     /// table. Display events arrive from the console, and edits are sent back through

@@ -8,6 +8,7 @@ using System.Threading;
 
 namespace PRIRORA.ViewModel.CueAutomation
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
 	/// <summary>
 	/// View model for the global filter.
 	/// </summary>
@@ -99,7 +100,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 									// A successful in-place update returns here; a failed one, a
 									// missing table or an exception that is swallowed goes on to
 									// rebuild the table.
-									if (UpdateScenesDataTable(false))
+									if (UpdateStoreRecallFilterDataTable(false))
 									{
 										return;
 									}

@@ -14,6 +14,7 @@ using PRIRORA.NetworkTypes.EventLib;
 
 namespace PRIRORA.ViewModel.CueAutomation
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// Custom VM to work with InputActionViewer. Derived from InputActionsListViewModel, but with a specific Action list
     /// specific ActionCollectionModification events, used by the Automation module.

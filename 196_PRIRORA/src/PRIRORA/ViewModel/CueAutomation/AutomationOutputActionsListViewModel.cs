@@ -13,6 +13,7 @@ using System.Runtime.CompilerServices;
 
 namespace PRIRORA.ViewModel.CueAutomation
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     public sealed class AutomationOutputActionsListViewModel : ActionsListViewModel<OutputActionType>
     {
         public const int MaxGpos = 12;

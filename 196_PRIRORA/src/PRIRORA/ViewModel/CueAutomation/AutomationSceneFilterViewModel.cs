@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerData.Model;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 using PRIRORA.Severity;
@@ -11,6 +10,7 @@ using PRIRORA.Severity;
 
 namespace PRIRORA.ViewModel.CueAutomation
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// Records which cue columns are ticked, one flag per CueElements value; all flags start
     /// cleared.
@@ -616,7 +616,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                                     Log.TraceEvent(TraceEventType.Information, 0, "  Update the scene data table...");
                                     // A true result means the existing table was updated, so no
                                     // new table is built.
-                                    if (LoadServerAndDeleteImage(false))
+                                    if (UpdateStoreRecallFilterDataTable(false))
                                     {
                                         return;
                                     }

@@ -11,6 +11,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.ViewModel.CueAutomation
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// Every edit follows the same pattern: a public setter stores its value in a field, then
     /// executes a command whose handler reads that field and sends an event. The field must always

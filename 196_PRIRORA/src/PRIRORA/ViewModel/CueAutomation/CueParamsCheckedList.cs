@@ -110,13 +110,13 @@ namespace PRIRORA.ViewModel.CueAutomation
         public static void CheckCueParam(int uniqueID, CueElements element)
         {
             if (_list.ContainsKey(uniqueID))
-                ((CheckedParams) _list[uniqueID]).CheckParam(element);
+                ((CheckedParams) _list[uniqueID]).SetElement(element);
         }
 
         public static void UncheckCueParam(int uniqueID, CueElements element)
         {
             if (_list.ContainsKey(uniqueID))
-                ((CheckedParams) _list[uniqueID]).UncheckParam(element);
+                ((CheckedParams) _list[uniqueID]).ClearElement(element);
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace PRIRORA.ViewModel.CueAutomation
         {
             if (_list.ContainsKey(uniqueId))
             {
-                ((CheckedParams) _list[uniqueId]).CheckParam(CueElements.Select);
+                ((CheckedParams) _list[uniqueId]).SetElement(CueElements.Select);
                 if (!_selectedSceneIndexes.ContainsValue(uniqueId))
                     _selectedSceneIndexes.Add(index, uniqueId);
             }
@@ -199,7 +199,7 @@ namespace PRIRORA.ViewModel.CueAutomation
         {
             if (_list.ContainsKey(uniqueId))
             {
-                ((CheckedParams) _list[uniqueId]).UncheckParam(CueElements.Select);
+                ((CheckedParams) _list[uniqueId]).ClearElement(CueElements.Select);
                 if (_selectedSceneIndexes.ContainsValue(uniqueId))
                     _selectedSceneIndexes.RemoveAt(_selectedSceneIndexes.IndexOfValue(uniqueId));
             }
@@ -215,7 +215,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 
         public static bool GetCheckedParam(int uniqueID, CueElements element)
         {
-            return _list.ContainsKey(uniqueID) && ((CheckedParams)_list[uniqueID]).GetParam(element);
+            return _list.ContainsKey(uniqueID) && ((CheckedParams)_list[uniqueID]).IsElementSet(element);
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace PRIRORA.ViewModel.CueAutomation
             CheckedColumn = element;
 
             foreach (CheckedParams val in _list.Values)
-                val.CheckParam(element);
+                val.SetElement(element);
         }
 
         public static void UncheckColumnParams(CueElements element)
@@ -234,7 +234,7 @@ namespace PRIRORA.ViewModel.CueAutomation
             CheckedColumn = CueElements.None;
 
             foreach (CheckedParams val in _list.Values)
-                val.UncheckParam(element);
+                val.ClearElement(element);
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                 foreach (CueElements ecolumn in Enum.GetValues(typeof(CueElements)))
                 {
                     if (ecolumn != CueElements.Skip && (ecolumn != CueElements.Active && ecolumn != CueElements.Select))
-                        val.UncheckParam(ecolumn);
+                        val.ClearElement(ecolumn);
                 }
             }
         }

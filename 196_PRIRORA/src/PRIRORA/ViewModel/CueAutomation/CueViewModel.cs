@@ -4,6 +4,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 {
     using PRIRORA.DisplayUtils;
     using PRIRORA.NetworkTypes.TimecodeLib;
+    using TimecodeLib = PRIRORA.NetworkTypes.TimecodeLib;
     using PRIRORA.RalneRen.Platform.SettingsViewer;
     using PRIRORA.UIFramework;
 

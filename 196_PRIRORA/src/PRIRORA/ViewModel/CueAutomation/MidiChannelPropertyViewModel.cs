@@ -22,7 +22,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 
         public MidiChannelPropertyViewModel()
             : base(
-                DisplayUtils.CharacterSet.Decimal,
+                DisplayUtils.CharacterSet.Numeric,
                 validationRule)
         {
             StoreDefaultValue(MinValue);

@@ -24,7 +24,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 
         public MidiControlNumberPropertyViewModel()
             : base(
-                DisplayUtils.CharacterSet.Decimal,
+                DisplayUtils.CharacterSet.Numeric,
                 validationRule)
         {
             StoreDefaultValue(MinValue);

@@ -23,7 +23,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 
         public MidiControlValuePropertyViewModel()
             : base(
-                DisplayUtils.CharacterSet.Decimal,
+                DisplayUtils.CharacterSet.Numeric,
                 validationRule)
         {
             StoreDefaultValue(MinValue);

@@ -21,7 +21,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                 MidiNoteNumberPropertyViewModel midiNoteNumber,
                 MidiNoteOctavePropertyViewModel midiNoteOctave)
             : base(
-                DisplayUtils.CharacterSet.Any,
+                DisplayUtils.CharacterSet.None,
                 validationRule)
         {
             this.midiNoteNumber = midiNoteNumber;

@@ -28,7 +28,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 
         public MidiNoteOctavePropertyViewModel(MidiNoteNumberPropertyViewModel midiNoteNumber)
             : base(
-                CharacterSet.Decimal,
+                CharacterSet.Numeric,
                 validationRule)
         {
             this.midiNoteNumber = midiNoteNumber;

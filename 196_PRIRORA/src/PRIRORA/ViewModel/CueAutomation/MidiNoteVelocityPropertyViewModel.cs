@@ -24,7 +24,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 		/// rejects.
 		/// </summary>
 		public MidiNoteVelocityPropertyViewModel()
-			: base(DisplayUtils.CharacterSet.AlphaNumeric, new[] { ValidationRule })
+			: base(DisplayUtils.CharacterSet.Alphanumeric, new[] { ValidationRule })
 		{
 			StoreDefaultValue(MinValue);
 		}

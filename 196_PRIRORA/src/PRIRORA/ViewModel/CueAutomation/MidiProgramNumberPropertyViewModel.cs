@@ -20,7 +20,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 		/// Defaults to MinValue, so a new editor shows program 1.
 		/// </summary>
 		public MidiProgramNumberPropertyViewModel()
-			: base(DisplayUtils.CharacterSet.AlphaNumeric, new[] { ValidationRule })
+			: base(DisplayUtils.CharacterSet.Alphanumeric, new[] { ValidationRule })
 		{
 			StoreDefaultValue(MinValue);
 		}

@@ -86,7 +86,7 @@ namespace PRIRORA.ViewModel.CueAutomation
 		public SmallAutomationViewModel(bool useSelectablePanelViewModel)
 		{
 			// Don't do anything if we are in design mode.
-			if (ProcessUtil.IsInDesignMode) return;
+			if (UtilsLib.ProcessUtil.IsInDesignMode) return;
 
 			// Initialise the view models
 			_cueListDetailsAssignerControl = new CueListDetailsAssignerControl("CueListDetails", AssignerRegularity.LiveControl, 1, 0);

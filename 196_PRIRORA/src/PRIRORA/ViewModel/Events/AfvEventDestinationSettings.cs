@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace PRIRORA.ViewModel.Events
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
 	/// <summary>
 	/// Camera-follows-audio destination. Its path label is fetched through an assigner control that
 	/// is shared by every instance with the same routing ids.

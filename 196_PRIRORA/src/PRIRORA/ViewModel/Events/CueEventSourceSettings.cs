@@ -1,6 +1,4 @@
 using System;
-using PRIRORA.AssignerLib.Framework;
-using PRIRORA.AssignerLib.Framework.PortMaps;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Events;
 using PRIRORA.NetworkTypes.OutputActionLib;

@@ -12,6 +12,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.ViewModel.Events
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// View model for one device event, holding its settings, its sources and destinations in
     /// device order, and two LED state controls built on Load and destroyed on Dispose.
@@ -394,7 +395,7 @@ namespace PRIRORA.ViewModel.Events
             // remaining source receives the call and no removed source does.
             foreach (var source in Sources)
             {
-                source.AttachTextFileAndDeleteImage();
+                source.Setup();
             }
         }
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerLib.Framework;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Events;
 using PRIRORA.UIFramework.Assigner;

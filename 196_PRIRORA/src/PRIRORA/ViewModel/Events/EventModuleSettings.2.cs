@@ -4,28 +4,21 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Automation.Cues;
 using PRIRORA.NetworkTypes.Constants;
 using PRIRORA.NetworkTypes.Events;
-using PRIRORA.NetworkTypes.EventManagement.Device;
 using PRIRORA.NetworkTypes.EventManagement.Display;
-using PRIRORA.NetworkTypes.EventManagement.Monitor;
-using PRIRORA.NetworkTypes.EventManagement.Scene;
 using PRIRORA.NetworkTypes.MidiLib;
-using PRIRORA.NetworkTypes.Routing;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
-using PRIRORA.Options;
-using PRIRORA.Routing.Authority.ViewModels.State.Routing;
 using PRIRORA.Routing.Remote;
 using PRIRORA.Routing.Remote.Querying;
 using PRIRORA.Routing.ViewModels;
 using PRIRORA.Utils;
 using PRIRORA.ViewModel.CueAutomation;
-using PRIRORA.ViewModel.Helpers;
 using PRIRORA.ViewModel.Routing;
 
 namespace PRIRORA.ViewModel.Events
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// Settings model for a hardware input trigger. Edits are never applied locally; they are sent
     /// through the committer, and the properties change only when UpdateFromEventArgs brings the

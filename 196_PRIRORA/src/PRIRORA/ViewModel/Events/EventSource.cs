@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerLib.Framework;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Events;
 using PRIRORA.NetworkTypes.OutputActionLib;
@@ -14,6 +13,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.ViewModel.Events
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// View-model for one event source. It builds and assigns its own state LED control once
     /// Settings exist, and rebuilds Settings when incoming args are of an incompatible kind.

@@ -10,6 +10,7 @@ using PRIRORA.UIFramework;
 
 namespace PRIRORA.ViewModel.Events
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// Code behind event ViewModel for the EventSource View in the Event Manager.
     /// </summary>

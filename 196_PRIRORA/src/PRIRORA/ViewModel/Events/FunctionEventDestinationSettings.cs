@@ -10,6 +10,7 @@ using System.Linq;
 
 namespace PRIRORA.ViewModel.Events
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
 	/// <summary>
 	/// Destination that changes a console function. It can show the regular path's label for
 	/// regularities listed in s_specifiableRegularities.

@@ -52,7 +52,7 @@ namespace PRIRORA.ViewModel.IO
 
         public AssignerRegularity Regularity
         {
-            get { return AssignerRegularity.Blacklight; }
+            get { return AssignerRegularity.BlacklightPort; }
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Serialization;
 using PRIRORA.ViewModel.SystemCapabilities;
 using ViewModel;
 
@@ -14,7 +13,7 @@ namespace PRIRORA.ViewModel.IO
     /// </summary>
     public class DanteBulkIOViewModel : MadiPortViewModel
     {
-        private ActivatorManagerAssistantService recorderSource;
+        private RecorderHostViewModel recorderSource;
         private bool sampleRateIsMismatchedWithConsole;
         private LedAssignerControlViewModel isFitted;
         private LedSwitchAssignerControlViewModel srcIn;
@@ -31,7 +30,7 @@ namespace PRIRORA.ViewModel.IO
             {
                 IsFitted = new LedAssignerControlViewModel(),
                 SrcIn = new LedSwitchAssignerControlViewModel(), 
-                recorderSource = new ActivatorManagerAssistantService("Dante"),
+                recorderSource = new RecorderHostViewModel("Dante"),
                 NetworkDeviceName = new ValueDisplayStringViewModel(),
                 VirtualTieLinesCount = new ValueDisplayStringViewModel(),
                 VirtualTieLineMinAndMax = new RealAsIntAssignerControlViewModel(),

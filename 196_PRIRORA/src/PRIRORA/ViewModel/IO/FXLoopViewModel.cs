@@ -10,11 +10,11 @@ namespace PRIRORA.ViewModel.IO
     /// </summary>
     public class FXLoopViewModel : MadiPortViewModel
     {
-        public FXLoopViewModel(RedundancyRank dspCoreRedundancyRank = RedundancyRank.Unranked)
-            : base(AssignerRegularity.FXLoopRx, 1)
+        public FXLoopViewModel(RedundancyRank dspCoreRedundancyRank = RedundancyRank.NonRedundant)
+            : base(AssignerRegularity.FXLoopRx, 1, 0)
         {
             PortNumber = 1;
-            // The redundancy rank defaults to unranked when none is given.
+            // The redundancy rank defaults to non-redundant when none is given.
             m_dspCoreRedundancyRank = dspCoreRedundancyRank;
             AddChildren(SelectedValueDisplayString = new ValueDisplayStringViewModel());
         }

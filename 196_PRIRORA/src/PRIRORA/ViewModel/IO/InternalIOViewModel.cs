@@ -201,12 +201,12 @@ namespace PRIRORA.ViewModel.IO
         /// <summary>
         /// Instance of <see cref="RouteNames"/>.
         /// </summary>
-        private global::ViewModel.SourceNames m_routeNames;
+        private global::ViewModel.ProcessStackAssistantService m_routeNames;
 
         /// <summary>
         /// Gets the route names record.
         /// </summary>
-        private global::ViewModel.SourceNames RouteNames
+        private global::ViewModel.ProcessStackAssistantService RouteNames
         {
             get { return m_routeNames; }
             set { m_routeNames = value; }
@@ -275,7 +275,7 @@ namespace PRIRORA.ViewModel.IO
             this.AdcGains = Enumerable.Range(1, 16).Select(
                 i => new SelectableRealAssignerControlData()).ToArray();
             base.AddChildren(this.AdcGains);
-            this.RouteNames = new global::ViewModel.SourceNames();
+            this.RouteNames = new global::ViewModel.ProcessStackAssistantService();
 
             // View model events.
             this.Settings.SettingsChanged += this.Settings_SettingsChanged;
@@ -568,7 +568,7 @@ namespace PRIRORA.ViewModel.IO
 
                 // Route names are built inside the same unit scope so that they address this
                 // internal I/O.
-                this.RouteNames.BuildAssignerControls(scope);
+                this.RouteNames.DeployAddin(scope);
             }
         }
 
@@ -610,25 +610,25 @@ namespace PRIRORA.ViewModel.IO
         }
 
         /// <summary>
-        /// Attempts  to remove the I/O instance resolved for the specified device IO settings and index.
+        /// Applies the settings to the I/O instance resolved for the specified device IO settings and index.
         /// </summary>
         /// <param name="args">
         /// Information for resolution.
         /// </param>
         /// <returns>
-        /// <c>true</c> if the I/O was removed; <c>false</c> otherwise.
+        /// <c>true</c> if the I/O took the settings; <c>false</c> otherwise.
         /// </returns>
         /// <exception cref="ArgumentException">
         /// There is a problem resolving an instance for the specified index.
         /// </exception>
-        internal override bool ResolveInstance(DeviceIOSettingsValueEventArgs args)
+        internal override bool ResolvePathAndDeleteImage(DeviceIOSettingsValueEventArgs args)
         {
             var value = args.Settings;
             var index = args.SettingsIndex;
             if (value is AdcSettings)
             {
                 var adcs = this.Adcs;
-                // A null collection means the settings have not arrived yet, so nothing is removed
+                // A null collection means the settings have not arrived yet, so nothing is updated
                 // and false is returned without throwing.
                 if (adcs == null)
                 {
@@ -640,7 +640,7 @@ namespace PRIRORA.ViewModel.IO
                 {
                     throw new ArgumentException("Invalid ADC index", "args");
                 }
-                return adcs[index].RemoveComponent(value as AdcSettings);
+                return adcs[index].ProcessSettingsFromServer(value as AdcSettings);
             }
             else if (value is DacSettings)
             {
@@ -653,7 +653,7 @@ namespace PRIRORA.ViewModel.IO
                 {
                     throw new ArgumentException("Invalid DAC index", "args");
                 }
-                return dacs[index].RemoveComponent(value as DacSettings);
+                return dacs[index].ProcessSettingsFromServer(value as DacSettings);
             }
             else if (value is AesInputPairSettings)
             {
@@ -666,7 +666,7 @@ namespace PRIRORA.ViewModel.IO
                 {
                     throw new ArgumentException("Invalid AES input pair index", "args");
                 }
-                return inputs[index].RemoveComponent(value as AesInputPairSettings);
+                return inputs[index].ProcessSettingsFromServer(value as AesInputPairSettings);
             }
             else if (value is AesOutputPairSettings)
             {
@@ -679,10 +679,10 @@ namespace PRIRORA.ViewModel.IO
                 {
                     throw new ArgumentException("Invalid AES output pair index", "args");
                 }
-                return outputs[index].RemoveComponent(value as AesOutputPairSettings);
+                return outputs[index].ProcessSettingsFromServer(value as AesOutputPairSettings);
             }
             // Settings of any other type do not belong to this unit and are reported as not
-            // removed.
+            // updated.
             return false;
         }
 

@@ -108,7 +108,7 @@ namespace PRIRORA.ViewModel.IO
         /// Delegate which builds the name of this instance.
         /// </param>
         private MadiBufferCardViewModel(short index, Func<string> createName = null)
-            : base(index, AssignerRegularity.MadiPort, createName)
+            : base(index, AssignerRegularity.BulkIO, createName)
         {
             // Each buffer card port sets up four redundant port pairs when it is built.
             this.BuildRedundantPortPairs(4);
@@ -121,8 +121,8 @@ namespace PRIRORA.ViewModel.IO
         {
             // One instance is made for every valid MADI port regularity from Min to Max inclusive;
             // e.g. Min 1 and Max 4 give four ports.
-            var firstPort = AssignerRegularityHelper.Min(AssignerRegularity.MadiPort);
-            var portCount = AssignerRegularityHelper.Max(AssignerRegularity.MadiPort) - firstPort + 1;
+            var firstPort = AssignerRegularityHelper.Min(AssignerRegularity.BulkIO);
+            var portCount = AssignerRegularityHelper.Max(AssignerRegularity.BulkIO) - firstPort + 1;
             all = Enumerable.Range(firstPort, portCount).Select(index =>
             {
                 // The index is copied into a local so that each name delegate keeps its own port
@@ -151,7 +151,7 @@ namespace PRIRORA.ViewModel.IO
         {
             // CreateName runs from a name delegate, so an invalid index is only caught when the
             // name is first requested.
-            PriroraAssert.Assert(AssignerRegularityHelper.IsRegularValid(AssignerRegularity.MadiPort, index));
+            PriroraAssert.Assert(AssignerRegularityHelper.IsRegularValid(AssignerRegularity.BulkIO, index));
             StringBuilder sb = new StringBuilder(classification);
             sb.Append(" ");
             // The suffix is the host name for the group card that holds this port, e.g. "MADI "

@@ -21,7 +21,7 @@ namespace PRIRORA.ViewModel.IO
         /// <summary>
         /// parentCard and createPort are asserted non-null; pairNumber is taken as one-based.
         /// </summary>
-        internal PortPairViewModel(MadiPortRangeViewModel parentCard, int pairNumber, global::ViewModel.DeviceBulkIOPortFactory createPort)
+        internal PortPairViewModel(MadiPortRangeViewModel parentCard, int pairNumber, global::ViewModel.QueueScopeAssistantService createPort)
         {
             PriroraAssert.Assert(parentCard != null);
             PriroraAssert.Assert(createPort != null);

@@ -34,7 +34,7 @@ namespace PRIRORA.ViewModel.IO
                 {
                     Classification = classification,
                     // The request should be zero indexed
-                    Index = deviceNumber - 1
+                    Index = (ushort)(deviceNumber - 1)
                 }
             };
             var args = new DevicesSettingsValueEventArgs(toSend);
@@ -59,7 +59,7 @@ namespace PRIRORA.ViewModel.IO
                     // Clearing means sending the None classification, converted to the same
                     // zero-based index as a set, so device 1 goes out as index 0.
                     Classification = Classification.None,
-                    Index = deviceNumber - 1
+                    Index = (ushort)(deviceNumber - 1)
                 }
             }));
         }

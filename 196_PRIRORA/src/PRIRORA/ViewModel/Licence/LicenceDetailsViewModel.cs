@@ -27,7 +27,7 @@ namespace PRIRORA.ViewModel.Licence
 
         public LicenceDetailsViewModel()
         {
-            if (ProcessUtil.IsInDesignMode)
+            if (UtilsLib.Platform.ProcessUtil.IsInDesignMode)
                 return;
 
             // In design mode this is skipped, so m_licenceDetails stays null.
@@ -87,36 +87,36 @@ namespace PRIRORA.ViewModel.Licence
             // Control names take the scope prefix, but each one is assigned to a fixed console
             // function id. Note that ExportConsoleId maps to "ExportConsoleIdForLicence".
             m_exportLicenceDetails = new EventAssignerControl(assignerScope.NamePrefix + "ExportLicence", AssignerRegularity.Regular, 0, 0);
-            Assigner.TheAssigner.AssignById(m_exportLicenceDetails.Id,
+            AssignerLib.Assigner.TheAssigner.AssignById(m_exportLicenceDetails.Id,
                                             AssignerControlLocation.OnConnectedConsole,
                                             new FunctionId("ExportLicence", AssignerRegularity.Regular, 0, 0),
                                             AssignerFunctionLocation.ConsoleConnectedAssigner);
 
             m_importLicenceDetails = new EventAssignerControl(assignerScope.NamePrefix + "ImportLicence", AssignerRegularity.Regular, 0, 0);
-            Assigner.TheAssigner.AssignById(m_importLicenceDetails.Id,
+            AssignerLib.Assigner.TheAssigner.AssignById(m_importLicenceDetails.Id,
                                             AssignerControlLocation.OnConnectedConsole,
                                             new FunctionId("ImportLicence", AssignerRegularity.Regular, 0, 0),
                                             AssignerFunctionLocation.ConsoleConnectedAssigner);
 
-            Assigner.TheAssigner.AssignById(LicenceDetailsListDisplayViewModel.ControlId,
+            AssignerLib.Assigner.TheAssigner.AssignById(LicenceDetailsListDisplayViewModel.ControlId,
                                             AssignerControlLocation.OnConnectedConsole,
                                             new FunctionId("DisplayLicenceDetails", AssignerRegularity.Regular, 0, 0),
                                             AssignerFunctionLocation.ConsoleConnectedAssigner);
 
             m_exportConsoleId = new EventAssignerControl(assignerScope.NamePrefix + "ExportConsoleId", AssignerRegularity.Regular, 0, 0);
-            Assigner.TheAssigner.AssignById(m_exportConsoleId.Id,
+            AssignerLib.Assigner.TheAssigner.AssignById(m_exportConsoleId.Id,
                                             AssignerControlLocation.OnConnectedConsole,
                                             new FunctionId("ExportConsoleIdForLicence", AssignerRegularity.Regular, 0, 0),
                                             AssignerFunctionLocation.ConsoleConnectedAssigner);
 
             m_deleteExpiredLicences = new EventAssignerControl(assignerScope.NamePrefix + "DeleteExpiredLicences", AssignerRegularity.Regular, 0, 0);
-            Assigner.TheAssigner.AssignById(m_deleteExpiredLicences.Id,
+            AssignerLib.Assigner.TheAssigner.AssignById(m_deleteExpiredLicences.Id,
                                             AssignerControlLocation.OnConnectedConsole,
                                             new FunctionId("DeleteExpiredLicences", AssignerRegularity.Regular, 0, 0),
                                             AssignerFunctionLocation.ConsoleConnectedAssigner);
 
             m_deleteInvalidLicences = new EventAssignerControl(assignerScope.NamePrefix + "DeleteInvalidLicences", AssignerRegularity.Regular, 0, 0);
-            Assigner.TheAssigner.AssignById(m_deleteInvalidLicences.Id,
+            AssignerLib.Assigner.TheAssigner.AssignById(m_deleteInvalidLicences.Id,
                                             AssignerControlLocation.OnConnectedConsole,
                                             new FunctionId("DeleteInvalidLicences", AssignerRegularity.Regular, 0, 0),
                                             AssignerFunctionLocation.ConsoleConnectedAssigner);

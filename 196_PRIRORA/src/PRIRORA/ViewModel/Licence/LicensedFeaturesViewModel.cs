@@ -42,10 +42,10 @@ namespace PRIRORA.ViewModel.Licence
         /// stays in step with the last change.
         /// </summary>
         public bool DynamicAutomationLicenced => m_licencedFeaturesViewer.GetLicensedFeatures()
-                                                                          .IsFeatureLicensed(LicenceManagerArgs.LicenceFeatures.LicensedFeature.DynamicAutomation);
+                                                                          .IsFeatureLicensed(NetworkTypes.LicenceManagerArgs.LicenceFeatures.LicensedFeature.DynamicAutomation);
 
         public bool BackupModeCapableLicenced => m_licencedFeaturesViewer.GetLicensedFeatures()
-                                                                         .IsFeatureLicensed(LicenceManagerArgs.LicenceFeatures.LicensedFeature.BackupModeCapable);
+                                                                         .IsFeatureLicensed(NetworkTypes.LicenceManagerArgs.LicenceFeatures.LicensedFeature.BackupModeCapable);
 
         /// <summary>
         /// Property notifications go out before the event, so bindings are up to date when

@@ -14,6 +14,7 @@ using ViewModel;
 
 namespace PRIRORA.ViewModel.MenuLists
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     public class MenuListsManager : Singleton<MenuListsManager>
     {
         public enum EventMenuType
@@ -73,7 +74,7 @@ namespace PRIRORA.ViewModel.MenuLists
         {
             obsoleteSoftKeyMenuItems = new HashSet<SoftKeyFunctionMenuItem>();
 
-            if (PRIRORA.Options.Options.IsLiveFamily)
+            if (Options.Options.IsLiveFamily)
             {
                 ObsoleteSoftKeyMenuItemsToBePreserved.Add(new SoftKeyFunctionMenuItem(@"Global", @"GlobalRehearseModeSwitch", AssignerRegularity.Switcher, 0, 0, AssignerFunctionLocation.Embedded, false));
                 ObsoleteSoftKeyMenuItemsToBePreserved.Add(new SoftKeyFunctionMenuItem(@"Global", @"GlobalRehearseMode", AssignerRegularity.Switcher, 0, 0, AssignerFunctionLocation.LocalMachine, false));
@@ -324,12 +325,12 @@ namespace PRIRORA.ViewModel.MenuLists
                 kvmFunctionsMenu.KvmFunctionsBranch,
                 driveDictionaryMenu.GenerateActivity()
             };
-            if (PRIRORA.Options.Options.HasDawControl)
+            if (Options.Options.HasDawControl)
             {
                 menu.Add(dawControlMenu.DawControlBranch);
             }
 
-            if (PRIRORA.Options.Options.SupportsDynamicAutomation)
+            if (Options.Options.SupportsDynamicAutomation)
             {
                 menu.Add(dynamicAutomationMenu.OrderBitmap());
             }
@@ -359,12 +360,12 @@ namespace PRIRORA.ViewModel.MenuLists
                 registryCollectionMenu.PrintEditor(menuType),
                 processLayoutMenu.SearchDeployment(menuType),
             };
-            if (PRIRORA.Options.Options.HasDawControl)
+            if (Options.Options.HasDawControl)
             {
                 menu.Add(eventDawControlMenu.ReplaceOutline(menuType));
             }
 
-            if (PRIRORA.Options.Options.SupportsDynamicAutomation)
+            if (Options.Options.SupportsDynamicAutomation)
             {
                 menu.Add(eventDynamicAutomationMenu.CheckPane(menuType));
             }

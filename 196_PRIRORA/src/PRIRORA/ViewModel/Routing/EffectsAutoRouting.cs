@@ -97,19 +97,19 @@ namespace PRIRORA.ViewModel.Routing
 			// Slot changes arrive through DisplayChanged on the control that is assigned to
 			// FXSlots.SelectedRegular.
 			effectListSelectionControl.DisplayChanged += OnSelectedSlotChanged;
-			Assigner.TheAssigner.AssignById(effectListSelectionControl,
+			AssignerLib.Assigner.TheAssigner.AssignById(effectListSelectionControl,
 				new FunctionId("FXSlots.SelectedRegular", AssignerRegularity.Fx, 0, 0),
 				AssignerFunctionLocation.Body);
 
 			EffectOut.BuildAssignerControl(assignerScope, "AutoRouteEffectOut");
-			EffectOut.AssignControlToFunction(new NetworkFunctionId("EffectRouting.AutoRoute", AssignerRegularity.Ui, 0, 0,
+			EffectOut.AssignControlToFunction(new NetworkFunctionId("EffectRouting.AutoRoute", AssignerRegularity.Always, 0, 0,
 				AssignerFunctionLocation.Top));
 
 			//Build the standard Assigner components up & assign them to appropriate functions on the Assigner
 			// Context is const means build all the Assigner components up right/ leg views
 			// have different bindings to context.
 			Context.BuildAutomaticControlAndAssign(new NetworkFunctionId("EffectRouting.AutoRoutingContext",
-				AssignerRegularity.Ui, 0, 0, AssignerFunctionLocation.Top));
+				AssignerRegularity.Always, 0, 0, AssignerFunctionLocation.Top));
 		}
 
 		/// <summary>

@@ -62,7 +62,7 @@ namespace PRIRORA.ViewModel.Routing
 			// Context is const means build all the Assigner components up right/ leg views
 			// have different bindings to context.
 			Context.BuildAutomaticControlAndAssign(new NetworkFunctionId("PathRouting.AutoRoutingContext",
-				AssignerRegularity.Ui, 0, 0, AssignerFunctionLocation.Top));
+				AssignerRegularity.Always, 0, 0, AssignerFunctionLocation.Top));
 		}
 	}
 }

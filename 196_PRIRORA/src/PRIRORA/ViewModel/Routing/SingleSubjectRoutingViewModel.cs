@@ -24,7 +24,7 @@ namespace PRIRORA.ViewModel.Routing
                 GroupingMode subjectsGroupingMode = GroupingMode.ByType,
                 IProvidesRoutingPointLabel routingPointLabelProvider = null)
             : base(
-                new QueryResultsTreeViewModel(IoStyle.Undefined),
+                new QueryResultsTreeViewModel(IoStyle.None),
                 contextProvider,
                 subjectsGroupingMode,
                 routingPointLabelProvider)
@@ -110,7 +110,7 @@ namespace PRIRORA.ViewModel.Routing
             var ioStyle = SubjectRoutingPoint.IoStyle;
             // With no IoStyle there is nothing to query, so an empty collection is returned and no
             // subject is built.
-            if (ioStyle == IoStyle.Undefined)
+            if (ioStyle == IoStyle.None)
             {
                 return SubjectCollection.Empty;
             }

@@ -1,6 +1,7 @@
-using PRIRORA.GUIUtils.Images.BitmapImageCache;
+using static PRIRORA.GUIUtils.Images.BitmapImageCache;
 using PRIRORA.NetworkTypes;
 using PRIRORA.TempestUtils;
+using PRIRORA.TalbeVik;
 using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.ViewModel.ScreenQuery

@@ -66,7 +66,7 @@ namespace PRIRORA.ViewModel.StatusMessage
         public CurrentStatusMessageViewModel()
         {
             statusBarText = "";
-            DisplayType = MsgDisplayType.None;
+            DisplayType = MsgDisplayType.UnSet;
             lastUntilNextCheck = 0;
             hashOfCurrentMessage = -1;
             // Opening the status window drops every queued message that has not been shown yet.
@@ -339,7 +339,7 @@ namespace PRIRORA.ViewModel.StatusMessage
             {
                 hashOfCurrentMessage = -1;
                 StatusBarText = "";
-                DisplayType = MsgDisplayType.None;
+                DisplayType = MsgDisplayType.UnSet;
             }
         }
 

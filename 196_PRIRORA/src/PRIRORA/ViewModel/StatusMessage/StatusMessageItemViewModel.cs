@@ -36,7 +36,7 @@ namespace PRIRORA.ViewModel.StatusMessage
             DateTime timestamp,
             string text,
             Type messageType,
-            MsgAssignerArgs.StatusMessageDuration duration,
+            NetworkTypes.MsgAssignerArgs.StatusMessageDuration duration,
             Guid id)
         {
             // The text is fixed at construction with the timestamp shown in local long-time

@@ -8,13 +8,13 @@ namespace PRIRORA.ViewModel.StatusMessage
         public static MsgDisplayType GetMessageDisplayType(this StatusMessageItemViewModel vm)
         {
             // Persistence takes precedence over the message type.
-            if (vm.IsPersistent) return MsgDisplayType.Menu;
+            if (vm.IsPersistent) return MsgDisplayType.Persistent;
             if (vm.MessageType == typeof(ErrorMsgEventArgs)) return MsgDisplayType.Error;
             if (vm.MessageType == typeof(WarningMsgEventArgs)) return MsgDisplayType.Warning;
             if (vm.MessageType == typeof(DebugMsgEventArgs)) return MsgDisplayType.Debug;
-            if (vm.MessageType == typeof(DebugMsgEventArgs)) return MsgDisplayType.Info;
-            // Any type not matched above falls back to Request.
-            return MsgDisplayType.Request;
+            if (vm.MessageType == typeof(DebugMsgEventArgs)) return MsgDisplayType.DebugError;
+            // Any type not matched above falls back to Default.
+            return MsgDisplayType.Default;
         }
     }
 

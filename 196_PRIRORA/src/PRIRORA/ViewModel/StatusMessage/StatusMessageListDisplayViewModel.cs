@@ -7,7 +7,6 @@ namespace PRIRORA.ViewModel.StatusMessage
 
     using PRIRORA.AssignerLib;
     using PRIRORA.NetworkTypes;
-    using PRIRORA.NetworkTypes.MessageConfig;
     using PRIRORA.Severity;
     using PRIRORA.UtilsLib;
 

@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 
-using PRIRORA.AssignerLib.Assigner;
+using static PRIRORA.AssignerLib.Assigner;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
@@ -60,7 +60,7 @@ namespace PRIRORA.ViewModel.SwitchFollowing
         foreach (AssignerRegularity regularity in PathsSpecifier.Regularities)
         {
           bool isPrimary = regularity == PathsSpecifier.PrimaryRegularity;
-          ControlId controlId = followingStateViewModel.GenerateTestControlId(regularity, scope, isPrimary);
+          ControlId controlId = followingStateViewModel.GenerateStoreAndDeleteImage(regularity, scope, isPrimary);
           if (controlId != null)
           {
             ConfigureControl(controlId, functionsLocation);

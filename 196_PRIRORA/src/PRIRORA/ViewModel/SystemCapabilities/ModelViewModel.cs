@@ -57,9 +57,9 @@ namespace PRIRORA.ViewModel.SystemCapabilities
             get
             {
                 var settingViewer = SettingViewer;
-                // Reads Unknown whenever no viewer is available.
+                // Reads Unspecified whenever no viewer is available.
                 return settingViewer == null
-                           ? Model.Unknown
+                           ? Model.Unspecified
                            : settingViewer.GetValue();
             }
         }

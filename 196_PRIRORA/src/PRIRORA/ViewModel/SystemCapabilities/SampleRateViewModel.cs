@@ -52,7 +52,7 @@ namespace PRIRORA.ViewModel.SystemCapabilities
                 var settingViewer = SettingViewer;
                 // Reads SampleRateUnknown whenever no viewer is available.
                 return settingViewer == null
-                           ? SampleRate.SampleRateUnknown
+                           ? SampleRate.Unknown
                            : settingViewer.GetValue();
             }
         }

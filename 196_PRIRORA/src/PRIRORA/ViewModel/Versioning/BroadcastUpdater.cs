@@ -118,6 +118,12 @@ namespace PRIRORA.ViewModel.Versioning
             get { return VersionDataCache as BroadcastVersionDataCache; }
         }
 
+        /// <summary>
+        /// Where the version and update functions of the external boxes (the 151 cards and the D124
+        /// cards) are held: on the DSP processor card that hosts the boxes, like its own.
+        /// </summary>
+        private const AssignerFunctionLocation ExternalBoxFunctionLocation = AssignerFunctionLocation.ProcessorCard;
+
         #endregion
 
         #endregion
@@ -260,7 +266,7 @@ namespace PRIRORA.ViewModel.Versioning
             // relied on.
             foreach (var keyValuePair in functionIdDictionary)
             {
-                Assigner.TheAssigner.AssignById(keyValuePair.Key.Id, AssignerControlLocation.ViewModel, keyValuePair.Value, keyValuePair.Value.Location);
+                AssignerLib.Assigner.TheAssigner.AssignById(keyValuePair.Key.Id, AssignerControlLocation.ViewModel, keyValuePair.Value, keyValuePair.Value.Location);
             }
 
             // Backup processor functions are assigned only when redundancy is supported. Without
@@ -317,7 +323,7 @@ namespace PRIRORA.ViewModel.Versioning
                 // controls behave like their main counterparts.
                 foreach (var keyValuePair in functionIdDictionary)
                 {
-                    Assigner.TheAssigner.AssignById(keyValuePair.Key.Id, AssignerControlLocation.ViewModel, keyValuePair.Value, keyValuePair.Value.Location);
+                    AssignerLib.Assigner.TheAssigner.AssignById(keyValuePair.Key.Id, AssignerControlLocation.ViewModel, keyValuePair.Value, keyValuePair.Value.Location);
                 }
             }
         }

@@ -40,7 +40,7 @@ namespace PRIRORA.ViewModel.Versioning
         /// callers only pass what differs.
         /// </summary>
         protected static NetworkFunctionId BuildNetworkFunctionId(string name,
-                                                                  AssignerRegularity regularity = AssignerRegularity.Single,
+                                                                  AssignerRegularity regularity = AssignerRegularity.Singular,
                                                                   int regular = 0,
                                                                   int index = 0,
                                                                   AssignerFunctionLocation location = AssignerFunctionLocation.ProcessorCard)

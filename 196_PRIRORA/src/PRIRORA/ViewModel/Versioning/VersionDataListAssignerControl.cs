@@ -19,7 +19,7 @@ namespace PRIRORA.ViewModel.Versioning
         #region Constructors (1) 
 
         public VersionDataListAssignerControl(VersionedComponent versionedComponent, string controlName, ConsoleVersionDataCache versionDataCache, int index = 0)
-            : base(controlName, AssignerRegularity.Single, 0, index)
+            : base(controlName, AssignerRegularity.Singular, 0, index)
         {
             m_versionedComponent = versionedComponent;
             m_versionDataCache = versionDataCache;

@@ -158,12 +158,17 @@ namespace PRIRORA.IONet.Domains
             {
                 parameters.AddRange(newParameters.Where(p => !parameters.Contains(p)).Distinct());
             }
+            ParametersChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void ClearParameters()
         {
             lock (parameters) { parameters.Clear(); }
+            ParametersChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Raised when parameters are associated with the domain or cleared from it.</summary>
+        internal event EventHandler ParametersChanged;
 
         public void Dispose()
         {
@@ -189,6 +194,10 @@ namespace PRIRORA.IONet.Domains
 
         /// <summary>The domain's name, with its address where addresses are asked for.</summary>
         public string ToDecoratedString(DecoratedStringFlags flags = DecoratedStringFlags.Defaults) =>
-            flags.HasBitFlag(DecoratedStringFlags.NetAddresses) ? ToString() : Name;
+            flags.HasBitFlag(DecoratedStringFlags.UseFullNames) ? $"{FullName} [{Address}]"
+            : flags.HasBitFlag(DecoratedStringFlags.NetAddresses) ? ToString() : Name;
+
+        /// <summary>The names of the domains from the host down to this one, joined by dots.</summary>
+        private string FullName => Parent == null ? Name : Parent.FullName + DomainName.Separator + Name;
     }
 }

@@ -18,6 +18,9 @@ namespace PRIRORA.IONet.Domains
         /// </summary>
         public event EventHandler<EventArgs> DomainPropertyChanged;
 
+        /// <summary>Raised when the network parameters of a published domain change.</summary>
+        public event EventHandler<Parameters.ParametersEventArgs<Address>> DomainParametersChanged;
+
         /// <summary>Raised when a published domain's name changes.</summary>
         public event EventHandler<NameChangedEventArgs<Address>> DomainNameChanged;
 
@@ -38,6 +41,10 @@ namespace PRIRORA.IONet.Domains
             domain.NetStatusChanged += (sender, e) => TellPropertyChanged(domain, () => e);
             domain.TagsChanged += (sender, e) => TellPropertyChanged(domain, () => new TagsEventArgs<Address>(domain.Address, domain.Tags));
             domain.AliasingConfigurationChanged += (sender, e) => TellPropertyChanged(domain, () => e);
+            domain.ParametersChanged += (sender, e) =>
+            {
+                if (IsPublished(domain)) { DomainParametersChanged?.Invoke(this, new Parameters.ParametersEventArgs<Address>(domain.Address)); }
+            };
             domain.LayersChanged += (sender, e) =>
             {
                 if (IsPublished(domain)) { DomainLayersChanged?.Invoke(this, new LayersEventArgs<Address>(domain.Address, domain.Layers)); }

@@ -18,6 +18,8 @@ namespace PRIRORA.IONet.Domains
         Serial,
         Parent,
         SingleChainRing,
+        /// <summary>The I/Os of the console's own routing (039's local I/O registries make their slots so).</summary>
+        Router,
     }
 
     /// <summary>

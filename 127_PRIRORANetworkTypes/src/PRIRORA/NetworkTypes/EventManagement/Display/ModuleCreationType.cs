@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes.EventManagement.Display
     public enum ModuleCreationType
     {
         Unknown,
+        // How the event view models (196) see a module made: through the API, by assigning it to an assigner module, by duplicating its event, by loading a show.
+        Api,
+        AssignedToAssignerModule,
+        Duplicated,
+        Loaded,
     }
 }

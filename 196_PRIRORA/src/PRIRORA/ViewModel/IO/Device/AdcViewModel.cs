@@ -11,7 +11,7 @@ namespace PRIRORA.ViewModel.IO.Device
 {
     /// <summary>
     /// One view model per analogue input channel; the device's reported settings flow in through
-    /// Update and operator edits flow out as partial AdcSettings requests.
+    /// ProcessSettingsFromServer and operator edits flow out as partial AdcSettings requests.
     /// </summary>
     public sealed class AdcViewModel : DeviceIOViewModel<AdcSettings>, IIo, INotifyPropertyChanged
     {
@@ -89,9 +89,9 @@ namespace PRIRORA.ViewModel.IO.Device
                                           Legend = "Lim",
                                           LongLegend = "Limiter"
                                       });
-            // Runs after the children exist, because Update writes straight into them; moving it
+            // Runs after the children exist, because ProcessSettingsFromServer writes straight into them; moving it
             // above AddChildren would dereference null properties.
-            Update(initialSettings);
+            ProcessSettingsFromServer(initialSettings);
         }
 
         #endregion
@@ -184,11 +184,11 @@ namespace PRIRORA.ViewModel.IO.Device
         /// <returns>
         /// True unless the supplied settings are from the wrong channel. 
         /// </returns>
-        internal override bool Update(AdcSettings value)
+        internal override bool ProcessSettingsFromServer(AdcSettings value)
         {
             // The base rejects settings meant for another channel; nothing is displayed in that
             // case.
-            if (!base.Update(value)) { return false; }
+            if (!base.ProcessSettingsFromServer(value)) { return false; }
             // Settings may be partial, so only fields flagged as set are shown and the rest keep
             // their current display.
             if (value.FieldIsSet(AdcSettings.Fields.Name)) { Name.Display(value.Name); }

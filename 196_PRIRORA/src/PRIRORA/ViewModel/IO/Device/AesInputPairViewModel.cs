@@ -30,8 +30,8 @@ namespace PRIRORA.ViewModel.IO.Device
                                              Legend = "Lock",
                                              LongLegend = "Lock status"
                                          });
-            // Must follow AddChildren, because Update writes to LockStatus and SrcEnabled.
-            Update(initialSettings);
+            // Must follow AddChildren, because ProcessSettingsFromServer writes to LockStatus and SrcEnabled.
+            ProcessSettingsFromServer(initialSettings);
         }
 
         public BoolViewModel LockStatus { get; private set; }
@@ -71,9 +71,9 @@ namespace PRIRORA.ViewModel.IO.Device
             finally { base.Dispose(disposing); }
         }
 
-        internal override bool Update(AesInputPairSettings value)
+        internal override bool ProcessSettingsFromServer(AesInputPairSettings value)
         {
-            if (!base.Update(value)) { return false; }
+            if (!base.ProcessSettingsFromServer(value)) { return false; }
             // Only fields marked as present are shown, so a partial update leaves the other
             // control unchanged.
             if (value.FieldsSet.HasFlag(AesInputPairSettings.Fields.LockStatus))

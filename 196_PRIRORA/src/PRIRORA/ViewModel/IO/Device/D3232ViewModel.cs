@@ -176,7 +176,7 @@ namespace PRIRORA.ViewModel.IO.Device
                 }
 
                 var inputPair = inputPairs[index];
-                return inputPair.RemoveComponentAndDeleteImage(channelSettings as AesInputPairSettings);
+                return inputPair.ProcessSettingsFromServer(channelSettings as AesInputPairSettings);
             }
 
             if (channelSettings is AesOutputPairSettings)
@@ -189,7 +189,7 @@ namespace PRIRORA.ViewModel.IO.Device
                 }
 
                 var outputPair = outputPairs[index];
-                return outputPair.RemoveComponentAndDeleteImage(channelSettings as AesOutputPairSettings);
+                return outputPair.ProcessSettingsFromServer(channelSettings as AesOutputPairSettings);
             }
 
             return false;

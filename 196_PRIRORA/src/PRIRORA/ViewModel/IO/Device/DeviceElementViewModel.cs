@@ -119,7 +119,7 @@ namespace PRIRORA.ViewModel.IO.Device
                 return false;
 
             // Hooked only after AddChildren succeeds, so a rejected child never forwards requests.
-            deviceIO.handlerCacheAndversionCache += HandleDeviceIORequestChangeSettings;
+            deviceIO.SettingsChangeRequested += HandleDeviceIORequestChangeSettings;
             return true;
         }
 

@@ -12,7 +12,7 @@ public static class DeviceIOViewModelExtensions
         // extra settings or extra view models are left untouched.
         foreach (var i in settings.Zip(ioRange, (s, io) => new { s, io }))
         {
-            i.io.RemoveComponentAndDeleteImage(i.s);
+            i.io.ProcessSettingsFromServer(i.s);
         }
     }
 }

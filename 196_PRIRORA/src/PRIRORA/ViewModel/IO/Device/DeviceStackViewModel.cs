@@ -26,7 +26,7 @@ namespace PRIRORA.ViewModel.IO.Device
             // Set the name of a stack.
             Name.Display("Daisy chain");
             // The order of the collection is fixed here: index 0 is the first device and index 1
-            // the second, matching the device indexes handled in ResolvePath.
+            // the second, matching the device indexes handled in ResolvePathAndDeleteImage.
             m_devices = new ReadOnlyCollection<DeviceViewModelBase>(new[] { first, second });
 
             ViewModel[] children = { first, second };
@@ -92,7 +92,7 @@ namespace PRIRORA.ViewModel.IO.Device
         /// <returns>
         /// true when the settings identify the device
         /// </returns>
-        internal override bool ResolvePath(DeviceIOSettingsValueEventArgs value)
+        internal override bool ResolvePathAndDeleteImage(DeviceIOSettingsValueEventArgs value)
         {
             int deviceIndex = value.DeviceIndex;
             DeviceViewModelBase device;
@@ -114,7 +114,7 @@ namespace PRIRORA.ViewModel.IO.Device
             }
 
             // A device that is null after disposal resolves as false, so nothing can match.
-            return device?.ResolvePath(value) ?? false;
+            return device?.ResolvePathAndDeleteImage(value) ?? false;
         }
     }
 }

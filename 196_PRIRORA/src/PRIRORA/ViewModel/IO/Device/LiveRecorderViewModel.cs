@@ -100,11 +100,11 @@ namespace PRIRORA.ViewModel.IO.Device
             // the recorder.
             int? recorderNumber = settings.RecorderNumber;
             if (recorderNumber.HasValue)
-                Recorder.DetachIconAndDeleteImage(recorderNumber.Value);
+                Recorder.DisplayNumber(recorderNumber.Value);
 
             bool? rehearsalModeOn = settings.RehearseModeEngaged;
             if (rehearsalModeOn.HasValue)
-                Recorder.SearchPaneAndDeleteImage(rehearsalModeOn.Value);
+                Recorder.DisplayRehearse(rehearsalModeOn.Value);
         }
 
         protected override void Dispose(bool disposing)

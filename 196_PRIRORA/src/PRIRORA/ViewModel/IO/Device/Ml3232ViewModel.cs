@@ -157,14 +157,14 @@ namespace PRIRORA.ViewModel.IO.Device
                 // An out-of-range converter index is treated as a caller error rather than
                 // ignored.
                 if (adcs.Count <= settingsIndex) throw new ArgumentException("Invalid ADC index", "settingsIndex");
-                return adcs[settingsIndex].RemoveComponentAndDeleteImage(settings as AdcSettings);
+                return adcs[settingsIndex].ProcessSettingsFromServer(settings as AdcSettings);
             }
 
             if (settings is DacSettings)
             {
                 ReadOnlyCollection<DacViewModel> dacs = Dacs;
                 if (dacs.Count <= settingsIndex) throw new ArgumentException("Invalid DAC index", "settingsIndex");
-                return dacs[settingsIndex].RemoveComponentAndDeleteImage(settings as DacSettings);
+                return dacs[settingsIndex].ProcessSettingsFromServer(settings as DacSettings);
             }
 
             // Settings of any other type are not handled by this device.

@@ -156,7 +156,7 @@ namespace PRIRORA.ViewModel.IO.Device
                 }
 
                 var adc = adcs[index];
-                return adc.RemoveComponentAndDeleteImage(channelSettings as AdcSettings);
+                return adc.ProcessSettingsFromServer(channelSettings as AdcSettings);
             }
 
             return false;

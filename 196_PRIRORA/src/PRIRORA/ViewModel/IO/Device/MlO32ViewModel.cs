@@ -171,7 +171,7 @@ namespace PRIRORA.ViewModel.IO.Device
                 }
 
                 var dac = dacs[index];
-                return dac.RemoveComponentAndDeleteImage(channelSettings as DacSettings);
+                return dac.ProcessSettingsFromServer(channelSettings as DacSettings);
             }
 
             return false;

@@ -139,7 +139,7 @@ namespace PRIRORA.ViewModel.IO.Device
         public void DeAssign()
         {
             // Assigns "No Function" to release this control from whatever it was driving.
-            Assigner.TheAssigner.AssignByName(EventAssignerControl, "No Function",
+            AssignerLib.Assigner.TheAssigner.AssignByName(EventAssignerControl, "No Function",
                                               AssignerRegularity.Continuous, 0, 0);
         }
 
