@@ -145,14 +145,14 @@ namespace PRIRORA.ViewModel.Versioning
             {
                 {
                     new VersionDataListAssignerControl(VersionedComponent.ControlSoftware, "ControlSoftwareVersionData", BroadcastVersionDataCache),
-                    BuildNetworkFunctionId("ControlSoftwareVersionData", AssignerRegularity.Singular, 0, 0, AssignerFunctionLocation.Console)
+                    BuildNetworkFunctionId("ControlSoftwareVersionData", AssignerRegularity.SystemStart, 0, 0, AssignerFunctionLocation.Console)
                 },
-                {ControlSoftwareUpdateControl = BuildDoUpdateControl("ControlSoftwareUpdate"), BuildNetworkFunctionId("ControlSoftwareUpdate", AssignerRegularity.Singular, 0, 0, AssignerFunctionLocation.Console)},
+                {ControlSoftwareUpdateControl = BuildDoUpdateControl("ControlSoftwareUpdate"), BuildNetworkFunctionId("ControlSoftwareUpdate", AssignerRegularity.SystemStart, 0, 0, AssignerFunctionLocation.Console)},
                 {
                     new VersionDataListAssignerControl(VersionedComponent.MeterBridgeSoftware, "MeterBridgeSoftwareVersionData", BroadcastVersionDataCache),
-                    BuildNetworkFunctionId("ControlSoftwareVersionData", AssignerRegularity.Singular, 0, 0, AssignerFunctionLocation.Display)
+                    BuildNetworkFunctionId("ControlSoftwareVersionData", AssignerRegularity.SystemStart, 0, 0, AssignerFunctionLocation.Display)
                 },
-                {MeterBridgeSoftwareUpdateControl = BuildDoUpdateControl("MeterBridgeSoftwareUpdate"), BuildNetworkFunctionId("ControlSoftwareUpdate", AssignerRegularity.Singular, 0, 0, AssignerFunctionLocation.Display)},
+                {MeterBridgeSoftwareUpdateControl = BuildDoUpdateControl("MeterBridgeSoftwareUpdate"), BuildNetworkFunctionId("ControlSoftwareUpdate", AssignerRegularity.SystemStart, 0, 0, AssignerFunctionLocation.Display)},
                 {
                     new VersionDataListAssignerControl(VersionedComponent.MainDspSoftware, "MainDspSoftwareVersionData", BroadcastVersionDataCache),
                     BuildNetworkFunctionId("MainDspSoftwareVersionData")
