@@ -37,7 +37,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
       Seconds = seconds;
       // Frames run from zero to one below the received frame rate, so at 25 fps the field wraps
       // between 0 and 24.
-      var frames = new NumberInRangePropertyViewModel(0, SystemSettingsViewer.TheSettingsViewer.CurrentReceivedTimecodeFrameRate.GetFrameRate().FrameRate - 1) { Wrap = true };
+      var frames = new NumberInRangePropertyViewModel(0, SystemSettingsViewer.TheSettingsViewer.CurrentReceivedTimecodeFrameRate.GetFrameRate().FramesPerSecond - 1) { Wrap = true };
       frames.LongLegend = "Frame Rate";
       Frames = frames;
 
@@ -109,7 +109,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
 
     private void FrameRate_OnValueChanged(object sender, EventArgs eventArgs)
     {
-      Frames.MaxValue = SystemSettingsViewer.TheSettingsViewer.CurrentReceivedTimecodeFrameRate.GetFrameRate().FrameRate -1;
+      Frames.MaxValue = SystemSettingsViewer.TheSettingsViewer.CurrentReceivedTimecodeFrameRate.GetFrameRate().FramesPerSecond -1;
     }
 
     private readonly IUpdatesCueAutoTransition m_cueTransitionUpdater;

@@ -41,7 +41,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
             ActionsViewModel.PropertyChanged += OnActionsPropertyChanged;
 
             EventListViewModel = eventListViewModel;
-            EventListViewModel.EventList.CollectionChanged += OnEventListCollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)EventListViewModel.EventList).CollectionChanged += OnEventListCollectionChanged;
 
             EventActionsViewModel.PropertyChanged += OnEventActionsPropertyChanged;
             CueListReporter.CueListChanged += OnCueListChanged;

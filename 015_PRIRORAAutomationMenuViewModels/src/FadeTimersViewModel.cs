@@ -4,7 +4,6 @@ using System.ComponentModel;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.DisplayUtils;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Basics;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel.CueAutomation;

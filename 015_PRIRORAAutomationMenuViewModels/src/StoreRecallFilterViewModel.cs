@@ -103,10 +103,10 @@ namespace PRIRORA.AutomationMenu.ViewModels
         {
             get
             {
-                // Store wins if both are lit. With neither lit this still reports STORE, so check
+                // Store wins if both are lit. With neither lit this still reports Store, so check
                 // FilterSelected to tell "nothing selected" apart.
-                return this.StoreFilterSelected.BoolLedState ? AutomationStoreRecallFilterViewModelBase.FilterType.STORE : 
-                    (this.RecallFilterSelected.BoolLedState ? AutomationStoreRecallFilterViewModelBase.FilterType.RECALL : AutomationStoreRecallFilterViewModelBase.FilterType.STORE);
+                return this.StoreFilterSelected.BoolLedState ? AutomationStoreRecallFilterViewModelBase.FilterType.Store : 
+                    (this.RecallFilterSelected.BoolLedState ? AutomationStoreRecallFilterViewModelBase.FilterType.Recall : AutomationStoreRecallFilterViewModelBase.FilterType.Store);
             }
         }
 
@@ -287,7 +287,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
 
         public void ApplyEditCommand(AutomationStoreRecallFilterViewModelBase.EditType editType)
         {
-            // Uses the current FilterType, so with no switch lit the edit is sent as STORE.
+            // Uses the current FilterType, so with no switch lit the edit is sent as Store.
             this.FilterViewModel.SendEdit(FilterType, editType);
         }
 
@@ -331,11 +331,11 @@ namespace PRIRORA.AutomationMenu.ViewModels
                     {
                         // Selection state is kept separately for store and recall, so the active
                         // filter type picks which one to read.
-                        var status = this.FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.STORE
+                        var status = this.FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.Store
                             ? cell.StoreStatus
                             : cell.RecallStatus;
 
-                        allSelected = allSelected && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.SELECTED;
+                        allSelected = allSelected && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.EditOn;
                     }
                 }
                 return allSelected;
@@ -369,15 +369,15 @@ namespace PRIRORA.AutomationMenu.ViewModels
                     var cell = ((DataRow)row).ItemArray[column] as AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData;
                     if (cell != null && cell.IsEditCell)
                     {
-                        var status = this.FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.STORE
+                        var status = this.FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.Store
                             ? cell.StoreStatus
                             : cell.RecallStatus;
 
 
-                        // Only cells whose state is SELECTED or NOT_SELECTED are toggled. Any
+                        // Only cells whose state is EditOn or EditOff are toggled. Any
                         // other status is left as it is.
-                        if ((toggle && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.SELECTED)
-                            || (!toggle && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.NOT_SELECTED))
+                        if ((toggle && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.EditOn)
+                            || (!toggle && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.EditOff))
                         {
                             cell.Toggle(this.FilterType);
                         }
@@ -403,11 +403,11 @@ namespace PRIRORA.AutomationMenu.ViewModels
                     var cell = item as AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData;
                     if (cell != null && cell.IsEditCell)
                     {
-                        var status = this.FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.STORE
+                        var status = this.FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.Store
                             ? cell.StoreStatus
                             : cell.RecallStatus;
 
-                        allSelected = allSelected && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.SELECTED;
+                        allSelected = allSelected && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.EditOn;
                     }
                 }
                 return allSelected;
@@ -439,13 +439,13 @@ namespace PRIRORA.AutomationMenu.ViewModels
                     var cell = item as AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData;
                     if (cell != null && cell.IsEditCell)
                     {
-                        var status = this.FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.STORE
+                        var status = this.FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.Store
                             ? cell.StoreStatus
                             : cell.RecallStatus;
 
 
-                        if ((toggle && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.SELECTED)
-                            || (!toggle && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.NOT_SELECTED))
+                        if ((toggle && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.EditOn)
+                            || (!toggle && status == AutomationStoreRecallFilterViewModelBase.StoreRecallFilterCellData.Status.EditOff))
                         {
                             cell.Toggle(this.FilterType);
                         }

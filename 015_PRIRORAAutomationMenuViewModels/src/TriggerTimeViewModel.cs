@@ -36,7 +36,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
             this.Seconds = new NumberInRangePropertyViewModel(0, 59) { Wrap = true, LongLegend = "Seconds" };
             // The frame range follows the received timecode rate. For example, 25 fps gives 0..24.
             // Every range fits the byte casts in Apply.
-            this.Frames = new NumberInRangePropertyViewModel(0, SystemSettingsViewer.TheSettingsViewer.CurrentReceivedTimecodeFrameRate.GetFrameRate().FrameRate - 1) { Wrap = true, LongLegend = "Frame Rate" };
+            this.Frames = new NumberInRangePropertyViewModel(0, SystemSettingsViewer.TheSettingsViewer.CurrentReceivedTimecodeFrameRate.GetFrameRate().FramesPerSecond - 1) { Wrap = true, LongLegend = "Frame Rate" };
 
             // Keeps the Frames maximum in step when the received frame rate changes.
             SystemSettingsViewer.TheSettingsViewer.CurrentReceivedTimecodeFrameRate.ValueChanged += this.OnFrameRateChanged;
@@ -239,7 +239,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
 
         private void OnFrameRateChanged(object sender, EventArgs e)
         {
-            this.Frames.MaxValue = SystemSettingsViewer.TheSettingsViewer.CurrentReceivedTimecodeFrameRate.GetFrameRate().FrameRate - 1;
+            this.Frames.MaxValue = SystemSettingsViewer.TheSettingsViewer.CurrentReceivedTimecodeFrameRate.GetFrameRate().FramesPerSecond - 1;
         }
     }
 }

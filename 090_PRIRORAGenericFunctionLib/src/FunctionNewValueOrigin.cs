@@ -31,5 +31,8 @@ namespace PRIRORA.GenericFunctionLib
     // A value copied from the function's twin: a MADI port's main or backup redundancy switch
     // taking the other's value (030).
     FromGemini = 6,
+    // A value the program sets itself, not the user (017's port mode functions and bridge-mode
+    // clearer).
+    ApplicationDriven = 7,
   }
 }

@@ -102,5 +102,10 @@ namespace PRIRORA.GenericFunctionLib
     /// A global setting kept in the showfile (030's SRC in switch).
     /// </summary>
     GlobalSetting,
+
+    /// <summary>
+    /// A device's setting kept in the showfile (017's configured Blacklight port mode).
+    /// </summary>
+    Device,
   }
 }

@@ -363,6 +363,8 @@ namespace PRIRORA.GenericFunctionLib
             Factor,
             Offset,
             UpdateWhileDragging,
+            // Named by 185's Ember+ port knob, whose function has no grouping (NoGenericGrouping), so no link reaches it.
+            None,
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using AttachedCommandBehavior;
 using PRIRORA.NetworkTypes;
 using PRIRORA.TempestUtils;
 using PRIRORA.UIFramework.FileBrowser;
+using SystemFilePaths = PRIRORA.TalbeVik.SystemFilePaths;
 
 namespace PRIRORA.UIFramework.Assigner
 {

@@ -16,7 +16,7 @@ namespace PRIRORA.UIFramework.Assigner
             var ve = e as TimecodeValueEventArgs;
             if (ve != null)
             {
-                TimecodeValue = ve.Timecode;
+                TimecodeValue = new TimeFromTimecode(ve.Timecode.FrameRate, ve.Timecode);
             }
         }
 

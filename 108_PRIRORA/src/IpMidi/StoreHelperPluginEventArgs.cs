@@ -16,9 +16,9 @@ namespace IpMidi
           {
                PortIOFactory factory = new PortIOFactory();
                factory.profile = ioFamilyProfile;
-               // Builds one DeviceIO per regular index of the IpMidi regularity, using that index
+               // Builds one DeviceIO per regular index of the IP MIDI ports' regularity (Midi), using that index
                // as both the Io number and the name.
-               return AssignerRegularityHelper.AllRegulars(AssignerRegularity.IpMidi).Select<int, DeviceIO>(new System.Func<int, DeviceIO>(factory.BuildPortIO)).ToArray<DeviceIO>();
+               return AssignerRegularityHelper.AllRegulars(AssignerRegularity.Midi).Select<int, DeviceIO>(new System.Func<int, DeviceIO>(factory.BuildPortIO)).ToArray<DeviceIO>();
           }
 
           /// <summary>

@@ -33,6 +33,8 @@ namespace PRIRORA.NetworkTypes.GpioLib
             PulseOff = 4,
             /// <summary>A cue output action's default GPO mode: the output is left as it is (196).</summary>
             GpoIdle = 5,
+            /// <summary>A cue output action's GPO item before the action's settings have come (015).</summary>
+            Unconfigured = 6,
         }
         
         // Default constructor used by serialization

@@ -5,9 +5,7 @@ namespace PRIRORA.NetworkTypes.Redundancy
     public enum RedundancyRank
     {
         Main = 0,
-        Backup,
-        /// <summary>Takes no part in a redundant DSP core.</summary>
-        NonRedundant
+        Backup
     }
 
     public static class RedundancyRankEx

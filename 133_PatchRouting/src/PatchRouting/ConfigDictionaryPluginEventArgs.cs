@@ -62,7 +62,7 @@ namespace PatchRouting
             }
 
             var importer = new PatchRoutingImporter();
-            importer.FormatPciture(path);
+            importer.Import(path);
         }
 
 		#endregion

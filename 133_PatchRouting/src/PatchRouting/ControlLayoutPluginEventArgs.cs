@@ -63,7 +63,7 @@ namespace PatchRouting
             }
 
             var exporter = new PatchRoutingExporter();
-            exporter.CopyActivity(path);
+            exporter.Export(path);
         }
 
 		#endregion

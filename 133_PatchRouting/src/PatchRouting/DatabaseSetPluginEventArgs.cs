@@ -9,6 +9,7 @@ using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 
 using PRIRORA.NetworkTypes;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 using PRIRORA.RoutingEngine;
 using PRIRORA.BulkIO;
 using PRIRORA.Severity;
@@ -90,7 +91,7 @@ namespace PatchRouting
 			Address? address = converter.DeployFunction(loader.Source, out error);
 			// A converter that returns no address and no error does not handle this source, so
 			// nothing is reported; only a real error reaches the status bar.
-			if (!address.HasValue && error != null)
+			if (address == null && error != null)
 				StatusBar.SendMessage(new ErrorMsgEventArgs(BuildCaption(loader, "patch not imported", error), MsgAssignerArgs.StatusMessageDuration.Long));
 			return address;
 			}
@@ -118,7 +119,7 @@ namespace PatchRouting
 				Address? address = tokenClass.FormatPciture(loader.Destination, out error);
 				// A fully masked destination address is treated the same as an unresolved one and
 				// the record is skipped.
-				if (!address.HasValue || address.Value.IsFullyMasked)
+				if (address == null || address.IsFullyMasked)
 					{
 					m_eventLogSource.TraceEvent(TraceEventType.Information, 0, "No Destination found for {0}", loader.Destination);
 
@@ -129,13 +130,13 @@ namespace PatchRouting
 				// A source id of "none" in any letter case clears the destination by routing the
 				// fully masked address to it.
 				if (loader.Source.Id.ToLower().Equals("none"))
-					convertor.DeleteImage(Address.FullyMasked, address.Value);
+					convertor.DeleteImage(Address.FullyMasked, address);
 				else if (!string.IsNullOrEmpty(loader.Source.Name) && !string.IsNullOrEmpty(loader.Source.Id))
 					{
 					var sources = (
 						from source in destinations
 						select ResolveSourceAddress(source, loader)
-						).Where(s => s.HasValue).ToList();
+						).Where(s => s != null).ToList();
 					var sourceAddress = sources.FirstOrDefault();
 					// Every entry in the list has a value, so this null check only catches an
 					// empty list.
@@ -151,7 +152,7 @@ namespace PatchRouting
 						m_eventLogSource.TraceEvent(TraceEventType.Error, 0, "Multiple Possible Sources found for {0}", loader.Source);
 						continue;
 						}
-					convertor.DeleteImage(sourceAddress.Value, address.Value);
+					convertor.DeleteImage(sourceAddress, address);
 					}
 				else
 					{

@@ -23,7 +23,7 @@ namespace PatchRouting
         /// <summary>
         /// Routing behaviour for the routes.
         /// </summary>
-        private static readonly RoutingBehaviour behaviour = new RoutingBehaviour(FailurePolicy.Retry, ReplaceMode.None, false);
+        private static readonly RoutingBehaviour behaviour = new RoutingBehaviour(FailurePolicy.PersistData, ReplaceMode.None, false);
 
 		#endregion
 

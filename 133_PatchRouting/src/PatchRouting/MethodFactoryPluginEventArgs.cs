@@ -4,6 +4,7 @@ using System.IO;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.PatchRoutingArgs;
 using PRIRORA.PatchRouting;
+using PRIRORA.TalbeVik;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.TempestUtils;
 
@@ -47,28 +48,28 @@ namespace PatchRouting
                 if (args != null) {
                     var command = args.PatchRoutingCmd;
                     switch (command) {
-                        case PatchRoutingCommand.Import:
+                        case PatchRoutingCommand.OpenFile:
                             // The import file is taken relative to the directory currently open in
                             // the left pane.
                             string csvFilePath = m_leftBrowseDirInfo.CurPos.FullName + @"\" + args.PathArgument;
                             var importer = new PatchRoutingImporter();
-                            importer.FormatPciture(csvFilePath);
+                            importer.Import(csvFilePath);
 
                             currentPatchPath = csvFilePath;
                             currentPatchName = GetDisplayPath(csvFilePath);
                             break;
-                        case PatchRoutingCommand.Export:
+                        case PatchRoutingCommand.Save:
                             var exporter = new PatchRoutingExporter();
-                            // Unlike ExportAs, the path is used as given and is not joined to the
+                            // Unlike SaveAs, the path is used as given and is not joined to the
                             // browsed directory, and the current patch stays the same.
-                            exporter.CopyActivity(EnsureCsvExtension(args.PathArgument));
+                            exporter.Export(EnsureCsvExtension(args.PathArgument));
                             break;
-                        case PatchRoutingCommand.ExportAs:
+                        case PatchRoutingCommand.SaveAs:
                             var file =
                                 EnsureCsvExtension(m_leftBrowseDirInfo.CurPos.FullName + @"\" + args.PathArgument);
 
                             var exporter2 = new PatchRoutingExporter();
-                            exporter2.CopyActivity(file);
+                            exporter2.Export(file);
 
                             currentPatchPath = file;
                             currentPatchName = GetDisplayPath(file);

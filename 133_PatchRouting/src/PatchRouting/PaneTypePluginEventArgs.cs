@@ -30,7 +30,7 @@ namespace PatchRouting
 		{
 			// Each domain is paired with its first route, or null when it has none, before being
 			// handed to the translator.
-			IEnumerable<PathLoaderPluginEventArgs> list = m_importer.DeployAddin(ConnectionTokenPluginEventArgs.FormatPciture().ToDictionary(d => d, GetFirstRoute));
+			IEnumerable<PathLoaderPluginEventArgs> list = m_importer.DeployAddin(RoutingDomains.GetIoDomains().ToDictionary(d => d, GetFirstRoute));
 			return list;
 		}
 		#endregion

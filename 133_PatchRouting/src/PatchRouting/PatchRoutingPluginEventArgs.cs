@@ -3,7 +3,9 @@ using PRIRORA.ConsoleIO;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
-using PRIRORA.RalneRen.Platform.FileSystem;
+using PRIRORA.NetworkTypes.Project.Commands;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.UtilsLib;
 using System;
@@ -26,8 +28,8 @@ namespace PatchRouting
         public static readonly Address SecondSlotAddress = new Address(NetManager.Instance.LocalId, (ushort)4);
 
         /// <summary>
-        /// Zero-based IO index, compared against IoIndexZeroBased, so this picks the second IO of
-        /// each slot.
+        /// IO number, compared against IOIndex (from 1), so this picks the first IO of each slot,
+        /// the Input A that import resolves channels through.
         /// </summary>
         public const int IoIndex = 1;
 
@@ -39,20 +41,20 @@ namespace PatchRouting
         public static IEnumerable<Domain> GetIoDomains() =>
             NetManager.Instance.Domains.GetSubDomains(
                 FirstSlotAddress,
-                RoutingAssignerArgs.IoStyle.All,
-                Signals.Both)
+                RoutingAssignerArgs.IoStyle.None,
+                Signals.None)
             .Concat(
                 NetManager.Instance.Domains.GetSubDomains(
                     SecondSlotAddress,
-                    RoutingAssignerArgs.IoStyle.All,
-                    Signals.Both))
+                    RoutingAssignerArgs.IoStyle.None,
+                    Signals.None))
             .Select(
                 slot
                     => ((Slot)slot).SubDomains.FirstOrDefault(
                         domain
                             => domain.Address.IsDestination))
             .WhereNotNull()
-            .Where(io => ((Io)io).Address.IoIndexZeroBased.Equals((ushort)IoIndex))
+            .Where(io => ((Io)io).Address.IOIndex.Equals((ushort)IoIndex))
             .SelectMany(
                 io
                     => ((Io)io)?.SubDomains)
@@ -90,8 +92,8 @@ namespace PatchRouting
                 int id,
                 int subId,
                 ValueEventArgs defaultValue = null,
-                InputValidity inputValidity = InputValidity.DeviceEnabled,
-                OutputValidity outputValidity = OutputValidity.DeviceEnabled,
+                InputValidity inputValidity = InputValidity.InputValid,
+                OutputValidity outputValidity = OutputValidity.OutputValid,
                 DisplayUnits displayUnits = DisplayUnits.Normal,
                 LedColourType ledColour = LedColourType.Off,
                 bool enabled = true)
@@ -100,7 +102,7 @@ namespace PatchRouting
                 regularity,
                 id,
                 subId,
-                DisplayAs.FileSystem,
+                DisplayAs.FileBrowser,
                 defaultValue,
                 inputValidity,
                 outputValidity,
@@ -108,12 +110,12 @@ namespace PatchRouting
                 ledColour,
                 enabled)
         {
-            // Hidden files are not listed, and names come from PatchDisplayNameCreator rather than
-            // raw file names.
+            // The browser is enabled, and names come from PatchDisplayNameCreator rather than raw
+            // file names.
             fileBrowser = new MethodFactoryPluginEventArgs(
-                the_assigner_function: this,
-                file_system_formatter: new PatchDisplayNameCreator(),
-                hide_files: true);
+                displayHandler: this,
+                displayNameCreator: new PatchDisplayNameCreator(),
+                browserIsEnabled: true);
             // Fills the browser at construction so the display has content before any input
             // arrives.
             fileBrowser.UpdateBrowser();
@@ -137,17 +139,17 @@ namespace PatchRouting
             var showfileCommandStatusListenerControl = new AutoEventAssignerControl(
                 name: "PatchRoutingShowfileCommandStatusListener",
                 regularity: AssignerRegularity.CommandDetails,
-                channel: 0,
-                guid: 0);
+                regular: 0,
+                index: 0);
             // Only a HideShowfile command reacts; every other command details event is ignored.
             showfileCommandStatusListenerControl.DisplayChanged += OnShowfileCommandDetails;
-            Assigner.TheAssigner.AssignByName(
-                the_control: showfileCommandStatusListenerControl,
-                name: "ShowfileCommandDetails",
-                regularity: AssignerRegularity.Caption,
-                id: 0,
-                subId: 0,
-                source: AssignerFunctionLocation.Library);
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName(
+                control: showfileCommandStatusListenerControl,
+                functionName: "ShowfileCommandDetails",
+                functionRegularity: AssignerRegularity.RareUserAction,
+                functionRegular: 0,
+                functionIndex: 0,
+                functionLocation: AssignerFunctionLocation.Local);
         }
 
         /// <summary>

@@ -145,7 +145,7 @@ namespace PatchRouting
 
 			var subHost = (SubHostID)address.SubHost;
 
-			if (!ConnectionTokenPluginEventArgs.CopyActivity(subHost))
+			if (!RoutingDomains.IsRoutingSubHost(subHost))
 			{
 				trace.TraceEvent(TraceEventType.Error, 0, "SubHost {0} is not compatible with channel path (Address: {1})", subHost, address);
 				return null;
@@ -187,7 +187,7 @@ namespace PatchRouting
 				return null;
 			}
 
-			SubHost subHost = Domains.GetDomain(isOutput ? ConnectionTokenPluginEventArgs.generatorID : ConnectionTokenPluginEventArgs.urlInitialized) as SubHost;
+			SubHost subHost = Domains.GetDomain(isOutput ? RoutingDomains.SecondSlotAddress : RoutingDomains.FirstSlotAddress) as SubHost;
 			if (subHost == null)
 			{
 				trace.TraceEvent(TraceEventType.Error, 0, "Failed to retrieve Channels SubHost");

@@ -16,5 +16,12 @@ namespace PRIRORA.Routing.Remote.Querying
         BySubjectId,
         // All the connected routes of the subjects in one response (196's event destinations).
         ConnectedGroupingMode,
+        // How the routing engine's routing query (143) arranges the routables: the domains as
+        // they are, or the local domain and one group per top-level tag.
+        None,
+        OneLevel,
+        // The grouping of the subjects the manual routing session (143) finds affinity routes
+        // for.
+        GlobalCheckTransferPriority,
     }
 }

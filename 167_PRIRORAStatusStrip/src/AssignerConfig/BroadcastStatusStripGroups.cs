@@ -194,7 +194,7 @@ namespace PRIRORA.StatusStrip.AssignerConfig
                                                                     AssignerRegularity.Monitoring);
 
             enabledFunctionGroup.AddFunction("ShowfileCommandStatus", AssignerRegularity.Monitoring, 0, 0, AssignerFunctionLocation.UpperRight);
-            enabledFunctionGroup.AddFunction("CurrentShowfilePath", AssignerRegularity.Monitoring, 0, 0, AssignerFunctionLocation.UpperRight);
+            enabledFunctionGroup.AddFunction("CurrentShowfilePath", AssignerRegularity.Regular, 0, 0, AssignerFunctionLocation.UpperRight);
         }
 
         private void BuildMainRemoteFunctionGroups()

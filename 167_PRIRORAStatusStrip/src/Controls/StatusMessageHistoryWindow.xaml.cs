@@ -2,9 +2,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using PRIRORA.WpfCustomControls;
 using PRIRORA.StatusStrip.Utils;
-using PRIRORA.StatusStrip.ViewModels;
 using System.Windows;
-using PRIRORA.Utils.Wpf;
 using PRIRORA.Utils;
 using PRIRORA.TempestUtils;
 

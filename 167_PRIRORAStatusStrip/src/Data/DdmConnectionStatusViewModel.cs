@@ -1,5 +1,4 @@
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Resources;
 using System.Collections.Generic;
 
 namespace PRIRORA.StatusStrip.Data

@@ -70,9 +70,9 @@ namespace PRIRORA.StatusStrip.Data
 
 		private void UpdateRedundancyRankStatusIndicatorProperty()
 		{
-			// Any rank other than Master, including unset values, shows the backup marker.
+			// Any rank other than Main (the master), including unset values, shows the backup marker.
 			RedundancyRankStatusIndicatorStr = LicensedFeaturesViewModel.Instance.BackupModeCapableLicenced
-				? (RedundancyRankStatus.Value == RedundancyRank.Master) ? c_masterIndicator : c_backupIndicator
+				? (RedundancyRankStatus.Value == RedundancyRank.Main) ? c_masterIndicator : c_backupIndicator
 				: c_disconnectedIndicator;
 
 			OnPropertyChanged(nameof(RedundancyRankStatusIndicatorStr));

@@ -6,9 +6,11 @@ using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
+using ApplicationViewControllerArgs = PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 
 namespace PRIRORA.StatusStrip.Utils
 {
+	using Assigner = PRIRORA.AssignerLib.Assigner;
 	/// <summary>
 	/// This class alters the assigned FunctionId and swaps the time FunctionGroup when the
 	/// Application View changes to show time as timecode or time of day.

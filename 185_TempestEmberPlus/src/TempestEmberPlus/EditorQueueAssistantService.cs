@@ -20,7 +20,7 @@ namespace TempestEmberPlus
             this.serviceId = serviceId;
 
             SetFunctions(
-                new KnobGenericAssignerFunction("EmberPlusServicePort." + suffix, AssignerRegularity.User, 0, 0, DisplayAs.Number, labels, this, false, ScaleType.Linear, double.NaN, double.NaN, 1, DisplayUnits.Units, KnobGenericAssignerFunction.LinkBehaviour.None, false, false),
+                new KnobGenericAssignerFunction("EmberPlusServicePort." + suffix, AssignerRegularity.User, 0, 0, DisplayAs.Numeric, labels, this, false, ScaleType.Linear, double.NaN, double.NaN, 1, DisplayUnits.Units, KnobGenericAssignerFunction.LinkBehaviour.None, false, false),
                 new NoGenericStorage(this),
                 new NoGenericGrouping(this)
             );

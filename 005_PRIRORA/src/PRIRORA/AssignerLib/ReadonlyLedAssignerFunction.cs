@@ -76,6 +76,14 @@ namespace PRIRORA.AssignerLib
       : this(name, regularity, regular, 0)
     {
     }
+
+    /// <summary>
+    /// Regular and index 0, showing the given status in the given colour (167's default time-of-day function).
+    /// </summary>
+    public ReadonlyLedAssignerFunction(string name, AssignerRegularity regularity, LedStatus ledStatus, LedColourType ledColourType)
+      : this(name, regularity, 0, 0, ledStatus, null, ledColourType)
+    {
+    }
     #endregion Constructors
 
     #region Methods

@@ -41,6 +41,14 @@ namespace PRIRORA.AssignerGroups
 		{
 		}
 
+		/// <summary>
+		/// Regular and index 0 (167's status bar control groups).
+		/// </summary>
+		public ControlGroup (string name, AssignerRegularity regularity)
+			:this (name, regularity, 0, 0)
+		{
+		}
+
 		private static readonly SeverityTraceSource _tracer = new SeverityTraceSource ("ControlGroup");
 
 		private static readonly NetworkFunctionId _noFunction =

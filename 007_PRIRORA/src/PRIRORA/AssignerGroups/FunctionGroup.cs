@@ -78,6 +78,13 @@ namespace PRIRORA.AssignerGroups
         {
         }
 
+        /// <summary>
+        /// Regular and index 0 (167's status bar function groups).
+        /// </summary>
+        public FunctionGroup(string name, AssignerRegularity regularity) : this(name, regularity, 0, 0)
+        {
+        }
+
         public NetworkFunctionId NoFunctionId { get { return _noFunctionId; } }
 
         public FunctionGroupId Id { get { return _functionGroupId; } }

@@ -36,7 +36,7 @@ namespace Blacklight.GenericControl
         public override void InitControl()
         {
             base.InitControl();
-            var primaryBlacklightPortDriver = (PrimaryBlacklightPortDriver)Driver;
+            var primaryBlacklightPortDriver = (PrimaryBlacklightPortDriver)SaveAddin;
 
             // A port mode provider is only installed on consoles that support port modes, and it
             // must be set before init completes.
@@ -47,7 +47,7 @@ namespace Blacklight.GenericControl
 
             //This must be done last because classes that need to know when drivers are ready
             //have just hooked up their events.
-            Driver.HandleInitControlComplete();
+            SaveAddin.HandleInitControlComplete();
 
             // These are created after init completes and need no reference, because their driver
             // subscriptions keep them alive.
@@ -67,7 +67,7 @@ namespace Blacklight.GenericControl
 
         private void SetMadiPortsState()
         {
-            var primaryBlacklightPortDriver = (PrimaryBlacklightPortDriver)Driver;
+            var primaryBlacklightPortDriver = (PrimaryBlacklightPortDriver)SaveAddin;
             _madiOnBlacklightController.ApplyDeviceType(primaryBlacklightPortDriver.DetectedDeviceType);
         }
 

@@ -19,7 +19,7 @@ namespace Blacklight.GenericControl
 
             //This must be done last because classes that need to know when drivers are ready
             //have just hooked up their events.
-            Driver.HandleInitControlComplete();
+            SaveAddin.HandleInitControlComplete();
         }
     }
 }

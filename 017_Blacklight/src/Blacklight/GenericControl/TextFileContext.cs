@@ -102,8 +102,8 @@ namespace Blacklight.GenericControl
             {
                 // Enumerable.Range takes a start and a count, so the set is Min up to Max minus
                 // one; for example, Min 1 and Max 5 give 1, 2, 3, 4.
-                int minBlacklightControllerNumber = AssignerRegularityHelper.Min(AssignerRegularity.AssignerFn);
-                int rangeForRedundantPortNumbers = AssignerRegularityHelper.Max(AssignerRegularity.AssignerFn) -
+                int minBlacklightControllerNumber = AssignerRegularityHelper.Min(AssignerRegularity.BlacklightPort);
+                int rangeForRedundantPortNumbers = AssignerRegularityHelper.Max(AssignerRegularity.BlacklightPort) -
                                                                minBlacklightControllerNumber;
 
                 return Enumerable.Range(minBlacklightControllerNumber, rangeForRedundantPortNumbers);
@@ -137,10 +137,10 @@ namespace Blacklight.GenericControl
 
             RedundancyRank dspCoreRedundancyRank;
 
-            // The rank is optional; when it is absent or unreadable, Standalone is used.
+            // The rank is optional; when it is absent or unreadable, Main (a standalone core's one engine) is used.
             if (!userArgumentValues.GetEnumValueForArgument(DspCoreRedundancyRankArgName, out dspCoreRedundancyRank))
             {
-                dspCoreRedundancyRank = RedundancyRank.Standalone;
+                dspCoreRedundancyRank = RedundancyRank.Main;
             }
 
             // The same text is used in both the success and the failure trace, so the two entries

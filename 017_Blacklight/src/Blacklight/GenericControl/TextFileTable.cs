@@ -7,7 +7,7 @@ using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.BulkIO;
-using PRIRORA.IODevice.DeviceCollection;
+using static PRIRORA.IODevice.DeviceCollection;
 using PRIRORA.UtilsLib;
 
 namespace Blacklight.GenericControl
@@ -74,6 +74,6 @@ namespace Blacklight.GenericControl
         /// <summary>
         /// Copied once into an array so that every port indexes the same fixed order.
         /// </summary>
-        private static readonly int[] MadiConnectorIndices = AudioEngine.RemoteMadiConnectorIndices.ToArray();
+        private static readonly int[] MadiConnectorIndices = PRIRORA.AudioEngineLib.AudioEngine.RemoteMadiConnectorIndices.ToArray();
     }
 }

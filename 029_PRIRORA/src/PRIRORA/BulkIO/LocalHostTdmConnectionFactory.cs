@@ -37,5 +37,19 @@ namespace PRIRORA.BulkIO
         /// terminal.
         /// </summary>
         public abstract Terminal GetLocalTerminal(short localTdmPortIndex, SignalFlows signalFlow);
+
+        /// <summary>
+        /// The two connections between a local TDM port and a remote terminal: from the port's
+        /// transmit terminal to the remote one, and from the remote one to the port's receive
+        /// terminal (064's TDM connections auto builder registers them).
+        /// </summary>
+        public Connection[] BuildConnections(short localTdmPortIndex, Terminal remoteTerminal)
+        {
+            return new[]
+            {
+                _communicationsProtocol.BuildConnection(new ConnectionID(GetLocalTerminal(localTdmPortIndex, SignalFlows.Tx), remoteTerminal, SignalFlows.Tx)),
+                _communicationsProtocol.BuildConnection(new ConnectionID(remoteTerminal, GetLocalTerminal(localTdmPortIndex, SignalFlows.Rx), SignalFlows.Tx)),
+            };
+        }
     }//class END
 }//namespace END

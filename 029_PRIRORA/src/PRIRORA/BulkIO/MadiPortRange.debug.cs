@@ -27,7 +27,7 @@ namespace PRIRORA.BulkIO
         protected MadiPortRangeDriver(
             int index,
             IEnumerable<PrimaryMadiPortDriver> primaryMadiPorts,
-            RedundancyRank dspCoreRedundancyRank = RedundancyRank.NonRedundant)
+            RedundancyRank dspCoreRedundancyRank = RedundancyRank.Main)
             : this(index, primaryMadiPorts, Enumerable.Empty<SecondaryMadiPortDriver>(), dspCoreRedundancyRank)
         {
             PriroraAssert.Assert(primaryMadiPorts != null, "primaryMadiPorts != null");

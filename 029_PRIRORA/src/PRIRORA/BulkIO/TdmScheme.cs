@@ -25,6 +25,20 @@ namespace PRIRORA.BulkIO
         /// The FX loop's scheme (039's GlobalFxLoopController); as with <see cref="Block"/>, the
         /// connector's connections are not rewired on a sample rate change.
         /// </summary>
-        Dual
+        Dual,
+
+        /// <summary>
+        /// The Blacklight ports' scheme on a console that locks to MADI over Blacklight (017's
+        /// BlacklightIOProvider): the MADI is clocked by an external master. As with
+        /// <see cref="Block"/>, the connector's connections are not rewired on a sample rate change.
+        /// </summary>
+        Mode2ExternalMasterClock = 4,
+
+        /// <summary>
+        /// The Blacklight ports' scheme on any other console (017's BlacklightIOProvider): single-wire
+        /// MADI. As with <see cref="Block"/>, the connector's connections are not rewired on a sample
+        /// rate change.
+        /// </summary>
+        SingleWireMadi = 5
     }
 }

@@ -42,5 +42,9 @@ namespace PRIRORA.ConsoleIO {
         ExternalMidi,
         SignalSwitcher,
         VirtualGpio,
+        // The two local sub hosts of the MADI inputs (133's local source translator leaves their redirected channels to
+        // the MADI one; its other version calls them Madi1Input and Madi2Input).
+        Video0,
+        Video1,
     }
 }

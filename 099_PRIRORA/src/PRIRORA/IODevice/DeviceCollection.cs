@@ -42,7 +42,10 @@ namespace PRIRORA.IODevice
             // cleans them out, and the SetDevice function clears a device even if initialised.
             KeepDevice = Try,
             CleanDevice = Force,
-            EvenIfInitialised = Force
+            EvenIfInitialised = Force,
+            // 017's bridge-mode clearer clears the device configuration of a Blacklight port's MADI
+            // connectors whatever the devices' status.
+            ClearDeviceConfiguration = Force
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace PRIRORA.IpMidi
                 // Every startup port begins unconfigured, so the inhibitor lets each one take its
                 // first mode once; the fallback host depends on whether a studio integration
                 // adapter is present.
-                CreateIpMidiPort(number: i, portMode: MidiPortMode.NotConfigured, fallbackHostId: Options.Options.HasStudioIntegrationNic ? NetAdapterId.Metrolink : NetAdapterId.LAN, portModeInhibitor: portModeInhibitor); 
+                CreateIpMidiPort(number: i, portMode: MidiPortMode.None, fallbackHostId: Options.Options.HasStudioIntegrationNic ? NetAdapterId.StudioIntegration : NetAdapterId.Lan, portModeInhibitor: portModeInhibitor); 
             }
 
             // Runs once after all ports are created, so sources, destinations and network domains
@@ -92,8 +92,8 @@ namespace PRIRORA.IpMidi
             // sources or destinations.
             PriroraAssert.Assert((port != null) && (port.Any()));
 
-            var subHost = SubHostLookup.Instance.GetSubHost(ConsoleIO.SubHostID.MidiNetwork);
-            var inputOutputCollection = new DeviceIOCollection(subHost, new IPIOCollectionHelper());
+            var subHost = SubHostLookup.Instance.GetSubHost(ConsoleIO.SubHostID.IpMidi);
+            var inputOutputCollection = new DeviceIOCollection(subHost, new global::IpMidi.StoreHelperPluginEventArgs());
 
             var deviceEnvironment = ConsoleIO.DeviceEnvironment.Instance;
 
@@ -163,10 +163,10 @@ namespace PRIRORA.IpMidi
                 return;
             }
 
-            IpMidiPort pt = CreateIpMidiPort(number: portNumber, portMode: MidiPortMode.NotConfigured);
+            IpMidiPort pt = CreateIpMidiPort(number: portNumber, portMode: MidiPortMode.None);
             // A port made here is not part of the registered IO collection, so it gets no source
             // or destination entry.
-            pt.TryConfigurePort(MidiPortMode.NotConfigured, new ToyDawMidiInterface());
+            pt.TryConfigurePort(MidiPortMode.None, new ToyDawMidiInterface());
         }
 
         private void CmdDestroypPort(UserArgumentValues commandArgs)

@@ -21,13 +21,13 @@ namespace PRIRORA.IpMidi
             }
 
             // If current port mode is configured, and the new one isn't that, we are inhibited
-            if (currentMode != MidiPortMode.NotConfigured)
+            if (currentMode != MidiPortMode.None)
             {
                 return true;
             }
 
 
-            // Current mode is NotConfigured, so any requested mode is allowed.
+            // Current mode is None (not configured), so any requested mode is allowed.
             return false;
         }
     }

@@ -129,6 +129,10 @@ namespace PRIRORA.MeterSlotsLib
     /// a tile's physical signal meter (DeviceManagement's SignalMeterAssignerControl), smoothed with the plain
     /// attack and release deltas, which no change-point table scales
     /// </summary>
-    Ballistic = 24
+    Ballistic = 24,
+    // The signal detector's meter scales (067) and the phase scope's reference marker law, a dB amplitude ratio (067).
+    STSignalPresentation = 25,
+    UniversalGainReduction = 26,
+    AmplitudeRatiodB = 27,
   }
 }

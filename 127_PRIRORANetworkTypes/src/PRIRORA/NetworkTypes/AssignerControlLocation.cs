@@ -53,5 +53,9 @@ namespace PRIRORA.NetworkTypes
         SimplSharpOrHost,
         kMainArea,
         ui,
+        // The loudness meter's combined meters (067), the effects settings window (067) and the FFT analyser's clear key's base location (067).
+        Pane3 = 33,
+        EffectsSettingsWindow = 34,
+        Base = 35,
     }
 }

@@ -153,5 +153,13 @@ namespace PRIRORA.NetworkTypes
         engine = 410,
         kValueProvider = 411,
         standardUserFolder = 412,
+        // The status strip's functions (167): those of the upper left and upper right of the status bar, and the
+        // per-screen time-of-day functions and application view function its time display swapper assigns (Plugin).
+        // Numbered clear of the values above.
+        UpperLeft = 500,
+        UpperRight = 501,
+        Plugin = 502,
+        // The loudness meter's power history functions (067).
+        Pane2 = 7017,
     }
 }

@@ -842,5 +842,39 @@ namespace PRIRORA.NetworkTypes
         kSoloTarget,
         kTalentLabel,
         noRegularity,
+        // The automation menu's view models (015): the scopes of the cue details panels (Fast), the cue list (Advanced),
+        // the navigator's cue controls (Irregular), the trigger time panel (SINGLETON) and the menu's root (PerProTools).
+        Fast,
+        Advanced,
+        Irregular,
+        SINGLETON,
+        PerProTools,
+        // The patch routing channel name registry (133): the mic channels it keeps names for.
+        Mic,
+        // The status strip's time display swapper (167): the regularity of its per-screen time-of-day functions
+        // (Default), its application view and time-of-day controls (NonRegular), the application view function it
+        // follows and the time-of-day control it assigns (NonSpecificRegular).
+        Default,
+        NonRegular,
+        NonSpecificRegular,
+        // The regularity of the patch file browser function's (133) showfile command listener control.
+        CommandDetails,
+        // The Ember+ service's enable switch, port knob and node hide switch (185), which the user sets.
+        User,
+        // The effects screen's view models (067): its scopes (Effects, EffectsEntities), the racks (EffectsRacks),
+        // the rack headers and rack slots of the racks configuration, the slot masters of a rack header
+        // (FxMaster), the slots of one host rack (HostRack) and the dynamic EQ's static gain selection.
+        Effects,
+        EffectsEntities,
+        EffectsRacks,
+        EffectsRackHeader,
+        EffectsRackSlot,
+        FxMaster,
+        HostRack,
+        StaticGain,
+        // The effects presets browser (190 EffectsPresetsArgBuilder): the rack presets and the effect slots a
+        // whole-rack preset covers.
+        EffectsPresets,
+        EffectSlots,
     }
 }

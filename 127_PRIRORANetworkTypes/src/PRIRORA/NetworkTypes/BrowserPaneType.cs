@@ -17,5 +17,7 @@ namespace PRIRORA.NetworkTypes
         // The two panes of the offline configuration browser (130).
         SystemBrowser = Left,
         UserBrowser = Right,
+        // The effects presets' (067) system presets pane.
+        Preset = 7,
     }
 }

@@ -20,5 +20,8 @@ namespace PRIRORA.NetworkTypes
         }
 
         [DataMember, ProtoMember(1)] public int GroupId { get; set; }
+
+        /// <summary>True when the cue is in an edit group; group 0 is none (015's filters).</summary>
+        public bool InGroup => GroupId != 0;
     }
 }

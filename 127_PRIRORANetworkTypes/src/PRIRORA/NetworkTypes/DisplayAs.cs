@@ -325,5 +325,10 @@ namespace PRIRORA.NetworkTypes
         // of coloured states (the routed hosts' offline statuses).
         MultipleChoice,
         Coloured,
+        // 017's port functions: the physical port mode shown as buttons, the Blacklight port modes as the Blacklight
+        // port mode function shows them, and the detected device type in the default form.
+        Buttons = Coloured + 1,
+        BlacklightPortModeGenericAssignerFunction = Buttons + 1,
+        Default = DEFAULT,
     }
 }

@@ -104,5 +104,7 @@ namespace PRIRORA.NetworkTypes
         NotTemperature,
         Unity,
         noUnits,
+        // A switch that is on or off (017's global redundancy switch).
+        OnOff = On,
     }
 }

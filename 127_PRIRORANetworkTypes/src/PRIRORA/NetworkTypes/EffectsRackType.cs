@@ -228,5 +228,31 @@ namespace PRIRORA.NetworkTypes
         StereoIdentGenerator,
         SubSynth,
         Summer,
+        // The effects view models (067) name these: the BBC PPM bridge meter, the binaural renderer sizes and
+        // formats, the dynamic EQ's console, production, channel, stereo and bus versions, the cue mixers, the
+        // main menu down mixer, the passive (no DSP) slot, the SSI6000 matrix, the transfer function source and
+        // the 10-band draw EQ. Explicit values: the alias above (EffectsRackNone) restarts the count.
+        BBCBridgePpm = 221,
+        BinauralRendererLarge = 222,
+        BinauralRendererMedium = 223,
+        BinauralRendererSmall = 224,
+        Console = 225,
+        CuemixK16 = 226,
+        CuemixK24 = 227,
+        DynamicEQ = 228,
+        DynamicEQBus = 229,
+        DynamicEQChannel = 230,
+        DynamicEQStereo = 231,
+        Dynamics = 232,
+        LOUDNESS_MONITOR = 233,
+        MainMenu_DownMixer = 234,
+        MonoBin = 235,
+        Passive = 236,
+        Production = 237,
+        SsI6000 = 238,
+        StereoBin = 239,
+        Surround7to2Bin = 240,
+        TfAnalSource = 241,
+        _10BandDrawEqMono = 242,
     }
 }

@@ -136,5 +136,7 @@ namespace PRIRORA.NetworkTypes
         // function that takes pulses only.
         AssignerManager,
         Pulse,
+        // A bool input (017's global redundancy switch).
+        BoolValue = InputValid,
     }
 }

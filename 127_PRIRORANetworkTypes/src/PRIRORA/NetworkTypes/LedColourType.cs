@@ -102,5 +102,16 @@ namespace PRIRORA.NetworkTypes
         // The wireless receivers (154): the LED colours of an Axient channel's mic gain and mute.
         AmberOrange1,
         RgbGreen,
+        // The automation menu's store/recall filter group light (015).
+        BLUE = Blue,
+        // The status strip's icon brushes (167): energy mode paints an icon black, as None does.
+        // Numbered clear of the aliases above.
+        Energymode = 7000,
+        // A function that drives no LED (017's global redundancy switch).
+        NoLEDControl = None,
+        // The effects slots' route LEDs, the ambisonics transcoder's colour and the FFT analyser's clear key (067).
+        LimeGreen = 7001,
+        Violet = 7002,
+        Res = 7003,
     }
 }

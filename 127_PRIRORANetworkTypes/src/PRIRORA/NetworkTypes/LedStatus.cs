@@ -58,5 +58,10 @@ namespace PRIRORA.NetworkTypes
         // A one-colour LED flashing red (196's path copy).
         // Numbered clear of the aliases above, so no member below takes an existing member's value.
         OneColourFlashRed = 7000,
+        // The lit LED of the status bar's time-of-day function (167: "the LED on").
+        ControlOn = On,
+        // The automix pages' (067) page select LEDs and the ambisonics transcoder's mic view LED: steadily lit.
+        StaticOn = 7001,
+        StaticIlluminate = 7002,
     }
 }

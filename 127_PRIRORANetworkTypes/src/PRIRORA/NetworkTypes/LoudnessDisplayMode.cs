@@ -4,5 +4,7 @@ namespace PRIRORA.NetworkTypes
     public enum LoudnessDisplayMode
     {
         Standard,
+        // The loudness meter's (067) display relative to no target.
+        Absolute = 1,
     }
 }

@@ -80,5 +80,17 @@ namespace PRIRORA.NetworkTypes
         c12HD,
         vXProducer,
         vc12,
+        // The models 017's physical port mode function names: those on which port 2 starts in XLighting, and those
+        // whose hardware controller takes the physical port mode.
+        BlacklightMc2,
+        BlacklightXl,
+        BlacklightRs,
+        BlacklightFox,
+        AwsLiveRs,
+        AwsLivemX,
+        AwsLiveAws,
+        AwsLiveFox,
+        AwsLivemXi,
+        AwsLiveRSi,
     }
 }

@@ -146,5 +146,9 @@ namespace PRIRORA.NetworkTypes
         Remote = 6000,
         // A slave whose parameter is not connected (039's I/O parameters family function).
         NotConnected = 6100,
+        // A bool output (017's global redundancy switch).
+        BoolValue = OutputValid,
+        // A meter that is valid and connected to a source (067's true peak meter).
+        VALID_CONNECTED = 6101,
     }
 }

@@ -55,6 +55,8 @@ namespace PRIRORA.NetworkTypes
     }
 
     [DataContract, ProtoContract]
+    [KnownType(typeof(RegularityRegularMeterGraphPrepareEventArgs))]
+    [ProtoInclude(100, typeof(RegularityRegularMeterGraphPrepareEventArgs))]
     public class MeterGraphPrepareEventArgs : PrepareEventArgs
     {
         /// <summary>One graphed source: the first of its meters (the rest follow it) and where it sits in the
@@ -103,10 +105,32 @@ namespace PRIRORA.NetworkTypes
     }
 
     [DataContract, ProtoContract]
-    public class LissajousGraphPrepareEventArgs : PrepareEventArgs { }
+    public class LissajousGraphPrepareEventArgs : PrepareEventArgs
+    {
+        /// <summary>The first of the graph's meters and the number of points each meter packet holds, and the
+        /// labels of the X and Y axes (067 LissajousGraphViewModel).</summary>
+        [DataMember, ProtoMember(1)] public MeterEntry FirstGraphMeterEntry { get; set; }
+        [DataMember, ProtoMember(2)] public int NumGraphPoints { get; set; }
+        [DataMember, ProtoMember(3)] public string XLabel { get; set; }
+        [DataMember, ProtoMember(4)] public string YLabel { get; set; }
+    }
 
     [DataContract, ProtoContract]
-    public class JellyfishGraphPrepareEventArgs : PrepareEventArgs { }
+    public class JellyfishGraphPrepareEventArgs : PrepareEventArgs
+    {
+        /// <summary>One leg of the jellyfish phase scope (067 JellyfishGraphViewModel): its number, its label and
+        /// the angle it is drawn at.</summary>
+        [DataContract, ProtoContract]
+        public class NodeInfo
+        {
+            [DataMember, ProtoMember(1)] public int LegNum { get; set; }
+            [DataMember, ProtoMember(2)] public string Label { get; set; }
+            [DataMember, ProtoMember(3)] public double DisplayAngle { get; set; }
+        }
+
+        /// <summary>The legs the scope draws.</summary>
+        [DataMember, ProtoMember(1)] public List<NodeInfo> NodeInfoList { get; set; } = new List<NodeInfo>();
+    }
 
     [DataContract, ProtoContract]
     public class DeltaPrepareEventArgs : PrepareEventArgs { }

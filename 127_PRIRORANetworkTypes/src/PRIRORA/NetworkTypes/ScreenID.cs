@@ -38,5 +38,10 @@ namespace PRIRORA.NetworkTypes
         Invalid = NotDefined,
         // The broadcast tile manager (193): the mini screen of a TS300 console.
         Mini = Small,
+        // The console screens whose application view drives the status bar's time display (167), numbered on from
+        // the last value above.
+        Console = 14,
+        ConsoleMedium = 15,
+        ConsoleSmall = 16,
     }
 }

@@ -92,5 +92,7 @@ namespace PRIRORA.NetworkTypes
         Click = Press,
         // A press that reaches a switch from another one (039's per-regular clear attention function acts on it).
         SwitchRadiated = TOGGLE_FUNCTION_TOGGLE + 1,
+        // A press and its release as one event (067's dynamic EQ gain selection).
+        PressAndRelease = 44,
     }
 }

@@ -269,6 +269,14 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(228, typeof(SetCrossfadeFilterValueEventArgs))]
     [KnownType(typeof(GpioLib.GpoSetStatesValueEventArgs))]
     [ProtoInclude(229, typeof(GpioLib.GpoSetStatesValueEventArgs))]
+    [KnownType(typeof(MixPassIdNameAndDateValueEventArgs))]
+    [ProtoInclude(230, typeof(MixPassIdNameAndDateValueEventArgs))]
+    [KnownType(typeof(EffectsRackTypeDspUsageValueEventArgs))]
+    [ProtoInclude(231, typeof(EffectsRackTypeDspUsageValueEventArgs))]
+    [KnownType(typeof(AvailableEffectsRackBlocksValueEventArgs))]
+    [ProtoInclude(232, typeof(AvailableEffectsRackBlocksValueEventArgs))]
+    [KnownType(typeof(SetEffectsRackSlotValueEventArgs))]
+    [ProtoInclude(233, typeof(SetEffectsRackSlotValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -28,6 +28,9 @@ namespace PRIRORA.NetworkTypes
         [DataMember, ProtoMember(10)] public bool Locked { get; set; }
         [DataMember, ProtoMember(11)] public Dictionary<int, InputActionLib.InputActionEventArgs> InputActions { get; set; } = new Dictionary<int, InputActionLib.InputActionEventArgs>();
         [DataMember, ProtoMember(12)] public Dictionary<int, OutputActionLib.OutputActionEventArgs> OutputActions { get; set; } = new Dictionary<int, OutputActionLib.OutputActionEventArgs>();
+
+        /// <summary>The cue's timecode trigger, null when it has none (015's cue list and trigger time panel).</summary>
+        [DataMember, ProtoMember(13)] public InputActionLib.TimecodeInputActionEventArgs TriggerTime { get; set; }
     }
 
     /// <summary>The cumulative cue list since the last navigation command.</summary>
@@ -60,6 +63,15 @@ namespace PRIRORA.NetworkTypes
         [DataMember, ProtoMember(14)] public bool CrossfadeBypass { get; set; }
         [DataMember, ProtoMember(15)] public bool GroupEditBypass { get; set; }
         [DataMember, ProtoMember(16)] public bool GroupEditAll { get; set; }
+
+        // What the automation menu's cue list (015) reads besides: the bypass of each input and output action (one
+        // entry per action of a cue) and of the trigger times, whether the current cue's group is being edited, and
+        // the cue selected in preview mode.
+        [DataMember, ProtoMember(17)] public bool[] BypassInputActions { get; set; }
+        [DataMember, ProtoMember(18)] public bool[] BypassOutputActions { get; set; }
+        [DataMember, ProtoMember(19)] public bool BypassTriggerTimes { get; set; }
+        [DataMember, ProtoMember(20)] public bool CurrentCuesGroupActive { get; set; }
+        [DataMember, ProtoMember(21)] public int PreviewSelectedCueId { get; set; }
     }
 
     [DataContract, ProtoContract]
@@ -127,6 +139,11 @@ namespace PRIRORA.NetworkTypes
 
         /// <summary>Share of the rack's DSP in use, 0 to 100.</summary>
         [DataMember, ProtoMember(1)] public double PercentageDspUsed { get; private set; }
+
+        /// <summary>The spare share of the rack's latest batch, and the share the slots use (067
+        /// RackDspUsageAssignerControlViewModel), 0 to 100.</summary>
+        [DataMember, ProtoMember(2)] public double PercentageDspBatchSpare { get; set; }
+        [DataMember, ProtoMember(3)] public double PercentageDspUsedBySlots { get; set; }
     }
 
     /// <summary>Sets a path's long name as typed, with its edit state.</summary>

@@ -1,6 +1,7 @@
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.StatusBarLib;
@@ -60,8 +61,8 @@ namespace PRIRORA.PatchRouting
             // The using block closes the writer before the status message is sent, even when a
             // write throws.
             using (var csv = new CsvDataWriter(
-                fileName: fileName,
-                quote: true))
+                filePath: fileName,
+                forceOverwrite: true))
             {
                 // Headers are written in the bracketed form that IsSectionHeader recognises on
                 // import.
@@ -92,7 +93,7 @@ namespace PRIRORA.PatchRouting
 
             StatusBar.SendMessage(
                 new StatusMsgEventArgs(
-                    msgString: "Patch File Exported.",
+                    msg: "Patch File Exported.",
                     MsgAssignerArgs.StatusMessageDuration.Long));
         }
     }

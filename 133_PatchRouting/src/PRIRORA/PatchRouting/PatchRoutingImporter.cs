@@ -1,5 +1,6 @@
 using PatchRouting;
 using PRIRORA.NetworkTypes;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik.Platform.FileSystem;
 using PRIRORA.StatusBarLib;
@@ -49,8 +50,8 @@ namespace PRIRORA.PatchRouting
 
             var csv
                 = new CsvDataReader(
-                    fileName: fileName,
-                    delimiter: ",")
+                    filePath: fileName,
+                    delimiterStr: ",")
                         .ReadDataFromFile();
             // The Information block must come first, since the data version is read from it.
             if (!csv.FindSection(
@@ -157,7 +158,7 @@ namespace PRIRORA.PatchRouting
             router.ResolveTreeNode(destList);
             StatusBar.SendMessage(
                 new StatusMsgEventArgs(
-                    msgString: "Patch File Imported.",
+                    msg: "Patch File Imported.",
                     MsgAssignerArgs.StatusMessageDuration.Long));
         }
     }

@@ -267,6 +267,9 @@ namespace PRIRORA.TalbeVik {
 		/// <summary>The user's folder of exported and importable path configurations (CSV files).</summary>
 		public static string UserConfigImportExportDir => Path.Combine(ProductPerUserVisibleDataDir, "ConfigImportExport");
 
+		/// <summary>The user's folder of exported and importable input patches (CSV files; 133's patch file browser).</summary>
+		public static string PatchingImportExportDir => Path.Combine(ProductPerUserVisibleDataDir, "PatchingImportExport");
+
 		/// <summary>Where the offline configuration browser and its OLC commands keep exported client data.</summary>
 		public static string UserOfflineConfigDir => Path.Combine(ProductPerUserVisibleDataDir, "OfflineConfig");
 

@@ -27,7 +27,7 @@ namespace PRIRORA.SyncCardAdapterLib
 
             // Create sub-adapters.
             m_MidiPort = new MidiPort(this);
-            m_GpioPort = new GpioPort(this);
+            m_GpioPort = new MethodConverterPluginEventArgs(this);
             m_TimecodePort = new TimecodePort(GetNameForMidiMsg(), this);
         }
 
@@ -58,7 +58,7 @@ namespace PRIRORA.SyncCardAdapterLib
             // Handlers are attached before the detection check, so data arriving right after
             // registration reaches the ports.
             m_syncCard.RawMidiDataArrived += m_MidiPort.InputDriver.OnRawMidiDataArrived;
-            m_syncCard.GpiInputDataArrived += m_GpioPort.InputDriver.OnGpiInputDataArrived;
+            m_syncCard.GpiInputDataArrived += m_GpioPort.ResolveTreeNode.FindActivity;
             m_syncCard.TimecodeDataArrived += m_TimecodePort.HandleTimecodeData;
             m_syncCard.SyncCardDetected += SyncCard_SyncCardDetected;
             // If the card is already detected, the SyncCardDetected event may not fire again, so
@@ -164,7 +164,7 @@ namespace PRIRORA.SyncCardAdapterLib
             // here.
             m_MidiPort.RegisterRoutableIO(m_environment, SubHostLookup.Instance.GetSubHost(m_MidiSubHostId));
 
-            m_GpioPort.RegisterRoutableIO(m_environment, SubHostLookup.Instance.GetSubHost(m_GpioSubHostId));
+            m_GpioPort.FormatPciture(m_environment, SubHostLookup.Instance.GetSubHost(m_GpioSubHostId));
         }
 
         /// <summary>
@@ -194,19 +194,19 @@ namespace PRIRORA.SyncCardAdapterLib
         {
             PriroraAssert.Assert(environment != null);
 
-            // A present card is reported as Interactive; otherwise the ports are reported as
+            // A present card is reported as FullyReachable; otherwise the ports are reported as
             // Online only.
             NetworkStatus networkStatus = syncCardAvailable
-                ? NetworkStatus.Interactive
+                ? NetworkStatus.FullyReachable
                 : NetworkStatus.Online;
 
             m_MidiPort.SetNetStatus(environment, SubHostLookup.Instance.GetSubHost(m_MidiSubHostId), networkStatus);
-            m_GpioPort.SetNetStatus(environment, SubHostLookup.Instance.GetSubHost(m_GpioSubHostId), networkStatus);
+            m_GpioPort.CopyActivity(environment, SubHostLookup.Instance.GetSubHost(m_GpioSubHostId), networkStatus);
         }
 
         public void ResetAllGpiOutputs()
         {
-            m_GpioPort.GpioOutputQueue.ResetAll();
+            m_GpioPort.PublishQueue.ResetAll();
         }
 
         public void Show(string preamble)
@@ -216,7 +216,7 @@ namespace PRIRORA.SyncCardAdapterLib
             Console.WriteLine(preamble + "MIDI port:");
             m_MidiPort.Show(preamble + "  ");
             Console.WriteLine(preamble + "GPIO port:");
-            m_GpioPort.Show(preamble + "  ");
+            m_GpioPort.DeployAddin(preamble + "  ");
             Console.WriteLine(preamble + "Timecode port:");
             m_TimecodePort.Show(preamble + "  ");
         }
@@ -233,7 +233,7 @@ namespace PRIRORA.SyncCardAdapterLib
 
         private ISyncCard m_syncCard;
         private readonly MidiPort m_MidiPort;
-        private readonly GpioPort m_GpioPort;
+        private readonly MethodConverterPluginEventArgs m_GpioPort;
         private readonly TimecodePort m_TimecodePort;
         private readonly SubHostID m_GpioSubHostId;
         private readonly SubHostID m_MidiSubHostId;

@@ -49,7 +49,7 @@ namespace PRIRORA.SyncCardAdapterLib
             lock (m_IoRegistry)
             {
                 // Create adapter for Surface #: 1.
-                SyncCardAdapter syncCardAdapter = new SyncCardAdapter(new SurfaceId(ConnectivityMode.Default, 1), m_FrontPanelGpiSubHostId, m_FrontPanelMidiSubHostId);
+                SyncCardAdapter syncCardAdapter = new SyncCardAdapter(new SurfaceId(ConnectivityMode.Internal, 1), m_FrontPanelGpiSubHostId, m_FrontPanelMidiSubHostId);
                 m_IoRegistry.Add(syncCardAdapter.SurfaceId, syncCardAdapter);
             }
 
@@ -188,13 +188,13 @@ namespace PRIRORA.SyncCardAdapterLib
         private readonly Dictionary<SurfaceId, SyncCardAdapter> m_IoRegistry = new Dictionary<SurfaceId, SyncCardAdapter>();
         /// <summary>
         /// In the broadcast family the adapter uses the front panel GPI sub host; otherwise it uses
-        /// the primary GPI.
+        /// the primary GPI. This console's sub hosts hold one for both: Gpi, the internal GPIO.
         /// </summary>
-        private static readonly SubHostID m_FrontPanelGpiSubHostId = Options.Options.IsBroadcastFamily ? SubHostID.SyncCard_FrontPanelGPI : SubHostID.SyncCard_PrimaryGPI;
+        private static readonly SubHostID m_FrontPanelGpiSubHostId = Options.Options.IsBroadcastFamily ? SubHostID.Gpi : SubHostID.Gpi;
         /// <summary>
         /// Outside the broadcast family, the MIDI port is given the front panel timecode sub host
-        /// id.
+        /// id. This console's sub hosts hold one for both: Midi.
         /// </summary>
-        private static readonly SubHostID m_FrontPanelMidiSubHostId = Options.Options.IsBroadcastFamily ? SubHostID.SyncCard_FrontPanelMidi : SubHostID.SyncCard_FrontPanelTimecode;
+        private static readonly SubHostID m_FrontPanelMidiSubHostId = Options.Options.IsBroadcastFamily ? SubHostID.Midi : SubHostID.Midi;
     }
 }

@@ -15,7 +15,7 @@ namespace PRIRORA.TempestEmberPlus
             var assistant = new DeviceCollectionAssistantService(serviceId, "Main");
             var portIndexAssistant = new EditorQueueAssistantService(serviceId, "Main");
             var nodeHideAssistant = new DeploymentAttributeAssistantService(serviceId, nodePath, "MainGPIO");
-            var inverter = new AssignerLib.Adaptors.InvertSwitch(nodeHideAssistant.GenericAssignerFunction.Id, "EmberPlusNodeEnable.MainGPIO", new[] { "EPNE", "EmberPlus Node Enable" }, false, NetworkTypes.AssignerFunctionLocation.MainGPIO);
+            var inverter = new AssignerLib.Adaptors.InvertSwitch(nodeHideAssistant.GenericAssignerFunction.Id, "EmberPlusNodeEnable.MainGPIO", new[] { "EPNE", "EmberPlus Node Enable" }, false, NetworkTypes.AssignerFunctionLocation.Local);
 
             // Port and hidden state are pushed from the assistants' current values before
             // starting, so the service opens on the configured port with the node already hidden

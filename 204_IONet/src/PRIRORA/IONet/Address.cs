@@ -202,10 +202,16 @@ namespace PRIRORA.IONet
         {
         }
 
+        /// <summary>The number of the host the address is on (133's Dante source translator, 143's query services).</summary>
+        public ushort Host => HostID.Value;
+
         /// <summary>The number of the slot the address reaches (or is below), or 0 if it reaches none.</summary>
         public ushort Slot => steps.Length > 1 ? steps[1].Number : (ushort)0;
 
         public bool IsSlot => QualifiedTo == Qualification.Slot;
+
+        /// <summary>True if the address reaches a sub host and no further (143's display name query service).</summary>
+        public bool IsSubHost => QualifiedTo == Qualification.SubHost;
 
         /// <summary>
         /// True if <paramref name="other"/> lies below this address (not this address itself).

@@ -14,5 +14,15 @@ namespace PRIRORA.IONet
             Domain host = NetManager.Instance.Domains.GetDomain(new Address(address.HostID));
             return host != null && host.NetStatus == NetworkStatus.Online;
         }
+
+        /// <summary>
+        /// The signals that the domain published at the address carries; None where no domain, or
+        /// one that carries none, is. (143's manual routing service files its most recent
+        /// addresses by it.)
+        /// </summary>
+        public static Signals SignalOfAddress(this Address address)
+        {
+            return (NetManager.Instance.Domains.GetDomain(address) as ICarriesSignals)?.CarriedSignals ?? Signals.None;
+        }
     }
 }

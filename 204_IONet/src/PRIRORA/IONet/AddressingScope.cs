@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
+using PRIRORA.IONet.Domains;
+
 namespace PRIRORA.IONet
 {
     /// <summary>
@@ -15,6 +19,12 @@ namespace PRIRORA.IONet
         }
 
         /// <summary>
+        /// The scope that limits nothing: every domain is in it. The query services (143) tell it
+        /// apart by reference, so it is one instance.
+        /// </summary>
+        public static readonly AddressingScope Any = new AddressingScope(new Address[0]);
+
+        /// <summary>
         /// A scope of the addresses (a copy of them).
         /// </summary>
         public static AddressingScope Build(Address[] addresses)
@@ -25,6 +35,20 @@ namespace PRIRORA.IONet
         public AddressingScope DeepClone()
         {
             return Build(addresses);
+        }
+
+        /// <summary>The addresses of the scope (none for <see cref="Any"/>).</summary>
+        public IEnumerable<Address> Addresses => addresses;
+
+        /// <summary>
+        /// Whether <paramref name="domain"/> is in the scope: <see cref="Any"/> holds every domain;
+        /// another scope the domains at, above or below its addresses.
+        /// </summary>
+        public bool AddressIsInScope(Domain domain)
+        {
+            if (ReferenceEquals(this, Any)) { return true; }
+            var address = domain.Address;
+            return addresses.Any(scoped => scoped.EqualsOrNests(address) || address.EqualsOrNests(scoped));
         }
     }
 }

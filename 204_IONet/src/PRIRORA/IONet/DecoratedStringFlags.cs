@@ -46,6 +46,11 @@ namespace PRIRORA.IONet
         /// lock-down warnings).
         /// </summary>
         IncludeComponentNameToDeviceNameMapping = 1 << 16,
+        /// <summary>
+        /// Asks for nothing beyond the plain description (064's status bar reports of routes
+        /// that Dante network activity unmade or replaced).
+        /// </summary>
+        InertForTb = 1 << 17,
 
         Minimal = NameIfPossible,
         Defaults = NameIfPossible | Signal,

@@ -55,6 +55,15 @@ namespace PRIRORA.IONet
         /// <summary>The field of the name's last part (<see cref="DomainField.None"/> for a blank name).</summary>
         public DomainField QualifiedTo => parts.Length == 0 ? DomainField.None : (DomainField)((int)DomainField.Stage1 + parts.Length - 1);
 
+        /// <summary>The slot's part of the name (143's display name query service); empty where it has none.</summary>
+        public string Slot => GetDomainFieldAsString(DomainField.Stage3);
+
+        /// <summary>The I/O's part of the name (the fourth, unnamed field); empty where it has none.</summary>
+        public string IOIndex => GetDomainFieldAsString((DomainField)4);
+
+        /// <summary>The component's part of the name; empty where it has none.</summary>
+        public string Component => GetDomainFieldAsString(DomainField.Channel5);
+
         /// <summary>The part of the name in <paramref name="field"/>; empty where the name has no such part.</summary>
         public string GetDomainFieldAsString(DomainField field)
         {

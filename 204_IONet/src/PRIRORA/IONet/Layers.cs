@@ -31,5 +31,16 @@ namespace PRIRORA.IONet
         Analogue = 1 << 9,
         /// <summary>Laid over a domain's layer: the domain is on the console's AES layer (039's sub hosts).</summary>
         Aes = 1 << 10,
+        /// <summary>
+        /// Laid over a domain's layer: the channel is an active (virtual) tie-line rather than a
+        /// dual-domain routing channel (064's tie-line labels on Dante and MADI channels).
+        /// </summary>
+        Layer2 = 1 << 11,
+        /// <summary>
+        /// The route layers of the console's performance, every one of them (Operator to
+        /// TransportLocal): the routing engine's query sessions (143) follow the routes of these by
+        /// default, and their routing queries list the domains on them.
+        /// </summary>
+        Performance = Operator | Signal | Two | ML3 | TransportLocal,
     }
 }

@@ -53,6 +53,9 @@ namespace PRIRORA.IONet
         /// </summary>
         public HostID LocalId { get; set; }
 
+        /// <summary>The ID of the host of the logical devices (143's query results count its domains complete only when aliased).</summary>
+        public HostID LogicalId => LogicalDevicesRegistry.LogicalsHost.HostID;
+
         /// <summary>
         /// The name of this machine's own host, or the text of its ID while no host is published
         /// under it.
@@ -70,6 +73,12 @@ namespace PRIRORA.IONet
             var distinct = sampleRates.Distinct().ToArray();
             return distinct.Length == 1 ? distinct[0] : SampleRate.None;
         }
+
+        /// <summary>
+        /// The audio sample rate that governs <paramref name="domain"/>: its host's, or
+        /// <see cref="SampleRate.None"/> where it has no host (143's routing query compares it).
+        /// </summary>
+        public SampleRate GetGoverningAudioSampleRate(Domain domain) => HostOf(domain)?.AudioSampleRate ?? SampleRate.None;
 
         private static Host HostOf(Domain domain)
         {

@@ -24,7 +24,7 @@ namespace PRIRORA.Blacklight.GenericControl
         /// The remote connector list is passed for all three connector roles, and the TDM scheme is
         /// fixed once, when this object is created.
         /// </summary>
-        private readonly MadiIoRange _madiIoRange = new MadiIoRange(AudioEngine.RemoteMadiConnectorIndices, AudioEngine.RemoteMadiConnectorIndices, AudioEngine.RemoteMadiConnectorIndices, ConsoleSampleRateStatus.Instance, DeterminedTdmScheme);
+        private readonly MadiIoRange _madiIoRange = new MadiIoRange(AudioEngineLib.AudioEngine.RemoteMadiConnectorIndices, AudioEngineLib.AudioEngine.RemoteMadiConnectorIndices, AudioEngineLib.AudioEngine.RemoteMadiConnectorIndices, ConsoleSampleRateStatus.Instance, DeterminedTdmScheme);
 
         public BlacklightIOProvider()
         {
@@ -66,8 +66,8 @@ namespace PRIRORA.Blacklight.GenericControl
         public SampleRateStatus GetDanteSampleRateStatus(int blacklightPortIndex)
         {
             // The port index is mapped to its DSP core's regular before the engine is queried.
-            var dspCore = AssignerRegularityHelper.ToRegular(AssignerRegularity.DspCoreBlacklightPort, blacklightPortIndex);
-            return AudioEngine.Instance.GetActiveDspBlacklightDeviceDanteSampleRateStatus(dspCore);
+            var dspCore = AssignerRegularityHelper.ToRegular(AssignerRegularity.BlacklightPort, blacklightPortIndex);
+            return AudioEngineLib.AudioEngine.Instance.GetActiveDspBlacklightDeviceDanteSampleRateStatus(dspCore);
         }
 
         public MadiIoRange MadiIoRange

@@ -59,7 +59,7 @@ namespace PRIRORA.Blacklight.GenericControl
             RequestedBlacklightPortMode = BuildBlacklightPortModeFunction(blacklightPortFunctionIdBuilder,
                 RequestedBlacklightPortModeFunctionName,
                 BlacklightPortModeFunction.RequestedLegends,
-                new EnumValueEventArgs<BlacklightPortMode>(BlacklightPortMode.None),
+                new EnumValueEventArgs<BlacklightPortMode>(BlacklightPortMode.NoBlacklight),
                 BlacklightPortModeFunction.ValidRequestedModes, DoNotSaveSetting);
 
             // The default configured mode follows the initial physical mode: HybridDsp gives

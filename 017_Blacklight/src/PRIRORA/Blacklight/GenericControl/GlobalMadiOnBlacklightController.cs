@@ -67,7 +67,7 @@ namespace PRIRORA.Blacklight.GenericControl
             var ret = new List<MadiPortRangeDriver>();
             // Primary ranges come first and are named in order from RangeNames; Zip stops at the
             // shorter sequence, so surplus drivers or names are dropped.
-            ret.AddRange(GetPortDrivers(RedundancyRank.Primary).Select(o => o.MadiOnBlacklight).Zip(RangeNames, 
+            ret.AddRange(GetPortDrivers(RedundancyRank.Main).Select(o => o.MadiOnBlacklight).Zip(RangeNames, 
                 (o, s) =>
                 {
                     ((Card)o).Name = s;
@@ -77,7 +77,7 @@ namespace PRIRORA.Blacklight.GenericControl
             // same names as the primaries.
             if (Options.Options.SupportsRedundantDsp)
             { 
-                ret.AddRange(GetPortDrivers(RedundancyRank.Secondary).Select(o => (MadiOnBlacklightDriver) o.MadiOnBlacklight)
+                ret.AddRange(GetPortDrivers(RedundancyRank.Backup).Select(o => (MadiOnBlacklightDriver) o.MadiOnBlacklight)
                     .Zip(RangeNames, (o, s) =>
                 {
                     ((Card)o).Name = s;
@@ -93,7 +93,7 @@ namespace PRIRORA.Blacklight.GenericControl
             base.FinishInit();
             // Every driver returned is treated as primary, so the cast in GetPortDrivers throws if
             // any other driver kind comes back.
-            foreach (PrimaryBlacklightPortDriver port in GetPortDrivers(RedundancyRank.Primary))
+            foreach (PrimaryBlacklightPortDriver port in GetPortDrivers(RedundancyRank.Main))
             {
                 port.HandleFinishInitComplete();
             }
@@ -103,7 +103,7 @@ namespace PRIRORA.Blacklight.GenericControl
         /// Returns either all primary <see cref="BlacklightPortDriver" /> or all secondary ones
         /// depending on rank provided.
         /// </summary>
-        /// <param name="rank">The rank (Primary or Secondary).</param>
+        /// <param name="rank">The rank (Main or Backup).</param>
         /// <returns>All blacklight port drivers of the specified rank.</returns>
         private IEnumerable<PrimaryBlacklightPortDriver> GetPortDrivers(RedundancyRank rank)
         {
@@ -121,7 +121,7 @@ namespace PRIRORA.Blacklight.GenericControl
             // Controllers are taken from the primary port controllers of the child controller; the
             // range drivers passed in are not used.
             var pathLayouts = childController.PrintAddin.OfType<global::Blacklight.GenericControl.PathLayout>();
-            return pathLayouts.Select(o => o.OpenConfig).ToArray();
+            return pathLayouts.Select(o => o.MadiOnBlacklightController).ToArray();
         }
     }
 }

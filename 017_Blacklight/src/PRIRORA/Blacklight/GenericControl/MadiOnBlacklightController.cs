@@ -19,7 +19,7 @@ namespace PRIRORA.Blacklight.GenericControl
         {
             switch (blacklightDeviceType)
             {
-                case BlacklightDeviceType.NotConnected:
+                case BlacklightDeviceType.NoDevice:
                     NotConnected();
                     break;
                 case BlacklightDeviceType.Noise4816AX:

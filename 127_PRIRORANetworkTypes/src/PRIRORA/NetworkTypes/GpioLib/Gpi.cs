@@ -31,6 +31,8 @@ namespace PRIRORA.NetworkTypes.GpioLib
             /// router is not changed (196).
             /// </summary>
             Status = 3,
+            /// <summary>A cue input action's GPI item before the action's settings have come (015).</summary>
+            Unconfigured = 4,
         }
 
         // Default constructor used by serialization

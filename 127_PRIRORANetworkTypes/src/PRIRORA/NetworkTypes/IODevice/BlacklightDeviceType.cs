@@ -68,6 +68,14 @@ namespace PRIRORA.NetworkTypes.IODevice
         UltritaMk4,
         BlademasterVideoMaster,
         BlademasterVideoSlave,
+
+        // The devices whose MADI port status reporting 017's MADI-on-Blacklight controller sets: one that uses the
+        // primary MADI ports only, a MADI device on both primary and secondary ports, and the (dual) sample rate
+        // converters.
+        Noise4816AX = 26,
+        MadiX32Pro = 27,
+        SampleRateConverter = 28,
+        DualSampleRateConverter = 29,
     }
 
     public static class BlacklightDeviceTypeExtensions

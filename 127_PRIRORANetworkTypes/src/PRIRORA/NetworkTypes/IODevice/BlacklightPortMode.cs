@@ -16,6 +16,14 @@ namespace PRIRORA.NetworkTypes.IODevice
 
         /// <summary>The port bridges to a Dante network.</summary>
         DanteColNetwork,
+
+        // The port modes of 017's port mode functions: the Blacklight modes of a port whose physical mode is
+        // Blacklight, and the XLight mode of a port whose physical mode is XLighting.
+        BlacklightStandAlone = 4,
+        Blacklight_LEGACY = 5,
+        Blacklight16 = 6,
+        Blacklight30 = 7,
+        XLightStandardSpeed = 8,
     }
 
     public static class BlacklightPortModeExtensions

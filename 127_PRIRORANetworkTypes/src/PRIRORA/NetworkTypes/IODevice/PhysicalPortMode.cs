@@ -7,5 +7,9 @@ namespace PRIRORA.NetworkTypes.IODevice
         None,
         BlackLight,
         Dante,
+        // The physical modes of 017's port functions: a MADI port, a hybrid DSP port, and an XLight port.
+        Madi = 3,
+        HybridDsp = 4,
+        XLighting = 5,
     }
 }

@@ -18,5 +18,15 @@ namespace PRIRORA.NetworkTypes.MsgAssignerArgs
         TimedLow = Wait + 1,
         // A notice to the user (196's show files page: a read-only show cannot be saved); shown for the standard time.
         Notification,
+        // Shown for as long as the status bar gives a message by default (064's reports of Dante network routing activity).
+        Auto = Notification + 1,
+        // Shown for three and a half seconds (064's route-not-made warning).
+        ThreePointFiveSeconds = Auto + 1,
+        // The normal (standard) time (017's Blacklight port error warnings).
+        Normal = Standard,
+        // The durations of the routing engine's client service messages (143): failed manual
+        // routes, and failed auto routes.
+        Many = ThreePointFiveSeconds + 1,
+        Moderate = Many + 1,
     }
 }

@@ -9,5 +9,7 @@ namespace PRIRORA.NetworkTypes.PatchRoutingArgs
         OpenFile,
         SaveAs,
         Save,
+        // 133's patch file browser function also reads a save-all command (it only refreshes the browser).
+        SaveAll,
     }
 }

@@ -21,5 +21,14 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         Digital,
         // The external I/O the event modules route from and to (196).
         ExternalIo,
+        // Subjects that are switched off, which stand for no domain (143's subject mappers);
+        // subjects that both send and receive (143's query sessions refresh their subjects on a
+        // route); and the I/O style common to a set of domains: local, external, or undetermined
+        // where they differ (143's FilteringExtensions).
+        Off,
+        Bidirectional,
+        Local,
+        External,
+        Undetermined,
     }
 }

@@ -38,5 +38,8 @@ namespace PRIRORA.DraneNo.IODevice
         /// </summary>
         [Description("DHCP")]
         Dhcp,
+        // The sub hosts of a Dante device's first channels, as 133's Dante source translator looks them up (A before C).
+        A,
+        C,
     }
 }

@@ -23,10 +23,10 @@ namespace PRIRORA.TempestEmberPlus.GPIO
         public GpiEmberPlusNode(int index, ushort slotIndex, string slotName) : base($"GPI-{index}")
         {
             // Write access lets a controller fire the input by setting status.
-            var status = new BoolEmberPlusParameter("status", ParameterAccessLevel.Write);
+            var status = new BoolEmberPlusParameter("status", ParameterAccessLevel.WriteOnly);
             ChildElements = new List<EmberPlusElement>
             {
-                new IntEmberPlusParameter("id", ParameterAccessLevel.Read, index),
+                new IntEmberPlusParameter("id", ParameterAccessLevel.ReadOnly, index),
                 (EmberPlusElement)status
             };
             // Subscribed after the child list is built so updates reach the signal source.
@@ -34,7 +34,7 @@ namespace PRIRORA.TempestEmberPlus.GPIO
 
             // Each node has a single signal line, numbered 1 in the GpoCollection below.
             signalSource = new GpiSignalSource(index, 1);
-            slotRange = new TriggerSlotIORange(SubHostID.MainHost, slotIndex) { Sources = new[] { signalSource }, SlotName = slotName };
+            slotRange = new TriggerSlotIORange(SubHostID.VirtualGpio, slotIndex) { Sources = new[] { signalSource }, SlotName = slotName };
         }
 
         private void OnStatusUpdated(object sender, ValueEventArgs e)

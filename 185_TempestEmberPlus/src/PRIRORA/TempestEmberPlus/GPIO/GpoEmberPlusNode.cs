@@ -21,17 +21,17 @@ namespace PRIRORA.TempestEmberPlus.GPIO
         /// </summary>
         public GpoEmberPlusNode(int index, int slotIndex, string slotName) : base($"GPO-{index}")
         {
-            statusParameter = new BoolEmberPlusParameter("status", ParameterAccessLevel.Read);
+            statusParameter = new BoolEmberPlusParameter("status", ParameterAccessLevel.ReadOnly);
             ChildElements = new List<EmberPlusElement>
             {
-                new IntEmberPlusParameter("id", ParameterAccessLevel.Read, index),
+                new IntEmberPlusParameter("id", ParameterAccessLevel.ReadOnly, index),
                 (EmberPlusElement)statusParameter
             };
 
             // Signal line 1 of this GPO; activity on it is handled by ResolveStream.
             signalDest = new GpiSignalDest(index, 1);
             signalDest.DetectedActivity += ResolveStream;
-            slotRange = new TriggerSlotIORange(SubHostID.MainHost, slotIndex) { Dests = new[] { signalDest }, SlotName = slotName };
+            slotRange = new TriggerSlotIORange(SubHostID.VirtualGpio, slotIndex) { Dests = new[] { signalDest }, SlotName = slotName };
         }
 
         /// <summary>

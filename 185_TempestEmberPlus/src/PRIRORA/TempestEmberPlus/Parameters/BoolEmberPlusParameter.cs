@@ -10,7 +10,7 @@ namespace PRIRORA.TempestEmberPlus.Parameters
     public class BoolEmberPlusParameter : EmberPlusParameter<bool>
     {
         public BoolEmberPlusParameter(string name, ParameterAccessLevel accessLevel, bool defaultValue = false) 
-            : base(name, ParameterType.Bool, accessLevel, defaultValue) { }
+            : base(name, ParameterType.Boolean, accessLevel, defaultValue) { }
 
         /// <summary>
         /// Unparsable text is rejected by returning false and leaves the value unchanged.

@@ -10,7 +10,7 @@ namespace PRIRORA.ViewModel.IO
     /// </summary>
     public class FXLoopViewModel : MadiPortViewModel
     {
-        public FXLoopViewModel(RedundancyRank dspCoreRedundancyRank = RedundancyRank.NonRedundant)
+        public FXLoopViewModel(RedundancyRank dspCoreRedundancyRank = RedundancyRank.Main)
             : base(AssignerRegularity.FXLoopRx, 1, 0)
         {
             PortNumber = 1;

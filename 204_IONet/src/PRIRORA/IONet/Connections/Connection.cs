@@ -32,6 +32,9 @@ namespace PRIRORA.IONet.Connections
         public Terminal ToTerminal => NetID.ToTerminal;
         public SignalFlows SignalFlows => NetID.SignalFlows;
 
+        /// <summary>The terminal the connection leaves, then the one it reaches (064's TDM connections auto builder).</summary>
+        public Terminal[] GetTerminals() => new[] { FromTerminal, ToTerminal };
+
         public override string ToString() => $"{Classification} {NetID}";
     }
 }

@@ -42,6 +42,12 @@ namespace PRIRORA.IONet.Connections
             lock (connections) { return connections.Remove(id); }
         }
 
+        /// <summary>Withdraws the connections in order; returns the IDs that were not registered (064's TDM connections auto builder).</summary>
+        public IEnumerable<ConnectionID> Deregister(params ConnectionID[] ids)
+        {
+            return ids.Where(id => !Deregister(id)).ToArray();
+        }
+
         public Connection[] AllConnections
         {
             get { lock (connections) { return connections.Values.ToArray(); } }

@@ -11,7 +11,7 @@ namespace PRIRORA.IONet.Domains
     /// components. Each domain knows its parent, the domains below it and the network parameters
     /// associated with it; its address follows from its place in the tree.
     /// </summary>
-    public abstract class Domain : NetEntity, INameable, IDisposable, INetDecoratable, IHasSubDomains
+    public abstract class Domain : NetEntity, INameable, IDisposable, INetDecoratable, IHasSubDomains, IAddressed
     {
         private readonly List<Domain> subDomains = new List<Domain>();
         private readonly List<Parameter> parameters = new List<Parameter>();
@@ -133,6 +133,9 @@ namespace PRIRORA.IONet.Domains
         {
             get { lock (subDomains) { return subDomains.ToArray(); } }
         }
+
+        /// <summary>A slot's own arrangement; the default one for the domains below any other domain.</summary>
+        Arrangement IHasSubDomains.ArrangementOfSubDomains => (this as Slot)?.ArrangementOfSubDomains ?? default(Arrangement);
 
         /// <summary>
         /// The domain at <paramref name="address"/> in the tree from this one, or null.

@@ -42,6 +42,33 @@ namespace PRIRORA.IONet.Domains
             }
         }
 
-        public Domain GetOriginalDomain(Address address) => domains.GetDomain(address);
+        /// <summary>
+        /// The domain an address first stood for: where the address is one a redirection leads to (a host port
+        /// channel carrying a device's channel), the domain of the address redirected to it; else the domain at it.
+        /// </summary>
+        public Domain GetOriginalDomain(Address address)
+        {
+            lock (redirections)
+            {
+                foreach (var redirection in redirections)
+                {
+                    if (redirection.Value.Equals(address)) { return domains.GetDomain(redirection.Key); }
+                }
+                return domains.GetDomain(address);
+            }
+        }
+
+        /// <summary>
+        /// The domains standing at the addresses now (see <see cref="GetRedirectedDomain"/>), in their
+        /// order, leaving out the addresses where none stands (143's query results).
+        /// </summary>
+        public IEnumerable<Domain> GetRedirectedDomains(IEnumerable<Address> addresses)
+        {
+            foreach (var address in addresses)
+            {
+                var domain = GetRedirectedDomain(address);
+                if (domain != null) { yield return domain; }
+            }
+        }
     }
 }

@@ -8,5 +8,10 @@ namespace PRIRORA.IONet.Domains
     public interface IHasSubDomains
     {
         IEnumerable<Domain> SubDomains { get; }
+
+        /// <summary>
+        /// How the domains below are laid out (a slot's arrangement; 143's query results carry it).
+        /// </summary>
+        Arrangement ArrangementOfSubDomains { get; }
     }
 }

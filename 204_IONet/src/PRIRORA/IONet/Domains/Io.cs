@@ -27,5 +27,8 @@ namespace PRIRORA.IONet.Domains
         /// Whether something is plugged into this I/O.
         /// </summary>
         public bool IsConnected { get; set; }
+
+        /// <summary>The name of the I/O's signal format: the signals it carries (143's query results show it).</summary>
+        public string GetFormatName() => CarriedSignals.ToString();
     }
 }

@@ -20,6 +20,12 @@ namespace PRIRORA.IONet.Domains
         SingleChainRing,
         /// <summary>The I/Os of the console's own routing (039's local I/O registries make their slots so).</summary>
         Router,
+        // How the routing engine's query results (143) lay out their nested results: a domain
+        // group's domains in a column, a category's members, and sub domains that go by their
+        // components.
+        Vertical,
+        Category,
+        Componentwise,
     }
 
     /// <summary>

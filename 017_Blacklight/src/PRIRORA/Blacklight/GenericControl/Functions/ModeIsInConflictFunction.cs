@@ -55,7 +55,7 @@ namespace PRIRORA.Blacklight.GenericControl.Functions
     {
       var physicalModeEventArgs = eventArgs as PhysicalPortModeEventArgs;
       PriroraAssert.Assert(physicalModeEventArgs != null);
-      if (physicalModeEventArgs.EnumValue == PhysicalPortMode.Blacklight)
+      if (physicalModeEventArgs.EnumValue == PhysicalPortMode.BlackLight)
       {
         //Restore previous blacklight mode on this port
         if (PreviousBlacklightPortMode != BlacklightPortMode.NoBlacklight)

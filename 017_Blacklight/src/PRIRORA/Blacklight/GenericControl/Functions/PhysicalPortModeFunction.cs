@@ -91,7 +91,7 @@ namespace PRIRORA.Blacklight.GenericControl.Functions
       // Blacklight.
       if (portNumber == 2 && PreviousLinearAudioGuardBlacklightPortModesSupported.Contains(model))
         return PhysicalPortMode.XLighting;
-      return PhysicalPortMode.Blacklight;
+      return PhysicalPortMode.BlackLight;
     }
 
     protected override void UpdateHardware()
@@ -101,7 +101,7 @@ namespace PRIRORA.Blacklight.GenericControl.Functions
       
       if (m_port == UserPanelPhysicalLayoutNumber && LinearAudioGuardBlacklightPortModesSupported.Contains(model))
       {
-        AudioEngine.Instance.PhysicalPortModeHardwareController.SetPhysicalPortMode(CurrentEnumValue.EnumValue);
+        AudioEngineLib.AudioEngine.Instance.PhysicalPortModeHardwareController.SetPhysicalPortMode(CurrentEnumValue.EnumValue);
       }
 
       // The event is raised for every port and model, even when no hardware call was made.
@@ -116,7 +116,7 @@ namespace PRIRORA.Blacklight.GenericControl.Functions
     public PhysicalPortModeFunction(FunctionId functionId, string[] legends, EnumValueEventArgs<PhysicalPortMode> initValue, IEnumerable<PhysicalPortMode> validEntries) 
       : base(initValue, validEntries, false)
     {
-      SetFunctions(new PhysicalPortModeAssignerFunction(functionId, legends, this), new ShowfileStorageGenericStorage(this, GenericStorageProjectItemType.GlobalSettings), new NoGenericGrouping(this));
+      SetFunctions(new PhysicalPortModeAssignerFunction(functionId, legends, this), new ShowfileStorageGenericStorage(this, GenericStorageProjectItemType.GlobalSetting), new NoGenericGrouping(this));
       // The port number is the Regular part of the function id, which sets the port-1 hardware
       // gate.
       m_port = GenericAssignerFunction.Id.Regular;

@@ -9,6 +9,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Redundancy;
 using PRIRORA.Severity;
 using PRIRORA.StatusBarLib;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace PRIRORA.Blacklight.GenericControl.Reporting
 {
@@ -58,7 +59,7 @@ namespace PRIRORA.Blacklight.GenericControl.Reporting
             // The local copy is what the filtering lambda captures.
             var rrCopy = redundancyRank;
 
-            foreach (var blacklightPortState in globalBlacklightController.PrimaryBoardBlacklightPortControllerControlState.Where(s => s.BlacklightPortDriver.DspCoreRedundancyRank == rrCopy).ToList())
+            foreach (var blacklightPortState in globalBlacklightController.PrintAddin.Where(s => s.SaveAddin.DspCoreRedundancyRank == rrCopy).ToList())
             {
                 blacklightPortState.BlacklightPortErrorStateReporter.DeviceErrorStateChanged += BlacklightPortErrorStateReporter_DeviceErrorStateChanged;
                 blacklightPortState.BlacklightPortErrorStateReporter.LockErrorStateChanged += BlacklightPortErrorStateReporter_LockErrorStateChanged;

@@ -16,5 +16,7 @@ namespace PRIRORA.NetworkTypes.Project.Commands
         ConsoleConfigurationWaitCommand,
         // A command that failed (the graphics assigner, 092, stops cleaning user layers on it).
         Fail,
+        // The command on which 133's patch file browser hides its current patch name (nothing in the tree sends it).
+        HideShowfile,
     }
 }

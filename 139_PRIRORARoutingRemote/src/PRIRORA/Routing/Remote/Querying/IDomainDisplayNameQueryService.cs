@@ -16,5 +16,12 @@ namespace PRIRORA.Routing.Remote.Querying
         /// </summary>
         [OperationContract]
         IEnumerable<string> GetDomainDisplayNames(IEnumerable<Address> addresses);
+
+        /// <summary>
+        /// The display names of the domains at the level of the address, of the IO style and on
+        /// the layers; null when the address names no domain.
+        /// </summary>
+        [OperationContract]
+        IEnumerable<string> GetDomainDisplayNamesAtLevelOfAddress(Address address, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle, Layers layers);
     }
 }

@@ -1,4 +1,5 @@
 using System.ServiceModel;
+using PRIRORA.IONet;
 using PRIRORA.NetworkUtils.Platform;
 using PRIRORA.RemotingFramework;
 
@@ -32,5 +33,10 @@ namespace PRIRORA.Routing.Remote.Querying
     [ServiceContract(CallbackContract = typeof(IQueryServiceCallback))]
     public interface IRoutingQueryService : IQueryService
     {
+        /// <summary>
+        /// The address of the domain the subject stands for; fully masked when it stands for none.
+        /// </summary>
+        [OperationContract]
+        Address GetSubjectDomainAddress(Subject subject);
     }
 }
