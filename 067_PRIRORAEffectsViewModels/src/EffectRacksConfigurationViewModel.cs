@@ -165,7 +165,7 @@ namespace PRIRORA.Effects.ViewModels
             {
                 // Assumes the regular ids run from 1 to the number of racks, matching how the
                 // headers were created.
-                this.rackHeaders[id - 1].Load(AssignerRegularity.EffectsRack, id);
+                this.rackHeaders[id - 1].Load(AssignerRegularity.EffectRack, id);
             }
 
             // One scope loads all slots so they are built under the rack slot regularity;

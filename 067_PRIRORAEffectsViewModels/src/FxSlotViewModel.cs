@@ -1,5 +1,5 @@
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using System;

@@ -2,6 +2,7 @@ using PRIRORA.UIFramework;
 
 namespace PRIRORA.Effects.ViewModels
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// View model with no state, used when a rack has no effects type.
     /// </summary>

@@ -30,10 +30,10 @@ namespace PRIRORA.Effects.ViewModels
             set
             {
                 this.rackType = value;
-                if (this.rackType == EffectsRackType.NoEffectsRack)
+                if (this.rackType == EffectsRackType.EffectsRackNone)
                 {
                     this.numBlocks = 0;
-                    this.channelMode = ChannelModes.Disabled;
+                    this.channelMode = ChannelModes.None;
                     this.formatId = null;
                 }
 

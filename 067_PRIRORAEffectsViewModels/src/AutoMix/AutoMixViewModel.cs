@@ -6,6 +6,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.AutoMix
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
 	/// <summary>
 	/// Base class for AutoMix type view models
 	/// </summary>
@@ -76,18 +77,18 @@ namespace PRIRORA.Effects.ViewModels.AutoMix
 		/// </summary>
 		private static BandViewModel[] BuildBands(EffectsRackType rackType)
 		{
-			// Any rack type not listed here, including AutoMix4, gets 4 bands. Adding a new
+			// Any rack type not listed here, including FourWideAutomix, gets 4 bands. Adding a new
 			// AutoMix size needs a new entry here.
 			var bandCount = rackType switch
 			{
-				EffectsRackType.AutoMix8  => 8,
-				EffectsRackType.AutoMix12 => 12,
-				EffectsRackType.AutoMix16 => 16,
-				EffectsRackType.AutoMix24 => 24,
+				EffectsRackType.EightWideAutomix  => 8,
+				EffectsRackType.TwelveWideAutomix => 12,
+				EffectsRackType.SixteenWideAutomix => 16,
+				EffectsRackType.TwentyFourWideAutomix => 24,
 				_ => 4,
 			};
 
-			// Bands are numbered from 1, matching BandViewModel.MinNumber. For AutoMix12 the
+			// Bands are numbered from 1, matching BandViewModel.MinNumber. For TwelveWideAutomix the
 			// numbers run 1 to 12, and Bands[i].Number is i + 1.
 			return Enumerable.Range(1, bandCount).Select(number => new BandViewModel(number)).ToArray();
 		}

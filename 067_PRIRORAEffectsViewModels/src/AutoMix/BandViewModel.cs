@@ -6,6 +6,7 @@ using PRIRORA.UIFramework.Assigner;
 // ReSharper disable CheckNamespace
 namespace PRIRORA.Effects.ViewModels.AutoMix
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
 	/// <summary>
 	/// Represents a single band within an Autmix bussing effectsrack
 	/// </summary>

@@ -13,7 +13,7 @@ namespace PRIRORA.Effects.ViewModels.AutoMix
 		///<summary>
 		///Class constructor
 		///</summary>
-		public EightBandAutoMixViewModel() : base(EffectsRackType.AutoMix8)
+		public EightBandAutoMixViewModel() : base(EffectsRackType.EightWideAutomix)
 		{
 			
 		}

@@ -13,7 +13,7 @@ namespace PRIRORA.Effects.ViewModels.AutoMix
 		///<summary>
 		///Class constructor
 		///</summary>
-		public FourBandAutoMixViewModel():base(EffectsRackType.AutoMix4)
+		public FourBandAutoMixViewModel():base(EffectsRackType.FourWideAutomix)
 		{
 			
 		}

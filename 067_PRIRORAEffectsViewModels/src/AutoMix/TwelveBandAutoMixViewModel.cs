@@ -33,7 +33,7 @@ namespace PRIRORA.Effects.ViewModels.AutoMix
 		///<summary>
 		///Class constructor
 		///</summary>
-		public TwelveBandAutoMixViewModel() : base(EffectsRackType.AutoMix12)
+		public TwelveBandAutoMixViewModel() : base(EffectsRackType.TwelveWideAutomix)
 		{
 			BuildCommands();
 		}

@@ -4,7 +4,6 @@ using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Assigner.MeterSlots;
 
 namespace PRIRORA.Effects.ViewModels.AutoMix
 {

@@ -41,11 +41,11 @@ namespace PRIRORA.Effects.ViewModels.Common
             // two leave the heading unchanged.
             var activeArg = effectsRackPresetsArgBuilder.GetCurrentPresetTypeArgs();
 
-            if (activeArg.DataType == PRIRORA.NetworkTypes.PresetDataType.FxRackSlotParams)
+            if (activeArg.DataType == PRIRORA.NetworkTypes.PresetDataType.EffectSlot)
             {
                 PresetsBrowser.CurrentPresetTypeString = $"{string.Format("{0} Presets for Slot {1}", activeArg.FxRackEffectType.FullDisplayName(), effectsRackPresetsArgBuilder.GetCurrentPresetTypeArgs().PresetRegular)}";
             }
-            else if (activeArg.DataType == PRIRORA.NetworkTypes.PresetDataType.AllEffectsParams)
+            else if (activeArg.DataType == PRIRORA.NetworkTypes.PresetDataType.EffectsRack)
             {
                 PresetsBrowser.CurrentPresetTypeString = $"Presets for all racks";
             }
@@ -124,12 +124,12 @@ namespace PRIRORA.Effects.ViewModels.Common
         public ICommand SetEffectSlotModeCommand { get; private set; }
 
         /// <summary>
-        /// Invalid means the slot has no effect: slot mode is closed, but only while it is both
+        /// None means the slot has no effect: slot mode is closed, but only while it is both
         /// selected and active, and racks mode is left alone.
         /// </summary>
         public void SetEffectsRackType(PRIRORA.NetworkTypes.EffectsRackType type)
         {
-            if (type == PRIRORA.NetworkTypes.EffectsRackType.Invalid)
+            if (type == PRIRORA.NetworkTypes.EffectsRackType.None)
             {
                 if (SlotParamsMode && UiActive)
                 {
@@ -192,12 +192,12 @@ namespace PRIRORA.Effects.ViewModels.Common
         {
             if (RacksMode)
             {
-                effectsRackPresetsArgBuilder.SetFilteredPresetFileType(EffectPresetFileType.Rack);
+                effectsRackPresetsArgBuilder.SetFilteredPresetFileType(EffectPresetFileType.WholeRack);
                 PresetsBrowser.UpdateUiProperties("Whole Rack");
             }
             else if (SlotParamsMode)
             {
-                effectsRackPresetsArgBuilder.SetFilteredPresetFileType(EffectPresetFileType.RackSlot);
+                effectsRackPresetsArgBuilder.SetFilteredPresetFileType(EffectPresetFileType.SingleSlot);
                 PresetsBrowser.UpdateUiProperties(effectsRackPresetsArgBuilder.CurrentEffectRackType.FullDisplayName());
             }
         }

@@ -3,6 +3,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.Delay
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
 	public class BPMViewModel : ViewModel, IBuildsAssignerControl
 	{
 		private ValueDisplayStringViewModel _BPM;

@@ -88,7 +88,7 @@ namespace PRIRORA.Effects.ViewModels.Dynamics
         /// <summary>
         /// Fixed per class and used to tell this model apart from other rack effects.
         /// </summary>
-        public EffectsRackType EffectType => EffectsRackType.BusCompressor;
+        public EffectsRackType EffectType => EffectsRackType.BusComp;
 
         /// <summary>
         /// Relative path with backslashes escaped in a regular string. Renaming the file or its

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.AttachedCommandBehavior;
-using PRIRORA.Utils;
-using PRIRORA.Utils.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.Dynamics
 {
@@ -18,18 +15,18 @@ namespace PRIRORA.Effects.ViewModels.Dynamics
 
         public DynamicEqSmallScreenViewModel(int numberOfBands = 4)
         {
-            EffectType = EffectsRackType.DynamicEq4Band;
+            EffectType = EffectsRackType.DynamicEqFourBand;
 
             // Only 1 and 2 select a smaller rack type; any other value, including 0, 3 or a
             // negative number, keeps the 4-band type, though NumberOfBands still stores the raw
             // value.
             if (numberOfBands == 1)
             {
-                EffectType = EffectsRackType.DynamicEq1Band;
+                EffectType = EffectsRackType.DynamicEqOneBand;
             }
             if (numberOfBands == 2)
             {
-                EffectType = EffectsRackType.DynamicEq2Band;
+                EffectType = EffectsRackType.DynamicEqTwoBand;
             }
 
             // Set after EffectType so the property change is raised once the effect type already

@@ -59,7 +59,7 @@ namespace PRIRORA.Effects.ViewModels.Dynamics
         /// <summary>
         /// The rack type is fixed for this view model and has no setter.
         /// </summary>
-        public EffectsRackType EffectType { get { return EffectsRackType.MultiBandComp; } }
+        public EffectsRackType EffectType { get { return EffectsRackType.MultiBandCompressor; } }
         public LedSwitchAssignerControlViewModel UseExternalKey { get; private set; }
         public LedSwitchAssignerControlViewModel SidechainSolo { get; private set; }
         public LedSwitchAssignerControlViewModel BandLowPress { get; private set; }

@@ -39,7 +39,7 @@ namespace PRIRORA.Effects.ViewModels.Dynamics
 
         }
 
-        public EffectsRackType EffectType => EffectsRackType.TransientShaper;
+        public EffectsRackType EffectType => EffectsRackType.Transient;
 
         public string TransientShaperImage => "Dynamics\\TransientShaper\\TrnsShap-visual-57.png";
 

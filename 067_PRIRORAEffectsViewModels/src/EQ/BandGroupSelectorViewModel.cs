@@ -9,6 +9,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.EQ
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Keeps one band group selected out of a fixed, ordered list and drives previous/next
     /// navigation from the selected group's Number.
@@ -17,7 +18,7 @@ namespace PRIRORA.Effects.ViewModels.EQ
     {
         #region Constructor
 
-        public BandGroupSelectorViewModel(IEnumerable<BandGroupViewModel> bandGroups)
+        public BandGroupSelectorViewModel(params BandGroupViewModel[] bandGroups)
         {
             // The input is copied once, so later changes to the caller's sequence never reach
             // BandGroups. An empty sequence makes First() below throw.

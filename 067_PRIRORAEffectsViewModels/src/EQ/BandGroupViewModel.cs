@@ -9,6 +9,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.Effects.ViewModels.EQ
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// A numbered group of bands with one LED select switch. Its band range runs from the first
     /// band's Number to the last band's Number.
@@ -17,11 +18,11 @@ namespace PRIRORA.Effects.ViewModels.EQ
     {
         #region Constructor
 
-        public BandGroupViewModel(int groupNumber, IEnumerable<BandViewModel> eqBands)
+        public BandGroupViewModel(int groupIndex, IEnumerable<BandViewModel> childBandViewModels)
         {
-            Number = groupNumber;
+            Number = groupIndex;
           
-            Bands = new ReadOnlyCollection<BandViewModel>(eqBands.ToArray());
+            Bands = new ReadOnlyCollection<BandViewModel>(childBandViewModels.ToArray());
 
             // With an odd count the last band falls in neither half. For example, 5 bands give
             // halves of 2 and 2.

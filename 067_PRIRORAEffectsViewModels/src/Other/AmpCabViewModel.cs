@@ -44,7 +44,7 @@ namespace PRIRORA.Effects.ViewModels.Other
             }
         }
 
-        public EffectsRackType EffectType { get { return EffectsRackType.AmpCab; } }
+        public EffectsRackType EffectType { get { return EffectsRackType.AmpCabinet; } }
 
         public SelectableRealAssignerControlData PreGain { get; private set; }
         public SelectableRealAssignerControlData Buzz { get; private set; }

@@ -5,6 +5,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.Other
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// View model for the Enhancer effect
     /// </summary>
@@ -13,7 +14,7 @@ namespace PRIRORA.Effects.ViewModels.Other
         /// <summary>
         /// Fixed per class, so the rack type this model stands for never changes at runtime.
         /// </summary>
-        public PRIRORA.NetworkTypes.EffectsRackType EffectType { get { return PRIRORA.NetworkTypes.EffectsRackType.EffectEnhancer; } }
+        public PRIRORA.NetworkTypes.EffectsRackType EffectType { get { return PRIRORA.NetworkTypes.EffectsRackType.Enhancer; } }
 
         /// <summary>
         /// When makeLabelViewModel is false the eight display properties stay null and are never

@@ -5,6 +5,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.Other
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// View model for the pitch shifter effect
     /// </summary>
@@ -13,7 +14,7 @@ namespace PRIRORA.Effects.ViewModels.Other
         /// <summary>
         /// Fixed per class; the rack type this model stands for never changes at runtime.
         /// </summary>
-        public PRIRORA.NetworkTypes.EffectsRackType EffectType { get { return PRIRORA.NetworkTypes.EffectsRackType.EffectPitchShifter; } }
+        public PRIRORA.NetworkTypes.EffectsRackType EffectType { get { return PRIRORA.NetworkTypes.EffectsRackType.PitchShifter; } }
 
         /// <summary>
         /// When makeLabelViewModels is false the five label properties stay null and are never

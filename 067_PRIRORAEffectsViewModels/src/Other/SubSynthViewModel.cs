@@ -6,6 +6,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.Other
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     public class SubSynthViewModel : ContainerViewModel, ILoadsInAssignerScope
     {
         private const int Band_Count = 4;

@@ -38,7 +38,7 @@ namespace PRIRORA.Effects.ViewModels.Other {
         /// Fixed rack type identifying this model as the Vhd effect.
         /// </summary>
         public EffectsRackType EffectType { get {
-                return EffectsRackType.Vhd;
+                return EffectsRackType.VHDSaturate;
             } }
         public SelectableRealAssignerControlData Input { get; private set; }
         public LedSwitchAssignerControlViewModel Clip { get; private set; }

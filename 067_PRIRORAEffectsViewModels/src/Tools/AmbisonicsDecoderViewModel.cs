@@ -9,6 +9,7 @@ using System.Collections.Generic;
 
 namespace PRIRORA.Effects.ViewModels.Tools
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Panel state for the ambisonics decoder. Each LED switch and real control is a child of this
     /// container and is also registered by name in LoadInScope.

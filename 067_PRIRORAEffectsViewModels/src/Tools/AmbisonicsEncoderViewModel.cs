@@ -11,6 +11,7 @@ using static System.Math;
 
 namespace PRIRORA.Effects.ViewModels.Tools
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Panel state for the ambisonics encoder. It keeps a unit direction vector X, Y, Z that
     /// follows the azimuth and elevation inputs, which are in degrees.

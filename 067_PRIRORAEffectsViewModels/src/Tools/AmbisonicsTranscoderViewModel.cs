@@ -10,6 +10,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.Effects.ViewModels.Tools
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     public class AmbisonicsTranscoderViewModel : ContainerViewModel, ILoadsInAssignerScope
     {
         /// <summary>
@@ -106,7 +107,7 @@ namespace PRIRORA.Effects.ViewModels.Tools
 
         public LedColourType DefaultColour => LedColourType.Violet;
         
-        public string SennAmbeoEnumString => (AmbisonicsTranscoderInputFormat.SennheiserAmbeo).ToDescription();
+        public string SennAmbeoEnumString => (AmbisonicsTranscoderInputFormat.AFormatSennAmbeo).ToDescription();
 
         private readonly bool makeLabelVms, makeMeterVms, hasSelectableMicView;
 

@@ -8,6 +8,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.Tools
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// View model for <see cref="EffectsRackType.AutoBpm"/>
     /// </summary>

@@ -4,6 +4,7 @@ using PRIRORA.MeterSlotsLib;
 
 namespace PRIRORA.Effects.ViewModels.Tools
 {
+    using MeterSlots = PRIRORA.MeterSlotsLib.MeterSlots;
 	/// <summary>
 	/// Loads Fft Analyser meter values and calculates magnitude/log/power dB
 	/// </summary>

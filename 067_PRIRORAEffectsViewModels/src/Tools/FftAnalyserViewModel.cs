@@ -14,6 +14,8 @@ using PRIRORA.Severity;
 
 namespace PRIRORA.Effects.ViewModels.Tools
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
   /// <summary>
   /// View model for the spectrum analyser panel. It owns the panel's controls, records the master
   /// FFT meters into one history per master graph selection, and keeps the channel titles in step
@@ -117,7 +119,7 @@ namespace PRIRORA.Effects.ViewModels.Tools
 
     public EffectsRackType EffectType
     {
-      get { return EffectsRackType.FftAnalyserRack; }
+      get { return EffectsRackType.FFTAnalyser; }
     }
 
     /// <summary>

@@ -7,6 +7,7 @@ using PRIRORA.UIFramework.Assigner.Effects.Tools;
 
 namespace PRIRORA.Effects.ViewModels.Tools
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Panel for the signal generator. It forwards gain, frequency and band-pass changes as plain
     /// events so the response graph can redraw without reading the controls directly.

@@ -12,7 +12,7 @@ namespace PRIRORA.Effects.ViewModels.Tools
         /// <summary>
         /// The type of effect this is
         /// </summary>
-        public EffectsRackType EffectType => EffectsRackType.STEREO_MONITORING;
+        public EffectsRackType EffectType => EffectsRackType.StereoMonitoring;
 
         private LedSwitchAssignerControlViewModel invertLeft;
         public LedSwitchAssignerControlViewModel InvertLeft { get => invertLeft; private set => invertLeft = value; }

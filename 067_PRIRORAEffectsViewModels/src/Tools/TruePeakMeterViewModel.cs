@@ -76,7 +76,7 @@ namespace PRIRORA.Effects.ViewModels.Tools
         /// <summary>
         /// The properties required by the input output connector to know what pin type must be used etc
         /// </summary>
-        public EffectsRackType EffectType => EffectsRackType.TRUE_PEAK_METER;
+        public EffectsRackType EffectType => EffectsRackType.TruePeakMeter;
 
         private string bannerImageFileName;
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace PRIRORA.Effects.ViewModels.Utility
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// View model for <see cref="EffectsRackType.MonoBin"/> and <see cref="EffectsRackType.StereoBin"/>.
     /// </summary>

@@ -214,11 +214,11 @@ namespace PRIRORA.Effects.ViewModels.Delay.MultiTapDelay
             // exception message names the type.
             switch (captionSet)
             {
-                case EffectsRackType.MultiDelay6:
+                case EffectsRackType.SixTapMultiTapDelay:
                     return 6;
-                case EffectsRackType.MultiDelay4:
+                case EffectsRackType.FourTapMultiTapDelay:
                     return 4;
-                case EffectsRackType.MultiDelay2:
+                case EffectsRackType.TwoTapMultiTapDelay:
                     return 2;
                 default:
                     var message = new StringBuilder("EffectsRackType ");

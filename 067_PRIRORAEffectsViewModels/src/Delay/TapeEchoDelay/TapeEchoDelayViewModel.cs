@@ -32,7 +32,7 @@ namespace PRIRORA.Effects.ViewModels.Delay.TapeEchoDelay
         /// <summary>
         /// Fixed rack type, so this view model stands only for the tape-echo effect.
         /// </summary>
-        public EffectsRackType EffectType { get { return EffectsRackType.TapeEchoDelay; } }
+        public EffectsRackType EffectType { get { return EffectsRackType.TapeEcho; } }
 
         public BPMViewModel BPM { get; private set; }
         public EnumValueAssignerControlViewModel NoteValue { get; private set; }

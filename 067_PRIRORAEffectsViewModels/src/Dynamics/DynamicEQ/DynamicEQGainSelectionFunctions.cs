@@ -16,7 +16,7 @@ namespace PRIRORA.Effects.ViewModels.Dynamics.DynamicEQ
         {
             // DynamicEQ gives 2 bands and DynamicEQ4 gives 4; any other rack type gives 1.
             var bandCount = (type == EffectsRackType.DynamicEQ) ? 2
-                          : (type == EffectsRackType.DynamicEQ4) ? 4
+                          : (type == EffectsRackType.DynamicEqFourBand) ? 4
                           : 1;
 
             foreach (var regular in GainSelectRegularity.AllRegulars())

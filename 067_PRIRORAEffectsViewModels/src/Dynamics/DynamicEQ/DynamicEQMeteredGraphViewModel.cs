@@ -77,7 +77,7 @@ namespace PRIRORA.Effects.ViewModels.Dynamics.DynamicEQ
     /// </param>
     public DynamicEQMeteredGraphViewModel(int numBands)
     {
-      this.graphCalc = new DynamicEQGraphCalc(DB_MIN, DB_MAX, NUM_GRAPH_POINTS, numBands, EQGraphPlotType.Magnitude);
+      this.graphCalc = new DynamicEQGraphCalc(DB_MIN, DB_MAX, NUM_GRAPH_POINTS, numBands, EQGraphPlotType.db);
 
       this.filterList = Enumerable.Range(1, numBands).Select(bandNumber => new MeterGraphViewModel()).ToArray();
 

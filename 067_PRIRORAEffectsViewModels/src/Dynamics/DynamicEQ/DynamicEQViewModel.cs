@@ -10,6 +10,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.Effects.ViewModels.Dynamics.DynamicEQ
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
 	public class DynamicEQViewModel : ContainerViewModel, ILoadsInAssignerScope
 	{
 		public EffectsRackType EffectType => _effectType;

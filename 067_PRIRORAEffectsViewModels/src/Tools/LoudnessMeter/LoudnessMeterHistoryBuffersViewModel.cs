@@ -1,5 +1,6 @@
 namespace PRIRORA.Effects.ViewModels.Tools.LoudnessMeter
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
   using System;
   using System.ComponentModel;
   using System.Diagnostics;
@@ -74,7 +75,7 @@ namespace PRIRORA.Effects.ViewModels.Tools.LoudnessMeter
         m_meteredValues[i] = new MeteredValue
                                {
                                  NullValue = -999.0,
-                                 ConversionMethod = MeteredValue.SlotValueConversionMethod.UseMaxValue,
+                                 ConversionMethod = MeteredValue.SlotValueConversionMethod.Max,
                                  CombinationMethod = MeteredValue.MultiSlotCombinationMethod.Max
                                };
         m_buffers[i] = new LoudnessMeterHistoryBuffer();

@@ -227,12 +227,12 @@ namespace PRIRORA.Effects.ViewModels.Tools.LoudnessMeter
         switch (settingsEvent.ScaleMaxRelativeToTarget)
         {
           case 9:
-            BarMeterDisplayType = MeterDisplayType.ROutward_G09dB_3S09dBG05dB;
+            BarMeterDisplayType = MeterDisplayType.LoudnessPlus9;
             BarMeterScaleLineMarkerValues = s_scale9LineMarkerValues;
             BarMeterScaleTextLabelValues = s_scale9TextLabelValues;
             break;
           case 18:
-            BarMeterDisplayType = MeterDisplayType.ROutward_G18dB_9S18dBG06dB;
+            BarMeterDisplayType = MeterDisplayType.LoudnessPlus18;
             BarMeterScaleLineMarkerValues = s_scale18LineMarkerValues;
             BarMeterScaleTextLabelValues = s_scale18TextLabelValues;
             break;

@@ -6,6 +6,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.Tools.LoudnessMeter
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Panel of loudness readings and controls; settings, history and histogram children exist only
     /// when their constructor flags are set, and stay null otherwise.

@@ -3,6 +3,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.Effects.ViewModels.Tools.LoudnessMeter
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Histogram of loudness in 1 dB bins starting at -70, with a graph and range min and max
     /// meters.

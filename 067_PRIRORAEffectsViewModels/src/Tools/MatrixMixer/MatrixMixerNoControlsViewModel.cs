@@ -3,6 +3,7 @@ using PRIRORA.UIFramework;
 
 namespace PRIRORA.Effects.ViewModels.Tools.MatrixMixer
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Shown in place of the matrix controls; it only carries the effect type and a fixed message.
     /// </summary>
