@@ -10,7 +10,7 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast
     using System.Windows.Input;
     using AutomationMenu.ViewModels;
     using VirtualKeyboard;
-    using ViewModel.CueAutomation.AutomationCrossfadeFilterViewModel;
+    using static ViewModel.CueAutomation.AutomationCrossfadeFilterViewModel;
     using WpfCustomControls;
     using Utils.NativeInterop.Win32;
 

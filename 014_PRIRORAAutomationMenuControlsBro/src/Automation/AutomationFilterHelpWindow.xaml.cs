@@ -13,7 +13,7 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast.Automation
     {
         public static readonly DependencyProperty FilterTypeProperty = DependencyProperty.Register("FilterType",
             typeof(AutomationStoreRecallFilterViewModelBase.FilterType), typeof(AutomationFilterHelpWindow),
-            new PropertyMetadata(AutomationStoreRecallFilterViewModelBase.FilterType.StoreOnly,
+            new PropertyMetadata(AutomationStoreRecallFilterViewModelBase.FilterType.Store,
                 (s, e) => ((AutomationFilterHelpWindow)s).UpdateActiveBrush()));
 
         public static readonly DependencyProperty ActiveBrushProperty = DependencyProperty.Register("ActiveBrush",
@@ -32,8 +32,8 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast.Automation
 
         private void UpdateActiveBrush()
         {
-            // StoreOnly shows blue; every other filter type shows magenta.
-            ActiveBrush = FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.StoreOnly
+            // Store shows blue; every other filter type shows magenta.
+            ActiveBrush = FilterType == AutomationStoreRecallFilterViewModelBase.FilterType.Store
                 ? Brushes.Blue
                 : Brushes.Magenta;
         }

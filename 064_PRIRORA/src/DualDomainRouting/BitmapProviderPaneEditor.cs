@@ -15,7 +15,7 @@ namespace DualDomainRouting
     /// </summary>
     internal sealed class DanteSubHostTieLinesLabeler : DisposableObject
     {
-        private static readonly string DanteAudioSubHostName = SubHostId.DanteAudio.ToString();
+        private static readonly string DanteAudioSubHostName = SubHostId.Audio.ToString();
 
         private readonly SubHost danteAudioSubHost;
         private readonly Slot[] slots;
@@ -24,7 +24,7 @@ namespace DualDomainRouting
         {
             PriroraAssert.Assert(danteDeviceHostDomain != null);
             // Fails construction outright when the host has no sub-host named after
-            // SubHostId.DanteAudio, so every later method can rely on the sub-host and its slots
+            // SubHostId.Audio, so every later method can rely on the sub-host and its slots
             // existing.
             danteAudioSubHost = FindDanteAudioSubHost(danteDeviceHostDomain) ?? throw new ArgumentException("Provided host has no Dante audio sub-host",
                               nameof(danteDeviceHostDomain));

@@ -36,9 +36,9 @@ namespace DualDomainRouting
         /// </summary>
         public void HandleInhibitedRoute(Route route)
         {
-            string statusSource = StatusBarFormatter.Format(route.Source.Address.ToDecoratedString(DecoratedStringFlags.FriendlyName),
+            string statusSource = StatusBarFormatter.Format(route.Source.Address.ToDecoratedString(DecoratedStringFlags.NameIfPossible),
                                               FormatFlags);
-            string statusDestination = StatusBarFormatter.Format(route.Destination.Address.ToDecoratedString(DecoratedStringFlags.FriendlyName),
+            string statusDestination = StatusBarFormatter.Format(route.Destination.Address.ToDecoratedString(DecoratedStringFlags.NameIfPossible),
                                               FormatFlags);
 
             PRIRORA.StatusBarLib.StatusBar.SendMessage(new WarningMsgEventArgs("VTL route not made because the resource is not allocated for VTL: " + statusSource + " to " + statusDestination + "."));

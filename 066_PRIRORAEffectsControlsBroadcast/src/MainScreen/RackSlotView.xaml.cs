@@ -9,6 +9,7 @@ using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel.MenuLists;
 using PRIRORA.WpfCustomControls;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.Effects.Controls.Broadcast.MainScreen
 {
@@ -93,7 +94,7 @@ namespace PRIRORA.Effects.Controls.Broadcast.MainScreen
 
         /// <summary>
         /// Depth-first search that stops at the first match. A channel-mode group whose mode
-        /// differs is skipped with all its children. For RackNone, the first mode group reached is
+        /// differs is skipped with all its children. For EffectsRackNone, the first mode group reached is
         /// selected itself and nothing below it.
         /// </summary>
         private bool SelectMatchingNode(EffectsMenuListNode node, ChannelModes channelMode,EffectsRackType rackType)
@@ -103,7 +104,7 @@ namespace PRIRORA.Effects.Controls.Broadcast.MainScreen
             var modeContainer = node.ItemContainer as ChannelModeMenuItemContainer;
             if (modeContainer != null)
             {
-                if (rackType == EffectsRackType.RackNone)
+                if (rackType == EffectsRackType.EffectsRackNone)
                 {
                     node.IsSelected = true;
                     return true;
@@ -204,8 +205,8 @@ namespace PRIRORA.Effects.Controls.Broadcast.MainScreen
                 {
                     PriroraAssert.Assert(false,"Not a valid TouchContextMenu");
                 }
-                // RackNone choices are never added to the recent list.
-                if (menuNode.Effect.RackType == EffectsRackType.RackNone) return;
+                // EffectsRackNone choices are never added to the recent list.
+                if (menuNode.Effect.RackType == EffectsRackType.EffectsRackNone) return;
                 EffectsMenuListBuilder.Instance.AddOrPromoteRecentItem(menuNode);
             }
         }

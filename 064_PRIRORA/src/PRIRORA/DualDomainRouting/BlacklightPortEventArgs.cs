@@ -20,7 +20,7 @@ namespace PRIRORA.DualDomainRouting
         {
             // Only port numbers in this assigner regularity set are accepted; any other value
             // fails the assertion before the field is set.
-            PriroraAssert.Assert(AssignerRegularityHelper.AllRegulars(AssignerRegularity.CatVideoInCatVideoOutCatVgaOutCatAudioIoSplitCatAudioIoSplit).Contains(portNumber));
+            PriroraAssert.Assert(AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort).Contains(portNumber));
             this.portNumber = portNumber;
         }
 

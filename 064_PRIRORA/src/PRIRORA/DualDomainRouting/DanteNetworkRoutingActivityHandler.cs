@@ -20,6 +20,7 @@ using PRIRORA.RoutingEngine;
 using PRIRORA.StatusBarLib;
 
 using PRIRORA.UtilsLib;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace PRIRORA.DualDomainRouting
 {
@@ -127,7 +128,7 @@ namespace PRIRORA.DualDomainRouting
             // A removal is reported only if at least one unmake succeeded, so a lost subscription
             // with no local routes makes no message.
             if(routingServer.UnmakeInitialisedRoutesOfClientWithinDomain(Singleton<LocalHostProviderManager>.Instance.LocalHostProvider.LocalHost.Address.HostID, subscriptionAddress, message => traceSource.TraceEvent(TraceEventType.Warning, 0, message), "HandleNoSubscription")
-                            .Any(result => result == Result.Success))
+                            .Any(result => result == Result.Ok))
             {
                 ReportRoutingChange(GetRouteRemovedMessage(subscriptionAddress));
             }
@@ -137,7 +138,7 @@ namespace PRIRORA.DualDomainRouting
             foreach(var makeRouteToCheck in localRoutesToCheck)
             {
                 if(routingServer.MakeRoutes(new AddressedRoutesSpecifier(makeRouteToCheck.Source.Address, makeRouteToCheck.Destination.Address))
-                                .Any(result => result == Result.Success))
+                                .Any(result => result == Result.Ok))
                 {
                     ReportRoutingChange(GetConnectionReinstatedMessage(makeRouteToCheck.Source.Address));
                 }

@@ -91,10 +91,10 @@ namespace PRIRORA.DualDomainRouting
             LogChannelConfiguration(channelCount, sampleRate);
 
             var inputStreams = BuildThroughStreams(deviceEnvironment, channelCount, protocols,
-                _dualDomainDeviceConfiguration.DualDomainChannelsInputConfiguration, configuration => configuration.SelectBitmap());
+                _dualDomainDeviceConfiguration.DualDomainChannelsInputConfiguration, configuration => configuration.FirstThroughStream());
 
             var outputStreams = BuildThroughStreams(deviceEnvironment, channelCount, protocols,
-                _dualDomainDeviceConfiguration.DualDomainChannelsOutputConfiguration, configuration => configuration.DetachDatabase());
+                _dualDomainDeviceConfiguration.DualDomainChannelsOutputConfiguration, configuration => configuration.SecondThroughStream());
 
             var originStreams = BuildOriginStreams();
 
@@ -108,7 +108,7 @@ namespace PRIRORA.DualDomainRouting
         }
 
         private IEnumerable<ThroughStream> BuildThroughStreams(ISpecifiesLocalHostEnvironment deviceEnvironment,
-            int channelCount, ISpecifiesDualDomainProtocols protocols, ISpecifiesDualDomainChannelsConfiguration channelsConfiguration, Func<PluginDesignerPluginEventArgs, ThroughStream> streamSelector)
+            int channelCount, ISpecifiesDualDomainProtocols protocols, ISpecifiesDualDomainChannelsConfiguration channelsConfiguration, Func<RoutePair, ThroughStream> streamSelector)
         {
             // Slots are numbered from 1. The configuration's offset and count pick a window from
             // 1..channelCount. For example, with 64 channels, offset 8 and count 16, the window is
@@ -116,10 +116,10 @@ namespace PRIRORA.DualDomainRouting
             return Enumerable.Range(1, channelCount)
                 .SelectDualDomainRoutingChannels(channelsConfiguration)
                 .Select(channel => (short) channel)
-                .Select(slot => new MenuItemStreamPluginEventArgs<TerminalSpecifier, TerminalSpecifier>(
-                    BuildTerminalSlotSpecifier(_tdmTerminal, slot, protocols.TdmProtocol),
-                    BuildTerminalSlotSpecifier(_danteTerminal, slot, protocols.DanteProtocol)))
-                .Select(specifiers => new PluginDesignerPluginEventArgs(deviceEnvironment.LocalHostId, specifiers.tdm, specifiers.dante))
+                .Select(slot => (
+                    tdm: BuildTerminalSlotSpecifier(_tdmTerminal, slot, protocols.TdmProtocol),
+                    dante: BuildTerminalSlotSpecifier(_danteTerminal, slot, protocols.DanteProtocol)))
+                .Select(specifiers => new RoutePair(deviceEnvironment.LocalHostId, specifiers.tdm, specifiers.dante))
                 .Select(streamSelector);
         }
 

@@ -13,9 +13,9 @@ namespace PRIRORA.DualDomainRouting
             PriroraAssert.Assert(danteDeviceDriver != null);
             PriroraAssert.Assert(dualDomainChannelsConfiguration != null);
             // The helper is disposed after use, so its work is scoped to this call.
-            using (var _ = new DriveSerializerPluginEventArgs(danteDeviceDriver.NetHost))
+            using (var _ = new DanteSubHostTieLinesLabeler(danteDeviceDriver.NetHost))
             {
-                _.GenerateDialog(dualDomainChannelsConfiguration);
+                _.ApplyDeviceConfiguration(dualDomainChannelsConfiguration);
             }
         }
 
@@ -26,9 +26,9 @@ namespace PRIRORA.DualDomainRouting
         {
             PriroraAssert.Assert(danteDeviceHostDomain != null);
             PriroraAssert.Assert(dualDomainChannelsConfiguration != null);
-            using (var _ = new DriveSerializerPluginEventArgs(danteDeviceHostDomain))
+            using (var _ = new DanteSubHostTieLinesLabeler(danteDeviceHostDomain))
             {
-                _.GenerateDialog(dualDomainChannelsConfiguration);
+                _.ApplyDeviceConfiguration(dualDomainChannelsConfiguration);
             }
         }
 
@@ -39,9 +39,9 @@ namespace PRIRORA.DualDomainRouting
         public static void ClearConfguration(this DanteDeviceDriver danteDeviceDriver)
         {
             PriroraAssert.Assert(danteDeviceDriver != null);
-            using (var _ = new DriveSerializerPluginEventArgs(danteDeviceDriver.NetHost))
+            using (var _ = new DanteSubHostTieLinesLabeler(danteDeviceDriver.NetHost))
             {
-                _.AllocateStream();
+                _.LabelAllAsVirtualTieLines();
             }
         }
     }

@@ -55,7 +55,7 @@ namespace PRIRORA.DualDomainRouting
 				return SignalFlows.Rx;
 			}
 
-			return SignalFlows.None;
+			return SignalFlows.Neither;
 		}
 
 		/// <summary>

@@ -51,8 +51,8 @@ namespace PRIRORA.DualDomainRouting
             // towards ConfigureSlots. Without a filter no blanket marking happens.
             if (ioFilter != null)
             {
-                inputs.ForEach(x => global::DualDomainRouting.DomainExtensions.SetAsDualDomainRouting(x));
-                outputs.ForEach(x => global::DualDomainRouting.DomainExtensions.SetAsDualDomainRouting(x));
+                inputs.ForEach(x => global::DualDomainRouting.DomainTieLineExtensions.UnLabelActiveTieLines(x));
+                outputs.ForEach(x => global::DualDomainRouting.DomainTieLineExtensions.UnLabelActiveTieLines(x));
 
                 // The filter must return a non-null array, because the configure calls below
                 // assert on it.
@@ -137,7 +137,7 @@ namespace PRIRORA.DualDomainRouting
             foreach (var domain in domains.SelectVirtualTieLinesChannels(dualDomainChannelsConfiguration))
             {
                 Trace.TraceEvent(TraceEventType.Verbose, 0, string.Format("Configuring {0} as VTL.", domain.Address));
-                global::DualDomainRouting.DomainExtensions.SetAsVirtualTieLine(domain);
+                global::DualDomainRouting.DomainTieLineExtensions.LabelActiveTieLines(domain);
             }
         }
 
@@ -159,7 +159,7 @@ namespace PRIRORA.DualDomainRouting
             foreach (var domain in domains.SelectDualDomainRoutingChannels(dualDomainChannelsConfiguration))
             {
                 Trace.TraceEvent(TraceEventType.Verbose, 0, string.Format("Configuring {0} as DDR.", domain.Address));
-                global::DualDomainRouting.DomainExtensions.SetAsDualDomainRouting(domain);
+                global::DualDomainRouting.DomainTieLineExtensions.UnLabelActiveTieLines(domain);
             }
         }
 
@@ -178,7 +178,7 @@ namespace PRIRORA.DualDomainRouting
             {
                 // Any() on a slot with no sub-domains gives false, so such a slot is marked not
                 // connected.
-                slot.IsConnected = slot.SubDomains.Any(x => global::DualDomainRouting.DomainExtensions.IsDualDomainRouting(x));
+                slot.IsConnected = slot.SubDomains.Any(x => global::DualDomainRouting.DomainTieLineExtensions.IsNotLabelledAsActiveTieLine(x));
             }
         }
         

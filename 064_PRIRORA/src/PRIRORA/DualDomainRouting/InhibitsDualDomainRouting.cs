@@ -11,6 +11,7 @@ namespace PRIRORA.DualDomainRouting
     using PRIRORA.RoutingEngine;
     using PRIRORA.StatusBarLib;
     using PRIRORA.UtilsLib;
+    using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
     /// <summary>
     /// The inhibits dual domain routing, class, which prevents routes from being created when there is insufficient dual domain bandwidth available on the local host.
@@ -101,7 +102,7 @@ namespace PRIRORA.DualDomainRouting
 
             // Routes with no flow through this host are let through and not recorded, so they
             // never change the cleanup message.
-            if (signalFlow == SignalFlows.None)
+            if (signalFlow == SignalFlows.Neither)
             {
                 return false;
             }
@@ -139,8 +140,8 @@ namespace PRIRORA.DualDomainRouting
         public void HandleInhibitedRoute(Route route)
         {
             // Both ends use the same flags. For example "Desk.Ch1 M" becomes "Desk Ch1".
-            string source = StatusBarFormatter.Format(route.Source.Address.ToDecoratedString(DecoratedStringFlags.HostName), ConstructFormatFlags());
-            string destination = StatusBarFormatter.Format(route.Destination.Address.ToDecoratedString(DecoratedStringFlags.HostName), ConstructFormatFlags());
+            string source = StatusBarFormatter.Format(route.Source.Address.ToDecoratedString(DecoratedStringFlags.NameIfPossible), ConstructFormatFlags());
+            string destination = StatusBarFormatter.Format(route.Destination.Address.ToDecoratedString(DecoratedStringFlags.NameIfPossible), ConstructFormatFlags());
             StatusBar.SendMessage(new WarningMsgEventArgs("Route not made: " + source + " to " + destination + ".", MsgAssignerArgs.StatusMessageDuration.ThreePointFiveSeconds));
         }
         
@@ -166,12 +167,12 @@ namespace PRIRORA.DualDomainRouting
             if (this.results.All(x => x))
             {
                 // The message stays on screen indefinitely. If the recorded flow was neither
-                // Incoming nor Outgoing, DirectionAsString throws.
-                StatusBar.SendMessage(new WarningMsgEventArgs("No routes have been made: Insufficient Dante dual-domain " + this.signalFlow.DirectionAsString() + ".", MsgAssignerArgs.StatusMessageDuration.Indefinite));
+                // Rx nor Tx, DirectionAsString throws.
+                StatusBar.SendMessage(new WarningMsgEventArgs("No routes have been made: Insufficient Dante dual-domain " + this.signalFlow.DirectionAsString() + ".", MsgAssignerArgs.StatusMessageDuration.Persistent));
                 return;
             }
 
-            StatusBar.SendMessage(new WarningMsgEventArgs("Some routes have not been made: Insufficient Dante dual-domain " + this.signalFlow.DirectionAsString() + ".", MsgAssignerArgs.StatusMessageDuration.Indefinite));
+            StatusBar.SendMessage(new WarningMsgEventArgs("Some routes have not been made: Insufficient Dante dual-domain " + this.signalFlow.DirectionAsString() + ".", MsgAssignerArgs.StatusMessageDuration.Persistent));
         }
 
         /// <summary>

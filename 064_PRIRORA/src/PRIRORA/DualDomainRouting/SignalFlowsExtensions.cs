@@ -26,12 +26,12 @@ namespace PRIRORA.DualDomainRouting
             // producing a misleading message.
             switch (signalFlows)
             {
-                case SignalFlows.Outgoing:
+                case SignalFlows.Tx:
                     return "outputs";
-                case SignalFlows.Incoming:
+                case SignalFlows.Rx:
                     return "inputs";
                 default:
-                    throw new ArgumentOutOfRangeException("Only " + SignalFlows.Outgoing + " and " + SignalFlows.Incoming + " currently handled, received " + signalFlows + " instead.");
+                    throw new ArgumentOutOfRangeException("Only " + SignalFlows.Tx + " and " + SignalFlows.Rx + " currently handled, received " + signalFlows + " instead.");
             }
         }
     }

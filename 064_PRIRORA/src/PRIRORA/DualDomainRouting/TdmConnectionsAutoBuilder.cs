@@ -10,6 +10,7 @@ namespace PRIRORA.DualDomainRouting
     using PRIRORA.DspIO;
     using PRIRORA.IONet;
     using PRIRORA.IONet.Connections;
+    using PRIRORA.IONet.CoreComponents;
     using PRIRORA.IONet.Domains;
     using PRIRORA.RoutingEngine.Streaming;
     using PRIRORA.Severity;
@@ -271,7 +272,7 @@ namespace PRIRORA.DualDomainRouting
             {
                 // A connection matches the remote terminal on either end, so connections in both
                 // directions are removed.
-                return connection.TerminalA.Equals(this.remoteTdmTerminal) || connection.TerminalB.Equals(this.remoteTdmTerminal);
+                return connection.FromTerminal.Equals(this.remoteTdmTerminal) || connection.ToTerminal.Equals(this.remoteTdmTerminal);
             }
         }
     }

@@ -134,5 +134,16 @@ namespace PRIRORA.MeterSlotsLib
     STSignalPresentation = 25,
     UniversalGainReduction = 26,
     AmplitudeRatiodB = 27,
+
+    /// <summary>
+    /// the VU scale, -20 to +3 VU about the target: the loudness history graph's and its marker scale's default (066)
+    /// </summary>
+    VU_20_A = 28,
+
+    /// <summary>
+    /// the +18 loudness scale on absolute LUFS, for the EBU R128 target of -23 LUFS: the loudness history scale's
+    /// default (066)
+    /// </summary>
+    LUFS = 29,
   }
 }

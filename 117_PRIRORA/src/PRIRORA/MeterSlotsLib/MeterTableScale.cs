@@ -97,6 +97,22 @@ namespace PRIRORA.MeterSlotsLib
         {
             -42, -36, -30, -24, -18, -12, -6, 0
         };
+
+        /// <summary>
+        /// The VU meter's scale marks, in VU (dB about the reference).
+        /// </summary>
+        private static readonly double[] VuX = { -20, -10, -7, -5, -3, -2, -1, 0, 1, 2, 3 };
+
+        /// <summary>
+        /// The EBU R128 programme loudness target, in LUFS.
+        /// </summary>
+        private const double EbuR128TargetLufs = -23;
+
+        /// <summary>
+        /// The +18 loudness scale (LoudnessPlus18's labels, in LU about the target) moved onto absolute LUFS for the
+        /// EBU R128 target: -61 to -5 LUFS.
+        /// </summary>
+        private static readonly double[] LufsX = Array.ConvertAll(DirectiveOnex, lu => lu + EbuR128TargetLufs);
         #endregion
 
 
@@ -345,6 +361,10 @@ namespace PRIRORA.MeterSlotsLib
                     return PrimarySourceExpanderDuckLevelx;
                 case MeterDisplayType.PrimarySourceExpanderGainReduction:
                     return PrimarySourceExpanderGrx;
+                case MeterDisplayType.VU_20_A:
+                    return VuX;
+                case MeterDisplayType.LUFS:
+                    return LufsX;
                 default:
                     return null;
             }

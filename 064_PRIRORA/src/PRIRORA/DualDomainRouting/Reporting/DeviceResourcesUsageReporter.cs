@@ -89,15 +89,15 @@ namespace PRIRORA.DualDomainRouting.Reporting
             if (streamingNode == null)
                 Usage = new ResourcesUsage(GenerateZeroBandwidthUsage());
             else
-                Usage = new ResourcesUsage(streamingNode.GetBandwidthUsage(DanteCommunicationsProtocol.Instance));
+                Usage = new ResourcesUsage(streamingNode.GetBandwidthUsages(DanteCommunicationsProtocol.Instance));
         }
 
         private Dictionary<SignalFlows, BandwidthUsage> GenerateZeroBandwidthUsage()
         {
             return new Dictionary<SignalFlows, BandwidthUsage>()
                    {
-                       {SignalFlows.Source, new BandwidthUsage(0, MaximumBandwidth)}, 
-                       {SignalFlows.Destination, new BandwidthUsage(0, MaximumBandwidth)}
+                       {SignalFlows.Tx, new BandwidthUsage(0, MaximumBandwidth)}, 
+                       {SignalFlows.Rx, new BandwidthUsage(0, MaximumBandwidth)}
                    };
         }
 

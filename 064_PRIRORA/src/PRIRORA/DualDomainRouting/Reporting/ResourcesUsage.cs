@@ -7,15 +7,15 @@ using PRIRORA.UtilsLib;
 namespace PRIRORA.DualDomainRouting.Reporting
 {
     /// <summary>
-    /// Bandwidth usage for each signal direction. Every instance holds exactly the TdmToDante and
-    /// DanteToTdm keys, which Equals and the printers rely on.
+    /// Bandwidth usage for each signal direction. Every instance holds exactly the Tx (TDM to Dante)
+    /// and Rx (Dante to TDM) keys, which Equals and the printers rely on.
     /// </summary>
     public sealed class ResourcesUsage : IEquatable<ResourcesUsage>
     {
         private static readonly HashSet<SignalFlows> directions = new HashSet<SignalFlows>
         {
-            SignalFlows.TdmToDante,
-            SignalFlows.DanteToTdm
+            SignalFlows.Tx,
+            SignalFlows.Rx
         };
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace PRIRORA.DualDomainRouting.Reporting
 
         /// <summary>
         /// Copies the input and fills any missing direction with its default. For example, a map
-        /// holding only TdmToDante gets DanteToTdm set to default, so both keys are always present.
+        /// holding only Tx gets Rx set to default, so both keys are always present.
         /// </summary>
         internal ResourcesUsage(Dictionary<SignalFlows, BandwidthUsage> bandwidthUsageByDirection)
         {
@@ -71,12 +71,12 @@ namespace PRIRORA.DualDomainRouting.Reporting
         {
             PriroraAssert.Assert(resourcesUsages != null, "resourcesUsages is null");
             // Groups the entries from all inputs by direction and combines each group with
-            // ResolveTreeNode. An empty input gives an empty map, which the constructor fills with
+            // GetTotalBandwidthUsage. An empty input gives an empty map, which the constructor fills with
             // defaults.
             return new ResourcesUsage(
                 resourcesUsages.SelectMany(resourcesUsage => resourcesUsage.BandwidthUsageByDanteDirection)
                     .GroupBy(kvp => kvp.Key).ToDictionary(group => group.Key,
-                        group => group.Select(kvp => kvp.Value).ResolveTreeNode()));
+                        group => group.Select(kvp => kvp.Value).GetTotalBandwidthUsage()));
         }
 
         public bool Equals(ResourcesUsage other)

@@ -1,4 +1,4 @@
-using PRIRORA.Effects.ViewModels.MainScreen.FX.EQ;
+using PRIRORA.Effects.ViewModels.EQ;
 using System.Windows.Controls;
 
 namespace PRIRORA.Effects.Controls.Broadcast.MainScreen.FX.EQ

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using PRIRORA.Effects.Common;
+using PRIRORA.Effects.ViewModels.Common;
 using PRIRORA.Effects.ViewModels;
 
 namespace PRIRORA.Effects.Controls.Broadcast.MainScreen.FX.Tools

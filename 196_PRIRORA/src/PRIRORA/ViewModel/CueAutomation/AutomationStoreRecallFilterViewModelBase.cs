@@ -130,7 +130,13 @@ namespace PRIRORA.ViewModel.CueAutomation
                 /// <summary>
                 /// This cell shows that the edit is turned off.
                 /// </summary>
-                EditOff
+                EditOff,
+
+                /// <summary>
+                /// No status shown: 014's StoreRecallFilterCellView shows it until its binding to the cell's store or
+                /// recall status takes over. No cell is given it.
+                /// </summary>
+                Off
             }
             #endregion
 
