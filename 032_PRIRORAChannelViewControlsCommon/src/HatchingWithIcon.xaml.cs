@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using JetBrains.Annotations;
 using PRIRORA.ChannelView.ViewModels.Common;
-using PRIRORA.Enums.Generated;
 
 namespace PRIRORA.ChannelView.Controls.Common
 {

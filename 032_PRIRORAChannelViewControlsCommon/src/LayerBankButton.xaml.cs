@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using ChannelView.Controls.Common;
 using JetBrains.Annotations;
 using PRIRORA.ChannelView.ViewModels.Common;
-using PRIRORA.Enums.Generated;
 
 namespace PRIRORA.ChannelView.Controls.Common
 {

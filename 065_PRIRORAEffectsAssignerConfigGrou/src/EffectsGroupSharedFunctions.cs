@@ -42,7 +42,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 		private void BuildReverbSelectionFunctions() {
 			// All five reverb types share the same two pages. Their page group names come from the
 			// hall page names, so index 0 is Verb and index 1 is ER for every type.
-			foreach (EffectsRackType rackType in new EffectsRackType[5] { EffectsRackType.ReverbHall, EffectsRackType.ReverbPlate, EffectsRackType.ReverbRoom, EffectsRackType.ReverbChamber, EffectsRackType.ReverbAmbience }) {
+			foreach (EffectsRackType rackType in new EffectsRackType[5] { EffectsRackType.BuiltInHallReverbOriginal, EffectsRackType.BuiltInPlateReverb, EffectsRackType.ReverbRoom, EffectsRackType.ReverbChamber, EffectsRackType.ReverbAmbience }) {
 				foreach (FunctionGroupSpecifier gId in GroupBuilder.GetFunctionGroupSpecifiers(AssignerRegularity.Layer4)) {
 					new RadioGroupSelectionFunctions(gId.Regularity, gId.Regular, gId.Index, new string[2] { "FXBayFPSection." + rackType.ToString(), 
 					                                                                                        EffectsParamsGroups.GetFunctionGroupName(rackType)}, 
@@ -60,10 +60,10 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 		}
 
 		private void BuildMultiTapDelaySelectionFunctions() {
-			foreach (EffectsRackType rackType in new EffectsRackType[3] { EffectsRackType.StageFx, EffectsRackType.MultiTapDelay, EffectsRackType.Delay5Tap }) {
-				// The tap count chosen here sets the number of tap buttons: 4 for MultiTapDelay, 6
-				// for StageFx, and 2 for any other type in the list.
-				int tapCount = (rackType == EffectsRackType.MultiTapDelay) ? 4 : ((rackType == EffectsRackType.StageFx) ? 6 : 2);
+			foreach (EffectsRackType rackType in new EffectsRackType[3] { EffectsRackType.SixTapMultiTapDelay, EffectsRackType.FourTapMultiTapDelay, EffectsRackType.TwoTapMultiTapDelay }) {
+				// The tap count chosen here sets the number of tap buttons: 4 for FourTapMultiTapDelay, 6
+				// for SixTapMultiTapDelay, and 2 for any other type in the list.
+				int tapCount = (rackType == EffectsRackType.FourTapMultiTapDelay) ? 4 : ((rackType == EffectsRackType.SixTapMultiTapDelay) ? 6 : 2);
 				foreach (FunctionGroupSpecifier gId in GroupBuilder.GetFunctionGroupSpecifiers(AssignerRegularity.Layer4)) {
 					var tapDetails = new RadioGroupSelectionFunctions.FunctionDetails[tapCount];
 					// Taps are numbered from 1 in names and legends but stored from index 0, so
@@ -183,10 +183,10 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 				// The three bands map in order Low, Mid, High to page names 0 to 2. Each button
 				// drives the per-band panel, the front-panel page and the page selection group, in
 				// the same order as the three levels on this line.
-				new RadioGroupSelectionFunctions(gId.Regularity, gId.Regular, gId.Index, new string[3] { "FxMultiBandCompFunctions.Panel", "FXBayFPSection.MultiBandComp", EffectsParamsGroups.GetFunctionGroupName(EffectsRackType.MultiBandComp)}, new string[3] { "PerBandPanel", "MBCompPage", "Level1"}, new FunctionGroupSpecifier[] { gId }, new RadioGroupSelectionFunctions.FunctionDetails[3] {
-					new RadioGroupSelectionFunctions.FunctionDetails("SelectMultiBandCompBand1", new string[1] { "Low" }, new string[3] { "FxMultiBandCompFunctions.PerBandPanel.1", "FXBayFPPage.MultiBandComp.1", EffectsParamsGroups.GetPageSelectionFunctionGroupName(EffectsRackType.MultiBandComp, EffectsGroups.MultiBandCompPageNames[0])}),
-					new RadioGroupSelectionFunctions.FunctionDetails("SelectMultiBandCompBand2", new string[1] { "Mid" }, new string[3] { "FxMultiBandCompFunctions.PerBandPanel.2", "FXBayFPPage.MultiBandComp.2", EffectsParamsGroups.GetPageSelectionFunctionGroupName(EffectsRackType.MultiBandComp, EffectsGroups.MultiBandCompPageNames[1])}),
-					new RadioGroupSelectionFunctions.FunctionDetails("SelectMultiBandCompBand3", new string[1] { "High" }, new string[3] { "FxMultiBandCompFunctions.PerBandPanel.3", "FXBayFPPage.MultiBandComp.3", EffectsParamsGroups.GetPageSelectionFunctionGroupName(EffectsRackType.MultiBandComp, EffectsGroups.MultiBandCompPageNames[2])})
+				new RadioGroupSelectionFunctions(gId.Regularity, gId.Regular, gId.Index, new string[3] { "FxMultiBandCompFunctions.Panel", "FXBayFPSection.MultiBandComp", EffectsParamsGroups.GetFunctionGroupName(EffectsRackType.MultiBandCompressor)}, new string[3] { "PerBandPanel", "MBCompPage", "Level1"}, new FunctionGroupSpecifier[] { gId }, new RadioGroupSelectionFunctions.FunctionDetails[3] {
+					new RadioGroupSelectionFunctions.FunctionDetails("SelectMultiBandCompBand1", new string[1] { "Low" }, new string[3] { "FxMultiBandCompFunctions.PerBandPanel.1", "FXBayFPPage.MultiBandComp.1", EffectsParamsGroups.GetPageSelectionFunctionGroupName(EffectsRackType.MultiBandCompressor, EffectsGroups.MultiBandCompPageNames[0])}),
+					new RadioGroupSelectionFunctions.FunctionDetails("SelectMultiBandCompBand2", new string[1] { "Mid" }, new string[3] { "FxMultiBandCompFunctions.PerBandPanel.2", "FXBayFPPage.MultiBandComp.2", EffectsParamsGroups.GetPageSelectionFunctionGroupName(EffectsRackType.MultiBandCompressor, EffectsGroups.MultiBandCompPageNames[1])}),
+					new RadioGroupSelectionFunctions.FunctionDetails("SelectMultiBandCompBand3", new string[1] { "High" }, new string[3] { "FxMultiBandCompFunctions.PerBandPanel.3", "FXBayFPPage.MultiBandComp.3", EffectsParamsGroups.GetPageSelectionFunctionGroupName(EffectsRackType.MultiBandCompressor, EffectsGroups.MultiBandCompPageNames[2])})
 				}, LedColourType.DynamicsBookmarkSelectUnvaryingColour);
 			}
 		}
@@ -219,7 +219,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 		private void BuildMatrixMixerSelectionFunctions() {
 			// The legend cache formats one-based input numbers into short, medium and long
 			// legends.
-			var inputLegends = new FormattedLegendCache("Ip{0}", "Input {0}", "Select Input {0}");
+			var inputLegends = new FormattedLegendCache(new[] { "Ip{0}", "Input {0}", "Select Input {0}" });
 			var muteSet = new string[] { "Mute", "Mutes" };
 			var selectionColour = LedColourType.MatrixMixerBookmarkSelectUnvaryingColour;
 
@@ -250,13 +250,13 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 					                                                                                                                 inputLegends.GetLegends(input + 1), 
 					                                                                                                                 (IReadOnlyList<NetworkFunctionId>)new NetworkFunctionId[2] {
 					                                                                                                                     new NetworkFunctionId(dataProvidersArray[input].Name, gId.Regularity, gId.Regular, gId.Index),
-					                                                                                                                     new NetworkFunctionId(makeVisibleFunctions[input].Id) },
+					                                                                                                                     new NetworkFunctionId(makeVisibleFunctions[input].Id, AssignerFunctionLocation.Internal) },
 					                                                                                                                 false, false, LedColourType.BookmarkSelectUnvaryingColour, false, null, new bool[2] { true, false })));
 					// The UsedSize control is shared by the disableable switch collection and the
 					// control group assigned below. Both take its name from the rack type and the
 					// group specifier.
 					var autoSizeControl = new EventAssignerControl(rackType.ToString() + ".UsedSize", gId.Regularity, gId.Regular, gId.Index);
-					new DisableableSwitchCollection(Enumerable.Select(relatedPageIndications, indication => new NetworkFunctionId(indication.Id)), autoSizeControl, null, ".Disableable");
+					new DisableableSwitchCollection(Enumerable.Select(relatedPageIndications, indication => new NetworkFunctionId(indication.Id, AssignerFunctionLocation.Internal)), autoSizeControl, null, ".Disableable");
 					// The control stays on the assigner hardware, while its function is fixed at
 					// Postfader 0,0 on the host, whatever gId is.
 					Singleton<GroupManager>.Instance.Assign(new ControlGroup(rackType.ToString() + ".UsedSize", gId.Regularity, gId.Regular, gId.Index, AssignerControlLocation.OnAssignerHardware).AddControl(autoSizeControl.Id),
@@ -290,7 +290,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
 					var fftOverlayIndications = new NetworkFunctionId[2] {
 						new NetworkFunctionId("Select" + typeName + "MainFFTOverlay", gId.Regularity, gId.Regular, 0),
-						new NetworkFunctionId(EffectsParamsGroups.MakeSimpleParamSelectionFunction(gId, rackType, typeName + "FFTOverlayOffset"))
+						new NetworkFunctionId(EffectsParamsGroups.MakeSimpleParamSelectionFunction(gId, rackType, typeName + "FFTOverlayOffset"), AssignerFunctionLocation.Internal)
 					};
 					// The FFT overlay switch combines the "MainFFTOverlay" supervisor entry above
 					// with the overlay offset parameter selection. Renaming either one breaks this
@@ -305,14 +305,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 					for (int i = 1; i <= bandCount; i += 1) {
 						if (i == 1 || i == bandCount)
 							new AndSwitchFunction("Select" + typeName + "FilterSection" + i.ToString(), AssignerRegularity.Layer4, gId.Regular, 0, new string[1] { "FilterSection " + i.ToString() }, (IReadOnlyList<NetworkFunctionId>)new NetworkFunctionId[2] {
-								new NetworkFunctionId(EffectsParamsGroups.MakeSimpleParamSelectionFunction(gId, rackType, typeName + "Freq", i)),
+								new NetworkFunctionId(EffectsParamsGroups.MakeSimpleParamSelectionFunction(gId, rackType, typeName + "Freq", i), AssignerFunctionLocation.Internal),
 								new NetworkFunctionId("Select" + typeName + "Band" + i.ToString(), AssignerRegularity.Layer4, gId.Regular, 0)
-							}, colour:LedColourType.EqBookmarkSelectUnvaryingColour);
+							}, baseColour:LedColourType.EqBookmarkSelectUnvaryingColour);
 						else
 							new AndSwitchFunction("Select" + typeName + "EqSection" + i.ToString(), AssignerRegularity.Layer4, gId.Regular, 0, new string[1] { "EqSection " + i.ToString() }, (IReadOnlyList<NetworkFunctionId>)new NetworkFunctionId[2] {
 								new NetworkFunctionId("Select" + typeName + "EQ" + i.ToString(), AssignerRegularity.Layer4, gId.Regular, 0),
 								new NetworkFunctionId("Select" + typeName + "Band" + i.ToString(), AssignerRegularity.Layer4, gId.Regular, 0)
-							}, colour:LedColourType.EqBookmarkSelectUnvaryingColour);
+							}, baseColour:LedColourType.EqBookmarkSelectUnvaryingColour);
 					}
 				}
 			}

@@ -8,7 +8,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
     public partial class EffectsGroups : GroupBuilder
     {
         /// <summary>
-        /// Builds the graphic EQ function group for the GraphicsEffect rack type. The name does not
+        /// Builds the graphic EQ function group for the Graphic rack type. The name does not
         /// describe what the method does.
         /// </summary>
         private FunctionGroup CopyCommand(FunctionGroupSpecifier captionSet)
@@ -16,7 +16,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // Builds the fixed head of the group: 12 entries covering EQ type, gain range, input
             // gain with its selection and legend functions, and three soft-switch EQ selectors.
             // Repeated names are kept as written, because every call adds a separate slot.
-            FunctionGroup group = new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxGraphicEQFunctions"), EffectsRackType.GraphicsEffect,"GraphicEQ.Visible")
+            FunctionGroup group = new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxGraphicEQFunctions"), EffectsRackType.Graphic,"GraphicEQ.Visible")
                 .AddFunction("GraphicEQTypeConstantQ", AssignerRegularity.Bargraph)
                 .AddFunction("GraphicEQTypeProportionalQ", AssignerRegularity.Bargraph)
                 .AddFunction("GraphicEQGainRange6dB", AssignerRegularity.Bargraph)
@@ -24,8 +24,8 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 .AddFunction("GraphicEQGainRange18dB", AssignerRegularity.Bargraph)
                 .AddFunction("GraphicEQInputGain", AssignerRegularity.Bargraph)
                 .AddFunction("GraphicEQInputGain", AssignerRegularity.Bargraph)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.GraphicsEffect, "GraphicEQInputGain", 0))
-                .AddFunction(CommonFunctionStore.GetLegendFunctionId("GraphicEQInputGain", AssignerRegularity.Bargraph, parseWaySuffix: false))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.Graphic, "GraphicEQInputGain", 0))
+                .AddFunction(CommonFunctionStore.GetLegendFunctionId("GraphicEQInputGain", AssignerRegularity.Bargraph, 0, 0, AssignerFunctionLocation.Internal, createFunctionIfMissing: false))
                 .AddFunction("SelectGraphicEQ1", default, default, default, AssignerFunctionLocation.SoftSwitch)
                 .AddFunction("SelectGraphicEQ2", default, default, default, AssignerFunctionLocation.SoftSwitch)
                 .AddFunction("SelectGraphicEQ3", default, default, default, AssignerFunctionLocation.SoftSwitch);
@@ -39,7 +39,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 group.AddFunction("GraphicEQGain", AssignerRegularity.Bargraph, 0, band)
                     .AddFunction("GraphicEQGain", AssignerRegularity.Bargraph, 0, band)
                     .AddFunction("GraphicEQFreqLabel", AssignerRegularity.Bargraph, 0, band)
-                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.GraphicsEffect, "GraphicEQGain", band))
+                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.Graphic, "GraphicEQGain", band))
                     .AddFunction("GraphicEQBandIsActive", AssignerRegularity.Bargraph, 0, band);
             }
             // The loop mutates the same group instance, so returning it gives the fully populated
@@ -86,15 +86,15 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         }
 
         /// <summary>
-        /// Builds the phase scope function list for the Jellyfish rack type. It holds 26 entries,
+        /// Builds the phase scope function list for the JellyfishPhaseScope rack type. It holds 26 entries,
         /// the same count as the control list built by FreeStream, and entry order lines up slot
         /// for slot with that list.
         /// </summary>
         private FunctionGroup SelectAspect(FunctionGroupSpecifier captionSet)
         {
             // The function group is keyed by the "JellyfishPhaseScope.Visible" flag and typed as a
-            // Jellyfish effect, so it applies only to that rack type.
-            return new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxJellyfishPhaseScopeFunctions"), EffectsRackType.Jellyfish, "JellyfishPhaseScope.Visible")
+            // JellyfishPhaseScope effect, so it applies only to that rack type.
+            return new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxJellyfishPhaseScopeFunctions"), EffectsRackType.JellyfishPhaseScope, "JellyfishPhaseScope.Visible")
                 .AddFunction("JellyfishPhaseScopeCorrelationMeter", AssignerRegularity.Bargraph)
                 .AddFunction("JellyfishPhaseScopeMeterType", AssignerRegularity.Bargraph)
                 .AddFunction("JellyfishPhaseScopePeakHoldTime", AssignerRegularity.Bargraph)

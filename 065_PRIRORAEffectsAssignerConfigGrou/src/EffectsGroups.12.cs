@@ -173,7 +173,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// visibility property is passed, as in the loudness meter group.
         /// </summary>
         FunctionGroup LoadConnection(CaptionSet captionSet) =>
-                new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxLtRtDecoder"), FxLtRtDecoder)
+                new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxLtRtDecoder"), LtRtDecoder)
                 .AddFunction("LtRtDecoderOutputMeter", Faders)
                 .AddFunction("LtRtDecoderInputLegLabels", Faders)
                 .AddFunction("LtRtDecoderFormatLegLabels", Faders)

@@ -99,9 +99,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders {
                 rackType.ToString() + ".RegReg", specifier.Regularity, specifier.Regular, 0,
                 new RegularityRegularValueEventArgs(specifier.Regularity, specifier.Regular), LedColourType.Black);
 
-            // Uses the class's timerCount. The green base colour marks the edit-names toggle.
+            // Uses the class's editPageNames as its legends. The green base colour marks the edit-names toggle.
             ToggleSwitchFunction editName = new ToggleSwitchFunction(rackType.ToString() + ".EditNames",
-                specifier.Regularity, specifier.Regular, specifier.Index, timerCount);
+                specifier.Regularity, specifier.Regular, specifier.Index, editPageNames);
             editName.SetBaseColour(LedColourType.Green);
 
             FunctionGroup grp = new EffectFunctionGroup(specifier.ToFunctionGroupId("Fx" + rackType.ToString()),

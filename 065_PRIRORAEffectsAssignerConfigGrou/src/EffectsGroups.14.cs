@@ -90,7 +90,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 		{
 			// The root group carries the visibility condition; the child groups added below do not
 			// pass one.
-			var root = new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxMultiBandCompFunctions"), EffectsRackType.Comp2, "MultiBandComp.Visible")
+			var root = new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxMultiBandCompFunctions"), EffectsRackType.MultiBandCompressor, "MultiBandComp.Visible")
 				.AddFunction("MultiBandCompUseExternalKey", AssignerRegularity.FunctionId, 0, 0)
 				.AddFunction("MultiBandCompScSolo", AssignerRegularity.FunctionId, 0, 0)
 				.AddFunction("MultiBandCompSoloSource.PreFilter", AssignerRegularity.FunctionId, 0, 0)
@@ -106,19 +106,19 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 					captionSet.Regularity, captionSet.Regular, captionSet.Index, AssignerFunctionLocation.Local);
 
 				var group2 = new EffectFunctionGroup(captionSet.ToFunctionGroupId($"MultiBandCompFunctions.Button.{buttonIdx}"),
-					EffectsRackType.Comp2);
+					EffectsRackType.MultiBandCompressor);
 
 				// The reset function targets the band by its zero-based index, so button 1 resets
 				// index 0.
 				group2.AddFunction(selectBand)
 					.AddFunction("MultiBandCompResetBand", regularity: AssignerRegularity.FunctionId, regular: 0,
-						index: buttonIdx - 1, where: AssignerFunctionLocation.Function)
+						index: buttonIdx - 1, location: AssignerFunctionLocation.Function)
 					.AddFunction(selectBand);
 
 				root.AddFunctionGroup(group2);
 			}
 
-			var group10 = new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxMultiBandCompFunctions.Panel"), EffectsRackType.Comp2);
+			var group10 = new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxMultiBandCompFunctions.Panel"), EffectsRackType.MultiBandCompressor);
 			root.AddFunctionGroup(group10);
 
 			// One meter function per band, indices 0 to 2, in the same low, mid, high order as the
@@ -136,8 +136,8 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
 			// LowFreq and HighFreq use function index 0 on every page, so all three band pages
 			// drive the same crossover parameter instead of a per-band copy.
-			var lowFreqSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.Comp2, "MultiBandCompLowFreq", pagesParams0);
-			var highFreqSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.Comp2, "MultiBandCompHighFreq", pagesParams0);
+			var lowFreqSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.MultiBandCompressor, "MultiBandCompLowFreq", pagesParams0);
+			var highFreqSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.MultiBandCompressor, "MultiBandCompHighFreq", pagesParams0);
 
 			var pagesParams1 = new[]
 			{
@@ -148,17 +148,17 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
 			// These parameters use the page position as the function index, so page 0, 1 and 2
 			// select the low, mid and high band instances respectively.
-			var thresholdSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.Comp2, "MultiBandCompThreshold", pagesParams1);
-			var ratioSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.Comp2, "MultiBandCompRatio", pagesParams1);
-			var attackSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.Comp2, "MultiBandCompAttack", pagesParams1);
-			var releaseSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.Comp2, "MultiBandCompRelease", pagesParams1);
-			var kneeSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.Comp2, "MultiBandCompKnee", pagesParams1);
-			var maxGrSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.Comp2, "MultiBandCompMaxGR", pagesParams1);
-			var makeUpGainSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.Comp2, "MultiBandCompMakeUp", pagesParams1);
+			var thresholdSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.MultiBandCompressor, "MultiBandCompThreshold", pagesParams1);
+			var ratioSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.MultiBandCompressor, "MultiBandCompRatio", pagesParams1);
+			var attackSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.MultiBandCompressor, "MultiBandCompAttack", pagesParams1);
+			var releaseSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.MultiBandCompressor, "MultiBandCompRelease", pagesParams1);
+			var kneeSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.MultiBandCompressor, "MultiBandCompKnee", pagesParams1);
+			var maxGrSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.MultiBandCompressor, "MultiBandCompMaxGR", pagesParams1);
+			var makeUpGainSelect = EffectsParamsGroups.MakePagedParamSelectionFunction(captionSet, EffectsRackType.MultiBandCompressor, "MultiBandCompMakeUp", pagesParams1);
 
 			for (var bandIdx = 1; bandIdx <= 3; bandIdx++)
 			{
-				var group1 = new EffectFunctionGroup(captionSet.ToFunctionGroupId($"FxMultiBandCompFunctions.PerBandPanel.{bandIdx}"), EffectsRackType.Comp2);
+				var group1 = new EffectFunctionGroup(captionSet.ToFunctionGroupId($"FxMultiBandCompFunctions.PerBandPanel.{bandIdx}"), EffectsRackType.MultiBandCompressor);
 				// Only the first band group is attached to the panel under the "PerBandPanel"
 				// name; groups for bands 2 and 3 are built here but never added to the tree.
 				if(bandIdx == 1)
@@ -214,15 +214,15 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 			int numTaps = 0;
 			switch (generatorID)
 			{
-				case EffectsRackType.MultiDelay:
+				case EffectsRackType.SixTapMultiTapDelay:
 					numTaps = 6;
 					break;
 
-				case EffectsRackType.MultiDelay4:
+				case EffectsRackType.FourTapMultiTapDelay:
 					numTaps = 4;
 					break;
 
-				case EffectsRackType.MultiDelay2:
+				case EffectsRackType.TwoTapMultiTapDelay:
 					numTaps = 2;
 					break;
 

@@ -1,9 +1,7 @@
 using PRIRORA.AssignerGroups;
 using PRIRORA.GraphicsAssignerLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.ViewModelLib;
-using static PRIRORA.AssignerGroups.EffectsParamsGroups;
-using static PRIRORA.Effects.AssignerConfig.GroupBuilders.HelperMethods;
+using static PRIRORA.Effects.AssignerConfig.GroupBuilders.EffectsParamsGroups;
 
 namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 {
@@ -127,13 +125,13 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// onto.
         /// </summary>
         FunctionGroup PrintCommand(FunctionGroupSpecifier specifier) =>
-            new EffectFunctionGroup(specifier.ToFunctionGroupId("FxMonoDownMixer"), EffectsRackType.MonoDownMixer, "MonoDownMixer.Visible")
-                .AddFunction("DownMixerMonoFrontTrim", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MonoDownMixer, "DownMixerMonoFrontTrim", 0))
-                .AddFunction("DownMixerMonoCentreTrim", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MonoDownMixer, "DownMixerMonoCentreTrim", 0))
-                .AddFunction("DownMixerMonoSurroundTrim", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MonoDownMixer, "DownMixerMonoSurroundTrim", 0))
-                .AddFunction("DownMixerMonoOutputLevel", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MonoDownMixer, "DownMixerMonoOutputLevel", 0))
+            new EffectFunctionGroup(specifier.ToFunctionGroupId("FxMonoDownMixer"), EffectsRackType.DownMixer1, "MonoDownMixer.Visible")
+                .AddFunction("DownMixerMonoFrontTrim", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DownMixer1, "DownMixerMonoFrontTrim", 0))
+                .AddFunction("DownMixerMonoCentreTrim", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DownMixer1, "DownMixerMonoCentreTrim", 0))
+                .AddFunction("DownMixerMonoSurroundTrim", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DownMixer1, "DownMixerMonoSurroundTrim", 0))
+                .AddFunction("DownMixerMonoOutputLevel", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DownMixer1, "DownMixerMonoOutputLevel", 0))
                 .AddFunction("DownMixerMonoMeter", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput)
-                .AddFunction("DownMixerMonoTalkbackDim", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MonoDownMixer, "DownMixerMonoTalkbackDim", 0))
+                .AddFunction("DownMixerMonoTalkbackDim", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput).AddFunction(MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DownMixer1, "DownMixerMonoTalkbackDim", 0))
                 .AddFunction("DownMixerMonoTalkbackEnable", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput)
                 .AddFunction("DownMixerMonoToneEnable", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput)
                 .AddFunction("DownMixerMonoDefaultFolddown", AssignerRegularity.Display, 0, 0, AssignerFunctionLocation.ObjectOutput)

@@ -1,11 +1,5 @@
 using PRIRORA.AssignerGroups;
-using PRIRORA.NetworkObjects;
-using PRIRORA.NetworkEvents;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Assigner;
-using static PRIRORA.Utils.Helpers;
-using Assigner.AssignerConfig.GroupBuilders;
-using static PRIRORA.Utils.ListOps;
 
 namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 {

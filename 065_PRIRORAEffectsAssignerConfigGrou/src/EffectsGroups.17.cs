@@ -12,9 +12,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders {
 		/// page range below needs at least one band.
 		/// </summary>
 		private FunctionGroup MakeParametricEqGroup(FunctionGroupSpecifier specifier, EffectsRackType rackType) {
-			var eqGroup = new EffectFunctionGroup(specifier.ToFunctionGroupId("Fx" + this.GetParametricEQTypeName(rackType)), rackType, "Fx" + this.GetParametricEQTypeName(rackType) + ".Visible");
-			string parametricEQTypeName = this.GetParametricEQTypeName(rackType);
-			int parametricEQNumBands = this.GetParametricEQNumBands(rackType);
+			var eqGroup = new EffectFunctionGroup(specifier.ToFunctionGroupId("Fx" + GetParametricEQTypeName(rackType)), rackType, "Fx" + GetParametricEQTypeName(rackType) + ".Visible");
+			string parametricEQTypeName = GetParametricEQTypeName(rackType);
+			int parametricEQNumBands = GetParametricEQNumBands(rackType);
 			// Picker groups are four slots wide: a type label plus three filter types. This blank
 			// group fills the picker row with four empty slots when no band is chosen.
 			var functionGroup = new FunctionGroup(specifier.ToFunctionGroupId("FilterPickerFunctions" + parametricEQTypeName + ".Blank"));
@@ -81,8 +81,8 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders {
 			eqGroup.AddFunctionGroup(functionGroup3, parametricEQTypeName + "bandParams");
 			// Pages cover bands 2 through the last band. With 6 bands, Range(2, 5) gives 2, 3, 4,
 			// 5 and 6. Enumerable.Range throws if the band count is below 1.
-			EffectsParamsGroups.PageDetails[] pages = (from band in Enumerable.Range(2, this.GetParametricEQNumBands(rackType) - 1)
-			select FormatPciture(band)).ToArray();
+			EffectsParamsGroups.PageDetails[] pages = (from band in Enumerable.Range(2, GetParametricEQNumBands(rackType) - 1)
+			select GroupFactories.Instance.CreatePageDetails(band)).ToArray();
 			// One paged selector per parameter is shared by all bands. Each band row below reuses
 			// the same function id.
 			var functionId = EffectsParamsGroups.MakePagedParamSelectionFunction(specifier, rackType, parametricEQTypeName + "Freq", pages, null, false);

@@ -9,7 +9,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 	/// AttachNode with HideTextFile, and IncreaseActivity with SortView. Their order and counts
 	/// match entry for entry.
 	/// </summary>
-	public class EffectsGroups : GroupBuilder
+	public partial class EffectsGroups : GroupBuilder
 	{
 		/// <summary>
 		/// Every control name is urlInitialized plus a fixed suffix, so the same caller prefix has

@@ -139,22 +139,22 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// </summary>
         private FunctionGroup MakeReverbGatedFunctionGroup(FunctionGroupSpecifier specifier)
         {
-            var functionGroup = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxReverbGatedFunctions"), EffectsRackType.ReverbGated, "ReverbGated.Visible");
+            var functionGroup = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxReverbGatedFunctions"), EffectsRackType.BuiltInGatedReverb, "ReverbGated.Visible");
             functionGroup
                 .AddFunction("ReverbGatedMix", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbGated, "ReverbGatedMix", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInGatedReverb, "ReverbGatedMix", 0))
                 .AddFunction("ReverbGatedVerbSize", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbGated, "ReverbGatedVerbSize", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInGatedReverb, "ReverbGatedVerbSize", 0))
                 .AddFunction("ReverbGatedVerbDiffusion", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbGated, "ReverbGatedVerbDiffusion", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInGatedReverb, "ReverbGatedVerbDiffusion", 0))
                 .AddFunction("ReverbGatedVerbColour", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbGated, "ReverbGatedVerbColour", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInGatedReverb, "ReverbGatedVerbColour", 0))
                 .AddFunction("ReverbGatedGateTime", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbGated, "ReverbGatedGateTime", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInGatedReverb, "ReverbGatedGateTime", 0))
                 .AddFunction("ReverbGatedGateReleaseTime", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbGated, "ReverbGatedGateReleaseTime", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInGatedReverb, "ReverbGatedGateReleaseTime", 0))
                 .AddFunction("ReverbGatedGateThreshold", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbGated, "ReverbGatedGateThreshold", 0));
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInGatedReverb, "ReverbGatedGateThreshold", 0));
 
             return functionGroup;
         }
@@ -192,24 +192,24 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         private FunctionGroup MakeReverbPlateFunctionGroup(FunctionGroupSpecifier specifier)
         {
 
-            var functionGroup = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxReverbPlateFunctions"), EffectsRackType.ReverbPlate, "ReverbPlate.Visible");
+            var functionGroup = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxReverbPlateFunctions"), EffectsRackType.BuiltInPlateReverb, "ReverbPlate.Visible");
             functionGroup
                 .AddFunction("ReverbPlateMix", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbPlate, "ReverbPlateMix", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInPlateReverb, "ReverbPlateMix", 0))
                 .AddFunction("ReverbPlateERVerbMix", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbPlate, "ReverbPlateERVerbMix", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInPlateReverb, "ReverbPlateERVerbMix", 0))
                 .AddFunction("ReverbPlateVerbSize", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbPlate, "ReverbPlateVerbSize", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInPlateReverb, "ReverbPlateVerbSize", 0))
                 .AddFunction("ReverbPlateVerbDecay", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbPlate, "ReverbPlateVerbDecay", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInPlateReverb, "ReverbPlateVerbDecay", 0))
                 .AddFunction("ReverbPlateVerbDiffusion", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbPlate, "ReverbPlateVerbDiffusion", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInPlateReverb, "ReverbPlateVerbDiffusion", 0))
                 .AddFunction("ReverbPlateVerbDampingLow", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbPlate, "ReverbPlateVerbDampingLow", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInPlateReverb, "ReverbPlateVerbDampingLow", 0))
                 .AddFunction("ReverbPlateVerbDampingHigh", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbPlate, "ReverbPlateVerbDampingHigh", 0))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInPlateReverb, "ReverbPlateVerbDampingHigh", 0))
                 .AddFunction("ReverbPlateVerbColour", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.BelowLcd)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ReverbPlate, "ReverbPlateVerbColour", 0));
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.BuiltInPlateReverb, "ReverbPlateVerbColour", 0));
             return functionGroup;
         }
     }

@@ -14,10 +14,10 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // The parent group holds one nested slot group per specifier. The arguments 1 and 0
             // are passed as given.
             var functionGroup0 = new FunctionGroup("FXSlotsFunctions", AssignerRegularity.Group, 1, 0);
-            // One child group is made per specifier from GetFunctionGroupSpecifiers(All). Each
+            // One child group is made per specifier from GetFunctionGroupSpecifiers(FxSlotNumber). Each
             // child's id comes from the specifier, so the slot, image and route-button groups are
             // kept apart for each regularity.
-            foreach (var fxFunctions in GetFunctionGroupSpecifiers(AssignerRegularity.All))
+            foreach (var fxFunctions in GetFunctionGroupSpecifiers(AssignerRegularity.FxSlotNumber))
             {
                 // The image, in, out and key groups are nested under the per-specifier slot group
                 // rather than under the parent. Each of them matches a child control group that
@@ -39,10 +39,10 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
         private void QuotePartition(AssignerControlLocation controlLocation)
         {
-            // Only the dialog scroller gets the effects slot routing group, which carries both the
+            // Only the effects settings window gets the effects slot routing group, which carries both the
             // slot content and the slave controls. Channel-view locations get the insert routing
             // group instead, which has slot content only.
-            if (controlLocation == AssignerControlLocation.DialogScroller)
+            if (controlLocation == AssignerControlLocation.EffectsSettingsWindow)
             {
                 new ControlGroup($"EffectsRackSlotRouting{controlLocation}", AssignerRegularity.Int, 1, 0, controlLocation)
                     .AddControl("EffetcsRackSlotRouting.RackSlotContent")
@@ -52,7 +52,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             {
                 // The id joins the location name to the prefix, so each channel-view location gets
                 // its own distinct group.
-                new ControlGroup("InsertRackSlotRouting" + controlLocation, AssignerRegularity.Int, 1, 0, location: controlLocation)
+                new ControlGroup("InsertRackSlotRouting" + controlLocation, AssignerRegularity.Int, 1, 0, defaultLocation: controlLocation)
                     .AddControl("Insert.RackSlotContent");
             }
             else
@@ -69,7 +69,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // A routing function group is built for each specifier, and there are two kinds.
             // Effects routing has content and EffectSlave, matching the scroller controls in
             // QuotePartition. Insert routing has content only, matching the channel-view controls.
-            foreach (var fxDialogs in GetFunctionGroupSpecifiers(AssignerRegularity.All))
+            foreach (var fxDialogs in GetFunctionGroupSpecifiers(AssignerRegularity.FxSlotNumber))
             {
                 new FunctionGroup(fxDialogs.ToFunctionGroupId("EffectsRackSlotRouting.Functions"))
                     .AddFunction("FXRackSlotContent", location: AssignerFunctionLocation.PageMenu)
@@ -118,8 +118,8 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 .AddControl(prefix + "SlaveRegularSet");
 
             // The per-rack-type groups are added after the common controls, so they always follow
-            // them inside the container, one per entry in pathToken, in the order pathToken gives.
-            foreach (var effectsRack in pathToken)
+            // them inside the container, one per entry in effectsRackTypes, in the order effectsRackTypes gives.
+            foreach (var effectsRack in effectsRackTypes)
             {
                 effectsContainer.AddControlGroup(SortPage(effectsRack, controlLocation));
             }
@@ -128,7 +128,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
         protected void BuildEffectsContainerFunctionGroups()
         {
-            foreach (var fxFunctions in GetFunctionGroupSpecifiers(AssignerRegularity.All))
+            foreach (var fxFunctions in GetFunctionGroupSpecifiers(AssignerRegularity.FxSlotNumber))
             {
                 // A function group is built for each specifier. Its id comes from that specifier,
                 // and its common functions go before the per-rack groups added in the loop below.
@@ -144,9 +144,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
               .AddFunction("EffectSlave");
 
                 // This mirrors the per-rack control groups in BuildEffectsContainerControlGroups:
-                // both loop over pathToken, so each rack type gets a function group for every
+                // both loop over effectsRackTypes, so each rack type gets a function group for every
                 // specifier as well as a control group.
-                foreach (var effectsRack in pathToken)
+                foreach (var effectsRack in effectsRackTypes)
                 {
                     functionGroup.AddFunctionGroup(DetachAspect(effectsRack, fxFunctions));
                 }
@@ -167,83 +167,83 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // identical layouts.
             switch (rackType)
             {
-                case EffectsRackType.DetachAction: return CheckWindow(name, containerPrefix, controlLocation);
-                case EffectsRackType.ResolveStore: return ResolveStore(name, containerPrefix, controlLocation);
-                case EffectsRackType.RebuildAction: return RebuildAction(name, containerPrefix, controlLocation);
-                case EffectsRackType.ConnectNetwork: return ConnectNetwork(name, containerPrefix, controlLocation);
-                case EffectsRackType.HideProcess: return HideProcess(name, containerPrefix, controlLocation);
-                case EffectsRackType.UnregisterActivator: return UnregisterActivator(name, containerPrefix, controlLocation);
-                case EffectsRackType.AllocateStore: return AllocateStore(name, containerPrefix, controlLocation);
-                case EffectsRackType.JoinFile:
-                case EffectsRackType.JoinIcon: return JoinIcon(name, containerPrefix, controlLocation);
-                case EffectsRackType.DetachRegistry: return DetachBookmark(name, containerPrefix, controlLocation);
-                case EffectsRackType.OrderEmulator: return BatchBuildConfig(name, containerPrefix, controlLocation);
-                case EffectsRackType.DeployActivity:
-                case EffectsRackType.DeployCondition:
-                case EffectsRackType.DeployFilter: return ToggleDeployment(name, containerPrefix, controlLocation, rackType);
-                case EffectsRackType.HideIcon: return HideIcon(name, containerPrefix, controlLocation);
-                case EffectsRackType.FreeActivity: return FreeActivity(name, containerPrefix, controlLocation);
-                case EffectsRackType.UnregisterOutline: return UnregisterOutline(name, containerPrefix, controlLocation);
-                case EffectsRackType.DisableDevice: return DisableDevice(name, containerPrefix, controlLocation);
-                case EffectsRackType.JoinProcess: return JoinFile(name, containerPrefix, controlLocation);
-                case EffectsRackType.CleanLine: return CleanLine(name, containerPrefix, controlLocation);
-                case EffectsRackType.SearchDomain: return SearchDomain(name, containerPrefix, controlLocation);
-                case EffectsRackType.JoinEmulator: return JoinEmulator(name, containerPrefix, controlLocation);
-                case EffectsRackType.PrintImage: return PrintImage(name, containerPrefix, controlLocation);
-                case EffectsRackType.SplitPage:
-                case EffectsRackType.SplitPad:
-                case EffectsRackType.SplitBoard: return SplitPage(name, containerPrefix, rackType, controlLocation);
-                case EffectsRackType.SaveActivator: return SaveActivator(name, containerPrefix, controlLocation);
-                case EffectsRackType.PublishFunction: return PublishFunction(name, containerPrefix, controlLocation);
-                case EffectsRackType.DetachConfig: return DetachConfig(name, containerPrefix, controlLocation);
-                case EffectsRackType.JoinActivity: return JoinProcess(name, containerPrefix, controlLocation);
-                case EffectsRackType.SplitMenu: return SplitMenu(name, containerPrefix, controlLocation);
-                case EffectsRackType.CleanBookmark: return CleanBookmark(name, containerPrefix, controlLocation);
-                case EffectsRackType.ClearTextFile: return ClearTextFile(name, containerPrefix, controlLocation);
-                case EffectsRackType.SelectProject: return DetachRegistry(name, containerPrefix, controlLocation);
-                case EffectsRackType.FreeStream: return FreeStream(name, containerPrefix, controlLocation);
-                case EffectsRackType.FormatDrive: return FormatDrive(name, containerPrefix, controlLocation);
-                case EffectsRackType.ExtractIcon: return ExtractIcon(name, containerPrefix, controlLocation);
-                case EffectsRackType.DisconnectProcess: return DisconnectProcess(name, containerPrefix, controlLocation);
-                case EffectsRackType.FindDatabase: return FindDatabase(name, containerPrefix, controlLocation);
-                case EffectsRackType.OpenForm: return OpenForm(name, containerPrefix, controlLocation);
-                case EffectsRackType.JoinBuilder:
-                case EffectsRackType.JoinNetlist: return JoinBuilder(name, containerPrefix, controlLocation, rackType);
-                case EffectsRackType.EnablePalette:
-                case EffectsRackType.EnableIcon:
-                case EffectsRackType.EnableTreeNode: return EnableTreeNode(name, containerPrefix, rackType, controlLocation);
-                case EffectsRackType.SplitBitmap: return SplitBitmap(name, containerPrefix, controlLocation);
-                case EffectsRackType.ExitView: return ExitView(name, containerPrefix, controlLocation);
-                case EffectsRackType.MergeContainer:
-                case EffectsRackType.DeployConversion:
-                case EffectsRackType.DeployConnection: return DeployCondition(name, containerPrefix, rackType, controlLocation);
-                case EffectsRackType.FreeQueue:
-                case EffectsRackType.DetachProperty: return FreeQueue(name, containerPrefix, rackType, controlLocation);
-                case EffectsRackType.AllocateAspect: return AllocateAspect(name, containerPrefix, controlLocation);
-                case EffectsRackType.AttachStub: return AttachStub(name, containerPrefix, controlLocation);
-                case EffectsRackType.AttachNode: return AttachNode(name, containerPrefix, controlLocation);
-                case EffectsRackType.IncreaseActivity: return IncreaseActivity(name, containerPrefix, controlLocation);
-                case EffectsRackType.CheckPoint: return DetachAction(name, containerPrefix, controlLocation);
-                case EffectsRackType.FindDirectory: return FindDirectory(name, containerPrefix, controlLocation);
-                case EffectsRackType.RemoveFile: return RemoveFile(name, containerPrefix, controlLocation);
-                case EffectsRackType.DisplayEffect:
-                case EffectsRackType.DevelopSink:
-                case EffectsRackType.UpdateOutline:
-                case EffectsRackType.UpdateSetup:
-                case EffectsRackType.ClearServer: return DeployConnection(name, containerPrefix, controlLocation);
-                case EffectsRackType.UncheckAssembly: return UncheckAssembly(name, containerPrefix, controlLocation);
-                case EffectsRackType.GenerateDevice:
-                case EffectsRackType.GenerateSafety: return GenerateDevice(name, containerPrefix, controlLocation);
-                case EffectsRackType.RebuildAssistant: return RebuildAssistant(name, containerPrefix, controlLocation);
-                case EffectsRackType.TestState: return SelectProject(name, containerPrefix, controlLocation);
-                case EffectsRackType.RenameFolder: return NavigateDrive(name, containerPrefix, controlLocation);
-                case EffectsRackType.SplitTree: return ChangeConfig(name, containerPrefix, controlLocation);
-                case EffectsRackType.FilterButton: return CopyEmulator(name, containerPrefix, controlLocation);
-                case EffectsRackType.SortAttachment: return TestSymbol(name, containerPrefix, controlLocation);
-                case EffectsRackType.OrderCommission: return OrderEmulator(name, containerPrefix, controlLocation);
-                case EffectsRackType.ApplyFillet: return DeployActivator(name, containerPrefix, controlLocation);
-                case EffectsRackType.CopyEditor: return CopyEditor(name, containerPrefix, controlLocation);
-                case EffectsRackType.IncreaseToolbar: return IncreaseToolbar(name, containerPrefix, controlLocation);
+                case EffectsRackType.AllPass: return CheckWindow(name, containerPrefix, controlLocation);
+                case EffectsRackType.AmbisonicsDecoder: return ResolveStore(name, containerPrefix, controlLocation);
+                case EffectsRackType.AmbisonicsDecoderNew: return RebuildAction(name, containerPrefix, controlLocation);
+                case EffectsRackType.AmbisonicsEncoder: return ConnectNetwork(name, containerPrefix, controlLocation);
+                case EffectsRackType.AmbisonicsTranscoder: return CreateAmbisonicsTranscoderControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.AmpCabinet: return CreateAmpCabControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.AutoBpm: return CreateAutoBpmControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.LongBasicDelay:
+                case EffectsRackType.ShortBasicDelay: return CreateValueControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.BassAmp: return CreateDriveToneControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.BbcPpm: return BatchBuildConfig(name, containerPrefix, controlLocation);
+                case EffectsRackType.BinauralRendererLarge:
+                case EffectsRackType.BinauralRendererMedium:
+                case EffectsRackType.BinauralRendererSmall: return ToggleDeployment(name, containerPrefix, controlLocation, rackType);
+                case EffectsRackType.BlitsGenerator: return HideIcon(name, containerPrefix, controlLocation);
+                case EffectsRackType.BusComp: return FreeActivity(name, containerPrefix, controlLocation);
+                case EffectsRackType.BandSplitChorus: return UnregisterOutline(name, containerPrefix, controlLocation);
+                case EffectsRackType.GuitarChorus: return DisableDevice(name, containerPrefix, controlLocation);
+                case EffectsRackType.StereoChorus: return JoinFile(name, containerPrefix, controlLocation);
+                case EffectsRackType.VocalChorus: return CreateChorusStereoControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.DeEsser: return CreateDeEsserControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.DeNoiser: return CreateDeNoiserControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.DrawEq: return CreateDrawEqControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.DynamicEqFourBand:
+                case EffectsRackType.DynamicEqOneBand:
+                case EffectsRackType.DynamicEqTwoBand: return SplitPage(name, containerPrefix, rackType, controlLocation);
+                case EffectsRackType.Enhancer: return SaveActivator(name, containerPrefix, controlLocation);
+                case EffectsRackType.FFTAnalyser: return PublishFunction(name, containerPrefix, controlLocation);
+                case EffectsRackType.BandSplitFlanger: return DetachConfig(name, containerPrefix, controlLocation);
+                case EffectsRackType.ClassicFlanger: return JoinProcess(name, containerPrefix, controlLocation);
+                case EffectsRackType.EnvelopeFlanger: return SplitMenu(name, containerPrefix, controlLocation);
+                case EffectsRackType.PanningFlanger: return CleanBookmark(name, containerPrefix, controlLocation);
+                case EffectsRackType.FunctionGeneratorPlus: return ClearTextFile(name, containerPrefix, controlLocation);
+                case EffectsRackType.Graphic: return DetachRegistry(name, containerPrefix, controlLocation);
+                case EffectsRackType.JellyfishPhaseScope: return FreeStream(name, containerPrefix, controlLocation);
+                case EffectsRackType.LissajousPhaseScope: return FormatDrive(name, containerPrefix, controlLocation);
+                case EffectsRackType.ListenMicComp: return ExtractIcon(name, containerPrefix, controlLocation);
+                case EffectsRackType.LoudnessMeter: return DisconnectProcess(name, containerPrefix, controlLocation);
+                case EffectsRackType.LtRtDecoder: return FindDatabase(name, containerPrefix, controlLocation);
+                case EffectsRackType.LtRtDownMixer: return OpenForm(name, containerPrefix, controlLocation);
+                case EffectsRackType.MatrixMixerL:
+                case EffectsRackType.MatrixMixerS: return JoinBuilder(name, containerPrefix, controlLocation, rackType);
+                case EffectsRackType.MEq16:
+                case EffectsRackType.MEq24:
+                case EffectsRackType.MEq8: return EnableTreeNode(name, containerPrefix, rackType, controlLocation);
+                case EffectsRackType.DownMixer1: return SplitBitmap(name, containerPrefix, controlLocation);
+                case EffectsRackType.MultiBandCompressor: return ExitView(name, containerPrefix, controlLocation);
+                case EffectsRackType.TwoTapMultiTapDelay:
+                case EffectsRackType.FourTapMultiTapDelay:
+                case EffectsRackType.SixTapMultiTapDelay: return DeployCondition(name, containerPrefix, rackType, controlLocation);
+                case EffectsRackType.Parametric6Eq:
+                case EffectsRackType.Parametric10Eq: return FreeQueue(name, containerPrefix, rackType, controlLocation);
+                case EffectsRackType.PhaserClassic: return MakePhaserClassicControlGroup(name, containerPrefix, controlLocation);
+                case EffectsRackType.PingPongDelay: return AttachStub(name, containerPrefix, controlLocation);
+                case EffectsRackType.PitchShifter: return AttachNode(name, containerPrefix, controlLocation);
+                case EffectsRackType.RackGate: return IncreaseActivity(name, containerPrefix, controlLocation);
+                case EffectsRackType.Reverb: return BuildEarlyReflectionControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.DegenVerb: return BuildReverbDegenControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.BuiltInGatedReverb: return MakeReverbGatedControlGroup(name, containerPrefix, controlLocation);
+                case EffectsRackType.BuiltInHallReverbAmbient:
+                case EffectsRackType.BuiltInHallReverbCathedral:
+                case EffectsRackType.BuiltInHallReverbRecordingRoom:
+                case EffectsRackType.BuiltInHallReverbStadium:
+                case EffectsRackType.BuiltInHallReverbTight: return BuildEarlyReflectionReverbControls(name, containerPrefix, controlLocation);
+                case EffectsRackType.BuiltInPlateReverb: return MakeReverbPlateControlGroup(name, containerPrefix, controlLocation);
+                case EffectsRackType.SimpleLongDelay:
+                case EffectsRackType.SimpleShortDelay: return GenerateDevice(name, containerPrefix, controlLocation);
+                case EffectsRackType.SignalDetector: return RebuildAssistant(name, containerPrefix, controlLocation);
+                case EffectsRackType.SplMeter: return MakeSplMeterControlGroup(name, containerPrefix, controlLocation);
+                case EffectsRackType.DownMixer2: return NavigateDrive(name, containerPrefix, controlLocation);
+                case EffectsRackType.StereoIdentGenerator: return ChangeConfig(name, containerPrefix, controlLocation);
+                case EffectsRackType.Summer: return CopyEmulator(name, containerPrefix, controlLocation);
+                case EffectsRackType.TapeEcho: return MakeTapeEchoControlGroup(name, containerPrefix, controlLocation);
+                case EffectsRackType.Transient: return MakeTransientShaperControlGroup(name, containerPrefix, controlLocation);
+                case EffectsRackType.TruePeakMeter: return MakePeakHoldMeterControlGroup(name, containerPrefix, controlLocation);
+                case EffectsRackType.UpMixer: return CopyEditor(name, containerPrefix, controlLocation);
+                case EffectsRackType.VHDSaturate: return IncreaseToolbar(name, containerPrefix, controlLocation);
                 // Rack types with no case here yield null, and that null is what the container
                 // loops pass on to AddControlGroup, so every new rack type needs its own case.
                 default: return null;

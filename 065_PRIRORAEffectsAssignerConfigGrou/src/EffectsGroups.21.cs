@@ -150,17 +150,17 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// </summary>
         private FunctionGroup MakeTransientShaperFunctionGroup(FunctionGroupSpecifier specifier)
         {
-            return new EffectFunctionGroup(specifier.ToFunctionGroupId("FxTransientShaperFunctions"), EffectsRackType.TransientShaper, "TransientShaper.Visible")
+            return new EffectFunctionGroup(specifier.ToFunctionGroupId("FxTransientShaperFunctions"), EffectsRackType.Transient, "TransientShaper.Visible")
                 .AddFunction("TransientShaperGain")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.TransientShaper, "TransientShaperGain"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Transient, "TransientShaperGain"))
                 .AddFunction("TransientShaperAmount")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.TransientShaper, "TransientShaperAmount"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Transient, "TransientShaperAmount"))
                 .AddFunction("TransientShaperSpeed")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.TransientShaper, "TransientShaperSpeed"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Transient, "TransientShaperSpeed"))
                 .AddFunction("TransientShaperInvert")
                 .AddFunction("TransientShaperSolo")
                 .AddFunction("TransientShaperOutGain")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.TransientShaper, "TransientShaperOutGain"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Transient, "TransientShaperOutGain"))
                 ;
         }
         /// <summary>

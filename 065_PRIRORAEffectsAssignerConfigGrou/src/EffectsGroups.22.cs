@@ -1,6 +1,4 @@
 using PRIRORA.AssignerGroups;
-using PRIRORA.Effects.AssignerConfig.AssignerGroupsWrappers;
-using PRIRORA.GraphicsAssigner;
 using PRIRORA.GraphicsAssignerLib;
 using System;
 using System.Linq;
@@ -16,7 +14,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // Five fixed entries come first, then twelve meter entries from the loop below, for 17
             // functions in total. Target and Release are each added twice with identical
             // arguments.
-            PRIRORA.AssignerGroups.FunctionGroup item = new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxTruePeakMeter"), EffectsRackType.FxTruePeakMeter).AddFunction("TruePeakMeterResetPeakHold", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("TruePeakMeterTarget", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("TruePeakMeterTarget", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("TruePeakMeterRelease", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("TruePeakMeterRelease", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked);
+            PRIRORA.AssignerGroups.FunctionGroup item = new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxTruePeakMeter"), EffectsRackType.TruePeakMeter).AddFunction("TruePeakMeterResetPeakHold", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("TruePeakMeterTarget", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("TruePeakMeterTarget", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("TruePeakMeterRelease", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("TruePeakMeterRelease", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked);
             // Adds six index slots, 0 to 5. Each index gets a signal meter and a peak-hold meter,
             // in that order, so the meters are interleaved rather than grouped by kind.
             for (int i = 0; i < 6; i++)
@@ -48,9 +46,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// </summary>
         private FunctionGroup ShowSolution(FunctionGroupSpecifier captionSet)
         {
-            return new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxUpMixer"), EffectsRackType.FxUpMixer, paramSetting: "UpMixer.Visible").AddFunction("UpMixerBias", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxUpMixer, "UpMixerBias", 0)).AddFunction("UpMixerDivergence", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxUpMixer, "UpMixerDivergence", 0)).AddFunction("UpMixerCentreLevel", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxUpMixer, "UpMixerCentreLevel", 0)).AddFunction("UpMixerSurroundLevel", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxUpMixer, "UpMixerSurroundLevel", 0)).AddFunction("UpMixerLfeLevel", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxUpMixer, "UpMixerLfeLevel", 0));
+            return new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxUpMixer"), EffectsRackType.UpMixer, visibleFunctionName: "UpMixer.Visible").AddFunction("UpMixerBias", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.UpMixer, "UpMixerBias", 0)).AddFunction("UpMixerDivergence", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.UpMixer, "UpMixerDivergence", 0)).AddFunction("UpMixerCentreLevel", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked)
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.UpMixer, "UpMixerCentreLevel", 0)).AddFunction("UpMixerSurroundLevel", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.UpMixer, "UpMixerSurroundLevel", 0)).AddFunction("UpMixerLfeLevel", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked)
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.UpMixer, "UpMixerLfeLevel", 0));
         }
 
         /// <summary>
@@ -70,37 +68,35 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// </summary>
         private FunctionGroup ShowMenu(FunctionGroupSpecifier captionSet)
         {
-            return new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxVhd"), EffectsRackType.FxVhd, paramSetting: "Vhd.Visible").AddFunction("VhdInGain", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxVhd, "VhdInGain", 0)).AddFunction("VhdInputMeter", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("VhdClip", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked)
-                .AddFunction("VhdEffect", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxVhd, "VhdEffect", 0)).AddFunction("VhdCurve", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxVhd, "VhdCurve", 0))
-                .AddFunction("VhdOrder", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxVhd, "VhdOrder", 0)).AddFunction("VhdOutGain", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.FxVhd, "VhdOutGain", 0));
+            return new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxVhd"), EffectsRackType.VHDSaturate, visibleFunctionName: "Vhd.Visible").AddFunction("VhdInGain", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.VHDSaturate, "VhdInGain", 0)).AddFunction("VhdInputMeter", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction("VhdClip", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked)
+                .AddFunction("VhdEffect", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.VHDSaturate, "VhdEffect", 0)).AddFunction("VhdCurve", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.VHDSaturate, "VhdCurve", 0))
+                .AddFunction("VhdOrder", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.VHDSaturate, "VhdOrder", 0)).AddFunction("VhdOutGain", AssignerRegularity.RegularGeneral, 0, 0, AssignerFunctionLocation.Banked).AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.VHDSaturate, "VhdOutGain", 0));
         }
 
         /// <summary>
         /// Looks up the legend function for one rack's gain parameter. Graphic EQ stereo and MEQ
         /// racks use "InputGain", auto-gain racks use "PostGain", and any other rack type does
-        /// nothing. The checks run in the order shown, so GraphicEQStereo is matched before the MEQ
+        /// nothing. The checks run in the order shown, so Graphic is matched before the MEQ
         /// set is consulted.
         /// </summary>
         private void CopyToolbar(object captionSet, InsertRackObjectBuilder.InsertRackObjectBuilderEventArgs urlInitialized)
         {
             EffectsRackType rackType = urlInitialized.RackType;
-            if (rackType == EffectsRackType.GraphicEQStereo)
+            if (rackType == EffectsRackType.Graphic)
             {
-                // The same event args object is cast to both the regularity and the regular args
-                // types. It must therefore derive from both, or the cast throws
-                // InvalidCastException.
-                CommonFunctionStore.GetLegendFunctionId("GraphicEQInputGain", ((AssignerRegularityEventArgs)urlInitialized).Regularity, ((AssignerRegularityRegularEventArgs)urlInitialized).Regular, 0, AssignerFunctionLocation.Banked, true);
+                // The regularity and regular are those of the rack object the event args report.
+                CommonFunctionStore.GetLegendFunctionId("GraphicEQInputGain", urlInitialized.Regularity, urlInitialized.Regular, 0, AssignerFunctionLocation.Banked, true);
             }
             else if (MeqEffectsRackTypes.Contains(rackType))
             {
                 // The name prefix comes from the specific MEQ type, so each MEQ variant gets its
                 // own function name.
-                CommonFunctionStore.GetLegendFunctionId(GetMeqTypeName(rackType) + "InputGain", ((AssignerRegularityEventArgs)urlInitialized).Regularity, ((AssignerRegularityRegularEventArgs)urlInitialized).Regular, 0, AssignerFunctionLocation.Banked, true);
+                CommonFunctionStore.GetLegendFunctionId(GetMeqTypeName(rackType) + "InputGain", urlInitialized.Regularity, urlInitialized.Regular, 0, AssignerFunctionLocation.Banked, true);
             }
             else if (AutoGainEffectsRackTypes.Contains(rackType))
             {
                 // Auto-gain racks use the post-gain legend instead of input gain.
-                CommonFunctionStore.GetLegendFunctionId(GetAutoGainTypeName(rackType) + "PostGain", ((AssignerRegularityEventArgs)urlInitialized).Regularity, ((AssignerRegularityRegularEventArgs)urlInitialized).Regular, 0, AssignerFunctionLocation.Banked, true);
+                CommonFunctionStore.GetLegendFunctionId(GetAutoGainTypeName(rackType) + "PostGain", urlInitialized.Regularity, urlInitialized.Regular, 0, AssignerFunctionLocation.Banked, true);
             }
         }
 

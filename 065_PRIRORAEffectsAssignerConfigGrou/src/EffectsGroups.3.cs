@@ -15,153 +15,151 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (drContent)
             {
-                case EffectsRackType.AllpassRegs:
+                case EffectsRackType.AllPass:
                     return SaveRegistry(viewHost);
-                case EffectsRackType.AudioSourceParams:
+                case EffectsRackType.AmbisonicsDecoder:
                     return FormatActivator(viewHost);
-                case EffectsRackType.AudioSourceRegs:
+                case EffectsRackType.AmbisonicsDecoderNew:
                     return FormatContext(viewHost);
-                case EffectsRackType.AudioSourceMute:
+                case EffectsRackType.AmbisonicsEncoder:
                     return ExtractStream(viewHost);
-                case EffectsRackType.BinauralEncodingParams:
-                    return CloseDockingPane(viewHost);
-                case EffectsRackType.ChannelsQueryItem:
-                    return HideSymbol(viewHost);
-                case EffectsRackType.AllpassParams:
-                    return EditCommand(viewHost);
-                // Emigrator and Decopro share one builder, and the rack type decides the decoder
-                // variant.
-                case EffectsRackType.BinauralCommonRegsEmigrator:
-                case EffectsRackType.BinauralCommonRegsDecopro:
-                    return RegisterTemplate(viewHost, drContent);
-                case EffectsRackType.ChannelsParams:
+                case EffectsRackType.AmbisonicsTranscoder:
+                    return CreateAmbisonicsTranscoderFunctions(viewHost);
+                case EffectsRackType.AmpCabinet:
+                    return CreateAmpCabFunctions(viewHost);
+                case EffectsRackType.AutoBpm:
+                    return CreateAutoBpmFunctions(viewHost);
+                // The long and short basic delays share one builder, and the rack type names their
+                // functions.
+                case EffectsRackType.LongBasicDelay:
+                case EffectsRackType.ShortBasicDelay:
+                    return CreateValueFunctions(viewHost, drContent);
+                case EffectsRackType.BassAmp:
                     return InsertPage(viewHost);
-                case EffectsRackType.AudioSourceAssignment:
+                case EffectsRackType.BbcPpm:
                     return RemoveEditor(viewHost);
-                // All loudspeaker encoding variants go to SaveFunction except D360 and D1080,
-                // which have their own builders further down.
-                case EffectsRackType.LoudspeakerEncodingCommonRegs:
-                case EffectsRackType.LoudspeakerEncodingCommonRegsFoa:
-                case EffectsRackType.LoudspeakerEncodingCommonRegsMixOrder:
+                // The three binaural renderer sizes share SaveFunction, which names the functions
+                // after the rack type.
+                case EffectsRackType.BinauralRendererLarge:
+                case EffectsRackType.BinauralRendererMedium:
+                case EffectsRackType.BinauralRendererSmall:
                     return SaveFunction(viewHost, drContent);
-                case EffectsRackType.BinauralBeamRegs:
+                case EffectsRackType.BlitsGenerator:
                     return AllocateReference(viewHost);
-                case EffectsRackType.AudioSourceEq:
+                case EffectsRackType.BusComp:
                     return RegisterPane(viewHost);
-                case EffectsRackType.ServerConfigComboBoxSpeakerFormItemsQuery:
+                case EffectsRackType.BandSplitChorus:
                     return ResolveImage(viewHost);
-                case EffectsRackType.DepthFormatRegs:
+                case EffectsRackType.GuitarChorus:
                     return DeployDialog(viewHost);
-                case EffectsRackType.DepthFormatParams:
-                    return RegisterXmlFile(viewHost);
-                case EffectsRackType.AudioSourceDelayRegs:
-                    return InsertMenu(viewHost);
-                case EffectsRackType.ApparentSourceReverbRegs:
-                    return QuotePage(viewHost);
-                case EffectsRackType.ApparentSourceGainParams:
-                    return IncreaseDeployment(viewHost);
-                case EffectsRackType.BinauralBeamParams:
-                    return InsertPackage(viewHost);
-                // Params, Regs and the MIT Regs variant of the HRTF data share one builder keyed
-                // on the rack type.
-                case EffectsRackType.BinauralHrtfDataParams:
-                case EffectsRackType.BinauralHrtfDataRegs:
-                case EffectsRackType.BinauralHrtfDataRegsMit:
+                case EffectsRackType.StereoChorus:
+                    return CreateChorusStereoFunctions(viewHost);
+                case EffectsRackType.VocalChorus:
+                    return CreateChorusVocalFunctions(viewHost);
+                case EffectsRackType.DeEsser:
+                    return CreateDeEsserFunctions(viewHost);
+                case EffectsRackType.DeNoiser:
+                    return CreateDeNoiserFunctions(viewHost);
+                case EffectsRackType.DrawEq:
+                    return CreateDrawEqFunctions(viewHost);
+                // The four-, one- and two-band dynamic EQs share one builder keyed on the rack
+                // type.
+                case EffectsRackType.DynamicEqFourBand:
+                case EffectsRackType.DynamicEqOneBand:
+                case EffectsRackType.DynamicEqTwoBand:
                     return CopyPackage(viewHost, drContent);
-                case EffectsRackType.PlatformConfigRegs:
+                case EffectsRackType.Enhancer:
                     return FreeNetwork(viewHost);
-                case EffectsRackType.PlatformConfigParams:
+                case EffectsRackType.FFTAnalyser:
                     return PrintForm(viewHost);
-                case EffectsRackType.ApparentSourceShelvingRegs:
+                case EffectsRackType.BandSplitFlanger:
                     return LoadTreeNode(viewHost);
-                case EffectsRackType.ApparentSourceGainAutomaticRegs:
+                case EffectsRackType.ClassicFlanger:
                     return ShowCondition(viewHost);
-                case EffectsRackType.OrderItemsQuery:
+                case EffectsRackType.EnvelopeFlanger:
                     return RemoveDirectory(viewHost);
-                case EffectsRackType.PremixRegs:
+                case EffectsRackType.PanningFlanger:
                     return RegisterDialog(viewHost);
-                case EffectsRackType.ApparentSourceRegs:
+                case EffectsRackType.FunctionGeneratorPlus:
                     return ClearStub(viewHost);
-                case EffectsRackType.AudioSourceParamsPackage:
+                case EffectsRackType.Graphic:
                     return CopyCommand(viewHost);
-                case EffectsRackType.AudioSourceAssignmentPackage:
+                case EffectsRackType.JellyfishPhaseScope:
                     return SelectAspect(viewHost);
-                case EffectsRackType.AudioSourceInsert:
+                case EffectsRackType.LissajousPhaseScope:
                     return FormatOptions(viewHost);
-                case EffectsRackType.LoudspeakerEncodingCommonRegsD360:
+                case EffectsRackType.ListenMicComp:
                     return CloneProcess(viewHost);
-                case EffectsRackType.LoudspeakerDecodingCommonRegsD360:
+                case EffectsRackType.LoudnessMeter:
                     return PublishDrive(viewHost);
-                case EffectsRackType.AudioXmlConfigurationFileRegs:
+                case EffectsRackType.LtRtDecoder:
                     return LoadConnection(viewHost);
-                case EffectsRackType.AudioSourceDelayClearRegs:
+                case EffectsRackType.LtRtDownMixer:
                     return RemoveStore(viewHost);
-                case EffectsRackType.LcrSpeakerPairRegsMixOrder:
-                case EffectsRackType.LcrSpeakerPairRegs:
+                case EffectsRackType.MatrixMixerL:
+                case EffectsRackType.MatrixMixerS:
                     return AttachCondition(viewHost, drContent);
-                case EffectsRackType.BinauralRoomCharacterRegs:
-                case EffectsRackType.BinauralRoomCharacterRegsV2:
-                case EffectsRackType.BinauralRoomCharacterRegsFoa:
+                case EffectsRackType.MEq16:
+                case EffectsRackType.MEq24:
+                case EffectsRackType.MEq8:
                     return CleanFunction(viewHost, drContent);
-                case EffectsRackType.PlatformInfoParams:
+                case EffectsRackType.DownMixer1:
                     return PrintCommand(viewHost);
-                case EffectsRackType.BinauralEncodingCommonRegs:
+                case EffectsRackType.MultiBandCompressor:
                     return RebuildToolbar(viewHost);
-                case EffectsRackType.AudioSourceOutput:
-                case EffectsRackType.AudioSourceOutputChannel:
-                case EffectsRackType.AudioSourceOutputStream:
+                case EffectsRackType.TwoTapMultiTapDelay:
+                case EffectsRackType.FourTapMultiTapDelay:
+                case EffectsRackType.SixTapMultiTapDelay:
                     return QuoteFunction(viewHost, drContent);
-                case EffectsRackType.ChannelsRegs:
-                case EffectsRackType.ChannelsRegsExtended:
-                    return JoinResource(viewHost, drContent);
-                case EffectsRackType.PlatformInfoRegs:
-                    return JoinDevice(viewHost);
-                case EffectsRackType.AudioSourceRegsMeter:
+                case EffectsRackType.Parametric6Eq:
+                case EffectsRackType.Parametric10Eq:
+                    return MakeParametricEqGroup(viewHost, drContent);
+                case EffectsRackType.PhaserClassic:
+                    return MakePhaserClassicGroup(viewHost);
+                case EffectsRackType.PingPongDelay:
                     return ClearPath(viewHost);
-                case EffectsRackType.PhaseInvertParams:
+                case EffectsRackType.PitchShifter:
                     return HideTextFile(viewHost);
-                case EffectsRackType.LoudspeakerEncodingCommonRegsD1080:
+                case EffectsRackType.RackGate:
                     return SortView(viewHost);
-                // The package form of the allpass parameters uses a different builder from
-                // AllpassParams.
-                case EffectsRackType.AllpassParamsPackage:
-                    return PrintXmlFile(viewHost);
-                case EffectsRackType.LoudspeakerDecodingRegsD360:
-                    return OpenEmulator(viewHost);
-                case EffectsRackType.MonitoringLayoutRawRegs:
-                    return SortIcon(viewHost);
-                // All five navigation actions share NavigateDatabase, and the rack type says which
-                // move is meant.
-                case EffectsRackType.ChannelsQueryNavigateStart:
-                case EffectsRackType.ChannelsQueryNavigateEnd:
-                case EffectsRackType.ChannelsQueryNavigatePgDn:
-                case EffectsRackType.ChannelsQueryNavigatePgUp:
-                case EffectsRackType.ChannelsQueryNavigateMove:
-                    return NavigateDatabase(viewHost, drContent);
-                case EffectsRackType.BinauralRoomCharacterParamsAmsterdam:
-                    return HidePage(viewHost);
-                case EffectsRackType.AudioSourceReverbParamsSend:
-                case EffectsRackType.AudioSourceReverbTailParamsSend:
+                case EffectsRackType.Reverb:
+                    return BuildReverbFunctions(viewHost);
+                case EffectsRackType.DegenVerb:
+                    return BuildReverbDegenFunctions(viewHost);
+                case EffectsRackType.BuiltInGatedReverb:
+                    return MakeReverbGatedFunctionGroup(viewHost);
+                // All five hall reverbs share MakeReverbHallFunctionGroup, and the rack type says
+                // which hall is meant.
+                case EffectsRackType.BuiltInHallReverbAmbient:
+                case EffectsRackType.BuiltInHallReverbCathedral:
+                case EffectsRackType.BuiltInHallReverbRecordingRoom:
+                case EffectsRackType.BuiltInHallReverbStadium:
+                case EffectsRackType.BuiltInHallReverbTight:
+                    return MakeReverbHallFunctionGroup(viewHost, drContent);
+                case EffectsRackType.BuiltInPlateReverb:
+                    return MakeReverbPlateFunctionGroup(viewHost);
+                case EffectsRackType.SimpleLongDelay:
+                case EffectsRackType.SimpleShortDelay:
                     return SplitReference(viewHost, drContent);
-                case EffectsRackType.ChannelsRegsUsed:
+                case EffectsRackType.SignalDetector:
                     return ToggleStream(viewHost);
-                case EffectsRackType.PlatformConfigLayoutItemParams:
-                    return CloneSolution(viewHost);
-                case EffectsRackType.BinauralLsParamsMit:
+                case EffectsRackType.SplMeter:
+                    return MakeSplMeterFunctionGroup(viewHost);
+                case EffectsRackType.DownMixer2:
                     return ExtractProcess(viewHost);
-                case EffectsRackType.BinauralHpParamsMit:
+                case EffectsRackType.StereoIdentGenerator:
                     return UncheckTextFile(viewHost);
-                case EffectsRackType.ApparentSourceRecordingRegs:
+                case EffectsRackType.Summer:
                     return InsertMemory(viewHost);
-                case EffectsRackType.BinauralCommonRegsDecoproSpeakers:
-                    return CopyMenuItem(viewHost);
-                case EffectsRackType.BinauralHeadParams:
-                    return QuoteServer(viewHost);
-                case EffectsRackType.ChannelsRegsDecode:
+                case EffectsRackType.TapeEcho:
+                    return MakeTapeEchoFunctionGroup(viewHost);
+                case EffectsRackType.Transient:
+                    return MakeTransientShaperFunctionGroup(viewHost);
+                case EffectsRackType.TruePeakMeter:
                     return CloseAction(viewHost);
-                case EffectsRackType.PlatformConfigOutputAssignmentSelection:
+                case EffectsRackType.UpMixer:
                     return ShowSolution(viewHost);
-                case EffectsRackType.MonitoringLayoutParamsDetailed:
+                case EffectsRackType.VHDSaturate:
                     return ShowMenu(viewHost);
                 default:
                     return null;
@@ -200,11 +198,11 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// lists must change together.
         /// </summary>
         private FunctionGroup SaveRegistry(FunctionGroupSpecifier notesInitial) =>
-            new EffectFunctionGroup(notesInitial.ToFunctionGroupId("FxAllPass"), EffectsRackType.AllpassRegs, "AllPass.Visible")
+            new EffectFunctionGroup(notesInitial.ToFunctionGroupId("FxAllPass"), EffectsRackType.AllPass, "AllPass.Visible")
                 .AddFunction("AllPassFreq", AssignerRegularity.Continuous, 0, 1, AssignerFunctionLocation.NoFeedback)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(notesInitial, EffectsRackType.AllpassRegs, "AllPassFreq", 1))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(notesInitial, EffectsRackType.AllPass, "AllPassFreq", 1))
                 .AddFunction("AllPassQ", AssignerRegularity.Continuous, 0, 1, AssignerFunctionLocation.NoFeedback)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(notesInitial, EffectsRackType.AllpassRegs, "AllPassQ", 1))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(notesInitial, EffectsRackType.AllPass, "AllPassQ", 1))
                 .AddFunction("AllPassTypeSecondOrder", AssignerRegularity.Continuous, 0, 1, AssignerFunctionLocation.NoFeedback)
                 .AddFunction("AllPassPolarity", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.NoFeedback)
                 .AddFunction("AllPassIn", AssignerRegularity.Continuous, 0, 0, AssignerFunctionLocation.NoFeedback)

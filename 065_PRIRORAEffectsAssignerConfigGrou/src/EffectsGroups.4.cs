@@ -95,9 +95,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// </summary>
         private FunctionGroup FormatContext(FunctionGroupSpecifier captionSet)
         {
-            // This uses its own group id and rack type (AmbisonicsDecoder2), so it stays separate
+            // This uses its own group id and rack type (AmbisonicsDecoderNew), so it stays separate
             // from the first decoder's group even though both share the input-format option names.
-            var assignableGroup = ((FunctionGroup)new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxAmbisonicsDecoder2"), EffectsRackType.AmbisonicsDecoder2))
+            var assignableGroup = ((FunctionGroup)new EffectFunctionGroup(captionSet.ToFunctionGroupId("FxAmbisonicsDecoder2"), EffectsRackType.AmbisonicsDecoderNew))
              .AddFunction("AmbisonicsDecoder2InputOrder.FurseMalham", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState)
              .AddFunction("AmbisonicsDecoder2InputOrder.AmbisonicChannelNumber", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState)
 
@@ -110,15 +110,15 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
              .AddFunction("AmbisonicsDecoder2NfcEnable", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState)
              .AddFunction("AmbisonicsDecoder2NfcDistance", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState)
-             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.AmbisonicsDecoder2, "AmbisonicsDecoder2NfcDistance"))
+             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.AmbisonicsDecoderNew, "AmbisonicsDecoder2NfcDistance"))
 
              .AddFunction("AmbisonicsDecoder2Mode.InPhase", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState)
              .AddFunction("AmbisonicsDecoder2Mode.DualBand", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState)
              .AddFunction("AmbisonicsDecoder2DualBandFreq", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState)
-             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.AmbisonicsDecoder2, "AmbisonicsDecoder2DualBandFreq"))
+             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.AmbisonicsDecoderNew, "AmbisonicsDecoder2DualBandFreq"))
 
              .AddFunction("AmbisonicsDecoder2DualBandHfBal", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState)
-             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.AmbisonicsDecoder2, "AmbisonicsDecoder2DualBandHfBal"))
+             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.AmbisonicsDecoderNew, "AmbisonicsDecoder2DualBandHfBal"))
 
              .AddFunction("AmbisonicsDecoder2MultiSpkFormat.Standard40", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState)
              .AddFunction("AmbisonicsDecoder2MultiSpkFormat.Standard51", AssignerRegularity.Irregular, 0, 0, AssignerFunctionLocation.TreatmentState);

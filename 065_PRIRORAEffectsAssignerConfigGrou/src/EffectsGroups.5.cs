@@ -12,7 +12,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
             // No visibility parameter name is given here, unlike the other effect groups in this
             // file, which pass "<Rack>.Visible".
-            FunctionGroup group = new EffectFunctionGroup(specifier.ToFunctionGroupId(url), EffectsRackType.Ambitrans, null);
+            FunctionGroup group = new EffectFunctionGroup(specifier.ToFunctionGroupId(url), EffectsRackType.AmbisonicsTranscoder, null);
             // This list has 22 entries, in the same order as the 22 controls in
             // CreateAmbisonicsTranscoderControls. Each selection function follows its parameter,
             // where a "Select..." control follows the matching control.
@@ -23,18 +23,18 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 .AddFunction("AmbiTrans.MicInvert")
                 .AddFunction("AmbiTrans.MicEndfire")
                 .AddFunction("AmbiTrans.MicRotation")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Ambitrans, "AmbiTrans.MicRotation"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmbisonicsTranscoder, "AmbiTrans.MicRotation"))
                 .AddFunction("AmbiTrans.MicRotationAroundFwdAxis")
                 .AddFunction("AmbiTrans.MicRotationAroundLeftAxis")
                 .AddFunction("AmbiTrans.FrontRearZoom")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Ambitrans, "AmbiTrans.FrontRearZoom"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmbisonicsTranscoder, "AmbiTrans.FrontRearZoom"))
                 .AddFunction("AmbiTrans.FrontTilt.Linked")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Ambitrans, "AmbiTrans.FrontTilt.Linked"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmbisonicsTranscoder, "AmbiTrans.FrontTilt.Linked"))
                 .AddFunction("AmbiTrans.RearTilt.Linked")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Ambitrans, "AmbiTrans.RearTilt.Linked"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmbisonicsTranscoder, "AmbiTrans.RearTilt.Linked"))
                 .AddFunction("AmbiTrans.TiltLink")
                 .AddFunction("AmbiTrans.HfBalance")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Ambitrans, "AmbiTrans.HfBalance"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmbisonicsTranscoder, "AmbiTrans.HfBalance"))
                 .AddFunction("AmbiTrans.InPhase")
                 .AddFunction("AmbiTrans.EnableCentre")
                 .AddFunction("AmbiTrans.FrontWidth")
@@ -106,26 +106,26 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             const string url = "FxAmpCabFunctions";
 
             // "AmpCab.Visible" names the parameter that controls whether this group is shown.
-            FunctionGroup group = new EffectFunctionGroup(specifier.ToFunctionGroupId(url), EffectsRackType.AmpCab, "AmpCab.Visible");
+            FunctionGroup group = new EffectFunctionGroup(specifier.ToFunctionGroupId(url), EffectsRackType.AmpCabinet, "AmpCab.Visible");
             // These 16 entries alternate parameter and selection function, matching the
             // value/"Select..." pairs in CreateAmpCabControls. Keep the two lists in step.
             FunctionGroup value = group
                 .AddFunction("AmpCabPreGain")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCab, "AmpCabPreGain"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCabinet, "AmpCabPreGain"))
                 .AddFunction("AmpCabBuzz")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCab, "AmpCabBuzz"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCabinet, "AmpCabBuzz"))
                 .AddFunction("AmpCabPunch")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCab, "AmpCabPunch"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCabinet, "AmpCabPunch"))
                 .AddFunction("AmpCabCrunch")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCab, "AmpCabCrunch"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCabinet, "AmpCabCrunch"))
                 .AddFunction("AmpCabDrive")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCab, "AmpCabDrive"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCabinet, "AmpCabDrive"))
                 .AddFunction("AmpCabLow")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCab, "AmpCabLow"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCabinet, "AmpCabLow"))
                 .AddFunction("AmpCabHigh")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCab, "AmpCabHigh"))
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCabinet, "AmpCabHigh"))
                 .AddFunction("AmpCabPostGain")
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCab, "AmpCabPostGain"));
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.AmpCabinet, "AmpCabPostGain"));
 
             return value;
         }

@@ -17,19 +17,19 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 captionSet.ToFunctionGroupId("FxBassAmpFunctions"),
                 EffectsRackType.BassAmp,
                 "BassAmp.Visible")
-            .AddFunction("BassAmpDrive", rawControlSet: AssignerRegularity.Repeating, factorySection: 0)
+            .AddFunction("BassAmpDrive", regularity: AssignerRegularity.Repeating, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.BassAmp, "BassAmp.Drive", 0))
-            .AddFunction("BassAmpPresence", rawControlSet: AssignerRegularity.Repeating, factorySection: 0)
+            .AddFunction("BassAmpPresence", regularity: AssignerRegularity.Repeating, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.BassAmp, "BassAmp.Presence", 0))
-            .AddFunction("BassAmpBlend", rawControlSet: AssignerRegularity.Repeating, factorySection: 0)
+            .AddFunction("BassAmpBlend", regularity: AssignerRegularity.Repeating, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.BassAmp, "BassAmp.Blend", 0))
-            .AddFunction("BassAmpBass", rawControlSet: AssignerRegularity.Repeating, factorySection: 0)
+            .AddFunction("BassAmpBass", regularity: AssignerRegularity.Repeating, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.BassAmp, "BassAmp.Bass", 0))
-            .AddFunction("BassAmpMid", rawControlSet: AssignerRegularity.Repeating, factorySection: 0)
+            .AddFunction("BassAmpMid", regularity: AssignerRegularity.Repeating, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.BassAmp, "BassAmp.Mid", 0))
-            .AddFunction("BassAmpTreble", rawControlSet: AssignerRegularity.Repeating, factorySection: 0)
+            .AddFunction("BassAmpTreble", regularity: AssignerRegularity.Repeating, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.BassAmp, "BassAmp.Treble", 0))
-            .AddFunction("BassAmpPostGain", rawControlSet: AssignerRegularity.Repeating, factorySection: 0)
+            .AddFunction("BassAmpPostGain", regularity: AssignerRegularity.Repeating, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(captionSet, EffectsRackType.BassAmp, "BassAmp.PostGain", 0));
         }
 
@@ -76,7 +76,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // subLoop 0 to 3, one for each ".Meter" control in BatchBuildConfig.
             for (int i = 0; i < 4; ++i)
             {
-                retVal.AddFunction("BbcPpmMeter", subLoop: i);
+                retVal.AddFunction("BbcPpmMeter", index: i);
             }
             return retVal;
         }

@@ -12,19 +12,19 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
           // The third argument is the visibility key for this rack type. Each builder uses its own
           // "<Effect>.Visible" key.
-          group = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxChorusStereoFunctions"), EffectsRackType.ChorusStereo, "ChorusStereo.Visible");
-          // Each continuous parameter is on page 0 and is directly followed by a selection
-          // function for the same parameter and item 0. The voice-count buttons take no page
-          // number.
+          group = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxChorusStereoFunctions"), EffectsRackType.StereoChorus, "ChorusStereo.Visible");
+          // Each continuous parameter has regular 0 and is directly followed by a selection
+          // function for the same parameter and item 0. The voice-count buttons take no
+          // regular.
           group
-            .AddFunction("ChorusStereoMix", AssignerRegularity.LimitedAssignable, pageNum: 0)
-            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ChorusStereo, "ChorusStereoMix", 0))
-            .AddFunction("ChorusStereoModRate", AssignerRegularity.LimitedAssignable, pageNum: 0)
-            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ChorusStereo, "ChorusStereoModRate", 0))
-            .AddFunction("ChorusStereoModDepth", AssignerRegularity.LimitedAssignable, pageNum: 0)
-            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ChorusStereo, "ChorusStereoModDepth", 0))
-            .AddFunction("ChorusStereoWidth", AssignerRegularity.LimitedAssignable, pageNum: 0)
-            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ChorusStereo, "ChorusStereoWidth", 0))
+            .AddFunction("ChorusStereoMix", AssignerRegularity.LimitedAssignable, regular: 0)
+            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.StereoChorus, "ChorusStereoMix", 0))
+            .AddFunction("ChorusStereoModRate", AssignerRegularity.LimitedAssignable, regular: 0)
+            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.StereoChorus, "ChorusStereoModRate", 0))
+            .AddFunction("ChorusStereoModDepth", AssignerRegularity.LimitedAssignable, regular: 0)
+            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.StereoChorus, "ChorusStereoModDepth", 0))
+            .AddFunction("ChorusStereoWidth", AssignerRegularity.LimitedAssignable, regular: 0)
+            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.StereoChorus, "ChorusStereoWidth", 0))
             .AddFunction("ChorusStereoVoicesTwo", AssignerRegularity.LimitedAssignable)
             .AddFunction("ChorusStereoVoicesFour", AssignerRegularity.LimitedAssignable)
             .AddFunction("ChorusStereoVoicesSix", AssignerRegularity.LimitedAssignable)
@@ -54,18 +54,18 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
     {
       EffectFunctionGroup group;
 
-          group = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxChorusVocalFunctions"), EffectsRackType.ChorusVocal, "ChorusVocal.Visible");
+          group = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxChorusVocalFunctions"), EffectsRackType.VocalChorus, "ChorusVocal.Visible");
           // Same layout as the stereo chorus, but for the vocal rack type with its own parameter
           // names and visibility key.
           group
-            .AddFunction("ChorusVocalMix", AssignerRegularity.LimitedAssignable, pageNum: 0)
-            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ChorusVocal, "ChorusVocalMix", 0))
-            .AddFunction("ChorusVocalModRate", AssignerRegularity.LimitedAssignable, pageNum: 0)
-            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ChorusVocal, "ChorusVocalModRate", 0))
-            .AddFunction("ChorusVocalModDepth", AssignerRegularity.LimitedAssignable, pageNum: 0)
-            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ChorusVocal, "ChorusVocalModDepth", 0))
-            .AddFunction("ChorusVocalWidth", AssignerRegularity.LimitedAssignable, pageNum: 0)
-            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.ChorusVocal, "ChorusVocalWidth", 0))
+            .AddFunction("ChorusVocalMix", AssignerRegularity.LimitedAssignable, regular: 0)
+            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.VocalChorus, "ChorusVocalMix", 0))
+            .AddFunction("ChorusVocalModRate", AssignerRegularity.LimitedAssignable, regular: 0)
+            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.VocalChorus, "ChorusVocalModRate", 0))
+            .AddFunction("ChorusVocalModDepth", AssignerRegularity.LimitedAssignable, regular: 0)
+            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.VocalChorus, "ChorusVocalModDepth", 0))
+            .AddFunction("ChorusVocalWidth", AssignerRegularity.LimitedAssignable, regular: 0)
+            .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.VocalChorus, "ChorusVocalWidth", 0))
             .AddFunction("ChorusVocalVoicesTwo", AssignerRegularity.LimitedAssignable)
             .AddFunction("ChorusVocalVoicesFour", AssignerRegularity.LimitedAssignable)
             .AddFunction("ChorusVocalVoicesSix", AssignerRegularity.LimitedAssignable)
@@ -99,20 +99,20 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
           group = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxDeEsserFunctions"), EffectsRackType.DeEsser,
                                           "DeEsser.Visible");
-          // Only threshold, ratio and filter frequency are paged, and each of those has a
+          // Only threshold, ratio and filter frequency take regular 0, and each of those has a
           // selection function. The mode, filter-type, listen, meter and key functions have no
-          // page.
+          // regular.
           group
             .AddFunction("DeEsserCompModeBroadBand", AssignerRegularity.LimitedAssignable)
             .AddFunction("DeEsserCompModeBandSplit", AssignerRegularity.LimitedAssignable)
-            .AddFunction("DeEsserThresh", AssignerRegularity.LimitedAssignable, pageNum: 0)
+            .AddFunction("DeEsserThresh", AssignerRegularity.LimitedAssignable, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DeEsser, "DeEsserThresh", 0))
-            .AddFunction("DeEsserRatio", AssignerRegularity.LimitedAssignable, pageNum: 0)
+            .AddFunction("DeEsserRatio", AssignerRegularity.LimitedAssignable, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DeEsser, "DeEsserRatio", 0))
             .AddFunction("DeEsserFilterTypeHighPass", AssignerRegularity.LimitedAssignable)
             .AddFunction("DeEsserFilterTypeBandPass", AssignerRegularity.LimitedAssignable)
             .AddFunction("DeEsserMomentaryScListen", AssignerRegularity.LimitedAssignable)
-            .AddFunction("DeEsserFiltFreq", AssignerRegularity.LimitedAssignable, pageNum: 0)
+            .AddFunction("DeEsserFiltFreq", AssignerRegularity.LimitedAssignable, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DeEsser, "DeEsserFiltFreq", 0))
             .AddFunction("DeEsserMeter", AssignerRegularity.LimitedAssignable)
             .AddFunction("DeEsserUseExternalKey", AssignerRegularity.LimitedAssignable);
@@ -156,20 +156,20 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
           group = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxDeNoiserFunctions"), EffectsRackType.DeNoiser,
                                           "DeNoiser.Visible");
           group
-            .AddFunction("DeNoiserThreshold", AssignerRegularity.LimitedAssignable, pageNum: 0)
+            .AddFunction("DeNoiserThreshold", AssignerRegularity.LimitedAssignable, regular: 0)
             .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DeNoiser, "DeNoiserThreshold", 0));
             // Six gain bands, matching the Gain1..Gain6 controls built in CreateDeNoiserControls.
-            // Each gain adds a value function and its selection function, both on page 0, and both
+            // Each gain adds a value function and its selection function, both at regular 0, and both
             // carry the same channel number.
             for (int  i = 1; i <= 6; i++)
             {
-                // Functions use zero-based item numbers while the matching controls use one-based
-                // suffixes. For example, control Gain3 lines up with the function at itemNum 2.
+                // Functions use zero-based indexes while the matching controls use one-based
+                // suffixes. For example, control Gain3 lines up with the function at index 2.
                 // Changing the loop bounds without keeping this offset would misalign them.
                 int channel = i - 1;
-                // All six gains share the name "DeNoiserGain" and differ only by itemNum. The
-                // channel passed to the selection function must equal this itemNum.
-                group.AddFunction("DeNoiserGain", AssignerRegularity.LimitedAssignable, pageNum: 0, itemNum: channel)
+                // All six gains share the name "DeNoiserGain" and differ only by index. The
+                // channel passed to the selection function must equal this index.
+                group.AddFunction("DeNoiserGain", AssignerRegularity.LimitedAssignable, regular: 0, index: channel)
                 .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DeNoiser,
                                                                               "DeNoiserGain", channel));
             }
@@ -197,7 +197,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
     {
       // No functions are added, so this group only carries the rack type and the "DrawEQ.Visible"
       // key.
-      var group = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxDrawEQFunctions"), EffectsRackType.DrawEQ,
+      var group = new EffectFunctionGroup(specifier.ToFunctionGroupId("FxDrawEQFunctions"), EffectsRackType.DrawEq,
                              "DrawEQ.Visible");
 
       return group;

@@ -20,7 +20,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             // The band count comes from the rack type, so the number of per-band subgroups varies
             // while the paged section is always eight.
-            int NumBands = this.GetDynamicEQNumBands(rackType);
+            int NumBands = GetDynamicEQNumBands(rackType);
             ControlGroup splitPage = new ControlGroup(
                 GetControlGroupId(groupName, 0), location);
 
@@ -45,11 +45,11 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 // name across bands and are told apart by a zero-based bandId.
                 subGroupBand = splitPageWhole.AddControl(controlPrefix + ".Band" + bandNum + ".IsSelected");
                 subGroupBand
-                    .AddControl(controlPrefix + ".BelowThresh.BandGraph", bandId: bandNum - 1)
-                    .AddControl(controlPrefix + ".AboveThresh.BandGraph", bandId: bandNum - 1)
-                    .AddControl(controlPrefix + ".StaticGain.BandGraph", bandId: bandNum - 1)
-                    .AddControl(controlPrefix + ".MaxDynamicGain.BandGraph", bandId: bandNum - 1)
-                    .AddControl(controlPrefix + ".MeteredGraph", bandId: bandNum - 1)
+                    .AddControl(controlPrefix + ".BelowThresh.BandGraph", index: bandNum - 1)
+                    .AddControl(controlPrefix + ".AboveThresh.BandGraph", index: bandNum - 1)
+                    .AddControl(controlPrefix + ".StaticGain.BandGraph", index: bandNum - 1)
+                    .AddControl(controlPrefix + ".MaxDynamicGain.BandGraph", index: bandNum - 1)
+                    .AddControl(controlPrefix + ".MeteredGraph", index: bandNum - 1)
                     .AddControl(controlPrefix + ".Band" + bandNum + ".TypeBell")
                     .AddControl(controlPrefix + ".Band" + bandNum + ".TypeLowShelf")
                     .AddControl(controlPrefix + ".Band" + bandNum + ".TypeHighShelf")
@@ -99,31 +99,31 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         private FunctionGroup CopyPackage(FunctionGroupSpecifier specifier
             , EffectsRackType rackType)
         {
-            var evtArgs = new DeploymentTablePluginEventArgs()
+            var evtArgs = new EffectParamsScope()
             {
-                captionSet = specifier,
-                urlInitialized = rackType
+                protoMeterGroupSpec = specifier,
+                rackType = rackType
             };
             // NumBands drives every loop below. A value of zero would produce no band functions
             // and would pad every split view to all eight paged slots.
-            int NumBands = this.GetDynamicEQNumBands(evtArgs.urlInitialized);
-            evtArgs.generatorID = this.GetDynamicEQTypeName(evtArgs.urlInitialized);
+            int NumBands = GetDynamicEQNumBands(evtArgs.rackType);
+            evtArgs.effectName = GetDynamicEQTypeName(evtArgs.rackType);
             FunctionGroup dynamicEqGroup = new EffectFunctionGroup(
-                        evtArgs.captionSet.ToFunctionGroupId("Fx" + evtArgs.generatorID)
-                        , evtArgs.urlInitialized
-                        , evtArgs.generatorID + ".Visible");
+                        evtArgs.protoMeterGroupSpec.ToFunctionGroupId("Fx" + evtArgs.effectName)
+                        , evtArgs.rackType
+                        , evtArgs.effectName + ".Visible");
 
             // The first four functions line up with ScSolo, UseExternalKey, ScListenPreEQ and
             // ScListenCycle. NoFunctionId fills the fourth slot.
             dynamicEqGroup
                 .AddFunction(
-                    evtArgs.generatorID + "ScSolo", 
+                    evtArgs.effectName + "ScSolo", 
                     AssignerRegularity.AlwaysOn, 0, 0, AssignerFunctionLocation.Primary)
                 .AddFunction(
-                    evtArgs.generatorID + "UseExternalKey", 
+                    evtArgs.effectName + "UseExternalKey", 
                     AssignerRegularity.AlwaysOn, 0, 0, AssignerFunctionLocation.Primary)
                 .AddFunction(
-                    evtArgs.generatorID + "ScListen", 
+                    evtArgs.effectName + "ScListen", 
                     AssignerRegularity.AlwaysOn, 0, 0, AssignerFunctionLocation.Primary)
                 .AddFunction(GroupBuilder.NoFunctionId);
 
@@ -134,16 +134,16 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 // Switch Pages
                 dynamicEqGroup
                     .AddFunction(
-                        "Select" + evtArgs.generatorID + "BandPage"
+                        "Select" + evtArgs.effectName + "BandPage"
                         , null, null, null, AssignerFunctionLocation.Backup) 
                     .AddFunction(
-                        "Select" + evtArgs.generatorID + "ThresholdPage"
+                        "Select" + evtArgs.effectName + "ThresholdPage"
                         , null, null, null, AssignerFunctionLocation.Backup)
                     .AddFunction(
-                        "Select" + evtArgs.generatorID + "RangePage"
+                        "Select" + evtArgs.effectName + "RangePage"
                         , null, null, null, AssignerFunctionLocation.Backup)
                     .AddFunction(
-                        "Select" + evtArgs.generatorID + "GainPage"
+                        "Select" + evtArgs.effectName + "GainPage"
                         , null, null, null, AssignerFunctionLocation.Backup);
             }
             else
@@ -166,17 +166,17 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 "Freq", "Q", "StaticGain", "Gain"
                 , "Threshold", "Ratio", "Attack", "Release"})
             {
-                var dictEvtArgs = new BuilderDictionaryPluginEventArgs()
+                var dictEvtArgs = new ParamSelectionScope()
                 {
-                    urlInitialized = evtArgs,
-                    captionSet = ctrl
+                    _locals = evtArgs,
+                    effectName = ctrl
                 };
 
                 // Arrays are allocated per-control based on the amount of bands
                 builderDictionary.Add(
-                    dictEvtArgs.captionSet
+                    dictEvtArgs.effectName
                     , Enumerable.Range(start: 1, count: NumBands)
-                        .Select(dictEvtArgs.ResolveTreeNode)
+                        .Select(dictEvtArgs.SelectParam)
                         .ToArray()
                 );
             }
@@ -195,77 +195,77 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 else
                 {
                     // Since this is only built with the paged control in mind, select on same function group as paged
-                    dynamicEqGroup.AddFunction("Select" + evtArgs.generatorID + "Band" + bandNum
+                    dynamicEqGroup.AddFunction("Select" + evtArgs.effectName + "Band" + bandNum
                             , null, null, null, AssignerFunctionLocation.Backup);
                 }
 
                 dynamicEqGroup.AddFunction(
-                    evtArgs.generatorID + "BelowThreshGraph"
+                    evtArgs.effectName + "BelowThreshGraph"
                     , AssignerRegularity.AlwaysOn
                     , 0
                     , bandNum
                     , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "AboveThreshGraph"
+                    .AddFunction(evtArgs.effectName + "AboveThreshGraph"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "StaticGainGraph"
+                    .AddFunction(evtArgs.effectName + "StaticGainGraph"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "MaxDynamicGainGraph"
+                    .AddFunction(evtArgs.effectName + "MaxDynamicGainGraph"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "BiqCoeffsMeter"
+                    .AddFunction(evtArgs.effectName + "BiqCoeffsMeter"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "TypeBell"
+                    .AddFunction(evtArgs.effectName + "TypeBell"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "TypeLShelf"
+                    .AddFunction(evtArgs.effectName + "TypeLShelf"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "TypeHShelf"
+                    .AddFunction(evtArgs.effectName + "TypeHShelf"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "TriggerMode"
+                    .AddFunction(evtArgs.effectName + "TriggerMode"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "TriggerMode.Below"
+                    .AddFunction(evtArgs.effectName + "TriggerMode.Below"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "TriggerMode.Above"
+                    .AddFunction(evtArgs.effectName + "TriggerMode.Above"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "TriggerMode.Auto"
+                    .AddFunction(evtArgs.effectName + "TriggerMode.Auto"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "ResetBand"
+                    .AddFunction(evtArgs.effectName + "ResetBand"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
                          , AssignerFunctionLocation.Primary)
-                    .AddFunction(evtArgs.generatorID + "ScListen"
+                    .AddFunction(evtArgs.effectName + "ScListen"
                          , AssignerRegularity.AlwaysOn
                          , 0
                          , bandNum
@@ -281,7 +281,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                     // control pair in SplitPage.
                     dynamicEqGroup
                         .AddFunction(
-                            evtArgs.generatorID + propertyFunction
+                            evtArgs.effectName + propertyFunction
                             , AssignerRegularity.AlwaysOn
                             , 0
                             , bandNum
@@ -292,7 +292,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
             // Create Band View Tree
             FunctionGroup bandViewTree = new FunctionGroup(
-                evtArgs.captionSet.ToFunctionGroupId("Fx" + evtArgs.generatorID + ".BandView")
+                evtArgs.protoMeterGroupSpec.ToFunctionGroupId("Fx" + evtArgs.effectName + ".BandView")
             );
 
             for (int bandNum = 1; bandNum <= NumBands; bandNum++)
@@ -300,8 +300,8 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 // There is one group per band, but only band 1 is attached to bandViewTree. Later
                 // bands are built and filled without being linked here.
                 FunctionGroup bandViewTreeBand = new EffectFunctionGroup(
-                    evtArgs.captionSet.ToFunctionGroupId("Fx" + evtArgs.generatorID + ".BandView." + bandNum)
-                    , evtArgs.urlInitialized
+                    evtArgs.protoMeterGroupSpec.ToFunctionGroupId("Fx" + evtArgs.effectName + ".BandView." + bandNum)
+                    , evtArgs.rackType
                     , null);
 
                 // Origin should be Band - Selection tree is reactionary
@@ -319,14 +319,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 {
                     // Apply all potential backup functions for each property of the band
                     bandViewTreeBand.AddFunction(
-                        evtArgs.generatorID + propertyFunction
+                        evtArgs.effectName + propertyFunction
                         , AssignerRegularity.AlwaysOn
                         , 0
                         , bandNum
                         , AssignerFunctionLocation.Primary)
                         .AddFunction(builderDictionary[propertyFunction][bandNum - 1])
                         .AddFunction(
-                            evtArgs.generatorID + propertyFunction
+                            evtArgs.effectName + propertyFunction
                             , AssignerRegularity.AlwaysOn
                             , 0
                             , bandNum
@@ -336,14 +336,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
             // Setup split bands view tree for Threshold
             EffectFunctionGroup threshViewBand = new EffectFunctionGroup(
-                evtArgs.captionSet.ToFunctionGroupId("Fx" + evtArgs.generatorID + ".ThreshView.Fns")
-                , evtArgs.urlInitialized
+                evtArgs.protoMeterGroupSpec.ToFunctionGroupId("Fx" + evtArgs.effectName + ".ThreshView.Fns")
+                , evtArgs.rackType
                 , null);
 
             // This parent group is not kept in a variable or returned. Only threshViewBand stays
             // reachable from here.
             new FunctionGroup(
-                evtArgs.captionSet.ToFunctionGroupId("Fx" + evtArgs.generatorID + ".ThreshView")
+                evtArgs.protoMeterGroupSpec.ToFunctionGroupId("Fx" + evtArgs.effectName + ".ThreshView")
                 ).AddFunctionGroup(threshViewBand
                 , null);
             // For each band this adds Freq and then Threshold, each as primary, dictionary entry,
@@ -356,14 +356,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 {
                     // Apply all potential backup functions for each property of the band
                     threshViewBand.AddFunction(
-                        evtArgs.generatorID + propertyFunction
+                        evtArgs.effectName + propertyFunction
                         , AssignerRegularity.AlwaysOn
                         , 0
                         , bandNum
                         , AssignerFunctionLocation.Primary)
                         .AddFunction(builderDictionary[propertyFunction][bandNum - 1])
                         .AddFunction(
-                            evtArgs.generatorID + propertyFunction
+                            evtArgs.effectName + propertyFunction
                             , AssignerRegularity.AlwaysOn
                             , 0
                             , bandNum
@@ -373,14 +373,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
             // Setup split bands view tree for Gain Range
             EffectFunctionGroup gainRangeViewBand = new EffectFunctionGroup(
-                evtArgs.captionSet.ToFunctionGroupId("Fx" + evtArgs.generatorID + ".GainRangeView.Fns")
-                , evtArgs.urlInitialized
+                evtArgs.protoMeterGroupSpec.ToFunctionGroupId("Fx" + evtArgs.effectName + ".GainRangeView.Fns")
+                , evtArgs.rackType
                 , null);
 
             // This works like the threshold view, except that Gain is paired with Freq. In the
             // dictionary, "Gain" is the key that sits at the position of the gain-range property.
             new FunctionGroup(
-                evtArgs.captionSet.ToFunctionGroupId("Fx" + evtArgs.generatorID + ".GainRangeView")
+                evtArgs.protoMeterGroupSpec.ToFunctionGroupId("Fx" + evtArgs.effectName + ".GainRangeView")
                 ).AddFunctionGroup(gainRangeViewBand
                 , null);
             for (int bandNum = 1; bandNum <= NumBands; bandNum++)
@@ -390,14 +390,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 {
                     // Apply all potential backup functions for each property of the band
                     gainRangeViewBand.AddFunction(
-                        evtArgs.generatorID + propertyFunction
+                        evtArgs.effectName + propertyFunction
                         , AssignerRegularity.AlwaysOn
                         , 0
                         , bandNum
                         , AssignerFunctionLocation.Primary)
                         .AddFunction(builderDictionary[propertyFunction][bandNum - 1])
                         .AddFunction(
-                            evtArgs.generatorID + propertyFunction
+                            evtArgs.effectName + propertyFunction
                             , AssignerRegularity.AlwaysOn
                             , 0
                             , bandNum
@@ -407,13 +407,13 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
             // Setup split bands view tree for Gain
             EffectFunctionGroup gainViewBand = new EffectFunctionGroup(
-                evtArgs.captionSet.ToFunctionGroupId("Fx" + evtArgs.generatorID + ".GainView.Fns")
-                , evtArgs.urlInitialized
+                evtArgs.protoMeterGroupSpec.ToFunctionGroupId("Fx" + evtArgs.effectName + ".GainView.Fns")
+                , evtArgs.rackType
                 , null);
 
             // This works like the threshold view, except that StaticGain is paired with Freq.
             new FunctionGroup(
-                evtArgs.captionSet.ToFunctionGroupId("Fx" + evtArgs.generatorID + ".GainView")
+                evtArgs.protoMeterGroupSpec.ToFunctionGroupId("Fx" + evtArgs.effectName + ".GainView")
                 ).AddFunctionGroup(gainViewBand
                 , null);
             for (int bandNum = 1; bandNum <= NumBands; bandNum++)
@@ -423,14 +423,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                 {
                     // Apply all potential backup functions for each property of the band
                     gainViewBand.AddFunction(
-                        evtArgs.generatorID + propertyFunction
+                        evtArgs.effectName + propertyFunction
                         , AssignerRegularity.AlwaysOn
                         , 0
                         , bandNum
                         , AssignerFunctionLocation.Primary)
                         .AddFunction(builderDictionary[propertyFunction][bandNum - 1])
                         .AddFunction(
-                            evtArgs.generatorID + propertyFunction
+                            evtArgs.effectName + propertyFunction
                             , AssignerRegularity.AlwaysOn
                             , 0
                             , bandNum

@@ -50,35 +50,35 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 		/// </summary>
 		private FunctionGroup FreeNetwork(FunctionGroupSpecifier specifier)
 		{
-			const EffectsRackType rackType = EffectsRackType.ENHANCER;
+			const EffectsRackType rackType = EffectsRackType.Enhancer;
 
 			// The group id and the visibility key are fixed strings, not derived from rackType.
 			// They must be kept in step by hand if the rack type changes.
 			return
 			new EffectFunctionGroup(specifier.ToFunctionGroupId("FxEnhancerFunctions"), rackType, "Enhancer.Visible")
 
-				.AddFunction("EnhancerInGain"                  ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("EnhancerInGain"                  ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "EnhancerInGain"))
 
-				.AddFunction("EnhancerLfCutOff"                  ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("EnhancerLfCutOff"                  ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "EnhancerLfCutOff"))
 
-				.AddFunction("EnhancerLfDrive"                 ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("EnhancerLfDrive"                 ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "EnhancerLfDrive"))
 
-				.AddFunction("EnhancerLfAmount"                 ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("EnhancerLfAmount"                 ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "EnhancerLfAmount"))
 
-				.AddFunction("EnhancerHfCutOff"                 ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("EnhancerHfCutOff"                 ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "EnhancerHfCutOff"))
 
-				.AddFunction("EnhancerHfDrive"                ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("EnhancerHfDrive"                ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "EnhancerHfDrive"))
 
-				.AddFunction("EnhancerHfAmount"               ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("EnhancerHfAmount"               ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "EnhancerHfAmount"))
 
-				.AddFunction("EnhancerOutGain"                ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("EnhancerOutGain"                ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "EnhancerOutGain"))
 
 				;
@@ -121,39 +121,39 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
 		/// <summary>
 		/// Spectrum analyser functions. Names are built from rackType.ToString(), so renaming the
-		/// SPECTRUM_ANALYSER enum member changes every function name, the group id and the
-		/// visibility key together. The last three functions use fixed FFTAnalyser names that do
+		/// FFTAnalyser enum member changes every function name, the group id and the
+		/// visibility key together. The last three functions use fixed names that do
 		/// not follow the rack type.
 		/// </summary>
 		private FunctionGroup PrintForm(FunctionGroupSpecifier specifier)
 		{
-			const EffectsRackType rackType = EffectsRackType.SPECTRUM_ANALYSER;
+			const EffectsRackType rackType = EffectsRackType.FFTAnalyser;
 
 			return
 			new EffectFunctionGroup(specifier.ToFunctionGroupId("Fx" + rackType + "Functions"), rackType, rackType.ToString() + ".Visible")
 
-				  .AddFunction(rackType.ToString() + "SpeedSlow"                        ,  highlightRegularity: Defs.OnOffRegularity)
-				  .AddFunction(rackType.ToString() + "SpeedFast"                        ,  highlightRegularity: Defs.OnOffRegularity)
-				  .AddFunction(rackType.ToString() + "Graph"                            ,  highlightRegularity: Defs.OnOffRegularity)
-				  .AddFunction(rackType.ToString() + "MasterGraph"                      ,  highlightRegularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "SpeedSlow"                        ,  regularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "SpeedFast"                        ,  regularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "Graph"                            ,  regularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "MasterGraph"                      ,  regularity: Defs.OnOffRegularity)
 
-				  .AddFunction(rackType.ToString() + "Offset"                           ,  highlightRegularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "Offset"                           ,  regularity: Defs.OnOffRegularity)
 				  .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, rackType.ToString() + "Offset"))
 
-				  .AddFunction(rackType.ToString() + "ShowMax"                          ,  highlightRegularity: Defs.OnOffRegularity)
-				  .AddFunction(rackType.ToString() + "ShowUser"                         ,  highlightRegularity: Defs.OnOffRegularity)
-				  .AddFunction(rackType.ToString() + "UserFreq"                         ,  highlightRegularity: Defs.OnOffRegularity)
-				  .AddFunction(rackType.ToString() + "UserFreq" + ".SlotIndex"          ,  highlightRegularity: Defs.OnOffRegularity)
-				  .AddFunction(rackType.ToString() + "UserTime"                         ,  highlightRegularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "ShowMax"                          ,  regularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "ShowUser"                         ,  regularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "UserFreq"                         ,  regularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "UserFreq" + ".SlotIndex"          ,  regularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "UserTime"                         ,  regularity: Defs.OnOffRegularity)
 
-				  .AddFunction(rackType.ToString() + "SlotFreqs"                        ,  highlightRegularity: AssignerRegularity.SLIGHT_DISABLED)
-				  .AddFunction(rackType.ToString() + "SlotFreqLabels"                   ,  highlightRegularity: AssignerRegularity.SLIGHT_DISABLED)
-				  .AddFunction(rackType.ToString() + "Difference"                       ,  highlightRegularity: Defs.OnOffRegularity)
+				  .AddFunction(rackType.ToString() + "SlotFreqs"                        ,  regularity: AssignerRegularity.SLIGHT_DISABLED)
+				  .AddFunction(rackType.ToString() + "SlotFreqLabels"                   ,  regularity: AssignerRegularity.SLIGHT_DISABLED)
+				  .AddFunction(rackType.ToString() + "Difference"                       ,  regularity: Defs.OnOffRegularity)
 
-				  .AddFunction("FFTAnalyserPlay"                                        ,  highlightRegularity: Defs.OnOffRegularity)
+				  .AddFunction("FFTAnalyserPlay"                                        ,  regularity: Defs.OnOffRegularity)
 
-				  .AddFunction("SelectFftAnalyserSpecgramPage"                          ,  locations: AssignerFunctionLocation.GRAPHICS)
-				  .AddFunction("FFTAnalyserSpecgramWipe"                                ,  highlightRegularity: Defs.OnOffRegularity)
+				  .AddFunction("SelectFftAnalyserSpecgramPage"                          ,  location: AssignerFunctionLocation.GRAPHICS)
+				  .AddFunction("FFTAnalyserSpecgramWipe"                                ,  regularity: Defs.OnOffRegularity)
 				  ;
 		}
 
@@ -178,26 +178,26 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 		}
 
 		/// <summary>
-		/// Functions for the BANDFLANGE rack, named FlangerBandsplit. The ids and the visibility
+		/// Functions for the BandSplitFlanger rack, named FlangerBandsplit. The ids and the visibility
 		/// key are literals, so the enum name and the function names are not linked.
 		/// </summary>
 		private FunctionGroup LoadTreeNode(FunctionGroupSpecifier specifier)
 		{
-			const EffectsRackType rackType = EffectsRackType.BANDFLANGE;
+			const EffectsRackType rackType = EffectsRackType.BandSplitFlanger;
 
 			return
 			new EffectFunctionGroup(specifier.ToFunctionGroupId("FxFlangerBandsplitFunctions"), rackType, "FlangerBandsplit.Visible")
 
-				.AddFunction("FlangerBandsplitMix"                  ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerBandsplitMix"                  ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "FlangerBandsplitMix"))
 
-				.AddFunction("FlangerBandsplitModRate"                 ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerBandsplitModRate"                 ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "FlangerBandsplitModRate"))
 
-				.AddFunction("FlangerBandsplitModDepth"                 ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerBandsplitModDepth"                 ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "FlangerBandsplitModDepth"))
 
-				.AddFunction("FlangerBandsplitFeedback"                 ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerBandsplitFeedback"                 ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "FlangerBandsplitFeedback"))
 				;
 		}
@@ -224,30 +224,30 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 		}
 
 		/// <summary>
-		/// Functions for the DIFFFLANGE rack, named FlangerClassic. The two curve functions get no
+		/// Functions for the ClassicFlanger rack, named FlangerClassic. The two curve functions get no
 		/// selection function, because they are plain switches and not selectable parameters.
 		/// </summary>
 		private FunctionGroup ShowCondition(FunctionGroupSpecifier specifier)
 		{
-			const EffectsRackType rackType = EffectsRackType.DIFFFLANGE;
+			const EffectsRackType rackType = EffectsRackType.ClassicFlanger;
 
 			return
 			new EffectFunctionGroup(specifier.ToFunctionGroupId("FxFlangerClassicFunctions"), rackType, "FlangerClassic.Visible")
 
-				.AddFunction("FlangerClassicMix"                   ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerClassicMix"                   ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "FlangerClassicMix"))
 
-				.AddFunction("FlangerClassicModRate"                  ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerClassicModRate"                  ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "FlangerClassicModRate"))
 
-				.AddFunction("FlangerClassicModDepth"                 ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerClassicModDepth"                 ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "FlangerClassicModDepth"))
 
-				.AddFunction("FlangerClassicFeedback"                  ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerClassicFeedback"                  ,  regularity: Defs.OnOffRegularity)
 				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, rackType, "FlangerClassicFeedback"))
 
-				.AddFunction("FlangerClassicCurveTriangle"            ,  highlightRegularity: Defs.OnOffRegularity)
-				.AddFunction("FlangerClassicCurveSine"                ,  highlightRegularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerClassicCurveTriangle"            ,  regularity: Defs.OnOffRegularity)
+				.AddFunction("FlangerClassicCurveSine"                ,  regularity: Defs.OnOffRegularity)
 				;
 		}
 	}

@@ -45,24 +45,24 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // built for the same rack type and parameter name with index 0. Keep the pairs
             // adjacent and the names identical, since the selection function is keyed by the
             // string given here.
-            return new EffectFunctionGroup(specifier.ToFunctionGroupId("FxReverbFunctions"), EffectsRackType.MONO_VERB,
+            return new EffectFunctionGroup(specifier.ToFunctionGroupId("FxReverbFunctions"), EffectsRackType.Reverb,
                 "Reverb.Visible")
                     .AddFunction("ReverbInputGain", AssignerRegularity.AKAI_S5000 )
-                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MONO_VERB, "ReverbInputGain", 0))
+                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Reverb, "ReverbInputGain", 0))
                     .AddFunction("ReverbPreDelay", AssignerRegularity.AKAI_S5000 )
-                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MONO_VERB, "ReverbPreDelay", 0))
+                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Reverb, "ReverbPreDelay", 0))
                     .AddFunction("ReverbRoomSize", AssignerRegularity.AKAI_S5000 )
-                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MONO_VERB, "ReverbRoomSize", 0))
+                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Reverb, "ReverbRoomSize", 0))
                     .AddFunction("ReverbDamp", AssignerRegularity.AKAI_S5000 )
-                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MONO_VERB, "ReverbDamp", 0))
+                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Reverb, "ReverbDamp", 0))
                     .AddFunction("ReverbHPFFreq", AssignerRegularity.AKAI_S5000 )
-                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MONO_VERB, "ReverbHPFFreq", 0))
+                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Reverb, "ReverbHPFFreq", 0))
                     .AddFunction("ReverbLPFFreq", AssignerRegularity.AKAI_S5000 )
-                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MONO_VERB, "ReverbLPFFreq", 0))
+                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Reverb, "ReverbLPFFreq", 0))
                     .AddFunction("ReverbOutputGain", AssignerRegularity.AKAI_S5000 )
-                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MONO_VERB, "ReverbOutputGain", 0))
+                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Reverb, "ReverbOutputGain", 0))
                     .AddFunction("ReverbDryWet", AssignerRegularity.AKAI_S5000 )
-                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.MONO_VERB, "ReverbDryWet", 0));
+                    .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.Reverb, "ReverbDryWet", 0));
         }
 
         /// <summary>
@@ -99,35 +99,35 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// </summary>
         private FunctionGroup BuildReverbDegenFunctions(FunctionGroupSpecifier specifier)
         {
-            // The Degen group is built with EffectsRackType.EMU_DELAY, not MONO_VERB, and every
+            // The Degen group is built with EffectsRackType.DegenVerb, not Reverb, and every
             // selection function below passes the same rack type; a function group and its
             // selection functions must name one rack type, so changing it here means changing all
             // eight calls.
-            return new EffectFunctionGroup(specifier.ToFunctionGroupId("FxReverbDegenFunctions"), EffectsRackType.EMU_DELAY,
+            return new EffectFunctionGroup(specifier.ToFunctionGroupId("FxReverbDegenFunctions"), EffectsRackType.DegenVerb,
                     "ReverbDegen.Visible")
                 .AddFunction("ReverbDegenMixFunction", AssignerRegularity.AKAI_S5000)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EMU_DELAY,
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DegenVerb,
                     "ReverbDegenMixFunction", 0))
                 .AddFunction("ReverbDegenPreDelayFunction", AssignerRegularity.AKAI_S5000)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EMU_DELAY,
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DegenVerb,
                     "ReverbDegenPreDelayFunction", 0))
                 .AddFunction("ReverbDegenRoomSizeFunction", AssignerRegularity.AKAI_S5000)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EMU_DELAY,
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DegenVerb,
                     "ReverbDegenRoomSizeFunction", 0))
                 .AddFunction("ReverbDegenDampingFunction", AssignerRegularity.AKAI_S5000)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EMU_DELAY,
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DegenVerb,
                     "ReverbDegenDampingFunction", 0))
                 .AddFunction("ReverbDegenTextureFunction", AssignerRegularity.AKAI_S5000)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EMU_DELAY,
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DegenVerb,
                     "ReverbDegenTextureFunction", 0))
                 .AddFunction("ReverbDegenAmountFunction", AssignerRegularity.AKAI_S5000)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EMU_DELAY,
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DegenVerb,
                     "ReverbDegenAmountFunction", 0))
                 .AddFunction("ReverbDegenHpfFreqFunction", AssignerRegularity.AKAI_S5000)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EMU_DELAY,
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DegenVerb,
                     "ReverbDegenHpfFreqFunction", 0))
                 .AddFunction("ReverbDegenLpfFreqFunction", AssignerRegularity.AKAI_S5000)
-                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EMU_DELAY,
+                .AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.DegenVerb,
                     "ReverbDegenLpfFreqFunction", 0));
         }
 

@@ -30,83 +30,83 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// </summary>
         private static readonly EffectsRackType[] effectsRackTypes = new EffectsRackType[]
         {
-            EffectsRackType.ReverbHallBells,
-            EffectsRackType.HotCliffBells,
-            EffectsRackType.LoadCliffBells,
-            EffectsRackType.EffectsBuilder,
-            EffectsRackType.TestPage,
-            EffectsRackType.HotCliffDrawBells,
-            EffectsRackType.LoadCliffDrawBells,
-            EffectsRackType.DisposeDialog,
-            EffectsRackType.ButlerPage,
-            EffectsRackType.GainMatch,
-            EffectsRackType.AGC,
-            EffectsRackType.PinClipper,
-            EffectsRackType.PinClipperST,
-            EffectsRackType.PhaseScope,
-            EffectsRackType.Slater,
-            EffectsRackType.LimiterTypeLegendary,
-            EffectsRackType.LimiterTypeMastering,
-            EffectsRackType.LimiterTypeBroadcast,
-            EffectsRackType.Sibilance,
-            EffectsRackType.Induction,
-            EffectsRackType.PhaseCorrector,
-            EffectsRackType.DynamicEQCue,
-            EffectsRackType.CompKnob,
-            EffectsRackType.DynamicEQ,
-            EffectsRackType.DynamicEQ1,
-            EffectsRackType.DynamicEQ2,
-            EffectsRackType.MultibandComp,
-            EffectsRackType.LimiterV2,
-            EffectsRackType.SlaterV2,
-            EffectsRackType.LargerThanV2,
-            EffectsRackType.Clipper,
-            EffectsRackType.HFX,
-            EffectsRackType.Holium,
-            EffectsRackType.DDP,
-            EffectsRackType.DDPRev2,
-            EffectsRackType.SleepyDeplacerPv,
-            EffectsRackType.SleepyDeplacerPl,
-            EffectsRackType.SaturateBells,
-            EffectsRackType.BassBucket,
+            EffectsRackType.AllPass,
+            EffectsRackType.AmbisonicsDecoder,
+            EffectsRackType.AmbisonicsDecoderNew,
+            EffectsRackType.AmbisonicsEncoder,
+            EffectsRackType.AmbisonicsTranscoder,
+            EffectsRackType.AmpCabinet,
+            EffectsRackType.AutoBpm,
+            EffectsRackType.LongBasicDelay,
+            EffectsRackType.ShortBasicDelay,
+            EffectsRackType.BassAmp,
+            EffectsRackType.BbcPpm,
+            EffectsRackType.BinauralRendererLarge,
+            EffectsRackType.BinauralRendererMedium,
+            EffectsRackType.BinauralRendererSmall,
+            EffectsRackType.BlitsGenerator,
+            EffectsRackType.BusComp,
+            EffectsRackType.BandSplitChorus,
+            EffectsRackType.GuitarChorus,
+            EffectsRackType.StereoChorus,
+            EffectsRackType.VocalChorus,
             EffectsRackType.DeEsser,
-            EffectsRackType.DeEsserV3,
-            EffectsRackType.MonitorMatrix,
-            EffectsRackType.MixerMatrix,
-            EffectsRackType.MEQ8,
-            EffectsRackType.MEQ16,
-            EffectsRackType.MEQ24,
-            EffectsRackType.MultiTapDelay,
-            EffectsRackType.Multi2TapDelay,
-            EffectsRackType.Multi4TapDelay,
-            EffectsRackType.DynamicEQP,
-            EffectsRackType.ParametricEQ,
-            EffectsRackType.Parametric6EQ,
-            EffectsRackType.AnalogueExp,
-            EffectsRackType.AnalogueExpStereo,
-            EffectsRackType.UtilityHPF,
-            EffectsRackType.UtilityLPF,
+            EffectsRackType.DeNoiser,
+            EffectsRackType.DrawEq,
+            EffectsRackType.DynamicEqFourBand,
+            EffectsRackType.DynamicEqOneBand,
+            EffectsRackType.DynamicEqTwoBand,
+            EffectsRackType.Enhancer,
+            EffectsRackType.FFTAnalyser,
+            EffectsRackType.BandSplitFlanger,
+            EffectsRackType.ClassicFlanger,
+            EffectsRackType.EnvelopeFlanger,
+            EffectsRackType.PanningFlanger,
+            EffectsRackType.FunctionGeneratorPlus,
+            EffectsRackType.Graphic,
+            EffectsRackType.JellyfishPhaseScope,
+            EffectsRackType.LissajousPhaseScope,
+            EffectsRackType.ListenMicComp,
+            EffectsRackType.LoudnessMeter,
+            EffectsRackType.LtRtDecoder,
+            EffectsRackType.LtRtDownMixer,
+            EffectsRackType.MatrixMixerL,
+            EffectsRackType.MatrixMixerS,
+            EffectsRackType.MEq16,
+            EffectsRackType.MEq24,
+            EffectsRackType.MEq8,
+            EffectsRackType.DownMixer1,
+            EffectsRackType.MultiBandCompressor,
+            EffectsRackType.TwoTapMultiTapDelay,
+            EffectsRackType.FourTapMultiTapDelay,
+            EffectsRackType.SixTapMultiTapDelay,
+            EffectsRackType.Parametric6Eq,
+            EffectsRackType.Parametric10Eq,
+            EffectsRackType.PhaserClassic,
+            EffectsRackType.PingPongDelay,
             EffectsRackType.PitchShifter,
-            EffectsRackType.VmsPageTestApp,
-            EffectsRackType.CompPlusEnhancer,
-            EffectsRackType.ReverbHallAmbient,
-            EffectsRackType.ReverbHallCathedral,
-            EffectsRackType.ReverbHallRecordingRoom,
-            EffectsRackType.ReverbHallStadium,
-            EffectsRackType.ReverbHallTight,
-            EffectsRackType.MonitorFilterExp,
-            EffectsRackType.Stereo4KChannelStrip,
-            EffectsRackType.SurroundKitchenSink,
-            EffectsRackType.Alias,
-            EffectsRackType.MixerDsp,
-            EffectsRackType.Utility,
-            EffectsRackType.SleepyDeplacer,
-            EffectsRackType.EchoServer,
-            EffectsRackType.EQ500Collection1,
-            EffectsRackType.EQ500Collection2,
-            EffectsRackType.EQ500Collection3,
-            EffectsRackType.Compressor,
-            EffectsRackType.Gate
+            EffectsRackType.RackGate,
+            EffectsRackType.Reverb,
+            EffectsRackType.DegenVerb,
+            EffectsRackType.BuiltInGatedReverb,
+            EffectsRackType.BuiltInHallReverbAmbient,
+            EffectsRackType.BuiltInHallReverbCathedral,
+            EffectsRackType.BuiltInHallReverbRecordingRoom,
+            EffectsRackType.BuiltInHallReverbStadium,
+            EffectsRackType.BuiltInHallReverbTight,
+            EffectsRackType.BuiltInPlateReverb,
+            EffectsRackType.SimpleLongDelay,
+            EffectsRackType.SimpleShortDelay,
+            EffectsRackType.SignalDetector,
+            EffectsRackType.SplMeter,
+            EffectsRackType.DownMixer2,
+            EffectsRackType.StereoIdentGenerator,
+            EffectsRackType.Summer,
+            EffectsRackType.TapeEcho,
+            EffectsRackType.Transient,
+            EffectsRackType.TruePeakMeter,
+            EffectsRackType.UpMixer,
+            EffectsRackType.VHDSaturate
         };
 
         /// <summary>
@@ -124,9 +124,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             get
             {
-                yield return EffectsRackType.MEQ8;
-                yield return EffectsRackType.MEQ16;
-                yield return EffectsRackType.MEQ24;
+                yield return EffectsRackType.MEq8;
+                yield return EffectsRackType.MEq16;
+                yield return EffectsRackType.MEq24;
             }
         }
 
@@ -134,9 +134,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (meqType)
             {
-                case EffectsRackType.MEQ8: return "MEQ8";
-                case EffectsRackType.MEQ16: return "MEQ16";
-                case EffectsRackType.MEQ24: return "MEQ24";
+                case EffectsRackType.MEq8: return "MEQ8";
+                case EffectsRackType.MEq16: return "MEQ16";
+                case EffectsRackType.MEq24: return "MEQ24";
             }
             // After the assert, release builds still return an empty name, so callers must cope
             // with an empty string.
@@ -148,9 +148,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (meqType)
             {
-                case EffectsRackType.MEQ8: return 8;
-                case EffectsRackType.MEQ16: return 16;
-                case EffectsRackType.MEQ24: return 24;
+                case EffectsRackType.MEq8: return 8;
+                case EffectsRackType.MEq16: return 16;
+                case EffectsRackType.MEq24: return 24;
             }
             // Returns 0 sections for a type that is not MEQ, so any per-section loop runs zero
             // times.
@@ -219,9 +219,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             get
             {
-                yield return EffectsRackType.DynamicEQ;
-                yield return EffectsRackType.DynamicEQ1;
-                yield return EffectsRackType.DynamicEQ2;
+                yield return EffectsRackType.DynamicEqFourBand;
+                yield return EffectsRackType.DynamicEqOneBand;
+                yield return EffectsRackType.DynamicEqTwoBand;
             }
         }
 
@@ -229,11 +229,11 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (dynamicEQType)
             {
-                // Band counts do not follow declaration order: plain DynamicEQ has 4 bands,
-                // DynamicEQ2 has 2 and DynamicEQ1 has 1.
-                case EffectsRackType.DynamicEQ: return 4;
-                case EffectsRackType.DynamicEQ2: return 2;
-                case EffectsRackType.DynamicEQ1: return 1;
+                // Band counts do not follow declaration order: DynamicEqFourBand has 4 bands,
+                // DynamicEqTwoBand has 2 and DynamicEqOneBand has 1.
+                case EffectsRackType.DynamicEqFourBand: return 4;
+                case EffectsRackType.DynamicEqTwoBand: return 2;
+                case EffectsRackType.DynamicEqOneBand: return 1;
             }
             PriroraAssert.Assert(false, "GetDynamicEQNumBands can only be called with a Dynamic EQ EffectsRackType");
             return 0;
@@ -243,8 +243,8 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             get
             {
-                yield return EffectsRackType.ParametricEQ;
-                yield return EffectsRackType.Parametric6EQ;
+                yield return EffectsRackType.Parametric10Eq;
+                yield return EffectsRackType.Parametric6Eq;
             }
         }
 
@@ -252,8 +252,8 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (parametricEQType)
             {
-                case EffectsRackType.ParametricEQ: return "ParametricEQ";
-                case EffectsRackType.Parametric6EQ: return "Parametric6EQ";
+                case EffectsRackType.Parametric10Eq: return "ParametricEQ";
+                case EffectsRackType.Parametric6Eq: return "Parametric6EQ";
             }
             // Unlike the other name lookups, an unknown type returns an empty string here without
             // asserting.
@@ -264,8 +264,8 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (parametricEQType)
             {
-                case EffectsRackType.ParametricEQ: return 10;
-                case EffectsRackType.Parametric6EQ: return 6;
+                case EffectsRackType.Parametric10Eq: return 10;
+                case EffectsRackType.Parametric6Eq: return 6;
             }
             // An unknown type returns 0 bands without asserting, so a caller looping over the
             // bands does nothing.
@@ -276,9 +276,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (dynamicEQType)
             {
-                case EffectsRackType.DynamicEQ: return "DynamicEQ";
-                case EffectsRackType.DynamicEQ2: return "DynamicEQ2";
-                case EffectsRackType.DynamicEQ1: return "DynamicEQ1";
+                case EffectsRackType.DynamicEqFourBand: return "DynamicEQ";
+                case EffectsRackType.DynamicEqTwoBand: return "DynamicEQ2";
+                case EffectsRackType.DynamicEqOneBand: return "DynamicEQ1";
             }
             PriroraAssert.Assert(false, "GetDynamicEQTypeName can only be called with a Dynamic EQ EffectsRackType");
             return string.Empty;
@@ -288,25 +288,25 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             get
             {
-                yield return EffectsRackType.MixerMatrix;
-                yield return EffectsRackType.MonitorMatrix;
+                yield return EffectsRackType.MatrixMixerL;
+                yield return EffectsRackType.MatrixMixerS;
             }
         }
 
         public static int GetMatrixMixerMaxSize(EffectsRackType matrixMixerType)
         {
-            // Only MonitorMatrix is 8; every other value, including types that are not matrix
+            // Only MatrixMixerS is 8; every other value, including types that are not matrix
             // mixers, falls through to 16 without an assert.
-            return matrixMixerType == EffectsRackType.MonitorMatrix ? 8 : 16;
+            return matrixMixerType == EffectsRackType.MatrixMixerS ? 8 : 16;
         }
 
         public static IEnumerable<EffectsRackType> MultiTapDelayEffectsRackTypes
         {
             get
             {
-                yield return EffectsRackType.MultiTapDelay;
-                yield return EffectsRackType.Multi4TapDelay;
-                yield return EffectsRackType.Multi2TapDelay;
+                yield return EffectsRackType.SixTapMultiTapDelay;
+                yield return EffectsRackType.FourTapMultiTapDelay;
+                yield return EffectsRackType.TwoTapMultiTapDelay;
             }
         }
 
@@ -314,11 +314,11 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (multiTapType)
             {
-                // The unnumbered MultiTapDelay has 6 taps, more than the numbered 4-tap and 2-tap
+                // SixTapMultiTapDelay has 6 taps, more than the 4-tap and 2-tap
                 // variants.
-                case EffectsRackType.MultiTapDelay: return 6;
-                case EffectsRackType.Multi4TapDelay: return 4;
-                case EffectsRackType.Multi2TapDelay: return 2;
+                case EffectsRackType.SixTapMultiTapDelay: return 6;
+                case EffectsRackType.FourTapMultiTapDelay: return 4;
+                case EffectsRackType.TwoTapMultiTapDelay: return 2;
             }
             PriroraAssert.Assert(false, "GetMultiTapDelayNumTaps can only be called with a MultiTapDelay EffectsRackType");
             return 0;
@@ -328,9 +328,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (multiTapType)
             {
-                case EffectsRackType.MultiTapDelay: return "MultiTapDelay";
-                case EffectsRackType.Multi4TapDelay: return "Multi4TapDelay";
-                case EffectsRackType.Multi2TapDelay: return "Multi2TapDelay";
+                case EffectsRackType.SixTapMultiTapDelay: return "MultiTapDelay";
+                case EffectsRackType.FourTapMultiTapDelay: return "Multi4TapDelay";
+                case EffectsRackType.TwoTapMultiTapDelay: return "Multi2TapDelay";
             }
             PriroraAssert.Assert(false, "GetMultiTapDelayTypeName can only be called with a MultiTapDelay EffectsRackType");
             return string.Empty;
@@ -340,14 +340,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             get
             {
-                // ReverbHall appears here but not in effectsRackTypes, while the five named halls
+                // BuiltInHallReverbOriginal appears here but not in effectsRackTypes, while the five named halls
                 // appear in both lists.
-                yield return EffectsRackType.ReverbHall;
-                yield return EffectsRackType.ReverbHallRecordingRoom;
-                yield return EffectsRackType.ReverbHallStadium;
-                yield return EffectsRackType.ReverbHallCathedral;
-                yield return EffectsRackType.ReverbHallTight;
-                yield return EffectsRackType.ReverbHallAmbient;
+                yield return EffectsRackType.BuiltInHallReverbOriginal;
+                yield return EffectsRackType.BuiltInHallReverbRecordingRoom;
+                yield return EffectsRackType.BuiltInHallReverbStadium;
+                yield return EffectsRackType.BuiltInHallReverbCathedral;
+                yield return EffectsRackType.BuiltInHallReverbTight;
+                yield return EffectsRackType.BuiltInHallReverbAmbient;
             }
         }
 
@@ -355,12 +355,12 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         {
             switch (reverbHallType)
             {
-                case EffectsRackType.ReverbHall: return "ReverbHall";
-                case EffectsRackType.ReverbHallRecordingRoom: return "ReverbHallRecordingRoom";
-                case EffectsRackType.ReverbHallStadium: return "ReverbHallStadium";
-                case EffectsRackType.ReverbHallCathedral: return "ReverbHallCathedral";
-                case EffectsRackType.ReverbHallTight: return "ReverbHallTight";
-                case EffectsRackType.ReverbHallAmbient: return "ReverbHallAmbient";
+                case EffectsRackType.BuiltInHallReverbOriginal: return "ReverbHall";
+                case EffectsRackType.BuiltInHallReverbRecordingRoom: return "ReverbHallRecordingRoom";
+                case EffectsRackType.BuiltInHallReverbStadium: return "ReverbHallStadium";
+                case EffectsRackType.BuiltInHallReverbCathedral: return "ReverbHallCathedral";
+                case EffectsRackType.BuiltInHallReverbTight: return "ReverbHallTight";
+                case EffectsRackType.BuiltInHallReverbAmbient: return "ReverbHallAmbient";
             }
             PriroraAssert.Assert(false, "GetReverbHallTypeName can only be called with a ReverbHall EffectsRackType");
             return string.Empty;
@@ -368,14 +368,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
         public static int GetMatrixMixerSize(EffectsRackType type)
         {
-            // Gives the same answer as GetMatrixMixerMaxSize for every input: 8 for MonitorMatrix,
+            // Gives the same answer as GetMatrixMixerMaxSize for every input: 8 for MatrixMixerS,
             // 16 for anything else.
-            return type == EffectsRackType.MonitorMatrix ? 8 : 16;
+            return type == EffectsRackType.MatrixMixerS ? 8 : 16;
         }
 
         public static int GetMatrixMixerMaxNumDisplayedOutputs(EffectsRackType type)
         {
-            // Caps the displayed outputs at 12, so MonitorMatrix shows all 8 while a 16-wide
+            // Caps the displayed outputs at 12, so MatrixMixerS shows all 8 while a 16-wide
             // matrix shows only 12.
             return Math.Min(GetMatrixMixerSize(type), 12);
         }
@@ -385,7 +385,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // Builds every control group once for each channel-view location and once more for the
             // FX rack, and the location is appended to each group name so that the names stay
             // distinct.
-            foreach (var location in AssignerControlLocationHelper.GetChannelViewControlLocations().Concat(new[] { AssignerControlLocation.FXRack }))
+            foreach (var location in AssignerControlLocationHelper.GetChannelViewControlLocations().Concat(new[] { AssignerControlLocation.EffectsSettingsWindow }))
             {
                 BuildOverallDspControlGroup(location);
                 BuildMeterControlGroup(location);
@@ -455,11 +455,11 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
         private void BuildMeterFunctionGroups()
         {
-            // Creates one meter function group per FX slot, published to the Core location, with
+            // Creates one meter function group per FX slot, with
             // an input and an output meter in each.
             var groups = GetFunctionGroupSpecifiers(AssignerRegularity.FxSlotNumber);
 
-            foreach (var group in groups.Select(g => g.PublishQueue(AssignerFunctionLocation.Core)))
+            foreach (var group in groups.Select(g => GroupFactories.Instance.CreateMeterGroup(g)))
             {
                 group.AddFunction("InputMeter")
                     .AddFunction("OutputMeter");
@@ -493,7 +493,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
         private void BuildRackFunctionGroup()
         {
-            var group = new FunctionGroup("RackFunctions", AssignerRegularity.Fx, 1);
+            var group = new FunctionGroup("RackFunctions", AssignerRegularity.Fx, 1, 0);
 
             // Uses the same 1-based range as BuildRackControlGroup, so the functions added for
             // rack i line up with the controls added for rack i.

@@ -71,7 +71,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             EffectsRackType.DAW_Talkback,
             //13
             EffectsRackType.Amp,
-            EffectsRackType.AmpCab,
+            EffectsRackType.AmpCabinet,
             EffectsRackType.Cabinet,
             //14
             EffectsRackType.Distortion,
@@ -114,7 +114,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
         /// location in this dictionary throws.
         /// </summary>
         static Dictionary<AssignerControlLocation, ControlGroupId> controlGroupIds = Enum.GetValues(typeof(AssignerControlLocation)).Cast<AssignerControlLocation>()
-        .Where(location => location.EffectsContainerHost() != EffectsContainerHosts.Unknown).ToDictionary(location => location, location => new ControlGroupId(location.ToString() + ".EffectsParams", AssignerRegularity.Single, 1, 0));
+        .Where(location => location.EffectsContainerHost() != EffectsContainerHosts.Invalid).ToDictionary(location => location, location => new ControlGroupId(location.ToString() + ".EffectsParams", AssignerRegularity.Single, 1, 0));
 
         /// <summary>
         /// Every page group built here hangs this one shared group at Level2, and it holds only the
@@ -162,12 +162,12 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             var controlName = host.ToString() + ".ParamDisplay";
             // The nesting Type, then L1, then L2, then the display control mirrors the function
             // side, which goes top level, Type, Level1 and Level2.
-            controlGroup.AddControlGroup(l1.AddControlGroup(l2.AddControlGroup(l3.AddControl(controlName, hostEffectEnumType: host))));
+            controlGroup.AddControlGroup(l1.AddControlGroup(l2.AddControlGroup(l3.AddControl(controlName, location: host))));
         }
 
         protected override void BuildFunctionGroups()
         {
-            foreach (var item in GetFunctionGroupSpecifiers(AssignerRegularity.EffectsSlot))
+            foreach (var item in GetFunctionGroupSpecifiers(AssignerRegularity.EffectSlot))
             {
                 // The Type swap point starts on the no-type group, and the swapper built in
                 // BuildSelectionFunctions replaces it with the group for the loaded rack type.
@@ -197,7 +197,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 
         protected override void BuildSelectionFunctions()
         {
-            foreach (var item in AssignerRegularityHelper.AllRegulars(AssignerRegularity.EffectsSlot))
+            foreach (var item in AssignerRegularityHelper.AllRegulars(AssignerRegularity.EffectSlot))
             {
                 // The map covers every type in EffectsRackTypes, including None, and gives the
                 // group name each one swaps in at the Type point.
@@ -273,14 +273,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
                     if (makePageSelectionFunctions)
                         new GroupSelectionFunction(new FunctionId(GetPageSelectionFunctionName(effectsRackType, paramFn.Name), fnGroupSpecifier.Regularity, fnGroupSpecifier.Regular, fnGroupSpecifier.Index), selectNames, iix)
                         .FunctionGroupSwapper.AddGroup(PageSwapPoint,
-                        fromGroup: fnGroupSpecifier.ToFunctionGroupId(GetFunctionGroupName(effectsRackType)),
-                            toGroup: fnGroupSpecifier.ToFunctionGroupId(pageSelectionFnId.Name));
+                        parentGroup: fnGroupSpecifier.ToFunctionGroupId(GetFunctionGroupName(effectsRackType)),
+                            newContainedGroup: fnGroupSpecifier.ToFunctionGroupId(pageSelectionFnId.Name));
                 }
 
                 // Each page adds a Level2 swap from that page's group to the parameter's own
                 // group, so one select function switches whichever page is showing over to the
                 // parameter.
-                selFn.FunctionGroupSwapper.AddGroup("Level2", fromGroup: pageSelectionFnId, toGroup: effectFnId);
+                selFn.FunctionGroupSwapper.AddGroup("Level2", parentGroup: pageSelectionFnId, newContainedGroup: effectFnId);
             }
 
             return paramSelectId;
@@ -312,7 +312,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // group, which holds the parameter's own group.
             new GroupSelectionFunction(paramSelectId, selectNames, iix)
                 .FunctionGroupSwapper.AddGroup(PageSwapPoint,
-                fromGroup: fnGroupSpecifier.ToFunctionGroupId(GetFunctionGroupName(effectsRackType)), toGroup: fnGroupSpecifier.ToFunctionGroupId(pageFn.Id.Name));
+                parentGroup: fnGroupSpecifier.ToFunctionGroupId(GetFunctionGroupName(effectsRackType)), newContainedGroup: fnGroupSpecifier.ToFunctionGroupId(pageFn.Id.Name));
 
             return paramSelectId;
         }

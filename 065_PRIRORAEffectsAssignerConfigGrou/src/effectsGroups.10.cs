@@ -27,17 +27,17 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 			// Function group for the envelope flanger, bound to its rack type and the
 			// "FlangerEnvelope.Visible" flag; every parameter function sits at position 0, 0 and
 			// is hidden, and each is paired with the selection function that follows it.
-			return (FunctionGroup)new EffectFunctionGroup(specifier.ToFunctionGroupId("FxFlangerEnvelopeFunctions"), EffectsRackType.FlangerEnvelope, "FlangerEnvelope.Visible")
+			return (FunctionGroup)new EffectFunctionGroup(specifier.ToFunctionGroupId("FxFlangerEnvelopeFunctions"), EffectsRackType.EnvelopeFlanger, "FlangerEnvelope.Visible")
 				.AddFunction("FlangerEnvelopeMix", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerEnvelope, "FlangerEnvelopeMix", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EnvelopeFlanger, "FlangerEnvelopeMix", 0))
 				.AddFunction("FlangerEnvelopeModDepth", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerEnvelope, "FlangerEnvelopeModDepth", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EnvelopeFlanger, "FlangerEnvelopeModDepth", 0))
 				.AddFunction("FlangerEnvelopeFeedback", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerEnvelope, "FlangerEnvelopeFeedback", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EnvelopeFlanger, "FlangerEnvelopeFeedback", 0))
 				.AddFunction("FlangerEnvelopeThreshold", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerEnvelope, "FlangerEnvelopeThreshold", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EnvelopeFlanger, "FlangerEnvelopeThreshold", 0))
 				.AddFunction("FlangerEnvelopeSensitivity", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerEnvelope, "FlangerEnvelopeSensitivity", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.EnvelopeFlanger, "FlangerEnvelopeSensitivity", 0))
 				;
 		}
 		private ControlGroup CleanBookmark(string groupName,string controlPrefix, AssignerControlLocation location)
@@ -63,19 +63,19 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 			// Each parameter is added as a hidden fixed-in-rack function followed at once by its
 			// selection function, mirroring the value/Select control pairs in CleanBookmark; keep
 			// the two lists in the same parameter order when adding one.
-			return (FunctionGroup)new EffectFunctionGroup(specifier.ToFunctionGroupId("FxFlangerPanningFunctions"), EffectsRackType.FlangerPanning, "FlangerPanning.Visible")
+			return (FunctionGroup)new EffectFunctionGroup(specifier.ToFunctionGroupId("FxFlangerPanningFunctions"), EffectsRackType.PanningFlanger, "FlangerPanning.Visible")
 				.AddFunction("FlangerPanningMix", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerPanning, "FlangerPanningMix", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.PanningFlanger, "FlangerPanningMix", 0))
 				.AddFunction("FlangerPanningModRate", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerPanning, "FlangerPanningModRate", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.PanningFlanger, "FlangerPanningModRate", 0))
 				.AddFunction("FlangerPanningModDepth", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerPanning, "FlangerPanningModDepth", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.PanningFlanger, "FlangerPanningModDepth", 0))
 				.AddFunction("FlangerPanningFeedback", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerPanning, "FlangerPanningFeedback", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.PanningFlanger, "FlangerPanningFeedback", 0))
 				.AddFunction("FlangerPanningPanRate", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerPanning, "FlangerPanningPanRate", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.PanningFlanger, "FlangerPanningPanRate", 0))
 				.AddFunction("FlangerPanningPanDepth", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FlangerPanning, "FlangerPanningPanDepth", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.PanningFlanger, "FlangerPanningPanDepth", 0))
 				;
 		}
 		private ControlGroup ClearTextFile(string groupName,string controlPrefix, AssignerControlLocation location)
@@ -102,9 +102,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 		}
 		private FunctionGroup ClearStub(FunctionGroupSpecifier specifier)
 		{
-			// Function group for the generator rack, tied to the FuncGenPlus rack type and shown
+			// Function group for the generator rack, tied to the FunctionGeneratorPlus rack type and shown
 			// only while "FuncGenPlus.Visible" holds.
-			return (FunctionGroup)new EffectFunctionGroup(specifier.ToFunctionGroupId("FxFuncGenPlus"), EffectsRackType.FuncGenPlus, "FuncGenPlus.Visible")
+			return (FunctionGroup)new EffectFunctionGroup(specifier.ToFunctionGroupId("FxFuncGenPlus"), EffectsRackType.FunctionGeneratorPlus, "FuncGenPlus.Visible")
 				.AddFunction("FuncGenPlusIn", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
 				.AddFunction("GeneratorPlusFunctionGenerate1KTone", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
 				.AddFunction("GeneratorPlusFunctionGenerateVariableTone", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
@@ -115,9 +115,9 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 				.AddFunction("GeneratorPlusBandPassCentreFreq.1000", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
 				.AddFunction("GeneratorPlusBandPassCentreFreq", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
 				.AddFunction("GeneratorPlusFrequency", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FuncGenPlus, "GeneratorPlusFrequency", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FunctionGeneratorPlus, "GeneratorPlusFrequency", 0))
 				.AddFunction("GeneratorPlusGain", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
-				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FuncGenPlus, "GeneratorPlusGain", 0))
+				.AddFunction(EffectsParamsGroups.MakeSimpleParamSelectionFunction(specifier, EffectsRackType.FunctionGeneratorPlus, "GeneratorPlusGain", 0))
 				.AddFunction("GeneratorPlusFunction", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
 				.AddFunction("GeneratorPlusBandPassCentreFreq", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)
 				.AddFunction("GeneratorPlusBandPassBandwidth", AssignerRegularity.ParameterFixedInRack, 0, 0, AssignerFunctionLocation.Hidden)

@@ -7,7 +7,9 @@ namespace PRIRORA.Effects.ViewModels
     {
         Invalid,
         EffectsRack,
-        ChannelDetailsInsert
+        ChannelDetailsInsert,
+        // The host whose effects parameter display control groups the effects parameter groups (065) build.
+        AuxEditor
     };
 
     public enum Batching { Unknown, NotBatched, Batched };

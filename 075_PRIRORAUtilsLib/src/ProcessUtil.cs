@@ -86,5 +86,15 @@ namespace PRIRORA.UtilsLib
         /// <summary>A path given relative to the executable's folder, made absolute.</summary>
         public static string ExecutableRelativePathToAbsolute(string relativePath) =>
             Path.GetFullPath(Path.Combine(ExecutableDirectory, relativePath));
+
+        /// <summary>Whether a process of the name given (without ".exe") runs on this machine (the setup menu's list of
+        /// running applications, 151).</summary>
+        public static bool ProcessExists(string processName)
+        {
+            Process[] processes = Process.GetProcessesByName(processName);
+            foreach (Process process in processes)
+                process.Dispose();
+            return processes.Length > 0;
+        }
     }
 }

@@ -66,6 +66,8 @@ namespace PRIRORA.ModalDialogLib
         IpAddressSpecific = 3,
         // Shown in none of the menus (the SNMP agent's MIB export, 156).
         ShowInNoMenus = 4,
+        // Shown on every component of the console (the setup menu's "CONFIGURING CONSOLE" progress dialog, 151).
+        AllComponents = 5,
 
         /// <summary>
         /// Other names the network dialog manager gives the same scopes: this machine, its network group, every

@@ -39,6 +39,7 @@ using PRIRORA.ViewModel.SignalSwitcher;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast
 {
+    using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
     using ViewModel = PRIRORA.UIFramework.ViewModel;
 
     /// <summary>

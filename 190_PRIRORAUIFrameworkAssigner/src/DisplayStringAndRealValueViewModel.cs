@@ -24,6 +24,19 @@ namespace PRIRORA.UIFramework.Assigner
         }
 
         /// <summary>
+        /// Initialises a new instance that shows its value in the given format, such as ":mm:ss" for a time (151's
+        /// hibernation times).
+        /// </summary>
+        public DisplayStringAndRealValueViewModel(string displayFormat)
+            : this()
+        {
+            this.DisplayFormat = displayFormat;
+        }
+
+        /// <summary>The format the value is shown in; null when none was given.</summary>
+        public string DisplayFormat { get; }
+
+        /// <summary>
         /// Gets the real assigner control view model.
         /// </summary>
         /// <value>The real assigner control view model.</value>

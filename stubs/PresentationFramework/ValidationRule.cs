@@ -12,6 +12,9 @@ namespace System.Windows.Controls
         }
 
         public abstract ValidationResult Validate(object value, CultureInfo cultureInfo);
+
+        /// <summary>Whether the rule also runs when the bound source updates the target (151's external comms page sets it).</summary>
+        public bool ValidatesOnTargetUpdated { get; set; }
     }
 
     public class ValidationResult

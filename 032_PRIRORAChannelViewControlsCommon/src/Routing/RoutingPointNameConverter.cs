@@ -19,26 +19,26 @@ namespace PRIRORA.ChannelView.Controls.Common.Routing
 			{ RoutingPoint.Analog1,     "Input"     },
 			{ RoutingPoint.Analog2,     "Input"     },
 
-			{ RoutingPoint.AD1,         "Input"     },
-			{ RoutingPoint.AD2,         "Input"     },
-			{ RoutingPoint.AD3,         "Input"     },
-			{ RoutingPoint.AD4,         "Input"     },
+			{ RoutingPoint.CascadeALoop2, "Input"     },
+			{ RoutingPoint.CascadeALoop3, "Input"     },
+			{ RoutingPoint.CascadeALoop4, "Input"     },
+			{ RoutingPoint.CascadeALoop5, "Input"     },
 
-			{ RoutingPoint.DefaultBus,  "Default"   },
-			{ RoutingPoint.FadeA,       "Insert A"  },
-			{ RoutingPoint.FadeB,       "Insert B"  },
-			{ RoutingPoint.SideChain,   "Comp Key"  },
+			{ RoutingPoint.DefaultInput, "Default"   },
+			{ RoutingPoint.FxInsertA,   "Insert A"  },
+			{ RoutingPoint.FxInsertB,   "Insert B"  },
+			{ RoutingPoint.GateCompKey, "Comp Key"  },
 			{ RoutingPoint.GateKey,     "Gate Key"  },
-			{ RoutingPoint.Output,      "Output"    },
-			{ RoutingPoint.CueInput,    "Cue Input" },
+			{ RoutingPoint.MainOut,     "Output"    },
+			{ RoutingPoint.ReturnFromEq, "Cue Input" },
 
-			{ RoutingPoint.InsertStereo1, "S/C 1" },
-			{ RoutingPoint.InsertStereo2, "S/C 2" },
+			{ RoutingPoint.SideChainIn1,  "S/C 1" },
+			{ RoutingPoint.SideChainIn2,  "S/C 2" },
 
-			{ RoutingPoint.KeyInput,    "Key Input" },
-			{ RoutingPoint.Record,      "Record"    },
+			{ RoutingPoint.KeyIn,       "Key Input" },
+			{ RoutingPoint.MainRecord,  "Record"    },
 
-			{ RoutingPoint.Talkback,    "TB"        },
+			{ RoutingPoint.TalkbackScSend, "TB"        },
 
 			{ RoutingPoint.MonitorOut,  "Monitor Out" }
 		};

@@ -58,7 +58,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders.Broadcast
                     category.AddFunctionGroup(BuildFunctionGroup(et, group));
                 }
                 // This is a single name function on board 0, opposite the single "FxName" control.
-                category.AddFunction("Name", boardIndex: 0);
+                category.AddFunction("Name", index: 0);
             }
         }
 
@@ -71,17 +71,17 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders.Broadcast
         {
             switch (type)
             {
-                case EffectsRackType.BBC_PPM:
+                case EffectsRackType.BbcPpm:
                     return BuildBbcPpmControlGroup(groupSpecifier);
-                case EffectsRackType.FFT_ANALYSER:
+                case EffectsRackType.FFTAnalyser:
                     return BuildFftAnalyserControlGroup(groupSpecifier);
-                case EffectsRackType.JELLYFISH_PHASE_SCOPE:
+                case EffectsRackType.JellyfishPhaseScope:
                     return BuildJellyfishPhaseScopeControlGroup(groupSpecifier);
-                case EffectsRackType.LISSAJOUS_PHASE_SCOPE:
+                case EffectsRackType.LissajousPhaseScope:
                     return BuildLissajousPhaseScopeControlGroup(groupSpecifier);
-                case EffectsRackType.LOUDNESS_METER:
+                case EffectsRackType.LoudnessMeter:
                     return BuildLoudnessMeterControlGroup(groupSpecifier);
-                case EffectsRackType.TRUE_PEAK_METER:
+                case EffectsRackType.TruePeakMeter:
                     return BuildTruePeakMeterControlGroup(groupSpecifier);
                 default:
                     throw new InvalidOperationException("Invalid Effect type.");
@@ -96,17 +96,17 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders.Broadcast
         {
             switch (type)
             {
-                case EffectsRackType.BBC_PPM:
+                case EffectsRackType.BbcPpm:
                     return BuildBbcPpmFunctionGroup(groupSpecifier);
-                case EffectsRackType.FFT_ANALYSER:
+                case EffectsRackType.FFTAnalyser:
                     return BuildFftAnalyserFunctionGroup(groupSpecifier);
-                case EffectsRackType.JELLYFISH_PHASE_SCOPE:
+                case EffectsRackType.JellyfishPhaseScope:
                     return BuildJellyfishPhaseScopeFunctionGroup(groupSpecifier);
-                case EffectsRackType.LISSAJOUS_PHASE_SCOPE:
+                case EffectsRackType.LissajousPhaseScope:
                     return BuildLissajousPhaseScopeFunctionGroup(groupSpecifier);
-                case EffectsRackType.LOUDNESS_METER:
+                case EffectsRackType.LoudnessMeter:
                     return BuildLoudnessMeterFunctionGroup(groupSpecifier);
-                case EffectsRackType.TRUE_PEAK_METER:
+                case EffectsRackType.TruePeakMeter:
                     return BuildTruePeakMeterFunctionGroup(groupSpecifier);
                 default:
                     throw new InvalidOperationException("Invalid Effect type.");
@@ -131,16 +131,16 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders.Broadcast
         static FunctionGroup BuildBbcPpmFunctionGroup(FunctionGroupSpecifier groupSpecifier)
         {
             // The three settings functions stand opposite S20, NumLegs and ShowMS, in that order.
-            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxBbcPpmMeterFunctions"), EffectsRackType.BBC_PPM, "BbcPpm.Visible"))
-                .AddFunction("BbcPpmS20", dataType: AssignerRegularity.SignalTypeData, offset: 0, boardIndex: 0)
-                .AddFunction("BbcPpmNumLegs", dataType: AssignerRegularity.SignalTypeData, offset: 0, boardIndex: 0)
-                .AddFunction("BbcPpmMeterBridgeShowMS", dataType: AssignerRegularity.SignalTypeData, offset: 0, boardIndex: 0);
+            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxBbcPpmMeterFunctions"), EffectsRackType.BbcPpm, "BbcPpm.Visible"))
+                .AddFunction("BbcPpmS20", regularity: AssignerRegularity.SignalTypeData, regular: 0, index: 0)
+                .AddFunction("BbcPpmNumLegs", regularity: AssignerRegularity.SignalTypeData, regular: 0, index: 0)
+                .AddFunction("BbcPpmMeterBridgeShowMS", regularity: AssignerRegularity.SignalTypeData, regular: 0, index: 0);
 
             // One function name is repeated with boardIndex 0 to 3, one for each of
             // "FxBbcPpm.Meter0" to "Meter3". Changing the count here means changing it in the
             // control builder too.
             for (int i = 0; i < 4; i++)
-                functionGroup.AddFunction("BbcPpmMeter", dataType: AssignerRegularity.SignalTypeData, offset: 0, boardIndex: i);
+                functionGroup.AddFunction("BbcPpmMeter", regularity: AssignerRegularity.SignalTypeData, regular: 0, index: i);
 
             return functionGroup;
         }
@@ -169,14 +169,14 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders.Broadcast
         }
 
         /// <summary>
-        /// Names here come from the enum member's text. For example, "Fx" + FFT_ANALYSER +
-        /// "Functions" gives "FxFFT_ANALYSERFunctions", and effect + "Offset" gives
-        /// "FFT_ANALYSEROffset". Renaming the enum member therefore renames every function here
+        /// Names here come from the enum member's text. For example, "Fx" + FFTAnalyser +
+        /// "Functions" gives "FxFFTAnalyserFunctions", and effect + "Offset" gives
+        /// "FFTAnalyserOffset". Renaming the enum member therefore renames every function here
         /// except the literal "FFTAnalyserPlay".
         /// </summary>
         static FunctionGroup BuildFftAnalyserFunctionGroup(FunctionGroupSpecifier groupSpecifier)
         {
-            var effect = EffectsRackType.FFT_ANALYSER;
+            var effect = EffectsRackType.FFTAnalyser;
             string groupName = "Fx" + effect + "Functions";
 
             // The order matches the 18 controls of BuildFftAnalyserControlGroup. The value and
@@ -238,7 +238,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders.Broadcast
             // 16 functions follow the 16 named controls in order. Reference, MeterType and
             // PeakHoldTime repeat because several controls, such as the bar, the display, the
             // marker and the signal meter reference, bind to the same function.
-            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxJellyfishPhaseScopeFunctions"), EffectsRackType.JELLYFISH_PHASE_SCOPE, null))
+            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxJellyfishPhaseScopeFunctions"), EffectsRackType.JellyfishPhaseScope, null))
                 .AddFunction("JellyfishPhaseScopeReference", AssignerRegularity.SignalTypeData, 0, 0)
                 .AddFunction("JellyfishPhaseScopeReference", AssignerRegularity.SignalTypeData, 0, 0)
                 .AddFunction("JellyfishPhaseScopeCorrelationMeter", AssignerRegularity.SignalTypeData, 0, 0)
@@ -295,7 +295,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders.Broadcast
             // controls in BuildLissajousPhaseScopeControlGroup. The two "PhaseInvert" entries on
             // boards 0 and 1 stand opposite "YPhaseInvert" and "XPhaseInvert" in that order. The
             // final "Zoom" stands opposite "ZoomBar".
-            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxLissajousPhaseScopeFunctions"), EffectsRackType.LISSAJOUS_PHASE_SCOPE, null))
+            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxLissajousPhaseScopeFunctions"), EffectsRackType.LissajousPhaseScope, null))
                 .AddFunction("LissajousPhaseScopeReference", AssignerRegularity.SignalTypeData, 0, 0)
                 .AddFunction("LissajousPhaseScopeReference", AssignerRegularity.SignalTypeData, 0, 0)
                 .AddFunction("LissajousPhaseScopeCorrelationMeter", AssignerRegularity.SignalTypeData, 0, 0)
@@ -348,7 +348,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders.Broadcast
             // The 18 functions pair in order with the 18 loudness controls.
             // "LoudnessMeterRunningSamples" stands opposite "Timer.Meter", and "SampleRate", which
             // is a string signal, stands opposite "Timer.SampleRateEnum".
-            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxLoudnessMeterFunctions"), EffectsRackType.LOUDNESS_METER, "LoudnessMeter.Visible"))
+            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxLoudnessMeterFunctions"), EffectsRackType.LoudnessMeter, "LoudnessMeter.Visible"))
                 .AddFunction("LoudnessMeterMomentaryPower", AssignerRegularity.SignalTypeData, 0, 0)
                 .AddFunction("LoudnessMeterShortTermPower", AssignerRegularity.SignalTypeData, 0, 0)
                 .AddFunction("LoudnessMeterPeakMomentaryPower", AssignerRegularity.SignalTypeData, 0, 0)
@@ -396,7 +396,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders.Broadcast
         {
             // "Target" and "Release" each appear twice. This is so that both the value control and
             // the label control in BuildTruePeakMeterControlGroup have a function opposite them.
-            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxTruePeakMeterFunctions"), EffectsRackType.TRUE_PEAK_METER, "TruePeakMeter.Visible"))
+            var functionGroup = ((FunctionGroup)new EffectFunctionGroup(groupSpecifier.ToFunctionGroupId("FxTruePeakMeterFunctions"), EffectsRackType.TruePeakMeter, "TruePeakMeter.Visible"))
                 .AddFunction("TruePeakMeterResetPeakHold", AssignerRegularity.SignalTypeData, 0, 0)
                 .AddFunction("TruePeakMeterTarget", AssignerRegularity.SignalTypeData, 0, 0)
                 .AddFunction("TruePeakMeterTarget", AssignerRegularity.SignalTypeData, 0, 0)

@@ -21,7 +21,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.ConsoleConfig
             }
         };
 
-        public AflPathTypeDetailsViewModel() : base(ConsoleConfigurationUtils.PathTypeName.AuxForLive)
+        public AflPathTypeDetailsViewModel() : base(ConsoleConfigurationUtils.PathTypeName.AFL)
         {
             SetPerRegularRestrictedFormats(restrictedFormats);
         }

@@ -14,13 +14,13 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.ConsoleConfig
         {
             switch (pathType)
             {
-                case ConsoleConfigurationUtils.PathTypeName.AuxForLive:
+                case ConsoleConfigurationUtils.PathTypeName.AFL:
                     return new AflPathTypeDetailsViewModel();
                 // The default label is placed before the ControlRoomMonitor case, but C# matches
                 // cases by value, so ControlRoomMonitor still gets its own type.
                 default:
                     return new PathTypeDetailsViewModel(pathType);
-                case ConsoleConfigurationUtils.PathTypeName.ControlRoomMonitor:
+                case ConsoleConfigurationUtils.PathTypeName.ControlRoomMonitorOutputs:
                     return new ControlRoomMonitorPathTypeDetailsViewModel();
 
             }

@@ -7,6 +7,7 @@ using System.Windows;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.DynamicAutomation
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Holds the list of highlighted nodes of a list view.
     /// </summary>

@@ -4,6 +4,7 @@ using PRIRORA.UIFramework;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.DynamicAutomation
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// One row in the mix pass list: a fixed id, name and creation time, plus edit and loaded-pass
     /// flags.

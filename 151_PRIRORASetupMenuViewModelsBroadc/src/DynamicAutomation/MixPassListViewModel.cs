@@ -147,7 +147,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.DynamicAutomation
             _currentLoadedPassId = curId;
             foreach (var mixPass in MixPassCollection)
             {
-                mixPass.UpdateIsLoaded(_currentLoadedPassId);
+                mixPass.UpdateIsCurrentLoadedPass(_currentLoadedPassId);
             }
         }
 
@@ -339,7 +339,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.DynamicAutomation
                     _checkedItems.Add(mixPassVm);
                 }
 
-                mixPassVm.UpdateIsLoaded(_currentLoadedPassId);
+                mixPassVm.UpdateIsCurrentLoadedPass(_currentLoadedPassId);
                 oldIndices.Add(mixPassVm);
             }
 

@@ -10,6 +10,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// One screen: a fixed 4 x 16 grid of slots (64), where a slot with a larger span hides the
     /// slots it covers, plus a separate focus meter slot.

@@ -10,6 +10,7 @@ using SetupMenu.ViewModels.Broadcast;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Setup screen for the meter bridge: one section per screen (bay) followed by the global
     /// settings section, fed by a live configuration function and a separate import function.
@@ -163,7 +164,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
         public void ApplySettings()
         {
             MbConfigAssignerControlViewModel.RequestSetValue(
-                BayViewModels.ToMeterBridgeConfiguration());
+                MeterBridgeConfigurationBuilder.CreateMeterBridgeConfiguration(BayViewModels));
         }
 
         public void RefreshData()
@@ -221,14 +222,14 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
         public void MakeInitialAssignments()
         {
             MbConfigAssignerControlViewModel.AssignControlToFunction(new NetworkFunctionId(
-                functionName: "MeterBridgeConfigurationFunction",
+                name: "MeterBridgeConfigurationFunction",
                 regularity: AssignerRegularity.SingleInstance,
                 regular: 0,
                 index: 0,
                 AssignerFunctionLocation.NetworkDatabase));
 
             BackupAssignerControlViewModel.AssignControlToFunction(new NetworkFunctionId(
-                functionName: "MeterBridgeConfigurationImportFunction",
+                name: "MeterBridgeConfigurationImportFunction",
                 regularity: AssignerRegularity.SingleInstance,
                 regular: 0,
                 index: 0,
@@ -249,7 +250,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
 
         private NetworkTypes.MeterBridgeConfig.MeterBridgeConfiguration GetMeterBridgeConfig()
         {
-            return BayViewModels.ToMeterBridgeConfiguration();
+            return MeterBridgeConfigurationBuilder.CreateMeterBridgeConfiguration(BayViewModels);
         }
     }
 }

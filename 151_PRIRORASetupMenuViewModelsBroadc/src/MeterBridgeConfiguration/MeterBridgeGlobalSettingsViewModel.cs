@@ -11,6 +11,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// The final section of the setup screen: toggles for showing screen numbers and clearing the
     /// stored hardware layout, plus the screen remap entries.

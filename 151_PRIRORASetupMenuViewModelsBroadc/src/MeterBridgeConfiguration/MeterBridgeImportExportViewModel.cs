@@ -4,7 +4,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.MeterBridgeConfig;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework;
-using PRIRORA.AssignerLib.Assigner;
+using static PRIRORA.AssignerLib.Assigner;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
 {

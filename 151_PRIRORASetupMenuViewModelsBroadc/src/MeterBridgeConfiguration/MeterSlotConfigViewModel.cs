@@ -7,6 +7,7 @@ using PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration.Path;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// View model for one cell of a meter bridge bay: its grid position and span, and whether it
     /// shows a signal path or an effects rack slot. Both PathVm and FxVm always exist;

@@ -7,9 +7,11 @@ using PRIRORA.Severity;
 using PRIRORA.UIConfig;
 using PRIRORA.UtilsLib;
 using PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration.FX;
+using SetupMenu.ViewModels.Broadcast;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// Publishes the state of all available meter types (FX racks, metering
     /// points, etc) on an event.  Consumers will be the view models and models
@@ -23,7 +25,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
         /// </summary>
         private static readonly SeverityTraceSource TraceSource = new SeverityTraceSource("MeterTypeGenerator");
 
-        private readonly ViewTypePluginEventArgs _grid;
+        private readonly MeterBridgeController _grid;
         private AssignerRegularity[] _feedConfig;
 
         public event EventHandler<int> RackSlotNameChanged;
@@ -34,7 +36,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
         /// </summary>
         public MeterTypeGenerator()
         {
-            _grid = new ViewTypePluginEventArgs();
+            _grid = new MeterBridgeController();
             InitEffectsRackAssigners();
             InitEffectsRackSlotNameAssigners();
             InitRegularities();
@@ -55,8 +57,8 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
         /// <returns></returns>
         public IEnumerable<RackNode> GetRackNodes()
         {
-            // Hands out what CopyActivity returns rather than the grid's own state.
-            return _grid.CopyActivity();
+            // Hands out the rack nodes the meter bridge controller holds.
+            return _grid.GetRackNodes();
         }
 
         /// <summary>
@@ -67,8 +69,8 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
         /// has been discovered</returns>
         public string GetNameOfSlotAtRackSlotNumber(int rackSlotNumber)
         {
-            // Returns the empty string when SaveConfig finds no node for that slot number.
-            SlotNode slotNode = _grid.SaveConfig(rackSlotNumber);
+            // Returns the empty string when GetSlotNode finds no node for that slot number.
+            SlotNode slotNode = _grid.GetSlotNode(rackSlotNumber);
             if (slotNode != null)
             {
                 return slotNode.FullyQualifiedDisplayName;
@@ -152,7 +154,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
             string displayName = textValEvent.TxtValue;
 
             // Publish our event informing everyone of the new name on that slot
-            _grid.PublishQueue(slotNameControl.Regular, displayName);
+            _grid.UpdateSlotName(slotNameControl.Regular, displayName);
             
             // Broadcast the name on the slot to anyone else that is interested
             OnRackSlotTreeNameChanged(slotNameControl.Regular);
@@ -183,7 +185,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
             }
 
             // Publish our event ...
-            _grid.FormatPciture(typeControl.Regular, typeEvent.EffectsRackType);
+            _grid.UpdateSlotType(typeControl.Regular, typeEvent.EffectsRackType);
 
             // Broadcast the name on the slot to anyone else that is interested
             OnRackSlotTreeNameChanged(typeControl.Regular);
@@ -214,7 +216,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
 
             string displayName = textValEvent.TxtValue;
 
-            _grid.ResolveTreeNode(slotNameControl.Regular, displayName);
+            _grid.SetRackName(slotNameControl.Regular, displayName);
         }
 
         private void OnRackSlotTreeNameChanged(int rackSlotNumber)

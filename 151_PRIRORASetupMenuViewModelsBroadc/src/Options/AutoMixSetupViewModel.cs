@@ -23,7 +23,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
 
             // One group is built per regular the helper reports, in that order; no regulars gives
             // an empty list.
-            foreach (var r in AssignerRegularityHelper.AllRegulars(AssignerRegularity.AutoMixGroup))
+            foreach (var r in AssignerRegularityHelper.AllRegulars(AssignerRegularity.AutomixGroup))
             {
                 AutoMixGroups.Add(new AutoMixGroup(r));
             }

@@ -6,7 +6,6 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
     using System.Diagnostics;
     using System.Linq;
 
-    using PRIRORA.GUIUtils.Controls.Controls.Assigner;
     using PRIRORA.GUIUtils.HelperClasses;
     using PRIRORA.NetworkTypes;
     using PRIRORA.Severity;
@@ -201,7 +200,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
 
         /// <summary>
         /// Builds the text shown for the requested sync. For Ocp it shows the input number, for
-        /// example 3 gives "3". For VideoReference it shows the format's description. Any other
+        /// example 3 gives "3". For Video it shows the format's description. Any other
         /// source clears the label.
         /// </summary>
         public void SetRequestedInputLabel(SyncSource source, int ocpInput, VideoFormat videoFormat)
@@ -214,7 +213,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
                 // A format outside the current valid list, or a list that has not arrived yet,
                 // returns early. The label then keeps whatever text it held before rather than
                 // being cleared.
-                case NetworkTypes.SyncSource.VideoReference:
+                case NetworkTypes.SyncSource.Video:
                     if (SyncVideoFormat.ValidEnumEntries == null || !SyncVideoFormat.ValidEnumEntries.Contains(videoFormat))
                     {
                         return;
@@ -240,7 +239,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
                 case NetworkTypes.SyncSource.Ocp:
                     AchievedInputLabel = ocpInput.ToString();
                     break;
-                case NetworkTypes.SyncSource.VideoReference:
+                case NetworkTypes.SyncSource.Video:
                     // This also checks the format against the requested control's valid list, so
                     // both labels accept the same set of formats. On a miss it breaks out, which
                     // leaves the previous text in place and still writes the second trace line.

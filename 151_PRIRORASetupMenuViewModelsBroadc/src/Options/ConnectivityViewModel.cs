@@ -4,7 +4,6 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
     using System.Diagnostics;
 
     using PRIRORA.FrontPanel.Shared.Helper;
-    using PRIRORA.GUIUtils.Controls.Controls.Assigner;
     using PRIRORA.NetworkUtils;
     using PRIRORA.Severity;
     using PRIRORA.UIFramework;

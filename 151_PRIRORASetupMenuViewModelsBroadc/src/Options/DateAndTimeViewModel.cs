@@ -2,7 +2,6 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
 {
     using System.Collections.Generic;
 
-    using PRIRORA.GUIUtils.Controls.Controls.Assigner;
     using PRIRORA.UIFramework;
     using PRIRORA.UIFramework.Assigner;
 

@@ -5,7 +5,6 @@ using PRIRORA.DisplayUtils.DataProjection;
 using System.Windows;
 using PRIRORA.FrontPanel.Shared.SwitchFollowing;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Shortcuts;
 using PRIRORA.ViewModel.SwitchFollowing;
 using PRIRORA.NetworkTypes;
 
@@ -35,18 +34,18 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
             switchTypeCaptions.Keys.Select(switchType => switchType.ToString()).ToArray();
 
         /// <summary>
-        /// The Name values are display labels and can differ from the regularity, such as Disk
-        /// shown as "Track" and Dca as "VCA".
+        /// The Name values are display labels and can differ from the regularity, such as InputChannel
+        /// shown as "Chan" and Vca as "VCA".
         /// </summary>
         private static readonly PathsSpecifier[] pathSpecifiers =
         {
-            new PathsSpecifier(AssignerRegularity.ChannelStrip){Name = "Chan"},
+            new PathsSpecifier(AssignerRegularity.InputChannel){Name = "Chan"},
             new PathsSpecifier(AssignerRegularity.Master){Name = "Master"},
             new PathsSpecifier(AssignerRegularity.Stem){Name = "Stem"},
             new PathsSpecifier(AssignerRegularity.Aux){Name = "Aux"},
             new PathsSpecifier(AssignerRegularity.MixMinus){Name = "Mix Minus"},
-            new PathsSpecifier(AssignerRegularity.Disk){Name = "Track"},
-            new PathsSpecifier(AssignerRegularity.Dca){Name = "VCA"},
+            new PathsSpecifier(AssignerRegularity.Track){Name = "Track"},
+            new PathsSpecifier(AssignerRegularity.Vca){Name = "VCA"},
         };
 
         private FollowingSetupViewModel followingSetup;

@@ -1,5 +1,4 @@
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Shortcuts;
 using System.Collections.Generic;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options

@@ -20,7 +20,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
         public ProductionAutomationSettingsViewModel()
             : base()
         {
-            AddChildren(new ViewModel[]
+            AddChildren(new UIFramework.ViewModel[]
                             {
                                 OnOff = new LedSwitchAssignerControlViewModel(),
                                 _showfileControlEnabled = new LedSwitchAssignerControlViewModel(),

@@ -14,7 +14,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
         {
             // A maxSlots of -1 makes each list take its slot range from its regularity instead of
             // a fixed count.
-            AddChildren(new ViewModel[]
+            AddChildren(new UIFramework.ViewModel[]
                 {
                     ChannelsProductionAutomationAssignments = new RegularityRegularAssignmentsViewModel(PRIRORA.NetworkTypes.AssignerRegularity.Control, maxSlots: -1, useControlIndex: false),
                     MastersProductionAutomationAssignments = new RegularityRegularAssignmentsViewModel(PRIRORA.NetworkTypes.AssignerRegularity.DeviceController, maxSlots: -1, useControlIndex: false),

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerLib.Assigner;
+using static PRIRORA.AssignerLib.Assigner;
 using PRIRORA.DisplayUtils.DataProjection;
 using PRIRORA.DisplayUtils;
 using PRIRORA.NetworkTypes;
@@ -34,11 +34,11 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
         }
 
         private static readonly PathsSpecifier[] QueryGrouping = {
-            new PathsSpecifier(AssignerRegularity.InputFaders) {Name = "Chan"},
+            new PathsSpecifier(AssignerRegularity.InputChannel) {Name = "Chan"},
             new PathsSpecifier(AssignerRegularity.Master) {Name = "Master"},
             new PathsSpecifier(AssignerRegularity.Stem) {Name = "Stem"},
             new PathsSpecifier(AssignerRegularity.Aux) {Name = "Aux"},
-            new PathsSpecifier(AssignerRegularity.SigmaInputFader) {Name = "Mix Minus"},
+            new PathsSpecifier(AssignerRegularity.MixMinus) {Name = "Mix Minus"},
             new PathsSpecifier(AssignerRegularity.Track) {Name = "Track"},
             new PathsSpecifier(AssignerRegularity.Vca) {Name = "VCA"},
         };

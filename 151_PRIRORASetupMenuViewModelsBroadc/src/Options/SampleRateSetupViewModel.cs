@@ -11,7 +11,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
     {
         public SampleRateSetupViewModel()
         {
-            AddChildren(new ViewModel[]
+            AddChildren(new UIFramework.ViewModel[]
                 {
                     Rate48K = new LedSwitchAssignerControlViewModel(),
                     Rate96K = new LedSwitchAssignerControlViewModel()

@@ -4,6 +4,8 @@ using PRIRORA.GraphicsAssignerLib.SoftKeys;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
+using MiscAssignerArgs = PRIRORA.NetworkTypes.MiscAssignerArgs;
+using SoftKeysAssignerArgs = PRIRORA.NetworkTypes.SoftKeysAssignerArgs;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
 {
@@ -31,7 +33,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
             _index = i;
             _group = group;
 
-            AddChildren(new ViewModel[]
+            AddChildren(new UIFramework.ViewModel[]
                 {
                     _defaultDisplayName = new ValueDisplayStringViewModel(),
                     _displayIndex = new LabelDisplayViewModel(),

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerLib.Assigner;
+using static PRIRORA.AssignerLib.Assigner;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.SoftKeysAssignerArgs;
 using PRIRORA.UIFramework.Assigner;
@@ -49,16 +49,16 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
             // visit.
             AddChildren(
                 // Assignable SoftKeys
-                controlAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.Control),
-                masterAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.Master),
-                smallScreenAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.SmallScreen),
-                userAAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.UserA),
-                userBAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.UserB),
-                userCAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.UserC),
+                controlAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.Control512GroupId),
+                masterAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.Master512GroupId),
+                smallScreenAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.SmallScreen256GroupId),
+                userAAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.Ts300UserAGroupId),
+                userBAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.Ts300UserBGroupId),
+                userCAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.Ts300UserCGroupId),
 
                 // Fixed Function SoftKeys
-                masterMuteAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.MasterMuteGroup),
-                channelViewPopoutUserKeyAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.ChannelViewPopoutUserKey)
+                masterMuteAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.MuteGroupId),
+                channelViewPopoutUserKeyAssignments = new SoftKeyAssignmentsViewModel(SoftKeyGroupId.ChannelViewGroupId)
             );
         }
         public SoftKeyAssignmentsViewModel ControlSoftKeyAssignments { get { return controlAssignments; } }
@@ -88,12 +88,12 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
 
             // All three controls are linked by name to database functions at regular zero, index
             // zero, whatever scope this page was loaded in.
-            TheAssigner.AssignByName(assignmentsChangedSource.Id, AssignerControlLocation.Database,
-                "CurrentSoftKeyFunctionReplacements", AssignerRegularity.Database, 0, 0, AssignerFunctionLocation.Broadcast);
-            TheAssigner.AssignByName(swapEventSender.Id, AssignerControlLocation.Database,
-                "SoftKeySwapper", AssignerRegularity.Database, 0, 0, AssignerFunctionLocation.Broadcast);
-            TheAssigner.AssignByName(renameEventSender.Id, AssignerControlLocation.Database,
-                "SoftKeyRenamer", AssignerRegularity.Database, 0, 0, AssignerFunctionLocation.Broadcast);
+            TheAssigner.AssignByName(assignmentsChangedSource.Id, AssignerControlLocation.Local,
+                "CurrentSoftKeyFunctionReplacements", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Broadcast);
+            TheAssigner.AssignByName(swapEventSender.Id, AssignerControlLocation.Local,
+                "SoftKeySwapper", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Broadcast);
+            TheAssigner.AssignByName(renameEventSender.Id, AssignerControlLocation.Local,
+                "SoftKeyRenamer", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Broadcast);
         }
 
         private void AttachPluginToSoftKeys()

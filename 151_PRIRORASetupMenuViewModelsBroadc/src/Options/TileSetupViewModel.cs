@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using PRIRORA.AssignerLib.Assigner;
+using static PRIRORA.AssignerLib.Assigner;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework;
 

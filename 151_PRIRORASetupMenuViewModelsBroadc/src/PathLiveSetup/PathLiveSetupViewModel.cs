@@ -23,11 +23,11 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.PathLiveSetup
             AddChildren(PathLiveGlobal = new PathLiveGlobalViewModel(_taggingSystemContext));
             // Studios are numbered from 1. Select's index j is zero-based, so j + 1 gives 1..4,
             // and the Range values themselves are ignored.
-            AddChildren(PathLiveStudioVms = EnumerableExtensions
+            AddChildren(PathLiveStudioVms = ObservableCollectionExtensions
                 .BuildReadOnlyObservableCollection(Enumerable.Range(1, StudioCount)
                 .Select((i, j) => new PathLiveStudioViewModel(j + 1, PathLiveGlobal, _taggingSystemContext))));
             // Control rooms are numbered 1..2 in the same way as studios.
-            AddChildren(PathLiveControlRoomVms = EnumerableExtensions.BuildReadOnlyObservableCollection(Enumerable.Range(1, ControlRoomCount).Select((i, j) => new PathLiveControlRoomViewModel(j + 1, PathLiveGlobal, _taggingSystemContext))));
+            AddChildren(PathLiveControlRoomVms = ObservableCollectionExtensions.BuildReadOnlyObservableCollection(Enumerable.Range(1, ControlRoomCount).Select((i, j) => new PathLiveControlRoomViewModel(j + 1, PathLiveGlobal, _taggingSystemContext))));
         }
 
         public PathLiveGlobalViewModel PathLiveGlobal { get; private set; }

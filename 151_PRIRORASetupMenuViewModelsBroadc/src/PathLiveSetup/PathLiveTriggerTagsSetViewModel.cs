@@ -11,6 +11,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.PathLiveSetup
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
 	/// <summary>
 	/// Editable working set of routing tags: real tags drawn from the master list plus placeholder
 	/// dummy tags for unknown uids. AllTags is the combined view that drives the change events.

@@ -29,13 +29,13 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Routing
         }
 
         /// <summary>
-        /// Load, save and file editing are all inhibited together whenever Import is not allowed,
+        /// Load, save and file editing are all inhibited together whenever patch routing is not allowed,
         /// and re-enabled together when it is.
         /// </summary>
         private void UpdateImportPermissions()
         {
             bool isAllowed =
-                AccessControlClient.TheInstance.IsFeatureAllowed(AccessControlledFeature.Import);
+                AccessControlClient.TheInstance.IsFeatureAllowed(AccessControlledFeature.PatchRouting);
 
             LoadSaveButtons.LoadInhibited = !isAllowed;
             LoadSaveButtons.SaveInhibited = !isAllowed;

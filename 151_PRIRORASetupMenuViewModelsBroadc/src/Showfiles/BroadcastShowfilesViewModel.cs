@@ -63,13 +63,13 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Showfiles
         private void UpdateAccessControlledFeatures()
         {
             FileBrowser.Templates.SetManageUserTemplatesModeAuthorised(AccessControlClient.TheInstance.
-                IsFeatureAllowed(AccessControlledFeature.RackManage));
+                IsFeatureAllowed(AccessControlledFeature.TemplateManagerMode));
 
             LoadSaveButtons.LoadWithoutExternalRoutesAllowed = AccessControlClient.TheInstance.
-                IsFeatureAllowed(AccessControlledFeature.ShowfileLoadWithoutExternalRoutes);
+                IsFeatureAllowed(AccessControlledFeature.LoadWithoutExternalRoutes);
 
             LoadSaveButtons.LoadWithOwnershipOverrideAllowed = AccessControlClient.TheInstance.
-                IsFeatureAllowed(AccessControlledFeature.ShowfileLoadWithOwnershipOverride);
+                IsFeatureAllowed(AccessControlledFeature.LoadWithOwnershipOverride);
         }
     }
 }

@@ -9,6 +9,8 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// View model for triggering console and meter-bridge data backup and document export through
     /// assigner events.

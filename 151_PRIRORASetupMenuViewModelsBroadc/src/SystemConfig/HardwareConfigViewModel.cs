@@ -13,6 +13,7 @@ using static PRIRORA.AssignerLib.Assigner;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
 {
+    using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
     /// <summary>
     /// Page that lists the hardware configuration and can rebuild or export it.
     /// </summary>

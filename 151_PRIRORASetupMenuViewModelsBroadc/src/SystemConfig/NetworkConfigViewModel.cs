@@ -13,6 +13,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
 {
+    using ProcessUtil = PRIRORA.TalbeVik.ProcessUtil;
     /// <summary>
     /// View model for assigning physical network adapters to roles; which role selectors exist
     /// depends on the hardware platform and, on Broadcast, on the product file structure. Selectors
@@ -67,11 +68,11 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
                             lanAdapterSelectionViewModel =
                                 new NetworkAdapterSelectionViewModel(NetAdapterId.Lan.ToString(), true),
                             ocpPrimaryAdapterSelectionViewModel =
-                                new NetworkAdapterSelectionViewModel(NetAdapterId.Ocp1.ToString(), true),
+                                new NetworkAdapterSelectionViewModel(NetAdapterId.OcpPrimary.ToString(), true),
                             dantePrimaryAdapterSelectionViewModel =
-                                new NetworkAdapterSelectionViewModel(NetAdapterId.DanteA.ToString(), true),
+                                new NetworkAdapterSelectionViewModel(NetAdapterId.DantePrimary.ToString(), true),
                             danteSecondaryAdapterSelectionViewModel =
-                                new NetworkAdapterSelectionViewModel(NetAdapterId.DanteB.ToString(), true),
+                                new NetworkAdapterSelectionViewModel(NetAdapterId.DanteSecondary.ToString(), true),
                             ocpConnectionsViewModel = new OcpConnectionsViewModel(),
                             hasActiveControl = new LedAssignerControlViewModel());
 
@@ -80,9 +81,9 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
                     if (SystemFilePaths.AppProductFileStructure == SystemFilePaths.ProductFileStructure.eTimeAndAttend)
                     {
                         AddChildren(
-                            ocpSecondaryAdapterSelectionViewModel = new NetworkAdapterSelectionViewModel(NetAdapterId.Ocp2.ToString(), true),
+                            ocpSecondaryAdapterSelectionViewModel = new NetworkAdapterSelectionViewModel(NetAdapterId.OcpSecondary.ToString(), true),
                             studioIntegrationAdapterSelectionViewModel =
-                                new NetworkAdapterSelectionViewModel(NetAdapterId.Studio.ToString(), true));
+                                new NetworkAdapterSelectionViewModel(NetAdapterId.StudioIntegration.ToString(), true));
 
                         OcpSecondaryAdapterSelectionViewModel.SelectedAdapterChanged += OcpSecondaryAdapterSelectionChanged;
                         StudioIntegrationAdapterSelectionViewModel.SelectedAdapterChanged += StudioIntegrationAdapterSelectionChanged;
@@ -280,7 +281,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
             {
                 // Status updates change the existing LEDs in place and do not rebuild the
                 // dictionary.
-                args.AdaptersConnectionStatus.ForEach(UpdateConnectionStatus);
+                args.ConnectionStatusList.ForEach(UpdateConnectionStatus);
             }
         }
 
@@ -291,22 +292,22 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
 
         private void OcpPrimaryAdapterSelectionChanged(object sender, string adapterName)
         {
-            UpdateAdapterSelection(NetAdapterId.Ocp1, adapterName);
+            UpdateAdapterSelection(NetAdapterId.OcpPrimary, adapterName);
         }
 
         private void OcpSecondaryAdapterSelectionChanged(object sender, string adapterName)
         {
-            UpdateAdapterSelection(NetAdapterId.Ocp2, adapterName);
+            UpdateAdapterSelection(NetAdapterId.OcpSecondary, adapterName);
         }
 
         private void DantePrimaryAdapterSelectionChanged(object sender, string adapterName)
         {
-            UpdateAdapterSelection(NetAdapterId.DanteA, adapterName);
+            UpdateAdapterSelection(NetAdapterId.DantePrimary, adapterName);
         }
 
         private void DanteSecondaryAdapterSelectionChanged(object sender, string adapterName)
         {
-            UpdateAdapterSelection(NetAdapterId.DanteB, adapterName);
+            UpdateAdapterSelection(NetAdapterId.DanteSecondary, adapterName);
         }
 
         /// <summary>
@@ -320,7 +321,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
 
         private void StudioIntegrationAdapterSelectionChanged(object sender, string adapterName)
         {
-            UpdateAdapterSelection(NetAdapterId.Studio, adapterName);
+            UpdateAdapterSelection(NetAdapterId.StudioIntegration, adapterName);
         }
 
         /// <summary>
@@ -346,23 +347,23 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
                                 adapter.ConnectionStatus);
                         }
                         break;
-                    case NetAdapterId.Ocp1:
+                    case NetAdapterId.OcpPrimary:
                         OcpPrimaryAdapterSelectionViewModel.InitNetworkAdapterSelection(adapter.IpSettings,
                             adapter.ConnectionStatus);
                         break;
-                    case NetAdapterId.Ocp2:
+                    case NetAdapterId.OcpSecondary:
                         OcpSecondaryAdapterSelectionViewModel.InitNetworkAdapterSelection(adapter.IpSettings,
                             adapter.ConnectionStatus);
                         break;
-                    case NetAdapterId.DanteA:
+                    case NetAdapterId.DantePrimary:
                         DantePrimaryAdapterSelectionViewModel.InitNetworkAdapterSelection(adapter.IpSettings,
                             adapter.ConnectionStatus);
                         break;
-                    case NetAdapterId.DanteB:
+                    case NetAdapterId.DanteSecondary:
                         DanteSecondaryAdapterSelectionViewModel.InitNetworkAdapterSelection(adapter.IpSettings,
                             adapter.ConnectionStatus);
                         break;
-                    case NetAdapterId.Studio:
+                    case NetAdapterId.StudioIntegration:
                         StudioIntegrationAdapterSelectionViewModel.InitNetworkAdapterSelection(adapter.IpSettings,
                             adapter.ConnectionStatus);
                         break;
@@ -378,8 +379,8 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
         /// </summary>
         private void UpdateConnectionStatus(AdapterConnectionStatusLedValueEventArgs status)
         {
-            NetworkAdapters[status.AdapterUniqueIdentifier]
-                .ConnectionStatus.UpdateLedSettings(status.LedValue.MainColour, status.LedValue.LedStatus);
+            NetworkAdapters[status.AdapterIdentifier]
+                .ConnectionStatus.UpdateLedSettings(status.MainColour, status.LedStatus);
         }
     }
 }

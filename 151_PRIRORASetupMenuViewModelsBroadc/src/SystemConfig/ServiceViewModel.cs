@@ -198,7 +198,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
         private static string GetLanAdapterMacAddressCsv()
         {
             string macAddress = "Unknown";
-            AdapterConfig adapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.Cobra_Emulator);
+            AdapterConfig adapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.Lan);
             if (adapterConfig != null && adapterConfig.AvailableForUse) 
                 macAddress = adapterConfig.MacAddress;
             return "LAN Adapter MAC Address," + macAddress + ",\n";

@@ -6,6 +6,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
 {
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// View model for the telnet access.
     /// </summary>

@@ -36,6 +36,21 @@ namespace PRIRORA.StatusStrip.Data
         public LedAssignerControlViewModel Active => m_active;
 
         /// <summary>
+        /// Builds the four controls in the scope given (the overview's root, 132, gives the status bar's).
+        /// </summary>
+        public void LoadInScope(AssignerScope assignerScope)
+        {
+            string engine = "Engine" + m_rank.GetDspEngineNumberFromRank();
+            assignerScope.BuildAssignerControls(new Dictionary<IBuildsAssignerControl, string>
+            {
+                { Connected, engine + "ConnectedStatusCtrl" },
+                { Configured, engine + "ConfiguredStatusCtrl" },
+                { HasErrors, engine + "HasErrorsStatusCtrl" },
+                { Active, engine + "ActiveStatusCtrl" }
+            });
+        }
+
+        /// <summary>
         /// Builds the four controls under the regularity of the status bar's control group.
         /// </summary>
         public override void Load()

@@ -433,6 +433,14 @@ namespace PRIRORA.AssignerGroups
 			_index = index;
 		}
 
+		/// <summary>
+		/// The specifier of a bank's groups, as the overview's groups (132) name it: the bank is the regular (none: 0).
+		/// </summary>
+		public ControlGroupSpecifier (AssignerRegularity regularity, int? bank, int index)
+			: this (regularity, bank ?? 0, index)
+		{
+		}
+
 		public AssignerRegularity Regularity => _regularity;
 		public int Regular => _regular;
 		public int Index => _index;

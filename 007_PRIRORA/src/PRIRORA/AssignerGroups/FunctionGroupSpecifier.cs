@@ -19,6 +19,14 @@ namespace PRIRORA.AssignerGroups
             this.index = index;
         }
 
+        /// <summary>
+        /// The specifier of a bank's groups, as the overview's groups (132) name it: the bank is the regular (none: 0).
+        /// </summary>
+        public FunctionGroupSpecifier(AssignerRegularity regularity, int? bank, int index)
+            : this(regularity, bank ?? 0, index)
+        {
+        }
+
         public AssignerRegularity Regularity { get { return regularity; } }
         public int Regular { get { return regular; } }
         public int Index { get { return index; } }

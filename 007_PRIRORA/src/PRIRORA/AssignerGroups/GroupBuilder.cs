@@ -220,6 +220,24 @@ namespace PRIRORA.AssignerGroups
         }
 
         /// <summary>
+        /// The control group specifiers of the regulars bank to maxBank, each with the indexes index to maxIndex (the
+        /// same as minRegular to maxRegular, as the overview's groups (132) name them).
+        /// </summary>
+        protected static IEnumerable<ControlGroupSpecifier> GetControlGroupSpecifiers(AssignerRegularity regularity, int bank, int maxBank, int index, int? maxIndex)
+        {
+            return GetControlGroupSpecifiers(regularity, (int?)bank, (int?)maxBank, index, maxIndex);
+        }
+
+        /// <summary>
+        /// The function group specifiers of the regulars bank to maxBank, each with the indexes index to maxIndex (the
+        /// same as minRegular to maxRegular, as the overview's groups (132) name them).
+        /// </summary>
+        protected static IEnumerable<FunctionGroupSpecifier> GetFunctionGroupSpecifiers(AssignerRegularity regularity, int bank, int maxBank, int index, int? maxIndex)
+        {
+            return GetFunctionGroupSpecifiers(regularity, (int?)bank, (int?)maxBank, index, maxIndex);
+        }
+
+        /// <summary>
         /// Function group mapped to the specified amount of NoFunction calls.
         /// </summary>
         /// <param name="numNoFunctions">Amount of NoFunction calls.</param>

@@ -77,6 +77,35 @@ namespace PRIRORA.ConfigImportExport
         [NumComponents(1)] [System.ComponentModel.Description("Pandora")] Pandora = 12,
         [NumComponents(1)] [System.ComponentModel.Description("QMaster")] QMaster = 13,
         [NumComponents(1)] [System.ComponentModel.Description("Studer_NMOS")] Studer_NMOS = 14,
+        /// <summary>
+        /// The monitor output formats of the control room monitor paths (the setup menu's console configuration, 151,
+        /// fixes one to each monitor output regular), each as wide as its name says; 4.0 is FourNought.
+        /// </summary>
+        [NumComponents(6)] [System.ComponentModel.Description("5.1C")] FiveDotOneC = 15,
+        [NumComponents(5)] [System.ComponentModel.Description("5.0C")] FiveDotZeroC = 16,
+        [NumComponents(4)] [System.ComponentModel.Description("4C Quad")] FourCQuad = 17,
+        [NumComponents(5)] [System.ComponentModel.Description("4.1C")] FourDotOneC = 18,
+        [NumComponents(6)] [System.ComponentModel.Description("PRIRORA 5.1")] PRIRORAFiveDotOne = 19,
+        [NumComponents(3)] [System.ComponentModel.Description("PRIRORA 3.0")] PRIRORAThreeDotZero = 20,
+        [NumComponents(3)] [System.ComponentModel.Description("PRIRORA 2.1")] PRIRORATwoDotOne = 21,
+        [NumComponents(10)] [System.ComponentModel.Description("7.1P2")] SevenDotOnePTwo = 22,
+        [NumComponents(10)] [System.ComponentModel.Description("7.1 2H")] SevenDotOneTwoH = 23,
+        [NumComponents(12)] [System.ComponentModel.Description("PRIRORA 7.1.4")] PRIRORASevenDotOneFour = 24,
+        [NumComponents(12)] [System.ComponentModel.Description("7.1.2 2H")] SevenDotOneTwoTwoH = 25,
+        [NumComponents(10)] [System.ComponentModel.Description("PRIRORA 5.1.4")] PRIRORAFiveDotOneFour = 26,
+        [NumComponents(14)] [System.ComponentModel.Description("7.1.4 2H")] SevenDotOneFourTwoH = 27,
+        [NumComponents(16)] [System.ComponentModel.Description("7.1.4 4H")] SevenDotOneFourFourH = 28,
+        [NumComponents(3)] [System.ComponentModel.Description("3C Quad")] ThreeCQuad = 29,
+        [NumComponents(4)] [System.ComponentModel.Description("4C Quad 0")] FourCQuadZero = 30,
+        [NumComponents(5)] [System.ComponentModel.Description("5.0.0")] FivePointzerozero = 31,
+        [NumComponents(7)] [System.ComponentModel.Description("5.0 2H")] FivePointzeroTwoH = 32,
+        [NumComponents(7)] [System.ComponentModel.Description("7.0.0")] Sevenptzerozero = 33,
+        [NumComponents(9)] [System.ComponentModel.Description("7.0 2H")] sevenptzerotwoH = 34,
+        [NumComponents(6)] [System.ComponentModel.Description("5.1Cf")] FiveDotOneCf = 35,
+        [NumComponents(5)] [System.ComponentModel.Description("4.1Cf")] FourDotOneCf = 36,
+        [NumComponents(4)] [System.ComponentModel.Description("4.0Cf")] FourDotZeroCf = 37,
+        [NumComponents(5)] [System.ComponentModel.Description("5.0Cf")] FiveDotZeroCf = 38,
+        FourDotZero = FourNought,
     }
 
     /// <summary>

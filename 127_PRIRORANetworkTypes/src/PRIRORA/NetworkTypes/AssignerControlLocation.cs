@@ -57,5 +57,16 @@ namespace PRIRORA.NetworkTypes
         Pane3 = 33,
         EffectsSettingsWindow = 34,
         Base = 35,
+        // The setup menu's view models (151): its meter bridge import/export buttons, data, telnet, service and fader controls.
+        Center_NotCrosspoint = 36,
+        DriverModelParam = 37,
+        Native = 38,
+        WithController = 39,
+        // Named by the effects group builders (065): the meter bridge layout panel, the matrix mixer's used size
+        // control, the effects parameter display and the auto BPM group. Numbered clear of the values above.
+        LayoutPanel = 6500,
+        OnAssignerHardware = 6501,
+        Plugin = 6502,
+        Screen = 6503,
     }
 }

@@ -161,5 +161,55 @@ namespace PRIRORA.NetworkTypes
         Plugin = 502,
         // The loudness meter's power history functions (067).
         Pane2 = 7017,
-    }
+        // The setup menu's view models (151): its service, data, fader, hardware config, telnet and meter bridge pages'
+        // functions. Numbered clear of the values above.
+        Admin = 600,
+        AssignerButton = 601,
+        BackupMbData = 602,
+        Calibrate = 603,
+        GraphicsAssigner = 604,
+        LocalOnly = 605,
+        Native = 606,
+        NetworkDatabase = 607,
+        Press = 608,
+        Type_Boolean_WithToggle = 609,
+        // Named by the effects group builders (065). Numbered clear of the values above.
+        AttachFunction = 6500,
+        Backup = 6501,
+        Banked = 6502,
+        BelowLcd = 6503,
+        ControlledFromWithinGroup = 6504,
+        EffectModel = 6505,
+        EffectSelection = 6506,
+        EffectsWindow = 6507,
+        ExecuteMenu = 6508,
+        Function = 6509,
+        FunctionEditor = 6510,
+        GRAPHICS = 6511,
+        Hidden = 6512,
+        Host = 6513,
+        Key = 6514,
+        NoFeedback = 6515,
+        ObjectOutput = 6516,
+        PageMenu = 6517,
+        Persistent = 6518,
+        Primary = 6519,
+        Rack = 6520,
+        ResourceModel = 6521,
+        RotaryControlUsingCaptionSet = 6522,
+        SoftSwitch = 6523,
+        TreatmentState = 6524,
+        UsbMidiIn = 6525,
+        // The overview screen's groups (132): its path functions on the path's own page (LocalPage), the functions it
+        // works out itself (Logic), its bank select switches (DefaultDsp) and the functions its select switches and
+        // layer metadata control reach through the button bar (ButtonBar). Numbered clear of the values above.
+        LocalPage = 8000,
+        Logic = 8001,
+        DefaultDsp = 8002,
+        ButtonBar = 8003,
+            // The setup menu's options pages (151): the switch following functions (the follow setup) and the broadcast
+        // console's query mode and soft key functions. Numbered clear of the values above.
+        SwitchFollowing = 8100,
+        Broadcast = 8101,
+}
 }

@@ -876,5 +876,112 @@ namespace PRIRORA.NetworkTypes
         // whole-rack preset covers.
         EffectsPresets,
         EffectSlots,
+        // The setup menu's (151) meter bridge functions and screens, its service and fader functions, its path live set-up's
+        // scopes and watched path labels, and the DAW control's MIDI timecode port function.
+        Public,
+        SingleInstance,
+        MultipleInstance,
+        FixedSupported_FiveBits_Min00_Max00,
+        PathBusName,
+        Q2Q,
+        PathLiveMain,
+        PathLiveMfx,
+        PathLiveRegulared,
+        PathLiveStudio,
+        StudioIdAndGlobal,
+        RackA,
+        // The channel view's common view models (034): the user key buttons' scope (Fixed; 026's automation screen
+        // groups name it too) and the DAW pop-out panels' switches (USER_FUNCTION).
+        Fixed,
+        USER_FUNCTION,
+        // The channel view's bank selector (034) builds its controls under combinations of these, as flags: the
+        // selector's own controls under Keyboard | Controller, its layer panels under QuickClick | Keyboard and its
+        // bank panels under QuickClick | Controller. Bits above every other value, so no combination meets one.
+        Controller = 0x10000,
+        QuickClick = 0x20000,
+        // Aliases only from here on: a new value below needs a number of its own.
+        // The setup menu's view models (151). Its tile calibration state and hardware config rebuild controls reach the tile
+        // manager's (192) functions, which it makes Event.
+        Confidential = Event,
+        // The telnet access function, as the setup menu's telnet page (151) reaches it (160 assigns it SystemStart).
+        AssignerApp = SystemStart,
+        // The FX racks and their slots, as the meter bridge setup (151) names them: the racks' "Name" functions (FXRack) and
+        // the slots' "Name" and "FXRackSlotContent" functions (FXRackSlot), as 196 reaches them.
+        FXRackSlots = FXRackSlot,
+        FXRackSlotNames = FXRack,
+        FixedSupported_MeterRackSlot = FXRackSlot,
+        FixedSupported_RackNumber = FXRack,
+        // A meter bridge path slot with no path (151): the path setup starts from it and the builder leaves such slots out.
+        FixedSupported_None = NotSet,
+        UnknownAssignerRegularity = NotSet,
+        // The IP MIDI ports of the DAW control set-up (151's port-to-DAW rows, one per port).
+        PortSetup = Midi,
+        // Named by the effects group builders (065): the FX slots, racks and rack control groups, the whole-console
+        // (Ignition) functions, the front panel's Layer4 groups, and the regularities the rack types' functions are
+        // registered under. Numbered clear of the values above.
+        AKAI_S5000 = 6500,
+        Absolute = 6501,
+        AlwaysOn = 6502,
+        Bargraph = 6503,
+        Bool = 6504,
+        ContinuousAbsolute = 6505,
+        Display = 6506,
+        EffectsTypeSidechainPhysical = 6508,
+        Faders = 6509,
+        FunctionId = 6510,
+        FxRackType = 6511,
+        FxSlotNumber = 6512,
+        Ignition = 6513,
+        Int = 6514,
+        Layer4 = 6515,
+        LimitedAssignable = 6516,
+        LongInt = 6517,
+        MomentaryConditional = 6518,
+        ParameterFixedInRack = 6519,
+        Pool = 6520,
+        Postfader = 6521,
+        Prefader = 6522,
+        Quote = 6523,
+        RackFx = 6524,
+        RegularGeneral = 6525,
+        Repeating = 6526,
+        SLIGHT_DISABLED = 6527,
+        Sends = 6528,
+        SignalTypeData = 6529,
+        SignalTypeString = 6530,
+        Single = 6531,
+        Stateful = 6532,
+        Toggle = 6533,
+        // The overview screen (132). Its root controls are built at Root and its groups at Overview, and it names the
+        // status strip's function group (167: Monitoring) Overview and its control group (167: Continuous) Status. Its
+        // strips' controls are built at SingleFunction and their groups at OverviewStrip, as 092's overview bank
+        // assigner assigns them (Regular); its blank meter group is 026's (None). Numbered clear of the values above:
+        // the layer metadata helper control (Helper) and the output view's filters, one per output kind.
+        Overview = Monitoring,
+        Root = Overview,
+        Status = Continuous,
+        OverviewStrip = Regular,
+        SingleFunction = Regular,
+        MeterDisplayArray = None,
+        Helper = 1800,
+        OutputPerAux = 1801,
+        OutputPerMaster = 1802,
+        OutputPerMixMinus = 1803,
+        OutputPerStem = 1804,
+        OutputPerTrackBus = 1805,
+        OutputPerVca = 1806,
+        // The setup menu's options pages (151): the production automation page's master path slots, the soft key
+        // setup's slot controls and the take/release active stand-in functions of the backup surface page. Numbered
+        // clear of the values above.
+        DeviceController = 1900,
+        SoftKeyGroup = 1901,
+        TA = 1902,
+        // The Dante HC test harness's configuration function (045's ConfigurationCommand makes it). Numbered clear of
+        // the values above.
+        TestHarness = 2045,
+        // The event manager's functions (069), and the controls its fader sources watch a fader's gain and mute
+        // with. Numbered clear of the values above.
+        EventManager = 6900,
+        C3 = 6901,
     }
 }

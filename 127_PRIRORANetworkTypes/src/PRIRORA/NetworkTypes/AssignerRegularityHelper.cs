@@ -50,6 +50,25 @@ namespace PRIRORA.NetworkTypes
             // The sync source ports of the clock setup (196 ClockSetupViewModel counts them as its Blacklight
             // ports, and sizes its per-port sync source controls by them), one per Blacklight port, 1 to 4.
             { AssignerRegularity.DanteChannel, new KeyValuePair<int, int>(1, 4) },
+            // The DAWs that the DAW control drives, one per DAW control port, 1 to 8 (034's DAW pop-out panels, one per
+            // DAW; 196's DAW function menus).
+            { AssignerRegularity.Daw, new KeyValuePair<int, int>(1, 8) },
+            // The effects racks (065's rack controls and functions) and their slots, and the effect slots whose
+            // parameter groups the effects parameter groups (065) build: a broadcast console has 8 racks of 12 slots
+            // (196's FX slot menus, EffectsRackMap.SlotsPerRack), the slots numbered on across the racks from 1.
+            { AssignerRegularity.FxRackType, new KeyValuePair<int, int>(1, 8) },
+            { AssignerRegularity.FxSlotNumber, new KeyValuePair<int, int>(1, 96) },
+            { AssignerRegularity.EffectSlot, new KeyValuePair<int, int>(1, 96) },
+            // The auto mix groups of the options page (151), 1 to 4: one setup row each, coloured by the setup row colours
+            // 1 to 4.
+            { AssignerRegularity.AutomixGroup, new KeyValuePair<int, int>(1, 4) },
+            // The production automation page's (151) channel (Control) and master (DeviceController) path slots, 1 to 16
+            // each.
+            { AssignerRegularity.Control, new KeyValuePair<int, int>(1, 16) },
+            { AssignerRegularity.DeviceController, new KeyValuePair<int, int>(1, 16) },
+            // The instances of a function that stands several times, 1 to 8: the meter bridge screens that the setup menu's
+            // screen remap (151's ScreenIndecesViewModel) gives one entry each.
+            { AssignerRegularity.MultipleInstance, new KeyValuePair<int, int>(1, 8) },
         };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>

@@ -27,5 +27,11 @@ namespace PRIRORA.NetworkTypes
         {
             return "ChannelNameOption" + option;
         }
+
+        /// <summary>The name of the control that shows and switches a name option's setting: its function's name + "Ctrl".</summary>
+        public static string GetSettingControlName(this ChannelNameOption option)
+        {
+            return GetSettingFunctionName(option) + "Ctrl";
+        }
     }
 }

@@ -330,5 +330,16 @@ namespace PRIRORA.NetworkTypes
         Buttons = Coloured + 1,
         BlacklightPortModeGenericAssignerFunction = Buttons + 1,
         Default = DEFAULT,
-    }
+        // The matrix mixer's make-input-visible switch (065).
+        Resting = 6500,
+            // The backup surface page's take/release active stand-in functions (151): a legend text shown on an
+        // eleven-segment display.
+        ELEVEN_SEG_TEXT = 6600,
+        // The Dante HC test harness's configuration function (045): a port's configuration as the test harness shows it.
+        THD = 6700,
+        // The Dante HC bridge's functions (045): its device name shown as text, its VTL count entry (a channel offset)
+        // as a plain integer.
+        ASCII = Text,
+        ViaRegularity = SimpleInt,
+}
 }

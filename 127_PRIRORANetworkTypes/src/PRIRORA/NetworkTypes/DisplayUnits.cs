@@ -106,5 +106,7 @@ namespace PRIRORA.NetworkTypes
         noUnits,
         // A switch that is on or off (017's global redundancy switch).
         OnOff = On,
+        // The matrix mixer's make-input-visible switch (065).
+        Query = 6500,
     }
 }

@@ -14,5 +14,13 @@ namespace PRIRORA.NetworkTypes
             rack = (regular - 1) / SlotsPerRack + 1;
             rackElement = (regular - 1) % SlotsPerRack + 1;
         }
+
+        /// <summary>The slot regulars of a rack from 1, in order: with 12 slots a rack, rack 2 has 13 to 24 (the meter
+        /// bridge setup's rack nodes, 151).</summary>
+        public static System.Collections.Generic.IEnumerable<int> GetRackSlots(int rack)
+        {
+            for (int rackElement = 1; rackElement <= SlotsPerRack; rackElement++)
+                yield return (rack - 1) * SlotsPerRack + rackElement;
+        }
     }
 }

@@ -113,5 +113,19 @@ namespace PRIRORA.NetworkTypes
         LimeGreen = 7001,
         Violet = 7002,
         Res = 7003,
+        // The effects selection functions' page, band and curve colours (065). Numbered clear of the values above.
+        BookmarkSelectUnvaryingColour = 6500,
+        BookmarkSelectUnvaryingColourBegin = 6501,
+        Curve1VaryingColour = 6502,
+        Curve2VaryingColour = 6503,
+        Curve3VaryingColour = 6504,
+        Curve4VaryingColour = 6505,
+        DelayBookmarkSelectUnvaryingColour = 6506,
+        DynamicsBookmarkSelectUnvaryingColour = 6507,
+        EqBookmarkSelectUnvaryingColour = 6508,
+        FftAnalyserBookmarkSelectUnvaryingColour = 6509,
+        MatrixMixerBookmarkSelectUnvaryingColour = 6510,
+        // The colour of an overview bank (132) whose bank is on its tile. Numbered clear of the values above.
+        Tile = 7004,
     }
 }

@@ -150,5 +150,12 @@ namespace PRIRORA.NetworkTypes
         BoolValue = OutputValid,
         // A meter that is valid and connected to a source (067's true peak meter).
         VALID_CONNECTED = 6101,
+        // The matrix mixer's make-input-visible switch (065).
+        Resting = 6500,
+        // A channel name whose output is there (132's overview strip shows only then).
+        Available = OutputValid,
+        // The Dante HC bridge's functions (045): its device name and VTL count displays are sent their values.
+        Regularity = OutputValid,
+        RegularAndGlobalScope = OutputValid,
     }
 }

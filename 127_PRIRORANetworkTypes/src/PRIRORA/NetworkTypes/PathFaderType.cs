@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum PathFaderType
     {
         // Members are added by the parts that name them.
+        // No remote fader drives the path (132's overview strip shows its remote indicator off when both its AFV and
+        // production automation faders are Off).
+        Off,
     }
 }

@@ -11,5 +11,9 @@ namespace PRIRORA.NetworkTypes
         SourcePath,
         // The strip switch combiner (196): select links the selected path.
         Select,
+        // The overview screen (132): no link (the mode's starting value) and the mode in which selecting a strip links
+        // its path (it sends the strip's select on, as 196 does in Select).
+        Unlinked = Disabled,
+        Link = Select,
     }
 }

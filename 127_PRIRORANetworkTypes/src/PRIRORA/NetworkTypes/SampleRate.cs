@@ -25,6 +25,10 @@ namespace PRIRORA.NetworkTypes
         Unknown = None,
         // The rate at which a D64 (086's view model) has only half its AES pairs enabled.
         Four = SampleRate_384000Hz + 1,
+        // The setup menu's device capabilities text (151): the text of any rate without one of its own (Default), and
+        // the D64's at the rate where it has half its AES pairs (DoubleRate).
+        Default = Four + 1,
+        DoubleRate = Four,
     }
 
     public static class SampleRateHelper

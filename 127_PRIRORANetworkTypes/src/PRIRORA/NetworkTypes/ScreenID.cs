@@ -43,5 +43,10 @@ namespace PRIRORA.NetworkTypes
         Console = 14,
         ConsoleMedium = 15,
         ConsoleSmall = 16,
-    }
+        // The screen of the broadcast console's second channel view (the setup menu's surface page, 151, lists that
+        // channel view as restartable where the console has the screen).
+        Broadcast = 17,
+            // The home screen that the channel view and user key screen options need (151's channel view options).
+        HomeScreen = 17,
+}
 }

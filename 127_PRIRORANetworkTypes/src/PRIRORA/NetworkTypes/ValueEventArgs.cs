@@ -277,6 +277,14 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(232, typeof(AvailableEffectsRackBlocksValueEventArgs))]
     [KnownType(typeof(SetEffectsRackSlotValueEventArgs))]
     [ProtoInclude(233, typeof(SetEffectsRackSlotValueEventArgs))]
+    [KnownType(typeof(MixPassListValueEventArgs))]
+    [ProtoInclude(234, typeof(MixPassListValueEventArgs))]
+    [KnownType(typeof(MixPassIdAndNameValueEventArgs))]
+    [ProtoInclude(235, typeof(MixPassIdAndNameValueEventArgs))]
+    [KnownType(typeof(MixPassIdAndStringValueEventArgs))]
+    [ProtoInclude(236, typeof(MixPassIdAndStringValueEventArgs))]
+    [KnownType(typeof(MixPassIdsAndStringsValueEventArgs))]
+    [ProtoInclude(237, typeof(MixPassIdsAndStringsValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

@@ -14,7 +14,7 @@ namespace RoutingEngine.ClientServices
    /// <summary>
    /// Base class for the query services.  Handles the bulk of the service logic.
    /// </summary>
-   internal abstract class ActionHelperPluginEventArgs<T> : TemplateScopePluginEventArgs<T, IQueryServiceCallback>, IQueryService, IKeepAlive
+   internal abstract class ActionHelperPluginEventArgs<T> : BaseService<T, IQueryServiceCallback>, IQueryService, IKeepAlive
       where T : FormSetPluginEventArgs
    {
       /// <summary>
@@ -132,7 +132,7 @@ namespace RoutingEngine.ClientServices
 
       #region QueryEngine.QueryEngine Members
 
-      protected override void UpdateTextFile(T session) {
+      protected override void OnSessionCreated(T session) {
          SessionSettings sessionInfo;
 
          // Settings a client set before this session was set up are copied onto it. A session with
@@ -156,12 +156,12 @@ namespace RoutingEngine.ClientServices
          session.logSet += OnIsBusyChanged;
       }
 
-      protected override void PublishEditor(T session) {
+      protected override void OnSessionBegun(T session) {
          QueryResultsNotification ctx = new QueryResultsNotification();
          ctx.session = session;
          // The subjects and the results are both taken once, here, so every callback receives the
          // same snapshot.
-         ctx.subjects = session.SortCondition;
+         ctx.subjects = session.MappedSubjects;
          ctx.results = GetQueryResults(ctx.subjects, ctx.session.PrintAspect);
 
          // When there are no results, clients are not notified at all, not even with an empty
@@ -175,7 +175,7 @@ namespace RoutingEngine.ClientServices
       /// Returns null when either input is null or when no first graph exists. PublishEditor then
       /// sends no announcement.
       /// </summary>
-      static SubjectAndQueryResults[] GetQueryResults(SubjectCollection subjects, SolutionLayoutPluginEventArgs graphs) {
+      static SubjectAndQueryResults[] GetQueryResults(SubjectCollection subjects, QueryResultsTable graphs) {
          if (subjects == null || graphs == null) {
             return null;
          }
@@ -189,9 +189,9 @@ namespace RoutingEngine.ClientServices
             var i = 0;
 
             foreach (var subject in subjects) {
-               var rtGraph = graphs.FormatPciture(subject);
+               var rtGraph = graphs.Find(subject);
                if (rtGraph != null) {
-                  results[i++] = new SubjectAndQueryResults(subject, MethodDesignerPluginEventArgs.CopyActivity<RoutingQueryResult>(rtGraph), rtGraph.Id);
+                  results[i++] = new SubjectAndQueryResults(subject, CommandHelperPaneEditor.OpenSolution<RoutingQueryResult>(rtGraph), rtGraph.Id);
                } else {
                   results[i++] = new SubjectAndQueryResults(subject, new RoutingQueryResult[0], 0);
                }
@@ -201,7 +201,7 @@ namespace RoutingEngine.ClientServices
          } else {
             // In every other case, including an empty collection, only the first subject/graph
             // pair in graphs is reported.
-            var firstPair = MethodDesignerPluginEventArgs.ResolveTreeNode<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>>((IEnumerable<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>>)graphs);
+            var firstPair = CommandHelperPaneEditor.ConnectDevice<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>>((IEnumerable<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>>)graphs);
             var firstRtGraph = firstPair.Value;
             if (firstRtGraph == null) {
                return null;
@@ -210,19 +210,19 @@ namespace RoutingEngine.ClientServices
             // When the first pair has no subject, a new Subject is built from the collection's
             // IOStyle, so callbacks always receive a non-null subject.
             return new[] {
-                            new SubjectAndQueryResults(firstPair.Key ?? new Subject(subjects.IOStyle), MethodDesignerPluginEventArgs.CopyActivity<RoutingQueryResult>(firstRtGraph), firstRtGraph.Id)
+                            new SubjectAndQueryResults(firstPair.Key ?? new Subject(subjects.IOStyle), CommandHelperPaneEditor.OpenSolution<RoutingQueryResult>(firstRtGraph), firstRtGraph.Id)
                          };
          }
       }
 
-      protected override void ResolveDatabase(T session) {
+      protected override void OnSessionEnding(T session) {
          try {
             session.nodeCount -= OnRefreshResults;
             session.currentColor -= OnRemovePendingResults;
             session.childLock -= OnRemoveSubjects;
             session.logSet -= OnIsBusyChanged;
          } finally {
-            base.ResolveDatabase(session);
+            base.OnSessionEnding(session);
          }
       }
 
@@ -245,7 +245,7 @@ namespace RoutingEngine.ClientServices
          ctx.args = e;
          // Events carry no session id, so the id is taken from the sender. A sender of another
          // type trips the assert, and the event is dropped.
-         ctx.session = sender as PcitureConverterPluginEventArgs;
+         ctx.session = sender as BaseSession;
 
          if (ctx.session == null) {
             PriroraAssert.Fail("Cannot determine session.");
@@ -258,7 +258,7 @@ namespace RoutingEngine.ClientServices
       void OnIsBusyChanged(object sender, BoolValueEventArgs e) {
          BusyChangedNotification ctx = new BusyChangedNotification();
          ctx.args = e;
-         ctx.session = sender as PcitureConverterPluginEventArgs;
+         ctx.session = sender as BaseSession;
 
          if (ctx.session == null) {
             PriroraAssert.Fail("Cannot determine session.");
@@ -345,7 +345,7 @@ namespace RoutingEngine.ClientServices
       sealed class RefreshedSubjectsNotification
       {
          public SubjectCollectionEventArgs args;
-         public PcitureConverterPluginEventArgs session;
+         public BaseSession session;
 
          internal void Invoke(IQueryServiceCallback callback) {
             callback.HandleRefreshedSubjects(args.Subjects, session.Id);
@@ -355,7 +355,7 @@ namespace RoutingEngine.ClientServices
       sealed class BusyChangedNotification
       {
          public BoolValueEventArgs args;
-         public PcitureConverterPluginEventArgs session;
+         public BaseSession session;
 
          internal void Invoke(IQueryServiceCallback callback) {
             callback.HandleIsSessionBusyChanged(args.BoolValue, session.Id);

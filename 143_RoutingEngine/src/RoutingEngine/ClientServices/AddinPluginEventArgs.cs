@@ -5,6 +5,7 @@ using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Querying;
 using PRIRORA.NetworkTypes;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 using PRIRORA.Routing.Remote;
 using PRIRORA.Routing.Remote.Querying;
 using PRIRORA.RoutingEngine;
@@ -17,7 +18,7 @@ using PRIRORA.UtilsLib;
 namespace RoutingEngine.ClientServices
 {
    /// <include file='docs.xml' path='docs/ClientServices/AddinPluginEventArgs/AddinPlugin/*'/>
-   internal sealed class AddinPluginEventArgs : PcitureConverterPluginEventArgs
+   internal sealed class AddinPluginEventArgs : BaseSession
    {
       /// <summary>
       /// These prefixes start every trace and user message, so a failure can be matched to make or
@@ -43,12 +44,12 @@ namespace RoutingEngine.ClientServices
          List<Result> results;
          bool result;
 
-         // All reads of JoinPath, SubjectDomainMap, InputSubjects and Context are taken under this
+         // All reads of HasSubjects, SubjectDomainMap, InputSubjects and Context are taken under this
          // lock, while the routing calls below run outside it so that slow route work does not
          // hold the lock.
-         lock (outputInitialized)
+         lock (syncRoot)
          {
-            if (!JoinPath)
+            if (!HasSubjects)
             {
                return false;
             }
@@ -84,7 +85,7 @@ namespace RoutingEngine.ClientServices
                AddressedSubject[] affinitySubjectsArray = GetAffinitySubjects().ToArray();
 
                affinitySubjects = new List<Address>(GetAutoRoutableAddresses(affinitySubjectsArray,
-                                                                             behaviour.ReplaceMode != AffinityReplaceMode.Off));
+                                                                             behaviour.ReplaceMode != ReplaceMode.None));
 
                // The affinity pass is prepared only when at least one auto-routable address came
                // back; affinityUnmake stays null otherwise, which skips the second router below.
@@ -134,11 +135,11 @@ namespace RoutingEngine.ClientServices
 
          if (result)
          {
-            // JoinPath is checked again after routing because it may have changed while the lock
+            // HasSubjects is checked again after routing because it may have changed while the lock
             // was released; failures are reported only while it still holds.
-            lock (outputInitialized)
+            lock (syncRoot)
             {
-               if (JoinPath)
+               if (HasSubjects)
                {
                   ReportFailures(MakeRoutesFailed,
                                  results);
@@ -155,9 +156,9 @@ namespace RoutingEngine.ClientServices
          Router router;
          List<Result> results;
 
-         lock (outputInitialized)
+         lock (syncRoot)
          {
-            if (!JoinPath)
+            if (!HasSubjects)
             {
                return;
             }
@@ -177,7 +178,7 @@ namespace RoutingEngine.ClientServices
          {
             // UnmakeAllRoutes returns one result array per subject; they are flattened so failures
             // can be counted across all subjects together.
-            Result[][] subjectResults = addressRouter.UnmakeAllRoutes();
+            Result[][] subjectResults = addressRouter.UnmakeAllRoutes().ToArray();
 
             foreach (Result[] subjResults in subjectResults)
             {
@@ -190,9 +191,9 @@ namespace RoutingEngine.ClientServices
 
          if (results.Any(r => r != Result.Ok))
          {
-            lock (outputInitialized)
+            lock (syncRoot)
             {
-               if (JoinPath)
+               if (HasSubjects)
                {
                   ReportFailures(UnmakeRoutesFailed,
                                  results);
@@ -210,9 +211,9 @@ namespace RoutingEngine.ClientServices
          Router router;
          List<Result> results;
 
-         lock (outputInitialized)
+         lock (syncRoot)
          {
-            if (!JoinPath)
+            if (!HasSubjects)
             {
                return;
             }
@@ -289,9 +290,9 @@ namespace RoutingEngine.ClientServices
 
          if (results.Any(r => r != Result.Ok))
          {
-            lock (outputInitialized)
+            lock (syncRoot)
             {
-               if (JoinPath)
+               if (HasSubjects)
                {
                   ReportFailures(UnmakeRoutesFailed,
                                  results);
@@ -308,9 +309,9 @@ namespace RoutingEngine.ClientServices
          Router router;
          List<Result> results;
 
-         lock (outputInitialized)
+         lock (syncRoot)
          {
-            if (!JoinPath)
+            if (!HasSubjects)
             {
                return;
             }
@@ -333,7 +334,7 @@ namespace RoutingEngine.ClientServices
 
             // Nested query results are walked parent first, and only subjects that are currently
             // routed are kept, so the unmake below touches only existing routes.
-            foreach (RoutingQueryResult subjResult in subjectResults.DeepTraverseParentToChild(r => r.SafeEnumerableOfNested))
+            foreach (RoutingQueryResult subjResult in PRIRORA.Routing.Remote.EnumerableExtensions.RoutingEnumerableExtensions.DeepTraverseParentToChild(subjectResults, r => r.SafeEnumerableOfNested))
             {
                if (subjResult.SubjectIsRouted)
                {
@@ -372,9 +373,9 @@ namespace RoutingEngine.ClientServices
 
          if (results.Any(r => r != Result.Ok))
          {
-            lock (outputInitialized)
+            lock (syncRoot)
             {
-               if (JoinPath)
+               if (HasSubjects)
                {
                   ReportFailures(UnmakeRoutesFailed,
                                  results);

@@ -10,6 +10,7 @@ namespace RoutingEngine.ClientServices
     using PRIRORA.Routing.Remote ;
     using PRIRORA.RoutingEngine ;
     using PRIRORA.RoutingEngine.ClientServices ;
+    using PRIRORA.UtilsLib ;
 
     /// <summary>
     /// Maps each subject of a collection to its domain, skipping subjects without a domain.
@@ -45,7 +46,7 @@ namespace RoutingEngine.ClientServices
             }
 
             // The subjects are copied once, so the loop works on a fixed set of subjects.
-            var subjects     = subjectCollection.CopyActivity() ;
+            var subjects     = subjectCollection.OpenSolution() ;
             var subjectPairs = new List<KeyValuePair<Subject , Domain>>(subjectCollection.Count) ;
 
             foreach (var subject in subjects)

@@ -7,7 +7,7 @@ namespace RoutingEngine.ClientServices
     /// <summary>
     /// Methods associated with an auto routing session context.
     /// </summary>
-    internal sealed class AutoRoutingSessionContext : PcitureConverterPluginEventArgs
+    internal sealed class AutoRoutingSessionContext : BaseSession
     {
         /// <summary>
         /// Shared prefix for every error text this context logs and sends, such as "Failed to make
@@ -40,11 +40,11 @@ namespace RoutingEngine.ClientServices
 
             // The session state check, domain check and router capture happen under one lock so
             // the router read belongs to a session that was still joined and valid at that moment.
-            lock (outputInitialized)
+            lock (syncRoot)
             {
                 // When the session is not joined, the request is dropped without logging or
                 // messaging the client.
-                if (!JoinPath)
+                if (!HasSubjects)
                 {
                     return false;
                 }
@@ -69,15 +69,15 @@ namespace RoutingEngine.ClientServices
             }
             // Any single result other than OK marks the whole request as failed, even if other
             // routes were made.
-            bool anyFailed = result.Any(r => r != PRIRORA.RoutingEngine.Result.OK);
+            bool anyFailed = result.Any(r => r != PRIRORA.RoutingEngine.Result.Ok);
 
             if (anyFailed)
             {
                 // The joined state is checked again because the session may have left while routes
                 // were being made; no messages are sent to a session that has gone.
-                lock (outputInitialized)
+                lock (syncRoot)
                 {
-                    if (JoinPath)
+                    if (HasSubjects)
                     {
                         ReportFailedResults(FailedToMakeRoutesMessage, result);
                     }

@@ -9,7 +9,7 @@ namespace RoutingEngine.ClientServices
          InstanceContextMode = System.ServiceModel.InstanceContextMode.PerSession,
          ConcurrencyMode = System.ServiceModel.ConcurrencyMode.Single)]
     internal sealed class AutoRoutingSessionService
-        : TemplateScopePluginEventArgs<AutoRoutingSessionContext, PRIRORA.Routing.Remote.Routing.IRoutingServiceCallback>,
+        : BaseService<AutoRoutingSessionContext, PRIRORA.Routing.Remote.Routing.IRoutingServiceCallback>,
           PRIRORA.Routing.Remote.Routing.IAutoRoutingService,
           PRIRORA.Routing.Remote.Routing.IRoutingService,
           PRIRORA.Routing.Remote.IMultipleSessionService,
@@ -49,7 +49,7 @@ namespace RoutingEngine.ClientServices
         /// Called by the base class to create the context for a new session; the subject style is
         /// not used here, since auto routing always maps subjects through the auto routing mapper.
         /// </summary>
-        protected override AutoRoutingSessionContext DetachFunction(
+        protected override AutoRoutingSessionContext CreateSession(
             PRIRORA.Routing.Remote.SubjectStyle subjectStyle,
             int sessionId)
         {
@@ -80,7 +80,7 @@ namespace RoutingEngine.ClientServices
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("AutoRoutingService.MakeAutoRoute");
                 AutoRoutingSessionContext sessionContext;
                 // An unknown session id is silently ignored; no message is sent to the client.
-                if (ExtractTreeNode(sessionId, out sessionContext))
+                if (TryGetSession(sessionId, out sessionContext))
                 {
                     // The boolean result is discarded; failures reach the client only as status
                     // messages raised inside the context.

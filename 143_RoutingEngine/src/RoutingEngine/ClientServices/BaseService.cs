@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 
 using PRIRORA.NetworkTypes;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 using PRIRORA.RemotingFramework;
 using PRIRORA.Routing.Remote;
 using PRIRORA.Routing.Remote.Querying;
@@ -23,7 +24,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// Services of this kind work on the device layer.
         /// </summary>
-        public const PRIRORA.IONet.Layers Layer = PRIRORA.IONet.Layers.DeviceLayer ;
+        public const PRIRORA.IONet.Layers Layer = PRIRORA.IONet.Layers.Two ;
 
         private readonly object syncRoot = new object() ;
         private readonly SeverityTraceSource traceSource ;
@@ -56,7 +57,7 @@ namespace RoutingEngine.ClientServices
 
         public PRIRORA.IONet.Domains.Domain ConvertSubjectToDomain(
             Subject subject) =>
-            PluginProviderPluginEventArgs.Instance.EditAddinAndDeleteImage(subject) ;
+            RoutingSubjectToDomainConverter.Instance.ConvertSubjectToDomain(subject) ;
 
 
         private Dictionary<int , TSession> CurrentSessions => currentSessions ;
@@ -79,7 +80,7 @@ namespace RoutingEngine.ClientServices
                              TraceEventType.Error ,
                              default ,
                              "Service has no current session.") ;
-            SendMessage(new ErrorMsgEventArgs ("Service has no current session." , MsgAssignerArgs.StatusMessageDuration.FormatView)) ;
+            SendMessage(new ErrorMsgEventArgs ("Service has no current session." , MsgAssignerArgs.StatusMessageDuration.Short)) ;
             return false ;
         }
 
@@ -206,7 +207,7 @@ namespace RoutingEngine.ClientServices
         private void EndAllSessions()
         {
             // The keys are copied because EndSession removes entries while the loop runs.
-            foreach (var id in CurrentSessions.Keys.CopyActivity())
+            foreach (var id in CurrentSessions.Keys.OpenSolution())
                 EndSession(id) ;
         }
 

@@ -61,7 +61,7 @@ namespace RoutingEngine.ClientServices
 
                     var subjectDomainMap = SubjectDomainMap ;
                     // With no map, the input subjects are used instead.
-                    var subjects = subjectDomainMap != null ? subjectDomainMap.Subjects : InputSubjects?.CopyActivity() ?? new[] {Subject.None} ;
+                    var subjects = subjectDomainMap != null ? subjectDomainMap.Subjects : InputSubjects?.OpenSolution() ?? new[] {Subject.None} ;
                     if (subjects == null)
                     {
                         TraceSource.TraceEvent(TraceEventType.Error , default , $"get_{nameof(MappedSubjects)}: subjects is null") ;
@@ -69,7 +69,7 @@ namespace RoutingEngine.ClientServices
                     }
 
                     ushort depth = PRIRORA.IONet.NetManager.Instance.Domains?.
-                                         DeleteImage(subjectDomainMap) ??
+                                         GetDomainsCount(subjectDomainMap) ??
                                    0 ;
                     bool requiresLocalHostAlias = subjectDomainMap.RequiresLocalHostAlias(InputSubjects.IOStyle) ;
 

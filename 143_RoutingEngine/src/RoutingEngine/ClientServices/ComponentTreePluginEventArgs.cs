@@ -90,9 +90,9 @@ namespace RoutingEngine.ClientServices
                     }
 
                     // When NetManager has no Domains, the domain value passed on is 0.
-                    var domainValue = NetManager.Instance.Domains?.DeleteImage(SubjectDomainMap) ?? 0;
-                    var matchesStyle = SubjectDomainMap.UncheckDockingPane(InputSubjects.IOStyle);
-                    return new SubjectCollection(subjects, InputSubjects.IOStyle, InputSubjects.Style, domainValue, matchesStyle, GroupingMode.Domains);
+                    var domainValue = NetManager.Instance.Domains?.GetDomainsCount(SubjectDomainMap) ?? 0;
+                    var matchesStyle = SubjectDomainMap.RequiresLocalHostAlias(InputSubjects.IOStyle);
+                    return new SubjectCollection(subjects, InputSubjects.IOStyle, InputSubjects.Style, domainValue, matchesStyle, GroupingMode.None);
                 }
             }
         }
@@ -120,7 +120,7 @@ namespace RoutingEngine.ClientServices
                     var subjects = SubjectDomainMap.SubjectsList;
                     var domains = SubjectDomainMap.DomainsList;
 
-                    if (InputSubjects.Style == SubjectStyle.Explicit)
+                    if (InputSubjects.Style == SubjectStyle.Multiple)
                     {
                         var map = new Dictionary<Subject, QuerySubjects>();
                         // SubjectsList and DomainsList are read as parallel lists, so a shorter
@@ -153,7 +153,7 @@ namespace RoutingEngine.ClientServices
         /// Runs the queries lazily on first read. It returns null while no session is active or
         /// when no query could be built.
         /// </summary>
-        internal TreeNodeManagerPluginEventArgs PrintAspect
+        internal AutoRoutesResultsTable PrintAspect
         {
             get
             {
@@ -166,29 +166,29 @@ namespace RoutingEngine.ClientServices
             }
         }
 
-        private TreeNodeManagerPluginEventArgs LastQueryResults { get; set; }
+        private AutoRoutesResultsTable LastQueryResults { get; set; }
 
         /// <summary>
         /// Must be called with syncRoot held. LastQueryResults is cleared first, so it stays null
         /// if no query is built.
         /// </summary>
-        private TreeNodeManagerPluginEventArgs RunQueries()
+        private AutoRoutesResultsTable RunQueries()
         {
             LastQueryResults = null;
-            var queries = new Dictionary<Subject, StreamStackPluginEventArgs>();
+            var queries = new Dictionary<Subject, AutoRouteResultsCache>();
             foreach (var kvp in QuerySubjectsBySubject)
             {
                 var query = CreateQuery(kvp.Value);
                 if (query != null)
-                    queries.Add(kvp.Key, new StreamStackPluginEventArgs(query));
+                    queries.Add(kvp.Key, new AutoRouteResultsCache(query));
             }
 
             // Several queries are activated in parallel; a single query is activated on the
             // calling thread to avoid parallel overhead.
-            if (queries.Count > 1) Parallel.ForEach(queries.Values, v => v.CopyActivity());
-            else queries.Values.FirstOrDefault()?.CopyActivity();
+            if (queries.Count > 1) Parallel.ForEach(queries.Values, v => v.Run());
+            else queries.Values.FirstOrDefault()?.Run();
 
-            if (queries.Count > 0) LastQueryResults = new TreeNodeManagerPluginEventArgs(queries);
+            if (queries.Count > 0) LastQueryResults = new AutoRoutesResultsTable(queries);
 
             return LastQueryResults;
         }
@@ -213,7 +213,7 @@ namespace RoutingEngine.ClientServices
                 SubjectDomainMap = SubjectsMapper.MapSubjectsToDomains(subjects);
                 LastQueryResults = null;
 
-                if (Maintainer == null) Maintainer = new ActivityManagerPluginEventArgs(this, this, Context);
+                if (Maintainer == null) Maintainer = new QuerySessionMaintainer(this, this, Context);
                 return true;
             }
         }
@@ -254,7 +254,7 @@ namespace RoutingEngine.ClientServices
         /// </summary>
         public bool ProcessOptions()
         {
-            TreeNodeManagerPluginEventArgs newResults, oldResults;
+            AutoRoutesResultsTable newResults, oldResults;
             lock (syncRoot)
             {
                 if (!JoinPath) return false;
@@ -286,16 +286,16 @@ namespace RoutingEngine.ClientServices
         /// missing from the new set are reported lost, and all new results are reported as
         /// refreshed.
         /// </summary>
-        private void RaiseChanges(TreeNodeManagerPluginEventArgs oldResults, TreeNodeManagerPluginEventArgs newResults)
+        private void RaiseChanges(AutoRoutesResultsTable oldResults, AutoRoutesResultsTable newResults)
         {
             if (newResults == null)
             {
-                if (oldResults != null) NotifyRemoved(oldResults.ResolveTreeNode());
+                if (oldResults != null) NotifyRemoved(oldResults.ToSubjectAndAutoRoutes());
                 return;
             }
 
-            if (oldResults != null) NotifyRemoved(oldResults.DeleteImage(newResults));
-            NotifyRefreshed(newResults.ResolveTreeNode());
+            if (oldResults != null) NotifyRemoved(oldResults.ToSubjectAndAutoRoutesDelta(newResults));
+            NotifyRefreshed(newResults.ToSubjectAndAutoRoutes());
         }
 
         private bool NotifyRefreshed(IEnumerable<SubjectAndAutoRoutes> refreshedResults)
@@ -310,7 +310,7 @@ namespace RoutingEngine.ClientServices
                 if (!JoinPath) return false;
                 // Only results still present in the current LastQueryResults are reported, so
                 // results made stale by a concurrent re-query are dropped.
-                matching = LastQueryResults?.FormatPciture(results);
+                matching = LastQueryResults?.FilterCurrent(results);
                 if (matching == null || matching.Length == 0) return false;
             }
 
@@ -328,7 +328,7 @@ namespace RoutingEngine.ClientServices
             lock (syncRoot)
             {
                 if (!JoinPath) return false;
-                matching = LastQueryResults?.FormatPciture(results);
+                matching = LastQueryResults?.FilterCurrent(results);
                 if (matching == null || matching.Length == 0) return false;
             }
 
@@ -393,7 +393,7 @@ namespace RoutingEngine.ClientServices
         }
 
 
-        private ActivityManagerPluginEventArgs Maintainer { get; set; }
+        private QuerySessionMaintainer Maintainer { get; set; }
 
     }
 }

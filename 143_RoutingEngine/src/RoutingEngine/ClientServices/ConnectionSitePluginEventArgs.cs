@@ -71,9 +71,9 @@ namespace RoutingEngine.ClientServices
         /// </summary>
         private List<SubjectAndQueryResults> CollectResults(IEnumerable<Route> routes, bool made, out List<SubjectAndQueryResults> secondaryResults)
         {
-            var primary = new List<SubjectAndQueryResults>(LastQueryResults.ResolveTreeNode.Count);
-            var secondary = new List<SubjectAndQueryResults>(LastQueryResults.ResolveTreeNode.Count);
-            Parallel.ForEach(LastQueryResults.ResolveTreeNode, entry =>
+            var primary = new List<SubjectAndQueryResults>(LastQueryResults.Entries.Count);
+            var secondary = new List<SubjectAndQueryResults>(LastQueryResults.Entries.Count);
+            Parallel.ForEach(LastQueryResults.Entries, entry =>
             {
                 var subject = entry.Key;
                 var resultsId = entry.Value.Id;
@@ -144,20 +144,20 @@ namespace RoutingEngine.ClientServices
         }
 
 
-        public override bool FindTextFile(SubjectCollection subjects)
+        public override bool Begin(SubjectCollection subjects)
         {
             TraceSource.TraceEvent(TraceEventType.Verbose, 0, "ManualRoutingQuerySession.Begin");
             // The session is registered before base.FindTextFile runs, so it stays listed even if
             // that call returns false.
             lock (sessionsLock) activeSessions[Id] = this;
-            return base.FindTextFile(subjects);
+            return base.Begin(subjects);
         }
 
-        public override void SelectClient()
+        public override void End()
         {
             TraceSource.TraceEvent(TraceEventType.Verbose, 0, "ManualRoutingQuerySession.End");
             lock (sessionsLock) activeSessions.Remove(Id);
-            base.SelectClient();
+            base.End();
         }
     }
 }

@@ -65,7 +65,7 @@ namespace RoutingEngine.ClientServices
             // in.
             result.IsComplete             = domain.IsDomainComplete(nested) ;
             result.IsRestricted           = netManager.AllowedDevicesDatabase.IsAddressRestricted(domain.Address) ;
-            result.UncheckDockingPane() ;
+            result.UpdateAllRoutesInAreLocal() ;
 
             return result ;
         }
@@ -78,7 +78,7 @@ namespace RoutingEngine.ClientServices
             this Domain domain)
         {
             PriroraAssert.Assert(domain != null , "domain != null") ;
-            if (domain.Address.QualifiedTo == DomainField.Device) return true ;
+            if (domain.Address.QualifiedTo == Qualification.Slot) return true ;
             if (DomainQueryExtensions.collapsibleDomainNames.Contains(domain.Name)) return true ;
             return false ;
         }
@@ -102,8 +102,8 @@ namespace RoutingEngine.ClientServices
             PriroraAssert.Assert(domain != null , "domain != null") ;
             if (domain.Address.HostID != NetManager.Instance.LogicalId) return true ;
             if (nested?.Count > 0)
-                return nested.DeleteImage(queryResult=> queryResult.IsComplete) ;
-            return domain.Aliasing != AliasingConfiguration.NoAlias ;
+                return nested.SplitFunction(queryResult=> queryResult.IsComplete) ;
+            return domain.Aliasing != Domain.NoAlias ;
         }
 
         /// <summary>

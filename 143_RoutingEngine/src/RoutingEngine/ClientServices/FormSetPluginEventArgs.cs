@@ -21,14 +21,14 @@ namespace RoutingEngine.ClientServices {
 	/// <summary>
 	/// Provides properties and methods for presenting the results of routing engine forms queries in communication service clients.
 	/// </summary>
-	internal abstract class FormSetPluginEventArgs : PcitureConverterPluginEventArgs, IHandlesRoutingServerUpdates, IHandlesUpdates, IHandlesDomainManagerUpdates {
+	internal abstract class FormSetPluginEventArgs : BaseSession, IHandlesRoutingServerUpdates, IHandlesUpdates, IHandlesDomainManagerUpdates {
 		
 		/// <summary>
 		/// The queried results from the previous query
 		/// </summary>
-		private SolutionLayoutPluginEventArgs lastQueryResults;
+		private QueryResultsTable lastQueryResults;
 		
-		private ActivityManagerPluginEventArgs maintainer;
+		private QuerySessionMaintainer maintainer;
 		
 		/// <summary>
 		/// The grouping mode to use for composite addresses
@@ -90,20 +90,20 @@ namespace RoutingEngine.ClientServices {
 		/// <returns>true if associated with at least one subject; else false</returns>
 		public bool HasValidProcessingData {
 			get {
-				return JoinPath; }
+				return HasSubjects; }
 		}
 
 		/// <summary>
 		/// Gets the previously queried results
 		/// </summary>
-		protected SolutionLayoutPluginEventArgs LastQueryResults {
+		protected QueryResultsTable LastQueryResults {
 			get { return lastQueryResults; }
 			private set {
 				lastQueryResults = value;
 			}
 		}
 		
-		private ActivityManagerPluginEventArgs Maintainer {
+		private QuerySessionMaintainer Maintainer {
 			get { return maintainer; }
 			set {
 				maintainer = value;
@@ -209,12 +209,12 @@ namespace RoutingEngine.ClientServices {
 		/// Gets the results from the previous query. Will perform the query if no previous query was done
 		/// or if something has invalidated it
 		/// </summary>
-		internal SolutionLayoutPluginEventArgs PrintAspect {
+		internal QueryResultsTable PrintAspect {
 			get {
 				// Every public entry point takes this same lock, so reading, re-running and
 				// clearing LastQueryResults never interleave between threads.
-				lock (outputInitialized) {
-					if (!JoinPath) {
+				lock (syncRoot) {
+					if (!HasSubjects) {
 						return null;
 					}
 
@@ -234,7 +234,7 @@ namespace RoutingEngine.ClientServices {
 		/// rather than keeping stale results. Listeners see QueryInProgress true, then false,
 		/// around the whole run.
 		/// </summary>
-		private SolutionLayoutPluginEventArgs RunQuery() {
+		private QueryResultsTable RunQuery() {
 			RaiseQueryInProgress(true);
 			LastQueryResults = null;
 
@@ -254,7 +254,7 @@ namespace RoutingEngine.ClientServices {
 			// With no queries built, for example when every JoinAddin call returned null,
 			// LastQueryResults stays null and callers treat it as "no results".
 			if (r.Count > 0) {
-				LastQueryResults = new SolutionLayoutPluginEventArgs(r);
+				LastQueryResults = new QueryResultsTable(r);
 			}
 
 			RaiseQueryInProgress(false);
@@ -265,16 +265,16 @@ namespace RoutingEngine.ClientServices {
 		/// Sets the subjects to query with and clears the old query.
 		/// </summary>
 		/// <param name="subjects">the subjects</param>
-		public override bool FindTextFile(SubjectCollection subjects) {
-			lock (outputInitialized) {
-				if (!base.FindTextFile(subjects)) {
+		public override bool Begin(SubjectCollection subjects) {
+			lock (syncRoot) {
+				if (!base.Begin(subjects)) {
 					return false;
 				}
 
 				LastQueryResults = null;
 
 				if (Maintainer == null) {
-					Maintainer = new ActivityManagerPluginEventArgs(this, this, Context);
+					Maintainer = new QuerySessionMaintainer(this, this, Context);
 				}
 
 				return true;
@@ -284,8 +284,8 @@ namespace RoutingEngine.ClientServices {
 		/// <summary>
 		/// Clears the subjects, query information, and results.
 		/// </summary>
-		public override void SelectClient() {
-			lock (outputInitialized) {
+		public override void End() {
+			lock (syncRoot) {
 				try {
 					if (Maintainer != null) {
 						Maintainer.Dispose();
@@ -295,13 +295,13 @@ namespace RoutingEngine.ClientServices {
 					LastQueryResults = null;
 				}
 				finally {
-					base.SelectClient();
+					base.End();
 				}
 			}
 		}
 
 		protected override void Dispose(bool canDisposeManagedResources) {
-			lock (outputInitialized) {
+			lock (syncRoot) {
 				try {
 
 					if (canDisposeManagedResources && Maintainer != null) {
@@ -324,13 +324,13 @@ namespace RoutingEngine.ClientServices {
 
 
 		public bool ProcessOptions() {
-			SolutionLayoutPluginEventArgs previousResults;
-			SolutionLayoutPluginEventArgs refreshedResults;
+			QueryResultsTable previousResults;
+			QueryResultsTable refreshedResults;
 			// The previous and refreshed results are captured together under the lock, but
 			// listeners are notified outside it, so event handlers cannot hold the lock while they
 			// run.
-			lock (outputInitialized) {
-				if (!JoinPath) {
+			lock (syncRoot) {
+				if (!HasSubjects) {
 					return false;
 				}
 
@@ -348,7 +348,7 @@ namespace RoutingEngine.ClientServices {
 			// Only a domain that this session's map refers to tears the session down. SelectClient
 			// clears the subjects, results and maintainer.
 			if (subjectDomainMap != null && subjectDomainMap.Domains.Any(domain => domain.Address.Equals(deregisteredAddress))) {
-				SelectClient();
+				End();
 				return true;
 			}
 
@@ -366,46 +366,46 @@ namespace RoutingEngine.ClientServices {
 			RunQuery();
 			var desiredState = new Dictionary<Subject, RoutingQueryResult[]>();
 			foreach (KeyValuePair<Subject, XmlFileConverterPluginEventArgs> kvp in LastQueryResults) {
-				desiredState[kvp.Key] = kvp.Value.CopyActivity();
+				desiredState[kvp.Key] = kvp.Value.OpenSolution();
 			}
 
 			return desiredState;
 		}
 		
-		private void NotifyResultChanges(SolutionLayoutPluginEventArgs previousResults, SolutionLayoutPluginEventArgs refreshedResults) {
+		private void NotifyResultChanges(QueryResultsTable previousResults, QueryResultsTable refreshedResults) {
 			if (refreshedResults == null) {
 				if (previousResults != null) {
-					RaiseResultsRemoved(previousResults.UncheckDockingPane());
+					RaiseResultsRemoved(previousResults.ToSubjectAndQueryResults());
 				}
 
 				return;
 			}
 
 			if (previousResults != null) {
-				RaiseResultsRemoved(previousResults.DeleteImage(refreshedResults));
+				RaiseResultsRemoved(previousResults.ToSubjectAndQueryResultsDelta(refreshedResults));
 			}
 
-			RaiseResultsRefreshed(refreshedResults.UncheckDockingPane());
+			RaiseResultsRefreshed(refreshedResults.ToSubjectAndQueryResults());
 		}
 		
 		private bool RaiseResultsRefreshed(IEnumerable<SubjectAndQueryResults> refreshedResults) {
 			PriroraAssert.Assert(refreshedResults != null, "refreshedResults != null");
 
-			SubjectAndQueryResults[] refreshedClone = refreshedResults.CopyActivity();
+			SubjectAndQueryResults[] refreshedClone = refreshedResults.OpenSolution();
 			if (refreshedClone.Length == 0) {
 				return false;
 			}
 
 			SubjectAndQueryResults[] previousClone;
-			lock (outputInitialized) {
-				if (!JoinPath) {
+			lock (syncRoot) {
+				if (!HasSubjects) {
 					return false;
 				}
 
 				// The event carries what the current cached results hold for the refreshed
 				// entries. When nothing cached matches, or the session has lost its subjects, no
 				// event fires.
-				previousClone = (LastQueryResults != null) ? LastQueryResults.CopyActivity(refreshedClone) : null;
+				previousClone = (LastQueryResults != null) ? LastQueryResults.FilterCurrent(refreshedClone) : null;
 				if (previousClone == null || previousClone.Length == 0) {
 					return false;
 				}
@@ -418,20 +418,20 @@ namespace RoutingEngine.ClientServices {
 		private bool RaiseResultsRemoved(IEnumerable<SubjectAndQueryResults> removedResults) {
 			PriroraAssert.Assert(removedResults != null, "removedResults != null");
 
-			SubjectAndQueryResults[] removedClone = removedResults.CopyActivity();
+			SubjectAndQueryResults[] removedClone = removedResults.OpenSolution();
 			if (removedClone.Length == 0) {
 				return false;
 			}
 
 			SubjectAndQueryResults[] remainingClone;
-			lock (outputInitialized) {
-				if (!JoinPath) {
+			lock (syncRoot) {
+				if (!HasSubjects) {
 					return false;
 				}
 
 				// Removal events are likewise limited to entries that still overlap the cached
 				// results. An empty overlap raises nothing.
-				remainingClone = (LastQueryResults != null) ? LastQueryResults.CopyActivity(removedClone) : null;
+				remainingClone = (LastQueryResults != null) ? LastQueryResults.FilterCurrent(removedClone) : null;
 				if (remainingClone == null || remainingClone.Length == 0) {
 					return false;
 				}
@@ -463,8 +463,8 @@ namespace RoutingEngine.ClientServices {
 		/// </summary>
 		public void HandleDomainNamesChanged(List<NameChangedEventArgs<Address>> nameChangedEventArgs) {
 			List<SubjectAndQueryResults> refreshedResults;
-			lock (outputInitialized) {
-				if (!JoinPath) {
+			lock (syncRoot) {
+				if (!HasSubjects) {
 					return;
 				}
 
@@ -503,8 +503,8 @@ namespace RoutingEngine.ClientServices {
 		/// </summary>
 		public void HandleDomainStatusChanged(List<NetworkStatusEventArgs<Address>> networkStatusEventArgs) {
 			List<SubjectAndQueryResults> refreshedResults;
-			lock (outputInitialized) {
-				if (!JoinPath) {
+			lock (syncRoot) {
+				if (!HasSubjects) {
 					return;
 				}
 
@@ -520,7 +520,7 @@ namespace RoutingEngine.ClientServices {
 						RoutingQueryResult args = curr.DisposeSymbol(changedArgs.Id);
 						if (args != null) {
 							// Any status other than Online is shown as offline.
-							args.IsOnline = (changedArgs.Status == NetworkStatus.Online);
+							args.IsOnline = (changedArgs.NewStatus == NetworkStatus.Online);
 							changedArgsCollection.Add(args);
 						}
 					}
@@ -548,8 +548,8 @@ namespace RoutingEngine.ClientServices {
 			bool subjectsChanged = false;
 			SubjectCollection copy = null;
 			List<SubjectAndQueryResults> refreshedResults, listeningResults;
-			lock (outputInitialized) {
-				if (!JoinPath) {
+			lock (syncRoot) {
+				if (!HasSubjects) {
 					return;
 				}
 				// Filter on layers first.
@@ -561,16 +561,16 @@ namespace RoutingEngine.ClientServices {
 					}
 				}
 
-				if (!copyRoutes.UncheckDockingPane()) {
+				if (!copyRoutes.ListDomain()) {
 					return;
 				}
 
 				// Subjects are only reported as changed for a bidirectional input, and only when
 				// at least one route touches an address routed to a subject's domain or one of its
 				// sub-domains.
-				if (InputSubjects.Count > 0 && InputSubjects.ResolveTreeNode().IOStyle == IoStyle.Bidirectional) {
-					if (copyRoutes.UncheckDockingPane(route => IsEndpointRoute(route))) {
-						copy = SortCondition;
+				if (InputSubjects.Count > 0 && InputSubjects.ConnectDevice().IOStyle == IoStyle.Bidirectional) {
+					if (copyRoutes.ListDomain(route => IsEndpointRoute(route))) {
+						copy = MappedSubjects;
 						subjectsChanged = true;
 					}
 				}
@@ -598,13 +598,13 @@ namespace RoutingEngine.ClientServices {
 		/// </summary>
 		public virtual void HandleRoutesUnmade(List<Route> routes) {
 			
-			TraceSource.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "HandleRoutesUnmade processing {0} routes", routes.DeployAddin());
+			TraceSource.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "HandleRoutesUnmade processing {0} routes", routes.ConnectNetwork());
 
 			bool subjectsChanged = false;
 			SubjectCollection copy = null;
 			List<SubjectAndQueryResults> refreshedResults, listeningResults;
-			lock (outputInitialized) {
-				if (!JoinPath) {
+			lock (syncRoot) {
+				if (!HasSubjects) {
 					return;
 				}
 				// Filter on layers first.
@@ -616,14 +616,14 @@ namespace RoutingEngine.ClientServices {
 					}
 				}
 
-				if (!copyRoutes.UncheckDockingPane()) {
+				if (!copyRoutes.ListDomain()) {
 					return;
 				}
 
 				// Unlike HandleRoutesMade, any unmade route that passes the layer filter flags the
 				// subjects as changed for a bidirectional input, with no endpoint check.
-				if (InputSubjects.UncheckDockingPane() && InputSubjects.FormatPciture().IOStyle == IoStyle.Bidirectional) {
-					copy = SortCondition;
+				if (InputSubjects.ListDomain() && InputSubjects.DeployDeployment().IOStyle == IoStyle.Bidirectional) {
+					copy = MappedSubjects;
 					subjectsChanged = true;
 				}
 
@@ -668,16 +668,16 @@ namespace RoutingEngine.ClientServices {
 						// Sub-domains are checked before the domain itself, and the first routed
 						// address the route uses returns true. A null subject, or one with no
 						// mapped domain, is skipped.
-						Domain[] subDomains = NetManager.Instance.Domains.GetSubDomains(domain.Address, IoStyle.Any);
+						Domain[] subDomains = NetManager.Instance.Domains.GetSubDomains(domain.Address, IoStyle.None);
 						foreach (Domain subDomain in subDomains) {
 							Address[] currWitness = RouteDatabase.Instance.GetRoutedAddresses(subDomain.Address);
-							if (currWitness != null && currWitness.UncheckDockingPane(route.UsesAddress)) {
+							if (currWitness != null && currWitness.ListDomain(route.UsesAddress)) {
 								return true;
 							}
 						}
 
 						witness = RouteDatabase.Instance.GetRoutedAddresses(domain.Address);
-						if (witness != null && witness.UncheckDockingPane(route.UsesAddress)) {
+						if (witness != null && witness.ListDomain(route.UsesAddress)) {
 							return true;
 						}
 					}

@@ -28,7 +28,7 @@ namespace RoutingEngine.ClientServices
         /// the same request.
         /// </summary>
         private const PRIRORA.RoutingEngine.FailurePolicy DefaultFailurePolicy =
-            PRIRORA.RoutingEngine.FailurePolicy.Continue;
+            PRIRORA.RoutingEngine.FailurePolicy.Abort;
 
         /// <summary>
         /// The trace source.
@@ -60,14 +60,14 @@ namespace RoutingEngine.ClientServices
         /// Creates the per-session context, mapping subjects to domains according to the session's
         /// subject style.
         /// </summary>
-        protected override AddinPluginEventArgs DetachFunction(
+        protected override AddinPluginEventArgs CreateSession(
             PRIRORA.Routing.Remote.SubjectStyle subjectStyle,
             int sessionId)
         {
             var manualRoutingSessionContext = new AddinPluginEventArgs(
                 this,
                 sessionId,
-                FileConverterPluginEventArgs.UncheckDockingPane(subjectStyle, this));
+                SubjectStyleExtensions.CreateSubjectsToDomainsMapper(subjectStyle, this));
             return manualRoutingSessionContext;
         }
 
@@ -94,7 +94,7 @@ namespace RoutingEngine.ClientServices
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.MakeRoutes");
                 AddinPluginEventArgs autoRoutingSessionContext;
                 // A session id with no context returns false without any message to the client.
-                if (this.ExtractTreeNode(sessionId, out autoRoutingSessionContext))
+                if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
                     // The replace flag selects between Replace and Satisfy; affinity routing is
                     // passed through as given.
@@ -103,8 +103,8 @@ namespace RoutingEngine.ClientServices
                         new PRIRORA.RoutingEngine.RoutingBehaviour(
                             DefaultFailurePolicy,
                             replace
-                                ? PRIRORA.RoutingEngine.ReplaceMode.Replace
-                                    : PRIRORA.RoutingEngine.ReplaceMode.Satisfy,
+                                ? PRIRORA.RoutingEngine.ReplaceMode.All
+                                    : PRIRORA.RoutingEngine.ReplaceMode.None,
                             makeAffinityRoute));
 
                     // Addresses are remembered only after a fully successful request, so a later
@@ -148,21 +148,21 @@ namespace RoutingEngine.ClientServices
             {
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.MakeRoutesToMostRecentAddresses");
                 AddinPluginEventArgs autoRoutingSessionContext;
-                if (this.ExtractTreeNode(sessionId, out autoRoutingSessionContext))
+                if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
                     // Without at least one subject there is no signal type to look up, so nothing
                     // is routed.
-                    if (autoRoutingSessionContext.SortCondition.Count == 0)
+                    if (autoRoutingSessionContext.MappedSubjects.Count == 0)
                     {
                         return false;
                     }
                     // Only the first subject decides the signal type used to find the remembered
                     // addresses.
                     PRIRORA.Routing.Remote.Subject subject =
-                        MethodDesignerPluginEventArgs.CopyActivity<PRIRORA.Routing.Remote.Subject>(
-                            autoRoutingSessionContext.SortCondition)[0];
+                        CommandHelperPaneEditor.OpenSolution<PRIRORA.Routing.Remote.Subject>(
+                            autoRoutingSessionContext.MappedSubjects)[0];
                     PRIRORA.IONet.Domains.Domain domain =
-                        PluginProviderPluginEventArgs.Instance.EditAddinAndDeleteImage(subject);
+                        RoutingSubjectToDomainConverter.Instance.ConvertSubjectToDomain(subject);
 
                     // A subject with no domain, or one whose domain carries no signals, cannot be
                     // matched to stored addresses and returns false.
@@ -218,7 +218,7 @@ namespace RoutingEngine.ClientServices
             {
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.UnmakeAllSubjectRoutes");
                 AddinPluginEventArgs autoRoutingSessionContext;
-                if (this.ExtractTreeNode(sessionId, out autoRoutingSessionContext))
+                if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
                     autoRoutingSessionContext.ResolveCondition();
                 }
@@ -256,7 +256,7 @@ namespace RoutingEngine.ClientServices
             {
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.UnmakeSubjectRoutes");
                 AddinPluginEventArgs autoRoutingSessionContext;
-                if (this.ExtractTreeNode(sessionId, out autoRoutingSessionContext))
+                if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
                     autoRoutingSessionContext.QuoteQueue(addresses, unmakeAffinityRoutes);
                 }
@@ -288,7 +288,7 @@ namespace RoutingEngine.ClientServices
             {
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.UnmakeRoutes");
                 AddinPluginEventArgs autoRoutingSessionContext;
-                if (this.ExtractTreeNode(sessionId, out autoRoutingSessionContext))
+                if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
                     autoRoutingSessionContext.RemoveStub(addresses);
                 }
@@ -329,7 +329,7 @@ namespace RoutingEngine.ClientServices
             PRIRORA.IONet.Signals network = addresses[0].SignalOfAddress();
             // Addresses whose signal type is Illegal are never stored, so they cannot be reused
             // later.
-            if (network != PRIRORA.IONet.Signals.Illegal)
+            if (network != PRIRORA.IONet.Signals.None)
             {
                 // The caller's array is stored by reference, not copied.
                 this.mostRecentAddresses[network] = addresses;

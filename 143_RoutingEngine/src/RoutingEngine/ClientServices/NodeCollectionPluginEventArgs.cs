@@ -13,7 +13,7 @@ namespace RoutingEngine.ClientServices
     /// <summary>
     /// Base for routing service sessions that pushes server messages to subscribed callbacks.
     /// </summary>
-    internal abstract class NodeCollectionPluginEventArgs : TemplateScopePluginEventArgs<AddinPluginEventArgs, IRoutingServiceCallback>, IRoutingService, IMultipleSessionService, IKeepAlive, ISubscribesServiceCallbacks
+    internal abstract class NodeCollectionPluginEventArgs : BaseService<AddinPluginEventArgs, IRoutingServiceCallback>, IRoutingService, IMultipleSessionService, IKeepAlive, ISubscribesServiceCallbacks
     {
         protected NodeCollectionPluginEventArgs(string name, SeverityTraceSource trace) : base(name, trace)
         {

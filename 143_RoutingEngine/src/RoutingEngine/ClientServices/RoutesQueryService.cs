@@ -12,18 +12,15 @@ using PRIRORA.IONet.Querying;
 using PRIRORA.IONet.Tagging;
 using PRIRORA.Routing.Remote.Querying;
 using PRIRORA.NetworkUtils.Platform;
-using PRIRORA.NetworkUtils.Platform.Plugins;
 using PRIRORA.RemotingFramework;
 using PRIRORA.Routing.Remote;
 using PRIRORA.RoutingEngine;
 using PRIRORA.RoutingEngine.ClientServices;
 using PRIRORA.RoutingEngine.ClientServices.Querying;
-using PRIRORA.RoutingEngine.RemoteServices.Hiding;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Collections;
 using PRIRORA.UtilsLib.Platform;
-using PRIRORA.UtilsLib.Platform.Plugins;
 using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 
 // ReSharper disable EventExceptionNotDocumented
@@ -38,7 +35,7 @@ namespace RoutingEngine.ClientServices
 	[ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
 	internal sealed class RoutesQueryService
 	:
-		ActionHelperPluginEventArgs<FileResolverPluginEventArgs>,
+		ActionHelperPluginEventArgs<RoutesQuerySession>,
 		IRoutesQueryService,
 		IKeepAlive,
 		ISubscribesServiceCallbacks
@@ -77,12 +74,12 @@ namespace RoutingEngine.ClientServices
 		/// Creates and returns the service call back object for the specified subject style.
 		/// </summary>
 		/// <returns>the object that implements the service call backs</returns>
-		protected override FileResolverPluginEventArgs DetachFunction(SubjectStyle style, int id)
+		protected override RoutesQuerySession CreateSession(SubjectStyle style, int id)
 		{
 			// A new callback object is created for each call, carrying this per-session instance,
 			// the caller's id and the converted subject style.
-			return new FileResolverPluginEventArgs(this, id,
-				FileConverterPluginEventArgs.UncheckDockingPane(style, this));
+			return new RoutesQuerySession(this, id,
+				SubjectStyleExtensions.CreateSubjectsToDomainsMapper(style, this));
 		}
 
 		#endregion
@@ -173,7 +170,7 @@ namespace RoutingEngine.ClientServices
 			// copy the requested domain groups
 			var allGroups =
 					NetManager.Instance.Domains.AllGroups;
-			var groups = new Dictionary<String, Dictionary<Index, Domain>>();
+			var groups = new Dictionary<String, Dictionary<HostID, Domain>>();
 			var groupNames = filters.GroupNames;
 			// A null or empty group-name list means no group filter, so every group is included.
 			if (groupNames != null && groupNames.Count > 0)
@@ -261,7 +258,7 @@ namespace RoutingEngine.ClientServices
 				{
 					// found a top level tag - get all the associated logical devices
 					var list = from domain in devices
-							   where domain.HasTag(globalTag.Name)
+							   where domain.HasTags(globalTag.Name)
 							   select (Domain)domain;
 					// A top-level tag that no device carries still yields an empty group.
 					yield return new DomainGroup(globalTag.Name, list.ToArray());
@@ -336,7 +333,7 @@ namespace RoutingEngine.ClientServices
 			// Suppose the parent address holds exactly one sub domain; then that parent domain is
 			// returned in place of the component.
 			var adjAddress = component.Address.CreateNester();
-            var arr = domains.GetSubDomains(adjAddress, IoStyle.None, Signals.Unmanaged).Length;
+            var arr = domains.GetSubDomains(adjAddress, IoStyle.None, Signals.None).Length;
             if (arr == 1)
 				return domains.GetDomain(adjAddress);
 			else
@@ -351,7 +348,7 @@ namespace RoutingEngine.ClientServices
 				return address;
 			if (address.IsIO)
 			{
-				var arr = NetManager.Instance.Domains.GetSubDomains(address, IoStyle.None, Signals.Unmanaged);
+				var arr = NetManager.Instance.Domains.GetSubDomains(address, IoStyle.None, Signals.None);
 				if (arr.Length == 1)
 					return arr[0].Address;
 				else

@@ -86,12 +86,12 @@ namespace RoutingEngine.ClientServices
         {
             // Works on a copy, so the routes are enumerated once per subject without re-running
             // the caller's sequence.
-            Route[] routes = MethodDesignerPluginEventArgs.CopyActivity<Route>(routesArg);
-            SolutionLayoutPluginEventArgs services = this.LastQueryResults;
+            Route[] routes = CommandHelperPaneEditor.OpenSolution<Route>(routesArg);
+            QueryResultsTable services = this.LastQueryResults;
             SubjectDomainMap subjectDomainMap = this.SubjectDomainMap;
             if (services == null || subjectDomainMap == null) return null;
             var results = new List<SubjectAndQueryResults>();
-            IRedirectsDomains redirector = NetManager.Instance.Domains.Redirector;
+            DomainRedirector redirector = NetManager.Instance.Domains.Redirector;
             // Every subject gets an entry, even one no route touched; its result array is then
             // empty.
             foreach (KeyValuePair<Subject, XmlFileConverterPluginEventArgs> kvp in services)
@@ -112,7 +112,7 @@ namespace RoutingEngine.ClientServices
                             ? route.Destination.Address
                             : route.Source.Address);
                         List<RoutingQueryResult> queryResults = new List<RoutingQueryResult>();
-                        RoutesQuery.CopyActivity(other, queryResults, subjectAsQuerySubject);
+                        RoutesQuery.GetOrAddNestedResults(other, queryResults, subjectAsQuerySubject);
                         // The same results go either to ListDeployment (query path) or to TestNode
                         // (test path); both paths keep them in the returned list.
                         if (doingQuery)
@@ -129,7 +129,7 @@ namespace RoutingEngine.ClientServices
             return results;
         }
 
-        public override bool FindTextFile(SubjectCollection inputSubjects)
+        public override bool Begin(SubjectCollection inputSubjects)
         {
             TraceSource.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0,
                 "RoutesQuerySession.Begin");
@@ -140,10 +140,10 @@ namespace RoutingEngine.ClientServices
                 ActiveRoutesQuerySessions[this.Id] = this;
             }
 
-            return base.FindTextFile(inputSubjects);
+            return base.Begin(inputSubjects);
         }
 
-        public override void SelectClient()
+        public override void End()
         {
             TraceSource.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0,
                 "RoutesQuerySession.End");
@@ -154,7 +154,7 @@ namespace RoutingEngine.ClientServices
                 ActiveRoutesQuerySessions.Remove(this.Id);
             }
 
-            base.SelectClient();
+            base.End();
         }
 
         protected override bool GenerateClient

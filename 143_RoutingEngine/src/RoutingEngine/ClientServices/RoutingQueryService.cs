@@ -6,11 +6,9 @@ using PRIRORA.NetworkUtils.Platform;
 using PRIRORA.RemotingFramework;
 using PRIRORA.Routing.Remote;
 using PRIRORA.RoutingEngine.ClientServices.Querying;
-using PRIRORA.RoutingEngine.RemoteServices.Hiding;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
-using PRIRORA.UtilsLib.Platform.Plugins;
 using System.ServiceModel;
 
 namespace RoutingEngine.ClientServices
@@ -135,12 +133,12 @@ namespace RoutingEngine.ClientServices
         /// passing on the imported group names specifier.
         /// </summary>
         /// <returns>the object that implements the service call backs</returns>
-        protected override ConnectionSitePluginEventArgs DetachFunction(SubjectStyle style, int id)
+        protected override ConnectionSitePluginEventArgs CreateSession(SubjectStyle style, int id)
         {
             // The specifier may be null when no implementation was exported, and it is passed on
             // as null in that case.
             return new ConnectionSitePluginEventArgs(this, id,
-                FileConverterPluginEventArgs.UncheckDockingPane(style, this),
+                SubjectStyleExtensions.CreateSubjectsToDomainsMapper(style, this),
                 _groupNamesProvider.GroupNamesSpecifier);
         }
 

@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
+using PRIRORA.IONet.CoreComponents;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Routing.Remote;
 using PRIRORA.RoutingEngine.ClientServices.Subjects;

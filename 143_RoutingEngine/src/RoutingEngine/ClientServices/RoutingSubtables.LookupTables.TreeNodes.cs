@@ -1,4 +1,5 @@
 using PRIRORA.UtilsLib;
+using PRIRORA.RoutingEngine.ClientServices.Querying;
 
 namespace RoutingEngine.ClientServices
 {
@@ -11,10 +12,10 @@ namespace RoutingEngine.ClientServices
 	/// Maps each subject to its latest auto-routes result so replies from older result caches can
 	/// be dropped.
 	/// </summary>
-	internal sealed class AutoRoutesResultsTable : IEnumerable<KeyValuePair<Subject, StreamStackPluginEventArgs>>
+	internal sealed class AutoRoutesResultsTable : IEnumerable<KeyValuePair<Subject, AutoRouteResultsCache>>
 	{
-        private readonly Dictionary<Subject, StreamStackPluginEventArgs> entries;
-		public AutoRoutesResultsTable(Dictionary<Subject, StreamStackPluginEventArgs> entries)
+        private readonly Dictionary<Subject, AutoRouteResultsCache> entries;
+		public AutoRoutesResultsTable(Dictionary<Subject, AutoRouteResultsCache> entries)
 		{
 			PriroraAssert.Assert(entries != null);
 			this.entries = entries;
@@ -22,7 +23,7 @@ namespace RoutingEngine.ClientServices
 
 		public int Count => entries.Count;
 
-        public StreamStackPluginEventArgs Find(Subject subject)
+        public AutoRouteResultsCache Find(Subject subject)
 		{
 			PriroraAssert.Assert(subject != null);
 			return this.entries.TryGetValueOrDefault(subject, null);
@@ -61,7 +62,7 @@ namespace RoutingEngine.ClientServices
 			return result;
 		}
 
-		public IEnumerator<KeyValuePair<Subject, StreamStackPluginEventArgs>> GetEnumerator()
+		public IEnumerator<KeyValuePair<Subject, AutoRouteResultsCache>> GetEnumerator()
 		{
 			return entries.GetEnumerator();
 		}

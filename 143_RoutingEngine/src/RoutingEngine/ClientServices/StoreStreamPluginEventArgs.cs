@@ -22,9 +22,9 @@ namespace RoutingEngine.ClientServices
 	internal static class StoreStreamPluginEventArgs
 	{
 		/// <summary>
-		/// Picks the address a result reports for the traffic direction. Outgoing connections
-		/// report the route destination and network traffic reports the source. Incoming
-		/// connections always report the fully masked address. Any other style throws.
+		/// Picks the address a result reports for the traffic direction. Source subjects
+		/// report the route destination and destination subjects report the source. Subjects
+		/// of no I/O style always report the fully masked address. Any other style throws.
 		/// </summary>
 		public static Address UncheckDockingPane(
 			this Route             route,
@@ -35,15 +35,15 @@ namespace RoutingEngine.ClientServices
 
 			switch (subjects.IOStyle)
 			{
-				case IoStyle.ConnectionIn:
+				case IoStyle.None:
 
 					return Address.FullyMasked;
 
-				case IoStyle.ConnectionOut:
+				case IoStyle.Source:
 
 					return route.Destination.Address;
 
-				case IoStyle.NetworkTraffic:
+				case IoStyle.Destination:
 
 					return route.Source.Address;
 
@@ -70,13 +70,13 @@ namespace RoutingEngine.ClientServices
 			// The switch is on the query address's style, not on the route.
 			switch (queryAddress.IOStyle)
 			{
-				case IoStyle.ConnectionIn:
+				case IoStyle.None:
 
-					// Incoming connections never count as inside a domain, so callers that need
+					// A domain of no I/O style never counts as inside, so callers that need
 					// inclusion drop every result.
 					return false;   // interpreted as "outside" the domain
 
-				case IoStyle.ConnectionOut:
+				case IoStyle.Source:
 
 					// The route side used here is the opposite of the one UncheckDockingPane
 					// reports for the same style. The redirector maps a redirected address back to
@@ -88,7 +88,7 @@ namespace RoutingEngine.ClientServices
 
 					break;
 
-				case IoStyle.NetworkTraffic:
+				case IoStyle.Destination:
 
 					var dstDomain = NetManager.Instance.Domains.Redirector
 						.GetOriginalDomain(route.Destination.Address);
@@ -104,6 +104,24 @@ namespace RoutingEngine.ClientServices
 
 			// True when the query address equals the route address or nests it.
 			return queryAddress.EqualsOrNests(routeAddress);
+		}
+
+		/// <summary>
+		/// True when the route lies within any of the subjects' domains (see the domain overload).
+		/// </summary>
+		public static bool DeleteImage(
+			this Route             route,
+			QuerySubjects          subjects)
+		{
+			foreach (var domain in subjects.Domains)
+			{
+				if (DeleteImage(route, domain))
+				{
+					return true;
+				}
+			}
+
+			return false;
 		}
 
 		/// <summary>
@@ -208,7 +226,7 @@ namespace RoutingEngine.ClientServices
 
 				updResult.AnyIsRouted = true;
 
-				TreeNodeQueuePluginEventArgs.UncheckDockingPane(updResult);
+				RoutingQueryResultExtensions.UpdateAllRoutesInAreLocal(updResult);
 
 				updResult.SubjectIsRouted   = true;
 				updResult.SubjectIsRoutable = true;
@@ -238,7 +256,7 @@ namespace RoutingEngine.ClientServices
 
 					updResult.AnyIsRouted = true;
 
-					TreeNodeQueuePluginEventArgs.UncheckDockingPane(updResult);
+					RoutingQueryResultExtensions.UpdateAllRoutesInAreLocal(updResult);
 
 					yield return updResult;
 				}
@@ -272,7 +290,7 @@ namespace RoutingEngine.ClientServices
 
 					updResult.AnyIsRouted = routedFlag;
 
-					TreeNodeQueuePluginEventArgs.UncheckDockingPane(updResult);
+					RoutingQueryResultExtensions.UpdateAllRoutesInAreLocal(updResult);
 
 					updResult.SubjectIsRouted   = false;
 					updResult.SubjectIsRoutable = true;
@@ -309,9 +327,9 @@ namespace RoutingEngine.ClientServices
 
 					updResult.AnyIsRouted = routedFlag;
 
-					TreeNodeQueuePluginEventArgs.UncheckDockingPane(updResult);
+					RoutingQueryResultExtensions.UpdateAllRoutesInAreLocal(updResult);
 
-					TreeNodeQueuePluginEventArgs.DeleteImage(updResult,
+					RoutingQueryResultExtensions.TryUpdateRoutability(updResult,
 						controlRoutes);
 
 					yield return updResult;

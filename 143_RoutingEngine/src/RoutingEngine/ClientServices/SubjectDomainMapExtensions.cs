@@ -1,6 +1,7 @@
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Routing.Remote;
 using PRIRORA.RoutingEngine.ClientServices.Subjects;
 
@@ -36,7 +37,7 @@ namespace RoutingEngine.ClientServices
                 var subDomains = NetManager.Instance.Domains.GetSubDomains(domain.Address ,
                                                                           RoutingAssignerArgs.IoStyle.Unknown ,
                                                                           Signals.None) ;
-                if (subDomains.UncheckDockingPane(subDomain => subDomain.IsFullyRouted())) return true ;
+                if (subDomains.ListDomain(subDomain => subDomain.IsFullyRouted())) return true ;
                 // A domain without sub domains is checked itself; one with sub domains is judged
                 // only by them.
                 if (subDomains.Length == 0 && domain.IsFullyRouted()) return true ;

@@ -18,14 +18,14 @@ namespace RoutingEngine.ClientServices
             {
                 // None means the caller never set a style, which is treated as a usage error
                 // rather than an unknown value.
-                case SubjectStyle.None:
+                case SubjectStyle.NotSet:
                     throw new System.InvalidOperationException("Style of routing must be specified.");
                 case SubjectStyle.Single:
                     return new SingleSubjectToDomainsMapper(context);
                 case SubjectStyle.Range:
                     return new SubjectRangeToDomainsMapper(context);
                 case SubjectStyle.AddressRange:
-                    return new DeploymentResolverPluginEventArgs(context);
+                    return new ArbitrarySubjectsToDomainsMapper(context);
                 default:
                     // Any style value outside the known cases is rejected.
                     throw new System.ArgumentOutOfRangeException();

@@ -3,6 +3,7 @@ using System.Linq;
 using PRIRORA.Routing.Remote;
 using PRIRORA.UtilsLib;
 using PRIRORA.Routing.Remote.Querying;
+using PRIRORA.RoutingEngine.ClientServices.Querying;
 
 namespace RoutingEngine.ClientServices
 {
@@ -119,7 +120,7 @@ namespace RoutingEngine.ClientServices
         /// SubjectAndAutoRoutes object.
         /// </returns>
         public static IEnumerable<SubjectAndAutoRoutes> ToSubjectAndAutoRoutes(this IEnumerable<KeyValuePair<Subject,
-            StreamStackPluginEventArgs>>
+            AutoRouteResultsCache>>
             resultsBySubject)
         {
             PriroraAssert.Assert(resultsBySubject != null, "resultsBySubject is null");
@@ -162,17 +163,17 @@ namespace RoutingEngine.ClientServices
         /// SubjectAndAutoRoutes object.
         /// </returns>
         public static IEnumerable<SubjectAndAutoRoutes> ToSubjectAndAutoRoutesDelta(this IEnumerable<KeyValuePair<Subject,
-            StreamStackPluginEventArgs>> oldResults,
-            IEnumerable<KeyValuePair<Subject,StreamStackPluginEventArgs>> newResults)
+            AutoRouteResultsCache>> oldResults,
+            IEnumerable<KeyValuePair<Subject,AutoRouteResultsCache>> newResults)
         {
             PriroraAssert.Assert(oldResults != null, "oldResults is null");
             PriroraAssert.Assert(newResults != null, "newResults is null");
 
             // The two sequences are paired by position, just as in the query-result delta.
             var oldPairs =
-                new List<KeyValuePair<Subject,StreamStackPluginEventArgs>>(oldResults);
+                new List<KeyValuePair<Subject,AutoRouteResultsCache>>(oldResults);
             var newPairs =
-                new List<KeyValuePair<Subject,StreamStackPluginEventArgs>>(newResults);
+                new List<KeyValuePair<Subject,AutoRouteResultsCache>>(newResults);
 
             // returns IEnumerable
             var ouput = new List<SubjectAndAutoRoutes>();

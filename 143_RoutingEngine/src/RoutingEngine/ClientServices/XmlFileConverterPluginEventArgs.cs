@@ -54,7 +54,7 @@ namespace RoutingEngine.ClientServices
             // The event is reset before the results are replaced, so a lookup made during the
             // rebuild waits instead of reading the old lookup.
             flattenedReady.Reset();
-            results = MethodDesignerPluginEventArgs.CopyActivity<RoutingQueryResult>(Query.Run());
+            results = CommandHelperPaneEditor.OpenSolution<RoutingQueryResult>(Query.Run());
             // This does not wait for the build: BuildFlattenedResults is async void and returns at
             // its first await, while flattening continues on a pool thread.
             BuildFlattenedResults();
@@ -290,7 +290,7 @@ namespace RoutingEngine.ClientServices
             Router router = currentQuery.Router;
             // The cast yields null for a domain that is not a Component, and that ends the
             // sequence after the direct result.
-            domain = router == null ? null : DomainInfoPluginEventArgs.DeployAddin(router, domain as Component);
+            domain = router == null ? null : RoutingAssignerExt.DeployAddin(router, domain as Component);
             if (domain == null)
             {
                 yield break;

@@ -161,7 +161,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.IOSetup.PhysicalDevicesConfigur
 
                             foreach (var remoteDevice in remoteDevices)
                             {
-                                var currentMatchingDanteDevice = DanteEnvironment.DanteDevicesRegistry.All.FirstOrDefault(current => current.Matches(remoteDevice));
+                                var currentMatchingDanteDevice = DanteEnvironment.DanteDevicesRegistry.All.FirstOrDefault(current => current.IsClassificationEqual(remoteDevice));
 
                                 if (currentMatchingDanteDevice != null)
                                 {
@@ -211,7 +211,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.IOSetup.PhysicalDevicesConfigur
 
                             // A device is found by Index when it has one and otherwise by Matches.
                             // Entries with no registry view model are dropped.
-                            var updatedDevicesViewModels = danteDeviceInformations.Select(currentDevice => DanteEnvironment.DanteDevicesRegistry.All.FirstOrDefault(vm => currentDevice.Index.HasValue ? vm.Index == currentDevice.Index : vm.Matches(currentDevice))).Where(vm => vm != null).ToList();
+                            var updatedDevicesViewModels = danteDeviceInformations.Select(currentDevice => DanteEnvironment.DanteDevicesRegistry.All.FirstOrDefault(vm => currentDevice.Index.HasValue ? vm.Index == currentDevice.Index : vm.IsClassificationEqual(currentDevice))).Where(vm => vm != null).ToList();
 
                             var devicesToCheck = IoNetRemoteDevices.GetDevicesCopy();
 
@@ -219,7 +219,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.IOSetup.PhysicalDevicesConfigur
                             {
                                 var currentViewModel = viewModel;
 
-                                var remoteDevice = devicesToCheck.FirstOrDefault(current => currentViewModel.Matches(current));
+                                var remoteDevice = devicesToCheck.FirstOrDefault(current => currentViewModel.IsClassificationEqual(current));
 
                                 if (remoteDevice != null && currentViewModel.IsValid)
                                 {
@@ -286,7 +286,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.IOSetup.PhysicalDevicesConfigur
         void SortingTypeSetting_ValueChanged(object sender, EventArgs e)
         {
             // Tell bindings that the value has changed
-            UpdateUI(() => OnPropertyChanged("SortingType"), captureForNextFrame:false);
+            UpdateUI(() => OnPropertyChanged("SortingType"), useRenderPriority:false);
 
             OnSortingTypeChanged();
         }

@@ -6,6 +6,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration.FX
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Effects rack slot choice for a meter slot. Its display text follows the rack slot's name
     /// through MeterTypeGenerator.

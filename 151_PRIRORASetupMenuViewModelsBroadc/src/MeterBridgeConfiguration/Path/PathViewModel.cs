@@ -4,6 +4,7 @@ using PRIRORA.NetworkTypes;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration.Path
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Path selection for a meter slot: a regularity (path type) and a regular number inside that
     /// type's range.

@@ -28,8 +28,8 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
 		{
 			var cardNumbers = new
 			{
-				Min = AssignerRegularityHelper.Min(AssignerRegularity.BlacklightCard),
-				Max = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightCard),
+				Min = AssignerRegularityHelper.Min(AssignerRegularity.BlacklightPort),
+				Max = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort),
 			};
 
 			// Every RedundancyRank value is enumerated. Ranks other than Main and Backup appear in

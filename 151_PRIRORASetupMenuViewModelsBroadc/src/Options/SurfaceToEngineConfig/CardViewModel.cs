@@ -8,7 +8,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
     /// A card groups exactly the ports passed to its constructor. DspCoreViewModel always passes
     /// two.
     /// </summary>
-    public class CardViewModel : ViewModel
+    public class CardViewModel : UIFramework.ViewModel
     {
         private int m_cardNumber;
         /// <summary>

@@ -9,7 +9,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
     /// <summary>
     /// A bridge box holds at most CardsPerBridgeDevice cards.
     /// </summary>
-    public class DanteHcBridgeViewModel : ViewModel
+    public class DanteHcBridgeViewModel : UIFramework.ViewModel
     {
         private static readonly SeverityTraceSource s_danteBridgeTrace = new SeverityTraceSource("DanteHcBridgeViewModel");
 

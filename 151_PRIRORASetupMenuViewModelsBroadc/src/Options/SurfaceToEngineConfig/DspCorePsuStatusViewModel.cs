@@ -54,8 +54,8 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
         }
 
         /// <summary>
-        /// The name is built from the enum names. For example, a MAIN DSP with a BACKUP PSU gives
-        /// "MAINDspBACKUPPsuCtrl". Renaming an enum member changes the control name.
+        /// The name is built from the enum names. For example, a Main DSP with a Backup PSU gives
+        /// "MainDspBackupPsuCtrl". Renaming an enum member changes the control name.
         /// </summary>
         public string GetControlName()
         {

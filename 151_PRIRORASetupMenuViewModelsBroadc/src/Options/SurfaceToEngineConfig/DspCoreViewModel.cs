@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.StatusStrip.Data;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.ViewModel.IO;
 
@@ -27,8 +28,8 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
         {
             Rank = rank;
 
-            MainPsu = new DspCorePsuStatusViewModel(rank, RedundancyRank.MAIN);
-            BackupPsu = new DspCorePsuStatusViewModel(rank, RedundancyRank.BACKUP);
+            MainPsu = new DspCorePsuStatusViewModel(rank, RedundancyRank.Main);
+            BackupPsu = new DspCorePsuStatusViewModel(rank, RedundancyRank.Backup);
 
             AddChildren(MainPsu);
             AddChildren(BackupPsu);
@@ -45,7 +46,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
             {
                 port.IsInSplitMode.BoolValueChanged += OnSplitModeChanged;  
             }
-            RedundancyIconsViewModel.EngineConnectedStatus.BoolStateChanged += EngineConnectedStatusChanged;
+            RedundancyIconsViewModel.Connected.BoolStateChanged += EngineConnectedStatusChanged;
         }
 
 
@@ -75,7 +76,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
 
         public bool IsEngineConnected 
         {
-            get => RedundancyIconsViewModel.EngineConnectedStatus.BoolLedState;
+            get => RedundancyIconsViewModel.Connected.BoolLedState;
         }
 
         public void EngineConnectedStatusChanged(object sender, EventArgs eventArgs)

@@ -24,7 +24,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
         public TEngineDanteHcViewModel()
         {
             AddChildren(
-                mainDspCoreViewModel = new DspCoreViewModel(RedundancyRank.Master),
+                mainDspCoreViewModel = new DspCoreViewModel(RedundancyRank.Main),
                 backupDspCoreViewModel = new DspCoreViewModel(RedundancyRank.Backup),
                 isRedundancyEnabled = new BoolAssignerControlViewModel(),
                 isLocalIoFitted = new BoolAssignerControlViewModel(),
@@ -54,7 +54,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
             DanteBridgeDevices.Clear();
 
             // Get non redundant ports
-            foreach (BroadcastBlacklightPortViewModel port in BroadcastBlacklightPortViewModel.MainDspCoreBlacklightPorts.Where(port => port.IsPrimaryPort && (port.ConfiguredDeviceType.Value == BlacklightDeviceType.HCDante || port.ConfiguredDeviceType.Value == BlacklightDeviceType.HCDantePlus)))
+            foreach (BroadcastBlacklightPortViewModel port in BroadcastBlacklightPortViewModel.MainDspCoreBlacklightPorts.Where(port => port.IsPrimaryPort && (port.ConfiguredDeviceType.Value == BlacklightDeviceType.DanteInternal || port.ConfiguredDeviceType.Value == BlacklightDeviceType.DanteSrcInternal)))
             {
                 AssignBlacklightCardPorts(port.Number);
             }
@@ -83,7 +83,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
                 return;
             }
 
-            BroadcastBlacklightPortViewModel[] blacklightPorts = BroadcastBlacklightPortViewModel.GetRedundantPortPairPerBlacklightCardNumber(RedundancyRank.Master, portIndex);
+            BroadcastBlacklightPortViewModel[] blacklightPorts = BroadcastBlacklightPortViewModel.GetRedundantPortPairPerBlacklightCardNumber(RedundancyRank.Main, portIndex);
 
             PriroraAssert.Assert(blacklightPorts.Length == 2, "blacklightPorts.Length does not equal 2");
             // With redundancy off, only the primary ports of the pair go to the card. The card is

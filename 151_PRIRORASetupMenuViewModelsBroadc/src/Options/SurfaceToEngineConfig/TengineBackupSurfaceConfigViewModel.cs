@@ -159,13 +159,13 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
         /// </summary>
         private void OnTakeActiveControlInputValidityChanged(object sender, EventArgs e)
         {
-            string legend = TakeActiveControl.InputValid == InputValidity.VALID ? TakeActiveControl.LongFunctionLegend : "";
+            string legend = TakeActiveControl.InputValid == InputValidity.InputValid ? TakeActiveControl.LongFunctionLegend : "";
             m_dummyTakeActiveFunction.ReplaceLegends(new[] { legend }, true);
         }
 
         private void OnReleaseActiveControlInputValidityChanged(object sender, EventArgs e)
         {
-            string legend = ReleaseActiveControl.InputValid == InputValidity.VALID ? ReleaseActiveControl.LongFunctionLegend : "";
+            string legend = ReleaseActiveControl.InputValid == InputValidity.InputValid ? ReleaseActiveControl.LongFunctionLegend : "";
             m_dummyReleaseActiveFunction.ReplaceLegends(new[] { legend }, true);
         }
 
@@ -195,18 +195,18 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
         /// </summary>
         public void MakeInitialAssignments()
         {
-            Assigner.TheAssigner.AssignById(
-                                m_dummyTakeActiveControl.ControlId, AssignerControlLocation.LED, 
-                                m_dummyTakeActiveFunction.Id, AssignerFunctionLocation.ACTIVE);
-            Assigner.TheAssigner.AssignById(
-                                m_dummyReleaseActiveControl.ControlId, AssignerControlLocation.LED, 
-                                m_dummyReleaseActiveFunction.Id, AssignerFunctionLocation.ACTIVE);
+            AssignerLib.Assigner.TheAssigner.AssignById(
+                                m_dummyTakeActiveControl.ControlId, AssignerControlLocation.Local, 
+                                m_dummyTakeActiveFunction.Id, AssignerFunctionLocation.Local);
+            AssignerLib.Assigner.TheAssigner.AssignById(
+                                m_dummyReleaseActiveControl.ControlId, AssignerControlLocation.Local, 
+                                m_dummyReleaseActiveFunction.Id, AssignerFunctionLocation.Local);
         }
 
         private class DummyAssignerFunction : DisableableAssignerFunction
         {
             public DummyAssignerFunction(FunctionId functionId)
-                : base(functionId, DisplayAs.ELEVEN_SEG_TEXT, null, InputValidity.INVALID, OutputValidity.VALID)
+                : base(functionId, DisplayAs.ELEVEN_SEG_TEXT, null, InputValidity.InputInvalid, OutputValidity.VALID)
             { }
 
             protected override void Input(ValueEventArgs e)

@@ -8,6 +8,7 @@ using PRIRORA.SetupMenu.ViewModels.Broadcast;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig.OfflineConfig
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// Exposes the scope buttons. The three data type selections are exclusive, since they all
     /// derive from one field; link scope is a separate toggle.
@@ -101,7 +102,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig.OfflineConfig
         {
             get
             {
-                return _selectedClientDataType == ClientDataType.IODatabase;
+                return _selectedClientDataType == ClientDataType.AudioDatabase;
             }
         }
 
@@ -117,7 +118,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig.OfflineConfig
         {
             get
             {
-                return _selectedClientDataType == ClientDataType.Surface;
+                return _selectedClientDataType == ClientDataType.ControlSurface;
             }
         }
 
@@ -237,7 +238,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig.OfflineConfig
 
         private void ToggleIoDatabase(object param)
         {
-            SelectClientDataType(ClientDataType.IODatabase);
+            SelectClientDataType(ClientDataType.AudioDatabase);
         }
 
         private void ToggleTempestEngine(object param)
@@ -247,7 +248,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig.OfflineConfig
 
         private void ToggleSurface(object param)
         {
-            SelectClientDataType(ClientDataType.Surface);
+            SelectClientDataType(ClientDataType.ControlSurface);
         }
         #endregion // Command handlers
 

@@ -18,21 +18,21 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig.OfflineConfig
 
         public LastImportFilesInformationViewModel()
         {
-            lastImportNames[ClientDataType.IO] = "";
+            lastImportNames[ClientDataType.AudioDatabase] = "";
             lastImportNames[ClientDataType.TempestEngine] = "";
-            lastImportNames[ClientDataType.Surface] = "";
+            lastImportNames[ClientDataType.ControlSurface] = "";
         }
 
         public bool FilesInfoVisible { get { return filesInfoVisible; } }
 
         
-        public string LastIoDatabaseImportName { get { return GetLastImportName(ClientDataType.IO); } }
+        public string LastIoDatabaseImportName { get { return GetLastImportName(ClientDataType.AudioDatabase); } }
 
         
         public string LastTempestEngineImportName { get { return GetLastImportName(ClientDataType.TempestEngine); } }
 
         
-        public string LastSurfaceImportName { get { return GetLastImportName(ClientDataType.Surface); } }
+        public string LastSurfaceImportName { get { return GetLastImportName(ClientDataType.ControlSurface); } }
 
         public void SetLastImportFileInfo(List<OfflineConfigCmdData> importCmdData)
         {

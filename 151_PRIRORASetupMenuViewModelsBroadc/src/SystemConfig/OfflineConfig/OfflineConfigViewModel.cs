@@ -12,6 +12,7 @@ using PRIRORA.UIFramework.FileBrowser;
 using SetupMenu.ViewModels.Broadcast;
 
 using PRIRORA.TempestUtils;
+using PRIRORA.TalbeVik;
 
 namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig.OfflineConfig
 {
@@ -34,7 +35,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig.OfflineConfig
         #region Construction
         public OfflineConfigViewModel() : base()
         {
-            ConnectionAttributePluginEventArgs fileSystemTreeNodeFilter = new ConnectionAttributePluginEventArgs();
+            ClientDataTypeNodeFilter fileSystemTreeNodeFilter = new ClientDataTypeNodeFilter();
             string fileNameOrPathIllegalCharacters = SystemFilePaths.FilePathIllegalChars;
 
             // FileBrowser must be assigned before ImportConfig is built, because the import panel
@@ -51,7 +52,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig.OfflineConfig
             ClientScopeButtons.ClientScopeChanged += ImportConfig.OnClientScopeChanged;
             // The node filter object is passed to the browser above and also subscribed here, so a
             // scope change alters which tree nodes that browser shows.
-            ClientScopeButtons.ClientScopeChanged += fileSystemTreeNodeFilter.TestNode;
+            ClientScopeButtons.ClientScopeChanged += fileSystemTreeNodeFilter.OnClientScopeChanged;
             // Keeps the export file name rule pointed at the directory the left pane is showing.
             FileBrowser.LeftFileBrowser.CurrentDirContentsChanged += UpdateExportFileNameFilter;
             // Called last so every handler wired above gets the starting selection at once.

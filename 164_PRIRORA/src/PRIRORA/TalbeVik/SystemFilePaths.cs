@@ -21,7 +21,12 @@ namespace PRIRORA.TalbeVik {
 			DanteUpdateTest,
 			LiveTestHarness,
 			BroadcastTestHarness,
-			ControlRoomCore
+			ControlRoomCore,
+			/// <summary>
+			/// The product whose broadcast consoles have a secondary OCP and a studio integration adapter (the
+			/// setup menu's network page, 151, offers those adapters only for it).
+			/// </summary>
+			eTimeAndAttend
 		}
 
 		private static ProductFileStructure appProductFileStructure;
@@ -46,6 +51,12 @@ namespace PRIRORA.TalbeVik {
 		/// file browser's same default (the preset browsers, 190 and 196, name it).
 		/// </summary>
 		public const string PresetFileNameIllegalChars = ProjectFileNameIllegalChars;
+
+		/// <summary>
+		/// The characters a file name or path may not hold beyond those the file system refuses: the file browser's
+		/// same default (the setup menu's offline configuration browser, 151, names it).
+		/// </summary>
+		public const string FilePathIllegalChars = ProjectFileNameIllegalChars;
 		
 		private const string CompanyDirName = "PRIRORA";
 		/// <summary>

@@ -49,6 +49,15 @@ namespace PRIRORA.IONet
         public Snapshotting.Snapshotter Snapshotter { get; }
 
         /// <summary>
+        /// Runs <paramref name="step"/> on this network each time its <see cref="Snapshotter"/> has loaded a snapshot,
+        /// after the steps registered before it.
+        /// </summary>
+        public void RegisterPostSnapshotLoadConfigurationStep(IPostSnapshotLoadConfigurationStep step)
+        {
+            Snapshotter.LoadedSnapshot += (sender, e) => step.Configure(this);
+        }
+
+        /// <summary>
         /// The ID of this machine's own host, set once that host is registered.
         /// </summary>
         public HostID LocalId { get; set; }

@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -16,6 +18,32 @@ namespace PRIRORA.WpfCustomControls
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         private bool isChecked;
+
+        /// <summary>
+        /// The font size, as WPF's controls hold it (inherited by what the button holds).
+        /// </summary>
+        public static readonly DependencyProperty FontSizeProperty = TextElement.FontSizeProperty.AddOwner(typeof(SlimButton));
+
+        public double FontSize
+        {
+            get { return (double)GetValue(FontSizeProperty); }
+            set { SetValue(FontSizeProperty, value); }
+        }
+
+        /// <summary>
+        /// The button's place in the canvas that holds it (the overview strip's, 132): its left and top.
+        /// </summary>
+        public double XOffset
+        {
+            get { return Canvas.GetLeft(this); }
+            set { Canvas.SetLeft(this, value); }
+        }
+
+        public double YOffset
+        {
+            get { return Canvas.GetTop(this); }
+            set { Canvas.SetTop(this, value); }
+        }
 
         public Brush CheckedBackgroundBrush
         {

@@ -33,6 +33,10 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
             SingleSelect = 0,
             MultiSelect,
             MultiSelectWithRange,
+            // The overview (132): its base selection (Normal, a single select) and the path link function its switches
+            // take while strips are being linked (PathLink: a press toggles the path's link switch, as in MultiSelect).
+            Normal = SingleSelect,
+            PathLink,
         }
 
         private readonly List<ISelectSwitchGroup> switchGroups;
@@ -148,6 +152,28 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
             }
         }
 
+
+        /// <summary>
+        /// Gives the switches the function of a name at each path (index 0), in the mode given, as the overview (132)
+        /// assigns its path link function; unless replaceExisting, a temporary function already assigned is kept.
+        /// </summary>
+        public void Assign(string functionName, bool replaceExisting, SelectSwitchMode selectSwitchMode, AssignerFunctionLocation linkLocation)
+        {
+            if (!replaceExisting && currentFuncs != null && !IsBaseFuncsAssigned)
+            {
+                return;
+            }
+
+            Assign(functionName, 0, false, selectSwitchMode, linkLocation);
+        }
+
+        /// <summary>
+        /// Removes the function of a name that Assign gave the switches at index 0 (the overview's path link, 132).
+        /// </summary>
+        public void DeAssign(string functionName)
+        {
+            DeAssign(functionName, 0);
+        }
 
         /// <summary>
         /// Ignored unless both name and index match the current function, so a stale deassign

@@ -70,5 +70,27 @@ namespace PRIRORA.NetworkTypes.SoftKeysAssignerArgs
 
         [DataMember]
         public Dictionary<SoftKeyGroupId, Dictionary<int, NetworkFunctionId>> Assignments { get; private set; }
+
+        /// <summary>
+        /// The assignments without the slots that hold no function (a null id) and the groups without slots; an empty
+        /// map when none came.
+        /// </summary>
+        public Dictionary<SoftKeyGroupId, Dictionary<int, NetworkFunctionId>> GetNonNullFunctionIdDictionary()
+        {
+            var result = new Dictionary<SoftKeyGroupId, Dictionary<int, NetworkFunctionId>>();
+            if (Assignments == null)
+                return result;
+            foreach (var group in Assignments)
+            {
+                if (group.Value == null)
+                    continue;
+                var slots = new Dictionary<int, NetworkFunctionId>();
+                foreach (var slot in group.Value)
+                    if (slot.Value != null)
+                        slots.Add(slot.Key, slot.Value);
+                result.Add(group.Key, slots);
+            }
+            return result;
+        }
     }
 }

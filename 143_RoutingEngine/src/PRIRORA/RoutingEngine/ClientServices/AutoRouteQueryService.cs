@@ -42,9 +42,9 @@ namespace PRIRORA.RoutingEngine.ClientServices
 		{
 		}
 
-		private AutoRouteSession CreateSession()
+		private global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs CreateSession()
 		{
-			return new AutoRouteSession(this);
+			return new global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs(this);
 		}
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace PRIRORA.RoutingEngine.ClientServices
 		/// </summary>
 		public Domain ConvertSubjectToDomain(Subject subject)
 		{
-			return FederationLocator.Instance.ConvertSubjectToDomain(subject);
+			return global::RoutingEngine.ClientServices.RoutingSubjectToDomainConverter.Instance.ConvertSubjectToDomain(subject);
 		}
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace PRIRORA.RoutingEngine.ClientServices
 		/// <summary>
 		/// The current auto-route session, if any.
 		/// </summary>
-		private AutoRouteSession CurrentSession { get; set; }
+		private global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs CurrentSession { get; set; }
 
 		private SubjectCollection Subjects { get; set; }
 
@@ -187,7 +187,7 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			SubscribeToSessionEvents(newSession);
 			// When Begin fails, the session stays current and subscribed, and CloseSession still
 			// ends and disposes it on the next stop, restart or dispose.
-			if (!newSession.Begin(subjectCollection))
+			if (!newSession.FindTextFile(subjectCollection))
 			{
 				Trace.TraceEvent(TraceEventType.Error, 0, "InitNewSession failed: session failed to begin");
 				return;
@@ -206,7 +206,7 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			// raises while ending reaches the client.
 			UnsubscribeFromSessionEvents(session);
 			CurrentSession = null;
-			session.End();
+			session.SelectClient();
 			session.Dispose();
 		}
 
@@ -232,24 +232,24 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			MakeAnnouncement(c => c.ProcessMessage(message));
 		}
 
-		private void SubscribeToSessionEvents(AutoRouteSession session)
+		private void SubscribeToSessionEvents(global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs session)
 		{
-			session.ResultsRefreshed += OnSessionResultsRefreshed;
-			session.ResultsRemoved += OnSessionResultsRemoved;
+			session.DomainsDiscovered += OnSessionResultsRefreshed;
+			session.DomainsLost += OnSessionResultsRemoved;
 		}
 
-		private void RunSessionQuery(AutoRouteSession session)
+		private void RunSessionQuery(global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs session)
 		{
 			// Read before the task starts so the announcement names the subjects the session began
 			// with.
-			var subjectCollection = session.Subjects;
+			var subjectCollection = session.SortCondition;
 			// The query runs on a pool thread, so StartSession and RestartSession return before
 			// results exist. The task holds its own session reference, so it may still announce
 			// results after that session has been closed or replaced.
 			System.Threading.Tasks.Task.Run(() =>
 			{
 				ThreadManager.AddAndSetDebugName("Run query and make announcement");
-				var resultsCachesBySubject = session.Query;
+				var resultsCachesBySubject = session.PrintAspect;
 				var queryResults = GetQueryResults(subjectCollection, resultsCachesBySubject);
 				if (queryResults != null)
 				{
@@ -259,7 +259,7 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			});
 		}
 
-		private static SubjectAndAutoRoutes[] GetQueryResults(SubjectCollection subjectCollection, AutoRouteQueryResult resultsCachesBySubject)
+		private static SubjectAndAutoRoutes[] GetQueryResults(SubjectCollection subjectCollection, global::RoutingEngine.ClientServices.AutoRoutesResultsTable resultsCachesBySubject)
 		{
 			PriroraAssert.Assert(subjectCollection != null, "subjectCollection is null");
 			PriroraAssert.Assert(resultsCachesBySubject != null, "resultsCachesBySubject is null");
@@ -267,13 +267,13 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			// Path-style collections yield one result per subject, in collection order; any other
 			// style, or an empty collection, falls through to a single result built from the first
 			// cache entry.
-			if (subjectCollection.Count > 0 && subjectCollection.Style == SubjectStyle.Path)
+			if (subjectCollection.Count > 0 && subjectCollection.Style == SubjectStyle.Function)
 			{
 				var results = new SubjectAndAutoRoutes[subjectCollection.Count];
 				var resultIndex = 0;
 				foreach (var subject in subjectCollection)
 				{
-					var autoRoutes = resultsCachesBySubject.GetAutoRoutes(subject);
+					var autoRoutes = resultsCachesBySubject.Find(subject);
 					if (autoRoutes != null)
 					{
 						results[resultIndex++] = new SubjectAndAutoRoutes(subject, Enumerable.ToArray(autoRoutes), autoRoutes.Id);
@@ -302,10 +302,10 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			return new[] { new SubjectAndAutoRoutes(first.Key ?? new Subject(subjectCollection.IOStyle), pagedAutoRoutes, autoRoutesAndId.Id) };
 		}
 
-		private void UnsubscribeFromSessionEvents(AutoRouteSession session)
+		private void UnsubscribeFromSessionEvents(global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs session)
 		{
-			session.ResultsRefreshed -= OnSessionResultsRefreshed;
-			session.ResultsRemoved -= OnSessionResultsRemoved;
+			session.DomainsDiscovered -= OnSessionResultsRefreshed;
+			session.DomainsLost -= OnSessionResultsRemoved;
 		}
 
 		private void OnSessionResultsRefreshed(object sender, SubjectAndAutoRoutesCollectionEventArgs e)

@@ -62,5 +62,15 @@ namespace PRIRORA.ViewModel.IO
         {
             get { return m_portNumber; }
         }
+
+        /// <summary>
+        /// The scope the port's controls are built in: names under "&lt;rank&gt;DspCore." (such as "MainDspCore."), at the
+        /// port's regularity, with its number as the regular and its index (0 for the primary port) as the index.
+        /// </summary>
+        protected AssignerScope GetScope()
+        {
+            return new AssignerScope { Regularity = Regularity, Regular = Number, Index = m_portIndex }
+                .Extend(m_dspCoreRedundancyRank + "DspCore.");
+        }
     }
 }

@@ -23,7 +23,7 @@ namespace ChannelView.ViewModels.Common.ChannelStrips
 		{
 			// Lit only when both inputs have arrived: until the first prepare and the first LED
 			// value are both received, either side is null and the result stays false.
-			BoolValue = _prepareEventArgs?.OutputValid == OutputValidity.ValueValid && _ledValue?.LedStatus == LedStatus.Lit;
+			BoolValue = _prepareEventArgs?.OutputValid == OutputValidity.ValueValid && _ledValue?.LedStatus == LedStatus.On;
 		}
 
 		protected override void SetBoolValueFromLedValueEventArgs(LedValueEventArgs ledValue)

@@ -20,5 +20,8 @@ namespace PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceFeatures
 
         /// <summary>A console that can run as a backup (196's LicensedFeaturesViewModel).</summary>
         BackupModeCapable = 5,
+
+        /// <summary>The licence the setup menu (151's SetupViewModel) reads to offer its MixPass page.</summary>
+        SurfaceLock = 6,
     }
 }

@@ -12,7 +12,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
 	using NetworkTypes;
     using NetworkUtils.Platform;
     using RemotingFramework;
-	using Routing.Remote.Querying;
+	using PRIRORA.Routing.Remote.Querying;
     using RoutingEngine;
 
 	using Severity;
@@ -208,7 +208,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
             {
                 IHasSubDomains withSubDomains = current as IHasSubDomains;
                 if (withSubDomains == null) break;
-                if (withSubDomains.ArrangementOfSubDomains.Equals(IODevice.Arrangement.Componentwise))
+                if (withSubDomains.ArrangementOfSubDomains.Equals(Arrangement.Componentwise))
                 {
                     subDomains = withSubDomains.SubDomains;
                     break;

@@ -5,6 +5,7 @@ using PRIRORA.IONet.Querying;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Routing.Remote.Querying;
 using PRIRORA.UtilsLib;
 
@@ -48,8 +49,8 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
                     // entries.
                     if (domain != null)
                     {
-                        var domainResult = PartitionSetPluginEventArgs.ResolveTreeNode(domain, new List<RoutingQueryResult>());
-                        TreeNodeQueuePluginEventArgs.DeleteImage(domainResult, domain, this.Subjects);
+                        var domainResult = global::RoutingEngine.ClientServices.DomainQueryExtensions.ToQueryResult(domain, new List<RoutingQueryResult>());
+                        RoutingQueryResultExtensions.UpdateRoutability(domainResult, domain, this.Subjects);
                         results.Add(domainResult);
                     }
                 }
@@ -58,7 +59,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
                 return results;
             }
 
-            foreach (object domain in DomainInfoPluginEventArgs.ResolveTreeNode(this.Router, this.GroupingMode, this.Filters))
+            foreach (object domain in RoutingAssignerExt.ResolveTreeNode(this.Router, this.GroupingMode, this.Filters))
             {
                 // Items that are neither a DomainGroup nor a Domain, and items whose whole subtree
                 // is filtered out, come back null and are left out.
@@ -123,9 +124,9 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
                 DisplayName = domainGroup.Name,
                 IoStyle = RoutingAssignerArgs.IoStyle.None,
                 IsOnline = true,
-                IsCollapsible = !PartitionSetPluginEventArgs.captionSet,
+                IsCollapsible = !global::RoutingEngine.ClientServices.DomainQueryExtensions.collapsingDisabled,
                 IsHidden = false,
-                ArrangementOfNested = IODevice.Arrangement.Vertical,
+                ArrangementOfNested = Arrangement.Vertical,
                 Nested = nestedResults,
                 IsComplete = true,
                 IsRestricted = false
@@ -167,7 +168,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
             }
 
             // do not allow alias components to appear in the result set
-            if (this.Query.DomainsManager.Redirector.GetOriginalDomain(domain.Address) != domain)
+            if (Query.DomainsManager.Redirector.GetOriginalDomain(domain.Address) != domain)
             {
                 return null;
             }
@@ -178,7 +179,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
             }
 
             // Get subcomponents.
-            Domain[] subs = this.Query.DomainsManager.GetSubDomains(domain.Address, this.Filters.IOStyle, Signals.None);
+            Domain[] subs = Query.DomainsManager.GetSubDomains(domain.Address, this.Filters.IOStyle, Signals.None);
             var results = new List<RoutingQueryResult>();
             // Depth first: each sub-domain runs through the same filters, and a parent is built
             // only after all its children are known.
@@ -200,11 +201,11 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
             }
 
             // Prepare result for this domain.
-            RoutingQueryResult result = PartitionSetPluginEventArgs.ResolveTreeNode(domain, results);
+            RoutingQueryResult result = global::RoutingEngine.ClientServices.DomainQueryExtensions.ToQueryResult(domain, results);
 
             // This runs for every kept node, including the ones built in the address-scoped branch
             // of Run.
-            TreeNodeQueuePluginEventArgs.DeleteImage(result, domain, this.Subjects);
+            RoutingQueryResultExtensions.UpdateRoutability(result, domain, this.Subjects);
 
             return result;
         }

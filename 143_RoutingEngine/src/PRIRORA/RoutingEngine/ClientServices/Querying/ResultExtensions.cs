@@ -4,8 +4,6 @@ using PRIRORA.Routing.Remote.Querying;
 using System.Collections.Generic;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
-using PRIRORA.RoutingEngine.Core.Shared.Domains;
-using PRIRORA.RoutingEngine.ClientServices.Domains;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.RoutingEngine.ClientServices.Querying
@@ -38,7 +36,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
 			var isListedAsCollapisble = ResultExtensions.collapsibleDomainNames.Contains (domain.Name);
 			// While ConnectDevice is set, no domain is collapsible, whatever its name or address.
 			if (!global::RoutingEngine.ClientServices.SelectionEventArgsPaneEditor.ConnectDevice)
-				return domain.Address.QualifiedTo == DomainField.Levels || isListedAsCollapisble;
+				return domain.Address.QualifiedTo == Qualification.Slot || isListedAsCollapisble;
 			else
 				return false;
 		}
@@ -62,11 +60,11 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
 			return new RoutingQueryResult {
 				Address = Address.FullyMasked,
 				DisplayName = domainGroup.Name,
-				IoStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.Audio,
+				IoStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None,
 				IsOnline = true,
 				IsCollapsible = !global::RoutingEngine.ClientServices.SelectionEventArgsPaneEditor.ConnectDevice,
 				IsHidden = false,
-				ArrangementOfNested = NetworkTypes.IODevice.Arrangement.Category,
+				ArrangementOfNested = Arrangement.Category,
 				Nested = nestedResults,
 				IsComplete = true
 			};

@@ -41,14 +41,14 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
             var domainToCheck = subaddress.ToString();
             // Matching is by address text, so a domain reached from several subjects gets one
             // shared entry rather than a duplicate.
-            var res = MethodDesignerPluginEventArgs.ResolveTreeNode(levelResults,
+            var res = CommandHelperPaneEditor.ConnectDevice(levelResults,
                 result => String.Equals(domainToCheck, result.Address.ToString()));
 
             if (res == null)
             {
-                res = PartitionSetPluginEventArgs.ResolveTreeNode(domain, new List<RoutingQueryResult>());
+                res = global::RoutingEngine.ClientServices.DomainQueryExtensions.ToQueryResult(domain, new List<RoutingQueryResult>());
 
-                TreeNodeQueuePluginEventArgs.DeleteImage(res, domain, subjects);
+                RoutingQueryResultExtensions.UpdateRoutability(res, domain, subjects);
 
                 levelResults.Add(res);
             }
@@ -67,7 +67,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
             var results = new List<RoutingQueryResult>();
 
             foreach (Address subject in
-                DialogSettingsPluginEventArgs.UncheckDockingPane(Subjects))
+                RoutingQueryExtensions.GetUniqueRoutedAddresses(Subjects))
                 {
 
                 var subdomain = DomainsManager.Redirector.GetOriginalDomain(subject);

@@ -5,6 +5,8 @@ using RoutingEngine.ClientServices;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Severity;
 using PRIRORA.StatusBarLib;
 using PRIRORA.UtilsLib;
@@ -41,12 +43,12 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
             PriroraAssert.Assert(router != null, "router != null");
 
             this.router = router;
-            localAddresses = MethodDesignerPluginEventArgs.CopyActivity(addresses);
+            localAddresses = CommandHelperPaneEditor.OpenSolution(addresses);
             if (localAddresses.Length == 0)
             {
                 throw new ArgumentException("At least one Address is required", "addresses");
             }
-            _ioStyle = MethodDesignerPluginEventArgs.FormatPciture(localAddresses).IOStyle;
+            _ioStyle = CommandHelperPaneEditor.DeployDeployment(localAddresses).IOStyle;
 
 #if DEBUG
             CheckSingleIoStyle();
@@ -59,8 +61,8 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
 
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("AddressRouter", SourceLevels.Information);
         private static readonly RoutingBehaviour defaultBehaviour = new RoutingBehaviour(
-            FailurePolicy.FailServerMissing,
-            ReplaceMode.Append,
+            FailurePolicy.Abort,
+            ReplaceMode.None,
             false); 
 
         [Conditional("DEBUG")]
@@ -184,12 +186,12 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
                 string decoratedName;
                 Address routingAddress = GetRoutingAddress(path, out decoratedName);
 
-                Route[] routes = MethodDesignerPluginEventArgs.CopyActivity(
-                    RouteDatabase.Instance.GetRoutesWithinDomain(routingAddress, RoutingAssignerArgs.IoStyle.Unspecified));
+                Route[] routes = CommandHelperPaneEditor.OpenSolution(
+                    RouteDatabase.Instance.GetRoutesWithinDomain(routingAddress, RoutingAssignerArgs.IoStyle.None));
 
                 trace.TraceEvent(TraceEventType.Verbose, 0,
                     "UnmakeRoutes: got routes: {0}",
-                                MethodDesignerPluginEventArgs.UncheckDockingPane(routes)
+                                CommandHelperPaneEditor.ListDomain(routes)
                                 ? routes.AsString()
                                 : "NONE");
                 Func<IEnumerable<Address>> getRoutedAddresses;

@@ -23,14 +23,14 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
 
             // Only Input and Output subjects decide which end of a route to report; an Unspecified
             // subject yields an empty set.
-            if (subjectAddress.IOStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Unspecified)
+            if (subjectAddress.IOStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.None)
             {
                 PriroraAssert.Assert(false, "Invalid subject IOStyle.");
                 return new Address[0];
             }
 
             var addresses = new List<Address>();
-            foreach (Route route in routeDatabase.GetRoutesWithinDomain(subjectAddress, NetworkTypes.RoutingAssignerArgs.IoStyle.Unspecified))
+            foreach (Route route in routeDatabase.GetRoutesWithinDomain(subjectAddress, NetworkTypes.RoutingAssignerArgs.IoStyle.None))
             {
                 // An Input subject reports each route's destination, any other style its source.
                 addresses.Add(subjectAddress.IOStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Input
@@ -75,7 +75,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
             Address aliasing = domain.Aliasing;
             // An aliased domain routes under its alias; only Domain.NoAlias keeps the given
             // address.
-            return DomainInfoPluginEventArgs.SaveConfig((aliasing == Domain.NoAlias) ? address : aliasing);
+            return RoutingAssignerExt.SaveConfig((aliasing == Domain.NoAlias) ? address : aliasing);
         }
 
         public static Domain GetAutoRoutableDomain(

@@ -12,7 +12,7 @@ namespace PRIRORA.ChannelView.ViewModels.Common.UserKeys
       {
          // One button model is created per user-key slot, so the panel size follows the slot table
          // rather than a fixed count.
-         UserKeyButtons = new SoftKeyLedSwitchAndLabelAssignerControlViewModel[SoftKeyGroupIdUtils.SoftKeySlotIndices[SoftKeyGroupId.UserKeys].Count];
+         UserKeyButtons = new SoftKeyLedSwitchAndLabelAssignerControlViewModel[SoftKeyGroupIdUtils.SoftKeySlotIndices[SoftKeyGroupId.ChannelViewGroupId].Count];
 
          for (int i = 0; i < UserKeyButtons.Length; i++)
          {

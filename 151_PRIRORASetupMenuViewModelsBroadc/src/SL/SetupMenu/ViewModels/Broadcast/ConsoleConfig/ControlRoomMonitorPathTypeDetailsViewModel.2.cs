@@ -47,7 +47,7 @@ namespace SL.SetupMenu.ViewModels.Broadcast.ConsoleConfig
 
         };
 
-        public ControlRoomMonitorPathTypeDetailsViewModel() : base(ConsoleConfigurationUtils.PathTypeName.ControlRoomMonitor)
+        public ControlRoomMonitorPathTypeDetailsViewModel() : base(ConsoleConfigurationUtils.PathTypeName.ControlRoomMonitorOutputs)
         {
             SetPerRegularRestrictedFormats(restrictedFormats);
         }

@@ -1,0 +1,9 @@
+namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
+{
+    /// <summary>
+    /// A meter bridge section that is one screen (bay) of the meter bridge (MeterBridgeConfigBayViewModel).
+    /// </summary>
+    public interface IProvidesMeterBridgeBay
+    {
+    }
+}
