@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
 
 namespace PRIRORA.UIFramework.Assigner
@@ -52,6 +53,30 @@ namespace PRIRORA.UIFramework.Assigner
         public int MappedDisplayNumber
         {
             get { return RalneRen.Platform.PathNumberMapViewer.PathNumMapViewer.TheViewer.GetDisplayNumber(RegularityValue, RegularValue); }
+        }
+
+        /// <summary>
+        /// The regularities the control may select (150's path assignments menu offers only these); null until a
+        /// prepare event gives them.
+        /// </summary>
+        public IEnumerable<AssignerRegularity> ValidRegularities { get; private set; }
+
+        /// <summary>
+        /// Sends the request only; the values change when the display event comes back.
+        /// </summary>
+        public void RequestSetValue(AssignerRegularity regularity, int regular)
+        {
+            EventAssignerControl?.Send(new RegularityRegularValueEventArgs(regularity, regular));
+        }
+
+        protected override void HandlePrepare(PrepareEventArgs e)
+        {
+            var args = e as RegularityRegularPrepareEventArgs;
+            if (args != null)
+            {
+                ValidRegularities = args.ValidRegularities;
+                OnPropertyChanged(nameof(ValidRegularities));
+            }
         }
 
         protected override void HandleDisplay(ValueEventArgs e)

@@ -28,6 +28,10 @@ namespace PRIRORA.DisplayUtils.DisplayStrings
             {SyncSource.Dante, "Dante Expander"},
             {SyncSource.BliiMadi, @"BLII MADI"},
             {SyncSource.Video, @"Video"},
+            // The captions of 150's system clock buttons.
+            {SyncSource.Previous, "Previous"},
+            {SyncSource.Generator, "Generator"},
+            {SyncSource.InterfaceSlO, "Interface SlO"},
         };
         private static readonly Dictionary<string, SyncSource> syncSources = displayStrings.ToDictionary(x => x.Value, x => x.Key);
         /// <summary>

@@ -121,7 +121,7 @@ namespace EventManagement
 
                     EventAssignerControl eventAssignerControl =
                         new EventAssignerControl(new ControlId(TypeName + index, AssignerRegularity.Any, m_eventRoutingId, m_parentRoutingId));
-                    Assigner.TheAssigner.AssignById(eventAssignerControl, assignableControlDefinition, AssignerFunctionLocation.Destination);
+                    PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(eventAssignerControl, assignableControlDefinition, AssignerFunctionLocation.Destination);
 
                     //store an index of the names so we can activate them later.
                     DestinationIndex.Add(assignableControlDefinition, eventAssignerControl);

@@ -73,7 +73,7 @@ namespace EventManagement
                     new EventAssignerControl(new ControlId(TypeName + index,
                     AssignerRegularity.Any, m_eventRoutingId, m_parentRoutingId));
 
-                    Assigner.TheAssigner.AssignById(eventAssignerControl, assignableControlDefinition, AssignerFunctionLocation.Fader);
+                    PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(eventAssignerControl, assignableControlDefinition, AssignerFunctionLocation.Fader);
 
                     //store an index of the names so we can activate them later.
                     DestinationIndex.Add(assignableControlDefinition, eventAssignerControl);

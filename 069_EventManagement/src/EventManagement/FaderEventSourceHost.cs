@@ -189,7 +189,7 @@ namespace EventManagement
           control.PrepareChanged += OnGainPrepareChanged;
           control.DisplayChanged += OnGainDisplayChanged;
 
-          Assigner.TheAssigner.AssignById(control, id, AssignerFunctionLocation.Both);
+          PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(control, id, AssignerFunctionLocation.Both);
 
           #endregion
 
@@ -202,7 +202,7 @@ namespace EventManagement
 
           control.DisplayChanged += OnMuteDisplayChanged;
 
-          Assigner.TheAssigner.AssignById(control, id, AssignerFunctionLocation.Both);
+          PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(control, id, AssignerFunctionLocation.Both);
 
           #endregion
 

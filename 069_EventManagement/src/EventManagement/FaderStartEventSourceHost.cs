@@ -13,7 +13,7 @@ namespace EventManagement
 {
   /// <summary>
   /// Fader-start variant with a fixed trigger level of -50. The direction is "above" only for
-  /// Passthrough.
+  /// Play.
   /// </summary>
   internal class FaderStartEventSourceHost : FaderEventSourceHost
   {
@@ -21,7 +21,7 @@ namespace EventManagement
 
     public FaderStartEventSourceHost(int eventRoutingId, int parentRoutingId, SeverityTraceSource traceSource,
       FaderStartAction faderStartAction)
-      : base(eventRoutingId, parentRoutingId, traceSource, -50, faderStartAction == FaderStartAction.Passthrough)
+      : base(eventRoutingId, parentRoutingId, traceSource, -50, faderStartAction == FaderStartAction.Play)
     {
       m_faderStartAction = faderStartAction;
     }
@@ -35,7 +35,7 @@ namespace EventManagement
       {
         // The fixed level and the action-derived direction overwrite whatever level was set
         // earlier.
-        SetConfiguration(regularity, regular, -50, m_faderStartAction == FaderStartAction.Passthrough);
+        SetConfiguration(regularity, regular, -50, m_faderStartAction == FaderStartAction.Play);
       }
     }
 

@@ -80,7 +80,7 @@ namespace EventManagement
             // The source carries a single GPO, numbered 1; Fire only ever drives that one.
             m_gpiSumOutput = new GpiSignalSource(m_parentRoutingId, 1);
 
-            LocalTriggerIORegistry.Instance.RegisterRange(new TriggerSlotIORange(SubHostID.Destination, m_eventRoutingId)
+            LocalTriggerIORegistry.Instance.RegisterRange(new TriggerSlotIORange(SubHostID.Event, m_eventRoutingId)
             { Sources = new[] { m_gpiSumOutput } });
         }
 
@@ -91,7 +91,7 @@ namespace EventManagement
 
                 // Deregistration is passed the same destination slot and the same source instance
                 // that Build registered.
-                LocalTriggerIORegistry.Instance.DeregisterRange(new TriggerSlotIORange(SubHostID.Destination, m_eventRoutingId)
+                LocalTriggerIORegistry.Instance.DeregisterRange(new TriggerSlotIORange(SubHostID.Event, m_eventRoutingId)
                 { Sources = new[] { m_gpiSumOutput } });
 
                 m_gpiSumOutput = null;
@@ -100,12 +100,12 @@ namespace EventManagement
             base.Destroy();
         }
         /// <summary>
-        /// Low means "do nothing": any path that leaves state at Low sends no output and keeps the
-        /// remembered GPO state.
+        /// Unknown means "do nothing": any path that leaves state at Unknown sends no output and keeps
+        /// the remembered GPO state.
         /// </summary>
         protected override void Fire(EventArgs forceStatusArgs = null)
         {
-            var state = Gpo.State.Low;
+            var state = Gpo.State.Unknown;
             // A forced status (from InvokeTest) takes precedence over the stored status; a status
             // that is not a BoolValueEventArgs produces no output.
             var args = (forceStatusArgs??CurrentStatus) as BoolValueEventArgs;
@@ -113,16 +113,16 @@ namespace EventManagement
             {
                 Boolean triggered = args.BoolValue;
                 // Pulse fires only on a true input; a false input sends nothing. Inverted pulses
-                // send AllOff, otherwise AllOn.
+                // send PulseOff, otherwise PulseOn.
                 if (m_gpoAction == GpiOutputAction.Pulse && triggered)
                 {
-                    state = m_inverted ? Gpo.State.AllOff : Gpo.State.AllOn;
+                    state = m_inverted ? Gpo.State.PulseOff : Gpo.State.PulseOn;
                 }
                 else if (m_gpoAction == GpiOutputAction.Follow)
                 {
                     // Follow tracks every change: for example, triggered=true and not inverted
-                    // gives NoLockout, while triggered=true and inverted gives With_Lockout.
-                    state = m_inverted != triggered ? Gpo.State.SINGLE_SHOT_NoLockout : Gpo.State.SINGLE_SHOT_With_Lockout;
+                    // gives On, while triggered=true and inverted gives Off.
+                    state = m_inverted != triggered ? Gpo.State.On : Gpo.State.Off;
                 }
                 else if (m_gpoAction == GpiOutputAction.Toggle)
                 {
@@ -130,29 +130,29 @@ namespace EventManagement
                     // alternates according to the last output recorded in m_gpiState.
                     if (m_inverted != triggered)
                     {
-                        state = m_gpiState ? Gpo.State.SINGLE_SHOT_With_Lockout : Gpo.State.SINGLE_SHOT_NoLockout;
+                        state = m_gpiState ? Gpo.State.Off : Gpo.State.On;
                     }
                 }
                 else if (m_gpoAction == GpiOutputAction.latch || m_gpoAction == GpiOutputAction.unlatch)
                 {
                     if (m_inverted != triggered)
                     {
-                        // Latch sends NoLockout and unlatch sends With_Lockout when not inverted;
+                        // Latch sends On and unlatch sends Off when not inverted;
                         // inverting swaps them. Nothing is sent on the inactive edge.
-                        state = (m_gpoAction == GpiOutputAction.latch && !m_inverted || m_gpoAction == GpiOutputAction.unlatch && m_inverted) ? Gpo.State.SINGLE_SHOT_NoLockout : Gpo.State.SINGLE_SHOT_With_Lockout;
+                        state = (m_gpoAction == GpiOutputAction.latch && !m_inverted || m_gpoAction == GpiOutputAction.unlatch && m_inverted) ? Gpo.State.On : Gpo.State.Off;
                     }
                 }
             }
 
 
-            if (state != Gpo.State.Low)
+            if (state != Gpo.State.Unknown)
             {
                 TraceEvent(TraceEventType.Information, 0, "Generating GPO Output");
-                // After output, m_gpiState records NoLockout and AllOff as true; Toggle reads this
+                // After output, m_gpiState records On and PulseOff as true; Toggle reads this
                 // on its next active edge.
                 m_gpiSumOutput.GenerateOutput(new GpoCollection(new System.Collections.Generic.List<Gpo>() { new Gpo(1, state) }));
                 //Update gpi state based upon what we just fired.
-                m_gpiState = state == Gpo.State.SINGLE_SHOT_NoLockout || state == Gpo.State.AllOff;
+                m_gpiState = state == Gpo.State.On || state == Gpo.State.PulseOff;
             }
         }
 

@@ -76,7 +76,7 @@ namespace EventManagement
                             m_eventRoutingId, m_parentRoutingId));
                     // The assign location comes from the function id, unlike the AFV and fader
                     // hosts, which use fixed locations.
-                    Assigner.TheAssigner.AssignById(eventAssignerControl, assignableControlDefinition,
+                    PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(eventAssignerControl, assignableControlDefinition,
                         functionId.Location);
 
                     //store an index of the names so we can activate them later.

@@ -177,7 +177,7 @@ namespace EventManagement
                             new EventAssignerControl(new ControlId(s_strType + regular.ToString(), AssignerRegularity.Internal, m_eventRoutingId,
                                                                     m_parentRoutingId));
                         eac.DisplayChanged += OnDisplayChanged;
-                        Assigner.TheAssigner.AssignById(eac, actualFunct, m_funct.Location);
+                        PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(eac, actualFunct, m_funct.Location);
                         m_safelistInput.Add(eac);
                     }
                 }

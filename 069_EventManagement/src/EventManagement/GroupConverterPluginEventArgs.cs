@@ -52,7 +52,7 @@ namespace EventManagement
             m_signalDest = new GpiSignalDest( m_parentRoutingId, 1 );
             m_signalDest.DetectedActivity += OnDetectedActivity;
             
-            LocalTriggerIORegistry.Instance.RegisterRange( new TriggerSlotIORange( SubHostID.None, m_eventRoutingId ) { Dests = new[] { m_signalDest } } );
+            LocalTriggerIORegistry.Instance.RegisterRange( new TriggerSlotIORange( SubHostID.Event, m_eventRoutingId ) { Dests = new[] { m_signalDest } } );
         }
 
         public override void Destroy()
@@ -61,7 +61,7 @@ namespace EventManagement
             {
                 // Deregistration builds a new range with the same routing id and dest, so the
                 // registry has to match ranges on those values.
-                LocalTriggerIORegistry.Instance.DeregisterRange(new TriggerSlotIORange( SubHostID.None, m_eventRoutingId ) { Dests = new[] { m_signalDest } } );
+                LocalTriggerIORegistry.Instance.DeregisterRange(new TriggerSlotIORange( SubHostID.Event, m_eventRoutingId ) { Dests = new[] { m_signalDest } } );
                 m_signalDest.DetectedActivity -= OnDetectedActivity;    
                 m_signalDest = null;
             }
@@ -98,11 +98,11 @@ namespace EventManagement
                             status = !status;
                         }
                     }
-                    else if ( m_action == GpiInputAction.HoldOnOff && !active && !heldLong )
+                    else if ( m_action == GpiInputAction.MomentaryOnHold && !active && !heldLong )
                     {
                         status = !m_previousState;
                     }
-                    else if( m_action == GpiInputAction.PressOnOff && !active && heldLong )
+                    else if( m_action == GpiInputAction.LatchOnHold && !active && heldLong )
                     {
                         status = !m_previousState;
                     }

@@ -11,7 +11,7 @@ namespace EventManagement
     [System.Diagnostics.CodeAnalysis.SuppressMessage( "Microsoft.Design", "CA1001:TypesThatOwnDisposableFieldsShouldBeDisposable", Justification = "TODO: Fix this" )]
     internal class ImageTreePluginEventArgs : PRIRORA.EventManagement.EventSourceHost
     {
-        private PRIRORA.NetworkTypes.Events.UserKeyAction m_action = PRIRORA.NetworkTypes.Events.UserKeyAction.Button;
+        private PRIRORA.NetworkTypes.Events.UserKeyAction m_action = PRIRORA.NetworkTypes.Events.UserKeyAction.Once;
         private PRIRORA.EventManagement.EventTriggerAssignerFunction m_function;
         private PRIRORA.EventManagement.Event m_event;
         private long m_lastTimestamp;
@@ -48,8 +48,8 @@ namespace EventManagement
 
                     // Sets the assigner function to take and show boolean values, so the key can
                     // trigger and light.
-                    m_function.SetInputValidity( PRIRORA.NetworkTypes.InputValidity.Boolean, true );
-                    m_function.SetOutputValidity( PRIRORA.NetworkTypes.OutputValidity.Boolean, true );
+                    m_function.SetInputValidity( PRIRORA.NetworkTypes.InputValidity.BoolValue, true );
+                    m_function.SetOutputValidity( PRIRORA.NetworkTypes.OutputValidity.BoolValue, true );
                     m_function.Triggered += OnTriggered;
                 }
             }
@@ -64,7 +64,7 @@ namespace EventManagement
             if( m_function == null )
             {
                 m_function =
-                    Singleton<EventManager>.Instance.UpdateCondition( m_eventRoutingId, EventSourceType.UserKeyInput, 0 );
+                    Singleton<EventManager>.Instance.CreateEventTriggerAssignerFunction( m_eventRoutingId, EventSourceType.UserKey, 0 );
             }
             
             if( m_event == null )
@@ -143,9 +143,9 @@ namespace EventManagement
 
                 bool status = CurrentStatus is BoolValueEventArgs && ( (BoolValueEventArgs)CurrentStatus ).BoolValue;
 	            
-                // Button toggles on each press; the hold modes use the saved state in the same way
+                // Once toggles on each press; the hold modes use the saved state in the same way
                 // as the GPI source.
-                if ( m_action == UserKeyAction.Button )
+                if ( m_action == UserKeyAction.Once )
                 {
                     if(pressed)
                     {
@@ -153,11 +153,11 @@ namespace EventManagement
                         status = !status;
                     }
                 }
-                else if ( m_action == PRIRORA.NetworkTypes.Events.UserKeyAction.HoldOnOff && !pressed && !heldLong )
+                else if ( m_action == PRIRORA.NetworkTypes.Events.UserKeyAction.Continuous && !pressed && !heldLong )
                 {
                     status = !m_previousState;
                 }
-                else if( m_action == PRIRORA.NetworkTypes.Events.UserKeyAction.PressOnOff && !pressed && heldLong )
+                else if( m_action == PRIRORA.NetworkTypes.Events.UserKeyAction.EdgeIfHeld && !pressed && heldLong )
                 {
                     status = !m_previousState;
                 }

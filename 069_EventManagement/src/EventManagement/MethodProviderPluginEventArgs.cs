@@ -28,9 +28,9 @@ namespace EventManagement
             // duplicate event levels.
             m_eventLevels.ForEach(RemoveEventLevel);
             m_eventLevels.Clear();
-            foreach (var eventRoutingId in Singleton<EventManager>.Instance.SelectNode)
+            foreach (var eventRoutingId in Singleton<EventManager>.Instance.EventIds)
             {
-                var destRoutingId = Singleton<EventManager>.Instance.FindDevice(eventRoutingId);
+                var destRoutingId = Singleton<EventManager>.Instance.FindIndexByUniqueId(eventRoutingId);
                 // Events without a device are left out of the listing.
                 if (destRoutingId != null)
                 {

@@ -72,7 +72,7 @@ namespace EventManagement
 
             m_midiOutput = new MidiSignalSource(m_parentRoutingId);
 
-            LocalTriggerIORegistry.Instance.RegisterRange(new TriggerSlotIORange(SubHostID.Destination, m_eventRoutingId)
+            LocalTriggerIORegistry.Instance.RegisterRange(new TriggerSlotIORange(SubHostID.Event, m_eventRoutingId)
             { Sources = new[] { m_midiOutput } });
         }
 
@@ -84,7 +84,7 @@ namespace EventManagement
 
                 // Deregistration is passed the same destination slot and the same source instance
                 // that Build registered.
-                LocalTriggerIORegistry.Instance.DeregisterRange( new TriggerSlotIORange(SubHostID.Destination, m_eventRoutingId)
+                LocalTriggerIORegistry.Instance.DeregisterRange( new TriggerSlotIORange(SubHostID.Event, m_eventRoutingId)
                 { Sources = new[] { m_midiOutput } });
             }
 
@@ -117,7 +117,7 @@ namespace EventManagement
                 m_sendAll = midiOutputHostMemento.PrintSelection;
 
                 // Legacy midi stuff.
-                CreationType = ModuleCreationType.SerializationOnly;
+                CreationType = ModuleCreationType.Loaded;
             }
         }
 
@@ -139,7 +139,7 @@ namespace EventManagement
         /// </summary>
         public void UncheckPath(EventModuleSettingsValueEventArgs settings, Event owner, ModuleCreationType creationType)
         {
-            if (creationType != ModuleCreationType.None)
+            if (creationType != ModuleCreationType.Unknown)
             {
                 CreationType = creationType;
             }

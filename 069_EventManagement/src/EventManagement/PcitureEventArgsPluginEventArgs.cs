@@ -49,7 +49,7 @@ namespace EventManagement
             {
                 TestEventDestinationValueEventArgs eventArgs = e as TestEventDestinationValueEventArgs;
                 // On switches the test on or off for the destination selected by the two IDs.
-                m_eventManager.TestStore(eventArgs.UniqueId, eventArgs.DestinationUniqueId, eventArgs.On);
+                m_eventManager.TestEventDestination(eventArgs.UniqueId, eventArgs.DestinationUniqueId, eventArgs.On);
             }
         }
     }

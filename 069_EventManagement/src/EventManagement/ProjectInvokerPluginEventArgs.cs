@@ -23,7 +23,7 @@ namespace EventManagement
         protected override void SaveConfig(UserArgumentValues collectionToTabulate)
         {
             // The confirmation is printed without checking the result of FormatView.
-            Singleton<EventManager>.Instance.FormatView(m_eventRoutingId);
+            Singleton<EventManager>.Instance.DeleteEvent(m_eventRoutingId);
             System.Console.WriteLine(@"Event {0} deleted.", m_eventRoutingId);
         }
     }

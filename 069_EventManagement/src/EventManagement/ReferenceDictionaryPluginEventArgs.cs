@@ -1,4 +1,5 @@
 using PRIRORA.CmdInterp;
+using PRIRORA.EventManagement;
 
 namespace EventManagement
 {

@@ -53,14 +53,14 @@ namespace EventManagement
             m_signalDest = new MidiSignalDest( m_parentRoutingId );
             m_signalDest.DetectedMessage += OnDetectedMessage;
 
-            LocalTriggerIORegistry.Instance.RegisterRange( new TriggerSlotIORange( SubHostID.None, m_eventRoutingId ) { Dests = new[] { m_signalDest } } );
+            LocalTriggerIORegistry.Instance.RegisterRange( new TriggerSlotIORange( SubHostID.Event, m_eventRoutingId ) { Dests = new[] { m_signalDest } } );
         }
 
         public override void Destroy()
         {
             if ( m_signalDest != null )
             {
-                LocalTriggerIORegistry.Instance.DeregisterRange(new TriggerSlotIORange( SubHostID.None, m_eventRoutingId ) { Dests = new[] { m_signalDest } } );
+                LocalTriggerIORegistry.Instance.DeregisterRange(new TriggerSlotIORange( SubHostID.Event, m_eventRoutingId ) { Dests = new[] { m_signalDest } } );
                 m_signalDest.DetectedMessage -= OnDetectedMessage;
             }
             base.Destroy();
@@ -84,9 +84,9 @@ namespace EventManagement
 
 			// A stored NoteOff matches any NoteOff with the same note, whatever its velocity; the
 			// channel has already been checked above.
-			if( m_message.CommandType == MidiMessage.Command.NoteOff )
+			if( m_message.GetCommand() == MidiMessage.Command.NoteOff )
             {
-                if( newMessage.CommandType != MidiMessage.Command.NoteOff )
+                if( newMessage.GetCommand() != MidiMessage.Command.NoteOff )
                 {
                     return false;
                 }
@@ -123,7 +123,7 @@ namespace EventManagement
 
             // SystemReset is accepted before the channel and command checks, so a reset releases
             // any source whatever it is set to.
-            if( newMessage.CommandType == MidiMessage.Command.SystemReset )
+            if( newMessage.GetCommand() == MidiMessage.Command.SystemReset )
             {
                 // Panic messages etc. should transmit out
                 return true;
@@ -136,12 +136,12 @@ namespace EventManagement
 		        
             // Only a stored NoteOn has a matching release; any other stored command stays on until
             // it is set again.
-            if( m_message.CommandType != MidiMessage.Command.NoteOn )
+            if( m_message.GetCommand() != MidiMessage.Command.NoteOn )
             {
                 return false;
             }
             
-		    if( newMessage.CommandType != MidiMessage.Command.NoteOn && newMessage.CommandType != MidiMessage.Command.NoteOff )
+		    if( newMessage.GetCommand() != MidiMessage.Command.NoteOn && newMessage.GetCommand() != MidiMessage.Command.NoteOff )
 		    {
                 // Check for panic messages
                 if( newMessage.IsControlChangeAllSoundOff() || newMessage.IsControlChangeAllNotesOff() )
@@ -157,13 +157,13 @@ namespace EventManagement
 			    return false;
 		    }
 
-		    if( m_message.CommandType == MidiMessage.Command.NoteOn )
+		    if( m_message.GetCommand() == MidiMessage.Command.NoteOn )
 		    {
-			    if( newMessage.CommandType == MidiMessage.Command.NoteOff )
+			    if( newMessage.GetCommand() == MidiMessage.Command.NoteOff )
 			    {
 				    return true;
 			    }
-			    else if( newMessage.CommandType == MidiMessage.Command.NoteOn && newMessage.GetVelocity() == 0 )
+			    else if( newMessage.GetCommand() == MidiMessage.Command.NoteOn && newMessage.GetVelocity() == 0 )
 			    {
 				    return true;
 			    }

@@ -67,14 +67,14 @@ namespace EventManagement
 					.RunAndGetAddresses();
 
 		static IEnumerable<Domain> GetDestinationDomains( Event evt )
-			=> evt.FindEventDestinationsByType( EventDestinationType.UserInterface )
+			=> evt.FindEventDestinationsByType( EventDestinationType.MidiOutput )
 						 .Select( destination => destination.Host.GetRoutable() )
 						 .Cast<IMidiSource>()
 						 .Select( source => ( (RoutableIORegistry<IMidiSource, IMidiDest>)MidiIoRegistry.Instance ).Sources.GetDomain( source ) )
 						 .ToArray();
 
 		static IEnumerable<Domain> GetSourceDomains( Event evt )
-			=> evt.FindEventSourcesByType( EventSourceType.UserInterface )
+			=> evt.FindEventSourcesByType( EventSourceType.MidiInput )
 						 .Select( source => source.Host.GetRoutable() )
 						 .Cast<IMidiDest>()
 						 .Select( dest => ( (RoutableIORegistry<IMidiSource, IMidiDest>)MidiIoRegistry.Instance ).Dests.GetDomain( dest ) )
@@ -90,7 +90,7 @@ namespace EventManagement
 					.MakeRoutes( sources, new RoutingBehaviour( default( FailurePolicy ), default( ReplaceMode ),
 																   false ) );
 
-			bool anyUnsuccessful = results.Any( result => result != Result.Success );
+			bool anyUnsuccessful = results.Any( result => result != Result.Ok );
 		}
 	}
 }

@@ -42,7 +42,7 @@ namespace EventManagement
             {
                 TestEventSourceValueEventArgs eventArgs = e as TestEventSourceValueEventArgs;
                 // On carries the test state for the source selected by the two IDs.
-                m_eventManager.NavigateControl(eventArgs.UniqueId, eventArgs.SourceUniqueId, eventArgs.On);
+                m_eventManager.TestEventSource(eventArgs.UniqueId, eventArgs.SourceUniqueId, eventArgs.On);
             }
         }
     }

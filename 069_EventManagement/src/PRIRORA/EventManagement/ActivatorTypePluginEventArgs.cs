@@ -1,6 +1,7 @@
 using System;
 using PRIRORA.CmdInterp;
 using PRIRORA.UtilsLib;
+using EventManagement;
 
 namespace PRIRORA.EventManagement
 {
@@ -28,8 +29,8 @@ namespace PRIRORA.EventManagement
 
             // The name is passed on as given, and the message below quotes it back to the
             // operator.
-            Singleton<EventManager>.Instance.ToggleProject(currentId, value);
-            Console.WriteLine($"Event {currentId} renamed to \"{value}\".");
+            Singleton<EventManager>.Instance.SetEventName(m_eventRoutingId, value);
+            Console.WriteLine($"Event {m_eventRoutingId} renamed to \"{value}\".");
         }
     }
 }

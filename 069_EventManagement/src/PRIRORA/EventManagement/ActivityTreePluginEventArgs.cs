@@ -26,7 +26,7 @@ namespace PRIRORA.EventManagement
         private static readonly Tabulator<Event> Tabulator = new Tabulator<Event>(
             new[]
             {
-                new ColumnDefinition<Event>("idx", nd => Singleton<EventManager>.Instance.FindDevice(nd.UniqueId)),
+                new ColumnDefinition<Event>("idx", nd => Singleton<EventManager>.Instance.FindIndexByUniqueId(nd.UniqueId)),
                 new ColumnDefinition<Event>("name", nd => nd.Name),
                 new ColumnDefinition<Event>("type", nd => nd.Type)
             },
@@ -53,7 +53,7 @@ namespace PRIRORA.EventManagement
             var verbose = args.ArgumentIsPresent(Verbose.Name);
             // Each selected id is resolved back to an event, so a row is printed for every id even
             // if the lookup finds nothing.
-            var events = Singleton<EventManager>.Instance.SelectNode.Select(id => Singleton<EventManager>.Instance.FindEventByUniqueId(id)).ToList();
+            var events = Singleton<EventManager>.Instance.EventIds.Select(id => Singleton<EventManager>.Instance.FindEventByUniqueId(id)).ToList();
 
             Console.WriteLine(Tabulator.Tabulate(events, verbose));
         }

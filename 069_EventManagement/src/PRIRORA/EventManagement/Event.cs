@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using ProtoBuf;
 using PRIRORA.AssignerLib;
+using PRIRORA.ConsoleIO;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.EventManagement.Functions;
@@ -31,8 +32,8 @@ namespace PRIRORA.EventManagement
             // int.MinValue means no tally source is chosen. While it holds, the tally simply
             // follows the event's active state (see EvaluateTrigger).
             EventTallySourceId = int.MinValue;
-            activeLedFunction = Singleton<EventManager>.Instance.DisableDisk(RoutingId);
-            tallyStateFunction = Singleton<EventManager>.Instance.SearchAction(RoutingId);
+            activeLedFunction = Singleton<EventManager>.Instance.CreateEventStateAssignerFunction(RoutingId);
+            tallyStateFunction = Singleton<EventManager>.Instance.CreateEventTallyStateAssignerFunction(RoutingId);
         }
 
         
@@ -52,8 +53,8 @@ namespace PRIRORA.EventManagement
             TriggerType = memento.TriggerType;
             IsEnabled = memento.IsEnabled;
             EventTallySourceId = memento.EventTallySourceId;
-            activeLedFunction = Singleton<EventManager>.Instance.DisableDisk(RoutingId);
-            tallyStateFunction = Singleton<EventManager>.Instance.SearchAction(RoutingId);
+            activeLedFunction = Singleton<EventManager>.Instance.CreateEventStateAssignerFunction(RoutingId);
+            tallyStateFunction = Singleton<EventManager>.Instance.CreateEventTallyStateAssignerFunction(RoutingId);
             var addedSources = new List<EventSource>();
             var addedDestinations = new List<EventDestination>();
             lock (syncRoot)
@@ -336,8 +337,8 @@ namespace PRIRORA.EventManagement
                 }
             }
             // After copying, the hosts of Switch sources and Logger destinations are marked as
-            // converted.
-            SetSwitchingModulesCreationType(ModuleCreationType.Convert);
+            // duplicated.
+            SetSwitchingModulesCreationType(ModuleCreationType.Duplicated);
         }
 
         /// <summary>
@@ -402,7 +403,7 @@ namespace PRIRORA.EventManagement
         {
             // The routing id is cast to ushort for the address, so only its low 16 bits select the
             // slot.
-            Address address = new Address(NetManager.Instance.LocalId, (ushort)NetAppId.Event, (ushort)RoutingId);
+            Address address = new Address(NetManager.Instance.LocalId, (ushort)SubHostID.Event, (ushort)RoutingId);
             return NetManager.Instance.Domains.GetDomain(address) as Slot;
         }
 
@@ -425,7 +426,7 @@ namespace PRIRORA.EventManagement
                     destination.SetStatus(new BoolValueEventArgs(isActive));
                 }
             }
-            activeLedFunction.SendLedStatusToDisplays(isActive ? LedStatus.Lit : LedStatus.Off);
+            activeLedFunction.SendLedStatusToDisplays(isActive ? LedStatus.On : LedStatus.Off);
         }
 
         /// <summary>
@@ -1243,7 +1244,7 @@ namespace PRIRORA.EventManagement
             bool newStatus2;
             lock (syncRoot)
             {
-                Singleton<EventManager>.Instance.ExitProject();
+                Singleton<EventManager>.Instance.IncrementInhibitFlag();
                 // Handle new Source States
                 if (sender is EventSource source)
                 {
@@ -1277,7 +1278,7 @@ namespace PRIRORA.EventManagement
                 }
                 newIsActive = active;
                 newStatus2 = tallyStatus;
-                Singleton<EventManager>.Instance.AddImage(false);
+                Singleton<EventManager>.Instance.DecrementInhibitFlag(false);
             }
             NotifyStateChanges(isActiveChanged, statusChanged, newIsActive, newStatus2);
         }

@@ -85,23 +85,23 @@ namespace PRIRORA.EventManagement
         {
             switch (Type)
             {
-                case EventDestinationType.FileContextPlugin:
+                case EventDestinationType.GpOutput:
                     Host = new FileContextPluginEventArgs(EventRoutingId, RoutingId, TraceSource);
                     break;
-                case EventDestinationType.NetworkEditorPlugin:
+                case EventDestinationType.MidiOutput:
                     Host = new NetworkEditorPluginEventArgs(EventRoutingId, RoutingId, TraceSource);
                     break;
-                case EventDestinationType.NodeFactoryPlugin:
-                    Host = new NodeFactoryPluginEventArgs(EventRoutingId, RoutingId, TraceSource);
+                case EventDestinationType.AutomationInput:
+                    Host = new CueEventDestinationHost(EventRoutingId, RoutingId, TraceSource);
                     break;
-                case EventDestinationType.DiskScopePlugin:
-                    Host = new DiskScopePluginEventArgs(EventRoutingId, RoutingId, TraceSource);
+                case EventDestinationType.ConsoleFunction:
+                    Host = new FunctionEventDestinationHost(EventRoutingId, RoutingId, TraceSource);
                     break;
-                case EventDestinationType.PartitionQueuePlugin:
-                    Host = new PartitionQueuePluginEventArgs(EventRoutingId, RoutingId, TraceSource);
+                case EventDestinationType.Afv:
+                    Host = new AfvEventDestinationHost(EventRoutingId, RoutingId, TraceSource);
                     break;
-                case EventDestinationType.PartitionStackPlugin:
-                    Host = new PartitionStackPluginEventArgs(EventRoutingId, RoutingId, TraceSource);
+                case EventDestinationType.FaderFunction:
+                    Host = new FaderEventDestinationHost(EventRoutingId, RoutingId, TraceSource);
                     break;
                 // Unknown types leave no host, which turns status, test and configuration calls
                 // into no-ops.
@@ -152,13 +152,13 @@ namespace PRIRORA.EventManagement
                 Host.ConfigureFromEventArgs(oldDestination.Host.CollateEventArgsForDuplication(), newDestinationOwner);
         }
 
-        public EventDestinationValueEventArgs CollateEventDestinationValueEventArgs(ModuleCreationType creationType = ModuleCreationType.UserCreated)
+        public EventDestinationValueEventArgs CollateEventDestinationValueEventArgs(ModuleCreationType creationType = ModuleCreationType.Unknown)
         {
             EventModuleHost host = Host;
             EventModuleSettingsValueEventArgs settings = null; 
-            // A UserCreated request never overwrites the host's creation type, so a host restored
+            // An Unknown request never overwrites the host's creation type, so a host restored
             // with another type keeps it.
-            if (host != null && creationType != ModuleCreationType.UserCreated)
+            if (host != null && creationType != ModuleCreationType.Unknown)
                 host.CreationType = creationType;
             if (host != null)
                 settings = host.CollateEventArgs();

@@ -89,13 +89,13 @@ namespace PRIRORA.EventManagement
         /// renumbered or reused.
         /// </summary>
         [ProtoContract]
-        [ProtoInclude(100, typeof(NodeFactoryPluginEventArgs.PluginEditorPluginEventArgs))]
-        [ProtoInclude(101, typeof(DiskScopePluginEventArgs.LineSettingsPluginEventArgs))]
+        [ProtoInclude(100, typeof(CueEventDestinationHost.CueEventDestinationHostMemento))]
+        [ProtoInclude(101, typeof(FunctionEventDestinationHost.FunctionEventDestinationHostMemento))]
         [ProtoInclude(102, typeof(FileContextPluginEventArgs.ToolboxLoaderPluginEventArgs))]
         [ProtoInclude(103, typeof(NetworkEditorPluginEventArgs.ServerCollectionPluginEventArgs))]
         [ProtoInclude(104, typeof(MenuItemDesignerPluginEventArgs.RegistryScopePluginEventArgs))]
-        [ProtoInclude(105, typeof(PartitionQueuePluginEventArgs.ToolbarConverterPluginEventArgs))]
-        [ProtoInclude(106, typeof(PartitionStackPluginEventArgs.DeploymentHelperPluginEventArgs))]
+        [ProtoInclude(105, typeof(AfvEventDestinationHost.AfvEventDestinationHostMemento))]
+        [ProtoInclude(106, typeof(FaderEventDestinationHost.FaderEventDestinationHostMemento))]
         public abstract class EventDestinationHostMemento : EventModuleHostMemento
         {
             protected EventDestinationHostMemento()

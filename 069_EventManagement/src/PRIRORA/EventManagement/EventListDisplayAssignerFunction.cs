@@ -23,7 +23,7 @@ namespace PRIRORA.EventManagement
         /// <param name="index">the index of the assigner function</param>
         /// <param name="eventManager">the event manager</param>
         public EventListDisplayAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, EventManager eventManager)
-            : base(name, regularity, regular, index, DisplayAs.EventListDisplay, eventManager)
+            : base(name, regularity, regular, index, DisplayAs.EventList, eventManager)
         {
         }
     }

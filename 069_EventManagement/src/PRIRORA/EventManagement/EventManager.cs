@@ -15,6 +15,8 @@ using PRIRORA.NetworkTypes.Events;
 using PRIRORA.ProjectLib;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
+using EventManagement;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
 namespace PRIRORA.EventManagement
 {
@@ -75,17 +77,17 @@ namespace PRIRORA.EventManagement
 
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("EventManager", SourceLevels.Information);
         private static readonly SeverityTraceSource projectItemTraceSource = new SeverityTraceSource("EventManager.Project");
-        private readonly static EventManagerCmdSet methodProvider = new EventManagerCmdSet("EventManager", "Commands relating to the EventManagement namespace.");
+        private readonly static MethodProviderPluginEventArgs methodProvider = new MethodProviderPluginEventArgs("EventManager", "Commands relating to the EventManagement namespace.");
         /// <summary>
         /// Registers with the project before building the functions and the initial list. The empty
         /// list is built while inhibited, so no display pass runs during construction.
         /// </summary>
         public EventManager()
         {
-            Client clientForProjectItem = Project.Instance.Client;
+            Client clientForProjectItem = ProjectLib.Project.Instance.Client;
 
             clientForProjectItem.CommandModeChanged += OnCommandModeChanged;
-            clientForProjectItem.AddProjectItem(this, MementoSerializationScheme.DataContractBinaryLz4Compressed, false);
+            clientForProjectItem.AddProjectItem(this, MementoSerializationScheme.ProtoBuf, false);
             clientForProjectItem.AddProtoBufSerialization(this, CreateProtoBufModel());
             clientForProjectItem.AddDataContractLz4Serialization(this, new List<Type> { typeof(EventManagerMemento) });
             clientForProjectItem.RegisterItemSerializationSchemeCallback(this, GetSerializationScheme);
@@ -466,22 +468,22 @@ namespace PRIRORA.EventManagement
                         // The module types are read before Destroy so the matching side lists are
                         // known. After removal they can no longer be looked up.
                         Event evt = this.eventList[(int)index];
-                        if (evt.FindEventSourceByType(EventSourceType.Cue) != null)
+                        if (evt.FindEventSourceByType(EventSourceType.AutomationOutput) != null)
                             updates.Add(ItemsToUpdate.CueOutputActions);
 
-                        if (evt.FindEventDestinationByType(EventDestinationType.Cue) != null)
+                        if (evt.FindEventDestinationByType(EventDestinationType.AutomationInput) != null)
                             updates.Add(ItemsToUpdate.CueInputActions);
 
-                        if (evt.FindEventSourceByType(EventSourceType.UserKeys) != null)
+                        if (evt.FindEventSourceByType(EventSourceType.UserKey) != null)
                             updates.Add(ItemsToUpdate.UserKeys);
 
-                        if (evt.FindEventSourceByType(EventSourceType.FaderStartsOpen) != null || evt.FindEventSourceByType(EventSourceType.FaderStartsClose) != null)
+                        if (evt.FindEventSourceByType(EventSourceType.FaderOpen) != null || evt.FindEventSourceByType(EventSourceType.FaderClose) != null)
                             updates.Add(ItemsToUpdate.FaderStarts);
 
-                        if (evt.FindEventDestinationByType(EventDestinationType.AudioFollowVideo) != null)
+                        if (evt.FindEventDestinationByType(EventDestinationType.Afv) != null)
                             updates.Add(ItemsToUpdate.AudioFollowVideos);
 
-                        if (evt.FindEventSourceByType(EventSourceType.PathControl) != null)
+                        if (evt.FindEventSourceByType(EventSourceType.PathControls) != null)
                             updates.Add(ItemsToUpdate.PathControls);
 
                         this.eventList[(int)index].Destroy();
@@ -525,26 +527,26 @@ namespace PRIRORA.EventManagement
                         // Host state is copied after insertion. The update list below is built
                         // from the duplicate's own modules, so every side list showing them is
                         // redrawn.
-                        EventDuplicator.CopyModuleHosts(source, evt);
+                        ServerInvokerPluginEventArgs.DeleteImage(source, evt);
 
                         List<ItemsToUpdate> updates = new List<ItemsToUpdate>();
 
-                        if (evt.FindEventSourceByType(EventSourceType.Cue) != null)
+                        if (evt.FindEventSourceByType(EventSourceType.AutomationOutput) != null)
                             updates.Add(ItemsToUpdate.CueOutputActions);
 
-                        if (evt.FindEventDestinationByType(EventDestinationType.Cue) != null)
+                        if (evt.FindEventDestinationByType(EventDestinationType.AutomationInput) != null)
                             updates.Add(ItemsToUpdate.CueInputActions);
 
-                        if (evt.FindEventSourceByType(EventSourceType.UserKeys) != null)
+                        if (evt.FindEventSourceByType(EventSourceType.UserKey) != null)
                             updates.Add(ItemsToUpdate.UserKeys);
 
-                        if (evt.FindEventSourceByType(EventSourceType.FaderStartsOpen) != null || evt.FindEventSourceByType(EventSourceType.FaderStartsClose) != null)
+                        if (evt.FindEventSourceByType(EventSourceType.FaderOpen) != null || evt.FindEventSourceByType(EventSourceType.FaderClose) != null)
                             updates.Add(ItemsToUpdate.FaderStarts);
 
-                        if (evt.FindEventDestinationByType(EventDestinationType.AudioFollowVideo) != null)
+                        if (evt.FindEventDestinationByType(EventDestinationType.Afv) != null)
                             updates.Add(ItemsToUpdate.AudioFollowVideos);
 
-                        if (evt.FindEventSourceByType(EventSourceType.PathControl) != null)
+                        if (evt.FindEventSourceByType(EventSourceType.PathControls) != null)
                             updates.Add(ItemsToUpdate.PathControls);
 
                         RequestUpdateDisplay(updates.ToArray());
@@ -578,16 +580,16 @@ namespace PRIRORA.EventManagement
                         updates.Add(ItemsToUpdate.SelectedEvent);
 
                     Event evt = this.eventList[(int)index];
-                    if ((evt.FindEventSourceByType(EventSourceType.UserKeys)) != null)
+                    if ((evt.FindEventSourceByType(EventSourceType.UserKey)) != null)
                         updates.Add(ItemsToUpdate.UserKeys);
 
-                    if (evt.FindEventSourceByType(EventSourceType.FaderStartsOpen) != null || evt.FindEventSourceByType(EventSourceType.FaderStartsClose) != null)
+                    if (evt.FindEventSourceByType(EventSourceType.FaderOpen) != null || evt.FindEventSourceByType(EventSourceType.FaderClose) != null)
                         updates.Add(ItemsToUpdate.FaderStarts);
 
-                    if (evt.FindEventDestinationByType(EventDestinationType.AudioFollowVideo) != null)
+                    if (evt.FindEventDestinationByType(EventDestinationType.Afv) != null)
                         updates.Add(ItemsToUpdate.AudioFollowVideos);
 
-                    if (evt.FindEventSourceByType(EventSourceType.PathControl) != null)
+                    if (evt.FindEventSourceByType(EventSourceType.PathControls) != null)
                         updates.Add(ItemsToUpdate.PathControls);
 
                     RequestUpdateDisplay(updates.ToArray());
@@ -654,7 +656,7 @@ namespace PRIRORA.EventManagement
                     if (orig == EventType.FaderStarts || type == EventType.FaderStarts)
                         updates.Add(ItemsToUpdate.CueOutputActions);
 
-                    if (orig == EventType.UserKeys || type == EventType.UserKeys)
+                    if (orig == EventType.UserKey || type == EventType.UserKey)
                         updates.Add(ItemsToUpdate.UserKeys);
 
                     RequestUpdateDisplay(updates.ToArray());
@@ -759,7 +761,7 @@ namespace PRIRORA.EventManagement
                 Event evt = FindEventByUniqueId(uniqueId);
                 if (evt != null)
                 {
-                    newEventSource = evt.CreateEventSource(null);
+                    newEventSource = evt.AddEventSource(null);
                     // A newly added source becomes the selected source only when its event is the
                     // selected one. The count minus 1 is the new source's index.
                     if (uniqueId == SelectedEvent.UniqueId)
@@ -812,17 +814,17 @@ namespace PRIRORA.EventManagement
                                 updates.Add(ItemsToUpdate.SelectedEventSource);
                         }
 
-                        if (origType == EventSourceType.Cue || sourceType == EventSourceType.Cue)
+                        if (origType == EventSourceType.AutomationOutput || sourceType == EventSourceType.AutomationOutput)
                             updates.Add(ItemsToUpdate.CueOutputActions);
 
-                        if (origType == EventSourceType.UserKeys || sourceType == EventSourceType.UserKeys)
+                        if (origType == EventSourceType.UserKey || sourceType == EventSourceType.UserKey)
                             updates.Add(ItemsToUpdate.UserKeys);
 
-                        if (origType == EventSourceType.FaderStartsOpen || origType == EventSourceType.FaderStartsClose ||
-                            sourceType == EventSourceType.FaderStartsOpen || sourceType == EventSourceType.FaderStartsClose)
+                        if (origType == EventSourceType.FaderOpen || origType == EventSourceType.FaderClose ||
+                            sourceType == EventSourceType.FaderOpen || sourceType == EventSourceType.FaderClose)
                             updates.Add(ItemsToUpdate.FaderStarts);
 
-                        if (origType == EventSourceType.PathControl || sourceType == EventSourceType.PathControl)
+                        if (origType == EventSourceType.PathControls || sourceType == EventSourceType.PathControls)
                             updates.Add(ItemsToUpdate.PathControls);
 
                         RequestUpdateDisplay(updates.ToArray());
@@ -857,7 +859,7 @@ namespace PRIRORA.EventManagement
                     if (evt.EventTallySourceId == sourceUniqueId)
                         evt.EventTallySourceId = Int32.MinValue;
 
-                    evt.RemoveEventSourceByUniqueId(sourceUniqueId);
+                    evt.RemoveEventSource(sourceUniqueId);
                     int count = evt.EventSourceCount();
                     // Keeps the source selection in range after removal. With no sources left, it
                     // sets -1, which the getter later clamps to 0.
@@ -872,16 +874,16 @@ namespace PRIRORA.EventManagement
                         updates.Add(ItemsToUpdate.SelectedEventSource);
                     }
 
-                    if (sourceType == EventSourceType.Cue)
+                    if (sourceType == EventSourceType.AutomationOutput)
                         updates.Add(ItemsToUpdate.CueOutputActions);
 
-                    if (sourceType == EventSourceType.UserKeys)
+                    if (sourceType == EventSourceType.UserKey)
                         updates.Add(ItemsToUpdate.UserKeys);
 
-                    if (sourceType == EventSourceType.FaderStartsOpen || sourceType == EventSourceType.FaderStartsClose)
+                    if (sourceType == EventSourceType.FaderOpen || sourceType == EventSourceType.FaderClose)
                         updates.Add(ItemsToUpdate.FaderStarts);
 
-                    if (sourceType == EventSourceType.PathControl)
+                    if (sourceType == EventSourceType.PathControls)
                         updates.Add(ItemsToUpdate.PathControls);
 
                     RequestUpdateDisplay(updates.ToArray());
@@ -924,16 +926,16 @@ namespace PRIRORA.EventManagement
                                 updates.Add(ItemsToUpdate.SelectedEvent);
                         }
 
-                        if (eventSource.Type == EventSourceType.Cue)
+                        if (eventSource.Type == EventSourceType.AutomationOutput)
                             updates.Add(ItemsToUpdate.CueOutputActions);
 
-                        if (eventSource.Type == EventSourceType.UserKeys)
+                        if (eventSource.Type == EventSourceType.UserKey)
                             updates.Add(ItemsToUpdate.UserKeys);
 
-                        if (eventSource.Type == EventSourceType.FaderStartsOpen || eventSource.Type == EventSourceType.FaderStartsClose)
+                        if (eventSource.Type == EventSourceType.FaderOpen || eventSource.Type == EventSourceType.FaderClose)
                             updates.Add(ItemsToUpdate.FaderStarts);
 
-                        if (eventSource.Type == EventSourceType.PathControl)
+                        if (eventSource.Type == EventSourceType.PathControls)
                             updates.Add(ItemsToUpdate.PathControls);
 
                         RequestUpdateDisplay(updates.ToArray());
@@ -1013,7 +1015,7 @@ namespace PRIRORA.EventManagement
                 Event evt = FindEventByUniqueId(uniqueId);
                 if (evt != null)
                 {
-                    newEventDestination = evt.CreateEventDestination(null);
+                    newEventDestination = evt.AddEventDestination(null);
                     if (uniqueId == SelectedEvent.UniqueId)
                         SelectedEventDestinationIndex = evt.EventDestinationCount() - 1;
 
@@ -1063,10 +1065,10 @@ namespace PRIRORA.EventManagement
                                 updates.Add(ItemsToUpdate.SelectedEventDestination);
                         }
 
-                        if (origType == EventDestinationType.Cue || destType == EventDestinationType.Cue)
+                        if (origType == EventDestinationType.AutomationInput || destType == EventDestinationType.AutomationInput)
                             updates.Add(ItemsToUpdate.CueInputActions);
 
-                        if (origType == EventDestinationType.AudioFollowVideo || destType == EventDestinationType.AudioFollowVideo)
+                        if (origType == EventDestinationType.Afv || destType == EventDestinationType.Afv)
                             updates.Add(ItemsToUpdate.AudioFollowVideos);
 
                         RequestUpdateDisplay(updates.ToArray());
@@ -1096,7 +1098,7 @@ namespace PRIRORA.EventManagement
                     // RemoveEventSourceFromEvent.
                     EventDestinationType destType = matchIndex != null ? (EventDestinationType)evt.GetEventDestinationAtIndex((int)matchIndex).Type : EventDestinationType.None;
 
-                    evt.RemoveEventDestinationByUniqueId(destUniqueId);
+                    evt.RemoveEventDestination(destUniqueId);
                     int count = evt.EventDestinationCount();
                     // The same range fix as for sources. When the list becomes empty, -1 is stored
                     // and clamped to 0 on read.
@@ -1111,10 +1113,10 @@ namespace PRIRORA.EventManagement
                         updates.Add(ItemsToUpdate.SelectedEventDestination);
                     }
 
-                    if (destType == EventDestinationType.Cue)
+                    if (destType == EventDestinationType.AutomationInput)
                         updates.Add(ItemsToUpdate.CueInputActions);
 
-                    if (destType == EventDestinationType.AudioFollowVideo)
+                    if (destType == EventDestinationType.Afv)
                         updates.Add(ItemsToUpdate.AudioFollowVideos);
 
                     RequestUpdateDisplay(updates.ToArray());
@@ -1157,10 +1159,10 @@ namespace PRIRORA.EventManagement
                                 updates.Add(ItemsToUpdate.SelectedEvent);
                         }
 
-                        if (eventDestination.Type == EventDestinationType.Cue)
+                        if (eventDestination.Type == EventDestinationType.AutomationInput)
                             updates.Add(ItemsToUpdate.CueInputActions);
 
-                        if (eventDestination.Type == EventDestinationType.AudioFollowVideo)
+                        if (eventDestination.Type == EventDestinationType.Afv)
                             updates.Add(ItemsToUpdate.AudioFollowVideos);
 
                         RequestUpdateDisplay(updates.ToArray());
@@ -1244,9 +1246,9 @@ namespace PRIRORA.EventManagement
         private EventModulePathListAssignerFunction afvListAssignerFunction;
         private EventModulePathListAssignerFunction pathControlAssignerFunction;
 
-        private SelectedEventDisplayAssignerFunction selectedEventAssignerFunction;
-        private SelectedEventSourceDisplayAssignerFunction selectedEventSourceAssignerFunction;
-        private SelectedEventDestinationDisplayAssignerFunction selectedEventDestinationAssignerFunction;
+        private BookmarkConverterPluginEventArgs selectedEventAssignerFunction;
+        private ToolboxTypePluginEventArgs selectedEventSourceAssignerFunction;
+        private PcitureEventArgsPluginEventArgs selectedEventDestinationAssignerFunction;
 
         private void CreateAssignerFunctions()
         {
@@ -1282,9 +1284,9 @@ namespace PRIRORA.EventManagement
              */
             assignerFunctionsList.Add(eventListDisplayAssignerFunction = new EventListDisplayAssignerFunction("EventManagerList", AssignerRegularity.EventManager, 0, 0, this));
             assignerFunctionsList.Add(eventStateListDisplayAssignerFunction = new EventStateListDisplayAssignerFunction("EventManagerStateList", AssignerRegularity.EventManager, 0, 0, this));
-            assignerFunctionsList.Add(selectedEventAssignerFunction = new SelectedEventDisplayAssignerFunction("EventManagerSelected", AssignerRegularity.EventManager, 0, 0, this));
-            assignerFunctionsList.Add(selectedEventSourceAssignerFunction = new SelectedEventSourceDisplayAssignerFunction("EventManagerSelectedSource", AssignerRegularity.EventManager, 0, 0, this));
-            assignerFunctionsList.Add(selectedEventDestinationAssignerFunction = new SelectedEventDestinationDisplayAssignerFunction("EventManagerSelectedDestination", AssignerRegularity.EventManager, 0, 0, this));
+            assignerFunctionsList.Add(selectedEventAssignerFunction = new BookmarkConverterPluginEventArgs("EventManagerSelected", AssignerRegularity.EventManager, 0, 0, this));
+            assignerFunctionsList.Add(selectedEventSourceAssignerFunction = new ToolboxTypePluginEventArgs("EventManagerSelectedSource", AssignerRegularity.EventManager, 0, 0, this));
+            assignerFunctionsList.Add(selectedEventDestinationAssignerFunction = new PcitureEventArgsPluginEventArgs("EventManagerSelectedDestination", AssignerRegularity.EventManager, 0, 0, this));
             assignerFunctionsList.Add(cueInputActionsListAssignerFunction = new EventCueActionListAssignerFunction("EventManagerCueInputActions", AssignerRegularity.EventManager, 0, 0, this));
             assignerFunctionsList.Add(cueOutputActionsListAssignerFunction = new EventCueActionListAssignerFunction("EventManagerCueOutputActions", AssignerRegularity.EventManager, 0, 0, this));
             assignerFunctionsList.Add(userKeysListAssignerFunction = new UserKeysListDisplayAssignerFunction("EventManagerUserKeys", AssignerRegularity.EventManager, 0, 0, this));
@@ -1336,7 +1338,7 @@ namespace PRIRORA.EventManagement
         #region CreateEventTriggerAssignerFunction
         /// <summary>
         /// Returns one shared trigger function per source type and cue id. It is created on first
-        /// request and reused after that. Only UserKeys and PathControl sources get one. Other
+        /// request and reused after that. Only UserKey and PathControls sources get one. Other
         /// types return null, and callers must handle that. actionChannel applies only when the
         /// function is first created.
         /// </summary>
@@ -1345,10 +1347,10 @@ namespace PRIRORA.EventManagement
             string name = string.Empty;
             switch (eventSourceType)
             {
-                case EventSourceType.UserKeys:
+                case EventSourceType.UserKey:
                     name = "TriggerEvent";
                     break;
-                case EventSourceType.PathControl:
+                case EventSourceType.PathControls:
                     name = "TriggerPathControlEvent";
                     break;
                 default:
@@ -1529,19 +1531,19 @@ namespace PRIRORA.EventManagement
         }
 
         /// <summary>
-        /// Resets the controllers of every MIDI command source in every event. It returns early
+        /// Releases (sets off) every MIDI input source in every event. It returns early
         /// when none exist.
         /// </summary>
         private void MidiResetTriggered()
         {
-            Event[] midiResetEvents = FindEventsWithModulesOfType(EventSourceType.MidiCommand).ToArray();
+            Event[] midiResetEvents = FindEventsWithModulesOfType(EventSourceType.MidiInput).ToArray();
             if (!midiResetEvents.Any())
-                return; // no Events with MidiCommands sources.
+                return; // no Events with MIDI input sources.
 
-            foreach (EventSource eventSource in midiResetEvents.SelectMany(midiResetEvent => midiResetEvent.FindEventSourcesByType(EventSourceType.MidiCommand)))
+            foreach (EventSource eventSource in midiResetEvents.SelectMany(midiResetEvent => midiResetEvent.FindEventSourcesByType(EventSourceType.MidiInput)))
             {
-                if (eventSource.Host is MidiCommandEventSourceHost host)
-                    host.ResetMidiControllers();
+                if (eventSource.Host is RegistryInvokerPluginEventArgs host)
+                    host.ReleasePulse();
             }
         }
 
@@ -1651,14 +1653,14 @@ namespace PRIRORA.EventManagement
             var list = new List<EventCueActionValueEventArgs>();
             using (eventListLock.Read("UpdateCueInputActionsList"))
             {
-                foreach (Event evt in FindEventsWithModulesOfType(EventDestinationType.Cue))
+                foreach (Event evt in FindEventsWithModulesOfType(EventDestinationType.AutomationInput))
                 {
-                    foreach (EventDestination eventDest in evt.FindEventDestinationsByType(EventDestinationType.Cue))
+                    foreach (EventDestination eventDest in evt.FindEventDestinationsByType(EventDestinationType.AutomationInput))
                     {
                         if (eventDest != null)
                         {
                             if (eventDest.Host is CueEventDestinationHost evtDestHost)
-                                list.Add(new EventCueActionValueEventArgs(evt.UniqueId, eventDest.UniqueId, evtDestHost.ChosenCue, evtDestHost.ChosenAction));
+                                list.Add(new EventCueActionValueEventArgs(evt.UniqueId, eventDest.UniqueId, evtDestHost.UiCueUniqueId, evtDestHost.UiInputActionIndex));
                         }
                     }
                 }
@@ -1673,14 +1675,14 @@ namespace PRIRORA.EventManagement
             var list = new List<EventCueActionValueEventArgs>();
             using (eventListLock.Read("UpdateCueOutputActionsList"))
             {
-                foreach (Event evt in FindEventsWithModulesOfType(EventSourceType.Cue))
+                foreach (Event evt in FindEventsWithModulesOfType(EventSourceType.AutomationOutput))
                 {
-                    foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.Cue))
+                    foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.AutomationOutput))
                     {
                         if (eventSource != null)
                         {
-                            if (eventSource.Host is CueEventSourceHost evtSrcHost)
-                                list.Add(new EventCueActionValueEventArgs(evt.UniqueId, eventSource.UniqueId, evtSrcHost.ChosenCue, evtSrcHost.ChosenAction));
+                            if (eventSource.Host is CueOutputActionEventSourceHost evtSrcHost)
+                                list.Add(new EventCueActionValueEventArgs(evt.UniqueId, eventSource.UniqueId, evtSrcHost.CueUniqueId, evtSrcHost.OutputActionIndex));
                         }
                     }
                 }
@@ -1695,7 +1697,7 @@ namespace PRIRORA.EventManagement
             var list = new List<EventValueEventArgs>();
             using (eventListLock.Read("UpdateUserKeysList"))
             {
-                foreach (Event evt in FindEventsWithModulesOfType(EventSourceType.UserKeys))
+                foreach (Event evt in FindEventsWithModulesOfType(EventSourceType.UserKey))
                 {
                     list.Add(evt.CollateEventValueEventArgs());
                 }
@@ -1712,24 +1714,24 @@ namespace PRIRORA.EventManagement
 
             using (eventListLock.Read("UpdateFaderStartLists"))
             {
-                IEnumerable<Event> openEvents = FindEventsWithModulesOfType(EventSourceType.FaderStartsOpen);
-                IEnumerable<Event> closeEvents = FindEventsWithModulesOfType(EventSourceType.FaderStartsClose);
+                IEnumerable<Event> openEvents = FindEventsWithModulesOfType(EventSourceType.FaderOpen);
+                IEnumerable<Event> closeEvents = FindEventsWithModulesOfType(EventSourceType.FaderClose);
 
                 foreach (Event evt in openEvents)
                 {
-                    foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.FaderStartsOpen))
+                    foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.FaderOpen))
                     {
-                        if (eventSource.Host is ActionProviderEventSourceHost host)
-                            faderStartOpenlist.Add(new EventModulePathValueEventArgs(evt.UniqueId, eventSource.UniqueId, host.UserSuppliedRegularity, host.UserSuppliedRegular));
+                        if (eventSource.Host is FaderStartEventSourceHost host)
+                            faderStartOpenlist.Add(new EventModulePathValueEventArgs(evt.UniqueId, eventSource.UniqueId, host.Regularity, host.Regular));
                     }
                 }
 
                 foreach (Event evt in closeEvents)
                 {
-                    foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.FaderStartsClose))
+                    foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.FaderClose))
                     {
-                        if (eventSource.Host is ActionProviderEventSourceHost host)
-                            faderStartCloselist.Add(new EventModulePathValueEventArgs(evt.UniqueId, eventSource.UniqueId, host.UserSuppliedRegularity, host.UserSuppliedRegular));
+                        if (eventSource.Host is FaderStartEventSourceHost host)
+                            faderStartCloselist.Add(new EventModulePathValueEventArgs(evt.UniqueId, eventSource.UniqueId, host.Regularity, host.Regular));
                     }
                 }
             }
@@ -1745,12 +1747,12 @@ namespace PRIRORA.EventManagement
             var list = new List<EventModulePathValueEventArgs>();
             using (eventListLock.Read("UpdateAudioFollowVideoList"))
             {
-                foreach (Event evt in FindEventsWithModulesOfType(EventDestinationType.AudioFollowVideo))
+                foreach (Event evt in FindEventsWithModulesOfType(EventDestinationType.Afv))
                 {
-                    foreach (EventDestination eventDest in evt.FindEventDestinationsByType(EventDestinationType.AudioFollowVideo))
+                    foreach (EventDestination eventDest in evt.FindEventDestinationsByType(EventDestinationType.Afv))
                     {
-                        if (eventDest.Host is AudioFollowVideoEventDestinationHost host)
-                            list.Add(new EventModulePathValueEventArgs(evt.UniqueId, eventDest.UniqueId, host.UserSuppliedRegularity, host.UserSuppliedRegular));
+                        if (eventDest.Host is AfvEventDestinationHost host)
+                            list.Add(new EventModulePathValueEventArgs(evt.UniqueId, eventDest.UniqueId, host.UiRegularity, host.UiIndex));
                     }
                 }
             }
@@ -1764,9 +1766,9 @@ namespace PRIRORA.EventManagement
             var list = new List<EventModulePathValueEventArgs>();
             using (eventListLock.Read("UpdatePathEventList"))
             {
-                foreach (Event evt in FindEventsWithModulesOfType(EventSourceType.PathControl))
+                foreach (Event evt in FindEventsWithModulesOfType(EventSourceType.PathControls))
                 {
-                    foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.PathControl))
+                    foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.PathControls))
                     {
                         if (eventSource.Host is PathControlEventSourceHost host)
                         {
@@ -1905,19 +1907,19 @@ namespace PRIRORA.EventManagement
         private IEnumerable<ItemsToUpdate> ConfigureEventCueOutputAction(EventCueActionValueEventArgs args)
         {
             List<ItemsToUpdate> list = new List<ItemsToUpdate>();
-            foreach (Event evt in FindEventsWithModulesOfType(EventSourceType.Cue))
+            foreach (Event evt in FindEventsWithModulesOfType(EventSourceType.AutomationOutput))
             {
-                foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.Cue))
+                foreach (EventSource eventSource in evt.FindEventSourcesByType(EventSourceType.AutomationOutput))
                 {
-                    if (!(eventSource?.Host is CueEventSourceHost evtSrcHost))
+                    if (!(eventSource?.Host is CueOutputActionEventSourceHost evtSrcHost))
                     {
                         continue;
                     }
 
                     if (evt.UniqueId == args.EventUniqueId && eventSource.UniqueId == args.EventModuleUniqueId)
-                        evtSrcHost.SelectAction(args.CueUniqueId, args.ActionIndex);
-                    else if (evtSrcHost.ChosenCue == args.CueUniqueId && evtSrcHost.ChosenAction == args.ActionIndex)
-                        evtSrcHost.SelectAction(0, 0);
+                        evtSrcHost.SetCueOutputAction(args.CueUniqueId, args.ActionIndex);
+                    else if (evtSrcHost.CueUniqueId == args.CueUniqueId && evtSrcHost.OutputActionIndex == args.ActionIndex)
+                        evtSrcHost.SetCueOutputAction(0, 0);
 
                     if (evt.UniqueId == SelectedEvent.UniqueId)
                     {
@@ -1939,9 +1941,9 @@ namespace PRIRORA.EventManagement
         private IEnumerable<ItemsToUpdate> ConfigureEventCueInputAction(EventCueActionValueEventArgs args)
         {
             List<ItemsToUpdate> list = new List<ItemsToUpdate>();
-            foreach (Event evt in FindEventsWithModulesOfType(EventDestinationType.Cue))
+            foreach (Event evt in FindEventsWithModulesOfType(EventDestinationType.AutomationInput))
             {
-                foreach (EventDestination eventDest in evt.FindEventDestinationsByType(EventDestinationType.Cue))
+                foreach (EventDestination eventDest in evt.FindEventDestinationsByType(EventDestinationType.AutomationInput))
                 {
                     if (!(eventDest?.Host is CueEventDestinationHost evtDestHost))
                     {
@@ -1949,9 +1951,9 @@ namespace PRIRORA.EventManagement
                     }
 
                     if (evt.UniqueId == args.EventUniqueId && eventDest.UniqueId == args.EventModuleUniqueId)
-                        evtDestHost.SelectAction(args.CueUniqueId, args.ActionIndex);
-                    else if (evtDestHost.ChosenCue == args.CueUniqueId && evtDestHost.ChosenAction == args.ActionIndex)
-                        evtDestHost.SelectAction(0, 0);
+                        evtDestHost.SetDestination(args.CueUniqueId, args.ActionIndex);
+                    else if (evtDestHost.UiCueUniqueId == args.CueUniqueId && evtDestHost.UiInputActionIndex == args.ActionIndex)
+                        evtDestHost.SetDestination(0, 0);
 
                     if (evt.UniqueId == SelectedEvent.UniqueId)
                     {
@@ -1992,9 +1994,9 @@ namespace PRIRORA.EventManagement
 
             Event evt = FindEventByUniqueId(args.EventUniqueId);
             EventSource eventSource = evt?.FindEventSourceByUniqueId(args.ModuleUniqueId);
-            if (eventSource?.Host is ActionProviderEventSourceHost)
+            if (eventSource?.Host is FaderStartEventSourceHost)
             {
-                (eventSource.Host as ActionProviderEventSourceHost).SelectPath(args.PathRegularity, args.PathRegular);
+                (eventSource.Host as FaderStartEventSourceHost).SetConfiguration(args.PathRegularity, args.PathRegular);
 
                 if (args.EventUniqueId == SelectedEvent.UniqueId)
                 {
@@ -2043,9 +2045,9 @@ namespace PRIRORA.EventManagement
 
             Event evt = FindEventByUniqueId(args.EventUniqueId);
             EventDestination eventDest = evt?.FindEventDestinationByUniqueId(args.ModuleUniqueId);
-            if (eventDest?.Host is AudioFollowVideoEventDestinationHost)
+            if (eventDest?.Host is AfvEventDestinationHost)
             {
-                (eventDest.Host as AudioFollowVideoEventDestinationHost).SelectPath(args.PathRegularity, args.PathRegular);
+                (eventDest.Host as AfvEventDestinationHost).SetDestination(args.PathRegularity, args.PathRegular);
 
                 if (args.EventUniqueId == SelectedEvent.UniqueId)
                 {
@@ -2163,13 +2165,13 @@ namespace PRIRORA.EventManagement
                 if (eventDest != null && eventDest.UniqueId == SelectedEventDestination.UniqueId)
                     RequestUpdateDisplay(ItemsToUpdate.SelectedEventDestination);
 
-                if (evt.FindEventSourceByType(EventSourceType.FaderStartsOpen) != null || evt.FindEventSourceByType(EventSourceType.FaderStartsClose) != null)
+                if (evt.FindEventSourceByType(EventSourceType.FaderOpen) != null || evt.FindEventSourceByType(EventSourceType.FaderClose) != null)
                     RequestUpdateDisplay(ItemsToUpdate.FaderStarts);
 
-                if (evt.FindEventDestinationByType(EventDestinationType.AudioFollowVideo) != null)
+                if (evt.FindEventDestinationByType(EventDestinationType.Afv) != null)
                     RequestUpdateDisplay(ItemsToUpdate.AudioFollowVideos);
 
-                if (evt.FindEventSourceByType(EventSourceType.PathControl) != null)
+                if (evt.FindEventSourceByType(EventSourceType.PathControls) != null)
                     RequestUpdateDisplay(ItemsToUpdate.PathControls);
             }
 
@@ -2440,20 +2442,20 @@ namespace PRIRORA.EventManagement
             return retval;
         }
 
-        private MementoSerializationScheme GetSerializationScheme(int projectFileVersion) { return MementoSerializationScheme.DataContractBinaryLz4Compressed; }
+        private MementoSerializationScheme GetSerializationScheme(int projectFileVersion) { return MementoSerializationScheme.ProtoBuf; }
 
         /**
          * Event emitted by Command Mode Change, used to decide when we can safely start issuing display updates.
          */
         private void OnCommandModeChanged(Object sender, CommandModeChangedEventArgs e)
         {
-            // Entering PRIMARY mode stops module updates from being sent. Returning from PRIMARY
-            // to NONE releases them and flushes the outstanding updates.
-            if (e.NewMode == CommandMode.PRIMARY)
+            // Entering Load mode stops module updates from being sent. Returning from Load
+            // to Reset releases them and flushes the outstanding updates.
+            if (e.NewMode == CommandMode.Load)
             {
                 commandModeInhibitCount++;
             }
-            else if (e.OldMode == CommandMode.PRIMARY && e.NewMode == CommandMode.NONE)
+            else if (e.OldMode == CommandMode.Load && e.NewMode == CommandMode.Reset)
             {
                 commandModeInhibitCount--;
                 if (AllowEventModuleUpdates)

@@ -70,9 +70,9 @@ namespace PRIRORA.EventManagement
                 // refresh the display. Once the field is null, no later value is ever accepted.
                 if (m_currentStatus != null && !m_currentStatus.Equals(value))
                 {
-                    // ExitProject runs before the swap and AddImage(false) after notification;
+                    // IncrementInhibitFlag runs before the swap and DecrementInhibitFlag(false) after notification;
                     // this order brackets the whole change.
-                    Singleton<EventManager>.Instance.ExitProject();
+                    Singleton<EventManager>.Instance.IncrementInhibitFlag();
 
                     using (m_currentStatusLock.Write("CurrentStatus"))
                     {
@@ -85,7 +85,7 @@ namespace PRIRORA.EventManagement
                     OnStatusChanged(value);
                     RequestStateDisplay();
 
-                    Singleton<EventManager>.Instance.AddImage(false);
+                    Singleton<EventManager>.Instance.DecrementInhibitFlag(false);
                 }
             }
         }

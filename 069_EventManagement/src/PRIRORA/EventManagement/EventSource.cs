@@ -29,7 +29,7 @@ namespace PRIRORA.EventManagement
         {
             // The indicator function is resolved from the same routing pair the host uses, so LED
             // output follows this source's routing.
-            this.ledFunction = Singleton<EventManager>.Instance.ResolveActivator(eventRoutingId, sourceRoutingId);
+            this.ledFunction = Singleton<EventManager>.Instance.CreateEventSourceStateAssignerFunction(eventRoutingId, sourceRoutingId);
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace PRIRORA.EventManagement
         public EventSource(int eventRoutingId, EventSourceMemento memento, Event owner)
             : base(memento.UniqueId, eventRoutingId, memento.RoutingId, memento.IsEnabled)
         {
-            this.ledFunction = Singleton<EventManager>.Instance.ResolveActivator(eventRoutingId, memento.RoutingId);
+            this.ledFunction = Singleton<EventManager>.Instance.CreateEventSourceStateAssignerFunction(eventRoutingId, memento.RoutingId);
             // Setting Type builds the host before the memento's host settings are applied to it.
             Type = memento.Type;
             // Types with no host, such as any unlisted type, leave Host null and the stored host
@@ -101,9 +101,9 @@ namespace PRIRORA.EventManagement
         /// <param name="args">the event arguments</param>
         protected virtual void OnStatusChanged(object sender, EventArgs args)
         {
-            // The LED shows Pass only while a host exists and reports a true status; no host or a
+            // The LED shows On only while a host exists and reports a true status; no host or a
             // false status shows Off.
-            this.ledFunction.SendLedStatusToDisplays((Host != null && Host.CurrentStatusBool) ? LedStatus.Pass : LedStatus.Off);
+            this.ledFunction.SendLedStatusToDisplays((Host != null && Host.CurrentStatusBool) ? LedStatus.On : LedStatus.Off);
             statusChanged?.Invoke(this, args);
         }
 
@@ -152,9 +152,9 @@ namespace PRIRORA.EventManagement
                 // hosts, reports false.
                 switch (Type)
                 {
-                    case EventSourceType.TollboxSource:
-                    case EventSourceType.RegistrySource:
-                    case EventSourceType.PictureSource:
+                    case EventSourceType.GpInput:
+                    case EventSourceType.MidiInput:
+                    case EventSourceType.ConsoleFunction:
                         return true;
                     default:
                         return false;
@@ -180,34 +180,34 @@ namespace PRIRORA.EventManagement
 
             switch (Type)
             {
-                case EventSourceType.TollboxSource:
+                case EventSourceType.GpInput:
                     // Each type maps to one host class; the two play-control types share a class
                     // and differ only in the fader start action.
                     Host = new global::EventManagement.GroupConverterPluginEventArgs(this.EventRoutingId, this.RoutingId, TraceSource);
                     break;
-                case EventSourceType.RegistrySource:
+                case EventSourceType.MidiInput:
                     Host = new global::EventManagement.RegistryInvokerPluginEventArgs(this.EventRoutingId, this.RoutingId, TraceSource);
                     break;
-                case EventSourceType.PictureReferenceSource:
-                    Host = new global::EventManagement.ResourceContextPluginEventArgs(this.EventRoutingId, this.RoutingId, TraceSource);
+                case EventSourceType.AutomationOutput:
+                    Host = new global::EventManagement.CueOutputActionEventSourceHost(this.EventRoutingId, this.RoutingId, TraceSource);
                     break;
-                case EventSourceType.PictureSource:
-                    Host = new global::EventManagement.StubAttributePluginEventArgs(this.EventRoutingId, this.RoutingId, TraceSource);
+                case EventSourceType.ConsoleFunction:
+                    Host = new global::EventManagement.FunctionEventSourceHost(this.EventRoutingId, this.RoutingId, TraceSource);
                     break;
-                case EventSourceType.PlaybackTriggerSource:
+                case EventSourceType.UserKey:
                     Host = new global::EventManagement.ImageTreePluginEventArgs(this.EventRoutingId, this.RoutingId, TraceSource);
                     break;
-                case EventSourceType.PlayControlSource:
-                    Host = new global::EventManagement.ActionAttributePluginEventArgs(this.EventRoutingId, this.RoutingId, TraceSource, FaderStartAction.Play);
+                case EventSourceType.FaderOpen:
+                    Host = new global::EventManagement.FaderStartEventSourceHost(this.EventRoutingId, this.RoutingId, TraceSource, FaderStartAction.Play);
                     break;
-                case EventSourceType.PlayControlLiveSource:
-                    Host = new global::EventManagement.ActionAttributePluginEventArgs(this.EventRoutingId, this.RoutingId, TraceSource, FaderStartAction.PlayLive);
+                case EventSourceType.FaderClose:
+                    Host = new global::EventManagement.FaderStartEventSourceHost(this.EventRoutingId, this.RoutingId, TraceSource, FaderStartAction.PlayLive);
                     break;
-                case EventSourceType.PathControlSource:
+                case EventSourceType.PathControls:
                     Host = new PathControlEventSourceHost(this.EventRoutingId, this.RoutingId, TraceSource);
                     break;
-                case EventSourceType.ProjectSource:
-                    Host = new global::EventManagement.ProjectScopePluginEventArgs(this.EventRoutingId, this.RoutingId, TraceSource);
+                case EventSourceType.FaderFunction:
+                    Host = new global::EventManagement.FaderEventSourceHost(this.EventRoutingId, this.RoutingId, TraceSource);
                     break;
                 default:
                     // Unlisted types get no host, and the Host setter still prepares the old host
@@ -304,16 +304,16 @@ namespace PRIRORA.EventManagement
         /// Create the event args that represent this event source configuration
         /// </summary>
         /// <returns>the event source event args</returns>
-        public EventSourceValueEventArgs CollateEventSourceValueEventArgs(ModuleCreationType creationType = ModuleCreationType.APPEND_CUE)
+        public EventSourceValueEventArgs CollateEventSourceValueEventArgs(ModuleCreationType creationType = ModuleCreationType.Unknown)
         {
             EventModuleHost host = Host;
             EventModuleSettingsValueEventArgs settings = null;
 
             if (host != null)
             {
-                // APPEND_CUE is the default and leaves the host's creation type as it was; any
+                // Unknown is the default and leaves the host's creation type as it was; any
                 // other value is written to the host before collating.
-                if (creationType != ModuleCreationType.APPEND_CUE)
+                if (creationType != ModuleCreationType.Unknown)
                 {
                     host.CreationType = creationType;
                 }

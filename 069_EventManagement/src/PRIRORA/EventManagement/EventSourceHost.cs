@@ -26,12 +26,12 @@ namespace PRIRORA.EventManagement
         [ProtoBuf.ProtoContract]
         [ProtoBuf.ProtoInclude(100, typeof(global::EventManagement.CueOutputActionEventSourceHost.CueOutputActionEventSourceHostMemento))]
         [ProtoBuf.ProtoInclude(101, typeof(global::EventManagement.FunctionEventSourceHost.FunctionEventSourceHostMemento))]
-        [ProtoBuf.ProtoInclude(102, typeof(global::EventManagement.GroupConverterPluginEventArgs.DirectorySetPluginEventArgs))]
-        [ProtoBuf.ProtoInclude(103, typeof(global::EventManagement.RegistryInvokerPluginEventArgs.BookmarkDictionaryPluginEventArgs))]
-        [ProtoBuf.ProtoInclude(104, typeof(global::EventManagement.ImageTreePluginEventArgs.BuilderEditorPluginEventArgs))]
-        [ProtoBuf.ProtoInclude(105, typeof(global::EventManagement.ActionAttributePluginEventArgs.StubDictionaryPluginEventArgs))]
+        [ProtoBuf.ProtoInclude(102, typeof(global::EventManagement.GroupConverterPluginEventArgs.GpiInputEventMemento))]
+        [ProtoBuf.ProtoInclude(103, typeof(global::EventManagement.RegistryInvokerPluginEventArgs.MidiInputEventMemento))]
+        [ProtoBuf.ProtoInclude(104, typeof(global::EventManagement.ImageTreePluginEventArgs.UserKeyEventMemento))]
+        [ProtoBuf.ProtoInclude(105, typeof(global::EventManagement.FaderStartEventSourceHost.FaderStartEventSourceHostMemento))]
         [ProtoBuf.ProtoInclude(106, typeof(Hosts.SourceHosts.PathControlEventSourceHost.PathControlEventSourceHostMemento))]
-        [ProtoBuf.ProtoInclude(107, typeof(global::EventManagement.ProjectScopePluginEventArgs.BuilderTokenPluginEventArgs))]
+        [ProtoBuf.ProtoInclude(107, typeof(global::EventManagement.FaderEventSourceHost.FaderEventSourceHostMemento))]
         public abstract class EventSourceHostMemento : EventModuleHostMemento
         {
             /// <summary>
@@ -389,13 +389,13 @@ namespace PRIRORA.EventManagement
                     // arrive.
                     if (m_autoResetEvent.WaitOne(kStatusChangedWaitMs))
                     {
-                        EventManager.Instance.ExitProject();
+                        EventManager.Instance.IncrementInhibitFlag();
                         base.OnStatusChanged(CurrentStatus);
                         // A pulse is delivered once and then reset to False, so it reads as a
                         // momentary event and not a held state.
                         if (CurrentStatus is EventStatusPulseValueEventArgs)
                             SetCurrentStatus(BoolValueEventArgs.False);
-                        EventManager.Instance.AddImage(false);
+                        EventManager.Instance.DecrementInhibitFlag(false);
                         // While throttled, each delivery is followed by a 250 ms pause, capping
                         // delivery at about four per second.
                         if (m_bThrottling)

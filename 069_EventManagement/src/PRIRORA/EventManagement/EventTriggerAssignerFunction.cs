@@ -7,7 +7,7 @@ namespace PRIRORA.EventManagement
     public class EventTriggerAssignerFunction : AssignerFunction
     {
         public EventTriggerAssignerFunction(string name, AssignerRegularity regularity, int regular, int index)
-            : base(name, regularity, regular, index, DisplayAs.LED, LedValueEventArgs.Off, InputValidity.Hidden, OutputValidity.Hidden, DisplayUnits.Generic, LedColourType.None, true)
+            : base(name, regularity, regular, index, DisplayAs.LED, LedValueEventArgs.Off, InputValidity.Invalid, OutputValidity.Invalid, DisplayUnits.Generic, LedColourType.None, true)
         {
             ResetLegends();
         }

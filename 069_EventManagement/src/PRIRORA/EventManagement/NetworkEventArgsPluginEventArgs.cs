@@ -1,6 +1,7 @@
 using System;
 using PRIRORA.CmdInterp;
 using PRIRORA.UtilsLib;
+using EventManagement;
 
 namespace PRIRORA.EventManagement
 {
@@ -21,7 +22,7 @@ namespace PRIRORA.EventManagement
         protected override void SaveConfig(UserArgumentValues argCollection)
         {
             // The result is dereferenced directly, so a null return would throw here.
-            var eventSource = Singleton<EventManager>.Instance.ListDialog(currentId);
+            var eventSource = Singleton<EventManager>.Instance.CreateEventSourceInEvent(m_eventRoutingId);
             Console.WriteLine($"Event Source {eventSource.UniqueId} created.");
         }
     }

@@ -24,7 +24,7 @@ namespace PRIRORA.EventManagement
         private static void CreateEvent(UserArgumentValues args)
         {
             // The returned value is shown to the operator as the new event's number.
-            var projectIndex = Singleton<EventManager>.Instance.ProcessDisk();
+            var projectIndex = Singleton<EventManager>.Instance.CreateEvent();
             Console.WriteLine($"Event {projectIndex} created.");
         }
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using PRIRORA.CmdInterp;
 using PRIRORA.NetworkTypes.Events;
 using PRIRORA.UtilsLib;
+using EventManagement;
 
 namespace PRIRORA.EventManagement
 {
@@ -21,6 +22,6 @@ namespace PRIRORA.EventManagement
         /// Null when no event has that unique id. Otherwise the list is the event's copy of its
         /// sources, not the live collection.
         /// </summary>
-        protected override List<EventSource> DeployFunction => Singleton<EventManager>.Instance.FindEventByUniqueId(currentTree)?.GetEventSourcesCopy();
+        protected override List<EventSource> CollectionToUse => Singleton<EventManager>.Instance.FindEventByUniqueId(m_eventRoutingId)?.GetEventSourcesCopy();
     }
 }

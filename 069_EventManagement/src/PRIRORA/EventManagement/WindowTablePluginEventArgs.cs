@@ -1,6 +1,7 @@
 using System;
 using PRIRORA.CmdInterp;
 using PRIRORA.UtilsLib;
+using EventManagement;
 
 namespace PRIRORA.EventManagement
 {
@@ -21,9 +22,9 @@ namespace PRIRORA.EventManagement
         {
             // The confirmation is printed after this call, so it only appears if the call does not
             // throw.
-            Singleton<EventManager>.Instance.ClearGroup(currentId);
+            Singleton<EventManager>.Instance.SelectEvent(m_eventRoutingId);
 
-            Console.WriteLine($"Event {currentId} selected.");
+            Console.WriteLine($"Event {m_eventRoutingId} selected.");
         }
     }
 }

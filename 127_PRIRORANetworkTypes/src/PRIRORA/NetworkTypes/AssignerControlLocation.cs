@@ -68,5 +68,7 @@ namespace PRIRORA.NetworkTypes
         OnAssignerHardware = 6501,
         Plugin = 6502,
         Screen = 6503,
+        // A path control that a path control event source (069) is assigned to. Numbered clear of the values above.
+        NonFramePathControl = 6900,
     }
 }

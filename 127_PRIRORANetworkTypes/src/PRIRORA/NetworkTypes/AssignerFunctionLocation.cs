@@ -211,5 +211,12 @@ namespace PRIRORA.NetworkTypes
         // console's query mode and soft key functions. Numbered clear of the values above.
         SwitchFollowing = 8100,
         Broadcast = 8101,
+        // Where the event manager's hosts (069) find the functions they drive or watch: a fader source's gain and
+        // mute (Both), an AFV destination's AFV function (Destination), a fader destination's fader (Fader) and
+        // a path control source's event function (Toolbar). Numbered clear of the values above.
+        Both = 8200,
+        Destination = 8201,
+        Fader = 8202,
+        Toolbar = 8203,
 }
 }

@@ -341,5 +341,13 @@ namespace PRIRORA.NetworkTypes
         // as a plain integer.
         ASCII = Text,
         ViaRegularity = SimpleInt,
+        // The event manager's functions (069): the selected event, its selected source and destination, the cue
+        // action lists and the event module path lists (fader starts, AFVs, path controls, event states).
+        // Numbered clear of the values above.
+        EventDisplay = 6900,
+        EventSourceToolbox = 6901,
+        EventDestinationPictureList = 6902,
+        EventCueActionListArray = 6903,
+        EventModulePathList = 6904,
 }
 }

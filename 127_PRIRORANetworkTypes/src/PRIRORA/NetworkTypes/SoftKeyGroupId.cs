@@ -17,6 +17,12 @@ namespace PRIRORA.NetworkTypes
         Ts300UserAGroupId,
         Ts300UserBGroupId,
         Ts300UserCGroupId,
+        // The KVM and mouse control key groups, for which 150's soft key function menu (SelectFunctionView) disables
+        // its KVM functions.
+        KVMControlKeys = 100,
+        EthernetOrKVMMouseControlKeys = 101,
+        MouseControlKeys = 102,
+        MouseSpeedControlKeys = 103,
         Tile = MuteGroupId,
         Menu = MenuKeypadGroupId,
     }

@@ -94,5 +94,14 @@ namespace PRIRORA.NetworkTypes
         SwitchRadiated = TOGGLE_FUNCTION_TOGGLE + 1,
         // A press and its release as one event (067's dynamic EQ gain selection).
         PressAndRelease = 44,
+        // Named by the event manager's sources (069): a fader mute's second push (counts as muted), a user key's
+        // switch in limbo and released in limbo, and a path control's all off, double tap and subsequent count.
+        // Numbered clear of the values above.
+        DPush = 6900,
+        Limbo = 6901,
+        ReleasedInLimbo = 6902,
+        AllOff = 6903,
+        DoubleTap = 6904,
+        SubsequentCount = 6905,
     }
 }

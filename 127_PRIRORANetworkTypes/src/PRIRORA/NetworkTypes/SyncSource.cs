@@ -30,5 +30,9 @@ namespace PRIRORA.NetworkTypes
         MadiOverBlacklight,
         StreamingRemote,
         Unknown,
+        // 150's system clock page (SystemClockGroupBoxView): its source buttons besides Ocp and Video.
+        Previous = 100,
+        Generator = 101,
+        InterfaceSlO = 102,
     }
 }

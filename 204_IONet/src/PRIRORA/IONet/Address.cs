@@ -202,6 +202,15 @@ namespace PRIRORA.IONet
         {
         }
 
+        /// <summary>
+        /// The address of a slot of a sub host of a host (the event manager, 069, finds an event's
+        /// slot so: the event sub host, the event's routing id).
+        /// </summary>
+        public Address(HostID hostId, ushort subHost, ushort slot)
+            : this(hostId, new[] { new Step(subHost, IoStyle.System), new Step(slot, IoStyle.System) })
+        {
+        }
+
         /// <summary>The number of the host the address is on (133's Dante source translator, 143's query services).</summary>
         public ushort Host => HostID.Value;
 

@@ -24,6 +24,15 @@ namespace PRIRORA.WpfCustomControls
             return FindScrollViewer(this);
         }
 
+        /// <summary>
+        /// The list's items are shown in <see cref="CapturingListBoxItem"/>s, which tell their owner of a press on an
+        /// item already selected.
+        /// </summary>
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new CapturingListBoxItem();
+        }
+
         private static ScrollViewer FindScrollViewer(DependencyObject parent)
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)

@@ -1,6 +1,5 @@
 using System;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Routing;
 
 namespace PRIRORA.EventManagement.Functions
 {

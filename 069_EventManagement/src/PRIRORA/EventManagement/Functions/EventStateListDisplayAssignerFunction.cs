@@ -1,5 +1,4 @@
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Routing;
 
 namespace PRIRORA.EventManagement.Functions
 {

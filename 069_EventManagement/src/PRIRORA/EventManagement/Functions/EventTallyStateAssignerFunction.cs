@@ -1,6 +1,5 @@
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Routing;
 
 namespace PRIRORA.EventManagement.Functions
 {

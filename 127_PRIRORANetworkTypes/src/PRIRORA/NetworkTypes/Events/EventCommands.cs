@@ -141,6 +141,19 @@ namespace PRIRORA.NetworkTypes.Events
         public TestEventSourceValueEventArgs(Int32 eventUniqueId, Int32 sourceUniqueId) : base(eventUniqueId, sourceUniqueId) { }
 
         public TestEventSourceValueEventArgs() { }
+
+        // The test's on or off state (the setup menu's test buttons, 150; the event manager, 069, tests the
+        // module with it).
+        [ProtoMember(1)]
+        [DataMember]
+        private bool m_on;
+
+        public TestEventSourceValueEventArgs(Int32 eventUniqueId, Int32 sourceUniqueId, bool on) : base(eventUniqueId, sourceUniqueId)
+        {
+            m_on = on;
+        }
+
+        public bool On { get { return m_on; } }
     }
 
     [ProtoContract]
@@ -169,5 +182,18 @@ namespace PRIRORA.NetworkTypes.Events
         public TestEventDestinationValueEventArgs(Int32 eventUniqueId, Int32 destinationUniqueId) : base(eventUniqueId, destinationUniqueId) { }
 
         public TestEventDestinationValueEventArgs() { }
+
+        // The test's on or off state (the setup menu's test buttons, 150; the event manager, 069, tests the
+        // module with it).
+        [ProtoMember(1)]
+        [DataMember]
+        private bool m_on;
+
+        public TestEventDestinationValueEventArgs(Int32 eventUniqueId, Int32 destinationUniqueId, bool on) : base(eventUniqueId, destinationUniqueId)
+        {
+            m_on = on;
+        }
+
+        public bool On { get { return m_on; } }
     }
 }

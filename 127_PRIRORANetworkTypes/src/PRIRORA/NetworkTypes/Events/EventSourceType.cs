@@ -14,5 +14,11 @@ namespace PRIRORA.NetworkTypes.Events
         UserKey,
         // A source with no type yet (196 EventSource).
         None,
+        // The sources the event manager (069) makes for the events that send their state to a manager, and the
+        // switch sources it marks when an event is duplicated; they have no host.
+        Emulated,
+        EmulatedSwitch,
+        EmulatedSwitchEventHub,
+        Switch,
     }
 }

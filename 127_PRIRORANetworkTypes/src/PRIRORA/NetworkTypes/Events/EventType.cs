@@ -7,5 +7,13 @@ namespace PRIRORA.NetworkTypes.Events
         AutomationOutput,
         ConsoleFunction,
         UserKey,
+        // The event manager's (069) event types: path control and fader start events, and the events that send
+        // their state to a manager or take it from one (their one source, or destination, is made for them).
+        PathControl,
+        FaderStarts,
+        ReceiveFromManager,
+        SendToManager,
+        SendToManagerEventHub,
+        ReceiveFromManagerEventHub,
     }
 }

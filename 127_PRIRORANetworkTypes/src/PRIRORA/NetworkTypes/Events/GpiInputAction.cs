@@ -5,5 +5,10 @@ namespace PRIRORA.NetworkTypes.Events
     {
         LatchOnHold,
         MomentaryOnHold,
+        // The GPI input source's other actions (069): each active edge toggles the status (On), the status
+        // follows the input (OnOff), and the action that old data (1.1 and before) holds for On (Off).
+        On,
+        Off,
+        OnOff,
     }
 }

@@ -6,5 +6,10 @@ namespace PRIRORA.NetworkTypes.Events
         Follow,
         Pulse,
         Toggle,
+        // The GPI output destination's other actions (069): no action (old data, 1.1 and before), and the output
+        // set on (latch) or off (unlatch) on the event's active edge.
+        None,
+        latch,
+        unlatch,
     }
 }

@@ -4,5 +4,11 @@ namespace PRIRORA.NetworkTypes.Events
     public enum UserKeyAction
     {
         // Members are added by the parts that name them.
+        // How a user key or path control source (069) follows its switch: each press toggles the status (Once);
+        // a short press toggles it and a held one acts while held (Continuous); a held press toggles it and a
+        // short one acts while held (EdgeIfHeld). Any other action follows the switch.
+        Once,
+        Continuous,
+        EdgeIfHeld,
     }
 }

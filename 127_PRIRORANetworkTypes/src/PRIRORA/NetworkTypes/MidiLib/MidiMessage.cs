@@ -20,6 +20,8 @@ namespace PRIRORA.NetworkTypes.MidiLib
             On = NoteOn,
             Off = NoteOff,
             Controller = ControlChange,
+        // A system reset (status byte 0xFF), which the event manager's MIDI input source (069) takes as releasing it.
+        SystemReset = 0xFF,
         }
 
         public MidiMessage() { }
@@ -169,6 +171,21 @@ namespace PRIRORA.NetworkTypes.MidiLib
         public byte GetControllerValue()
         {
             return Bytes[2];
+        }
+
+        /// <summary>
+        /// True for a control change to controller 120, All Sound Off (a MIDI panic message; the event
+        /// manager's MIDI input source, 069, releases on it).
+        /// </summary>
+        public bool IsControlChangeAllSoundOff()
+        {
+            return Valid && Bytes.Length >= 3 && GetCommand() == Command.ControlChange && GetControllerNumber() == 120;
+        }
+
+        /// <summary>True for a control change to controller 123, All Notes Off (a MIDI panic message, 069).</summary>
+        public bool IsControlChangeAllNotesOff()
+        {
+            return Valid && Bytes.Length >= 3 && GetCommand() == Command.ControlChange && GetControllerNumber() == 123;
         }
 
         /// <summary>True for a status byte (high bit set); data bytes are 0x00-0x7F.</summary>

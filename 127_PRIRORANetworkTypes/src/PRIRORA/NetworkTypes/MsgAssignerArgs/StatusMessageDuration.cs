@@ -28,5 +28,7 @@ namespace PRIRORA.NetworkTypes.MsgAssignerArgs
         // routes, and failed auto routes.
         Many = ThreePointFiveSeconds + 1,
         Moderate = Many + 1,
+        // The event manager's warnings on its commands (069: the event list full or empty).
+        Commands = Moderate + 1,
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 
 namespace PRIRORA.WpfCustomControls.PriroraDragDrop
@@ -13,5 +14,48 @@ namespace PRIRORA.WpfCustomControls.PriroraDragDrop
         /// </summary>
         public static readonly DependencyProperty IsDragOccurringProperty =
             DependencyProperty.RegisterAttached("IsDragOccurring", typeof(bool), typeof(PriroraDragDrop), new FrameworkPropertyMetadata(false));
+
+        /// <summary>
+        /// The drag drop group an element drags from or drops into (150's layer manager compares a tile's group with
+        /// the one it is dropped on); null when it is in none.
+        /// </summary>
+        public static readonly DependencyProperty DragDropGroupProperty =
+            DependencyProperty.RegisterAttached("DragDropGroup", typeof(DragDropGroup), typeof(PriroraDragDrop), new FrameworkPropertyMetadata(null));
+
+        public static DragDropGroup GetDragDropGroup(DependencyObject element)
+        {
+            return (DragDropGroup)element.GetValue(DragDropGroupProperty);
+        }
+
+        public static void SetDragDropGroup(DependencyObject element, DragDropGroup value)
+        {
+            element.SetValue(DragDropGroupProperty, value);
+        }
+
+        /// <summary>
+        /// The elements a drag from an element carries (several paths dragged at once in 150's layer manager).
+        /// </summary>
+        public static readonly DependencyProperty ElementsToDragListProperty =
+            DependencyProperty.RegisterAttached("ElementsToDragList", typeof(List<FrameworkElement>), typeof(PriroraDragDrop), new FrameworkPropertyMetadata(null));
+
+        /// <summary>
+        /// The elements set to be dragged from the element; when none are set, the element alone.
+        /// </summary>
+        public static List<FrameworkElement> GetElementsToDragList(DependencyObject element)
+        {
+            var elements = (List<FrameworkElement>)element.GetValue(ElementsToDragListProperty);
+            if (elements != null)
+            {
+                return elements;
+            }
+
+            var frameworkElement = element as FrameworkElement;
+            return frameworkElement != null ? new List<FrameworkElement> { frameworkElement } : new List<FrameworkElement>();
+        }
+
+        public static void SetElementsToDragList(DependencyObject element, List<FrameworkElement> value)
+        {
+            element.SetValue(ElementsToDragListProperty, value);
+        }
     }
 }

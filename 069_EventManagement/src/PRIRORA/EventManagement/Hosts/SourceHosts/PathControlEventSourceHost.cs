@@ -145,8 +145,8 @@ namespace PRIRORA.EventManagement.Hosts.SourceHosts
         /// <returns></returns>
         private bool FindPath(AssignerRegularity regularity, int regular, out IEventManagerAccessiblePath paths)
         {
-            // NoControl means no path is wanted, so it yields null without tracing an error.
-            if (regularity == AssignerRegularity.NoControl)
+            // Null means no path is wanted, so it yields null without tracing an error.
+            if (regularity == AssignerRegularity.Null)
             {
                 paths = null;
             }
@@ -185,7 +185,7 @@ namespace PRIRORA.EventManagement.Hosts.SourceHosts
             // trigger handler twice.
             if (m_eventFunction == null)
             {
-                m_eventFunction = Singleton<EventManager>.Instance.UpdateCondition(this.m_eventRoutingId, EventSourceType.TriggeredLevel, 0);
+                m_eventFunction = Singleton<EventManager>.Instance.CreateEventTriggerAssignerFunction(this.m_eventRoutingId, EventSourceType.PathControls, 0);
                 m_eventFunction.Triggered += OnFunctionTriggered;
             }
         }
@@ -232,7 +232,7 @@ namespace PRIRORA.EventManagement.Hosts.SourceHosts
                     if (!m_assignments.ContainsKey(assignment))
                     {
                         var control = new ControlId("PathEventFunctionControl", regularity, regular, routingId);
-                        Assigner.TheAssigner.AssignById(control, AssignerControlLocation.NonFramePathControl, m_eventFunction.Id, AssignerFunctionLocation.Toolbar);
+                        PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(control, AssignerControlLocation.NonFramePathControl, m_eventFunction.Id, AssignerFunctionLocation.Toolbar);
                         m_assignments[assignment] = control;
                     }
                     else
@@ -244,7 +244,7 @@ namespace PRIRORA.EventManagement.Hosts.SourceHosts
             else
             {
                 TraceEvent(
-                    regularity == AssignerRegularity.NoControl ? TraceEventType.Information : TraceEventType.Error, 0, string.Format(@"Not Attaching to event for '{0}' '{1}' Control Index '{2}' as Path not valid.", regularity, regular, routingId));
+                    regularity == AssignerRegularity.Null ? TraceEventType.Information : TraceEventType.Error, 0, string.Format(@"Not Attaching to event for '{0}' '{1}' Control Index '{2}' as Path not valid.", regularity, regular, routingId));
             }
         }
 
@@ -352,7 +352,7 @@ namespace PRIRORA.EventManagement.Hosts.SourceHosts
             {
                 // The control is reassigned to no function instead of being left pointing at this
                 // event's function.
-                Assigner.TheAssigner.AssignById(id, AssignerControlLocation.NonFramePathControl, Assigner.TheAssigner.NoFunction.Id, AssignerFunctionLocation.Toolbar);
+                PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(id, AssignerControlLocation.NonFramePathControl, PRIRORA.AssignerLib.Assigner.TheAssigner.NoFunction.Id, AssignerFunctionLocation.Toolbar);
                 m_assignments.Remove(control);
             }
             else
@@ -365,7 +365,7 @@ namespace PRIRORA.EventManagement.Hosts.SourceHosts
             if (m_eventFunction != null)
             {
                 m_eventFunction.SetOutputValidity(OutputValidity.Undefined);
-                m_eventFunction.SetInputValidity(InputValidity.Undefined);
+                m_eventFunction.SetInputValidity(InputValidity.Unknown);
                 m_eventFunction.ResetLegends();
             }
 
@@ -389,9 +389,9 @@ namespace PRIRORA.EventManagement.Hosts.SourceHosts
                     continue;
                 }
 
-                // A NoControl entry releases the first existing assignment, so choosing "no
+                // A Null entry releases the first existing assignment, so choosing "no
                 // control" clears a previous control.
-                if (path.Regularity == AssignerRegularity.NoControl && PathControlPathAssignments.Count > 0)
+                if (path.Regularity == AssignerRegularity.Null && PathControlPathAssignments.Count > 0)
                 {
                     Detach(PathControlPathAssignments[0]);
                 }
@@ -400,7 +400,7 @@ namespace PRIRORA.EventManagement.Hosts.SourceHosts
                     Detach(path);
                 }
 
-                // Configure with NoControl only traces and attaches nothing.
+                // Configure with Null only traces and attaches nothing.
                 Configure(owner, path.Regularity, path.Regular, path.PathControlIndex);
             }
         }
