@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using PRIRORA.NetworkTypes;
+using PRIRORA.TalbeVik;
 using PRIRORA.TempestUtils;
 
 namespace PRIRORA.UIFramework.Assigner

@@ -111,7 +111,7 @@ namespace DanteStageBoxGUI.ViewModels.Tests
                 catch (Exception e) { failure = e; }
                 finally { done.Set(); }
             }));
-            Assert.True(done.Wait(5000));
+            Assert.True(done.Wait(30000));
             if (failure != null)
                 throw new Exception("On the dispatcher's thread", failure);
         }

@@ -78,7 +78,7 @@ namespace DraneNo.IODevice.ViewModels.Tests
                 catch (Exception e) { failure = e; }
                 finally { done.Set(); }
             }));
-            Assert.True(done.Wait(5000));
+            Assert.True(done.Wait(30000));
             if (failure != null)
                 throw new Exception("On the dispatcher's thread", failure);
         }

@@ -138,10 +138,10 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
         private void AssignStripUiControl(ControlId id, string name)
         {
             const AssignerControlLocation location = AssignerControlLocation.FunctionPanel;
-            const AssignerFunctionLocation functionLocation = AssignerFunctionLocation.UI;
+            const AssignerFunctionLocation functionLocation = AssignerFunctionLocation.UserInterfaceLocation;
             const string prefix = "StripFP.";
 
-            Assigner.TheAssigner.AssignByName(id, location, prefix + name, AssignerRegularity.Stereo, node, functionLocation: functionLocation);
+            AssignerLib.Assigner.TheAssigner.AssignByName(id, location, prefix + name, AssignerRegularity.Stereo, node, 0, functionLocation: functionLocation);
         }
     }
 }

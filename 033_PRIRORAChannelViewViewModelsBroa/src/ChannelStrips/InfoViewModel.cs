@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.ViewModel.Channel;
+using PRIRORA.ViewModel.LayerManager;
 
 namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
 {

@@ -399,9 +399,9 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
     public override void Load()
     {
       base.Load();
-      // All assignments are built inside one scope marked as Added. Disposing the scope ends that
+      // All assignments are built inside one scope marked as Regularity0. Disposing the scope ends that
       // registration batch.
-      using (var scope = new AssignerScope {Regularity = NetworkTypes.AssignerRegularity.Added})
+      using (var scope = new AssignerScope {Regularity = NetworkTypes.AssignerRegularity.Regularity0})
       {
         // Each key is bound to the console control of that name. Renaming a string breaks the link
         // to the hardware without any compile error.

@@ -9,6 +9,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
 {
+    using ViewModel = PRIRORA.UIFramework.ViewModel;
     /// <summary>
     /// This is the monitor view model.
     /// </summary>

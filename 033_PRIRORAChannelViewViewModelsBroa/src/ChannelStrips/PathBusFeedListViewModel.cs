@@ -100,7 +100,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
         {
             Dictionary<IBuildsAssignerControl, string> assignerMap;
 
-            if (BusRegularity == AssignerRegularity.StudioMonitorRoutesListData)
+            if (BusRegularity == AssignerRegularity.StudioMonitorOutputs)
             {
                 assignerMap = new Dictionary<IBuildsAssignerControl, string>
                 {

@@ -59,7 +59,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
         /// Only LedSwitchAssignerControlViewModel children are hooked; any other child type added
         /// here never raises AnyButtonSelectionChange.
         /// </summary>
-        protected override void AddedChild(ViewModel child)
+        protected override void AddedChild(UIFramework.ViewModel child)
         {
             if (child is LedSwitchAssignerControlViewModel ledSwitch)
                 ledSwitch.BoolLedStateChanged += BroadcastAnyButtonSelectionChange;

@@ -25,11 +25,11 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
             // Each list is given its own routing regularity, which keeps master, stem, aux,
             // mix-minus and track bus feeds apart.
             AddChildren(
-                MasterRoutes = new PathBusFeedListViewModel(AssignerRegularity.RoutingMaster),
-                StemRoutes = new PathBusFeedListViewModel(AssignerRegularity.RoutingStereo),
-                AuxRoutes = new PathBusFeedListViewModel(AssignerRegularity.RoutingAux),
-                MixMinusRoutes = new PathBusFeedListViewModel(AssignerRegularity.RoutingMixMinus),
-                TrackBusRoutes = new PathBusFeedListViewModel(AssignerRegularity.RoutingTrackBus)
+                MasterRoutes = new PathBusFeedListViewModel(AssignerRegularity.NonDryMixMaster),
+                StemRoutes = new PathBusFeedListViewModel(AssignerRegularity.NonDryStem),
+                AuxRoutes = new PathBusFeedListViewModel(AssignerRegularity.NonDryAux),
+                MixMinusRoutes = new PathBusFeedListViewModel(AssignerRegularity.MixMinusOutput),
+                TrackBusRoutes = new PathBusFeedListViewModel(AssignerRegularity.TrackInputs)
             );
         }
         public LedSwitchAssignerControlViewModel Selected { get; private set; }

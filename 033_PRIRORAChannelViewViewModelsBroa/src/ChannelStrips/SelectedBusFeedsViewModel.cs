@@ -7,7 +7,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
   /// Holds whether a bus feed is selected and which feed list goes with it. Both values change only
   /// through the two public methods.
   /// </summary>
-  public class SelectedBusFeedsViewModel : ViewModel
+  public class SelectedBusFeedsViewModel : UIFramework.ViewModel
   {
     private bool selected;
 

@@ -68,14 +68,14 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
         this.busNavigation = new BusNavigationViewModel(
           new[]
           {
-            new BusPageSetViewModel(8, 8)
+            new BusPageSetViewModel(8, 8, false)
           },
           10000),
         this.pathListLinking = new PathListLinkingAndCopyingViewModel(),
         this.spill = new LedSwitchAssignerControlViewModel(),
         this.soloClear = new LedSwitchAssignerControlViewModel(),
         this.view = new LedSwitchAssignerControlViewModel(),
-        this.bankSelector = new BankSelectorViewModel(15, 5, 4),
+        this.bankSelector = new BankSelectorViewModel(15, 5, 4, 4),
         this.monitor = new MonitorViewModel(),
         this.DawControlViewModel = new DawControlViewModel(),
         this.dynamicAutomation = new DynamicAutomationPanelViewModel(),
@@ -184,9 +184,9 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
     public override void Load()
     {
       base.Load();
-      // Every control in this side bar is assigned column by column. The scope is disposed when
+      // Every control in this side bar is assigned under MasterFaderPath. The scope is disposed when
       // loading ends.
-      using(var assignerScope = new AssignerScope { Regularity = AssignerRegularity.Column })
+      using(var assignerScope = new AssignerScope { Regularity = AssignerRegularity.MasterFaderPath })
       {
         // The summary meter is loaded under its own name prefix. It is then passed to
         // LoadAllScopedChildren along with the other children, which sees it as a plain child.

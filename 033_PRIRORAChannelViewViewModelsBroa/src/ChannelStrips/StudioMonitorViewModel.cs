@@ -134,7 +134,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
 
             using (var assignerScope = new AssignerScope
             {
-                Regularity = AssignerRegularity.StudioMonitorData,
+                Regularity = AssignerRegularity.MonitorControllerEvent,
                 Regular = Number
             })
             {

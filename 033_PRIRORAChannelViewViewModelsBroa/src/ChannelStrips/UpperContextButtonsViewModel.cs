@@ -42,23 +42,23 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
             // Only the five bus buttons raise BusButtonSelectionChange; the Faders button is left
             // out, so choosing faders raises no bus selection event.
             MasterButton.BoolLedStateChanged += OnBusButtonSelectionChange;
-            MastersIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.MasterRouteInRegulars, LedColourType.MasterRouter);
+            MastersIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.NonDryMixMaster, LedColourType.MasterRouter);
 
 			TrackButton = new LedSwitchAssignerControlViewModel();
             TrackButton.BoolLedStateChanged += OnBusButtonSelectionChange;
-            TracksIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.TrackRouteInRegulars, LedColourType.MasterRouter);
+            TracksIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.TrackInputs, LedColourType.MasterRouter);
 
 			StemButton = new LedSwitchAssignerControlViewModel();
             StemButton.BoolLedStateChanged += OnBusButtonSelectionChange;
-            StemsIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.StemRouteInRegulars, LedColourType.MasterRouter);
+            StemsIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.NonDryStem, LedColourType.MasterRouter);
 
 			MixMinusButton = new LedSwitchAssignerControlViewModel();
             MixMinusButton.BoolLedStateChanged += OnBusButtonSelectionChange;
-            MixMinusesIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.MixMinusRouteInRegulars, LedColourType.MasterRouter);
+            MixMinusesIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.MixMinusOutput, LedColourType.MasterRouter);
 
 			AuxButton = new LedSwitchAssignerControlViewModel();
             AuxButton.BoolLedStateChanged += OnBusButtonSelectionChange;
-            AuxesIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.AuxRouteInRegulars, LedColourType.MasterRouter);
+            AuxesIndicator = new BusRoutesIndicatorViewModel(AssignerRegularity.NonDryAux, LedColourType.MasterRouter);
 
             _fadersViewSelected = new LedSwitchAssignerControlViewModel();
             _masterViewSelected = new LedSwitchAssignerControlViewModel();

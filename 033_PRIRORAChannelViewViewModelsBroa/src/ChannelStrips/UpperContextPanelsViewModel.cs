@@ -14,7 +14,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips
 			// Each panel goes through AddChildren, so AddedChild sees it and can hook selection on
 			// the selectable ones. RoutesOverview is also a child because GetRoutesForPanel reads
 			// its routing lists.
-			AddChildren (new[] { MasterPanel = new MasterPanelViewModel(),
+			AddChildren (new UIFramework.ViewModel[] { MasterPanel = new MasterPanelViewModel(),
 								StemPanel = new StemPanelViewModel (),
 								AuxPanel = new AuxPanelViewModel(),
 								MixMinusPanel = new MixMinusPanelViewModel(),

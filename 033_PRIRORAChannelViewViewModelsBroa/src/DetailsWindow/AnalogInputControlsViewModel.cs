@@ -1,5 +1,4 @@
 using PRIRORA.NetworkTypes;
-using PRIRORA.UIConfig.Data;
 using PRIRORA.UIFramework.Assigner;
 using System.Collections.Generic;
 

@@ -14,7 +14,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
     {
         public AuxDetailsViewModel()
         {
-            AddChildren(new ViewModel[]
+            AddChildren(new UIFramework.ViewModel[]
             {
                 Select = new LedSwitchAssignerControlViewModel(),
                 RouteIn = new LedSwitchAssignerControlViewModel(),

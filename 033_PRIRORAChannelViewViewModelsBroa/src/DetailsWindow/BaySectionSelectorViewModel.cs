@@ -11,12 +11,12 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
   public class BaySectionSelectorViewModel : UIFramework.ViewModel, IMakesInitialAssignments
   {
     /// <summary>
-    /// Both control ids are Regularity3, while the details window uses Regularity2.
+    /// Both control ids are Spec, while the details window uses Regularity2.
     /// </summary>
     public static readonly ControlId SelectChannelViewSectionIntoBayCtrlId =
-      new ControlId("SelectChannelViewSectionIntoBay", AssignerRegularity.Regularity3);
+      new ControlId("SelectChannelViewSectionIntoBay", AssignerRegularity.Spec);
     public static readonly ControlId SelectEyeconixSectionIntoBayCtrlId =
-      new ControlId("SelectEyeconixSectionIntoBay", AssignerRegularity.Regularity3);
+      new ControlId("SelectEyeconixSectionIntoBay", AssignerRegularity.Spec);
     private readonly EventAssignerControl selectChannelViewSectionIntoBay = new EventAssignerControl(SelectChannelViewSectionIntoBayCtrlId);
     private readonly EventAssignerControl selectEyeconixSectionIntoBay = new EventAssignerControl(SelectEyeconixSectionIntoBayCtrlId);
 
@@ -41,10 +41,10 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
     public void MakeInitialAssignments()
     {
       // Select the Eyeconix section initially.
-      Assigner.TheAssigner.AssignById(SelectEyeconixSectionIntoBayCtrlId,
+      AssignerLib.Assigner.TheAssigner.AssignById(SelectEyeconixSectionIntoBayCtrlId,
                                       AssignerControlLocation.HardwareControl,
-                                      new FunctionId("Bay.SelectEyeconix", AssignerRegularity.Regularity3),
-                                      AssignerFunctionLocation.HardwareFunction);
+                                      new FunctionId("Bay.SelectEyeconix", AssignerRegularity.Spec),
+                                      AssignerFunctionLocation.Hardware);
     }
   }
 }

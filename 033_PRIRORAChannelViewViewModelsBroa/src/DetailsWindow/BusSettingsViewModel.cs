@@ -19,7 +19,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
         public BusSettingsViewModel(RouteFeedListViewModel feedPointsViewModel)
         {
             feedPoints = feedPointsViewModel;
-            AddChildren(new ViewModel[]
+            AddChildren(new UIFramework.ViewModel[]
             {
                 HasPerBusLevels = new LedAssignerControlViewModel(),
 

@@ -180,7 +180,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
       quickControlLabels = quickControlLabelsViewModel;
       AddChildren(presetsViewModel, selectedPath = new SelectedPathViewModel(),
         bayLock = new LedSwitchAssignerControlViewModel(), feedPoints = new RouteFeedListViewModel(),
-        pathRouting = new SingleSubjectRoutingViewModel(new ServiceClientContextProvider(GetType().ToString()), GroupingMode.Off),
+        pathRouting = new SingleSubjectRoutingViewModel(new ServiceClientContextProvider(GetType().ToString()), GroupingMode.None),
         pathAutoRouting = new PathAutoRouting { Context = { RoutingPoint = autoRoutingPoint } },
         currentParamDisplay = new ValueDisplayStringViewModel(),
         baySectionSelector = new BaySectionSelectorViewModel(),

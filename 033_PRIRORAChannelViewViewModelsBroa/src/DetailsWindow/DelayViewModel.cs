@@ -39,7 +39,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
             {
                 { "DelaySelected", delaySelected = new LedSwitchAssignerControlViewModel() }
             };
-            AddChildren(new ViewModel[]
+            AddChildren(new UIFramework.ViewModel[]
             {
                 allocateDsp = new LedSwitchAssignerControlViewModel(),
                 delayIn = new LedSwitchAssignerControlViewModel(),

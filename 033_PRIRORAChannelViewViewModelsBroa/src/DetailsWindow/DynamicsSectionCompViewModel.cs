@@ -84,7 +84,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
                 PeakMode = new LedSwitchAssignerControlViewModel(),
                 TransferFunction = new MmDynamicsSectionCompTransferFunctionViewModel {InCircuitSwitch = inCircuitSwitch},
                 AutoMakeUp = new LedSwitchAssignerControlViewModel(),
-                Timing = new CompGateTimingViewModel(DynTimePlotType.Comp) { InCircuitSwitch = inCircuitSwitch }
+                Timing = new CompGateTimingViewModel(DynTimePlotType.StartOpen) { InCircuitSwitch = inCircuitSwitch }
                 );
         }
 

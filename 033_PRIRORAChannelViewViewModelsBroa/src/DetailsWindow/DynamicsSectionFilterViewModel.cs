@@ -18,7 +18,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
             // NumBands bands; band 0 is the only band updated.
             GraphCalc = new MultiEQGraphCalc(MinPlotFreq, MaxPlotFreq, NumPlotPoints,
                 NumBands, true, false, 180.0);
-            AddChildren(new ViewModel[]
+            AddChildren(new UIFramework.ViewModel[]
             {
                 Graph = new EQGraphViewModel(),
 

@@ -114,7 +114,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
                   TransferFunction = new MmDynamicsSectionGateTransferFunctionViewModel()
                     { InCircuitSwitch = In },
                 ExpanderMode = new LedSwitchAssignerControlViewModel(),
-                Timing = new CompGateTimingViewModel(DynTimePlotType.Dynamics) 
+                Timing = new CompGateTimingViewModel(DynTimePlotType.StartClosed) 
                     { InCircuitSwitch = In }
             });
         }

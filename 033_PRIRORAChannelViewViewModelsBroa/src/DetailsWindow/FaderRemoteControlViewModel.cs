@@ -26,9 +26,9 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
             AudioFollowVideo
         }
 
-        public class Selector : ViewModel, ILoadsInAssignerScope
+        public class Selector : UIFramework.ViewModel, ILoadsInAssignerScope
         {
-            public class SelectableController : ViewModel
+            public class SelectableController : UIFramework.ViewModel
             {
                 private RemoteController controller;
 
@@ -378,10 +378,10 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
                 // one assigned to the other fader untouched.
                 case RemoteController.None:
                     if (PaFader.Value == faderType)
-                        PaFader.RequestSetValue(PathFaderType.NotSet);
+                        PaFader.RequestSetValue(PathFaderType.Off);
 
                     if (AfvFader.Value == faderType)
-                        AfvFader.RequestSetValue(PathFaderType.NotSet);
+                        AfvFader.RequestSetValue(PathFaderType.Off);
 
                     break;
 

@@ -85,11 +85,11 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
             }
 
             EventModulePathListDisplayViewModel eventModulePathListDisplayViewModel = null;
-            if (eventModule.SourceType == EventSourceType.FaderStartOpen)
+            if (eventModule.SourceType == EventSourceType.FaderOpen)
             {
                 eventModulePathListDisplayViewModel = openPathListDisplayViewModel;
             }
-            else if (eventModule.SourceType == EventSourceType.FaderStartClose)
+            else if (eventModule.SourceType == EventSourceType.FaderClose)
             {
                 eventModulePathListDisplayViewModel = closePathListDisplayViewModel;
             }
@@ -121,7 +121,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
             SelectableFaderOpenEventModules.Clear();
             SelectableFaderCloseEventModules.Clear();
 
-            SelectableFaderOpenEventModules.Add(new EventAndSourceContainer(EventSourceType.FaderStartOpen));
+            SelectableFaderOpenEventModules.Add(new EventAndSourceContainer(EventSourceType.FaderOpen));
             if (openPathListDisplayViewModel.ModulePathListParams != null)
             {
                 foreach (EventModulePathValueEventArgs moduleIndexPathValue in openPathListDisplayViewModel.ModulePathListParams.ModulePathList)
@@ -135,7 +135,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
                 }
             }
 
-            SelectableFaderCloseEventModules.Add(new EventAndSourceContainer(EventSourceType.FaderStartClose));
+            SelectableFaderCloseEventModules.Add(new EventAndSourceContainer(EventSourceType.FaderClose));
             if (closePathListDisplayViewModel.ModulePathListParams != null)
             {
                 foreach (EventModulePathValueEventArgs moduleIndexPathValue in closePathListDisplayViewModel.ModulePathListParams.ModulePathList)

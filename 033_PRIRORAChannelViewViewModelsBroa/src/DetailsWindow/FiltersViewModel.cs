@@ -165,7 +165,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
         /// The collection is read-only so the band count stays fixed at NumBands after
         /// construction.
         /// </summary>
-        private ReadOnlyObservableCollection<EQBandViewModel> bands;
+        private ReadOnlyObservableCollection<EQBandVm> bands;
         #endregion Fields
 
         #region Construction
@@ -182,7 +182,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
             // Bands are numbered from 1 to NumBands (1 to 4), not from 0. The number is passed to
             // each band view-model as it is created.
             AddChildren(Bands = Enumerable.Range(1, NumBands).Select(
-                                                        x => new EQBandViewModel(x)).
+                                                        x => new EQBandVm(x)).
                                                         BuildReadOnlyObservableCollection());
         }
         #endregion Construction
@@ -199,7 +199,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
         /// <summary>
         /// Gets the EQs.
         /// </summary>
-        public ReadOnlyObservableCollection<EQBandViewModel> Bands
+        public ReadOnlyObservableCollection<EQBandVm> Bands
         {
             get { return bands; }
             private set
@@ -213,7 +213,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
         public void LoadInScope(AssignerScope assignerScope)
         {
             assignerScope.Extend("EQ").Load(Process);
-            // All bands load under a single "Band" scope, so each EQBandViewModel must tell itself
+            // All bands load under a single "Band" scope, so each EQBandVm must tell itself
             // apart from the others using its own number.
             assignerScope.Extend("Band").Load(Bands);
         }

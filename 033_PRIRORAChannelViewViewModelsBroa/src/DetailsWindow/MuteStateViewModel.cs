@@ -95,11 +95,11 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow {
         #endregion
 
         private void InputValidityChangedHandler(object sender, EventArgs e) {
-            InputValidBoolState = MuteNone.InputValid == InputValidity.IsValid;
+            InputValidBoolState = MuteNone.InputValid == InputValidity.Valid;
         }
 
         private void OutputValidityChangedHandler(object sender, EventArgs e) {
-            var newOutputValidState = MuteNone.OutputValid == OutputValidity.IsValid;
+            var newOutputValidState = MuteNone.OutputValid == OutputValidity.Valid;
             OutputValidBoolState = newOutputValidState;
             // The legend is hidden while output is invalid but kept in _longFunctionLegend, so it
             // reappears when validity returns without waiting for a new state change.

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Enums;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;

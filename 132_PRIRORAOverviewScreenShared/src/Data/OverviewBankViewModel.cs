@@ -43,7 +43,7 @@ namespace PRIRORA.OverviewScreen.Shared.Data {
       s_allOverviewBankViewModels.Add(this);
       // Design mode always gets 16 strips so the designer has something to draw. Setting Count
       // builds the strips at once.
-      Count = (ProcessUtil.IsInDesignMode) ? 16 : count;
+      Count = (UtilsLib.ProcessUtil.IsInDesignMode) ? 16 : count;
       Number = number;
     }
 

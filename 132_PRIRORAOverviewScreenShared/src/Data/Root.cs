@@ -179,8 +179,8 @@ namespace PRIRORA.OverviewScreen.Shared.Data
 			// to at most one.
 			var selectedRegularityItem = OutputRegularityButtonsConfiguration.SingleOrDefault(item => item.Value.IsSelected);
 			// When no filter is selected, this falls back to the configuration for
-			// AssignerRegularity.Output. That enum key is looked up through the literal 0.
-			var configurationString =  selectedRegularityItem.Value != null ? selectedRegularityItem.Value.ConfigurationCode : OutputRegularityButtonsConfiguration[0].ConfigurationCode;
+			// AssignerRegularity.Output.
+			var configurationString =  selectedRegularityItem.Value != null ? selectedRegularityItem.Value.ConfigurationCode : OutputRegularityButtonsConfiguration[AssignerRegularity.Output].ConfigurationCode;
 			int numInputRegulars = ((BaseOverviewLayer)LayerManager.Instance.GetLayer(configurationString)).GetNumberOfRegulars();
 			// The page count is rounded up and is at least 1. For example, 300 regulars at 256
 			// strips per page gives 2 pages, and 0 regulars still gives 1 page.
@@ -200,14 +200,14 @@ namespace PRIRORA.OverviewScreen.Shared.Data
 		}
 
 		public Root()
-			: base(ScreenViewMenuRootItem.OverviewScreen)
+			: base(ScreenViewMenuRootItem.Overview)
 		{
 			m_banksPerPage = StripsPerBank;
 			m_stripsPerPage = m_banksPerPage * StripsPerBank;
 			m_tilesPerPage = 4;
 
-			m_iconT1 = new RedundancyIconsViewModel(Redundancy.RedundancyRank.T1);
-			m_iconT2 = new RedundancyIconsViewModel(Redundancy.RedundancyRank.T2);
+			m_iconT1 = new RedundancyIconsViewModel(NetworkTypes.Redundancy.RedundancyRank.Main);
+			m_iconT2 = new RedundancyIconsViewModel(NetworkTypes.Redundancy.RedundancyRank.Backup);
 
 			AddChildren
 			(
@@ -488,7 +488,7 @@ namespace PRIRORA.OverviewScreen.Shared.Data
 		{
 			// The output layer is looked up by the All configuration code, and paths of each
 			// regularity decide whether that filter button is shown.
-			OutputLayer outputLayer = (OutputLayer)LayerManager.Instance.GetLayer(OutputRegularityButtonsConfiguration[0].ConfigurationCode);
+			OutputLayer outputLayer = (OutputLayer)LayerManager.Instance.GetLayer(OutputRegularityButtonsConfiguration[AssignerRegularity.Output].ConfigurationCode);
 
 			OutputRegularityButtonsConfiguration.Keys.ToList().ForEach(key =>
 			{
@@ -523,7 +523,7 @@ namespace PRIRORA.OverviewScreen.Shared.Data
 				return;
 			}
 
-			var swapConfigurationString = OutputRegularityButtonsConfiguration[0].ConfigurationCode;
+			var swapConfigurationString = OutputRegularityButtonsConfiguration[AssignerRegularity.Output].ConfigurationCode;
 
 			OutputRegularityButtonsConfiguration.Keys.ToList().ForEach(key => 
 			{
@@ -776,7 +776,7 @@ namespace PRIRORA.OverviewScreen.Shared.Data
 				//Metadata updates
 				m_layerMetadataControl = new AutoEventAssignerControl("LayerMetadata_HelperCtrl", AssignerRegularity.Helper, 0, 0);
 				m_layerMetadataControl.DisplayChanged += LayerMetadata_OnDisplayChanged;
-				Assigner.TheAssigner.AssignByName(m_layerMetadataControl, "LayerManager.Metadata", AssignerRegularity.Overview, 0, 0, AssignerFunctionLocation.ButtonBar);
+				AssignerLib.Assigner.TheAssigner.AssignByName(m_layerMetadataControl, "LayerManager.Metadata", AssignerRegularity.Overview, 0, 0, AssignerFunctionLocation.ButtonBar);
 			}
 
 			GroupManager.Instance.Assign(ApplicationViewControllerGroups.RootControlGroupId, ApplicationViewControllerGroups.RootFunctionGroupId);

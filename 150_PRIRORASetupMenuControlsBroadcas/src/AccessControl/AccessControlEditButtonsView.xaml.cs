@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using PRIRORA.AccessControl.ViewModel;
 using PRIRORA.NetworkTypes;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 using PRIRORA.StatusBarLib;
 using PRIRORA.VirtualKeyboard;
 using PRIRORA.WpfCustomControls;

@@ -78,7 +78,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.AccessControl
             var dataTableEvent = eventArgs.AccessControlDataTableEvent;
             switch (dataTableEvent)
             {
-                case AccessControlDataTableEventArgs.DataTableEvent.Reset:
+                case AccessControlDataTableEventArgs.DataTableEvent.Loaded:
                     RebuildDataGrid();
                     break;
                 case AccessControlDataTableEventArgs.DataTableEvent.ColumnAdded:

@@ -122,7 +122,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.ConsoleConfiguration
             }
 
             if (pathType.AvailableFeedPoints.Count <= 0
-             || this.ChosenFeedPoint != BusFeedPoint.Unknown)
+             || this.ChosenFeedPoint != BusFeedPoint.None)
             {
                 return;
             }

@@ -8,6 +8,7 @@ using PRIRORA.UtilsLib;
 using PRIRORA.VirtualKeyboard;
 using PRIRORA.ViewModel.ConsoleConfig;
 using PRIRORA.WpfCustomControls;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.ConsoleConfiguration
 {

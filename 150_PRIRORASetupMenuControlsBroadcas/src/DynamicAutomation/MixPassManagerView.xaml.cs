@@ -39,7 +39,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.DynamicAutomation
                 KeyboardWindow.ShowKeyboard(
                     this.rootManager,
                     currentText,
-                    KeyboardWindow.VirtualKeyboardPositioningMode.AutoPosition,
+                    KeyboardWindow.VirtualKeyboardPositioningMode.AttachToControl,
                     title);
             }
         }
@@ -58,7 +58,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.DynamicAutomation
                 KeyboardWindow.ShowKeyboard(
                     this.versionCache,
                     currentText,
-                    KeyboardWindow.VirtualKeyboardPositioningMode.AutoPosition,
+                    KeyboardWindow.VirtualKeyboardPositioningMode.AttachToControl,
                     title);
             }
         }

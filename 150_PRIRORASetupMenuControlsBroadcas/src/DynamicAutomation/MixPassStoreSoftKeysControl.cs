@@ -76,7 +76,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.DynamicAutomation
 
             string name = mixData.StoreMixAsKeyboardTitle;
             // Starts from empty text, with the keyboard placed relative to the entry box.
-            KeyboardWindow.ShowKeyboard(EntryAlphaNumericSoftKeys, "", KeyboardWindow.VirtualKeyboardPositioningMode.Relative, name);
+            KeyboardWindow.ShowKeyboard(EntryAlphaNumericSoftKeys, "", KeyboardWindow.VirtualKeyboardPositioningMode.AttachToControl, name);
         }
     }
 }

@@ -137,35 +137,35 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.EventManagement
         /// </summary>
         private readonly Dictionary<EventSourceType, string> SourceTypeNameMap = new Dictionary<EventSourceType, string>()
                                                                             {
-                                                                                {EventSourceType.Auto, "Auto"},
-                                                                                {EventSourceType.Gpio, "GPIO"},
-                                                                                {EventSourceType.Midi, "Midi"},
+                                                                                {EventSourceType.AutomationOutput, "Auto"},
+                                                                                {EventSourceType.GpInput, "GPIO"},
+                                                                                {EventSourceType.MidiInput, "Midi"},
                                                                                 {EventSourceType.ConsoleFunction, "Function"},
                                                                                 {EventSourceType.UserKey, "UserKey"},
                                                                                 {EventSourceType.FaderOpen, "FaderOpen"},
                                                                                 {EventSourceType.FaderClose, "FaderClose"},
-                                                                                {EventSourceType.PathControl, "PathControl"},
-                                                                                {EventSourceType.Fader, "Fader"}
+                                                                                {EventSourceType.PathControls, "PathControl"},
+                                                                                {EventSourceType.FaderFunction, "Fader"}
                                                                             };
 
         /// <summary>
-        /// Destination stems. FaderControl maps to the same "Fader" stem as the Fader source type,
+        /// Destination stems. FaderFunction maps to the same "Fader" stem as the FaderFunction source type,
         /// so the two share icon files.
         /// </summary>
         private readonly Dictionary<EventDestinationType, string> DestinationTypeNameMap = new Dictionary<EventDestinationType, string>()
                                                                                       {
-                                                                                          {EventDestinationType.Auto, "Auto"},
-                                                                                          {EventDestinationType.Gpio, "GPIO"},
-                                                                                          {EventDestinationType.Midi, "Midi"},
+                                                                                          {EventDestinationType.AutomationInput, "Auto"},
+                                                                                          {EventDestinationType.GpOutput, "GPIO"},
+                                                                                          {EventDestinationType.MidiOutput, "Midi"},
                                                                                           {EventDestinationType.ConsoleFunction, "Function"},
-                                                                                          {EventDestinationType.AfvControl, "AFV"},
-                                                                                          {EventDestinationType.FaderControl, "Fader"}
+                                                                                          {EventDestinationType.Afv, "AFV"},
+                                                                                          {EventDestinationType.FaderFunction, "Fader"}
                                                                                       };
 
         /// <summary>
         /// Builds the icon file name from the type stem, then "_on" for active sources only, then
         /// "1" or "0" for selected, then ".png". For example, an active, selected GPIO source gives
-        /// "GPIO_on1.png". An active, unselected FaderControl destination gives "Fader0.png",
+        /// "GPIO_on1.png". An active, unselected FaderFunction destination gives "Fader0.png",
         /// because Active is ignored for destinations.
         /// </summary>
         private void UpdateImage()
@@ -192,14 +192,14 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.EventManagement
                 typeName.Append(Selected ? "1" : "0");
                 typeName.Append(".png");
 
-                // The file name goes to BitmapImageConverter with the IconsV2 category, which
+                // The file name goes to BitmapImageConverter with the Events category, which
                 // turns the name into an image. Setting a new binding replaces the one from the
                 // previous update.
                 var bindings = new Binding
                                {
                                    Source = typeName.ToString(),
                                    Converter = BitmapImageConverter.Instance,
-                                   ConverterParameter = BitmapImageCache.ImageCategory.IconsV2
+                                   ConverterParameter = BitmapImageCache.ImageCategory.Events
                                };
                 Bitmap.SetBinding(Image.SourceProperty, bindings);
             }

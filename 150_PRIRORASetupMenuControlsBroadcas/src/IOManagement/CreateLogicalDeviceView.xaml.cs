@@ -32,7 +32,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
 
         public static readonly DependencyProperty CurrentlyEditingSignalsProperty =
             DependencyProperty.Register("CurrentlyEditingSignals", typeof(Signals), typeof(CreateLogicalDeviceView), 
-                                        new PropertyMetadata(Signals.Unset));
+                                        new PropertyMetadata(Signals.None));
         public Signals CurrentlyEditingSignals
         {
             get
@@ -80,7 +80,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
 
                 // AES editing forces the first accepted format; this throws if AcceptedFormatIds
                 // is empty.
-                if (CurrentlyEditingSignals == Signals.AES)
+                if (CurrentlyEditingSignals == Signals.AES3Audio)
                 {
                     _viewModel?.SetFormat(_viewModel.AcceptedFormatIds[0]);
                 }

@@ -59,7 +59,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
 				{
 					// Any DataContext of the wrong type is traced as an error and treated like no
 					// context, so callers only ever have to deal with null.
-					global::SetupMenu.Controls.Broadcast.Tracing.Trace.TraceEvent(TraceEventType.Error, 0,
+					global::SetupMenu.Controls.Broadcast.Tracing.Source.TraceEvent(TraceEventType.Error, 0,
 							"IoView: DataContext is {0} but expected {1}.",
 							dataContext.GetType(), typeof(IoManagementViewModel));
 					return null;

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using PRIRORA.IONet.ViewModels.Logicals;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.WpfCustomControls;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement

@@ -6,17 +6,14 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using PRIRORA.IONet.ViewModels.IoSetup;
 using PRIRORA.IONet.ViewModels.Locals;
 using PRIRORA.IONet.ViewModels.Remotes;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.NetworkTypes.Enums;
-using PRIRORA.NetworkTypes.Transmission.NTDante;
 using PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine;
-using PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine.Enums;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.UtilsLib;
-using PRIRORA.Tempest.Utils;
 using PRIRORA.VirtualKeyboard;
 using PRIRORA.WpfCustomControls;
 
@@ -279,13 +276,13 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
             // Sorting values not listed here leave the current sort unchanged.
             switch (SystemSettingsViewer.TheSettingsViewer.DanteDeviceListSorting.GetValue())
             {
-                case DeviceListSortingType.NONE:
+                case DeviceListSortingType.Default:
                     deviceListView!.CustomSort = null;
                     break;
-                case DeviceListSortingType.TYPE:
+                case DeviceListSortingType.DeviceType:
                     deviceListView!.CustomSort = _typeSort;
                     break;
-                case DeviceListSortingType.NAME:
+                case DeviceListSortingType.Alphabetical:
                     deviceListView!.CustomSort = _defaultSort;
                     break;
             }

@@ -14,6 +14,7 @@ using PRIRORA.TempestUtils;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.UtilsLib;
 using PRIRORA.WpfCustomControls;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine
 {

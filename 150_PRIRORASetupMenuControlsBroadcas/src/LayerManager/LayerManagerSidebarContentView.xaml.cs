@@ -55,14 +55,14 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.LayerManager
             {
                 // Only items dragged from the destination section may be deleted; the source side
                 // cannot be deleted from.
-                if (((LayersStructureViewModel)args.SourceDropCommandParameter).SectionName == LayerManagerUtils.SectionName.DestinationViewModel)
+                if (((LayersStructureViewModel)args.SourceDropCommandParameter).SectionName == LayerManagerUtils.SectionName.Destination)
                 {
                     retVal = true;
                 }
             }
             else if (args.SourceDropCommandParameter.GetType() == typeof(LayerBankCollectionViewModel))
             {
-                if (((LayerBankCollectionViewModel)args.SourceDropCommandParameter).SectionName == LayerManagerUtils.SectionName.DestinationViewModel)
+                if (((LayerBankCollectionViewModel)args.SourceDropCommandParameter).SectionName == LayerManagerUtils.SectionName.Destination)
                 {
                     retVal = true;
                 }

@@ -1,12 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using GUIFramework.Assigner.HandlerEx.Events;
-using GUIFramework.Assigner.MxManagers;
-using GUIFramework.Assigner.XManagers;
 using GUIUtils;
-using Options.UI;
 using PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration;
-using PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration.MeterBridgeOptions;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.MeterBridgeConfiguration
 {

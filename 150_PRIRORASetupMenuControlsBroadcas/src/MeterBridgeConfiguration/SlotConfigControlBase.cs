@@ -12,6 +12,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.MeterBridgeConfiguration
     using UIFramework;
     using UtilsLib;
     using WpfCustomControls;
+    using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
     /// <summary>
     /// Base for a meter bridge slot editor. Builds a touch menu of meter types plus nested FX rack

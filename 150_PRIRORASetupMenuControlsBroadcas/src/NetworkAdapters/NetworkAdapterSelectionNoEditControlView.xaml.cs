@@ -8,6 +8,7 @@ using PRIRORA.TempestUtils;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
 using PRIRORA.WpfCustomControls;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.NetworkAdapters
 {

@@ -13,6 +13,7 @@ using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel.SwitchFollowing;
 using PRIRORA.WpfCustomControls;
 using ToggleButton = System.Windows.Controls.Primitives.ToggleButton;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.Options
 {

@@ -15,6 +15,7 @@ using PRIRORA.ViewModel;
 using PRIRORA.ViewModel.MenuLists;
 using PRIRORA.ViewModel.PathAssignmentMenu;
 using PRIRORA.WpfCustomControls;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.Options
 {

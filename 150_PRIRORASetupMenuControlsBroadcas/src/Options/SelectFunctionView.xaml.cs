@@ -10,6 +10,8 @@ using PRIRORA.UIFramework;
 using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel.MenuLists;
 using PRIRORA.WpfCustomControls;
+using MiscAssignerArgs = PRIRORA.NetworkTypes.MiscAssignerArgs;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.Options
 {

@@ -19,6 +19,7 @@ using PRIRORA.UIFramework.Assigner;
 using PRIRORA.WpfCustomControls;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 #endregion
 

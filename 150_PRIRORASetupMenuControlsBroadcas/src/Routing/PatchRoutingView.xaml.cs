@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PRIRORA.SetupMenu.ViewModels.Broadcast.Routing;
 using PRIRORA.TempestUtils;
-using PRIRORA.Utils.Platform;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.Routing
 {

@@ -46,6 +46,28 @@ namespace PRIRORA.AssignerLib
     }
 
     /// <summary>
+    /// A switch whose LED shows <paramref name="ledOffColour"/> while it is not pressed (and at first), in LEDs of
+    /// the colour type <paramref name="switchType"/> (150's mix pass "Store As" soft key).
+    /// </summary>
+    public EventTriggerSwitchAssignerFunction(
+      string name,
+      AssignerRegularity regularity,
+      int regular,
+      int index,
+      string[] legends,
+      Action triggerAction,
+      LedStatus ledOffColour,
+      LedColourType switchType)
+      : this(
+        new FunctionId(name, regularity, regular, index),
+        legends,
+        triggerAction,
+        releasedLedStatus: ledOffColour,
+        baseColour: switchType)
+    {
+    }
+
+    /// <summary>
     /// Legends are added without a null check, unlike the optional-legend classes here.
     /// </summary>
     public EventTriggerSwitchAssignerFunction(

@@ -49,6 +49,20 @@ namespace PRIRORA.AssignerGroups
 		{
 		}
 
+		/// <summary>
+		/// A group of a name and regularity, with its regular, index and default location under the names the main
+		/// screen's groups (026) give them: the regular as the channel (or the second offset), the index as the screen
+		/// index (or the first offset), the location as the control location, locality or source. Any left out is 0,
+		/// or Local for the location.
+		/// </summary>
+		public ControlGroup (string name, AssignerRegularity regularity, int? channel = null, int? screenIndex = null,
+			AssignerControlLocation? controlLocation = null, int? l1Offset = null, int? l2Offset = null,
+			AssignerControlLocation? locality = null, AssignerControlLocation? source = null)
+			:this (name, regularity, channel ?? l2Offset ?? 0, screenIndex ?? l1Offset ?? 0,
+				controlLocation ?? locality ?? source ?? AssignerControlLocation.Local)
+		{
+		}
+
 		private static readonly SeverityTraceSource _tracer = new SeverityTraceSource ("ControlGroup");
 
 		private static readonly NetworkFunctionId _noFunction =
@@ -438,6 +452,14 @@ namespace PRIRORA.AssignerGroups
 		/// </summary>
 		public ControlGroupSpecifier (AssignerRegularity regularity, int? bank, int index)
 			: this (regularity, bank ?? 0, index)
+		{
+		}
+
+		/// <summary>
+		/// The specifier of a regular's groups at index 0 (026's tile groups).
+		/// </summary>
+		public ControlGroupSpecifier (AssignerRegularity regularity, int regular)
+			: this (regularity, regular, 0)
 		{
 		}
 

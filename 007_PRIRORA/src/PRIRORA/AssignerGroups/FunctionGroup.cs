@@ -85,6 +85,15 @@ namespace PRIRORA.AssignerGroups
         {
         }
 
+        /// <summary>
+        /// A group of a name and regularity, with its regular and index under the names the main screen's groups
+        /// (026) give them: the regular (or the channel) and the screen index. Any left out is 0.
+        /// </summary>
+        public FunctionGroup(string name, AssignerRegularity regularity, int? regular = null, int? channel = null, int? screenIndex = null)
+            : this(name, regularity, regular ?? channel ?? 0, screenIndex ?? 0)
+        {
+        }
+
         public NetworkFunctionId NoFunctionId { get { return _noFunctionId; } }
 
         public FunctionGroupId Id { get { return _functionGroupId; } }

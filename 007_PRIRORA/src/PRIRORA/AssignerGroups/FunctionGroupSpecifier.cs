@@ -27,6 +27,15 @@ namespace PRIRORA.AssignerGroups
         {
         }
 
+        /// <summary>
+        /// The specifier of a regularity's groups, with the regular and index under the names the main screen's
+        /// groups (026) give them: the seat and the sub-seat. Any left out is 0.
+        /// </summary>
+        public FunctionGroupSpecifier(AssignerRegularity assigner, int? seatId = null, int? subSeat = null)
+            : this(assigner, seatId ?? 0, subSeat ?? 0)
+        {
+        }
+
         public AssignerRegularity Regularity { get { return regularity; } }
         public int Regular { get { return regular; } }
         public int Index { get { return index; } }

@@ -101,6 +101,21 @@ namespace PRIRORA.AssignerGroups
 		{
 		}
 
+		/// <summary>
+		/// As above, with the function details listed one by one (026's bay and bay function panel groups list them
+		/// so).
+		/// </summary>
+		public LedDrivenGroupSwapper(
+			string							controlNameSuffix,
+			string							parentGroupName,
+			string							swapPoint,
+			IEnumerable<FunctionGroupSpecifier>	parentGroupSpecifiers,
+			params FunctionDetails[]		functionDetails
+		)
+		: this(controlNameSuffix, parentGroupName, swapPoint, parentGroupSpecifiers.ToArray(), functionDetails)
+		{
+		}
+
 		#endregion
 
 		#region Private fields

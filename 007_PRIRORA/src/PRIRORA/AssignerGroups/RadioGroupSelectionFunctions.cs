@@ -132,6 +132,59 @@ namespace PRIRORA.AssignerGroups
 		{
 		}
 
+		/// <summary>
+		/// As above, under the names the main screen's function panel groups (026) give the parameters: the selection
+		/// functions' regular and index as the position (xPos, yPos), the parent group's name and its swap point as
+		/// the function name and the new section name, the parent groups' specifiers as the new page groups.
+		/// </summary>
+		public RadioGroupSelectionFunctions(
+			AssignerRegularity	regularity,
+			int					xPos,
+			int					yPos,
+			string				functionName,
+			string				newSectionName,
+			System.Collections.Generic.IEnumerable<FunctionGroupSpecifier>	newPageGroups,
+			FunctionDetails[]	functionDetailsArray,
+			LedColourType		defaultColour	= LedColourType.None
+		)
+		: this(regularity, xPos, yPos, functionName, newSectionName, newPageGroups.ToArray(), functionDetailsArray, defaultColour)
+		{
+		}
+
+		/// <summary>
+		/// As above, with the function details listed one by one (026's bay parameter pages list them so).
+		/// </summary>
+		public RadioGroupSelectionFunctions(
+			AssignerRegularity	regularity,
+			int					xPos,
+			int					yPos,
+			string				functionName,
+			string				newSectionName,
+			System.Collections.Generic.IEnumerable<FunctionGroupSpecifier>	newPageGroups,
+			params FunctionDetails[]	functionDetailsArray
+		)
+		: this(regularity, xPos, yPos, functionName, newSectionName, newPageGroups.ToArray(), functionDetailsArray, LedColourType.None)
+		{
+		}
+
+		/// <summary>
+		/// Selection functions that swap several parents at once (026's EQ and dynamics pages): each parent's name and
+		/// swap point in the same order, and each detail names one new contained group per parent.
+		/// </summary>
+		public RadioGroupSelectionFunctions(
+			AssignerRegularity	regularity,
+			int					xPos,
+			int					yPos,
+			string[]			multiPageFunctionNames,
+			string[]			multipageFunctionSectionNames,
+			System.Collections.Generic.IEnumerable<FunctionGroupSpecifier>	newPageGroups,
+			FunctionDetails[]	functionDetailsArray,
+			LedColourType		defaultColour	= LedColourType.None
+		)
+		: this(regularity, xPos, yPos, multiPageFunctionNames, multipageFunctionSectionNames, newPageGroups.ToArray(), functionDetailsArray, defaultColour)
+		{
+		}
+
 		#endregion
 
 		#region FunctionDetails class
@@ -172,6 +225,48 @@ namespace PRIRORA.AssignerGroups
 				// With no specifiers given, one null per contained group name is supplied, so each
 				// falls back to the parent specifier.
 				_groupSpecifiers = groupSpecifiers ?? Enumerable.Repeat((FunctionGroupSpecifier)null, newContainedGroupNames.Length).ToArray();
+			}
+
+			/// <summary>
+			/// A detail with its base colour, as the main screen's function panel groups (026) name it (ledColour).
+			/// </summary>
+			public FunctionDetails(string name, string[] legends, string newContainedGroupName, LedColourType ledColour)
+			: this(name, legends, newContainedGroupName, null, ledColour)
+			{
+			}
+
+			/// <summary>
+			/// As above, for a detail that swaps several parents.
+			/// </summary>
+			public FunctionDetails(string name, string[] legends, string[] newContainedGroupNames, LedColourType ledColour)
+			: this(name, legends, newContainedGroupNames, null, ledColour)
+			{
+			}
+
+			/// <summary>
+			/// A detail with its group specifier and its base colour, as the main screen's studio selection (026)
+			/// names it (on).
+			/// </summary>
+			public FunctionDetails(string name, string[] legends, string newContainedGroupName, FunctionGroupSpecifier groupSpecifier, LedColourType on)
+			: this(name, legends, newContainedGroupName, groupSpecifier, on, false, null)
+			{
+			}
+
+			/// <summary>
+			/// A detail that is selected when its switch is switched off, as the main screen's function panel groups
+			/// (026) name it (preventGrail).
+			/// </summary>
+			public FunctionDetails(string name, string[] legends, string newContainedGroupName, bool preventGrail)
+			: this(name, legends, newContainedGroupName, null, LedColourType.None, preventGrail)
+			{
+			}
+
+			/// <summary>
+			/// As above, for a detail that swaps several parents.
+			/// </summary>
+			public FunctionDetails(string name, string[] legends, string[] newContainedGroupNames, bool preventGrail)
+			: this(name, legends, newContainedGroupNames, null, LedColourType.None, preventGrail)
+			{
 			}
 
 			#endregion

@@ -25,6 +25,15 @@ namespace PRIRORA.AssignerGroups
         {
         }
 
+        /// <summary>
+        /// A soft key group of a name and regularity, with its regular and index as the main screen's user key groups
+        /// (026) name them: the channel and the screen index. Any left out is 0.
+        /// </summary>
+        public SoftKeyFunctionGroup(string name, AssignerRegularity regularity, int? channel = null, int? screenIndex = null)
+            : this(name, regularity, channel ?? 0, screenIndex ?? 0)
+        {
+        }
+
         private static readonly NetworkFunctionId noFunctionId =
                 new NetworkFunctionId(CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.Remote);
         /// <summary>

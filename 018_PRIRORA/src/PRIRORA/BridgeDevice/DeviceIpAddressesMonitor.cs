@@ -21,7 +21,7 @@ namespace PRIRORA.BridgeDevice {
 
             // Functions are built once here; ports with no entry in this dictionary are ignored
             // when a device appears.
-            assignerFunctions = new DeviceFunctionsDictionaryBuilder<DeviceIpAddressesAssignerFunction>(name, AssignerRegularity.AllRegulars)
+            assignerFunctions = new DeviceFunctionsDictionaryBuilder<DeviceIpAddressesAssignerFunction>(name, AssignerRegularity.BlacklightPort)
                 .BuildFunctions(CreateAssignerFunction);
         }
 

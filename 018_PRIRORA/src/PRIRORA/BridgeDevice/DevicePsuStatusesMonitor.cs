@@ -13,7 +13,7 @@ namespace PRIRORA.BridgeDevice {
     /// </summary>
     public abstract class DevicePsuStatusesMonitor<TDeviceConfiguration> where TDeviceConfiguration: ISpecifiesDualDomainDevice {
         private string functionName;
-        private const AssignerRegularity assignerRegularity = AssignerRegularity.AllRegulars;
+        private const AssignerRegularity assignerRegularity = AssignerRegularity.BlacklightPort;
         private readonly Dictionary<int, DevicePsuStatusesAssignerFunction> assignerFunctions;
 
         protected DevicePsuStatusesMonitor(ConfiguredDeviceDetector configuredDeviceDetector, string functionName) {
@@ -42,7 +42,7 @@ namespace PRIRORA.BridgeDevice {
         }
 
         private FunctionId CreateFunctionId(int regular) {
-            return new FunctionId(FunctionName, AssignerRegularity.AllRegulars, regular, 0);
+            return new FunctionId(FunctionName, AssignerRegularity.BlacklightPort, regular, 0);
         }
 
         private void AssignDeviceDriver(ConfiguredDualDomainDeviceEventArgs eventArgs) {

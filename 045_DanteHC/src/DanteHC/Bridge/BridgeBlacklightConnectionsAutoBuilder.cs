@@ -26,7 +26,7 @@ namespace DanteHC.Bridge
         /// only composition creates this part.
         /// </summary>
         [ImportingConstructor]
-        private BridgeBlacklightConnectionsAutoBuilder(PaneStackPluginEventArgs deviceDetector, LocalHostBlacklightConnectionFactory connectionFactory)
+        private BridgeBlacklightConnectionsAutoBuilder(DanteHcConfiguredDeviceDetector deviceDetector, LocalHostBlacklightConnectionFactory connectionFactory)
             : base(deviceDetector, connectionFactory)
         {
         }

@@ -6,7 +6,6 @@ using PRIRORA.Blacklight;
 using PRIRORA.DanteHC.Bridge.Config;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik;
-using PRIRORA.UtilsLib.Patterns;
 
 namespace DanteHC.Bridge
 {

@@ -57,7 +57,7 @@ namespace DanteHC.Bridge
 	        {
 	            _deviceTypeByPortNumber.Clear();
 	            // Ports with a null entry are skipped. Each device becomes a type from its
-	            // location and SRC flag; for example Remote with SRC becomes DanteHcSrcRemote.
+	            // location and SRC flag; for example Remote with SRC becomes DanteSrcInternal.
 	            _deviceTypeByPortNumber.AddRange(
 	                globalConfiguration_g.DevicesByPortNumber
                     .Where(kvp => kvp.Value != null)

@@ -30,7 +30,7 @@ namespace DanteHC.Bridge
             HcDevicesConfigurationProvider.GlobalConfiguration.ConfigurationChanged += OnConfigurationChanged;
 
             this.functionsByPortNumber =
-                new DeviceFunctionsDictionaryBuilder<DanteHcDeviceNameAssignerFunction>(functionStem, AssignerRegularity.DanteHc).BuildFunctions
+                new DeviceFunctionsDictionaryBuilder<DanteHcDeviceNameAssignerFunction>(functionStem, AssignerRegularity.BlacklightPort).BuildFunctions
                     (this.CreateFunction);
             foreach (var f in this.functionsByPortNumber.Values)
             {

@@ -78,7 +78,7 @@ namespace DanteHC.Bridge
             
             // Each MADI port is left with no redundancy, active, labelled and associated with its
             // host.
-            madiPortDriver.ConfigureRedundancy(RedundancyScheme.None, true);
+            madiPortDriver.ConfigureRedundancy(RedundancyScheme.NotSupported, true);
             madiPortDriver.IsActive = true;
             madiPortDriver.LabelWithinHost = this.MadiPortLabel;
             madiPortDriver.AssociateWithHost = true;

@@ -20,8 +20,8 @@ namespace DanteHC.Bridge
         private const string inputFunctionStem = "DanteHcDeviceInputVtlCount";
         private const string outputFunctionStem = "DanteHcDeviceOutputVtlCount";
         
-        private readonly Dictionary<int, BuilderSitePaneEditor> inputFunctionsByPortNumber;
-        private readonly Dictionary<int, BuilderSitePaneEditor> outputFunctionsByPortNumber;
+        private readonly Dictionary<int, DanteHcAssistantSetFunction> inputFunctionsByPortNumber;
+        private readonly Dictionary<int, DanteHcAssistantSetFunction> outputFunctionsByPortNumber;
 
         private static readonly SeverityTraceSource trace =
             new SeverityTraceSource("DanteHcDeviceVtlCountFunctionsManager");
@@ -31,17 +31,17 @@ namespace DanteHC.Bridge
         {
             HcDevicesConfigurationProvider.GlobalConfiguration.ConfigurationChanged += OnConfigurationChanged;
 
-            this.inputFunctionsByPortNumber = new DeviceFunctionsDictionaryBuilder<BuilderSitePaneEditor>(inputFunctionStem, AssignerRegularity.DanteHc).BuildFunctions(this.CreateInputFunction);
-            this.outputFunctionsByPortNumber = new DeviceFunctionsDictionaryBuilder<BuilderSitePaneEditor>(outputFunctionStem, AssignerRegularity.DanteHc).BuildFunctions(this.CreateOutputFunction);
+            this.inputFunctionsByPortNumber = new DeviceFunctionsDictionaryBuilder<DanteHcAssistantSetFunction>(inputFunctionStem, AssignerRegularity.BlacklightPort).BuildFunctions(this.CreateInputFunction);
+            this.outputFunctionsByPortNumber = new DeviceFunctionsDictionaryBuilder<DanteHcAssistantSetFunction>(outputFunctionStem, AssignerRegularity.BlacklightPort).BuildFunctions(this.CreateOutputFunction);
             // Both directions share one handler. The direction carried in the event args decides
             // which configuration changes.
             foreach (var valVtlCountFunction in this.inputFunctionsByPortNumber.Values)
             {
-                valVtlCountFunction.lockEnabledAndcurrentPath += this.OnVtlCountInput;
+                valVtlCountFunction.ValueEntered += this.OnVtlCountInput;
             }
             foreach (var valVtlCountFunction in this.outputFunctionsByPortNumber.Values)
             {
-                valVtlCountFunction.lockEnabledAndcurrentPath += this.OnVtlCountInput;
+                valVtlCountFunction.ValueEntered += this.OnVtlCountInput;
             }
             
             this.UpdateDisplays();
@@ -52,7 +52,7 @@ namespace DanteHC.Bridge
             this.ApplyVtlCount(e.BlacklightPortNumber, e.VtlCount, e.Direction);
         }
 
-        private void ApplyVtlCount(int portNumber, ushort vtlCount, IconQueuePaneEditor direction)
+        private void ApplyVtlCount(int portNumber, ushort vtlCount, AssistantSetTarget direction)
         {
             // Counts above 512 are traced as errors and leave the configuration unchanged.
             if (vtlCount > 512)
@@ -69,11 +69,11 @@ namespace DanteHC.Bridge
             var globalConfiguration = HcDevicesConfigurationProvider.GlobalConfiguration;
             var currentConfiguration =
                 globalConfiguration.GetConfigurationAtBlacklightPortNumber(portNumber);
-            // Input functions are created with valuesDisposed, so that direction replaces
+            // Input functions are created with Primary, so that direction replaces
             // DualDomainChannels and any other direction replaces DualDomainOutputs. Name and
             // location are kept either way.
             var newConfiguration =
-                direction == IconQueuePaneEditor.valuesDisposed
+                direction == AssistantSetTarget.Primary
                 ? new DeviceConfiguration(
                         portNumber,
                         currentConfiguration.DeviceName,
@@ -90,9 +90,9 @@ namespace DanteHC.Bridge
             globalConfiguration.UpdateDeviceConfiguration(newConfiguration);
         }
 
-        private BuilderSitePaneEditor CreateFunction(FunctionId functionId, IconQueuePaneEditor direction)
+        private DanteHcAssistantSetFunction CreateFunction(FunctionId functionId, AssistantSetTarget direction)
         {
-            return new BuilderSitePaneEditor(functionId, direction);
+            return new DanteHcAssistantSetFunction(functionId, direction);
         }
 
         private void OnConfigurationChanged(object sender, EventArgs e)
@@ -122,14 +122,14 @@ namespace DanteHC.Bridge
             }
         }
 
-        private BuilderSitePaneEditor CreateInputFunction(FunctionId functionId)
+        private DanteHcAssistantSetFunction CreateInputFunction(FunctionId functionId)
         {
-            return this.CreateFunction(functionId, IconQueuePaneEditor.valuesDisposed);
+            return this.CreateFunction(functionId, AssistantSetTarget.Primary);
         }
 
-        private BuilderSitePaneEditor CreateOutputFunction(FunctionId functionId)
+        private DanteHcAssistantSetFunction CreateOutputFunction(FunctionId functionId)
         {
-            return this.CreateFunction(functionId, IconQueuePaneEditor.currentPath);
+            return this.CreateFunction(functionId, AssistantSetTarget.Secondary);
         }
     }
 }

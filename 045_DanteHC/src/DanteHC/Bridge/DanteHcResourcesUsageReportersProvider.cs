@@ -30,7 +30,7 @@ namespace DanteHC.Bridge
 
             // ToArray runs the Select once, so reads of Reporters always return the same reporter
             // objects.
-            this.reporters = AssignerRegularityHelper.AllRegulars(AssignerRegularity.DanteHomecontrolDevice).Select(regular => CreateReporter(regular, danteRoutesReinitialiser)).ToArray();
+            this.reporters = AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort).Select(regular => CreateReporter(regular, danteRoutesReinitialiser)).ToArray();
         }
 
         private static DeviceResourcesUsageReporter CreateReporter(int regular, DanteRoutesReinitialiser danteRoutesReinitialiser)

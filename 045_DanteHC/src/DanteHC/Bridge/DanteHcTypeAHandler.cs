@@ -5,7 +5,7 @@ using PRIRORA.NetworkTypes.IODevice;
 namespace DanteHC.Bridge
 {
     /// <summary>
-    /// Shared handler for DanteHcTypeA. All configuration behaviour comes from
+    /// Shared handler for DanteOnboard. All configuration behaviour comes from
     /// DanteHcDeviceTypeHandler.
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
@@ -13,7 +13,7 @@ namespace DanteHC.Bridge
     internal sealed class DanteHcTypeAHandler : DanteHcDeviceTypeHandler
     {
         private DanteHcTypeAHandler()
-            : base(BlacklightDeviceType.DanteHcTypeA)
+            : base(BlacklightDeviceType.DanteOnboard)
         {
         }
     }

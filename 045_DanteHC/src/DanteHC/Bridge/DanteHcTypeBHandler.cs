@@ -5,7 +5,7 @@ using PRIRORA.NetworkTypes.IODevice;
 namespace DanteHC.Bridge
 {
     /// <summary>
-    /// Shared handler for DanteHcTypeB. All configuration behaviour comes from
+    /// Shared handler for DanteInternal. All configuration behaviour comes from
     /// DanteHcDeviceTypeHandler.
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
@@ -13,7 +13,7 @@ namespace DanteHC.Bridge
     internal sealed class DanteHcTypeBHandler : DanteHcDeviceTypeHandler
     {
         private DanteHcTypeBHandler()
-            : base(BlacklightDeviceType.DanteHcTypeB)
+            : base(BlacklightDeviceType.DanteInternal)
         {
         }
     }

@@ -5,7 +5,7 @@ using PRIRORA.NetworkTypes.IODevice;
 namespace DanteHC.Bridge
 {
     /// <summary>
-    /// Shared handler for DanteHcTypeC. All configuration behaviour comes from
+    /// Shared handler for DanteSrcOnboard. All configuration behaviour comes from
     /// DanteHcDeviceTypeHandler.
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
@@ -13,7 +13,7 @@ namespace DanteHC.Bridge
     internal sealed class DanteHcTypeCHandler : DanteHcDeviceTypeHandler
     {
         private DanteHcTypeCHandler()
-            : base(BlacklightDeviceType.DanteHcTypeC)
+            : base(BlacklightDeviceType.DanteSrcOnboard)
         {
         }
     }

@@ -5,7 +5,7 @@ using PRIRORA.NetworkTypes.IODevice;
 namespace DanteHC.Bridge
 {
     /// <summary>
-    /// Shared handler for DanteHcTypeD. All configuration behaviour comes from
+    /// Shared handler for DanteSrcInternal. All configuration behaviour comes from
     /// DanteHcDeviceTypeHandler.
     /// </summary>
     [Export(typeof(IHandlesBlacklightDeviceType))]
@@ -13,7 +13,7 @@ namespace DanteHC.Bridge
     internal sealed class DanteHcTypeDHandler : DanteHcDeviceTypeHandler
     {
         private DanteHcTypeDHandler()
-            : base(BlacklightDeviceType.DanteHcTypeD)
+            : base(BlacklightDeviceType.DanteSrcInternal)
         {
         }
     }

@@ -5,7 +5,7 @@ namespace DanteHC.Bridge
     /// </summary>
     internal class LineSetPaneEditor
     {
-        public LineSetPaneEditor(int blacklightPortNumber, ushort vtlCount, IconQueuePaneEditor direction)
+        public LineSetPaneEditor(int blacklightPortNumber, ushort vtlCount, AssistantSetTarget direction)
         {
             this.BlacklightPortNumber = blacklightPortNumber;
             this.VtlCount = vtlCount;
@@ -14,6 +14,6 @@ namespace DanteHC.Bridge
 
         public int BlacklightPortNumber { get; private set; }
         public ushort VtlCount { get; private set; }
-        public IconQueuePaneEditor Direction { get; private set; }
+        public AssistantSetTarget Direction { get; private set; }
     }
 }

@@ -16,7 +16,7 @@ namespace DanteHC.Bridge
                 InputValidity.RegularAndGlobalScope, OutputValidity.RegularAndGlobalScope, DisplayUnits.None)
         {
             // Adds the legend "THDHC" to this function.
-            AddLegends("THDHC");
+            AddLegend("THDHC");
         }
 
         protected override void Input(ValueEventArgs e)

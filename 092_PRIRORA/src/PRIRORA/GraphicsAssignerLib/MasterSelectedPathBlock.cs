@@ -72,7 +72,7 @@ namespace PRIRORA.GraphicsAssignerLib
             {
                 string controlName = $"PathSelectScreenSelectCtrl";
                 _pathSelectScreenSelectCtrlAutoEventAssignerControl =
-                    new AutoEventAssignerControl(controlName, AssignerRegularity.System, 0, 0);
+                    new AutoEventAssignerControl(controlName, AssignerRegularity.System, tileConfig.Regular, 0);
                 _pathSelectScreenSelectCtrlAutoEventAssignerControlList.Add(_pathSelectScreenSelectCtrlAutoEventAssignerControl);
                 AssignerLib.Assigner.TheAssigner.AssignByName(_pathSelectScreenSelectCtrlAutoEventAssignerControl,
                     "PathSelectToScreenSelect",

@@ -70,5 +70,44 @@ namespace PRIRORA.NetworkTypes
         Screen = 6503,
         // A path control that a path control event source (069) is assigned to. Numbered clear of the values above.
         NonFramePathControl = 6900,
+        // The channel view's (033) strip function panel controls (FunctionPanel) and the bay section selector's
+        // hardware control (HardwareControl). Numbered clear of the values above.
+        FunctionPanel = 7300,
+        HardwareControl = 7301,
+    
+        // Named by the main screen's group builders (026): where the controls of their tile, bay, strip, monitor, clone
+        // dialog and user key groups are found. Numbered clear of the values above.
+        BothFormatComponent = 7500,
+        CloneDialog1 = 7501,
+        CloneDialog2 = 7502,
+        ControlPanel = 7503,
+        Directly = 7504,
+        FROM_DEFINITION = 7505,
+        FrontPanel = 7506,
+        GROUP = 7507,
+        Globalparameters = 7508,
+        GpioCpm = 7509,
+        IRouter = 7510,
+        Internal = 7511,
+        LCD = 7512,
+        LcdDisplay = 7513,
+        LocalControlCenter = 7514,
+        Loopback = 7515,
+        MCU = 7516,
+        MainScreen = 7517,
+        MainTsi = 7518,
+        Mapped = 7519,
+        MixControlSurface = 7520,
+        OnPanel = 7521,
+        PrimaryPageAuxiliaryMaster = 7522,
+        Right = 7523,
+        RightA2 = 7524,
+        SidePanel = 7525,
+        SmallScreen = 7526,
+        Surface = 7527,
+        SurfaceParameterDisplayOnly = 7528,
+        TouchScreen = 7529,
+        controls = 7530,
+        private_ = 7531,
     }
 }

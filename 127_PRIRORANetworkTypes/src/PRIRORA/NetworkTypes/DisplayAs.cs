@@ -335,12 +335,11 @@ namespace PRIRORA.NetworkTypes
             // The backup surface page's take/release active stand-in functions (151): a legend text shown on an
         // eleven-segment display.
         ELEVEN_SEG_TEXT = 6600,
-        // The Dante HC test harness's configuration function (045): a port's configuration as the test harness shows it.
-        THD = 6700,
-        // The Dante HC bridge's functions (045): its device name shown as text, its VTL count entry (a channel offset)
-        // as a plain integer.
+        // The Dante HC bridge's functions (045): its device name shown as text, its VTL count entries as plain integers.
         ASCII = Text,
         ViaRegularity = SimpleInt,
+        // The Dante HC test harness's configuration function (045): a port's configuration as the test harness shows it.
+        THD = 6700,
         // The event manager's functions (069): the selected event, its selected source and destination, the cue
         // action lists and the event module path lists (fader starts, AFVs, path controls, event states).
         // Numbered clear of the values above.
@@ -349,5 +348,8 @@ namespace PRIRORA.NetworkTypes
         EventDestinationPictureList = 6902,
         EventCueActionListArray = 6903,
         EventModulePathList = 6904,
-}
+        // A display forwarded to the monitor that shows it (026's master meter functions). Numbered clear of the values
+        // above.
+        ForwardToMonitor = 7500,
+    }
 }

@@ -345,5 +345,14 @@ namespace PRIRORA.NetworkTypes
         TpMono = 6585,
         U195 = 6586,
         Verb = 6587,
+    
+        // Named by the main screen's FX function panel groups (026): effect types whose panel sections it swaps in and
+        // nobody else names. Numbered clear of the values above.
+        DownMixerMonoOut = 7500,
+        DownMixerStereoOut = 7501,
+        DynamicEQBandA = 7502,
+        DynamicEQBandB = 7503,
+        MultiTapDelay1 = 7504,
+        ParametricEQ = 7505,
     }
 }

@@ -20,5 +20,11 @@ namespace PRIRORA.NetworkTypes
             : this(name, AssignerRegularity.All)
         {
         }
+
+        /// <summary>A copy of another group's id (026's bay parameter groups give a bus page group a copy).</summary>
+        public FunctionGroupId(FunctionGroupId other)
+            : this(other.Name, other.Regularity, other.Regular, other.Index)
+        {
+        }
     }
 }

@@ -138,10 +138,10 @@ namespace PRIRORA.NetworkTypes
         Pulse,
         // A bool input (017's global redundancy switch).
         BoolValue = InputValid,
-        // The matrix mixer's make-input-visible switch (065).
-        Open = 6500,
         // The Dante HC bridge's functions (045): its device name and VTL count entries take their input.
         ViaRegularity = InputValid,
         RegularAndGlobalScope = InputValid,
+        // The matrix mixer's make-input-visible switch (065).
+        Open = 6500,
     }
 }

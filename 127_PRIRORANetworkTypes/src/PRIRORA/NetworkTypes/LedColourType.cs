@@ -127,5 +127,28 @@ namespace PRIRORA.NetworkTypes
         MatrixMixerBookmarkSelectUnvaryingColour = 6510,
         // The colour of an overview bank (132) whose bank is on its tile. Numbered clear of the values above.
         Tile = 7004,
+        // The channel view's (033) bus route indicators (MasterRouter) and its strips' select/spill switch combiner
+        // (GreenAmber). Numbered clear of the values above.
+        MasterRouter = 7300,
+        GreenAmber = 7301,
+    
+        // Named by the main screen's group builders (026): the shades and the section colour schemes of their selection
+        // and paging switches. Numbered clear of the values above.
+        GreenBright = 7500,
+        GreenMedium = 7501,
+        BlueBright = 7502,
+        OrangeSoft = 7503,
+        RedLight = 7504,
+        AvionColourScheme = 7505,
+        FaderMute = 7506,
+        DeEsser = 7507,
+        Insert = 7508,
+        Gate = 7509,
+        EQFilter = 7510,
+        EQBands = 7511,
+        Delay = 7512,
+        Comp = 7513,
+        Routes = 7514,
+        InBalance = 7515,
     }
 }

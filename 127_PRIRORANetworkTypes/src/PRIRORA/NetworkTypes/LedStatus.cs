@@ -63,5 +63,10 @@ namespace PRIRORA.NetworkTypes
         // The automix pages' (067) page select LEDs and the ambisonics transcoder's mic view LED: steadily lit.
         StaticOn = 7001,
         StaticIlluminate = 7002,
+        // Lit bright white: the mix pass "Store As" soft key's LED while not pressed (150's MixPassStoreSoftKeysControl).
+        WhiteBright = 7003,
+        // The LED status of a fader's "Enabled" function that the channel view's fader remote control (033) reads as the
+        // fader being selected. Numbered clear of the values above.
+        Passive = 7300,
     }
 }

@@ -26,6 +26,21 @@ namespace PRIRORA.NetworkTypes
             Location = location;
         }
 
+        /// <summary>
+        /// A function with its regular and index as the main screen's function panel groups (026) name them: the
+        /// position (xPos, yPos).
+        /// </summary>
+        public NetworkFunctionId(string name, AssignerRegularity regularity, int? xPos, int? yPos, AssignerFunctionLocation location = AssignerFunctionLocation.Default)
+            : this(name, regularity, xPos ?? 0, yPos ?? 0, location)
+        {
+        }
+
+        /// <summary>A function at a location, as the main screen's monitor groups (026) name it (assignerFunctionLocation).</summary>
+        public NetworkFunctionId(FunctionId functionId, AssignerFunctionLocation? assignerFunctionLocation)
+            : this(functionId, assignerFunctionLocation ?? AssignerFunctionLocation.Default)
+        {
+        }
+
         [DataMember, ProtoMember(1)] public AssignerFunctionLocation Location { get; private set; }
 
         /// <summary>

@@ -7,5 +7,9 @@ namespace PRIRORA.NetworkTypes
         // No remote fader drives the path (132's overview strip shows its remote indicator off when both its AFV and
         // production automation faders are Off).
         Off,
+        // The channel view's fader remote control (033): the primary fader (Default) and the secondary fader (Mute) a
+        // production automation or AFV controller can drive.
+        Default,
+        Mute,
     }
 }

@@ -31,5 +31,9 @@ namespace PRIRORA.NetworkTypes
         // 196's connectivity settings and physical model view models (numbered clear of the aliases above).
         Leveler = 100,
         Simulation = 101,
+        // The surface configuration's models (028's SurfaceConfigElement writes a Tempest surface's configuration
+        // file as Onyx).
+        Tempest,
+        Onyx,
     }
 }

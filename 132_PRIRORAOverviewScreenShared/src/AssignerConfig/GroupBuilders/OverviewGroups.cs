@@ -213,7 +213,7 @@ namespace PRIRORA.OverviewScreen.Shared.AssignerConfig.GroupBuilders
     {
       {
         // These function groups are blanked because Overview has fewer strips than Assigner
-        var blanketFunctions = new FunctionGroup("BlankOverviewFunctions", AssignerRegularity.Global, 0, 0);
+        var blanketFunctions = new FunctionGroup("BlankOverviewFunctions", AssignerRegularity.Virtual, 0, 0);
         // Six direct blanks plus nested blank groups of 9, 8, 3 and 6 follow the shape of a strip
         // group: six top-level entries, then the fader, dynamics, lower and meter panels. The
         // dynamics panel takes eight of those.

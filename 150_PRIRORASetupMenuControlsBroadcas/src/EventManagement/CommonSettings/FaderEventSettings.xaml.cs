@@ -12,6 +12,7 @@ using PRIRORA.ViewModel;
 using PRIRORA.ViewModel.Events.CommonSettings;
 using PRIRORA.ViewModel.MenuLists;
 using PRIRORA.WpfCustomControls;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.EventManagement.CommonSettings
 {

@@ -10,6 +10,7 @@ using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel.Events;
 using PRIRORA.ViewModel.MenuLists;
 using PRIRORA.WpfCustomControls;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.EventManagement.CommonSettings
 {

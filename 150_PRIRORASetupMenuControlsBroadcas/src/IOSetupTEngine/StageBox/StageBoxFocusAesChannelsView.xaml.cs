@@ -2,11 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using PRIRORA.SetupMenu.Controls.Broadcast.ViewModels.IoSetupTEngine.StageBox;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.TempestUtils;
 using PRIRORA.WpfCustomControls;
-using PRIRORA.WpfCustomControls.Behaviors.Entities;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine.StageBox
 {

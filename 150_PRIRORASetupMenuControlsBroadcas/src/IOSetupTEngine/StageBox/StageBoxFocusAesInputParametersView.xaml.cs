@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using PRIRORA.SetupMenu.Controls.Broadcast.ViewModels.IoSetupTEngine.StageBox;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine.StageBox
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PRIRORA.SetupMenu.Controls.Broadcast.ViewModels.IoSetupTEngine.StageBox;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine.StageBox
 {

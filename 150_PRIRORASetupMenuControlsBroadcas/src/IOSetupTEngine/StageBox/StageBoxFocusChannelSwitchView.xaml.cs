@@ -1,11 +1,8 @@
 using System;
 using System.Windows;
 using PRIRORA.Severity;
-using PRIRORA.SetupMenu.Controls.Broadcast.ViewModels.IoSetupTEngine.StageBox;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.WpfCustomControls;
-using PRIRORA.WpfCustomControls.Behaviors.Entities;
-using Utils.Platform;
 
 namespace PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine.StageBox
 {

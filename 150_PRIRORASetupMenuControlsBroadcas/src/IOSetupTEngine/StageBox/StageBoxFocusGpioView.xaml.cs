@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using SetupMenu.Controls.Broadcast;
-using PRIRORA.SetupMenu.Controls.Broadcast.ViewModels.IoSetupTEngine.StageBox;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.DraneNo.IODevice.ViewModels.Interfaces;
 using PRIRORA.TempestUtils;

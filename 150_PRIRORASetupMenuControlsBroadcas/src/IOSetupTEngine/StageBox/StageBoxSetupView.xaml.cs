@@ -1,5 +1,6 @@
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
+using LicenceManagerArgs = PRIRORA.NetworkTypes.LicenceManagerArgs;
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -169,18 +170,18 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine.StageBox
             // the view is loaded, so the watcher is only created after this point.
             _synchronizationContext = SynchronizationContext.Current; //This is approximately guaranteed to be the main thread.
 
-            if (Options.Options.HasSystemSampleRate)
+            if (global::Options.Options.HasSystemSampleRate)
             {
                 // Loaded can fire more than once; reusing an existing watcher avoids creating a
                 // second one, though the handler is attached again on each load.
                 if (_sampleRateWatcher == null)
-                    _sampleRateWatcher = new AutoEventAssignerControl("StageBoxClockView_ConsoleSampleRateControl", AssignerRegularity.Temporary, 0, 0);
+                    _sampleRateWatcher = new AutoEventAssignerControl("StageBoxClockView_ConsoleSampleRateControl", AssignerRegularity.Temp, 0, 0);
 
                 if (_sampleRateWatcher != null)
                 {
                     //We need to track changes in the console sample rate, so using AutoEventAssignerControl to do it.
                     _sampleRateWatcher.DisplayChanged += ConsoleSampleRateControl_DisplayChanged;
-                    Assigner.TheAssigner.AssignByName(_sampleRateWatcher, "SampleRate", AssignerRegularity.Static, 0, 0, AssignerFunctionLocation.InternalFunction);
+                    AssignerLib.Assigner.TheAssigner.AssignByName(_sampleRateWatcher, "SampleRate", AssignerRegularity.Static, 0, 0, AssignerFunctionLocation.Internal);
                 }
             }
 

@@ -269,6 +269,10 @@ namespace PRIRORA.TalbeVik {
 		/// <summary>The template shows that come with the software, one folder for each console model.</summary>
 		public static string SystemProjectsDir => Path.Combine(ProductApplicationDataDir, "SystemShows");
 
+		/// <summary>The presets that come with the software (the path presets' templates, 190, one folder for each
+		/// preset section).</summary>
+		public static string SystemPresetsDir => Path.Combine(ProductApplicationDataDir, "SystemPresets");
+
 		/// <summary>The user's show files.</summary>
 		public static string UserProjectsDir => Path.Combine(ProductPerUserVisibleDataDir, "Shows");
 

@@ -59,12 +59,11 @@ namespace PRIRORA.Severity
         /// <summary>Writes the source's lines from now on.</summary>
         public void Add(TraceSource source)
         {
-            lock (m_lock)
-            {
-                source.Listeners.Remove("Default");
-                if (!source.Listeners.Contains(m_listener))
-                    source.Listeners.Add(m_listener);
-            }
+            // Not under m_lock: the listener collection takes the global trace lock, which a trace on another thread
+            // holds while it waits for m_lock to write its line.
+            source.Listeners.Remove("Default");
+            if (!source.Listeners.Contains(m_listener))
+                source.Listeners.Add(m_listener);
         }
 
         private void OpenLogFile()

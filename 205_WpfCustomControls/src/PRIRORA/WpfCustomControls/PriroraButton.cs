@@ -30,6 +30,64 @@ namespace PRIRORA.WpfCustomControls
             remove { RemoveHandler(CheckedChangedEvent, value); }
         }
 
+        /// <summary>
+        /// What a click does besides raising Click and running the command (the setup menu's IO pages, 150): nothing
+        /// more (<see cref="AutoClickMode.None"/>), open the button's context menu beside it
+        /// (<see cref="AutoClickMode.Auto"/>), or flip <see cref="Checked"/> (<see cref="AutoClickMode.Alternate"/>).
+        /// </summary>
+        public static readonly DependencyProperty AutoClickProperty =
+            DependencyProperty.Register(nameof(AutoClick), typeof(AutoClickMode), typeof(PriroraButton), new FrameworkPropertyMetadata(AutoClickMode.None));
+
+        public AutoClickMode AutoClick
+        {
+            get { return (AutoClickMode)GetValue(AutoClickProperty); }
+            set { SetValue(AutoClickProperty, value); }
+        }
+
+        /// <summary>
+        /// The name (or character code) of the small symbol the button's template shows (150: Refresh, Settings,
+        /// Actions, OnlineHelp); null for none.
+        /// </summary>
+        public static readonly DependencyProperty SmallSymbolProperty =
+            DependencyProperty.Register(nameof(SmallSymbol), typeof(string), typeof(PriroraButton), new FrameworkPropertyMetadata(null));
+
+        public string SmallSymbol
+        {
+            get { return (string)GetValue(SmallSymbolProperty); }
+            set { SetValue(SmallSymbolProperty, value); }
+        }
+
+        /// <summary>
+        /// Whether the button's text is to be translated; names and numbers it shows as they are are not (150).
+        /// </summary>
+        public static readonly DependencyProperty IsLocalizableProperty =
+            DependencyProperty.Register(nameof(IsLocalizable), typeof(bool), typeof(PriroraButton), new FrameworkPropertyMetadata(true));
+
+        public bool IsLocalizable
+        {
+            get { return (bool)GetValue(IsLocalizableProperty); }
+            set { SetValue(IsLocalizableProperty, value); }
+        }
+
+        protected override void OnClick()
+        {
+            base.OnClick();
+            switch (AutoClick)
+            {
+                case AutoClickMode.Auto:
+                    if (ContextMenu != null)
+                    {
+                        ContextMenu.PlacementTarget = this;
+                        ContextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
+                        ContextMenu.IsOpen = true;
+                    }
+                    break;
+                case AutoClickMode.Alternate:
+                    Checked = !Checked;
+                    break;
+            }
+        }
+
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);

@@ -13,7 +13,7 @@ namespace ChannelView.ViewModels.Broadcast
 {
     using System;
 
-    
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     internal class AssemblyInfoAttribute : Attribute
     {
         public AssemblyInfoAttribute ( string str ) { }

@@ -4,5 +4,10 @@ namespace PRIRORA.NetworkTypes.Enums
     public enum DeviceListSortingType
     {
         // Members are added by the parts that name them.
+        // How the setup menu's device lists (150) are sorted: in the order the devices came (the default), by device
+        // type, by name.
+        Default = 0,
+        DeviceType = 1,
+        Alphabetical = 2,
     }
 }

@@ -10,5 +10,8 @@ namespace PRIRORA.NetworkTypes.Events
         Once,
         Continuous,
         EdgeIfHeld,
+        // The path control source's "Off" action (150's PathControlEventSourceSettingsView): no toggling, the status
+        // follows the switch. Numbered clear of the values above.
+        Off = 100,
     }
 }

@@ -30,5 +30,9 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         Local,
         External,
         Undetermined,
+        // The setup menu's device views (150): a logical devices list showing both sources and destinations, and a
+        // physical device view's style before one is set. Numbered clear of the values above.
+        SourcesAndDestinations = 100,
+        Default = 101,
     }
 }

@@ -48,5 +48,7 @@ namespace PRIRORA.NetworkTypes.RoutingAssignerArgs
         InsertOutput,
         // An event module's input, a destination of GPI and MIDI signals (196).
         EventInput,
+        // The delay's destination point, which the channel details' auto routing (033) targets.
+        Delay1,
     }
 }

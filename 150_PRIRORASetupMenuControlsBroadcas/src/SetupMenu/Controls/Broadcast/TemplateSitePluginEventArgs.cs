@@ -4,7 +4,6 @@ using GUIFramework.Assigner;
 using GUIFramework;
 using PRIRORA.GUIUtils.HelperClasses;
 using PRIRORA.SetupMenu.ViewModels.Broadcast.IOManagement;
-using PRIRORA.Utils.HelperClasses;
 
 
 namespace SetupMenu.Controls.Broadcast

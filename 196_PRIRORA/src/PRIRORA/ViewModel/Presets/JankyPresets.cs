@@ -9,9 +9,7 @@ using PRIRORA.NetworkTypes.MiscAssignerArgs;
 using PRIRORA.UIConfig;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
-using PRIRORA.UIFramework.Assigner.ConfigImportExport;
 using PRIRORA.UIFramework.FileBrowser;
-using PRIRORA.UIFramework.OptionsElements;
 using PRIRORA.UIFramework.PresetsBrowser;
 using PRIRORA.ViewModel.Helper;
 using PRIRORA.ViewModel.MenuLists;
@@ -87,9 +85,8 @@ namespace PRIRORA.ViewModel.Presets {
         }
 
         public bool IsChecked {
-            // Checked for every state except DisableTrue, so ImposeTrue and any other state both
-            // show as checked.
-            get { return CellValue != PathPresetsFilterViewModel.FilterState.DisableTrue; }
+            // Checked for every state except False, so ImposeTrue and True both show as checked.
+            get { return CellValue != PathPresetsFilterViewModel.FilterState.False; }
             set { ToggleState(value); }
         }
 
@@ -110,9 +107,9 @@ namespace PRIRORA.ViewModel.Presets {
         public PathPresetsFilterViewModel.FilterType CellFilterType => filterType;
 
         private void ToggleState(bool isChecked) {
-            // Any state other than ImposeTrue or DisableTrue becomes DisableTrue. ImposeTrue and
-            // DisableTrue both become ImposeTrue, so the isChecked argument is never read.
-            CellValue = (CellValue == PathPresetsFilterViewModel.FilterState.ImposeTrue) || (CellValue == PathPresetsFilterViewModel.FilterState.DisableTrue) ? PathPresetsFilterViewModel.FilterState.ImposeTrue : PathPresetsFilterViewModel.FilterState.DisableTrue;
+            // Any state other than ImposeTrue or False becomes False. ImposeTrue and
+            // False both become ImposeTrue, so the isChecked argument is never read.
+            CellValue = (CellValue == PathPresetsFilterViewModel.FilterState.ImposeTrue) || (CellValue == PathPresetsFilterViewModel.FilterState.False) ? PathPresetsFilterViewModel.FilterState.ImposeTrue : PathPresetsFilterViewModel.FilterState.False;
         }
     }
 

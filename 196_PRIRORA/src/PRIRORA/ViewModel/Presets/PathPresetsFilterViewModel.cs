@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using AssignerGroups;
 using CmdInterp;
-using Severity;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
@@ -13,7 +12,7 @@ using PRIRORA.UtilsLib;
 using System.Data;
 using System.Linq;
 using Options;
-using UIConfig;
+using JetBrains.Annotations;
 
 namespace PRIRORA.ViewModel.Presets
 {
@@ -243,7 +242,7 @@ namespace PRIRORA.ViewModel.Presets
             // arrive after loading.
             m_PathPresetsStoreRecallFilters = new AutoEventAssignerControl("PathPresetsStoreRecallFiliters", AssignerRegularity.Constant, 0, 0);
             m_PathPresetsStoreRecallFilters.DisplayChanged += OnPresetPresetFiltersChanged;
-            Assigner.TheAssigner.AssignByName(m_PathPresetsStoreRecallFilters, "PathPresetFilters",
+            AssignerLib.Assigner.TheAssigner.AssignByName(m_PathPresetsStoreRecallFilters, "PathPresetFilters",
                 AssignerRegularity.Constant, 0, 0, AssignerFunctionLocation.ViewPersistedAssigns);
         }
 

@@ -64,5 +64,35 @@ namespace PRIRORA.IONet.Snapshotting
             networkVersion = domains.Version;
             return new Snapshot(hosts.AllHosts.Select(host => new SnapshottedHostEntry(host.HostID, host.Name)).ToArray());
         }
+
+        /// <summary>
+        /// The ID of the snapshot the network was last configured from: the network's version once it was loaded
+        /// (the ID <see cref="GetCurrentSnapshot"/> gives out); 0 while none is, or after
+        /// <see cref="ClearSnapshotableData"/>.
+        /// </summary>
+        public ulong SnapshotId { get; private set; }
+
+        /// <summary>Forgets the snapshot the network was configured from, so that the next one loaded is not taken as on top of it.</summary>
+        public void ClearSnapshotableData()
+        {
+            SnapshotId = 0;
+        }
+
+        /// <summary>
+        /// Configures the network from <paramref name="snapshot"/> and loads it: it becomes the snapshot the network
+        /// is configured from, and <see cref="LoadedSnapshot"/> is raised, which runs the post-snapshot configuration
+        /// steps (<see cref="NetManager.RegisterPostSnapshotLoadConfigurationStep"/>). False, loading nothing, for a
+        /// snapshot without hosts.
+        /// </summary>
+        public bool PreConfigureFromAndLoadSnapshot(Snapshot snapshot)
+        {
+            if (snapshot?.Hosts == null)
+            {
+                return false;
+            }
+            SnapshotId = domains.Version;
+            LoadedSnapshot?.Invoke(this, System.EventArgs.Empty);
+            return true;
+        }
     }
 }

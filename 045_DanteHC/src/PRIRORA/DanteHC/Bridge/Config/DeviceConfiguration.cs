@@ -34,9 +34,9 @@ namespace PRIRORA.DanteHC.Bridge.Config
             switch(location)
             {
                 case Location.Local:
-                    return hasSrc ? NetworkTypes.IODevice.BlacklightDeviceType.DanteHcSrc : NetworkTypes.IODevice.BlacklightDeviceType.DanteHcLocal;
+                    return hasSrc ? NetworkTypes.IODevice.BlacklightDeviceType.DanteSrcOnboard : NetworkTypes.IODevice.BlacklightDeviceType.DanteOnboard;
                 case Location.Remote:
-                    return hasSrc ? NetworkTypes.IODevice.BlacklightDeviceType.DanteHcSrcRemote : NetworkTypes.IODevice.BlacklightDeviceType.DanteHcRemote;
+                    return hasSrc ? NetworkTypes.IODevice.BlacklightDeviceType.DanteSrcInternal : NetworkTypes.IODevice.BlacklightDeviceType.DanteInternal;
                 default:
                     // Reached only when a value cast from outside the enum is passed in.
                     throw new ArgumentOutOfRangeException("location");

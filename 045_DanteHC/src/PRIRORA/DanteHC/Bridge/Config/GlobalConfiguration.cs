@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using PRIRORA.DualDomainRouting;
-using PRIRORA.NetworkTypes.Composition;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.Patterns;
 
 namespace PRIRORA.DanteHC.Bridge.Config
 {

@@ -4,6 +4,7 @@ namespace PRIRORA.DanteHC.Bridge.Reporting
     using PRIRORA.DanteHC.Bridge.Config;
     using PRIRORA.DualDomainRouting;
     using PRIRORA.IONet;
+    using PRIRORA.IONet.CoreComponents;
 
     /// <summary>
     /// Class which supplies the host ID given a blacklight port number
@@ -78,7 +79,7 @@ namespace PRIRORA.DanteHC.Bridge.Reporting
             }
             else
             {
-                var address = CoreComponentsImporter.DomainsManager.Resolve(new DomainName(this.deviceName), PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Unfiltered);
+                var address = CoreComponentsImporter.DomainsManager.Resolve(new DomainName(this.deviceName), PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.None);
                 // A fully masked result means the name did not resolve, and it is reported as the
                 // default host ID.
                 this.HostId = address != Address.FullyMasked ? address.HostID : HostID.Default;

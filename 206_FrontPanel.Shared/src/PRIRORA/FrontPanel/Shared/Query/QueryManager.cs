@@ -1,0 +1,63 @@
+using PRIRORA.AssignerLib;
+using PRIRORA.GraphicsAssignerLib.Query;
+using PRIRORA.NetworkTypes;
+
+namespace PRIRORA.FrontPanel.Shared.Query
+{
+    /// <summary>
+    /// The console's query: the path being queried (if any) and the events that tell the query function groups and
+    /// the tiles a query started, a result arrived or the query ended. Its "QueryManager.QueryState" function
+    /// (Control) is lit while a query is active; the main screen's follow switches change over on it.
+    /// </summary>
+    public class QueryManager : IHandlesQueryEvents
+    {
+        private readonly object queryLock = new object();
+        private readonly ReadonlyLedAssignerFunction queryState = new ReadonlyLedAssignerFunction(new FunctionId("QueryManager.QueryState", AssignerRegularity.Control, 0, 0));
+        private OnQueryInfo currentQuery;
+
+        public event OnQuery OnQueryEvent;
+        public event OnQueryResult OnQueryResultEvent;
+        public event OnUnQuery OnUnQueryEvent;
+
+        /// <summary>The query in progress; null when nothing is queried.</summary>
+        public OnQueryInfo CurrentQuery
+        {
+            get { lock (queryLock) return currentQuery; }
+        }
+
+        /// <summary>Starts (or updates) the query of a path.</summary>
+        public void Query(OnQueryInfo queryInfo)
+        {
+            lock (queryLock)
+            {
+                currentQuery = queryInfo;
+            }
+            queryState.SendLedStatusToDisplays(LedStatus.On);
+            OnQueryEvent?.Invoke(queryInfo);
+        }
+
+        /// <summary>Passes on a result of the query in progress; a result with no query in progress is dropped.</summary>
+        public void AddQueryResult(QueryResult queryResult)
+        {
+            if (CurrentQuery != null)
+            {
+                OnQueryResultEvent?.Invoke(queryResult);
+            }
+        }
+
+        /// <summary>Ends the query in progress; nothing happens when nothing is queried.</summary>
+        public void Unquery()
+        {
+            lock (queryLock)
+            {
+                if (currentQuery == null)
+                {
+                    return;
+                }
+                currentQuery = null;
+            }
+            queryState.SendLedStatusToDisplays(LedStatus.Off);
+            OnUnQueryEvent?.Invoke();
+        }
+    }
+}
