@@ -14,7 +14,7 @@ namespace PRIRORA.BroadcastOfflineConfig
   /// <summary>
   /// The I/O Database configuration element that's used by the config load/save dialogs.
   /// </summary>
-  [OfflineConfigElement("I/O Database", FileExtension = "iodb", DataType = ClientDataType.I_O_DATABASE)]
+  [OfflineConfigElement("I/O Database", FileExtension = "iodb", DataType = ClientDataType.AudioDatabase)]
   [PartCreationPolicy(CreationPolicy.Shared)]
   [Export(typeof(IOfflineConfigServiceCallback))]
   internal sealed class IoDatabaseConfigElement : ConfigElement<Snapshot>

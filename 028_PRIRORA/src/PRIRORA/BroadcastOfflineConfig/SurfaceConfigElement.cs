@@ -7,6 +7,7 @@ namespace PRIRORA.BroadcastOfflineConfig
   using OfflineConfig.Network.Serializers;
 
   using NetworkTypes;
+  using MsgAssignerArgs = NetworkTypes.MsgAssignerArgs;
 
   using RalneRen.Platform.ConsoleHardwareConfiguration;
   using RalneRen.Platform.SettingsViewer;
@@ -16,7 +17,7 @@ namespace PRIRORA.BroadcastOfflineConfig
   /// <summary>
   /// The surface configuration element that is used by the config load/save dialogs.
   /// </summary>
-  [OfflineConfigElement("Surface Config", FileExtension = "tilecfg", DataType = ClientDataType.SURFACE_CONFIG)]
+  [OfflineConfigElement("Surface Config", FileExtension = "tilecfg", DataType = ClientDataType.ControlSurface)]
   public class SurfaceConfigElement : ConfigElement<ConsoleHardwareConfig>
   {
     /// <summary>
@@ -76,7 +77,7 @@ namespace PRIRORA.BroadcastOfflineConfig
       StatusBar.SendMessage(
       new WarningMsgEventArgs(
         "Please restart to apply the new Surface Configuration",
-        MsgAssignerArgs.StatusMessageDuration.MEDIUM_DURATION));
+        MsgAssignerArgs.StatusMessageDuration.Medium));
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ namespace PRIRORA.BroadcastOfflineConfig
   /// <summary>
   /// The Tempest Engine configuration element that is used by the config load/save dialogs.
   /// </summary>
-  [OfflineConfigElement("Tempest Engine Config", FileExtension = "tengcfg", DataType = ClientDataType.TEMPEST_ENGINE)]
+  [OfflineConfigElement("Tempest Engine Config", FileExtension = "tengcfg", DataType = ClientDataType.TempestEngine)]
   [PartCreationPolicy(CreationPolicy.Shared)]
   [Export(typeof(IOfflineConfigServiceCallback))]
   internal sealed class TempestEngineConfigElement : ConfigElement<TempestEngineSnapshot>
@@ -56,8 +56,8 @@ namespace PRIRORA.BroadcastOfflineConfig
 
       // Offline config to set Device System Model and notify server components
       Model model = snapshot.SystemModel;
-      // Undefined means that no model was saved, so the current model is kept.
-      if (model != Model.Undefined)
+      // Unspecified means that no model was saved, so the current model is kept.
+      if (model != Model.Unspecified)
       {
         Trace.TraceEvent(TraceEventType.Information, 0, "Offline config is setting the model to {0}.", model.ToDescription());
         Singleton<SystemModel>.Instance.SetModel(model);

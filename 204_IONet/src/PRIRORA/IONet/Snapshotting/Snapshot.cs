@@ -66,23 +66,22 @@ namespace PRIRORA.IONet.Snapshotting
         }
 
         /// <summary>
-        /// The ID of the snapshot the network was last configured from: the network's version once it was loaded
-        /// (the ID <see cref="GetCurrentSnapshot"/> gives out); 0 while none is, or after
-        /// <see cref="ClearSnapshotableData"/>.
+        /// The ID of the snapshot last loaded onto the network: the network's version when it was loaded (the ID
+        /// <see cref="GetCurrentSnapshot"/> gives out); 0 while none is, or after <see cref="ClearSnapshotableData"/>.
         /// </summary>
         public ulong SnapshotId { get; private set; }
 
-        /// <summary>Forgets the snapshot the network was configured from, so that the next one loaded is not taken as on top of it.</summary>
+        /// <summary>Forgets the snapshot last loaded (028's offline config clears it before loading one of its own).</summary>
         public void ClearSnapshotableData()
         {
             SnapshotId = 0;
         }
 
         /// <summary>
-        /// Configures the network from <paramref name="snapshot"/> and loads it: it becomes the snapshot the network
-        /// is configured from, and <see cref="LoadedSnapshot"/> is raised, which runs the post-snapshot configuration
-        /// steps (<see cref="NetManager.RegisterPostSnapshotLoadConfigurationStep"/>). False, loading nothing, for a
-        /// snapshot without hosts.
+        /// Loads <paramref name="snapshot"/> onto the network (its hosts are found again by name, see
+        /// <see cref="HostsResolver"/>): it becomes the snapshot last loaded, and <see cref="LoadedSnapshot"/> is raised,
+        /// which runs the post-snapshot configuration steps (<see cref="NetManager.RegisterPostSnapshotLoadConfigurationStep"/>)
+        /// and has the device drivers rebuilt. False, loading nothing, for a snapshot without hosts.
         /// </summary>
         public bool PreConfigureFromAndLoadSnapshot(Snapshot snapshot)
         {
