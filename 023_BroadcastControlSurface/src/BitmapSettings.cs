@@ -19,8 +19,8 @@ namespace BroadcastControlSurface
 		/// is disabled through the same function.
 		/// </summary>
 		private static readonly NetworkFunctionId DisableTilePflSwitchFunctionId = new NetworkFunctionId("DisableTilePflSwitch",
-			AssignerRegularity.FlexibleLocation, 0, 0,
-			AssignerFunctionLocation.AnyOban);
+			AssignerRegularity.Common, 0, 0,
+			AssignerFunctionLocation.Default);
 
 		/// <summary>
 		/// Connects a local device.
@@ -59,12 +59,12 @@ namespace BroadcastControlSurface
 			{
 				new FunctionPanelLabelAdaptor(
 					String.Format("{0}Tile.FocusFaderFP.", e.TileType),
-					AssignerRegularity.FlexibleLocation, 0);
+					AssignerRegularity.Common, 0);
 
 				if (tileType.HasPflButton())	// does this tile have a PFL switch?
 				{
 					new DisableableSwitchControl("MasterTile.Focus.Disableable.Pfl.Switch",
-						AssignerRegularity.FlexibleLocation, 0, 0,
+						AssignerRegularity.Common, 0, 0,
 						DisableTilePflSwitchFunctionId, null);
 				}
 			}
@@ -74,12 +74,12 @@ namespace BroadcastControlSurface
 				// The label prefix is built from the tile type name, the same way as the focus
 				// fader label.
 				new FunctionPanelLabelAdaptor(e.TileType + "Tile.MasterFaderFP.",
-                        AssignerRegularity.FlexibleLocation, 0);
+                        AssignerRegularity.Common, 0);
 
 				if (tileType.HasPflButton())	// does this tile have a PFL switch?
 				{
 					new DisableableSwitchControl("MasterTile.Master.Disableable.Pfl.Switch",
-						AssignerRegularity.FlexibleLocation, 0, 0,
+						AssignerRegularity.Common, 0, 0,
 						DisableTilePflSwitchFunctionId, null);
 				}
 
@@ -110,7 +110,7 @@ namespace BroadcastControlSurface
 
 		private static void DeployDeployment()
 		{
-			new FunctionPanelLabelAdaptor("ControlTile.Context.", AssignerRegularity.FlexibleLocation, 0);
+			new FunctionPanelLabelAdaptor("ControlTile.Context.", AssignerRegularity.Common, 0);
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using PRIRORA.RalneRen.Platform.PowerStatus;
 using PRIRORA.NetworkTypes;
+using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
 using PRIRORA.USBTiles.Broadcast;
 using PRIRORA.StatusBarLib;
@@ -108,7 +109,7 @@ namespace BroadcastControlSurface
 
                 switch (psuStatus.Status)
                 {
-                    case PsuStatus.Failed:
+                    case PsuStatus.Bad:
                     {
                         var failureMessage = string.Format("{0} (0x{1:x4}) reports PDC {2} PSU {3} Failure!", tileName, tileId, cardText, psuLetter);
 

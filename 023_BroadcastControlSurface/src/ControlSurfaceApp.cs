@@ -93,7 +93,7 @@ namespace BroadcastControlSurface
             InitParameters.AddParameter("InitTelnetAndSeverity.TelnetPort", 2328);
             InitParameters.AddParameter("InitTelnetAndSeverity.ReadFromConsole", true);
 
-            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", DetectionScope.Console);
+            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", DetectionScope.All);
 
             // Console
             InitParameters.AddParameter("DisplaySystemInformation.Required", true);
@@ -128,7 +128,7 @@ namespace BroadcastControlSurface
 
             section.AddLast(CreateInitElement("Meter Data Receiver", (InitParameters parameters) =>
             {
-                Singleton<MeterDataReceiver>.Instance.Init(MeterDataChannel.Primary);
+                Singleton<MeterDataReceiver>.Instance.Init(MeterDataChannel.ControlSurface);
             }));
 
             section.AddLast(CreateInitElement("Assigner", (InitParameters parameters) =>
@@ -141,12 +141,12 @@ namespace BroadcastControlSurface
                 // This step asserts that surface hibernation is supported rather than skipping
                 // when it is not.
                 PriroraAssert.Assert(Options.Options.SupportsSurfaceHibernation, "Attempting to create HibernationInputMonitor when SurfaceHibernation not enabled");
-                new HibernationInputMonitor(TileInput.InputInactivityCounter, HibernationSource.CurrentDeviceInput);
+                new HibernationInputMonitor(TileInput.InputInactivityCounter, HibernationSource.Surface);
             }));
 
             section.AddLast(CreateInitElement("Status Bar", (InitParameters parameters) =>
             {
-                Singleton<StatusBar>.Instance.Initialise("ControlSurface Status Bar", AssignerRegularity.Secondary, 0);
+                Singleton<StatusBar>.Instance.Initialise("ControlSurface Status Bar", AssignerRegularity.Single, 0);
             }));
 
             section.AddLast(CreateInitElement("RalneRen", (InitParameters parameters) =>

@@ -21,14 +21,14 @@ namespace BroadcastControlSurface
         private readonly AssignerDictionarySizeManager dictionarySizeManager;
 
         /// <summary>
-        /// Dictionary sizes come from the ini file; a latency manager in fake mode is created only
+        /// Dictionary sizes come from the ini file; a latency manager in normal mode is created only
         /// on a console or when pretending to be one, otherwise none is passed.
         /// </summary>
         public ControlSurfaceAssigner()
             : base(ServerLocation.Public, ComponentType.ControlSurface, Singleton<HostNetworkInfo>.Instance,
                 AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
                 AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(),
-                (PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole) ? new AssignerLatencyManager(AssignerLatencyMode.Fake) : null,
+                (PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole) ? new AssignerLatencyManager(AssignerLatencyMode.Normal) : null,
                 true, false, true,
                 new[]
                     {

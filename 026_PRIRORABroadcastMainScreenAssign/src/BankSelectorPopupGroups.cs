@@ -13,9 +13,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 		/// These are deferred LINQ queries. Each enumeration re-runs AllRegulars and creates new
 		/// tuples, with every id at index 0.
 		/// </summary>
-		private static readonly IEnumerable<Tuple<ControlGroupId, FunctionGroupId>> surfaceGroupIds = CreateGroupIds("BankSelectorPopupSurfaceControls", "BankSelectorPopupSurfaceFunctions", AssignerRegularity.Surface);
-		private static readonly IEnumerable<Tuple<ControlGroupId, FunctionGroupId>> layerGroupIds = CreateGroupIds("BankSelectorPopupLayersControls", "BankSelectorPopupLayersFunctions", AssignerRegularity.PopupLayer);
-		private static readonly IEnumerable<Tuple<ControlGroupId, FunctionGroupId>> bankGroupIds = CreateGroupIds("BankSelectorPopupBanksControls", "BankSelectorPopupBanksFunctions", AssignerRegularity.PopupBank);
+		private static readonly IEnumerable<Tuple<ControlGroupId, FunctionGroupId>> surfaceGroupIds = CreateGroupIds("BankSelectorPopupSurfaceControls", "BankSelectorPopupSurfaceFunctions", AssignerRegularity.Keyboard | AssignerRegularity.Controller);
+		private static readonly IEnumerable<Tuple<ControlGroupId, FunctionGroupId>> layerGroupIds = CreateGroupIds("BankSelectorPopupLayersControls", "BankSelectorPopupLayersFunctions", AssignerRegularity.QuickClick | AssignerRegularity.Keyboard);
+		private static readonly IEnumerable<Tuple<ControlGroupId, FunctionGroupId>> bankGroupIds = CreateGroupIds("BankSelectorPopupBanksControls", "BankSelectorPopupBanksFunctions", AssignerRegularity.QuickClick | AssignerRegularity.Controller);
 
 		private static IEnumerable<Tuple<ControlGroupId, FunctionGroupId>> CreateGroupIds(string controlsName, string functionsName, AssignerRegularity regularity)
 		{

@@ -39,11 +39,11 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         private static readonly AssignerRegularity[] routingBusRegularities =
             new AssignerRegularity[]
             {
-                AssignerRegularity.AuxBusMono,
-                AssignerRegularity.StemBus5_1,
-                AssignerRegularity.PrimaryMasterBus5_1,
-                AssignerRegularity.PrimaryMixMinusBus5_1,
-                AssignerRegularity.PrimaryTrackBus5_1,
+                AssignerRegularity.Aux,
+                AssignerRegularity.Stem,
+                AssignerRegularity.Master,
+                AssignerRegularity.MixMinus,
+                AssignerRegularity.TrackBus,
             };
         /// <summary>
         /// The name arrays below are indexed by dynamics block, 0 or 1, so each must have exactly
@@ -646,8 +646,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                                 {
                                     // These strips page through busses using the bus paging
                                     // function for the matching regularity.
-                                    auxFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.AuxIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.AuxBusMono], null);
-                                    auxLevelGroup = this.CreateStripEncoderFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.AuxGain"), allDisabledLabel, "RouteGain", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, null, null, null, busPagingFunctions[AssignerRegularity.AuxBusMono], null);
+                                    auxFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.AuxIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.Aux], null);
+                                    auxLevelGroup = this.CreateStripEncoderFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.AuxGain"), allDisabledLabel, "RouteGain", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, null, null, null, busPagingFunctions[AssignerRegularity.Aux], null);
                                 }
                                 else
                                 {
@@ -661,7 +661,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
                                     if (PathRegularityConfig.RoutesToMixMinuses(regularity, false))
                                     {
-                                        mixMinusFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.MixMinusIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.PrimaryMixMinusBus5_1], null);
+                                        mixMinusFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.MixMinusIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.MixMinus], null);
                                         mixMinusLevelGroup = this.CreateStripEncoderFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.MixMinusGain"), "Mix Minuses", "PerMixMinusRouteGain", null, null, null, AssignerFunctionLocation.FunctionPanelDisplayed, null);
                                     }
                                     else
@@ -676,7 +676,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
                                         if (PathRegularityConfig.RoutesToTrackBusses(regularity, false))
                                         {
-                                            trackBusFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.TrackBusIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.PrimaryTrackBus5_1], null);
+                                            trackBusFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.TrackBusIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.TrackBus], null);
                                             trackBusLevelGroup = this.CreateStripEncoderFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.TrackBusGain"), "Track Busses", "PerTrackBusRouteGain", null, null, null, AssignerFunctionLocation.FunctionPanelDisplayed, null);
                                         }
                                         else
@@ -691,8 +691,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
                                             if (PathRegularityConfig.RoutesToStems(regularity, false))
                                             {
-                                                stemFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.StemIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.StemBus5_1], null);
-                                                stemLevelGroup = this.CreateStripEncoderFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.StemGain"), allDisabledLabel, "RouteGain", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, null, null, null, busPagingFunctions[AssignerRegularity.StemBus5_1], null);
+                                                stemFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.StemIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.Stem], null);
+                                                stemLevelGroup = this.CreateStripEncoderFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.StemGain"), allDisabledLabel, "RouteGain", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, null, null, null, busPagingFunctions[AssignerRegularity.Stem], null);
                                             }
                                             else
                                             {
@@ -705,7 +705,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
                                                 if (PathRegularityConfig.RoutesToMasters(regularity, false))
                                                 {
-                                                    masterFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.MasterIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.PrimaryMasterBus5_1], null);
+                                                    masterFilterGroup = this.CreateStripTopSwitchFunctionGroup(_specifier.ToFunctionGroupId("BayFPStrip.Routing.Shared.MasterIn"), allDisabledLabel, "RouteIn", null, null, -2, AssignerFunctionLocation.FunctionPanelDisplayed, null, busPagingFunctions[AssignerRegularity.Master], null);
                                                 }
                                                 else
                                                 {

@@ -1,7 +1,5 @@
 using PRIRORA.AssignerGroups;
 using PRIRORA.Effects.AssignerConfig.GroupBuilders;
-using PRIRORA.FaderPanelAssignerConfig.GroupBuilders;
-using PRIRORA.GenericFunctionGroups;
 using PRIRORA.GraphicsAssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIConfig;

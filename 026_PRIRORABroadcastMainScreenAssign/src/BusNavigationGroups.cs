@@ -1,9 +1,6 @@
-using PRIRORA.GenericFunction.AssignerConfig;
 using PRIRORA.AssignerGroups;
 using PRIRORA.NetworkTypes;
-using PRIRORA.UIConfig.Common;
 using PRIRORA.GraphicsAssignerLib;
-using PRIRORA.Options.AssignerConfig;
 using PRIRORA.AssignerLib;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders

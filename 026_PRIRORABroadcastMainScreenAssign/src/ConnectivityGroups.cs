@@ -5,7 +5,6 @@ using PRIRORA.AssignerLib.FunctionViewer;
 using PRIRORA.NetworkTypes;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.UtilsLib;
-using PRIRORA.BroadcastMainScreen.FrontPanel.SlAssignerClient;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 {

@@ -1,8 +1,6 @@
 using PRIRORA.NetworkTypes;
 using PRIRORA.AssignerLib;
-using PRIRORA.GenericFunction.AssignerConfig;
 using PRIRORA.AssignerGroups;
-using PRIRORA.UIConfig.Common;
 using PRIRORA.FrontPanel.Shared;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders

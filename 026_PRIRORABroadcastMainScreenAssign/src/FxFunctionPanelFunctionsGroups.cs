@@ -1,5 +1,5 @@
 using PRIRORA.FrontPanel.Shared;
-using PRIRORA.GraphicsAssignerLib.EffectFunctionGroup;
+using static PRIRORA.GraphicsAssignerLib.EffectFunctionGroup;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 {
@@ -26,12 +26,12 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
         protected override void BuildHelperFunctions()
         {
-            RackObjectBuilder.RegisterCallbackWhenRackObjectUsedForFirstTime(RemoveStub);
+            RackObjectBuilder.RegisterCallbackWhenRackObjectUsedForFirstTime(OnInsertRackObjectBuilt);
         }
 
         protected override void BuildSelectionFunctions()
         {
-            QuoteQueue();
+            CreateEffectSlotSwappers();
         }
     }
 }

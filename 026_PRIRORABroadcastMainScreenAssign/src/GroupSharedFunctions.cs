@@ -994,19 +994,19 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         "NavPanelFunctions.RoutingView")
                 });
 
-            OutlineSite<string, string[]>[] pathsWithBayProcessSwitchingFunctionGroups =
+            NameLegendsPair<string, string[]>[] pathsWithBayProcessSwitchingFunctionGroups =
             {
-                new OutlineSite<string, string[]>("EQ", eqAndNames),
-                new OutlineSite<string, string[]>("Panner", pannerAndNames),
-                new OutlineSite<string, string[]>("Dynamics1", dynamics1AndNames),
-                new OutlineSite<string, string[]>("Dynamics2", dynamics2AndNames),
-                new OutlineSite<string, string[]>("Input", inputAndNames),
-                new OutlineSite<string, string[]>("Insert", insertAndNames),
-                new OutlineSite<string, string[]>("Delay", delayAndNames)
+                new NameLegendsPair<string, string[]>("EQ", eqAndNames),
+                new NameLegendsPair<string, string[]>("Panner", pannerAndNames),
+                new NameLegendsPair<string, string[]>("Dynamics1", dynamics1AndNames),
+                new NameLegendsPair<string, string[]>("Dynamics2", dynamics2AndNames),
+                new NameLegendsPair<string, string[]>("Input", inputAndNames),
+                new NameLegendsPair<string, string[]>("Insert", insertAndNames),
+                new NameLegendsPair<string, string[]>("Delay", delayAndNames)
             };
             // These sections also switch the bay process, so the combined select only ANDs the
             // strip and channel-view selections.
-            foreach (OutlineSite<string, string[]> pair in pathsWithBayProcessSwitchingFunctionGroups)
+            foreach (NameLegendsPair<string, string[]> pair in pathsWithBayProcessSwitchingFunctionGroups)
             {
                 new AndSwitchFunction(
                     "Select" + pair.Name,
@@ -1035,19 +1035,19 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 }
             }
 
-            OutlineSite<string, string[]>[] pathsIgnoringBayProcessSwitchingFunctionGroups =
+            NameLegendsPair<string, string[]>[] pathsIgnoringBayProcessSwitchingFunctionGroups =
             {
-                new OutlineSite<string, string[]>("Fader", faderMgVcaAndNames),
-                new OutlineSite<string, string[]>("Aux", auxAndNames),
-                new OutlineSite<string, string[]>("MixMinus", mixMinusAndNames),
-                new OutlineSite<string, string[]>("TrackBus", trackBusAndNames),
-                new OutlineSite<string, string[]>("Stem", stemAndNames),
-                new OutlineSite<string, string[]>("Master", masterAndNames)
+                new NameLegendsPair<string, string[]>("Fader", faderMgVcaAndNames),
+                new NameLegendsPair<string, string[]>("Aux", auxAndNames),
+                new NameLegendsPair<string, string[]>("MixMinus", mixMinusAndNames),
+                new NameLegendsPair<string, string[]>("TrackBus", trackBusAndNames),
+                new NameLegendsPair<string, string[]>("Stem", stemAndNames),
+                new NameLegendsPair<string, string[]>("Master", masterAndNames)
             };
             // These sections also appear on the upper navigation panel, so their combined select
             // adds "SelectUpperPanel" as a third input. The names used here must match the
             // NavPanel function names built above.
-            foreach (OutlineSite<string, string[]> outlineSite in pathsIgnoringBayProcessSwitchingFunctionGroups)
+            foreach (NameLegendsPair<string, string[]> outlineSite in pathsIgnoringBayProcessSwitchingFunctionGroups)
             {
                 new AndSwitchFunction(
                     "Select" + outlineSite.Name,
@@ -1723,7 +1723,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
                 var pathLinkingSubFunctions = new Dictionary<FollowingSwitchType, NetworkFunctionId>();
                 pathLinkingSubFunctions.Add(
-                    FollowingSwitchType.ElementarySwitchFunction,
+                    FollowingSwitchType.Select,
                     new NetworkFunctionId(MasterSelectedPathBlock.GetBlock().GetIsSelectedFunction(regularity, index).Id, AssignerFunctionLocation.Server));
 
                 // AFL and PFL entries are added only for regularities that have them. The same
@@ -1731,10 +1731,10 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 if (PathRegularityConfig.HasAflPfl(regularity))
                 {
                     pathLinkingSubFunctions.Add(
-                        FollowingSwitchType.AflSwitchFunction,
+                        FollowingSwitchType.Soloing,
                         new NetworkFunctionId("AFL", regularity, index, 0, AssignerFunctionLocation.Engine));
                     pathLinkingSubFunctions.Add(
-                        FollowingSwitchType.PflSwitchFunction,
+                        FollowingSwitchType.PreListen,
                         new NetworkFunctionId("PFL", regularity, index, 0, AssignerFunctionLocation.Engine));
                 }
 
@@ -1747,7 +1747,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                     new QueryHoldFunction("QueryHold", regularity, index, 0);
 
                     pathLinkingSubFunctions.Add(
-                        FollowingSwitchType.QuerySwitchFunction,
+                        FollowingSwitchType.Talkback,
                         new NetworkFunctionId("Query", regularity, index, 0, AssignerFunctionLocation.Server));
                 }
 
@@ -1755,7 +1755,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 // A query press is handled only when the query value is present and its LED is not
                 // already On. A null value or an already-lit query is not acted on.
                 pathLinkingSwitchBlock.SetCustomPressHandler(
-                    FollowingSwitchType.QuerySwitchFunction,
+                    FollowingSwitchType.Talkback,
                     queryValue => queryValue != null && queryValue.LedStatus != LedStatus.On);
 
                 if (PathRegularityConfig.HasAflPfl(regularity))

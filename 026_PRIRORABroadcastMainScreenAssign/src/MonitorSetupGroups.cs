@@ -24,15 +24,15 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         private const string sectionFunctionsName = "monitorSectionFunctions_setup";
 
         /// <summary>
-        /// Only two sections have entries, at MonitorSectionId.Min and Min + 1. Both share one name
+        /// Only two sections have entries, at MonitorSectionId.MainSection and MainSection + 1. Both share one name
         /// and differ only by their Bit6 index. Any other section value makes the dictionary
         /// lookups throw KeyNotFoundException.
         /// </summary>
         private static readonly Dictionary<MonitorSectionId, FunctionGroupId> monitorSectionFunctionGroupIds =
             new Dictionary<MonitorSectionId, FunctionGroupId>
             {
-                { MonitorSectionId.Min, new FunctionGroupId(sectionFunctionsName, AssignerRegularity.Bit6, AssignerRegularityHelper.Min(AssignerRegularity.Bit6), 0) },
-                { MonitorSectionId.Min + 1, new FunctionGroupId(sectionFunctionsName, AssignerRegularity.Bit6, AssignerRegularityHelper.Min(AssignerRegularity.Bit6)+1, 0) },
+                { MonitorSectionId.MainSection, new FunctionGroupId(sectionFunctionsName, AssignerRegularity.Bit6, AssignerRegularityHelper.Min(AssignerRegularity.Bit6), 0) },
+                { MonitorSectionId.MainSection + 1, new FunctionGroupId(sectionFunctionsName, AssignerRegularity.Bit6, AssignerRegularityHelper.Min(AssignerRegularity.Bit6)+1, 0) },
             };
 
         public static ControlGroupId GetMonitorSetupControlGroupId(AssignerControlLocation ctrlLocation)
@@ -105,8 +105,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 // Each output lists its 12 main legs before its 2 alt legs. That gives 14 legs x 5
                 // controls = 70 controls per output, and 140 across both.
                 foreach (var registrySite in new[]{ 
-                    new RegistrySite<string, int>("Main", numMainLegs), 
-                    new RegistrySite<string, int>("Alt", 2)})
+                    new OutputNumLegsPair<string, int>("Main", numMainLegs), 
+                    new OutputNumLegsPair<string, int>("Alt", 2)})
                 {
                     for (int i = 0; i < registrySite.NumLegs; ++i)
                     {
@@ -203,7 +203,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                                 destinationIndex: 0, 
                                 channel: 0,
                                 functionLocation: AssignerFunctionLocation.FrontPanel)
-                .AddFunctionGroup(monitorSectionFunctionGroupIds[MonitorSectionId.Min], swapPointName);
+                .AddFunctionGroup(monitorSectionFunctionGroupIds[MonitorSectionId.MainSection], swapPointName);
         }
     }
 }

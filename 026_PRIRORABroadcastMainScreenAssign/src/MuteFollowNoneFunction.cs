@@ -15,7 +15,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
         public MuteFollowNoneFunction(string funcName, AssignerRegularity regularity, int regular)
         {
-            captionSet = new EventSwitchAssignerFunction(funcName, regularity, regular, 0, LedStatus.LedSetToOff, ResolveTreeNode);
+            captionSet = new EventSwitchAssignerFunction(funcName, regularity, regular, 0, LedStatus.Off, ResolveTreeNode);
             captionSet.AddLegends(captionLegends);
         }
 
@@ -30,13 +30,13 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             if (t != null)
             {
                 // A push lights the LED only when it is not already off.
-                if (switchArgs.SwitchValue == SwitchEventType.Pushed && t.LedStatus != LedStatus.LedSetToOff)
+                if (switchArgs.SwitchValue == SwitchEventType.Press && t.LedStatus != LedStatus.Off)
                     (captionSet as AssignableFunction).SendToDisplays(LedValueEventArgs.On);
 
                 // On release the LED goes back to on only if the last state was on; any other
                 // state shows off.
                 if (switchArgs.SwitchValue == SwitchEventType.Released)
-                    (captionSet as AssignableFunction).SendToDisplays(t.LedStatus == LedStatus.LedSetToOn
+                    (captionSet as AssignableFunction).SendToDisplays(t.LedStatus == LedStatus.On
                         ? LedValueEventArgs.On
                         : LedValueEventArgs.Off);
             }

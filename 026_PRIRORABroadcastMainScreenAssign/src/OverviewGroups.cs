@@ -39,21 +39,19 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
             // Each legend array gives a short label and then a longer one, for example In and
             // Inputs.
-            viewSelectors
-                .AddSelectionFunction("SelectOverviewInputView", AssignerRegularity.Default, 0, 0, new[] { "In", "Inputs" }, true, default(LedColourType))
-                .AddSelectionFunction("SelectOverviewOutputView", AssignerRegularity.Default, 0, 0, new[] { "Out", "Outputs" }, false, default(LedColourType))
-                .AddSelectionFunction("SelectOverviewTileView", AssignerRegularity.Default, 0, 0, new[] { "Tile", "Tiles" }, false, default(LedColourType));
+            viewSelectors.AddSelectionFunction("SelectOverviewInputView", AssignerRegularity.Default, 0, 0, new[] { "In", "Inputs" }, true, default(LedColourType));
+            viewSelectors.AddSelectionFunction("SelectOverviewOutputView", AssignerRegularity.Default, 0, 0, new[] { "Out", "Outputs" }, false, default(LedColourType));
+            viewSelectors.AddSelectionFunction("SelectOverviewTileView", AssignerRegularity.Default, 0, 0, new[] { "Tile", "Tiles" }, false, default(LedColourType));
 
             var outputSelectors = new NamedSwitchSelectionGroup(NamedSwitchSelectionGroup.FunctionStorageType.ListOfFunctions, false);
 
-            outputSelectors
-                .AddSelectionFunction("DisplayOutputAll", AssignerRegularity.Default, 0, 0, new[] { "All", "All Outputs" }, true, default(LedColourType))
-                .AddSelectionFunction("DisplayOutputPerAux", AssignerRegularity.Default, 0, 0, new[] { "Aux", "Aux" }, false, default(LedColourType))
-                .AddSelectionFunction("DisplayOutputPerMaster", AssignerRegularity.Default, 0, 0, new[] { "MST", "Master" }, false, default(LedColourType))
-                .AddSelectionFunction("DisplayOutputPerMixMinus", AssignerRegularity.Default, 0, 0, new[] { "Mm", "Mix Minus" }, false, default(LedColourType))
-                .AddSelectionFunction("DisplayOutputPerStem", AssignerRegularity.Default, 0, 0, new[] { "Stem", "Stem" }, false, default(LedColourType))
-                .AddSelectionFunction("DisplayOutputPerTrackBus", AssignerRegularity.Default, 0, 0, new[] { "Trck", "Track" }, false, default(LedColourType))
-                .AddSelectionFunction("DisplayOutputPerVca", AssignerRegularity.Default, 0, 0, new[] { "Vca", "Vca" }, false, default(LedColourType));
+            outputSelectors.AddSelectionFunction("DisplayOutputAll", AssignerRegularity.Default, 0, 0, new[] { "All", "All Outputs" }, true, default(LedColourType));
+            outputSelectors.AddSelectionFunction("DisplayOutputPerAux", AssignerRegularity.Default, 0, 0, new[] { "Aux", "Aux" }, false, default(LedColourType));
+            outputSelectors.AddSelectionFunction("DisplayOutputPerMaster", AssignerRegularity.Default, 0, 0, new[] { "MST", "Master" }, false, default(LedColourType));
+            outputSelectors.AddSelectionFunction("DisplayOutputPerMixMinus", AssignerRegularity.Default, 0, 0, new[] { "Mm", "Mix Minus" }, false, default(LedColourType));
+            outputSelectors.AddSelectionFunction("DisplayOutputPerStem", AssignerRegularity.Default, 0, 0, new[] { "Stem", "Stem" }, false, default(LedColourType));
+            outputSelectors.AddSelectionFunction("DisplayOutputPerTrackBus", AssignerRegularity.Default, 0, 0, new[] { "Trck", "Track" }, false, default(LedColourType));
+            outputSelectors.AddSelectionFunction("DisplayOutputPerVca", AssignerRegularity.Default, 0, 0, new[] { "Vca", "Vca" }, false, default(LedColourType));
         }
 
         private void BatchBuildBookmark()

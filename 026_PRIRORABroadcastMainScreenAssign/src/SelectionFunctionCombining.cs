@@ -1,7 +1,6 @@
 using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerLib;
 using PRIRORA.AssignerLib.Adaptors;
-using PRIRORA.AssignerLib.MixBusRouting;
 using PRIRORA.DisplayUtils;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIConfig;
@@ -74,8 +73,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: new[] { "Trim", "Digital Trim" },
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectInput).Location(),
-                    new NetworkFunctionId("SelectFunctionPanelAndLowerPanelInput.Trim").Location()
+                    new NetworkFunctionId(StateFunctions.SelectInput),
+                    new NetworkFunctionId("SelectFunctionPanelAndLowerPanelInput.Trim")
                 }
             );
 
@@ -85,8 +84,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: new[] { "Mic", "Mic Gain" },
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectInput).Location(),
-                    new NetworkFunctionId("SelectFunctionPanelAndLowerPanelInput.Mic").Location()
+                    new NetworkFunctionId(StateFunctions.SelectInput),
+                    new NetworkFunctionId("SelectFunctionPanelAndLowerPanelInput.Mic")
                 }
             );
 
@@ -96,8 +95,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: new[] { "Balance" },
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectInput).Location(),
-                    new NetworkFunctionId("SelectFunctionPanelInput.Balance").Location()
+                    new NetworkFunctionId(StateFunctions.SelectInput),
+                    new NetworkFunctionId("SelectFunctionPanelInput.Balance")
                 }
             );
 
@@ -107,8 +106,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: new[] { "Surr Trim", "Surround Trim" },
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectInput).Location(),
-                    new NetworkFunctionId("SelectFunctionPanelInput.SurroundTrim").Location()
+                    new NetworkFunctionId(StateFunctions.SelectInput),
+                    new NetworkFunctionId("SelectFunctionPanelInput.SurroundTrim")
                 }
             );
 
@@ -118,8 +117,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: new[] { "Routes" },
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectInput).Location(),
-                    new NetworkFunctionId("SelectFunctionPanelInput.Routes").Location()
+                    new NetworkFunctionId(StateFunctions.SelectInput),
+                    new NetworkFunctionId("SelectFunctionPanelInput.Routes")
                 }
             );
 
@@ -131,8 +130,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: new[] { "Fader", "Fader Gain" },
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectFader).Location(),
-                    new NetworkFunctionId("SelectFunctionPanelFader.Fader1").Location()
+                    new NetworkFunctionId(StateFunctions.SelectFader),
+                    new NetworkFunctionId("SelectFunctionPanelFader.Fader1")
                 }
             );
 
@@ -142,8 +141,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: new[] { "2nd Gain" },
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectFader).Location(),
-                    new NetworkFunctionId("SelectFunctionPanelFader.Fader2").Location()
+                    new NetworkFunctionId(StateFunctions.SelectFader),
+                    new NetworkFunctionId("SelectFunctionPanelFader.Fader2")
                 }
             );
 
@@ -153,8 +152,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: new[] { "Automix" },
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectFader).Location(),
-                    new NetworkFunctionId("SelectFunctionPanelFader.Automix").Location()
+                    new NetworkFunctionId(StateFunctions.SelectFader),
+                    new NetworkFunctionId("SelectFunctionPanelFader.Automix")
                 }
             );
 
@@ -260,12 +259,12 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                             // switches, built for indexes 1 to 5.
                             lastPannerGainFunctionId =
                                 new TwoToOneSwitch(
-                                    new NetworkFunctionId(lastPannerGainFunctionId).Location(),
+                                    new NetworkFunctionId(lastPannerGainFunctionId),
                                     panPageFunction,
                                     new FunctionId(
                                         selectLastPanGainAnswerId
                                     ),
-                                    new NetworkFunctionId(orPanAndGainFunction.Id).Location(),
+                                    new NetworkFunctionId(orPanAndGainFunction.Id),
                                     new[] { "Gain" }
                                 ).CombinedSwitchFunction.Id;
                         }
@@ -299,8 +298,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: new[] { "Filt", "Filters" },
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectEQ).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelEQFiltersSubSection).Location()
+                    new NetworkFunctionId(StateFunctions.SelectEQ),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelEQFiltersSubSection)
                 }
             );
 
@@ -317,8 +316,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                     acsFunctions: new[] { "EQ" + counter },
                     functions: new[]
                     {
-                        new NetworkFunctionId(StateFunctions.SelectEQ).Location(),
-                        new NetworkFunctionId("SelectFunctionPanelEQBand" + counter + "SubSection").Location()
+                        new NetworkFunctionId(StateFunctions.SelectEQ),
+                        new NetworkFunctionId("SelectFunctionPanelEQBand" + counter + "SubSection")
                     }
                 );
             }
@@ -329,9 +328,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanLeftRightLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelLeftRightDivSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerLeftRightPage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelLeftRightDivSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerLeftRightPage)
                 }
             );
 
@@ -341,9 +340,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanWidthLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelLeftRightDivSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerWidthPage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelLeftRightDivSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerWidthPage)
                 }
             );
 
@@ -353,9 +352,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanDivergenceLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelLeftRightDivSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerDivergencePage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelLeftRightDivSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerDivergencePage)
                 }
             );
 
@@ -365,9 +364,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanFrontRearLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelFrontRearDivSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerFrontRearPage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelFrontRearDivSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerFrontRearPage)
                 }
             );
 
@@ -377,9 +376,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanDepthLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelFrontRearDivSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerDepthPage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelFrontRearDivSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerDepthPage)
                 }
             );
 
@@ -389,9 +388,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanFrontRearDivergenceLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelFrontRearDivSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerFrontRearDivergencePage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelFrontRearDivSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerFrontRearDivergencePage)
                 }
             );
 
@@ -401,9 +400,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanBottomTopLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelBottomTopLfeSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerBottomTopPage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelBottomTopLfeSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerBottomTopPage)
                 }
             );
 
@@ -415,9 +414,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanBottomTopLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelBottomTopLfeSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerHeightPage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelBottomTopLfeSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerHeightPage)
                 }
             );
 
@@ -427,9 +426,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanLfeLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelBottomTopLfeSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerLfePage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelBottomTopLfeSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerLfePage)
                 }
             );
 
@@ -440,9 +439,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanBottomTopLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelThetaSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerThetaAnglePage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelThetaSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerThetaAnglePage)
                 }
             );
 
@@ -452,9 +451,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanBottomTopLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelThetaSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerThetaSpreadPage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelThetaSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerThetaSpreadPage)
                 }
             );
 
@@ -464,9 +463,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 acsFunctions: StandardLegends.PanBottomTopLegends,
                 functions: new[]
                 {
-                    new NetworkFunctionId(StateFunctions.SelectPanner).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelThetaSubSection).Location(),
-                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerThetaWidthPage).Location()
+                    new NetworkFunctionId(StateFunctions.SelectPanner),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelThetaSubSection),
+                    new NetworkFunctionId(StateFunctions.SelectFunctionPanelPannerThetaWidthPage)
                 }
             );
 

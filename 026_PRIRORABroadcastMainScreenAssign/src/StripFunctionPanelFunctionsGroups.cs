@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.AssignerGroups;
-using PRIRORA.Assigner.Common.Assigner;
 using PRIRORA.GraphicsAssignerLib;
 using PRIRORA.GraphicsAssignerLib.Functions;
 using PRIRORA.GraphicsAssignerLib.Query;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIConfig;
 using PRIRORA.UtilsLib;
+using PRIRORA.DawControl.Assigner;
 using PRIRORA.FrontPanel.Shared;
 using PRIRORA.FrontPanel.Shared.Query;
 using PRIRORA.GraphicsAssignerLib.Groups;
@@ -155,7 +155,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         /// </summary>
         private void DisconnectPartition(FunctionGroup cueSet,
             string urlInitialized,
-            LedColourType generatorID = LedColourType.Unknow)
+            LedColourType generatorID = LedColourType.Unknown)
         {
             cueSet.AddFunction(CommonFunctionStore.GetDisplayFunctionId(urlInitialized, generatorID));
             cueSet.AddFunction (NoFunctionId);

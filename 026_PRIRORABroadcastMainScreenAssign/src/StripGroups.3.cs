@@ -1,9 +1,7 @@
 using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerLib;
 using PRIRORA.Effects.AssignerConfig;
-using PRIRORA.GenericFunctionAssignerLib;
 using PRIRORA.GraphicsAssignerLib;
-using PRIRORA.InstanceResourceLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIConfig;
 
@@ -11,14 +9,14 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders {
   /// <summary>
   /// Generate control group definitions that relate to specific Channel buttons.
   /// </summary>
-  public class StripGroups : GroupBuilder {
+  public partial class StripGroups : GroupBuilder {
     #region Internal (this class' only) Methods
     /// <summary>
     /// Each link group gets one control group, spanning the screen strips 1 to 16 once they are
     /// converted to surface strip numbers for the cloned panel count.
     /// </summary>
     private void Rebuild( AssignerControlLocation captionSet ) {
-      int numPanels = base.CloneDialog( captionSet );
+      int numPanels = CloneDialog( captionSet );
       // Screen positions are converted to surface strips so that the range follows the panel count
       // that CloneDialog returns.
       int firstStripInLinkgroup = UISizes.ScreenStripToSurfaceStrip( 1, numPanels );

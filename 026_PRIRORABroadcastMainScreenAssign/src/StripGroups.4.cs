@@ -7,12 +7,9 @@ using PRIRORA.FrontPanel.Shared.Routing;
 using PRIRORA.GraphicsAssignerLib;
 using PRIRORA.GraphicsAssignerLib.Functions;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options;
+using Options;
 using PRIRORA.UIConfig;
-using PRIRORA.Utils;
 
-using PRIRORA.GenericFunction;
-using PRIRORA.GenericFunction.Functions;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 {
@@ -26,7 +23,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // panel, lower panel, output context, info, path events, and finally the shared
             // front-panel path group. Group ids are built from the strip regularity, so two strips
             // never share a group instance.
-            foreach (var stripRegularity in PathRegularityConfig.AllLayerablePathRegularities.SelectMany(ResolveTreeNode))
+            foreach (var stripRegularity in PathRegularityConfig.AllLayerablePathRegularities.SelectMany(regularity => GetFunctionGroupSpecifiers(regularity)))
             {
                 var regularFunctions = new FunctionGroup(stripRegularity.ToFunctionGroupId("StripFunctions"));
                 var regularity = stripRegularity.Regularity;

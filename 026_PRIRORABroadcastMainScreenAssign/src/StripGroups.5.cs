@@ -133,19 +133,19 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 		}
 
 		/// <summary>
-		/// Maps the clone dialog locations to 1 and 2; any other location fails the assertion and
+		/// Maps the channel view locations to 1 and 2; any other location fails the assertion and
 		/// then throws.
 		/// </summary>
 		private static int CloneDialog(AssignerControlLocation location)
 		{
-			PriroraAssert.Assert(location == AssignerControlLocation.CloneDialog1 || location == AssignerControlLocation.CloneDialog2);
+			PriroraAssert.Assert(location == AssignerControlLocation.ChannelView1 || location == AssignerControlLocation.ChannelView2);
 
 			switch (location)
 			{
-			case AssignerControlLocation.CloneDialog1:
+			case AssignerControlLocation.ChannelView1:
 				return 1;
 
-			case AssignerControlLocation.CloneDialog2:
+			case AssignerControlLocation.ChannelView2:
 				return 2;
 			}
 

@@ -54,7 +54,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             variableCollection = new OrSwitchFunction("SelectFunctionPanelInsertRoutes", AssignerRegularity.FourteenDeviceBank,
             0, 0, new string[] { "Routes" },
             logDisposed.RoutingPointSelectionFunctionIds,
-            OrSwitchFunction.SwitchInputBehaviour.TurnsOff, LedColourType.LedColourGreen);
+            OrSwitchFunction.SwitchInputBehaviour.TurnsOff, LedColourType.Green);
         }
         #endregion
 

@@ -14,7 +14,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 		/// </summary>
 		private void QuoteCommand()
 		{
-			var regularities = PRIRORA.UIConfig.PathRegularityConfig.AllLayerablePathRegularities.SelectMany(regularity => PublishQueue(regularity));
+			var regularities = PRIRORA.UIConfig.PathRegularityConfig.AllLayerablePathRegularities.SelectMany(regularity => GetFunctionGroupSpecifiers(regularity));
 
 			// Materialised once so the query over all regularities is not re-run for each of the
 			// two prefixes.
@@ -70,7 +70,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 					}
 					// Runs after the query group and before the fixed fader slots, so anything it
 					// adds lands between them.
-					DisposeActivator(mixerFnUi, flag, level);
+					BuildPrimaryPageCellFunctions(mixerFnUi, flag, level);
 					// The two empty slots keep FaderMute and FaderGain at the same positions in
 					// every group.
 					mixerFnUi.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
@@ -139,18 +139,18 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 		/// </summary>
 		private void TestRegistry()
 		{
-			PRIRORA.AssignerGroups.FunctionGroup glob = new PRIRORA.AssignerGroups.FunctionGroup(namesList);
-			foreach (Enums.MonitorSectionId sectionId in (Enums.MonitorSectionId[])Enum.GetValues(typeof(Enums.MonitorSectionId)))
+			PRIRORA.AssignerGroups.FunctionGroup glob = new PRIRORA.AssignerGroups.FunctionGroup(panelGroupsAssigner);
+			foreach (MonitorSectionId sectionId in (MonitorSectionId[])Enum.GetValues(typeof(MonitorSectionId)))
 			{
-				PRIRORA.AssignerGroups.FunctionGroup map = new PRIRORA.AssignerGroups.FunctionGroup(UnregisterMenuItem(sectionId));
+				PRIRORA.AssignerGroups.FunctionGroup map = new PRIRORA.AssignerGroups.FunctionGroup(GetFunctionGroup_MonitorSection(sectionId));
 				// Only the first enum value (the default) is attached to the glob group, under
-				// wrapperToken.
-				if (sectionId == default(Enums.MonitorSectionId))
+				// monitorSectionSwapPoint_masterTile.
+				if (sectionId == default(MonitorSectionId))
 				{
 					// The group is attached before its functions are added, so the parent holds
 					// this instance rather than an empty snapshot, provided the add keeps the
 					// reference.
-					glob.AddFunctionGroup(map, wrapperToken);
+					glob.AddFunctionGroup(map, monitorSectionSwapPoint_masterTile);
 				}
 				map.AddFunction("MonitorSectionMainLRReverse", null, null, null, AssignerFunctionLocation.Middle);
 				map.AddFunction("MonitorSectionMainLeftInvert", null, null, null, AssignerFunctionLocation.Middle);
@@ -174,39 +174,39 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 				// Each trim group below has the same four-slot shape: empty, level function in the
 				// middle, MiscLevelSelector.Cycle on the left, empty. Its id is built from the
 				// section id and a fixed name.
-				PRIRORA.AssignerGroups.FunctionGroup dimGroup = new PRIRORA.AssignerGroups.FunctionGroup(LoadProcess(sectionId, "MasterTile.Functions.Monitor.Misc.Dim"));
+				PRIRORA.AssignerGroups.FunctionGroup dimGroup = new PRIRORA.AssignerGroups.FunctionGroup(GetFunctionGroup_MonitorSection(sectionId, "MasterTile.Functions.Monitor.Misc.Dim"));
 				dimGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
 				dimGroup.AddFunction("MonitorSectionMainDimLevel", null, null, null, AssignerFunctionLocation.Middle);
 				dimGroup.AddFunction("MiscLevelSelector.Cycle", null, null, null, AssignerFunctionLocation.Left);
 				dimGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
-				PRIRORA.AssignerGroups.FunctionGroup altTrimGroup = new PRIRORA.AssignerGroups.FunctionGroup(LoadProcess(sectionId, "MasterTile.Functions.Monitor.Misc.AltMonTrim"));
+				PRIRORA.AssignerGroups.FunctionGroup altTrimGroup = new PRIRORA.AssignerGroups.FunctionGroup(GetFunctionGroup_MonitorSection(sectionId, "MasterTile.Functions.Monitor.Misc.AltMonTrim"));
 				altTrimGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
 				altTrimGroup.AddFunction("MonitorSectionAltTrim", null, null, null, AssignerFunctionLocation.Middle);
 				altTrimGroup.AddFunction("MiscLevelSelector.Cycle", null, null, null, AssignerFunctionLocation.Left);
 				altTrimGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
-				PRIRORA.AssignerGroups.FunctionGroup pflMonGroup = new PRIRORA.AssignerGroups.FunctionGroup(LoadProcess(sectionId, "MasterTile.Functions.Monitor.Misc.PflMonLevel"));
+				PRIRORA.AssignerGroups.FunctionGroup pflMonGroup = new PRIRORA.AssignerGroups.FunctionGroup(GetFunctionGroup_MonitorSection(sectionId, "MasterTile.Functions.Monitor.Misc.PflMonLevel"));
 				pflMonGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
 				pflMonGroup.AddFunction("MonitorSectionPFLLevel", null, null, null, AssignerFunctionLocation.Middle);
 				pflMonGroup.AddFunction("MiscLevelSelector.Cycle", null, null, null, AssignerFunctionLocation.Left);
 				pflMonGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
-				PRIRORA.AssignerGroups.FunctionGroup aflBusGroup = new PRIRORA.AssignerGroups.FunctionGroup(LoadProcess(sectionId, "MasterTile.Functions.Monitor.Misc.AflBusLevel"));
+				PRIRORA.AssignerGroups.FunctionGroup aflBusGroup = new PRIRORA.AssignerGroups.FunctionGroup(GetFunctionGroup_MonitorSection(sectionId, "MasterTile.Functions.Monitor.Misc.AflBusLevel"));
 				aflBusGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
 				aflBusGroup.AddFunction("MonitorSectionAFLInputGain", null, null, null, AssignerFunctionLocation.Middle);
 				aflBusGroup.AddFunction("MiscLevelSelector.Cycle", null, null, null, AssignerFunctionLocation.Left);
 				aflBusGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
-				PRIRORA.AssignerGroups.FunctionGroup pflBusGroup = new PRIRORA.AssignerGroups.FunctionGroup(LoadProcess(sectionId, "MasterTile.Functions.Monitor.Misc.PflBusLevel"));
+				PRIRORA.AssignerGroups.FunctionGroup pflBusGroup = new PRIRORA.AssignerGroups.FunctionGroup(GetFunctionGroup_MonitorSection(sectionId, "MasterTile.Functions.Monitor.Misc.PflBusLevel"));
 				pflBusGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
 				pflBusGroup.AddFunction("MonitorSectionPFLInputGain", null, null, null, AssignerFunctionLocation.Middle);
 				pflBusGroup.AddFunction("MiscLevelSelector.Cycle", null, null, null, AssignerFunctionLocation.Left);
 				pflBusGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
-				PRIRORA.AssignerGroups.FunctionGroup talkbackGroup = new PRIRORA.AssignerGroups.FunctionGroup(LoadProcess(sectionId, "MasterTile.Functions.Monitor.Misc.TalkbackLevel"));
+				PRIRORA.AssignerGroups.FunctionGroup talkbackGroup = new PRIRORA.AssignerGroups.FunctionGroup(GetFunctionGroup_MonitorSection(sectionId, "MasterTile.Functions.Monitor.Misc.TalkbackLevel"));
 				talkbackGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
 				// Talkback and Ident use the generic Trim function; the regularity argument picks
 				// which path it acts on, with 1 and 0 as its remaining arguments.
 				talkbackGroup.AddFunction("Trim", AssignerRegularity.Talkback, 1, 0, AssignerFunctionLocation.Middle);
 				talkbackGroup.AddFunction("MiscLevelSelector.Cycle", null, null, null, AssignerFunctionLocation.Left);
 				talkbackGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
-				PRIRORA.AssignerGroups.FunctionGroup identGroup = new PRIRORA.AssignerGroups.FunctionGroup(LoadProcess(sectionId, "MasterTile.Functions.Monitor.Misc.IdentLevel"));
+				PRIRORA.AssignerGroups.FunctionGroup identGroup = new PRIRORA.AssignerGroups.FunctionGroup(GetFunctionGroup_MonitorSection(sectionId, "MasterTile.Functions.Monitor.Misc.IdentLevel"));
 				identGroup.AddFunction(PRIRORA.AssignerGroups.GroupBuilder.NoFunctionId);
 				identGroup.AddFunction("Trim", AssignerRegularity.Ident, 1, 0, AssignerFunctionLocation.Middle);
 				identGroup.AddFunction("MiscLevelSelector.Cycle", null, null, null, AssignerFunctionLocation.Left);

@@ -58,13 +58,13 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 levelEncoderGroup.AddFunction(NoFunctionId);
             }
 
-            // These four empty slots and the namesList group come before the cue navigator
+            // These four empty slots and the panelGroupsAssigner group come before the cue navigator
             // functions. Changing their count moves every later master tile control.
             masterTileFunctions.AddFunction(NoFunctionId);
             masterTileFunctions.AddFunction(NoFunctionId);
             masterTileFunctions.AddFunction(NoFunctionId);
             masterTileFunctions.AddFunction(NoFunctionId);
-            masterTileFunctions.AddFunctionGroup(namesList, null);
+            masterTileFunctions.AddFunctionGroup(panelGroupsAssigner, null);
 
             masterTileFunctions.AddFunction("Cue Navigator Group Edit From Press", AssignerRegularity.Broadcast, 0, 0,
                 AssignerFunctionLocation.BroadcastRemote);
@@ -128,9 +128,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             for (int faderIndex = 0; faderIndex < 2; faderIndex++)
             {
                 string faderName = faderIndex == 0 ? "Focus" : "Master";
-                // childLock and logSet are front panel adaptor prefixes that are joined directly
+                // focusFaderFPPrefix and masterFaderFPPrefix are front panel adaptor prefixes that are joined directly
                 // to "FPAdaptor.*", so they must already end in any separator they need.
-                string faderPrefix = faderIndex == 0 ? childLock : logSet;
+                string faderPrefix = faderIndex == 0 ? focusFaderFPPrefix : masterFaderFPPrefix;
 
                 FunctionGroup faderLabelAdaptor = new FunctionGroup(rootFunctionGroupSpecifier.ToFunctionGroupId(
                     "MasterTile." + faderName + "FaderLabelAdaptorFunctions"));
@@ -243,7 +243,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 softKeyFunctionGroup.AddFunction(NoFunctionId);
 
                 SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(
-                    SoftKeyGroupId.UserTileKeys, softKeyFunctionGroup);
+                    SoftKeyGroupId.MuteGroupId, softKeyFunctionGroup);
             }
 
             // The same muteUserToggle instance is also added under muteUserMute, so the cycle
@@ -259,7 +259,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // Each master tile soft key takes exactly six consecutive entries, so any function
             // added or removed here shifts the slot of every later key. With N keys from
             // NumberOfSoftKeys the group holds 6 * N entries; for example, 8 keys give 48.
-            for (int counter = 1; counter <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.MasterTileKeys); counter++)
+            for (int counter = 1; counter <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Master512GroupId); counter++)
             {
                 userKeyFunctions.AddFunction(NoFunctionId);
                 userKeyFunctions.AddSoftKeyLabelFunction(counter);
@@ -270,7 +270,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             }
 
             SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(
-                SoftKeyGroupId.MasterTileKeys, userKeyFunctions);
+                SoftKeyGroupId.Master512GroupId, userKeyFunctions);
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
             // Soft keys are numbered from 1. The counter is used both as the placeholder index and
             // in the "UserSwitch" key, so the key for soft key 3 is "UserSwitch3".
-            for (int counter = 1; counter <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.ControlTileKeys); counter++)
+            for (int counter = 1; counter <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Control512GroupId); counter++)
             {
                 SoftKeyFunctionGroup softKeyFunctionGroup = new SoftKeyFunctionGroup(
                     "ControlUserSwitchFunctionGroup", AssignerRegularity.Global, 0, counter);
@@ -296,15 +296,15 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 softKeyFunctionGroup.AddFunction(NoFunctionId);
 
                 SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(
-                    SoftKeyGroupId.ControlTileKeys, softKeyFunctionGroup);
+                    SoftKeyGroupId.Control512GroupId, softKeyFunctionGroup);
             }
 
             // Default menu shortcuts go on soft keys 1 and 2, which open the Automation and
             // Effects screen pages.
-            SoftKeyFunctionGroupManager.TheInstance.AddDefaultFunction(SoftKeyGroupId.ControlTileKeys, 1,
+            SoftKeyFunctionGroupManager.TheInstance.AddDefaultFunction(SoftKeyGroupId.Control512GroupId, 1,
                 new SoftKeyFunctionMenuItem("Automation", "ScreenPageRootItem.Automation",
                     AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.BroadcastMonitor, false, null, null, null));
-            SoftKeyFunctionGroupManager.TheInstance.AddDefaultFunction(SoftKeyGroupId.ControlTileKeys, 2,
+            SoftKeyFunctionGroupManager.TheInstance.AddDefaultFunction(SoftKeyGroupId.Control512GroupId, 2,
                 new SoftKeyFunctionMenuItem("Effects", "ScreenPageRootItem.Effects",
                     AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.BroadcastMonitor, false, null, null, null));
 
@@ -313,7 +313,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
             // This repeats the control tile setup for the master tile keys. The same key count
             // bounds both this loop and the master tile layout in GenerateMasterTileGroupings.
-            for (int counter = 1; counter <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.MasterTileKeys); counter++)
+            for (int counter = 1; counter <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Master512GroupId); counter++)
             {
                 SoftKeyFunctionGroup softKeyFunctionGroup = new SoftKeyFunctionGroup(
                     "MasterUserSwitchFunctionGroup", AssignerRegularity.Global, 0, counter);
@@ -323,15 +323,15 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 softKeyFunctionGroup.AddFunction(NoFunctionId);
 
                 SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(
-                    SoftKeyGroupId.MasterTileKeys, softKeyFunctionGroup);
+                    SoftKeyGroupId.Master512GroupId, softKeyFunctionGroup);
             }
 
             // The master tile receives the same Automation and Effects defaults on keys 1 and 2 as
             // the control tile.
-            SoftKeyFunctionGroupManager.TheInstance.AddDefaultFunction(SoftKeyGroupId.MasterTileKeys, 1,
+            SoftKeyFunctionGroupManager.TheInstance.AddDefaultFunction(SoftKeyGroupId.Master512GroupId, 1,
                 new SoftKeyFunctionMenuItem("Automation", "ScreenPageRootItem.Automation",
                     AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.BroadcastMonitor, false, null, null, null));
-            SoftKeyFunctionGroupManager.TheInstance.AddDefaultFunction(SoftKeyGroupId.MasterTileKeys, 2,
+            SoftKeyFunctionGroupManager.TheInstance.AddDefaultFunction(SoftKeyGroupId.Master512GroupId, 2,
                 new SoftKeyFunctionMenuItem("Effects", "ScreenPageRootItem.Effects",
                     AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.BroadcastMonitor, false, null, null, null));
         }

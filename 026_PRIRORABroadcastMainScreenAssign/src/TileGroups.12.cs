@@ -167,7 +167,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         content.AddFunction(new NetworkFunctionId(mode + ".TestPushSwitchFunction.Q", AssignerRegularity.Complete));
 
         // led
-        DeployMethod(faderTiles, new NetworkFunctionId(mode + ".TestPushSwitchFunction.Q.LED1", AssignerRegularity.Complete));
+        BuildStowedPrimaryPageCellFunctions(faderTiles, new NetworkFunctionId(mode + ".TestPushSwitchFunction.Q.LED1", AssignerRegularity.Complete));
         
         
         // The empty slots and LedOffId entries hold fixed positions. Every function after them
@@ -206,7 +206,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
       var userKeyFunctionGroup = new FunctionGroup("MasterTile.UserKeyTestFunctions", AssignerRegularity.Complete, 0, 0);
       // Loops once per soft key of UserTileA, adding six entries for each key. With 8 keys, for
       // example, the group holds 48 entries. If the count is zero, the group stays empty.
-      for (int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.UserTileA); i++)
+      for (int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserAGroupId); i++)
       {
         userKeyFunctionGroup.AddFunction(new NetworkFunctionId("MasterTile.UserKeys.TestEncoderFunction.Encoder.LED1", AssignerRegularity.Complete, 0, i));
         // Two empty slots follow each key's LED entry, so its encoder, switch and touch entries
@@ -241,7 +241,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
       // The key count comes from UserTileB, and the group is registered under UserTileB. Both must
       // change together, or the entries will not match the keys of the group they serve.
-      for (int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.UserTileB); i++)
+      for (int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserBGroupId); i++)
       {
         // Each key adds a label entry and then a placeholder, both indexed by the 1-based key
         // number. With n keys the group holds 2n entries in that order.
@@ -251,7 +251,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
       // Registers through the shared instance, so the groups are visible outside this builder once
       // this method has run.
-      SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(SoftKeyGroupId.UserTileB, aKeyFunctionGroup);
+      SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(SoftKeyGroupId.Ts300UserBGroupId, aKeyFunctionGroup);
 
       var bKeyFunctionGroup = new SoftKeyFunctionGroup(navigate.ToFunctionGroupId("ControlTileTs300.UserBKeyFunctions"));
       // These two leading empty slots shift every soft-key entry of the second group two places
@@ -261,13 +261,13 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
 
       // The count comes from UserTileC, matching the tile the group is registered under below.
-      for (int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.UserTileC); i++)
+      for (int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserCGroupId); i++)
       {
         bKeyFunctionGroup.AddSoftKeyLabelFunction(i);
         bKeyFunctionGroup.AddPlaceholderFunction(i);
       }
 
-      SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(SoftKeyGroupId.UserTileC, bKeyFunctionGroup);
+      SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(SoftKeyGroupId.Ts300UserCGroupId, bKeyFunctionGroup);
     }
   }
 }

@@ -1,8 +1,6 @@
 using PRIRORA.NetworkTypes;
 using PRIRORA.AssignerGroups;
 using PRIRORA.BroadcastMainScreen.LocationConstants;
-using PRIRORA.BroadcastMainScreen.GroupHierarchy;
-using PRIRORA.BroadcastMainScreen.SharedAssignerGroups.GroupBuilders;
 using PRIRORA.GraphicsAssignerLib.SoftKeys;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
@@ -11,7 +9,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
     /// Builds the function groups a control tile exposes to its assignable controls; each group is
     /// filled in a fixed order, so the position of every entry is part of what the group means.
     /// </summary>
-    public class TileGroups : GroupBuilder
+    public partial class TileGroups : GroupBuilder
     {
         /// <summary>
         /// Builds the test groups of the Ts300 tile variant: system switches, and the user A and
@@ -32,7 +30,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // Each user A key adds an empty entry and then its switch test, giving 2 * N entries,
             // with the key number passed as argument1.
             FunctionGroup userAKeyTestFunctions = new FunctionGroup("ControlTileTs300.UserAKeyTestFunctions");
-            for(int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.ControlTileSoftkeyIdUserA); ++i)
+            for(int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserAGroupId); ++i)
             {
                 userAKeyTestFunctions.AddFunction(NoFunctionId);
                 userAKeyTestFunctions.AddFunction("ControlTileTs300.TestPushSwitchFunction.UserAKeys",
@@ -49,7 +47,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                                               location: TileAssignerFunctionLocations.FrontPanel);
             // The user B count is read from its own soft key group id, so the user A and user B
             // rows may differ in length.
-            for(int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.ControlTileSoftkeyIdUserB); ++i)
+            for(int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserBGroupId); ++i)
             {
                 userBKeyTestFunctions.AddFunction(NoFunctionId);
                 userBKeyTestFunctions.AddFunction("ControlTileTs300.TestPushSwitchFunction.UserBKeys",
@@ -121,7 +119,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 new FunctionGroupSpecifier(AssignerRegularity.Global, 0, 0).ToFunctionGroupId("ControlTile.UserKeyFunctions"));
             // Adds three entries per key: empty, label and placeholder. With N keys the group
             // holds 3 * N entries, matching the layout of the user key test group.
-            for(int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.ControlTileUserSoftkeyId); ++i)
+            for(int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Control512GroupId); ++i)
             {
                 userFunctions.AddFunction(NoFunctionId);
                 userFunctions.AddSoftKeyLabelFunction(i);
@@ -130,7 +128,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // Registration happens only after the loop, so the manager receives the group with
             // every key already in place.
             SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(
-                SoftKeyGroupId.ControlTileUserSoftkeyId,
+                SoftKeyGroupId.Control512GroupId,
                 userFunctions);
         }
         /// <summary>
@@ -189,7 +187,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             FunctionGroup userKeyTestFunctions = new FunctionGroup("ControlTile.UserKeyTestFunctions");
             // Runs from 1 to the soft key count inclusive, because the key number is passed as
             // argument1 and the keys are numbered from 1.
-            for(int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.ControlTileUserSoftkeyId); ++i)
+            for(int i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Control512GroupId); ++i)
             {
                 userKeyTestFunctions.AddFunction("ControlTile.TestPushSwitchFunction.User.LED1",
                                                  argument1: i,

@@ -23,7 +23,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         {
             // FormatPciture can expand one regularity into several specifiers. Group ids come from
             // each specifier, so each one gets its own set of groups.
-            foreach (FunctionGroupSpecifier symbol in PathRegularityConfig.AllLayerablePathRegularities.SelectMany(FormatPciture))
+            foreach (FunctionGroupSpecifier symbol in PathRegularityConfig.AllLayerablePathRegularities.SelectMany(regularity => GetFunctionGroupSpecifiers(regularity)))
             {
                 AssignerRegularity regularity = symbol.Regularity;
                 int regular = symbol.Regular;
@@ -101,9 +101,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 FunctionGroup ChanTileStrip = new FunctionGroup(symbol.ToFunctionGroupId("ChanTileStripFunctions"));
                 FunctionGroup ChanTileStripBitmap = new FunctionGroup(symbol.ToFunctionGroupId("BitmapDisplayGroup"));
                 ChanTileStrip.AddFunctionGroup(ChanTileStripBitmap);
-                // DisposeActivator fills the bitmap group from the regularity and regular index of
+                // BuildPrimaryPageCellFunctions fills the bitmap group from the regularity and regular index of
                 // this specifier.
-                DisposeActivator(ChanTileStripBitmap, regularity, regular);
+                BuildPrimaryPageCellFunctions(ChanTileStripBitmap, regularity, regular);
                 FunctionGroup ChanTileSolo = new FunctionGroup(symbol.ToFunctionGroupId("ChanTile.SoloFunctions"));
                 ChanTileStrip.AddFunctionGroup(ChanTileSolo);
                 // AFL/PFL takes precedence over plain solo. A path with both gets only AFL/PFL.
@@ -207,7 +207,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 ChanTileStrip.AddFunctionGroup(ChanTileStripBitmap);
                 // The test bitmap shows the select switch LED for this specifier's regularity and
                 // regular index, with 0 as the fourth argument.
-                DeployMethod(ChanTileStripBitmap, new NetworkFunctionId(tileType.ToString() + "Tile.Strip.TestSelectSwitchFunction.SelectSwitch.LED1", regularity.Regularity, regularity.Regular, 0, AssignerFunctionLocation.Function6));
+                BuildStowedPrimaryPageCellFunctions(ChanTileStripBitmap, new NetworkFunctionId(tileType.ToString() + "Tile.Strip.TestSelectSwitchFunction.SelectSwitch.LED1", regularity.Regularity, regularity.Regular, 0, AssignerFunctionLocation.Function6));
                 FunctionGroup ChanTileSolo = new FunctionGroup(regularity.ToFunctionGroupId(tileType.ToString() + "Tile.SoloTestFunctions"));
                 ChanTileStrip.AddFunctionGroup(ChanTileSolo);
                 ChanTileSolo.AddFunction(tileType.ToString() + "Tile.Strip.TestPushSwitchFunction.AflSwitch", null, null, null, AssignerFunctionLocation.Function6);

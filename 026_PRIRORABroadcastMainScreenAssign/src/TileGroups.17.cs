@@ -5,19 +5,13 @@ using PRIRORA.FrontPanel.Shared.Query;
 using PRIRORA.AssignerLib.Adaptors;
 using PRIRORA.AssignerGroups.GenericFunction;
 using System.Collections.Generic;
-using PRIRORA.Assigner;
 
-using PRIRORA.Effects.AssignerConfig.EffectsFunctions;
 using PRIRORA.NetworkTypes;
 
 using static PRIRORA.AssignerGroups.GroupBuilder;
 using PRIRORA.AssignerLib;
 using static PRIRORA.FrontPanel.Shared.DawQueryGroupSwapper;
-using PRIRORA.GraphicsAssignerLib.FromGenericGraphics;
-using PRIRORA.AssignerGroups.GraphicsAssigner;
 using PRIRORA.UIConfig;
-using PRIRORA.GraphicsAssignerLib.Labels;
-using PRIRORA.GraphicsAssigner;
 using PRIRORA.UtilsLib;
 using PRIRORA.DisplayUtils;
 
@@ -101,7 +95,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         studioNumber,
                         0,
                         "DawQueryAction.Rec",
-                        wrapperID,
+                        controlEndings,
                         new List<DawQueryAction>
                         {
                             DawQueryAction.Rec, DawQueryAction.None
@@ -121,7 +115,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         studioNumber,
                         0,
                         "DawQueryAction.Auto",
-                        optionsList,
+                        functionEndings,
                         new List<DawQueryAction>
                         {
                             DawQueryAction.Auto, DawQueryAction.None

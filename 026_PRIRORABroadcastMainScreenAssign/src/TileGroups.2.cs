@@ -1,9 +1,10 @@
 using System;
+using PRIRORA.AssignerGroups;
 using PRIRORA.GraphicsAssignerLib.SoftKeys;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 {
-    public class TileGroups : AssignerGroups.GroupBuilder
+    public partial class TileGroups : AssignerGroups.GroupBuilder
     {
         private void CloseDatabase(NetworkTypes.TileType captionSet)
         {
@@ -118,7 +119,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             focusFaderQueryContentControls.AddControl(captionSet + ".Focus.Q.Switch", acQualifier: NetworkTypes.AssignerControlLocation.OnPanel);
             focusFaderQueryContentControls.AddControl(captionSet + ".Focus.Q.Switch.PH", acQualifier: NetworkTypes.AssignerControlLocation.OnPanel);
 
-            CheckVector(focusFaderAflControls, captionSet + ".Focus.Display");
+            AddPathInfoControls(focusFaderAflControls, captionSet + ".Focus.Display");
             focusFaderAflControls.AddControl(captionSet + ".Focus.Display.FlipToFader", acQualifier: NetworkTypes.AssignerControlLocation.OnPanel);
             focusFaderAflControls.AddControl(captionSet + ".Focus.Display.QueryFaders", acQualifier: NetworkTypes.AssignerControlLocation.OnPanel);
 
@@ -167,7 +168,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // Worked example: with eight soft keys, i = 1..4 map to the upper row with label index
             // 0..3, and i = 5..8 map to the lower row with label index 0..3 again. Label indices
             // restart per row, while the switch index stays i, so switches run 1..8.
-            for (var i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(NetworkTypes.SoftKeyGroupId.UserC); i++)
+            for (var i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(NetworkTypes.SoftKeyGroupId.Ts300UserCGroupId); i++)
             {
                 // Wraps the 1-based key number onto a 0-based position within a display row of
                 // four labels.
@@ -188,10 +189,10 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // type still runs all of the construction above before throwing.
             switch (captionSet)
             {
-                case NetworkTypes.TileType.CaptionSetA:
+                case NetworkTypes.TileType.ChanTile:
                     break;
 
-                case NetworkTypes.TileType.CaptionSetB:
+                case NetworkTypes.TileType.BroadcastMasterTile:
                     DisposeServer();
                     break;
 

@@ -1,9 +1,6 @@
 using System;
 using PRIRORA.AssignerGroups;
 using PRIRORA.NetworkTypes;
-using PRIRORA.BroadcastMainScreen.Config.Effects.AssignerConfig.InfrastructureControls;
-using PRIRORA.GenericFunction;
-using PRIRORA.GenericFunction.Control;
 using PRIRORA.GraphicsAssignerLib.SoftKeys;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
@@ -27,7 +24,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             var userAKeyControlsGroup = new ControlGroup(regularity.ToControlGroupId("ControlTileTs300.UserAKeyControls"), AssignerControlLocation.GpioCpm);
             // The loop bound comes from the upper-display soft key group; if it returns zero, no
             // user A controls are added.
-            var numKeys = SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.UserUpperDisplaySofkeys);
+            var numKeys = SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserAGroupId);
             for (var key=1; key<=numKeys; ++key)
             {
                 userAKeyControlsGroup.AddControl("ControlTileTs300.UserAKeys.Switch.Label", controlIndex: key, controlLocation: AssignerControlLocation.Loopback);
@@ -38,7 +35,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // Both display captions use index 0 and are registered once, outside the per-key loop.
             userBKeyControlsGroup.AddControl("ControlTileTs300.UserBKeys.UpperDisplay", controlIndex: 0, controlLocation: AssignerControlLocation.Loopback);
             userBKeyControlsGroup.AddControl("ControlTileTs300.UserBKeys.LowerDisplay", controlIndex: 0, controlLocation: AssignerControlLocation.Loopback);
-            numKeys = SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.UserLowerDisplaySofkeys);
+            numKeys = SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserBGroupId);
             for (var key=1; key<=numKeys; ++key)
             {
                 // Keys 1-4 give label indices 0-3 and keys 5-8 wrap back to 0-3, so the modulo

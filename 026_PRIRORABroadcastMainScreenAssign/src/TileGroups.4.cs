@@ -189,10 +189,10 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // Focus+Master Misc Group
             for (int i = 0; i < 2; i++) {
                 var focusOrMaster = (0 == i ? "Focus" : "Master");
-                // The first pass pairs Focus with childLock and the second pairs Master with
-                // logSet. Swapping the two order checks would swap the adaptor prefixes between
+                // The first pass pairs Focus with focusFaderFPPrefix and the second pairs Master with
+                // masterFaderFPPrefix. Swapping the two order checks would swap the adaptor prefixes between
                 // the two faders.
-                var logSetOrChildLock = (0 == i ? childLock : logSet);
+                var logSetOrChildLock = (0 == i ? focusFaderFPPrefix : masterFaderFPPrefix);
                 
                 // The group ids in this loop are built by joining strings. Their names must match
                 // the Focus and Master prefixes used in the fader loop above.
@@ -216,9 +216,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 queryContent.AddControl("MasterTile." + focusOrMaster + ".Q.Switch", locality: AssignerControlLocation.Directly);
                 queryContent.AddControl("MasterTile." + focusOrMaster + ".Q.Switch.PH", locality: AssignerControlLocation.Directly);
 
-                // The Display control goes through CheckVector rather than AddControl like its
+                // The Display control goes through AddPathInfoControls rather than AddControl like its
                 // neighbours.
-                CheckVector(focusMasterMiscControls, "MasterTile." + focusOrMaster + ".Display");
+                AddPathInfoControls(focusMasterMiscControls, "MasterTile." + focusOrMaster + ".Display");
                 focusMasterMiscControls.AddControl("MasterTile." + focusOrMaster + ".Display.FlipToFader", locality: AssignerControlLocation.Directly);
                 focusMasterMiscControls.AddControl("MasterTile." + focusOrMaster + ".Display.QueryFaders", locality: AssignerControlLocation.Directly);
 
@@ -267,7 +267,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // Adds one set of user-key controls per soft key of the MasterTile group, counted from
             // 1 and inclusive, so four soft keys give l1 offsets 1 to 4. A count of zero adds
             // nothing.
-            for (var i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.MasterTile); i++) {
+            for (var i = 1; i <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Master512GroupId); i++) {
                 // All six controls in this pass share l1Offset i, which keeps the display, its
                 // labels and the encoder of one key together under the same offset.
                 userKeyGroup.AddControl("MasterTile.UserKeys.UserKeyDisplay", locality: AssignerControlLocation.Directly, l1Offset: i);

@@ -8,7 +8,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders {
     /// <summary>
     /// Group Builder for the control tiles.
     /// </summary>
-    public class TileGroups : GroupBuilder {
+    public partial class TileGroups : GroupBuilder {
 
 
 
@@ -117,7 +117,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders {
             // The bound comes from the TRIPLE soft-key layout, so changing that layout changes how
             // many user keys get controls; key numbers run from 1 up to and including that count,
             // never from 0.
-            for (int keyNo = 1; keyNo <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.TRIPLE); keyNo++) {
+            for (int keyNo = 1; keyNo <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Control512GroupId); keyNo++) {
                 // Each key number gets the same three controls, passed as the fourth argument, so
                 // the controls of one key stay together in order: display, switch label, switch.
                 consoleControlSoftKeysPos.AddControl("ControlTile.UserKeys.Display", null, null, keyNo, AssignerControlLocation.FROM_DEFINITION);

@@ -17,7 +17,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         private void ListActivator(TileType captionSet)
         {
             // When there are no specifiers, the loop never runs and no groups are built.
-            var tileGroupNames = AssignerGroups.GroupBuilder.GetControlGroupSpecifiers(tilegroup);
+            var tileGroupNames = AssignerGroups.GroupBuilder.GetControlGroupSpecifiers(AssignerRegularity.Tile);
             bool isBeam = captionSet == Beam;
             bool isStandard = captionSet == Beam;
             foreach (var tileGroupName in tileGroupNames)
@@ -56,7 +56,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                             tileGroupName.ToControlGroupId(captionSet + "Tile.Strip.BitmapDisplayGroup"),
                             controls);
                     tileGroup.AddControlGroup(bitmapsGroup);
-                    CheckVector(bitmapsGroup, captionSet + "Tile.Strip.BitmapDisplay");
+                    AddPathInfoControls(bitmapsGroup, captionSet + "Tile.Strip.BitmapDisplay");
                 }
                 else
                 {

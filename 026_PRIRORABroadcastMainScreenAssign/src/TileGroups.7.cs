@@ -1,9 +1,6 @@
 using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerGroups.GenericFunction;
-using PRIRORA.NetworkConnectionManager;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Options.NetworkSurfaceTypes;
-using PRIRORA.UIConfig.ListItemFunctions;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders {
 	public partial class TileGroups : GroupBuilder {

@@ -134,8 +134,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         private void BuildSharedTileFunctions(TileType tileType)
         {
             var functionGroupSpecifier = new FunctionGroupSpecifier(AssignerRegularity.Tempest);
-            // Group ids are built from the enum name, so TileType.Master yields
-            // "Master.Functions".
+            // Group ids are built from the enum name, so TileType.BroadcastMasterTile yields
+            // "BroadcastMasterTile.Functions".
             var functionGroup = new FunctionGroup(functionGroupSpecifier.ToFunctionGroupId(tileType + ".Functions"));
             var studioGroup = new FunctionGroup(functionGroupSpecifier.ToFunctionGroupId(tileType + ".Functions.Studio"));
             functionGroup.AddFunctionGroup(studioGroup);
@@ -152,7 +152,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             var swapGroupName = new FunctionGroupId("Ts300MasterTile.SharedFunctions.Studio.SwapGroup", AssignerRegularity.Any, 1, 0);
             studioGroup.AddFunctionGroup(swapGroupName, "Ts300StudioSelectionSwapPoint");
 
-            functionGroup.AddFunctionGroup(namesList);
+            functionGroup.AddFunctionGroup(panelGroupsAssigner);
 
             var focusFaderfocusFaderLabelAdaptorFunctionGroup = new FunctionGroup(functionGroupSpecifier.ToFunctionGroupId(tileType + ".FocusFaderLabelAdaptorFunctions"));
             functionGroup.AddFunctionGroup(focusFaderfocusFaderLabelAdaptorFunctionGroup);
@@ -175,22 +175,22 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             hardKeyFunctionGroup.AddFunction(NoFunctionId);
             // Keys run from 1 to the count inclusive. Each adds a label and a placeholder, so N
             // keys give 2 + 2N entries.
-            for (int key = 1; key <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.TSPrimaryFP1PagesUKey); key++)
+            for (int key = 1; key <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserCGroupId); key++)
             {
                 hardKeyFunctionGroup.AddSoftKeyLabelFunction(key);
                 hardKeyFunctionGroup.AddPlaceholderFunction(key);
             }
             // Every tile type registers under the same TSPrimaryFP1PagesUKey soft key group id.
-            SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(SoftKeyGroupId.TSPrimaryFP1PagesUKey, hardKeyFunctionGroup);
+            SoftKeyFunctionGroupManager.TheInstance.AddSoftKeyFunctionGroups(SoftKeyGroupId.Ts300UserCGroupId, hardKeyFunctionGroup);
 
-            // Only Master and Breaks are accepted. Any other type throws, but only after its
+            // Only BroadcastMasterTile and ChanTile are accepted. Any other type throws, but only after its
             // groups have already been built and registered.
             switch (tileType)
             {
-                case TileType.Master:
+                case TileType.BroadcastMasterTile:
                     break;
-                case TileType.Breaks:
-                    // Only Breaks tiles navigate the device after setup.
+                case TileType.ChanTile:
+                    // Only ChanTile tiles navigate the device after setup.
                     NavigateDevice();
                     break;
                 default:

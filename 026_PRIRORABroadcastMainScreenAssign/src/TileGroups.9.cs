@@ -1,11 +1,7 @@
 using System;
 using PRIRORA.AssignerGroups;
-using PRIRORA.GenericFunctionLib.AssignerConfig;
-using PRIRORA.GenericFunctionLib.AssignerConfig.GroupBuilders;
 using PRIRORA.GraphicsAssignerLib.SoftKeys;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.UI;
-using PRIRORA.UIConfig.Options;
 
 namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 {
@@ -15,8 +11,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
     public partial class TileGroups : GroupBuilder
     {
         /// <summary>
-        /// Builds the test-function tree for one tile type. Only TS300FocusFaderTile and
-        /// MasterTileTest are accepted; any other value throws, but only after every group below
+        /// Builds the test-function tree for one tile type. Only FocusFaderFunctionPanel and
+        /// MasterFaderFunctionPanel are accepted; any other value throws, but only after every group below
         /// has been built, so the check does not stop the work.
         /// </summary>
         private void ViewReference(TileType captionSet)
@@ -133,10 +129,10 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             testFocusFaderFunctionsQueryGroupContent.AddFunction(new NetworkFunctionId(captionSet + ".Focus.TestPushSwitchFunction.Q", AssignerRegularity.View));
 
 
-            // DeployMethod puts the Lock LED1 entry into this group between the nested query group
+            // BuildStowedPrimaryPageCellFunctions puts the Lock LED1 entry into this group between the nested query group
             // and the fillers that follow. Its place in the call order decides where it sits among
             // the entries.
-            DeployMethod(testFocusFaderFunctionsGroup, new NetworkFunctionId(captionSet + ".Focus.TestPushSwitchFunction.Lock.LED1", AssignerRegularity.View));
+            BuildStowedPrimaryPageCellFunctions(testFocusFaderFunctionsGroup, new NetworkFunctionId(captionSet + ".Focus.TestPushSwitchFunction.Lock.LED1", AssignerRegularity.View));
 
             testFocusFaderFunctionsGroup.AddFunction(NoFunctionId);
             testFocusFaderFunctionsGroup.AddFunction(NoFunctionId);
@@ -183,7 +179,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // For each soft key on f4Button, this adds a filler and then that key's function,
             // giving two entries per key. Example: with 4 soft keys, 8 entries follow the two LED1
             // entries.
-            for (int softkeyIndex = 1; softkeyIndex <= SoftKeyGroupId.f4Button.NumberOfSoftKeys(); softkeyIndex++)
+            for (int softkeyIndex = 1; softkeyIndex <= SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserCGroupId); softkeyIndex++)
             {
                 userCKeyTestFunctions.AddFunction(NoFunctionId);
                 userCKeyTestFunctions.AddFunction(captionSet + ".TestPushSwitchFunction.UserCKeys", index: softkeyIndex);
@@ -194,9 +190,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // would make bad input fail before any group is built.
             switch (captionSet)
             {
-                case TileType.TS300FocusFaderTile:
+                case TileType.FocusFaderFunctionPanel:
                     break;
-                case TileType.MasterTileTest:
+                case TileType.MasterFaderFunctionPanel:
                     // Only the master test tile goes on to UncheckMenu. The focus fader tile stops
                     // after building its groups.
                     UncheckMenu();

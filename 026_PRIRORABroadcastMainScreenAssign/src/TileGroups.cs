@@ -56,21 +56,21 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 		{
 			BuildGroups_FPControls();
 			BuildGroups_StripFPControls();
-			BuildGroups_top();
-			BuildGroups_misc();
+			AllocateMenu();
+			OrderOutline();
 
 			// This covers both ChanTile and BroadcastMasterTile, so adding a tile type to
 			// modifierTileTypes builds its groups here and in BuildFunctionGroups.
 			foreach(TileType tileType in modifierTileTypes)
 			{
-				BuildControlGroups_fixed(tileType);
-				BuildControlGroups_channel(tileType);
+				CloseDatabase(tileType);
+				ListActivator(tileType);
 			}
 
 			foreach(TileType tileType in functionPanelTileTypes)
-				BuildControlGroups_functionPanel(tileType);
+				ConnectWindow(tileType);
 
-			BuildGroups_mon();
+			BuildTcrPowerTileGroups();
 		}
 		
 		static readonly string[] controlEndings = { "Trk", "Track Arm" };
@@ -96,38 +96,38 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 		
 		protected override void BuildFunctionGroups()
 		{
-			BuildGroups_fixedFM();
+			GenerateMasterTileGroupings();
 			
 			BuildGroups_faderSetupFunctions();
 			
-			BuildGroups_FocusFaderSetupFunctionGroup();
+			IncreaseDirectory();
 		
-			BuildGroups_resolve();
-			BuildGroups_move();
-			BuildGroups_restore();
+			QuoteCommand();
+			TestRegistry();
+			GenerateUserKeySelectionGroupings();
 
-			BuildGroups_stripWidthGlobal();
-			BuildGroups_resetSpeakerSourceOnMaster();
+			JoinSymbol();
+			DisposePlugin();
 
-			BuildGroups_focusFader();
-			BuildGroups_masterFader();
+			ReplaceComponent();
+			UnregisterEmulator();
 
-			BuildGroups_miscReco();
+			RegisterPackage();
 
 			foreach(TileType tileType in modifierTileTypes)
 			{
-				BuildGroups_miscRecoMixer(tileType);
-				BuildFunctionGroups_channelToggle(tileType);
+				BuildSharedTileFunctions(tileType);
+				UncheckWindow(tileType);
 			}
 
-			BuildGroups_clearAutoEntries();
+			RemoveTreeNode();
 
-			BuildGroups_moveFocusUnitFromHere();
+			NavigateDockingPane();
 
 			foreach(TileType tileType in functionPanelTileTypes)
 			{
-				BuildFunctionGroups_whereAreMyFunctions(tileType);
-				BuildFunctionGroups_callPreview(tileType);
+				ViewReference(tileType);
+				SaveResource(tileType);
 			}
 		}
 
@@ -179,21 +179,21 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
 		protected override void BuildSelectionFunctions()
 		{
-			BuildGroups_attentionOn();
-			BuildGroups_stripFpGlobalToggles();
+			OpenDockingPane();
+			CloseSelection();
 			BuildGroups_stripFpMainSections();
 		}
 
 		protected override void BuildHelperFunctions()
 		{
-			BuildGroups_setupMainSectionControlGroups();
+			DeployBookmark();
 		}
 		
 		void BuildGroups_FPControls()
 		{
 			// Every main-screen specifier is visited, and each one selects its own block of strips
 			// below.
-			IEnumerable<ControlGroupSpecifier> mainScreenSpecifiersFromBay = GetControlGroupSpecifiers(AssignerRegularity.Main, null, null, 0, null);
+			IEnumerable<ControlGroupSpecifier> mainScreenSpecifiersFromBay = GetControlGroupSpecifiers(AssignerRegularity.BayGroup, null, null, 0, null);
 			
 			foreach(ControlGroupSpecifier mainScreenSpecifier in mainScreenSpecifiersFromBay)
 			{
@@ -217,7 +217,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 					// 1..16 and Regular 2 gives strips 17..32. Regular 0 would make the start -15.
 					int startOfRange = (mainScreenSpecifier.Regular-1) * 16 + 1;
 					IEnumerable<ControlGroupSpecifier> tileScreenSpecifiersVisibleInMainScreen = 
-						GetControlGroupSpecifiers(AssignerRegularity.Single, startOfRange, startOfRange + 16 - 1, 0, null);
+						GetControlGroupSpecifiers(AssignerRegularity.StripGroup, startOfRange, startOfRange + 16 - 1, 0, null);
 					foreach(ControlGroupSpecifier tileScreenSpecifier in tileScreenSpecifiersVisibleInMainScreen)
 					{
 						ControlGroup mainScreenfunctionPanelControlsStripGroup = new ControlGroup(tileScreenSpecifier.ToControlGroupId("BayFPControlsStrip."+functionPanelControlGroupTypeString), AssignerControlLocation.MCU);
@@ -229,7 +229,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 						// slot.
 						switch(functionPanelControlGroupType)
 						{
-							case FunctionPanelControlGroupType.Single:
+							case FunctionPanelControlGroupType.Switches:
 								mainScreenfunctionPanelControlsStripGroup.AddControl("ChanTile.StripFP.FPAdaptor.Title", null, null, null, AssignerControlLocation.MainTsi);
 								mainScreenfunctionPanelControlsStripGroup.AddControl("ChanTile.StripFP.FPAdaptor.TopLeftSwitch", null, null, null, AssignerControlLocation.MainTsi);
 								mainScreenfunctionPanelControlsStripGroup.AddControl("ChanTile.StripFP.FPAdaptor.TopLeftLabel", null, null, null, AssignerControlLocation.MainTsi);
@@ -309,7 +309,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 		{
 			// Null bounds ask for every single-strip specifier with no range limit, unlike the
 			// 16-strip window that BuildGroups_FPControls uses.
-			IEnumerable<ControlGroupSpecifier> tileScreenSpecifiersFromBay = GetControlGroupSpecifiers(AssignerRegularity.Single, null, null, 0, null);
+			IEnumerable<ControlGroupSpecifier> tileScreenSpecifiersFromBay = GetControlGroupSpecifiers(AssignerRegularity.StripGroup, null, null, 0, null);
 			
 			foreach(ControlGroupSpecifier tileScreenSpecifier in tileScreenSpecifiersFromBay)
 			{
@@ -331,7 +331,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 					// main-screen panels in line.
 					switch(functionPanelControlGroupType)
 					{
-						case FunctionPanelControlGroupType.Single:
+						case FunctionPanelControlGroupType.Switches:
 							tileScreenfunctionPanelControlsPageGroup.AddControl("ChanTile.StripFP.FPAdaptor.Title", null, null, null, AssignerControlLocation.MainTsi);
 							tileScreenfunctionPanelControlsPageGroup.AddControl("ChanTile.StripFP.FPAdaptor.TopLeftSwitch", null, null, null, AssignerControlLocation.MainTsi);
 							tileScreenfunctionPanelControlsPageGroup.AddControl("ChanTile.StripFP.FPAdaptor.TopLeftLabel", null, null, null, AssignerControlLocation.MainTsi);

@@ -57,14 +57,14 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // The location suffix keeps the two screens' control group names distinct, for example
             // "ControlTileUserKeySelectionControls_MainScreen".
             string suffix = "_" + controlLocation;
-            BuildUserKeyControlGroup("ControlTileUserKeySelectionControls" + suffix, SoftKeyGroupId.ControlTile, controlLocation);
-            BuildUserKeyControlGroup("MasterTileUserKeySelectionControls" + suffix, SoftKeyGroupId.MasterTile, controlLocation);
-            BuildUserKeyControlGroup("SmallScreenUserKeySelectionControls" + suffix, SoftKeyGroupId.SmallScreen, controlLocation);
-            BuildUserKeyControlGroup("UserAUserKeySelectionControls" + suffix, SoftKeyGroupId.SoftKeyGroupUserA, controlLocation);
-            BuildUserKeyControlGroup("UserBUserKeySelectionControls" + suffix, SoftKeyGroupId.SoftKeyGroupUserB, controlLocation);
-            BuildUserKeyControlGroup("UserCUserKeySelectionControls" + suffix, SoftKeyGroupId.SoftKeyGroupUserC, controlLocation);
-            BuildUserKeyControlGroup("MasterTileMuteUserKeySelectionControls" + suffix, SoftKeyGroupId.MasterTileMute, controlLocation);
-            BuildUserKeyControlGroup("ChannelViewPopoutUserKeySelectionControls" + suffix, SoftKeyGroupId.SoftKeyGroupInformation, controlLocation);
+            BuildUserKeyControlGroup("ControlTileUserKeySelectionControls" + suffix, SoftKeyGroupId.Control512GroupId, controlLocation);
+            BuildUserKeyControlGroup("MasterTileUserKeySelectionControls" + suffix, SoftKeyGroupId.Master512GroupId, controlLocation);
+            BuildUserKeyControlGroup("SmallScreenUserKeySelectionControls" + suffix, SoftKeyGroupId.SmallScreen256GroupId, controlLocation);
+            BuildUserKeyControlGroup("UserAUserKeySelectionControls" + suffix, SoftKeyGroupId.Ts300UserAGroupId, controlLocation);
+            BuildUserKeyControlGroup("UserBUserKeySelectionControls" + suffix, SoftKeyGroupId.Ts300UserBGroupId, controlLocation);
+            BuildUserKeyControlGroup("UserCUserKeySelectionControls" + suffix, SoftKeyGroupId.Ts300UserCGroupId, controlLocation);
+            BuildUserKeyControlGroup("MasterTileMuteUserKeySelectionControls" + suffix, SoftKeyGroupId.MuteGroupId, controlLocation);
+            BuildUserKeyControlGroup("ChannelViewPopoutUserKeySelectionControls" + suffix, SoftKeyGroupId.ChannelViewGroupId, controlLocation);
         }
 
         private void BuildUserKeyFunctionGroup(string functionGroupName, SoftKeyGroupId softKeyGroupId)
@@ -97,14 +97,14 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
         private void BuildUserKeyFunctionGroups()
         {
-            BuildUserKeyFunctionGroup("ControlTileUserKeySelectionFunctions", SoftKeyGroupId.ControlTile);
-            BuildUserKeyFunctionGroup("MasterTileUserKeySelectionFunctions", SoftKeyGroupId.MasterTile);
-            BuildUserKeyFunctionGroup("SmallScreenUserKeySelectionFunctions", SoftKeyGroupId.SmallScreen);
-            BuildUserKeyFunctionGroup("UserAUserKeySelectionFunctions", SoftKeyGroupId.SoftKeyGroupUserA);
-            BuildUserKeyFunctionGroup("UserBUserKeySelectionFunctions", SoftKeyGroupId.SoftKeyGroupUserB);
-            BuildUserKeyFunctionGroup("UserCUserKeySelectionFunctions", SoftKeyGroupId.SoftKeyGroupUserC);
-            BuildUserKeyFunctionGroup("MasterTileMuteUserKeySelectionFunctions", SoftKeyGroupId.MasterTileMute);
-            BuildUserKeyFunctionGroup("ChannelViewPopoutUserKeySelectionFunctions", SoftKeyGroupId.SoftKeyGroupInformation);
+            BuildUserKeyFunctionGroup("ControlTileUserKeySelectionFunctions", SoftKeyGroupId.Control512GroupId);
+            BuildUserKeyFunctionGroup("MasterTileUserKeySelectionFunctions", SoftKeyGroupId.Master512GroupId);
+            BuildUserKeyFunctionGroup("SmallScreenUserKeySelectionFunctions", SoftKeyGroupId.SmallScreen256GroupId);
+            BuildUserKeyFunctionGroup("UserAUserKeySelectionFunctions", SoftKeyGroupId.Ts300UserAGroupId);
+            BuildUserKeyFunctionGroup("UserBUserKeySelectionFunctions", SoftKeyGroupId.Ts300UserBGroupId);
+            BuildUserKeyFunctionGroup("UserCUserKeySelectionFunctions", SoftKeyGroupId.Ts300UserCGroupId);
+            BuildUserKeyFunctionGroup("MasterTileMuteUserKeySelectionFunctions", SoftKeyGroupId.MuteGroupId);
+            BuildUserKeyFunctionGroup("ChannelViewPopoutUserKeySelectionFunctions", SoftKeyGroupId.ChannelViewGroupId);
         }
     }
 }

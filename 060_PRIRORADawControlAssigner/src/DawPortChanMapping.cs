@@ -86,6 +86,17 @@ namespace PRIRORA.DawControl.Assigner
         }
 
         /// <summary>
+        /// The MIDI port of a DAW channel: the channels of the DAW control ports (JogDawControlMidiPorts) run on across
+        /// the ports, NumPortChannels on each (026's DAW strip function panel pages show the port of their channel).
+        /// </summary>
+        /// <param name="dawChannel">The DAW channel.</param>
+        /// <returns>1-based MIDI port number (between 1 and 8).</returns>
+        public static int PortForDawChan(int dawChannel)
+        {
+            return GetPortNum(AssignerRegularity.JogDawControlMidiPorts, dawChannel);
+        }
+
+        /// <summary>
         /// Convert from regularity/regular to the port channel
         /// </summary>
         /// <param name="regularity">Regularity of the mapping.</param>

@@ -465,6 +465,9 @@ namespace PRIRORA.VirtualKeyboard
                     // has been shown once.
                     windowPos = CalculateCenterPosition(textBox);
                     break;
+                case VirtualKeyboardPositioningMode.AnchoredMiddleRight:
+                    windowPos = CalculateMiddleRightPosition(textBox);
+                    break;
             }
 
             Left = windowPos.X;
@@ -647,6 +650,20 @@ namespace PRIRORA.VirtualKeyboard
             return new Point(parentWidth / 2.0 - ActualWidth / 2.0 + parentWindow.Left, parentHeight / 2.0 - ActualHeight / 2.0 + parentWindow.Top);
 
         }
+        /// <summary>
+        /// The keyboard's place against the right edge of the text box's window (of the main window under the same
+        /// conditions as <see cref="CalculateCenterPosition"/>), centred vertically on it.
+        /// </summary>
+        private Point CalculateMiddleRightPosition(PriroraTextBox textBox)
+        {
+            var parentWindow = Options.Options.AlwaysShowKeyboardOnMainScreen
+                ? System.Windows.Application.Current.MainWindow
+                : Window.GetWindow(textBox) ?? System.Windows.Application.Current.MainWindow;
+
+            return new Point(parentWindow.Left + parentWindow.ActualWidth - ActualWidth,
+                parentWindow.Top + parentWindow.ActualHeight / 2.0 - ActualHeight / 2.0);
+        }
+
         private Point? GetDisplayPosition(Visual target, PresentationSource ps, double keyboardWidth, double keyboardHeight)
         {
             //-----------------------------------------------------------------------------------------
@@ -1288,6 +1305,8 @@ namespace PRIRORA.VirtualKeyboard
         {
             AttachToControl = 0,
             Center = 1,
+            // Against the right edge of the text box's window, halfway down it (031's dynamic automation panel).
+            AnchoredMiddleRight = 2,
         }
     }
 }

@@ -121,7 +121,7 @@ namespace BroadcastOfflineConfig.Tests
         {
             GC.KeepAlive(Elements.Server);
             var service = new OfflineConfigService();
-            var serverSettings = new NetworkDatabaseSettings { InterfaceAddress = IPAddress.Loopback, ReplyWait = TimeSpan.FromSeconds(1) };
+            var serverSettings = new NetworkDatabaseSettings { InterfaceAddress = IPAddress.Loopback, Port = 47771, ReplyWait = TimeSpan.FromSeconds(1) };
             using (var host = new SingletonManagedService<IOfflineConfigService>(service, new Binding[] { DefaultBindings.MakeLargeMessageTcpBinding() }))
             using (var server = new NetworkDatabase(serverSettings, NetworkGroupManager.Instance))
             {

@@ -36,7 +36,7 @@ namespace PRIRORA.PatchRouting.Tests
 
         // The input patch is exported to CSV and, once unpatched, imported back: the same MADI
         // channel is routed to the same console channel again.
-        [Fact(Skip = "Needs IONet's DomainRedirector.GetOriginalDomain to map a MADI port channel back to its device's channel (export finds no MADI source), and regulars for AssignerRegularity.Input (import finds no channel slot)")]
+        [Fact]
         public void ExportedPatchImportsBackToTheSameRoutes()
         {
             var source = fixture.Port.DevicesHost.InputDomains[4];

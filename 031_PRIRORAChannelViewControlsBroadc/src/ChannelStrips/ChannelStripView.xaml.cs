@@ -6,6 +6,7 @@ using System.Windows.Media;
 using PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips;
 using PRIRORA.ChannelView.Controls.Common;
 using PRIRORA.GUIUtils;
+using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Enums;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
@@ -14,6 +15,7 @@ using PRIRORA.ViewModel;
 using PRIRORA.ViewModel.Channel;
 using PRIRORA.WpfCustomControls;
 using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips
 {
@@ -140,7 +142,7 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips
 
                 // Normally we would only do this on select, but a left click should select the strip as well
                 // (even when pathlink locked)
-                if (ViewModel.SwitchCombiner.LinkMode.Value != PathLinkMode.Off) {
+                if (ViewModel.SwitchCombiner.LinkMode.Value != PathLinkMode.Disabled) {
                     PerformSelection();
                 }
                 else if (sender is InfoView) {
@@ -159,7 +161,7 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips
             // press handlers do the selecting.
             if (ViewModel.BarVisibilityTally.IsVisible)
             {
-                if (ViewModel.SwitchCombiner.LinkMode.Value == PathLinkMode.Off)
+                if (ViewModel.SwitchCombiner.LinkMode.Value == PathLinkMode.Disabled)
                 {
                     PerformSelection();
                 }
@@ -177,7 +179,7 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips
         /// manager coordinates it across strips.
         /// </summary>
         private void PerformSelection() {
-            if (ViewModel.SwitchCombiner.LinkMode.Value == PathLinkMode.Off) {
+            if (ViewModel.SwitchCombiner.LinkMode.Value == PathLinkMode.Disabled) {
                 ViewModel.SwitchCombiner.PerformSelect();
             }
             else {
@@ -197,7 +199,7 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips
         }
 
         private void StripContainer_OnGotFocus(object sender, RoutedEventArgs e) {
-            if (ViewModel.SwitchCombiner.LinkMode.Value == PathLinkMode.Off) {
+            if (ViewModel.SwitchCombiner.LinkMode.Value == PathLinkMode.Disabled) {
                 PerformSelection();
             }
         }

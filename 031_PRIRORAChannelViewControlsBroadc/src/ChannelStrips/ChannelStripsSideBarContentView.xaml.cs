@@ -11,6 +11,7 @@ using PRIRORA.WpfCustomControls;
 
 namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips
 {
+  using ViewModel = PRIRORA.UIFramework.ViewModel;
   /// <summary>
   /// Interaction logic for ChannelStripsSideBarContentView.xaml
   /// </summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips;
+using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Enums;
 using PRIRORA.ViewModel.Channel;
 
@@ -58,9 +59,9 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips
 
         private void DetachViewModel() {
             if (mInstance != null) {
-                // Detaching requests link mode Off before unsubscribing, so the handler can still
+                // Detaching requests link mode Disabled before unsubscribing, so the handler can still
                 // see that change and clear the last selected strip.
-                mInstance.SideBar.PathListLinking.LinkMode.RequestSetValue(PathLinkMode.Off);
+                mInstance.SideBar.PathListLinking.LinkMode.RequestSetValue(PathLinkMode.Disabled);
                 mInstance.SideBar.PathListLinking.LinkMode.ValueChanged -= LinkMode_ValueChanged;
                 mInstance = null;
             }
@@ -90,7 +91,7 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips
         {
             // Turning linking off forgets the last selected strip, so the next managed selection
             // does not carry on from it.
-            if (mInstance.SideBar.PathListLinking.LinkMode.Value == PathLinkMode.Off) {
+            if (mInstance.SideBar.PathListLinking.LinkMode.Value == PathLinkMode.Disabled) {
                 ((ISelectionManager)this).LastSelectedStrip = null;
             }
         }

@@ -11,6 +11,7 @@ using PRIRORA.ChannelView.Controls.Broadcast.DetailsWindow.Channel;
 using PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow;
 using PRIRORA.NetworkTypes;
 using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;

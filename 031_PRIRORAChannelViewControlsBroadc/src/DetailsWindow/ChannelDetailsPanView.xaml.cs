@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow;
-using PRIRORA.ViewModel.Common;
 using PRIRORA.WpfCustomControls;
 using PRIRORA.ChannelView.Controls.Common;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PRIRORA.FrontPanel.Shared.Framework;
 using PRIRORA.GUIFramework.Assigner;
 using PRIRORA.ViewModel.Channel;
 

@@ -197,7 +197,7 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.SideBar
             {
                 // The selection is copied to a list at the moment of the press, so later toggle
                 // changes do not affect the copy being applied.
-                busFeedCopyViewModel.BusFeedCopy.PerformBusFeedCopy(SelectedBusFeedSourceRegularities.ToList());
+                busFeedCopyViewModel.BusFeedCopy.RequestCopy(SelectedBusFeedSourceRegularities.ToList());
             }
         }
 

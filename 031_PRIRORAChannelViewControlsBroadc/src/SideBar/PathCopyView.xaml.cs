@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using PRIRORA.ViewModel.ChannelCopy;
 using PRIRORA.NetworkTypes;
+using Enums = PRIRORA.NetworkTypes;
 
 namespace PRIRORA.ChannelView.Controls.Broadcast.SideBar
 {

@@ -97,7 +97,7 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.SideBar
             {
                 // A tap turns a linked path off and an unlinked one on in Auto, so a tap never
                 // selects Manual.
-                viewModel.LinkMode.RequestSetValue(SaveConfig(viewModel.LinkMode.Value) ? PathLinkMode.Off : PathLinkMode.Auto);
+                viewModel.LinkMode.RequestSetValue(SaveConfig(viewModel.LinkMode.Value) ? PathLinkMode.Disabled : PathLinkMode.Auto);
             }
         }
 

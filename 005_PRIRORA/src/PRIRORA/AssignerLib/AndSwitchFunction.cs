@@ -38,6 +38,30 @@ namespace PRIRORA.AssignerLib
     {
     }
 
+    /// <summary>
+    /// A combined switch at regular and index 0 of a regularity (or at a regular given), with its legends and the
+    /// functions it combines under the names the main screen's selection groups (026) give them.
+    /// </summary>
+    public AndSwitchFunction( string name, AssignerRegularity regularity, string[] acsFunctions, IReadOnlyList<NetworkFunctionId> functions )
+      : this( name, regularity, 0, 0, acsFunctions, functions )
+    {
+    }
+
+    public AndSwitchFunction( string name, AssignerRegularity regularity, int regular, string[] acsFunctions, IReadOnlyList<NetworkFunctionId> functions )
+      : this( name, regularity, regular, 0, acsFunctions, functions )
+    {
+    }
+
+    /// <summary>
+    /// A combined switch at a position (xPos, yPos: its regular and index) whose legends are shown while it is off,
+    /// with its base colour, as the main screen's function panel groups (026) name them.
+    /// </summary>
+    public AndSwitchFunction( string name, AssignerRegularity regularity, int xPos, int yPos, string[] offFeedbackNames,
+      IReadOnlyList<NetworkFunctionId> functions, LedColourType defaultColour )
+      : this( name, regularity, xPos, yPos, offFeedbackNames, functions, baseColour: defaultColour )
+    {
+    }
+
 
     protected override void ControlDisplayed() // a child control has indicated its state has changed
     {

@@ -14,7 +14,13 @@ namespace PRIRORA.AssignerLib
     public enum SwitchInputBehaviour
     {
       InputToFirstFunction,
-      InputToAllFunctions
+      InputToAllFunctions,
+      // Input to the first function while the combined switch is off; a press while it is on switches every function
+      // that is on off (the main screen's insert routes switch, 026).
+      TurnsOff,
+      // Input only to the last function, the one input active at a time (the main screen's gain or pan page
+      // switches, 026).
+      OnlyLastInputActiveAtOneTime
     }
 
     private readonly SwitchInputBehaviour m_switchInputBehaviour;
@@ -109,6 +115,28 @@ namespace PRIRORA.AssignerLib
               foreach ( var assignerControl in m_switchControls )
               {
                 assignerControl.SendValueToFunction( switchEvent );
+              }
+              break;
+            case SwitchInputBehaviour.TurnsOff:
+              if ( m_combinedActive )
+              {
+                if ( switchEvent.SwitchValue == SwitchEventType.Press )
+                {
+                  foreach ( var assignerControl in m_switchControls.Where( control => control.DisplayData != null && control.DisplayData.LedStatus != LedStatus.Off ) )
+                  {
+                    assignerControl.SendValueToFunction( SwitchValueEventArgs.Press );
+                  }
+                }
+              }
+              else if ( m_switchControls.Length > 0 )
+              {
+                m_switchControls[0].SendValueToFunction( switchEvent );
+              }
+              break;
+            case SwitchInputBehaviour.OnlyLastInputActiveAtOneTime:
+              if ( m_switchControls.Length > 0 )
+              {
+                m_switchControls[m_switchControls.Length - 1].SendValueToFunction( switchEvent );
               }
               break;
           }

@@ -86,6 +86,14 @@ namespace PRIRORA.AssignerGroups
         }
 
         /// <summary>
+        /// A group named only: the name's group id (regularity All, regular 0, index 0), as 026's control tile groups
+        /// build their system, context and test groups.
+        /// </summary>
+        public FunctionGroup(string name) : this(new FunctionGroupId(name))
+        {
+        }
+
+        /// <summary>
         /// A group of a name and regularity, with its regular and index under the names the main screen's groups
         /// (026) give them: the regular (or the channel) and the screen index. Any left out is 0.
         /// </summary>

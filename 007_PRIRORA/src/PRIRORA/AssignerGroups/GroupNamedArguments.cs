@@ -122,6 +122,12 @@ namespace PRIRORA.AssignerGroups
         {
             return group.AddFunctionGroup(functionGroup, aliasGroup);
         }
+
+        /// <summary>The group of a name at this group's regularity, regular and index, at a swap point (aliasGroup).</summary>
+        public static FunctionGroup AddFunctionGroup(this FunctionGroup group, string functionGroupName, string aliasGroup)
+        {
+            return group.AddFunctionGroup(functionGroupName, null, null, null, aliasGroup);
+        }
     }
 
     /// <summary>

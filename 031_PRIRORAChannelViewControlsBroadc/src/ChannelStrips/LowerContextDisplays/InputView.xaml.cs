@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using DynamicSubItemsProvider;
 
 namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips.LowerContextDisplays
 {

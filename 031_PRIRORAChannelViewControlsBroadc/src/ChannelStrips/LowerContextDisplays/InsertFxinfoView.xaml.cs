@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using PRIRORA.ViewModel;
-using SubItemChainTreeView;
 
 namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips.LowerContextDisplays
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Utils.Extensions;
 
 namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips.LowerContextDisplays
 {

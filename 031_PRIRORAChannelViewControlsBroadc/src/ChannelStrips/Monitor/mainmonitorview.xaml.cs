@@ -3,6 +3,7 @@ using PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 using PRIRORA.WpfCustomControls;
 using System;
 using System.Diagnostics;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips;
-using PRIRORA.ChannelView.ViewModels.Common.Book;
 using PRIRORA.TempestUtils;
 
 namespace PRIRORA.ChannelView.Controls.Broadcast.ChannelStrips.UpperContextDisplays

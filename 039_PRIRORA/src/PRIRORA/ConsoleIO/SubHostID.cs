@@ -46,5 +46,8 @@ namespace PRIRORA.ConsoleIO {
         // the MADI one; its other version calls them Madi1Input and Madi2Input).
         Video0,
         Video1,
+        // The console's own sub host, whose routes the audio server's force-all snapshot loader (020) leaves out.
+        // Numbered clear of the implicit values above.
+        Console = 100,
     }
 }

@@ -128,7 +128,8 @@ namespace PRIRORA.ConsoleIO
             { SubHostID.ExternalGpi, "External GPIO" },
             { SubHostID.ExternalMidi, "External MIDI" },
             { SubHostID.SignalSwitcher, "Signal Switcher" },
-            { SubHostID.VirtualGpio, "Virtual GPIO" }
+            { SubHostID.VirtualGpio, "Virtual GPIO" },
+            { SubHostID.Console, "Console" }
         };
 
         /// <summary>

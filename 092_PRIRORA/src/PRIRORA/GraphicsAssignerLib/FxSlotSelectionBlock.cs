@@ -141,6 +141,14 @@ namespace PRIRORA.GraphicsAssignerLib
 
             return block;
         }
+        /// <summary>
+        /// The selection function of a slot at index 0, in the block at the server (026's go-to-effect-racks switches).
+        /// </summary>
+        public static SelectionFunction GetSelectedFunction( String assignmentName, AssignerRegularity regularity, int regular )
+        {
+            return GetSelectedFunction( assignmentName, regularity, regular, 0, AssignerFunctionLocation.Server );
+        }
+
         public static SelectionFunction GetSelectedFunction( String assignmentName, AssignerRegularity regularity,
             int regular, int index, AssignerFunctionLocation location )
         {

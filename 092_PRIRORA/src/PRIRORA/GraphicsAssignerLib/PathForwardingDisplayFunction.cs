@@ -188,6 +188,12 @@ namespace PRIRORA.GraphicsAssignerLib
         {
         }
 
+        /// <summary>As above, displayed as the forwarded function is (026's summary meters).</summary>
+        public AutomixPathForwardingDisplayFunction(String name, AssignerRegularity regularity, int regular, int index, String forwardingFunctionName, String functionName)
+            : this(name, regularity, regular, index, forwardingFunctionName, functionName, DisplayAs.DisplayAsUnknown)
+        {
+        }
+
         #endregion
 
         #region Protected Functions
@@ -209,6 +215,12 @@ namespace PRIRORA.GraphicsAssignerLib
 
         public FaderPathForwardingDisplayFunction(String name, AssignerRegularity regularity, int regular, int index, String forwardingFunctionName, String functionName, DisplayAs displayAs)
             : base(name, regularity, regular, index, forwardingFunctionName, functionName, displayAs)
+        {
+        }
+
+        /// <summary>As above, displayed as the forwarded function is (026's summary meters).</summary>
+        public FaderPathForwardingDisplayFunction(String name, AssignerRegularity regularity, int regular, int index, String forwardingFunctionName, String functionName)
+            : this(name, regularity, regular, index, forwardingFunctionName, functionName, DisplayAs.DisplayAsUnknown)
         {
         }
 
@@ -236,6 +248,12 @@ namespace PRIRORA.GraphicsAssignerLib
         {
         }
 
+        /// <summary>As above, displayed as the forwarded function is (026's summary meters).</summary>
+        public DynamicsForwardingDisplayFunction(String name, AssignerRegularity regularity, int regular, int index, String forwardingFunctionName, String functionName)
+            : this(name, regularity, regular, index, forwardingFunctionName, functionName, DisplayAs.DisplayAsUnknown)
+        {
+        }
+
         #endregion
 
         #region Private Functions
@@ -257,6 +275,12 @@ namespace PRIRORA.GraphicsAssignerLib
 
         public PathLiveForwardingDisplayFunction(String name, AssignerRegularity regularity, int regular, int index, String forwardingFunctionName, String functionName, DisplayAs displayAs)
             : base(name, regularity, regular, index, forwardingFunctionName, functionName, displayAs)
+        {
+        }
+
+        /// <summary>As above, displayed as the forwarded function is (026's summary meters).</summary>
+        public PathLiveForwardingDisplayFunction(String name, AssignerRegularity regularity, int regular, int index, String forwardingFunctionName, String functionName)
+            : this(name, regularity, regular, index, forwardingFunctionName, functionName, DisplayAs.DisplayAsUnknown)
         {
         }
 

@@ -74,12 +74,10 @@ namespace PRIRORA.NetworkTypes
         // hardware control (HardwareControl). Numbered clear of the values above.
         FunctionPanel = 7300,
         HardwareControl = 7301,
-    
-        // Named by the main screen's group builders (026): where the controls of their tile, bay, strip, monitor, clone
-        // dialog and user key groups are found. Numbered clear of the values above.
+
+        // Named by the main screen's group builders (026): where the controls of their tile, bay, strip, monitor and user
+        // key groups are found. Numbered clear of the values above.
         BothFormatComponent = 7500,
-        CloneDialog1 = 7501,
-        CloneDialog2 = 7502,
         ControlPanel = 7503,
         Directly = 7504,
         FROM_DEFINITION = 7505,

@@ -272,7 +272,7 @@ namespace PRIRORA.NetworkTypes
         TextAndTimerMonitors = 7549,
         Virtual = 7550,
         Stem = 7551,
-    
+
         // The control tiles' functions in the tile's state machine and at the active DSP, as 026's tile groups name them
         // (TileAssignerFunctionLocations). Numbered clear of the values above.
         StateMachine = 7560,

@@ -1003,7 +1003,7 @@ namespace PRIRORA.NetworkTypes
         MonitorControllerEvent = 7307,
         Regularity0 = 7308,
         MasterFaderPath = 7309,
-    
+
         // Named by the main screen's group builders (026): the scopes of their tile, bay, strip, function panel, monitor,
         // IO setup, path live, connectivity, SNMP and user key groups and of the functions they make. Numbered clear of
         // the values above.
@@ -1105,5 +1105,20 @@ namespace PRIRORA.NetworkTypes
         TwoDimensional = 7595,
         ViewServerRack = 7596,
         Views = 7597,
+
+        // The regular format functions of the bus routing destinations, as 026's strip groups name their regularity.
+        Format = 7598,
+
+        // The regularity a path's backfeed bus is set to when a mix-minus bus is picked for it (031 mix-minus details).
+        StereoMono = 7599,
+
+        // The console's static setup functions, as the setup menu's groups (078) name their regularity: the access
+        // control manager's levels and the production automation system's switches and path counts (207). Numbered
+        // clear of the values above.
+        ControlStatic = 7610,
+
+        // The AES3 32x24 cards, whose availability the audio server (020) sets for each system model. Numbered clear of
+        // the values above.
+        AES3Card32x24 = 7700,
     }
 }

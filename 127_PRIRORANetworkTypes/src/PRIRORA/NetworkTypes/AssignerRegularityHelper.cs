@@ -69,6 +69,9 @@ namespace PRIRORA.NetworkTypes
             // The instances of a function that stands several times, 1 to 8: the meter bridge screens that the setup menu's
             // screen remap (151's ScreenIndecesViewModel) gives one entry each.
             { AssignerRegularity.MultipleInstance, new KeyValuePair<int, int>(1, 8) },
+            // The console's input channels by number, as the patch routing file (133) numbers its rows: a channel slot's
+            // number (196 numbers paths from 1), up to the 800 path faders of the broadcast DSP (013 FixedRoutes).
+            { AssignerRegularity.Input, new KeyValuePair<int, int>(1, 800) },
         };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>

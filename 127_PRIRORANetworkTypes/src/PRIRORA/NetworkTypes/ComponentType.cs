@@ -40,5 +40,8 @@ namespace PRIRORA.NetworkTypes
         MeteringCompactGeneric,
         MeteringCompactCore,
         MeteringBridge,
+        // The control surface program (023): its assigner and its surface lock dialog client. Numbered clear of the
+        // values above.
+        ControlSurface = 2300,
     }
 }

@@ -351,5 +351,11 @@ namespace PRIRORA.NetworkTypes
         // A display forwarded to the monitor that shows it (026's master meter functions). Numbered clear of the values
         // above.
         ForwardToMonitor = 7500,
+        // 020's mic amp parameter controller ids (a plain on/off or value, a level, a spinner) and its documentation export
+        // function (a message). Numbered clear of the values above.
+        Simple = 7600,
+        Level = 7601,
+        Spinner = 7602,
+        Message = 7603,
     }
 }

@@ -345,7 +345,7 @@ namespace PRIRORA.NetworkTypes
         TpMono = 6585,
         U195 = 6586,
         Verb = 6587,
-    
+
         // Named by the main screen's FX function panel groups (026): effect types whose panel sections it swaps in and
         // nobody else names. Numbered clear of the values above.
         DownMixerMonoOut = 7500,

@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum HibernationSource
     {
         // Members are added by the parts that name them.
+        // The control surface's tiles: the control surface (023) monitors their input under this source, and the front
+        // panel's hibernation manager (088) registers that monitor's "InputMonitor.Surface.HibernationState".
+        Surface = 1,
     }
 }

@@ -131,7 +131,7 @@ namespace PRIRORA.NetworkTypes
         // (GreenAmber). Numbered clear of the values above.
         MasterRouter = 7300,
         GreenAmber = 7301,
-    
+
         // Named by the main screen's group builders (026): the shades and the section colour schemes of their selection
         // and paging switches. Numbered clear of the values above.
         GreenBright = 7500,

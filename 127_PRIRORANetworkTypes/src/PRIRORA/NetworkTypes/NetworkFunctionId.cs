@@ -35,8 +35,11 @@ namespace PRIRORA.NetworkTypes
         {
         }
 
-        /// <summary>A function at a location, as the main screen's monitor groups (026) name it (assignerFunctionLocation).</summary>
-        public NetworkFunctionId(FunctionId functionId, AssignerFunctionLocation? assignerFunctionLocation)
+        /// <summary>
+        /// A function at a location, as the main screen's monitor groups (026) name it (assignerFunctionLocation), or at
+        /// the default location (026's selection groups).
+        /// </summary>
+        public NetworkFunctionId(FunctionId functionId, AssignerFunctionLocation? assignerFunctionLocation = null)
             : this(functionId, assignerFunctionLocation ?? AssignerFunctionLocation.Default)
         {
         }

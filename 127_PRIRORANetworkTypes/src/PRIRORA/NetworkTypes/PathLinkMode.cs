@@ -15,5 +15,14 @@ namespace PRIRORA.NetworkTypes
         // its path (it sends the strip's select on, as 196 does in Select).
         Unlinked = Disabled,
         Link = Select,
+        // The channel view's side bar (031), numbered clear of the values above: the path link button's quick link
+        // (Auto) and fast setup (Manual) modes, the path copy button's select-and-link and fast setup modes, and the
+        // copy panel's select-and-copy and fast setup copy modes.
+        Auto = 100,
+        Manual = 101,
+        SelectAndLink = 102,
+        FastSetup = 103,
+        SelectAndCopy = 104,
+        FastSetupCopy = 105,
     }
 }

@@ -34,5 +34,7 @@ namespace PRIRORA.NetworkTypes
         Previous = 100,
         Generator = 101,
         InterfaceSlO = 102,
+        // The DSP cores, whose sync availability the audio server (020) provides. Numbered clear of the values above.
+        Dsp = 120,
     }
 }

@@ -36,7 +36,7 @@ namespace PRIRORA.NetworkTypes
         Strip16 = Tcr300Centre,
         // No tile at a position (196 AutomationCrossfadeFilterViewModel); numbered clear of the values above.
         NoTile = 1800,
-    
+
         // Named by the main screen's tile groups (026), which build group and control names from them: the channel and
         // broadcast master tiles, the focus and master fader function panels, the quad, TCR power and beam tiles. Numbered
         // clear of the values above.

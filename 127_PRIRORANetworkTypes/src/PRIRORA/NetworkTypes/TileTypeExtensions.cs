@@ -56,5 +56,31 @@ namespace PRIRORA.NetworkTypes
         {
             return tileType == TileType.Ts300Boom || tileType == TileType.Ts300Joystick;
         }
+
+        /// <summary>
+        /// The tiles with a focus fader (193): the TS300 centre tile's focus section, and the studio monitor tiles
+        /// (the TCR300 studio monitor and TS300 fader tiles) with their studio fader as the focus fader.
+        /// </summary>
+        public static bool HasFocusFader(this TileType tileType)
+        {
+            return tileType == TileType.Ts300Centre || tileType == TileType.Tcr300StudioMonitor
+                || tileType == TileType.Ts300Fader;
+        }
+
+        /// <summary>The tiles with a master fader (193): the TS300 centre tile's master section.</summary>
+        public static bool HasMasterFader(this TileType tileType)
+        {
+            return tileType == TileType.Ts300Centre;
+        }
+
+        /// <summary>
+        /// The tiles with PFL switches (193): a PFL switch on each strip of the channel tiles and the TCR300 centre
+        /// tile, and on the focus and master faders of the TS300 centre and studio monitor tiles.
+        /// </summary>
+        public static bool HasPflButton(this TileType tileType)
+        {
+            return tileType.IsChannelTileType() || tileType == TileType.Tcr300Centre || tileType.HasFocusFader()
+                || tileType.HasMasterFader();
+        }
     }
 }

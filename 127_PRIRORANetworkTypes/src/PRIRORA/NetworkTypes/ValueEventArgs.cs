@@ -285,6 +285,10 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(236, typeof(MixPassIdAndStringValueEventArgs))]
     [KnownType(typeof(MixPassIdsAndStringsValueEventArgs))]
     [ProtoInclude(237, typeof(MixPassIdsAndStringsValueEventArgs))]
+    [KnownType(typeof(DateTimeEventArgs))]
+    [ProtoInclude(238, typeof(DateTimeEventArgs))]
+    [KnownType(typeof(LayerBankEventArgs))]
+    [ProtoInclude(239, typeof(LayerBankEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         /// <summary>

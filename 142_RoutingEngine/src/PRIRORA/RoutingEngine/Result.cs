@@ -59,6 +59,8 @@ namespace PRIRORA.RoutingEngine
         PersistData,
         /// <summary>The route stands until the device's own state replaces it (050's subscription routes).</summary>
         ReversionRouteTransitory,
+        /// <summary>A failed route is replaced (the audio server's full replace snapshot loader, 020). Numbered clear of the values above.</summary>
+        Replace = 10,
     }
 
     /// <summary>Which existing routes a new route may replace.</summary>
@@ -67,6 +69,9 @@ namespace PRIRORA.RoutingEngine
         None,
         All,
         ExternalOnly,
+        // The existing routes to a new route's destination (the audio server's full replace snapshot loader, 020).
+        // Numbered clear of the values above.
+        ByDestination = 10,
     }
 
     /// <summary>Lets a component refuse the making of a route.</summary>

@@ -82,6 +82,67 @@ namespace PRIRORA.WpfCustomControls
             dragStart = null;
         }
 
+        /// <summary>
+        /// Raised (bubbling) when the control is clicked or tapped twice within the system's double-click time (031's
+        /// function panel presses the encoder's switch).
+        /// </summary>
+        public static readonly RoutedEvent DoubleClickEvent =
+            EventManager.RegisterRoutedEvent(nameof(DoubleClick), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(DragRangeControl));
+
+        /// <summary>
+        /// Raised (bubbling) when the control is pressed by the mouse or a finger and when it is released again, with
+        /// <see cref="PressEventArgs.PressState"/> telling which (031's function panel touches the encoder).
+        /// </summary>
+        public static readonly RoutedEvent IsPressedChangedEvent =
+            EventManager.RegisterRoutedEvent(nameof(IsPressedChanged), RoutingStrategy.Bubble, typeof(PressEventHandler), typeof(DragRangeControl));
+
+        public event RoutedEventHandler DoubleClick
+        {
+            add { AddHandler(DoubleClickEvent, value); }
+            remove { RemoveHandler(DoubleClickEvent, value); }
+        }
+
+        public event PressEventHandler IsPressedChanged
+        {
+            add { AddHandler(IsPressedChangedEvent, value); }
+            remove { RemoveHandler(IsPressedChangedEvent, value); }
+        }
+
+        protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonDown(e);
+            // A mouse event promoted from a touch has a stylus device: the touch has already told the press.
+            if (e.StylusDevice == null)
+            {
+                RaiseEvent(new PressEventArgs(IsPressedChangedEvent, this, true));
+            }
+            if (e.ClickCount == 2)
+            {
+                RaiseEvent(new RoutedEventArgs(DoubleClickEvent, this));
+            }
+        }
+
+        protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonUp(e);
+            if (e.StylusDevice == null)
+            {
+                RaiseEvent(new PressEventArgs(IsPressedChangedEvent, this, false));
+            }
+        }
+
+        protected override void OnPreviewTouchDown(TouchEventArgs e)
+        {
+            base.OnPreviewTouchDown(e);
+            RaiseEvent(new PressEventArgs(IsPressedChangedEvent, this, true));
+        }
+
+        protected override void OnPreviewTouchUp(TouchEventArgs e)
+        {
+            base.OnPreviewTouchUp(e);
+            RaiseEvent(new PressEventArgs(IsPressedChangedEvent, this, false));
+        }
+
         private void StartDrag(Point point)
         {
             dragStart = point;

@@ -69,6 +69,29 @@ namespace PRIRORA.WpfCustomControls
             set { SetValue(IsLocalizableProperty, value); }
         }
 
+        /// <summary>
+        /// Raised (bubbling) when the button is clicked or tapped twice within the system's double-click time (031's
+        /// channel strip opens the details of the strip whose context button is tapped twice).
+        /// </summary>
+        public static readonly RoutedEvent DoubleTapEvent =
+            EventManager.RegisterRoutedEvent(nameof(DoubleTap), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(PriroraButton));
+
+        public event RoutedEventHandler DoubleTap
+        {
+            add { AddHandler(DoubleTapEvent, value); }
+            remove { RemoveHandler(DoubleTapEvent, value); }
+        }
+
+        protected override void OnPreviewMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonDown(e);
+            // Touches are promoted to mouse presses, so a double tap counts its clicks here too.
+            if (e.ClickCount == 2)
+            {
+                RaiseEvent(new RoutedEventArgs(DoubleTapEvent, this));
+            }
+        }
+
         protected override void OnClick()
         {
             base.OnClick();

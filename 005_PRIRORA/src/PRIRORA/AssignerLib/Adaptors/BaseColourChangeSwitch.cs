@@ -53,6 +53,18 @@ namespace PRIRORA.AssignerLib.Adaptors
         /// <param name="newBaseColour">Colour to set the recoloured switch function</param>
         /// <param name="baseColourChangeSwitchFunctionLegends">Optional array of old legends</param>
         /// <param name="originalFunctionLocation">Where the function is - Cue or Cap</param>
+        /// <summary>
+        /// As above, with the original function's regular and index as a position (xPos, yPos) and its location,
+        /// as the main screen's function panel groups (026) name them.
+        /// </summary>
+        public BaseColourChangeSwitch(string originalFunctionName,
+                                      AssignerRegularity originalFunctionRegularity,
+                                      int xPos, int yPos,
+                                      string recolouredSwitchFunctionName,
+                                      LedColourType newBaseColour,
+                                      AssignerFunctionLocation location)
+            : this(originalFunctionName, originalFunctionRegularity, xPos, yPos, recolouredSwitchFunctionName, newBaseColour, null, location) {}
+
         public BaseColourChangeSwitch(FunctionId originalFunctionId,
                                       string recolouredSwitchFunctionName,
                                       LedColourType newBaseColour,

@@ -1,6 +1,4 @@
 using System.Windows.Controls;
-using PRIRORA.FrontPanel.Shared.Context;
-using PRIRORA.TempestUtils.Configuration;
 using PRIRORA.WpfCustomControls;
 
 namespace PRIRORA.ChannelView.Controls.Broadcast.DetailsWindow.Channel.EQFilters

@@ -8,6 +8,7 @@ using System.Windows.Input;
 
 using PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow;
 using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel.MenuLists;
 using PRIRORA.WpfCustomControls;

@@ -48,10 +48,10 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.DetailsWindow.Channel.Eyeconix
             {
                 var source = sourceElement.SourceDropCommandParameter is ProcessingOrderElement
                     ? (ProcessingOrderElement)sourceElement.SourceDropCommandParameter
-                    : ProcessingOrderElement.NoProcessingElement;
+                    : ProcessingOrderElement.NoSetting;
                 var target = sourceElement.TargetDropCommandParameter is ProcessingOrderElement
                     ? (ProcessingOrderElement)sourceElement.TargetDropCommandParameter
-                    : ProcessingOrderElement.NoProcessingElement;
+                    : ProcessingOrderElement.NoSetting;
 
                 return context.ProcessOrder.ValidProcessingElementsForReOrder(source, target);
             }
@@ -65,10 +65,10 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.DetailsWindow.Channel.Eyeconix
             {
                 var source = sourceElement.SourceDropCommandParameter is ProcessingOrderElement
                     ? (ProcessingOrderElement)sourceElement.SourceDropCommandParameter
-                    : ProcessingOrderElement.NoProcessingElement;
+                    : ProcessingOrderElement.NoSetting;
                 var target = sourceElement.TargetDropCommandParameter is ProcessingOrderElement
                     ? (ProcessingOrderElement)sourceElement.TargetDropCommandParameter
-                    : ProcessingOrderElement.NoProcessingElement;
+                    : ProcessingOrderElement.NoSetting;
 
                 context.ProcessOrder.ReOrderProcessingElements(source, target);
             }

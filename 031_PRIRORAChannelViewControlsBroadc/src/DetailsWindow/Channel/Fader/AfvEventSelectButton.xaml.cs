@@ -8,6 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 using PRIRORA.UIFramework;
 using PRIRORA.UtilsLib;
 using PRIRORA.ViewModel;

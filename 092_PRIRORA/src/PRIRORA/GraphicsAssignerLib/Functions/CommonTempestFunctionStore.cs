@@ -55,6 +55,15 @@ namespace PRIRORA.GraphicsAssignerLib.Functions
         }
 
         /// <summary>
+        /// As below, for a path that is not a master (026's layer manager and strip groups), three digits unless a format
+        /// is given.
+        /// </summary>
+        public static FunctionId GetRegularFormatDisplayFunction(AssignerRegularity regularity, int regular, string format = "{0:000}")
+        {
+            return GetRegularFormatDisplayFunction(regularity, regular, format, false);
+        }
+
+        /// <summary>
         /// Returns an instantiated AssignerFunctionId for a regular index number formatted in the provided format.
         /// (The AssignerFunction is cached in a dictionary for later retrieval)
         /// </summary>

@@ -68,6 +68,16 @@ namespace PRIRORA.GraphicsAssignerLib.Functions
             /// Record or playback the function assigns to the showfile
             /// </summary>
             Showfile,
+
+            /// <summary>
+            /// The assigns belong to each screen (026's automation screen groups); they are not recorded to the showfile.
+            /// </summary>
+            PerScreen,
+
+            /// <summary>
+            /// The assigns are a fixed list of functions (026's overview groups); they are not recorded to the showfile.
+            /// </summary>
+            ListOfFunctions,
         }
 
         private readonly IntercancelSet m_intercancelSet;

@@ -31,6 +31,15 @@ namespace PRIRORA.GraphicsAssignerLib.Functions
             _value = initValue ?? min;
         }
 
+        /// <summary>
+        /// A number at regular and index 0 of a regularity whose range is set through its Min and Max functions; until
+        /// they are set the range is 0 to 0 (026's overview paging functions).
+        /// </summary>
+        public NumberInRangeFunction(string name, AssignerRegularity regularity)
+            : this(name, regularity, 0, 0, 0, 0)
+        {
+        }
+
         private void OnBoundChanged(object sender, EventArgs e)
         {
             // The range is pushed before the value is clamped. If min is set above max, Math.Max

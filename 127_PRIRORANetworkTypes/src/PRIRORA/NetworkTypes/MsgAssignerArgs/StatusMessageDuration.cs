@@ -30,5 +30,7 @@ namespace PRIRORA.NetworkTypes.MsgAssignerArgs
         Moderate = Many + 1,
         // The event manager's warnings on its commands (069: the event list full or empty).
         Commands = Moderate + 1,
+        // The audio server's documentation export messages (020). Numbered clear of the values above.
+        Message = 100,
     }
 }

@@ -12,5 +12,14 @@ namespace PRIRORA.IONet.CoreComponents
 
         /// <summary>The connections of this machine's network (181 registers its Dante terminals there).</summary>
         public static PRIRORA.IONet.Connections.ConnectionsManager ConnectionsManager => NetManager.Instance.Connections;
+
+        /// <summary>The global tags of this machine's network.</summary>
+        public static PRIRORA.IONet.Tagging.GlobalTagsRegistry GlobalTagsRegistry => NetManager.Instance.GlobalTagsRegistry;
+
+        /// <summary>Makes this machine's network, whose core components the IO registries then import.</summary>
+        public static void Initialise()
+        {
+            _ = NetManager.Instance;
+        }
     }
 }

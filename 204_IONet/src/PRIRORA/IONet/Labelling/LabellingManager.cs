@@ -15,6 +15,23 @@ namespace PRIRORA.IONet.Labelling
 
         public LabellingDatabase LabellingDatabase { get; } = new LabellingDatabase();
 
+        private int initialised;
+
+        /// <summary>
+        /// Keeps the labels in step with this machine's network (<see cref="NetManager.Instance"/>): a domain that leaves
+        /// it loses its label associations, in every labelling system. Done once; later calls do nothing.
+        /// </summary>
+        public void Initialise()
+        {
+            if (System.Threading.Interlocked.Exchange(ref initialised, 1) != 0)
+                return;
+            NetManager.Instance.Domains.DomainUnregistered += (sender, e) =>
+            {
+                foreach (LabellingSystemId labellingSystemId in Enum.GetValues(typeof(LabellingSystemId)))
+                    TryDeregisterLabelAssociation(labellingSystemId, e.Item);
+            };
+        }
+
         /// <summary>
         /// Sets the text of label <see cref="Label.Id"/> in <paramref name="labellingSystemId"/>,
         /// adding the label (and the system) if it is not there yet.

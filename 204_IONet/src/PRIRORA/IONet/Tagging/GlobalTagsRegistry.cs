@@ -13,6 +13,20 @@ namespace PRIRORA.IONet.Tagging
         private readonly List<GlobalTag> tags = new List<GlobalTag>();
         private int lastUid;
 
+        private IGeneratesGlobalTagUids uidGenerator;
+
+        /// <summary>
+        /// Has the uids of the tags registered from now on handed out by <paramref name="globalTagUidGenerator"/> (the
+        /// audio server's, which keeps the last one across restarts).
+        /// </summary>
+        public void Initialise(IGeneratesGlobalTagUids globalTagUidGenerator)
+        {
+            lock (tags)
+            {
+                uidGenerator = globalTagUidGenerator;
+            }
+        }
+
         public event EventHandler<RegistrationEventArgs<GlobalTag>> TagRegistered;
         public event EventHandler<RegistrationEventArgs<GlobalTag>> TagDeregistered;
         public event EventHandler<RegistrationEventArgs<GlobalTag>> TagReordered;
@@ -40,7 +54,8 @@ namespace PRIRORA.IONet.Tagging
             lock (tags)
             {
                 if (string.IsNullOrEmpty(name) || tags.Any(existing => existing.Name == name)) { return null; }
-                tag = new GlobalTag(++lastUid, name, isTopLevel);
+                tag = new GlobalTag(uidGenerator != null ? uidGenerator.GenerateNext(new HashSet<int>(tags.Select(existing => existing.Uid))) : ++lastUid,
+                                    name, isTopLevel);
                 tags.Add(tag);
             }
             TagRegistered?.Invoke(this, new RegistrationEventArgs<GlobalTag>(tag));

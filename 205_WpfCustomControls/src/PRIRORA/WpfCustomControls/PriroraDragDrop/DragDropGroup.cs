@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
 
 namespace PRIRORA.WpfCustomControls.PriroraDragDrop
 {
@@ -23,6 +25,54 @@ namespace PRIRORA.WpfCustomControls.PriroraDragDrop
         public DragDropGroup(params DragDropGroup[] memberGroups)
         {
             this.memberGroups = new List<DragDropGroup>(memberGroups);
+        }
+
+        /// <summary>
+        /// A group whose elements leave it when they unload (true), or only when removed (false: 031's processing
+        /// order view removes its elements itself when its lists are rebuilt).
+        /// </summary>
+        public DragDropGroup(bool resetGroupMembersFrameworkElementsOnUnloadEvent)
+            : this()
+        {
+            keepGroupMembersOnUnload = !resetGroupMembersFrameworkElementsOnUnloadEvent;
+        }
+
+        private readonly bool keepGroupMembersOnUnload;
+        private readonly List<FrameworkElement> groupMembers = new List<FrameworkElement>();
+
+        /// <summary>Whether an element leaves the group when it unloads; true unless the group was made otherwise.</summary>
+        public bool ResetGroupMembersFrameworkElementsOnUnloadEvent => !keepGroupMembersOnUnload;
+
+        /// <summary>
+        /// The elements in the group: those whose <see cref="PriroraDragDrop.DragDropGroupProperty"/> is this group, until
+        /// they are removed (or unload, see <see cref="ResetGroupMembersFrameworkElementsOnUnloadEvent"/>).
+        /// </summary>
+        public IEnumerable<FrameworkElement> GroupMembers => groupMembers.ToList();
+
+        internal void AddElement(FrameworkElement element)
+        {
+            if (groupMembers.Contains(element))
+            {
+                return;
+            }
+
+            groupMembers.Add(element);
+            if (ResetGroupMembersFrameworkElementsOnUnloadEvent)
+            {
+                element.Unloaded += GroupMember_Unloaded;
+            }
+        }
+
+        /// <summary>Takes the element out of the group; an element not in it is left as it is.</summary>
+        public void RemoveElement(FrameworkElement element)
+        {
+            element.Unloaded -= GroupMember_Unloaded;
+            groupMembers.Remove(element);
+        }
+
+        private void GroupMember_Unloaded(object sender, RoutedEventArgs e)
+        {
+            RemoveElement((FrameworkElement)sender);
         }
 
         public string Name { get; set; }

@@ -20,7 +20,7 @@ namespace PRIRORA.WpfCustomControls.PriroraDragDrop
         /// the one it is dropped on); null when it is in none.
         /// </summary>
         public static readonly DependencyProperty DragDropGroupProperty =
-            DependencyProperty.RegisterAttached("DragDropGroup", typeof(DragDropGroup), typeof(PriroraDragDrop), new FrameworkPropertyMetadata(null));
+            DependencyProperty.RegisterAttached("DragDropGroup", typeof(DragDropGroup), typeof(PriroraDragDrop), new FrameworkPropertyMetadata(null, OnDragDropGroupChanged));
 
         public static DragDropGroup GetDragDropGroup(DependencyObject element)
         {
@@ -30,6 +30,36 @@ namespace PRIRORA.WpfCustomControls.PriroraDragDrop
         public static void SetDragDropGroup(DependencyObject element, DragDropGroup value)
         {
             element.SetValue(DragDropGroupProperty, value);
+        }
+
+        /// <summary>An element given a group joins it (and leaves the group it had).</summary>
+        private static void OnDragDropGroupChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var element = d as FrameworkElement;
+            if (element == null)
+            {
+                return;
+            }
+
+            (e.OldValue as DragDropGroup)?.RemoveElement(element);
+            (e.NewValue as DragDropGroup)?.AddElement(element);
+        }
+
+        /// <summary>
+        /// Raised (bubbling) on the element dragged when its drag ends without a drop (031's processing order view puts
+        /// a processing element dragged off its location back in the processing order).
+        /// </summary>
+        public static readonly RoutedEvent DropAbortedEvent =
+            EventManager.RegisterRoutedEvent("DropAborted", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(PriroraDragDrop));
+
+        public static void AddDropAbortedHandler(DependencyObject element, RoutedEventHandler handler)
+        {
+            (element as UIElement)?.AddHandler(DropAbortedEvent, handler);
+        }
+
+        public static void RemoveDropAbortedHandler(DependencyObject element, RoutedEventHandler handler)
+        {
+            (element as UIElement)?.RemoveHandler(DropAbortedEvent, handler);
         }
 
         /// <summary>

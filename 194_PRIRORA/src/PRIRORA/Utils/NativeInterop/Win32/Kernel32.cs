@@ -24,6 +24,16 @@ namespace PRIRORA.Utils.NativeInterop.Win32
             return NativeMethods.QueryPerformanceFrequency(out frequency) ? 0 : Marshal.GetLastWin32Error();
         }
 
+        /// <summary>
+        /// Sets the machine's clock to a local time (the front panel's time synchroniser, 088, and the audio server's
+        /// system time manager, 207). 0 on success, else the Win32 error code (1314 when the process lacks the right to
+        /// change the system time).
+        /// </summary>
+        public static int SetLocalTime(ref SYSTEMTIME localTime)
+        {
+            return NativeMethods.SetLocalTime(ref localTime) ? 0 : Marshal.GetLastWin32Error();
+        }
+
         internal static class NativeMethods
         {
             [DllImport(LibraryName, EntryPoint = "QueryPerformanceCounter", SetLastError = true)]
@@ -33,6 +43,10 @@ namespace PRIRORA.Utils.NativeInterop.Win32
             [DllImport(LibraryName, EntryPoint = "QueryPerformanceFrequency", SetLastError = true)]
             [return: MarshalAs(UnmanagedType.Bool)]
             public static extern bool QueryPerformanceFrequency(out long frequency);
+
+            [DllImport(LibraryName, EntryPoint = "SetLocalTime", SetLastError = true)]
+            [return: MarshalAs(UnmanagedType.Bool)]
+            public static extern bool SetLocalTime([In] ref SYSTEMTIME localTime);
         }
     }
 }

@@ -1,0 +1,83 @@
+using System.Linq;
+using PRIRORA.AssignerGroups;
+using PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders;
+using PRIRORA.GraphicsAssignerLib.SoftKeys;
+using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Enums;
+using PRIRORA.UtilsLib;
+using Xunit;
+
+namespace BroadcastMainScreen.AssignerConfig.Tests
+{
+    public class MainScreenGroupBuilderTests
+    {
+        public MainScreenGroupBuilderTests()
+        {
+            TestEnvironment.Start();
+        }
+
+        private static GroupManager Groups => Singleton<GroupManager>.Instance;
+
+        /// <summary>
+        /// The job: the group builder, built as the front panel's startup builds it, makes its control groups per
+        /// screen, one child group per soft key holding that key's name and index controls, and the function groups
+        /// the keys are swapped into.
+        /// </summary>
+        [Fact]
+        public void UserKeyGroups_BuildGroups_MakesOneControlGroupPerSoftKeyOnEachScreen()
+        {
+            new UserKeyGroups().BuildGroups();
+
+            int keys = SoftKeyGroupIdUtils.NumberOfSoftKeys(SoftKeyGroupId.Ts300UserAGroupId);
+            Assert.True(keys > 0);
+            string keyGroupName = SoftKeyGroupIdUtils.GetGroupName(SoftKeyGroupId.Ts300UserAGroupId);
+            foreach (var location in new[] { AssignerControlLocation.MainScreen, AssignerControlLocation.SmallScreen })
+            {
+                string name = "UserAUserKeySelectionControls_" + location;
+                ControlGroup screen = Groups.FindControlGroup(new ControlGroupId(name, AssignerRegularity.AFL, 0, 0));
+                Assert.NotNull(screen);
+                Assert.Equal(Enumerable.Range(1, keys).Select(i => new ControlGroupId(name, AssignerRegularity.AFL, 0, i)),
+                    screen.GetContainedControlGroupIds());
+
+                ControlGroup lastKey = Groups.FindControlGroup(new ControlGroupId(name, AssignerRegularity.AFL, 0, keys));
+                Assert.Equal(new[] { keyGroupName + "_DisplayName", keyGroupName + "_DisplayIndex" },
+                    lastKey.GetControlIds().Select(id => id.Name));
+                Assert.All(lastKey.GetControlIds(), id => Assert.Equal(keys, id.Index));
+            }
+
+            FunctionGroup functions = Groups.FindFunctionGroup(new FunctionGroupId("UserAUserKeySelectionFunctions", AssignerRegularity.AFL, 0, 0));
+            Assert.Equal(Enumerable.Range(1, keys).Select(i => "UserSwitch" + i), functions.GetSwapPoints().Keys.OrderBy(k => int.Parse(k.Substring(10))));
+        }
+
+        /// <summary>
+        /// The monitor section selection (088) swaps the monitor popout's and the monitor setup's per-section
+        /// functions together: the chosen section's group goes to each swap point, and back again.
+        /// </summary>
+        [Fact]
+        public void SwapInMonitorSection_PutsTheChosenSectionsFunctionsAtTheSwapPoint()
+        {
+            new MonitorSetupGroups(new[] { AssignerControlLocation.SmallScreen }).BuildGroups();
+            new MainMonitorGroups(new[] { AssignerControlLocation.MainScreen }).BuildGroups();
+            FunctionGroup setup = Groups.FindFunctionGroup(MonitorSetupGroups.MonitorSetupFunctionGroupId);
+            FunctionGroup popout = Groups.FindFunctionGroup(MainMonitorGroups.MonitoringFunctionGroupId);
+            FunctionGroupId setupMain = new FunctionGroupId("monitorSectionFunctions_setup", AssignerRegularity.Bit6, 0, 0);
+            FunctionGroupId setupPfl = new FunctionGroupId("monitorSectionFunctions_setup", AssignerRegularity.Bit6, 1, 0);
+            Assert.Equal(new[] { setupMain }, setup.GetContainedFunctionGroupIds());
+            FunctionGroupId popoutMain = popout.GetContainedFunctionGroupIds().Single();
+
+            MonitorSetupGroups.SwapInMonitorSection(MonitorSectionId.PflSection);
+            MainMonitorGroups.SwapInMonitorSection(MonitorSectionId.PflSection);
+
+            Assert.Equal(new[] { setupPfl }, setup.GetContainedFunctionGroupIds());
+            FunctionGroupId popoutPfl = popout.GetContainedFunctionGroupIds().Single();
+            Assert.Equal(popoutMain.Name, popoutPfl.Name);
+            Assert.Equal(popoutMain.Regular + 1, popoutPfl.Regular);
+
+            MonitorSetupGroups.SwapInMonitorSection(MonitorSectionId.MainSection);
+            MainMonitorGroups.SwapInMonitorSection(MonitorSectionId.MainSection);
+
+            Assert.Equal(new[] { setupMain }, setup.GetContainedFunctionGroupIds());
+            Assert.Equal(new[] { popoutMain }, popout.GetContainedFunctionGroupIds());
+        }
+    }
+}
