@@ -20,7 +20,7 @@ namespace BroadcastAudioServer
         /// Initialises a new instance of the <see cref="ActionSettings"/> class.
         /// </summary>
         public ActionSettings()
-            : base(ComponentType.AudioServer, ClientLocation.Local)
+            : base(ComponentType.AudioServer, ClientLocation.WithinServerApp)
         {
         }
 
@@ -92,12 +92,12 @@ namespace BroadcastAudioServer
             // Entering Studio mode turns input timeouts off at once. Only a move from Studio back
             // to Normal turns them on again, and then only after a delay. Any other change of mode
             // leaves the timeouts as they are.
-            if (e.NewMode == CommandMode.Studio)
+            if (e.NewMode == CommandMode.Load)
             {
                 // disable input timeouts.
                 ((ConnectedAssigner)Assigner.TheAssigner).DisableInputTimout();
             }
-            else if (e.OldMode == CommandMode.Studio && e.NewMode == CommandMode.Normal)
+            else if (e.OldMode == CommandMode.Load && e.NewMode == CommandMode.Reset)
             {
                 // Enable input timeouts after a delay.
                 ((ConnectedAssigner)Assigner.TheAssigner).EnableInputTimoutAfterDelay();

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using PRIRORA.UtilsLib.AssemblyRefs;
-using PRIRORA.NetworkAdapterSetupLib.AssemblyRefs;
 
 #if ! DotNet40
 using System.Security;

@@ -88,7 +88,7 @@ namespace BroadcastAudioServer
 
         private HashSet<PRIRORA.KvmCardProxy.KvmCardProxy> ForceMainSurfaceKvmCardProxies()
         {
-			var forcedIds = new HashSet<short>(networkResource.OpenSolution(SubHostID.A));
+			var forcedIds = new HashSet<short>(networkResource.GetRegisteredGpiNumbersUnderSubHost(SubHostID.Gpi));
             // A null result means nothing was forced, so every proxy is synchronised.
             return forcedIds.Any()
                        ? Singleton<KvmCardProxyManager>.Instance.ForceMainSurfaceKvmCardProxies(forcedIds)
@@ -109,7 +109,7 @@ namespace BroadcastAudioServer
             // Builds GPIO at most once per proxy, so repeated created-or-changed events do not
             // register it twice.
             if (!prox.HasBuiltGpiIO)
-                prox.BuildAndRegisterGpiIO(platformServices, networkResource.DeployDeployment(SubHostID.A));
+                prox.BuildAndRegisterGpiIO(platformServices, networkResource.GetSubHostForSubHostId(SubHostID.Gpi));
         }
     }
 }

@@ -54,7 +54,7 @@ namespace BroadcastAudioServer
             {
                 // A model that is not yet initialised leaves the current I/O availability and sync
                 // card configuration as they are.
-                case PRIRORA.NetworkTypes.Model.RearedNotInitialised:
+                case PRIRORA.NetworkTypes.Model.Unspecified:
                     /* Avoid updating the control if no model selected in case we 
                      * happen to get here before defaults have been written
                      */

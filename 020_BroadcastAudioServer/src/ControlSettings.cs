@@ -13,6 +13,9 @@ namespace BroadcastAudioServer
     using PRIRORA.TalbeVik;
     using PRIRORA.StatusBarLib;
     using PRIRORA.UtilsLib;
+    // ProcessUtil is also TalbeVik's; MsgAssignerArgs is a namespace of NetworkTypes.
+    using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
+    using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
 
     /// <summary>
     /// The control settings.
@@ -69,7 +72,7 @@ namespace BroadcastAudioServer
         /// Initialises a new instance of the <see cref="ExportDocumentationAssignerFunction"/> class.
         /// </summary>
         public ExportDocumentationAssignerFunction()
-            : base(FunctionName, AssignerRegularity.FunctionControl, 0, 0, DisplayAs.Message)
+            : base(FunctionName, AssignerRegularity.None, 0, 0, DisplayAs.Message)
         {
         }
 
@@ -88,7 +91,7 @@ namespace BroadcastAudioServer
             // Only a switch event whose value is Yes starts an export. Any other kind of event, or
             // a switch with another value, is ignored.
             var switchEvent = e as SwitchValueEventArgs;
-            if (switchEvent != null && switchEvent.SwitchValue == SwitchEventType.Yes)
+            if (switchEvent != null && switchEvent.SwitchValue == SwitchEventType.Press)
             {
                 ExportDocumentation();
             }
@@ -107,7 +110,7 @@ namespace BroadcastAudioServer
 
                 // The dialog id is kept so that the catch block can close the progress dialog. The
                 // id stays empty if ShowDialog itself throws, and then there is nothing to hide.
-                progressDialogId = manager.ShowDialog(BuildRequestData(DialogType.InformationWithCloseButton, "Beginning export"));
+                progressDialogId = manager.ShowDialog(BuildRequestData(DialogType.Information, "Beginning export"));
 
                 // Find the first removable drive.
                 DriveInfo target =
@@ -120,7 +123,7 @@ namespace BroadcastAudioServer
 
                     manager.HideDialog(progressDialogId);
 
-                    manager.ShowDialog(BuildRequestData(DialogType.AlertWithCloseButton, "No removable drives found"));
+                    manager.ShowDialog(BuildRequestData(DialogType.Error, "No removable drives found"));
                     return;
                 }
 
@@ -173,7 +176,7 @@ namespace BroadcastAudioServer
                 {
                     manager.HideDialog(progressDialogId);
                 }
-                manager.ShowDialog(BuildRequestData(DialogType.AlertWithCloseButton, "Failed to export documentation"));
+                manager.ShowDialog(BuildRequestData(DialogType.Error, "Failed to export documentation"));
             }
         }
 
@@ -197,7 +200,7 @@ namespace BroadcastAudioServer
                        type, 
                        "Export Documentation", 
                        message, 
-                       NetworkDisplayScope.LocalMachineOnly, 
+                       NetworkDisplayScope.LocalMachine, 
                        RequestData.SetupMenuAppComponents());
         }
 

@@ -11,6 +11,10 @@ using PRIRORA.TalbeVik;
 
 namespace BroadcastAudioServer
 {
+    // 081 and 005 also declare namespaces Project and Assigner; ProcessUtil is also TalbeVik's.
+    using Project = PRIRORA.ProjectLib.Project;
+    using Assigner = PRIRORA.AssignerLib.Assigner;
+    using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
     /// <summary>
     /// Configures file for syncing the device library.
     /// </summary>
@@ -75,7 +79,7 @@ namespace BroadcastAudioServer
         /// </summary>
         internal void InsertEditor()
         {
-            Assigner.TheAssigner.AssignByName(configInProgressControl, "Console Config In Progress", AssignerRegularity.ConfigLocal1To64, 0, 0, AssignerFunctionLocation.Additional);
+            Assigner.TheAssigner.AssignByName(configInProgressControl, "Console Config In Progress", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Local);
         }
 
         /// <summary>
@@ -137,13 +141,13 @@ namespace BroadcastAudioServer
                 CommandMode currentCommandMode = Singleton<Project>.Instance.Client.CurrentCommandMode;
                 switch (currentCommandMode)
                 {
-                    case CommandMode.Internal:
+                    case CommandMode.Reset:
                         return true;                    
-                    case CommandMode.Transient:
+                    case CommandMode.Load:
                         return false;
-                    case CommandMode.Active:
+                    case CommandMode.Save:
                         return true;                    
-                    case CommandMode.Assured:
+                    case CommandMode.Shutdown:
                         return false;                                       
                     default:
                         // A command mode added later will throw here until a case is written for

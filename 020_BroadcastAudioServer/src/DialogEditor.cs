@@ -34,7 +34,7 @@ namespace BroadcastAudioServer
         public SyncSource SyncSource
         {
             // Only network audio is offered as a sync source.
-            get { return SyncSource.NetworkAudioOnly; }
+            get { return SyncSource.Dante; }
         }
 
         /// <summary>

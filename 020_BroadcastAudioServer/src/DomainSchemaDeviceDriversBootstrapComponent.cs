@@ -27,7 +27,7 @@ namespace BroadcastAudioServer
 
         private static bool IsConnectedToReality(Host host)
 		{
-            return host.NetStatus == NetworkStatus.ConnectedToReality;
+            return host.NetStatus == NetworkStatus.Online;
 		}
 
         private void BuildDeviceDrivers()

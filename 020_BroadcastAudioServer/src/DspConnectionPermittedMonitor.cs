@@ -4,10 +4,11 @@ using PRIRORA.DanteRouting;
 using PRIRORA.UtilsLib;
 using PRIRORA.AudioServer.CentreSectionLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.AssignerLib.Reflection;
 
 namespace BroadcastAudioServer
 {
+    // 005 also declares a namespace Assigner.
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// Reports subscription changes as suppressed whenever the processor connection is not
     /// permitted, including before the first indicator update arrives.

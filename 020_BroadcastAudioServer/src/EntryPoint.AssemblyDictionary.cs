@@ -31,7 +31,7 @@ namespace BroadcastAudioServer
       private static readonly SortedDictionary<double, LedValueEventArgs> s_gainCompensationLedThresholds = new SortedDictionary<double, LedValueEventArgs>
                           {
                               {0.0, LedValueEventArgs.Off},
-                              {1E-6, LedValueEventArgs.Create(LedStatus.On, LedColourType.GreenFlashing, LedColourType.Off)}
+                              {1E-6, LedValueEventArgs.Create(LedStatus.On, LedColourType.Green, LedColourType.Off)}
                           };
 
       /// <summary>
@@ -167,7 +167,7 @@ namespace BroadcastAudioServer
                    "NudgeIncrement" + functionId.Name,
                    new[] { "Inc" },
                    3.0,
-                   AssignerFunctionLocation.Driver
+                   AssignerFunctionLocation.Local
                 );
 
          var nudgeDecrement = new RealToDeltaSwitch
@@ -176,7 +176,7 @@ namespace BroadcastAudioServer
                "NudgeDecrement" + functionId.Name,
                new[] { "Dec" },
                -3.0,
-               AssignerFunctionLocation.Driver
+               AssignerFunctionLocation.Local
             );
 
          // The status LED follows the generic compensating trim: it is off at 0 and flashes green
@@ -189,7 +189,7 @@ namespace BroadcastAudioServer
                new[] { "GCSt", "Gain Comp Status", "Gain Compensation Status" },
                s_gainCompensationLedThresholds,
                s_gainCompensationActiveLed,
-               AssignerFunctionLocation.Driver
+               AssignerFunctionLocation.Local
             );
 
          FunctionId functionId1 = functionIdFromEnumEntry(NetIoMicAmpParameterControllerId.Audition);
@@ -201,7 +201,7 @@ namespace BroadcastAudioServer
             functionId3.Name,
             false,
             null,
-            AssignerFunctionLocation.Driver
+            AssignerFunctionLocation.Local
          );
 
          // The final list is forwarding functions, then local ownership action, then nudge up,
@@ -230,7 +230,7 @@ namespace BroadcastAudioServer
 
          var modeFunctionId = functionIdFromEnumEntry(NetIoMicAmpParameterControllerId.Mode);
 
-         AssignerFunctionLocation location = AssignerFunctionLocation.Driver;
+         AssignerFunctionLocation location = AssignerFunctionLocation.Local;
          // A Mode LED that is On selects index 1, the line target; any other state selects index
          // 0, the mic target.
          PRIRORA.AssignerLib.Adaptors.FunctionForwardingAssignerFunction<LedValueEventArgs>.ValueEventArgsToIndex modeToIndex = ledValue => ledValue.LedStatus == LedStatus.On ? 1 : 0;

@@ -3,6 +3,7 @@ using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.IONet.Groups;
+using PRIRORA.RoutingEngine;
 using PRIRORA.UtilsLib;
 
 namespace BroadcastAudioServer

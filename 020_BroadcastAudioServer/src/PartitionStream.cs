@@ -45,6 +45,11 @@ using PRIRORA.UtilsLib;
 
 namespace BroadcastAudioServer
 {
+    // 081 and 013 also declare namespaces Project and AudioEngine; ProcessUtil is also TalbeVik's.
+    using Project = PRIRORA.ProjectLib.Project;
+    using AudioEngine = PRIRORA.AudioEngineLib.AudioEngine;
+    using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
+    using SafeShutdown = global::Project.SafeShutdown;
     class PartitionStream : AudioServerApp
     {
         private const int GpioNameServerSubHostId = 34;
@@ -142,6 +147,10 @@ namespace BroadcastAudioServer
             // Both EventArgs registration steps above must stay before the assigner is created in
             // this step.
             section.AddLast(CreateInitElement("Assigner", InitAssigner));
+            // The viewers of the system's settings, capabilities and path numbering, which the server's parts read (039's
+            // sample rate status, 038's name service, the event manager's path functions); they follow their functions
+            // through the assigner created above.
+            section.AddLast(CreateInitElement("Settings, Capabilities And Path Numbering Viewers", parameters => { PRIRORA.RalneRen.Platform.RalneRenInit.Init(PRIRORA.RalneRen.Platform.RalneRenInitFlags.SettingsViewer | PRIRORA.RalneRen.Platform.RalneRenInitFlags.CapabilitiesViewer | PRIRORA.RalneRen.Platform.RalneRenInitFlags.PathNumMapViewer); }));
             section.AddLast(CreateInitElement("Project Server", parameters => { Singleton<Project>.Instance.InitServer(); }));
             section.AddLast(CreateInitElement("Connectivity", InitConnectivity));
             section.AddLast(CreateInitElement("Start Sync Card Service", parameters => { Singleton<SyncCardServiceManager>.Instance.StartSyncCardService(); }));
@@ -151,12 +160,12 @@ namespace BroadcastAudioServer
                 // straight into the adapter registration for the same surface id; both calls must
                 // use the same SurfaceId.
                 Singleton<SyncCardAdapterManager>.Instance.FindAdapterAndRegisterCard(
-                    new SurfaceId(ConnectivityMode.Logical, 1),
-                    Singleton<SyncCardServiceManager>.Instance.AddSyncCardHandler(new SurfaceId(ConnectivityMode.Logical, 1)));
+                    new SurfaceId(ConnectivityMode.Internal, 1),
+                    Singleton<SyncCardServiceManager>.Instance.AddSyncCardHandler(new SurfaceId(ConnectivityMode.Internal, 1)));
             }));
             section.AddLast(CreateInitElement("KVM Card Proxy Manager", parameters => { Singleton<KvmCardProxyManager>.Instance.Initialise(); }));
-            // Constructed only for its side effects; the instance is not kept in any field.
-            section.AddLast(CreateInitElement("Snmp Service Manager", parameters => { new SnmpServiceManager(); }));
+            // The manager keeps itself (SnmpServiceManager.Instance) and opens its service here.
+            section.AddLast(CreateInitElement("Snmp Service Manager", parameters => { new SnmpServiceManager().StartSnmpService(); }));
             section.AddLast(CreateInitElement("Snmp Manager", parameters => { new SnmpManager(BuildObjectStore.GetBroadcastObjectStore()); }));
             section.AddLast(CreateInitElement("Timecode", parameters => { TimecodeSetup.Init(); }));
             section.AddLast(CreateInitElement("Init Licence Manager", parameters => { Singleton<LicenceManager>.Instance.Initialise(); }));
@@ -188,6 +197,7 @@ namespace BroadcastAudioServer
             * Configuration
             */
             section.AddLast(CreateInitElement("Offline Configuration", InitOfflineConfig));
+            section.AddLast(CreateInitElement("Config Import Export", parameters => { new PRIRORA.ConfigImportExport.ConfigImportExportInit(); }));
             // Subscribes the DSP engine to project command execution state changes; it relies on
             // both the project server (started earlier) and DspEngine.Init (a few steps above)
             // having completed.
@@ -195,7 +205,7 @@ namespace BroadcastAudioServer
             section.AddLast(CreateInitElement("Local Project Client", InitLocalProjectClient));
             // Needs the local project client created by the previous step, since it reads
             // Singleton<Project>.Instance.Client.
-            section.AddLast(CreateInitElement("Generic Storage Legacy Project Items", parameters => { new GenericStorageProjectItemDictionary(Singleton<Project>.Instance.Client, new[] { GenericStorageProjectItemType.ConsoleStorage, GenericStorageProjectItemType.UserStorage }); }));
+            section.AddLast(CreateInitElement("Generic Storage Legacy Project Items", parameters => { new GenericStorageProjectItemDictionary(Singleton<Project>.Instance.Client, new[] { GenericStorageProjectItemType.LegacyBeforeLoad, GenericStorageProjectItemType.LegacyLoadOnly }); }));
             section.AddLast(CreateInitProgressReporter(40));
 
 
@@ -213,7 +223,7 @@ namespace BroadcastAudioServer
             section.AddLast(CreateInitElement("Handle pre-registered TCM Domains", parameters =>
             {
                 // Trigger any events queued awaiting for DSP engine to be up and running
-                Singleton<SyncCardAdapterManager>.Instance.HandleGpioPreRegisteredToIoNet(IONetServer.Instance.GetIoNet((SubHostID)GpioNameServerSubHostId));
+                Singleton<SyncCardAdapterManager>.Instance.HandleGpioPreRegisteredToIoNet(ResourceProvider.Instance.GetRegisteredGpiNumbersUnderSubHost((SubHostID)GpioNameServerSubHostId));
             }));
 
 
@@ -334,7 +344,7 @@ namespace BroadcastAudioServer
                 * clients must clear all from memory and load what is then on the server.
                 */
 
-            if (e.ClientTypes.Contains(ClientDataType.Audio) || e.ClientTypes.Contains(ClientDataType.Engine))
+            if (e.ClientTypes.Contains(ClientDataType.AudioDatabase) || e.ClientTypes.Contains(ClientDataType.TempestEngine))
             {
                 // Blocks the importing thread until the clear finishes.
                 Singleton<Project>.Instance.Server.BlockingClearAll();

@@ -22,7 +22,7 @@ namespace BroadcastAudioServer
         public override RoutingBehaviour Behaviour {
             // A new object on every read; failing routes don't stop loading, and all existing
             // routes are replaced.
-            get { return new RoutingBehaviour(FailurePolicy.ContinueOnFailure, ReplaceMode.ReplaceAll, false); }
+            get { return new RoutingBehaviour(FailurePolicy.Abort, ReplaceMode.All, false); }
         }
     }
 }

@@ -16,9 +16,9 @@ namespace BroadcastAudioServer
         /// </summary>
         private static readonly HashSet<SubHostID> ValuesToLoadWhenRebooted = new HashSet<SubHostID>
         {
-            SubHostID.SubHostSurface,
-            SubHostID.SubHostPsns,
-            SubHostID.SubHostPsus
+            SubHostID.Gpi,
+            SubHostID.ExternalGpi,
+            SubHostID.VirtualGpio
         };
 
         HashSet<Domain> ISpecifiesSnapshotLoadOfLocalHost.GetSubDomainsToLoadFromSnapshot(Host host)

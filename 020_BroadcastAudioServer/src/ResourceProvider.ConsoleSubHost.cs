@@ -31,8 +31,8 @@ namespace BroadcastAudioServer
         /// </summary>
         private static readonly HashSet<SubHostID> GpioSubHosts = new HashSet<SubHostID>
         {
-            SubHostID.SubHostSurface,
-            SubHostID.SubHostPsns
+            SubHostID.Gpi,
+            SubHostID.ExternalGpi
         };
 
         public static ResourceProvider Instance

@@ -11,6 +11,8 @@ using PRIRORA.Severity;
 
 namespace BroadcastAudioServer
 {
+    // 005 also declares a namespace Assigner.
+    using Assigner = PRIRORA.AssignerLib.Assigner;
     /// <summary>
     /// Manages general engine configuration such as HC device split mode.
     /// </summary>
@@ -63,23 +65,23 @@ namespace BroadcastAudioServer
 
             // Assigned by ID under GlobalRedundancyEnabledState so the UI can show the redundancy
             // state.
-            _globalRedundancyControl = new EventAssignerControl(new ControlId("GlobalRedundancy", AssignerRegularity.ConfigLocal1To64));
-            Assigner.TheAssigner.AssignById(_globalRedundancyControl, new FunctionId("GlobalRedundancyEnabledState", AssignerRegularity.ConfigLocal1To64), AssignerFunctionLocation.Additional);
+            _globalRedundancyControl = new EventAssignerControl(new ControlId("GlobalRedundancy", AssignerRegularity.Global));
+            Assigner.TheAssigner.AssignById(_globalRedundancyControl, new FunctionId("GlobalRedundancyEnabledState", AssignerRegularity.Global), AssignerFunctionLocation.Local);
 
             // Pushes the initial redundancy state as soon as the control is assigned.
             NotifyChangeListeners();
 
             // Local IO fitted is readonly because it is not changed during runtime.
-            NodeAttribute localIoFittedFunction = new NodeAttribute("LocalIoFitted", AssignerRegularity.ConfigLocal1To64, 0, 0);
+            NodeAttribute localIoFittedFunction = new NodeAttribute("LocalIoFitted", AssignerRegularity.Global, 0, 0);
             // Sent once at startup; NodeAttribute ignores input, so the value cannot be changed
             // from the UI.
             localIoFittedFunction.SendToDisplays(new BoolValueEventArgs(globalConfiguration.IsLocalIOFitted));
 
             // Every backplane port gets a read-only flag that is true exactly when the port is in
             // a split pair.
-            foreach (int port in AssignerRegularityHelper.AllRegulars(AssignerRegularity.ConfigBackplane))
+            foreach (int port in AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort))
             {
-                new ReadonlyBoolAssignerFunction("HcSplitMode", AssignerRegularity.ConfigBackplane, port, 0, BoolValueEventArgs.False).SendValue(splitModeAvailableForPorts.Contains(port));
+                new ReadonlyBoolAssignerFunction("HcSplitMode", AssignerRegularity.BlacklightPort, port, 0, BoolValueEventArgs.False).SendValue(splitModeAvailableForPorts.Contains(port));
             }
 
             RegisterSignalLockControls();
@@ -93,15 +95,15 @@ namespace BroadcastAudioServer
         {
             string[] dspRoots = { "MainDspCore.", "BackupDspCore." };
 
-            foreach (int port in AssignerRegularityHelper.AllRegulars(AssignerRegularity.ConfigBackplane))
+            foreach (int port in AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort))
             {
                 foreach (string dspRoot in dspRoots)
                 {
                     for (int localCurPort = 0; localCurPort < 2; localCurPort++)
                     {
                         string blSignalLock = dspRoot + "BlacklightPortSignalLock";
-                        EventAssignerControl blacklightChannelControl = new EventAssignerControl(new ControlId(blSignalLock, AssignerRegularity.ConfigBackplane, port, localCurPort));
-                        Assigner.TheAssigner.AssignById(blacklightChannelControl, new FunctionId(blSignalLock, AssignerRegularity.ConfigBackplane, port, localCurPort), AssignerFunctionLocation.Additional);
+                        EventAssignerControl blacklightChannelControl = new EventAssignerControl(new ControlId(blSignalLock, AssignerRegularity.BlacklightPort, port, localCurPort));
+                        Assigner.TheAssigner.AssignById(blacklightChannelControl, new FunctionId(blSignalLock, AssignerRegularity.BlacklightPort, port, localCurPort), AssignerFunctionLocation.Local);
                         blacklightChannelControl.DisplayChanged += controlOnDisplayChanged;
                     }
                 }
@@ -209,8 +211,8 @@ namespace BroadcastAudioServer
         /// </summary>
         private bool ValidatePortPair(int port1, int port2)
         {
-            return AssignerRegularityHelper.IsRegularValid(AssignerRegularity.ConfigBackplane, port1)
-                    && AssignerRegularityHelper.IsRegularValid(AssignerRegularity.ConfigBackplane, port2)
+            return AssignerRegularityHelper.IsRegularValid(AssignerRegularity.BlacklightPort, port1)
+                    && AssignerRegularityHelper.IsRegularValid(AssignerRegularity.BlacklightPort, port2)
                     && FirstPortOddRule(port1)
                     && SecondPortFollowsFirstRule(port1, port2);
         }

@@ -15,6 +15,7 @@ namespace BroadcastAudioServer
     using PRIRORA.DanteRouting;
     using PRIRORA.WelveZo.Device;
     using PRIRORA.IONet;
+    using PRIRORA.IONet.CoreComponents;
     using PRIRORA.IONet.Domains;
     using PRIRORA.IONet.Labelling;
     using PRIRORA.IONet.Snapshotting;
@@ -52,10 +53,15 @@ namespace BroadcastAudioServer
 
             // Register Broadcast Implementation
             FileSyncSpecifier.Instance.Specifier = new DeploymentOptions();
-            SnapshotLoadOfLocalHostSpecifier.Instance.RegisterSpecifier(new SelectionType());
+            SnapshotLoadOfLocalHostSpecifier.Instance.RegisterSpecifier(new QueueQueue());
             
             // Initialise IO.Core.Dante component importer.
             CoreComponentsImporter.Initialise();
+
+            // This machine's own host (the local host registered above) joins the IO network.
+            Host localHost = Singleton<LocalHostProviderManager>.Instance.LocalHostProvider.LocalHost;
+            CoreComponentsImporter.DomainsManager.Register(localHost);
+            NetManager.Instance.LocalId = localHost.HostID;
 
             // Register the global tags.
             CoreComponentsImporter.GlobalTagsRegistry.Initialise(new GlobalTagUidFactoryGenericFunction());
@@ -71,13 +77,13 @@ namespace BroadcastAudioServer
             var coreFactories = new PRIRORA.DraneNo.Construction.CoreComponentsInitialiserFactories(() => new AudioServerNetworkAdapterConfigurationProvider(), () => new DefaultNetworkAdapterMonitor());
             var ioFactories =
                 new PRIRORA.DraneNo.IODevice.Construction.CoreComponentsInitialiserFactories(
-                    () => new RegistryStack(),
-                    () => new ViewResolver(),
+                    () => new ServerEnvironmentConfiguration(),
+                    () => new MethodCollection(),
                     () => null); 
 
             PRIRORA.DraneNo.Construction.CoreComponentsInitialiser.Init(coreFactories);
             PRIRORA.DraneNo.IODevice.Construction.CoreComponentsInitialiser.Init(ioFactories);
-            DanteSubscriptionModificationSuppressor.RegisterDanteSubscriptionModificationSuppressor(new VectorTree());
+            DanteSubscriptionModificationSuppressor.RegisterDanteSubscriptionModificationSuppressor(new DspConnectionPermittedMonitor());
             // Drivers are composed only after the core initialisers, which they may rely on.
             BroadcastDriverComposer.ComposeDrivers();
         }

@@ -3,18 +3,18 @@ using PRIRORA.BulkIO;
 using PRIRORA.ConnectivityDiscoveryLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.StatusBarLib;
-using PRIRORA.StatusIconLib;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
 using PRIRORA.AssignerLatencyManagerLib;
 using PRIRORA.AssignerNetworked;
-using PRIRORA.AssignerNetworkedInstrumentation;
 using PRIRORA.NetworkUtils;
 using PRIRORA.TalbeVik;
-using PRIRORA.AssignerLib.Reflection;
 
 namespace BroadcastAudioServer
 {
+    // 010 also declares a namespace AssignerLatencyManager; ProcessUtil is also TalbeVik's.
+    using AssignerLatencyManager = PRIRORA.AssignerLatencyManagerLib.AssignerLatencyManager;
+    using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
     public class VectorEventArgs: ConnectedAssigner, IReportsAssignerDictionarySizes
     {
         private readonly AssignerDictionarySizeManager dictionarySizeManager;
@@ -29,7 +29,7 @@ namespace BroadcastAudioServer
                    Singleton<HostNetworkInfo>.Instance,
                    AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
                    AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(),
-                   (ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole) ? new AssignerLatencyManager(AssignerLatencyMode.HundredMs) : null,
+                   (ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole) ? new AssignerLatencyManager(AssignerLatencyMode.Normal) : null,
                    true, true, true, null)
         {
             // Built after the base constructor so it can take this fully constructed assigner.
@@ -55,12 +55,21 @@ namespace BroadcastAudioServer
         }
 
         /// <summary>
-        /// Stays null until set from outside; nothing here assigns it.
+        /// Null until <see cref="InsertAddin"/> has made it.
         /// </summary>
         public AudioServerConnectivityFunctions MasterConnectivity
         {
             get { return masterConnectivity; }
             set { masterConnectivity = value; }
+        }
+
+        /// <summary>
+        /// The connectivity step of the start: makes the server's connectivity functions, whose name service the start
+        /// opens later (<see cref="MasterConnectivity"/>).
+        /// </summary>
+        public void InsertAddin()
+        {
+            MasterConnectivity = new AudioServerConnectivityFunctions();
         }
 
         private static void OnAssignerStatusEvent(object sender, MsgEventArgs e)

@@ -72,7 +72,7 @@ namespace BroadcastAutomationMenu
             InitParameters.AddParameter("InitTelnetAndSeverity.TelnetPort", 2443);
             InitParameters.AddParameter("InitTelnetAndSeverity.ReadFromConsole", false);
 
-            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", PRIRORA.NetworkUtils.Platform.DetectionScope.Device);
+            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", PRIRORA.NetworkUtils.Platform.DetectionScope.All);
             
             InitParameters.AddParameter("StartNetworkDatabaseDiscovery.NetworkComponentType", PRIRORA.NetworkDatabaseLib.NetworkComponentType.Automation);
 
@@ -136,10 +136,10 @@ namespace BroadcastAutomationMenu
 
         private void AddBitmapCachesToInitOrder(InitSection section)
         {
-            section.AddLast(CreateInitElement("Automation Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Main, 1)));
+            section.AddLast(CreateInitElement("Automation Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Automation, 1)));
             section.AddLast(CreateInitElement("Modal dialog Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.ModalDialog, 0)));
             section.AddLast(CreateInitElement("Interop Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Interop, 0)));
-            section.AddLast(CreateInitElement("I/O Setup/Redundancy Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.IOSetup, 0)));
+            section.AddLast(CreateInitElement("I/O Setup/Redundancy Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.IoSetup, 0)));
         }
 
         private void AddApplicationSpecificSectionsToInitOrderAfterWindow(InitSection section)
@@ -219,7 +219,7 @@ namespace BroadcastAutomationMenu
         private void MenuWindowClosingEventHandler(object sender, CancelEventArgs e)
         {
             // On a console the window can never be closed by the user.
-            if (ProcessUtil.IsOnAConsole)
+            if (PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole)
             {
                 e.Cancel = true;
             }

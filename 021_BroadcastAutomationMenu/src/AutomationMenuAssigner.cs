@@ -23,14 +23,14 @@ namespace BroadcastAutomationMenu
             : base(ServerLocation.Network, ComponentType.AutomationMenu, Singleton<HostNetworkInfo>.Instance,
                 AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
                 AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(),
-                ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole
+                PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole
                     // ReSharper disable once HeapView.ObjectAllocation.Evident
-                    ? new AssignerLatencyManager(AssignerLatencyMode.AsyronousOptimisedMessages)
+                    ? new PRIRORA.AssignerLatencyManagerLib.AssignerLatencyManager(AssignerLatencyMode.Normal)
                     : null,
-                performWriteToByteStreamAsynchronously: true,
-                disableNagleOnByteStream: false,
-                performingCrashReporting: true,
-                customServerAndNetworkTypes:
+                singleThreadInput: true,
+                createTcpEndpoint: false,
+                singleThreadOutput: true,
+                clientCreationInfos:
                 new[]
                 {
                     new ClientCreationInfo

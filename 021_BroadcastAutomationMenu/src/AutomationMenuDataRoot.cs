@@ -7,6 +7,7 @@ using PRIRORA.StatusStrip.Controls;
 using PRIRORA.StatusStrip.Data;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
+using Redundancy = PRIRORA.NetworkTypes.Redundancy;
 
 namespace BroadcastAutomationMenu
 {
@@ -16,7 +17,7 @@ namespace BroadcastAutomationMenu
         private readonly QuickControlLabelsViewModel _quickControlLabels;
         private readonly AutomationMenuViewModel _automationViewModel;
 
-        public AutomationMenuDataRoot() : base(ScreenViewMenuRootItem.BroadcastAutomationMenu)
+        public AutomationMenuDataRoot() : base(ScreenViewMenuRootItem.Automation)
         {
             RedundancyIconsViewModel redundancyIconsMain;
             RedundancyIconsViewModel redundancyIconsBackup;
@@ -62,7 +63,7 @@ namespace BroadcastAutomationMenu
 
             PRIRORA.UtilsLib.Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("StatusBarControls", AssignerRegularity.Active, 0, 0),
-                new FunctionGroupId("StatusBarFunctions", AssignerRegularity.Detailed, 0, 0));
+                new FunctionGroupId("StatusBarFunctions", AssignerRegularity.Monitoring, 0, 0));
 
             PRIRORA.UtilsLib.Singleton<GroupManager>.Instance.Assign(
                 ApplicationViewControllerGroups.RootControlGroupId,

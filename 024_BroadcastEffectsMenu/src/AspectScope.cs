@@ -17,12 +17,12 @@ namespace BroadcastEffectsMenu
         : PRIRORA.ApplicationViewController.ApplicationIncludes.SkeletonRootViewModel
         , IMakesInitialAssignments
     {
-        public AspectScope() : base(ScreenViewMenuRootItem.FX)
+        public AspectScope() : base(ScreenViewMenuRootItem.Effects)
         {
             // Two icon sets, one per redundancy rank, are created first so that the same instances
             // can be added as children and also handed to the status strip.
-            var redundancyIconsT1 = new RedundancyIconsViewModel(RedundancyRank.T1);
-            var redundancyIconsT2 = new RedundancyIconsViewModel(RedundancyRank.T2);
+            var redundancyIconsT1 = new RedundancyIconsViewModel(RedundancyRank.Main);
+            var redundancyIconsT2 = new RedundancyIconsViewModel(RedundancyRank.Backup);
             // The fields are assigned inside this call, so the effects loader can already read
             // QuickControlLabels when it is constructed.
             AddChildren(
@@ -46,7 +46,7 @@ namespace BroadcastEffectsMenu
         public QuickControlLabelsViewModel QuickControlLabels { get { return quickControlLabels; } }
 
         /// <summary>
-        /// The base load runs first, and then every assigner control is built within one Framework
+        /// The base load runs first, and then every assigner control is built within one Continuous
         /// scope at regular 0.
         /// </summary>
         public override void Load()
@@ -55,7 +55,7 @@ namespace BroadcastEffectsMenu
 
             using (var assignerScope = new AssignerScope
             {
-                Regularity = AssignerRegularity.Framework,
+                Regularity = AssignerRegularity.Continuous,
                 Regular = 0,
             })
             {
@@ -76,10 +76,10 @@ namespace BroadcastEffectsMenu
         /// </summary>
         void IMakesInitialAssignments.MakeInitialAssignments()
         {
-            // The status bar functions use Framework_High while their controls use Framework.
+            // The status bar functions use Monitoring while their controls use Continuous.
             Singleton<GroupManager>.Instance.Assign(
-                new ControlGroupId("StatusBarControls", AssignerRegularity.Framework, 0, 0), 
-                new FunctionGroupId("StatusBarFunctions", AssignerRegularity.Framework_High, 0, 0));
+                new ControlGroupId("StatusBarControls", AssignerRegularity.Continuous, 0, 0), 
+                new FunctionGroupId("StatusBarFunctions", AssignerRegularity.Monitoring, 0, 0));
 
             Singleton<GroupManager>.Instance.Assign(
                 SurfaceGroupBuilder.SurfaceControlGroupId, 

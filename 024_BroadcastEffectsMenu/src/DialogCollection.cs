@@ -103,7 +103,7 @@ namespace BroadcastEffectsMenu
             InitParameters.AddParameter("InitTelnetAndSeverity.ReadFromConsole", false);
 
             // Set the Network detection scope
-            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", DetectionScope.LocalProcess);
+            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", DetectionScope.LocalOnly);
 
             // Start the network database scanner
             InitParameters.AddParameter("StartNetworkDatabaseDiscovery.NetworkComponentType",
@@ -158,7 +158,7 @@ namespace BroadcastEffectsMenu
         /// The base class calls this to build the assigner, so every assigner connection starts
         /// from MenuLoader.
         /// </summary>
-        protected override Assigner CreateAssigner(InitParameters parameters)
+        protected override PRIRORA.AssignerLib.Assigner CreateAssigner(InitParameters parameters)
         {
             return new MenuLoader();
         }
@@ -187,26 +187,26 @@ namespace BroadcastEffectsMenu
             // Every other bitmap category is loaded with a last argument of 0; this one uses 3.
             initSection.AddLast(CreateInitElement("FX Bitmap cache",
                     new InitElementImpl(
-                        parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.fxBitmaps, 3))));
+                        parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Fx, 3))));
 
             // Initialize Modal Dialog bitmap cache. (Synchronous)
             initSection.AddLast(CreateInitElement("Modal dialog Bitmap cache",
                     new InitElementImpl(
-                        parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.MODAL_DIALOG, 0))));
+                        parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.ModalDialog, 0))));
 
             // Init Interop bitmap cache. (Synchronous)
             initSection.AddLast(CreateInitElement("Interop Bitmap cache",
-                new InitElementImpl(parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.interopBitmaps, 0))));
+                new InitElementImpl(parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Interop, 0))));
 
             // Initialize Manual Routing bitmap cache. (Asynchronous)
             initSection.AddLast(CreateInitElement("Manual Routing Bitmap cache",
                 new InitElementImpl(
-                    parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.manualRoutingBitmaps, 0))));
+                    parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.ManualRouting, 0))));
 
             // Adding with AddLast keeps the cache loads in the order they are listed here.
             initSection.AddLast(CreateInitElement("I/O Setup/Redundancy Bitmap cache",
                 new InitElementImpl(
-                    parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.settingsBitmaps, 0))));
+                    parameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.IoSetup, 0))));
         }
 
         /// <summary>
@@ -356,7 +356,7 @@ namespace BroadcastEffectsMenu
         private void ResolveForm(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // On a console the window can never be closed this way: closing is always cancelled.
-            if (ProcessUtil.IsOnAConsole)
+            if (PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole)
             {
                 e.Cancel = true;
                 return;

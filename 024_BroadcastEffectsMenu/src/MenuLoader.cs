@@ -3,6 +3,8 @@
 
 using PRIRORA.AssignerLib;
 
+using PRIRORA.AssignerNetworked;
+
 using PRIRORA.NetworkDatabaseLib;
 
 using PRIRORA.NetworkTypes;
@@ -32,7 +34,7 @@ namespace BroadcastEffectsMenu
                 Singleton<HostNetworkInfo>.Instance,
                 AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
                 AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(),
-                ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole ? new PRIRORA.AssignerLatencyManagerLib.AssignerLatencyManager(PRIRORA.AssignerLib.AssignerLatencyMode.AssignerInFocus
+                PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole ? new PRIRORA.AssignerLatencyManagerLib.AssignerLatencyManager(PRIRORA.AssignerLib.AssignerLatencyMode.SustainedLowWhenThingsChange
                 ) : null,
                 true,
                 false,

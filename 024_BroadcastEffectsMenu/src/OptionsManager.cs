@@ -42,7 +42,7 @@ namespace BroadcastEffectsMenu
         [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [System.STAThreadAttribute()]
-        public static void PublishQueue() 
+        public static void Main() 
         {
             OptionsManager app = new OptionsManager();
             app.ResolveTreeNode();

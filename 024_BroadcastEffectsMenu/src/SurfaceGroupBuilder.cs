@@ -21,8 +21,8 @@ namespace BroadcastEffectsMenu
         /// These public ids are what AspectScope passes to GroupManager.Assign, so they must match
         /// the ids used to build the groups here.
         /// </summary>
-        public static readonly ControlGroupId SurfaceControlGroupId = new ControlGroupId("SurfaceControls", AssignerRegularity.Framework, 0, 0);
-        public static readonly FunctionGroupId SurfaceFunctionGroupId = new FunctionGroupId("SurfaceFunctions", AssignerRegularity.Framework, 0, 0);
+        public static readonly ControlGroupId SurfaceControlGroupId = new ControlGroupId("SurfaceControls", AssignerRegularity.Continuous, 0, 0);
+        public static readonly FunctionGroupId SurfaceFunctionGroupId = new FunctionGroupId("SurfaceFunctions", AssignerRegularity.Continuous, 0, 0);
 
         protected override void BuildControlGroups()
         {
@@ -44,7 +44,7 @@ namespace BroadcastEffectsMenu
             surfaceControls.AddControlGroup(
                 new ControlGroup(
                     "PresetBrowserControls",
-                    AssignerRegularity.Framework,
+                    AssignerRegularity.Continuous,
                     0,
                     0,
                     AssignerControlLocation.RedundancyGraph)
@@ -57,18 +57,18 @@ namespace BroadcastEffectsMenu
             surfaceFunctions.AddFunctionGroup(
                 new FunctionGroup(
                     "PresetBrowserFunctions",
-                    AssignerRegularity.Framework,
+                    AssignerRegularity.Continuous,
                     0,
                     0)
                         .AddFunction(
                             "Effects Page Presets Navigator",
-                            AssignerRegularity.Framework_High,
+                            AssignerRegularity.Monitoring,
                             0,
                             0,
                             AssignerFunctionLocation.FunctionList)
                         .AddFunction(
                             "System Drive Space",
-                            AssignerRegularity.Framework_High,
+                            AssignerRegularity.Monitoring,
                             0,
                             0,
                             AssignerFunctionLocation.FunctionList));
@@ -83,7 +83,7 @@ namespace BroadcastEffectsMenu
         private void AddFollowDetailFunction()
         {
             // This function is placed as a QuickControl at FrameworkVeryHigh, while the preset
-            // functions are placed in the FunctionList at Framework_High.
+            // functions are placed in the FunctionList at Monitoring.
             surfaceFunctions.AddFunction(
                 "CombinedFollowDetail",
                 AssignerRegularity.FrameworkVeryHigh,

@@ -107,5 +107,8 @@ namespace PRIRORA.GenericFunctionLib
     /// A device's setting kept in the showfile (017's configured Blacklight port mode).
     /// </summary>
     Device,
+
+        // Stored by the front panel (088): the selected monitor section. Numbered clear of the values above.
+        SelectedMonitorSection = 100,
   }
 }

@@ -15,5 +15,12 @@ namespace PRIRORA.NetworkTypes
         // The server mode, as the application view controller (003) names it when it picks the KVM
         // command function's regularity (109 does the same with Server).
         AnalogueSwitch = Server,
+
+        // Named by the front panel's control tile and tile configuration (088). Numbered clear of the values above.
+        Fusion = 102,
+        Network = 103,
+        Stage = 104,
+        Studio = 105,
+        Surface = 106,
     }
 }

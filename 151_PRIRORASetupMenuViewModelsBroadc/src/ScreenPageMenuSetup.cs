@@ -41,7 +41,25 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast
         [Description("Surface Lock")]
         SurfaceLock,
         [Description("Power")]
-        Power
+        Power,
+        // The setup pages that the setup menu's item disabler (078) enables and disables by connection, connectivity
+        // mode and access rights, and the page it returns to when the connection is lost (Setup).
+        Setup,
+        Setup_Profile,
+        Setup_SwapSpm,
+        Setup_ConfigureSpm,
+        Setup_Banks,
+        Setup_Accessories,
+        Setup_LineUpGenerator,
+        Setup_ChannelStrip,
+        Setup_LoudnessSettings,
+        Setup_IOPanelSettings,
+        Setup_DefineSpeakerLayouts,
+        Setup_ExportSessionFile,
+        Setup_CopySettings,
+        Setup_ReplaceAssignment,
+        Setup_OutputConfiguration,
+        Setup_LoadSessionFile
     }
 
     /// <summary>
@@ -62,7 +80,9 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast
         Surface,
         PA,
         DAW,
-        Automation
+        Automation,
+        // The options page the setup menu's item disabler (078) returns to when the connection is lost.
+        OverviewScreen
     }
 
     /// <summary>

@@ -107,7 +107,7 @@ namespace AssignerClient.Tests
             var service = new EchoingAssignerService();
             var host = new SingletonManagedService<IAssignerService>(service, new Binding[] { DefaultBindings.MakeLargeMessageTcpBinding() });
             host.OpenService();
-            var serverSettings = new NetworkDatabaseSettings { InterfaceAddress = IPAddress.Loopback, ReplyWait = TimeSpan.FromSeconds(1) };
+            var serverSettings = new NetworkDatabaseSettings { InterfaceAddress = IPAddress.Loopback, Port = 47776, ReplyWait = TimeSpan.FromSeconds(1) };
             using (var server = new NetworkDatabase(serverSettings, NetworkGroupManager.Instance))
             {
                 server.StartDiscovering(NetworkComponentType.AudioServer);

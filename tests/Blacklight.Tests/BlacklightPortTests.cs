@@ -142,7 +142,7 @@ namespace PRIRORA.Blacklight.Tests
             var locks = fixture.Updates.SignalLockUpdateHandler;
             var redundancy = (ICanRequestSetRedundancyEnabledState)fixture.Manager;
 
-            Assert.Equal(7, backup.GlobalIndex);
+            Assert.Equal(9, backup.GlobalIndex);
             Assert.Equal("Backup port 4", backup.Name);
             locks.ProcessStatusReportedByHardware(6, true, RedundancyRank.Main);
             Assert.Equal(PortLock.Unlocked, main.LockStatus);

@@ -37,7 +37,7 @@ namespace ModalDialog.Network.Tests
             // WCF has no duplex session over named pipes: the relay is opened over its TCP binding alone.
             new SingletonManagedService<IModalDialogRelayService>(new ModalDialogRelayService(),
                 new[] { DialogService.GetServiceBindings()[1] }).OpenService();
-            var serverSettings = new NetworkDatabaseSettings { InterfaceAddress = IPAddress.Loopback, ReplyWait = TimeSpan.FromSeconds(1) };
+            var serverSettings = new NetworkDatabaseSettings { InterfaceAddress = IPAddress.Loopback, Port = 47777, ReplyWait = TimeSpan.FromSeconds(1) };
             using (var server = new NetworkDatabase(serverSettings, NetworkGroupManager.Instance))
             {
                 server.StartDiscovering(NetworkComponentType.AudioServer);

@@ -72,13 +72,12 @@ namespace Project
             binding.MaxBufferSize = Int32.MaxValue;
 
             binding.MaxReceivedMessageSize = Int32.MaxValue;
-            // Ordered reliable session; a session idle for 10 minutes is dropped.
-            binding.ReliableSession = new OptionalReliableSession
-                                          {
-                                              Enabled = true,
-                                              Ordered = true,
-                                              InactivityTimeout = TimeSpan.FromMinutes(10)
-                                          };
+            // Ordered reliable session; a session idle for 10 minutes is dropped. Mono's WCF has no reliable sessions:
+            // there the binding keeps its plain TCP session.
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                SetReliableSession(binding);
+            }
 
             binding.ReaderQuotas = new XmlDictionaryReaderQuotas
                                        {
@@ -93,6 +92,16 @@ namespace Project
             return binding;
         }
 
+
+        private static void SetReliableSession(NetTcpBinding binding)
+        {
+            binding.ReliableSession = new OptionalReliableSession
+                                          {
+                                              Enabled = true,
+                                              Ordered = true,
+                                              InactivityTimeout = TimeSpan.FromMinutes(10)
+                                          };
+        }
 
         private static void SetTimeouts(Binding binding)
         {

@@ -85,6 +85,15 @@ namespace PRIRORA.AssignerGroups
         }
     }
 
+    /// <summary>A function at a regular (regular) and a location (loc), as the setup menu's groups (078) name them.</summary>
+    public static class FunctionLocArguments
+    {
+        public static FunctionGroup AddFunction(this FunctionGroup group, string functionName, AssignerRegularity? regularity = null, int? regular = null, int? index = null, AssignerFunctionLocation loc = AssignerFunctionLocation.Internal)
+        {
+            return group.AddFunction(functionName, regularity, regular, index, loc);
+        }
+    }
+
     /// <summary>
     /// A function at a regular (channel) and an index (destinationIndex), at a location (functionLocation), as 026's
     /// monitor setup groups name them.

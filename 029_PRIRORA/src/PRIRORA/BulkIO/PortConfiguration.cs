@@ -1,11 +1,14 @@
 namespace PRIRORA.BulkIO
 {
     using System.Linq;
+    using System.Runtime.Serialization;
     using NetworkTypes.IODevice;
 
     /// <summary>
-    /// Snapshot of a MADI port: its redundancy and the settings of the devices on it.
+    /// Snapshot of a MADI port: its redundancy and the settings of the devices on it (saved in the audio server's
+    /// project, 020's IO configuration memento).
     /// </summary>
+    [DataContract]
     public class PortConfiguration
     {
         public PortConfiguration(int indexInRange)
@@ -16,10 +19,13 @@ namespace PRIRORA.BulkIO
         /// <summary>
         /// Zero-based index of the port on its card.
         /// </summary>
+        [DataMember]
         public int IndexInRange { get; private set; }
 
+        [DataMember]
         public Redundancy Redundancy { get; set; }
 
+        [DataMember]
         public DeviceSettings[] DevicesSettings { get; set; }
 
         /// <summary>
@@ -46,8 +52,9 @@ namespace PRIRORA.BulkIO
     }
 
     /// <summary>
-    /// Snapshot of a MADI port range (card): its index, name and primary ports.
+    /// Snapshot of a MADI port range (card): its index, name and primary ports (saved in the audio server's project).
     /// </summary>
+    [DataContract]
     public class CardConfiguration
     {
         public CardConfiguration(int index, string name, PortConfiguration[] portConfigurations)
@@ -57,10 +64,13 @@ namespace PRIRORA.BulkIO
             this.PortConfigurations = portConfigurations;
         }
 
+        [DataMember]
         public int Index { get; private set; }
 
+        [DataMember]
         public string Name { get; private set; }
 
+        [DataMember]
         public PortConfiguration[] PortConfigurations { get; private set; }
 
         /// <summary>

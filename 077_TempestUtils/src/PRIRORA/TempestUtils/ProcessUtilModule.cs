@@ -14,7 +14,13 @@ namespace PRIRORA.TempestUtils
     {
         public ProcessUtilModule()
         {
-            CommandsBuilder.AddCommands(Interp.Instance.FindOrAddLevel(CommandsBuilder.LevelName, CommandsBuilder.LevelHelp));
+            // A console program's common commands (159's TempestApp) add the level with its commands already: they are
+            // added where no program did, and not twice.
+            CmdLevel level = Interp.Instance.FindOrAddLevel(CommandsBuilder.LevelName, CommandsBuilder.LevelHelp);
+            if (level.FindCmd(new global::TempestUtils.TempestUtilsShowCommand().Cmd.Name) == null)
+            {
+                CommandsBuilder.AddCommands(level);
+            }
         }
     }
 }

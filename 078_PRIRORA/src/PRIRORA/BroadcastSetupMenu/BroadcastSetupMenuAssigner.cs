@@ -1,5 +1,6 @@
 using PRIRORA.AssignerLib;
 using PRIRORA.AssignerLatencyManagerLib;
+using PRIRORA.AssignerNetworked;
 using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkUtils;
@@ -37,11 +38,11 @@ namespace PRIRORA.BroadcastSetupMenu
         public BroadcastSetupMenuAssigner()
             : base(
                 ServerLocation.SetupMenu,
-                ComponentType.SetupMenu,
+                ComponentType.Setup,
                 Singleton<HostNetworkInfo>.Instance,
                 AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
                 AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(),
-                TempestUtils.ProcessUtil.IsOnAConsole || TempestUtils.ProcessUtil.PretendOnAConsole ? new AssignerLatencyManager() : null,
+                TempestUtils.ProcessUtil.IsOnAConsole || TempestUtils.ProcessUtil.PretendOnAConsole ? new AssignerLatencyManagerLib.AssignerLatencyManager() : null,
                 true,
                 false,
                 true,

@@ -5,7 +5,6 @@ using PRIRORA.ApplicationViewController.ApplicationIncludes;
 using PRIRORA.AssignerLib.FunctionViewer;
 using PRIRORA.BroadcastSetupMenu.Data;
 using PRIRORA.GUIFramework.ModalDialog;
-using PRIRORA.NetworkDatabase;
 using PRIRORA.NetworkTypes;
 using PRIRORA.RalneRen.Platform;
 using PRIRORA.TempestUtils;

@@ -51,7 +51,7 @@ namespace PRIRORA.BroadcastSetupMenu   // not folder name compliant for legacy a
             InitParameters.AddParameter("InitTelnetAndSeverity.Prompt", "SetupMenu");
             InitParameters.AddParameter("InitTelnetAndSeverity.TelnetPort", 2447);
             InitParameters.AddParameter("InitTelnetAndSeverity.ReadFromConsole", false);
-            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", DetectionScope.CurrentInterfaces);
+            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", DetectionScope.All);
             InitParameters.AddParameter("StartNetworkDatabaseDiscovery.NetworkComponentType", NetworkComponentType.SetupMenu);
             // The same id is used for the window and for StopApp, so all three must come from
             // GetSystemStartSequencerId.
@@ -109,7 +109,7 @@ namespace PRIRORA.BroadcastSetupMenu   // not folder name compliant for legacy a
         /// <summary>
         /// The base calls this to create the assigner; the parameters are not used.
         /// </summary>
-        protected override Assigner CreateAssigner(InitParameters parameters)
+        protected override PRIRORA.AssignerLib.Assigner CreateAssigner(InitParameters parameters)
         {
             return new BroadcastSetupMenuAssigner();
         }
@@ -125,11 +125,11 @@ namespace PRIRORA.BroadcastSetupMenu   // not folder name compliant for legacy a
         {
             // Image caches load in the dispatcher begin section, which precedes the dispatcher
             // main section where the window is built.
-            initSection.AddLast(CreateInitElement("Modal dialog Bitmap cache", initParams => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.ModalDialog)));
-            initSection.AddLast(CreateInitElement("Interop Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Interop)));
-            initSection.AddLast(CreateInitElement("Manual Routing Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.ManualRouting)));
-            initSection.AddLast(CreateInitElement("I/O Setup/Redundancy Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Io_SetupRedundancy)));
-            initSection.AddLast(CreateInitElement("Events Bitmap cache", initParams => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Events)));
+            initSection.AddLast(CreateInitElement("Modal dialog Bitmap cache", initParams => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.ModalDialog, 0)));
+            initSection.AddLast(CreateInitElement("Interop Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Interop, 0)));
+            initSection.AddLast(CreateInitElement("Manual Routing Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.ManualRouting, 0)));
+            initSection.AddLast(CreateInitElement("I/O Setup/Redundancy Bitmap cache", initParameters => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.IoSetupRedundancy, 0)));
+            initSection.AddLast(CreateInitElement("Events Bitmap cache", initParams => BitmapImageCache.AddImagesFromSubDirs(BitmapImageCache.ImageCategory.Events, 0)));
             // Elements run in the order added, so the category names are set up before the
             // Eyeconix images load.
             initSection.AddLast(CreateInitElement("Eyeconix and Path name categories", initParameters => CategoryNames.Instance.Init(SystemFilePaths.EyeconixDir)));
@@ -147,7 +147,7 @@ namespace PRIRORA.BroadcastSetupMenu   // not folder name compliant for legacy a
             initSection.AddLast(CreateInitElement("Modal Dialog Client", initParams =>
             {
                 var mainScreenAppModalDialogDisplay = new MainScreenAppModalDialogDisplay(App);
-                DialogClient.CreateClient(ComponentType.SetupMenu, mainScreenAppModalDialogDisplay);
+                DialogClient.CreateClient(ComponentType.Setup, mainScreenAppModalDialogDisplay);
                 mainScreenAppModalDialogDisplay.DialogOpening += ModalDialogCtrlOnDialogOpening;
             }));
 
@@ -277,7 +277,7 @@ namespace PRIRORA.BroadcastSetupMenu   // not folder name compliant for legacy a
         /// </summary>
         private void OnClosing(object sender, CancelEventArgs e)
         {
-            if (ProcessUtil.IsOnAConsole)
+            if (TempestUtils.ProcessUtil.IsOnAConsole)
             {
                 e.Cancel = true;
             }

@@ -2,14 +2,8 @@ namespace Frontpanel.Broadcast
 {
     using PRIRORA.AssignerLib;
     using PRIRORA.ControlSurfaceInfo;
-    using PRIRORA.FrontPanel.Shared.Automation.SceneControl;
-    using PRIRORA.FrontPanel.Shared.DeskControl;
     using PRIRORA.FrontPanel.Shared.Functions;
-    using PRIRORA.FrontPanel.Surface;
-    using PRIRORA.FrontPanel.Shared.Functions.ScreenFunctions;
     using PRIRORA.FrontPanel.Shared.TileManagement;
-    using PRIRORA.FrontPanel.Shared.Functions.SurfaceFunctions;
-    using PRIRORA.FrontPanel.Shared.Functions.SurfaceFunctions.ButtonAmp;
     using System;
     using System.Collections.Generic;
     using PRIRORA.GraphicsAssignerLib;
@@ -17,10 +11,9 @@ namespace Frontpanel.Broadcast
     using PRIRORA.GraphicsAssignerLib.SelectSwitchManager;
     using PRIRORA.NetworkTypes;
     using PRIRORA.UtilsLib;
-    using PRIRORA.FrontPanel.Shared.Functions.StripFpFunctions.CommonFunctions;
     using PRIRORA.FrontPanel.Shared.Query;
     using PRIRORA.AssignerLib.FunctionViewer;
-    using PRIRORA.RalneRen.Platform.SettingsViewer.AppNetworkModeSettingsViewer;
+    using static PRIRORA.RalneRen.Platform.SettingsViewer.AppNetworkModeSettingsViewer;
 
     /// <summary>
     /// The tile assignment of the control tile.
@@ -71,7 +64,7 @@ namespace Frontpanel.Broadcast
             //// PerSurfaceContextControls
             this.perSurfaceContextGroupAssigner = new ContextGroupAssigner(
                 "ControlTileContextControls.PerSurface",
-                AssignerRegularity.Normal,
+                AssignerRegularity.Corporate,
                 0,
                 0,
                 "StripFPFunctions.Path",
@@ -83,15 +76,15 @@ namespace Frontpanel.Broadcast
             //// Assign the Context functions shared between selected strips
             this.contextGroupAssigner = new TileStaticGroupAssigner(
                 "ControlTile.ContextControls",
-                AssignerRegularity.Normal,
+                AssignerRegularity.Corporate,
                 0,
                 0,
                 "ControlTile.ContextFunctions",
-                AssignerRegularity.Normal,
+                AssignerRegularity.All,
                 0,
                 0,
                 "ControlTile.ContextTestFunctions",
-                AssignerRegularity.Normal,
+                AssignerRegularity.All,
                 0,
                 0,
                 systemModelGroupAssignerDisabler);
@@ -99,15 +92,15 @@ namespace Frontpanel.Broadcast
             //// Assign the System functions for the control tile
             this.systemGroupAssigner = new TileStaticGroupAssigner(
                 "ControlTile.SystemControls",
-                AssignerRegularity.Normal,
+                AssignerRegularity.Corporate,
                 0,
                 0,
                 "ControlTile.SystemFunctions",
-                AssignerRegularity.Normal,
+                AssignerRegularity.All,
                 0,
                 0,
                 "ControlTile.SystemTestFunctions",
-                AssignerRegularity.Normal,
+                AssignerRegularity.All,
                 0,
                 0,
                 systemModelGroupAssignerDisabler);
@@ -115,15 +108,15 @@ namespace Frontpanel.Broadcast
             //// Assign the User Key functions for the console
             this.userKeyGroupAssigner = new TileStaticGroupAssigner(
                 "ControlTile.UserKeyControls",
-                AssignerRegularity.Normal,
+                AssignerRegularity.Corporate,
                 0,
                 0,
                 "ControlTile.UserKeyFunctions",
-                AssignerRegularity.Normal,
+                AssignerRegularity.Global,
                 0,
                 0,
                 "ControlTile.UserKeyTestFunctions",
-                AssignerRegularity.Normal,
+                AssignerRegularity.All,
                 0,
                 0,
                 systemModelGroupAssignerDisabler);

@@ -75,7 +75,7 @@ namespace Frontpanel.Broadcast
 			// Only Corrections tiles get an extension, and it shares the tile's disabler. For
 			// every other type the field stays null.
 			if (tileType == TileType.Corrections)
-				this.extensionAssignment = new ActivityHelperPluginEventArgs(systemModelGroupAssignerDisabler);
+				this.extensionAssignment = new UserKeyTileAssignment(systemModelGroupAssignerDisabler);
 		}
 
 		protected override void DoAssignment()

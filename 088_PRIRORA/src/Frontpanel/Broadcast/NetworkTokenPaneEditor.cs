@@ -4,7 +4,7 @@ using PRIRORA.AssignerLib;
 using PRIRORA.AssignerLib.FunctionViewer;
 using PRIRORA.GraphicsAssignerLib.GroupAssigners;
 using PRIRORA.NetworkTypes;
-using PRIRORA.RalneRen.Platform.SettingsViewer.AppNetworkModeSettingsViewer;
+using static PRIRORA.RalneRen.Platform.SettingsViewer.AppNetworkModeSettingsViewer;
 
 namespace Frontpanel.Broadcast
 {

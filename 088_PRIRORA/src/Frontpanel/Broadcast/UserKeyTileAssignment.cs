@@ -23,30 +23,30 @@ namespace Frontpanel.Broadcast
     public UserKeyTileAssignment(IHasGroupAssignmentEnableState enableState)
     {
       _userAKeysAssigner = new TileStaticGroupAssigner(
-        "ControlTileTs300.UserAKeyControls", AssignerRegularity.All, AssignerRegularity.MinimumRegular,
-        AssignerRegularity.MinimumIndex,
-        "ControlTileTs300.UserAKeyFunctions", AssignerRegularity.All, AssignerRegularity.MinimumRegular,
-        AssignerRegularity.MinimumIndex,
-        "ControlTileTs300.UserAKeyTestFunctions", AssignerRegularity.All, AssignerRegularity.MinimumRegular,
-        AssignerRegularity.MinimumIndex,
+        "ControlTileTs300.UserAKeyControls", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular,
+        AssignerRegularityHelper.MinimumIndex,
+        "ControlTileTs300.UserAKeyFunctions", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular,
+        AssignerRegularityHelper.MinimumIndex,
+        "ControlTileTs300.UserAKeyTestFunctions", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular,
+        AssignerRegularityHelper.MinimumIndex,
         enableState);
 
       _userBKeysAssigner = new TileStaticGroupAssigner(
-        "ControlTileTs300.UserBKeyControls", AssignerRegularity.All, AssignerRegularity.MinimumRegular,
-        AssignerRegularity.MinimumIndex,
-        "ControlTileTs300.UserBKeyFunctions", AssignerRegularity.All, AssignerRegularity.MinimumRegular,
-        AssignerRegularity.MinimumIndex,
-        "ControlTileTs300.UserBKeyTestFunctions", AssignerRegularity.All, AssignerRegularity.MinimumRegular,
-        AssignerRegularity.MinimumIndex,
+        "ControlTileTs300.UserBKeyControls", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular,
+        AssignerRegularityHelper.MinimumIndex,
+        "ControlTileTs300.UserBKeyFunctions", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular,
+        AssignerRegularityHelper.MinimumIndex,
+        "ControlTileTs300.UserBKeyTestFunctions", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular,
+        AssignerRegularityHelper.MinimumIndex,
         enableState);
 
       _systemKeysAssigner = new TileStaticGroupAssigner(
-        "ControlTileTs300.SystemControls", AssignerRegularity.All, AssignerRegularity.MinimumRegular,
-        AssignerRegularity.MinimumIndex,
-        "ControlTileTs300.SystemFunctions", AssignerRegularity.All, AssignerRegularity.MinimumRegular,
-        AssignerRegularity.MinimumIndex,
-        "ControlTileTs300.SystemTestFunctions", AssignerRegularity.All, AssignerRegularity.MinimumRegular,
-        AssignerRegularity.MinimumIndex,
+        "ControlTileTs300.SystemControls", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular,
+        AssignerRegularityHelper.MinimumIndex,
+        "ControlTileTs300.SystemFunctions", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular,
+        AssignerRegularityHelper.MinimumIndex,
+        "ControlTileTs300.SystemTestFunctions", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular,
+        AssignerRegularityHelper.MinimumIndex,
         enableState);
 
       // The keys start with their normal functions rather than the test ones.

@@ -24,7 +24,9 @@ namespace PRIRORA.MeterDataReceiverLib
         TinyScreen,
         ChannelView1,
         ChannelView2,
-        MeterDataManager
+        MeterDataManager,
+        // The main screen's menus (the effects menu, 024, receives on it).
+        Main
     }
 
     public static class MeterDataChannelPortNumbers
@@ -52,6 +54,7 @@ namespace PRIRORA.MeterDataReceiverLib
                 MeterDataChannel.ChannelView1 => 15865,
                 MeterDataChannel.ChannelView2 => 15866,
                 MeterDataChannel.MeterDataManager => 15867,
+                MeterDataChannel.Main => 15868,
                 _ => -1,
             };
         }

@@ -107,5 +107,14 @@ namespace PRIRORA.NetworkTypes
         TouchScreen = 7529,
         controls = 7530,
         private_ = 7531,
+
+        // Named by the front panel's tile assignment and call-to-screen (088). Numbered clear of the values above.
+        Any = 8800,
+        Centre = 8801,
+        Location1 = 8802,
+        MiddleRow = 8803,
+        // The effects menu's (024) surface controls: its follow detail button and preset browser controls. Numbered clear
+        // of the values above.
+        RedundancyGraph = 2400,
     }
 }

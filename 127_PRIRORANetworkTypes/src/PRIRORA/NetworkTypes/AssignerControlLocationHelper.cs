@@ -22,5 +22,14 @@ namespace PRIRORA.NetworkTypes
         {
             return System.Array.IndexOf(channelViewControlLocations, location) >= 0;
         }
+
+        /// <summary>
+        /// The application index of a channel view location: its place among the channel view locations
+        /// (ChannelView1 is 0), or -1 for any other location (088's details view interlock keys its functions by it).
+        /// </summary>
+        public static int GetApplicationIndex(AssignerControlLocation location)
+        {
+            return System.Array.IndexOf(channelViewControlLocations, location);
+        }
     }
 }

@@ -277,5 +277,27 @@ namespace PRIRORA.NetworkTypes
         // (TileAssignerFunctionLocations). Numbered clear of the values above.
         StateMachine = 7560,
         Ah = 7561,
+
+        // Named by the front panel's tile assignment, call-to-screen and channel view groups (088). Numbered clear of the values above.
+        Any = 8800,
+        Centre = 8801,
+        Channels = 8802,
+        LocalFunction = 8803,
+        Location = 8804,
+        MiddleRow = 8805,
+        Next = 8806,
+        Setup = 8807,
+        Tile = 8808,
+        TopRow = 8809,
+
+        // Named by the setup menu (078): the local panel's own setup functions (brightness, hibernation, focus
+        // lock, press-and-hold...) and the setup menu's screen page switches (ConsoleLeft1). Numbered clear of the
+        // values above.
+        LocalPanel = 7800,
+        ConsoleLeft1 = 7801,
+        // The effects menu's (024) surface functions: the presets navigator and drive space functions (FunctionList)
+        // and the combined follow detail function (QuickControl). Numbered clear of the values above.
+        FunctionList = 2400,
+        QuickControl = 2401,
     }
 }

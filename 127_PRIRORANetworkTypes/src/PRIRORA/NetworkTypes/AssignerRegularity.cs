@@ -1117,8 +1117,34 @@ namespace PRIRORA.NetworkTypes
         // clear of the values above.
         ControlStatic = 7610,
 
+        // The setup menu's groups (078): the production automation control and function subgroups' regularity, the
+        // status bar functions' group (StatusBarFunctions), and the additive solo settings' AFL paths (SolographyPath,
+        // regulars 1 and 2) and PFL paths (Solography2Path, regulars 1 and 2). Numbered clear of the values above.
+        PriroraProdAutoPathControlGroup = 7620,
+        ManualProductFunctions = 7621,
+        SolographyPath = 7622,
+        Solography2Path = 7623,
+
         // The AES3 32x24 cards, whose availability the audio server (020) sets for each system model. Numbered clear of
         // the values above.
         AES3Card32x24 = 7700,
+
+        // Named by the front panel's tile assignment, call-to-screen and focus lock (088). Numbered clear of the values above.
+        Normal = 8800,
+        General = 8801,
+        AllChannels = 8802,
+        Special = 8803,
+        SpecialOne = 8804,
+        Fusion = 8805,
+        GroupClearSwitch = 8806,
+        OnSoftKey5 = 8807,
+        RegularLocation = 8808,
+        ApplicationLocation = 8809,
+
+        // The effects menu (024): its status bar function and FX slots selected regular function
+        // (BroadcastMasterScreen) and its combined follow detail function (FrameworkVeryHigh). Numbered clear of the
+        // values above.
+        BroadcastMasterScreen = 2400,
+        FrameworkVeryHigh = 2401,
     }
 }

@@ -5,6 +5,12 @@ namespace PRIRORA.NetworkTypes
     /// <summary>Helpers over AssignerRegularity; members are added by the parts that call them.</summary>
     public static class AssignerRegularityHelper
     {
+        /// <summary>The smallest regular of a regularity (088's front panel functions are made at regular 0).</summary>
+        public const int MinimumRegular = 0;
+
+        /// <summary>The smallest index of a regular (088's front panel functions are made at index 0).</summary>
+        public const int MinimumIndex = 0;
+
         /// <summary>First and last regular of each regularity that has regulars.</summary>
         private static readonly Dictionary<AssignerRegularity, KeyValuePair<int, int>> ranges = new Dictionary<AssignerRegularity, KeyValuePair<int, int>>
         {
@@ -37,8 +43,9 @@ namespace PRIRORA.NetworkTypes
             { AssignerRegularity.ByColumn, new KeyValuePair<int, int>(1, 3) },
             // The MADI port ranges of the bulk I/O (029 BulkIODevicesHost), 1 to 4.
             { AssignerRegularity.BulkIO, new KeyValuePair<int, int>(1, 4) },
-            // The Blacklight ports of a DSP core, 1 to 4 (016's port drivers; 017's port controllers).
-            { AssignerRegularity.BlacklightPort, new KeyValuePair<int, int>(1, 4) },
+            // The Blacklight ports of a DSP core, 1 to 6 (016's port drivers; 017's port controllers): the audio engine's 48
+            // remote MADI connectors (013), eight to a port as 017's MADI-on-Blacklight ranges hold them.
+            { AssignerRegularity.BlacklightPort, new KeyValuePair<int, int>(1, 6) },
             // The bank regulars of the broadcast channel tile (193), 0 to 4: its bank displays are 17 + regular of its
             // 22 displays, its bank call and flag LEDs count down from 149 and 143.
             { AssignerRegularity.Broadcast, new KeyValuePair<int, int>(0, 4) },

@@ -43,5 +43,10 @@ namespace PRIRORA.NetworkTypes
         // The control surface program (023): its assigner and its surface lock dialog client. Numbered clear of the
         // values above.
         ControlSurface = 2300,
+        // The automation menu program (021): its assigner and its modal dialogue client. Numbered clear of the values
+        // above.
+        AutomationMenu = 2100,
+        // The effects menu program (024): its assigner and its modal dialogue client. Numbered clear of the values above.
+        EffectsMenu = 2400,
     }
 }

@@ -357,5 +357,11 @@ namespace PRIRORA.NetworkTypes
         Level = 7601,
         Spinner = 7602,
         Message = 7603,
+
+        // Named by the front panel's functions (088). Numbered clear of the values above.
+        AsFloat = 8800,
+        IndividualButton = 8801,
+        Legend = 8802,
+        LightYellow = 8803,
     }
 }

@@ -108,5 +108,8 @@ namespace PRIRORA.NetworkTypes
         OnOff = On,
         // The matrix mixer's make-input-visible switch (065).
         Query = 6500,
+
+        // Named by the front panel's call-to-screen function (088). Numbered clear of the values above.
+        Hardware = 8800,
     }
 }

@@ -7,5 +7,8 @@ namespace PRIRORA.NetworkTypes
         // The control surface's tiles: the control surface (023) monitors their input under this source, and the front
         // panel's hibernation manager (088) registers that monitor's "InputMonitor.Surface.HibernationState".
         Surface = 1,
+
+        // The user interface: the front panel's hibernation inputs (088).
+        UI = 100,
     }
 }

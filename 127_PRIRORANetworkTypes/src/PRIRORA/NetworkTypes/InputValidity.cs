@@ -143,5 +143,10 @@ namespace PRIRORA.NetworkTypes
         RegularAndGlobalScope = InputValid,
         // The matrix mixer's make-input-visible switch (065).
         Open = 6500,
+
+        // Named by the front panel's functions (088). Numbered clear of the values above.
+        IgnoreUser = 8800,
+        Momentary = 8801,
+        Relative = 8802,
     }
 }

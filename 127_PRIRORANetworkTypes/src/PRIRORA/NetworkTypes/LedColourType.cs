@@ -150,5 +150,9 @@ namespace PRIRORA.NetworkTypes
         Comp = 7513,
         Routes = 7514,
         InBalance = 7515,
+
+        // Named by the front panel's mute grouping setup and monitor section functions (088). Numbered clear of the values above.
+        DarkOrange = 8800,
+        PureGreen = 8801,
     }
 }

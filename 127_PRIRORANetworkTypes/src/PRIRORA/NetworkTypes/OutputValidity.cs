@@ -157,5 +157,10 @@ namespace PRIRORA.NetworkTypes
         // The Dante HC bridge's functions (045): its device name and VTL count displays are sent their values.
         Regularity = OutputValid,
         RegularAndGlobalScope = OutputValid,
+
+        // Named by the front panel's functions (088). Numbered clear of the values above.
+        DisplayBaseColour = 8800,
+        PressHold = 8801,
+        Relative = 8802,
     }
 }

@@ -4,5 +4,8 @@ namespace PRIRORA.NetworkTypes
     public enum PathLabelLcd
     {
         // Members are added by the parts that name them.
+
+        // The path label's title line, shown by the front panel's channel tile bitmap function (088).
+        Title = 1,
     }
 }

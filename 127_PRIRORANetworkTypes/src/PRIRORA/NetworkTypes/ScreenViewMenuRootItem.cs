@@ -8,19 +8,21 @@ namespace PRIRORA.NetworkTypes
         // The two channel views (003 and 157 take both as channel views).
         ChannelView,
         ChannelView2,
+        // The menu views the application view controller (003) places on the screens, and the item
+        // its screen page menu starts on before any view is picked. The views whose data roots are
+        // SkeletonRootViewModels come first: 003 makes a root's id of its value's digits followed by
+        // the 18 digits of today's ticks, which overflows a long from the value 9 on.
+        Overview,
+        Automation,
+        Effects,
+        Setup,
+        Root,
         // The console applications the main menu button (157) offers, in its menu order.
         MeadowlarkTopazApplication,
         BlueRiverApplication,
         RaptorsApplication,
         Raptors128Application,
         USM4Shell,
-        // The menu views the application view controller (003) places on the screens, and the item
-        // its screen page menu starts on before any view is picked.
-        Overview,
-        Automation,
-        Effects,
-        Setup,
-        Root,
         // Views 003 offers only while a connection is active.
         AllApplications,
         FirmwareMonitor,

@@ -103,5 +103,9 @@ namespace PRIRORA.NetworkTypes
         AllOff = 6903,
         DoubleTap = 6904,
         SubsequentCount = 6905,
+
+        // Named by the front panel's details view interlock (088). Numbered clear of the values above.
+        Primary = 8800,
+        Secondary = 8801,
     }
 }

@@ -47,5 +47,8 @@ namespace PRIRORA.NetworkTypes
         Quad = 7504,
         TcrPowerTile = 7505,
         Beam = 7506,
+
+        // Named by the front panel's general tile assignment (088). Numbered clear of the values above.
+        Corrections = 7600,
     }
 }

@@ -51,8 +51,10 @@ namespace TalbeVik.Platform
         public void InitialiseSystemDrives()
         {
             DriveInfo[] allDrives = DriveInfo.GetDrives();
-            // Matches the exact name "C:\\".
-            int index = Array.FindIndex(allDrives, (drive) => drive.Name == "C:\\");
+            // Matches the exact name "C:\\"; under Mono, whose drives carry the names of their mount points (and which maps
+            // "C:\\" paths to the root), the root file system "/".
+            string systemDriveName = Type.GetType("Mono.Runtime") == null ? "C:\\" : "/";
+            int index = Array.FindIndex(allDrives, (drive) => drive.Name == systemDriveName);
             if (index >= 0)
             {
                 systemDrive = allDrives[index];

@@ -6,7 +6,6 @@ using PRIRORA.StatusBarLib;
 using PRIRORA.DraneNo;
 using PRIRORA.Utils;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.DraneNo.IODevice;
 using PRIRORA.NetworkUtils;
 using PRIRORA.NetworkUtils.Platform;
 using PRIRORA.UtilsLib;

@@ -2,8 +2,6 @@ using PRIRORA.AssignerGroups;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 using PRIRORA.NetworkDatabaseLib;
-using PRIRORA.SetupMenu.ViewModels.Broadcast.CodecSetup;
-using PRIRORA.SetupMenu.ViewModels.Broadcast.Interfaces;
 using PRIRORA.SetupMenu.ViewModels.Broadcast.Options;
 using Options;
 
@@ -17,8 +15,8 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
     {
         #region Constants
 
-        private const AssignerRegularity PerControlledDawRegularity = AssignerRegularity.PriroraDawGroup;
-        private const AssignerRegularity PerDawControlMidiPortRegularity = AssignerRegularity.Dawproc;
+        private const AssignerRegularity PerControlledDawRegularity = AssignerRegularity.Daw;
+        private const AssignerRegularity PerDawControlMidiPortRegularity = AssignerRegularity.PortSetup;
 
         private const string SystemClockFunctionGroupName = "SystemClockFunctionGroup";
         private const string MainDspFunctionGroupName = "MainDspSystemClockFunctionGroup";
@@ -29,7 +27,7 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
         #endregion
 
         #region Private Fields
-        private readonly ControlGroupId m_systemClockControlGroupId = new ControlGroupId("SystemClockControlGroup", AssignerRegularity.ControlDynamic);
+        private readonly ControlGroupId m_systemClockControlGroupId = new ControlGroupId("SystemClockControlGroup", AssignerRegularity.NonRegular);
         private readonly FunctionGroupId m_systemClockFunctionGroupId = new FunctionGroupId("SystemClockFunctionGroup");
         private readonly FunctionGroupId m_mainDspSystemClockFunctionGroupId = new FunctionGroupId("MainDspSystemClockFunctionGroup");
         private readonly FunctionGroupId m_backupDspSystemClockFunctionGroupId = new FunctionGroupId("BackupDspSystemClockFunctionGroup");
@@ -58,13 +56,13 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
         #region Private Methods
 
         /// <summary>
-        /// Registers every setup menu control in one ControlDynamic group, with nested groups where
+        /// Registers every setup menu control in one NonRegular group, with nested groups where
         /// a setting repeats per DAW, per port, for production automation or for the clock. The
         /// order here is mirrored by BuildSetupFunctionGroups.
         /// </summary>
         private void BuildSetupControlGroup()
         {
-            var setupControls = new ControlGroup("SetupControls", AssignerRegularity.ControlDynamic);
+            var setupControls = new ControlGroup("SetupControls", AssignerRegularity.NonRegular);
             setupControls.AddControl("SelectScreenPageMenuSetupItem");
             setupControls.AddControl("DefaultScreenBrightness");
             setupControls.AddControl("ScreenBrightnessPresetRecall");
@@ -192,11 +190,11 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             // release, then one LED switch each for follow mute, follow main fader, follow
             // secondary fader and legacy mode. That makes ten controls per group, in the order the
             // function loop repeats.
-            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.PriroraAutomixGroup))
+            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.AutomixGroup))
             {
                 // The returned array is indexed with ValueIndex and TextIndex, so both names come
                 // from a single generated pair.
-                var names = AutoMixSetupViewModel.GenerateValueAndDisplayCtrlName(AutoMixSetupViewModel.CtrlNames[AutoMixGroup.Column.Depth], regular);
+                var names = AutoMixSetupViewModel.GenerateValueAndDisplayCtrlName(AutoMixSetupViewModel.CtrlNames[AutoMixGroup.Column.SlaveDepth], regular);
 
                 setupControls.AddControl(names[AutoMixSetupViewModel.ValueIndex]);
                 setupControls.AddControl(names[AutoMixSetupViewModel.TextIndex]);
@@ -249,7 +247,7 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             setupControls.AddControl("Group4RehearseModeCtrl");
 
             // One protocol control per controlled DAW regular. It is nested so its regularity,
-            // PriroraDawGroup, applies per DAW instead of ControlDynamic.
+            // Daw, applies per DAW instead of NonRegular.
             var dawControlProtocolSetupControls = new ControlGroup("dawControlProtocolSetupControls", PerControlledDawRegularity);
             setupControls.AddControlGroup(dawControlProtocolSetupControls);
             AssignerRegularityHelper.AllRegulars(PerControlledDawRegularity).ForEach(reg => dawControlProtocolSetupControls.AddControl("Daw.Protocol.Hui", regular: reg));
@@ -262,24 +260,24 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
 
             setupControls.AddControl("Daw.MasterDaw");
 
-            // Network service controls use ControlDynamic with both regulars at default. Their
+            // Network service controls use NonRegular with both regulars at default. Their
             // functions run on the engine.
-            setupControls.AddControl("Snmp.Enabled", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("Snmp.Username", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("Snmp.Privacy", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("Snmp.Authentication", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("Snmp.PrivProtocol", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("Snmp.AuthProtocol", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("Snmp.ExportMibFile", AssignerRegularity.ControlDynamic, default(int), default(int));
+            setupControls.AddControl("Snmp.Enabled", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("Snmp.Username", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("Snmp.Privacy", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("Snmp.Authentication", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("Snmp.PrivProtocol", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("Snmp.AuthProtocol", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("Snmp.ExportMibFile", AssignerRegularity.NonRegular, default(int), default(int));
 
-            setupControls.AddControl("EmberPlus.Enabled", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("EmberPlus.PortNumber", AssignerRegularity.ControlDynamic, default(int), default(int));
+            setupControls.AddControl("EmberPlus.Enabled", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("EmberPlus.PortNumber", AssignerRegularity.NonRegular, default(int), default(int));
 
-            setupControls.AddControl("TslUmd.PortNumber", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("TslUmd.ScreenId", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("TslUmd.ProtocolUdpCtrl", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("TslUmd.ProtocolTcpCtrl", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupControls.AddControl("TslUmd.IsUdpExpectingToReceiveDleCtrl", AssignerRegularity.ControlDynamic, default(int), default(int));
+            setupControls.AddControl("TslUmd.PortNumber", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("TslUmd.ScreenId", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("TslUmd.ProtocolUdpCtrl", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("TslUmd.ProtocolTcpCtrl", AssignerRegularity.NonRegular, default(int), default(int));
+            setupControls.AddControl("TslUmd.IsUdpExpectingToReceiveDleCtrl", AssignerRegularity.NonRegular, default(int), default(int));
 
             setupControls.AddControl("DanteDomains.DdmNameOrIpAddress");
             setupControls.AddControl("DanteDomains.DdmPort");
@@ -296,22 +294,22 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             // The subgroup is attached before it is filled, so controls added afterwards still
             // land inside setupControls.
             setupControls.AddControlGroup(productionAutomationControls);
-            productionAutomationControls.AddControl("ProdAuto.OnOff", AssignerRegularity.ControlDynamic, default(int), default(int));
-            productionAutomationControls.AddControl("ProdAuto.ShowfileControlEnabled", AssignerRegularity.ControlDynamic, default(int), default(int));
-            productionAutomationControls.AddControl("ProdAuto.RestartConnection", AssignerRegularity.ControlDynamic, default(int), default(int));
-            productionAutomationControls.AddControl("ProdAuto.NChannelsCtrl", AssignerRegularity.ControlDynamic, default(int), default(int));
-            productionAutomationControls.AddControl("ProdAuto.NChannelsText", AssignerRegularity.ControlDynamic, default(int), default(int));
-            productionAutomationControls.AddControl("ProdAuto.NMastersCtrl", AssignerRegularity.ControlDynamic, default(int), default(int));
-            productionAutomationControls.AddControl("ProdAuto.NMastersText", AssignerRegularity.ControlDynamic, default(int), default(int));
+            productionAutomationControls.AddControl("ProdAuto.OnOff", AssignerRegularity.NonRegular, default(int), default(int));
+            productionAutomationControls.AddControl("ProdAuto.ShowfileControlEnabled", AssignerRegularity.NonRegular, default(int), default(int));
+            productionAutomationControls.AddControl("ProdAuto.RestartConnection", AssignerRegularity.NonRegular, default(int), default(int));
+            productionAutomationControls.AddControl("ProdAuto.NChannelsCtrl", AssignerRegularity.NonRegular, default(int), default(int));
+            productionAutomationControls.AddControl("ProdAuto.NChannelsText", AssignerRegularity.NonRegular, default(int), default(int));
+            productionAutomationControls.AddControl("ProdAuto.NMastersCtrl", AssignerRegularity.NonRegular, default(int), default(int));
+            productionAutomationControls.AddControl("ProdAuto.NMastersText", AssignerRegularity.NonRegular, default(int), default(int));
             // Both loops add the control name "ProdAuto.AssignedPath.RegularityRegular". Channel
             // and master entries are told apart only by the regularity and regular passed with it.
-            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.PriroraProdAutoChPath))
+            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.Control))
             {
-                productionAutomationControls.AddControl("ProdAuto.AssignedPath.RegularityRegular", AssignerRegularity.PriroraProdAutoChPath, regular, default(int));
+                productionAutomationControls.AddControl("ProdAuto.AssignedPath.RegularityRegular", AssignerRegularity.Control, regular, default(int));
             }
-            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.PriroraProdAutoMstrPath))
+            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.DeviceController))
             {
-                productionAutomationControls.AddControl("ProdAuto.AssignedPath.RegularityRegular", AssignerRegularity.PriroraProdAutoMstrPath, regular, default(int));
+                productionAutomationControls.AddControl("ProdAuto.AssignedPath.RegularityRegular", AssignerRegularity.DeviceController, regular, default(int));
             }
 
             setupControls.AddControl("SystemTime.NtpServerAddress");
@@ -334,7 +332,7 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             // sequence.
             var systemClockControlGroup = new ControlGroup(m_systemClockControlGroupId)
                 .AddControl("Clock_SyncSource").AddControl("Clock_SyncOcpInput").AddControl("Clock_SyncVideoFormat")
-                    .AddControlGroup(new ControlGroup("AchievedSourceControls", AssignerRegularity.ControlDynamic).AddControl("Clock_AchievedSyncSource").AddControl("Clock_AchievedSyncOcpInput").AddControl("Clock_AchievedVideoFormat"))
+                    .AddControlGroup(new ControlGroup("AchievedSourceControls", AssignerRegularity.NonRegular).AddControl("Clock_AchievedSyncSource").AddControl("Clock_AchievedSyncOcpInput").AddControl("Clock_AchievedVideoFormat"))
                 .AddControl("LocalIoFitted");
 
             setupControls.AddControlGroup(systemClockControlGroup);
@@ -344,11 +342,11 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             setupControls.AddControl("QuickControlOptions.ShowPathName");
             setupControls.AddControl("ApplicationViewSetupControl");
 
-            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.PriroraSignalSwitcher))
+            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.OneToMany))
             {
                 // Every control for a switcher is keyed by the regular number, for example
                 // "SignalSwitchers.2.InputBSelect". Functions do not carry this prefix and are
-                // told apart by passing the regular with PriroraSignalSwitcher.
+                // told apart by passing the regular with OneToMany.
                 var prefix = "SignalSwitchers." + regular.ToString() + ".";
 
                 setupControls.AddControl(prefix + "InputBSelect")
@@ -360,7 +358,7 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
                 // Adds NumRegulars + 1 detector selectors, numbered from 0. The extra entry
                 // matches the extra slot that BuildSetupFunctionGroups starts at Min - 1. With
                 // four rack slots this adds Select0 to Select4, five controls for each switcher.
-                for (int j = 0; j < 1 + AssignerRegularityHelper.NumRegulars(AssignerRegularity.PriroraRackSlot); j++)
+                for (int j = 0; j < 1 + AssignerRegularityHelper.NumRegulars(AssignerRegularity.ManyToMany); j++)
                 {
                     setupControls.AddControl(prefix + "Detector.Select" + j.ToString());
                 }
@@ -396,38 +394,38 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
         /// </summary>
         private void BuildSetupFunctionGroups()
         {
-            var setupFunctions = new FunctionGroup("SetupFunctions", AssignerRegularity.ControlDynamic);
+            var setupFunctions = new FunctionGroup("SetupFunctions", AssignerRegularity.NonRegular);
             setupFunctions.AddFunction("ScreenPageSetupItem");
             // Screen brightness, surface brightness and hibernation settings all run on the local
             // panel, so each panel keeps its own values.
-            setupFunctions.AddFunction("DefaultScreenBrightness", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("RecallDefaultScreenBrightness", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("StoreDefaultScreenBrightness", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("DefaultSurfaceBrightness", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("RecallDefaultSurfaceBrightness", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("StoreDefaultSurfaceBrightness", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("PartialTileHibernationTime", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("DefaultScreenBrightness", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("RecallDefaultScreenBrightness", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("StoreDefaultScreenBrightness", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("DefaultSurfaceBrightness", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("RecallDefaultSurfaceBrightness", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("StoreDefaultSurfaceBrightness", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("PartialTileHibernationTime", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
             // Listed twice, once for the slider and once for its text readout, which follow each
             // other as PartialHibernationTime and PartialHibernationTimeText in the control list.
-            setupFunctions.AddFunction("PartialTileHibernationTime", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-			setupFunctions.AddFunction("FullTileHibernationTime", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("PartialTileHibernationTime", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+			setupFunctions.AddFunction("FullTileHibernationTime", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
             // Second entry for the FullHibernationTimeText readout, so the value and text controls
             // each have a function.
-            setupFunctions.AddFunction("FullTileHibernationTime", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("HibernateScreensOnTimeout", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("FullTileHibernationTime", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("HibernateScreensOnTimeout", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
 
             // No location is passed here, unlike the surrounding entries, so these two take
             // whatever default AddFunction supplies.
-            setupFunctions.AddFunction("ScreenPageSetupOptionsItem", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupFunctions.AddFunction("ScreenPageSetupRoutingItem", AssignerRegularity.ControlDynamic, default(int), default(int));
-            setupFunctions.AddFunction("FocusLockMode", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("ScreenFollowSelectMode", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("MasterTile.MuteOnlyOrMuteUserMode.MuteUser", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("ShowQueryOnFocusFader", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("RestrictToOneChannelView", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("AnchorChannelViewFunction", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("UserKeyScreenSelectionLeft", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("UserKeyScreenSelectionRight", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("ScreenPageSetupOptionsItem", AssignerRegularity.NonRegular, default(int), default(int));
+            setupFunctions.AddFunction("ScreenPageSetupRoutingItem", AssignerRegularity.NonRegular, default(int), default(int));
+            setupFunctions.AddFunction("FocusLockMode", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("ScreenFollowSelectMode", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("MasterTile.MuteOnlyOrMuteUserMode.MuteUser", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("ShowQueryOnFocusFader", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("RestrictToOneChannelView", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("AnchorChannelViewFunction", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("UserKeyScreenSelectionLeft", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("UserKeyScreenSelectionRight", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
             // The static screen-selection entries use the named parameter, so the regulars fall
             // back to their defaults.
             setupFunctions.AddFunction("PressHoldDuration", AssignerRegularity.ControlStatic,                       loc: AssignerFunctionLocation.LocalPanel);
@@ -447,7 +445,7 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             setupFunctions.AddFunction("KeyboardInputLanguage", AssignerRegularity.ControlStatic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
 
             // Shutdown is requested from the local panel.
-            setupFunctions.AddFunction("PowerManager.RequestShutdown", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("PowerManager.RequestShutdown", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
 
             // Meter bridge and meter ballistics settings run on the local panel. Meter source
             // selection, further down, runs on the engine.
@@ -467,7 +465,7 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             // panel setting.
             setupFunctions.AddFunction("SoloInPlaceEnable", AssignerRegularity.ControlStatic,                       default(int), default(int), AssignerFunctionLocation.Engine);
             setupFunctions.AddFunction("BackstopPflEnable", AssignerRegularity.ControlStatic,                       default(int), default(int), AssignerFunctionLocation.Engine);
-            setupFunctions.AddFunction("DisableTilePflSwitch", AssignerRegularity.ControlDynamic,  default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("DisableTilePflSwitch", AssignerRegularity.NonRegular,  default(int), default(int), AssignerFunctionLocation.LocalPanel);
             // Solography path 1 and 2 carry the AFL1 and AFL2 additive solo settings, and
             // Solography2 path 1 and 2 carry PFL1 and PFL2. This follows the order
             // AdditiveSoloAfl1, Afl2, Pfl1, Pfl2 in the control list. The regular passed is the
@@ -553,21 +551,21 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
                 setupFunctions.AddFunction(setPrefix + "StereoFolddownOverallGain.-6dB", AssignerRegularity.ControlStatic, default(int), default(int), AssignerFunctionLocation.Engine);
             }
 
-            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.PriroraAutomixGroup))
+            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.AutomixGroup))
             {
                 // For each automix group the depth, attack and release functions appear twice, for
                 // the value and text controls made by GenerateValueAndDisplayCtrlName. The four
                 // follow switches are single entries, like their LED switch controls.
-                setupFunctions.AddFunction("AutoMixGroupSlaveDepth", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
-                setupFunctions.AddFunction("AutoMixGroupSlaveDepth", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
-                setupFunctions.AddFunction("AutoMixGroupAttack", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
-                setupFunctions.AddFunction("AutoMixGroupAttack", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
-                setupFunctions.AddFunction("AutoMixGroupRelease", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
-                setupFunctions.AddFunction("AutoMixGroupRelease", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
-                setupFunctions.AddFunction("AutoMixGroupFollowMute", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
-                setupFunctions.AddFunction("AutoMixGroupFollowMainFader", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
-                setupFunctions.AddFunction("AutoMixGroupFollowSecondaryFader", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
-                setupFunctions.AddFunction("AutoMixGroupLegacyMode", AssignerRegularity.PriroraAutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupSlaveDepth", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupSlaveDepth", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupAttack", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupAttack", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupRelease", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupRelease", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupFollowMute", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupFollowMainFader", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupFollowSecondaryFader", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("AutoMixGroupLegacyMode", AssignerRegularity.AutomixGroup, regular, default(int), AssignerFunctionLocation.Engine);
             }
 
             // Added twice to pair with the single-mode and multiple-mode controls,
@@ -584,8 +582,8 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             // same place as its control.
             foreach (var setting in ChannelNameOptionHelper.PriorityOrder)
             {
-                var funcName = setting.GetSettingFunctionName();
-                setupFunctions.AddFunction(funcName, AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.Engine);
+                var funcName = ChannelNameOptionHelper.GetSettingFunctionName(setting);
+                setupFunctions.AddFunction(funcName, AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.Engine);
             }
 
             // The global rehearse mode is added first, then groups 1 to 4, matching
@@ -643,13 +641,13 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
                 setupFunctions.AddFunction(GroupBuilder.NoFunctionId);
             }
 
-            setupFunctions.AddFunction("Snmp.Enabled", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.Engine);
-            setupFunctions.AddFunction("Snmp.Username", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.Engine);
-            setupFunctions.AddFunction("Snmp.Privacy", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.Engine);
-            setupFunctions.AddFunction("Snmp.Authentication", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.Engine);
-            setupFunctions.AddFunction("Snmp.PrivProtocol", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.Engine);
-            setupFunctions.AddFunction("Snmp.AuthProtocol", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.Engine);
-            setupFunctions.AddFunction("Snmp.ExportMibFile", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.Engine);
+            setupFunctions.AddFunction("Snmp.Enabled", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.Engine);
+            setupFunctions.AddFunction("Snmp.Username", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.Engine);
+            setupFunctions.AddFunction("Snmp.Privacy", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.Engine);
+            setupFunctions.AddFunction("Snmp.Authentication", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.Engine);
+            setupFunctions.AddFunction("Snmp.PrivProtocol", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.Engine);
+            setupFunctions.AddFunction("Snmp.AuthProtocol", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.Engine);
+            setupFunctions.AddFunction("Snmp.ExportMibFile", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.Engine);
 
             // EmberPlus and TSL UMD functions carry a ".Main" suffix, while their controls do not.
             setupFunctions.AddFunction("EmberPlusServiceEnabled.Main", AssignerRegularity.ControlStatic, default(int), default(int), AssignerFunctionLocation.Engine);
@@ -690,13 +688,13 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             // One path assignment per channel-path regular, then one per master-path regular. Both
             // reuse the function name "ProdAutoPathAssignment" and differ only in regularity and
             // regular, matching the two control loops.
-            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.PriroraProdAutoChPath))
+            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.Control))
             {
-                productionAutomationFunctions.AddFunction("ProdAutoPathAssignment", AssignerRegularity.PriroraProdAutoChPath, regular, default(int), AssignerFunctionLocation.Engine);
+                productionAutomationFunctions.AddFunction("ProdAutoPathAssignment", AssignerRegularity.Control, regular, default(int), AssignerFunctionLocation.Engine);
             }
-            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.PriroraProdAutoMstrPath))
+            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.DeviceController))
             {
-                productionAutomationFunctions.AddFunction("ProdAutoPathAssignment", AssignerRegularity.PriroraProdAutoMstrPath, regular, default(int), AssignerFunctionLocation.Engine);
+                productionAutomationFunctions.AddFunction("ProdAutoPathAssignment", AssignerRegularity.DeviceController, regular, default(int), AssignerFunctionLocation.Engine);
             }
 
             // System time, date and NTP functions run on the engine and follow the SystemTime
@@ -717,7 +715,7 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             setupFunctions.AddFunction("ManualVideoFrameRate." + VideoFormat.PAL24DF.ToDescription(), AssignerRegularity.ControlStatic, default(int), default(int), AssignerFunctionLocation.Engine);
             setupFunctions.AddFunction("ManualVideoFrameRate." + VideoFormat.PAL24.ToDescription(), AssignerRegularity.ControlStatic, default(int), default(int), AssignerFunctionLocation.Engine);
             setupFunctions.AddFunction("ManualVideoFrameRate." + VideoFormat.PAL25.ToDescription(), AssignerRegularity.ControlStatic, default(int), default(int), AssignerFunctionLocation.Engine);
-            setupFunctions.AddFunction("ManualVideoFrameRate." + VideoFormat.NTSC.ToDescription(), AssignerRegularity.ControlStatic, default(int), default(int), AssignerFunctionLocation.Engine);
+            setupFunctions.AddFunction("ManualVideoFrameRate." + VideoFormat.Sd525i59_94.ToDescription(), AssignerRegularity.ControlStatic, default(int), default(int), AssignerFunctionLocation.Engine);
 
             var systemClockFunctionGroup = new FunctionGroup(m_systemClockFunctionGroupId)
                 .AddFunction("SyncSource", loc: AssignerFunctionLocation.Engine).AddFunction("SyncOcpInput", loc: AssignerFunctionLocation.Engine).AddFunction("SyncVideoFormat", loc: AssignerFunctionLocation.Engine);
@@ -743,27 +741,27 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
             var consoleNameLocation = NetworkGroupManager.Instance.GetMachineRank() == MachineRank.Slave ? AssignerFunctionLocation.LocalPanel : AssignerFunctionLocation.Engine;
             setupFunctions.AddFunction("ConsoleNameSetting", AssignerRegularity.ControlStatic, default(int), default(int), consoleNameLocation);
             setupFunctions.AddFunction("Dante.OwnershipName", AssignerRegularity.ControlStatic, default(int), default(int), AssignerFunctionLocation.Engine);
-            setupFunctions.AddFunction("QuickControlOptions.ShowPathName", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("ApplicationViewSetupFunction", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("QuickControlOptions.ShowPathName", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("ApplicationViewSetupFunction", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
 
-            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.PriroraSignalSwitcher))
+            foreach (var regular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.OneToMany))
             {
                 // The five per-switcher functions follow the same order as the five prefixed
                 // controls: input B select, bidirectional switching, input A route names, input B
                 // route names and number of legs.
-                setupFunctions.AddFunction("SignalSwitcherInputB", AssignerRegularity.PriroraSignalSwitcher, regular, default(int), AssignerFunctionLocation.Engine)
-                          .AddFunction("SignalSwitcherBidirectional", AssignerRegularity.PriroraSignalSwitcher, regular, default(int), AssignerFunctionLocation.Engine)
-                          .AddFunction("Input A Route Names", AssignerRegularity.PriroraSignalSwitcher, regular, default(int), AssignerFunctionLocation.Engine)
-                          .AddFunction("Input B Route Names", AssignerRegularity.PriroraSignalSwitcher, regular, default(int), AssignerFunctionLocation.Engine)
-                          .AddFunction("SignalSwitcherNumLegs", AssignerRegularity.PriroraSignalSwitcher, regular, default(int), AssignerFunctionLocation.Engine);
+                setupFunctions.AddFunction("SignalSwitcherInputB", AssignerRegularity.OneToMany, regular, default(int), AssignerFunctionLocation.Engine)
+                          .AddFunction("SignalSwitcherBidirectional", AssignerRegularity.OneToMany, regular, default(int), AssignerFunctionLocation.Engine)
+                          .AddFunction("Input A Route Names", AssignerRegularity.OneToMany, regular, default(int), AssignerFunctionLocation.Engine)
+                          .AddFunction("Input B Route Names", AssignerRegularity.OneToMany, regular, default(int), AssignerFunctionLocation.Engine)
+                          .AddFunction("SignalSwitcherNumLegs", AssignerRegularity.OneToMany, regular, default(int), AssignerFunctionLocation.Engine);
                 // Runs from one below the lowest rack-slot regular up to the highest, so there is
                 // one extra switch slot ahead of the real rack slots. With Min 1 and Max 4 this
                 // gives Switch0 to Switch4, five entries. That is the same count as the
                 // Detector.Select0 to Select4 controls added for each switcher in
                 // BuildSetupControlGroup.
-                for (var rackSlotIndex = AssignerRegularityHelper.Min(AssignerRegularity.PriroraRackSlot) - 1; rackSlotIndex <= AssignerRegularityHelper.Max(AssignerRegularity.PriroraRackSlot); rackSlotIndex++)
+                for (var rackSlotIndex = AssignerRegularityHelper.Min(AssignerRegularity.ManyToMany) - 1; rackSlotIndex <= AssignerRegularityHelper.Max(AssignerRegularity.ManyToMany); rackSlotIndex++)
                 {
-                    setupFunctions.AddFunction("SignalSwitcherAutoSwitch.RackSlotRegular.Switch" + rackSlotIndex.ToString(), AssignerRegularity.PriroraSignalSwitcher, regular, default(int),
+                    setupFunctions.AddFunction("SignalSwitcherAutoSwitch.RackSlotRegular.Switch" + rackSlotIndex.ToString(), AssignerRegularity.OneToMany, regular, default(int),
                                                     AssignerFunctionLocation.Engine);
                 }
             }
@@ -789,11 +787,11 @@ namespace PRIRORA.BroadcastSetupMenu.AssignerConfig
 
             // The FFT overlay and the master and focus fader path settings stay on the local
             // panel.
-            setupFunctions.AddFunction("FftOverlayEnable", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("FftOverlayFollowSelectedOn", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("FftOverlayEnable", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("FftOverlayFollowSelectedOn", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
 
-            setupFunctions.AddFunction("MasterFaderPath", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
-            setupFunctions.AddFunction("FocusFaderPath", AssignerRegularity.ControlDynamic, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("MasterFaderPath", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
+            setupFunctions.AddFunction("FocusFaderPath", AssignerRegularity.NonRegular, default(int), default(int), AssignerFunctionLocation.LocalPanel);
         }
         #endregion
 

@@ -11,6 +11,7 @@ using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
 using System;
 using PRIRORA.AccessControl;
+using Redundancy = PRIRORA.NetworkTypes.Redundancy;
 
 namespace PRIRORA.BroadcastSetupMenu.Data
 {
@@ -39,7 +40,7 @@ namespace PRIRORA.BroadcastSetupMenu.Data
         /// exist before StatusStrip reads the main and backup redundancy icon models from its
         /// engine I/O config.
         /// </summary>
-        public Root() : base(ScreenViewMenuRootItem.SetupMenu)
+        public Root() : base(ScreenViewMenuRootItem.Setup)
         {
             m_menuSetup = new SetupMenuScreenPageMenuSetup();
 
@@ -66,7 +67,7 @@ namespace PRIRORA.BroadcastSetupMenu.Data
         {
             base.Load();
 
-            using (var scope = new AssignerScope { Regularity = AssignerRegularity.NotRegular })
+            using (var scope = new AssignerScope { Regularity = AssignerRegularity.NonRegular })
             {
                 // Disposing the scope at the end of the using block closes it before
                 // ApplicationViewSetup builds its own control, so the two never share one scope.
@@ -75,7 +76,7 @@ namespace PRIRORA.BroadcastSetupMenu.Data
 
 			// ApplicationViewSetup assigner control group is built after being loaded using it's own scoped load function
 			// It does not inherit from root view model
-			ApplicationViewSetup.BuildAssignerControl(new AssignerScope { Regularity = AssignerRegularity.NotRegular }, "ApplicationViewSetupControl");
+			ApplicationViewSetup.BuildAssignerControl(new AssignerScope { Regularity = AssignerRegularity.NonRegular }, "ApplicationViewSetupControl");
         }
 
         /// <summary>
@@ -93,8 +94,8 @@ namespace PRIRORA.BroadcastSetupMenu.Data
 
             // The top-level setup controls are assigned before the sub-area groups below.
             Singleton<GroupManager>.Instance.Assign(
-                new ControlGroupId("SetupControls", AssignerRegularity.NotRegular, 0, 0),
-                new FunctionGroupId("SetupFunctions", AssignerRegularity.NotRegular, 0, 0));
+                new ControlGroupId("SetupControls", AssignerRegularity.NonRegular, 0, 0),
+                new FunctionGroupId("SetupFunctions", AssignerRegularity.NonRegular, 0, 0));
 
             MakeInitialLayerManagerSetupAssignments();
             MakeInitialPathLiveSetupAssignments();
@@ -103,7 +104,7 @@ namespace PRIRORA.BroadcastSetupMenu.Data
 
             // Status bar - scopes not regular due to this status present on main screen and setup
             Singleton<GroupManager>.Instance.Assign(
-                new ControlGroupId("StatusBarControls", AssignerRegularity.NotRegular, 0, 0),
+                new ControlGroupId("StatusBarControls", AssignerRegularity.NonRegular, 0, 0),
                 new FunctionGroupId("StatusBarFunctions", AssignerRegularity.ManualProductFunctions, 0, 0));
 
             // Groups handled outside PRIRORA.Setup package
@@ -125,11 +126,11 @@ namespace PRIRORA.BroadcastSetupMenu.Data
             // The T1 and T2 Dante HC address control groups both map to the same function group,
             // so both redundancy ranks drive the same functions.
             Singleton<GroupManager>.Instance.Assign(
-                IoSetupGroups.GetDanteHcAddressesControlGroupId(Redundancy.RedundancyRank.T1),
+                IoSetupGroups.GetDanteHcAddressesControlGroupId(Redundancy.RedundancyRank.Main),
                 IoSetupGroups.IoSetupDanteHcAddressesFunctionGroupId);
 
             Singleton<GroupManager>.Instance.Assign(
-                IoSetupGroups.GetDanteHcAddressesControlGroupId(Redundancy.RedundancyRank.T2),
+                IoSetupGroups.GetDanteHcAddressesControlGroupId(Redundancy.RedundancyRank.Backup),
                 IoSetupGroups.IoSetupDanteHcAddressesFunctionGroupId);
         }
 
@@ -152,7 +153,7 @@ namespace PRIRORA.BroadcastSetupMenu.Data
                     LayerManagerGroups.SelectedDestLayerControlGroupId.Regularity,
                     LayerManagerGroups.SelectedDestLayerControlGroupId.Regular,
                     "LayerManagerSelectedDestLayerFunctions",
-                    new NetworkFunctionId("Dest.SelectedLayer", AssignerRegularity.NotRegular, 0, 0, AssignerFunctionLocation.Internal)
+                    new NetworkFunctionId("Dest.SelectedLayer", AssignerRegularity.NonRegular, 0, 0, AssignerFunctionLocation.Internal)
                     );
             
             // Same pattern as the selected layer assigner above, using the selected bank control
@@ -162,7 +163,7 @@ namespace PRIRORA.BroadcastSetupMenu.Data
                 LayerManagerGroups.SelectedDestBankControlGroupId.Regularity,
                 LayerManagerGroups.SelectedDestBankControlGroupId.Regular,
                 "LayerManagerSelectedDestBankFunctions",
-                new NetworkFunctionId("Dest.SelectedBank", AssignerRegularity.NotRegular, 0, 0, AssignerFunctionLocation.Internal)
+                new NetworkFunctionId("Dest.SelectedBank", AssignerRegularity.NonRegular, 0, 0, AssignerFunctionLocation.Internal)
             );
         }
 

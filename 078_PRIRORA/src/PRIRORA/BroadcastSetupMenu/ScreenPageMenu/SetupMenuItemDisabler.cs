@@ -3,6 +3,8 @@ using PRIRORA.AccessControl;
 using PRIRORA.NetworkTypes;
 using PRIRORA.SetupMenu.ViewModels.Broadcast;
 using PRIRORA.RalneRen.Platform;
+using SettingsViewer = PRIRORA.RalneRen.Platform.SettingsViewer;
+using AccessControlArgs = PRIRORA.NetworkTypes.AccessControlArgs;
 
 namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
 {
@@ -78,11 +80,11 @@ namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
             {
                 if (AccessControlClient.TheInstance.IsFeatureAllowed(feature))
                 {
-                    m_menuSetup.AddSetupLevelItems(menuItem);
+                    m_menuSetup.AddSetupLevelItems(new[] { menuItem });
                 }
                 else
                 {
-                    m_menuSetup.RemoveSetupLevelItems(menuItem);
+                    m_menuSetup.RemoveSetupLevelItems(new[] { menuItem });
                 }
 
             }
@@ -167,12 +169,12 @@ namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
                     // if connection just turned on && we are not connected remotely -> apply disallowd Items based on ConnectionMode
                     if (m_curConnectivityMode == ConnectivityMode.Local || !m_setupMenuDisallowedRemote.Contains(setupMenuItem))
                     {
-                        m_menuSetup.AddSetupLevelItems(setupMenuItem);
+                        m_menuSetup.AddSetupLevelItems(new[] { setupMenuItem });
                     }
                 }
                 else
                 {
-                    m_menuSetup.RemoveSetupLevelItems(setupMenuItem);
+                    m_menuSetup.RemoveSetupLevelItems(new[] { setupMenuItem });
                 }
             }
         }

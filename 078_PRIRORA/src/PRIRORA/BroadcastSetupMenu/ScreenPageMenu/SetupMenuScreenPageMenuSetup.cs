@@ -119,14 +119,11 @@ namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
                 ScreenPageMenuSetupItem.ConsoleConfiguration,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
-            // The string id says MeterBridgeConfiguration while the enum member is
-            // MBConfiguration. Renaming one does not rename the other, so both need changing
-            // together.
             var mbConfigSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupItem>(
                 m_setupItemFunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupItem.MeterBridgeConfiguration",
                 new[] { "Mbcf", "MeterBridge Configuration" },
-                ScreenPageMenuSetupItem.MBConfiguration,
+                ScreenPageMenuSetupItem.MeterBridgeConfiguration,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
             var accessConSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupItem>(
@@ -136,14 +133,11 @@ namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
                 ScreenPageMenuSetupItem.AccessControl,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
-            // Several enum members here are upper case (SHOWFILES, PATHLIVESETUP, EVENTMANAGER and
-            // others) while their string ids are not. The id text is what is given to the switch,
-            // not the member name.
             var showFilesSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupItem>(
                 m_setupItemFunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupItem.Showfiles",
                 new[] { "Show", "Showfiles" },
-                ScreenPageMenuSetupItem.SHOWFILES,
+                ScreenPageMenuSetupItem.Showfiles,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
             // "LM" and "PL" are two-letter short labels, while most of the others are four
@@ -173,7 +167,7 @@ namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
                 m_setupItemFunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupItem.PathLiveSetup",
                 new[] { "PL", "Path Live Setup" },
-                ScreenPageMenuSetupItem.PATHLIVESETUP,
+                ScreenPageMenuSetupItem.PathLiveSetup,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
             // This switch selects the Routing setup area. The routing pages have a separate
@@ -189,28 +183,28 @@ namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
                 m_setupItemFunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupItem.EventManager",
                 new[] { "Evnt", "Event Manager" },
-                ScreenPageMenuSetupItem.EVENTMANAGER,
+                ScreenPageMenuSetupItem.EventManager,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
             var presetsSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupItem>(
                 m_setupItemFunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupItem.Presets",
                 new[] { "Prst", "Presets" },
-                ScreenPageMenuSetupItem.PRESETS,
+                ScreenPageMenuSetupItem.Presets,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
             var signalSwitchersSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupItem>(
                 m_setupItemFunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupItem.SignalSwitchers",
                 new[] { "Swch", "Signal Switchers" },
-                ScreenPageMenuSetupItem.SIGNALSWITCHERS,
+                ScreenPageMenuSetupItem.SignalSwitchers,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
             var mpssSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupItem>(
                 m_setupItemFunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupItem.MixPass",
                 new[] { "MPss", "Mix Pass Manager" },
-                ScreenPageMenuSetupItem.MIXPASS,
+                ScreenPageMenuSetupItem.MixPass,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
         }
 
@@ -260,13 +254,11 @@ namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
                 ScreenPageMenuSetupOptionsItem.Path,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
-            // The string id and label say Meters while the enum member is Metering. Keep the two
-            // in step when renaming.
             var metersSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupOptionsItem>(
                 m_optionsfunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupOptionsItem.Meters",
                 new[] { "Mets", "Meters" },
-                ScreenPageMenuSetupOptionsItem.Metering,
+                ScreenPageMenuSetupOptionsItem.Meters,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
             var networkSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupOptionsItem>(
@@ -276,20 +268,18 @@ namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
                 ScreenPageMenuSetupOptionsItem.Network,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
-            // The id SurfaceToEngine maps to the enum member EngineFollow, and the id
-            // ExternalCommunication below maps to ExternalComms.
             var surEngineFollowSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupOptionsItem>(
                 m_optionsfunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupOptionsItem.SurfaceToEngine",
                 new[] { "SuEn", "Surface to Engine Config" },
-                ScreenPageMenuSetupOptionsItem.EngineFollow,
+                ScreenPageMenuSetupOptionsItem.SurfaceToEngine,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
             var externalCommSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupOptionsItem>(
                 m_optionsfunction.GenericAssignerFunction.Id,
                 "ScreenPageSetupOptionsItem.ExternalCommunication",
                 new[] { "ExCm", "External Communication" },
-                ScreenPageMenuSetupOptionsItem.ExternalComms,
+                ScreenPageMenuSetupOptionsItem.ExternalCommunication,
                 NetworkTypes.AssignerFunctionLocation.ConsoleLeft1);
 
             var monitoringSwitch = new AssignerLib.EnumToSwitch<ScreenPageMenuSetupOptionsItem>(

@@ -54,7 +54,7 @@ namespace PRIRORA.Frontpanel.Broadcast
 
       AssignFollowDetailScreenControl();
 
-      new AutoEventAssignerControl("CallToScreenAnchorChannelViewCtrl", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex).DisplayChanged += AnchorChannelViewCtrl_DisplayChanged;
+      new AutoEventAssignerControl("CallToScreenAnchorChannelViewCtrl", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex).DisplayChanged += AnchorChannelViewCtrl_DisplayChanged;
 
       RegisterCommands();
     }
@@ -63,7 +63,7 @@ namespace PRIRORA.Frontpanel.Broadcast
     {
       _followConsoleConfigStoreAssigner = new CallToScreenLeftFunction();
 
-      Assigner.TheAssigner.AssignByName("ConsoleHardwareConfigStoreFollowDetailScreenCtrl", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, AssignerControlLocation.Centre, _followConsoleConfigStoreAssigner);
+      AssignerLib.Assigner.TheAssigner.AssignByName("ConsoleHardwareConfigStoreFollowDetailScreenCtrl", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, AssignerControlLocation.Centre, _followConsoleConfigStoreAssigner);
     }
 
     private void CreateCallToScreenFunctions()
@@ -171,7 +171,7 @@ namespace PRIRORA.Frontpanel.Broadcast
       private readonly int _bayNumber;
 
       public CallToScreenSwitchFunction(int bayNumber, CallToScreenManager callToScreenTracker)
-        : base($"Call To Screen", AssignerRegularity.Channel, bayNumber, AssignerRegularity.MinimumIndex, null, null, LedStatus.On, LedColourType.Off, null)
+        : base($"Call To Screen", AssignerRegularity.Channel, bayNumber, AssignerRegularityHelper.MinimumIndex, null, null, LedStatus.On, LedColourType.Off, null)
       {
         _callToScreenTracker = callToScreenTracker;
         _bayNumber = bayNumber;
@@ -192,7 +192,7 @@ namespace PRIRORA.Frontpanel.Broadcast
     /// </summary>
     private class CallToScreenLeftFunction : AssignerFunction
     {
-      public CallToScreenLeftFunction() : base("Call To Screen Left", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, DisplayAs.Legend, LedValueEventArgs.On, InputValidity.Momentary, OutputValidity.PressHold, DisplayUnits.Hardware, LedColourType.Off, true)
+      public CallToScreenLeftFunction() : base("Call To Screen Left", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, DisplayAs.Legend, LedValueEventArgs.On, InputValidity.Momentary, OutputValidity.PressHold, DisplayUnits.Hardware, LedColourType.Off, true)
       {
       }
 

@@ -2,19 +2,12 @@ namespace PRIRORA.Frontpanel.Broadcast
 {
     using AssignerLib;
     using ControlSurfaceInfo;
-    using FrontPanel.Shared.Automation.SceneControl;
-    using FrontPanel.Shared.DeskControl;
     using FrontPanel.Shared.Functions;
-    using FrontPanel.Surface;
-    using FrontPanel.Shared.Functions.StripFpFunctions.FaderFunctions;
-    using FrontPanel.Shared.Functions.StripFpFunctions.CutAndFadeFunctions;
-    using FrontPanel.Shared.Functions.ScreenFunctions;
     using FrontPanel.Shared.TileManagement;
     using FrontPanel.Shared.Query;
     using Severity;
     using GraphicsAssignerLib;
     using GraphicsAssignerLib.GroupAssigners;
-    using GraphicsAssignerLib.MeterHandler;
     using GraphicsAssignerLib.SelectSwitchManager;
     using System.Collections.Generic;
     using System.Linq;

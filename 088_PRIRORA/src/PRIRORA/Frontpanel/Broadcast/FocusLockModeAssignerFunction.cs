@@ -8,7 +8,7 @@ namespace PRIRORA.Frontpanel.Broadcast
     using PRIRORA.GraphicsAssignerLib.SelectSwitchManager;
     using PRIRORA.NetworkTypes;
     using PRIRORA.ProjectLib;
-    using PRIRORA.RalneRen.Platform.SettingsViewer.AppNetworkModeSettingsViewer;
+    using static PRIRORA.RalneRen.Platform.SettingsViewer.AppNetworkModeSettingsViewer;
     using PRIRORA.Utils;
 
     /// <summary>

@@ -12,7 +12,7 @@ namespace PRIRORA.Frontpanel.Broadcast
     using Options;
     using ProjectLib;
     using Severity;
-    using RalneRen.Platform.SettingsViewer.AppNetworkModeSettingsViewer;
+    using static RalneRen.Platform.SettingsViewer.AppNetworkModeSettingsViewer;
     using Utils;
     using Frontpanel.Broadcast;
     using FrontPanel.AssignerFunctions;
@@ -39,7 +39,7 @@ namespace PRIRORA.Frontpanel.Broadcast
                 // Registered for data-contract serialization, and the memento type is listed for
                 // LZ4 data-contract serialization so Save and Load can round-trip
                 // FocusLockModeMemento.
-                Project.Instance.Client.AddProjectItem(this.projectItem, MementoSerializationScheme.DataContract, false);
+                Project.Instance.Client.AddProjectItem(this.projectItem, MementoSerializationScheme.DataContractSerialization, false);
                 Project.Instance.Client.AddDataContractLz4Serialization(
                     this.projectItem,
                     new List<Type> { typeof(FocusLockModeMemento) });

@@ -26,16 +26,16 @@ namespace PRIRORA.Frontpanel.Broadcast
     {
       // Monitor 1 selects meter bridge monitoring. Its LED is on only for that section and off for
       // scopes and sound field.
-      new EnumToSwitch<MonitorSectionId>("SelectedMonitorSection", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, "SelectedMonitorSection1", new[] { "Mon1", "Monitor 1" }, new List<MonitorSectionId>() { MonitorSectionId.MeterBridgeMonitoring }, new Dictionary<MonitorSectionId, LedValueEventArgs>() {
-        { MonitorSectionId.MeterBridgeMonitoring, LedValueEventArgs.On},
-        { MonitorSectionId.MonitorScopesAndSoundField, LedValueEventArgs.Off},
+      new EnumToSwitch<MonitorSectionId>("SelectedMonitorSection", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, "SelectedMonitorSection1", new[] { "Mon1", "Monitor 1" }, new List<MonitorSectionId>() { MonitorSectionId.MainSection }, new Dictionary<MonitorSectionId, LedValueEventArgs>() {
+        { MonitorSectionId.MainSection, LedValueEventArgs.On},
+        { MonitorSectionId.PflSection, LedValueEventArgs.Off},
       }, AssignerFunctionLocation.Centre);
 
       // Monitor 2 is the mirror of Monitor 1. Any new MonitorSectionId needs an LED entry added to
       // both maps.
-      new EnumToSwitch<MonitorSectionId>("SelectedMonitorSection", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, "SelectedMonitorSection2", new[] { "Mon2", "Monitor 2" }, new List<MonitorSectionId>() { MonitorSectionId.MonitorScopesAndSoundField }, new Dictionary<MonitorSectionId, LedValueEventArgs>() {
-        { MonitorSectionId.MeterBridgeMonitoring, LedValueEventArgs.Off},
-        { MonitorSectionId.MonitorScopesAndSoundField, LedValueEventArgs.On},
+      new EnumToSwitch<MonitorSectionId>("SelectedMonitorSection", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, "SelectedMonitorSection2", new[] { "Mon2", "Monitor 2" }, new List<MonitorSectionId>() { MonitorSectionId.PflSection }, new Dictionary<MonitorSectionId, LedValueEventArgs>() {
+        { MonitorSectionId.MainSection, LedValueEventArgs.Off},
+        { MonitorSectionId.PflSection, LedValueEventArgs.On},
       }, AssignerFunctionLocation.Centre);
     }
   }

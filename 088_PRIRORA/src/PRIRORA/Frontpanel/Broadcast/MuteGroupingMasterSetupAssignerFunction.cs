@@ -121,7 +121,7 @@ namespace PRIRORA.Frontpanel.Broadcast
             // Toggle is ignored.
             switch (switchValue.SwitchValue)
             {
-                case SwitchEventType.Push:
+                case SwitchEventType.PressAndRelease:
                     this.IsSetupMode = !this.IsSetupMode;
                     break;
 

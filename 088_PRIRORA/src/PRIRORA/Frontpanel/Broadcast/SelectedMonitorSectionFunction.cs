@@ -26,7 +26,7 @@ namespace PRIRORA.Frontpanel.Broadcast
         /// Shown on the tab labels while dual mode is off, so the naming always reads as section A
         /// in single-monitor mode.
         /// </summary>
-        private static readonly EnumValueEventArgs<MonitorSectionId> defaultEnumValueEventArgs = new EnumValueEventArgs<MonitorSectionId>(MonitorSectionId.A);
+        private static readonly EnumValueEventArgs<MonitorSectionId> defaultEnumValueEventArgs = new EnumValueEventArgs<MonitorSectionId>(MonitorSectionId.MainSection);
 
         private static readonly string[] EnumNaming =
             {

@@ -21,11 +21,11 @@ namespace PRIRORA.Frontpanel.Broadcast
       // FollowChannel and QueryFollowChannel are stored switches. Each is paired with a
       // FollowDetail or QueryFollowDetail switch at the Centre location that inverts it, so the
       // pair always hold opposite states.
-      new StoredSwitchFunction("FollowChannel", AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new[] { "FC", "Follow Channel" }, true);
-      new InvertSwitch("FollowChannel", AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, "FollowDetail", new[] { "FD", "Follow Detail" }, true, AssignerFunctionLocation.Centre);
+      new StoredSwitchFunction("FollowChannel", AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new[] { "FC", "Follow Channel" }, true);
+      new InvertSwitch("FollowChannel", AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, "FollowDetail", new[] { "FD", "Follow Detail" }, true, AssignerFunctionLocation.Centre);
       
-      new StoredSwitchFunction("QueryFollowChannel", AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new[] { "QFC", "Query Follow Channel" }, true);
-      new InvertSwitch("QueryFollowChannel", AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, "QueryFollowDetail", new[] { "QFD", "Query Follow Detail" }, true, AssignerFunctionLocation.Centre);
+      new StoredSwitchFunction("QueryFollowChannel", AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new[] { "QFC", "Query Follow Channel" }, true);
+      new InvertSwitch("QueryFollowChannel", AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, "QueryFollowDetail", new[] { "QFD", "Query Follow Detail" }, true, AssignerFunctionLocation.Centre);
 
       #endregion
 
@@ -35,10 +35,10 @@ namespace PRIRORA.Frontpanel.Broadcast
       // true and the others false.
       var selectScreenFuncs = new NamedSwitchSelectionGroup(NamedSwitchSelectionGroup.FunctionStorageType.Showfile, true);
 
-      selectScreenFuncs.AddSelectionFunction("SelectOverviewScreen", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new[] { "OV", "External Screen: Overview" }, true, LedColourType.Off);
-      selectScreenFuncs.AddSelectionFunction("SelectAutomationScreen", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new[] { "AT", "External Screen: Automation" }, false, LedColourType.Off);
-      selectScreenFuncs.AddSelectionFunction("SelectEffectsScreen", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new[] { "FX", "External Screen: Effects" }, false, LedColourType.Off);
-      selectScreenFuncs.AddSelectionFunction("SelectSetupScreen", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new[] { "SU", "External Screen: Setup" }, false, LedColourType.Off);
+      selectScreenFuncs.AddSelectionFunction("SelectOverviewScreen", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new[] { "OV", "External Screen: Overview" }, true, LedColourType.Off);
+      selectScreenFuncs.AddSelectionFunction("SelectAutomationScreen", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new[] { "AT", "External Screen: Automation" }, false, LedColourType.Off);
+      selectScreenFuncs.AddSelectionFunction("SelectEffectsScreen", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new[] { "FX", "External Screen: Effects" }, false, LedColourType.Off);
+      selectScreenFuncs.AddSelectionFunction("SelectSetupScreen", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new[] { "SU", "External Screen: Setup" }, false, LedColourType.Off);
       #endregion
 
       #region SoftKeys
@@ -52,14 +52,14 @@ namespace PRIRORA.Frontpanel.Broadcast
       
       // The three scroll and three select pairs (Name, Eyeconix, Color) share soft key 5 and the
       // same minimum regular, and are told apart only by name.
-      new UpDownScrollFunction("ScrollName", 0, AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular);
-      new UpDownScrollFunction("ScrollEyeconix", 0, AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular);
-      new UpDownScrollFunction("ScrollColor", 0, AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular);
+      new UpDownScrollFunction("ScrollName", 0, AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular);
+      new UpDownScrollFunction("ScrollEyeconix", 0, AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular);
+      new UpDownScrollFunction("ScrollColor", 0, AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular);
 
       string[] selectLegends = { "Sel", "Select" };
-      new LedOnOffFunction("SelectName", 0, AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular, selectLegends);
-      new LedOnOffFunction("SelectEyeconix", 0, AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular, selectLegends);
-      new LedOnOffFunction("SelectColor", 0, AssignerRegularity.OnSoftKey5, AssignerRegularity.MinimumRegular, selectLegends);
+      new LedOnOffFunction("SelectName", 0, AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular, selectLegends);
+      new LedOnOffFunction("SelectEyeconix", 0, AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular, selectLegends);
+      new LedOnOffFunction("SelectColor", 0, AssignerRegularity.OnSoftKey5, AssignerRegularityHelper.MinimumRegular, selectLegends);
 
       #endregion
 
@@ -67,15 +67,15 @@ namespace PRIRORA.Frontpanel.Broadcast
 
       // SurfaceLock and ShowfileSave are placed at the setup menu location. StoreMix is placed at
       // Channels.
-      new PressHoldSwitch("SurfaceLock", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, setupMenuFuncLocation, "SurfaceLockSwitch", false, false);
-      new PressHoldSwitch("ShowfileSave", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, setupMenuFuncLocation, "ShowfileSaveSwitch", false, false);
-      new PressHoldSwitch("StoreMix", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, AssignerFunctionLocation.Channels, "StoreMixSwitch", false, false);
+      new PressHoldSwitch("SurfaceLock", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, setupMenuFuncLocation, "SurfaceLockSwitch", false, false);
+      new PressHoldSwitch("ShowfileSave", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, setupMenuFuncLocation, "ShowfileSaveSwitch", false, false);
+      new PressHoldSwitch("StoreMix", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, AssignerFunctionLocation.Channels, "StoreMixSwitch", false, false);
 
       // Save As and Store As each combine two network functions: opening the full setup page
       // (Showfiles or MixPass) at Centre and the matching save-as function at the setup menu
       // location.
-      new AndSwitchFunction("ShowfileSaveAs", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new[] { "SvAs", "Showfile Save As" }, new[] { new NetworkFunctionId("ScreenPageFullSetupItem.Showfiles", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, AssignerFunctionLocation.Centre), new NetworkFunctionId("ShowfileSaveAs", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, setupMenuFuncLocation), }, false, false, LedColourType.Off, false);
-      new AndSwitchFunction("MixPassStoreAs", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new[] { "StAs", "Mix Pass Store As" }, new[] { new NetworkFunctionId("ScreenPageFullSetupItem.MixPass", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, AssignerFunctionLocation.Centre), new NetworkFunctionId("MixPassStoreAs", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, setupMenuFuncLocation) }, false, false, LedColourType.Off, false);
+      new AndSwitchFunction("ShowfileSaveAs", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new[] { "SvAs", "Showfile Save As" }, new[] { new NetworkFunctionId("ScreenPageFullSetupItem.Showfiles", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, AssignerFunctionLocation.Centre), new NetworkFunctionId("ShowfileSaveAs", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, setupMenuFuncLocation), }, false, false, LedColourType.Off, false);
+      new AndSwitchFunction("MixPassStoreAs", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new[] { "StAs", "Mix Pass Store As" }, new[] { new NetworkFunctionId("ScreenPageFullSetupItem.MixPass", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, AssignerFunctionLocation.Centre), new NetworkFunctionId("MixPassStoreAs", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, setupMenuFuncLocation) }, false, false, LedColourType.Off, false);
       #endregion
     }
   }

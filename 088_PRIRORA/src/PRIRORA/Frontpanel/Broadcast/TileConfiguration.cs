@@ -27,14 +27,14 @@ namespace PRIRORA.Frontpanel.Broadcast
 		private static void Initialize(object sender, EventArgs e)
 		{
             var cmdLevel = new CmdLevel("SETtings", "General Tile Configuration Settings");
-			Assigner.TheAssigner.AssignByName(
+			AssignerLib.Assigner.TheAssigner.AssignByName(
 				"TileTestModeMonitor", AssignerRegularity.Any, 0, 0, AssignerControlLocation.Any, "TileTestMode",
 				AssignerRegularity.Any, 0, 0, AssignerFunctionLocation.Any);
 			new BacklightColourFunction(
 				"BacklightColour", AssignerRegularity.Any, 0, 0,
 				new EnumValueEventArgs<BacklightColour>(BacklightColour.Any),
 				cmdLevel, null);
-			Assigner.TheAssigner.AssignByName(
+			AssignerLib.Assigner.TheAssigner.AssignByName(
 				"BacklightColourCtrl",
 				AssignerRegularity.Any, 0, 0, AssignerControlLocation.Any, "BacklightColour",
 				AssignerRegularity.Any, 0, 0, AssignerFunctionLocation.Tile);
@@ -45,7 +45,7 @@ namespace PRIRORA.Frontpanel.Broadcast
 			AssignSurfaceBrightness(null, EventArgs.Empty);
 
 			Singleton<Interp>.Instance.FindOrAddLevel("TIleconfig").AddCmd(cmdLevel);
-			Assigner.TheAssigner.AssignByName(
+			AssignerLib.Assigner.TheAssigner.AssignByName(
 				"SmallScreenBrightnessCtrl",
 				AssignerRegularity.Any, 0, 0, AssignerControlLocation.Any, "TileScreenBrightnessFunction",
 				AssignerRegularity.Any, 0, 0, AssignerFunctionLocation.Any);
@@ -80,7 +80,7 @@ namespace PRIRORA.Frontpanel.Broadcast
 					assignerFunctionLocation = AssignerFunctionLocation.Surface;
 					break;
 			}
-			Assigner.TheAssigner.AssignByName(
+			AssignerLib.Assigner.TheAssigner.AssignByName(
 				"SurfaceBrightnessCtrl",
 				AssignerRegularity.Any, 0, 0, AssignerControlLocation.Any, "SurfaceBrightness",
 				regularity, connectionIndex, 0, assignerFunctionLocation);
@@ -106,7 +106,7 @@ namespace PRIRORA.Frontpanel.Broadcast
 
 		private TileAssignment CreateTileAssignmentExcludingTcr(TileValueEventArgs tileData)
 		{
-			return new DomainAttributePluginEventArgs(tileData.TileId, BroadcastModels.Except(TcrModels));
+			return new ControlTileAssignment(tileData.TileId, BroadcastModels.Except(TcrModels));
 		}
 
 		private TileAssignment CreateMasterTileAssignment(TileValueEventArgs tileData)

@@ -23,28 +23,28 @@ namespace PRIRORA.Frontpanel.Broadcast
     {
 
       //// ScreenFollowSelect function - on this console we use a Legends function which is really a combined ScreenFollow and SelectAssignment /////
-      new ScreenFollowSelectStateFunction("ScreenFollowSelectMode", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex);
+      new ScreenFollowSelectStateFunction("ScreenFollowSelectMode", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex);
 
       // Channel tile LCDs start by showing the path title.
-      new ChanTileBitmapDisplayShowFunction("ChanTileLcdShowType", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new EnumValueEventArgs<PathLabelLcd>(PathLabelLcd.Title));
+      new ChanTileBitmapDisplayShowFunction("ChanTileLcdShowType", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new EnumValueEventArgs<PathLabelLcd>(PathLabelLcd.Title));
 
-      new KeypadLockFunction("KeypadLockMode", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex);
+      new KeypadLockFunction("KeypadLockMode", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex);
 
       // TileCalibrationState
-      new TileConfigurationStateGenericFunction("TileCalibrationState", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex);
+      new TileConfigurationStateGenericFunction("TileCalibrationState", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex);
 
       // Disable PFL
-      new DisableTilePflFunction("DisableTilePflSwitch", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex).GenericAssignerFunction.SetBaseColour(LedColourType.Grn);
+      new DisableTilePflFunction("DisableTilePflSwitch", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex).GenericAssignerFunction.SetBaseColour(LedColourType.Green);
 
       // Fader Feel
-      new FaderFeelEnumGenericFunction("FaderFeelGenericFunction", AssignerRegularity.AllChannels, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex, new EnumValueEventArgs<FaderFeelMode>(FaderFeelMode.Medium));
+      new FaderFeelEnumGenericFunction("FaderFeelGenericFunction", AssignerRegularity.AllChannels, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex, new EnumValueEventArgs<FaderFeelMode>(FaderFeelMode.Medium));
 
       // Path/channel lock function
       foreach (var currentRegular in AssignerRegularityHelper.AllRegulars(AssignerRegularity.GroupClearSwitch))
       {
         // One path lock function per regular of the group clear switch regularity, all sharing one
         // name and told apart by regular.
-        new PathLockedRegularityRegularFunction("PathLockFunctions.PathLockedFunc", AssignerRegularity.GroupClearSwitch, currentRegular, AssignerRegularity.MinimumIndex);
+        new PathLockedRegularityRegularFunction("PathLockFunctions.PathLockedFunc", AssignerRegularity.GroupClearSwitch, currentRegular, AssignerRegularityHelper.MinimumIndex);
       }
 
       // Hibernation
@@ -62,7 +62,7 @@ namespace PRIRORA.Frontpanel.Broadcast
       }
 
       // The path name is shown by default, because ShowPathNameFunction starts at true.
-      new ShowPathNameFunction("QuickControlOptions.ShowPathName", AssignerRegularity.All, AssignerRegularity.MinimumRegular, AssignerRegularity.MinimumIndex);
+      new ShowPathNameFunction("QuickControlOptions.ShowPathName", AssignerRegularity.All, AssignerRegularityHelper.MinimumRegular, AssignerRegularityHelper.MinimumIndex);
     }
   }
 }

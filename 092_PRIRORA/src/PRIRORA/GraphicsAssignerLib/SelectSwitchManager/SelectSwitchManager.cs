@@ -37,6 +37,13 @@ namespace PRIRORA.GraphicsAssignerLib.SelectSwitchManager
             // take while strips are being linked (PathLink: a press toggles the path's link switch, as in MultiSelect).
             Normal = SingleSelect,
             PathLink,
+            // The front panel's modes (088): fader setup takes the select switches at once (Immediate), mute grouping
+            // setup toggles them (Toggle_Mode), the tile select latch and the path link's temporary hold. Numbered
+            // clear of the values above; each takes the base's multi-select handling.
+            Immediate = 100,
+            SelectLatch = 101,
+            Temporary = 102,
+            Toggle_Mode = 103,
         }
 
         private readonly List<ISelectSwitchGroup> switchGroups;

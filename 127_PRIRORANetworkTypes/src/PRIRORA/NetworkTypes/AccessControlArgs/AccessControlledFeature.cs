@@ -27,5 +27,10 @@ namespace PRIRORA.NetworkTypes.AccessControlArgs
         OptionsDanteDomainManagerConfig,
         SystemModelId,
         SystemSampleRate,
+        // The setup pages the setup menu's item disabler (078) enables by access rights: output configuration,
+        // assignment swap and session file loading.
+        OutputConfigure,
+        AssignmentSwap,
+        ExportLoadSetup,
     }
 }

@@ -30,5 +30,26 @@ namespace PRIRORA.RalneRen.Platform
 		/// </summary>
 		ApplicationLoggingMask		   = 0x0800,
 		DatabaseLoggingMask			   = 0x1000,
+		/// <summary>
+		/// Named by the automation menu (021); RalneRenInit.Init starts nothing for them.
+		/// </summary>
+		SrcIncHeaders				   = 0x2000,
+		CrashReportAdd				   = 0x4000,
+		AssertStackTrace			   = 0x8000,
+		OutputWindow				   = 0x10000,
+		OutputConsole				   = 0x20000,
+		/// <summary>
+		/// Named by the setup menu (078); RalneRenInit.Init starts nothing for them.
+		/// </summary>
+		Console						   = 0x40000,
+		TaskSystem					   = 0x80000,
+		Telnet						   = 0x100000,
+		WaitForDebugger				   = 0x200000,
+		/// <summary>
+		/// Named by the effects menu (024); RalneRenInit.Init starts nothing for them.
+		/// </summary>
+		Wpf							   = 0x400000,
+		Windows						   = 0x800000,
+		Logging						   = 0x1000000,
 	}
 }

@@ -37,7 +37,7 @@ namespace PRIRORA.Frontpanel.Broadcast.Utils
             {
                 // Off always deassigns from both managers, even if the switch was never assigned,
                 // and clears the flag.
-                if (enumValueEventArgs.EnumValue == PathLinkMode.Off)
+                if (enumValueEventArgs.EnumValue == PathLinkMode.Disabled)
                 {
                     s_log.TraceEvent(TraceEventType.Information, 0, "OnPathLinkModeValueChanged: DeAssign Path Link");
                     GuiStripSelectSwitchManager.Instance.DeAssign("PathLink", 0);
