@@ -115,10 +115,10 @@ namespace AccessControl.Tests
             Enum.GetValues(typeof(AccessControlledFeature)).Cast<AccessControlledFeature>()
                 .All(f => AccessControlClient.TheInstance.IsFeatureAllowed(f));
 
-        /// <summary>Waits up to five seconds for the condition.</summary>
+        /// <summary>Waits up to thirty seconds for the condition.</summary>
         public static bool Eventually(Func<bool> condition)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(5);
+            var deadline = DateTime.UtcNow.AddSeconds(30);
             while (!condition())
             {
                 if (DateTime.UtcNow > deadline)

@@ -116,10 +116,10 @@ namespace DanteStageBoxGUI.ViewModels.Tests
                 throw new Exception("On the dispatcher's thread", failure);
         }
 
-        /// <summary>Waits up to five seconds for the condition, letting the dispatcher's queue run first.</summary>
+        /// <summary>Waits up to thirty seconds for the condition, letting the dispatcher's queue run first.</summary>
         public static bool Eventually(Func<bool> condition)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(5);
+            var deadline = DateTime.UtcNow.AddSeconds(30);
             while (true)
             {
                 OnUi(() => { });

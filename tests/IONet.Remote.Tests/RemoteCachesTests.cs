@@ -45,7 +45,7 @@ namespace IONet.Remote.Tests
             // RemotingFramework's tests join them), found through the network database on 127.0.0.1.
             var server = new QueryServer();
             new SingletonManagedService<INetQueryService>(server, new Binding[] { new NetTcpBinding(SecurityMode.None) }).OpenService();
-            var serverSettings = new NetworkDatabaseSettings { InterfaceAddress = IPAddress.Loopback, ReplyWait = TimeSpan.FromSeconds(1) };
+            var serverSettings = new NetworkDatabaseSettings { InterfaceAddress = IPAddress.Loopback, Port = 47778, ReplyWait = TimeSpan.FromSeconds(1) };
             using (var serverDatabase = new NetworkDatabase(serverSettings, NetworkGroupManager.Instance))
             {
                 serverDatabase.StartDiscovering(NetworkComponentType.AudioServer);

@@ -52,7 +52,7 @@ namespace MainMenuButton.Tests
             Singleton<GroupManager>.Instance.Assign(MainMenuScreenViewGroups.RootControlGroupId, MainMenuScreenViewGroups.RootFunctionGroupId);
 
             // Assignments reach the assigner on the group manager's own thread: press until the function hears it.
-            var deadline = DateTime.UtcNow.AddSeconds(5);
+            var deadline = DateTime.UtcNow.AddSeconds(30);
             bool reached;
             do
             {

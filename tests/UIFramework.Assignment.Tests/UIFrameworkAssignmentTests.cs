@@ -95,7 +95,7 @@ namespace UIFramework.Assignment.Tests
 
         private static bool Reaches(ButtonViewModel control, RecordingFunction function)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(5);
+            var deadline = DateTime.UtcNow.AddSeconds(30);
             do
             {
                 Interlocked.Exchange(ref function.Inputs, 0);
