@@ -1,5 +1,7 @@
 using System.Linq;
 using PRIRORA.AssignerGroups;
+using PRIRORA.AssignerLib;
+using PRIRORA.GraphicsAssignerLib.Functions;
 using PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders;
 using PRIRORA.GraphicsAssignerLib.SoftKeys;
 using PRIRORA.NetworkTypes;
@@ -47,6 +49,42 @@ namespace BroadcastMainScreen.AssignerConfig.Tests
 
             FunctionGroup functions = Groups.FindFunctionGroup(new FunctionGroupId("UserAUserKeySelectionFunctions", AssignerRegularity.AFL, 0, 0));
             Assert.Equal(Enumerable.Range(1, keys).Select(i => "UserSwitch" + i), functions.GetSwapPoints().Keys.OrderBy(k => int.Parse(k.Substring(10))));
+        }
+
+        /// <summary>
+        /// The layer manager's groups, built as the front panel's startup builds them: each layerable path's group holds
+        /// its number display, which shows the path's regular where the path numbering maps none (Layer here).
+        /// </summary>
+        [Fact]
+        public void LayerManagerGroups_BuildGroups_ShowsEachPathsNumber()
+        {
+            new LayerManagerGroups().BuildGroups();
+
+            FunctionId display = CommonTempestFunctionStore.GetRegularFormatDisplayFunction(AssignerRegularity.Layer, 2);
+            FunctionGroup path = Groups.FindFunctionGroup(new FunctionGroupId(LayerManagerGroups.PathsFunctionGroupName, AssignerRegularity.Layer, 2, 0));
+            Assert.Contains(path.GetFunctionIds(), id => id.Name == display.Name && id.Regularity == AssignerRegularity.Layer && id.Regular == 2);
+            string shown = null;
+            var control = new AutoEventAssignerControl("LayerManagerTestDisplay", AssignerRegularity.Layer, 2, 0);
+            control.DisplayChanged += (s, e) => shown = (e as TextValueEventArgs)?.TxtValue;
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(control, display);
+            Assert.Equal("002", shown);
+        }
+
+        /// <summary>
+        /// The tiles' groups, built as the front panel's startup builds them: each layerable path gets its master and
+        /// focus fader function groups, each with the path's gain value display (one per path, not a master's).
+        /// </summary>
+        [Fact]
+        public void TileGroups_BuildGroups_MakesEachPathsFaderFunctions()
+        {
+            new TileGroups().BuildGroups();
+
+            FunctionId gainDisplay = CommonTempestFunctionStore.GetRegularFormatDisplayFunction(AssignerRegularity.Layer, 3, "{0:00}", true);
+            foreach (string prefix in new[] { "Master", "Focus" })
+            {
+                FunctionGroup fader = Groups.FindFunctionGroup(new FunctionGroupId(prefix + "FaderFunctions", AssignerRegularity.Layer, 3, 0));
+                Assert.Contains(fader.GetFunctionIds(), id => id.Name == gainDisplay.Name && id.Regular == 3);
+            }
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace BroadcastSetupMenu.Tests
             });
         }
 
-        [Fact(Skip = "026's LayerManagerGroups.BuildPathFunctionGroups asks 092's RegularFormatDisplayFunction for a path regularity that 160's PathNumMapViewer holds no map control for (GetMapViewerControl returns null): NullReferenceException")]
+        [Fact]
         public void TheGroupsHoldTheSetupControlsAndFunctionsThatTheRootAssigns()
         {
             TestMenu.Start();

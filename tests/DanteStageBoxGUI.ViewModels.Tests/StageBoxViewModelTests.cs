@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using DraneNo.IODevice.ViewModels.Tests;
 using PRIRORA.DanteStageBoxGUI.ViewModels;
 using PRIRORA.NetworkTypes;
 using Xunit;
-using static DanteStageBoxGUI.ViewModels.Tests.Menu;
+using static DanteStageBoxGUI.ViewModels.Tests.Devices;
+using static DraneNo.IODevice.ViewModels.Tests.TestMenu;
 
 namespace DanteStageBoxGUI.ViewModels.Tests
 {
@@ -33,7 +35,7 @@ namespace DanteStageBoxGUI.ViewModels.Tests
             var input = (InputChannelVm)box.Channels.Inputs[2];
             Assert.True(Eventually(() => name.Joined && mute.Joined));
 
-            // What a function shows a control on joining is lost under Mono (Menu): the name is shown once joined.
+            // What a function shows a control on joining is lost under Mono (TestMenu): the name is shown once joined.
             OnUi(() =>
             {
                 name.SetOutputValidity(OutputValidity.Valid);
@@ -45,7 +47,7 @@ namespace DanteStageBoxGUI.ViewModels.Tests
             Assert.True(input.Mute.BoolLedState);
 
             input.Mute.SendPress();
-            Assert.True(Eventually(() => { lock (mute.Inputs) return mute.Inputs.OfType<SwitchValueEventArgs>().Any(); }));
+            Assert.True(Eventually(() => mute.Received.OfType<SwitchValueEventArgs>().Any()));
         }
 
         // An input's current gain follows the mode the box reports for it: none before it reports one, then the line

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Threading;
 using PRIRORA.AssignerLib;
@@ -15,19 +16,28 @@ namespace DraneNo.IODevice.ViewModels.Tests
         public static readonly TestAssigner Instance = new TestAssigner();
     }
 
-    /// <summary>Stands in for a function of the audio server's Dante devices host: a value it shows on its controls.</summary>
+    /// <summary>
+    /// Stands in for a function of the audio server's Dante devices host: a value it shows on its controls, and what
+    /// its controls send it, kept.
+    /// </summary>
     internal sealed class ServerFunction : AssignerFunction
     {
+        private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
         private int joined;
+
+        public ServerFunction(string name, int regular, int index = 0, OutputValidity outputValid = OutputValidity.Valid)
+            : this(new FunctionId(name, AssignerRegularity.DanteDevices, regular, index), outputValid) { }
 
         public ServerFunction(FunctionId id, OutputValidity outputValid = OutputValidity.Valid) : base(id, DisplayAs.TextBox, outputValid: outputValid) { }
 
         /// <summary>Whether a control has been assigned to it.</summary>
         public bool Joined => Volatile.Read(ref joined) > 0;
 
+        public ValueEventArgs[] Received { get { lock (received) return received.ToArray(); } }
+
         protected override void ControlAdded() => Interlocked.Increment(ref joined);
 
-        protected override void Input(ValueEventArgs e) { }
+        protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
     }
 
     /// <summary>A menu with no control surface: no surface id.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using DraneNo.IODevice.ViewModels.Tests;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 using PRIRORA.IONet.GenericControl;
 using PRIRORA.NetworkTypes;

@@ -50,8 +50,9 @@ namespace PRIRORA.GraphicsAssignerLib
             }
 
             // Any map change triggers FormatLine; the lastDisplayNumber check filters out
-            // redundant redraws.
-            PathNumMapViewer.TheViewer.GetMapViewerControl(viewedRegularity).ValueChanged += OnMapViewerValueChanged;
+            // redundant redraws. A regularity the viewer maps none for keeps its identity numbering.
+            PathNumMapViewerControl mapViewerControl = PathNumMapViewer.TheViewer.GetMapViewerControl(viewedRegularity);
+            if (mapViewerControl != null) mapViewerControl.ValueChanged += OnMapViewerValueChanged;
         }
         private void OnMasterRegularDisplayChanged(object sender, ValueEventArgs e)
         {

@@ -131,10 +131,10 @@ namespace PRIRORA.NetworkTypes
             return masters.ContainsKey(regularity);
         }
 
-        /// <summary>The master of a slave regularity; any other regularity is its own master.</summary>
+        /// <summary>The master of a slave regularity; Empty for any other (092's RegularFormatDisplayFunction reads Empty as no master).</summary>
         public static AssignerRegularity GetMasterRegularity(this AssignerRegularity regularity)
         {
-            return masters.TryGetValue(regularity, out var master) ? master : regularity;
+            return masters.TryGetValue(regularity, out var master) ? master : AssignerRegularity.Empty;
         }
 
         public static bool AnyValidRegulars(AssignerRegularity regularity)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using PRIRORA.AudioEngineLib;
-using PRIRORA.AudioEngineLib.Misc;
 using PRIRORA.AudioServer.CentreSectionLib;
 using PRIRORA.AudioServer.SystemCapabilities;
 using PRIRORA.NetworkTypes;
@@ -31,7 +30,7 @@ namespace PRIRORA.AudioServer.Initialisation
                                 string defaultMainDspPrimaryIpAddr, string defaultMainDspSecondaryIpAddr,
                                 string defaultBackupDspPrimaryIpAddr, string defaultBackupDspSecondaryIpAddr)
         {
-            AudioEngine.Init(connectToDsp, modelForInit, new SystemSampleRateProvider(systemSampleRate), monitorFile, hwVarToAppFile,
+            AudioEngine.Init(connectToDsp, modelForInit, systemSampleRate, monitorFile, hwVarToAppFile,
                              defaultMainDspPrimaryIpAddr, defaultMainDspSecondaryIpAddr, defaultBackupDspPrimaryIpAddr, defaultBackupDspSecondaryIpAddr);
             AudioEngine engine = AudioEngine.Instance;
 
@@ -62,25 +61,6 @@ namespace PRIRORA.AudioServer.Initialisation
                  command.CmdType == CommandType.ClearAllClientsConfiguration))
             {
                 AudioEngine.Instance.InsertLevelInterpolatorBarrier();
-            }
-        }
-
-        /// <summary>The system sample rate as the audio engine reads it; the rate is fixed while the server runs.</summary>
-        private sealed class SystemSampleRateProvider : ISystemSampleRateProvider
-        {
-            private readonly SystemSampleRate m_systemSampleRate;
-
-            public SystemSampleRateProvider(SystemSampleRate systemSampleRate)
-            {
-                m_systemSampleRate = systemSampleRate;
-            }
-
-            public SampleRate CurrentSampleRate => m_systemSampleRate.CurrentSampleRate;
-
-            public event EventHandler CurrentSampleRateChanged
-            {
-                add { }
-                remove { }
             }
         }
     }
