@@ -46,7 +46,7 @@ namespace BroadcastChannelView
 		/// Both input monitors report against this source; it is static, so every window of this
 		/// class uses the same one.
 		/// </summary>
-		private static HibernationSource s_inputSource = HibernationSource.MainWindow;
+		private static HibernationSource s_inputSource = HibernationSource.UI;
 		#region Hibernation and Tile Screen Saver
 		/// <summary>
 		/// Construct the window and its components
@@ -93,17 +93,17 @@ namespace BroadcastChannelView
 			switch (config)
 			{
 				case "1":
-					ScreenID = ScreenID.ChannelView;
+					ScreenID = ScreenID.Main;
 					break;
 				case "2":
-					ScreenID = ScreenID.ChannelSmallView;
+					ScreenID = ScreenID.Small;
 					break;
 				default:
-					ScreenID = ScreenID.ChannelView;
+					ScreenID = ScreenID.Main;
 					break;
 			}
 			#region Window focus
-			if (ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole)
+			if (PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole)
 			{
 				WindowState = WindowState.Normal;
 				// Setting Topmost on and then straight off raises the window to the front without
@@ -221,8 +221,8 @@ namespace BroadcastChannelView
 			// QuickControlLabels property, so it must follow the line that sets
 			// quickControlLabels.
 			AddChildren(
-				new RedundancyIconsViewModel(RedundancyRank.MasterRank).Show(out var masterRedundancyIcons),
-				new RedundancyIconsViewModel(RedundancyRank.SlaveRank).Show(out var slaveRedundancyIcons),
+				new RedundancyIconsViewModel(RedundancyRank.Main).Show(out var masterRedundancyIcons),
+				new RedundancyIconsViewModel(RedundancyRank.Backup).Show(out var slaveRedundancyIcons),
 				( statusStrip = new StatusStripViewModel() {
 					RedundancyIconsT1 = masterRedundancyIcons,
 					RedundancyIconsT2 = slaveRedundancyIcons
@@ -280,9 +280,9 @@ namespace BroadcastChannelView
 		{
 	        base.Load();
 
-			using ( var scopedAssigner = new AssignerScope() { Regularity = AssignerRegularity.Controls } )
+			using ( var scopedAssigner = new AssignerScope() { Regularity = AssignerRegularity.Continuous } )
 			{
-				// Children load inside one Controls-scoped assigner, and the follow detail button
+				// Children load inside one Continuous-scoped assigner, and the follow detail button
 				// is built before the scope is disposed, so both share that scope.
 				LoadAllScopedChildren(scopedAssigner);
 
@@ -297,52 +297,52 @@ namespace BroadcastChannelView
 			// Each call pairs one control group with one function group; the root groups go first,
 			// then the status bar, meters, ordinal, popout automation and user button groups.
 			Singleton<GroupManager>.Instance.Assign(
-				id_controlGroup: ApplicationViewControllerGroups.RootControlGroupId,
-				id_functionGroup: ApplicationViewControllerGroups.RootFunctionGroupId);
+				controlGroupId: ApplicationViewControllerGroups.RootControlGroupId,
+				functionGroupId: ApplicationViewControllerGroups.RootFunctionGroupId);
 			Singleton<GroupManager>.Instance.Assign(
-				id_controlGroup: ChannelViewStaticGroups.RootControlGroupId,
-				id_functionGroup: ChannelViewStaticGroups.RootFunctionGroupId);
-			// The status bar pairs a Controls-scoped control group with a Discrete-scoped function
-			// group, unlike the other fixed pairs, which are Controls on both sides.
+				controlGroupId: ChannelViewStaticGroups.RootControlGroupId,
+				functionGroupId: ChannelViewStaticGroups.RootFunctionGroupId);
+			// The status bar pairs a Continuous-scoped control group with a Monitoring-scoped function
+			// group, unlike the other fixed pairs, which have one regularity on both sides.
 			Singleton<GroupManager>.Instance.Assign(
-				id_controlGroup: new ControlGroupId(
+				controlGroupId: new ControlGroupId(
 					name: "StatusBarControls",
-					scope: AssignerRegularity.Controls,
-					ordinal: 0,
-					subordinal: 0),
-				id_functionGroup: new FunctionGroupId(
+					regularity: AssignerRegularity.Continuous,
+					regular: 0,
+					index: 0),
+				functionGroupId: new FunctionGroupId(
 					name: "StatusBarFunctions",
-					scope: AssignerRegularity.Discrete,
-					ordinal: 0,
-					subordinal: 0));
+					regularity: AssignerRegularity.Monitoring,
+					regular: 0,
+					index: 0));
 			Singleton<GroupManager>.Instance.Assign(
-				id_controlGroup: new ControlGroupId(
+				controlGroupId: new ControlGroupId(
 					name: "SummaryMeterDisplayControls",
-					scope: AssignerRegularity.Controls,
-					ordinal: 0,
-					subordinal: 0),
-				id_functionGroup: new FunctionGroupId(
+					regularity: AssignerRegularity.MasterFaderPath,
+					regular: 0,
+					index: 0),
+				functionGroupId: new FunctionGroupId(
 					name: "SummaryMeterDisplayFunctions",
-					scope: AssignerRegularity.Controls,
-					ordinal: 0,
-					subordinal: 0));
+					regularity: AssignerRegularity.MasterFaderPath,
+					regular: 0,
+					index: 0));
 
 			AssignOrdinalGroups();
 			Singleton<GroupManager>.Instance.Assign(	// Popout Automation
-				id_controlGroup: DynamicAutomationGroups.PopoutControlGroupId,
-				id_functionGroup: DynamicAutomationGroups.PopoutFunctionGroupId);
+				controlGroupId: DynamicAutomationGroups.PopoutControlGroupId,
+				functionGroupId: DynamicAutomationGroups.PopoutFunctionGroupId);
 
 			Singleton<GroupManager>.Instance.Assign(
-				id_controlGroup: new ControlGroupId(
+				controlGroupId: new ControlGroupId(
 					name: "ChannelViewUserButtonsControls",
-					scope: AssignerRegularity.Controls,
-					ordinal: 0,
-					subordinal: 0),
-				id_functionGroup: new FunctionGroupId(
+					regularity: AssignerRegularity.Continuous,
+					regular: 0,
+					index: 0),
+				functionGroupId: new FunctionGroupId(
 					name: "ChannelViewUserButtonsFunctions",
-					scope: AssignerRegularity.Controls,
-					ordinal: 0,
-					subordinal: 0));
+					regularity: AssignerRegularity.Continuous,
+					regular: 0,
+					index: 0));
 		}
 
 		private void AssignOrdinalGroups()
@@ -352,43 +352,43 @@ namespace BroadcastChannelView
 			for (int monitorModeOrdinal = 1; monitorModeOrdinal <= MAX_NUMBER_OF_MONITOR_MODES; ++monitorModeOrdinal)
 			{
 				Singleton<GroupManager>.Instance.Assign(
-					id_controlGroup: new ControlGroupId(
+					controlGroupId: new ControlGroupId(
 						name: "StudioMonitorControls",
-						scope: AssignerRegularity.StudioMonitorModes,
-						ordinal: monitorModeOrdinal,
-						subordinal: 0),
-					id_functionGroup: new FunctionGroupId(
+						regularity: AssignerRegularity.MonitorControllerEvent,
+						regular: monitorModeOrdinal,
+						index: 0),
+					functionGroupId: new FunctionGroupId(
 						name: "StudioMonitorFunctions",
-						scope: AssignerRegularity.StudioMonitorModes,
-						ordinal: monitorModeOrdinal,
-						subordinal: 0));
+						regularity: AssignerRegularity.MonitorControllerEvent,
+						regular: monitorModeOrdinal,
+						index: 0));
 			}
 
 			// One pair per DAW plugin instance, each keyed by the instance number as its ordinal.
-			foreach (int channelPluginInstance in AssignerRegularityHelper.AllRegulars(AssignerRegularity.DawPluginInstances))
+			foreach (int channelPluginInstance in AssignerRegularityHelper.AllRegulars(AssignerRegularity.USER_FUNCTION))
 			{
 				Singleton<GroupManager>.Instance.Assign(
-					id_controlGroup: new ControlGroupId(
+					controlGroupId: new ControlGroupId(
 						name: "DawPopoutControls",
-						scope: AssignerRegularity.DawPluginInstances,
-						ordinal: channelPluginInstance,
-						subordinal: 0),
-					id_functionGroup: new FunctionGroupId(
+						regularity: AssignerRegularity.USER_FUNCTION,
+						regular: channelPluginInstance,
+						index: 0),
+					functionGroupId: new FunctionGroupId(
 						name: "DawPopoutFunctions",
-						scope: AssignerRegularity.DawPluginInstances,
-						ordinal: channelPluginInstance,
-						subordinal: 0));
+						regularity: AssignerRegularity.USER_FUNCTION,
+						regular: channelPluginInstance,
+						index: 0));
 			}
 		}
 
 		private int GetStripsDisplayMode(ScreenViewMenuRootItem rootItem)
 		{
 			// Any other root item fails the assertion; if it goes on, it gets mode 1.
-			PriroraAssert.Assert(rootItem == ScreenViewMenuRootItem.ExtendedChannelView || rootItem == ScreenViewMenuRootItem.SmallExtendedChannelView);
+			PriroraAssert.Assert(rootItem == ScreenViewMenuRootItem.ChannelView || rootItem == ScreenViewMenuRootItem.ChannelView2);
 
-			// SmallExtendedChannelView gives mode 2 and everything else mode 1, the same 1 and 2
+			// ChannelView2 gives mode 2 and everything else mode 1, the same 1 and 2
 			// used as the window configurations.
-			return rootItem == ScreenViewMenuRootItem.SmallExtendedChannelView ? 2 : 1;
+			return rootItem == ScreenViewMenuRootItem.ChannelView2 ? 2 : 1;
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace BroadcastChannelView
             base.InitParameters.AddParameter<bool>("InitTelnetAndSeverity.ReadFromConsole", false);
             base.InitParameters.AddParameter<string>("InitTelnetAndSeverity.ExtraLogIdentifier", PRIRORA.SystemStartSequencerClientLib.SystemStartSequencerClientUtils.GetAppInstanceNumAsString());
 
-            base.InitParameters.AddParameter<PRIRORA.NetworkUtils.Platform.DetectionScope>("DetectNetworkAdapters.DetectionScope", PRIRORA.NetworkUtils.Platform.DetectionScope.VirtualAndPhysical);
+            base.InitParameters.AddParameter<PRIRORA.NetworkUtils.Platform.DetectionScope>("DetectNetworkAdapters.DetectionScope", PRIRORA.NetworkUtils.Platform.DetectionScope.All);
 
             base.InitParameters.AddParameter<PRIRORA.NetworkDatabaseLib.NetworkComponentType>("StartNetworkDatabaseDiscovery.NetworkComponentType", DeploymentAttribute.GetNetworkComponentType());
 
@@ -100,11 +100,11 @@ namespace BroadcastChannelView
         private void AddDispatcherBeginInitElements(PRIRORA.TalbeVik.InitSection section)
         {
             section.AddLast(CreateInitElement("Uncategorised Bitmap cache", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.Images.BitmapImageCache.AddImagesFromSubDirs(PRIRORA.GUIUtils.Images.BitmapImageCache.ImageCategory.Uncategorised, 0))));
-            section.AddLast(CreateInitElement("Eyeconix and Path name categories", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.CategoryNames.Instance.Init(PRIRORA.TempestUtils.SystemFilePaths.EyeconixDir))));
+            section.AddLast(CreateInitElement("Eyeconix and Path name categories", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.CategoryNames.Instance.Init(PRIRORA.TalbeVik.SystemFilePaths.EyeconixDir))));
             section.AddLast(CreateInitElement("Path name presets", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.PredefinedPathNames.Instance.Init())));
             section.AddLast(CreateInitElement("Eyeconix Bitmap cache", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.Images.EyeconixImages.Instance.LoadEyeconixImages())));
 
-            section.AddLast(CreateInitElement("FX Bitmap cache", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.Images.BitmapImageCache.AddImagesFromSubDirs(PRIRORA.GUIUtils.Images.BitmapImageCache.ImageCategory.FXImages, 3))));
+            section.AddLast(CreateInitElement("FX Bitmap cache", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.Images.BitmapImageCache.AddImagesFromSubDirs(PRIRORA.GUIUtils.Images.BitmapImageCache.ImageCategory.Fx, 3))));
             section.AddLast(CreateInitElement("Channel Strip Bitmap cache", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.Images.BitmapImageCache.AddImagesFromSubDirs(PRIRORA.GUIUtils.Images.BitmapImageCache.ImageCategory.ChannelStrip, 1))));
             section.AddLast(CreateInitElement("Modal dialog Bitmap cache", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.Images.BitmapImageCache.AddImagesFromSubDirs(PRIRORA.GUIUtils.Images.BitmapImageCache.ImageCategory.ModalDialog, 0))));
             section.AddLast(CreateInitElement("Manual Routing Bitmap cache", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.GUIUtils.Images.BitmapImageCache.AddImagesFromSubDirs(PRIRORA.GUIUtils.Images.BitmapImageCache.ImageCategory.ManualRouting, 0))));
@@ -336,13 +336,13 @@ namespace BroadcastChannelView
             switch (PRIRORA.SystemStartSequencerClientLib.SystemStartSequencerClientUtils.GetAppInstanceNumAsString())
             {
                 case "1":
-                    return PRIRORA.NetworkTypes.ScreenViewMenuRootItem.BCV;
+                    return PRIRORA.NetworkTypes.ScreenViewMenuRootItem.ChannelView;
 
                 case "2":
-                    return PRIRORA.NetworkTypes.ScreenViewMenuRootItem.BCV2;
+                    return PRIRORA.NetworkTypes.ScreenViewMenuRootItem.ChannelView2;
 
                 default:
-                    return PRIRORA.NetworkTypes.ScreenViewMenuRootItem.BCV;
+                    return PRIRORA.NetworkTypes.ScreenViewMenuRootItem.ChannelView;
             }
         }
 
@@ -351,13 +351,13 @@ namespace BroadcastChannelView
             switch (PRIRORA.SystemStartSequencerClientLib.SystemStartSequencerClientUtils.GetAppInstanceNumAsString())
             {
                 case "1":
-                    return PRIRORA.MeterDataReceiverLib.MeterDataChannel.BCV_MeteringAssigner;
+                    return PRIRORA.MeterDataReceiverLib.MeterDataChannel.ChannelView1;
 
                 case "2":
-                    return PRIRORA.MeterDataReceiverLib.MeterDataChannel.BCV2_MeteringAssigner;
+                    return PRIRORA.MeterDataReceiverLib.MeterDataChannel.ChannelView2;
 
                 default:
-                    return PRIRORA.MeterDataReceiverLib.MeterDataChannel.BCV_MeteringAssigner;
+                    return PRIRORA.MeterDataReceiverLib.MeterDataChannel.ChannelView1;
             }
         }
 

@@ -20,7 +20,7 @@ namespace BroadcastChannelView {
         /// </summary>
         public PageEventArgs(ComponentType componentType) :
       base(GetServerLocation(), componentType, Singleton<HostNetworkInfo>.Instance, AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(), AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(), 
-                (ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole) ? new AssignerLatencyManager(AssignerLatencyMode.CachedNotPowerAssigners) : null, checkServerList: true, isApplicationServer: false, needsVistaAccessConfigurationForClosedSockets: true,  clientCreationInfos: new ClientCreationInfo[] { new ClientCreationInfo() { ServerLocation = ServerLocation.NO_SERVER_LOCATION, ServerNetworkComponentType = PRIRORA.NetworkDatabaseLib.NetworkComponentType.SCREEN_ASSIGNER }, new ClientCreationInfo() { ServerLocation = ServerLocation.TWR2, ServerNetworkComponentType = PRIRORA.NetworkDatabaseLib.NetworkComponentType.GRAPHICS_ASSIGNER }, new ClientCreationInfo() { ServerLocation = ServerLocation.TUB2, ServerNetworkComponentType = PRIRORA.NetworkDatabaseLib.NetworkComponentType.BROADCAST_ASSIGNER } }) {
+                (PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole) ? new PRIRORA.AssignerLatencyManagerLib.AssignerLatencyManager(AssignerLatencyMode.CachedNotPowerAssigners) : null, singleThreadInput: true, createTcpEndpoint: false, singleThreadOutput: true,  clientCreationInfos: new ClientCreationInfo[] { new ClientCreationInfo() { ServerLocation = ServerLocation.NO_SERVER_LOCATION, ServerNetworkComponentType = PRIRORA.NetworkDatabaseLib.NetworkComponentType.SCREEN_ASSIGNER }, new ClientCreationInfo() { ServerLocation = ServerLocation.TWR2, ServerNetworkComponentType = PRIRORA.NetworkDatabaseLib.NetworkComponentType.GRAPHICS_ASSIGNER }, new ClientCreationInfo() { ServerLocation = ServerLocation.TUB2, ServerNetworkComponentType = PRIRORA.NetworkDatabaseLib.NetworkComponentType.BROADCAST_ASSIGNER } }) {
             this.dictionarySizeManager = new AssignerDictionarySizeManager(this);
         }
 
@@ -31,13 +31,13 @@ namespace BroadcastChannelView {
             AssignerControl.SetDefaultDefaultMessageDisplay(new StatusBarMessageDisplay());
             switch (instanceNumber) {
                 case "1":
-                    return ServerLocation.BRC1;
+                    return ServerLocation.ThisAppInstance1;
                 case "2":
-                    return ServerLocation.BRC2;
+                    return ServerLocation.ThisAppInstance2;
                 // Any instance number other than "2", including an empty or unexpected value,
                 // falls back to BRC1.
                 default:
-                    return ServerLocation.BRC1;
+                    return ServerLocation.ThisAppInstance1;
             }
         }
                 

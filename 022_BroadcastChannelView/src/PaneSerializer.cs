@@ -32,7 +32,7 @@ namespace BroadcastChannelView
 			new ChannelViewPopoutUserKeysGroup().BuildGroups();
 			// Selections are made last, after every group above has been built.
 			GroupSelectionFunction.MakeInitialSelections();
-			GenericFunction.GroupSelectionEnumGenericFunctionCollection.MakeInitialSelections();
+			PRIRORA.AssignerGroups.GenericFunction.GroupSelectionEnumGenericFunctionCollection.MakeInitialSelections();
 		}
 	}
 }

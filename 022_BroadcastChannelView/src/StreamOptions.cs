@@ -37,7 +37,7 @@ namespace BroadcastChannelView {
         [System.STAThreadAttribute()]
         [System.Diagnostics.DebuggerNonUserCode()]
         [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public static void ExtractDrive() {
+        public static void Main() {
             StreamOptions application = new StreamOptions();
             application.ConnectDevice();
             application.Run();

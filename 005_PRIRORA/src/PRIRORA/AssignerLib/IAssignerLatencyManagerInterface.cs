@@ -8,7 +8,11 @@ namespace PRIRORA.AssignerLib
     {
         Normal,
         SustainedLowWhenThingsChange,
-        AlwaysSustainedLow
+        AlwaysSustainedLow,
+        // The front panel's (025) assigner latency mode on a console. Numbered clear of the values above.
+        FullBlockModeEnabled = 3,
+        // The channel view's (022) assigner latency mode on a console. Numbered clear of the values above.
+        CachedNotPowerAssigners = 4
     }
 
     public interface IAssignerLatencyManager

@@ -205,7 +205,18 @@ namespace PRIRORA.GraphicsAssignerLib
         /// Create layers with all buses available for output (used by source router so that regular[] is always
         /// valid for the library's bus count).
         /// </summary>
-        CreateFormattedLayerForChannels = (1 << 10)
+        CreateFormattedLayerForChannels = (1 << 10),
+
+        /// <summary>
+        /// The front panel's (025) layer manager options: hide effects on the active control, use the history
+        /// provider, the extended USI, soft keys filtering, display the application and the app launch program channel.
+        /// </summary>
+        HideEffectsOnActiveControl = (1 << 11),
+        UseHistoryProvider = (1 << 12),
+        HasExtendedUSI = (1 << 13),
+        HasSoftKeysFiltering = (1 << 14),
+        DisplayApplication = (1 << 15),
+        HasAppLaunchProgramChannel = (1 << 16)
     }
     #endregion
 

@@ -116,5 +116,13 @@ namespace PRIRORA.NetworkTypes
         // The effects menu's (024) surface controls: its follow detail button and preset browser controls. Numbered clear
         // of the values above.
         RedundancyGraph = 2400,
+
+        // The front panel's (025) screens: the connectivity centre screen, the two monitor screens, the channel view
+        // popup and the overview's main screen. Numbered clear of the values above.
+        ConnectivityCentreScreen = 2500,
+        MonitorScreenOne = 2501,
+        MonitorScreenTwo = 2502,
+        ChannelViewPopup = 2503,
+        BroadcastOverviewMainScreen = 2504,
     }
 }

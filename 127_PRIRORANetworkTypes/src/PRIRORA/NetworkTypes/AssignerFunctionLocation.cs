@@ -299,5 +299,19 @@ namespace PRIRORA.NetworkTypes
         // and the combined follow detail function (QuickControl). Numbered clear of the values above.
         FunctionList = 2400,
         QuickControl = 2401,
+
+        // The front panel (025): the programs whose status bars it combines and whose functions it assigns (the audio
+        // server's system time, the setup menu's special functions), and the location of its strip select base
+        // functions and layer manager functions (Item3). Numbered clear of the values above.
+        Item3 = 2500,
+        AudioServer = 2501,
+        ChannelView1 = 2502,
+        ChannelView2 = 2503,
+        ControlSurface = 2504,
+        OverviewScreen = 2505,
+        AutomationMenu = 2506,
+        EffectsMenu = 2507,
+        SetupMenu = 2508,
+        MeterBridgeController = 2509,
     }
 }

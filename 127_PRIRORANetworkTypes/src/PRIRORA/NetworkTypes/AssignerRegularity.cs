@@ -1146,5 +1146,21 @@ namespace PRIRORA.NetworkTypes
         // values above.
         BroadcastMasterScreen = 2400,
         FrameworkVeryHigh = 2401,
+
+        // The front panel (025): the regularities of its initial group assignments (the base controls and functions, the
+        // bay's main section and plug, the screens' channel strips and unique main section, the boited meter LEDs), its
+        // meter bridge subscription LED (Programmatic) and the audio server's system time it follows. Numbered clear of
+        // the values above.
+        Base = 2500,
+        BayMainSection = 2501,
+        ScreenChannelStrip = 2502,
+        MeterBoitedLedsSeven = 2503,
+        BayMainPlug = 2504,
+        ScreenMainSectionUnique = 2505,
+        Programmatic = 2506,
+        SystemTime = 2507,
+
+        // The channel view (022): its status bar function. Numbered clear of the values above.
+        ImportantNoInterrupt = 2200,
     }
 }

@@ -48,5 +48,9 @@ namespace PRIRORA.NetworkTypes
         AutomationMenu = 2100,
         // The effects menu program (024): its assigner and its modal dialogue client. Numbered clear of the values above.
         EffectsMenu = 2400,
+        // The channel view program (022), its two instances: their assigners, status bars and modal dialogue clients.
+        // Numbered clear of the values above.
+        BCV = 2200,
+        BCV2 = 2201,
     }
 }

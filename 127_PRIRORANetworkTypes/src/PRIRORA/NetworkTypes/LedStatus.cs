@@ -68,5 +68,8 @@ namespace PRIRORA.NetworkTypes
         // The LED status of a fader's "Enabled" function that the channel view's fader remote control (033) reads as the
         // fader being selected. Numbered clear of the values above.
         Passive = 7300,
+        // The initial state of the front panel's (025) "MeterBridgeControllerIsSubscribed" LED, a single boolean LED that
+        // its meter bridge controller client's connection changes turn on and off. Numbered clear of the values above.
+        BooleanSingle = 7004,
     }
 }

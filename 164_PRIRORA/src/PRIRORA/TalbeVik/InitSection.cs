@@ -28,6 +28,16 @@ namespace PRIRORA.TalbeVik
             this.onSeparateThread = onSeparateThread;
         }
 
+        /// <summary>
+        /// Create an initialisation section that does not start by itself (startImmediately false, as the front panel
+        /// (025) makes its mid-end section): it runs where it is added to another section.
+        /// </summary>
+        public InitSection(string name, bool startImmediately, bool onSeparateThread = false)
+            : this(name, onSeparateThread)
+        {
+            PriroraAssert.Assert(!startImmediately, "An initialisation section runs where it is added to another section");
+        }
+
         #endregion
 
         #region Properties

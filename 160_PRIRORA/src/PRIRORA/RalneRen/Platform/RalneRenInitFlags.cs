@@ -51,5 +51,18 @@ namespace PRIRORA.RalneRen.Platform
 		Wpf							   = 0x400000,
 		Windows						   = 0x800000,
 		Logging						   = 0x1000000,
+		/// <summary>
+		/// Named by the front panel (025), which starts all but the assigner client's initialisation (it is an assigner
+		/// server).
+		/// </summary>
+		AssignerClientInitialisation   = 0x2000000,
+		/// <summary>
+		/// Named by the front panel (025) and the channel view (022): the flags that can run together in one process,
+		/// every flag above but DanteOwnershipNameViewer. Its viewer makes the same "ConsoleNameSetting" viewer control as
+		/// ConsoleNameViewer's, which the assigner refuses twice; neither viewer's TheSettingsViewer is read by the
+		/// front panel, the channel view or their libraries, and neither of them owns Dante devices, so the plain
+		/// console name viewer stays.
+		/// </summary>
+		All							   = 0x3FFFFFF & ~DanteOwnershipNameViewer,
 	}
 }

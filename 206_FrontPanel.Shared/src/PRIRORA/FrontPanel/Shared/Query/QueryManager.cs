@@ -9,7 +9,7 @@ namespace PRIRORA.FrontPanel.Shared.Query
     /// the tiles a query started, a result arrived or the query ended. Its "QueryManager.QueryState" function
     /// (Control) is lit while a query is active; the main screen's follow switches change over on it.
     /// </summary>
-    public class QueryManager : IHandlesQueryEvents
+    public class QueryManager : IHandlesQueryEvents, IUsesQueryFunctions
     {
         private readonly object queryLock = new object();
         private readonly ReadonlyLedAssignerFunction queryState = new ReadonlyLedAssignerFunction(new FunctionId("QueryManager.QueryState", AssignerRegularity.Control, 0, 0));
@@ -41,6 +41,7 @@ namespace PRIRORA.FrontPanel.Shared.Query
         {
             if (CurrentQuery != null)
             {
+                lastResult = queryResult;
                 OnQueryResultEvent?.Invoke(queryResult);
             }
         }
@@ -55,9 +56,43 @@ namespace PRIRORA.FrontPanel.Shared.Query
                     return;
                 }
                 currentQuery = null;
+                lastResult = null;
             }
             queryState.SendLedStatusToDisplays(LedStatus.Off);
             OnUnQueryEvent?.Invoke();
         }
-    }
+    
+        private QueryResult lastResult;
+
+        /// <summary>
+        /// The layer manager's (092) refresh of the query layer (as the layers change): the query in progress is told
+        /// again; nothing happens when nothing is queried.
+        /// </summary>
+        public void RefreshQueryLayer()
+        {
+            var query = CurrentQuery;
+            if (query != null)
+            {
+                OnQueryEvent?.Invoke(query);
+            }
+        }
+
+        /// <summary>
+        /// The select switch manager's (092) query route: the select switch function of the path routed into the
+        /// queried path at the given position of the last result; no function when there is none.
+        /// </summary>
+        public NetworkFunctionId GetMappedQueryRouteIn(AssignerRegularity regularity, int regular)
+        {
+            QueryResult result;
+            lock (queryLock)
+            {
+                result = lastResult;
+            }
+            if (result?.RoutedPathsIn != null && result.RoutedPathsIn.TryGetValue(regular, out var path))
+            {
+                return new NetworkFunctionId("StripFunctions.SelectSwitch", path.Regularity, path.Regular, 0, AssignerFunctionLocation.Local);
+            }
+            return new NetworkFunctionId(CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.Assigner);
+        }
+}
 }
