@@ -39,7 +39,7 @@ namespace BroadcastFrontPanel
         internal static void UncheckDockingPane()
         {
             PRIRORA.GraphicsAssignerLib.SelectSwitchManager.GuiStripSelectSwitchManager.Instance.SetBaseFuncs("StripControls", 0, true,
-                SelectSwitchManager.SelectSwitchMode.single, AssignerFunctionLocation.Item3);
+                SelectSwitchManager.SelectSwitchMode.SingleSelect, AssignerFunctionLocation.Item3);
 
             // The instance is created only for what its constructor does; no reference is kept.
             new ZeroFunction();
@@ -83,17 +83,17 @@ namespace BroadcastFrontPanel
             ExitEmulator(AssignerControlLocation.ConnectivityCentreScreen);
 
             // Layer Manager Functions
-            Assigner.TheAssigner.AssignByName("LayerManagerRestrictToSingleChannelViewCtrl", 
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName("LayerManagerRestrictToSingleChannelViewCtrl", 
                 AssignerRegularity.Base, 0, 0, AssignerControlLocation.BroadcastOverviewMainScreen,
                 "RestrictToOneChannelView", AssignerRegularity.Base, 0, 0, AssignerFunctionLocation.Item3);
 
             // This control and the control above drive the same RestrictToOneChannelView function.
-            Assigner.TheAssigner.AssignByName("RestrictChannelViewControl",
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName("RestrictChannelViewControl",
                 AssignerRegularity.Base, 0, 0, AssignerControlLocation.BroadcastOverviewMainScreen,
                 "RestrictToOneChannelView", AssignerRegularity.Base, 0, 0, AssignerFunctionLocation.Item3);
 
             // Links the overview anchor control to the channel view anchor function.
-            Assigner.TheAssigner.AssignByName("CallToScreenAnchorChannelViewCtrl",
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName("CallToScreenAnchorChannelViewCtrl",
                 AssignerRegularity.Base, 0, 0, AssignerControlLocation.BroadcastOverviewMainScreen,
                 "AnchorChannelViewFunction", AssignerRegularity.Base, 0, 0, AssignerFunctionLocation.Item3);
         }
@@ -272,7 +272,7 @@ namespace BroadcastFrontPanel
                 "FXSlotFunction", recordingKnobFirstRegularGrandmasterId);
 
             // This maps the rack slot routing control directly onto the selected slot function.
-            Assigner.TheAssigner.AssignByName("EffetcsRackSlotRouting.RackSlot",
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName("EffetcsRackSlotRouting.RackSlot",
                 AssignerRegularity.BayMainSection, 1, 0, captionSet,
                 (NetworkFunctionId)recordingKnobFirstRegularGrandmasterId, AssignerFunctionLocation.Local);
 

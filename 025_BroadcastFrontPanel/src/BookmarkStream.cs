@@ -48,7 +48,7 @@ namespace BroadcastFrontPanel
                 Singleton<HostNetworkInfo>.Instance,
                 AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
                 AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(),
-                (ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole) ? new AssignerLatencyManager(AssignerLatencyMode.FullBlockModeEnabled) : null,
+                (PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole) ? new PRIRORA.AssignerLatencyManagerLib.AssignerLatencyManager(AssignerLatencyMode.FullBlockModeEnabled) : null,
                 true,
                 true,
                 true,
@@ -141,7 +141,7 @@ namespace BroadcastFrontPanel
         /// Called on every connection change of the meter-bridge controller client; sends On when
         /// connected and Off otherwise.
         /// </summary>
-        private void ProcessOutline(object captionSet, AssignerClient.ConnectionChangedEventArgs urlInitialized)
+        private void ProcessOutline(object captionSet, PRIRORA.DraneNo.AssignerClient.ConnectionChangedEventArgs urlInitialized)
         {
             this.idCollection.SendToDisplays(urlInitialized.Connected ? LedValueEventArgs.On : LedValueEventArgs.Off);
         }
@@ -160,7 +160,7 @@ namespace BroadcastFrontPanel
 
             // Only the Dante adapter is listed for display in the network setup GUI.
             NetAdapterId[] adaptersToShowInGui =
-                { NetAdapterId.NetAdapterDante, };
+                { NetAdapterId.DantePrimary, };
             // The instances are not kept; their constructors do the setup work.
             new NetworkSetup(adaptersToShowInGui);
             new AdapterConfigurationChangeFunctions(null);
@@ -181,7 +181,7 @@ namespace BroadcastFrontPanel
         private static void SelectLine()
         {
             // Marks the KvmLockMode function name as deprecated in the shared assigner.
-            Assigner.TheAssigner.DeprecateFunctionName("KvmLockMode");
+            PRIRORA.AssignerLib.Assigner.TheAssigner.DeprecateFunctionName("KvmLockMode");
         }
 
         #region Interfaces

@@ -128,7 +128,7 @@ namespace BroadcastFrontPanel
             InitParameters.AddParameter("InitTelnetAndSeverity.ReadFromConsole", true);
 
             // -------------------------------------------------------------------------------------
-            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", DetectionScope.Windows);
+            InitParameters.AddParameter("DetectNetworkAdapters.DetectionScope", DetectionScope.All);
             InitParameters.AddParameter("DetectNetworkAdapters.SaveAdapterSelectionOnDisk", true);
             InitParameters.AddParameter("DisplaySystemInformation.Required", true);
             // -------------------------------------------------------------------------------------
@@ -173,10 +173,10 @@ namespace BroadcastFrontPanel
             initCompleted.AddLast(CreateInitElement("Project Client", CreateProjectClient));
             // Deserialise storage after project has been constructed
             initCompleted.AddLast(CreateInitElement("Generic Storage Project Items",
-                pars => new GenericStorageProjectItemDictionary(Singleton<Project>.Instance.Client, null)));
+                pars => new GenericStorageProjectItemDictionary(Singleton<PRIRORA.ProjectLib.Project>.Instance.Client, null)));
 
             initCompleted.AddLast(CreateInitElement("Call To Screen", parameters => new CallToScreenManager()));
-            initCompleted.AddLast(CreateInitElement("Modal Dialogue Client", parameters => DialogClient.CreateClient(ComponentType.BroadcastFrontPanel)));
+            initCompleted.AddLast(CreateInitElement("Modal Dialogue Client", parameters => DialogClient.CreateClient(ComponentType.FrontPanel)));
 
             initCompleted.AddLast(CreateInitElement("Assigner Connectivity", InitialiseAssignerConnectivity));
 
@@ -210,7 +210,10 @@ namespace BroadcastFrontPanel
                         LayerManagerFlags.HasExtendedUSI |
                         LayerManagerFlags.HasSoftKeysFiltering |
                         LayerManagerFlags.DisplayApplication |
-                        LayerManagerFlags.HasAppLaunchProgramChannel
+                        LayerManagerFlags.HasAppLaunchProgramChannel |
+                        // This version's LayerManager makes the "Overview" layer, which the master selected, master
+                        // fader and focus fader paths read, only under this flag.
+                        LayerManagerFlags.CreateOverviewLayer
                         ;
                     Singleton<LayerManager>.Instance.RegisterQueryManager(Singleton<QueryManager>.Instance);
                     Singleton<LayerManager>.Instance.SetupTileLayers();
@@ -404,12 +407,12 @@ namespace BroadcastFrontPanel
             initCompleted.AddLast(CreateInitElement("Project Client Ready For Load", parameters =>
                 {
                     // CLIENT READY FOR LOAD:
-                    Singleton<Project>.Instance.SetClientReadyForLoad();
+                    Singleton<PRIRORA.ProjectLib.Project>.Instance.SetClientReadyForLoad();
                 }));
             initCompleted.AddLast(CreateInitElement("Project Client Connectivity Command Handler", parameters =>
                 {
                     // Create the connectivity command handler for server commands:
-                    Singleton<Project>.Instance.CreateClientConnectivityHandler();
+                    Singleton<PRIRORA.ProjectLib.Project>.Instance.CreateClientConnectivityHandler();
                 }));
 
             initCompleted.AddLast(CreateInitProgressReporter(80));
@@ -443,7 +446,7 @@ namespace BroadcastFrontPanel
                                                                NetworkGroupManager.Instance.GetMachineRank() == MachineRank.BackUpPrimary ||
                                                                (NetworkGroupManager.Instance.GetMachineRank() == MachineRank.FourthPrimary &&
                                                                 // We need to enable this wait as without it causes a connection race to occur.
-                                                                (ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole)));
+                                                                (PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole)));
                 NetworkConnectionManager.Instance.StartConnectionService(canWaitForSubSystemsToFinishConnecting);
             }));
 
@@ -503,7 +506,7 @@ namespace BroadcastFrontPanel
 
         // -------------------------------------------------------------------------------------
 
-        protected override Assigner CreateAssigner(InitParameters parameters)
+        protected override PRIRORA.AssignerLib.Assigner CreateAssigner(InitParameters parameters)
         {
             return new BookmarkStream();
         }
@@ -515,8 +518,8 @@ namespace BroadcastFrontPanel
 
         private void CreateProjectClient(InitParameters parameters)
         {
-            Singleton<Project>.Instance.InitClient(new PluginSerializer());
-            ProjectClient = Singleton<Project>.Instance.Client;
+            Singleton<PRIRORA.ProjectLib.Project>.Instance.InitClient(new PluginSerializer());
+            ProjectClient = Singleton<PRIRORA.ProjectLib.Project>.Instance.Client;
         }
 
         private void InitialiseAssignerConnectivity(InitParameters parameters)
@@ -533,7 +536,7 @@ namespace BroadcastFrontPanel
 
         private void CreateApplicationViewController(InitParameters parameters)
         {
-            _applicationViewController = new ApplicationViewController();
+            _applicationViewController = new PRIRORA.ApplicationViewController.ApplicationViewController();
         }
 
         private void CreateScreenPowerManagerAndApplier(InitParameters parameters)
@@ -571,7 +574,7 @@ namespace BroadcastFrontPanel
             new ClientReassignmentStatusHandler(BroadcastAssigner.ClientForServerLocation(ServerLocation.AudioServer), Singleton<ModalDialog>.Instance.DialogManager);
         }
 
-        private ApplicationViewController _applicationViewController;
+        private PRIRORA.ApplicationViewController.ApplicationViewController _applicationViewController;
         private SurfaceHibernationManager _surfaceHibernationManager;
     }
 }

@@ -43,7 +43,7 @@ namespace BroadcastFrontPanel
         }
 
         public PluginSerializer()
-            : base(ComponentType.FrontPanel, ClientLocation.ProjectFromFrontPanel)
+            : base(ComponentType.FrontPanel, ClientLocation.OutsideServerApp)
         {
         }
 
@@ -53,7 +53,7 @@ namespace BroadcastFrontPanel
         public override void DoLateInitTasks(Client client)
         {
             // Always do callbacks
-            Singleton<Project>.Instance.Client.CommandModeChanged += ProjectCommandModeHandler.OnCommandModeChanged;
+            Singleton<PRIRORA.ProjectLib.Project>.Instance.Client.CommandModeChanged += ProjectCommandModeHandler.OnCommandModeChanged;
         }
     }
 }

@@ -1,33 +1,4 @@
 using System.Windows.Forms;
-using GuiAssigner.Shared.CaptionSet;
-using GuiAssigner.Shared.MetaData;
-using GuiAssigner.Shared.SurfaceEditing;
-using GuiAssigner.Shared.SurfaceEditor;
-using GuiAssigner.Shared.SurfaceEditorMainWindow;
-using GuiAssigner.Shared.SurfaceElements;
-using GuiAssigner.Shared.SurfaceElementSetup;
-using GuiAssigner.Shared.SurfaceElementSetup.HelperClasses;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementCoordinates;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementContainers;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementContainers.Components;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementContainers.OverlayControllers;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementContainers.SkinContainers;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementContainers.TextControllers;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementContainers.ToolTips;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementSurfaces;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementSurfaces.PanelImagefields;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementSurfaces.PanelInputfields;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementSurfaces.Pushbuttons;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementSurfaces.TextPanel;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementSurfaces.Trackbars;
-using GuiAssigner.Shared.SurfaceElementSetup.SurfaceElementPlacement.PlacementSurfaces.VuMeter;
-using GuiAssigner.Shared.SurfaceElementSetup.TextElements;
-using GuiAssigner.Shared.Utils;
-using GuiAssigner.Shared.Utils.Convert;
-using GuiUtil.Shared.Azimuth;
-using GuiUtil.Shared.MSGManager;
-using GuiUtil.Shared.Network.ConncectionDiscovery;
 
 namespace BroadcastFrontPanel
 {
@@ -46,6 +17,8 @@ namespace BroadcastFrontPanel
 		/// afterwards.
 		/// </summary>
 		private static readonly OutlineHelper captionSet = new OutlineHelper();
+
+		static void Main(string[] args) => DeleteImage(args);
 
 		/// <summary>
 		/// The parameter shadows the static field of the same name, so the field must be qualified

@@ -33,10 +33,10 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // The first helper tracks the rack slot for the insert; the second follows that slot's
             // DSP deallocated state.
-            slotHelperControl = new AutoEventAssignerControl(name + "_HelperCtrl", AssignerRegularity.UpDown, 0, 0);
+            slotHelperControl = new AutoEventAssignerControl(name + "_HelperCtrl", regularity, regular, index);
             slotHelperControl.DisplayChanged += OnSlotIdChanged;
 
-            rackHelperControl = new AutoEventAssignerControl(name + "_Rack_HelperCtrl", AssignerRegularity.UpDown, 0, 0);
+            rackHelperControl = new AutoEventAssignerControl(name + "_Rack_HelperCtrl", regularity, regular, index);
             rackHelperControl.DisplayChanged += OnDeallocatedChanged;
 
             var slotFunctionName = "InsertRackSlot" + insert;

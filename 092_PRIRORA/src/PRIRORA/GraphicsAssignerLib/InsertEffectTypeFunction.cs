@@ -36,10 +36,10 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // Two-stage lookup: the first helper tracks which rack slot the insert points at, the
             // second tracks that slot's content.
-            slotHelperControl = new AutoEventAssignerControl(name + "_HelperCtrl", AssignerRegularity.UpDown, 0, 0);
+            slotHelperControl = new AutoEventAssignerControl(name + "_HelperCtrl", regularity, regular, index);
             slotHelperControl.DisplayChanged += OnSlotIdChanged;
 
-            rackHelperControl = new AutoEventAssignerControl(name + "_Rack_HelperCtrl", AssignerRegularity.UpDown, 0, 0);
+            rackHelperControl = new AutoEventAssignerControl(name + "_Rack_HelperCtrl", regularity, regular, index);
             rackHelperControl.DisplayChanged += OnSlotContentChanged;
 
             var slotFunctionName = "InsertRackSlot" + insert;

@@ -1,0 +1,105 @@
+using System;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using PRIRORA.UtilsLib;
+using Xunit;
+
+namespace BroadcastFrontPanel.Tests
+{
+    /// <summary>The front panel program, started once for the class through its Main (ProcessLoader) and its telnet prompt.</summary>
+    public sealed class RunningFrontPanel : IDisposable
+    {
+        private readonly TcpClient client;
+
+        public RunningFrontPanel()
+        {
+            var main = Type.GetType("BroadcastFrontPanel.ProcessLoader, BroadcastFrontPanel", true)
+                .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try { main.Invoke(null, new object[] { new string[0] }); }
+                catch (Exception e) { failure = e; }
+            }) { IsBackground = true };
+            thread.Start();
+
+            var until = DateTime.Now.AddSeconds(60);
+            while (client == null && DateTime.Now < until && thread.IsAlive)
+            {
+                try { client = new TcpClient("127.0.0.1", 23); }
+                catch (SocketException) { Thread.Sleep(200); }
+            }
+            Assert.True(client != null, "no telnet prompt on 23: " + failure);
+        }
+
+        /// <summary>Types the line until the answer holds the text (the prompt comes before the init sections have run).</summary>
+        public string TypeLine(string line, string awaited)
+        {
+            var stream = client.GetStream();
+            string answer = "";
+            var until = DateTime.Now.AddSeconds(90);
+            while (!answer.Contains(awaited) && DateTime.Now < until)
+            {
+                var bytes = Encoding.ASCII.GetBytes(line + "\r\n");
+                stream.Write(bytes, 0, bytes.Length);
+                answer = ReadFor(stream, TimeSpan.FromSeconds(2));
+            }
+            return answer;
+        }
+
+        private static string ReadFor(NetworkStream stream, TimeSpan time)
+        {
+            var text = new StringBuilder();
+            var buffer = new byte[65536];
+            var until = DateTime.Now + time;
+            stream.ReadTimeout = 500;
+            while (DateTime.Now < until)
+            {
+                try
+                {
+                    int n = stream.Read(buffer, 0, buffer.Length);
+                    if (n <= 0) break;
+                    text.Append(Encoding.ASCII.GetString(buffer, 0, n));
+                }
+                catch (System.IO.IOException)
+                {
+                    // Nothing more for now.
+                }
+            }
+            return text.ToString();
+        }
+
+        public void Dispose()
+        {
+            client?.Dispose();
+            // As the start sequencer's close request ends the program. Its disk manager's WMI watcher cannot be stopped under
+            // Mono (System.Management has no ManagementEventWatcher.Stop there); the process end stops the rest.
+            try { LifetimeManagement.InformShuttingDown(ShutdownSource.Sss); }
+            catch (NotImplementedException) { }
+        }
+    }
+
+    public class ProgramTests : IClassFixture<RunningFrontPanel>
+    {
+        private readonly RunningFrontPanel panel;
+
+        public ProgramTests(RunningFrontPanel panel)
+        {
+            this.panel = panel;
+        }
+
+        [Fact]
+        public void RunsItsInitSectionsAndListsWhatTheyMadeOnItsTelnetPrompt()
+        {
+            // A command of two levels: the layer manager's layers, with the overview layer its init step makes (which the
+            // master selected, master fader and focus fader path steps after it follow).
+            string answer = panel.TypeLine("Layer List", "\"Overview\"");
+
+            Assert.Contains("FrontPanel>", answer);
+            Assert.Contains("Available layers:", answer);
+            Assert.Contains("\"Overview\" PRIRORA.GraphicsAssignerLib.OverviewLayer", answer);
+        }
+    }
+}
