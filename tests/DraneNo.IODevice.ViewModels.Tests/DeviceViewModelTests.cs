@@ -62,8 +62,8 @@ namespace DraneNo.IODevice.ViewModels.Tests
             Assert.True(TestMenu.Eventually(() => registry.All.Any(d => d.Index == 2)));
             var device = registry.All.Single(d => d.Index == 2);
             // The device's controls join its functions on the assigner groups' thread, where what a function shows
-            // them on joining is lost under Mono (TestMenu); the server shows the name once the control has joined.
-            Assert.True(TestMenu.Eventually(() => name.Joined));
+            // them on joining is lost under Mono (TestMenu); the server shows the name once the join has ended.
+            Assert.True(TestMenu.Eventually(() => name.JoinsEnded > 0));
             TestMenu.OnUi(() =>
             {
                 name.SetOutputValidity(OutputValidity.Valid);

@@ -14,6 +14,14 @@ namespace DraneNo.IODevice.ViewModels.Tests
     {
         private TestAssigner() : base(64, 64) { }
         public static readonly TestAssigner Instance = new TestAssigner();
+
+        /// <summary>A control's join to a function ends here, after the function has prepared it.</summary>
+        protected override void AssignByIdOrByReference(ControlId controlId, AssignerControlLocation controlLocation, FunctionId functionId,
+            AssignerFunctionLocation functionLocation, AssignableControl control = null, AssignableFunction assignableFunction = null)
+        {
+            base.AssignByIdOrByReference(controlId, controlLocation, functionId, functionLocation, control, assignableFunction);
+            ((assignableFunction ?? ((IAssignerInternals)this).FindFunctionLocally(functionId)) as ServerFunction)?.JoinEnded();
+        }
     }
 
     /// <summary>
@@ -23,7 +31,7 @@ namespace DraneNo.IODevice.ViewModels.Tests
     internal sealed class ServerFunction : AssignerFunction
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
-        private int joined;
+        private int joined, joinsEnded;
 
         public ServerFunction(string name, int regular, int index = 0, OutputValidity outputValid = OutputValidity.Valid)
             : this(new FunctionId(name, AssignerRegularity.DanteDevices, regular, index), outputValid) { }
@@ -32,6 +40,14 @@ namespace DraneNo.IODevice.ViewModels.Tests
 
         /// <summary>Whether a control has been assigned to it.</summary>
         public bool Joined => Volatile.Read(ref joined) > 0;
+
+        /// <summary>
+        /// The controls whose join the assigner has ended. A control is in the function's list before it is prepared
+        /// (on the assigner groups' thread), so a value sent between the two can be lost under Mono (see TestMenu).
+        /// </summary>
+        public int JoinsEnded => Volatile.Read(ref joinsEnded);
+
+        internal void JoinEnded() => Interlocked.Increment(ref joinsEnded);
 
         public ValueEventArgs[] Received { get { lock (received) return received.ToArray(); } }
 

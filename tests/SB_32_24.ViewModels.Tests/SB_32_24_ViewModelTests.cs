@@ -28,14 +28,17 @@ namespace SB_32_24.ViewModels.Tests
         private static ServerFunction Function<TParameter>(int deviceIndex, int channel, TParameter parameter) where TParameter : struct =>
             new ServerFunction(new FunctionIdFactory(AssignerRegularity.DanteDevices, deviceIndex + 1, channel).Create(typeof(TParameter) + "." + parameter));
 
-        /// <summary>The menu's SB 32.24 at the index once the registry has loaded it against the functions.</summary>
-        private static SB_32_24_A_ViewModel Found(int deviceIndex, ServerFunction function)
+        /// <summary>
+        /// The menu's SB 32.24 at the index once the registry has loaded it and the function's controls (the gain
+        /// label and the gain show the mic gain) have joined it.
+        /// </summary>
+        private static SB_32_24_A_ViewModel Found(int deviceIndex, ServerFunction function, int controls = 1)
         {
             TestMenu.Start();
             Boxes.HandleClassificationAtIndex(new Classification("SB 32.24", false), deviceIndex);
             var registry = DanteDevicesRegistryViewModel.Instance;
             Assert.True(TestMenu.Eventually(() => registry.All.Any(d => d.Index == deviceIndex)));
-            Assert.True(TestMenu.Eventually(() => function.Joined));
+            Assert.True(TestMenu.Eventually(() => function.JoinsEnded == controls));
             return (SB_32_24_A_ViewModel)registry.All.Single(d => d.Index == deviceIndex);
         }
 
@@ -45,7 +48,7 @@ namespace SB_32_24.ViewModels.Tests
         public void TheBoxsViewModelShowsTheDevicesMicGain_AndAGainSetThroughItReachesTheDeviceFunction()
         {
             var micGain = Function(4, 1, AnalogueInputParameterId.MicGain);
-            var box = Found(4, micGain);
+            var box = Found(4, micGain, 2);
             var gain = ((AnalogueInputChannelViewModel)box.Channels.Inputs[0]).MicViewModel.Gain.RealValueViewModel;
 
             TestMenu.OnUi(() => micGain.SendToDisplays(new RealValueEventArgs(35)));

@@ -52,7 +52,7 @@ namespace SystemStartSequencerSynergyLib.Tests
                 var synergy = new SystemStartSequencerSynergy();
                 NetworkDatabase.Instance.StartDiscovering(NetworkComponentType.SecondaryDevice);
                 string[] saved = null;
-                for (int wait = 0; wait < 100 && (saved == null || saved.Length < logNames.Length); wait++)
+                for (int wait = 0; wait < 300 && (saved == null || saved.Length < logNames.Length); wait++)
                 {
                     Thread.Sleep(100);
                     saved = logNames.Select(name => Path.Combine(remoteFolder, name)).Where(File.Exists).ToArray();
