@@ -20,7 +20,7 @@ namespace A16_D16.ViewModels.Tests
         {
             TestMenu.Start();
             var mode = new DeviceFunction(AnalogueInputWithMicParameterId.Mode, 3, 9);
-            var gain = new DeviceFunction(AnalogueInputWithMicParameterId.MicGain, 3, 9);
+            var gain = new DeviceFunction(AnalogueInputWithMicParameterId.MicGain, 3, 9, controls: 2);
             var box = Boxes.Load<A16_D16_ViewModel>(new A16_D16_ClassificationHandler(), "A16.D16", 2, mode, gain);
 
             var channels = (AnalogueChannelsViewModel)box.Channels;

@@ -16,21 +16,23 @@ namespace MixedFormatBoxes.Tests
     /// named as its ParameterRangeBuilder (099) names the parameter (the enum's full type name, a dot, the member), or
     /// by the name of a device-wide function ("DeviceSampleRate", 179); regular: the device's, index: the channel's.
     /// </summary>
-    internal sealed class DeviceFunction : AssignerFunction
+    internal sealed class DeviceFunction : AssignerFunction, IEndsJoins
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
-        private int joined;
+        private readonly int controls;
+        private int joinsEnded;
 
-        public DeviceFunction(Enum parameter, int regular, int channel) : this(parameter.GetType() + "." + parameter, regular, channel) { }
+        public DeviceFunction(Enum parameter, int regular, int channel, int controls = 1) : this(parameter.GetType() + "." + parameter, regular, channel, controls) { }
 
-        public DeviceFunction(string name, int regular, int channel)
-            : base(name, AssignerRegularity.DanteDevices, regular, channel, DisplayAs.TextBox) { }
+        public DeviceFunction(string name, int regular, int channel, int controls = 1)
+            : base(name, AssignerRegularity.DanteDevices, regular, channel, DisplayAs.TextBox) => this.controls = controls;
 
-        public bool Joined => Volatile.Read(ref joined) > 0;
+        /// <summary>Whether the joins of its controls (as many as given) have ended (TestAssigner): what it shows them before is lost under Mono.</summary>
+        public bool Joined => Volatile.Read(ref joinsEnded) == controls;
+
+        public void JoinEnded() => Interlocked.Increment(ref joinsEnded);
 
         public ValueEventArgs[] Received { get { lock (received) return received.ToArray(); } }
-
-        protected override void ControlAdded() => Interlocked.Increment(ref joined);
 
         protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
     }

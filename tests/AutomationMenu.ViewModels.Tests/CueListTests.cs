@@ -16,7 +16,7 @@ using Xunit;
 namespace AutomationMenu.ViewModels.Tests
 {
     /// <summary>Stands in for a function of the audio server (the cue navigator, the event manager's lists): what the menu's controls send it.</summary>
-    internal sealed class RecordingFunction : AssignerFunction
+    internal sealed class RecordingFunction : AssignerFunction, IEndsJoins
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
 
@@ -26,7 +26,7 @@ namespace AutomationMenu.ViewModels.Tests
 
         public IReadOnlyList<ValueEventArgs> Received { get { lock (received) return received.ToList(); } }
 
-        protected override void ControlAdded() => Joined = true;
+        public void JoinEnded() => Joined = true;
 
         protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
     }

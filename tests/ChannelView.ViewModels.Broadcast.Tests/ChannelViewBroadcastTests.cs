@@ -14,7 +14,7 @@ using Xunit;
 namespace ChannelView.ViewModels.Broadcast.Tests
 {
     /// <summary>Stands in for a function of the console (a path's input, its fader remote control): what the channel view's controls send it.</summary>
-    internal sealed class RecordingFunction : AssignerFunction
+    internal sealed class RecordingFunction : AssignerFunction, IEndsJoins
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
 
@@ -25,7 +25,7 @@ namespace ChannelView.ViewModels.Broadcast.Tests
 
         public List<ValueEventArgs> Received { get { lock (received) return received.ToList(); } }
 
-        protected override void ControlAdded() => Joined = true;
+        public void JoinEnded() => Joined = true;
 
         protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
 

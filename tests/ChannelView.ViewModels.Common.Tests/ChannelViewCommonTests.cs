@@ -12,7 +12,7 @@ using Xunit;
 namespace ChannelView.ViewModels.Common.Tests
 {
     /// <summary>Stands in for a function of the console (a user key's function, the layer manager's): what the channel view's controls send it.</summary>
-    internal sealed class RecordingFunction : AssignerFunction
+    internal sealed class RecordingFunction : AssignerFunction, IEndsJoins
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
 
@@ -23,7 +23,7 @@ namespace ChannelView.ViewModels.Common.Tests
 
         public int Presses { get { lock (received) return received.OfType<SwitchValueEventArgs>().Count(e => e.SwitchValue == SwitchEventType.Press); } }
 
-        protected override void ControlAdded() => Joined = true;
+        public void JoinEnded() => Joined = true;
 
         protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
 

@@ -16,19 +16,20 @@ namespace DanteHC.ViewModels.Tests
     /// named as the Dante HC driver (046) names the parameter, in the Dante devices' regularity, at the device's
     /// regular (index + 1) and the channel's number; it keeps what the controls send it.
     /// </summary>
-    internal sealed class DeviceFunction : AssignerFunction
+    internal sealed class DeviceFunction : AssignerFunction, IEndsJoins
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
-        private int joined;
+        private int joinsEnded;
 
         public DeviceFunction(string name, int regular, int channel)
             : base(name, AssignerRegularity.DanteDevices, regular, channel, DisplayAs.TextBox) { }
 
-        public bool Joined => Volatile.Read(ref joined) > 0;
+        /// <summary>Whether its control's join has ended (TestAssigner): what it shows the control before is lost under Mono.</summary>
+        public bool Joined => Volatile.Read(ref joinsEnded) > 0;
+
+        public void JoinEnded() => Interlocked.Increment(ref joinsEnded);
 
         public ValueEventArgs[] Received { get { lock (received) return received.ToArray(); } }
-
-        protected override void ControlAdded() => Interlocked.Increment(ref joined);
 
         protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
     }

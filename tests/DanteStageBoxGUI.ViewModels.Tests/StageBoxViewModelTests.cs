@@ -33,9 +33,9 @@ namespace DanteStageBoxGUI.ViewModels.Tests
             var mute = new ServerFunction("DanteStageBox.AnalogueInput.Mute", 2, 3);
             var box = Box(1);
             var input = (InputChannelVm)box.Channels.Inputs[2];
-            Assert.True(Eventually(() => name.Joined && mute.Joined));
+            Assert.True(Eventually(() => name.JoinsEnded == 1 && mute.JoinsEnded == 1));
 
-            // What a function shows a control on joining is lost under Mono (TestMenu): the name is shown once joined.
+            // What a function shows a control on joining is lost under Mono (TestMenu): the name is shown once the joins have ended.
             OnUi(() =>
             {
                 name.SetOutputValidity(OutputValidity.Valid);
@@ -61,7 +61,7 @@ namespace DanteStageBoxGUI.ViewModels.Tests
             var announced = new List<string>();
             input.PropertyChanged += (s, e) => announced.Add(e.PropertyName);
             Assert.Null(input.CurrentGain);
-            Assert.True(Eventually(() => mode.Joined));
+            Assert.True(Eventually(() => mode.JoinsEnded == 1));
 
             OnUi(() => mode.SendToDisplays(new EnumValueEventArgs<AnalogueInputMode>(AnalogueInputMode.Line)));
             Assert.Same(input.LineViewModel.Gain, input.CurrentGain);

@@ -20,15 +20,18 @@ namespace DraneNo.IODevice.ViewModels.Tests
             AssignerFunctionLocation functionLocation, AssignableControl control = null, AssignableFunction assignableFunction = null)
         {
             base.AssignByIdOrByReference(controlId, controlLocation, functionId, functionLocation, control, assignableFunction);
-            ((assignableFunction ?? ((IAssignerInternals)this).FindFunctionLocally(functionId)) as ServerFunction)?.JoinEnded();
+            ((assignableFunction ?? ((IAssignerInternals)this).FindFunctionLocally(functionId)) as IEndsJoins)?.JoinEnded();
         }
     }
+
+    /// <summary>A function the test assigner tells when a control's join to it has ended.</summary>
+    internal interface IEndsJoins { void JoinEnded(); }
 
     /// <summary>
     /// Stands in for a function of the audio server's Dante devices host: a value it shows on its controls, and what
     /// its controls send it, kept.
     /// </summary>
-    internal sealed class ServerFunction : AssignerFunction
+    internal sealed class ServerFunction : AssignerFunction, IEndsJoins
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
         private int joined, joinsEnded;
@@ -47,7 +50,7 @@ namespace DraneNo.IODevice.ViewModels.Tests
         /// </summary>
         public int JoinsEnded => Volatile.Read(ref joinsEnded);
 
-        internal void JoinEnded() => Interlocked.Increment(ref joinsEnded);
+        public void JoinEnded() => Interlocked.Increment(ref joinsEnded);
 
         public ValueEventArgs[] Received { get { lock (received) return received.ToArray(); } }
 

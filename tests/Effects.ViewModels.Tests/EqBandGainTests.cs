@@ -11,7 +11,7 @@ using Xunit;
 namespace Effects.ViewModels.Tests
 {
     /// <summary>Stands in for an effects parameter function of the audio server: what its controls send it.</summary>
-    internal sealed class RecordingFunction : AssignerFunction
+    internal sealed class RecordingFunction : AssignerFunction, IEndsJoins
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
 
@@ -21,7 +21,7 @@ namespace Effects.ViewModels.Tests
 
         public IReadOnlyList<ValueEventArgs> Received { get { lock (received) return received.ToList(); } }
 
-        protected override void ControlAdded() => Joined = true;
+        public void JoinEnded() => Joined = true;
 
         protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
     }

@@ -41,19 +41,21 @@ namespace MixedFormatStageBox.ViewModels.Tests
     /// Stands in for the function the audio server makes for one parameter of a Dante device (DeviceControl, 101),
     /// named as its ParameterRangeBuilder (099) names the parameter: the enum's full type name, a dot, the member.
     /// </summary>
-    internal sealed class DeviceFunction : AssignerFunction
+    internal sealed class DeviceFunction : AssignerFunction, IEndsJoins
     {
-        private int joined;
+        private readonly int controls;
+        private int joinsEnded;
         private ValueEventArgs received;
 
-        public DeviceFunction(Enum parameter, int regular, int channel)
-            : base(parameter.GetType() + "." + parameter, AssignerRegularity.DanteDevices, regular, channel, DisplayAs.TextBox) { }
+        public DeviceFunction(Enum parameter, int regular, int channel, int controls = 1)
+            : base(parameter.GetType() + "." + parameter, AssignerRegularity.DanteDevices, regular, channel, DisplayAs.TextBox) => this.controls = controls;
 
-        public bool Joined => Volatile.Read(ref joined) > 0;
+        /// <summary>Whether the joins of its controls (as many as given) have ended (TestAssigner): what it shows them before is lost under Mono.</summary>
+        public bool Joined => Volatile.Read(ref joinsEnded) == controls;
+
+        public void JoinEnded() => Interlocked.Increment(ref joinsEnded);
 
         public ValueEventArgs Received => Volatile.Read(ref received);
-
-        protected override void ControlAdded() => Interlocked.Increment(ref joined);
 
         protected override void Input(ValueEventArgs e) => Volatile.Write(ref received, e);
     }
@@ -80,7 +82,7 @@ namespace MixedFormatStageBox.ViewModels.Tests
             TestMenu.Start();
             var level = new DeviceFunction(DeviceParameterId.OperatingLevel, 5, 0);
             var mode = new DeviceFunction(AnalogueInputWithMicParameterId.Mode, 5, 2);
-            var gain = new DeviceFunction(AnalogueInputWithMicParameterId.MicGain, 5, 2);
+            var gain = new DeviceFunction(AnalogueInputWithMicParameterId.MicGain, 5, 2, controls: 2);
             var box = LoadBox(4, level, mode, gain);
             TestMenu.OnUi(() =>
             {

@@ -30,13 +30,16 @@ namespace SB_16_12.ViewModels.Tests
             return new ServerFunction(new FunctionIdFactory(AssignerRegularity.DanteDevices, deviceIndex + 1, channel).Create(typeof(TParameter) + "." + parameter));
         }
 
-        /// <summary>The menu's SB 16.12 at the index once the registry has loaded it against the function.</summary>
-        private static SB_16_12_A_ViewModel Found(int deviceIndex, ServerFunction function)
+        /// <summary>
+        /// The menu's SB 16.12 at the index once the registry has loaded it and the function's controls (the gain
+        /// label and the gain show the mic gain) have joined it.
+        /// </summary>
+        private static SB_16_12_A_ViewModel Found(int deviceIndex, ServerFunction function, int controls = 1)
         {
             Boxes.HandleClassificationAtIndex(new Classification("SB 16.12", false), deviceIndex);
             var registry = DanteDevicesRegistryViewModel.Instance;
             Assert.True(TestMenu.Eventually(() => registry.All.Any(d => d.Index == deviceIndex)));
-            Assert.True(TestMenu.Eventually(() => function.Joined));
+            Assert.True(TestMenu.Eventually(() => function.JoinsEnded == controls));
             return (SB_16_12_A_ViewModel)registry.All.Single(d => d.Index == deviceIndex);
         }
 
@@ -46,7 +49,7 @@ namespace SB_16_12.ViewModels.Tests
         public void TheBoxsViewModelShowsTheDevicesMicGain_AndAGainSetThroughItReachesTheDeviceFunction()
         {
             var micGain = Function(4, 3, AnalogueInputParameterId.MicGain);
-            var box = Found(4, micGain);
+            var box = Found(4, micGain, 2);
             var gain = ((AnalogueInputChannelViewModel)box.Channels.Inputs[2]).MicViewModel.Gain.RealValueViewModel;
 
             TestMenu.OnUi(() => micGain.SendToDisplays(new RealValueEventArgs(35)));

@@ -12,7 +12,7 @@ using Xunit;
 namespace SetupMenu.ViewModels.Broadcast.Tests
 {
     /// <summary>Stands in for a function of the audio server's event manager: what the page's controls send it.</summary>
-    internal sealed class RecordingFunction : AssignerFunction
+    internal sealed class RecordingFunction : AssignerFunction, IEndsJoins
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
 
@@ -22,7 +22,7 @@ namespace SetupMenu.ViewModels.Broadcast.Tests
 
         public IReadOnlyList<ValueEventArgs> Received { get { lock (received) return received.ToList(); } }
 
-        protected override void ControlAdded() => Joined = true;
+        public void JoinEnded() => Joined = true;
 
         protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
     }
@@ -56,7 +56,7 @@ namespace SetupMenu.ViewModels.Broadcast.Tests
                 Join("Manager.EventListDisplay", list.Id);
             });
             Events = events;
-            Assert.True(TestMenu.Eventually(() => New.Joined && list.Joined));
+            Assert.True(TestMenu.Eventually(() => New.Joined && list.JoinsEnded == 1));
         }
 
         private static void Join(string control, FunctionId function) =>

@@ -45,7 +45,7 @@ namespace SetupMenu.ViewModels.Broadcast.Tests
                     AssignerControlLocation.Local, statuses.Id, AssignerFunctionLocation.Local);
             });
             Network = network;
-            Assert.True(TestMenu.Eventually(() => adapters.Joined && statuses.Joined));
+            Assert.True(TestMenu.Eventually(() => adapters.JoinsEnded == 1 && statuses.JoinsEnded == 1));
         }
 
         /// <summary>The audio server's adapter list: each adapter as (id, connection name, address, connection order).</summary>

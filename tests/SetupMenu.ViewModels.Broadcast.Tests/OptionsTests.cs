@@ -81,7 +81,7 @@ namespace SetupMenu.ViewModels.Broadcast.Tests
             SoftKeysViewModel softKeys = null;
             TestMenu.OnUi(() => softKeys = new SoftKeysViewModel());
             OptionsPage.Load(softKeys);
-            Assert.True(TestMenu.Eventually(() => renamer.Joined && tally.Joined));
+            Assert.True(TestMenu.Eventually(() => renamer.Joined && tally.JoinsEnded == 1));
             var keys = softKeys.ControlSoftKeyAssignments.SelectedFunctions;
 
             keys[1].DisplayName = "Mix";

@@ -28,7 +28,7 @@ namespace StatusStrip.Tests
                 PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(new ControlId("CurrentStatusMessageDisplay", AssignerRegularity.Config, 0, 0),
                     AssignerControlLocation.Local, combined);
             });
-            Assert.True(TestMenu.Eventually(() => combined.Joined));
+            Assert.True(TestMenu.Eventually(() => combined.JoinsEnded == 1));
 
             TestMenu.OnUi(() => combined.AllSendMessage(new StatusMsgEventArgs("Show file saved", StatusMessageDuration.Persistent)));
             Assert.True(TestMenu.Eventually(() => strip.CurrentStatusMessage.StatusBarText.EndsWith("Show file saved")));

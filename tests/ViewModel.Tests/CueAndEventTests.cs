@@ -14,7 +14,7 @@ using Xunit;
 namespace ViewModel.Tests.CueAndEvent
 {
     /// <summary>Stands in for an automation function of the audio server: what its controls send it.</summary>
-    internal sealed class RecordingFunction : AssignerFunction
+    internal sealed class RecordingFunction : AssignerFunction, IEndsJoins
     {
         private readonly List<ValueEventArgs> received = new List<ValueEventArgs>();
 
@@ -24,7 +24,7 @@ namespace ViewModel.Tests.CueAndEvent
 
         public IReadOnlyList<ValueEventArgs> Received { get { lock (received) return received.ToList(); } }
 
-        protected override void ControlAdded() => Joined = true;
+        public void JoinEnded() => Joined = true;
 
         protected override void Input(ValueEventArgs e) { lock (received) received.Add(e); }
     }

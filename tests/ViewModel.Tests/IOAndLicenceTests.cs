@@ -53,7 +53,7 @@ namespace ViewModel.Tests.IOAndLicence
                 PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(devices.Settings.ControlId, AssignerControlLocation.Local, settings.Id, AssignerFunctionLocation.Local);
                 PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(devices.ChangeSettings.ControlId, AssignerControlLocation.Local, changes.Id, AssignerFunctionLocation.Local);
             });
-            Assert.True(TestMenu.Eventually(() => settings.Joined && changes.Joined));
+            Assert.True(TestMenu.Eventually(() => settings.JoinsEnded == 1 && changes.JoinsEnded == 1));
 
             var stageBox = new MlI32Settings { Index = 0, Name = "Stage left", Adcs = Enumerable.Range(0, 32).Select(i => new AdcSettings { Name = "Mic " + (i + 1) }).ToArray() };
             TestMenu.OnUi(() => settings.SendToDisplays(new DevicesSettingsValueEventArgs(new DeviceSettings[] { stageBox })));
@@ -89,7 +89,7 @@ namespace ViewModel.Tests.IOAndLicence
                     new SystemSettingsViewer();
                 features = LicensedFeaturesViewModel.Instance;
             });
-            Assert.True(TestMenu.Eventually(() => licensedFeatures.Joined));
+            Assert.True(TestMenu.Eventually(() => licensedFeatures.JoinsEnded == 1));
             var changed = 0;
             features.LicensedFeaturesChanged += (s, e) => Interlocked.Increment(ref changed);
 

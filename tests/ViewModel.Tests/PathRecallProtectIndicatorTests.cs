@@ -26,7 +26,7 @@ namespace ViewModel.Tests
                 indicator.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
                 indicator.BuildAutomaticControlAndAssign(new NetworkFunctionId(filter.Id, AssignerFunctionLocation.Local));
             });
-            Assert.True(TestMenu.Eventually(() => filter.Joined));
+            Assert.True(TestMenu.Eventually(() => filter.JoinsEnded == 1));
 
             var sections = new Dictionary<AutoSection, bool> { { AutoSection.Gate, true }, { AutoSection.Fader, false } };
             TestMenu.OnUi(() => filter.SendToDisplays(new RecallProtectFilterValueEventArgs(sections)));
