@@ -14,6 +14,7 @@ namespace PRIRORA.FrontPanel.Shared.Query
         private readonly object queryLock = new object();
         private readonly ReadonlyLedAssignerFunction queryState = new ReadonlyLedAssignerFunction(new FunctionId("QueryManager.QueryState", AssignerRegularity.Control, 0, 0));
         private OnQueryInfo currentQuery;
+        private QueryResult lastResult;
 
         public event OnQuery OnQueryEvent;
         public event OnQueryResult OnQueryResultEvent;
@@ -41,7 +42,7 @@ namespace PRIRORA.FrontPanel.Shared.Query
         {
             if (CurrentQuery != null)
             {
-                lastResult = queryResult;
+                lock (queryLock) lastResult = queryResult;
                 OnQueryResultEvent?.Invoke(queryResult);
             }
         }
@@ -61,8 +62,6 @@ namespace PRIRORA.FrontPanel.Shared.Query
             queryState.SendLedStatusToDisplays(LedStatus.Off);
             OnUnQueryEvent?.Invoke();
         }
-    
-        private QueryResult lastResult;
 
         /// <summary>
         /// The layer manager's (092) refresh of the query layer (as the layers change): the query in progress is told
@@ -94,5 +93,5 @@ namespace PRIRORA.FrontPanel.Shared.Query
             }
             return new NetworkFunctionId(CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.Assigner);
         }
-}
+    }
 }
