@@ -65,8 +65,8 @@ namespace BroadcastFrontPanel
                 regular++;
             }
 
-            // Runs once for the channel view popup, outside the per-screen loop.
-            DeployFunction(AssignerControlLocation.ChannelViewPopup);
+            // Runs once for the effects rack window, outside the per-screen loop.
+            DeployFunction(AssignerControlLocation.EffectsSettingsWindow);
             // Monitor setup is linked only on the connectivity centre screen, which matches the
             // single location given to MonitorSetupGroups.
             ResolveTreeNode(AssignerControlLocation.ConnectivityCentreScreen);
@@ -161,7 +161,7 @@ namespace BroadcastFrontPanel
         {
             // Each screen's path bay controls follow the master selected path.
             new SelectedPathGroupAssigner("PathBayControls" + captionSet,
-                AssignerRegularity.BayMainSection, 1, "PathBayFunctions",
+                AssignerRegularity.Dsp, 1, "PathBayFunctions",
                 "Overview", MasterSelectedPath.FunctionId);
         }
 
@@ -228,19 +228,19 @@ namespace BroadcastFrontPanel
             // The rack slot helper function for this screen drives both the effects container and
             // the insert routing groups.
             var grandmaster = new NetworkFunctionId("BayInsertedRackSlotHelper" + captionSet + ".Fn",
-                AssignerRegularity.BayMainSection,
+                AssignerRegularity.Hydra,
                 1, 0, AssignerFunctionLocation.Local);
 
             new RegularityRegularGroupAssigner("EffectsContainer" + captionSet,
-                AssignerRegularity.BayMainSection, 1,
+                AssignerRegularity.RackFx, 1,
                 "FXFunctions", grandmaster);
 
             new RegularityRegularGroupAssigner("InsertRackSlotRouting" + captionSet,
-                AssignerRegularity.BayMainSection, 1, "InsertRackSlotRouting.Functions", grandmaster);
+                AssignerRegularity.Int, 1, "InsertRackSlotRouting.Functions", grandmaster);
         }
 
         /// <summary>
-        /// Wires the effects rack for one location, always the channel view popup in the shown
+        /// Wires the effects rack for one location, always the effects rack window in the shown
         /// code, and drives it from the selected FX slot function.
         /// </summary>
         private static void DeployFunction(AssignerControlLocation captionSet)
@@ -250,12 +250,12 @@ namespace BroadcastFrontPanel
                 AssignerRegularity.Base, 0, 0, AssignerFunctionLocation.Local);
             
             var meters = new RegularityRegularGroupAssigner("FXMeters" + captionSet,
-                AssignerRegularity.BayMainSection, 1,
+                AssignerRegularity.RackFx, 1,
                 "FXMetersFunctions", recordingKnobFirstRegularGrandmasterId);
 
             // This is the numbered bank of parameter rows in an effect rack
             var effects = new RegularityRegularGroupAssigner("EffectsContainer" + captionSet,
-                AssignerRegularity.BayMainSection, 1,
+                AssignerRegularity.RackFx, 1,
                 "FXFunctions", recordingKnobFirstRegularGrandmasterId);
 
             // set up all the numbered parameter functions (per number) serving up group IDs for whatever's 
@@ -268,7 +268,7 @@ namespace BroadcastFrontPanel
                 "EffectsParams", recordingKnobFirstRegularGrandmasterId);
 
             new RegularityRegularGroupAssigner("SelectedFXSlot" + captionSet,
-                AssignerRegularity.BayMainSection, 1,
+                AssignerRegularity.RackFx, 1,
                 "FXSlotFunction", recordingKnobFirstRegularGrandmasterId);
 
             // This maps the rack slot routing control directly onto the selected slot function.
@@ -278,32 +278,32 @@ namespace BroadcastFrontPanel
 
             // The id is rebuilt with a local location before it is passed in.
             var multiple = new RegularityRegularGroupAssigner("EffectsRackSlotRouting" + captionSet,
-                AssignerRegularity.BayMainSection, 1,
+                AssignerRegularity.Int, 1,
                 "EffectsRackSlotRouting.Functions", new NetworkFunctionId(recordingKnobFirstRegularGrandmasterId, AssignerFunctionLocation.Local));
 
             // Another method used to empower base selection discovery
             // - This is where the base function slot comes to life on the GUI
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("RackControls" + captionSet,
-                    AssignerRegularity.BayMainSection, 1),
+                    AssignerRegularity.RackFx, 1),
                 new FunctionGroupId("RackFunctions",
-                    AssignerRegularity.BayMainPlug, 1, 0));
+                    AssignerRegularity.Fx, 1, 0));
 
             // The FX slots functions use the plug regularity, while the controls use the section
             // regularity.
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("FXSlots" + captionSet,
-                    AssignerRegularity.BayMainSection, 1),
+                    AssignerRegularity.RackFx, 1),
                 new FunctionGroupId("FXSlotsFunctions",
-                    AssignerRegularity.BayMainPlug, 1));
+                    AssignerRegularity.Group, 1));
 
             // The overall DSP functions resolve to one unique main section group rather than to a
             // plug.
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("FXOverallDsp" + captionSet,
-                    AssignerRegularity.BayMainSection, 1),
+                    AssignerRegularity.RackFx, 1),
                 new FunctionGroupId("FXOverallDspFunctions",
-                    AssignerRegularity.ScreenMainSectionUnique,0));
+                    AssignerRegularity.Ignition,0));
         }
 
         /// <summary>
@@ -432,10 +432,10 @@ namespace BroadcastFrontPanel
                 // The control group name is the location, a dot, and then the group name.
                 new BroadcastStripEncoderLabelGroupAssigner(
                     new ControlGroupId(captionSet + "." + "QuickControlLabelControls",
-                        AssignerRegularity.Base, 0, 0),
+                        AssignerRegularity.All, 0, 0),
                     "QuickControlLabelFunctions",
                     new FunctionGroupId("BlankQuickControlLabelFunctions",
-                        AssignerRegularity.Base, 0, 0),
+                        AssignerRegularity.All, 0, 0),
                     captionSet);
             }
         }

@@ -66,8 +66,8 @@ namespace BroadcastFrontPanel
                     },
                     new ClientCreationInfo
                     {
-                        ServerLocation = ServerLocation.Assigner,
-                        ServerNetworkComponentType = NetworkComponentType.Assigner
+                        ServerLocation = ServerLocation.AudioServer,
+                        ServerNetworkComponentType = NetworkComponentType.AudioServer
                     },
                     new ClientCreationInfo
                     {

@@ -149,7 +149,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
             // Ids exist for every effects host, but parameter display control groups are built
             // only for aux editor hosts.
             foreach (var location in controlGroupIds.Keys)
-                if (location.EffectsContainerHost() == EffectsContainerHosts.AuxEditor)
+                if (location.EffectsContainerHost() == EffectsContainerHosts.EffectsRack)
                     BuildParamDisplayControlGroup(location);
         }
         private void BuildParamDisplayControlGroup(AssignerControlLocation host)

@@ -7,9 +7,7 @@ namespace PRIRORA.Effects.ViewModels
     {
         Invalid,
         EffectsRack,
-        ChannelDetailsInsert,
-        // The host whose effects parameter display control groups the effects parameter groups (065) build.
-        AuxEditor
+        ChannelDetailsInsert
     };
 
     public enum Batching { Unknown, NotBatched, Batched };

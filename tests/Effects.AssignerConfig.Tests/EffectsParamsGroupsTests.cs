@@ -9,8 +9,8 @@ namespace Effects.AssignerConfig.Tests
 {
     /// <summary>
     /// The effects parameter groups (the effects menu, 024, and the front panel, 025, build them): each effect slot's
-    /// top-level group starts on the no-type group at its Type swap point, and each effects container host has its
-    /// parameter display control group.
+    /// top-level group starts on the no-type group at its Type swap point, each effects container host has its
+    /// parameter display control group id, and the effects rack's group is built.
     /// </summary>
     // One collection: the builders fill the one group manager and the effect function groups' shared slot tables.
     [Collection("Effects groups")]
@@ -46,6 +46,9 @@ namespace Effects.AssignerConfig.Tests
         {
             Assert.Equal("EffectsSettingsWindow.EffectsParams", EffectsParamsGroups.GetTopLevelControlGroupId(AssignerControlLocation.EffectsSettingsWindow).Name);
             Assert.Equal("ChannelView2.EffectsParams", EffectsParamsGroups.GetTopLevelControlGroupId(AssignerControlLocation.ChannelView2).Name);
+            // Only the effects rack's display control group is built (the front panel's rack assigner follows it).
+            Assert.NotNull(Singleton<GroupManager>.Instance.FindControlGroup(EffectsParamsGroups.GetTopLevelControlGroupId(AssignerControlLocation.EffectsSettingsWindow)));
+            Assert.Null(Singleton<GroupManager>.Instance.FindControlGroup(EffectsParamsGroups.GetTopLevelControlGroupId(AssignerControlLocation.ChannelView2)));
         }
     }
 }

@@ -165,6 +165,25 @@ namespace GraphicsAssigner.Tests
         }
 
         [Fact]
+        public void EachScreensAssignerGivesItsGroupTheSelectedPathsFunctions()
+        {
+            // The front panel makes one selected path assigner per screen, each with its own control group.
+            Assert.NotNull(TheAssigner);
+            var selected = new SourceFunction("ScreensSelectedPath", AssignerRegularity.Location, 0);
+            Groups.AddFunctionGroup(new FunctionGroup("ScreenBayFG", AssignerRegularity.Aux, 3, 0));
+            foreach (var screen in new[] { "ScreenBayA", "ScreenBayB" })
+            {
+                Groups.AddControlGroup(new ControlGroup(screen, AssignerRegularity.Dsp, 1, 0));
+                new RegularityRegularGroupAssigner(screen, AssignerRegularity.Dsp, 1, "ScreenBayFG", new NetworkFunctionId(selected.Id, AssignerFunctionLocation.Local));
+            }
+
+            selected.SendToDisplays(new RegularityRegularValueEventArgs(AssignerRegularity.Aux, 3));
+            foreach (var screen in new[] { "ScreenBayA", "ScreenBayB" })
+                Assert.True(Eventually(() => Equals(Groups.FindControlGroup(new ControlGroupId(screen, AssignerRegularity.Dsp, 1, 0)).GetAssignedFunctionGroup()?.Id,
+                    new FunctionGroupId("ScreenBayFG", AssignerRegularity.Aux, 3, 0))));
+        }
+
+        [Fact]
         public void SettingABankFillsThatBanksSixteenEntriesOfTheLayer()
         {
             var layer = new HeterogeneousLayer(Paths(AssignerRegularity.InputChannel, 48));

@@ -65,7 +65,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Monitor the overview following state
             this.mIsFollowingSwitch = new AutoEventAssignerControl(
                 "Automatic",
-                AssignerRegularity.Desk,
+                AssignerRegularity.Automatic,
                 0,
                 0);
 
@@ -83,7 +83,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Monitor the focus fader lock state
             this.mIsFocusFaderLockedSwitch = new AutoEventAssignerControl(
                 "Automatic",
-                AssignerRegularity.Desk,
+                AssignerRegularity.Automatic,
                 0,
                 0);
 
@@ -99,7 +99,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Monitor the GUI assign mode state
             this.mIsOverviewAssignModeSwitch = new AutoEventAssignerControl(
                 "Automatic",
-                AssignerRegularity.Desk,
+                AssignerRegularity.Automatic,
                 0,
                 0);
 

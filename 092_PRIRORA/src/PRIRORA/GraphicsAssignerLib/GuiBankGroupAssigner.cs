@@ -123,13 +123,13 @@ namespace PRIRORA.GraphicsAssignerLib
             th.Start();
 
             // Add assigner control so that we are notified when the active layer changes
-            AutoEventAssignerControl assignToScreenCtrl = new AutoEventAssignerControl("GUIBankGroupAssigner.AssignToScreen", AssignerRegularity.Ctl, 0, 0);
+            AutoEventAssignerControl assignToScreenCtrl = new AutoEventAssignerControl("GUIBankGroupAssigner.AssignToScreen", AssignerRegularity.Automatic, 0, 0);
             assignToScreenCtrl.DisplayChanged += new EventHandler<ValueEventArgs>(AssignToScreenCtrl_DisplayChanged);
             // The channel view number selects which screen's layer changes this bank follows.
             AssignerLib.Assigner.TheAssigner.AssignByName(assignToScreenCtrl, "AssignBankToScreen", AssignerRegularity.GuiControlRegularity, 0, m_channelViewNumber, AssignerFunctionLocation.System);
 
             // Add assigner control so that we are notified when the layer spills (should be spillable)
-            AutoEventAssignerControl spillCtrl = new AutoEventAssignerControl("GUIBankGroupAssigner.SpillInfo", AssignerRegularity.Ctl, 0, 0);
+            AutoEventAssignerControl spillCtrl = new AutoEventAssignerControl("GUIBankGroupAssigner.SpillInfo", AssignerRegularity.Automatic, 0, 0);
             spillCtrl.DisplayChanged += new EventHandler<ValueEventArgs>(SpillCtrl_DisplayChanged);
             AssignerLib.Assigner.TheAssigner.AssignByName(spillCtrl, "SpillInfo", AssignerRegularity.GuiControlRegularity, 0, m_channelViewNumber, AssignerFunctionLocation.System);
         }

@@ -75,7 +75,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Monitor the first path
             this.channel1Switch = new AutoEventAssignerControl(
                 "Automatic",
-                AssignerRegularity.Desk,
+                AssignerRegularity.Automatic,
                 0,
                 0); 
 
@@ -92,7 +92,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Monitor the second path
             this.channel2Switch = new AutoEventAssignerControl(
                 "Automatic",
-                AssignerRegularity.Desk,
+                AssignerRegularity.Automatic,
                 0,
                 0);
 
@@ -108,7 +108,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Monitor channel select 
             this.channelSelectSwitch = new AutoEventAssignerControl(
                 "Automatic",
-                AssignerRegularity.Desk,
+                AssignerRegularity.Automatic,
                 0,
                 0);
 

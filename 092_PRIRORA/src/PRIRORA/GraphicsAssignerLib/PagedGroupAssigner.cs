@@ -57,7 +57,7 @@ namespace PRIRORA.GraphicsAssignerLib
 			thr.Start();
 
 			// Create a resolver for selecting the function group.
-			m_selectedRegularityRegularControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Monitoring, 0, 0);
+			m_selectedRegularityRegularControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Automatic, 0, 0);
 			m_selectedRegularityRegularControl.DisplayChanged += OnSelectedRegularityRegularDisplayChanged;
 			AssignerLib.Assigner.TheAssigner.AssignById(m_selectedRegularityRegularControl, selectedRegularityRegularFunctionId, selectedRegularityRegularFunctionId.Location);
 		}

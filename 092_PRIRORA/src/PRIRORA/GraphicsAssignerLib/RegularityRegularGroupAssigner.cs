@@ -42,7 +42,7 @@ namespace PRIRORA.GraphicsAssignerLib
 			m_functionGroupName = functionGroupName;
 
 			// Create a resolver for selecting the function group.
-			m_selectedRegularityRegularControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Monitoring, 0, 0);
+			m_selectedRegularityRegularControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Automatic, 0, 0);
 			m_selectedRegularityRegularControl.PrepareChanged += m_selectedRegularityRegularControl_PrepareChanged;
 			m_selectedRegularityRegularControl.DisplayChanged += OnSelectedRegularityRegularDisplayChanged;
 			AssignerLib.Assigner.TheAssigner.AssignById(m_selectedRegularityRegularControl, selectedRegularityRegularFunctionId, selectedRegularityRegularFunctionId.Location);

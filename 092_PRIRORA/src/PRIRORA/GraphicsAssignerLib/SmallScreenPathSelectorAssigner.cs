@@ -101,7 +101,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // Construct and configure the actual selected path assigner to feed the format functions.
             var assigner = new AutoEventAssignerControl(
                 "Automatic",
-                AssignerRegularity.Desk,
+                AssignerRegularity.Automatic,
                 0,
                 0);
 

@@ -74,19 +74,19 @@ namespace PRIRORA.GraphicsAssignerLib
 			this.groupAssignmentEnabler.EnableStateChanged += this.OnEnableStateChanged;
 
 
-			var selectedPathAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
+			var selectedPathAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Automatic);
 			selectedPathAssignerControl.DisplayChanged += this.OnSelectedPathChanged;
 
 			AssignerLib.Assigner.TheAssigner.AssignById(selectedPathAssignerControl, selectedPathFunctionId, selectedPathFunctionId.Location);
 
 
-			var assignedPathAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
+			var assignedPathAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Automatic);
 			assignedPathAssignerControl.DisplayChanged += this.OnAssignedPathChanged;
 
 			AssignerLib.Assigner.TheAssigner.AssignById(assignedPathAssignerControl, assignedPathFunctionId, assignedPathFunctionId.Location);
 
 
-			var inAssignModeAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
+			var inAssignModeAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Automatic);
 			inAssignModeAssignerControl.DisplayChanged += this.OnInAssignModeChanged;
 
 			AssignerLib.Assigner.TheAssigner.AssignById(inAssignModeAssignerControl, inAssignModeFunctionId, inAssignModeFunctionId.Location);
@@ -94,7 +94,7 @@ namespace PRIRORA.GraphicsAssignerLib
 			if (faderLockStateFunctionId != null)
 			{
 
-				var faderLockStateAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
+				var faderLockStateAssignerControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Automatic);
 				faderLockStateAssignerControl.DisplayChanged += this.OnFaderLockStateChanged;
 
 				AssignerLib.Assigner.TheAssigner.AssignById(faderLockStateAssignerControl, faderLockStateFunctionId, faderLockStateFunctionId.Location);
@@ -105,7 +105,7 @@ namespace PRIRORA.GraphicsAssignerLib
 				queryEvents.OnQueryEvent += HandleQuery;
 				queryEvents.OnUnQueryEvent += HandleUnQuery;
 
-				var queryAssignableControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Local);
+				var queryAssignableControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Automatic);
 				queryAssignableControl.DisplayChanged += this.OnShowQueryOnFocusFaderChanged;
 
 				AssignerLib.Assigner.TheAssigner.AssignByName(queryAssignableControl, "ShowQueryOnFocusFader", AssignerRegularity.Master, 0, 0, AssignerFunctionLocation.UToS);

@@ -77,7 +77,7 @@ namespace PRIRORA.GraphicsAssignerLib
             ThreadManager.Add(thread);
             thread.Start();
 
-            m_keyControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.All);
+            m_keyControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.Automatic);
             m_keyControl.DisplayChanged += HandleKeyValueRegularityRegularDisplay;
 
             AssignerLib.Assigner.TheAssigner.AssignById(m_keyControl, selectedPathFunctionId, selectedPathFunctionId.Location);

@@ -117,12 +117,11 @@ namespace PRIRORA.NetworkTypes
         // of the values above.
         RedundancyGraph = 2400,
 
-        // The front panel's (025) screens: the connectivity centre screen, the two monitor screens, the channel view
-        // popup and the overview's main screen. Numbered clear of the values above.
+        // The front panel's (025) screens: the connectivity centre screen, the two monitor screens and the overview's
+        // main screen. Numbered clear of the values above.
         ConnectivityCentreScreen = 2500,
         MonitorScreenOne = 2501,
         MonitorScreenTwo = 2502,
-        ChannelViewPopup = 2503,
         BroadcastOverviewMainScreen = 2504,
     }
 }

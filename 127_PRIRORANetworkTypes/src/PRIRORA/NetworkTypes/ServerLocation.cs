@@ -10,7 +10,6 @@ namespace PRIRORA.NetworkTypes
         AbsOct,
         AgComSw2,
         AmneBiscuit,
-        Assigner,
         AssignerPanel,
         AudioServer,
         BRC1,

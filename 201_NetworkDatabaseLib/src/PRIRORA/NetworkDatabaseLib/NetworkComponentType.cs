@@ -94,7 +94,6 @@ namespace PRIRORA.NetworkDatabaseLib
         BroadcastRemoteScreen = 1L << 44,
         QuickControlLabels = BroadcastRemoteScreen,
         PriroraLinkProtocolPanel = 1L << 45,
-        Assigner = PriroraLinkProtocolPanel,
         CrosspointControllerServer = 1L << 46,
         MeterBridgeController = CrosspointControllerServer,
         MainScreenServerWindowsPanelUserInterface = 1L << 47,

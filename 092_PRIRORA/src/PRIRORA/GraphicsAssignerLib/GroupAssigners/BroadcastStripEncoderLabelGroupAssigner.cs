@@ -66,7 +66,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupAssigners
 		    // triggers a recompute. The constructor itself queues nothing, so the control group
 		    // keeps its existing assignment until then.
 		    var applicationSelectControl = new AutoEventAssignerControl("ApplicationViewSelectCtrl",
-                                              AssignerRegularity.ApplicationView, 0, 0);
+                                              AssignerRegularity.Automatic, 0, 0);
             applicationSelectControl.DisplayChanged += ApplicationViewSelectCtrl_DisplayChanged;
             // This binds the control to ApplicationViewSelectFunction at the user interface
             // location, which is the source of those display changes.

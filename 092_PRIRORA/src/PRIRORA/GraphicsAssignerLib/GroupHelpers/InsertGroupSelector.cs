@@ -53,7 +53,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
                 }
             }
 
-            var insertAActiveCtrl = new AutoEventAssignerControl("InsertGroupSelector.InsertAActiveCtrl", AssignerRegularity.Command, 0, 0);
+            var insertAActiveCtrl = new AutoEventAssignerControl("InsertGroupSelector.InsertAActiveCtrl", AssignerRegularity.Automatic, 0, 0);
             insertAActiveCtrl.DisplayChanged += OnInsertAActiveChanged;
             AssignerLib.Assigner.TheAssigner.AssignById(insertAActiveCtrl, insertAActiveFunctionId,
                 insertAActiveFunctionId.Location);
@@ -61,7 +61,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
             // The B bank is optional; with no B control, insertBActive stays false, so only bank A
             // can ever select a rack slot.
             if (insertBActiveFunctionId != null) {
-                var insertBActiveCtrl = new AutoEventAssignerControl("InsertGroupSelector.InsertBActiveCtrl", AssignerRegularity.Command, 0, 0);
+                var insertBActiveCtrl = new AutoEventAssignerControl("InsertGroupSelector.InsertBActiveCtrl", AssignerRegularity.Automatic, 0, 0);
                 insertBActiveCtrl.DisplayChanged += OnInsertBActiveChanged;
                 AssignerLib.Assigner.TheAssigner.AssignById(insertBActiveCtrl, insertBActiveFunctionId,
                     insertBActiveFunctionId.Location);
@@ -147,7 +147,7 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
             {
                 this.owner = owner;
                 this.specifier = specifier;
-                helperControl = new AutoEventAssignerControl("InsertGroupSelectorRackSlotHelperCtrl", AssignerRegularity.Command, 0, 0);
+                helperControl = new AutoEventAssignerControl("InsertGroupSelectorRackSlotHelperCtrl", AssignerRegularity.Automatic, 0, 0);
                 helperControl.DisplayChanged += OnDisplayChanged;
                 helperControl.PrepareChanged += OnPrepareChanged;
             }
