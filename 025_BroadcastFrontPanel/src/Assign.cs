@@ -289,16 +289,16 @@ namespace BroadcastFrontPanel
                 new FunctionGroupId("RackFunctions",
                     AssignerRegularity.Fx, 1, 0));
 
-            // The FX slots functions use the plug regularity, while the controls use the section
-            // regularity.
+            // The FX slots functions use the effects groups' Group regularity, while the controls use
+            // the rack's RackFx regularity.
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("FXSlots" + captionSet,
                     AssignerRegularity.RackFx, 1),
                 new FunctionGroupId("FXSlotsFunctions",
                     AssignerRegularity.Group, 1));
 
-            // The overall DSP functions resolve to one unique main section group rather than to a
-            // plug.
+            // The overall DSP functions resolve to the one whole-rack group (Ignition, regular 0)
+            // rather than to a plug.
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("FXOverallDsp" + captionSet,
                     AssignerRegularity.RackFx, 1),
