@@ -259,9 +259,8 @@ namespace PRIRORA.MixedFormatStageBox
         
         /// <summary>
         /// Here the clip flag comes before Mute, so Mute is 5; it is snapshotted but not subject to
-        /// ownership.
+        /// ownership. The clip flag is the level's, with no protocol id: AdcClip is the analogue inputs'.
         /// </summary>
-        [ParameterId(ParameterId.AdcClip)]
         SignalClipFlag,
 
         [ParameterId(ParameterId.OutputMute), Snapshotted, Colour(LedColourType.Red)]
@@ -345,9 +344,9 @@ namespace PRIRORA.MixedFormatStageBox
         SignalClipFlag,
 
         /// <summary>
-        /// Uses InputMute, the protocol id of the analogue inputs' Mute too.
+        /// Uses DigitalInputMute rather than the InputMute used by the analogue inputs.
         /// </summary>
-        [ParameterId(ParameterId.InputMute), Snapshotted, SubjectToOwnership, Colour(LedColourType.Red)]
+        [ParameterId(ParameterId.DigitalInputMute), Snapshotted, SubjectToOwnership, Colour(LedColourType.Red)]
         Mute,
 
         [ParameterId(ParameterId.Owner)]
@@ -383,7 +382,7 @@ namespace PRIRORA.MixedFormatStageBox
         Level,
         SignalClipFlag,
 
-        [ParameterId(ParameterId.OutputMute), Snapshotted, Colour(LedColourType.Red)]
+        [ParameterId(ParameterId.DigitalOutputMute), Snapshotted, Colour(LedColourType.Red)]
         Mute
     }
 
