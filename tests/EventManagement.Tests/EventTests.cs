@@ -3,6 +3,7 @@ using PRIRORA.AssignerLib;
 using PRIRORA.EventManagement;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Events;
+using PRIRORA.ProjectLib;
 using Xunit;
 
 namespace EventManagement.Tests
@@ -36,6 +37,9 @@ namespace EventManagement.Tests
             Server.DriveFunction(evt, Server.AddDestination(evt, EventDestinationType.ConsoleFunction), "EventTarget2");
 
             byte[] data = Server.Save();
+            // The event list is stored with the data contract LZ4 scheme.
+            Assert.True(ClientDataHeader.GetSerializationScheme(data, out MementoSerializationScheme scheme));
+            Assert.Equal(MementoSerializationScheme.DataContractBinaryLz4Compressed, scheme);
             Server.Send(new DeleteEventValueEventArgs(evt.UniqueId));
             Assert.Null(Server.Manager.FindEventByUniqueId(evt.UniqueId));
             Server.Load(data);

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Threading;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
+using PRIRORA.IONet.Domains.Slots;
 using PRIRORA.IONet.Groups;
 using PRIRORA.IONet.Labelling;
 using PRIRORA.IONet.Logicals;
@@ -60,6 +61,8 @@ namespace IONet.ViewModels.Tests
             components.Register(tags);
             components.Register(new DomainsCache(queries, callback, tags));
             Imports.Instance.StoreComponents(components);
+            // The menu hands the assigner control view models its surface (none here).
+            PRIRORA.UIFramework.Assigner.AssignerControlViewModel.SetSurfaceIdProvider(new NoSurface());
         }
 
         private static void Until(Func<bool> condition)
@@ -131,6 +134,24 @@ namespace IONet.ViewModels.Tests
             Assert.All(sets, set => Assert.Equal(stereo, set.FormatId));
             Assert.Empty(builder.InputGroups);
             Assert.Equal(Signals.None, LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignals);
+        }
+
+        [Fact]
+        public void LogicalDeviceTakesItsFormatAndStyleFromItsAudioInputNotFromAnAudioOutputBeforeIt()
+        {
+            var slot = new Slot(new SubHost(new Host("Talkback", new DeviceID("TB-1"), new Classification("Stagebox")), 1, "Card"), 1, "IO", Arrangement.Full);
+            var output = new Io(slot, 1, IoStyle.Output, "Out 1", Signals.Audio, 1);
+            var input = new Io(slot, 2, IoStyle.Input, "In 1", Signals.Audio, 1);
+            NetManager.Instance.Domains.Register(slot.Parent.Parent, slot.Parent, slot, output, input);
+            OrderedAddressSet Set(Domain domain, string format) =>
+                new OrderedAddressSet(new Dictionary<ushort, Domain> { { 0, domain } }) { FormatId = new FormatId(format, 1) };
+
+            // The server makes the logical device (an output set, then an input set); the menu shows it.
+            var logical = NetManager.Instance.LogicalDevicesRegistry.RegisterLogicalDevice(
+                new LogicalDevice("Talkback", new[] { Set(output, "Line"), Set(input, "Mic") }, default(HostID)));
+            var device = LogicalsImportsExtensions.CreateLogicalDeviceViewModel(logical);
+
+            Assert.Equal(("Mic", IoStyle.Input), (device.AudioFormat, device.IoStyle));
         }
 
         [Fact]
@@ -213,6 +234,12 @@ namespace IONet.ViewModels.Tests
             public void SubscribeCallback() { }
             public void UnsubscribeCallback() { }
             public void OneWayKeepAlive(string message) { }
+        }
+
+        private sealed class NoSurface : PRIRORA.UIFramework.Assigner.IProvidesSurfaceId
+        {
+            public event EventHandler SurfaceIdChanged { add { } remove { } }
+            public SurfaceId? GetSurfaceId() => null;
         }
 
         /// <summary>The logicals factory of the server: it takes each device and gives its slot on the server's host.</summary>

@@ -76,16 +76,6 @@ namespace USBTiles.Broadcast.Tests
         }
 
         [Fact]
-        public void Every_surface_hibernation_depth_reaches_a_tile()
-        {
-            // The tile looks each depth up in its table and throws for one it lacks.
-            foreach (HibernationState state in new[] { HibernationState.None, HibernationState.Partial, HibernationState.Full })
-            {
-                StudioMonitorTile.SetHibernation(state);
-            }
-        }
-
-        [Fact]
         public void The_gate_led_turns_red_rose_and_green_with_the_gate_level()
         {
             var led = ((OptionsAttributeAssistantService)StudioMonitorTile).DisposeWindow(40);

@@ -258,6 +258,7 @@ namespace EventManagement
         /// <summary>
         ///     Memento for <see cref="AfvEventDestinationHost" />.
         /// </summary>
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class AfvEventDestinationHostMemento : EventDestinationHostMemento
         {

@@ -133,6 +133,7 @@ namespace EventManagement
                 CurrentStatusBool, 0, 0);
         }
 
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class CueEventDestinationHostMemento : EventDestinationHostMemento
         {

@@ -57,6 +57,7 @@ namespace EventManagement
         /// <summary>
         /// Serialized data for the object
         /// </summary>
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class CueOutputActionEventSourceHostMemento : EventSourceHostMemento
         {

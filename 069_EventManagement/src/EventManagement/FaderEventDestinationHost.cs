@@ -160,6 +160,7 @@ namespace EventManagement
                 Regularity, Index, IgnoreRegularity, FaderIndex, gainValue, Option);
         }
 
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class FaderEventDestinationHostMemento : EventDestinationHostMemento
         {

@@ -506,6 +506,7 @@ namespace EventManagement
     /// The protobuf member numbers fix the saved layout. Existing numbers must keep their meaning
     /// for saved projects to load.
     /// </summary>
+    [Serializable]
     [ProtoContract]
     public class FaderEventSourceHostMemento : EventSourceHostMemento
     {

@@ -130,6 +130,7 @@ namespace EventManagement
     /// This layout has its own member numbering, independent of the base fader memento. The level
     /// and direction are not saved, since the constructor derives them.
     /// </summary>
+    [System.Serializable]
     [ProtoContract]
     public class FaderStartEventSourceHostMemento : EventSourceHostMemento
     {

@@ -238,6 +238,7 @@ namespace EventManagement
         /// Protobuf field numbers 1 and 2 identify the stored fields; renumbering them breaks
         /// settings already saved.
         /// </summary>
+        [Serializable]
         [ProtoContract]
         public class ToolboxLoaderPluginEventArgs : EventDestinationHostMemento
         {

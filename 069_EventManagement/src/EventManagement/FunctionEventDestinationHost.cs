@@ -277,6 +277,7 @@ namespace EventManagement
         /// <summary>
         ///     Memento for <see cref="FunctionEventDestinationHost" />.
         /// </summary>
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class FunctionEventDestinationHostMemento : EventDestinationHostMemento
         {

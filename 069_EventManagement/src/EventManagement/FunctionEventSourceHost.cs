@@ -32,6 +32,7 @@ namespace EventManagement
         /// <summary>
         /// Serialized data for the object
         /// </summary>
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class FunctionEventSourceHostMemento : EventSourceHostMemento
         {

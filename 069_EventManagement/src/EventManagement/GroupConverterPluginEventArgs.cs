@@ -206,6 +206,7 @@ namespace EventManagement
 	    }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage( "Microsoft.Maintainability", "CA1812", Justification = "Deserialized through reflection" )]
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class GpiInputEventMemento : EventSourceHostMemento
         {

@@ -235,6 +235,7 @@ namespace EventManagement
 	    }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage( "Microsoft.Maintainability", "CA1812", Justification = "Deserialized through reflection" )]
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class UserKeyEventMemento : PRIRORA.EventManagement.EventSourceHost.EventSourceHostMemento
         {

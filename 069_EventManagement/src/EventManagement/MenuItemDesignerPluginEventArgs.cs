@@ -63,6 +63,7 @@ namespace EventManagement
         /// Kept as ProtoInclude 104 of the destination memento so stored data of this type can
         /// still be deserialised.
         /// </summary>
+        [Serializable]
         [ProtoContract]
         public class RegistryScopePluginEventArgs : EventDestinationHostMemento
         {

@@ -339,6 +339,7 @@ namespace EventManagement
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage( "Microsoft.Maintainability", "CA1812", Justification = "Deserialized through reflection" )]
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class MidiInputEventMemento : EventSourceHostMemento
         {

@@ -1342,6 +1342,7 @@ namespace PRIRORA.EventManagement
         /// of saved projects. The initializers give the defaults for data that lacks a field: no
         /// tally source, and enabled.
         /// </summary>
+        [Serializable]
         [ProtoContract]
         public class EventMemento : ProjectMemento
         {

@@ -19,6 +19,7 @@ namespace PRIRORA.EventManagement
         private static readonly SeverityTraceSource mTraceSource = new SeverityTraceSource("EventManager.EventDestination", SourceLevels.Warning);
         protected static SeverityTraceSource TraceSource { get { return mTraceSource; } }
 
+        [Serializable]
         [ProtoContract]
         public class EventDestinationMemento : ProjectMemento
         {

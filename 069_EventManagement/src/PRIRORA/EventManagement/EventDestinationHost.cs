@@ -88,6 +88,7 @@ namespace PRIRORA.EventManagement
         /// The ProtoInclude tags 100–106 are stored with serialised data, so they must not be
         /// renumbered or reused.
         /// </summary>
+        [Serializable]
         [ProtoContract]
         [ProtoInclude(100, typeof(CueEventDestinationHost.CueEventDestinationHostMemento))]
         [ProtoInclude(101, typeof(FunctionEventDestinationHost.FunctionEventDestinationHostMemento))]
@@ -96,6 +97,14 @@ namespace PRIRORA.EventManagement
         [ProtoInclude(104, typeof(MenuItemDesignerPluginEventArgs.RegistryScopePluginEventArgs))]
         [ProtoInclude(105, typeof(AfvEventDestinationHost.AfvEventDestinationHostMemento))]
         [ProtoInclude(106, typeof(FaderEventDestinationHost.FaderEventDestinationHostMemento))]
+        // The data contract LZ4 form that the event manager stores with knows the same subtypes.
+        [System.Runtime.Serialization.KnownType(typeof(CueEventDestinationHost.CueEventDestinationHostMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(FunctionEventDestinationHost.FunctionEventDestinationHostMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(FileContextPluginEventArgs.ToolboxLoaderPluginEventArgs))]
+        [System.Runtime.Serialization.KnownType(typeof(NetworkEditorPluginEventArgs.ServerCollectionPluginEventArgs))]
+        [System.Runtime.Serialization.KnownType(typeof(MenuItemDesignerPluginEventArgs.RegistryScopePluginEventArgs))]
+        [System.Runtime.Serialization.KnownType(typeof(AfvEventDestinationHost.AfvEventDestinationHostMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(FaderEventDestinationHost.FaderEventDestinationHostMemento))]
         public abstract class EventDestinationHostMemento : EventModuleHostMemento
         {
             protected EventDestinationHostMemento()

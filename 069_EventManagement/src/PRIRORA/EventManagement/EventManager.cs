@@ -87,7 +87,7 @@ namespace PRIRORA.EventManagement
             Client clientForProjectItem = ProjectLib.Project.Instance.Client;
 
             clientForProjectItem.CommandModeChanged += OnCommandModeChanged;
-            clientForProjectItem.AddProjectItem(this, MementoSerializationScheme.ProtoBuf, false);
+            clientForProjectItem.AddProjectItem(this, MementoSerializationScheme.DataContractBinaryLz4Compressed, false);
             clientForProjectItem.AddProtoBufSerialization(this, CreateProtoBufModel());
             clientForProjectItem.AddDataContractLz4Serialization(this, new List<Type> { typeof(EventManagerMemento) });
             clientForProjectItem.RegisterItemSerializationSchemeCallback(this, GetSerializationScheme);
@@ -2442,7 +2442,7 @@ namespace PRIRORA.EventManagement
             return retval;
         }
 
-        private MementoSerializationScheme GetSerializationScheme(int projectFileVersion) { return MementoSerializationScheme.ProtoBuf; }
+        private MementoSerializationScheme GetSerializationScheme(int projectFileVersion) { return MementoSerializationScheme.DataContractBinaryLz4Compressed; }
 
         /**
          * Event emitted by Command Mode Change, used to decide when we can safely start issuing display updates.
@@ -2604,6 +2604,7 @@ namespace PRIRORA.EventManagement
 
         #region Serialization classes
 
+        [Serializable]
         [ProtoBuf.ProtoContract]
         public class EventManagerMemento : ProjectMemento
         {
@@ -2611,6 +2612,7 @@ namespace PRIRORA.EventManagement
             /// <summary>
             /// Not a proto member. It is rebuilt from eventMementos after deserialisation.
             /// </summary>
+            [NonSerialized]
             private List<Event> eventList;
             [ProtoBuf.ProtoMember(2)] private readonly int selectedEventIndex;
             [ProtoBuf.ProtoMember(3)] private readonly int selectedEventSourceIndex;

@@ -195,6 +195,7 @@ namespace PRIRORA.EventManagement
         /// The ProtoInclude tags 100 and 101 and the member numbers 1 and 2 are part of the stored
         /// format.
         /// </summary>
+        [Serializable]
         [ProtoContract]
         [ProtoInclude(100, typeof(EventSourceHost.EventSourceHostMemento))]
         [ProtoInclude(101, typeof(EventDestinationHost.EventDestinationHostMemento))]

@@ -345,6 +345,7 @@ namespace PRIRORA.EventManagement
         /// <summary>
         /// A memento contract for the EventSource object
         /// </summary>
+        [Serializable]
         [ProtoContract]
         public class EventSourceMemento : ProjectMemento
         {

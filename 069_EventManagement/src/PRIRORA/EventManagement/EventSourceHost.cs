@@ -23,6 +23,7 @@ namespace PRIRORA.EventManagement
         /// <summary>
         /// Data on which the class operates.
         /// </summary>
+        [Serializable]
         [ProtoBuf.ProtoContract]
         [ProtoBuf.ProtoInclude(100, typeof(global::EventManagement.CueOutputActionEventSourceHost.CueOutputActionEventSourceHostMemento))]
         [ProtoBuf.ProtoInclude(101, typeof(global::EventManagement.FunctionEventSourceHost.FunctionEventSourceHostMemento))]
@@ -32,6 +33,15 @@ namespace PRIRORA.EventManagement
         [ProtoBuf.ProtoInclude(105, typeof(global::EventManagement.FaderStartEventSourceHost.FaderStartEventSourceHostMemento))]
         [ProtoBuf.ProtoInclude(106, typeof(Hosts.SourceHosts.PathControlEventSourceHost.PathControlEventSourceHostMemento))]
         [ProtoBuf.ProtoInclude(107, typeof(global::EventManagement.FaderEventSourceHost.FaderEventSourceHostMemento))]
+        // The data contract LZ4 form that the event manager stores with knows the same subtypes.
+        [System.Runtime.Serialization.KnownType(typeof(global::EventManagement.CueOutputActionEventSourceHost.CueOutputActionEventSourceHostMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(global::EventManagement.FunctionEventSourceHost.FunctionEventSourceHostMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(global::EventManagement.GroupConverterPluginEventArgs.GpiInputEventMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(global::EventManagement.RegistryInvokerPluginEventArgs.MidiInputEventMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(global::EventManagement.ImageTreePluginEventArgs.UserKeyEventMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(global::EventManagement.FaderStartEventSourceHost.FaderStartEventSourceHostMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(Hosts.SourceHosts.PathControlEventSourceHost.PathControlEventSourceHostMemento))]
+        [System.Runtime.Serialization.KnownType(typeof(global::EventManagement.FaderEventSourceHost.FaderEventSourceHostMemento))]
         public abstract class EventSourceHostMemento : EventModuleHostMemento
         {
             /// <summary>

@@ -49,6 +49,12 @@ namespace PRIRORA.IONet
         /// <summary>Audio as 24-bit PCM in a stream (050).</summary>
         Pcm24 = 1 << 19,
         /// <summary>
+        /// Audio that an IO takes in (one of Input or Destination style, as <see cref="Address.IsDestination"/>
+        /// reads it), carried beside <see cref="Audio"/>: 204's logical devices registry marks its input IOs
+        /// with it, and 106's logical device view model takes its format and style from the first such IO.
+        /// </summary>
+        AudioIn = 1 << 20,
+        /// <summary>
         /// Every signal but those carried inside a host (I2S, AES3, MADI): the signals a domain
         /// carries to or from other hosts (039's I/O domain lookup).
         /// </summary>

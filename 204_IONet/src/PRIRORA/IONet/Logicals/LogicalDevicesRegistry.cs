@@ -68,7 +68,7 @@ namespace PRIRORA.IONet.Logicals
                 for (var i = 0; i < aliased.Length; i++)
                 {
                     var io = new Io(slot, (ushort)(i + 1), sets[i].IoStyle, $"{device.Name} {i + 1}",
-                        aliased[i].Aggregate(Signals.None, (signals, domain) => signals | SignalsOf(domain)), 1);
+                        WithAudioIn(sets[i].IoStyle, aliased[i].Aggregate(Signals.None, (signals, domain) => signals | SignalsOf(domain))), 1);
                     // The I/O carries the channel format its set was made in (read back with GetTagValue).
                     if (!string.IsNullOrEmpty(sets[i].FormatId?.Name)) { io.ReplaceTags(new Tagging.ITag[] { new Tagging.Tag("Format=" + sets[i].FormatId.Name) }); }
                     built.Add(io);
@@ -143,5 +143,10 @@ namespace PRIRORA.IONet.Logicals
         private static ushort NextNumber(Domain parent) => (ushort)(parent.SubDomains.Select(sub => (int)sub.Number).DefaultIfEmpty(0).Max() + 1);
 
         private static Signals SignalsOf(Domain domain) => (domain as ICarriesSignals)?.CarriedSignals ?? Signals.None;
+
+        /// <summary>The audio of an I/O that takes signals in (Input or Destination style) is audio input.</summary>
+        private static Signals WithAudioIn(NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle, Signals signals) =>
+            signals.HasBitFlag(Signals.Audio) && (ioStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Input || ioStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Destination)
+                ? signals | Signals.AudioIn : signals;
     }
 }

@@ -37,6 +37,7 @@ namespace PRIRORA.EventManagement.Hosts.SourceHosts
         /// Serialized state of the host; protobuf member numbers 1 and 2 must stay stable for saved
         /// data to load.
         /// </summary>
+        [Serializable]
         [ProtoContract]
         public class PathControlEventSourceHostMemento : EventSourceHostMemento
         {

@@ -199,11 +199,12 @@ namespace PRIRORA.IONet.ViewModels.Logicals
         
         private void UpdateAudioFormatAndIoStyle()
         {
-            // The first IO carrying audio decides the format and style.
+            // The first IO carrying audio input decides the format and style; an IO carrying only
+            // audio output never does.
             Io io = Io.Select(ioVm => ioVm.IoDomain.Domain).Cast<Io>()
-                .FirstOrDefault(ioDomain => ioDomain.CarriedSignals.HasBitFlag(Signals.Audio));
+                .FirstOrDefault(ioDomain => ioDomain.CarriedSignals.HasBitFlag(Signals.AudioIn));
 
-            // With no audio IO the format is empty and the style None rather than null.
+            // With no audio-input IO the format is empty and the style None rather than null.
             AudioFormat = io != null ? io.GetTagValue("Format") : string.Empty;
             IoStyle = io != null ? io.IOStyle : RoutingAssignerArgs.IoStyle.None;
         }
