@@ -4,6 +4,10 @@ using System.Windows.Threading;
 using PRIRORA.ApplicationViewController.AssignerConfig;
 using PRIRORA.AssignerGroups;
 using PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders;
+using PRIRORA.RalneRen.Platform;
+using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
+using PRIRORA.RalneRen.Platform.PathNumberMapViewer;
+using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
 using Xunit;
@@ -11,15 +15,15 @@ using Xunit;
 namespace BroadcastAutomationMenu.Tests
 {
     /// <summary>
-    /// The automation menu's start steps that need no WPF, as its app runs them: the assigner ("CreateAssigner"), the
-    /// groups ("Function and Control Groups"), the data root ("Build Data Root", "Load Data Root") and its initial
-    /// assignments ("Make Initial Assignments"). The window, its DataContext and the keyboard and status windows take
-    /// WPF, which does not run under Mono.
+    /// The automation menu's start steps that need no WPF, as its app runs them: the assigner ("CreateAssigner"), its
+    /// RalneRen step with the flags the app names ("InitRalneRen"), the data root ("Build Data Root", "Load Data Root"),
+    /// the groups ("Function and Control Groups") and its initial assignments ("Make Initial Assignments"). The window,
+    /// its DataContext and the keyboard and status windows take WPF, which does not run under Mono.
     /// </summary>
     public class BroadcastAutomationMenuTests
     {
         [Fact]
-        public void TheDataRootAssignsTheAutomationAndViewControllerGroupsItsGroupsBuilt()
+        public void TheAppsFlagsMakeTheViewersItsDataRootAndGroupsReadAndTheRootAssignsTheGroups()
         {
             PRIRORA.TalbeVik.ProcessUtil.SetSoftwarePlatform(PRIRORA.TalbeVik.SoftwarePlatform.Windows);
             // The WPF application, whose dispatcher the view models take, on a thread of its own.
@@ -28,17 +32,19 @@ namespace BroadcastAutomationMenu.Tests
             ready.Wait();
             AssignerControlViewModel.SetSurfaceIdProvider(Singleton<PRIRORA.FrontPanel.Shared.SurfaceIdProvider>.Instance);
             var assigner = new AutomationMenuAssigner();
-            // The status strip's groups (167) read the connectivity viewers and the cue details (015) the settings
-            // viewer, which RalneRenInit makes for these flags; the app's own flags (SrcIncHeaders...) name none of them
-            // (reported to the lead).
-            PRIRORA.RalneRen.Platform.RalneRenInit.Init(PRIRORA.RalneRen.Platform.RalneRenInitFlags.SettingsViewer
-                | PRIRORA.RalneRen.Platform.RalneRenInitFlags.ConnectivityModeViewer);
-            PageToken.UncheckDockingPane();
+            // The flags AutomationMenuApplication.ConfigureInitParameters gives the "InitRalneRen" step.
+            RalneRenInit.Init(RalneRenInitFlags.SrcIncHeaders | RalneRenInitFlags.CrashReportAdd | RalneRenInitFlags.AssertStackTrace
+                | RalneRenInitFlags.OutputWindow | RalneRenInitFlags.OutputConsole);
+
             var root = new AutomationMenuDataRoot();
             root.Load();
+            PageToken.UncheckDockingPane();
+            root.PerformTreeAction<IMakesInitialAssignments>(viewModel => viewModel.MakeInitialAssignments());
 
-            ((IMakesInitialAssignments)root).MakeInitialAssignments();
-
+            Assert.NotNull(SystemSettingsViewer.TheSettingsViewer);
+            Assert.NotNull(PathNumMapViewer.TheViewer);
+            Assert.NotNull(ConnectivityModeSettingViewer.TheSettingsViewer);
+            Assert.NotEmpty(ConsoleHardwareConfigStore.GetTileConfigs());
             var groups = Singleton<GroupManager>.Instance;
             Assert.Same(groups.FindFunctionGroup(AutomationScreenGroups.TopLevelFunctionGroupId),
                 groups.FindControlGroup(AutomationScreenGroups.TopLevelControlGroupId).GetAssignedFunctionGroup());

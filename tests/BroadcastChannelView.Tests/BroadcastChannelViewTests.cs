@@ -15,10 +15,11 @@ namespace BroadcastChannelView.Tests
 {
     /// <summary>
     /// The channel view's start steps that need no WPF, as its app (DeploymentAttribute) runs them: the assigner
-    /// ("CreateAssigner"), the soft key and the function and control groups ("Slave Soft Key Function Groups", "Function
-    /// and Control Groups": PaneSerializer) and the data root's initial assignments ("Make Initial Assignments"). The
-    /// data root's children are not built here: the channel details' insert view (067's effects container) freezes WPF
-    /// brushes, which Mono has not; nor the window, its DataContext and the keyboard and status windows.
+    /// ("CreateAssigner"), its RalneRen step with the app's flags ("InitRalneRen"), the soft key and the function and
+    /// control groups ("Slave Soft Key Function Groups", "Function and Control Groups": PaneSerializer) and the data
+    /// root's initial assignments ("Make Initial Assignments"). The data root's children are not built here: the channel
+    /// details' insert view (067's effects container) freezes WPF brushes, which Mono has not; nor the window, its
+    /// DataContext and the keyboard and status windows.
     /// </summary>
     public class BroadcastChannelViewTests
     {
@@ -33,11 +34,9 @@ namespace BroadcastChannelView.Tests
             ready.Wait();
             AssignerControlViewModel.SetSurfaceIdProvider(Singleton<SurfaceIdProvider>.Instance);
             var assigner = new PageEventArgs(ComponentType.BCV);
-            // The settings viewers the app's "InitRalneRen" step (RalneRenInitFlags.All) makes, which the status strip's
-            // groups read.
-            PRIRORA.RalneRen.Platform.RalneRenInit.Init(PRIRORA.RalneRen.Platform.RalneRenInitFlags.SettingsViewer
-                | PRIRORA.RalneRen.Platform.RalneRenInitFlags.ConnectivityModeViewer
-                | PRIRORA.RalneRen.Platform.RalneRenInitFlags.PathNumMapViewer);
+            // The app's "InitRalneRen" step, with the flags DeploymentAttribute.ConfigureInitParameters gives it: the status
+            // strip's groups read its viewers.
+            PRIRORA.RalneRen.Platform.RalneRenInit.Init(PRIRORA.RalneRen.Platform.RalneRenInitFlags.All);
 
             OnUi(ui, () =>
             {

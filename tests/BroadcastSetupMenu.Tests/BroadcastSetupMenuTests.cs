@@ -4,6 +4,10 @@ using PRIRORA.AssignerGroups;
 using PRIRORA.BroadcastSetupMenu.AssignerConfig;
 using PRIRORA.BroadcastSetupMenu.ScreenPageMenu;
 using PRIRORA.NetworkTypes;
+using PRIRORA.RalneRen.Platform;
+using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
+using PRIRORA.RalneRen.Platform.PathNumberMapViewer;
+using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.SetupMenu.ViewModels.Broadcast;
 using PRIRORA.UtilsLib;
 using Xunit;
@@ -11,36 +15,42 @@ using Xunit;
 namespace BroadcastSetupMenu.Tests
 {
     /// <summary>
-    /// The setup menu's start steps that run without WPF: "Function and Control Groups" (SetupMenuGroupCreator) with the
-    /// data root's first assignment, and the screen page menu's allowed setup pages. The data root itself needs the
-    /// options page, whose constructor throws here (see the report), and the window needs WPF.
+    /// The setup menu's start steps that run without WPF, as its app (SetupMenuApp) runs them: its RalneRen step with
+    /// the flags the app names ("InitRalneRen"), "Function and Control Groups" (SetupMenuGroupCreator) with the data
+    /// root's first assignment, and the screen page menu's allowed setup pages. The data root itself is not built here:
+    /// its options page's query setup makes a button for each QueryMode, and 127's QueryMode also holds the graphics
+    /// assigner's Compressed and Expanded, for which the button's constructor throws (see the report); the window needs
+    /// WPF.
     /// </summary>
     public class BroadcastSetupMenuTests
     {
-        // The settings viewers that the start's "InitRalneRen" step makes (one each per process).
+        // The app's "InitRalneRen" step (once a process, as in the program), with the flags that SetupMenuApp's
+        // ConfigureInitParameters gives it: the groups and the screen page menu's disabler read its viewers.
         static BroadcastSetupMenuTests()
         {
-            TestMenu.OnUi(() =>
-            {
-                new PRIRORA.RalneRen.Platform.SettingsViewer.AppNetworkModeSettingsViewer(AssignerFunctionLocation.Local);
-                new PRIRORA.RalneRen.Platform.SettingsViewer.ConnectionActiveSettingViewer();
-                new PRIRORA.RalneRen.Platform.SettingsViewer.ConnectivityModeSettingViewer();
-                new PRIRORA.RalneRen.Platform.PathNumberMapViewer.PathNumMapViewer();
-            });
+            // As the app's start (TempestApp) sets it: the hardware configuration store's files lie under its folders.
+            PRIRORA.TalbeVik.ProcessUtil.SetSoftwarePlatform(PRIRORA.TalbeVik.SoftwarePlatform.Windows);
+            TestMenu.Start();
+            RalneRenInit.Init(RalneRenInitFlags.Console | RalneRenInitFlags.TaskSystem | RalneRenInitFlags.Telnet
+                | RalneRenInitFlags.WaitForDebugger);
         }
 
         [Fact]
-        public void TheGroupsHoldTheSetupControlsAndFunctionsThatTheRootAssigns()
+        public void TheAppsFlagsMakeTheViewersItsGroupsReadAndTheGroupsHoldTheSetupControlsAndFunctions()
         {
-            TestMenu.Start();
             TestMenu.OnUi(SetupMenuGroupCreator.BuildGroups);
-            var controls = Singleton<GroupManager>.Instance.GetControlGroupDictionary();
-            var functions = Singleton<GroupManager>.Instance.GetFunctionGroupDictionary();
             var setupControls = new ControlGroupId("SetupControls", AssignerRegularity.NonRegular, 0, 0);
             var setupFunctions = new FunctionGroupId("SetupFunctions", AssignerRegularity.NonRegular, 0, 0);
-            Assert.True(controls.ContainsKey(setupControls));
-            Assert.True(functions.ContainsKey(setupFunctions));
             Singleton<GroupManager>.Instance.Assign(setupControls, setupFunctions);
+
+            Assert.NotNull(SystemSettingsViewer.TheSettingsViewer);
+            Assert.NotNull(SystemCapabilitiesViewer.TheCapabilitiesViewer);
+            Assert.NotNull(PathNumMapViewer.TheViewer);
+            Assert.NotNull(PhysicalModelSettingViewer.TheSettingsViewer);
+            Assert.NotNull(AppNetworkModeSettingsViewer.TheSettingsViewer);
+            Assert.NotEmpty(ConsoleHardwareConfigStore.GetTileConfigs());
+            var groups = Singleton<GroupManager>.Instance;
+            Assert.Same(groups.FindFunctionGroup(setupFunctions), groups.FindControlGroup(setupControls).GetAssignedFunctionGroup());
         }
 
         [Fact]

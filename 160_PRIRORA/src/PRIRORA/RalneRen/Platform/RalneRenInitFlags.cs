@@ -26,31 +26,70 @@ namespace PRIRORA.RalneRen.Platform
 		ConsoleNameViewer			   = 0x0200,
 		DanteOwnershipNameViewer	   = 0x0400,
 		/// <summary>
-		/// Named by the app manager (019); RalneRenInit.Init starts nothing for them.
+		/// Named by the app manager (019), whose steps and libraries read none of the viewers above: they start nothing.
 		/// </summary>
-		ApplicationLoggingMask		   = 0x0800,
-		DatabaseLoggingMask			   = 0x1000,
+		ApplicationLoggingMask		   = 0,
+		DatabaseLoggingMask			   = 0,
 		/// <summary>
-		/// Named by the automation menu (021); RalneRenInit.Init starts nothing for them.
+		/// Named by the automation menu (021): starts the settings viewer, whose timecode frame rate its cue view models
+		/// (015) and whose licence its status strip (167) read.
 		/// </summary>
-		SrcIncHeaders				   = 0x2000,
-		CrashReportAdd				   = 0x4000,
-		AssertStackTrace			   = 0x8000,
-		OutputWindow				   = 0x10000,
-		OutputConsole				   = 0x20000,
+		SrcIncHeaders				   = SettingsViewer,
 		/// <summary>
-		/// Named by the setup menu (078); RalneRenInit.Init starts nothing for them.
+		/// Named by the automation menu (021): starts the path number map viewer, whose display numbers its store/recall
+		/// and crossfade filters (196) read.
 		/// </summary>
-		Console						   = 0x40000,
-		TaskSystem					   = 0x80000,
-		Telnet						   = 0x100000,
-		WaitForDebugger				   = 0x200000,
+		CrashReportAdd				   = PathNumMapViewer,
 		/// <summary>
-		/// Named by the effects menu (024); RalneRenInit.Init starts nothing for them.
+		/// Named by the automation menu (021): loads the hardware configuration store as a slave (it waits for the file
+		/// the console writes), whose tiles its store/recall and crossfade filters (196) read.
 		/// </summary>
-		Wpf							   = 0x400000,
-		Windows						   = 0x800000,
-		Logging						   = 0x1000000,
+		AssertStackTrace			   = HardwareConfigurationStoreSlave,
+		/// <summary>
+		/// Named by the automation menu (021): starts the connectivity mode, connection active and app network mode
+		/// viewers, which its status strip's groups (167) read.
+		/// </summary>
+		OutputWindow				   = ConnectivityModeViewer,
+		/// <summary>
+		/// Named by the automation menu (021): starts nothing; the four names above start all that its steps read.
+		/// </summary>
+		OutputConsole				   = 0,
+		/// <summary>
+		/// Named by the setup menu (078): starts the settings viewer, whose meter colour breaks, Dante and licence
+		/// settings its pages (150, 151) and status strip (167) read, and the capabilities viewer, whose model its
+		/// showfiles page (196) and options view (150) read.
+		/// </summary>
+		Console						   = SettingsViewer | CapabilitiesViewer,
+		/// <summary>
+		/// Named by the setup menu (078): starts the path number map viewer, whose display numbers its event views (150)
+		/// read, and the physical model viewer, which its connectivity settings (196) read.
+		/// </summary>
+		TaskSystem					   = PathNumMapViewer | PhysicalModelViewer,
+		/// <summary>
+		/// Named by the setup menu (078): loads the hardware configuration store as a slave, whose tiles and screens its
+		/// hardware config page (151) reads.
+		/// </summary>
+		Telnet						   = HardwareConfigurationStoreSlave,
+		/// <summary>
+		/// Named by the setup menu (078): starts the connectivity mode, connection active and app network mode viewers,
+		/// which its status strip's and access control's groups (167, 002) and its page disabler read.
+		/// </summary>
+		WaitForDebugger				   = ConnectivityModeViewer,
+		/// <summary>
+		/// Named by the effects menu (024): starts the settings viewer, whose licence its status strip (167) and whose
+		/// meter colour breaks its meters (095) read.
+		/// </summary>
+		Wpf							   = SettingsViewer,
+		/// <summary>
+		/// Named by the effects menu (024): starts the path number map viewer, whose display numbers its rack slots'
+		/// routing (067, 196) reads.
+		/// </summary>
+		Windows						   = PathNumMapViewer,
+		/// <summary>
+		/// Named by the effects menu (024): starts the connectivity mode, connection active and app network mode viewers,
+		/// which its status strip's and access control client's groups (167, 002) read.
+		/// </summary>
+		Logging						   = ConnectivityModeViewer,
 		/// <summary>
 		/// Named by the front panel (025), which starts all but the assigner client's initialisation (it is an assigner
 		/// server).
