@@ -1,7 +1,9 @@
 // Stand-in for a DSP engine node: the processor the audio engine's NetworkConnection links to over TCP (port 50000
 // on the node's address). It accepts the link, reads the framed messages the console sends (plain frames: command,
 // payload length, payload; push frames: -1, length, push header, payload), keeps them, and answers a connection
-// sync request (command 4) with the same id, which is what a link joining an already connected engine waits for.
+// sync request (command 4) with the same id, which is what a link joining an already connected engine waits for,
+// the version handshake (command 10) that the audio engine's connection manager opens each link with, and its
+// requests for the engine's alert log (command 14), of which the node keeps none.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +18,12 @@ namespace PRIRORA.DspEngine
     {
         /// <summary>The command of a connection sync request and of its reply.</summary>
         public const int ConnectionSyncCommand = 4;
+
+        /// <summary>The command of the version handshake and of its reply.</summary>
+        public const int HandshakeCommand = 10;
+
+        /// <summary>The command of a request for a block of the engine's alert log and of its reply.</summary>
+        public const int AlertLogBlockCommand = 14;
 
         private readonly TcpListener listener;
         private readonly List<TcpClient> clients = new List<TcpClient>();
@@ -136,6 +144,10 @@ namespace PRIRORA.DspEngine
 
                     if (command == ConnectionSyncCommand)
                         Send(client, ConnectionSyncCommand, payload);
+                    else if (command == HandshakeCommand)
+                        Send(client, HandshakeCommand, HandshakeReply(payload));
+                    else if (command == AlertLogBlockCommand)
+                        Send(client, AlertLogBlockCommand, new byte[] { 0, 0 }); // no error, and the empty block that ends the log
                 }
             }
             catch (Exception)
@@ -148,6 +160,26 @@ namespace PRIRORA.DspEngine
                     clients.Remove(client);
                 client.Close();
             }
+        }
+
+        /// <summary>
+        /// The reply of an engine that runs the software version the console asks for (the request's NUL-ended string)
+        /// on a Broadcast DSP with a D120 sound card, and takes the message protocol that the console offers (the request's
+        /// trailer: its length, then the protocol).
+        /// </summary>
+        private static byte[] HandshakeReply(byte[] request)
+        {
+            int versionEnd = Array.IndexOf(request, (byte)0) + 1;
+            var reply = new MemoryStream();
+            var writer = new BinaryWriter(reply);
+            writer.Write(11223345); // the key of the reply layout that follows
+            writer.Write(request, 0, versionEnd); // software version
+            writer.Write((byte)0); // build date: none
+            writer.Write(0u); // sound card firmware version: none reported
+            writer.Write(11); // DSP hardware variant: DspHardwareVariant.Broadcast
+            writer.Write(2u); // sound card hardware variant: DspSoundCardHardwareVariant.D120
+            writer.Write(request, versionEnd, request.Length - versionEnd);
+            return reply.ToArray();
         }
 
         private static void Send(TcpClient client, int command, byte[] payload)

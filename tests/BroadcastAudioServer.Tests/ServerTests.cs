@@ -127,11 +127,11 @@ namespace BroadcastAudioServer.Tests
         }
 
         // The DSP engine step links to the node its setting names (DspEngine.Main.PrimaryAddress): the link opens with
-        // the handshake (command 10).
+        // the handshake (command 10), and once the node has answered it the server sets the engine's time (command 16).
         [Fact]
         public void LinksToTheDspEngineNodeOfItsSetting()
         {
-            Assert.NotNull(server.Node.WaitForMessage(10, TimeSpan.FromSeconds(30)));
+            Assert.NotNull(server.Node.WaitForMessage(16, TimeSpan.FromSeconds(30)));
         }
 
         // Once started, the server keeps the IO network's configuration in its file (the specifier 020 registers with
