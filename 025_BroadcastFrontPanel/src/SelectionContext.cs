@@ -100,6 +100,8 @@ namespace BroadcastFrontPanel
 
             // TSA-22897: Override expected per screen section nodes for selection highlighting
             new PathLiveSetupGroups().BuildGroups();
+            // The path link fast setup groups that FunctionList's per-screen assigners follow.
+            new PathLinkFastSetupGroups().BuildGroups();
 
             // Studio monitor groups are built before the monitor setup and main monitor groups.
             new StudioMonitorGroups().BuildGroups();

@@ -13,8 +13,13 @@ namespace BroadcastFrontPanel.Tests
     {
         private readonly TcpClient client;
 
+        /// <summary>Set when the program's console shows its start's last line, "Startup complete".</summary>
+        private readonly ManualResetEventSlim startupComplete = new ManualResetEventSlim();
+
         public RunningFrontPanel()
         {
+            // The program's console is the one it finds at its start (its trace lines go there).
+            Console.SetOut(new ConsoleWatch(startupComplete));
             var main = Type.GetType("BroadcastFrontPanel.ProcessLoader, BroadcastFrontPanel", true)
                 .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
             Exception failure = null;
@@ -24,6 +29,9 @@ namespace BroadcastFrontPanel.Tests
                 catch (Exception e) { failure = e; }
             }) { IsBackground = true };
             thread.Start();
+            // Every init section runs; the last waits are for the servers that do not run here (90 s for the assigner
+            // servers, 2 minutes for the project server's restore). Telnet after that: its client gets the trace lines too.
+            Assert.True(startupComplete.Wait(TimeSpan.FromMinutes(5)), "the start did not reach \"Startup complete\": " + failure);
 
             var until = DateTime.Now.AddSeconds(60);
             while (client == null && DateTime.Now < until && thread.IsAlive)
@@ -34,7 +42,7 @@ namespace BroadcastFrontPanel.Tests
             Assert.True(client != null, "no telnet prompt on 23: " + failure);
         }
 
-        /// <summary>Types the line until the answer holds the text (the prompt comes before the init sections have run).</summary>
+        /// <summary>Types the line until the answer holds the text.</summary>
         public string TypeLine(string line, string awaited)
         {
             var stream = client.GetStream();
@@ -47,6 +55,26 @@ namespace BroadcastFrontPanel.Tests
                 answer = ReadFor(stream, TimeSpan.FromSeconds(2));
             }
             return answer;
+        }
+
+        /// <summary>A console that notes "Startup complete" and drops the rest.</summary>
+        private sealed class ConsoleWatch : System.IO.TextWriter
+        {
+            private readonly ManualResetEventSlim startupComplete;
+            private string tail = "";
+
+            public ConsoleWatch(ManualResetEventSlim startupComplete) => this.startupComplete = startupComplete;
+
+            public override Encoding Encoding => Encoding.UTF8;
+
+            public override void Write(char value) => Write(value.ToString());
+
+            public override void Write(string value)
+            {
+                tail += value;
+                if (tail.Contains("Startup complete")) startupComplete.Set();
+                if (tail.Length > 64) tail = tail.Substring(tail.Length - 64);
+            }
         }
 
         private static string ReadFor(NetworkStream stream, TimeSpan time)
@@ -100,6 +128,7 @@ namespace BroadcastFrontPanel.Tests
             Assert.Contains("FrontPanel>", answer);
             Assert.Contains("Available layers:", answer);
             Assert.Contains("\"Overview\" PRIRORA.GraphicsAssignerLib.OverviewLayer", answer);
+            Assert.Contains("Unknown command 'NoSuchCommand'", panel.TypeLine("NoSuchCommand", "Unknown command"));
         }
     }
 }

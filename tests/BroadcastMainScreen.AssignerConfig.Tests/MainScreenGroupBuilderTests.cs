@@ -88,6 +88,25 @@ namespace BroadcastMainScreen.AssignerConfig.Tests
         }
 
         /// <summary>
+        /// The path link fast setup groups, built as the front panel's startup builds them: a channel view screen's fast
+        /// setup controls, and a path's functions for them, one a control in the same order (the front panel's assigner
+        /// that follows the linking's source path puts the path's group on the screen's).
+        /// </summary>
+        [Fact]
+        public void PathLinkFastSetupGroups_BuildGroups_MakesAScreensControlsAndAPathsFunctions()
+        {
+            new PathLinkFastSetupGroups().BuildGroups();
+
+            ControlGroup controls = Groups.FindControlGroup(new ControlGroupId("PathLinkFastSetupControls" + AssignerControlLocation.ChannelView2, AssignerRegularity.BayMainSection, 1, 0));
+            FunctionGroup functions = Groups.FindFunctionGroup(new FunctionGroupId("PathLinkFastSetupFunctions", AssignerRegularity.Input, 3, 0));
+            var controlNames = controls.GetControlIds().Select(id => id.Name).ToList();
+            var functionIds = functions.GetFunctionIds().ToList();
+            Assert.Equal(controlNames.Count, functionIds.Count);
+            NetworkFunctionId faderGain = functionIds[controlNames.IndexOf("PathLinkFastSetup.FaderGain")];
+            Assert.Equal(("FaderGain", AssignerRegularity.Input, 3), (faderGain.Name, faderGain.Regularity, faderGain.Regular));
+        }
+
+        /// <summary>
         /// The monitor section selection (088) swaps the monitor popout's and the monitor setup's per-section
         /// functions together: the chosen section's group goes to each swap point, and back again.
         /// </summary>

@@ -49,9 +49,12 @@ namespace PRIRORA.NetworkTypes
             // The bank regulars of the broadcast channel tile (193), 0 to 4: its bank displays are 17 + regular of its
             // 22 displays, its bank call and flag LEDs count down from 149 and 143.
             { AssignerRegularity.Broadcast, new KeyValuePair<int, int>(0, 4) },
-            // The Dante devices (host indices 0 to 65534), from 1: a device's functions have the regular of its host index + 1 (101's
-            // DeviceController, 179's health info).
-            { AssignerRegularity.DanteDevices, new KeyValuePair<int, int>(1, ushort.MaxValue) },
+            // The Dante devices, from 1: a device's functions have the regular of its host index + 1 (101's DeviceController,
+            // 179's health info). No file gives a device count, so 512 is this project's bound: 188 counts the Dante devices
+            // as a path, and the main screen's builders (026) build groups for each regular of each path, so the range must
+            // stay a few hundred (the host indices' 65,535 built strips without end); a device past it still works (179 only
+            // asserts).
+            { AssignerRegularity.DanteDevices, new KeyValuePair<int, int>(1, 512) },
             // The four matrices, A to D, from 1 (196 BackingDataMatricesViewModel sizes each one).
             { AssignerRegularity.InputsOutputs, new KeyValuePair<int, int>(1, 4) },
             // The sync source ports of the clock setup (196 ClockSetupViewModel counts them as its Blacklight
