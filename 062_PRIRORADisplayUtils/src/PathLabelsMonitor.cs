@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using PRIRORA.AssignerLib;
 using PRIRORA.DisplayUtils;
 using PRIRORA.Severity;
@@ -21,10 +22,10 @@ namespace PRIRORA.DisplayUtils
         #region Private static readonly fields
         private static readonly SeverityTraceSource _traceSource = new SeverityTraceSource("PathLabelsMonitor", SourceLevels.Warning);
         /// <summary>
-        /// There is one slot per enum value, indexed by the value cast to int. Every
-        /// AssignerRegularity value must therefore lie between 0 and the value count minus one.
+        /// There is one slot per enum value, indexed by the value cast to int, up to the highest
+        /// AssignerRegularity value.
         /// </summary>
-        private static readonly string[][] _pathLabels = new string[Enum.GetValues(typeof(AssignerRegularity)).Length][];
+        private static readonly string[][] _pathLabels = new string[Enum.GetValues(typeof(AssignerRegularity)).Cast<int>().Max() + 1][];
         private static readonly object _lock = new object();
         #endregion Private static readonly fields
 

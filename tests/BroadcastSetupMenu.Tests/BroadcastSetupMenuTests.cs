@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DraneNo.IODevice.ViewModels.Tests;
 using PRIRORA.AssignerGroups;
 using PRIRORA.BroadcastSetupMenu.AssignerConfig;
@@ -9,7 +10,11 @@ using PRIRORA.RalneRen.Platform.ConsoleHardwareConfiguration;
 using PRIRORA.RalneRen.Platform.PathNumberMapViewer;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using PRIRORA.SetupMenu.ViewModels.Broadcast;
+using PRIRORA.SetupMenu.ViewModels.Broadcast.Options;
+using PRIRORA.SetupMenu.ViewModels.Broadcast.Showfiles;
+using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
+using PRIRORA.ViewModel.Query;
 using Xunit;
 
 namespace BroadcastSetupMenu.Tests
@@ -17,10 +22,10 @@ namespace BroadcastSetupMenu.Tests
     /// <summary>
     /// The setup menu's start steps that run without WPF, as its app (SetupMenuApp) runs them: its RalneRen step with
     /// the flags the app names ("InitRalneRen"), "Function and Control Groups" (SetupMenuGroupCreator) with the data
-    /// root's first assignment, and the screen page menu's allowed setup pages. The data root itself is not built here:
-    /// its options page's query setup makes a button for each QueryMode, and 127's QueryMode also holds the graphics
-    /// assigner's Compressed and Expanded, for which the button's constructor throws (see the report); the window needs
-    /// WPF.
+    /// root's first assignment, "Build Data Root" and "Load Data Root" for the data root's options and show files pages,
+    /// and the screen page menu's allowed setup pages. The whole data root is not built here: its layer manager page
+    /// holds WPF's FrameworkElement (its drag and drop groups), and its console configuration page queues work with the
+    /// Dispatcher.BeginInvoke overload that Mono's WindowsBase leaves unimplemented; the window needs WPF.
     /// </summary>
     public class BroadcastSetupMenuTests
     {
@@ -36,12 +41,21 @@ namespace BroadcastSetupMenu.Tests
         }
 
         [Fact]
-        public void TheAppsFlagsMakeTheViewersItsGroupsReadAndTheGroupsHoldTheSetupControlsAndFunctions()
+        public void TheAppsFlagsMakeTheViewersItsGroupsReadTheGroupsHoldTheSetupControlsAndFunctionsAndTheDataRootsPagesLoad()
         {
             TestMenu.OnUi(SetupMenuGroupCreator.BuildGroups);
             var setupControls = new ControlGroupId("SetupControls", AssignerRegularity.NonRegular, 0, 0);
             var setupFunctions = new FunctionGroupId("SetupFunctions", AssignerRegularity.NonRegular, 0, 0);
             Singleton<GroupManager>.Instance.Assign(setupControls, setupFunctions);
+            // The pages as the data root's Setup makes them; the root loads its tree, then its children in its scope.
+            var options = new OptionsViewModel();
+            var showfiles = new BroadcastShowfilesViewModel();
+            options.Load();
+            showfiles.Load();
+            using (var scope = new AssignerScope { Regularity = AssignerRegularity.NonRegular })
+            {
+                options.LoadInScope(scope);
+            }
 
             Assert.NotNull(SystemSettingsViewer.TheSettingsViewer);
             Assert.NotNull(SystemCapabilitiesViewer.TheCapabilitiesViewer);
@@ -51,6 +65,15 @@ namespace BroadcastSetupMenu.Tests
             Assert.NotEmpty(ConsoleHardwareConfigStore.GetTileConfigs());
             var groups = Singleton<GroupManager>.Instance;
             Assert.Same(groups.FindFunctionGroup(setupFunctions), groups.FindControlGroup(setupControls).GetAssignedFunctionGroup());
+            // A button for each query and show mode on each path type's row, and each quick load slot's two controls.
+            Assert.NotEmpty(options.QuerySetup.DataMatrix.Data);
+            Assert.All(options.QuerySetup.DataMatrix.Data, row =>
+            {
+                Assert.Equal(new List<QueryMode> { QueryMode.Area, QueryMode.InPlace }, row.OfType<QueryModeViewModel>().Select(button => button.QueryType));
+                Assert.Equal(new List<ShowMode> { ShowMode.Fader, ShowMode.Procursus, ShowMode.QuClear }, row.OfType<ShowModeViewModel>().Select(button => button.ShowMode));
+            });
+            Assert.All(showfiles.ShowFileQuickLoadsControls.QuickLoadShowfileButtonControls, slot =>
+                Assert.True(slot.QuickLoadShowfileButtonControl.HasBuiltControl && slot.QuickLoadShowfileAssignmentControl.HasBuiltControl));
         }
 
         [Fact]

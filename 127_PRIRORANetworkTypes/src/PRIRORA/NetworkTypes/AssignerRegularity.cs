@@ -213,9 +213,10 @@ namespace PRIRORA.NetworkTypes
         Analogue,
         // A path selection that is not known yet (190 RegularityRegularAssignerControlViewModel).
         Unknown,
-        // The scope of a standalone control (190), a list of paths of mixed regularity, a function with no input.
-        Never,
-        Variable,
+        // The scope of a standalone control (190's automatic controls, which the assigner numbers only when they are
+        // Automatic), a list of paths of mixed regularity, a function with no input; the members after it keep their values.
+        Never = Automatic,
+        Variable = Unknown + 2,
         OutputOnly,
         // The regularity of the press and hold duration function (093).
         Engine,

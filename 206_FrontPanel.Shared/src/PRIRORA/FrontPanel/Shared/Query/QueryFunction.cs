@@ -40,7 +40,7 @@ namespace PRIRORA.FrontPanel.Shared.Query
 
         internal static OnQueryInfo QueryOf(RegularAndRegularity path)
         {
-            return new OnQueryInfo(null, null, false, QueryMode.Compressed, ShowMode.Fader, path, false);
+            return new OnQueryInfo(null, null, false, GraphicsAssignerLib.QueryMode.Compressed, GraphicsAssignerLib.ShowMode.Fader, path, false);
         }
 
         private bool IsThisPath(OnQueryInfo info)
