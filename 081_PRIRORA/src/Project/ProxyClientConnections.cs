@@ -21,7 +21,7 @@ namespace Project
         /// Only these component types are accepted by AddProxyClient; any other type makes it
         /// throw.
         /// </summary>
-        private readonly HashSet<PRIRORA.NetworkTypes.ComponentType> supportedTypes = new HashSet<PRIRORA.NetworkTypes.ComponentType>() { PRIRORA.NetworkTypes.ComponentType.FPUI, PRIRORA.NetworkTypes.ComponentType.DSP, PRIRORA.NetworkTypes.ComponentType.MSP, PRIRORA.NetworkTypes.ComponentType.ACP, PRIRORA.NetworkTypes.ComponentType.AudioServer };
+        private readonly HashSet<PRIRORA.NetworkTypes.ComponentType> supportedTypes = new HashSet<PRIRORA.NetworkTypes.ComponentType>() { PRIRORA.NetworkTypes.ComponentType.FrontPanel, PRIRORA.NetworkTypes.ComponentType.DSP, PRIRORA.NetworkTypes.ComponentType.MSP, PRIRORA.NetworkTypes.ComponentType.ACP, PRIRORA.NetworkTypes.ComponentType.AudioServer };
         private readonly Dictionary<Guid, ProxyClient> proxyClients = new Dictionary<Guid, ProxyClient>();
         private readonly OperationContextManagerWithKeepAlive<Guid, IProjectServiceCallback> operationContextManager = new OperationContextManagerWithKeepAlive<Guid, IProjectServiceCallback>(TimeSpan.FromSeconds(45.0));
 

@@ -15,7 +15,7 @@ namespace PRIRORA.ProjectLib
         }
         public static bool IsAudioServerOrFrontPanel(this ProxyClientDetails details)
         {
-            return details.Type == ComponentType.AudioServer || details.Type == ComponentType.FPUI;
+            return details.Type == ComponentType.AudioServer || details.Type == ComponentType.FrontPanel;
         }
     }
 }

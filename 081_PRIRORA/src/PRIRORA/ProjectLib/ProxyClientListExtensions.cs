@@ -40,6 +40,6 @@ namespace PRIRORA.ProjectLib
         private static bool IsAudioServer(ProxyClient component)
         { return component.Details.Type == ComponentType.AudioServer; }
         private static bool IsPanelUi(ProxyClient component)
-        { return component.Details.Type == ComponentType.FPUI; }
+        { return component.Details.Type == ComponentType.FrontPanel; }
     }
 }
