@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using PRIRORA.AssignerGroups;
 using PRIRORA.NetworkTypes;
@@ -20,19 +21,34 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
         /// <summary>
         /// The fast setup controls in the order the view model builds them for the broadcast family, then its bus
-        /// controls; BuildFunctionGroups adds one function a control, in the same order.
+        /// controls, each with the function it sets on a path that has the parameter (the name the strip and bay builders
+        /// give it). A control with no function (the resets and the all-bus routes, which no builder names) gets none.
         /// </summary>
-        private static readonly string[] controlNames =
+        private static readonly (string Control, Func<AssignerRegularity, bool> PathHas, string Function)[] fastSetup =
         {
-            "PathLinkFastSetup.InputTrim", "PathLinkFastSetup.FaderGain", "PathLinkFastSetup.PanLeftRight",
-            "PathLinkFastSetup.PanReset", "PathLinkFastSetup.EqIn", "PathLinkFastSetup.EqReset",
-            "PathLinkFastSetup.FilterIn", "PathLinkFastSetup.FilterReset", "PathLinkFastSetup.CompIn",
-            "PathLinkFastSetup.CompReset", "PathLinkFastSetup.GateIn", "PathLinkFastSetup.GateReset",
-            "PathLinkFastSetup.Comp2In", "PathLinkFastSetup.Comp2Reset", "PathLinkFastSetup.Gate2In",
-            "PathLinkFastSetup.Gate2Reset", "PathLinkFastSetup.DelayIn", "PathLinkFastSetup.DelayReset",
-            "PathLinkFastSetupBusAux.AllRouteIn", "PathLinkFastSetupBusAux.AllRouteGain",
-            "PathLinkFastSetupBusMaster.AllRouteIn", "PathLinkFastSetupBusStem.AllRouteIn",
-            "PathLinkFastSetupBusTrack.AllRouteIn"
+            ("PathLinkFastSetup.InputTrim", PathRegularityConfig.HasSingleTrim, "Trim"),
+            ("PathLinkFastSetup.FaderGain", PathRegularityConfig.HasFader, "FaderGain"),
+            ("PathLinkFastSetup.PanLeftRight", PathRegularityConfig.HasPan, "PanLeftRight"),
+            ("PathLinkFastSetup.PanReset", null, null),
+            ("PathLinkFastSetup.EqIn", PathRegularityConfig.HasEQ, "EQIn"),
+            ("PathLinkFastSetup.EqReset", null, null),
+            ("PathLinkFastSetup.FilterIn", PathRegularityConfig.HasEQ, "FilterIn"),
+            ("PathLinkFastSetup.FilterReset", null, null),
+            ("PathLinkFastSetup.CompIn", PathRegularityConfig.HasDynamics, "Dynamics1CompIn"),
+            ("PathLinkFastSetup.CompReset", null, null),
+            ("PathLinkFastSetup.GateIn", PathRegularityConfig.HasDynamics, "Dynamics1GateIn"),
+            ("PathLinkFastSetup.GateReset", null, null),
+            ("PathLinkFastSetup.Comp2In", PathRegularityConfig.HasDynamics, "Dynamics2CompIn"),
+            ("PathLinkFastSetup.Comp2Reset", null, null),
+            ("PathLinkFastSetup.Gate2In", PathRegularityConfig.HasDynamics, "Dynamics2GateIn"),
+            ("PathLinkFastSetup.Gate2Reset", null, null),
+            ("PathLinkFastSetup.DelayIn", PathRegularityConfig.HasDelay, "DelayIn"),
+            ("PathLinkFastSetup.DelayReset", null, null),
+            ("PathLinkFastSetupBusAux.AllRouteIn", null, null),
+            ("PathLinkFastSetupBusAux.AllRouteGain", null, null),
+            ("PathLinkFastSetupBusMaster.AllRouteIn", null, null),
+            ("PathLinkFastSetupBusStem.AllRouteIn", null, null),
+            ("PathLinkFastSetupBusTrack.AllRouteIn", null, null),
         };
 
         protected override void BuildControlGroups()
@@ -40,54 +56,28 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             foreach (AssignerControlLocation location in AssignerControlLocationHelper.GetChannelViewControlLocations())
             {
                 var controlGroup = new ControlGroup(new ControlGroupId(ControlGroupName + location, ControlsRegularity, ControlsRegular), location);
-                foreach (string controlName in controlNames)
+                foreach (var entry in fastSetup)
                 {
-                    controlGroup.AddControl(controlName);
+                    controlGroup.AddControl(entry.Control);
                 }
             }
         }
 
         /// <summary>
-        /// Each path's functions under the names the strip and bay builders give them; a parameter the path does not
-        /// have, and one no builder names (the resets and the all-bus routes), gets no function.
+        /// Each path's functions for the fast setup controls, in their order; a parameter the path does not have gets no
+        /// function.
         /// </summary>
         protected override void BuildFunctionGroups()
         {
             foreach (FunctionGroupSpecifier path in PathRegularityConfig.AllLayerablePathRegularities.SelectMany(regularity => GetFunctionGroupSpecifiers(regularity)))
             {
-                var regularity = path.Regularity;
                 var functionGroup = new FunctionGroup(path.ToFunctionGroupId(FunctionGroupName));
-
-                void Add(bool has, string functionName)
+                foreach (var entry in fastSetup)
                 {
-                    if (has)
-                        functionGroup.AddFunction(functionName);
+                    if (entry.Function != null && entry.PathHas(path.Regularity))
+                        functionGroup.AddFunction(entry.Function);
                     else
                         functionGroup.AddFunction(NoFunctionId);
-                }
-
-                Add(PathRegularityConfig.HasSingleTrim(regularity), "Trim");
-                Add(PathRegularityConfig.HasFader(regularity), "FaderGain");
-                Add(PathRegularityConfig.HasPan(regularity), "PanLeftRight");
-                functionGroup.AddFunction(NoFunctionId);
-                Add(PathRegularityConfig.HasEQ(regularity), "EQIn");
-                functionGroup.AddFunction(NoFunctionId);
-                Add(PathRegularityConfig.HasEQ(regularity), "FilterIn");
-                functionGroup.AddFunction(NoFunctionId);
-                Add(PathRegularityConfig.HasDynamics(regularity), "Dynamics1CompIn");
-                functionGroup.AddFunction(NoFunctionId);
-                Add(PathRegularityConfig.HasDynamics(regularity), "Dynamics1GateIn");
-                functionGroup.AddFunction(NoFunctionId);
-                Add(PathRegularityConfig.HasDynamics(regularity), "Dynamics2CompIn");
-                functionGroup.AddFunction(NoFunctionId);
-                Add(PathRegularityConfig.HasDynamics(regularity), "Dynamics2GateIn");
-                functionGroup.AddFunction(NoFunctionId);
-                Add(PathRegularityConfig.HasDelay(regularity), "DelayIn");
-                functionGroup.AddFunction(NoFunctionId);
-
-                for (int bus = 0; bus < 5; bus++)
-                {
-                    functionGroup.AddFunction(NoFunctionId);
                 }
             }
         }
