@@ -3,6 +3,7 @@ using System.Linq;
 using System.Timers;
 using System.ServiceModel;
 using System.Net.NetworkInformation;
+using PRIRORA.NetworkUtils.Platform;
 
 namespace PRIRORA.NetworkAuthentication
 {
@@ -10,7 +11,7 @@ namespace PRIRORA.NetworkAuthentication
     /// Single concurrency: server callbacks into this client are handled one at a time.
     /// </summary>
     [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Single)]
-    class AuthenticationServiceCallback : IAuthenticationServiceCallback
+    class AuthenticationServiceCallback : KeepAliveService, IAuthenticationServiceCallback
     {
         public const int CurrentVersion = 1;
 

@@ -50,7 +50,7 @@ namespace PRIRORA.NetworkAuthentication
 
     /// <summary>The server's calls to a subscribed client.</summary>
     [ServiceContract]
-    public interface IAuthenticationServiceCallback
+    public interface IAuthenticationServiceCallback : IKeepAlive
     {
         [OperationContract]
         int AuthenticationCallbackVersion();

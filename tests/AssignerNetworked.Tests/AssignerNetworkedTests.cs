@@ -99,6 +99,16 @@ namespace PRIRORA.AssignerNetworked.Tests
         }
 
         [Fact]
+        public void AFunctionThisProcessBuildsIsFoundHereWhateverLocationNamesIt()
+        {
+            var query = new EchoFunction("Query");
+            var key = new RecordingControl("QueryKey");
+            assigner.AssignById(key, new FunctionId("Query"), AssignerFunctionLocation.Server);
+            Assert.True(key.FunctionAssigned);
+            Assert.Equal(1, query.NumControls);
+        }
+
+        [Fact]
         public void ExpiryFromTheServerDropsAProxyFunctionLeftWithoutControls()
         {
             var knob = new RecordingControl("Knob");

@@ -101,9 +101,11 @@ namespace PRIRORA.AssignerNetworked
 
         protected override AssignableFunction FindFunction(FunctionId functionId, AssignerFunctionLocation functionLocation)
         {
-            if (functionLocation == AssignerFunctionLocation.Local || functionLocation == AssignerFunctionLocation.Default)
+            // A function this process holds is found here whatever location names it.
+            var function = ((IAssignerInternals)this).FindFunctionLocally(functionId);
+            if (function != null || functionLocation == AssignerFunctionLocation.Local || functionLocation == AssignerFunctionLocation.Default)
             {
-                return ((IAssignerInternals)this).FindFunctionLocally(functionId);
+                return function;
             }
             if (TryGetServerLocation(functionLocation.ToString(), out var serverLocation))
             {

@@ -10,6 +10,8 @@ namespace PRIRORA.BroadcastOfflineConfig
 
   using NetworkTypes;
 
+  using NetworkUtils.Platform;
+
   using Severity;
 
   using UtilsLib;
@@ -19,7 +21,7 @@ namespace PRIRORA.BroadcastOfflineConfig
   /// TakeSnapshot and turns every exception into a logged null or false result. Subclasses must
   /// carry OfflineConfigElementAttribute.
   /// </summary>
-  public abstract class ConfigElement<TSnapshot> : IOfflineConfigServiceCallback
+  public abstract class ConfigElement<TSnapshot> : KeepAliveService, IOfflineConfigServiceCallback
     where TSnapshot : class
   {
     private const string DefaultFileExtension = "cfg";

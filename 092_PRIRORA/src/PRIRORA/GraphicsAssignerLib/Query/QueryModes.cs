@@ -12,7 +12,8 @@ namespace PRIRORA.GraphicsAssignerLib
     public enum ShowMode
     {
         Fader,
-        Faders,
+        // The flip and follow assigner's name for Fader.
+        Faders = Fader,
         Presets,
         Quick,
         Routes,

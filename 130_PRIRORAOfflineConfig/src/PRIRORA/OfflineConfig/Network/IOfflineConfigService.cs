@@ -19,7 +19,7 @@ namespace PRIRORA.OfflineConfig.Network
 
     /// <summary>What the service asks of a subscribed client.</summary>
     [ServiceContract]
-    public interface IOfflineConfigServiceCallback
+    public interface IOfflineConfigServiceCallback : IKeepAlive
     {
         [OperationContract]
         Memento Export();
