@@ -78,9 +78,9 @@ namespace BroadcastFrontPanel
             new PathLinkSelectSwitchEnabler();
             InsertEditor();
             DisposeSymbol();
-            // The layer manager source and destination controls are linked only on the
-            // connectivity centre screen.
-            ExitEmulator(AssignerControlLocation.ConnectivityCentreScreen);
+            // The layer manager source and destination controls are linked only on the right
+            // screen, the first of the two locations 026's LayerManagerGroups builds them for.
+            ExitEmulator(AssignerControlLocation.Right);
 
             // Layer Manager Functions
             PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName("LayerManagerRestrictToSingleChannelViewCtrl", 
@@ -150,7 +150,7 @@ namespace BroadcastFrontPanel
             // The control group name is the prefix followed by the location name, so every screen
             // has its own control group but all of them share the bus navigation root functions.
             Singleton<GroupManager>.Instance.Assign(new ControlGroupId("BusNavigationControls" + captionSet.ToString(),
-                AssignerRegularity.Base,0,0), BusNavigationGroups.RootFunctionGroupId);
+                AssignerRegularity.PerControlSection,0,0), BusNavigationGroups.RootFunctionGroupId);
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace BroadcastFrontPanel
             var permanent  = new GuiBankGroupAssigner(
                 new[] { "StripVisibilityControls" + urlInitialized.ToString(),
                     "StripControls" + urlInitialized.ToString()},
-                AssignerRegularity.ScreenChannelStrip, 1,
+                AssignerRegularity.SurfaceStrip, 1,
                 16,
                 new[] { "StripVisibilityFunctions",
                     "StripFunctions" }, captionSet);
@@ -188,7 +188,7 @@ namespace BroadcastFrontPanel
             {
                 strips.Add(
                     new NetworkFunctionId("StripFunctions.SelectSwitch",
-                        AssignerRegularity.ScreenChannelStrip,
+                        AssignerRegularity.InputChannelStrips,
                         UISizes.ScreenStripToSurfaceStrip(lp, captionSet), 0, AssignerFunctionLocation.Local));
             }
             // Registers the bank's select switches with the same manager that was set up at the
@@ -213,9 +213,9 @@ namespace BroadcastFrontPanel
             {
                 // Maps only to main functions group not to strip position specific ones
                 Singleton<GroupManager>.Instance.Assign(new ControlGroupId("GlobalStripControls",
-                    AssignerRegularity.ScreenChannelStrip, lp, 0),
+                    AssignerRegularity.InputChannelStrips, lp, 0),
                     new FunctionGroupId("GlobalStripFunctions",
-                        AssignerRegularity.ScreenChannelStrip, lp, 0));
+                        AssignerRegularity.InputChannelStrips, lp, 0));
             }
         }
 
@@ -336,68 +336,67 @@ namespace BroadcastFrontPanel
                 Singleton<GroupManager>.Instance.Assign(
                     new ControlGroupId(
                         SelectChannelViewGroup.SelectChannelViewSectionIntoBayCtrlGrpNamePrefix + captionSet,
-                        AssignerRegularity.Base, 0, 0),
+                        AssignerRegularity.Spec, 0, 0),
                     SelectChannelViewGroup.SelectChannelViewSectionIntoBayFnGrpId);
             }
         }
         
         /// <summary>
-        /// Builds the user key selection links for the connectivity centre screen.
+        /// Builds the user key selection links for the small screen, where 026's UserKeyGroups builds them.
         /// </summary>
         private static void UpdateReference()
         {
             // The suffix is an underscore followed by the location name.
-            var count = "_" + AssignerControlLocation.ConnectivityCentreScreen;
+            var count = "_" + AssignerControlLocation.SmallScreen;
 
-            // Each of the eight user key control groups below links to its matching base function
-            // group.
+            // Each of the eight user key control groups below links to its matching function group.
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("ControlTileUserKeySelectionControls" + count,
-                    AssignerRegularity.Base, 0, 0),
+                    AssignerRegularity.AFL, 0, 0),
                 new FunctionGroupId("ControlTileUserKeySelectionFunctions",
-                    AssignerRegularity.Base, 0, 0));
+                    AssignerRegularity.AFL, 0, 0));
 
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("MasterTileUserKeySelectionControls" + count,
-                    AssignerRegularity.Base, 0, 0),
+                    AssignerRegularity.AFL, 0, 0),
                 new FunctionGroupId("MasterTileUserKeySelectionFunctions",
-                    AssignerRegularity.Base, 0, 0));
+                    AssignerRegularity.AFL, 0, 0));
 
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("SmallScreenUserKeySelectionControls" + count,
-                    AssignerRegularity.Base, 0, 0),
+                    AssignerRegularity.AFL, 0, 0),
                 new FunctionGroupId("SmallScreenUserKeySelectionFunctions",
-                    AssignerRegularity.Base, 0, 0));
+                    AssignerRegularity.AFL, 0, 0));
 
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("UserAUserKeySelectionControls" + count,
-                    AssignerRegularity.Base, 0, 0),
+                    AssignerRegularity.AFL, 0, 0),
                 new FunctionGroupId("UserAUserKeySelectionFunctions",
-                    AssignerRegularity.Base, 0, 0));
+                    AssignerRegularity.AFL, 0, 0));
 
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("UserBUserKeySelectionControls" + count,
-                    AssignerRegularity.Base, 0, 0),
+                    AssignerRegularity.AFL, 0, 0),
                 new FunctionGroupId("UserBUserKeySelectionFunctions",
-                    AssignerRegularity.Base, 0, 0));
+                    AssignerRegularity.AFL, 0, 0));
 
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("UserCUserKeySelectionControls" + count,
-                    AssignerRegularity.Base, 0, 0),
+                    AssignerRegularity.AFL, 0, 0),
                 new FunctionGroupId("UserCUserKeySelectionFunctions",
-                    AssignerRegularity.Base, 0, 0));
+                    AssignerRegularity.AFL, 0, 0));
 
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("MasterTileMuteUserKeySelectionControls" + count,
-                    AssignerRegularity.Base, 0, 0),
+                    AssignerRegularity.AFL, 0, 0),
                 new FunctionGroupId("MasterTileMuteUserKeySelectionFunctions",
-                    AssignerRegularity.Base, 0, 0));
+                    AssignerRegularity.AFL, 0, 0));
 
             Singleton<GroupManager>.Instance.Assign(
                 new ControlGroupId("ChannelViewPopoutUserKeySelectionControls" + count,
-                    AssignerRegularity.Base, 0, 0),
+                    AssignerRegularity.AFL, 0, 0),
                 new FunctionGroupId("ChannelViewPopoutUserKeySelectionFunctions",
-                    AssignerRegularity.Base, 0, 0));
+                    AssignerRegularity.AFL, 0, 0));
         }
 
         /// <summary>
@@ -447,12 +446,12 @@ namespace BroadcastFrontPanel
         private static void ExitEmulator(AssignerControlLocation captionSet)
         {
             new LayerGroupAssigner("LayerManagerSourcePathsControls" + captionSet,
-                AssignerRegularity.ScreenChannelStrip,
+                AssignerRegularity.Fader,
                 "LayerManagerPathsFunctions", "Source.Regulars", 0,
                 1, 16);
 
             new LayerGroupAssigner("LayerManagerDestPathsControls" + captionSet,
-                AssignerRegularity.ScreenChannelStrip,
+                AssignerRegularity.Fader,
                 "LayerManagerPathsFunctions", "Dest.Regulars", 0,
                 1, 16);
         }

@@ -213,7 +213,10 @@ namespace BroadcastFrontPanel
                         LayerManagerFlags.HasAppLaunchProgramChannel |
                         // This version's LayerManager makes the "Overview" layer, which the master selected, master
                         // fader and focus fader paths read, only under this flag.
-                        LayerManagerFlags.CreateOverviewLayer
+                        LayerManagerFlags.CreateOverviewLayer |
+                        // ...and the tile layers, among them "Source.Regulars" and "Dest.Regulars" that FunctionList's
+                        // layer manager path assigners follow, only under this one.
+                        LayerManagerFlags.CreateTileLayers
                         ;
                     Singleton<LayerManager>.Instance.RegisterQueryManager(Singleton<QueryManager>.Instance);
                     Singleton<LayerManager>.Instance.SetupTileLayers();

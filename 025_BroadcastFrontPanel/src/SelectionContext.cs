@@ -107,10 +107,10 @@ namespace BroadcastFrontPanel
             new StudioMonitorGroups().BuildGroups();
 
             // Monitor setup is built only for the connectivity centre screen, while main
-            // monitoring covers both monitor screens, so each builder receives its own array of
+            // monitoring covers both channel view screens, so each builder receives its own array of
             // locations.
             new MonitorSetupGroups(new[] { AssignerControlLocation.ConnectivityCentreScreen }).BuildGroups();
-            new MainMonitorGroups(new[] { AssignerControlLocation.MonitorScreenOne, AssignerControlLocation.MonitorScreenTwo }).BuildGroups();
+            new MainMonitorGroups(new[] { AssignerControlLocation.ChannelView1, AssignerControlLocation.ChannelView2 }).BuildGroups();
 
             // Selection combining runs after all the selectable groups above exist.
             new SelectionFunctionCombining().BuildGroups();

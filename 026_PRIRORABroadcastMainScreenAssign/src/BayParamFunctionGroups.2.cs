@@ -923,11 +923,11 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 // bus type.
                 var validBusTypes = new[]
                 {
-                    AssignerRegularity.BusA,
+                    AssignerRegularity.Master,
                     AssignerRegularity.TrackBus,
-                    AssignerRegularity.PostDelayBusA,
+                    AssignerRegularity.Stem,
                     AssignerRegularity.Aux,
-                    AssignerRegularity.AllPassDelayAux
+                    AssignerRegularity.MixMinus
                 };
 
                 foreach (var busType in validBusTypes)

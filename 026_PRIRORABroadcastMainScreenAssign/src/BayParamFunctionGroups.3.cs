@@ -409,9 +409,9 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 				new RadioGroupSelectionFunctions.FunctionDetails("SelectBayParamTopRearTrimItem B", currentName, "BayParamItem.Input.TopRearTrimB")
 			});
 
-            // Only these three bus sub-page regularities get gain and pan pages. Adding a
+            // Only these three bus kinds get gain and pan pages. Adding a
             // regularity here also needs a matching branch at line 338.
-            foreach (var regularity in new[] { AssignerRegularity.AssignerRegularity_BayAuxSubPageRegularity, AssignerRegularity.AssignerRegularity_BayMixMinusSubPageRegularity, AssignerRegularity.AssignerRegularity_BayTrackSubPageRegularity })
+            foreach (var regularity in new[] { AssignerRegularity.Aux, AssignerRegularity.MixMinus, AssignerRegularity.TrackBus })
             {
                 // Each bus kind is given its own specifier field. A regularity that matches none
                 // of the three tests ends up with null.

@@ -41,10 +41,11 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         /// <summary>
         /// Unlike the path-owned groups, these SAVE_CONFIG specifiers are addressed as
         /// AssignerRegularity.Console and repeated over the path regularity across SPEC_MP_RANGE.
-        /// Each path contributes one run under the console.
+        /// Each path with dynamics contributes one run under the console (the dynamics sub-pages'
+        /// item selectors; ClearOptions builds those sub-pages only for the paths with dynamics).
         /// </summary>
         private static readonly FunctionGroupSpecifier[] firstTimer = PathRegularityConfig.AllLayerablePathRegularities.
-            Where(pathRegularity => !SPEC_PROPERTY_REGULARITIES.Contains(pathRegularity)).
+            Where(pathRegularity => !SPEC_PROPERTY_REGULARITIES.Contains(pathRegularity) && pathRegularity.HasDynamics()).
             SelectMany(pathRegularity =>
             NewFunctionGroupSpecifier(AssignerRegularity.Console, OperationId.SAVE_CONFIG, ZONE_GROUP, SPEC_BOARD1_RANGE).
             RepeatRange(pathRegularity, SPEC_MP_RANGE)).ToArray();
@@ -192,11 +193,11 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         public static string DynamicsSectionGroupName = SectionGroupNameStub + "Dynamics";
         public static string InputSectionGroupName = SectionGroupNameStub + "Input";
         public static string PanSectionGroupName = SectionGroupNameStub + "Panner";
-        public static string PerAuxSectionGroupName = SectionGroupNameStub + "PerAux";
-        public static string PerTrackBusSectionGroupName = SectionGroupNameStub + "PerTrackBus";
-        public static string PerMixMinusSectionGroupName = SectionGroupNameStub + "PerMixMinus";
-        public static string PerStemSectionGroupName = SectionGroupNameStub + "PerStem";
-        public static string PerMasterSectionGroupName = SectionGroupNameStub + "PerMaster";
+        public static string PerAuxSectionGroupName = SectionGroupNameStub + "Aux";
+        public static string PerTrackBusSectionGroupName = SectionGroupNameStub + "TrackBus";
+        public static string PerMixMinusSectionGroupName = SectionGroupNameStub + "MixMinus";
+        public static string PerStemSectionGroupName = SectionGroupNameStub + "Stem";
+        public static string PerMasterSectionGroupName = SectionGroupNameStub + "Master";
         public static string InsertSectionGroupName = SectionGroupNameStub + "Insert";
         private const string parentKeywords = "Page";
         private const string currentCaption = "SubPage";

@@ -551,8 +551,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                             "BayParamPage.EQ.FFTOvrl", "NoFunctionsGroup6", "NoFunctionsGroup4"
                         }, new[]
                         {
-                            null, new FunctionGroupSpecifier(assigner: AssignerRegularity.DisplayB),
-                            new FunctionGroupSpecifier(assigner: AssignerRegularity.DisplayB)
+                            null, new FunctionGroupSpecifier(assigner: AssignerRegularity.All),
+                            new FunctionGroupSpecifier(assigner: AssignerRegularity.All)
                         })
                 }, defaultColour: LedColourType.GreenBright);
 

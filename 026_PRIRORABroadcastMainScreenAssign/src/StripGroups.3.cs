@@ -28,7 +28,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders {
       // interact with one another.
       foreach ( ControlGroupSpecifier controlGroupSpecifier in GetControlGroupSpecifiers( regularity,
                                                                                         firstStripInLinkgroup,
-                                                                                        lastStripInLinkgroup ) ) {
+                                                                                        lastStripInLinkgroup, 0, null ) ) {
         // Every group shares the "GlobalStripControls" prefix, so the specifier alone keeps the
         // ids of different link groups apart.
         ControlGroupId controlGroupId = controlGroupSpecifier.ToControlGroupId( "GlobalStripControls" );
@@ -76,8 +76,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders {
     private void OpenResource( int captionSet ) {
       AssignerRegularity regularity = AssignerRegularity.InputChannelStrips;
       // Sixteen strips per unit of captionSet, so a value of 2 covers strips 1 to 32. A value of 0
-      // or less gives an empty range and builds no groups.
-      foreach ( FunctionGroupSpecifier functionGroupSpecifier in GetFunctionGroupSpecifiers( regularity, 1, 16 * captionSet ) ) {
+      // gives an empty range and builds no groups.
+      foreach ( FunctionGroupSpecifier functionGroupSpecifier in GetFunctionGroupSpecifiers( regularity, 1, 16 * captionSet, 0, null ) ) {
         FunctionGroup functionGroup = new FunctionGroup( functionGroupSpecifier.ToFunctionGroupId( "GlobalStripFunctions" ) );
         // Link mode uses the current regularity at a virtual location, so it is not tied to this
         // specifier's strip.

@@ -16,10 +16,13 @@ namespace BroadcastFrontPanel.Tests
         /// <summary>Set when the program's console shows its start's last line, "Startup complete".</summary>
         private readonly ManualResetEventSlim startupComplete = new ManualResetEventSlim();
 
+        /// <summary>Set when the console shows an assignment whose control group was not built ("ControlGroup not found").</summary>
+        private readonly ManualResetEventSlim controlGroupNotFound = new ManualResetEventSlim();
+
         public RunningFrontPanel()
         {
             // The program's console is the one it finds at its start (its trace lines go there).
-            Console.SetOut(new ConsoleWatch(startupComplete));
+            Console.SetOut(new ConsoleWatch(startupComplete, controlGroupNotFound));
             var main = Type.GetType("BroadcastFrontPanel.ProcessLoader, BroadcastFrontPanel", true)
                 .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
             Exception failure = null;
@@ -32,6 +35,7 @@ namespace BroadcastFrontPanel.Tests
             // Every init section runs; the last waits are for the servers that do not run here (90 s for the assigner
             // servers, 2 minutes for the project server's restore). Telnet after that: its client gets the trace lines too.
             Assert.True(startupComplete.Wait(TimeSpan.FromMinutes(5)), "the start did not reach \"Startup complete\": " + failure);
+            Assert.False(controlGroupNotFound.IsSet, "the start assigned a control group that its groups step did not build");
 
             var until = DateTime.Now.AddSeconds(60);
             while (client == null && DateTime.Now < until && thread.IsAlive)
@@ -57,13 +61,18 @@ namespace BroadcastFrontPanel.Tests
             return answer;
         }
 
-        /// <summary>A console that notes "Startup complete" and drops the rest.</summary>
+        /// <summary>A console that notes "Startup complete" and "ControlGroup not found" and drops the rest.</summary>
         private sealed class ConsoleWatch : System.IO.TextWriter
         {
             private readonly ManualResetEventSlim startupComplete;
+            private readonly ManualResetEventSlim controlGroupNotFound;
             private string tail = "";
 
-            public ConsoleWatch(ManualResetEventSlim startupComplete) => this.startupComplete = startupComplete;
+            public ConsoleWatch(ManualResetEventSlim startupComplete, ManualResetEventSlim controlGroupNotFound)
+            {
+                this.startupComplete = startupComplete;
+                this.controlGroupNotFound = controlGroupNotFound;
+            }
 
             public override Encoding Encoding => Encoding.UTF8;
 
@@ -73,6 +82,7 @@ namespace BroadcastFrontPanel.Tests
             {
                 tail += value;
                 if (tail.Contains("Startup complete")) startupComplete.Set();
+                if (tail.Contains("ControlGroup not found")) controlGroupNotFound.Set();
                 if (tail.Length > 64) tail = tail.Substring(tail.Length - 64);
             }
         }

@@ -14,7 +14,7 @@ namespace PRIRORA.GraphicsAssignerLib
     /// </summary>
     public class TileConfigurationBlock
     {
-        private static readonly SeverityTraceSource _log;
+        private static readonly SeverityTraceSource _log = new SeverityTraceSource("TileConfigurationBlock");
 
         private readonly string name;
         private readonly HeterogeneousLayer rootRegulars = new HeterogeneousLayer();
@@ -45,7 +45,7 @@ namespace PRIRORA.GraphicsAssignerLib
         private readonly BankSendToScreenFunction rootBankSendFunction;
         private int userTileId;
         private static readonly LedColourType[] validColours;
-        private static readonly object tileIDLock;
+        private static readonly object tileIDLock = new object();
 
         /// <summary>
         ///     Constructs a new TileConfigurationBlock from the supplied name, channel number, layer type and LayerManager.

@@ -117,11 +117,9 @@ namespace PRIRORA.NetworkTypes
         // of the values above.
         RedundancyGraph = 2400,
 
-        // The front panel's (025) screens: the connectivity centre screen, the two monitor screens and the overview's
-        // main screen. Numbered clear of the values above.
+        // The front panel's (025) screens: the connectivity centre screen and the overview's main screen. Numbered clear
+        // of the values above.
         ConnectivityCentreScreen = 2500,
-        MonitorScreenOne = 2501,
-        MonitorScreenTwo = 2502,
         BroadcastOverviewMainScreen = 2504,
     }
 }

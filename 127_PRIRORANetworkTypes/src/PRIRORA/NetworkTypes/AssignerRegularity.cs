@@ -1147,12 +1147,11 @@ namespace PRIRORA.NetworkTypes
         FrameworkVeryHigh = 2401,
 
         // The front panel (025): the regularities of its initial group assignments (the base controls and functions, the
-        // bay's main section, the screens' channel strips, the boited meter LEDs), its
+        // bay's main section, the boited meter LEDs), its
         // meter bridge subscription LED (Programmatic) and the audio server's system time it follows. Numbered clear of
         // the values above.
         Base = 2500,
         BayMainSection = 2501,
-        ScreenChannelStrip = 2502,
         MeterBoitedLedsSeven = 2503,
         Programmatic = 2506,
         SystemTime = 2507,

@@ -82,6 +82,12 @@ namespace PRIRORA.NetworkTypes
             // The console's input channels by number, as the patch routing file (133) numbers its rows: a channel slot's
             // number (196 numbers paths from 1), up to the 800 path faders of the broadcast DSP (013 FixedRoutes).
             { AssignerRegularity.Input, new KeyValuePair<int, int>(1, 800) },
+            // The path rows of the layer manager's source and destination lists, 1 to 16 (196's LayersStructureViewModel
+            // numbers them so; 026's LayerManagerGroups builds a control group for each, which the front panel, 025, assigns).
+            { AssignerRegularity.Fader, new KeyValuePair<int, int>(1, 16) },
+            // The strips of one channel view screen, 1 to 16 (033's strip view models number them so; 026's strip groups
+            // build each screen strip's controls under its number, which the front panel's strip banks, 025, assign).
+            { AssignerRegularity.SurfaceStrip, new KeyValuePair<int, int>(1, 16) },
         };
 
         /// <summary>Short label of a regularity for display texts, such as "Aux 012".</summary>
