@@ -165,6 +165,23 @@ namespace GraphicsAssigner.Tests
         }
 
         [Fact]
+        public void ABankSentToAScreenGivesThatScreensStripsTheLayersPaths()
+        {
+            // The front panel banks its strip controls over channel view 1; the layer manager's AssignBankToScreen
+            // function for that view names the layer and the index the strips start at.
+            MakeBay(5, ("LayerF", Paths(AssignerRegularity.Group, 20)));
+            for (int regular = 1; regular <= 4; regular++)
+                Groups.AddControlGroup(new ControlGroup("ScreenStrip", AssignerRegularity.SurfaceStrip, regular, 0));
+            new GuiBankGroupAssigner("ScreenStrip", AssignerRegularity.SurfaceStrip, 1, 4, PathGroup, 1);
+            var screen = new AutoEventAssignerControl("ScreenBankCtrl", AssignerRegularity.Gui, 0, 1);
+            TheAssigner.AssignByName(screen, "AssignBankToScreen", AssignerRegularity.AllLayers, 0, 1, AssignerFunctionLocation.DirectlyAssigned);
+
+            screen.Send(new LayerPositionValueEventArgs("LayerF", 16));
+            Assert.True(Eventually(() => Equals(Groups.FindControlGroup(new ControlGroupId("ScreenStrip", AssignerRegularity.SurfaceStrip, 4, 0)).GetAssignedFunctionGroup()?.Id,
+                new FunctionGroupId(PathGroup, AssignerRegularity.Group, 20, 0))));
+        }
+
+        [Fact]
         public void EachScreensAssignerGivesItsGroupTheSelectedPathsFunctions()
         {
             // The front panel makes one selected path assigner per screen, each with its own control group.

@@ -126,7 +126,7 @@ namespace PRIRORA.GraphicsAssignerLib
             AutoEventAssignerControl assignToScreenCtrl = new AutoEventAssignerControl("GUIBankGroupAssigner.AssignToScreen", AssignerRegularity.Automatic, 0, 0);
             assignToScreenCtrl.DisplayChanged += new EventHandler<ValueEventArgs>(AssignToScreenCtrl_DisplayChanged);
             // The channel view number selects which screen's layer changes this bank follows.
-            AssignerLib.Assigner.TheAssigner.AssignByName(assignToScreenCtrl, "AssignBankToScreen", AssignerRegularity.GuiControlRegularity, 0, m_channelViewNumber, AssignerFunctionLocation.System);
+            AssignerLib.Assigner.TheAssigner.AssignByName(assignToScreenCtrl, "AssignBankToScreen", AssignerRegularity.AllLayers, 0, m_channelViewNumber, AssignerFunctionLocation.System);
 
             // Add assigner control so that we are notified when the layer spills (should be spillable)
             AutoEventAssignerControl spillCtrl = new AutoEventAssignerControl("GUIBankGroupAssigner.SpillInfo", AssignerRegularity.Automatic, 0, 0);
