@@ -5,7 +5,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using PRIRORA.BroadcastOfflineConfig;
 using PRIRORA.DspEngine;
+using PRIRORA.NetworkDatabaseLib;
 using PRIRORA.TalbeVik;
 using Xunit;
 
@@ -55,8 +57,8 @@ namespace BroadcastAudioServer.Tests
             Assert.True(startupComplete.Wait(TimeSpan.FromSeconds(120)), "the server did not start");
         }
 
-        /// <summary>What the prompt answers to a line typed over telnet.</summary>
-        public string TypeLine(string line)
+        /// <summary>What the prompt answers to a line typed over telnet (within the seconds given).</summary>
+        public string TypeLine(string line, int seconds = 3)
         {
             using (var client = new TcpClient("127.0.0.1", 2324))
             {
@@ -64,16 +66,16 @@ namespace BroadcastAudioServer.Tests
                 Read(stream);
                 var bytes = Encoding.ASCII.GetBytes(line + "\r\n");
                 stream.Write(bytes, 0, bytes.Length);
-                return Read(stream);
+                return Read(stream, seconds);
             }
         }
 
-        private static string Read(NetworkStream stream)
+        private static string Read(NetworkStream stream, int seconds = 3)
         {
             var text = new StringBuilder();
             var buffer = new byte[8192];
             stream.ReadTimeout = 1000;
-            var until = DateTime.Now.AddSeconds(3);
+            var until = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < until)
             {
                 try
@@ -95,6 +97,18 @@ namespace BroadcastAudioServer.Tests
             process.Kill();
             process.WaitForExit(10000);
             Node.Dispose();
+        }
+    }
+
+    /// <summary>The control surface's offline config element, as the surface's start makes it, in a domain of its own.</summary>
+    public sealed class SurfaceOfflineConfig : MarshalByRefObject
+    {
+        private static SurfaceConfigElement element;
+
+        public void Start()
+        {
+            NetworkDatabase.Instance.StartDiscovering(NetworkComponentType.BroadcastControlSurface);
+            element = new SurfaceConfigElement();
         }
     }
 
@@ -148,6 +162,29 @@ namespace BroadcastAudioServer.Tests
                 Thread.Sleep(200);
             }
             Assert.Contains("SnapshottedHostEntry", File.ReadAllText(file));
+        }
+
+        // The control surface's offline config subscriber (028's element, in a domain read under the surface's App.config,
+        // 023, on the server's discovery port) finds the server, whose offline config service (130) takes it from the
+        // network group, rank and index the surface stands in: the server lists it among its offline config clients.
+        [Fact]
+        public void TakesTheControlSurfacesOfflineConfigSubscriber()
+        {
+            string folder = Path.GetDirectoryName(typeof(ServerTests).Assembly.Location);
+            string config = Path.Combine(folder, "ControlSurface.config");
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(folder, "BroadcastControlSurface.App.config"))
+                .Replace("</appSettings>", "<add key=\"NetworkDatabase.Port\" value=\"47774\" /></appSettings>"));
+            // The domain stays loaded (unloading one crashes Mono's test host now and then).
+            var surface = AppDomain.CreateDomain("ControlSurface", null, new AppDomainSetup { ApplicationBase = folder, ConfigurationFile = config });
+            ((SurfaceOfflineConfig)surface.CreateInstanceAndUnwrap(typeof(SurfaceOfflineConfig).Assembly.FullName, typeof(SurfaceOfflineConfig).FullName)).Start();
+
+            string answer = "";
+            var until = DateTime.Now.AddSeconds(60);
+            while (!answer.Contains("Client: \"ControlSurface\"") && DateTime.Now < until)
+            {
+                answer = server.TypeLine("OLC Clients", 15);
+            }
+            Assert.Contains("Client: \"ControlSurface\"", answer);
         }
 
         // Split mode joins a pair of Blacklight ports whose first is odd and whose second follows it, and no other pair.

@@ -1,8 +1,12 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using DraneNo.IODevice.ViewModels.Tests;
 using PRIRORA.AssignerGroups;
 using PRIRORA.BroadcastSetupMenu.AssignerConfig;
+using PRIRORA.BroadcastSetupMenu.Data;
 using PRIRORA.BroadcastSetupMenu.ScreenPageMenu;
 using PRIRORA.NetworkTypes;
 using PRIRORA.RalneRen.Platform;
@@ -22,8 +26,8 @@ namespace BroadcastSetupMenu.Tests
     /// <summary>
     /// The setup menu's start steps that run without WPF, as its app (SetupMenuApp) runs them: its RalneRen step with
     /// the flags the app names ("InitRalneRen"), "Function and Control Groups" (SetupMenuGroupCreator) with the data
-    /// root's first assignment, "Build Data Root" and "Load Data Root" for the data root's options and show files pages,
-    /// and the screen page menu's allowed setup pages. The whole data root is not built here: its layer manager page
+    /// root's initial assignments (over a setup page without its screens), "Build Data Root" and "Load Data Root" for
+    /// the data root's options and show files pages, and the screen page menu's allowed setup pages. The whole data root is not built here: its layer manager page
     /// holds WPF's FrameworkElement (its drag and drop groups), and its console configuration page queues work with the
     /// Dispatcher.BeginInvoke overload that Mono's WindowsBase leaves unimplemented; the window needs WPF.
     /// </summary>
@@ -38,7 +42,13 @@ namespace BroadcastSetupMenu.Tests
             TestMenu.Start();
             RalneRenInit.Init(RalneRenInitFlags.Console | RalneRenInitFlags.TaskSystem | RalneRenInitFlags.Telnet
                 | RalneRenInitFlags.WaitForDebugger);
+            // The screen page menu, whose functions a process makes once, as the data root makes it.
+            SetupMenuScreenPageMenuSetup menu = null;
+            TestMenu.OnUi(() => menu = new SetupMenuScreenPageMenuSetup());
+            Menu = menu;
         }
+
+        private static readonly SetupMenuScreenPageMenuSetup Menu;
 
         [Fact]
         public void TheAppsFlagsMakeTheViewersItsGroupsReadTheGroupsHoldTheSetupControlsAndFunctionsAndTheDataRootsPagesLoad()
@@ -46,7 +56,17 @@ namespace BroadcastSetupMenu.Tests
             TestMenu.OnUi(SetupMenuGroupCreator.BuildGroups);
             var setupControls = new ControlGroupId("SetupControls", AssignerRegularity.NonRegular, 0, 0);
             var setupFunctions = new FunctionGroupId("SetupFunctions", AssignerRegularity.NonRegular, 0, 0);
-            Singleton<GroupManager>.Instance.Assign(setupControls, setupFunctions);
+            var root = (Root)FormatterServices.GetUninitializedObject(typeof(Root));
+            TestMenu.OnUi(() =>
+            {
+                var setup = (SetupViewModel)FormatterServices.GetUninitializedObject(typeof(SetupViewModel));
+                SetField(setup, "setupScreensLookup", new Dictionary<ScreenPageMenuSetupItem, PRIRORA.UIFramework.ViewModel>());
+                SetField(setup, "<CurrentScreenPage>k__BackingField", new EnumAssignerControlViewModel<ScreenPageMenuSetupItem>());
+                SetField(setup, "<SetupMenuItems>k__BackingField", new ObservableCollection<PRIRORA.UIFramework.ScreenPageMenuItemViewModel<ScreenPageMenuSetupItem>>());
+                SetField(root, "m_menuSetup", Menu);
+                SetField(root, "<Setup>k__BackingField", setup);
+                root.MakeInitialAssignments();
+            });
             // The pages as the data root's Setup makes them; the root loads its tree, then its children in its scope.
             var options = new OptionsViewModel();
             var showfiles = new BroadcastShowfilesViewModel();
@@ -65,6 +85,9 @@ namespace BroadcastSetupMenu.Tests
             Assert.NotEmpty(ConsoleHardwareConfigStore.GetTileConfigs());
             var groups = Singleton<GroupManager>.Instance;
             Assert.Same(groups.FindFunctionGroup(setupFunctions), groups.FindControlGroup(setupControls).GetAssignedFunctionGroup());
+            // The status strip's (167) groups, as it builds them.
+            Assert.Same(groups.FindFunctionGroup(new FunctionGroupId("StatusBarFunctions", AssignerRegularity.Monitoring, 0, 0)),
+                groups.FindControlGroup(new ControlGroupId("StatusBarControls", AssignerRegularity.Continuous, 0, 0)).GetAssignedFunctionGroup());
             // A button for each query and show mode on each path type's row, and each quick load slot's two controls.
             Assert.NotEmpty(options.QuerySetup.DataMatrix.Data);
             Assert.All(options.QuerySetup.DataMatrix.Data, row =>
@@ -76,12 +99,13 @@ namespace BroadcastSetupMenu.Tests
                 Assert.True(slot.QuickLoadShowfileButtonControl.HasBuiltControl && slot.QuickLoadShowfileAssignmentControl.HasBuiltControl));
         }
 
+        private static void SetField(object target, string name, object value) =>
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
         [Fact]
         public void RemovingAndAddingSetupPagesReportsTheAllowedPagesOnlyOnAChange()
         {
-            TestMenu.Start();
-            SetupMenuScreenPageMenuSetup menu = null;
-            TestMenu.OnUi(() => menu = new SetupMenuScreenPageMenuSetup());
+            var menu = Menu;
             var reported = new List<HashSet<ScreenPageMenuSetupItem>>();
             menu.AllowedSetupItemsChangedEvent += (s, e) => reported.Add(e.EnumHashSet);
 

@@ -1,32 +1,36 @@
 using DraneNo.IODevice.ViewModels.Tests;
+using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.MsgAssignerArgs;
-using PRIRORA.RalneRen.Platform.SettingsViewer;
+using PRIRORA.RalneRen.Platform;
+using PRIRORA.StatusStrip.AssignerConfig;
 using PRIRORA.StatusStrip.Data;
+using PRIRORA.UtilsLib;
 using Xunit;
 
 namespace StatusStrip.Tests
 {
     public class StatusStripTests
     {
-        // A message that reaches the strip's message control is shown and kept in the history; acknowledging it, as
-        // a click on the message area does, clears the strip.
+        // A message from the function that the strip's groups join to its message control is shown and kept in the
+        // history; acknowledging it, as a click on the message area does, clears the strip.
         [Fact]
         public void TheStripShowsAStatusMessageAndAcknowledgingItClearsIt()
         {
             TestMenu.Start();
-            var combined = new ServerFunction(new FunctionId("Combined Status", AssignerRegularity.Config, 0, 0));
+            var combined = new ServerFunction(new FunctionId("Combined Status", AssignerRegularity.Continuous, 0, 0));
             StatusStripViewModel strip = null;
             TestMenu.OnUi(() =>
             {
-                // The menu's start makes the settings viewers the strip's licence view follows.
-                if (SystemSettingsViewer.TheSettingsViewer == null)
-                    new SystemSettingsViewer();
+                // As a menu's start: the settings viewers the strip's licence view and its groups follow, the strip's
+                // groups, the strip loaded, and its control group joined to its function group.
+                RalneRenInit.Init(RalneRenInitFlags.SettingsViewer | RalneRenInitFlags.ConnectivityModeViewer);
+                new BroadcastStatusStripGroups().BuildGroups();
                 strip = new StatusStripViewModel();
                 strip.Load();
-                PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(new ControlId("CurrentStatusMessageDisplay", AssignerRegularity.Config, 0, 0),
-                    AssignerControlLocation.Local, combined);
+                Singleton<GroupManager>.Instance.Assign(new ControlGroupId("StatusBarControls", AssignerRegularity.Continuous, 0, 0),
+                    new FunctionGroupId("StatusBarFunctions", AssignerRegularity.Monitoring, 0, 0));
             });
             Assert.True(TestMenu.Eventually(() => combined.JoinsEnded == 1));
 

@@ -361,16 +361,16 @@ namespace PRIRORA.StatusStrip.Data
         }
 
         /// <summary>
-        /// Children are loaded inside a config-regularity scope with regular index 0. Then each
-        /// assigner control is bound to its named control. Loading must come before building, so
-        /// children are ready when their controls are attached.
+        /// Children are loaded inside a scope at the regularity of the status bar's control group
+        /// (Continuous) with regular 0. Then each assigner control is bound to its named control.
+        /// Loading must come before building, so children are ready when their controls are attached.
         /// </summary>
         public override void Load()
         {
             base.Load();
             using (AssignerScope item = new AssignerScope
             {
-                Regularity = AssignerRegularity.Config,
+                Regularity = AssignerRegularity.Continuous,
                 Regular = 0
             })
             {

@@ -1116,9 +1116,10 @@ namespace PRIRORA.NetworkTypes
         // clear of the values above.
         ControlStatic = 7610,
 
-        // The setup menu's groups (078): the production automation control and function subgroups' regularity, the
-        // status bar functions' group (StatusBarFunctions), and the additive solo settings' AFL paths (SolographyPath,
-        // regulars 1 and 2) and PFL paths (Solography2Path, regulars 1 and 2). Numbered clear of the values above.
+        // The setup menu's groups (078): the production automation control and function subgroups' regularity, and the
+        // additive solo settings' AFL paths (SolographyPath, regulars 1 and 2) and PFL paths (Solography2Path, regulars 1
+        // and 2); ManualProductFunctions, which the setup menu once named for the status bar's functions, is named by
+        // nothing now. Numbered clear of the values above.
         PriroraProdAutoPathControlGroup = 7620,
         ManualProductFunctions = 7621,
         SolographyPath = 7622,

@@ -104,8 +104,8 @@ namespace PRIRORA.BroadcastSetupMenu.Data
 
             // Status bar - scopes not regular due to this status present on main screen and setup
             Singleton<GroupManager>.Instance.Assign(
-                new ControlGroupId("StatusBarControls", AssignerRegularity.NonRegular, 0, 0),
-                new FunctionGroupId("StatusBarFunctions", AssignerRegularity.ManualProductFunctions, 0, 0));
+                new ControlGroupId("StatusBarControls", AssignerRegularity.Continuous, 0, 0),
+                new FunctionGroupId("StatusBarFunctions", AssignerRegularity.Monitoring, 0, 0));
 
             // Groups handled outside PRIRORA.Setup package
             // File Browser

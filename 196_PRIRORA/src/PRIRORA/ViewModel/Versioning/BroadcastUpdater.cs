@@ -164,14 +164,14 @@ namespace PRIRORA.ViewModel.Versioning
                 {MainDsp120CardUpdateControl = BuildDoUpdateControl("MainDsp120CardFirmwareUpdate"), BuildNetworkFunctionId("MainDsp120CardFirmwareUpdate")},
                 {
                     new VersionDataListAssignerControl(VersionedComponent.TileFirmware, "TileFirmwareVersionData", BroadcastVersionDataCache),
-                    BuildNetworkFunctionId("TileFirmwareVersionData", AssignerRegularity.Singular, 0, 0, AssignerFunctionLocation.TileFirmware)
+                    BuildNetworkFunctionId("TileFirmwareVersionData", AssignerRegularity.Never, 0, 0, AssignerFunctionLocation.TileFirmware)
                 },
-                {TileFirmwareUpdateControl = BuildDoUpdateControl("TileFirmwareUpdate"), BuildNetworkFunctionId("TileFirmwareUpdate", AssignerRegularity.Singular, 0, 0, AssignerFunctionLocation.TileFirmware)},
+                {TileFirmwareUpdateControl = BuildDoUpdateControl("TileFirmwareUpdate"), BuildNetworkFunctionId("TileFirmwareUpdate", AssignerRegularity.Never, 0, 0, AssignerFunctionLocation.TileFirmware)},
                 {
                     new VersionDataListAssignerControl(VersionedComponent.KvmCardFirmware, "KvmCardFirmwareVersionData", BroadcastVersionDataCache),
-                    BuildNetworkFunctionId("KvmCardFirmwareVersionData", AssignerRegularity.Singular, 0, 0, AssignerFunctionLocation.TileFirmware)
+                    BuildNetworkFunctionId("KvmCardFirmwareVersionData", AssignerRegularity.UpdateProgress, AssignerRegularityHelper.Min(AssignerRegularity.UpdateProgress), 0, AssignerFunctionLocation.TileFirmware)
                 },
-                {KvmCardFirmwareUpdateControl = BuildDoUpdateControl("KvmCardFirmwareUpdate"), BuildNetworkFunctionId("KvmCardFirmwareUpdate", AssignerRegularity.Singular, 0, 0, AssignerFunctionLocation.TileFirmware)},
+                {KvmCardFirmwareUpdateControl = BuildDoUpdateControl("KvmCardFirmwareUpdate"), BuildNetworkFunctionId("KvmCardFirmwareUpdate", AssignerRegularity.UpdateProgress, AssignerRegularityHelper.Min(AssignerRegularity.UpdateProgress), 0, AssignerFunctionLocation.TileFirmware)},
                 {
                     new VersionDataListAssignerControl(VersionedComponent.External151Card1Firmware, "External151Card1VersionData", BroadcastVersionDataCache),
                     BuildNetworkFunctionId("External151CardVersionData", AssignerRegularity.ArrayOfSix, AssignerRegularityHelper.ToRegular(AssignerRegularity.ArrayOfSix, 0), 0, ExternalBoxFunctionLocation)
