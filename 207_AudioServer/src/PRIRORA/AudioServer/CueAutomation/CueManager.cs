@@ -38,6 +38,7 @@ namespace PRIRORA.AudioServer.CueAutomation
         private const int RunTickMilliseconds = 20;
 
         private readonly object m_lock = new object();
+        private readonly object m_progressLock = new object();
         private readonly List<Cue> m_cues = new List<Cue>();
         private readonly Stack<int> m_firedCueIds = new Stack<int>();
         private readonly bool[] m_bypassInputActions = new bool[Cue.InputActionCount];
@@ -255,25 +256,29 @@ namespace PRIRORA.AudioServer.CueAutomation
         {
             CueNavigatorCrossfadeTransitionProgressValueEventArgs progress = null;
             int fireNext = 0;
-            lock (m_lock)
+            // The run thread and a fired cue both come here: the progress is sent in the order it is worked out.
+            lock (m_progressLock)
             {
-                Cue cue = m_runningCue;
-                if (cue == null)
-                    return;
-                double elapsed = m_runClock.Elapsed.TotalSeconds;
-                double crossfade = m_runFade > 0 ? Math.Min(1, elapsed / m_runFade) : 1;
-                double transition = m_runTransition > 0 ? Math.Min(1, elapsed / m_runTransition) : 0;
-                if (m_lastProgress == null || m_lastProgress.CrossfadeProgress != crossfade || m_lastProgress.TransitionProgress != transition)
-                    progress = m_lastProgress = new CueNavigatorCrossfadeTransitionProgressValueEventArgs(cue.UniqueId, crossfade, transition);
-                if (crossfade >= 1 && (m_runTransition <= 0 || transition >= 1))
+                lock (m_lock)
                 {
-                    m_runningCue = null;
-                    if (m_runTransition > 0)
-                        fireNext = NextCue(cue)?.UniqueId ?? 0;
+                    Cue cue = m_runningCue;
+                    if (cue == null)
+                        return;
+                    double elapsed = m_runClock.Elapsed.TotalSeconds;
+                    double crossfade = m_runFade > 0 ? Math.Min(1, elapsed / m_runFade) : 1;
+                    double transition = m_runTransition > 0 ? Math.Min(1, elapsed / m_runTransition) : 0;
+                    if (m_lastProgress == null || m_lastProgress.CrossfadeProgress != crossfade || m_lastProgress.TransitionProgress != transition)
+                        progress = m_lastProgress = new CueNavigatorCrossfadeTransitionProgressValueEventArgs(cue.UniqueId, crossfade, transition);
+                    if (crossfade >= 1 && (m_runTransition <= 0 || transition >= 1))
+                    {
+                        m_runningCue = null;
+                        if (m_runTransition > 0)
+                            fireNext = NextCue(cue)?.UniqueId ?? 0;
+                    }
                 }
+                if (progress != null)
+                    m_progressFunction.SendToDisplays(progress);
             }
-            if (progress != null)
-                m_progressFunction.SendToDisplays(progress);
             if (fireNext != 0)
                 FireCue(fireNext, true);
         }
