@@ -784,27 +784,27 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "Bay.SelectAux",
                         auxAndNames,
-                        new[] { "BayFPSection.Routing.PerAux", BayParamFunctionGroups.PerAuxSectionGroupName, "BusDetailsPerAux" },
+                        new[] { "BayFPSection.Routing.Aux", BayParamFunctionGroups.PerAuxSectionGroupName, "BusDetailsPerAux" },
                         new FunctionGroupSpecifier[3]),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "Bay.SelectMixMinus",
                         mixMinusAndNames,
-                        new[] { "BayFPSection.Routing.PerMixMinus", BayParamFunctionGroups.PerMixMinusSectionGroupName, "BusDetailsPerMixMinus" },
+                        new[] { "BayFPSection.Routing.MixMinus", BayParamFunctionGroups.PerMixMinusSectionGroupName, "BusDetailsPerMixMinus" },
                         new FunctionGroupSpecifier[3]),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "Bay.SelectTrackBus",
                         trackBusAndNames,
-                        new[] { "BayFPSection.Routing.PerTrackBus", BayParamFunctionGroups.PerTrackBusSectionGroupName, "BusDetailsPerTrackBus" },
+                        new[] { "BayFPSection.Routing.TrackBus", BayParamFunctionGroups.PerTrackBusSectionGroupName, "BusDetailsPerTrackBus" },
                         new FunctionGroupSpecifier[3]),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "Bay.SelectStem",
                         stemAndNames,
-                        new[] { "BayFPSection.Routing.PerStem", BayParamFunctionGroups.PerStemSectionGroupName, "BusDetailsPerStem" },
+                        new[] { "BayFPSection.Routing.Stem", BayParamFunctionGroups.PerStemSectionGroupName, "BusDetailsPerStem" },
                         new FunctionGroupSpecifier[3]),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "Bay.SelectMaster",
                         masterAndNames,
-                        new[] { "BayFPSection.Routing.PerMaster", BayParamFunctionGroups.PerMasterSectionGroupName, "BusDetailsBlank" },
+                        new[] { "BayFPSection.Routing.Master", BayParamFunctionGroups.PerMasterSectionGroupName, "BusDetailsBlank" },
                         new[] { null, null, isBaySection }),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "Bay.SelectEyeconix",
@@ -857,23 +857,23 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "StripFP.SelectAux",
                         auxAndNames,
-                        "StripFPSection.PerAux"),
+                        "StripFPSection.Aux"),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "StripFP.SelectMixMinus",
                         mixMinusAndNames,
-                        "StripFPSection.PerMixMinus"),
+                        "StripFPSection.MixMinus"),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "StripFP.SelectTrackBus",
                         trackBusAndNames,
-                        "StripFPSection.PerTrackBus"),
+                        "StripFPSection.TrackBus"),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "StripFP.SelectStem",
                         stemAndNames,
-                        "StripFPSection.PerStem"),
+                        "StripFPSection.Stem"),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "StripFP.SelectMaster",
                         masterAndNames,
-                        "StripFPSection.PerMaster"),
+                        "StripFPSection.Master"),
                     new RadioGroupSelectionFunctions.FunctionDetails(
                         "StripFP.SelectRoutingView",
                         routingViewAndNames,
@@ -961,7 +961,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 0,
                 "BusNavigationFunctions",
                 "NavPanelFunctions",
-                new[] { new FunctionGroupSpecifier(AssignerRegularity.BayParamSection) },
+                new[] { BusNavigationGroups.RootFunctionGroupId.GetFunctionGroupSpecifier() },
                 new[]
                 {
                     new RadioGroupSelectionFunctions.FunctionDetails(

@@ -221,12 +221,12 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 				group.AddFunction(@"Dest.LayerColour", null, null, null, AssignerFunctionLocation.Range);
 				group.AddFunction(@"Dest.LayerName", null, null, null, AssignerFunctionLocation.Range);
 			}
-			// A selected-layer function group is made for each Multi3 regular, matching the Multi3
-			// regularity of the layer groups. Only colour and name are offered, with no select
-			// function.
-			for (var regular = AssignerRegularityHelper.Min(AssignerRegularity.Multi3); regular <= AssignerRegularityHelper.Max(AssignerRegularity.Multi3); ++regular)
+			// A selected-layer function group is made for each Layer regular, the regularity the
+			// graphics assigner's (092) selected layer reports and its layer functions stand at.
+			// Only colour and name are offered, with no select function.
+			for (var regular = AssignerRegularityHelper.Min(AssignerRegularity.Layer); regular <= AssignerRegularityHelper.Max(AssignerRegularity.Layer); ++regular)
 			{
-				var selectedGroup = new FunctionGroup(SelectedDestLayerFunctionGroupName, AssignerRegularity.Multi3, regular, 0);
+				var selectedGroup = new FunctionGroup(SelectedDestLayerFunctionGroupName, AssignerRegularity.Layer, regular, 0);
 				selectedGroup.AddFunction(@"Dest.LayerColour", null, null, null, AssignerFunctionLocation.Range);
 				selectedGroup.AddFunction(@"Dest.LayerName", null, null, null, AssignerFunctionLocation.Range);
 			}

@@ -1,8 +1,13 @@
 using System;
+using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using PRIRORA.AssignerGroups;
+using PRIRORA.AssignerLib;
+using PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders;
+using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 using Xunit;
 
@@ -139,6 +144,31 @@ namespace BroadcastFrontPanel.Tests
             Assert.Contains("Available layers:", answer);
             Assert.Contains("\"Overview\" PRIRORA.GraphicsAssignerLib.OverviewLayer", answer);
             Assert.Contains("Unknown command 'NoSuchCommand'", panel.TypeLine("NoSuchCommand", "Unknown command"));
+        }
+
+        /// <summary>
+        /// The function panels' section selections, as the start built them: the strip's and the bay's Aux selections
+        /// swap the path's Aux section into its function panel, bus navigation's upper panel Aux selection its Aux
+        /// navigation panel into the bus navigation functions the start puts on the panel's controls.
+        /// </summary>
+        [Theory]
+        [InlineData("StripFP.SelectAux", "StripFPFunctions.Path", AssignerRegularity.Input, 3, "StripFPSection.Aux")]
+        [InlineData("Bay.SelectAux", BayFunctionPanelFunctionsGroups.TopLevelGroupName, AssignerRegularity.Input, 3, "BayFPSection.Routing.Aux")]
+        [InlineData("SelectUpperPanelAux", "BusNavigationFunctions", AssignerRegularity.PerControlSurface | AssignerRegularity.Shared, 0,
+            "NavPanelFunctions.Aux")]
+        public void ASectionSelectionSwapsInTheSectionBuiltForIt(string selection, string parent, AssignerRegularity regularity, int regular,
+            string section)
+        {
+            var button = new AutoEventAssignerControl(selection + "TestButton", AssignerRegularity.Control, 0, 0);
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(button, new FunctionId(selection, AssignerRegularity.Control, 0, 0));
+
+            button.Send(SwitchValueEventArgs.On);
+
+            // The program's assigner swaps on its own thread.
+            FunctionGroup parentGroup = Singleton<GroupManager>.Instance.FindFunctionGroup(new FunctionGroupId(parent, regularity, regular));
+            var sectionId = new FunctionGroupId(section, regularity, regular);
+            SpinWait.SpinUntil(() => parentGroup.GetContainedFunctionGroupIds().Contains(sectionId), TimeSpan.FromSeconds(10));
+            Assert.Contains(sectionId, parentGroup.GetContainedFunctionGroupIds());
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using DraneNo.IODevice.ViewModels.Tests;
 using PRIRORA.AssignerGroups;
+using PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders;
 using PRIRORA.BroadcastSetupMenu.AssignerConfig;
 using PRIRORA.BroadcastSetupMenu.Data;
 using PRIRORA.BroadcastSetupMenu.ScreenPageMenu;
@@ -57,6 +58,9 @@ namespace BroadcastSetupMenu.Tests
             var setupControls = new ControlGroupId("SetupControls", AssignerRegularity.NonRegular, 0, 0);
             var setupFunctions = new FunctionGroupId("SetupFunctions", AssignerRegularity.NonRegular, 0, 0);
             var root = (Root)FormatterServices.GetUninitializedObject(typeof(Root));
+            // Stands in for the front panel layer manager's (092) selected destination layer, which reports the layer
+            // selected as its regularity and regular; the data root's selected layer assigner follows it.
+            var selectedLayer = new ServerFunction(new FunctionId("Dest.SelectedLayer", AssignerRegularity.NonRegular, 0, 0));
             TestMenu.OnUi(() =>
             {
                 var setup = (SetupViewModel)FormatterServices.GetUninitializedObject(typeof(SetupViewModel));
@@ -84,6 +88,11 @@ namespace BroadcastSetupMenu.Tests
             Assert.NotNull(AppNetworkModeSettingsViewer.TheSettingsViewer);
             Assert.NotEmpty(ConsoleHardwareConfigStore.GetTileConfigs());
             var groups = Singleton<GroupManager>.Instance;
+            // Selecting destination layer 2 gives the selected layer's controls that layer's group, as 026 builds it.
+            Assert.True(TestMenu.Eventually(() => selectedLayer.JoinsEnded > 0));
+            selectedLayer.SendToDisplays(new RegularityRegularValueEventArgs(AssignerRegularity.Layer, 2));
+            Assert.True(TestMenu.Eventually(() => Equals(new FunctionGroupId(LayerManagerGroups.SelectedDestLayerFunctionGroupName, AssignerRegularity.Layer, 2, 0),
+                groups.FindControlGroup(LayerManagerGroups.SelectedDestLayerControlGroupId).GetAssignedFunctionGroup()?.Id)));
             Assert.Same(groups.FindFunctionGroup(setupFunctions), groups.FindControlGroup(setupControls).GetAssignedFunctionGroup());
             // The status strip's (167) groups, as it builds them.
             Assert.Same(groups.FindFunctionGroup(new FunctionGroupId("StatusBarFunctions", AssignerRegularity.Monitoring, 0, 0)),

@@ -220,7 +220,7 @@ namespace PRIRORA.GraphicsAssignerLib
 		// Local copies of member variables, used in the AssignToGroup() thread.
 		private UpdateInfo m_updateInfo;
 
-		protected AssignerRegularity m_selectedPathRegularity;
+		protected AssignerRegularity m_selectedPathRegularity = AssignerRegularity.NoRegularity;
 		protected int m_selectedPathRegular = -1;
 		protected readonly AutoEventAssignerControl m_selectedRegularityRegularControl;
 		#endregion
