@@ -73,6 +73,10 @@ namespace NetworkConnectedClientManagerLib.Tests
                     Assert.Null(new ManagedClientServiceAccessor<IEcho>(client).AccessService(echo => echo.Echo("hello")));
                     Assert.Equal(new[] { "Connected", "prepare", "Disconnected" }, events);
 
+                    // Under Mono the service closes the session the client left at its next receive (each waits 50 ms first),
+                    // and its listener drops a connection it accepts while a session closes: that client's Open then waits
+                    // for an answer with no timeout. The rule is cleared once that session has closed.
+                    Thread.Sleep(TimeSpan.FromSeconds(1));
                     manager.ClearMachineIpAddressForComponentType(NetworkComponentType.AudioServer);
                     Assert.True(reconnected.Wait(TimeSpan.FromSeconds(10)));
                     Assert.True(client.Connected());
