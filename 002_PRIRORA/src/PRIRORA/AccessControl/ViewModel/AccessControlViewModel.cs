@@ -457,7 +457,7 @@ namespace PRIRORA.AccessControl.ViewModel
 				else
 				{
 					LevelCanBeMovedLeft = false;
-					LevelCanBeMovedRight = true;
+					LevelCanBeMovedRight = m_activeColumnIndex < AccessLevelsDetailsTable.Columns.Count - 1;
 				}
 			}
 			else
@@ -472,7 +472,7 @@ namespace PRIRORA.AccessControl.ViewModel
 
 		private void ChangePasswordFinished()
 		{
-			if (m_changeFinishedStoredPasswordEntry.Equals(m_changeFinishedConfirmPasswordEntry))
+			if (string.Equals(m_changeFinishedStoredPasswordEntry, m_changeFinishedConfirmPasswordEntry))
 			{
 				SetAccessLevelPassword(m_changeFinishedStoredPasswordEntry);
 				OnPswdChangeFinished(true);
