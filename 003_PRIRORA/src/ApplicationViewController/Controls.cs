@@ -130,6 +130,7 @@ namespace ApplicationViewController
     class ImageLoader : EnumGenericFunction<ScreenID>
     {
         private ScreenID _currentScreenID;
+        private bool _screenSent;
         private readonly PRIRORA.ApplicationViewController.ApplicationViewController _applicationViewController;
         private bool _levelMode;
 
@@ -137,8 +138,8 @@ namespace ApplicationViewController
             : base(DefaultValue, Options, false)
         {
             _applicationViewController = applicationViewController;
-            // Seeded from the current value so that the first refresh sends nothing unless the
-            // value has changed since construction.
+            // Seeded from the current value; the first refresh always sends the screen to the
+            // controller.
             _currentScreenID = CurrentEnumValue.EnumValue;
 
             SetFunctions(new EnumGenericAssignerFunction<ScreenID>(name, assignerRegularity, id, mapPosition, new[]{"UKS","User Screen","User Key Screen Sel"}, this, DisplayAs.ApplicationViewToggle) 
@@ -153,15 +154,16 @@ namespace ApplicationViewController
 
         protected override void UpdateHardware()
         {
-            ScreenID screenID = CurrentEnumValue.EnumValue;
-            // The controller is called only when the stored screen changes; a mode change alone
-            // with the same stored screen does not reach DisableQueue.
-            if (screenID != _currentScreenID)
+            // Outside level mode the controller is always sent the application view, so a
+            // saved user-key screen is held but not shown.
+            ScreenID screenID = _levelMode ? CurrentEnumValue.EnumValue : DefaultValue.EnumValue;
+            // The controller is called on the first refresh and whenever the screen it should
+            // show changes, whether through the stored value or the mode.
+            if (!_screenSent || screenID != _currentScreenID)
             {
                 _currentScreenID = screenID;
-                // Outside level mode the controller is always sent the application view, so a
-                // saved user-key screen is held but not shown.
-                _applicationViewController.DisableQueue(_levelMode ? CurrentEnumValue.EnumValue : DefaultValue.EnumValue);
+                _screenSent = true;
+                _applicationViewController.DisableQueue(screenID);
             }
         }
 
