@@ -30,8 +30,13 @@ namespace PRIRORA.ApplicationViewController.ApplicationIncludes
            // The ID is the enum's integer value followed by the current tick count as decimal
            // digits. For example, value 3 with ticks 636000000000000000 gives 3636000000000000000.
            // Ticks alone run to 18 digits, so any prefix that makes 20 or more digits, or pushes
-           // the number past long.MaxValue, makes Convert.ToInt64 throw OverflowException.
-           this.applicationId = Convert.ToInt64(string.Format("{0}{1}", (int)applicationName, DateTime.Now.Ticks));
+           // the number past long.MaxValue, does not fit in a long; such IDs instead combine the
+           // enum's integer value, shifted into the high bits, with the tick count.
+           var ticks = DateTime.Now.Ticks;
+           long id;
+           this.applicationId = long.TryParse(string.Format("{0}{1}", (int)applicationName, ticks), out id)
+               ? id
+               : unchecked(((long)(int)applicationName << 56) ^ ticks);
                
             // Main menu button
             this.mainMenuButton = new MainMenuButtonViewModel(this.ApplicationId, this.ApplicationName);
