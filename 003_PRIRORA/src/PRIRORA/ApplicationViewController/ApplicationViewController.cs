@@ -3424,7 +3424,14 @@ namespace PRIRORA.ApplicationViewController
                 else
                 {
                     // If the script requested to lock, but couldn't, undo locking and return it to normal!
-                    activeLog.Send(new ApplicationViewAnchorChannelViewValueEventArgs(false, ScreenID.None));
+                    if (activeLog != null)
+                    {
+                        activeLog.Send(new ApplicationViewAnchorChannelViewValueEventArgs(false, ScreenID.None));
+                    }
+                    else
+                    {
+                        nextMessage = false;
+                    }
                     SessionToken.TraceEvent(TraceEventType.Error, 0,
                                             "AnchorChannelViewToScreen: Unable to determine the locked screen for channel view. Resetting anchor function state");
                 }
