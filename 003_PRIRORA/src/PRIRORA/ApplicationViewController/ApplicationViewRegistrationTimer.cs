@@ -102,8 +102,14 @@ namespace PRIRORA.ApplicationViewController
             finally
             {
                 // Re-arming in finally keeps the heartbeat going after any failure; after
-                // StopTimer has disposed the timer this call can throw.
-                timer.Change(TellServerWeAreAliveInterval, System.Threading.Timeout.InfiniteTimeSpan);
+                // StopTimer has disposed the timer there is nothing left to re-arm.
+                try
+                {
+                    timer.Change(TellServerWeAreAliveInterval, System.Threading.Timeout.InfiniteTimeSpan);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
                 ThreadManager.ClearDebugName();
             }
         }
