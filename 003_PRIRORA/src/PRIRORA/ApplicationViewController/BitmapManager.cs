@@ -40,7 +40,7 @@ namespace PRIRORA.ApplicationViewController
         /// </summary>
         public void BuildMemory(bool valid)
         {
-            m_validTheFirstTime = valid;
+            m_validTheFirstTime |= valid;
             GenericAssignerFunction.SetValidity(valid);
             RefreshHardware();
         }
