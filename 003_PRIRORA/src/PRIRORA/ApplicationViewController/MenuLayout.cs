@@ -138,7 +138,7 @@ namespace PRIRORA.ApplicationViewController
 
             // The next time we should have received a keep alive request is on the keepAliveTime
             var keepAliveTime = LastAliveTime +
-                                ApplicationViewRegistrationTimer.m_tellServerWeAreAliveInterval.Milliseconds;
+                                (int)ApplicationViewRegistrationTimer.m_tellServerWeAreAliveInterval.TotalMilliseconds;
 
             if (Environment.TickCount > keepAliveTime)
             {
