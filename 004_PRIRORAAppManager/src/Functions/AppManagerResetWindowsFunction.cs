@@ -38,9 +38,9 @@ namespace PRIRORA.AppManager.Functions
             {
                 if (e == SwitchValueEventArgs.Press)
                 {
-                    // Aggregate throws on an empty sequence, so a press before any app is
-                    // registered fails here.
-                    s_trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, $"{nameof(AppManagerResetWindowsFunction)} {nameof(Input)} received event ({e}) for list ({appIds.Aggregate((first, second) => first + " " + second)})");
+                    // The list is empty in the trace when a press comes before any app is
+                    // registered.
+                    s_trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, $"{nameof(AppManagerResetWindowsFunction)} {nameof(Input)} received event ({e}) for list ({string.Join(" ", appIds)})");
 
                     // Flashes while pressed; release turns it off.
                     SendToDisplays(LedValueEventArgs.Flash);
