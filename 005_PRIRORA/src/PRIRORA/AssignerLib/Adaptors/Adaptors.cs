@@ -141,6 +141,7 @@ namespace PRIRORA.AssignerLib.Adaptors
                     switch (ev.SwitchValue)
                     {
                         case SwitchEventType.Closed:
+                            holdTimer.Change(Timeout.Infinite, Timeout.Infinite);
                             pressStartTicks = Environment.TickCount;
                             SendViaControl(ev);
                             break;
