@@ -248,11 +248,12 @@ namespace PRIRORA.AssignerLib.Adaptors
         }
 
         /// <summary>
-        /// ControlLastDisplayValue is dereferenced with no null check. A MouseUp that arrives
-        /// before the control has received any Display call will throw here. Toggling needs the
+        /// ControlLastDisplayValue is null until the control has received a Display call, and
+        /// no toggle is allowed before then. Toggling needs the
         /// last reported output validity to be On and the last LED status to be anything but Off.
         /// </summary>
         private bool CanToggleControl => ControlLastOutputValidity == OutputValidity.On && // control can accept down presses, and
+                                         ControlLastDisplayValue != null && // an LED state has been reported, and
                                          !(ControlLastDisplayValue.LedStatus == LedStatus.Off); // the control isn't showing Off - ie it is showing either SLOW or FAST or SOLID
 
         protected void ControlDispayValueChanged(LedValueEventArgs ledValueEventArgs)
