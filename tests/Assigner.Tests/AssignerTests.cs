@@ -161,6 +161,37 @@ namespace Assigner.Tests
             Assert.Same(SwitchValueEventArgs.Press, Assert.Single(original.Inputs));
         }
 
+        [Fact]
+        public void AnEnumAsARealTakesALowValueAsTheFirstEntryAndShowsALoneEntryAtZero()
+        {
+            var picked = new List<DayOfWeek>();
+            var days = new EventEnumAssignerFunction<DayOfWeek>("Day", AssignerRegularity.Global, 0, 0, DayOfWeek.Monday, picked.Add);
+            var dayReal = new EnumToReal<DayOfWeek>(days.Id, "DayReal", AssignerFunctionLocation.Local);
+            var surface = new RecordingControl("DayRealSurface");
+            TheAssigner.AssignById(surface, dayReal.RealAssignerFunction.Id, AssignerFunctionLocation.Local);
+
+            surface.Send(new RealValueEventArgs(-1.0));
+            days.UpdateValidEnumEntriesAndValue(new[] { DayOfWeek.Friday }, DayOfWeek.Friday);
+
+            Assert.Equal(DayOfWeek.Sunday, Assert.Single(picked));
+            Assert.Equal(0.0, ((RealValueEventArgs)surface.Displays[surface.Displays.Count - 1]).RealValue);
+        }
+
+        [Fact]
+        public void ALatchSwitchPassesOnAReleaseBeforeItsOriginalHasShownAnything()
+        {
+            var original = new RecordingFunction("Latched");
+            new MomentaryToLatchSwitch(original.Id, "LatchedLatch", false, new[] { "Lat" }, AssignerFunctionLocation.Local);
+            var surface = new RecordingControl("LatchedSurface");
+            TheAssigner.AssignByName(surface, "LatchedLatch", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Local);
+
+            surface.Send(SwitchValueEventArgs.Press);
+            surface.Send(SwitchValueEventArgs.Release);
+
+            Assert.Equal(2, original.Inputs.Count);
+            Assert.Equal(SwitchEventType.Release, ((SwitchValueEventArgs)original.Inputs[1]).SwitchValue);
+        }
+
         /// <summary>A real function whose input is not valid.</summary>
         private sealed class InvalidSourceFunction : AssignerFunction
         {

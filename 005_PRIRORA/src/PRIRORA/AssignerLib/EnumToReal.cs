@@ -190,7 +190,7 @@ namespace PRIRORA.AssignerLib
                 }
                 else
                 {
-                    RangeLimitHelper.RangeLimit(realValue, mMinReal, mEnumRange);
+                    realValue = RangeLimitHelper.RangeLimit(realValue, mMinReal, mEnumRange);
 
                     // The enum list values must map to whole-numbers. However, the number of discrete values creates multiple division within the range.
                     int newIndex = Convert.ToInt32(Math.Round(realValue));
@@ -220,7 +220,7 @@ namespace PRIRORA.AssignerLib
                 {
                     // Index spread evenly over 0..mEnumRange. With 5 values the range is 4, so
                     // index 2 gives 0 + 2/4 * 4 = 2 and each value lands on its own index.
-                    returnValue = mMinReal + (enumNum / (double)(mEnumList.Count - 1) * (mEnumRange - mMinReal));
+                    returnValue = mMinReal + (enumNum / mEnumRange * (mEnumRange - mMinReal));
                 }
             }
             return returnValue;
