@@ -77,8 +77,8 @@ namespace PRIRORA.AssignerLib
 			if (!WantsUpdate(lastPrepareArgs))
 			{
 				string theString = string.Empty;
-				// An invalid or unknown output shows an empty string.
-				if (lastPrepareArgs.OutputValid == OutputValidity.Valid)
+				// An invalid output shows an empty string; before any prepare the text is shown.
+				if (lastPrepareArgs == null || lastPrepareArgs.OutputValid == OutputValidity.Valid)
 				{
 					TextValueEventArgs  txtVal = e as TextValueEventArgs ;
 					if (txtVal != null)
