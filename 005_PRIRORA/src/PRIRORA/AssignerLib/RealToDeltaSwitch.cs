@@ -79,7 +79,7 @@ namespace PRIRORA.AssignerLib
 			}
 
 			// if we lose the output we need to forget the last value
-			if (e.OutputValid != OutputValidity.Momentary)
+			if (e.OutputValid == OutputValidity.Off)
 				this.m_lastValue = null;
 		}
 
