@@ -14,6 +14,7 @@ namespace PRIRORA.AssignerLib
       DisplayAs displayAs, double initialValue, double minValue, double maxValue, string[] legends = null)
       : base(name, regularity, regular, index, displayAs, initialValue, minValue, maxValue)
     {
+      m_lastValue = initialValue;
       if (legends != null)
       {
         AddLegends(legends);
@@ -21,8 +22,8 @@ namespace PRIRORA.AssignerLib
     }
 
     /// <summary>
-    /// Starts at 0 regardless of the initial value passed to the constructor, so the first scroll
-    /// counts from 0.
+    /// Starts at the initial value passed to the constructor, so the first scroll
+    /// counts from that value.
     /// </summary>
     private double m_lastValue;
 
