@@ -96,7 +96,7 @@ namespace PRIRORA.AssignerGroups
 				return Enumerable.Empty <ControlGroupId> ();
 
 			if (_cachedControlGroups != null)
-				return _cachedControlGroups.Select (controlGroup => controlGroup.Id);
+				return _cachedControlGroups.Where (controlGroup => controlGroup != null).Select (controlGroup => controlGroup.Id);
 
 			return _unresolvedControlGroupIds.Select (item => item._preExistimgControlGroup != null ? item._preExistimgControlGroup.Id : item._controlGroupId);
 		}
@@ -256,12 +256,12 @@ namespace PRIRORA.AssignerGroups
 					}
 
 					// Child groups must be resolved before the loop below, which reads the cached
-					// array directly; a null slot left by a failed lookup would throw here.
+					// array directly; null slots left by failed lookups are skipped.
 					DeployView ();
 
 					foreach (var controlGroup in _cachedControlGroups)
 					{
-						controlGroup.ExitEmulator ();
+						controlGroup?.ExitEmulator ();
 					}
 
 					_assigned = true;
@@ -289,7 +289,7 @@ namespace PRIRORA.AssignerGroups
 				// held before.
 				foreach (var controlGroup in _cachedControlGroups)
 				{
-					controlGroup.SetDisconnectFromControls (disconnect);
+					controlGroup?.SetDisconnectFromControls (disconnect);
 				}
 			}
 		}
