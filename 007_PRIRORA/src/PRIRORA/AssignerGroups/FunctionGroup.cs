@@ -124,7 +124,7 @@ namespace PRIRORA.AssignerGroups
         public IEnumerable<FunctionGroupId> GetContainedFunctionGroupIds()
         {
             if (NumFunctionGroups == 0) return Enumerable.Empty<FunctionGroupId>();
-            if (_functionGroups != null) return _functionGroups.Select(fg => fg.Id);
+            if (_functionGroups != null) return _functionGroups.Select(fg => fg?.Id);
             // Unresolved entries report the stored id, even if no group with that id exists.
             return _manifest.Select(swapEntry => swapEntry.FunctionGroupInstance != null ? swapEntry.FunctionGroupInstance.Id : swapEntry.FunctionGroupId);
         }
