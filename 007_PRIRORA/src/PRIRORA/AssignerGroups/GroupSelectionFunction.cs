@@ -123,7 +123,7 @@ namespace PRIRORA.AssignerGroups
                     // A function that allows switch-off and is already on passes the press to the
                     // set's SelectOnSwitchOffFunction instead of selecting itself again. This
                     // dereferences intercancelSet, so allowSwitchOff needs a set.
-                    if (this.allowSwitchOff && this.isOn && (switchValueEventArgs.SwitchValue == SwitchEventType.SwitchedOff
+                    if (this.allowSwitchOff && this.isOn && (switchValueEventArgs.SwitchValue == SwitchEventType.SwitchOpened
                             || switchValueEventArgs.SwitchValue == SwitchEventType.SwitchedOn))
                     {
                         this.intercancelSet.SelectOnSwitchOffFunction?.Input(SwitchValueEventArgs.On);
