@@ -54,6 +54,10 @@ namespace PRIRORA.AssignerGroups
                 // handling this call, and the callbacks later run on the worker thread.
                 m_operationContext = OperationContext.Current;
 
+                // Drop the handlers when the session's channel closes or faults.
+                m_operationContext.Channel.Closed += ChannelEnded;
+                m_operationContext.Channel.Faulted += ChannelEnded;
+
                 // Start listening for status updates
                 Singleton<GroupDebugger>.Instance.StatusUpdated +=
                     GroupDebuggerStatusUpdated;
@@ -119,6 +123,11 @@ namespace PRIRORA.AssignerGroups
         {
             // Read without the lock by the callback helpers.
             get { return m_operationContext != null; }
+        }
+
+        private void ChannelEnded( object sender, EventArgs e )
+        {
+            Unsubscribe( );
         }
 
         #endregion
