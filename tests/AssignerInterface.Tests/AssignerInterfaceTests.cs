@@ -3,6 +3,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Threading;
+using System.Threading.Tasks;
 using ProtoBuf;
 using PRIRORA.AssignerInterface;
 using PRIRORA.NetworkTypes;
@@ -58,6 +59,21 @@ namespace AssignerInterface.Tests
                 context.Post(_ => { ran.Add(2); done.Set(); }, null);
                 Assert.True(done.Wait(5000));
                 Assert.Equal(new[] { 1, 2 }, ran);
+            }
+        }
+
+        [Fact]
+        public void SendFromTheQueueThreadOrOfAFailingCallbackStillReturns()
+        {
+            using (var context = new AssignerSyncronisationContext("NestedSendTest"))
+            {
+                bool innerRan = false;
+                var nested = Task.Run(() => context.Send(_ => context.Send(__ => innerRan = true, null), null));
+                Assert.True(nested.Wait(5000));
+                Assert.True(innerRan);
+
+                var failing = Task.Run(() => context.Send(_ => throw new System.InvalidOperationException("boom"), null));
+                Assert.True(failing.Wait(5000));
             }
         }
     }

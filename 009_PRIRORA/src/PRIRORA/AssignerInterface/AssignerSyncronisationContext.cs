@@ -28,6 +28,7 @@ namespace PRIRORA.AssignerInterface
 		readonly string _handlerName;
 		readonly string _keyHandler;
 		readonly string _retrieveId;
+		int _workerThreadId;
         /// <summary>
         /// Static, so every instance and every work item shares one timestamp; creating a new
         /// context restarts the grace period for all of them.
@@ -54,6 +55,7 @@ namespace PRIRORA.AssignerInterface
 
 			try
 			{
+                _workerThreadId = Thread.CurrentThread.ManagedThreadId;
                 itemFromQueue.Execute( );
 			}
 			catch ( Exception e )
@@ -68,14 +70,19 @@ namespace PRIRORA.AssignerInterface
 
 
 		/// <summary>
-		/// Blocks the caller until the callback has run on the queue thread; calling it from that
-		/// same thread would wait forever.
+		/// Blocks the caller until the callback has run on the queue thread; when called from that
+		/// same thread the callback runs directly.
 		/// </summary>
 		public override void Send( SendOrPostCallback d, object state )
 		{
 			try
 			{
 				ThreadManager.AddAndSetDebugName( _retrieveId );
+                if ( Thread.CurrentThread.ManagedThreadId == _workerThreadId )
+                {
+                    d( state );
+                    return;
+                }
                 // The work item and its wait event are not disposed here.
                 WorkItem tempVar = new WorkItem( d, state, ItemType.Synchronous );
                 _handleQ.Enqueue( tempVar );
@@ -172,12 +179,18 @@ namespace PRIRORA.AssignerInterface
 				// ReSharper disable once TooWideLocalVariableScope
                 long timestampBeforeWork = Stopwatch.GetTimestamp();
 
-				// The event is set only if the callback returns; if it throws, a waiting Send
-				// caller stays blocked.
+				// The event is set whether the callback returns or throws, so a waiting Send
+				// caller is released.
 				if ( _type == ItemType.Synchronous )
 				{
-					_callback( _state );
-					_synchronousEv.Set( );
+					try
+					{
+						_callback( _state );
+					}
+					finally
+					{
+						_synchronousEv.Set( );
+					}
 				}
 				else
 				{
