@@ -84,8 +84,9 @@ namespace PRIRORA.AssignerNetworked
         // the tick count at which the input timeout was enabled
         protected int m_inputTimeoutEnabledTicks;
 
-        // the tick count of the last resynchronise request
-        private long m_lastResyncRequestTicks;
+        // the tick count of the last resynchronise request; seeded one interval back so the first
+        // request is not held back when the tick count is already negative
+        private long m_lastResyncRequestTicks = unchecked(System.Environment.TickCount - ResyncRequestIntervalMs - 1);
 
         // our main state info:
         private readonly ConnectedAssigner m_connectedAssigner;
@@ -495,7 +496,7 @@ namespace PRIRORA.AssignerNetworked
                                             // count exceeds 12000. The timestamp is read and
                                             // written from concurrent tasks without a lock, so two
                                             // tasks may both pass this test.
-                                            if (System.Environment.TickCount > this.m_lastResyncRequestTicks + ResyncRequestIntervalMs)
+                                            if (unchecked(System.Environment.TickCount - (int)this.m_lastResyncRequestTicks) > ResyncRequestIntervalMs)
                                             {
                                                 this.m_lastResyncRequestTicks = System.Environment.TickCount;
 
