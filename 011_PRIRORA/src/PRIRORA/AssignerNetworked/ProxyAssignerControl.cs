@@ -142,7 +142,7 @@ namespace PRIRORA.AssignerNetworked
         {
             // A press or touch still held when the link drops is released first, so the function
             // is not left latched on.
-            if (lastSendPressOrPrePress)
+            if (lastSendPressOrPrePress && subscriber != null)
             {
                 trace.TraceEvent(TraceEventType.Information, 0,
                     "ProcessDisconnection: Send release from proxy control {0}", this);
@@ -151,7 +151,7 @@ namespace PRIRORA.AssignerNetworked
                 Send(new SwitchValueEventArgs(SwitchEventType.Release,
                     (short) subscriber.ServiceSubscriberInfo.SurfaceId));
             }
-            if (touched)
+            if (touched && subscriber != null)
             {
                 trace.TraceEvent(TraceEventType.Information, 0,
                     "ProcessDisconnection: Send touch off from proxy control {0}", this);
