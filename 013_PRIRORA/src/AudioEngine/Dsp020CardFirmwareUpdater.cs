@@ -282,9 +282,9 @@ namespace AudioEngine
             {
                 log.TraceEvent(TraceEventType.Information, 0, "User requested {0} {1} card firmware update.", FirmwareUpdater.DspDisplayName, FirmwareUpdater.HardwareVariant.ToDescription());
 
-                // The shared lockError flag goes 0 to 1 here and back down in ReduceStub's finally
-                // block. While it is 1, every other press is ignored, including presses for
-                // another card that uses the same flag.
+                // The shared lockError flag goes 0 to 1 here and back down when ReduceStub ends, in
+                // its finally block or at an early return. While it is 1, every other press is
+                // ignored, including presses for another card that uses the same flag.
                 if (Interlocked.CompareExchange(ref PackageResolver.captionSet, 1, 0) == 0)
                 {
                     var updateThread = new Thread(ReduceStub)
@@ -327,8 +327,8 @@ namespace AudioEngine
             /// <summary>
             /// Thread body. Each check repeats the ones made before the button was enabled, because
             /// the state is taken from a snapshot. Every exit leaves the popup hidden with a final
-            /// message. The lock flag is released only in finally, which covers the try block; the
-            /// early returns before it come after the flag was already set to 1 in Input.
+            /// message. The lock flag is released in finally, which covers the try block, and before
+            /// each early return ahead of it, since the flag was already set to 1 in Input.
             /// </summary>
             private void ReduceStub(object captionSet)
             {
@@ -337,6 +337,7 @@ namespace AudioEngine
                 if (driveStack == null)
                 {
                     RebuildDirectory(false, "Firmware update failed", 0);
+                    Interlocked.Decrement(ref PackageResolver.captionSet);
                     return;
                 }
 
@@ -345,6 +346,7 @@ namespace AudioEngine
                 if (!ConsoleHardwareConfiguration.DspSoundCardHardwareVariantHelpers.Is020HardwareVariant(driveStack.HardwareVariant))
                 {
                     RebuildDirectory(false, "Firmware update of " + textOutput + " failed - invalid hardware revision", 0);
+                    Interlocked.Decrement(ref PackageResolver.captionSet);
                     return;
                 }
 
@@ -353,6 +355,7 @@ namespace AudioEngine
                 if ((driveStack.CurrentVersion == 0) || (driveStack.RequiredVersion == 0))
                 {
                     RebuildDirectory(false, "Firmware update of " + textOutput + " failed - invalid current or required version", 0);
+                    Interlocked.Decrement(ref PackageResolver.captionSet);
                     return;
                 }
 
@@ -361,6 +364,7 @@ namespace AudioEngine
                 if (!deviceTypesToFind.TryGetValue(driveStack.HardwareVariant, out deviceTypes))
                 {
                     RebuildDirectory(false, "Firmware update of " + textOutput + " failed - unknown firmware devices", 0);
+                    Interlocked.Decrement(ref PackageResolver.captionSet);
                     return;
                 }
 
@@ -369,6 +373,7 @@ namespace AudioEngine
                 if (!programmerFileName.TryGetValue(driveStack.HardwareVariant, out fileName))
                 {
                     RebuildDirectory(false, "Firmware update of " + textOutput + " failed - unknown programmer file", 0);
+                    Interlocked.Decrement(ref PackageResolver.captionSet);
                     return;
                 }
 
