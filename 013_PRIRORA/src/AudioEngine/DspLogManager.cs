@@ -38,6 +38,7 @@ namespace AudioEngine
 
             string logAccum = "";
             uint logCount = 0;
+            uint errorCount = 0;
 
             // Each pass requests one block; an empty string from the DSP ends the loop, and an
             // error reply is traced but does not end it, so only the block cap stops a DSP that
@@ -60,6 +61,7 @@ namespace AudioEngine
                     // log(error): Receiving logs failed with error from {0} DSP: {1}
                     string errorMessage = m.CheckTreeNode();
                     Source.TraceEvent(TraceEventType.Error, 0, "Receiving logs failed with error from {0} DSP: {1}", dspName, errorMessage);                         
+                    errorCount++;
                 }
                 else
                 {
@@ -85,7 +87,7 @@ namespace AudioEngine
                 ActivatorManager.AddIcon(m);
 
                 // If a DSP is reporting blocks of logs non-stop, assume that it is not shutting down normally or it has crashed. 
-                if (logCount > MaximumLogBlocks)
+                if (logCount + errorCount > MaximumLogBlocks)
                 {
                     // log(error): {0} DSP: Number of blocks of logs received exceeded maximum
                     Source.TraceEvent(TraceEventType.Error, 0, "{0} DSP: Number of blocks of logs received exceeded maximum", dspName);

@@ -8,8 +8,8 @@ namespace AudioEngine
     internal static class LogMessageHelpers
     {
         /// <summary>
-        /// Reading stops once more than 643 non-empty blocks have arrived, so at most 644 blocks
-        /// are kept.
+        /// Reading stops once more than 643 blocks, non-empty or alerts, have arrived, so at most
+        /// 644 blocks are kept.
         /// </summary>
         private const int MaxBufsPerLog = 643;
         private const int ConsoleLogsRequestCmd = 14;
@@ -29,6 +29,7 @@ namespace AudioEngine
 
             string logsReceived = "";
             uint numBlocksReceived = 0;
+            uint numAlertsReceived = 0;
             bool didReceiveAllBockCount = false;
             // Each request returns the next block, and an empty block marks the end.
             while (!didReceiveAllBockCount)
@@ -40,13 +41,14 @@ namespace AudioEngine
                     return null;
                 }
 
-                // An alert message is logged and not counted, and the loop sends another request,
-                // so repeated alerts keep the loop running.
+                // An alert message is logged and counted apart from the blocks, so repeated alerts
+                // also end at the cap.
                 if (response.DidReceiveInvalidMessageAlert())
                 {
                     //Special case where an unexpected invalid message alert is received.  Do not parse.
                     string invalidMessageFromDsp = response.GetString();
                     s_severityTraceSource.TraceEvent(TraceEventType.Error, 0, "Receiving logs failed with error from {0} DSP: {1}", dspName, invalidMessageFromDsp);
+                    ++numAlertsReceived;
                 }
                 else
                 {
@@ -64,7 +66,7 @@ namespace AudioEngine
                 // Called on every response path, the end marker included, once its string has been
                 // read.
                 ActivatorManager.SaveToolbox(response);
-                if (numBlocksReceived > MaxBufsPerLog)
+                if (numBlocksReceived + numAlertsReceived > MaxBufsPerLog)
                 {
                     s_severityTraceSource.TraceEvent(TraceEventType.Error, 0, "{0} DSP: Number of blocks of logs received exceeded maximum", dspName);
                     // Returns the partial log without sending the received-all message, so the DSP
