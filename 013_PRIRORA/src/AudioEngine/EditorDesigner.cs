@@ -189,10 +189,11 @@ namespace AudioEngine
 
 		/// <summary>
 		/// The old file is deleted first and the boot command follows all the chunks. If the source
-		/// is unreadable, the delete and boot commands are still sent without any data.
+		/// is unreadable, nothing is sent and the existing file is kept.
 		/// </summary>
 		private void InsertPage(string srcFilePath, string destFileName)
 		{
+			if ( null == ReadFile( srcFilePath ) ) return;
 			EnableContext( destFileName );
 			ClearReference( srcFilePath, destFileName );
 			CopyEditor( destFileName );
@@ -288,7 +289,7 @@ namespace AudioEngine
 							currentVersion,
 							requiredVersion,
 							status,
-							false,
+							updatePending,
 							"Update",
 							0,
 							0,
