@@ -276,6 +276,11 @@ namespace AudioEngine
 		{
 			// Order matters: the old file is deleted before sending, and the boot setting is made
 			// only after the new file is complete.
+			if (ReadFile(srcFilePath) == null)
+			{
+				return;
+			}
+
 			this.DeleteFile(destFileName);
 			this.SendFile(srcFilePath, destFileName);
 			this.MakeBoot(destFileName);
@@ -369,7 +374,7 @@ namespace AudioEngine
 			public void CleanDrive(string currentVersion, string requiredVersion, string status, bool updateAvailable)
 			{
 				VersionListValueEventArgs args = new VersionListValueEventArgs(new VersionData[] {
-										new VersionData(this.connection.DisplayName + " Software", currentVersion, requiredVersion, status, false, "Update")
+										new VersionData(this.connection.DisplayName + " Software", currentVersion, requiredVersion, status, updateAvailable, "Update")
 									});
 
 				this.SendToDisplays(args);
