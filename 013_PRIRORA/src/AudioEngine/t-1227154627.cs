@@ -433,6 +433,7 @@ namespace AudioEngine
 				{
 					ShowProgressPopup(false,
 						"Firmware update of " + firmwareUpdateDataValues + " failed - invalid hardware revision", 0);
+					Interlocked.Decrement(ref ActionOptions.valuesDisposed);
 					return;
 				}
 
@@ -446,6 +447,7 @@ namespace AudioEngine
 					ShowProgressPopup(false,
 						"Firmware update of " + firmwareUpdateDataValues + " failed - invalid current or required version",
 						0);
+					Interlocked.Decrement(ref ActionOptions.valuesDisposed);
 					return;
 				}
 
@@ -453,6 +455,7 @@ namespace AudioEngine
 				{
 					ShowProgressPopup(false,
 						"Firmware update of " + firmwareUpdateDataValues + " failed - unknown firmware devices", 0);
+					Interlocked.Decrement(ref ActionOptions.valuesDisposed);
 					return;
 				}
 
@@ -460,6 +463,7 @@ namespace AudioEngine
 				{
 					ShowProgressPopup(false, "Firmware update of " + firmwareUpdateDataValues + " failed - unknown programmer file",
 						0);
+					Interlocked.Decrement(ref ActionOptions.valuesDisposed);
 					return;
 				}
 
@@ -516,10 +520,10 @@ namespace AudioEngine
 				}
 				finally
 				{
-					// This always runs after UpdateFirmware gets past the null check on its
-					// argument, so any validation failure or exception below returns the flag to 0
-					// and later presses can start an update. A null argument returns before
-					// reaching the try block, so the flag is not released on that path.
+					// This runs once UpdateFirmware reaches the try block, and each validation
+					// failure above releases the flag itself, so any failure or exception returns
+					// the flag to 0 and later presses can start an update. A null argument returns
+					// before the checks, so the flag is not released on that path.
 					Interlocked.Decrement(ref ActionOptions.valuesDisposed);
 				}
 			}
