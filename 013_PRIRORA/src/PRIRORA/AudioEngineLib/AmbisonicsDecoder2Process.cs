@@ -25,8 +25,8 @@ namespace PRIRORA.AudioEngineLib
         private float m_dualBandCrossoverFreqHz;
         private float m_dualBandHfBalance;
         /// <summary>
-        /// Init never assigns this field, so it keeps the enum's zero value until
-        /// MultiSpeakerFormat is set, and Init does not reset it.
+        /// Init resets this field to the enum's zero value, which it keeps until
+        /// MultiSpeakerFormat is set.
         /// </summary>
         private AmbisonicsDecoderMultiSpeakerFormat m_multiSpeakerFormat;
         private uint m_decodeOrder;
@@ -57,6 +57,7 @@ namespace PRIRORA.AudioEngineLib
             m_mode = AmbisonicsDecoderMode.Mode0NormalOps;
             m_dualBandCrossoverFreqHz = 700.0f;
             m_dualBandHfBalance = 1.0f;
+            m_multiSpeakerFormat = default(AmbisonicsDecoderMultiSpeakerFormat);
             m_decodeOrder = 1;
         }
 
