@@ -314,11 +314,12 @@ namespace PRIRORA.AudioEngineLib
                 // m_syncLock allows only one request awaiting a reply at a time;
                 // m_expectedRxMessageCode and m_recvdMgr hold a single outstanding request.
                 var rxCmdNum = txMessage.CommandNum;
+                m_waitForReply.Reset();
                 m_expectedRxMessageCode = rxCmdNum;
                 if (SendMessageInternal(txMessage, overridePublished))
                 {
-                    // Waits up to 12 s. On a timeout the expected code stays set, so a late reply
-                    // is taken as the response and never reaches its registered handler.
+                    // Waits up to 12 s. On a timeout the expected code is cleared, so a late reply
+                    // goes to its registered handler instead of being taken as a response.
                     if (m_waitForReply.WaitOne(12000))
                     {
                         if (m_recvdMgr.CommandNum == rxCmdNum)
@@ -331,6 +332,7 @@ namespace PRIRORA.AudioEngineLib
                         ActivatorManager.AddIcon(m_recvdMgr);
                         return null;
                     }
+                    m_expectedRxMessageCode = 0;
                     m_log.TraceEvent(TraceEventType.Error, 0, DisplayName + "SendMessageWaitReply timed out waiting for message code: " + rxCmdNum);
                 }
             }
