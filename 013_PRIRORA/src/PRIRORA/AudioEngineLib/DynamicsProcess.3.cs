@@ -223,6 +223,7 @@ namespace PRIRORA.AudioEngineLib
             holdMs = 0.0f;
             releaseMs = 100.0f;
             hysteresisDb = 3.0f;
+            depthDb = 0.0f;
         }
 
         public DynamicsProcessGateSection(DynamicsProcess dynamicsProcess)
