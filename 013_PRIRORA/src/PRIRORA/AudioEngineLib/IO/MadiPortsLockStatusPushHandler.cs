@@ -86,9 +86,9 @@ namespace PRIRORA.AudioEngineLib.IO
                         (object)rank,
                         (object)lockStatus));
 
-                // Throws a NullReferenceException if a message arrives before the handler is
+                // Not forwarded if a message arrives before the handler is
                 // assigned.
-                HardwareRangeSignalLockUpdateHandler.ProcessStatusReportedByHardware(
+                HardwareRangeSignalLockUpdateHandler?.ProcessStatusReportedByHardware(
                     connectorNum,
                     lockStatus,
                     rank);
