@@ -398,10 +398,10 @@ namespace PRIRORA.AudioEngineLib
                     {
                         transmitSignal.WaitOne();
                     }
-                    else if (state == NetworkConnectionState.PendingSync)
+                    else if (state == NetworkConnectionState.PendingSync && !HeadAllowsTxBeforeSync())
                     {
-                        // During PendingSync nothing is sent and the queue is left intact until
-                        // sync is achieved or the link drops.
+                        // During PendingSync only leading items marked AllowTxBeforeSync are sent;
+                        // the rest of the queue is left intact until sync is achieved or the link drops.
                         Thread.Sleep(500);
                     }
                     else
@@ -412,6 +412,10 @@ namespace PRIRORA.AudioEngineLib
 
                             lock (transmitterSyncLock)
                             {
+                                if (state == NetworkConnectionState.PendingSync && !txQueue.Peek().AllowTxBeforeSync)
+                                {
+                                    break;
+                                }
                                 txQueueItem = txQueue.Dequeue();
                             }
 
@@ -420,7 +424,7 @@ namespace PRIRORA.AudioEngineLib
 
                             // Items not allowed in the current state are dequeued and silently
                             // discarded.
-                            if (state == NetworkConnectionState.Connected || (state == NetworkConnectionState.Unsynced && txQueueItem.AllowTxBeforeSync))
+                            if (state == NetworkConnectionState.Connected || ((state == NetworkConnectionState.Unsynced || state == NetworkConnectionState.PendingSync) && txQueueItem.AllowTxBeforeSync))
                             {
                                 int protocolVersion = connection.ProtocolVersionToSend;
 
@@ -459,6 +463,14 @@ namespace PRIRORA.AudioEngineLib
                         Disconnect();
                     }
                 }
+            }
+        }
+
+        private bool HeadAllowsTxBeforeSync()
+        {
+            lock (transmitterSyncLock)
+            {
+                return txQueue.Count > 0 && txQueue.Peek().AllowTxBeforeSync;
             }
         }
 
@@ -622,7 +634,7 @@ namespace PRIRORA.AudioEngineLib
         }
 
         /// <summary>
-        /// Command 2 with the session id; it is the one message allowed out while Unsynced.
+        /// Command 2 with the session id; it is the one message allowed out before sync.
         /// </summary>
         private void SendConnectionSyncLicenceMessage()
         {
