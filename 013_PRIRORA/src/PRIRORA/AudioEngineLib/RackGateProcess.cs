@@ -69,6 +69,7 @@ namespace PRIRORA.AudioEngineLib
         {
             inputRoute = FixedRoutes.SILENCE;
             sidechainRoute = FixedRoutes.SILENCE;
+            useExternalSidechain = false;
 
             inState = false;
             readGroup = (uint)Num;
