@@ -183,6 +183,7 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast
                                 startTextBox.Text,
                                 durationTextBox.Text,
                                 switchAtTextBox.Text);
+                            _beginEditValid = true;
                         }
                     }
                 }
@@ -203,7 +204,7 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast
             {
                 _lastTouch = dataGrid;
                 _touchScrollDistance = 0;
-                _previousTouchScroll = e.GetTouchPoint(e.Source as IInputElement).Position.Y;
+                _previousTouchScroll = e.GetTouchPoint(dataGrid).Position.Y;
             }
         }
 
@@ -238,7 +239,7 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast
             {
                 double totalScrollOffset = 0;
 
-                double newY = e.GetTouchPoint(e.Source as IInputElement).Position.Y;
+                double newY = e.GetTouchPoint(dataGrid).Position.Y;
 
                 if (_previousTouchScroll.HasValue)
                 {
@@ -486,7 +487,7 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast
             {
                 if (textType.Equals("StartTimeTextBox"))
                 {
-                    double startTimeValue = Convert.ToDouble(o.StartTimeText) + addValue;
+                    double startTimeValue = Convert.ToDouble(o.StartTimeText, CultureInfo.InvariantCulture) + addValue;
                     // A step that would leave the range of MinimumValue to MaximumValue is
                     // dropped, and the value stays unchanged. For example, 9.5 + 0.5 becomes 10
                     // only if the maximum is at least 10.
@@ -497,7 +498,7 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast
                 }
                 else if (textType.Equals("DurationTextBox"))
                 {
-                    double durationValue = Convert.ToDouble(o.DurationText) + addValue;
+                    double durationValue = Convert.ToDouble(o.DurationText, CultureInfo.InvariantCulture) + addValue;
                     if (durationValue <= o.MaximumValue && durationValue >= o.MinimumValue)
                     {
                         o.DurationText = durationValue.ToString(CultureInfo.InvariantCulture);
@@ -505,7 +506,7 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast
                 }
                 else if (textType.Equals("SwitchAtTextBox"))
                 {
-                    double switchAtValue = Convert.ToDouble(o.SwitchAtText) + addValue;
+                    double switchAtValue = Convert.ToDouble(o.SwitchAtText, CultureInfo.InvariantCulture) + addValue;
                     if (switchAtValue <= o.MaximumValue && switchAtValue >= o.MinimumValue)
                     {
                         o.SwitchAtText = switchAtValue.ToString(CultureInfo.InvariantCulture);

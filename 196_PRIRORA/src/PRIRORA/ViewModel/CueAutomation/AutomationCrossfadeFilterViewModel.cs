@@ -1463,10 +1463,8 @@ namespace PRIRORA.ViewModel.CueAutomation
                 {
                     try
                     {
-                        // Parsed with the current culture, while display text uses the invariant
-                        // culture, so the decimal separator accepted follows the machine's
-                        // culture.
-                        double tempVal = Convert.ToDouble(txt);
+                        // Parsed with the invariant culture, as the display text is written.
+                        double tempVal = Convert.ToDouble(txt, System.Globalization.CultureInfo.InvariantCulture);
 
                         if (tempVal < minSwitchValue || tempVal > maxSwitchValue)
                             return false;
