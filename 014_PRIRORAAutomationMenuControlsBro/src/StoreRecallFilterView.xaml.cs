@@ -262,9 +262,9 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast
             {
                 currentlyTouchedDataGrid = dataGrid;
                 amountMoved = 0.0;
-                // Y is read relative to the event source and compared on later moves against the
-                // same source.
-                previousTouchpoint = e.GetTouchPoint(e.Source as IInputElement).Position.Y;
+                // Y is read relative to the grid and compared on later moves against the same
+                // grid.
+                previousTouchpoint = e.GetTouchPoint(dataGrid).Position.Y;
             }
         }
 
@@ -302,7 +302,7 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast
                 Double scrollAmount = 0.0;
 
                     Double currentScreenY;
-                    currentScreenY = e.GetTouchPoint(e.Source as IInputElement).Position.Y;
+                    currentScreenY = e.GetTouchPoint(dataGrid).Position.Y;
 
 
                 if (previousTouchpoint.HasValue)
