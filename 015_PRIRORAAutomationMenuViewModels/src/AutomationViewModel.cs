@@ -48,9 +48,10 @@ namespace PRIRORA.AutomationMenu.ViewModels
 					return;
 				_mainContentViewModel = value;
 				OnPropertyChanged("MainContentViewModel");
-				// StoreRecallFilterSelected is derived from this property, so it is raised here as
-				// well.
+				// StoreRecallFilterSelected and FadeTimersFilterSelected are derived from this
+				// property, so they are raised here as well.
 				OnPropertyChanged("StoreRecallFilterSelected");
+				OnPropertyChanged("FadeTimersFilterSelected");
 			}
 		}
 
