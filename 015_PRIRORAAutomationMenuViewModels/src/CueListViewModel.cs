@@ -469,6 +469,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
             }
 
             fadeSection.IsBypassed = CueListBypassReporter.BypassCrossfade;
+            sceneIdSection.IsBypassed = CueListBypassReporter.BypassSceneIdEdit;
             outputActionsSection.IsBypassed = CueListBypassReporter.BypassAnyOutputAction;
 
             for (int i = 0; i < outputActionsSubSections.Count(); i++)

@@ -287,6 +287,57 @@ namespace AutomationMenu.ViewModels.Tests
             Assert.True(TestMenu.Eventually(() => action.LinkedEventModule != null && !action.CanBeApplied));
         }
 
+        // A scene id edit bypass the navigator reports is shown on the scene id section and not sent back.
+        [Fact]
+        public void TheSceneIdBypassIsShownAndNotSentBack()
+        {
+            var menu = Menu.Instance;
+            var list = Menu.CueList(71, Menu.Cue(71, "Scene"));
+            list.SceneIdBypass = true;
+            menu.Forget();
+            menu.Show(list);
+            Assert.True(TestMenu.Eventually(() => menu.Automation.CueList.SceneIdSection.IsBypassed));
+            Assert.Empty(menu.Sent<SetSceneIdBypassValueEventArgs>());
+        }
+
+        // A link to a module its event no longer has: the linkable list is still built ("None" alone), and applying
+        // "None" unlinks the stale link by its stored module id.
+        [Fact]
+        public void ALinkToARemovedModuleIsUnlinked()
+        {
+            var inputs = Menu.Instance.Automation.CueDetails.Inputs;
+            var events = new RecordingFunction(new FunctionId("EventManagerList", AssignerRegularity.Global, 0, 1));
+            var links = new RecordingFunction(new FunctionId("EventManagerCueInputActions", AssignerRegularity.Global, 0, 1));
+            TestMenu.OnUi(() =>
+            {
+                Join("AutomationDetailsActionsControls.EventListDisplay", events);
+                Join("AutomationDetailsActionsControls.Input.ActionsListDisplay", links);
+            });
+            Assert.True(TestMenu.Eventually(() => events.Joined && links.Joined));
+
+            var lights = new EventValueEventArgs(5, 50, "Lights", EventType.AutomationOutput, default(EventTriggerType), true, false, true, true, null, null, 0);
+            TestMenu.OnUi(() =>
+            {
+                events.SendToDisplays(new EventListValueEventArgs(new List<EventValueEventArgs> { lights }));
+                links.SendToDisplays(new EventCueActionListValueEventArgs(new List<EventCueActionValueEventArgs> { new EventCueActionValueEventArgs(5, 99, 62, 1) }));
+                inputs.ActionsList.SelectedActionIndex = 2;
+                inputs.ActionsList.SelectedCueId = 62;
+                inputs.ActionsList.SelectedActionType = InputActionType.Event;
+            });
+            var action = inputs.EventAction;
+            Assert.True(TestMenu.Eventually(() => action.LinkedEventModule?.Event.UniqueId == 5));
+            Assert.Equal(new[] { "None" }, action.LinkableEventModules.Select(m => m.EventName));
+
+            TestMenu.OnUi(() =>
+            {
+                action.SetEventAndEventModuleUniqueId(-1, -1);
+                inputs.ApplySettings();
+            });
+            Assert.True(TestMenu.Eventually(() => links.Received.OfType<EventCueActionValueEventArgs>().Any()));
+            var sent = links.Received.OfType<EventCueActionValueEventArgs>().Single();
+            Assert.Equal((5, 99, 0), (sent.EventUniqueId, sent.EventModuleUniqueId, sent.CueUniqueId));
+        }
+
         private static void Join(string control, AssignerFunction function) =>
             PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(new ControlId(control, AssignerRegularity.Fast, 0, 0),
                 AssignerControlLocation.Local, function.Id, AssignerFunctionLocation.Local);
