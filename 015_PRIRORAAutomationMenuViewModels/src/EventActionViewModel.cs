@@ -179,6 +179,11 @@ namespace PRIRORA.AutomationMenu.ViewModels
                 // second build, not the one tested above.
                 foreach (var em in AutomationEventModules)
                 {
+                    if (em.EventModule == null)
+                    {
+                        continue;
+                    }
+
                     var eventActionView =
                         EventActionsViewModel.ActionListParams.CueActionList
                         .Find(e => e.EventUniqueId == em.Event.UniqueId && e.EventModuleUniqueId == em.EventModule.UniqueId);
@@ -343,7 +348,9 @@ namespace PRIRORA.AutomationMenu.ViewModels
             {
                 if (LinkedEventModule != null)
                 {
-                    EventActionsViewModel.UnlinkFromCueAction(LinkedEventModule.Event.UniqueId, LinkedEventModule.EventModule.UniqueId);
+                    EventCueActionValueEventArgs linkedCueAction =
+                        EventActionsViewModel.ActionListParams.CueActionList.Find(IsSelectedCueAction);
+                    EventActionsViewModel.UnlinkFromCueAction(LinkedEventModule.Event.UniqueId, linkedCueAction.EventModuleUniqueId);
                 }
             }
         }
