@@ -242,15 +242,16 @@ namespace PRIRORA.Blacklight
 		#endregion RedundancyChanged
 
 		/// <summary>
-		/// The early return compares only scheme and rank. A call that changes only the enabled
-		/// flag is dropped, and no event is raised.
+		/// The early return compares scheme, rank and the enabled flag. A call that changes none of
+		/// them is dropped, and no event is raised.
 		/// </summary>
 		protected void ConfigureRedundancy(RedundancyScheme redundancyScheme, RedundancyRank portRedundancyRank, bool redundancyEnabled)
 		{
 			Redundancy readRedundancy;
 			lock (this._codecMapLock)
 			{
-				if (Redundancy.Scheme == redundancyScheme && Redundancy.Rank == portRedundancyRank)
+				if (Redundancy.Scheme == redundancyScheme && Redundancy.Rank == portRedundancyRank
+					&& Redundancy.IsEnabled == redundancyEnabled)
 					return;
 				readRedundancy = this.Redundancy;
 				readRedundancy.IsEnabled = redundancyEnabled;
