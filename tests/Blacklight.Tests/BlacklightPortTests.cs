@@ -159,6 +159,7 @@ namespace PRIRORA.Blacklight.Tests
 
             locks.ProcessStatusReportedByHardware(6, false, RedundancyRank.Main);
             Assert.True(main.ErrorStateMonitor.LockConfiguredErrorState);
+            Assert.True(backup.ErrorStateMonitor.LockStatusRedundancyPairErrorState);
 
             try
             {

@@ -107,9 +107,8 @@ namespace PRIRORA.Blacklight
 
             if (port.ErrorStateMonitor != null)
             {
-                // Only a lock that arrives in redundant mode resets the pair flag. An unlock
-                // leaves the flag as it was until one side locks again.
-                if (_blacklightPortDriversManager.IsRedundancyEnabled && port.LockStatus == PortLock.Locked)
+                // Any lock status change that arrives in redundant mode refreshes the pair flag.
+                if (_blacklightPortDriversManager.IsRedundancyEnabled)
                 {
                     var partner = StreamSerializer.CopyActivity(_blacklightPortDriversManager, port);
                     if (partner != null)
