@@ -77,9 +77,9 @@ namespace Blacklight.GenericControl
                 // help text and the check follow that set.
                 var min = AssignerRegularity.BLII_PORT_1.Min();
 
-                // The count is max minus min, so for min 1 and max 8 the range is 1 through 7. The
+                // The count is max minus min plus one, so for min 1 and max 8 the range is 1 through 8. The
                 // set is rebuilt on each access.
-                var count = AssignerRegularity.BLII_PORT_1.Max() - min;
+                var count = AssignerRegularity.BLII_PORT_1.Max() - min + 1;
 
                 return Enumerable.Range(min, count);
             }
