@@ -102,8 +102,8 @@ namespace Blacklight.GenericControl
         }
 
         /// <summary>
-        /// The index is a position in enumeration order, so it is only meaningful while that order
-        /// stays the same.
+        /// The index is a position among primary controllers in enumeration order, so it is only
+        /// meaningful while that order stays the same.
         /// </summary>
         private ReferenceStream GetControllerAtIndex(int i)
         {
@@ -113,7 +113,7 @@ namespace Blacklight.GenericControl
             {
                 // ElementAt throws ArgumentOutOfRangeException for a negative index or one past
                 // the end; both cases become null plus a console message.
-                controllerToUpdate = portControllers.ElementAt(i);
+                controllerToUpdate = portControllers.Where(c => c is PathLayout && ((PathLayout)c).SaveAddin is PrimaryBlacklightPortDriver).ElementAt(i);
             }
             catch (ArgumentOutOfRangeException)
             {

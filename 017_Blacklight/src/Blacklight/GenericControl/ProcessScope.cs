@@ -99,7 +99,8 @@ namespace Blacklight.GenericControl
         }
 
         /// <summary>
-        /// The position is counted in the sequence's enumeration order.
+        /// The position is counted among primary controllers in the sequence's enumeration order,
+        /// as the LiSt command counts them.
         /// </summary>
         private ReferenceStream GetControllerAtIndex(int i)
         {
@@ -109,7 +110,7 @@ namespace Blacklight.GenericControl
             {
                 // Negative or too-large positions make ElementAt throw
                 // ArgumentOutOfRangeException, which is turned into null and a message.
-                controllerToUpdate = portControllers.ElementAt(i);
+                controllerToUpdate = portControllers.Where(c => c is PathLayout && ((PathLayout)c).SaveAddin is PrimaryBlacklightPortDriver).ElementAt(i);
             }
             catch (ArgumentOutOfRangeException)
             {
