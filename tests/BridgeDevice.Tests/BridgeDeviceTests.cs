@@ -69,5 +69,21 @@ namespace PRIRORA.BridgeDevice.Tests
             Assert.Null(Ip(1).DeviceDriver);
             Assert.Null(Psu(1).DeviceDriver);
         }
+
+        // A bridge whose configuration moves from port 5 to port 6 is let go at every port when it is removed.
+        [Fact]
+        public void ABridgeMovedToAnotherPortIsLetGoEverywhereWhenRemoved()
+        {
+            Rig.Configurations.Devices.Add(new DeviceConfiguration("bridge-r", 5));
+            var device = Rig.AddBridge("bridge-r", 4);
+            var moved = new DeviceConfiguration("bridge-r", 6);
+            Rig.Configurations.Devices.RemoveAll(d => d.DeviceName == "bridge-r");
+            Rig.Configurations.Devices.Add(moved);
+            Rig.Detector.HandleDualDomainConfigChanged(moved);
+            Assert.Same(device, Ip(6).DeviceDriver);
+
+            Rig.Container.GetExportedValue<PRIRORA.DraneNo.IODevice.Destruction.Purger>().PurgeDevice(device);
+            Assert.DoesNotContain(Enumerable.Range(1, 6), port => Ip(port).DeviceDriver == device || Psu(port).DeviceDriver == device);
+        }
     }
 }

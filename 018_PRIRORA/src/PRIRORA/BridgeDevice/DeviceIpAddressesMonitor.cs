@@ -34,10 +34,9 @@ namespace PRIRORA.BridgeDevice {
         }
 
         private void OnPreConfiguredDeviceRemoved(object sender, DanteDeviceEventArgs eventArgs) {
-            // Matches by device reference, so only the first function holding this device is
-            // cleared; others keep it.
-            var damAssigner = assignerFunctions.Values.FirstOrDefault(assigner => assigner.DeviceDriver == eventArgs.DanteDevice);
-            if (damAssigner != null) {
+            // Matches by device reference, so every function holding this device is
+            // cleared.
+            foreach (var damAssigner in assignerFunctions.Values.Where(assigner => assigner.DeviceDriver == eventArgs.DanteDevice)) {
                 damAssigner.DeviceDriver = null;
             }
         }
