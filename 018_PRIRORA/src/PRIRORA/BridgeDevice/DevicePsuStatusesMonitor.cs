@@ -64,9 +64,8 @@ namespace PRIRORA.BridgeDevice {
         }
 
         private void OnPreConfiguredDeviceRemoved(object sender, DanteDeviceEventArgs eventArgs) {
-            // Only the first function holding this device is cleared if several ports share it.
-            var assigner = assignerFunctions.Values.FirstOrDefault(function => function.DeviceDriver == eventArgs.DanteDevice);
-            if (assigner != null) {
+            // Every function holding this device is cleared, even if several ports share it.
+            foreach (var assigner in assignerFunctions.Values.Where(function => function.DeviceDriver == eventArgs.DanteDevice)) {
                 assigner.DeviceDriver = null;
             }
         }
