@@ -22,7 +22,8 @@ namespace BroadcastAudioServer
         internal ActivatorSite(RedundancyRank rank, BlacklightErrorStatusReporter reporter)
         {
             // Registration with the rank's monitor happens before the reporter is stored and
-            // subscribed, so the monitor may see this instance while HasErrorState is still false.
+            // subscribed; the initial error state is taken from the reporter beforehand.
+            _DspErrorState = reporter.HasErrors;
             Singleton<GlobalDspStateMonitor>.Instance.GetMonitorByRank(rank).AddDspErrorStateReporter(this);
             this.errorStatusReporter = reporter;
             reporter.HasErrorsChanged += ReporterErrorStatusChanged;

@@ -14,10 +14,11 @@ namespace BroadcastAudioServer
         
 		/// <summary>
 		/// Registers with the monitor for the given rank before subscribing, so the monitor knows
-		/// this reporter from construction.
+		/// this reporter, with the reporter's current error state, from construction.
 		/// </summary>
 		internal DspErrorStateReporter(RedundancyRank rank, BlacklightErrorStatusReporter reporter)
 		{
+			hasErrorState = reporter.HasErrors;
 			Singleton<GlobalDspStateMonitor>.Instance.GetMonitorByRank(rank).
 				AddDspErrorStateReporter(this);
 
