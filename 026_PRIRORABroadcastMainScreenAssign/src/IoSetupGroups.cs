@@ -353,7 +353,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 					// with 1 as its fourth argument instead of 0.
 					FunctionGroup bottomGroup = new FunctionGroup(FkPath(rankName, "PortConfig"), AssignerRegularity.ClientCard, regular, 1);
 					topGroup.AddFunctionGroup(bottomGroup);
-					AddPortActivityFunctions(bottomGroup);
+					AddPortActivityFunctions(bottomGroup, rankName);
 					// The card-params function group holds only NoFunctionId, while the matching
 					// control group holds a "ParamDisplay" control.
 					FunctionGroup cardParamsFGroup = new FunctionGroup(FkPath(rankName, CardParamsId), AssignerRegularity.ClientCard, regular, 0);
@@ -376,13 +376,11 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
 		// ------------- Client functions --------------
 
-		static string MainDspCorePath(string id) => "MainDspCore." + id;
-
-		static void AddPortActivityFunctions(FunctionGroup group)
+		static void AddPortActivityFunctions(FunctionGroup group, string rankName)
 		{
 			foreach(string fkId in _activityFunctionIds)
 			{
-				group.AddFunction(MainDspCorePath(fkId), funcLoc: AssignerFunctionLocation.Both);
+				group.AddFunction(FkPath(rankName, fkId), funcLoc: AssignerFunctionLocation.Both);
 			}
 		}
 
