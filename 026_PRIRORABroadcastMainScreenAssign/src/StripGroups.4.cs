@@ -773,7 +773,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
                     else
                     {
-                        regularFunctions.AddFunctionGroup(GetNoFunctionGroup(1));
+                        insertPanelFunctions.AddFunction(NoFunctionId);
                     }
                 }
                 else
