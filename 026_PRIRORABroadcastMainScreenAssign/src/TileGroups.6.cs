@@ -19,7 +19,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // When there are no specifiers, the loop never runs and no groups are built.
             var tileGroupNames = AssignerGroups.GroupBuilder.GetControlGroupSpecifiers(AssignerRegularity.Tile);
             bool isBeam = captionSet == Beam;
-            bool isStandard = captionSet == Beam;
+            bool isStandard = captionSet != Beam;
             foreach (var tileGroupName in tileGroupNames)
             {
                 var queryControlGroup =
