@@ -16,7 +16,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders {
 			// prefixed with captionSet, so each caption set gets its own distinct control names.
 			var tileGroups = GroupBuilder.GetControlGroupSpecifiers(AssignerRegularity.Tile);
 			bool isQuad = captionSet == TileType.Quad;
-			bool isSystem = captionSet == TileType.Quad;
+			bool isSystem = captionSet != TileType.Quad;
 			foreach ( var tileGroup in tileGroups) {
 
 				var topGroup = new ControlGroup(tileGroup.ToControlGroupId(captionSet + "TileBayControls"));
