@@ -203,6 +203,15 @@ namespace BroadcastOfflineConfig.Tests
         }
 
         [Fact]
+        public void An_io_database_snapshot_without_hosts_loads_nothing_and_its_import_fails()
+        {
+            var noHosts = new Memento(Encoding.UTF8.GetBytes(
+                "<Snapshot xmlns=\"http://schemas.datacontract.org/2004/07/PRIRORA.IONet\" " +
+                "xmlns:i=\"http://www.w3.org/2001/XMLSchema-instance\"><Hosts i:nil=\"true\"/></Snapshot>"));
+            Assert.False(Elements.IoDatabase.Import(noHosts));
+        }
+
+        [Fact]
         public void No_memento_or_one_that_cannot_be_read_is_refused_by_every_element_and_loads_nothing()
         {
             var step = new CountingStep();

@@ -50,7 +50,7 @@ namespace PRIRORA.BroadcastOfflineConfig
       NetManager.Instance.Snapshotter.ClearSnapshotableData();
 
       Trace.TraceEvent(TraceEventType.Information, 0, "Attempting to load IONet snapshot provided by the Offline Config system.");
-      // A false result is only logged, so Import still reports success to the caller.
+      // A false result is logged and thrown, so Import reports a failed import to the caller.
       if (NetManager.Instance.Snapshotter.PreConfigureFromAndLoadSnapshot(snapshot))
       {
         Trace.TraceEvent(TraceEventType.Information, 0, "Finished loading IONet snapshot obtained from the import/export system; snapshot ID is now {0}.", NetManager.Instance.Snapshotter.SnapshotId);
@@ -58,6 +58,7 @@ namespace PRIRORA.BroadcastOfflineConfig
       else
       {
         Trace.TraceEvent(TraceEventType.Error, 0, "LoadSnapshot: failed to load IONet snapshot.");
+        throw new System.InvalidOperationException("Failed to load I/O Database snapshot");
       }
     }
 
