@@ -97,6 +97,19 @@ namespace PRIRORA.BulkIO.Tests
             Assert.DoesNotContain(ios, io => io.IsConnected);
         }
 
+        // A port cleared of its TDM slots (as a Blacklight port's unused MADI ports are) has no channel
+        // connected, neither on the connector nor in the IO net.
+        [Fact]
+        public void AClearedPortHasNoChannelConnected()
+        {
+            var port = JoinCard(new MadiClock(SampleRate.Rate48KHZ), 4, 8, 9).Port(0);
+
+            port.MadiConnector.DisconnectFromTdmSlots();
+
+            Assert.Empty(port.MadiConnector.ConnectedRoutableInputs);
+            Assert.DoesNotContain(port.MadiPortNetDomains.InputDomains, input => ((Io)input.Parent).IsConnected);
+        }
+
         // Once port registration closes, lock reports from the hardware reach the ports by their
         // lock status index, and a card's redundant pair is degraded while redundancy is on and one
         // of its ports has lost lock; the ports' unit memory goes to the port's hook when no

@@ -385,12 +385,19 @@ namespace PRIRORA.BulkIO
         /// </summary>
         public void DisconnectFromTdmSlots()
         {
-            // Clears every slot but leaves ConnectedIOCount and the event untouched, so the
-            // connected-input and connected-output getters still report the earlier count.
-            foreach (var io in Enumerables.Flatten<CoreIO>(this.indexedIORange.Inputs, this.indexedIORange.Outputs))
+            // Clears every slot and resets ConnectedIOCount, so the connected-input and
+            // connected-output getters report nothing as connected.
+            lock (this.syncRoot)
             {
-                io.Disconnect();
+                this.ConnectedIOCount = 0;
+
+                foreach (var io in Enumerables.Flatten<CoreIO>(this.indexedIORange.Inputs, this.indexedIORange.Outputs))
+                {
+                    io.Disconnect();
+                }
             }
+
+            this.OnConnectedIOChanged();
         }
 
         /// <summary>
