@@ -80,16 +80,19 @@ namespace PRIRORA.BulkIO
         {
             PriroraAssert.Assert(domainSet != null);
 
-            IEnumerable<Domain> inputDomains =
-                domainSet.SelectMany(domain => domain.InputDomains);
+            Domain[] inputDomains =
+                domainSet.SelectMany(domain => domain.InputDomains).ToArray();
 
-            IEnumerable<Domain> outputDomains =
-                domainSet.SelectMany(domain => domain.OutputDomains);
+            Domain[] outputDomains =
+                domainSet.SelectMany(domain => domain.OutputDomains).ToArray();
 
-            // Zip pairs inputs and outputs by position and stops at the shorter list: with 3
-            // inputs and 2 outputs, the third input is never paired or changed.
+            // Inputs and outputs are paired by position up to the longer list: with 3
+            // inputs and 2 outputs, the third input is paired with null.
             return
-                inputDomains.Zip(outputDomains, new Func<Domain, Domain, Tuple<Domain, Domain>>(Tuple.Create)).
+                Enumerable.Range(0, Math.Max(inputDomains.Length, outputDomains.Length)).
+                Select(index => Tuple.Create(
+                    index < inputDomains.Length ? inputDomains[index] : null,
+                    index < outputDomains.Length ? outputDomains[index] : null)).
                 ToArray();
         }//method end
 
@@ -114,8 +117,8 @@ namespace PRIRORA.BulkIO
         private static IEnumerable<T> EnumerateItems<T>(this Tuple<T, T> tuple)
         {
             PriroraAssert.Assert(tuple != null);
-            yield return tuple.Item1;
-            yield return tuple.Item2;
+            if (tuple.Item1 != null) yield return tuple.Item1;
+            if (tuple.Item2 != null) yield return tuple.Item2;
         }//method end
 
         #endregion
