@@ -144,6 +144,18 @@ namespace PRIRORA.BulkIO.GenericControl.Tests
             Assert.False(ports[0].Redundancy.IsEnabled || ports[1].Redundancy.IsEnabled);
         }
 
+        // A port whose redundancy is fixed on (read-only) shows its redundancy switch on.
+        [Fact]
+        public void AFixedOnRedundancyShowsItsSwitchOn()
+        {
+            var main = StartCard(new MadiClock(SampleRate.Rate48KHZ), 3, 6, 7).MadiPortRangeDriver.PrimaryMadiPortDrivers.First();
+            var redundancy = TestAssigner.Assign("MainDspCore.PortRedundancyEnabledState", 4, 1);
+
+            main.ConfigureRedundancy(RedundancyScheme.Mirrored, isReadOnly: true, enable: true);
+
+            Assert.Equal(LedStatus.On, ((LedValueEventArgs)redundancy.Shown).LedStatus);
+        }
+
         // A card counts as changed only once a snapshot read after a change differs from the one
         // last marked unchanged (reading the same configuration again is no change); a snapshot
         // that names one port twice is refused whole.

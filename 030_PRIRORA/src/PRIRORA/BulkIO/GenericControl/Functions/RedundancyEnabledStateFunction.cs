@@ -97,10 +97,10 @@ namespace PRIRORA.BulkIO.GenericControl.Functions
 			if(RedundantComponent.Redundancy.IsReadOnly)
 			{
 				// On read-only hardware the control cannot drive the state; when hardware reports
-				// enabled and nothing is forcing, the shown value is set to false.
+				// enabled and nothing is forcing, the shown value is set to true.
 				if (RedundantComponent.Redundancy.IsEnabled && !ForcingRedundancyOn)
 				{
-					SetValue(BoolValueEventArgs.False);
+					SetValue(BoolValueEventArgs.True);
 				}
 			}
 			else
