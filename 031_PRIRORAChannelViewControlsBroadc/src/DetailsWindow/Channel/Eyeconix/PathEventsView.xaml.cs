@@ -286,6 +286,7 @@ namespace PRIRORA.ChannelView.Controls.Broadcast.DetailsWindow.Channel.Eyeconix
 					}
 				}
 			}));
+			mContextStack.Clear();
 			OpenContextMenu(pathSelectControl.ContextMenu, pathSelectControl);     // With lists of this size, it's less expensive to build on the fly then to cache things for each control.
 		}
 
