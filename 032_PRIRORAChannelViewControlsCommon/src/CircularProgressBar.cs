@@ -197,9 +197,9 @@ namespace PRIRORA.ChannelView.Controls.Common
             double d = circularProgressBar.centreXY - (Math.Cos(num2) * num);
             double d2 = circularProgressBar.centreXY - (Math.Sin(num2) * num);
 
-            // Counter-clockwise sweeps mirror the start horizontally by adding the full width 2r,
+            // Counter-clockwise sweeps mirror the start horizontally about the centre,
             // e.g. (0, 50) becomes (100, 50).
-            circularProgressBar.PathFigureStartingPoint = (circularProgressBar.SweepDirection == SweepDirection.Clockwise) ? new Point(d, d2) : new Point(d + (num * 2.0), d2);
+            circularProgressBar.PathFigureStartingPoint = (circularProgressBar.SweepDirection == SweepDirection.Clockwise) ? new Point(d, d2) : new Point((circularProgressBar.centreXY * 2.0) - d, d2);
 
             // The end point is recomputed so that it matches the new radius and centre.
             OnFillPctPropertyChanged(dpdObj, e);
