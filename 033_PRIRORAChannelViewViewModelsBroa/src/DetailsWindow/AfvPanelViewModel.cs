@@ -202,7 +202,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
         void SetGraphValue(AfvTimeGraphCalc.Parameter parameter, RealAssignerControlViewModel control)
         {
             if (control != null)
-                SetGraphValue(parameter, control.OutputValid == OutputValidity.None ? control.Value.InputValue : control.Value.Maximum);
+                SetGraphValue(parameter, control.OutputValid == OutputValidity.None ? control.Value.Maximum : control.Value.InputValue);
         }
 
         void SetGraphMax(AfvTimeGraphCalc.Parameter parameter, RealAssignerControlViewModel control)
@@ -213,7 +213,7 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
                 theGraphCalc.SetMax(parameter, control.Value.Maximum);
                 // When the control's value is not the one graphed, a new maximum must also replace
                 // the graphed value.
-                if (control.OutputValid != OutputValidity.None)
+                if (control.OutputValid == OutputValidity.None)
                     SetGraphValue(parameter, control.Value.Maximum);
             }
         }
