@@ -45,7 +45,7 @@ namespace Communication.Ftdi.Tests
             Assert.False(device.IsOpen);
 
             uint sent = 5;
-            device.SendBuffer(new byte[] { 1, 2, 3 }, 3, ref sent);
+            Assert.False(device.SendBuffer(new byte[] { 1, 2, 3 }, 3, ref sent));
             Assert.Equal(0u, sent);
 
             uint read = 0;

@@ -445,7 +445,7 @@ namespace PRIRORA.Communication.Ftdi
               deviceNode.SerialNumber, numBytesSent));
           else
             traceSource.TraceEvent(TraceEventType.Verbose, 0, string.Format("Failed to write bytes {0}", status));
-          return true;
+          return (status == FtdiDriver.FT_STATUS.FT_OK);
         }
         catch (Exception ex)
         {
@@ -589,10 +589,18 @@ namespace PRIRORA.Communication.Ftdi
       {
         // The lock covers only the driver call, not the earlier wait. Another reader can take
         // queued bytes in between, which shows up as a short read.
+        FtdiDriver.FT_STATUS status;
         lock (this.deviceLock)
         {
           numBytesRead = 0;
-          FtdiDriver.Read(deviceNode.DeviceHandle, localBuffer, numBytesToRead, ref numBytesRead);
+          status = FtdiDriver.Read(deviceNode.DeviceHandle, localBuffer, numBytesToRead, ref numBytesRead);
+        }
+
+        if (status != FtdiDriver.FT_STATUS.FT_OK)
+        {
+          traceSource.TraceEvent(TraceEventType.Information, 0,
+            string.Format("Device {0}: ReadByteArray failed with {1}", Identifier, status));
+          return false;
         }
 
         // Numbytes read is the number actually read by the inmplementation.
