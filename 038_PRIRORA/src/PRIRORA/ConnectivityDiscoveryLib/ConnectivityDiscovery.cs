@@ -302,10 +302,10 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                         if (connection != null)
                         {
                             // When the server cannot be reached, the details returned are
-                            // defaults: empty strings and protocol 0.0. These are written over the
-                            // stored values just as if they had been read from the server.
+                            // defaults: empty strings and protocol 0.0. These are not written over
+                            // the stored values; only details fully read from the server are used.
                             NameServiceDetails nameServiceDetails = GetDetailsUsingServerNameService(endPointAddress);
-                            if (UpdateConnectionWithNameServiceDetails(connection, nameServiceDetails))
+                            if (nameServiceDetails.GotDetails && UpdateConnectionWithNameServiceDetails(connection, nameServiceDetails))
                                 updated = true;
                         }
                         else
@@ -408,6 +408,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                         }
 
                         gotDetailsOk = true;
+                        nameServiceDetails.GotDetails = true;
                     }
                 }
 
@@ -634,6 +635,8 @@ namespace PRIRORA.ConnectivityDiscoveryLib
             public int ConnectionProtocolMinorVer { get; set; }
 
             public bool HideFromUser { get; set; }
+
+            public bool GotDetails { get; set; }
 
             public override string ToString()
             {
