@@ -43,6 +43,9 @@ namespace PRIRORA.ConnectivityDiscoveryLib
             Mode = PhysicalModelSettingViewer.TheSettingsViewer.CurrentPhysicalModelViewer.GetValue() == PhysicalModel.N5
                 ? ConnectivityMode.Preview
                 : ConnectivityMode.Local;
+            UpdateLeds(Mode);
+            UpdateRemoteValidity(Mode);
+            UpdateMainValidity(Mode);
 
             UtilsLib.Singleton<Connectivity>.Instance.NetworkMode.ModeChanged += OnNetworkModeChanged;
         }
