@@ -187,16 +187,19 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                 }
             }
 
-            // Look for things no longer there and deassign those too
-            List<string> deadIps = (from ip in GetSavedIpAddresses()
-                where !subs.Any(sub => ip.Equals(sub.IpAddress))
-                select ip).ToList();
-
-            foreach (string deadIp in deadIps)
+            lock (accessLock)
             {
-                Tracer.TraceEvent(TraceEventType.Information, 0,
-                    "UpdateClientSlotData: Removing dead client IP address {0}", deadIp);
-                TryDeassignIpAddress(deadIp);
+                // Look for things no longer there and deassign those too
+                List<string> deadIps = (from ip in GetSavedIpAddresses()
+                    where !subs.Any(sub => ip.Equals(sub.IpAddress))
+                    select ip).ToList();
+
+                foreach (string deadIp in deadIps)
+                {
+                    Tracer.TraceEvent(TraceEventType.Information, 0,
+                        "UpdateClientSlotData: Removing dead client IP address {0}", deadIp);
+                    TryDeassignIpAddress(deadIp);
+                }
             }
 
         }
