@@ -105,12 +105,12 @@ namespace ConsoleRouting
             IONet.Address> e)
         {
             var addr = e.Id;
-            // Only this client's routes that match the changed address under IoStyle.And are
+            // Only this client's routes that match the changed address under IoStyle.Or are
             // considered; routes of other clients are left alone.
             var routes =
                 RoutingEngine.EnumerableExtensions.WithinDomain(
                     RoutingEngine.RouteDatabase.Instance.GetRoutesOfClient(ClientId),
-                    addr, NetworkTypes.RoutingAssignerArgs.IoStyle.And);
+                    addr, NetworkTypes.RoutingAssignerArgs.IoStyle.Or);
 
             // Reattaching rather than refreshing picks up controllers that the changed domain
             // parameters now call for.
