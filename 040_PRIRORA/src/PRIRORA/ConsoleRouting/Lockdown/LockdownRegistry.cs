@@ -56,11 +56,19 @@ namespace PRIRORA.ConsoleRouting.Lockdown
     }
 
    /// <summary>
-   /// Copies only the outer dictionary, without taking the lock; the token sets are the registry's
-   /// own live instances.
+   /// Copies the dictionary and each token set under the read lock; the caller gets its own
+   /// instances.
    /// </summary>
-   public Dictionary<Address, HashSet<RoutingLockdownToken>> AllTokensByAddress =>
-    new Dictionary<Address, HashSet<RoutingLockdownToken>>(m_entries);
+   public Dictionary<Address, HashSet<RoutingLockdownToken>> AllTokensByAddress
+    {
+     get
+      {
+       using (m_entriesLock.Read())
+        {
+         return m_entries.ToDictionary(kvp => kvp.Key, kvp => new HashSet<RoutingLockdownToken>(kvp.Value));
+        }
+      }
+    }
 
    /// <summary>
    /// True if this address or any registered address it equals or nests has at least one token that
@@ -184,8 +192,8 @@ namespace PRIRORA.ConsoleRouting.Lockdown
        foreach (var kvp in m_entries)
         {
          s_log.TraceEvent(TraceEventType.Information, 0, $"Dropped {m_domainRegistry.Lookup(kvp.Key)} from routing lock-down ({caller}).");
-         // Each set is cleared too, so copies handed out by AllTokensByAddress see no stale
-         // tokens.
+         // Each set is cleared too, before the dictionary itself is
+         // cleared.
          kvp.Value.Clear();
         }
        m_entries.Clear();
