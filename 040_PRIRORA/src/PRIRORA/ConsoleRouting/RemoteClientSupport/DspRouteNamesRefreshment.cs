@@ -41,10 +41,9 @@ namespace PRIRORA.ConsoleRouting.RemoteClientSupport
             DspSourceRouteNamesRefresher.IHandler sourceRefreshHandler)
         {
             UtilsLib.PriroraAssert.Assert(sourceRefreshHandler != null, "sourceRefreshHandler != null");
-            var refresher = new DspSourceRouteNamesRefresher(signalRouter, sourceRefreshHandler);
-            // Every call adds a new refresher to the notifier, so calling twice with the same
-            // handler registers it twice.
-            ConsoleIO.DspRouteNamesChangeNotifier.AddHandler(refresher);
+            // Every call makes a new refresher, which adds itself to the notifier, so calling
+            // twice with the same handler registers it twice.
+            var refresher = new DspSourceRouteNamesRefresher(sourceRefreshHandler);
             return refresher;
         }
 
@@ -52,8 +51,7 @@ namespace PRIRORA.ConsoleRouting.RemoteClientSupport
             DspDestRouteNamesRefresher.IHandler destRefreshHandler)
         {
             UtilsLib.PriroraAssert.Assert(destRefreshHandler != null, "destRefreshHandler != null");
-            var refresher = new DspDestRouteNamesRefresher(signalRouter, destRefreshHandler);
-            ConsoleIO.DspRouteNamesChangeNotifier.AddHandler(refresher);
+            var refresher = new DspDestRouteNamesRefresher(destRefreshHandler);
             return refresher;
         }
     }
