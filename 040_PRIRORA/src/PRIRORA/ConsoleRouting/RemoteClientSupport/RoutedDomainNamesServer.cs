@@ -301,10 +301,10 @@ namespace PRIRORA.ConsoleRouting.RemoteClientSupport
             names2.Add(displayNames);
           }
 
-          // Component 1 maps to slave 0. A component of 0 gives -1; that passes the length check
-          // and fails on the array index, so components are expected to start at 1.
+          // Component 1 maps to slave 0. A component of 0 gives -1, which is not sent to any
+          // slave but still appears in the combined list.
           int index = destComponent - 1;
-          if (slaves.Length > index)
+          if (index >= 0 && slaves.Length > index)
           {
             DomainNamesAssignerFunction label = slaves[index].GetFunction(routePoint);
             label?.SendToDisplays(new StringListValueEventArgs(new List<string> {routeName}));
