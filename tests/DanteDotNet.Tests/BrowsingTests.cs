@@ -30,5 +30,21 @@ namespace PRIRORA.DanteDotNet.Tests
             // A name that no valid device has reports no status.
             Assert.Equal(NodeNetworkStatus.Unknown, DanteAPI.Browser.GetDeviceNetworkStatus("browsed-1"));
         }
+
+        [Fact]
+        public void DeviceIsBrowsedAfterBrowsingIsStoppedAndStartedAgain()
+        {
+            Install();
+            var added = new ConcurrentQueue<string>();
+            DanteAPI.Browser.NodeAdded += (s, e) => added.Enqueue(((DanteFacade.Browsing.Device)e.Node).Name);
+            DanteAPI.StartBrowsing();
+            DanteAPI.StopBrowsing();
+            DanteAPI.StartBrowsing();
+
+            var sim = new SimDevice { Name = "browsed-2", DefaultName = "B2", DeviceId = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0x22 } };
+            DanteNetwork.Add(sim);
+            Assert.True(Until(() => added.Contains("browsed-2")));
+            DanteNetwork.Remove(sim);
+        }
     }
 }

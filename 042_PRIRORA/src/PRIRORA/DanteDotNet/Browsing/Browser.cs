@@ -19,7 +19,7 @@ namespace PRIRORA.DanteDotNet.Browsing
 
         private readonly DanteRuntime runtime;
         private readonly BlockingCollection<BrowserActivity> activityQueue = new BlockingCollection<BrowserActivity>(new ConcurrentQueue<BrowserActivity>());
-        private readonly CancellationTokenSource activityCancellation = new CancellationTokenSource();
+        private CancellationTokenSource activityCancellation = new CancellationTokenSource();
         private Thread activityThread;
         private volatile bool started;
         private readonly Dictionary<uint, NodeNetworkStatusEntry> networkStatuses = new Dictionary<uint, NodeNetworkStatusEntry>();
@@ -166,6 +166,8 @@ namespace PRIRORA.DanteDotNet.Browsing
                 // The flag is set before the thread starts, so the thread's loop condition sees it
                 // true.
                 started = true;
+                if (activityCancellation.IsCancellationRequested)
+                    activityCancellation = new CancellationTokenSource();
                 activityThread = new Thread(BrowserActivityThread) { IsBackground = true, Name = "Browser Activity Thread", Priority = ThreadPriority.Normal };
                 ThreadManager.Add(activityThread);
                 activityThread.Start();
@@ -268,7 +270,7 @@ namespace PRIRORA.DanteDotNet.Browsing
                         entryValue.DeferTimer = null;
                     }
 
-                    if (entryValue.NodeNetworkStatus != NodeNetworkStatus.Offline)
+                    if (entryValue.NodeNetworkStatus != NodeNetworkStatus.Offline || entryValue.NodeNetworkStatusRaised != NodeNetworkStatus.Offline)
                     {
                         entryValue.NodeNetworkStatus = NodeNetworkStatus.Offline;
                         // An Offline event is raised only for nodes not already reported offline,
@@ -438,19 +440,22 @@ namespace PRIRORA.DanteDotNet.Browsing
         private void BrowserActivityThread()
         {
             ThreadManager.Add((string)null);
+            // The token is read once, so a thread left from before a Stop never takes the token of
+            // a later Start.
+            CancellationToken cancellation = activityCancellation.Token;
 
             try
             {
                 // After a non-fatal exception the loop resumes consuming from the same queue, as
                 // long as browsing is still started.
-                while (started && !LifetimeManagement.ApplicationIsShuttingDown)
+                while (started && !cancellation.IsCancellationRequested && !LifetimeManagement.ApplicationIsShuttingDown)
                 {
                     try
                     {
                         // Blocks until an activity arrives or Stop cancels the token. Cancellation
-                        // throws here, is logged, and the outer loop then exits because started is
-                        // false.
-                        foreach (BrowserActivity entry in activityQueue.GetConsumingEnumerable(activityCancellation.Token))
+                        // throws here, is logged, and the outer loop then exits because the token
+                        // is cancelled.
+                        foreach (BrowserActivity entry in activityQueue.GetConsumingEnumerable(cancellation))
                         {
                             ProcessActivity(entry);
                         }
