@@ -154,8 +154,8 @@ namespace PRIRORA.DanteDotNet.ConMon
     {
       PriroraAssert.Assert(device != null);
 
-      // Read before the lock, so this must be the id the device was filed under; OnDeviceIdChanged
-      // relies on the registry still holding the old key.
+      // Read before the lock; if the device has already taken a new id, the key it was filed under
+      // is looked up below. OnDeviceIdChanged relies on the registry still holding the old key.
       DeviceId deviceId = device.DeviceId;
       using (rwLock.Write())
       {
@@ -166,6 +166,12 @@ namespace PRIRORA.DanteDotNet.ConMon
           return true;
         }
 
+        // The current id may already be the new one; use the key the device is actually filed under.
+        DeviceId filedId = devices.FirstOrDefault(p => p.Value.Contains(device)).Key;
+        if (filedId != null)
+        {
+          deviceId = filedId;
+        }
         if (deviceId == null)
         {
           return false;
