@@ -211,8 +211,8 @@ namespace PRIRORA.DanteDotNet
 
         /// <summary>
         /// The environment is created before taking runtimeLock, so this lock is never held while
-        /// the environment lock is taken. If Start throws, danteRuntime stays assigned but
-        /// unstarted, and later calls will not retry.
+        /// the environment lock is taken. If Start throws, danteRuntime stays null, and later
+        /// calls will retry.
         /// </summary>
         private static void BuildDanteRuntime()
         {
@@ -225,8 +225,9 @@ namespace PRIRORA.DanteDotNet
                     try
                     {
                         traceSource.TraceInformation("Creating Dante runtime");
-                        danteRuntime = new DanteRuntime(DapiEnvironment);
-                        danteRuntime.Start();
+                        var runtime = new DanteRuntime(DapiEnvironment);
+                        runtime.Start();
+                        danteRuntime = runtime;
                     }
                     catch (Exception ex)
                     {
