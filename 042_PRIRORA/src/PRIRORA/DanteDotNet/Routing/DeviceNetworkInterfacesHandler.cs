@@ -42,7 +42,7 @@ namespace PRIRORA.DanteDotNet.Routing
             {
                 // Snapshot taken before the update, so address changes can be found by position
                 // afterwards.
-                var previousAddresses = Connections.Select(keyValuePair => keyValuePair.Value.RemoteInterfaceStatus.IpAddress).ToArray();
+                var previousAddresses = Connections.Select(keyValuePair => keyValuePair.Value.RemoteInterfaceStatus?.IpAddress).ToArray();
                 // The callback returns true only when the status actually differs; a first status
                 // on a connection whose old status is null always counts as modified.
                 var modifiedNetworks = Connections.UpdateFrom(status, (connection, newStatus) =>
@@ -70,13 +70,13 @@ namespace PRIRORA.DanteDotNet.Routing
                     }
                     OnStatusChanged();
 
-                    var updatedAddresses = Connections.Select(keyValuePair => keyValuePair.Value.RemoteInterfaceStatus.IpAddress).ToArray();
+                    var updatedAddresses = Connections.Select(keyValuePair => keyValuePair.Value.RemoteInterfaceStatus?.IpAddress).ToArray();
 
                     // Arrays are compared by position: with addresses A,B before and A,C after,
                     // the second pair differs and the parent is notified. A length mismatch counts
                     // as a change.
                     if (previousAddresses.Length != updatedAddresses.Length ||
-                        !previousAddresses.Zip(updatedAddresses, (prev, cur) => prev.Equals(cur)).All(equal => equal))
+                        !previousAddresses.Zip(updatedAddresses, (prev, cur) => object.Equals(prev, cur)).All(equal => equal))
                     {
                         // Current address has changed for at least one network; notify parent device
                         switch (m_parentDevice.State)
