@@ -270,12 +270,12 @@ namespace PRIRORA.DanteDotNet.Routing
 			case DeviceState.Opened:
 			{
 				bool? flag = IsOnline;
-				bool flag2 = true;
-				// Reaching Opened while known online triggers a reopen request; a device whose
-				// online state is null or false is not reopened here.
+				bool flag2 = false;
+				// Reaching Opened while known offline triggers a close request; a device whose
+				// online state is null or true is left open here.
 				if (flag.GetValueOrDefault() == flag2 & flag.HasValue)
 				{
-					RequestReopenRemote();
+					RequestClose();
 				}
 				break;
 			}
