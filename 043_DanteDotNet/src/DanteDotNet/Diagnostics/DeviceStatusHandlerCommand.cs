@@ -76,8 +76,8 @@ namespace DanteDotNet.Diagnostics
                         new ColumnDefinition<RoutingDevice>("state", d => d.State),
                         new ColumnDefinition<RoutingDevice>("online", d => d.IsOnline.GetValueOrDefault().ToCheckMarkString()),
                         new ColumnDefinition<RoutingDevice>("complete", d => d.StatusHandlers.All(sh => sh.HasReceivedStatus).ToCheckMarkString())
-                    },
-                    cols.ToArray()
+                    }.Concat(cols).ToArray(),
+                    new ColumnDefinition<RoutingDevice>[0]
                 )
             ;
             Console.WriteLine(tabulator.Tabulate(devices, altChars));
