@@ -23,6 +23,12 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Tests
         }
 
         [Fact]
+        public void ConmonManagerWithNoArgumentsPrintsTheManagerStatus()
+        {
+            Assert.Contains("Dante ConMon Manager (CMM)", Type("DANTE Conmon MANager\n"));
+        }
+
+        [Fact]
         public void RoutingSubscribeSetsAndClearsTheReceiveChannel()
         {
             var tx = new SimDevice { Name = "tx-9", DefaultName = "tx-9", DeviceId = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0x91 } };

@@ -41,10 +41,9 @@ namespace DanteDotNet.Diagnostics
             {
                 string interfaces;
 
-                // With no interfaces argument nothing is changed or printed beyond the trace level
-                // reset.
-                if (!values.GetValueForArgument(setActiveInterfacesArgument.Name, out interfaces))
-                    return;
+                // With no interfaces argument nothing is changed; only the manager status is
+                // printed.
+                bool setInterfaces = values.GetValueForArgument(setActiveInterfacesArgument.Name, out interfaces);
 
                 // The manager client is disposed after printing, so each run opens a fresh
                 // instance.
@@ -52,10 +51,13 @@ namespace DanteDotNet.Diagnostics
                 {
                     // Empty pieces are dropped before trimming, so a piece of only spaces survives
                     // as an empty string; "a, b" gives ["a","b"].
-                    var arr = interfaces.Split(',').Where(x => x.Length > 0).Select( x => x.Trim()).ToArray();
+                    if (setInterfaces)
+                    {
+                        var arr = interfaces.Split(',').Where(x => x.Length > 0).Select( x => x.Trim()).ToArray();
 
-                    Console.WriteLine( "Setting interfaces to {0}...", arr.AsString( false, true, " " ) );
-                    managerClient.SetActiveInterfaces( arr );
+                        Console.WriteLine( "Setting interfaces to {0}...", arr.AsString( false, true, " " ) );
+                        managerClient.SetActiveInterfaces( arr );
+                    }
 
                     // Prints the manager state after the set so the effect can be checked.
                     ManagerPrinter.PrintManager(managerClient);
