@@ -209,11 +209,12 @@ namespace DanteFacade.Browsing
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && m_dapiResourceId != IntPtr.Zero)
             {
                 // The native handle is freed only on an explicit Dispose. With no finalizer shown,
                 // an undisposed browser keeps its native resource.
                 Dapi_db_browse_delete();
+                m_dapiResourceId = IntPtr.Zero;
             }
         }
 
