@@ -587,8 +587,15 @@ namespace DanteFacade.Browsing
                         {
                             this.m_manufacturerId = new Id64(((byte*)(p_Chars)));
                             // The manufacturer id bytes are also read as a null-terminated string.
-                            // This relies on the native id memory being terminated.
-                            this.m_manufacturerIdCharsAsString = new string(((sbyte*)(p_Chars)));
+                            // Reading stops at the first zero byte or at the end of the id.
+                            sbyte* p_IdChars = ((sbyte*)(p_Chars));
+                            int idLength = 0;
+                            while (((idLength < sizeof(dante_id64)) 
+                                        && (p_IdChars[idLength] != 0)))
+                            {
+                                idLength = (idLength + 1);
+                            }
+                            this.m_manufacturerIdCharsAsString = new string(p_IdChars, 0, idLength);
                         }
                     }
                 }
