@@ -225,7 +225,7 @@ namespace DanteFacade.ConMon
                 return "No interfaces";
             }
 
-            // This list is dereferenced without a null check below.
+            // This list may be null; a null list tags no interface below.
             List<ManagerInterface> configuredIfaces = this.ConfiguredInterfaces;
 
             StringBuilder str = new StringBuilder();
@@ -235,7 +235,7 @@ namespace DanteFacade.ConMon
 
                 // Position in the configured list gives the role: index 0 is primary, 1 is
                 // secondary, and any other index, including -1 for not configured, adds no tag.
-                int index = configuredIfaces.IndexOf(iface);
+                int index = (null == configuredIfaces) ? -1 : configuredIfaces.IndexOf(iface);
                 switch (index)
                 {
                     case 0:
