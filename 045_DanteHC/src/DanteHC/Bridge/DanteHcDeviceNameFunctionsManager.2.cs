@@ -56,6 +56,10 @@ namespace DanteHC.Bridge
             var globalConfiguration = HcDevicesConfigurationProvider.GlobalConfiguration;
             var currentConfiguration =
                 globalConfiguration.GetConfigurationAtBlacklightPortNumber(portNumber);
+            if (currentConfiguration == null)
+            {
+                return;
+            }
             // Only the name changes. Location and both dual-domain channel configurations are
             // carried over from the current configuration.
             var newConfiguration = new DeviceConfiguration(
