@@ -50,9 +50,12 @@ namespace DanteHC.Bridge
                 var portNumber = function.Regular;
                 var deviceName = e.TxtValue;
                 var globalConfig = HcDevicesConfigurationProvider.GlobalConfiguration;
-                // Assumes a configuration already exists at this port; a null result would throw
-                // on the property reads below.
+                // A port with no stored configuration has nothing to rename, so the input is ignored.
                 var deviceConfig = globalConfig.GetConfigurationAtBlacklightPortNumber(portNumber);
+                if (deviceConfig == null)
+                {
+                    return;
+                }
                 // Only the name changes; location and both channel ranges are carried over from
                 // the current configuration.
                 globalConfig.UpdateDeviceConfiguration(new DeviceConfiguration(portNumber, deviceName, deviceConfig.Location, deviceConfig.DualDomainChannels, deviceConfig.DualDomainOutputs, false));
