@@ -134,6 +134,36 @@ namespace DanteHC.Bridge.Tests
             Assert.Null(Configuration.GetConfigurationAtBlacklightPortNumber(3));
         }
 
+        // The HC CONFigure command writes a device at a port that has none yet with no channel range
+        // given: none is reserved.
+        [Fact]
+        public void TheConfigureCommandWritesANewPortsDeviceWithoutChannelRanges()
+        {
+            Interp.Instance.AddCmd(Composition.GetExportedValues<PRIRORA.DraneNo.IODevice.Diagnostics.IDeviceCommand>().Select(c => c.BuildCmd()).Single(c => c.Name == "HC"));
+
+            Run("HC CONF 7 hc-7 Remote");
+            var hc = Configuration.GetConfigurationAtBlacklightPortNumber(7);
+            Assert.Equal(new object[] { "hc-7", Location.Remote, (ushort)0, (ushort)0 },
+                new object[] { hc.DeviceName, hc.Location, hc.DualDomainChannels.ChannelCount, hc.DualDomainOutputs.ChannelCount });
+            Configuration.RemoveConfigurationAtBlacklightPort(7);
+        }
+
+        // A configuration made new, as when there is no file yet, keeps local IO set as not fitted
+        // once saved and read back.
+        [Fact]
+        public void ANewConfigurationKeepsLocalIoNotFittedWhenSavedAndReadBack()
+        {
+            var configuration = new GlobalConfiguration();
+            configuration.SetIsLocalIoFitted(false);
+            var serializer = new System.Runtime.Serialization.DataContractSerializer(typeof(GlobalConfiguration));
+            var file = new MemoryStream();
+
+            serializer.WriteObject(file, configuration);
+            file.Position = 0;
+
+            Assert.False(((GlobalConfiguration)serializer.ReadObject(file)).IsLocalIOFitted);
+        }
+
         // The test harness's configuration function sets a port's configuration and reports it back;
         // once removed, the port is reported as not configured.
         [Fact]

@@ -33,8 +33,8 @@ namespace PRIRORA.DanteHC.Bridge.Config
         private SplitModePortPair[] _splitModePortPairs;
 
         /// <summary>
-        /// Both stay 0 until set by the serializer or by OnDeserialized; a file without them counts
-        /// as unversioned.
+        /// Both stay 0 until set by a constructor, by the serializer or by OnDeserialized; a file
+        /// without them counts as unversioned.
         /// </summary>
         private int _majorVersion;
         private int _minorVersion;
@@ -44,7 +44,7 @@ namespace PRIRORA.DanteHC.Bridge.Config
         private bool _isLocalIoFitted = true;
 
         /// <summary>
-        /// Version written to configurations converted from the unversioned format.
+        /// Version set by the constructors and written to configurations converted from the unversioned format.
         /// </summary>
         private static readonly Version CurrentVersion = new Version(1, 1);
 
@@ -59,10 +59,9 @@ namespace PRIRORA.DanteHC.Bridge.Config
         /// Default constructor
         /// </summary>
         /// <remarks>
-        /// Note: The parameterless constructor does not set the version, 
-        /// since the DataContract is allowed to freely initialize an 'empty'
-        /// configuration object before deserializing the 'real' values from the
-        /// configuration file.
+        /// Note: The constructors set the current version. The DataContract
+        /// serializer does not run constructors when it deserializes the 'real'
+        /// values from the configuration file.
         /// 
         /// See the OnDeserialized method.
         /// </remarks>
@@ -71,6 +70,8 @@ namespace PRIRORA.DanteHC.Bridge.Config
             // Starts with no devices and no split pairs; a new file holds an empty configuration.
             _deviceConfigurationsMap = new Dictionary<int, DeviceConfiguration>();
             _splitModePortPairs = new SplitModePortPair[0];
+            _majorVersion = CurrentVersion.Major;
+            _minorVersion = CurrentVersion.Minor;
         }
 
 
@@ -84,6 +85,8 @@ namespace PRIRORA.DanteHC.Bridge.Config
             _deviceConfigurationsMap = deviceConfigurations.ToDictionary(deviceConfig => deviceConfig.BlacklightPortNumber,
                                                         deviceConfig => deviceConfig);
             _splitModePortPairs = new SplitModePortPair[0];
+            _majorVersion = CurrentVersion.Major;
+            _minorVersion = CurrentVersion.Minor;
         }
 
         /// <summary>
