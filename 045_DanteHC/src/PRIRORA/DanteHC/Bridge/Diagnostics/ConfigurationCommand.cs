@@ -194,10 +194,11 @@ namespace PRIRORA.DanteHC.Bridge.Diagnostics
 
             WithGlobalConfiguration(delegate(GlobalConfiguration globalConfiguration)
             {
-                // Channel ranges not given keep the port's stored ranges; location and SRC are
-                // always overwritten.
-                var dualDomainChannels = ParseChannelsConfiguration(InputCountArgument, InputOffsetArgument, argumentValues) ?? globalConfiguration.GetConfigurationAtBlacklightPortNumber(blacklightPortNumber).DualDomainChannels;
-                var dualDomainChannels2 = ParseChannelsConfiguration(OutputCountArgument, OutputOffsetArgument, argumentValues) ?? globalConfiguration.GetConfigurationAtBlacklightPortNumber(blacklightPortNumber).DualDomainOutputs;
+                // Channel ranges not given keep the port's stored ranges, or reserve none when the
+                // port has no configuration yet; location and SRC are always overwritten.
+                DeviceConfiguration existingConfiguration = globalConfiguration.GetConfigurationAtBlacklightPortNumber(blacklightPortNumber);
+                var dualDomainChannels = ParseChannelsConfiguration(InputCountArgument, InputOffsetArgument, argumentValues) ?? (existingConfiguration != null ? existingConfiguration.DualDomainChannels : new DualDomainChannelsConfiguration(0, 0));
+                var dualDomainChannels2 = ParseChannelsConfiguration(OutputCountArgument, OutputOffsetArgument, argumentValues) ?? (existingConfiguration != null ? existingConfiguration.DualDomainOutputs : new DualDomainChannelsConfiguration(0, 0));
                 var deviceConfiguration = new DeviceConfiguration(blacklightPortNumber, deviceName, location, dualDomainChannels, dualDomainChannels2, hasSrc);
                 Console.WriteLine("Preparing to write {0} to the global configuration.", deviceConfiguration);
                 Console.WriteLine(globalConfiguration.UpdateDeviceConfiguration(deviceConfiguration) ? "Updated global configuration." : "Failed to write device configuration to the global configuration.");
