@@ -102,7 +102,7 @@ namespace DanteHC.Driver
             {
                 if (disposing)
                 {
-                    localOwnershipEnforcer.Dispose();
+                    localOwnershipEnforcer?.Dispose();
                 }
             }
             finally
