@@ -78,7 +78,8 @@ namespace PRIRORA.DanteRedNetVendor.Device
             {
                 commandTimer?.Dispose();
                 // Fires once, with no repeat period.
-                commandTimer = new Timer(OnCommandTimerElapsed, null, commandSettleTime, Timeout.Infinite);
+                commandTimer = new Timer(OnCommandTimerElapsed);
+                commandTimer.Change(commandSettleTime, Timeout.Infinite);
             }
         }
 
@@ -165,13 +166,23 @@ namespace PRIRORA.DanteRedNetVendor.Device
                 // The status request is sent before the timer is cleared, so its reply is not
                 // passed through by a notice that arrives in between.
                 RequestDeviceState();
-                commandTimer = null;
             }
             catch (Exception ex)
             {
                 // Exceptions are caught here because an unhandled exception on a timer thread
                 // would end the process.
                 TraceSource.TraceEvent(TraceEventType.Error, 0, $"RequestDeviceState failed with {ex}");
+            }
+            finally
+            {
+                lock (timerLock)
+                {
+                    if (ReferenceEquals(commandTimer, state))
+                    {
+                        commandTimer.Dispose();
+                        commandTimer = null;
+                    }
+                }
             }
         }
 
