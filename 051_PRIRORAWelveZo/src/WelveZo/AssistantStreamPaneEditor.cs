@@ -43,7 +43,10 @@ namespace WelveZo
         .OrderBy(group => group.Key)
         .SelectMany(group => group.AsEnumerable()))
       {
-        this.AddWithDependencies(i, visiting);
+        if (IsNotYetAdded(i))
+        {
+          this.AddWithDependencies(i, visiting);
+        }
       }
     }
 
