@@ -453,14 +453,14 @@ namespace PRIRORA.WelveZo.Device
 			lock (_eventsLock)
 			{
 				TraceSource.TraceEvent(TraceEventType.Verbose, 0, "SynchroniseRequestedStateToReceivedState");
-				if (StateIsSynchronisedCore)
+				if (StateIsSynchronisedCore || LastReceivedData == null)
 				{
 					TraceSource.TraceEvent(TraceEventType.Verbose, 0, "SynchroniseRequestedStateToReceivedState: Nothing to synchronise.");
 					return false;
 				}
 
 				ParameterData lastReceivedData = LastReceivedData;
-				// Cannot be null here: StateIsSynchronisedCore returns true when nothing was
+				// Cannot be null here: the check above returns early when nothing was
 				// received.
 				PriroraAssert.Assert(lastReceivedData != null);
 				LastRequestedState = lastReceivedData.State;
@@ -527,7 +527,7 @@ namespace PRIRORA.WelveZo.Device
 
 		/// <summary>
 		/// Clears both values, which also resets their timestamps and thread ids, and detaches from
-		/// the device without unsubscribing from its online event.
+		/// the device, unsubscribing from its online event.
 		/// </summary>
 		protected virtual void Dispose(bool disposing)
 		{
@@ -539,6 +539,9 @@ namespace PRIRORA.WelveZo.Device
 				LastReceivedData = null;
 				LastRequestedState = null;
 			}
+
+			if (_integrationManager != null)
+				_integrationManager.previousLog -= OnIntegrationManagerIsOnlineChanged;
 
 			_integrationManager = null;
 		}
