@@ -151,13 +151,20 @@ namespace WelveZo.Device
             try
             {
                 // GetConsumingEnumerable blocks while empty, and every manager is run on this one
-                // thread in turn; any exception stops the thread for all managers.
+                // thread in turn; an exception in one cycle is logged and the thread carries on.
                 while (true)
                 {
                     foreach (TxManager item in queue.GetConsumingEnumerable())
                     {
                         PriroraAssert.Assert(item != null);
-                        item.RunCycle();
+                        try
+                        {
+                            item.RunCycle();
+                        }
+                        catch (Exception ex)
+                        {
+                            trace.TraceEvent(TraceEventType.Error, 0, "TxManager.RunCycle failed with {0}", ex);
+                        }
                     }
                 }
             }
