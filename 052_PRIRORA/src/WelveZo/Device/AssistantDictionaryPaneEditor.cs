@@ -79,8 +79,8 @@ namespace WelveZo.Device
             ThreadManager.Add((string)null);
             try
             {
-                // The outer loop keeps consuming, but an exception from any ProcessWork escapes
-                // it, is traced once, and ends the worker thread for every instance.
+                // The outer loop keeps consuming; an exception from any ProcessWork is traced
+                // and the worker moves on to the next queued manager.
                 while(true)
                 {
                     // this thread lives as long as the domain exists
@@ -89,7 +89,15 @@ namespace WelveZo.Device
                     {
                         Assert(txManager != null);
 
-                        txManager.ProcessWork();
+                        try
+                        {
+                            txManager.ProcessWork();
+                        }
+                        catch(Exception exception)
+                        {
+                            trace.TraceEvent(TraceEventType.Error, 0,
+                                                "TxManager.ProcessWork encountered unhandled exception: {0}", exception);
+                        }
                     }
                 }
             }
