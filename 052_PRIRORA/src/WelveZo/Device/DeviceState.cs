@@ -295,7 +295,12 @@ namespace WelveZo.Device
 				return false;
 			}
 
-			if (!this.device.IsComposed)
+			var device = this.device;
+
+			if (device == null)
+				return false;
+
+			if (!device.IsComposed)
 			{
 				this.Trace(TraceEventType.Warning, $"{nameof(DeviceState)}.{nameof(SendBulkStatusRequestIfRequired)}: device is not composed.");
 
