@@ -320,7 +320,13 @@ namespace WelveZo.Device
                 return false;
             }
 
-            if(!registryOptions.IsComposed)
+            RegistryOptionsPluginEventArgs options = this.registryOptions;
+            if(options == null)
+            {
+                return false;
+            }
+
+            if(!options.IsComposed)
             {
                 ExitDevice(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");
                 return false;
