@@ -33,7 +33,7 @@ namespace WelveZo.Implementation
             this.MultiPartTotal = multiPartTotal;
             this.MultiPartIndex = multiPartIndex;
             this.opCode = opCode;
-            this.hasLegacyParameterVersion = hasLegacyParameterVersion;
+            this.hasLegacyParameterVersion = hasLegacyParameterVersion || ProtocolVersioning.VersionHasDeviceContractVersioning(protocolVersion);
         }
 
         internal ActivatorEventArgsPluginEventArgs(Version protocolVersion, Version deviceContractVersion, uint opCode, bool hasLegacyParameterVersion)
@@ -47,6 +47,7 @@ namespace WelveZo.Implementation
             this.protocolVersion = ProjectEditorPluginEventArgs.DeleteImage(BinaryReaderHelpers.ReadUInt32BigEndian(reader));
             var legacyDeviceContractVersioning = ProtocolVersioning.VersionHasDeviceContractVersioning(this.ProtocolVersion);
             this.deviceContractVersion = Version.None;
+            this.hasLegacyParameterVersion = legacyDeviceContractVersioning;
             if (legacyDeviceContractVersioning)
             {
                 this.deviceContractVersion = ProjectEditorPluginEventArgs.DeleteImage(BinaryReaderHelpers.ReadUInt32BigEndian(reader));
