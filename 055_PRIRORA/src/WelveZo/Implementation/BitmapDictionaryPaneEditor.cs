@@ -36,6 +36,7 @@ namespace WelveZo.Implementation
             this.valuesDisposed = DomainOptionsPaneEditor.SplitFunction(BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
             bool flag = ProtocolVersioning.VersionHasDeviceContractVersioning(this.ProtocolVersion);
             this.currentPath = Version.None;
+            this.rootWindow = flag;
             if (flag)
             {
                 this.currentPath = DomainOptionsPaneEditor.SplitFunction(BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
