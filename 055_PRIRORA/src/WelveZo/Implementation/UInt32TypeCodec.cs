@@ -11,9 +11,9 @@ namespace WelveZo.Implementation
     {
         public override IEnumerable<uint> Encode(object obj)
         {
-            // The value must be a boxed int; the unbox cast throws for a boxed uint. Negative ints
+            // The value may be a boxed uint or a boxed int. Negative ints
             // keep their bit pattern, so -1 becomes 0xFFFFFFFF.
-            yield return (uint)(int)obj;
+            yield return obj is int ? (uint)(int)obj : (uint)obj;
         }
 
         public override object Decode(BinaryReader reader, uint maxWords)
