@@ -136,7 +136,7 @@ namespace DawControl
                         }
                         lastMessageType = InvalidCommandCode;
                     }
-                    else
+                    else if (!IsConnected)
                     {
                         traceSource.TraceEvent(TraceEventType.Verbose, 0, "CheckForDawReplies sending connection challenge message.");
                         SendConnectionMessage(DawControlMessage.ConnectionQuery);

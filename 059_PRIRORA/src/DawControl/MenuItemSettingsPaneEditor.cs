@@ -220,7 +220,7 @@ namespace DawControl
                         }
                         m_deviceQueryMessageType = 255;
                     }
-                    else
+                    else if (!ViewDrive)
                     {
                         s_traceSource.TraceEvent(TraceEventType.Verbose, 0, @"CheckForDawReplies sending connection challenge message.");
                         SendQueryMessage(DawControlMessage.ConnectionQuery);
