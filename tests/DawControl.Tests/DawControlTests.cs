@@ -158,6 +158,20 @@ namespace DawControl.Tests
         }
 
         [Fact]
+        public void HuiPeakIsComparedWithAndSentOnTheSignalsMeterScale()
+        {
+            using (var hui = new HuiInterface(true, false))
+            {
+                var c = Connect(hui);
+
+                c.Midi.RxSingleMessage(Bytes(0xA0, 0x02, 0x05)); // strip 2 left signal 5: meter 6
+                c.Midi.RxSingleMessage(Bytes(0xA0, 0x02, 0x26)); // left peak 6: meter 7
+
+                Assert.Equal(new[] { "MetersLeft 2 6", "MetersLeftClip 2 False", "MetersLeftPeak 2 6", "MetersLeft 2 7" }, c.Actions.Received);
+            }
+        }
+
+        [Fact]
         public void McuNoteOnVelocityGivesLampOnFlashOrOffForTheStrip()
         {
             using (var mcu = new McuInterface(true, DawType.Cubase, false))

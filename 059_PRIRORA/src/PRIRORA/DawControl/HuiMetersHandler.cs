@@ -86,13 +86,16 @@ namespace PRIRORA.DawControl
                 //get previous peak (or 0 if not found)
                 _peakMap.TryGetValue(key, out int currentStoredPeakValue);
 
+                //Peak level on the same scale as the signal value
+                var scaledLevel = level != 0 ? level + 1 : 0;
+
                 //New peak value
-                if (level > currentStoredPeakValue)
+                if (scaledLevel > currentStoredPeakValue)
                 {
                     //Send out Meters
                     _huiProtocolHandler.InvokeActionHandler(
                         leftMeter ? DawControlMessage.MetersLeft : DawControlMessage.MetersRight,
-                        channelNo, new IntDawControlValue(level));
+                        channelNo, new IntDawControlValue(scaledLevel));
                 }
             }
             else //it is a signal value send out selected message
