@@ -400,8 +400,8 @@ namespace PRIRORA.Diagnostics
                                 MemoryStrings.GetSizeReadable(thisMemory), MemoryStrings.GetSizeReadable(lastPhysicalMemory),
                                 MemoryStrings.GetSizeReadable(_highMemoryUse));
                             _inHighMemoryUse = true;
-                            // Starts the grace period for the maximum check; it is set only on
-                            // entry to the high state.
+                            // Starts the grace period for the maximum check on entry to the
+                            // high state.
                             _firstMemoryExcessTme = Environment.TickCount;
                             OnHighMemoryUse();
                         }
@@ -411,6 +411,7 @@ namespace PRIRORA.Diagnostics
                     {
                         // Maximum use raises its event at most once for the life of this instance,
                         // and only after high use has lasted the 30 second grace period.
+                        if (_firstMemoryExcessTme == 0) _firstMemoryExcessTme = Environment.TickCount;
                         if (!_inMaximumMemoryUseExceeded && Environment.TickCount > (_firstMemoryExcessTme + MaximumMemoryUseExceededGraceTimeMs))
                         {
                             TraceSource.TraceEvent(TraceEventType.Error,
