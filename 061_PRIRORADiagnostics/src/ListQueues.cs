@@ -43,9 +43,9 @@ namespace PRIRORA.Diagnostics
 
         private static void ListQueueInfo(List<QueueManager.QueueInfo> queues, int? nameLimit = null, bool depthOrder = false)
         {
-            // Picks the queue with the longest thread name so the Name column fits it; with an
-            // empty queue list Aggregate throws, so this needs at least one queue.
-            int nameLength = queues.Aggregate((x, y) => x.Queue?.ThreadName.Length > y.Queue.ThreadName.Length ? x : y).Queue.ThreadName.Length;
+            // Picks the queue with the longest thread name so the Name column fits it; an empty
+            // queue list gives a width of zero.
+            int nameLength = queues.Count == 0 ? 0 : queues.Aggregate((x, y) => x.Queue?.ThreadName.Length > y.Queue.ThreadName.Length ? x : y).Queue.ThreadName.Length;
             if (nameLimit.HasValue)
             {
                 // A limit only ever shrinks the column, so a limit of 40 with a longest name of 25
