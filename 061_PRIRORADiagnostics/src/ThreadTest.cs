@@ -97,11 +97,26 @@ namespace PRIRORA.Diagnostics
         {
             // One checking thread runs at each priority, so latency can be compared across all of
             // them.
+            // Every entry is added before any thread starts, so the threads only read the dictionary.
             foreach (ThreadPriority threadPriority in Enum.GetValues(typeof(ThreadPriority)))
             {
                 if (!timings.ContainsKey(threadPriority))
                 {
                     timings.Add(threadPriority, new ThreadTimings());
+                }
+            }
+
+            foreach (ThreadPriority threadPriority in Enum.GetValues(typeof(ThreadPriority)))
+            {
+                // A thread still leaving its loop is waited for; a thread already running is kept.
+                while (timings[threadPriority].ThreadState == ThreadState.Stopping)
+                {
+                    Thread.Sleep(10);
+                }
+
+                if (timings[threadPriority].ThreadState != ThreadState.Stopped)
+                {
+                    continue;
                 }
 
                 // Ready is set before the thread starts; the thread only enters its loop when it
