@@ -80,6 +80,10 @@ namespace PRIRORA.DisplayUtils.DisplayStrings
                 {
                     // Parse failed
                 }
+                catch (OverflowException)
+                {
+                    // Parse failed
+                }
             }
             else if (prepareEventArgs.DisplayAs == DisplayAs.LongNameSet)
             {
