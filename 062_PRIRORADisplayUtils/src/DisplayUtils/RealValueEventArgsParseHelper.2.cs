@@ -89,9 +89,9 @@ namespace DisplayUtils
 					if (isQueueBytes && displayValue.HasValue)
 						displayValue = new double?(1000000000000.0);
 				}
-				// This check runs after the positive one and overwrites its result, so with both
-				// limits infinite only the negative infinity text survives.
-				if (double.IsNegativeInfinity(prepareArgs.TravelMin) || isQueueBytes && prepareArgs.TravelMin < -100000000000.0)
+				// This check runs only when the positive one matched nothing, so with both limits
+				// infinite either infinity text is kept.
+				if (!displayValue.HasValue && (double.IsNegativeInfinity(prepareArgs.TravelMin) || isQueueBytes && prepareArgs.TravelMin < -100000000000.0))
 				{
 					displayValue = RealValueEventArgsParseHelper.ParseInfinity(double.NegativeInfinity, text);
 					if (isQueueBytes && displayValue.HasValue)
@@ -102,7 +102,7 @@ namespace DisplayUtils
 			{
 				// Strips everything except digits, dots and minus signs, so units and kilo
 				// suffixes are dropped before parsing.
-				string digits = Regex.Replace(text, "[^.0-9-]", "");
+				string digits = Regex.Replace(text, "[^.0-9" + Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) + "-]", "");
 				try
 				{
 					displayValue = new double?(double.Parse(digits, CultureInfo.CurrentCulture) * scale);
@@ -149,7 +149,7 @@ namespace DisplayUtils
 			int slashIndex = text.IndexOf('/');
 			// Only the part before a slash is read, and minus signs are stripped, so percentages
 			// are never negative.
-			string digits = Regex.Replace(slashIndex == -1 ? text : text.Substring(0, slashIndex), "[^.0-9]", "");
+			string digits = Regex.Replace(slashIndex == -1 ? text : text.Substring(0, slashIndex), "[^.0-9" + Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) + "]", "");
 			try
 			{
 				double percent = double.Parse(digits, CultureInfo.CurrentCulture);
