@@ -68,6 +68,27 @@ namespace DisplayUtils.Tests
         }
 
         [Fact]
+        public void TypedNumbersParseAsTypedOrFailWithoutThrowing()
+        {
+            Assert.False(ValueDisplayStringParser.ParseString("99999999999", new IntPrepareEventArgs { TravelMin = 0, TravelMax = 20 }, out var tooLong));
+            Assert.Null(tooLong);
+
+            Assert.True(ValueDisplayStringParser.ParseString("Infinity", Prepare(DisplayAs.DecibelsMax3, double.NegativeInfinity, double.PositiveInfinity), out var infinite));
+            Assert.Equal(double.PositiveInfinity, ((RealValueEventArgs)infinite).RealValue);
+
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(ValueDisplayStringParser.ParseString("-2,5dB", Prepare(DisplayAs.DecibelsMax3, -100, 10), out var fraction));
+                Assert.Equal(-2.5, ((RealValueEventArgs)fraction).RealValue, 6);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            }
+        }
+
+        [Fact]
         public void DelaySamplesConvertToTimeAtTheSampleRate()
         {
             DisplayAsUnitsConverterExtensions.SetSampleRate(SampleRate.Rate48KHZ);

@@ -99,7 +99,7 @@ namespace DisplayUtils
                         realValue = 1e12;
                 }
 
-                if (double.IsNegativeInfinity(prepareEventArgs.TravelMin) || isMapOnInfinity && prepareEventArgs.TravelMin < -1e11)
+                if (!realValue.HasValue && (double.IsNegativeInfinity(prepareEventArgs.TravelMin) || isMapOnInfinity && prepareEventArgs.TravelMin < -1e11))
                 {
                     realValue = ParseInfinity(double.NegativeInfinity, inputValue);
                     if (isMapOnInfinity && realValue.HasValue)
@@ -110,8 +110,9 @@ namespace DisplayUtils
             if (!realValue.HasValue)
             {
                 // Every character except digits, '.' and '-' is stripped before parsing, so units
-                // and letters are ignored. TryParse then uses the current culture.
-                if (double.TryParse(Regex.Replace(inputValue, @"[^.0-9-]", ""), out var displayAs))
+                // and letters are ignored. The culture's decimal separator is read as '.', and
+                // TryParse then uses the invariant culture.
+                if (double.TryParse(Regex.Replace(inputValue.Replace(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, "."), @"[^.0-9-]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out var displayAs))
                     realValue = displayAs * magnitude;
                 else
                 {
@@ -198,11 +199,11 @@ namespace DisplayUtils
 
             // Only the part before '/' is read, which is the low-side percentage. Letters and
             // minus signs are dropped.
-            var pctString = Regex.Replace(slashIndex == -1 ? inputValue : inputValue.Substring(0, slashIndex), @"[^.0-9]", "");
+            var pctString = Regex.Replace((slashIndex == -1 ? inputValue : inputValue.Substring(0, slashIndex)).Replace(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, "."), @"[^.0-9]", "");
 
             try
             {
-                var pct = double.Parse(pctString, CultureInfo.CurrentCulture);
+                var pct = double.Parse(pctString, CultureInfo.InvariantCulture);
                 // Inverts PositionDisplayString. For example, "L25/75R" gives pct=25, and on -1..1
                 // that yields 1 + (-2 × 0.25) = 0.5.
                 realValue = rightEnd + ((leftEnd - rightEnd) * (pct / 100));
