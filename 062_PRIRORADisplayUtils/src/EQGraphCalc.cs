@@ -407,6 +407,7 @@ namespace PRIRORA.DisplayUtils
                     // between grid points still appears. A point is replaced only if NearPeak
                     // accepts it.
                     int lowIndex = uppIndex - 1;
+                    if ((lowIndex >= 0) && (uppIndex < _NumPoints))
                     {
                         // Slighty less than and greater than normal angular frequency so we can form a slope
                         var wOFs = Fs_norm * coefs.Frequency * 0.99999;
@@ -418,8 +419,8 @@ namespace PRIRORA.DisplayUtils
                         if (_PlotGain)
                         {
                             // A filter frequency outside the plotted range gives lowIndex -1 or
-                            // uppIndex NumPoints, and NearPeak then returns false, so nothing is
-                            // written.
+                            // uppIndex NumPoints, and the check above then skips this block, so
+                            // nothing is written.
                             if (NearPeak(_PartialGain, n, lowIndex))
                                 _PartialGain[n, lowIndex] = gainLow;
 
