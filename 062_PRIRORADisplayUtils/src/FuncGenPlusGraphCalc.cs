@@ -205,10 +205,10 @@ namespace PRIRORA.DisplayUtils
 
             for (int i = 0; i < plotValues_.Length; i++)
             {
-                // Index 0 takes plotGainHigh and the last index takes plotGainLow, so the array is
-                // filled in the opposite direction to GetFreq, where index 0 is the lowest
+                // Index 0 takes plotGainLow and the last index takes plotGainHigh, so the array is
+                // filled in the same direction as GetFreq, where index 0 is the lowest
                 // frequency.
-                plotValues_[i] = plotGainHigh + (plotGainLow - plotGainHigh) * i / (plotValues_.Length - 1);
+                plotValues_[i] = plotGainLow + (plotGainHigh - plotGainLow) * i / (plotValues_.Length - 1);
             }
         }
 

@@ -23,6 +23,7 @@ namespace DisplayUtils.Tests
             Assert.Null("96kHz".ToSampleRate());
             Assert.Equal("Note On", MidiMessage.Command.NoteOn.FullDisplayName());
             Assert.Equal("Group Scenes", FilterUpdateMode.GroupScenes.FullDisplayName());
+            Assert.Equal("Black Burst", SyncSource.BlackBurst.FullDisplayName());
         }
 
         [Fact]
@@ -78,6 +79,17 @@ namespace DisplayUtils.Tests
             calc.PlotType = DynTimePlotType.Release;
             values = calc.GetPlotValueArray();
             Assert.Equal(new[] { 1.0, 0, 1 }, new[] { values[0], values[4], values[9] });
+        }
+
+        [Fact]
+        public void NoisePlotFallsWithFrequencyAndDepthShrinksPositionsTowardTheCentre()
+        {
+            var noise = new FuncGenPlusGraphCalc(3, 20, 20480, -60, 0) { FunctionType = GeneratorFunction.Noise };
+            Assert.Equal(new[] { 1.0, 0.75, 0.5 }, noise.GetPlotValues(out _));
+
+            var position = new MonitorFormatComponentXyzTo2DPosConverter(0.6, 0.6).Get2DPosition(1, 0, 0.5);
+            Assert.Equal(0.9, position[0], 6);
+            Assert.Equal(0.1, position[1], 6);
         }
 
         [Fact]
