@@ -61,9 +61,9 @@ namespace PRIRORA.DisplayUtils
             if (depth.Equals(_DefaultZCollapseFactor))
                 return new[] { width, height };
 
-            var zCollapseXFactor = depth * _zCollapseXFactor;
+            var zCollapseXFactor = 1.0 + depth * (_zCollapseXFactor - 1.0);
             var zCollapseXOffset = depth * _zCollapseXOffset;
-            var zCollapseYFactor = depth * _zCollapseYFactor;
+            var zCollapseYFactor = 1.0 + depth * (_zCollapseYFactor - 1.0);
             var zCollapseYOffset = depth * _zCollapseYOffset;
             return new[] { zCollapseXOffset + width * zCollapseXFactor, zCollapseYOffset + height * zCollapseYFactor };
         }
