@@ -30,7 +30,7 @@ namespace PRIRORA.DisplayUtils
                 case SyncSource.MADI:
                     return "MADI";
                 case SyncSource.BlackBurst:
-                    return "Blacklight";
+                    return "Black Burst";
                 default:
                     // Sources without a case are shown by their enum identifier.
                     return syncSource.ToString();
