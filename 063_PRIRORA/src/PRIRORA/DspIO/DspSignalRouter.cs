@@ -66,7 +66,7 @@ namespace PRIRORA.DspIO
 				// before the source entry itself goes.
 				foreach (var dstTreeNode in routes.Values.SelectMany(x => x).WhereNotNull())
 				{
-					this.dstRouteDb.Remove(dstTreeNode.Routable);
+					this.dstRouteDb.Remove(dstTreeNode.Routable, dstTreeNode.Leg);
 				}
 			}
 
