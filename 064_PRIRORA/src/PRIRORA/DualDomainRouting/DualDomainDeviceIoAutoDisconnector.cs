@@ -28,22 +28,30 @@ namespace PRIRORA.DualDomainRouting
             var deviceConfiguration = e.DeviceConfiguration;
             var routingDeviceHost = danteDevice.DanteRoutingDeviceHost;
 
+            lock (_configurations)
+            {
+                // A later detection of the same device replaces the pending configuration.
+                _configurations[danteDevice] = deviceConfiguration;
+            }
+
             // The handler is subscribed before IsReadyForAudioRouting is checked, so a ready
             // transition that happens between the two is not lost.
             routingDeviceHost.ReadyForAudioRouting += OnReadyForAudioRouting;
             if (!routingDeviceHost.IsReadyForAudioRouting)
             {
-                lock (_configurations)
-                {
-                    // A later detection of the same device replaces the pending configuration.
-                    _configurations[danteDevice] = deviceConfiguration;
-                }
                 return;
             }
 
             // The device is already ready, so the handler is removed and the configuration is
-            // applied at once.
+            // applied at once, unless the handler has already taken it.
             routingDeviceHost.ReadyForAudioRouting -= OnReadyForAudioRouting;
+            lock (_configurations)
+            {
+                if (!_configurations.Remove(danteDevice))
+                {
+                    return;
+                }
+            }
             danteDevice.ApplyDualDomainChannelsConfiguration(deviceConfiguration);
         }
 
