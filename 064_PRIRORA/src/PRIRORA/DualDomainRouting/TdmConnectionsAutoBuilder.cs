@@ -127,12 +127,15 @@ namespace PRIRORA.DualDomainRouting
         private void DeviceConfiguration_Changed(object sender, ConfiguredDualDomainDeviceEventArgs args)
         {            
             var device = args.DanteDevice;
-            // A device already configured is not rebuilt when its configuration changes. Its
-            // connections keep the old port number.
-            if (!this.configuredDevices.Contains(device))
+            // A device already configured has its connections rebuilt when its configuration
+            // changes, so they take the new port number.
+            if (this.configuredDevices.Contains(device))
             {
-                this.RegisterConnections(args.DeviceConfiguration, device);
+                this.DeregisterConnections(device.NetHost);
+                this.configuredDevices.Remove(device);
             }
+
+            this.RegisterConnections(args.DeviceConfiguration, device);
         }
 
         /// <summary>
