@@ -23,6 +23,8 @@ namespace PRIRORA.Effects.Controls.Broadcast.MainScreen.FX.Delay
                 return;
 
             viewModel = DataContext as MultiTapDelayMainViewVm;
+            if (viewModel == null)
+                return;
             // The tap count is read only when the DataContext changes, so the buttons follow the
             // view model that was set, not later changes to NumTaps.
             numTaps = viewModel.NumTaps;
@@ -33,6 +35,8 @@ namespace PRIRORA.Effects.Controls.Broadcast.MainScreen.FX.Delay
         private void BuildTapButtons()
         {
             tapGrid.Children.Clear();
+            while (tapGrid.RowDefinitions.Count > 1)
+                tapGrid.RowDefinitions.RemoveAt(tapGrid.RowDefinitions.Count - 1);
 
             // A single tap, or none, has nothing to choose between, so the selector is collapsed
             // and no buttons are built.
