@@ -11,6 +11,7 @@ namespace PRIRORA.Effects.Controls.Broadcast.MainScreen.FX.Tools.LoudnessMeter
         public LoudnessMeterGraphScale()
         {
             InitializeComponent();
+            _grid.SizeChanged += (s, e) => RedrawMarkers();
         }
 
         #region Dependency Properties
@@ -94,7 +95,7 @@ namespace PRIRORA.Effects.Controls.Broadcast.MainScreen.FX.Tools.LoudnessMeter
         }
 
         /// <summary>
-        /// Markers are rebuilt only when the values or the scale type change, not on resize. Before
+        /// Markers are rebuilt when the values or the scale type change, and on resize. Before
         /// layout, _grid.ActualHeight is zero, so every marker is skipped.
         /// </summary>
         private void RedrawMarkers()
