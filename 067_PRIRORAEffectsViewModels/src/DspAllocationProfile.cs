@@ -131,11 +131,11 @@ namespace PRIRORA.Effects.ViewModels
         public double PercentageInUse => this.percentageDspUsedIncSpare - this.percentageDspSpareInBatch;
 		/**
 			@fn DspAllocationProfile.PercentageStartOfLatestBatch
-			@brief バッチ無しなら0、それ以外は
+			@brief バッチ無しまたはDSPバッチ数が0なら0、それ以外は
 			　　   予備を含むDSP使用率 - 予備を含むDSP使用率 / DSPバッチ数
 			@return 算出値
 	   */
-        public double PercentageStartOfLatestBatch => this.Style == Batching.NotBatched ? 0 : this.PercentageTotal - (this.PercentageTotal / this.NumberOfDspBatches);
+        public double PercentageStartOfLatestBatch => (this.Style == Batching.NotBatched || this.NumberOfDspBatches == 0) ? 0 : this.PercentageTotal - (this.PercentageTotal / this.NumberOfDspBatches);
 		/**
 			@fn DspAllocationProfile.Style
 			@brief DSPバッチ数 == 0 ? 未知 :
