@@ -53,9 +53,9 @@ namespace PRIRORA.Effects.ViewModels.Dynamics.DynamicEQ
                 }
                 else if (e.SwitchValue == SwitchEventType.Release)
                 {
-                    // On release only the released key's LED goes off; the other LEDs in the set
-                    // stay as they are.
-                    assignFunction.SendToDisplays(LedValueEventArgs.Off);
+                    // On release the released key's LED stays on as the current selection; the
+                    // other LEDs in the set stay as they are.
+                    assignFunction.SendToDisplays(LedValueEventArgs.On);
                 }
             }
         }
