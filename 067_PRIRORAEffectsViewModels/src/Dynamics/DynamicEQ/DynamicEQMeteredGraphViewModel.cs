@@ -55,6 +55,11 @@ namespace PRIRORA.Effects.ViewModels.Dynamics.DynamicEQ
     /// </summary>
     private static readonly Timer UpdateTimer;
 
+    /// <summary>
+    /// The number of instances that currently have a view attached.
+    /// </summary>
+    private static int attachedCount;
+
     #endregion
 
     #region Constructors and Destructors
@@ -139,6 +144,7 @@ namespace PRIRORA.Effects.ViewModels.Dynamics.DynamicEQ
       // The handler is attached only while a view is shown and detached in LastViewDetached, so a
       // hidden graph is not refreshed.
       UpdateTimer.Elapsed += this.RefreshMeters;
+      System.Threading.Interlocked.Increment(ref attachedCount);
       UpdateTimer.Enabled = true;
     }
 
@@ -147,9 +153,11 @@ namespace PRIRORA.Effects.ViewModels.Dynamics.DynamicEQ
     {
       base.LastViewDetached();
       UpdateTimer.Elapsed -= this.RefreshMeters;
-      // Because the timer is shared, detaching the last view of any one instance stops refreshes
-      // for every instance still shown.
-      UpdateTimer.Enabled = false;
+      // Because the timer is shared, it is stopped only once no instance has a view attached.
+      if (System.Threading.Interlocked.Decrement(ref attachedCount) == 0)
+      {
+        UpdateTimer.Enabled = false;
+      }
     }
 
     private DynamicEQMeteredGraphCoeffs GetLargestGainCoeffs(List<MeterGraphPrepareEventArgs.SourceInfo> sources)
