@@ -580,8 +580,11 @@ namespace PRIRORA.Effects.ViewModels.Tools
 
     private void ClearHistory()
     {
-      if (History != null)
-        History.Clear();
+      lock (this.m_historyLock)
+      {
+        if (History != null)
+          History.Clear();
+      }
     }
 
     public override void FirstViewAttached()
