@@ -78,7 +78,7 @@ namespace PRIRORA.Effects.ViewModels.Tools.LoudnessMeter
         public static int? LoudnessToBinNumber(double loudness)
         {
             double binNumber = (loudness - minimumLoudness) / histogramBinSize;  // 0 -> 120
-            int index = (int)binNumber;
+            int index = (int)System.Math.Floor(binNumber);
             if (binNumber.Equals(index))
             {
                 index--;
