@@ -235,6 +235,8 @@ namespace PRIRORA.Effects.ViewModels.Tools
                         // Start taking new max from current time limit
                         values0 = null;
                         i = 1;
+                        // Process the current value again so it seeds the next column
+                        --iStart;
                     }
                     else {
                         
