@@ -389,6 +389,7 @@ namespace PRIRORA.Effects.ViewModels.Tools.TransferFunctionAnalyser
                                          assignerScope.Regular,
                                          assignerScope.Index
                                      );
+                m_irScrollMeterValsCtrl.PrepareChanged += OnIrScrollMeterValsCtrlPrepareChanged;
             }
 
             if (m_irZoomInAndScrollMeterValsCtrl == null)
@@ -546,6 +547,13 @@ namespace PRIRORA.Effects.ViewModels.Tools.TransferFunctionAnalyser
             // shows Disabled until IR is visible.
             m_irManipulationInputValidities[IrManipulation.CentreOnPeakAndResetZoom] = IrZoomReset.InputValid;
             UpdateIrManipulationFunctionsValidity(IrManipulation.CentreOnPeakAndResetZoom);
+        }
+
+        private void OnIrScrollMeterValsCtrlPrepareChanged(object sender, PrepareEventArgs args)
+        {
+            // The prepare state of the scroll control drives only the centre-on-peak function.
+            m_irManipulationInputValidities[IrManipulation.CentreOnPeak] = args.InputValid;
+            UpdateIrManipulationFunctionsValidity(IrManipulation.CentreOnPeak);
         }
 
         private void OnIrZoomInAndScrollMeterValsCtrlPrepareChanged(object sender, PrepareEventArgs args)
