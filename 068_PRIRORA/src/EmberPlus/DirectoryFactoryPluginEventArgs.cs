@@ -30,6 +30,7 @@ namespace EmberPlus
 		};
 
         private readonly object syncRoot = new object();
+        private readonly object sendLock = new object();
         private readonly Socket socket;
         private readonly MemoryCollectionPluginEventArgs server;
         private readonly GlowReader reader;
@@ -87,9 +88,12 @@ namespace EmberPlus
 
 		private void SendContainer(GlowContainer container)
 		{
-			GlowOutput output = CreateOutput();
-			container.Encode(output);
-			output.Finish();
+			lock (sendLock)
+			{
+				GlowOutput output = CreateOutput();
+				container.Encode(output);
+				output.Finish();
+			}
 		}
 
 		/// <summary>

@@ -21,6 +21,8 @@ namespace EmberPlus
 
 		private readonly object syncRoot = new object();
 
+		private readonly object sendLock = new object();
+
 		private readonly EmberPlusService service;
 
 		private readonly Socket socket;
@@ -72,9 +74,12 @@ namespace EmberPlus
 		/// </summary>
 		private void SendContainer(GlowContainer container)
 		{
-			GlowOutput output = CreateOutput();
-			container.Encode(output);
-			output.Finish();
+			lock (sendLock)
+			{
+				GlowOutput output = CreateOutput();
+				container.Encode(output);
+				output.Finish();
+			}
 		}
 
 		/// <summary>
