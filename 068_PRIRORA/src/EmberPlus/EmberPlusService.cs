@@ -73,6 +73,7 @@ namespace EmberPlus
 			catch (Exception ex)
 			{
 				traceSource.TraceEvent(TraceEventType.Error, 0, "Start Service Failed: {0}", ex);
+				listener = null;
 			}
 			return false;
 		}
@@ -166,17 +167,37 @@ namespace EmberPlus
 		private void AcceptCallback(IAsyncResult result)
 		{
 			TcpListener acceptingListener = (TcpListener)result.AsyncState;
+			Socket socket = null;
 			try
 			{
-				Socket socket = acceptingListener.EndAcceptSocket(result);
+				socket = acceptingListener.EndAcceptSocket(result);
 				OpenClient(socket);
-				// Accepting is re-armed only after a successful accept, so a SocketException ends
-				// accepting until the service restarts.
+				socket = null;
+				// Accepting is re-armed after each accept, and after a SocketException while this
+				// listener is still the running one.
 				acceptingListener.BeginAcceptSocket(AcceptCallback, acceptingListener);
 			}
 			catch (SocketException ex)
 			{
 				traceSource.TraceEvent(TraceEventType.Error, 0, "TcpCallback_Accept Error: {0}", ex);
+				socket?.Close();
+				if (acceptingListener == listener)
+				{
+					try
+					{
+						acceptingListener.BeginAcceptSocket(AcceptCallback, acceptingListener);
+					}
+					catch (SocketException rearmEx)
+					{
+						traceSource.TraceEvent(TraceEventType.Error, 0, "TcpCallback_Accept Error: {0}", rearmEx);
+					}
+					catch (ObjectDisposedException)
+					{
+					}
+					catch (InvalidOperationException)
+					{
+					}
+				}
 			}
 			catch (ObjectDisposedException)
 			{
