@@ -146,6 +146,28 @@ namespace EmberPlus.Tests
             Manager.DestroyService(id);
         }
 
+        // A start on a port that another program holds fails and leaves the service stopped, so it starts once the
+        // port is free.
+        [Fact]
+        public void StartOnABusyPortFailsAndLeavesTheServiceStartable()
+        {
+            var holder = new TcpListener(IPAddress.Any, 0);
+            holder.Start();
+            int port = ((IPEndPoint)holder.LocalEndpoint).Port;
+            ushort id = Manager.CreateService(port, Tree());
+
+            Assert.False(Manager.StartService(id));
+            Assert.False(Manager.GetIsServiceRunning(id));
+
+            holder.Stop();
+            Assert.True(Manager.StartService(id));
+            using (var controller = new Controller(port))
+            {
+                Assert.Contains(("0", "gain", "0"), controller.Directory());
+            }
+            Manager.DestroyService(id);
+        }
+
         [Fact]
         public void ConsoleCommandsRunHideAndListServices()
         {

@@ -101,6 +101,8 @@ namespace EmberPlus
             catch (Exception ue)
             {
                 s_log.TraceEvent(TraceEventType.Error, 0, "Start Service Failed: {0}", ue);
+                this.m_tcpListener?.Stop();
+                this.m_tcpListener = null;
             }
 
             return false;
@@ -204,22 +206,37 @@ namespace EmberPlus
 
         /// <summary>
         /// A stopped listener ends the pending accept with ObjectDisposedException, which quietly
-        /// ends the accept loop. A SocketException is logged and also ends it, since no new accept
-        /// is queued.
+        /// ends the accept loop. A SocketException is logged and the next accept is queued, unless
+        /// the listener has been stopped.
         /// </summary>
         private void ListEmulator(IAsyncResult ar)
         {
             TcpListener listener = (TcpListener)ar.AsyncState;
+            Socket socket = null;
 
             try
             {
-                Socket socket = listener.EndAcceptSocket(ar);
+                socket = listener.EndAcceptSocket(ar);
                 this.InsertEditor(socket);
+                socket = null;
                 listener.BeginAcceptSocket(this.ListEmulator, listener);
             }
             catch (SocketException se)
             {
                 s_log.TraceEvent(TraceEventType.Error, 0, "TcpCallback_Accept Error: {0}", se);
+                socket?.Close();
+                try
+                {
+                    listener.BeginAcceptSocket(this.ListEmulator, listener);
+                }
+                catch (InvalidOperationException)
+                {
+                    // listener stopped or closed
+                }
+                catch (SocketException ue)
+                {
+                    s_log.TraceEvent(TraceEventType.Error, 0, "TcpCallback_Accept Error: {0}", ue);
+                }
             }
             catch (ObjectDisposedException)
             {
