@@ -64,8 +64,8 @@ namespace EventManagement
             this.outputToken = this.ShowXmlFile();
             if (this.outputToken != null)
             {
-                // The original delegate is captured only once, so repeated updates never store
-                // this instance's own wrapper as the original and cause it to call itself.
+                // Destroy above restores and clears the original delegate, so repeated updates never
+                // store this instance's own wrapper as the original and cause it to call itself.
                 if (this.originalDoFire == null)
                 {
                     this.originalDoFire = this.outputToken.DoFire;
@@ -83,6 +83,8 @@ namespace EventManagement
                 // Restores only the action currently held, so a change of cue or action index must
                 // go through Destroy before the token fields are changed, as ProcessStream does.
                 this.outputToken.DoFire = this.originalDoFire;
+                this.originalDoFire = null;
+                this.outputToken = null;
             }
 
             base.Destroy();
