@@ -255,6 +255,8 @@ namespace EventManagement
             if (m_cueUniqueId != nCueId || m_nOutputActionIndex != nOutputActionIndex)
             {
                 Destroy();
+                m_outputAction = null;
+                m_delFireCue = null;
                 m_cueUniqueId = nCueId;
                 m_nOutputActionIndex = nOutputActionIndex;
                 UpdateIfAllowed();
