@@ -60,6 +60,11 @@ namespace EventManagement
 
     private readonly object m_lock = new object();
 
+    /// <summary>
+    /// Paths whose InUseChanged event is currently subscribed, so Destroy() can detach them all.
+    /// </summary>
+    private readonly List<IEventManagerAccessiblePath> m_subscribedPaths = new List<IEventManagerAccessiblePath>();
+
     public FaderEventSourceHost(int eventRoutingId, int parentRoutingId, SeverityTraceSource traceSource)
       : base(eventRoutingId, parentRoutingId, traceSource)
     {
@@ -206,9 +211,9 @@ namespace EventManagement
 
           #endregion
 
-          // Only the path of the last regular stays subscribed after Destroy(), because Destroy()
-          // unsubscribes the path of m_regular alone.
+          // Each subscribed path is recorded so that Destroy() can unsubscribe all of them.
           path.InUseChanged += OnPathInUseChanged;
+          m_subscribedPaths.Add(path);
         }
       }
 
@@ -230,14 +235,20 @@ namespace EventManagement
     {
       // unsubscribe functions
       IEventManagerAccessiblePath pci;
-      // Looks up the path from the current settings. Destroy() must therefore run before
-      // m_regularity or m_regular change, or the old subscription is left attached.
+      // Looks up the path from the current settings, then also detaches every recorded path.
       pci = Singleton<EventManager>.Instance.PathAccessor.GetPath(m_regularity, m_regular);
       
       if (pci != null)
       {
         pci.InUseChanged -= OnPathInUseChanged;
       }
+
+      foreach (IEventManagerAccessiblePath subscribed in m_subscribedPaths)
+      {
+        subscribed.InUseChanged -= OnPathInUseChanged;
+      }
+
+      m_subscribedPaths.Clear();
 
       foreach (EventAssignerControl control in m_gainControls.Values)
       {

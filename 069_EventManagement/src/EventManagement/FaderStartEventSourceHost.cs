@@ -56,12 +56,12 @@ namespace EventManagement
 
       if (mem != null)
       {
-        // Set before SetConfiguration because the rebuild reads them. They do not force a rebuild
-        // when regularity and regular are unchanged.
+        // Set before SetConfiguration because the rebuild reads them; the rebuild always runs, so a
+        // new fader index applies even when regularity and regular are unchanged.
         m_faderIndex = mem.FaderIndex;
         m_ignoreMute = mem.IgnoreMute;
 
-        SetConfiguration(mem.Regularity, mem.Regular);
+        SetConfiguration(mem.Regularity, mem.Regular, -50, m_faderStartAction == FaderStartAction.Play);
       }
     }
 
@@ -83,7 +83,7 @@ namespace EventManagement
         m_faderIndex = ea.FaderIndex;
         m_ignoreMute = ea.IgnoreMute;
 
-        SetConfiguration(ea.Regularity, ea.Regular);
+        SetConfiguration(ea.Regularity, ea.Regular, -50, m_faderStartAction == FaderStartAction.Play);
       }
     }
 
