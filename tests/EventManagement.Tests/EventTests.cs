@@ -27,6 +27,22 @@ namespace EventManagement.Tests
 
             Server.WaitFor(() => target.Switches().Contains(SwitchEventType.On));
         }
+
+        [Fact]
+        public void A_user_key_that_follows_its_switch_turns_the_event_off_again_when_released()
+        {
+            Event evt = Server.NewEvent();
+            EventSource source = Server.AddSource(evt, EventSourceType.UserKey);
+            Server.Send(new ConfigureEventSourceValueEventArgs(evt.UniqueId, source.UniqueId, new UserKeyEventSourceSettingsValueEventArgs(
+                evt.RoutingId, source.RoutingId, true, false, UserKeyAction.Off, false, false)));
+            var key = new EventAssignerControl("UserKey2", AssignerRegularity.Global, 0, 0);
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignByName(key, "TriggerEvent", AssignerRegularity.Cue, evt.RoutingId, 0, AssignerFunctionLocation.Local);
+
+            key.Send(SwitchValueEventArgs.Press);
+            Server.WaitFor(() => Server.IsActive(evt));
+            key.Send(SwitchValueEventArgs.Release);
+            Server.WaitFor(() => !Server.IsActive(evt));
+        }
     
         [Fact]
         public void The_event_list_saved_by_the_project_client_loads_back_with_its_modules_and_their_settings()
@@ -138,6 +154,7 @@ namespace EventManagement.Tests
             Server.AddDestination(evt, EventDestinationType.TSL4);
             IProjectItem item = Server.Manager;
             item.Save(out ProjectItemMemento saved);
+            item.Save(out ProjectItemMemento savedAgain);
 
             // The event list as version 1.1 saved it.
             item.Load(new ProjectItemMemento(saved.Memento, saved.Name, saved.Filename, 1, 1, false));
@@ -145,6 +162,12 @@ namespace EventManagement.Tests
             Event loaded = Server.Manager.FindEventByUniqueId(evt.UniqueId);
             Assert.Equal(1, loaded.EventDestinationCount());
             var settings = (FunctionEventDestinationSettingsValueEventArgs)loaded.GetEventDestinationAtIndex(0).CollateEventDestinationValueEventArgs().Settings;
+            Assert.Equal(FunctionDestinationOption.Press, settings.Option);
+            // So is the list as 0.5, older still, saved it, though its minor number is above 1.
+            item.Load(new ProjectItemMemento(savedAgain.Memento, saved.Name, saved.Filename, 0, 5, false));
+            loaded = Server.Manager.FindEventByUniqueId(evt.UniqueId);
+            Assert.Equal(1, loaded.EventDestinationCount());
+            settings = (FunctionEventDestinationSettingsValueEventArgs)loaded.GetEventDestinationAtIndex(0).CollateEventDestinationValueEventArgs().Settings;
             Assert.Equal(FunctionDestinationOption.Press, settings.Option);
             // This version's event list data is 3.3: data of a newer major version is refused.
             Assert.False(item.CheckValidDataVersion(4));

@@ -200,14 +200,14 @@ namespace EventManagement
         }
 
         /// <summary>
-        /// Settings saved at major and minor version 1 or below are remapped to the current action
+        /// Settings saved at version 1.1 or earlier are remapped to the current action
         /// meanings: None→Follow, Toggle→Follow inverted, Follow→Pulse, Pulse→Pulse inverted. Other
         /// actions stay as they are.
         /// </summary>
         public override void UpdateData(int oldMajorVersion, int oldMinorVersion)
         {
-            // Both numbers must be ≤1, so for example 1.2 or 2.0 is not remapped.
-            if (oldMajorVersion <= 1 && oldMinorVersion <= 1)
+            // Major first, then minor, so for example 0.5 is remapped and 1.2 or 2.0 is not.
+            if (oldMajorVersion < 1 || (oldMajorVersion == 1 && oldMinorVersion <= 1))
             {
                 if (m_gpoAction == GpiOutputAction.None)
                 {

@@ -264,11 +264,11 @@ namespace EventManagement
         public override void UpdateData(int oldMajorVersion, int oldMinorVersion)
         {
             //if old version is 1.1
-            if (oldMajorVersion <= 1 && oldMinorVersion <= 1)
+            if (oldMajorVersion < 1 || (oldMajorVersion == 1 && oldMinorVersion <= 1))
             {
                 // Saves of version 1.1 or older that hold the enum default are read as Press. The
-                // test needs both parts at or below 1, so for example 0.5 matches and 1.2 does
-                // not.
+                // test matches any version up to and including 1.1, so for example 0.5 matches
+                // and 1.2 does not.
                 if (Option == default(FunctionDestinationOption))
                     Option = FunctionDestinationOption.Press;
             }

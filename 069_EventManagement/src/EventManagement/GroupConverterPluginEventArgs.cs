@@ -192,7 +192,7 @@ namespace EventManagement
 	    {
 		    // Data saved at version 1.1 or earlier is remapped: Off becomes On and On becomes
 		    // OnOff. It must run only once per load, or On would be moved on a second time.
-		    if( oldMajorVersion <= 1 && oldMinorVersion <= 1 )
+		    if( oldMajorVersion < 1 || ( oldMajorVersion == 1 && oldMinorVersion <= 1 ) )
 		    {
 			    if( m_action == GpiInputAction.Off )
 			    {
