@@ -127,13 +127,11 @@ namespace EventManagement
         private void OnTriggered( object sender, EventArgs e )
         {
             SwitchValueEventArgs concreteDataArgs = e as SwitchValueEventArgs;
-            // Released and Limbo are ignored; ReleasedInLimbo is counted as a press.
+            // Limbo is ignored; Released and ReleasedInLimbo are counted as a release.
             if( concreteDataArgs != null
-                && concreteDataArgs.SwitchValue != SwitchEventType.Released
                 && concreteDataArgs.SwitchValue != SwitchEventType.Limbo )
             {
-                bool pressed = ( concreteDataArgs.SwitchValue == SwitchEventType.Pressed ||
-                                  concreteDataArgs.SwitchValue == SwitchEventType.ReleasedInLimbo );
+                bool pressed = ( concreteDataArgs.SwitchValue == SwitchEventType.Pressed );
 
                 // Same hold test as the GPI source: the elapsed Stopwatch ticks are compared with
                 // PressHoldDuration in ms. The first event after creation counts as held long.
