@@ -280,9 +280,9 @@ namespace EventManagement
 
     public override void UpdateData(int oldMajorVersion, int oldMinorVersion)
     {
-      // Both version parts must be at most 1, so 1.1 and 0.1 migrate but 0.5 does not; a stored
-      // None becomes ToggleActionOnActive.
-      if ( oldMajorVersion <= 1 && oldMinorVersion <= 1 && this.nameCount == FunctionDestinationOption.None )
+      // Versions up to 1.1 migrate, major first, so 1.1, 0.1 and 0.5 migrate but 1.2 does not; a
+      // stored None becomes ToggleActionOnActive.
+      if ( ( oldMajorVersion < 1 || ( oldMajorVersion == 1 && oldMinorVersion <= 1 ) ) && this.nameCount == FunctionDestinationOption.None )
         this.nameCount = FunctionDestinationOption.ToggleActionOnActive;
     }
   }

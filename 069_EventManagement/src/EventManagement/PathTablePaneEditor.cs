@@ -213,12 +213,12 @@ namespace EventManagement
 
         /// <summary>
         /// Data saved at version 1.1 or earlier moves Pulse to Momentary and Unknown to Pulse, so
-        /// an older stored Pulse maps to the current Momentary. The check compares major and minor
-        /// separately, so 0.5 matches but 1.2 does not.
+        /// an older stored Pulse maps to the current Momentary. The check compares major first and
+        /// then minor, so 0.5 matches but 1.2 does not.
         /// </summary>
         public override void UpdateData(int oldMajorVersion, int oldMinorVersion)
         {
-            if (oldMajorVersion <= 1 && oldMinorVersion <= 1)
+            if (oldMajorVersion < 1 || (oldMajorVersion == 1 && oldMinorVersion <= 1))
             {
                 if (this.action == GpiInputAction.Unknown)
                 {

@@ -207,7 +207,7 @@ namespace EventManagement
       // Old settings are remapped: None to non-inverted ActiveOutput, ToggleUp to inverted
       // ActiveOutput, ActiveOutput to Pulse, Pulse to inverted Pulse. The else-if chain keeps a
       // value that was just changed from being remapped again.
-      if ( oldMajorVersion <= 1 && oldMinorVersion <= 1 )
+      if ( oldMajorVersion < 1 || ( oldMajorVersion == 1 && oldMinorVersion <= 1 ) )
       {
         if ( this.action == GpiOutputAction.None )
         {
