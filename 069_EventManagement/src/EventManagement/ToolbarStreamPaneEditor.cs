@@ -337,7 +337,7 @@ namespace EventManagement
                     boolValue = status.BoolValue;
 
                 if (boolValue)
-                    ShowXmlFile().Fire(null);
+                    outputToken.Fire(null);
 
             }
         }
