@@ -63,6 +63,12 @@ namespace EventManagement
             {
                 // Published only once; a later Build reuses the same function.
                 assignerFunction = Singleton<EventManager>.Instance.PublishSymbol(this.m_eventRoutingId, EventSourceType.UserKey, 0);
+                if (ownerEvent != null)
+                {
+                    Event storedOwner = ownerEvent;
+                    ownerEvent = null;
+                    AttachToEvent(storedOwner);
+                }
             }
             if (ownerEvent == null)
             {
