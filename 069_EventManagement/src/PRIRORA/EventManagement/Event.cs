@@ -195,13 +195,13 @@ namespace PRIRORA.EventManagement
         private readonly object syncRoot = new object();
 
         /// <summary>
-        /// The prefix is added to the format string itself. Braces in the event name are therefore
-        /// parsed as format items when args are applied.
+        /// The prefix is added to the format string itself. Braces in the prefix are doubled, so
+        /// they are not parsed as format items when args are applied.
         /// </summary>
         protected void TraceEvent(TraceEventType eventType, int id, string format, params object[] args)
         {
             StringBuilder builder = new StringBuilder();
-            builder.Append($"{Name} ({GetType().Name} {RoutingId}): ");
+            builder.Append($"{Name} ({GetType().Name} {RoutingId}): ".Replace("{", "{{").Replace("}", "}}"));
             builder.Append(format);
             trace.TraceEvent(eventType, id, builder.ToString(), args);
         }
@@ -485,10 +485,9 @@ namespace PRIRORA.EventManagement
 
         
         /// <summary>
-        /// Hosts migrate their own data. Events saved with major version 2 or lower and minor
-        /// version 2 or lower lose their TSL4 destinations. For example, 2.1 qualifies but 1.5 does
-        /// not, because its minor version 5 is above 2. Removal happens after the walk, through the
-        /// normal remove path, so the slot is updated.
+        /// Hosts migrate their own data. Events saved at version 2.2 or earlier, major first, lose
+        /// their TSL4 destinations. For example, 2.1 and 1.5 qualify but 2.3 does not. Removal
+        /// happens after the walk, through the normal remove path, so the slot is updated.
         /// </summary>
         public void UpdateData(int oldMajorVersion, int oldMinorVersion)
         {
@@ -506,7 +505,7 @@ namespace PRIRORA.EventManagement
             var badDestinations = new List<int>();
             foreach(var destination in destinationsCopy)
             {
-                if (oldMajorVersion <= 2 && oldMinorVersion <= 2 && destination.Type == EventDestinationType.TSL4)
+                if ((oldMajorVersion < 2 || (oldMajorVersion == 2 && oldMinorVersion <= 2)) && destination.Type == EventDestinationType.TSL4)
                 {
                     badDestinations.Add(destination.UniqueId);
                 }
