@@ -347,10 +347,10 @@ namespace PRIRORA.EventManagement
         internal int InternalEventListCount { get { using (eventListLock.Read("EventListLength")) { return this.eventList.Count; } } }
 
         /// <summary>
-        /// The Select is lazy and runs after the read lock has been released. Enumerating it later
-        /// reads the live list without holding the lock.
+        /// The ids are copied into a new list while the read lock is held, so the result is a
+        /// snapshot that does not read the live list later.
         /// </summary>
-        internal IEnumerable<int> EventIds { get { using (eventListLock.Read("EventIds")) { return eventList.Select(evt => evt.UniqueId); } } }
+        internal IEnumerable<int> EventIds { get { using (eventListLock.Read("EventIds")) { return eventList.Select(evt => evt.UniqueId).ToList(); } } }
 
         public Event FindEventByUniqueId(int uniqueId)
         {
