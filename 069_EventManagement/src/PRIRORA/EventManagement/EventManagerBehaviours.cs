@@ -163,12 +163,20 @@ namespace PRIRORA.EventManagement
 
         public override void Destroy()
         {
-            // Only the path of the configured regular is unhooked. That is the same path whose
-            // event was hooked when a single regular is watched.
+            // The path of the configured regular is unhooked, and so is the path of every regular
+            // that has controls, since each of those paths had its event hooked.
             IEventManagerAccessiblePath eventManagerAccessiblePath = Singleton<EventManager>.Instance.PathAccessor.GetPath(this.m_regularity, this.m_regular);
             if (eventManagerAccessiblePath != null)
             {
                 eventManagerAccessiblePath.InUseChanged -= this.OnPathInUseChanged;
+            }
+            foreach (int hookedRegular in this.m_gainControls.Keys)
+            {
+                IEventManagerAccessiblePath hookedPath = Singleton<EventManager>.Instance.PathAccessor.GetPath(this.m_regularity, hookedRegular);
+                if (hookedPath != null)
+                {
+                    hookedPath.InUseChanged -= this.OnPathInUseChanged;
+                }
             }
             foreach (EventAssignerControl eventAssignerControl in this.m_gainControls.Values)
             {
@@ -475,7 +483,7 @@ namespace PRIRORA.EventManagement
                 this.m_ignoreMute = faderStartEventSourceHostMemento.IgnoreMute;
                 // The start host always passes its fixed level and direction. Any trigger settings
                 // from elsewhere do not apply to it.
-                this.SetPath(faderStartEventSourceHostMemento.Regularity, faderStartEventSourceHostMemento.Regular);
+                this.SetPath(faderStartEventSourceHostMemento.Regularity, faderStartEventSourceHostMemento.Regular, -50.0, this.m_triggerAction == FaderStartAction.Starting);
             }
         }
 
@@ -487,7 +495,7 @@ namespace PRIRORA.EventManagement
             {
                 this.m_faderIndex = faderStartEventSourceSettingsValueEventArgs.FaderIndex;
                 this.m_ignoreMute = faderStartEventSourceSettingsValueEventArgs.IgnoreMute;
-                this.SetPath(faderStartEventSourceSettingsValueEventArgs.Regularity, faderStartEventSourceSettingsValueEventArgs.Regular);
+                this.SetPath(faderStartEventSourceSettingsValueEventArgs.Regularity, faderStartEventSourceSettingsValueEventArgs.Regular, -50.0, this.m_triggerAction == FaderStartAction.Starting);
             }
         }
 
