@@ -220,9 +220,9 @@ namespace PRIRORA.EventManagement
             get { return type; }
             set
             {
-                // Calls Equals on the current value; Equals on a null reference throws, so this
-                // relies on the field never being null when the type argument is a reference type.
-                bool changed = !this.type.Equals(value);
+                // Compares through the default equality comparer, which also handles a null current
+                // value when the type argument is a reference type.
+                bool changed = !System.Collections.Generic.EqualityComparer<TModuleType>.Default.Equals(this.type, value);
                 this.type = value;
                 // The host is rebuilt on every assignment, even when the type is unchanged; only
                 // the TypeChanged event depends on a real change.
