@@ -77,7 +77,7 @@ namespace PRIRORA.EventManagement
                     using (m_currentStatusLock.Write("CurrentStatus"))
                     {
                         m_currentStatus = value;
-                        TraceEvent(TraceEventType.Information, 0, "Updating CurrentStatus to {0}", m_currentStatus.ToString());
+                        TraceEvent(TraceEventType.Information, 0, "Updating CurrentStatus to {0}", m_currentStatus);
                     }
 
                     // Notification and display run outside the write lock, so handlers can read
