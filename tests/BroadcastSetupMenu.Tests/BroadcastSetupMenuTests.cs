@@ -127,5 +127,23 @@ namespace BroadcastSetupMenu.Tests
             Assert.Contains(ScreenPageMenuSetupItem.Options, reported[0]);
             Assert.Contains(ScreenPageMenuSetupItem.Setup_Banks, reported[1]);
         }
+
+        [Fact]
+        public void LocalModeLeavesTheProfilePageOffUntilTheConnectionIsActive()
+        {
+            var function = typeof(SetupMenuScreenPageMenuSetup).GetField("m_setupItemFunction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Menu);
+            var allowed = (HashSet<ScreenPageMenuSetupItem>)function.GetType().GetField("allowedValues", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(function);
+            // The console's connectivity mode and connection active settings, as its assigner shows them to the viewers.
+            var mode = new ServerFunction(new FunctionId("ConnectivityMode", AssignerRegularity.Global, 0, 0));
+            var active = new ServerFunction(new FunctionId("ConnectionActive", AssignerRegularity.Global, 0, 0));
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(ConnectivityModeSettingViewer.TheSettingsViewer.CurrentMode, mode.Id, AssignerFunctionLocation.Default);
+            PRIRORA.AssignerLib.Assigner.TheAssigner.AssignById(ConnectionActiveSettingViewer.TheSettingsViewer.ConnectionActiveSetting, active.Id, AssignerFunctionLocation.Default);
+            Assert.True(TestMenu.Eventually(() => mode.JoinsEnded > 0 && active.JoinsEnded > 0));
+
+            mode.SendToDisplays(new EnumValueEventArgs<ConnectivityMode>(ConnectivityMode.Local));
+            Assert.True(TestMenu.Eventually(() => !allowed.Contains(ScreenPageMenuSetupItem.Setup_Profile)));
+            active.SendToDisplays(BoolValueEventArgs.True);
+            Assert.True(TestMenu.Eventually(() => allowed.Contains(ScreenPageMenuSetupItem.Setup_Profile)));
+        }
     }
 }

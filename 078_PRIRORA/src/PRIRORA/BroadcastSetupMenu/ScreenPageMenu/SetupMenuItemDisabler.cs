@@ -138,12 +138,12 @@ namespace PRIRORA.BroadcastSetupMenu.ScreenPageMenu
         }
 
         /// <summary>
-        /// This rule does not look at connection state. Local mode adds back Setup_CopySettings,
-        /// Setup_ReplaceAssignment and Setup_Profile, and any other mode removes them.
+        /// This rule also looks at connection state. Local mode with an active connection adds back
+        /// Setup_CopySettings, Setup_ReplaceAssignment and Setup_Profile, and otherwise they are removed.
         /// </summary>
         private void ConnectionModeUpdate()
         {
-            if (m_curConnectivityMode == ConnectivityMode.Local)
+            if (m_curConnectivityMode == ConnectivityMode.Local && m_connectionActive)
             {
                 m_menuSetup.AddSetupLevelItems(m_setupMenuDisallowedRemote);
             }
