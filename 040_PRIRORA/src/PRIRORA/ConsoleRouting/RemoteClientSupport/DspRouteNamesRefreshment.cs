@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using DspIO = PRIRORA.DspIO;
 using UtilsLib = PRIRORA.UtilsLib;
 using Composition = PRIRORA.UtilsLib.Platform.Composition;
-using ConsoleIO = PRIRORA.ConsoleIO;
 
 namespace PRIRORA.ConsoleRouting.RemoteClientSupport
 {
