@@ -755,6 +755,7 @@ namespace PRIRORA.ProjectLib
 
                 CommandMode oldMode;
 
+                lock (m_CriticalSection)
                 lock (m_SerializationCriticalSection)
                 {
                     // Asking for the current mode again is a no-op and fires no event. A repeated
