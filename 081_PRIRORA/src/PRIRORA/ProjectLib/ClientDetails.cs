@@ -45,6 +45,7 @@ namespace PRIRORA.ProjectLib
 		{
 			Type = other.Type;
 			MachineName = other.MachineName;
+			MacAddress = other.MacAddress;
 			NetworkGroup = other.NetworkGroup;
 			NetworkIndex = other.NetworkIndex;
 			ProcessId = other.ProcessId;
