@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Threading;
+using System.Threading.Tasks;
 using PRIRORA.NetworkTypes;
 using PRIRORA.ProjectLib;
 using ProtoBuf;
@@ -136,6 +138,48 @@ namespace ProjectLib.Tests
             Client.NotifyCommandModeChange(CommandMode.Load);
             try { Assert.Throws<InvalidOperationException>(() => Client.SaveProjectItem("Lz4Note", SaveRequestDataMode.SaveCurrentDataIfAny)); }
             finally { Client.NotifyCommandModeChange(CommandMode.Reset); }
+        }
+    }
+
+    /// <summary>A client's proxy that reports Busy until the test lets its request finish.</summary>
+    internal sealed class GatedProxy : ProxyClient
+    {
+        public readonly ManualResetEventSlim Sent = new ManualResetEventSlim();
+        public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+
+        public GatedProxy() : base(new ProxyClientDetails(ComponentType.FrontPanel, "pc", "127.0.0.1", "Group1", 1, true), Guid.NewGuid())
+        {
+            TxRx = new RequestTxRx("GatedProxy", ThreadPriority.Normal);
+        }
+
+        public override bool CommsReady => true;
+        public override ProxyClient Clone() => this;
+
+        protected override void ExecuteWorkRequest(ClientWorkRequest request)
+        {
+            request.UpdateResult(new List<WorkElementData>(), RequestStatus.ExecutedOk, "", "");
+            ReceiveRequestReply(request);
+            Sent.Set();
+        }
+
+        protected override ProcessingStatus GetClientProcessingStatus(ClientWorkRequest request) =>
+            Done.IsSet ? ProcessingStatus.Idle : ProcessingStatus.Busy;
+    }
+
+    public class ProxyClientTests
+    {
+        [Fact]
+        public void ARequestRefusedWhileAnotherRunsLeavesTheRunningOneToFinish()
+        {
+            using (var proxy = new GatedProxy())
+            {
+                var running = Task.Run(() => proxy.ProcessRequest(new SafeShutdownWorkRequest("Lz4Note", "FrontPanel1")));
+                proxy.Sent.Wait();
+
+                Assert.Throws<InvalidOperationException>(() => proxy.ProcessRequest(new SafeShutdownWorkRequest("PbNote", "FrontPanel1")));
+                proxy.Done.Set();
+                running.Wait();
+            }
         }
     }
 }

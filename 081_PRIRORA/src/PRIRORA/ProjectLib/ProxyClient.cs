@@ -48,9 +48,9 @@ namespace PRIRORA.ProjectLib {
         public void ReceiveRequestReply(ClientWorkRequest reply) { TxRx.ReceiveRequestReply(reply); }
 
         /// <summary>
-        /// Sends, polls until not Busy, waits for the reply, then checks it. The finally always
-        /// clears ProcessingRequest, even when SendRequest threw because another request was
-        /// running, so that failure also releases the busy flag.
+        /// Sends, polls until not Busy, waits for the reply, then checks it. The finally clears
+        /// ProcessingRequest only when this request is the current one, so a failure releases the
+        /// busy flag but a rejection because another request was running leaves it set.
         /// </summary>
         public void ProcessRequest(ClientWorkRequest workRequest) {
             try {
@@ -80,7 +80,8 @@ namespace PRIRORA.ProjectLib {
                 throw;
             }
             finally {
-                TxRx.ProcessingRequest = false;
+                if (ReferenceEquals(TxRx.CurrentRequest, workRequest))
+                    TxRx.ProcessingRequest = false;
             }
         }
 
