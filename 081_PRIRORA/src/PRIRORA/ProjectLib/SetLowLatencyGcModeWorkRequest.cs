@@ -12,11 +12,8 @@ namespace PRIRORA.ProjectLib
     {
     }
 
-    /// <summary>
-    /// The proxy tag is only used in the description; this constructor does not pass it to the base
-    /// constructor.
-    /// </summary>
     public SetLowLatencyGcModeWorkRequest(string proxyTag)
+      : base(proxyTag)
     {
       Description = "Set low latency GC mode for " + proxyTag;
       SetCustomStatusTimeout(customStatusTimeout);

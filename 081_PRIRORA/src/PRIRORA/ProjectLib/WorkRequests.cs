@@ -49,6 +49,7 @@ namespace PRIRORA.ProjectLib
         }
 
         public SetInteractiveGcModeWorkRequest(string clientTagName)
+            : base(clientTagName)
         {
             Description = "Set interactive GC mode for " + clientTagName;
         }
