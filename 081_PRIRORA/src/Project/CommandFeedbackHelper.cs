@@ -62,16 +62,22 @@ namespace Project
                 if (perCommandFeedback.ContainsKey(workElementId))
                 {
                     var feedbackHandler = perCommandFeedback[workElementId];
-                    if (feedbackHandler.Handler != null)
+                    try
                     {
-                        feedbackHandler.Handler(this, new IntValueEventArgs(percentage));
+                        if (feedbackHandler.Handler != null)
+                        {
+                            feedbackHandler.Handler(this, new IntValueEventArgs(percentage));
+                        }
                     }
-                    if (isFinished)
+                    finally
                     {
-                        // The waiter is released and the entry dropped on finish, so later
-                        // feedback for the same ID is ignored.
-                        feedbackHandler.CompletionResetEvent.Set();
-                        perCommandFeedback.Remove(workElementId);
+                        if (isFinished)
+                        {
+                            // The waiter is released and the entry dropped on finish, so later
+                            // feedback for the same ID is ignored.
+                            feedbackHandler.CompletionResetEvent.Set();
+                            perCommandFeedback.Remove(workElementId);
+                        }
                     }
                 }
             }
