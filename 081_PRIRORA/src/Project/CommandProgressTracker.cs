@@ -43,16 +43,22 @@ namespace Project
                 if (handlers.ContainsKey(commandId))
                 {
                     var feedback = handlers[commandId];
-                    if (feedback.Handler != null)
+                    try
                     {
-                        feedback.Handler(this, new PRIRORA.NetworkTypes.IntValueEventArgs(percent));
+                        if (feedback.Handler != null)
+                        {
+                            feedback.Handler(this, new PRIRORA.NetworkTypes.IntValueEventArgs(percent));
+                        }
                     }
-                    if (finished)
+                    finally
                     {
-                        // The waiter is released before its entry is dropped. If the handler
-                        // throws first, the catch below skips both steps and the entry stays.
-                        feedback.CompletionResetEvent.Set();
-                        handlers.Remove(commandId);
+                        if (finished)
+                        {
+                            // The waiter is released before its entry is dropped. Both steps run
+                            // even if the handler throws; the exception is then logged below.
+                            feedback.CompletionResetEvent.Set();
+                            handlers.Remove(commandId);
+                        }
                     }
                 }
             }
