@@ -136,14 +136,14 @@ namespace Project
     }
 
     /// <summary>
-    /// In the ModifiedPrograms mode only Modified items are saved; in other modes anything that is
-    /// not Unsaved is saved.
+    /// In the ModifiedPrograms mode only Modified items are saved; in the TemporaryPrograms mode
+    /// Unsaved items are saved too; in other modes anything that is not Unsaved is saved.
     /// </summary>
     private bool ShouldSave(ProjectItemStatusData pifsd)
     {
       return currentDataMode == SaveRequestDataMode.SaveIfDirty ?
         pifsd.ModStatus == ModificationStatus.Modified :
-        pifsd.ModStatus != ModificationStatus.Unsaved;
+        (currentDataMode == SaveRequestDataMode.ClearDirtyFlag || pifsd.ModStatus != ModificationStatus.Unsaved);
     }
   }
 }
