@@ -34,10 +34,10 @@ namespace Project
 
             if (itemStatusData.ItemType == ProjectItemType.PackageData)
             {
-                // Showfile children share the show name as a prefix. For "Show1", "Show1_a" is
-                // included, while "Show1" itself is excluded because it was already matched.
-                // "Show10" also matches the prefix.
-                var tmpRtnVal = dataList.Where(val => val.ItemName.StartsWith(itemStatusData.ItemName) && val.ItemName != itemStatusData.ItemName).ToList();
+                // Indexed children share the parent's name as a prefix. For "Show#", "Show#1" and
+                // "Show#10" are included, while "Show#" itself is excluded because it was already
+                // matched. Only items of the same client are taken.
+                var tmpRtnVal = dataList.Where(val => val.ItemName.StartsWith(itemStatusData.ItemName) && val.ItemName != itemStatusData.ItemName && NameAndMachineNameMatch(val, val.ItemName)).ToList();
 
                 // Natural, case-sensitive ordering puts "Show1_2" before "Show1_10".
                 tmpRtnVal = tmpRtnVal.OrderBy(val => val.ItemName, PRIRORA.UtilsLib.NaturalSortComparer.AscendingCaseSensitive).ToList();
