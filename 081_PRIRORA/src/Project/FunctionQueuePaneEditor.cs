@@ -37,8 +37,8 @@ namespace Project
             List<ProjectItemStatusData> projectItemDatas = AllocateDeployment();
             // Items are cleared in reverse order of allocation, so items allocated later are
             // removed first.
-            projectItemDatas.Reverse();
-            list.AddRange(CreateClearElements(projectItemDatas));
+            IEnumerable<ProjectItemStatusData> clearOrder = Enumerable.Reverse(projectItemDatas);
+            list.AddRange(CreateClearElements(clearOrder));
             type = (flag ? CallbackOpType.FullSolutionUnloadEnd : CallbackOpType.FullSolutionUnloadEndNoSolutionRebuild);
             list.Add(new IconPaneEditor(this, type, Proxy.Details));
             if (flag)
