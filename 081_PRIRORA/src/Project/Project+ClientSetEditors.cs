@@ -553,8 +553,8 @@ namespace Project
             }
 
             dataInstance.InputData.AddRange(DataLoadWork.OutputData);
-            // The metadata step is never run here, so its output is only added as it stands when
-            // this line runs.
+            // The metadata step runs first, so its output is complete when it is added.
+            cancelHeader.Run();
             dataInstance.InputData.AddRange(cancelHeader.OutputData);
             // The activator is registered before the sync runs, and the copy to the background
             // directory happens only after the sync.
