@@ -75,10 +75,9 @@ namespace Project
                                           clientSubscriptionData.NetworkIndex, clientSubscriptionData.ProcessId), clientSubscriptionData.IpAddr,
                         (clientSubscriptionData.NetworkGroup.Equals(networkGroup)));
 
-                    // With this OR, any index above zero is accepted and any index up to
-                    // MaxLocalClientIndex is accepted, so only values failing both reach the error
-                    // branch.
-                    if (clientSubscriptionData.NetworkIndex > 0 || clientSubscriptionData.NetworkIndex <= Server.MaxLocalClientIndex)
+                    // Only an index above zero and up to the local or remote maximum is accepted;
+                    // any other value reaches the error branch.
+                    if (clientSubscriptionData.NetworkIndex > 0 && clientSubscriptionData.NetworkIndex <= (details.IsLocal ? Server.MaxLocalClientIndex : Server.MaxRemoteClientIndex))
                     {
                         // The current operation context is stored so later callbacks reach this
                         // client's channel.
