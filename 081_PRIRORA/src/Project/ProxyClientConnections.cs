@@ -163,7 +163,7 @@ namespace Project
             }
             catch (Exception ex)
             {
-                ProxyClientConnections.trace.TraceEvent(TraceEventType.Information, 0, "CallProxyClientChangeEvent threw {0}", ex);
+                ProxyClientConnections.trace.TraceEvent(TraceEventType.Error, 0, "CallProxyClientChangeEvent threw {0}", ex);
             }
         }
     }

@@ -255,7 +255,7 @@ namespace Project
 
         catch (Exception ex)
         {
-            ProxyClientList.trace.TraceEvent(TraceEventType.Information, 0, "CallProxyClientChangeEvent threw {0}", ex);
+            ProxyClientList.trace.TraceEvent(TraceEventType.Error, 0, "CallProxyClientChangeEvent threw {0}", ex);
         }
     }
   }
