@@ -50,6 +50,7 @@ namespace Project
 
             //arch settings
             this.archiveWorkElement.InputData.AddRange(this.DataLoadWork.OutputData);
+            this.metadataWorkElement.Run();
             this.archiveWorkElement.InputData.AddRange(this.metadataWorkElement.OutputData);
             this.ShowServer();
             this.archiveWorkElement.Run();
