@@ -105,6 +105,7 @@ namespace Frontpanel.Broadcast
                     AssignerRegularity.Instance, 0, 0,
                     "MasterTile.FocusFaderSetupTestFunctions", AssignerRegularity.Instance, 0,
                     0, systemModelDisablerGroupAssigner);
+            DoAssignment();
         }
 
         /// <summary>

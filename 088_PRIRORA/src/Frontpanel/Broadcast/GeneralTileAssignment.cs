@@ -76,6 +76,7 @@ namespace Frontpanel.Broadcast
 			// every other type the field stays null.
 			if (tileType == TileType.Corrections)
 				this.extensionAssignment = new UserKeyTileAssignment(systemModelGroupAssignerDisabler);
+			DoAssignment();
 		}
 
 		protected override void DoAssignment()

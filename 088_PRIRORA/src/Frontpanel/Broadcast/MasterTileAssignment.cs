@@ -103,6 +103,7 @@ namespace Frontpanel.Broadcast
 				"MasterTile.FocusFaderSetupTestFunctions", AssignerRegularity.Any,
 				0, 0,
 				systemModelGroupAssignerDisabler);
+			DoAssignment();
 		}
 
 		/// <summary>

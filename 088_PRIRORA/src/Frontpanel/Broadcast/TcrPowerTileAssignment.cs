@@ -31,6 +31,7 @@ namespace Frontpanel.Broadcast
 				0, 0,
 				"TcrPowerTile.Stow.TestControls", AssignerRegularity.Any,
 				0, 0);
+			DoAssignment();
 		}
 
 		/// <summary>
