@@ -13,14 +13,14 @@ namespace PRIRORA.GenericFunctionLib {
         protected override double ApplyRelativeGrouping( double ungroupedSlave, double currentMaster, double masterWhenGrouped )
         {
             // get master movement factor
-            double  realMovement = currentMaster / masterWhenGrouped;
+            double  realMovement = masterWhenGrouped != 0 ? currentMaster / masterWhenGrouped : 1.0;
 
             return ungroupedSlave * realMovement;
         }
 
         protected override double RemoveRelativeGrouping( double groupedSlave, double currentMaster, double masterWhenGrouped )
         {
-            double  realMovement = currentMaster / masterWhenGrouped;
+            double  realMovement = masterWhenGrouped != 0 ? currentMaster / masterWhenGrouped : 1.0;
 
             // This is the inverse of ApplyRelativeGrouping, so applying and then removing the
             // grouping returns the slave value, as long as the factor is not zero.

@@ -156,6 +156,19 @@ namespace GenericFunctionLib.Tests
         }
 
         [Fact]
+        public void AFactorSlaveGroupedToAMasterAtZeroKeepsItsValueWhenTheMasterMoves()
+        {
+            var master = new Level("FactorMaster", grouping: f => new FactorRelativeMasterSlaveGenericGrouping(f));
+            var slave = new Level("FactorSlave", grouping: f => new FactorRelativeMasterSlaveGenericGrouping(f));
+            slave.SetValue(new RealValueEventArgs(2));
+
+            ((MasterSlaveGenericGrouping)slave.GenericGrouping).AddMaster(master, preserveValue: true);
+            master.SetValue(new RealValueEventArgs(3));
+
+            Assert.Equal(2, slave.Shown);
+        }
+
+        [Fact]
         public void ASnapshotStoresTheValueAndItsRecallFromTheWirePlaysItBack()
         {
             var level = new Level("SnapLevel", f => new SnapshotStorageGenericStorage(f, AutoSection.chanFader));
