@@ -300,12 +300,11 @@ namespace PRIRORA.GenericFunctionLib
                     if (currentLinkingBehaviour == LinkBehaviour.Factor)
                     {
                         PriroraAssert.Assert(prevInputDisplay != 0);
-                        // This case is needed because 0/0 would give NaN; a zero previous value
-                        // with a nonzero new value still divides by zero and gives an infinite
-                        // result.
-                        if (newInputDisplay == 0 && prevInputDisplay == 0)
+                        // This case is needed because 0/0 would give NaN, and a zero previous value
+                        // with a nonzero new value would give an infinite result.
+                        if (prevInputDisplay == 0)
                         {
-                            //Both inputs are at zero, so keep the current value rather than applying a factor.
+                            //The previous input is at zero, so keep the current value rather than applying a factor.
                             linkedDoubleValue = currentDoubleValue;
                         }
                         else
