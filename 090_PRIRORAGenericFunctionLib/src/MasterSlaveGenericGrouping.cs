@@ -88,6 +88,7 @@ namespace PRIRORA.GenericFunctionLib
                 if (!allowMultipleMasters && masters.Count > 0)
                 {
                     s_trace.TraceEvent(TraceEventType.Error, 0, "Attempt to add grouping master to {0}, but it already has a master and is only allowed one.", GenericFunction);
+                    return;
                 }
                 else
                 {
