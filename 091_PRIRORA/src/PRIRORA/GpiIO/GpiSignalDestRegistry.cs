@@ -67,6 +67,11 @@ namespace PRIRORA.GpiIO
                 dests.Remove(uid);
                 value.StatesChanged -= CopyActivity;
 
+                lock (statesArgs)
+                {
+                    statesArgs.Remove(uid);
+                }
+
                 return true;
 
             }
@@ -86,12 +91,17 @@ namespace PRIRORA.GpiIO
             PriroraAssert.Assert(dest != null);
 
             // Keeps only the latest states per destination UID, replacing earlier ones.
-            BuildStats(dest, e);
+            List<GpoStatesEventArgs> snapshot;
+            lock (statesArgs)
+            {
+                BuildStats(dest, e);
+                snapshot = statesArgs.Values.ToList();
+            }
 
             // Listeners always receive the snapshot of every destination's most recent states, not
             // just the one that changed.
             if (StatesChangedEventHandler != null)
-                StatesChangedEventHandler(this, new GpoStatesListValueEventArgs(statesArgs.Values.ToList()));
+                StatesChangedEventHandler(this, new GpoStatesListValueEventArgs(snapshot));
         }
 
         private void BuildStats(GpiSignalDest dest, GpoStatesEventArgs e)
@@ -101,8 +111,8 @@ namespace PRIRORA.GpiIO
 
             int uid = dest.Uid;
 
-            // Entries are not removed on deregistration, so a deregistered destination's last
-            // states stay in later snapshots.
+            // Deregister removes the entry, so a deregistered destination's last states leave
+            // later snapshots.
             if (statesArgs.ContainsKey(uid))
             {
                 statesArgs[uid] = e;
