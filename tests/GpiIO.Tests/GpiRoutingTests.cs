@@ -10,6 +10,7 @@ using PRIRORA.NetworkTypes.GpioLib;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.RoutingEngine;
+using PRIRORA.RoutingEngine.IO;
 using PRIRORA.RoutingEngine.Streaming;
 using Xunit;
 
@@ -196,6 +197,34 @@ namespace PRIRORA.GpiIO.Tests
                 .ToDictionary(a => a.GpioPortUid, a => a.GpioCollection.GetGpioState(1));
             Assert.Equal(Gpio.State.Set, latest[first.Uid]);
             Assert.Equal(Gpio.State.NotSet, latest[second.Uid]);
+        }
+
+        // A disposed member leaves its registry: later StatesChanged reports carry none of its
+        // states.
+        [Fact]
+        public void RegistriesStopReportingADisposedMember()
+        {
+            var gone = new GpiSignalSource(92, 1);
+            var source = new GpiSignalSource(93, 1);
+            var goneDest = new GpiSignalDest(92, 1);
+            var dest = new GpiSignalDest(93, 1);
+            goneDest.SourceSummer.AddSource(new RoutableLeg<IGpiSource>(source, 0), 0);
+            dest.SourceSummer.AddSource(new RoutableLeg<IGpiSource>(source, 0), 0);
+            GpiStatesListValueEventArgs sources = null;
+            GpoStatesListValueEventArgs dests = null;
+            GpiSignalSourceRegistry.Instance.StatesChanged += (s, e) => sources = e;
+            GpiSignalDestRegistry.Instance.StatesChanged += (s, e) => dests = e;
+
+            gone.GenerateOutput(new GpoCollection(new Gpo(1, Gpo.State.On)));
+            source.GenerateOutput(new GpoCollection(new Gpo(1, Gpo.State.On)));
+            gone.Dispose();
+            goneDest.Dispose();
+            source.GenerateOutput(new GpoCollection(new Gpo(1, Gpo.State.Off)));
+
+            Assert.Contains(sources.GpiStates, a => a.GpioPortUid == source.Uid);
+            Assert.DoesNotContain(sources.GpiStates, a => a.GpioPortUid == gone.Uid);
+            Assert.Contains(dests.GpoStates, a => a.GpioPortUid == dest.Uid);
+            Assert.DoesNotContain(dests.GpoStates, a => a.GpioPortUid == goneDest.Uid);
         }
     }
 }

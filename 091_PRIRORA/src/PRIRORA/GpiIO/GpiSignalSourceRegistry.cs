@@ -94,9 +94,12 @@ namespace PRIRORA.GpiIO
 
                 this._sources.Remove(uid);
 
-                // Stored states for this UID stay in _latestStates, so they still appear in later
+                // Stored states for this UID are dropped so they no longer appear in later
                 // StatesChanged events.
                 source.StatesChanged -= this.OnSourceStatesChanged;
+
+                lock (this._latestStates)
+                    this._latestStates.Remove(uid);
 
                 return true;
             }
