@@ -65,7 +65,7 @@ namespace PRIRORA.GpiIO
         {
             get
             {
-                return RoutingPoint.Destination;
+                return RoutingPoint.Source;
             }
         }
 
