@@ -143,15 +143,15 @@ namespace PRIRORA.GpiIO
 			/// </summary>
 			public bool HasElapsed
 			{
-				// TickCount wraps after about 24.9 days, where this comparison can misjudge
-				// expiry.
-				get { return Environment.TickCount >= Time; }
+				// TickCount wraps after about 24.9 days; the signed difference stays correct
+				// across the wrap.
+				get { return unchecked(Environment.TickCount - Time) >= 0; }
 			}
 
 			public void Start(bool state)
 			{
 				// Expiry is fixed at start time, e.g. TickCount 10000 yields a deadline of 10500.
-				Time = Environment.TickCount + DefaultPulseDuration;
+				Time = unchecked(Environment.TickCount + DefaultPulseDuration);
 				State = state;
 			}
 		}
