@@ -172,10 +172,13 @@ namespace PRIRORA.GraphicsAssignerLib {
 
         protected override void ShowInfo() {
             base.ShowInfo();
-            var sb = new StringBuilder(_slotContent.EffectsRackType.ToString()).Append(", Master ").Append(_slotContent.MasterRegularity).Append(" ")
-                .Append(_slotContent.MasterRegular).Append(", Slaves ").Append(_slotContent.SlaveRegularity);
-            foreach (int slaveRegular in _slotContent.SlaveRegulars) {
-                sb.Append(" ").Append(slaveRegular);
+            var sb = new StringBuilder();
+            if (_slotContent != null) {
+                sb.Append(_slotContent.EffectsRackType.ToString()).Append(", Master ").Append(_slotContent.MasterRegularity).Append(" ")
+                    .Append(_slotContent.MasterRegular).Append(", Slaves ").Append(_slotContent.SlaveRegularity);
+                foreach (int slaveRegular in _slotContent.SlaveRegulars) {
+                    sb.Append(" ").Append(slaveRegular);
+                }
             }
             Console.WriteLine("Group Effect Type: {0}", _effectsRackType);
             Console.WriteLine("Group's EffectsRack slot's content: {0}", sb);
