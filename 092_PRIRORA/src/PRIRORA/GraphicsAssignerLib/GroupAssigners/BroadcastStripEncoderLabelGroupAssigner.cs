@@ -95,13 +95,13 @@ namespace PRIRORA.GraphicsAssignerLib.GroupAssigners
 			if (ConsoleHardwareConfigStore.GetScreenTypeForTileId(tileId, out screenType))
 			{
 			    s_trace.TraceEvent(TraceEventType.Information, 0, $"RegisterChanTile tile id {tileId}, bay number {bayNumber}, screen type {screenType}");
-                // This map is keyed by screen type. A second tile with the same screen type makes
-                // Add throw ArgumentException.
-                s_screenTypeBayNumbers.Add(screenType, bayNumber);
-
                 // UpdateReference re-enters s_lock on the same thread, which Monitor allows.
                 lock (s_lock)
                 {
+                    // This map is keyed by screen type. A second tile with the same screen type
+                    // replaces the earlier bay number.
+                    s_screenTypeBayNumbers[screenType] = bayNumber;
+
                     foreach (var assigner in s_assigners)
                     {
                         assigner.UpdateReference();
