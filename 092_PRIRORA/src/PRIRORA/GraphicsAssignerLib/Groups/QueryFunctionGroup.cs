@@ -61,6 +61,11 @@ namespace PRIRORA.GraphicsAssignerLib.Groups {
     private static bool _uiRegistered;
 
     /// <summary>
+    /// Raised when a VCA mode control changes the shared source or dest flags.
+    /// </summary>
+    private static event Action VcaModeChanged;
+
+    /// <summary>
     /// The path which is the source.
     /// </summary>
     private RegularAndRegularity _queryResultSource;
@@ -86,6 +91,7 @@ namespace PRIRORA.GraphicsAssignerLib.Groups {
     {
       // This subscription is never removed, so the query events source keeps this group alive.
       queryEvents.OnQueryResultEvent += this.HandleQueryResult;
+      VcaModeChanged += () => { lock (GroupManager.GroupContentLock) { this.ApplyContainedFunctionsToAllControlGroups(); } };
       RegisterDockingPane();
     }
 
@@ -161,6 +167,8 @@ namespace PRIRORA.GraphicsAssignerLib.Groups {
           PriroraAssert.Assert(false, "Unexpected regularity for F&F Vca Control changed");
           break;
       }
+
+      VcaModeChanged?.Invoke();
     }
 
 
