@@ -389,7 +389,7 @@ namespace PRIRORA.GraphicsAssignerLib
                     // Clearing the previous bank's flag is skipped when a non-monitor layer's bank
                     // replaces a bank in a monitor layer. This keeps the monitor bank flagged
                     // alongside it, until the clean-up loop below.
-                    bool b = (layer.LayerType != LayerType.Monitor || lastCalledLayer.LayerType == LayerType.Monitor);
+                    bool b = (layer.LayerType == LayerType.Monitor || lastCalledLayer == null || lastCalledLayer.LayerType != LayerType.Monitor);
                     if (lastCalledBank != null && lastCalledBank != bank && b && includeBanks)
                     {
                         lastCalledBank.BankOnTile = false;
