@@ -185,7 +185,7 @@ namespace PRIRORA.GraphicsAssignerLib
             int index = matrixNum - 1;
             AssignerRegularity regular;
             int input;
-            if (selectorIndex <= matrixLayers[index].NumInputs
+            if (startInputNum + selectorIndex - 1 <= matrixLayers[index].NumInputs
                 && matrixLayers[index].GetRegular(startLayerIndex + selectorRegular - 1, out input, out regular)
                 && regular != AssignerRegularity.Invalid)
             {
