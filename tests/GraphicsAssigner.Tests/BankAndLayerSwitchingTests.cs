@@ -27,6 +27,16 @@ namespace GraphicsAssigner.Tests
         protected override void Input(ValueEventArgs e) { }
     }
 
+    /// <summary>Plays a path's function: keeps the inputs that reach it.</summary>
+    internal sealed class RecordingFunction : AssignerFunction
+    {
+        public readonly List<ValueEventArgs> Inputs = new List<ValueEventArgs>();
+
+        public RecordingFunction(string name) : base(name, AssignerRegularity.Aux, 1, 0, DisplayAs.Switch) { }
+
+        protected override void Input(ValueEventArgs e) { lock (Inputs) Inputs.Add(e); }
+    }
+
     /// <summary>
     /// A bay's tiles follow the layer and bank that the bay's AssignBankToTile function names: each tile's control
     /// group is given the function group of the layer entry at the bank index plus the tile's place in the bay.
@@ -198,6 +208,25 @@ namespace GraphicsAssigner.Tests
             foreach (var screen in new[] { "ScreenBayA", "ScreenBayB" })
                 Assert.True(Eventually(() => Equals(Groups.FindControlGroup(new ControlGroupId(screen, AssignerRegularity.Dsp, 1, 0)).GetAssignedFunctionGroup()?.Id,
                     new FunctionGroupId("ScreenBayFG", AssignerRegularity.Aux, 3, 0))));
+        }
+
+        [Fact]
+        public void APathSelectorPassesInputToTheSelectedPath()
+        {
+            // The selector's light is off, so the first of the two paths is the selected one.
+            Assert.NotNull(TheAssigner);
+            var pathA = new RecordingFunction("PathSelectorPathA");
+            var pathB = new RecordingFunction("PathSelectorPathB");
+            var selector = new SourceFunction("PathSelectorSwitch", AssignerRegularity.Aux, 1);
+            selector.SendToDisplays(LedValueEventArgs.Off);
+            var paths = new MultiplePathSelectorFunction("PathSelector", new NetworkFunctionId(pathA.Id, AssignerFunctionLocation.Local),
+                new NetworkFunctionId(pathB.Id, AssignerFunctionLocation.Local), new NetworkFunctionId(selector.Id, AssignerFunctionLocation.Local));
+            var control = new AutoEventAssignerControl("PathSelectorCtrl", AssignerRegularity.Gui, 0, 0);
+            TheAssigner.Assign(control, paths);
+
+            control.Send(new RegularityRegularValueEventArgs(AssignerRegularity.Aux, 3));
+            Assert.True(Eventually(() => { lock (pathA.Inputs) return pathA.Inputs.Count == 1; }));
+            Assert.Empty(pathB.Inputs);
         }
 
         [Fact]

@@ -197,7 +197,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             // The value will always be valid, it is whether the output value passes its validation defines whether
             // the value is written to the controller.
-            this.SetInputValidity(this.selectedInput ? InputValidity.AlwaysValid : InputValidity.AlwaysInvalid, true);
+            this.SetInputValidity(InputValidity.AlwaysValid, true);
 
             // The stored value of the newly selected path is sent at once, without waiting for
             // that path to change.
