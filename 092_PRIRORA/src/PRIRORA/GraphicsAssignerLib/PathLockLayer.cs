@@ -114,8 +114,8 @@ namespace PRIRORA.GraphicsAssignerLib
                     && (currentRegular == regular)
                     && (currentRegularity == regularity))
                 {
-                    // Lock slots are looked up by i alone, but the hit is reported as index + i.
-                    return index + i;
+                    // Lock slots are looked up by i alone, so the hit is reported as slot i.
+                    return i;
                 }
 
                 // GetRegular also applies locks, so a lock at index + i is matched here too.
