@@ -207,9 +207,9 @@ namespace PRIRORA.GraphicsAssignerLib
                         s_trace.TraceEvent(TraceEventType.Information, 0, "Switch {0} is showing spilled contents. Setting switch to invalid", i);
                         Switches[i].SetInputValidity(InputValidity.Invalid, true);
                         Switches[i].SetOutputValidity(OutputValidity.Invalid, true);
-                        // StripsByScreenStrip keeps its previous entry for a spilled slave strip,
-                        // so a cached path from an earlier view may still be used if that switch
-                        // is pressed.
+                        // StripsByScreenStrip drops its entry for a spilled slave strip, so a
+                        // press on that switch unlocks instead of using an earlier view's path.
+                        StripsByScreenStrip.Remove(i);
                         Switches[i].SetLockState(false);
                     }
                     else
