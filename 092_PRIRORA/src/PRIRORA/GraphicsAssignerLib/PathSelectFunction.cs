@@ -14,13 +14,13 @@ namespace PRIRORA.GraphicsAssignerLib
 
         /// <summary>
         /// The index argument is ignored and 0 is passed to the base. The initial LED follows the
-        /// selected argument, but _selected always starts false.
+        /// selected argument, and _selected starts with the same value.
         /// </summary>
         public PathSelectFunction(string name, AssignerRegularity regularity, int regular, int index, MasterSelectedPathBlock masterPathBlock, bool selected=false, LedColourType baseColour=LedColourType.Red)
             : base(name, regularity, regular, 0, DisplayAs.Normal, selected ? LedValueEventArgs.On : LedValueEventArgs.Off, InputValidity.Valid, OutputValidity.Valid,DisplayUnits.Led,baseColour)
         {
             _masterSelectedPathBlock = masterPathBlock;
-            _selected = false;
+            _selected = selected;
             AddLegends(Legend);
         }
 
