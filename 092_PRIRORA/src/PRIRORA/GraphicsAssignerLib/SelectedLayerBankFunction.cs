@@ -71,7 +71,7 @@ namespace PRIRORA.GraphicsAssignerLib
             }
             else
             {
-                myControl.Send(le);
+                myControl?.Send(le);
             }
         }
     }
