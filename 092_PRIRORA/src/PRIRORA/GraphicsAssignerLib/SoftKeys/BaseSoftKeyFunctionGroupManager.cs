@@ -252,6 +252,7 @@ namespace PRIRORA.GraphicsAssignerLib.SoftKeys
                 }
                 m_replacedFunctions.TryGetValue(tupleIndex, out replacedFunction);
             }
+            var label = GetFunctionLabel(groupId, index, replacedFunction);
 
             m_unsavedData = true;
 
@@ -259,7 +260,7 @@ namespace PRIRORA.GraphicsAssignerLib.SoftKeys
             {
                 foreach (IReplaceFunction softKeyGroup in m_notifyList[groupId])
                 {
-                    softKeyGroup.RenameFunction(index, GetFunctionLabel(groupId, index, replacedFunction));
+                    softKeyGroup.RenameFunction(index, label);
                 }
             }
         }
@@ -297,6 +298,7 @@ namespace PRIRORA.GraphicsAssignerLib.SoftKeys
                     m_replacedFunctions[tupleIndex] = functionMenuItem;
                 }
             }
+            var label = GetFunctionLabel(groupId, index, functionMenuItem);
 
             m_unsavedData = true;
 
@@ -312,7 +314,7 @@ namespace PRIRORA.GraphicsAssignerLib.SoftKeys
                     {
                         softKeyGroup.ReplaceFunction(index, functionMenuItem.GetFunctionId(), reapplyFunctions);
                     }
-                    softKeyGroup.RenameFunction(index, GetFunctionLabel(groupId, index, functionMenuItem));
+                    softKeyGroup.RenameFunction(index, label);
                 }
             }
         }
