@@ -94,6 +94,8 @@ namespace PRIRORA.GraphicsAssignerLib
         /// </summary>
         public void Dispose()
         {
+            AssignerLib.Assigner.TheAssigner.AssignByName(spillHelperControl, "No Function", AssignerRegularity.None, 0, 0, AssignerFunctionLocation.Display);
+            spillHelperControl.DisplayChanged -= OnSpillHelperDisplayChanged;
             wrappedLayer.OnLayerChanged -= OnWrappedLayerChanged;
             (wrappedLayer as IDisposable)?.Dispose();
         }
@@ -138,7 +140,7 @@ namespace PRIRORA.GraphicsAssignerLib
                                 slotIndex -= 16;
                                 firstIndex = slotIndex;
                             }
-                            else
+                            else if (slotIndex > lastIndex)
                             {
                                 lastIndex = slotIndex;
                             }
@@ -180,6 +182,7 @@ namespace PRIRORA.GraphicsAssignerLib
         private void Unspill()
         {
             var previousFirst = -1;
+            var previousLast = -1;
 
             // Unassigning first stops further member-list callbacks from repopulating the slots
             // after they are cleared below.
@@ -191,6 +194,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 {
                     currentSpilledIndex = -1;
                     previousFirst = firstChangedIndex;
+                    previousLast = lastChangedIndex;
                     firstChangedIndex = -1;
                     lastChangedIndex = -1;
                     spilledSlaves.Clear();
@@ -199,9 +203,9 @@ namespace PRIRORA.GraphicsAssignerLib
 
             if (previousFirst >= 0)
             {
-                // Both fields are already -1 here, so listeners receive (-1, -1) rather than the
-                // range that was just cleared.
-                layerChanged?.Invoke(firstChangedIndex, lastChangedIndex);
+                // Both fields are already -1 here, so listeners receive the saved range that was
+                // just cleared.
+                layerChanged?.Invoke(previousFirst, previousLast);
             }
         }
 
