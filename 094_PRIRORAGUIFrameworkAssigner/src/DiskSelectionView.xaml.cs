@@ -36,14 +36,14 @@ namespace PRIRORA.GUIFramework.Assigner
         {
             // Each click scrolls by one unit; 0 is used when there is no ScrollViewer yet.
             double position = (DiskList.ScrollViewer?.ContentHorizontalOffset - 1) ?? 0;
-            DiskList.ScrollViewer.ScrollToHorizontalOffset(position);
+            DiskList.ScrollViewer?.ScrollToHorizontalOffset(position);
             ShowHideButtons(position);
         }
 
         private void ScrollRightButton_OnClick(object sender, RoutedEventArgs e)
         {
             double position = (DiskList.ScrollViewer?.ContentHorizontalOffset + 1) ?? 0;
-            DiskList.ScrollViewer.ScrollToHorizontalOffset(position);
+            DiskList.ScrollViewer?.ScrollToHorizontalOffset(position);
             ShowHideButtons(position);
         }
 
