@@ -190,7 +190,7 @@ namespace PRIRORA.GUIFramework.Assigner
 				repeaterWidth = Math.Abs(slider.Value - (slider.Maximum + slider.Minimum) / 2);
 				// Non-centred mode measures distance from the middle of the range; with 0..10 and
 				// value 8, |8-5| = 3, giving 3*(ActualWidth/2-17.5)/5.
-				repeaterWidth = repeaterWidth * (ActualWidth / 2 - 17.5) / ((slider.Maximum + slider.Minimum) / 2);
+				repeaterWidth = repeaterWidth * (ActualWidth / 2 - 17.5) / ((slider.Maximum - slider.Minimum) / 2);
 				thumbMargin = Math.Abs(slider.Value) * (ActualWidth - 35) / (slider.Maximum - slider.Minimum);
 
 			}
