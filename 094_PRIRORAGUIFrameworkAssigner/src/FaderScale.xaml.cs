@@ -191,10 +191,10 @@ namespace PRIRORA.GUIFramework.Assigner
 					else
 					{
 						// The loop variable incrementX is reused here as the pixel position.
-						// Labels that do not parse as numbers, under the current culture, are
+						// Labels that do not parse as numbers, under the invariant culture, are
 						// skipped. A control position of 10 maps to the top of the scale and 0 to
 						// the bottom.
-						if (Double.TryParse(captionValue, out incrementX))
+						if (Double.TryParse(captionValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out incrementX))
 						{
 							// Control positions run 0..10, so a position of 2.5 on a 200-high
 							// scale gives 200 - 50 = 150.
@@ -225,7 +225,7 @@ namespace PRIRORA.GUIFramework.Assigner
 					else
 					{
 						double x;
-						if (Double.TryParse(captionValue, out x))
+						if (Double.TryParse(captionValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x))
 						{
 							x = context.RealValueViewModel.Value.ValueToControlPosition(x) * ActualWidth/10.0;
 							if (labels[captionIndex] == "0")
