@@ -38,9 +38,9 @@ namespace PRIRORA.GUIFramework.Assigner
             {
                 control.EmptyBarGrid.Visibility = Visibility.Collapsed;
             }
-            // When pan becomes invalid the bar grid is shown and resized and repositioned from the
-            // current values; any other state shows the text grid and hides the zero bar.
-            if ((OutputValidity) e.NewValue == OutputValidity.OutputInvalid)
+            // When pan is not invalid the bar grid is shown and resized and repositioned from the
+            // current values; an invalid pan shows the text grid and hides the zero bar.
+            if ((OutputValidity) e.NewValue != OutputValidity.OutputInvalid)
             {
                 control.BarGrid.Visibility = Visibility.Visible;
                 control.TextBarGrid.Visibility = Visibility.Collapsed;
