@@ -9,12 +9,12 @@ namespace PRIRORA.GUIFramework.Assigner
     public partial class RealValuePercentageBar
     {
         /// <summary>
-        /// Only InputValue has a change handler, so changing MinValue, MaxValue, Orientation or the
-        /// control's size does not recompute the bar until InputValue changes.
+        /// InputValue, MinValue, MaxValue and the control's size recompute the bar; changing
+        /// Orientation does not recompute the bar until one of these changes.
         /// </summary>
         internal static readonly DependencyProperty InputValueProperty = DependencyProperty.Register("InputValue", typeof (double), typeof (RealValuePercentageBar), new PropertyMetadata(0.0, InputValueChangedHandler));
-        internal static readonly DependencyProperty MinValueProperty = DependencyProperty.Register("MinValue", typeof (double), typeof (RealValuePercentageBar), new PropertyMetadata(0.0));
-        internal static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register("MaxValue", typeof (double), typeof (RealValuePercentageBar), new PropertyMetadata(0.0));
+        internal static readonly DependencyProperty MinValueProperty = DependencyProperty.Register("MinValue", typeof (double), typeof (RealValuePercentageBar), new PropertyMetadata(0.0, InputValueChangedHandler));
+        internal static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register("MaxValue", typeof (double), typeof (RealValuePercentageBar), new PropertyMetadata(0.0, InputValueChangedHandler));
         internal static readonly DependencyProperty PercentageValueProperty = DependencyProperty.Register("PercentageValue", typeof (double), typeof (RealValuePercentageBar), new PropertyMetadata(0.0));
 
         internal static readonly DependencyProperty InnerBarLengthProperty = DependencyProperty.Register("InnerBarLength", typeof (double), typeof (RealValuePercentageBar), new PropertyMetadata(0.0));
@@ -24,6 +24,7 @@ namespace PRIRORA.GUIFramework.Assigner
         public RealValuePercentageBar()
         {
             InitializeComponent();
+            SizeChanged += (sender, e) => InputValueChangedHandler(this, new DependencyPropertyChangedEventArgs());
         }
 
         public double InputValue
@@ -70,11 +71,11 @@ namespace PRIRORA.GUIFramework.Assigner
             // When MaxValue equals MinValue the range is zero and the division yields infinity or
             // NaN.
             var range = control.MaxValue - control.MinValue;
-            // The percentage divides by the range but does not subtract MinValue, e.g. input 5
+            // The percentage divides the offset from MinValue by the range, e.g. input 5
             // with range 0 to 10 gives 50.
-            control.PercentageValue = control.InputValue/range*100;
-            // Uses the rendered size, which is zero before layout, so a value set before the first
-            // layout gives a zero length bar.
+            control.PercentageValue = (control.InputValue - control.MinValue)/range*100;
+            // Uses the rendered size, which is zero before layout; the bar is recomputed when the
+            // size changes.
             var fullLength = control.Orientation == Orientation.Horizontal ? control.ActualWidth : control.ActualHeight;
             // For example a 200 wide horizontal bar at 50 percent gives an inner length of 100.
             control.InnerBarLength = fullLength/100d*control.PercentageValue;
