@@ -29,6 +29,12 @@ namespace PRIRORA.GUIFramework.Assigner
 
         private void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            // A mouse press promoted from touch was already sent by the touch handler.
+            if (e.StylusDevice?.TabletDevice?.Type == TabletDeviceType.Touch)
+            {
+                return;
+            }
+
             // With no select view model bound the press is dropped silently.
             SelectViewModel?.SendPress();
         }
@@ -36,8 +42,8 @@ namespace PRIRORA.GUIFramework.Assigner
         private void OnPreviewTouchDown(object sender, TouchEventArgs e)
         {
             // Unlike TempoButton, touch is not checked against
-            // ProcessUtil.ShouldHandleTouchEvents, so a touch that is also promoted to a mouse
-            // press may send two presses.
+            // ProcessUtil.ShouldHandleTouchEvents; a mouse press promoted from touch is
+            // skipped by the mouse handler instead.
             SelectViewModel?.SendPress();
         }
     }
