@@ -2,6 +2,7 @@ using PRIRORA.GUIUtils;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.WpfCustomControls;
+using System;
 using System.Windows;
 
 namespace PRIRORA.GUIFramework.Assigner
@@ -32,26 +33,37 @@ namespace PRIRORA.GUIFramework.Assigner
             button?.OnDataContextChanged();
         }
 
+        private LedSwitchAssignerControlViewModel _subscribedViewModel;
+
         /// <summary>
-        /// Every assignment adds another pair of handlers and none are removed, so an old view
-        /// model keeps updating this button after it has been replaced.
+        /// Each assignment removes the handlers from the previous view model and adds them to
+        /// the new one, so only the bound view model updates this button.
         /// </summary>
         protected virtual void OnDataContextChanged()
         {
-            if (AcvmDataContext != null)
+            if (_subscribedViewModel != null)
             {
-                AcvmDataContext.MainColourChanged += (sender, args) =>
-                {
-                    // The closures read AcvmDataContext when the event fires, not the instance
-                    // that raised it, so after a swap the colour and state come from the current
-                    // view model.
-                    CheckedBackgroundBrush = LedColourToFillBrushConverter.ConvertToGradientFillBrush(AcvmDataContext.MainColour);
-                };
-                AcvmDataContext.BoolLedStateChanged += (sender, args) =>
-                {
-                    SetCheckState(AcvmDataContext.BoolLedState);
-                };
+                _subscribedViewModel.MainColourChanged -= OnMainColourChanged;
+                _subscribedViewModel.BoolLedStateChanged -= OnBoolLedStateChanged;
             }
+            _subscribedViewModel = AcvmDataContext;
+            if (_subscribedViewModel != null)
+            {
+                _subscribedViewModel.MainColourChanged += OnMainColourChanged;
+                _subscribedViewModel.BoolLedStateChanged += OnBoolLedStateChanged;
+            }
+        }
+
+        // The handlers read the view model they were attached to, so the colour and state
+        // come from the currently bound view model.
+        private void OnMainColourChanged(object sender, EventArgs args)
+        {
+            CheckedBackgroundBrush = LedColourToFillBrushConverter.ConvertToGradientFillBrush(_subscribedViewModel.MainColour);
+        }
+
+        private void OnBoolLedStateChanged(object sender, EventArgs args)
+        {
+            SetCheckState(_subscribedViewModel.BoolLedState);
         }
 
         /// <summary>
