@@ -31,7 +31,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             var meterView = (AutoMixMeterBar)d;
             // Frozen copy handed to the visual host, which may render on another thread. Before
             // the constructor has created the host, the change is dropped.
-            meterView.m_visualHostInterface?.SetMeterBarBackgroundBrush((Brush)meterView.BarBrush.GetAsFrozen());
+            if (meterView.BarBrush != null)
+                meterView.m_visualHostInterface?.SetMeterBarBackgroundBrush((Brush)meterView.BarBrush.GetAsFrozen());
         }
 
         public Brush BarBrush
@@ -128,14 +129,15 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         }
 
         /// <summary>
-        /// Brushes are sent frozen. A null BackgroundBrush or BarBrush would throw here, since
-        /// GetAsFrozen is called on it directly.
+        /// Brushes are sent frozen. A null BarBrush is not sent; a null BackgroundBrush would
+        /// throw here, since GetAsFrozen is called on it directly.
         /// </summary>
         private void Bar_Loaded(object sender, RoutedEventArgs e)
         {
             m_visualHostInterface.SetIsLoaded(IsLoaded);
             m_visualHostInterface.SetBarMaskBrush((Brush)BackgroundBrush.GetAsFrozen());
-            m_visualHostInterface.SetMeterBarBackgroundBrush((Brush)BarBrush.GetAsFrozen());
+            if (BarBrush != null)
+                m_visualHostInterface.SetMeterBarBackgroundBrush((Brush)BarBrush.GetAsFrozen());
         }
 
         private void Bar_Unloaded(object sender, RoutedEventArgs e)
