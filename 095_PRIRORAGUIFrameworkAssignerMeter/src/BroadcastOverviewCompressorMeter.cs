@@ -135,6 +135,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 return;
 
             OffColour = brush.Color;
+            m_lastCompressorLevel = double.NaN;
             UpdateBgndColour();
         }
 
@@ -187,6 +188,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         private void OnDeEsserModePropertyChanged()
         {
+            m_lastCompressorLevel = double.NaN;
             UpdateBgndColour();
         }
 
@@ -216,6 +218,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             // repaint.
             if (DeEsserMode)
             {
+                m_lastCompressorLevel = double.NaN;
                 UpdateBgndColour();
             }
         }
@@ -252,6 +255,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             base.OnRenderSizeChanged(sizeInfo);
 
+            m_lastCompressorLevel = double.NaN;
             UpdateBgndColour();
         }
 
@@ -348,6 +352,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
             if (s_refreshTimer != null)
             {
+                s_refreshTimer.Tick -= s_refreshTimer_Tick;
                 s_refreshTimer.Tick += s_refreshTimer_Tick;
             }
         }
@@ -372,6 +377,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }
