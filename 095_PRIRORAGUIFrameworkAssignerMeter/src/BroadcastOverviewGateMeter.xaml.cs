@@ -254,6 +254,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }
@@ -284,6 +285,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }

@@ -118,6 +118,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             ControlOptionsPaneEditor obj = (ControlOptionsPaneEditor)source;
             obj.barNo = obj.BarNo;
+            OnSingleMeterBarsPropertyChanged(source, e);
         }
 
         #endregion
@@ -162,8 +163,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             }
 
             // The list is copied so that later edits to the bound list do not change what this bar
-            // shows until the property is assigned again. BarNo must already be set at that point:
-            // a BarNo change alone only stores the index and does not re-check visibility.
+            // shows until the property is assigned again. A BarNo change runs this again, so
+            // visibility is re-checked for the new index.
             obj.meterInfos.AddRange(obj.SingleMeterBars.ToArray()); // So we are not bound to the property.
 
             // Selected bar no valid?
@@ -358,7 +359,9 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 if (refreshTimer != null)
                 {
                     // Tick handlers are only attached while the bar is visible. A bar that loads
-                    // hidden subscribes later, through OnVisibilityChanged.
+                    // hidden subscribes later, through OnVisibilityChanged. Any handler already
+                    // added is removed first, so the tick runs only once.
+                    refreshTimer.Tick -= new System.EventHandler(this.s_refreshTimer_Tick);
                     refreshTimer.Tick += new System.EventHandler(this.s_refreshTimer_Tick);
                 }
             }
@@ -396,6 +399,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 this.UpdateBookmark();
                 if (refreshTimer != null)
                 {
+                    refreshTimer.Tick -= new System.EventHandler(this.s_refreshTimer_Tick);
                     refreshTimer.Tick += new System.EventHandler(this.s_refreshTimer_Tick);
                 }
             }
@@ -1039,6 +1043,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 this.UpdateBookmark();
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= this.s_refreshTimer_Tick;
                     s_refreshTimer.Tick += this.s_refreshTimer_Tick;
                 }
             }
@@ -1062,6 +1067,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 this.s_refreshTimer_Tick(sender, null);
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= this.s_refreshTimer_Tick;
                     s_refreshTimer.Tick += this.s_refreshTimer_Tick;
                 }
             }

@@ -178,7 +178,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 MeteredProgress.Refresh();
                 UpdateMarker();
 
-                if (null != s_refreshTimer) { s_refreshTimer.Tick += s_refreshTimer_Tick; }
+                if (null != s_refreshTimer) { s_refreshTimer.Tick -= s_refreshTimer_Tick; s_refreshTimer.Tick += s_refreshTimer_Tick; }
             }
         }
 
@@ -189,14 +189,14 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Becoming visible can follow OnLoad's subscription, so the same handler may be added
-            // more than once.
+            // Becoming visible can follow OnLoad's subscription, so any handler already added is
+            // removed before adding it again.
             if (IsVisible)
             {
                 MeteredProgress.Refresh();
                 UpdateMarker();
 
-                if (null != s_refreshTimer) { s_refreshTimer.Tick += s_refreshTimer_Tick; }
+                if (null != s_refreshTimer) { s_refreshTimer.Tick -= s_refreshTimer_Tick; s_refreshTimer.Tick += s_refreshTimer_Tick; }
             }
             else
             {

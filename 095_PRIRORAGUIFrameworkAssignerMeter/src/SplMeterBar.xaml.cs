@@ -296,8 +296,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         #endregion Helper Logic
 
         /// <summary>
-        /// Load and visibility both subscribe, so the handler can be added twice and then run twice
-        /// per tick.
+        /// Load and visibility both subscribe; each removes any handler already added first, so
+        /// it runs once per tick.
         /// </summary>
         private void OnLoad(object sender, RoutedEventArgs e)
         {
@@ -307,6 +307,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 MeterBarUpdate();
                 if (_refreshTimer != null)
                 {
+                    _refreshTimer.Tick -= new EventHandler(s_refreshTimer_Tick);
                     _refreshTimer.Tick += new EventHandler(s_refreshTimer_Tick);
                 }
             }
@@ -328,6 +329,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 s_refreshTimer_Tick(sender, null);
                 if (_refreshTimer != null)
                 {
+                    _refreshTimer.Tick -= new EventHandler(s_refreshTimer_Tick);
                     _refreshTimer.Tick += new EventHandler(s_refreshTimer_Tick);
                 }
             }

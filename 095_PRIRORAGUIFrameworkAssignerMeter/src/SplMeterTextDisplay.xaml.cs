@@ -281,6 +281,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 SetMeterTextDisplay();
                 if (_refreshTimer != null)
                 {
+                    _refreshTimer.Tick -= new EventHandler(s_refreshTimer_Tick);
                     _refreshTimer.Tick += new EventHandler(s_refreshTimer_Tick);
                 }
             }
@@ -302,6 +303,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 SetMeterTextDisplay();
                 if (_refreshTimer != null)
                 {
+                    _refreshTimer.Tick -= new EventHandler(s_refreshTimer_Tick);
                     _refreshTimer.Tick += new EventHandler(s_refreshTimer_Tick);
                 }
             }

@@ -83,6 +83,7 @@ namespace GUIFramework.Assigner.Meters
 			// The bar number is stored in a field so that the timer can read it without a
 			// dependency property lookup.
 			bar.m_barNo = bar.BarNo;
+			OnSingleMeterBarsPropertyChanged(source, e);
 		}
 		/// <summary>
 		/// Bar number on display
@@ -267,8 +268,9 @@ namespace GUIFramework.Assigner.Meters
 				if (s_refreshTimer != null)
 				{
 					// A new delegate for the same method is still equal to one added before, so
-					// removing it later works. OnLoad and OnVisibilityChanged can both add a
-					// handler, which makes the tick run more than once.
+					// removing it later works. Any handler already added is removed first, so the
+					// tick runs only once.
+					s_refreshTimer.Tick -= new EventHandler(s_refreshTimer_Tick);
 					s_refreshTimer.Tick += new EventHandler(s_refreshTimer_Tick);
 				}
 			}
@@ -283,8 +285,7 @@ namespace GUIFramework.Assigner.Meters
 		{
 			if (s_refreshTimer != null)
 			{
-				// Removes just one subscription; if the handler was added twice, one copy is still
-				// attached.
+				// The handler is added at most once, so this removes it.
 				s_refreshTimer.Tick -= new EventHandler(s_refreshTimer_Tick);
 			}
 		}
@@ -304,6 +305,7 @@ namespace GUIFramework.Assigner.Meters
 
 				if (s_refreshTimer != null)
 				{
+					s_refreshTimer.Tick -= new EventHandler(s_refreshTimer_Tick);
 					s_refreshTimer.Tick += new EventHandler(s_refreshTimer_Tick);
 				}
 			}
