@@ -165,9 +165,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters.MeterVisuals
             double transitionLedIntensity = 0.0;
             double openLedIntensity = 0.0;
 
-            // Refresh runs before the HasMeteredLevel check, so refresh has to stay off until a
-            // level is set.
-            MeteredTrafficLightLevel.Refresh();
+            // Refresh runs before the HasMeteredLevel check and is skipped when no level is set.
+            MeteredTrafficLightLevel?.Refresh();
 
             // When the meter is out, there is no level, or the DSP turns the meter off, all three
             // lamps fall to zero opacity.
