@@ -199,6 +199,22 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         private void BarNoPropertyChanged()
         {
             UpdateMeterInfo();
+            SingleMeterBarInfo meterInfo = _signalLevel.MeterInfo;
+
+            // Show or hide the bar for the newly selected meter.
+            if (meterInfo == null)
+            {
+                Visibility = Visibility.Collapsed;
+                return;
+            }
+
+            _lastSignalUpdateTimestamp = 0;
+
+            Label.Text = meterInfo.Label;
+            _signalLevel.Reset();
+            SignalChanged();
+
+            Visibility = Visibility.Visible;
         }
 
         private void LargeScalePropertyChanged()
