@@ -42,6 +42,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 					}
 
 					this._MeterController.SetMeteredTrafficLightLevel(level);
+					this.OnSingleMeterBarsPropertyChanged();
 				}
 			}
 		}
