@@ -28,7 +28,9 @@ namespace PRIRORA.GUIFramework.ModalDialog
       if (Owner != null)
       {
         // Closes the dialog when the main window becomes hidden.
-        Owner.IsVisibleChanged += OwnerOnIsVisibleChanged;
+        Window owner = Owner;
+        owner.IsVisibleChanged += OwnerOnIsVisibleChanged;
+        Closed += (sender, args) => owner.IsVisibleChanged -= OwnerOnIsVisibleChanged;
       }
 
       UpdateDialog(displayData);
