@@ -22,6 +22,8 @@ namespace PRIRORA.GUIFramework.ModalDialog
 			if (Owner != null)
 			{
 				Owner.IsVisibleChanged += OwnerOnIsVisibleChanged;
+				Window owner = Owner;
+				Closed += (sender, args) => owner.IsVisibleChanged -= OwnerOnIsVisibleChanged;
 			}
 
 			Init(displayData);

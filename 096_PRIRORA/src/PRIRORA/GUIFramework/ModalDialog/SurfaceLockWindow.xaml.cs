@@ -77,8 +77,10 @@ namespace PRIRORA.GUIFramework.ModalDialog
             if (Owner != null)
             {
                 // The handler closes this dialog as soon as the main window becomes hidden, so the
-                // lock never lingers ownerless.
-                Owner.IsVisibleChanged += OwnerOnIsVisibleChanged;
+                // lock never lingers ownerless. It is removed when this dialog closes.
+                Window owner = Owner;
+                owner.IsVisibleChanged += OwnerOnIsVisibleChanged;
+                Closed += (sender, args) => owner.IsVisibleChanged -= OwnerOnIsVisibleChanged;
             }
 
             UpdateDialog(displayData);
