@@ -77,9 +77,13 @@ namespace PRIRORA.GUIUtils
                 // neighbouring pairs are weighed.
                 var orderedStops = gradientStops.OrderBy(stop => stop.Offset);
                 var stops = orderedStops.ToArray();
-                // If every stop has the same offset this range is zero and each weight divides by
-                // zero.
+                // If every stop has the same offset this range is zero, so the first stop's colour
+                // is used.
                 var offsetRange = stops.Last().Offset - stops.First().Offset;
+                if (offsetRange == 0)
+                {
+                    return new SolidColorBrush(stops[0].Color);
+                }
                 double alpha = 0;
                 double red = 0;
                 double green = 0;
