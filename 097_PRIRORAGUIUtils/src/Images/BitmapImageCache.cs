@@ -116,7 +116,7 @@ namespace PRIRORA.GUIUtils.Images
       = new Dictionary<ImageCategory, ImageCategoryCache>();
 
     // We don't support .ico files because they don't freeze, have problems with dispatcher threads etc... so keep clear of icons
-    private static readonly HashSet<string> s_allowedImageExtns = new HashSet<string>
+    private static readonly HashSet<string> s_allowedImageExtns = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
     {
       ".jpg",
       ".jpeg",
@@ -233,8 +233,8 @@ namespace PRIRORA.GUIUtils.Images
 
     public static void AddBitmapFromFile(ImageCategory category, string filepath)
     {
-      // The extension check is case-sensitive, so a file named "X.PNG" is rejected here and
-      // skipped by AddImages.
+      // The extension check ignores case, so a file named "X.PNG" is accepted here and
+      // by AddImages.
       PriroraAssert.Assert(AllowedImageExtns.Contains(Path.GetExtension(filepath)),
         "AddBitmapFromFile: unhandled file extension " + filepath);
 
