@@ -76,11 +76,15 @@ namespace PRIRORA.GUIUtils.Images
           FxSmallScreenImageBanners.UriDictionary.TryGetValue(rackType, out imageUri);
           break;
         case BitmapImageCache.FxImageType.Meter:
-          // This indexes values[2] and values[3] directly, so a meter binding must supply all four
-          // values or this throws.
+          // This indexes values[2] and values[3], so a meter binding with fewer than four values
+          // returns UnsetValue.
+          if (values.Length < 4)
+            return DependencyProperty.UnsetValue;
           imageUri = GetMeterImageUri(rackType, imageType, values[2], values[3]);
           break;
         case BitmapImageCache.FxImageType.SmallScreenMeter:
+          if (values.Length < 4)
+            return DependencyProperty.UnsetValue;
           imageUri = GetMeterImageUri(rackType, imageType, values[2], values[3]);
           break;
       }
