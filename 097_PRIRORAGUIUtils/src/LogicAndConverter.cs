@@ -16,8 +16,8 @@ namespace PRIRORA.GUIUtils
 		public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			// True only if every value is boxed true; an empty array gives true and a null element
-			// throws.
-			return values.All((object r) => r.Equals(true));
+			// gives false.
+			return values.All((object r) => true.Equals(r));
 		}
 
 		public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
