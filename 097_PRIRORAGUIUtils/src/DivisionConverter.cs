@@ -31,9 +31,9 @@ namespace PRIRORA.GUIUtils
 				ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "DivisionConverter: value must specify a dividend - the number to be divided - that can be cast to double");
 				return DependencyProperty.UnsetValue;
 			}
-			// Parsed with the current thread culture, so a string parameter like "2.5" depends on
-			// the decimal separator. Example: value 10.0 and parameter "4" give 2.5.
-			if (!double.TryParse(parameter.ToString(), out double result))
+			// Read with the invariant culture, as XAML writes it, so "2.5" is two and a half
+			// whatever the decimal separator. Example: value 10.0 and parameter "4" give 2.5.
+			if (!double.TryParse(System.Convert.ToString(parameter, System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out double result))
 			{
 				ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "DivisionConverter: parameter must specify a divisor - the number by which the value will be divided - that can be parsed to double");
 				return DependencyProperty.UnsetValue;

@@ -57,7 +57,7 @@ namespace PRIRORA.GUIUtils
                 char firstChar = stringParameter[0];
 
                 // Check if number is valid
-                if (!double.TryParse(stringParameter.Substring(1, stringParameter.Length - 1), out doubleValue))
+                if (!double.TryParse(stringParameter.Substring(1, stringParameter.Length - 1), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out doubleValue))
                 {
                     // An operand that does not parse as a double gives the unset value, so "+x"
                     // never changes the value.

@@ -37,8 +37,9 @@ namespace PRIRORA.GUIUtils
 				ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "MultiplicationConverter: value must be a double");
 				return DependencyProperty.UnsetValue;
 			}
-			// A null parameter throws NullReferenceException here rather than being traced.
-			if (double.TryParse(parameter.ToString(), out double result))
+			// The factor is read with the invariant culture, as XAML writes it; a null parameter
+			// cannot be parsed and is traced.
+			if (double.TryParse(System.Convert.ToString(parameter, System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out double result))
 			{
 				if (!m_isIntegerMultiplication)
 				{
