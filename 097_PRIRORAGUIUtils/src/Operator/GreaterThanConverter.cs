@@ -36,13 +36,13 @@ namespace PRIRORA.GUIUtils.Operator
         /// <returns>Converted value.</returns>
         object IMultiValueConverter.Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if (values == null)
+            if ((values == null) || (values.Length < 2) || (values[0] == null) || (values[1] == null))
             {
                 global::GUIUtils.ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: values must be non-null");
                 return DependencyProperty.UnsetValue;
             }
 
-            // Assumes at least two entries, neither of them null. A value that cannot be parsed
+            // At this point there are at least two entries, neither of them null. A value that cannot be parsed
             // becomes 0, so "abc" > -1 is true. Parsing uses the current thread culture, not the
             // culture argument.
             double.TryParse(values[0].ToString(), out double val1);
