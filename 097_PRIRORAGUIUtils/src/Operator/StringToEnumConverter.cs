@@ -44,9 +44,9 @@ namespace PRIRORA.GUIUtils.Operator
 
             // The parameter must be a Type object, for example one supplied with x:Type. A type
             // name given as a string falls through to UnsetValue.
-            if ((parameter as Type) != null)
+            if (value != null && (parameter as Type) != null)
             {
-                // A null value throws here because ToString is called before any check. Any
+                // A null value falls through to UnsetValue. Any
                 // non-null value is converted through its string form.
                 return EnumConverterUtils.StringToEnum(value.ToString(), parameter as Type);
             }
