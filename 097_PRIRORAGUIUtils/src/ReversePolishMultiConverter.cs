@@ -70,10 +70,9 @@ namespace PRIRORA.GUIUtils
                                     double op2 = double.Parse(rpnEvaluationStack.Pop());
                                     double op1 = double.Parse(rpnEvaluationStack.Pop());
 
-                                    // Results are written with the supplied culture but read back
-                                    // with the current culture by double.Parse, so both cultures
-                                    // need the same decimal separator.
-                                    rpnEvaluationStack.Push((op1 + op2).ToString(culture));
+                                    // Results are written with the current culture so that
+                                    // double.Parse reads them back the same way.
+                                    rpnEvaluationStack.Push((op1 + op2).ToString(CultureInfo.CurrentCulture));
                                     break;
                                 }
                             case '-':
@@ -81,7 +80,7 @@ namespace PRIRORA.GUIUtils
                                     double op2 = double.Parse(rpnEvaluationStack.Pop());
                                     double op1 = double.Parse(rpnEvaluationStack.Pop());
 
-                                    rpnEvaluationStack.Push((op1 - op2).ToString(culture));
+                                    rpnEvaluationStack.Push((op1 - op2).ToString(CultureInfo.CurrentCulture));
                                     break;
                                 }
                             case '*':
@@ -89,7 +88,7 @@ namespace PRIRORA.GUIUtils
                                     double op2 = double.Parse(rpnEvaluationStack.Pop());
                                     double op1 = double.Parse(rpnEvaluationStack.Pop());
 
-                                    rpnEvaluationStack.Push((op1 * op2).ToString(culture));
+                                    rpnEvaluationStack.Push((op1 * op2).ToString(CultureInfo.CurrentCulture));
                                     break;
                                 }
                             case '/':
@@ -98,7 +97,7 @@ namespace PRIRORA.GUIUtils
                                     double op1 = double.Parse(rpnEvaluationStack.Pop());
 
                                     // Dividing by zero gives infinity rather than an exception.
-                                    rpnEvaluationStack.Push((op1 / op2).ToString(culture));
+                                    rpnEvaluationStack.Push((op1 / op2).ToString(CultureInfo.CurrentCulture));
                                     break;
                                 }
                             case '[':
