@@ -48,8 +48,13 @@ namespace PRIRORA.GUIUtils
                 return DependencyProperty.UnsetValue;
             }
 
-            // Enum values are replaced in their ToString() name. Any other value is cast to string
-            // directly.
+            // Enum values are replaced in their ToString() name. Any other value must be a
+            // string.
+            if (!value.GetType().IsEnum && !(value is string))
+            {
+                ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter | value must be a string or an enum.");
+                return DependencyProperty.UnsetValue;
+            }
             string input = value.GetType().IsEnum ? value.ToString() : (string)value;
             return input.Replace(parameterStrings[0], parameterStrings[1]);
         }
