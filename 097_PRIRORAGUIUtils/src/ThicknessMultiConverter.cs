@@ -21,6 +21,9 @@ namespace PRIRORA.GUIUtils {
         var options = parameterString.ToLower(culture).Split((char[]) null, StringSplitOptions.RemoveEmptyEntries);
         var thickness = new Thickness();
         for (var i = 0; i < options.Length; i++) {
+          if (value[i] == null || value[i] == DependencyProperty.UnsetValue) {
+            return DependencyProperty.UnsetValue;
+          }
           switch (options[i]) {
             // Each value must be a boxed double; an int throws, and too few values throw out of
             // range.
