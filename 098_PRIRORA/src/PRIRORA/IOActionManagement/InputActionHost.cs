@@ -314,7 +314,7 @@ namespace PRIRORA.IOActionManagement
     {
         /// <summary>
         /// Uids count down from int.MaxValue, for example 2147483647, then 2147483646. The
-        /// decrement is not atomic, so concurrent Create calls can receive the same uid.
+        /// decrement is atomic, so concurrent Create calls each receive a distinct uid.
         /// </summary>
         private static int nextUid = int.MaxValue;
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("InputActionManager", SourceLevels.All);
@@ -538,7 +538,7 @@ namespace PRIRORA.IOActionManagement
 
         private static int NextUid()
         {
-            return nextUid--;
+            return System.Threading.Interlocked.Decrement(ref nextUid) + 1;
         }
 
         private static TimecodeInputAction CreateAction(int uid, TimecodeInputActionEventArgs settings, InputAction.FireHandler fireHandler)

@@ -204,8 +204,9 @@ namespace PRIRORA.IOActionManagement
 
         private static int GetNextUid()
         {
-            // Post-decrement hands out the current value, then lowers it for the next call.
-            return LastAssignedUid--;
+            // The atomic decrement hands out the current value and lowers it for the next call,
+            // so concurrent calls each receive a distinct uid.
+            return System.Threading.Interlocked.Decrement(ref LastAssignedUid) + 1;
         }
 
         private static MidiOutputAction CreateMidiOutputAction(int uid, MidiOutputActionEventArgs settings)
