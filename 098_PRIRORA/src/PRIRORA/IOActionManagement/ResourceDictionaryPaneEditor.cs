@@ -25,7 +25,7 @@ namespace PRIRORA.IOActionManagement
         /// <summary>
         /// Initializes a new instance of the <see cref="ResourceDictionaryPaneEditor{TInputAction,TInputActionSettings}"/> class.
         /// </summary>
-        private ResourceDictionaryPaneEditor()
+        protected ResourceDictionaryPaneEditor()
         {
         }
 
