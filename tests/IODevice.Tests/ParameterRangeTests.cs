@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using PRIRORA.IODevice.Behaviours;
@@ -57,6 +58,17 @@ namespace PRIRORA.IODevice.Tests
             parameters[TestParameterId.Polarity].RequestSetValue(false);
             Assert.True(parameters.ApplySnapshot(snapshot));
             Assert.Equal(1, device.Bits[(int)TestParameterId.Polarity]);
+        }
+
+        // A device's parameter list copies into a list, and reports only the parameters it holds.
+        [Fact]
+        public void ParametersCopyIntoAListAndHoldOnlyTheirOwnKeys()
+        {
+            var parameters = new EnumeratedParametersCollection<TestParameterId>(
+                new Dictionary<TestParameterId, DeviceParameter> { { TestParameterId.Phantom, null } });
+
+            Assert.Equal(TestParameterId.Phantom, parameters.ToList().Single().Key);
+            Assert.False(((IReadOnlyDictionary<TestParameterId, DeviceParameter>)parameters).ContainsKey(TestParameterId.Lock));
         }
     }
 }

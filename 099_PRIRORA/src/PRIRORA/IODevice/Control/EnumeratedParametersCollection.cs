@@ -93,16 +93,15 @@ namespace PRIRORA.IODevice.Control
         }
 
         /// <summary>
-        /// Always true, even for keys not present; TryGetValue and the indexer do consult the
-        /// dictionary, so they can disagree with this.
+        /// Consults the wrapped dictionary, consistent with TryGetValue and the indexer.
         /// </summary>
         bool IDictionary<TEnum, DeviceParameter>.ContainsKey(TEnum key)
         {
-            return true;
+            return parametersByEnumEntry.ContainsKey(key);
         }
 
         /// <summary>
-        /// Defers to the IDictionary version, so it is also always true.
+        /// Defers to the IDictionary version.
         /// </summary>
         bool IReadOnlyDictionary<TEnum, DeviceParameter>.ContainsKey(TEnum key)
         {
@@ -135,12 +134,11 @@ namespace PRIRORA.IODevice.Control
         }
 
         /// <summary>
-        /// CopyTo throws too, so LINQ or collection helpers that copy through ICollection fail on
-        /// this type.
+        /// CopyTo does not modify the collection, so it copies from the wrapped dictionary.
         /// </summary>
         void ICollection<KeyValuePair<TEnum, DeviceParameter>>.CopyTo(KeyValuePair<TEnum, DeviceParameter>[] array, int arrayIndex)
         {
-            throw new NotSupportedException();
+            ((ICollection<KeyValuePair<TEnum, DeviceParameter>>)parametersByEnumEntry).CopyTo(array, arrayIndex);
         }
 
         void IDictionary<TEnum, DeviceParameter>.Add(TEnum key, DeviceParameter value)
