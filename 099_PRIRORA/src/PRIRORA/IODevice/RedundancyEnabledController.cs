@@ -32,11 +32,14 @@ namespace PRIRORA.IODevice
         {
             base.HandleObtainedHardwareRedundancyApplier();
 
-            if (this.isRedundancyEnabledSetWithoutHardware.HasValue)
+            lock (this.isRedundancyEnabledLock)
             {
-                this.SetIsRedundancyEnabledStateToHardware(this.isRedundancyEnabledSetWithoutHardware.Value,
-                    this.HardwareRedundancyApplier);
-                this.isRedundancyEnabledSetWithoutHardware = null;
+                if (this.isRedundancyEnabledSetWithoutHardware.HasValue)
+                {
+                    this.SetIsRedundancyEnabledStateToHardware(this.isRedundancyEnabledSetWithoutHardware.Value,
+                        this.HardwareRedundancyApplier);
+                    this.isRedundancyEnabledSetWithoutHardware = null;
+                }
             }
         }
 
@@ -53,6 +56,9 @@ namespace PRIRORA.IODevice
                     return false;
                 }
 
+                // This newer request supersedes a pending one that the hardware arrival has not
+                // yet replayed.
+                this.isRedundancyEnabledSetWithoutHardware = null;
                 this.SetIsRedundancyEnabledStateToHardware(isRedundancyEnabled, redundancyApplier);
                 return true;
             }
