@@ -1,9 +1,12 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
 using PRIRORA.IODevice.Snapshotting;
 using Snapshot = PRIRORA.IODevice.Snapshotting.Snapshot;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.NetworkTypes.IODevice;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using Xunit;
 
 namespace PRIRORA.IODevice.Tests
@@ -45,6 +48,21 @@ namespace PRIRORA.IODevice.Tests
             IoDeviceSnapshottingExtensions.ApplySnapshotToChannels(subHost => channels, saved);
             Assert.Equal(6, ((GainChannel)channels.GetInput(0)).Gain);
             Assert.Equal(-3, ((GainChannel)channels.GetOutput(0)).Gain);
+        }
+
+        // Settings read back from their stored form still take a channel of a style they did
+        // not hold.
+        [Fact]
+        public void StoredSettingsReadBackTakeANewChannel()
+        {
+            var serializer = new DataContractSerializer(typeof(ChannelsSnapshotLookup), Lookup.GetKnownTypes());
+            var stored = new MemoryStream();
+            serializer.WriteObject(stored, new ChannelsSnapshotLookup());
+            stored.Position = 0;
+            var readBack = (ChannelsSnapshotLookup)serializer.ReadObject(stored);
+
+            readBack.Update(IoStyle.Input, channels => channels.Update(1, snapshot => snapshot.UpdateValue("Gain", 6)));
+            Assert.True(readBack.HasData);
         }
     }
 }

@@ -115,7 +115,7 @@ namespace PRIRORA.IODevice.Snapshotting
             {
                 // The new value is stored before the action runs, so it stays even if the action
                 // throws.
-                m_valueByKey[key] = value = m_valueFactory();
+                m_valueByKey[key] = value = m_valueFactory != null ? m_valueFactory() : Activator.CreateInstance<TValue>();
             }
 
             valueAction(value);
