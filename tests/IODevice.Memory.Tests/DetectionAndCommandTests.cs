@@ -73,6 +73,7 @@ namespace PRIRORA.IODevice.Memory.Tests
             Assert.True(card.WasAutoDetected);
             Assert.Same(card, board.GetDeviceAtIndex(0));
             Assert.Equal(1000u, card.Received.Remaining);
+            Assert.Equal(memory[24], card.Received.GetCurrent());
         }
 
         // MEMory Write and Read work on the connector's controller; the value keeps its low 16 bits.

@@ -87,10 +87,10 @@ namespace PRIRORA.IODevice.Memory
         return;
       }
       var memoryLength = (uint) _memory.Length;
-      // The window starts at 0 but is sized from the offset, e.g. length 1024 with offset 24 gives
+      // The window starts at the offset and is sized from it, e.g. length 1024 with offset 24 gives
       // a 1000-word window.
       var detectedWindowSize = memoryLength - MemoryOffset;
-      handler.HandleMemoryChanged(new MemoryWindow(_memory, 0, detectedWindowSize));
+      handler.HandleMemoryChanged(new MemoryWindow(_memory, MemoryOffset, detectedWindowSize));
     }
 
     public override string ToString()
