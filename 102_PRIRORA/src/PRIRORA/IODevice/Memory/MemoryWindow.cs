@@ -42,9 +42,9 @@ namespace PRIRORA.IODevice.Memory
     /// </summary>
     public bool ValidateAgainstHeaderId(ushort expectedHeaderId, uint maxSizeOfWindow)
     {
-      // The limit is the smaller of (maxSizeOfWindow - _start) and _end. An empty window always
+      // The limit is the smaller of maxSizeOfWindow and _end. An empty window always
       // validates.
-      var limit = Math.Min(maxSizeOfWindow - _start, _end);
+      var limit = Math.Min(maxSizeOfWindow, _end);
       for (var address = _start; address < limit; address++)
       {
         if (_memory[address].GetHeaderId() != expectedHeaderId)
@@ -64,8 +64,8 @@ namespace PRIRORA.IODevice.Memory
       var newPosition = (long) _current + count;
       if (newPosition >= _end)
       {
-        // When moving to the end, the amount returned is one less than the words left.
-        var amountShort = _end - _current - 1;
+        // When moving to the end, the amount returned is the words left.
+        var amountShort = _end - _current;
         _current = _end;
         return (int) amountShort;
       }
