@@ -51,6 +51,19 @@ namespace PRIRORA.IODevice.Memory.Tests
             Assert.Empty(controller.Sent);
         }
 
+        // A read-only name already in memory is the one a newly attached name takes.
+        [Fact]
+        public void ReadOnlyNameStartsFromMemory()
+        {
+            var controller = new TestController();
+            controller.DeviceWrites(0, (int)TestBlock.Offset, 'D', 'I');
+            var channel = new Channel { Name = "Gtr" };
+
+            new NameStringInMemory(new TestBlock(controller, canWrite: false), 0, 2) { NameableObject = channel };
+
+            Assert.Equal("DI", channel.Name);
+        }
+
         // String styles: Pad with Right puts the zeros first, Truncate cuts a long string,
         // NoTruncate refuses it, and reading stops at the first zero word.
         [Fact]

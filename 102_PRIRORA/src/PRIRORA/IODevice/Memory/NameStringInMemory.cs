@@ -52,6 +52,7 @@ namespace PRIRORA.IODevice.Memory
             // Seeded from memory so the first comparison in UpdateMemory has a baseline.
             currentWords =
                 context.MemoryReader.ReadMemory(LocalAddress, wordCount);
+            stringFromMemory = context.MemoryReader.ConvertWordsToString(currentWords);
         }
 
         #endregion
@@ -222,10 +223,7 @@ namespace PRIRORA.IODevice.Memory
             {
                 // On a read-only block the name is forced back to the last string read from
                 // memory, undoing outside renames.
-                var setter = NameableObject;
-
-                if (setter != null)
-                    setter.Name = stringFromMemory;
+                SetName(stringFromMemory);
             }
         }
 
