@@ -133,9 +133,9 @@ namespace PRIRORA.IODevice.Memory
                 }
                 else
                 {
-                    // An odd byte count loses its last byte because words are built from pairs,
-                    // for example 5 bytes give 2 words.
-                    cropped = theBytes.Take(outputByteCount).ToArray();
+                    // An odd byte count keeps one trailing zero byte because words are built from pairs,
+                    // for example 5 bytes give 3 words.
+                    cropped = theBytes.Take(outputByteCount + outputByteCount % BytesPerWord).ToArray();
                 }
             }
             else
