@@ -318,6 +318,8 @@ namespace PRIRORA.IONet.ViewModels.Logicals
             if (e.LabelAssociation.LabelId.ToString().Equals(TslUmdId.InputText))
                 return;
 
+            // The association exists remotely, so the echo of this text change must be an update.
+            m_activeChangingLabelId = true;
             TslUmdId.InputText = e.LabelAssociation.LabelId.ToString();
             OnPropertyChanged(nameof(TslUmdId));
         }
