@@ -137,6 +137,18 @@ namespace IONet.ViewModels.Tests
         }
 
         [Fact]
+        public void ClosedBuilderWithPickedDomainsLeavesNoSignalsLocked()
+        {
+            var slot = new Slot(new SubHost(new Host("Stagebox", new DeviceID("SB-3"), new Classification("Stagebox")), 1, "Card"), 1, "Inputs", Arrangement.Full);
+            var builder = new LogicalDevicesBuilderViewModel();
+            Assert.Single(builder.AddDomains(new[] { new DomainViewModel(new Io(slot, 1, IoStyle.Input, "In 1", Signals.Gpi, 1)) }));
+
+            builder.Dispose();
+
+            Assert.Equal(Signals.None, LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignals);
+        }
+
+        [Fact]
         public void LogicalDeviceTakesItsFormatAndStyleFromItsAudioInputNotFromAnAudioOutputBeforeIt()
         {
             var slot = new Slot(new SubHost(new Host("Talkback", new DeviceID("TB-1"), new Classification("Stagebox")), 1, "Card"), 1, "IO", Arrangement.Full);

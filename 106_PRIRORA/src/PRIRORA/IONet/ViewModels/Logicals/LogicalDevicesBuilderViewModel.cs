@@ -326,6 +326,10 @@ namespace PRIRORA.IONet.ViewModels.Logicals
                 }
                 _clearedDomainGroups = null;
                 RequestCreateLogicalDevicesCommand = null;
+                if ((_inputGroups.Count + _outputGroups.Count) > 0)
+                {
+                    LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignals = Signals.None;
+                }
                 _inputGroups.Clear();
                 _outputGroups.Clear();
             }
