@@ -26,6 +26,8 @@ namespace PRIRORA.IONet.ViewModels.Logicals
         private bool _initialized;
         private TagFiltersViewModel _tagFilters;
         private FilterArguments _lastTagFilters = FilterArguments.Empty;
+        private NetQueryServiceCallback _queryService;
+        private DomainsCache _domains;
 
         public LogicalDevicesQueryViewModel(TaggingContextViewModel taggingContext)
         {
@@ -144,12 +146,12 @@ namespace PRIRORA.IONet.ViewModels.Logicals
         {
             PriroraAssert.Assert(importedComponents != null, "importedComponents is null");
 
-            var queryService = importedComponents.Get<NetQueryServiceCallback>();
+            var queryService = _queryService = importedComponents.Get<NetQueryServiceCallback>();
             queryService.SubscriptionStateChanged += OnSubscriptionStateChanged;
             queryService.LogicalDeviceRegistered += OnLogicalDeviceRegistered;
             queryService.LogicalDeviceDeregistered += OnLogicalDeviceDeregistered;
 
-            var domains = importedComponents.Get<DomainsCache>();
+            var domains = _domains = importedComponents.Get<DomainsCache>();
             PriroraAssert.Assert(domains != null, "domainsCache is null");
             domains.Invalidated += OnDomainsCacheInvalidated;
 
@@ -198,6 +200,24 @@ namespace PRIRORA.IONet.ViewModels.Logicals
                 if (disposing)
                 {
                     TagsFilter.Applied -= OnTagsFilterApplied;
+                    if (_queryService != null)
+                    {
+                        _queryService.SubscriptionStateChanged -= OnSubscriptionStateChanged;
+                        _queryService.LogicalDeviceRegistered -= OnLogicalDeviceRegistered;
+                        _queryService.LogicalDeviceDeregistered -= OnLogicalDeviceDeregistered;
+                    }
+                    if (_domains != null)
+                    {
+                        _domains.Invalidated -= OnDomainsCacheInvalidated;
+                    }
+                    var results = Results;
+                    if (results != null)
+                    {
+                        foreach (var result in results)
+                        {
+                            result.Domain.Domain.TagsChanged -= OnDomainTagsChanged;
+                        }
+                    }
                 }
             }
             finally
