@@ -213,8 +213,8 @@ namespace PRIRORA.IONet.ViewModels.Remotes
 
 		private void AddAllDevices()
 		{
-			// Null host domains are dropped. Devices already in the list are not checked here, so
-			// calling this twice adds duplicates.
+			// Null host domains are dropped. Devices already in the list are skipped when the list
+			// is filled, so calling this twice adds no duplicates.
 			var devices = Imports.Instance.GetAllRemoteDeviceHostDomains(trace).WhereNotNull().
 				Select(hostDomain => new RemoteDeviceViewModel(hostDomain)).ToArray();
 			if (devices.Length == 0)
@@ -226,8 +226,14 @@ namespace PRIRORA.IONet.ViewModels.Remotes
 
 			UpdateUI(() =>
 			{
+				RemoteDeviceViewModel[] duplicates;
 				lock (_syncObj)
-					_list.AddRange(devices);
+				{
+					duplicates = devices.Where(device => GetRemoteDevice(device.DeviceDomain.Domain.Address.HostID) != null).ToArray();
+					_list.AddRange(devices.Except(duplicates).ToArray());
+				}
+				foreach (RemoteDeviceViewModel device in duplicates)
+					RemoveChild(device);
 			});
 		}
 
@@ -415,8 +421,17 @@ namespace PRIRORA.IONet.ViewModels.Remotes
 			}
 			UpdateUI(() =>
 			{
+				bool added = false;
 				lock (_syncObj)
-					_list.Add(viewModel);
+				{
+					if (GetRemoteDevice(hostDomain.Address.HostID) == null)
+					{
+						_list.Add(viewModel);
+						added = true;
+					}
+				}
+				if (!added)
+					RemoveChild(viewModel);
 			});
 		}
 
