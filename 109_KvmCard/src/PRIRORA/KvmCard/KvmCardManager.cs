@@ -257,6 +257,7 @@ namespace PRIRORA.KvmCard
                         else
                         {
                             traceSource.TraceEvent(TraceEventType.Error, TraceId, "DeviceDetectedCallback: KVM card serial {0} detected but we already have a KVM card with serial {1}", serial, kvmCard.Serial);
+                            connection.Close();
                         }
                     }
                 }
