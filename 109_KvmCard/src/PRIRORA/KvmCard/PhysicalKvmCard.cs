@@ -334,9 +334,12 @@ namespace PRIRORA.KvmCard
 
     private void ClearTxQueue()
     {
-      while (txQ.Count != 0)
+      lock (txQueueLock)
       {
-        TxMessage.Return(txQ.Dequeue());
+        while (txQ.Count != 0)
+        {
+          TxMessage.Return(txQ.Dequeue());
+        }
       }
     }
     #endregion
@@ -698,9 +701,10 @@ namespace PRIRORA.KvmCard
           if (!txDataAvailable.WaitOne(1000))
             continue;
 
+          bool sendFailed = false;
           lock (txQueueLock)
           {
-            while (txQ.Count > 0)
+            while (txQ.Count > 0 && !sendFailed)
             {
               TxMessage msg;
               lock (txQueueLock)
@@ -721,7 +725,7 @@ namespace PRIRORA.KvmCard
                   ts.TraceEvent(TraceEventType.Error, 0, "KVM TransmitterThread: failed to send message");
                   // A failed send drops the connection; the remaining queued messages are then
                   // cleared by Disconnect.
-                  Disconnect("TransmitterThread error");
+                  sendFailed = true;
                 }
               }
               catch (Exception exc)
@@ -732,6 +736,9 @@ namespace PRIRORA.KvmCard
               TxMessage.Return(msg);
             }
           }
+
+          if (sendFailed)
+            Disconnect("TransmitterThread error");
         }
         catch (Exception exc)
         {
@@ -918,14 +925,18 @@ namespace PRIRORA.KvmCard
             case (byte)RxMessageCode.Error:
             case (byte)RxMessageCode.MainProgramFail:
               ts.TraceEvent(TraceEventType.Error, 0, "Error updating KVM {0}", Serial);
-              break;
+              throw new Exception("KVM " + Serial + " reported a firmware programming error.");
             case (byte)RxMessageCode.MainProgramComplete:
               ts.TraceEvent(TraceEventType.Information, 0, "Updating KVM {0} succeeded", Serial);
               break;
             default:
               ts.TraceEvent(TraceEventType.Error, 0, "Unable to verify receipt of save firmware command to KVM {0}", Serial);
-              break;
+              throw new Exception("Unable to verify receipt of save firmware command to KVM " + Serial);
           }
+        }
+        else
+        {
+          throw new Exception("No reply to save firmware command from KVM " + Serial);
         }
 
         // Reboot the card
@@ -991,11 +1002,12 @@ namespace PRIRORA.KvmCard
     #region IDisposable Members
 
     /// <summary>
-    /// Only the transmit event is released here; the worker threads end on their own once their
-    /// signals are cleared or the connection is dropped.
+    /// The worker threads are stopped and the connection is closed before the transmit event is
+    /// released.
     /// </summary>
     public void Dispose()
     {
+      Disconnect();
       txDataAvailable.Dispose();
     }
 
