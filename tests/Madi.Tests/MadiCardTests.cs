@@ -152,6 +152,23 @@ namespace PRIRORA.Madi.Tests
             Assert.Throws<NotSupportedException>(() => allocator.AllocateForThroughStream(Specification(node, Signals.Audio, tx), null));
         }
 
+        // With all 64 audio slots of the transmit port in use, no slot is left to allocate.
+        [Fact]
+        public void AllocatesNoSlotOnAFullTransmitPort()
+        {
+            var node = fixture.Container.GetExportedValue<DynamicStreamingNode.Factory>().BuildNode(fixture.Host);
+            var allocator = fixture.Container.GetExportedValue<StreamingResourceAllocatorRegistry>().GetResourceAllocator(MadiCommunicationsProtocol.Instance);
+            var protocol = MadiCommunicationsProtocol.Instance;
+            var tx = protocol.BuildConnection(new ConnectionID(LocalTerminal(54), new Terminal(new HostID(0x7778), 100), SignalFlows.Tx));
+            var source = new Address(fixture.Host.HostID);
+            node.AddStaticStreams(Enumerable.Range(0, 64).Select(slot =>
+                new OriginStream(fixture.Host.HostID, Signals.Audio, new TerminalSpecifier(LocalTerminal(54), (short)slot, protocol, source))).ToArray());
+
+            var audio = Specification(node, Signals.Audio, tx);
+            Assert.False(allocator.AllocateForOriginStream(audio, source));
+            Assert.False(audio.SlotHasBeenAllocated);
+        }
+
         // The server's bootstrap makes generic MADI devices known by their classification; the
         // factory makes no other driver type.
         [Fact]

@@ -90,13 +90,18 @@ namespace PRIRORA.Madi
                 return false;
             }
 
-            // The lowest free slot from 0 to 63 is taken. If all are in use, FirstOrDefault gives
-            // 0, which can't be told apart from a free slot 0.
-            allocationSpecifier.Slot =
+            // The lowest free slot from 0 to 63 is taken. If all are in use, no slot is chosen
+            // and false is returned.
+            var freeSlots =
                 Enumerable.Range(0, numChannels)
                 .Select(val => (short)val)
                 .Except(existingSlots)
-                .FirstOrDefault();
+                .ToList();
+
+            if ( freeSlots.Count == 0 )
+                return false;
+
+            allocationSpecifier.Slot = freeSlots[0];
 
             return true;
         }
