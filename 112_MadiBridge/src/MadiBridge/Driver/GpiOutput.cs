@@ -68,7 +68,7 @@ namespace MadiBridge.Driver {
         protected sealed override void Dispose(bool disposing) {
             try {
                 if (disposing) {
-                    _ownershipEnforcer.Dispose();
+                    _ownershipEnforcer?.Dispose();
                 }
             } finally {
                 base.Dispose(disposing);

@@ -389,10 +389,8 @@ namespace MadiBridge.Driver {
             {
                   if (disposing)
                   {
-                        // Unlike the interface property above, this has no null check, so
-                        // disposing with an unset enforcer throws. The finally block still runs
-                        // the base dispose in that case.
-                        OwnershipContext.Dispose();
+                        // Like the interface property above, this skips an unset enforcer.
+                        OwnershipContext?.Dispose();
                   }
             }
             finally

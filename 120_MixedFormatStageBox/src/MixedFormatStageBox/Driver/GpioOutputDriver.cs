@@ -107,9 +107,8 @@ namespace MixedFormatStageBox.Driver
             {
                 if (disposing)
                 {
-                    // Assumes the enforcer was set; if it is null this throws, though the finally
-                    // still runs base disposal.
-                    m_localOwnershipEnforcer.Dispose();
+                    // An enforcer never set by BuildParameters is skipped.
+                    m_localOwnershipEnforcer?.Dispose();
                 }
             }
             finally
