@@ -130,9 +130,17 @@ namespace MeterDataManager
 					{
 						UdpClient client = new UdpClient(ipEndPoint);
 
-						client.Connect(senderAddress, 0);
-						client.Client.ReceiveTimeout = 1000;
-						client.Client.ReceiveBufferSize = ReceiveBufferBytes;
+						try
+						{
+							client.Connect(senderAddress, 0);
+							client.Client.ReceiveTimeout = 1000;
+							client.Client.ReceiveBufferSize = ReceiveBufferBytes;
+						}
+						catch
+						{
+							client.Close();
+							throw;
+						}
 
 						udpClient = client;
 
