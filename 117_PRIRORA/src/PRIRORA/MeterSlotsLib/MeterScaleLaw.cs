@@ -21,9 +21,8 @@ namespace PRIRORA.MeterSlotsLib
 
         public double ControlToFunction(double controlPosition)
         {
-            // Divides by the span without subtracting MinControlPos, so the two directions only
-            // agree when MinControlPos is zero.
-            var r = controlPosition / (MaxControlPos - MinControlPos);
+            // Offsets by MinControlPos and divides by the span, so the two directions agree.
+            var r = (controlPosition - MinControlPos) / (MaxControlPos - MinControlPos);
             return MeterTableScale.GetDb(r, MeterDisplayType);
         }
 
