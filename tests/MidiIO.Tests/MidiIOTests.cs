@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using PRIRORA.IONet;
 using PRIRORA.IONet.Domains;
 using PRIRORA.MidiIO;
@@ -96,6 +97,19 @@ namespace PRIRORA.MidiIO.Tests
             input.ProcessSingleRawMidiMessage(new byte[] { 0xB0, 0x07, 0x7F });
             Assert.Equal("B0-07-7F", input.Received.Last());
             Assert.Equal(2, input.Received.Count);
+        }
+
+        [Fact]
+        public void EmptyReadsAndDataAfterAOneByteMessageAreDropped()
+        {
+            var input = new TestInput();
+
+            input.ProcessMidiData(new byte[0], 0);
+
+            // A timing clock gives no running status for the data bytes after it.
+            input.ProcessMidiData(new byte[] { 0xF8 }, 1);
+            Assert.True(Task.Run(() => input.ProcessMidiData(new byte[] { 0x3C, 0x64 }, 2)).Wait(5000));
+            Assert.Single(input.Received);
         }
 
         [Fact]

@@ -207,6 +207,11 @@ namespace PRIRORA.MidiIO
             // are never interleaved inside the pending buffer.
             lock (m_dataLock)
             {
+                if (dataLength == 0)
+                {
+                    return;
+                }
+
                 BufferIncomingData(dataBuffer, dataLength);
                 ProcessBufferedData();
             }
@@ -365,6 +370,14 @@ namespace PRIRORA.MidiIO
                     // The status byte comes from the previous message, so only messageLength - 1
                     // data bytes are needed; for example, 2 for a 3-byte message.
                     var bytesRequired = messageLength - 1;
+                    if (bytesRequired <= 0)
+                    {
+                        // A status with no data bytes cannot frame following data, so it is
+                        // discarded.
+                        m_latestAcceptedData = null;
+                        return;
+                    }
+
                     if (m_latestAcceptedData.Length < bytesRequired)
                     {
                         // Not enough data to fill a message so can't parse at this time
