@@ -1,5 +1,6 @@
 using PRIRORA.UtilsLib;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace PRIRORA.MidiIO
 {
@@ -32,9 +33,9 @@ namespace PRIRORA.MidiIO
         /// <returns></returns>
         public int RequestNewPortUid()
         {
-            // The increment is not interlocked and not under the lock, so simultaneous callers
-            // could receive the same UID.
-            return m_nextPortUid++;
+            // The increment is interlocked, so simultaneous callers
+            // each receive a distinct UID.
+            return Interlocked.Increment(ref m_nextPortUid) - 1;
         }
 
         /// <summary>
