@@ -141,6 +141,7 @@ namespace PRIRORA.MidiUtilsLib
                     {
                         // Note: GetDataFromMidiPacket looks at sys ex end bytes. :-)
                         byte[] sysExPayload = GetDataFromMidiPacket(message, message.Length);
+                        if (sysExPayload.Length == 0) break;
                         if (sysExPayload[0] == 0x7F ) //MMC Messages
                         {
                             _midiInterface.ReceiveRealtimeSystemExclusive(sysExPayload);
