@@ -154,7 +154,7 @@ namespace MixedFormatStageBox.Driver
             {
                 if (disposing)
                 {
-                    ((HardwareObject)this.containerSetAndcurrentPath).Dispose();
+                    ((HardwareObject)this.containerSetAndcurrentPath)?.Dispose();
                 }
             }
             finally
