@@ -145,8 +145,8 @@ namespace PRIRORA.ModalDialogLib.Network
                     // Otherwise don't update anything here
                     if (!m_connectedClients.ContainsKey(newConn.Id.ClientGuid))
                     {
-                        // Event handlers are attached only for a new guid, so a replaced
-                        // connection's channel has no Faulted or Closing handler attached here.
+                        // Event handlers are attached here for a new guid, and below for a
+                        // replaced connection's channel.
                         m_connectedClients[newConn.Id.ClientGuid] = newConn;
 
                         // Attach for faulted and closing events so we can cleanup data related to the Channel
@@ -156,6 +156,8 @@ namespace PRIRORA.ModalDialogLib.Network
                     else if (m_connectedClients[newConn.Id.ClientGuid].Context != OperationContext.Current)
                     {
                         m_connectedClients[newConn.Id.ClientGuid] = newConn;
+                        newConn.Channel.Faulted += ChannelOnFaulted;
+                        newConn.Channel.Closing += ChannelOnClosing;
                         m_trace.TraceEvent(TraceEventType.Warning, 0, "Subscribe: client '{0}' already added, updating Context", newConn);
                     }
 
@@ -271,9 +273,16 @@ namespace PRIRORA.ModalDialogLib.Network
                         // If channel is open, send response callback to client
                         if (conn.ChannelOpen)
                         {
-                            // A throw here ends the loop, so the remaining clients do not get this
-                            // response.
-                            conn.Context.GetCallbackChannel<IModalDialogServiceCallback>().ReturnResponse(data);
+                            // Each client has its own try, so one bad callback does not stop the
+                            // others.
+                            try
+                            {
+                                conn.Context.GetCallbackChannel<IModalDialogServiceCallback>().ReturnResponse(data);
+                            }
+                            catch (Exception ex)
+                            {
+                                m_trace.TraceEvent(TraceEventType.Error, 0, "DialogResponse: Exception when sending response to client {0} : {1}", conn.Id.LocationStr(), ex);
+                            }
                         }
                     }
                 }
