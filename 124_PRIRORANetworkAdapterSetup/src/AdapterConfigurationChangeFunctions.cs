@@ -53,7 +53,7 @@ namespace PRIRORA.NetworkAdapterSetup
         private readonly ReadOnlyAdapterConnectionStatusListAssignerFunction m_adaptersConnectionStatusFunction;
         /// <summary>
         /// Only created for live consoles with embedded network hardware; in every other case it
-        /// stays null, so any lookup into it is only reached on that path.
+        /// stays null, which the lookups into it treat as no selection.
         /// </summary>
         private readonly Dictionary<NetAdapterId, string> m_selectedAdaptersUniqueIds;
 
@@ -151,7 +151,8 @@ namespace PRIRORA.NetworkAdapterSetup
             // control is used instead; it is an empty string until a selection is made, which
             // rejects the change below.
             string strOcpPrimaryAdapterUniqueIdentifier = ocpPrimaryAdapterConfig == null
-                ? m_selectedAdaptersUniqueIds[NetAdapterId.OcpPrimary] : ocpPrimaryAdapterConfig.UniqueIdentifier;
+                ? (m_selectedAdaptersUniqueIds != null && m_selectedAdaptersUniqueIds.TryGetValue(NetAdapterId.OcpPrimary, out string selectedOcpId) ? selectedOcpId : null)
+                : ocpPrimaryAdapterConfig.UniqueIdentifier;
 
             if (string.IsNullOrEmpty(strOcpPrimaryAdapterUniqueIdentifier))
             {
@@ -202,7 +203,8 @@ namespace PRIRORA.NetworkAdapterSetup
             // reported as an OCP clash even on a Dante adapter.
             AdapterConfig dantePrimaryAdapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.DantePrimary);
             string strDantePrimaryAdapterUniqueIdentifier = dantePrimaryAdapterConfig == null
-                ? m_selectedAdaptersUniqueIds[NetAdapterId.DantePrimary] : dantePrimaryAdapterConfig.UniqueIdentifier;
+                ? (m_selectedAdaptersUniqueIds != null && m_selectedAdaptersUniqueIds.TryGetValue(NetAdapterId.DantePrimary, out string selectedDantePrimaryId) ? selectedDantePrimaryId : null)
+                : dantePrimaryAdapterConfig.UniqueIdentifier;
 
             if (string.IsNullOrEmpty(strDantePrimaryAdapterUniqueIdentifier))
             {
@@ -225,7 +227,8 @@ namespace PRIRORA.NetworkAdapterSetup
 
             AdapterConfig danteSecondaryAdapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.DanteSecondary);
             string strDanteSecondaryAdapterUniqueIdentifier = danteSecondaryAdapterConfig == null
-                ? m_selectedAdaptersUniqueIds[NetAdapterId.DanteSecondary] : danteSecondaryAdapterConfig.UniqueIdentifier;
+                ? (m_selectedAdaptersUniqueIds != null && m_selectedAdaptersUniqueIds.TryGetValue(NetAdapterId.DanteSecondary, out string selectedDanteSecondaryId) ? selectedDanteSecondaryId : null)
+                : danteSecondaryAdapterConfig.UniqueIdentifier;
 
             if (string.IsNullOrEmpty(strDanteSecondaryAdapterUniqueIdentifier))
             {
