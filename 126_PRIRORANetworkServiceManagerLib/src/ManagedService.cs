@@ -530,8 +530,8 @@ namespace PRIRORA.NetworkServiceManagerLib
 
                         m_serviceHost.Open();
 
-                        // Restores the caller's context only after a successful Open. If Open
-                        // throws, the replaced context remains on this thread.
+                        // Restores the caller's context after a successful Open. If Open
+                        // throws, the catch below restores it instead.
                         if (m_synchronizationContext != null)
                         {
                             SynchronizationContext.SetSynchronizationContext(originalSynchronizationContext);
@@ -539,6 +539,11 @@ namespace PRIRORA.NetworkServiceManagerLib
                     }
                     catch (Exception exception)
                     {
+                        if (m_synchronizationContext != null)
+                        {
+                            SynchronizationContext.SetSynchronizationContext(originalSynchronizationContext);
+                        }
+
                         // This is an exact type match, so subclasses of CommunicationException
                         // still log the full exception.
                         if (exception.GetType() == typeof(CommunicationException))
