@@ -21,9 +21,12 @@ namespace PRIRORA.NetworkTypes {
 		    m_type = d.DriveType;
 		    m_isReady = d.IsReady;
 		    m_systemName = d.Name;
-		    m_volumeName = d.VolumeLabel;
-		    m_availableFreeSpace = d.AvailableFreeSpace;
-	        m_totalFreeSpace = d.TotalFreeSpace;
+		    if (m_isReady)
+		    {
+		        m_volumeName = d.VolumeLabel;
+		        m_availableFreeSpace = d.AvailableFreeSpace;
+	            m_totalFreeSpace = d.TotalFreeSpace;
+		    }
             // The display name is the first character of the system name, for example "C" from
             // "C:\". An empty name throws here.
             m_userName = m_systemName[0].ToString(CultureInfo.InvariantCulture);
