@@ -28,6 +28,7 @@ namespace PRIRORA.NetworkTypes.Events {
         [DataMember]
         private readonly double m_triggerGainValue;
         [ProtoMember(7)]
+        [DataMember]
         private readonly bool m_triggerGainAbove;
 
         /// <summary>
