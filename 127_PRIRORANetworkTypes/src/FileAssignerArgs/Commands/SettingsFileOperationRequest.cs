@@ -8,8 +8,7 @@ namespace PRIRORA.NetworkTypes.FileAssignerArgs.Commands
     public class SettingsFileOperationRequest : FileOperationRequest
     {
         /// <summary>
-        /// All three values are set only here, because the setters are private and nothing else
-        /// assigns them.
+        /// All three values are set only here or by the serializers, because the setters are private.
         /// </summary>
         public SettingsFileOperationRequest(FileOperation operation, string path, string clientDetails)
         {
@@ -18,10 +17,20 @@ namespace PRIRORA.NetworkTypes.FileAssignerArgs.Commands
             SettingsClientDetails = clientDetails;
         }
 
+        private SettingsFileOperationRequest()
+        {
+        }
+
+        [ProtoMember(1)]
+        [DataMember]
         public FileOperation SettingsFileOperation { get; private set; }
 
+        [ProtoMember(2)]
+        [DataMember]
         public string OperationFilePath { get; private set; }
 
+        [ProtoMember(3)]
+        [DataMember]
         public string SettingsClientDetails { get; private set; }
     }
 }
