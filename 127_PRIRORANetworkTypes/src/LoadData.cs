@@ -234,11 +234,11 @@ namespace PRIRORA.NetworkTypes
 
         public object Clone()
         {
-            // Throws when Funcs is null; the default constructor leaves it null, unlike LoadData,
-            // which creates its lists.
-            var cloneFuncs = new List<FuncData>(Funcs.Count);
+            // Funcs may be null; the default constructor leaves it null, unlike LoadData,
+            // which creates its lists. A null list stays null in the copy.
+            var cloneFuncs = Funcs == null ? null : new List<FuncData>(Funcs.Count);
             // Each FuncData is cloned, so the copy shares no mutable state with the source.
-            Funcs.ForEach(item => cloneFuncs.Add((FuncData)item.Clone()));
+            if (Funcs != null) Funcs.ForEach(item => cloneFuncs.Add((FuncData)item.Clone()));
 
             return new ComputeData { Compute = Compute, ComputeName = ComputeName, ComputeType = ComputeType, Funcs = cloneFuncs };
         }
