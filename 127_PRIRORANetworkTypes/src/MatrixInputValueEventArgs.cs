@@ -27,10 +27,10 @@ namespace PRIRORA.NetworkTypes
         }
 
         /// <summary>
-        /// Regularity has DataMember but no ProtoMember, so under protobuf it is not sent and
-        /// arrives with the enum's default value.
+        /// Regularity has both DataMember and ProtoMember, so it is sent under either serializer.
         /// </summary>
         [DataMember]
+        [ProtoMember(3)]
         public AssignerRegularity Regularity { get; private set; }
 
         [DataMember]
