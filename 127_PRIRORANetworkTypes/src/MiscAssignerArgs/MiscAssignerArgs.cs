@@ -120,6 +120,7 @@ namespace PRIRORA.NetworkTypes.MiscAssignerArgs
     /// <summary>
     /// This is a specific settings item for digital, analogue, et cetera that can be assigned as a output path
     /// </summary>
+    [DataContract]
     public class PathAssignmentMenuItem : IEquatable<PathAssignmentMenuItem>
     {
         [DataMember]
