@@ -68,7 +68,7 @@ namespace PRIRORA.NetworkTypes.OSC
         [ProtoBuf.ProtoMember(7)]
         public int DeviceIndex { get; private set; }
         [DataMember]
-        [ProtoBuf.ProtoMember(8)]
+        [ProtoBuf.ProtoMember(8, IsRequired = true)]
         public bool EchoParametersToDevice { get; private set; }
         [DataMember]
         [ProtoBuf.ProtoMember(9)]
