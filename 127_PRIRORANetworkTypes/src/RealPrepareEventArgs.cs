@@ -85,13 +85,13 @@ namespace PRIRORA.NetworkTypes {
         [DataMember, ProtoMember(4)]
         public ScaleType MappingScale { get; set; }
 
-        [DataMember, ProtoMember(5)]
+        [DataMember, ProtoMember(5, IsRequired = true)]
         public double AccelerateBelow { get; set; }
 
-        [DataMember, ProtoMember(6)]
+        [DataMember, ProtoMember(6, IsRequired = true)]
         public double AccelerateAbove { get; set; }
 
-        [DataMember, ProtoMember(7)]
+        [DataMember, ProtoMember(7, IsRequired = true)]
         public double TravelMultiplier { get; set; }
 
         [DataMember, ProtoMember(8)]
@@ -109,13 +109,13 @@ namespace PRIRORA.NetworkTypes {
         /// <summary>
         /// Defaults to 1.0 in the constructor.
         /// </summary>
-        [DataMember, ProtoMember(12)]
+        [DataMember, ProtoMember(12, IsRequired = true)]
         public double Skew { get; set; }
 
         /// <summary>
         /// If set to a non-NaN number, the control will suspend reporting its value until it is not equal to this value
         /// </summary>
-        [DataMember, ProtoMember(13)]
+        [DataMember, ProtoMember(13, IsRequired = true)]
         public double NullValue { get; set; }
 
         /// <summary>

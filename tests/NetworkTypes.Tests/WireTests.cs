@@ -4,6 +4,7 @@ using ProtoBuf;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.ApplicationViewControllerArgs;
 using PRIRORA.NetworkTypes.Events;
+using PRIRORA.NetworkTypes.OSC;
 using Xunit;
 
 namespace NetworkTypes.Tests
@@ -32,6 +33,25 @@ namespace NetworkTypes.Tests
             Assert.Equal(3, got.SurfaceId);
             Assert.True(got.IsTouched);
             Assert.True(double.IsNaN(got.AccelerateBelow)); // unset threshold stays "none"
+        }
+
+        // Protobuf leaves zero and false off the wire (and a member without a ProtoMember), so the receiver would keep its own default.
+        [Fact]
+        public void ZeroAndFalseSettingsArriveAsSent()
+        {
+            var prepare = Assert.IsType<RealPrepareEventArgs>(RoundTrip<AssignerArgs>(new RealPrepareEventArgs { TravelMultiplier = 0 }));
+            Assert.Equal(0, prepare.TravelMultiplier);
+            Assert.False(RoundTrip(new OscDeviceData("desk", "127.0.0.1", 9000, 9001, false, true, null, default(OscDeviceType), 1)).EchoParametersToDevice);
+            var input = Assert.IsType<MatrixInputValueEventArgs>(RoundTrip<ValueEventArgs>(new MatrixInputValueEventArgs(AssignerRegularity.Aux, 2, 7)));
+            Assert.Equal(AssignerRegularity.Aux, input.Regularity);
+        }
+
+        // A compute with no functions arrives with a null list: protobuf writes no empty list.
+        [Fact]
+        public void ReceivedLoadWithAnIdleComputeClones()
+        {
+            var got = RoundTrip(new LoadData { Computes = { new ComputeData { ComputeName = "dsp", Funcs = new List<FuncData>() } } });
+            Assert.Equal("dsp", ((LoadData)got.Clone()).GetComputeData("dsp").ComputeName);
         }
 
         [Fact]
