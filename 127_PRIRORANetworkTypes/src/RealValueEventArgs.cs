@@ -77,7 +77,7 @@ namespace PRIRORA.NetworkTypes {
         }
 
         public override int GetHashCode() {
-            return Convert.ToInt32(RealValue);
+            return RealValue.GetHashCode();
         }
     }
 }
