@@ -122,8 +122,8 @@ namespace PRIRORA.NetworkTypes
     {
       // The sum is computed in int, so it cannot overflow before the comparison.
       if (m_startTimeCentiseconds + m_durationCentiseconds > m_switchAtCentiseconds)
-        return (short)((m_startTimeCentiseconds + m_durationCentiseconds) * 10);
-      return (short)(m_switchAtCentiseconds * 10);
+        return (m_startTimeCentiseconds + m_durationCentiseconds) * 10;
+      return m_switchAtCentiseconds * 10;
     }
 
     public bool ContainsDefaultValues
