@@ -36,7 +36,7 @@ namespace PRIRORA.NetworkTypes {
             // A null list returns an empty string.
             return StringListValue == null
                 ? string.Empty
-                : StringListValue.Aggregate((longestSoFar, curLegend) => curLegend.Length > longestSoFar.Length && curLegend.Length <= maxChars ? curLegend : longestSoFar);
+                : StringListValue.Aggregate(string.Empty, (longestSoFar, curLegend) => curLegend.Length > longestSoFar.Length && curLegend.Length <= maxChars ? curLegend : longestSoFar);
         }
 
         public override object Clone() {

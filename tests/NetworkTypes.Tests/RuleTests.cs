@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.MsgAssignerArgs;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
@@ -14,6 +15,15 @@ namespace NetworkTypes.Tests
             Assert.Equal("Gain", PrepareEventArgs.LegendNotLongerThan(legends, 5));
             Assert.Equal("", PrepareEventArgs.LegendNotLongerThan(legends, 1));
             Assert.Equal("", PrepareEventArgs.LegendNotLongerThan(null, 5));
+        }
+
+        [Fact]
+        public void StringListPicksLongestThatFits()
+        {
+            var strings = new StringListValueEventArgs(new List<string> { "Input Gain", "Gain", "Gn" });
+            Assert.Equal("Gain", strings.StringNotLongerThan(5));
+            Assert.Equal("", strings.StringNotLongerThan(1));
+            Assert.Equal("", new StringListValueEventArgs(new List<string>()).LongestString());
         }
 
         [Fact]
