@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 namespace PRIRORA.NetworkUtils.Tests
@@ -113,6 +114,27 @@ namespace PRIRORA.NetworkUtils.Tests
             Assert.True(SendUntilReceived(received, newPort, 2));
 
             client.ReceiveEnabled = false;
+        }
+
+        [Fact]
+        public void ADisposedClientBindsNoNewSocketAndReceivesNothing()
+        {
+            var received = new BlockingCollection<byte[]>();
+            var client = new PriroraUdpClient(new LoopbackAdapter { IpAddress = LoopbackAdapterAddress }, "test");
+            client.SetReceivedPacketHandler(received.Add);
+            int port = FreePort();
+            client.SetPort(port);
+            client.ReceiveEnabled = true;
+            Assert.True(SendUntilReceived(received, port, 1));
+
+            client.Dispose();
+
+            // Past the Rx thread's one-second pause after its socket is closed: no new one is bound.
+            Thread.Sleep(2000);
+            using (var sender = new UdpClient())
+                sender.Send(new byte[] { 2 }, 1, new IPEndPoint(IPAddress.Loopback, port));
+            while (received.TryTake(out byte[] packet, 1000))
+                Assert.NotEqual(2, packet[0]);
         }
     }
 }

@@ -395,7 +395,14 @@ namespace PRIRORA.NetworkUtils
             while (!LifetimeManagement.ApplicationHasBegunShuttingDown)
             {
                 // Wait until receive or send is enabled or disabled
-                m_startSetupAndReceive.WaitOne();
+                try
+                {
+                    m_startSetupAndReceive.WaitOne();
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
 
                 // The socket is needed for sending too, so it is kept bound even when only sending
                 // is enabled.
@@ -528,7 +535,14 @@ namespace PRIRORA.NetworkUtils
             {
                 // Wait on the AutoReset event, will be signalled by SendData when there 
                 // is data in the TX Queue
-                m_dataToTransmit.WaitOne();
+                try
+                {
+                    m_dataToTransmit.WaitOne();
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
 
                 Boolean queueEmpty = false;
 
@@ -608,13 +622,17 @@ namespace PRIRORA.NetworkUtils
         }
 
         /// <summary>
-        /// Disposal does not stop the Rx or Tx threads; they end only when the application shuts
-        /// down.
+        /// Disposal clears both enable flags; the Rx and Tx threads end when they next wait, or
+        /// when the application shuts down.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
+                m_receiveEnabled = false;
+                m_sendEnabled = false;
+                m_startSetupAndReceive?.Set();
+                m_dataToTransmit?.Set();
                 m_startSetupAndReceive?.Dispose();
                 m_dataToTransmit?.Dispose();
                 m_udpClient?.Dispose();
