@@ -362,20 +362,8 @@ namespace PRIRORA.NetworkUtils.Platform
 
                 // Get fresh hardware settings
                 HwSettings newHwSettings = m_adapterWmiConfig.GetHwSettings(m_adapterManagementObject);
-                lock (m_hwChangeLock)
-                {
-                    // Only the identity fields are copied here. Status fields such as
-                    // ConfigManagerErrCode and Availability keep their defaults until
-                    // UpdateHwSettings stores a full set, and this replacement fires no
-                    // HwSettingsChanged event.
-                    m_currentHwSettings = new HwSettings
-                    {
-                        NetConnectionId = newHwSettings.NetConnectionId,
-                        Description = newHwSettings.Description,
-                        PnpDeviceId = newHwSettings.PnpDeviceId,
-                        MacAddress = newHwSettings.MacAddress
-                    };
-                }
+                // The full set of settings is stored, and HwSettingsChanged is raised when they differ.
+                UpdateHwSettings(newHwSettings);
 
                 s_trace.TraceEvent(TraceEventType.Verbose, 0, "CheckAvailabilityStatus got device info: {0}", newHwSettings);
 
