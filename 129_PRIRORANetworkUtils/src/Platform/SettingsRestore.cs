@@ -194,7 +194,7 @@ namespace PRIRORA.NetworkUtils.Platform {
         var success=false;
         var checkAndRestoreInterval=10000;
         // Polls every 10 seconds until the adapter is available, IP-enabled and connected; after
-        // an exception it retries at once with no sleep.
+        // an exception it waits the same interval before retrying.
         while(!success) {
           if(m_config.AvailableForUse&&m_config.IpEnabled&&m_config.MediaConnected) {
             try {
@@ -210,6 +210,7 @@ namespace PRIRORA.NetworkUtils.Platform {
               success=true;
             } catch(Exception ex) {
               s_trace.TraceEvent(TraceEventType.Error,0,"Adapter check and restore threw {0}",ex);
+              Thread.Sleep(checkAndRestoreInterval);
             }
           } else {
             s_trace.TraceEvent(TraceEventType.Information,0,"CheckAndRestoreAdapterSettings: attempt to restore stopped for adapter {0}({1}) due to not having IP enabled",
