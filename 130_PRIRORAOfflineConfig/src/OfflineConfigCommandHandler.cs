@@ -191,15 +191,21 @@ namespace PRIRORA.OfflineConfig
 				}
 
 				CallImportStarted(clientDataTypes);
-				// Mementos are paired with client types by index, so the file order has to match
-				// the command order.
-				SetTheMementoDataToClients( dataList, clientDataTypes );
-				// Last import paths are recorded only after every client has been set, so a
-				// partial failure does not update them.
-				LastImportNames.SetLastImportPathData(clientDataTypes, filePaths.ToArray());
-				// ImportEnded is skipped if setting a memento throws, so listeners may see a start
-				// with no matching end.
-				CallImportEnded(clientDataTypes);
+				try
+				{
+					// Mementos are paired with client types by index, so the file order has to match
+					// the command order.
+					SetTheMementoDataToClients( dataList, clientDataTypes );
+					// Last import paths are recorded only after every client has been set, so a
+					// partial failure does not update them.
+					LastImportNames.SetLastImportPathData(clientDataTypes, filePaths.ToArray());
+				}
+				finally
+				{
+					// ImportEnded is raised even if setting a memento throws, so listeners always
+					// see a start with a matching end.
+					CallImportEnded(clientDataTypes);
+				}
 				m_highlightedPath = filePaths.FirstOrDefault();
 				SendStatusBarOkMessge(e.ImportCmdDatas, "Imported configuration");
 			}
