@@ -134,6 +134,7 @@ namespace PRIRORA.OverviewScreen.Shared.Data
 					if (InputView.BoolLedState)
 					{
 						InputLayer_OnLayerChanged(0, 0);
+						InputPaging_OnIntValueChanged(InputPaging, null);
 					}
 					else if (OutputView.BoolLedState)
 					{
@@ -437,7 +438,7 @@ namespace PRIRORA.OverviewScreen.Shared.Data
 		}
 
 		/// <summary>
-		/// On any view switch the input and tile paging return to page 1. If a page is already 1,
+		/// On any view switch the input, output and tile paging return to page 1. If a page is already 1,
 		/// no change event would fire, so its handler is called directly to reapply the offsets.
 		/// </summary>
 		private void View_OnBoolStateChanged(object sender, EventArgs eventArgs)
@@ -458,6 +459,15 @@ namespace PRIRORA.OverviewScreen.Shared.Data
 			else
 			{
 				TilePaging_OnIntValueChanged(TilePaging, null);
+			}
+
+			if (OutputPaging.IntValue != 1)
+			{
+				OutputPaging.RequestSetValue(1);
+			}
+			else
+			{
+				OutputPaging_OnIntValueChanged(OutputPaging, null);
 			}
 
 			// Tile view assigns layers per bank in ApplyTileLayersToBanks, so the bank layers are
@@ -627,9 +637,9 @@ namespace PRIRORA.OverviewScreen.Shared.Data
 					var tileItem = m_configuredChanTileIdAndNames.Count > itemOffset ? m_configuredChanTileIdAndNames[itemOffset] : null;
 
 					// This picks the first metadata entry for the tile that has its layer on the
-					// tile. It depends on m_layerMetadata being set, which only happens once layer
-					// metadata has arrived.
-					var layerItem = tileItem != null ? m_layerMetadata.FirstOrDefault(l => l.TileId.Equals(tileItem.Item1) && l.LayerOnTile) : null;
+					// tile. Until layer metadata has arrived, m_layerMetadata is null and no
+					// entry is found.
+					var layerItem = tileItem != null ? m_layerMetadata?.FirstOrDefault(l => l.TileId.Equals(tileItem.Item1) && l.LayerOnTile) : null;
 					var bankItem = layerItem != null && layerItem.Banks.Count > bankOffset ? layerItem.Banks[bankOffset] : null;
 
 					var title = "";
