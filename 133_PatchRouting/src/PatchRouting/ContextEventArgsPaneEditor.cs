@@ -50,6 +50,11 @@ namespace PatchRouting
                 // Only the first route touching the destination is considered.
                 var builtInRoute = RouteDatabase.Instance.GetRoutesToOrFrom(filter.Route.DestAddress).FirstOrDefault();
 
+                if (builtInRoute == null && filter.Route.SourceAddress.IsFullyMasked)
+                {
+                    continue;
+                }
+
                 if (builtInRoute != null)
                 {
                     // A fully masked source means "clear this destination": the existing route is

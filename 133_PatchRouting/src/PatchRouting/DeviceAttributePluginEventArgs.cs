@@ -45,6 +45,9 @@ namespace PatchRouting
                 var existing = RouteDatabase.Instance.GetRoutesToOrFrom(patch.DestAddress).FirstOrDefault();
                 // Only the first existing route on the destination is considered. Any further
                 // routes to or from that address are not cleared.
+                // A fully masked source with no existing route has nothing to clear or make.
+                if (existing == null && patch.SourceAddress.IsFullyMasked)
+                    continue;
                 if (existing != null)
                 {
                     // Redundancy fix. If source address is masked then don't remove routes but ensure correct destination address.
