@@ -129,7 +129,7 @@ namespace PatchRouting
 					}
 				// A source id of "none" in any letter case clears the destination by routing the
 				// fully masked address to it.
-				if (loader.Source.Id.ToLower().Equals("none"))
+				if (loader.Source.Id != null && loader.Source.Id.ToLower().Equals("none"))
 					convertor.DeleteImage(Address.FullyMasked, address);
 				else if (!string.IsNullOrEmpty(loader.Source.Name) && !string.IsNullOrEmpty(loader.Source.Id))
 					{

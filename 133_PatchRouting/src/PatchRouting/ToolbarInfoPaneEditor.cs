@@ -143,7 +143,7 @@ internal class ToolbarInfoPaneEditor
          }
 
          // Source
-         if ("none".Equals(route.Source.Id.ToLower()))
+         if ("none".Equals(route.Source.Id?.ToLower()))
          {
             // No source
             order.SplitFunction(Address.FullyMasked, resolvedDestination.Value);
