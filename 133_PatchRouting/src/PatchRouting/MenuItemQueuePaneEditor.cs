@@ -96,12 +96,12 @@ internal class MenuItemQueuePaneEditor : ToolboxLoaderPaneEditor
    private string FormatChannelId(int channelNumber, SubHostId subHost, SubHostId defaultSubHost)
    {
       // The default sub-host is left out, so channel 5 on it gives "5", while another sub-host
-      // gives its description followed directly by the number.
+      // gives its description, a space, then the number.
       string subHostString = defaultSubHost == subHost ? string.Empty : subHost.ToDescription();
       StringBuilder idString = new();
       if (!string.IsNullOrEmpty(subHostString))
       {
-         idString.Append(subHostString);
+         idString.Append(subHostString).Append(' ');
       }
 
       idString.Append(channelNumber);
@@ -163,7 +163,7 @@ internal class MenuItemQueuePaneEditor : ToolboxLoaderPaneEditor
       // Find the DeviceIO
       SubHostId typeRequired = (SubHostId)address.SubHost;
       // Determine which channel we are looking at
-      List<DeviceIO> channels = driver.GetDeviceIOCollection(typeRequired).Inputs.ToList();
+      List<DeviceIO> channels = driver.GetDeviceIOCollection(typeRequired)?.Inputs?.ToList() ?? new List<DeviceIO>();
       // A missing address gives index -1, which ElementAtOrDefault turns into null and the check
       // below reports.
       int channelIndex = channels.FindIndex(channel => channel.ParameterisedNetDomain.Address.Equals(address));
