@@ -160,7 +160,8 @@ namespace PatchRouting
                 // The component name is appended only when the I/O domain has more than one
                 // sub-domain, which keeps names distinct. A null SubDomains makes the comparison
                 // false.
-                if (ioDomain.SubDomains?.Count() > 1)
+                if (ioDomain.SubDomains?.Count() > 1
+                    && componentDomain != null)
                 {
                     builder.Append(" ");
                     builder.Append(componentDomain.Name);
