@@ -48,9 +48,9 @@ namespace PatchRouting
                     SecondSlotAddress,
                     RoutingAssignerArgs.IoStyle.None,
                     Signals.None))
-            .Select(
+            .SelectMany(
                 slot
-                    => ((Slot)slot).SubDomains.FirstOrDefault(
+                    => ((Slot)slot).SubDomains.Where(
                         domain
                             => domain.Address.IsDestination))
             .WhereNotNull()
