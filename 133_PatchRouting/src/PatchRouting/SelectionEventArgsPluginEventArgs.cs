@@ -112,7 +112,7 @@ namespace PatchRouting
 
 			if (!string.IsNullOrEmpty(xformId))
 			{
-				sb.Append(xformId);
+				sb.Append(xformId).Append(' ');
 			}
 
 			sb.Append(number);
@@ -193,8 +193,8 @@ namespace PatchRouting
 			// prefixes it, so the round trip reaches the same collection.
 			SubHostId subHost = (SubHostId)address.SubHost;
 
-			var inputs = patchDevice.GetDeviceIOCollection(subHost).Inputs.ToList();
-			var index = inputs.FindIndex(io => io.ParameterisedNetDomain.Address.Equals(address));
+			var inputs = patchDevice.GetDeviceIOCollection(subHost)?.Inputs?.ToList();
+			var index = inputs?.FindIndex(io => io.ParameterisedNetDomain.Address.Equals(address)) ?? -1;
 
 			// FindIndex returns -1 when no input has this address, so the index is checked before
 			// the lookup.
