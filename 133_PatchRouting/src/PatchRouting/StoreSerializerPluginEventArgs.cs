@@ -120,7 +120,7 @@ namespace PatchRouting
 
 				// The component name is appended only when several legs exist, so single-leg
 				// channels keep the plain caption.
-				if (io.SubDomains?.Count() > 1)
+				if (io?.SubDomains?.Count() > 1 && component != null)
 				{
 					sb.Append(" ");
 					sb.Append(component.Name);
