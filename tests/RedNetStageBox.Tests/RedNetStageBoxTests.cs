@@ -91,6 +91,20 @@ namespace RedNetStageBox.Tests
                 Commands().Where(c => c[2] == 2 || c[2] == 5));
         }
 
+        // A request for the value an input already holds sends nothing and leaves no request pending, so
+        // what the box reports is applied again.
+        [Fact]
+        public void ARequestForTheHeldValueLeavesNoRequestPending()
+        {
+            var gain = Manager(Parameter<GainDeviceParameter>(3, "MicGain"));
+
+            gain.RequestSetState(30f, true, true);
+            Thread.Sleep(300);
+            gain.RequestSetState(30f, true, true);
+
+            Assert.True(gain.ShouldApplyReceivedState(30f));
+        }
+
         // A unit-change report from the box sets each input's gain, pad and phantom power from that input's
         // block (a nonzero pad or phantom byte is on), the licence lock notwithstanding.
         [Fact]

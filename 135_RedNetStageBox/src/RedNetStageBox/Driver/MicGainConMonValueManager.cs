@@ -34,7 +34,7 @@ namespace RedNetStageBox.Driver
 
         private object lastReceivedState;
 
-        private ulong lastRequestTicks;
+        private bool requestPending;
 
         private object requestedState;
         
@@ -70,9 +70,9 @@ namespace RedNetStageBox.Driver
         }
         
         /// <summary>
-        /// True when a request arrived after the last send, meaning it is still waiting to go out.
+        /// True from a request until it is sent or the device is found to hold it already.
         /// </summary>
-        private bool HasPendingRequest => lastRequestTicks > lastSentTicks;
+        private bool HasPendingRequest => this.requestPending;
 
         private bool HasSent => lastSentTicks != 0;
 
@@ -154,8 +154,14 @@ namespace RedNetStageBox.Driver
 
                 this.lastSentState = t;
                 lastSentTicks = EnvironmentEx.TickCount64;
+                this.requestPending = false;
                 // Once the delay completes, any request that was coalesced meanwhile is sent.
                 this.writeTransaction = Task.Delay(WriteTransactionTimeoutMilliseconds).ContinueWith(OnWriteTransactionCompleted);
+            }
+            else if (this.HasPendingRequest)
+            {
+                // The request already matches the known state, so it no longer counts as pending.
+                this.requestPending = false;
             }
         }
 
@@ -172,8 +178,8 @@ namespace RedNetStageBox.Driver
         /// <inheritdoc />
         bool IConMonValueManager.RequestSetState(object state, bool isUserRequest, bool coalesce)
         {
-            this.lastRequestTicks = EnvironmentEx.TickCount64;
             this.requestedState = state;
+            this.requestPending = true;
 
             // Without coalescing, every request is sent at once; with coalescing, requests made
             // during a write wait for its timer.
