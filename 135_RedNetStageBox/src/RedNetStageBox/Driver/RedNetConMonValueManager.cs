@@ -29,8 +29,8 @@ namespace RedNetStageBox.Driver
 		private ulong lastReceivedTicks;
 		private object lastReceivedState;
 
-		private ulong lastRequestedTicks;
 		private object requestedState;
+		private bool requestPending;
 
 		internal RedNetConMonValueManager(Command command, RedNetConMonDevice conMonDevice, 
 			byte? channel = null)
@@ -47,9 +47,9 @@ namespace RedNetStageBox.Driver
 		int? IConMonValueManager.ReceivedStateDependencyThreadId => null;
 
 		/// <summary>
-		/// A request counts as pending until a send stamps a later tick than the request.
+		/// A request counts as pending until it is sent or the device is found to hold it already.
 		/// </summary>
-		private bool HasPendingRequest => this.lastRequestedTicks > lastSentTicks;
+		private bool HasPendingRequest => this.requestPending;
 
 		private bool HasSent => lastSentTicks != 0;
 
@@ -152,10 +152,15 @@ namespace RedNetStageBox.Driver
 
 				lastSentState = value;
 				lastSentTicks = EnvironmentEx.TickCount64;
+				requestPending = false;
 
 				// Re-checks after the delay so any request that arrived during the window is sent
 				// then.
 				this.throttleTask = Task.Delay(ThrottleDelayMilliseconds).ContinueWith(this.OnThrottleElapsed);
+			}
+			else
+			{
+				requestPending = false;
 			}
 		}
 
@@ -167,8 +172,8 @@ namespace RedNetStageBox.Driver
 
 		bool IConMonValueManager.RequestSetState(object state, bool forcedSend, bool throttle)
 		{
-			lastRequestedTicks = EnvironmentEx.TickCount64;
 			requestedState = state;
+			requestPending = true;
 			// With throttling, a request made while the delay runs only records the value; the
 			// continuation sends it.
 			if (!throttle || (this.throttleTask == null) || this.throttleTask.IsCompleted)
