@@ -40,10 +40,15 @@ namespace PRIRORA.RemotingFramework
 				// The flag is cleared before the remote call, so a failing unsubscribe still
 				// leaves the state unsubscribed.
 				IsSubscribed = false;
-				service.UnsubscribeCallback();
+				try
+				{
+					service.UnsubscribeCallback();
+				}
+				finally
+				{
+					AnnounceSubscriptionStateChanged();
+				}
 			}
-
-			AnnounceSubscriptionStateChanged();
 		}
 
 		public virtual void HandleDisconnectedFromService()
