@@ -238,7 +238,7 @@ namespace PRIRORA.Routing.Remote.Querying
 
             IsWithinLocalHost = other.IsWithinLocalHost;
 
-            UpdateNested(other.Nested);
+            UpdateNested(other.SafeEnumerableOfNested);
         }
 
         private void UpdateNested(IEnumerable<RoutingQueryResult> queryResults)
