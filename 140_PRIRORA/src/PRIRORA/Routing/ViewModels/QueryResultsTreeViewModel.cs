@@ -376,7 +376,7 @@ namespace PRIRORA.Routing.ViewModels
 			    0)
 			{
 				// This leaf has no children - cannot populate any deeper than this
-				ResetAllListsAboveIndex(index);
+				ResetAllListsAboveIndex(index - 1);
 				return false;
 			}
 
