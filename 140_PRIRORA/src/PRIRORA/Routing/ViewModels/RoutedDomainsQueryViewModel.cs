@@ -295,15 +295,16 @@ namespace PRIRORA.Routing.ViewModels
 
                     foreach (var result in removed)
                     {
-                        // The removal takes only the first name of the domain's leaves, and Remove
+                        // The removal takes every name of the domain's leaves, and Remove
                         // deletes only the first equal string, so duplicate names stay until each
                         // is removed in turn.
-                        var match = TraverseTree(result)
-                            .FirstOrDefault();
-                        if (match != null)
+                        foreach (var match in TraverseTree(result).ToList())
                         {
-                            subjectToDisplayStrings[subject].Remove(
-                                match);
+                            if (match != null)
+                            {
+                                subjectToDisplayStrings[subject].Remove(
+                                    match);
+                            }
                         }
                     }
                 }
