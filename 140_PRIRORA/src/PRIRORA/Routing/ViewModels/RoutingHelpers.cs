@@ -49,6 +49,12 @@ namespace PRIRORA.Routing.ViewModels
         // Suffixes are built from the original item each time, giving "name(1)", "name(2)" rather
         // than "name(1)(2)".
         extended = new StringBuilder(item).Append("(").Append(++extension).Append(")").ToString();
+        // A long label without a space gets a space before the suffix, so the suffix stays visible
+        // after shortening.
+        if(extended.Length > 30 && item.IndexOf(' ') < 0)
+        {
+          extended = new StringBuilder(item).Append(" (").Append(extension).Append(")").ToString();
+        }
       }
       return extended;
     }
