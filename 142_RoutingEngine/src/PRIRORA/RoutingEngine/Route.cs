@@ -497,7 +497,7 @@ namespace PRIRORA.RoutingEngine
 			var domains = stms.Select(stream => stream.NodeID)
 				.Select(nodeId => new Address(nodeId))
 				.Select(domainsMgr.GetDomain)
-				.Where(domain => domain == null || domain.NetStatus != NetworkStatus.Destroyed);
+				.Where(domain => domain != null && domain.NetStatus != NetworkStatus.Destroyed);
 			ActivityStatus = domains.Any() ? Route.Activity.Active : Route.Activity.Suspended;
 
 			return ActivityStatus;
