@@ -58,6 +58,11 @@ namespace PRIRORA.RoutingEngine.Streaming
         private readonly SynchronizedList<TerminalStream> terminalStreams =
             new SynchronizedList<TerminalStream>();
 
+        /// <summary>
+        ///   Guards a usage increment together with the read of its resulting count.
+        /// </summary>
+        private readonly object usageLock = new object();
+
         #endregion
 
         /// <summary>
@@ -294,14 +299,20 @@ namespace PRIRORA.RoutingEngine.Streaming
                 // feeding stream while the usage count is still 0.
                 UpdateReference(stream, sendingStream);
 
-                if (!stream.IncrementUsage())
+                bool firstUse;
+                lock (usageLock)
                 {
-                    return Result.InvalidStream;
+                    if (!stream.IncrementUsage())
+                    {
+                        return Result.InvalidStream;
+                    }
+
+                    firstUse = stream.UsageCount == 1;
                 }
 
                 // Only the 0 to 1 transition asks the router to start the stream. Later increments
                 // only add to the count.
-                if (stream.UsageCount == 1)
+                if (firstUse)
                 {
                     var result = routerStateMachine.ResolveTreeNode(StateChange.Start, stream);
                     if (result != Result.Ok) 
