@@ -120,10 +120,10 @@ namespace PRIRORA.RoutingEngine.Validation
                         result |= ValidationCodes.Overriden | ValidationCodes.ExistingGuestRoutes;
                     }
 
-                    // Owner routes are reported to a guest without marking it overridden.
+                    // Existing owner routes always override a guest.
                     if (ownedPermissions.Length != 0 && ownedRoutes.Length != 0)
                     {
-                        result |= ValidationCodes.ExistingOwnerRoutes;
+                        result |= ValidationCodes.Overriden | ValidationCodes.ExistingOwnerRoutes;
                     }
 
                     break;
