@@ -163,9 +163,9 @@ namespace RoutingEngine
                 // cases.
                 if (valuesDisposed.DeleteMenuAndSplitFunction)
                 {
-                    // Behaviour is dereferenced here without a null check, unlike the trace line
-                    // below, which uses a null-conditional.
-                    fallCallbacks = containerToken.Behaviour.ShouldReplace(onAssignCallback) ? PRIRORA.RoutingEngine.Result.DstAlreadyTaken : PRIRORA.RoutingEngine.Result.RouteAlreadyExists;
+                    // A request without a Behaviour is treated as not replacing, as in the trace
+                    // line below, which uses a null-conditional.
+                    fallCallbacks = containerToken.Behaviour?.ShouldReplace(onAssignCallback) == true ? PRIRORA.RoutingEngine.Result.DstAlreadyTaken : PRIRORA.RoutingEngine.Result.RouteAlreadyExists;
                     ((System.Diagnostics.TraceSource)Router.Trace).TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, string.Format("BuildRoute route: {0}, replace: {1}, result: {2}", onAssignCallback, containerToken.Behaviour?.ReplaceMode, fallCallbacks));
                     return Tuple.Create(fallCallbacks, onAssignCallback);
                 }
