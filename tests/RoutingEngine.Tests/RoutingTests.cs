@@ -137,6 +137,23 @@ namespace PRIRORA.RoutingEngine.Tests
             Assert.NotNull(RouteDatabase.Instance.GetRoute(second.Address, destination.Address));
         }
 
+        // An owner of high priority asks for one more source to a full destination: the route is
+        // refused with a result, and the request goes on.
+        [Fact]
+        public void RefusesAHighPriorityOwnersRouteToAFullDestination()
+        {
+            var first = fixture.AddIo(IoStyle.Source, Signals.Metering);
+            var second = fixture.AddIo(IoStyle.Source, Signals.Metering);
+            var destination = fixture.AddIo(IoStyle.Destination, Signals.Metering);
+            var owner = new Permission(fixture.Host.Address, destination.Parent.Address, OwnerLevel.Owned, Priority.High, ControlLevel.Default);
+            Assert.Equal(PRIRORA.IONet.Permissions.Result.Ok, NetManager.Instance.Permissions.Register(owner));
+            var server = fixture.Router.RoutingServer;
+            Assert.Equal(new[] { Result.Ok }, server.MakeRoutes(new AddressedRoutesSpecifier(first.Address, destination.Address)));
+
+            Assert.Equal(new[] { Result.InvalidRoute }, server.MakeRoutes(new AddressedRoutesSpecifier(second.Address, destination.Address)));
+            Assert.Null(RouteDatabase.Instance.GetRoute(second.Address, destination.Address));
+        }
+
         // Another client holds full control of the destination: this client may not route to it.
         [Fact]
         public void RefusesARouteToADestinationAnotherClientControls()

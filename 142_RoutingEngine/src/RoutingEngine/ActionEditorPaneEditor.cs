@@ -49,8 +49,7 @@ namespace RoutingEngine
                         case Priority.Replace:
                             return Result.ReplacesExistingRoute;
                         case Priority.Force:
-                            // Force is not handled and throws.
-                            throw new SystemException();
+                            return Result.NotSupported;
                         default:
                             throw new NotSupportedException();
                     }

@@ -42,7 +42,7 @@ namespace RoutingEngine
         case Priority.Normal:
           return Result.ReplacesExistingRoute;
         case Priority.High:
-          throw new SystemException();
+          return Result.NotSupported;
         default:
           throw new NotSupportedException();
         }
