@@ -60,11 +60,15 @@ namespace RoutingEngine
         if (address.IsIO)
         {
           var nestedDomains = domainsManager.GetNestedDomains(address, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.None, Signals.None);
-          // An IO address with no nested domains yields nothing at all, so later results shift
-          // against a paired list zipped with this one.
+          // An IO address with no nested domains yields an empty array, so there is still one
+          // array per input.
           if (nestedDomains.Length > 0)
           {
             yield return nestedDomains.Select(BuildValidatedAddressForDomain).ToArray();
+          }
+          else
+          {
+            yield return new IconOptionsPluginEventArgs[0];
           }
         }
         else if (address.IsComponent)
