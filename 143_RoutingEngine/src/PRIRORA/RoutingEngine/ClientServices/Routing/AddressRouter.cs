@@ -245,6 +245,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
                             if (subjectAddress.EqualsOrNests(routedAddress))
                             {
                                 targetAddresses.Add(subjectAddress);
+                                break;
                             }
                         }
                     }
