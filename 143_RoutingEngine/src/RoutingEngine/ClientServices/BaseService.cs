@@ -104,9 +104,9 @@ namespace RoutingEngine.ClientServices
                     
                     InitNewSession(sessionId);
 
-                    // Returns true even when Begin failed, because InitNewSession only traces that
-                    // case.
-                    return true ;
+                    // InitNewSession drops the session when Begin fails, so only a begun session
+                    // counts as started.
+                    return CurrentSessions.ContainsKey(sessionId) ;
                 }
             }
             catch (Exception ex)
@@ -165,7 +165,7 @@ namespace RoutingEngine.ClientServices
                     
                     InitNewSession(sessionId);
 
-                    return true ;
+                    return CurrentSessions.ContainsKey(sessionId) ;
                 }
             }
             catch (Exception ex)
@@ -187,8 +187,8 @@ namespace RoutingEngine.ClientServices
                 subjects == null)
                 throw new InvalidOperationException("New session can not be initialised because no subjects are specified") ;
 
-            // The session is registered and OnSessionCreated runs before Begin, so a failed Begin
-            // still leaves the session in place without OnSessionBegun.
+            // The session is registered and OnSessionCreated runs before Begin; a failed Begin
+            // removes and disposes the session without OnSessionBegun.
             var session = CreateSession(subjects.Style , sessionId) ;
             CurrentSessions[sessionId] = session ;
 
@@ -196,6 +196,8 @@ namespace RoutingEngine.ClientServices
             if (!session.Begin(subjects))
             {
                 Trace.TraceEvent(TraceEventType.Error , default , $"{nameof(InitNewSession)} failed: session failed to begin") ;
+                CurrentSessions.Remove(sessionId) ;
+                session.Dispose() ;
                 return ;
             }
 
