@@ -56,9 +56,9 @@ namespace RoutingEngine.ClientServices
             if (!this.TryGetSessionContext(sessionId, out var sessionContext)) 
                 return false;
 
-            // MappedSubjects is null when the session has no subjects, so this line throws for a
-            // session that ended or never began.
-            if (sessionContext.MappedSubjects.Count == 0)
+            // MappedSubjects is null when the session has no subjects, as for a session that
+            // ended or never began.
+            if (sessionContext.MappedSubjects == null || sessionContext.MappedSubjects.Count == 0)
                 return false;
 
             // Only the first mapped subject decides which signal type to repeat.
