@@ -2,6 +2,7 @@ using PRIRORA.IONet;
 using PRIRORA.Routing.Remote.Querying;
 using PRIRORA.RoutingEngine.ClientServices.Querying;
 using PRIRORA.UtilsLib;
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
@@ -32,6 +33,11 @@ namespace RoutingEngine.ClientServices
         /// Starts unset so AttachToolbox blocks until the first RegisterAddin has built the lookup.
         /// </summary>
         private readonly ManualResetEvent lookupReady = new ManualResetEvent(false);
+        /// <summary>
+        /// Runs the background builds one at a time, as ViewMemory and FindAspect may start one
+        /// while another is running.
+        /// </summary>
+        private readonly object lookupLock = new object();
 
 
 
@@ -57,19 +63,20 @@ namespace RoutingEngine.ClientServices
 
 
         /// <summary>
-        /// Adds to the results list only; the address lookup is not rebuilt, so AttachToolbox will
-        /// not find the added results.
+        /// Adds to the results list and rebuilds the address lookup in the background.
         /// </summary>
         public void ViewMemory(IEnumerable<RoutingQueryResult> added)
         {
             var combined = new List<RoutingQueryResult>(results);
             combined.AddRange(added);
             results = combined.ToArray();
+            lookupReady.Reset();
+            BuildLookupInBackground();
         }
 
         /// <summary>
-        /// Removes one matching entry per item, by the result type's Equals; the address lookup
-        /// still holds the removed results.
+        /// Removes one matching entry per item, by the result type's Equals, and rebuilds the
+        /// address lookup in the background.
         /// </summary>
         public void FindAspect(IEnumerable<RoutingQueryResult> removed)
         {
@@ -79,17 +86,29 @@ namespace RoutingEngine.ClientServices
                 remaining.Remove(result);
             }
             results = remaining.ToArray();
+            lookupReady.Reset();
+            BuildLookupInBackground();
         }
 
 
         /// <summary>
-        /// async void, so an exception thrown by BuildLookup is not observed here and lookupReady
-        /// is then never set, leaving AttachToolbox waiting.
+        /// async void; an exception thrown by BuildLookup leaves the lookup unset, and lookupReady
+        /// is always set so AttachToolbox does not wait indefinitely.
         /// </summary>
         private async void BuildLookupInBackground()
         {
-            await Task.Run(BuildLookup).ConfigureAwait(false);
-            lookupReady.Set();
+            try
+            {
+                await Task.Run(() => { lock (lookupLock) BuildLookup(); }).ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                resultsByAddress = null;
+            }
+            finally
+            {
+                lookupReady.Set();
+            }
         }
 
 
@@ -97,16 +116,15 @@ namespace RoutingEngine.ClientServices
         /// Recurses through every level of Nested, so a later result with the same address replaces
         /// an earlier one.
         /// </summary>
-        private void AddFlattened(IEnumerable<RoutingQueryResult> children)
+        private void AddFlattened(Dictionary<Address, RoutingQueryResult> lookup, IEnumerable<RoutingQueryResult> children)
         {
             foreach (RoutingQueryResult child in children)
             {
-                resultsByAddress[child.Address] = child;
+                lookup[child.Address] = child;
 
-                // Reads Nested.Count without a null check, unlike BuildLookup, so every child
-                // reached here must have a non-null Nested.
-                if (child.Nested.Count > 0)
-                    AddFlattened(child.Nested);
+                // Children with a null or empty Nested are not recursed into.
+                if (child.Nested != null && child.Nested.Count > 0)
+                    AddFlattened(lookup, child.Nested);
             }
         }
 
@@ -367,25 +385,29 @@ namespace RoutingEngine.ClientServices
 
 
         /// <summary>
-        /// The first level of Nested is skipped as its own entries: only top-level results and the
-        /// Nested of each second-level result, and everything below that, are indexed by address.
+        /// Top-level results and every level of Nested below them are indexed by address. The
+        /// lookup is published only once it is complete.
         /// </summary>
         private void BuildLookup()
         {
             // Build dictionary of results for easy lookups.
-            resultsByAddress = new Dictionary<Address, RoutingQueryResult>(results.Length);
-            foreach (RoutingQueryResult firstResult in results)
+            RoutingQueryResult[] current = results;
+            var lookup = new Dictionary<Address, RoutingQueryResult>(current.Length);
+            foreach (RoutingQueryResult firstResult in current)
             {
-                resultsByAddress[firstResult.Address] = firstResult;
+                lookup[firstResult.Address] = firstResult;
 
                 if (firstResult.Nested != null)
                 {
                     foreach (RoutingQueryResult secondResult in firstResult.Nested)
                     {
-                        AddFlattened(secondResult.Nested);
+                        lookup[secondResult.Address] = secondResult;
+                        if (secondResult.Nested != null)
+                            AddFlattened(lookup, secondResult.Nested);
                     }
                 }
             }
+            resultsByAddress = lookup;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
@@ -34,6 +35,12 @@ namespace RoutingEngine.ClientServices
         private readonly ManualResetEvent flattenedReady = new ManualResetEvent(false);
 
         /// <summary>
+        /// Runs the background builds one at a time, as appending or removing results may start
+        /// one while another is running.
+        /// </summary>
+        private readonly object flattenLock = new object();
+
+        /// <summary>
         /// Constructor.
         /// </summary>
         /// <param name="query">Query producing the results.</param>
@@ -65,11 +72,13 @@ namespace RoutingEngine.ClientServices
         /// </summary>
         public void ListDeployment(IEnumerable<RoutingQueryResult> added)
         {
-            // Appending makes a new array and does not touch flattenedResults, so lookups by
-            // address do not see these results until DeployFunction runs again.
+            // Appending makes a new array and rebuilds the flattened lookup, so lookups by
+            // address wait for it and then see these results.
             var list = new List<RoutingQueryResult>(results);
             list.AddRange(added);
             results = list.ToArray();
+            flattenedReady.Reset();
+            BuildFlattenedResults();
         }
 
         /// <summary>
@@ -81,32 +90,43 @@ namespace RoutingEngine.ClientServices
             foreach (RoutingQueryResult result in removed)
             {
                 // Remove takes out only the first equal item, and items not present are ignored.
-                // As with appending, the flattened lookup is left as it was.
+                // As with appending, the flattened lookup is rebuilt.
                 list.Remove(result);
             }
             results = list.ToArray();
+            flattenedReady.Reset();
+            BuildFlattenedResults();
         }
 
         private async void BuildFlattenedResults()
         {
-            await Task.Run(FlattenResults).ConfigureAwait(false);
-            // This is only reached once FlattenResults has finished. If it throws, the event is
-            // never set and DisposeSymbol waits forever.
-            flattenedReady.Set();
+            try
+            {
+                await Task.Run(() => { lock (flattenLock) FlattenResults(); }).ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                // A failed build leaves no lookup, and DisposeSymbol then returns null.
+                flattenedResults = null;
+            }
+            finally
+            {
+                // Set on every exit, so DisposeSymbol never waits forever.
+                flattenedReady.Set();
+            }
         }
 
-        private void AddFlattened(IEnumerable<RoutingQueryResult> nested)
+        private void AddFlattened(Dictionary<Address, RoutingQueryResult> flattened, IEnumerable<RoutingQueryResult> nested)
         {
             foreach (RoutingQueryResult result in nested)
             {
                 // The indexer overwrites, so when two nodes share an address the one visited last
                 // wins.
-                flattenedResults[result.Address] = result;
-                // Unlike the top level in FlattenResults, Nested is not checked for null here, so
-                // nested results need a non-null list.
-                if (result.Nested.Count > 0)
+                flattened[result.Address] = result;
+                // As at the top level in FlattenResults, a null Nested is not recursed into.
+                if (result.Nested != null && result.Nested.Count > 0)
                 {
-                    AddFlattened(result.Nested);
+                    AddFlattened(flattened, result.Nested);
                 }
             }
         }
@@ -335,16 +355,18 @@ namespace RoutingEngine.ClientServices
         private void FlattenResults()
         {
             // The capacity only counts top-level results, so the dictionary grows when nested
-            // results are added.
-            flattenedResults = new Dictionary<Address, RoutingQueryResult>(results.Length);
-            foreach (RoutingQueryResult result in results)
+            // results are added. The lookup is published only once it is complete.
+            RoutingQueryResult[] current = results;
+            var flattened = new Dictionary<Address, RoutingQueryResult>(current.Length);
+            foreach (RoutingQueryResult result in current)
             {
-                flattenedResults[result.Address] = result;
+                flattened[result.Address] = result;
                 if (result.Nested != null)
                 {
-                    AddFlattened(result.Nested);
+                    AddFlattened(flattened, result.Nested);
                 }
             }
+            flattenedResults = flattened;
         }
     }
 }
