@@ -74,7 +74,10 @@ namespace RoutingEngine.ClientServices
             int sessionId ,
             out TSession session)
         {
-            if (!CurrentSessions.TryGetValue(sessionId , out session)) return false ;
+            lock (syncRoot)
+            {
+                if (!CurrentSessions.TryGetValue(sessionId , out session)) return false ;
+            }
             if (session != null) return true ;
             Trace.TraceEvent(
                              TraceEventType.Error ,

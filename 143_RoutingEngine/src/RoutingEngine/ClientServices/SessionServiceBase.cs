@@ -205,7 +205,10 @@ namespace RoutingEngine.ClientServices
         /// </returns>
         protected bool TryGetSessionContext(int sessionId, out TSessionContext sessionContext)
         {
-            if (!this.CurrentSessions.TryGetValue(sessionId, out sessionContext)) return false;
+            lock (this.sessionLock)
+            {
+                if (!this.CurrentSessions.TryGetValue(sessionId, out sessionContext)) return false;
+            }
 
             // An id mapped to a null context counts as no session, and the client is told so; an
             // id that is absent returns false without any message.
