@@ -115,11 +115,12 @@ namespace RoutingEngine.ClientServices
                 var removeDomains = new HashSet<Domain>();
                 foreach (Domain domain in domains)
                 {
-                    if (addressingScope.AddressIsInScope(domain))
+                    if (!addressingScope.AddressIsInScope(domain))
                     {
                         removeDomains.Add(domain);
                     }
                 }
+                domains.ExceptWith(removeDomains);
             }
 
             // The array is sized from the set's count, and the sorted enumeration yields each set
