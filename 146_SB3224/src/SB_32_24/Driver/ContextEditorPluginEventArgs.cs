@@ -167,14 +167,16 @@ namespace SB_32_24.Driver
         }
 
         /// <summary>
-        /// This dereferences the host without a null check, so it must only run while a routing
-        /// device host exists. If the completeness parameter has not been created yet, the call is
-        /// skipped.
+        /// The update is skipped while no routing device host exists. If the completeness parameter
+        /// has not been created yet, the call is skipped.
         /// </summary>
         private void RefreshTransmitChannelCount()
         {
-            _txCompleteParameter?.SetObjectOne(
-                DanteRoutingDeviceHost!.RoutingDevice.DeviceTxChannels.AllChannels.Count());
+            if (DanteRoutingDeviceHost is not null)
+            {
+                _txCompleteParameter?.SetObjectOne(
+                    DanteRoutingDeviceHost.RoutingDevice.DeviceTxChannels.AllChannels.Count());
+            }
         }
 
         public override IBuildsPriroraConMonDeviceParameters GetPriroraConMonDeviceParametersBuilder() => _deviceParametersBuilder;
