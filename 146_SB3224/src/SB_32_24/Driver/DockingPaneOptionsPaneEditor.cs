@@ -149,12 +149,12 @@ namespace SB_32_24.Driver
         private void UpdateDanteAudioOutputCount()
         {
             ComparisonDeviceParameter outputCountParameter = m_DanteAudioOutputCount;
-            if (outputCountParameter != null)
+            if (outputCountParameter != null && m_RoutingDevice != null)
             {
-                // This reads the channels through the host rather than the cached m_RoutingDevice
-                // field.
+                // This reads the channels through the cached m_RoutingDevice field rather than the
+                // host.
                 outputCountParameter.SetObjectOne(
-                    DanteRoutingDeviceHost.RoutingDevice.DeviceTxChannels.AllChannels.Count());
+                    m_RoutingDevice.DeviceTxChannels.AllChannels.Count());
             }
         }
 
