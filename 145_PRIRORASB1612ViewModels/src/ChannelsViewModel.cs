@@ -53,13 +53,13 @@ namespace PRIRORA.SB_16_12.ViewModels
         }
 
         /// <summary>
-        /// When the device's channels change: the output selection is cleared, the input selection only on a reset.
+        /// When the device's channels change: each flagged selection is cleared, but only on a reset.
         /// </summary>
         public void SetSelectedChannel(bool isInput, bool isOutput, bool reset = false)
         {
             if (isInput && reset)
                 SelectedInputChannel = null;
-            if (isOutput)
+            if (isOutput && reset)
                 SelectedOutputChannel = null;
         }
     }

@@ -120,7 +120,7 @@ namespace PRIRORA.SB_32_24.ViewModels
                 }
             }
 
-            if (isOutput)
+            if (isOutput && reset)
             {
                 SelectedOutputChannel = null;
             }
