@@ -13,6 +13,7 @@ namespace PRIRORA.ScreenConfigurationLib
         const int MAX_KEY_LENGTH = 128;
         const int MAX_VALUE_LENGTH = 128;
         const int ERROR_NO_MORE_ITEMS = 259;
+        const int ERROR_MORE_DATA = 234;
         const int ERROR_INSUFFICIENT_BUFFER = 122;
         const int ERROR_INVALID_USER_BUFFER = 1784;
         private static Guid GUID_DEVINTERFACE_MONITOR = new Guid("E6F07B5F-EE97-4a90-B076-33F57BF4EAA7");
@@ -20,8 +21,8 @@ namespace PRIRORA.ScreenConfigurationLib
         #endregion
 
         /// <summary>
-        /// Returns the data of the value named EDID, or null when enumeration ends; data beyond 128
-        /// bytes is not read.
+        /// Returns the first 128 bytes of the value named EDID, or null when enumeration ends; a
+        /// longer value is read whole and cut to 128 bytes.
         /// </summary>
         private static byte[] FindNode(IntPtr hDevRegKey)
         {
@@ -40,6 +41,14 @@ namespace PRIRORA.ScreenConfigurationLib
                 keyLength = MAX_KEY_LENGTH;
                 maxValueLen = MAX_VALUE_LENGTH;
                 type = Win32API.RegEnumValue(hDevRegKey, index, regKey, ref keyLength, IntPtr.Zero, IntPtr.Zero, value, ref maxValueLen);
+                if (type == ERROR_MORE_DATA)
+                {
+                    byte[] fullValue = new byte[maxValueLen];
+                    keyLength = MAX_KEY_LENGTH;
+                    type = Win32API.RegEnumValue(hDevRegKey, index, regKey, ref keyLength, IntPtr.Zero, IntPtr.Zero, fullValue, ref maxValueLen);
+                    if (type == 0)
+                        Array.Copy(fullValue, value, Math.Min(fullValue.Length, MAX_VALUE_LENGTH));
+                }
                 if (type == 0 && string.CompareOrdinal(regKey.ToString(), "EDID") == 0)
                 {
                     return value;
