@@ -151,7 +151,7 @@ namespace PRIRORA.NetworkAdapterSetup
             // control is used instead; it is an empty string until a selection is made, which
             // rejects the change below.
             string strOcpPrimaryAdapterUniqueIdentifier = ocpPrimaryAdapterConfig == null
-                ? (m_selectedAdaptersUniqueIds != null && m_selectedAdaptersUniqueIds.TryGetValue(NetAdapterId.OcpPrimary, out string selectedOcpId) ? selectedOcpId : null)
+                ? m_selectedAdaptersUniqueIds?.TryGetValueOrDefault(NetAdapterId.OcpPrimary)
                 : ocpPrimaryAdapterConfig.UniqueIdentifier;
 
             if (string.IsNullOrEmpty(strOcpPrimaryAdapterUniqueIdentifier))
@@ -203,7 +203,7 @@ namespace PRIRORA.NetworkAdapterSetup
             // reported as an OCP clash even on a Dante adapter.
             AdapterConfig dantePrimaryAdapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.DantePrimary);
             string strDantePrimaryAdapterUniqueIdentifier = dantePrimaryAdapterConfig == null
-                ? (m_selectedAdaptersUniqueIds != null && m_selectedAdaptersUniqueIds.TryGetValue(NetAdapterId.DantePrimary, out string selectedDantePrimaryId) ? selectedDantePrimaryId : null)
+                ? m_selectedAdaptersUniqueIds?.TryGetValueOrDefault(NetAdapterId.DantePrimary)
                 : dantePrimaryAdapterConfig.UniqueIdentifier;
 
             if (string.IsNullOrEmpty(strDantePrimaryAdapterUniqueIdentifier))
@@ -227,7 +227,7 @@ namespace PRIRORA.NetworkAdapterSetup
 
             AdapterConfig danteSecondaryAdapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.DanteSecondary);
             string strDanteSecondaryAdapterUniqueIdentifier = danteSecondaryAdapterConfig == null
-                ? (m_selectedAdaptersUniqueIds != null && m_selectedAdaptersUniqueIds.TryGetValue(NetAdapterId.DanteSecondary, out string selectedDanteSecondaryId) ? selectedDanteSecondaryId : null)
+                ? m_selectedAdaptersUniqueIds?.TryGetValueOrDefault(NetAdapterId.DanteSecondary)
                 : danteSecondaryAdapterConfig.UniqueIdentifier;
 
             if (string.IsNullOrEmpty(strDanteSecondaryAdapterUniqueIdentifier))

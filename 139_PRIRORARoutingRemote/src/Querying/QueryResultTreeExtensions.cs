@@ -201,7 +201,7 @@ namespace PRIRORA.Routing.Remote.Querying
          {
             // When spilling is off, only the first child's own children are candidates, or nothing
             // when it has none.
-            pickFrom = firstChild.Nested ?? (IEnumerable<RoutingQueryResult>) new RoutingQueryResult[0];
+            pickFrom = firstChild.SafeEnumerableOfNested;
          }
 
          var filteredResults = new List<RoutingQueryResult>();

@@ -113,7 +113,7 @@ namespace Blacklight.GenericControl
             {
                 // ElementAt throws ArgumentOutOfRangeException for a negative index or one past
                 // the end; both cases become null plus a console message.
-                controllerToUpdate = portControllers.Where(c => c is PathLayout && ((PathLayout)c).SaveAddin is PrimaryBlacklightPortDriver).ElementAt(i);
+                controllerToUpdate = portControllers.Where(c => c is PathLayout).ElementAt(i);
             }
             catch (ArgumentOutOfRangeException)
             {

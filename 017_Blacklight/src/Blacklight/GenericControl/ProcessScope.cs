@@ -110,7 +110,7 @@ namespace Blacklight.GenericControl
             {
                 // Negative or too-large positions make ElementAt throw
                 // ArgumentOutOfRangeException, which is turned into null and a message.
-                controllerToUpdate = portControllers.Where(c => c is PathLayout && ((PathLayout)c).SaveAddin is PrimaryBlacklightPortDriver).ElementAt(i);
+                controllerToUpdate = portControllers.Where(c => c is PathLayout).ElementAt(i);
             }
             catch (ArgumentOutOfRangeException)
             {

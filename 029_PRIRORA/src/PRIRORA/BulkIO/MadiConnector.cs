@@ -385,19 +385,9 @@ namespace PRIRORA.BulkIO
         /// </summary>
         public void DisconnectFromTdmSlots()
         {
-            // Clears every slot and resets ConnectedIOCount, so the connected-input and
-            // connected-output getters report nothing as connected.
-            lock (this.syncRoot)
-            {
-                this.ConnectedIOCount = 0;
-
-                foreach (var io in Enumerables.Flatten<CoreIO>(this.indexedIORange.Inputs, this.indexedIORange.Outputs))
-                {
-                    io.Disconnect();
-                }
-            }
-
-            this.OnConnectedIOChanged();
+            // A count of zero clears every slot and resets ConnectedIOCount, so the connected-input
+            // and connected-output getters report nothing as connected.
+            this.ConfigureConnectionsToTdmSlots(0, 0);
         }
 
         /// <summary>

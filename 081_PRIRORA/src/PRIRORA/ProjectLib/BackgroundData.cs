@@ -51,8 +51,7 @@ namespace PRIRORA.ProjectLib
 				{
 					var srcInfo = new DirectoryInfo(directoryPath);
 					IEnumerable<FileSystemInfo> fsInfoList = srcInfo.EnumerateFileSystemInfos();
-					if (Directory.Exists(m_nextDir.FullName)) Server.CleanTempDir(m_nextDir.FullName);
-					m_nextDir.Create();
+					Server.CleanTempDir(m_nextDir.FullName);
 
 					// Order matters: the flag is set, then the files are copied, then the flag is
 					// cleared. If the copy throws, the flag stays and GetLastSavedDir skips this

@@ -100,7 +100,7 @@ namespace PRIRORA.MidiUtilsLib
 
         public override int GetHashCode()
         {
-            return _msgs != null ? _msgs.Aggregate(17, (hash, msg) => unchecked(hash * 31 + (msg != null ? msg.GetHashCode() : 0))) : 0;
+            return _msgs != null ? _msgs.GetHashCodeOfEnumerable() : 0;
         }
     }
 }
