@@ -236,9 +236,8 @@ namespace PRIRORA.NetworkTypes
         {
             // Funcs may be null; the default constructor leaves it null, unlike LoadData,
             // which creates its lists. A null list stays null in the copy.
-            var cloneFuncs = Funcs == null ? null : new List<FuncData>(Funcs.Count);
             // Each FuncData is cloned, so the copy shares no mutable state with the source.
-            if (Funcs != null) Funcs.ForEach(item => cloneFuncs.Add((FuncData)item.Clone()));
+            var cloneFuncs = Funcs?.ConvertAll(item => (FuncData)item.Clone());
 
             return new ComputeData { Compute = Compute, ComputeName = ComputeName, ComputeType = ComputeType, Funcs = cloneFuncs };
         }

@@ -129,8 +129,7 @@ namespace ApplicationViewController
     /// </summary>
     class ImageLoader : EnumGenericFunction<ScreenID>
     {
-        private ScreenID _currentScreenID;
-        private bool _screenSent;
+        private ScreenID? _currentScreenID;
         private readonly PRIRORA.ApplicationViewController.ApplicationViewController _applicationViewController;
         private bool _levelMode;
 
@@ -138,9 +137,6 @@ namespace ApplicationViewController
             : base(DefaultValue, Options, false)
         {
             _applicationViewController = applicationViewController;
-            // Seeded from the current value; the first refresh always sends the screen to the
-            // controller.
-            _currentScreenID = CurrentEnumValue.EnumValue;
 
             SetFunctions(new EnumGenericAssignerFunction<ScreenID>(name, assignerRegularity, id, mapPosition, new[]{"UKS","User Screen","User Key Screen Sel"}, this, DisplayAs.ApplicationViewToggle) 
                 , new ShowfileStorageGenericStorage(this, GenericStorageProjectItemType.Show), new NoGenericGrouping(this));
@@ -157,12 +153,11 @@ namespace ApplicationViewController
             // Outside level mode the controller is always sent the application view, so a
             // saved user-key screen is held but not shown.
             ScreenID screenID = _levelMode ? CurrentEnumValue.EnumValue : DefaultValue.EnumValue;
-            // The controller is called on the first refresh and whenever the screen it should
-            // show changes, whether through the stored value or the mode.
-            if (!_screenSent || screenID != _currentScreenID)
+            // The controller is called on the first refresh, when nothing has been sent yet, and
+            // whenever the screen it should show changes, through the stored value or the mode.
+            if (screenID != _currentScreenID)
             {
                 _currentScreenID = screenID;
-                _screenSent = true;
                 _applicationViewController.DisableQueue(screenID);
             }
         }

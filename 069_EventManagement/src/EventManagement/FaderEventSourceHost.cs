@@ -233,16 +233,7 @@ namespace EventManagement
     /// </summary>
     public override void Destroy()
     {
-      // unsubscribe functions
-      IEventManagerAccessiblePath pci;
-      // Looks up the path from the current settings, then also detaches every recorded path.
-      pci = Singleton<EventManager>.Instance.PathAccessor.GetPath(m_regularity, m_regular);
-      
-      if (pci != null)
-      {
-        pci.InUseChanged -= OnPathInUseChanged;
-      }
-
+      // unsubscribe functions: every recorded path is detached
       foreach (IEventManagerAccessiblePath subscribed in m_subscribedPaths)
       {
         subscribed.InUseChanged -= OnPathInUseChanged;

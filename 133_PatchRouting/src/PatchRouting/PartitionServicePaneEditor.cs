@@ -25,7 +25,7 @@ namespace PatchRouting
 			IEnumerable<Domain> windowDomains = NetManager.Instance.Domains.GetSubDomains (CurrentWindow);
 			// Keeps the destination IOs of each slot under both sub-hosts, then only IO index 1, and
 			// flattens its sub-domains; slots with no such IO are dropped.
-			return pathDomains.Concat (windowDomains).SelectMany (slot => ((Slot) slot).SubDomains.Where (io => io.Address.IsDestination)).WhereNotNull ().Where (io => ((Io) io).Address.IoIndexZeroBased.Equals ((ushort) IoIndex)).SelectMany (io => ((Io) io)?.SubDomains).WhereNotNull ();
+			return pathDomains.Concat (windowDomains).SelectMany (slot => ((Slot) slot).SubDomains.Where (io => io.Address.IsDestination)).Where (io => ((Io) io).Address.IoIndexZeroBased.Equals ((ushort) IoIndex)).SelectMany (io => ((Io) io)?.SubDomains).WhereNotNull ();
 		}
 
 		public static bool OpenSolution (SubHostID subHost)

@@ -53,7 +53,6 @@ namespace PatchRouting
                     => ((Slot)slot).SubDomains.Where(
                         domain
                             => domain.Address.IsDestination))
-            .WhereNotNull()
             .Where(io => ((Io)io).Address.IOIndex.Equals((ushort)IoIndex))
             .SelectMany(
                 io

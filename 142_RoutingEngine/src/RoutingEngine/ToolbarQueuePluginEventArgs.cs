@@ -62,14 +62,7 @@ namespace RoutingEngine
           var nestedDomains = domainsManager.GetNestedDomains(address, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.None, Signals.None);
           // An IO address with no nested domains yields an empty array, so there is still one
           // array per input.
-          if (nestedDomains.Length > 0)
-          {
-            yield return nestedDomains.Select(BuildValidatedAddressForDomain).ToArray();
-          }
-          else
-          {
-            yield return new IconOptionsPluginEventArgs[0];
-          }
+          yield return nestedDomains.Select(BuildValidatedAddressForDomain).ToArray();
         }
         else if (address.IsComponent)
         {

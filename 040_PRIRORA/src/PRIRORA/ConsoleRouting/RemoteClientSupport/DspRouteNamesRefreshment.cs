@@ -19,13 +19,10 @@ namespace PRIRORA.ConsoleRouting.RemoteClientSupport
         /// </summary>
         private static DspRouteNamesRefreshment instance;
 
-        private readonly DspIO.DspSignalRouter signalRouter;
-
         [ImportingConstructor]
         private DspRouteNamesRefreshment(
             [Import] DspIO.DspSignalRouter signalRouter)
         {
-            this.signalRouter = signalRouter;
             // Instance is set from the constructor so code outside composition can reach the
             // shared part.
             Instance = this;
