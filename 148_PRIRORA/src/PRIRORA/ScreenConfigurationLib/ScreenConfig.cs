@@ -27,9 +27,9 @@ namespace PRIRORA.ScreenConfigurationLib
         {
             Console.WriteLine("{0}Screens:", preamble);
             Console.WriteLine();
-            // Each array must be non-null, since missing XML sections leave them null and the loop
-            // would throw.
-            foreach (ScreenSettings screenSetting in this.Screens)
+            // Missing XML sections leave the arrays null, so each null array is treated as empty
+            // before looping.
+            foreach (ScreenSettings screenSetting in this.Screens ?? new ScreenSettings[0])
             {
                 screenSetting.Show(preamble + "  ");
                 Console.WriteLine();
@@ -37,7 +37,7 @@ namespace PRIRORA.ScreenConfigurationLib
 
             Console.WriteLine("{0}Globals:", preamble);
             Console.WriteLine();
-            foreach (GlobalSettings globalSetting in this.Globals)
+            foreach (GlobalSettings globalSetting in this.Globals ?? new GlobalSettings[0])
             {
                 globalSetting.Show(preamble + "  ");
                 Console.WriteLine();
@@ -45,7 +45,7 @@ namespace PRIRORA.ScreenConfigurationLib
 
             Console.WriteLine("{0}Digitizers:", preamble);
             Console.WriteLine();
-            foreach (DigitizerSettings digitizerSetting in this.Digitizers)
+            foreach (DigitizerSettings digitizerSetting in this.Digitizers ?? new DigitizerSettings[0])
             {
                 digitizerSetting.Show(preamble + "  ");
                 Console.WriteLine();
