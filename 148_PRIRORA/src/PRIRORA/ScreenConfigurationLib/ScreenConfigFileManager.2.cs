@@ -145,8 +145,8 @@ namespace PRIRORA.ScreenConfigurationLib
 			if (obj.GetInt32ValueForArgument("Index", out index))
 			{
 				DisplayState displayState;
-				// forceCreate is true here, so a new Device node is appended on every call rather
-				// than an existing one being reused.
+				// forceCreate is true here, so a Device node is appended when none exists for this
+				// index; an existing one is reused.
 				if (SetCurrentDisplay(index, out displayState, true))
 				{
 					bool tempVal;
@@ -259,15 +259,19 @@ namespace PRIRORA.ScreenConfigurationLib
 		{
 			if ((_displayDevices == null) || forceCreate)
 			{
-				// This throws when the document has no ConfigurationFile/DisplayDevices node,
-				// because _displayDevices is dereferenced next.
+				// When the document has no ConfigurationFile/DisplayDevices node no display can be set.
 				_displayDevices = _configDoc.SelectSingleNode("//ConfigurationFile/DisplayDevices");
 			}
 
-			XmlNodeList nodes = _displayDevices.SelectNodes("Device");
 			displayState = null;
+			if (_displayDevices == null)
+			{
+				return false;
+			}
 
-			if (nodes.Count == 0 || forceCreate)
+			XmlNodeList nodes = _displayDevices.SelectNodes("Device");
+
+			if (nodes.Count == 0 || (forceCreate && !nodes.Cast<XmlNode>().Any(n => Convert.ToInt32(n.Attributes.GetNamedItem("Index")?.InnerText) == index)))
 			{
 				// Since we couldn't find any nodes create a working one
 				XmlElement newNode = _configDoc.CreateElement("Device");
