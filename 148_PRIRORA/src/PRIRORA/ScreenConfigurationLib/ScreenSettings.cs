@@ -149,10 +149,16 @@ namespace PRIRORA.ScreenConfigurationLib
 				reason += "TouchEnabled ";
 			}
 
-			// A longer array on this side than on the other throws IndexOutOfRangeException.
+			// Arrays of different lengths are reported as different; shared positions are compared one by one.
 			if (DigitizerFilters != null && DigitizerFilters.Length > 0 && compareScreenSettings.DigitizerFilters != null && compareScreenSettings.DigitizerFilters.Length > 0)
 			{
-					for (int index = 0; index < DigitizerFilters.Length; index++)
+					if (DigitizerFilters.Length != compareScreenSettings.DigitizerFilters.Length)
+					{
+						differenceFound = true;
+						reason += "DigitizerFilters ";
+					}
+
+					for (int index = 0; index < Math.Min(DigitizerFilters.Length, compareScreenSettings.DigitizerFilters.Length); index++)
 					{
 						if (DigitizerFilters[index] != compareScreenSettings.DigitizerFilters[index])
 						{
@@ -385,7 +391,7 @@ namespace PRIRORA.ScreenConfigurationLib
 			if (DigitizerFilters != null)
 			{
 				// Filters are written back to back with no separator between them.
-				info += $"{DigitizerFilters.Select(item => $"{item}").Aggregate((a, b) => $"{a}{b}")} ";
+				info += $"{string.Concat(DigitizerFilters.Select(item => $"{item}"))} ";
 			}
 			else
 			{
