@@ -73,12 +73,12 @@ namespace PRIRORA.ScreenConfigurationLib
 				if (shouldBeLandscape)
 				{
 					// Example: a 3840x2160 screen with a smallest height of 1080 scales by 0.5.
-					// OrderDimensions then yields 1080 and 1920, and offsetX advances by 1080. The
-					// smaller value becomes the advance.
+					// OrderDimensions then yields 1080 and 1920, and offsetX advances by 1920. The
+					// larger value becomes the advance.
 					OrderDimensions(
 						(uint)(screen.ConvertScreenBoundsToCurrentScreenSize().Height * (double)(minNativeHeight / (float)screen.NativeHeight)),
 						(uint)(screen.ConvertScreenBoundsToCurrentScreenSize().Width * (double)(minNativeHeight / (float)screen.NativeHeight)),
-						out width, out height);
+						out height, out width);
 				}
 				else
 				{
@@ -242,11 +242,10 @@ namespace PRIRORA.ScreenConfigurationLib
 					}
 					i++;
 				}
-
-				// Apply all the changes.
-				success = ApplyChanges();
 			}
 
+			// Apply all the changes.
+			success = ApplyChanges();
 			return success;
 		}
 
@@ -315,11 +314,10 @@ namespace PRIRORA.ScreenConfigurationLib
 
 					i++;
 				}
-
-				// Apply all the changes.
-				success = ApplyChanges();
 			}
 
+			// Apply all the changes.
+			success = ApplyChanges();
 			return success;
 		}
 
