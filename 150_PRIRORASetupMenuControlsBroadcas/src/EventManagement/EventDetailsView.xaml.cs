@@ -75,9 +75,10 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.EventManagement
         /// </summary>
         private void UpdateReference()
         {
-            // GetChild throws if the presenter has no visual children yet, as before it has been
-            // loaded.
-            ContentPresenter cp = VisualTreeHelper.GetChild(this.EventNameTypeSpecificPresenter, 0) as ContentPresenter;
+            // Before the presenter has been loaded it has no visual child, and the refresh is skipped.
+            ContentPresenter cp = VisualTreeHelper.GetChildrenCount(this.EventNameTypeSpecificPresenter) > 0
+                ? VisualTreeHelper.GetChild(this.EventNameTypeSpecificPresenter, 0) as ContentPresenter
+                : null;
             if (cp != null)
             {
                 // Forces the template to build now, so FindName can locate the text box even if

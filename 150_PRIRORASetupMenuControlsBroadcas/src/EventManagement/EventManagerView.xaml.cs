@@ -110,9 +110,11 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.EventManagement
                 {
                     // The sources list box is created from SelectedEventPresenter's
                     // ContentTemplate, so it has no field here. It is found by name on the
-                    // ContentPresenter that holds the applied template. If that presenter or list
-                    // box is not found, no scrolling happens.
-                    var eventDetailsContentPresenter = VisualTreeHelper.GetChild(SelectedEventPresenter, 0) as ContentPresenter;
+                    // ContentPresenter that holds the applied template. If that presenter (none
+                    // before the view is loaded) or list box is not found, no scrolling happens.
+                    var eventDetailsContentPresenter = VisualTreeHelper.GetChildrenCount(SelectedEventPresenter) > 0
+                        ? VisualTreeHelper.GetChild(SelectedEventPresenter, 0) as ContentPresenter
+                        : null;
                     if (eventDetailsContentPresenter != null)
                     {
                         var sourcesListBox = SelectedEventPresenter.ContentTemplate.FindName("SourcesListBox", eventDetailsContentPresenter) as PriroraListBox;
@@ -131,7 +133,9 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.EventManagement
                 {
                     // Same lookup as for sources, using the destinations list box in the same
                     // template.
-                    var eventDetailsContentPresenter = VisualTreeHelper.GetChild(SelectedEventPresenter, 0) as ContentPresenter;
+                    var eventDetailsContentPresenter = VisualTreeHelper.GetChildrenCount(SelectedEventPresenter) > 0
+                        ? VisualTreeHelper.GetChild(SelectedEventPresenter, 0) as ContentPresenter
+                        : null;
                     if (eventDetailsContentPresenter != null)
                     {
                         var destinationsListBox = SelectedEventPresenter.ContentTemplate.FindName("DestinationsListBox", eventDetailsContentPresenter) as PriroraListBox;
