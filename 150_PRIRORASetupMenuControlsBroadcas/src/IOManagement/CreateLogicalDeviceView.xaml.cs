@@ -53,13 +53,13 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
             // OnDataContextChanged picks it up later.
             _viewModel = DataContext as LogicalDevicesBuilderViewModel;
             IsLogicalsEditingModeEnabled = LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabled;
-            // Subscribes to a singleton and is never unsubscribed in this class, so the manager
-            // keeps this view alive and keeps sending it events after it unloads.
+            // Subscribes to a singleton; the handlers are removed on Unloaded and restored on Loaded.
             LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabledChanged += LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged;
             // Copies the current shared values first so the view is correct before any change
             // event fires.
             CurrentlyEditingSignals = LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignals;
             LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignalsChanged += LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged;
+            Loaded += OnLoaded;
             Unloaded += OnUnloaded;
             DataContextChanged += OnDataContextChanged;
         }
@@ -97,8 +97,20 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
             _viewModel?.SetFormat(((FormatDisplayWrapper)buttonContext).FormatId);
         }
 
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabledChanged -= LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged;
+            LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabledChanged += LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged;
+            LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignalsChanged -= LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged;
+            LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignalsChanged += LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged;
+            IsLogicalsEditingModeEnabled = LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabled;
+            CurrentlyEditingSignals = LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignals;
+        }
+
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
+            LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabledChanged -= LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged;
+            LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignalsChanged -= LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged;
             // Clears the view model's domain groups whenever the view leaves the tree, even when
             // it will be loaded again.
             _viewModel?.ClearDomainGroups();
