@@ -20,15 +20,17 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
 
 		/// <summary>
 		/// Mirrors the shared editing manager's mode so bindings in this view can react to it; it
-		/// is seeded in the constructor and kept current by the manager's change event.
+		/// is seeded in the constructor and on each load, and kept current by the manager's change
+		/// event while the view is loaded.
 		/// </summary>
 		public static readonly DependencyProperty IsLogicalsEditingModeEnabledProperty =
 			DependencyProperty.Register("IsLogicalsEditingModeEnabled", typeof(bool), typeof(PhysicalDeviceDetailView),
 				new PropertyMetadata(false));
 
 		/// <summary>
-		/// Holds the signal type currently being edited, as last reported by the shared editing
-		/// manager; it stays at the default until that manager raises a change.
+		/// Holds the signal type currently being edited, as reported by the shared editing manager;
+		/// it is read again on each load, since changes made while the view is unloaded are not
+		/// reported to it.
 		/// </summary>
 		public static readonly DependencyProperty CurrentlyEditingSignalsProperty =
 			DependencyProperty.Register("CurrentlyEditingSignals", typeof(Signals), typeof(PhysicalDeviceDetailView),
@@ -48,19 +50,35 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
 		{
 			InitializeComponent();
 
-			// These handlers are attached to a singleton and never detached, so the manager keeps
-			// every created view alive and keeps updating it.
-			LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabledChanged +=
-					LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged;
-
-			LogicalDevicesEditingStatusManager.Instance.CurrentlyEditingSignalsChanged +=
-					LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged;
+			// Handlers on the singleton are attached while the view is loaded and detached when it
+			// unloads, so the manager does not keep closed views alive.
+			Loaded += PhysicalDeviceDetailView_Loaded;
+			Unloaded += PhysicalDeviceDetailView_Unloaded;
 
 			LogicalExchangeDropCommand = new DropCommand(ExecuteLogicalExchangeDrop, CanExecuteLogicalExchangeDrop);
 			// The mode is read once here because the change event only reports later transitions;
 			// without this the view would start out of step when editing is already on.
 			IsLogicalsEditingModeEnabled = LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabled;
 		}
+
+		private void PhysicalDeviceDetailView_Loaded(object sender, RoutedEventArgs e)
+		{
+			var manager = LogicalDevicesEditingStatusManager.Instance;
+			manager.IsEditingModeEnabledChanged -= LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged;
+			manager.IsEditingModeEnabledChanged += LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged;
+			manager.CurrentlyEditingSignalsChanged -= LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged;
+			manager.CurrentlyEditingSignalsChanged += LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged;
+			IsLogicalsEditingModeEnabled = manager.IsEditingModeEnabled;
+			CurrentlyEditingSignals = manager.CurrentlyEditingSignals;
+		}
+
+		private void PhysicalDeviceDetailView_Unloaded(object sender, RoutedEventArgs e)
+		{
+			var manager = LogicalDevicesEditingStatusManager.Instance;
+			manager.IsEditingModeEnabledChanged -= LogicalDevicesEditingStatusManager_IsEditingModeEnabledChanged;
+			manager.CurrentlyEditingSignalsChanged -= LogicalDevicesEditingStatusManager_CurrentlyEditingSignalsChanged;
+		}
+
 		public bool IsLogicalsEditingModeEnabled
 		{
 			get { return (bool)GetValue(IsLogicalsEditingModeEnabledProperty); }
