@@ -50,7 +50,8 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.LayerManager
         {
             bool retVal = false;
             // GetType() is compared exactly, so subclasses of these view models are rejected here.
-            // A null SourceDropCommandParameter throws instead of returning false.
+            // A null SourceDropCommandParameter returns false.
+            if (args.SourceDropCommandParameter == null) return retVal;
             if (args.SourceDropCommandParameter.GetType() == typeof(LayersStructureViewModel))
             {
                 // Only items dragged from the destination section may be deleted; the source side
