@@ -321,6 +321,10 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.Options
 		/// <param name="sender"></param>
 		private void Menu_OnTouchDown(object sender, TouchEventArgs e)
 		{
+			// The Touch Events do not seem to work on some of our older touch panels
+			if (!ProcessUtil.ShouldHandleTouchEvents)
+				return;
+
 			mouseDownSend = sender;
 			e.Handled = true;
 		}
