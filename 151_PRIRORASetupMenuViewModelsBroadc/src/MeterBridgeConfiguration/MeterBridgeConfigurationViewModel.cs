@@ -116,9 +116,9 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.MeterBridgeConfiguration
                 return;
             }
 
-            // Dereferences meterBridgeConfiguration, which is set only after the live function has
-            // delivered a configuration with screens.
-            if (e.MeterConfig.Bays.Length != meterBridgeConfiguration.Bays.Length)
+            // meterBridgeConfiguration is set only after the live function has delivered a
+            // configuration with screens; until then imported layouts are ignored.
+            if (meterBridgeConfiguration == null || e.MeterConfig.Bays.Length != meterBridgeConfiguration.Bays.Length)
             {
                 return;
             }
