@@ -85,19 +85,19 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
         public ObservableCollection<VideoFormat> SdFormats
         {
             get { return this.sdFormats; }
-            private set { this.sdFormats = value; }
+            private set { this.sdFormats = value; this.OnPropertyChanged(nameof(SdFormats)); }
         }
 
         public ObservableCollection<VideoFormat> Hd720Formats
         {
             get { return this.hd720Formats; }
-            private set { this.hd720Formats = value; }
+            private set { this.hd720Formats = value; this.OnPropertyChanged(nameof(Hd720Formats)); }
         }
 
         public ObservableCollection<VideoFormat> Hd1080Formats
         {
             get { return this.hd1080Formats; }
-            private set { this.hd1080Formats = value; }
+            private set { this.hd1080Formats = value; this.OnPropertyChanged(nameof(Hd1080Formats)); }
         }
 
         public string RequestedInputLabel
@@ -269,8 +269,8 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
 
         /// <summary>
         /// Rebuilds the three format groups whenever the valid list changes. New collections are
-        /// assigned, but these setters raise no property change, so a view bound before the rebuild
-        /// keeps the old collections.
+        /// assigned, and each setter raises a property change, so a view bound before the rebuild
+        /// picks up the new collections.
         /// </summary>
         private void OnValidVideoFormatsChanged(object sender, EventArgs e)
         {
