@@ -141,6 +141,7 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options.SurfaceToEngineConfig
         private void OnRedundancyConfigChanged(object sender, EventArgs e)
         {
             ApplyMasterCardConfig();
+            SetupDante(sender, e);
         }
 
         private void OnIsLocalIoFittedChanged(object sender, EventArgs e)
