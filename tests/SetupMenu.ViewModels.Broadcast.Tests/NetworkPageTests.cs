@@ -115,5 +115,18 @@ namespace SetupMenu.ViewModels.Broadcast.Tests
             TestMenu.OnUi(() => secondary.AssignAdapterCommand.Execute("eth7"));
             Assert.Equal(("0.0.0.0", ""), (secondary.IpAddress, secondary.ShortAdapterName));
         }
+
+        // An adapter the connection report does not list yet is still offered, with a connection LED of its own.
+        [Fact]
+        public void AnAdapterNotYetInTheConnectionReportIsListed()
+        {
+            var page = NetworkPage.Instance;
+            var network = page.Network;
+            page.ShowStatuses(("eth0", LedStatus.Off));
+            page.ShowAdapters(("eth0", "Office", "10.0.0.1", 0), ("eth2", "Spare", "10.0.0.3", 2));
+            Assert.True(TestMenu.Eventually(() => network.NetworkAdapters?.ContainsKey("eth2") == true));
+            Assert.Equal(new[] { "eth0", "eth2" }, network.NetworkAdapters.Keys);
+            Assert.NotNull(network.NetworkAdapters["eth2"].ConnectionStatus);
+        }
     }
 }

@@ -234,11 +234,11 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.SystemConfig
                 foreach(var ipSettings in AdapterSettings.AdapterList.OrderBy(item => item.ExternalConnectionOrder))
                 {
                     var adapterId = ipSettings.UniqueAdapterIdentifier;
-                    // Single throws if the status list has no entry, or more than one entry, for
-                    // this adapter; a placeholder status is used only when the list itself is
-                    // null.
+                    // SingleOrDefault throws if the status list has more than one entry for this
+                    // adapter; a placeholder status is used when the list is null or has no
+                    // entry for it.
                     var connectivityStatusForAdapter =
-                        AdaptersConnectionStatus.ConnectionStatusList?.Single(status => status.AssignerUniqueIdentifier == adapterId)
+                        AdaptersConnectionStatus.ConnectionStatusList?.SingleOrDefault(status => status.AssignerUniqueIdentifier == adapterId)
                         ?? new ConnectivityLedControlExtendedViewModel(adapterId);
 
                     // Add throws on a duplicate UniqueAdapterIdentifier in the adapter list.
