@@ -56,13 +56,8 @@ namespace PRIRORA.RalneRen.Platform.HardwareMonitorLib
                 fan.m_messageEventHandler += this.FowardMessages;
                 this.sensorReaders.Add(fan);
 
+                // Init tries the other 3V sensor name when this one matches no sensor.
                 var vcc3v = new VoltageSensorReader("VCC3V", 3.1f, 2.9f);
-
-                // Tries the other 3V sensor name when the first one matches no sensor.
-                if (!vcc3v.Sensors.Any())
-                {
-                    vcc3v = new VoltageSensorReader("3VCC", 3.1f, 2.9f);
-                }
 
                 vcc3v.m_messageEventHandler += this.FowardMessages;
                 this.sensorReaders.Add(vcc3v);
@@ -255,6 +250,16 @@ namespace PRIRORA.RalneRen.Platform.HardwareMonitorLib
             foreach (var sensorReader in this.sensorReaders)
             {
                 sensorReader.FindSensorsAndAdd(hardware);
+            }
+
+            // Tries the other 3V sensor name when the first one matches no sensor.
+            var vcc3v = this.sensorReaders.OfType<VoltageSensorReader>().FirstOrDefault();
+            if (vcc3v != null && !vcc3v.Sensors.Any())
+            {
+                var vcc3vAlt = new VoltageSensorReader("3VCC", 3.1f, 2.9f);
+                vcc3vAlt.m_messageEventHandler += this.FowardMessages;
+                vcc3vAlt.FindSensorsAndAdd(hardware);
+                this.sensorReaders[this.sensorReaders.IndexOf(vcc3v)] = vcc3vAlt;
             }
 
             // Readings are taken every 10 seconds.
