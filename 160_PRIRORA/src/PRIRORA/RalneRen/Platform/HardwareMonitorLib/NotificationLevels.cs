@@ -136,9 +136,9 @@ namespace PRIRORA.RalneRen.Platform.HardwareMonitorLib {
                     break;
 
                 case NotificationSeverity.Warning:
-                    // From Warning, the value must fall below 1-59.8 = -58.8 to escalate. A fan
-                    // reading can never go that low, so Error is reached only from Normal.
-                    if (value < m_errorThreshold - hysteresisLevel) {
+                    // From Warning, the value must fall below the error threshold of 1 to escalate,
+                    // or rise above 359.8 to clear, using the example margin of 59.8.
+                    if (value < m_errorThreshold) {
                         severity = NotificationSeverity.Error;
                     } else if (value > m_warningThreshold + hysteresisLevel) {
                         severity = NotificationSeverity.Normal;
@@ -152,7 +152,7 @@ namespace PRIRORA.RalneRen.Platform.HardwareMonitorLib {
                     }
                     // Checked after the Warning test so that Error takes priority when both limits
                     // are crossed.
-                    if (value < m_errorThreshold - hysteresisLevel) {
+                    if (value < m_errorThreshold) {
                         severity = NotificationSeverity.Error;
                     }
                     break;
