@@ -68,7 +68,7 @@ namespace PRIRORA.RalneRen.Platform.PowerStatus
         {
             // Switch input stays enabled only when switch input is allowed and the status is
             // valid; otherwise input is made invalid.
-            SetInputValidity(allowSwitchInput && psuValid ? InputValidity.InvalidStateful : InputValidity.InvalidStateless,
+            SetInputValidity(allowSwitchInput && psuValid ? InputValidity.Valid : InputValidity.InvalidStateless,
                              true);
             // An invalid status also invalidates the output, though IndicatePsuGood and
             // IndicatePsuBad still send LED values.
