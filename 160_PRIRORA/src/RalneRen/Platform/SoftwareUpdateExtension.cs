@@ -59,7 +59,7 @@ namespace RalneRen.Platform
 
             try
             {
-                foreach (var directory in DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Removable))
+                foreach (var directory in DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Removable && d.IsReady))
                 {
                     updateFile = Directory.GetFiles(directory.Name, updateFileMask).FirstOrDefault();
                     if (updateFile != null)
