@@ -465,7 +465,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
                 numTapsProcessesed = Math.Min(numTapsReceived, numTapsProcessesed + 1);
 
                 // Case 1 is the first release and case 2 the second. Any other count, including 0
-                // after a reset, clears the state in the default case without sending a release.
+                // after a reset, clears the state in the default case, releasing any active output.
                 switch (numTapsProcessesed)
                 // If this control responds to presses, held presses, and double-taps,
                 // then respond depending upon how many presses are received and processed.
@@ -512,10 +512,11 @@ namespace PRIRORA.DeviceManagement.AssignerControls
 
                         break;
                     default:
+                        ReleaseOutput(false);
                         ResetTaps();
                         // Return here, not break, so the ReleaseOutput at the end of the release
                         // branch is skipped.
-                        return; // Don't release response
+                        return;
                 }
                 ReleaseOutput();
             }
