@@ -241,7 +241,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             if (_padText)
             {
                 // With 4 digits, 42 becomes "0042".
-                format = "D" + m_numDigits.ToString();   // integer padded with leading zeros
+                format = "D" + (value < 0 ? m_numDigits - 1 : m_numDigits).ToString();   // integer padded with leading zeros
             }
 
             else
@@ -278,7 +278,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             }
             var integralDigits = display.ToString("F0", CultureInfo.InvariantCulture).Length;
             var fractionalDigits = m_numDigits - integralDigits;
-            return display.ToString($"N{fractionalDigits}", CultureInfo.InvariantCulture);
+            return display.ToString($"F{fractionalDigits}", CultureInfo.InvariantCulture);
         }
 
         private ControlDictionaryPluginEventArgs[] ConvertDecodedToSegmentedDigitData(string text)
