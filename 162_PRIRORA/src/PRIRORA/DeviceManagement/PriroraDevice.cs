@@ -304,9 +304,9 @@ namespace PRIRORA.DeviceManagement
             tileTxMessage.AddUShort((ushort)controlStates);
             tileTxMessage.End();
 
-            // Queued through the transmitter while that thread reports Running; otherwise sent
+            // Queued through the transmitter while the communication threads run; otherwise sent
             // synchronously on the current connection. A failed direct send is only traced.
-            if (m_transmitterThread?.ThreadState == System.Threading.ThreadState.Running)
+            if (AreCommunicationThreadsRunning())
             {
                 QueueForSend("RequestControlStates", tileTxMessage);
             }
