@@ -343,7 +343,7 @@ namespace PRIRORA.TelviLor.AssignerControls
             int k;
 
             // Whole slices under the position are full; e.g. 4 segments at 0.6 gives 1, 1, 0.4, 0.
-            for (k = 0; controlPosition >= (k + 1) * sliceSize; k++)
+            for (k = 0; k < segmentCount && controlPosition >= (k + 1) * sliceSize; k++)
             {
                 vals[k] = 1.0;
             }
