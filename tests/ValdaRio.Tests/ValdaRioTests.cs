@@ -14,6 +14,8 @@ namespace ValdaRio.Tests
         private readonly Queue<byte> _rx = new Queue<byte>();
         public readonly List<byte[]> Sent = new List<byte[]>();
         private bool _open;
+        /// <summary>The most bytes one read hands back, as a driver that delivers a message in parts.</summary>
+        public uint ReadLimit = uint.MaxValue;
 
         public MemoryDevice(string identifier, string description) { Identifier = identifier; Description = description; }
 
@@ -38,7 +40,7 @@ namespace ValdaRio.Tests
             lock (_rx)
             {
                 numBytesRead = 0;
-                while (numBytesRead < numBytesToRead && _rx.Count > 0) readBuffer[numBytesRead++] = _rx.Dequeue();
+                while (numBytesRead < numBytesToRead && numBytesRead < ReadLimit && _rx.Count > 0) readBuffer[numBytesRead++] = _rx.Dequeue();
             }
             return true;
         }
@@ -95,6 +97,23 @@ namespace ValdaRio.Tests
             device.Deliver(bad);
             Assert.Equal(PriroraDeviceProtocol.ReceiveStatus.ReadError, protocol.Receive(1000, out var none));
             Assert.Null(none);
+        }
+
+        [Fact]
+        public void A_message_read_in_parts_leaves_the_next_message_whole()
+        {
+            var device = new MemoryDevice("A2", "Tile") { ReadLimit = 2 };
+            var protocol = new PriroraDeviceProtocol(device);
+            Assert.True(protocol.Open());
+            device.Deliver(MemoryDevice.Frame(MessageCodes.USB_GET_TILE_ID, 0x34, 0x12));
+            device.Deliver(MemoryDevice.Frame(MessageCodes.USB_GET_IS_TILE, 1, 0));
+
+            Assert.Equal(PriroraDeviceProtocol.ReceiveStatus.Successful, protocol.Receive(1000, out var first));
+            Assert.Equal(MessageCodes.USB_GET_TILE_ID, first.Code);
+            RxMessage.Return(first);
+            Assert.Equal(PriroraDeviceProtocol.ReceiveStatus.Successful, protocol.Receive(1000, out var second));
+            Assert.Equal(MessageCodes.USB_GET_IS_TILE, second.Code);
+            RxMessage.Return(second);
         }
 
         [Fact]

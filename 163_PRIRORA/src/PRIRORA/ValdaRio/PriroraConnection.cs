@@ -754,7 +754,7 @@ namespace PRIRORA.ValdaRio
                         }
 
                         bool successful =
-                            DeviceCommunication.ReadByteArray(bytesRead, numBytesExpected, ref numBytesRead);
+                            DeviceCommunication.ReadByteArray(bytesRead, numBytesExpected - totalBytesReceived, ref numBytesRead);
                         if (!successful)
                         {
                             trace.TraceEvent(TraceEventType.Error, 0,
@@ -903,9 +903,16 @@ namespace PRIRORA.ValdaRio
         public void DeviceConnectionOpened()
         {
             trace.TraceEvent(TraceEventType.Information, 0, "Device Opened. Starting logging");
+            // The logging thread is started here; on a later open the previous thread is ended
+            // and a fresh one is created, since a thread can be started only once.
+            if (_l_thread.ThreadState != System.Threading.ThreadState.Unstarted)
+            {
+                _isDeviceOpen = false;
+                _l_thread.Join();
+                _l_thread = null;
+                InitialiseCommsLogger();
+            }
             _isDeviceOpen = true;
-            // The logging thread is started here, so a second open on the same logger calls Start
-            // on a thread that has already run, which throws.
             _l_thread.Start();
         }
         
@@ -956,7 +963,7 @@ namespace PRIRORA.ValdaRio
             // generate the filename
             String filename =  Path.Combine(Environment.CurrentDirectory, generatedFilename);
             trace.TraceEvent(TraceEventType.Information, 0, "Logging to " + filename);
-            using (System.IO.StreamWriter file = new System.IO.StreamWriter(filename))
+            using (System.IO.StreamWriter file = new System.IO.StreamWriter(filename, true))
             {
                 // The loop drains the queue every 100ms while the device is open; entries queued
                 // after the device closes and before the last drain are not written.
