@@ -235,9 +235,8 @@ namespace PRIRORA.TalbeVik
                 {
                     try
                     {
-                        // Invariant culture matches the text written by Set only for types whose
-                        // ToString is culture-neutral; a decimal written in a comma culture will
-                        // not parse back.
+                        // Invariant culture matches the text written by Set, which formats
+                        // formattable values with invariant culture too.
                         value = (T)Convert.ChangeType(stringValue, typeof(T), CultureInfo.InvariantCulture);
                         return true;
                     }
@@ -280,13 +279,13 @@ namespace PRIRORA.TalbeVik
             {
                 if (keyValues.ContainsKey(key))
                 {
-                    // Values are stored with current-culture ToString; a null value throws
+                    // Values are stored with invariant-culture ToString; a null value throws
                     // NullReferenceException here.
-                    keyValues[key] = value.ToString();
+                    keyValues[key] = value is IFormattable formattable ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
                 }
                 else
                 {
-                    keyValues.Add(key, value.ToString());
+                    keyValues.Add(key, value is IFormattable formattable ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString());
                 }
             }
         }
