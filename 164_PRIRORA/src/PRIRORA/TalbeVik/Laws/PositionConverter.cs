@@ -210,9 +210,8 @@ namespace PRIRORA.TalbeVik.Laws
                                 double max,
                                 double power)
         {
-            // The half curve runs from 0 to midControl, which equals the half width only when
-            // ctlMin is 0. With a non-zero ctlMin the halves are scaled against the midpoint
-            // itself, not the half range.
+            // The half curve runs from 0 to the half width of the control span and maps onto
+            // the half width of the value range.
             double midControl = (ctlMin + ctlMax) / 2;
             double midMapped = (min + max) / 2;
 
@@ -220,9 +219,9 @@ namespace PRIRORA.TalbeVik.Laws
             double localControlValue = Math.Abs(position - midControl);
             double localMappedMax = LinearToRootPower(localControlValue,
                                                         0,
-                                                        midControl,
+                                                        (ctlMax - ctlMin) / 2,
                                                         0,
-                                                        midMapped,
+                                                        (max - min) / 2,
                                                         power);
 
             if (position <= midControl)
