@@ -121,7 +121,7 @@ namespace TalbeVik
         {
             lock (_disposeLock)
             {
-                if (!_disposed)
+                if (!_disposed && !downloadStringCompletedEventArgs.Cancelled)
                 {
                     // Stop the timer first so a timeout cannot also report this request after it
                     // has completed.
@@ -138,7 +138,7 @@ namespace TalbeVik
         {
             lock (_disposeLock)
             {
-                if (!_disposed)
+                if (!_disposed && !downloadDataCompletedEventArgs.Cancelled)
                 {
                     _timer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
@@ -169,8 +169,8 @@ namespace TalbeVik
                 if (!_disposed)
                 {
                     // Cancelling makes WebClient raise its completed event with Cancelled set, and
-                    // that event waits on this lock. Both the timeout path and the completion path
-                    // can therefore notify the downloader.
+                    // that event waits on this lock. The completion path ignores cancelled requests,
+                    // so only the timeout path notifies the downloader.
                     _webClient.CancelAsync();
 
                     TimeoutFired();
