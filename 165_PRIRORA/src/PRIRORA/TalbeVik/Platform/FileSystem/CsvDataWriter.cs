@@ -56,8 +56,8 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 
         private string PrepareCellData(string cellData)
         {
-            // Whitespace-only cells and null cells are written as is; a null writes nothing.
-            if (!string.IsNullOrWhiteSpace(cellData) && cellData.Any(NeedsQuoting))
+            // Null and empty cells are written as is; a null writes nothing.
+            if (!string.IsNullOrEmpty(cellData) && cellData.Any(NeedsQuoting))
             {
                 cellData = cellData.Replace("\"", "\"\"");
                 cellData = '\"' + cellData + '\"';
