@@ -165,7 +165,10 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
                     }
                     // m_guiData is sent as one object holding both panes, so both panes must be
                     // filled before this line.
-                    DisplayHandler.SendBrowseData(m_guiData);
+                    if (m_browserUiEnabled)
+                    {
+                        DisplayHandler.SendBrowseData(m_guiData);
+                    }
                 }
                 catch (Exception ioe)
                 {
