@@ -327,6 +327,7 @@ namespace PRIRORA.StatusStrip.Data
         private void OnTimeDisplaySourceChanged(object sender, EventArgs e)
         {
             UpdateTimeDisplayString();
+            OnPropertyChanged("StatusBarTimeDisplayIsVisible");
         }
 
         private void MmcLocateReceivedOnStateChanged(object sender, EventArgs e)
