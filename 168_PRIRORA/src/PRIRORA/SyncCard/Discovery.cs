@@ -126,9 +126,10 @@ namespace PRIRORA.SyncCard
                 SyncCardConnection finalSyncCardConnection = null;
                 SyncCardStreamRaw tempStream = null;
 
-                // The using block disposes tempStream on every early return. It is set to null
+                // The finally block disposes tempStream on every early return. It is set to null
                 // once the connection takes the stream, so the stream it now owns is not disposed.
-                using (tempStream = OpenNewSyncCardConnection(context))
+                tempStream = OpenNewSyncCardConnection(context);
+                try
                 {
                     if (tempStream == null)
                     {
@@ -170,8 +171,12 @@ namespace PRIRORA.SyncCard
                     }
                     finalSyncCardConnection.ResolveStream(tempStream, context.Description);
                     // Ownership of the stream has passed to the connection; clearing the local
-                    // keeps the using block from disposing it.
+                    // keeps the finally block from disposing it.
                     tempStream = null;
+                }
+                finally
+                {
+                    if (tempStream != null) tempStream.Dispose();
                 }
 
                 // Sets the manager's connection only if none is registered yet; an existing
