@@ -351,8 +351,8 @@ namespace PRIRORA.SyncCard
         readonly byte[] m_Tracks;
 
         /// <summary>
-        /// Byte 0 is treated as a count that includes itself; the array holds data[0] - 1 bytes. A
-        /// count of 0 would give a negative size and throw.
+        /// Byte 0 counts the bytes after it: the status byte (byte 1) and the track bytes from byte
+        /// 2, so the array holds data[0] - 1 bytes. A count of 0 would give a negative size and throw.
         /// </summary>
         public TrackArmDataEventArgs(byte[] data)
         {
@@ -361,7 +361,7 @@ namespace PRIRORA.SyncCard
             m_Tracks = new byte[dataCount];
             for (int i = 0; i < dataCount; i++)
             {
-                Tracks[i] = data[i + 1];
+                Tracks[i] = data[i + 2];
             }
         }
 
