@@ -21,7 +21,7 @@ namespace PRIRORA.SyncCard
 
       public bool AnyBitsSet( object bits )
       {
-         return ( ( m_bits | (byte) bits ) != 0 );
+         return ( ( m_bits & (byte) bits ) != 0 );
       }
    }
 
