@@ -169,13 +169,13 @@ namespace PRIRORA.SyncCard
         }
 
         /// <summary>
-        /// Values above 0x0F are compared as a whole upper nibble, so only one frame rate matches.
-        /// Smaller values are treated as flags in the lower nibble.
+        /// Values above 0x0F, and the zero frame-rate value, are compared as a whole upper nibble, so only one frame rate matches.
+        /// Other smaller values are treated as flags in the lower nibble.
         /// </summary>
         public bool IsBitSet(EStatus3Bits bits)
         {
             // This is a compound value ( frame rate with df flag )
-            if((byte)bits > 0x0F)
+            if((byte)bits > 0x0F || bits == EStatus3Bits.FrameRate25Ndf)
             {
                 return (m_bits & 0xF0) == (byte)bits;
             }
