@@ -206,6 +206,7 @@ namespace PRIRORA.SyncCard
             // 131 is the response code this request waits for. A null reply is traced and null is
             // returned to the caller.
             SyncCardRxMessage rx = comms.SendMessageToHardwareAndAwaitResponse( tx, 131 );
+            SyncCardTxMessage.Return( tx );
             if (rx == null) // null from SyncCardCommunications indicates the SyncCard failed to reply or an error reading the data
             {
                 trace.TraceEvent( TraceEventType.Error, 0, "RequestTimecodeReaderPosition: failed to get reader position." );
@@ -226,6 +227,7 @@ namespace PRIRORA.SyncCard
             tx.End();
             // Waits for response code 132, the generator counterpart of the reader request above.
             SyncCardRxMessage rx = comms.SendMessageToHardwareAndAwaitResponse(tx, 132);
+            SyncCardTxMessage.Return( tx );
             if( rx == null ) // null from SyncCardCommunications indicates the SyncCard failed to reply or an error reading the data
             {
                 trace.TraceEvent( TraceEventType.Error, 0, "RequestTimecodeGeneratorPosition: failed to get generator position." );
@@ -520,9 +522,14 @@ namespace PRIRORA.SyncCard
         public bool SendFrameRate(eFrameRate requested)
         {
             // The position in the supported-rate list is written as the generator standard, so the
-            // list order must match the card's standard codes. If the rate is not in the list, the
-            // index is -1 and that value is still written.
+            // list order must match the card's standard codes. If the rate is not in the list,
+            // nothing is written and false is returned.
             int index = supportedFrameRates.FindIndex( f => f == requested );
+            if (index < 0)
+            {
+                trace.TraceEvent( TraceEventType.Error, 0, $"SendFrameRate: Unsupported frame rate [{requested}]" );
+                return false;
+            }
 
             if (!WriteGeneratorStandardToEeprom( (TimecodeGeneratorStandard)index ))
             {
