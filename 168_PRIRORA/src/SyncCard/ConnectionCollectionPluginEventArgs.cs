@@ -276,12 +276,15 @@ namespace SyncCard
                 // single outstanding reply.
                 lock (m_sendMessageWaitReplyLock)
                 {
+                    bool holdsFlag = false;
+                    bool replied = false;
                     try
                     {
                         // m_remoteAccessWaitFlag works as a mutex (an auto reset event created
                         // signalled) shared with HandleRxMessage. The reply code is set while it
                         // is held, so the reader never sees a half-set state.
                         m_remoteAccessWaitFlag.WaitOne();
+                        holdsFlag = true;
                         m_waitReplyCode = rxMessageCode;
 
                         SourceSeverity.TraceEvent(TraceEventType.Verbose, 0, "SendMessageWaitReply: Sending message {0}", txMessage);
@@ -299,9 +302,11 @@ namespace SyncCard
 
                         // SignalAndWait releases the shared flag and starts waiting in one step,
                         // so the reader can deliver the reply without the reply being lost between
-                        // the two. On success this thread does not own the flag again, and finally
-                        // sets it anyway.
-                        if (WaitHandle.SignalAndWait(m_remoteAccessWaitFlag, m_remoteAccessSyncEvent, ReplyTimeoutMilliseconds, false))
+                        // the two. This thread does not own the flag afterwards, so finally takes it
+                        // again before clearing the wait state.
+                        holdsFlag = false;
+                        replied = WaitHandle.SignalAndWait(m_remoteAccessWaitFlag, m_remoteAccessSyncEvent, ReplyTimeoutMilliseconds, false);
+                        if (replied)
                         {
                             // Only a message whose code matched m_waitReplyCode is handed over, so
                             // a mismatch here means the state changed between calls.
@@ -326,6 +331,10 @@ namespace SyncCard
                         // Clearing the wait state prevents a late reply being stored in
                         // m_remoteAccessMessage after the caller has given up. A reply that
                         // arrives later goes to the normal handlers instead.
+                        if (!holdsFlag)
+                            m_remoteAccessWaitFlag.WaitOne();
+                        if (!replied && m_remoteAccessMessage != null)
+                            SyncCardRxMessage.Return(m_remoteAccessMessage);
                         m_remoteAccessMessage = null;
                         m_waitReplyCode = null;
                         m_remoteAccessWaitFlag.Set();
