@@ -25,7 +25,15 @@ namespace SyncCard
         /// </summary>
         ~ConnectionHandler()
         {
-            CloseConnection();
+            if (connection == null)
+                return;
+            try
+            {
+                CloseConnection();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         protected ActivatorServicePaneEditor connection;

@@ -31,12 +31,20 @@ namespace SyncCard
       private const string ConnectionHeader        = "Connection:";
 
       /// <summary>
-      /// The finalizer closes any connection still open. If the connection is already closed, this
-      /// logs an error and otherwise does nothing.
+      /// The finalizer closes any connection still open. A connection already closed is left
+      /// alone, and a failure while closing is ignored, so it cannot end the process.
       /// </summary>
       ~PackageHelperPluginEventArgs()
       {
-         ClearAssembly();
+         if( versionCollection == null )
+            return;
+         try
+         {
+            ClearAssembly();
+         }
+         catch( Exception )
+         {
+         }
       }
 
       public bool ViewNode
