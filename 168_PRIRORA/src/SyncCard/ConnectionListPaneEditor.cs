@@ -233,11 +233,10 @@ namespace SyncCard
 
         private void UpdateProcess(UserArgumentValues valuesDisposed)
         {
-            if (DeployDeployment() is ControlLayoutPaneEditor item)
+            // The write only happens when the argument parses as a valid enum name.
+            if (DeployDeployment() is ControlLayoutPaneEditor item
+                && valuesDisposed.GetEnumValueForArgument("tcgenref", out TimecodeGeneratorReference tcgInputString))
             {
-                // The return value of the parse is not checked here, so a bad name writes the
-                // enum's default value and does not stop the command.
-                valuesDisposed.GetEnumValueForArgument("tcgenref", out TimecodeGeneratorReference tcgInputString);
                 Console.WriteLine($"Write TC generator reference {tcgInputString} to EEPROM...");
                 // The result is echoed as returned; nothing is retried or checked here.
                 var res = item.InsertPage.WriteTimecodeGeneratorReferenceToEeprom(tcgInputString);
@@ -247,11 +246,10 @@ namespace SyncCard
 
         private void AddSymbol(UserArgumentValues valuesDisposed)
         {
-            if (DeployDeployment() is ControlLayoutPaneEditor item)
+            // As with the reference, the write only happens when the argument parses.
+            if (DeployDeployment() is ControlLayoutPaneEditor item
+                && valuesDisposed.GetEnumValueForArgument("tcstd", out TimecodeGeneratorStandard tcgstdInputString))
             {
-                // As with the reference, a bad name is not rejected and the default standard is
-                // written.
-                valuesDisposed.GetEnumValueForArgument("tcstd", out TimecodeGeneratorStandard tcgstdInputString);
                 Console.WriteLine($"Write TC generator standard {tcgstdInputString} to EEPROM...");
                 var res = item.InsertPage.WriteGeneratorStandardToEeprom(tcgstdInputString);
                 Console.WriteLine($@"WriteGeneratorStandardToEeprom returns {res}");
@@ -260,10 +258,10 @@ namespace SyncCard
 
         private void GenerateDevice(UserArgumentValues valuesDisposed)
         {
-            if (DeployDeployment() is ControlLayoutPaneEditor item)
+            // As with the reference, the write only happens when the argument parses.
+            if (DeployDeployment() is ControlLayoutPaneEditor item
+                && valuesDisposed.GetEnumValueForArgument("master", out MasterMachine masterMachine))
             {
-                // The parse result is again not checked before writing to EEPROM.
-                valuesDisposed.GetEnumValueForArgument("master", out MasterMachine masterMachine);
                 Console.WriteLine($"Write master machine {masterMachine} to EEPROM...");
                 var res = item.InsertPage.WriteMasterMachineToEeprom(masterMachine);
                 Console.WriteLine($@"WriteCurrentMasterMachineToEeprom returns {res}");
@@ -311,7 +309,7 @@ namespace SyncCard
 
         private void OpenAction(UserArgumentValues valuesDisposed)
         {
-            // Unlike the earlier setters, the write only happens when the argument parses as a
+            // As with the earlier setters, the write only happens when the argument parses as a
             // valid enum name.
             if ((DeployDeployment()) is ControlLayoutPaneEditor item
                 && valuesDisposed.GetEnumValueForArgument("cord", out MidiControllerOrDevice cord))
