@@ -322,9 +322,10 @@ namespace SyncCard
 
 		/// <summary>
 		/// Resets the card and sets nodeCollection. From then on the send methods and the other
-		/// commands refuse to send until FinishProgramDownload clears it. The reset must come
-		/// before DisconnectTemplate and the 2 second wait, so the card is back up before request
-		/// 114 is sent. The card accepts only when the first payload byte is 1.
+		/// commands refuse to send until FinishProgramDownload clears it, or until a refused or
+		/// unanswered download mode request clears it and re-enables the main program. The reset
+		/// must come before DisconnectTemplate and the 2 second wait, so the card is back up before
+		/// request 114 is sent. The card accepts only when the first payload byte is 1.
 		/// </summary>
 		private bool EnterFirmwareUpdateMode()
 		{
@@ -362,6 +363,11 @@ namespace SyncCard
 				{
 					TraceSource.TraceEvent(TraceEventType.Error, 0, "EnterFirmwareUpdateMode: Failed to get response to download mode request.");
 				}
+
+				firstMessage.ProcessSolution();
+				nodeCollection = false;
+
+				DisconnectControl();
 
 				return false;
 			}
