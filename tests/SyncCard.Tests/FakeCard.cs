@@ -20,6 +20,7 @@ namespace SyncCardTests
         /// <summary>The program mode the card reports (2 = main program, 0 = core).</summary>
         public byte Mode = 2;
         public bool EntersMainProgram = true;
+        public bool AcceptsDownload = true;
 
         public FakeCard(string identifier) { Identifier = identifier; }
 
@@ -60,7 +61,8 @@ namespace SyncCardTests
                 case 0x20: Deliver(Frame(0x80, 0x00, 0x16, 0x20, 0x24, Mode)); break;             // main status
                 case 0x22: Deliver(Frame(0x82, 0, 0, 0, 0)); break;                               // GPI inputs
                 case 0x00: case 0x06: Deliver(Frame(0xFF, 0x00)); break;                          // command / EEPROM ack
-                case 0x72: case 0x73: Deliver(Frame(0xFF, 0x01)); break;                          // download accepted
+                case 0x72: Deliver(Frame(0xFF, (byte)(AcceptsDownload ? 0x01 : 0x00))); break;    // download mode accepted or refused
+                case 0x73: Deliver(Frame(0xFF, 0x01)); break;                                     // download accepted
             }
         }
 

@@ -197,6 +197,33 @@ namespace SyncCardTests
             Assert.Equal(new[] { 5 }, On(inputs[1]));
         }
 
+        [Fact]
+        public void A_card_that_refuses_download_mode_gets_its_main_program_back_and_takes_messages_again()
+        {
+            var assigner = TestAssigner.Instance;
+            var device = new FakeCard("SC-E") { AcceptsDownload = false };
+            var link = new Link(device);
+            var card = new Card(device.Identifier);
+            string file = Path.GetTempFileName();
+            Assert.True(link.Open());
+            try
+            {
+                card.ResolveStream(link, device.Description);
+                File.WriteAllBytes(file, new byte[40]);
+                device.ClearSent();
+
+                Assert.False(card.RemoveVector(file, null));
+                Assert.True(card.ChangeAssistant.SendMidiMessage(new MidiMessage(new byte[] { 0xB0, 0x07, 0x64 })));
+            }
+            finally
+            {
+                device.CloseDevice();
+                File.Delete(file);
+            }
+
+            Assert.Equal(new byte[] { 0x75, 0x72, 0x71, 0x05 }, device.SentCodes());
+        }
+
         private static IEnumerable<int> On(GpioCollection states) =>
             states.GpioList.Where(g => g.Status == Gpio.State.Set).Select(g => g.Number);
 

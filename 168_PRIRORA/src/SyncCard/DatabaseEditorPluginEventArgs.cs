@@ -367,8 +367,8 @@ namespace SyncCard
 
                 // Reset the card
                 OpenSolution();
-                // The reset is sent before the flag is set. From here until FinishProgramDownload
-                // clears the flag, the public send methods return false or null, and the config,
+                // The reset is sent before the flag is set. From here until the flag is cleared
+                // again, the public send methods return false or null, and the config,
                 // error and status requests do nothing.
                 sessionToken = true;
                 versionCollection.GenerateActivity();
@@ -384,8 +384,9 @@ namespace SyncCard
                 SyncCardRxMessage response = versionCollection.TestMemory(messageToSend, 0xff);
                 SyncCardTxMessage.Return(messageToSend);
 
-                // Every path out of this block that does not return true leaves sessionToken set.
-                // The card therefore stays marked as updating until FinishProgramDownload runs.
+                // Every path out of this block that does not return true clears sessionToken again
+                // and re-enables the main program, so the card only stays marked as updating after a
+                // successful entry.
                 if (response != null)
                 {
                     if (response.PayloadBuffer != null && response.PayloadBuffer.Length > 0 && response.PayloadBuffer[0] == 1)
@@ -399,6 +400,13 @@ namespace SyncCard
                 {
                     _traceSource.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "EnterFirmwareUpdateMode: Failed to get response to download mode request.");
                 }
+
+                // Clear the firmware update mode flag
+                versionCollection.AttachDatabase();
+                sessionToken = false;
+
+                // The card was reset above, so its main program is enabled again.
+                JoinFunction();
 
                 return false;
             }
