@@ -243,9 +243,9 @@ namespace SyncCard
 			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
 			if (pc != null)
 			{
-				// The return value of the parse is not checked, so text that does not parse still
-				// leads to an EEPROM write with whatever value comes back.
-				args.GetEnumValueForArgument("tcgenref", out TimecodeGeneratorReference tcGenRef);
+				// Text that does not parse leaves the EEPROM untouched.
+				if (!args.GetEnumValueForArgument("tcgenref", out TimecodeGeneratorReference tcGenRef))
+					return;
 				Console.WriteLine("Write TC generator reference {0} to EEPROM...", tcGenRef);
 				bool ok = pc.EnableDatabase.WriteTimecodeGeneratorReferenceToEeprom(tcGenRef);
 				Console.WriteLine("WriteTimecodeGeneratorReferenceToEeprom returned {0}", ok);
@@ -261,8 +261,9 @@ namespace SyncCard
 			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
 			if (pc != null)
 			{
-				// As with the reference, a failed parse still goes on to the EEPROM write.
-				args.GetEnumValueForArgument("tcstd", out TimecodeGeneratorStandard tcStd);
+				// As with the reference, a failed parse leaves the EEPROM untouched.
+				if (!args.GetEnumValueForArgument("tcstd", out TimecodeGeneratorStandard tcStd))
+					return;
 				Console.WriteLine("Write TC generator standard {0} to EEPROM...", tcStd);
 				bool ok = pc.EnableDatabase.WriteGeneratorStandardToEeprom(tcStd);
 				Console.WriteLine("WriteGeneratorStandardToEeprom returns {0}", ok);
@@ -278,8 +279,9 @@ namespace SyncCard
 			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
 			if (pc != null)
 			{
-				// As with the reference, a failed parse still goes on to the EEPROM write.
-				args.GetEnumValueForArgument("master", out MasterMachine master);
+				// As with the reference, a failed parse leaves the EEPROM untouched.
+				if (!args.GetEnumValueForArgument("master", out MasterMachine master))
+					return;
 				Console.WriteLine("Write master machine {0} to EEPROM...", master);
 				bool ok = pc.EnableDatabase.WriteMasterMachineToEeprom(master);
 				Console.WriteLine("WriteCurrentMasterMachineToEeprom returns {0}", ok);
