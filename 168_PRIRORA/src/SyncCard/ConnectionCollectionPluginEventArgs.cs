@@ -662,7 +662,10 @@ namespace SyncCard
                 uint totalBytesAfterMsgType = dataLength + 1;
 
                 // The length byte counts only the payload, so one more byte is read for the CRC.
-                if (!ReadBytesAndWriteToCircularBuffer(readBuf, ref readBufFreeSlot, totalBytesAfterMsgType))
+                // Bytes that error recovery already buffered are not read again.
+                uint messageBytes = HeaderLength + totalBytesAfterMsgType;
+                uint remainingBytes = readBufDataCount < messageBytes ? messageBytes - readBufDataCount : 0;
+                if (remainingBytes > 0 && !ReadBytesAndWriteToCircularBuffer(readBuf, ref readBufFreeSlot, remainingBytes))
                 {
                     // error condition 
                     break;
@@ -670,7 +673,7 @@ namespace SyncCard
 
                 // Header bytes were already counted in STEP 0, so only the bytes read here are
                 // added.
-                readBufDataCount += totalBytesAfterMsgType;
+                readBufDataCount += remainingBytes;
 
                 SyncCardRxMessage rxMessage;
 

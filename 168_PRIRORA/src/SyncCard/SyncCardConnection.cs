@@ -22,7 +22,7 @@ namespace SyncCard
 		static readonly SeverityTraceSource traceSource = new SeverityTraceSource("SyncCardConnection", SourceLevels.Warning);
 
 		// Thread processing.
-		readonly Thread	receiverThread				= null;																	// Rx Processing thread.
+		Thread			receiverThread				= null;																	// Rx Processing thread.
 		readonly object	syncLock 			= new object();												// Lock for thread synchronization.
 		readonly EventWaitHandle
 						messageReceived		= new AutoResetEvent(false);								// Message received.
@@ -184,8 +184,8 @@ namespace SyncCard
 
 			try
 			{
-				// The thread object is created once in the constructor. A Thread cannot be
-				// restarted once it has ended, so a second Open after it stops makes Start throw.
+				// The thread object is created in the constructor. A Thread cannot be
+				// restarted once it has ended, so a new one is created if Open is called after it stops.
 				if(receiverThread.IsAlive)
 				{
 					traceSource.TraceEvent(TraceEventType.Warning, 0, "Open: Receiver thread is already alive.");
@@ -193,6 +193,15 @@ namespace SyncCard
 				else
 				{
 					traceSource.TraceEvent(TraceEventType.Information, 0, "Open: Starting receiver thread.");
+					if((receiverThread.ThreadState & System.Threading.ThreadState.Unstarted) == 0)
+					{
+						receiverThread = new Thread(ReceiverThread)
+						{
+							IsBackground = true,
+							Name = "Sync Card Rx Thread"
+						};
+						ThreadManager.Add(receiverThread);
+					}
 					receiverThread.Start();
 				}
 			}
@@ -724,8 +733,9 @@ namespace SyncCard
 				}
 
 				// Read the payload and CRC bytes into the buffer.
-				uint remaining = payloadLength + 1;
-				if(!ReadBytesAndWriteToCircularBuffer(buffer, ref writePtr, remaining))
+				uint needed = headerLength + payloadLength + 1;
+				uint remaining = byteCount < needed ? needed - byteCount : 0;
+				if(remaining > 0 && !ReadBytesAndWriteToCircularBuffer(buffer, ref writePtr, remaining))
 				{
 					break;
 				}
