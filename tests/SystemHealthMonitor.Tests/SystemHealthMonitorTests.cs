@@ -45,14 +45,14 @@ namespace SystemHealthMonitor.Tests
         }
 
         [Fact]
-        public void A_lit_orange_psu_lamp_is_good_another_lit_colour_bad_and_an_unlit_one_unknown_and_the_adapter_keeps_its_last_text()
+        public void A_lit_green_psu_lamp_is_good_another_lit_colour_bad_and_an_unlit_one_unknown_and_the_adapter_keeps_its_last_text()
         {
             var lamp = new WatchedFunction("PsuA", AssignerRegularity.Global);
             var psu = new PsuDataSource("PsuA", AssignerRegularity.Global, 0, 0, AssignerFunctionLocation.Local);
             var adapterId = new WatchedFunction("AdapterId", AssignerRegularity.None);
             var adapter = new NetworkAdapterDataSource("AdapterId", AssignerRegularity.Global, 1, 2, AssignerFunctionLocation.Local);
 
-            lamp.SendToDisplays(LedValueEventArgs.Create(LedStatus.On, LedColourType.Orange));
+            lamp.SendToDisplays(LedValueEventArgs.Create(LedStatus.On, LedColourType.Green));
             Assert.Equal(SysHealthStatus.Good, psu.SysHealthStatusData.Status);
             lamp.SendToDisplays(LedValueEventArgs.Create(LedStatus.On, LedColourType.Red));
             Assert.Equal(SysHealthStatus.Bad, psu.SysHealthStatusData.Status);

@@ -42,8 +42,8 @@ namespace PRIRORA.SystemHealthMonitor
                 return;
             }
 
-            // A lit orange lamp is Good; any other lit colour is Bad.
-            m_status = val.MainColour == LedColourType.Orange ? SysHealthStatus.Good : SysHealthStatus.Bad; 
+            // A lit green lamp is Good; any other lit colour is Bad.
+            m_status = val.MainColour == LedColourType.Green ? SysHealthStatus.Good : SysHealthStatus.Bad; 
         }
 
         #endregion Event handlers
