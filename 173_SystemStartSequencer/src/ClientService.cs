@@ -195,10 +195,10 @@ namespace SystemStartSequencer
 
             // wait till thread has started
             // after first call spin up is synchronous
-            while (!_monitorThread.IsAlive)
+            while ((_monitorThread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
             {
-                // Polls every 1 ms until the thread reports alive, so CheckFile returns only after
-                // the thread has started.
+                // Polls every 1 ms until the thread has left the Unstarted state, so CheckFile
+                // returns only after the thread has started.
                 Thread.Sleep(1);
             }
         }

@@ -104,9 +104,9 @@ namespace SystemStartSequencer
             optionsMap.Reset();
             Monitoring = true;
             m_ProcessThread.Start();
-            // Spins in 1 ms steps until the new thread reports alive, so this method returns only
-            // once the monitor thread has started.
-            while (!m_ProcessThread.IsAlive) { Thread.Sleep(1); } // Wait for monitoring thread to indicate its up and running 
+            // Spins in 1 ms steps until the new thread has left the Unstarted state, so this method
+            // returns only once the monitor thread has started.
+            while ((m_ProcessThread.ThreadState & System.Threading.ThreadState.Unstarted) != 0) { Thread.Sleep(1); } // Wait for monitoring thread to indicate its up and running 
         }
 
         /// <summary> Stop the monitoring thread. </summary>
