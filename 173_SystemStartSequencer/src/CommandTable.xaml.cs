@@ -128,7 +128,7 @@ namespace SystemStartSequencer
             // Segment count scales with window width: a 1920-wide window at DPI scale 1.0 gives
             // (int)(1920 / 14.5) = 132 columns, and at scale 1.5 gives 198.
             int num1 = (int)((double)this.Width / 14.5 * this.m_DpiScaleX);
-            if (this.m_SplashLoadingBar == null)
+            if (this.m_SplashLoadingBar == null || this.m_SplashLoadingBar.ColumnDefinitions.Count != num1)
             {
                 Grid grid = new Grid();
                 for (int index = 0; index < num1; ++index)
@@ -166,9 +166,8 @@ namespace SystemStartSequencer
             }
             else
             {
-                // The grid is built once with the column count of that moment; if the width or DPI
-                // scale later raises the count, the lookup for a column that has no segment
-                // throws.
+                // The grid is rebuilt whenever the column count changes, so every column looked up
+                // here has a segment.
                 Grid spashLoadingBar = this.m_SplashLoadingBar;
                 for (int i = 0; i < num1; ++i)
                 {
