@@ -295,7 +295,16 @@ namespace SystemStartSequencer
                     process.OutputDataReceived += ActStdOutDataReceived;
                     process.ErrorDataReceived += ActStdErrDataReceived;
 
-                    process.Start();
+                    try
+                    {
+                        process.Start();
+                    }
+                    catch
+                    {
+                        process.Dispose();
+                        process = null;
+                        throw;
+                    }
 
                     // Begin*ReadLine may only be called when the matching stream is redirected,
                     // and only after Start. The handlers added above fire only when this is true.
@@ -468,7 +477,7 @@ namespace SystemStartSequencer
                         // executable path, which skips the separating space. For
                         // "\"C:\\x\\app.exe\" -a 1" the result is "-a 1". A command line whose
                         // executable is not quoted has no ".exe\"" and leaves prop null.
-                        prop = command.Substring(index + ".exe\"".Length + 1);
+                        prop = command.Substring(Math.Min(index + ".exe\"".Length + 1, command.Length));
                     }
                 }
             }
@@ -575,11 +584,10 @@ namespace SystemStartSequencer
 
             // The number is read from just after "-appInstanceNum:" up to the next "-". For
             // "-appInstanceNum: 3 -x" that gives " 3 ", trimmed and parsed as 3. When no "-"
-            // follows, IndexOf returns -1 and Substring throws, and the exception reaches
-            // FindPackage's catch.
+            // follows, the rest of the string is used.
             string temp = source.Substring(source.IndexOf("-appInstanceNum:", StringComparison.Ordinal) + "-appInstanceNum:".Length);
             int index = 0;
-            if (!int.TryParse(temp.Substring(0, temp.IndexOf("-", StringComparison.Ordinal)).Trim(), out index))
+            if (!int.TryParse(temp.Split('-')[0].Trim(), out index))
             {
                 StartStopTrace.TraceEvent(TraceEventType.Error, 0, "TryGetInstanceNum: The instance number flag was detected on process " + ProcessName + " but unable to read the number into an int");
                 instanceNum = -1;
