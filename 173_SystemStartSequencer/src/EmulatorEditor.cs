@@ -55,7 +55,7 @@ namespace SystemStartSequencer
 
                     if (!sessionDisposed)
                     {
-                        return true;
+                        return false;
                     }
 
                     // Determine if the process has exited
@@ -201,8 +201,18 @@ namespace SystemStartSequencer
                     activeCaption.ErrorDataReceived += RemoveDockingPane;
                     // Start must come before BeginErrorReadLine and BeginOutputReadLine. Those
                     // calls are only valid when the streams are redirected, hence the keywordsSet
-                    // guard.
-                    activeCaption.Start();
+                    // guard. A process object that failed to start is dropped, so the next start
+                    // does not try to stop it.
+                    try
+                    {
+                        activeCaption.Start();
+                    }
+                    catch
+                    {
+                        activeCaption.Dispose();
+                        activeCaption = null;
+                        throw;
+                    }
                     if (keywordsSet)
                     {
                         activeCaption.BeginErrorReadLine();

@@ -190,4 +190,32 @@ namespace SystemStartSequencer.Tests
             Assert.True(clock.Elapsed < TimeSpan.FromSeconds(25), clock.Elapsed.ToString());
         }
     }
+
+    public class ProcessStartTests
+    {
+        // A start that throws (the program is not there yet) leaves no process behind, so the
+        // next start runs the program.
+        [Fact]
+        public void AfterAFailedStartTheNextStartRunsTheProgram()
+        {
+            string exe = Path.Combine(Sequencer.Folder, "LateApp.exe");
+            File.Delete(exe);
+            var app = new EmulatorEditor(exe, "LateApp", false, new AssemblySite("LateApp"));
+            try
+            {
+                app.BuildClient();
+                Assert.False(app.FreeAssistant);
+
+                File.Copy(Path.Combine(Sequencer.Folder, "SequencedApp.exe"), exe);
+                app.BuildClient();
+                Assert.True(app.FreeAssistant);
+            }
+            finally
+            {
+                app.GenerateGroup();
+                File.Delete(exe);
+                File.Delete(Path.Combine(Sequencer.Folder, "LateApp.log"));
+            }
+        }
+    }
 }
