@@ -237,11 +237,12 @@ namespace SystemStartSequencer
             else
             {
                 var loadingProgressBar = SplashLoadingBar;
+                columnCount = loadingProgressBar.ColumnDefinitions.Count;
 
                 for (var i = 0; i < columnCount; i++)
                 {
                     // Picks the Rectangle in column i, skipping the outline Border, which also
-                    // sits in column 0. First throws if the columns no longer match.
+                    // sits in column 0.
                     var rectangle = loadingProgressBar.Children.Cast<UIElement>().Where(e => Grid.GetRow(e) == 0 && Grid.GetColumn(e) == i).First(e => e is Rectangle) as Rectangle;
                     rectangle.Visibility = i < (int)((((percentage) - 0f) / (100f)) * columnCount) 
                                             ? System.Windows.Visibility.Visible
