@@ -370,7 +370,7 @@ namespace SystemStartSequencer
                                         // process is killed, including the monitored one, and the
                                         // next pass then finds it not running and starts a fresh
                                         // one.
-                                        this.appControl.PublishDisk(HideDisk);
+                                        if (this.appControl != null) this.appControl.PublishDisk(HideDisk);
 
                                         // kill em all
                                         foreach (var proc in procs)
