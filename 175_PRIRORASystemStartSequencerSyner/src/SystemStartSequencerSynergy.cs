@@ -353,7 +353,7 @@ namespace PRIRORA.SystemStartSequencerSynergyLib
 					m_remoteExitProgresses.Clear();
 				}
 
-				foreach (Uri endpoint in FindOtherSystemStartSequencers())
+				foreach (Uri endpoint in FindOtherSystemStartSequencers().Distinct())
 				{
 					SystemStartSequencerSynergyClient client = GetClientForUri(endpoint);
 
