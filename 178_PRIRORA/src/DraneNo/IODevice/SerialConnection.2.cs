@@ -339,6 +339,12 @@ internal class SerialConnection
 		try
 		{
 			int num = stream.EndRead(asyncResult);
+			if (num == 0)
+			{
+				Tracer.TraceEvent(TraceEventType.Information, 0, "ClientReadCallback: Connection closed by remote end");
+				Disconnect(forceRetries: true);
+				return;
+			}
 			if (num > 0)
 			{
 				string value = Encoding.ASCII.GetString(readBuffer, 0, num);
@@ -354,8 +360,8 @@ internal class SerialConnection
 				dataReceivedHandler?.Invoke(text);
 				receivedData.Clear();
 			}
-			// Re-arms the read each time. A read that returns 0 bytes at end of stream re-arms as
-			// well and does not disconnect.
+			// Re-arms the read each time. A read that returns 0 bytes at end of stream disconnects
+			// and starts retries instead.
 			BeginClientRead();
 		}
 		catch (IOException ex)
