@@ -337,9 +337,15 @@ namespace DraneNo.IODevice
 
             try
             {
-                // A zero-byte result means the peer closed. Nothing is appended, but a new read is
-                // still started.
+                // A zero-byte result means the peer closed. The connection is dropped and handed to
+                // the retry thread.
                 var iBytesRead = stream.EndRead(ar);
+                if ( iBytesRead == 0 )
+                {
+                    Log.TraceEvent(TraceEventType.Information, 0, "ClientReadCallback: Connection closed by peer");
+                    Disconnect(true);
+                    return;
+                }
                 // Read data from socket until all data is collected.
                 if ( iBytesRead > 0 )
                 {
