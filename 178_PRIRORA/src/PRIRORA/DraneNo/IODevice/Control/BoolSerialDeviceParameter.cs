@@ -27,8 +27,8 @@ namespace PRIRORA.DraneNo.IODevice.Control
         protected override bool SetValue(string paramValue)
         {
             bool convertedValue;
-            // Any text other than the true text, for example "maybe", parses as false, so every
-            // input gives a value.
+            // Text that is neither the true text nor the false text, for example "maybe", is
+            // rejected and no set is requested.
             return ConvertNativeValueToFormattedValue(paramValue, out convertedValue) 
                 && RequestSet(convertedValue);
         }
@@ -54,10 +54,11 @@ namespace PRIRORA.DraneNo.IODevice.Control
 
         public sealed override bool ConvertNativeValueToFormattedValue(string nativeValue, out bool formattedValue)
         {
-            // Only the true text gives true; any other text, including an unknown one, reads as
-            // false.
-            formattedValue = nativeValue.ToUpper().Equals(formattedTrue);
-            return true;
+            // Only the true text gives true and only the false text gives false; any other text
+            // is not converted.
+            string upperValue = nativeValue.ToUpper();
+            formattedValue = upperValue.Equals(formattedTrue);
+            return formattedValue || upperValue.Equals(formattedFalse);
         }
     }
 }
