@@ -165,6 +165,7 @@ namespace PRIRORA.DraneNo.IODevice.Control
                     {
                         rangeSwitchParameterActiveList.Add(switchedOffsetParameter);
                     }
+                    UpdateSwitchedRangeShiftDueToSuspension();
                 }
             }
         }
