@@ -133,10 +133,10 @@ namespace PRIRORA.DraneNo.IODevice
 		void UpdateIsActive()
 		{
 			bool origIsActive = isActive;
-			// Parameter states are recomputed only when the combined active flag changes, not on
-			// every online or validity event.
+			// Parameter states are recomputed when the combined active flag changes or while it is
+			// false, since offline validity changes still affect the enabled state.
 			isActive = (CompositionContext != null) && IsOnline && IsContractuallyValid;
-			if (origIsActive != isActive)
+			if (origIsActive != isActive || !isActive)
 				UpdateParameterStates();
 		}
 
