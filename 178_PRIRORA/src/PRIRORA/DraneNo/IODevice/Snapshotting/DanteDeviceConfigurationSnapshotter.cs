@@ -29,6 +29,7 @@ namespace PRIRORA.DraneNo.IODevice.Snapshotting
         private Timer m_saveTimer;
         readonly TimeSpan m_saveDuration = TimeSpan.FromSeconds(5);
         readonly object m_lock = new object();
+        private bool m_writePending;
         readonly Dictionary<string, DanteDeviceConfigurationMemento> m_deviceIdsAndConfigData = new Dictionary<string, DanteDeviceConfigurationMemento>();
 
         private DanteDeviceConfigurationSnapshotter()
@@ -85,8 +86,9 @@ namespace PRIRORA.DraneNo.IODevice.Snapshotting
             lock (m_lock)
             {
                 var saveTimer = m_saveTimer;
-                // The field stays set after disposal, so BeginSaveTimer will not start a new timer
-                // and the re-arm in SaveToFile may hit a disposed timer.
+                // The field is cleared so BeginSaveTimer can start a new timer and the re-arm in
+                // SaveToFile skips the disposed one.
+                m_saveTimer = null;
                 saveTimer?.Dispose();
             }
         }
@@ -97,12 +99,14 @@ namespace PRIRORA.DraneNo.IODevice.Snapshotting
             {
                 ThreadManager.AddAndSetDebugName("IONet.Snapshotting.DanteDeviceConfigurationSnapshotter");
                 // The file is only rewritten when at least one device's configuration differs from
-                // the cached copy.
-                if (!CopyDeviceConfigurationIntoCollection())
+                // the cached copy, or when the previous write did not complete.
+                if (!CopyDeviceConfigurationIntoCollection() && !m_writePending)
                 {
                     return;
                 }
+                m_writePending = true;
                 CopyOptions();
+                m_writePending = false;
             }
             catch (Exception e)
             {
@@ -111,7 +115,10 @@ namespace PRIRORA.DraneNo.IODevice.Snapshotting
             finally
             {
                 // Re-arm in finally so that a failed save still schedules the next attempt.
-                m_saveTimer?.Change(m_saveDuration, Timeout.InfiniteTimeSpan);
+                lock (m_lock)
+                {
+                    m_saveTimer?.Change(m_saveDuration, Timeout.InfiniteTimeSpan);
+                }
                 ThreadManager.ClearDebugName();
             }
         }
