@@ -158,6 +158,7 @@ namespace DraneNo.IODevice.GenericControl
                 if (added)
                 {
                     s_Trace.TraceEvent(TraceEventType.Verbose, 0, string.Format("Adding '{0}' with HostID {1} to the list of hosted devices that we track.", driver.Name, hostId));
+                    RefreshHealthData(this, EventArgs.Empty);
                 }
                 else
                 {
