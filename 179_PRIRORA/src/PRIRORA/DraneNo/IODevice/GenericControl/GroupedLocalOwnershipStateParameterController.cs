@@ -86,7 +86,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
                 }
                 else
                 {
-                    foreach (var slave in EnabledSlaveFunctions.Where(function => !function.CurrentBoolValue.BoolValue))
+                    foreach (var slave in EnabledSlaveFunctions.Where(function => function.CurrentBoolValue == null || !function.CurrentBoolValue.BoolValue))
                         slave.SetValue(BoolValueEventArgs.True, false);
                 }
             }
