@@ -157,8 +157,8 @@ namespace DraneNo.IODevice.Gpio
             // it.
             base.HandleDeviceIntegrated(danteDeviceDriver);
 
-            DeviceIOCollection stateVector = danteDeviceDriver.GetDeviceIOCollection(SubHostId.Serial);
-            // Devices without a Serial sub host return no collection, and no contact port driver
+            DeviceIOCollection stateVector = danteDeviceDriver.GetDeviceIOCollection(SubHostId.Gpi);
+            // Devices without a Gpi sub host return no collection, and no contact port driver
             // is registered for them.
             if (stateVector != null)
             {
