@@ -194,9 +194,9 @@ namespace PRIRORA.DraneNo.IODevice.ViewModels
             var device = (DanteDeviceViewModel)sender;
 
             bool modified;
-            // This locks the collection object itself, while Add, Remove and Dispose lock
-            // availableDevicesCollectionLock, so this update is not serialised with them.
-            lock (allDevicesObservableCollection)
+            // This takes the same lock as Add, Remove and Dispose, so this update is serialised
+            // with them.
+            lock (availableDevicesCollectionLock)
             {
                 // The HashSet result makes this idempotent: repeated validity events for the same
                 // state return false and raise no notification.
@@ -415,6 +415,13 @@ namespace PRIRORA.DraneNo.IODevice.ViewModels
                     // The continuation runs after the notification and outside the lock, once for
                     // each removed device.
                     continuationAction(e);
+                }
+            }
+            else
+            {
+                foreach (DanteDeviceViewModel e in removedDevices)
+                {
+                    e.Dispose();
                 }
             }
         }
