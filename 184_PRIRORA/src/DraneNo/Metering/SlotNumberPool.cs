@@ -49,10 +49,14 @@ namespace DraneNo.Metering
                         slotNumber++;
 
                         // When the next candidate number fails this check, the method returns
-                        // false. Numbers claimed earlier in the loop stay in slotOwners, while
+                        // false. Numbers claimed earlier in the loop are given back, while
                         // rangeSlots and range.Numbers are left unchanged.
                         if (!SlotNumberExtensions.IsValidSlot(slotNumber))
                         {
+                            for (int claimed = 0; claimed < index; claimed++)
+                            {
+                                this.slotOwners.Remove(numbers[claimed]);
+                            }
                             return false;
                         }
                     }
@@ -84,8 +88,8 @@ namespace DraneNo.Metering
             this.tableLock.EnterWriteLock();
             try
             {
-                // A range that was never reserved, or was cleared by Reset, returns false and
-                // leaves everything unchanged.
+                // A range that was never reserved, was already released, or was cleared by Reset
+                // returns false and leaves everything unchanged.
                 if (!this.rangeSlots.TryGetValue(range, out var numbers))
                 {
                     return false;
@@ -95,6 +99,7 @@ namespace DraneNo.Metering
                 {
                     this.slotOwners.Remove(number);
                 }
+                this.rangeSlots.Remove(range);
 
                 // The range's setter pads the empty sequence with zeros up to Count, and zeros are
                 // skipped when meters are updated.

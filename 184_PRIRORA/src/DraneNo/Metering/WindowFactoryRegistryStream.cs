@@ -220,7 +220,11 @@ namespace DraneNo.Metering
                         // Stops once the number passes 8191, so at most 8191 slots (1 to 8191)
                         // exist.
                         if (!number.ExtractDrive())
+                        {
+                            for (var claimed = 0; claimed < index; ++claimed)
+                                rangesByNumber.Remove(numbers[claimed]);
                             return false;
+                        }
                     }
                     numbers[index] = number;
                     rangesByNumber[number] = range;
@@ -244,13 +248,14 @@ namespace DraneNo.Metering
             try
             {
                 int[] numbers;
-                // Returns false for a range that was never given numbers.
+                // Returns false for a range that was never given numbers or was already freed.
                 if (!numbersByRange.TryGetValue(range, out numbers))
                     return false;
                 // Frees the range's numbers so later ranges can reuse them; the range is left with
                 // an empty set.
                 foreach (var number in numbers)
                     rangesByNumber.Remove(number);
+                numbersByRange.Remove(range);
                 range.Numbers = Enumerable.Empty<int>();
             }
             finally
