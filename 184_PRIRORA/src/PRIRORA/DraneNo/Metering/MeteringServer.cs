@@ -241,14 +241,12 @@ namespace PRIRORA.DraneNo.Metering
             m_RegistryChanged = true;
 
             var deviceName = ResolveIdA2N(deviceId);
-            // If the name cannot be resolved this returns before the loop, so the removed clients
-            // neither release their slots nor get HandleDroppedFromServer.
-            if (deviceName == null)
+            // If the name cannot be resolved no channel unsubscription is made, but the removed
+            // clients still release their slots and get HandleDroppedFromServer.
+            if (deviceName != null)
             {
-                return;
+                UnsubscribeFromChannel(deviceName);
             }
-
-            UnsubscribeFromChannel(deviceName);
 
             foreach (var removedClient in removedClients)
             {
