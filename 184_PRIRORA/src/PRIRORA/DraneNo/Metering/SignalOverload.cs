@@ -101,10 +101,9 @@ namespace PRIRORA.DraneNo.Metering
 
                 if (m_Registry.TryGetValue(meterSlot, out handlers))
                 {
-                    // A single entry is removed whole without checking it is this handler, so
-                    // deregistering an unknown handler on a slot with one listener clears that
-                    // slot.
-                    if (handlers.Length == 1)
+                    // A single entry is removed whole only when it is this handler; a single other
+                    // handler stays registered.
+                    if (handlers.Length == 1 && Equals(handlers[0], handler))
                     {
                         m_Registry.Remove(meterSlot);
                     }
