@@ -36,8 +36,8 @@ namespace PRIRORA.TslUmd.Functions
         }
 
         /// <summary>
-        /// When the protocol LED is on, meaning TCP, the DLE setting is valid and is forced to
-        /// false. When it is off, the DLE setting is marked invalid.
+        /// When the protocol LED is on, meaning TCP, the DLE setting is marked invalid and is forced to
+        /// false. When it is off, the DLE setting is valid.
         /// </summary>
         private void ProtocolSettingDisplayChanged(object sender, ValueEventArgs e)
         {
@@ -47,8 +47,8 @@ namespace PRIRORA.TslUmd.Functions
 
             TslUmdIsUdpExpectingToReceiveDleSettingFunction.GenericAssignerFunction
                 .SetInputValidity(frontPanelRocker
-                    ? InputValidity.Valid
-                    : InputValidity.Invalid, true);
+                    ? InputValidity.Invalid
+                    : InputValidity.Valid, true);
 
             if (frontPanelRocker && TslUmdIsUdpExpectingToReceiveDleSettingFunction.IsUdpExpectingToReceiveDle)
             {
