@@ -28,6 +28,7 @@ namespace PRIRORA.TslUmd
 
         private int? m_port;
         private TcpClient m_tcpClient;
+        private TcpListener m_tcpListener;
         private PacketReceivedHandlerDelegate m_umdMessageReceivedHandler;
 
         private readonly IHostNetworkInfoProvider m_clientNetworkInfoProvider;
@@ -107,6 +108,7 @@ namespace PRIRORA.TslUmd
             {
                 m_port = port;
                 m_applyNewLocalIpAddress = true;
+                m_tcpListener?.Stop();
             }
         }
 
@@ -172,6 +174,7 @@ namespace PRIRORA.TslUmd
                 {
                     m_localIpAddress = ipAddress;
                     m_applyNewLocalIpAddress = true;
+                    m_tcpListener?.Stop();
                 }
             }
             catch (FormatException)
@@ -212,9 +215,14 @@ namespace PRIRORA.TslUmd
                         {
                             tcpListener = new TcpListener(localIpAddress, port.Value);
                             tcpListener.Start();
+                            lock (m_newLocalIpAddressLock)
+                            {
+                                if (m_applyNewLocalIpAddress) continue;
+                                m_tcpListener = tcpListener;
+                            }
 
                             // Blocks until a client connects. A change of address or port while
-                            // waiting takes effect only once a client connects or accept throws.
+                            // waiting stops the listener, so accept throws.
                             tcpClient = tcpListener.AcceptTcpClient();
                             m_socketExceptionTraceThrottler.ResetState();
 
@@ -278,8 +286,8 @@ namespace PRIRORA.TslUmd
                 var foundStx = false;
                 var foundPbcField = false;
                 var messageSizeBytes = new byte[2];
-                // A buffered message is passed on only when the next DLE STX header arrives, so
-                // the last message of a connection is never delivered.
+                // A message is passed on once its PBC count of bytes has arrived; a shorter one
+                // waits for the next DLE STX header or the end of the connection.
                 byte[] messageBytes = null;
                 ushort messageByteCount = 0;
                 stream = tcpClient.GetStream();
@@ -358,6 +366,11 @@ namespace PRIRORA.TslUmd
 
                         messageBytes[messageByteCount] = bytes[indexOfMessageBeingProcessed];
                         messageByteCount++;
+                        if (messageByteCount == messageBytes.Length)
+                        {
+                            OnUmdMessageReceived(messageBytes);
+                            messageBytes = null;
+                        }
                     }
 
                     // The byte dump is built only when verbose tracing is on, to spare string work
@@ -376,6 +389,11 @@ namespace PRIRORA.TslUmd
                         s_trace.TraceEvent(TraceEventType.Verbose, 0,
                             $@"Bytes read: {stringBuilder}");
                     }
+                }
+
+                if (messageBytes != null && messageBytes.Length > 0)
+                {
+                    OnUmdMessageReceived(messageBytes);
                 }
 
                 s_trace.TraceEvent(TraceEventType.Warning, 0, $@"{m_tcpClientName} client closed connection.");

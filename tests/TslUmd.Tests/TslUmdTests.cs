@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using PRIRORA.IONet.Labelling;
 using Xunit;
 
@@ -89,6 +91,47 @@ namespace PRIRORA.TslUmd.Tests
             }
 
             Assert.Equal("MIC 1", LabelText(254));
+        }
+
+        // A packet labels its display once its PBC count of bytes has arrived, while the sender
+        // keeps the connection open and sends nothing more.
+        [Fact]
+        public void LabelsAPacketOnceItHasFullyArrivedOnAnOpenConnection()
+        {
+            var client = new TslUmdTcpClient(null, "test");
+            client.SetReceivedPacketHandler(TslUmdMessageHandler.MessageHandler);
+            var stream = new byte[] { 0xFE, 0x02 }
+                .Concat(Packet(0, 40, false, "PGM").SelectMany(b => b == 0xFE ? new byte[] { 0xFE, 0xFE } : new[] { b })).ToArray();
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                using (var sender = new TcpClient())
+                {
+                    sender.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                    using (var receiver = listener.AcceptTcpClient())
+                    {
+                        var reader = new Thread(() => client.TranslateTcpPacketsToUmdMessages(receiver));
+                        reader.Start();
+                        sender.GetStream().Write(stream, 0, stream.Length);
+                        var deadline = DateTime.UtcNow.AddSeconds(10);
+                        while (LabelText(40) == null && DateTime.UtcNow < deadline)
+                        {
+                            Thread.Sleep(20);
+                        }
+                        var label = LabelText(40);
+
+                        sender.Client.Shutdown(SocketShutdown.Send);
+                        reader.Join(10000);
+                        Assert.Equal("PGM", label);
+                    }
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
     }
 }
