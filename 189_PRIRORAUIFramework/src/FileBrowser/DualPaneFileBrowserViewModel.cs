@@ -469,9 +469,13 @@ namespace PRIRORA.UIFramework.FileBrowser
             if (selectedNode != null)
             {
                 // Toggle ReadOnly (note the assumption of only two possible states)
-                var fileAttributes = (selectedNode.IsReadOnly ? selectedNode.Attributes - 1 : selectedNode.Attributes + 1);
+                var makeReadOnly = !selectedNode.IsReadOnly;
+                foreach (var node in LeftFileBrowser.CurrentCheckedItems.ToList())
+                {
+                    var fileAttributes = (node.IsReadOnly == makeReadOnly ? node.Attributes : (node.IsReadOnly ? node.Attributes - 1 : node.Attributes + 1));
 
-                commandHandler.SetAttributes(BrowserPaneType.Left, LeftFileBrowser.CurrentCheckedItems.Select(n => n.Path).ToList(), fileAttributes);
+                    commandHandler.SetAttributes(BrowserPaneType.Left, new List<string> { node.Path }, fileAttributes);
+                }
             }
         }
 
