@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 
 namespace PRIRORA.UIFramework
 {
@@ -84,8 +85,9 @@ namespace PRIRORA.UIFramework
         {
             if (isNotificationsEnabled)
             {
-                // Count and the indexer change too, but only CollectionChanged is raised here, not
-                // PropertyChanged.
+                // Count and the indexer change too, so PropertyChanged is raised for them as well.
+                OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+                OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
                 OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
         }
