@@ -116,8 +116,8 @@ namespace PRIRORA.UIFramework
             if (displayEntryValue == value)
                return;
 
-            // "OFF" in any case maps to Minimum; any other text goes to double.Parse, which throws
-            // on text that is not a number, including a trailing "dB".
+            // "OFF" in any case maps to Minimum; any other text has a trailing "dB" removed and goes
+            // to double.Parse, which throws on text that is not a number.
             double double_value;
             if (string.Equals(value, "OFF", StringComparison.InvariantCultureIgnoreCase))
             {
@@ -127,7 +127,8 @@ namespace PRIRORA.UIFramework
             {
                // Parsed with the current culture, matching SetDisplayString, so a decimal comma
                // round-trips on cultures that use one.
-               double_value = double.Parse(value);
+               string numberText = value.EndsWith("dB", StringComparison.OrdinalIgnoreCase) ? value.Substring(0, value.Length - 2) : value;
+               double_value = double.Parse(numberText);
             }
             SetInputValue(double_value);
             SetControlPosition(ValueToControlPosition(double_value));
