@@ -28,9 +28,9 @@ public abstract class UserSettingsFileManager<T>
 
     protected UserSettingsFileManager()
     {
-        // The file name comes from the executable name, so every manager in one process resolves
-        // to the same path.
-        var basename = ProcessUtil.ExecutableName + "UserSettings.cfg";
+        // The file name comes from the executable name and the settings type, so each settings
+        // type in one process resolves to its own path.
+        var basename = ProcessUtil.ExecutableName + typeof(T).Name + "UserSettings.cfg";
         _configFilePath = Path.Combine(SystemFilePaths.ProductPerUserHiddenDataDir, basename);
     }
     
@@ -46,12 +46,17 @@ public abstract class UserSettingsFileManager<T>
     {
         try
         {
+            // Settings saved before each type had its own file are read from the file the types
+            // shared, until this type's own file is written.
+            var path = File.Exists(_configFilePath)
+                ? _configFilePath
+                : Path.Combine(SystemFilePaths.ProductPerUserHiddenDataDir, ProcessUtil.ExecutableName + "UserSettings.cfg");
             // A missing file is not an error; it falls through to return default.
-            if (File.Exists(_configFilePath))
+            if (File.Exists(path))
             {
                 // Deserialization errors are logged as a warning and also yield default, so
                 // callers must handle null.
-                return FileSerializableObject<T>.DeserializeViaDataContractSerializer(_configFilePath);
+                return FileSerializableObject<T>.DeserializeViaDataContractSerializer(path);
             }
         }
         catch ( Exception exception )
