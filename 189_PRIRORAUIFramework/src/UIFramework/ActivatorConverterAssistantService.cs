@@ -52,9 +52,10 @@ namespace UIFramework
             lock (_pendingStates)
             {
                 // On the dispatcher thread the state is applied at once unless the caller asked
-                // for queued delivery.
+                // for queued delivery; a state of this type still pending is dropped, as it is older.
                 if (!allowAsynchronously && _dispatcher.CheckAccess())
                 {
+                    _pendingStates.Remove(stateType);
                     _applyState(stateType, id, stateObject);
                     return true;
                 }

@@ -104,6 +104,7 @@ namespace UIFramework
                     // The handler runs inside the lock, so a handler that calls back into this
                     // instance from another thread would block until it returns; calls on the same
                     // thread re-enter the lock without blocking.
+                    _stateRequests.Remove(stateType);
                     _handler(stateType, id, state);
                     return true;
                 }
