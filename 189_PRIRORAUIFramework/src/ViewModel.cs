@@ -214,9 +214,9 @@ namespace PRIRORA.UIFramework
 
                 lock (m_children)
                 {
-                    // The live list is returned, so the lock covers only fetching it and not the
-                    // later enumeration.
-                    return m_children;
+                    // A copy is returned, so later enumeration is safe while other threads
+                    // change the list.
+                    return m_children.ToArray();
                 }
             }
         }
@@ -278,6 +278,7 @@ namespace PRIRORA.UIFramework
 
         protected bool RemoveChild(ViewModel child)
         {
+            bool removed;
             lock (m_children)
             {
                 if (m_disposed)
@@ -287,8 +288,15 @@ namespace PRIRORA.UIFramework
 
                 // Returns false if the child was never registered or the parent is disposed; the
                 // child is not disposed here.
-                return m_children.Remove(child);
+                removed = m_children.Remove(child);
             }
+
+            if (removed)
+            {
+                RemovedChild(child);
+            }
+
+            return removed;
         }
 
         protected virtual void RemovedChild(ViewModel child)
