@@ -412,6 +412,10 @@ namespace PRIRORA.UIFramework.Assigner
                     DisplayAsChanged = null;
                     MainColourChanged = null;
                     EquivalentControlIsTouchedChanged = null;
+                    if (s_surfaceIdProvider != null)
+                    {
+                        s_surfaceIdProvider.SurfaceIdChanged -= OnSurfaceIdChanged;
+                    }
                 }
             }
             finally
