@@ -91,9 +91,8 @@ namespace PRIRORA.UIFramework.Assigner
         private void uriStringModel_OnNameChanged(object sender, System.EventArgs e)
         {
             CurrentName = _uriStringModel.UriString;
-            // Only the first non-empty name from the console becomes the baseline; later updates
-            // never move it.
-            if (string.IsNullOrEmpty(_originalName))
+            // Each non-empty name from the console becomes the baseline.
+            if (!string.IsNullOrEmpty(CurrentName))
             {
                 _originalName = CurrentName;
                 // CurrentName was just copied into _originalName, so this always sets NameChanged
