@@ -233,8 +233,8 @@ namespace PRIRORA.UIFramework.Assigner
 
                 this.maxDisplayBars = value;
                 // The last prepare data is reprocessed with the new limit, so the bars update
-                // without waiting for a new prepare; nothing happens if no valid prepare has
-                // arrived yet.
+                // without waiting for a new prepare; nothing happens while the last prepare was
+                // invalid or none has arrived yet.
                 this.SetSingleAndSecondaryMeterBars(this.previousEventArgs);
                 this.OnPropertyChanged(() => this.MaxDisplayBars);
             }
@@ -273,11 +273,12 @@ namespace PRIRORA.UIFramework.Assigner
         /// </param>
         protected override void HandlePrepare (PrepareEventArgs e)
         {
-            // The args are kept even when the output is invalid, so a later MaxDisplayBars change
-            // reprocesses them regardless.
+            // The args are kept only while the output is valid, so a later MaxDisplayBars change
+            // reprocesses only valid data.
             this.previousEventArgs = e as MeterPrepareEventArgs;
             if (this.previousEventArgs == null || e.OutputValid != OutputValidity.Valid)
             {
+                this.previousEventArgs = null;
                 this.IsDawMeter = false;
                 this.ShowOverload = false;
                 // An invalid or non-meter prepare empties the primary bars, which hides the meter;
