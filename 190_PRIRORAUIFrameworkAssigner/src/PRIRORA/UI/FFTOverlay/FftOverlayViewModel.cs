@@ -317,8 +317,8 @@ namespace PRIRORA.UI.FFTOverlay
                 return;
             }
 
-            // Each source is expected to carry 640 values.
-            PriroraAssert.Assert(PriroraAssert.ForAll(e, info => info.NumMeters == 640),
+            // Each source is expected to carry NumFppoValues values.
+            PriroraAssert.Assert(PriroraAssert.ForAll(e, info => info.NumMeters == NumFppoValues),
                 "The DSP is providing an unexpected number of FFT values");
 
             CentreLeftSourceExists = FindCentreLeftMeter(e).HasValue;
