@@ -103,12 +103,14 @@ namespace PRIRORA.UIFramework.Assigner
         {
             // Load and store use the highlighted node, which can be null when nothing is
             // highlighted.
+            if (this.LoadSaveButtons.CurrentLoadTargetNode == null) return;
             PresetCmdAssignerArgs openPresetCmd = new PresetCmdAssignerArgs(PresetCommand.Load, this.LoadSaveButtons.CurrentLoadTargetNode.Path, _presetTypeArgBuilder.GetCurrentPresetTypeArgs(), "");
             this.SendAssignerCommand(openPresetCmd);
         }
         
         private void StorePreset(object p)
         {
+           if (this.LoadSaveButtons.CurrentSaveTargetNode == null) return;
            this.SendAssignerCommand(new PresetCmdAssignerArgs(PresetCommand.Store, this.LoadSaveButtons.CurrentSaveTargetNode.Path, _presetTypeArgBuilder.GetCurrentPresetTypeArgs(), this.LoadSaveButtons.CurrentSaveTargetNode.Metadata.Notes));
         }
 

@@ -190,10 +190,11 @@ namespace PRIRORA.ViewModel
 
 		/// <summary>
 		/// The command is kept as pending so the matching project update can reset the templates
-		/// mode. CurrentLoadTargetNode must be set by a highlight first, or reading its Path fails.
+		/// mode. Nothing is sent while no node is highlighted.
 		/// </summary>
 		private void SendLoadCommand(string options = null)
 		{
+			if (LoadSaveButtons.CurrentLoadTargetNode == null) return;
 			_pendingLoadCommand = new ProjectCmdAssignerArgs(ProjectCommand.LoadProject, LoadSaveButtons.CurrentLoadTargetNode.Path, options);
 			SendAssignerCommand(_pendingLoadCommand);
 		}

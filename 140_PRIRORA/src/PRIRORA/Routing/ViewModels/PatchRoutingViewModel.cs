@@ -204,8 +204,9 @@ namespace PRIRORA.Routing.ViewModels
         
         private void SendOpenFile()
         {
-            // Sends only the highlighted node's name, not its full path; there must be a
-            // highlighted node or this throws.
+            // Sends only the highlighted node's name, not its full path; nothing is sent while
+            // no node is highlighted.
+            if (FileBrowser.LeftFileBrowser.CurrentHighlightedNode == null) return;
             SendAssignerCommand(new PatchRoutingValueEventArgs(PatchRoutingCommand.OpenFile, FileBrowser.LeftFileBrowser.CurrentHighlightedNode.Name, null));
         }
     
@@ -216,8 +217,9 @@ namespace PRIRORA.Routing.ViewModels
     
         private void SendSave()
         {
-           // Requires a current save target; it is set from display updates when the server
-           // reports a current patch.
+           // Needs a current save target, set from display updates when the server reports a
+           // current patch; nothing is sent without one.
+           if (LoadSaveButtons.CurrentSaveTargetNode == null) return;
            SendAssignerCommand(new PatchRoutingValueEventArgs(PatchRoutingCommand.Save, LoadSaveButtons.CurrentSaveTargetNode.Path, null));
         }
 
