@@ -187,11 +187,11 @@ namespace PRIRORA.UIFramework.Assigner
             _prepareEventArgs = e;
             if (e != null)
             {
-                // Numeric prepares restrict input to numbers, even though InputText may include a
-                // units suffix.
+                // Numeric prepares restrict input to numbers, or to symbols when InputText
+                // includes a units suffix.
                 if (e is IntPrepareEventArgs || e is RealPrepareEventArgs)
                 {
-                    CharacterSet = CharacterSet.Numbers;
+                    CharacterSet = InputTextIncludesUnits ? CharacterSet.Symbols : CharacterSet.Numbers;
                 }
                 else
                 {
