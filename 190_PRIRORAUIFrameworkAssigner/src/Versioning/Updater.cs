@@ -44,8 +44,7 @@ namespace PRIRORA.UIFramework.Assigner.Versioning
         protected Updater( VersionDataCache versionDataCache )
         {
             dataCache = versionDataCache;
-            // Subscribed in the constructor and never removed, so the cache keeps this updater
-            // alive.
+            // Subscribed in the constructor and removed when this updater is disposed.
             dataCache.DataChanged += OnDataChanged;
         }
 
@@ -198,7 +197,8 @@ namespace PRIRORA.UIFramework.Assigner.Versioning
         {
             if (disposing)
             {
-                // Drops subscribers only; the cache subscription stays in place.
+                // Drops subscribers and the cache subscription.
+                dataCache.DataChanged -= OnDataChanged;
                 cachedVersionsChanged = null;
             }
         }
