@@ -50,10 +50,10 @@ namespace PRIRORA.UIFramework.Assignment
       PriroraAssert.Assert( obj != null , "obj != null" );
       PriroraAssert.Assert( scope != null, "scope != null" );
 
-      // The scope is disposed as soon as this returns, but CreateNodes is lazy; the nodes are
-      // built only when the caller enumerates them, after that point.
+      // The scope is disposed as soon as this returns, and CreateNodes is lazy; the nodes are
+      // therefore fully built here, before that point.
       using( var s = obj.ModifyScope( scope ) )
-        return this.CreateNodes( obj, s );
+        return this.CreateNodes( obj, s ).ToList();
     }
 
     /// <summary>
