@@ -77,18 +77,20 @@ namespace PRIRORA.USBTiles {
             //hookup all the assigners in this group.
             EventAssignerControl eaController = new EventAssignerControl(name + ".FlipToFader", regularity, regular, index);
             eaController.DisplayChanged += OnFlipToFaderChanged;
-            // Only the flip-to-fader assigner is added to the tile; the other three are created
-            // and subscribed but not added.
+            // Each assigner is subscribed and added to the tile.
             tile.AddControl(eaController);
 
             eaController = new EventAssignerControl(name + ".ShowFollowDetail", regularity, regular, index);
             eaController.DisplayChanged += OnShowFollowDetailChanged;
+            tile.AddControl(eaController);
 
             eaController = new EventAssignerControl(name + ".QueriedPathLabel", regularity, regular, index);
             eaController.DisplayChanged += OnQueriedPathLabelChanged;
+            tile.AddControl(eaController);
 
             eaController = new EventAssignerControl(name + ".QueryState", regularity, regular, index);
             eaController.DisplayChanged += OnQueryStateChanged;
+            tile.AddControl(eaController);
 
             // add this control to the tile's list
             tile.AddControl(this);
