@@ -176,14 +176,15 @@ namespace PRIRORA.USBTiles
 
 			if (Options.Options.HasPathLayerLock)
 			{
-				// The lock and query-fader controls are only subscribed to and are never passed to
-				// tile.AddControl.
+				// The lock and query-fader controls are added after this control.
 				EventAssignerControl LockControl = new EventAssignerControl(name + ".IsPathLocked", regularity, regular, index);
 				LockControl.DisplayChanged += ChangePriorityInStripTile;
+				tile.AddControl(LockControl);
 			}
 
 			EventAssignerControl queryFaders = new EventAssignerControl(name + ".QueryFaders", regularity, regular, index);
 			queryFaders.DisplayChanged += end_RemoveTextFromStripTile;
+			tile.AddControl(queryFaders);
 
 			if (Options.Options.HasChannelNameOptionSetting)
 			{
