@@ -570,12 +570,12 @@ namespace PRIRORA.USBTiles.Broadcast
 
             Trace.TraceEvent(TraceEventType.Information, 0,
                 "Trying to find any valid screen position.");
-            // Fallback: cell (1, 4) is taken if no tile sits there. Otherwise rows 1 to 2 and
+            // Fallback: cell (1, 4) is taken if no tile or screen sits there. Otherwise rows 1 to 2 and
             // columns 0 to 14 are scanned in row-major order, and the first cell with no tile or
             // screen is used.
             int num = 1;
             int num2 = 4;
-            bool flag = !tilesInConfig.Any((TileConfig it) => it.Row == num && it.Column == num2);
+            bool flag = IsPositionFree(num, num2, tilesInConfig, screens);
             if (!flag)
             {
                 for (int i = 1; i < 3 && !flag; i++)
