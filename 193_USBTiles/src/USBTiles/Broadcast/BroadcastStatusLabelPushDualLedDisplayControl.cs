@@ -82,7 +82,7 @@ namespace USBTiles.Broadcast
             // inverted bar.
             bool invert = InvertBottomLineOfDisplay && m_lastLegend.Length > 0;
             string legend = m_lastLegend;
-            BitmapDisplay.Bitmap.DrawString(legend, ValueLegendX + 11 + padlockOffset, ValueLegendY, 12 + ValueLegendWidth - padlockOffset, ValueLegendHeight, FontList.LargeFontBold, true, StringAlignment.Center, StringAlignment.Center, true, invert, false);
+            BitmapDisplay.Bitmap.DrawString(legend, ValueLegendX + 11 + padlockOffset, ValueLegendY, ValueLegendWidth - 11 - padlockOffset, ValueLegendHeight, FontList.LargeFontBold, true, StringAlignment.Center, StringAlignment.Center, true, invert, false);
             BitmapDisplay.Send();
         }
         #endregion
