@@ -833,9 +833,9 @@ namespace USBTiles.Broadcast
 
             PsuStatus psuState = (tileRxMessage.GetByte() == 0x00) ? PsuStatus.FITTED : PsuStatus.NO_POWER;
 
-            // The argument order differs from RequestFaderConfiguration, which passes slot before
+            // The argument order matches RequestFaderConfiguration, which passes slot before
             // supply index; both calls must be kept consistent with RemoveMethod's parameters.
-            this.BroadcastManager?.RemoveMethod(TileId, psuIndex, slotId, psuState);
+            this.BroadcastManager?.RemoveMethod(TileId, slotId, psuIndex, psuState);
         }
 
         void HandleFanOverTemperatureEvent(RxMessage tileRxMessage)
