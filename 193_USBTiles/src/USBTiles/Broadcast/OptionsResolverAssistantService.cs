@@ -439,10 +439,10 @@ namespace USBTiles.Broadcast
                                                             1)));
 
             // Automation display
-            new AutomationTileBitmapDisplayControl("MasterTile.Automation.Display",
+            AddControl(new AutomationTileBitmapDisplayControl("MasterTile.Automation.Display",
                                                    AssignerRegularity.arOncePerFrame, 0, 0,
                                                    GetDisplay(
-                                                       AutomationElement.Display));
+                                                       AutomationElement.Display)));
 
             // Automation bar lights
             AddControl(new LedAssignerControl("MasterTile.Automation.BarLed",
