@@ -724,7 +724,7 @@ namespace USBTiles.Broadcast
             // byte is zero when the supply is on.
             var fanFailoverId = message.GetByte() == 0 ? 1 : 0;
             var psuState = message.GetByte() == 0 ? PsuStatus.On : PsuStatus.Off;
-            GenerateSelectionAndSplitFunction?.FormatSolution(TileId, value, fanFailoverId, psuState);
+            GenerateSelectionAndSplitFunction?.FormatSolution(TileId, fanFailoverId, value, psuState);
         }
 
         private void HandleFanOverTemperature(RxMessage message)
