@@ -45,7 +45,10 @@ namespace PRIRORA.UtilsLib.Platform.Composition
             try
             {
                 //  All exports of IComponent will be run
-                traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("{0}.{1} calling ComposeParts on {2}", "BootstrapComposition", "Run", typeof(TComponent)));
+                if (traceSource != null)
+                {
+                    traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("{0}.{1} calling ComposeParts on {2}", "BootstrapComposition", "Run", typeof(TComponent)));
+                }
                 // The importer is composed and then discarded; only the exports' construction and
                 // the importer's OnImportsSatisfied have any effect.
                 compositionContainer.ComposeParts(new InitComponentImporter<TComponent>());
