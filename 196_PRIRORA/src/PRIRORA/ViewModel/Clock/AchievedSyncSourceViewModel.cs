@@ -117,9 +117,9 @@ namespace PRIRORA.ViewModel.Clock
                 PriroraAssert.Fail("Invalid blacklight index.");
             }
 
-            // The per-port value is always read, but UpdateInputLabels uses it only for
-            // MadiOverBlacklight.
-            UpdateInputLabels(AchievedSyncSource.Value,  AchievedSyncBlacklightInput.IntValue, AchievedSyncMadiInput.IntValue, AchievedSyncMadiOverBlacklightInput[numSubSubs].IntValue);
+            // The per-port value is read for a port in range (0 otherwise), and UpdateInputLabels
+            // uses it only for MadiOverBlacklight.
+            UpdateInputLabels(AchievedSyncSource.Value,  AchievedSyncBlacklightInput.IntValue, AchievedSyncMadiInput.IntValue, (numSubSubs < AchievedSyncMadiOverBlacklightInput.Count) ? AchievedSyncMadiOverBlacklightInput[numSubSubs].IntValue : 0);
 
             // Set after UpdateInputLabels, so the rebuild below uses the current source name. On
             // the first call the default is still null and that method skips its own rebuild.
