@@ -47,6 +47,7 @@ namespace PRIRORA.ViewModel.Clock
             // assigned by the array initializer above, so neither is null here.
             AchievedSyncSourceViewModel.AchievedSettingsChanged += ClockSetupViewModel_AchievedSettingsChanged;
             RequestedSyncSourceViewModel.RequestedSettingsChanged += ClockSetupViewModel_RequestedSettingsChanged;
+            RequestedFallbackSyncSourceViewModel.RequestedSettingsChanged += ClockSetupViewModel_AchievedSettingsChanged;
 
             // Sets the three status flags once before any child raises an event, so the screen
             // does not start with all of them false by default.
