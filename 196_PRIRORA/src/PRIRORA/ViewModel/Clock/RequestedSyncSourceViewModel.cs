@@ -51,10 +51,12 @@ namespace PRIRORA.ViewModel.Clock
             AddChildren(syncMadiOverBlacklightInput = Enumerable.Range(1, AssignerRegularityHelper.NumRegulars(AssignerRegularity.DanteChannel)).Select(_ => new RestrictedRealAsIntAssignerControlViewModel()).BuildReadOnlyObservableCollection());
             SyncMadiInput.RealAsIntValueChanged += UpdateSettings;
             SyncBlacklightInput.RealAsIntValueChanged += UpdateSettings;
-            // The menu depends on the MADI range and on each port's valid values, so changes to
-            // those rebuild it, while value changes only refresh the label.
+            // The menu depends on the MADI and Blacklight ranges and on each port's valid values, so
+            // changes to those rebuild it, while value changes only refresh the label.
             SyncMadiInput.MinChanged += UpdateSyncSourceMenuItems;
             SyncMadiInput.MaxChanged += UpdateSyncSourceMenuItems;
+            SyncBlacklightInput.MinChanged += UpdateSyncSourceMenuItems;
+            SyncBlacklightInput.MaxChanged += UpdateSyncSourceMenuItems;
             foreach (var control in SyncMadiOverBlacklightInput)
             {
                 control.RealAsIntValueChanged += UpdateSettings;
@@ -127,9 +129,9 @@ namespace PRIRORA.ViewModel.Clock
         private void UpdateSettings()
         {
             // Port numbers start at 1; a value of 0 or below is clamped to index 0 so the per-port
-            // lookup below stays in range. A value above the port count is not clamped.
+            // lookup below stays in range. A value above the port count is clamped to the last port.
             int blacklightItemIndex = SyncBlacklightInput.RealAsIntValue > 0
-                ? SyncBlacklightInput.RealAsIntValue - 1
+                ? Math.Min(SyncBlacklightInput.RealAsIntValue, SyncMadiOverBlacklightInput.Count) - 1
                 : 0;
 
             BuildSyncSourceDisplayText1(SyncSource.Value,
