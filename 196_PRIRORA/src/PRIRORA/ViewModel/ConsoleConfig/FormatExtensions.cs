@@ -28,6 +28,14 @@ namespace PRIRORA.ViewModel.ConsoleConfig
                 return fname;
             }
 
+            foreach (FormatName candidate in Enum.GetValues(typeof(FormatName)))
+            {
+                if (candidate.IsSameAs(formatId))
+                {
+                    return candidate;
+                }
+            }
+
             return null;
         }
 
@@ -62,7 +70,11 @@ namespace PRIRORA.ViewModel.ConsoleConfig
         public FormatId Id
         {
             get { return mId; }
-            private set { mId = value; }
+            private set
+            {
+                mId = value;
+                this.OnPropertyChanged("Id");
+            }
         }
 
         public bool IsCurrentFormat
