@@ -20,6 +20,7 @@ namespace PRIRORA.ViewModel.ConsoleConfig
         public FormatsManagerViewModel(PathTypeDetailsViewModel pathTypeDetails)
         {
             pathTypeDetailsViewModel = pathTypeDetails;
+            maximumSlavePaths = pathTypeDetails.MaximumPathSlavesAllowed;
             pathTypeDetails.MaximumPathSlavesAllowedChanged += CheckMaximumPathSlaves;
             foreach (var name in FormatUtilities.FormatNamesList)
             {
@@ -49,8 +50,8 @@ namespace PRIRORA.ViewModel.ConsoleConfig
             => GetTotalPathsByCounterType(CounterType.Post, true);
 
         /// <summary>
-        /// The limit stays 0 until the first MaximumPathSlavesAllowedChanged event, so before that
-        /// any count reports the limit as reached.
+        /// The limit is read at construction and refreshed on each MaximumPathSlavesAllowedChanged
+        /// event.
         /// </summary>
         public bool TotalSlavePathCountMatchesOrExceedsLimit
             => TotalSlavePathCount >= maximumSlavePaths;
