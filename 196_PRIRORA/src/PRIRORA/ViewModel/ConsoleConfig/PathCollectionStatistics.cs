@@ -18,12 +18,18 @@ namespace PRIRORA.ViewModel.ConsoleConfig
         }
 
         /// <summary>
-        /// Takes only the Total counter from the backing statistics and keeps following it;
-        /// FormatId stays unset and Pre and Post start at 0.
+        /// Takes only the Total counter from the backing statistics and, where the backing has the
+        /// assigner-backed total (live family), keeps following it; FormatId stays unset and Pre and
+        /// Post start at 0.
         /// </summary>
         public PathCollectionStatistics(PathCollectionStatistics statistics)
         {
             // Copy the statistics data of the backing format that is passed in
+            if (statistics.TotalUsedPathsViewModel == null)
+            {
+                CopyValueToData(ref totalInstancesCounter, CounterType.Total, statistics.TotalInstancesCounter);
+                return;
+            }
             CopyValueToData(ref totalInstancesCounter, CounterType.Total, statistics.TotalUsedPathsViewModel.RealAsIntValue);
             statistics.TotalUsedPathsViewModel.RealAsIntValueChanged += Update;
         }
