@@ -1270,7 +1270,7 @@ namespace PRIRORA.ViewModel.ConsoleConfig
         {
             // The local HasNoDsp is inverted and applied as a local change, with the pending
             // events.
-            bool?inverted = !HasNoDsp;
+            bool?inverted = !HasNoDspAssigned;
             SetLocalHasNoDsp((bool)inverted);
         }
 
