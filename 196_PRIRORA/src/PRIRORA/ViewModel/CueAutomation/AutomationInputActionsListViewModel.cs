@@ -493,7 +493,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                     // If the stored action's type differs from the selected type, nothing is sent
                     // rather than sending a mismatched trigger.
                     if (midi == null) return;
-                    pendingSettings = new MidiInputActionEventArgs(midi.Message, SelectedActionArmed, SelectedActionOneShot, SelectedActionAllMidiChannels);
+                    pendingSettings = new MidiInputActionEventArgs(midi.Message, SelectedActionArmed, SelectedActionOneShot, midi.RespondToAllChannels);
                     break;
                 }
             case InputActionType.Gpio:

@@ -468,7 +468,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                     {
                         // Keeps the stored message and only changes the flags, so unapplied edits
                         // to the other fields are not sent by arming.
-                        newActionSettings = new MidiOutputActionEventArgs(midiOutputAction.Message, SelectedActionArmed, SelectedActionOneShot, SelectedActionAllMidiChannels);
+                        newActionSettings = new MidiOutputActionEventArgs(midiOutputAction.Message, SelectedActionArmed, SelectedActionOneShot, midiOutputAction.SendToAllChannels);
                     }
                     else
                     {
