@@ -998,10 +998,11 @@ namespace PRIRORA.ViewModel.CueAutomation
         {
             if (DetailedRowName != null)
             {
-                // Passing the current name counts as selecting the same row again, and
-                // SetDetailedRow closes the details table in that case. Callers should expect the
-                // table to be cleared here, not rebuilt.
-                SetDetailedRow(DetailedRowName);
+                // The name is cleared first, so SetDetailedRow does not treat the current name as
+                // selecting the same row again, and the table is rebuilt.
+                string rowName = DetailedRowName;
+                DetailedRowName = null;
+                SetDetailedRow(rowName);
             }
         }
 
