@@ -732,13 +732,18 @@ namespace PRIRORA.ViewModel.CueAutomation
 
 
         /// <summary>
-        /// This property raises no change notification, so bindings do not see updates made through
+        /// This property raises a change notification, so bindings see updates made through
         /// SetSelectedCueCanBeEditied.
         /// </summary>
         public bool SelectedCueCanBeEdited
         {
             get { return selectedCueCanBeEdited; }
-            set { selectedCueCanBeEdited = value; }
+            set
+            {
+                if (value == selectedCueCanBeEdited) return;
+                selectedCueCanBeEdited = value;
+                OnPropertyChanged("SelectedCueCanBeEdited");
+            }
         }
         public void SetSelectedCueCanBeEditied(bool canBeEdited)
         {
