@@ -242,10 +242,12 @@ namespace PRIRORA.ViewModel.CueAutomation
 
             set
             {
+                bool wasPending = this.hasPendingChanges;
                 this.hasPendingChanges = value;
-                // Setting true prepends the marker to the stored name each time, so repeated true
-                // sets stack markers; setting false does not strip it.
-                this.SceneName = this.hasPendingChanges ? "♦ " + this.sceneName : this.sceneName;
+                // Any marker added by an earlier true set is removed first, then the marker is
+                // prepended once while changes are pending.
+                string baseName = wasPending && this.sceneName != null && this.sceneName.StartsWith("♦ ", System.StringComparison.Ordinal) ? this.sceneName.Substring(2) : this.sceneName;
+                this.SceneName = this.hasPendingChanges ? "♦ " + baseName : baseName;
                 this.OnPropertyChanged("HasPendingChanges");
             }
         }
