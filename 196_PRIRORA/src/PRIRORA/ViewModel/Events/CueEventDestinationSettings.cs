@@ -116,9 +116,9 @@ namespace PRIRORA.ViewModel.Events
 				if (cueEventDestinationSettingsValueEventArgs.CueUniqueId != this.m_cueUniqueId)
 				{
 					this.m_cueUniqueId = cueEventDestinationSettingsValueEventArgs.CueUniqueId;
-					// InputAction depends on the cue as well, but it is only re-notified here when
-					// the index also changes.
+					// InputAction depends on the cue as well, so it is re-notified here too.
 					this.OnPropertyChanged("Cue");
+					this.OnPropertyChanged("InputAction");
 				}
 				if (cueEventDestinationSettingsValueEventArgs.InputActionIndex != this.m_inputActionIndex)
 				{
