@@ -134,6 +134,7 @@ namespace PRIRORA.ViewModel.Events
                 {
                     m_cueUniqueId = cueSettings.CueUniqueId;
                     OnPropertyChanged("Cue");
+                    OnPropertyChanged("OutputAction");
                 }
 
 
