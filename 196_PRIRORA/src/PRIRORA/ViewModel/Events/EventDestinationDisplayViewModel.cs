@@ -129,8 +129,10 @@ namespace PRIRORA.ViewModel.Events
                     // change events see its new settings.
                     nextEventDestination.UpdateFromEventArgs(eventArgs);
 
-                    // The outgoing destination is disposed even though it stays in the shared map.
+                    // The outgoing destination is disposed and removed from the shared map.
                     currentEventDestination?.Dispose();
+                    if (currentEventDestination != null)
+                        m_destinationsByUniqueId.Remove(currentEventDestination.UniqueId);
                     EventDestination = nextEventDestination;
                 }
                 else
@@ -142,6 +144,8 @@ namespace PRIRORA.ViewModel.Events
             {
                 // Any args that are not destination args clear the display and dispose the
                 // destination that was shown.
+                if (EventDestination != null)
+                    m_destinationsByUniqueId.Remove(EventDestination.UniqueId);
                 EventDestination?.Dispose();
                 EventDestination = null;
             }
