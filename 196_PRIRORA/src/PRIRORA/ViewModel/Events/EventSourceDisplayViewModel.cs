@@ -285,10 +285,12 @@ namespace PRIRORA.ViewModel.Events
 
                 var uniqueId = eventSourceArgs.UniqueId;
 
-                // A different unique id switches sources: the current one is disposed, then reused
-                // from the dictionary or created and stored there.
+                // A different unique id switches sources: the current one is removed from the
+                // dictionary and disposed, then the next is reused from the dictionary or created
+                // and stored there.
                 if (EventSource == null || EventSource.UniqueId != uniqueId)
                 {
+                    if (EventSource != null) m_eventSourcesByUniqueId.Remove(EventSource.UniqueId);
                     EventSource?.Dispose();
 
                     if (!m_eventSourcesByUniqueId.TryGetValue(uniqueId, out var eventSource))
@@ -310,7 +312,9 @@ namespace PRIRORA.ViewModel.Events
             }
             else
             {
-                // Args of another type clear the view and dispose the shown source.
+                // Args of another type clear the view and dispose the shown source, which is
+                // removed from the dictionary.
+                if (EventSource != null) m_eventSourcesByUniqueId.Remove(EventSource.UniqueId);
                 EventSource?.Dispose();
                 EventSource = null;
             }
