@@ -586,10 +586,11 @@ namespace PRIRORA.ViewModel.IO
         {
             try
             {
-                // Only the references are dropped here; the children are released by base.Dispose,
-                // which runs in the finally block even if this part throws.
+                // The model handler is detached and the references dropped here; the children are
+                // released by base.Dispose, which runs in the finally block even if this part throws.
                 if (disposing)
                 {
+                    ModelViewModel.Instance.CurrentChanged -= this.Model_CurrentChanged;
                     this.IsFitted = null;
                     this.Settings = null;
                     this.ChangeSettings = null;
