@@ -106,9 +106,9 @@ namespace PRIRORA.ViewModel.IO
 
         private void UpdateRehearseValidity()
         {
-            // Rehearse is marked valid only while no recorder number is set, and invalid once a
-            // number is assigned.
-            Rehearse.LocalInputValidity = Number.Value == NotInUse ? InputValidity.Valid : InputValidity.Invalid;
+            // Rehearse is marked valid only once a recorder number is assigned, and invalid while
+            // no number is set.
+            Rehearse.LocalInputValidity = Number.Value != NotInUse ? InputValidity.Valid : InputValidity.Invalid;
         }
         #endregion
 
