@@ -43,6 +43,11 @@ namespace PRIRORA.ViewModel.IO
         /// <param name="scope">The scope.</param>
         public void LoadInScope(AssignerScope scope)
         {
+            if (s_isLoaded)
+            {
+                return;
+            }
+
             Extensions.BuildAssignerControls(scope, new Dictionary<IBuildsAssignerControl, string>
             {
                 { ValidRecorderNumbers, "ValidRecorderNumbers" },
