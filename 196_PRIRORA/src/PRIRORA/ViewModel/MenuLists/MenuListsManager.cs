@@ -143,8 +143,8 @@ namespace PRIRORA.ViewModel.MenuLists
             {
                 //Dictionary properties are not thread safe, so need guarded access:
                 Dictionary<Tuple<AssignerRegularity, int>, string> cueLabelsCopy;
-                // Locking here only protects readers from each other; the handlers that fill
-                // cueLabels and eventLabels write without taking these locks.
+                // The handlers that fill cueLabels and eventLabels take these same locks while
+                // writing.
                 lock (cueLabels)
                 {
                     cueLabelsCopy = new Dictionary<Tuple<AssignerRegularity, int>, string>(cueLabels);
@@ -235,12 +235,15 @@ namespace PRIRORA.ViewModel.MenuLists
             if ((currentCueId == 0 || cueCount != cueArgs.CueList.Count) || namesChanged)
             {
                 cueListMenu.InsertAddin(cueArgs);
-                for (int index = 0; index < cueArgs.CueList.Count; index++)
+                lock (cueLabels)
                 {
-                    var key = Tuple.Create(AssignerRegularity.CueList, cueArgs.CueList[index].RoutingId);
-                    // Labels are overwritten per RoutingId but never removed, so a cue deleted
-                    // from the list keeps its old label in ContextLabels.
-                    cueLabels[key] = cueArgs.CueList[index].SceneName;
+                    for (int index = 0; index < cueArgs.CueList.Count; index++)
+                    {
+                        var key = Tuple.Create(AssignerRegularity.CueList, cueArgs.CueList[index].RoutingId);
+                        // Labels are overwritten per RoutingId but never removed, so a cue deleted
+                        // from the list keeps its old label in ContextLabels.
+                        cueLabels[key] = cueArgs.CueList[index].SceneName;
+                    }
                 }
 
                 NotifyDisplayListChanged();
@@ -286,11 +289,14 @@ namespace PRIRORA.ViewModel.MenuLists
             if (eventCount != eventArgs.EventList.Count || namesChanged)
             {
                 eventSelectMenu.CheckPciture();
-                for (int index = 0; index < eventArgs.EventList.Count; index++)
+                lock (eventLabels)
                 {
-                    var key = Tuple.Create(AssignerRegularity.EventList, eventArgs.EventList[index].RoutingId);
-                    // Entries for events that have gone are left in eventLabels.
-                    eventLabels[key] = eventArgs.EventList[index].Name;
+                    for (int index = 0; index < eventArgs.EventList.Count; index++)
+                    {
+                        var key = Tuple.Create(AssignerRegularity.EventList, eventArgs.EventList[index].RoutingId);
+                        // Entries for events that have gone are left in eventLabels.
+                        eventLabels[key] = eventArgs.EventList[index].Name;
+                    }
                 }
 
                 NotifyDisplayListChanged();
