@@ -443,9 +443,8 @@ namespace PRIRORA.ViewModel.Presets
                 // of them must also pass the regularity compatibility check.
                 bool filterEnabled = channelSectionsAvailable.Contains(PresetUISection.PathPresetSection) ||
                                      channelSectionsAvailable.Any(section => section.FullDisplayName().Equals(presetUISection.FullDisplayName()));
-                // Here m_PathPresetsArgBuilder is used without a null check, although the
-                // constructor accepts null.
-                if (filterEnabled && !m_PathPresetsArgBuilder.IsPresetFilterAndRegularityCompatible(presetUISection))
+                // When m_PathPresetsArgBuilder is null, no compatibility check is applied.
+                if (filterEnabled && m_PathPresetsArgBuilder != null && !m_PathPresetsArgBuilder.IsPresetFilterAndRegularityCompatible(presetUISection))
                 {
                     filterEnabled = false;
                 }
@@ -546,7 +545,7 @@ namespace PRIRORA.ViewModel.Presets
                              channelSectionsAvailable.Any(section =>
                                  section.FullDisplayName().Equals(sectionFilterCell.CellValue))))
                         {
-                            if (m_PathPresetsArgBuilder.IsPresetFilterAndRegularityCompatible(storeFilterCell.PresetUiSection))
+                            if (m_PathPresetsArgBuilder == null || m_PathPresetsArgBuilder.IsPresetFilterAndRegularityCompatible(storeFilterCell.PresetUiSection))
                             {
                                 storeFilterCell.Enabled = true;
                                 recallFilterCell.Enabled = true;
