@@ -135,9 +135,9 @@ namespace PRIRORA.ViewModel
 			{
 				return;
 			}
-			// Unsubscribes from the map, then subscribes again under the same regularity. The
-			// repeated lookup keeps a single handler attached.
-			var pathNumMapViewerControl = PathNumMapViewModel.Instance.GetMapViewerControl(regularity);
+			// Unsubscribes from the previous regularity's map, then subscribes to the map of the
+			// new regularity.
+			var pathNumMapViewerControl = PathNumMapViewModel.Instance.GetMapViewerControl(Regularity);
 			if (pathNumMapViewerControl != null)
 			{
 				pathNumMapViewerControl.ValueChanged -= OnPathNumMapChanged;
