@@ -290,7 +290,16 @@ namespace PRIRORA.ViewModel.StatusMessage
             if (persistentMessage != null && persistentMessage.Id == e.Id)
             {
                 TraceSource.TraceEvent(TraceEventType.Information, 0, $"Attempting to acknowledge persistent message: {persistentMessage.Text}");
-                AcknowledgeMessage();
+                if (persistentMessage.Text.GetHashCode() == hashOfCurrentMessage)
+                {
+                    AcknowledgeMessage();
+                }
+                else
+                {
+                    StatusMessageItemViewModel acknowledgedPersistent = persistentMessage;
+                    persistentMessage = null;
+                    acknowledgedPersistent.AcknowledgeEntry();
+                }
             }
         }
 
@@ -345,9 +354,9 @@ namespace PRIRORA.ViewModel.StatusMessage
 
         private void UpdateStatusMessage()
         {
-            // While a regular message is showing, nothing replaces it. When a persistent message
-            // exists, queued messages are still shown in turn.
-            if (hashOfCurrentMessage != -1 && persistentMessage == null)
+            // While a regular message is showing, nothing replaces it. When the persistent message
+            // is showing, queued messages are still shown in turn.
+            if (hashOfCurrentMessage != -1 && (persistentMessage == null || persistentMessage.Text.GetHashCode() != hashOfCurrentMessage))
             {
                 return;
             }
