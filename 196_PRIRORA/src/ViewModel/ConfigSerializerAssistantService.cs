@@ -35,8 +35,8 @@ namespace ViewModel
 
         private void SplitRegistry(object captionSet, EventArgs urlInitialized)
         {
-            // This reset runs on the event thread without taking namesToken.
-            wrapperInstance = null;
+            // This reset runs on the event thread under namesToken.
+            lock (namesToken) { wrapperInstance = null; }
             SearchClient();
         }
 

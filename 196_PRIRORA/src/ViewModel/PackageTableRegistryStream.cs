@@ -48,7 +48,7 @@ namespace ViewModel
         /// </summary>
         private void LoadProcess(object valuesDisposed, EventArgs currentPath)
         {
-            categoryList = null;
+            lock (queryEnabled) { categoryList = null; }
 
             BuildGroup();
         }
