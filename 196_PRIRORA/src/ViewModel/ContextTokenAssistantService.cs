@@ -168,7 +168,7 @@ namespace ViewModel
                 string label = ClearAssembly(captionSet, num, key);
 
                 // Regularities without a fader get no entries. Their root then has no submenu and
-                // is never stored, so any earlier list for them stays in place.
+                // is not stored, and any earlier list for them is removed.
                 if(PathRegularityConfig.HasFader(captionSet))
                 {
                     SoftKeyFunctionMenuItem menuItem = new SoftKeyFunctionMenuItem(
@@ -195,6 +195,10 @@ namespace ViewModel
                     root.FragmentNodeItems(
                         readOnlyList,
                         versionCache);
+            }
+            else
+            {
+                optionsInstance.Remove(captionSet);
             }
         }
     }

@@ -211,6 +211,10 @@ namespace ViewModel
 				// versionSet lines each, so 30 items become columns of 12, 12 and 6.
 				supper[valuesDisposed] = profile.FragmentNodeItems(displayNumbersWithNames, TextFileConverterRegistryStream.versionSet);
 			}
+			else
+			{
+				supper.Remove(valuesDisposed);
+			}
 		}
 		#endregion
 	}
