@@ -32,14 +32,14 @@ namespace ViewModel
                     var pathLabel = label + ((AssignerRegularityHelper.NumRegulars(regular) > 1) ? " " + r.ToString() : string.Empty);
                     var pathLabelNode = NavigateBuilder(pathLabel);
                     var urlPathLabel = NavigateBuilder("Tx Mode");
-                    // Both keys share this shorthand, so an assigned key reads as "<path>: Tx Mode
-                    // " whichever mode it toggles.
+                    // Each key appends its mode to this shorthand, so an assigned key reads as
+                    // "<path>: Tx Mode Rehearsal" or "<path>: Tx Mode On Air".
                     var idPathLabel = pathLabel + ": Tx Mode ";
                     var modeSwitchMenuItem = new SoftKeyFunctionMenuItem(displayName: "Rehearsal", fnName: "PressHold.TransmissionModeRehearsalOnOff", assignerRegularity: regular, regular: r, extra: 0, 
-                        functionLocation: AssignerFunctionLocation.MainPrirora, hideFromEzUi: false, shorthandName: idPathLabel);
+                        functionLocation: AssignerFunctionLocation.MainPrirora, hideFromEzUi: false, shorthandName: idPathLabel + "Rehearsal");
                     urlPathLabel.AddChild(new FunctionMenuListNode(modeSwitchMenuItem));
                     var stateSwitchMenuItem = new SoftKeyFunctionMenuItem(displayName: "On Air", fnName: "PressHold.TransmissionModeOnAirOnOff", assignerRegularity: regular, regular: r, extra: 0, 
-                        functionLocation: AssignerFunctionLocation.MainPrirora, hideFromEzUi: false, shorthandName: idPathLabel);
+                        functionLocation: AssignerFunctionLocation.MainPrirora, hideFromEzUi: false, shorthandName: idPathLabel + "On Air");
                     urlPathLabel.AddChild(new FunctionMenuListNode(stateSwitchMenuItem));
                     // Each instance gets its own path node added to the root, so N instances give
                     // N sibling nodes.

@@ -36,12 +36,12 @@ namespace ViewModel
                     MenuListNode currentDependency = HideVector(info);
 
                     MenuListNode transmissionModeMenu = HideVector("Tx Mode");
-                    // This label is shared by both keys, so they show the same context as "Studio
-                    // 2: Tx Mode ".
+                    // Each key appends its mode to this label, so they read as "Studio 2: Tx Mode
+                    // Rehearsal" and "Studio 2: Tx Mode On Air".
                     string label = info + ": Tx Mode ";
-                    SoftKeyFunctionMenuItem rehearseTxMode = new SoftKeyFunctionMenuItem("Rehearsal", "PressHold.TransmissionModeRehearsalOnOff", currentState, state, 0, AssignerFunctionLocation.Up, false, label);
+                    SoftKeyFunctionMenuItem rehearseTxMode = new SoftKeyFunctionMenuItem("Rehearsal", "PressHold.TransmissionModeRehearsalOnOff", currentState, state, 0, AssignerFunctionLocation.Up, false, label + "Rehearsal");
                     transmissionModeMenu.AddChild(new FunctionMenuListNode(rehearseTxMode));
-                    SoftKeyFunctionMenuItem onAirTxMode = new SoftKeyFunctionMenuItem("On Air", "PressHold.TransmissionModeOnAirOnOff", currentState, state, 0, AssignerFunctionLocation.Up, false, label);
+                    SoftKeyFunctionMenuItem onAirTxMode = new SoftKeyFunctionMenuItem("On Air", "PressHold.TransmissionModeOnAirOnOff", currentState, state, 0, AssignerFunctionLocation.Up, false, label + "On Air");
                     transmissionModeMenu.AddChild(new FunctionMenuListNode(onAirTxMode));
                     currentDependency.AddChild(transmissionModeMenu);
 
