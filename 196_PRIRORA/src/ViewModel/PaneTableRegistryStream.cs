@@ -52,8 +52,11 @@ namespace ViewModel
 
         void IHostsRecorder.RequestSetRehearseModeState(bool state)
         {
-            // Only runs the control's on command. The state argument is not used here.
-            _rehearse.ActualOnCommand.Execute(null);
+            // Runs the control's on or off command according to the requested state.
+            if (state)
+                _rehearse.ActualOnCommand.Execute(null);
+            else
+                _rehearse.ActualOffCommand.Execute(null);
         }
 
         void IHostsRecorder.RequestSetRecorderNumber(int number)

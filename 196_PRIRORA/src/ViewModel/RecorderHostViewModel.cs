@@ -59,9 +59,11 @@ namespace ViewModel
 
         void IHostsRecorder.RequestSetRehearseModeState(bool value)
         {
-            // The requested value is ignored; the on command of the control is executed whatever
-            // value is passed.
-            rehearseControl.ActualOnCommand.Execute(null);
+            // Executes the on or off command of the control according to the requested value.
+            if (value)
+                rehearseControl.ActualOnCommand.Execute(null);
+            else
+                rehearseControl.ActualOffCommand.Execute(null);
         }
 
         void IHostsRecorder.RequestSetRecorderNumber(int value)
