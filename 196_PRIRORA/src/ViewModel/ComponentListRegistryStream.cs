@@ -425,12 +425,15 @@ namespace ViewModel
                     mixMinusGroup.AddChild(handle);
             }
 
-            // Nothing is cached when the type has no items, which leaves any earlier cached menu
-            // in place.
+            // Nothing is cached when the type has no items, and any earlier cached menu is removed.
             if (mixMinusGroup.HasSubMenu)
             {
                 dictionary[regularity] = MenuListExtensions.FragmentNodeItems(mixMinusGroup, list,
                     ComponentListRegistryStream.versionSet);
+            }
+            else
+            {
+                dictionary.Remove(regularity);
             }
         }
     }

@@ -541,6 +541,10 @@ namespace ViewModel
                 // Decide if all nodes should be collapsed into a submenu
                 groups[regularity] = pathTypeNode.FragmentNodeItems(visibleDisplayNumbers, versionCache);
             }
+            else
+            {
+                groups.Remove(regularity);
+            }
         }
     }
 }
