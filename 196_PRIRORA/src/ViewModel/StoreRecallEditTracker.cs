@@ -344,6 +344,7 @@ namespace ViewModel
                             }
                         }
                     }
+                    visitedCells.Add(RowHeaderCell);
                     break;
                 }
                 // Manual marks are pruned for Store and Recall together because both grids show

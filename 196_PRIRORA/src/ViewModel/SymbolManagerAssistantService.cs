@@ -366,6 +366,8 @@ namespace ViewModel
                                     this.rootNode.Add(SectionPair.Key);
                             }
                         }
+                        // The whole-row setup mark stays while the row is still in the event.
+                        this.rootNode.Add(ALL_SETUP_ID);
                         // Only the first entry whose key equals rowKey is used.
                         break;
                     }
