@@ -418,7 +418,7 @@ namespace ViewModel
                 this.rootNode.Clear();
                 // ToArray takes a snapshot of the query because rootNode is changed inside the
                 // loop. A lazy query over a list being changed would throw.
-                foreach (var sectionno in token.SelectMany(x => x.Value.Keys).Where(sect => !this.rootNode.Contains(sect)).ToArray())
+                foreach (var sectionno in token.SelectMany(x => x.Value.Keys).Where(sect => !this.rootNode.Contains(sect)).Distinct().ToArray())
                 {
                     this.rootNode.Add(sectionno);
                     if (!EnableDatabase(type, row, sectionno))
