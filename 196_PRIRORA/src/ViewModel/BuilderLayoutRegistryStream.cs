@@ -72,8 +72,8 @@ namespace ViewModel
                 MenuListNode evaluationData = HideVector("Console Functions");
                 nextKeywords[isDiagnosticDowngrade] = evaluationData;
 
-                // The whole block runs once per console-global path, and each pass adds its
-                // children to the same node. With two such paths, every menu would appear twice.
+                // The loop stops after the first console-global path, so the menus are added to
+                // the node only once.
                 foreach (int index in AssignerRegularityHelper.AllRegulars(AssignerRegularity.ClientPaneGlobal))
                 {
                     string ctx = "Console";
@@ -224,6 +224,7 @@ namespace ViewModel
                     {
                         evaluationData.AddChild(AttachStore(isDiagnosticDowngrade, ctx, index));
                     }
+                    break;
                 }
             }
         }

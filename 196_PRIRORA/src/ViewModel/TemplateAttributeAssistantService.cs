@@ -78,8 +78,8 @@ namespace ViewModel
                 // The root is cached before its children are added, so anything reading it during
                 // the build sees a partial tree.
                 rootColor[captionSet] = cueRoot;
-                // Every pass of this loop adds to the same cueRoot, so with several instances the
-                // submenus repeat once per instance.
+                // The loop stops after the first instance, so the submenus are added to cueRoot
+                // only once.
                 foreach (var i in PRIRORA.NetworkTypes.AssignerRegularityHelper.AllRegulars(AssignerRegularity.CommandCardDisplaySelectItem))
                 {
                     var pathLabel = "Console";
@@ -267,6 +267,7 @@ namespace ViewModel
                             cueRoot.AddChild(fpCueMenu);
                         } // end of Recalibrate
                     } // end of Solo Setup
+                    break;
                 }
             }
         }
