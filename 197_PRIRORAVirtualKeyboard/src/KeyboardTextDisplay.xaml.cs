@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -306,7 +307,7 @@ namespace PRIRORA.VirtualKeyboard
             {
                 KeyboardTextBox.Text = "-";
             }
-            else if (double.TryParse(tempValue, out double intValue))
+            else if (double.TryParse(tempValue, NumberStyles.Float | NumberStyles.AllowThousands, InputLanguageManager.GetInputLanguage(KeyboardTextBox), out double intValue))
             {
                 // Zero has no negative form, so a lone minus is left for the user to type digits
                 // after.
@@ -350,7 +351,7 @@ namespace PRIRORA.VirtualKeyboard
             KeyboardTextBox.Paste();
             // When the password changes, PasswordChanged overwrites the plain box's text with the
             // password.
-            PasswordTextBox.Paste();
+            if (PasswordTextBox.IsVisible) PasswordTextBox.Paste();
         }
 
         public PriroraTextBox GetKeyboardTextBox { get { return KeyboardTextBox; } }
