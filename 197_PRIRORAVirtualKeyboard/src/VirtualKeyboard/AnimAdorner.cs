@@ -16,6 +16,7 @@ namespace VirtualKeyboard
         public AnimAdorner(UIElement adornedElement)
             : base(adornedElement)
         {
+            this.Loaded += this.AnimAdorner_Loaded;
         }
 
         private void AnimAdorner_Loaded(object sender, RoutedEventArgs e)
