@@ -335,7 +335,7 @@ namespace PRIRORA.DeviceManagement.IO.Leds
         public static byte GetTileLedValueFromLedStatus(LedStatus status)
         {
             byte value;
-            // The dim and pulse-display-off statuses have no mapping here. An unmapped status is
+            // The dim status has no mapping here. An unmapped status is
             // sent as Off and logged as an error.
             switch (status)
             {
