@@ -222,8 +222,15 @@ namespace PRIRORA.TslUmd
                             }
 
                             // Blocks until a client connects. A change of address or port while
-                            // waiting stops the listener, so accept throws.
-                            tcpClient = tcpListener.AcceptTcpClient();
+                            // waiting stops the listener, so accept throws and the loop starts again.
+                            try
+                            {
+                                tcpClient = tcpListener.AcceptTcpClient();
+                            }
+                            catch (SocketException) when (m_applyNewLocalIpAddress)
+                            {
+                                continue;
+                            }
                             m_socketExceptionTraceThrottler.ResetState();
 
                             lock (m_tcpClientLock)

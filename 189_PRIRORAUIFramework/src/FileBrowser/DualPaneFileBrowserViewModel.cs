@@ -472,7 +472,11 @@ namespace PRIRORA.UIFramework.FileBrowser
                 var makeReadOnly = !selectedNode.IsReadOnly;
                 foreach (var node in LeftFileBrowser.CurrentCheckedItems.ToList())
                 {
-                    var fileAttributes = (node.IsReadOnly == makeReadOnly ? node.Attributes : (node.IsReadOnly ? node.Attributes - 1 : node.Attributes + 1));
+                    if (node.IsReadOnly == makeReadOnly)
+                    {
+                        continue;
+                    }
+                    var fileAttributes = (node.IsReadOnly ? node.Attributes - 1 : node.Attributes + 1);
 
                     commandHandler.SetAttributes(BrowserPaneType.Left, new List<string> { node.Path }, fileAttributes);
                 }

@@ -343,7 +343,8 @@ namespace ViewModel
 
             /// <summary>
             /// Prunes the setup marks of one row so that only section numbers still shown in the
-            /// path display remain, for both filters.
+            /// path display, and the whole-row mark while the row is still in the event, remain,
+            /// for both filters.
             /// </summary>
             public void DisposeTemplate(AssignerRegularity rowKey)
             {
@@ -416,9 +417,8 @@ namespace ViewModel
                 // Clearing it per row stops a section number that appears under several
                 // AutoSections from being toggled twice in the same row.
                 this.rootNode.Clear();
-                // ToArray takes a snapshot of the query because rootNode is changed inside the
-                // loop. A lazy query over a list being changed would throw.
-                foreach (var sectionno in token.SelectMany(x => x.Value.Keys).Where(sect => !this.rootNode.Contains(sect)).Distinct().ToArray())
+                // The Where filter reads rootNode lazily while the loop body adds to it.
+                foreach (var sectionno in token.SelectMany(x => x.Value.Keys).Where(sect => !this.rootNode.Contains(sect)))
                 {
                     this.rootNode.Add(sectionno);
                     if (!EnableDatabase(type, row, sectionno))

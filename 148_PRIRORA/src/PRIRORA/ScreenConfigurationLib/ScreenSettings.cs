@@ -149,7 +149,7 @@ namespace PRIRORA.ScreenConfigurationLib
 				reason += "TouchEnabled ";
 			}
 
-			// Arrays of different lengths are reported as different; shared positions are compared one by one.
+			// Non-empty arrays of different lengths are reported as different; shared positions are compared one by one.
 			if (DigitizerFilters != null && DigitizerFilters.Length > 0 && compareScreenSettings.DigitizerFilters != null && compareScreenSettings.DigitizerFilters.Length > 0)
 			{
 					if (DigitizerFilters.Length != compareScreenSettings.DigitizerFilters.Length)
@@ -391,7 +391,7 @@ namespace PRIRORA.ScreenConfigurationLib
 			if (DigitizerFilters != null)
 			{
 				// Filters are written back to back with no separator between them.
-				info += $"{string.Concat(DigitizerFilters.Select(item => $"{item}"))} ";
+				info += $"{string.Concat(DigitizerFilters)} ";
 			}
 			else
 			{

@@ -108,7 +108,7 @@ namespace PRIRORA.ViewModel.IO
         {
             // Rehearse is marked valid only once a recorder number is assigned, and invalid while
             // no number is set.
-            Rehearse.LocalInputValidity = Number.Value != NotInUse ? InputValidity.Valid : InputValidity.Invalid;
+            Rehearse.LocalInputValidity = IsInUse ? InputValidity.Valid : InputValidity.Invalid;
         }
         #endregion
 
