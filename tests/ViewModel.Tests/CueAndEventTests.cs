@@ -4,7 +4,7 @@ using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Events;
 using PRIRORA.NetworkTypes.TimecodeLib;
-using PRIRORA.RalneRen.Platform.SettingsViewer;
+using ViewModel.Tests.IOAndLicence;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.ViewModel.CueAutomation;
 using PRIRORA.ViewModel.Events;
@@ -41,14 +41,13 @@ namespace ViewModel.Tests.CueAndEvent
         public void ACueAddedIsFiredAndItsFadeFollowsTheCueProgress()
         {
             TestMenu.Start();
+            SettingsViewerStart.Start();
             var display = new RecordingFunction(new FunctionId("Cue Navigator Display", AssignerRegularity.FunctionInput, 0, 0));
             var progress = new RecordingFunction(new FunctionId("Cue Navigator Progress", AssignerRegularity.FunctionInput, 0, 0));
             var fire = new RecordingFunction(new FunctionId("Cue Navigator Fire", AssignerRegularity.FunctionInput, 0, 0));
             SmallAutomationViewModel automation = null;
             TestMenu.OnUi(() =>
             {
-                if (SystemSettingsViewer.TheSettingsViewer == null)
-                    new SystemSettingsViewer();
                 automation = new SmallAutomationViewModel(false);
                 automation.Load();
                 Join(new ControlId("CueListDetails", AssignerRegularity.LiveControl, 1, 0), display);

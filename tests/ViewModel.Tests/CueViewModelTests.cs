@@ -1,7 +1,7 @@
 using DraneNo.IODevice.ViewModels.Tests;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.TimecodeLib;
-using PRIRORA.RalneRen.Platform.SettingsViewer;
+using ViewModel.Tests.IOAndLicence;
 using PRIRORA.ViewModel.CueAutomation;
 using Xunit;
 
@@ -15,12 +15,11 @@ namespace ViewModel.Tests.CueAutomation
         public void TheChangesMarkerIsShownOnceAndRemovedWhenTheChangesAreApplied()
         {
             TestMenu.Start();
+            SettingsViewerStart.Start();
             CueViewModel cue = null;
             string pending = null;
             TestMenu.OnUi(() =>
             {
-                if (SystemSettingsViewer.TheSettingsViewer == null)
-                    new SystemSettingsViewer();
                 cue = new CueViewModel("1", "Opening", 2.5, new Timecode(new CFrameRate(eFrameRate._30fps), 0, 0, 0, 0),
                     new CueGroupId(0), string.Empty, CueViewModel.CueStatus.Now, 7, false, 0, false);
                 cue.HasPendingChanges = true;

@@ -32,6 +32,23 @@ namespace ViewModel.Tests.IOAndLicence
         public LedSwitchAssignerControlViewModel[] AttentionLedsClearers => Devices.AttentionLedsClearers;
     }
 
+    /// <summary>
+    /// The menu's settings viewer, made once for every test that needs it, after the licence manager's
+    /// "LicensedFeatures" function that its licence viewer joins (a join to a function not there yet never ends).
+    /// </summary>
+    internal static class SettingsViewerStart
+    {
+        public static readonly ServerFunction LicensedFeatures = new ServerFunction(new FunctionId("LicensedFeatures", AssignerRegularity.Instance, 0, 0));
+
+        static SettingsViewerStart()
+        {
+            TestMenu.OnUi(() => new SystemSettingsViewer());
+        }
+
+        /// <summary>Makes the viewer; call it from the test's thread, not the dispatcher's.</summary>
+        public static void Start() { }
+    }
+
     public class IOAndLicenceTests
     {
         // The MADI port's "DevicesSettings" function lists the devices on the port; the devices view model makes a
@@ -81,14 +98,10 @@ namespace ViewModel.Tests.IOAndLicence
         public void TheLicensedFeaturesViewModelShowsAFeatureTheLicenceDoesNotGrantAsUnlicensed()
         {
             TestMenu.Start();
-            var licensedFeatures = new ServerFunction(new FunctionId("LicensedFeatures", AssignerRegularity.Instance, 0, 0));
+            SettingsViewerStart.Start();
+            var licensedFeatures = SettingsViewerStart.LicensedFeatures;
             LicensedFeaturesViewModel features = null;
-            TestMenu.OnUi(() =>
-            {
-                if (SystemSettingsViewer.TheSettingsViewer == null)
-                    new SystemSettingsViewer();
-                features = LicensedFeaturesViewModel.Instance;
-            });
+            TestMenu.OnUi(() => features = LicensedFeaturesViewModel.Instance);
             Assert.True(TestMenu.Eventually(() => licensedFeatures.JoinsEnded == 1));
             var changed = 0;
             features.LicensedFeaturesChanged += (s, e) => Interlocked.Increment(ref changed);
