@@ -366,7 +366,7 @@ namespace SystemStartSequencer
                                     }
                                     else
                                     {
-                                        // The app is notified before the kill. Every matching
+                                        // With an app-control channel the app is notified before the kill. Every matching
                                         // process is killed, including the monitored one, and the
                                         // next pass then finds it not running and starts a fresh
                                         // one.

@@ -56,8 +56,8 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOManagement
 			Unloaded += PhysicalDeviceDetailView_Unloaded;
 
 			LogicalExchangeDropCommand = new DropCommand(ExecuteLogicalExchangeDrop, CanExecuteLogicalExchangeDrop);
-			// The mode is read once here because the change event only reports later transitions;
-			// without this the view would start out of step when editing is already on.
+			// The mode is seeded here and read again on each load, because the change event only
+			// reports later transitions.
 			IsLogicalsEditingModeEnabled = LogicalDevicesEditingStatusManager.Instance.IsEditingModeEnabled;
 		}
 

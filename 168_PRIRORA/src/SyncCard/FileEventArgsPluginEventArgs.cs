@@ -350,7 +350,7 @@ namespace SyncCard
 		private void MidiControllerOrDevice(UserArgumentValues args)
 		{
 			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
-			// Unlike the EEPROM setters above, this one writes only when the argument parses, so
+			// As with the EEPROM setters above, this one writes only when the argument parses, so
 			// bad text does nothing and prints nothing.
 			if (pc != null &&
 				args.GetEnumValueForArgument("cord", out MidiControllerOrDevice cord))

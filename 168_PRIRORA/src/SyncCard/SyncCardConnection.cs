@@ -411,8 +411,8 @@ namespace SyncCard
 		/// </summary>
 		void ReceiverThread()
 		{
-			// Registers the running thread with ThreadManager. The constructor registered the
-			// Thread object itself.
+			// Registers the running thread with ThreadManager. The constructor, or Open when it
+			// replaces a finished thread, registered the Thread object itself.
 			ThreadManager.Add( (String) null );
 			try
 			{

@@ -197,7 +197,7 @@ namespace ViewModel
 				string item = ProcessSolution( valuesDisposed, currentPath, currentWindow );
 
 				// Only regularities with a fader get items. A regularity without one leaves the
-				// submenu empty, and it is then skipped below.
+				// submenu empty, and it is then not stored below, and any earlier submenu is removed.
 				if ( PathRegularityConfig.HasFader( valuesDisposed ) )
 				{
 					var attribs = new SoftKeyFunctionMenuItem( item, "FaderGain", valuesDisposed, currentPath, 0, AssignerFunctionLocation.EncoderContextMenu, true, item);

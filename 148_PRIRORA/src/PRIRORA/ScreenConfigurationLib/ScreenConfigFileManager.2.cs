@@ -273,7 +273,7 @@ namespace PRIRORA.ScreenConfigurationLib
 
 			if (nodes.Count == 0 || (forceCreate && !nodes.Cast<XmlNode>().Any(n => Convert.ToInt32(n.Attributes.GetNamedItem("Index")?.InnerText) == index)))
 			{
-				// Since we couldn't find any nodes create a working one
+				// No Device node exists for this index, so create a working one
 				XmlElement newNode = _configDoc.CreateElement("Device");
 				XmlAttribute nameAttribute = _configDoc.CreateAttribute("Name");
 				XmlAttribute indexAttribute = _configDoc.CreateAttribute("Index");

@@ -128,8 +128,7 @@ namespace PRIRORA.DraneNo.IODevice.ViewModels
         /// </summary>
         /// <param name="index">The index.</param>
         /// <param name="continuationAction">Forms part of the asynchronous removal, this is an action that will
-        /// be called during the asynchronous removal part of the process, it is executed before the Dispose is
-        /// invoked. If a delegate is not provided the ViewModel Dispose will be called on the
+        /// be called during the asynchronous removal part of the process, in place of the Dispose. If a delegate is not provided the ViewModel Dispose will be called on the
         /// most convenient thread. If not called on the UI thread it will be dispatched to the UI thread.</param>
         public void RemoveIndexedDevice(int index, Action<DanteDeviceViewModel> continuationAction = null)
         {

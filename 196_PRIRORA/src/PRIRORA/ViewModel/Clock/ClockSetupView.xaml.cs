@@ -44,7 +44,7 @@ namespace PRIRORA.ViewModel.Clock
             });
 
             // Subscribes through the properties rather than the fields; the children are already
-            // assigned by the array initializer above, so neither is null here.
+            // assigned by the array initializer above, so none is null here.
             AchievedSyncSourceViewModel.AchievedSettingsChanged += ClockSetupViewModel_AchievedSettingsChanged;
             RequestedSyncSourceViewModel.RequestedSettingsChanged += ClockSetupViewModel_RequestedSettingsChanged;
             RequestedFallbackSyncSourceViewModel.RequestedSettingsChanged += ClockSetupViewModel_AchievedSettingsChanged;

@@ -10,8 +10,8 @@ using PRIRORA.UIFramework.Assigner;
 namespace PRIRORA.ViewModel.Events
 {
     /// <summary>
-    /// Display model that follows the destination the device selects. It reuses destinations from
-    /// the shared id map and forwards configure and test requests through EventAssignerControl when
+    /// Display model that follows the destination the device selects. It keeps the shown
+    /// destination in the id map and forwards configure and test requests through EventAssignerControl when
     /// one is set.
     /// </summary>
     public class EventDestinationDisplayViewModel : AssignerControlViewModel
@@ -118,8 +118,7 @@ namespace PRIRORA.ViewModel.Events
                 EventDestination currentEventDestination = EventDestination;
                 if ((currentEventDestination == null) || (currentEventDestination.UniqueId != dictionaryKey))
                 {
-                    // Destinations missing from the shared map are created and stored, so later
-                    // displays with the same id get the same instance.
+                    // Destinations missing from the map are created and stored there.
                     if (!m_destinationsByUniqueId.TryGetValue(dictionaryKey, out EventDestination nextEventDestination))
                     {
                         nextEventDestination = new EventDestination(dictionaryKey);

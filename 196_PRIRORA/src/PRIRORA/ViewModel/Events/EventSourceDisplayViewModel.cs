@@ -11,8 +11,8 @@ using PRIRORA.UIFramework.Assigner;
 namespace PRIRORA.ViewModel.Events
 {
     /// <summary>
-    /// Shows the event source named by the last received args. Sources are looked up in, and added
-    /// to, a dictionary shared with the caller by unique id, and the view keeps tally and
+    /// Shows the event source named by the last received args. Sources are added to, and removed
+    /// from, a dictionary shared with the caller by unique id, and the view keeps tally and
     /// ignore-state flags in step with the source's settings.
     /// </summary>
     public class EventSourceDisplayViewModel : AssignerControlViewModel
@@ -286,8 +286,7 @@ namespace PRIRORA.ViewModel.Events
                 var uniqueId = eventSourceArgs.UniqueId;
 
                 // A different unique id switches sources: the current one is removed from the
-                // dictionary and disposed, then the next is reused from the dictionary or created
-                // and stored there.
+                // dictionary and disposed, then the next is created and stored there.
                 if (EventSource == null || EventSource.UniqueId != uniqueId)
                 {
                     if (EventSource != null) m_eventSourcesByUniqueId.Remove(EventSource.UniqueId);

@@ -38,7 +38,8 @@ namespace PRIRORA.ViewModel.IO
         public static IntListViewModel AvailableRecorderNumbers { get; private set; }
 
         /// <summary>
-        /// Builds the controls and assigns them to their functions.
+        /// Builds the controls and assigns them to their functions on the first call; later calls
+        /// do nothing.
         /// </summary>
         /// <param name="scope">The scope.</param>
         public void LoadInScope(AssignerScope scope)

@@ -10,7 +10,8 @@ namespace PRIRORA.RalneRen.Platform.HardwareMonitorLib {
 
         /// <summary>
         /// This returns the new severity given the previous state. A state changes only when the
-        /// value passes a threshold by an extra margin.
+        /// value passes a threshold by an extra margin. Low-is-bad levels escalate to Error as soon as the
+        /// value falls below the error threshold.
         /// </summary>
         public abstract NotificationSeverity SeverityHysteresis(float value, NotificationSeverity state, float hysteresisFactor);
     }

@@ -335,8 +335,7 @@ namespace PRIRORA.DeviceManagement.IO.Leds
         public static byte GetTileLedValueFromLedStatus(LedStatus status)
         {
             byte value;
-            // The dim status has no mapping here. An unmapped status is
-            // sent as Off and logged as an error.
+            // A status with no case here, such as dim, is sent as Off and logged as an error.
             switch (status)
             {
                 case LedStatus.Off:
