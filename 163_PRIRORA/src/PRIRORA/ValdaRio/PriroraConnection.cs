@@ -905,7 +905,7 @@ namespace PRIRORA.ValdaRio
             trace.TraceEvent(TraceEventType.Information, 0, "Device Opened. Starting logging");
             // The logging thread is started here; on a later open the previous thread is ended
             // and a fresh one is created, since a thread can be started only once.
-            if (_l_thread.ThreadState != System.Threading.ThreadState.Unstarted)
+            if ((_l_thread.ThreadState & System.Threading.ThreadState.Unstarted) == 0)
             {
                 _isDeviceOpen = false;
                 _l_thread.Join();
