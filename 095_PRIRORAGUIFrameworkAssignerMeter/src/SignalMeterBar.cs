@@ -208,6 +208,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 return;
             }
 
+            // Zeroing the timestamp makes the 200 ms timeout count as passed, so a skipped lazy
+            // update shows on the next check.
             _lastSignalUpdateTimestamp = 0;
 
             Label.Text = meterInfo.Label;
@@ -242,26 +244,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             {
                 _meterBars.AddRange(SingleMeterBars);
             }
-            UpdateMeterInfo();
-            SingleMeterBarInfo meterInfo = _signalLevel.MeterInfo;
-
-            // Show or hide meter bars here...
-            if (meterInfo == null)
-            {
-                Visibility = Visibility.Collapsed;
-                return;
-            }
-
-            // Zeroing the timestamp makes the 200 ms timeout count as passed, so a skipped lazy
-            // update shows on the next check.
-            _lastSignalUpdateTimestamp = 0;
-
-            Label.Text = meterInfo.Label;
-            _signalLevel.Reset();
-            SignalChanged();
-
-            Visibility = Visibility.Visible;
-
+            // The bar is then shown or hidden for the selected meter of the new list.
+            BarNoPropertyChanged();
         }
 
         private void UpdateMeterInfo()

@@ -50,12 +50,12 @@ namespace PRIRORA.GUIUtils
 
             // Enum values are replaced in their ToString() name. Any other value must be a
             // string.
-            if (!value.GetType().IsEnum && !(value is string))
+            string input = value.GetType().IsEnum ? value.ToString() : value as string;
+            if (input == null)
             {
                 ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "StringReplaceConverter | value must be a string or an enum.");
                 return DependencyProperty.UnsetValue;
             }
-            string input = value.GetType().IsEnum ? value.ToString() : (string)value;
             return input.Replace(parameterStrings[0], parameterStrings[1]);
         }
 

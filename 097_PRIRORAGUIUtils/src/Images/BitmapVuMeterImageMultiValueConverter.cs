@@ -76,13 +76,9 @@ namespace PRIRORA.GUIUtils.Images
           FxSmallScreenImageBanners.UriDictionary.TryGetValue(rackType, out imageUri);
           break;
         case BitmapImageCache.FxImageType.Meter:
+        case BitmapImageCache.FxImageType.SmallScreenMeter:
           // This indexes values[2] and values[3], so a meter binding with fewer than four values
           // returns UnsetValue.
-          if (values.Length < 4)
-            return DependencyProperty.UnsetValue;
-          imageUri = GetMeterImageUri(rackType, imageType, values[2], values[3]);
-          break;
-        case BitmapImageCache.FxImageType.SmallScreenMeter:
           if (values.Length < 4)
             return DependencyProperty.UnsetValue;
           imageUri = GetMeterImageUri(rackType, imageType, values[2], values[3]);

@@ -94,10 +94,10 @@ namespace PRIRORA.GpiIO
 
                 this._sources.Remove(uid);
 
-                // Stored states for this UID are dropped so they no longer appear in later
-                // StatesChanged events.
                 source.StatesChanged -= this.OnSourceStatesChanged;
 
+                // Stored states for this UID are dropped so they no longer appear in later
+                // StatesChanged events.
                 lock (this._latestStates)
                     this._latestStates.Remove(uid);
 

@@ -277,15 +277,16 @@ namespace PRIRORA.TalbeVik
         {
             lock (keyValues)
             {
+                // Values are stored with invariant-culture ToString; a null value throws
+                // NullReferenceException here.
+                string text = value is IFormattable formattable ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
                 if (keyValues.ContainsKey(key))
                 {
-                    // Values are stored with invariant-culture ToString; a null value throws
-                    // NullReferenceException here.
-                    keyValues[key] = value is IFormattable formattable ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
+                    keyValues[key] = text;
                 }
                 else
                 {
-                    keyValues.Add(key, value is IFormattable formattable ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString());
+                    keyValues.Add(key, text);
                 }
             }
         }
