@@ -470,15 +470,12 @@ namespace PRIRORA.UIFramework.FileBrowser
             {
                 // Toggle ReadOnly (note the assumption of only two possible states)
                 var makeReadOnly = !selectedNode.IsReadOnly;
-                foreach (var node in LeftFileBrowser.CurrentCheckedItems.ToList())
+                // Files that end with the same attributes share one command.
+                foreach (var group in LeftFileBrowser.CurrentCheckedItems
+                             .Where(node => node.IsReadOnly != makeReadOnly)
+                             .GroupBy(node => node.IsReadOnly ? node.Attributes - 1 : node.Attributes + 1))
                 {
-                    if (node.IsReadOnly == makeReadOnly)
-                    {
-                        continue;
-                    }
-                    var fileAttributes = (node.IsReadOnly ? node.Attributes - 1 : node.Attributes + 1);
-
-                    commandHandler.SetAttributes(BrowserPaneType.Left, new List<string> { node.Path }, fileAttributes);
+                    commandHandler.SetAttributes(BrowserPaneType.Left, group.Select(n => n.Path).ToList(), group.Key);
                 }
             }
         }
