@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.AssignerLib;
 using PRIRORA.EventManagement;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Events;
+using PRIRORA.NetworkTypes.EventLib;
 using PRIRORA.ProjectLib;
+using PRIRORA.TalbeVik.OutputActionLib;
 using Xunit;
 
 namespace EventManagement.Tests
@@ -42,6 +45,27 @@ namespace EventManagement.Tests
             Server.WaitFor(() => Server.IsActive(evt));
             key.Send(SwitchValueEventArgs.Release);
             Server.WaitFor(() => !Server.IsActive(evt));
+        }
+
+        [Fact]
+        public void A_cue_action_source_reattached_after_a_load_passes_a_fire_on_to_the_new_action_s_own_callback()
+        {
+            Event evt = Server.NewEvent();
+            EventSource source = Server.AddSource(evt, EventSourceType.AutomationOutput);
+            var fired = new List<string>();
+            var cues = new CueList { Action = new EventOutputAction(1, new EventInfo(), true, false) { DoFire = uid => fired.Add("old") } };
+            Server.Manager.IOActionProvider = cues;
+            Server.Send(new ConfigureEventSourceValueEventArgs(evt.UniqueId, source.UniqueId,
+                new CueEventSourceSettingsValueEventArgs(evt.RoutingId, source.RoutingId, true, false, 7, 0, false)));
+
+            // A load brings the cue list with a new action; returning to Reset re-attaches the sources.
+            cues.Action = new EventOutputAction(1, new EventInfo(), true, false) { DoFire = uid => fired.Add("new") };
+            IProjectClient client = Server.Client;
+            client.NotifyCommandModeChange(CommandMode.Load);
+            client.NotifyCommandModeChange(CommandMode.Reset);
+            cues.Action.Fire();
+
+            Assert.Equal(new[] { "new" }, fired);
         }
     
         [Fact]

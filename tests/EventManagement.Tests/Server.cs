@@ -4,9 +4,12 @@ using System.Linq;
 using System.Threading;
 using PRIRORA.AssignerLib;
 using PRIRORA.EventManagement;
+using PRIRORA.IOActionManagement;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.Events;
 using PRIRORA.ProjectLib;
+using PRIRORA.TalbeVik.InputActionLib;
+using PRIRORA.TalbeVik.OutputActionLib;
 using Xunit;
 
 namespace EventManagement.Tests
@@ -26,6 +29,17 @@ namespace EventManagement.Tests
         protected override void Input(ValueEventArgs e) { lock (inputs) inputs.Add(e); }
 
         public SwitchEventType[] Switches() { lock (inputs) return inputs.OfType<SwitchValueEventArgs>().Select(s => s.SwitchValue).ToArray(); }
+    }
+
+    /// <summary>The cue list as the audio server's cue manager gives its actions to the event manager: one output action.</summary>
+    internal sealed class CueList : IIOActionProvider
+    {
+        public OutputAction Action;
+
+        public MultiInputActionsConfiguration GetInputActions(int cueUniqueId) => null;
+        public InputAction FindInputAction(int cueUniqueId, int actionIndex) => null;
+        public MultiOutputActionsConfiguration GetOutputActions(int cueUniqueId) => null;
+        public OutputAction FindOutputAction(int cueUniqueId, int actionIndex) => Action;
     }
 
     /// <summary>

@@ -159,9 +159,9 @@ namespace EventManagement
 
             if (m_outputAction != null)
             {
-                // The original callback is captured only once. Re-attaching to the same action
-                // must not capture OnDoFire as the "original", which would make it call itself
-                // endlessly.
+                // Destroy above has put the original callback back and cleared it, so re-attaching
+                // to the same action never captures OnDoFire as the "original", which would make
+                // it call itself endlessly.
                 m_delFireCue ??= m_outputAction.DoFire;
 
                 // Route firing through this source
@@ -174,10 +174,14 @@ namespace EventManagement
         /// </summary>
         public override void Destroy()
         {
-            // Puts back the callback captured in Update. m_outputAction is not cleared, so a
-            // second Destroy assigns the same value again.
+            // Puts back the callback captured in Update, then forgets the action and its
+            // callback, so the next Update captures the callback of the action it finds.
             if (m_outputAction != null)
+            {
                 m_outputAction.DoFire = m_delFireCue;
+                m_outputAction = null;
+                m_delFireCue = null;
+            }
 
             base.Destroy();
         }
@@ -255,8 +259,6 @@ namespace EventManagement
             if (m_cueUniqueId != nCueId || m_nOutputActionIndex != nOutputActionIndex)
             {
                 Destroy();
-                m_outputAction = null;
-                m_delFireCue = null;
                 m_cueUniqueId = nCueId;
                 m_nOutputActionIndex = nOutputActionIndex;
                 UpdateIfAllowed();
