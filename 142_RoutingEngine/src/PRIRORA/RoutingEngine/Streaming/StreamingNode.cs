@@ -59,7 +59,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             new SynchronizedList<TerminalStream>();
 
         /// <summary>
-        ///   Guards a usage increment together with the read of its resulting count.
+        ///   Guards a usage increment or decrement together with the read of its resulting count.
         /// </summary>
         private readonly object usageLock = new object();
 
@@ -327,7 +327,10 @@ namespace PRIRORA.RoutingEngine.Streaming
                         // This rolls the count back so that it only counts users of a stream that
                         // started successfully. It returns to 0, and the finally block then drops
                         // the feed link.
-                        stream.DecrementUsage();
+                        lock (usageLock)
+                        {
+                            stream.DecrementUsage();
+                        }
 
                         return result;
                     }
@@ -361,14 +364,20 @@ namespace PRIRORA.RoutingEngine.Streaming
 
             // Decrementing at zero changes nothing and is reported as InvalidStream, so unmatched
             // decrements never drive the count negative.
-            if (!stream.DecrementUsage())
+            bool lastUse;
+            lock (usageLock)
             {
-                return Result.InvalidStream;
+                if (!stream.DecrementUsage())
+                {
+                    return Result.InvalidStream;
+                }
+
+                lastUse = stream.UsageCount == 0;
             }
 
             // Only the 1 to 0 transition stops the stream. A failed stop is only traced: cleanup
             // still goes ahead and Ok is still returned.
-            if (stream.UsageCount == 0)
+            if (lastUse)
             {
                 var result = routerStateMachine.ResolveTreeNode(StateChange.Stop, stream);
                 if (result != Result.Ok)
