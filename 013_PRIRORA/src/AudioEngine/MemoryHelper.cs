@@ -276,13 +276,15 @@ namespace AudioEngine
 		{
 			// Order matters: the old file is deleted before sending, and the boot setting is made
 			// only after the new file is complete.
-			if (ReadFile(srcFilePath) == null)
+			byte[] data = ReadFile(srcFilePath);
+
+			if (data == null)
 			{
 				return;
 			}
 
 			this.DeleteFile(destFileName);
-			this.SendFile(srcFilePath, destFileName);
+			this.SendFile(srcFilePath, data, destFileName);
 			this.MakeBoot(destFileName);
 		}
 
@@ -295,18 +297,17 @@ namespace AudioEngine
 			catch (Exception exception)
 			{
 				trace.TraceEvent(TraceEventType.Error, 0, "ReadFile: file '{0}' failed with '{1}'", filePath, exception.Message);
-				// Returns null instead of throwing; SendFile then sends nothing at all, not even
-				// the file name.
+				// Returns null instead of throwing; UpdateFile then sends nothing at all, not even
+				// the delete.
 				return null;
 			}
 		}
 
-		private void SendFile(string srcFilePath, string destFileName)
+		private void SendFile(string srcFilePath, byte[] data, string destFileName)
 		{
 			trace.TraceEvent(TraceEventType.Information, 0, "SendFile dsp srcFilePath=" + srcFilePath + ", destFileName=" + destFileName);
 
-			byte[] data = ReadFile(srcFilePath);
-			int remaining = (data != null ? data.Length : 0);
+			int remaining = data.Length;
 			int offset = 0;
 
 			while (remaining > 0)

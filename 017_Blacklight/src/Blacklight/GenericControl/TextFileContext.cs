@@ -100,13 +100,8 @@ namespace Blacklight.GenericControl
         {
             get
             {
-                // Enumerable.Range takes a start and a count, so the set is Min up to Max; for
-                // example, Min 1 and Max 5 give 1, 2, 3, 4, 5.
-                int minBlacklightControllerNumber = AssignerRegularityHelper.Min(AssignerRegularity.BlacklightPort);
-                int rangeForRedundantPortNumbers = AssignerRegularityHelper.Max(AssignerRegularity.BlacklightPort) -
-                                                               minBlacklightControllerNumber + 1;
-
-                return Enumerable.Range(minBlacklightControllerNumber, rangeForRedundantPortNumbers);
+                // Min up to Max inclusive; for example, Min 1 and Max 5 give 1, 2, 3, 4, 5.
+                return AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort);
             }
         }
         private void ExecuteForceCommand(UserArgumentValues userArgumentValues)

@@ -370,7 +370,6 @@ namespace PRIRORA.ConnectivityDiscoveryLib
 
             if (serverNameServiceClient.ConnectedOk)
             {
-                bool gotDetailsOk = false;
                 try
                 {
                     lock (serverNameServiceClient.ClientLock)
@@ -407,7 +406,6 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                             nameServiceDetails.HideFromUser = serverNameServiceClient.Client.GetHideFromUser();
                         }
 
-                        gotDetailsOk = true;
                         nameServiceDetails.GotDetails = true;
                     }
                 }
@@ -426,7 +424,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                 finally
                 {
                     TraceLog.TraceEvent(TraceEventType.Information, 0, $"GetDetailsUsingServerNameService: called address \"{endpointUri}\" and got details [{nameServiceDetails}]");
-                    if (!gotDetailsOk)
+                    if (!nameServiceDetails.GotDetails)
                     {
                         TraceLog.TraceEvent(TraceEventType.Information, 0, $"GetDetailsUsingServerNameService: Error during execution of IServerNameService call to address \"{endpointUri}\"");
                     }

@@ -185,10 +185,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
                             "UpdateClientSlotData threw {0}", e);
                     }
                 }
-            }
 
-            lock (accessLock)
-            {
                 // Look for things no longer there and deassign those too
                 List<string> deadIps = (from ip in GetSavedIpAddresses()
                     where !subs.Any(sub => ip.Equals(sub.IpAddress))

@@ -399,12 +399,7 @@ namespace RoutingEngine.ClientServices
 
                 if (firstResult.Nested != null)
                 {
-                    foreach (RoutingQueryResult secondResult in firstResult.Nested)
-                    {
-                        lookup[secondResult.Address] = secondResult;
-                        if (secondResult.Nested != null)
-                            AddFlattened(lookup, secondResult.Nested);
-                    }
+                    AddFlattened(lookup, firstResult.Nested);
                 }
             }
             resultsByAddress = lookup;

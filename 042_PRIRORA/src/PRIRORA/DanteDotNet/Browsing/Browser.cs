@@ -168,7 +168,10 @@ namespace PRIRORA.DanteDotNet.Browsing
                 started = true;
                 if (activityCancellation.IsCancellationRequested)
                     activityCancellation = new CancellationTokenSource();
-                activityThread = new Thread(BrowserActivityThread) { IsBackground = true, Name = "Browser Activity Thread", Priority = ThreadPriority.Normal };
+                // The token is taken here, not when the thread starts running, so a thread from
+                // before a Stop never takes the token of a later Start.
+                CancellationToken cancellation = activityCancellation.Token;
+                activityThread = new Thread(() => BrowserActivityThread(cancellation)) { IsBackground = true, Name = "Browser Activity Thread", Priority = ThreadPriority.Normal };
                 ThreadManager.Add(activityThread);
                 activityThread.Start();
                 Trace.TraceEvent(TraceEventType.Information, 0, "Started browsing.");
@@ -437,12 +440,9 @@ namespace PRIRORA.DanteDotNet.Browsing
             return true;
         }
 
-        private void BrowserActivityThread()
+        private void BrowserActivityThread(CancellationToken cancellation)
         {
             ThreadManager.Add((string)null);
-            // The token is read once, so a thread left from before a Stop never takes the token of
-            // a later Start.
-            CancellationToken cancellation = activityCancellation.Token;
 
             try
             {
