@@ -91,7 +91,7 @@ namespace PRIRORA.VirtualKeyboard
             // only.
             Instance.KeyboardWindowViewModel.KeyboardInputLanguageCulture.StringDisplayChanged += KeyboardWindowViewModel_InputLanguageChanged;
 
-            // stylus ink (ie press and hold) interferes with delete-preview on the backspace key.  Bug 48259
+            // stylus ink (ie press and hold) interferes with delete-preview on the backspace key.
             Stylus.SetIsPressAndHoldEnabled(Instance, false);
         }
 
@@ -370,7 +370,7 @@ namespace PRIRORA.VirtualKeyboard
             var tb = commonKeyboard.KeyboardTextBox;
             var text = tb.Text;
 
-            // Check for fixable validation rules to allow us to apply fixes.  Bug 50453, 54737
+            // Check for fixable validation rules to allow us to apply fixes.
             if (Behaviours.GetAllowOkIfInvalid(Target))
             {
                 var textbinding = tb.GetBindingExpression(TextBox.TextProperty);
@@ -417,7 +417,6 @@ namespace PRIRORA.VirtualKeyboard
         }
 
         /// <summary>
-        /// TEAPR14068
         /// Opens the virtual keyboard dialog
         /// </summary>
         /// <param name="textBox">textbox to set the value in</param>
@@ -767,7 +766,7 @@ namespace PRIRORA.VirtualKeyboard
             }
 
             var hostingParent = VisualTreeHelper.GetDescendantBounds(targetVisual);
-            // Fall back to the main window size if the parent has no bounds, e.g. shift+F7 in bug 66309
+            // Fall back to the main window size if the parent has no bounds, e.g. shift+F7
             if (hostingParent.IsEmpty)
             {
                 var windowLocation = new Rect(0, 0, System.Windows.Application.Current.MainWindow.ActualWidth, System.Windows.Application.Current.MainWindow.ActualHeight);

@@ -16,7 +16,7 @@ namespace PRIRORA.NetworkTypes.MeterBridgeConfig
         /// <summary>
         /// Providers mapping from FxRack type to a List of SpanDisplayItem. List would contain more than one SpanDisplayItem when an FxRack can be represented using said multiple sizes.
         /// A generic EffectType message is sent from the MeterBridge (managed) which initiates a look up for sizes of the associating FxRack type.<br/>
-        /// Note that this Dictionary contains a restricted subset of EffectsRackType which is consumed by Logiquarter3 application. See relevant issue on Jira.<br/>
+        /// Note that this Dictionary contains a restricted subset of EffectsRackType which is consumed by Logiquarter3 application.<br/>
         /// The only expectation on the keys in this Dictionary is that it should not contain <b><see cref="EffectsRackType.NA"/></b>
         /// </summary>
         private static readonly Dictionary<EffectsRackType, List<SpanDisplayItem>> s_spanDisplayItemsByFxRackType = new Dictionary<EffectsRackType, List<SpanDisplayItem>>

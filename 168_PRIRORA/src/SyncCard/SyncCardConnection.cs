@@ -909,7 +909,7 @@ namespace SyncCard
 			}
 			// The checksum is a byte sum over STX, type, length and payload. STX was not in the
 			// buffer, so its value is added by hand before comparing.
-			actual += Stx;			// Don't forget to include missing STX (bug #6562).
+			actual += Stx;			// Don't forget to include missing STX.
 			byte result 				= buffer[msgBuf];
 			if(actual == result)
 			{

@@ -290,7 +290,6 @@ namespace PRIRORA.ScreenConfigurationLib
 		/// NOTE: DO NOT convert RotateIdentity or RotateZero to DevModeDisplayOrientation.DMDO_180.
 		/// Doing so will result in Windows adding a registry key and really aren't necessary. In some cases,
 		/// this key will prevent the computer from displaying properly.
-		/// Jira RT-1776 - IO2
 		/// </summary>
 		/// <param name="desiredRotation">The Target Display rotation</param>
 		/// <returns>The DMDO_ equivalent DisplayConfigRotation. </returns>
@@ -935,7 +934,6 @@ namespace PRIRORA.ScreenConfigurationLib
 			bool shouldScreenBeLandscape = IsScreenLandscape(screen.DesiredRotation);
 			// If we're converting from landscape to portrait or portrait to landscape, it's necessary to switch the height and width of the display.
 			// Do not rotate displays from/to 180 degree differences.
-			// Jira RT-2186
 			if (isScreenCurrentlyLandscape != shouldScreenBeLandscape)
 			{
 				int temp = devMode.dmPelsHeight;
@@ -991,7 +989,6 @@ namespace PRIRORA.ScreenConfigurationLib
 			}
 
 			// If the native resolution is already set, don't change it.
-			// Jira: RT-1988
 			if (screen.NativeWidth == (ulong) screen.Bounds.Width && screen.NativeHeight == (ulong) screen.Bounds.Height)
 			{
 				logger.TraceEvent(TraceEventType.Verbose, 0, "Resolution is already Native. Nothing to do.");
