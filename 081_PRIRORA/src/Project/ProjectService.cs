@@ -23,7 +23,7 @@ namespace Project
     {
         #region Public
 
-        public ProjectService(SelectionLoaderPluginEventArgs clientManager)
+        public ProjectService(ProxyClientManager clientManager)
         {
             networkGroup = NetworkGroupManager.Instance.GetNetworkGroup();
             this.clientManager = clientManager;
@@ -81,7 +81,7 @@ namespace Project
                     {
                         // The current operation context is stored so later callbacks reach this
                         // client's channel.
-                        var client = new ToolbarSettingsPluginEventArgs(details, sessionID)
+                        var client = new NetworkProxyClient(details, sessionID)
                         {
                             CurrentContext = OperationContext.Current
                         };
@@ -202,7 +202,7 @@ namespace Project
 
         private static readonly SeverityTraceSource Trace = new SeverityTraceSource("ProjectService", SourceLevels.Warning);
 
-        private readonly SelectionLoaderPluginEventArgs clientManager;
+        private readonly ProxyClientManager clientManager;
 
         private readonly String networkGroup;
 

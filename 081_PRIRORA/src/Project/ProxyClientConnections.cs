@@ -53,9 +53,9 @@ namespace Project
         }
         public void FireProxyClientCommsDown(IContextChannel channel)
         {
-            // Matches on the WCF channel, so only ToolbarSettingsPluginEventArgs instances can be found; an
+            // Matches on the WCF channel, so only NetworkProxyClient instances can be found; an
             // unknown channel is only traced.
-            var proxyClient = this.proxyClients.Values.OfType<ToolbarSettingsPluginEventArgs>().FirstOrDefault(p => p.Channel == channel);
+            var proxyClient = this.proxyClients.Values.OfType<NetworkProxyClient>().FirstOrDefault(p => p.Channel == channel);
             if (proxyClient != null)
             {
                 // The pending request is cancelled before handlers run, so no waiter stays blocked
@@ -77,7 +77,7 @@ namespace Project
                 // listed but not yet disposed.
                 client.CancelAnyCurrentRequest();
                 this.proxyClients.Remove(guid);
-                if (client is ToolbarSettingsPluginEventArgs)
+                if (client is NetworkProxyClient)
                 {
                     this.operationContextManager.RemoveOperationContext(guid);
                 }
@@ -93,7 +93,7 @@ namespace Project
         {
             // Snapshot into a list first, because RemoveProxyClientWithGuid changes the dictionary
             // during the loop. Local network clients are kept.
-            var all = this.proxyClients.Values.OfType<ToolbarSettingsPluginEventArgs>().ToList();
+            var all = this.proxyClients.Values.OfType<NetworkProxyClient>().ToList();
 
             ProxyClientConnections.trace.TraceEvent(TraceEventType.Information, 0, "RemoveAllNetworkClients called with {0} remotes", all.Count);
 
@@ -109,7 +109,7 @@ namespace Project
         {
             foreach (var p in this.GetAllProxyClients())
             {
-                Console.WriteLine("{0} {1}", (p is WindowHelperPluginEventArgs) ? "AppLocal" : "Network ", p.ToString());
+                Console.WriteLine("{0} {1}", (p is LocalCallbackProxyClient) ? "AppLocal" : "Network ", p.ToString());
             }
         }
         internal void AddProxyClient(ProxyClient client)
@@ -139,7 +139,7 @@ namespace Project
                 ProxyClientConnections.trace.TraceEvent(TraceEventType.Warning, 0, string.Format("AddProxyClient: adding a client whose details match existing client {0}", dupe.Details));
             }
             this.proxyClients[client.UniqueId] = client;
-            var asServer = client as ToolbarSettingsPluginEventArgs;
+            var asServer = client as NetworkProxyClient;
             if (asServer != null)
             {
                 // Stores the context under the same UniqueId that RemoveProxyClientWithGuid later

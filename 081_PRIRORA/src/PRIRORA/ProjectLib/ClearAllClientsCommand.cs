@@ -26,7 +26,7 @@ namespace PRIRORA.ProjectLib
     /// </summary>
     protected override void CreateErrorRecoveryWorkElement()
     {
-      ErrorRecoveryWorkElement = new global::Project.DatabasePaneEditor(JobId, "Fail-safe clear of remaining good clients.", TargetProxies);
+      ErrorRecoveryWorkElement = new global::Project.ClearReadyClientsWorkElement(JobId, "Fail-safe clear of remaining good clients.", TargetProxies);
     }
   }
 }

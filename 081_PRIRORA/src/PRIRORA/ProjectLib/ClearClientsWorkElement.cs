@@ -58,9 +58,9 @@ namespace PRIRORA.ProjectLib
         // clearing is requested. Its element is created before the client clear, so it runs first.
         if (clearDataBehaviour == ClearDataBehaviour.ClearClientAndFsData && client.Details.CommandBehaviour == ClientDataBehaviour.DataOriginator)
         {
-          new global::Project.MenuTreePluginEventArgs(this, $"Clear file data for {client.Details?.ToString()}", client);
+          new global::Project.DeleteTempServiceDirsWorkElement(this, $"Clear file data for {client.Details?.ToString()}", client);
         }
-        new global::Project.StoreSettingsPluginEventArgs(this, $"Clear proxy client {client.Details?.ToString()}", client, clearWaitBehaviour);
+        new global::Project.ClearProxyClientWorkElement(this, $"Clear proxy client {client.Details?.ToString()}", client, clearWaitBehaviour);
       }
     }
 

@@ -37,7 +37,7 @@ namespace PRIRORA.ProjectLib
         /// </summary>
         private readonly object m_CriticalSection = new object();
         private readonly object m_SerializationCriticalSection = new object();
-        private readonly BookmarkOptionsPluginEventArgs m_InboundUrlQuery = new BookmarkOptionsPluginEventArgs();
+        private readonly ProjectItemManager m_InboundUrlQuery = new ProjectItemManager();
         private IEnumerable<string> m_ProjectItemNames = new List<string>();
         private readonly AutoResetEvent m_InitialClientRestoreComplete = new AutoResetEvent(false);
         private bool m_HasClientRestorePointBeenRequested;
@@ -84,7 +84,7 @@ namespace PRIRORA.ProjectLib
         /// <param name="projectItem">Item whose memento is to be saved and serialized</param>
         /// <param name="args">item data object</param>
         /// <returns>serialized saved data</returns>
-        private byte[] SaveAndSerializeItemMemento(IProjectItem projectItem, FormManagerPluginEventArgs args)
+        private byte[] SaveAndSerializeItemMemento(IProjectItem projectItem, ItemData args)
         {
             ProjectItemMemento projectItemMemento;
             projectItem.Save(out projectItemMemento);
@@ -216,7 +216,7 @@ namespace PRIRORA.ProjectLib
         /// <param name="projectItemName">name of desired project item</param>
         /// <param name="args">output item</param>
         /// <returns></returns>
-        private IProjectItem GetProjectItemDataByName(string projectItemName, out FormManagerPluginEventArgs args)
+        private IProjectItem GetProjectItemDataByName(string projectItemName, out ItemData args)
         {
             IProjectItem projectItem = m_InboundUrlQuery.TestNode(projectItemName, out args);
 
@@ -230,7 +230,7 @@ namespace PRIRORA.ProjectLib
 
         private IProjectItem GetProjectItemDataByName(string projectItemName)
         {
-            FormManagerPluginEventArgs dataHolder;
+            ItemData dataHolder;
             return GetProjectItemDataByName(projectItemName, out dataHolder);
         }
 
@@ -497,7 +497,7 @@ namespace PRIRORA.ProjectLib
 
             ProjectItemMemento memento = null;
 
-            FormManagerPluginEventArgs args;
+            ItemData args;
             IProjectItem projectItem;
 
             lock (m_CriticalSection)
@@ -586,7 +586,7 @@ namespace PRIRORA.ProjectLib
             lock (m_CriticalSection)
             {
                 // get the project item's data
-                FormManagerPluginEventArgs args;
+                ItemData args;
                 IProjectItem projectItem = GetProjectItemDataByName(projectItemName, out args);
 
                 if (projectItem != null)

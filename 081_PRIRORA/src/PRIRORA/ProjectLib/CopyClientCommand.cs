@@ -28,7 +28,7 @@ namespace PRIRORA.ProjectLib
         // Initialize the main work element.
         protected override void CreateMainWorkElement()
 		{
-			this.MainWorkElement = new global::Project.XmlFileInvokerPluginEventArgs(this.JobId, this.Description, sourceClient, destClient);
+			this.MainWorkElement = new global::Project.CopyClientWorkElement(this.JobId, this.Description, sourceClient, destClient);
 		}
 
         // Initialize the error recovery work element.

@@ -18,7 +18,7 @@ namespace PRIRORA.ProjectLib {
         }
 
         protected override void CreateMainWorkElement() {
-            MainWorkElement = new OptionsDictionaryPluginEventArgs(JobId, Description, TargetProxies) {
+            MainWorkElement = new LoadClientsFromZipWorkElement(JobId, Description, TargetProxies) {
                 PathToZip = archivePath
             };
         }
@@ -28,7 +28,7 @@ namespace PRIRORA.ProjectLib {
         /// </summary>
         protected override void CreateErrorRecoveryWorkElement() {
             ErrorRecoveryWorkElement =
-                new DatabasePaneEditor(JobId, "Clear all after load error", TargetProxies);
+                new ClearReadyClientsWorkElement(JobId, "Clear all after load error", TargetProxies);
         }
     }
 }

@@ -23,12 +23,12 @@ namespace PRIRORA.ProjectLib
                 throw new InvalidOperationException("Can only restore one client!");
 
             var client = this.TargetProxies.FirstOrDefault();
-            this.MainWorkElement = new global::Project.ReferenceConverterPluginEventArgs(this.JobId, this.Description, client);
+            this.MainWorkElement = new global::Project.LoadClientFromLatestWorkElement(this.JobId, this.Description, client);
         }
 
         protected override void CreateErrorRecoveryWorkElement()
         {
-            this.ErrorRecoveryWorkElement = new global::Project.DatabasePaneEditor(this.JobId, "Clear after restore error", this.TargetProxies);
+            this.ErrorRecoveryWorkElement = new global::Project.ClearReadyClientsWorkElement(this.JobId, "Clear after restore error", this.TargetProxies);
         }
     }
 }

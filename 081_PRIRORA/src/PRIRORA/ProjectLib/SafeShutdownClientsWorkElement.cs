@@ -10,7 +10,7 @@ namespace PRIRORA.ProjectLib
             : base (jobId, description)
         {
             foreach (ProxyClient client in proxies)
-                new global::Project.BitmapEventArgsPluginEventArgs (this, "Safe shutdown proxy client " + client.Details, client);
+                new global::Project.SafeShutdownProxyClientWorkElement (this, "Safe shutdown proxy client " + client.Details, client);
         }
 
         /// <summary>

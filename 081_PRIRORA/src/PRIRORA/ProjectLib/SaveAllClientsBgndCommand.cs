@@ -17,7 +17,7 @@ namespace PRIRORA.ProjectLib
 
         protected override void CreateMainWorkElement()
         {
-            this.MainWorkElement = new global::Project.FileSerializerPluginEventArgs(this.JobId, this.Description, this.TargetProxies, this.Priority);
+            this.MainWorkElement = new global::Project.SaveAllClientsToBackgroundWorkElement(this.JobId, this.Description, this.TargetProxies, this.Priority);
         }
     }
 }

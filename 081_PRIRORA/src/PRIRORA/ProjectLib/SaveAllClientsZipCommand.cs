@@ -24,7 +24,7 @@ namespace PRIRORA.ProjectLib
 
     protected override void CreateMainWorkElement()
     {
-      MainWorkElement = new global::Project.FunctionSitePluginEventArgs(JobId, Description, saveAsPath, TargetProxies);
+      MainWorkElement = new global::Project.SaveAllClientsZipWorkElement(JobId, Description, saveAsPath, TargetProxies);
     }
   }
 }

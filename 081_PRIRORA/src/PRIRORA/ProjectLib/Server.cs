@@ -27,7 +27,7 @@ namespace PRIRORA.ProjectLib
             // Subscribed before anything else is built so no command status change can be raised
             // without feedback receiving it.
             commandQueue.CommandStatusChanged += feedback.OnCommandStatusChange;
-            Clients = new SelectionLoaderPluginEventArgs();
+            Clients = new ProxyClientManager();
             State = new ProjectState(notesHelper);
             Background = new BackgroundData();
             BackgroundCtrl = new BackgroundControl();
@@ -144,7 +144,7 @@ namespace PRIRORA.ProjectLib
 
         public CommandFeedback Feedback => feedback;
 
-        internal SelectionLoaderPluginEventArgs Clients
+        internal ProxyClientManager Clients
         {
             get
             {
@@ -411,7 +411,7 @@ namespace PRIRORA.ProjectLib
 
         private ClientActions actions;
 
-        private SelectionLoaderPluginEventArgs clients;
+        private ProxyClientManager clients;
 
         private readonly ConsoleConfigMonitor configMonitor;
 
