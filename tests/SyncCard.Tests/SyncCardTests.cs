@@ -8,8 +8,8 @@ using PRIRORA.NetworkTypes.TimecodeLib;
 using PRIRORA.SyncCard;
 using PRIRORA.SyncCardInterface;
 using Xunit;
-using Card = global::SyncCard.DatabaseEditorPluginEventArgs;
-using Link = global::SyncCard.ConnectionCollectionPluginEventArgs;
+using Card = global::SyncCard.SyncCardConnection;
+using Link = global::SyncCard.SyncCardStreamRaw;
 
 namespace SyncCardTests
 {

@@ -9,14 +9,14 @@ using PRIRORA.UtilsLib;
 
 namespace SyncCard
 {
-   #region PackageHelperPluginEventArgs
+   #region ConnectionHandler
    /// <summary>
    /// Holds one card connection and its description. All access to the connection goes through
    /// categorySet, because the finalizer and callers on other threads can close it.
    /// </summary>
-   abstract class PackageHelperPluginEventArgs
+   abstract class ConnectionHandler
    {
-      protected PackageHelperPluginEventArgs( string name )
+      protected ConnectionHandler( string name )
       {
          m_name = name;
       }
@@ -34,7 +34,7 @@ namespace SyncCard
       /// The finalizer closes any connection still open. A connection already closed is left
       /// alone, and a failure while closing is ignored, so it cannot end the process.
       /// </summary>
-      ~PackageHelperPluginEventArgs()
+      ~ConnectionHandler()
       {
          if( versionCollection == null )
             return;
@@ -110,36 +110,36 @@ namespace SyncCard
       }
 
       protected bool sessionToken;
-      protected ConnectionCollectionPluginEventArgs versionCollection;
+      protected SyncCardStreamRaw versionCollection;
       protected readonly string m_name;
       protected string firstName;
       protected readonly object categorySet = new object();
    }
-   #endregion PackageHelperPluginEventArgs
+   #endregion ConnectionHandler
 
-   #region DiskSetPluginEventArgs
+   #region SyncCardFirmwareUpdater
    /// <summary>
    /// Compares the firmware version the card reports with the version required by the file shipped
    /// next to the executable, and shows the result. Building this object also creates the update
    /// function that runs the flash.
    /// </summary>
-   internal sealed class DiskSetPluginEventArgs
+   internal sealed class SyncCardFirmwareUpdater
    {
-      public DiskSetPluginEventArgs()
+      public SyncCardFirmwareUpdater()
       {
          m_requiredVersion = ReadRequiredVersion( RequiredVersionFile );
-         m_versionData = new DiskSetPluginEventArgs.FirmwareVersionFunction();
+         m_versionData = new SyncCardFirmwareUpdater.FirmwareVersionFunction();
 
          // The object is not kept here. It gets this instance so it can read both versions and
          // store the version that is read back after flashing.
-         new DiskSetPluginEventArgs.FirmwareUpdateFunction( Path.Combine( ProcessUtil.ExecutableDirectory, FirmwareFile ), this );
+         new SyncCardFirmwareUpdater.FirmwareUpdateFunction( Path.Combine( ProcessUtil.ExecutableDirectory, FirmwareFile ), this );
       }
 
       private const string RequiredVersionFile = @"SyncCardFirmware\Firmware022Version.txt";
       private const string FirmwareFile        = @"SyncCardFirmware\Firmware022.bin";
       private static readonly SeverityTraceSource traceSource = new SeverityTraceSource( "SyncCardFirmwareUpdater", System.Diagnostics.SourceLevels.Information );
 
-      private readonly DiskSetPluginEventArgs.FirmwareVersionFunction m_versionData;
+      private readonly SyncCardFirmwareUpdater.FirmwareVersionFunction m_versionData;
       private readonly UInt16 m_requiredVersion;
       private UInt16 m_firmwareVersion;
 
@@ -227,9 +227,9 @@ namespace SyncCard
       private sealed class FirmwareUpdateFunction : AssignerFunction
       {
          private readonly string m_firmwareFile;
-         private readonly DiskSetPluginEventArgs m_firmwareUpdater;
+         private readonly SyncCardFirmwareUpdater m_firmwareUpdater;
 
-         public FirmwareUpdateFunction( string firmwareFile, DiskSetPluginEventArgs firmwareUpdater ) : base( FunctionName, AssignerRegularity.Singular, 0, 0, DisplayAs.SYNCCARD_FIRMWARE_UPDATE, null, InputValidity.Trigger, OutputValidity.None, DisplayUnits.None, LedColourType.RED_GREEN, true )
+         public FirmwareUpdateFunction( string firmwareFile, SyncCardFirmwareUpdater firmwareUpdater ) : base( FunctionName, AssignerRegularity.Singular, 0, 0, DisplayAs.SYNCCARD_FIRMWARE_UPDATE, null, InputValidity.Trigger, OutputValidity.None, DisplayUnits.None, LedColourType.RED_GREEN, true )
          {
             m_firmwareFile = firmwareFile;
             m_firmwareUpdater = firmwareUpdater;
@@ -346,7 +346,7 @@ namespace SyncCard
             m_caller           =  caller;
             FirmwareUpdated    += progressHandler;
 
-            DatabaseEditorPluginEventArgs syncCard = Singleton<global::PRIRORA.SyncCard.SyncCardManager>.Instance.UnregisterActionAndDeleteImage;
+            SyncCardConnection syncCard = Singleton<global::PRIRORA.SyncCard.SyncCardManager>.Instance.UnregisterActionAndDeleteImage;
 
             if( syncCard != null )
             {
@@ -366,7 +366,7 @@ namespace SyncCard
 
          private event EventHandler<FirmwareUpdateProgressEventArgs> FirmwareUpdated;
 
-         private void OnFirmwareUpdateProgress( object sender, DatabaseEditorPluginEventArgs.TextFileServicePluginEventArgs e )
+         private void OnFirmwareUpdateProgress( object sender, SyncCardConnection.FirmwareProgressEventArgs e )
          {
             if( FirmwareUpdated != null )
             {
@@ -377,5 +377,5 @@ namespace SyncCard
          object m_caller;
       }
    }
-   #endregion DiskSetPluginEventArgs
+   #endregion SyncCardFirmwareUpdater
 }

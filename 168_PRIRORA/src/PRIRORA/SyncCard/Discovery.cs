@@ -8,9 +8,9 @@ using PRIRORA.UtilsLib;
 using System;
 using System.Diagnostics;
 using System.Threading;
-// The card and its link under the names this file gives them (declared in SyncCard/ under others).
-using SyncCardConnection = global::SyncCard.DatabaseEditorPluginEventArgs;
-using SyncCardStreamRaw = global::SyncCard.ConnectionCollectionPluginEventArgs;
+// The card and its link, declared in the namespace SyncCard (SyncCard/).
+using SyncCardConnection = global::SyncCard.SyncCardConnection;
+using SyncCardStreamRaw = global::SyncCard.SyncCardStreamRaw;
 
 namespace PRIRORA.SyncCard
 {

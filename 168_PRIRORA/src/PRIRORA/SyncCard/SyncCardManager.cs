@@ -20,8 +20,8 @@ namespace PRIRORA.SyncCard
       #region Constructors and Destructors
       public SyncCardManager()
       {
-         syncCardUpdater = new global::SyncCard.DiskSetPluginEventArgs();
-         syncCardCoreUpdater = new global::SyncCard.ComponentQueuePluginEventArgs();
+         syncCardUpdater = new global::SyncCard.SyncCardFirmwareUpdater();
+         syncCardCoreUpdater = new global::SyncCard.SyncCardCoreFirmwareUpdater();
 
          // Without the FTDI library no card is looked for, so SyncCardIsDetected stays false. The
          // firmware version displays are still created above.
@@ -30,23 +30,23 @@ namespace PRIRORA.SyncCard
             traceSource.TraceEvent( System.Diagnostics.TraceEventType.Warning, 0, "Could not find FTDI library" );
             return;
          }
-         new global::SyncCard.FileEventArgsPluginEventArgs( this );
+         new global::SyncCard.SyncCardCommands( this );
       }
 
       private static readonly SeverityTraceSource traceSource = new SeverityTraceSource( "SyncCardManager" );
 
-      private readonly global::SyncCard.DiskSetPluginEventArgs syncCardUpdater;
-      private readonly global::SyncCard.ComponentQueuePluginEventArgs syncCardCoreUpdater;
+      private readonly global::SyncCard.SyncCardFirmwareUpdater syncCardUpdater;
+      private readonly global::SyncCard.SyncCardCoreFirmwareUpdater syncCardCoreUpdater;
       private bool isDetected;
       private GpioCollection gpiOuputStates;
       private eFrameRate? requested;
       private TimecodeSourceNames? source;
-      private global::SyncCard.DatabaseEditorPluginEventArgs testCard;
+      private global::SyncCard.SyncCardConnection testCard;
       #endregion
 
       #region Properties
 
-      internal global::SyncCard.DiskSetPluginEventArgs SyncCardFirmwareUpdater
+      internal global::SyncCard.SyncCardFirmwareUpdater SyncCardFirmwareUpdater
       {
          get
          {
@@ -54,7 +54,7 @@ namespace PRIRORA.SyncCard
          }
       }
 
-      internal global::SyncCard.ComponentQueuePluginEventArgs SyncCardCoreFirmwareUpdater
+      internal global::SyncCard.SyncCardCoreFirmwareUpdater SyncCardCoreFirmwareUpdater
       {
          get
          {
@@ -90,7 +90,7 @@ namespace PRIRORA.SyncCard
       /// Called once a card is found. The handlers are hooked up before the detected event fires,
       /// so subscribers never miss data.
       /// </summary>
-      internal void CleanPcitureAndDeleteImage( global::SyncCard.DatabaseEditorPluginEventArgs testCard )
+      internal void CleanPcitureAndDeleteImage( global::SyncCard.SyncCardConnection testCard )
       {
          this.testCard = testCard;
          this.testCard.ChangeAssistant.ReceivedRawMidiData += OnRawMidiData;
@@ -132,7 +132,7 @@ namespace PRIRORA.SyncCard
          }
       }
 
-      internal global::SyncCard.DatabaseEditorPluginEventArgs UnregisterActionAndDeleteImage
+      internal global::SyncCard.SyncCardConnection UnregisterActionAndDeleteImage
       {
          get
          {
@@ -144,7 +144,7 @@ namespace PRIRORA.SyncCard
       #region ISyncCard methods
       public bool SendMidiMessage( MidiMessage midiMessage )
       {
-         global::SyncCard.DatabaseEditorPluginEventArgs syncCard = UnregisterActionAndDeleteImage;
+         global::SyncCard.SyncCardConnection syncCard = UnregisterActionAndDeleteImage;
 
          // With no card, or the card offline, this returns true, so the caller sees success. MIDI
          // is not stored, so it is not resent.
@@ -157,7 +157,7 @@ namespace PRIRORA.SyncCard
          // delivers it later.
          this.gpiOuputStates = gpiOuputStates;
 
-         global::SyncCard.DatabaseEditorPluginEventArgs syncCard = UnregisterActionAndDeleteImage;
+         global::SyncCard.SyncCardConnection syncCard = UnregisterActionAndDeleteImage;
 
          return ( syncCard == null || !syncCard.ViewNode ) || syncCard.DisposeTemplate.SendGpiOutputStates( gpiOuputStates );
       }
@@ -192,7 +192,7 @@ namespace PRIRORA.SyncCard
       {
          this.requested = requested;
 
-         global::SyncCard.DatabaseEditorPluginEventArgs syncCard = UnregisterActionAndDeleteImage;
+         global::SyncCard.SyncCardConnection syncCard = UnregisterActionAndDeleteImage;
 
          return syncCard == null || !syncCard.ViewNode || syncCard.EnableDatabase.SendFrameRate( requested );
       }
@@ -209,14 +209,14 @@ namespace PRIRORA.SyncCard
          // last good one for a resend.
          this.source = source;
 
-         global::SyncCard.DatabaseEditorPluginEventArgs syncCard = UnregisterActionAndDeleteImage;
+         global::SyncCard.SyncCardConnection syncCard = UnregisterActionAndDeleteImage;
 
          return syncCard == null || !syncCard.ViewNode || syncCard.EnableDatabase.SendTimecodeSource( source );
       }
 
       public void ResendValues()
       {
-         global::SyncCard.DatabaseEditorPluginEventArgs syncCard = UnregisterActionAndDeleteImage;
+         global::SyncCard.SyncCardConnection syncCard = UnregisterActionAndDeleteImage;
 
          // If not connected
          if( syncCard == null )

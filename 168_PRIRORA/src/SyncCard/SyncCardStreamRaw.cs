@@ -17,7 +17,7 @@ namespace SyncCard
     /// <summary>
     /// Represents a connection to the sync card
     /// </summary>
-    sealed internal class ConnectionCollectionPluginEventArgs : PriroraConnection
+    sealed internal class SyncCardStreamRaw : PriroraConnection
     {
         #region Constructors
 
@@ -25,7 +25,7 @@ namespace SyncCard
         /// Constructor
         /// </summary>
         /// <param name="syncCardComPort">PRIRORA.ValdaRio.PriroraDeviceCommunication for communication with the card</param>
-        public ConnectionCollectionPluginEventArgs(PriroraDeviceCommunication syncCardComPort)
+        public SyncCardStreamRaw(PriroraDeviceCommunication syncCardComPort)
             : base(syncCardComPort)
         {
             m_connectionRx = new Thread(ReceiverThread) { IsBackground = true, Name = "Sync Card Rx Thread" }; ThreadManager.Add(m_connectionRx);
@@ -53,7 +53,7 @@ namespace SyncCard
         /// Delegate to define method handler
         /// </summary>
         /// <param name="rxMessage"></param>
-        public delegate void ProjectListPluginEventArgs(SyncCardRxMessage rxMessage);
+        public delegate void RxMessageHandler(SyncCardRxMessage rxMessage);
 
         #endregion Public Types
 
@@ -82,7 +82,7 @@ namespace SyncCard
             Console.WriteLine(string.Format("{0}Create message first chance errors: {1}", preambleIndent,m_createMessageFirstChanceErrors));
             Console.WriteLine(string.Format("{0}create message second chance errors: {1}", preambleIndent,m_createMessageSecondChanceErrors));
             Console.WriteLine(preambleIndent + "Message handlers:");
-            foreach (KeyValuePair<byte, ProjectListPluginEventArgs> kvp in m_eventHandler)
+            foreach (KeyValuePair<byte, RxMessageHandler> kvp in m_eventHandler)
             {
                 Console.WriteLine(string.Format("{0}  Message Code: {1:X} Handler: {2}", preambleIndent, kvp.Key, kvp.Value.Method));
             }
@@ -93,7 +93,7 @@ namespace SyncCard
         /// </summary>
         /// <param name="messageCode"></param>
         /// <param name="rxMessageHandler"></param>
-        public void OrderBitmap(byte messageCode, ProjectListPluginEventArgs rxMessageHandler)
+        public void OrderBitmap(byte messageCode, RxMessageHandler rxMessageHandler)
         {
             SourceSeverity.TraceEvent(TraceEventType.Verbose, 0, "AddRxMessageHandler: Adding handler {0} for code 0x{1:x2}", rxMessageHandler.Method, messageCode);
             // Dictionary.Add throws if the code already has a handler, so each code can have only
@@ -538,7 +538,7 @@ namespace SyncCard
                     // handler that calls TestMemory would block until its wait times out.
                     if (m_eventHandler.ContainsKey(rxMessage.Code))
                     {
-                        ProjectListPluginEventArgs rxHandler = m_eventHandler[rxMessage.Code];
+                        RxMessageHandler rxHandler = m_eventHandler[rxMessage.Code];
                         if (rxHandler != null)
                         {
                             try
@@ -1299,7 +1299,7 @@ namespace SyncCard
         private SyncCardRxMessage m_remoteAccessMessage;
         private readonly PriroraDeviceCommunication.FlowControl m_syncCardFlowControl = new PriroraDeviceCommunication.FlowControl(PriroraDeviceCommunication.FlowControlType.XonXoff, 0x11, 0x13);
         private uint? m_waitReplyCode;
-        private readonly Dictionary<byte, ProjectListPluginEventArgs> m_eventHandler = new Dictionary<byte, ProjectListPluginEventArgs>();
+        private readonly Dictionary<byte, RxMessageHandler> m_eventHandler = new Dictionary<byte, RxMessageHandler>();
         private static readonly SeverityTraceSource SourceSeverity = new SeverityTraceSource("SyncCardConnection", SourceLevels.Warning);
         private bool m_simulateConnectionClose;         // For testing, simulate a broken connection
         private bool m_firmwareUpdateMode;              // When true all messages are dropped because user is updating firmware

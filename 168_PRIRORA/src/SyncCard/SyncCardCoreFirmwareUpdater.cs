@@ -8,22 +8,22 @@ namespace SyncCard
 	///     Persistent property containing Firmware version data to be distributed to Supertracker 
 	///     displays.  Its value is able to vary for displays depending on its slot.
 	/// </summary>
-	internal class ComponentQueuePluginEventArgs
+	internal class SyncCardCoreFirmwareUpdater
 	{
 		/// <summary>
 		/// Holds the last slot set; it starts at 0, which is shown as an empty slot.
 		/// </summary>
 		private ushort m_slot;
-		private readonly ServerFactoryPluginEventArgs m_svf;
+		private readonly CoreFirmwareVersionFunction m_svf;
 
 		/// <summary>
 		///     Setup.
 		/// </summary>
-		public ComponentQueuePluginEventArgs()
+		public SyncCardCoreFirmwareUpdater()
 		{
 			// The function is created once here and reused by every later slot change, so all
 			// sends go through the same display entry.
-			m_svf = new ServerFactoryPluginEventArgs();
+			m_svf = new CoreFirmwareVersionFunction();
 		}
 
 		/// <summary>
@@ -44,12 +44,12 @@ namespace SyncCard
 		/// <summary>
 		///     Nested class derived from AssignerFunction.
 		/// </summary>
-		private sealed class ServerFactoryPluginEventArgs : AssignerFunction
+		private sealed class CoreFirmwareVersionFunction : AssignerFunction
 		{
 			/// <summary>
 			///     Setup.
 			/// </summary>
-			public ServerFactoryPluginEventArgs() :
+			public CoreFirmwareVersionFunction() :
 				base("SyncCardCoreFirmwareVersionData", AssignerRegularity.Singular, 0, 0, DisplayAs.DisplayTextWithoutChecking)
 			{
 			}

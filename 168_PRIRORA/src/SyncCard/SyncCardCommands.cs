@@ -11,7 +11,7 @@ namespace SyncCard
 	/// <summary>
 	///     Commands to control the Sync Card functions via Tempest
 	/// </summary>
-	internal class FileEventArgsPluginEventArgs
+	internal class SyncCardCommands
 	{
 		private readonly SyncCardManager m_syncCardMgr;
 
@@ -19,7 +19,7 @@ namespace SyncCard
 		///     Initialise some stuff.
 		/// </summary>
 		/// <param name="syncCardMgr">Reference to SyncCardMgr object</param>
-		public FileEventArgsPluginEventArgs(SyncCardManager syncCardMgr)
+		public SyncCardCommands(SyncCardManager syncCardMgr)
 		{
 			m_syncCardMgr = syncCardMgr;
 			// Commands are registered as the object is built, so making a second instance would
@@ -100,11 +100,11 @@ namespace SyncCard
 		///     Return the first Sync Card object in the vector, or null if none open.
 		/// </summary>
 		/// <returns>SyncCard</returns>
-		private DatabaseEditorPluginEventArgs FirstSyncCard(string prefix = null)
+		private SyncCardConnection FirstSyncCard(string prefix = null)
 		{
 			// Only one card is ever taken from the manager, so every command below acts on that
 			// card alone.
-			DatabaseEditorPluginEventArgs syncCard = m_syncCardMgr.UnregisterActionAndDeleteImage;
+			SyncCardConnection syncCard = m_syncCardMgr.UnregisterActionAndDeleteImage;
 			if (syncCard == null)
 			{
 				// The prefix lets callers indent the message to match their own output; with no
@@ -240,7 +240,7 @@ namespace SyncCard
 		/// <param name="args"></param>
 		private void Settcgenref(UserArgumentValues args)
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			if (pc != null)
 			{
 				// Text that does not parse leaves the EEPROM untouched.
@@ -258,7 +258,7 @@ namespace SyncCard
 		/// <param name="args"></param>
 		private void Setsstd(UserArgumentValues args)
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			if (pc != null)
 			{
 				// As with the reference, a failed parse leaves the EEPROM untouched.
@@ -276,7 +276,7 @@ namespace SyncCard
 		/// <param name="args"></param>
 		private void Setmaster(UserArgumentValues args)
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			if (pc != null)
 			{
 				// As with the reference, a failed parse leaves the EEPROM untouched.
@@ -293,7 +293,7 @@ namespace SyncCard
 		/// </summary>
 		private void Reserror()
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			if (pc != null)
 			{
 				bool ok = pc.DetachForm();
@@ -307,7 +307,7 @@ namespace SyncCard
 		/// <param name="args"></param>
 		private void QStartStop(UserArgumentValues args)
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			if (pc != null)
 			{
 				// A failed parse still calls the card with whatever value comes back.
@@ -322,7 +322,7 @@ namespace SyncCard
 		/// </summary>
 		private void RReader()
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			if (pc != null)
 			{
 				Timecode tc = pc.EnableDatabase.RequestTimecodeReaderPosition();
@@ -335,7 +335,7 @@ namespace SyncCard
 		/// </summary>
 		private void RGenerator()
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			if (pc != null)
 			{
 				Timecode tc = pc.EnableDatabase.RequestTimecodeGeneratorPosition();
@@ -349,7 +349,7 @@ namespace SyncCard
 		/// <param name="args"></param>
 		private void MidiControllerOrDevice(UserArgumentValues args)
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			// As with the EEPROM setters above, this one writes only when the argument parses, so
 			// bad text does nothing and prints nothing.
 			if (pc != null &&
@@ -367,7 +367,7 @@ namespace SyncCard
 		/// <param name="args"></param>
 		private void MidiTimecode(UserArgumentValues args)
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			// The write happens only when the enable value parses; otherwise the command is
 			// silent.
 			if (pc != null &&
@@ -385,7 +385,7 @@ namespace SyncCard
 		/// <param name="args"></param>
 		private void MidiPositionMode(UserArgumentValues args)
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			// The write happens only when the position mode parses; otherwise the command is
 			// silent.
 			if (pc != null &&
@@ -403,7 +403,7 @@ namespace SyncCard
 		/// <param name="args"></param>
 		private void Update(UserArgumentValues args)
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			// A card must be present before any update is tried, even though the message speaks of
 			// every fitted card.
 			if (pc != null &&
@@ -429,7 +429,7 @@ namespace SyncCard
 		/// </summary>
 		private void ResetCard()
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			// Without braces only this line depends on the null check, so any line added below
 			// would run even when there is no card.
 			if (pc != null)
@@ -441,7 +441,7 @@ namespace SyncCard
 		/// </summary>
 		private void EnableMainProgram()
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			// Same pattern as ResetCard: only the print statement is guarded by the check.
 			if (pc != null)
 				Console.WriteLine("Enable main program returns {0}", pc.JoinFunction());
@@ -452,7 +452,7 @@ namespace SyncCard
 		/// </summary>
 		private void TestClose()
 		{
-			DatabaseEditorPluginEventArgs pc = FirstSyncCard();
+			SyncCardConnection pc = FirstSyncCard();
 			if (pc != null)
 			{
 				Console.WriteLine("Testing closing of connection like there's been an error...");
