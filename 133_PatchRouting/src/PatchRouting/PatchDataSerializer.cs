@@ -31,7 +31,7 @@ namespace PatchRouting
                 revision: 0);
 
 
-        private static IEnumerable<string> ToRow(PathLoaderPluginEventArgs patch)
+        private static IEnumerable<string> ToRow(PatchLoader patch)
         {
             // Column order follows Header: source Name sits before source Id. A missing source
             // gives three empty cells.
@@ -55,7 +55,7 @@ namespace PatchRouting
         /// Returns null for a row that is not exactly six cells wide, so the caller can log and
         /// skip it.
         /// </summary>
-        private static PathLoaderPluginEventArgs FromRow(string[] row)
+        private static PatchLoader FromRow(string[] row)
         {
             int rowLen = row.Length;
             if (rowLen != ColumnCount)
@@ -76,12 +76,12 @@ namespace PatchRouting
             string srcType = row[5];
 
 
-            return new PathLoaderPluginEventArgs(
-                new FunctionTypePluginEventArgs(number, leg, chName),
-                new NetworkInvokerPluginEventArgs(srcId, srcName, srcType));
+            return new PatchLoader(
+                new PatchDestination(number, leg, chName),
+                new PatchSource(srcId, srcName, srcType));
         }
 
-        public IEnumerable<string[]> ToRows(IEnumerable<PathLoaderPluginEventArgs> patches)
+        public IEnumerable<string[]> ToRows(IEnumerable<PatchLoader> patches)
         {
             var rows = new List<string[]>();
             // Header comes first; FromRows skips any row equal to it.
@@ -91,9 +91,9 @@ namespace PatchRouting
             return rows;
         }
 
-        public IEnumerable<PathLoaderPluginEventArgs> FromRows(string[][] rows)
+        public IEnumerable<PatchLoader> FromRows(string[][] rows)
         {
-            var patches = new List<PathLoaderPluginEventArgs>();
+            var patches = new List<PatchLoader>();
             foreach (string[] row in rows)
             {
                 // Compares cell by cell, so a header row anywhere in the data is skipped.

@@ -84,7 +84,7 @@ namespace PatchRouting
     /// </summary>
     internal class PatchFileBrowserFunction : AssignerFunction, IFileBrowserDisplayHandler
     {
-        private readonly MethodFactoryPluginEventArgs fileBrowser;
+        private readonly PatchFileBrowserCommandHandler fileBrowser;
         public PatchFileBrowserFunction(
                 string name,
                 AssignerRegularity regularity,
@@ -111,7 +111,7 @@ namespace PatchRouting
         {
             // The browser is enabled, and names come from PatchDisplayNameCreator rather than raw
             // file names.
-            fileBrowser = new MethodFactoryPluginEventArgs(
+            fileBrowser = new PatchFileBrowserCommandHandler(
                 displayHandler: this,
                 displayNameCreator: new PatchDisplayNameCreator(),
                 browserIsEnabled: true);

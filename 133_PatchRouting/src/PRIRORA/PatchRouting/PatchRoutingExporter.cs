@@ -15,11 +15,11 @@ namespace PRIRORA.PatchRouting
     /// </summary>
     public class PatchRoutingExporter
     {
-        private readonly global::PatchRouting.PaneTypePluginEventArgs
+        private readonly global::PatchRouting.CurrentRoutesReader
             patchSource;
-        private readonly global::PatchRouting.DatabaseSetPluginEventArgs
+        private readonly global::PatchRouting.PatchRouteTranslator
             database
-                = new global::PatchRouting.DatabaseSetPluginEventArgs();
+                = new global::PatchRouting.PatchRouteTranslator();
         /// <summary>
         /// Looked up by CurrentVersion; the registry returns null for any version it lacks.
         /// </summary>
@@ -34,7 +34,7 @@ namespace PRIRORA.PatchRouting
                 eventType: TraceEventType.Verbose,
                 id: 0,
                 message: "Initialising");
-            patchSource = new global::PatchRouting.PaneTypePluginEventArgs(
+            patchSource = new global::PatchRouting.CurrentRoutesReader(
                 database);
         }
 

@@ -16,12 +16,12 @@ namespace PRIRORA.PatchRouting
     /// </summary>
     public class PatchRoutingImporter
     {
-        private readonly global::PatchRouting.DatabaseSetPluginEventArgs
+        private readonly global::PatchRouting.PatchRouteTranslator
             database
-                = new global::PatchRouting.DatabaseSetPluginEventArgs();
-        private readonly global::PatchRouting.DeviceAttributePluginEventArgs
+                = new global::PatchRouting.PatchRouteTranslator();
+        private readonly global::PatchRouting.PatchRouter
             router
-                = new global::PatchRouting.DeviceAttributePluginEventArgs();
+                = new global::PatchRouting.PatchRouter();
         private readonly global::PatchRouting.PatchDataSerializer
             serializer
                 = new global::PatchRouting.PatchDataSerializer();

@@ -13,7 +13,7 @@ namespace PatchRouting
 	/// <summary>
 	/// Underlying class for Patch Routing Model.
 	/// </summary>
-    internal class MethodFactoryPluginEventArgs : FileBrowserCommandHandler
+    internal class PatchFileBrowserCommandHandler : FileBrowserCommandHandler
     {
 		#region Fields and Properties
 
@@ -153,7 +153,7 @@ namespace PatchRouting
         /// <param name="displayHandler">Display message handler.</param>
         /// <param name="displayNameCreator">Responsible for creating correct name to display from file paths.</param>
         /// <param name="browserIsEnabled">True if all methods are enable, false if all methods are suppressed.</param>
-        public MethodFactoryPluginEventArgs(IFileBrowserDisplayHandler displayHandler, DisplayNameCreator displayNameCreator,
+        public PatchFileBrowserCommandHandler(IFileBrowserDisplayHandler displayHandler, DisplayNameCreator displayNameCreator,
             bool browserIsEnabled)
             : base(displayHandler, displayNameCreator, browserIsEnabled)
         {
@@ -170,7 +170,7 @@ namespace PatchRouting
             // it.
             m_guiData = new PatchRoutingFileNavigatorAssignerArgs() {BrowserIsEnabled = m_browserUiEnabled};
 
-            MdReader = new DirectoryCollectionPluginEventArgs();
+            MdReader = new PatchFileMetadataReader();
 
             // Creating the directory may fail. The failure is only traced, so construction always
             // completes.

@@ -11,7 +11,7 @@ namespace PatchRouting
 	/// <summary>
 	/// Defines a class to route patching.
 	/// </summary>
-	internal class DeviceAttributePluginEventArgs
+	internal class PatchRouter
 	{
 		#region Fields and Properties
 
@@ -34,10 +34,10 @@ namespace PatchRouting
         /// requested source is left untouched. All clears run before any makes, so a destination is
         /// freed before its new route is requested.
         /// </summary>
-        public void ResolveTreeNode(List<BookmarkAttributePluginEventArgs> patches)
+        public void ResolveTreeNode(List<AddressPair> patches)
         {
-            var routesToClear = new List<BookmarkAttributePluginEventArgs>();
-            var routesToMake = new List<BookmarkAttributePluginEventArgs>();
+            var routesToClear = new List<AddressPair>();
+            var routesToMake = new List<AddressPair>();
 
             foreach (var patch in patches)
             {
@@ -55,7 +55,7 @@ namespace PatchRouting
                     {
                         // A fully masked source only clears the existing route. The patch itself
                         // is not queued, so the destination is left unrouted.
-                        routesToClear.Add(new BookmarkAttributePluginEventArgs(existing.Source.Address, existing.Destination.Address));
+                        routesToClear.Add(new AddressPair(existing.Source.Address, existing.Destination.Address));
                         continue;
                     }
                     // The destination already carries this source, so neither a clear nor a make
@@ -63,7 +63,7 @@ namespace PatchRouting
                     if (existing.UsesAddress(patch.SourceAddress))
                         continue;
 
-                    routesToClear.Add(new BookmarkAttributePluginEventArgs(existing.Source.Address, existing.Destination.Address));
+                    routesToClear.Add(new AddressPair(existing.Source.Address, existing.Destination.Address));
                 }
 
                 // Check for duplicate destination addresses
@@ -90,7 +90,7 @@ namespace PatchRouting
         /// Removes the routes in the given patching list.
 		/// </summary>
         /// <param name="patches">List of patches to remove.</param>
-        private static void ClearRoutes(List<BookmarkAttributePluginEventArgs> patches) {
+        private static void ClearRoutes(List<AddressPair> patches) {
             foreach (var patch in patches)
                 Router.Instance.RoutingServer.UnmakeRoutes(patch.SourceAddress, patch.DestAddress, "patch routing");
         }
@@ -99,7 +99,7 @@ namespace PatchRouting
         /// Creates and applies patches in the given patching list.
         /// </summary>
         /// <param name="patches">List of patches to create and apply.</param>
-        private static void MakeRoutes(List<BookmarkAttributePluginEventArgs> patches) {
+        private static void MakeRoutes(List<AddressPair> patches) {
             // Sources and destinations are passed as two parallel sequences from the same list, so
             // their order must stay paired. An empty list still issues one request.
             var specifier = new AddressedRoutesSpecifier(patches.Select(g => g.SourceAddress), patches.Select(g => g.DestAddress)) {

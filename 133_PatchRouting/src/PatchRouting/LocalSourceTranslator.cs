@@ -7,7 +7,7 @@ using PRIRORA.Severity;
 
 namespace PatchRouting
 	{
-	internal class ProcessProviderPluginEventArgs : FunctionConverterPluginEventArgs
+	internal class LocalSourceTranslator : IPatchSourceTranslator
 		{
 		#region SeverityTraceSource
 		private static readonly SeverityTraceSource m_eventLogSource = new SeverityTraceSource("ConsoleChannelSourceTranslator");
@@ -29,7 +29,7 @@ namespace PatchRouting
 				}
 			}
 
-		public NetworkInvokerPluginEventArgs SaveConfig(Address source, out string error)
+		public PatchSource SaveConfig(Address source, out string error)
 			{
 			error = null;
 			if (source.HostID.Equals(NetManager.Instance.LocalId))
@@ -38,14 +38,14 @@ namespace PatchRouting
 				// exported as a "Local" record with empty id and name.
 				if (!m_supportedDevices.Contains((SubHostID)(int)source.SubHost) || NetManager.Instance.Domains.Redirector.GetOriginalDomain(source).Address.Equals(source))
 					{
-					return new NetworkInvokerPluginEventArgs(string.Empty, string.Empty, Type);
+					return new PatchSource(string.Empty, string.Empty, Type);
 					}
 				}
 			// Sources on other hosts are left for the other converters.
 			return null;
 			}
 
-		public Address? DeployFunction(NetworkInvokerPluginEventArgs source, out string error)
+		public Address? DeployFunction(PatchSource source, out string error)
 			{
 			error = null;
 			string[] sNames = DeployAddin;

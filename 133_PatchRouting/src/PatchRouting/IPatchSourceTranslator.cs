@@ -5,7 +5,7 @@ namespace PatchRouting
 	/// <summary>
 	/// Patching Plugin Interface
 	/// </summary>
-	internal interface FunctionConverterPluginEventArgs
+	internal interface IPatchSourceTranslator
 	{
 		#region Properties
 
@@ -24,7 +24,7 @@ namespace PatchRouting
 		/// <param name="address">Address to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>Model source instance on success; null on failure.</returns>
-		NetworkInvokerPluginEventArgs SaveConfig(Address address, out string error);
+		PatchSource SaveConfig(Address address, out string error);
 
 		/// <summary>
 		/// Retrieves the address for the given model source.
@@ -32,7 +32,7 @@ namespace PatchRouting
 		/// <param name="source">Model source to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>The address on success; null on failure.</returns>
-		Address? DeployFunction(NetworkInvokerPluginEventArgs source, out string error);
+		Address? DeployFunction(PatchSource source, out string error);
 
 		#endregion
 	}

@@ -5,7 +5,7 @@ namespace PatchRouting
 	/// <summary>
 	///   Class to hold Source and Destination Data
 	/// </summary>
-	internal abstract class ResourceCollectionPluginEventArgs
+	internal abstract class PatchChannel
 		{
 		#region Fields
 		private readonly string id;
@@ -13,7 +13,7 @@ namespace PatchRouting
 		#endregion
 
 		#region Constructor
-		protected ResourceCollectionPluginEventArgs(string id, string name)
+		protected PatchChannel(string id, string name)
 			{
 			this.id = id;
 			this.name = name;

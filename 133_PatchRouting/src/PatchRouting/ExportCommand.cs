@@ -1,26 +1,26 @@
-using System;
 using PRIRORA.CmdInterp;
 using PRIRORA.PatchRouting;
 using PRIRORA.TalbeVik;
+using Console = System.Console;
 
 namespace PatchRouting
 {
 	/// <summary>
-	/// Command to allow routing imports.
+	/// Command to allow routing exports.
 	/// </summary>
-    internal class ConfigDictionaryPluginEventArgs
+    internal class ExportCommand
 	{
 		#region Fields and Properties
 
 		/// <summary>
-		/// ID of import command.
+		/// ID of export command.
 		/// </summary>
-        private const string commandId = "IMPort";
+        private const string commandId = "EXPort";
 
 		/// <summary>
-		/// Description of import command.
+		/// Description of export command.
 		/// </summary>
-        private const string commandDescription = "Import a CSV at provided File Path.";
+        private const string commandDescription = "Export a CSV to provided File Path.";
 
 		/// <summary>
 		/// Id of file path argument.
@@ -34,35 +34,36 @@ namespace PatchRouting
 
 		#endregion
 
-		#region Public Member Functions
+		#region Methods
 
 		/// <summary>
-		/// Creates an import command.
+		/// Creates an export command.
 		/// </summary>
-		/// <returns>Import command.</returns>
+		/// <returns>export command.</returns>
         internal CmdBase FormatPciture() {
             // The file path argument is optional. When it is left out, the handler falls back to
             // the default file.
-            return new Cmd(commandId, commandDescription, HandleImport, new OptionalArgument(filePathArgumentId, filePathArgumentDescription));
+            return new Cmd(commandId, commandDescription, HandleExport, new OptionalArgument(filePathArgumentId, filePathArgumentDescription));
         }
 
 		/// <summary>
-		/// Handler for import command.
+		/// Handler for export command.
 		/// </summary>
 		/// <param name="arguments">List of parameters.</param>
-        private void HandleImport(UserArgumentValues arguments) {
-		    string path;
+        private void HandleExport(UserArgumentValues arguments) {
+            string path;
             // A missing argument and an empty one are treated the same way, so both fall back to
             // the default path.
             if (!arguments.GetValueForArgument(filePathArgumentId, out path)
                 || path.Length == 0) {
-                Console.WriteLine("Importing from default file path");
-                // Reads the same default file that a bare export writes.
+                Console.WriteLine("Exporting to default file path");
+                // Shares the default file with the import command, so exporting overwrites what a
+                // bare import would read.
                 path = SystemFilePaths.ConfigFileDir + @"\Patching.csv";
             }
 
-            var importer = new PatchRoutingImporter();
-            importer.Import(path);
+            var exporter = new PatchRoutingExporter();
+            exporter.Export(path);
         }
 
 		#endregion

@@ -21,7 +21,7 @@ namespace PatchRouting
 	/// <summary>
 	/// Sixteen Channel translator for Dante devices
 	/// </summary>
-	internal class SelectionEventArgsPluginEventArgs : FunctionConverterPluginEventArgs
+	internal class DanteSourceTranslator : IPatchSourceTranslator
 	{
 		private const string DeviceType = "Dante";
 		private const string CompensatedSuffix = " (Comp)";
@@ -37,7 +37,7 @@ namespace PatchRouting
 		/// <summary>
 		/// TempestPatchRouting
 		/// </summary>
-		public SelectionEventArgsPluginEventArgs()
+		public DanteSourceTranslator()
 		{
 		}
 
@@ -45,7 +45,7 @@ namespace PatchRouting
 			new SeverityTraceSource("DanteSourceTranslator");
 
 		/// <summary>
-		/// PatchChannel.TypeName contents recognised as this translator
+		/// PatchSource.Type contents recognised as this translator
 		/// </summary>
 		/// <returns>Set of compatible device names</returns>
 		public string[] DeployAddin
@@ -164,7 +164,7 @@ namespace PatchRouting
 		/// <param name="address">Addres to query</param>
 		/// <param name="errorMessage">Error message</param>
 		/// <returns>Channel properties at indicated address</returns>
-		public NetworkInvokerPluginEventArgs SaveConfig(Address address, out string errorMessage)
+		public PatchSource SaveConfig(Address address, out string errorMessage)
 		{
 			errorMessage = null;
 
@@ -209,7 +209,7 @@ namespace PatchRouting
 			// DeployFunction matches on Number to resolve it.
 			int channelNumber = channel.Number;
 
-			return new NetworkInvokerPluginEventArgs(BuildChannelId(channelNumber, subHost, translatorSubHost.Value), deviceName, DeviceType);
+			return new PatchSource(BuildChannelId(channelNumber, subHost, translatorSubHost.Value), deviceName, DeviceType);
 		}
 
 		/// <summary>
@@ -218,7 +218,7 @@ namespace PatchRouting
 		/// <param name="channel">Channel properties to map to hardware</param>
 		/// <param name="errorMessage">Error message</param>
 		/// <returns>Channel address</returns>
-		public Address? DeployFunction(NetworkInvokerPluginEventArgs channel, out string errorMessage)
+		public Address? DeployFunction(PatchSource channel, out string errorMessage)
 		{
 			errorMessage = null;
 

@@ -3,11 +3,11 @@ namespace PatchRouting
 	/// <summary>
 	/// A destination record; Index is the optional suffix shown after the channel id in captions.
 	/// </summary>
-	internal class FunctionTypePluginEventArgs : ResourceCollectionPluginEventArgs
+	internal class PatchDestination : PatchChannel
 	{
 		private readonly string _index;
 
-		public FunctionTypePluginEventArgs(string id, string index, string name):base(id,name)
+		public PatchDestination(string id, string index, string name):base(id,name)
 		{
 			_index = index;
 		}

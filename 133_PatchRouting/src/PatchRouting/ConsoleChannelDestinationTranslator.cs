@@ -23,7 +23,7 @@ namespace PatchRouting
 	/// <summary>
 	/// Sixteen Channel translator for console devices
 	/// </summary>
-	internal class StoreSerializerPluginEventArgs : ControlTokenPluginEventArgs
+	internal class ConsoleChannelDestinationTranslator : IPatchDestinationTranslator
 	{
 		/// <summary>
 		/// Group 1 captures an optional leading "*" that marks an output and group 2 the digits:
@@ -33,7 +33,7 @@ namespace PatchRouting
 		private const string ChannelIdPattern = "(\\*?)(\\d+)"; // Match *4 or 1
 		private const string OutputMarker = "*";
 
-		public StoreSerializerPluginEventArgs()
+		public ConsoleChannelDestinationTranslator()
 		{
 		}
 
@@ -137,7 +137,7 @@ namespace PatchRouting
 		/// <param name="address">Address of node to query</param>
 		/// <param name="errorMessage">Error message</param>
 		/// <returns>Properties of channel at Address</returns>
-		public FunctionTypePluginEventArgs PublishQueue(Address address, out string errorMessage)
+		public PatchDestination PublishQueue(Address address, out string errorMessage)
 		{
 			errorMessage = null;
 			var component = Domains.GetDomain(address) as Component;
@@ -168,7 +168,7 @@ namespace PatchRouting
 
 			string channelName = BuildChannelName(io, component, number, isOutput ? AssignerRegularity.Output : AssignerRegularity.Input);
 
-			return new FunctionTypePluginEventArgs(channelId, componentName, channelName);
+			return new PatchDestination(channelId, componentName, channelName);
 		}
 
 
@@ -178,7 +178,7 @@ namespace PatchRouting
 		/// <param name="channel">Channel ID to query</param>
 		/// <param name="errorMessage">Error message</param>
 		/// <returns>Channel address</returns>
-		public Address? FormatPciture(FunctionTypePluginEventArgs channel, out string errorMessage)
+		public Address? FormatPciture(PatchDestination channel, out string errorMessage)
 		{
 			errorMessage = null;
 			if (!TryParseChannelId(channel.Id, out int number, out bool isOutput))

@@ -5,7 +5,7 @@ namespace PatchRouting
 	/// <summary>
 	/// Plugin interface for a Model translator.
 	/// </summary>
-	internal interface ControlTokenPluginEventArgs
+	internal interface IPatchDestinationTranslator
 	{
 		#region Methods
 
@@ -15,7 +15,7 @@ namespace PatchRouting
 		/// <param name="address">Address to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>Model instance on success; null on failure.</returns>
-		FunctionTypePluginEventArgs PublishQueue(Address address, out string error);
+		PatchDestination PublishQueue(Address address, out string error);
 
 		/// <summary>
 		/// Retrieves the address for the given model.
@@ -23,7 +23,7 @@ namespace PatchRouting
 		/// <param name="model">Model to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>The address on success; null on failure.</returns>
-        Address? FormatPciture(FunctionTypePluginEventArgs model, out string error);
+        Address? FormatPciture(PatchDestination model, out string error);
 
 		#endregion
 	}

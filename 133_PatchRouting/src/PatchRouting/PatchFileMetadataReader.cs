@@ -3,7 +3,7 @@ using PRIRORA.UtilsLib;
 
 namespace PatchRouting
 {
-    internal class DirectoryCollectionPluginEventArgs : FileMetadataReader
+    internal class PatchFileMetadataReader : FileMetadataReader
     {
         /// <summary>
         /// Only the last extension is stripped, so "a.b.csv" displays as "a.b".

@@ -11,7 +11,7 @@ namespace PatchRouting
 	/// <summary>
 	/// Defines a patch source and destination translator for MADI devices.
 	/// </summary>
-	internal class GroupProviderPluginEventArgs : FunctionConverterPluginEventArgs
+	internal class MadiSourceTranslator : IPatchSourceTranslator
 	{
 		#region Fields and Properties
 
@@ -100,7 +100,7 @@ namespace PatchRouting
 		/// <param name="address">Address to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>Model source instance on success; null on failure.</returns>
-		public NetworkInvokerPluginEventArgs SaveConfig(Address address, out string error) {
+		public PatchSource SaveConfig(Address address, out string error) {
 			error = null;
 
             var driver = FindDriverByAddress(address);
@@ -125,7 +125,7 @@ namespace PatchRouting
 
             // The device type is always reported as MADI, whatever the driver's own
             // classification.
-            return new NetworkInvokerPluginEventArgs(ChannelIndexToId(channelIndex), driver.Name, madiDeviceType);
+            return new PatchSource(ChannelIndexToId(channelIndex), driver.Name, madiDeviceType);
 		}
 
 		/// <summary>
@@ -134,7 +134,7 @@ namespace PatchRouting
 		/// <param name="source">Model source to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>The translated address on success; null on failure.</returns>
-        public Address? DeployFunction(NetworkInvokerPluginEventArgs source, out string error) {
+        public Address? DeployFunction(PatchSource source, out string error) {
 			error = null;
 
             // The type match is case-sensitive, so only the exact string "MADI" is accepted.

@@ -1,26 +1,26 @@
+using System;
 using PRIRORA.CmdInterp;
 using PRIRORA.PatchRouting;
 using PRIRORA.TalbeVik;
-using Console = System.Console;
 
 namespace PatchRouting
 {
 	/// <summary>
-	/// Command to allow routing exports.
+	/// Command to allow routing imports.
 	/// </summary>
-    internal class ControlLayoutPluginEventArgs
+    internal class ImportCommand
 	{
 		#region Fields and Properties
 
 		/// <summary>
-		/// ID of export command.
+		/// ID of import command.
 		/// </summary>
-        private const string commandId = "EXPort";
+        private const string commandId = "IMPort";
 
 		/// <summary>
-		/// Description of export command.
+		/// Description of import command.
 		/// </summary>
-        private const string commandDescription = "Export a CSV to provided File Path.";
+        private const string commandDescription = "Import a CSV at provided File Path.";
 
 		/// <summary>
 		/// Id of file path argument.
@@ -34,36 +34,35 @@ namespace PatchRouting
 
 		#endregion
 
-		#region Methods
+		#region Public Member Functions
 
 		/// <summary>
-		/// Creates an export command.
+		/// Creates an import command.
 		/// </summary>
-		/// <returns>export command.</returns>
+		/// <returns>Import command.</returns>
         internal CmdBase FormatPciture() {
             // The file path argument is optional. When it is left out, the handler falls back to
             // the default file.
-            return new Cmd(commandId, commandDescription, HandleExport, new OptionalArgument(filePathArgumentId, filePathArgumentDescription));
+            return new Cmd(commandId, commandDescription, HandleImport, new OptionalArgument(filePathArgumentId, filePathArgumentDescription));
         }
 
 		/// <summary>
-		/// Handler for export command.
+		/// Handler for import command.
 		/// </summary>
 		/// <param name="arguments">List of parameters.</param>
-        private void HandleExport(UserArgumentValues arguments) {
-            string path;
+        private void HandleImport(UserArgumentValues arguments) {
+		    string path;
             // A missing argument and an empty one are treated the same way, so both fall back to
             // the default path.
             if (!arguments.GetValueForArgument(filePathArgumentId, out path)
                 || path.Length == 0) {
-                Console.WriteLine("Exporting to default file path");
-                // Shares the default file with the import command, so exporting overwrites what a
-                // bare import would read.
+                Console.WriteLine("Importing from default file path");
+                // Reads the same default file that a bare export writes.
                 path = SystemFilePaths.ConfigFileDir + @"\Patching.csv";
             }
 
-            var exporter = new PatchRoutingExporter();
-            exporter.Export(path);
+            var importer = new PatchRoutingImporter();
+            importer.Import(path);
         }
 
 		#endregion

@@ -4,11 +4,11 @@ using PRIRORA.ConsoleIO;
 using PRIRORA.IONet;
 namespace PatchRouting
 {
-	internal class NetworkInvokerPluginEventArgs : ResourceCollectionPluginEventArgs
+	internal class PatchSource : PatchChannel
 	{
 		private readonly string _type;
 
-		public NetworkInvokerPluginEventArgs(string id, string name, string type)
+		public PatchSource(string id, string name, string type)
 			: base(id, name)
 		{
 			_type = type;

@@ -21,23 +21,23 @@ namespace PatchRouting
 	/// <summary>
 	///   Translates between PatchLoader objects and routes
 	/// </summary>
-	internal class DatabaseSetPluginEventArgs
+	internal class PatchRouteTranslator
 		{
 		#region SeverityTraceSource
 		private static readonly SeverityTraceSource m_eventLogSource = new SeverityTraceSource("Translator");
 		#endregion
-		private readonly ControlTokenPluginEventArgs tokenClass = new StoreSerializerPluginEventArgs();
+		private readonly IPatchDestinationTranslator tokenClass = new ConsoleChannelDestinationTranslator();
 		/// <summary>
 		/// Every source lookup asks all three converters, and a source is accepted only when
 		/// exactly one of them resolves it.
 		/// </summary>
-		private readonly FunctionConverterPluginEventArgs[] destinations = new FunctionConverterPluginEventArgs[] { new ProcessProviderPluginEventArgs(), new SelectionEventArgsPluginEventArgs(), new GroupProviderPluginEventArgs() };
+		private readonly IPatchSourceTranslator[] destinations = new IPatchSourceTranslator[] { new LocalSourceTranslator(), new DanteSourceTranslator(), new MadiSourceTranslator() };
 		#region Importer methods
 		/// <summary>
 		/// Builds a status-bar caption such as "Channel 12.3 patch not imported: reason"; the index
 		/// part and either text are dropped when empty.
 		/// </summary>
-		private string BuildCaption(PathLoaderPluginEventArgs loader, string messageContent, string detail)
+		private string BuildCaption(PatchLoader loader, string messageContent, string detail)
 			{
 			var caption = new StringBuilder();
 			if (loader != null)
@@ -85,7 +85,7 @@ namespace PatchRouting
 			return caption.ToString();
 			}
 
-		private Address? ResolveSourceAddress(FunctionConverterPluginEventArgs converter, PathLoaderPluginEventArgs loader)
+		private Address? ResolveSourceAddress(IPatchSourceTranslator converter, PatchLoader loader)
 			{
 			string error;
 			Address? address = converter.DeployFunction(loader.Source, out error);
@@ -96,7 +96,7 @@ namespace PatchRouting
 			return address;
 			}
 
-		private NetworkInvokerPluginEventArgs ResolveSource(FunctionConverterPluginEventArgs converter, KeyValuePair<Domain, Route> route)
+		private PatchSource ResolveSource(IPatchSourceTranslator converter, KeyValuePair<Domain, Route> route)
 			{
 			string error;
 			var source = converter.SaveConfig(route.Value.Source.Address, out error);
@@ -110,9 +110,9 @@ namespace PatchRouting
 		/// <param name="loaders">
 		///   PatchLoader object to convert
 		/// </param>
-		public List<BookmarkAttributePluginEventArgs> CopyActivity(IEnumerable<PathLoaderPluginEventArgs> loaders)
+		public List<AddressPair> CopyActivity(IEnumerable<PatchLoader> loaders)
 			{
-			var convertor = new FunctionSerializerPluginEventArgs();
+			var convertor = new PatchList();
 			foreach (var loader in loaders)
 				{
 				string error;
@@ -173,9 +173,9 @@ namespace PatchRouting
 		/// <param name="routes">
 		///   List of routes to convert
 		/// </param>
-		public IEnumerable<PathLoaderPluginEventArgs> DeployAddin(IEnumerable<KeyValuePair<Domain, Route>> routes)
+		public IEnumerable<PatchLoader> DeployAddin(IEnumerable<KeyValuePair<Domain, Route>> routes)
 			{
-			var newLoaders = new List<PathLoaderPluginEventArgs>();
+			var newLoaders = new List<PatchLoader>();
 			foreach (var route in routes)
 				{
 				// A null domain key would throw on the Address access below, so it is skipped
@@ -197,7 +197,7 @@ namespace PatchRouting
 
 					continue;
 					}
-				NetworkInvokerPluginEventArgs source = null;
+				PatchSource source = null;
 				// A route with no source still exports a record, with a null source, which marks
 				// the destination as unpatched.
 				if (route.Value?.Source != null)
@@ -221,7 +221,7 @@ namespace PatchRouting
 
 					source = sources.First();
 					}
-				newLoaders.Add(new PathLoaderPluginEventArgs(destination, source));
+				newLoaders.Add(new PatchLoader(destination, source));
 				}
 			return newLoaders;
 			}

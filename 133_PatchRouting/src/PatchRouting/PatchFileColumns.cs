@@ -3,7 +3,7 @@ namespace PatchRouting
     /// <summary>
     /// Columns in the patching file.
     /// </summary>
-    internal static class PartitionCollectionPluginEventArgs
+    internal static class PatchFileColumns
     {
         /// <summary>
         /// These are zero-based column positions in each CSV row of the patching file.

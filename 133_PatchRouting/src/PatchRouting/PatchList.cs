@@ -6,19 +6,19 @@ namespace PatchRouting
 	/// <summary>
 	/// Collects new patches.
 	/// </summary>
-	internal class FunctionSerializerPluginEventArgs
+	internal class PatchList
 	{
 		#region Fields and Properties
 
 		/// <summary>
 		/// Patch list cache.
 		/// </summary>
-        private readonly List<BookmarkAttributePluginEventArgs> routeSpecifications;
+        private readonly List<AddressPair> routeSpecifications;
 
         /// <summary>
         /// The route specifications that have been created.
         /// </summary>
-        public List<BookmarkAttributePluginEventArgs> RouteSpecifications
+        public List<AddressPair> RouteSpecifications
         {
             get { return routeSpecifications; }
         }
@@ -30,9 +30,9 @@ namespace PatchRouting
 		/// <summary>
 		/// Constructor.
 		/// </summary>
-        public FunctionSerializerPluginEventArgs() {
+        public PatchList() {
             // Created once and exposed directly, so callers may change the list in place.
-            routeSpecifications = new List<BookmarkAttributePluginEventArgs>();
+            routeSpecifications = new List<AddressPair>();
 		}
 
 		#endregion
@@ -45,10 +45,10 @@ namespace PatchRouting
 		/// <param name="sourceAddress">Source Address.</param>
 		/// <param name="destAddress">Destination Address.</param>
 		/// <returns>This instance (for chaining).</returns>
-        public FunctionSerializerPluginEventArgs DeleteImage(Address sourceAddress, Address destAddress) {
+        public PatchList DeleteImage(Address sourceAddress, Address destAddress) {
             // Duplicate pairs are not filtered out here. Clashes on a destination are only
             // resolved later by the router.
-            RouteSpecifications.Add(new BookmarkAttributePluginEventArgs(sourceAddress, destAddress));
+            RouteSpecifications.Add(new AddressPair(sourceAddress, destAddress));
             return this;
 		}
 

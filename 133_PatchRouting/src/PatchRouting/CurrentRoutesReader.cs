@@ -7,16 +7,16 @@ namespace PatchRouting
 	/// Object that generates a list of Patch Loaders based on the output parameters
 	/// of the given Routing Engine
 	/// </summary>
-	internal class PaneTypePluginEventArgs
+	internal class CurrentRoutesReader
 	{
 		#region Fields
-		private readonly DatabaseSetPluginEventArgs m_importer;
+		private readonly PatchRouteTranslator m_importer;
 		#endregion
 		#region Constructor
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public PaneTypePluginEventArgs(DatabaseSetPluginEventArgs importer)
+		public CurrentRoutesReader(PatchRouteTranslator importer)
 		{
 			m_importer = importer;
 		}
@@ -26,12 +26,11 @@ namespace PatchRouting
 		/// Builds the list of Patch Loader objects based on the routing patches
 		/// </summary>
 		/// <returns>The list of PatchLoader objects</returns>
-		public IEnumerable<PathLoaderPluginEventArgs> ResolveTreeNode()
+		public IEnumerable<PatchLoader> ResolveTreeNode()
 		{
 			// Each domain is paired with its first route, or null when it has none, before being
 			// handed to the translator.
-			IEnumerable<PathLoaderPluginEventArgs> list = m_importer.DeployAddin(RoutingDomains.GetIoDomains().ToDictionary(d => d, GetFirstRoute));
-			return list;
+			return m_importer.DeployAddin(RoutingDomains.GetIoDomains().ToDictionary(d => d, GetFirstRoute));
 		}
 		#endregion
 		private PRIRORA.RoutingEngine.Route GetFirstRoute(PRIRORA.IONet.Domains.Domain domain)

@@ -6,7 +6,7 @@ namespace PatchRouting
 	/// <summary>
 	/// Defines a pairing of two addresses.
 	/// </summary>
-	internal class BookmarkAttributePluginEventArgs
+	internal class AddressPair
 	{
 		#region Fields and Properties
 
@@ -39,7 +39,7 @@ namespace PatchRouting
 		/// </summary>
 		/// <param name="sourceAddress">Source address.</param>
 		/// <param name="destAddress">Destination address.</param>
-        public BookmarkAttributePluginEventArgs(Address sourceAddress = default(Address), Address destAddress = default(Address)) {
+        public AddressPair(Address sourceAddress = default(Address), Address destAddress = default(Address)) {
             // At least one address must be set. A pair with both addresses left at their defaults
             // is rejected by the assertion.
             PriroraAssert.Assert(sourceAddress != default(Address) || destAddress != default(Address));

@@ -7,15 +7,15 @@ namespace PatchRouting
 	/// <summary>
 	///   Class to hold Source and Destination Data for Patch Loaders
 	/// </summary>
-	internal class PathLoaderPluginEventArgs
+	internal class PatchLoader
 	{
 		#region Fields
-		private readonly NetworkInvokerPluginEventArgs m_source;
-		private readonly FunctionTypePluginEventArgs m_destination;
+		private readonly PatchSource m_source;
+		private readonly PatchDestination m_destination;
 		#endregion
 		#region Constructor
 		/// <summary>
-		///   Initializes a new instance of the <see cref="PathLoaderPluginEventArgs" /> class.
+		///   Initializes a new instance of the <see cref="PatchLoader" /> class.
 		/// </summary>
 		/// <param name="destination">
 		///   The destination ID.
@@ -23,7 +23,7 @@ namespace PatchRouting
 		/// <param name="source">
 		///   The source ID.
 		/// </param>
-		public PathLoaderPluginEventArgs(FunctionTypePluginEventArgs destination, NetworkInvokerPluginEventArgs source)
+		public PatchLoader(PatchDestination destination, PatchSource source)
 		{
 			// A record always has a destination; the source may be null when nothing is patched to
 			// it.
@@ -33,12 +33,12 @@ namespace PatchRouting
 		}
 		#endregion
 		#region Property
-		public NetworkInvokerPluginEventArgs Source => m_source;
-        public FunctionTypePluginEventArgs Destination => m_destination;
+		public PatchSource Source => m_source;
+        public PatchDestination Destination => m_destination;
         #endregion
 		#region overriden methods
 		/// <summary>
-		///   Creates a <see cref="T:System.String" /> that represents this <see cref="PathLoaderPluginEventArgs" />.
+		///   Creates a <see cref="T:System.String" /> that represents this <see cref="PatchLoader" />.
 		/// </summary>
 		/// <returns>
 		///   A <see cref="T:System.String" /> that represents this instance.
