@@ -24,8 +24,8 @@ namespace PRIRORA.EmberPlus
 
         #region Fields
 
-        private readonly Dictionary<ushort, MemoryCollectionPluginEventArgs> r_services =
-            new Dictionary<ushort, MemoryCollectionPluginEventArgs>();
+        private readonly Dictionary<ushort, EmberPlusProvider> r_services =
+            new Dictionary<ushort, EmberPlusProvider>();
 
         private readonly object ioLockObj = new object();
 
@@ -53,11 +53,11 @@ namespace PRIRORA.EmberPlus
 
         #region Properties
 
-        internal IEnumerable<MemoryCollectionPluginEventArgs> PublishQueue
+        internal IEnumerable<EmberPlusProvider> PublishQueue
         {
             get
             {
-                IEnumerable<MemoryCollectionPluginEventArgs> readOnlyServices;
+                IEnumerable<EmberPlusProvider> readOnlyServices;
                 lock (this.ioLockObj)
                 {
                     readOnlyServices = this.r_services.Values.ToList();
@@ -73,7 +73,7 @@ namespace PRIRORA.EmberPlus
         /// <summary>
         /// Reverse lookup of a service's id by scanning the registry.
         /// </summary>
-        internal ushort FormatPciture(MemoryCollectionPluginEventArgs service)
+        internal ushort FormatPciture(EmberPlusProvider service)
         {
             PriroraAssert.Assert(this.r_services.Values.Contains(service), "Provided service is unmanaged.");
             ushort id;
@@ -88,11 +88,11 @@ namespace PRIRORA.EmberPlus
         /// The id must be registered; a missing id fails the assertion and then the dictionary
         /// lookup.
         /// </summary>
-        internal MemoryCollectionPluginEventArgs CopyActivity(ushort id)
+        internal EmberPlusProvider CopyActivity(ushort id)
         {
             PriroraAssert.Assert(this.r_services.Keys.Contains(id), "No EmberPlus Service found with that id.");
 
-            MemoryCollectionPluginEventArgs service = null;
+            EmberPlusProvider service = null;
             lock (this.ioLockObj)
             {
                 service = this.r_services[id];
@@ -129,7 +129,7 @@ namespace PRIRORA.EmberPlus
             lock (this.ioLockObj)
             {
                 id = this.DeployAddin();
-                this.r_services.Add(id, new MemoryCollectionPluginEventArgs(port, rootNode));
+                this.r_services.Add(id, new EmberPlusProvider(port, rootNode));
             }
 
             return id;
@@ -137,13 +137,13 @@ namespace PRIRORA.EmberPlus
 
         public bool GetIsServiceRunning(ushort id)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             return service.DeployFunction;
         }
 
         public bool StartService(ushort id)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             if (!service.DeployFunction)
             {
                 // The root is shown before the listener starts, so the first clients already see
@@ -157,7 +157,7 @@ namespace PRIRORA.EmberPlus
 
         public void StopService(ushort id)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             if (service.DeployFunction)
             {
                 service.TestNode();
@@ -170,7 +170,7 @@ namespace PRIRORA.EmberPlus
         /// </summary>
         public void DestroyService(ushort id)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             lock (this.ioLockObj)
             {
                 this.r_services.Remove(id);
@@ -181,7 +181,7 @@ namespace PRIRORA.EmberPlus
 
         public int GetServicePort(ushort id)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             return service.PortNumber;
         }
 
@@ -191,7 +191,7 @@ namespace PRIRORA.EmberPlus
         /// </summary>
         public void UpdateServicePort(ushort id, int newPortNumber)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             if (service.PortNumber == newPortNumber)
             {
                 return;
@@ -233,7 +233,7 @@ namespace PRIRORA.EmberPlus
 
         public void RegisterForSeviceRunningEvent(ushort id, EventHandler <BoolValueEventArgs> handler)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             if (service != null)
             {
                 service.ServiceRunningChanged += handler;
@@ -242,7 +242,7 @@ namespace PRIRORA.EmberPlus
 
         public void DeregisterFromSeviceRunningEvent(ushort id, EventHandler <BoolValueEventArgs> handler)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             if (service != null)
             {
                 service.ServiceRunningChanged -= handler;
@@ -251,7 +251,7 @@ namespace PRIRORA.EmberPlus
 
         public void RegisterForSevicePortEvent(ushort id, EventHandler <RealValueEventArgs> handler)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             if (service != null)
             {
                 service.ServicePortChanged += handler;
@@ -260,7 +260,7 @@ namespace PRIRORA.EmberPlus
 
         public void DeregisterFromSevicePortEvent(ushort id, EventHandler <RealValueEventArgs> handler)
         {
-            MemoryCollectionPluginEventArgs service = this.CopyActivity(id);
+            EmberPlusProvider service = this.CopyActivity(id);
             if (service != null)
             {
                 service.ServicePortChanged -= handler;

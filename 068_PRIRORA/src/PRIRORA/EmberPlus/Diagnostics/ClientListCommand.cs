@@ -21,12 +21,12 @@ namespace PRIRORA.EmberPlus.Diagnostics
 
         #region Static Fields
 
-        private static readonly Tabulator<DirectoryFactoryPluginEventArgs> TabGen =
-            new Tabulator<DirectoryFactoryPluginEventArgs>(
-                        new ColumnDefinition<DirectoryFactoryPluginEventArgs>(
+        private static readonly Tabulator<EmberPlusProviderClient> TabGen =
+            new Tabulator<EmberPlusProviderClient>(
+                        new ColumnDefinition<EmberPlusProviderClient>(
                             "local address", 
                             gew => gew.Socket.LocalEndPoint.ToString()), 
-                        new ColumnDefinition<DirectoryFactoryPluginEventArgs>("remote address", 
+                        new ColumnDefinition<EmberPlusProviderClient>("remote address", 
                             gew => gew.Socket.RemoteEndPoint.ToString()));
         #endregion
 

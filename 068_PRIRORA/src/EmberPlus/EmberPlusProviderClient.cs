@@ -14,7 +14,7 @@ using PRIRORA.UtilsLib;
 
 namespace EmberPlus
 {
-    internal class DirectoryFactoryPluginEventArgs : IDisposable
+    internal class EmberPlusProviderClient : IDisposable
     {
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("EmberPlusClient");
         private static readonly int bufferSize = 1024;
@@ -32,7 +32,7 @@ namespace EmberPlus
         private readonly object syncRoot = new object();
         private readonly object sendLock = new object();
         private readonly Socket socket;
-        private readonly MemoryCollectionPluginEventArgs server;
+        private readonly EmberPlusProvider server;
         private readonly GlowReader reader;
         private readonly byte[] receiveBuffer = new byte[bufferSize];
         /// <summary>
@@ -40,7 +40,7 @@ namespace EmberPlus
         /// </summary>
         private readonly Dictionary<int, System.DateTime> lastErrorTimes = new Dictionary<int, System.DateTime>();
 
-        public DirectoryFactoryPluginEventArgs(MemoryCollectionPluginEventArgs server, Socket socket)
+        public EmberPlusProviderClient(EmberPlusProvider server, Socket socket)
         {
             this.server = server;
             this.socket = socket;
@@ -222,7 +222,7 @@ namespace EmberPlus
 			GlowContainer container = e.Root as GlowContainer;
 			if (container != null)
 			{
-				new ViewFactoryPluginEventArgs(this).Walk(container);
+				new EmberPlusRequestWalker(this).Walk(container);
 			}
 			else
 			{
@@ -306,7 +306,7 @@ namespace EmberPlus
 		private void OnPackageReady(object sender, EmberLib.Framing.FramingBerOutput.PackageReadyArgs e)
 		{
 			Socket currentSocket;
-			MemoryCollectionPluginEventArgs currentServer;
+			EmberPlusProvider currentServer;
 
 			lock (syncRoot)
 			{

@@ -16,7 +16,7 @@ namespace EmberPlus
     /// One Ember+ provider: listens on a TCP port, owns the connected clients and the root node it
     /// serves. It counts as running exactly while a listener exists.
     /// </summary>
-    internal class MemoryCollectionPluginEventArgs : IDisposable
+    internal class EmberPlusProvider : IDisposable
     {
         #region Fields
 
@@ -27,7 +27,7 @@ namespace EmberPlus
         /// Guarded by ioLockObj, because accept callbacks add clients on thread-pool threads while
         /// callers enumerate or close them.
         /// </summary>
-        private readonly List <DirectoryFactoryPluginEventArgs> r_clients = new List<DirectoryFactoryPluginEventArgs>();
+        private readonly List <EmberPlusProviderClient> r_clients = new List<EmberPlusProviderClient>();
             
         private int m_port;
         private TcpListener m_tcpListener;
@@ -36,7 +36,7 @@ namespace EmberPlus
 
         #region Constructors and Destructors
 
-        public MemoryCollectionPluginEventArgs(int port, EmberPlusNode rootNode)
+        public EmberPlusProvider(int port, EmberPlusNode rootNode)
         {
             this.PortNumber = port;
             this.r_rootNode = rootNode;
@@ -149,11 +149,11 @@ namespace EmberPlus
         /// <summary>
         /// Returns a snapshot, so callers may enumerate it while clients connect or disconnect.
         /// </summary>
-        internal IEnumerable<DirectoryFactoryPluginEventArgs> CopyOptions
+        internal IEnumerable<EmberPlusProviderClient> CopyOptions
         {
             get
             {
-                IEnumerable <DirectoryFactoryPluginEventArgs> readOnlyElements;
+                IEnumerable <EmberPlusProviderClient> readOnlyElements;
                 lock (this.ioLockObj)
                 {
                     readOnlyElements = this.r_clients.ToList();
@@ -162,10 +162,10 @@ namespace EmberPlus
             }
         }
 
-        internal DirectoryFactoryPluginEventArgs InsertEditor(Socket socket)
+        internal EmberPlusProviderClient InsertEditor(Socket socket)
         {
             s_log.TraceEvent(TraceEventType.Information, 0, "Opening Client: {0}", socket.RemoteEndPoint);
-            DirectoryFactoryPluginEventArgs client = new DirectoryFactoryPluginEventArgs(this, socket);
+            EmberPlusProviderClient client = new EmberPlusProviderClient(this, socket);
             lock (this.ioLockObj)
             {
                 this.r_clients.Add(client);
@@ -176,7 +176,7 @@ namespace EmberPlus
         /// <summary>
         /// The client is removed under the lock but disposed outside it.
         /// </summary>
-        internal void DisposeSymbol(DirectoryFactoryPluginEventArgs gewClient)
+        internal void DisposeSymbol(EmberPlusProviderClient gewClient)
         {
             s_log.TraceEvent(TraceEventType.Information, 0, "Closing Client: {0}", gewClient.Socket.RemoteEndPoint);
             
@@ -197,7 +197,7 @@ namespace EmberPlus
             lock (this.ioLockObj)
             {
                 // Iterates a copy, because closing a client removes it from the list being walked.
-                foreach (DirectoryFactoryPluginEventArgs client in this.r_clients.ToList())
+                foreach (EmberPlusProviderClient client in this.r_clients.ToList())
                 {
                     this.DisposeSymbol(client);
                 }

@@ -14,18 +14,18 @@ namespace EmberPlus
     /// Handles Glow messages received from one client and resolves their paths against that
     /// client's tree.
     /// </summary>
-    internal class ViewFactoryPluginEventArgs : GlowWalker
+    internal class EmberPlusRequestWalker : GlowWalker
     {
         #region Static Fields
 
         private static readonly SeverityTraceSource s_log = new SeverityTraceSource("EmberPlusWalker");
-        private readonly DirectoryFactoryPluginEventArgs r_gewClient;
+        private readonly EmberPlusProviderClient r_gewClient;
 
         #endregion
 
         #region Constructors and Destructors
 
-        public ViewFactoryPluginEventArgs(DirectoryFactoryPluginEventArgs gewClient)
+        public EmberPlusRequestWalker(EmberPlusProviderClient gewClient)
         {
             this.r_gewClient = gewClient;
         }
