@@ -59,7 +59,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics.ConMon
             catch
             {
                 System.Console.WriteLine("Invalid channel type.");
-                PaneInfoPaneEditor.OpenAction();
+                ChannelTypesCommand.OpenAction();
                 // The out parameter must be assigned on every path; this value only fills it when
                 // returning false.
                 channelType = (ChannelType)ushort.MaxValue;
@@ -80,7 +80,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics.ConMon
             catch
             {
                 System.Console.WriteLine("Invalid channel direction.");
-                StoreScopePaneEditor.InsertPage();
+                ChannelDirectionsCommand.InsertPage();
                 channelDirection = (ChannelDirection)1;
                 return false;
             }

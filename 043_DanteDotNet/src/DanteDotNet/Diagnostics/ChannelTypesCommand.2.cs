@@ -6,11 +6,11 @@ using PRIRORA.UtilsLib;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal class PaneInfoPaneEditor : Command
+    internal class ChannelTypesCommand : Command
     {
         public const string nodeCollection = "PCHannels";
 
-        public PaneInfoPaneEditor()
+        public ChannelTypesCommand()
         { }
 
         public override CmdBase Cmd

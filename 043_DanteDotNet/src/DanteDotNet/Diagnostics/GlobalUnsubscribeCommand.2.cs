@@ -9,9 +9,9 @@ namespace DanteDotNet.Diagnostics
 {
 	/// <summary>
 	/// Disables ConMon monitoring for Dante,
-	/// as enabled by <see cref="ActionListPaneEditor"/>.
+	/// as enabled by <see cref="GlobalSubscribeCommand"/>.
 	/// </summary>
-	internal class ActivatorTokenPaneEditor : Command
+	internal class GlobalUnsubscribeCommand : Command
 	{
 		public override CmdBase Cmd => new Cmd
 		(

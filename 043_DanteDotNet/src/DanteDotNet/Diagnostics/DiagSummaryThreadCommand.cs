@@ -4,9 +4,9 @@ using PRIRORA.CmdInterp;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class ImageManagerPaneEditor : Command
+    sealed internal class DiagSummaryThreadCommand : Command
     {
-        public ImageManagerPaneEditor()
+        public DiagSummaryThreadCommand()
         { }
 
         public override CmdBase Cmd

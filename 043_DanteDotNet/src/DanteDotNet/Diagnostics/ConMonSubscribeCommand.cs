@@ -10,12 +10,12 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     ///     ConMon subscription commands
     /// </summary>
-    internal class PackageTablePaneEditor : ConMon.Command
+    internal class ConMonSubscribeCommand : ConMon.Command
     {
         /// <summary>
         ///     Constructor
         /// </summary>
-        public PackageTablePaneEditor()
+        public ConMonSubscribeCommand()
         {
         }
 

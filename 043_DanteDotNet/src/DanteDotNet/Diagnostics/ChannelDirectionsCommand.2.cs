@@ -6,11 +6,11 @@ using PRIRORA.UtilsLib;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal class StoreScopePaneEditor : Command
+    internal class ChannelDirectionsCommand : Command
     {
         public const string nameCount = "PDIRections";
 
-        public StoreScopePaneEditor()
+        public ChannelDirectionsCommand()
         { }
 
         public override CmdBase Cmd

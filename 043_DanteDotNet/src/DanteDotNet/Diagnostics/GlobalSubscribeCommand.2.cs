@@ -11,7 +11,7 @@ namespace DanteDotNet.Diagnostics
 	/// Globally subscribes to ConMon monitoring messages
 	/// for a channel type.
 	/// </summary>
-	internal class ActionListPaneEditor : Command
+	internal class GlobalSubscribeCommand : Command
 	{
 		public override CmdBase Cmd => new Cmd
 		(

@@ -12,7 +12,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     ///     ConMon subscription commands
     /// </summary>
-    sealed class BuilderLayoutPaneEditor : ConMon.Command
+    sealed class PrintDeviceCommand : ConMon.Command
     {
         /// <summary>
         ///     Device name
@@ -22,7 +22,7 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         ///     Constructor
         /// </summary>
-        public BuilderLayoutPaneEditor()
+        public PrintDeviceCommand()
         {
         }
 

@@ -9,9 +9,9 @@ using PRIRORA.UtilsLib;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal class NetworkTypePaneEditor : Command
+    internal class ManagerCommand : Command
     {
-        public NetworkTypePaneEditor()
+        public ManagerCommand()
         { }
 
         const string commandName = "MANager";

@@ -6,9 +6,9 @@ using PRIRORA.DanteDotNet.Diagnostics.ConMon;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class ClientCollectionPaneEditor : Command
+    sealed internal class ControlMessageTimeoutCommand : Command
     {
-        public ClientCollectionPaneEditor()
+        public ControlMessageTimeoutCommand()
         { }
 
         public override CmdBase Cmd

@@ -5,9 +5,9 @@ using PRIRORA.DanteDotNet.Diagnostics.ConMon;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class PluginPaneEditor : Command
+    sealed internal class ProfilerCommand : Command
     {
-        public PluginPaneEditor()
+        public ProfilerCommand()
         {}
 
         public override CmdBase Cmd

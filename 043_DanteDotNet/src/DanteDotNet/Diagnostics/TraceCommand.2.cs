@@ -17,7 +17,7 @@ namespace DanteDotNet.Diagnostics
 	/// Console command that turns tracing of received control, monitoring and metering messages on
 	/// or off, one switch per message kind.
 	/// </summary>
-	internal sealed class PartitionFactoryPaneEditor : Command
+	internal sealed class TraceCommand : Command
 	{
 		/// <summary>
 		/// Each toggle owns the add and remove of one handler; keeping both in the same toggle

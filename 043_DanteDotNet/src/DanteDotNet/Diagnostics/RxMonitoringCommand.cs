@@ -6,7 +6,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Monitoring command commands
     /// </summary>
-    class TemplateHelperPaneEditor : ConMon.Command
+    class RxMonitoringCommand : ConMon.Command
     {
         /// <summary>
         /// Node to hold child command menus
@@ -16,7 +16,7 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// Constructor
         /// </summary>
-        internal TemplateHelperPaneEditor()
+        internal RxMonitoringCommand()
         {
             // The RXMONitoring menu is built once and returned unchanged by Cmd.
             menu = new CmdLevel("RXMONitoring", "Commands that configure the reception of monitoring messages.");

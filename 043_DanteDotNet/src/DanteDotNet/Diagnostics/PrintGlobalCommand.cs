@@ -8,12 +8,12 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     ///     ConMon subscription commands
     /// </summary>
-    internal sealed class ConditionDesignerPaneEditor : ConMon.Command
+    internal sealed class PrintGlobalCommand : ConMon.Command
     {
         /// <summary>
         ///     Constructor
         /// </summary>
-        public ConditionDesignerPaneEditor()
+        public PrintGlobalCommand()
         {
         }
 

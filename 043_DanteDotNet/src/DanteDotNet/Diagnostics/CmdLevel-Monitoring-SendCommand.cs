@@ -10,7 +10,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     ///     Monitoring command sending menu
     /// </summary>
-    class ConditionTypePaneEditor : ConMon.Command
+    class SendCommand : ConMon.Command
     {
         /// <summary>
         ///     Node to hold child command menus
@@ -20,15 +20,15 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         ///     Constructor
         /// </summary>
-        internal ConditionTypePaneEditor()
+        internal SendCommand()
         {
             // Every SEND subcommand is constructed here once and registered in the order listed.
             menu = new CmdLevel("SEND", "Commands that send ConMon messages.");
 
-            menu.AddCmd(new RegistryEventArgsPaneEditor().Cmd);
-            menu.AddCmd(new DirectoryInfoPaneEditor().Cmd);
-            menu.AddCmd(new ComponentListPaneEditor().Cmd);
-            menu.AddCmd(new ControlDesignerPaneEditor().Cmd);
+            menu.AddCmd(new SendBroadcastCommand().Cmd);
+            menu.AddCmd(new SendControlCommand().Cmd);
+            menu.AddCmd(new SendIdentifyCommand().Cmd);
+            menu.AddCmd(new SendStatusCommand().Cmd);
         }
 
         /// <summary>
@@ -41,12 +41,12 @@ namespace DanteDotNet.Diagnostics
     /// Command to send a Broadcast message, which is implemented
     /// here as a monitoring message on the broadcast ConMon channel
     /// </summary>
-    class RegistryEventArgsPaneEditor : DirectoryServicePaneEditor
+    class SendBroadcastCommand : MonitoringMessageCommand
     {
         /// <summary>
         /// Constructor
         /// </summary>
-        public RegistryEventArgsPaneEditor()
+        public SendBroadcastCommand()
         {
         }
 
@@ -70,12 +70,12 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Command to send a unicast control message with PRIRORA vendor ID
     /// </summary>
-    class DirectoryInfoPaneEditor : ConMon.Command
+    class SendControlCommand : ConMon.Command
     {
         /// <summary>
         /// Constructor
         /// </summary>
-        public DirectoryInfoPaneEditor()
+        public SendControlCommand()
         {
         }
 
@@ -119,12 +119,12 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Command to send an identify message
     /// </summary>
-    class ComponentListPaneEditor : ConMon.Command
+    class SendIdentifyCommand : ConMon.Command
     {
         /// <summary>
         /// Constructor
         /// </summary>
-        public ComponentListPaneEditor()
+        public SendIdentifyCommand()
         {
         }
 
@@ -168,9 +168,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Base type for monitoring message commands
     /// </summary>
-    abstract class DirectoryServicePaneEditor : ConMon.Command
+    abstract class MonitoringMessageCommand : ConMon.Command
     {
-        protected DirectoryServicePaneEditor()
+        protected MonitoringMessageCommand()
         {
         }
 
@@ -211,12 +211,12 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Command to send a multicast PRIRORA status message
     /// </summary>
-    class ControlDesignerPaneEditor : DirectoryServicePaneEditor
+    class SendStatusCommand : MonitoringMessageCommand
     {
         /// <summary>
         /// Constructor
         /// </summary>
-        public ControlDesignerPaneEditor()
+        public SendStatusCommand()
         {
         }
 

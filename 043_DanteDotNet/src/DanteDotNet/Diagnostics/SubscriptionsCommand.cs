@@ -6,7 +6,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     ///     Top level ConMon command menu
     /// </summary>
-    internal sealed class PartitionTokenPaneEditor : ConMon.Command
+    internal sealed class SubscriptionsCommand : ConMon.Command
     {
         /// <summary>
         ///     Node to hold child command menus
@@ -16,7 +16,7 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         ///     Constructor
         /// </summary>
-        internal PartitionTokenPaneEditor()
+        internal SubscriptionsCommand()
         {
             // The menu is built once in the constructor, so every child command object is created
             // here and the same menu is returned by Cmd.
@@ -24,12 +24,12 @@ namespace DanteDotNet.Diagnostics
 
             // Child commands are added in this order, which is the order they are registered in
             // the menu.
-            menu.AddCmd(new ActionListPaneEditor().Cmd);
-            menu.AddCmd(new ActivatorTokenPaneEditor().Cmd);
-            menu.AddCmd(new BuilderLayoutPaneEditor().Cmd);
-            menu.AddCmd(new ConditionDesignerPaneEditor().Cmd);
-            menu.AddCmd(new PackageTablePaneEditor().Cmd);
-            menu.AddCmd(new DockingPaneContextPaneEditor().Cmd);
+            menu.AddCmd(new GlobalSubscribeCommand().Cmd);
+            menu.AddCmd(new GlobalUnsubscribeCommand().Cmd);
+            menu.AddCmd(new PrintDeviceCommand().Cmd);
+            menu.AddCmd(new PrintGlobalCommand().Cmd);
+            menu.AddCmd(new ConMonSubscribeCommand().Cmd);
+            menu.AddCmd(new ConMonUnsubscribeCommand().Cmd);
         }
 
         /// <summary>

@@ -11,12 +11,12 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     ///     ConMon subscription commands
     /// </summary>
-    internal class DockingPaneContextPaneEditor : ConMon.Command
+    internal class ConMonUnsubscribeCommand : ConMon.Command
     {
         /// <summary>
         ///     Constructor
         /// </summary>
-        public DockingPaneContextPaneEditor()
+        public ConMonUnsubscribeCommand()
         {
         }
 

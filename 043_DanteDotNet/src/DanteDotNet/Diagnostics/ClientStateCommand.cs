@@ -8,9 +8,9 @@ using PRIRORA.UtilsLib;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class ToolbarSitePaneEditor : Command
+    sealed internal class ClientStateCommand : Command
     {
-        public ToolbarSitePaneEditor()
+        public ClientStateCommand()
         {}
 
         /// <summary>
