@@ -15,7 +15,7 @@ namespace PRIRORA.ViewModel
     public class SelectablePathsMenuViewModel : ContainerViewModel
     {
         private static SelectablePathsMenuViewModel _this;
-        private readonly TemplateStreamAssistantService _tsas;
+        private readonly PathAssignmentMenuBuilder _menuBuilder;
         private List<MenuListNode> _pathsList;
 
         public SelectablePathsMenuViewModel(AssignerRegularity[] menuPathRegularities)
@@ -28,11 +28,11 @@ namespace PRIRORA.ViewModel
             }
             PriroraAssert.Assert(_this == null, "Only one SelectablePathsMenuViewModel instance may be created");
 
-            _tsas = new TemplateStreamAssistantService(menuPathRegularities);
+            _menuBuilder = new PathAssignmentMenuBuilder(menuPathRegularities);
             // The list is filled before subscribing, so the first data is present before any
             // change notification can arrive.
             Update();
-            _tsas.generatorCollection += GetUpdateData;
+            _menuBuilder.generatorCollection += GetUpdateData;
             // The instance is registered last, after construction has succeeded.
             _this = this;
         }
@@ -61,7 +61,7 @@ namespace PRIRORA.ViewModel
         public override void Load()
         {
             base.Load();
-            _tsas.CheckTemplate();
+            _menuBuilder.CheckTemplate();
         }
 
         private void Update()
@@ -76,11 +76,11 @@ namespace PRIRORA.ViewModel
         /// </summary>
         private List<MenuListNode> GetData()
         {
-            _tsas.DisconnectNetwork();
+            _menuBuilder.DisconnectNetwork();
             return new List<MenuListNode>
             {
-                TemplateStreamAssistantService.captionSet,
-                _tsas.DisconnectPath()
+                PathAssignmentMenuBuilder.captionSet,
+                _menuBuilder.DisconnectPath()
             };
         }
 

@@ -44,7 +44,7 @@ namespace PRIRORA.ViewModel.MenuLists
             // maxItems 12 there are 25 folders, then 3 folders, and then the loop stops.
             while (node.ReadOnlyChildren.Count > maxItems)
             {
-                var subMenu = global::ViewModel.OutlineStreamAssistantService.NavigateBuilder(node.DisplayString);
+                var subMenu = global::ViewModel.MenuBuilderBase.NavigateBuilder(node.DisplayString);
                                                                                                  
                 MenuListNode folder = null;
                 int displayNumber = 0;
@@ -56,7 +56,7 @@ namespace PRIRORA.ViewModel.MenuLists
                 {
                     if (folder == null)
                     {
-                        folder = global::ViewModel.OutlineStreamAssistantService.NavigateBuilder("Folder");
+                        folder = global::ViewModel.MenuBuilderBase.NavigateBuilder("Folder");
                         folderNodeCount = 0;
                         subMenu.AddChild(folder);
                     }

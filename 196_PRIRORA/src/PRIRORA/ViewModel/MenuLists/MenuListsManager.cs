@@ -25,28 +25,28 @@ namespace PRIRORA.ViewModel.MenuLists
         #region Data Members
 
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource(nameof(MenuListsManager));
-        private readonly BuilderScopeAssistantService builderScopeMenu;
-        private readonly IconScopeAssistantService cueListMenu = new IconScopeAssistantService();
-        private readonly SelectionStackAssistantService selectionStackMenu;
-        private readonly ImageConverterAssistantService menuSelectMenu = new ImageConverterAssistantService();
-        private readonly WindowSiteAssistantService monitorFunctionsMenu = new WindowSiteAssistantService();
-        private readonly ConfigSerializerAssistantService eventSelectMenu = new ConfigSerializerAssistantService();
-        private readonly RegistryCollectionAssistantService registryCollectionMenu;
-        private readonly DirectoryStackAssistantService kvmFunctionsMenu = new DirectoryStackAssistantService();
-        private readonly BuilderOptionsAssistantService builderOptionsMenu = new BuilderOptionsAssistantService();
-        private readonly SymbolServiceAssistantService symbolServiceMenu = new SymbolServiceAssistantService();
-        private readonly DriveDictionaryAssistantService driveDictionaryMenu = new DriveDictionaryAssistantService();
-        private readonly MenuLayoutAssistantService dawControlMenu = new MenuLayoutAssistantService();
-        private readonly MethodServiceAssistantService dynamicAutomationMenu = new MethodServiceAssistantService();
-        private readonly PaneStackAssistantService eventMonitorFunctionsMenu = new PaneStackAssistantService();
-        private readonly TemplateAttributeAssistantService templateAttributeMenu = new TemplateAttributeAssistantService();
-        private readonly ProcessLayoutAssistantService processLayoutMenu = new ProcessLayoutAssistantService();
-        private readonly ProjectSetAssistantService statusFunctionsMenu = new ProjectSetAssistantService();
-        private readonly ToolbarTreeAssistantService eventKvmFunctionsMenu = new ToolbarTreeAssistantService();
-        private readonly ContextTokenAssistantService pathFaderMenu;
-        private readonly GroupEditorAssistantService eventDawControlMenu = new GroupEditorAssistantService();
-        private readonly ServerDictionaryAssistantService eventDynamicAutomationMenu = new ServerDictionaryAssistantService();
-        private readonly GroupAttributeAssistantService groupAttributeMenu = new GroupAttributeAssistantService();
+        private readonly PathFunctionsMenuBuilder pathFunctionsMenu;
+        private readonly ConsoleFunctionsMenuBuilder cueListMenu = new ConsoleFunctionsMenuBuilder();
+        private readonly QuickControlsMenuBuilder quickControlsMenu;
+        private readonly MenuSelectMenuBuilder menuSelectMenu = new MenuSelectMenuBuilder();
+        private readonly MonitorFunctionsMenuBuilder monitorFunctionsMenu = new MonitorFunctionsMenuBuilder();
+        private readonly EventSelectMenuBuilder eventSelectMenu = new EventSelectMenuBuilder();
+        private readonly EventPathFunctionsMenuBuilder eventPathFunctionsMenu;
+        private readonly KvmFunctionsMenuBuilder kvmFunctionsMenu = new KvmFunctionsMenuBuilder();
+        private readonly FxSlotMenuBuilder fxSlotMenu = new FxSlotMenuBuilder();
+        private readonly MuteGroupMastersMenuBuilder muteGroupMastersMenu = new MuteGroupMastersMenuBuilder();
+        private readonly PathLiveMenuBuilder pathLiveMenu = new PathLiveMenuBuilder();
+        private readonly DawControlMenuBuilder dawControlMenu = new DawControlMenuBuilder();
+        private readonly DynamicAutomationMenuBuilder dynamicAutomationMenu = new DynamicAutomationMenuBuilder();
+        private readonly EventMonitorFunctionsMenuBuilder eventMonitorFunctionsMenu = new EventMonitorFunctionsMenuBuilder();
+        private readonly EventConsoleFunctionsMenuBuilder eventConsoleFunctionsMenu = new EventConsoleFunctionsMenuBuilder();
+        private readonly EventPathLiveMenuBuilder eventPathLiveMenu = new EventPathLiveMenuBuilder();
+        private readonly StatusFunctionsMenuBuilder statusFunctionsMenu = new StatusFunctionsMenuBuilder();
+        private readonly EventKvmFunctionsMenuBuilder eventKvmFunctionsMenu = new EventKvmFunctionsMenuBuilder();
+        private readonly PathFaderMenuBuilder pathFaderMenu;
+        private readonly EventDawControlMenuBuilder eventDawControlMenu = new EventDawControlMenuBuilder();
+        private readonly EventDynamicAutomationMenuBuilder eventDynamicAutomationMenu = new EventDynamicAutomationMenuBuilder();
+        private readonly MidiEventResetMenuBuilder midiEventResetMenu = new MidiEventResetMenuBuilder();
 
         private int currentCueId;
 
@@ -104,15 +104,15 @@ namespace PRIRORA.ViewModel.MenuLists
 
         public MenuListsManager()
         {
-            builderScopeMenu = new BuilderScopeAssistantService();
-            selectionStackMenu = new SelectionStackAssistantService();
+            pathFunctionsMenu = new PathFunctionsMenuBuilder();
+            quickControlsMenu = new QuickControlsMenuBuilder();
 
             // Subscribed before Initialise so a change raised while the menus initialise still
             // reaches NotifyDisplayListChanged, which drops it unless clients are already
             // connected.
             eventSelectMenu.generatorCollection += OnEventSelectMenuChanged;
-            registryCollectionMenu = new RegistryCollectionAssistantService();
-            pathFaderMenu = new ContextTokenAssistantService();
+            eventPathFunctionsMenu = new EventPathFunctionsMenuBuilder();
+            pathFaderMenu = new PathFaderMenuBuilder();
             Initialise();
         }
 
@@ -320,16 +320,16 @@ namespace PRIRORA.ViewModel.MenuLists
 
             var menu = new List<MenuListNode>
             {
-                OutlineStreamAssistantService.versionCollection,
+                MenuBuilderBase.versionCollection,
                 menuSelectMenu.MenuSelectBranch,
                 monitorFunctionsMenu.MonitorFunctionsBranch,
                 cueListMenu.OpenAction(),
-                builderScopeMenu.JoinAction(),
-                selectionStackMenu.ConnectDisk(),
-                builderOptionsMenu.CleanContext(),
-                symbolServiceMenu.ShowServer(),
+                pathFunctionsMenu.JoinAction(),
+                quickControlsMenu.ConnectDisk(),
+                fxSlotMenu.CleanContext(),
+                muteGroupMastersMenu.ShowServer(),
                 kvmFunctionsMenu.KvmFunctionsBranch,
-                driveDictionaryMenu.GenerateActivity()
+                pathLiveMenu.GenerateActivity()
             };
             if (Options.Options.HasDawControl)
             {
@@ -357,14 +357,14 @@ namespace PRIRORA.ViewModel.MenuLists
         /// </summary>
         private List<MenuListNode> AssembleEventMenu(EventMenuType menuType)
         {
-            registryCollectionMenu.DisconnectNetwork(menuType);
+            eventPathFunctionsMenu.DisconnectNetwork(menuType);
             var menu = new List<MenuListNode>
             {
-                OutlineStreamAssistantService.versionCollection,
+                MenuBuilderBase.versionCollection,
                 eventMonitorFunctionsMenu.MonitorFunctionsBranch,
-                templateAttributeMenu.PublishPackage(menuType),
-                registryCollectionMenu.PrintEditor(menuType),
-                processLayoutMenu.SearchDeployment(menuType),
+                eventConsoleFunctionsMenu.PublishPackage(menuType),
+                eventPathFunctionsMenu.PrintEditor(menuType),
+                eventPathLiveMenu.SearchDeployment(menuType),
             };
             if (Options.Options.HasDawControl)
             {
@@ -385,7 +385,7 @@ namespace PRIRORA.ViewModel.MenuLists
             else
             {
                 menu.Add(eventKvmFunctionsMenu.KvmFunctionsBranch);
-                menu.Add(groupAttributeMenu.UncheckNode());
+                menu.Add(midiEventResetMenu.UncheckNode());
             }
 
             return menu;
@@ -421,10 +421,10 @@ namespace PRIRORA.ViewModel.MenuLists
         /// </summary>
         private void Initialise()
         {
-            builderScopeMenu.CheckTemplate();
+            pathFunctionsMenu.CheckTemplate();
             cueListMenu.CheckTemplate();
             eventSelectMenu.CheckTemplate();
-            registryCollectionMenu.CheckTemplate();
+            eventPathFunctionsMenu.CheckTemplate();
             pathFaderMenu.CheckTemplate();
             AssignCueNavigatorDisplay();
             AssignEventManagerList();
