@@ -333,7 +333,7 @@ namespace PRIRORA.IOActionManagement
                 case ActionType.Gpio:
                     return global::IOActionManagement.GpiInputActionManager.ExitEmulator.Get(uid);
                 case ActionType.Event:
-                    return global::IOActionManagement.ContextInvokerPluginEventArgs.ExitEmulator.Get(uid);
+                    return global::IOActionManagement.EventInputActionManager.ExitEmulator.Get(uid);
                 default:
                     trace.TraceEvent(TraceEventType.Error, 0, "Unknown type of input action {0}", actionType);
                     return null;
@@ -367,7 +367,7 @@ namespace PRIRORA.IOActionManagement
                     return gpiAction;
                 case ActionType.Event:
                     EventInputAction eventAction = CreateAction(uid, args as EventInputActionEventArgs, handle);
-                    global::IOActionManagement.ContextInvokerPluginEventArgs.ExitEmulator.Register(eventAction);
+                    global::IOActionManagement.EventInputActionManager.ExitEmulator.Register(eventAction);
                     return eventAction;
                 default:
                     trace.TraceEvent(TraceEventType.Error, 0, "Add: unknown type of input action {0}", args);
@@ -389,7 +389,7 @@ namespace PRIRORA.IOActionManagement
                     global::IOActionManagement.GpiInputActionManager.ExitEmulator.Unregister(uid);
                     break;
                 case ActionType.Event:
-                    global::IOActionManagement.ContextInvokerPluginEventArgs.ExitEmulator.Unregister(uid);
+                    global::IOActionManagement.EventInputActionManager.ExitEmulator.Unregister(uid);
                     break;
                 default:
                     // The uid is looked up again here only to log it, and on this path it yields
@@ -440,11 +440,11 @@ namespace PRIRORA.IOActionManagement
                     }
                     break;
                 case ActionType.Event:
-                    global::IOActionManagement.ContextInvokerPluginEventArgs.ExitEmulator.Unregister(uid, out fireHandler);
+                    global::IOActionManagement.EventInputActionManager.ExitEmulator.Unregister(uid, out fireHandler);
                     if (fireHandler != null)
                     {
                         EventInputAction eventAction = CreateAction(uid, args as EventInputActionEventArgs, fireHandler);
-                        global::IOActionManagement.ContextInvokerPluginEventArgs.ExitEmulator.Register(eventAction);
+                        global::IOActionManagement.EventInputActionManager.ExitEmulator.Register(eventAction);
                         return eventAction;
                     }
                     break;
@@ -528,7 +528,7 @@ namespace PRIRORA.IOActionManagement
                 return ActionType.Gpio;
             }
 
-            if (global::IOActionManagement.ContextInvokerPluginEventArgs.ExitEmulator.Contains(uid))
+            if (global::IOActionManagement.EventInputActionManager.ExitEmulator.Contains(uid))
             {
                 return ActionType.Event;
             }

@@ -459,7 +459,7 @@ namespace PRIRORA.IOActionManagement
 			if (actionSettings is MidiInputActionEventArgs)
 				return new MidiInputActionHost(actionIndex, inputActionFireHandler);
 			if (actionSettings is EventInputActionEventArgs)
-				return new EmulatorSitePluginEventArgs(inputActionFireHandler);
+				return new EventInputActionHost(inputActionFireHandler);
 
 			throw new NotSupportedException("Unknown input action settings type");
 		}
@@ -529,11 +529,11 @@ namespace PRIRORA.IOActionManagement
 		protected override OutputActionHost BuildActionHost(int actionIndex, OutputActionEventArgs actionSettings)
 		{
 			if (actionSettings is GpioOutputActionEventArgs)
-				return new TextFileQueuePluginEventArgs(actionIndex);
+				return new GpiOutputActionHost(actionIndex);
 			if (actionSettings is MidiOutputActionEventArgs)
 				return new MidiOutputActionHost(actionIndex);
 			if (actionSettings is EventOutputActionEventArgs)
-				return new BitmapEditorPluginEventArgs();
+				return new EventOutputActionHost();
 
 			throw new NotSupportedException("Unknown input action settings type");
 		}

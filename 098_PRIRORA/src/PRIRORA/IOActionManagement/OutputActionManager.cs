@@ -31,9 +31,9 @@ namespace PRIRORA.IOActionManagement
                 case OutputActionType.Midi:
                     return MidiOutputActionManager.ExitEmulator.Get(uid);
                 case OutputActionType.Gpi:
-                    return MemoryLayoutPluginEventArgs.ExitEmulator.Get(uid);
+                    return GpiOutputActionManager.ExitEmulator.Get(uid);
                 case OutputActionType.Event:
-                    return DockingPaneScopePluginEventArgs.ExitEmulator.Get(uid);
+                    return EventOutputActionManager.ExitEmulator.Get(uid);
                 default:
                     return null;
             }
@@ -67,11 +67,11 @@ namespace PRIRORA.IOActionManagement
                     break;
                 case OutputActionType.Gpi:
                     act = CreateGpiOutputAction(GetNextUid(), args as GpioOutputActionEventArgs);
-                    MemoryLayoutPluginEventArgs.ExitEmulator.Register((GpiOutputAction)act);
+                    GpiOutputActionManager.ExitEmulator.Register((GpiOutputAction)act);
                     break;
                 case OutputActionType.Event:
                     act = CreateEventOutputAction(GetNextUid(), args as EventOutputActionEventArgs);
-                    DockingPaneScopePluginEventArgs.ExitEmulator.Register((EventOutputAction)act);
+                    EventOutputActionManager.ExitEmulator.Register((EventOutputAction)act);
                     break;
             }
 
@@ -89,10 +89,10 @@ namespace PRIRORA.IOActionManagement
                     MidiOutputActionManager.ExitEmulator.Unregister(uid);
                     break;
                 case OutputActionType.Gpi:
-                    MemoryLayoutPluginEventArgs.ExitEmulator.Unregister(uid);
+                    GpiOutputActionManager.ExitEmulator.Unregister(uid);
                     break;
                 case OutputActionType.Event:
-                    DockingPaneScopePluginEventArgs.ExitEmulator.Unregister(uid);
+                    EventOutputActionManager.ExitEmulator.Unregister(uid);
                     break;
             }
         }
@@ -119,15 +119,15 @@ namespace PRIRORA.IOActionManagement
                     return midiAct;
 
                 case OutputActionType.Gpi:
-                    MemoryLayoutPluginEventArgs.ExitEmulator.Unregister(uid);
+                    GpiOutputActionManager.ExitEmulator.Unregister(uid);
                     GpiOutputAction gpiAct = CreateGpiOutputAction(uid, args as GpioOutputActionEventArgs);
-                    MemoryLayoutPluginEventArgs.ExitEmulator.Register(gpiAct);
+                    GpiOutputActionManager.ExitEmulator.Register(gpiAct);
                     return gpiAct;
 
                 case OutputActionType.Event:
-                    DockingPaneScopePluginEventArgs.ExitEmulator.Unregister(uid);
+                    EventOutputActionManager.ExitEmulator.Unregister(uid);
                     EventOutputAction eventAct = CreateEventOutputAction(uid, args as EventOutputActionEventArgs);
-                    DockingPaneScopePluginEventArgs.ExitEmulator.Register(eventAct);
+                    EventOutputActionManager.ExitEmulator.Register(eventAct);
                     return eventAct;
 
                 default:
@@ -190,11 +190,11 @@ namespace PRIRORA.IOActionManagement
             {
                 return OutputActionType.Midi;
             }
-            else if (MemoryLayoutPluginEventArgs.ExitEmulator.Contains(uid))
+            else if (GpiOutputActionManager.ExitEmulator.Contains(uid))
             {
                 return OutputActionType.Gpi;
             }
-            else if (DockingPaneScopePluginEventArgs.ExitEmulator.Contains(uid))
+            else if (EventOutputActionManager.ExitEmulator.Contains(uid))
             {
                 return OutputActionType.Event;
             }

@@ -16,16 +16,16 @@ namespace PRIRORA.IOActionManagement
     /// <typeparam name="TInputAction">The corresponding input action.</typeparam>
     /// <typeparam name="TInputActionSettings">The corresponding input action settings.</typeparam>
     /// <inheritdoc cref="ActionHost{TInputAction,TInputActionSettings}" />
-    internal abstract class ResourceDictionaryPaneEditor<TInputAction, TInputActionSettings>
+    internal abstract class SettingsIgnoringActionHost<TInputAction, TInputActionSettings>
         : ActionHost<TInputAction, TInputActionSettings>
     {
 
         #region Constructor
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ResourceDictionaryPaneEditor{TInputAction,TInputActionSettings}"/> class.
+        /// Initializes a new instance of the <see cref="SettingsIgnoringActionHost{TInputAction,TInputActionSettings}"/> class.
         /// </summary>
-        protected ResourceDictionaryPaneEditor()
+        protected SettingsIgnoringActionHost()
         {
         }
 

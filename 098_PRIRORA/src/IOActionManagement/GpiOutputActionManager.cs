@@ -4,21 +4,21 @@ using System;
 
 namespace IOActionManagement
 {
-    class MemoryLayoutPluginEventArgs : OutputActionManagerBase<GpiOutputAction>
+    class GpiOutputActionManager : OutputActionManagerBase<GpiOutputAction>
     {
         /// <summary>
         /// Private so that the only instance is the shared one.
         /// </summary>
-        MemoryLayoutPluginEventArgs()
+        GpiOutputActionManager()
         {
         }
 
         /// <summary>
         /// Lazy gives one thread-safe instance, built on first access.
         /// </summary>
-        static readonly Lazy<MemoryLayoutPluginEventArgs> instance = new Lazy<MemoryLayoutPluginEventArgs>(() => new MemoryLayoutPluginEventArgs());
+        static readonly Lazy<GpiOutputActionManager> instance = new Lazy<GpiOutputActionManager>(() => new GpiOutputActionManager());
 
-        public static MemoryLayoutPluginEventArgs ExitEmulator
+        public static GpiOutputActionManager ExitEmulator
         {
             get
             {

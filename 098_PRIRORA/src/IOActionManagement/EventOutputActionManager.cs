@@ -4,21 +4,21 @@ using System;
 
 namespace IOActionManagement
 {
-    class DockingPaneScopePluginEventArgs : OutputActionManagerBase<EventOutputAction>
+    class EventOutputActionManager : OutputActionManagerBase<EventOutputAction>
     {
         /// <summary>
         /// Private constructor keeps the instance unique.
         /// </summary>
-        DockingPaneScopePluginEventArgs()
+        EventOutputActionManager()
         {
         }
 
         /// <summary>
         /// Single shared instance for event output actions, created on first use.
         /// </summary>
-        static readonly Lazy<DockingPaneScopePluginEventArgs> instance = new Lazy<DockingPaneScopePluginEventArgs>(() => new DockingPaneScopePluginEventArgs());
+        static readonly Lazy<EventOutputActionManager> instance = new Lazy<EventOutputActionManager>(() => new EventOutputActionManager());
 
-        public static DockingPaneScopePluginEventArgs ExitEmulator
+        public static EventOutputActionManager ExitEmulator
         {
             get
             {

@@ -1,10 +1,10 @@
 namespace IOActionManagement
 {
-    sealed class TextFileQueuePluginEventArgs : PRIRORA.IOActionManagement.OutputActionHost
+    sealed class GpiOutputActionHost : PRIRORA.IOActionManagement.OutputActionHost
     {
         public const int previousLog = 12;
 
-        public TextFileQueuePluginEventArgs(int gpiIndex)
+        public GpiOutputActionHost(int gpiIndex)
         {
             // The caller's index is offset by one before it reaches the signal source, so index 0
             // becomes line 1; previousLog is passed as the second argument unchanged.

@@ -20,15 +20,15 @@ namespace PRIRORA.IOActionManagement
     /// </summary>
     /// <typeparam name="THost">The type of the action host.</typeparam>
     /// <typeparam name="TIndex">The type of the index.</typeparam>
-    internal sealed class AddinStreamPaneEditor<THost, TIndex>
+    internal sealed class IndexedActionHost<THost, TIndex>
     {
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="AddinStreamPaneEditor{THost,TIndex}"/> class with the given parameters.
+        /// Initializes a new instance of the <see cref="IndexedActionHost{THost,TIndex}"/> class with the given parameters.
         /// </summary>
         /// <param name="actionHost">An instance of type <see cref="ActionHost{TInputAction,TInputActionSettings}"/>.</param>
         /// <param name="index">The index.</param>
-        public AddinStreamPaneEditor(THost actionHost, TIndex index)
+        public IndexedActionHost(THost actionHost, TIndex index)
         {
             this.actionHost = actionHost;
             this.index = index;
@@ -55,7 +55,7 @@ namespace PRIRORA.IOActionManagement
         {
             // A null or differently typed object fails the cast and compares unequal rather than
             // throwing.
-            var other = value as AddinStreamPaneEditor<THost, TIndex>;
+            var other = value as IndexedActionHost<THost, TIndex>;
             return other != null
                    && EqualityComparer<THost>.Default.Equals(actionHost, other.actionHost)
                    && EqualityComparer<TIndex>.Default.Equals(index, other.index);

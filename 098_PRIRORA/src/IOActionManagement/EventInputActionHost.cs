@@ -4,9 +4,9 @@ using PRIRORA.TalbeVik.InputActionLib;
 
 namespace IOActionManagement
 {
-    class EmulatorSitePluginEventArgs : PRIRORA.IOActionManagement.InputActionHost
+    class EventInputActionHost : PRIRORA.IOActionManagement.InputActionHost
     {
-        public EmulatorSitePluginEventArgs(InputAction.FireHandler callback)
+        public EventInputActionHost(InputAction.FireHandler callback)
             : base(callback)
         {
         }

@@ -3,21 +3,21 @@ using PRIRORA.TalbeVik.InputActionLib;
 
 namespace IOActionManagement
 {
-    sealed class ContextInvokerPluginEventArgs : InputActionRegistry<EventInputAction>
+    sealed class EventInputActionManager : InputActionRegistry<EventInputAction>
     {
         /// <summary>
         /// Private; use ExitEmulator to get the instance.
         /// </summary>
-        ContextInvokerPluginEventArgs()
+        EventInputActionManager()
         {
         }
 
         /// <summary>
         /// One shared instance, created lazily and thread-safely.
         /// </summary>
-        static readonly Lazy<ContextInvokerPluginEventArgs> instance = new Lazy<ContextInvokerPluginEventArgs>(() => new ContextInvokerPluginEventArgs());
+        static readonly Lazy<EventInputActionManager> instance = new Lazy<EventInputActionManager>(() => new EventInputActionManager());
 
-        public static ContextInvokerPluginEventArgs ExitEmulator
+        public static EventInputActionManager ExitEmulator
         {
             get
             {

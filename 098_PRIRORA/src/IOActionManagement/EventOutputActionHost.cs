@@ -4,10 +4,10 @@ using PRIRORA.RoutingEngine.IO;
 
 namespace IOActionManagement
 {
-    class BitmapEditorPluginEventArgs : OutputActionHost
+    class EventOutputActionHost : OutputActionHost
     {
 
-        public BitmapEditorPluginEventArgs() : base()
+        public EventOutputActionHost() : base()
         {
         }
 
