@@ -20,7 +20,7 @@ namespace PRIRORA.ViewModel.CueAutomation
     /// Base class for StoreScenesFilterViewModelBase and SceneRecallFilterViewModelBase. This class is an abstraction of the
     /// common characteristics between the store and recall filters.
     /// </summary>
-    public class AutomationStoreRecallFilterViewModelBase : ContainerViewModel, global::ViewModel.SymbolManagerAssistantService.ViewScopeAssistantService
+    public class AutomationStoreRecallFilterViewModelBase : ContainerViewModel, global::ViewModel.StoreRecallFilterEditTracker.IFilterEditTrackerHost
     {
         #region Constants
 
@@ -311,7 +311,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                 // caller which of the two happened.
                 if (IsFilterApplicable(filterType))
                 {
-                    global::ViewModel.SymbolManagerAssistantService editService = this.ViewModel.vm;
+                    global::ViewModel.StoreRecallFilterEditTracker editService = this.ViewModel.vm;
                     // A cell whose Section is AutoSection.Global is toggled per regularity and
                     // regular. Any other section is toggled for the section as a whole. Either
                     // call returns the new on/off state shown in the cell.
@@ -454,7 +454,7 @@ namespace PRIRORA.ViewModel.CueAutomation
         /// <summary>
         /// The service which keeps the edit states.
         /// </summary>
-        private readonly global::ViewModel.SymbolManagerAssistantService vm;
+        private readonly global::ViewModel.StoreRecallFilterEditTracker vm;
 
         /// <summary>        
         /// Timer used to update the store recall filter after delay
@@ -814,9 +814,9 @@ namespace PRIRORA.ViewModel.CueAutomation
         /// <summary>
         /// Creates the service which keeps the edit states.
         /// </summary>
-        private global::ViewModel.SymbolManagerAssistantService CreateVM()
+        private global::ViewModel.StoreRecallFilterEditTracker CreateVM()
         {
-            return new global::ViewModel.SymbolManagerAssistantService(this);
+            return new global::ViewModel.StoreRecallFilterEditTracker(this);
         }
 
         /// <summary>
@@ -848,7 +848,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                 bool[] enabledSections = GetEnabledSections(SceneFilterArgs);
                 // The sections are walked in the fixed order of urlInitialized. The
                 // enabledSections array is indexed by the numeric enum value of the section.
-                foreach (AutoSection section in global::ViewModel.ActivatorCollectionAssistantService.urlInitialized)
+                foreach (AutoSection section in global::ViewModel.StoreRecallFilterLists.urlInitialized)
                 {
                     if (!enabledSections[(int)section])
                     {
@@ -1090,7 +1090,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                     // section display name, so those names must match what is added here.
                     table.Columns.Add(TypeString, typeof(string));
                     bool[] enabledSections = GetEnabledSections(filterArgs);
-                    foreach (AutoSection section in global::ViewModel.ActivatorCollectionAssistantService.urlInitialized)
+                    foreach (AutoSection section in global::ViewModel.StoreRecallFilterLists.urlInitialized)
                     {
                         if (enabledSections[(int)section])
                         {
@@ -1103,7 +1103,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                     table.Columns.Add(AlternationString, typeof(int));
                     // Rows follow the order of captionSet. Regularities that are missing from the
                     // filter args are skipped by AddRegularityRow.
-                    foreach (AssignerRegularity regularity in global::ViewModel.ActivatorCollectionAssistantService.captionSet)
+                    foreach (AssignerRegularity regularity in global::ViewModel.StoreRecallFilterLists.captionSet)
                     {
                         AddRegularityRow(table, filterArgs, regularity, enabledSections);
                     }
@@ -1277,7 +1277,7 @@ namespace PRIRORA.ViewModel.CueAutomation
             {
                 DataRow row = table.NewRow();
                 row[TypeString] = EditString;
-                foreach (AutoSection section in global::ViewModel.ActivatorCollectionAssistantService.urlInitialized)
+                foreach (AutoSection section in global::ViewModel.StoreRecallFilterLists.urlInitialized)
                 {
                     if (enabledSections[(int)section])
                     {
@@ -1334,7 +1334,7 @@ namespace PRIRORA.ViewModel.CueAutomation
             ObservableDataTable table = new ObservableDataTable();
             table.Columns.Add(RegularTypeString, typeof(string));
             table.Columns.Add(TypeString, typeof(string));
-            foreach (AutoSection section in global::ViewModel.ActivatorCollectionAssistantService.urlInitialized)
+            foreach (AutoSection section in global::ViewModel.StoreRecallFilterLists.urlInitialized)
             {
                 if (enabledSections[(int)section])
                 {
@@ -2541,17 +2541,17 @@ namespace PRIRORA.ViewModel.CueAutomation
 
         #endregion methods
 
-        #region ViewScopeAssistantService
+        #region IFilterEditTrackerHost
 
         /// <summary>
         ///     Gets a trace object.
         /// </summary>
-        SeverityTraceSource global::ViewModel.SymbolManagerAssistantService.ViewScopeAssistantService.Trace => traceSource;
+        SeverityTraceSource global::ViewModel.StoreRecallFilterEditTracker.IFilterEditTrackerHost.Trace => traceSource;
 
         /// <summary>
         ///     Gets the current filter args.
         /// </summary>
-        SceneFilterValueEventArgs global::ViewModel.SymbolManagerAssistantService.ViewScopeAssistantService.ReplaceEditorAndDeleteImage()
+        SceneFilterValueEventArgs global::ViewModel.StoreRecallFilterEditTracker.IFilterEditTrackerHost.ReplaceEditorAndDeleteImage()
         {
             // The edit service reads the current args through this call, without taking
             // m_sceneFilterArgsLock.
@@ -2561,7 +2561,7 @@ namespace PRIRORA.ViewModel.CueAutomation
         /// <summary>
         ///     Updates the data tables after an edit toggle for the corresponding filter type.
         /// </summary>
-        bool global::ViewModel.SymbolManagerAssistantService.ViewScopeAssistantService.AllocateQueueAndDeleteImage(FilterType filterType)
+        bool global::ViewModel.StoreRecallFilterEditTracker.IFilterEditTrackerHost.AllocateQueueAndDeleteImage(FilterType filterType)
         {
             // The edit service calls back here after it toggles edits, so the tables and the Edit
             // button follow the new edit states.

@@ -21,7 +21,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                  IUpdatesCueInformation,
                  IUpdatesCueTriggerTime,
                  IUpdatesCueAutoTransition,
-                 global::ViewModel.ServerServiceAssistantService,
+                 global::ViewModel.ICueListEditActions,
                  IUpdatesCueListBypasses,
                  IUpdatesAutomationModifiers,
                  IUpdatesCueInputOutputAction
@@ -571,7 +571,7 @@ namespace PRIRORA.ViewModel.CueAutomation
         }
         #endregion IUpdatesAutomationModifiers Implementation
 
-        #region ServerServiceAssistantService Implementation
+        #region ICueListEditActions Implementation
         public void SetCueSelected(int cueId)
         {
             if (CueListParams == null)
@@ -801,7 +801,7 @@ namespace PRIRORA.ViewModel.CueAutomation
                 }
             }
         }
-        #endregion ServerServiceAssistantService Implementation
+        #endregion ICueListEditActions Implementation
         #endregion Methods
         #region Event Consumers
         //  ***********************************************************

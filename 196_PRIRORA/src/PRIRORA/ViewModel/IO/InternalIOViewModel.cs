@@ -201,12 +201,12 @@ namespace PRIRORA.ViewModel.IO
         /// <summary>
         /// Instance of <see cref="RouteNames"/>.
         /// </summary>
-        private global::ViewModel.ProcessStackAssistantService m_routeNames;
+        private global::ViewModel.InternalIORouteNames m_routeNames;
 
         /// <summary>
         /// Gets the route names record.
         /// </summary>
-        private global::ViewModel.ProcessStackAssistantService RouteNames
+        private global::ViewModel.InternalIORouteNames RouteNames
         {
             get { return m_routeNames; }
             set { m_routeNames = value; }
@@ -275,7 +275,7 @@ namespace PRIRORA.ViewModel.IO
             this.AdcGains = Enumerable.Range(1, 16).Select(
                 i => new SelectableRealAssignerControlData()).ToArray();
             base.AddChildren(this.AdcGains);
-            this.RouteNames = new global::ViewModel.ProcessStackAssistantService();
+            this.RouteNames = new global::ViewModel.InternalIORouteNames();
 
             // View model events.
             this.Settings.SettingsChanged += this.Settings_SettingsChanged;

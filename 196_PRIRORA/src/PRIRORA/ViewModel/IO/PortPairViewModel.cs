@@ -21,7 +21,7 @@ namespace PRIRORA.ViewModel.IO
         /// <summary>
         /// parentCard and createPort are asserted non-null; pairNumber is taken as one-based.
         /// </summary>
-        internal PortPairViewModel(MadiPortRangeViewModel parentCard, int pairNumber, global::ViewModel.QueueScopeAssistantService createPort)
+        internal PortPairViewModel(MadiPortRangeViewModel parentCard, int pairNumber, global::ViewModel.BulkIOPortFactory createPort)
         {
             PriroraAssert.Assert(parentCard != null);
             PriroraAssert.Assert(createPort != null);

@@ -8,5 +8,5 @@ namespace ViewModel
     /// <summary>
     /// Resolves a bulk I/O port view model from its Int16 port number.
     /// </summary>
-    delegate DeviceBulkIOPortViewModel QueueScopeAssistantService(Int16 portNumber);
+    delegate DeviceBulkIOPortViewModel BulkIOPortFactory(Int16 portNumber);
 }

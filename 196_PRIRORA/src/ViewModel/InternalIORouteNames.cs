@@ -5,9 +5,9 @@ using PRIRORA.UtilsLib;
 
 namespace ViewModel
 {
-    internal sealed class ProcessStackAssistantService
+    internal sealed class InternalIORouteNames
     {
-        public ProcessStackAssistantService()
+        public InternalIORouteNames()
         {
             // Each call builds 64 separate controls, so ADC and DAC groups never share an
             // instance; only the first 24 of each array are handed out as named groups.

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 namespace ViewModel
 {
     /// <summary>
-    /// Holds fixed lists that the assistant service works with; both lists are static and shared by
+    /// Holds fixed lists that the automation store/recall filter works with; both lists are static and shared by
     /// every caller.
     /// </summary>
-    internal class ActivatorCollectionAssistantService
+    internal class StoreRecallFilterLists
     {
         /// <summary>
-        /// Processing control types the assistant handles. Most entries come in Mic, Line, DIO and
+        /// Processing control types the filter handles. Most entries come in Mic, Line, DIO and
         /// Yamaha variants, with Ms forms listed after them, so a new type usually needs each of
         /// its variants added here. The list is readonly only as a reference; its contents can
         /// still be changed at run time by any caller, which would affect every user of it.
@@ -84,7 +84,7 @@ namespace ViewModel
         };
 
         /// <summary>
-        /// Automation sections the assistant handles, in a fixed order. Like the list above, the
+        /// Automation sections the filter handles, in a fixed order. Like the list above, the
         /// reference cannot be reassigned but the list itself stays mutable and shared, so callers
         /// are expected to read it and not add or remove entries.
         /// </summary>

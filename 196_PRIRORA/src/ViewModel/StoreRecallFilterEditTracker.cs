@@ -8,7 +8,7 @@ using PRIRORA.ViewModel.CueAutomation;
 
 namespace ViewModel
     {
-      internal class SymbolManagerAssistantService
+      internal class StoreRecallFilterEditTracker
         {
             /// <summary>
             /// Sentinel section number meaning "the whole row". It is stored in versionCache and
@@ -17,9 +17,9 @@ namespace ViewModel
             /// </summary>
             public const int ALL_SETUP_ID = -1;
 
-            private readonly ViewScopeAssistantService rootLock;
+            private readonly IFilterEditTrackerHost rootLock;
             
-            public SymbolManagerAssistantService(ViewScopeAssistantService topViewViewModel)
+            public StoreRecallFilterEditTracker(IFilterEditTrackerHost topViewViewModel)
             {
                 rootLock = topViewViewModel;
                 
@@ -594,7 +594,7 @@ namespace ViewModel
                 new System.Collections.Generic.List<AutoSection>();
 
             private readonly System.Collections.Generic.List<int> rootNode = new System.Collections.Generic.List<int>();
-        public interface ViewScopeAssistantService
+        public interface IFilterEditTrackerHost
         {
             PRIRORA.Severity.SeverityTraceSource Trace { get; }
             SceneFilterValueEventArgs ReplaceEditorAndDeleteImage();

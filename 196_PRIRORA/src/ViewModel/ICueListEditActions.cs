@@ -6,7 +6,7 @@ namespace ViewModel
     /// <summary>
     /// Each action takes the list of cue numbers to copy, move or delete.
     /// </summary>
-    interface ServerServiceAssistantService
+    interface ICueListEditActions
     {
         void CopyCue(List<Int32> editList);
         void MoveCue(List<Int32> editList);
