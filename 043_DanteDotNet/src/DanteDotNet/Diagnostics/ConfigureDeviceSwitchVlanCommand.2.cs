@@ -11,9 +11,9 @@ namespace DanteDotNet.Diagnostics
     /// CONFIGSWITCHVLAN command: asks an existing device to change its switch VLAN config to one of
     /// the SwitchVlanId values.
     /// </summary>
-    internal sealed class EditorTablePaneEditor : Command
+    internal sealed class ConfigureDeviceSwitchVlanCommand : Command
     {
-        public EditorTablePaneEditor()
+        public ConfigureDeviceSwitchVlanCommand()
         {
         }
 

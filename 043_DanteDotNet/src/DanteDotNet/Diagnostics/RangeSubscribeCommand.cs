@@ -8,7 +8,7 @@ namespace DanteDotNet.Diagnostics
 	/// Console command "RANGESUBscribe" that subscribes or clears a range of RX channels against a
 	/// range of TX channels.
 	/// </summary>
-	internal sealed class ActionOptionsPaneEditor : DomainPaneEditor
+	internal sealed class RangeSubscribeCommand : SubscriptionCommandBase
 	{
 		/// <summary>
 		/// These strings are the argument names used both to declare the arguments and to read them

@@ -3,7 +3,7 @@ namespace DanteDotNet.Diagnostics {
     using PRIRORA.DanteDotNet;
     using PRIRORA.DanteDotNet.Diagnostics.Routing;
 
-    internal sealed class NodeEditorPaneEditor : Command
+    internal sealed class ResetStatsCommand : Command
     {
         public override Cmd Cmd => new Cmd("ResetSTats", "Reset Routing.Devices DAPI request stats", CmdCallback);
 

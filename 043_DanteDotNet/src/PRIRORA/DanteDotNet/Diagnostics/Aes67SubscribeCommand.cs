@@ -12,7 +12,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics
     /// <summary>
     /// Implements the AES67SUBScribe command.
     /// </summary>
-    internal class GroupAttributePaneEditor : DomainPaneEditor
+    internal class Aes67SubscribeCommand : SubscriptionCommandBase
     {
         #region Static members
 

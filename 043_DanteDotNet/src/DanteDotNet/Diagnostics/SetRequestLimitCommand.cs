@@ -10,7 +10,7 @@ namespace DanteDotNet.Diagnostics
 	/// <summary>
 	/// Console command that sets the global routing request limit.
 	/// </summary>
-	internal sealed class CommandAttributePaneEditor : Command
+	internal sealed class SetRequestLimitCommand : Command
 	{
 		public override Cmd Cmd => new Cmd("SetRequestLimit",
 		                                   "Sets the global DAPI Routing request limit.",

@@ -11,7 +11,7 @@ namespace DanteDotNet.Diagnostics
 	/// <summary>
 	/// Console command "SUBscribe" that sets or clears one RX channel's subscription.
 	/// </summary>
-	internal sealed class XmlFileListPaneEditor : DomainPaneEditor
+	internal sealed class SubscribeCommand : SubscriptionCommandBase
 	{
 		public override Cmd Cmd => new Cmd("SUBscribe",
 		                                   "Subscribes an RX channel to a TX channel; omit TX device/channel to clear RX channel's subscription.",

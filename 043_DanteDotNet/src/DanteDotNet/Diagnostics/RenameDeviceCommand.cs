@@ -7,7 +7,7 @@ namespace DanteDotNet.Diagnostics {
     using PRIRORA.DanteDotNet.Diagnostics.Routing;
     using PRIRORA.Severity;
 
-    internal sealed class MenuConverterPaneEditor : Command
+    internal sealed class RenameDeviceCommand : Command
     {
         /// <summary>
         /// Also the key used to read the value back, so both places stay in step.

@@ -10,7 +10,7 @@ namespace DanteDotNet.Diagnostics
 	/// Console command that turns on verbose tracing for devices whose names partially match the
 	/// given text.
 	/// </summary>
-	internal sealed class SymbolHelperPaneEditor : Command
+	internal sealed class SetVerboseFilterCommand : Command
 	{
 
 		private static readonly Argument idCache = new OptionalArgument("name", "Partial name filter.");

@@ -11,7 +11,7 @@ namespace DanteDotNet.Diagnostics
 	/// <summary>
 	/// Console command "SETSAMPLERATE" that asks a device to change its sample rate.
 	/// </summary>
-	internal sealed class FileTokenPaneEditor : Command
+	internal sealed class SetDeviceSampleRateCommand : Command
 	{
 		private static readonly SeverityTraceSource addressMap = new SeverityTraceSource("SetDeviceSampleRateCommand", SourceLevels.Information);
 		private static readonly Argument userDataID = new MandatoryArgument("device name", "Exact name of the device whose sample rate is to be changed.");

@@ -10,7 +10,7 @@ namespace DanteDotNet.Diagnostics {
     using PRIRORA.Severity;
     using PRIRORA.UtilsLib;
 
-    internal sealed class AssistantQueuePaneEditor : Command
+    internal sealed class DeviceSystemResetCommand : Command
     {
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("DeviceSystemResetCommand", SourceLevels.Information);
 

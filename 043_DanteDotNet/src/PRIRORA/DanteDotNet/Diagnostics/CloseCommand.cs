@@ -3,7 +3,7 @@ using PRIRORA.DanteDotNet.Diagnostics.Routing;
 
 namespace PRIRORA.DanteDotNet.Diagnostics
 {
-    internal sealed class NodeTablePaneEditor :Command
+    internal sealed class CloseCommand :Command
     {
 
 

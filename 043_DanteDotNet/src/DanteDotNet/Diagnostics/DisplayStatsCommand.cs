@@ -8,7 +8,7 @@ namespace DanteDotNet.Diagnostics
 	/// Console command that prints the request statistics of the device collection, when one
 	/// exists.
 	/// </summary>
-	internal sealed class NodePaneEditor : Command
+	internal sealed class DisplayStatsCommand : Command
 	{
 		public override Cmd Cmd => new Cmd("DisplaySTats",
                                           "Display Routing.Devices DAPI request stats",

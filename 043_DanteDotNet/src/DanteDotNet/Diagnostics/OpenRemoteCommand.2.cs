@@ -8,7 +8,7 @@ namespace DanteDotNet.Diagnostics {
     using PRIRORA.DanteDotNet.Diagnostics;
     using PRIRORA.DanteDotNet.Diagnostics.Routing;
 
-    internal sealed class SolutionResolverPaneEditor : Command
+    internal sealed class OpenRemoteCommand : Command
     {
         public override Cmd Cmd => new Cmd("OPENRemote", "Open a connection to a remote device", CmdCallback, CommonDiagnostics.MandatoryDeviceNameArg);
 

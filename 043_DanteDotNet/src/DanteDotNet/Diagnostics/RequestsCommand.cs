@@ -12,7 +12,7 @@ namespace DanteDotNet.Diagnostics
 	/// Console command "REQuests" that prints each open routing device followed by its pending
 	/// request diagnostics.
 	/// </summary>
-	internal sealed class DatabaseLayoutPaneEditor : Command
+	internal sealed class RequestsCommand : Command
 	{
 		private static readonly Argument currentWindow = new OptionalArgument("name", "Partial name filter.");
 		public override Cmd Cmd => new Cmd("REQuests",
@@ -42,22 +42,22 @@ namespace DanteDotNet.Diagnostics
 		/// </summary>
 		private static RoutingDevice[] UnregisterBookmark(UserArgumentValues valuesDisposed)
 		{
-			DatabaseTablePaneEditor paneTableEditor = new DatabaseTablePaneEditor();
+			NameFilter nameFilter = new NameFilter();
 			IEnumerable<RoutingDevice> devices = RoutingDevice.GetAllOpenRoutingDevices().AsEnumerable();
 
 			// The filter text is written straight into the helper's field, so the predicate sees
 			// the argument's value; without the argument every device is kept.
-			if(valuesDisposed.GetValueForArgument(currentWindow.Name, out paneTableEditor.valuesDisposed))
+			if(valuesDisposed.GetValueForArgument(currentWindow.Name, out nameFilter.valuesDisposed))
 			{
-				devices = devices.Where(paneTableEditor.SplitFunction);
+				devices = devices.Where(nameFilter.SplitFunction);
 			}
 			return devices.ToArray();
 		}
 
-		private sealed class DatabaseTablePaneEditor
+		private sealed class NameFilter
 		{
 			public string valuesDisposed;
-			public DatabaseTablePaneEditor() { }
+			public NameFilter() { }
 			/// <summary>
 			/// The match is a case-sensitive substring test on either name.
 			/// </summary>

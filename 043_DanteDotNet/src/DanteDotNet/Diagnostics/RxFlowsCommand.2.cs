@@ -3,7 +3,7 @@ namespace DanteDotNet.Diagnostics {
     using PRIRORA.DanteDotNet.Diagnostics;
     using PRIRORA.DanteDotNet.Diagnostics.Routing;
 
-    internal sealed class ViewConverterPaneEditor : Command
+    internal sealed class RxFlowsCommand : Command
     {
         public override Cmd Cmd => new Cmd("RxFlows", "Prints information about the RX flows to a device.", CmdCallback, CommonDiagnostics.MandatoryDeviceNameArg);
 

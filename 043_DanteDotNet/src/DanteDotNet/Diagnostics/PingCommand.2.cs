@@ -7,7 +7,7 @@ namespace DanteDotNet.Diagnostics {
     using PRIRORA.DanteDotNet.Diagnostics;
     using PRIRORA.DanteDotNet.Diagnostics.Routing;
 
-    internal sealed class ConnectionLayoutPaneEditor : Command
+    internal sealed class PingCommand : Command
     {
         public override Cmd Cmd => new Cmd("PING", "Ping a Dante routing device", CmdCallback, CommonDiagnostics.MandatoryDeviceNameArg);
 

@@ -9,10 +9,9 @@ using PRIRORA.UtilsLib;
 namespace DanteDotNet.Diagnostics
 {
 	/// <summary>
-	/// Console command that asks a device to become or stop being the preferred clock master; the
-	/// command name differs from the class name.
+	/// Console command that asks a device to become or stop being the preferred clock master.
 	/// </summary>
-	internal sealed class DomainEditorPaneEditor : Command
+	internal sealed class SetClockingStatusPreferredMasterCommand : Command
 	{
 		private static readonly SeverityTraceSource addressMap = new SeverityTraceSource("SetClockingStatusPreferredMasterCommand", SourceLevels.Information);
 		private static readonly Argument userDataID = new MandatoryArgument("device name", "Exact name of the device whose clocking status preferred master is to be changed.");

@@ -12,7 +12,7 @@ namespace DanteDotNet.Diagnostics
 	/// Console command that switches a device's external clock sync on or off; it has the same flow
 	/// as the preferred master command.
 	/// </summary>
-	internal sealed class PaneTablePaneEditor : Command
+	internal sealed class SetClockingStatusSyncExternalCommand : Command
 	{
 		private static readonly SeverityTraceSource addressMap = new SeverityTraceSource("SetClockingStatusSyncExternalCommand", SourceLevels.Information);
 		private static readonly Argument userDataID = new MandatoryArgument("device name", "Exact name of the device whose clocking status sync external is to be changed.");

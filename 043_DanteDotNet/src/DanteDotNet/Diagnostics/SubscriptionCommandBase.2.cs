@@ -11,9 +11,9 @@ namespace DanteDotNet.Diagnostics
     /// resolves them to devices, channels and channel ranges before subscriptions are set or
     /// cleared.
     /// </summary>
-    internal abstract class DomainPaneEditor : Command
+    internal abstract class SubscriptionCommandBase : Command
     {
-        protected DomainPaneEditor()
+        protected SubscriptionCommandBase()
         {
         }
 
