@@ -16,11 +16,11 @@ namespace RoutingEngine
     internal class BuildRouteCtx : DisposableObject
     {
         private readonly AddressedRoutesSpecifier m_routeInfo;
-        private readonly ConnectionSerializerPluginEventArgs m_linkBuilder;
+        private readonly SignalCompatibilityChecker m_linkBuilder;
         private bool m_disposed;
         private Router m_router;
-        private PaneManagerPluginEventArgs m_validatedSources;
-        private NetworkStreamPluginEventArgs m_validatedDestinations;
+        private ValidatedSources m_validatedSources;
+        private ValidatedDestinations m_validatedDestinations;
 
         public BuildRouteCtx(Router router, AddressedRoutesSpecifier routeInfo)
         {
@@ -29,16 +29,16 @@ namespace RoutingEngine
 
             Router = router;
             m_routeInfo = routeInfo;
-            m_linkBuilder = new ConnectionSerializerPluginEventArgs(Router);
+            m_linkBuilder = new SignalCompatibilityChecker(Router);
 
             HostID hostId = m_routeInfo.ClientId;
             // The init helpers are only needed while the checked lists are built, so they are
             // disposed straight after.
-            using(var sourceInit = new BuilderSerializerPluginEventArgs(router, hostId))
-                ValidatedSources = new PaneManagerPluginEventArgs(sourceInit, routeInfo.Sources);
+            using(var sourceInit = new SourceValidator(router, hostId))
+                ValidatedSources = new ValidatedSources(sourceInit, routeInfo.Sources);
 
-            using(var destinationInit = new DeploymentInvokerPluginEventArgs(router, hostId))
-                ValidatedDestinations = new NetworkStreamPluginEventArgs(destinationInit, routeInfo.Destinations);
+            using(var destinationInit = new DestinationValidator(router, hostId))
+                ValidatedDestinations = new ValidatedDestinations(destinationInit, routeInfo.Destinations);
         }
 
         public Router Router
@@ -47,13 +47,13 @@ namespace RoutingEngine
             private set { m_router = value; }
         }
 
-        public PaneManagerPluginEventArgs ValidatedSources
+        public ValidatedSources ValidatedSources
         {
             get { return m_validatedSources; }
             private set { m_validatedSources = value; }
         }
 
-        public NetworkStreamPluginEventArgs ValidatedDestinations
+        public ValidatedDestinations ValidatedDestinations
         {
             get { return m_validatedDestinations; }
             private set { m_validatedDestinations = value; }
@@ -68,11 +68,11 @@ namespace RoutingEngine
 
                 // Evaluated lazily: each enumeration rebuilds every route and reads the database
                 // again, so enumerate once and before disposal.
-                return ActivityContextPluginEventArgs.UnregisterBitmapAndDeleteImage(ValidatedSources, ValidatedDestinations).Select(BuildRoute);
+                return ValidatedRoute.UnregisterBitmapAndDeleteImage(ValidatedSources, ValidatedDestinations).Select(BuildRoute);
             }
         }
         
-        private Tuple<Result, Route> BuildRoute([NotNull] ActivityContextPluginEventArgs res)
+        private Tuple<Result, Route> BuildRoute([NotNull] ValidatedRoute res)
         {
             PriroraAssert.Assert(res != null);
             Router.Trace.TraceEvent(TraceEventType.Start, 0, string.Format("BuildRoute({0})", res));

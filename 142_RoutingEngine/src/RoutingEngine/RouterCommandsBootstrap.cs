@@ -26,13 +26,13 @@ namespace RoutingEngine
 			var routeLevel = routerLevel.FindOrAddLevel("Route", "Make, unmake and interrogate routes");
 			// The route commands are added in this order, and that order is the order of the
 			// commands under Route.
-			routeLevel.AddCmd(new MakeRouteCommands(router).MakeCmd).AddCmd(new CommandDictionaryPaneEditor(router).ResolveDevice).AddCmd(new StreamTreePaneEditor(router.RoutingServer).SplitFunction).AddCmd(new StoreContextPluginEventArgs(router).TestNode).AddCmd(new RouteFileCommands(router).FileCmd);
+			routeLevel.AddCmd(new MakeRouteCommands(router).MakeCmd).AddCmd(new MakeRangeCommand(router).ResolveDevice).AddCmd(new UnmakeCommand(router.RoutingServer).SplitFunction).AddCmd(new ListCommand(router).TestNode).AddCmd(new RouteFileCommands(router).FileCmd);
 
 			// Streaming branch.
 			var streamingLevel = routerLevel.FindOrAddLevel("Streaming", "Interrogate streaming components");
 			// The streaming commands also get the shared streamer registry, which the route
 			// commands do not use.
-			streamingLevel.AddCmd(new XmlFileEditorPluginEventArgs(router).CopyOptions).AddCmd(new SignalTypeStreamersCommand(router, streamerRegistry).Command);
+			streamingLevel.AddCmd(new StreamsCommand(router).CopyOptions).AddCmd(new SignalTypeStreamersCommand(router, streamerRegistry).Command);
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace PRIRORA.RoutingEngine.Streaming
 
         private readonly SignalTypeStreamerRegistry signalTypeStreamerRegistry;
 
-        private readonly QueueProviderPluginEventArgs apiInstance;
+        private readonly NodeStreamBuilder apiInstance;
 
         private readonly HashSet<Stream> staticStreams = new HashSet<Stream>();
 
@@ -41,7 +41,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             signalTypeStreamerRegistry = routerServixes.SignalTypeStreamerRegistry;
         }
 
-        internal QueueProviderPluginEventArgs StreamBuilder
+        internal NodeStreamBuilder StreamBuilder
         {
             get
             {
@@ -281,7 +281,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             /// <summary>
             ///   A factory for creating streams of stream signal types supported by the router.
             /// </summary>
-            private QueueProviderPluginEventArgs.EmulatorSetPluginEventArgs streamBuilderFactory;
+            private NodeStreamBuilder.Factory streamBuilderFactory;
 
             private SignalTypeStreamerRegistry signalTypeStreamerRegistry;
 
@@ -306,7 +306,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             ///   Gets or sets the stream builder factory.
             /// </summary>
             [Import]
-            public QueueProviderPluginEventArgs.EmulatorSetPluginEventArgs StreamBuilderFactory
+            public NodeStreamBuilder.Factory StreamBuilderFactory
             {
                 get
                 {

@@ -72,7 +72,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             return Result.InvalidPath;
         }
 
-        private IEnumerable<ResourceDictionaryPluginEventArgs> GetPreferenceOrderedChains()
+        private IEnumerable<ConnectionChain> GetPreferenceOrderedChains()
         {
             ConnectionID[][] connectionChains = NetManager.Instance.Connections.GetConnectionChains(
                 Path.Source.HostID, Path.Destination.HostID, Path.Signal, (ushort)ManagerLevel.TM);
@@ -86,8 +86,8 @@ namespace PRIRORA.RoutingEngine.Streaming
 
             // Only chains whose SaveConfig is set are kept, and the array is built once so both
             // ordering passes use the same set.
-            ResourceDictionaryPluginEventArgs[] chains =
-                connectionChains.Select((connectionArray) => new ResourceDictionaryPluginEventArgs(connectionArray)).Where((chain) => chain.SaveConfig).ToArray();
+            ConnectionChain[] chains =
+                connectionChains.Select((connectionArray) => new ConnectionChain(connectionArray)).Where((chain) => chain.SaveConfig).ToArray();
 
             // All static chains are tried before any chain through a dynamic relay node.
             foreach (var chain in OrderChainAccordingToSymbolPreference(chains))
@@ -100,7 +100,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             }
         }
 
-        private static IEnumerable<ResourceDictionaryPluginEventArgs> OrderChainAccordingToSymbolPreference(ResourceDictionaryPluginEventArgs[] chains)
+        private static IEnumerable<ConnectionChain> OrderChainAccordingToSymbolPreference(ConnectionChain[] chains)
         {
             // Static chains with no dynamic through node are tried shortest first.
             foreach (var chain in chains.Where(chain => chain.DynamicThroughNode == null)
@@ -110,9 +110,9 @@ namespace PRIRORA.RoutingEngine.Streaming
             }
         }
 
-        private IEnumerable<ResourceDictionaryPluginEventArgs> OrderDynamicChainsByNomination(ResourceDictionaryPluginEventArgs[] chains)
+        private IEnumerable<ConnectionChain> OrderDynamicChainsByNomination(ConnectionChain[] chains)
         {
-            ResourceDictionaryPluginEventArgs[] dynamicChains = chains.Where(chain => chain.DynamicThroughNode != null)
+            ConnectionChain[] dynamicChains = chains.Where(chain => chain.DynamicThroughNode != null)
                 .OrderByDescending((chain) => chain.DeployAddin).ToArray();
             // Several chains can share a through node, so the candidate nodes are given to the
             // nominator without duplicates.
@@ -124,7 +124,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             PriroraAssert.Assert(s_nodeNominator != null, "s_nodeNominator not set yet.");
             DynamicStreamingNode nominatedNode = s_nodeNominator.NominateThroughNode(throughNodes, Path);
 
-            Dictionary<bool, IEnumerable<ResourceDictionaryPluginEventArgs>> chainsByNomination = dynamicChains
+            Dictionary<bool, IEnumerable<ConnectionChain>> chainsByNomination = dynamicChains
                 .GroupBy(chain => chain.DynamicThroughNode == nominatedNode)
                 .ToDictionary(group => group.Key, group => group.ToArray().AsEnumerable());
 
@@ -132,10 +132,10 @@ namespace PRIRORA.RoutingEngine.Streaming
             // chains gives an empty sequence instead of a missing key. GroupBy keeps source order,
             // so the DeployAddin ordering still holds within each group.
             return new[] { true, false }.SelectMany(nominated =>
-                chainsByNomination.TryGetValueOrDefault(nominated, Enumerable.Empty<ResourceDictionaryPluginEventArgs>()));
+                chainsByNomination.TryGetValueOrDefault(nominated, Enumerable.Empty<ConnectionChain>()));
         }
 
-        private Result TryCreateStreams(ResourceDictionaryPluginEventArgs connectionChain)
+        private Result TryCreateStreams(ConnectionChain connectionChain)
         {
             PriroraAssert.Assert(connectionChain != null, "connectionChain is null");
 
@@ -216,7 +216,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         {
             PriroraAssert.Assert(outConnection != null, "outConnection is null");
 
-            ImageListPluginEventArgs originFactory = new ImageListPluginEventArgs(Path);
+            OriginStreamAllocator originFactory = new OriginStreamAllocator(Path);
             Result res = originFactory.ResolveTreeNode(outConnection, inConnection, out OriginStream originStream);
 
             if (!res.IsOk())
@@ -239,7 +239,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             // If the stream just added is an origin that already feeds a through stream, that
             // through stream is reused and added here instead of building a new one with the
             // factory.
-            var previousStream = MenuItemInvokerPluginEventArgs.UncheckDockingPane(Streams) as OriginStream;
+            var previousStream = StreamListExtensions.UncheckDockingPane(Streams) as OriginStream;
             if (previousStream?.StreamToFeed is ThroughStream streamTailThroughStream)
             {
                 Streams.Add(streamTailThroughStream);

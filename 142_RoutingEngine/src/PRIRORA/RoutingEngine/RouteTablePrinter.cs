@@ -9,7 +9,7 @@ namespace PRIRORA.RoutingEngine
     /// <summary>
     /// Prints routes as a console table, one row per route, with a fixed set of columns.
     /// </summary>
-    internal sealed class SelectionTypePaneEditor
+    internal sealed class RouteTablePrinter
     {
         /// <summary>
         /// Day first, then 24-hour time with milliseconds, e.g. 07/03/2024 14:05:09.120.
@@ -18,7 +18,7 @@ namespace PRIRORA.RoutingEngine
 
         private readonly Tabulator<Route> tabulator;
 
-        public SelectionTypePaneEditor()
+        public RouteTablePrinter()
         {
             // The net manager instance is checked to be non-null here, when the table is built.
             tabulator = CreateTabulator(NetManager.Instance);

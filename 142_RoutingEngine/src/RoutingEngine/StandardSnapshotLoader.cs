@@ -11,13 +11,13 @@ namespace RoutingEngine
 	/// </summary>
 	[Export(typeof (SnapshotLoader))]
 	[PartCreationPolicy(CreationPolicy.Shared)]
-	internal class StreamSettingsPaneEditor : SnapshotLoader
+	internal class StandardSnapshotLoader : SnapshotLoader
 	{
 		/// <summary>
 		/// Private, so only MEF composition can construct this class.
 		/// </summary>
 		[ImportingConstructor]
-		private StreamSettingsPaneEditor(SnapshottingContext valuesDisposed, SnapshottedRouteMaker currentPath)
+		private StandardSnapshotLoader(SnapshottingContext valuesDisposed, SnapshottedRouteMaker currentPath)
 			: base(valuesDisposed, currentPath)
 		{
 		}

@@ -13,7 +13,7 @@ namespace RoutingEngine
     /// The "Streams" console command. A stream ID takes priority over a node name, and with
     /// neither, every node is listed.
     /// </summary>
-    internal sealed class XmlFileEditorPluginEventArgs
+    internal sealed class StreamsCommand
     {
         private const string streamIdArgument = "streamId";
         private const string pathArgument = "path";
@@ -25,12 +25,12 @@ namespace RoutingEngine
         private const string terminatingArgument = "terminating";
 
         private readonly Router router;
-        private readonly SolutionContextPluginEventArgs streamTabulator;
+        private readonly StreamTablePrinter streamTabulator;
 
-        public XmlFileEditorPluginEventArgs(Router router)
+        public StreamsCommand(Router router)
         {
             this.router = router;
-            this.streamTabulator = new SolutionContextPluginEventArgs(router);
+            this.streamTabulator = new StreamTablePrinter(router);
         }
 
         public PRIRORA.CmdInterp.Cmd CopyOptions

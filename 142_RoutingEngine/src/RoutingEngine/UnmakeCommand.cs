@@ -16,11 +16,11 @@ namespace RoutingEngine
     /// Console command that picks routes by filter or "all", asks the operator to confirm, then
     /// unmakes them on a background task.
     /// </summary>
-    sealed class StreamTreePaneEditor
+    sealed class UnmakeCommand
     {
         readonly RoutingServer _routingServer;
 
-        public StreamTreePaneEditor(RoutingServer routingServer)
+        public UnmakeCommand(RoutingServer routingServer)
         {
             _routingServer = routingServer;
         }

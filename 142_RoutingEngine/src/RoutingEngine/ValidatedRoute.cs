@@ -9,11 +9,11 @@ namespace RoutingEngine
   /// <summary>
   /// A validated source paired with a validated destination.
   /// </summary>
-  internal class ActivityContextPluginEventArgs : INetDecoratable
+  internal class ValidatedRoute : INetDecoratable
   {
-    private IconOptionsPluginEventArgs source;
-    private IconOptionsPluginEventArgs dest;
-    public IconOptionsPluginEventArgs Source
+    private ValidatedAddress source;
+    private ValidatedAddress dest;
+    public ValidatedAddress Source
     {
       get
       {
@@ -24,7 +24,7 @@ namespace RoutingEngine
         source = value;
       }
     }
-    public IconOptionsPluginEventArgs Dest
+    public ValidatedAddress Dest
     {
       get
       {
@@ -54,13 +54,13 @@ namespace RoutingEngine
         return (Dest != null) && (Dest.Result == Result.ReplacesExistingRoute);
       }
     }
-    public static IEnumerable<ActivityContextPluginEventArgs> UnregisterBitmapAndDeleteImage(PaneManagerPluginEventArgs sources, NetworkStreamPluginEventArgs dests)
+    public static IEnumerable<ValidatedRoute> UnregisterBitmapAndDeleteImage(ValidatedSources sources, ValidatedDestinations dests)
     {
       PriroraAssert.Assert(sources != null);
       PriroraAssert.Assert(dests != null);
       // Zip pairs by position in the flattened lists and stops at the shorter one, so surplus
       // sources or destinations are silently dropped.
-      return sources.FlattenedAddresses.Zip(dests.FlattenedAddresses, (sourceAddress, destAddress) => new ActivityContextPluginEventArgs
+      return sources.FlattenedAddresses.Zip(dests.FlattenedAddresses, (sourceAddress, destAddress) => new ValidatedRoute
       {
         Source = sourceAddress,
         Dest = destAddress

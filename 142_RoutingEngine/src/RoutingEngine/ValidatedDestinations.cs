@@ -1,16 +1,17 @@
 using PRIRORA.IONet;
 using System.Collections.Generic;
+
 namespace RoutingEngine
 {
   /// <summary>
-  /// Source-side list of validated addresses, built lazily from the validator.
+  /// Destination-side list of validated addresses, built lazily from the validator.
   /// </summary>
-  internal sealed class PaneManagerPluginEventArgs : ClientSettingsPluginEventArgs
+  internal sealed class ValidatedDestinations : ValidatedAddresses
   {
     /// <summary>
     /// Enumeration is deferred, so validation runs when the list is first read.
     /// </summary>
-    public PaneManagerPluginEventArgs(BuilderSerializerPluginEventArgs validator, IEnumerable<Address> addresses)
+    public ValidatedDestinations(DestinationValidator validator, IEnumerable<Address> addresses)
       : base(validator.ListBuilder(addresses))
     {
     }

@@ -1,17 +1,16 @@
 using PRIRORA.IONet;
 using System.Collections.Generic;
-
 namespace RoutingEngine
 {
   /// <summary>
-  /// Destination-side list of validated addresses, built lazily from the validator.
+  /// Source-side list of validated addresses, built lazily from the validator.
   /// </summary>
-  internal sealed class NetworkStreamPluginEventArgs : ClientSettingsPluginEventArgs
+  internal sealed class ValidatedSources : ValidatedAddresses
   {
     /// <summary>
     /// Enumeration is deferred, so validation runs when the list is first read.
     /// </summary>
-    public NetworkStreamPluginEventArgs(DeploymentInvokerPluginEventArgs validator, IEnumerable<Address> addresses)
+    public ValidatedSources(SourceValidator validator, IEnumerable<Address> addresses)
       : base(validator.ListBuilder(addresses))
     {
     }

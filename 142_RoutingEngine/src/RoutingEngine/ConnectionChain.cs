@@ -7,7 +7,7 @@ using PRIRORA.UtilsLib;
 
 namespace RoutingEngine
 {
-    internal sealed class ResourceDictionaryPluginEventArgs
+    internal sealed class ConnectionChain
     {
         private readonly HostID[] _visitedHostIds;
 
@@ -15,7 +15,7 @@ namespace RoutingEngine
 
         private readonly DynamicStreamingNode _dynamicThroughNode;
 
-        public ResourceDictionaryPluginEventArgs(ConnectionID[] connectionIds) {
+        public ConnectionChain(ConnectionID[] connectionIds) {
             // At least one connection ID is required; FormatPciture and CopyActivity index the
             // first and last entries.
             PriroraAssert.Assert(connectionIds != null && connectionIds.Length != 0, "no connection IDs supplied");

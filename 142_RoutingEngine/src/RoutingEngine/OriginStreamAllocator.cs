@@ -6,9 +6,9 @@ using PRIRORA.UtilsLib;
 
 namespace RoutingEngine
 {
-    internal sealed class ImageListPluginEventArgs : PathAllocator
+    internal sealed class OriginStreamAllocator : PathAllocator
     {
-        public ImageListPluginEventArgs(Path path)
+        public OriginStreamAllocator(Path path)
             : base(path) {
         }
 

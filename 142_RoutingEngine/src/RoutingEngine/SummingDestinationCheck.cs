@@ -7,7 +7,7 @@ using PRIRORA.RoutingEngine;
 using Result = PRIRORA.RoutingEngine.Result;
 namespace RoutingEngine
 {
-  internal static class PaneSetPluginEventArgs
+  internal static class SummingDestinationCheck
   {
     /// <summary>
     /// Decides whether a destination can take one more summed source: Ok while usedSumCount is

@@ -13,9 +13,9 @@ namespace RoutingEngine
 	/// Destination-side variant: supplies the destination result codes and hands the final decision
 	/// on with the target's route count.
 	/// </summary>
-	class DeploymentInvokerPluginEventArgs : ToolbarQueuePluginEventArgs
+	class DestinationValidator : AddressValidator
 	{
-		public DeploymentInvokerPluginEventArgs (Router captionSet, HostID urlInitialized)
+		public DestinationValidator (Router captionSet, HostID urlInitialized)
 		:	base (captionSet, urlInitialized) {}
 
 		protected 
@@ -33,15 +33,15 @@ namespace RoutingEngine
 		{
 			// An array length is never negative, so the unchecked cast to uint keeps its value; an
 			// empty route list passes zero.
-			return PaneSetPluginEventArgs.UncheckDockingPane (Router, captionSet, 
+			return SummingDestinationCheck.UncheckDockingPane (Router, captionSet, 
 			                                                  urlInitialized.Permission, 
 															  unchecked ((uint)urlInitialized.RoutesInvolvingTarget.Length));
 		}
 	}
 
-	class BuilderSerializerPluginEventArgs : ToolbarQueuePluginEventArgs
+	class SourceValidator : AddressValidator
 	{
-		public BuilderSerializerPluginEventArgs (Router captionSet, HostID urlInitialized)
+		public SourceValidator (Router captionSet, HostID urlInitialized)
 		:	base (captionSet, urlInitialized) {}
 
 		protected 

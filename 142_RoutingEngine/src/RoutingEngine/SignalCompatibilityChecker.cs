@@ -15,13 +15,13 @@ namespace RoutingEngine
   /// Checks that a source and destination carry the same signals and, for audio, share a sample
   /// rate.
   /// </summary>
-  internal sealed class ConnectionSerializerPluginEventArgs : DisposableObject
+  internal sealed class SignalCompatibilityChecker : DisposableObject
   {
     private static readonly TraceSource trace = new SeverityTraceSource("RoutingEngine.SignalCompatibilityChecker", SourceLevels.Warning);
     private PRIRORA.RoutingEngine.Router router;
     private DomainsManager domainsManager;
     private volatile bool disposed;
-    public ConnectionSerializerPluginEventArgs(PRIRORA.RoutingEngine.Router router)
+    public SignalCompatibilityChecker(PRIRORA.RoutingEngine.Router router)
     {
       this.router = router;
       domainsManager = NetManager.Instance.Domains;
@@ -30,7 +30,7 @@ namespace RoutingEngine
     /// signals is None on every failure return and set to the shared signal type once the types
     /// match, even when the sample-rate check then fails.
     /// </summary>
-    public Result ShowActivator(ActivityContextPluginEventArgs addressPair, out Signals signals)
+    public Result ShowActivator(ValidatedRoute addressPair, out Signals signals)
     {
       if (disposed)
       {

@@ -8,17 +8,17 @@ using PRIRORA.UtilsLib;
 namespace RoutingEngine
 {
   // Builds the streams of a given node and stores them through the given delegate.
-  internal sealed class QueueProviderPluginEventArgs
+  internal sealed class NodeStreamBuilder
   {
     // The particular node we are considering
     private readonly StreamingNode _ParentNode;
     // Stores a created stream
-    private readonly DiskTreePaneEditor _StoreStream;
+    private readonly StoreStreamHandler _StoreStream;
     // Finds protocols and allocates streaming resources
     private readonly GlobalStreamingResourceAllocator _GlobalStreamingResourceAllocator;
 
     // The storeStream delegate and the globalStreamingResourceAllocator must not be null
-    private QueueProviderPluginEventArgs(StreamingNode parentNode, DiskTreePaneEditor storeStream, GlobalStreamingResourceAllocator globalStreamingResourceAllocator)
+    private NodeStreamBuilder(StreamingNode parentNode, StoreStreamHandler storeStream, GlobalStreamingResourceAllocator globalStreamingResourceAllocator)
     {
       // parentNode is not checked here; the factory below asserts it before construction.
       PriroraAssert.Assert(storeStream != null, "storeStream is null");
@@ -132,11 +132,11 @@ namespace RoutingEngine
     /// <summary>
     /// Stores a stream and returns the outcome; builders rely on it for their result.
     /// </summary>
-    public delegate Result DiskTreePaneEditor(Stream stream);
+    public delegate Result StoreStreamHandler(Stream stream);
 
     // Exported factory of node-specific stream builders
     [PartCreationPolicy(CreationPolicy.Shared), Export]
-    public class EmulatorSetPluginEventArgs
+    public class Factory
     {
       /// <summary>
       /// One shared allocator is passed to every builder this factory makes.
@@ -144,17 +144,17 @@ namespace RoutingEngine
       readonly GlobalStreamingResourceAllocator _GlobalStreamingResourceAllocator;
 
       [ImportingConstructor]
-      EmulatorSetPluginEventArgs([Import] GlobalStreamingResourceAllocator globalStreamingResourceAllocator)
+      Factory([Import] GlobalStreamingResourceAllocator globalStreamingResourceAllocator)
       {
         _GlobalStreamingResourceAllocator = globalStreamingResourceAllocator;
       }
 
-      public QueueProviderPluginEventArgs SplitFunction(StreamingNode parentNode, DiskTreePaneEditor storeStream)
+      public NodeStreamBuilder SplitFunction(StreamingNode parentNode, StoreStreamHandler storeStream)
       {
         // Each builder belongs to one node; its LocalID becomes the destination of internal
         // streams.
         PriroraAssert.Assert(parentNode != null, "targetNode is null");
-        return new QueueProviderPluginEventArgs(parentNode, storeStream, _GlobalStreamingResourceAllocator);
+        return new NodeStreamBuilder(parentNode, storeStream, _GlobalStreamingResourceAllocator);
       }
     }
   }

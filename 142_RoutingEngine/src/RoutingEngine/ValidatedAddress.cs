@@ -5,7 +5,7 @@ namespace RoutingEngine
   /// <summary>
   /// One address together with the outcome of validating it.
   /// </summary>
-  internal class IconOptionsPluginEventArgs
+  internal class ValidatedAddress
   {
     private PRIRORA.IONet.Address address;
     private Result result;

@@ -4,7 +4,7 @@ using PRIRORA.RoutingEngine.Streaming;
 
 namespace RoutingEngine
 {
-    internal static class MenuItemInvokerPluginEventArgs
+    internal static class StreamListExtensions
     {
         /// <summary>
         /// Returns the last stream in the list, or null when the list is empty.

@@ -5,20 +5,20 @@ namespace RoutingEngine
 	/// <summary>
 	/// Keeps the address groups as given plus a flat list of only the component entries.
 	/// </summary>
-	internal abstract class ClientSettingsPluginEventArgs
+	internal abstract class ValidatedAddresses
 	{
-		private IconOptionsPluginEventArgs[][] _addresses;
+		private ValidatedAddress[][] _addresses;
 
-		private IconOptionsPluginEventArgs[] _flattenedAddresses;
+		private ValidatedAddress[] _flattenedAddresses;
 
-		protected ClientSettingsPluginEventArgs(System.Collections.Generic.IEnumerable<IconOptionsPluginEventArgs[]> addressGroups) {
+		protected ValidatedAddresses(System.Collections.Generic.IEnumerable<ValidatedAddress[]> addressGroups) {
 			Addresses = addressGroups.ToArray();
 			// Entries whose address is not a component are dropped from the flat list but kept in
 			// Addresses.
 			FlattenedAddresses = Addresses.SelectMany(group => group).Where(entry => entry.Address.IsComponent).ToArray();
 		}
 
-		public IconOptionsPluginEventArgs[][] Addresses {
+		public ValidatedAddress[][] Addresses {
 			get {
 				return _addresses;
 			}
@@ -27,7 +27,7 @@ namespace RoutingEngine
 			}
 		}
 
-		public IconOptionsPluginEventArgs[] FlattenedAddresses {
+		public ValidatedAddress[] FlattenedAddresses {
 			get {
 				return _flattenedAddresses;
 			}

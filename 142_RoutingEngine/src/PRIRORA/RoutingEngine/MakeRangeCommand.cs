@@ -11,9 +11,9 @@ namespace PRIRORA.RoutingEngine
     /// Console command that makes one route per index in a numbered range, pairing each source with
     /// the destination carrying the same index.
     /// </summary>
-    internal sealed class CommandDictionaryPaneEditor
+    internal sealed class MakeRangeCommand
     {
-        public CommandDictionaryPaneEditor(Router router)
+        public MakeRangeCommand(Router router)
         {
             this.router = router;
         }

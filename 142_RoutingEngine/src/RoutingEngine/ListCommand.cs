@@ -6,11 +6,11 @@ namespace RoutingEngine
     /// <summary>
     /// The command that lists the routes the router holds, one table row per route.
     /// </summary>
-    internal sealed class StoreContextPluginEventArgs
+    internal sealed class ListCommand
     {
         private readonly Router router;
 
-        public StoreContextPluginEventArgs(Router router)
+        public ListCommand(Router router)
         {
             this.router = router;
         }
@@ -22,7 +22,7 @@ namespace RoutingEngine
 
         private void OnList()
         {
-            new SelectionTypePaneEditor().DeployDeployment(RouteDatabase.Instance.All);
+            new RouteTablePrinter().DeployDeployment(RouteDatabase.Instance.All);
         }
     }
 }

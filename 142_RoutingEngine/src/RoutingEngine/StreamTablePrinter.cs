@@ -15,11 +15,11 @@ namespace RoutingEngine
     /// Builds a table of streams, one row per stream, and prints it to the console, either for a
     /// single node or for any set of streams.
     /// </summary>
-    internal class SolutionContextPluginEventArgs
+    internal class StreamTablePrinter
     {
         private readonly Tabulator<Stream> tabulator;
 
-        public SolutionContextPluginEventArgs(Router router)
+        public StreamTablePrinter(Router router)
         {
             this.tabulator = CreateTabulator(router);
         }

@@ -13,7 +13,7 @@ namespace RoutingEngine
   /// Base for validators that turn requested addresses into per-address results; subclasses supply
   /// the failure codes and the final check.
   /// </summary>
-  internal abstract class ToolbarQueuePluginEventArgs : DisposableObject
+  internal abstract class AddressValidator : DisposableObject
   {
     /// <summary>
     /// Result reported when an address resolves to no domain.
@@ -26,7 +26,7 @@ namespace RoutingEngine
     private DomainsManager domainsManager;
     private readonly Address clientAddress;
     private PRIRORA.RoutingEngine.Router router;
-    protected ToolbarQueuePluginEventArgs(PRIRORA.RoutingEngine.Router router, HostID clientHost)
+    protected AddressValidator(PRIRORA.RoutingEngine.Router router, HostID clientHost)
     {
       Router = router;
       domainsManager = NetManager.Instance.Domains;
@@ -48,7 +48,7 @@ namespace RoutingEngine
     /// array per input, an IO address expanding to its nested domains and a component address to a
     /// single entry.
     /// </summary>
-    public IEnumerable<IconOptionsPluginEventArgs[]> ListBuilder(IEnumerable<Address> addresses)
+    public IEnumerable<ValidatedAddress[]> ListBuilder(IEnumerable<Address> addresses)
     {
       PriroraAssert.Assert(addresses != null, "BuildValidatedAddresses: addresses is null");
       var addressArray = addresses.ToArray();
@@ -74,7 +74,7 @@ namespace RoutingEngine
         }
       }
     }
-    private IconOptionsPluginEventArgs BuildValidatedAddress(Address componentAddress)
+    private ValidatedAddress BuildValidatedAddress(Address componentAddress)
     {
       PriroraAssert.Assert(componentAddress.QualifiedTo == Qualification.Component, "BuildValidatedAddress: componentAddress.QualifiedTo is not DomainField.Component");
       Result result;
@@ -83,7 +83,7 @@ namespace RoutingEngine
       {
         Router.Trace.TraceEvent(TraceEventType.Verbose, 0, "'{0}' is unavailable for routing.", componentAddress);
         result = CleanTreeNode;
-        return new IconOptionsPluginEventArgs
+        return new ValidatedAddress
         {
           Address = componentAddress,
           Result = result,
@@ -102,7 +102,7 @@ namespace RoutingEngine
       {
         result = ReduceXmlFile;
         Router.Trace.TraceEvent(TraceEventType.Verbose, 0, string.Format("Client {0} does not have permission to make route for address {1}. Result: {2}", clientAddress.ToDecoratedString(), domainAddress, result));
-        return new IconOptionsPluginEventArgs
+        return new ValidatedAddress
         {
           Address = domainAddress,
           Result = result,
@@ -110,7 +110,7 @@ namespace RoutingEngine
       }
       // Only addresses that resolved and passed permission reach the subclass check.
       result = ReduceToolbar(domain, validator);
-      return new IconOptionsPluginEventArgs
+      return new ValidatedAddress
       {
         Address = domainAddress,
         Result = result,
@@ -146,7 +146,7 @@ namespace RoutingEngine
       }
     }
     protected abstract Result ReduceToolbar(Domain domain, PRIRORA.RoutingEngine.Validation.ClientValidator validator);
-    private IconOptionsPluginEventArgs BuildValidatedAddressForDomain(Domain domain)
+    private ValidatedAddress BuildValidatedAddressForDomain(Domain domain)
     {
       return BuildValidatedAddress(domain.Address);
     }
