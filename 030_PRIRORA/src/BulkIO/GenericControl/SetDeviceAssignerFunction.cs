@@ -1,119 +1,157 @@
+using System;
+using System.Diagnostics;
 using PRIRORA.AssignerLib;
 using PRIRORA.BulkIO;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.Severity;
-using System;
-using System.Diagnostics;
 
 namespace BulkIO.GenericControl
 {
-    /// \ingroup BulkIO
-    /// \ingroup Assigner
+    using IODevice = PRIRORA.NetworkTypes.IODevice;
+    using MsgAssignerArgs = PRIRORA.NetworkTypes.MsgAssignerArgs;
+
     internal sealed class SetDeviceAssignerFunction : AssignerFunction
     {
         /// <summary>
-        /// Adds or clears devices on one I/O host through the device manager.
+        /// Matches the slot DeviceIndex uses when a setting carries no index.
         /// </summary>
-        private readonly IHostsDevices _host;
-        private readonly DeviceManager _deviceManager;
+        public const int DefaultIndex = 0;
+        private readonly IHostsDevices devicesHost;
+        private readonly DeviceManager deviceManager;
 
-        public SetDeviceAssignerFunction(AssignerRegularity regularity, int regular, int index, IHostsDevices host, DeviceManager deviceManager)
-            : base("SetDevice", regularity, regular, index, DisplayAs.ShowImageForm, null, InputValidity.Valid, OutputValidity.Invalid, DisplayUnits.None,
-            LedColourType.Green3OrDefault, true)
+        public SetDeviceAssignerFunction(
+            AssignerRegularity regularity,
+            int functionBaseIndex,
+            int controlPortIndex,
+            IHostsDevices devicesHost,
+            DeviceManager deviceManager)
+            : base(
+                  "SetDevice",
+                  regularity,
+                  functionBaseIndex,
+                  controlPortIndex,
+                  DisplayAs.None,
+                  null,
+                  InputValidity.AnyChannel,
+                  OutputValidity.NoOutput,
+                  DisplayUnits.None,
+                  default(LedColourType),
+                  true)
         {
-            _host = host;
-            _deviceManager = deviceManager;
+            this.devicesHost = devicesHost;
+            this.deviceManager = deviceManager;
         }
 
-        public const int PrimaryVersion = 0;
-        private static readonly SeverityTraceSource Trace = new SeverityTraceSource(
-        "SetDeviceAssignerFunction", SourceLevels.Information);
+        private static readonly SeverityTraceSource tracer =
+            new SeverityTraceSource("SetDeviceAssignerFunction", SourceLevels.Information);
 
-        private static int IndexOrDefault(int? index)
-        {
-            // A missing index is treated as index 0.
-            if (!index.HasValue) return 0;
-            return index.Value;
-        }
+        /// <summary>
+        /// A null index means slot 0.
+        /// </summary>
+        private static int DeviceIndex(int? deviceIndex) => deviceIndex ?? 0;
 
         protected override void Input(ValueEventArgs valueEventArgs)
         {
-            // Only DevicesSettingsValueEventArgs are accepted; any other input type throws.
-            if (!(valueEventArgs is DevicesSettingsValueEventArgs deviceSettings))
-                throw new ArgumentException("Unexpected event args type", nameof(valueEventArgs));
-
-            // Each setting is applied separately; a failure in one is logged and the rest still
-            // run.
-            foreach (var device in deviceSettings.DevicesSettings)
+            // Only device-settings events are accepted; anything else is a caller error and
+            // throws.
+            if (!(valueEventArgs is IODevice.DevicesSettingsValueEventArgs devicesManager))
             {
-                SetDevice(device);
+                throw new ArgumentException("Unexpected event args type", nameof(valueEventArgs));
+            }
+
+            // Each setting is applied on its own, so one failure does not stop the rest.
+            foreach (IODevice.DeviceSettings targetList in devicesManager.DevicesSettings)
+            {
+                ApplyDeviceSetting(targetList);
             }
         }
 
-        private void SetDevice(DeviceSettings newSetting)
+        private void ApplyDeviceSetting(IODevice.DeviceSettings deviceSetting)
         {
             try
             {
-                // A None classification means clear the slot at that index; any other
-                // classification forces that device there.
-                if (newSetting.Classification.Equals(Classification.None))
+                // Classification None means clear the slot rather than force a device into it.
+                if (deviceSetting.Classification.Equals(IODevice.Classification.None))
                 {
-                    ClearDevice(newSetting.Index);
+                    Clear(deviceSetting.Index);
                 }
                 else
                 {
-                    ForceDevice(newSetting);
+                    Force(deviceSetting);
                 }
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                Trace.TraceEvent(TraceEventType.Error, (int)TraceId.Unspecified, "Error setting device {0}: {1}", newSetting, e);
+                tracer.TraceEvent(TraceEventType.Error, 0, "Error setting device {0}: {1}", deviceSetting, ex);
             }
         }
 
-        private void ForceDevice(DeviceSettings newSetting)
+        private void Force(IODevice.DeviceSettings deviceSetting)
         {
-            var forced = _deviceManager.ForceDevice(newSetting, _host.Id);
-            if (forced)
+            // A false return is only traced, and no status message is sent for forced devices.
+            if (deviceManager.ForceDevice(deviceSetting, devicesHost.Id))
             {
-                var index = IndexOrDefault(newSetting.Index);
-                Trace.TraceEvent(TraceEventType.Information, (int)TraceId.Unspecified, "Forced \"{0}\" at {1}.{2}",
-                    newSetting.Classification, _host, index);
+                int target = DeviceIndex(deviceSetting.Index);
+                tracer.TraceEvent(TraceEventType.Information, 0, "Forced \"{0}\" at {1}.{2}",
+                    deviceSetting.Classification, devicesHost, target);
             }
             else
             {
-                Trace.TraceEvent(TraceEventType.Information, (int)TraceId.Unspecified, "Failed to force \"{0}\" at {1}.{2}",
-                    newSetting.Classification, _host, IndexOrDefault(newSetting.Index));
+                tracer.TraceEvent(TraceEventType.Information, 0, "Failed to force \"{0}\" at {1}.{2}",
+                    deviceSetting.Classification, devicesHost, DeviceIndex(deviceSetting.Index));
             }
         }
 
-        private void ClearDevice(int? index)
+        private void Clear(int? deviceIndex)
         {
-            // The index is cast to ushort without a range check, so a negative or over-large value
-            // wraps to another index.
-            var targetDeviceIndex = (ushort)IndexOrDefault(index);
-            var targetDevice = _host.GetDeviceAtIndex(targetDeviceIndex);
-            // An empty slot means nothing to clear, and no message is sent.
-            if (targetDevice == null) return;
+            // Narrowed to ushort for the host API; an index above 65535 wraps, for example 65536
+            // becomes 0.
+            var deviceIndex16 = (ushort)DeviceIndex(deviceIndex);
 
-            var name = string.Format("{0} (\"{1}\")", targetDevice.Classification, targetDevice.Name);
+            var oldDevice = devicesHost.GetDeviceAtIndex(deviceIndex16);
 
-            string fullStringValue;
-            // The device is marked for removal rather than removed at once; success and failure
-            // are both shown to the operator and traced.
-            if (_deviceManager.ClearDevice(_host.Id, targetDeviceIndex, DeviceCollection.RemovalPolicy.MarkForRemoval))
+            // An empty slot has nothing to clear, so no message or trace is produced.
+            if (oldDevice == null)
             {
-                fullStringValue = string.Format("Cleared {0} at {1}.{2}", name, _host, targetDeviceIndex);
-                SendMessage(new MsgEventArgs(fullStringValue));
-                Trace.TraceEvent(TraceEventType.Information, (int)TraceId.Unspecified, fullStringValue);
+                return;
+            }
+
+            // Captured before clearing, since the device is gone from the slot afterwards.
+            string oldName =
+                $"{oldDevice.Classification} (\"{oldDevice.Name}\")";
+
+            if (deviceManager.ClearDevice(
+                devicesHost.Id,
+                deviceIndex16,
+                DeviceCollection.RemovalPolicy.EvenIfInitialised))
+            {
+                // Example: "Cleared X (\"Y\") at Host.1".
+                string successMessage = $"Cleared {oldName} at {devicesHost}.{deviceIndex16}";
+                SendMessage(
+                    new MsgEventArgs(
+                        successMessage,
+                        MsgAssignerArgs.StatusMessageDuration.Short,
+                        default(System.Guid)));
+
+                tracer.TraceEvent(
+                    TraceEventType.Information,
+                    0,
+                    successMessage);
             }
             else
             {
-                var message = string.Format("Failed to clear \"{0}\"", targetDevice);
-                SendMessage(new WarningMsgEventArgs(message));
-                Trace.TraceEvent(TraceEventType.Warning, (int)TraceId.Unspecified, message);
+                string failureMessage = $"Failed to clear \"{oldDevice}\"";
+                SendMessage(
+                    new WarningMsgEventArgs(
+                        failureMessage,
+                        MsgAssignerArgs.StatusMessageDuration.Short,
+                        default(System.Guid)));
+
+                tracer.TraceEvent(
+                    TraceEventType.Warning,
+                    0,
+                    failureMessage);
             }
         }
     }
