@@ -27,7 +27,7 @@ namespace PRIRORA.SyncCardAdapterLib
 
             // Create sub-adapters.
             m_MidiPort = new MidiPort(this);
-            m_GpioPort = new MethodConverterPluginEventArgs(this);
+            m_GpioPort = new GpioPair(this);
             m_TimecodePort = new TimecodePort(GetNameForMidiMsg(), this);
         }
 
@@ -233,7 +233,7 @@ namespace PRIRORA.SyncCardAdapterLib
 
         private ISyncCard m_syncCard;
         private readonly MidiPort m_MidiPort;
-        private readonly MethodConverterPluginEventArgs m_GpioPort;
+        private readonly GpioPair m_GpioPort;
         private readonly TimecodePort m_TimecodePort;
         private readonly SubHostID m_GpioSubHostId;
         private readonly SubHostID m_MidiSubHostId;

@@ -1,5 +1,5 @@
 // Written here: the adapter's MIDI port (SyncCardAdapter's m_MidiPort), which no file of the first commit holds. Made
-// as the adapter's GPIO pair (MethodConverterPluginEventArgs) is made, over 118's MIDI driver bases.
+// as the adapter's GPIO pair (GpioPair) is made, over 118's MIDI driver bases.
 using System;
 using System.Diagnostics;
 using System.Globalization;

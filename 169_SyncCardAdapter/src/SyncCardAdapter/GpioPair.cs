@@ -14,31 +14,31 @@ namespace SyncCardAdapter
     /// <summary>
     /// Container for the Gpio pair of the sync card adapter.
     /// </summary>
-    internal sealed class MethodConverterPluginEventArgs : IDisposable
+    internal sealed class GpioPair : IDisposable
     {
         /// <summary>
         /// Only the input block is created here; the output block needs the sync wrapper, so both
         /// are built in the constructor and never replaced, which keeps the getters' asserts true.
         /// </summary>
-        private readonly EmulatorContextPluginEventArgs inputs;
-        private readonly DeviceContextPluginEventArgs outputs;
+        private readonly GpioInputsDriver inputs;
+        private readonly GpioOutputsDriver outputs;
 
         /// <summary>
         /// Creates a container for the gpio pair.
         /// </summary>
         /// <param name="sync"> The wrapper that will adapt the IGpio interface to the 
         /// Sync card interface. </param>
-        public MethodConverterPluginEventArgs(PRIRORA.SyncCardAdapterLib.SyncCardAdapter sync)
+        public GpioPair(PRIRORA.SyncCardAdapterLib.SyncCardAdapter sync)
         {
             PriroraAssert.Assert(sync != null);
-            this.inputs = new EmulatorContextPluginEventArgs();
-            this.outputs = new DeviceContextPluginEventArgs(sync);
+            this.inputs = new GpioInputsDriver();
+            this.outputs = new GpioOutputsDriver(sync);
         }
 
         /// <summary>
         /// Gets the Gpi inputs.
         /// </summary>
-        public EmulatorContextPluginEventArgs ResolveTreeNode
+        public GpioInputsDriver ResolveTreeNode
         {
             get
             {
@@ -50,7 +50,7 @@ namespace SyncCardAdapter
         /// <summary>
         /// Gets the Gpo outputs.
         /// </summary>
-        public DeviceContextPluginEventArgs PublishQueue
+        public GpioOutputsDriver PublishQueue
         {
             get
             {
@@ -71,7 +71,7 @@ namespace SyncCardAdapter
 
             // The builder is scoped to one registration pass; the collection built from it is not
             // kept past the using block.
-            using (ReferenceScopePluginEventArgs deviceBuilder = new ReferenceScopePluginEventArgs())
+            using (GpioIOBuilder deviceBuilder = new GpioIOBuilder())
             {
                 DeviceIOCollection ioCollection = new DeviceIOCollection(sync, deviceBuilder);
                 GpiIoRegistry registry = environment.Services.Get<GpiIoRegistry>();
@@ -99,7 +99,7 @@ namespace SyncCardAdapter
             // an uninitialised value.
             PriroraAssert.Assert(status != default(NetworkStatus));
 
-            using (ReferenceScopePluginEventArgs deviceBuilder = new ReferenceScopePluginEventArgs())
+            using (GpioIOBuilder deviceBuilder = new GpioIOBuilder())
             {
                 // A fresh collection is built for the same device rather than stored from
                 // registration, so the domains it yields are the ones whose status is set here.

@@ -1,4 +1,4 @@
-// Written here: the builder of the sync card's GPIO IO, which MethodConverterPluginEventArgs (the adapter's GPIO pair)
+// Written here: the builder of the sync card's GPIO IO, which GpioPair (the adapter's GPIO pair)
 // uses and no file of the first commit holds. Built as the KVM card proxy's GPIO builder (110) builds its IO.
 using System;
 using System.Globalization;
@@ -14,7 +14,7 @@ namespace SyncCardAdapter
     /// The sync card's GPIO as network IO: one IO (number 1, the drivers' index) of 12 lines for each direction. A
     /// domain already published is reused, so a collection built again (to set the status) holds the registered ones.
     /// </summary>
-    internal sealed class ReferenceScopePluginEventArgs : DeviceIOBuilder
+    internal sealed class GpioIOBuilder : DeviceIOBuilder
     {
         private const ushort IoNumber = 1;
 
@@ -22,8 +22,8 @@ namespace SyncCardAdapter
         {
             Io io = UnregisterControl(ioFamilyProfile.Slot.Address.CreateNested(IoNumber, ioFamilyProfile.IoStyle),
                 () => new Io(ioFamilyProfile.Slot, IoNumber, ioFamilyProfile.IoStyle, IoNumber.ToString(CultureInfo.InvariantCulture), Signals.Gpi, int.MaxValue));
-            // Both drivers carry 12 lines (EmulatorContextPluginEventArgs and DeviceContextPluginEventArgs).
-            Component[] lines = Enumerable.Range(1, EmulatorContextPluginEventArgs.generatorInitializedAndurlInitialized)
+            // Both drivers carry 12 lines (GpioInputsDriver and GpioOutputsDriver).
+            Component[] lines = Enumerable.Range(1, GpioInputsDriver.generatorInitializedAndurlInitialized)
                 .Select(i => (ushort)i)
                 .Select(i => UnregisterControl(io.Address.CreateNested(i, IoStyle.None),
                     () => new Component(io, i, i.ToString(CultureInfo.InvariantCulture), Signals.Gpi, int.MaxValue)))

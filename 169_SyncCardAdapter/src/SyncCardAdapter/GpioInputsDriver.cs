@@ -11,7 +11,7 @@ namespace SyncCardAdapter
     /// <summary>
     /// Implementation of the InputDriverBase model for sync card.
     /// </summary>
-    internal sealed class EmulatorContextPluginEventArgs : InputDriverBase
+    internal sealed class GpioInputsDriver : InputDriverBase
     {
         /// <summary>
         /// Passed to the base as the block's size, and matches the output driver's count of 12.
@@ -23,7 +23,7 @@ namespace SyncCardAdapter
         /// <summary>
         /// Creates a new Gpi inputs driver.
         /// </summary>
-        public EmulatorContextPluginEventArgs()
+        public GpioInputsDriver()
             : base(generatorInitializedAndurlInitialized)
         {
         }

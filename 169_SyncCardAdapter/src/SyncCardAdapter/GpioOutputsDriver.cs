@@ -12,7 +12,7 @@ namespace SyncCardAdapter
     /// <summary>
     /// Implementation of the OutputDriverBase model for sync card.
     /// </summary>
-    internal sealed class DeviceContextPluginEventArgs : OutputDriverBase
+    internal sealed class GpioOutputsDriver : OutputDriverBase
     {
         /// <summary>
         /// Passed to the base as the block's size, and matches the input driver's count of 12.
@@ -26,7 +26,7 @@ namespace SyncCardAdapter
         /// Creates a new Gpio Outputs driver that uses the wrapper object.
         /// </summary>
         /// <param name="sync"> The sync card wrapper instance. </param>
-        public DeviceContextPluginEventArgs(PRIRORA.SyncCardAdapterLib.SyncCardAdapter sync)
+        public GpioOutputsDriver(PRIRORA.SyncCardAdapterLib.SyncCardAdapter sync)
             : base(windowCollectionAndurlInitialized)
         {
             PriroraAssert.Assert(sync != null);
