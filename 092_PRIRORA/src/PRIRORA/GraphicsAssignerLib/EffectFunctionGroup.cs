@@ -23,12 +23,12 @@ namespace PRIRORA.GraphicsAssignerLib {
         /// Shared per group position, so a rebuilt group reuses the existing slave stub and
         /// slot-content control instead of registering a second one.
         /// </summary>
-        private static readonly Dictionary<FunctionGroupSpecifier, StubLoaderPluginEventArgs> SlaveFunctions = new Dictionary<FunctionGroupSpecifier, StubLoaderPluginEventArgs>();
+        private static readonly Dictionary<FunctionGroupSpecifier, EffectSlaveFunction> SlaveFunctions = new Dictionary<FunctionGroupSpecifier, EffectSlaveFunction>();
         private static readonly Dictionary<FunctionGroupSpecifier, CachedEventAssignerControl> CachedEventAssignerControls = new Dictionary<FunctionGroupSpecifier, CachedEventAssignerControl>();
         private static readonly NetworkFunctionId NoFunction = new NetworkFunctionId("No Function", AssignerRegularity.TextDisplay, 0, 0, AssignerFunctionLocation.Control);
         private static readonly Dictionary<EffectsRackType, string> EffectsRackTypeNames = new Dictionary<EffectsRackType, string>();
         private readonly ReadonlyLedAssignerFunction _availableLed;
-        private readonly StubLoaderPluginEventArgs _slaveFunction;
+        private readonly EffectSlaveFunction _slaveFunction;
 
         private readonly EffectsRackType _effectsRackType;
         private EffectsRackSlotContentValueEventArgs _slotContent;
@@ -45,7 +45,7 @@ namespace PRIRORA.GraphicsAssignerLib {
 
             var key = new FunctionGroupSpecifier(groupId.Regularity, groupId.Regular, groupId.Index);
             if (!SlaveFunctions.TryGetValue(key, out _slaveFunction)) {
-                _slaveFunction = new StubLoaderPluginEventArgs("EffectSlave", groupId.Regularity, groupId.Regular, groupId.Index);
+                _slaveFunction = new EffectSlaveFunction("EffectSlave", groupId.Regularity, groupId.Regular, groupId.Index);
                 SlaveFunctions.Add(key, _slaveFunction);
             }
             // Clears any file state the reused slave stub held for a previous group.

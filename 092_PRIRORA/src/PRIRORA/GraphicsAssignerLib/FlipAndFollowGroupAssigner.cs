@@ -109,7 +109,7 @@ namespace PRIRORA.GraphicsAssignerLib
         private string m_currentPathLockedLayerName = null;
         private int m_pathLockedLayerIndex= -1;
 
-        private readonly GraphicsAssigner.ServerSetPluginEventArgs _spillingLedsHandler;
+        private readonly GraphicsAssigner.TileSpillHandler _spillingLedsHandler;
 
         private AssignmentState readOnlyState;
 
@@ -228,7 +228,7 @@ namespace PRIRORA.GraphicsAssignerLib
             updateAssignmentsThread.Start();
 
             if (m_spillable)
-                _spillingLedsHandler = new GraphicsAssigner.ServerSetPluginEventArgs(tileId);
+                _spillingLedsHandler = new GraphicsAssigner.TileSpillHandler(tileId);
 
             EventAssignerControl bankToScreen = new AutoEventAssignerControl("AssignBankToTileCtl", AssignerRegularity.BayGroup_ScreenHighlight);
             bankToScreen.DisplayChanged += OnBankToTileChanged;

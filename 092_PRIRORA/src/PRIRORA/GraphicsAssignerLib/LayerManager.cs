@@ -123,7 +123,7 @@ namespace PRIRORA.GraphicsAssignerLib
         private TileConfigurationBlock m_sourceBlock = null;
         private TileConfigurationBlock m_destBlock = null;
         private volatile bool m_unsavedData = false;
-        private GraphicsAssigner.ComponentTypePluginEventArgs m_layerPublisher;
+        private GraphicsAssigner.LayerPushFunction m_layerPublisher;
         private readonly AutoEventAssignerControl m_tileLayersCtrl;
         internal void ReduceDialog() { ActualTileCalledToScreen?.Invoke(); }
         private AutoEventAssignerControl m_tileInfoCtrl = null;
@@ -484,7 +484,7 @@ namespace PRIRORA.GraphicsAssignerLib
                     m_tileConfigurationBlocks.Add(new TileConfigurationBlock(
                         "PopupSource" + i + ".", i, LayerType.System, this, false));
                 }
-                m_layerPublisher = new GraphicsAssigner.ComponentTypePluginEventArgs(this);
+                m_layerPublisher = new GraphicsAssigner.LayerPushFunction(this);
                 if (Singleton<Project>.Instance.Client != null)
                 {
                     Singleton<Project>.Instance.Client.AddProjectItem(this);
@@ -1129,7 +1129,7 @@ namespace PRIRORA.GraphicsAssignerLib
                 {
                     HeterogeneousLayer heterogeneousLayer = layer as HeterogeneousLayer;
                     heterogeneousLayer?.SetBank(bankMetadata);
-                    GraphicsAssigner.ComponentTypePluginEventArgs layerPublisher = this.m_layerPublisher;
+                    GraphicsAssigner.LayerPushFunction layerPublisher = this.m_layerPublisher;
                     layerPublisher?.CheckStore(layerId, heterogeneousLayer);
                 }
             }

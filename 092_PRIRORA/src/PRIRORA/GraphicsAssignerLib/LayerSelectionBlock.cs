@@ -44,7 +44,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
         readonly AssignBankToTileFunction m_assignBankToTileFunc;
 
-        readonly DeviceDesignerPluginEventArgs[] m_insertBankFunc;
+        readonly LayerBankSlot[] m_insertBankFunc;
 
         readonly SelectedLayerBankFunction m_getLayerBankFunc;
 
@@ -98,7 +98,7 @@ namespace PRIRORA.GraphicsAssignerLib
             // set, indexed through ToIndex.
             m_insertBankFunc =
                 AssignerRegularityHelper.AllRegulars(AssignerRegularity.Local | AssignerRegularity.CommonBetweenScreens)
-                    .Select((x) => new DeviceDesignerPluginEventArgs(this, bayIndex, x)).ToArray();
+                    .Select((x) => new LayerBankSlot(this, bayIndex, x)).ToArray();
 
             m_assignBankToTileFunc = new AssignBankToTileFunction(bayIndex);
 
@@ -721,7 +721,7 @@ namespace PRIRORA.GraphicsAssignerLib
         public void InvertBankLcdDisplays(bool shouldInvert)
         {
             // update banks to use (or not use) proper database symbol sets
-            foreach (DeviceDesignerPluginEventArgs function in m_insertBankFunc)
+            foreach (LayerBankSlot function in m_insertBankFunc)
             {
                 function.UpdateReference(shouldInvert);
             }

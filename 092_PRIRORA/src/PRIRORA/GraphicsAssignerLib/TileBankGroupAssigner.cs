@@ -71,7 +71,7 @@ namespace PRIRORA.GraphicsAssignerLib
         protected readonly string m_nonTestModeFunctionGroupName;
         protected UpdateInfo m_updateInfo;
         private readonly bool m_spillable;
-        private readonly GraphicsAssigner.ServerSetPluginEventArgs m_addinDeployer;
+        private readonly GraphicsAssigner.TileSpillHandler m_addinDeployer;
 
         #endregion
 
@@ -119,7 +119,7 @@ namespace PRIRORA.GraphicsAssignerLib
             {
                 // The add-in deployer exists only for spillable banks. OpenLayer skips deployment
                 // when it is null.
-                m_addinDeployer = new GraphicsAssigner.ServerSetPluginEventArgs(tileId);
+                m_addinDeployer = new GraphicsAssigner.TileSpillHandler(tileId);
             }
 
             // set up 'AssignBankToTile' to this object by sending standard event

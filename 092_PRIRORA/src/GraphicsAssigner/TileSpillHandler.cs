@@ -17,7 +17,7 @@ namespace GraphicsAssigner
     /// Works out which other tile has made way for this tile, and spills the matching layer when
     /// spill info arrives.
     /// </summary>
-    internal class ServerSetPluginEventArgs
+    internal class TileSpillHandler
     {
         private readonly int tileId;
         private readonly AssignerControl spillInfoCtrl;
@@ -30,7 +30,7 @@ namespace GraphicsAssigner
         private readonly Dictionary<int, int> calledToScreenTileIds = new Dictionary<int, int>();
         private readonly object calledToScreenLock = new object();
 
-        public ServerSetPluginEventArgs(int tileId)
+        public TileSpillHandler(int tileId)
         {
             this.tileId = tileId;
 

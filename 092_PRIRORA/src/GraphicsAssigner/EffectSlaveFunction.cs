@@ -8,12 +8,12 @@ using PRIRORA.UIConfig;
 
 namespace GraphicsAssigner
 {
-    internal class StubLoaderPluginEventArgs : AssignerFunction
+    internal class EffectSlaveFunction : AssignerFunction
     {
         // Locking upon access to protect against concurrent modification.
         readonly HashSet<EffectFunctionGroup> _funcGroupsToLoad = new HashSet<EffectFunctionGroup>();
 
-        public StubLoaderPluginEventArgs(
+        public EffectSlaveFunction(
             string caption,
             AssignerRegularity regularity,
             int regular,

@@ -10,9 +10,9 @@ namespace GraphicsAssigner
     /// One bank slot on a layer selection block: colour LED, name display, call button and
     /// assign-swap button sharing one regular and index. Slots start disabled.
     /// </summary>
-    internal class DeviceDesignerPluginEventArgs
+    internal class LayerBankSlot
     {
-        public DeviceDesignerPluginEventArgs(LayerSelectionBlock layerSelectionBlock, int regular, int index)
+        public LayerBankSlot(LayerSelectionBlock layerSelectionBlock, int regular, int index)
         {
             this.selectionBlock = layerSelectionBlock;
             this.bankIndex = index;
@@ -50,7 +50,7 @@ namespace GraphicsAssigner
         /// </summary>
         internal void UpdateReference(bool inverted)
         {
-            DeviceDesignerPluginEventArgs.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "InvertCallDisplayBitmap set state: {0} member state:{1}", new object[] { inverted, this.inverted });
+            LayerBankSlot.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "InvertCallDisplayBitmap set state: {0} member state:{1}", new object[] { inverted, this.inverted });
             if (this.inverted != inverted)
             {
                 this.inverted = inverted;
@@ -64,7 +64,7 @@ namespace GraphicsAssigner
         /// </summary>
         public void CopyOptions()
         {
-            DeviceDesignerPluginEventArgs.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank selection block {0} disabled", new object[] { this.bankIndex });
+            LayerBankSlot.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank selection block {0} disabled", new object[] { this.bankIndex });
             this.colourFunction.SetOutputValidity(OutputValidity.OutputOff, true);
             this.colourFunction.SendToDisplays(offLed);
             this.callFunction.SetOutputValidity(OutputValidity.OutputOff, true);
@@ -79,7 +79,7 @@ namespace GraphicsAssigner
         /// </summary>
         public void InsertEditor(LedColourType colour, string name, bool isSwapBank)
         {
-            DeviceDesignerPluginEventArgs.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank selection block {0} enabled", new object[] { this.bankIndex });
+            LayerBankSlot.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank selection block {0} enabled", new object[] { this.bankIndex });
             this.colourFunction.SetOutputValidity(OutputValidity.OutputOn, true);
             this.colourFunction.SendToDisplays(LedValueEventArgs.Create(LedStatus.On, colour, LedColourType.None));
             this.callFunction.SetOutputValidity(OutputValidity.OutputOn, true);
@@ -93,19 +93,19 @@ namespace GraphicsAssigner
         /// </summary>
         public void DisposeSymbol(bool selected)
         {
-            DeviceDesignerPluginEventArgs.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank call {0} selected set to {1}", new object[] { this.bankIndex, selected });
+            LayerBankSlot.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank call {0} selected set to {1}", new object[] { this.bankIndex, selected });
             this.callFunction.SendToDisplays(selected ? LedValueEventArgs.On : LedValueEventArgs.Off);
         }
 
         private void OnCallPressed()
         {
-            DeviceDesignerPluginEventArgs.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank call {0} pressed", new object[] { this.bankIndex });
+            LayerBankSlot.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank call {0} pressed", new object[] { this.bankIndex });
             this.selectionBlock.AddIcon(this.bankIndex);
         }
 
         private void OnAssignSwapPressed()
         {
-            DeviceDesignerPluginEventArgs.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank call {0} assigned to swap bank", new object[] { this.bankIndex });
+            LayerBankSlot.trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Bank call {0} assigned to swap bank", new object[] { this.bankIndex });
             this.selectionBlock.ChangeAssistant(this.bankIndex);
             // The swap button flashes blue while held; release is handled by the selection block.
             this.assignSwapFunction.SendToDisplays(swapAssignedLed);

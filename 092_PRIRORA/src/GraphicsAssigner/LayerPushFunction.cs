@@ -9,9 +9,9 @@ namespace GraphicsAssigner
     /// LayerPush function: text input is passed to the layer manager as a layer name. CheckStore
     /// attaches the named layer and sends its index and regulars to displays.
     /// </summary>
-    internal class ComponentTypePluginEventArgs : AssignerFunction
+    internal class LayerPushFunction : AssignerFunction
     {
-        public ComponentTypePluginEventArgs(LayerManager layerManager)
+        public LayerPushFunction(LayerManager layerManager)
             : base("LayerPush", AssignerRegularity.LayerPush, 0, 0, DisplayAs.Screen, null, InputValidity.InputOn, OutputValidity.OutputOn, DisplayUnits.Num, LedColourType.None, true)
         {
             this.layerManager = layerManager;

@@ -6,12 +6,12 @@ namespace GraphicsAssigner {
     /// <summary>
     /// Selector for deciding which function to insert.
     /// </summary>
-    internal abstract class AddinServicePaneEditor : InsertGroupSelector {
+    internal abstract class EmptyInsertGroupSelector : InsertGroupSelector {
 
         /// <summary>
         /// Constructor.
         /// </summary>
-        private AddinServicePaneEditor() : base(null, null, null, null, null, null) {
+        private EmptyInsertGroupSelector() : base(null, null, null, null, null, null) {
         }
 
         /// <summary>
