@@ -1,83 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using PRIRORA.DanteHC.Bridge.Config;
+using PRIRORA.DanteHC.Bridge.Functions;
+using PRIRORA.DanteHC.Driver;
+using PRIRORA.IODevice.GenericControl;
+using PRIRORA.NetworkTypes;
+using PRIRORA.UtilsLib;
+
 namespace DanteHC.Bridge
 {
-    using System;
-    using System.Collections.Generic;
-    using System.ComponentModel.Composition;
-    using PRIRORA.DanteHC.Bridge.Config;
-    using PRIRORA.DanteHC.Bridge.Functions;
-    using PRIRORA.DanteHC.Driver;
-    using PRIRORA.IODevice.GenericControl;
-    using PRIRORA.NetworkTypes;
-
     /// <summary>
-    /// Class which handles Name functions for Bridge
+    /// Keeps the per-port device-name functions and the global configuration in step in both
+    /// directions. Input updates the configuration, and configuration changes update the displays.
     /// </summary>
-    [Export(typeof(IDanteHcInitComponent))]
     [PartCreationPolicy(CreationPolicy.Shared)]
+    [Export(typeof (IDanteHcInitComponent))]
     internal class DanteHcDeviceNameFunctionsManager : IDanteHcInitComponent
     {
-        private const string FunctionGenerator = "DanteHcDeviceName";
+        private const string functionStem = "DanteHcDeviceName";
 
-        private readonly Dictionary<int, DanteHcDeviceNameAssignerFunction> functions;
+        private readonly Dictionary<int, DanteHcDeviceNameAssignerFunction> functionsByPortNumber;
 
-        /// <summary>
-        /// Subscribes to configuration changes before building the functions, so any change made
-        /// afterwards refreshes the name displays.
-        /// </summary>
         [ImportingConstructor]
         private DanteHcDeviceNameFunctionsManager()
         {
-            var configuration = HcDevicesConfigurationProvider.GlobalConfiguration;
-            configuration.ConfigurationChanged += this.OnConfigurationChanged;
+            // Configuration changes from any source refresh the displays, not only changes made
+            // through these functions.
+            HcDevicesConfigurationProvider.GlobalConfiguration.ConfigurationChanged += OnConfigurationChanged;
 
-            // One name function per single port, keyed by that port number; the handlers and
-            // display lookups below rely on that key.
-            this.functions = new DeviceFunctionsDictionaryBuilder<DanteHcDeviceNameAssignerFunction>(DanteHcDeviceNameFunctionsManager.FunctionGenerator, AssignerRegularity.SinglePort).BuildFunctions(this.CreateFunction);
-            foreach (var function in this.functions.Values)
+            this.functionsByPortNumber =
+                new DeviceFunctionsDictionaryBuilder<DanteHcDeviceNameAssignerFunction>(functionStem, AssignerRegularity.BlacklightPort).BuildFunctions
+                    (this.CreateFunction);
+            foreach (var f in this.functionsByPortNumber.Values)
             {
-                function.InputReceived += this.OnInputReceived;
+                f.InputReceived += this.OnDeviceNameInput;
             }
 
+            // Pushes the current names now, so the displays are right before the first change
+            // event arrives.
             this.UpdateDisplays();
         }
 
-        private void OnInputReceived(object sender, TextValueEventArgs e)
+        private void OnDeviceNameInput(object sender, TextValueEventArgs e)
         {
-            if (sender is DanteHcDeviceNameAssignerFunction function)
+            var function = sender as DanteHcDeviceNameAssignerFunction;
+            // Input from anything other than a device-name function is ignored.
+            if (function == null)
             {
-                // The function's Regular value is taken as the Blacklight port number of the
-                // device being renamed.
-                var portNumber = function.Regular;
-                var deviceName = e.TxtValue;
-                var globalConfig = HcDevicesConfigurationProvider.GlobalConfiguration;
-                // A port with no stored configuration has nothing to rename, so the input is ignored.
-                var deviceConfig = globalConfig.GetConfigurationAtBlacklightPortNumber(portNumber);
-                if (deviceConfig == null)
-                {
-                    return;
-                }
-                // Only the name changes; location and both channel ranges are carried over from
-                // the current configuration.
-                globalConfig.UpdateDeviceConfiguration(new DeviceConfiguration(portNumber, deviceName, deviceConfig.Location, deviceConfig.DualDomainChannels, deviceConfig.DualDomainOutputs, false));
+                return;
             }
+
+            var portNumber = function.Regular;
+            var deviceName = e.TxtValue;
+            var globalConfiguration = HcDevicesConfigurationProvider.GlobalConfiguration;
+            var currentConfiguration =
+                globalConfiguration.GetConfigurationAtBlacklightPortNumber(portNumber);
+            if (currentConfiguration == null)
+            {
+                return;
+            }
+            // Only the name changes. Location and both dual-domain channel configurations are
+            // carried over from the current configuration.
+            var newConfiguration = new DeviceConfiguration(
+                                            portNumber,
+                                            deviceName, 
+                                            currentConfiguration.Location, 
+                                            currentConfiguration.DualDomainChannels, 
+                                            currentConfiguration.DualDomainOutputs);
+            globalConfiguration.UpdateDeviceConfiguration(newConfiguration);
         }
 
-        private DanteHcDeviceNameAssignerFunction CreateFunction(FunctionId functionId) => new DanteHcDeviceNameAssignerFunction(functionId);
+        private DanteHcDeviceNameAssignerFunction CreateFunction(FunctionId functionId)
+        {
+            return new DanteHcDeviceNameAssignerFunction(functionId);
+        }
 
-        private void OnConfigurationChanged(object sender, EventArgs e) => this.UpdateDisplays();
+        private void OnConfigurationChanged(object sender, EventArgs e)
+        {
+            this.UpdateDisplays();
+        }
 
-        /// <summary>
-        /// Ports with configuration but no matching function are skipped, and ports with a function
-        /// but no configuration are left untouched.
-        /// </summary>
         private void UpdateDisplays()
         {
             var devicesByPortNumber = HcDevicesConfigurationProvider.GlobalConfiguration.DevicesByPortNumber;
+            // A port is skipped if it has a configuration but no function. A function with no
+            // configuration is never updated here.
             foreach (var portNumber in devicesByPortNumber.Keys)
             {
-                if (this.functions.ContainsKey(portNumber))
+                if (this.functionsByPortNumber.ContainsKey(portNumber))
                 {
-                    this.functions[portNumber].SendToDisplays(new TextValueEventArgs(devicesByPortNumber[portNumber].DeviceName));
+                    this.functionsByPortNumber[portNumber]
+                        .SendToDisplays(
+                        new TextValueEventArgs(devicesByPortNumber[portNumber].DeviceName));
                 }
             }
         }

@@ -1,113 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using PRIRORA.DanteHC.Bridge.Config;
+using PRIRORA.DanteHC.Driver;
+using PRIRORA.IODevice.GenericControl;
+using PRIRORA.NetworkTypes;
+using PRIRORA.Severity;
+
 namespace DanteHC.Bridge
 {
-    using System;
-    using System.Collections.Generic;
-    using System.ComponentModel.Composition;
-    using System.Diagnostics;
-    using PRIRORA.DanteHC.Bridge.Config;
-    using PRIRORA.DanteHC.Driver;
-    using PRIRORA.IODevice.GenericControl;
-    using PRIRORA.NetworkTypes;
-    using PRIRORA.Severity;
-
     /// <summary>
-    /// Class which handles VTL functions for Bridge
+    /// Maps the per-port input and output VTL count functions onto the dual-domain channel
+    /// configurations held in the global configuration.
     /// </summary>
-    [Export(typeof(IDanteHcInitComponent))]
+    [Export(typeof (IDanteHcInitComponent))]
     [PartCreationPolicy(CreationPolicy.Shared)]
     internal class DanteHcDeviceVtlCountFunctionsManager : IDanteHcInitComponent
     {
-        private const string InputFunctionGenerator = "DanteHcDeviceInputVtlCount";
-        private const string OutputFunctionGenerator = "DanteHcDeviceOutputVtlCount";
-        /// <summary>
-        /// Channel ranges are 512 wide; a count is placed at the top of this range.
-        /// </summary>
-        private const int MaximumChannelsPerRange = 512;
-        private static readonly SeverityTraceSource traceSource = new SeverityTraceSource(nameof(DanteHcDeviceVtlCountFunctionsManager));
+        private const string inputFunctionStem = "DanteHcDeviceInputVtlCount";
+        private const string outputFunctionStem = "DanteHcDeviceOutputVtlCount";
+        
+        private readonly Dictionary<int, DanteHcAssistantSetFunction> inputFunctionsByPortNumber;
+        private readonly Dictionary<int, DanteHcAssistantSetFunction> outputFunctionsByPortNumber;
 
-        private readonly Dictionary<int, MethodServicePluginEventArgs> inputFunctions;
-        private readonly Dictionary<int, MethodServicePluginEventArgs> outputFunctions;
+        private static readonly SeverityTraceSource trace =
+            new SeverityTraceSource("DanteHcDeviceVtlCountFunctionsManager");
 
         [ImportingConstructor]
         private DanteHcDeviceVtlCountFunctionsManager()
         {
-            var configuration = HcDevicesConfigurationProvider.GlobalConfiguration;
-            configuration.ConfigurationChanged += this.OnConfigurationChanged;
+            HcDevicesConfigurationProvider.GlobalConfiguration.ConfigurationChanged += OnConfigurationChanged;
 
-            // Input and output counts get separate function sets, each keyed by port number.
-            this.inputFunctions = new DeviceFunctionsDictionaryBuilder<MethodServicePluginEventArgs>(DanteHcDeviceVtlCountFunctionsManager.InputFunctionGenerator, AssignerRegularity.SinglePort).BuildFunctions(this.CreateInputFunction);
-            this.outputFunctions = new DeviceFunctionsDictionaryBuilder<MethodServicePluginEventArgs>(DanteHcDeviceVtlCountFunctionsManager.OutputFunctionGenerator, AssignerRegularity.SinglePort).BuildFunctions(this.CreateOutputFunction);
-
-            foreach (var function in this.inputFunctions.Values)
+            this.inputFunctionsByPortNumber = new DeviceFunctionsDictionaryBuilder<DanteHcAssistantSetFunction>(inputFunctionStem, AssignerRegularity.BlacklightPort).BuildFunctions(this.CreateInputFunction);
+            this.outputFunctionsByPortNumber = new DeviceFunctionsDictionaryBuilder<DanteHcAssistantSetFunction>(outputFunctionStem, AssignerRegularity.BlacklightPort).BuildFunctions(this.CreateOutputFunction);
+            // Both directions share one handler. The direction carried in the event args decides
+            // which configuration changes.
+            foreach (var valVtlCountFunction in this.inputFunctionsByPortNumber.Values)
             {
-                // Both directions share one handler; the direction carried in the event args picks
-                // which range is updated.
-                function.captionInitializedAndurlInitialized += this.OnVtlCountReceived;
+                valVtlCountFunction.ValueEntered += this.OnVtlCountInput;
             }
-
-            foreach (var function in this.outputFunctions.Values)
+            foreach (var valVtlCountFunction in this.outputFunctionsByPortNumber.Values)
             {
-                function.captionInitializedAndurlInitialized += this.OnVtlCountReceived;
+                valVtlCountFunction.ValueEntered += this.OnVtlCountInput;
             }
-
+            
             this.UpdateDisplays();
         }
 
-        private void OnVtlCountReceived(object sender, OutlineStreamPluginEventArgs e) => this.UpdateVtlCount(e.BlacklightPortNumber, e.VtlCount, e.Direction);
-
-        private void UpdateVtlCount(int blacklightPortNumber, ushort vtlCount, DriveListPluginEventArgs direction)
+        private void OnVtlCountInput(object sender, LineSetPaneEditor e)
         {
-            // Counts above 512 are rejected and logged, leaving the configuration as it was, which
-            // also keeps the offset below from going negative.
-            if (vtlCount > MaximumChannelsPerRange)
+            this.ApplyVtlCount(e.BlacklightPortNumber, e.VtlCount, e.Direction);
+        }
+
+        private void ApplyVtlCount(int portNumber, ushort vtlCount, AssistantSetTarget direction)
+        {
+            // Counts above 512 are traced as errors and leave the configuration unchanged.
+            if (vtlCount > 512)
             {
-                traceSource.TraceEvent(TraceEventType.Error, 0, $"Invalid VTL count specified: {vtlCount}");
+                trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0,
+                    string.Format("Invalid VTL count specified: {0}", vtlCount));
                 return;
             }
 
-            // The range ends at the top of the 512 span, for example a count of 64 gives an offset
-            // of 448, covering channels 448 to 511; a count of 0 gives 512.
-            var startingChannelOffset = MaximumChannelsPerRange - vtlCount;
-            var globalConfig = HcDevicesConfigurationProvider.GlobalConfiguration;
-            // Assumes a configuration already exists at this port; a null result would throw when
-            // its fields are copied.
-            var deviceConfig = globalConfig.GetConfigurationAtBlacklightPortNumber(blacklightPortNumber);
-
-            // captionSet is the input direction and sets the channels range; any other value sets
-            // the outputs range, and the opposite range is kept.
-            var updatedConfig =
-                direction == DriveListPluginEventArgs.captionSet
-                ? new DeviceConfiguration(blacklightPortNumber, deviceConfig.DeviceName, deviceConfig.Location, new DualDomainChannelsConfiguration((ushort)startingChannelOffset, vtlCount), deviceConfig.DualDomainOutputs, false)
-                : new DeviceConfiguration(blacklightPortNumber, deviceConfig.DeviceName, deviceConfig.Location, deviceConfig.DualDomainChannels, new DualDomainChannelsConfiguration((ushort)startingChannelOffset, vtlCount), false);
-
-            globalConfig.UpdateDeviceConfiguration(updatedConfig);
+            // Channels are taken from the top of a 512-channel range. A count of 64 starts at
+            // offset 448, and a count of 0 starts at offset 512. The result always lies in 0 to
+            // 512, so the ushort cast below cannot overflow.
+            var startingChannelOffset = 512 - vtlCount;
+            var globalConfiguration = HcDevicesConfigurationProvider.GlobalConfiguration;
+            var currentConfiguration =
+                globalConfiguration.GetConfigurationAtBlacklightPortNumber(portNumber);
+            // Input functions are created with Primary, so that direction replaces
+            // DualDomainChannels and any other direction replaces DualDomainOutputs. Name and
+            // location are kept either way.
+            var newConfiguration =
+                direction == AssistantSetTarget.Primary
+                ? new DeviceConfiguration(
+                        portNumber,
+                        currentConfiguration.DeviceName,
+                        currentConfiguration.Location,
+                        new DualDomainChannelsConfiguration((ushort)startingChannelOffset, vtlCount),
+                        currentConfiguration.DualDomainOutputs)
+                : new DeviceConfiguration(
+                        portNumber,
+                        currentConfiguration.DeviceName,
+                        currentConfiguration.Location,
+                        currentConfiguration.DualDomainChannels,
+                        new DualDomainChannelsConfiguration((ushort)startingChannelOffset, vtlCount)
+                        );
+            globalConfiguration.UpdateDeviceConfiguration(newConfiguration);
         }
 
-        private MethodServicePluginEventArgs CreateFunction(FunctionId functionId, DriveListPluginEventArgs direction) => new MethodServicePluginEventArgs(functionId, direction);
+        private DanteHcAssistantSetFunction CreateFunction(FunctionId functionId, AssistantSetTarget direction)
+        {
+            return new DanteHcAssistantSetFunction(functionId, direction);
+        }
 
-        private void OnConfigurationChanged(object sender, EventArgs e) => this.UpdateDisplays();
+        private void OnConfigurationChanged(object sender, EventArgs e)
+        {
+            this.UpdateDisplays();
+        }
 
         private void UpdateDisplays()
         {
-            var devicesByPortNumber = HcDevicesConfigurationProvider.GlobalConfiguration.DevicesByPortNumber;
-            foreach (var portNumber in devicesByPortNumber.Keys)
+            var deviceConfigurationsByBlacklightPortNumber = HcDevicesConfigurationProvider.GlobalConfiguration.DevicesByPortNumber;
+            foreach (var portNumber in deviceConfigurationsByBlacklightPortNumber.Keys)
             {
-                if (this.inputFunctions.ContainsKey(portNumber))
+                // Input and output functions are looked up separately, so a port may have one
+                // without the other.
+                if (this.inputFunctionsByPortNumber.ContainsKey(portNumber))
                 {
-                    // Displays show the starting offset rather than the count entered, so an input
-                    // of 64 reads back as 448.
-                    this.inputFunctions[portNumber].SendToDisplays(new IntValueEventArgs(devicesByPortNumber[portNumber].DualDomainChannels.StartingChannelOffset));
+                    this.inputFunctionsByPortNumber[portNumber]
+                        .SendToDisplays(new IntValueEventArgs(
+                            (int)deviceConfigurationsByBlacklightPortNumber[portNumber].DualDomainChannels.StartingChannelOffset));
                 }
-
-                if (this.outputFunctions.ContainsKey(portNumber))
+                if (this.outputFunctionsByPortNumber.ContainsKey(portNumber))
                 {
-                    this.outputFunctions[portNumber].SendToDisplays(new IntValueEventArgs(devicesByPortNumber[portNumber].DualDomainOutputs.StartingChannelOffset));
+                    this.outputFunctionsByPortNumber[portNumber]
+                        .SendToDisplays(new IntValueEventArgs(
+                            (int)deviceConfigurationsByBlacklightPortNumber[portNumber].DualDomainOutputs.StartingChannelOffset));
                 }
             }
         }
 
-        private MethodServicePluginEventArgs CreateInputFunction(FunctionId functionId) => this.CreateFunction(functionId, DriveListPluginEventArgs.captionSet);
+        private DanteHcAssistantSetFunction CreateInputFunction(FunctionId functionId)
+        {
+            return this.CreateFunction(functionId, AssistantSetTarget.Primary);
+        }
 
-        private MethodServicePluginEventArgs CreateOutputFunction(FunctionId functionId) => this.CreateFunction(functionId, DriveListPluginEventArgs.urlInitialized);
+        private DanteHcAssistantSetFunction CreateOutputFunction(FunctionId functionId)
+        {
+            return this.CreateFunction(functionId, AssistantSetTarget.Secondary);
+        }
     }
 }
