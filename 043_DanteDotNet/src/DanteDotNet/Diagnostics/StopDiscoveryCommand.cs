@@ -6,9 +6,9 @@ using PRIRORA.DanteDotNet.Diagnostics.Domains;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class TemplateFactoryPaneEditor : Command
+    sealed internal class StopDiscoveryCommand : Command
     {
-        public TemplateFactoryPaneEditor()
+        public StopDiscoveryCommand()
         {}
 
         public override Cmd Cmd

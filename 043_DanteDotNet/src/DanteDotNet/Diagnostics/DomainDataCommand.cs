@@ -9,9 +9,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// DomainData command: requests all domain data from the domain handler and prints each domain.
     /// </summary>
-    internal sealed class PageTreePaneEditor : Command
+    internal sealed class DomainDataCommand : Command
     {
-        public PageTreePaneEditor()
+        public DomainDataCommand()
         {
         }
 

@@ -8,9 +8,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// GetAddress command: prints the host and port of the connected domain manager.
     /// </summary>
-    internal sealed class PackageListPaneEditor : Command
+    internal sealed class GetAddressCommand : Command
     {
-        public PackageListPaneEditor()
+        public GetAddressCommand()
         {
         }
 

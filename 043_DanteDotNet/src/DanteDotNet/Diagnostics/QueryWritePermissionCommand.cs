@@ -10,9 +10,9 @@ namespace DanteDotNet.Diagnostics
     /// QueryWritePermission command: asks whether the current user may write a capability,
     /// optionally on one named device.
     /// </summary>
-    internal sealed class NodeCollectionPaneEditor : Command
+    internal sealed class QueryWritePermissionCommand : Command
     {
-        public NodeCollectionPaneEditor()
+        public QueryWritePermissionCommand()
         {
         }
 

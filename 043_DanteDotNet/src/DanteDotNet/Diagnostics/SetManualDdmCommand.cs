@@ -6,9 +6,9 @@ using PRIRORA.DanteDotNet.Diagnostics.Domains;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class CommandOptionsPaneEditor : Command
+    sealed internal class SetManualDdmCommand : Command
     {
-        public CommandOptionsPaneEditor()
+        public SetManualDdmCommand()
         {}
 
         public override Cmd Cmd

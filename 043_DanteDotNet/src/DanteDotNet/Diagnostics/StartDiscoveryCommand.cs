@@ -7,9 +7,9 @@ using PRIRORA.DanteDotNet.Domains;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class ControlManagerPaneEditor : Command
+    sealed internal class StartDiscoveryCommand : Command
     {
-        public ControlManagerPaneEditor()
+        public StartDiscoveryCommand()
         {}
 
         public override Cmd Cmd

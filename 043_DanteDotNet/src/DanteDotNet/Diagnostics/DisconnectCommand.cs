@@ -10,9 +10,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Disconnect command: asks the domain handler to end its domain manager connection.
     /// </summary>
-    internal sealed class AddinFactoryPaneEditor : Command
+    internal sealed class DisconnectCommand : Command
     {
-        public AddinFactoryPaneEditor()
+        public DisconnectCommand()
         {
         }
 

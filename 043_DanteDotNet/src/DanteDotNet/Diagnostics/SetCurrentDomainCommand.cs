@@ -7,9 +7,9 @@ using PRIRORA.DanteDotNet.Domains;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class PageProviderPaneEditor : Command
+    sealed internal class SetCurrentDomainCommand : Command
     {
-        public PageProviderPaneEditor()
+        public SetCurrentDomainCommand()
         {}
 
         public override Cmd Cmd

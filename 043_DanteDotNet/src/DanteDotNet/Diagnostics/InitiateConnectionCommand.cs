@@ -9,9 +9,9 @@ namespace DanteDotNet.Diagnostics
     /// InitiateConnection command: connects to the domain manager with the given user name and
     /// password.
     /// </summary>
-    internal sealed class FileDictionaryPaneEditor : Command
+    internal sealed class InitiateConnectionCommand : Command
     {
-        public FileDictionaryPaneEditor()
+        public InitiateConnectionCommand()
         {
         }
 

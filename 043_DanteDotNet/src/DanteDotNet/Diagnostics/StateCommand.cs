@@ -6,9 +6,9 @@ using PRIRORA.DanteDotNet.Diagnostics.Domains;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class ContextTokenPaneEditor : Command
+    sealed internal class StateCommand : Command
     {
-        public ContextTokenPaneEditor()
+        public StateCommand()
         {}
 
         public override Cmd Cmd

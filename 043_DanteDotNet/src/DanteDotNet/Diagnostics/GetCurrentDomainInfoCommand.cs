@@ -9,9 +9,9 @@ namespace DanteDotNet.Diagnostics
     /// GetCurrentDomainInfo command: prints info about the current domain, or the handler state
     /// when none is returned.
     /// </summary>
-    internal sealed class PaneSetPaneEditor : Command
+    internal sealed class GetCurrentDomainInfoCommand : Command
     {
-        public PaneSetPaneEditor()
+        public GetCurrentDomainInfoCommand()
         {
         }
 
