@@ -99,25 +99,25 @@ namespace DanteDotNet.Diagnostics
             
             if (arguments.ArgumentIsPresent(sampleRateArgument.Name))
             {
-                ContextFactoryPaneEditor.ConnectDevice(devices, verbose);
+                SampleRatesPrinter.ConnectDevice(devices, verbose);
                 printed = true;
             }
             
             if (arguments.ArgumentIsPresent(manufacturerArgument.Name))
             {
-                BuilderDesignerPaneEditor.ExtractDrive(devices, verbose);
+                ManufacturerVersionsPrinter.ExtractDrive(devices, verbose);
                 printed = true;
             }
             
             if (arguments.ArgumentIsPresent(vlanArgument.Name))
             {
-                QueueTreePaneEditor.SplitFunction(devices, verbose);
+                SwitchVlanConfigPrinter.SplitFunction(devices, verbose);
                 printed = true;
             }
             
             if (arguments.ArgumentIsPresent(queryArgument.Name))
             {
-                PluginConverterPaneEditor.SplitFunction(devices, verbose);
+                StatusHandlersPrinter.SplitFunction(devices, verbose);
                 printed = true;
             }
             
@@ -129,7 +129,7 @@ namespace DanteDotNet.Diagnostics
             
             if (arguments.ArgumentIsPresent(changeArgument.Name))
             {
-                FileCollectionPaneEditor.SplitFunction(devices, verbose, zero);
+                ChangeFlagCountsPrinter.SplitFunction(devices, verbose, zero);
                 printed = true;
             }
             
@@ -141,7 +141,7 @@ namespace DanteDotNet.Diagnostics
             
             if (arguments.ArgumentIsPresent(syncExtArgument.Name))
             {
-                MemoryStreamPaneEditor.SplitFunction(devices, verbose);
+                ExternalClockSyncPrinter.SplitFunction(devices, verbose);
                 printed = true;
             }
             

@@ -152,7 +152,7 @@ namespace DanteDotNet.Diagnostics
 
             // The query is materialised into an array before it is handed over for printing, so
             // the filtered set is fixed at this point.
-            ClientStreamPaneEditor.ConnectDevice(o.ToArray());
+            ClientSubscriptionsPrinter.ConnectDevice(o.ToArray());
         }
     }
 }

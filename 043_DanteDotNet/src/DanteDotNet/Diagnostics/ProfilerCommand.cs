@@ -20,11 +20,11 @@ namespace DanteDotNet.Diagnostics
 
 
         /// <summary>
-        /// Hands the profiler's tardy work list to ImageTypePaneEditor.SplitFunction for output.
+        /// Hands the profiler's tardy work list to ProfileRecordTable.SplitFunction for output.
         /// </summary>
         private void PrintTardyWork( UserArgumentValues values )
         {
-            ImageTypePaneEditor.SplitFunction( DanteAPI.ConMonClient.Profiler.TardyWork );
+            ProfileRecordTable.SplitFunction( DanteAPI.ConMonClient.Profiler.TardyWork );
         }
     }
 }

@@ -6,7 +6,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics
 {
     [Export(typeof(IServerBootstrapComponent))]
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Satisfies import dependencies")]
-    internal sealed class PaneCollectionPaneEditor : InitComponentImporter<ICommand> ,IServerBootstrapComponent 
+    internal sealed class DiagnosticsBootstrapper : InitComponentImporter<ICommand> ,IServerBootstrapComponent 
     {
         /// <summary>
         /// Created once per instance and registered in the constructor, so every imported command
@@ -15,7 +15,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics
         private readonly CmdInterp.CmdLevel danteLevel = new CmdInterp.CmdLevel("DANTE", "Dante diagnostics.");
 
         [ImportingConstructor]
-        public PaneCollectionPaneEditor( )
+        public DiagnosticsBootstrapper( )
         {
             TraceConstruction();
             // The level must be registered before imports are satisfied, so that commands added

@@ -6,7 +6,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics
 {
     [Export(typeof(ICommand))]
     [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Satisfies dependencies")]
-    internal sealed class ClientTypePaneEditor : ICommand
+    internal sealed class RuntimeCmdAddin : ICommand
     {
         /// <summary>
         /// Subcommands are grouped under a Runtime sublevel instead of going straight onto the
@@ -14,13 +14,13 @@ namespace PRIRORA.DanteDotNet.Diagnostics
         /// </summary>
         private readonly CmdLevel runtimeLevel;
 
-        public ClientTypePaneEditor()
+        public RuntimeCmdAddin()
         {
             runtimeLevel = new CmdLevel("Runtime","Runtime commands");
 
             // A new editor instance is created just to obtain the profile command; it keeps no
             // state of its own.
-            runtimeLevel.AddCmd(new TextFileOptionsPaneEditor().ListDomain);
+            runtimeLevel.AddCmd(new ProfileCommand().ListDomain);
         }
 
         public void AddToLevel(CmdLevel level)

@@ -9,7 +9,7 @@ namespace DanteDotNet.Diagnostics {
     using PRIRORA.DanteDotNet.Diagnostics.Routing;
     using PRIRORA.DanteDotNet.Routing;
 
-    internal static class PluginConverterPaneEditor
+    internal static class StatusHandlersPrinter
     {
         /// <summary>
         /// Column order follows this dictionary's enumeration order, which for a small literal with

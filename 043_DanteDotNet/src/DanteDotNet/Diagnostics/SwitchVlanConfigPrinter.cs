@@ -9,7 +9,7 @@ namespace DanteDotNet.Diagnostics {
     using PRIRORA.DanteDotNet.Routing;
     using PRIRORA.UtilsLib;
 
-    internal static class QueueTreePaneEditor
+    internal static class SwitchVlanConfigPrinter
     {
         /// <summary>
         /// Built once and shared; port masks print as hexadecimal separated by spaces, so a mask of

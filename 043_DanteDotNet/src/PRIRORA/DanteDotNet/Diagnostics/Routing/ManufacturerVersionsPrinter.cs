@@ -8,7 +8,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Routing
     /// <summary>
     /// Prints the manufacturer and version details of devices.
     /// </summary>
-    internal static class BuilderDesignerPaneEditor
+    internal static class ManufacturerVersionsPrinter
     {
         #region Static members
 

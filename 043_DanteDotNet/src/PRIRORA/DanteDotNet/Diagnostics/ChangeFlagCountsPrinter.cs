@@ -11,7 +11,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics
     /// <summary>
     /// Prints the change flag counts of devices.
     /// </summary>
-    static class FileCollectionPaneEditor
+    static class ChangeFlagCountsPrinter
     {
 
         #region Static members

@@ -3,7 +3,7 @@ using static PRIRORA.DanteDotNet.DanteAPI;
 
 namespace PRIRORA.DanteDotNet.Diagnostics
 {
-    internal class TextFileOptionsPaneEditor
+    internal class ProfileCommand
     {
         #region Properties
 

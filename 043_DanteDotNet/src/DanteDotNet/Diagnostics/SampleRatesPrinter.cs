@@ -9,7 +9,7 @@ using PRIRORA.UtilsLib;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal static class ContextFactoryPaneEditor
+    internal static class SampleRatesPrinter
     {
         public static void ConnectDevice(IEnumerable<RoutingDevice> allDevices, bool currentPath)
         {

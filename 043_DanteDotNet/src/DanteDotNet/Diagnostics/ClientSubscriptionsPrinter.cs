@@ -17,7 +17,7 @@ namespace DanteDotNet.Diagnostics
 	/// <summary>
 	/// Draws the client subscriptions table.
 	/// </summary>
-	internal sealed class ClientStreamPaneEditor
+	internal sealed class ClientSubscriptionsPrinter
 	{
 		static readonly Tabulator<ClientSubscription> SubscriptionTable =
 			new Tabulator<ClientSubscription>

@@ -8,7 +8,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics
     /// <summary>
     /// Formats timed work records as a table.
     /// </summary>
-    internal sealed class ImageTypePaneEditor
+    internal sealed class ProfileRecordTable
     {
         #region Static members
 

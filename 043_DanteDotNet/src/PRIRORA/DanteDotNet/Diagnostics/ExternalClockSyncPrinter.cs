@@ -9,7 +9,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics
     /// <summary>
     /// Prints the external clock sync state of devices.
     /// </summary>
-    static class MemoryStreamPaneEditor
+    static class ExternalClockSyncPrinter
     {
         #region Static members
 
