@@ -21,7 +21,7 @@ namespace USBTiles.Broadcast.Tests
     public class BroadcastTilesTests
     {
         static readonly BroadcastTileManager Manager;
-        static readonly ActivityListAssistantService StudioMonitorTile;
+        static readonly Tcr300StudioMonitorTile StudioMonitorTile;
 
         static BroadcastTilesTests()
         {
@@ -32,7 +32,7 @@ namespace USBTiles.Broadcast.Tests
             new PRIRORA.RalneRen.Platform.SettingsViewer.SystemSettingsViewer();
             Manager = new BroadcastTileManager(false);
             // Tile 0x6801: a TCR300 studio monitor tile, column 1, as the manager makes it for that ID.
-            StudioMonitorTile = new ActivityListAssistantService(0x6801, Manager);
+            StudioMonitorTile = new Tcr300StudioMonitorTile(0x6801, Manager);
         }
 
         static bool AnyLit(TileBitmap bitmap, int x, int y, int width, int height) =>
@@ -41,7 +41,7 @@ namespace USBTiles.Broadcast.Tests
         [Fact]
         public void A_monitor_level_draws_its_bargraph_and_legend_on_the_tiles_display()
         {
-            var display = ((OptionsAttributeAssistantService)StudioMonitorTile).EditActivity(4);
+            var display = ((ITileElementLookup)StudioMonitorTile).EditActivity(4);
             var control = new BroadcastSharedMonitorOledBitmapDisplayControl("Test.Monitor.Display", AssignerRegularity.Regular, 0, 0, display);
             IDisplaysLegendOrValue main = control.MainLegend;
             var prepare = new RealPrepareEventArgs { TravelMin = -20, TravelMax = 10, ScaledMin = -20, ScaledMax = 10, OutputValid = OutputValidity.Good, Legends = new[] { "PFL" } };
@@ -78,7 +78,7 @@ namespace USBTiles.Broadcast.Tests
         [Fact]
         public void The_gate_led_turns_red_rose_and_green_with_the_gate_level()
         {
-            var led = ((OptionsAttributeAssistantService)StudioMonitorTile).DisposeWindow(40);
+            var led = ((ITileElementLookup)StudioMonitorTile).DisposeWindow(40);
             var drawmer = new GateLedMeterDriver(led, GateLedMeterDriver.Style.Drawmer);
             drawmer.SendLevel(-70);
             Assert.Equal(LedColourType.Red, led.MainColour);
@@ -100,7 +100,7 @@ namespace USBTiles.Broadcast.Tests
         [Fact]
         public void An_oled_gamma_steps_within_1_to_255_and_resets_to_200()
         {
-            var gamma = ((OptionsAttributeAssistantService)StudioMonitorTile).EditActivity(0);
+            var gamma = ((ITileElementLookup)StudioMonitorTile).EditActivity(0);
             gamma.AttachDatabase(100);
             Assert.Equal(255, gamma.GenerateActivity());
             gamma.AttachDatabase(-1000);

@@ -26,7 +26,7 @@ using Tile = PRIRORA.USBTiles.Tile;
 
 namespace USBTiles.Broadcast
 {
-    abstract partial class BroadcastTile : Tile, OptionsAttributeAssistantService
+    abstract partial class BroadcastTile : Tile, ITileElementLookup
     {
         private static readonly SeverityTraceSource Severity =  new SeverityTraceSource("BroadcastTile", SourceLevels.Warning);
         const int TYPE_OENG = 120;
@@ -90,7 +90,7 @@ namespace USBTiles.Broadcast
 
         protected bool m_isLightweight;
 
-        protected List<LineFactoryAssistantService> m_controls = new List<LineFactoryAssistantService>();
+        protected List<ProgressTileDisplay> m_controls = new List<ProgressTileDisplay>();
 
         protected List<SegmentedMeterRgbLed> m_meters = new List<SegmentedMeterRgbLed>();
 
@@ -147,7 +147,7 @@ namespace USBTiles.Broadcast
             {
                 foreach (RgbLed led in m_rgbLeds)
                     led.Resend();
-                foreach (LineFactoryAssistantService module in m_controls)
+                foreach (ProgressTileDisplay module in m_controls)
                     module.Resend();
                 foreach (FaderPositionOutput faderPositionOutput in m_faderPositionOutputs)
                     faderPositionOutput.Resend();
@@ -346,7 +346,7 @@ namespace USBTiles.Broadcast
             {
                 for(int num = 0; num < numModules; num++)
                 {
-                    m_controls.Add(new LineFactoryAssistantService(this, num));
+                    m_controls.Add(new ProgressTileDisplay(this, num));
                 }
             }
         }
@@ -559,7 +559,7 @@ namespace USBTiles.Broadcast
         {
             // Entering configuration mode refreshes every display once per module; leaving it
             // clears each module's display with a null bitmap.
-            foreach (LineFactoryAssistantService meter in m_controls)
+            foreach (ProgressTileDisplay meter in m_controls)
             {
                 if (configurationMode)
                 {
@@ -575,7 +575,7 @@ namespace USBTiles.Broadcast
 
         void UpdateDisplayGamma()
         {
-            foreach (LineFactoryAssistantService meter in m_controls)
+            foreach (ProgressTileDisplay meter in m_controls)
             {
                 // Marks only the currently selected module and resends every module's gamma, so
                 // all displays reflect the latest values.
@@ -650,7 +650,7 @@ namespace USBTiles.Broadcast
                         // Zeroes every module's gamma and then resends them all.
                         if (index == icco.ResetAllDisplaysSwitch)
                         {
-                            foreach (LineFactoryAssistantService meter in m_controls)
+                            foreach (ProgressTileDisplay meter in m_controls)
                             {
                                 meter.NavigateBuilder();
                             }
@@ -720,7 +720,7 @@ namespace USBTiles.Broadcast
                             return;
 
                         case 1:
-                            foreach (LineFactoryAssistantService meter in m_controls)
+                            foreach (ProgressTileDisplay meter in m_controls)
                             {
                                 meter.AttachDatabase(delta);
                             }
@@ -935,44 +935,44 @@ namespace USBTiles.Broadcast
         /// <summary>
         /// These accessors do no range check, so an index past the list throws.
         /// </summary>
-        TileInput OptionsAttributeAssistantService.CloseImage(int index)
+        TileInput ITileElementLookup.CloseImage(int index)
         {
             return m_pushSwitches[index];
         }
 
 
-        TileInput OptionsAttributeAssistantService.RemoveProcess(int index)
+        TileInput ITileElementLookup.RemoveProcess(int index)
         {
             return m_encoderTouches[index];
         }
 
 
-        TileInput OptionsAttributeAssistantService.DisconnectFunction(int index)
+        TileInput ITileElementLookup.DisconnectFunction(int index)
         {
             return m_encoderDeltas[index];
         }
 
 
-        TileInput OptionsAttributeAssistantService.SelectPlugin(int index)
+        TileInput ITileElementLookup.SelectPlugin(int index)
         {
             return m_faderTouches[index];
         }
 
 
-        TileInput OptionsAttributeAssistantService.ChangeAddin(int index)
+        TileInput ITileElementLookup.ChangeAddin(int index)
         {
             return m_faderBackstops[index];
         }
 
 
         // Returns an RGB LED interface
-        RgbLed OptionsAttributeAssistantService.DisposeWindow(int index)
+        RgbLed ITileElementLookup.DisposeWindow(int index)
         {
             return m_rgbLeds[index];
         }
 
         
-        LineFactoryAssistantService OptionsAttributeAssistantService.EditActivity(int index)
+        ProgressTileDisplay ITileElementLookup.EditActivity(int index)
         {
             return m_controls[index];
         }

@@ -11,7 +11,7 @@ using PRIRORA.USBTiles;
 
 namespace USBTiles.Broadcast
 {
-    class ControlTs300Service : SelectionDictionaryAssistantService
+    class ControlTs300Service : IExpansionPanel
     {
         private enum Element
         {
@@ -225,7 +225,7 @@ namespace USBTiles.Broadcast
         private TileBitmapDisplay GetOled(BroadcastTile tile, Element element)
         {
             int oledIndex = GetOLedIndex(element);
-            return ((OptionsAttributeAssistantService)tile).EditActivity(oledIndex);
+            return ((ITileElementLookup)tile).EditActivity(oledIndex);
         }
 
         /// <summary>
@@ -234,13 +234,13 @@ namespace USBTiles.Broadcast
         private TileInput GetSwitch(BroadcastTile tile, Element element, int index = 1)
         {
             int switchIndex = GetSwitchIndex(element, index);
-            return ((OptionsAttributeAssistantService)tile).CloseImage(switchIndex);
+            return ((ITileElementLookup)tile).CloseImage(switchIndex);
         }
 
         private RgbLed GetLed(BroadcastTile tile, Element element, int index = 1)
         {
             int ledIndex = GetLedIndex(element, index);
-            return ((OptionsAttributeAssistantService)tile).DisposeWindow(ledIndex);
+            return ((ITileElementLookup)tile).DisposeWindow(ledIndex);
         }
 
         /// <summary>

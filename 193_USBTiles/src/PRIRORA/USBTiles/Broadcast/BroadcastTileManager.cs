@@ -700,25 +700,25 @@ namespace PRIRORA.USBTiles.Broadcast
             switch (tileTypeId)
             {
                 case 32:
-                    result = new OutlineDesignerAssistantService(tileId, this, channelRegular);
+                    result = new BroadcastChannelTile(tileId, this, channelRegular);
                     break;
                 case 96:
-                    result = new OptionsResolverAssistantService(tileId, this);
+                    result = new Ts300MasterTile(tileId, this);
                     break;
                 case 128:
-                    result = new DomainOptionsAssistantService(tileId, this);
+                    result = new Ts300ControlTile(tileId, this);
                     break;
                 case 112:
                     result = new PowerTile(tileId, this);
                     break;
                 case 104:
-                    result = new ActivityListAssistantService(tileId, this);
+                    result = new Tcr300StudioMonitorTile(tileId, this);
                     break;
                 case 40:
-                    result = new FileOptionsAssistantService(tileId, this, channelRegular);
+                    result = new Ts300ChannelTile(tileId, this, channelRegular);
                     break;
                 case 34920:
-                    result = new ActivityListAssistantService(tileId, this);
+                    result = new Tcr300StudioMonitorTile(tileId, this);
                     break;
             }
 

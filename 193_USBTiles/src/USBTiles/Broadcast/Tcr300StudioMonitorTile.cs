@@ -15,9 +15,9 @@ namespace USBTiles.Broadcast
     using PRIRORA.USBTiles.Broadcast;
     using PRIRORA.UtilsLib;
 
-    internal class ActivityListAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates, ITileSetsScreenIntensity
+    internal class Tcr300StudioMonitorTile : BroadcastTile, ICanConfigureOledDisplays, IHibernates, ITileSetsScreenIntensity
     {
-        private readonly SelectionDictionaryAssistantService expansion;
+        private readonly IExpansionPanel expansion;
 
         public const int dataInitializedAndgeneratorID = 104;
         public const int rootTimerAndgeneratorID = 34920;
@@ -50,7 +50,7 @@ namespace USBTiles.Broadcast
 
         private const byte ScreenIntensityMessageId = 79;
 
-        public ActivityListAssistantService(int tileId, TileManager tileManager)
+        public Tcr300StudioMonitorTile(int tileId, TileManager tileManager)
             : base(tileId, BroadcastTileManager.TileIdToTileType(tileId), tileManager, 1.0, 1.0, 1.0)
         {
             // The expansion is created with base index 32, offset 0, unused marker -1 and 8
@@ -723,7 +723,7 @@ namespace USBTiles.Broadcast
             return (this.m_rgbLeds[counter]);
         }
 
-        private LineFactoryAssistantService GetOled(FocusElement element)
+        private ProgressTileDisplay GetOled(FocusElement element)
         {
             int counter = GetOledIndex(element);
             return (this.m_controls[counter]);
@@ -845,7 +845,7 @@ namespace USBTiles.Broadcast
             return (this.m_encoderDeltas[counter]);
         }
 
-        private LineFactoryAssistantService GetOled(StudioElement element)
+        private ProgressTileDisplay GetOled(StudioElement element)
         {
             int counter = GetOledIndex(element);
             return (this.m_controls[counter]);
@@ -971,7 +971,7 @@ namespace USBTiles.Broadcast
             return (this.m_encoderDeltas[counter]);
         }
 
-        private LineFactoryAssistantService GetOled(MonitorElement element)
+        private ProgressTileDisplay GetOled(MonitorElement element)
         {
             int counter = GetOledIndex(element);
             return (this.m_controls[counter]);
@@ -1091,7 +1091,7 @@ namespace USBTiles.Broadcast
             return (this.m_rgbLeds[counter]);
         }
 
-        private LineFactoryAssistantService GetOled(UserKeyElement element)
+        private ProgressTileDisplay GetOled(UserKeyElement element)
         {
             int counter = GetOledIndex(element);
             return (this.m_controls[counter]);

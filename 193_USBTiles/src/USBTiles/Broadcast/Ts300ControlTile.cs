@@ -18,7 +18,7 @@ namespace USBTiles.Broadcast {
     using System.Linq;
 
     //================================================================
-    internal class DomainOptionsAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates, ITileSetsScreenIntensity {
+    internal class Ts300ControlTile : BroadcastTile, ICanConfigureOledDisplays, IHibernates, ITileSetsScreenIntensity {
         //=================================
         // Members
         enum Element { InputSolo, InputPhase, InputAtt, InputSelect, InputEncoder, TimeIn, TimeSelect,
@@ -84,7 +84,7 @@ namespace USBTiles.Broadcast {
         //-----------------------------------
         // Construction
         //
-        public DomainOptionsAssistantService(int tileId, TileManager tileManager) : base(tileId, (TileType)10, tileManager, 1.0, 1.0, 1.0) {
+        public Ts300ControlTile(int tileId, TileManager tileManager) : base(tileId, (TileType)10, tileManager, 1.0, 1.0, 1.0) {
             AddBroadcastRgbLed(dataInitializedAndgeneratorID, 0);
 
             // Allocates all eight OLED slots, including unused slots 4 to 6, so that slot 7 exists
@@ -149,7 +149,7 @@ namespace USBTiles.Broadcast {
         //-----------------------------------
         // Private Methods
         //
-        private LineFactoryAssistantService GetOledDisplay(Element element, int userKey = 1) {
+        private ProgressTileDisplay GetOledDisplay(Element element, int userKey = 1) {
             // Indexes the display collection directly, so the index must be below OledDisplayCount
             // (8).
             int index = GetOledIndex(element, userKey);

@@ -3,7 +3,7 @@ namespace USBTiles.Broadcast
     /// <summary>
     /// The offsets locate each kind of input or output within the tile.
     /// </summary>
-    internal interface SelectionDictionaryAssistantService
+    internal interface IExpansionPanel
     {
         int SwitchOffset{get;}
         int LedOffset{get;}

@@ -19,7 +19,7 @@ using USBTilesTileType = PRIRORA.NetworkTypes.TileType;
 
 namespace USBTiles.Broadcast
 {
-    internal class OptionsResolverAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates
+    internal class Ts300MasterTile : BroadcastTile, ICanConfigureOledDisplays, IHibernates
     {
         #region Constants
 
@@ -84,7 +84,7 @@ namespace USBTiles.Broadcast
         /// created before those calls, every lookup would index into collections that are not yet
         /// filled.
         /// </summary>
-        public OptionsResolverAssistantService(int tileId, TileManager tileManager)
+        public Ts300MasterTile(int tileId, TileManager tileManager)
             : base(tileId, BroadcastTileType, tileManager, 1d, 1d, 1d)
         {
             // Allocates LedCount (282) RGB lights, so valid light indices are 0 to 281. The
@@ -1016,7 +1016,7 @@ namespace USBTiles.Broadcast
             return m_rgbLeds[index];
         }
 
-        private LineFactoryAssistantService GetDisplay(SectionElement element,
+        private ProgressTileDisplay GetDisplay(SectionElement element,
                                                        int section)
         {
             int index = GetOledIndex(element, section);
@@ -1218,7 +1218,7 @@ namespace USBTiles.Broadcast
             return m_encoderDeltas[encoderIndex];
         }
 
-        private LineFactoryAssistantService GetDisplay(StudioElement element,
+        private ProgressTileDisplay GetDisplay(StudioElement element,
                                                        int index)
         {
             int oledIndex = GetOledIndex(element, index);
@@ -1328,7 +1328,7 @@ namespace USBTiles.Broadcast
             return m_encoderDeltas[encoderIndex];
         }
 
-        private LineFactoryAssistantService GetDisplay(UserKeyElement element, int index = 1)
+        private ProgressTileDisplay GetDisplay(UserKeyElement element, int index = 1)
         {
             int oledIndex = GetOledIndex(element, index);
             return m_controls[oledIndex];
@@ -1477,7 +1477,7 @@ namespace USBTiles.Broadcast
             return m_encoderDeltas[index];
         }
 
-        private LineFactoryAssistantService GetDisplay(MonitorElement element)
+        private ProgressTileDisplay GetDisplay(MonitorElement element)
         {
             int index = GetOledIndex(element);
             return m_controls[index];
@@ -1621,7 +1621,7 @@ namespace USBTiles.Broadcast
             return m_rgbLeds[ledIndex];
         }
 
-        private LineFactoryAssistantService GetDisplay(AutomationElement element)
+        private ProgressTileDisplay GetDisplay(AutomationElement element)
         {
             int index = GetOledIndex(element);
             return m_controls[index];

@@ -6,7 +6,7 @@ namespace USBTiles.Broadcast
     /// <summary>
     /// Each member returns the item for the given instance number.
     /// </summary>
-    internal interface OptionsAttributeAssistantService
+    internal interface ITileElementLookup
     {
         TileInput CloseImage(int instance);
         TileInput RemoveProcess(int instance);
@@ -14,6 +14,6 @@ namespace USBTiles.Broadcast
         TileInput SelectPlugin(int instance);
         TileInput ChangeAddin(int instance);
         RgbLed DisposeWindow(int instance);
-        LineFactoryAssistantService EditActivity(int instance);
+        ProgressTileDisplay EditActivity(int instance);
     }
 }

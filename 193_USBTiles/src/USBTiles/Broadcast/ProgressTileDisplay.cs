@@ -9,7 +9,7 @@ namespace USBTiles.Broadcast
     /// <summary>
     /// Progress bar.
     /// </summary>
-    internal class LineFactoryAssistantService : TileBitmapDisplay
+    internal class ProgressTileDisplay : TileBitmapDisplay
     {
         /// <summary>Width of the device.</summary>
         private const int TileWidth = 96;
@@ -33,7 +33,7 @@ namespace USBTiles.Broadcast
         /// Clears any picture the device holds for this tile so the first drawn frame starts from a
         /// blank display.
         /// </summary>
-        public LineFactoryAssistantService(BroadcastTile device, int tileId)
+        public ProgressTileDisplay(BroadcastTile device, int tileId)
             : base(device, tileId, TileWidth, TileHeight)
         {
             device.GetLineStatus((byte)tileId);

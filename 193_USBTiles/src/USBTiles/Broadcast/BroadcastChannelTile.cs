@@ -23,7 +23,7 @@ namespace USBTiles.Broadcast
     /// <summary>
     /// Broadcast Channel tile
     /// </summary>
-    class OutlineDesignerAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates
+    class BroadcastChannelTile : BroadcastTile, ICanConfigureOledDisplays, IHibernates
     {
         /// <summary>
         /// Number of LED indexes between the meter LED blocks of two neighbouring strips
@@ -109,7 +109,7 @@ namespace USBTiles.Broadcast
         /// <param name="cmu">The board CMU to address</param>
         /// <param name="tileManager">The tile manager</param>
         /// <param name="bayRegular">the bay regular - used to address the strips and bay controls of this tile instance</param>
-        public OutlineDesignerAssistantService(int cmu, TileManager tileManager, int bayRegular)
+        public BroadcastChannelTile(int cmu, TileManager tileManager, int bayRegular)
             : base(cmu, TileType.BroadcastChannelTile, tileManager, 1, 1, 1)
         {
             // The LEDs, displays, switches and encoders are created first because the assigner and

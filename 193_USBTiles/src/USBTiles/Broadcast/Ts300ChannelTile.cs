@@ -17,7 +17,7 @@ namespace USBTiles.Broadcast
     /// <summary>
     /// Sixteen Channel Tile Firmware. 
     /// </summary>
-    internal class FileOptionsAssistantService : BroadcastTile, ICanConfigureOledDisplays, IHibernates
+    internal class Ts300ChannelTile : BroadcastTile, ICanConfigureOledDisplays, IHibernates
     {
         /// <summary>
         /// Trace source shared by every instance of this tile; FillTileValueEventArgs reports a
@@ -103,7 +103,7 @@ namespace USBTiles.Broadcast
         /// mapping step and the test step index into those collections and into display entries
         /// 0..2.
         /// </summary>
-        public FileOptionsAssistantService(int tileId, TileManager tileManager, int bayRegular) :
+        public Ts300ChannelTile(int tileId, TileManager tileManager, int bayRegular) :
             base(tileId, TileType.Strip16, tileManager, 1.0, 1.0, 1.0)
         {
             AddBroadcastRgbLed(NumLeds, (byte)0);
