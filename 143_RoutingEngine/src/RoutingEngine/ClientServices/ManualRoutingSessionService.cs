@@ -11,7 +11,7 @@ namespace RoutingEngine.ClientServices
          InstanceContextMode = System.ServiceModel.InstanceContextMode.PerSession,
          ConcurrencyMode = System.ServiceModel.ConcurrencyMode.Single)]
     internal sealed class ManualRoutingSessionService
-        : NodeCollectionPluginEventArgs,
+        : ManualRoutingSessionServiceBase,
           PRIRORA.Routing.Remote.Routing.IManualRoutingService,
           PRIRORA.Routing.Remote.Routing.IRoutingService,
           PRIRORA.Routing.Remote.IMultipleSessionService,
@@ -60,11 +60,11 @@ namespace RoutingEngine.ClientServices
         /// Creates the per-session context, mapping subjects to domains according to the session's
         /// subject style.
         /// </summary>
-        protected override AddinPluginEventArgs CreateSession(
+        protected override ManualRoutingSessionContext CreateSession(
             PRIRORA.Routing.Remote.SubjectStyle subjectStyle,
             int sessionId)
         {
-            var manualRoutingSessionContext = new AddinPluginEventArgs(
+            var manualRoutingSessionContext = new ManualRoutingSessionContext(
                 this,
                 sessionId,
                 SubjectStyleExtensions.CreateSubjectsToDomainsMapper(subjectStyle, this));
@@ -92,7 +92,7 @@ namespace RoutingEngine.ClientServices
             try
             {
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.MakeRoutes");
-                AddinPluginEventArgs autoRoutingSessionContext;
+                ManualRoutingSessionContext autoRoutingSessionContext;
                 // A session id with no context returns false without any message to the client.
                 if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
@@ -147,7 +147,7 @@ namespace RoutingEngine.ClientServices
             try
             {
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.MakeRoutesToMostRecentAddresses");
-                AddinPluginEventArgs autoRoutingSessionContext;
+                ManualRoutingSessionContext autoRoutingSessionContext;
                 if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
                     // Without at least one subject there is no signal type to look up, so nothing
@@ -159,7 +159,7 @@ namespace RoutingEngine.ClientServices
                     // Only the first subject decides the signal type used to find the remembered
                     // addresses.
                     PRIRORA.Routing.Remote.Subject subject =
-                        CommandHelperPaneEditor.OpenSolution<PRIRORA.Routing.Remote.Subject>(
+                        SequenceExtensions.OpenSolution<PRIRORA.Routing.Remote.Subject>(
                             autoRoutingSessionContext.MappedSubjects)[0];
                     PRIRORA.IONet.Domains.Domain domain =
                         RoutingSubjectToDomainConverter.Instance.ConvertSubjectToDomain(subject);
@@ -217,7 +217,7 @@ namespace RoutingEngine.ClientServices
             try
             {
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.UnmakeAllSubjectRoutes");
-                AddinPluginEventArgs autoRoutingSessionContext;
+                ManualRoutingSessionContext autoRoutingSessionContext;
                 if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
                     autoRoutingSessionContext.ResolveCondition();
@@ -255,7 +255,7 @@ namespace RoutingEngine.ClientServices
             try
             {
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.UnmakeSubjectRoutes");
-                AddinPluginEventArgs autoRoutingSessionContext;
+                ManualRoutingSessionContext autoRoutingSessionContext;
                 if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
                     autoRoutingSessionContext.QuoteQueue(addresses, unmakeAffinityRoutes);
@@ -287,7 +287,7 @@ namespace RoutingEngine.ClientServices
             try
             {
                 PRIRORA.UtilsLib.ThreadManager.AddAndSetDebugName("ManualRoutingService.UnmakeRoutes");
-                AddinPluginEventArgs autoRoutingSessionContext;
+                ManualRoutingSessionContext autoRoutingSessionContext;
                 if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
                     autoRoutingSessionContext.RemoveStub(addresses);

@@ -35,7 +35,7 @@ namespace RoutingEngine.ClientServices
 	[ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
 	internal sealed class RoutesQueryService
 	:
-		ActionHelperPluginEventArgs<RoutesQuerySession>,
+		QueryServiceBase<RoutesQuerySession>,
 		IRoutesQueryService,
 		IKeepAlive,
 		ISubscribesServiceCallbacks

@@ -16,7 +16,7 @@ namespace RoutingEngine.ClientServices
     /// <summary>
     /// Represents a routing query that results in routes from which we can derive domains.
     /// </summary>
-    internal sealed class RoutesQuerySession : FormSetPluginEventArgs
+    internal sealed class RoutesQuerySession : QuerySessionBase
     {
         /// <summary>
         /// Guards the sessions that are currently active, keyed by session id.
@@ -86,7 +86,7 @@ namespace RoutingEngine.ClientServices
         {
             // Works on a copy, so the routes are enumerated once per subject without re-running
             // the caller's sequence.
-            Route[] routes = CommandHelperPaneEditor.OpenSolution<Route>(routesArg);
+            Route[] routes = SequenceExtensions.OpenSolution<Route>(routesArg);
             QueryResultsTable services = this.LastQueryResults;
             SubjectDomainMap subjectDomainMap = this.SubjectDomainMap;
             if (services == null || subjectDomainMap == null) return null;
@@ -94,16 +94,16 @@ namespace RoutingEngine.ClientServices
             DomainRedirector redirector = NetManager.Instance.Domains.Redirector;
             // Every subject gets an entry, even one no route touched; its result array is then
             // empty.
-            foreach (KeyValuePair<Subject, XmlFileConverterPluginEventArgs> kvp in services)
+            foreach (KeyValuePair<Subject, QueryResults> kvp in services)
             {
                 List<RoutingQueryResult> subjectResults = new List<RoutingQueryResult>();
                 Subject subject = kvp.Key;
-                XmlFileConverterPluginEventArgs routingServices = kvp.Value;
+                QueryResults routingServices = kvp.Value;
                 Domain subjectDomain = subjectDomainMap.GetDomain(subject);
                 QuerySubjects subjectAsQuerySubject = QuerySubjects.BuildFromDomain(subjectDomain);
                 foreach (Route route in routes)
                 {
-                    if (StoreStreamPluginEventArgs.DeleteImage(route, subjectDomain))
+                    if (QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
                     {
                         // A source subject takes the route's destination and any other subject
                         // takes the route's source, so the result always names the far end,

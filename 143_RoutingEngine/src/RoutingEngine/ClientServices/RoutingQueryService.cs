@@ -21,7 +21,7 @@ namespace RoutingEngine.ClientServices
 	[ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
 	internal sealed class RoutingQueryService
 	:
-		ActionHelperPluginEventArgs<ConnectionSitePluginEventArgs>,
+		QueryServiceBase<RoutingQuerySession>,
 		IRoutingQueryService,
 		IKeepAlive,
 		ISubscribesServiceCallbacks
@@ -133,11 +133,11 @@ namespace RoutingEngine.ClientServices
         /// passing on the imported group names specifier.
         /// </summary>
         /// <returns>the object that implements the service call backs</returns>
-        protected override ConnectionSitePluginEventArgs CreateSession(SubjectStyle style, int id)
+        protected override RoutingQuerySession CreateSession(SubjectStyle style, int id)
         {
             // The specifier may be null when no implementation was exported, and it is passed on
             // as null in that case.
-            return new ConnectionSitePluginEventArgs(this, id,
+            return new RoutingQuerySession(this, id,
                 SubjectStyleExtensions.CreateSubjectsToDomainsMapper(style, this),
                 _groupNamesProvider.GroupNamesSpecifier);
         }

@@ -10,20 +10,20 @@ namespace RoutingEngine.ClientServices
 	/// Maps each subject to its latest query result; the dictionary is taken by reference and is
 	/// also exposed through Entries, so outside changes show up here.
 	/// </summary>
-	internal sealed class QueryResultsTable : IEnumerable<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>>
+	internal sealed class QueryResultsTable : IEnumerable<KeyValuePair<Subject, QueryResults>>
 	{
-		private readonly Dictionary<Subject, XmlFileConverterPluginEventArgs> entries;
-		public QueryResultsTable(Dictionary<Subject, XmlFileConverterPluginEventArgs> entries)
+		private readonly Dictionary<Subject, QueryResults> entries;
+		public QueryResultsTable(Dictionary<Subject, QueryResults> entries)
 		{
 			PriroraAssert.Assert(entries != null);
 			this.entries = entries;
 		}
 
-		public Dictionary<Subject, XmlFileConverterPluginEventArgs> Entries => entries;
+		public Dictionary<Subject, QueryResults> Entries => entries;
 
         public int Count => entries.Count;
 
-        public XmlFileConverterPluginEventArgs Find(Subject subject)
+        public QueryResults Find(Subject subject)
 		{
 			PriroraAssert.Assert(subject != null);
 			return this.entries.TryGetValueOrDefault(subject, null);
@@ -62,7 +62,7 @@ namespace RoutingEngine.ClientServices
 			return result;
 		}
 
-		public IEnumerator<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>> GetEnumerator()
+		public IEnumerator<KeyValuePair<Subject, QueryResults>> GetEnumerator()
 		{
 			return entries.GetEnumerator();
 		}

@@ -22,7 +22,7 @@ namespace RoutingEngine.ClientServices
         /// SubjectAndQueryResults object.
         /// </returns>
         public static IEnumerable<SubjectAndQueryResults> ToSubjectAndQueryResults(this
-            IEnumerable<KeyValuePair<Subject,XmlFileConverterPluginEventArgs>> resultsBySubject)
+            IEnumerable<KeyValuePair<Subject,QueryResults>> resultsBySubject)
         {
             PriroraAssert.Assert(resultsBySubject != null, "resultsBySubject is null");
             // Checks every value up front; the per-item check in the loop repeats it for builds
@@ -66,8 +66,8 @@ namespace RoutingEngine.ClientServices
         /// SubjectAndQueryResults object.
         /// </returns>
         public static IEnumerable<SubjectAndQueryResults> ToSubjectAndQueryResultsDelta(this IEnumerable<KeyValuePair<Subject,
-            XmlFileConverterPluginEventArgs>> oldResults,
-            IEnumerable<KeyValuePair<Subject,XmlFileConverterPluginEventArgs>> newResults)
+            QueryResults>> oldResults,
+            IEnumerable<KeyValuePair<Subject,QueryResults>> newResults)
         {
             PriroraAssert.Assert(oldResults != null, "oldResults is null");
             PriroraAssert.Assert(newResults != null, "newResults is null");
@@ -75,9 +75,9 @@ namespace RoutingEngine.ClientServices
             // Both inputs are materialised so they can be indexed in step; the two sequences are
             // matched by position, not by subject.
             var oldPairs =
-                new List<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>>(oldResults);
+                new List<KeyValuePair<Subject, QueryResults>>(oldResults);
             var newPairs =
-                new List<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>>(newResults);
+                new List<KeyValuePair<Subject, QueryResults>>(newResults);
 
             // returns IEnumerable
             var ouput = new List<SubjectAndQueryResults>();

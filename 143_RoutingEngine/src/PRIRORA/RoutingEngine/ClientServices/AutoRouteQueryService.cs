@@ -42,9 +42,9 @@ namespace PRIRORA.RoutingEngine.ClientServices
 		{
 		}
 
-		private global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs CreateSession()
+		private global::RoutingEngine.ClientServices.AutoRouteQuerySession CreateSession()
 		{
-			return new global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs(this);
+			return new global::RoutingEngine.ClientServices.AutoRouteQuerySession(this);
 		}
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace PRIRORA.RoutingEngine.ClientServices
 		/// <summary>
 		/// The current auto-route session, if any.
 		/// </summary>
-		private global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs CurrentSession { get; set; }
+		private global::RoutingEngine.ClientServices.AutoRouteQuerySession CurrentSession { get; set; }
 
 		private SubjectCollection Subjects { get; set; }
 
@@ -232,13 +232,13 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			MakeAnnouncement(c => c.ProcessMessage(message));
 		}
 
-		private void SubscribeToSessionEvents(global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs session)
+		private void SubscribeToSessionEvents(global::RoutingEngine.ClientServices.AutoRouteQuerySession session)
 		{
 			session.DomainsDiscovered += OnSessionResultsRefreshed;
 			session.DomainsLost += OnSessionResultsRemoved;
 		}
 
-		private void RunSessionQuery(global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs session)
+		private void RunSessionQuery(global::RoutingEngine.ClientServices.AutoRouteQuerySession session)
 		{
 			// Read before the task starts so the announcement names the subjects the session began
 			// with.
@@ -302,7 +302,7 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			return new[] { new SubjectAndAutoRoutes(first.Key ?? new Subject(subjectCollection.IOStyle), pagedAutoRoutes, autoRoutesAndId.Id) };
 		}
 
-		private void UnsubscribeFromSessionEvents(global::RoutingEngine.ClientServices.ComponentTreePluginEventArgs session)
+		private void UnsubscribeFromSessionEvents(global::RoutingEngine.ClientServices.AutoRouteQuerySession session)
 		{
 			session.DomainsDiscovered -= OnSessionResultsRefreshed;
 			session.DomainsLost -= OnSessionResultsRemoved;

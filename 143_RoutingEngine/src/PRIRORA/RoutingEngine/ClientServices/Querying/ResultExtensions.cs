@@ -35,7 +35,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
 			// Names match exactly and are case-sensitive, using the default string comparer.
 			var isListedAsCollapisble = ResultExtensions.collapsibleDomainNames.Contains (domain.Name);
 			// While ConnectDevice is set, no domain is collapsible, whatever its name or address.
-			if (!global::RoutingEngine.ClientServices.SelectionEventArgsPaneEditor.ConnectDevice)
+			if (!global::RoutingEngine.ClientServices.QuerySettings.ConnectDevice)
 				return domain.Address.QualifiedTo == Qualification.Slot || isListedAsCollapisble;
 			else
 				return false;
@@ -62,7 +62,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
 				DisplayName = domainGroup.Name,
 				IoStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None,
 				IsOnline = true,
-				IsCollapsible = !global::RoutingEngine.ClientServices.SelectionEventArgsPaneEditor.ConnectDevice,
+				IsCollapsible = !global::RoutingEngine.ClientServices.QuerySettings.ConnectDevice,
 				IsHidden = false,
 				ArrangementOfNested = Arrangement.Category,
 				Nested = nestedResults,

@@ -43,12 +43,12 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
             PriroraAssert.Assert(router != null, "router != null");
 
             this.router = router;
-            localAddresses = CommandHelperPaneEditor.OpenSolution(addresses);
+            localAddresses = SequenceExtensions.OpenSolution(addresses);
             if (localAddresses.Length == 0)
             {
                 throw new ArgumentException("At least one Address is required", "addresses");
             }
-            _ioStyle = CommandHelperPaneEditor.DeployDeployment(localAddresses).IOStyle;
+            _ioStyle = SequenceExtensions.DeployDeployment(localAddresses).IOStyle;
 
 #if DEBUG
             CheckSingleIoStyle();
@@ -186,12 +186,12 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
                 string decoratedName;
                 Address routingAddress = GetRoutingAddress(path, out decoratedName);
 
-                Route[] routes = CommandHelperPaneEditor.OpenSolution(
+                Route[] routes = SequenceExtensions.OpenSolution(
                     RouteDatabase.Instance.GetRoutesWithinDomain(routingAddress, RoutingAssignerArgs.IoStyle.None));
 
                 trace.TraceEvent(TraceEventType.Verbose, 0,
                     "UnmakeRoutes: got routes: {0}",
-                                CommandHelperPaneEditor.ListDomain(routes)
+                                SequenceExtensions.ListDomain(routes)
                                 ? routes.AsString()
                                 : "NONE");
                 Func<IEnumerable<Address>> getRoutedAddresses;

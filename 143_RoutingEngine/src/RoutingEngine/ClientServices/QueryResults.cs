@@ -15,7 +15,7 @@ namespace RoutingEngine.ClientServices
     /// <summary>
     /// Holds the results of a query together with a flattened lookup of them by address.
     /// </summary>
-    internal sealed class XmlFileConverterPluginEventArgs : IEnumerable<RoutingQueryResult>
+    internal sealed class QueryResults : IEnumerable<RoutingQueryResult>
     {
         /// <summary>
         /// Shared by all instances and bumped with a plain ++, so ids are only unique as long as
@@ -45,7 +45,7 @@ namespace RoutingEngine.ClientServices
         /// </summary>
         /// <param name="query">Query producing the results.</param>
         /// <param name="sessionId">Session the results belong to.</param>
-        public XmlFileConverterPluginEventArgs(Query query, int sessionId = 0)
+        public QueryResults(Query query, int sessionId = 0)
         {
             PriroraAssert.Assert(query != null, "query != null");
             id = nextId++;
@@ -61,7 +61,7 @@ namespace RoutingEngine.ClientServices
             // The event is reset before the results are replaced, so a lookup made during the
             // rebuild waits instead of reading the old lookup.
             flattenedReady.Reset();
-            results = CommandHelperPaneEditor.OpenSolution<RoutingQueryResult>(Query.Run());
+            results = SequenceExtensions.OpenSolution<RoutingQueryResult>(Query.Run());
             // This does not wait for the build: BuildFlattenedResults is async void and returns at
             // its first await, while flattening continues on a pool thread.
             BuildFlattenedResults();
@@ -189,7 +189,7 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return StoreStreamPluginEventArgs.ResolveTreeNode(route, currentQuery.Subjects, GetRelatedResults(route));
+            return QueryResultStatusUpdater.ResolveTreeNode(route, currentQuery.Subjects, GetRelatedResults(route));
         }
 
         public IEnumerable<RoutingQueryResult> DeployView(Route route)
@@ -200,7 +200,7 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return StoreStreamPluginEventArgs.PublishQueue(route, currentQuery.Subjects, GetRelatedResults(route));
+            return QueryResultStatusUpdater.PublishQueue(route, currentQuery.Subjects, GetRelatedResults(route));
         }
 
         public IEnumerable<RoutingQueryResult> EditXmlFile(Route route, Domain subjectDomain)
@@ -209,7 +209,7 @@ namespace RoutingEngine.ClientServices
             PriroraAssert.Assert(subjectDomain != null, "subjectDomain is null");
             // EditXmlFile and DisposeTemplate split on the same DeleteImage test: the first goes
             // on only when it is true, the second only when it is false.
-            if (!StoreStreamPluginEventArgs.DeleteImage(route, subjectDomain))
+            if (!QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
             {
                 return new RoutingQueryResult[0];
             }
@@ -217,14 +217,14 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return StoreStreamPluginEventArgs.FormatPciture(route, GetRelatedResults(route), subjectDomain);
+            return QueryResultStatusUpdater.FormatPciture(route, GetRelatedResults(route), subjectDomain);
         }
 
         public IEnumerable<RoutingQueryResult> DisposeTemplate(Route route, Domain subjectDomain)
         {
             PriroraAssert.Assert(route != null, "route != null");
             PriroraAssert.Assert(subjectDomain != null, "subjectDomain is null");
-            if (StoreStreamPluginEventArgs.DeleteImage(route, subjectDomain))
+            if (QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
             {
                 return new RoutingQueryResult[0];
             }
@@ -232,7 +232,7 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return StoreStreamPluginEventArgs.CopyActivity(route, GetRelatedResults(route), subjectDomain);
+            return QueryResultStatusUpdater.CopyActivity(route, GetRelatedResults(route), subjectDomain);
         }
 
         public IEnumerable<RoutingQueryResult> ChangeAssistant(Route route, Domain subjectDomain)
@@ -240,7 +240,7 @@ namespace RoutingEngine.ClientServices
             PriroraAssert.Assert(route != null, "route != null");
             // Here a null subjectDomain skips the test and is passed on as it is; EnableDatabase
             // below flips the same test.
-            if (subjectDomain != null && !StoreStreamPluginEventArgs.DeleteImage(route, subjectDomain))
+            if (subjectDomain != null && !QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
             {
                 return new RoutingQueryResult[0];
             }
@@ -248,13 +248,13 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return StoreStreamPluginEventArgs.DeployAddin(route, GetRelatedResults(route), subjectDomain);
+            return QueryResultStatusUpdater.DeployAddin(route, GetRelatedResults(route), subjectDomain);
         }
 
         public IEnumerable<RoutingQueryResult> EnableDatabase(Route route, Domain subjectDomain)
         {
             PriroraAssert.Assert(route != null, "route != null");
-            if (subjectDomain != null && StoreStreamPluginEventArgs.DeleteImage(route, subjectDomain))
+            if (subjectDomain != null && QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
             {
                 return new RoutingQueryResult[0];
             }
@@ -263,7 +263,7 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return StoreStreamPluginEventArgs.SaveConfig(route, currentQuery.Subjects, GetRelatedResults(route), subjectDomain);
+            return QueryResultStatusUpdater.SaveConfig(route, currentQuery.Subjects, GetRelatedResults(route), subjectDomain);
         }
 
         /// <summary>
@@ -280,7 +280,7 @@ namespace RoutingEngine.ClientServices
 
             // Address.FullyMasked means the route gives no usable address for these subjects, so
             // nothing is yielded.
-            Address address = StoreStreamPluginEventArgs.UncheckDockingPane(route, currentQuery.Subjects);
+            Address address = QueryResultStatusUpdater.UncheckDockingPane(route, currentQuery.Subjects);
             if (address == Address.FullyMasked)
             {
                 yield break;

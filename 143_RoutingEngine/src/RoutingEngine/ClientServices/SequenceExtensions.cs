@@ -5,7 +5,7 @@ namespace RoutingEngine.ClientServices
     /// <summary>
     /// Extension methods for enumerables.
     /// </summary>
-    internal static class CommandHelperPaneEditor
+    internal static class SequenceExtensions
     {
         
         /// <summary>

@@ -23,7 +23,7 @@ namespace RoutingEngine.ClientServices
     /// raises DomainsDiscovered and DomainsLost as route and domain changes alter the results.
     /// Shared state is guarded by syncRoot, and both events are raised outside the lock.
     /// </summary>
-    internal sealed class ComponentTreePluginEventArgs :
+    internal sealed class AutoRouteQuerySession :
         DisposableObject,
         IHandlesRoutingServerUpdates,
         IHandlesUpdates,
@@ -34,7 +34,7 @@ namespace RoutingEngine.ClientServices
         /// sessionContext must not be null, because RoutingContext is read from it for every query
         /// this session builds.
         /// </summary>
-        internal ComponentTreePluginEventArgs(ISessionContext sessionContext)
+        internal AutoRouteQuerySession(ISessionContext sessionContext)
         {
             PriroraAssert.Assert(sessionContext != null, "sessionContext != null");
 

@@ -14,8 +14,8 @@ namespace RoutingEngine.ClientServices
    /// <summary>
    /// Base class for the query services.  Handles the bulk of the service logic.
    /// </summary>
-   internal abstract class ActionHelperPluginEventArgs<T> : BaseService<T, IQueryServiceCallback>, IQueryService, IKeepAlive
-      where T : FormSetPluginEventArgs
+   internal abstract class QueryServiceBase<T> : BaseService<T, IQueryServiceCallback>, IQueryService, IKeepAlive
+      where T : QuerySessionBase
    {
       /// <summary>
       /// Settings are keyed by session id. Any setter creates the entry on first use, so a client
@@ -24,7 +24,7 @@ namespace RoutingEngine.ClientServices
       readonly Dictionary<int, SessionSettings> sessionSettings = new Dictionary<int, SessionSettings>();
       private static readonly SeverityTraceSource log = new SeverityTraceSource("QueryService." + typeof(T));
 
-      protected ActionHelperPluginEventArgs(string name, SeverityTraceSource traceSource)
+      protected QueryServiceBase(string name, SeverityTraceSource traceSource)
          : base(name, traceSource) {}
 
       #region IQueryService Members
@@ -191,7 +191,7 @@ namespace RoutingEngine.ClientServices
             foreach (var subject in subjects) {
                var rtGraph = graphs.Find(subject);
                if (rtGraph != null) {
-                  results[i++] = new SubjectAndQueryResults(subject, CommandHelperPaneEditor.OpenSolution<RoutingQueryResult>(rtGraph), rtGraph.Id);
+                  results[i++] = new SubjectAndQueryResults(subject, SequenceExtensions.OpenSolution<RoutingQueryResult>(rtGraph), rtGraph.Id);
                } else {
                   results[i++] = new SubjectAndQueryResults(subject, new RoutingQueryResult[0], 0);
                }
@@ -201,7 +201,7 @@ namespace RoutingEngine.ClientServices
          } else {
             // In every other case, including an empty collection, only the first subject/graph
             // pair in graphs is reported.
-            var firstPair = CommandHelperPaneEditor.ConnectDevice<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>>((IEnumerable<KeyValuePair<Subject, XmlFileConverterPluginEventArgs>>)graphs);
+            var firstPair = SequenceExtensions.ConnectDevice<KeyValuePair<Subject, QueryResults>>((IEnumerable<KeyValuePair<Subject, QueryResults>>)graphs);
             var firstRtGraph = firstPair.Value;
             if (firstRtGraph == null) {
                return null;
@@ -210,7 +210,7 @@ namespace RoutingEngine.ClientServices
             // When the first pair has no subject, a new Subject is built from the collection's
             // IOStyle, so callbacks always receive a non-null subject.
             return new[] {
-                            new SubjectAndQueryResults(firstPair.Key ?? new Subject(subjects.IOStyle), CommandHelperPaneEditor.OpenSolution<RoutingQueryResult>(firstRtGraph), firstRtGraph.Id)
+                            new SubjectAndQueryResults(firstPair.Key ?? new Subject(subjects.IOStyle), SequenceExtensions.OpenSolution<RoutingQueryResult>(firstRtGraph), firstRtGraph.Id)
                          };
          }
       }

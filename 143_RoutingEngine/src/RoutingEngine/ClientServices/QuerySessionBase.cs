@@ -21,7 +21,7 @@ namespace RoutingEngine.ClientServices {
 	/// <summary>
 	/// Provides properties and methods for presenting the results of routing engine forms queries in communication service clients.
 	/// </summary>
-	internal abstract class FormSetPluginEventArgs : BaseSession, IHandlesRoutingServerUpdates, IHandlesUpdates, IHandlesDomainManagerUpdates {
+	internal abstract class QuerySessionBase : BaseSession, IHandlesRoutingServerUpdates, IHandlesUpdates, IHandlesDomainManagerUpdates {
 		
 		/// <summary>
 		/// The queried results from the previous query
@@ -73,12 +73,12 @@ namespace RoutingEngine.ClientServices {
 		private AddressingScope addressingScope = AddressingScope.Any;
 
 		/// <summary>
-		/// Initializes an instance of the FormSetPluginEventArgs class.
+		/// Initializes an instance of the QuerySessionBase class.
 		/// </summary>
 		/// <param name="context">the session context</param>
 		/// <param name="id">the id of this session</param>
 		/// <param name="subjectDomainMap">mapping of subjects to domains</param>
-		internal FormSetPluginEventArgs(ISessionContext context, int id, SubjectsToDomainsMapper subjectDomainMap) : base(context, id, subjectDomainMap) {
+		internal QuerySessionBase(ISessionContext context, int id, SubjectsToDomainsMapper subjectDomainMap) : base(context, id, subjectDomainMap) {
 		}
 
 		/// <summary>
@@ -238,11 +238,11 @@ namespace RoutingEngine.ClientServices {
 			RaiseQueryInProgress(true);
 			LastQueryResults = null;
 
-			var r = new Dictionary<Subject, XmlFileConverterPluginEventArgs>();
+			var r = new Dictionary<Subject, QueryResults>();
 			foreach (KeyValuePair<Subject, QuerySubjects> kvp in QuerySubjectsBySubject) {
 				Query query = JoinAddin(kvp.Value);
 				if (query != null) {
-					r.Add(kvp.Key, new XmlFileConverterPluginEventArgs(query, Id));
+					r.Add(kvp.Key, new QueryResults(query, Id));
 				}
 			}
 
@@ -365,7 +365,7 @@ namespace RoutingEngine.ClientServices {
 			// cached.
 			RunQuery();
 			var desiredState = new Dictionary<Subject, RoutingQueryResult[]>();
-			foreach (KeyValuePair<Subject, XmlFileConverterPluginEventArgs> kvp in LastQueryResults) {
+			foreach (KeyValuePair<Subject, QueryResults> kvp in LastQueryResults) {
 				desiredState[kvp.Key] = kvp.Value.OpenSolution();
 			}
 
@@ -472,9 +472,9 @@ namespace RoutingEngine.ClientServices {
 					return;
 				}
 				refreshedResults = new List<SubjectAndQueryResults>();
-				foreach (KeyValuePair<Subject, XmlFileConverterPluginEventArgs> kvp in LastQueryResults) {
+				foreach (KeyValuePair<Subject, QueryResults> kvp in LastQueryResults) {
 					var eventArgsCollection = new List<RoutingQueryResult>();
-					XmlFileConverterPluginEventArgs curr = kvp.Value;
+					QueryResults curr = kvp.Value;
 
 					foreach (NameChangedEventArgs<Address> renamedArgs in nameChangedEventArgs) {
 						// Only results that match the renamed id are edited in place. Subjects
@@ -512,9 +512,9 @@ namespace RoutingEngine.ClientServices {
 					return;
 				}
 				refreshedResults = new List<SubjectAndQueryResults>();
-				foreach (KeyValuePair<Subject, XmlFileConverterPluginEventArgs> kvp in LastQueryResults) {
+				foreach (KeyValuePair<Subject, QueryResults> kvp in LastQueryResults) {
 					var changedArgsCollection = new List<RoutingQueryResult>();
-					XmlFileConverterPluginEventArgs curr = kvp.Value;
+					QueryResults curr = kvp.Value;
 
 					foreach (NetworkStatusEventArgs<Address> changedArgs in networkStatusEventArgs) {
 						RoutingQueryResult args = curr.DisposeSymbol(changedArgs.Id);

@@ -13,9 +13,9 @@ namespace RoutingEngine.ClientServices
     /// <summary>
     /// Base for routing service sessions that pushes server messages to subscribed callbacks.
     /// </summary>
-    internal abstract class NodeCollectionPluginEventArgs : BaseService<AddinPluginEventArgs, IRoutingServiceCallback>, IRoutingService, IMultipleSessionService, IKeepAlive, ISubscribesServiceCallbacks
+    internal abstract class ManualRoutingSessionServiceBase : BaseService<ManualRoutingSessionContext, IRoutingServiceCallback>, IRoutingService, IMultipleSessionService, IKeepAlive, ISubscribesServiceCallbacks
     {
-        protected NodeCollectionPluginEventArgs(string name, SeverityTraceSource trace) : base(name, trace)
+        protected ManualRoutingSessionServiceBase(string name, SeverityTraceSource trace) : base(name, trace)
         {
         }
         public override void SendMessage(MsgEventArgs message)

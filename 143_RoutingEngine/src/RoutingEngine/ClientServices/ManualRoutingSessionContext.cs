@@ -17,8 +17,8 @@ using PRIRORA.UtilsLib;
 
 namespace RoutingEngine.ClientServices
 {
-   /// <include file='docs.xml' path='docs/ClientServices/AddinPluginEventArgs/AddinPlugin/*'/>
-   internal sealed class AddinPluginEventArgs : BaseSession
+   /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/AddinPlugin/*'/>
+   internal sealed class ManualRoutingSessionContext : BaseSession
    {
       /// <summary>
       /// These prefixes start every trace and user message, so a failure can be matched to make or
@@ -27,13 +27,13 @@ namespace RoutingEngine.ClientServices
       private const string MakeRoutesFailed = "Failed to make route(s)";
       private const string UnmakeRoutesFailed = "Failed to unmake route(s)";
 
-      /// <include file='docs.xml' path='docs/ClientServices/AddinPluginEventArgs/AddinPlugin/*'/>
-      internal AddinPluginEventArgs(ISessionContext context, int id, SubjectsToDomainsMapper mapper)
+      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/AddinPlugin/*'/>
+      internal ManualRoutingSessionContext(ISessionContext context, int id, SubjectsToDomainsMapper mapper)
           : base(context, id, mapper)
       {
       }
 
-      /// <include file='docs.xml' path='docs/ClientServices/AddinPluginEventArgs/CheckIcon/*'/>
+      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/CheckIcon/*'/>
       public bool CheckIcon(Address[] addresses, RoutingBehaviour behaviour = null)
       {
          Address[] subjectAddresses = addresses;
@@ -150,7 +150,7 @@ namespace RoutingEngine.ClientServices
          return !result;
       }
 
-      /// <include file='docs.xml' path='docs/ClientServices/AddinPluginEventArgs/RemoveStub/*'/>
+      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/RemoveStub/*'/>
       public void RemoveStub(Address[] addresses)
       {
          Router router;
@@ -202,7 +202,7 @@ namespace RoutingEngine.ClientServices
          }
       }
 
-      /// <include file='docs.xml' path='docs/ClientServices/AddinPluginEventArgs/QuoteQueue/*'/>
+      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/QuoteQueue/*'/>
       public void QuoteQueue(Address[] addresses, bool unmakeAffinity)
       {
          Address[] domainAddresses = addresses;
@@ -301,7 +301,7 @@ namespace RoutingEngine.ClientServices
          }
       }
 
-      /// <include file='docs.xml' path='docs/ClientServices/AddinPluginEventArgs/ResolveCondition/*'/>
+      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/ResolveCondition/*'/>
       public void ResolveCondition()
       {
          Address[] subjectAddresses;

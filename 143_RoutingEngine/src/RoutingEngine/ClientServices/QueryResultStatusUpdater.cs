@@ -19,7 +19,7 @@ namespace RoutingEngine.ClientServices
 	// Updates the status properties of routing query results
 	// according to the route and the subject domain.
 	//
-	internal static class StoreStreamPluginEventArgs
+	internal static class QueryResultStatusUpdater
 	{
 		/// <summary>
 		/// Picks the address a result reports for the traffic direction. Source subjects

@@ -3,7 +3,7 @@ namespace RoutingEngine.ClientServices
     /// <summary>
     /// Shared query settings.
     /// </summary>
-    internal static class SelectionEventArgsPaneEditor
+    internal static class QuerySettings
     {
         private static readonly object syncRoot = new object();
         private static bool enabled;

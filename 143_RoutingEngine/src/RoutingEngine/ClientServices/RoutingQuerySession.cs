@@ -19,9 +19,9 @@ namespace RoutingEngine.ClientServices
     /// Manual-route query session. While between FindTextFile and SelectClient it is registered in
     /// a process-wide table keyed by Id.
     /// </summary>
-    internal sealed class ConnectionSitePluginEventArgs : FormSetPluginEventArgs
+    internal sealed class RoutingQuerySession : QuerySessionBase
     {
-        internal ConnectionSitePluginEventArgs(
+        internal RoutingQuerySession(
             ISessionContext context,
             int id,
             SubjectsToDomainsMapper subjectsMapper,
@@ -39,7 +39,7 @@ namespace RoutingEngine.ClientServices
         /// Static and shared by all sessions, and accessed only under sessionsLock. A second
         /// session with the same Id replaces the first in the table.
         /// </summary>
-        private static readonly Dictionary<int, ConnectionSitePluginEventArgs> activeSessions = new Dictionary<int, ConnectionSitePluginEventArgs>();
+        private static readonly Dictionary<int, RoutingQuerySession> activeSessions = new Dictionary<int, RoutingQuerySession>();
         private readonly ISpecifiesGroupNames groupNameSource;
 
         /// <summary>
