@@ -4,7 +4,7 @@ namespace PRIRORA.Effects.AssignerConfig.GroupBuilders
 {
     /// <summary>
     /// Shared settings of the effects group builders: the regularity that the enhancer's and the FFT analyser's
-    /// functions are registered with (EffectsGroups.9.cs).
+    /// functions are registered with (EffectsGroups.EnhancerFftAnalyserAndFlangers.cs).
     /// </summary>
     internal static class Defs
     {
