@@ -69,7 +69,7 @@ namespace PRIRORA.AssignerLib
             // reach this instance through TheAssigner.
             theAssigner = this;
 
-            noFunction = new DriveTree();
+            noFunction = new NoAssignerFunction();
 
             // Define convenience functions.
             new ReadonlyLedAssignerFunction("LedOff", AssignerRegularity.Global, 0, 0, LedStatus.Off);

@@ -8,11 +8,11 @@ namespace Assigner
   /// <summary>
   /// Hands each generic value received as input to PageReady subscribers as a T.
   /// </summary>
-  internal class PageQueue<T> : AssignerFunction
+  internal class AssignerVariableFunction<T> : AssignerFunction
   {
     public event Action<T> PageReady;
 
-    public PageQueue( string name, int regular, AssignerRegularity regularity, int index ) :
+    public AssignerVariableFunction( string name, int regular, AssignerRegularity regularity, int index ) :
       base( name, regularity, regular, index, DisplayAs.Unrecognised, null, InputValidity.Valid_SystemFunctionDependent,
         OutputValidity.Valid_SystemFunctionDependent, DisplayUnits.OneBased, LedColourType.Red, true )
     {

@@ -12,7 +12,7 @@ namespace PRIRORA.AssignerLib
 
         private readonly object m_ID = new object();
         private readonly string m_Name;
-        private readonly global::Assigner.PageQueue<T> m_Function;
+        private readonly global::Assigner.AssignerVariableFunction<T> m_Function;
         private readonly AutoEventAssignerControl m_Control;
         private T m_Value;
         private bool m_IsSet;
@@ -28,7 +28,7 @@ namespace PRIRORA.AssignerLib
                 // construction creates it; later ones reuse it even if T differs.
                 if (!AssignerVariable.s_assignerFunctions.ContainsKey(name))
                 {
-                    var assignerFunction = new global::Assigner.PageQueue<T>(functionName,
+                    var assignerFunction = new global::Assigner.AssignerVariableFunction<T>(functionName,
                                                                                  0,
                                                                                  AssignerRegularity.Periodic,
                                                                                  0);
@@ -36,7 +36,7 @@ namespace PRIRORA.AssignerLib
                 }
                 // The cast yields null when the shared function was created with a different T, in
                 // which case this variable is neither subscribed nor sending.
-                m_Function = AssignerVariable.s_assignerFunctions[name] as global::Assigner.PageQueue<T>;
+                m_Function = AssignerVariable.s_assignerFunctions[name] as global::Assigner.AssignerVariableFunction<T>;
                 if (m_Function != null)
                 {
                     m_Function.PageReady += SetValue;

@@ -6,9 +6,9 @@ namespace Assigner
   /// <summary>
   /// Uses the no-function id with input and output invalid, so it takes no part in routing.
   /// </summary>
-  internal class DriveTree : AssignerFunction
+  internal class NoAssignerFunction : AssignerFunction
   {
-    internal DriveTree() : base(
+    internal NoAssignerFunction() : base(
       CommonFunctionIds.NoFunctionId,
       DisplayAs.IconFromList,
       null,
