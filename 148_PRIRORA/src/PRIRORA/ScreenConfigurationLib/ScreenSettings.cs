@@ -1,410 +1,172 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Text;
-using PRIRORA.NetworkTypes;
+using System.Xml.Serialization;
+using PRIRORA.NetworkTypes; // ID
 using PRIRORA.UtilsLib;
+using PRIRORA.Severity;
+
+//ScreenSettings is used by both local and remote code, so put it in this DLL. 
+//It is basically a holder for properties. It is used by both client and server code. 
+//It must be XmlSerializable.
+	//Functions should be put into Utilities, to mitigate issues with code triggered by 
+	//xml serialization as well as setting xml values. 
 
 namespace PRIRORA.ScreenConfigurationLib
 {
-	public partial class ScreenSettings
+	/// <summary>
+	/// Holds one display's settings for XML storage and logging. Members marked XmlIgnore are
+	/// filled from the live display and are never written to or read from the XML.
+	/// </summary>
+	public class ScreenSettings
 	{
 		/// <summary>
-		/// This controls whether or not the screen should have it's resolution forced to native.
+		/// Defaults to 25 when the XML omits the element, because the serializer keeps the
+		/// initializer value.
 		/// </summary>
-		public bool SkipForceNativeResolution = false;
+		public int BrightnessDelay { get; set; } = 25;
+		public ScreenID Id { get; set; }
+		public string Name { get; set; }
+		public string DeviceId { get; set; }
+		public string DisplayAdaptorDevice { get; set; }
+		public bool IsPhysicallyInternal { get; set; }
+		[XmlIgnore]
+		public string DeviceName { get; set; }
+		[XmlIgnore]
+		public UInt32 DeviceIndex { get; set; }
+		public bool Primary { get; set; }
+		
+		[XmlIgnore]
+		public UInt32 NativeWidth { get; set; }
+		[XmlIgnore]
+		public UInt32 NativeHeight { get; set; }
+		public bool TouchEnabled { get; set; }
+		[XmlIgnore]
+		public int StartTouchId { get; set; }
+		public bool BrightnessEnabled { get; set; }
+		public UInt32 UpperBrightnessLimit { get; set; }
+		public UInt32 LowerBrightnessLimit { get; set; }
+
+		[XmlIgnore]
+		public int Index { get; set; }
+		[XmlIgnore]
+		public string DeviceString { get; set; }
+		[XmlIgnore]
+		public Rectangle Bounds { get; set; }
+		[XmlIgnore]
+		public Win32API.DisplayConfigRotation Rotation { get; set; }
+        /// <summary>
+        /// Only the desired rotation is stored. Rotation is the detected value and ShouldRotate is
+        /// derived at run time.
+        /// </summary>
+        public Win32API.DisplayConfigRotation DesiredRotation { get; set; }
+		[XmlIgnore]
+		public bool ShouldRotate { get; set; }
+		/// <summary>
+		/// NotDefined here means the display has no VCP power state support, which
+		/// SupportsVCPPowerStates relies on.
+		/// </summary>
+		public PowerState StandbyPowerState { get; set; }
+		[XmlIgnore]
+		public bool SupportsVCPPowerStates { get => (StandbyPowerState != PowerState.NotDefined); }
+		public bool TurnOffOnStandby { get; set; }
+		public bool TurnOffOnHibernate { get; set; } = false;
+		public Win32API.DisplayConfigVideoOutputTechnology ConnectionType { get; set; } // what type of interface, i.e., DVI
+		public UInt32 ConnectionIndex { get; set; } // Via the display config api, used for 2 things: 
+													//1. differentiate between two displays with the same connection type (2 DVIs, 2 HDMI)
+													//2. Differentiate between two Display devices on the same DisplayAdapter, which have no
+													//		display config connection type, like DisplayPort configurations ("Virtual" connection type)
+		public DigitizerSettings[] DigitizerFilters { get; set; } = null;
+
+        public HibernationSettings[] HibernationConfiguration { get; set; } = null;
+		public bool SkipForceNativeResolution { get; set; }
+		/// <summary>
+		/// Logs the values detected from the live display rather than the stored configuration.
+		/// </summary>
+		public void TraceDetectedSettings(TraceSource traceSource)
+        {
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  Index                :{0}", Index));
+            traceSource.TraceEvent(TraceEventType.Information, 0, "  DeviceName           :" + DeviceName);
+            traceSource.TraceEvent(TraceEventType.Information, 0, "  DeviceId             :" + DeviceId);
+            // The label reads "External" but the value printed is IsPhysicallyInternal.
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  IsPhysicallyExternal :{0}", IsPhysicallyInternal));
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  DeviceIndex          :{0}", DeviceIndex));
+            traceSource.TraceEvent(TraceEventType.Information, 0, "  DeviceString         :" + DeviceString);
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  Rotation             :{0}", Rotation));
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  Connection Type      :{0}, {1}", ConnectionType, ConnectionIndex));
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  Position             :{0},{1}", Bounds.X, Bounds.Y));
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  Resolution           :{0}x{1}", Bounds.Width, Bounds.Height));
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  Native               :{0}x{1}", NativeWidth, NativeHeight));
+		}
+
+        /// <summary>
+        /// Logs the stored configuration values, alongside StartTouchId and the derived
+        /// SupportsVCPPowerStates.
+        /// </summary>
+        public void TraceConfigurationSettings(TraceSource traceSource)
+        {
+            traceSource.TraceEvent(TraceEventType.Information, 0, "  DeviceId          :" + DeviceId);
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  Id                :{0}", Id));
+            traceSource.TraceEvent(TraceEventType.Information, 0, "  Name              :" + Name);
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  Primary           :{0}", Primary));
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  DesiredRotation   :{0} ", DesiredRotation));
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  TouchEnabled      :{0}", TouchEnabled));
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  StartTouchId      :{0}", StartTouchId));
+            traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  Brightness        :Enabled:{0} LowerLim:{1} UpperLim:{2}", BrightnessEnabled, LowerBrightnessLimit, UpperBrightnessLimit));
+			traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  PowerState        :Enabled:{0} ", SupportsVCPPowerStates));
+			traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  TurnOffOnStandby  :{0} ", TurnOffOnStandby));
+			traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  TurnOffOnHibernate:{0} ", TurnOffOnHibernate));
+			traceSource.TraceEvent(TraceEventType.Information, 0, string.Format("  StandbyPowerState :{0} ", StandbyPowerState));
+		}
 
 		/// <summary>
-		/// A list of filters that act as filtering noise from the touch digitizer.
-		/// See <see cref="Filter"/>
+		/// The preamble is put in front of every line. A null preamble interpolates as nothing, so
+		/// the lines have no prefix.
 		/// </summary>
-		public Filter[] DigitizerFilters;
+		public string GetVerboseDebugString(string preamble = null)
+        {
+			StringBuilder sb = new StringBuilder();
+			sb.Append($"{preamble}Index                :{Index}\r\n");
+			sb.Append($"{preamble}Id                   :{Id}\r\n");
+			sb.Append(preamble + "Name                 :" + Name + "\r\n");
+			sb.Append(preamble + "DeviceString         :" + DeviceString + "\r\n");
+			sb.Append(preamble + "DeviceName           :" + DeviceName + "\r\n");
+			sb.Append(preamble + "DeviceId             :" + DeviceId + "\r\n");
+			sb.Append($"{preamble}IsPhysicallyExternal :{IsPhysicallyInternal}\r\n");
+			sb.Append($"{preamble}DesiredRotation      :{DesiredRotation} \r\n");
+			sb.Append($"{preamble}Position             :{Bounds.X},{Bounds.Y}\r\n");
+			sb.Append($"{preamble}Size                 :{Bounds.Width},{Bounds.Height}\r\n");
+			sb.Append(preamble + "DeviceId             :" + DeviceId + "\r\n");
+			sb.Append($"{preamble}Primary              :{Primary}\r\n");
+			sb.Append($"{preamble}TouchEnabled         :{TouchEnabled}\r\n");
+			sb.Append($"{preamble}StartTouchId         :{StartTouchId}\r\n");
+			sb.Append($"{preamble}Brightness           :Enabled:{BrightnessEnabled} LowerLim:{LowerBrightnessLimit} UpperLim:{UpperBrightnessLimit}\r\n");
+			sb.Append($"{preamble}PowerState           :Enabled:{SupportsVCPPowerStates} \r\n");
+			sb.Append($"{preamble}TurnOffOnStandby     :{TurnOffOnStandby} \r\n");
+			sb.Append($"{preamble}TurnOffOnHibernate   :{TurnOffOnHibernate} \r\n");
+			sb.Append($"{preamble}StandbyPowerState    :{StandbyPowerState} \r\n");
+			sb.Append($"{preamble}SkipForceNativeRes   :{SkipForceNativeResolution} \r\n");
+            return sb.ToString();
+        }
+
+		public void Show(string preamble = null)
+        {
+			Console.WriteLine(GetVerboseDebugString(preamble));
+		}
 
 		/// <summary>
-		/// The brightness value of this screen.
+		/// Only the detected Bounds and Rotation are compared. A change in any stored setting such
+		/// as brightness or touch is not reported as different.
 		/// </summary>
-		public int BrightnessValue;
-
-		/// <summary>
-		/// The time a screen has to be aggregated from the last touch.
-		/// </summary>
-		public int BrightnessDelay;
-
-		/// <summary>
-		/// What is the maximum brightness you want for this screen.
-		/// </summary>
-		public int UpperBrightnessLimit;
-
-		/// <summary>
-		/// What is the minimum brightness you want for this screen.
-		/// </summary>
-		public int LowerBrightnessLimit;
-
-		/// <summary>
-		/// Whether the brightness is enabled or not.
-		/// </summary>
-		public bool BrightnessEnabled;
-
-
-		/// <summary>
-		/// The adaptor device's DisplayDevice.DeviceID e.g.
-		/// \\?\PCI#VEN_XXXX&amp;DEV_XXXX&amp;SUBSYS_XXXXXXXX&amp;REV_XX#XXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXX#{Guid}
-		/// </summary>
-		public string DisplayAdaptorDevice = string.Empty;
-
-		/// <summary>
-		/// The device Id numeric that is returned in the DisplayDevice.DeviceID i.e. for \\?\DISPLAY3, the device id is 3
-		/// </summary>
-		public uint DeviceIndex;
-
-		/// <summary>
-		/// The human readable name for this screen.
-		/// </summary>
-		public string DeviceString;
-
-		/// <summary>
-		/// The native pixel width of this screen.
-		/// </summary>
-		public ulong NativeWidth;
-
-		/// <summary>
-		/// The native pixel height of this screen.
-		/// </summary>
-		public ulong NativeHeight;
-
-		/// <summary>
-		/// Should we rotate this screen or leave it alone.
-		/// </summary>
-		public bool ShouldRotate;
-
-		/// <summary>
-		/// The rotation that our context determines the screen should be in. 
-		/// </summary>
-		public Win32API.DisplayConfigRotation DesiredRotation;
-
-		/// <summary>
-		/// The 1 based index of this screen in the order it was detected.
-		/// </summary>
-		public uint Index;
-
-		/// <summary>
-		/// The current (as of detection) status of this screen.
-		/// <see cref="DisplayConfigRotation"/>
-		/// </summary>
-		public Win32API.DisplayConfigRotation Rotation;
-
-		/// <summary>
-		/// Equality compares fields through IsDifferent, not object identity. Two nulls are equal,
-		/// and null never equals a non-null value.
-		/// </summary>
-		public static bool operator ==(ScreenSettings left, ScreenSettings right)
-		{
-			if (ReferenceEquals(left, right))
+		public bool IsDifferent(ScreenSettings newSettings)
+        {
+			if ((newSettings.Bounds != Bounds) ||
+				(newSettings.Rotation != Rotation))
 				return true;
-			if (ReferenceEquals(null, left))
-				return false;
-			if (ReferenceEquals(null, right))
-				return false;
-
-			return !left.IsDifferent(right);
-		}
-
-		public static bool operator !=(ScreenSettings left, ScreenSettings right)
-		{
-			return !(left == right);
-		}
-
-		/// <summary>
-		/// Evaluates whether or not this screen configuration and another are different.
-		/// </summary>
-		/// <param name="compareScreenSettings"></param>
-		/// <returns></returns>
-		public bool IsDifferent(ScreenSettings compareScreenSettings)
-		{
-			bool differenceFound = false;
-			string reason = "Screen ";
-
-			if (Id != compareScreenSettings.Id)
-			{
-				differenceFound = true;
-				reason += "Id ";
-			}
-
-			if (Name != compareScreenSettings.Name)
-			{
-				differenceFound = true;
-				reason += "Name ";
-			}
-
-			if (IsPhysicallyInternal != compareScreenSettings.IsPhysicallyInternal)
-			{
-				differenceFound = true;
-				reason += "IsPhysicallyInternal ";
-			}
-
-			if (TouchEnabled != compareScreenSettings.TouchEnabled)
-			{
-				differenceFound = true;
-				reason += "TouchEnabled ";
-			}
-
-			// Non-empty arrays of different lengths are reported as different; shared positions are compared one by one.
-			if (DigitizerFilters != null && DigitizerFilters.Length > 0 && compareScreenSettings.DigitizerFilters != null && compareScreenSettings.DigitizerFilters.Length > 0)
-			{
-					if (DigitizerFilters.Length != compareScreenSettings.DigitizerFilters.Length)
-					{
-						differenceFound = true;
-						reason += "DigitizerFilters ";
-					}
-
-					for (int index = 0; index < Math.Min(DigitizerFilters.Length, compareScreenSettings.DigitizerFilters.Length); index++)
-					{
-						if (DigitizerFilters[index] != compareScreenSettings.DigitizerFilters[index])
-						{
-							differenceFound = true;
-							reason += "DigitizerFilters[" + index + "] ";
-						}
-					}
-			}
-
-			if (BrightnessEnabled != compareScreenSettings.BrightnessEnabled)
-			{
-				differenceFound = true;
-				reason += "BrightnessEnabled ";
-			}
-
-			if (BrightnessValue != compareScreenSettings.BrightnessValue)
-			{
-				differenceFound = true;
-				reason += "BrightnessValue ";
-			}
-
-			if (BrightnessDelay != compareScreenSettings.BrightnessDelay)
-			{
-				differenceFound = true;
-				reason += "BrightnessDelay ";
-			}
-
-			if (UpperBrightnessLimit != compareScreenSettings.UpperBrightnessLimit)
-			{
-				differenceFound = true;
-				reason += "UpperBrightnessLimit ";
-			}
-
-			if (LowerBrightnessLimit != compareScreenSettings.LowerBrightnessLimit)
-			{
-				differenceFound = true;
-				reason += "LowerBrightnessLimit ";
-			}
-
-			if (StandbyPowerState != compareScreenSettings.StandbyPowerState)
-			{
-				differenceFound = true;
-				reason += "StandbyPowerState ";
-			}
-
-			if (DisplayAdaptorDevice != compareScreenSettings.DisplayAdaptorDevice)
-			{
-				differenceFound = true;
-				reason += "DisplayAdaptorDevice ";
-			}
-
-			if (TurnOffOnHibernate != compareScreenSettings.TurnOffOnHibernate)
-			{
-				differenceFound = true;
-				reason += "TurnOffOnHibernate ";
-			}
-
-			if (TurnOffOnStandby != compareScreenSettings.TurnOffOnStandby)
-			{
-				differenceFound = true;
-				reason += "TurnOffOnStandby ";
-			}
-
-			if (DeviceId != compareScreenSettings.DeviceId)
-			{
-				differenceFound = true;
-				reason += "DeviceId ";
-			}
-
-			if (DeviceIndex != compareScreenSettings.DeviceIndex)
-			{
-				differenceFound = true;
-				reason += "DeviceIndex ";
-			}
-
-			if (DeviceName != compareScreenSettings.DeviceName)
-			{
-				differenceFound = true;
-				reason += "DeviceName ";
-			}
-
-			if (DeviceString != compareScreenSettings.DeviceString)
-			{
-				differenceFound = true;
-				reason += "DeviceString ";
-			}
-
-			if (ConnectionType != compareScreenSettings.ConnectionType)
-			{
-				differenceFound = true;
-				reason += "ConnectionType ";
-			}
-
-			if (ConnectionIndex != compareScreenSettings.ConnectionIndex)
-			{
-				differenceFound = true;
-				reason += "ConnectionIndex ";
-			}
-
-			if (Rotation != compareScreenSettings.Rotation)
-			{
-				differenceFound = true;
-				reason += "Rotation ";
-			}
-
-			if (NativeWidth != compareScreenSettings.NativeWidth)
-			{
-				differenceFound = true;
-				reason += "NativeWidth ";
-			}
-
-			if (NativeHeight != compareScreenSettings.NativeHeight)
-			{
-				differenceFound = true;
-				reason += "NativeHeight ";
-			}
-
-			if (Bounds != compareScreenSettings.Bounds)
-			{
-				differenceFound = true;
-				reason += "Bounds ";
-			}
-
-			if (Index != compareScreenSettings.Index)
-			{
-				differenceFound = true;
-				reason += "Index ";
-			}
-
-			if (StartTouchId != compareScreenSettings.StartTouchId)
-			{
-				differenceFound = true;
-				reason += "StartTouchId ";
-			}
-
-			if (ShouldRotate != compareScreenSettings.ShouldRotate)
-			{
-				differenceFound = true;
-				reason += "ShouldRotate ";
-			}
-
-			if (DesiredRotation != compareScreenSettings.DesiredRotation)
-			{
-				differenceFound = true;
-				reason += "DesiredRotation ";
-			}
-
-			return differenceFound;
-		}
-
-		/// <summary>
-		/// Convert the screen bounds to a physically accurate location in the current resolution.
-		/// </summary>
-		/// <returns></returns>
-		public Rectangle ConvertScreenBoundsToCurrentScreenSize()
-		{
-			return new Rectangle(Bounds.X, Bounds.Y, (int)NativeWidth, (int)NativeHeight);
-		}
-
-		/// <summary>
-		/// Builds a short description of the screen.
-		/// </summary>
-		public string GetDebugString()
-		{
-			StringBuilder builder = new StringBuilder();
-
-			builder.AppendLine(Primary
-				                   ? $"On the primary display '{DeviceName}' '{DeviceString}'"
-				                   : $"On the display '{DeviceName}' '{DeviceString}'");
-
-			builder.AppendLine($"The top left is at ({Bounds.Left}, {Bounds.Top}), ({Bounds.Right}, {Bounds.Bottom})");
-
-			return builder.ToString();
-		}
-
-		/// <summary>
-		/// Meticulously generate a string of all of the "interesting" things the ScreenSettings contains.
-		/// </summary>
-		/// <returns>A string containing all of the "interesting" data the screen settings contains.</returns>
-		public string GetVerboseDebugString()
-		{
-			return GetDebugString() + $"\n{ToString()}";
-		}
-
-		/// <summary>
-		/// This method draws the screen data directly onto the screen.
-		/// </summary>
-		public unsafe void Show()
-		{
-			var hdc = Win32API.CreateDC(DeviceName, null, null, IntPtr.Zero);
-			if (hdc.IsInvalid)
-			{
-				return;
-			}
-
-			var hBrush = Win32API.CreateSolidBrush((uint)ColorTranslator.ToWin32(Color.Black));
-			var rect = new Win32API.RECT(0, 0, (int)NativeWidth, (int)NativeHeight);
-			Win32API.FillRect(hdc.DangerousGetHandle(), &rect, hBrush);
-
-			string info = GetDebugString();
-			Win32API.DrawTextEx(hdc.DangerousGetHandle(), info, info.Length, &rect,
-			                    (int)(Win32API.DrawTextFlags.DT_WORDBREAK | Win32API.DrawTextFlags.DT_NOCLIP),
-			                    IntPtr.Zero);
-
-			// The DC is closed before the brush is deleted, so the brush is never deleted while
-			// still in use by the DC.
-			hdc.Close();
-
-			Win32API.DeleteObject(hBrush);
-		}
-
-		/// <summary>
-		/// Converts this object to a string.
-		/// </summary>
-		public override string ToString()
-		{
-			string info = string.Empty;
-
-			info += $"{nameof(DisplayAdaptorDevice)}: {DisplayAdaptorDevice} ";
-			info += $"{nameof(DeviceIndex)}: {DeviceIndex} ";
-			info += $"{nameof(NativeWidth)}: {NativeWidth} ";
-			info += $"{nameof(NativeHeight)}: {NativeHeight} ";
-			info += $"{nameof(DeviceString)}: {DeviceString} ";
-			info += $"{nameof(Rotation)}: {Rotation} ";
-			info += $"{nameof(DesiredRotation)}: {DesiredRotation} ";
-			info += $"{nameof(ShouldRotate)}: {ShouldRotate} ";
-			info += $"{nameof(Index)}: {Index} ";
-			info += $"{nameof(SkipForceNativeResolution)}: {SkipForceNativeResolution} ";
-			info += $"{nameof(DigitizerFilters)}: ";
-			if (DigitizerFilters != null)
-			{
-				// Filters are written back to back with no separator between them.
-				info += $"{string.Concat(DigitizerFilters)} ";
-			}
 			else
-			{
-				info += "Not configured ";
-			}
-
-			info += $"{nameof(BrightnessValue)}: {BrightnessValue} ";
-			info += $"{nameof(BrightnessDelay)}: {BrightnessDelay} ";
-			info += $"{nameof(UpperBrightnessLimit)}: {UpperBrightnessLimit} ";
-			info += $"{nameof(LowerBrightnessLimit)}: {LowerBrightnessLimit} ";
-			info += $"{nameof(BrightnessEnabled)}: {BrightnessEnabled} ";
-
-			return info;
-		}
-	}
+				return false;
+        }
+    }
 }
