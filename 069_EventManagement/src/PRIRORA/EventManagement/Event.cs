@@ -383,7 +383,7 @@ namespace PRIRORA.EventManagement
             }
             if (!(hasSource || hasDestination))
             {
-                global::EventManagement.BuilderProviderPluginEventArgs.PublishQueue(this);
+                global::EventManagement.EventDomainNameUpdater.PublishQueue(this);
                 return;
             }
             
@@ -395,7 +395,7 @@ namespace PRIRORA.EventManagement
                 return;
             }
             
-            global::EventManagement.BuilderProviderPluginEventArgs.ResolveTreeNode(this, domain);
+            global::EventManagement.EventDomainNameUpdater.ResolveTreeNode(this, domain);
             domain.Name = Name;
         }
 

@@ -77,7 +77,7 @@ namespace PRIRORA.EventManagement
 
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("EventManager", SourceLevels.Information);
         private static readonly SeverityTraceSource projectItemTraceSource = new SeverityTraceSource("EventManager.Project");
-        private readonly static MethodProviderPluginEventArgs methodProvider = new MethodProviderPluginEventArgs("EventManager", "Commands relating to the EventManagement namespace.");
+        private readonly static EventManagerCommands methodProvider = new EventManagerCommands("EventManager", "Commands relating to the EventManagement namespace.");
         /// <summary>
         /// Registers with the project before building the functions and the initial list. The empty
         /// list is built while inhibited, so no display pass runs during construction.
@@ -527,7 +527,7 @@ namespace PRIRORA.EventManagement
                         // Host state is copied after insertion. The update list below is built
                         // from the duplicate's own modules, so every side list showing them is
                         // redrawn.
-                        ServerInvokerPluginEventArgs.DeleteImage(source, evt);
+                        EventRouteCopier.DeleteImage(source, evt);
 
                         List<ItemsToUpdate> updates = new List<ItemsToUpdate>();
 
@@ -1246,9 +1246,9 @@ namespace PRIRORA.EventManagement
         private EventModulePathListAssignerFunction afvListAssignerFunction;
         private EventModulePathListAssignerFunction pathControlAssignerFunction;
 
-        private BookmarkConverterPluginEventArgs selectedEventAssignerFunction;
-        private ToolboxTypePluginEventArgs selectedEventSourceAssignerFunction;
-        private PcitureEventArgsPluginEventArgs selectedEventDestinationAssignerFunction;
+        private SelectedEventAssignerFunction selectedEventAssignerFunction;
+        private SelectedEventSourceAssignerFunction selectedEventSourceAssignerFunction;
+        private SelectedEventDestinationAssignerFunction selectedEventDestinationAssignerFunction;
 
         private void CreateAssignerFunctions()
         {
@@ -1284,9 +1284,9 @@ namespace PRIRORA.EventManagement
              */
             assignerFunctionsList.Add(eventListDisplayAssignerFunction = new EventListDisplayAssignerFunction("EventManagerList", AssignerRegularity.EventManager, 0, 0, this));
             assignerFunctionsList.Add(eventStateListDisplayAssignerFunction = new EventStateListDisplayAssignerFunction("EventManagerStateList", AssignerRegularity.EventManager, 0, 0, this));
-            assignerFunctionsList.Add(selectedEventAssignerFunction = new BookmarkConverterPluginEventArgs("EventManagerSelected", AssignerRegularity.EventManager, 0, 0, this));
-            assignerFunctionsList.Add(selectedEventSourceAssignerFunction = new ToolboxTypePluginEventArgs("EventManagerSelectedSource", AssignerRegularity.EventManager, 0, 0, this));
-            assignerFunctionsList.Add(selectedEventDestinationAssignerFunction = new PcitureEventArgsPluginEventArgs("EventManagerSelectedDestination", AssignerRegularity.EventManager, 0, 0, this));
+            assignerFunctionsList.Add(selectedEventAssignerFunction = new SelectedEventAssignerFunction("EventManagerSelected", AssignerRegularity.EventManager, 0, 0, this));
+            assignerFunctionsList.Add(selectedEventSourceAssignerFunction = new SelectedEventSourceAssignerFunction("EventManagerSelectedSource", AssignerRegularity.EventManager, 0, 0, this));
+            assignerFunctionsList.Add(selectedEventDestinationAssignerFunction = new SelectedEventDestinationAssignerFunction("EventManagerSelectedDestination", AssignerRegularity.EventManager, 0, 0, this));
             assignerFunctionsList.Add(cueInputActionsListAssignerFunction = new EventCueActionListAssignerFunction("EventManagerCueInputActions", AssignerRegularity.EventManager, 0, 0, this));
             assignerFunctionsList.Add(cueOutputActionsListAssignerFunction = new EventCueActionListAssignerFunction("EventManagerCueOutputActions", AssignerRegularity.EventManager, 0, 0, this));
             assignerFunctionsList.Add(userKeysListAssignerFunction = new UserKeysListDisplayAssignerFunction("EventManagerUserKeys", AssignerRegularity.EventManager, 0, 0, this));

@@ -10,12 +10,12 @@ namespace PRIRORA.EventManagement
     /// Console command that lists every event in the EventManager as a table, with extra columns
     /// when the verbose switch is given.
     /// </summary>
-    internal class ActivityTreePluginEventArgs
+    internal class ListEventsCommand
     {
         private const string NodeIndex = "ListEvents";
         private const string NodeText = "List Events in the EventManager.";
 
-        public ActivityTreePluginEventArgs()
+        public ListEventsCommand()
         {
         }
 

@@ -10,7 +10,7 @@ namespace EventManagement
     /// <summary>
     /// Keeps each registered event's slot name in step with the event's name through NameChanged.
     /// </summary>
-    internal static class BuilderProviderPluginEventArgs
+    internal static class EventDomainNameUpdater
     {
         private static readonly SeverityTraceSource mTraceSource = new SeverityTraceSource("EventDomainNameUpdater");
         private static readonly Dictionary<Event, Slot> mResourcesByEvent = new Dictionary<Event, Slot>();

@@ -10,7 +10,7 @@ namespace EventManagement
     /// <summary>
     /// An assigner function for configuring and testing event destinations
     /// </summary>
-    class PcitureEventArgsPluginEventArgs : PRIRORA.EventManagement.EventManagerAssignerFunction
+    class SelectedEventDestinationAssignerFunction : PRIRORA.EventManagement.EventManagerAssignerFunction
     {
         /// <summary>
         /// The trace source instance for the event destination display
@@ -25,7 +25,7 @@ namespace EventManagement
         /// <param name="regular">the regularity of this assigner function</param>
         /// <param name="index">the index of the assigner function</param>
         /// <param name="eventManager">the event manager</param>
-        public PcitureEventArgsPluginEventArgs(string name, AssignerRegularity regularity, int regular, int index, EventManager eventManager)
+        public SelectedEventDestinationAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, EventManager eventManager)
             : base(name, regularity, regular, index, DisplayAs.EventDestinationPictureList, eventManager)
         {
         }

@@ -3,7 +3,7 @@ using PRIRORA.EventManagement;
 
 namespace EventManagement
 {
-    class ReferenceDictionaryPluginEventArgs : CmdLevel
+    class EventCommands : CmdLevel
     {
         #region Member Fields
 
@@ -12,20 +12,20 @@ namespace EventManagement
         #endregion
 
 
-        internal ReferenceDictionaryPluginEventArgs(int eventRoutingId, int destinationRoutingId)
+        internal EventCommands(int eventRoutingId, int destinationRoutingId)
             : base(string.Format("E{0}", eventRoutingId), string.Format("Commands for Event {0} ({1})", eventRoutingId, destinationRoutingId))
         {
             // The field and every child command get destinationRoutingId, while the level's name
             // and description are built from eventRoutingId.
             m_eventRoutingId = destinationRoutingId;
 
-            new WindowTablePluginEventArgs(this, destinationRoutingId);
+            new SelectEventCommand(this, destinationRoutingId);
 
-            new ProjectInvokerPluginEventArgs(this, destinationRoutingId);
+            new DeleteEventCommand(this, destinationRoutingId);
 
-            new ActivatorTypePluginEventArgs(this, destinationRoutingId);
-            new SymbolTablePluginEventArgs(this, destinationRoutingId);
-            new PaneScopePluginEventArgs(this, destinationRoutingId);
+            new RenameEventCommand(this, destinationRoutingId);
+            new ListSourcesCommand(this, destinationRoutingId);
+            new ListDestsCommand(this, destinationRoutingId);
         }
     }
 }

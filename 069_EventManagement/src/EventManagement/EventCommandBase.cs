@@ -6,7 +6,7 @@ namespace EventManagement
     /// Base class for diagnostic commands bound to one event; the constructor registers the command
     /// on the parent level.
     /// </summary>
-    abstract class TextFileEventArgsPluginEventArgs
+    abstract class EventCommandBase
     {
         #region Member Fields
 
@@ -14,7 +14,7 @@ namespace EventManagement
 
         #endregion
 
-        protected TextFileEventArgsPluginEventArgs(CmdLevel parentLevel, int eventRoutingId, string command, string description, params Argument[] arguments)
+        protected EventCommandBase(CmdLevel parentLevel, int eventRoutingId, string command, string description, params Argument[] arguments)
         {
             m_eventRoutingId = eventRoutingId;
             // SaveConfig is the command handler, so subclasses must not depend on their own

@@ -9,14 +9,14 @@ namespace PRIRORA.EventManagement
     /// Console command that renames the event identified by currentId. The new name is a mandatory
     /// argument.
     /// </summary>
-    internal class ActivatorTypePluginEventArgs : TextFileEventArgsPluginEventArgs
+    internal class RenameEventCommand : EventCommandBase
     {
         private const string NodeIndex = "RENameevent";
         private const string NodeText = "Rename Event in the EventManager.";
         private const string EventName = "Name";
         private const string NameInfo = "Name of new Event";
 
-        internal ActivatorTypePluginEventArgs(CmdLevel level, int currentId) : base(level, currentId, NodeIndex,
+        internal RenameEventCommand(CmdLevel level, int currentId) : base(level, currentId, NodeIndex,
             NodeText, new MandatoryArgument(EventName, NameInfo))
         {
         }

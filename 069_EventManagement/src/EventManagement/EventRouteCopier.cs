@@ -14,7 +14,7 @@ using PRIRORA.RoutingEngine.IO;
 
 namespace EventManagement
 {
-	internal static class ServerInvokerPluginEventArgs
+	internal static class EventRouteCopier
 	{
 		private static Router RouterInstance => Router.Instance;
 

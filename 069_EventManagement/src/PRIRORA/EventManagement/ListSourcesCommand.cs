@@ -9,12 +9,12 @@ namespace PRIRORA.EventManagement
     /// <summary>
     /// Console command that lists the sources of the event whose unique id is currentTree.
     /// </summary>
-    internal class SymbolTablePluginEventArgs : XmlFileAttributePluginEventArgs<EventSource, EventSourceType>
+    internal class ListSourcesCommand : ListEventModulesCommandBase<EventSource, EventSourceType>
     {
         private const string NodeIndex = "ListSources";
         private const string NodeText = "List Event Sources in the Event.";
 
-        public SymbolTablePluginEventArgs(CmdLevel level, int currentTree) : base(NodeIndex, NodeText, level, currentTree)
+        public ListSourcesCommand(CmdLevel level, int currentTree) : base(NodeIndex, NodeText, level, currentTree)
         {
         }
 

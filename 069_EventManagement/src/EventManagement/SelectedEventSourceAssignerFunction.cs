@@ -8,7 +8,7 @@ namespace EventManagement
     /// <summary>
     /// An assigner function for configuring and testing event sources
     /// </summary>
-    class ToolboxTypePluginEventArgs : PRIRORA.EventManagement.EventManagerAssignerFunction
+    class SelectedEventSourceAssignerFunction : PRIRORA.EventManagement.EventManagerAssignerFunction
     {
         /// <summary>
         /// Constructor
@@ -18,7 +18,7 @@ namespace EventManagement
         /// <param name="regular">the regularity of this assigner function</param>
         /// <param name="index">the index of the assigner function</param>
         /// <param name="eventManager">the event manager</param>
-        public ToolboxTypePluginEventArgs(string name, AssignerRegularity regularity, int regular, int index, EventManager eventManager)
+        public SelectedEventSourceAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, EventManager eventManager)
             : base(name, regularity, regular, index, DisplayAs.EventSourceToolbox, eventManager)
         {
         }

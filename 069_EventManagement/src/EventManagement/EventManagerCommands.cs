@@ -5,7 +5,7 @@ using PRIRORA.UtilsLib;
 
 namespace EventManagement
 {
-    class MethodProviderPluginEventArgs : CmdLevel
+    class EventManagerCommands : CmdLevel
     {
         public const string COMMAND = "Refresh";
 
@@ -14,11 +14,11 @@ namespace EventManagement
         /// </summary>
         private List<CmdLevel> m_eventLevels = new List<CmdLevel>();
 
-        internal MethodProviderPluginEventArgs(string id, string desc) : base(id, desc)
+        internal EventManagerCommands(string id, string desc) : base(id, desc)
         {
-            AddCmd(new ActivityTreePluginEventArgs().FormatPciture());
+            AddCmd(new ListEventsCommand().FormatPciture());
 
-            AddCmd(new SolutionEventArgsPluginEventArgs().ResolveTreeNode());
+            AddCmd(new NewEventCommand().ResolveTreeNode());
             AddCmd(new Cmd(COMMAND, "Refresh commands at this level", RefreshEventLevels));
         }
 
@@ -36,7 +36,7 @@ namespace EventManagement
                 {
                     // Arguments are passed as device id then event id, matching the constructor's
                     // parameter order.
-                    var param = new ReferenceDictionaryPluginEventArgs(destRoutingId.Value, eventRoutingId);
+                    var param = new EventCommands(destRoutingId.Value, eventRoutingId);
                     this.AddCmd(param);
                     m_eventLevels.Add(param);
                 }

@@ -6,11 +6,11 @@ using PRIRORA.UtilsLib;
 
 namespace EventManagement
 {
-    class PaneScopePluginEventArgs : XmlFileAttributePluginEventArgs<EventDestination, EventDestinationType>
+    class ListDestsCommand : ListEventModulesCommandBase<EventDestination, EventDestinationType>
     {
         private const string COMMAND = "ListDests";
         private const string DESCRIPTION = "List Event Destinations in the Event.";
-        public PaneScopePluginEventArgs(CmdLevel parentLevel, int eventRoutingId)
+        public ListDestsCommand(CmdLevel parentLevel, int eventRoutingId)
             :base(COMMAND, DESCRIPTION, parentLevel, eventRoutingId)
         {
         }

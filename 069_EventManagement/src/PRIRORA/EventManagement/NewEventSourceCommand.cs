@@ -8,13 +8,13 @@ namespace PRIRORA.EventManagement
     /// <summary>
     /// Console command that adds a new source to the event identified by currentId.
     /// </summary>
-    internal class NetworkEventArgsPluginEventArgs : TextFileEventArgsPluginEventArgs
+    internal class NewEventSourceCommand : EventCommandBase
     {
         private const string NodeIndex = "NEWeventSource";
         private const string NodeText = "Create New Source for the Event.";
 
 
-        internal NetworkEventArgsPluginEventArgs(CmdLevel level, int currentId)
+        internal NewEventSourceCommand(CmdLevel level, int currentId)
             : base(level, currentId, NodeIndex, NodeText)
         {
         }

@@ -8,7 +8,7 @@ namespace EventManagement
     /// <summary>
     /// An assigner function for the event display
     /// </summary>
-    class BookmarkConverterPluginEventArgs : PRIRORA.EventManagement.EventManagerAssignerFunction
+    class SelectedEventAssignerFunction : PRIRORA.EventManagement.EventManagerAssignerFunction
     {
         /// <summary>
         /// The global tracing source instance for the event display
@@ -23,7 +23,7 @@ namespace EventManagement
         /// <param name="regular">the regularity of the assigner function</param>
         /// <param name="index">the index of the assigner function</param>
         /// <param name="eventManager">the event manager</param>
-        public BookmarkConverterPluginEventArgs(string name, AssignerRegularity regularity, int regular, int index, EventManager eventManager)
+        public SelectedEventAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, EventManager eventManager)
             : base(name, regularity, regular, index, DisplayAs.EventDisplay, eventManager)
         {
         }

@@ -7,7 +7,7 @@ using PRIRORA.UtilsLib;
 
 namespace EventManagement
 {
-    abstract class XmlFileAttributePluginEventArgs<TModule, TType> : TextFileEventArgsPluginEventArgs
+    abstract class ListEventModulesCommandBase<TModule, TType> : EventCommandBase
         where TModule : EventModule<TType>
     {
         /// <summary>
@@ -30,7 +30,7 @@ namespace EventManagement
 
         protected abstract List<TModule> CollectionToUse { get; }
 
-        protected XmlFileAttributePluginEventArgs(string commandExpr, string  description, CmdLevel parentLevel, int eventRoutingId)
+        protected ListEventModulesCommandBase(string commandExpr, string  description, CmdLevel parentLevel, int eventRoutingId)
             : base(parentLevel, eventRoutingId, commandExpr, description, s_verboseArgument)
         {
         }

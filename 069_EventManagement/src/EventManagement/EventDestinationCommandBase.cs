@@ -6,7 +6,7 @@ namespace EventManagement
     /// Base class for diagnostic commands bound to an event and a destination; constructing it
     /// registers ResolveTreeNode as the command handler on the parent level.
     /// </summary>
-    abstract class SymbolResolverPluginEventArgs
+    abstract class EventDestinationCommandBase
     {
         #region Member Fields
 
@@ -15,7 +15,7 @@ namespace EventManagement
 
         #endregion
 
-        protected SymbolResolverPluginEventArgs(CmdLevel parentLevel, int eventRoutingId, int destinationRoutingId, string command, string description,
+        protected EventDestinationCommandBase(CmdLevel parentLevel, int eventRoutingId, int destinationRoutingId, string command, string description,
             params Argument[] arguments)
         {
             m_eventRoutingId = eventRoutingId;

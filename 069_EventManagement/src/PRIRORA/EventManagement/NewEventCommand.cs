@@ -7,12 +7,12 @@ namespace PRIRORA.EventManagement
     /// <summary>
     /// Console command that creates a new event. It takes no arguments.
     /// </summary>
-    internal class SolutionEventArgsPluginEventArgs
+    internal class NewEventCommand
     {
         private const string NodeIndex = "NEWevent";
         private const string NodeText = "Create New Event in the EventManager.";
 
-        public SolutionEventArgsPluginEventArgs()
+        public NewEventCommand()
         {
         }
 

@@ -8,12 +8,12 @@ namespace PRIRORA.EventManagement
     /// <summary>
     /// Console command that selects the event identified by currentId.
     /// </summary>
-    internal class WindowTablePluginEventArgs : TextFileEventArgsPluginEventArgs
+    internal class SelectEventCommand : EventCommandBase
     {
         private const string NodeIndex = "SELecteevent";
         private const string NodeText = "Select Event in the EventManager.";
 
-        internal WindowTablePluginEventArgs(CmdLevel level, int currentId)
+        internal SelectEventCommand(CmdLevel level, int currentId)
             : base(level, currentId, NodeIndex, NodeText)
         {
         }

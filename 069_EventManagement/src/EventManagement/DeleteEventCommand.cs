@@ -4,7 +4,7 @@ using PRIRORA.UtilsLib;
 
 namespace EventManagement
 {
-    class ProjectInvokerPluginEventArgs : TextFileEventArgsPluginEventArgs
+    class DeleteEventCommand : EventCommandBase
     {
         #region Member Fields
         /// <summary>
@@ -15,7 +15,7 @@ namespace EventManagement
         private const string DESCRIPTION = "Delete Event from the EventManager.";
         #endregion
 
-        internal ProjectInvokerPluginEventArgs(CmdLevel parentLevel, int eventRoutingId)
+        internal DeleteEventCommand(CmdLevel parentLevel, int eventRoutingId)
             : base(parentLevel, eventRoutingId, COMMAND, DESCRIPTION)
         {
         }
