@@ -15,7 +15,7 @@ namespace PRIRORA.UIFramework.Assignment
 
     }
 
-    internal ComponentAssigner( global::UIFramework.Assignment.BitmapTableAssistantService rootNode, bool allowReuse = false )
+    internal ComponentAssigner( global::UIFramework.Assignment.FormGroupNode rootNode, bool allowReuse = false )
     {
       PriroraAssert.Assert( rootNode != null );
 
@@ -35,7 +35,7 @@ namespace PRIRORA.UIFramework.Assignment
         functionGroup = new FunctionGroup( rootNode.FunctionGroupId );
 
         // Only freshly built groups are handed to this call together with the root node.
-        global::UIFramework.Assignment.XmlFileInfoAssistantService.UncheckDockingPane( rootNode, controlGroup, functionGroup );
+        global::UIFramework.Assignment.FormTreeNodeAssignment.UncheckDockingPane( rootNode, controlGroup, functionGroup );
       }
       else
         Singleton<AssignerGroups.GroupManager>.Instance.AssignNoFunctions( controlGroup );

@@ -16,7 +16,7 @@ namespace PRIRORA.UIFramework.Assignment
   public sealed class Loader : IDisposable
   {
     private readonly AssignerFunctionLocation functionsLocation;
-    private global::UIFramework.Assignment.BitmapTableAssistantService rootNode;
+    private global::UIFramework.Assignment.FormGroupNode rootNode;
 
     public Loader( object component, AssignerFunctionLocation functionsLocation = AssignerFunctionLocation.Global )
     {
@@ -26,9 +26,9 @@ namespace PRIRORA.UIFramework.Assignment
       this.RootNode = this.CreateRootNode( component );
     }
 
-    internal global::UIFramework.Assignment.BitmapTableAssistantService RootNode { get => rootNode; private set => rootNode = value; }
+    internal global::UIFramework.Assignment.FormGroupNode RootNode { get => rootNode; private set => rootNode = value; }
 
-    internal global::UIFramework.Assignment.BitmapTableAssistantService CreateRootNode( object component )
+    internal global::UIFramework.Assignment.FormGroupNode CreateRootNode( object component )
     {
       PriroraAssert.Assert( component != null );
 
@@ -36,7 +36,7 @@ namespace PRIRORA.UIFramework.Assignment
       // block; the foreach here does that.
       using( var s = component.GenerateScope() )
       {
-        var xuri = new global::UIFramework.Assignment.BitmapTableAssistantService( global::UIFramework.Assignment.ActionStackAssistantService.CreateControlGroupId( s ), global::UIFramework.Assignment.ActionStackAssistantService.CreateFunctionGroupId( s ));
+        var xuri = new global::UIFramework.Assignment.FormGroupNode( global::UIFramework.Assignment.AssignerScopeIdExtensions.CreateControlGroupId( s ), global::UIFramework.Assignment.AssignerScopeIdExtensions.CreateFunctionGroupId( s ));
 
         foreach( var xtree in this.CreateNodes( component, s ) )
           xuri.AddChild( xtree );
@@ -45,7 +45,7 @@ namespace PRIRORA.UIFramework.Assignment
       }
     }
 
-    private IEnumerable<global::UIFramework.Assignment.ClientAssistantService> CreateChildNodes( object obj, AssignerScope scope )
+    private IEnumerable<global::UIFramework.Assignment.FormTreeNode> CreateChildNodes( object obj, AssignerScope scope )
     {
       PriroraAssert.Assert( obj != null , "obj != null" );
       PriroraAssert.Assert( scope != null, "scope != null" );
@@ -59,7 +59,7 @@ namespace PRIRORA.UIFramework.Assignment
     /// <summary>
     /// Control nodes of an object always come before its component nodes.
     /// </summary>
-    private IEnumerable<global::UIFramework.Assignment.ClientAssistantService> CreateNodes( object obj, AssignerScope scope)
+    private IEnumerable<global::UIFramework.Assignment.FormTreeNode> CreateNodes( object obj, AssignerScope scope)
     {
        foreach( var xtree in this.CreateControlNodes( obj, scope ) )
           yield return xtree;
@@ -68,7 +68,7 @@ namespace PRIRORA.UIFramework.Assignment
         yield return xtree;
     }
 
-    private IEnumerable<global::UIFramework.Assignment.ClientAssistantService> CreateControlNodes( object obj, AssignerScope scope )
+    private IEnumerable<global::UIFramework.Assignment.FormTreeNode> CreateControlNodes( object obj, AssignerScope scope )
     {
       PriroraAssert.Assert( obj != null , "obj != null");
       PriroraAssert.Assert( scope != null, "scope != null");
@@ -84,11 +84,11 @@ namespace PRIRORA.UIFramework.Assignment
         NetworkFunctionId functionId = functionName != null ? scope.CreateFunctionId( functionName, this.functionsLocation ) : null;
         var controlId = scope.CreateControlId( controlName );
         
-        yield return new global::UIFramework.Assignment.PaneLoaderAssistantService( controlId, functionId );
+        yield return new global::UIFramework.Assignment.FormTerminalNode( controlId, functionId );
       }
     }
 
-    private IEnumerable<global::UIFramework.Assignment.ClientAssistantService> CreateComponentNodes( object obj, AssignerScope scope )
+    private IEnumerable<global::UIFramework.Assignment.FormTreeNode> CreateComponentNodes( object obj, AssignerScope scope )
     {
       PriroraAssert.Assert( obj != null );
       PriroraAssert.Assert( scope != null );
@@ -112,7 +112,7 @@ namespace PRIRORA.UIFramework.Assignment
         // current scope.
         var controlGroupId = scope.CreateControlGroupId( groupName );
         var functionGroupId = scope.CreateFunctionGroupId( groupName );
-        var namespaceTable = new global::UIFramework.Assignment.BitmapTableAssistantService( controlGroupId, functionGroupId );
+        var namespaceTable = new global::UIFramework.Assignment.FormGroupNode( controlGroupId, functionGroupId );
         foreach( var xtree in CreateChildNodes( xattr.Value, scope ) )
           namespaceTable.AddChild( xtree );
         

@@ -5,12 +5,12 @@ namespace UIFramework.Assignment
   /// <summary>
   /// Base of the tree nodes; a plain node has no children.
   /// </summary>
-  internal abstract class ClientAssistantService
+  internal abstract class FormTreeNode
   {
-    protected ClientAssistantService()
+    protected FormTreeNode()
     {}
 
-    public virtual IEnumerable<ClientAssistantService> CopyActivity
+    public virtual IEnumerable<FormTreeNode> CopyActivity
     {
       get
       {

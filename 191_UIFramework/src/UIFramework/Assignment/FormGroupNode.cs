@@ -11,13 +11,13 @@ namespace UIFramework.Assignment
   /// <summary>
   /// Tree node that holds a control group id, an optional function group id and its child nodes.
   /// </summary>
-  internal class BitmapTableAssistantService : ClientAssistantService
+  internal class FormGroupNode : FormTreeNode
   {
-    private List<ClientAssistantService> children;
+    private List<FormTreeNode> children;
     private readonly ControlGroupId controlGroupId;
     private readonly FunctionGroupId functionGroupId;
 
-    public BitmapTableAssistantService( ControlGroupId controlGroupId, FunctionGroupId functionGroupId = null )
+    public FormGroupNode( ControlGroupId controlGroupId, FunctionGroupId functionGroupId = null )
     {
       this.controlGroupId = controlGroupId;
       this.functionGroupId = functionGroupId;
@@ -36,22 +36,21 @@ namespace UIFramework.Assignment
     /// <summary>
     /// The child list is created on first add, so a node that never had children holds no list.
     /// </summary>
-    public void AddChild( ClientAssistantService child )
+    public void AddChild( FormTreeNode child )
     {
       if( this.children == null )
-        this.children = new List<ClientAssistantService>();
+        this.children = new List<FormTreeNode>();
       this.children.Add( child );
     }
 
     /// <summary>
     /// Yields an empty sequence when no child was ever added, so callers need no null check.
     /// </summary>
-    public override IEnumerable<ClientAssistantService> CopyActivity
+    public override IEnumerable<FormTreeNode> CopyActivity
     {
       get
       {
-        var items = children;
-        return items ?? Enumerable.Empty<ClientAssistantService>();
+        return children ?? Enumerable.Empty<FormTreeNode>();
       }
     }
   }

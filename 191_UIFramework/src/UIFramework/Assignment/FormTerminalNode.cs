@@ -5,7 +5,7 @@ namespace  UIFramework.Assignment
     /// <summary>
     /// Identifies a terminal node in the form tree that has an assigner.
     /// </summary>
-    internal class PaneLoaderAssistantService : ClientAssistantService
+    internal class FormTerminalNode : FormTreeNode
     {
         /// <summary>
         /// The control id associated with this node.
@@ -20,7 +20,7 @@ namespace  UIFramework.Assignment
         /// <summary>
         /// Constructor
         /// </summary>
-        public PaneLoaderAssistantService(ControlId controlId, NetworkFunctionId functionId = null)
+        public FormTerminalNode(ControlId controlId, NetworkFunctionId functionId = null)
         {
             // The control id is stored as given; only the function id is documented as optional.
             this.controlId = controlId;

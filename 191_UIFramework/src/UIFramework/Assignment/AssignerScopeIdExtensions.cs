@@ -3,7 +3,7 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace UIFramework.Assignment
 {
-  internal static class ActionStackAssistantService
+  internal static class AssignerScopeIdExtensions
   {
     public static ControlId CreateControlId(this AssignerScope scope, string name)
     {

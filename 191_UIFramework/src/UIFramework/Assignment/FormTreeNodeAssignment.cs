@@ -10,7 +10,7 @@ namespace  UIFramework.Assignment
     /// Extension methods that mirror a node tree into nested control and function groups, one
     /// subgroup pair per group node and one control and function entry per terminal node.
     /// </summary>
-    internal static class XmlFileInfoAssistantService
+    internal static class FormTreeNodeAssignment
     {
         /// <summary>
         /// Assigns all the <see cref="IAssignableObject"/>s in the specified group node, looking at
@@ -28,7 +28,7 @@ namespace  UIFramework.Assignment
         /// The current function group.
         /// Can't be null.
         /// </param>
-        public static void UncheckDockingPane(this BitmapTableAssistantService groupNode, 
+        public static void UncheckDockingPane(this FormGroupNode groupNode, 
             ControlGroup controlGroup, FunctionGroup functionGroup)
         {
             PriroraAssert.Assert(groupNode != null, "groupNode != null");
@@ -43,7 +43,7 @@ namespace  UIFramework.Assignment
             }
         }
 
-        private static void Assign(this ClientAssistantService node, ControlGroup controlGroup, FunctionGroup functionGroup)
+        private static void Assign(this FormTreeNode node, ControlGroup controlGroup, FunctionGroup functionGroup)
         {
             PriroraAssert.Assert(node != null, "node != null");
             PriroraAssert.Assert(controlGroup != null, "controlGroup != null");
@@ -51,21 +51,21 @@ namespace  UIFramework.Assignment
 
             // Terminal nodes are tested first and return at once; a node that is neither a
             // terminal nor a group node is skipped without any entry being added.
-            var terminalNode = node as PaneLoaderAssistantService;
+            var terminalNode = node as FormTerminalNode;
             if (terminalNode != null)
             {
                 Assign(terminalNode, controlGroup, functionGroup);
                 return;
             }
 
-            var groupNode = node as BitmapTableAssistantService;
+            var groupNode = node as FormGroupNode;
             if (groupNode != null)
             {
                 Assign(groupNode, controlGroup, functionGroup);
             }
         }
 
-        private static void Assign(this PaneLoaderAssistantService terminalNode, 
+        private static void Assign(this FormTerminalNode terminalNode, 
                                             ControlGroup controlGroup, 
                                             FunctionGroup functionGroup)
         {
@@ -81,7 +81,7 @@ namespace  UIFramework.Assignment
         }
 
 
-        private static void Assign(this BitmapTableAssistantService groupNode,
+        private static void Assign(this FormGroupNode groupNode,
                                             ControlGroup parentControlGroup,
                                             FunctionGroup parentFunctionGroup)
         {
