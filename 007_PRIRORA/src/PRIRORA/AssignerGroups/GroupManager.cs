@@ -33,7 +33,7 @@ namespace PRIRORA.AssignerGroups
 
         public CmdLevel GroupCmdLevel { get; }
 
-        internal TreeNodeAttribute GroupContentAssigner { get; } = new TreeNodeAttribute();
+        internal GroupContentAssigner GroupContentAssigner { get; } = new GroupContentAssigner();
 
         public void AddControlGroup(ControlGroup controlGroup)
         {

@@ -13,13 +13,13 @@ namespace AssignerGroups
 	/// Coalesces control-to-function assignments and applies them on one background thread, so
 	/// callers never block on the assigner.
 	/// </summary>
-	internal sealed class TreeNodeAttribute : IDisposable
+	internal sealed class GroupContentAssigner : IDisposable
 	{
-		Dictionary<NetworkControlId,IconToken> _data;
+		Dictionary<NetworkControlId,PendingAssignment> _data;
 		readonly AutoResetEvent _guard = new AutoResetEvent(false);
 		readonly object _syncLock = new object ();
 
-		public TreeNodeAttribute ()
+		public GroupContentAssigner ()
 		{
 			var thread = new Thread (CopyActivity);
 			thread.IsBackground = true;
@@ -37,20 +37,20 @@ namespace AssignerGroups
 		/// </summary>
 		public void FormatPciture (NetworkControlId targetControlId, NetworkFunctionId pluginId)
 		{
-			var iconToken = new IconToken (targetControlId, pluginId);
+			var pendingAssignment = new PendingAssignment (targetControlId, pluginId);
 
 			lock (_syncLock)
 			{
 				if (_data != null && _data.ContainsKey (targetControlId))
 				{
-					_data[targetControlId] = iconToken;
+					_data[targetControlId] = pendingAssignment;
 				}
 				else
 				{
 					if (_data == null)
-						_data = new Dictionary<NetworkControlId, IconToken> ();
+						_data = new Dictionary<NetworkControlId, PendingAssignment> ();
 
-					_data.Add (targetControlId, iconToken);
+					_data.Add (targetControlId, pendingAssignment);
 				}
 			}
 
@@ -69,7 +69,7 @@ namespace AssignerGroups
 			{
 				_guard.WaitOne ();
 
-				Dictionary<NetworkControlId,IconToken> pending;
+				Dictionary<NetworkControlId,PendingAssignment> pending;
 
 				lock (_syncLock)
 				{
@@ -120,12 +120,12 @@ namespace AssignerGroups
 		/// <summary>
 		/// Immutable control and function pair held as the pending value for one control.
 		/// </summary>
-		private class IconToken
+		private class PendingAssignment
 		{
 			readonly NetworkControlId _pictureId;
 			readonly NetworkFunctionId _pluginId;
 
-			public IconToken (NetworkControlId pictureId, NetworkFunctionId pluginId)
+			public PendingAssignment (NetworkControlId pictureId, NetworkFunctionId pluginId)
 			{
 				_pictureId = pictureId;
 				_pluginId = pluginId;
