@@ -1,30 +1,39 @@
+using PRIRORA.NetworkTypes;
+
 namespace PRIRORA.ScreenConfigurationLib
 {
     /// <summary>
-    /// Power-related settings for display adaptor state changes.
+    /// A class to abstract an individual screen device's state details related to hibernation
     /// </summary>
     public class HibernationSettings
     {
-        public HibernationSettings() {}
+        /// <summary>
+        /// The adaptor device's DisplayDevice.DeviceID e.g. \\?\PCI#VEN_XXXX&amp;DEV_XXXX&amp;SUBSYS_XXXXXXXX&amp;REV_XX#XXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXXX#{Guid}
+        /// </summary>
+        public string DisplayAdaptor = string.Empty;
 
-            /// <summary>
-        /// Location of display adaptor for power state monitoring.
-        /// </summary>
-        public string DisplayAdaptor { get; set; }
-	
         /// <summary>
-        /// Control whether to shut off power on hibernate.
+        /// What power state should the screen be put into when the computer hibernates?
         /// </summary>
-        public bool TurnOffOnHibernate { get; set; }
-	
+        public PowerState StandbyPowerState = PowerState.Off;
+
         /// <summary>
-        /// Controls which D-State to report in standby.
+        /// Should a hibernate event turn off the display?
         /// </summary>
-        public PowerState StandbyPowerState { get; set; }
-	
+        public bool TurnOffOnHibernate = true;
+
         /// <summary>
-        /// Controls whether to shut off power on standby.
+        /// Should a standby event (sleep/resume idle/hibernate) turn off the display?
         /// </summary>
-        public bool TurnOffOnStandby { get; set; }
+        public bool TurnOffOnStandby = true;
+
+        /// <summary>
+        /// Returns the contents of the object as a string.
+        /// </summary>
+        public override string ToString()
+        {
+            return
+                $"DisplayAdaptor: {DisplayAdaptor}, StandbyPowerState: {StandbyPowerState}, TurnOffOnHibernate: {TurnOffOnHibernate}, TurnOffOnStandby: {TurnOffOnStandby}";
+        }
     }
 }
