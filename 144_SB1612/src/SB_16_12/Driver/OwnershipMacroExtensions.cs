@@ -11,7 +11,7 @@ namespace SB_16_12.Driver
 		/// Every macro parameter receives the same context array; with no matching IO it receives
 		/// an empty array.
 		/// </summary>
-		public static void RegisterDomainOwnershipContexts(this DeviceEditorPluginEventArgs device, OwnershipMacroDeviceParameter[] macroParameters, PRIRORA.WelveZo.Ownership.DomainId domainId = PRIRORA.WelveZo.Ownership.DomainId.AnalogueInputChannel)
+		public static void RegisterDomainOwnershipContexts(this SB_16_12_A_DeviceDriver device, OwnershipMacroDeviceParameter[] macroParameters, PRIRORA.WelveZo.Ownership.DomainId domainId = PRIRORA.WelveZo.Ownership.DomainId.AnalogueInputChannel)
 		{
 			IOwnershipContext[] contexts = (from x in device.DanteDeviceIO.Where((DanteDeviceIO x) =>
 			{

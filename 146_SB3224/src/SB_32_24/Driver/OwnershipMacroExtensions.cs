@@ -12,7 +12,7 @@ namespace SB_32_24.Driver
     /// </summary>
     internal static class OwnershipMacroExtensions
     {
-        public static void RegisterOwnershipMacros(this ContextEditorPluginEventArgs driver,
+        public static void RegisterOwnershipMacros(this SB_32_24_A_DeviceDriver driver,
             OwnershipMacroDeviceParameter[] ownershipMacros,
             DomainId domainId = DomainId.AnalogueInputChannel)
         {

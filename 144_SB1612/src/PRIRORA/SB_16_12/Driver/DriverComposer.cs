@@ -42,8 +42,8 @@ namespace PRIRORA.SB_16_12.Driver
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(
                 new DeviceDriverFactory[]
                     {
-                        new global::SB_16_12.Driver.DeviceEditorPluginEventArgs.PaneTokenPluginEventArgs(new SB_16_12_A_DeviceClassification()),
-                        new global::SB_16_12.Driver.ActivityDesignerPluginEventArgs.MenuSetPluginEventArgs(new SB_16_12_B_DeviceClassification())
+                        new global::SB_16_12.Driver.SB_16_12_A_DeviceDriver.Factory(new SB_16_12_A_DeviceClassification()),
+                        new global::SB_16_12.Driver.SB_16_12_B_DeviceDriver.Factory(new SB_16_12_B_DeviceClassification())
                     });
         }
     }

@@ -42,7 +42,7 @@ namespace PRIRORA.SB_32_24.Driver
         private static void RegisterDeviceDriverFactories()
         {
             // Two factories are registered, one for each hardware classification, A and B.
-            GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(new ContextEditorPluginEventArgs.AspectListPluginEventArgs(new SB_32_24_A_DeviceClassification()),
+            GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(new SB_32_24_A_DeviceDriver.Factory(new SB_32_24_A_DeviceClassification()),
                                                                                 new SB_32_24_B_DeviceDriver.Factory(new SB_32_24_B_DeviceClassification())
                                                                                 );
         }

@@ -41,18 +41,18 @@ namespace SB_16_12.Driver
         4,
         2,
         ImplementsPriroraConMonProtocol = true)]
-    internal sealed class DeviceEditorPluginEventArgs: SB_16_12_DeviceDriver, IHasRecalibrateAllParameter
+    internal sealed class SB_16_12_A_DeviceDriver: SB_16_12_DeviceDriver, IHasRecalibrateAllParameter
     {
         #region Constructors
 
         /// <summary>
         /// Initialises a new instance of the
-        /// <see cref="DeviceEditorPluginEventArgs"/> class.
+        /// <see cref="SB_16_12_A_DeviceDriver"/> class.
         /// </summary>
         /// <param name="host">The <see cref="IHostsDevices"/> host
         /// of this instance.</param>
         /// <param name="indexOnHost">Unique ID of this device.</param>
-        public DeviceEditorPluginEventArgs(IHostsDevices host, ushort indexOnHost)
+        public SB_16_12_A_DeviceDriver(IHostsDevices host, ushort indexOnHost)
             : base(host, indexOnHost)
         {
         }
@@ -61,8 +61,8 @@ namespace SB_16_12.Driver
         #region Non-public class fields
 
         /// <summary>
-        /// The trace source names carry the "SB_16_12_A_DeviceDriver" name rather than this class's
-        /// name, so log filters and listeners configured by that name keep working for this device.
+        /// The trace source names carry the "SB_16_12_A_DeviceDriver" class name, so log filters and
+        /// listeners configured by that name keep working for this device.
         /// </summary>
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("SB_16_12.Driver.SB_16_12_A_DeviceDriver");
         private static readonly SeverityTraceSource infoTrace = new SeverityTraceSource("SB_16_12.Driver.SB_16_12_A_DeviceDriver(info)", SourceLevels.Information);
@@ -470,13 +470,13 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Creates instances of this device class.
         /// </summary>
-        internal sealed class PaneTokenPluginEventArgs: SB_16_12_DriverFactory<DeviceEditorPluginEventArgs>
+        internal sealed class Factory: SB_16_12_DriverFactory<SB_16_12_A_DeviceDriver>
         {
             /// <summary>
-            /// Initializes a new instance of the <see cref="PaneTokenPluginEventArgs"/> class.
+            /// Initializes a new instance of the <see cref="Factory"/> class.
             /// </summary>
             /// <param name="classification">The classification of the device class.</param>
-            internal PaneTokenPluginEventArgs(SB_16_12_A_DeviceClassification classification)
+            internal Factory(SB_16_12_A_DeviceClassification classification)
                 : base(classification)
             {
             }
@@ -491,7 +491,7 @@ namespace SB_16_12.Driver
             {
                 // Factory used by the classification to create the "SB 16.12" driver for a given
                 // host slot.
-                return new DeviceEditorPluginEventArgs(
+                return new SB_16_12_A_DeviceDriver(
                     host,
                     indexOnHost);
             }

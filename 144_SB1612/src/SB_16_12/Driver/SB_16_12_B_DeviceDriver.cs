@@ -33,18 +33,18 @@ namespace SB_16_12.Driver
         0,
         0,
         ImplementsPriroraConMonProtocol=true)]
-    internal sealed class ActivityDesignerPluginEventArgs: SB_16_12_DeviceDriver
+    internal sealed class SB_16_12_B_DeviceDriver: SB_16_12_DeviceDriver
     {
         #region Constructors
 
         /// <summary>
         /// Initialises a new instance of the
-        /// <see cref="ActivityDesignerPluginEventArgs"/> class.
+        /// <see cref="SB_16_12_B_DeviceDriver"/> class.
         /// </summary>
         /// <param name="host">The <see cref="IHostsDevices"/> host of
         /// this instance.</param>
         /// <param name="indexOnHost">Unique ID of this device.</param>
-        public ActivityDesignerPluginEventArgs(IHostsDevices host, ushort indexOnHost)
+        public SB_16_12_B_DeviceDriver(IHostsDevices host, ushort indexOnHost)
             : base(host, indexOnHost)
         {
         }
@@ -261,13 +261,13 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Creates instances of this device class.
         /// </summary>
-        internal sealed class MenuSetPluginEventArgs : SB_16_12_DriverFactory<ActivityDesignerPluginEventArgs>
+        internal sealed class Factory : SB_16_12_DriverFactory<SB_16_12_B_DeviceDriver>
         {
             /// <summary>
-            /// Initializes a new instance of the <see cref="MenuSetPluginEventArgs"/> class.
+            /// Initializes a new instance of the <see cref="Factory"/> class.
             /// </summary>
             /// <param name="classification">The classification of the device class.</param>
-            internal MenuSetPluginEventArgs(SB_16_12_B_DeviceClassification classification)
+            internal Factory(SB_16_12_B_DeviceClassification classification)
                 : base(classification)
             {
             }
@@ -281,7 +281,7 @@ namespace SB_16_12.Driver
             protected override DeviceDriverBase CreateDevice(IHostsDevices host, ushort indexOnHost)
             {
                 // Factory used by the "SB 16.12 B" classification to create this driver.
-                return new ActivityDesignerPluginEventArgs(host, indexOnHost);
+                return new SB_16_12_B_DeviceDriver(host, indexOnHost);
             }
         }
     }

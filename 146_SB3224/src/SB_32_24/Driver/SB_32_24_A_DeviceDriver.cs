@@ -35,7 +35,7 @@ namespace SB_32_24.Driver
     [SB_32_24_Specification(32, 16, 0, 0, 8, 8, 2, 4, ImplementsPriroraConMonProtocol = true)]
     [DeviceContracts]
     [DeviceClassification("SB 32.24", false)]
-    internal sealed class ContextEditorPluginEventArgs : SB_32_24_DeviceDriverBase,
+    internal sealed class SB_32_24_A_DeviceDriver : SB_32_24_DeviceDriverBase,
         IHasRecalibrateAllParameter
     {
         #region Private Static Fields
@@ -91,7 +91,7 @@ namespace SB_32_24.Driver
         /// Only forwards to the base; the parameter fields stay null until the base build steps
         /// fill them.
         /// </summary>
-        public ContextEditorPluginEventArgs(IHostsDevices parent, ushort indexOnHost) : base(parent, indexOnHost)
+        public SB_32_24_A_DeviceDriver(IHostsDevices parent, ushort indexOnHost) : base(parent, indexOnHost)
         {
         }
 
@@ -496,14 +496,14 @@ namespace SB_32_24.Driver
 
         #region Public Classes
 
-        internal sealed class AspectListPluginEventArgs : SB_32_24_DeviceDriverFactory<ContextEditorPluginEventArgs>
+        internal sealed class Factory : SB_32_24_DeviceDriverFactory<SB_32_24_A_DeviceDriver>
         {
-            internal AspectListPluginEventArgs(SB_32_24_A_DeviceClassification classification) : base(classification)
+            internal Factory(SB_32_24_A_DeviceClassification classification) : base(classification)
             {
             }
 
             protected override DeviceDriverBase CreateDevice(IHostsDevices host, ushort indexOnHost)
-                => new ContextEditorPluginEventArgs(host, indexOnHost);
+                => new SB_32_24_A_DeviceDriver(host, indexOnHost);
         }
 
         #endregion
