@@ -492,13 +492,13 @@ namespace KvmCardProxy
             surfaceId = hostSurfaceId;
 
             // Create local status object.
-            var inputDriver = new SelectionManagerPluginEventArgs(hostSurfaceId);
+            var inputDriver = new PhysicalInputDriver(hostSurfaceId);
 
             // Create local control object.
-            var outputDriver = new StreamEditorPluginEventArgs(hostSurfaceId);
+            var outputDriver = new PhysicalOutputDriver(hostSurfaceId);
 
             // Create local GPI IO hardware.
-            gpiIo = new WindowManagerPluginEventArgs(inputDriver, outputDriver);
+            gpiIo = new GpiDriverPair(inputDriver, outputDriver);
         }
 
         public override void Show(string preamble)
@@ -534,7 +534,7 @@ namespace KvmCardProxy
         /// <summary>
         ///   Card's GPI/O logical device driver.
         /// </summary>
-        private readonly WindowManagerPluginEventArgs gpiIo;
+        private readonly GpiDriverPair gpiIo;
         /// <summary>
         ///   Our SurfaceId.
         /// </summary>
@@ -554,7 +554,7 @@ namespace KvmCardProxy
             // Make local gpi hardware
             var inputDriver = new VirtualInputDriver(logger);
             var outputDriver = new VirtualOutputDriver(logger);
-            this.gpiIo = new WindowManagerPluginEventArgs(inputDriver, outputDriver);
+            this.gpiIo = new GpiDriverPair(inputDriver, outputDriver);
         }
 
         protected override void BuildAndRegisterGpiIO(IEnvironment environment, SubHost gpiSubHostDomain, ushort ioNumber)
@@ -571,7 +571,7 @@ namespace KvmCardProxy
         /// <summary>
         /// The gpi io.
         /// </summary>
-        private readonly WindowManagerPluginEventArgs gpiIo;
+        private readonly GpiDriverPair gpiIo;
 
         /// <summary>
         /// The logger.
@@ -579,11 +579,11 @@ namespace KvmCardProxy
         private static readonly SeverityTraceSource logger = new SeverityTraceSource("VirtualKvmCardProxy");
     }
 
-    internal class MenuItemScopePluginEventArgs : DeviceIOBuilder
+    internal class KvmCardGpioIOBuilder : DeviceIOBuilder
     {
         #region Contruction / destruction
 
-        public MenuItemScopePluginEventArgs(IEnvironment environment, ushort ioKey)
+        public KvmCardGpioIOBuilder(IEnvironment environment, ushort ioKey)
         {
             PriroraAssert.Assert(environment != null);
 

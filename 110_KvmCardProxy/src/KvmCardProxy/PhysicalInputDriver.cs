@@ -13,12 +13,12 @@ namespace KvmCardProxy
     /// Input-side driver that receives GPI states from the KVM card through an assigner function
     /// and applies them to the routing side.
     /// </summary>
-    internal sealed class SelectionManagerPluginEventArgs : InputDriverBase
+    internal sealed class PhysicalInputDriver : InputDriverBase
     {
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("KvmCardInputsDriver", SourceLevels.Information);
         private readonly InputsFunction function;
         private GpioCollection lastReceivedGpiStates;
-        public SelectionManagerPluginEventArgs(SurfaceId surfaceId)
+        public PhysicalInputDriver(SurfaceId surfaceId)
             : base(12)
         {
             // The function's regularity depends on whether the surface is networked; the
@@ -70,8 +70,8 @@ namespace KvmCardProxy
         /// </summary>
         private class InputsFunction : AssignerFunction
         {
-            private readonly SelectionManagerPluginEventArgs driver;
-            public InputsFunction(SelectionManagerPluginEventArgs driver, string name, AssignerRegularity regularity, int regular, int subRegular)
+            private readonly PhysicalInputDriver driver;
+            public InputsFunction(PhysicalInputDriver driver, string name, AssignerRegularity regularity, int regular, int subRegular)
                 : base(name, regularity, regular, subRegular, DisplayAs.DEFAULT, null, InputValidity.ANY, OutputValidity.ANY, DisplayUnits.AUTO, LedColourType.DEFAULT, true)
             {
                 this.driver = driver;

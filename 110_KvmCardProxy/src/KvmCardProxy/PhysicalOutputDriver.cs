@@ -13,12 +13,12 @@ namespace KvmCardProxy
     /// Output-side driver that pushes GPO states from the routing side to the KVM card through an
     /// assigner function.
     /// </summary>
-    internal sealed class StreamEditorPluginEventArgs : OutputDriverBase
+    internal sealed class PhysicalOutputDriver : OutputDriverBase
     {
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("KvmCardOutputsDriver", SourceLevels.Information);
         private readonly OutputsFunction function;
         private GpioCollection lastSentStates;
-        public StreamEditorPluginEventArgs(SurfaceId surfaceId)
+        public PhysicalOutputDriver(SurfaceId surfaceId)
             : base(12)
         {
             // Uses the same KVM_CARD_INPUTS regularity pair as the input driver, also selected by

@@ -11,12 +11,12 @@ namespace KvmCardProxy
     /// <summary>
     /// Holds one input driver and one output driver so they can be registered and printed together.
     /// </summary>
-    internal class WindowManagerPluginEventArgs
+    internal class GpiDriverPair
     {
         private readonly InputDriverBase inputsDriver;
         private readonly OutputDriverBase outputsDriver;
 
-        public WindowManagerPluginEventArgs(InputDriverBase inputsDriver, OutputDriverBase outputsDriver)
+        public GpiDriverPair(InputDriverBase inputsDriver, OutputDriverBase outputsDriver)
         {
             this.inputsDriver = inputsDriver;
             this.outputsDriver = outputsDriver;
@@ -31,7 +31,7 @@ namespace KvmCardProxy
         /// </summary>
         public void PublishQueue(IEnvironment environment, SubHost subHost, ushort address)
         {
-            var deviceIO = new DeviceIOCollection(subHost, new MenuItemScopePluginEventArgs(environment, address));
+            var deviceIO = new DeviceIOCollection(subHost, new KvmCardGpioIOBuilder(environment, address));
             var gpiIoRegistry = environment.Services.Get<GpiIoRegistry>();
             gpiIoRegistry.Sources.Register(this.inputsDriver, deviceIO.Inputs.First().NetIO);
             gpiIoRegistry.Dests.Register(this.outputsDriver, deviceIO.Outputs.First().NetIO);
