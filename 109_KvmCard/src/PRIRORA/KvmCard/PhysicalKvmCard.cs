@@ -80,7 +80,7 @@ namespace PRIRORA.KvmCard
     public PhysicalKvmCard(string serial)
       : base(serial)
     {
-      KvmCardGpioPort = new global::KvmCard.DeviceSetPluginEventArgs(this, ts);
+      KvmCardGpioPort = new global::KvmCard.PhysicalKvmCardGpio(this, ts);
       ts.TraceEvent(TraceEventType.Verbose, 0, "Created physical KVM card \"{0}\"", serial);
     }
 

@@ -32,7 +32,7 @@ namespace PRIRORA.KvmCard
         {
             // The port is given this card so it can reach it, and it replaces real GPIO traffic
             // with in-memory storage.
-            this.KvmCardGpioPort = new QueueHelperPluginEventArgs(this);
+            this.KvmCardGpioPort = new VirtualKvmCardGpio(this);
 
             // Each new virtual card registers FakeStatus again in the shared "KVMcard" level.
             this.AddCustomCommands();

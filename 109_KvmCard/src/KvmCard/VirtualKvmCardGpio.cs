@@ -9,16 +9,16 @@ namespace KvmCard
     /// Port for the virtual card; it keeps the output states in memory and never produces input
     /// events.
     /// </summary>
-    internal class QueueHelperPluginEventArgs : KvmCardGpio
+    internal class VirtualKvmCardGpio : KvmCardGpio
     {
         private readonly PRIRORA.KvmCard.VirtualKvmCard m_kvmCard;
         private GpioCollection m_states;
         private static readonly SeverityTraceSource s_trace = new SeverityTraceSource("VirtualKvmCardGpioPort", SourceLevels.Information);
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="QueueHelperPluginEventArgs"/> class.
+        /// Initializes a new instance of the <see cref="VirtualKvmCardGpio"/> class.
         /// </summary>
-        public QueueHelperPluginEventArgs(PRIRORA.KvmCard.VirtualKvmCard kvmCard)
+        public VirtualKvmCardGpio(PRIRORA.KvmCard.VirtualKvmCard kvmCard)
             : base(s_trace)
         {
             this.m_kvmCard = kvmCard;

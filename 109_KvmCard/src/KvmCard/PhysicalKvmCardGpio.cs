@@ -11,11 +11,11 @@ namespace KvmCard
     /// Maps the physical card's two 16-bit line words to inputs 1-32 and packs outputs 1-32 back
     /// into two words for the card.
     /// </summary>
-    internal class DeviceSetPluginEventArgs : KvmCardGpio
+    internal class PhysicalKvmCardGpio : KvmCardGpio
     {
         private readonly PRIRORA.KvmCard.PhysicalKvmCard m_kvmCard;
 
-        public DeviceSetPluginEventArgs(
+        public PhysicalKvmCardGpio(
             PRIRORA.KvmCard.PhysicalKvmCard kvmCard,
             SeverityTraceSource featureTrace)
             : base(featureTrace)
