@@ -93,7 +93,7 @@ namespace PRIRORA.IpMidi
             PriroraAssert.Assert((port != null) && (port.Any()));
 
             var subHost = SubHostLookup.Instance.GetSubHost(ConsoleIO.SubHostID.IpMidi);
-            var inputOutputCollection = new DeviceIOCollection(subHost, new global::IpMidi.StoreHelperPluginEventArgs());
+            var inputOutputCollection = new DeviceIOCollection(subHost, new global::IpMidi.IpMidiIOBuilder());
 
             var deviceEnvironment = ConsoleIO.DeviceEnvironment.Instance;
 

@@ -6,9 +6,9 @@ using System.Linq;
 
 namespace IpMidi
 {
-     internal class StoreHelperPluginEventArgs : DeviceIOBuilder
+     internal class IpMidiIOBuilder : DeviceIOBuilder
      {
-          public StoreHelperPluginEventArgs()
+          public IpMidiIOBuilder()
           {
           }
 
@@ -42,8 +42,8 @@ namespace IpMidi
                internal DeviceIO BuildPortIO(int portIndex)
                {
                     // The port index is cast to ushort, so it must stay within 0..65535.
-                    Io io = new Io(this.profile.Slot, (ushort)portIndex, this.profile.IoStyle, portIndex.ToString(), Signals.Midi, (uint)StoreHelperPluginEventArgs.IoModeMask);
-                    Component component = new Component(io, (ushort)StoreHelperPluginEventArgs.ComponentIndex, StoreHelperPluginEventArgs.ComponentIndex.ToString(), Signals.Midi, (uint)StoreHelperPluginEventArgs.IoModeMask);
+                    Io io = new Io(this.profile.Slot, (ushort)portIndex, this.profile.IoStyle, portIndex.ToString(), Signals.Midi, (uint)IpMidiIOBuilder.IoModeMask);
+                    Component component = new Component(io, (ushort)IpMidiIOBuilder.ComponentIndex, IpMidiIOBuilder.ComponentIndex.ToString(), Signals.Midi, (uint)IpMidiIOBuilder.IoModeMask);
                     return new DeviceIO(io, new Component[]{ component });
                }
           }
