@@ -21,7 +21,7 @@ namespace AudioEngine
             // Not kept in a field; the AssignerFunction base is relied on to keep the control
             // reachable.
             new EmulatorInvoker(this);
-            versionData = new DockingPaneAttribute(this);
+            versionData = new External051CardVersionDataFunction(this);
 
             // Starts with no version shown until device status arrives.
             ResetCurrentVersion();
@@ -119,6 +119,6 @@ namespace AudioEngine
         }
 
         static readonly SeverityTraceSource TraceSource = new SeverityTraceSource("External051Card");
-        readonly DockingPaneAttribute versionData;
+        readonly External051CardVersionDataFunction versionData;
     }
 }

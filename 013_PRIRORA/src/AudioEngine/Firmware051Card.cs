@@ -174,9 +174,9 @@ namespace AudioEngine
 	/// <summary>
 	/// Read-only display of one card's current and required versions; input is ignored.
 	/// </summary>
-	internal sealed class DockingPaneAttribute : AssignerFunction
+	internal sealed class External051CardVersionDataFunction : AssignerFunction
 	{
-		public DockingPaneAttribute(AspectFactory card) :
+		public External051CardVersionDataFunction(AspectFactory card) :
 			base(
 			"External051CardVersionData",
 			AssignerRegularity.BlacklightPort,

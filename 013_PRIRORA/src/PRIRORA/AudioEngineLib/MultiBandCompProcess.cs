@@ -16,7 +16,7 @@ namespace PRIRORA.AudioEngineLib
             // Bands must exist before Init, which resets each one.
             for (int i = 0; i < NumBands; ++i)
             {
-                m_bandsList.Add(new FunctionEventArgs());
+                m_bandsList.Add(new MultiBandCompBand());
             }
 
             m_setInputRoutingMsgCode = 4406;
@@ -402,7 +402,7 @@ namespace PRIRORA.AudioEngineLib
 
         public const int NumBands = 3;
 
-        private readonly List<FunctionEventArgs> m_bandsList = new List<FunctionEventArgs>();
+        private readonly List<MultiBandCompBand> m_bandsList = new List<MultiBandCompBand>();
 
         private readonly int m_setInputRoutingMsgCode;
         private readonly int m_mainOutputStartSlot;

@@ -4,7 +4,7 @@ namespace AudioEngine
     /// Holds eight float settings with fixed start values; the constructor applies them through
     /// ListEmulator, so a new instance never starts with all zeros.
     /// </summary>
-    internal class FunctionEventArgs
+    internal class MultiBandCompBand
     {
         private float deployFunction;
         private float listDeployment;
@@ -15,7 +15,7 @@ namespace AudioEngine
         private float disposeSymbol;
         private float exitEmulator;
 
-        public FunctionEventArgs()
+        public MultiBandCompBand()
         {
             ListEmulator();
         }

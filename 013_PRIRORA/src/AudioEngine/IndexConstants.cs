@@ -3,7 +3,7 @@ namespace AudioEngine
     /// <summary>
     /// Named constants for the indexes 0 to 51.
     /// </summary>
-    internal class BitmapAttribute
+    internal class IndexConstants
     {
         public const int Index0 = 0;
         public const int Index1 = 1;
