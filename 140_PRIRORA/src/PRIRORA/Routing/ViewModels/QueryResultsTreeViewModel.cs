@@ -43,7 +43,7 @@ namespace PRIRORA.Routing.ViewModels
 			// The correlator reads the current level lists through GetResults instead of holding
 			// the collections, because SetList replaces them.
 			_activeActionCorrelator =
-				new AddinStackPluginEventArgs<RoutingQueryResultViewModel>(4, GetResults);
+				new ListSelectionCorrelator<RoutingQueryResultViewModel>(4, GetResults);
 
 			ResultsAutoSelectMode = ResultsAutoSelectMode.Routed;
 		}
@@ -59,7 +59,7 @@ namespace PRIRORA.Routing.ViewModels
 
 		private readonly int _instanceId;
 
-		private readonly AddinStackPluginEventArgs<RoutingQueryResultViewModel>
+		private readonly ListSelectionCorrelator<RoutingQueryResultViewModel>
 			_activeActionCorrelator;
 
 		/// <summary>
@@ -670,10 +670,10 @@ namespace PRIRORA.Routing.ViewModels
 		/// Sets the <see cref="RangeRoutingSelection.IsFirstInRange" />, <see cref="RangeRoutingSelection.IsMiddleInRange" />, and
 		/// <see cref="RangeRoutingSelection.IsLastInRange" /> states for the target list of <paramref name="selectionCorrelator" />.
 		/// </summary>
-		/// <param name="selectionCorrelator">The <see cref="ConfigInvokerPluginEventArgs{T}" />
+		/// <param name="selectionCorrelator">The <see cref="ListSelectionChange{T}" />
 		/// to set the states for.</param>
 		private static void UpdateRangeSelection(
-			ConfigInvokerPluginEventArgs<RoutingQueryResultViewModel> selectionCorrelator)
+			ListSelectionChange<RoutingQueryResultViewModel> selectionCorrelator)
 		{
 			// Range markers apply only when exactly two items in the target list are selected.
 			// With one, three or more selected, every item in the list goes back to None.
@@ -715,7 +715,7 @@ namespace PRIRORA.Routing.ViewModels
 		}
 
 		private void UpdateLastSelection(int viewModelIndex,
-			ConfigInvokerPluginEventArgs<RoutingQueryResultViewModel> responseCorrelator)
+			ListSelectionChange<RoutingQueryResultViewModel> responseCorrelator)
 		{
 			PriroraAssert.Assert(responseCorrelator != null);
 			// The range selector gets the previous address before it is overwritten, so it can

@@ -253,7 +253,7 @@ namespace PRIRORA.Routing.ViewModels
     /// <param name="listLevel"></param>
     /// <param name="selectionsOperation"></param>
     /// <param name="serverAddress"></param>
-    internal void ToggleStubAndDeleteImage(int listLevel, ConfigInvokerPluginEventArgs<RoutingQueryResultViewModel> selectionsOperation, Address serverAddress)
+    internal void ToggleStubAndDeleteImage(int listLevel, ListSelectionChange<RoutingQueryResultViewModel> selectionsOperation, Address serverAddress)
     {
       // While engaged a new selection extends the range through DeleteImage; otherwise the click
       // decides whether a range can start at this level.
@@ -271,7 +271,7 @@ namespace PRIRORA.Routing.ViewModels
     /// </summary>
     /// <param name="listLevel"></param>
     /// <param name="selection"></param>
-    private void BuildToolbarAndDeleteImage(int listLevel, ConfigInvokerPluginEventArgs<RoutingQueryResultViewModel> selection)
+    private void BuildToolbarAndDeleteImage(int listLevel, ListSelectionChange<RoutingQueryResultViewModel> selection)
     {
       var mostRecentQueryResult = selection.MostRecentSelection;
       // A result with its own IoStyle keeps a single child and can always start a range; otherwise

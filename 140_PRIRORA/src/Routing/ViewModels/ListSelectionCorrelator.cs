@@ -5,7 +5,7 @@ namespace Routing.ViewModels
 {
   /// <summary>
   /// </summary>
-  internal sealed class AddinStackPluginEventArgs<T>
+  internal sealed class ListSelectionCorrelator<T>
   {
     private readonly int m_MaxListIndex;
     private readonly Func<int, IList<T>> m_GetListByIndex;
@@ -14,7 +14,7 @@ namespace Routing.ViewModels
     /// </summary>
     /// <param name="maxListIndex"></param>
     /// <param name="getListByIndex"></param>
-    public AddinStackPluginEventArgs(int maxListIndex, Func<int, IList<T>> getListByIndex)
+    public ListSelectionCorrelator(int maxListIndex, Func<int, IList<T>> getListByIndex)
     {
       m_MaxListIndex = maxListIndex;
       m_GetListByIndex = getListByIndex;
@@ -40,7 +40,7 @@ namespace Routing.ViewModels
     /// <param name="addedItems"></param>
     /// <param name="removedItems"></param>
     /// <returns></returns>
-    public ConfigInvokerPluginEventArgs<T> ResolveTreeNode(int listIndex, IList<T> addedItems, IList<T> removedItems)
+    public ListSelectionChange<T> ResolveTreeNode(int listIndex, IList<T> addedItems, IList<T> removedItems)
     {
       // Valid indices run from 0 to MaxListIndex inclusive; the parameter name in the exception
       // differs from the argument's own name.
@@ -48,7 +48,7 @@ namespace Routing.ViewModels
       {
         throw new ArgumentOutOfRangeException("indexOfTargetList");
       }
-      return new ConfigInvokerPluginEventArgs<T>(listIndex, addedItems, removedItems, this);
+      return new ListSelectionChange<T>(listIndex, addedItems, removedItems, this);
     }
   }
 }

@@ -8,13 +8,13 @@ namespace Routing.ViewModels
 {
   /// <summary>
   /// </summary>
-  internal static class RegistryTreePluginEventArgs
+  internal static class ListSelectionChangeExtensions
   {
     /// <summary>
     /// </summary>
     /// <param name="selectionsOperation"></param>
     /// <returns></returns>
-    public static bool UncheckDockingPane(this ConfigInvokerPluginEventArgs<PRIRORA.Routing.ViewModels.RoutingQueryResultViewModel> selectionsOperation)
+    public static bool UncheckDockingPane(this ListSelectionChange<PRIRORA.Routing.ViewModels.RoutingQueryResultViewModel> selectionsOperation)
     {
       PriroraAssert.Assert(selectionsOperation != null, "selectionsOperation != null");
       // A range at the top level is never possible without a parent.
@@ -40,7 +40,7 @@ namespace Routing.ViewModels
     /// </summary>
     /// <param name="selectionsOperation"></param>
     /// <param name="serverAddress"></param>
-    public static void DeleteImage(this ConfigInvokerPluginEventArgs<PRIRORA.Routing.ViewModels.RoutingQueryResultViewModel> selectionsOperation, Address serverAddress)
+    public static void DeleteImage(this ListSelectionChange<PRIRORA.Routing.ViewModels.RoutingQueryResultViewModel> selectionsOperation, Address serverAddress)
     {
       PriroraAssert.Assert(selectionsOperation != null, "selectionsOperation != null");
       // The clear-down only runs once more than two items are selected at this level.
@@ -54,7 +54,7 @@ namespace Routing.ViewModels
     /// </summary>
     /// <param name="selectionsOperation"></param>
     /// <param name="serverAddress"></param>
-    public static void ResolveTreeNode(this ConfigInvokerPluginEventArgs<PRIRORA.Routing.ViewModels.RoutingQueryResultViewModel> selectionsOperation, Address serverAddress)
+    public static void ResolveTreeNode(this ListSelectionChange<PRIRORA.Routing.ViewModels.RoutingQueryResultViewModel> selectionsOperation, Address serverAddress)
     {
       PriroraAssert.Assert(selectionsOperation != null, "selectionsOperation != null");
       // Keeps the items just added and the one matching the server address selected, and deselects

@@ -8,10 +8,10 @@ namespace Routing.ViewModels
 {
   /// <summary>
   /// </summary>
-  internal sealed class ConfigInvokerPluginEventArgs<T> : DisposableObject
+  internal sealed class ListSelectionChange<T> : DisposableObject
   {
     private readonly int m_IndexOfTargetList;
-    private AddinStackPluginEventArgs<T> m_AddinStackPluginEventArgs;
+    private ListSelectionCorrelator<T> m_Correlator;
     private IList<T> m_AddedItems;
     private IList<T> m_RemovedItems;
     private bool m_RepresentsAnyChange;
@@ -21,13 +21,13 @@ namespace Routing.ViewModels
     /// <param name="indexOfTargetList"></param>
     /// <param name="addedItems"></param>
     /// <param name="removedItems"></param>
-    /// <param name="addinStackPluginEventArgs"></param>
-    internal ConfigInvokerPluginEventArgs(int indexOfTargetList, IList<T> addedItems, IList<T> removedItems, AddinStackPluginEventArgs<T> addinStackPluginEventArgs)
+    /// <param name="correlator"></param>
+    internal ListSelectionChange(int indexOfTargetList, IList<T> addedItems, IList<T> removedItems, ListSelectionCorrelator<T> correlator)
     {
       m_IndexOfTargetList = indexOfTargetList;
       m_AddedItems = addedItems;
       m_RemovedItems = removedItems;
-      m_AddinStackPluginEventArgs = addinStackPluginEventArgs;
+      m_Correlator = correlator;
       // Only removals, with nothing added, is treated as no change.
       if (addedItems.Count == 0 && removedItems.Count > 0)
       {
@@ -74,7 +74,7 @@ namespace Routing.ViewModels
     public IList<T> TargetList
     {
       // Looked up on every read, so it reflects the list as it is now rather than at event time.
-      get { return m_AddinStackPluginEventArgs.GetListByIndex(m_IndexOfTargetList); }
+      get { return m_Correlator.GetListByIndex(m_IndexOfTargetList); }
     }
 
     /// <summary>
@@ -117,7 +117,7 @@ namespace Routing.ViewModels
     /// </summary>
     public IList<T> ParentList
     {
-      get { return TargetListHasParent ? m_AddinStackPluginEventArgs.GetListByIndex(IndexOfParentList) : null; }
+      get { return TargetListHasParent ? m_Correlator.GetListByIndex(IndexOfParentList) : null; }
     }
 
     /// <summary>
@@ -126,7 +126,7 @@ namespace Routing.ViewModels
     public bool TargetListHasChild
     {
       // The list at MaxListIndex is the deepest and has no child list.
-      get { return m_IndexOfTargetList != m_AddinStackPluginEventArgs.MaxListIndex; }
+      get { return m_IndexOfTargetList != m_Correlator.MaxListIndex; }
     }
 
     /// <summary>
@@ -149,7 +149,7 @@ namespace Routing.ViewModels
     /// </summary>
     public IList<T> ChildList
     {
-      get { return TargetListHasChild ? m_AddinStackPluginEventArgs.GetListByIndex(IndexOfChildList) : null; }
+      get { return TargetListHasChild ? m_Correlator.GetListByIndex(IndexOfChildList) : null; }
     }
 
     /// <summary>
@@ -198,7 +198,7 @@ namespace Routing.ViewModels
           // disposal.
           m_AddedItems = null;
           m_RemovedItems = null;
-          m_AddinStackPluginEventArgs = null;
+          m_Correlator = null;
         }
       }
       finally
