@@ -8,7 +8,7 @@ namespace TempestEmberPlus
     /// <summary>
     /// Console switch that hides or shows the node at nodePath, defaulting to shown.
     /// </summary>
-    class DeploymentAttributeAssistantService : BoolGenericFunction
+    class EmberPlusNodeHideFunction : BoolGenericFunction
     {
         private readonly ushort serviceId;
         private readonly ushort[] nodePath;
@@ -20,7 +20,7 @@ namespace TempestEmberPlus
         /// nodePath is kept as given, so later changes to that array change which node this
         /// targets.
         /// </summary>
-        public DeploymentAttributeAssistantService(ushort serviceId, ushort[] nodePath, string suffix)
+        public EmberPlusNodeHideFunction(ushort serviceId, ushort[] nodePath, string suffix)
             : base(defaultValue, false)
         {
             PriroraAssert.Assert(!string.IsNullOrEmpty(suffix), "Suffix is invalid");

@@ -8,14 +8,14 @@ namespace TempestEmberPlus
     /// <summary>
     /// Console switch that starts and stops the Ember+ service, defaulting to on.
     /// </summary>
-    class DeviceCollectionAssistantService : BoolGenericFunction
+    class EmberPlusServiceEnabledFunction : BoolGenericFunction
     {
         private readonly ushort serviceId;
 
         private static readonly string[] labels = { "EPSE", "EmberPlus Enable" };
         private static readonly BoolValueEventArgs defaultValue = BoolValueEventArgs.True;
 
-        public DeviceCollectionAssistantService(ushort serviceId, string suffix)
+        public EmberPlusServiceEnabledFunction(ushort serviceId, string suffix)
             : base(defaultValue, false)
         {
             // A suffix is required because it forms the assigner function name.

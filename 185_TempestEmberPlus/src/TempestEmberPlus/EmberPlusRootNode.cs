@@ -4,12 +4,12 @@ using System.Collections.Generic;
 
 namespace TempestEmberPlus
 {
-    class ReferenceInfoAssistantService : EmberPlusNode
+    class EmberPlusRootNode : EmberPlusNode
     {
         /// <summary>
         /// Root node of the tree; everything published hangs below it.
         /// </summary>
-        public ReferenceInfoAssistantService() : base("PRIRORA")
+        public EmberPlusRootNode() : base("PRIRORA")
         {
             // 256 GPIs and 256 GPOs, grouped 64 per routing slot, give slots 1 to 4 for each list.
             ChildElements = new List<EmberPlusElement>

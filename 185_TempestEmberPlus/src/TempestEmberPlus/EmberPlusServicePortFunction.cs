@@ -7,14 +7,14 @@ namespace TempestEmberPlus
     /// <summary>
     /// Console knob for the service's network port, from 1 to 65535 and defaulting to 9096.
     /// </summary>
-    class EditorQueueAssistantService : IntRealGenericFunction
+    class EmberPlusServicePortFunction : IntRealGenericFunction
     {
         private readonly ushort serviceId;
 
         private static readonly string[] labels = { "EPSP", "EmberPlus Port" };
         private static readonly RealValueEventArgs defaultValue = new RealValueEventArgs(9096);
 
-        public EditorQueueAssistantService(ushort serviceId, string suffix)
+        public EmberPlusServicePortFunction(ushort serviceId, string suffix)
             : base(defaultValue, 1, ushort.MaxValue)
         {
             this.serviceId = serviceId;
