@@ -15,9 +15,9 @@ namespace PRIRORA.Blacklight.GenericControl.Functions
     /// </summary>
     public class BlacklightPortModeFunction : EnumGenericFunction<BlacklightPortMode>, IProvidesBlacklightPortMode
     {
-        private class DomainConverter : EnumGenericAssignerFunction<BlacklightPortMode>
+        private class BlacklightPortModeAssignerFunction : EnumGenericAssignerFunction<BlacklightPortMode>
         {
-            public DomainConverter(FunctionId functionId, string[] legends, EnumGenericFunction<BlacklightPortMode> enumGenericFunction) :
+            public BlacklightPortModeAssignerFunction(FunctionId functionId, string[] legends, EnumGenericFunction<BlacklightPortMode> enumGenericFunction) :
                 base(functionId.Name, functionId.Regularity, functionId.Regular, functionId.Index, legends, enumGenericFunction, DisplayAs.BlacklightPortModeGenericAssignerFunction)
             {
             }
@@ -62,7 +62,7 @@ namespace PRIRORA.Blacklight.GenericControl.Functions
                                           IEnumerable<BlacklightPortMode> validEntries, bool requiresStorage)
             : base(initValue, validEntries, false)
         {
-            SetFunctions(new DomainConverter(functionId, legends, this),
+            SetFunctions(new BlacklightPortModeAssignerFunction(functionId, legends, this),
                                 GetGenericStorage(requiresStorage),
                                 new NoGenericGrouping(this));
         }
