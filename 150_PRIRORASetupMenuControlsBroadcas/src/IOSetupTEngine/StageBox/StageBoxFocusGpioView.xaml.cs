@@ -53,15 +53,15 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine.StageBox
 
             if (null != menuItem && null != target)
             {
-                switch ((NodeSettingsPluginEventArgs)menuItem.CommandParameter)
+                switch ((StageBoxGpioOwnershipAction)menuItem.CommandParameter)
                 {
-                    case NodeSettingsPluginEventArgs.OwnAll:
+                    case StageBoxGpioOwnershipAction.OwnAll:
                         target.OwnAllUnownedGpos.SendPress();
                         break;
-                    case NodeSettingsPluginEventArgs.TakeAll:
+                    case StageBoxGpioOwnershipAction.TakeAll:
                         target.OwnOrTakeAllGpos.SendPress();
                         break;
-                    case NodeSettingsPluginEventArgs.ReleaseAll:
+                    case StageBoxGpioOwnershipAction.ReleaseAll:
                         target.ReleaseAllOwnedGpos.SendPress();
                         break;
 

@@ -74,15 +74,15 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.IOSetupTEngine.StageBox
             var dataContext = (DataContext as IOwnable)?.Ownership as IHasOwnershipChannels;
             if (itemParameter == null || dataContext == null) return;
 
-            switch ((ComponentListPluginEventArgs)itemParameter.CommandParameter)
+            switch ((StageBoxSetupOwnershipAction)itemParameter.CommandParameter)
             {
-                case ComponentListPluginEventArgs.OwnAll:
+                case StageBoxSetupOwnershipAction.OwnAll:
                     dataContext.OwnAllUnownedChannels.SendPress();
                     break;
-                case ComponentListPluginEventArgs.TakeAll:
+                case StageBoxSetupOwnershipAction.TakeAll:
                     dataContext.OwnOrTakeAllChannels.SendPress();
                     break;
-                case ComponentListPluginEventArgs.ReleaseAll:
+                case StageBoxSetupOwnershipAction.ReleaseAll:
                     dataContext.ReleaseAllOwnedChannels.SendPress();
                     break;
                 default:

@@ -8,7 +8,7 @@ using PRIRORA.SetupMenu.ViewModels.Broadcast.IOManagement;
 
 namespace SetupMenu.Controls.Broadcast
 {
-    internal static class TemplateSitePluginEventArgs
+    internal static class IOManagementTrace
     {
         /// <summary>
         /// Created once and shared by every caller, so all messages are logged under this single
