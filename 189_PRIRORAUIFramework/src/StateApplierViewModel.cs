@@ -11,13 +11,13 @@ namespace PRIRORA.UIFramework
         /// <summary>
         /// Applies state on the dispatcher it provides, through ApplyStateOnDispatcherThread.
         /// </summary>
-        private readonly ActivatorConverterAssistantService _actionDispatcher;
+        private readonly StateApplier _actionDispatcher;
         private bool _disposed;
 
         protected StateApplierViewModel()
         {
             // The second argument is passed as it stands.
-            _actionDispatcher = new ActivatorConverterAssistantService(ApplyStateOnDispatcherThread,2);
+            _actionDispatcher = new StateApplier(ApplyStateOnDispatcherThread,2);
         }
 
         /// <summary>

@@ -12,17 +12,17 @@ namespace UIFramework
     /// Coalesces state updates per state type: a newer state replaces a queued one, and only the
     /// latest is applied on the dispatcher thread.
     /// </summary>
-    internal class ActivatorConverterAssistantService : IDisposable
+    internal class StateApplier : IDisposable
     {
-        public delegate void AssemblyServiceAssistantService(Type stateType, int id, object state);
+        public delegate void ApplyStateCallback(Type stateType, int id, object state);
         private Dispatcher _dispatcher;
         private bool _disposed = false;
         private static readonly SeverityTraceSource trace = new("StateApplier", SourceLevels.Information, !PRIRORA.UtilsLib.Platform.ProcessUtil.IsInDesignMode);
         private readonly Dictionary<Type, PendingState> _pendingStates;
         private Action<object, object> _dispatcherCallback;
-        private AssemblyServiceAssistantService _applyState;
+        private ApplyStateCallback _applyState;
 
-        public ActivatorConverterAssistantService(AssemblyServiceAssistantService applyState, int capacity = 2)
+        public StateApplier(ApplyStateCallback applyState, int capacity = 2)
         {
             _applyState = applyState;
             _pendingStates = new(capacity);
