@@ -212,8 +212,8 @@ namespace PRIRORA.RoutingEngine
             var domains = NetManager.Instance.Domains;
             using(m_rwLock.Read())
                 return m_routes
-                    .Select(r => new global::RoutingEngine.PackageInvokerPaneEditor<Route, Address>(r, domains.Redirector.GetOriginalDomain(r.Source.Address).Address))
-                    .Select(r => new global::RoutingEngine.ProjectConverterPaneEditor<global::RoutingEngine.PackageInvokerPaneEditor<Route, Address>, Address>(r, domains.Redirector.GetOriginalDomain(r.route.Destination.Address).Address))
+                    .Select(r => new global::RoutingEngine.RouteWithSourceAddress<Route, Address>(r, domains.Redirector.GetOriginalDomain(r.Source.Address).Address))
+                    .Select(r => new global::RoutingEngine.RouteWithBothAddresses<global::RoutingEngine.RouteWithSourceAddress<Route, Address>, Address>(r, domains.Redirector.GetOriginalDomain(r.route.Destination.Address).Address))
                     .Where(r =>
                         permission.Client.EqualsOrNests(new Address(r.transparentIdentifier.route.ClientID)) ||
                             permission.Target.EqualsOrNests(r.transparentIdentifier.sourceAddress) ||

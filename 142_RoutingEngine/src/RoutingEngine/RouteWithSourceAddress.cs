@@ -6,14 +6,14 @@ namespace RoutingEngine
     /// Immutable pair with value equality over both parts, so it can serve as a dictionary key or
     /// in a grouping.
     /// </summary>
-    internal sealed class PackageInvokerPaneEditor<T0, T1> {
+    internal sealed class RouteWithSourceAddress<T0, T1> {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private readonly T0 valuesDisposed;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private readonly T1 currentPath;
 
         [System.Diagnostics.DebuggerHidden]
-        public PackageInvokerPaneEditor(T0 valuesDisposed, T1 currentPath)
+        public RouteWithSourceAddress(T0 valuesDisposed, T1 currentPath)
         {
             this.valuesDisposed = valuesDisposed;
             this.currentPath = currentPath;
@@ -40,7 +40,7 @@ namespace RoutingEngine
         {
             // Only another instance with the same type arguments can compare equal; null parts
             // compare equal to null.
-            var dc = value as PackageInvokerPaneEditor<T0, T1>;
+            var dc = value as RouteWithSourceAddress<T0, T1>;
             return dc != null
                 && EqualityComparer<T0>.Default.Equals(this.valuesDisposed, dc.valuesDisposed)
                 && EqualityComparer<T1>.Default.Equals(this.currentPath, dc.currentPath);

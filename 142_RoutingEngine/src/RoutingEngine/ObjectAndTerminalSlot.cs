@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using PRIRORA.IONet;
 using PRIRORA.RoutingEngine;
 
@@ -9,21 +8,20 @@ namespace RoutingEngine
     /// Immutable pair with value equality over both parts, so it can serve as a dictionary key or
     /// in a grouping.
     /// </summary>
-    internal sealed class ProjectConverterPaneEditor<T0, T1>
-    {
+    internal sealed class ObjectAndTerminalSlot<T0, T1> {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private readonly T0 valuesDisposed;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private readonly T1 currentPath;
 
-        [DebuggerHidden]
-        public ProjectConverterPaneEditor(T0 valuesDisposed, T1 currentPath)
+        [System.Diagnostics.DebuggerHidden]
+        public ObjectAndTerminalSlot(T0 valuesDisposed, T1 currentPath)
         {
             this.valuesDisposed = valuesDisposed;
             this.currentPath = currentPath;
         }
 
-        public T0 transparentIdentifier
+        public T0 objectToAssign
         {
             get
             {
@@ -31,7 +29,7 @@ namespace RoutingEngine
             }
         }
 
-        public T1 destAddress
+        public T1 terminalSlotNumber
         {
             get
             {
@@ -39,30 +37,30 @@ namespace RoutingEngine
             }
         }
 
-        [DebuggerHidden]
+        [System.Diagnostics.DebuggerHidden]
         public override bool Equals(object value)
         {
             // Only another instance with the same type arguments can compare equal; null parts
             // compare equal to null.
-            var am = value as ProjectConverterPaneEditor<T0, T1>;
-            return am != null
-                && EqualityComparer<T0>.Default.Equals(this.valuesDisposed, am.valuesDisposed)
-                && EqualityComparer<T1>.Default.Equals(this.currentPath, am.currentPath);
+            var me = value as ObjectAndTerminalSlot<T0, T1>;
+            return me != null
+                && EqualityComparer<T0>.Default.Equals(this.valuesDisposed, me.valuesDisposed)
+                && EqualityComparer<T1>.Default.Equals(this.currentPath, me.currentPath);
         }
 
-        [DebuggerHidden]
+        [System.Diagnostics.DebuggerHidden]
         public override int GetHashCode()
         {
             // Hash combines the first part, then the second; the unchecked seed product wraps
             // rather than overflowing.
-            return (unchecked(-678130487 * -1521134295) + EqualityComparer<T0>.Default.GetHashCode(this.valuesDisposed)) * -1521134295 + EqualityComparer<T1>.Default.GetHashCode(this.currentPath);
+            return (unchecked(1119516480 * -1521134295) + EqualityComparer<T0>.Default.GetHashCode(this.valuesDisposed)) * -1521134295 + EqualityComparer<T1>.Default.GetHashCode(this.currentPath);
         }
 
-        [DebuggerHidden]
+        [System.Diagnostics.DebuggerHidden]
         public override string ToString()
         {
             // Null parts format as empty text instead of throwing.
-            return string.Format(null, "{{ <>h__TransparentIdentifier0 = {0}, destAddress = {1} }}", new object[] { this.valuesDisposed == null ? null : this.valuesDisposed.ToString() , this.currentPath == null ? null : this.currentPath.ToString() });
+            return string.Format(null, "{{ objectToAssign = {0}, terminalSlotNumber = {1} }}", new object[] { this.valuesDisposed == null ? null : this.valuesDisposed.ToString() , this.currentPath == null ? null : this.currentPath.ToString() });
         }
     }
 }
