@@ -25,9 +25,9 @@ namespace PRIRORA.VirtualKeyboard
     private static readonly SeverityTraceSource s_trace = new SeverityTraceSource("CommonKeyboard");
     private static readonly DispatcherTimer s_clickWaitTimer;
     private static CommonKeyboard? s_instance;
-    internal static CommandTableAssistantService CancelShiftCallback;
-    internal static CommandEventArgsAssistantService RefreshCopyEnabledCallback;
-    internal static CommandEventArgsAssistantService RefreshPasteEnabledCallback;
+    internal static CancelShiftHandler CancelShiftCallback;
+    internal static RefreshEnabledHandler RefreshCopyEnabledCallback;
+    internal static RefreshEnabledHandler RefreshPasteEnabledCallback;
 
     private readonly Stopwatch tapStopwatch = new Stopwatch();
     private bool hasPrevFunction;
@@ -103,9 +103,9 @@ namespace PRIRORA.VirtualKeyboard
 
     #region Delegates
 
-    internal delegate void CommandEventArgsAssistantService(bool enable);
+    internal delegate void RefreshEnabledHandler(bool enable);
 
-    internal delegate void CommandTableAssistantService();
+    internal delegate void CancelShiftHandler();
 
     #endregion
 

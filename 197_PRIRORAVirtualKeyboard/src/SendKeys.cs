@@ -17,9 +17,9 @@ namespace PRIRORA.VirtualKeyboard
             // With modifiers, the key events carry the resolved device with its Modifiers set to
             // the requested ones instead of the primary keyboard device.
             if (modifiers != ModifierKeys.None) {
-                var resolver = global::VirtualKeyboard.ComponentResolverAssistantService.ResolveTreeNode;
-                resolver.Modifiers = modifiers;
-                keyboardDevice = resolver;
+                var modifierDevice = global::VirtualKeyboard.ModifierKeyboardDevice.ResolveTreeNode;
+                modifierDevice.Modifiers = modifiers;
+                keyboardDevice = modifierDevice;
             }
             RaiseKeyEvents(element, key, modifiers, keyboardDevice);
         }

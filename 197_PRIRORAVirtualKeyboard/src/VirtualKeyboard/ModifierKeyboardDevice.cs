@@ -7,11 +7,11 @@ namespace VirtualKeyboard
     /// reports the modifier keys set in <see cref="Modifiers"/> as held down and every other key as up, so a handler
     /// reading the event's device sees the sent gesture (Shift+A, Control+C...).
     /// </summary>
-    internal sealed class ComponentResolverAssistantService : KeyboardDevice
+    internal sealed class ModifierKeyboardDevice : KeyboardDevice
     {
-        private static ComponentResolverAssistantService s_device;
+        private static ModifierKeyboardDevice s_device;
 
-        private ComponentResolverAssistantService(InputManager inputManager)
+        private ModifierKeyboardDevice(InputManager inputManager)
             : base(inputManager)
         {
         }
@@ -19,9 +19,9 @@ namespace VirtualKeyboard
         /// <summary>
         /// The device of the input manager of the calling (UI) thread.
         /// </summary>
-        public static ComponentResolverAssistantService ResolveTreeNode
+        public static ModifierKeyboardDevice ResolveTreeNode
         {
-            get { return s_device ?? (s_device = new ComponentResolverAssistantService(InputManager.Current)); }
+            get { return s_device ?? (s_device = new ModifierKeyboardDevice(InputManager.Current)); }
         }
 
         public new ModifierKeys Modifiers { get; set; }
