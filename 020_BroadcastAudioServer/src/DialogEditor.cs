@@ -20,12 +20,12 @@ namespace BroadcastAudioServer
         /// Created once per instance; the shared creation policy means the program holds one of
         /// these.
         /// </summary>
-        private readonly ProjectEventArgs provisionSyncResources;
+        private readonly ConsoleSyncResourceAvailability provisionSyncResources;
 
         [ImportingConstructor]
         private DialogEditor()
         {                        
-            provisionSyncResources = new ProjectEventArgs();
+            provisionSyncResources = new ConsoleSyncResourceAvailability();
         }
 
         /// <summary>

@@ -65,12 +65,12 @@ namespace BroadcastAudioServer
         #region properties
 
         /// <summary>
-        /// Returns null if Assigner has not been set yet or is not a VectorEventArgs; callers rely
+        /// Returns null if Assigner has not been set yet or is not an AudioServerAssigner; callers rely
         /// on InitAssigner having run first.
         /// </summary>
-        private VectorEventArgs AudioServerAssigner
+        private AudioServerAssigner AudioServerAssigner
         {
-            get { return Assigner as VectorEventArgs; }
+            get { return Assigner as AudioServerAssigner; }
         }
 
         #endregion
@@ -439,7 +439,7 @@ namespace BroadcastAudioServer
 
         private void InitAssigner(InitParameters parameters)
         {
-            Assigner = new VectorEventArgs(ComponentType.AudioServer);
+            Assigner = new AudioServerAssigner(ComponentType.AudioServer);
         }
 
         #endregion

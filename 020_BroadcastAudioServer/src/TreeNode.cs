@@ -72,8 +72,8 @@ namespace BroadcastAudioServer
             NotifyChangeListeners();
 
             // Local IO fitted is readonly because it is not changed during runtime.
-            NodeAttribute localIoFittedFunction = new NodeAttribute("LocalIoFitted", AssignerRegularity.Global, 0, 0);
-            // Sent once at startup; NodeAttribute ignores input, so the value cannot be changed
+            DisplayOnlyBoolAssignerFunction localIoFittedFunction = new DisplayOnlyBoolAssignerFunction("LocalIoFitted", AssignerRegularity.Global, 0, 0);
+            // Sent once at startup; DisplayOnlyBoolAssignerFunction ignores input, so the value cannot be changed
             // from the UI.
             localIoFittedFunction.SendToDisplays(new BoolValueEventArgs(globalConfiguration.IsLocalIOFitted));
 

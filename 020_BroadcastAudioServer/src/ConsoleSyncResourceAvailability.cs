@@ -7,7 +7,7 @@ namespace BroadcastAudioServer
     /// <summary>
     /// Resources for console sync availability from the end station ports installed.
     /// </summary>
-    internal class ProjectEventArgs : IProvidesResourceAvailability<int>
+    internal class ConsoleSyncResourceAvailability : IProvidesResourceAvailability<int>
     {
         /// <summary>
         /// This field is static, so every new instance overwrites the list that all instances
@@ -17,7 +17,7 @@ namespace BroadcastAudioServer
         private const int maximumInstalledEndStations = 6;
         private Dictionary<int, IProvidesResourceAvailability<int>> secondaryResources;
 
-        public ProjectEventArgs()
+        public ConsoleSyncResourceAvailability()
         {
             List<int> availableResourcesList = new List<int>(maximumInstalledEndStations);
             // The resources are numbered 1 to 6, one for each end station.

@@ -3,12 +3,12 @@ using PRIRORA.NetworkTypes;
 
 namespace BroadcastAudioServer
 {
-    internal class NodeAttribute : ReadonlyBoolAssignerFunction
+    internal class DisplayOnlyBoolAssignerFunction : ReadonlyBoolAssignerFunction
     {
         /// <summary>
         /// The display starts as False until the owner sends a value.
         /// </summary>
-        public NodeAttribute(string functionName, AssignerRegularity functionType, int regular1To255, int regular2)
+        public DisplayOnlyBoolAssignerFunction(string functionName, AssignerRegularity functionType, int regular1To255, int regular2)
             : base(functionName, functionType, regular1To255, regular2, BoolValueEventArgs.False)
         {
         }

@@ -15,7 +15,7 @@ namespace BroadcastAudioServer
     // 010 also declares a namespace AssignerLatencyManager; ProcessUtil is also TalbeVik's.
     using AssignerLatencyManager = PRIRORA.AssignerLatencyManagerLib.AssignerLatencyManager;
     using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
-    public class VectorEventArgs: ConnectedAssigner, IReportsAssignerDictionarySizes
+    public class AudioServerAssigner: ConnectedAssigner, IReportsAssignerDictionarySizes
     {
         private readonly AssignerDictionarySizeManager dictionarySizeManager;
         private AudioServerConnectivityFunctions masterConnectivity;
@@ -24,7 +24,7 @@ namespace BroadcastAudioServer
         /// The latency manager is only created when running on a console or pretending to be one;
         /// otherwise null is passed.
         /// </summary>
-        public VectorEventArgs(ComponentType componentType)
+        public AudioServerAssigner(ComponentType componentType)
             : base(ServerLocation.NotSet, componentType,
                    Singleton<HostNetworkInfo>.Instance,
                    AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
