@@ -24,11 +24,11 @@ namespace DraneNo.IODevice
                                     SourceLevels.Information);
 
         readonly BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater;
-        readonly TextFileInvokerPluginEventArgs deviceDriverFactory;
+        readonly BrowsedDeviceDriverBuilder deviceDriverFactory;
 
         [ImportingConstructor]
         internal BrowsedDeviceHandler(BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater,
-                                     TextFileInvokerPluginEventArgs deviceDriverFactory)
+                                     BrowsedDeviceDriverBuilder deviceDriverFactory)
         {
 	        this.browsedDeviceDriversUpdater = browsedDeviceDriversUpdater;
 	        this.deviceDriverFactory = deviceDriverFactory;

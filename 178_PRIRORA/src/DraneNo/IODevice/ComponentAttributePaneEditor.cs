@@ -18,10 +18,10 @@ namespace DraneNo.IODevice
     /// Exported under both the interface and its own type, and Shared, so every importer gets the
     /// same single instance and the same gateways.
     /// </summary>
-    [Export(typeof(ActivatorHelperPaneEditor))]
+    [Export(typeof(IConsumesConMonClient))]
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    internal sealed class ComponentAttributePaneEditor : IPartImportsSatisfiedNotification, ActivatorHelperPaneEditor
+    internal sealed class ComponentAttributePaneEditor : IPartImportsSatisfiedNotification, IConsumesConMonClient
     {
         [Import]
         private IEnvironment environment;
@@ -82,10 +82,10 @@ namespace DraneNo.IODevice
         /// Order matters: the client is stored first so the bypass state and the service registry
         /// both receive the same instance.
         /// </summary>
-        void DraneNo.IODevice.ActivatorHelperPaneEditor.ViewMemory(Client client)
+        void DraneNo.IODevice.IConsumesConMonClient.ViewMemory(Client client)
         {
             ConMonClient = client;
-            ((ActivatorHelperPaneEditor)keypadsBypassState)?.ViewMemory(ConMonClient);
+            ((IConsumesConMonClient)keypadsBypassState)?.ViewMemory(ConMonClient);
             AddSymbol.Services.Register<Client>(client);
         }
     }

@@ -16,10 +16,10 @@ namespace DraneNo.IODevice
     {
         private static readonly SeverityTraceSource Trace = new SeverityTraceSource("DraneNo.IODevice.Destruction.DeviceDriverDisintegrator", SourceLevels.Information);
 
-        private readonly ConfigAttributePluginEventArgs configuration;
+        private readonly IntegrationEnvironment configuration;
 
         [ImportingConstructor]
-        private DeviceDriverDisintegrator(ConfigAttributePluginEventArgs configuration)
+        private DeviceDriverDisintegrator(IntegrationEnvironment configuration)
         {
             this.configuration = configuration;
         }
@@ -33,9 +33,9 @@ namespace DraneNo.IODevice
         private sealed class DeviceDisintegration : DisposableObject
         {
             private PRIRORA.DraneNo.IODevice.DanteDeviceDriver deviceDriver;
-            private ConfigAttributePluginEventArgs configuration;
+            private IntegrationEnvironment configuration;
 
-            public DeviceDisintegration(PRIRORA.DraneNo.IODevice.DanteDeviceDriver deviceDriver, ConfigAttributePluginEventArgs configuration)
+            public DeviceDisintegration(PRIRORA.DraneNo.IODevice.DanteDeviceDriver deviceDriver, IntegrationEnvironment configuration)
             {
                 this.deviceDriver = deviceDriver;
                 this.configuration = configuration;

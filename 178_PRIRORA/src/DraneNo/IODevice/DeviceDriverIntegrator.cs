@@ -20,16 +20,16 @@ namespace DraneNo.IODevice
     internal sealed class DeviceDriverIntegrator
     {
         /// <summary>
-        /// The <see cref="ConfigAttributePluginEventArgs"/> integration environment.
+        /// The <see cref="IntegrationEnvironment"/> integration environment.
         /// </summary>
-        private readonly ConfigAttributePluginEventArgs environment;
+        private readonly IntegrationEnvironment environment;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DeviceDriverIntegrator"/> class.
         /// </summary>
-        /// <param name="environment">The <see cref="ConfigAttributePluginEventArgs"/> integration environment.</param>
+        /// <param name="environment">The <see cref="IntegrationEnvironment"/> integration environment.</param>
         [ImportingConstructor]
-        private DeviceDriverIntegrator(ConfigAttributePluginEventArgs environment)
+        private DeviceDriverIntegrator(IntegrationEnvironment environment)
         {
             // A shared MEF part, so this environment is the one every integration and metering
             // connection uses.
@@ -102,17 +102,17 @@ namespace DraneNo.IODevice
             private readonly DeviceOrigin origin;
 
             /// <summary>
-            /// The <see cref="ConfigAttributePluginEventArgs"/> integration environment.
+            /// The <see cref="IntegrationEnvironment"/> integration environment.
             /// </summary>
-            private ConfigAttributePluginEventArgs environment;
+            private IntegrationEnvironment environment;
 
             /// <summary>
             /// Initializes a new instance of the <see cref="Integration"/> class.
             /// </summary>
             /// <param name="driver">The device driver to integrate into the NetManager.</param>
             /// <param name="origin">The origin of the device being integrated into the NetManager.</param>
-            /// <param name="environment">The <see cref="ConfigAttributePluginEventArgs"/> integration environment.</param>
-            public Integration(DanteDeviceDriver driver, DeviceOrigin origin, ConfigAttributePluginEventArgs environment)
+            /// <param name="environment">The <see cref="IntegrationEnvironment"/> integration environment.</param>
+            public Integration(DanteDeviceDriver driver, DeviceOrigin origin, IntegrationEnvironment environment)
             {
                 // Null arguments are traced but not rejected; Integrate would then fail on first
                 // use of the null field.
@@ -222,16 +222,16 @@ namespace DraneNo.IODevice
             private DanteDeviceDriver driver;
 
             /// <summary>
-            /// The <see cref="ConfigAttributePluginEventArgs"/> integration environment.
+            /// The <see cref="IntegrationEnvironment"/> integration environment.
             /// </summary>
-            private ConfigAttributePluginEventArgs environment;
+            private IntegrationEnvironment environment;
 
             /// <summary>
             /// Initializes a new instance of the <see cref="MeteringConnector"/> class.
             /// </summary>
             /// <param name="driver">The device driver whose metering is connected.</param>
-            /// <param name="environment">The <see cref="ConfigAttributePluginEventArgs"/> integration environment.</param>
-            public MeteringConnector(DanteDeviceDriver driver, ConfigAttributePluginEventArgs environment)
+            /// <param name="environment">The <see cref="IntegrationEnvironment"/> integration environment.</param>
+            public MeteringConnector(DanteDeviceDriver driver, IntegrationEnvironment environment)
             {
                 PriroraAssert.Assert(driver != null, "deviceDriver != null");
                 PriroraAssert.Assert(environment != null, "environment != null");

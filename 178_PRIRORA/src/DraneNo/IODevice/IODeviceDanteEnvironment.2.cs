@@ -23,7 +23,7 @@ internal sealed class IODeviceDanteEnvironment : DraneNoEnvironment, IProvidesCo
 	private PaneQueuePaneEditor deviceManager;
 
 	[ImportMany]
-	private IEnumerable<ActivatorHelperPaneEditor> conMonClientConsumers;
+	private IEnumerable<IConsumesConMonClient> conMonClientConsumers;
 
 	private SdpDeviceManager sdpDeviceManager;
 
@@ -100,7 +100,7 @@ internal sealed class IODeviceDanteEnvironment : DraneNoEnvironment, IProvidesCo
 		base.HandleConMonClientChanged();
 		// Every consumer is told about the new client, including when it is null. ClientAvailable
 		// fires only for a non-null client.
-		foreach (ActivatorHelperPaneEditor consumer in conMonClientConsumers)
+		foreach (IConsumesConMonClient consumer in conMonClientConsumers)
 		{
 			consumer.ViewMemory(DanteAPI.ConMonClient);
 		}

@@ -200,7 +200,7 @@ namespace DraneNo.IODevice
 		BrowsedDeviceHandler deviceManager;
 
 		[ImportMany]
-		IEnumerable<ActivatorHelperPaneEditor> conMonClientConsumers;
+		IEnumerable<IConsumesConMonClient> conMonClientConsumers;
 
 		SdpDeviceManager sdpDeviceManager;
 

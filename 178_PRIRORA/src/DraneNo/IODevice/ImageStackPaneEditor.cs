@@ -11,7 +11,7 @@ namespace DraneNo.IODevice
     /// <summary>
     /// Supports conMon client initialization for Dante devices.
     /// </summary>
-    internal sealed class ImageStackPaneEditor : ActivatorHelperPaneEditor
+    internal sealed class ImageStackPaneEditor : IConsumesConMonClient
     {
         public ImageStackPaneEditor()
         {
@@ -44,7 +44,7 @@ namespace DraneNo.IODevice
         /// Receive unicast monitoring messages are always requested. The global receive
         /// subscription is added only for a heavyweight controller.
         /// </summary>
-        void ActivatorHelperPaneEditor.ViewMemory(global::PRIRORA.DanteDotNet.ConMon.Client client)
+        void IConsumesConMonClient.ViewMemory(global::PRIRORA.DanteDotNet.ConMon.Client client)
         {
             RequestMonitoringMessages(client);
 

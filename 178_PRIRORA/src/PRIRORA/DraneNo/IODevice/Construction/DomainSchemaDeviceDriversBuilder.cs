@@ -13,10 +13,10 @@ namespace PRIRORA.DraneNo.IODevice.Construction
     /// <summary>
     /// Shared MEF part, so every importer gets the same instance and the same readiness state.
     /// </summary>
-    [Export(typeof(global::DraneNo.IODevice.ActivatorHelperPaneEditor))]
+    [Export(typeof(global::DraneNo.IODevice.IConsumesConMonClient))]
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
-    public sealed class DomainSchemaDeviceDriversBuilder : global::DraneNo.IODevice.ActivatorHelperPaneEditor
+    public sealed class DomainSchemaDeviceDriversBuilder : global::DraneNo.IODevice.IConsumesConMonClient
     {
         // Fields
         private static readonly SeverityTraceSource Tracer = new SeverityTraceSource(
@@ -101,7 +101,7 @@ namespace PRIRORA.DraneNo.IODevice.Construction
             isReadyChanged?.Invoke(this, System.EventArgs.Empty);
         }
 
-        void global::DraneNo.IODevice.ActivatorHelperPaneEditor.ViewMemory(DanteDotNet.ConMon.Client conMonClient)
+        void global::DraneNo.IODevice.IConsumesConMonClient.ViewMemory(DanteDotNet.ConMon.Client conMonClient)
         {
             // Readiness follows the ConMon client: a null client marks this builder not ready.
             this.IsReady = conMonClient != null;

@@ -119,7 +119,7 @@ namespace PRIRORA.DraneNo.IODevice.Construction
         {
             get
             {
-                return TemplateEditorPluginEventArgs.UncheckDockingPane(factories);
+                return DeviceDriverFactoryExtensions.UncheckDockingPane(factories);
             }
         }
 
@@ -193,7 +193,7 @@ namespace PRIRORA.DraneNo.IODevice.Construction
 
             // Factories matched to the browsed device come first; if any match, the generic
             // fallback below is never offered.
-            var deviceDriverFactories = TemplateEditorPluginEventArgs.DeleteImage(factories, browsedDeviceProperties);
+            var deviceDriverFactories = DeviceDriverFactoryExtensions.DeleteImage(factories, browsedDeviceProperties);
             if (deviceDriverFactories.Length > 0)
             {
                 foreach (var deviceDriverFactory in deviceDriverFactories)

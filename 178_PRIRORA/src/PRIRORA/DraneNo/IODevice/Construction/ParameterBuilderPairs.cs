@@ -5,12 +5,12 @@ namespace PRIRORA.DraneNo.IODevice.Construction
     // holds two values under the names the queries read.
 
     /// <summary>A device parameter entry with its ConMon parameter id attribute.</summary>
-    internal sealed class DriveLoaderPluginEventArgs<TEntry, TAttribute>
+    internal sealed class DeviceParameterWithAttribute<TEntry, TAttribute>
     {
         public readonly TEntry deviceParamIdAndParamDriver;
         public readonly TAttribute priroraConMonParamIdAttribute;
 
-        public DriveLoaderPluginEventArgs(TEntry deviceParamIdAndParamDriver, TAttribute priroraConMonParamIdAttribute)
+        public DeviceParameterWithAttribute(TEntry deviceParamIdAndParamDriver, TAttribute priroraConMonParamIdAttribute)
         {
             this.deviceParamIdAndParamDriver = deviceParamIdAndParamDriver;
             this.priroraConMonParamIdAttribute = priroraConMonParamIdAttribute;
@@ -18,12 +18,12 @@ namespace PRIRORA.DraneNo.IODevice.Construction
     }
 
     /// <summary>A channel parameter entry with its ConMon parameter id attribute.</summary>
-    internal sealed class PartitionScopePluginEventArgs<TEntry, TAttribute>
+    internal sealed class ChannelParameterWithAttribute<TEntry, TAttribute>
     {
         public readonly TEntry channelParamIdAndParamDriver;
         public readonly TAttribute priroraConMonParamIdAttribute;
 
-        public PartitionScopePluginEventArgs(TEntry channelParamIdAndParamDriver, TAttribute priroraConMonParamIdAttribute)
+        public ChannelParameterWithAttribute(TEntry channelParamIdAndParamDriver, TAttribute priroraConMonParamIdAttribute)
         {
             this.channelParamIdAndParamDriver = channelParamIdAndParamDriver;
             this.priroraConMonParamIdAttribute = priroraConMonParamIdAttribute;
@@ -31,12 +31,12 @@ namespace PRIRORA.DraneNo.IODevice.Construction
     }
 
     /// <summary>A group of channel parameters with the component id built for it.</summary>
-    internal sealed class MemoryOptionsPluginEventArgs<TGroup, TComponentId>
+    internal sealed class GroupWithComponentId<TGroup, TComponentId>
     {
         public readonly TGroup grp;
         public readonly TComponentId componentId;
 
-        public MemoryOptionsPluginEventArgs(TGroup grp, TComponentId componentId)
+        public GroupWithComponentId(TGroup grp, TComponentId componentId)
         {
             this.grp = grp;
             this.componentId = componentId;
@@ -44,12 +44,12 @@ namespace PRIRORA.DraneNo.IODevice.Construction
     }
 
     /// <summary>A grouped entry with its parameter drivers.</summary>
-    internal sealed class EmulatorProviderPluginEventArgs<TGrouped, TDrivers>
+    internal sealed class GroupWithDrivers<TGrouped, TDrivers>
     {
         private readonly TGrouped grouped;
         public readonly TDrivers paramDrivers;
 
-        public EmulatorProviderPluginEventArgs(TGrouped grouped, TDrivers paramDrivers)
+        public GroupWithDrivers(TGrouped grouped, TDrivers paramDrivers)
         {
             this.grouped = grouped;
             this.paramDrivers = paramDrivers;
@@ -60,12 +60,12 @@ namespace PRIRORA.DraneNo.IODevice.Construction
     }
 
     /// <summary>An entry with its drivers and the version history of its parameter.</summary>
-    internal sealed class SolutionResolverPluginEventArgs<TWithDrivers, THistory>
+    internal sealed class GroupWithHistory<TWithDrivers, THistory>
     {
         private readonly TWithDrivers withDrivers;
         public readonly THistory paramVersionActionHistory;
 
-        public SolutionResolverPluginEventArgs(TWithDrivers withDrivers, THistory paramVersionActionHistory)
+        public GroupWithHistory(TWithDrivers withDrivers, THistory paramVersionActionHistory)
         {
             this.withDrivers = withDrivers;
             this.paramVersionActionHistory = paramVersionActionHistory;

@@ -50,15 +50,15 @@ namespace PRIRORA.DraneNo.IODevice.Construction
             // after Dispose has nulled the collection fails. Every enumerated key must have an
             // entry in ParamIdAttributes, or the indexer throws; entries whose attribute is null
             // are dropped.
-            return parametersCollection.Select(pair => new PartitionScopePluginEventArgs<KeyValuePair<TChannelParamId,
+            return parametersCollection.Select(pair => new ChannelParameterWithAttribute<KeyValuePair<TChannelParamId,
                        DeviceParameter>, ParameterIdAttribute>(pair, ParamIdAttributes[pair.Key]))
                    .Where(entry => entry.priroraConMonParamIdAttribute != null)
                    .GroupBy(entry => entry.priroraConMonParamIdAttribute.ParameterId,
                             entry => entry.channelParamIdAndParamDriver)
                    .Select(WithComponentId)
-                   .Select(grouped => new EmulatorProviderPluginEventArgs<MemoryOptionsPluginEventArgs<IGrouping<ParameterId, KeyValuePair<TChannelParamId, DeviceParameter>>, ComponentId>,
+                   .Select(grouped => new GroupWithDrivers<GroupWithComponentId<IGrouping<ParameterId, KeyValuePair<TChannelParamId, DeviceParameter>>, ComponentId>,
                        KeyValuePair<TChannelParamId, DeviceParameter>[]>(grouped, grouped.grp.ToArray()))
-                   .Select(withDrivers => new SolutionResolverPluginEventArgs<EmulatorProviderPluginEventArgs<MemoryOptionsPluginEventArgs<IGrouping<ParameterId,
+                   .Select(withDrivers => new GroupWithHistory<GroupWithDrivers<GroupWithComponentId<IGrouping<ParameterId,
                                               KeyValuePair<TChannelParamId, DeviceParameter>>, ComponentId>, KeyValuePair<TChannelParamId, DeviceParameter>[]>, VersionedActionHistory>(
                                               withDrivers, VersionedActionHistories[withDrivers.paramDrivers[0].Key]))
                    .Select(withHistory => new PriroraConMonDeviceParameter(
@@ -87,10 +87,10 @@ namespace PRIRORA.DraneNo.IODevice.Construction
         /// Pairs a group with its component id, built from the group's device identifier, this
         /// channel's number widened to uint, and the optional domain.
         /// </summary>
-        MemoryOptionsPluginEventArgs<IGrouping<ParameterId, KeyValuePair<TChannelParamId, DeviceParameter>>, ComponentId> WithComponentId(
+        GroupWithComponentId<IGrouping<ParameterId, KeyValuePair<TChannelParamId, DeviceParameter>>, ComponentId> WithComponentId(
             IGrouping<ParameterId, KeyValuePair<TChannelParamId, DeviceParameter>> group)
         {
-            return new MemoryOptionsPluginEventArgs<IGrouping<ParameterId, KeyValuePair<TChannelParamId, DeviceParameter>>, ComponentId>(group,
+            return new GroupWithComponentId<IGrouping<ParameterId, KeyValuePair<TChannelParamId, DeviceParameter>>, ComponentId>(group,
                        ComponentId.Build(group.Key, (uint)channelNum, domainId));
         }
     }

@@ -40,7 +40,7 @@ namespace PRIRORA.DraneNo.IODevice.Construction
             // share one id end up in one group.
             IEnumerable<IGrouping<ParameterId, KeyValuePair<TDeviceParamId, DeviceParameter>>> parameterGroups =
                 from devParam in m_enumeratedParameters
-                select new DriveLoaderPluginEventArgs<KeyValuePair<TDeviceParamId, DeviceParameter>, ParameterIdAttribute>(devParam, s_parameterIdAttributes[devParam.Key]) into paramWithAttribute
+                select new DeviceParameterWithAttribute<KeyValuePair<TDeviceParamId, DeviceParameter>, ParameterIdAttribute>(devParam, s_parameterIdAttributes[devParam.Key]) into paramWithAttribute
                 where paramWithAttribute.priroraConMonParamIdAttribute != null
                 group paramWithAttribute.deviceParamIdAndParamDriver by paramWithAttribute.priroraConMonParamIdAttribute.ParameterId;
 

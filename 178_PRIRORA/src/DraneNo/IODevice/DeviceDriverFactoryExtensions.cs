@@ -11,7 +11,7 @@ namespace DraneNo.IODevice
     using PRIRORA.DraneNo.IODevice.Construction;
     using PRIRORA.UtilsLib;
 
-    internal static class TemplateEditorPluginEventArgs
+    internal static class DeviceDriverFactoryExtensions
     {
         // Methods
         public static Dictionary<Classification, Type> UncheckDockingPane(this IEnumerable<DeviceDriverFactory> deviceDriverFactories)

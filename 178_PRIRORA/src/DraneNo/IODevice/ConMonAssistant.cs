@@ -6,9 +6,9 @@ using Client = PRIRORA.DanteDotNet.ConMon.Client;
 
 namespace DraneNo.IODevice
 {
-    internal sealed class BookmarkScopePluginEventArgs : ActivatorHelperPaneEditor
+    internal sealed class ConMonAssistant : IConsumesConMonClient
     {
-        public BookmarkScopePluginEventArgs() { }
+        public ConMonAssistant() { }
 
         public bool InsertEditor => PRIRORA.DraneNo.IODevice.EnvironmentConfigurationSpecifier.Instance.HeavyweightController;
 
@@ -28,7 +28,7 @@ namespace DraneNo.IODevice
         /// Monitoring messages for audio inputs are always requested. The subscription to every
         /// audio channel happens only when the heavyweight-controller setting is on.
         /// </summary>
-        void ActivatorHelperPaneEditor.ViewMemory(Client client)
+        void IConsumesConMonClient.ViewMemory(Client client)
         {
             RequestMonitoringMessages(client);
             if (InsertEditor) SubscribeToAllChannels(client);

@@ -5,7 +5,7 @@ namespace DraneNo.IODevice
     /// <summary>
     /// Attaches a ConMon client.
     /// </summary>
-    internal interface ActivatorHelperPaneEditor
+    internal interface IConsumesConMonClient
     {
         /// <summary>
         /// Takes the ConMon client the implementer is to use.

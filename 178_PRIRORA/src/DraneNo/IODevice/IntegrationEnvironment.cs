@@ -8,10 +8,10 @@ namespace DraneNo.IODevice
     using PRIRORA.UtilsLib;
 
     [PartCreationPolicy(CreationPolicy.Shared)]
-    [Export(typeof(ActivatorHelperPaneEditor))]
+    [Export(typeof(IConsumesConMonClient))]
     [Export]
-    internal sealed class ConfigAttributePluginEventArgs : IPartImportsSatisfiedNotification,
-        ActivatorHelperPaneEditor
+    internal sealed class IntegrationEnvironment : IPartImportsSatisfiedNotification,
+        IConsumesConMonClient
     {
         // Fields
         [Import]
@@ -19,14 +19,14 @@ namespace DraneNo.IODevice
 
         private readonly PriroraConMonMessagingGateway priroraConMonMessagingGateway;
         private readonly RedNetConMonMessagingGateway redNetConMonMessagingGateway;
-        private readonly BookmarkScopePluginEventArgs conMonAssistant;
+        private readonly ConMonAssistant conMonAssistant;
 
         // Constructors
-        private ConfigAttributePluginEventArgs()
+        private IntegrationEnvironment()
         {
             this.priroraConMonMessagingGateway = new PriroraConMonMessagingGateway();
             this.redNetConMonMessagingGateway = new RedNetConMonMessagingGateway();
-            this.conMonAssistant = new BookmarkScopePluginEventArgs();
+            this.conMonAssistant = new ConMonAssistant();
         }
 
         // Properties
@@ -62,12 +62,12 @@ namespace DraneNo.IODevice
             this.ListEmulator.Services.Register(this.redNetConMonMessagingGateway);
         }
 
-        void ActivatorHelperPaneEditor.ViewMemory(Client conMonClient)
+        void IConsumesConMonClient.ViewMemory(Client conMonClient)
         {
             // Stores the client before passing it on, so ConMonClient is current when the
             // assistant and services receive it.
             this.ConMonClient = conMonClient;
-            ((ActivatorHelperPaneEditor)this.conMonAssistant)?.ViewMemory(this.ConMonClient);
+            ((IConsumesConMonClient)this.conMonAssistant)?.ViewMemory(this.ConMonClient);
             // Registered even when conMonClient is null.
             this.ListEmulator.Services.Register(conMonClient);
         }

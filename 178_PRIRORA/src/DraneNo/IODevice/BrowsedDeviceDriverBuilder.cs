@@ -19,7 +19,7 @@ namespace DraneNo.IODevice
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    internal sealed class TextFileInvokerPluginEventArgs
+    internal sealed class BrowsedDeviceDriverBuilder
     {
         // Fields
         private static readonly SeverityTraceSource Tracer =
@@ -30,7 +30,7 @@ namespace DraneNo.IODevice
 
         // Constructors
         [ImportingConstructor]
-        private TextFileInvokerPluginEventArgs(DeviceDriverIntegrator integrationProvider)
+        private BrowsedDeviceDriverBuilder(DeviceDriverIntegrator integrationProvider)
         {
             this.integrationProvider = integrationProvider;
         }
