@@ -5,10 +5,10 @@ namespace BroadcastChannelView {
         }
 
         private bool contentLoaded;
-        private readonly DeploymentAttribute appHelper = new DeploymentAttribute();
+        private readonly ChannelViewApp appHelper = new ChannelViewApp();
         
         #region Assorted Getters
-        private DeploymentAttribute ChannelViewApp {
+        private ChannelViewApp ChannelViewApp {
             get {
                 return appHelper;
             }

@@ -14,7 +14,7 @@ using Xunit;
 namespace BroadcastChannelView.Tests
 {
     /// <summary>
-    /// The channel view's start steps that need no WPF, as its app (DeploymentAttribute) runs them: the assigner
+    /// The channel view's start steps that need no WPF, as its app (ChannelViewApp) runs them: the assigner
     /// ("CreateAssigner"), its RalneRen step with the app's flags ("InitRalneRen"), the soft key and the function and
     /// control groups ("Slave Soft Key Function Groups", "Function and Control Groups": PaneSerializer) and the data
     /// root's initial assignments ("Make Initial Assignments"). The data root's children are not built here: the channel
@@ -33,8 +33,8 @@ namespace BroadcastChannelView.Tests
             new Thread(() => { new System.Windows.Application(); ui = Dispatcher.CurrentDispatcher; ready.Set(); Dispatcher.Run(); }) { IsBackground = true }.Start();
             ready.Wait();
             AssignerControlViewModel.SetSurfaceIdProvider(Singleton<SurfaceIdProvider>.Instance);
-            var assigner = new PageEventArgs(ComponentType.BCV);
-            // The app's "InitRalneRen" step, with the flags DeploymentAttribute.ConfigureInitParameters gives it: the status
+            var assigner = new ChannelViewAssigner(ComponentType.BCV);
+            // The app's "InitRalneRen" step, with the flags ChannelViewApp.ConfigureInitParameters gives it: the status
             // strip's groups read its viewers.
             PRIRORA.RalneRen.Platform.RalneRenInit.Init(PRIRORA.RalneRen.Platform.RalneRenInitFlags.All);
 

@@ -10,7 +10,7 @@ using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
 
 namespace BroadcastChannelView {
-  class PageEventArgs : ConnectedAssigner, IReportsAssignerDictionarySizes {
+  class ChannelViewAssigner : ConnectedAssigner, IReportsAssignerDictionarySizes {
         private readonly AssignerDictionarySizeManager dictionarySizeManager;
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace BroadcastChannelView {
         /// GetServerLocation's side effect happens before the base connects. A latency manager is
         /// created only on a console or when pretending to be one; otherwise null is passed.
         /// </summary>
-        public PageEventArgs(ComponentType componentType) :
+        public ChannelViewAssigner(ComponentType componentType) :
       base(GetServerLocation(), componentType, Singleton<HostNetworkInfo>.Instance, AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(), AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(), 
                 (PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole) ? new PRIRORA.AssignerLatencyManagerLib.AssignerLatencyManager(AssignerLatencyMode.CachedNotPowerAssigners) : null, singleThreadInput: true, createTcpEndpoint: false, singleThreadOutput: true,  clientCreationInfos: new ClientCreationInfo[] { new ClientCreationInfo() { ServerLocation = ServerLocation.NO_SERVER_LOCATION, ServerNetworkComponentType = PRIRORA.NetworkDatabaseLib.NetworkComponentType.SCREEN_ASSIGNER }, new ClientCreationInfo() { ServerLocation = ServerLocation.TWR2, ServerNetworkComponentType = PRIRORA.NetworkDatabaseLib.NetworkComponentType.GRAPHICS_ASSIGNER }, new ClientCreationInfo() { ServerLocation = ServerLocation.TUB2, ServerNetworkComponentType = PRIRORA.NetworkDatabaseLib.NetworkComponentType.BROADCAST_ASSIGNER } }) {
             this.dictionarySizeManager = new AssignerDictionarySizeManager(this);

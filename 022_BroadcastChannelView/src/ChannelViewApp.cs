@@ -3,12 +3,12 @@ using System.ComponentModel;
 
 namespace BroadcastChannelView
 {
-    sealed class DeploymentAttribute : PRIRORA.RalneRen.AppInit.PriroraWpfApp
+    sealed class ChannelViewApp : PRIRORA.RalneRen.AppInit.PriroraWpfApp
     {
         private StreamLoader dataRoot;
         private ActivityStream menuWindow;
 
-        public DeploymentAttribute()
+        public ChannelViewApp()
         {
         }
 
@@ -40,9 +40,9 @@ namespace BroadcastChannelView
 
             base.InitParameters.AddParameter<PRIRORA.NetworkUtils.Platform.DetectionScope>("DetectNetworkAdapters.DetectionScope", PRIRORA.NetworkUtils.Platform.DetectionScope.All);
 
-            base.InitParameters.AddParameter<PRIRORA.NetworkDatabaseLib.NetworkComponentType>("StartNetworkDatabaseDiscovery.NetworkComponentType", DeploymentAttribute.GetNetworkComponentType());
+            base.InitParameters.AddParameter<PRIRORA.NetworkDatabaseLib.NetworkComponentType>("StartNetworkDatabaseDiscovery.NetworkComponentType", ChannelViewApp.GetNetworkComponentType());
 
-            base.InitParameters.AddParameter<string>("RegisterWithSystemStartSequencer.AppName", DeploymentAttribute.GetAppName());
+            base.InitParameters.AddParameter<string>("RegisterWithSystemStartSequencer.AppName", ChannelViewApp.GetAppName());
             base.InitParameters.AddParameter<bool>("RegisterWithSystemStartSequencer.HasGui", true);
 
             // These are byte counts. High is three quarters of Maximum (1127428915 ≈ 0.75 ×
@@ -84,7 +84,7 @@ namespace BroadcastChannelView
 
         protected override PRIRORA.AssignerLib.Assigner CreateAssigner(PRIRORA.TalbeVik.InitParameters parameters)
         {
-            return new PageEventArgs(DeploymentAttribute.GetComponentType());
+            return new ChannelViewAssigner(ChannelViewApp.GetComponentType());
         }
 
         private void CreateIONetServiceClients(PRIRORA.TalbeVik.InitParameters parameters)
@@ -118,12 +118,12 @@ namespace BroadcastChannelView
             // middle section reports 80.
             section.AddLast(CreateInitProgressReporter(20));
 
-            section.AddLast(CreateInitElement("Status Bar", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.UtilsLib.Singleton<PRIRORA.StatusBarLib.StatusBar>.Instance.Initialise(string.Format("{0} Status Bar", DeploymentAttribute.GetComponentType()), PRIRORA.NetworkTypes.AssignerRegularity.ImportantNoInterrupt, 0))));
+            section.AddLast(CreateInitElement("Status Bar", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.UtilsLib.Singleton<PRIRORA.StatusBarLib.StatusBar>.Instance.Initialise(string.Format("{0} Status Bar", ChannelViewApp.GetComponentType()), PRIRORA.NetworkTypes.AssignerRegularity.ImportantNoInterrupt, 0))));
 
             section.AddLast(CreateInitElement("MouseTouchSettings Controls", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.UtilsLib.Singleton<PRIRORA.GUICommon.MouseTouchSettingsStorage>.Instance.CreateAssignerControls())));
             section.AddLast(CreateInitElement("Modal Dialogue Client", new PRIRORA.TalbeVik.InitElementImpl(CreateModalDialogClient)));
 
-            section.AddLast(CreateInitElement("Meter Data Receiver", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.UtilsLib.Singleton<PRIRORA.MeterDataReceiverLib.MeterDataReceiver>.Instance.Init(DeploymentAttribute.GetMeterDataChannel()))));
+            section.AddLast(CreateInitElement("Meter Data Receiver", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.UtilsLib.Singleton<PRIRORA.MeterDataReceiverLib.MeterDataReceiver>.Instance.Init(ChannelViewApp.GetMeterDataChannel()))));
             section.AddLast(CreateInitElement("Create Meter Settings Controls", new PRIRORA.TalbeVik.InitElementImpl(parameters => PRIRORA.UtilsLib.Singleton<PRIRORA.MeterSlotsLib.MeterSettings>.Instance.CreateAssignerControls())));
 
             // The data root must be built here, before Load Data Root and Make Initial Assignments
@@ -184,7 +184,7 @@ namespace BroadcastChannelView
             {
                 MenuWindow = new ActivityStream(PRIRORA.SystemStartSequencerClientLib.SystemStartSequencerClientUtils.GetAppInstanceNumAsString(), GetAppName())
                 {
-                    Title = PRIRORA.UtilsLib.EnumExtensions.ToDescription(DeploymentAttribute.GetComponentType())
+                    Title = PRIRORA.UtilsLib.EnumExtensions.ToDescription(ChannelViewApp.GetComponentType())
                 };
 
                 // The closing handler is attached before the window becomes MainWindow, so every
@@ -368,13 +368,13 @@ namespace BroadcastChannelView
         private void CreateModalDialogClient(PRIRORA.TalbeVik.InitParameters parameters)
         {
             var modalDialogDisplay = new GUIFramework.ModalDialog.MainScreenAppModalDialogDisplay(base.App);
-            PRIRORA.ModalDialogLib.Network.DialogClient.CreateClient(DeploymentAttribute.GetComponentType(), modalDialogDisplay);
-            modalDialogDisplay.DialogOpening += DeploymentAttribute.OnDialogOpening;
+            PRIRORA.ModalDialogLib.Network.DialogClient.CreateClient(ChannelViewApp.GetComponentType(), modalDialogDisplay);
+            modalDialogDisplay.DialogOpening += ChannelViewApp.OnDialogOpening;
         }
 
         private void BuildDataRoot(PRIRORA.TalbeVik.InitParameters parameters)
         {
-            DataRoot = new StreamLoader(DeploymentAttribute.GetScreenViewMenuRootItem());
+            DataRoot = new StreamLoader(ChannelViewApp.GetScreenViewMenuRootItem());
         }
 
         private void LoadDataRoot(PRIRORA.TalbeVik.InitParameters parameters)
