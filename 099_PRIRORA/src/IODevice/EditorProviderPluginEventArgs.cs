@@ -25,7 +25,7 @@ namespace IODevice
                     .Select(enumType.GetField)
                     .Select(GetBehaviours)
                     .Zip(Enum.GetValues(enumType).Cast<TEnum>(),
-                        (behaviours, value) => new PageOptionsPluginEventArgs<ParameterBehaviours, TEnum>(behaviours, value))
+                        (behaviours, value) => new BehaviourValuePair<ParameterBehaviours, TEnum>(behaviours, value))
                     .ToDictionary(x => x.value, x => x.behaviour);
             // Overrides are applied to the shared cached instances, so they persist into later
             // calls for the same field.

@@ -349,18 +349,18 @@ namespace PRIRORA.IODevice.Parameter
         /// <summary>
         /// A set of tokens in nominal order used to make the parameter read only.
         /// </summary>
-        private readonly List<AssemblyTablePluginEventArgs> m_readOnlyTokens = new List<AssemblyTablePluginEventArgs>(2);
+        private readonly List<ReadOnlyTokenEntry> m_readOnlyTokens = new List<ReadOnlyTokenEntry>(2);
 
         /// <summary>
         /// This pairs a read-only token with whether it also blocks resets. Both fields are fixed
         /// at construction.
         /// </summary>
-        private class AssemblyTablePluginEventArgs
+        private class ReadOnlyTokenEntry
         {
             private readonly Object m_token;
             private readonly bool m_appliedDuringReset;
 
-            internal AssemblyTablePluginEventArgs(Object token, bool appliedDuringReset)
+            internal ReadOnlyTokenEntry(Object token, bool appliedDuringReset)
             {
                 m_token = token;
                 m_appliedDuringReset = appliedDuringReset;
@@ -437,7 +437,7 @@ namespace PRIRORA.IODevice.Parameter
                         return false;
                     }
                     // Set the parameter as read-only
-                    m_readOnlyTokens.Add(new AssemblyTablePluginEventArgs(token, appliedDuringReset));
+                    m_readOnlyTokens.Add(new ReadOnlyTokenEntry(token, appliedDuringReset));
                 }
                 else
                 {
@@ -477,7 +477,7 @@ namespace PRIRORA.IODevice.Parameter
         {
             get
             {
-                ReadOnlyCollection<AssemblyTablePluginEventArgs> tokensCopy;
+                ReadOnlyCollection<ReadOnlyTokenEntry> tokensCopy;
                 lock (m_readOnlyTokens)
                 {
                     // AsReadOnly wraps the live list rather than copying it. The enumeration below
