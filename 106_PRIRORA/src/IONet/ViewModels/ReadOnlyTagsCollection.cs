@@ -6,7 +6,7 @@ namespace IONet.ViewModels
     /// <summary>
     /// Tag changes are always refused: both mutators return false and leave Tags untouched.
     /// </summary>
-    abstract class ClientScopePaneEditor : ITagsCollection, IHasTags
+    abstract class ReadOnlyTagsCollection : ITagsCollection, IHasTags
     {
         public ObservableCollection<TagViewModel> Tags
         {          

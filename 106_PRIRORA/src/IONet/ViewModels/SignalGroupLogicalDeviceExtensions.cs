@@ -9,7 +9,7 @@ using Domain = PRIRORA.IONet.Domains.Domain;
 
 namespace IONet.ViewModels
 {
-    internal static class PcitureDesignerPluginEventArgs
+    internal static class SignalGroupLogicalDeviceExtensions
     {
         public static IEnumerable<LogicalDevice> UncheckDockingPane( this IList<SignalGroupedDomainsViewModel>   groups
                                                                    , FormatId                                   formatId
@@ -85,13 +85,13 @@ namespace IONet.ViewModels
         }
 
 
-        private static ushort GetIndex(TreeNodeStackPluginEventArgs<int, Domain> pair) => (ushort)pair.index;
+        private static ushort GetIndex(IndexedDomain<int, Domain> pair) => (ushort)pair.index;
 
 
-        private static TreeNodeStackPluginEventArgs<int, Domain> CreatePair(Domain domain, int index) => new TreeNodeStackPluginEventArgs<int, Domain>(index, domain);
+        private static IndexedDomain<int, Domain> CreatePair(Domain domain, int index) => new IndexedDomain<int, Domain>(index, domain);
 
 
-        private static Domain GetDomain(TreeNodeStackPluginEventArgs<int, Domain> pair) => pair.domain;
+        private static Domain GetDomain(IndexedDomain<int, Domain> pair) => pair.domain;
 
 
         public static IEnumerable<OrderedAddressSet> CopyActivity(this SignalGroupedDomainsViewModel group)
