@@ -2,9 +2,9 @@ using System.Diagnostics;
 
 namespace IONet.Views
 {
-    class BuilderScopePaneEditor
+    class TaggingTrace
     {
-        public BuilderScopePaneEditor()
+        public TaggingTrace()
         {
         }
 
