@@ -9,7 +9,7 @@ namespace PRIRORA.MidiIO
 {
     /// <summary>
     /// Shared policy makes MEF give every importer the same instance, so all routes go through one
-    /// MIDI router (EditorScopePluginEventArgs).
+    /// MIDI router (MidiSignalRouter).
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
@@ -19,7 +19,7 @@ namespace PRIRORA.MidiIO
         /// <summary>
         /// Every route added or removed by this streamer is kept in this single processor.
         /// </summary>
-        private readonly EditorScopePluginEventArgs m_sequencer = new EditorScopePluginEventArgs();
+        private readonly MidiSignalRouter m_sequencer = new MidiSignalRouter();
 
         /// <summary>
         /// Return the IONet signal that this streamer instance is associated with

@@ -10,9 +10,9 @@ namespace MidiIO
 	/// Connects and disconnects MIDI routes by network address; every outcome is traced under the
 	/// "MidiSignalRouter" source.
 	/// </summary>
-	internal sealed class EditorScopePluginEventArgs
+	internal sealed class MidiSignalRouter
 		{
-		public EditorScopePluginEventArgs()
+		public MidiSignalRouter()
 			{
 			}
 
