@@ -7,7 +7,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
-using ToolboxSet = ScreenConfigurationLib.ToolboxSet;
+using Win32Calls = ScreenConfigurationLib.Win32Calls;
 using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.ScreenConfigurationLib
@@ -81,7 +81,7 @@ namespace PRIRORA.ScreenConfigurationLib
         {
 			// Returns the current brightness and the monitor's maximum, read through the
 			// brightness VCP code.
-			return ToolboxSet.SaveLine(deviceName, 
+			return Win32Calls.SaveLine(deviceName, 
                                                 deviceIndex, 
                                                 VcpBrightnessCode, 
                                                 out currentValue, 
@@ -90,7 +90,7 @@ namespace PRIRORA.ScreenConfigurationLib
 
         public static bool SetScreenBrightness(string deviceName, UInt32 deviceIndex, UInt32 value)
         {
-			return ToolboxSet.ReplaceOptions(deviceName, 
+			return Win32Calls.ReplaceOptions(deviceName, 
                                                     deviceIndex, 
                                                     VcpBrightnessCode, 
                                                     value);
@@ -102,7 +102,7 @@ namespace PRIRORA.ScreenConfigurationLib
 			out UInt32 currentValue,
 			out UInt32 maxValue)
 		{
-			return ToolboxSet.SaveLine(
+			return Win32Calls.SaveLine(
 				deviceName,
 				deviceIndex,
 				VcpPowerModeCode,
@@ -116,7 +116,7 @@ namespace PRIRORA.ScreenConfigurationLib
 			// NotDefined marks a display without power support, so it must never be sent to the
 			// monitor.
 			PriroraAssert.Assert(powerState != PowerState.NotDefined, "NotDefined is an invalid power state for Win32Api functions");
-			return ToolboxSet.ReplaceOptions(deviceName, 
+			return Win32Calls.ReplaceOptions(deviceName, 
 												deviceIndex, 
 												VcpPowerModeCode, 
 												Convert.ToUInt16(powerState));
@@ -130,7 +130,7 @@ namespace PRIRORA.ScreenConfigurationLib
 									string deviceId, 
 									out UInt32 capabilitiesLength)
 		{
-			return ToolboxSet.FindSolution(deviceName, deviceIndex, deviceId, out capabilitiesLength);
+			return Win32Calls.FindSolution(deviceName, deviceIndex, deviceId, out capabilitiesLength);
 		}
 
         public static bool GetCapabilitiesString(string deviceName, UInt32 deviceIndex, string deviceId, out string capabilities)
@@ -143,7 +143,7 @@ namespace PRIRORA.ScreenConfigurationLib
 			
 			if (result)
 			{
-				result = ToolboxSet.UpdateGroup(deviceName, deviceIndex, capabilitiesLength, out capabilities);
+				result = Win32Calls.UpdateGroup(deviceName, deviceIndex, capabilitiesLength, out capabilities);
 			}
 			else
 			{

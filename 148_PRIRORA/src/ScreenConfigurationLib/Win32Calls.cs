@@ -10,7 +10,7 @@ namespace ScreenConfigurationLib
     /// Wraps the display configuration, monitor enumeration and monitor control calls; failures are
     /// traced through the "Win32Calls" source rather than thrown.
     /// </summary>
-    internal static class ToolboxSet
+    internal static class Win32Calls
     {
         private static readonly PRIRORA.Severity.SeverityTraceSource log =
             new PRIRORA.Severity.SeverityTraceSource("Win32Calls", SourceLevels.Warning);
