@@ -124,7 +124,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.Options
 			reporter.IsSelected = last.IsSelected;
 
 			// The regularities allowed for this view
-			var eventArgs = new ConnectionProviderPluginEventArgs();
+			var eventArgs = new AllowedRegularityFilter();
 			// A null result means no filtering: ResolveTreeNode then keeps every child.
 			eventArgs.AllowedRegularities = SaveConfig();
 
@@ -367,7 +367,7 @@ namespace PRIRORA.SetupMenu.Controls.Broadcast.Options
 		/// </summary>
 		private object mouseDownSend;
 
-		private sealed class ConnectionProviderPluginEventArgs
+		private sealed class AllowedRegularityFilter
 		{
 			public IEnumerable<AssignerRegularity> AllowedRegularities;
 
