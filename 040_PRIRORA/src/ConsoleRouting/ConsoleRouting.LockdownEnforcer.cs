@@ -103,13 +103,13 @@ namespace ConsoleRouting
 
    private readonly NetManager m_parentNet;
    private readonly DiagnosticLockdownController m_lockdownController;
-   private readonly DiskStreamPluginEventArgs m_lockdownCmd;
+   private readonly LockdownCommands m_lockdownCmd;
 
    public LockdownCommand(NetManager netManager)
     {
      m_parentNet = netManager;
      m_lockdownController = new DiagnosticLockdownController(netManager);
-     m_lockdownCmd = new DiskStreamPluginEventArgs(netManager);
+     m_lockdownCmd = new LockdownCommands(netManager);
     }
 
    public CmdBase Command => new Cmd(

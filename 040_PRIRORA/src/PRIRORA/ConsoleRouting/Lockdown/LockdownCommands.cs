@@ -15,11 +15,11 @@ namespace PRIRORA.ConsoleRouting.Lockdown
 
 namespace ConsoleRouting
 {
-    internal sealed class DiskStreamPluginEventArgs
+    internal sealed class LockdownCommands
     {
         private readonly PRIRORA.IONet.NetManager netManager;
 
-        internal DiskStreamPluginEventArgs(NetManager netManager)
+        internal LockdownCommands(NetManager netManager)
         {
             this.netManager = netManager;
         }
