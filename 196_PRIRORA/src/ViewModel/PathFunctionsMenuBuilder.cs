@@ -124,7 +124,7 @@ namespace ViewModel
     /// Adds one group per path type, in the order given. A type that has no path nodes is left out.
     /// </summary>
     void UnregisterPage(MenuListNode captionSet, AssignerRegularity[] urlInitialized,
-                                     QueueSetAssistantService generatorID)
+                                     PathFunctionsAdder generatorID)
     {
       var preferSetsRoot = false;
 
@@ -153,7 +153,7 @@ namespace ViewModel
     /// Builds the group for one path type. Returns null when the builder reports that the type has
     /// no functions.
     /// </summary>
-    MenuListNode CleanGroup(AssignerRegularity captionSet, QueueSetAssistantService urlInitialized)
+    MenuListNode CleanGroup(AssignerRegularity captionSet, PathFunctionsAdder urlInitialized)
     {
       lock (namesToken)
       {
@@ -529,7 +529,7 @@ namespace ViewModel
     /// Signature shared by CopyPage and GenerateForm. When parentNode is null the call is a probe
     /// that builds nothing and only returns whether the regularity has any function.
     /// </summary>
-    private delegate bool QueueSetAssistantService(MenuListNode parentNode, AssignerRegularity regularity,
+    private delegate bool PathFunctionsAdder(MenuListNode parentNode, AssignerRegularity regularity,
                                                     int regular, string pathLabel);
   }
 }
