@@ -186,7 +186,7 @@ namespace USBTiles.Broadcast
                 AssignerRegularity.Bay,
                 bayRegular,
                 0,
-                (TileBitmapDisplay)m_controls[16],
+                m_controls[16],
                 true);
 
             // The wrapper count must equal the number of strips looped over, because each strip
@@ -589,7 +589,7 @@ namespace USBTiles.Broadcast
                      AssignerRegularity.Bay,
                      bayRegular, 
                      0, 
-                     (TileBitmapDisplay)m_controls[17]));
+                     m_controls[17]));
 
             this.AddControl( // Bay.Menu2.Bar
                 new LedAssignerControl(
@@ -676,7 +676,7 @@ namespace USBTiles.Broadcast
                         AssignerRegularity.Bay,
                         bayRegular,
                         currentRegular,
-                        (TileBitmapDisplay)m_controls[17 + currentRegular]));
+                        m_controls[17 + currentRegular]));
 
                 this.AddControl( // Bay.Bank.Flag
                     new LedAssignerControl(

@@ -155,7 +155,7 @@ namespace USBTiles.Broadcast
             int num = (bayRegular - AssignerRegularityHelper.Min(AssignerRegularity.S16)) * 16 + 1;
             //menu adjustable items
             MenuTileBitmapDisplayControl bitmapDisplayControl = new MenuTileBitmapDisplayControl(
-                this, "Ts300ChannelTile.Bay.Menu1.BitmapDisplay", AssignerRegularity.S16, bayRegular, 0, (TileBitmapDisplay)m_controls[0], true);
+                this, "Ts300ChannelTile.Bay.Menu1.BitmapDisplay", AssignerRegularity.S16, bayRegular, 0, m_controls[0], true);
             // The 16 strips share the single Menu1 display; each strip gets its own wrapper slice
             // of it, and that slice is passed to the label, encoder and group-label controls
             // below.
@@ -232,7 +232,7 @@ namespace USBTiles.Broadcast
             AddPressModesAssignerControlCreator(new PressModesAssignerControlCreator(this, "Ts300ChannelTile.Bay.Menu1.Flip", AssignerRegularity.S16, bayRegular, 0, GetPushSwitch(BayElement.Menu1Flip), GetLed(BayElement.Menu1Flip), PressModesAssignerControlCreator.Modes.Hold));
 
             // Display entry 1 serves Menu2.
-            AddControl(new LayerTileBitmapDisplayControl("Ts300ChannelTile.Bay.Menu2.BitmapDisplay", AssignerRegularity.S16, bayRegular, 0, (TileBitmapDisplay)m_controls[1]));
+            AddControl(new LayerTileBitmapDisplayControl("Ts300ChannelTile.Bay.Menu2.BitmapDisplay", AssignerRegularity.S16, bayRegular, 0, m_controls[1]));
 
             //Menu2 / bank controls
             AddControl(new LedAssignerControl("Ts300ChannelTile.Bay.Menu2.Bar", AssignerRegularity.S16, bayRegular, 0, GetLed(BayElement.Menu2Bar), LedAssignerOutputHandler.Flags.None));
@@ -247,7 +247,7 @@ namespace USBTiles.Broadcast
             
             //Bank bitmap display
 
-            AddControl(new QuadBankBitmapDisplayControl(this, "Ts300ChannelTile.Bay.Bank.QuadBitmapDisplay", AssignerRegularity.S16, bayRegular, 0, (TileBitmapDisplay)m_controls[2]));
+            AddControl(new QuadBankBitmapDisplayControl(this, "Ts300ChannelTile.Bay.Bank.QuadBitmapDisplay", AssignerRegularity.S16, bayRegular, 0, m_controls[2]));
             // One bank call control per S16Bank regular. The regular is passed both as the
             // control's sub-index and to pick the switch and LED.
             foreach (int capacity3 in AssignerRegularityHelper.AllRegulars(AssignerRegularity.S16Bank))
