@@ -3,7 +3,7 @@ namespace USBTiles.Broadcast
 	/// <summary>
 	/// Numeric message IDs (for messages targeting L3-S2plus devices).
 	/// </summary>
-	internal class VectorSiteRegistryStream
+	internal class L3S2PlusMessageIds
 	{
 		/// <summary>
 		/// The "erase file(s)" confirmation.
