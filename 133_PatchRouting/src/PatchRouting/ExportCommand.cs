@@ -62,8 +62,7 @@ namespace PatchRouting
                 path = SystemFilePaths.ConfigFileDir + @"\Patching.csv";
             }
 
-            var exporter = new PatchRoutingExporter();
-            exporter.Export(path);
+            new PatchRoutingExporter().Export(path);
         }
 
 		#endregion

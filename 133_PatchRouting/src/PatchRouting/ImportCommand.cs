@@ -61,8 +61,7 @@ namespace PatchRouting
                 path = SystemFilePaths.ConfigFileDir + @"\Patching.csv";
             }
 
-            var importer = new PatchRoutingImporter();
-            importer.Import(path);
+            new PatchRoutingImporter().Import(path);
         }
 
 		#endregion

@@ -183,8 +183,7 @@ namespace RoutingEngine.ClientServices
                             // Reuse always satisfies rather than replaces and never makes affinity
                             // routes, whatever the earlier request asked for; a success stores the
                             // same addresses again.
-                            var makeRoutes = this.MakeRoutes(domains, false, operationId, false, sessionId);
-                            return makeRoutes;
+                            return this.MakeRoutes(domains, false, operationId, false, sessionId);
                         }
                     }
                 }
