@@ -11,9 +11,9 @@ namespace BroadcastEffectsMenu
         {
         }
 
-        private readonly DialogCollection  _effectsMenu = new DialogCollection();
+        private readonly EffectsMenuApp  _effectsMenu = new EffectsMenuApp();
 
-        private DialogCollection EffectsMenuApp
+        private EffectsMenuApp EffectsMenuApp
         {
             get { return _effectsMenu; }
         }

@@ -18,7 +18,7 @@ namespace BroadcastEffectsMenu
         private readonly FunctionGroup surfaceFunctions = new FunctionGroup(SurfaceFunctionGroupId);
 
         /// <summary>
-        /// These public ids are what AspectScope passes to GroupManager.Assign, so they must match
+        /// These public ids are what EffectsMenuDataRoot passes to GroupManager.Assign, so they must match
         /// the ids used to build the groups here.
         /// </summary>
         public static readonly ControlGroupId SurfaceControlGroupId = new ControlGroupId("SurfaceControls", AssignerRegularity.Continuous, 0, 0);
@@ -39,7 +39,7 @@ namespace BroadcastEffectsMenu
 
         private void AddPresetBrowserControls()
         {
-            // Each control name here must match a name built in AspectScope.Load;
+            // Each control name here must match a name built in EffectsMenuDataRoot.Load;
             // "DrivespaceControl" is one example.
             surfaceControls.AddControlGroup(
                 new ControlGroup(

@@ -13,9 +13,9 @@ using Xunit;
 namespace BroadcastEffectsMenu.Tests
 {
     /// <summary>
-    /// The effects menu's start as its app (DialogCollection) runs it: its RalneRen step with the flags the app names
+    /// The effects menu's start as its app (EffectsMenuApp) runs it: its RalneRen step with the flags the app names
     /// ("InitRalneRen"), the groups ("Function and Control Groups") and the data root's initial assignments ("Make
-    /// Initial Assignments"). The program's own assigner (MenuLoader) connects to the effects assigner server; here a
+    /// Initial Assignments"). The program's own assigner (EffectsMenuAssigner) connects to the effects assigner server; here a
     /// local assigner holds the controls, and the assignments run on a WPF dispatcher thread as in the program.
     /// </summary>
     public class BroadcastEffectsMenuTests
@@ -31,12 +31,12 @@ namespace BroadcastEffectsMenu.Tests
         public void TheAppsFlagsMakeTheViewersItsGroupsReadAndTheDataRootJoinsTheGroupsBuilt()
         {
             TestMenu.Start();
-            // The flags DialogCollection.ConfigureInitParameters gives the "InitRalneRen" step.
+            // The flags EffectsMenuApp.ConfigureInitParameters gives the "InitRalneRen" step.
             RalneRenInit.Init(RalneRenInitFlags.Wpf | RalneRenInitFlags.Windows | RalneRenInitFlags.Logging);
             Toolbar.UncheckDockingPane();
             // The data root's own assignments; its children are not built here: the effects' meters hold WPF brushes,
             // which Mono has not.
-            TestMenu.OnUi(() => ((IMakesInitialAssignments)FormatterServices.GetUninitializedObject(typeof(AspectScope))).MakeInitialAssignments());
+            TestMenu.OnUi(() => ((IMakesInitialAssignments)FormatterServices.GetUninitializedObject(typeof(EffectsMenuDataRoot))).MakeInitialAssignments());
 
             Assert.NotNull(SystemSettingsViewer.TheSettingsViewer);
             Assert.NotNull(PathNumMapViewer.TheViewer);

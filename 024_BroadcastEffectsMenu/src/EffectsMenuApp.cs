@@ -58,20 +58,20 @@ using PRIRORA.VirtualKeyboard;
 namespace BroadcastEffectsMenu
 {
     // Initializes this application 
-    internal sealed class DialogCollection : PriroraWpfApp
+    internal sealed class EffectsMenuApp : PriroraWpfApp
     {
         /// <summary>
         /// Null until the "Build Data Root" step runs, so the load, assignment and DataContext
         /// steps must come after it.
         /// </summary>
-        private AspectScope _dataRoot;
+        private EffectsMenuDataRoot _dataRoot;
         /// <summary>
         /// Null until the "Create Effects Menu Window" step, and ResolveForm and CheckImage depend
         /// on it being set.
         /// </summary>
         private ToolboxInfo _menuWindow;
 
-        private AspectScope DataRoot
+        private EffectsMenuDataRoot DataRoot
         {
             get { return _dataRoot; }
             set { _dataRoot = value; }
@@ -156,11 +156,11 @@ namespace BroadcastEffectsMenu
 
         /// <summary>
         /// The base class calls this to build the assigner, so every assigner connection starts
-        /// from MenuLoader.
+        /// from EffectsMenuAssigner.
         /// </summary>
         protected override PRIRORA.AssignerLib.Assigner CreateAssigner(InitParameters parameters)
         {
-            return new MenuLoader();
+            return new EffectsMenuAssigner();
         }
 
 
@@ -423,7 +423,7 @@ namespace BroadcastEffectsMenu
         private void FormatStub(InitParameters parameters)
         {
             // Replacing this object after "Set DataContext" would not update the window's binding.
-            DataRoot = new AspectScope();
+            DataRoot = new EffectsMenuDataRoot();
         }
 
         private void QuoteReference(InitParameters parameters)

@@ -22,13 +22,13 @@ using PRIRORA.UtilsLib;
 namespace BroadcastEffectsMenu
 {
     // This class is used to initialize this app's connection to the Effects Assigner
-    internal class MenuLoader : PRIRORA.AssignerNetworked.ConnectedAssigner, IReportsAssignerDictionarySizes
+    internal class EffectsMenuAssigner : PRIRORA.AssignerNetworked.ConnectedAssigner, IReportsAssignerDictionarySizes
     {
         /// <summary>
         /// Created in the constructor with this instance as its size reporter.
         /// </summary>
         private readonly AssignerDictionarySizeManager _rootLog;
-        public MenuLoader()
+        public EffectsMenuAssigner()
             : base(ServerLocation.GatewayToEffectsAssigner,
                 ComponentType.EffectsMenu,
                 Singleton<HostNetworkInfo>.Instance,

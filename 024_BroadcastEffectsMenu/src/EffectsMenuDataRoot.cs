@@ -13,11 +13,11 @@ namespace BroadcastEffectsMenu
     /// Root view model for the effects menu screen; it also makes the first group assignments that
     /// map its controls and functions to the hardware surface.
     /// </summary>
-    internal sealed class AspectScope 
+    internal sealed class EffectsMenuDataRoot 
         : PRIRORA.ApplicationViewController.ApplicationIncludes.SkeletonRootViewModel
         , IMakesInitialAssignments
     {
-        public AspectScope() : base(ScreenViewMenuRootItem.Effects)
+        public EffectsMenuDataRoot() : base(ScreenViewMenuRootItem.Effects)
         {
             // Two icon sets, one per redundancy rank, are created first so that the same instances
             // can be added as children and also handed to the status strip.
