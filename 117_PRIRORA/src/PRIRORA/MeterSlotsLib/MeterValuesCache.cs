@@ -11,7 +11,7 @@ namespace PRIRORA.MeterSlotsLib
   public class MeterValuesCache : IStoresMeterValues
   {
     private readonly MeteringProfile meteringProfile;
-    private readonly SolutionLayoutPaneEditor[,] slotArray;
+    private readonly MeterSlotValues[,] slotArray;
     private const int SlotArrayMeterTypeOffset = 0;
 
     /// <summary>
@@ -28,7 +28,7 @@ namespace PRIRORA.MeterSlotsLib
 
       // The first dimension is the meter type and the second the slot number, so a profile with 3
       // types and 16 slots holds 48 entries.
-      this.slotArray = new SolutionLayoutPaneEditor[(int)meteringProfile.MaxTypes, meteringProfile.MaxSlots];
+      this.slotArray = new MeterSlotValues[(int)meteringProfile.MaxTypes, meteringProfile.MaxSlots];
       for (var i = 0; i < meteringProfile.MaxTypes; i++)
       {
         for (var j = 0; j < meteringProfile.MaxSlots; j++)

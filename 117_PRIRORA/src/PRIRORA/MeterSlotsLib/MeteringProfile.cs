@@ -81,21 +81,21 @@ namespace PRIRORA.MeterSlotsLib
         /// the profile's SignalFormat.
         /// </summary>
         /// <returns>Factory for meter slot values.</returns>
-        internal Func<SolutionLayoutPaneEditor> DeployAddin()
+        internal Func<MeterSlotValues> DeployAddin()
         {
             // The format is read once when the factory is made, so a later format change does not
             // affect factories already returned.
             switch (SignalFormat)
             {
                 case SignalFormat.Logarithmic:
-                    return () => new EmulatorTokenPaneEditor();
+                    return () => new LogarithmicSlotValues();
 
                 case SignalFormat.Linear:
-                    return () => new AssistantDesignerPaneEditor();
+                    return () => new LinearSlotValues();
 
                 default:
                     // Other formats get the base values with no peak hold or overload updates.
-                    return () => new SolutionLayoutPaneEditor();
+                    return () => new MeterSlotValues();
             }
         }
     }

@@ -3,13 +3,13 @@ using PRIRORA.MeterSlotsLib;
 
 namespace MeterSlots
 {
-    internal class AssistantDesignerPaneEditor : SolutionLayoutPaneEditor
+    internal class LinearSlotValues : MeterSlotValues
     {
         long peakHoldTimestamp;
 
         long overloadTimestamp;
 
-        public AssistantDesignerPaneEditor()
+        public LinearSlotValues()
         {
         }
 

@@ -4,7 +4,7 @@ using PRIRORA.UtilsLib;
 
 namespace MeterSlots
 {
-    internal class SolutionLayoutPaneEditor
+    internal class MeterSlotValues
     {
         ManuallyUpdatedFields manuallyUpdatedFields;
 
@@ -20,7 +20,7 @@ namespace MeterSlots
 
         double peakHoldVal = double.NaN;
 
-        public SolutionLayoutPaneEditor()
+        public MeterSlotValues()
         {
         }
 

@@ -3,11 +3,11 @@ using PRIRORA.MeterSlotsLib;
 
 namespace MeterSlots
 {
-    internal class EmulatorTokenPaneEditor : SolutionLayoutPaneEditor
+    internal class LogarithmicSlotValues : MeterSlotValues
     {
         long peakHoldTimestamp;
 
-        public EmulatorTokenPaneEditor()
+        public LogarithmicSlotValues()
         {
         }
 
