@@ -58,9 +58,7 @@ namespace USBTiles.Broadcast
         /// <summary>Completes loading up the progress bar.</summary>
         public void NavigateBuilder()
         {
-            // Uses the literal 200 rather than CompleteProgress, so both must be changed together
-            // to keep completion consistent.
-            this.RegisterDockingPane(200);
+            this.RegisterDockingPane(CompleteProgress);
         }
 
         /// <summary>Changes the progress value to the requested value.</summary>
@@ -70,7 +68,7 @@ namespace USBTiles.Broadcast
             this.progress = value;
             // Clamps into 1 to 255, so zero and negative input become 1 and the displayed
             // percentage is never below 0.
-            this.progress = RangeLimitHelper.RangeLimit(this.progress, 1, 255);
+            this.progress = RangeLimitHelper.RangeLimit(this.progress, 1, MaximumProgress);
         }
 
         /// <summary>Displays the current progress percentage onscreen.</summary>
