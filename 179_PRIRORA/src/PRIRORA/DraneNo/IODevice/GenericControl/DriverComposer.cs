@@ -26,7 +26,7 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
             // The monitor must exist before the health monitor below, which subscribes to its
             // AllocatedIndicesChanged event in its constructor.
             DanteDevicesMonitor danteDevicesMonitor = new DanteDevicesMonitor(); // instantiate before any of the other stuff we're going to create here.
-            PageManagerPluginEventArgs.ResolveTreeNode.PublishQueue(danteDevicesMonitor);
+            GlobalClearAllAttentionLedsPluginController.ResolveTreeNode.PublishQueue(danteDevicesMonitor);
 
             // Factories are registered before any devices are controlled, so components and
             // parameters can be built for them.
@@ -56,10 +56,10 @@ namespace PRIRORA.DraneNo.IODevice.GenericControl
         private static void RegisterDeviceControlComponentFactories()
         {
             PRIRORA.IODevice.GenericControl.DeviceControlComponentFactoryRegistry.Instance.RegisterFactories(
-                new MenuItemTablePluginEventArgs.ConnectionTablePluginEventArgs(),
+                new DeviceHasBeenBrowsedAssignerFunction.Factory(),
                 new DeviceIpAddressesAssignerFunction.Factory(),
-                new PaneAttributePluginEventArgs.ImageCollectionPluginEventArgs(),
-                new VectorManagerPluginEventArgs.ActivatorSetPluginEventArgs(),
+                new DeviceManufacturerAssignerFunction.Factory(),
+                new DeviceModelAssignerFunction.Factory(),
                 new DeviceSampleRateAssignerFunction.Factory());
         }
 

@@ -30,7 +30,7 @@ namespace DraneNo.IODevice.GenericControl
     /// <summary>
     /// Registers the clear-all-attention-leds function of each integrated Dante device with the <see cref="GlobalClearAllAttentionLedsFunction"/>.
     /// </summary>
-    internal class PageManagerPluginEventArgs
+    internal class GlobalClearAllAttentionLedsPluginController
     {
         #region Class Data and Constructors
         /// <summary>
@@ -41,21 +41,21 @@ namespace DraneNo.IODevice.GenericControl
         /// <summary>
         /// private constructor for singleton behaviour
         /// </summary>
-        private PageManagerPluginEventArgs()
+        private GlobalClearAllAttentionLedsPluginController()
         {
         }
         #endregion
 
         /// <summary>
-        /// a static instance of the singleton of the PageManagerPluginEventArgs class for when it is needed by plugin 
+        /// a static instance of the singleton of the GlobalClearAllAttentionLedsPluginController class for when it is needed by plugin 
         /// </summary>
-        [NotNull] private static readonly Lazy<PageManagerPluginEventArgs> instance =
-            new Lazy<PageManagerPluginEventArgs>(() => new PageManagerPluginEventArgs());
+        [NotNull] private static readonly Lazy<GlobalClearAllAttentionLedsPluginController> instance =
+            new Lazy<GlobalClearAllAttentionLedsPluginController>(() => new GlobalClearAllAttentionLedsPluginController());
 
         /// <summary>
-        /// The PageManagerPluginEventArgs singleton used to implement global clearing of attention leds.
+        /// The GlobalClearAllAttentionLedsPluginController singleton used to implement global clearing of attention leds.
         /// </summary>
-        [NotNull] public static PageManagerPluginEventArgs ResolveTreeNode
+        [NotNull] public static GlobalClearAllAttentionLedsPluginController ResolveTreeNode
         {
             // Lazy creates the single instance on first access, so no work is done until the
             // plugin asks for it.

@@ -11,16 +11,16 @@ namespace DraneNo.IODevice.GenericControl
     /// <summary>
     /// The part of a dante device control page that displays the model name of the device.
     /// </summary>
-    internal sealed class VectorManagerPluginEventArgs : ToolbarHelperPluginEventArgs
+    internal sealed class DeviceModelAssignerFunction : DeviceManufacturerVersionsAssignerFunction
     {
 
         /// <summary>
-        /// Constructs a new VectorManagerPluginEventArgs instance.
+        /// Constructs a new DeviceModelAssignerFunction instance.
         /// </summary>
         /// <param name="functionId">
         /// The new function's <see cref="GenericFunction.FunctionId"/>.
         /// </param>
-        public VectorManagerPluginEventArgs(FunctionId functionId)
+        public DeviceModelAssignerFunction(FunctionId functionId)
             : base(functionId, DisplayAs.String, defaultValue)
         {
         }
@@ -60,14 +60,14 @@ namespace DraneNo.IODevice.GenericControl
         /// <summary>
         /// Factory passes that is responsible for building and connecting the appropriate components.
         /// </summary>
-        public class ActivatorSetPluginEventArgs : IBuildsDeviceControlComponent //NO_BUILD Code used by task system.
+        public class Factory : IBuildsDeviceControlComponent //NO_BUILD Code used by task system.
         {
 
             /// <see cref="IBuildsDeviceControlComponent.Build"/>
             IDeviceControlComponent IBuildsDeviceControlComponent.Build(AssignerRegularity previousInstanceId, int length)
             {
                 // Builds the component under the "DeviceModel" function name.
-                return new VectorManagerPluginEventArgs(new FunctionId("DeviceModel", previousInstanceId, length));
+                return new DeviceModelAssignerFunction(new FunctionId("DeviceModel", previousInstanceId, length));
             }
         }
         #endregion

@@ -13,10 +13,10 @@ using PRIRORA.DraneNo.IODevice.GenericControl;
 namespace DraneNo.IODevice.GenericControl
 {
     /// <summary>泛型设备状态分配器</summary>
-    internal abstract class ToolbarHelperPluginEventArgs : DeviceStatusAssignerFunction
+    internal abstract class DeviceManufacturerVersionsAssignerFunction : DeviceStatusAssignerFunction
     {
-        /// <summary>初始化 <see cref="ToolbarHelperPluginEventArgs"/></summary>
-        protected ToolbarHelperPluginEventArgs(FunctionId    functionId,
+        /// <summary>初始化 <see cref="DeviceManufacturerVersionsAssignerFunction"/></summary>
+        protected DeviceManufacturerVersionsAssignerFunction(FunctionId    functionId,
                                           DisplayAs     displayAs,
                                           ValueEventArgs valueEventArgs = null) : base(functionId, displayAs, valueEventArgs)
         { }

@@ -8,17 +8,17 @@ namespace DraneNo.IODevice.GenericControl
     /// <summary>
     /// The part of a control page that displays the manufacturer of a given device.
     /// </summary>
-    internal sealed class PaneAttributePluginEventArgs : ToolbarHelperPluginEventArgs
+    internal sealed class DeviceManufacturerAssignerFunction : DeviceManufacturerVersionsAssignerFunction
     {
 
         #region Construction
         /// <summary>
-        /// Constructs a new PaneAttributePluginEventArgs instance.
+        /// Constructs a new DeviceManufacturerAssignerFunction instance.
         /// </summary>
         /// <param name="functionId">
         /// The new function's <see cref="GenericFunction.FunctionId"/>.
         /// </param>
-        public PaneAttributePluginEventArgs(FunctionId functionId)
+        public DeviceManufacturerAssignerFunction(FunctionId functionId)
             : base(functionId, DisplayAs.String, defaultValue)
         {
         }
@@ -59,7 +59,7 @@ namespace DraneNo.IODevice.GenericControl
         /// <summary>
         /// Passes to build and connect the appropriate components.
         /// </summary>
-        public class ImageCollectionPluginEventArgs : IBuildsDeviceControlComponent //NO_BUILD Code used by task system.
+        public class Factory : IBuildsDeviceControlComponent //NO_BUILD Code used by task system.
         {
             #region IBuildsDeviceControlComponent Members
 
@@ -69,7 +69,7 @@ namespace DraneNo.IODevice.GenericControl
             {
                 // Builds the component under the "DeviceManufacturer" function name.
                 return
-                    new PaneAttributePluginEventArgs
+                    new DeviceManufacturerAssignerFunction
                         (new FunctionId("DeviceManufacturer", previousInstanceId, length));
             }
             #endregion

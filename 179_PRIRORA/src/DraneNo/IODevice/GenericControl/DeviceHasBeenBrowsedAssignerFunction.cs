@@ -10,15 +10,15 @@ namespace DraneNo.IODevice.GenericControl
     /// <summary>
     /// The part of a control page that shows whether or not a given device has been browsed.
     /// </summary>
-    internal sealed class MenuItemTablePluginEventArgs : DeviceStatusAssignerFunction
+    internal sealed class DeviceHasBeenBrowsedAssignerFunction : DeviceStatusAssignerFunction
     {
         /// <summary>
-        /// Constructs a new MenuItemTablePluginEventArgs instance.
+        /// Constructs a new DeviceHasBeenBrowsedAssignerFunction instance.
         /// </summary>
         /// <param name="functionId">
         /// The new function's <see cref="GenericFunction.FunctionId"/>.
         /// </param>
-        public MenuItemTablePluginEventArgs(FunctionId functionId)
+        public DeviceHasBeenBrowsedAssignerFunction(FunctionId functionId)
             : base(functionId, DisplayAs.Led, LedValueEventArgs.Off)
         {
         }
@@ -85,7 +85,7 @@ namespace DraneNo.IODevice.GenericControl
         /// <summary>
         /// Summary ={Factory passes that is responsible for building and connecting the appropriate components.}
         /// </summary>
-        public class ConnectionTablePluginEventArgs : IBuildsDeviceControlComponent //NO_BUILD Code used by task system.
+        public class Factory : IBuildsDeviceControlComponent //NO_BUILD Code used by task system.
         {
             #region IBuildsDeviceControlComponent Members
 
@@ -93,7 +93,7 @@ namespace DraneNo.IODevice.GenericControl
             IDeviceControlComponent IBuildsDeviceControlComponent.Build(AssignerRegularity previousInstanceId, int length)
             {
                 // "DeviceHasBeenBrowsed" names the function built for this component.
-                return new MenuItemTablePluginEventArgs(new FunctionId("DeviceHasBeenBrowsed", previousInstanceId, length));
+                return new DeviceHasBeenBrowsedAssignerFunction(new FunctionId("DeviceHasBeenBrowsed", previousInstanceId, length));
             }
             #endregion
         }
