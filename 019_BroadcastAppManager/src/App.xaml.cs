@@ -18,9 +18,9 @@ namespace BroadcastAppManager
 	{
 		private bool contentLoaded;
 
-		private readonly AssistantDictionary app = new AssistantDictionary();
+		private readonly BroadcastAppManagerApp app = new BroadcastAppManagerApp();
 
-		private AssistantDictionary BroadcastAppManagerApp
+		private BroadcastAppManagerApp BroadcastAppManagerApp
 		{
 			get
 			{

@@ -79,7 +79,7 @@ namespace BroadcastAppManager
         /// </summary>
         public void MakeInitialAssignments()
         {
-            Singleton<GroupManager>.Instance.Assign(ContextScope.sessionToken, ContextScope.versionCollection);
+            Singleton<GroupManager>.Instance.Assign(BroadcastAppManagerGroups.sessionToken, BroadcastAppManagerGroups.versionCollection);
         }
     }
 }

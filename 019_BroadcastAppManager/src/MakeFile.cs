@@ -117,7 +117,7 @@ namespace BroadcastAppManager
 
 		protected override Assigner CreateAssigner(InitParameters parameters)
 		{
-		return new TreeNodeSite();
+		return new BroadcastAppManagerAssigner();
 		}
 
 		private void InsertPage(InitSection section)

@@ -18,7 +18,7 @@ namespace BroadcastAppManager.Tests
     /// </summary>
     public class BroadcastAppManagerTests
     {
-        private static readonly TreeNodeSite s_assigner = new TreeNodeSite();
+        private static readonly BroadcastAppManagerAssigner s_assigner = new BroadcastAppManagerAssigner();
 
         private sealed class Control : EventAssignerControl
         {
@@ -46,12 +46,12 @@ namespace BroadcastAppManager.Tests
             GC.KeepAlive(s_assigner);
             PRIRORA.TalbeVik.ProcessUtil.SetSoftwarePlatform(PRIRORA.TalbeVik.SoftwarePlatform.Windows);
             SolutionTable.CopyActivity();
-            new ContextScope().BuildGroups();
+            new BroadcastAppManagerGroups().BuildGroups();
             string overview = NetworkComponentType.Overview.GetSystemStartSequencerId();
             var loadByDefault = new Control(overview + "LoadByDefault");
             var launch = new Control(overview + "LaunchButton");
 
-            Singleton<GroupManager>.Instance.Assign(ContextScope.sessionToken, ContextScope.versionCollection);
+            Singleton<GroupManager>.Instance.Assign(BroadcastAppManagerGroups.sessionToken, BroadcastAppManagerGroups.versionCollection);
             WaitUntil(() => loadByDefault.Displays.Any());
             loadByDefault.Send(SwitchValueEventArgs.Press);
             loadByDefault.Send(SwitchValueEventArgs.Release);

@@ -21,7 +21,7 @@ namespace BroadcastAppManager
 	/// Application host: sets init parameters and fills the startup sections that build, load,
 	/// assign and show the data root.
 	/// </summary>
-	internal sealed class AssistantDictionary : PriroraWpfApp
+	internal sealed class BroadcastAppManagerApp : PriroraWpfApp
 	{
 		private EditorInvoker dataRoot;
 
@@ -51,14 +51,14 @@ namespace BroadcastAppManager
 			}
 		}
 
-		public AssistantDictionary()
+		public BroadcastAppManagerApp()
 		{
 		}
 
 		protected override void ConfigureInitParameters()
 		{
 			base.ConfigureInitParameters();
-			// Runs as a non-server assigner; CreateAssigner below returns the local TreeNodeSite.
+			// Runs as a non-server assigner; CreateAssigner below returns the local BroadcastAppManagerAssigner.
 			base.InitParameters.AddParameter("AddWpfInitSections.IsAssignerServer", false);
 			base.InitParameters.AddParameter("InitTelnetAndSeverity.Prompt", "BroadcastAppManager");
 			base.InitParameters.AddParameter("InitTelnetAndSeverity.TelnetPort", 2449);
@@ -90,7 +90,7 @@ namespace BroadcastAppManager
 
 		protected override PRIRORA.AssignerLib.Assigner CreateAssigner(InitParameters parameters)
 		{
-			return new TreeNodeSite();
+			return new BroadcastAppManagerAssigner();
 		}
 
 		private void ConfigureBeginSection(InitSection section)
@@ -113,7 +113,7 @@ namespace BroadcastAppManager
 			section.AddLast(base.CreateInitProgressReporter(50));
 			section.AddLast(base.CreateInitElement("Function and Control Groups", delegate
 			{
-				new ContextScope().BuildGroups();
+				new BroadcastAppManagerGroups().BuildGroups();
 			}));
 			section.AddLast(base.CreateInitProgressReporter(60));
 			section.AddLast(base.CreateInitElement("Load Data Root", LoadDataRoot));

@@ -12,7 +12,7 @@ namespace BroadcastAppManager
     /// <summary>
     /// Builds one app-local control group and one app-local function group covering the five apps.
     /// </summary>
-    public class ContextScope : GroupBuilder
+    public class BroadcastAppManagerGroups : GroupBuilder
     {
         #region Fields & Associaitons
 
