@@ -29,51 +29,51 @@ namespace ViewModel
       // The console options are read once, when the type is first used. An option changed after
       // that does not change which path types are offered. When HasDryPaths is set, each base type
       // below is paired with its B variant.
-      var regularpressHoldBuilderAssistantsrouteForMatrices = !Options.Options.HasDryPaths
+      var faderTypes = !Options.Options.HasDryPaths
         ? new List<AssignerRegularity> { AssignerRegularity.FaderType }
         : new List<AssignerRegularity> { AssignerRegularity.FaderType, AssignerRegularity.SourceBFaderType };
 
-      var regularpressHoldBuilderAssistantsrouteForOutputs = !Options.Options.HasDryPaths
+      var outputTypes = !Options.Options.HasDryPaths
         ? new List<AssignerRegularity> { AssignerRegularity.OutputPath }
         : new List<AssignerRegularity> { AssignerRegularity.OutputPath, AssignerRegularity.OutputBFaderType };
 
-      var regularpressHoldBuilderAssistantsrouteForDestinations = !Options.Options.HasDryPaths
+      var destinationTypes = !Options.Options.HasDryPaths
         ? new List<AssignerRegularity> { AssignerRegularity.RouteDestinationPath }
         : new List<AssignerRegularity> { AssignerRegularity.RouteDestinationPath, AssignerRegularity.DestinationBFaderType };
 
-      var activeAttribute = !Options.Options.HasDryPaths
+      var monitorTypes = !Options.Options.HasDryPaths
         ? new List<AssignerRegularity> { AssignerRegularity.Monitor }
         : new List<AssignerRegularity> { AssignerRegularity.Monitor, AssignerRegularity.TalkbackMonitorType };
 
       // The order of this list is the order of the groups in the menu: faders, then outputs, then
       // destinations, then monitors, then the types enabled by options. UnityGainComponent is
       // always added last.
-      var regularpressHoldBuilderAssistantsrouteForOutputsAndTb = new List<AssignerRegularity> { }
-        .Concat(regularpressHoldBuilderAssistantsrouteForMatrices)
-        .Concat(regularpressHoldBuilderAssistantsrouteForOutputs)
-        .Concat(regularpressHoldBuilderAssistantsrouteForDestinations)
-        .Concat(activeAttribute)
+      var menuPathTypes = new List<AssignerRegularity> { }
+        .Concat(faderTypes)
+        .Concat(outputTypes)
+        .Concat(destinationTypes)
+        .Concat(monitorTypes)
         .ToList();
 
       if (Options.Options.HasMatrices)
-        regularpressHoldBuilderAssistantsrouteForOutputsAndTb.Add(AssignerRegularity.FaderHdType);
+        menuPathTypes.Add(AssignerRegularity.FaderHdType);
 
       if (Options.Options.HasTalkbackPaths)
-        regularpressHoldBuilderAssistantsrouteForOutputsAndTb.Add(AssignerRegularity.TalkbackOutput);
+        menuPathTypes.Add(AssignerRegularity.TalkbackOutput);
 
       if (Options.Options.HasSoloBussesAndChans)
-        regularpressHoldBuilderAssistantsrouteForOutputsAndTb.Add(AssignerRegularity.DestinationBus);
+        menuPathTypes.Add(AssignerRegularity.DestinationBus);
 
       if (Options.Options.HasTrackBusPaths)
-        regularpressHoldBuilderAssistantsrouteForOutputsAndTb.Add(AssignerRegularity.TrackerBusPath);
+        menuPathTypes.Add(AssignerRegularity.TrackerBusPath);
 
       if (Options.Options.HasMixMinusPaths)
-        regularpressHoldBuilderAssistantsrouteForOutputsAndTb.Add(AssignerRegularity.MixMinusOutput);
+        menuPathTypes.Add(AssignerRegularity.MixMinusOutput);
 
-      regularpressHoldBuilderAssistantsrouteForOutputsAndTb.Add(AssignerRegularity.UnityGainComponent);
+      menuPathTypes.Add(AssignerRegularity.UnityGainComponent);
       // Shared by every instance and never rebuilt. CheckTemplate and JoinAction always work on
       // this same set of types.
-      queryDisposed = regularpressHoldBuilderAssistantsrouteForOutputsAndTb.ToArray();
+      queryDisposed = menuPathTypes.ToArray();
     }
 
     private readonly object namesToken = new object();
