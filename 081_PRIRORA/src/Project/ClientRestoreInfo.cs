@@ -25,15 +25,15 @@ namespace Project
     const int MaxRetries = 3;
 
     readonly string m_stagingRestoringDir = Path.Combine(SystemFilePaths.ProjectBackgroundDir, "Restoring");
-    readonly FlagFile m_restoreIndicatorPluginEventArgs = new FlagFile();
+    readonly FlagFile m_restoreIndicator = new FlagFile();
     static readonly SeverityTraceSource s_restoring = new SeverityTraceSource("ClientRestore", SourceLevels.Information);
 
-    readonly ServerConnections m_restorePluginEventArgs = new ServerConnections();
+    readonly ServerConnections m_restoreTracker = new ServerConnections();
 
     public ClientRestoreInfo()
     {
       // Wire the restore complete event
-      m_restorePluginEventArgs.ActiveRestoreChanged += OnRestoreComplete;
+      m_restoreTracker.ActiveRestoreChanged += OnRestoreComplete;
     }
 
     /// <summary>
@@ -44,7 +44,7 @@ namespace Project
     /// <summary>
     /// Are we waiting for a copy restore to complete
     /// </summary>
-    public bool CopyActivity => m_restorePluginEventArgs.ActiveRestoreInProgress;
+    public bool CopyActivity => m_restoreTracker.ActiveRestoreInProgress;
 
     /// <summary>
     /// Should we try to restore data to this client (or are we already in the attempts because of other clients)
@@ -52,7 +52,7 @@ namespace Project
     public bool DeployAddin(ProxyClientDetails client)
     {
       // A non-zero attempt count means restore work is already under way for this client.
-      return m_restorePluginEventArgs.GetRestoreCount(client.TagName) > 0;
+      return m_restoreTracker.GetRestoreCount(client.TagName) > 0;
     }
 
     /// <summary>
@@ -118,7 +118,7 @@ namespace Project
         logMessage = "Not restoring data to client '" + client.TagName + "' as the last attempt failed.";
         stsMessage = "Cannot restore the last showfile as the previous attempt failed.";
       }
-      else if (m_restorePluginEventArgs.GetRestoreCount(client.TagName) >= MaxRetries)
+      else if (m_restoreTracker.GetRestoreCount(client.TagName) >= MaxRetries)
       {
         logMessage = string.Format("Not restoring data to client '{0}' as the last {1} attempts failed.", client.TagName, MaxRetries);
         stsMessage = string.Format("Cannot restore the last showfile to this client as {0} previous attempts failed.", MaxRetries);
@@ -143,23 +143,23 @@ namespace Project
       if (CopyFailureDueToRemErrRetrySymbol(client))
       {
         // Set indicator file showing single shot restore has failed
-        m_restoreIndicatorPluginEventArgs.SetFlagFile(m_stagingRestoringDir);
+        m_restoreIndicator.SetFlagFile(m_stagingRestoringDir);
       }
       else
       {
         // Start background wait for completion
-        if (!m_restorePluginEventArgs.HasServer(client.TagName))
+        if (!m_restoreTracker.HasServer(client.TagName))
         {
-          m_restorePluginEventArgs.AddServer(client.TagName);
+          m_restoreTracker.AddServer(client.TagName);
         }
 
-        m_restorePluginEventArgs.IncrementRestoreCount(client.TagName);
+        m_restoreTracker.IncrementRestoreCount(client.TagName);
       }
     }
 
     public string UpdateReference(ProxyClientDetails client)
     {
-      return CopyFailureDueToRemErrRetrySymbol(client) ? "single attempt" : $"attempt {m_restorePluginEventArgs.GetRestoreCount(client.TagName)} of {MaxRetries} ({client.TagName})";
+      return CopyFailureDueToRemErrRetrySymbol(client) ? "single attempt" : $"attempt {m_restoreTracker.GetRestoreCount(client.TagName)} of {MaxRetries} ({client.TagName})";
     }
 
     /// <summary>
@@ -170,11 +170,11 @@ namespace Project
       // On completion the local Audio Server's indicator is handled instead of the remote counter.
       if (CopyFailureDueToRemErrRetrySymbol(client))
       {
-        m_restoreIndicatorPluginEventArgs.DeleteFlagFile(m_stagingRestoringDir);
+        m_restoreIndicator.DeleteFlagFile(m_stagingRestoringDir);
         return;
       }
 
-      m_restorePluginEventArgs.ResetRestoreCount(client.TagName);
+      m_restoreTracker.ResetRestoreCount(client.TagName);
     }
 
     /// <summary>
@@ -215,13 +215,12 @@ namespace Project
       }
 
       // Fail and stop trying if audio did not work the maximum number of times 
-      return remoteRestoreIndicatorClear && m_restorePluginEventArgs.GetRestoreCount(client.TagName) < MaxRetries;
+      return remoteRestoreIndicatorClear && m_restoreTracker.GetRestoreCount(client.TagName) < MaxRetries;
     }
 
     bool CopyFailureDueToLocalErr()
     {
-      bool signalFile = File.Exists(m_stagingRestoringDir);
-      return signalFile;
+      return File.Exists(m_stagingRestoringDir);
     }
 
     void OnRestoreComplete(object sender, EventArgs e)
