@@ -583,7 +583,7 @@ namespace USBTiles.Broadcast
             base.AddControl(new CompMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Comp2", AssignerRegularity.Regular, 0, 0, BroadcastTile.OtherActive2, monitorDe2LedMeterDriver));
             base.AddControl(new GateStatusMeterAssignerControl(base.TileType.ToString() + ".Focus.Meter.Gate2", AssignerRegularity.Regular, 0, 0, BroadcastTile.UnknownActive2, new GateLedMeterDriver(this.GetLed(FocusElement.Gate2Meter), GateLedMeterDriver.Style.CSeries)));
 
-            var tileMeteringMainBmdlocalMeteringLedDriver = new LedAssignerControl
+            var remoteMeterLedControl = new LedAssignerControl
                 (
                     base.TileType.ToString() + ".Focus.Meter.Remote",
                     AssignerRegularity.Regular,
@@ -594,7 +594,7 @@ namespace USBTiles.Broadcast
                 );
             base.AddControl
             (
-                tileMeteringMainBmdlocalMeteringLedDriver
+                remoteMeterLedControl
             );
             base.AddPressModesAssignerControlCreator
             (
