@@ -29,11 +29,11 @@ namespace PRIRORA.DspIO.Diagnostics
 
             // All three command providers share the same registry instance.
             var registry = DspIoRegistry.Instance;
-            var pti = new global::DspIO.SymbolCollectionPluginEventArgs();
+            var pti = new global::DspIO.TermslotCommand();
             CmdLevel.AddCmd(pti.ExitEmulator);
-            var psi = new global::DspIO.PaneInfoPluginEventArgs(registry);
+            var psi = new global::DspIO.RoutablesCommand(registry);
             CmdLevel.AddCmd(psi.UpdateReference);
-            var stack = new global::DspIO.ToolbarStackPluginEventArgs(registry, dspSignalRouter);
+            var stack = new global::DspIO.SignalroutesCommand(registry, dspSignalRouter);
             // The toolbar provider also needs the router, so it can make and break routes and not
             // just look them up.
             CmdLevel.AddCmd(stack.UpdateReference);
@@ -57,7 +57,7 @@ namespace DspIO
     /// <summary>
     /// Commands that allow the user to look up slot assignments.
     /// </summary>
-    internal sealed class SymbolCollectionPluginEventArgs
+    internal sealed class TermslotCommand
         : ShowTerminalSlotsAssignmentsCommandBase<PRIRORA.DspIO.IDspSource, PRIRORA.DspIO.IDspDest>
     {
         #region Constructors
@@ -65,7 +65,7 @@ namespace DspIO
         /// <summary>
         /// Ctor.
         /// </summary>
-        internal SymbolCollectionPluginEventArgs()
+        internal TermslotCommand()
             : base(P.Sources, P.Dests)
         {
         }
@@ -83,7 +83,7 @@ namespace DspIO
                 return new Cmd("Termslot",
                                "Queries assignments of routable DSP audio sources and dests to terminal slots.",
                                CmdCallback,
-                               new OptionalArgument(StoreDictionaryPluginEventArgs.domainName, "I/O Net Host domain within which to display assignments of DSP audio I/O to terminal slots."),
+                               new OptionalArgument(DomainDspCommandBase.domainName, "I/O Net Host domain within which to display assignments of DSP audio I/O to terminal slots."),
                                new OptionalArgument("terminalNumber", "Number of the terminal at the host(s) of interest."),
                                new OptionalArgument("terminalSlot", "Number of the slot at the terminal(s) of interest."));
             }

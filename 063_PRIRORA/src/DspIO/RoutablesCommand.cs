@@ -15,10 +15,10 @@ namespace DspIO
     /// Console command that lists which DSP sources and destinations belong to an I/O Net domain or
     /// to one soundcard I/O index.
     /// </summary>
-    internal class PaneInfoPluginEventArgs : StoreDictionaryPluginEventArgs
+    internal class RoutablesCommand : DomainDspCommandBase
 	{
 		private const string IndexArgument = "index";
-		internal PaneInfoPluginEventArgs(DspIoRegistry registry) : base(registry) {}
+		internal RoutablesCommand(DspIoRegistry registry) : base(registry) {}
 
 
 		public CmdBase UpdateReference =>
@@ -43,7 +43,7 @@ namespace DspIO
 				var showDests = args.ArgumentIsPresent(dests);
 
 				string domainName;
-				if(args.GetValueForArgument(StoreDictionaryPluginEventArgs.domainName, out domainName))
+				if(args.GetValueForArgument(DomainDspCommandBase.domainName, out domainName))
 				{
 					// Names resolve in the analog style only; a fully masked address means the
 					// name did not resolve, and the show methods assert against that.
@@ -98,7 +98,7 @@ namespace DspIO
 			if(sources.Length == 0) { Console.WriteLine("No sources."); return; }
 
 			Console.WriteLine("Sources:");
-			foreach(var text in PageListPluginEventArgs.DeleteImage(sources))
+			foreach(var text in DomainNamedDspFormatter.DeleteImage(sources))
 				Console.WriteLine(text);
 		}
 
@@ -111,7 +111,7 @@ namespace DspIO
 			if(dests.Length == 0) { Console.WriteLine("No destinations."); return; }
 
 			Console.WriteLine("Destinations:");
-			foreach(var text in PageListPluginEventArgs.DeleteImage(dests))
+			foreach(var text in DomainNamedDspFormatter.DeleteImage(dests))
 				Console.WriteLine(text);
 		}
 

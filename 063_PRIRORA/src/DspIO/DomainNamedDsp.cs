@@ -8,7 +8,7 @@ namespace DspIO
     /// its DomainName.
     /// </summary>
     /// <typeparam name="T0"></typeparam>
-    internal class ReferenceSitePluginEventArgs<T0> : System.IEquatable<ReferenceSitePluginEventArgs<T0>> where T0:class,PRIRORA.RoutingEngine.IO.IRoutable
+    internal class DomainNamedDsp<T0> : System.IEquatable<DomainNamedDsp<T0>> where T0:class,PRIRORA.RoutingEngine.IO.IRoutable
     {
         /// <summary>
         /// Gets the resolved dsp object.
@@ -24,10 +24,10 @@ namespace DspIO
         {
             // The safe cast gives null for other types, and the typed Equals returns false for
             // null.
-            return this.Equals(obj as ReferenceSitePluginEventArgs<T0>);
+            return this.Equals(obj as DomainNamedDsp<T0>);
         }
         
-        public bool Equals(ReferenceSitePluginEventArgs<T0> other)
+        public bool Equals(DomainNamedDsp<T0> other)
         {
             if (other == null)
                 return false;
@@ -52,14 +52,14 @@ namespace DspIO
         /// <summary>
         /// Resolves named DSP objects from domains and routable legs.
         /// </summary>
-        public class OutlineInfoPluginEventArgs
+        public class Factory
         {
             private readonly PRIRORA.RoutingEngine.IO.Registry<T0> _registry;
 
             /// <summary>
             /// Ctor.
             /// </summary>
-            public OutlineInfoPluginEventArgs(PRIRORA.RoutingEngine.IO.Registry<T0> registry)
+            public Factory(PRIRORA.RoutingEngine.IO.Registry<T0> registry)
             {
                 PRIRORA.UtilsLib.PriroraAssert.Assert(registry != null, "registry != null");
                 this._registry = registry;
@@ -74,7 +74,7 @@ namespace DspIO
             /// <summary>
             /// Returns a NamedDspXXXX from the specified domain.
             /// </summary>
-            public ReferenceSitePluginEventArgs<T0> ResolveTreeNode(PRIRORA.IONet.Domains.Domain domain)
+            public DomainNamedDsp<T0> ResolveTreeNode(PRIRORA.IONet.Domains.Domain domain)
             {
                 PRIRORA.UtilsLib.PriroraAssert.Assert(domain != null, "domain != null");
                 int leg;
@@ -83,14 +83,14 @@ namespace DspIO
                 T0 routable = _registry.GetByAddress(domain.Address, out leg);
                 if (routable == null)
                     return null;
-                return new ReferenceSitePluginEventArgs<T0>() { DomainName = DeleteImage.Lookup(domain.Address), DspObject = new PRIRORA.RoutingEngine.IO.RoutableLeg<T0>(routable, leg) };
+                return new DomainNamedDsp<T0>() { DomainName = DeleteImage.Lookup(domain.Address), DspObject = new PRIRORA.RoutingEngine.IO.RoutableLeg<T0>(routable, leg) };
             }
 
 
             /// <summary>
             /// Creates a NamedDspXXXX struct from the RoutableLeg.
             /// </summary>
-            public ReferenceSitePluginEventArgs<T0> ResolveTreeNode(PRIRORA.RoutingEngine.IO.RoutableLeg<T0> routableLeg)
+            public DomainNamedDsp<T0> ResolveTreeNode(PRIRORA.RoutingEngine.IO.RoutableLeg<T0> routableLeg)
             {
                 var com = _registry.GetAddress(routableLeg.Routable);
                 // A fully masked address cannot name a domain, so no result is produced.
@@ -104,7 +104,7 @@ namespace DspIO
 
                 var ddn = DeleteImage.Lookup(com);
 
-                return new ReferenceSitePluginEventArgs<T0>
+                return new DomainNamedDsp<T0>
                 {
                     DomainName = ddn,
                     DspObject = routableLeg

@@ -17,11 +17,11 @@ namespace DspIO
     /// Console command that prints the current DSP signal routes from the sources and to the
     /// destinations of a domain.
     /// </summary>
-    internal class ToolbarStackPluginEventArgs : StoreDictionaryPluginEventArgs
+    internal class SignalroutesCommand : DomainDspCommandBase
 	{
 		private readonly DspSignalRouter signalRouter;
 
-		internal ToolbarStackPluginEventArgs(DspIoRegistry registry, DspSignalRouter router) :
+		internal SignalroutesCommand(DspIoRegistry registry, DspSignalRouter router) :
 			base(registry) { signalRouter = router; }
 
 
@@ -40,7 +40,7 @@ namespace DspIO
 			string domainName;
 			// The domain argument is mandatory, so the command parser should already have rejected
 			// a call without it.
-			if(!args.GetValueForArgument(StoreDictionaryPluginEventArgs.domainName, out domainName))
+			if(!args.GetValueForArgument(DomainDspCommandBase.domainName, out domainName))
 				return;
 
 			var address = DeployFunction.Resolve(new DomainName(domainName), IoStyle.None);
@@ -131,7 +131,7 @@ namespace DspIO
 		/// Yields one " slot &lt;- source" line per leg whose input slot is routed and resolves to
 		/// a named source; unrouted legs are skipped.
 		/// </summary>
-		private IEnumerable<string> FormatDestinationRoutes(IGrouping<IDspDest,ReferenceSitePluginEventArgs<IDspDest>> destGroup)
+		private IEnumerable<string> FormatDestinationRoutes(IGrouping<IDspDest,DomainNamedDsp<IDspDest>> destGroup)
 		{
 			PriroraAssert.Assert(destGroup != null);
 
@@ -156,7 +156,7 @@ namespace DspIO
 		/// A source leg may feed several destinations, so each leg becomes a multi-line block with
 		/// one " slot -&gt; dest" line per named destination.
 		/// </summary>
-		private IEnumerable<string> FormatSourceRoutes(IGrouping<IDspSource,ReferenceSitePluginEventArgs<IDspSource>> sourceGroup)
+		private IEnumerable<string> FormatSourceRoutes(IGrouping<IDspSource,DomainNamedDsp<IDspSource>> sourceGroup)
 		{
 			PriroraAssert.Assert(sourceGroup != null);
 
@@ -174,7 +174,7 @@ namespace DspIO
 				if(routedDests.Length == 0) return null;
 
 				var sb = new StringBuilder();
-				foreach(var routestring in PageListPluginEventArgs.DeleteImage(routedDests))
+				foreach(var routestring in DomainNamedDspFormatter.DeleteImage(routedDests))
 					sb.AppendLine($" {outputSlot} -> {routestring}");
 				return sb.ToString();
 			};
@@ -183,19 +183,19 @@ namespace DspIO
 		}
 
 
-		private ContextFactoryPluginEventArgs<IDspSource, string[]> GetSourceRoutes(
-			IGrouping<IDspSource, ReferenceSitePluginEventArgs<IDspSource>> sourceGroup)
+		private SignalroutesSourceListing<IDspSource, string[]> GetSourceRoutes(
+			IGrouping<IDspSource, DomainNamedDsp<IDspSource>> sourceGroup)
 		{
 			// The routes are materialised here so the query can filter on their count without
 			// formatting twice.
-			return new ContextFactoryPluginEventArgs<IDspSource, string[]>(sourceGroup.Key, FormatSourceRoutes(sourceGroup).ToArray());
+			return new SignalroutesSourceListing<IDspSource, string[]>(sourceGroup.Key, FormatSourceRoutes(sourceGroup).ToArray());
 		}
 
 
-		private ResourceAttributePluginEventArgs<IDspDest, string[]> GetDestinationRoutes(
-			IGrouping<IDspDest, ReferenceSitePluginEventArgs<IDspDest>> destGroup)
+		private SignalroutesDestListing<IDspDest, string[]> GetDestinationRoutes(
+			IGrouping<IDspDest, DomainNamedDsp<IDspDest>> destGroup)
 		{
-			return new ResourceAttributePluginEventArgs<IDspDest, string[]>(destGroup.Key, FormatDestinationRoutes(destGroup).ToArray());
+			return new SignalroutesDestListing<IDspDest, string[]>(destGroup.Key, FormatDestinationRoutes(destGroup).ToArray());
 		}
 	}
 }

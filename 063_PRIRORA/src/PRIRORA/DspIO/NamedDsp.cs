@@ -11,7 +11,7 @@ namespace PRIRORA.DspIO
 	/// <summary>
 	/// Contains generic references to and information about DSP objects with Domains names
 	/// </summary>
-	internal class FunctionTypePaneEditor<T0> : IEquatable<FunctionTypePaneEditor<T0>> where T0 : class, IRoutable
+	internal class NamedDsp<T0> : IEquatable<NamedDsp<T0>> where T0 : class, IRoutable
 	{
 		#region properties
 
@@ -35,10 +35,10 @@ namespace PRIRORA.DspIO
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			return Equals(obj as FunctionTypePaneEditor<T0>);
+			return Equals(obj as NamedDsp<T0>);
 		}
 
-		public bool Equals(FunctionTypePaneEditor<T0> other)
+		public bool Equals(NamedDsp<T0> other)
 		{
 			if (other == null)
 				return false;
@@ -64,13 +64,13 @@ namespace PRIRORA.DspIO
 
 		#endregion
 
-		public class ProcessTablePaneEditor
+		public class Factory
 		{
 			private readonly Registry<T0> registry;
 
 			#region construct/destruct
 
-			public ProcessTablePaneEditor(Registry<T0> registry)
+			public Factory(Registry<T0> registry)
 			{
 				PriroraAssert.Assert(registry != null, "registry != null");
 				this.registry = registry;
@@ -85,7 +85,7 @@ namespace PRIRORA.DspIO
 			/// <summary>
 			/// Creates a NamedDsp from a domain.
 			/// </summary>
-			public FunctionTypePaneEditor<T0> ConnectDevice(Domain domain)
+			public NamedDsp<T0> ConnectDevice(Domain domain)
 			{
 				PriroraAssert.Assert(domain != null, "domain != null");
 
@@ -95,7 +95,7 @@ namespace PRIRORA.DspIO
 				if (pane == null)
 					return null;
 
-				return new FunctionTypePaneEditor<T0>
+				return new NamedDsp<T0>
 				{
 					DomainName = SplitFunction.Lookup(domain.Address),
 					DspObject = new RoutableLeg<T0>(pane, leg)
@@ -105,7 +105,7 @@ namespace PRIRORA.DspIO
 			/// <summary>
 			/// Creates a NamedDsp from a RoutableLeg.
 			/// </summary>
-			public FunctionTypePaneEditor<T0> ConnectDevice(RoutableLeg<T0> dspLeg)
+			public NamedDsp<T0> ConnectDevice(RoutableLeg<T0> dspLeg)
 			{
 				// A fully masked address means the routable is not registered, so no entry is
 				// made.
@@ -119,7 +119,7 @@ namespace PRIRORA.DspIO
 					address = address.CreateNested((ushort)dspLeg.Leg, default(RoutingAssignerArgs.IoStyle));
 
 				DomainName name = SplitFunction.Lookup(address);
-				return new FunctionTypePaneEditor<T0>
+				return new NamedDsp<T0>
 				{
 					DomainName = name,
 					DspObject = dspLeg

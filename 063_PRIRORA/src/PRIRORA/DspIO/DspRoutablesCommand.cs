@@ -13,7 +13,7 @@ namespace PRIRORA.DspIO
 	/// <summary>
 	/// Implements the "ROUTables" command that shows associations between DSP routables and I/O Net domains.
 	/// </summary>
-	internal class WindowQueuePaneEditor : AssemblyLoaderPaneEditor
+	internal class DspRoutablesCommand : RoutableDspCommandBase
 	{
 		#region constants
 
@@ -23,7 +23,7 @@ namespace PRIRORA.DspIO
 
 		#region construct/destruct
 
-		internal WindowQueuePaneEditor(DspIoRegistry registry)
+		internal DspRoutablesCommand(DspIoRegistry registry)
 			: base(registry) { }
 
 		#endregion
@@ -109,7 +109,7 @@ namespace PRIRORA.DspIO
 			// Callers must resolve the address first, since ViewMemory asserts the same condition.
 			PriroraAssert.Assert(!address.IsFullyMasked);
 
-			FunctionTypePaneEditor<IDspSource>[] sources = ViewMemory(address).ToArray();
+			NamedDsp<IDspSource>[] sources = ViewMemory(address).ToArray();
 			if (sources.Length == 0)
 			{
 				Console.WriteLine("No sources.");
@@ -117,7 +117,7 @@ namespace PRIRORA.DspIO
 			}
 
 			Console.WriteLine("Sources:");
-			foreach (string sourceInfo in global::DspIO.MethodSettingsPaneEditor.SplitFunction(sources))
+			foreach (string sourceInfo in global::DspIO.NamedDspFormatter.SplitFunction(sources))
 				Console.WriteLine(sourceInfo);
 		}
 
@@ -128,7 +128,7 @@ namespace PRIRORA.DspIO
 		{
 			PriroraAssert.Assert(!address.IsFullyMasked);
 
-			FunctionTypePaneEditor<IDspDest>[] dests = FindAspect(address).ToArray();
+			NamedDsp<IDspDest>[] dests = FindAspect(address).ToArray();
 			if (dests.Length == 0)
 			{
 				Console.WriteLine("No destinations.");
@@ -136,7 +136,7 @@ namespace PRIRORA.DspIO
 			}
 
 			Console.WriteLine("Destinations:");
-			foreach (string destInfo in global::DspIO.MethodSettingsPaneEditor.SplitFunction(dests))
+			foreach (string destInfo in global::DspIO.NamedDspFormatter.SplitFunction(dests))
 				Console.WriteLine(destInfo);
 		}
 

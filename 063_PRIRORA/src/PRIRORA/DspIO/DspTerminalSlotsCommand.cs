@@ -12,7 +12,7 @@ namespace PRIRORA.DspIO
 	/// <summary>
 	/// Implements the "TERMSLOT" diagnostic command.
 	/// </summary>
-	internal sealed class EmulatorManagerPaneEditor : ShowTerminalSlotsAssignmentsCommandBase<IDspSource, IDspDest>
+	internal sealed class DspTerminalSlotsCommand : ShowTerminalSlotsAssignmentsCommandBase<IDspSource, IDspDest>
 	{
 		#region construct/destruct
 
@@ -20,7 +20,7 @@ namespace PRIRORA.DspIO
 		/// Uses the slot assignment registries for DSP sources and destinations; the argument
 		/// parsing and the callback come from the base class.
 		/// </summary>
-		internal EmulatorManagerPaneEditor()
+		internal DspTerminalSlotsCommand()
 			: base(DspAudioSlotAssignmentRegistry.Sources, DspAudioSlotAssignmentRegistry.Dests) { }
 
 		#endregion

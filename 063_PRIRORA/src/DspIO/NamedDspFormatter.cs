@@ -7,7 +7,7 @@ namespace DspIO
     using System.Collections.Generic;
     using System.Linq;
 
-    internal class MethodSettingsPaneEditor
+    internal class NamedDspFormatter
     {
         private ushort justification;
 
@@ -24,7 +24,7 @@ namespace DspIO
             }
         }
 
-        public string SplitFunction<TDspObject>(FunctionTypePaneEditor<TDspObject> element)
+        public string SplitFunction<TDspObject>(NamedDsp<TDspObject> element)
             where TDspObject : class, IRoutable
         {
             string name = element.DomainName.ToString();
@@ -36,7 +36,7 @@ namespace DspIO
             return string.Format("{0}{1} ({2})", name, padding, element.DspObject);
         }
 
-        public static IEnumerable<string> SplitFunction<TDspObject>(IList<FunctionTypePaneEditor<TDspObject>> domains)
+        public static IEnumerable<string> SplitFunction<TDspObject>(IList<NamedDsp<TDspObject>> domains)
             where TDspObject : class, IRoutable
         {
             PriroraAssert.Assert(domains != null);
@@ -49,7 +49,7 @@ namespace DspIO
 
             // The cast to ushort wraps for names over 65535 characters, leaving those lines
             // unpadded.
-            var alignment = new MethodSettingsPaneEditor { Justification = (ushort)longestName.Length };
+            var alignment = new NamedDspFormatter { Justification = (ushort)longestName.Length };
 
             // Lazily evaluated; every enumeration formats the elements again.
             return from domain in domains select alignment.SplitFunction(domain);

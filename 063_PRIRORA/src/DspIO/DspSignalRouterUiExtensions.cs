@@ -8,7 +8,7 @@ namespace DspIO
     /// <summary>
     /// Utilties to ease DSP operations on the UI level.
     /// </summary>
-    internal static class FormEventArgsPluginEventArgs
+    internal static class DspSignalRouterUiExtensions
     {
         /// <summary>
         /// Attempts to perform a specified route on the DSP.

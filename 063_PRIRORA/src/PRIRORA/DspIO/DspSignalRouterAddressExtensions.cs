@@ -14,7 +14,7 @@ namespace PRIRORA.DspIO
 	/// <summary>
 	/// Address-based overloads that resolve DSP sources and destinations for the DspSignalRouter.
 	/// </summary>
-	internal static class ConditionProviderPaneEditor
+	internal static class DspSignalRouterAddressExtensions
 	{
 		#region methods
 
@@ -112,7 +112,7 @@ namespace PRIRORA.DspIO
 	/// Provides a base for classes that implement various diagnostic commands relating
 	/// to RoutableDsp aliases.
 	/// </summary>
-	internal abstract class AssemblyLoaderPaneEditor
+	internal abstract class RoutableDspCommandBase
 	{
 		/// <summary>
 		/// Argument names shared by the derived commands, so the Cmd definition and the lookup in
@@ -123,19 +123,19 @@ namespace PRIRORA.DspIO
 		public const string currentWindow = "dests";
 
 		private readonly DspIoRegistry dspIoRegistry;
-		private readonly FunctionTypePaneEditor<IDspSource>.ProcessTablePaneEditor namedSourceFactory;
-		private readonly FunctionTypePaneEditor<IDspDest>.ProcessTablePaneEditor namedDestFactory;
+		private readonly NamedDsp<IDspSource>.Factory namedSourceFactory;
+		private readonly NamedDsp<IDspDest>.Factory namedDestFactory;
 
 		#region construct/destruct
 
 		/// <summary>
 		/// The factories are built from the registry passed in and are reused for every listing.
 		/// </summary>
-		protected AssemblyLoaderPaneEditor(DspIoRegistry registry)
+		protected RoutableDspCommandBase(DspIoRegistry registry)
 		{
 			dspIoRegistry = registry;
-			namedSourceFactory = new FunctionTypePaneEditor<IDspSource>.ProcessTablePaneEditor(DspIoRegistry.Sources);
-			namedDestFactory = new FunctionTypePaneEditor<IDspDest>.ProcessTablePaneEditor(DspIoRegistry.Dests);
+			namedSourceFactory = new NamedDsp<IDspSource>.Factory(DspIoRegistry.Sources);
+			namedDestFactory = new NamedDsp<IDspDest>.Factory(DspIoRegistry.Dests);
 		}
 
 		#endregion
@@ -155,12 +155,12 @@ namespace PRIRORA.DspIO
 		/// <summary>
 		/// Gets the cached NamedDsp factory for DSP sources
 		/// </summary>
-		public FunctionTypePaneEditor<IDspSource>.ProcessTablePaneEditor NamedSourceFactory { get { return namedSourceFactory; } }
+		public NamedDsp<IDspSource>.Factory NamedSourceFactory { get { return namedSourceFactory; } }
 
 		/// <summary>
 		/// Gets the cached NamedDsp factory for DSP destinations
 		/// </summary>
-		public FunctionTypePaneEditor<IDspDest>.ProcessTablePaneEditor NamedDestFactory { get { return namedDestFactory; } }
+		public NamedDsp<IDspDest>.Factory NamedDestFactory { get { return namedDestFactory; } }
 
 		#endregion
 
@@ -169,7 +169,7 @@ namespace PRIRORA.DspIO
 		/// <summary>
 		/// Lists all DSP sources within the scope of the given address.
 		/// </summary>
-		public IEnumerable<FunctionTypePaneEditor<IDspSource>> ViewMemory(Address address)
+		public IEnumerable<NamedDsp<IDspSource>> ViewMemory(Address address)
 		{
 			// A fully masked address is rejected, so a listing can never span every domain.
 			PriroraAssert.Assert(!address.IsFullyMasked, "!address.IsFullyMasked");
@@ -186,7 +186,7 @@ namespace PRIRORA.DspIO
 		/// <summary>
 		/// Lists all DSP destinations within the scope of the given address.
 		/// </summary>
-		public IEnumerable<FunctionTypePaneEditor<IDspDest>> FindAspect(Address address)
+		public IEnumerable<NamedDsp<IDspDest>> FindAspect(Address address)
 		{
 			// Same rules as ViewMemory, applied to output domains and the destination registry.
 			PriroraAssert.Assert(!address.IsFullyMasked, "!address.IsFullyMasked");

@@ -9,7 +9,7 @@ namespace PRIRORA.DspIO
 	/// <summary>
 	/// Helpers for wrapping routables in RoutableLegs.
 	/// </summary>
-	internal static class CommandEditorPaneEditor
+	internal static class RoutableFirstLegExtensions
 	{
 		/// <summary>
 		/// Leg index given to every leg created by SplitFunction, so such wrappers always refer to
@@ -34,7 +34,7 @@ namespace PRIRORA.DspIO
 	/// Registers the DSPIO diagnostic commands with the command interpreter.
 	/// </summary>
 	[Export(typeof(IServerBootstrapComponent))]
-	internal sealed class ResourceTypePaneEditor : ServerBootstrapComponent
+	internal sealed class DspIoBootstrapComponent : ServerBootstrapComponent
 	{
 		#region construct/destruct
 
@@ -43,7 +43,7 @@ namespace PRIRORA.DspIO
 		/// the DSPIO command level and its three subcommands with the interpreter as a side effect.
 		/// </summary>
 		[ImportingConstructor]
-		private ResourceTypePaneEditor(DspSignalRouter router)
+		private DspIoBootstrapComponent(DspSignalRouter router)
 		{
 			var commandsRoot = new CmdLevel("DSPIO", "Commands relating to types in the DspIO namespace.");
 			Singleton<Interp>.Instance.AddCmd(commandsRoot);
@@ -52,13 +52,13 @@ namespace PRIRORA.DspIO
 
 			// TERMSLOT reads the slot assignment registries directly, so it takes neither the I/O
 			// registry nor the router.
-			var terminalSlots = new EmulatorManagerPaneEditor();
+			var terminalSlots = new DspTerminalSlotsCommand();
 			commandsRoot.AddCmd(terminalSlots.UpdateProcess);
 
-			var associations = new WindowQueuePaneEditor(ioRegistry);
+			var associations = new DspRoutablesCommand(ioRegistry);
 			commandsRoot.AddCmd(associations.ExitTemplate);
 
-			var commandProviders = new global::DspIO.ClientDesignerPaneEditor(ioRegistry, router);
+			var commandProviders = new global::DspIO.DspSignalRoutesCommand(ioRegistry, router);
 			commandsRoot.AddCmd(commandProviders.ExitTemplate);
 		}
 

@@ -12,11 +12,11 @@ namespace DspIO
     using System.Linq;
     using PriroraAssert = PRIRORA.UtilsLib.PriroraAssert;
 
-    internal class ClientDesignerPaneEditor : AssemblyLoaderPaneEditor
+    internal class DspSignalRoutesCommand : RoutableDspCommandBase
     {
         private readonly DspSignalRouter signalRouter;
 
-        internal ClientDesignerPaneEditor(DspIoRegistry context, DspSignalRouter outputEngine)
+        internal DspSignalRoutesCommand(DspIoRegistry context, DspSignalRouter outputEngine)
             : base(context)
         {
             this.signalRouter = outputEngine;
@@ -146,7 +146,7 @@ namespace DspIO
             }
         }
 
-        private IEnumerable<string> GetDestinationRoutes(IGrouping<IDspDest, FunctionTypePaneEditor<IDspDest>> destinationGroup)
+        private IEnumerable<string> GetDestinationRoutes(IGrouping<IDspDest, NamedDsp<IDspDest>> destinationGroup)
         {
             var formatter = new DestinationRouteFormatter();
 
@@ -166,7 +166,7 @@ namespace DspIO
             return (from leg in destinationGroup select leg.DspObject.Leg).Select(routeConstruct).WhereNotNull().ToArray();
         }
 
-        private IEnumerable<string> GetSourceRoutes(IGrouping<IDspSource, FunctionTypePaneEditor<IDspSource>> sourceGroup)
+        private IEnumerable<string> GetSourceRoutes(IGrouping<IDspSource, NamedDsp<IDspSource>> sourceGroup)
         {
             var formatter = new SourceRouteFormatter();
 
@@ -186,21 +186,21 @@ namespace DspIO
             return (from leg in sourceGroup select leg.DspObject.Leg).Select(routeConstruct).WhereNotNull().ToArray();
         }
 
-        private SelectionPaneEditor<IDspSource, string[]> CreateSourceRoutes(IGrouping<IDspSource, FunctionTypePaneEditor<IDspSource>> sourceGroup)
+        private SourceRouteListing<IDspSource, string[]> CreateSourceRoutes(IGrouping<IDspSource, NamedDsp<IDspSource>> sourceGroup)
         {
-            return new SelectionPaneEditor<IDspSource, string[]>(sourceGroup.Key, this.GetSourceRoutes(sourceGroup).ToArray());
+            return new SourceRouteListing<IDspSource, string[]>(sourceGroup.Key, this.GetSourceRoutes(sourceGroup).ToArray());
         }
 
-        private OutlineStreamPaneEditor<IDspDest, string[]> CreateDestinationRoutes(IGrouping<IDspDest, FunctionTypePaneEditor<IDspDest>> destinationGroup)
+        private DestRouteListing<IDspDest, string[]> CreateDestinationRoutes(IGrouping<IDspDest, NamedDsp<IDspDest>> destinationGroup)
         {
-            return new OutlineStreamPaneEditor<IDspDest, string[]>(destinationGroup.Key, this.GetDestinationRoutes(destinationGroup).ToArray());
+            return new DestRouteListing<IDspDest, string[]>(destinationGroup.Key, this.GetDestinationRoutes(destinationGroup).ToArray());
         }
 
         private class DestinationRouteFormatter
         {
             public Dictionary<int, RoutableLeg<IDspSource>> sourceLegs;
 
-            public ClientDesignerPaneEditor owner;
+            public DspSignalRoutesCommand owner;
 
             /// <summary>
             /// Returns null when the leg has no mapped source or its name cannot be resolved; the
@@ -228,7 +228,7 @@ namespace DspIO
         {
             public Dictionary<int, CloneableHashSet<RoutableLeg<IDspDest>>> destinationLegs;
 
-            public ClientDesignerPaneEditor owner;
+            public DspSignalRoutesCommand owner;
 
             /// <summary>
             /// Produces one line per destination of this leg, each ending in a line break, or null
@@ -251,7 +251,7 @@ namespace DspIO
                 var builder = new System.Text.StringBuilder();
                 // Names are padded to a common width so the bracketed objects line up across the
                 // lines of one leg.
-                var tupleConstruct = MethodSettingsPaneEditor.SplitFunction(routes);
+                var tupleConstruct = NamedDspFormatter.SplitFunction(routes);
                 foreach (var tuple in tupleConstruct)
                 {
                     builder.AppendLine($" {config} -> {tuple}");

@@ -16,7 +16,7 @@ namespace DspIO
     /// Base type which resolves I/O Net domains into named DSP sources and
     /// dests.
     /// </summary>
-    internal abstract class StoreDictionaryPluginEventArgs
+    internal abstract class DomainDspCommandBase
     {
         #region Constants
 
@@ -29,8 +29,8 @@ namespace DspIO
         #region Member Variables
 
         private readonly DspIoRegistry _rootManager;
-        private readonly ReferenceSitePluginEventArgs<I>.OutlineInfoPluginEventArgs _namedSourceFactory;
-        private readonly ReferenceSitePluginEventArgs<O>.OutlineInfoPluginEventArgs _namedDestFactory;
+        private readonly DomainNamedDsp<I>.Factory _namedSourceFactory;
+        private readonly DomainNamedDsp<O>.Factory _namedDestFactory;
 
         #endregion
 
@@ -40,13 +40,13 @@ namespace DspIO
         /// Ctor.  Protected because the base type isn't intended for public
         /// instantiation.
         /// </summary>
-        protected StoreDictionaryPluginEventArgs(DspIoRegistry dspIoRegistry)
+        protected DomainDspCommandBase(DspIoRegistry dspIoRegistry)
         {
             _rootManager = dspIoRegistry;
             // Each factory is bound to its own registry taken from the DspIoRegistry type, not
             // from the instance passed in.
-            _namedSourceFactory = new ReferenceSitePluginEventArgs<I>.OutlineInfoPluginEventArgs(DspIoRegistry.Sources);
-            _namedDestFactory = new ReferenceSitePluginEventArgs<O>.OutlineInfoPluginEventArgs(DspIoRegistry.Dests);
+            _namedSourceFactory = new DomainNamedDsp<I>.Factory(DspIoRegistry.Sources);
+            _namedDestFactory = new DomainNamedDsp<O>.Factory(DspIoRegistry.Dests);
         }
 
         #endregion
@@ -56,7 +56,7 @@ namespace DspIO
         /// <summary>
         /// Returns the matching sources according to the specified mask.
         /// </summary>
-        public IEnumerable<ReferenceSitePluginEventArgs<I>> ListDeployment(Address address)
+        public IEnumerable<DomainNamedDsp<I>> ListDeployment(Address address)
         {
             // A fully masked address is rejected before the domain tree is walked.
             PriroraAssert.Assert(!address.IsFullyMasked, "!address.IsFullyMasked");
@@ -73,7 +73,7 @@ namespace DspIO
         /// <summary>
         /// Returns the matching dests according to the specified mask.
         /// </summary>
-        public IEnumerable<ReferenceSitePluginEventArgs<O>> TestNode(Address address)
+        public IEnumerable<DomainNamedDsp<O>> TestNode(Address address)
         {
             PriroraAssert.Assert(!address.IsFullyMasked, "!address.IsFullyMasked");
             // This mirrors ListDeployment but uses the dest style and dest registry.
@@ -102,12 +102,12 @@ namespace DspIO
         /// <summary>
         /// Gets the source factory.
         /// </summary>
-        public ReferenceSitePluginEventArgs<I>.OutlineInfoPluginEventArgs NamedSourceFactory { get { return _namedSourceFactory; } }
+        public DomainNamedDsp<I>.Factory NamedSourceFactory { get { return _namedSourceFactory; } }
 
         /// <summary>
         /// Gets the dest factory.
         /// </summary>
-        public ReferenceSitePluginEventArgs<O>.OutlineInfoPluginEventArgs NamedDestFactory { get { return _namedDestFactory; } }
+        public DomainNamedDsp<O>.Factory NamedDestFactory { get { return _namedDestFactory; } }
 
         #endregion
     }
