@@ -11,7 +11,7 @@ namespace PRIRORA.GraphicsAssignerLib
     {
         private readonly int tileId;
         private readonly AutoEventAssignerControl myControl;
-        private readonly NodeManagerPaneEditor solutionAttributePluginEventArgs;
+        private readonly NodeManagerPaneEditor layerBankSwapper;
 
         /// <summary>
         /// If the bay regular has no tile, construction stops early: the control, plugin args and
@@ -30,8 +30,8 @@ namespace PRIRORA.GraphicsAssignerLib
 
             myControl = new AutoEventAssignerControl("SelectedLayerBankCtrl", AssignerRegularity.AllRegular, regular, 0);
             myControl.DisplayChanged += OnControlDisplayChanged;
-            solutionAttributePluginEventArgs = new NodeManagerPaneEditor(regular);
-            solutionAttributePluginEventArgs.RegisterAddin(tileId);
+            layerBankSwapper = new NodeManagerPaneEditor(regular);
+            layerBankSwapper.RegisterAddin(tileId);
 
             // Swap events re-deploy the plugin to whichever tile is now paired with this one.
             Singleton<SwapManager>.Instance.OnSwapEvent += OnSwap;
@@ -40,7 +40,7 @@ namespace PRIRORA.GraphicsAssignerLib
         private void OnSwap()
         {
             var swappedTileId = Singleton<SwapManager>.Instance.GetSwappedTileId(tileId);
-            solutionAttributePluginEventArgs.RegisterAddin(swappedTileId);
+            layerBankSwapper.RegisterAddin(swappedTileId);
         }
 
         private void OnControlDisplayChanged(object sender, ValueEventArgs e)

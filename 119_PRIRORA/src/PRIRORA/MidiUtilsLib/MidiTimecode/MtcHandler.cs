@@ -20,7 +20,7 @@ namespace PRIRORA.MidiUtilsLib.MidiTimecode
     private const int MtcCompletionLimitMs = 80;
 
     // Used also for locate message
-    private readonly TimecodeFrameBuilder quarterFramePluginEventArgs;
+    private readonly TimecodeFrameBuilder timecodeFrameBuilder;
 
     // Was last message a locate message?
     private int? lastLocate;
@@ -40,8 +40,8 @@ namespace PRIRORA.MidiUtilsLib.MidiTimecode
 
     public MtcHandler()
     {
-      quarterFramePluginEventArgs = new TimecodeFrameBuilder();
-      quarterFramePluginEventArgs.TimecodeReceived += QuarterFrameAssembled;
+      timecodeFrameBuilder = new TimecodeFrameBuilder();
+      timecodeFrameBuilder.TimecodeReceived += QuarterFrameAssembled;
       mtcTimeCodeCumulativeGate = new HotThrottler(0.1, 1100u, 0.2);
     }
 
@@ -116,7 +116,7 @@ namespace PRIRORA.MidiUtilsLib.MidiTimecode
       // Clears the locate time once quarter frames are accepted again, so later checks return
       // false without needing the clock.
       lastLocate = null;
-      quarterFramePluginEventArgs.ProcessQuarterFrame(data);
+      timecodeFrameBuilder.ProcessQuarterFrame(data);
     }
 
     /// <summary>
@@ -179,14 +179,14 @@ namespace PRIRORA.MidiUtilsLib.MidiTimecode
               }
               return;
             }
-            quarterFramePluginEventArgs.ProcessFullFrame(data[4], data[5], data[6], data[7]);
+            timecodeFrameBuilder.ProcessFullFrame(data[4], data[5], data[6], data[7]);
           }
         }
         else if (data[3] == 0x44)
         {
           TraceSource.TraceEvent(TraceEventType.Information, 0,
             "Received MMC Locate message.");
-          quarterFramePluginEventArgs.Reset();
+          timecodeFrameBuilder.Reset();
           // Real time SysEx message 11 bytes: 
           //     0 : SysEx start 
           //     1 : RealTimeSysExId
