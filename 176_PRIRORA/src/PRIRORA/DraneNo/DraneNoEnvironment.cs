@@ -43,7 +43,7 @@ namespace PRIRORA.DraneNo
             }
             internal void Initialise()
             {
-                global::DraneNo.DeviceTablePluginEventArgs.OpenSolution();
+                global::DraneNo.DanteDomains.OpenSolution();
             }
             internal void Terminate()
             {

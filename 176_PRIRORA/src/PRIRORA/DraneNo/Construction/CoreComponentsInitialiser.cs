@@ -14,7 +14,7 @@ namespace PRIRORA.DraneNo.Construction
 			NetworkInterfaceManager.NetworkAdapterMonitor = factories.NetworkAdapterMonitorFactory();
 			
 			// The instance is not stored; only its construction side effects matter here.
-			new MenuServicePluginEventArgs();
+			new DanteSubscriptionsFunction();
 		}
 	}
 

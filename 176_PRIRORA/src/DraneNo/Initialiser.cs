@@ -9,14 +9,14 @@ using PRIRORA.UtilsLib.Platform.Composition;
 namespace DraneNo
 {
     [Export(typeof(IServerBootstrapComponent))]
-    internal sealed class EditorListPaneEditor : IServerBootstrapComponent
+    internal sealed class Initialiser : IServerBootstrapComponent
     {
         private readonly DraneNoEnvironment environment;
         private bool isStarted;
         private readonly object syncLock = new object();
 
         [ImportingConstructor]
-        private EditorListPaneEditor(
+        private Initialiser(
             [Import] 
             DraneNoEnvironment environment)
         {

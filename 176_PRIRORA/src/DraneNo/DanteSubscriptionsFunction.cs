@@ -6,9 +6,9 @@ namespace DraneNo
 	using PRIRORA.DanteDotNet.Routing;
 	using PRIRORA.NetworkTypes;
 
-	internal class MenuServicePluginEventArgs : AssignerFunction
+	internal class DanteSubscriptionsFunction : AssignerFunction
 	{
-		public MenuServicePluginEventArgs()
+		public DanteSubscriptionsFunction()
 			: base("DanteSubscriptionsFunction", AssignerRegularity.Frequent, 0, 0, DisplayAs.TwoState, null, InputValidity.NotGreyed, OutputValidity.NotGreyed, DisplayUnits.Boolean, LedColourType.Red, true)
 		{
 		}

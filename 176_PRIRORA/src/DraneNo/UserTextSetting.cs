@@ -4,11 +4,11 @@ namespace DraneNo
 	using PRIRORA.GenericFunctionLib;
 	using PRIRORA.NetworkTypes;
 	
-	internal class StubEditorPluginEventArgs : TextGenericFunction
+	internal class UserTextSetting : TextGenericFunction
 	{
 		private string textGenericFunctionStringValue;
 	
-		public StubEditorPluginEventArgs(FunctionId functionId, string stubPatternControlInitialStringValue, string[] value)
+		public UserTextSetting(FunctionId functionId, string stubPatternControlInitialStringValue, string[] value)
 			: base(new TextValueEventArgs(stubPatternControlInitialStringValue), false)
 		{
 			// Seeding the cached value with the initial text means the first hardware update

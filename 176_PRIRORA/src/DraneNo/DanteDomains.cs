@@ -18,7 +18,7 @@ using PRIRORA.UtilsLib;
 
 namespace DraneNo
 {
-    internal static class DeviceTablePluginEventArgs
+    internal static class DanteDomains
     {
         #region Local Classes
 
@@ -172,8 +172,8 @@ namespace DraneNo
         private static readonly ConcurrentQueue<Response> responses =
             new ConcurrentQueue<Response>();
 
-        private static readonly StubEditorPluginEventArgs ddmNameOrIpAddressFunction =
-            new StubEditorPluginEventArgs(
+        private static readonly UserTextSetting ddmNameOrIpAddressFunction =
+            new UserTextSetting(
                 new FunctionId("DanteDomains.DdmNameOrIpAddress",
                                domainsRegularity,
                                AssignerRegularityHelper.Min(domainsRegularity),
@@ -208,8 +208,8 @@ namespace DraneNo
                                                "Disconnected",
                                                null);
 
-        private static readonly StubEditorPluginEventArgs userNameFunction =
-            new StubEditorPluginEventArgs(
+        private static readonly UserTextSetting userNameFunction =
+            new UserTextSetting(
                 new FunctionId("DanteDomains.UserName",
                                domainsRegularity,
                                AssignerRegularityHelper.Min(domainsRegularity),
@@ -217,8 +217,8 @@ namespace DraneNo
                 string.Empty,
                 new[] { "UsrN", "User Name" });
 
-        private static readonly ComponentStreamPluginEventArgs userPasswordFunction =
-            new ComponentStreamPluginEventArgs(
+        private static readonly UserEncryptedTextSetting userPasswordFunction =
+            new UserEncryptedTextSetting(
                 new FunctionId("DanteDomains.UserPassword",
                                domainsRegularity,
                                AssignerRegularityHelper.Min(domainsRegularity),
@@ -235,8 +235,8 @@ namespace DraneNo
                                                    new StringListValueEventArgs(emptyDomainList),
                                                    null);
 
-        private static readonly StubEditorPluginEventArgs selectedDomainFunction =
-            new StubEditorPluginEventArgs(
+        private static readonly UserTextSetting selectedDomainFunction =
+            new UserTextSetting(
                 new FunctionId("DanteDomains.SelectedDomain",
                                domainsRegularity,
                                AssignerRegularityHelper.Min(domainsRegularity),

@@ -5,11 +5,11 @@ using PRIRORA.TalbeVik.Cryptography;
 
 namespace DraneNo
 {
-	internal class ComponentStreamPluginEventArgs : EncryptedTextGenericFunction
+	internal class UserEncryptedTextSetting : EncryptedTextGenericFunction
 	{
 		private string m_theData;
 
-		public ComponentStreamPluginEventArgs(FunctionId id, string alert, string[] value)
+		public UserEncryptedTextSetting(FunctionId id, string alert, string[] value)
 			: base(new TextValueEventArgs(alert), id.Name, ProtectionScope.LocalMachine)
 		{
 			m_theData = alert;
