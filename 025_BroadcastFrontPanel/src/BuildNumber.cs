@@ -1,5 +1,5 @@
 /// <summary>
-/// The build number that the assembly version of the program carries (OutlineHelper.cs); the build wrote this class.
+/// The build number that the assembly version of the program carries (FrontPanelApp.cs); the build wrote this class.
 /// It is the number the other parts of this tree are versioned with (3.2.8.50849).
 /// </summary>
 internal static class BuildNumber

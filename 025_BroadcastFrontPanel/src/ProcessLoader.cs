@@ -3,7 +3,7 @@ using System.Windows.Forms;
 namespace BroadcastFrontPanel
 {
     /// <summary>
-    /// Holds a single shared OutlineHelper for the whole process; it is built when the type is
+    /// Holds a single shared FrontPanelApp for the whole process; it is built when the type is
     /// first used, before DeleteImage runs, so no instance of ProcessLoader is ever needed.
     /// </summary>
     class ProcessLoader
@@ -16,7 +16,7 @@ namespace BroadcastFrontPanel
 		/// Static readonly, so every call reaches the same helper and the field can't be swapped
 		/// afterwards.
 		/// </summary>
-		private static readonly OutlineHelper captionSet = new OutlineHelper();
+		private static readonly FrontPanelApp captionSet = new FrontPanelApp();
 
 		static void Main(string[] args) => DeleteImage(args);
 

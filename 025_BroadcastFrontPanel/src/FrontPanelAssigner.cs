@@ -27,7 +27,7 @@ namespace BroadcastFrontPanel
     /// </summary>
     [SuppressMessage("ReSharper", "RedundantStringFormatCall")]
     [SuppressMessage("ReSharper", "UnusedMember.Global")]
-    internal class BookmarkStream : ConnectedAssigner, IReportsAssignerDictionarySizes
+    internal class FrontPanelAssigner : ConnectedAssigner, IReportsAssignerDictionarySizes
     {
         #region Private fields
 
@@ -41,7 +41,7 @@ namespace BroadcastFrontPanel
         /// <summary>
         /// Constructor
         /// </summary>
-        public BookmarkStream()
+        public FrontPanelAssigner()
             : base(
                 ServerLocation.Remote,
                 ComponentType.FrontPanel,

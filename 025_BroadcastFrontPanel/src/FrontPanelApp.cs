@@ -57,24 +57,24 @@ namespace BroadcastFrontPanel
     /// Launches front panel processes for the Broadcast Console
     /// </summary>
     //This is in the root namespace because the namespace gets prepended to the start assembly command line, and we don't like it like this!
-    class OutlineHelper : PriroraConsoleApp
+    class FrontPanelApp : PriroraConsoleApp
     {
         public readonly int
             generatorCollection =
                 UISizes.MaxChannelViews;
 
 
-        public OutlineHelper()
+        public FrontPanelApp()
         {
             MeterSettings.MeterUpdateMs = 40.0;
         }
 
         /// <summary>
-        /// For backwards compatibility, get the assigner as a BookmarkStream object, which is the assigner object we create ourselves
+        /// For backwards compatibility, get the assigner as a FrontPanelAssigner object, which is the assigner object we create ourselves
         /// </summary>
-        private BookmarkStream BroadcastAssigner
+        private FrontPanelAssigner BroadcastAssigner
         {
-            get { return Assigner as BookmarkStream; }
+            get { return Assigner as FrontPanelAssigner; }
         }
 
         protected override void ConfigureInitOrder()
@@ -511,7 +511,7 @@ namespace BroadcastFrontPanel
 
         protected override PRIRORA.AssignerLib.Assigner CreateAssigner(InitParameters parameters)
         {
-            return new BookmarkStream();
+            return new FrontPanelAssigner();
         }
 
         private void InitialiseHostNameUtils(InitParameters parameters)
