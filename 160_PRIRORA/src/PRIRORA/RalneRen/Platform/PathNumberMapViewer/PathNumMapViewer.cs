@@ -274,13 +274,13 @@ namespace PRIRORA.RalneRen.Platform.PathNumberMapViewer
             IReadOnlyList<int> updatedDisplayNumbers = GetLastDisplayNumMap();
             // The list index is the regular, so the map [3, -1, 1] gives pairs (3,0) and (1,2)
             // once hidden entries are dropped.
-            IEnumerable<ActivatorSitePluginEventArgs<int,int>> effectiveDisplays =
+            IEnumerable<DisplayNumAndRegular<int,int>> effectiveDisplays =
                 updatedDisplayNumbers
-                    .Select((displayNumber, regular) => new ActivatorSitePluginEventArgs<int, int>(displayNumber, regular))
+                    .Select((displayNumber, regular) => new DisplayNumAndRegular<int, int>(displayNumber, regular))
                     .Where(item => item.DisplayNum != -1);
 
             Dictionary<int, int> updatedDisplayToRegular = new Dictionary<int, int>();
-            foreach (ActivatorSitePluginEventArgs<int,int> pair in effectiveDisplays)
+            foreach (DisplayNumAndRegular<int,int> pair in effectiveDisplays)
             {
                 // If two regulars share one display number, the lower regular wins the reverse
                 // lookup.

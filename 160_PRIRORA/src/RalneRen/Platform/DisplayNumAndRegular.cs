@@ -16,7 +16,7 @@ namespace RalneRen.Platform
     /// Immutable two-value holder with value equality; the values are exposed as DisplayNum and
     /// Regular.
     /// </summary>
-    internal sealed class ActivatorSitePluginEventArgs<T0, T1>
+    internal sealed class DisplayNumAndRegular<T0, T1>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly T0 captionSet;
@@ -24,7 +24,7 @@ namespace RalneRen.Platform
         private readonly T1 urlInitialized;
 
         [DebuggerHidden]
-        public ActivatorSitePluginEventArgs(T0 captionSet, T1 urlInitialized)
+        public DisplayNumAndRegular(T0 captionSet, T1 urlInitialized)
         {
             this.captionSet = captionSet;
             this.urlInitialized = urlInitialized;
@@ -53,7 +53,7 @@ namespace RalneRen.Platform
         {
             // Both values must match under the default comparers, and the argument must be this
             // exact closed generic type.
-            return value is ActivatorSitePluginEventArgs<T0, T1> e &&
+            return value is DisplayNumAndRegular<T0, T1> e &&
                 EqualityComparer<T0>.Default.Equals(captionSet, e.captionSet) &&
                 EqualityComparer<T1>.Default.Equals(urlInitialized, e.urlInitialized);
         }
