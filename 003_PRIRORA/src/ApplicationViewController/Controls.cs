@@ -12,12 +12,12 @@ namespace ApplicationViewController
     /// Restriction toggle stored with the show; it only drives the controller while level mode is
     /// enabled through BuildPartition.
     /// </summary>
-    class ControlResolver : BoolGenericFunction
+    class RestrictToOneChannelViewFunction : BoolGenericFunction
     {
         private readonly PRIRORA.ApplicationViewController.ApplicationViewController _applicationViewController;
         private bool _levelMode;
 
-        public ControlResolver(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
+        public RestrictToOneChannelViewFunction(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
             : base(BoolValueEventArgs.False, false)
         {
             _applicationViewController = applicationViewController;
@@ -56,11 +56,11 @@ namespace ApplicationViewController
     /// Forwards application view selection input to the controller; any other value type is logged
     /// as an error and dropped.
     /// </summary>
-    class BookmarkCollection : AssignerFunction
+    class ApplicationViewSelectAssignerFunction : AssignerFunction
     {
         private readonly PRIRORA.ApplicationViewController.ApplicationViewController _applicationViewController;
 
-        public BookmarkCollection(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
+        public ApplicationViewSelectAssignerFunction(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
             : base(name, assignerRegularity, id, mapPosition, DisplayAs.ApplicationViewSelect, null ,InputValidity.Enabled, OutputValidity.Enabled, DisplayUnits.Quanta,  LedColourType.Green, true)
         {
             _applicationViewController = applicationViewController;
@@ -91,11 +91,11 @@ namespace ApplicationViewController
     /// Forwards setup input to the controller; its output is internal only, so it is not shown on
     /// panel displays.
     /// </summary>
-    class MethodDictionary : AssignerFunction
+    class ApplicationViewSetupAssignerFunction : AssignerFunction
     {
         private readonly PRIRORA.ApplicationViewController.ApplicationViewController _applicationViewController;
 
-        public MethodDictionary(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
+        public ApplicationViewSetupAssignerFunction(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
             : base(name, assignerRegularity, id, mapPosition, DisplayAs.ApplicationViewSetup, null, InputValidity.Enabled, OutputValidity.InternalOnly, DisplayUnits.Quanta, LedColourType.Green, true)
         {
             _applicationViewController = applicationViewController;
@@ -127,13 +127,13 @@ namespace ApplicationViewController
     /// Switches the screen between the application view and the user-key screen; the choice is
     /// saved with the show.
     /// </summary>
-    class ImageLoader : EnumGenericFunction<ScreenID>
+    class UserKeyScreenSelectionFunction : EnumGenericFunction<ScreenID>
     {
         private ScreenID? _currentScreenID;
         private readonly PRIRORA.ApplicationViewController.ApplicationViewController _applicationViewController;
         private bool _levelMode;
 
-        public ImageLoader(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
+        public UserKeyScreenSelectionFunction(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
             : base(DefaultValue, Options, false)
         {
             _applicationViewController = applicationViewController;
@@ -179,11 +179,11 @@ namespace ApplicationViewController
     /// <summary>
     /// Forwards visibility input to the controller; other value types are logged and ignored.
     /// </summary>
-    class ReferenceTree : AssignerFunction
+    class ApplicationViewVisibilityAssignerFunction : AssignerFunction
     {
         private readonly PRIRORA.ApplicationViewController.ApplicationViewController _applicationViewController;
 
-        public ReferenceTree(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
+        public ApplicationViewVisibilityAssignerFunction(string name, AssignerRegularity assignerRegularity, int id, int mapPosition, PRIRORA.ApplicationViewController.ApplicationViewController applicationViewController)
             : base(name, assignerRegularity, id, mapPosition, DisplayAs.ApplicationViewVisibility, null, InputValidity.Enabled, OutputValidity.InternalOnly, DisplayUnits.Quanta, LedColourType.Green, true)
         {
             _applicationViewController = applicationViewController;

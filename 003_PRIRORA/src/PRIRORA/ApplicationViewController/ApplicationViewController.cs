@@ -58,10 +58,10 @@ namespace PRIRORA.ApplicationViewController
         private AutoEventAssignerControl activeLog;
         private const int wrapperInstance = 35000;
         private AddinLoader dataMap;
-        private BookmarkCollection childId;
+        private ApplicationViewSelectAssignerFunction childId;
         private AssignerFunctions.ApplicationViewMenuFunctions urlLength;
-        private ControlResolver lastOutput;
-        private ImageLoader valuesCollection;
+        private RestrictToOneChannelViewFunction lastOutput;
+        private UserKeyScreenSelectionFunction valuesCollection;
         private readonly Dictionary<KvmInternalScreenType, EventAssignerControl> rootManager = new Dictionary<KvmInternalScreenType, EventAssignerControl>();
         private readonly List<ScreenViewMenuRootItem> previousLog = new List<ScreenViewMenuRootItem>
                                                                     {
@@ -3830,15 +3830,15 @@ namespace PRIRORA.ApplicationViewController
             //function to communicate app registrations to subscribers
             dataMap = new AddinLoader("ApplicationViewDisplayFunction", AssignerRegularity.Digital, 0, 0);
 
-            childId = new BookmarkCollection("ApplicationViewSelectFunction", AssignerRegularity.Digital, 0, 0, this);
+            childId = new ApplicationViewSelectAssignerFunction("ApplicationViewSelectFunction", AssignerRegularity.Digital, 0, 0, this);
 
-            lastOutput = new ControlResolver("RestrictToOneChannelView", AssignerRegularity.Digital, 0, 0, this);
+            lastOutput = new RestrictToOneChannelViewFunction("RestrictToOneChannelView", AssignerRegularity.Digital, 0, 0, this);
 
-            valuesCollection = new ImageLoader("ApplicationViewUserKeyScreenSelection", AssignerRegularity.Digital, 0, 0, this);
+            valuesCollection = new UserKeyScreenSelectionFunction("ApplicationViewUserKeyScreenSelection", AssignerRegularity.Digital, 0, 0, this);
 
-            new MethodDictionary("ApplicationViewSetupFunction", AssignerRegularity.Digital, 0, 0, this);
+            new ApplicationViewSetupAssignerFunction("ApplicationViewSetupFunction", AssignerRegularity.Digital, 0, 0, this);
 
-            new ReferenceTree("ApplicationViewVisibilityFunction", AssignerRegularity.Digital, 0, 0, this);
+            new ApplicationViewVisibilityAssignerFunction("ApplicationViewVisibilityFunction", AssignerRegularity.Digital, 0, 0, this);
 
             //locks channel view at specified screens
             new WindowToken("AnchorChannelViewFunction", AssignerRegularity.Digital, 0, 0, this);
