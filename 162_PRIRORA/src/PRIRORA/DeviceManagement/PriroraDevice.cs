@@ -1372,7 +1372,7 @@ namespace PRIRORA.DeviceManagement
         /// Updates every module in turn. Returns true only if every step for every module
         /// succeeded; all failures are reported through progressAction and the trace, never thrown.
         /// </summary>
-        internal bool UpdateFirmware(Action<DeploymentFactoryPaneEditor> progressAction)
+        internal bool UpdateFirmware(Action<FirmwareUpdateProgress> progressAction)
         {
             PriroraDeviceProtocol priroraDeviceConnection = null;
             const string updatingFirmwarePart1Message  = "Updating tile firmware";
@@ -1385,7 +1385,7 @@ namespace PRIRORA.DeviceManagement
                 Dictionary<byte, byte[]> moduleIndexToFirmwareDataMap = GetFirmwareDataForAllModules();
 
                 // Send update message and handle the errors straight away
-                progressAction(new DeploymentFactoryPaneEditor(updatingFirmwarePart1Message, 0, inProgress: true, hasFailed: failed));
+                progressAction(new FirmwareUpdateProgress(updatingFirmwarePart1Message, 0, inProgress: true, hasFailed: failed));
 
                 // Needs a live Connection; a null one throws here and ends as a reported failure.
                 string serial = Connection.DeviceCommunication.Identifier;
@@ -1411,7 +1411,7 @@ namespace PRIRORA.DeviceManagement
 
                     int progress = GetProgressPercentage(0.25f, progressForStartingModuleFw, fractionPerModule);
 
-                    progressAction(new DeploymentFactoryPaneEditor(
+                    progressAction(new FirmwareUpdateProgress(
                         $"Sending tile firmware for module {moduleIndex}", progress, true,
                         hasFailed: failed));
 
@@ -1443,7 +1443,7 @@ namespace PRIRORA.DeviceManagement
                         // module.
                         progress = GetProgressPercentage(0.5f, progressForStartingModuleFw, fractionPerModule);
 
-                        progressAction(new DeploymentFactoryPaneEditor(
+                        progressAction(new FirmwareUpdateProgress(
                             $"Processing tile firmware for module {moduleIndex}",
                             progress, true,
                             hasFailed: failed));
@@ -1468,7 +1468,7 @@ namespace PRIRORA.DeviceManagement
                         // Restart the tile into new firmware.
                         progress = GetProgressPercentage(0.75f, progressForStartingModuleFw, fractionPerModule);
 
-                        progressAction(new DeploymentFactoryPaneEditor(
+                        progressAction(new FirmwareUpdateProgress(
                                         $"Restarting tile module {moduleIndex}",
                                         progress,
                                         true,
@@ -1498,7 +1498,7 @@ namespace PRIRORA.DeviceManagement
                     {
                         progress = GetProgressPercentage(1, progressForStartingModuleFw, fractionPerModule);
 
-                        progressAction(new DeploymentFactoryPaneEditor($"Tile firmware for module {moduleIndex} complete.",
+                        progressAction(new FirmwareUpdateProgress($"Tile firmware for module {moduleIndex} complete.",
                             progress, true, hasFailed: failed));
                     }
 
@@ -1513,14 +1513,14 @@ namespace PRIRORA.DeviceManagement
                 }
 
                 int totalProgress = 100;
-                progressAction(new DeploymentFactoryPaneEditor("Tile firmware update complete",
+                progressAction(new FirmwareUpdateProgress("Tile firmware update complete",
                     totalProgress, false, false));
                 return true;
             }
             catch (Exception e)
             {
                 int totalProgress = 0;
-                progressAction(new DeploymentFactoryPaneEditor("Tile firmware update error", totalProgress, false,
+                progressAction(new FirmwareUpdateProgress("Tile firmware update error", totalProgress, false,
                     true));
 
                 s_firmwareTrace.TraceEvent(TraceEventType.Error, 0, $"UpdateFirmware failed with {e}");

@@ -1120,7 +1120,7 @@ namespace PRIRORA.DeviceManagement
 			tile.TestDisconnect();
 		}
 
-		private static void DisplayUpdateProgress(DeploymentFactoryPaneEditor eventArgs)
+		private static void DisplayUpdateProgress(FirmwareUpdateProgress eventArgs)
 		{
 			Console.WriteLine($"{eventArgs.Message} ({eventArgs.PercentageProgress}%)");
 		}
@@ -1133,7 +1133,7 @@ namespace PRIRORA.DeviceManagement
 		/// <param name="tileId">Tile to update</param>
 		/// <param name="progressCallback">Callback to call.</param>
 		/// <returns>True if a firmware update was started for the tile, false otherwise.</returns>
-		internal bool CheckAndUpdateTile(int tileId, Action<DeploymentFactoryPaneEditor> progressCallback)
+		internal bool CheckAndUpdateTile(int tileId, Action<FirmwareUpdateProgress> progressCallback)
 		{
 			s_traceSource.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, $"User requested tile 0x{tileId:x4} firmware update.");
 			bool requestedUpdateAllowed = false;
@@ -1429,7 +1429,7 @@ namespace PRIRORA.DeviceManagement
 			/// Handles progress update events forwarding them to tempest.
 			/// </summary>
 			/// <param name="eventArgs">Arguments describing progress</param>
-			private void OnUpdateProgress(DeploymentFactoryPaneEditor eventArgs)
+			private void OnUpdateProgress(FirmwareUpdateProgress eventArgs)
 			{
 				s_traceSource.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, $"{eventArgs.Message} ({eventArgs.PercentageProgress}%)");
 				SendToDisplays(new ProgressPopupValueEventArgs(eventArgs.InProgress, eventArgs.Message, eventArgs.PercentageProgress, eventArgs.HasFailed));

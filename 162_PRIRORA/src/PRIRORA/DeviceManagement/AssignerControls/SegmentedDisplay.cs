@@ -21,12 +21,12 @@ namespace PRIRORA.DeviceManagement.AssignerControls
         /// Holds one digit's character and whether its decimal point is lit. It is immutable, so
         /// one shared instance can fill every blank position.
         /// </summary>
-        private class ControlDictionaryPluginEventArgs
+        private class SegmentedDigitData
         {
             private readonly char m_char;
             private readonly bool m_decimalPoint;
 
-            public ControlDictionaryPluginEventArgs(char character = ' ', bool decimalPoint = false)
+            public SegmentedDigitData(char character = ' ', bool decimalPoint = false)
             {
                 m_char = character;
                 m_decimalPoint = decimalPoint;
@@ -58,7 +58,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
         /// Shared blank-digit filler used for left padding. It is never modified, so every padded
         /// position can use this same instance.
         /// </summary>
-        private static ControlDictionaryPluginEventArgs _fillText = new ControlDictionaryPluginEventArgs();
+        private static SegmentedDigitData _fillText = new SegmentedDigitData();
         private readonly bool _padText;
 
         public SegmentedDisplay(IO.SegmentedDisplay.SegmentedDigit[] segmentedDigits, bool padIntsWithLeadingZeros = true)
@@ -203,13 +203,13 @@ namespace PRIRORA.DeviceManagement.AssignerControls
                 }
             }
 
-            ControlDictionaryPluginEventArgs[] segmentedDigitData = ConvertDecodedToSegmentedDigitData(displayString);
+            SegmentedDigitData[] segmentedDigitData = ConvertDecodedToSegmentedDigitData(displayString);
 
             // preformatting finished, update SegmentedDigits
             UpdateDisplays(segmentedDigitData);
         }
 
-        private void UpdateDisplays(ControlDictionaryPluginEventArgs[] charAndDpData)
+        private void UpdateDisplays(SegmentedDigitData[] charAndDpData)
         {
             // There must be exactly one entry per digit. ConvertDecodedToSegmentedDigitData pads
             // or cuts the entries to guarantee this.
@@ -281,20 +281,20 @@ namespace PRIRORA.DeviceManagement.AssignerControls
             return display.ToString($"F{fractionalDigits}", CultureInfo.InvariantCulture);
         }
 
-        private ControlDictionaryPluginEventArgs[] ConvertDecodedToSegmentedDigitData(string text)
+        private SegmentedDigitData[] ConvertDecodedToSegmentedDigitData(string text)
         {
             int digitCount;
-            List<ControlDictionaryPluginEventArgs> result = new List<ControlDictionaryPluginEventArgs>(m_numDigits);
+            List<SegmentedDigitData> result = new List<SegmentedDigitData>(m_numDigits);
             // Characters map to digits left to right. A '.' does not use a digit of its own when
             // it follows a character.
             for (digitCount = 0; digitCount < text.Length; digitCount++)
             {
-                ControlDictionaryPluginEventArgs newDigitData;
+                SegmentedDigitData newDigitData;
                 char character = text[digitCount];
                 if (character == '.')
                 {
                     // a '.' without a preceding character means blank with decimal point
-                    newDigitData = new ControlDictionaryPluginEventArgs(' ', true);
+                    newDigitData = new SegmentedDigitData(' ', true);
                 }
                 else
                 {
@@ -308,7 +308,7 @@ namespace PRIRORA.DeviceManagement.AssignerControls
                         // Skips the '.' that has been merged into this digit.
                         digitCount++;
                     }
-                    newDigitData = new ControlDictionaryPluginEventArgs(character, holdsDecimalPoint);
+                    newDigitData = new SegmentedDigitData(character, holdsDecimalPoint);
                 }
                 result.Add(newDigitData);
 

@@ -4,9 +4,9 @@ namespace TelviLor
   /// This is an immutable snapshot of a long operation's status. The values are stored as given,
   /// and the percentage is not range-checked.
   /// </summary>
-  internal struct DeploymentFactoryPaneEditor
+  internal struct FirmwareUpdateProgress
   {
-    public DeploymentFactoryPaneEditor(string message, int percentage, bool inProgress, bool hasFailed)
+    public FirmwareUpdateProgress(string message, int percentage, bool inProgress, bool hasFailed)
     {
       this.InProgress = inProgress;
       this.HasFailed = hasFailed;
