@@ -20,7 +20,7 @@ namespace AudioEngine
 
             // Not kept in a field; the AssignerFunction base is relied on to keep the control
             // reachable.
-            new EmulatorInvoker(this);
+            new External051CardUpdateFunction(this);
             versionData = new External051CardVersionDataFunction(this);
 
             // Starts with no version shown until device status arrives.

@@ -12,11 +12,11 @@ namespace AudioEngine
 	/// <summary>
 	/// Momentary control that starts a firmware update of one 051 card when pressed.
 	/// </summary>
-	internal sealed class EmulatorInvoker : AssignerFunction
+	internal sealed class External051CardUpdateFunction : AssignerFunction
 	{
 		static readonly SeverityTraceSource Logger = new SeverityTraceSource("External051CardUpdateFunction", SourceLevels.Information);
 
-		public EmulatorInvoker(AspectFactory card) :
+		public External051CardUpdateFunction(AspectFactory card) :
 			base (
 			"External051CardFirmwareUpdate",
 			AssignerRegularity.BlacklightPort,

@@ -45,7 +45,7 @@ namespace AudioEngine
 
 		private string currentVersion = "";
 		private bool consoleRestartRequired;
-		private readonly EmulatorType versionData;
+		private readonly DspSoftwareVersionDataFunction versionData;
 
 		private static readonly SeverityTraceSource trace = new SeverityTraceSource("DspSoftwareUpdater", SourceLevels.Information);
 
@@ -69,7 +69,7 @@ namespace AudioEngine
 					});
 			}
 
-			versionData = new EmulatorType(this.connection);
+			versionData = new DspSoftwareVersionDataFunction(this.connection);
 			// The status starts as not connected with no update offered, until a version is
 			// reported.
 			versionData.CleanDrive("", "", "Error: Not connected", false);
@@ -362,11 +362,11 @@ namespace AudioEngine
 		/// Publishes a single version row for this connection on the display; any input it receives
 		/// is ignored.
 		/// </summary>
-		internal sealed class EmulatorType : AssignerFunction
+		internal sealed class DspSoftwareVersionDataFunction : AssignerFunction
 		{
 			private readonly PRIRORA.AudioEngineLib.Connection connection;
 
-			public EmulatorType(PRIRORA.AudioEngineLib.Connection connection) : base(
+			public DspSoftwareVersionDataFunction(PRIRORA.AudioEngineLib.Connection connection) : base(
 					connection.DspRedundancyRank + "DspSoftwareVersionData", AssignerRegularity.advanced, 0, 0, DisplayAs.deviceSoftware, null, InputValidity.dsp, OutputValidity.database, DisplayUnits.noUnits)
 			{
 				this.connection = connection;

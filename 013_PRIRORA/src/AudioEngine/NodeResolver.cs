@@ -28,9 +28,9 @@ namespace AudioEngine
             this.connections = connection;
             this.connections.NavigateIcon(DmaErrorCommand, new Connection.StubInfo(this.OnDmaErrorCommand));
 
-            // The constructor of CommandLayout immediately fetches load data through this
+            // The constructor of LoadDataAssignerFunction immediately fetches load data through this
             // resolver, so the connections must be set first.
-            var loadDataAssignerFunction = new CommandLayout(this);
+            var loadDataAssignerFunction = new LoadDataAssignerFunction(this);
         }
 
         private static readonly SeverityTraceSource s_trace = new SeverityTraceSource("DspLoadData");
@@ -197,11 +197,11 @@ namespace AudioEngine
     /// Assigner function that shows DSP load data. Get sends a request without waiting, and Render
     /// fetches and publishes synchronously.
     /// </summary>
-    internal class CommandLayout : AssignerFunction
+    internal class LoadDataAssignerFunction : AssignerFunction
     {
         private readonly NodeResolver nodeResolver;
 
-        public CommandLayout(NodeResolver nodeResolver)
+        public LoadDataAssignerFunction(NodeResolver nodeResolver)
             : base(
                 name: "DSPLoadData", 
                 regularity: AssignerRegularity.Network, 

@@ -16,7 +16,7 @@ namespace AudioEngine
 		#region Private Fields
 
 		private readonly BrooklynSoftware versionListHolder;
-		private readonly OptionsList updateHolder;
+		private readonly BrooklynSoftwareUpdateFunction updateHolder;
 
 		#endregion
 
@@ -24,7 +24,7 @@ namespace AudioEngine
 		public OutlineProvider(string assignPrefix, string dspDisplayName)
 		{
 			this.versionListHolder = new BrooklynSoftware(assignPrefix, dspDisplayName);
-			this.updateHolder = new OptionsList(assignPrefix, dspDisplayName);
+			this.updateHolder = new BrooklynSoftwareUpdateFunction(assignPrefix, dspDisplayName);
 		}
 
 		#endregion
@@ -39,7 +39,7 @@ namespace AudioEngine
 			}
 		}
 
-		private OptionsList UpdateFunc
+		private BrooklynSoftwareUpdateFunction UpdateFunc
 		{
 			get
 			{

@@ -19,9 +19,9 @@ namespace AudioEngine
         {
             BlacklightPortIndex = blacklightPortIndex;
 
-            versionData = new ProjectManager(this);
+            versionData = new External151CardVersionDataFunction(this);
             // Kept alive by the base registration, as with the 051 update control.
-            new PaneQueue(this);
+            new External151CardUpdateFunction(this);
 
             ResetCurrentVersion();
         }
@@ -126,7 +126,7 @@ namespace AudioEngine
         }
 
         static readonly SeverityTraceSource TraceSource = new SeverityTraceSource("External151Card");
-        readonly ProjectManager versionData;
+        readonly External151CardVersionDataFunction versionData;
     }
 
     /// <summary>

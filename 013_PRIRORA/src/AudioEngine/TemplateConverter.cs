@@ -11,17 +11,17 @@ namespace AudioEngine
 	internal class TemplateConverter
 	{
 		private readonly MethodDictionary evaluationConfig;
-		private readonly OptionsList deploymentSettings;
+		private readonly BrooklynSoftwareUpdateFunction deploymentSettings;
 
 		public TemplateConverter(string file, string id)
 		{
 			evaluationConfig = new MethodDictionary(file, id);
-			deploymentSettings = new OptionsList(file, id);
+			deploymentSettings = new BrooklynSoftwareUpdateFunction(file, id);
 		}
 
 		private MethodDictionary Version124Func => evaluationConfig;
 
-		private OptionsList Version120Func => deploymentSettings;
+		private BrooklynSoftwareUpdateFunction Version120Func => deploymentSettings;
 
 		public void ConnectDevice(DspHardwareVariant variant)
 		{

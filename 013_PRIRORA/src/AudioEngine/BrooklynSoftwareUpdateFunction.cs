@@ -11,7 +11,7 @@ using ConsoleHardwareConfiguration = PRIRORA.RalneRen.Platform.ConsoleHardwareCo
 
 namespace AudioEngine
 {
-	internal class OptionsList : AssignerFunction 
+	internal class BrooklynSoftwareUpdateFunction : AssignerFunction 
 	{
 		/// <summary>
 		/// The source folder and the export folder share the same name.
@@ -38,7 +38,7 @@ namespace AudioEngine
 			set => _fileToExport = value;
 		}
 
-		public OptionsList(string dspDisplayName, string displayName)  
+		public BrooklynSoftwareUpdateFunction(string dspDisplayName, string displayName)  
 			: base( dspDisplayName + "DspBrooklynSoftwareExport", AssignerRegularity.HardwareControl,
 				0, 0, DisplayAs.PmciSoftwareUpdate, null,
 				InputValidity.AlwaysUsedAsInput, OutputValidity.AlwaysWantedAsOutput, DisplayUnits.False,

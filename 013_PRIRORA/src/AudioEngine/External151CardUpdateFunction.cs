@@ -13,11 +13,11 @@ namespace AudioEngine
   /// Momentary control that copies the bundled 151 firmware files to the first removable drive
   /// found.
   /// </summary>
-  internal class PaneQueue : AssignerFunction
+  internal class External151CardUpdateFunction : AssignerFunction
   {
     const string VersionExportFolder = @"Firmware\D151";
 
-    public PaneQueue(FormDictionary container) :
+    public External151CardUpdateFunction(FormDictionary container) :
       base(
            "External151CardFirmwareUpdate",
            AssignerRegularity.BlacklightPort,

@@ -7,9 +7,9 @@ namespace AudioEngine
     /// Assigner function that publishes external card version data to the displays for the port
     /// given by BlacklightPortIndex; it is display-only, so Input ignores everything.
     /// </summary>
-    internal sealed class ProjectManager : AssignerFunction
+    internal sealed class External151CardVersionDataFunction : AssignerFunction
     {
-        public ProjectManager(FormDictionary formDictionary)
+        public External151CardVersionDataFunction(FormDictionary formDictionary)
             : base(
                 name: "External151CardVersionData",
                 regularity: AssignerRegularity.BlacklightPort, 
