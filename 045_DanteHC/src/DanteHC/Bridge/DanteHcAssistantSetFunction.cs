@@ -12,7 +12,7 @@ namespace DanteHC.Bridge
         /// <summary>
         /// Notify the listener of a numeric value entered as text.
         /// </summary>
-        public event EventHandler<LineSetPaneEditor> ValueEntered;
+        public event EventHandler<VtlCountEntry> ValueEntered;
 
         /// <summary>
         /// Passed with every entered value so the listener can tell which side was set.
@@ -40,7 +40,7 @@ namespace DanteHC.Bridge
                 // no event.
                 if (ushort.TryParse(f.TxtValue, out g))
                 {
-                    ValueEntered?.Invoke(this, new LineSetPaneEditor(Regular, g, target));
+                    ValueEntered?.Invoke(this, new VtlCountEntry(Regular, g, target));
                 }
             }
         }

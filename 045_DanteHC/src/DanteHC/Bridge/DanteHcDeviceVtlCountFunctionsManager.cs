@@ -47,7 +47,7 @@ namespace DanteHC.Bridge
             this.UpdateDisplays();
         }
 
-        private void OnVtlCountInput(object sender, LineSetPaneEditor e)
+        private void OnVtlCountInput(object sender, VtlCountEntry e)
         {
             this.ApplyVtlCount(e.BlacklightPortNumber, e.VtlCount, e.Direction);
         }

@@ -13,14 +13,14 @@ namespace DanteHC.Bridge
     [Export(typeof(IDanteHcInitComponent))]
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
-    internal class DirectoryEventArgsPluginEventArgs : DeviceConfigReapplier, IDanteHcInitComponent
+    internal class DanteHcDeviceConfigReapplier : DeviceConfigReapplier, IDanteHcInitComponent
     {
         /// <summary>
         /// Uses the global driver lookup, so only the streaming node builder comes from
         /// composition.
         /// </summary>
         [ImportingConstructor]
-        private DirectoryEventArgsPluginEventArgs(StreamingNodeBuilder streamingNodeBuilder)
+        private DanteHcDeviceConfigReapplier(StreamingNodeBuilder streamingNodeBuilder)
             : base(streamingNodeBuilder, DeviceDriverLookup.Instance)
         {
         }

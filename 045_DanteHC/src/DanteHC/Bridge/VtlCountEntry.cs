@@ -3,9 +3,9 @@ namespace DanteHC.Bridge
     /// <summary>
     /// Event data for one VTL count entry. Its values are fixed at construction.
     /// </summary>
-    internal class LineSetPaneEditor
+    internal class VtlCountEntry
     {
-        public LineSetPaneEditor(int blacklightPortNumber, ushort vtlCount, AssistantSetTarget direction)
+        public VtlCountEntry(int blacklightPortNumber, ushort vtlCount, AssistantSetTarget direction)
         {
             this.BlacklightPortNumber = blacklightPortNumber;
             this.VtlCount = vtlCount;
