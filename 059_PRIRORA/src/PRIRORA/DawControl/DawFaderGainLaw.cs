@@ -18,7 +18,7 @@ namespace PRIRORA.DawControl
             // raises an assert.
             if (dawType.IsHuiProtocolBased())
             {
-                MemoryInvokerPluginEventArgs.ResolveTreeNode(out this.dbArray, out this.dawFaderPosArray);
+                HuiFaderLawTable.ResolveTreeNode(out this.dbArray, out this.dawFaderPosArray);
             }
             else if (dawType.IsMcuProtocolBased())
             {
@@ -49,7 +49,7 @@ namespace PRIRORA.DawControl
             }
             else
             {
-                MemoryInvokerPluginEventArgs.ResolveTreeNode(out this.dbArray, out this.dawFaderPosArray);
+                HuiFaderLawTable.ResolveTreeNode(out this.dbArray, out this.dawFaderPosArray);
                 PriroraAssert.Fail("No known fader law for DawType " + dawType.ToString());
             }
         }

@@ -73,12 +73,12 @@ namespace PRIRORA.DawControl
 
         public override OutgoingMessagePortBehaviour GetOutgoingMessagePortBehaviour(DawControlMessage msg)
         {
-            return global::DawControl.ActionServicePluginEventArgs.UncheckDockingPane(msg);
+            return global::DawControl.HuiMessagePortBehaviour.UncheckDockingPane(msg);
         }
 
         public override IncomingMessagePortBehaviour GetIncomingMessagePortBehaviour(DawControlMessage msg)
         {
-            return global::DawControl.ActionServicePluginEventArgs.DeleteImage(msg);
+            return global::DawControl.HuiMessagePortBehaviour.DeleteImage(msg);
         }
 
         /// <summary>

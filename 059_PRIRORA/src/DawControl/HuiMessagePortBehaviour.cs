@@ -7,7 +7,7 @@ namespace DawControl
     /// go to the first port only; global assign and auto-mode messages go to every port; everything
     /// else follows its own channel's port.
     /// </summary>
-    internal static class ActionServicePluginEventArgs
+    internal static class HuiMessagePortBehaviour
     {
 
 

@@ -10,7 +10,7 @@ namespace DawControl
     /// Lookup table of decibel values and fader positions on the 0 to 1022 scale, used to convert
     /// between the two.
     /// </summary>
-    internal static class MemoryInvokerPluginEventArgs
+    internal static class HuiFaderLawTable
     {
         /// <summary>
         /// Keys must be unique and in rising order, because the two lists are read out as matching
