@@ -54,7 +54,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
             AddChildren(Outputs.Cast<OutputChannelVm>());
         }
 
-        [EmulatorPluginEventArgs("AnySignalClipped")]
+        [AssignableDeviceControlAttribute("AnySignalClipped")]
         public LedAssignerControlViewModel AnySignalClipped
         {
             get
@@ -70,7 +70,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// The attribute takes two event names, so one control answers to both.
         /// </summary>
-        [EmulatorPluginEventArgs("ClearAllAttentions", "AttentionClearAll")]
+        [AssignableDeviceControlAttribute("ClearAllAttentions", "AttentionClearAll")]
         public LedSwitchAssignerControlViewModel ClearAllChannelAttentions
         {
             get
@@ -83,7 +83,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
             }
         }
 
-        [EmulatorPluginEventArgs("AnyAttentionEngaged")]
+        [AssignableDeviceControlAttribute("AnyAttentionEngaged")]
         public LedAssignerControlViewModel AnyAttentionEngaged
         {
             get

@@ -30,12 +30,12 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
             AddChildren(Inputs.Cast<CompensatedInputChannelVm>());
         }
 
-        [RegistryProviderPluginEventArgs("AnySignalClipped")]
+        [AssignableCompensatedDeviceControlAttribute("AnySignalClipped")]
         public LedAssignerControlViewModel AnySignalClipped { get; private set; }
 
         public LedSwitchAssignerControlViewModel ClearAllChannelAttentions => null;
 
-        [RegistryProviderPluginEventArgs("AnyAttentionEngaged")]
+        [AssignableCompensatedDeviceControlAttribute("AnyAttentionEngaged")]
         public LedAssignerControlViewModel AnyAttentionEngaged { get; private set; }
 
         [AssignableComponent("Inputs")]

@@ -18,16 +18,16 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 			AddChildren(LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
 		}
 
-		[RegistryProviderPluginEventArgs("OwnerName")]
+		[AssignableCompensatedDeviceControlAttribute("OwnerName")]
 		public LabelDisplayViewModel OwnerName { get; private set; }
 
-		[RegistryProviderPluginEventArgs("LocalOwnership")]
+		[AssignableCompensatedDeviceControlAttribute("LocalOwnership")]
 		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
 		/// <summary>
 		/// The second name binds the switch under the LocalOwnership scope as well.
 		/// </summary>
-		[RegistryProviderPluginEventArgs("LocalOwnershipSwitch", "LocalOwnership.Switch")]
+		[AssignableCompensatedDeviceControlAttribute("LocalOwnershipSwitch", "LocalOwnership.Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 	}
 }

@@ -27,7 +27,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
             AddChildren(gain);
         }
 
-        [DeploymentSitePluginEventArgs("GainLabel", "LineGain")]
+        [AssignableCompensatedAnalogueInputControlAttribute("GainLabel", "LineGain")]
         public ValueDisplayStringViewModel GainLabel { get; private set; }
 
         [AssignableComponent("Gain")]

@@ -32,16 +32,16 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 		[AssignableComponent("Gain")]
 		public ISelectableRealValue Gain { get; private set; }
 
-		[DeploymentSitePluginEventArgs("GainLabel", "MicGain")]
+		[AssignableCompensatedAnalogueInputControlAttribute("GainLabel", "MicGain")]
 		public ValueDisplayStringViewModel GainLabel { get; private set; }
 
-		[DeploymentSitePluginEventArgs("LimiterIn")]
+		[AssignableCompensatedAnalogueInputControlAttribute("LimiterIn")]
 		public LedSwitchAssignerControlViewModel LimiterIn { get; private set; }
 
-		[DeploymentSitePluginEventArgs("LimiterActive")]
+		[AssignableCompensatedAnalogueInputControlAttribute("LimiterActive")]
 		public LedAssignerControlViewModel LimiterActive { get; private set; }
 
-		[DeploymentSitePluginEventArgs("PhantomPower")]
+		[AssignableCompensatedAnalogueInputControlAttribute("PhantomPower")]
 		public LedSwitchAssignerControlViewModel PhantomPower { get; private set; }
 	}
 }

@@ -18,16 +18,16 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 			AddChildren(LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
 		}
 
-		[DeploymentSitePluginEventArgs("OwnerName")]
+		[AssignableCompensatedAnalogueInputControlAttribute("OwnerName")]
 		public LabelDisplayViewModel OwnerName { get; private set; }
 
-		[DeploymentSitePluginEventArgs("LocalOwnership")]
+		[AssignableCompensatedAnalogueInputControlAttribute("LocalOwnership")]
 		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
 		/// <summary>
 		/// The second name places the switch under the LocalOwnership scope.
 		/// </summary>
-		[DeploymentSitePluginEventArgs("LocalOwnershipSwitch", "LocalOwnership.Switch")]
+		[AssignableCompensatedAnalogueInputControlAttribute("LocalOwnershipSwitch", "LocalOwnership.Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 	}
 }

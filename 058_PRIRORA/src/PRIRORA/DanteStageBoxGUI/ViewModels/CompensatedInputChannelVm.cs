@@ -18,34 +18,34 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 		/// The channel's controls are all created once in the constructor and added as children, so
 		/// their setters stay private.
 		/// </summary>
-		[DeploymentSitePluginEventArgs("Name")]
+		[AssignableCompensatedAnalogueInputControlAttribute("Name")]
 		public LabelDisplayViewModel Name { get; private set; }
 
-		[DeploymentSitePluginEventArgs("Label")]
+		[AssignableCompensatedAnalogueInputControlAttribute("Label")]
 		public ValueDisplayStringViewModel Label { get; private set; }
 
-		[DeploymentSitePluginEventArgs("ResetLabel")]
+		[AssignableCompensatedAnalogueInputControlAttribute("ResetLabel")]
 		public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
 		[AssignableComponent("Ownership")]
 		public IOwnership Ownership { get; private set; }
 
-		[DeploymentSitePluginEventArgs("Attention")]
+		[AssignableCompensatedAnalogueInputControlAttribute("Attention")]
 		public LedSwitchAssignerControlViewModel Attention { get; private set; }
 
-		[DeploymentSitePluginEventArgs("Pad")]
+		[AssignableCompensatedAnalogueInputControlAttribute("Pad")]
 		public LedSwitchAssignerControlViewModel PadEnable { get; private set; }
 
-		[DeploymentSitePluginEventArgs("Mode")]
+		[AssignableCompensatedAnalogueInputControlAttribute("Mode")]
 		public EnumValueNameAssignerControlViewModel MicLineSelect { get; private set; }
 
-		[DeploymentSitePluginEventArgs("Mute")]
+		[AssignableCompensatedAnalogueInputControlAttribute("Mute")]
 		public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-		[DeploymentSitePluginEventArgs("SignalLevel", "Level")]
+		[AssignableCompensatedAnalogueInputControlAttribute("SignalLevel", "Level")]
 		public MeterViewModel SignalLevel { get; private set; }
 
-		[DeploymentSitePluginEventArgs("SignalLevelClipFlag", "LevelClipFlag")]
+		[AssignableCompensatedAnalogueInputControlAttribute("SignalLevelClipFlag", "LevelClipFlag")]
 		public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
 		///
@@ -53,7 +53,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 		///
 		public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get { return null; } }
 		///<summary> This indicates we are using either the compensated line or compensated mic path, but that has had the -x dBu correction applied. This may be clipping even if the UncompensatedSignalClipFlag isn't (or vice versa) </summary>
-		[DeploymentSitePluginEventArgs("CompensatedSignalClipFlag", "CompensatedSignalClipFlag")]
+		[AssignableCompensatedAnalogueInputControlAttribute("CompensatedSignalClipFlag", "CompensatedSignalClipFlag")]
 		public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag { get; private set; }
 
 		/// <summary>

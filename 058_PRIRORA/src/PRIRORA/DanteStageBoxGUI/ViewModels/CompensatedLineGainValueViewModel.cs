@@ -35,7 +35,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 		/// <summary>
 		/// This is the user-entered line gain.
 		/// </summary>
-		[DeploymentSitePluginEventArgs("Value", "LineGain")]
+		[AssignableCompensatedAnalogueInputControlAttribute("Value", "LineGain")]
 		public RealAssignerControlViewModel RealValueViewModel {
 			get; private set;
 		}
@@ -51,7 +51,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 		/// <summary>
 		/// This is the gain point at which the unity attenuation signal level would put us
 		/// </summary>
-		[DeploymentSitePluginEventArgs("LineGainCompensationPoint")]
+		[AssignableCompensatedAnalogueInputControlAttribute("LineGainCompensationPoint")]
 		public RealAssignerControlViewModel CompensationGainPoint {
 			get; private set;
 		}
@@ -59,7 +59,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 		/// <summary>
 		/// This is the dBu value we are attenuating the line signal by
 		/// </summary>
-		[DeploymentSitePluginEventArgs("LineGainCompensatingTrim")]
+		[AssignableCompensatedAnalogueInputControlAttribute("LineGainCompensatingTrim")]
 		public LabelDisplayViewModel CompensatingTrim {
 			get; private set;
 		}

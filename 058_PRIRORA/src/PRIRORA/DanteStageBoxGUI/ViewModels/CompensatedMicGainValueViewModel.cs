@@ -34,7 +34,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 		/// <summary>
 		/// This is the user-entered mic gain.
 		/// </summary>
-		[DeploymentSitePluginEventArgs("Value", "MicGain")]
+		[AssignableCompensatedAnalogueInputControlAttribute("Value", "MicGain")]
 		public RealAssignerControlViewModel RealValueViewModel {
 			get; private set;
 		}
@@ -50,7 +50,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 		/// <summary>
 		/// This is the gain point at which the unity attenuation signal level would put us
 		/// </summary>
-		[DeploymentSitePluginEventArgs("MicGainCompensationPoint")]
+		[AssignableCompensatedAnalogueInputControlAttribute("MicGainCompensationPoint")]
 		public RealAssignerControlViewModel CompensationGainPoint {
 			get; private set;
 		}
@@ -58,7 +58,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 		/// <summary>
 		/// This is the dBu value we are attenuating the mic signal by
 		/// </summary>
-		[DeploymentSitePluginEventArgs("MicGainCompensatingTrim")]
+		[AssignableCompensatedAnalogueInputControlAttribute("MicGainCompensatingTrim")]
 		public LabelDisplayViewModel CompensatingTrim {
 			get; private set;
 		}

@@ -28,7 +28,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels {
 		/// <summary>
 		/// The value is held as an integer control, matching the integer list in SupportedValues.
 		/// </summary>
-		[RegistryProviderPluginEventArgs("OperatingLevelValue", "OperatingLevel")]
+		[AssignableCompensatedDeviceControlAttribute("OperatingLevelValue", "OperatingLevel")]
 		public RealAsIntAssignerControlViewModel Value {
 			get;
 			private set;

@@ -45,7 +45,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         [AssignableComponent("OperatingLevel")]
         public IOperatingLevel OperatingLevel { get; private set; }
 
-        [RegistryProviderPluginEventArgs("AutoPadEnable")]
+        [AssignableCompensatedDeviceControlAttribute("AutoPadEnable")]
         public LedSwitchAssignerControlViewModel AutoPadEnable { get; private set; } 
 
 

@@ -29,35 +29,35 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
                 ReleaseAllOwnedGpos = new LedSwitchAssignerControlViewModel());
         }
 
-        [EmulatorPluginEventArgs("OwnerName")]
+        [AssignableDeviceControlAttribute("OwnerName")]
         public LabelDisplayViewModel OwnerName { get; private set; }
         
-        [EmulatorPluginEventArgs("LocalOwnership")]
+        [AssignableDeviceControlAttribute("LocalOwnership")]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
         
         /// <summary>
         /// Carries a second name alongside its own, so this switch is also reachable under the
         /// LocalOwnership scope.
         /// </summary>
-        [EmulatorPluginEventArgs("LocalOwnershipSwitch", "LocalOwnership.Switch")]
+        [AssignableDeviceControlAttribute("LocalOwnershipSwitch", "LocalOwnership.Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 
-        [EmulatorPluginEventArgs("OwnAllUnownedChannels")]
+        [AssignableDeviceControlAttribute("OwnAllUnownedChannels")]
         public LedSwitchAssignerControlViewModel OwnAllUnownedChannels { get; private set; }
 
-        [EmulatorPluginEventArgs("OwnOrTakeAllChannels")]
+        [AssignableDeviceControlAttribute("OwnOrTakeAllChannels")]
         public LedSwitchAssignerControlViewModel OwnOrTakeAllChannels { get; private set; }
 
-        [EmulatorPluginEventArgs("ReleaseAllOwnedChannels")]
+        [AssignableDeviceControlAttribute("ReleaseAllOwnedChannels")]
         public LedSwitchAssignerControlViewModel ReleaseAllOwnedChannels { get; private set; }
 
-        [EmulatorPluginEventArgs("OwnAllUnownedGpos")]
+        [AssignableDeviceControlAttribute("OwnAllUnownedGpos")]
         public LedSwitchAssignerControlViewModel OwnAllUnownedGpos { get; private set; }
 
-        [EmulatorPluginEventArgs("OwnOrTakeAllGpos")]
+        [AssignableDeviceControlAttribute("OwnOrTakeAllGpos")]
         public LedSwitchAssignerControlViewModel OwnOrTakeAllGpos { get; private set; }
 
-        [EmulatorPluginEventArgs("ReleaseAllOwnedGpos")]
+        [AssignableDeviceControlAttribute("ReleaseAllOwnedGpos")]
         public LedSwitchAssignerControlViewModel ReleaseAllOwnedGpos { get; private set; }
     }
 }

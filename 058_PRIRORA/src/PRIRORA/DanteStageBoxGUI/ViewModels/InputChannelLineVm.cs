@@ -1,5 +1,5 @@
 using DanteStageBoxGUI.ViewModels;
-using ResourceHelperPlugin = DanteStageBoxGUI.ViewModels.ResourceHelperPluginEventArgs;
+using ResourceHelperPlugin = DanteStageBoxGUI.ViewModels.AssignableAnalogueInputControlAttribute;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;

@@ -22,17 +22,17 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
                         LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
         }
 
-        [ResourceHelperPluginEventArgs(nameof(OwnerName))]
+        [AssignableAnalogueInputControlAttribute(nameof(OwnerName))]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
-        [ResourceHelperPluginEventArgs(nameof(LocalOwnership))]
+        [AssignableAnalogueInputControlAttribute(nameof(LocalOwnership))]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
         /// <summary>
         /// The second argument gives the dotted key "LocalOwnership.Switch", which nests the switch
         /// under LocalOwnership.
         /// </summary>
-        [ResourceHelperPluginEventArgs(nameof(LocalOwnershipSwitch), "LocalOwnership.Switch")]
+        [AssignableAnalogueInputControlAttribute(nameof(LocalOwnershipSwitch), "LocalOwnership.Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
     }
 }

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using DanteStageBoxGUI.ViewModels;
-using ResourceHelperPlugin = DanteStageBoxGUI.ViewModels.ResourceHelperPluginEventArgs;
+using ResourceHelperPlugin = DanteStageBoxGUI.ViewModels.AssignableAnalogueInputControlAttribute;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;

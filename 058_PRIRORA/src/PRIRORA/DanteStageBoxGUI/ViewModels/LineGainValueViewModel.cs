@@ -59,7 +59,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// The second argument "LineGain" separates this value from the mic gain value, which uses
         /// the same "Value" key.
         /// </summary>
-        [ResourceHelperPluginEventArgs("Value", "LineGain")]
+        [AssignableAnalogueInputControlAttribute("Value", "LineGain")]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         /// <summary>
@@ -73,26 +73,26 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// The nudge keys are nested under "LineGainCompensationPoint", so they belong to the
         /// compensation point and not to the gain value.
         /// </summary>
-        [ResourceHelperPluginEventArgs(nameof(NudgeDecrement), "LineGainCompensationPoint.NudgeDecrement")]
+        [AssignableAnalogueInputControlAttribute(nameof(NudgeDecrement), "LineGainCompensationPoint.NudgeDecrement")]
         public LedSwitchAssignerControlViewModel NudgeDecrement { get; private set; }
 
-        [ResourceHelperPluginEventArgs(nameof(NudgeIncrement), "LineGainCompensationPoint.NudgeIncrement")]
+        [AssignableAnalogueInputControlAttribute(nameof(NudgeIncrement), "LineGainCompensationPoint.NudgeIncrement")]
         public LedSwitchAssignerControlViewModel NudgeIncrement { get; private set; }
 
-        [ResourceHelperPluginEventArgs(nameof(TrimLedStatus), "LineGainCompensatingTrim.LedStatus")]
+        [AssignableAnalogueInputControlAttribute(nameof(TrimLedStatus), "LineGainCompensatingTrim.LedStatus")]
         public LedAssignerControlViewModel TrimLedStatus { get; private set; }
 
         #endregion
 
         #region IHasGainCompensationCalibration
 
-        [ResourceHelperPluginEventArgs("LineGainCompensationPoint")]
+        [AssignableAnalogueInputControlAttribute("LineGainCompensationPoint")]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-        [ResourceHelperPluginEventArgs("ResetLineGainCompensation")]
+        [AssignableAnalogueInputControlAttribute("ResetLineGainCompensation")]
         public LedSwitchAssignerControlViewModel CompensationGainReCal { get; private set; }
 
-        [ResourceHelperPluginEventArgs("LineGainCompensatingTrim")]
+        [AssignableAnalogueInputControlAttribute("LineGainCompensatingTrim")]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         #endregion

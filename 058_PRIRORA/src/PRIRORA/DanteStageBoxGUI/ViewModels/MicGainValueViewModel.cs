@@ -60,7 +60,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// The second argument "MicGain" separates this value from the line gain value, which uses
         /// the same "Value" key.
         /// </summary>
-        [ResourceHelperPluginEventArgs("Value", "MicGain")]
+        [AssignableAnalogueInputControlAttribute("Value", "MicGain")]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         /// <summary>
@@ -74,26 +74,26 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// The nudge keys are nested under "MicGainCompensationPoint", so they belong to the
         /// compensation point and not to the gain value.
         /// </summary>
-        [ResourceHelperPluginEventArgs(nameof(NudgeDecrement), "MicGainCompensationPoint.NudgeDecrement")]
+        [AssignableAnalogueInputControlAttribute(nameof(NudgeDecrement), "MicGainCompensationPoint.NudgeDecrement")]
         public LedSwitchAssignerControlViewModel NudgeDecrement { get; private set; }
 
-        [ResourceHelperPluginEventArgs(nameof(NudgeIncrement), "MicGainCompensationPoint.NudgeIncrement")]
+        [AssignableAnalogueInputControlAttribute(nameof(NudgeIncrement), "MicGainCompensationPoint.NudgeIncrement")]
         public LedSwitchAssignerControlViewModel NudgeIncrement { get; private set; }
 
-        [ResourceHelperPluginEventArgs(nameof(TrimLedStatus), "MicGainCompensatingTrim.LedStatus")]
+        [AssignableAnalogueInputControlAttribute(nameof(TrimLedStatus), "MicGainCompensatingTrim.LedStatus")]
         public LedAssignerControlViewModel TrimLedStatus { get; private set; }
 
         #endregion
 
         #region IHasGainCompensationCalibration
 
-        [ResourceHelperPluginEventArgs("ResetMicGainCompensation")]
+        [AssignableAnalogueInputControlAttribute("ResetMicGainCompensation")]
         public LedSwitchAssignerControlViewModel CompensationGainReCal { get; private set; }
 
-        [ResourceHelperPluginEventArgs("MicGainCompensationPoint")]
+        [AssignableAnalogueInputControlAttribute("MicGainCompensationPoint")]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-        [ResourceHelperPluginEventArgs("MicGainCompensatingTrim")]
+        [AssignableAnalogueInputControlAttribute("MicGainCompensatingTrim")]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         #endregion

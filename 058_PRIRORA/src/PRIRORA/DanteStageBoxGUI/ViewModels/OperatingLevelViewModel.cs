@@ -37,7 +37,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// The attribute links Value to the emulator event names it is published under.
         /// </summary>
-        [EmulatorPluginEventArgs("OperatingLevelValue", "OperatingLevel")]
+        [AssignableDeviceControlAttribute("OperatingLevelValue", "OperatingLevel")]
         public RealAsIntAssignerControlViewModel Value
         {
             get

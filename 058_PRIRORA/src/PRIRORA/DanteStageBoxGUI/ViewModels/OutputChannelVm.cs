@@ -2,7 +2,7 @@ using DanteStageBoxGUI.ViewModels;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using OutputResourceHelperPlugin = DanteStageBoxGUI.ViewModels.PackageTokenPluginEventArgs;
+using OutputResourceHelperPlugin = DanteStageBoxGUI.ViewModels.AssignableAnalogueOutputControlAttribute;
 using PRIRORA.DraneNo.IODevice.ViewModels;
 
 namespace PRIRORA.DanteStageBoxGUI.ViewModels

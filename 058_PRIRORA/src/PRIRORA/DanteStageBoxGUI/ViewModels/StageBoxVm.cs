@@ -66,9 +66,9 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// Uses the Device function prefix, so AutoPadEnable maps to
         /// "DanteStageBox.Device.AutoPadEnable".
         /// </summary>
-        [EmulatorPluginEventArgs("AutoPadEnable")]
+        [AssignableDeviceControlAttribute("AutoPadEnable")]
         public LedSwitchAssignerControlViewModel AutoPadEnable { get; private set; }
-        [EmulatorPluginEventArgs("RecalibrateAll")]
+        [AssignableDeviceControlAttribute("RecalibrateAll")]
         public LedSwitchAssignerControlViewModel RecalibrateAll { get; private set; }
 
         [AssignableComponent("Ownership")] public IOwnership Ownership { get; private set; }
@@ -89,9 +89,9 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Maps to "DanteStageBox.Device.DeviceProtect", not the property name.
         /// </summary>
-        [EmulatorPluginEventArgs("DeviceProtect")]
+        [AssignableDeviceControlAttribute("DeviceProtect")]
         public LedAssignerControlViewModel DeviceProtectMode { get; private set; }
-        [EmulatorPluginEventArgs("DeviceReset")]
+        [AssignableDeviceControlAttribute("DeviceReset")]
         public LedSwitchAssignerControlViewModel Reset { get; private set; }
     }
 }

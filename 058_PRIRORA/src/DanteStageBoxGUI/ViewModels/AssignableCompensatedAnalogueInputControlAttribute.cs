@@ -5,16 +5,16 @@ namespace DanteStageBoxGUI.ViewModels
     /// <summary>
     /// Builds function names under "DanteStageBox.CompensatedAnalogueInput.".
     /// </summary>
-    internal sealed class DeploymentSitePluginEventArgs : AssignableControlAttribute
+    internal sealed class AssignableCompensatedAnalogueInputControlAttribute : AssignableControlAttribute
     {
-        public DeploymentSitePluginEventArgs(string controlName, string functionName) : base(controlName,
+        public AssignableCompensatedAnalogueInputControlAttribute(string controlName, string functionName) : base(controlName,
             "DanteStageBox.CompensatedAnalogueInput." + functionName)
         {}
 
         /// <summary>
         /// Function name defaults to the control name.
         /// </summary>
-        public DeploymentSitePluginEventArgs(string controlName) : this(controlName, controlName)
+        public AssignableCompensatedAnalogueInputControlAttribute(string controlName) : this(controlName, controlName)
         { }
     }
 }

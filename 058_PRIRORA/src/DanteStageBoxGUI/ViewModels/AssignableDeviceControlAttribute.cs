@@ -6,9 +6,9 @@ namespace DanteStageBoxGUI.ViewModels
     /// "Reset" yields "DanteStageBox.Device.Reset"; StageBoxVm applies this to device-level
     /// switches.
     /// </summary>
-    internal class EmulatorPluginEventArgs : AssignableControlAttribute
+    internal class AssignableDeviceControlAttribute : AssignableControlAttribute
     {
-        public EmulatorPluginEventArgs(string controlName, string functionName) : base(controlName,
+        public AssignableDeviceControlAttribute(string controlName, string functionName) : base(controlName,
             "DanteStageBox.Device." + functionName)
         {
         }
@@ -16,7 +16,7 @@ namespace DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Function name defaults to the control name.
         /// </summary>
-        public EmulatorPluginEventArgs(string controlName) : this(controlName, controlName)
+        public AssignableDeviceControlAttribute(string controlName) : this(controlName, controlName)
         {
         }
     }

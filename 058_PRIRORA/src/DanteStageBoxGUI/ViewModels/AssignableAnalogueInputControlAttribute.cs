@@ -5,16 +5,16 @@ namespace DanteStageBoxGUI.ViewModels
     /// <summary>
     /// Builds function names under "DanteStageBox.AnalogueInput.".
     /// </summary>
-    internal class ResourceHelperPluginEventArgs : AssignableControlAttribute
+    internal class AssignableAnalogueInputControlAttribute : AssignableControlAttribute
     {
-        public ResourceHelperPluginEventArgs(string controlName, string functionName) : base(controlName, 
+        public AssignableAnalogueInputControlAttribute(string controlName, string functionName) : base(controlName, 
             "DanteStageBox.AnalogueInput." + functionName)
         {}
 
         /// <summary>
         /// Function name defaults to the control name.
         /// </summary>
-        public ResourceHelperPluginEventArgs(string controlName) : this(controlName, controlName)
+        public AssignableAnalogueInputControlAttribute(string controlName) : this(controlName, controlName)
         { }
     }
 }

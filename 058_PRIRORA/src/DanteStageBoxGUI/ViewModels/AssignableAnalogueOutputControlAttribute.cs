@@ -5,16 +5,16 @@ namespace DanteStageBoxGUI.ViewModels
     /// <summary>
     /// Builds function names under "DanteStageBox.AnalogueOutput.".
     /// </summary>
-    internal class PackageTokenPluginEventArgs : AssignableControlAttribute
+    internal class AssignableAnalogueOutputControlAttribute : AssignableControlAttribute
     {
-        public PackageTokenPluginEventArgs(string controlName, string functionName) : base(controlName,
+        public AssignableAnalogueOutputControlAttribute(string controlName, string functionName) : base(controlName,
             "DanteStageBox.AnalogueOutput." + functionName)
         { }
 
         /// <summary>
         /// Function name defaults to the control name.
         /// </summary>
-        public PackageTokenPluginEventArgs(string controlName) : this(controlName, controlName)
+        public AssignableAnalogueOutputControlAttribute(string controlName) : this(controlName, controlName)
         { }
     }
 }
