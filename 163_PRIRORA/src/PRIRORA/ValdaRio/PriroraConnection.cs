@@ -884,7 +884,7 @@ namespace PRIRORA.ValdaRio
         
         private Thread _l_thread=null;
         private bool _isDeviceOpen = false;
-        private ConcurrentQueue<MemorySerializerPluginEventArgs> _queue = new ConcurrentQueue<MemorySerializerPluginEventArgs>();
+        private ConcurrentQueue<CommsLogEntry> _queue = new ConcurrentQueue<CommsLogEntry>();
         /// <summary>
         /// The file name is fixed when the logger is constructed and is placed in the current
         /// directory when the thread starts.
@@ -924,21 +924,21 @@ namespace PRIRORA.ValdaRio
 
         public void LogTransmittedBytes(byte[] bytes, uint numBytesWritten)
         {
-            _queue.Enqueue(new MemorySerializerPluginEventArgs(bytes, (int)numBytesWritten, true));
+            _queue.Enqueue(new CommsLogEntry(bytes, (int)numBytesWritten, true));
         }
 
         public void LogReceivedBytes(byte[] bytes, uint numBytesReceived)
         {
-            _queue.Enqueue(new MemorySerializerPluginEventArgs(bytes, (int)numBytesReceived, false));
+            _queue.Enqueue(new CommsLogEntry(bytes, (int)numBytesReceived, false));
         }
 
-        private class MemorySerializerPluginEventArgs
+        private class CommsLogEntry
         {
             public readonly bool sent;
             public readonly long timestamp;
             public readonly byte[] bytes;
 
-            public MemorySerializerPluginEventArgs(byte[] bytes, int numBytes, bool sent)
+            public CommsLogEntry(byte[] bytes, int numBytes, bool sent)
             {
                 timestamp = Stopwatch.GetTimestamp();
                 this.sent = sent;
