@@ -181,7 +181,7 @@ namespace DanteStageBox.Driver
 
 		void SetGain(float gain)
 		{
-			foreach (var microphoneGainParameter in devices.SelectMany(device => device.DanteDeviceIO).OfType<DomainDesignerPluginEventArgs>().Cast<AddinTablePluginEventArgs>())
+			foreach (var microphoneGainParameter in devices.SelectMany(device => device.DanteDeviceIO).OfType<UncompensatedInputChannelDriver>().Cast<IMicGainOwner>())
 				microphoneGainParameter.NavigateAssistantAndDeleteImage.RequestSet(gain);
 		}
 		

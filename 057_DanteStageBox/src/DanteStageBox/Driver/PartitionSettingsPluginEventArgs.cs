@@ -19,7 +19,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Level-compensated microphone input; it owns mic gain and reports clipping.
     /// </summary>
-    internal sealed class PartitionSettingsPluginEventArgs : OptionsDesignerPluginEventArgs, AddinTablePluginEventArgs
+    internal sealed class PartitionSettingsPluginEventArgs : InputChannelDriverBase, IMicGainOwner
     {
         private IBuildsPriroraConMonDeviceParameters priroraConMonDeviceParametersBuilder;
 
@@ -88,13 +88,13 @@ namespace DanteStageBox.Driver
             internal PartitionSettingsPluginEventArgs Create(int channelId) => new PartitionSettingsPluginEventArgs(this.slot, channelId) { CompensatedChannelsOffset = this.compensatedChannelsOffset };
         }
 
-        #region AddinTablePluginEventArgs implementation.
+        #region IMicGainOwner implementation.
 
         /// <summary>
         /// Gain handlers that take the pad and operating level; this channel yields only its pad
         /// handler.
         /// </summary>
-        IEnumerable<GainAdjustmentHandler> AddinTablePluginEventArgs.ReduceDockingPaneAndDeleteImage
+        IEnumerable<GainAdjustmentHandler> IMicGainOwner.ReduceDockingPaneAndDeleteImage
         {
             get
             {
@@ -106,11 +106,11 @@ namespace DanteStageBox.Driver
         /// The pad switch is accepted but ignored here; pad is handled only through the gain
         /// handlers.
         /// </summary>
-        void AddinTablePluginEventArgs.ChangeTreeNodeAndDeleteImage(SwitchDeviceParameter padChanged)
+        void IMicGainOwner.ChangeTreeNodeAndDeleteImage(SwitchDeviceParameter padChanged)
         {
         }
 
-        GainDeviceParameter AddinTablePluginEventArgs.NavigateAssistantAndDeleteImage => this.levelParameter;
+        GainDeviceParameter IMicGainOwner.NavigateAssistantAndDeleteImage => this.levelParameter;
 
         public uint CompensatedChannelsOffset
         {

@@ -4,20 +4,20 @@ using PRIRORA.DraneNo.IODevice.Construction;
 namespace DanteStageBox.Driver
 {
 	
-	 sealed class StageBoxChannelBuilder : AudioDeviceIOBuilder<DomainDesignerPluginEventArgs, PaneSitePluginEventArgs>
+	 sealed class StageBoxChannelBuilder : AudioDeviceIOBuilder<UncompensatedInputChannelDriver, AnalogueOutputChannelDriver>
 	 {
 	 	/// <summary>
 	 	/// Input channels are numbered from 1 up to InputCount.
 	 	/// </summary>
-	 	protected override System.Collections.Generic.IEnumerable<DomainDesignerPluginEventArgs> BuildInputChannels(Slot slot)
+	 	protected override System.Collections.Generic.IEnumerable<UncompensatedInputChannelDriver> BuildInputChannels(Slot slot)
 		{
-			return DomainDesignerPluginEventArgs.UnregisterBitmapAndDeleteImage(slot, 1, InputCount);
+			return UncompensatedInputChannelDriver.UnregisterBitmapAndDeleteImage(slot, 1, InputCount);
 		}
 
-		protected override System.Collections.Generic.IEnumerable<PaneSitePluginEventArgs> BuildOutputChannels(Slot slot)
+		protected override System.Collections.Generic.IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)
 		{
 			// Output channels are built from a count alone, with no starting number.
-			return PaneSitePluginEventArgs.UnregisterBitmapAndDeleteImage(slot, OutputCount);
+			return AnalogueOutputChannelDriver.UnregisterBitmapAndDeleteImage(slot, OutputCount);
 		}
 
 	}

@@ -82,7 +82,7 @@ namespace DanteStageBox.Driver
         {
             // Gain conditioning is applied and clip switches are registered before the base
             // handler runs, using the inputs cached in BuildIOParameters.
-            AssistantHelperPluginEventArgs.UncheckDockingPane(this.deviceIOCache.Inputs.Cast<AddinTablePluginEventArgs>(), this);
+            MicGainOwnersExtensions.UncheckDockingPane(this.deviceIOCache.Inputs.Cast<IMicGainOwner>(), this);
             this.BatchBuildDockingPaneAndDeleteImage(this.deviceIOCache);
 
             base.HandleBuiltAndRegisteredIO();

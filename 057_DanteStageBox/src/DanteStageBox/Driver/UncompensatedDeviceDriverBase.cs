@@ -60,7 +60,7 @@ namespace DanteStageBox.Driver
 
         protected override DeviceIOBuilder GetGpiChannelsBuilder()
         {
-            return new DatabaseProviderPluginEventArgs()
+            return new GpiDeviceIOBuilder()
             {
                 InputCount = DeviceSpecificationAttribute.GetValue(this, ds => ds.GpiInputCount),
                 OutputCount = DeviceSpecificationAttribute.GetValue(this, ds => ds.GpiOutputCount),
@@ -84,10 +84,10 @@ namespace DanteStageBox.Driver
         /// </summary>
         protected override void HandleBuiltAndRegisteredIO()
         {
-            // Inputs are cast to AddinTablePluginEventArgs here and to DomainDesignerPluginEventArgs
+            // Inputs are cast to IMicGainOwner here and to UncompensatedInputChannelDriver
             // below, so every input built for the audio host must be both types or the cast throws when
             // enumerated.
-            AssistantHelperPluginEventArgs.UncheckDockingPane(_deviceIoCollection!.Inputs.Cast<AddinTablePluginEventArgs>(), this);
+            MicGainOwnersExtensions.UncheckDockingPane(_deviceIoCollection!.Inputs.Cast<IMicGainOwner>(), this);
             RegisterClipSwitches();
             // Subscribes to each input's mic mode so the recalibrate-all group is rebuilt on every
             // mode change.
@@ -155,8 +155,8 @@ namespace DanteStageBox.Driver
             var parameters = Enumerables
                 .Flatten<BoolDeviceParameter<bool>>(new IEnumerable<BoolDeviceParameter<bool>>[]
                         {
-                            _deviceIoCollection!.Inputs.Cast<DomainDesignerPluginEventArgs>().Select(m => m.JoinWindowAndDeleteImage),
-                            _deviceIoCollection.Outputs.Cast<PaneSitePluginEventArgs>().Select(l => l.JoinWindowAndDeleteImage),
+                            _deviceIoCollection!.Inputs.Cast<UncompensatedInputChannelDriver>().Select(m => m.JoinWindowAndDeleteImage),
+                            _deviceIoCollection.Outputs.Cast<AnalogueOutputChannelDriver>().Select(l => l.JoinWindowAndDeleteImage),
                         }
                     )
                 .ToArray();
@@ -170,7 +170,7 @@ namespace DanteStageBox.Driver
             RegisterGainCompensationResetSwitches();
             foreach (var micMode in Enumerables
                 .Flatten<PRIRORA.DraneNo.IODevice.Control.EnumDeviceParameter<AnalogueInputMode>>(new IEnumerable<PRIRORA.DraneNo.IODevice.Control.EnumDeviceParameter<AnalogueInputMode>>[]
-                        { _deviceIoCollection!.Inputs.Cast<DomainDesignerPluginEventArgs>().Select(mic => mic.CheckDriveAndDeleteImage) }
+                        { _deviceIoCollection!.Inputs.Cast<UncompensatedInputChannelDriver>().Select(mic => mic.CheckDriveAndDeleteImage) }
                 )
                 .ToArray())
             {
@@ -192,7 +192,7 @@ namespace DanteStageBox.Driver
             var resetSwitches = Enumerables
                 .Flatten<ResetGainCompensationDeviceParameter>(new IEnumerable<ResetGainCompensationDeviceParameter>[]
                         {
-                            _deviceIoCollection!.Inputs.Cast<DomainDesignerPluginEventArgs>().Select(m => m.GenerateMenuAndDeleteImage)
+                            _deviceIoCollection!.Inputs.Cast<UncompensatedInputChannelDriver>().Select(m => m.GenerateMenuAndDeleteImage)
                         }
                     )
                 .ToArray();
@@ -212,8 +212,8 @@ namespace DanteStageBox.Driver
             var switches = Enumerables
                 .Flatten<BoolDeviceParameter<bool>>(new IEnumerable<BoolDeviceParameter<bool>>[]
                         {
-                            deviceIoCollection.Inputs.Cast<DomainDesignerPluginEventArgs>().SelectMany(m => m.EditVectorAndDeleteImage),
-                            deviceIoCollection.Outputs.Cast<PaneSitePluginEventArgs>().Select(l => ((AudioChannel)l).SignalOverloadFlagParameter),
+                            deviceIoCollection.Inputs.Cast<UncompensatedInputChannelDriver>().SelectMany(m => m.EditVectorAndDeleteImage),
+                            deviceIoCollection.Outputs.Cast<AnalogueOutputChannelDriver>().Select(l => ((AudioChannel)l).SignalOverloadFlagParameter),
                         }
                     )
                 .ToArray();
@@ -223,7 +223,7 @@ namespace DanteStageBox.Driver
 
         public void RegisterSnapshotRecallSwitches(DeviceIOCollection deviceIoCollection)
         {
-            var switches = deviceIoCollection.Inputs.Cast<DomainDesignerPluginEventArgs>().SelectMany(m => m.RebuildBitmapAndDeleteImage).ToArray();
+            var switches = deviceIoCollection.Inputs.Cast<UncompensatedInputChannelDriver>().SelectMany(m => m.RebuildBitmapAndDeleteImage).ToArray();
 
             _recallCurrentSnapshot!.RegisterSwitchParameters(switches);
         }

@@ -55,7 +55,7 @@ namespace DanteStageBox.Driver
         /// Unlike the compensated exporters, this one does not override Dante device id conversion
         /// and keeps the base behaviour.
         /// </summary>
-        internal sealed class Exporter : WindowTypePluginEventArgs<UncompensatedEightInOutDeviceDriver>
+        internal sealed class Exporter : StageBoxDriverFactory<UncompensatedEightInOutDeviceDriver>
         {
             public Exporter(UncompensatedEightInOutClassification classification)
                 : base(classification)

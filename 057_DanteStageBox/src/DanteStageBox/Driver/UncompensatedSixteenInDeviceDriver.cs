@@ -28,7 +28,7 @@ namespace DanteStageBox.Driver
         /// </summary>
         static readonly DanteChannelRanges channelRanges = new DanteChannelRanges(new RangeSpecifier(ModelNumber, 0), new RangeSpecifier(0, 0));
 
-        internal sealed class Factory : WindowTypePluginEventArgs<UncompensatedSixteenInDeviceDriver>
+        internal sealed class Factory : StageBoxDriverFactory<UncompensatedSixteenInDeviceDriver>
         {
             internal Factory(UncompensatedSixteenInClassification classification) : base(classification) {}
             protected override DeviceDriverBase ResolveTreeNode(DeviceDriverConstructionArgs args)

@@ -87,7 +87,7 @@ namespace PRIRORA.DanteStageBox.Driver
 		{
 			// Gain ranges and flag registration run after IO is built and registered, because they
 			// iterate the audio inputs, and before the base handler continues.
-			m_analogueInConfigController.Inputs.Cast<AddinTablePluginEventArgs>().UncheckDockingPane(this);
+			m_analogueInConfigController.Inputs.Cast<IMicGainOwner>().UncheckDockingPane(this);
 			RegisterAmplifierSwitchParameters(m_analogueInConfigController);
 			base.HandleBuiltAndRegisteredIO();
 		}

@@ -15,7 +15,7 @@ namespace PRIRORA.DanteStageBox.Driver
 	/// Compensated analogue input channel; it owns one gain parameter and exposes the overload and
 	/// latching flags used for control lock-out.
 	/// </summary>
-	internal sealed partial class CompensatedInputChannelDriver : OptionsDesignerPluginEventArgs, AddinTablePluginEventArgs
+	internal sealed partial class CompensatedInputChannelDriver : InputChannelDriverBase, IMicGainOwner
 	{
 		private IBuildsPriroraConMonDeviceParameters m_conMonParametersBuilder;
 		private SwitchDeviceParameter m_switchParameter;
@@ -67,7 +67,7 @@ namespace PRIRORA.DanteStageBox.Driver
 			return m_conMonParametersBuilder;
 		}
 
-		IEnumerable<GainAdjustmentHandler> AddinTablePluginEventArgs.ReduceDockingPaneAndDeleteImage
+		IEnumerable<GainAdjustmentHandler> IMicGainOwner.ReduceDockingPaneAndDeleteImage
 		{
 			// Only the primary handler is yielded, so gain range configuration never reaches the
 			// secondary handler.
@@ -78,11 +78,11 @@ namespace PRIRORA.DanteStageBox.Driver
 		/// Left empty: auto-pad does not affect this channel's own configuration; only its gain
 		/// handlers are configured.
 		/// </summary>
-		void AddinTablePluginEventArgs.ChangeTreeNodeAndDeleteImage(SwitchDeviceParameter autoPadEnable)
+		void IMicGainOwner.ChangeTreeNodeAndDeleteImage(SwitchDeviceParameter autoPadEnable)
 		{
 		}
 
-		GainDeviceParameter AddinTablePluginEventArgs.NavigateAssistantAndDeleteImage => m_gainParameter;
+		GainDeviceParameter IMicGainOwner.NavigateAssistantAndDeleteImage => m_gainParameter;
 
 		/// <summary>
 		/// Creates a new array on each access; entries are null until the flag parameters are

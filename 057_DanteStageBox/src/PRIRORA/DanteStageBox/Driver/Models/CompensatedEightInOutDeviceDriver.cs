@@ -67,7 +67,7 @@ namespace DanteStageBox.Driver
 
         public override SeverityTraceSource? InfoTrace { get { return InfoTraceSource; } }
 
-        internal sealed class Exporter : WindowTypePluginEventArgs<CompensatedEightInOutDeviceDriver>
+        internal sealed class Exporter : StageBoxDriverFactory<CompensatedEightInOutDeviceDriver>
         {
             internal Exporter(CompensatedEightInOutClassification classification)
                 : base(classification)

@@ -69,7 +69,7 @@ namespace DanteStageBox.Driver
 
         public override SeverityTraceSource? InfoTrace { get { return InfoTraceSource; } }
 
-        internal sealed class Exporter : WindowTypePluginEventArgs<CompensatedSixteenInDeviceDriver>
+        internal sealed class Exporter : StageBoxDriverFactory<CompensatedSixteenInDeviceDriver>
         {
             internal Exporter(CompensatedSixteenInClassification classification)
                 : base(classification)

@@ -7,13 +7,13 @@ using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 
 namespace DanteStageBox.Driver
 {
-	internal abstract partial class OptionsDesignerPluginEventArgs
+	internal abstract partial class InputChannelDriverBase
 	{
 		/// <summary>
 		/// An analogue input of the slot; a compensated input's domains carry the " (Compensated)"
 		/// suffix, so the box's compensated copy of a channel is told apart from the channel itself.
 		/// </summary>
-		protected OptionsDesignerPluginEventArgs(Slot slot, int channel, bool compensated)
+		protected InputChannelDriverBase(Slot slot, int channel, bool compensated)
 			: base(compensated
 				? (IProvidesChannelDomains)new CompensatedAudioChannelDomainsBuilder(slot, channel, 1, IoStyle.Input)
 				: new AudioChannelDomainsBuilder(slot, channel, 1, IoStyle.Input))

@@ -4,7 +4,7 @@ using PRIRORA.DraneNo.IODevice;
 
 namespace DanteStageBox.Driver
 {
-	internal abstract partial class OptionsDesignerPluginEventArgs : AudioInputChannel, ITransmittedChannel
+	internal abstract partial class InputChannelDriverBase : AudioInputChannel, ITransmittedChannel
 	{
 		#region Initiate and tear-down
 
@@ -12,7 +12,7 @@ namespace DanteStageBox.Driver
 		/// Chains to the three-argument constructor with false as the third argument, so inputs
 		/// built through this overload always take that default.
 		/// </summary>
-		protected OptionsDesignerPluginEventArgs(Slot captionSet, int urlInitialized) :
+		protected InputChannelDriverBase(Slot captionSet, int urlInitialized) :
 			this(captionSet, urlInitialized, false)
 		{
 		}
@@ -22,5 +22,5 @@ namespace DanteStageBox.Driver
 		/// <inheritdoc />
 		public sealed override DomainId? OwnershipDomainId => DomainId.AnalogueInputChannel;
 		#endregion
-	} // class OptionsDesignerPluginEventArgs
+	} // class InputChannelDriverBase
 } // namespace DanteStageBox.Driver

@@ -6,7 +6,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Gain control of a stage box, its gain adjustment handlers, and a switch parameter handed in.
     /// </summary>
-    internal interface AddinTablePluginEventArgs
+    internal interface IMicGainOwner
     {
         GainDeviceParameter NavigateAssistantAndDeleteImage { get; }
 

@@ -22,7 +22,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Analogue input channel driver. 
     /// </summary>
-    internal sealed partial class DomainDesignerPluginEventArgs : OptionsDesignerPluginEventArgs, IOwnable, AddinTablePluginEventArgs, ISnapshottable<AnalogueInputParameterId>, ISnapshottable
+    internal sealed partial class UncompensatedInputChannelDriver : InputChannelDriverBase, IOwnable, IMicGainOwner, ISnapshottable<AnalogueInputParameterId>, ISnapshottable
     {
         #region Construction
 
@@ -136,7 +136,7 @@ namespace DanteStageBox.Driver
         /// <param name="slot">Slot.</param>
         /// <param name="reserved">Unused.</param>
         /// <param name="count">Number of channels to create.</param>
-        public static DomainDesignerPluginEventArgs[] UnregisterBitmapAndDeleteImage(Slot slot, ushort reserved, ushort count)
+        public static UncompensatedInputChannelDriver[] UnregisterBitmapAndDeleteImage(Slot slot, ushort reserved, ushort count)
         {
             // The slot is a precondition, because every channel driver is built on it.
             PriroraAssert.Assert(slot != null, "slot != null");
@@ -144,7 +144,7 @@ namespace DanteStageBox.Driver
             // Channels are numbered from 1, so a count of 4 gives channels 1, 2, 3 and 4. Because
             // count is unsigned, the range can never be negative, and a count of 0 gives an empty
             // array.
-            var returnValue = Enumerable.Range(1, count).Select(channel => new DomainDesignerPluginEventArgs(slot, channel)).ToArray();
+            var returnValue = Enumerable.Range(1, count).Select(channel => new UncompensatedInputChannelDriver(slot, channel)).ToArray();
 
             // These postconditions check one non-null driver per requested channel.
             PriroraAssert.Assert(returnValue.Length == count, "returnValue.Length == count");
@@ -158,7 +158,7 @@ namespace DanteStageBox.Driver
         /// This is private, so instances only come from the factory above, which supplies the
         /// channel numbers.
         /// </summary>
-        private DomainDesignerPluginEventArgs(Slot slot, int channel)
+        private UncompensatedInputChannelDriver(Slot slot, int channel)
             : base(slot, channel)
         {
         }
@@ -243,12 +243,12 @@ namespace DanteStageBox.Driver
 
         #endregion 
 
-        #region AddinTablePluginEventArgs Members
+        #region IMicGainOwner Members
 
         /// <summary>
         /// Gets wall volume parameter.
         /// </summary>
-        GainDeviceParameter AddinTablePluginEventArgs.NavigateAssistantAndDeleteImage
+        GainDeviceParameter IMicGainOwner.NavigateAssistantAndDeleteImage
         {
             get { return m_wallVolume; }
         }
@@ -285,7 +285,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// Gets last gain adjustment handler.
         /// </summary>
-        IEnumerable<GainAdjustmentHandler> AddinTablePluginEventArgs.ReduceDockingPaneAndDeleteImage
+        IEnumerable<GainAdjustmentHandler> IMicGainOwner.ReduceDockingPaneAndDeleteImage
         {
             get
             {
@@ -295,7 +295,7 @@ namespace DanteStageBox.Driver
             }
         }
 
-        void AddinTablePluginEventArgs.ChangeTreeNodeAndDeleteImage(SwitchDeviceParameter windowSet)
+        void IMicGainOwner.ChangeTreeNodeAndDeleteImage(SwitchDeviceParameter windowSet)
         {
         }
 

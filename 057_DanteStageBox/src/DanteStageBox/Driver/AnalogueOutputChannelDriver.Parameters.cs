@@ -11,7 +11,7 @@ using PRIRORA.IODevice.Parameter;
 
 namespace DanteStageBox.Driver
 {
-    internal sealed partial class PaneSitePluginEventArgs
+    internal sealed partial class AnalogueOutputChannelDriver
     {
         /// <summary>Builds one parameter per <see cref="AnalogueOutputParameterId"/>.</summary>
         public override void BuildParameters(LocalOwnershipStateDeviceParameter localOwnershipParameter)

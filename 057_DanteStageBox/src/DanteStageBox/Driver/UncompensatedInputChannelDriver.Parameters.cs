@@ -17,7 +17,7 @@ using PRIRORA.UtilsLib;
 
 namespace DanteStageBox.Driver
 {
-	internal sealed partial class DomainDesignerPluginEventArgs
+	internal sealed partial class UncompensatedInputChannelDriver
 	{
 		/// <summary>
 		/// Builds one parameter per <see cref="AnalogueInputParameterId"/> (the gain compensation

@@ -6,12 +6,12 @@ using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace DanteStageBox.Driver
 {
-    internal sealed class DatabaseProviderPluginEventArgs : DeviceIOBuilder
+    internal sealed class GpiDeviceIOBuilder : DeviceIOBuilder
     {
         private ushort inputCount;
         private ushort outputCount;
 
-        public DatabaseProviderPluginEventArgs()
+        public GpiDeviceIOBuilder()
         {
         }
 

@@ -10,11 +10,11 @@ namespace DanteStageBox.Driver
     /// Factory base that fixes the device classification and reports T0 as the device type;
     /// subclasses only supply the driver from the construction arguments.
     /// </summary>
-    internal abstract class WindowTypePluginEventArgs<T0> : DeviceDriverFactory
+    internal abstract class StageBoxDriverFactory<T0> : DeviceDriverFactory
     {
         private readonly DanteDeviceClassification danteDeviceClassification;
 
-        protected WindowTypePluginEventArgs(DanteDeviceClassification danteDeviceClassification)
+        protected StageBoxDriverFactory(DanteDeviceClassification danteDeviceClassification)
         {
             this.danteDeviceClassification = danteDeviceClassification;
         }

@@ -23,7 +23,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Analogue output channel that supports snapshots of its AnalogueOutputParameterId set.
     /// </summary>
-    internal sealed partial class PaneSitePluginEventArgs : AudioOutputChannel, ISnapshottable<AnalogueOutputParameterId>, ISnapshottable
+    internal sealed partial class AnalogueOutputChannelDriver : AudioOutputChannel, ISnapshottable<AnalogueOutputParameterId>, ISnapshottable
     {
         private IBuildsPriroraConMonDeviceParameters priroraConMonDeviceParametersBuilder;
 
@@ -35,7 +35,7 @@ namespace DanteStageBox.Driver
 
         private StringDeviceParameter labelParameter;
 
-        private PaneSitePluginEventArgs(Slot slot, int channelId)
+        private AnalogueOutputChannelDriver(Slot slot, int channelId)
             : base(new AudioChannelDomainsBuilder(slot, channelId, 1, IoStyle.Output))
         { }
 
@@ -45,7 +45,7 @@ namespace DanteStageBox.Driver
         /// Creates count outputs numbered from 1, so count 8 gives channel ids 1 to 8; count 0
         /// gives an empty array.
         /// </summary>
-        public static PaneSitePluginEventArgs[] UnregisterBitmapAndDeleteImage(Slot slot, ushort count)
+        public static AnalogueOutputChannelDriver[] UnregisterBitmapAndDeleteImage(Slot slot, ushort count)
         {
             // The factory holds the slot so that Create can be handed to Select as a one-argument
             // method group.
@@ -54,7 +54,7 @@ namespace DanteStageBox.Driver
 
             PriroraAssert.Assert(channelFactory.slot != null, "slot != null");
 
-            PaneSitePluginEventArgs[] returnValue = Enumerable.Range(1, count).Select(channelFactory.Create).ToArray();
+            AnalogueOutputChannelDriver[] returnValue = Enumerable.Range(1, count).Select(channelFactory.Create).ToArray();
 
             // Every entry is checked to be present, since later registration walks the whole
             // array.
@@ -81,7 +81,7 @@ namespace DanteStageBox.Driver
         {
             public Slot slot;
 
-            internal PaneSitePluginEventArgs Create(int channelId) => new PaneSitePluginEventArgs(this.slot, channelId);
+            internal AnalogueOutputChannelDriver Create(int channelId) => new AnalogueOutputChannelDriver(this.slot, channelId);
         }
 
         #region AudioOutputChannel implementation.
