@@ -76,8 +76,8 @@ namespace AudioEngine
                 case BlacklightDeviceType.Single:
                     // The path and required version are set before UpdateVersionData so a later
                     // update request uses this device type's file.
-                    FullFilePath = Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, ResourceService.UPDATE_FOLDER_NAME_051, ResourceService.FILE_NAME_051);
-                    RequiredVersion = ResourceService.RequiredVersion051;
+                    FullFilePath = Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, External051CardFirmwareController.UPDATE_FOLDER_NAME_051, External051CardFirmwareController.FILE_NAME_051);
+                    RequiredVersion = External051CardFirmwareController.RequiredVersion051;
 
                     switch (CardIndex)
                     {
@@ -94,8 +94,8 @@ namespace AudioEngine
                 // A Twin device has two cards, labelled a for lower and b for upper, each with its
                 // own reported version.
                 case BlacklightDeviceType.Twin:
-                    FullFilePath = Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, ResourceService.UPDATE_FOLDER_NAME_051_TWIN, ResourceService.FILE_NAME_051_TWIN);
-                    RequiredVersion = ResourceService.RequiredVersion051Twin;
+                    FullFilePath = Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, External051CardFirmwareController.UPDATE_FOLDER_NAME_051_TWIN, External051CardFirmwareController.FILE_NAME_051_TWIN);
+                    RequiredVersion = External051CardFirmwareController.RequiredVersion051Twin;
 
                     switch (CardIndex)
                     {

@@ -63,24 +63,24 @@ namespace AudioEngine
         {
           filesList = new[]
                       {
-                        SolutionType.POF_FILE_NAME_151,
-                        SolutionType.VERSION_FILE_NAME_151,
-                        SolutionType.DNT_FILE_NAME_NSRC_151,
-                        SolutionType.DNT_VERSION_FILE_NAME_NSRC_151,
-                        SolutionType.DNT_FILE_NAME_SRC_151,
-                        SolutionType.DNT_VERSION_FILE_NAME_SRC_151,
+                        External151CardFirmwareController.POF_FILE_NAME_151,
+                        External151CardFirmwareController.VERSION_FILE_NAME_151,
+                        External151CardFirmwareController.DNT_FILE_NAME_NSRC_151,
+                        External151CardFirmwareController.DNT_VERSION_FILE_NAME_NSRC_151,
+                        External151CardFirmwareController.DNT_FILE_NAME_SRC_151,
+                        External151CardFirmwareController.DNT_VERSION_FILE_NAME_SRC_151,
                       };
         }
         else if (Options.Options.IsLiveFamily)
         {
           filesList = new[]
                       {
-                        SolutionType.POF_FILE_NAME_151,
-                        SolutionType.VERSION_FILE_NAME_151,
-                        SolutionType.DNT_FILE_NAME_BLII_BRIDGE_151,
-                        SolutionType.DNT_VERSION_FILE_NAME_BLII_BRIDGE_151,
-                        SolutionType.DNT_FILE_NAME_XL_BRIDGE_151,
-                        SolutionType.DNT_VERSION_FILE_NAME_XL_BRIDGE_151,
+                        External151CardFirmwareController.POF_FILE_NAME_151,
+                        External151CardFirmwareController.VERSION_FILE_NAME_151,
+                        External151CardFirmwareController.DNT_FILE_NAME_BLII_BRIDGE_151,
+                        External151CardFirmwareController.DNT_VERSION_FILE_NAME_BLII_BRIDGE_151,
+                        External151CardFirmwareController.DNT_FILE_NAME_XL_BRIDGE_151,
+                        External151CardFirmwareController.DNT_VERSION_FILE_NAME_XL_BRIDGE_151,
                       };
         }
         else
@@ -90,7 +90,7 @@ namespace AudioEngine
 
         foreach (string file in filesList)
         {
-          string srcFile = Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, SolutionType.UPDATE_FOLDER_NAME_151, file);
+          string srcFile = Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, External151CardFirmwareController.UPDATE_FOLDER_NAME_151, file);
           string dstFile = Path.Combine(driveExportDirectory, file);
           // File.Copy without overwrite throws on an existing file, so it is deleted first.
           if (File.Exists(dstFile))

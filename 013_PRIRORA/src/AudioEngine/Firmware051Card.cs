@@ -62,11 +62,11 @@ namespace AudioEngine
 	/// Reads the required 051 and 051 Twin versions once at construction and routes device status
 	/// changes to one DomainEditor per connector.
 	/// </summary>
-	internal class ResourceService
+	internal class External051CardFirmwareController
 	{
 		#region Public Interface
 
-		public ResourceService(StreamTree streams)
+		public External051CardFirmwareController(StreamTree streams)
 		{
 		    // Both required versions are static, so the last constructed instance's values are
 		    // used by every card.

@@ -56,9 +56,9 @@ namespace PRIRORA.AudioEngineLib
     private readonly DspConnections dspConnections;
     private readonly TxMessage powerStatusRequestMessage;
     private readonly NodeResolver loadMonitor;
-    private readonly ResourceService blacklightStatusMonitor;
+    private readonly External051CardFirmwareController blacklightStatusMonitor;
     private readonly Internal051CardFirmwareUpdater ioStatusMonitor;
-    private readonly SolutionType blacklightDeviceMonitor;
+    private readonly External151CardFirmwareController blacklightDeviceMonitor;
     private readonly ClockControl clockControl;
     private readonly MadiPortsLockStatusPushHandler madiPortsLockStatus;
     private readonly BlacklightPortsLockStatusPushHandler blacklightPortsLockStatus;
@@ -67,7 +67,7 @@ namespace PRIRORA.AudioEngineLib
     private readonly StreamTree blacklightStatusPushHandler;
     private readonly LiveDanteExpansionMacAddressPushHandler liveDanteExpansionAnnouncer;
     private readonly ImageProvider memoryControllersRegistration;
-    private readonly TextFileOptions midiFromMadiHandler;
+    private readonly MidiDataPushHandler midiFromMadiHandler;
     private readonly DanteSampleRatePushHandler danteSampleRatePushHandler;
     private readonly DanteBrooklynSrcController danteBrooklynSrcController;
     private readonly DanteHcSrcStateController danteHcSrcStateController;
@@ -216,14 +216,14 @@ namespace PRIRORA.AudioEngineLib
     if (Options.Options.IsLiveFamily){
     blacklightStatusPushHandler=new OutlineStream(dspConnections);
     liveDanteExpansionAnnouncer=new LiveDanteExpansionMacAddressPushHandler(dspConnections);
-    blacklightStatusMonitor=new ResourceService(blacklightStatusPushHandler);
+    blacklightStatusMonitor=new External051CardFirmwareController(blacklightStatusPushHandler);
     ioStatusMonitor=new Internal051CardFirmwareUpdater(dspConnections);
-    blacklightDeviceMonitor=new SolutionType(blacklightStatusPushHandler);
+    blacklightDeviceMonitor=new External151CardFirmwareController(blacklightStatusPushHandler);
     ioFirmwareUpdater=new IOFirmwareUpdater(dspConnections,clockControl);
     physicalPortModeHardwareController=new PhysicalPortModeHardwareController(dspConnections);
     }else if (Options.Options.IsBroadcastFamily){
     blacklightStatusPushHandler=new TextFileStack(dspConnections);
-    blacklightDeviceMonitor=new SolutionType(blacklightStatusPushHandler);
+    blacklightDeviceMonitor=new External151CardFirmwareController(blacklightStatusPushHandler);
     }
     ISendsToConnections destination;
     DspContract dspContract;
@@ -246,7 +246,7 @@ namespace PRIRORA.AudioEngineLib
     }
     memoryControllersRegistration=new ImageProvider(dspConnections,ioMemoryControllers);
     if (Options.Options.SupportsMidiFromMadiConnectors)
-    midiFromMadiHandler=new TextFileOptions(dspConnections,midiControllers);
+    midiFromMadiHandler=new MidiDataPushHandler(dspConnections,midiControllers);
     if (Options.Options.HasDanteBrooklynOnSoundCard){
     danteSampleRatePushHandler=new DanteSampleRatePushHandler(dspConnections);
     danteBrooklynSrcController=new DanteBrooklynSrcController(dspConnections);
@@ -2157,10 +2157,10 @@ namespace PRIRORA.AudioEngineLib
     {
     private readonly AudioEngine audioEngine;
     public readonly SeverityTraceSource m_managementTrace;
-    private readonly MemoryHelper memoryHelper;
+    private readonly DspSoftwareUpdater memoryHelper;
     private readonly DspSoundCardFirmwareUpdater dspSoundCardFirmwareUpdater;
     private readonly OutlineProvider brooklynSoftwareExporter;
-    private readonly ActivityList d124CardFirmwareUpdater;
+    private readonly D124CardFirmwareUpdater d124CardFirmwareUpdater;
     private readonly DspRedundancyControl dspRedundancyControl;
     private readonly DspHardwareVariantFunction dspHardwareVariant;
     private string dspSoftwareBuildDate;
@@ -2184,7 +2184,7 @@ namespace PRIRORA.AudioEngineLib
     new SeverityTraceSource("AudioEngineConnectionManager" + connection.DspRedundancyRank, SourceLevels.Information);
     Connection.ManagementTrace = m_managementTrace;
 
-    memoryHelper = new MemoryHelper(Connection, monitorFile, hwVarToAppFile);
+    memoryHelper = new DspSoftwareUpdater(Connection, monitorFile, hwVarToAppFile);
 
     Connection.ResolveMenuItem(24, HandleDspUpdateResult);
     Connection.ResolveMenuItem(5, HandleDisconnectingForNewConnection);
@@ -2196,7 +2196,7 @@ namespace PRIRORA.AudioEngineLib
     }
     else if (Options.Options.Has120SoundCard)
     {
-    dspSoundCardFirmwareUpdater = new ConnectionFactory(Connection.DspRedundancyRank.ToString(), Connection.DisplayName);
+    dspSoundCardFirmwareUpdater = new Dsp120CardFirmwareUpdater(Connection.DspRedundancyRank.ToString(), Connection.DisplayName);
     }
 
     dspHardwareVariant = new DspHardwareVariantFunction(Connection.DspRedundancyRank.ToString());
@@ -2204,18 +2204,18 @@ namespace PRIRORA.AudioEngineLib
     CurrentDspHardwareVariant = DspHardwareVariant.TypeH;
 
     if (Options.Options.HasD124Cards)
-    d124CardFirmwareUpdater = new ActivityList(Connection);
+    d124CardFirmwareUpdater = new D124CardFirmwareUpdater(Connection);
 
     dspRedundancyControl = new DspRedundancyControl(Connection);
     new DspHardwareMonitor(Connection);
     }
 
-    internal MemoryHelper DspSoftwareUpdater { get { return memoryHelper; } }
+    internal DspSoftwareUpdater DspSoftwareUpdater { get { return memoryHelper; } }
     internal DspSoundCardFirmwareUpdater DspSoundCardFirmwareUpdater { get { return dspSoundCardFirmwareUpdater; } }
 
     private OutlineProvider BrooklynSoftwareExporter { get { return brooklynSoftwareExporter; } }
 
-    private ActivityList D124CardFirmwareUpdater { get { return d124CardFirmwareUpdater; } }
+    private D124CardFirmwareUpdater D124CardFirmwareUpdater { get { return d124CardFirmwareUpdater; } }
 
     internal DspRedundancyControl DspRedundancyControl { get { return dspRedundancyControl; } }
 

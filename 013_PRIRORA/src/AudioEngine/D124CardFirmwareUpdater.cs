@@ -15,7 +15,7 @@ namespace AudioEngine
 	/// <summary>
 	/// This is a class to handle D124 card updates
 	/// </summary>
-	internal class ActivityList
+	internal class D124CardFirmwareUpdater
 	{
 		#region Fields
 
@@ -39,7 +39,7 @@ namespace AudioEngine
 		/// Static, so every instance on every DSP shares one export button; only the first
 		/// constructor call creates it.
 		/// </summary>
-		private static ActivityList.FirmwareExportFunction firmwareExportFunction;
+		private static D124CardFirmwareUpdater.FirmwareExportFunction firmwareExportFunction;
 
 		#endregion
 
@@ -52,11 +52,11 @@ namespace AudioEngine
 
 		#region Constructors
 
-		public ActivityList(Connection connection)
+		public D124CardFirmwareUpdater(Connection connection)
 		{
 			// Read once per instance; a later change to the version file is not seen until a new
 			// instance is built.
-			requiredVersion = ActivityList.ReadRequiredVersion();
+			requiredVersion = D124CardFirmwareUpdater.ReadRequiredVersion();
 
 			dspDisplayName = connection.DisplayName;
 
@@ -72,7 +72,7 @@ namespace AudioEngine
 			// make and store the singleton firmware export function if needed
 			if (firmwareExportFunction == null)
 			{
-				firmwareExportFunction = new ActivityList.FirmwareExportFunction();
+				firmwareExportFunction = new D124CardFirmwareUpdater.FirmwareExportFunction();
 			}
 
 			// register for AS status messages
@@ -138,8 +138,8 @@ namespace AudioEngine
 			{
 				string path = Path.Combine(
 					PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory,
-					ActivityList.FirmwareDirectory,
-					ActivityList.VersionFileName);
+					D124CardFirmwareUpdater.FirmwareDirectory,
+					D124CardFirmwareUpdater.VersionFileName);
 
 				try
 				{
@@ -161,7 +161,7 @@ namespace AudioEngine
 				}
 				catch (Exception ex)
 				{
-					ActivityList.Log.TraceEvent(
+					D124CardFirmwareUpdater.Log.TraceEvent(
 						System.Diagnostics.TraceEventType.Error,
 						0,
 						"ReadRequiredVersion: file '{0}' failed with '{1}'",
@@ -183,12 +183,12 @@ namespace AudioEngine
 		private class CardVersionFunction : AssignerFunction
 		{
 			#region Fields
-			private readonly ActivityList parentUpdater;
+			private readonly D124CardFirmwareUpdater parentUpdater;
 			#endregion
 
 			#region Constructors
 
-			public CardVersionFunction(string assignPrefix, int index, ActivityList parentUpdater)
+			public CardVersionFunction(string assignPrefix, int index, D124CardFirmwareUpdater parentUpdater)
 				: base(
 					assignPrefix + "DspD124CardVersionData",
 					AssignerRegularity.Device,
@@ -283,7 +283,7 @@ namespace AudioEngine
 			/// </summary>
 			protected override void Input(ValueEventArgs e)
 			{
-				ActivityList.Log.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "User requested D124 card firmware export.");
+				D124CardFirmwareUpdater.Log.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "User requested D124 card firmware export.");
 
 				this.SendProgress(true, "Beginning D124 firmware export");
 
@@ -314,10 +314,10 @@ namespace AudioEngine
 				
 					string source = Path.Combine(
 						PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory,
-						ActivityList.FirmwareDirectory,
-						ActivityList.FirmwareFileName);
+						D124CardFirmwareUpdater.FirmwareDirectory,
+						D124CardFirmwareUpdater.FirmwareFileName);
 
-					string dest = Path.Combine(destDir, ActivityList.FirmwareFileName);
+					string dest = Path.Combine(destDir, D124CardFirmwareUpdater.FirmwareFileName);
 
 					// An existing file is removed first because File.Copy without overwrite throws
 					// when the destination exists.
@@ -338,7 +338,7 @@ namespace AudioEngine
 
 					// Any failure, including a missing source file, is reported to the user with
 					// one generic message; the details go only to the log.
-					ActivityList.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Could not export firmware with {0}", ex);
+					D124CardFirmwareUpdater.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Could not export firmware with {0}", ex);
 				}
 			}
 

@@ -9,7 +9,7 @@ namespace AudioEngine
     /// Receives MIDI data pushed by the DSP and routes it by connector number to a
     /// MidiDataController.
     /// </summary>
-    internal class TextFileOptions
+    internal class MidiDataPushHandler
     {
         private const int MidiReceiveCommand = 84;
         private const int MaxMidiMessageSize = 256;
@@ -20,7 +20,7 @@ namespace AudioEngine
         private readonly HotThrottler errorThrottler;
         private static readonly SeverityTraceSource s_trace = new SeverityTraceSource("MidiDataPushHandler");
 
-        public TextFileOptions(DspConnections connections, MidiDataController[] controllers)
+        public MidiDataPushHandler(DspConnections connections, MidiDataController[] controllers)
         {
             // The throttler limits repeated range-error traces, because bad messages can arrive in
             // bursts.

@@ -93,7 +93,7 @@ namespace AudioEngine
                 // plus that number.
                 path.Append(AssignerRegularityHelper.ToRegular(AssignerRegularity.BlacklightPort, BlacklightPortIndex));
 
-                VersionReceived(path.ToString(), version, SolutionType.RequiredVersion);
+                VersionReceived(path.ToString(), version, External151CardFirmwareController.RequiredVersion);
                 break;
 
             default:
@@ -133,9 +133,9 @@ namespace AudioEngine
     /// Reads the required 151 version once and routes device status changes to one FormDictionary
     /// per connector.
     /// </summary>
-    internal class SolutionType
+    internal class External151CardFirmwareController
     {
-        public SolutionType(StreamTree streams)
+        public External151CardFirmwareController(StreamTree streams)
         {
             RequiredVersion = ReadRequiredVersion();
             int numCards = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort);

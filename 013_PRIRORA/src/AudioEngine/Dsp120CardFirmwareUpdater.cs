@@ -17,7 +17,7 @@ namespace AudioEngine
 	/// <summary>
 	/// This is a class to handle D120 card FPGA updates
 	/// </summary>
-	internal sealed class ConnectionFactory : DspSoundCardFirmwareUpdater
+	internal sealed class Dsp120CardFirmwareUpdater : DspSoundCardFirmwareUpdater
 	{
 		#region Private Fields
 
@@ -60,7 +60,7 @@ namespace AudioEngine
 
 		#region Constructor
 
-		public ConnectionFactory(string assignPrefix, string dspDisplayName)
+		public Dsp120CardFirmwareUpdater(string assignPrefix, string dspDisplayName)
 		{
 			this.dspDisplayName = dspDisplayName;
 
@@ -125,7 +125,7 @@ namespace AudioEngine
 			// Report firmware installed info - if needed
 			if (hardwareVariant != DspSoundCardHardwareVariant.D120) // should never happen
 			{
-				ConnectionFactory.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, this.DspDisplayName + " unsupported sound card hardware variant: " + this.HardwareVariant.ToDescription());
+				Dsp120CardFirmwareUpdater.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, this.DspDisplayName + " unsupported sound card hardware variant: " + this.HardwareVariant.ToDescription());
 
 				// Send version information to the Nerve
 				this.versionFunction.SendVersion(
@@ -145,7 +145,7 @@ namespace AudioEngine
 			}
 			else if (this.CurrentVersion == 0 || this.CurrentVersion == 1)
 			{
-				ConnectionFactory.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, this.DspDisplayName + " 120 card firmware current version is missing: " + CurrentVersion.ToString());
+				Dsp120CardFirmwareUpdater.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, this.DspDisplayName + " 120 card firmware current version is missing: " + CurrentVersion.ToString());
 
 				// Send version information to the Nerve
 				this.versionFunction.SendVersion(
@@ -206,8 +206,8 @@ namespace AudioEngine
 			{
 				string path = Path.Combine(
 					PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory,
-					ConnectionFactory.FirmwareDirectory,
-					ConnectionFactory.VersionFileName);
+					Dsp120CardFirmwareUpdater.FirmwareDirectory,
+					Dsp120CardFirmwareUpdater.VersionFileName);
 
 				try
 				{
@@ -225,7 +225,7 @@ namespace AudioEngine
 				}
 				catch (Exception ex)
 				{
-					ConnectionFactory.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ReadRequiredVersions: file '{0}' failed with '{1}'", path, ex.Message);
+					Dsp120CardFirmwareUpdater.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ReadRequiredVersions: file '{0}' failed with '{1}'", path, ex.Message);
 				}
 			}
 		}
@@ -240,13 +240,13 @@ namespace AudioEngine
 		{
 			#region Fields
 
-			private readonly ConnectionFactory parentUpdater;
+			private readonly Dsp120CardFirmwareUpdater parentUpdater;
 
 			#endregion
 
 			#region Constructors
 
-			public VersionFunction(string assignPrefix, ConnectionFactory parentUpdater)
+			public VersionFunction(string assignPrefix, Dsp120CardFirmwareUpdater parentUpdater)
 				: base(
 					assignPrefix + "Dsp120CardVersionData",
 					AssignerRegularity.Device,
@@ -305,13 +305,13 @@ namespace AudioEngine
 		{
 			#region Fields
 
-			private readonly ConnectionFactory parentUpdater;
+			private readonly Dsp120CardFirmwareUpdater parentUpdater;
 
 			#endregion
 
 			#region Constructors
 
-			public FirmwareExportFunction(string assignPrefix, ConnectionFactory parentUpdater)
+			public FirmwareExportFunction(string assignPrefix, Dsp120CardFirmwareUpdater parentUpdater)
 				: base(
 					assignPrefix + "Dsp120CardFirmwareUpdate",
 					AssignerRegularity.Device,
@@ -337,7 +337,7 @@ namespace AudioEngine
 			/// </summary>
 			protected override void Input(ValueEventArgs e)
 			{
-				ConnectionFactory.Log.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "User requested D120 card firmware export.");
+				Dsp120CardFirmwareUpdater.Log.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "User requested D120 card firmware export.");
 
 				this.SendProgress(true, "Beginning D120 firmware export");
 
@@ -358,7 +358,7 @@ namespace AudioEngine
 					string destDir = Path.Combine(
 						usbDrive.Name,
 						SystemFilePaths.ProductExportRootDirName,
-						ConnectionFactory.ExportDirectory,				// Firmware\D120
+						Dsp120CardFirmwareUpdater.ExportDirectory,				// Firmware\D120
 						this.parentUpdater.RequiredVersion.ToString(CultureInfo.InvariantCulture)); // required version as the subdirectory
 
 					if (!Directory.Exists(destDir))
@@ -367,10 +367,10 @@ namespace AudioEngine
 					}
 
 					string source = Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory,
-						ConnectionFactory.FirmwareDirectory,
-						ConnectionFactory.FirmwareFileName);
+						Dsp120CardFirmwareUpdater.FirmwareDirectory,
+						Dsp120CardFirmwareUpdater.FirmwareFileName);
 
-					string dest = Path.Combine(destDir, ConnectionFactory.FirmwareFileName);
+					string dest = Path.Combine(destDir, Dsp120CardFirmwareUpdater.FirmwareFileName);
 
 					// Delete first because File.Copy without overwrite throws on an existing file.
 					if (File.Exists(dest))
@@ -388,7 +388,7 @@ namespace AudioEngine
 					// complete with failure
 					this.SendProgress(false, "Firmware export failed");
 
-					ConnectionFactory.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Could not export firmware with {0}", ex);
+					Dsp120CardFirmwareUpdater.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Could not export firmware with {0}", ex);
 				}
 			}
 

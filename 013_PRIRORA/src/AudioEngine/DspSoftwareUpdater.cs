@@ -15,7 +15,7 @@ namespace AudioEngine
 	/// each hardware variant's app file, publishes a status line for display, and uploads app or
 	/// monitor files on request.
 	/// </summary>
-	internal class MemoryHelper
+	internal class DspSoftwareUpdater
 	{
 		private const string appFileName = "app.rtb";
 		private const string monitorFileName = "mon.rtb";
@@ -49,7 +49,7 @@ namespace AudioEngine
 
 		private static readonly SeverityTraceSource trace = new SeverityTraceSource("DspSoftwareUpdater", SourceLevels.Information);
 
-		public MemoryHelper(PRIRORA.AudioEngineLib.Connection connection, string monitorFile, Dictionary<DspHardwareVariant, string> appFileNames)
+		public DspSoftwareUpdater(PRIRORA.AudioEngineLib.Connection connection, string monitorFile, Dictionary<DspHardwareVariant, string> appFileNames)
 		{
 			this.connection = connection;
 
