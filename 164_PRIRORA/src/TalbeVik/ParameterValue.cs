@@ -7,7 +7,7 @@ namespace TalbeVik
     /// A single typed initialisation parameter.
     /// </summary>
     /// <typeparam name="T">Type of the stored value.</typeparam>
-    internal class ParameterValue<T> : AddinResolverPluginEventArgs
+    internal class ParameterValue<T> : IParameterValue
     {
         /// <summary>
         /// The stored value

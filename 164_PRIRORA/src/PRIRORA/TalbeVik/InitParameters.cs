@@ -15,7 +15,7 @@ namespace PRIRORA.TalbeVik
         /// <summary>
         /// parameters with stringified access
         /// </summary>
-        private readonly Dictionary<string, AddinResolverPluginEventArgs> dictionary = new Dictionary<string, AddinResolverPluginEventArgs>();
+        private readonly Dictionary<string, IParameterValue> dictionary = new Dictionary<string, IParameterValue>();
 
         /// <summary>
         /// Create new parameters object
@@ -45,7 +45,7 @@ namespace PRIRORA.TalbeVik
         /// <returns>Returns true if a parameter with the given name was found, false otherwise.</returns>
         public bool TryGetParameter<T>(string name, out T value)
         {
-            if (this.dictionary.TryGetValue(name, out AddinResolverPluginEventArgs parameterDescriptor))
+            if (this.dictionary.TryGetValue(name, out IParameterValue parameterDescriptor))
             {
                 try
                 {
@@ -76,7 +76,7 @@ namespace PRIRORA.TalbeVik
         /// <param name="stringBuilder">destination</param>
         public void Print(StringBuilder stringBuilder)
         {
-            foreach (KeyValuePair<string, AddinResolverPluginEventArgs> pair in this.dictionary)
+            foreach (KeyValuePair<string, IParameterValue> pair in this.dictionary)
             {
                 // Each line shows name, runtime type and string value; a parameter stored as null
                 // throws here.

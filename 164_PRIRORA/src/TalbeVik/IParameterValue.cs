@@ -6,7 +6,7 @@ namespace TalbeVik
     /// Untyped access to one stored initialisation parameter, as InitParameters keeps them;
     /// ParameterValue implements it.
     /// </summary>
-    internal interface AddinResolverPluginEventArgs
+    internal interface IParameterValue
     {
         T DeleteImage<T>();
 
