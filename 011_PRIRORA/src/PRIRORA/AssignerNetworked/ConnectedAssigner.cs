@@ -27,7 +27,7 @@ namespace PRIRORA.AssignerNetworked
         private readonly ServerLocation location;
         private readonly AssignerSubscriberManager subscriberManager;
         private readonly AssignerServiceManager serviceManager;
-        private readonly LineFactory clients;
+        private readonly AssignerClientManager clients;
 
         public ConnectedAssigner(ServerLocation serverLocation, ComponentType componentType, HostNetworkInfo netInfo,
             int controlDictionarySize, int functionDictionarySize, IAssignerLatencyManager latencyManager,
@@ -37,7 +37,7 @@ namespace PRIRORA.AssignerNetworked
             location = serverLocation;
             subscriberManager = new AssignerSubscriberManager(this, CmdLevel);
             serviceManager = new AssignerServiceManager(subscriberManager, componentType, createTcpEndpoint);
-            clients = new LineFactory(CmdLevel);
+            clients = new AssignerClientManager(CmdLevel);
             foreach (var info in clientCreationInfos ?? new ClientCreationInfo[0])
             {
                 clients.CopyActivity(new AssignerClient(info.ServerLocation, this, componentType, netInfo, info.ServerNetworkComponentType, false));

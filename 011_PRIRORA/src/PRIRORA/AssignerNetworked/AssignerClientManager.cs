@@ -19,7 +19,7 @@ namespace PRIRORA.AssignerNetworked
     /// Holds one AssignerRemoteServerInfo per ServerLocation and routes each location-based request
     /// to it. A request for an unregistered location is logged or ignored; it never throws here.
     /// </summary>
-    internal class LineFactory
+    internal class AssignerClientManager
     {
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("AssignerClientManager", SourceLevels.Warning);
         private readonly CmdLevel cmdLevel;
@@ -29,7 +29,7 @@ namespace PRIRORA.AssignerNetworked
         /// <summary>
         /// Constructor.
         /// </summary>
-        internal LineFactory(CmdLevel cmdLevel)
+        internal AssignerClientManager(CmdLevel cmdLevel)
         {
             this.cmdLevel = cmdLevel;
             // Commands are registered before the expiry queue is created, so the console can list
