@@ -24,7 +24,7 @@ namespace Blacklight.GenericControl
     /// Command to force a BlacklightDevice on to a BlacklightPort.
     /// </summary>
     [ExcludeFromCodeCoverage]
-    internal sealed class TextFileContext : IBlacklightDiagnostic
+    internal sealed class ForceBlacklightDeviceCommand : IBlacklightDiagnostic
     {
         #region Private constants
 
@@ -54,7 +54,7 @@ namespace Blacklight.GenericControl
         #endregion
         #region Constructors
 
-        public TextFileContext()
+        public ForceBlacklightDeviceCommand()
         {
             instance = BlacklightDeviceDetectionAnnouncer.Instance;
             // The port list in the help text comes from ValidRedundantBlacklightPortNumbers, the
