@@ -25,7 +25,7 @@ namespace SystemStartSequencer
 
         bool includeInProgress;
 
-        DialogAttribute processBitness;
+        ProcessBitness processBitness;
 
         bool restarted;
 
@@ -47,7 +47,7 @@ namespace SystemStartSequencer
             Suspended = false;
             Faulted = false;
             PercentStarted = 0;
-            ProcessBitness = DialogAttribute.AnyCpu;
+            ProcessBitness = ProcessBitness.AnyCpu;
             StackDumping = false;
         }
 
@@ -81,7 +81,7 @@ namespace SystemStartSequencer
             set { includeInProgress = value; }
         }
 
-        public DialogAttribute ProcessBitness
+        public ProcessBitness ProcessBitness
         {
             get { return processBitness; }
             set { processBitness = value; }

@@ -22,7 +22,7 @@ namespace SystemStartSequencer
         Boolean Faulted { get; set; }
         void FindForm();
         bool IncludeInProgress { get; set; }
-        DialogAttribute ProcessBitness { get; set; }
+        ProcessBitness ProcessBitness { get; set; }
         Boolean Restarted { get; set; }
         Boolean RestartRequested { get; set; }
         Boolean GarbageCollectionRequested { get; set; }
@@ -39,5 +39,5 @@ namespace SystemStartSequencer
     /// <summary>
     /// Target bitness for the application's process.
     /// </summary>
-    public enum DialogAttribute { AnyCpu, X86, X64 }
+    public enum ProcessBitness { AnyCpu, X86, X64 }
 }

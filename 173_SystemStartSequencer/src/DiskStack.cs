@@ -217,7 +217,7 @@ namespace SystemStartSequencer
                 var app = GetOrAddApp(appId);
                 // Bitness from a ping always overwrites the stored value, while ClearDevice leaves
                 // it unchanged for EitherBit.
-                app.ProcessBitness = is64BitProcess ? DialogAttribute.X64 : DialogAttribute.X86;
+                app.ProcessBitness = is64BitProcess ? ProcessBitness.X64 : ProcessBitness.X86;
                 app.SearchAssembly();
             }
             catch (Exception exception)
@@ -254,7 +254,7 @@ namespace SystemStartSequencer
                     trace.TraceEvent(TraceEventType.Error, 0, "StartProgress: Received start progress of {0}% from {1} whilst stopping!", percent, appId);
                     return;
                 }
-                ClearDevice(appId, is64BitProcess ? DialogAttribute.X64 : DialogAttribute.X86, percent);
+                ClearDevice(appId, is64BitProcess ? ProcessBitness.X64 : ProcessBitness.X86, percent);
             }
             catch (Exception exception)
             {
@@ -322,7 +322,7 @@ namespace SystemStartSequencer
                                     {
                                         trace.TraceEvent(TraceEventType.Information, 0, "FlagError: send garbage collection request for app with ID \"{0}\"", app.Id);
                                         app.GarbageCollectionRequested = true;
-                                        ViewEventArgs.SearchQueue.BuildClient(app.Id);
+                                        StartSequencer.SearchQueue.BuildClient(app.Id);
                                     }
                                 }
                             }
@@ -348,13 +348,13 @@ namespace SystemStartSequencer
             }
         }
 
-        internal void ClearDevice(string appId, DialogAttribute bitness, int percent)
+        internal void ClearDevice(string appId, ProcessBitness bitness, int percent)
         {
             var app = GetOrAddApp(appId);
             app.PercentStarted = percent;
 
             trace.TraceEvent(TraceEventType.Information, 0, "Application {0} reports {1}% started{2}", appId, percent, app.IncludeInProgress ? "" : " (but is excluded from progress)");
-            if (bitness != DialogAttribute.AnyCpu)
+            if (bitness != ProcessBitness.AnyCpu)
             {
                 app.ProcessBitness = bitness;
             }
@@ -421,7 +421,7 @@ namespace SystemStartSequencer
                         // Status rules per app. If NavigateDeployment is true, the app is Complete
                         // at exactly 100% and Starting otherwise. If it is false, the app is
                         // Stopping when CheckFile is true and PreQuit otherwise.
-                        var status = ViewEventArgs.SearchQueue.NavigateDeployment(entry.Value.Id) ? entry.Value.PercentStarted == 100 ? ProgressStatus.Complete : ProgressStatus.Starting : ViewEventArgs.SearchQueue.CheckFile(entry.Value.Id) ? ProgressStatus.Stopping : ProgressStatus.PreQuit;
+                        var status = StartSequencer.SearchQueue.NavigateDeployment(entry.Value.Id) ? entry.Value.PercentStarted == 100 ? ProgressStatus.Complete : ProgressStatus.Starting : StartSequencer.SearchQueue.CheckFile(entry.Value.Id) ? ProgressStatus.Stopping : ProgressStatus.PreQuit;
                         // Starting and Complete carry PercentStarted. Stopping and PreQuit carry
                         // PercentClosed.
                         var appProgress = new Progress(status, status == ProgressStatus.Starting || status == ProgressStatus.Complete ? entry.Value.PercentStarted : entry.Value.PercentClosed);
@@ -654,7 +654,7 @@ namespace SystemStartSequencer
                 {
                     trace.TraceEvent(TraceEventType.Information, 0, "RequestGcDump: GC dump request for app with ID \"{0}\" received.", appId);
                     app.GcDumpRequested = true;
-                    ViewEventArgs.SearchQueue.BuildClient(appId);
+                    StartSequencer.SearchQueue.BuildClient(appId);
                 }
                 else
                 {
@@ -723,7 +723,7 @@ namespace SystemStartSequencer
                 {
                     trace.TraceEvent(TraceEventType.Information, 0, "RequestRestart: restart request for app with ID \"{0}\" Reason \"{1}\" received.", appIdToRestart, reason);
                     app.RestartRequested = true;
-                    ViewEventArgs.SearchQueue.BuildClient(appIdToRestart);
+                    StartSequencer.SearchQueue.BuildClient(appIdToRestart);
                 }
                 else
                 {
@@ -804,7 +804,7 @@ namespace SystemStartSequencer
                     try
                     {
                         ThreadManager.AddAndSetDebugName("ModifyAppCommandLineArg");
-                        ViewEventArgs.SearchQueue.UpdateMethod(targetedAppId, commandLineArg, commandLineArgAction);
+                        StartSequencer.SearchQueue.UpdateMethod(targetedAppId, commandLineArg, commandLineArgAction);
                     }
                     catch (Exception exception)
                     {
@@ -924,7 +924,7 @@ namespace SystemStartSequencer
                     try
                     {
                         ThreadManager.AddAndSetDebugName("SystemStartSequencer.StartApp");
-                        ViewEventArgs.SearchQueue.GenerateGroup(appIdToStart, launchArgs);
+                        StartSequencer.SearchQueue.GenerateGroup(appIdToStart, launchArgs);
                     }
                     catch (Exception exception)
                     {
@@ -956,7 +956,7 @@ namespace SystemStartSequencer
                     try
                     {
                         ThreadManager.AddAndSetDebugName("SystemStartSequencer.StopApp");
-                        ViewEventArgs.SearchQueue.OrderAction(appIdToStop);
+                        StartSequencer.SearchQueue.OrderAction(appIdToStop);
                     }
                     catch (Exception exception)
                     {

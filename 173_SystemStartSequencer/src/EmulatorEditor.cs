@@ -307,7 +307,7 @@ namespace SystemStartSequencer
             }
 
             // The monitor call is made outside the lock.
-            ViewEventArgs.SearchQueue.FreeAssistant(optionsInstance.Id); // have the monitor clear stopped state
+            StartSequencer.SearchQueue.FreeAssistant(optionsInstance.Id); // have the monitor clear stopped state
         }
 
         private static bool ViewProcess(int optionsDisposed, out List<string> filterID)
@@ -675,7 +675,7 @@ namespace SystemStartSequencer
                 {
                     CreateNoWindow = true,
                     UseShellExecute = false,
-                    FileName = optionsInstance.ProcessBitness == DialogAttribute.X86 ? "StackDumpx86.exe" : "StackDumpx64.exe",
+                    FileName = optionsInstance.ProcessBitness == ProcessBitness.X86 ? "StackDumpx86.exe" : "StackDumpx64.exe",
                     Arguments = activeCaption.Id.ToString(CultureInfo.InvariantCulture),
                     RedirectStandardOutput = true,
                     RedirectStandardInput = false,

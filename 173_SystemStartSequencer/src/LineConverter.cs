@@ -543,7 +543,7 @@ namespace SystemStartSequencer
         /// <param name="e"></param>
         private static void EditMethod(object idx, NowDiscoverableEventArgs e)
         {
-            ViewEventArgs.SearchQueue.ViewProcess(e.LocalInformationEndpoint);
+            StartSequencer.SearchQueue.ViewProcess(e.LocalInformationEndpoint);
         }
 
         /// <summary>
@@ -908,8 +908,8 @@ namespace SystemStartSequencer
         {
             try
             {
-                ViewEventArgs.SearchQueue.RebuildAssistant(new SymbolList(CloseTextFile));
-                ViewEventArgs.SearchQueue.firstManager += BuildClient;
+                StartSequencer.SearchQueue.RebuildAssistant(new SymbolList(CloseTextFile));
+                StartSequencer.SearchQueue.firstManager += BuildClient;
             }
             catch (Exception e)
             {
@@ -917,7 +917,7 @@ namespace SystemStartSequencer
             }
         }
 
-        private void BuildClient(object obj, ViewEventArgs.BitmapInvoker startupEventArgs)
+        private void BuildClient(object obj, StartSequencer.ShutdownEventArgs startupEventArgs)
         {
             GenerateGroup(startupEventArgs.ShutdownAfterExit, startupEventArgs.RemoteShutdown);
         }
@@ -990,7 +990,7 @@ namespace SystemStartSequencer
                 if (!_shuttingDown)
                 {
                     _shuttingDown = true;
-                    ViewEventArgs.SearchQueue.CloseTextFile(false, !isRemoteShutdown, shutdownAfterExit);
+                    StartSequencer.SearchQueue.CloseTextFile(false, !isRemoteShutdown, shutdownAfterExit);
                 }
 
                 int waitStartTickCount = Environment.TickCount;

@@ -27,7 +27,7 @@ namespace SystemStartSequencer.Tests
         public int[] Start()
         {
             Singleton<SymbolInfo>.Instance.RegisterPackage();
-            ViewEventArgs.SearchQueue.RebuildAssistant(percent => { lock (m_startProgress) m_startProgress.Add(percent); });
+            StartSequencer.SearchQueue.RebuildAssistant(percent => { lock (m_startProgress) m_startProgress.Add(percent); });
             for (int waited = 0; waited < 40000 && !m_startProgress.Contains(100); waited += 200)
             {
                 Thread.Sleep(200);
@@ -61,7 +61,7 @@ namespace SystemStartSequencer.Tests
 
         public void Stop()
         {
-            ViewEventArgs.SearchQueue.CloseTextFile(false, false, false);
+            StartSequencer.SearchQueue.CloseTextFile(false, false, false);
         }
     }
 

@@ -30,7 +30,7 @@ namespace SystemStartSequencer
     /// It reads the xml file, registers the state machines needed for each 
     /// file, and launches them one by one according to the xml configuration.
     /// </summary>
-    public class ViewEventArgs : IDisposable
+    public class StartSequencer : IDisposable
     {
         /// <summary>
         /// Diagnostics
@@ -44,11 +44,11 @@ namespace SystemStartSequencer
         /// <summary>
         /// Singleton accessed using this property. 
         /// </summary>
-        private static readonly Lazy<ViewEventArgs> instance = new Lazy<ViewEventArgs>(() => new ViewEventArgs());
+        private static readonly Lazy<StartSequencer> instance = new Lazy<StartSequencer>(() => new StartSequencer());
         /// <summary>
         /// The one and only instance of the start sequencer.
         /// </summary>
-        public static ViewEventArgs SearchQueue
+        public static StartSequencer SearchQueue
         {
             get { return instance.Value; }
         }
@@ -71,7 +71,7 @@ namespace SystemStartSequencer
         private int closeProgress;
         private bool allowAttachAndGetStackDump;
         private string parentPath;
-        private ViewEventArgs()
+        private StartSequencer()
         {
             try
             {
@@ -670,10 +670,10 @@ namespace SystemStartSequencer
         {
             closeProgress = percent;
         }
-        public event EventHandler<BitmapInvoker> firstManager;
+        public event EventHandler<ShutdownEventArgs> firstManager;
         private void RaiseExitRequested(bool shutdownAfterExit, bool remoteShutdown)
         {
-            firstManager?.Invoke(this, new BitmapInvoker(shutdownAfterExit, remoteShutdown));
+            firstManager?.Invoke(this, new ShutdownEventArgs(shutdownAfterExit, remoteShutdown));
         }
         private void OnRequestExitReceived(object sender, DiskStack.AddinSettings e)
         {
@@ -812,7 +812,7 @@ namespace SystemStartSequencer
         {
             lock (this)
             {
-                service?.ClearDevice(appId, DialogAttribute.AnyCpu, 100);
+                service?.ClearDevice(appId, ProcessBitness.AnyCpu, 100);
             }
         }
         internal void BuildClient(string appId)
@@ -1066,11 +1066,11 @@ namespace SystemStartSequencer
                 }
             }
         }
-        public class BitmapInvoker : EventArgs
+        public class ShutdownEventArgs : EventArgs
         {
             private readonly bool shutdownAfterExit;
             private readonly bool remoteShutdown;
-            public BitmapInvoker(bool shutdownAfterExit, bool remoteShutdown)
+            public ShutdownEventArgs(bool shutdownAfterExit, bool remoteShutdown)
             {
                 this.shutdownAfterExit = shutdownAfterExit;
                 this.remoteShutdown = remoteShutdown;
