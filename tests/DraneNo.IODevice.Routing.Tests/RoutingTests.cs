@@ -45,7 +45,7 @@ namespace PRIRORA.DraneNo.IODevice.Routing.Tests
         [Fact]
         public void RouteBetweenTwoDevicesIsMadeAndBroken()
         {
-            var routables = new TreeNodeResolverPaneEditor();
+            var routables = new RoutableAudioSourcesAndDestsAutoBuilder();
             routables.OpenSolution();
             var txSim = new SimDevice { Name = "route-tx", DefaultName = "ROUTE-TX", DeviceId = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0x51 } };
             txSim.AddTxChannel("Out 1");

@@ -19,12 +19,12 @@ namespace PRIRORA.DraneNo.IODevice.Routing.Construction
 		/// <summary>
 		/// Source of the static streams copied onto each new node.
 		/// </summary>
-		private readonly AssistantTokenAssistantService streamingHandlers;
+		private readonly StaticStreamProviders streamingHandlers;
 		private readonly DynamicStreamingNode.Factory couplingQueueFactory;
 		private static StreamingNodeBuilder instance;
 
 		[ImportingConstructor]
-		private StreamingNodeBuilder( DynamicStreamingNode.Factory couplingQueueFactory, AssistantTokenAssistantService streamingHandlers )
+		private StreamingNodeBuilder( DynamicStreamingNode.Factory couplingQueueFactory, StaticStreamProviders streamingHandlers )
 		{
 			this.couplingQueueFactory = couplingQueueFactory;
 			this.streamingHandlers = streamingHandlers;

@@ -14,7 +14,7 @@ namespace DraneNo.IODevice.Routing
     /// Any device that has one or more <<RoutingDeviceChannels>> will be a parent Dante
     /// device for some <<RoutableAudioSource>>s and <<RoutableAudioDest>>s.
     /// </summary>
-    internal sealed class TreeNodeResolverPaneEditor
+    internal sealed class RoutableAudioSourcesAndDestsAutoBuilder
     {
         readonly object syncRoot = new object();
         readonly HashSet<RoutingDevice> registeredDevices =

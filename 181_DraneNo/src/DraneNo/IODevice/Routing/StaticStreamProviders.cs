@@ -17,12 +17,12 @@ namespace DraneNo.IODevice.Routing
 {
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    internal sealed class AssistantTokenAssistantService
+    internal sealed class StaticStreamProviders
     {
         private readonly Dictionary<Classification, IProvidesStaticStreams> m_StaticStreamProviders;
 
         [ImportingConstructor]
-        private AssistantTokenAssistantService(
+        private StaticStreamProviders(
             [ImportMany] IEnumerable<IProvidesStaticStreams> staticStreamProviders)
         {
             // ToDictionary throws if two imported providers report the same classification, so

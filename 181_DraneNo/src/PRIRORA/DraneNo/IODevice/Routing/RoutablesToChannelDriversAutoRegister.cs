@@ -27,9 +27,9 @@ namespace PRIRORA.DraneNo.IODevice.Routing
     [Export(typeof(IRegistersRoutablesAgainstChannelDrivers))]
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export(typeof(DeviceComponentBuilder))]
-    internal sealed class PluginSerializerPaneEditor : DeviceComponentBuilder, IRegistersRoutablesAgainstChannelDrivers
+    internal sealed class RoutablesToChannelDriversAutoRegister : DeviceComponentBuilder, IRegistersRoutablesAgainstChannelDrivers
     {
-        private readonly TreeNodeResolverPaneEditor channelResolver = new TreeNodeResolverPaneEditor();
+        private readonly RoutableAudioSourcesAndDestsAutoBuilder channelResolver = new RoutableAudioSourcesAndDestsAutoBuilder();
 
         private static readonly SeverityTraceSource traceSource
             = new SeverityTraceSource("RoutablesToChannelDriversAutoRegister", SourceLevels.Information);
