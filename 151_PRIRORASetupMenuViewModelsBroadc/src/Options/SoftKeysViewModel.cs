@@ -20,9 +20,9 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
         /// Local control used only to send events, so it ignores incoming display and prepare
         /// calls.
         /// </summary>
-        private class DatabaseServicePluginEventArgs : AssignerControl
+        private class EventSenderControl : AssignerControl
         {
-            public DatabaseServicePluginEventArgs(string name, AssignerRegularity type, int generic, int index = 0)
+            public EventSenderControl(string name, AssignerRegularity type, int generic, int index = 0)
                 : base(name, type, generic, index) { }
 
             public override void Display(CustomEventArgs e) { }
@@ -30,8 +30,8 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
             public override void Prepare(PrepareEventArgs e) { }
         }
 
-        private DatabaseServicePluginEventArgs renameEventSender;
-        private DatabaseServicePluginEventArgs swapEventSender;
+        private EventSenderControl renameEventSender;
+        private EventSenderControl swapEventSender;
         private EventAssignerControl assignmentsChangedSource;
 
         private readonly SoftKeyAssignmentsViewModel controlAssignments;
@@ -78,8 +78,8 @@ namespace PRIRORA.SetupMenu.ViewModels.Broadcast.Options
 
             // The senders are recreated on every load, but handlers from earlier loads stay
             // attached, so loading more than once stacks subscriptions on the same children.
-            renameEventSender = new DatabaseServicePluginEventArgs("SoftKeySetupRenameControl", assignerScope.Regularity, assignerScope.Regular, assignerScope.Index);
-            swapEventSender = new DatabaseServicePluginEventArgs("SoftKeySetupSwapperControl", assignerScope.Regularity, assignerScope.Regular, assignerScope.Index);
+            renameEventSender = new EventSenderControl("SoftKeySetupRenameControl", assignerScope.Regularity, assignerScope.Regular, assignerScope.Index);
+            swapEventSender = new EventSenderControl("SoftKeySetupSwapperControl", assignerScope.Regularity, assignerScope.Regular, assignerScope.Index);
             assignmentsChangedSource = new EventAssignerControl("CurrentSoftKeyAssignments", assignerScope.Regularity, assignerScope.Regular, assignerScope.Index);
 
             // Handlers are attached before the controls are assigned, so any display event raised
