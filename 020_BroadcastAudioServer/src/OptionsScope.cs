@@ -49,7 +49,7 @@ namespace BroadcastAudioServer
             // changed.
             if (!noSplitmodeStrArg && !noPrimaryPort && !noPort2)
             {
-                Console.WriteLine(Tabulator.Tabulate(Singleton<TreeNode>.Instance.LoadClient()));
+                Console.WriteLine(Tabulator.Tabulate(Singleton<EngineConfigManager>.Instance.LoadClient()));
                 return;
             }
 
@@ -63,7 +63,7 @@ namespace BroadcastAudioServer
 
             // Validation of the port pair, including the odd/consecutive rule, happens inside
             // CloneDevice.
-            bool attemptSucceeded = Singleton<TreeNode>.Instance.CloneDevice(port1, port2, splitMode);
+            bool attemptSucceeded = Singleton<EngineConfigManager>.Instance.CloneDevice(port1, port2, splitMode);
             string splitModeDescr = splitMode ? "Set" : "Un-set";
             string successCode = attemptSucceeded ? "successful" : "not successful";
             Console.WriteLine("Attempt to {0} split mode for ports {1} and {2} was {3}", splitModeDescr, port1, port2, successCode);

@@ -218,7 +218,7 @@ namespace BroadcastAudioServer
             /*
              * Routing engine + Init using startup work
              */
-            section.AddLast(CreateInitElement("TEngine Configuration Manager", parameters => { TreeNode unused = Singleton<TreeNode>.Instance; }));
+            section.AddLast(CreateInitElement("TEngine Configuration Manager", parameters => { EngineConfigManager unused = Singleton<EngineConfigManager>.Instance; }));
 
             section.AddLast(CreateInitElement("Handle pre-registered TCM Domains", parameters =>
             {

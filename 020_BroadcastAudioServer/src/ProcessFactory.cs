@@ -14,7 +14,7 @@ namespace BroadcastAudioServer
 
         public static Cmd DeleteImage
         {
-            // A new Cmd is built on each access. The static constructor of TreeNode reads this
+            // A new Cmd is built on each access. The static constructor of EngineConfigManager reads this
             // only once.
             get { return new Cmd("LocalIOFitted", "Configures the local IO fitted state. Omit all arguments to see the current configuration.",
                 new CmdArgsDelegate(ConfigureLocalIoFitted),                
@@ -28,7 +28,7 @@ namespace BroadcastAudioServer
             {
                 // With no argument given, the command only reports the current state and changes
                 // nothing.
-                Console.WriteLine("Local IO fitted: {0}", TreeNode.Instance.InsertAction());
+                Console.WriteLine("Local IO fitted: {0}", EngineConfigManager.Instance.InsertAction());
                 return;
             }
 
@@ -44,7 +44,7 @@ namespace BroadcastAudioServer
                 return;
             }
 
-            TreeNode.Instance.PrintAction(fitted);
+            EngineConfigManager.Instance.PrintAction(fitted);
             Console.WriteLine("Local IO fitted set to {0}", fitted);
         }
     }

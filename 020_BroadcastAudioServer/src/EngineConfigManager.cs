@@ -16,7 +16,7 @@ namespace BroadcastAudioServer
     /// <summary>
     /// Manages general engine configuration such as HC device split mode.
     /// </summary>
-    public class TreeNode : Singleton<TreeNode>
+    public class EngineConfigManager : Singleton<EngineConfigManager>
     {
         /// <summary>
         /// Shared across instances; it logs warnings such as unexpected display args.
@@ -29,7 +29,7 @@ namespace BroadcastAudioServer
         /// <summary>
         /// Static ctor - registers commands.
         /// </summary>
-        static TreeNode()
+        static EngineConfigManager()
         {
             // Registered once per type load, so both commands appear under "EngineConfiguration"
             // before any instance exists.
@@ -46,7 +46,7 @@ namespace BroadcastAudioServer
         /// <summary>
         /// Constructor.
         /// </summary>
-        public TreeNode()
+        public EngineConfigManager()
         {
             GlobalConfiguration globalConfiguration = HcDevicesConfigurationProvider.GlobalConfiguration;
 
