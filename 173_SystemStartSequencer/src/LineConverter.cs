@@ -53,7 +53,7 @@ namespace SystemStartSequencer
         private bool _allSplashScreensVisible;
         private DateTime _splashScreensActivationTime;
 
-        private readonly List<NetworkToken> _splashWindows = new List<NetworkToken>();
+        private readonly List<MainWindow> _splashWindows = new List<MainWindow>();
         private readonly TimeSpan _splashScreenTimeoutMax = new TimeSpan(0, 5, 0);
 
         static LineConverter()
@@ -125,11 +125,11 @@ namespace SystemStartSequencer
                     TaskScheduler.UnobservedTaskException += RegisterPackage;
                 });
 
-                IdStartupTimer.Init("Read XML configuration", () => Singleton<SymbolInfo>.Instance.RegisterPackage());
+                IdStartupTimer.Init("Read XML configuration", () => Singleton<StartSequencerXmlConfig>.Instance.RegisterPackage());
 
-                IdStartupTimer.Init("Loading screen configuration if provided ", () => { ClientScope.DeployConnection(); });
+                IdStartupTimer.Init("Loading screen configuration if provided ", () => { ScreenConfigurationFile.DeployConnection(); });
                 IdStartupTimer.Init("Init From Product Platform",
-                    () => { XmlFileType.DeployConnection(); });
+                    () => { ProductPlatformDetect.DeployConnection(); });
 
                 IdStartupTimer.Init("Telnet & Severity", () =>
                 {
@@ -268,7 +268,7 @@ namespace SystemStartSequencer
             Rectangle area = new Rectangle(0, 0, 0, 0);
             // A zero-size window keeps the WPF application alive; it is shown then hidden so that
             // a handle exists for dialogs and for owning the splash windows.
-            Application.Current.MainWindow = new NetworkToken(IdTs, null, area);
+            Application.Current.MainWindow = new MainWindow(IdTs, null, area);
             Application.Current.MainWindow.Show();
 
             Application.Current.MainWindow.Hide();
@@ -282,7 +282,7 @@ namespace SystemStartSequencer
 
             if (match)
             {
-                TreeNodeTable app = Application.Current as TreeNodeTable;
+                App app = Application.Current as App;
                 if (app != null)
                 {
                     app.ToggleDeployment.Visible = false;
@@ -313,11 +313,11 @@ namespace SystemStartSequencer
         {
             bool splashScreensDisabled;
 
-            if (Singleton<SymbolInfo>.Instance.ArgumentXElements != null)
+            if (Singleton<StartSequencerXmlConfig>.Instance.ArgumentXElements != null)
             {
                 // Splash screens are off if any argument element has SplashScreen="false",
                 // compared case-sensitively.
-                splashScreensDisabled = Singleton<SymbolInfo>.Instance.ArgumentXElements
+                splashScreensDisabled = Singleton<StartSequencerXmlConfig>.Instance.ArgumentXElements
                     .SelectMany(q => q.Attributes())
                     .Select(a => new { element = a.Parent, attribute = a })
                     .Where(q => q.attribute.Name == @"SplashScreen" && q.attribute.Value == @"false")
@@ -337,7 +337,7 @@ namespace SystemStartSequencer
                 {
                     if (!ShowForScreen(screen)) continue;
 
-                    NetworkToken window = CreateSplashWindow(screen);
+                    MainWindow window = CreateSplashWindow(screen);
                     window.Show();
                     
                     lock (_splashWindows)
@@ -395,11 +395,11 @@ namespace SystemStartSequencer
         /// </summary>
         /// <param name="screen"></param>
         /// <returns></returns>
-        private NetworkToken CreateSplashWindow(ScreenSettings screen)
+        private MainWindow CreateSplashWindow(ScreenSettings screen)
         {
             Rectangle windowBounds = SearchAssembly(screen);
 
-            return new NetworkToken(IdTs, screen, windowBounds)
+            return new MainWindow(IdTs, screen, windowBounds)
             {
                 WindowStartupLocation = WindowStartupLocation.Manual,
                 ShowInTaskbar = false,
@@ -448,7 +448,7 @@ namespace SystemStartSequencer
                 try
                 {
                     /* Find existing windows populating this screen. */
-                    NetworkToken[] existingWindows = _splashWindows.Where(w => w.ScreenDeviceId == screen.DeviceId).ToArray();
+                    MainWindow[] existingWindows = _splashWindows.Where(w => w.ScreenDeviceId == screen.DeviceId).ToArray();
 
                     switch ( op )
                     {
@@ -456,7 +456,7 @@ namespace SystemStartSequencer
                         {
                             if(ShowForScreen(screen))
                             {
-                                NetworkToken subSplashWindow = CreateSplashWindow(screen);
+                                MainWindow subSplashWindow = CreateSplashWindow(screen);
                                 subSplashWindow.Show();
                                 // A newly added screen starts at the current progress instead of
                                 // zero.
@@ -470,7 +470,7 @@ namespace SystemStartSequencer
                         {
                             // existingWindows is a copy, so removing from _splashWindows while
                             // looping is allowed.
-                            foreach(NetworkToken win in existingWindows)
+                            foreach(MainWindow win in existingWindows)
                             {
                                 win.Close();
                                 _splashWindows.Remove(win);
@@ -480,7 +480,7 @@ namespace SystemStartSequencer
                         }
                         case ScreenOperation.Change:
                         {
-                            foreach(NetworkToken win in existingWindows)
+                            foreach(MainWindow win in existingWindows)
                             {
                                 Rectangle windowBounds = SearchAssembly(screen);
                                 win.SortAction(windowBounds);
@@ -827,7 +827,7 @@ namespace SystemStartSequencer
         {
             lock (_splashWindows)
             {
-                foreach (NetworkToken win in _splashWindows.ToArray())
+                foreach (MainWindow win in _splashWindows.ToArray())
                 {
                     win.Close();
                     _splashWindows.Remove(win);
@@ -882,7 +882,7 @@ namespace SystemStartSequencer
                         {
                             lock (_splashWindows)
                             {
-                                foreach (NetworkToken win in _splashWindows)
+                                foreach (MainWindow win in _splashWindows)
                                 {
                                     win.TestIcon(progress);
                                 }

@@ -24,7 +24,7 @@ namespace SystemStartSequencer
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class NetworkToken : System.Windows.Window, INotifyPropertyChanged
+    public partial class MainWindow : System.Windows.Window, INotifyPropertyChanged
     {
         private BitmapImage backgroundImage;
         private Grid splashLoadingBar;
@@ -35,7 +35,7 @@ namespace SystemStartSequencer
         private double dpiScaleX = 1;
         private double dpiScaleY = 1;
 
-        public NetworkToken(SeverityTraceSource traceSource, ScreenSettings screenSettings, System.Drawing.Rectangle displayCoordinates)
+        public MainWindow(SeverityTraceSource traceSource, ScreenSettings screenSettings, System.Drawing.Rectangle displayCoordinates)
         {
             this.traceSource = traceSource;
             this.screenSettings = screenSettings;

@@ -40,7 +40,7 @@ namespace SystemStartSequencer
         /// <summary>
         /// A list of the monitors of the various processes.
         /// </summary>
-        private readonly List<ClientDesigner> processMonitors = new List<ClientDesigner>(); // List of monitored processes
+        private readonly List<SequencerProcessMonitor> processMonitors = new List<SequencerProcessMonitor>(); // List of monitored processes
         /// <summary>
         /// Singleton accessed using this property. 
         /// </summary>
@@ -63,7 +63,7 @@ namespace SystemStartSequencer
         /// <summary>
         /// Collecting class for Provided services to other apps.
         /// </summary>
-        private PcitureDesigner service;
+        private SystemStartSequencerServiceHost service;
         /// <summary>
         /// The top logging command containing all sub commands.
         /// </summary>
@@ -140,7 +140,7 @@ namespace SystemStartSequencer
         private void AttachAndGetStackDumps()
         {
             // First, ask for stack dumps where we can, so who's greatest?
-            foreach (ClientDesigner processMonitor in processMonitors)
+            foreach (SequencerProcessMonitor processMonitor in processMonitors)
             {
                 try
                 {
@@ -154,7 +154,7 @@ namespace SystemStartSequencer
                 }
             }
 
-            foreach (ClientDesigner processMonitor in processMonitors)
+            foreach (SequencerProcessMonitor processMonitor in processMonitors)
             {
                 try
                 {
@@ -179,7 +179,7 @@ namespace SystemStartSequencer
             lock (this)
             {
                 // Request dumps
-                foreach (ClientDesigner processMonitor in processMonitors)
+                foreach (SequencerProcessMonitor processMonitor in processMonitors)
                 {
                     try
                     {
@@ -204,7 +204,7 @@ namespace SystemStartSequencer
                 // 12000ms the second gets 18000ms; once the budget reaches zero the rest are
                 // skipped.
                 var timeout = 30000;
-                foreach (ClientDesigner processMonitor in processMonitors)
+                foreach (SequencerProcessMonitor processMonitor in processMonitors)
                 {
                     if (timeout > 0)
                     {
@@ -433,7 +433,7 @@ namespace SystemStartSequencer
         {
             ShowAllMemoryStats();
         }
-        private ClientDesigner FindProcessMonitor(string appId)
+        private SequencerProcessMonitor FindProcessMonitor(string appId)
         {
             // Matches by exact, case-sensitive ID and returns the first match, so for a duplicate
             // ID only the first monitor can be reached.
@@ -476,7 +476,7 @@ namespace SystemStartSequencer
             {
                 trace.TraceEvent(TraceEventType.Information, 0, "Start: Starting...");
                 // we have our callback called to start our apps when platform control says so.
-                service = PcitureDesigner.SortMenuItem(
+                service = SystemStartSequencerServiceHost.SortMenuItem(
                     startCallback, 
                     new SymbolList(OnExitProgress), 
                     synergy, 
@@ -486,7 +486,7 @@ namespace SystemStartSequencer
                 {
                     // A failure anywhere in this loop abandons the remaining nodes. Monitors
                     // already added are still started below.
-                    var applicationNodes = Singleton<SymbolInfo>.Instance.ApplicationXElements;
+                    var applicationNodes = Singleton<StartSequencerXmlConfig>.Instance.ApplicationXElements;
                     foreach (XElement node in applicationNodes)
                     {
                         var id = node.Attribute("id");
@@ -584,7 +584,7 @@ namespace SystemStartSequencer
                                 }
                             }
                             var processMonitor =
-                                new ClientDesigner(
+                                new SequencerProcessMonitor(
                                     pathValue,
                                     arguments,
                                     Path.GetDirectoryName(pathValue),

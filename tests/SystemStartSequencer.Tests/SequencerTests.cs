@@ -26,7 +26,7 @@ namespace SystemStartSequencer.Tests
         /// <summary>Starts the sequence and returns the total start progress it reported once it reached 100%.</summary>
         public int[] Start()
         {
-            Singleton<SymbolInfo>.Instance.RegisterPackage();
+            Singleton<StartSequencerXmlConfig>.Instance.RegisterPackage();
             StartSequencer.SearchQueue.RebuildAssistant(percent => { lock (m_startProgress) m_startProgress.Add(percent); });
             for (int waited = 0; waited < 40000 && !m_startProgress.Contains(100); waited += 200)
             {
@@ -200,7 +200,7 @@ namespace SystemStartSequencer.Tests
         {
             string exe = Path.Combine(Sequencer.Folder, "LateApp.exe");
             File.Delete(exe);
-            var app = new EmulatorEditor(exe, "LateApp", false, new AssemblySite("LateApp"));
+            var app = new RunnableProcess(exe, "LateApp", false, new AssemblySite("LateApp"));
             try
             {
                 app.BuildClient();

@@ -9,7 +9,7 @@ namespace SystemStartSequencer {
     /// Reads ProductHardwarePlatform from the first argument element and initialises the process
     /// and file-path utilities from it.
     /// </summary>
-    public static class XmlFileType {
+    public static class ProductPlatformDetect {
 
         static private readonly SeverityTraceSource traceSource = new SeverityTraceSource("ProductPlatformDetect", SourceLevels.Information);
 
@@ -18,8 +18,8 @@ namespace SystemStartSequencer {
         /// </summary>
         static public void DeployConnection() {
             try {                
-                if (Singleton<SymbolInfo>.Instance.ArgumentXElements != null) {
-                    var configElement = Singleton<SymbolInfo>.Instance.ArgumentXElements.FirstOrDefault();
+                if (Singleton<StartSequencerXmlConfig>.Instance.ArgumentXElements != null) {
+                    var configElement = Singleton<StartSequencerXmlConfig>.Instance.ArgumentXElements.FirstOrDefault();
                     if (configElement != null) {
                         var  platformAttr = configElement.Attribute("ProductHardwarePlatform");
 

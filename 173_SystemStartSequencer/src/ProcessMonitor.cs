@@ -8,10 +8,10 @@ using PRIRORA.UtilsLib;
 namespace SystemStartSequencer
 {
     /// <summary>
-    /// Owns one EmulatorEditor per instance and a background monitor thread. Subclasses supply
+    /// Owns one RunnableProcess per instance and a background monitor thread. Subclasses supply
     /// UpdateMethod, which should return once _shutdownEvent is signalled.
     /// </summary>
-    public abstract class ClientService : DiskToken, IDisposable
+    public abstract class ProcessMonitor : DiskToken, IDisposable
     {
         #region Data Members
 
@@ -20,7 +20,7 @@ namespace SystemStartSequencer
         /// </summary>
         private readonly string _processPath;
 
-        private readonly EmulatorEditor _process;
+        private readonly RunnableProcess _process;
 
         private Thread _monitorThread;
 
@@ -46,7 +46,7 @@ namespace SystemStartSequencer
         /// <summary>
         /// Class holding a reference to and managing a process that has been started by the classes owner
         /// </summary>
-        public EmulatorEditor NavigateDeployment
+        public RunnableProcess NavigateDeployment
         {
             get
             {
@@ -85,7 +85,7 @@ namespace SystemStartSequencer
         /// <param name="workingDirectory">default directory used by the monitored process (can be empty)</param>
         /// <param name="disableProcessErrorDisplay">process window handling</param>
         /// <param name="restartArguments">command line arguments to be added to any restart attempts</param>
-        protected ClientService(string processPath,
+        protected ProcessMonitor(string processPath,
                                          string arguments,
                                          string workingDirectory,
                                          bool disableProcessErrorDisplay,
@@ -94,8 +94,8 @@ namespace SystemStartSequencer
             _processPath = processPath;
             // The process object is built once. CheckFile only replaces the monitor thread, never
             // the process.
-            _process = new EmulatorEditor(processPath, arguments, disableProcessErrorDisplay, restartArguments);
-            // Null, empty or whitespace-only directories leave EmulatorEditor's own default in
+            _process = new RunnableProcess(processPath, arguments, disableProcessErrorDisplay, restartArguments);
+            // Null, empty or whitespace-only directories leave RunnableProcess's own default in
             // place.
             if (!string.IsNullOrWhiteSpace(workingDirectory))
             {

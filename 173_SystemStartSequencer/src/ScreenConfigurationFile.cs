@@ -7,19 +7,19 @@ using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
 namespace SystemStartSequencer {
-    public static class ClientScope {
+    public static class ScreenConfigurationFile {
         static private readonly SeverityTraceSource traceSource = new SeverityTraceSource("ScreenConfigurationFile", SourceLevels.Warning);
 
         static public void DeployConnection() {
             try {
                 // With no argument elements nothing is loaded and nothing is logged.
-                if (Singleton<SymbolInfo>.Instance.ArgumentXElements == null) {
+                if (Singleton<StartSequencerXmlConfig>.Instance.ArgumentXElements == null) {
                     return;
                 }
 
                 // Takes the first ScreenConfigurationFile attribute found across all argument
                 // elements, not just the first element.
-                var screenConfigurationFileAttr = Singleton<SymbolInfo>.Instance.ArgumentXElements.Attributes("ScreenConfigurationFile").FirstOrDefault();
+                var screenConfigurationFileAttr = Singleton<StartSequencerXmlConfig>.Instance.ArgumentXElements.Attributes("ScreenConfigurationFile").FirstOrDefault();
                 var screenConfigurationFileName = screenConfigurationFileAttr == null ? null : screenConfigurationFileAttr.Value;
 
                 if (screenConfigurationFileAttr == null) {

@@ -24,7 +24,7 @@ namespace SystemStartSequencer
     /// One instance supervises one launched application: it starts it after the delay, kills
     /// duplicates, and restarts it on request, fault or lost heartbeat.
     /// </summary>
-    public class ClientDesigner : ClientService
+    public class SequencerProcessMonitor : ProcessMonitor
     {
         const int monitorIntervalMs = 3000;
 
@@ -36,7 +36,7 @@ namespace SystemStartSequencer
 
         int startDelay;
 
-        readonly PcitureDesigner appControl;
+        readonly SystemStartSequencerServiceHost appControl;
 
         bool restartOnCritical;
 
@@ -81,7 +81,7 @@ namespace SystemStartSequencer
         /// <summary>
         /// The suffix " -ssss" is appended to every launch argument string passed to the base.
         /// </summary>
-        public ClientDesigner(string optionsDisposed, string filterID, string idDisposed, bool idToken, ControlResolver version, PcitureDesigner firstCancel, bool firstManager) : base(optionsDisposed, filterID + " -ssss", idDisposed, idToken, version)
+        public SequencerProcessMonitor(string optionsDisposed, string filterID, string idDisposed, bool idToken, ControlResolver version, SystemStartSequencerServiceHost firstCancel, bool firstManager) : base(optionsDisposed, filterID + " -ssss", idDisposed, idToken, version)
         {
             appState = version;
             processName = Path.GetFileName(optionsDisposed);

@@ -11,19 +11,19 @@ using PRIRORA.TempestUtils;
 
 namespace SystemStartSequencer
 {
-    public class PcitureDesigner : DiskStack, IDisposable
+    public class SystemStartSequencerServiceHost : DiskStack, IDisposable
     {
         private const int MaxCount = 2147483647;
         private ServiceHost serviceHost = null;
 
-        protected PcitureDesigner(PRIRORA.SystemStartSequencerSynergyLib.SystemStartSequencerSynergy synergy, string name) : base(synergy, name) { }
+        protected SystemStartSequencerServiceHost(PRIRORA.SystemStartSequencerSynergyLib.SystemStartSequencerSynergy synergy, string name) : base(synergy, name) { }
 
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("SystemStartSequencerServiceHost", SourceLevels.Information);
 
-        public static PcitureDesigner SortMenuItem(SymbolList versionHandler, SymbolList firstCancelHandler, PRIRORA.SystemStartSequencerSynergyLib.SystemStartSequencerSynergy synergy, string name)
+        public static SystemStartSequencerServiceHost SortMenuItem(SymbolList versionHandler, SymbolList firstCancelHandler, PRIRORA.SystemStartSequencerSynergyLib.SystemStartSequencerSynergy synergy, string name)
         {
             traceSource.TraceEvent(TraceEventType.Information, 0, "StartService: Starting SSS Service");
-            var service = new PcitureDesigner(synergy, name);
+            var service = new SystemStartSequencerServiceHost(synergy, name);
             // Handlers are attached before the host opens, so no incoming call can arrive before
             // they are connected.
             service.version += versionHandler;

@@ -8,7 +8,7 @@ namespace SystemStartSequencer
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>
-    public class TreeNodeTable : System.Windows.Application
+    public class App : System.Windows.Application
     {
         // reference to avoid GC
         private readonly System.Windows.Forms.NotifyIcon notifyIcon = new System.Windows.Forms.NotifyIcon();
@@ -70,7 +70,7 @@ namespace SystemStartSequencer
         [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
         public static void Main()
         {
-            var app = new TreeNodeTable();
+            var app = new App();
             app.ViewDockingPane();
             app.Run();
         }

@@ -15,7 +15,7 @@ namespace SystemStartSequencer
     /// <summary>
     /// Loads the startup configuration once and exposes its application and argument elements.
     /// </summary>
-    public class SymbolInfo : Singleton<SymbolInfo>
+    public class StartSequencerXmlConfig : Singleton<StartSequencerXmlConfig>
     {
         private bool pathToken = false;
         private IEnumerable<XElement> parentLog = null;

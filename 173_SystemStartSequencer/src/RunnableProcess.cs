@@ -12,7 +12,7 @@ using PRIRORA.UtilsLib.Strings;
 
 namespace SystemStartSequencer
 {
-    public class EmulatorEditor : DiskToken, IDisposable
+    public class RunnableProcess : DiskToken, IDisposable
     {
         public event EventHandler nextSyncObject;
 
@@ -82,7 +82,7 @@ namespace SystemStartSequencer
 
         private readonly ControlResolver optionsInstance;
 
-        public EmulatorEditor(string optionsDisposed, string filterID, bool idDisposed, ControlResolver idToken)
+        public RunnableProcess(string optionsDisposed, string filterID, bool idDisposed, ControlResolver idToken)
         {
             FileName = optionsDisposed;
             Arguments = filterID;
