@@ -12,20 +12,20 @@ namespace AudioEngine
         {
             BlacklightPortIndex = blacklightPortIndex;
 
-            cards = new AspectFactory[]
+            cards = new External051Card[]
             {
-                new AspectFactory(BlacklightPortIndex, CardPosition.Lower),
-                new AspectFactory(BlacklightPortIndex, CardPosition.Upper)
+                new External051Card(BlacklightPortIndex, CardPosition.Lower),
+                new External051Card(BlacklightPortIndex, CardPosition.Upper)
             };
         }
 
-        internal AspectFactory[] cards;
+        internal External051Card[] cards;
 
         public int BlacklightPortIndex { get; }
 
         public void SetDeviceType(BlacklightDeviceStatus bl)
         {
-            foreach (AspectFactory card in cards)
+            foreach (External051Card card in cards)
             {
                 card.SetDeviceType(bl);
             }
@@ -33,7 +33,7 @@ namespace AudioEngine
 
         internal void ResetCurrentVersion()
         {
-            foreach (AspectFactory card in cards)
+            foreach (External051Card card in cards)
             {
                 card.ResetCurrentVersion();
             }

@@ -13,9 +13,9 @@ namespace AudioEngine
     /// <summary>
     /// Version display and export control for one 151 card per connector.
     /// </summary>
-    internal class FormDictionary
+    internal class External151Card
     {
-        public FormDictionary(int blacklightPortIndex)
+        public External151Card(int blacklightPortIndex)
         {
             BlacklightPortIndex = blacklightPortIndex;
 
@@ -130,7 +130,7 @@ namespace AudioEngine
     }
 
     /// <summary>
-    /// Reads the required 151 version once and routes device status changes to one FormDictionary
+    /// Reads the required 151 version once and routes device status changes to one External151Card
     /// per connector.
     /// </summary>
     internal class External151CardFirmwareController
@@ -139,10 +139,10 @@ namespace AudioEngine
         {
             RequiredVersion = ReadRequiredVersion();
             int numCards = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort);
-            m_cards = new FormDictionary[numCards];
+            m_cards = new External151Card[numCards];
             for (int cardIdx = 0; cardIdx < numCards; ++cardIdx)
             {
-                m_cards[cardIdx] = new FormDictionary(cardIdx);
+                m_cards[cardIdx] = new External151Card(cardIdx);
             }
 
             streams.BlacklightDeviceStatusChanged += CardChanged;
@@ -199,7 +199,7 @@ namespace AudioEngine
 
         internal void ExitEmulator()
         {
-            foreach (FormDictionary card in m_cards)
+            foreach (External151Card card in m_cards)
             {
                 card.ResetCurrentVersion();
             }
@@ -219,7 +219,7 @@ namespace AudioEngine
         public const string DNT_VERSION_FILE_NAME_SRC_151 = "DanteSoftware151_SysT_SRC_version.txt";
         public const string DNT_FILE_NAME_SRC_151 = "DanteSoftware151_SysT_SRC.dnt";
 
-        readonly FormDictionary[] m_cards;
+        readonly External151Card[] m_cards;
 
         static readonly SeverityTraceSource TraceSource = new SeverityTraceSource("External151CardFirmwareController", SourceLevels.Verbose);
     }

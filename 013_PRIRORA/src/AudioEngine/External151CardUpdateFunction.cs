@@ -17,7 +17,7 @@ namespace AudioEngine
   {
     const string VersionExportFolder = @"Firmware\D151";
 
-    public External151CardUpdateFunction(FormDictionary container) :
+    public External151CardUpdateFunction(External151Card container) :
       base(
            "External151CardFirmwareUpdate",
            AssignerRegularity.BlacklightPort,

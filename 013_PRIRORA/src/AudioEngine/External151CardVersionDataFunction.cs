@@ -9,7 +9,7 @@ namespace AudioEngine
     /// </summary>
     internal sealed class External151CardVersionDataFunction : AssignerFunction
     {
-        public External151CardVersionDataFunction(FormDictionary formDictionary)
+        public External151CardVersionDataFunction(External151Card formDictionary)
             : base(
                 name: "External151CardVersionData",
                 regularity: AssignerRegularity.BlacklightPort, 

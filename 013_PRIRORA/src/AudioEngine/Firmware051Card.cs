@@ -16,7 +16,7 @@ namespace AudioEngine
 	{
 		static readonly SeverityTraceSource Logger = new SeverityTraceSource("External051CardUpdateFunction", SourceLevels.Information);
 
-		public External051CardUpdateFunction(AspectFactory card) :
+		public External051CardUpdateFunction(External051Card card) :
 			base (
 			"External051CardFirmwareUpdate",
 			AssignerRegularity.BlacklightPort,
@@ -55,7 +55,7 @@ namespace AudioEngine
 		    SendToDisplays(new ProgressPopupValueEventArgs(running, text, percent, null));
 		}
 
-		readonly AspectFactory card;
+		readonly External051Card card;
 	}
 
 	/// <summary>
@@ -176,7 +176,7 @@ namespace AudioEngine
 	/// </summary>
 	internal sealed class External051CardVersionDataFunction : AssignerFunction
 	{
-		public External051CardVersionDataFunction(AspectFactory card) :
+		public External051CardVersionDataFunction(External051Card card) :
 			base(
 			"External051CardVersionData",
 			AssignerRegularity.BlacklightPort,

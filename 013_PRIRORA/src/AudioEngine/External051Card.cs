@@ -11,9 +11,9 @@ namespace AudioEngine
     /// One firmware-updatable card slot on a connector; creates its update button and version
     /// display on construction.
     /// </summary>
-    internal class AspectFactory
+    internal class External051Card
     {
-        public AspectFactory(int blacklightPortIndex, DomainEditor.CardPosition cardIndex)
+        public External051Card(int blacklightPortIndex, DomainEditor.CardPosition cardIndex)
         {
             BlacklightPortIndex = blacklightPortIndex;
             CardIndex = cardIndex;

@@ -6,14 +6,14 @@ using PRIRORA.UtilsLib;
 
 namespace AudioEngine
 {
-    internal sealed class ServerSet
+    internal sealed class UsbBlasterDriver
     {
         /// <summary>
         /// Fixed install path; every operation returns false when the programmer is absent.
         /// </summary>
         private const string        programmerExePath     = @"C:\altera\qprogrammer\bin\quartus_pgm.exe";
         private const int           cableCapacity         = 8;
-        public ServerSet() { }
+        public UsbBlasterDriver() { }
 
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("UsbBlasterDriver");
         
