@@ -25,7 +25,7 @@ namespace BroadcastAppManager
 	{
 		private EditorInvoker dataRoot;
 
-		private ReferenceResolver menuWindow;
+		private BroadcastAppManagerMainWindow menuWindow;
 
 		private EditorInvoker DataRoot
 		{
@@ -39,7 +39,7 @@ namespace BroadcastAppManager
 			}
 		}
 
-		private ReferenceResolver MenuWindow
+		private BroadcastAppManagerMainWindow MenuWindow
 		{
 			get
 			{
@@ -149,7 +149,7 @@ namespace BroadcastAppManager
 			{
 				// Closing is hooked before the window becomes MainWindow, so no close escapes the
 				// handler.
-				MenuWindow = new ReferenceResolver();
+				MenuWindow = new BroadcastAppManagerMainWindow();
 				MenuWindow.Closing += MainWindow_Closing;
 				base.App.MainWindow = MenuWindow;
 			}

@@ -16,7 +16,7 @@ namespace BroadcastAppManager
 	/// <summary>
 	/// Interaction logic for MainWindow.xaml
 	/// </summary>
-	public class ReferenceResolver : Window, IComponentConnector
+	public class BroadcastAppManagerMainWindow : Window, IComponentConnector
 	{
 		private static readonly SeverityTraceSource s_trace = new SeverityTraceSource("BroadcastAppManagerMainWindow", SourceLevels.Warning);
 
@@ -26,7 +26,7 @@ namespace BroadcastAppManager
 
 		private bool contentLoaded;
 
-		public ReferenceResolver()
+		public BroadcastAppManagerMainWindow()
 		{
 			InitializeComponent();
 			Stylus.SetIsPressAndHoldEnabled(this, false);
