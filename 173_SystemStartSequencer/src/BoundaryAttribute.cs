@@ -20,7 +20,7 @@ namespace SystemStartSequencer {
 		}
 
 		public interface ToolbarTable {
-				ActionQueue LoadNetwork
+				HeartbeatTimestamps LoadNetwork
 				{
 					get;
 				}

@@ -29,7 +29,7 @@ namespace SystemStartSequencer
         /// </summary>
         public const int optionsDisposed = 30*1000;
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("SystemStartSequencer", SourceLevels.Information);
-        private readonly Dictionary<string, AssemblySite> apps = new Dictionary<string, AssemblySite>();
+        private readonly Dictionary<string, ApplicationState> apps = new Dictionary<string, ApplicationState>();
         private readonly Dictionary<string, ISystemStartSequencerCallback> callbacks = new Dictionary<string, ISystemStartSequencerCallback>();
         private readonly object startProgressLock = new object();
         private readonly object closeProgressLock = new object();
@@ -151,23 +151,23 @@ namespace SystemStartSequencer
             }
         }
 
-        private AssemblySite GetOrAddApp(string appId)
+        private ApplicationState GetOrAddApp(string appId)
         {
-            AssemblySite app;
+            ApplicationState app;
             lock (apps)
             {
                 if (!apps.TryGetValue(appId, out app))
                 {
-                    app = new AssemblySite(appId);
+                    app = new ApplicationState(appId);
                     apps.Add(appId, app);
                 }
             }
             return app;
         }
 
-        private AssemblySite FindApp(string appId)
+        private ApplicationState FindApp(string appId)
         {
-            AssemblySite app;
+            ApplicationState app;
             lock (apps)
             {
                 apps.TryGetValue(appId, out app);
@@ -1027,17 +1027,17 @@ namespace SystemStartSequencer
             }
         }
 
-        public ControlResolver UpdateMethod(string appId)
+        public IApplicationState UpdateMethod(string appId)
         {
             // Asking for an unknown app creates and registers an entry for it.
             return GetOrAddApp(appId);
         }
 
-        private List<AssemblySite> GetApps()
+        private List<ApplicationState> GetApps()
         {
             // Returns a copy taken under the lock, so callers can enumerate it without holding the
             // lock.
-            List<AssemblySite> result = new List<AssemblySite>();
+            List<ApplicationState> result = new List<ApplicationState>();
             lock (apps)
             {
                 result.AddRange(apps.Values);

@@ -256,19 +256,19 @@ namespace SystemStartSequencer
 
         #region public
         /// <summary>
-        /// Build and return an ActionQueue of information about this MethodInfo instance. This lets the
+        /// Build and return an HeartbeatTimestamps of information about this MethodInfo instance. This lets the
         /// caller avoid locking and getting multiple items from multiple sources with interleaved execution.
         /// </summary>
-        public ActionQueue LoadNetwork
+        public HeartbeatTimestamps LoadNetwork
         {
             get
             {
                 // Both readings are in Stopwatch.ElapsedTicks, whose length depends on
                 // Stopwatch.Frequency. Callers that convert them with TimeSpan.FromTicks treat
                 // them as 100 ns ticks, which is only exact when the frequency is 10,000,000.
-                ActionQueue rc;
+                HeartbeatTimestamps rc;
 
-                rc = new ActionQueue();
+                rc = new HeartbeatTimestamps();
 
                 // get information that should be related around the same point in time
                 lock (this)

@@ -89,7 +89,7 @@ namespace SystemStartSequencer
                                          string arguments,
                                          string workingDirectory,
                                          bool disableProcessErrorDisplay,
-                                         ControlResolver restartArguments)
+                                         IApplicationState restartArguments)
         {
             _processPath = processPath;
             // The process object is built once. CheckFile only replaces the monitor thread, never

@@ -80,9 +80,9 @@ namespace SystemStartSequencer
 
         private readonly bool keywordsSet;
 
-        private readonly ControlResolver optionsInstance;
+        private readonly IApplicationState optionsInstance;
 
-        public RunnableProcess(string optionsDisposed, string filterID, bool idDisposed, ControlResolver idToken)
+        public RunnableProcess(string optionsDisposed, string filterID, bool idDisposed, IApplicationState idToken)
         {
             FileName = optionsDisposed;
             Arguments = filterID;

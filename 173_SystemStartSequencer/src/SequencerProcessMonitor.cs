@@ -30,7 +30,7 @@ namespace SystemStartSequencer
 
         const int processCheckIntervalMs = 15 * 1000;
 
-        readonly ControlResolver appState;
+        readonly IApplicationState appState;
 
         readonly string processName;
 
@@ -81,7 +81,7 @@ namespace SystemStartSequencer
         /// <summary>
         /// The suffix " -ssss" is appended to every launch argument string passed to the base.
         /// </summary>
-        public SequencerProcessMonitor(string optionsDisposed, string filterID, string idDisposed, bool idToken, ControlResolver version, SystemStartSequencerServiceHost firstCancel, bool firstManager) : base(optionsDisposed, filterID + " -ssss", idDisposed, idToken, version)
+        public SequencerProcessMonitor(string optionsDisposed, string filterID, string idDisposed, bool idToken, IApplicationState version, SystemStartSequencerServiceHost firstCancel, bool firstManager) : base(optionsDisposed, filterID + " -ssss", idDisposed, idToken, version)
         {
             appState = version;
             processName = Path.GetFileName(optionsDisposed);

@@ -200,7 +200,7 @@ namespace SystemStartSequencer.Tests
         {
             string exe = Path.Combine(Sequencer.Folder, "LateApp.exe");
             File.Delete(exe);
-            var app = new RunnableProcess(exe, "LateApp", false, new AssemblySite("LateApp"));
+            var app = new RunnableProcess(exe, "LateApp", false, new ApplicationState("LateApp"));
             try
             {
                 app.BuildClient();

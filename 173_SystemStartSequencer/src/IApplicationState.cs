@@ -13,9 +13,9 @@ namespace SystemStartSequencer
     /// Contract for one managed application: its state flags, restart and memory-cleanup requests,
     /// and shutdown progress.
     /// </summary>
-    public interface ControlResolver
+    public interface IApplicationState
     {
-        ActionQueue PrintEditor { get; }
+        HeartbeatTimestamps PrintEditor { get; }
 
         String Id { get; }
         Boolean Suspended { get; set; }

@@ -9,7 +9,7 @@ namespace SystemStartSequencer
     /// The two stopwatches measure the time since the last heartbeat and since the last GUI
     /// heartbeat.
     /// </summary>
-    public class AssemblySite : ControlResolver
+    public class ApplicationState : IApplicationState
     {
         readonly Stopwatch stopwatch = Stopwatch.StartNew();
 
@@ -41,7 +41,7 @@ namespace SystemStartSequencer
 
         bool stackDumping;
 
-        public AssemblySite(string optionsDisposed)
+        public ApplicationState(string optionsDisposed)
         {
             Id = optionsDisposed;
             Suspended = false;
@@ -152,12 +152,12 @@ namespace SystemStartSequencer
         /// Both elapsed values are read under the same lock that guards their restarts, so a sample
         /// never mixes a value from before a reset with one from after it.
         /// </summary>
-        public ActionQueue PrintEditor
+        public HeartbeatTimestamps PrintEditor
         {
             get
             {
-                ActionQueue timestamps;
-                timestamps = new ActionQueue();
+                HeartbeatTimestamps timestamps;
+                timestamps = new HeartbeatTimestamps();
                 lock (this)
                 {
                     timestamps.Timestamp = stopwatch.ElapsedTicks;

@@ -3,7 +3,7 @@ namespace SystemStartSequencer
     /// <summary>
     /// Holds two timestamps; only code in this assembly can set them.
     /// </summary>
-    public struct ActionQueue
+    public struct HeartbeatTimestamps
     {
         public long Timestamp { get; internal set; }
 
