@@ -55,7 +55,7 @@ namespace PRIRORA.AudioEngineLib
     private readonly Dictionary<RedundancyRank,Dictionary<NetworkRank,string>> dspIpAddrStrings;
     private readonly DspConnections dspConnections;
     private readonly TxMessage powerStatusRequestMessage;
-    private readonly NodeResolver loadMonitor;
+    private readonly DspLoadMonitor loadMonitor;
     private readonly External051CardFirmwareController blacklightStatusMonitor;
     private readonly Internal051CardFirmwareUpdater ioStatusMonitor;
     private readonly External151CardFirmwareController blacklightDeviceMonitor;
@@ -203,7 +203,7 @@ namespace PRIRORA.AudioEngineLib
     // lookup of the Backup rank finds nothing.
     dspConnections=Options.Options.SupportsRedundantDsp?new DspConnections(new Connection("T-Engine 1 OCP",RedundancyRank.Main),new Connection("T-Engine 2 OCP",RedundancyRank.Backup)):new DspConnections(new Connection("OCP",RedundancyRank.Main));
     powerStatusRequestMessage=TxMessage.Allocate(12,128);
-    loadMonitor=new NodeResolver(dspConnections);
+    loadMonitor=new DspLoadMonitor(dspConnections);
     if (Options.Options.SupportsMadiLockStatus)
     madiPortsLockStatus=new MadiPortsLockStatusPushHandler(dspConnections,FirstMadiPortIndex);
     if (Options.Options.SupportsBlacklightLockStatus)
@@ -621,7 +621,7 @@ namespace PRIRORA.AudioEngineLib
 
     if(connection != null)
     {
-    NodeResolver.CopyActivity(loadMonitor.FormatPciture(connection));
+    DspLoadMonitor.CopyActivity(loadMonitor.FormatPciture(connection));
     }
     }
     private void ResetLoad(UserArgumentValues args)

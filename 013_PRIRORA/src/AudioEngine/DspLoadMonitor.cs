@@ -14,7 +14,7 @@ namespace AudioEngine
     /// Handles DSP DMA error reports and load-data requests and replies, and prints load reports to
     /// the console.
     /// </summary>
-    internal class NodeResolver
+    internal class DspLoadMonitor
     {
         private const int DmaErrorCommand = 48;
         private const int LoadRequestCommand = 44;
@@ -23,7 +23,7 @@ namespace AudioEngine
 
         private readonly DspConnections connections;
 
-        public NodeResolver(DspConnections connection)
+        public DspLoadMonitor(DspConnections connection)
         {
             this.connections = connection;
             this.connections.NavigateIcon(DmaErrorCommand, new Connection.StubInfo(this.OnDmaErrorCommand));
@@ -199,9 +199,9 @@ namespace AudioEngine
     /// </summary>
     internal class LoadDataAssignerFunction : AssignerFunction
     {
-        private readonly NodeResolver nodeResolver;
+        private readonly DspLoadMonitor nodeResolver;
 
-        public LoadDataAssignerFunction(NodeResolver nodeResolver)
+        public LoadDataAssignerFunction(DspLoadMonitor nodeResolver)
             : base(
                 name: "DSPLoadData", 
                 regularity: AssignerRegularity.Network, 
