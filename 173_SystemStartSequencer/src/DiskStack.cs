@@ -53,11 +53,11 @@ namespace SystemStartSequencer
         public event SymbolList version;
         public event SymbolList firstCancel;
         public event IconSet pathCollection;
-        public event EventHandler<AddinSettings> sessionDisposed;
+        public event EventHandler<RequestExitEventArgs> sessionDisposed;
 
         private void RaiseExitRequested(bool shutdownAfterExit)
         {
-            sessionDisposed?.Invoke(this, new AddinSettings(shutdownAfterExit));
+            sessionDisposed?.Invoke(this, new RequestExitEventArgs(shutdownAfterExit));
         }
 
         public void SearchAssembly()
@@ -1268,11 +1268,11 @@ namespace SystemStartSequencer
 
         public delegate void IconSet(int closePercent);
 
-        public class AddinSettings : EventArgs
+        public class RequestExitEventArgs : EventArgs
         {
             private readonly bool shutdownAfterExit;
 
-            public AddinSettings(bool shutdownAfterExit)
+            public RequestExitEventArgs(bool shutdownAfterExit)
             {
                 this.shutdownAfterExit = shutdownAfterExit;
             }

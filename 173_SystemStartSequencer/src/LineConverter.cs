@@ -1054,7 +1054,7 @@ namespace SystemStartSequencer
                 window.AssignHandle(new WindowInteropHelper(Application.Current.MainWindow).Handle);
 
                 System.Windows.Forms.DialogResult answer =
-                    ActionDictionary.SearchBitmap(window, "Are you sure you want to exit the application?", "PrivoLin");
+                    YesNoMessageBox.SearchBitmap(window, "Are you sure you want to exit the application?", "PrivoLin");
                 if (answer != System.Windows.Forms.DialogResult.Yes)
                 {
                     IdTs.TraceEvent(TraceEventType.Information, 0, "ConfirmExit: User chose not to shut down.");

@@ -675,7 +675,7 @@ namespace SystemStartSequencer
         {
             firstManager?.Invoke(this, new ShutdownEventArgs(shutdownAfterExit, remoteShutdown));
         }
-        private void OnRequestExitReceived(object sender, DiskStack.AddinSettings e)
+        private void OnRequestExitReceived(object sender, DiskStack.RequestExitEventArgs e)
         {
             trace.TraceEvent(TraceEventType.Information, 0,
                 "OnRequestExitReceived: Shutdown Request Received");

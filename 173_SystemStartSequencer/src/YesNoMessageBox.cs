@@ -8,7 +8,7 @@ namespace SystemStartSequencer
     /// Borderless modal yes/no box with a logo above a centred message. The constructor is private,
     /// so instances come only from SearchBitmap.
     /// </summary>
-    public class ActionDictionary : Form
+    public class YesNoMessageBox : Form
     {
         private System.ComponentModel.IContainer options_collection;
         private PictureBox optionsDocument;
@@ -18,7 +18,7 @@ namespace SystemStartSequencer
 
         #region Constructors
 
-        private ActionDictionary()
+        private YesNoMessageBox()
         {
             DeployControl();
         }
@@ -47,7 +47,7 @@ namespace SystemStartSequencer
         {
             // The object initializer runs after the constructor has built filterText, so the
             // message lands on the label and is not overwritten by its "label1" default.
-            var dlg = new ActionDictionary {Text = title, filterText = {Text = filterID}};
+            var dlg = new YesNoMessageBox {Text = title, filterText = {Text = filterID}};
             DialogResult result = dlg.ShowDialog(owner);
             // A form shown with ShowDialog is hidden rather than disposed when it closes, so it is
             // disposed here once the result is read.
