@@ -17,7 +17,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
     public class AppNetworkModeGenericFunction : GenericFunction
     {
         public AppNetworkModeGenericFunction(string name, AssignerRegularity regularity, int regular, int index, ValueEventArgs initValue) : base(initValue, false) =>
-            SetFunctions(new CommandService(name, regularity, regular, index, DisplayAs.DropList, new[] { "CMde", "AppMode" }, this), new NoGenericStorage(this), new NoGenericGrouping(this));
+            SetFunctions(new AppNetworkModeAssignerFunction(name, regularity, regular, index, DisplayAs.DropList, new[] { "CMde", "AppMode" }, this), new NoGenericStorage(this), new NoGenericGrouping(this));
 
         public AppNetworkModeValueEventArgs ModeValue
         {
@@ -29,9 +29,9 @@ namespace PRIRORA.ConnectivityDiscoveryLib
         {
         }
 
-        private class CommandService : GenericAssignerFunction
+        private class AppNetworkModeAssignerFunction : GenericAssignerFunction
         {
-            public CommandService(string name, AssignerRegularity regularity, int regular, int index, DisplayAs displayAs, string[] commandNames,
+            public AppNetworkModeAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, DisplayAs displayAs, string[] commandNames,
                 GenericFunction function, DisplayUnits displayUnits = DisplayUnits.Enum) :
                 base(name, regularity, regular, index, displayAs, commandNames, function, displayUnits)
             {
