@@ -67,7 +67,7 @@ namespace WelveZo.Device
 
 		/// <summary>
 		/// Initiates full validation by checking for bulk status,
-		/// and requesting the bulk status is requested after a random delay $(RelatedRequirement REQ-GEN-023.7),
+		/// and requesting the bulk status is requested after a random delay,
 		/// unless device state has already been validated.
 		/// </summary>
 		/// <param name="forceValidate">Force validation now, regardless of whether previously validated.</param>
@@ -224,7 +224,7 @@ namespace WelveZo.Device
 		}
 
 		/// <summary>
-		/// Schedules an PRIRORA ConMon Bulk Status Request after a randomised delay $(RelatedRequirement REQ-GEN-023).
+		/// Schedules an PRIRORA ConMon Bulk Status Request after a randomised delay.
 		/// </summary>
 		/// <param name="forceValidate">If true then always request bulk status on the next check, regardless.</param>
 		void ScheduleBulkStatusRequest(bool forceValidate = false)

@@ -5,7 +5,7 @@ namespace WelveZo.Device
     /// <summary>
     /// Contract for components that carry their own trace source.
     /// </summary>
-    interface ActivatorStackPluginEventArgs
+    interface ITracingContext
     {
         TraceSource ResolveStream { get; }
 

@@ -16,7 +16,7 @@ namespace PRIRORA.WelveZo.Device
 	/// and routes outgoing parameter states either straight to the controller or through the
 	/// buffering server service.
 	/// </summary>
-	public sealed class PriroraConMonDevice : ConMonDevice, XmlFileTablePluginEventArgs, ActivatorStackPluginEventArgs, ITxManagerDelegate
+	public sealed class PriroraConMonDevice : ConMonDevice, XmlFileTablePluginEventArgs, ITracingContext, ITxManagerDelegate
 	{
 		internal PriroraConMonDevice([NotNull] PriroraDeviceConstructionArguments args, [NotNull] DevicesController controller)
 			: base(args)
@@ -25,18 +25,18 @@ namespace PRIRORA.WelveZo.Device
 			Controller = controller;
 			Context = args.DeviceContext;
 
-			_serverService = new ServerServicePluginEventArgs();
+			_serverService = new TxStateBuffer();
 			_renderingService = new TxManager(_serverService, this);
 
 			// Order matters: each service takes the ones built before it, so the contract service
 			// must exist before lookup, and lookup before state and synchroniser.
-			StreamScopePluginEventArgs[] services =
+			TraceEmitter[] services =
 			{
 				_serverService,
-				_contractService = new ViewScopePluginEventArgs(args.SupportedDeviceContractVersions),
-				_lookupService = new RegistryOptionsPluginEventArgs(this, _contractService),
-				_stateService = new PcitureServicePluginEventArgs(Controller, _lookupService, _contractService),
-				_synchroniserService = new TemplateTypePluginEventArgs(_lookupService, _renderingService)
+				_contractService = new CommsContractNegotiator(args.SupportedDeviceContractVersions),
+				_lookupService = new ComponentLookup(this, _contractService),
+				_stateService = new DeviceStateValidator(Controller, _lookupService, _contractService),
+				_synchroniserService = new ComponentSynchroniser(_lookupService, _renderingService)
 			};
 
 			// Every service traces through this device, so messages carry the device's trace
@@ -330,11 +330,11 @@ namespace PRIRORA.WelveZo.Device
 
 		#region IDeviceServices Members
 
-		TraceSource ActivatorStackPluginEventArgs.ResolveStream => base.TraceSource;
+		TraceSource ITracingContext.ResolveStream => base.TraceSource;
 
-		string ActivatorStackPluginEventArgs.HideFunction => base.Name;
+		string ITracingContext.HideFunction => base.Name;
 
-		bool ActivatorStackPluginEventArgs.ResolveForm => base.IsOnline;
+		bool ITracingContext.ResolveForm => base.IsOnline;
 
 		#endregion
 		#endregion Plugin Support
@@ -342,22 +342,22 @@ namespace PRIRORA.WelveZo.Device
 		#region Fields
 
 		[NotNull]
-		private readonly ViewScopePluginEventArgs _contractService;
+		private readonly CommsContractNegotiator _contractService;
 
 		[NotNull]
-		private readonly RegistryOptionsPluginEventArgs _lookupService;
+		private readonly ComponentLookup _lookupService;
 
 		[NotNull]
-		private readonly PcitureServicePluginEventArgs _stateService;
+		private readonly DeviceStateValidator _stateService;
 
 		[NotNull]
-		private readonly ServerServicePluginEventArgs _serverService;
+		private readonly TxStateBuffer _serverService;
 
 		[NotNull]
 		private readonly TxManager _renderingService;
 
 		[NotNull]
-		private readonly TemplateTypePluginEventArgs _synchroniserService;
+		private readonly ComponentSynchroniser _synchroniserService;
 
 		#endregion Fields
 

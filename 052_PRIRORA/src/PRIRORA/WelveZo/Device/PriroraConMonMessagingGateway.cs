@@ -57,7 +57,7 @@ namespace PRIRORA.WelveZo.Device
       {
          // The sender is cast directly, so a sender of any other type throws InvalidCastException
          // inside the event raise.
-         var device = FindDeviceByState((PcitureServicePluginEventArgs)sender);
+         var device = FindDeviceByState((DeviceStateValidator)sender);
          // A state that no registered device owns any more, for example after the device was
          // removed from the registry, raises nothing.
          if (device != null)
@@ -150,7 +150,7 @@ namespace PRIRORA.WelveZo.Device
       /// Returns the first device known to this instance whose state is the specified state.
       /// </summary>
       /// <param name="state">State to look for.</param>
-      private PriroraConMonDevice FindDeviceByState(PcitureServicePluginEventArgs state)
+      private PriroraConMonDevice FindDeviceByState(DeviceStateValidator state)
       {
          PriroraAssert.Assert(state != null);
 

@@ -91,7 +91,7 @@ namespace WelveZo.Device
         /// <summary>
         /// Boss-level owner of the lifetime of this resource.
         /// </summary>
-        private readonly ServerServicePluginEventArgs batcher;
+        private readonly TxStateBuffer batcher;
 
         /// <summary>
         /// Provides callbacks to transmit arguments and request validation.
@@ -113,7 +113,7 @@ namespace WelveZo.Device
         /// </summary>
         /// <param name="batcher">The owner of the component states to send.</param>
         /// <param name="txDelegate">The transmission callbacks.</param>
-        public TxManager(ServerServicePluginEventArgs batcher, ITxManagerDelegate txDelegate)
+        public TxManager(TxStateBuffer batcher, ITxManagerDelegate txDelegate)
         {
             PriroraAssert.Assert(batcher != null);
             PriroraAssert.Assert(txDelegate != null);

@@ -9,16 +9,16 @@ namespace WelveZo.Device
   /// <summary>
   /// Synchronises the states of a device's unsynchronised components.
   /// </summary>
-  /// <seealso cref="StreamScopePluginEventArgs" />
+  /// <seealso cref="TraceEmitter" />
   /// <seealso cref="PRIRORA.WelveZo.Device.ISynchronises" />
-  internal sealed class TemplateTypePluginEventArgs : StreamScopePluginEventArgs, ISynchronises
+  internal sealed class ComponentSynchroniser : TraceEmitter, ISynchronises
   {
     /// <summary>
-    /// Initializes a new instance of the <see cref="TemplateTypePluginEventArgs"/> class.
+    /// Initializes a new instance of the <see cref="ComponentSynchroniser"/> class.
     /// </summary>
     /// <param name="supportedIds">The supported ids.</param>
     /// <param name="bufferedDevice">The buffered device.</param>
-    internal TemplateTypePluginEventArgs(
+    internal ComponentSynchroniser(
       ILooksUpComponents supportedIds,
       IBuffersTxComponentStates bufferedDevice)
     {

@@ -7,9 +7,9 @@ namespace WelveZo.Device
   /// Base for disposable objects that trace through a tracing context.
   /// </summary>
   /// <seealso cref="IDisposable" />
-  internal abstract class StreamScopePluginEventArgs : IDisposable
+  internal abstract class TraceEmitter : IDisposable
   {
-    protected internal ActivatorStackPluginEventArgs TracingContext
+    protected internal ITracingContext TracingContext
     {
       get
       {
@@ -22,7 +22,7 @@ namespace WelveZo.Device
       }
     }
 
-    protected StreamScopePluginEventArgs()
+    protected TraceEmitter()
     {
     }
 
@@ -37,7 +37,7 @@ namespace WelveZo.Device
     {
       get
       {
-        ActivatorStackPluginEventArgs tracingContext = TracingContext;
+        ITracingContext tracingContext = TracingContext;
         // After disposal the prefix reads "DISPOSED" instead of failing.
         return tracingContext == null ? "DISPOSED" : tracingContext.HideFunction;
       }
@@ -50,7 +50,7 @@ namespace WelveZo.Device
     {
       // Read once into a local so a concurrent dispose between the check and use cannot make it
       // null.
-      ActivatorStackPluginEventArgs session = TracingContext;
+      ITracingContext session = TracingContext;
       if (session == null)
       {
         return;
@@ -79,6 +79,6 @@ namespace WelveZo.Device
         TracingContext = null;
       }
     }
-    private ActivatorStackPluginEventArgs tracingContext;
+    private ITracingContext tracingContext;
   }
 }

@@ -15,7 +15,7 @@ namespace WelveZo.Device
     /// Implements all the functionality required to wire up and run a device.
     /// The primary task of the device is to monitor and control the device components contained within it.
     /// </summary>
-    internal sealed class RegistryOptionsPluginEventArgs : StreamScopePluginEventArgs, ILooksUpComponents
+    internal sealed class ComponentLookup : TraceEmitter, ILooksUpComponents
     {
         /// <summary>
         /// The persistence file passed to each component when it is joined. This is set to null in <see cref="ResolveForm"/>.
@@ -45,11 +45,11 @@ namespace WelveZo.Device
         private Version? validatedDeviceContractVersion;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="RegistryOptionsPluginEventArgs"/> class.
+        /// Initializes a new instance of the <see cref="ComponentLookup"/> class.
         /// </summary>
         /// <param name="persistenceFile">The persistence file passed to each component when it is joined.</param>
         /// <param name="contractToken">The Device Contract negotiations token.</param>
-        public RegistryOptionsPluginEventArgs([NotNull] XmlFileTablePluginEventArgs persistenceFile, [NotNull] INegotiatesCommsContract contractToken) 
+        public ComponentLookup([NotNull] XmlFileTablePluginEventArgs persistenceFile, [NotNull] INegotiatesCommsContract contractToken) 
         {
             // Both references are stored and then used with the null-forgiving operator until
             // ResolveForm clears them, so they must be non-null on entry.

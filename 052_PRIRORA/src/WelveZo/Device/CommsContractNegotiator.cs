@@ -15,7 +15,7 @@ namespace WelveZo.Device
     /// Negotiates the comms contract with the device. Agreement is Pending until the device reports
     /// a contract, then Agreed or Failed. Failed is final.
     /// </summary>
-    internal sealed class ViewScopePluginEventArgs : StreamScopePluginEventArgs, INegotiatesCommsContract, IProvidesCommsContract
+    internal sealed class CommsContractNegotiator : TraceEmitter, INegotiatesCommsContract, IProvidesCommsContract
     {
         private static readonly Version NoDeviceContractVersion = Version.None;
         /// <summary>
@@ -269,7 +269,7 @@ namespace WelveZo.Device
             }
         }
 
-        public ViewScopePluginEventArgs(HashSet<Version> supportedDeviceContractVersions)
+        public CommsContractNegotiator(HashSet<Version> supportedDeviceContractVersions)
         {
             this.supportedDeviceContractVersions = new HashSet<Version>(supportedDeviceContractVersions);
             this.ClearAssembly = this.OrderOptions;

@@ -12,8 +12,8 @@ namespace WelveZo.Device
   /// <summary>
   /// Buffers component states until they are pulled.
   /// </summary>
-  /// <seealso cref="WelveZo.Device.StreamScopePluginEventArgs" />
-  internal sealed class ServerServicePluginEventArgs : StreamScopePluginEventArgs
+  /// <seealso cref="WelveZo.Device.TraceEmitter" />
+  internal sealed class TxStateBuffer : TraceEmitter
   {
     /// <summary>
     /// Checks whether any updates are buffered.

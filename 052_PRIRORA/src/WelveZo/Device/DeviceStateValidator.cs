@@ -17,11 +17,11 @@ namespace WelveZo.Device
     /// delay, and asking again until one arrives. It stops for good once the contract agreement
     /// fails.
     /// </summary>
-    internal sealed class PcitureServicePluginEventArgs : StreamScopePluginEventArgs, IValidatesState
+    internal sealed class DeviceStateValidator : TraceEmitter, IValidatesState
     {
         private bool isValid;
         private DevicesController devicesController = null;
-        private RegistryOptionsPluginEventArgs registryOptions = null;
+        private ComponentLookup registryOptions = null;
         private INegotiatesCommsContract contractNegotiator;
         private const int MinBulkStatusRequestDelayMilliseconds = 1500;
         private const int MaxBulkStatusRequestDelayMilliseconds = 6000;
@@ -41,7 +41,7 @@ namespace WelveZo.Device
 
         private bool isAborted = false;
 
-        internal PcitureServicePluginEventArgs(DevicesController devicesController, RegistryOptionsPluginEventArgs registryOptions, INegotiatesCommsContract contractNegotiator)
+        internal DeviceStateValidator(DevicesController devicesController, ComponentLookup registryOptions, INegotiatesCommsContract contractNegotiator)
         {
             PriroraAssert.Assert(devicesController != null);
             PriroraAssert.Assert(registryOptions != null);
@@ -308,7 +308,7 @@ namespace WelveZo.Device
         /// </summary>
         private bool SendBulkStatusRequestIfRequired()
         {
-            ActivatorStackPluginEventArgs tracingContext = this.TracingContext;
+            ITracingContext tracingContext = this.TracingContext;
             if(tracingContext == null)
             {
                 return false;
@@ -320,7 +320,7 @@ namespace WelveZo.Device
                 return false;
             }
 
-            RegistryOptionsPluginEventArgs options = this.registryOptions;
+            ComponentLookup options = this.registryOptions;
             if(options == null)
             {
                 return false;
