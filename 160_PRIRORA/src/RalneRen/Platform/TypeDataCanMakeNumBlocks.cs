@@ -11,7 +11,7 @@ namespace RalneRen.Platform
     /// Immutable three-value holder: every field is set once in the constructor, and equality,
     /// hashing and text are computed over all three values.
     /// </summary>
-    internal sealed class FormSerializerPluginEventArgs<T0, T1, T2>
+    internal sealed class TypeDataCanMakeNumBlocks<T0, T1, T2>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly T0 captionSet;
@@ -21,7 +21,7 @@ namespace RalneRen.Platform
         private readonly T2 generatorID;
 
         [DebuggerHidden]
-        public FormSerializerPluginEventArgs(T0 captionSet, T1 urlInitialized, T2 generatorID)
+        public TypeDataCanMakeNumBlocks(T0 captionSet, T1 urlInitialized, T2 generatorID)
         {
             this.captionSet = captionSet;
             this.urlInitialized = urlInitialized;
@@ -60,7 +60,7 @@ namespace RalneRen.Platform
         {
             // Two instances are equal only when they have the exact same closed generic type and
             // all three values match under the default comparers; a null argument gives false.
-            return value is FormSerializerPluginEventArgs<T0, T1, T2> e &&
+            return value is TypeDataCanMakeNumBlocks<T0, T1, T2> e &&
                 EqualityComparer<T0>.Default.Equals(captionSet, e.captionSet) &&
                 EqualityComparer<T1>.Default.Equals(urlInitialized, e.urlInitialized) &&
                 EqualityComparer<T2>.Default.Equals(generatorID, e.generatorID);

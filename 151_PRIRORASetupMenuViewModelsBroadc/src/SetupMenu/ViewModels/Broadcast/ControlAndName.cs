@@ -5,13 +5,13 @@ namespace SetupMenu.ViewModels.Broadcast {
     /// <summary>
     /// Immutable pair exposed as Control and Name, with value equality over both members.
     /// </summary>
-    internal sealed class PageDesignerPluginEventArgs<T0, T1> {
+    internal sealed class ControlAndName<T0, T1> {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly T0 captionSet;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly T1 urlInitialized;
         [DebuggerHidden]
-        public PageDesignerPluginEventArgs(T0 captionSet, T1 urlInitialized) {
+        public ControlAndName(T0 captionSet, T1 urlInitialized) {
             this.captionSet = captionSet;
             this.urlInitialized = urlInitialized;
         }
@@ -27,7 +27,7 @@ namespace SetupMenu.ViewModels.Broadcast {
         }
         [DebuggerHidden]
         public override bool Equals(object value) {
-            PageDesignerPluginEventArgs<T0, T1> d = value as PageDesignerPluginEventArgs<T0, T1>;
+            ControlAndName<T0, T1> d = value as ControlAndName<T0, T1>;
             // A null or differently typed argument gives false; null members compare equal to
             // null.
             return d != null && EqualityComparer<T0>.Default.Equals(captionSet, d.captionSet) && EqualityComparer<T1>.Default.Equals(urlInitialized, d.urlInitialized);

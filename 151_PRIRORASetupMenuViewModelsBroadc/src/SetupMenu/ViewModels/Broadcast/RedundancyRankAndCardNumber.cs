@@ -6,13 +6,13 @@ namespace SetupMenu.ViewModels.Broadcast {
     /// Immutable pair with value equality over both members, so two instances holding equal values
     /// compare and hash as equal.
     /// </summary>
-    internal sealed class FormDesignerPluginEventArgs<T0, T1> {
+    internal sealed class RedundancyRankAndCardNumber<T0, T1> {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly T0 captionSet;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly T1 urlInitialized;
         [DebuggerHidden]
-        public FormDesignerPluginEventArgs(T0 captionSet, T1 urlInitialized) {
+        public RedundancyRankAndCardNumber(T0 captionSet, T1 urlInitialized) {
             this.captionSet = captionSet;
             this.urlInitialized = urlInitialized;
         }
@@ -28,7 +28,7 @@ namespace SetupMenu.ViewModels.Broadcast {
         }
         [DebuggerHidden]
         public override bool Equals(object value) {
-            FormDesignerPluginEventArgs<T0, T1> d = value as FormDesignerPluginEventArgs<T0, T1>;
+            RedundancyRankAndCardNumber<T0, T1> d = value as RedundancyRankAndCardNumber<T0, T1>;
             // A null or differently typed argument gives false; each member is compared with the
             // default comparer for its type, so null members compare equal to null.
             return d != null && EqualityComparer<T0>.Default.Equals(captionSet, d.captionSet) && EqualityComparer<T1>.Default.Equals(urlInitialized, d.urlInitialized);
