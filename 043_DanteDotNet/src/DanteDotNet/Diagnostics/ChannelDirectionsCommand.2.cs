@@ -1,5 +1,5 @@
 using System;
-
+using DanteFacade.ConMon;
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet.Diagnostics.ConMon;
 using PRIRORA.UtilsLib;
@@ -8,23 +8,16 @@ namespace DanteDotNet.Diagnostics
 {
     internal class ChannelDirectionsCommand : Command
     {
-        public const string nameCount = "PDIRections";
-
-        public ChannelDirectionsCommand()
-        { }
-
-        public override CmdBase Cmd
-        {
-            get { return new Cmd( nameCount, "Print valid channel directions", InsertPage); }
-        }
+        public override CmdBase Cmd => new Cmd("PDIRections", "Print valid channel directions",
+            PrintChannelDirections);
 
         /// <summary>
-        /// Lists enum names from ChannelDirection, so new values appear without changing this
-        /// command.
+        /// Also used by ExtractChannelDirection to list valid values after a parse failure.
         /// </summary>
-        public static void InsertPage()
+        public static void PrintChannelDirections()
         {
-            Console.WriteLine( "ConMon channel directions: " + Enum.GetNames( typeof( DanteFacade.ConMon.ChannelDirection ) ).AsString( false, true, " " ) );
+            Console.WriteLine("ConMon channel directions: " +
+                              Enum.GetNames(typeof (ChannelDirection)).AsString());
         }
     }
 }

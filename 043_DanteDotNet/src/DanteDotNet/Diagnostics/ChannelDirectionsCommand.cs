@@ -1,5 +1,5 @@
 using System;
-using DanteFacade.ConMon;
+
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet.Diagnostics.ConMon;
 using PRIRORA.UtilsLib;
@@ -8,16 +8,23 @@ namespace DanteDotNet.Diagnostics
 {
     internal class ChannelDirectionsCommand : Command
     {
-        public override CmdBase Cmd => new Cmd("PDIRections", "Print valid channel directions",
-            PrintChannelDirections);
+        public const string nameCount = "PDIRections";
+
+        public ChannelDirectionsCommand()
+        { }
+
+        public override CmdBase Cmd
+        {
+            get { return new Cmd( nameCount, "Print valid channel directions", InsertPage); }
+        }
 
         /// <summary>
-        /// Also used by ExtractChannelDirection to list valid values after a parse failure.
+        /// Lists enum names from ChannelDirection, so new values appear without changing this
+        /// command.
         /// </summary>
-        public static void PrintChannelDirections()
+        public static void InsertPage()
         {
-            Console.WriteLine("ConMon channel directions: " +
-                              Enum.GetNames(typeof (ChannelDirection)).AsString());
+            Console.WriteLine( "ConMon channel directions: " + Enum.GetNames( typeof( DanteFacade.ConMon.ChannelDirection ) ).AsString( false, true, " " ) );
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-
+using DanteFacade.ConMon;
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet.Diagnostics.ConMon;
 using PRIRORA.UtilsLib;
@@ -8,22 +8,15 @@ namespace DanteDotNet.Diagnostics
 {
     internal class ChannelTypesCommand : Command
     {
-        public const string nodeCollection = "PCHannels";
-
-        public ChannelTypesCommand()
-        { }
-
-        public override CmdBase Cmd
-        {
-            get { return new Cmd( nodeCollection, "Print valid channel types", OpenAction); }
-        }
+        public override CmdBase Cmd => new Cmd("PCHannels", "Print valid channel types",
+            PrintChannelTypes);
 
         /// <summary>
-        /// Lists enum names from ChannelType, so new channel types show up automatically.
+        /// Also used by ExtractChannelType to list valid values after a parse failure.
         /// </summary>
-        public static void OpenAction()
+        public static void PrintChannelTypes()
         {
-            Console.WriteLine( "ConMon channel types: " + Enum.GetNames( typeof( DanteFacade.ConMon.ChannelType ) ).AsString( false, true, " " ) );
+            Console.WriteLine("ConMon channel types: " + Enum.GetNames(typeof (ChannelType)).AsString());
         }
     }
 }

@@ -1,15 +1,15 @@
+using System;
 using System.Diagnostics;
 using DanteFacade.ConMon;
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet.Diagnostics.Routing;
-using PRIRORA.Severity;
+using PRIRORA.DanteDotNet.Routing;
 using PRIRORA.UtilsLib;
 
 namespace DanteDotNet.Diagnostics
 {
     /// <summary>
-    /// CONFIGSWITCHVLAN command: asks an existing device to change its switch VLAN config to one of
-    /// the SwitchVlanId values.
+    /// Command which sets the requested VLAN configuration at the indicated device.
     /// </summary>
     internal sealed class ConfigureDeviceSwitchVlanCommand : Command
     {
@@ -17,51 +17,41 @@ namespace DanteDotNet.Diagnostics
         {
         }
 
-        private static readonly SeverityTraceSource trace =
-            new SeverityTraceSource("ConfigureDeviceSwitchVlanCommand", SourceLevels.Information);
+        private static readonly PRIRORA.Severity.SeverityTraceSource Trace = new PRIRORA.Severity.SeverityTraceSource("ConfigureDeviceSwitchVlanCommand",
+                                                                                                                    SourceLevels.Information);
 
-        private static readonly Argument deviceNameArgument =
-            new MandatoryArgument("device name",
-                "Exact name of the device whose switch VLAN config is to be changed.");
-
+        private static readonly Argument DeviceNameArgument = new MandatoryArgument("device name", "Exact name of the device whose switch VLAN config is to be changed.");
         /// <summary>
-        /// The help text lists the enum names, so it stays in step with SwitchVlanId when values
-        /// are added.
+        /// The help text lists every SwitchVlanId name, so it stays in step with the enum.
         /// </summary>
-        private static readonly Argument vlanIdArgument = new MandatoryArgument("id",
-            "Switch VLAN config to switch to; options are: {0}.",
-            System.Enum.GetNames(typeof(SwitchVlanId)).AsString(false, false, ","));
+        private static readonly Argument IdArgument = new MandatoryArgument("id", "Switch VLAN config to switch to; options are: {0}.",
+                                                                                    Enum.GetNames(typeof(SwitchVlanId)).AsString());
 
         public override Cmd Cmd
         {
-            get
-            {
-                return new Cmd("CONFIGSWITCHVLAN", "Configure switch VLAN at a given device.", Execute,
-                    new Argument[] { deviceNameArgument, vlanIdArgument });
-            }
+            get { return new Cmd("CONFIGSWITCHVLAN", "Configure switch VLAN at a given device.", ConfigureSwitchVlan, DeviceNameArgument, IdArgument); }
         }
 
-        private void Execute(UserArgumentValues values)
+        private void ConfigureSwitchVlan(UserArgumentValues commandArguments)
         {
-            var device = GetExistingDeviceFromArg(values);
-            if (device == null)
-            {
-                return;
-            }
+            var device = GetExistingDeviceFromArg(commandArguments);
 
-            // An argument that does not parse as a SwitchVlanId ends the command without sending
-            // any request.
-            if (!values.GetEnumValueForArgument<SwitchVlanId>(vlanIdArgument.Name, out var vlanId))
-            {
-                return;
-            }
+            // GetExistingDeviceFromArg returning null means the command ends with no further
+            // output from this method.
+            if (device == null) return;
 
-            trace.TraceEvent(TraceEventType.Information, 0,
-                "Attempting to change the switch VLAN config of {0} to {1} via the command line.", device,
-                vlanId);
-            // Only a request is sent here; the log line above records the attempt, not the
-            // outcome.
-            device.SwitchVlanConfigHandler.RequestSetSwitchVlanConfig(vlanId);
+            SwitchVlanId id;
+
+            // An id that does not parse to a SwitchVlanId ends the command before anything is
+            // traced or requested.
+            if (!commandArguments.GetEnumValueForArgument(IdArgument.Name, out id)) return;
+
+            Trace.TraceEvent(TraceEventType.Information, 0,
+                                  "Attempting to change the switch VLAN config of {0} to {1} via the command line.", device,
+                                  id);
+            // This only requests the change; the outcome is handled by the device's switch VLAN
+            // handler.
+            device.SwitchVlanConfigHandler.RequestSetSwitchVlanConfig(id);
         }
     }
 }

@@ -1,42 +1,30 @@
-using System;
-
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet;
 using PRIRORA.DanteDotNet.Diagnostics.ConMon;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class ControlMessageTimeoutCommand : Command
+    /// <summary>
+    /// Shows the timeout when no argument is given, otherwise sets it.
+    /// </summary>
+    internal sealed class ControlMessageTimeoutCommand : Command
     {
-        public ControlMessageTimeoutCommand()
-        { }
+        public override CmdBase Cmd => new Cmd("ControlMessageTimeout", "Set/show the control message timeout in msecs.", DoControlMessageTimeout,
+            new OptionalArgument("timeoutMs", "The timeout to set in msecs."));
 
-        public override CmdBase Cmd
+        private static void DoControlMessageTimeout(UserArgumentValues args)
         {
-            get
+            uint timeout;
+            // An unparsable timeout falls through to the show branch instead of reporting an
+            // error.
+            if (args.ArgumentIsPresent("timeoutMs") && args.GetUInt32ValueForArgument("timeoutMs", out timeout))
             {
-                return new Cmd( "ControlMessageTimeout", "Set/show the control message timeout in msecs.", ArbitraryActionForArguments, new OptionalArgument( timeoutArgumentName, "The timeout to set in msecs." ) );
-            }
-        }
-
-        const string timeoutArgumentName = "timeoutMs";
-
-        private static void ArbitraryActionForArguments( UserArgumentValues values )
-        {
-            uint timeout_msec;
-
-            // If the argument is absent or does not parse as UInt32, the current timeout is shown
-            // instead of being changed.
-            if ( values.ArgumentIsPresent( timeoutArgumentName ) && values.GetUInt32ValueForArgument( timeoutArgumentName, out timeout_msec ) )
-            {
-                Console.WriteLine( string.Format( "Setting control message timeout to {0} msec", timeout_msec ) );
-                // Zero is accepted as given; no range check is made here.
-                DanteAPI.ConMonClient.ControlMessageTimeoutMs = timeout_msec;
+                System.Console.WriteLine($"Setting control message timeout to {timeout} msec");
+                DanteAPI.ConMonClient.ControlMessageTimeoutMs = timeout;
             }
             else
-            {
-                Console.WriteLine( string.Format( "Control message timeout is {0} msec", DanteAPI.ConMonClient.ControlMessageTimeoutMs ) );
-            }
+                System.Console.WriteLine(
+                    $"Control message timeout is {DanteAPI.ConMonClient.ControlMessageTimeoutMs} msec");
         }
     }
 }

@@ -1,103 +1,247 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using PRIRORA.UtilsLib;
+
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.Browsing;
+using PRIRORA.DanteDotNet;
+using PRIRORA.DanteDotNet.Diagnostics.Routing;
+using PRIRORA.DanteDotNet.Routing;
+using PRIRORA.UtilsLib;
 
-namespace DanteDotNet.Diagnostics
-{
-    internal class DevicesCommand : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
-    {
-        const string NameArg = "name";
-        const string DeviceIdArg = "deviceId";
-        const string AllArg = "all";
-        const string VerboseArg = "verbose";
-        const string InvalidatedArg = "invalidated";
 
-        public override Cmd Cmd => new Cmd(
-            "Devices", "Print information about devices discovered on the Dante network",
-            ListDevices,
-            new OptionalArgument(NameArg, "Partial or whole device name to filter by (case insensitive)."),
-            new SwitchValueArgument('d', DeviceIdArg, "Partial or whole device ID to filter by (case insensitive on hex characters)."),
-            new SwitchArgument('a', AllArg, "All devices (not just Dante-enabled)."),
-            new SwitchArgument('v', VerboseArg, "Display verbose information about devices."),
-            new SwitchArgument('i', InvalidatedArg, "Invalidated devices, i.e. once valid but since reported missing by the browser."));
+namespace DanteDotNet.Diagnostics {
+
+    /// <summary>
+    /// Diagnostics command that lists routing devices with open connections and prints the tables
+    /// chosen by its switches.
+    /// </summary>
+    internal sealed class DevicesCommand : Command {
+
+        public DevicesCommand() {
+        }
+
+
+        private static readonly Argument nameArgument =
+            new OptionalArgument(
+                "name",
+                "Partial name filter.");
+
+        private static readonly Argument txArgument =
+            new SwitchArgument(
+                't',
+                "TX",
+                "Print information about the device's TX channels.");
+
+        private static readonly Argument rxArgument =
+            new SwitchArgument(
+                'r',
+                "RX",
+                "Print information about the device's RX channels.");
+
+        private static readonly Argument connectionsArgument =
+            new SwitchArgument(
+                'c',
+                "connections",
+                "Print information about the device's network connections to the local host and its adapters.");
+
+        private static readonly Argument sampleRateArgument =
+            new SwitchArgument(
+                's',
+                "samplerate",
+                "Print information about each device's sample rate status.");
+
+        private static readonly Argument manufacturerArgument =
+            new SwitchArgument(
+                'm',
+                "manf",
+                "Print information about each device's manufacturer versions status.");
+
+        private static readonly Argument vlanArgument =
+            new SwitchArgument(
+                'l',
+                "vlan",
+                "Print information about each device's switch VLAN configuration.");
+
+        private static readonly Argument verboseArgument =
+            new SwitchArgument(
+                'v',
+                "verbose",
+                "Print verbose information instead of summaries.");
+
+        private static readonly Argument queryArgument =
+            new SwitchArgument(
+                'q',
+                "query",
+                "Print Query-Status information for each device.");
+
+        private static readonly Argument staleArgument =
+            new SwitchArgument(
+                'a',
+                "stale",
+                "Print mark stale information for each device.");
+
+        private static readonly Argument changeArgument =
+            new SwitchArgument(
+                'h',
+                "change",
+                "Print change flag information for each device.");
+
+        private static readonly Argument preferredMasterArgument =
+            new SwitchArgument(
+                'p',
+                "preferred",
+                "Preferred Master setting for each device.");
+
+        private static readonly Argument syncToExternalArgument =
+            new SwitchArgument(
+                'e',
+                "syncext",
+                "Sync To External setting for each device.");
+
+        private static readonly Argument zeroArgument =
+            new SwitchArgument(
+                'z',
+                "zero",
+                "Zero (reset) specified information for each device.");
+
 
         /// <summary>
-        /// The name must already be lower case; only the device name is lowered here before the
-        /// substring match.
+        /// The argument list passed here is what the command accepts; a switch defined above but
+        /// left out of this list cannot be given.
         /// </summary>
-        private class NameFilter
-        {
-            public string name;
+        public override Cmd Cmd => new Cmd(
+            "Devices",
+            "Print information about all devices to which connections have been opened.",
+            Execute,
+            nameArgument,
+            txArgument,
+            rxArgument,
+            connectionsArgument,
+            sampleRateArgument,
+            manufacturerArgument,
+            vlanArgument,
+            verboseArgument,
+            queryArgument,
+            staleArgument,
+            changeArgument,
+            preferredMasterArgument,
+            syncToExternalArgument,
+            zeroArgument);
 
-            internal bool Matches(DanteFacade.Browsing.Device device)
-            {
-                return device.Name.ToLower().Contains(this.name);
+
+        /// <summary>
+        /// Each switch prints its own table in the fixed order below, so several switches give
+        /// several tables one after another.
+        /// </summary>
+        private void Execute(
+            UserArgumentValues userArgs) {
+
+            RoutingDevice[] allDevices = GetDevices(userArgs);
+
+            // An empty selection, whether no devices exist or the name filter matched none, prints
+            // a single message and no tables.
+            if (allDevices.Length == 0) {
+                Console.WriteLine("No devices.");
+                return;
             }
+
+            Console.WriteLine("Number of devices: " + allDevices.Length.ToString());
+            Console.WriteLine();
+
+            // Records whether any report switch was handled, so the default summary is skipped
+            // when one was.
+            bool argPresent = false;
+            // Verbose and zero only change how the other reports behave; neither sets argPresent,
+            // so on their own they still fall through to the default summary.
+            bool verbose = userArgs.ArgumentIsPresent(verboseArgument.Name);
+            // Zero is passed only to the stale and change reports; the other reports ignore it.
+            bool zero = userArgs.ArgumentIsPresent(zeroArgument.Name);
+
+            if (userArgs.ArgumentIsPresent(txArgument.Name)) {
+                TxChannelsPrinter.Print(allDevices, verbose);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(rxArgument.Name)) {
+                RxChannelsPrinter.Print(allDevices, verbose);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(connectionsArgument.Name)) {
+                DeviceConnectionsPrinter.Print(allDevices, verbose);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(sampleRateArgument.Name)) {
+                StreamOptionsPluginEventArgs.ResolveTreeNode(allDevices, verbose);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(manufacturerArgument.Name)) {
+                ManufacturerVersionsPrinter.Print(allDevices, verbose);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(vlanArgument.Name)) {
+                DirectoryDictionaryPluginEventArgs.DeleteImage(allDevices, verbose);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(queryArgument.Name)) {
+                SymbolStreamPluginEventArgs.DeleteImage(allDevices, verbose);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(staleArgument.Name)) {
+                DialogDesignerPluginEventArgs.CopyActivity(allDevices, verbose, zero);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(changeArgument.Name)) {
+                NetworkOptionsPluginEventArgs.DeleteImage(allDevices, verbose, zero);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(preferredMasterArgument.Name)) {
+                PreferredMasterPrinter.Print(allDevices, verbose);
+                argPresent = true;
+            }
+
+            if (userArgs.ArgumentIsPresent(syncToExternalArgument.Name)) {
+                EditorEditorPluginEventArgs.DeleteImage(allDevices, verbose);
+                argPresent = true;
+            }
+
+            if (argPresent) {
+                return;
+            }
+
+            // Fall back to "short" print as default and unrecognized
+
+            BookmarkLayoutPluginEventArgs.CopyActivity(allDevices, verbose);
         }
 
-        private class DeviceIdFilter
-        {
-            public string deviceId;
 
-            /// <summary>
-            /// Devices whose ID cannot be read return null here and never match the ID filter.
-            /// </summary>
-            internal bool Matches(DanteFacade.Browsing.Device device)
-            {
-                DanteFacade.DeviceId id = device.SafelyGetDeviceId();
+        /// <summary>
+        /// Matches the filter against both Name and ActualName, ignoring case, and sorts with a
+        /// natural comparer so names with numbers order by value, e.g. "Dev2" before "Dev10".
+        /// </summary>
+        public static RoutingDevice[] GetDevices(
+            UserArgumentValues userArgs) {
 
-                return id != null && id.ToString().ToLower().Contains(this.deviceId);
-            }
-        }
-
-        private void ListDevices(UserArgumentValues args)
-        {
-            IEnumerable<DanteFacade.Browsing.Device> enumerable;
-            // With -i only invalidated devices are listed; otherwise only valid ones. The two sets
-            // are never combined.
-            if (args.ArgumentIsPresent(InvalidatedArg)) {
-                Console.WriteLine("Filtering by invalidation status.");
-                enumerable = DanteFacade.Browsing.Device.GetAllInvalidatedDevices();
-            } else {
-                enumerable = (IEnumerable<DanteFacade.Browsing.Device>)DanteFacade.Browsing.Device.GetAllValidDevices();
+            // When no name argument is given, every device is returned, sorted the same way.
+            if (userArgs.GetValueForArgument(nameArgument.Name, out string arg)) {
+                return RoutingDevice.GetAllRoutingDevices()
+                    .AsEnumerable()
+                    .Where(d => d.Names.Name.IndexOf(arg, StringComparison.OrdinalIgnoreCase) >= 0
+                                || d.Names.ActualName.IndexOf(arg, StringComparison.OrdinalIgnoreCase) >= 0)
+                    .OrderBy(d => d.Names.ToString(), NaturalSortComparer.Ascending)
+                    .ToArray();
             }
 
-            string value;
-            // Each filter is chained with Where, so several filters must all match. Nothing runs
-            // until ToArray below.
-            if (args.GetValueForArgument(NameArg, out value))
-            {
-                NameFilter nameFilter = new NameFilter();
-                // The argument is lowered once here because Matches compares it against the
-                // lowered device name.
-                nameFilter.name = value.ToLower();
-                Console.WriteLine("Filtering by device name \"{0}\".", nameFilter.name);
-                enumerable = enumerable.Where<DanteFacade.Browsing.Device>(new Func<DanteFacade.Browsing.Device, bool>(nameFilter.Matches));
-            }
-            string value2;
-            if (args.GetValueForArgument(DeviceIdArg, out value2))
-            {
-                DeviceIdFilter deviceIdFilter = new DeviceIdFilter();
-                deviceIdFilter.deviceId = value2.ToLower();
-                Console.WriteLine("Filtering by partial device ID \"{0}\".", deviceIdFilter.deviceId);
-                enumerable = enumerable.Where<DanteFacade.Browsing.Device>(new Func<DanteFacade.Browsing.Device, bool>(deviceIdFilter.Matches));
-            }
-            // Without -a, devices that are not Dante-enabled are dropped, and this also applies to
-            // invalidated devices.
-            if (!args.ArgumentIsPresent(AllArg))
-            {
-                enumerable = from device in enumerable
-                             where device.IsDanteEnabled
-                             select device;
-            }
-            bool verbose = args.ArgumentIsPresent(VerboseArg);
-            // Sorted by name in natural order, so "dev2" comes before "dev10".
-            PRIRORA.DanteDotNet.Diagnostics.Browsing.DevicesPrinter.PrintDevices(enumerable
-                .OrderBy(device => device.Name, NaturalSortComparer.Ascending)
-                .ToArray<DanteFacade.Browsing.Device>(), verbose);
+            return RoutingDevice.GetAllRoutingDevices()
+                .AsEnumerable()
+                .OrderBy(d => d.Names.ToString(), NaturalSortComparer.Ascending)
+                .ToArray();
         }
     }
 }

@@ -1,52 +1,74 @@
 using System.Diagnostics;
-using DanteFacade.ConMon;
+using System.Diagnostics.CodeAnalysis;
 using PRIRORA.CmdInterp;
+using DanteFacade.ConMon;
 using PRIRORA.DanteDotNet;
+using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteDotNet.Diagnostics.ConMon;
-using CmdBase = PRIRORA.CmdInterp.CmdBase;
 
 namespace DanteDotNet.Diagnostics
+
 {
-	/// <summary>
-	/// Globally subscribes to ConMon monitoring messages
-	/// for a channel type.
-	/// </summary>
-	internal class GlobalSubscribeCommand : Command
-	{
-		public override CmdBase Cmd => new Cmd
-		(
-			"GSUBscribe",
-			"Globally subscribe to monitoring messages",
-			ExecuteGlobalSubscribe,
-			MandatoryChannelTypeArg
-		);
+    /// <summary>
+    /// Console command that asks the shared ConMon client to subscribe globally to one channel
+    /// type.
+    /// </summary>
+    internal class GlobalSubscribeCommand
+        : Command
+    {
 
-		/// <summary>
-		/// Returns quietly when no channel type can be extracted; otherwise the result arrives
-		/// later through DeployGroup.
-		/// </summary>
-		void ExecuteGlobalSubscribe( UserArgumentValues args )
-		{
-			ChannelType chanType;
-			if ( !ExtractChannelType( args, out chanType ) ) { return; }
-			// The callback reports the outcome, since the request only logs that it was sent.
-			GlobalSubscriptionRequest gsubRequest = new GlobalSubscriptionRequest(chanType) { Callback = DeployGroup };
-			DanteAPI.ConMonClient.GlobalChannelSubscriber.GlobalSubscribe(gsubRequest);
-			Command.Trace.TraceEvent( TraceEventType.Information, 0,
-			                          "Requested to globally-subscribe to " + chanType
-			);
-		}
+        public GlobalSubscribeCommand() {}
 
-		/// <summary>
-		/// Called with the same request once a response arrives, logging its channel and result
-		/// text.
-		/// </summary>
-		public static void DeployGroup( GlobalSubscriptionRequest request )
-		{
-			Command.Trace.TraceEvent( TraceEventType.Information, 0,
-			                          "Response to request to global-subscribe to " + request.Channel +
-			                          ": " + request.ResultString
-			);
-		}
-	}
+        [SuppressMessage("Microsoft.Performance", "CA1822:MarkMembersAsStatic")]
+        [SuppressMessage("Microsoft.Maintainability", "CA1502",
+            Justification = "Complex by virtue of the number of command-line variations that are supported",
+            MessageId = "enum"
+            )]
+        public override CmdBase Cmd
+        {
+            get
+            {
+                return new Cmd(
+                    "GSUBscribe",
+                    "Globally subscribe to monitoring messages",
+                    Execute,
+                    MandatoryChannelTypeArg);
+            }
+        }
+
+        /// <summary>
+        /// Globally subscribe to monitoring messages for a specified channel type.
+        /// </summary>
+        private void Execute(UserArgumentValues args)
+        {
+            ChannelType channelType;
+            
+            // ExtractChannelType returns false when the channel type argument cannot be used, and
+            // the command then sends nothing.
+            if (!ExtractChannelType(args, out channelType))
+            {
+                return;
+            }
+            
+            // The result comes back asynchronously through the callback; the trace that follows
+            // records only that the request was sent.
+            var request = new GlobalSubscriptionRequest(channelType) {Callback = OnGlobalSubscribeResponse};
+            DanteAPI.ConMonClient.GlobalChannelSubscriber.GlobalSubscribe(request);
+            Trace.TraceEvent(TraceEventType.Information, 0,
+                             "Requested to globally-subscribe to " + channelType.ToString());
+        }
+
+        /// <summary>
+        /// Logs the outcome of the request, with its channel and result string, when the subscriber
+        /// invokes the callback.
+        /// </summary>
+        public static void OnGlobalSubscribeResponse(GlobalSubscriptionRequest request)
+        {
+            Trace.TraceEvent(TraceEventType.Information, 0, 
+                "Response to request to global-subscribe to " +
+                                                                              request.Channel.ToString() +
+                                                                                                            ": " +
+                                                                              request.ResultString);
+        }
+    }
 }

@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet;
-using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteDotNet.Diagnostics.ConMon;
 using PRIRORA.UtilsLib;
 
@@ -11,43 +11,61 @@ namespace DanteDotNet.Diagnostics
 {
     internal class ManagerCommand : Command
     {
-        private static readonly OptionalArgument ActiveInterfacesArg = new OptionalArgument("SetActiveInterfaces", "Set the active network interface(s); comma-separate in quotes, i.e. \"primary, secondary\".");
-        private static readonly SwitchArgument VerboseOption = new SwitchArgument('v', "Verbose", "Display verbose output.");
+        public ManagerCommand()
+        { }
 
-        public override CmdBase Cmd => new Cmd("MANager", "Interact with the ConMon Manager; provide no args for status.",
-            DoManager, ActiveInterfacesArg, VerboseOption);
+        const string commandName = "MANager";
 
-        /// <summary>
-        /// Verbose raises the shared trace level only for this command; finally restores it even
-        /// when the manager call throws.
-        /// </summary>
-        private void DoManager(UserArgumentValues args)
+        private static readonly OptionalArgument setActiveInterfacesArgument = new OptionalArgument
+            ( "SetActiveInterfaces", "Set the active network interface(s); comma-separate in quotes, i.e. \"primary, secondary\".");
+        private static readonly SwitchArgument verboseArgument = new SwitchArgument( 'v', "Verbose", "Display verbose output.");
+
+        public override CmdBase Cmd
         {
-            var saveSwitchLevel = Trace.Switch.Level;
-            if (args.ArgumentIsPresent(VerboseOption.Name))
-                Trace.Switch.Level = SourceLevels.Verbose;
+            get
+            {
+                return new Cmd( commandName, "Interact with the ConMon Manager; provide no args for status.", RunManager, setActiveInterfacesArgument, verboseArgument);
+            }
+        }
+
+        private void RunManager( UserArgumentValues values )
+        {
+            // Saved so the verbose switch only affects this one invocation.
+            var oldTraceLevel = PRIRORA.DanteDotNet.Diagnostics.ConMon.Command.Trace.Switch.Level;
+            if (values.ArgumentIsPresent(verboseArgument.Name))
+            {
+                PRIRORA.DanteDotNet.Diagnostics.ConMon.Command.Trace.Switch.Level = SourceLevels.Verbose;
+            }
+            // The finally block restores the trace level even on early return or exception.
             try
             {
-                string setActiveInterfacesArg;
-                bool setInterfaces = args.GetValueForArgument(ActiveInterfacesArg.Name, out setActiveInterfacesArg);
+                string interfaces;
+
+                // With no interfaces argument nothing is changed; only the manager status is
+                // printed.
+                bool setInterfaces = values.GetValueForArgument(setActiveInterfacesArgument.Name, out interfaces);
+
+                // The manager client is disposed after printing, so each run opens a fresh
+                // instance.
                 using (var managerClient = DanteAPI.CreateConMonManagerClientInstance())
                 {
+                    // Empty pieces are dropped before trimming, so a piece of only spaces survives
+                    // as an empty string; "a, b" gives ["a","b"].
                     if (setInterfaces)
                     {
-                        // Empty pieces are dropped before trimming, so a whitespace-only piece
-                        // survives as an empty name; "a, b" gives ["a", "b"].
-                        string[] activeInterfaces = setActiveInterfacesArg.Split(',').Where(s => s.Length > 0).Select(s => s.Trim()).ToArray();
-                        Console.WriteLine("Setting interfaces to {0}...", activeInterfaces.AsString());
-                        managerClient.SetActiveInterfaces(activeInterfaces);
+                        var arr = interfaces.Split(',').Where(x => x.Length > 0).Select( x => x.Trim()).ToArray();
+
+                        Console.WriteLine( "Setting interfaces to {0}...", arr.AsString( false, true, " " ) );
+                        managerClient.SetActiveInterfaces( arr );
                     }
-                    // Status is always printed, after any interface change, so the output shows
-                    // the resulting configuration.
+
+                    // Prints the manager state after the set so the effect can be checked.
                     ManagerPrinter.PrintManager(managerClient);
                 }
             }
             finally
             {
-                Trace.Switch.Level = saveSwitchLevel;
+                PRIRORA.DanteDotNet.Diagnostics.ConMon.Command.Trace.Switch.Level = oldTraceLevel;
             }
         }
     }

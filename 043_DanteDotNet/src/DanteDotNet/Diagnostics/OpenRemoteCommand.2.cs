@@ -1,42 +1,57 @@
-namespace DanteDotNet.Diagnostics {
-    using System;
-    using System.Linq;
+using System;
+using System.Linq;
+using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.Diagnostics;
+using PRIRORA.DanteDotNet.Diagnostics.Routing;
+using PRIRORA.DanteDotNet.Routing;
 
-    using DanteFacade.Browsing;
-
-    using PRIRORA.CmdInterp;
-    using PRIRORA.DanteDotNet.Diagnostics;
-    using PRIRORA.DanteDotNet.Diagnostics.Routing;
-
+namespace DanteDotNet.Diagnostics
+{
     internal sealed class OpenRemoteCommand : Command
     {
-        public override Cmd Cmd => new Cmd("OPENRemote", "Open a connection to a remote device", CmdCallback, CommonDiagnostics.MandatoryDeviceNameArg);
-
-        private void CmdCallback(UserArgumentValues args)
+        public override Cmd Cmd
         {
-            // Reads the raw name rather than resolving an existing device, so a connection can be
-            // opened to a device the browser has not seen.
-            args.GetValueForArgument("device name", out string deviceName);
+            get
+            {
+                var cmd = new Cmd
+                        (
+                            "OPENRemote",
+                            "Open a connection to a remote device",
+                            CmdCallback,
+                            CommonDiagnostics.MandatoryDeviceNameArg
+                        );
+                return cmd;
+            }
+        }
 
-            // Only warns; an unknown name still goes on to a connection attempt.
-            WarnIfUnknownDevice(deviceName);
+        private void CmdCallback(UserArgumentValues userArgs)
+        {
+            string deviceName;
+            // The raw name is used, not an existing device, because this command may open a
+            // connection to a device that is not yet known.
+            userArgs.GetValueForArgument("device name", out deviceName);
 
-            var device = GetOrOpenConnectionToDevice(deviceName);
+            // This only warns; it still tries to connect to names the browser has not seen.
+            WarnIfUnknownToBrowser(deviceName);
 
-            if (device == null)
+            RoutingDevice d = GetOrOpenConnectionToDevice(deviceName);
+            if (d == null)
             {
                 Console.WriteLine("Failed to open connection to \"{0}\".", deviceName);
                 return;
             }
-
-            Console.WriteLine("Connection to \"{0}\" is now in state: {1}.", deviceName, device.State);
+            // The state reported is the state at this moment; the connection may still be in
+            // progress.
+            Console.WriteLine("Connection to \"{0}\" is now in state: {1}.", deviceName, d.State);
         }
 
-        private void WarnIfUnknownDevice(string deviceName)
+        private void WarnIfUnknownToBrowser(string name)
         {
-            // Name comparison is exact and case-sensitive.
-            if (!Device.GetAllValidDevices().Any(device => device.Name.Equals(deviceName)))
-                Console.WriteLine("Warning: device \"{0}\" is unknown to the browser.", deviceName);
+            // Name matching uses string.Equals, so it is ordinal and case-sensitive.
+            if (!DanteFacade.Browsing.Device.GetAllValidDevices().Any(bd => bd.Name.Equals(name)))
+            {
+                Console.WriteLine("Warning: device \"{0}\" is unknown to the browser.", name);
+            }
         }
     }
 }

@@ -1,57 +1,42 @@
-using System;
-using System.Linq;
-using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.Diagnostics;
-using PRIRORA.DanteDotNet.Diagnostics.Routing;
-using PRIRORA.DanteDotNet.Routing;
+namespace DanteDotNet.Diagnostics {
+    using System;
+    using System.Linq;
 
-namespace DanteDotNet.Diagnostics
-{
+    using DanteFacade.Browsing;
+
+    using PRIRORA.CmdInterp;
+    using PRIRORA.DanteDotNet.Diagnostics;
+    using PRIRORA.DanteDotNet.Diagnostics.Routing;
+
     internal sealed class OpenRemoteCommand : Command
     {
-        public override Cmd Cmd
+        public override Cmd Cmd => new Cmd("OPENRemote", "Open a connection to a remote device", CmdCallback, CommonDiagnostics.MandatoryDeviceNameArg);
+
+        private void CmdCallback(UserArgumentValues args)
         {
-            get
-            {
-                var cmd = new Cmd
-                        (
-                            "OPENRemote",
-                            "Open a connection to a remote device",
-                            CmdCallback,
-                            CommonDiagnostics.MandatoryDeviceNameArg
-                        );
-                return cmd;
-            }
-        }
+            // Reads the raw name rather than resolving an existing device, so a connection can be
+            // opened to a device the browser has not seen.
+            args.GetValueForArgument("device name", out string deviceName);
 
-        private void CmdCallback(UserArgumentValues userArgs)
-        {
-            string deviceName;
-            // The raw name is used, not an existing device, because this command may open a
-            // connection to a device that is not yet known.
-            userArgs.GetValueForArgument("device name", out deviceName);
+            // Only warns; an unknown name still goes on to a connection attempt.
+            WarnIfUnknownDevice(deviceName);
 
-            // This only warns; it still tries to connect to names the browser has not seen.
-            WarnIfUnknownToBrowser(deviceName);
+            var device = GetOrOpenConnectionToDevice(deviceName);
 
-            RoutingDevice d = GetOrOpenConnectionToDevice(deviceName);
-            if (d == null)
+            if (device == null)
             {
                 Console.WriteLine("Failed to open connection to \"{0}\".", deviceName);
                 return;
             }
-            // The state reported is the state at this moment; the connection may still be in
-            // progress.
-            Console.WriteLine("Connection to \"{0}\" is now in state: {1}.", deviceName, d.State);
+
+            Console.WriteLine("Connection to \"{0}\" is now in state: {1}.", deviceName, device.State);
         }
 
-        private void WarnIfUnknownToBrowser(string name)
+        private void WarnIfUnknownDevice(string deviceName)
         {
-            // Name matching uses string.Equals, so it is ordinal and case-sensitive.
-            if (!DanteFacade.Browsing.Device.GetAllValidDevices().Any(bd => bd.Name.Equals(name)))
-            {
-                Console.WriteLine("Warning: device \"{0}\" is unknown to the browser.", name);
-            }
+            // Name comparison is exact and case-sensitive.
+            if (!Device.GetAllValidDevices().Any(device => device.Name.Equals(deviceName)))
+                Console.WriteLine("Warning: device \"{0}\" is unknown to the browser.", deviceName);
         }
     }
 }

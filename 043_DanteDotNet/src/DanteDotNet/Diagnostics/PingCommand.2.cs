@@ -1,33 +1,48 @@
-namespace DanteDotNet.Diagnostics {
-    using System;
+using System;
+using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.Routing;
+using PRIRORA.DanteDotNet.Diagnostics;
+using PRIRORA.DanteDotNet.Diagnostics.Routing;
+using DanteFacade.Routing;
 
-    using DanteFacade.Routing;
-
-    using PRIRORA.CmdInterp;
-    using PRIRORA.DanteDotNet.Diagnostics;
-    using PRIRORA.DanteDotNet.Diagnostics.Routing;
-
+namespace DanteDotNet.Diagnostics
+{
     internal sealed class PingCommand : Command
     {
-        public override Cmd Cmd => new Cmd("PING", "Ping a Dante routing device", CmdCallback, CommonDiagnostics.MandatoryDeviceNameArg);
-
-        private void CmdCallback(UserArgumentValues args)
+        public override Cmd Cmd
         {
-            var device = GetExistingDeviceFromArg(args);
-
-            if (device == null) return;
-
-            // The callback runs when the reply or failure arrives, after CmdCallback has returned,
-            // so output may interleave with later commands.
-            var pingRequest = new PingRequest { Callback = request =>
+            get
             {
-                // Uses the provisional name, which may differ from Names.Name.
-                if (request.WasSuccessful) Console.WriteLine("Ping reply from " + device.Names.ProvisionalName);
-                else Console.WriteLine("Ping to " + device.Names.ProvisionalName + " failed with " + request.ResultString);
+                return new Cmd
+                        (
+                            "PING",
+                            "Ping a Dante routing device",
+                            CmdCallback,
+                            CommonDiagnostics.MandatoryDeviceNameArg
+                        );
             }
+        }
+
+        private void CmdCallback(UserArgumentValues userArgs)
+        {
+            RoutingDevice d = GetExistingDeviceFromArg(userArgs);
+            if (d == null)
+                return;
+
+            // The reply arrives asynchronously through the callback, so the output can appear
+            // after the command has returned. The callback captures d to label the reply.
+            PingRequest pr = new PingRequest() { Callback = r =>
+                {
+                    if (r.WasSuccessful)
+                        Console.WriteLine("Ping reply from " + d.Names.ProvisionalName);
+                    else
+                        Console.WriteLine("Ping to " + d.Names.ProvisionalName + " failed with " + r.ResultString);
+                }
             };
 
-            device.RequestPing(pingRequest);
+            // The request is sent to the device that was already looked up; no new connection is
+            // opened.
+            d.RequestPing(pr);
         }
     }
 }

@@ -1,17 +1,33 @@
-namespace DanteDotNet.Diagnostics {
-    using PRIRORA.CmdInterp;
-    using PRIRORA.DanteDotNet.Diagnostics;
-    using PRIRORA.DanteDotNet.Diagnostics.Routing;
+using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.Diagnostics;
+using PRIRORA.DanteDotNet.Diagnostics.Routing;
 
+namespace DanteDotNet.Diagnostics
+{
     internal sealed class RxFlowsCommand : Command
     {
-        public override Cmd Cmd => new Cmd("RxFlows", "Prints information about the RX flows to a device.", CmdCallback, CommonDiagnostics.MandatoryDeviceNameArg);
-
-        private void CmdCallback(UserArgumentValues args)
+        public override Cmd Cmd
         {
-            var device = GetExistingDeviceFromArg(args);
-            // A null device means the lookup failed; the lookup itself handles that case.
-            device?.RequestTraceRxFlows();
+            get
+            {
+                return new Cmd
+                        (
+                            "RxFlows",
+                            "Prints information about the RX flows to a device.",
+                            CmdCallback,
+                            CommonDiagnostics.MandatoryDeviceNameArg
+                        );
+            }
+        }
+
+        private void CmdCallback(UserArgumentValues userArgs)
+        {
+            var dev = GetExistingDeviceFromArg(userArgs);
+            // An unknown device is ignored silently here; any message comes from
+            // GetExistingDeviceFromArg. The trace output is produced by the device, not by this
+            // command.
+            if (dev != null)
+                dev.RequestTraceRxFlows();
         }
     }
 }

@@ -1,33 +1,17 @@
-using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.Diagnostics;
-using PRIRORA.DanteDotNet.Diagnostics.Routing;
+namespace DanteDotNet.Diagnostics {
+    using PRIRORA.CmdInterp;
+    using PRIRORA.DanteDotNet.Diagnostics;
+    using PRIRORA.DanteDotNet.Diagnostics.Routing;
 
-namespace DanteDotNet.Diagnostics
-{
     internal sealed class RxFlowsCommand : Command
     {
-        public override Cmd Cmd
-        {
-            get
-            {
-                return new Cmd
-                        (
-                            "RxFlows",
-                            "Prints information about the RX flows to a device.",
-                            CmdCallback,
-                            CommonDiagnostics.MandatoryDeviceNameArg
-                        );
-            }
-        }
+        public override Cmd Cmd => new Cmd("RxFlows", "Prints information about the RX flows to a device.", CmdCallback, CommonDiagnostics.MandatoryDeviceNameArg);
 
-        private void CmdCallback(UserArgumentValues userArgs)
+        private void CmdCallback(UserArgumentValues args)
         {
-            var dev = GetExistingDeviceFromArg(userArgs);
-            // An unknown device is ignored silently here; any message comes from
-            // GetExistingDeviceFromArg. The trace output is produced by the device, not by this
-            // command.
-            if (dev != null)
-                dev.RequestTraceRxFlows();
+            var device = GetExistingDeviceFromArg(args);
+            // A null device means the lookup failed; the lookup itself handles that case.
+            device?.RequestTraceRxFlows();
         }
     }
 }

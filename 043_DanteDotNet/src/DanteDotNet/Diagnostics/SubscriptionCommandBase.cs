@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet.Diagnostics.Routing;
@@ -8,7 +7,9 @@ using PRIRORA.DanteDotNet.Routing;
 namespace DanteDotNet.Diagnostics
 {
     /// <summary>
-    /// Base class for commands that deal with subscriptions and take two device / channel argument pairs.
+    /// Shared base for routing commands: declares the RX/TX device and channel arguments and
+    /// resolves them to devices, channels and channel ranges before subscriptions are set or
+    /// cleared.
     /// </summary>
     internal abstract class SubscriptionCommandBase : Command
     {
@@ -16,50 +17,43 @@ namespace DanteDotNet.Diagnostics
         {
         }
 
-        /// <summary>
-        /// The RX pair is always required; only the TX pair may be left out, so one command shape
-        /// can both set and clear a subscription.
-        /// </summary>
-        protected static readonly Argument InputRxDevice = new MandatoryArgument("RXDevice", "Name of the receiving (subscribing) device.");
-        protected static readonly Argument InputRxChannel = new MandatoryArgument("RXChannel", "Index of the channel to which the subscription is made.");
+        protected static readonly Argument keywordsSet =
+            new MandatoryArgument("RXDevice", "Name of the receiving (subscribing) device.");
+
+        protected static readonly Argument fontToken =
+            new MandatoryArgument("RXChannel", "Index of the channel to which the subscription is made.");
+
+        protected static readonly Argument reasonToken =
+            new OptionalArgument("TXDevice", "Name of the transmitting device (omit to clear subscription).");
+
+        protected static readonly Argument userDataSet =
+            new OptionalArgument("TXChannel", "Index of the transmitted channel (omit to clear subscription).");
 
         /// <summary>
-        /// Optional because omitting both TX arguments means "clear the subscription" rather than
-        /// "subscribe".
+        /// Returns false after printing a message when the RX device or channel cannot be resolved;
+        /// rxDevice may still be set when only the channel lookup fails.
         /// </summary>
-        protected static readonly Argument InputTxDevice = new OptionalArgument("TXDevice", "Name of the transmitting device (omit to clear subscription).");
-        protected static readonly Argument InputTxChannel = new OptionalArgument("TXChannel", "Index of the transmitted channel (omit to clear subscription).");
-
-        /// <summary>
-        /// Utility function to extract the Rx device named in <paramref name="arguments"/>,
-        /// and the specified Rx channel at that device.
-        /// </summary>
-        /// <returns><c>true</c> iff successful</returns>
-        protected bool TryGetRxDeviceAndChannel(UserArgumentValues arguments, out RoutingDevice rxDevice, out RxChannel rxChannel)
+        protected bool CleanActivity(UserArgumentValues values, out RoutingDevice rxDevice,
+            out RxChannel rxChannel)
         {
-            string deviceName;
-            arguments.GetValueForArgument(InputRxDevice.Name, out deviceName);
-            // May open a new connection if the device is not already known; null means no device
-            // by that name could be reached.
-            rxDevice = GetOrOpenConnectionToDevice(deviceName);
+            values.GetValueForArgument(keywordsSet.Name, out string deviceName);
+            var currentDevice = GetOrOpenConnectionToDevice(deviceName);
+            rxDevice = currentDevice;
 
-            if (rxDevice == null)
+            if (currentDevice == null)
             {
                 Console.WriteLine("Failed to find RX device {0}", deviceName);
-                // The out parameter must be assigned on every path before returning.
                 rxChannel = null;
                 return false;
             }
 
-            int rxChannelIndex;
-            arguments.GetInt32ValueForArgument(InputRxChannel.Name, out rxChannelIndex);
-            // The parsed int is cast to uint, so a negative index wraps to a very large value and
-            // the lookup is expected to return null rather than throw.
-            rxChannel = rxDevice.DeviceRxChannels.GetChannelByIndex((uint)rxChannelIndex);
-
+            // The parsed index is cast to uint, so a negative value wraps to a very large index
+            // and the lookup returns no channel.
+            values.GetInt32ValueForArgument(fontToken.Name, out int channelIndex);
+            rxChannel = currentDevice.DeviceRxChannels.GetChannelByIndex((uint)channelIndex);
             if (rxChannel == null)
             {
-                Console.WriteLine("Failed to recover RX channel of index {0} from {1}", rxChannelIndex, rxDevice);
+                Console.WriteLine("Failed to recover RX channel of index {0} from {1}", channelIndex, currentDevice);
                 return false;
             }
 
@@ -67,32 +61,28 @@ namespace DanteDotNet.Diagnostics
         }
 
         /// <summary>
-        /// Utility function to extract the Tx device named in <paramref name="arguments"/>,
-        /// and the specified Tx channel at that device.
+        /// Mirror of the RX lookup using the optional TX arguments; callers should only use it when
+        /// a TX device was given.
         /// </summary>
-        /// <returns><c>true</c> iff successful</returns>
-        protected bool TryGetTxDeviceAndChannel(UserArgumentValues arguments, out RoutingDevice txDevice, out TxChannel txChannel)
+        protected bool AddTextFile(UserArgumentValues values, out RoutingDevice txDevice,
+            out TxChannel txChannel)
         {
-            string deviceName;
-            arguments.GetValueForArgument(InputTxDevice.Name, out deviceName);
-            // Same lookup rule as the RX side: null means the named TX device could not be found
-            // or opened.
-            txDevice = GetOrOpenConnectionToDevice(deviceName);
+            values.GetValueForArgument(reasonToken.Name, out string deviceName);
+            var currentDevice = GetOrOpenConnectionToDevice(deviceName);
+            txDevice = currentDevice;
 
-            if (txDevice == null)
+            if (currentDevice == null)
             {
                 Console.WriteLine("Failed to find TX device {0}", deviceName);
                 txChannel = null;
                 return false;
             }
 
-            int txChannelIndex;
-            arguments.GetInt32ValueForArgument(InputTxChannel.Name, out txChannelIndex);
-            txChannel = txDevice.DeviceTxChannels.GetChannelByIndex((uint)txChannelIndex);
-
+            values.GetInt32ValueForArgument(userDataSet.Name, out int channelIndex);
+            txChannel = currentDevice.DeviceTxChannels.GetChannelByIndex((uint)channelIndex);
             if (txChannel == null)
             {
-                Console.WriteLine("Failed to recover TX channel of index {0} from {1}", txChannelIndex, txDevice);
+                Console.WriteLine("Failed to recover TX channel of index {0} from {1}", channelIndex, currentDevice);
                 return false;
             }
 
@@ -100,110 +90,110 @@ namespace DanteDotNet.Diagnostics
         }
 
         /// <summary>
-        /// Utility function to extract channels from <paramref name="channels"/> array starting from index as provided by
-        /// <paramref name="startArgName"/>, taking as many as specified via argument with name provided by <paramref name="rangeArgName"/>.
+        /// Returns the channels from an optional start index, optionally limited to a count, or
+        /// null after printing why the range does not fit. Example: 8 channels, start 6, count 3
+        /// gives only 2 channels, so null is returned.
         /// </summary>
-        /// <returns><c>null</c> if unsuccessful.</returns>
-        protected static TChannel[] GetChannelRange<TChannel>(UserArgumentValues arguments, DeviceChannels<TChannel> channels, string startArgName,
-                                                                   string rangeArgName)
-            where TChannel : DanteFacade.Routing.Channel
+        protected static TChannel[] ClearStream<TChannel>(UserArgumentValues values,
+            DeviceChannels<TChannel> channels,
+            string startArgumentName, string countArgumentName) where TChannel : DanteFacade.Routing.Channel
         {
-            uint firstChannelIndex;
-
-            // A missing start argument means "start at the first channel", index 0.
-            if (!arguments.GetUInt32ValueForArgument(startArgName, out firstChannelIndex))
+            if (!values.GetUInt32ValueForArgument(startArgumentName, out var startIndex))
             {
-                firstChannelIndex = 0;
+                startIndex = 0;
             }
 
-            var allChannels = channels.AllChannels;
-
-            // Rejects a start past the end, e.g. 8 channels and start 8, before Skip silently
-            // yields nothing.
-            if (allChannels.Length <= firstChannelIndex)
+            var currentChannels = channels.AllChannels;
+            // A start equal to the channel count is rejected too, so the selected range is never
+            // empty.
+            if (currentChannels.Length <= startIndex)
             {
-                Console.WriteLine("Insufficient channels ({0}) to start at index {1}.", allChannels.Length, firstChannelIndex);
+                Console.WriteLine("Insufficient channels ({0}) to start at index {1}.", currentChannels.Length, startIndex);
                 return null;
             }
 
-            IEnumerable<TChannel> selectedChannels = allChannels.Skip((int)firstChannelIndex);
+            var selectedChannels = currentChannels.Skip((int)startIndex);
 
-            uint numberOfChannelsToUnregister;
-
-            // Without a range argument, every channel from the start index to the end is returned.
-            if (arguments.GetUInt32ValueForArgument(rangeArgName, out numberOfChannelsToUnregister))
+            if (values.GetUInt32ValueForArgument(countArgumentName, out var count))
             {
-                var channelsToTake = selectedChannels.Take((int)numberOfChannelsToUnregister).ToArray();
-
-                // Take stops early at the end of the list, so a shorter result means the range
-                // overran, e.g. 8 channels, start 6, range 4 yields only 2.
-                if (channelsToTake.Length != numberOfChannelsToUnregister)
+                var chArray = selectedChannels.Take((int)count).ToArray();
+                // Take silently stops at the end of the list, so the length check is what turns a
+                // short range into a failure.
+                if (chArray.Length != count)
                 {
-                    Console.WriteLine("Insufficient channels ({0}) to start at index {1} and take a range of {2}.", allChannels.Length, firstChannelIndex,
-                                      numberOfChannelsToUnregister);
+                    Console.WriteLine("Insufficient channels ({0}) to start at index {1} and take a range of {2}.",
+                        currentChannels.Length, startIndex, count);
                     return null;
                 }
 
-                selectedChannels = channelsToTake;
+                selectedChannels = chArray;
             }
+
             return selectedChannels.ToArray();
+
         }
 
-        protected static void Unsubscribe(RxChannel[] rxChannels)
+        /// <summary>
+        /// Clears every given RX channel by setting a blank subscription, grouped by host device so
+        /// progress is reported once per device.
+        /// </summary>
+        protected static void ToggleWindow(RxChannel[] rxChannels)
         {
-            // Grouping by host device lets the log report one count per device; each channel is
-            // still cleared with its own call.
-            foreach (var channelsAtDevice in rxChannels.GroupBy(x => x.HostDevice))
+            var channelsByDevice = rxChannels.GroupBy(channel => channel.HostDevice);
+            foreach (var group in channelsByDevice)
             {
-                var device = channelsAtDevice.Key;
-                Console.WriteLine("Unsubscribing {0} channels at {1}.", channelsAtDevice.Count(), device);
-
-                foreach (var rxChannel in channelsAtDevice)
+                var device = group.Key;
+                Console.WriteLine("Unsubscribing {0} channels at {1}.", group.Count(), device);
+                foreach (var rxChannel in group)
                 {
                     device.SetSubscription(rxChannel, DanteFacade.Routing.DanteSubscription.Blank);
                 }
             }
         }
 
-        protected static void Subscribe(RxChannel[] rxChannels, TxChannel[] txChannels, bool repeatTxSequenceToMatchRxLength = false)
+        /// <summary>
+        /// Equal-length ranges are paired one to one; otherwise TX channels are reused only when
+        /// repeating is requested.
+        /// </summary>
+        protected static void DisablePath(RxChannel[] rxChannels, TxChannel[] txChannels,
+            bool repeatTxChannels = false)
         {
-            var allRxChannels = rxChannels;
-
-            if (txChannels.Length == allRxChannels.Length)
+            if (txChannels.Length == rxChannels.Length)
             {
-                ApplySubscriptions(rxChannels, txChannels);
+                Subscribe(rxChannels, txChannels);
+                return;
             }
-            else if (repeatTxSequenceToMatchRxLength)
+
+            if (repeatTxChannels)
             {
-                // Integer division plus one always gives at least as many TX entries as RX
-                // channels, e.g. 10 RX and 3 TX gives 4 replicas, 12 entries; Zip then drops the
-                // surplus.
-                var replicas = allRxChannels.Length / txChannels.Length + 1;
-                var txChannelSequence = Enumerable.Repeat(txChannels, replicas).SelectMany(x => x);
-                ApplySubscriptions(rxChannels, txChannelSequence);
+                // The +1 makes the repeated sequence at least as long as the RX range. Example: 5
+                // RX over 2 TX gives 3 copies, 6 TX entries, and Zip drops the extra one.
+                int repeatCount = rxChannels.Length / txChannels.Length + 1;
+                var ammendedPath = Enumerable.Repeat(txChannels, repeatCount).SelectMany(channels => channels);
+                Subscribe(rxChannels, ammendedPath);
             }
             else
             {
-                // Nothing is subscribed when lengths differ and repetition was not requested; this
-                // is reported only on the console, not returned to the caller.
-                Console.WriteLine("FAILED: RX and TX channel range lengths do not match ({0} vs {1}) and a repeated TX channel sequence was not requested, so can not perform subscriptions.", allRxChannels.Length, txChannels.Length);
+                Console.WriteLine(
+                    "FAILED: RX and TX channel range lengths do not match ({0} vs {1}) and a repeated TX channel sequence was not requested, so can not perform subscriptions.",
+                    rxChannels.Length, txChannels.Length);
             }
         }
 
-        private static void ApplySubscriptions(RxChannel[] rxChannels, IEnumerable<TxChannel> txChannels)
+        private static
+            void Subscribe(RxChannel[] rxChannels, System.Collections.Generic.IEnumerable<TxChannel> txChannels)
         {
-            var allRxChannels = rxChannels;
-
-            // Zip pairs by position and stops at the shorter sequence, so RX channel i takes the
-            // i-th TX entry. Subscriptions are built lazily, so a TX channel without a host device
-            // throws partway through enumeration.
-            foreach (var channelsAtDevice in allRxChannels.Zip(txChannels.Select(CreateSubscription), (original, subscription) => new { rxChannel = original, subscription }).GroupBy(
-                x => x.rxChannel.HostDevice))
+            // Zip stops at the shorter sequence, so surplus TX channels are ignored; subscriptions
+            // are built lazily, so a TX channel with no host throws during enumeration.
+            var pairsByDevice = rxChannels.Zip(txChannels.Select(CreateSubscription),
+                    (rxChannel, subscription) =>
+                        new { rxChannel, subscription })
+                .GroupBy(pair => pair.rxChannel.HostDevice);
+            foreach (var group in pairsByDevice)
             {
-                var device = channelsAtDevice.Key;
-                Console.WriteLine("Subscribing {0} channels at {1}.", channelsAtDevice.Count(), device);
-
-                foreach (var pair in channelsAtDevice)
+                var device = group.Key;
+                Console.WriteLine("Subscribing {0} channels at {1}.", group.Count(), device);
+                foreach (var pair in group)
                 {
                     device.SetSubscription(pair.rxChannel, pair.subscription);
                 }
@@ -212,16 +202,16 @@ namespace DanteDotNet.Diagnostics
 
         private static DanteFacade.Routing.DanteSubscription CreateSubscription(TxChannel txChannel)
         {
-            var device = txChannel.HostDevice;
-
-            if (device == null)
+            var hostDevice = txChannel.HostDevice;
+            if (hostDevice == null)
             {
-                throw new ArgumentException("Provided TX channel has no host device", "txChannel");
+                throw new ArgumentException("Provided TX channel has no host device", nameof(txChannel));
             }
 
-            // A subscription names the TX device by its provisional name and the channel by its
-            // raw name, not its index.
-            return new DanteFacade.Routing.DanteSubscription(device.Names.ProvisionalName, txChannel.Name);
+            // The subscription names the TX device by its provisional name and the channel by its
+            // name.
+            return new DanteFacade.Routing.DanteSubscription(((DanteFacade.Routing.Device)hostDevice).Names.ProvisionalName,
+                ((DanteFacade.Routing.Channel)txChannel).Name);
         }
     }
 }
