@@ -3,19 +3,23 @@ using PRIRORA.NetworkTypes;
 
 namespace BroadcastAudioServer
 {
+    /// <summary>
+    /// Read-only bool assigner function for sending values.
+    /// </summary>
     internal class DisplayOnlyBoolAssignerFunction : ReadonlyBoolAssignerFunction
     {
         /// <summary>
-        /// The display starts as False until the owner sends a value.
+        /// Passes the name, regularity and both indices straight to the base function.
         /// </summary>
-        public DisplayOnlyBoolAssignerFunction(string functionName, AssignerRegularity functionType, int regular1To255, int regular2)
-            : base(functionName, functionType, regular1To255, regular2, BoolValueEventArgs.False)
+        public DisplayOnlyBoolAssignerFunction(string baseName, AssignerRegularity regularity, int primary, int secondary)
+            : base(baseName, regularity, primary, secondary)
         {
         }
 
         /// <summary>
-        /// Left empty so that UI input never changes the read-only value.
+        /// Callback from assigner. Not handled for this control.
         /// </summary>
+        /// <param name="e"> The event arguments. </param>
         protected override void Input(ValueEventArgs e)
         {
         }

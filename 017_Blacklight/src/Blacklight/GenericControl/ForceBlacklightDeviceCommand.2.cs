@@ -1,157 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net.NetworkInformation;
+using PRIRORA.Blacklight;
+using PRIRORA.Blacklight.GenericControl.Diagnostics;
 using PRIRORA.CmdInterp;
+using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.IODevice;
+using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.Severity;
+using PRIRORA.UtilsLib;
+
+// ReSharper disable once CheckNamespace
 
 namespace Blacklight.GenericControl
 {
-    #region Using directives
-
-    using System;
-    using System.Collections.Generic;
-    using System.Diagnostics;
-    using System.Diagnostics.CodeAnalysis;
-    using System.Linq;
-    using System.Net.NetworkInformation;
-    using PRIRORA.Blacklight;
-    using PRIRORA.Blacklight.GenericControl.Diagnostics;
-    using PRIRORA.NetworkTypes;
-    using PRIRORA.NetworkTypes.IODevice;
-    using PRIRORA.NetworkTypes.Redundancy;
-    using PRIRORA.Severity;
-    using PRIRORA.UtilsLib;
-
-    #endregion
-
     /// <summary>
-    /// Command to force a BlacklightDevice on to a BlacklightPort.
+    /// Forces the presence of a fake Blacklight device.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     internal sealed class ForceBlacklightDeviceCommand : IBlacklightDiagnostic
     {
-        #region Private constants
+        private const string RedundancyRankArgument = "dspCoreRedundancyRank";
+        private const string PortNumberArgument = "portNumber";
+        private const string DeviceTypeArgument = "deviceType";
 
-        /// <summary>
-        /// These names must match the argument names declared on the command, because values are
-        /// looked up by name.
-        /// </summary>
-        private const string DspCoreRedundancyRankArgName = "dspCoreRedundancyRank";
-        private const string PortNumberArgName = "portNumber";
+        private static readonly SeverityTraceSource Trace = new SeverityTraceSource("ForceBlacklightDeviceCommand", SourceLevels.Information);
+        private static readonly PhysicalAddress EmptyMacAddress = new PhysicalAddress(new byte[6]);
 
-        private const string DeviceTypeArgName = "deviceType";
+        private readonly BlacklightDeviceDetectionAnnouncer announcer;
 
-        #endregion
-
-        #region Private fields
-
-        /// <summary>
-        /// A single static trace source is shared by all instances, so every forced change is
-        /// logged under one source name.
-        /// </summary>
-        private static readonly SeverityTraceSource TraceSource = new SeverityTraceSource("ForceBlacklightDeviceCommand", SourceLevels.Information);
-
-        private readonly BlacklightDeviceDetectionAnnouncer instance;
         private CmdBase cmd;
-        private static readonly PhysicalAddress defaultPhysicalAddress = new PhysicalAddress(new byte[] { 0, 0, 0, 0, 0, 0 });
 
-        #endregion
-        #region Constructors
-
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ForceBlacklightDeviceCommand"/> class.
+        /// </summary>
         public ForceBlacklightDeviceCommand()
         {
-            instance = BlacklightDeviceDetectionAnnouncer.Instance;
-            // The port list in the help text comes from ValidRedundantBlacklightPortNumbers, the
-            // same set ExecuteForceCommand checks against.
-            Cmd = new Cmd("FORCEBLacklight", "Fakes the presence or absence of a Blacklight device on a Blacklight connector.", ExecuteForceCommand,
-                          new MandatoryArgument(PortNumberArgName,
-                              "Blacklight port number, any of: " + ValidRedundantBlacklightPortNumbers.AsString()),
-                          new MandatoryArgument(DeviceTypeArgName,
-                              "Any one of: " +
+            this.announcer = BlacklightDeviceDetectionAnnouncer.Instance;
 
-                              Enum.GetNames(typeof(BlacklightDeviceType)).AsString()),
-                          new OptionalArgument(DspCoreRedundancyRankArgName,
-                              "Dsp Core Redundancy Rank, any of: " +
-                              Enum.GetNames(typeof(RedundancyRank)).AsString()));
+            this.Cmd = new Cmd
+            (
+                "FORCEBLacklight",
+                "Fakes the presence or absence of a Blacklight device on a Blacklight connector.",
+                this.Execute,
+                new MandatoryArgument(PortNumberArgument, "Blacklight port number, any of: " + PortNumbers.AsString()),
+                new MandatoryArgument(DeviceTypeArgument, "Any one of: " + Enum.GetNames(typeof(BlacklightDeviceType)).AsString()),
+                new OptionalArgument(RedundancyRankArgument, "Dsp Core Redundancy Rank, any of: " + Enum.GetNames(typeof(RedundancyRank)).AsString())
+            );
         }
 
-        #endregion
-
-        #region IBlacklightDiagnostic implementation
-
         /// <summary>
-        /// The console command as a Cmd instance.
+        /// Gets the <see cref="CmdBase"/> object.
         /// </summary>
+        /// <value>
+        /// The command.
+        /// </value>
         public CmdBase Cmd
         {
             get
             {
-                return cmd;
+                return this.cmd;
             }
+
             private set
             {
-                cmd = value;
+                this.cmd = value;
             }
         }
 
-        #endregion
-        #region Private properties
-
-        /// <summary>
-        /// Gets the range of valid Blacklight ports.
-        /// </summary>
-        private static IEnumerable<int> ValidRedundantBlacklightPortNumbers
+        private static IEnumerable<int> PortNumbers
         {
             get
             {
-                // Min up to Max inclusive; for example, Min 1 and Max 5 give 1, 2, 3, 4, 5.
-                return AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort);
+                // The port range comes from the values of AssignerRegularity.BLII_PORT_1, so the
+                // help text and the check follow that set.
+                var min = AssignerRegularity.BLII_PORT_1.Min();
+
+                // The count is max minus min plus one, so for min 1 and max 8 the range is 1 through 8. The
+                // set is rebuilt on each access.
+                var count = AssignerRegularity.BLII_PORT_1.Max() - min + 1;
+
+                return Enumerable.Range(min, count);
             }
         }
-        private void ExecuteForceCommand(UserArgumentValues userArgumentValues)
-        {
-            int portNumber;
 
-            // Port number is mandatory, so a failed read is treated as an impossible state and
-            // asserted.
-            if (!userArgumentValues.GetInt32ValueForArgument(PortNumberArgName, out portNumber))
+        /// <summary>
+        /// Runs when FORCEBLacklight is entered. The port is range-checked before the device type
+        /// and rank are read, so an out-of-range port prints a console message and stops without
+        /// logging.
+        /// </summary>
+        private void Execute(UserArgumentValues arguments)
+        {
+            if (!arguments.GetInt32ValueForArgument(PortNumberArgument, out int port))
             {
                 PriroraAssert.Assert(false);
             }
 
-            // The port number is validated before the device type is read, so an invalid port
-            // stops the command before any other argument matters.
-            if (!ValidRedundantBlacklightPortNumbers.Contains(portNumber))
+            // The same PortNumbers set is listed in the command help, so accepted ports match what
+            // the help shows.
+            if (!PortNumbers.Contains(port))
             {
                 Console.WriteLine("Invalid Blacklight port number.");
                 return;
             }
 
-            BlacklightDeviceType deviceType;
-
-            if (!userArgumentValues.GetEnumValueForArgument(DeviceTypeArgName, out deviceType))
+            if (!arguments.GetEnumValueForArgument(DeviceTypeArgument, out BlacklightDeviceType deviceType))
             {
                 PriroraAssert.Assert(false);
             }
 
-            RedundancyRank dspCoreRedundancyRank;
-
-            // The rank is optional; when it is absent or unreadable, Main (a standalone core's one engine) is used.
-            if (!userArgumentValues.GetEnumValueForArgument(DspCoreRedundancyRankArgName, out dspCoreRedundancyRank))
+            // The rank argument is optional. When it is absent or fails to parse as a
+            // RedundancyRank, Primary is used.
+            if (!arguments.GetEnumValueForArgument(RedundancyRankArgument, out RedundancyRank redundancyRank))
             {
-                dspCoreRedundancyRank = RedundancyRank.Main;
+                redundancyRank = RedundancyRank.Primary;
             }
 
-            // The same text is used in both the success and the failure trace, so the two entries
-            // can be matched.
-            string announcement = string.Format("BL II {0} to {1} on {2} DSP Core via command line", portNumber, deviceType, dspCoreRedundancyRank);
-            TraceSource.TraceEvent(TraceEventType.Information, 0, "Forcing {0}", announcement);
+            // This description is shared by the information trace and the warning trace, so both
+            // entries name the same port, device type and rank.
+            string desc = $"BL II {port} to {deviceType} on {redundancyRank} DSP Core via command line";
+
+            // The request is logged before the attempt, so a failed attempt leaves both a
+            // "Forcing" and a "Failed to force" entry.
+            Trace.TraceEvent(TraceEventType.Information, 0, "Forcing {0}", desc);
             try
             {
             }
             catch (Exception ex)
             {
-                TraceSource.TraceEvent(TraceEventType.Warning, 0, "Failed to force {0}: {1}.", announcement, ex.Message);
+                Trace.TraceEvent(TraceEventType.Warning, 0, "Failed to force {0}: {1}.", desc, ex.Message);
             }
         }
-
-
-        #endregion
     }
 }
