@@ -1,419 +1,273 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
-using System.Linq;
+using System.Drawing;
 using System.Runtime.InteropServices;
+using System.Windows;
 using PRIRORA.NetworkTypes;
+using PRIRORA.Severity;
+using PRIRORA.TempestUtils;
+using PRIRORA.UtilsLib;
+using Win32Calls = ScreenConfigurationLib.Win32Calls;
+using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
 
 namespace PRIRORA.ScreenConfigurationLib
 {
-	/// <summary>
-	/// A collection of utility methods for manipulating screens.
-	/// <example>
-	/// For example, use the <see cref="ScreenUtils.ExtendScreens">ExtendScreens</see> to extend a configuration which requires that
-	/// changes need to be applied.
-	/// <code>
-	/// ScreenUtils.ExtendScreens();
-	/// ScreenUtils.ApplyChanges();
-	/// </code>
-	/// </example>
-	/// </summary>
-	public class ScreenUtils
-	{
-		#region Check and balance
-
+    public static class ScreenUtils
+    {
+        /// <summary>
+        /// VCP code for brightness on the monitor control channel.
+        /// </summary>
+        const UInt32 VcpBrightnessCode = 0x10;
 		/// <summary>
-		/// This method sets up the display for the STP/Sanitizer. This method extends the screens and arranges the internal screen to have a place holder,
-		/// then places a CLIENT screen on the remaining screen to fill it out.
+		/// VCP code for the monitor power mode.
 		/// </summary>
-		/// <returns></returns>
-		public static bool ExtendScreens()
-		{
-			List<ScreenSettings> screens = ScreenConfiguration.Instance.DetectScreens();
-			Console.WriteLine($"Detected {screens.Count} screens. Checking for the Internal2 screen.");
+		const UInt32 VcpPowerModeCode = 0xd6;
+        static readonly SeverityTraceSource traceSource = new SeverityTraceSource(nameof(ScreenUtils), SourceLevels.Information);
 
-			if (screens.Count < 2 || !DetermineScreens(screens))
+        public static double GetWidthWithBorders(double width)
+        {
+			// Any positive system border width is replaced by a fixed 8. Otherwise the system
+			// value, zero or less, is used as it is.
+			double verticalBorderWidth = System.Windows.SystemParameters.ResizeFrameVerticalBorderWidth > 0 ? 8 : System.Windows.SystemParameters.ResizeFrameVerticalBorderWidth;
+			
+			// For example, a width of 800 with a positive system border gives 8 * 2 + 800 = 816.
+			double widthPlusBorders = 
+				verticalBorderWidth * 2 + 
+				width;
+				
+			return widthPlusBorders;
+        }
+        public static double GetHeightWithBorders(double height)
+        {
+			// Uses the same fixed 8 rule as the width. The caption height is then added as well,
+			// so 600 gives 16 + caption + 600.
+			double horizontalBorderHeight = System.Windows.SystemParameters.ResizeFrameHorizontalBorderHeight > 0 ? 8 : System.Windows.SystemParameters.ResizeFrameHorizontalBorderHeight;
+			
+			double finalHeight = 
+				horizontalBorderHeight * 2 + 
+				System.Windows.SystemParameters.WindowCaptionHeight +
+				height;
+				
+			return finalHeight;
+        }
+
+        /// <summary>
+        /// lParam must point to a WindowPos structure owned by the caller, such as the one passed
+        /// with a window position message. It is overwritten in place so the window keeps the given
+        /// bounds.
+        /// </summary>
+        public static void EnforceWindowPosition(Rectangle bounds, IntPtr lParam, TraceSource trace = null)
+        {
+            //Enforce window size & position
+            // (We need to do some interop stuff to get the position target right)
+            Win32API.WindowPos windowPos = (Win32API.WindowPos )Marshal.PtrToStructure(lParam, typeof(Win32API.WindowPos));
+            Win32API.RECT windowRect = new Win32API.RECT();
+            // The rectangle read here is not used afterwards.
+            Win32API.GetWindowRect(windowPos.hwnd, out windowRect);
+            windowPos.x = bounds.X;
+            windowPos.y = bounds.Y;
+            windowPos.cx = bounds.Width;
+            windowPos.cy = bounds.Height;
+            if (trace != null)
+            {
+                trace.TraceEvent(TraceEventType.Verbose, 0, "EnforceWindowPosition set to ({0},{1}) ({2},{3})", windowPos.x, windowPos.y, windowPos.cx, windowPos.cy);
+            }
+            // Writing back into the same memory is what makes the change take effect. fDeleteOld
+            // is false because the structure holds no owned pointers.
+            Marshal.StructureToPtr(windowPos, lParam, false);
+        }
+
+        public static bool GetScreenBrightnessLimitAndValue(string deviceName, UInt32 deviceIndex, out UInt32 currentValue, out UInt32 maxValue)
+        {
+			// Returns the current brightness and the monitor's maximum, read through the
+			// brightness VCP code.
+			return Win32Calls.SaveLine(deviceName, 
+                                                deviceIndex, 
+                                                VcpBrightnessCode, 
+                                                out currentValue, 
+                                                out maxValue);
+        }
+
+        public static bool SetScreenBrightness(string deviceName, UInt32 deviceIndex, UInt32 value)
+        {
+			return Win32Calls.ReplaceOptions(deviceName, 
+                                                    deviceIndex, 
+                                                    VcpBrightnessCode, 
+                                                    value);
+		}
+		
+		static bool GetScreenPower(
+			string deviceName,
+			UInt32 deviceIndex,
+			out UInt32 currentValue,
+			out UInt32 maxValue)
+		{
+			return Win32Calls.SaveLine(
+				deviceName,
+				deviceIndex,
+				VcpPowerModeCode,
+				out currentValue,
+				out maxValue
+			);
+		}
+
+		public static bool SetScreenPower(string deviceName, UInt32 deviceIndex, PowerState powerState)
+		{
+			// NotDefined marks a display without power support, so it must never be sent to the
+			// monitor.
+			PriroraAssert.Assert(powerState != PowerState.NotDefined, "NotDefined is an invalid power state for Win32Api functions");
+			return Win32Calls.ReplaceOptions(deviceName, 
+												deviceIndex, 
+												VcpPowerModeCode, 
+												Convert.ToUInt16(powerState));
+		}
+		
+		/// <summary>
+		/// The capabilities length must be read first so the string can be fetched with the right
+		/// size.
+		/// </summary>
+		static bool GetCapabilitiesStringLength(string deviceName, UInt32 deviceIndex, 
+									string deviceId, 
+									out UInt32 capabilitiesLength)
+		{
+			return Win32Calls.FindSolution(deviceName, deviceIndex, deviceId, out capabilitiesLength);
+		}
+
+        public static bool GetCapabilitiesString(string deviceName, UInt32 deviceIndex, string deviceId, out string capabilities)
+        {
+			UInt32 capabilitiesLength;
+            bool result = GetCapabilitiesStringLength(deviceName, 
+												deviceIndex, 
+												deviceId, 
+												out capabilitiesLength);
+			
+			if (result)
 			{
-				// Return failure since the configuration is not correct.
-				Console.WriteLine("The system does not have enough screens or the Internal2 screen was not found");
+				result = Win32Calls.UpdateGroup(deviceName, deviceIndex, capabilitiesLength, out capabilities);
 			}
 			else
 			{
-				// Apply changes to extend the display.
-				Console.Write("The system has enough screens to proceed and an internal2 screen was discoved. Arranging the screens now\n");
-				SetScreenPositionsInOrder(screens.ToArray());
+				// On failure the out value is still set to empty, so callers never see null.
+				capabilities = string.Empty;
+				Console.WriteLine("Unable to get the display capabilities string length for {0}", deviceName);
+			}
+			return result;
+        }
+
+		static bool SetDisplayTopology(Win32API.DisplayConfigSDC topology)
+		{
+			// When mirroring is disabled, the topology is left as it is and success is reported.
+			// Callers cannot tell a skip from a real change.
+			if (ProcessUtil.EnableScreenMirroring)
+			{
+				((TraceSource)traceSource).TraceEvent(TraceEventType.Information, 0, "Attempting to set display topology to {0}", topology);
+				// Passing no paths or modes together with a topology flag and Apply asks the
+				// system to use its stored database setting for that topology.
+				int result = Win32API.SetDisplayConfig(0, IntPtr.Zero, 0, IntPtr.Zero, topology | Win32API.DisplayConfigSDC.Apply);
+				if(result != Win32API.ERROR_SUCCESS)
+                {
+					((TraceSource)traceSource).TraceEvent(TraceEventType.Warning, 0, "Failed to set display topology to {0}. Reason {1}", topology, result);
+				}
+				return result == Win32API.ERROR_SUCCESS;
+			}
+			else
+			{
+				((TraceSource)traceSource).TraceEvent(TraceEventType.Information, 0, "Skipping setting display topology to {0}", topology);
 				return true;
 			}
-			// Return failure since we could not extend the screens
-			return false;
 		}
 
-		/// <summary>
-		/// This method has the screen proceed in a left to right format.
-		/// </summary>
-		/// <param name="screens">The list of all aggregated screens.</param>
-		public static void SetScreenPositionsInOrder(ScreenSettings[] screens)
-		{
-			// Find the native heights and then take the smallest one to be what each screen is scaled to.
-			IOrderedEnumerable<ulong> minHeight = screens.Select(item => item.NativeHeight).OrderBy(item => item);
-			// An empty array gives 0, and the loop then does nothing.
-			ulong minNativeHeight = minHeight.FirstOrDefault();
-
-			int offsetX = 0;
-			foreach (var screen in screens)
-			{
-				uint width;
-				uint height;
-
-				bool shouldBeLandscape =
-					screen.Rotation == Win32API.DisplayConfigRotation.Identity ||
-					screen.Rotation == Win32API.DisplayConfigRotation.Rotate180;
-				// Since landscape is a zero or 180 rotation, we want to check to see if the screen should be scaled. Similarly if it's a 90 or 270 we just do the inverse. 
-				if (shouldBeLandscape)
-				{
-					// Example: a 3840x2160 screen with a smallest height of 1080 scales by 0.5.
-					// OrderDimensions then yields 1080 and 1920, and offsetX advances by 1920. The
-					// larger value becomes the advance.
-					OrderDimensions(
-						(uint)(screen.ConvertScreenBoundsToCurrentScreenSize().Height * (double)(minNativeHeight / (float)screen.NativeHeight)),
-						(uint)(screen.ConvertScreenBoundsToCurrentScreenSize().Width * (double)(minNativeHeight / (float)screen.NativeHeight)),
-						out height, out width);
-				}
-				else
-				{
-					OrderDimensions(
-						(uint)(screen.ConvertScreenBoundsToCurrentScreenSize().Width *
-						       (double)(minNativeHeight / (float)screen.NativeHeight)),
-						(uint)(screen.ConvertScreenBoundsToCurrentScreenSize().Height *
-						       (double)(minNativeHeight / (float)screen.NativeHeight)), out width, out height);
-				}
-
-				var threadId = AppDomain.GetCurrentThreadId();
-				
-				Console.WriteLine(
-					$"{string.Empty.PadLeft(2, '\t')}Thread {threadId} Set {screen.Name} and {screen.DeviceName} to be " +
-					$"({offsetX}, {0}) " +
-					$"({(int) width}, {(int) height})");
-
-				offsetX += (int) width;
-			}
-		}
-
-		/// <summary>
-		/// Changes the position and size of a display device without applying the change.
-		/// </summary>
-		/// <param name="deviceName"></param>
-		/// <param name="x"></param>
-		/// <param name="y"></param>
-		/// <param name="width"></param>
-		/// <param name="height"></param>
-		/// <returns></returns>
-		private static Win32API.DisplayModeChange ChangeDeviceSettings(string deviceName, int x, int y, uint width,
-		                                                               uint height)
-		{
-			Win32API.DEVMODE deviceMode = new Win32API.DEVMODE {dmSize = (short) Marshal.SizeOf(typeof(Win32API.DEVMODE))};
-
-			bool ret = Win32API.EnumDisplaySettings(deviceName, Win32API.ENUM_CURRENT_SETTINGS, ref deviceMode) != 0;
-			if (!ret)
-			{
-				int i = Marshal.GetLastWin32Error();
-				throw new Win32Exception(
-					$"Unable to get device settings for {deviceName} error={i}");
-			}
-
-			deviceMode.dmFields = Win32API.DM_POSITION | Win32API.DM_PELSWIDTH | Win32API.DM_PELSHEIGHT;
-			deviceMode.dmPosition.x = x;
-			deviceMode.dmPosition.y = y;
-			deviceMode.dmPelsWidth = (int) width;
-			deviceMode.dmPelsHeight = (int) height;
-
-			var result = Win32API.ChangeDisplaySettingsEx(deviceName, ref deviceMode, IntPtr.Zero,
-			                                              Win32API.ChangeDisplaySettingsFlags.CDS_NORESET |
-			                                              Win32API.ChangeDisplaySettingsFlags.CDS_UPDATEREGISTRY,
-			                                              IntPtr.Zero);
-			return result;
-		}
-
-		/// <summary>
-		/// When there are multiple screens of exactly the same resolution, windows likes to mirror them.
-		/// Since the ProxD wants a stacked view, we need to rebuild the settings using ChangeDisplaySettingsEx
-		/// that will sometimes cause windows to smoothly change the rendering into a stacked mode.
-		/// </summary>
-		/// <returns></returns>
 		public static bool CloneScreens()
 		{
-			var screens = ScreenConfiguration.Instance.DetectScreens();
-			// Apply the settings for all the screens;
-			foreach (var screen in screens)
-			{
-				Console.Write("Cloning {0}, distance:({1},{2}) resolution:({3},{4}) number:", screen.Rotation.ToString(), 
-					screen.ConvertScreenBoundsToCurrentScreenSize().X, screen.ConvertScreenBoundsToCurrentScreenSize().Y,
-					screen.NativeWidth, screen.NativeHeight);
-
-				var result = ChangeDeviceSettings(screen.DeviceName, screen.ConvertScreenBoundsToCurrentScreenSize().X,
-				                                  screen.ConvertScreenBoundsToCurrentScreenSize().Y,
-				                                  (uint)screen.NativeWidth, (uint)screen.NativeHeight);
-
-				Console.WriteLine("{0}", result);
-			}
-
-			// Apply all the changes.
-			return ApplyChanges();
+			return SetDisplayTopology(Win32API.DisplayConfigSDC.TopologyClone);
 		}
 
-		/// <summary>
-		/// Calls ChangeDisplaySettingsEx with all IntPtr.Zero so that the previously batched operations take.
-		/// IE if you call multiple ChangeDisplaySettingsEx operations with <see cref="Win32API.ChangeDisplaySettingsFlags.CDS_NORESET"/>,
-		/// you need to send once with then with flags = CDS_TEST, and then without flags = 0.
-		/// </summary>
-		private static bool ApplyChanges()
+		public static bool ExtendScreens()
 		{
-			// The result of the test pass is ignored. Only the final apply decides the return
-			// value.
-			Win32API.ChangeDisplaySettingsEx(IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, Win32API.ChangeDisplaySettingsFlags.CDS_TEST, IntPtr.Zero);
-			var result = Win32API.ChangeDisplaySettingsEx(IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, 0, IntPtr.Zero);
-			return (result == Win32API.DisplayModeChange.SUCCESSFUL);
+			return SetDisplayTopology(Win32API.DisplayConfigSDC.TopologyExtend);
 		}
 
-		/// <summary>
-		/// Use only the internal primary screen and detach all other screens.
-		/// </summary>
-		/// <returns></returns>
 		public static bool InternalScreenOnly()
-		{
-			var screens = ScreenConfiguration.Instance.DetectScreens();
-			// Apply the settings for all the screens;
-			bool internalScreen = false;
-			bool success = false;
-			foreach (var screen in screens)
-			{
-				if (screen.IsPhysicallyInternal && screen.Primary)
-				{
-					Console.Write("Internal {0}, distance:({1},{2}) resolution:({3},{4}) number:",
-					              screen.Rotation.ToString(), screen.Bounds.X, screen.Bounds.Y, screen.NativeWidth,
-					              screen.NativeHeight);
-
-					var result = ChangeDeviceSettings(screen.DeviceName, 0,
-					                                  0,
-					                                  (uint) screen.NativeWidth, (uint) screen.NativeHeight);
-
-					Console.WriteLine("{0}", result);
-					internalScreen = true;
-				}
-				else
-				{
-					// Disable all other screens;
-					Win32API.DisplayDevice display = new Win32API.DisplayDevice {cb = Marshal.SizeOf(typeof(Win32API.DisplayDevice))};
-					if (!Win32API.EnumDisplayDevices(screen.DeviceName, screen.DeviceIndex, ref display, 0))
-						throw new Win32Exception(Marshal.GetLastWin32Error());
-					bool detachSuccessful = Win32API.ChangeDisplaySettingsEx(display.DeviceName, IntPtr.Zero, IntPtr.Zero,
-					                                                         (Win32API.ChangeDisplaySettingsFlags) 0x80000000,
-					                                                         IntPtr.Zero) == 0;
-					if (!detachSuccessful)
-					{
-						throw new Exception($"Detach display failed for display device '{display.DeviceName}'.");
-					}
-				}
-			}
-
-			if (!internalScreen)
-			{
-				int i = 0;
-				// Enable all other screens;
-				while (i < screens.Count)
-				{
-					Win32API.DisplayDevice display1 = new Win32API.DisplayDevice();
-					display1.cb = Marshal.SizeOf(typeof(Win32API.DisplayDevice));
-					if (!Win32API.EnumDisplayDevices(screens[i].DeviceName, screens[i].DeviceIndex, ref display1, 0))
-						throw new Win32Exception(Marshal.GetLastWin32Error());
-					bool attachSucessful = Win32API.ChangeDisplaySettingsEx(display1.DeviceName, IntPtr.Zero, IntPtr.Zero, 0,
-					                                                        IntPtr.Zero) == 0;
-					if (!attachSucessful)
-					{
-						throw new Exception($"Attach display failed for display device '{display1.DeviceName}'.");
-					}
-
-					// Put this screen in it's rightful place;
-					{
-						var result = ChangeDeviceSettings(screens[i].DeviceName, screens[i].Bounds.X, screens[i].Bounds.Y,
-						                                  (uint) screens[i].NativeWidth, (uint) screens[i].NativeHeight);
-						Console.WriteLine($"Change device {screens[i].DeviceName} settings, result {result}.");
-					}
-					i++;
-				}
-			}
-
-			// Apply all the changes.
-			success = ApplyChanges();
-			return success;
+        {
+			return SetDisplayTopology(Win32API.DisplayConfigSDC.TopologyInternal);
 		}
 
-		/// <summary>
-		/// Use only the external primary screen and detach all other screens.
-		/// </summary>
-		/// <returns></returns>
 		public static bool ExternalScreenOnly()
 		{
-			var screens = ScreenConfiguration.Instance.DetectScreens();
-			// Apply the settings for all the screens;
-			bool externalScreen = false;
-			bool success = false;
-			foreach (var screen in screens)
-			{
-				if (screen.IsPhysicallyInternal == false && screen.Primary)
-				{
-					Console.Write("External {0}, distance:({1},{2}) resolution:({3},{4}) number:",
-					              screen.Rotation.ToString(), screen.Bounds.X, screen.Bounds.Y, screen.NativeWidth,
-					              screen.NativeHeight);
-
-					var result = ChangeDeviceSettings(screen.DeviceName, 0,
-					                                  0,
-					                                  (uint) screen.NativeWidth, (uint) screen.NativeHeight);
-
-					Console.WriteLine("{0}", result);
-					externalScreen = true;
-				}
-				else
-				{
-					// Disable all other screens;
-					Win32API.DisplayDevice display = new Win32API.DisplayDevice();
-					display.cb = Marshal.SizeOf(typeof(Win32API.DisplayDevice));
-					if (!Win32API.EnumDisplayDevices(screen.DeviceName, screen.DeviceIndex, ref display, 0))
-						throw new Win32Exception(Marshal.GetLastWin32Error());
-					bool detachSuccessful =
-						Win32API.ChangeDisplaySettingsEx(display.DeviceName, IntPtr.Zero, IntPtr.Zero,
-						                                 (Win32API.ChangeDisplaySettingsFlags) 0x80000000, IntPtr.Zero) == 0;
-					if (!detachSuccessful)
-					{
-						throw new Exception($"Detach display failed for display device '{display.DeviceName}'.");
-					}
-				}
-			}
-
-			if (!externalScreen)
-			{
-				int i = 0;
-				// Enable all other screens;
-				while (i < screens.Count)
-				{
-					Win32API.DisplayDevice display1 = new Win32API.DisplayDevice();
-					display1.cb = Marshal.SizeOf(typeof(Win32API.DisplayDevice));
-					if (!Win32API.EnumDisplayDevices(screens[i].DeviceName, screens[i].DeviceIndex, ref display1, 0))
-						throw new Win32Exception(Marshal.GetLastWin32Error());
-					bool attachSucessful = Win32API.ChangeDisplaySettingsEx(display1.DeviceName, IntPtr.Zero, IntPtr.Zero, 0, IntPtr.Zero) == 0;
-					if (!attachSucessful)
-					{
-						throw new Exception($"Attach display failed for display device '{display1.DeviceName}'.");
-					}
-
-					// Put this screen in it's rightful place;
-					var result = ChangeDeviceSettings(screens[i].DeviceName, screens[i].Bounds.X, screens[i].Bounds.Y, (uint)screens[i].NativeWidth, (uint)screens[i].NativeHeight);
-
-					Console.WriteLine($"Change device {screens[i].DeviceName} settings, result {result}.");
-
-					i++;
-				}
-			}
-
-			// Apply all the changes.
-			success = ApplyChanges();
-			return success;
-		}
-
-		#endregion
-
-		#region Helper utilities
-
-		/// <summary>
-		/// Simple API for ordering two dimensions so that the smaller one comes first.
-		/// </summary>
-		/// <param name="lowRes"></param>
-		/// <param name="high"></param>
-		/// <param name="adjustedLowRes"></param>
-		/// <param name="adjustedHigh"></param>
-		/// <returns></returns>
-		private static void OrderDimensions(uint lowRes, uint high, out uint adjustedLowRes, out uint adjustedHigh)
-		{
-			if (lowRes > high)
-			{
-				Debug.Assert((lowRes == high));
-				adjustedLowRes = high;
-				adjustedHigh = lowRes;
-			}
-			else
-			{
-				adjustedLowRes = lowRes;
-				adjustedHigh = high;
-			}
+			return SetDisplayTopology(Win32API.DisplayConfigSDC.TopologyExternal);
 		}
 
 		/// <summary>
-		/// This method searches through the list of discovered screens to look for an InternalScreen2.
+		/// Places the screens left to right in array order, each starting where the previous one's
+		/// width ends. For example, widths 1920 and 1280 give x = 0 and x = 1920.
 		/// </summary>
-		/// <param name="foundScreens">The list of all discovered screens</param>
-		/// <returns>Whether an internal 2 screen was detected.</returns>
-		private static bool DetermineScreens(IEnumerable<ScreenSettings> foundScreens)
+		public static void SetScreenPositionsInOrder(ScreenSettings[] screenOrder)
 		{
-			return foundScreens.Any(item => item.Id == ScreenID.Internal2);
-		}
+			int newScreenX = 0, newScreenY = 0;
 
-		#endregion
-
-		#region Extra Miracast Methods
-
-		/// <summary>
-		/// Reads the capability packet with a 20-byte buffer first. When more data is reported, it
-		/// retries with a buffer the size of DisplayConfigWireDisplayCapabilities. Success also
-		/// requires the TxSessionOpen flag, and the packet bytes are then decoded as UTF-8.
-		/// </summary>
-		public static bool GetCapabilitiesString(string deviceName, uint deviceIndex, string deviceId, out string capabilities)
-		{
-			bool success = false;
-			capabilities = string.Empty;
-			const int PACKET_BUFFSIZE = 20;
-
-			Win32API.DisplayDevice adapter = new Win32API.DisplayDevice();
-			adapter.cb = Marshal.SizeOf(adapter);
-			if (Win32API.EnumDisplayDevices(deviceName, deviceIndex, ref adapter, Win32API.EDD_GET_DEVICE_INTERFACE_NAME))
+			bool moreThanOneScreen = screenOrder.Length > 1;
+            foreach (ScreenSettings s in screenOrder)
 			{
-				var supportInfo = new Win32API.DisplayConfigSupportWireDisplay {header = new Win32API.DisplayConfigDeviceInfoHeader
+				// *** Two Screen Hard Code ***
+				newScreenY = 0;
+				if (moreThanOneScreen == true)
 				{
-					size = (uint) Marshal.SizeOf(typeof(Win32API.DisplayConfigSupportWireDisplay)),
-					infoType = Win32API.DisplayConfigDeviceInfoType.IsMiracastSupported
-				} };
-	
-				int ret = Win32API.DisplayConfigGetDeviceInfo(ref supportInfo);
-				if (ret != Win32API.ERROR_SUCCESS)
-					throw new Win32Exception(Marshal.GetLastWin32Error());
-
-				var capabilitiesPacket = new byte[PACKET_BUFFSIZE];
-				var capabilitiesPacketCount = PACKET_BUFFSIZE;
-
-				int result = Win32API.MIRACASTGetCapabilities(deviceId, capabilitiesPacket, ref capabilitiesPacketCount);
-
-				if (result == Win32API.MIRACAST_MORE_DATA)
-				{
-					Console.WriteLine("Retrying miracast get capabilities with larger buffer");
-					uint newPacketSize = (uint)Marshal.SizeOf(new Win32API.DisplayConfigWireDisplayCapabilities());
-					capabilitiesPacket = new byte[newPacketSize];
-					capabilitiesPacketCount = (int) newPacketSize;
-
-					result = Win32API.MIRACASTGetCapabilities(deviceId, capabilitiesPacket, ref capabilitiesPacketCount);
+					if(s.Id == ScreenID.Tool) { newScreenY = 170; }
+					else if(s.Id == ScreenID.Procedure) { newScreenY = 110; }
 				}
-
-				success = capabilitiesPacketCount > 0 && result == Win32API.MIRACAST_SUCCESS &&
-				          Win32API.IS_FLAG_SET(supportInfo.value, Win32API.MONITORCAPS_TxSessionOpen);
-				if (success)
-				{
-					//Get the capabilities of the Miracast receiver device as advertised in the Wi-Fi Display IE
-					capabilities = new string(System.Text.Encoding.UTF8.GetChars(capabilitiesPacket, 0,
-					                                                             Math.Min(capabilitiesPacketCount, capabilitiesPacket.Length)));
-				}
+				((TraceSource)traceSource).TraceEvent(TraceEventType.Information, 0, string.Format("Setting screen {0} to {1},{2} id {3}, width {4}, connection type {5}, connection index {6}.", s.DeviceName, newScreenX, newScreenY, s.Id, s.Bounds.Width, s.ConnectionType, s.ConnectionIndex));
+				// Only a screen at 0,0 is made primary. If the first screen is Tool or Procedure
+				// with a non-zero Y, no screen is marked primary.
+				SetScreenPositionAndPrimarySetting(s.DeviceName, newScreenX, newScreenY, (newScreenX == 0)&&(newScreenY==0));
+				newScreenX += s.Bounds.Width;
 			}
 
-			return success;
+			// Each position change is only stored with NORESET. This single commit applies them
+			// all at once, so the layout is not rebuilt after every screen.
+			Win32API.DisplayModeChange commitResult = CommitScreenPositionChanges();
+
+            ((TraceSource)traceSource).TraceEvent(TraceEventType.Information, 0, string.Format("Finished committing screen changes. Result code: {0}", commitResult));
 		}
-		#endregion
-	}
+
+		/// <summary>
+		/// Only the position field is marked in dmFields, so resolution and orientation are left
+		/// unchanged.
+		/// </summary>
+		public static unsafe void SetScreenPositionAndPrimarySetting(string devicename, int newX, int newY, bool primary)
+        {
+			Win32API.DEVMODE dm = new Win32API.DEVMODE()
+			{
+				dmSize = (short)Marshal.SizeOf<Win32API.DEVMODE>(),
+				dmFields = Win32API.DevModeFields.Position,
+				dmPosition =
+				{
+					x = newX,
+					y = newY
+				}
+			};
+
+			// UPDATEREGISTRY keeps the change after a restart. NORESET stops it from applying
+			// until CommitScreenPositionChanges is called.
+			Win32API.ChangeDisplaySettingsFlags flags = Win32API.ChangeDisplaySettingsFlags.CDS_UPDATEREGISTRY | Win32API.ChangeDisplaySettingsFlags.CDS_NORESET;
+
+            if (primary)
+            {
+				flags |= Win32API.ChangeDisplaySettingsFlags.CDS_SET_PRIMARY;
+            }
+
+			Win32API.DisplayModeChange setResult = Win32API.ChangeDisplaySettingsEx(devicename, ref dm, IntPtr.Zero, flags, IntPtr.Zero);
+
+			((TraceSource)traceSource).TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, string.Format("Setting device {0} to position {1},{2}. Primary: {3}. Result: {4}", devicename, newX, newY, primary, setResult));
+        }
+
+		public static Win32API.DisplayModeChange CommitScreenPositionChanges()
+        {
+			// Calling with all nulls and no flags applies the pending changes stored in the
+			// registry.
+			Win32API.DisplayModeChange commitResult = Win32API.ChangeDisplaySettingsEx(IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, 0, IntPtr.Zero);
+			((TraceSource)traceSource).TraceEvent(System.Diagnostics.TraceEventType.Information, 0, string.Format("Finished attempting to update screen positions. Result code: {0}", commitResult));
+
+			return commitResult;
+        }
+    }
 }
