@@ -89,7 +89,7 @@ namespace AudioEngine
 		/// Runs once per status message; ClearMethod is called once per card, so the six values are
 		/// taken in card order 0 to 5.
 		/// </summary>
-		private void OnVersionStatus(ActivatorManager message)
+		private void OnVersionStatus(RxMessage message)
 		{
 			// For each card on this DSP...
 			foreach (int cardIndex in Enumerable.Range(0, CardCount))

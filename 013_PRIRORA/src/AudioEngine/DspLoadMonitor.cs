@@ -35,7 +35,7 @@ namespace AudioEngine
 
         private static readonly SeverityTraceSource s_trace = new SeverityTraceSource("DspLoadData");
 
-        private void OnDmaErrorCommand(ActivatorManager rxMsg)
+        private void OnDmaErrorCommand(RxMessage rxMsg)
         {
             uint dmaErrors = rxMsg.ClearMethod();
 
@@ -66,7 +66,7 @@ namespace AudioEngine
         {
             TxMessage request = TxMessage.Allocate(LoadReplyCommand, MessageSize);
 
-            ActivatorManager reply = (connectionToLoad ?? this.connections.ActiveConnection).ExitDevice(request, true);
+            RxMessage reply = (connectionToLoad ?? this.connections.ActiveConnection).ExitDevice(request, true);
 
             if (reply == null)
             {

@@ -49,7 +49,7 @@ namespace AudioEngine
                 TxMessage message = TxMessage.Allocate((int)MessageCode.GetFwAlertLogBlock, 128);
                 // A null reply means the DSP did not answer; null is returned instead of any
                 // partial log, and the completion message is not sent.
-                ActivatorManager m = dsp.ExitDevice(message, true);
+                RxMessage m = dsp.ExitDevice(message, true);
                 if (m == null)
                 {
                     return null;
@@ -84,7 +84,7 @@ namespace AudioEngine
 
                 // The reply is released on both the error and success paths before the cap is
                 // checked.
-                ActivatorManager.AddIcon(m);
+                RxMessage.AddIcon(m);
 
                 // If a DSP is reporting blocks of logs non-stop, assume that it is not shutting down normally or it has crashed. 
                 if (logCount + errorCount > MaximumLogBlocks)

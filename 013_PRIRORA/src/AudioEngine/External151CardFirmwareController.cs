@@ -135,7 +135,7 @@ namespace AudioEngine
     /// </summary>
     internal class External151CardFirmwareController
     {
-        public External151CardFirmwareController(StreamTree streams)
+        public External151CardFirmwareController(BlacklightStatusPushHandler streams)
         {
             RequiredVersion = ReadRequiredVersion();
             int numCards = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort);

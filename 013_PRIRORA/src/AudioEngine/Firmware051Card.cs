@@ -66,7 +66,7 @@ namespace AudioEngine
 	{
 		#region Public Interface
 
-		public External051CardFirmwareController(StreamTree streams)
+		public External051CardFirmwareController(BlacklightStatusPushHandler streams)
 		{
 		    // Both required versions are static, so the last constructed instance's values are
 		    // used by every card.

@@ -121,7 +121,7 @@ namespace AudioEngine
         /// <summary>
         /// This is invoked when firmware version data arrives; data from the active connection updates the versions of both cards
         /// </summary>
-        private void OnVersionData(ActivatorManager message)
+        private void OnVersionData(RxMessage message)
         {
             // Data from connections other than the active one is ignored so a standby connection
             // cannot overwrite the shown versions.

@@ -135,7 +135,7 @@ namespace AudioEngine
 	/// <summary>
 	/// The first five names and values match FileOptions and GroupEditor.
 	/// </summary>
-	internal enum WindowResolver
+	internal enum IOCard
 	{
 		captionSet = 0,
 		urlInitialized = 1,

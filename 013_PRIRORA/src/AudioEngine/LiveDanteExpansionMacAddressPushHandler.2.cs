@@ -34,7 +34,7 @@ namespace AudioEngine
         /// <summary>
         /// Raises the event for every push, even when the address is the same as the last one.
         /// </summary>
-        private void OnReceiveLiveExpansionMacAddress(ActivatorManager message)
+        private void OnReceiveLiveExpansionMacAddress(RxMessage message)
         {
             PhysicalAddress physicalAddress = PhysicalAddressExtensions.ReadPhysicalAddress(message);
             s_severityTraceSource.TraceEvent(TraceEventType.Information, ConnectionNumber, "Received MAC Address: " + physicalAddress.ToColonSeparatedString() + " for Brooklyn module.");

@@ -35,7 +35,7 @@ namespace AudioEngine
             while (!didReceiveAllBockCount)
             {
                 TxMessage request = TxMessage.Allocate(ConsoleLogsRequestCmd, ConsoleLogsClassId);
-                ActivatorManager response = dsp.DispatchMessage(request, true);
+                RxMessage response = dsp.DispatchMessage(request, true);
                 if (response == null)
                 {
                     return null;
@@ -65,7 +65,7 @@ namespace AudioEngine
                 }
                 // Called on every response path, the end marker included, once its string has been
                 // read.
-                ActivatorManager.SaveToolbox(response);
+                RxMessage.SaveToolbox(response);
                 if (numBlocksReceived + numAlertsReceived > MaxBufsPerLog)
                 {
                     s_severityTraceSource.TraceEvent(TraceEventType.Error, 0, "{0} DSP: Number of blocks of logs received exceeded maximum", dspName);

@@ -36,7 +36,7 @@ namespace AudioEngine
         /// Layout is connector number, daisy-chain index, length, then the payload bytes. Messages
         /// from a non-active DSP are dropped before any field is read.
         /// </summary>
-        private void OnMidiReceive(ActivatorManager rxMsg)
+        private void OnMidiReceive(RxMessage rxMsg)
         {
             if (!this.connections.MessageSourceIsActiveConnection(rxMsg.ResolveMenuItem))
             {

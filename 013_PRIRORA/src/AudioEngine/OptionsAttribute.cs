@@ -16,7 +16,7 @@ namespace AudioEngine
         /// out-of-range number, or a number with no block, are skipped, but their fields are still
         /// read so the following entries stay aligned.
         /// </summary>
-        private void OnJoinEmulatorMessage(ActivatorManager message)
+        private void OnJoinEmulatorMessage(RxMessage message)
         {
             if (this.connections.MessageSourceIsActiveConnection(message.ResolveMenuItem))
             {

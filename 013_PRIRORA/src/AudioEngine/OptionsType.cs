@@ -134,7 +134,7 @@ namespace AudioEngine
     
         #region Private Fields
 
-        private readonly System.Collections.Generic.Dictionary<StreamTree.ProcessLayout, HcDeviceStatus> m_hcDevices;
+        private readonly System.Collections.Generic.Dictionary<BlacklightStatusPushHandler.RankAndPort, HcDeviceStatus> m_hcDevices;
 
         private readonly int m_numberOfPorts;
 
@@ -160,7 +160,7 @@ namespace AudioEngine
             // are read from the HC Port Setup message.
             m_ports = AssignerRegularityHelper.AllRegulars(AssignerRegularity.BlacklightPort).ToArray();
             m_numberOfPorts = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort);
-            m_hcDevices = new System.Collections.Generic.Dictionary<StreamTree.ProcessLayout, HcDeviceStatus>();
+            m_hcDevices = new System.Collections.Generic.Dictionary<BlacklightStatusPushHandler.RankAndPort, HcDeviceStatus>();
             m_allowedDeviceTypes = allowedDeviceTypes;
 
             // Every rank and port entry is created up front, so later lookups only miss for ranks
@@ -184,7 +184,7 @@ namespace AudioEngine
         /// </returns>
         public HcDeviceStatus GetHcDeviceStatus(RedundancyRank rank, int port)
         {
-            var key = new StreamTree.ProcessLayout(rank, port);
+            var key = new BlacklightStatusPushHandler.RankAndPort(rank, port);
             HcDeviceStatus o;
 
             // Returns null for a rank or port outside the configured set; ranks or ports inside it
@@ -203,7 +203,7 @@ namespace AudioEngine
         /// Delegate called when the DSP publishes a HC Port Setup message.
         /// </summary>
         /// <param name="rxMessage">DSP RX message encapsulating the HC Port Setup message.</param>
-        private void OnHcPortSetup(ActivatorManager rxMessage)
+        private void OnHcPortSetup(RxMessage rxMessage)
         {
             // Get info from message
             RedundancyRank rank = rxMessage.ResolveMenuItem.DspRedundancyRank;
@@ -247,7 +247,7 @@ namespace AudioEngine
                 // log(verbose): Received HC device type message code {0} from {1} which translates to HcDeviceType {2} for card {3}
                 Source.TraceEvent(TraceEventType.Verbose, 0, string.Format("Received HC device type message code {0} from {1} which translates to HcDeviceType {2} for card {3}", hcDeviceTypeInt, rank, hcDeviceType, port));
                 
-                var key = new StreamTree.ProcessLayout(rank, port);
+                var key = new BlacklightStatusPushHandler.RankAndPort(rank, port);
                 HcDeviceStatus o;
 
                 // A secondary-rank message without redundancy support has no entry; it is only
@@ -283,7 +283,7 @@ namespace AudioEngine
             {
                 foreach (int port in m_ports)
                 {
-                    var key = new StreamTree.ProcessLayout(rank, port);
+                    var key = new BlacklightStatusPushHandler.RankAndPort(rank, port);
                     // A new entry starts as device type None with a fresh ExpansionCardState.
                     m_hcDevices[key] = new HcDeviceStatus(HcDeviceType.None, new ExpansionCardState());
                 }
@@ -353,7 +353,7 @@ namespace AudioEngine
         /// Event indicating a connected HC device differs in one of the values contained in the 
         /// HcDeviceStatus object.
         /// </summary>
-        public event EventHandler<StreamTree.XmlFileEventArgs> HcDeviceStatusChanged;
+        public event EventHandler<BlacklightStatusPushHandler.RankAndPortEventArgs> HcDeviceStatusChanged;
 
         /// <summary>
         /// Dispatcher.
@@ -362,7 +362,7 @@ namespace AudioEngine
         /// <param name="port">Port of entry that was changed</param>
         private void OnHcDeviceStatusChanged(RedundancyRank rank, int port)
         {
-            HcDeviceStatusChanged?.Invoke(this, new StreamTree.XmlFileEventArgs(rank, port));
+            HcDeviceStatusChanged?.Invoke(this, new BlacklightStatusPushHandler.RankAndPortEventArgs(rank, port));
         }
 
         #endregion //Event Handling

@@ -160,7 +160,7 @@ namespace PRIRORA.AudioEngineLib
                 Console.WriteLine("FAIL: check All Pass coeffs: Num=" + Num + ", combinedE=" + m_combinedE + ", recCombinedE=" + recCombinedE);
             }
 
-            ActivatorManager.AddIcon(mgr);
+            RxMessage.AddIcon(mgr);
 
             return true;
         }

@@ -64,9 +64,9 @@ namespace PRIRORA.AudioEngineLib
     private readonly BlacklightPortsLockStatusPushHandler blacklightPortsLockStatus;
     private readonly MadiPortsRedundancyControl madiPortsRedundancyControl;
     private readonly BlacklightPortsRedundancyControl blacklightPortsRedundancyControl;
-    private readonly StreamTree blacklightStatusPushHandler;
+    private readonly BlacklightStatusPushHandler blacklightStatusPushHandler;
     private readonly LiveDanteExpansionMacAddressPushHandler liveDanteExpansionAnnouncer;
-    private readonly ImageProvider memoryControllersRegistration;
+    private readonly IOMemoryPushManager memoryControllersRegistration;
     private readonly MidiDataPushHandler midiFromMadiHandler;
     private readonly DanteSampleRatePushHandler danteSampleRatePushHandler;
     private readonly DanteBrooklynSrcController danteBrooklynSrcController;
@@ -184,7 +184,7 @@ namespace PRIRORA.AudioEngineLib
     /// </summary>
     private readonly int numBlacklightPorts=AssignerRegularityHelper.Max(AssignerRegularity.BlacklightPort)*2;
     private readonly Dictionary<RedundancyRank, AudioEngineConnectionManager> connectionManagers=new Dictionary<RedundancyRank, AudioEngineConnectionManager>();
-    private readonly TemplateStream[] ioMemoryControllers=new TemplateStream[NumMadiConnectors];
+    private readonly EngineIOMemoryController[] ioMemoryControllers=new EngineIOMemoryController[NumMadiConnectors];
     private readonly MidiDataController[] midiControllers=new MidiDataController[NumMadiConnectors];
     private readonly List<CommandSerializer> coreInputs=new List<CommandSerializer>();
     private readonly List<ProcessStack> coreOutputs=new List<ProcessStack>();
@@ -214,7 +214,7 @@ namespace PRIRORA.AudioEngineLib
     blacklightPortsRedundancyControl=new BlacklightPortsRedundancyControl(dspConnections,FirstBlacklightPortIndex,numBlacklightPorts);
     clockControl=new ClockControl(dspConnections,sampleRateProvider);
     if (Options.Options.IsLiveFamily){
-    blacklightStatusPushHandler=new OutlineStream(dspConnections);
+    blacklightStatusPushHandler=new BackstageDanteStatusPushHandler(dspConnections);
     liveDanteExpansionAnnouncer=new LiveDanteExpansionMacAddressPushHandler(dspConnections);
     blacklightStatusMonitor=new External051CardFirmwareController(blacklightStatusPushHandler);
     ioStatusMonitor=new Internal051CardFirmwareUpdater(dspConnections);
@@ -222,7 +222,7 @@ namespace PRIRORA.AudioEngineLib
     ioFirmwareUpdater=new IOFirmwareUpdater(dspConnections,clockControl);
     physicalPortModeHardwareController=new PhysicalPortModeHardwareController(dspConnections);
     }else if (Options.Options.IsBroadcastFamily){
-    blacklightStatusPushHandler=new TextFileStack(dspConnections);
+    blacklightStatusPushHandler=new BlacklightPortsStatusPushHandler(dspConnections);
     blacklightDeviceMonitor=new External151CardFirmwareController(blacklightStatusPushHandler);
     }
     ISendsToConnections destination;
@@ -239,12 +239,12 @@ namespace PRIRORA.AudioEngineLib
     // Controllers are stored by connector index, so the arrays hold one entry per connector, 0 to
     // 48.
     for (int index=0;index<NumMadiConnectors;index++){
-    TemplateStream memoryController=new TemplateStream(dspConnections,index);
+    EngineIOMemoryController memoryController=new EngineIOMemoryController(dspConnections,index);
     ioMemoryControllers[index]=memoryController;
     MidiDataController midiController=new MidiDataController(dspConnections,index);
     midiControllers[index]=midiController;
     }
-    memoryControllersRegistration=new ImageProvider(dspConnections,ioMemoryControllers);
+    memoryControllersRegistration=new IOMemoryPushManager(dspConnections,ioMemoryControllers);
     if (Options.Options.SupportsMidiFromMadiConnectors)
     midiFromMadiHandler=new MidiDataPushHandler(dspConnections,midiControllers);
     if (Options.Options.HasDanteBrooklynOnSoundCard){
@@ -2101,7 +2101,7 @@ namespace PRIRORA.AudioEngineLib
     {
     return;
     }
-    ioFirmwareUpdater.CopyActivity.ExitEmulator(connectorIndex,daisyChainIndex,(WindowResolver)cardIndex,isLocal);
+    ioFirmwareUpdater.CopyActivity.ExitEmulator(connectorIndex,daisyChainIndex,(IOCard)cardIndex,isLocal);
     }
     /// <summary>
     /// Reads five integers from the interpreter in this order: controller, daisy-chain index, then
@@ -2587,7 +2587,7 @@ namespace PRIRORA.AudioEngineLib
     }
     }
 
-    private void HandleDspUpdateResult(ActivatorManager req)
+    private void HandleDspUpdateResult(RxMessage req)
     {
     int messageId = req.DetachForm();
     string failureInfo = req.CheckTreeNode();
@@ -2605,7 +2605,7 @@ namespace PRIRORA.AudioEngineLib
 
     updateResult.Set();
     }
-    private void HandleDisconnectingForNewConnection(ActivatorManager req)
+    private void HandleDisconnectingForNewConnection(RxMessage req)
     {
     DisconnectingForNewConnectionReason disconnectReason = (DisconnectingForNewConnectionReason)req.DetachForm();
     string disconnectTriggerDspIpAddress = req.CheckTreeNode();
@@ -2657,7 +2657,7 @@ namespace PRIRORA.AudioEngineLib
     handshakeMsg.AddInt(1);
     handshakeMsg.AddInt(-1);
 
-    ActivatorManager resp = null;
+    RxMessage resp = null;
     try
     {
     resp = Connection.ExitDevice(handshakeMsg, true);
@@ -2703,7 +2703,7 @@ namespace PRIRORA.AudioEngineLib
     {
     // The response is always returned to its pool, even when parsing throws.
     if (null != resp)
-    ActivatorManager.AddIcon(resp);
+    RxMessage.AddIcon(resp);
     }
 
     if (result)

@@ -317,7 +317,7 @@ namespace PRIRORA.AudioEngineLib
             }
         }
 
-        private void OnDataMessage(ActivatorManager message)
+        private void OnDataMessage(RxMessage message)
         {
             // Messages that do not come from the active connection are dropped without raising the
             // event.

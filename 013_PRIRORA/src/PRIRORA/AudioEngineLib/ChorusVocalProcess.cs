@@ -180,7 +180,7 @@ namespace PRIRORA.AudioEngineLib
 		{
 			TxMessage message = TxMessage.Allocate(2019, 128);
 			message.AddInt(Num);
-			ActivatorManager rx = connection.ExitDevice(message, false);
+			RxMessage rx = connection.ExitDevice(message, false);
 			// With no response the check fails and no buffer is returned.
 			if (rx == null)
 				return false;
@@ -190,7 +190,7 @@ namespace PRIRORA.AudioEngineLib
 				recVoiceVol[i] = rx.CheckTemplate();
 			// The buffer is returned before the comparison, so only local copies are used after
 			// this line.
-			ActivatorManager.AddIcon(rx);
+			RxMessage.AddIcon(rx);
             if (recProcNum != Num || recVoiceVol[0] != (float)m_voiceVol[0] || recVoiceVol[1] != (float)m_voiceVol[1] || recVoiceVol[2] != (float)m_voiceVol[2] || recVoiceVol[3] != (float)m_voiceVol[3])
 			{
 				Console.WriteLine("FAIL: check vocal chorus voice vol: recNum=" + recProcNum.ToString() + ", Num=" + Num.ToString()

@@ -470,7 +470,7 @@ namespace PRIRORA.AudioEngineLib
             }
         }
 
-        private void ClockStatusUpdated(ActivatorManager info)
+        private void ClockStatusUpdated(RxMessage info)
         {
             // Fields are read in the order the processor writes them: sample rate, then required
             // source, input and subinput, then actual source, input and subinput. Reordering these

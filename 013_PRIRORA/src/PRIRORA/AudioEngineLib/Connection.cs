@@ -48,7 +48,7 @@ namespace PRIRORA.AudioEngineLib
         private bool m_isConnected;
         private bool m_isPublished;
         private uint? m_lastRxMessageNum;
-        private ActivatorManager m_recvdMgr;
+        private RxMessage m_recvdMgr;
         private Severity.SeverityTraceSource m_priroraLogManagement;
         private uint m_uniqIdCounter;
 
@@ -307,7 +307,7 @@ namespace PRIRORA.AudioEngineLib
         /// <param name="txMessage"></param>
         /// <param name="overridePublished"></param>
         /// <returns>The Rx message received or null if there was none.</returns>
-        internal ActivatorManager ExitDevice(TxMessage txMessage, bool overridePublished = false)
+        internal RxMessage ExitDevice(TxMessage txMessage, bool overridePublished = false)
         {
             lock (m_syncLock)
             {
@@ -329,7 +329,7 @@ namespace PRIRORA.AudioEngineLib
                         m_log.TraceEvent(TraceEventType.Error, 0, DisplayName + "SendMessageWaitReply unexpected message code, expected: " + rxCmdNum + ", received: " + m_recvdMgr.CommandNum);
                         // A reply with the wrong code is released here because no caller will
                         // receive it.
-                        ActivatorManager.AddIcon(m_recvdMgr);
+                        RxMessage.AddIcon(m_recvdMgr);
                         return null;
                     }
                     m_expectedRxMessageCode = 0;
@@ -342,7 +342,7 @@ namespace PRIRORA.AudioEngineLib
         /**
         * Called by the communications layer.
         */
-        internal void JoinFunction(ActivatorManager rxMessage, uint? uniqId, NRank networkRank)
+        internal void JoinFunction(RxMessage rxMessage, uint? uniqId, NRank networkRank)
         {
             var rxMessageCode = rxMessage.CommandNum;
 
@@ -350,7 +350,7 @@ namespace PRIRORA.AudioEngineLib
             if (rxMessageCode == 2)
             {
                 HandleSessionIdMessage(rxMessage, networkRank);
-                ActivatorManager.AddIcon(rxMessage);
+                RxMessage.AddIcon(rxMessage);
                 return;
             }
 
@@ -426,13 +426,13 @@ namespace PRIRORA.AudioEngineLib
                     }
                     finally
                     {
-                        ActivatorManager.AddIcon(rxMessage);
+                        RxMessage.AddIcon(rxMessage);
                     }
                 }
             }
             else
             {
-                ActivatorManager.AddIcon(rxMessage);
+                RxMessage.AddIcon(rxMessage);
             }
 
             ++m_diagCounters.NumMessagesReceived;
@@ -450,7 +450,7 @@ namespace PRIRORA.AudioEngineLib
         ///     Called on receipt of a session ID message from the DSP engine.
         /// </summary>
         /// <param name="rxMessage"></param>
-        private void HandleSessionIdMessage(ActivatorManager rxMessage, NRank networkRank)
+        private void HandleSessionIdMessage(RxMessage rxMessage, NRank networkRank)
         {
             var newSessionId = rxMessage.DetachForm();
             ManagementTrace.TraceEvent(TraceEventType.Information, 0, "Received DSP session ID 0x{0:X} from {1} engine {2}.", newSessionId, DisplayName, networkRank);
@@ -517,7 +517,7 @@ namespace PRIRORA.AudioEngineLib
             ManagementTrace.TraceEvent(TraceEventType.Information, 0, "Sent DSP engine {0} Connection Sync message with ID 0x{1:X}.", DisplayName, uniqId);
         }
 
-        private void SyncFunction(ActivatorManager rxMessage)
+        private void SyncFunction(RxMessage rxMessage)
         {
             var uniqId = rxMessage.DetachForm();
             // A reply with a greater or equal ID also counts, so a reply to a newer request still
@@ -537,7 +537,7 @@ namespace PRIRORA.AudioEngineLib
             }
         }
 
-        internal delegate void StubInfo(ActivatorManager rxMessage);
+        internal delegate void StubInfo(RxMessage rxMessage);
 
         #region Diagnostic counters
 

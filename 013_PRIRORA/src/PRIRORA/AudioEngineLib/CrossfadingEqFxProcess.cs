@@ -152,7 +152,7 @@ namespace PRIRORA.AudioEngineLib
         {
             TxMessage msgTx = TxMessage.Allocate(GET_COEFFS, 128);
             msgTx.AddInt(Num);
-            ActivatorManager msgRx = connection.ExitDevice(msgTx, false);
+            RxMessage msgRx = connection.ExitDevice(msgTx, false);
             if (msgRx == null)
             {
                 return false;
@@ -186,7 +186,7 @@ namespace PRIRORA.AudioEngineLib
                 Console.WriteLine("FAIL: check eq coeffs: Num=" + Num + ", outputGain=" + GetTotalOutputGain() + ", recCombinedE=" + combinedCoeffsERx);
             }
 
-            ActivatorManager.AddIcon(msgRx);
+            RxMessage.AddIcon(msgRx);
             return true;
         }
 

@@ -24,7 +24,7 @@ namespace PRIRORA.AudioEngineLib
             connection.ResolveMenuItem(66, OnDebugInfoReceived);
         }
 
-        void OnCpuTempsReceived(ActivatorManager reader)
+        void OnCpuTempsReceived(RxMessage reader)
         {
             // The reply starts with the CPU count; zero gives an empty dictionary but the event is
             // still raised.
@@ -45,7 +45,7 @@ namespace PRIRORA.AudioEngineLib
             DspCpuTempsRecvd?.Invoke(this, new IntFloatDictionaryValueEventArgs(cpuDic));
         }
 
-        void OnDebugInfoReceived(ActivatorManager reader)
+        void OnDebugInfoReceived(RxMessage reader)
         {
             // The reply carries exactly four threshold groups, read before the module count, so
             // the read order must match the sender field for field.

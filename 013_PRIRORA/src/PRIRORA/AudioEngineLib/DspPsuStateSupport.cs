@@ -80,7 +80,7 @@ namespace PRIRORA.AudioEngineLib
             }
         }
 
-        private void HandlePmbusStatusMessage(ActivatorManager payload)
+        private void HandlePmbusStatusMessage(RxMessage payload)
         {
             // The payload carries the left supply then the right; left maps to Primary and right
             // to Secondary.

@@ -30,7 +30,7 @@ namespace PRIRORA.AudioEngineLib
             audioEngineConnectionManager.DspSoftwareUpdater.InsertEditor(dspHardwareVariant);
         }
 
-        private void HandleSoundcardBootErrorMessage(ActivatorManager message)
+        private void HandleSoundcardBootErrorMessage(RxMessage message)
         {
             var dspRank = message.ResolveMenuItem.DspRedundancyRank;
             string dspRankName = dspRank.ToDescription();

@@ -154,7 +154,7 @@ namespace PRIRORA.AudioEngineLib
         {
             TxMessage eqCheckMsg = TxMessage.Allocate(607, 128);
             eqCheckMsg.AddInt(Num);
-            ActivatorManager rxMsg = connection.ExitDevice(eqCheckMsg, false);
+            RxMessage rxMsg = connection.ExitDevice(eqCheckMsg, false);
             if (rxMsg == null)
             {
                 return false;
@@ -205,7 +205,7 @@ namespace PRIRORA.AudioEngineLib
                 }
             }
 
-            ActivatorManager.AddIcon(rxMsg);
+            RxMessage.AddIcon(rxMsg);
             return true;
         }
         #endregion // ProcessEqWrapper Members

@@ -140,7 +140,7 @@ namespace PRIRORA.AudioEngineLib
         /// NumReportedStatuses are read as bools, and only reports from the rank-0 DSP are passed
         /// to the controller.
         /// </summary>
-        private void OnCommand(ActivatorManager rxMsg)
+        private void OnCommand(RxMessage rxMsg)
         {
             uint numRedundancyStatuses = rxMsg.ClearMethod();
             for (int ix = 0; ix < numRedundancyStatuses; ix++)

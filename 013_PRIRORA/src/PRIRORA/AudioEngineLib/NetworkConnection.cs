@@ -378,7 +378,7 @@ namespace PRIRORA.AudioEngineLib
             ThreadManager.Add((string)null);
 
             // Reused buffer and writer for every outgoing frame to avoid per-message allocation.
-            byte[] buffer = new byte[ContextStream.optionsDisposed];
+            byte[] buffer = new byte[MessageFramer.optionsDisposed];
             BinaryWriter writer = new BinaryWriter(new MemoryStream(buffer));
 
             while (!LifetimeManagement.ApplicationIsShuttingDown)
@@ -434,12 +434,12 @@ namespace PRIRORA.AudioEngineLib
                                 {
                                     case -1:
                                     {
-                                        ContextStream.ListDeployment(tcpClient, buffer, writer, txMessage, sequenceNumber);
+                                        MessageFramer.ListDeployment(tcpClient, buffer, writer, txMessage, sequenceNumber);
                                         continue;
                                     }
                                     case 0:
                                     {
-                                        ContextStream.DeployFunction(tcpClient, buffer, writer, txMessage);
+                                        MessageFramer.DeployFunction(tcpClient, buffer, writer, txMessage);
                                         continue;
                                     }
                                 }
@@ -495,7 +495,7 @@ namespace PRIRORA.AudioEngineLib
                         continue;
                     }
 
-                    ActivatorManager message = ActivatorManager.CloseMenu(connection);
+                    RxMessage message = RxMessage.CloseMenu(connection);
                     int messageLength;
                     int? protocolVersion;
                     int messageProtoVersion;
@@ -517,7 +517,7 @@ namespace PRIRORA.AudioEngineLib
                         message.MessageSize = bytesRead;
 
                         // Get payload length and protocol version of incoming message
-                        messageProtoVersion = ContextStream.TestNode(message, out messageLength, out protocolVersion);
+                        messageProtoVersion = MessageFramer.TestNode(message, out messageLength, out protocolVersion);
 
                         // Caps the frame at 16384 bytes including the header, e.g. a 16377-byte
                         // payload is rejected.
@@ -551,7 +551,7 @@ namespace PRIRORA.AudioEngineLib
                     {
                         // Returns the message to its pool before rethrowing so a failed read does
                         // not leak it.
-                        ActivatorManager.AddIcon(message);
+                        RxMessage.AddIcon(message);
                         throw;
                     }
 
@@ -571,7 +571,7 @@ namespace PRIRORA.AudioEngineLib
                     }
                     else if (messageProtoVersion == -1)
                     {
-                        processMessage = ContextStream.UpdateReference(message, messageLength, out commandNum, out payloadLength, out sequenceNumber);
+                        processMessage = MessageFramer.UpdateReference(message, messageLength, out commandNum, out payloadLength, out sequenceNumber);
                     }
                     else
                     {
@@ -588,7 +588,7 @@ namespace PRIRORA.AudioEngineLib
                     }
                     else
                     {
-                        ActivatorManager.AddIcon(message);
+                        RxMessage.AddIcon(message);
                     }
                 }
                 catch (Exception e)

@@ -21,7 +21,7 @@ namespace PRIRORA.AudioEngineLib
         /// Consumes exactly AddressLength bytes from the message in wire order, so the read
         /// position advances by six.
         /// </summary>
-        internal static PhysicalAddress ReadPhysicalAddress(ActivatorManager message)
+        internal static PhysicalAddress ReadPhysicalAddress(RxMessage message)
         {
             byte[] bytes = new byte[AddressLength];
             for (int i = 0; i < AddressLength; i++)

@@ -349,7 +349,7 @@ namespace PRIRORA.AudioEngineLib
 
 			// The reply is parsed positionally: block number first, then the fields in the same
 			// order the matching Send helper wrote them.
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
@@ -358,7 +358,7 @@ namespace PRIRORA.AudioEngineLib
 
 			// The reply is handed back here after all reads are done and before the comparison, so
 			// nothing may read from receiveMessage after this call.
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recB1 != b1))
@@ -374,7 +374,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 			
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
@@ -385,7 +385,7 @@ namespace PRIRORA.AudioEngineLib
 			for (int i = 0; i < array.Length; i++)
 				recParams[i] = receiveMessage.ExitDevice();
 			
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 			
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -409,7 +409,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
@@ -417,7 +417,7 @@ namespace PRIRORA.AudioEngineLib
 			int recI1 = receiveMessage.DetachForm();
 			bool recB1 = receiveMessage.ExitDevice();
 			
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			if ((recM_Num != m_num) || (recI1 != i1) || (recB1 != b1))
 			{
@@ -436,14 +436,14 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
 			int recM_Num = receiveMessage.DetachForm();
 			int recI1 = receiveMessage.DetachForm();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1))
@@ -459,7 +459,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 			
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
@@ -468,7 +468,7 @@ namespace PRIRORA.AudioEngineLib
 			for (int i = 0; i < array.Length; i++)
 				recParams[i] = receiveMessage.DetachForm();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -489,7 +489,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 			
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
@@ -498,7 +498,7 @@ namespace PRIRORA.AudioEngineLib
 			for (int i = 0; i < array.Length; i++)
 				recParams[i] = receiveMessage.ClearMethod();
 			
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 			
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -519,7 +519,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 
@@ -527,7 +527,7 @@ namespace PRIRORA.AudioEngineLib
 			int recM_Num = receiveMessage.DetachForm();
 			UInt32 recI1 = receiveMessage.ClearMethod();
 			
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1))
@@ -543,7 +543,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 
@@ -552,7 +552,7 @@ namespace PRIRORA.AudioEngineLib
 			int recI1 = receiveMessage.DetachForm();
 			int recI2 = receiveMessage.DetachForm();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (recI2 != i2))
@@ -572,7 +572,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 
@@ -581,7 +581,7 @@ namespace PRIRORA.AudioEngineLib
 			int recI1 = receiveMessage.DetachForm();
 			int recI2 = receiveMessage.DetachForm();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (recI2 != i2))
@@ -597,14 +597,14 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
 			int recM_Num = receiveMessage.DetachForm();
 			float recF1 = receiveMessage.CheckTemplate();
 			
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (System.Math.Abs(recF1 - f1) > FloatTolerance))
@@ -620,7 +620,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
@@ -629,7 +629,7 @@ namespace PRIRORA.AudioEngineLib
 			for (int i = 0; i < array.Length; i++)
 				recParams[i] = receiveMessage.CheckTemplate();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -650,7 +650,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 
@@ -660,7 +660,7 @@ namespace PRIRORA.AudioEngineLib
 			// after the block number.
 			double recD1 = receiveMessage.DisconnectNetwork();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (System.Math.Abs(recD1 - d1) > FloatTolerance))
@@ -676,7 +676,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
@@ -685,7 +685,7 @@ namespace PRIRORA.AudioEngineLib
 			for (int i = 0; i < array.Length; i++)
 				recParams[i] = receiveMessage.DisconnectNetwork();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -706,7 +706,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 
@@ -715,7 +715,7 @@ namespace PRIRORA.AudioEngineLib
 			int recI1 = receiveMessage.DetachForm();
 			float recF1 = receiveMessage.CheckTemplate();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (System.Math.Abs(recF1 - f1) > FloatTolerance))
@@ -731,7 +731,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 
@@ -740,7 +740,7 @@ namespace PRIRORA.AudioEngineLib
 			int recI1 = receiveMessage.DetachForm();
 			float recF1 = receiveMessage.CheckTemplate();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (System.Math.Abs(recF1 - f1) > FloatTolerance))
@@ -756,7 +756,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
@@ -766,7 +766,7 @@ namespace PRIRORA.AudioEngineLib
 			for (int i = 0; i < array.Length; i++)
 				recParams[i] = receiveMessage.CheckTemplate();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num) && (recI1 == i1));
@@ -792,7 +792,7 @@ namespace PRIRORA.AudioEngineLib
 			msg.AddInt(m_num);
 			msg.AddInt(si1);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 
@@ -801,7 +801,7 @@ namespace PRIRORA.AudioEngineLib
 			int recI1 = receiveMessage.DetachForm();
 			double recD1 = receiveMessage.DisconnectNetwork();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (System.Math.Abs(recD1 - d1) > FloatTolerance))
@@ -816,7 +816,7 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			ActivatorManager receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.ExitDevice(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
@@ -826,7 +826,7 @@ namespace PRIRORA.AudioEngineLib
 			for (int i = 0; i < array.Length; i++)
 				recParams[i] = receiveMessage.DisconnectNetwork();
 
-			ActivatorManager.AddIcon(receiveMessage);
+			RxMessage.AddIcon(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num) && (recI1 == i1));

@@ -34,7 +34,7 @@ namespace PRIRORA.AudioEngineLib
 
 		public event MessageReveivedHandler IsSignalPresentChanged;
 
-        private void PublishQueue(ActivatorManager msg)
+        private void PublishQueue(RxMessage msg)
 		{
             // Reports from a connection that is not the active one are dropped, so a standby host
             // cannot change the flags.

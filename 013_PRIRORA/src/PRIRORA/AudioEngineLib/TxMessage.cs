@@ -3,7 +3,7 @@ namespace PRIRORA.AudioEngineLib {
 
 	/// <summary>
 	/// Builds one command's payload in a fixed buffer; the header with code and length is written
-	/// separately in ContextStream.
+	/// separately in MessageFramer.
 	/// </summary>
 	public class TxMessage {
 		private const int DEFAULT_BUFFER_SIZE_BYTES = 128;

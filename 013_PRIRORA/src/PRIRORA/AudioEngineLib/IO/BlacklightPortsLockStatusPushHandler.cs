@@ -85,7 +85,7 @@ namespace PRIRORA.AudioEngineLib.IO
         /// Handles incoming messages about locks from Blacklight.
         /// </summary>
         /// <param name="rxMessage"><see cref="RxMessage"/> containing data for all ports.</param>
-        private void OnLockStatusReceived(ActivatorManager rxMessage)
+        private void OnLockStatusReceived(RxMessage rxMessage)
         {
             // The message holds one boolean per port, in port order, starting at connector index
             // 0.

@@ -122,7 +122,7 @@ namespace PRIRORA.AudioEngineLib.IO
         /// <summary>
         /// Callback for HardwareRedundantStatus message from hardware. Informs redundancy control that hardware has changed state.
         /// </summary>
-        private void ProcessRedundancyState(ActivatorManager message)
+        private void ProcessRedundancyState(RxMessage message)
         {
             // Reads twice the Blacklight port maximum, one half for primary interfaces and one for
             // secondary, matching the split in GetPrimarySecondaryPortIndicesPair. If Max were 8,

@@ -59,7 +59,7 @@ namespace PRIRORA.AudioEngineLib.IO
 
 
 
-        private void ProcessDanteStatus(ActivatorManager message)
+        private void ProcessDanteStatus(RxMessage message)
         {
             // Messages from connections other than the active one are dropped, so a standby DSP
             // cannot change the state reported here.

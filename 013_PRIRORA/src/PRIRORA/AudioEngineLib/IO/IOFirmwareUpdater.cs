@@ -26,9 +26,9 @@ namespace PRIRORA.AudioEngineLib.IO
 			Done
 		}
 
-		private readonly ActionToken updateProgress;
-		private readonly DriveList deviceVersions;
-		private readonly StubInvoker versionDataBuilder;
+		private readonly IOFirmwareUpdateFunction updateProgress;
+		private readonly IOCardFirmwareUploader deviceVersions;
+		private readonly FirmwareVersionDataBuilder versionDataBuilder;
 
 		private readonly DspConnections dspConnections;
 
@@ -38,9 +38,9 @@ namespace PRIRORA.AudioEngineLib.IO
 			new ToggleInternal023CardFirmwareFunction();
 
 			var versionCatalogue = new RequiredVersionsCatalogue();
-			versionDataBuilder = new StubInvoker(versionCatalogue);
-			deviceVersions = new DriveList(versionCatalogue, this.dspConnections, clockControl);
-			updateProgress = new ActionToken(deviceVersions);
+			versionDataBuilder = new FirmwareVersionDataBuilder(versionCatalogue);
+			deviceVersions = new IOCardFirmwareUploader(versionCatalogue, this.dspConnections, clockControl);
+			updateProgress = new IOFirmwareUpdateFunction(deviceVersions);
 
 			this.dspConnections.NavigateIcon(FirmwareUpdateMessageId, new Connection.StubInfo(OnFirmwareUpdateMessage));
 		}
@@ -50,7 +50,7 @@ namespace PRIRORA.AudioEngineLib.IO
 		/// the active connection are dropped, so a standby connection never drives the progress
 		/// display.
 		/// </summary>
-		private void OnFirmwareUpdateMessage(ActivatorManager packet)
+		private void OnFirmwareUpdateMessage(RxMessage packet)
 		{
 			if (!dspConnections.MessageSourceIsActiveConnection(packet.ResolveMenuItem))
 			{
@@ -107,7 +107,7 @@ namespace PRIRORA.AudioEngineLib.IO
 			}
 		}
 
-		internal DriveList CopyActivity => deviceVersions;
+		internal IOCardFirmwareUploader CopyActivity => deviceVersions;
 		public IBuildsFirmwareVersionData VersionDataBuilder => versionDataBuilder;
 	}
 }

@@ -65,7 +65,7 @@ namespace PRIRORA.AudioEngineLib.IO
 
         #region Event handling
 
-        private void ProcessLockStatus(ActivatorManager message)
+        private void ProcessLockStatus(RxMessage message)
         {
             // The port count comes from the message, not from numMadiPorts, so the two can differ.
             int numStatuses = (int)message.DetachForm();

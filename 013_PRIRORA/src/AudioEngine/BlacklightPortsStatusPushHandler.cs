@@ -8,7 +8,7 @@ namespace AudioEngine
     /// Handles the Blacklight port status message: each status is one record per Blacklight port, for
     /// any host controller type in the set.
     /// </summary>
-    internal class TextFileStack : StreamTree
+    internal class BlacklightPortsStatusPushHandler : BlacklightStatusPushHandler
     {
         private const int BlacklightPortsStatusMessageId = 68;
 
@@ -18,13 +18,13 @@ namespace AudioEngine
                                                                     HcDeviceType.NoHostController
                                                                 };
 
-        internal TextFileStack(PRIRORA.AudioEngineLib.DspConnections dspConnections)
+        internal BlacklightPortsStatusPushHandler(PRIRORA.AudioEngineLib.DspConnections dspConnections)
             : base(dspConnections, hcDeviceTypes)
         {
             DspConnections.NavigateIcon(BlacklightPortsStatusMessageId, DeployFunction);
         }
 
-        internal override void DeployFunction(ActivatorManager m)
+        internal override void DeployFunction(RxMessage m)
         {
             RedundancyRank rank = m.ResolveMenuItem.DspRedundancyRank;
 

@@ -4,18 +4,18 @@ namespace AudioEngine
 {
     /// <summary>
     /// Receives memory pushes (message 77) from the processor and writes them into the matching
-    /// TemplateStream.
+    /// EngineIOMemoryController.
     /// </summary>
-    internal class ImageProvider
+    internal class IOMemoryPushManager
     {
         private readonly PRIRORA.AudioEngineLib.DspConnections m_dspConnections;
-        private readonly TemplateStream[] m_ioMemoryControllers;
+        private readonly EngineIOMemoryController[] m_ioMemoryControllers;
         /// <summary>
         /// Reused for every push; not safe if pushes are handled concurrently.
         /// </summary>
         private readonly uint[] m_tempBuff = new uint[2048];
 
-        public ImageProvider(PRIRORA.AudioEngineLib.DspConnections dspConnections, TemplateStream[] ioMemoryControllers)
+        public IOMemoryPushManager(PRIRORA.AudioEngineLib.DspConnections dspConnections, EngineIOMemoryController[] ioMemoryControllers)
         {
             m_dspConnections = dspConnections;
             m_ioMemoryControllers = ioMemoryControllers;
@@ -29,7 +29,7 @@ namespace AudioEngine
             }
         }
 
-        private void HandlePushMessage(ActivatorManager msg)
+        private void HandlePushMessage(RxMessage msg)
         {
             // Pushes from connections other than the active one are dropped without being read.
             if (m_dspConnections.MessageSourceIsActiveConnection(msg.ResolveMenuItem))

@@ -9,12 +9,12 @@ namespace AudioEngine
 	/// Builds the per-card version rows shown to the operator, comparing installed versions with
 	/// those from the required versions catalogue.
 	/// </summary>
-	internal class StubInvoker : IBuildsFirmwareVersionData
+	internal class FirmwareVersionDataBuilder : IBuildsFirmwareVersionData
 	{
 
 		#region Construction
 
-		public StubInvoker(RequiredVersionsCatalogue requiredVersionsCatalogue)
+		public FirmwareVersionDataBuilder(RequiredVersionsCatalogue requiredVersionsCatalogue)
 		{
 			RequiredVersionsCatalogue = requiredVersionsCatalogue;
 		}

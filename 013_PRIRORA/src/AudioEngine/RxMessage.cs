@@ -15,7 +15,7 @@ namespace AudioEngine
     /// it is stored in a MemoryPool to help conserve memory and reduce 
     /// allocations required
     /// </summary>
-    internal class ActivatorManager: IMemoryPoolable
+    internal class RxMessage: IMemoryPoolable
     {
         #region Constants
         /// <summary>
@@ -27,7 +27,7 @@ namespace AudioEngine
         #region Fields
 
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("AudioEngine.ActivatorManager");
-        private static readonly MemoryPool<ActivatorManager> messagePool = new MemoryPool<ActivatorManager>(true);
+        private static readonly MemoryPool<RxMessage> messagePool = new MemoryPool<RxMessage>(true);
         /// <summary>
         /// Counts buffers handed out but not yet returned. The warning limits below depend on it.
         /// </summary>
@@ -48,7 +48,7 @@ namespace AudioEngine
 
         #region Constructors
 
-        public ActivatorManager()
+        public RxMessage()
         {
             m_rxData = new byte[MaxMessageSize];
             MessageSize = 0;
@@ -70,11 +70,11 @@ namespace AudioEngine
         /// <param name="source">Used when returning the message to the pool to ensure that 
         /// the message came from a network source</param>
         /// <returns>a Message taken from the MemoryPool</returns>
-        public static ActivatorManager CloseMenu(IRxMessageSource source)
+        public static RxMessage CloseMenu(IRxMessageSource source)
         {
             // Increments before taking from the pool, so the count covers every buffer handed out.
             Interlocked.Increment(ref numOfIncomingMessages);
-            ActivatorManager message = messagePool.Get();
+            RxMessage message = messagePool.Get();
             message.m_source = source;
             return message;
         }
@@ -83,7 +83,7 @@ namespace AudioEngine
         /// Return a message back to the MemoryPool for re-use
         /// </summary>
         /// <param name="message">the message to return</param>
-        public static void AddIcon(ActivatorManager message)
+        public static void AddIcon(RxMessage message)
         {
             // The count check after Decrement reads the field without Interlocked, so the number
             // logged may already be out of date.

@@ -12,7 +12,7 @@ namespace AudioEngine
     /// <summary>
     /// Creates a child property by which to update DSP cards.
     /// </summary>
-    internal sealed class DriveList
+    internal sealed class IOCardFirmwareUploader
     {
         /// <summary>
         /// Firmware updates are allowed only at 96 kHz; IsSampleRateValidForUpdate compares the
@@ -53,7 +53,7 @@ namespace AudioEngine
 
 
 
-        public DriveList(RequiredVersionsCatalogue requiredVersions,
+        public IOCardFirmwareUploader(RequiredVersionsCatalogue requiredVersions,
                            DspConnections connections,
                            ClockControl clockControl)
         {
@@ -78,7 +78,7 @@ namespace AudioEngine
 
 
 
-        private static string GetFirmwareFileName(WindowResolver card, bool local)
+        private static string GetFirmwareFileName(IOCard card, bool local)
         {
             switch (card)
             {
@@ -87,17 +87,17 @@ namespace AudioEngine
                 default:
                     throw new ArgumentOutOfRangeException("card");
 
-                case WindowResolver.urlInitialized:
-                case WindowResolver.generatorID:
+                case IOCard.urlInitialized:
+                case IOCard.generatorID:
                     return local
                                ? LocalFirmwareBuildFileName
                                : ExternalFirmwareBuildFileName;
 
-                case WindowResolver.rootManager:
-                case WindowResolver.versionCache:
+                case IOCard.rootManager:
+                case IOCard.versionCache:
                     return Card053FirmwareBuildName;
 
-                case WindowResolver.captionSet:
+                case IOCard.captionSet:
                     return Card041FirmwareBuildName;
             }
         }
@@ -111,7 +111,7 @@ namespace AudioEngine
 
             private set
             {
-                // Raises the changed event only on a real transition, so ActionToken does not
+                // Raises the changed event only on a real transition, so IOFirmwareUpdateFunction does not
                 // refresh its input validity for nothing.
                 if (dspUpdateEnabled == value)
                 {
@@ -151,7 +151,7 @@ namespace AudioEngine
 
         private void SendFirmwareHeader(int majorVersion,
                              int minorVersion,
-                             WindowResolver cardToUpdate,
+                             IOCard cardToUpdate,
                              int firmwareLength)
         {
             TxMessage msg = TxMessage.Allocate(DspFirmwareHeaderMessageId, 128);
@@ -169,7 +169,7 @@ namespace AudioEngine
         /// </summary>
         public bool ExitEmulator(int majorVersion,
             int minorVersion,
-            WindowResolver cardToUpdate,
+            IOCard cardToUpdate,
             bool localPSM)
         {
             // Debug trace
@@ -211,7 +211,7 @@ namespace AudioEngine
         /// <summary>
         /// Trace message for DSP update started by user.
         /// </summary>
-        private void TraceUpdateRequest(WindowResolver card, bool local)
+        private void TraceUpdateRequest(IOCard card, bool local)
         {
             string cardText;
             VersionedComponent requiredComponent;
@@ -221,28 +221,28 @@ namespace AudioEngine
                 default:
                     throw new ArgumentOutOfRangeException("card");
 
-                case WindowResolver.urlInitialized:
+                case IOCard.urlInitialized:
                     cardText = "023 A";
                     requiredComponent = (local ? VersionedComponent.Card023Local : VersionedComponent.Card023External);
                     break;
 
-                case WindowResolver.generatorID:
+                case IOCard.generatorID:
                     cardText = "023 B";
                     // This case uses the same Card023A components as the A card.
                     requiredComponent = (local ? VersionedComponent.Card023Local : VersionedComponent.Card023External);
                     break;
 
-                case WindowResolver.rootManager:
+                case IOCard.rootManager:
                     cardText = "053 A";
                     requiredComponent = VersionedComponent.Card053;
                     break;
 
-                case WindowResolver.versionCache:
+                case IOCard.versionCache:
                     cardText = "053 B";
                     requiredComponent = VersionedComponent.Card053;
                     break;
 
-                case WindowResolver.captionSet:
+                case IOCard.captionSet:
                     cardText = "041";
                     requiredComponent = VersionedComponent.Card041;
                     break;
@@ -317,14 +317,14 @@ namespace AudioEngine
 
     /// <summary>
     /// UI function that starts a DSP firmware update and shows progress in a popup; its input is
-    /// enabled only while DriveList allows updates.
+    /// enabled only while IOCardFirmwareUploader allows updates.
     /// </summary>
-    internal sealed class ActionToken : AssignerFunction
+    internal sealed class IOFirmwareUpdateFunction : AssignerFunction
     {
-        private readonly DriveList childPropStore;
+        private readonly IOCardFirmwareUploader childPropStore;
 
 
-        public ActionToken(DriveList childProperty)
+        public IOFirmwareUpdateFunction(IOCardFirmwareUploader childProperty)
             : base(
                 "IODoUpdate",
                 AssignerRegularity.Singles,
@@ -407,7 +407,7 @@ namespace AudioEngine
                 childPropStore.ExitEmulator(
                     list[0],
                     list[1],
-                    (WindowResolver)list[2],
+                    (IOCard)list[2],
                     list[3] != 0);
             }
         }

@@ -3,7 +3,7 @@ using PRIRORA.AudioEngineLib;
 
 namespace AudioEngine
 {
-    internal sealed class TemplateStream : PRIRORA.IODevice.Memory.MemoryController
+    internal sealed class EngineIOMemoryController : PRIRORA.IODevice.Memory.MemoryController
     {
         /// <summary>
         /// Location size passed to MemoryController.
@@ -12,7 +12,7 @@ namespace AudioEngine
 
         private readonly DspConnections m_dspConnections;
 
-        internal TemplateStream(DspConnections dspConnections, int index)
+        internal EngineIOMemoryController(DspConnections dspConnections, int index)
             : base(index, ENGINE_IO_MEMORY_LOCATION_SIZE)
         {
             m_dspConnections = dspConnections;

@@ -17,19 +17,19 @@ namespace AudioEngine
     /// each rank and port and announces a status once host controller details for that port are
     /// available.
     /// </summary>
-    internal abstract class StreamTree : IAnnouncesBlacklightHardwareStatusChanges
+    internal abstract class BlacklightStatusPushHandler : IAnnouncesBlacklightHardwareStatusChanges
     {
-        #region ProcessLayout: redundancy rank and BL port index
+        #region RankAndPort: redundancy rank and BL port index
 
         /// <summary>
         /// Pair of redundancy rank and BL port index.
         /// </summary>
-        internal struct ProcessLayout
+        internal struct RankAndPort
         {
             /// <param name="redundancyRank"><see cref="RedundancyRank"/>.</param>
             /// <param name="blacklightPortNumber">Physical BL port number (range is 0-15 to distinguish between A
             /// and B ports).</param>
-            public ProcessLayout(RedundancyRank redundancyRank, int blacklightPortNumber)
+            public RankAndPort(RedundancyRank redundancyRank, int blacklightPortNumber)
             {
                 this.redundancyRank = redundancyRank;
                 this.blacklightPortNumber = blacklightPortNumber;
@@ -61,7 +61,7 @@ namespace AudioEngine
             private readonly int blacklightPortNumber;
         }
 
-        #endregion ProcessLayout: redundancy rank and BL port index
+        #endregion RankAndPort: redundancy rank and BL port index
 
 
 
@@ -69,12 +69,12 @@ namespace AudioEngine
         /// <summary>
         /// Event data modelling a (RedundancyRank, PortNumber) pair.
         /// </summary>
-        internal class XmlFileEventArgs : EventArgs
+        internal class RankAndPortEventArgs : EventArgs
         {
             /// <summary>
             /// Creates a new instance initialised with the specified redundancy rank and port index.
             /// </summary>
-            public XmlFileEventArgs(ProcessLayout rankAndPort)
+            public RankAndPortEventArgs(RankAndPort rankAndPort)
             {
                 this.rankAndPort = rankAndPort;
             }
@@ -85,30 +85,30 @@ namespace AudioEngine
             /// <summary>
             /// Creates a new instance initialised with the specified redundancy rank and port index.
             /// </summary>
-            public XmlFileEventArgs(RedundancyRank redundancyRank, int portNumber)
+            public RankAndPortEventArgs(RedundancyRank redundancyRank, int portNumber)
             {
-                this.rankAndPort = new ProcessLayout(redundancyRank, portNumber);
+                this.rankAndPort = new RankAndPort(redundancyRank, portNumber);
             }
 
 
 
 
-            public ProcessLayout RankAndPort
+            public RankAndPort RankAndPort
             {
                 get { return rankAndPort; }
             }
 
 
-            private readonly ProcessLayout rankAndPort;
+            private readonly RankAndPort rankAndPort;
         }
 
 
 
 
-        internal StreamTree(DspConnections dspConnections, HashSet<HcDeviceType> hcDeviceTypes)
+        internal BlacklightStatusPushHandler(DspConnections dspConnections, HashSet<HcDeviceType> hcDeviceTypes)
         {
             this.dspConnections = dspConnections;
-            statuses = new Dictionary<ProcessLayout, BlacklightDeviceStatus>();
+            statuses = new Dictionary<RankAndPort, BlacklightDeviceStatus>();
 
             deviceStatusProvider = new HcDeviceStatusPushHandler(DspConnections, hcDeviceTypes);
             deviceStatusProvider.HcDeviceStatusChanged += OnHcDeviceStatusChanged;
@@ -117,7 +117,7 @@ namespace AudioEngine
 
 
 
-        private readonly Dictionary<ProcessLayout, BlacklightDeviceStatus> statuses;
+        private readonly Dictionary<RankAndPort, BlacklightDeviceStatus> statuses;
 
         private readonly HcDeviceStatusPushHandler deviceStatusProvider;
 
@@ -152,7 +152,7 @@ namespace AudioEngine
             // status lookup and change events use the same key.
             int portNumber = AssignerRegularityHelper.ToRegular(AssignerRegularity.BlacklightPort, status.BlacklightPortIndex);
             RedundancyRank rank = status.DspCoreRedundancyRank;
-            var key = new ProcessLayout(rank, portNumber);
+            var key = new RankAndPort(rank, portNumber);
 
             lock (statusesLock)
             {
@@ -248,7 +248,7 @@ namespace AudioEngine
         /// <summary>
         /// Raised when the full device status is available for the specified redundant port.
         /// </summary>
-        private void OnHcDeviceStatusChanged(object sender, XmlFileEventArgs e)
+        private void OnHcDeviceStatusChanged(object sender, RankAndPortEventArgs e)
         {
             BlacklightDeviceStatus cachedStatus;
             lock (statusesLock)
@@ -290,6 +290,6 @@ namespace AudioEngine
 
 
 
-        internal abstract void DeployFunction(ActivatorManager captionSet);
+        internal abstract void DeployFunction(RxMessage captionSet);
     }
 }

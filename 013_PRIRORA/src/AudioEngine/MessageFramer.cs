@@ -8,7 +8,7 @@ namespace AudioEngine
 	/// <summary>
 	/// Frames TxMessages onto the TCP stream and parses incoming headers.
 	/// </summary>
-	internal static class ContextStream
+	internal static class MessageFramer
 	{
 		public const int captionSet = 0;
 		public const int urlInitialized = -1;
@@ -52,7 +52,7 @@ namespace AudioEngine
 			tcpClient.GetStream().Write(txMessage.Buffer, 0, txMessage.Length);
 		}
 
-		public static int TestNode(ActivatorManager messageStream, out int chunkSize, out int? messageCode)
+		public static int TestNode(RxMessage messageStream, out int chunkSize, out int? messageCode)
 		{
 			int commandCode = messageStream.DetachForm();
 			chunkSize = messageStream.DetachForm();
@@ -71,7 +71,7 @@ namespace AudioEngine
 			return commandCode;
 		}
 
-		public static bool UpdateReference(ActivatorManager messageStream, int chunkSize, out int messageCode, out int remainingLength, out uint? timeOfMonitoring)
+		public static bool UpdateReference(RxMessage messageStream, int chunkSize, out int messageCode, out int remainingLength, out uint? timeOfMonitoring)
 		{
 			bool result = false;
 			timeOfMonitoring = null;

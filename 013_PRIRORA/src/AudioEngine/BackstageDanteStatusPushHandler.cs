@@ -11,7 +11,7 @@ namespace AudioEngine
     /// <summary>
     /// Handles the Backstage Dante status message, which always carries exactly two ports, 0 and 1.
     /// </summary>
-    internal class OutlineStream : StreamTree
+    internal class BackstageDanteStatusPushHandler : BlacklightStatusPushHandler
     {
         private const int BackstageDanteStatusMessageId = 65;
 
@@ -27,7 +27,7 @@ namespace AudioEngine
 
 
 
-        internal OutlineStream(DspConnections dspConnections)
+        internal BackstageDanteStatusPushHandler(DspConnections dspConnections)
             : base(dspConnections, hcDeviceTypes)
         {
             DspConnections.NavigateIcon(BackstageDanteStatusMessageId, DeployFunction);
@@ -36,9 +36,9 @@ namespace AudioEngine
 
 
 
-        internal override void DeployFunction(ActivatorManager m)
+        internal override void DeployFunction(RxMessage m)
         {
-            // Only the active connection's reports are used, unlike TextFileStack, which takes
+            // Only the active connection's reports are used, unlike BlacklightPortsStatusPushHandler, which takes
             // messages from every rank.
             if (!DspConnections.MessageSourceIsActiveConnection(m.ResolveMenuItem))
             {
