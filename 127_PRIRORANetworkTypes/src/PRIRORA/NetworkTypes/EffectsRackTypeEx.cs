@@ -1,78 +1,7 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Runtime.Serialization;
-using ProtoBuf;
 
 namespace PRIRORA.NetworkTypes
 {
-    /// <summary>
-    /// The DSP usage of every effects rack type (the effects screen's per-type usage display, 067
-    /// PerEffectTypeDspUsageAssignerControl): one usage record per rack type.
-    /// </summary>
-    [DataContract, ProtoContract]
-    public class EffectsRackTypeDspUsageValueEventArgs : ValueEventArgs
-    {
-        /// <summary>The DSP blocks and batches one rack type has allocated and uses.</summary>
-        [DataContract, ProtoContract]
-        public struct TypeDspUsageData
-        {
-            [DataMember, ProtoMember(1)] public EffectsRackType RackType { get; set; }
-            /// <summary>Blocks allocated to the type, spare blocks included.</summary>
-            [DataMember, ProtoMember(2)] public int NumDspBlocksAllocatedIncSpare { get; set; }
-            [DataMember, ProtoMember(3)] public int NumDspBatchesAllocated { get; set; }
-            [DataMember, ProtoMember(4)] public int NumInUseBlocks { get; set; }
-            [DataMember, ProtoMember(5)] public int MaxInUseBlocks { get; set; }
-            [DataMember, ProtoMember(6)] public int MaxDspBlocks { get; set; }
-            /// <summary>Slots in one block.</summary>
-            [DataMember, ProtoMember(7)] public int BlockSize { get; set; }
-            [DataMember, ProtoMember(8)] public double PercentageDspUsedIncSpare { get; set; }
-            /// <summary>The share of the latest batch that is spare.</summary>
-            [DataMember, ProtoMember(9)] public double PercentageDspBatchSpare { get; set; }
-        }
-
-        [DataMember, ProtoMember(1)] public List<TypeDspUsageData> UsageData { get; set; } = new List<TypeDspUsageData>();
-
-        /// <summary>The usage of a rack type; a type without a record gives the empty (default) usage.</summary>
-        public TypeDspUsageData GetData(EffectsRackType rackType)
-        {
-            return UsageData.FirstOrDefault(data => data.RackType == rackType);
-        }
-    }
-
-    /// <summary>
-    /// The DSP blocks free in the effects racks and, for each rack type, leg count and format kind, the blocks one
-    /// instance takes (the effects list menu, 067 FxListDisplayViewModel: it shows every type, enabled where it fits).
-    /// </summary>
-    [DataContract, ProtoContract]
-    public class AvailableEffectsRackBlocksValueEventArgs : ValueEventArgs
-    {
-        /// <summary>The blocks one instance of a rack type takes for a number of legs, with or without a format.</summary>
-        [DataContract, ProtoContract]
-        public class EffectBlocks
-        {
-            [DataMember, ProtoMember(1)] public EffectsRackType RackType { get; set; }
-            [DataMember, ProtoMember(2)] public int NumLegs { get; set; }
-            [DataMember, ProtoMember(3)] public bool HasFormat { get; set; }
-            [DataMember, ProtoMember(4)] public int NumBlocks { get; set; }
-        }
-
-        [DataMember, ProtoMember(1)] public int AvailableBlocks { get; set; }
-
-        [DataMember, ProtoMember(2)] public List<EffectBlocks> Effects { get; set; } = new List<EffectBlocks>();
-    }
-
-    /// <summary>
-    /// A meter graph's sources together with the path (regularity and regular) they are metered on (067's FFT
-    /// analyser keeps one history per path).
-    /// </summary>
-    [DataContract, ProtoContract]
-    public class RegularityRegularMeterGraphPrepareEventArgs : MeterGraphPrepareEventArgs
-    {
-        [DataMember, ProtoMember(1)] public AssignerRegularity Regularity { get; set; }
-        [DataMember, ProtoMember(2)] public int Regular { get; set; }
-    }
-
     /// <summary>
     /// The control name an effects rack type's panel has in the effects container (067 EffectsContainerViewModel,
     /// 065's effects container control groups): the name its panel view model goes by in the assigner.
