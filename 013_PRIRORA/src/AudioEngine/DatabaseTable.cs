@@ -44,7 +44,7 @@ namespace AudioEngine
 
 		public const string nameCount = "DanteSoftware151_SysT_SRC.dnt";
 
-		private readonly DomainEditor[] cards;
+		private readonly External051CardConnector[] cards;
 
 		/// <summary>
 		/// Verbose level, so more detail from this source reaches the trace than from the 051
@@ -58,10 +58,10 @@ namespace AudioEngine
 			// read.
 			RequiredVersion = ReadRequiredVersion();
 			int cardCount = AssignerRegularityHelper.NumRegulars(AssignerRegularity.ExternalCard);
-			cards = new DomainEditor[cardCount];
+			cards = new External051CardConnector[cardCount];
 			for (int i = 0; i < cardCount; i++)
 			{
-				cards[i] = new DomainEditor(i);
+				cards[i] = new External051CardConnector(i);
 			}
 			deviceMonitor.BlacklightDeviceStatusChanged += OnBlacklightDeviceStatusChanged;
 		}
@@ -127,8 +127,8 @@ namespace AudioEngine
 
 		internal void UpdateProcess()
 		{
-			DomainEditor[] array = cards;
-			foreach (DomainEditor domainEditor in array)
+			External051CardConnector[] array = cards;
+			foreach (External051CardConnector domainEditor in array)
 			{
 				domainEditor.OpenSolution();
 			}
@@ -145,7 +145,7 @@ namespace AudioEngine
 
 		private static readonly SeverityTraceSource trace = new SeverityTraceSource("External151CardUpdateFunction", SourceLevels.Information);
 
-		public DatabaseLayout(DomainEditor card)
+		public DatabaseLayout(External051CardConnector card)
 			: base("External151CardFirmwareUpdate", AssignerRegularity.ExternalCard, AssignerRegularityHelper.ToRegular(AssignerRegularity.ExternalCard, card.BlacklightPortIndex), 0, DisplayAs.External151FirmwareUpdate, null, InputValidity.Valid)
 		{
 		}
@@ -216,7 +216,7 @@ namespace AudioEngine
 	}
 	internal sealed class PaneTable : AssignerFunction
 	{
-		public PaneTable(DomainEditor card)
+		public PaneTable(External051CardConnector card)
 			: base("External151CardVersionData", AssignerRegularity.ExternalCard, AssignerRegularityHelper.ToRegular(AssignerRegularity.ExternalCard, card.BlacklightPortIndex), 0, DisplayAs.ExternalCardFirmwareVersion, null, InputValidity.Invalid)
 		{
 		}

@@ -285,7 +285,7 @@ namespace AudioEngine
                 // The shared lockError flag goes 0 to 1 here and back down when ReduceStub ends, in
                 // its finally block or at an early return. While it is 1, every other press is
                 // ignored, including presses for another card that uses the same flag.
-                if (Interlocked.CompareExchange(ref PackageResolver.captionSet, 1, 0) == 0)
+                if (Interlocked.CompareExchange(ref UpdateInProgressFlag.captionSet, 1, 0) == 0)
                 {
                     var updateThread = new Thread(ReduceStub)
                                        {
@@ -337,7 +337,7 @@ namespace AudioEngine
                 if (driveStack == null)
                 {
                     RebuildDirectory(false, "Firmware update failed", 0);
-                    Interlocked.Decrement(ref PackageResolver.captionSet);
+                    Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
 
@@ -346,7 +346,7 @@ namespace AudioEngine
                 if (!ConsoleHardwareConfiguration.DspSoundCardHardwareVariantHelpers.Is020HardwareVariant(driveStack.HardwareVariant))
                 {
                     RebuildDirectory(false, "Firmware update of " + textOutput + " failed - invalid hardware revision", 0);
-                    Interlocked.Decrement(ref PackageResolver.captionSet);
+                    Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
 
@@ -355,7 +355,7 @@ namespace AudioEngine
                 if ((driveStack.CurrentVersion == 0) || (driveStack.RequiredVersion == 0))
                 {
                     RebuildDirectory(false, "Firmware update of " + textOutput + " failed - invalid current or required version", 0);
-                    Interlocked.Decrement(ref PackageResolver.captionSet);
+                    Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
 
@@ -364,7 +364,7 @@ namespace AudioEngine
                 if (!deviceTypesToFind.TryGetValue(driveStack.HardwareVariant, out deviceTypes))
                 {
                     RebuildDirectory(false, "Firmware update of " + textOutput + " failed - unknown firmware devices", 0);
-                    Interlocked.Decrement(ref PackageResolver.captionSet);
+                    Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
 
@@ -373,7 +373,7 @@ namespace AudioEngine
                 if (!programmerFileName.TryGetValue(driveStack.HardwareVariant, out fileName))
                 {
                     RebuildDirectory(false, "Firmware update of " + textOutput + " failed - unknown programmer file", 0);
-                    Interlocked.Decrement(ref PackageResolver.captionSet);
+                    Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
 
@@ -414,7 +414,7 @@ namespace AudioEngine
                 {
                     // Releases the flag taken in Input, so another update can start once this one
                     // ends in success, failure or an exception.
-                    Interlocked.Decrement(ref PackageResolver.captionSet);
+                    Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                 }
             }
 

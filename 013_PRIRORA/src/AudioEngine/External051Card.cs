@@ -13,7 +13,7 @@ namespace AudioEngine
     /// </summary>
     internal class External051Card
     {
-        public External051Card(int blacklightPortIndex, DomainEditor.CardPosition cardIndex)
+        public External051Card(int blacklightPortIndex, External051CardConnector.CardPosition cardIndex)
         {
             BlacklightPortIndex = blacklightPortIndex;
             CardIndex = cardIndex;
@@ -32,7 +32,7 @@ namespace AudioEngine
         public uint RequiredVersion { get; private set; }
         public int BlacklightPortIndex { get; }
 
-        public DomainEditor.CardPosition CardIndex { get; }
+        public External051CardConnector.CardPosition CardIndex { get; }
 
         public void UpdateVersionData(string path, uint currentVersion, uint requiredVersion)
         {
@@ -81,11 +81,11 @@ namespace AudioEngine
 
                     switch (CardIndex)
                     {
-                        case DomainEditor.CardPosition.Lower:
+                        case External051CardConnector.CardPosition.Lower:
                             UpdateVersionData(string.Format("BLII/MADI Concentrator 051 Card {0}", BlacklightPortIndex),
                                 bl.LowerVer, RequiredVersion);
                             break;
-                        case DomainEditor.CardPosition.Upper:
+                        case External051CardConnector.CardPosition.Upper:
                             ResetCurrentVersion();
                             break;
                     }
@@ -99,12 +99,12 @@ namespace AudioEngine
 
                     switch (CardIndex)
                     {
-                        case DomainEditor.CardPosition.Lower:
+                        case External051CardConnector.CardPosition.Lower:
                             UpdateVersionData(string.Format("BLII/MADI Concentrator 051 Card {0}a", BlacklightPortIndex),
                                 bl.LowerVer, RequiredVersion);
                             break;
 
-                        case DomainEditor.CardPosition.Upper:
+                        case External051CardConnector.CardPosition.Upper:
                             UpdateVersionData(string.Format("BLII/MADI Concentrator 051 Card {0}b", BlacklightPortIndex),
                                 bl.UpperVer, RequiredVersion);
                             break;

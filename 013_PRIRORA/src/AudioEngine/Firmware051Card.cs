@@ -60,7 +60,7 @@ namespace AudioEngine
 
 	/// <summary>
 	/// Reads the required 051 and 051 Twin versions once at construction and routes device status
-	/// changes to one DomainEditor per connector.
+	/// changes to one External051CardConnector per connector.
 	/// </summary>
 	internal class External051CardFirmwareController
 	{
@@ -75,10 +75,10 @@ namespace AudioEngine
 
 		    // One editor per connector index, so a port index equals its array position.
 		    int numCards = AssignerRegularityHelper.NumRegulars(AssignerRegularity.BlacklightPort);
-			m_cards = new DomainEditor[numCards];
+			m_cards = new External051CardConnector[numCards];
 			for (int cardIdx = 0; cardIdx < numCards; ++cardIdx)
 			{
-				m_cards[cardIdx] = new DomainEditor(cardIdx);
+				m_cards[cardIdx] = new External051CardConnector(cardIdx);
 			}
 
 			streams.BlacklightDeviceStatusChanged += CardChanged;
@@ -93,7 +93,7 @@ namespace AudioEngine
 		/// </summary>
 		internal void ListDeployment()
 		{
-			foreach (DomainEditor card in m_cards)
+			foreach (External051CardConnector card in m_cards)
 			{
 				card.ResetCurrentVersion();
 			}
@@ -166,7 +166,7 @@ namespace AudioEngine
 
 		#region Variable Data
 
-		readonly DomainEditor[] m_cards;
+		readonly External051CardConnector[] m_cards;
 
 		#endregion
 	}

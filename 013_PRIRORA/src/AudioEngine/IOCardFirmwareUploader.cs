@@ -183,7 +183,7 @@ namespace AudioEngine
             }
 
             // Must be thread safe
-            if (Interlocked.CompareExchange(ref PackageResolver.captionSet, 1, 0) != 0)
+            if (Interlocked.CompareExchange(ref UpdateInProgressFlag.captionSet, 1, 0) != 0)
             {
                 // Update already running. Ignore
                 IOFirmwareUpdater.Trace.TraceEvent(TraceEventType.Warning, (int)PRIRORA.Severity.TraceEvent.General, "Ignoring request as another update is in progress.");

@@ -220,7 +220,7 @@ namespace AudioEngine
             protected override void Input(ValueEventArgs e)
             {
                 trace.TraceEvent(TraceEventType.Information, 0, string.Format("User requested internal 051 card {0} firmware update.", this.cardIndex));
-                if (Interlocked.CompareExchange(ref PackageResolver.captionSet, 1, 0) != 0)
+                if (Interlocked.CompareExchange(ref UpdateInProgressFlag.captionSet, 1, 0) != 0)
                 {
                     trace.TraceEvent(TraceEventType.Warning, 0, "Ignoring request as another update is in progress.");
 
@@ -286,7 +286,7 @@ namespace AudioEngine
                     UsbBlasterDriver.ConnectNetwork(this.dspConnections.ActiveConnection, false, false);
                     // Releases the update flag taken in Input; it runs in finally so a failed or
                     // throwing update never leaves further updates blocked.
-                    Interlocked.Decrement(ref PackageResolver.captionSet);
+                    Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                 }
             }
 

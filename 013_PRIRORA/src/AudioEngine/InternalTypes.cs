@@ -3,7 +3,7 @@ namespace AudioEngine
 	/// <summary>
 	/// Only a setter is exposed, so implementers cannot be queried for the value.
 	/// </summary>
-	internal interface CommandResolver
+	internal interface ISettableRunningState
 	{
 		bool JoinEmulator { set; }
 	}
@@ -117,7 +117,7 @@ namespace AudioEngine
 	/// Shares its first ten names and values with FileOptions, but rootLock is 15 here and 10 in
 	/// FileOptions, so values must not be converted between the two by name.
 	/// </summary>
-	internal enum GroupEditor
+	internal enum DanteIndicatorState
 	{
 		captionSet = 0,
 		urlInitialized = 1,
@@ -133,7 +133,7 @@ namespace AudioEngine
 	}
 
 	/// <summary>
-	/// The first five names and values match FileOptions and GroupEditor.
+	/// The first five names and values match FileOptions and DanteIndicatorState.
 	/// </summary>
 	internal enum IOCard
 	{

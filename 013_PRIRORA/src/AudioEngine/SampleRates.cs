@@ -4,7 +4,7 @@ namespace AudioEngine
 {
     /// <summary>
     /// A sample rate as the DSP engine codes it in its messages (the HC port setup's device rate);
-    /// the codes are those of the Dante indicator states (ServerDictionary).
+    /// the codes are those of the Dante indicator states (DanteIndicatorStateExtensions).
     /// </summary>
     internal enum DspSampleRate
     {
@@ -18,7 +18,7 @@ namespace AudioEngine
         /// </summary>
         public static bool TryConvert(DspSampleRate dspSampleRate, out SampleRate sampleRate)
         {
-            return ((GroupEditor)(int)dspSampleRate).DeleteImage(out sampleRate);
+            return ((DanteIndicatorState)(int)dspSampleRate).DeleteImage(out sampleRate);
         }
     }
 }

@@ -384,8 +384,8 @@ namespace PRIRORA.AudioEngineLib
     ltRtDecoders=new ProcessStore<LtRtDecoderProcess>(destination,effects.GetMaxNum(EffectsRackType.LtRtDecoder,sampleRate));
     autoBpmDataPushReceiver=new AutoBpmDataPushReceiver(dspConnections,autoBpms.GetTotalCount());
     signalDetectorRxMessageHandler=new SignalDetectorRxMessageHandler(dspConnections,effects.GetMaxNum(EffectsRackType.SignalDetector,sampleRate));
-    new OptionsAttribute<BlitsGeneratorProcess>(BlitsGenerators, 7821, dspConnections);
-    new OptionsAttribute<LoudnessMeterProcess>(LoudnessMeters, 8415, dspConnections);
+    new RunningStateMessageHandler<BlitsGeneratorProcess>(BlitsGenerators, 7821, dspConnections);
+    new RunningStateMessageHandler<LoudnessMeterProcess>(LoudnessMeters, 8415, dspConnections);
     // This must run after the connection managers are created. SetActiveDsp fails and logs an
     // error when no manager exists for the rank.
     SetActiveDsp(RedundancyRank.Main);

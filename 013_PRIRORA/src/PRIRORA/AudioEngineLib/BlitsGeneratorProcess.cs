@@ -7,7 +7,7 @@ namespace PRIRORA.AudioEngineLib
     /// Six-channel test-signal generator. It mirrors its state locally, sends each change, and can
     /// compare the processor's replies against that state.
     /// </summary>
-    public class BlitsGeneratorProcess : MeteredProcessBlock, IInOutProcess, CommandResolver
+    public class BlitsGeneratorProcess : MeteredProcessBlock, IInOutProcess, ISettableRunningState
     {
         /// <summary>
         /// Values are sent as plain ints. -1 marks a format component with no leg, and the real
@@ -165,7 +165,7 @@ namespace PRIRORA.AudioEngineLib
         /// The event is raised only on a real change, so repeated sets of the same value are
         /// silent.
         /// </summary>
-        bool CommandResolver.JoinEmulator
+        bool ISettableRunningState.JoinEmulator
         {
             set
             {

@@ -52,9 +52,9 @@ namespace PRIRORA.AudioEngineLib
                        };
 
             var success = true;
-            // PackageResolver.captionSet works as a process-wide busy flag, where 0 means idle.
+            // UpdateInProgressFlag.captionSet works as a process-wide busy flag, where 0 means idle.
             // Only the caller that changes it from 0 to 1 starts an update.
-            if (0 == Interlocked.CompareExchange(ref PackageResolver.captionSet, 1, 0))
+            if (0 == Interlocked.CompareExchange(ref UpdateInProgressFlag.captionSet, 1, 0))
             {
                 // create thread to carry out the update
                 Thread thread = new Thread(() =>
@@ -137,7 +137,7 @@ namespace PRIRORA.AudioEngineLib
             }
             finally
             {
-                Interlocked.Decrement(ref PackageResolver.captionSet);
+                Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
             }
         }
 

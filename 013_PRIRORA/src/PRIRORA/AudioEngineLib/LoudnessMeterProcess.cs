@@ -7,7 +7,7 @@ using PRIRORA.AudioEngineLib;
 namespace PRIRORA.AudioEngineLib
 {
     public sealed class LoudnessMeterProcess
-        : MeteredProcessBlock, IInOutProcess, CommandResolver, IGraphableProcessBlock
+        : MeteredProcessBlock, IInOutProcess, ISettableRunningState, IGraphableProcessBlock
     {
         public const int NumLegs = 6;
         /// <summary>
@@ -199,7 +199,7 @@ namespace PRIRORA.AudioEngineLib
         /// changes. Taking the handler into a local first means a subscriber removed between the
         /// null test and the call cannot cause a null call.
         /// </summary>
-        bool CommandResolver.JoinEmulator
+        bool ISettableRunningState.JoinEmulator
         {
             set
             {

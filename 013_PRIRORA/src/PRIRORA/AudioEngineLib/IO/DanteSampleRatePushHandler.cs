@@ -71,7 +71,7 @@ namespace PRIRORA.AudioEngineLib.IO
             // N.B.: This message contains more than just the sample rate, so we can't use the standard sample
             // rate-receiving machinery.
             int indicator = (int)message.DetachForm();
-            var indicatorState = (GroupEditor)indicator;
+            var indicatorState = (DanteIndicatorState)indicator;
 
             SampleRate sampleRate;
             // An unknown raw value is logged and ignored, and both the fitted flag and the rate

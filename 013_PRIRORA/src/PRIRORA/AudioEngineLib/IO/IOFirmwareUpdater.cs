@@ -103,7 +103,7 @@ namespace PRIRORA.AudioEngineLib.IO
 			// the in-progress states.
 			if (!idle)
 			{
-				Interlocked.Decrement(ref PackageResolver.captionSet);
+				Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
 			}
 		}
 

@@ -6,7 +6,7 @@ namespace AudioEngine
     /// Listens for join-emulator messages. Each message sets JoinEmulator on the process blocks it
     /// names.
     /// </summary>
-    class OptionsAttribute<TProcess> where TProcess : ProcessBlock, CommandResolver
+    class RunningStateMessageHandler<TProcess> where TProcess : ProcessBlock, ISettableRunningState
     {
         private readonly DspConnections connections;
         private readonly ProcessStore<TProcess> processStore;
@@ -38,7 +38,7 @@ namespace AudioEngine
             }
         }
 
-        public OptionsAttribute(ProcessStore<TProcess> processStore, int messageCode, DspConnections connections)
+        public RunningStateMessageHandler(ProcessStore<TProcess> processStore, int messageCode, DspConnections connections)
         {
             this.processStore = processStore;
             this.connections = connections;

@@ -6,9 +6,9 @@ namespace AudioEngine
     /// <summary>
     /// Holds the lower and upper card slots of one connector and passes status changes to both.
     /// </summary>
-    internal class DomainEditor
+    internal class External051CardConnector
     {
-        public DomainEditor(int blacklightPortIndex)
+        public External051CardConnector(int blacklightPortIndex)
         {
             BlacklightPortIndex = blacklightPortIndex;
 
