@@ -20,13 +20,13 @@ namespace PRIRORA.Blacklight
     public sealed class BlacklightPortFactory
     {
         private readonly IBlacklightEnvironment _blacklightEnvironment;
-        private readonly ToolbarDictionary _mainDictionary;
-        private readonly TextFileSerializer _fileSerializer;
+        private readonly BlacklightDeviceTypeHandlers _mainDictionary;
+        private readonly BlacklightPortsRegistrar _fileSerializer;
 
         [ImportingConstructor]
         private BlacklightPortFactory(IBlacklightEnvironment blacklightEnvironment,
-                                       ToolbarDictionary mainDictionary,
-                                       TextFileSerializer fileSerializer)
+                                       BlacklightDeviceTypeHandlers mainDictionary,
+                                       BlacklightPortsRegistrar fileSerializer)
         {
             _blacklightEnvironment = blacklightEnvironment;
             _mainDictionary = mainDictionary;

@@ -35,7 +35,7 @@ namespace PRIRORA.Blacklight
                     }
             }
 
-            // Unsupported rates give 0, which makes TreeNodeSet connect no connectors.
+            // Unsupported rates give 0, which makes BlockTdmLayout connect no connectors.
             return 0;
         }
     }

@@ -22,7 +22,7 @@ namespace PRIRORA.Blacklight
         /// HandleNoDeviceOnPort runs, and the IsFitted handler is attached only after that first
         /// no-device pass.
         /// </summary>
-        internal PrimaryBlacklightPortDriver(int portNumber, BlacklightPortNetDomains blacklightPortNetDomains, IBlacklightEnvironment blacklightEnvironment, ToolbarDictionary deviceTypeDictionary, RedundancyRank dspCoreRedundancyRank)
+        internal PrimaryBlacklightPortDriver(int portNumber, BlacklightPortNetDomains blacklightPortNetDomains, IBlacklightEnvironment blacklightEnvironment, BlacklightDeviceTypeHandlers deviceTypeDictionary, RedundancyRank dspCoreRedundancyRank)
             : base(portNumber, dspCoreRedundancyRank)
         {
             PriroraAssert.Assert(blacklightPortNetDomains != null);
@@ -395,7 +395,7 @@ namespace PRIRORA.Blacklight
 
         private void UpdateDriver()
         {
-            using (var loader = new AspectLoader(_blacklightEnvironment, _madiOnBlacklight,
+            using (var loader = new TdmConfigurator(_blacklightEnvironment, _madiOnBlacklight,
                 ConfiguredBlacklightPortMode, Trace))
             {
                 // The loader is disposed even if FormatDevice throws; formatting is skipped when
@@ -438,7 +438,7 @@ namespace PRIRORA.Blacklight
         private readonly BlacklightPortNetDomains _blacklightPortNetDomains;
         private readonly MadiOnBlacklightDriver _madiOnBlacklight;
         private IBlacklightEnvironment _blacklightEnvironment;
-        private readonly ToolbarDictionary _deviceTypeDictionary;
+        private readonly BlacklightDeviceTypeHandlers _deviceTypeDictionary;
 
         private IProvidesBlacklightPortFunctions _blacklightPortFunctionsProvider;
 

@@ -3,7 +3,7 @@ using PRIRORA.NetworkTypes.IODevice;
 
 namespace Blacklight
 {
-    internal abstract class Condition : PRIRORA.UtilsLib.DisposableObject
+    internal abstract class TdmLayout : PRIRORA.UtilsLib.DisposableObject
     {
         /// <summary>
         /// Receives the connectors to act on; an empty sequence is passed through as is.

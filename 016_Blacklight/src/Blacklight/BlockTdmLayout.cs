@@ -8,12 +8,12 @@ using PRIRORA.UtilsLib;
 
 namespace Blacklight
 {
-    internal class TreeNodeSet : Condition
+    internal class BlockTdmLayout : TdmLayout
     {
         private readonly int _channelFactor;
         private readonly ushort _scale;
 
-        public TreeNodeSet(SampleRate sampleRate)
+        public BlockTdmLayout(SampleRate sampleRate)
         {
             _scale = sampleRate.MadiConnectionChannelCount();
             _channelFactor = sampleRate.BlacklightConnectionChannelCount() / _scale;

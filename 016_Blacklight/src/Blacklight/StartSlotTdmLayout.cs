@@ -11,7 +11,7 @@ namespace Blacklight
     /// <summary>
     /// Defines a TDM configuration over MADI and Blacklight.
     /// </summary>
-    internal class PageHelper : Condition
+    internal class StartSlotTdmLayout : TdmLayout
     {
         #region --- CTOR/INIT ---
 
@@ -19,7 +19,7 @@ namespace Blacklight
         /// Slots are counted in channels, so the start slot is scaled by the channel count. For
         /// example, start slot 2 with a 128-channel rate begins at channel 256 and fills 2 ports.
         /// </summary>
-        public PageHelper(int startSlot, SampleRate sampleRate)
+        public StartSlotTdmLayout(int startSlot, SampleRate sampleRate)
         {
             _channelCount = sampleRate.BlacklightConnectionChannelCount();
             _startSlot = startSlot * _channelCount;

@@ -2,13 +2,13 @@ using System;
 
 namespace Blacklight
 {
-    internal static class WindowStream
+    internal static class TdmLayoutFactory
     {
         /// <summary>
         /// Returns null for InterleavedPorts when locking to MADI over Blacklight is off; callers must allow
         /// for no processor.
         /// </summary>
-        public static Condition UncheckDockingPane(PRIRORA.BulkIO.TdmScheme scheme, int channelCount, PRIRORA.IODevice.SampleRateStatus sampleRateStatus)
+        public static TdmLayout UncheckDockingPane(PRIRORA.BulkIO.TdmScheme scheme, int channelCount, PRIRORA.IODevice.SampleRateStatus sampleRateStatus)
         {
             // With the lock option on, only Block and InterleavedPorts are accepted and any other scheme
             // throws.
@@ -18,9 +18,9 @@ namespace Blacklight
                 {
                     case PRIRORA.BulkIO.TdmScheme.Block:
                         // A missing sample rate becomes the default value (0) rather than failing.
-                        return new TreeNodeSet(sampleRateStatus.SampleRate.GetValueOrDefault());
+                        return new BlockTdmLayout(sampleRateStatus.SampleRate.GetValueOrDefault());
                     case PRIRORA.BulkIO.TdmScheme.InterleavedPorts:
-                        return new StreamSite();
+                        return new DefaultTdmLayout();
                     default:
                         throw new ArgumentException("Unexpected TdmScheme.");
                 }
@@ -33,7 +33,7 @@ namespace Blacklight
                 default:
                     // Every scheme but InterleavedPorts gets a processor built from the channel count, with
                     // the sample rate defaulting when absent.
-                    return new PageHelper(channelCount, sampleRateStatus.SampleRate.GetValueOrDefault());
+                    return new StartSlotTdmLayout(channelCount, sampleRateStatus.SampleRate.GetValueOrDefault());
             }
         }
     }

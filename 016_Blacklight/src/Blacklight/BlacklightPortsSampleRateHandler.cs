@@ -13,14 +13,14 @@ namespace Blacklight
     /// handler.
     /// </summary>
     [Export(typeof(IServerBootstrapComponent))]
-    internal class ConditionDesigner : ServerBootstrapComponent
+    internal class BlacklightPortsSampleRateHandler : ServerBootstrapComponent
     {
-        private readonly TextFileSerializer _serializer;
+        private readonly BlacklightPortsRegistrar _serializer;
 
         private readonly BlacklightPortDriversManager _portDriversManager;
 
         [ImportingConstructor]
-        public ConditionDesigner(TextFileSerializer serializer, BlacklightPortDriversManager portDriversManager,
+        public BlacklightPortsSampleRateHandler(BlacklightPortsRegistrar serializer, BlacklightPortDriversManager portDriversManager,
             IBlacklightEnvironment environment)
         {
             _serializer = serializer;

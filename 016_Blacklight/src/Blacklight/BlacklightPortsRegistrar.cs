@@ -12,11 +12,11 @@ namespace Blacklight
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    internal sealed class TextFileSerializer
+    internal sealed class BlacklightPortsRegistrar
     {
         #region --- CTOR/INIT ---
         [ImportingConstructor]
-        private TextFileSerializer(
+        private BlacklightPortsRegistrar(
             LocalHostBlacklightConnectionFactory localHostBlacklightConnectionFactory,
             IBlacklightEnvironment blacklightEnvironment)
         {
@@ -61,7 +61,7 @@ namespace Blacklight
             var localBlacklightTerminal = _localHostBlacklightConnectionFactory.GetLocalBlacklightTerminal(portDriver);
 
             // The invoker is disposed as soon as both channel sets have been registered.
-            using (var info = new SolutionInvoker(portDriver, _blacklightEnvironment))
+            using (var info = new BlacklightPortChannels(portDriver, _blacklightEnvironment))
             {
                 // Sources are registered before destinations, both at the same terminal.
                 DspAudioSlotAssignmentRegistry.Sources.RegisterIncrementalAssignmentsAtTerminal(

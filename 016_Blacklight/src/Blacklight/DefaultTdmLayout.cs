@@ -5,10 +5,10 @@ namespace Blacklight
     using PRIRORA.BulkIO;
     using PRIRORA.UtilsLib;
 
-    internal class StreamSite : Condition
+    internal class DefaultTdmLayout : TdmLayout
     {
 
-        public StreamSite()
+        public DefaultTdmLayout()
         {
             
         }

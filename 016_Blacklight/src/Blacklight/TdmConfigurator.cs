@@ -11,11 +11,11 @@ namespace Blacklight
     /// <summary>
     /// Helper class which applies TDM configurations on a card basis.
     /// </summary>
-    internal class AspectLoader : DisposableObject
+    internal class TdmConfigurator : DisposableObject
     {
         #region --- CTOR/INIT ---
 
-        public AspectLoader(
+        public TdmConfigurator(
             IBlacklightEnvironment blacklightEnvironment,
             MadiOnBlacklightDriver madiOnBlacklightDriver,
             IProvidesBlacklightPortMode blacklightPortMode,
@@ -67,7 +67,7 @@ namespace Blacklight
         {
             // The scheme is pushed to every connector before the configuration is built, even when
             // no configuration comes back.
-            using (var newConfig = WindowStream.UncheckDockingPane(ApplyTdmScheme(), startSlot, _blacklightEnvironment.SampleRateStatus))
+            using (var newConfig = TdmLayoutFactory.UncheckDockingPane(ApplyTdmScheme(), startSlot, _blacklightEnvironment.SampleRateStatus))
             {
                 // A null configuration leaves the port connections exactly as they were.
                 if (newConfig == null)

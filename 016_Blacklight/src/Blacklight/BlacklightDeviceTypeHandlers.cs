@@ -12,12 +12,12 @@ namespace Blacklight
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    internal sealed class ToolbarDictionary
+    internal sealed class BlacklightDeviceTypeHandlers
     {
         private readonly Dictionary<BlacklightDeviceType, IHandlesBlacklightDeviceType> _handledTypes;
 
         [ImportingConstructor]
-        private ToolbarDictionary([ImportMany] IEnumerable<IHandlesBlacklightDeviceType> handledTypes)
+        private BlacklightDeviceTypeHandlers([ImportMany] IEnumerable<IHandlesBlacklightDeviceType> handledTypes)
         {
             // Two handlers for the same device type make ToDictionary throw, so composition fails.
             _handledTypes = handledTypes.ToDictionary(ht => ht.HandledDeviceType, ht => ht);

@@ -12,12 +12,12 @@ namespace Blacklight
     /// <summary>
     /// Class to retrieve the input and output within all of the configured MADI ports.
     /// </summary>
-    internal sealed class SolutionInvoker : DisposableObject
+    internal sealed class BlacklightPortChannels : DisposableObject
     {
 
         #region --- CTOR/INIT ---
 
-        public SolutionInvoker(PrimaryBlacklightPortDriver blacklightPortDriver, IBlacklightEnvironment blacklightEnvironment)
+        public BlacklightPortChannels(PrimaryBlacklightPortDriver blacklightPortDriver, IBlacklightEnvironment blacklightEnvironment)
         {
             PriroraAssert.Assert(blacklightPortDriver != null);
 
