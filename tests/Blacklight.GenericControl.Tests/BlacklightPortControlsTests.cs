@@ -120,7 +120,7 @@ namespace PRIRORA.Blacklight.GenericControl.Tests
 
         private BlacklightFixture Rig => fixture.Rig;
 
-        /// <summary>A port controller of the kind GlobalBlacklightController makes for a driver (PathLayout, StreamSet).</summary>
+        /// <summary>A port controller of the kind GlobalBlacklightController makes for a driver (PrimaryPortController, SecondaryPortController).</summary>
         private static Controller PortController(string kind, params object[] arguments) =>
             (Controller)Activator.CreateInstance(typeof(GlobalBlacklightController).Assembly.GetType("Blacklight.GenericControl." + kind, true),
                 BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, arguments, null);
@@ -136,8 +136,8 @@ namespace PRIRORA.Blacklight.GenericControl.Tests
         public void APortControllerShowsThePortsConfiguredAndDetectedDeviceTypes()
         {
             var main = Rig.Main(0);
-            PortController("PathLayout", main, fixture.DeviceManager).InitControl();
-            PortController("StreamSet", (SecondaryBlacklightPortDriver)Rig.Backup(0)).InitControl();
+            PortController("PrimaryPortController", main, fixture.DeviceManager).InitControl();
+            PortController("SecondaryPortController", (SecondaryBlacklightPortDriver)Rig.Backup(0)).InitControl();
             var configured = PortFunction("ConfiguredBlacklightDeviceType", 1, 0);
             var detected = PortFunction("BlacklightDeviceType", 1, 0);
             var backupName = PortFunction("PortName", 1, 1);

@@ -32,7 +32,7 @@ namespace PRIRORA.Blacklight.GenericControl
         /// </summary>
         private readonly BlacklightPortDriversManager blacklightPortDriversManager;
         private readonly BlacklightIOProvider m_GlobalBlacklight;
-        private readonly global::Blacklight.GenericControl.ReferenceStream[] blacklightPorts;
+        private readonly global::Blacklight.GenericControl.BlacklightPortControllerBase[] blacklightPorts;
 
         /// <summary>
         /// The configured device types assigner.
@@ -77,7 +77,7 @@ namespace PRIRORA.Blacklight.GenericControl
         /// Maps each driver to its controller kind; any driver that is neither primary nor
         /// secondary makes the whole construction throw.
         /// </summary>
-        private static global::Blacklight.GenericControl.ReferenceStream[] CreatePortControllers(
+        private static global::Blacklight.GenericControl.BlacklightPortControllerBase[] CreatePortControllers(
              IEnumerable<BlacklightPortDriver> blacklightPortDrivers, DeviceManager deviceManager)
         {
             return blacklightPortDrivers
@@ -90,7 +90,7 @@ namespace PRIRORA.Blacklight.GenericControl
         /// </summary>
         /// <param name="blacklightPortDriver">The blacklight port driver.</param>
         /// <param name="deviceManager">The device manager.</param>
-        private static global::Blacklight.GenericControl.ReferenceStream ResolvePortController(BlacklightPortDriver blacklightPortDriver, DeviceManager deviceManager)
+        private static global::Blacklight.GenericControl.BlacklightPortControllerBase ResolvePortController(BlacklightPortDriver blacklightPortDriver, DeviceManager deviceManager)
         {
             PriroraAssert.Assert(blacklightPortDriver != null);
             PriroraAssert.Assert(deviceManager != null);
@@ -105,7 +105,7 @@ namespace PRIRORA.Blacklight.GenericControl
                 // functions read PeripheralSampleRateProvider when they are created.
                 primaryPort.PeripheralSampleRateProvider = new SampleRateStatusProvider(
                     AudioEngineLib.AudioEngine.Instance.GetActiveDspBlacklightDeviceDanteSampleRateStatus(portRegular), "Primary Blacklight Port");
-                return new global::Blacklight.GenericControl.PathLayout(primaryPort, deviceManager);
+                return new global::Blacklight.GenericControl.PrimaryPortController(primaryPort, deviceManager);
             }
 
             var secondaryPort = blacklightPortDriver as SecondaryBlacklightPortDriver;
@@ -113,7 +113,7 @@ namespace PRIRORA.Blacklight.GenericControl
             {
                 secondaryPort.PeripheralSampleRateProvider = new SampleRateStatusProvider(
                     AudioEngineLib.AudioEngine.Instance.GetActiveDspBlacklightDeviceDanteSampleRateStatus(portRegular), "Secondary Blacklight Port");
-                return new global::Blacklight.GenericControl.StreamSet(secondaryPort);
+                return new global::Blacklight.GenericControl.SecondaryPortController(secondaryPort);
             }
             // Only the two known driver kinds are supported.
             throw new NotSupportedException();
@@ -129,7 +129,7 @@ namespace PRIRORA.Blacklight.GenericControl
             get { return Enumerable.Range(0, AssignerRegularityHelper.Max(AssignerRegularity.BlacklightPort)); }
         }
 
-        internal IEnumerable<global::Blacklight.GenericControl.ReferenceStream> PrintAddin
+        internal IEnumerable<global::Blacklight.GenericControl.BlacklightPortControllerBase> PrintAddin
         {
             get
             {
@@ -204,7 +204,7 @@ namespace PRIRORA.Blacklight.GenericControl
             // always added.
             if (Options.Options.IsLiveFamily)
                 MakePortModeCommands();
-            new global::Blacklight.GenericControl.RegistryContext(iocommandLevel.CmdLevel, PrintAddin);
+            new global::Blacklight.GenericControl.ListPortsCommand(iocommandLevel.CmdLevel, PrintAddin);
         }
 
         /// <summary>
@@ -221,13 +221,13 @@ namespace PRIRORA.Blacklight.GenericControl
             var physicalBlacklightPortModeLevel = new CmdInterp.CmdLevel("PhysicalPortMode", "Commands relating to the PhysicalPortMode.");
             mParent.AddCmd(physicalBlacklightPortModeLevel);
 
-            new global::Blacklight.GenericControl.ActionSite(configuredBlacklightPortModeLevel);
-            new global::Blacklight.GenericControl.AssistantSite(configuredBlacklightPortModeLevel, PrintAddin);
-            new global::Blacklight.GenericControl.OptionsSettings(configuredBlacklightPortModeLevel, PrintAddin);
-            new global::Blacklight.GenericControl.ComponentOptions(physicalBlacklightPortModeLevel);
-            new global::Blacklight.GenericControl.IconFactory(physicalBlacklightPortModeLevel, PrintAddin);
+            new global::Blacklight.GenericControl.ValidConfiguredPortModesCommand(configuredBlacklightPortModeLevel);
+            new global::Blacklight.GenericControl.ConfiguredPortModesCommand(configuredBlacklightPortModeLevel, PrintAddin);
+            new global::Blacklight.GenericControl.SetConfiguredPortModeCommand(configuredBlacklightPortModeLevel, PrintAddin);
+            new global::Blacklight.GenericControl.ValidPhysicalPortModesCommand(physicalBlacklightPortModeLevel);
+            new global::Blacklight.GenericControl.PhysicalPortModesCommand(physicalBlacklightPortModeLevel, PrintAddin);
 
-            new global::Blacklight.GenericControl.ProcessScope(physicalBlacklightPortModeLevel, PrintAddin);
+            new global::Blacklight.GenericControl.SetPhysicalPortModeCommand(physicalBlacklightPortModeLevel, PrintAddin);
         }
     }
 }

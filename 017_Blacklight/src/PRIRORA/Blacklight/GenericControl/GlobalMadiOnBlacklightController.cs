@@ -120,7 +120,7 @@ namespace PRIRORA.Blacklight.GenericControl
         {
             // Controllers are taken from the primary port controllers of the child controller; the
             // range drivers passed in are not used.
-            var pathLayouts = childController.PrintAddin.OfType<global::Blacklight.GenericControl.PathLayout>();
+            var pathLayouts = childController.PrintAddin.OfType<global::Blacklight.GenericControl.PrimaryPortController>();
             return pathLayouts.Select(o => o.MadiOnBlacklightController).ToArray();
         }
     }

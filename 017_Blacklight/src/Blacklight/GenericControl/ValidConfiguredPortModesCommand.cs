@@ -8,12 +8,12 @@ namespace Blacklight.GenericControl
   /// <summary>
   /// Adds the service command that lists the valid configured port modes.
   /// </summary>
-  class ActionSite
+  class ValidConfiguredPortModesCommand
   {
-    public ActionSite(CmdLevel parentCmdLevel)
+    public ValidConfiguredPortModesCommand(CmdLevel parentCmdLevel)
     {
       PriroraAssert.Assert(parentCmdLevel != null, "parentCmdLevel != null");
-      // This uses the same command name as ComponentOptions; the outcome depends on how CmdLevel
+      // This uses the same command name as ValidPhysicalPortModesCommand; the outcome depends on how CmdLevel
       // treats duplicate names.
       parentCmdLevel.AddCmd(new Cmd("LiStModes", "List all entries of enum BlacklightPortMode.",
         OnListBlacklightPortModes));

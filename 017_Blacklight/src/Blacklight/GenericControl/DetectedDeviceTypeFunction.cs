@@ -12,9 +12,9 @@ namespace Blacklight.GenericControl
     /// Publishes the port driver's detected device type to displays as an integer, refreshing
     /// whenever the driver reports a change.
     /// </summary>
-    internal class TemplateSerializer : OutputOnlyAssignerFunction
+    internal class DetectedDeviceTypeFunction : OutputOnlyAssignerFunction
     {
-        public TemplateSerializer(FunctionId functionId, PrimaryBlacklightPortDriver blacklightPortDriver)
+        public DetectedDeviceTypeFunction(FunctionId functionId, PrimaryBlacklightPortDriver blacklightPortDriver)
             : base(functionId, DisplayAs.Default, null)
         {
             PriroraAssert.Assert(functionId != null, "functionId != null");

@@ -16,15 +16,15 @@ namespace Blacklight.GenericControl
     #endregion
 
     [ExcludeFromCodeCoverage]
-    internal class ProcessScope
+    internal class SetPhysicalPortModeCommand
     {
-        private readonly IEnumerable<ReferenceStream> portControllers;
+        private readonly IEnumerable<BlacklightPortControllerBase> portControllers;
 
         /// <summary>
         /// Keeps the controller sequence as given and registers a "Set" command on parentCmdLevel,
         /// which must not be null.
         /// </summary>
-        public ProcessScope(CmdLevel parentCmdLevel, IEnumerable<ReferenceStream> blacklightPortControllers)
+        public SetPhysicalPortModeCommand(CmdLevel parentCmdLevel, IEnumerable<BlacklightPortControllerBase> blacklightPortControllers)
         {
             PriroraAssert.Assert(parentCmdLevel != null, "parentCmdLevel != null");
             portControllers = blacklightPortControllers;
@@ -72,7 +72,7 @@ namespace Blacklight.GenericControl
             optionalArgs.GetEnumValueForArgument("mode", out requestedMode);
 
             // A null result means the index was out of range, and that has already been printed.
-            ReferenceStream blacklightPortControllerToUpdate = GetControllerAtIndex(index);
+            BlacklightPortControllerBase blacklightPortControllerToUpdate = GetControllerAtIndex(index);
 
             if (blacklightPortControllerToUpdate == null)
             {
@@ -87,9 +87,9 @@ namespace Blacklight.GenericControl
                 return;
             }
 
-            // Only PathLayout controllers are updated; others fall through silently. Writing the
+            // Only PrimaryPortController controllers are updated; others fall through silently. Writing the
             // mode goes through the PrimaryBlacklightPortDriver add-in.
-            PathLayout updateDevice = blacklightPortControllerToUpdate as PathLayout;
+            PrimaryPortController updateDevice = blacklightPortControllerToUpdate as PrimaryPortController;
 
             if (updateDevice != null)
             {
@@ -102,15 +102,15 @@ namespace Blacklight.GenericControl
         /// The position is counted among primary controllers in the sequence's enumeration order,
         /// as the LiSt command counts them.
         /// </summary>
-        private ReferenceStream GetControllerAtIndex(int i)
+        private BlacklightPortControllerBase GetControllerAtIndex(int i)
         {
-            ReferenceStream controllerToUpdate;
+            BlacklightPortControllerBase controllerToUpdate;
 
             try
             {
                 // Negative or too-large positions make ElementAt throw
                 // ArgumentOutOfRangeException, which is turned into null and a message.
-                controllerToUpdate = portControllers.Where(c => c is PathLayout).ElementAt(i);
+                controllerToUpdate = portControllers.Where(c => c is PrimaryPortController).ElementAt(i);
             }
             catch (ArgumentOutOfRangeException)
             {

@@ -6,9 +6,9 @@ namespace Blacklight.GenericControl
     /// <summary>
     /// Secondary ports only complete driver init; they have no MADI or device type handling.
     /// </summary>
-    internal class StreamSet : ReferenceStream
+    internal class SecondaryPortController : BlacklightPortControllerBase
     {
-        public StreamSet(SecondaryBlacklightPortDriver blacklightPortDriver)
+        public SecondaryPortController(SecondaryBlacklightPortDriver blacklightPortDriver)
             : base(blacklightPortDriver)
         {
         }

@@ -16,9 +16,9 @@ namespace Blacklight.GenericControl
     /// Only built for the live family; it resets MADI connectors and redundancy when a port's
     /// configured device type changes while the port is in bridge mode.
     /// </summary>
-    internal class TextFileTable
+    internal class BridgeModeMadiDeviceClearer
     {
-        public TextFileTable(PrimaryBlacklightPortDriver blacklightPortDriver, DeviceManager deviceManager, MadiOnBlacklightController madiOnBlacklightController)
+        public BridgeModeMadiDeviceClearer(PrimaryBlacklightPortDriver blacklightPortDriver, DeviceManager deviceManager, MadiOnBlacklightController madiOnBlacklightController)
         {
             PriroraAssert.Assert(blacklightPortDriver != null, "blacklightPortDriver != null");
             PriroraAssert.Assert(deviceManager != null, "deviceManager != null");

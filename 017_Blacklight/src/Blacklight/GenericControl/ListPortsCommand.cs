@@ -11,12 +11,12 @@ namespace Blacklight.GenericControl
   /// <summary>
   /// Adds a command that prints a table of fitted, lock and active state for each port driver.
   /// </summary>
-  class RegistryContext
+  class ListPortsCommand
   {
-    private readonly IReadOnlyList<ReferenceStream> m_blacklightPortDrivers;
+    private readonly IReadOnlyList<BlacklightPortControllerBase> m_blacklightPortDrivers;
 
-    public RegistryContext(CmdLevel parentCmdLevel,
-      IEnumerable<ReferenceStream> surfaceHardware)
+    public ListPortsCommand(CmdLevel parentCmdLevel,
+      IEnumerable<BlacklightPortControllerBase> surfaceHardware)
     {
       PriroraAssert.Assert(parentCmdLevel != null, "parentCmdLevel != null");
       // The drivers are copied once here, so drivers added to the source later are not listed.
@@ -28,20 +28,20 @@ namespace Blacklight.GenericControl
     /// The columns cast SaveAddin to HardwareObject and Card. A driver whose addin is not of those
     /// types throws while the table is built, and ListPorts has no catch.
     /// </summary>
-    static readonly Tabulator<ReferenceStream> tabulator = new Tabulator<ReferenceStream>(
-      new ColumnDefinition<ReferenceStream>(
+    static readonly Tabulator<BlacklightPortControllerBase> tabulator = new Tabulator<BlacklightPortControllerBase>(
+      new ColumnDefinition<BlacklightPortControllerBase>(
         "Name",
         driver => driver.SaveAddin.SystemName
       ),
-      new ColumnDefinition<ReferenceStream>(
+      new ColumnDefinition<BlacklightPortControllerBase>(
         "Is Fitted",
         driver => ((HardwareObject)driver.SaveAddin).IsFitted
       ),
-      new ColumnDefinition<ReferenceStream>(
+      new ColumnDefinition<BlacklightPortControllerBase>(
         "Lock Status",
         driver => driver.SaveAddin.LockStatus
       ),
-      new ColumnDefinition<ReferenceStream>(
+      new ColumnDefinition<BlacklightPortControllerBase>(
         "Is Active",
         driver => ((Card)driver.SaveAddin).IsActive
       )

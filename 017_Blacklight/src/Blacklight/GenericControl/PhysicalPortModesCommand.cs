@@ -11,16 +11,16 @@ namespace Blacklight.GenericControl
   /// <summary>
   /// Adds a command that lists the physical port mode of each port driver.
   /// </summary>
-  class IconFactory
+  class PhysicalPortModesCommand
   {
-    private readonly IEnumerable<ReferenceStream> m_surfaceHardware;
+    private readonly IEnumerable<BlacklightPortControllerBase> m_surfaceHardware;
 
-    public IconFactory(CmdLevel parentCmdLevel,
-      IEnumerable<ReferenceStream> surfaceHardware)
+    public PhysicalPortModesCommand(CmdLevel parentCmdLevel,
+      IEnumerable<BlacklightPortControllerBase> surfaceHardware)
     {
       PriroraAssert.Assert(parentCmdLevel != null, "parentCmdLevel != null");
       m_surfaceHardware = surfaceHardware;
-      // This uses the same command name as AssistantSite's command.
+      // This uses the same command name as ConfiguredPortModesCommand's command.
       parentCmdLevel.AddCmd(new Cmd("LiSt", "List the Configured PhysicalPortMode for all blacklight ports.",
         OnListConfig));
     }
@@ -43,9 +43,9 @@ namespace Blacklight.GenericControl
 
       var printQueue = new Dictionary<int, PhysicalPortMode>();
 
-      // As in AssistantSite, only PathLayout entries are counted, indexed from 0 in enumeration
+      // As in ConfiguredPortModesCommand, only PrimaryPortController entries are counted, indexed from 0 in enumeration
       // order.
-      foreach (var driver in m_surfaceHardware.Where(i => i is PathLayout))
+      foreach (var driver in m_surfaceHardware.Where(i => i is PrimaryPortController))
       {
         // A cast failure is caught by OnListConfig and printed.
         var portMode = ((PrimaryBlacklightPortDriver)driver.SaveAddin).PhysicalPortMode.PhysicalPortMode;

@@ -11,13 +11,13 @@ namespace Blacklight.GenericControl
   /// <summary>
   /// Adds a command that lists the configured port mode of each port driver.
   /// </summary>
-  class AssistantSite
+  class ConfiguredPortModesCommand
 
   {
-    private readonly IEnumerable<ReferenceStream> m_surfaceHardware;
+    private readonly IEnumerable<BlacklightPortControllerBase> m_surfaceHardware;
 
-    public AssistantSite(CmdLevel parentCmdLevel,
-      IEnumerable<ReferenceStream> surfaceHardware)
+    public ConfiguredPortModesCommand(CmdLevel parentCmdLevel,
+      IEnumerable<BlacklightPortControllerBase> surfaceHardware)
     {
       PriroraAssert.Assert(parentCmdLevel != null, "parentCmdLevel != null");
       // The sequence is kept lazily and enumerated again on each command, so it shows the current
@@ -45,9 +45,9 @@ namespace Blacklight.GenericControl
 
       var printQueue = new Dictionary<int, BlacklightPortMode>();
 
-      // Only PathLayout entries are listed. The index is their position among those entries, not a
+      // Only PrimaryPortController entries are listed. The index is their position among those entries, not a
       // port number.
-      foreach (var driver in m_surfaceHardware.Where(i => i is PathLayout))
+      foreach (var driver in m_surfaceHardware.Where(i => i is PrimaryPortController))
       {
         // This throws if SaveAddin is not a PrimaryBlacklightPortDriver; OnListConfig catches it
         // and prints the message.

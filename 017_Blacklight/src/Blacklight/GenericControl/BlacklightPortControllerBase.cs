@@ -15,10 +15,10 @@ using Options;
 namespace Blacklight.GenericControl
 {
     /// <summary>
-    /// A ReferenceStream provides the base functionality for generic control common to both Primary and Secondary
+    /// A BlacklightPortControllerBase provides the base functionality for generic control common to both Primary and Secondary
     /// Blacklight ports.
     /// </summary>
-    internal abstract class ReferenceStream : Controller
+    internal abstract class BlacklightPortControllerBase : Controller
     {
 
         private readonly PRIRORA.Blacklight.BlacklightPortDriver portDriver;
@@ -30,7 +30,7 @@ namespace Blacklight.GenericControl
         /// Takes the driver this port controller exposes; the function ID builder is derived from
         /// it, so it must be non-null and of primary or secondary kind.
         /// </summary>
-        protected ReferenceStream(PRIRORA.Blacklight.BlacklightPortDriver blacklightPortDriver)
+        protected BlacklightPortControllerBase(PRIRORA.Blacklight.BlacklightPortDriver blacklightPortDriver)
         {
             PriroraAssert.Assert(blacklightPortDriver != null);
 

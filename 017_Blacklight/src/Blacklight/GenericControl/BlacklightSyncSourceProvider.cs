@@ -13,10 +13,10 @@ namespace Blacklight.GenericControl
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export(typeof(IProvidesSyncSourceAvailability))]
-    internal sealed class ContextCollection : IProvidesSyncSourceAvailability
+    internal sealed class BlacklightSyncSourceProvider : IProvidesSyncSourceAvailability
     {
         [ImportingConstructor]
-        private ContextCollection(BlacklightPortDriversManager blacklightPortDrivers, GlobalBlacklightController globalBlacklightController)
+        private BlacklightSyncSourceProvider(BlacklightPortDriversManager blacklightPortDrivers, GlobalBlacklightController globalBlacklightController)
         {
             // Only primary port drivers are monitored as sync sources; secondary drivers in the
             // collection are filtered out.

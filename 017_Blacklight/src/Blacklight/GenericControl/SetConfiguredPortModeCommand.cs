@@ -16,15 +16,15 @@ namespace Blacklight.GenericControl
     #endregion
 
     [ExcludeFromCodeCoverage]
-    internal class OptionsSettings
+    internal class SetConfiguredPortModeCommand
     {
-        private readonly IEnumerable<ReferenceStream> portControllers;
+        private readonly IEnumerable<BlacklightPortControllerBase> portControllers;
 
         /// <summary>
         /// Keeps the controller sequence as given and registers a "Set" command on parentCmdLevel,
         /// which must not be null.
         /// </summary>
-        public OptionsSettings(CmdLevel parentCmdLevel, IEnumerable<ReferenceStream> blacklightPortControllers)
+        public SetConfiguredPortModeCommand(CmdLevel parentCmdLevel, IEnumerable<BlacklightPortControllerBase> blacklightPortControllers)
         {
             PriroraAssert.Assert(parentCmdLevel != null, "parentCmdLevel != null");
             portControllers = blacklightPortControllers;
@@ -74,7 +74,7 @@ namespace Blacklight.GenericControl
 
             // An out-of-range index has already been reported by GetControllerAtIndex, so a null
             // result only needs to stop here.
-            ReferenceStream blacklightPortControllerToUpdate = GetControllerAtIndex(index);
+            BlacklightPortControllerBase blacklightPortControllerToUpdate = GetControllerAtIndex(index);
 
             if (blacklightPortControllerToUpdate == null)
             {
@@ -89,10 +89,10 @@ namespace Blacklight.GenericControl
                 return;
             }
 
-            // Controllers that are not a PathLayout are skipped with no message. A SaveAddin that
+            // Controllers that are not a PrimaryPortController are skipped with no message. A SaveAddin that
             // is not a PrimaryBlacklightPortDriver throws an InvalidCastException, which
             // ExecuteSetCommand reports.
-            PathLayout updateDevice = blacklightPortControllerToUpdate as PathLayout;
+            PrimaryPortController updateDevice = blacklightPortControllerToUpdate as PrimaryPortController;
 
             if (updateDevice != null)
             {
@@ -105,15 +105,15 @@ namespace Blacklight.GenericControl
         /// The index is a position among primary controllers in enumeration order, so it is only
         /// meaningful while that order stays the same.
         /// </summary>
-        private ReferenceStream GetControllerAtIndex(int i)
+        private BlacklightPortControllerBase GetControllerAtIndex(int i)
         {
-            ReferenceStream controllerToUpdate;
+            BlacklightPortControllerBase controllerToUpdate;
 
             try
             {
                 // ElementAt throws ArgumentOutOfRangeException for a negative index or one past
                 // the end; both cases become null plus a console message.
-                controllerToUpdate = portControllers.Where(c => c is PathLayout).ElementAt(i);
+                controllerToUpdate = portControllers.Where(c => c is PrimaryPortController).ElementAt(i);
             }
             catch (ArgumentOutOfRangeException)
             {

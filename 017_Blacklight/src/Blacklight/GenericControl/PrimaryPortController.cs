@@ -6,9 +6,9 @@ using PRIRORA.BulkIO;
 
 namespace Blacklight.GenericControl
 {
-    internal sealed class PathLayout : ReferenceStream
+    internal sealed class PrimaryPortController : BlacklightPortControllerBase
     {
-        public PathLayout(PrimaryBlacklightPortDriver blacklightPortDriver, DeviceManager deviceManager)
+        public PrimaryPortController(PrimaryBlacklightPortDriver blacklightPortDriver, DeviceManager deviceManager)
             : base(blacklightPortDriver)
         {
             PriroraAssert.Assert(blacklightPortDriver != null, "primaryBlacklightPortDriver is null");
@@ -20,7 +20,7 @@ namespace Blacklight.GenericControl
             // field holding it.
             if (Options.Options.IsLiveFamily)
             {
-                new TextFileTable(blacklightPortDriver, deviceManager, _madiOnBlacklightController);
+                new BridgeModeMadiDeviceClearer(blacklightPortDriver, deviceManager, _madiOnBlacklightController);
             }
         }
 
@@ -51,8 +51,8 @@ namespace Blacklight.GenericControl
 
             // These are created after init completes and need no reference, because their driver
             // subscriptions keep them alive.
-            new TemplateSerializer(FunctionIdBuilder.BuildFunctionId("BlacklightDeviceType"), primaryBlacklightPortDriver);
-            new PcitureLoader(FunctionIdBuilder.BuildFunctionId("ConfiguredBlacklightDeviceType"), primaryBlacklightPortDriver);
+            new DetectedDeviceTypeFunction(FunctionIdBuilder.BuildFunctionId("BlacklightDeviceType"), primaryBlacklightPortDriver);
+            new ConfiguredDeviceTypeFunction(FunctionIdBuilder.BuildFunctionId("ConfiguredBlacklightDeviceType"), primaryBlacklightPortDriver);
 
             // Subscribing first and then applying the current state once means a type detected
             // before this point is still applied.

@@ -8,12 +8,12 @@ namespace Blacklight.GenericControl
   /// <summary>
   /// Adds the service command that lists the valid physical port modes.
   /// </summary>
-  class ComponentOptions
+  class ValidPhysicalPortModesCommand
   {
-    public ComponentOptions(CmdLevel parentCmdLevel)
+    public ValidPhysicalPortModesCommand(CmdLevel parentCmdLevel)
     {
       PriroraAssert.Assert(parentCmdLevel != null, "parentCmdLevel != null");
-      // This uses the same name as ActionSite's command; which one runs depends on CmdLevel.
+      // This uses the same name as ValidConfiguredPortModesCommand's command; which one runs depends on CmdLevel.
       parentCmdLevel.AddCmd(new Cmd("LiStModes", "List all entries of enum PhysicalPortMode.",
         OnListPhysicalPortModes));
     }

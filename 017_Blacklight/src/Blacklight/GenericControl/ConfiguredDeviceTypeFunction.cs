@@ -11,16 +11,16 @@ namespace Blacklight.GenericControl
     /// <summary>
     /// This class reports the configured device type of a primary Blacklight port.
     /// </summary>
-    class PcitureLoader : OutputOnlyAssignerFunction
+    class ConfiguredDeviceTypeFunction : OutputOnlyAssignerFunction
     {
         private readonly PRIRORA.Blacklight.PrimaryBlacklightPortDriver blacklightPortDriver;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="PcitureLoader"/> class.
+        /// Initializes a new instance of the <see cref="ConfiguredDeviceTypeFunction"/> class.
         /// </summary>
         /// <param name="functionId">The function ID.</param>
         /// <param name="portDriver">The primary Blacklight port driver.</param>
-        public PcitureLoader(FunctionId functionId, PRIRORA.Blacklight.PrimaryBlacklightPortDriver portDriver) : base(functionId, DisplayAs.Enum, null)
+        public ConfiguredDeviceTypeFunction(FunctionId functionId, PRIRORA.Blacklight.PrimaryBlacklightPortDriver portDriver) : base(functionId, DisplayAs.Enum, null)
         {
             PRIRORA.UtilsLib.PriroraAssert.Assert(functionId != null, "functionId != null");
             PRIRORA.UtilsLib.PriroraAssert.Assert(portDriver != null, "blacklightPortDriver != null");

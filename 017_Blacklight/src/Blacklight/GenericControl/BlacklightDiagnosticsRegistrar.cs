@@ -18,7 +18,7 @@ namespace Blacklight.GenericControl
     [ExcludeFromCodeCoverage]
 
     [Export(typeof(IServerBootstrapComponent))]
-    internal class StoreInvoker : ServerBootstrapComponent
+    internal class BlacklightDiagnosticsRegistrar : ServerBootstrapComponent
     {
         /// <summary>
         /// MEF calls this private constructor. It supplies the single command level and every
@@ -26,7 +26,7 @@ namespace Blacklight.GenericControl
         /// </summary>
         [ImportingConstructor]
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "This logic needs to be seen as only one flow of control; splitting it out creates incomprehensible code.")]
-        private StoreInvoker([Import] IProvidesBlacklightCmdLevel cmdLevelProvider, [ImportMany] IEnumerable<IBlacklightDiagnostic> diagnosticCommands)
+        private BlacklightDiagnosticsRegistrar([Import] IProvidesBlacklightCmdLevel cmdLevelProvider, [ImportMany] IEnumerable<IBlacklightDiagnostic> diagnosticCommands)
         {
             CmdLevel baseCmdLevel = cmdLevelProvider.CmdLevel;
 
