@@ -18,7 +18,7 @@ namespace PRIRORA.WelveZo.Implementation.Tests
         static DeviceId NewDevice() => new DeviceId(new byte[] { 0, 0, 0, 0, 0, 0, 0x55, ++devices });
 
         static Instruction Decode(DeviceId device, MessagePayload payload) =>
-            global::WelveZo.Implementation.PageHelperPaneEditor.ExtractDrive.RegisterAddin(payload, device, ChannelType.Control, ChannelDirection.RX);
+            global::WelveZo.Implementation.InstructionDecoder.ExtractDrive.RegisterAddin(payload, device, ChannelType.Control, ChannelDirection.RX);
 
         static MessagePayload[] Compose<TOperation>(Arguments arguments, bool control = true) where TOperation : Operation
         {

@@ -58,7 +58,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
 
 			var contract = arguments.CommsContract;
 			var hasDeviceContract = ProtocolVersioning.VersionHasDeviceContractVersioning(contract.ProtocolVersion);
-			var headerWords = new global::WelveZo.Implementation.BitmapDictionaryPaneEditor(contract.ProtocolVersion, contract.DeviceContractVersion, operation.OpCode, hasDeviceContract).ResolveDevice;
+			var headerWords = new global::WelveZo.Implementation.MessageHeader(contract.ProtocolVersion, contract.DeviceContractVersion, operation.OpCode, hasDeviceContract).ResolveDevice;
 			var maxBytes = control ? MessagePayload.MaxControlSizeBytes : MessagePayload.MaxMonitoringSizeBytes;
 			var capacityWords = (int)(maxBytes / 4 - headerWords);
 
@@ -142,7 +142,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
 		/// </summary>
 		private static uint[] ComposeParameterBlock(ParameterId parameterId, IList<uint> data, bool legacy, bool containsResultCode)
 		{
-			var header = new global::WelveZo.Implementation.ConditionSetPaneEditor(parameterId, (uint)data.Count, ActionConverterPaneEditor.ListDomain(data), legacy).ExitOptions.ToList();
+			var header = new global::WelveZo.Implementation.ParameterHeader(parameterId, (uint)data.Count, ChecksumExtensions.ListDomain(data), legacy).ExitOptions.ToList();
 			if (containsResultCode)
 			{
 				// The receiver reads a result code between the parameter id (and legacy version) and the size.
@@ -154,7 +154,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
 		private static uint[] ComposeStateWords(ParameterId parameterId, ParameterData state, bool containsResultCode)
 		{
 			PriroraAssert.Assert(state != null);
-			var codec = ComponentSerializerPaneEditor.ExtractDrive.OpenSolution(parameterId);
+			var codec = TypeCodecRegistry.ExtractDrive.OpenSolution(parameterId);
 			if (codec == null)
 			{
 				throw new InvalidOperationException("No codec for parameter " + parameterId);
@@ -170,7 +170,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
 
 		private static MessagePayload ComposePayload(Operation operation, CommsContract contract, bool hasDeviceContract, uint multiPartId, uint multiPartTotal, uint multiPartIndex, IEnumerable<uint> body)
 		{
-			var header = new global::WelveZo.Implementation.BitmapDictionaryPaneEditor(contract.ProtocolVersion, contract.DeviceContractVersion, multiPartId, multiPartTotal, multiPartIndex, operation.OpCode, hasDeviceContract);
+			var header = new global::WelveZo.Implementation.MessageHeader(contract.ProtocolVersion, contract.DeviceContractVersion, multiPartId, multiPartTotal, multiPartIndex, operation.OpCode, hasDeviceContract);
 			var bytes = header.RegisterAddin.Concat(body)
 				.SelectMany(word => new[] { (byte)(word >> 24), (byte)(word >> 16), (byte)(word >> 8), (byte)word })
 				.ToArray();

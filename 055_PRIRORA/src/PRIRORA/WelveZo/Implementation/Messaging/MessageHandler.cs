@@ -50,7 +50,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
 			PriroraAssert.Assert(message != null);
 			// A null instruction means the message produced nothing to publish; it is dropped
 			// without raising an event.
-			var instruction = global::WelveZo.Implementation.PageHelperPaneEditor.ExtractDrive.DeployDeployment(message, channel, direction);
+			var instruction = global::WelveZo.Implementation.InstructionDecoder.ExtractDrive.DeployDeployment(message, channel, direction);
 			if (instruction != null)
 			{
 				OnInstruction(new InstructionEventArgs(instruction, channel, direction));

@@ -10,7 +10,7 @@ namespace PRIRORA.WelveZo.Implementation
     /// <summary>
     /// An OwnerId is sent as two words, high half first.
     /// </summary>
-    internal static class PageScopePaneEditor
+    internal static class OwnerIdCodec
     {
         public const ushort NumWords = 2;
 

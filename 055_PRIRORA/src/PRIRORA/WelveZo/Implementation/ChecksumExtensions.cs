@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 namespace PRIRORA.WelveZo.Implementation {
-	internal static class ActionConverterPaneEditor {
+	internal static class ChecksumExtensions {
 		/// <summary>
 		/// Rotating checksum: each step rotates the running 32-bit sum right by one bit, then adds
 		/// the next word modulo 2^32. An empty sequence gives 0.

@@ -7,7 +7,7 @@ namespace PRIRORA.WelveZo.Implementation
     /// <summary>
     /// Owner level travels as a single word, unchanged.
     /// </summary>
-    internal static class ConnectionSettingsPaneEditor
+    internal static class OwnerLevelCodec
     {
         public const ushort NumWords = 1;
 

@@ -10,7 +10,7 @@ namespace PRIRORA.WelveZo.Implementation
     /// <summary>
     /// An OwnerName is sent as 32 ASCII bytes packed into 8 words.
     /// </summary>
-    internal static class AspectStreamPaneEditor
+    internal static class OwnerNameCodec
     {
         public const ushort NumWords = 8;
 

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace PRIRORA.WelveZo.Implementation {
 	[Type(typeof (byte[]))]
-	internal sealed class LineContextPaneEditor : Streaming.TypeCodec {
+	internal sealed class ByteArrayTypeCodec : Streaming.TypeCodec {
 		/// <summary>
 		/// Each byte is widened to its own word, so n bytes become n words.
 		/// </summary>

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace PRIRORA.WelveZo.Implementation {
 	[Type(typeof (bool))]
-	internal sealed class DeviceAttributePaneEditor : Streaming.TypeCodec {
+	internal sealed class BooleanCodec : Streaming.TypeCodec {
 		public override IEnumerable<uint> Encode(object obj) {
 			UtilsLib.PriroraAssert.Assert(obj is bool);
 			// True is sent as 1 and false as 0, in one word.

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace PRIRORA.WelveZo.Implementation {
 	[Type(typeof (AnalogueInputMode))]
-	internal sealed class ToolboxStackPaneEditor : Streaming.TypeCodec {
+	internal sealed class AnalogueInputModeCodec : Streaming.TypeCodec {
 		public override IEnumerable<uint> Encode(object obj) {
 			UtilsLib.PriroraAssert.Assert(obj is AnalogueInputMode);
 			// One word holding the enum's underlying numeric value.

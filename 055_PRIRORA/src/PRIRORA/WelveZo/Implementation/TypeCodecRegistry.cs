@@ -9,22 +9,22 @@ namespace PRIRORA.WelveZo.Implementation {
 	/// <summary>
 	/// Process-wide registry of codecs, looked up by CLR type or by parameter id.
 	/// </summary>
-	internal sealed class ComponentSerializerPaneEditor {
+	internal sealed class TypeCodecRegistry {
 		private readonly Dictionary<Type, Streaming.TypeCodec> currentPath;
 
 		private readonly Dictionary<ParameterId, Streaming.TypeCodec> currentWindow;
 
-		private ComponentSerializerPaneEditor() {
+		private TypeCodecRegistry() {
 			var codecs = new Streaming.TypeCodec[] {
-				new ToolboxStackPaneEditor(),
-                new DeviceAttributePaneEditor(),
-				new LineContextPaneEditor(),
+				new AnalogueInputModeCodec(),
+                new BooleanCodec(),
+				new ByteArrayTypeCodec(),
 				new Streaming.ColourTypeCodec(),
-				new EmulatorFactoryPaneEditor(),
-				new TemplateEventArgsPaneEditor(),
-				new DialogSetPaneEditor(),
-				new StubDictionaryPaneEditor(),
-				new OptionsInfoPaneEditor()
+				new FloatTypeCodec(),
+				new IntTypeCodec(),
+				new OwnerTypeCodec(),
+				new UInt32TypeCodec(),
+				new VoidTypeCodec()
 			};
 
 			// ToDictionary throws if two codecs report the same EncodedType, so each type may have
@@ -37,9 +37,9 @@ namespace PRIRORA.WelveZo.Implementation {
 		/// <summary>
 		/// Lazy makes the first access build the single instance once, even across threads.
 		/// </summary>
-		private static readonly Lazy<ComponentSerializerPaneEditor> valuesDisposed = new Lazy<ComponentSerializerPaneEditor>(() => new ComponentSerializerPaneEditor());
+		private static readonly Lazy<TypeCodecRegistry> valuesDisposed = new Lazy<TypeCodecRegistry>(() => new TypeCodecRegistry());
 
-		public static ComponentSerializerPaneEditor ExtractDrive { get { return valuesDisposed.Value; } }
+		public static TypeCodecRegistry ExtractDrive { get { return valuesDisposed.Value; } }
 
 		private Dictionary<ParameterId, Streaming.TypeCodec> DeployDeployment() {
 			// Keeps only ParameterId members that carry a TypeAttribute and whose type has a

@@ -5,7 +5,7 @@ using PRIRORA.WelveZo.Implementation;
 using PRIRORA.UtilsLib;
 namespace WelveZo.Implementation
 {
-    internal class BitmapDictionaryPaneEditor
+    internal class MessageHeader
     {
         private readonly Version valuesDisposed;
         private readonly Version currentPath;
@@ -14,7 +14,7 @@ namespace WelveZo.Implementation
         private uint versionSet;
         private readonly uint wrapperToken;
         private readonly bool rootWindow;
-        internal BitmapDictionaryPaneEditor(Version valuesDisposed, Version currentPath, uint currentWindow, uint parentNames, uint versionSet, uint wrapperToken, bool rootWindow)
+        internal MessageHeader(Version valuesDisposed, Version currentPath, uint currentWindow, uint parentNames, uint versionSet, uint wrapperToken, bool rootWindow)
         {
             this.valuesDisposed = valuesDisposed;
             this.currentPath = currentPath;
@@ -25,21 +25,21 @@ namespace WelveZo.Implementation
             this.rootWindow = rootWindow;
         }
 
-        internal BitmapDictionaryPaneEditor(Version valuesDisposed, Version currentPath, uint currentWindow, bool parentNames)
+        internal MessageHeader(Version valuesDisposed, Version currentPath, uint currentWindow, bool parentNames)
             : this(valuesDisposed, currentPath, 0U, 0U, 0U, currentWindow, parentNames)
         {
         }
 
-        internal BitmapDictionaryPaneEditor(BinaryReader valuesDisposed)
+        internal MessageHeader(BinaryReader valuesDisposed)
         {
             PriroraAssert.Assert(valuesDisposed != null);
-            this.valuesDisposed = DomainOptionsPaneEditor.SplitFunction(BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
+            this.valuesDisposed = VersionWordExtensions.SplitFunction(BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
             bool flag = ProtocolVersioning.VersionHasDeviceContractVersioning(this.ProtocolVersion);
             this.currentPath = Version.None;
             this.rootWindow = flag;
             if (flag)
             {
-                this.currentPath = DomainOptionsPaneEditor.SplitFunction(BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
+                this.currentPath = VersionWordExtensions.SplitFunction(BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
             }
             this.MultiPartId = BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed);
             this.MultiPartTotal = BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed);
@@ -94,10 +94,10 @@ namespace WelveZo.Implementation
         {
             get
             {
-                yield return DomainOptionsPaneEditor.ListDomain(this.ProtocolVersion);
+                yield return VersionWordExtensions.ListDomain(this.ProtocolVersion);
                 if (this.HasLegacyParameterVersion)
                 {
-                    yield return DomainOptionsPaneEditor.ListDomain(this.DeviceContractVersion);
+                    yield return VersionWordExtensions.ListDomain(this.DeviceContractVersion);
                 }
                 yield return this.MultiPartId;
                 yield return this.MultiPartTotal;

@@ -11,9 +11,9 @@ namespace PRIRORA.WelveZo.Implementation
     /// Codec for an empty value: it always writes a single zero word and reads nothing.
     /// </summary>
     [Type(typeof(void))]
-    internal sealed class OptionsInfoPaneEditor : TypeCodec
+    internal sealed class VoidTypeCodec : TypeCodec
     {
-        public OptionsInfoPaneEditor()
+        public VoidTypeCodec()
         {
         }
 

@@ -2,7 +2,7 @@ using System;
 
 namespace PRIRORA.WelveZo.Implementation
 {
-	internal static class DomainOptionsPaneEditor
+	internal static class VersionWordExtensions
 	{
 		public static uint ListDomain(this PRIRORA.WelveZo.Version valuesDisposed)
 		{

@@ -4,11 +4,11 @@ using System.Security.Principal;
 using PRIRORA.UtilsLib;
 namespace WelveZo.Implementation
 {
-    internal class FormSettingsPaneEditor
+    internal class MultiPartMessage
     {
         private readonly uint valuesDisposed;
         private readonly IEnumerable<byte>[] currentPath;
-        internal FormSettingsPaneEditor(uint valuesDisposed, uint currentPath)
+        internal MultiPartMessage(uint valuesDisposed, uint currentPath)
         {
             this.valuesDisposed = valuesDisposed;
             this.currentPath = new IEnumerable<byte>[(int)currentPath];

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace PRIRORA.WelveZo.Implementation {
 	[Type(typeof (int))]
-	internal sealed class TemplateEventArgsPaneEditor : Streaming.TypeCodec {
+	internal sealed class IntTypeCodec : Streaming.TypeCodec {
 		public override IEnumerable<uint> Encode(object obj) {
 			// Negative values keep their two's-complement bits, e.g. -1 is sent as 0xFFFFFFFF.
 			yield return (uint)(int)obj;

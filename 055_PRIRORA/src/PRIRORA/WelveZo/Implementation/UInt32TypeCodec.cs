@@ -8,9 +8,9 @@ using PRIRORA.UtilsLib;
 namespace PRIRORA.WelveZo.Implementation
 {
     [Type(typeof(uint))]
-    internal sealed class StubDictionaryPaneEditor : TypeCodec
+    internal sealed class UInt32TypeCodec : TypeCodec
     {
-        public StubDictionaryPaneEditor()
+        public UInt32TypeCodec()
         {
         }
 

@@ -4,19 +4,19 @@ using PRIRORA.WelveZo.Implementation;
 
 namespace WelveZo.Implementation
 {
-	internal class PageHelperPaneEditor
+	internal class InstructionDecoder
 	{
-		private readonly System.Collections.Generic.Dictionary<DanteFacade.DeviceId, System.Collections.Generic.List<FormSettingsPaneEditor>> pendingParts = new System.Collections.Generic.Dictionary<DanteFacade.DeviceId, System.Collections.Generic.List<FormSettingsPaneEditor>>();
+		private readonly System.Collections.Generic.Dictionary<DanteFacade.DeviceId, System.Collections.Generic.List<MultiPartMessage>> pendingParts = new System.Collections.Generic.Dictionary<DanteFacade.DeviceId, System.Collections.Generic.List<MultiPartMessage>>();
 
 		private readonly object pendingPartsLock = new object();
 
-		private PageHelperPaneEditor()
+		private InstructionDecoder()
 		{
 		}
 
-		private static readonly System.Lazy<PageHelperPaneEditor> instance = new System.Lazy<PageHelperPaneEditor>(() => new PageHelperPaneEditor());
+		private static readonly System.Lazy<InstructionDecoder> instance = new System.Lazy<InstructionDecoder>(() => new InstructionDecoder());
 
-		public static PageHelperPaneEditor ExtractDrive => instance.Value;
+		public static InstructionDecoder ExtractDrive => instance.Value;
 
 		public PRIRORA.WelveZo.Implementation.Instruction DeployDeployment(DanteFacade.ConMon.RxMessage message, DanteFacade.ConMon.ChannelType channelType, DanteFacade.ConMon.ChannelDirection channelDirection)
 		{
@@ -54,7 +54,7 @@ namespace WelveZo.Implementation
 				array[i] = PRIRORA.UtilsLib.BinaryReaderHelpers.ReadUInt32BigEndian(reader);
 			}
 			reader.BaseStream.Seek(-(wordCount * 4), System.IO.SeekOrigin.Current);
-			return ActionConverterPaneEditor.ListDomain(array) != expectedChecksum;
+			return ChecksumExtensions.ListDomain(array) != expectedChecksum;
 		}
 
 		private PRIRORA.WelveZo.Implementation.Instruction DecodeParameters(DanteFacade.DeviceId deviceId, PRIRORA.WelveZo.Implementation.CommsContract commsContract, PRIRORA.WelveZo.Implementation.Operations.Operation operation, params System.Collections.Generic.IEnumerable<byte>[] bodies)
@@ -66,7 +66,7 @@ namespace WelveZo.Implementation
 			bool flag = false;
 			while (memoryStream.Position < memoryStream.Length)
 			{
-				ConditionSetPaneEditor parameterHeader = new ConditionSetPaneEditor(binaryReader, commsContract.ProtocolVersion, operation, flag);
+				ParameterHeader parameterHeader = new ParameterHeader(binaryReader, commsContract.ProtocolVersion, operation, flag);
 				if (parameterHeader.Size > DanteFacade.ConMon.MessagePayload.MaxStaticSizeBytes * 4 * 100)
 				{
 					return new PRIRORA.WelveZo.Implementation.Instruction(deviceId, new PRIRORA.WelveZo.Implementation.Operations.Arguments(PRIRORA.WelveZo.Implementation.Operations.Result.DataAssumedCorrupt));
@@ -86,7 +86,7 @@ namespace WelveZo.Implementation
 					}
 					if (((operation as PRIRORA.WelveZo.Implementation.Operations.ParameterOperation)?.ContainsParameterData ?? true) && !flag2)
 					{
-						PRIRORA.WelveZo.Implementation.Streaming.TypeCodec typeCodec = ComponentSerializerPaneEditor.ExtractDrive.OpenSolution(parameterHeader.ParameterId);
+						PRIRORA.WelveZo.Implementation.Streaming.TypeCodec typeCodec = TypeCodecRegistry.ExtractDrive.OpenSolution(parameterHeader.ParameterId);
 						while (memoryStream.Position < num)
 						{
 							PRIRORA.WelveZo.ResultCode resultCode = parameterHeader.ResultCode;
@@ -120,7 +120,7 @@ namespace WelveZo.Implementation
 			PRIRORA.UtilsLib.PriroraAssert.Assert(deviceId != null, "deviceId is null");
 			System.IO.MemoryStream input = new System.IO.MemoryStream(messagePayload.Data, false);
 			System.IO.BinaryReader input2 = new System.IO.BinaryReader(input);
-			BitmapDictionaryPaneEditor header = new BitmapDictionaryPaneEditor(input2);
+			MessageHeader header = new MessageHeader(input2);
 			if (!PRIRORA.WelveZo.Implementation.ProtocolVersioning.VersionIsComprehensible(header.ProtocolVersion))
 			{
 				return new PRIRORA.WelveZo.Implementation.Instruction(deviceId, new PRIRORA.WelveZo.Implementation.Operations.Arguments(PRIRORA.WelveZo.Implementation.Operations.Result.UnsupportedProtocolVersion));
@@ -137,22 +137,22 @@ namespace WelveZo.Implementation
 			{
 				lock (pendingPartsLock)
 				{
-					if (!pendingParts.TryGetValue(deviceId, out List<FormSettingsPaneEditor> value))
+					if (!pendingParts.TryGetValue(deviceId, out List<MultiPartMessage> value))
 					{
-						value = new System.Collections.Generic.List<FormSettingsPaneEditor>();
+						value = new System.Collections.Generic.List<MultiPartMessage>();
 						pendingParts.Add(deviceId, value);
 					}
-					FormSettingsPaneEditor multiPart = value.FirstOrDefault(part => part.MultiPartId == header.MultiPartId);
+					MultiPartMessage multiPart = value.FirstOrDefault(part => part.MultiPartId == header.MultiPartId);
 					if (multiPart == null)
 					{
-						multiPart = new FormSettingsPaneEditor(header.MultiPartId, header.MultiPartTotal);
+						multiPart = new MultiPartMessage(header.MultiPartId, header.MultiPartTotal);
 						value.Add(multiPart);
 					}
 					multiPart.ExtractDrive(header.MultiPartIndex, bytes);
 					if (multiPart.ConnectDevice)
 					{
 						result2 = DecodeParameters(deviceId, commsContract, result, multiPart.Bodies);
-						PRIRORA.UtilsLib.ListExtensions.Remove(value, (object)null, (FormSettingsPaneEditor part, object unused) => part.MultiPartId == header.MultiPartId);
+						PRIRORA.UtilsLib.ListExtensions.Remove(value, (object)null, (MultiPartMessage part, object unused) => part.MultiPartId == header.MultiPartId);
 						if (!value.Any())
 						{
 							pendingParts.Remove(deviceId);

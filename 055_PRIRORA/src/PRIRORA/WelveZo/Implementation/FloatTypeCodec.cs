@@ -4,7 +4,7 @@ using System.IO;
 
 namespace PRIRORA.WelveZo.Implementation {
 	[Type(typeof (float))]
-	internal sealed class EmulatorFactoryPaneEditor : Streaming.TypeCodec {
+	internal sealed class FloatTypeCodec : Streaming.TypeCodec {
 		public override IEnumerable<uint> Encode(object obj) {
 			UtilsLib.PriroraAssert.Assert(obj is float);
 			var value = (float)obj;

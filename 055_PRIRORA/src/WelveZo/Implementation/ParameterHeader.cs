@@ -6,7 +6,7 @@ using PRIRORA.WelveZo.Implementation.Operations;
 using PRIRORA.UtilsLib;
 namespace WelveZo.Implementation
 {
-    internal class ConditionSetPaneEditor
+    internal class ParameterHeader
     {
         private const uint valuesDisposed = 1U;
         private readonly ParameterId currentPath;
@@ -14,7 +14,7 @@ namespace WelveZo.Implementation
         private readonly uint parentNames;
         private readonly uint versionSet;
         private readonly bool wrapperToken;
-        internal ConditionSetPaneEditor(ParameterId valuesDisposed, ResultCode currentPath, uint currentWindow, uint parentNames, bool versionSet)
+        internal ParameterHeader(ParameterId valuesDisposed, ResultCode currentPath, uint currentWindow, uint parentNames, bool versionSet)
         {
             this.currentPath = valuesDisposed;
             this.currentWindow = currentPath;
@@ -23,12 +23,12 @@ namespace WelveZo.Implementation
             this.wrapperToken = versionSet;
         }
 
-        internal ConditionSetPaneEditor(ParameterId valuesDisposed, uint currentPath, uint currentWindow, bool parentNames)
+        internal ParameterHeader(ParameterId valuesDisposed, uint currentPath, uint currentWindow, bool parentNames)
             : this(valuesDisposed, ResultCode.Success, currentPath, currentWindow, parentNames)
         {
         }
 
-        internal ConditionSetPaneEditor(BinaryReader valuesDisposed, Version currentPath, Operation currentWindow, bool parentNames)
+        internal ParameterHeader(BinaryReader valuesDisposed, Version currentPath, Operation currentWindow, bool parentNames)
         {
             PriroraAssert.Assert(valuesDisposed != null);
             this.currentPath = ((ParameterId)BinaryReaderHelpers.ReadUInt32BigEndian(valuesDisposed));
@@ -72,7 +72,7 @@ namespace WelveZo.Implementation
                 yield return (uint)this.ParameterId;
                 if (this.HasLegacyParameterVersion)
                 {
-                    yield return ConditionSetPaneEditor.valuesDisposed;
+                    yield return ParameterHeader.valuesDisposed;
                 }
                 yield return this.Size;
                 yield return this.Checksum;

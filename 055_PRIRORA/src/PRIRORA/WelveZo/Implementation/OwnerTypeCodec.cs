@@ -12,16 +12,16 @@ using PRIRORA.UtilsLib;
 namespace PRIRORA.WelveZo.Implementation
 {
     [Type(typeof(Owner))]
-    internal sealed class DialogSetPaneEditor : TypeCodec
+    internal sealed class OwnerTypeCodec : TypeCodec
     {
         /// <summary>
         /// 2 + 1 + 8 = 11 words per owner.
         /// </summary>
-        private const ushort NumWords = PageScopePaneEditor.NumWords +
-                                        ConnectionSettingsPaneEditor.NumWords +
-                                        AspectStreamPaneEditor.NumWords;
+        private const ushort NumWords = OwnerIdCodec.NumWords +
+                                        OwnerLevelCodec.NumWords +
+                                        OwnerNameCodec.NumWords;
 
-        public DialogSetPaneEditor()
+        public OwnerTypeCodec()
         {
         }
 
@@ -38,9 +38,9 @@ namespace PRIRORA.WelveZo.Implementation
 
             // Order is id, name, level and must match Decode; ToArray builds all words at once, so
             // a bad name fails here and not during later enumeration.
-            return PageScopePaneEditor.SplitFunction(owner.Id)
-                .Concat(AspectStreamPaneEditor.SplitFunction(owner.Name))
-                .Concat(ConnectionSettingsPaneEditor.SplitFunction(owner.Level))
+            return OwnerIdCodec.SplitFunction(owner.Id)
+                .Concat(OwnerNameCodec.SplitFunction(owner.Name))
+                .Concat(OwnerLevelCodec.SplitFunction(owner.Level))
                 .ToArray();
         }
 
@@ -55,13 +55,13 @@ namespace PRIRORA.WelveZo.Implementation
                 );
             }
 
-            OwnerId ownerId = PageScopePaneEditor.DeployDeployment(reader);
+            OwnerId ownerId = OwnerIdCodec.DeployDeployment(reader);
             byte[] nameBytes;
             // The name is decoded before the level to follow the wire order; it is checked only
             // after the level is read so that all 11 words are always consumed and the reader
             // stays aligned for the next value.
-            OwnerName ownerName = AspectStreamPaneEditor.ConnectDevice(reader, out nameBytes);
-            uint ownerLevel = ConnectionSettingsPaneEditor.ConnectDevice(reader);
+            OwnerName ownerName = OwnerNameCodec.ConnectDevice(reader, out nameBytes);
+            uint ownerLevel = OwnerLevelCodec.ConnectDevice(reader);
 
             if (ownerName == null)
             {
