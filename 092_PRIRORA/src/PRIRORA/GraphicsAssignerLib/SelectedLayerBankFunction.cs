@@ -11,7 +11,7 @@ namespace PRIRORA.GraphicsAssignerLib
     {
         private readonly int tileId;
         private readonly AutoEventAssignerControl myControl;
-        private readonly NodeManagerPaneEditor layerBankSwapper;
+        private readonly LayerBankSettingSwapper layerBankSwapper;
 
         /// <summary>
         /// If the bay regular has no tile, construction stops early: the control, plugin args and
@@ -30,7 +30,7 @@ namespace PRIRORA.GraphicsAssignerLib
 
             myControl = new AutoEventAssignerControl("SelectedLayerBankCtrl", AssignerRegularity.AllRegular, regular, 0);
             myControl.DisplayChanged += OnControlDisplayChanged;
-            layerBankSwapper = new NodeManagerPaneEditor(regular);
+            layerBankSwapper = new LayerBankSettingSwapper(regular);
             layerBankSwapper.RegisterAddin(tileId);
 
             // Swap events re-deploy the plugin to whichever tile is now paired with this one.

@@ -8,7 +8,7 @@ namespace PRIRORA.AudioServer.Settings
     /// <summary>
     /// The layer and bank called on each channel bay, kept by the audio server for each panel that connects to it
     /// (reached through <c>Singleton&lt;LayerBankSettingManager&gt;</c>): a "LayerBankSetting" (AllTiles) per bay
-    /// regular (Channel) and connection, as the graphics assigner (092's NodeManagerPaneEditor) looks it up: index the
+    /// regular (Channel) and connection, as the graphics assigner (092's LayerBankSettingSwapper) looks it up: index the
     /// local connection (LocalClient), or 1000 above the remote connection (RemoteClient). A layer and bank sent to it
     /// is shown to every panel on it and kept in the console storage; none is called at first.
     /// </summary>

@@ -12,7 +12,7 @@ namespace GraphicsAssigner {
     /// <summary>
     /// Class for handling assignment of layer bank settings function.
     /// </summary>
-    internal class NodeManagerPaneEditor {
+    internal class LayerBankSettingSwapper {
         /// <summary>
         /// Source for trace.
         /// </summary>
@@ -46,7 +46,7 @@ namespace GraphicsAssigner {
         /// Constructor.
         /// </summary>
         /// <param name="bayRegular">The regular of the bay.</param>
-        public NodeManagerPaneEditor(int bayRegular) {
+        public LayerBankSettingSwapper(int bayRegular) {
             // Both regulars start equal, so until RegisterAddin supplies another bay the function
             // is looked up on this instance's own bay.
             this.bayRegular = bayRegular;
