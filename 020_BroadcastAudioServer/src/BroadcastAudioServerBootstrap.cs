@@ -21,16 +21,16 @@ namespace BroadcastAudioServer
     /// </summary>
     [Export(typeof(IServerBootstrapComponent))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class FunctionDesigner : ServerBootstrapComponent
+    public class BroadcastAudioServerBootstrap : ServerBootstrapComponent
     {
         [ImportingConstructor]
-        private FunctionDesigner(GlobalBlacklightStatusReporter globalBlacklightStatusReporter)
+        private BroadcastAudioServerBootstrap(GlobalBlacklightStatusReporter globalBlacklightStatusReporter)
         {
-			// Creates one ActivatorSite per redundancy rank, each with the reporter for that core
+			// Creates one DspErrorStateBridge per redundancy rank, each with the reporter for that core
 			// rank. The instances are not stored here.
 			foreach (var rank in (RedundancyRank[])Enum.GetValues(typeof(RedundancyRank)))
 			{
-				new ActivatorSite(rank, globalBlacklightStatusReporter.GetReporterByCoreRank(rank));
+				new DspErrorStateBridge(rank, globalBlacklightStatusReporter.GetReporterByCoreRank(rank));
 			}
         }
     }
@@ -59,10 +59,10 @@ namespace BroadcastAudioServer
     internal sealed class GpiIoBootstrap : ServerBootstrapComponent
     {
         private readonly IEnvironment platformServices;
-        private readonly ResourceProvider networkResource;
+        private readonly GpiSubHostDomainsFinder networkResource;
 
         [ImportingConstructor]
-        private GpiIoBootstrap(IEnvironment platformServices, ResourceProvider networkResource)
+        private GpiIoBootstrap(IEnvironment platformServices, GpiSubHostDomainsFinder networkResource)
         {
             this.platformServices = platformServices;
             this.networkResource = networkResource;

@@ -186,7 +186,7 @@ namespace BroadcastAudioServer
       // Reading the singleton is enough to create the ImageQueue instance; the local variable is
       // not used for anything else.
       section.AddLast( CreateInitElement( "TEngine Configuration Manager", new InitElementImpl( parameters => {var queue = Singleton<ImageQueue>.Instance;} ) ) );
-      section.AddLast( CreateInitElement( "Handle pre-registered TCM Domains", new InitElementImpl( parameters => Singleton<SyncCardAdapterManager>.Instance.HandleGpioPreRegisteredToIoNet( ResourceProvider.ExtractDrive.OpenSolution( SubHostID.GPI ) ) ) ) );
+      section.AddLast( CreateInitElement( "Handle pre-registered TCM Domains", new InitElementImpl( parameters => Singleton<SyncCardAdapterManager>.Instance.HandleGpioPreRegisteredToIoNet( GpiSubHostDomainsFinder.ExtractDrive.OpenSolution( SubHostID.GPI ) ) ) ) );
 
       section.AddLast( CreateInitElement( "Init EmberPlus", new InitElementImpl( parameters => new TempestEmberPlusServiceManager () ) ) );
 

@@ -37,8 +37,8 @@ namespace BroadcastAudioServer
 
             Singleton<Interp>.Instance.AddCmd(EngineConfigurationCommands);
 
-            EngineConfigurationCommands.AddCmd(OptionsScope.FormatPciture);
-            EngineConfigurationCommands.AddCmd(ProcessFactory.DeleteImage);
+            EngineConfigurationCommands.AddCmd(SplitModeCommands.FormatPciture);
+            EngineConfigurationCommands.AddCmd(LocalIoFittedCommands.DeleteImage);
         }
 
 #region Constructor

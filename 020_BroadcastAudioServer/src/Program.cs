@@ -12,7 +12,7 @@ namespace BroadcastAudioServer
         /// <summary>
         /// The console application.
         /// </summary>
-        private static readonly PartitionStream application = new PartitionStream();
+        private static readonly BroadcastAudioServerApp application = new BroadcastAudioServerApp();
 
         #endregion
 

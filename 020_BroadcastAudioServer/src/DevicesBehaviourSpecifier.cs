@@ -2,7 +2,7 @@ using PRIRORA.WelveZo.Device;
 
 namespace BroadcastAudioServer
 {
-    internal sealed class MethodCollection : ISpecifiesDevicesBehaviour
+    internal sealed class DevicesBehaviourSpecifier : ISpecifiesDevicesBehaviour
     {
         /// <summary>
         /// Device changes are accepted while the device is offline.

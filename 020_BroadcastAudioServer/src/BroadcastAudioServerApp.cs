@@ -50,13 +50,13 @@ namespace BroadcastAudioServer
     using AudioEngine = PRIRORA.AudioEngineLib.AudioEngine;
     using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
     using SafeShutdown = global::Project.SafeShutdown;
-    class PartitionStream : AudioServerApp
+    class BroadcastAudioServerApp : AudioServerApp
     {
         private const int GpioNameServerSubHostId = 34;
 
         #region construction
 
-        public PartitionStream()
+        public BroadcastAudioServerApp()
         {
         }
 
@@ -210,10 +210,10 @@ namespace BroadcastAudioServer
 
 
 
-            section.AddLast(CreateInitElement("Broadcast Composition Early Preparation", parameters => { PaneHelper.UncheckDockingPane(); }));
+            section.AddLast(CreateInitElement("Broadcast Composition Early Preparation", parameters => { BroadcastCompositionPreparation.UncheckDockingPane(); }));
             section.AddLast(CreateInitElement("Apply processing pack licences", parameters => { Singleton<SystemAudioProcessingPack>.Instance.ApplyPackLicences(false); }));
             AddCommonAudioServerEntriesToInitSection(section);
-            section.AddLast(CreateInitElement("Broadcast Composition Late Preparation", parameters => { PaneHelper.DeleteImage(); }));
+            section.AddLast(CreateInitElement("Broadcast Composition Late Preparation", parameters => { BroadcastCompositionPreparation.DeleteImage(); }));
 
             /*
              * Routing engine + Init using startup work
@@ -223,7 +223,7 @@ namespace BroadcastAudioServer
             section.AddLast(CreateInitElement("Handle pre-registered TCM Domains", parameters =>
             {
                 // Trigger any events queued awaiting for DSP engine to be up and running
-                Singleton<SyncCardAdapterManager>.Instance.HandleGpioPreRegisteredToIoNet(ResourceProvider.Instance.GetRegisteredGpiNumbersUnderSubHost((SubHostID)GpioNameServerSubHostId));
+                Singleton<SyncCardAdapterManager>.Instance.HandleGpioPreRegisteredToIoNet(GpiSubHostDomainsFinder.Instance.GetRegisteredGpiNumbersUnderSubHost((SubHostID)GpioNameServerSubHostId));
             }));
 
 

@@ -14,7 +14,7 @@ namespace BroadcastAudioServer
     /// </summary>
     [Export(typeof(IProvidesSyncSourceAvailability))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    internal sealed class DialogEditor : IProvidesSyncSourceAvailability
+    internal sealed class ConsoleSyncSourceProvider : IProvidesSyncSourceAvailability
     {
         /// <summary>
         /// Created once per instance; the shared creation policy means the program holds one of
@@ -23,7 +23,7 @@ namespace BroadcastAudioServer
         private readonly ConsoleSyncResourceAvailability provisionSyncResources;
 
         [ImportingConstructor]
-        private DialogEditor()
+        private ConsoleSyncSourceProvider()
         {                        
             provisionSyncResources = new ConsoleSyncResourceAvailability();
         }

@@ -34,7 +34,7 @@ namespace BroadcastAudioServer
     /// <summary>
     /// The dante init.
     /// </summary>
-    internal static class PaneHelper
+    internal static class BroadcastCompositionPreparation
     {
         #region Methods
 
@@ -44,7 +44,7 @@ namespace BroadcastAudioServer
         internal static void UncheckDockingPane()
         {
             // Register IP.
-            Singleton<LocalHostProviderManager>.Instance.RegisterLocalHostProvider(new PageProvider());
+            Singleton<LocalHostProviderManager>.Instance.RegisterLocalHostProvider(new LocalMachineHostProvider());
 
             // Registration order matters: the local host provider and the specifiers are
             // registered before the core components start, because those components may query them
@@ -52,8 +52,8 @@ namespace BroadcastAudioServer
             RouteNameGeneratorProvider.RegisterRouteNameGenerator(new RouteNameGenerator());
 
             // Register Broadcast Implementation
-            FileSyncSpecifier.Instance.Specifier = new DeploymentOptions();
-            SnapshotLoadOfLocalHostSpecifier.Instance.RegisterSpecifier(new QueueQueue());
+            FileSyncSpecifier.Instance.Specifier = new DeviceLibraryFileSyncSpecifier();
+            SnapshotLoadOfLocalHostSpecifier.Instance.RegisterSpecifier(new LocalHostSnapshotLoadSpecifier());
             
             // Initialise IO.Core.Dante component importer.
             CoreComponentsImporter.Initialise();
@@ -78,7 +78,7 @@ namespace BroadcastAudioServer
             var ioFactories =
                 new PRIRORA.DraneNo.IODevice.Construction.CoreComponentsInitialiserFactories(
                     () => new ServerEnvironmentConfiguration(),
-                    () => new MethodCollection(),
+                    () => new DevicesBehaviourSpecifier(),
                     () => null); 
 
             PRIRORA.DraneNo.Construction.CoreComponentsInitialiser.Init(coreFactories);
@@ -93,7 +93,7 @@ namespace BroadcastAudioServer
         /// </summary>
         internal static void DeleteImage()
         {
-            ((FileSyncSpecifier.Instance.Specifier as DeploymentOptions))?.InsertEditor();
+            ((FileSyncSpecifier.Instance.Specifier as DeviceLibraryFileSyncSpecifier))?.InsertEditor();
         }
         #endregion
     }

@@ -11,7 +11,7 @@ namespace BroadcastAudioServer
     /// <summary>
     /// Provides host details based on the machine running the program.
     /// </summary>
-    public class PageProvider : IProvidesLocalHost
+    public class LocalMachineHostProvider : IProvidesLocalHost
     {
         private readonly Host _localHost;
         private readonly GroupingID _hostGroupingId;
@@ -20,7 +20,7 @@ namespace BroadcastAudioServer
         /// Constructs/initialises a new "host provider" that will provide details
         /// based on the machine running this program.
         /// </summary>
-        public PageProvider()
+        public LocalMachineHostProvider()
         {
             // Every host this provider reports shares this one grouping, "Local" at index 1.
             _hostGroupingId = new GroupingID("Local", new Index(1));

@@ -11,13 +11,13 @@ namespace BroadcastAudioServer
     /// </summary>
     [Export(typeof(SnapshotLoader))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class ComponentHelper : SnapshotLoader
+    public class FullReplaceSnapshotLoader : SnapshotLoader
     {
         /// <summary>
         /// MEF calls this non-public constructor and supplies both arguments.
         /// </summary>
         [ImportingConstructor]
-        ComponentHelper(SnapshottingContext context, SnapshottedRouteMaker routeMaker)
+        FullReplaceSnapshotLoader(SnapshottingContext context, SnapshottedRouteMaker routeMaker)
             : base(context, routeMaker)
         {
         }

@@ -19,13 +19,13 @@ namespace BroadcastAudioServer
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export(typeof(SnapshotLoader))]
-    public class Solution : SnapshotLoader
+    public class ForceAllSnapshotLoader : SnapshotLoader
     {
         private readonly HostID localHost;
         private readonly SubHost consoleDomain;
 
         [ImportingConstructor]
-        private Solution(
+        private ForceAllSnapshotLoader(
             SnapshottingContext context, 
             SnapshottedRouteMaker makeLoadReadyRouteMax, 
             SubHostLookup subHostLookup)

@@ -18,7 +18,7 @@ namespace BroadcastAudioServer
     /// <summary>
     /// Configures file for syncing the device library.
     /// </summary>
-    internal sealed class DeploymentOptions : ISpecifiesFileSync
+    internal sealed class DeviceLibraryFileSyncSpecifier : ISpecifiesFileSync
     {
         /// <summary>
         /// Shared by all instances and reports Information level and above under the
@@ -40,7 +40,7 @@ namespace BroadcastAudioServer
         /// Runs once before any instance exists, so every instance builds its file path in a
         /// directory that has already been attempted.
         /// </summary>
-        static DeploymentOptions()
+        static DeviceLibraryFileSyncSpecifier()
         {
             // Ensure directory exists (if possible) to store library files in.
             LibraryFileDir = SystemFilePaths.ConfigFileDir;
@@ -62,7 +62,7 @@ namespace BroadcastAudioServer
         /// The file name is "&lt;executable&gt;.IONet.xml" in the config directory, so each
         /// executable keeps its own file.
         /// </summary>
-        internal DeploymentOptions()
+        internal DeviceLibraryFileSyncSpecifier()
         {
             // Based on the executable name append an additional suffix and extension
             LibraryFile = Path.Combine(LibraryFileDir, ProcessUtil.ExecutableName + "." + LibraryFileSuffix + LibraryFileExt);

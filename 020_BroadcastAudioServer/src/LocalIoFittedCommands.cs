@@ -8,7 +8,7 @@ namespace BroadcastAudioServer
     /// <summary>
     /// Provides 'naggy' commands relating to explicit configuration of the local IO fitted state.
     /// </summary>
-    static class ProcessFactory
+    static class LocalIoFittedCommands
     {
         private const string OptionalLocalIoFitted = "Local IO Fitted";        
 

@@ -8,7 +8,7 @@ using PRIRORA.UtilsLib;
 
 namespace BroadcastAudioServer
 {
-    internal sealed class QueueQueue : ISpecifiesSnapshotLoadOfLocalHost
+    internal sealed class LocalHostSnapshotLoadSpecifier : ISpecifiesSnapshotLoadOfLocalHost
     {
         /// <summary>
         /// Only these sub-hosts are restored from a snapshot; any other console sub-host keeps its
@@ -23,7 +23,7 @@ namespace BroadcastAudioServer
 
         HashSet<Domain> ISpecifiesSnapshotLoadOfLocalHost.GetSubDomainsToLoadFromSnapshot(Host host)
         {
-            var fileHelper = new FileHelper
+            var fileHelper = new ConsoleSubHostsMap
             {
                 ConsoleSubHostsById = host.BuildMapOfConsoleSubHostsToIds()
             };
@@ -34,7 +34,7 @@ namespace BroadcastAudioServer
             return subHosts.Any() ? new HashSet<Domain>(subHosts) : null;
         }
 
-        private sealed class FileHelper
+        private sealed class ConsoleSubHostsMap
         {
             public Dictionary<SubHostID, SubHost> ConsoleSubHostsById;
 

@@ -11,7 +11,7 @@ namespace BroadcastAudioServer
     /// Bridges a reporter's error flag into the processing-engine monitor for the given redundancy
     /// rank.
     /// </summary>
-    class ActivatorSite : IReportDspErrorState
+    class DspErrorStateBridge : IReportDspErrorState
     {
         #region Private fields
         private bool _DspErrorState;
@@ -19,7 +19,7 @@ namespace BroadcastAudioServer
         private readonly BlacklightErrorStatusReporter errorStatusReporter;
         #endregion
         #region Constructors
-        internal ActivatorSite(RedundancyRank rank, BlacklightErrorStatusReporter reporter)
+        internal DspErrorStateBridge(RedundancyRank rank, BlacklightErrorStatusReporter reporter)
         {
             // Registration with the rank's monitor happens before the reporter is stored and
             // subscribed; the initial error state is taken from the reporter beforehand.

@@ -6,13 +6,13 @@ namespace BroadcastAudioServer
 {
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export(typeof(SnapshotLoader))]
-    public class PluginManager : SnapshotLoader {
+    public class InitialLoadSnapshotLoader : SnapshotLoader {
 
         /// <summary>
         /// MEF reaches this private constructor through ImportingConstructor.
         /// </summary>
         [ImportingConstructor]
-        PluginManager(SnapshottingContext valuesDisposed, SnapshottedRouteMaker currentPath) 
+        InitialLoadSnapshotLoader(SnapshottingContext valuesDisposed, SnapshottedRouteMaker currentPath) 
             : base(valuesDisposed, currentPath) {
         }
 

@@ -9,17 +9,17 @@ namespace BroadcastAudioServer
 {
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
-    internal sealed class ResourceProvider
+    internal sealed class GpiSubHostDomainsFinder
     {
         private readonly SubHostLookup _subHostLookup;
         /// <summary>
         /// Set by the composition container when it builds the shared part, so Instance is only
         /// usable after composition.
         /// </summary>
-        private static ResourceProvider _instance;
+        private static GpiSubHostDomainsFinder _instance;
 
         [ImportingConstructor]
-        private ResourceProvider(SubHostLookup subHostLookup)
+        private GpiSubHostDomainsFinder(SubHostLookup subHostLookup)
         {
             _subHostLookup = subHostLookup;
             _instance = this;
@@ -35,7 +35,7 @@ namespace BroadcastAudioServer
             SubHostID.ExternalGpi
         };
 
-        public static ResourceProvider Instance
+        public static GpiSubHostDomainsFinder Instance
         {
             get
             {

@@ -9,7 +9,7 @@ namespace BroadcastAudioServer
     /// <summary>
     /// Provides 'naggy' commands relating the configuration of HC devices.
     /// </summary>
-    static class OptionsScope
+    static class SplitModeCommands
     {
         private const string FirstConnection = "Port 1";
         private const string SecondConnection = "Port 2";
