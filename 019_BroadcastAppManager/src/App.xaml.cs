@@ -14,7 +14,7 @@ namespace BroadcastAppManager
 	/// <summary>
 	/// Application logic and initialization for AppManager
 	/// </summary>
-	public class DomainSite : Application
+	public class App : Application
 	{
 		private bool contentLoaded;
 
@@ -28,7 +28,7 @@ namespace BroadcastAppManager
 			}
 		}
 
-		public DomainSite()
+		public App()
 		{
 		}
 
@@ -62,7 +62,7 @@ namespace BroadcastAppManager
 		[STAThread]
 		public static void Main()
 		{
-			DomainSite app = new DomainSite();
+			App app = new App();
 			app.ResolveTreeNode();
 			app.Run();
 		}

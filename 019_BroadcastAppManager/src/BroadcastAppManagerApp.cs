@@ -23,11 +23,11 @@ namespace BroadcastAppManager
 	/// </summary>
 	internal sealed class BroadcastAppManagerApp : PriroraWpfApp
 	{
-		private EditorInvoker dataRoot;
+		private BroadcastAppManagerViewModel dataRoot;
 
 		private BroadcastAppManagerMainWindow menuWindow;
 
-		private EditorInvoker DataRoot
+		private BroadcastAppManagerViewModel DataRoot
 		{
 			get
 			{
@@ -107,9 +107,9 @@ namespace BroadcastAppManager
 			// which all dereference DataRoot.
 			section.AddLast(base.CreateInitElement("Build Data Root", BuildDataRoot));
 			section.AddLast(base.CreateInitProgressReporter(40));
-			// Sets the SolutionTable LoadByDefault properties; they stay null until this runs, so
+			// Sets the BroadcastAppManagerFunctions LoadByDefault properties; they stay null until this runs, so
 			// the startup actions must come after it.
-			section.AddLast(base.CreateInitElement("Create App Manager Functions", (InitParameters parameters) => SolutionTable.CopyActivity()));
+			section.AddLast(base.CreateInitElement("Create App Manager Functions", (InitParameters parameters) => BroadcastAppManagerFunctions.CopyActivity()));
 			section.AddLast(base.CreateInitProgressReporter(50));
 			section.AddLast(base.CreateInitElement("Function and Control Groups", delegate
 			{
@@ -181,7 +181,7 @@ namespace BroadcastAppManager
 
 		private void BuildDataRoot(InitParameters sp)
 		{
-			DataRoot = new EditorInvoker();
+			DataRoot = new BroadcastAppManagerViewModel();
 		}
 
 		private void LoadDataRoot(InitParameters paras)
@@ -204,7 +204,7 @@ namespace BroadcastAppManager
 
 		private void RunStartupActions(InitParameters parameters)
 		{
-			RegistrySerializer.UncheckDockingPane(DataRoot);
+			DefaultAppsLauncher.UncheckDockingPane(DataRoot);
 		}
 
 		private void SetDataContext(InitParameters parameters)

@@ -22,7 +22,7 @@ namespace BroadcastAppManager
         public static readonly FunctionGroupId versionCollection = new FunctionGroupId("BroadcastAppManagerFunctions", AssignerRegularity.Local, 0, 0);
 
         /// <summary>
-        /// Must list the same apps as SolutionTable.CopyActivity; the control and function names
+        /// Must list the same apps as BroadcastAppManagerFunctions.CopyActivity; the control and function names
         /// below are built from these ids.
         /// </summary>
         private readonly string[] appCategories = new[]
@@ -68,7 +68,7 @@ namespace BroadcastAppManager
             foreach (var appCategory in appCategories)
             {
                 // The "LoadByDefault" suffix matches the function name made in
-                // SolutionTable.RegisterAppFunctions. Four functions per app plus three shared
+                // BroadcastAppManagerFunctions.RegisterAppFunctions. Four functions per app plus three shared
                 // gives 23.
                 group.AddFunction(appCategory + "Launch", location: AssignerFunctionLocation.AppLocal)
                      .AddFunction(appCategory + "Loading", location: AssignerFunctionLocation.AppLocal)
@@ -76,7 +76,7 @@ namespace BroadcastAppManager
                      .AddFunction(appCategory + "LoadByDefault", AssignerRegularity.Instance, location: AssignerFunctionLocation.AppLocal);
             }
 
-            // These names match the shared functions created in SolutionTable.CopyActivity.
+            // These names match the shared functions created in BroadcastAppManagerFunctions.CopyActivity.
             group.AddFunction("AggregateLoading", location: AssignerFunctionLocation.AppLocal)
                  .AddFunction("LoadMinimised", AssignerRegularity.Instance, location: AssignerFunctionLocation.AppLocal)
                  .AddFunction("ResetWindowAttributes", location: AssignerFunctionLocation.AppLocal);

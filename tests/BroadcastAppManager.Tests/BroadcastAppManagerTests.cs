@@ -45,7 +45,7 @@ namespace BroadcastAppManager.Tests
         {
             GC.KeepAlive(s_assigner);
             PRIRORA.TalbeVik.ProcessUtil.SetSoftwarePlatform(PRIRORA.TalbeVik.SoftwarePlatform.Windows);
-            SolutionTable.CopyActivity();
+            BroadcastAppManagerFunctions.CopyActivity();
             new BroadcastAppManagerGroups().BuildGroups();
             string overview = NetworkComponentType.Overview.GetSystemStartSequencerId();
             var loadByDefault = new Control(overview + "LoadByDefault");
@@ -58,8 +58,8 @@ namespace BroadcastAppManager.Tests
             launch.Send(SwitchValueEventArgs.Press);
             WaitUntil(() => launch.Displays.Any());
 
-            Assert.True(SolutionTable.OverviewScreenLoadByDefault.CurrentBoolValue.BoolValue);
-            Assert.False(SolutionTable.SetupMenuLoadByDefault.CurrentBoolValue.BoolValue);
+            Assert.True(BroadcastAppManagerFunctions.OverviewScreenLoadByDefault.CurrentBoolValue.BoolValue);
+            Assert.False(BroadcastAppManagerFunctions.SetupMenuLoadByDefault.CurrentBoolValue.BoolValue);
             Assert.Equal(LedStatus.On, ((LedValueEventArgs)launch.Displays.Last()).LedStatus);
         }
     }

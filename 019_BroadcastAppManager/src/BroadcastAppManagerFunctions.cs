@@ -13,7 +13,7 @@ namespace BroadcastAppManager
     /// Creates the app manager functions once at startup; the LoadByDefault properties are null
     /// before CopyActivity runs.
     /// </summary>
-    public static class SolutionTable
+    public static class BroadcastAppManagerFunctions
     {
         public static void CopyActivity()
         {

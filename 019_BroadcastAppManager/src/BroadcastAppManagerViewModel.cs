@@ -14,7 +14,7 @@ using PRIRORA.AssignerGroups;
 
 namespace BroadcastAppManager
 {
-    class EditorInvoker : ContainerViewModel, IMakesInitialAssignments
+    class BroadcastAppManagerViewModel : ContainerViewModel, IMakesInitialAssignments
     {
         /// <summary>
         /// Each entry pairs a display name with a start sequencer id, and the names do not match
@@ -31,7 +31,7 @@ namespace BroadcastAppManager
         private readonly LedSwitchAssignerControlViewModel resetWindowAttributes = new LedSwitchAssignerControlViewModel();
 
 
-        public EditorInvoker()
+        public BroadcastAppManagerViewModel()
         {
             // Every child field must be added here to belong to this container.
             this.AddChildren(channelView1, overview, automationMenu, effectsMenu, setupMenu, aggregateLoadingBar, loadMinimised, resetWindowAttributes);
