@@ -154,7 +154,7 @@ namespace BroadcastAutomationMenu
             // assignments walk its tree. These elements rely on that order, so keep it.
             section.AddLast(CreateInitElement("Build Data Root", CreateDataRoot));
             section.AddLast(CreateInitElement("Load Data Root", LoadDataRoot));
-            section.AddLast(CreateInitElement("Function and Control Groups", initParameters => PageToken.UncheckDockingPane()));
+            section.AddLast(CreateInitElement("Function and Control Groups", initParameters => AutomationMenuGroups.UncheckDockingPane()));
             section.AddLast(CreateInitElement("Make Initial Assignments", MakeInitialAssignments));
             section.AddLast(CreateInitProgressReporter(40));
         }

@@ -1,12 +1,12 @@
 using System.Windows.Controls;
 namespace BroadcastAutomationMenu
 {
-    public partial class OutlineDesigner : UserControl
+    public partial class SidebarView : UserControl
     {
         /// <summary>
         /// Layout comes entirely from the paired XAML markup; this class adds no behavior.
         /// </summary>
-        public OutlineDesigner()
+        public SidebarView()
         {
             // Must run first, or the markup's content never loads.
             InitializeComponent();

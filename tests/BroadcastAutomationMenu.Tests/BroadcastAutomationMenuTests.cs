@@ -38,7 +38,7 @@ namespace BroadcastAutomationMenu.Tests
 
             var root = new AutomationMenuDataRoot();
             root.Load();
-            PageToken.UncheckDockingPane();
+            AutomationMenuGroups.UncheckDockingPane();
             root.PerformTreeAction<IMakesInitialAssignments>(viewModel => viewModel.MakeInitialAssignments());
 
             Assert.NotNull(SystemSettingsViewer.TheSettingsViewer);

@@ -7,7 +7,7 @@ using PRIRORA.AssignerGroups.GenericFunction;
 
 namespace BroadcastAutomationMenu
 {
-    public static class PageToken
+    public static class AutomationMenuGroups
     {        
         public static void UncheckDockingPane()                        
         {
