@@ -5,20 +5,20 @@ namespace BroadcastChannelView
 {
     sealed class ChannelViewApp : PRIRORA.RalneRen.AppInit.PriroraWpfApp
     {
-        private StreamLoader dataRoot;
-        private ActivityStream menuWindow;
+        private ChannelViewDataRoot dataRoot;
+        private ChannelViewMainWindow menuWindow;
 
         public ChannelViewApp()
         {
         }
 
-        private StreamLoader DataRoot
+        private ChannelViewDataRoot DataRoot
         {
             get { return dataRoot; }
             set { dataRoot = value; }
         }
 
-        private ActivityStream MenuWindow
+        private ChannelViewMainWindow MenuWindow
         {
             get { return menuWindow; }
             set { menuWindow = value; }
@@ -134,7 +134,7 @@ namespace BroadcastChannelView
 
             // Function and control groups are listed after the root is built and before it is
             // loaded.
-            section.AddLast(CreateInitElement("Function and Control Groups", new PRIRORA.TalbeVik.InitElementImpl(parameters => PaneSerializer.ListDomain())));
+            section.AddLast(CreateInitElement("Function and Control Groups", new PRIRORA.TalbeVik.InitElementImpl(parameters => ChannelViewGroups.ListDomain())));
             section.AddLast(CreateInitElement("Load Data Root", new PRIRORA.TalbeVik.InitElementImpl(LoadDataRoot)));
 
             // Initial assignments run over the loaded tree, so this step must stay after Load Data
@@ -182,7 +182,7 @@ namespace BroadcastChannelView
         {
             try
             {
-                MenuWindow = new ActivityStream(PRIRORA.SystemStartSequencerClientLib.SystemStartSequencerClientUtils.GetAppInstanceNumAsString(), GetAppName())
+                MenuWindow = new ChannelViewMainWindow(PRIRORA.SystemStartSequencerClientLib.SystemStartSequencerClientUtils.GetAppInstanceNumAsString(), GetAppName())
                 {
                     Title = PRIRORA.UtilsLib.EnumExtensions.ToDescription(ChannelViewApp.GetComponentType())
                 };
@@ -374,7 +374,7 @@ namespace BroadcastChannelView
 
         private void BuildDataRoot(PRIRORA.TalbeVik.InitParameters parameters)
         {
-            DataRoot = new StreamLoader(ChannelViewApp.GetScreenViewMenuRootItem());
+            DataRoot = new ChannelViewDataRoot(ChannelViewApp.GetScreenViewMenuRootItem());
         }
 
         private void LoadDataRoot(PRIRORA.TalbeVik.InitParameters parameters)

@@ -16,7 +16,7 @@ namespace BroadcastChannelView.Tests
     /// <summary>
     /// The channel view's start steps that need no WPF, as its app (ChannelViewApp) runs them: the assigner
     /// ("CreateAssigner"), its RalneRen step with the app's flags ("InitRalneRen"), the soft key and the function and
-    /// control groups ("Slave Soft Key Function Groups", "Function and Control Groups": PaneSerializer) and the data
+    /// control groups ("Slave Soft Key Function Groups", "Function and Control Groups": ChannelViewGroups) and the data
     /// root's initial assignments ("Make Initial Assignments"). The data root's children are not built here: the channel
     /// details' insert view (067's effects container) freezes WPF brushes, which Mono has not; nor the window, its
     /// DataContext and the keyboard and status windows.
@@ -41,9 +41,9 @@ namespace BroadcastChannelView.Tests
             OnUi(ui, () =>
             {
                 new PRIRORA.GraphicsAssignerLib.SoftKeys.SlaveSoftKeyFunctionGroups();
-                PaneSerializer.ListDomain();
+                ChannelViewGroups.ListDomain();
                 // The data root's own assignments (its children, which WPF's brushes keep from Mono, not built).
-                ((StreamLoader)FormatterServices.GetUninitializedObject(typeof(StreamLoader))).MakeInitialAssignments();
+                ((ChannelViewDataRoot)FormatterServices.GetUninitializedObject(typeof(ChannelViewDataRoot))).MakeInitialAssignments();
             });
 
             Assert.True(Joined(ApplicationViewControllerGroups.RootControlGroupId, ApplicationViewControllerGroups.RootFunctionGroupId));

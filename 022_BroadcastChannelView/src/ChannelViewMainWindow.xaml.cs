@@ -30,7 +30,7 @@ namespace BroadcastChannelView
 	/// <summary>
 	/// Main Channel View window
 	/// </summary>
-	public partial class ActivityStream : ApplicationViewMainWindow, IPopoutWindowParent
+	public partial class ChannelViewMainWindow : ApplicationViewMainWindow, IPopoutWindowParent
 	{
 		private static readonly SeverityTraceSource s_trace = new SeverityTraceSource("MainWindow", System.Diagnostics.SourceLevels.Warning);
 		protected readonly HibernationInputMonitor hibernationInputMonitor;		// handles monitoring the input for Hibernation
@@ -52,7 +52,7 @@ namespace BroadcastChannelView
 		/// Construct the window and its components
 		/// </summary>
 		/// <param name="config">Args to auto-construct.</param>
-		public ActivityStream(string config, string identity) : base("BroadcastChannelView" + config, identity)
+		public ChannelViewMainWindow(string config, string identity) : base("BroadcastChannelView" + config, identity)
 		{
 			InitializeComponent();
 			AttachEventHandlers();
@@ -120,7 +120,7 @@ namespace BroadcastChannelView
 		/// </summary>
 		private void ChannelStripView_ShowDetailsRequested(object sender, RoutedEventArgs e)
 		{
-			if (DataContext is StreamLoader viewModel)
+			if (DataContext is ChannelViewDataRoot viewModel)
 			{
 				if (e.OriginalSource is InfoView)
 				{
@@ -177,7 +177,7 @@ namespace BroadcastChannelView
 	/// <summary>
 	/// View Loader.
 	/// </summary> 
-	class StreamLoader : SkeletonRootViewModel, IMakesInitialAssignments
+	class ChannelViewDataRoot : SkeletonRootViewModel, IMakesInitialAssignments
 	{
 		#region Child ViewModels
 		/// <summary>
@@ -211,7 +211,7 @@ namespace BroadcastChannelView
 		/// <summary>
 		/// Constructor.
 		/// </summary>
-		public StreamLoader(ScreenViewMenuRootItem rootItem) : base(rootItem)
+		public ChannelViewDataRoot(ScreenViewMenuRootItem rootItem) : base(rootItem)
 		{
 			// Read before the children are built because the strips view model takes the mode in
 			// its constructor.

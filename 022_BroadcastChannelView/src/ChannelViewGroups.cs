@@ -13,7 +13,7 @@ namespace BroadcastChannelView
 	/// <summary>
 	/// Builds every assigner group this view uses and then makes the initial selections.
 	/// </summary>
-	static class PaneSerializer
+	static class ChannelViewGroups
 	{
 		public static void ListDomain()
 		{

@@ -1,7 +1,7 @@
 namespace BroadcastChannelView {
-    public class StreamOptions : System.Windows.Application {
+    public class ChannelViewApplication : System.Windows.Application {
 
-        public StreamOptions() {
+        public ChannelViewApplication() {
         }
 
         private bool contentLoaded;
@@ -38,7 +38,7 @@ namespace BroadcastChannelView {
         [System.Diagnostics.DebuggerNonUserCode()]
         [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
         public static void Main() {
-            StreamOptions application = new StreamOptions();
+            ChannelViewApplication application = new ChannelViewApplication();
             application.ConnectDevice();
             application.Run();
         }
