@@ -69,7 +69,7 @@ namespace BroadcastEffectsMenu
         /// Null until the "Create Effects Menu Window" step, and ResolveForm and CheckImage depend
         /// on it being set.
         /// </summary>
-        private ToolboxInfo _menuWindow;
+        private MainWindow _menuWindow;
 
         private EffectsMenuDataRoot DataRoot
         {
@@ -77,7 +77,7 @@ namespace BroadcastEffectsMenu
             set { _dataRoot = value; }
         }
 
-        private ToolboxInfo MenuWindow
+        private MainWindow MenuWindow
         {
             get { return _menuWindow; }
             set { _menuWindow = value; }
@@ -252,7 +252,7 @@ namespace BroadcastEffectsMenu
 
             // Function and Control Group Manager needed by models. (Synchronous)
             initSection.AddLast(CreateInitElement("Function and Control Groups",
-                                   new InitElementImpl(parameters => Toolbar.UncheckDockingPane())));
+                                   new InitElementImpl(parameters => EffectsMenuGroups.UncheckDockingPane())));
 
             // The next three steps must stay in this order: build, then load, then make
             // assignments. Each one uses DataRoot as the step before left it.
@@ -320,7 +320,7 @@ namespace BroadcastEffectsMenu
             try
             {
                 
-                    MenuWindow = new ToolboxInfo(PublishPackage());
+                    MenuWindow = new MainWindow(PublishPackage());
                     MenuWindow.Closing += ResolveForm;
                     App.MainWindow = MenuWindow;
             }

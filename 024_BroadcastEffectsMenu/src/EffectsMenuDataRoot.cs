@@ -34,14 +34,14 @@ namespace BroadcastEffectsMenu
                     RedundancyIconsT2 = redundancyIconsT2
                 },
                 quickControlLabels = new QuickControlLabelsViewModel(),
-                effects = new MethodLoader(QuickControlLabels),
+                effects = new BroadcastEffectsViewModel(QuickControlLabels),
                 SystemDriveSpaceViewModel.Instance,
                 followDetail = new LedSwitchAssignerControlViewModel(),
                 AccessControlClient.TheInstance);
         }
 
         public StatusStripViewModel StatusStrip { get { return statusStrip; } }
-        public MethodLoader Effects { get { return effects; } }
+        public BroadcastEffectsViewModel Effects { get { return effects; } }
         public LedSwitchAssignerControlViewModel FollowDetail { get { return followDetail; } }
         public QuickControlLabelsViewModel QuickControlLabels { get { return quickControlLabels; } }
 
@@ -94,7 +94,7 @@ namespace BroadcastEffectsMenu
 
 
         private readonly StatusStripViewModel statusStrip;
-        private readonly MethodLoader effects;
+        private readonly BroadcastEffectsViewModel effects;
         private readonly LedSwitchAssignerControlViewModel followDetail;
         private readonly QuickControlLabelsViewModel quickControlLabels;
     }

@@ -5,13 +5,13 @@ namespace BroadcastEffectsMenu
     /// <summary>
     /// Interaction logic for EffectsView.xaml
     /// </summary>
-    public partial class ControlTree : UserControl
+    public partial class EffectsView : UserControl
     {
         /// <summary>
         /// Class name must stay equal to x:Class in EffectsView.xaml, or the generated partial will
         /// not merge.
         /// </summary>
-        public ControlTree()
+        public EffectsView()
         {
             this.InitializeComponent();
         }

@@ -5,9 +5,9 @@ namespace BroadcastEffectsMenu
     /// <summary>
     /// Interaction logic for SidebarView.xaml
     /// </summary>
-    public partial class ServerLayout : UserControl
+    public partial class SidebarView : UserControl
     {
-        public ServerLayout()
+        public SidebarView()
         {
             // Builds the empty UserControl from SidebarView.xaml; removing this leaves the control
             // with no content.

@@ -33,7 +33,7 @@ namespace BroadcastEffectsMenu.Tests
             TestMenu.Start();
             // The flags EffectsMenuApp.ConfigureInitParameters gives the "InitRalneRen" step.
             RalneRenInit.Init(RalneRenInitFlags.Wpf | RalneRenInitFlags.Windows | RalneRenInitFlags.Logging);
-            Toolbar.UncheckDockingPane();
+            EffectsMenuGroups.UncheckDockingPane();
             // The data root's own assignments; its children are not built here: the effects' meters hold WPF brushes,
             // which Mono has not.
             TestMenu.OnUi(() => ((IMakesInitialAssignments)FormatterServices.GetUninitializedObject(typeof(EffectsMenuDataRoot))).MakeInitialAssignments());

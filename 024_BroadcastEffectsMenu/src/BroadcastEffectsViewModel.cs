@@ -5,7 +5,7 @@ using PRIRORA.Effects.ViewModels.Broadcast;
 namespace BroadcastEffectsMenu
 {
     // Inheriting from EffectsViewModel makes this view model work with EffectsMenu control.
-    internal class MethodLoader : EffectsViewModel
+    internal class BroadcastEffectsViewModel : EffectsViewModel
     {
         /// <summary>
         /// Set only once in the constructor. Null is accepted without a check.
@@ -15,7 +15,7 @@ namespace BroadcastEffectsMenu
         /// <summary>
         /// The caller provides the labels view model, which is exposed read-only for binding.
         /// </summary>
-        public MethodLoader(QuickControlLabelsViewModel quickControlLabelsViewModel)
+        public BroadcastEffectsViewModel(QuickControlLabelsViewModel quickControlLabelsViewModel)
         {
             _quickControlLabelsViewModel = quickControlLabelsViewModel;
         }

@@ -3,11 +3,11 @@ using System.Windows;
 
 namespace BroadcastEffectsMenu
 {
-    public class OptionsManager : Application 
+    public class App : Application 
     {
         private bool _contentLoaded;
 
-        public OptionsManager()
+        public App()
         {
         }
 
@@ -44,7 +44,7 @@ namespace BroadcastEffectsMenu
         [System.STAThreadAttribute()]
         public static void Main() 
         {
-            OptionsManager app = new OptionsManager();
+            App app = new App();
             app.ResolveTreeNode();
             app.Run();
         }

@@ -8,7 +8,7 @@ using PRIRORA.ApplicationViewController.AssignerConfig;
 
 namespace BroadcastEffectsMenu
 {
-    public static class Toolbar
+    public static class EffectsMenuGroups
     {
         /// <summary>
         /// All group builders run before the initial selections are made, so the selections can

@@ -5,13 +5,13 @@ namespace BroadcastEffectsMenu
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class ToolboxInfo : ApplicationViewMainWindow
+    public partial class MainWindow : ApplicationViewMainWindow
     {
         /// <summary>
         /// The window identifier is fixed. The application name comes from the caller, which passes
         /// the sequencer name.
         /// </summary>
-        public ToolboxInfo(string appName)
+        public MainWindow(string appName)
             : base("BroadcastEffectsMainWindow", appName)
         {
             this.InitializeComponent();
