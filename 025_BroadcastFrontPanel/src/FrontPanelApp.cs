@@ -521,7 +521,7 @@ namespace BroadcastFrontPanel
 
         private void CreateProjectClient(InitParameters parameters)
         {
-            Singleton<PRIRORA.ProjectLib.Project>.Instance.InitClient(new PluginSerializer());
+            Singleton<PRIRORA.ProjectLib.Project>.Instance.InitClient(new FrontPanelClientInit());
             ProjectClient = Singleton<PRIRORA.ProjectLib.Project>.Instance.Client;
         }
 

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace BroadcastFrontPanel.Tests
 {
-    /// <summary>The front panel program, started once for the class through its Main (ProcessLoader) and its telnet prompt.</summary>
+    /// <summary>The front panel program, started once for the class through its Main (Program) and its telnet prompt.</summary>
     public sealed class RunningFrontPanel : IDisposable
     {
         private readonly TcpClient client;
@@ -28,7 +28,7 @@ namespace BroadcastFrontPanel.Tests
         {
             // The program's console is the one it finds at its start (its trace lines go there).
             Console.SetOut(new ConsoleWatch(startupComplete, controlGroupNotFound));
-            var main = Type.GetType("BroadcastFrontPanel.ProcessLoader, BroadcastFrontPanel", true)
+            var main = Type.GetType("BroadcastFrontPanel.Program, BroadcastFrontPanel", true)
                 .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
             Exception failure = null;
             var thread = new Thread(() =>

@@ -14,7 +14,7 @@ namespace BroadcastFrontPanel
     /// Receives initialisation messages for configuration loaded from project files
     /// </summary>
     [SuppressMessage("ReSharper", "UnusedMember.Global")]
-    internal class PluginSerializer : ClientInit
+    internal class FrontPanelClientInit : ClientInit
     {
         /// <summary>
         /// Sections of the project configuration load in this list order, so a section that depends
@@ -42,7 +42,7 @@ namespace BroadcastFrontPanel
             }
         }
 
-        public PluginSerializer()
+        public FrontPanelClientInit()
             : base(ComponentType.FrontPanel, ClientLocation.OutsideServerApp)
         {
         }

@@ -4,11 +4,11 @@ namespace BroadcastFrontPanel
 {
     /// <summary>
     /// Holds a single shared FrontPanelApp for the whole process; it is built when the type is
-    /// first used, before DeleteImage runs, so no instance of ProcessLoader is ever needed.
+    /// first used, before DeleteImage runs, so no instance of Program is ever needed.
     /// </summary>
-    class ProcessLoader
+    class Program
     {
-		public ProcessLoader()
+		public Program()
 		{
 		}
 
@@ -22,13 +22,13 @@ namespace BroadcastFrontPanel
 
 		/// <summary>
 		/// The parameter shadows the static field of the same name, so the field must be qualified
-		/// with ProcessLoader to reach it.
+		/// with Program to reach it.
 		/// </summary>
 		static private void DeleteImage(string[] captionSet)
 		{
 			// Hands the start-up arguments on unchanged; an empty or null array goes straight
 			// through to Main.
-			ProcessLoader.captionSet.Main(captionSet);
+			Program.captionSet.Main(captionSet);
 		}
 	}
 }
