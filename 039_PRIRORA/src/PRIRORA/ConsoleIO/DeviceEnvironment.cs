@@ -69,7 +69,7 @@ namespace PRIRORA.ConsoleIO
         container.Register(router);
         container.Register(streamingNodesFactory);
         container.Register(tdmPortsFactory);
-        container.Register<IHasMidiControllers>(new global::ConsoleIO.TemplateEditor());
+        container.Register<IHasMidiControllers>(new global::ConsoleIO.AudioEngineMidiControllers());
         container.Register<IProvidesOperatingLevel>(new OperatingLevelProvider());
 
         // The firmware version builder is registered only when the engine has an updater, so

@@ -20,7 +20,7 @@ namespace PRIRORA.ConsoleIO.Diagnostics
         {
             // The level is added to the interpreter before its own commands are added to it.
             Singleton<Interp>.Instance.AddCmd(CmdLevel);
-            var resolver = new DeviceResolver();
+            var resolver = new ParamControlCommand();
             CmdLevel.AddCmd(resolver.Cmd);
         }
 

@@ -17,7 +17,7 @@ using Utils;
 
 namespace ConsoleIO
 	{
-	internal sealed class TemplateEditor : IHasMidiControllers
+	internal sealed class AudioEngineMidiControllers : IHasMidiControllers
 		{
 		#region IHasMidiControllers Members
 

@@ -16,11 +16,11 @@ namespace ConsoleIO
     /// Provides the PARAMControl diagnostic command that lists parameter controllers and monitors
     /// for matching routing points.
     /// </summary>
-    internal sealed class DeviceResolver
+    internal sealed class ParamControlCommand
     {
         #region Internal constructors
 
-        internal DeviceResolver()
+        internal ParamControlCommand()
         {
             Cmd = new Cmd("PARAMControl", "Display parameter controllers/monitors associated with routing points."
                 , DisplayParameterControl
