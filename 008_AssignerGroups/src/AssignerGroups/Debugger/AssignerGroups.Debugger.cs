@@ -8,9 +8,9 @@ using PRIRORA.UtilsLib;
 
 namespace AssignerGroups.Debugger
 {
-	internal class DriveCollection : AssistantLoader
+	internal class ControlNode : Node
 	{
-		public DriveCollection(int nodeId, NetworkControlId networkControlId) : base(nodeId)
+		public ControlNode(int nodeId, NetworkControlId networkControlId) : base(nodeId)
 		{
 			NetworkControlId = networkControlId;
 		}
@@ -34,9 +34,9 @@ namespace AssignerGroups.Debugger
 		public AssemblyInfoAttribute(string str) { }
 	}
 
-	internal class SymbolHelper : AssistantLoader
+	internal class ControlGroupNode : Node
 	{
-		public SymbolHelper(int nodeId, ControlGroupId controlGroupId) : base(nodeId)
+		public ControlGroupNode(int nodeId, ControlGroupId controlGroupId) : base(nodeId)
 		{
 			ControlGroupId = controlGroupId;
 		}
@@ -69,18 +69,18 @@ namespace AssignerGroups.Debugger
 			if (controlGroup == null)
 				return;
 			foreach (var containedControlGroupId in controlGroup.GetContainedControlGroupIds())
-				Children.Add(new SymbolHelper(Singleton<GroupDebugger>.Instance.OrderStream(), containedControlGroupId));
+				Children.Add(new ControlGroupNode(Singleton<GroupDebugger>.Instance.OrderStream(), containedControlGroupId));
 			foreach (var controlId in controlGroup.GetControlIds())
-				Children.Add(new DriveCollection(Singleton<GroupDebugger>.Instance.OrderStream(), controlId));
+				Children.Add(new ControlNode(Singleton<GroupDebugger>.Instance.OrderStream(), controlId));
 			HaveParsedChildren = true;
 		}
 
 		private ControlGroupId controlGroupId;
 	}
 
-	internal class QueueToken : AssistantLoader
+	internal class ControlGroupListNode : Node
 	{
-		public QueueToken(int nodeId, IEnumerable<ControlGroupId> controlGroupIds) : base(nodeId)
+		public ControlGroupListNode(int nodeId, IEnumerable<ControlGroupId> controlGroupIds) : base(nodeId)
 		{
 			Initialize(controlGroupIds);
 		}
@@ -202,14 +202,14 @@ namespace AssignerGroups.Debugger
 					var names = new HashSet<string>(ControlGroupIds.Select((ControlGroupId item) => item.Name)).ToList();
 					names.Sort();
 					// A bucket with a single id becomes a plain control group node; larger buckets
-					// become a nested QueueToken, which summarises itself again and splits on the
+					// become a nested ControlGroupListNode, which summarises itself again and splits on the
 					// next differing field.
 					foreach (var list in names.Select(GetControlGroupIdsByName))
 						if (list.Count == 1)
-							Children.Add(new SymbolHelper(Singleton<GroupDebugger>.Instance.OrderStream(),
+							Children.Add(new ControlGroupNode(Singleton<GroupDebugger>.Instance.OrderStream(),
 								list[0]));
 						else
-							Children.Add(new QueueToken(Singleton<GroupDebugger>.Instance.OrderStream(), list));
+							Children.Add(new ControlGroupListNode(Singleton<GroupDebugger>.Instance.OrderStream(), list));
 
 					break;
 				case ChildGrouping.ByRegularity:
@@ -220,9 +220,9 @@ namespace AssignerGroups.Debugger
 					regularityList.Sort();
 					foreach (var list2 in regularityList.Select(GetControlGroupIdsByRegularity))
 						if (list2.Count == 1)
-							Children.Add(new SymbolHelper(Singleton<GroupDebugger>.Instance.OrderStream(), list2[0]));
+							Children.Add(new ControlGroupNode(Singleton<GroupDebugger>.Instance.OrderStream(), list2[0]));
 						else
-							Children.Add(new QueueToken(Singleton<GroupDebugger>.Instance.OrderStream(), list2));
+							Children.Add(new ControlGroupListNode(Singleton<GroupDebugger>.Instance.OrderStream(), list2));
 
 					break;
 				case ChildGrouping.ByRegular:
@@ -232,9 +232,9 @@ namespace AssignerGroups.Debugger
 					regularList.Sort();
 					foreach (var list4 in regularList.Select(GetControlGroupIdsByRegular))
 						if (list4.Count == 1)
-							Children.Add(new SymbolHelper(Singleton<GroupDebugger>.Instance.OrderStream(), list4[0]));
+							Children.Add(new ControlGroupNode(Singleton<GroupDebugger>.Instance.OrderStream(), list4[0]));
 						else
-							Children.Add(new QueueToken(Singleton<GroupDebugger>.Instance.OrderStream(), list4));
+							Children.Add(new ControlGroupListNode(Singleton<GroupDebugger>.Instance.OrderStream(), list4));
 
 					break;
 				case ChildGrouping.ByIndex:
@@ -247,7 +247,7 @@ namespace AssignerGroups.Debugger
 						foreach (var controlGroupId in ControlGroupIds)
 							sortedList.Add(controlGroupId.Index, controlGroupId);
 						foreach (var keyValuePair in sortedList)
-							Children.Add(new SymbolHelper(Singleton<GroupDebugger>.Instance.OrderStream(),
+							Children.Add(new ControlGroupNode(Singleton<GroupDebugger>.Instance.OrderStream(),
 								keyValuePair.Value));
 
 						break;
@@ -313,9 +313,9 @@ namespace AssignerGroups.Debugger
 		}
 	}
 
-	internal class SymbolSet : AssistantLoader
+	internal class FunctionNode : Node
 	{
-		public SymbolSet(int nodeId, NetworkFunctionId networkFunctionId) : base(nodeId)
+		public FunctionNode(int nodeId, NetworkFunctionId networkFunctionId) : base(nodeId)
 		{
 			NetworkFunctionId = networkFunctionId;
 		}
@@ -339,9 +339,9 @@ namespace AssignerGroups.Debugger
 		private NetworkFunctionId networkFunctionId;
 	}
 
-	internal class ConditionQueue : AssistantLoader, ViewTree, IconSerializer
+	internal class FunctionGroupNode : Node, ViewTree, IconSerializer
 	{
-		public ConditionQueue(int nodeId, FunctionGroupId functionGroupId, string swapPointKey) : base(nodeId)
+		public FunctionGroupNode(int nodeId, FunctionGroupId functionGroupId, string swapPointKey) : base(nodeId)
 		{
 			FunctionGroupId = functionGroupId;
 			SwapPointKey = swapPointKey;
@@ -517,7 +517,7 @@ namespace AssignerGroups.Debugger
 			{
 				// The swap point key is taken by the position of the contained group, so num must
 				// advance in step with the enumeration order.
-				var conditionQueue = new ConditionQueue(Singleton<GroupDebugger>.Instance.OrderStream(),
+				var conditionQueue = new FunctionGroupNode(Singleton<GroupDebugger>.Instance.OrderStream(),
 					containedFunctionGroupId, functionGroup.GetSwapPointKeyForIndex(num));
 				// The parent subscribes so a child's state change updates the parent's
 				// child-inconsistent flag, and that in turn notifies the parent's own parent.
@@ -527,7 +527,7 @@ namespace AssignerGroups.Debugger
 			}
 
 			foreach (var networkFunctionId in functionGroup.GetFunctionIds())
-				Children.Add(new SymbolSet(Singleton<GroupDebugger>.Instance.OrderStream(),
+				Children.Add(new FunctionNode(Singleton<GroupDebugger>.Instance.OrderStream(),
 					networkFunctionId));
 			HaveParsedChildren = true;
 		}

@@ -13,14 +13,14 @@ namespace AssignerGroups.Debugger
     /// Base tree node. Its guid comes from the debugger's counter, and its children are only ever
     /// added, never removed.
     /// </summary>
-    internal class AssistantLoader
+    internal class Node
     {
         #region Constructor
 
-        public AssistantLoader( int guid )
+        public Node( int guid )
         {
             this.Guid = guid;
-            this.Children = new List<AssistantLoader>( );
+            this.Children = new List<Node>( );
             // Set by derived nodes; the base class never reads it.
             this.HaveParsedChildren = false;
         }
@@ -41,7 +41,7 @@ namespace AssignerGroups.Debugger
         /// <summary>
         /// The list of child nodes that this node contains
         /// </summary>
-        public List<AssistantLoader> Children
+        public List<Node> Children
         {
             get { return children; }
             private set { children = value; }
@@ -63,7 +63,7 @@ namespace AssignerGroups.Debugger
         /// <summary>
         /// Adds the specified child.
         /// </summary>
-        public void CleanIcon( AssistantLoader child )
+        public void CleanIcon( Node child )
         {
             // Accepts any node without checking for duplicates or cycles; a cycle would make
             // CheckDialog recurse forever.
@@ -74,7 +74,7 @@ namespace AssignerGroups.Debugger
         /// Finds the node with the given guid in this node's subtree.
         /// </summary>
         /// <returns>The node, or null if it wasn't found.</returns>
-        public AssistantLoader CheckDialog( int nodeGuid )
+        public Node CheckDialog( int nodeGuid )
         {
             // Checks this node before its children, so if guids repeat, the first one found in
             // pre-order wins.
@@ -83,9 +83,9 @@ namespace AssignerGroups.Debugger
                 return this;
             }
 
-            foreach( AssistantLoader child in Children )
+            foreach( Node child in Children )
             {
-                AssistantLoader found = child.CheckDialog( nodeGuid );
+                Node found = child.CheckDialog( nodeGuid );
                 if( found != null )
                 {
                     return found;
@@ -131,7 +131,7 @@ namespace AssignerGroups.Debugger
         #region Fields
 
         private int guid;
-        private List<AssistantLoader> children;
+        private List<Node> children;
         private bool haveParsedChildren;
 
         #endregion

@@ -36,8 +36,8 @@ namespace PRIRORA.AssignerGroups
         /// Each root stays null until its tree is first requested, then lives for the rest of the
         /// process.
         /// </summary>
-        private Debugger.AssistantLoader functionGroupRoot = null;
-        private Debugger.AssistantLoader controlGroupRoot = null;
+        private Debugger.Node functionGroupRoot = null;
+        private Debugger.Node controlGroupRoot = null;
         
         /// <summary>
         /// Unbounded FIFO queue; requests from the console and the service are handled one at a
@@ -70,7 +70,7 @@ namespace PRIRORA.AssignerGroups
             SendStatus( "Initialising ControlGroup tree..." );
 
             // Build a root node for all ControlGroups
-            controlGroupRoot = new Debugger.AssistantLoader( OrderStream( ) );
+            controlGroupRoot = new Debugger.Node( OrderStream( ) );
 
             // Create a set of all the IDs, so we can delete them when they get into the tree
             var groupIdItems = new HashSet<ControlGroupId>( GetRootControlGroupIds( ) );
@@ -104,7 +104,7 @@ namespace PRIRORA.AssignerGroups
                     // Add it to the tree as an non-queue debug item
                     controlGroupRoot.CleanIcon
                     (
-                        new Debugger.SymbolHelper( OrderStream( ), itemsToTtreeNode[ 0 ] )
+                        new Debugger.ControlGroupNode( OrderStream( ), itemsToTtreeNode[ 0 ] )
                     );
                 }
                 else
@@ -112,7 +112,7 @@ namespace PRIRORA.AssignerGroups
                     // Add it to the tree as a queue debug item
                     controlGroupRoot.CleanIcon
                     (
-                        new Debugger.QueueToken( OrderStream( ), itemsToTtreeNode )
+                        new Debugger.ControlGroupListNode( OrderStream( ), itemsToTtreeNode )
                     );
                 }
 
@@ -260,7 +260,7 @@ namespace PRIRORA.AssignerGroups
             // Status is sent whether or not the lookup succeeds, and it always ends with Idle.
             SendStatus( "Finding children..." );
 
-            Debugger.AssistantLoader nodeRoot = null;
+            Debugger.Node nodeRoot = null;
             switch( rootNodeType )
             {
                 case RootNodeType.Function:
@@ -278,7 +278,7 @@ namespace PRIRORA.AssignerGroups
             {
                 // Depth-first search from the root, so each lookup costs time in proportion to the
                 // tree size.
-                Debugger.AssistantLoader nodeToDebug = nodeRoot.CheckDialog( nodeGuid );
+                Debugger.Node nodeToDebug = nodeRoot.CheckDialog( nodeGuid );
                 if( nodeToDebug != null )
                 {
                     GtNodeChildData data = nodeToDebug.ConnectSolution( );
@@ -310,7 +310,7 @@ namespace PRIRORA.AssignerGroups
             // the root type.
             this.SendStatus( "Finding detailed data..." );
 
-            Debugger.AssistantLoader nodeRoot = null;
+            Debugger.Node nodeRoot = null;
             switch( rootNodeType )
             {
                 case RootNodeType.Function:
@@ -324,7 +324,7 @@ namespace PRIRORA.AssignerGroups
 
             if( nodeRoot != null )
             {
-                Debugger.AssistantLoader nodeToDebug = nodeRoot.CheckDialog( nodeGuid );
+                Debugger.Node nodeToDebug = nodeRoot.CheckDialog( nodeGuid );
                 if( nodeToDebug != null )
                 {
                     GroupTreeNodeData data = nodeToDebug.ResolveForm( );
@@ -404,7 +404,7 @@ namespace PRIRORA.AssignerGroups
             SendStatus( "Initialising FunctionGroup tree..." );
 
             // Build a root node for all FunctionGroups
-            functionGroupRoot = new Debugger.AssistantLoader( OrderStream( ) );
+            functionGroupRoot = new Debugger.Node( OrderStream( ) );
 
             // Create a set of all the IDs, so we can delete them when they get into the tree
             var groupIdItems = new HashSet<FunctionGroupId>( GetRootFunctionGroupIds( ) );
@@ -436,7 +436,7 @@ namespace PRIRORA.AssignerGroups
                     // Add it to the tree as an non-queue debug item
                     functionGroupRoot.CleanIcon
                     (
-                        new Debugger.ConditionQueue( OrderStream( ), itemsToTtreeNode[ 0 ], string.Empty )
+                        new Debugger.FunctionGroupNode( OrderStream( ), itemsToTtreeNode[ 0 ], string.Empty )
                     );
                 }
                 else
@@ -444,7 +444,7 @@ namespace PRIRORA.AssignerGroups
                     // Add it to the tree as a queue debug item
                     functionGroupRoot.CleanIcon
                     (
-                        new Debugger.ActivityStack( OrderStream( ), itemsToTtreeNode )
+                        new Debugger.FunctionGroupListNode( OrderStream( ), itemsToTtreeNode )
                     );
                 }
 

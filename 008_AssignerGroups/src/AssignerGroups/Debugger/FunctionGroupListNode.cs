@@ -11,7 +11,7 @@ namespace AssignerGroups.Debugger
 	/// Tree node for a set of function groups that share everything up to the first field where
 	/// they differ. Its children split the set by that field.
 	/// </summary>
-	internal class ActivityStack : AssistantLoader, ViewTree, IconSerializer
+	internal class FunctionGroupListNode : Node, ViewTree, IconSerializer
 	{
 		private bool clearReferenceComputed;
 		private int clearReference;
@@ -20,7 +20,7 @@ namespace AssignerGroups.Debugger
 		private bool viewDrive;
 		private bool sortAddin;
 
-		public ActivityStack(int treeEditor, IEnumerable<FunctionGroupId> functionGroupIds) :
+		public FunctionGroupListNode(int treeEditor, IEnumerable<FunctionGroupId> functionGroupIds) :
 			base(treeEditor)
 		{
 			Allocate(functionGroupIds);
@@ -245,18 +245,18 @@ namespace AssignerGroups.Debugger
 				fnames.Sort();
 
 				// Each distinct value becomes one child, in sorted order. A single match gives a
-				// leaf, and several give a nested ActivityStack that splits on the next differing
+				// leaf, and several give a nested FunctionGroupListNode that splits on the next differing
 				// field.
 				foreach (var group in fnames.Select(fname => FunctionGroupIds.Where(fg => fg.Name == fname).ToList())) {
 					if (group.Count == 1)
 					{
-						var groupNode = new ConditionQueue(GroupDebugger.Instance.OrderStream(), group[0], string.Empty);
+						var groupNode = new FunctionGroupNode(GroupDebugger.Instance.OrderStream(), group[0], string.Empty);
 						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 					else
 					{
-						var groupNode = new ActivityStack(GroupDebugger.Instance.OrderStream(), group);
+						var groupNode = new FunctionGroupListNode(GroupDebugger.Instance.OrderStream(), group);
 						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
@@ -272,13 +272,13 @@ namespace AssignerGroups.Debugger
 				{
 					if (group.Count == 1)
 					{
-						var groupNode = new ConditionQueue(GroupDebugger.Instance.OrderStream(), group[0], string.Empty);
+						var groupNode = new FunctionGroupNode(GroupDebugger.Instance.OrderStream(), group[0], string.Empty);
 						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 					else
 					{
-						var groupNode = new ActivityStack(GroupDebugger.Instance.OrderStream(), group);
+						var groupNode = new FunctionGroupListNode(GroupDebugger.Instance.OrderStream(), group);
 						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
@@ -294,13 +294,13 @@ namespace AssignerGroups.Debugger
 				{
 					if (group.Count == 1)
 					{
-						var groupNode = new ConditionQueue(GroupDebugger.Instance.OrderStream(), group[0], string.Empty);
+						var groupNode = new FunctionGroupNode(GroupDebugger.Instance.OrderStream(), group[0], string.Empty);
 						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
 					else
 					{
-						var groupNode = new ActivityStack(GroupDebugger.Instance.OrderStream(), group);
+						var groupNode = new FunctionGroupListNode(GroupDebugger.Instance.OrderStream(), group);
 						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
@@ -319,7 +319,7 @@ namespace AssignerGroups.Debugger
 					}
 					foreach (var g in tree)
 					{
-						var groupNode = new ConditionQueue(GroupDebugger.Instance.OrderStream(), g.Value, string.Empty);
+						var groupNode = new FunctionGroupNode(GroupDebugger.Instance.OrderStream(), g.Value, string.Empty);
 						groupNode.managerInitialized += Child_CheckedChanged;
 						Children.Add(groupNode);
 					}
