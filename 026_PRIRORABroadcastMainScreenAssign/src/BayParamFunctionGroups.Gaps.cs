@@ -108,7 +108,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         /// The combined select switch of one fader parameter (captionSet, e.g. "FaderGain"): its select function on
         /// a Depth sub-page of the regular position given.
         /// </summary>
-        private sealed class AssistantTree
+        private sealed class FaderParamSelectSwitch
         {
             public string captionSet;
 

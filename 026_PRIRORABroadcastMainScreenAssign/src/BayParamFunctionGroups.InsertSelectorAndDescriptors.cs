@@ -27,14 +27,14 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             Dynamics2
         }
 
-        #region AssistantFactory
-        private class AssistantFactory
+        #region ItemDescriptor
+        private class ItemDescriptor
         {
             /// <summary>
             /// Every function field is optional, so a descriptor can carry only a caption, child
             /// items, or a paging function; FunctionLocation defaults to Stem.
             /// </summary>
-            public AssistantFactory(string captionSet,string urlInitialized = null,AssignerRegularity? generatorID=null, int? rootManager=null, int? versionCache = null , AssignerFunctionLocation previousLog = AssignerFunctionLocation.Stem, PagingFunction generatorCollection = null, string optionsDisposed = null, AssistantFactory[] namesToken= null)
+            public ItemDescriptor(string captionSet,string urlInitialized = null,AssignerRegularity? generatorID=null, int? rootManager=null, int? versionCache = null , AssignerFunctionLocation previousLog = AssignerFunctionLocation.Stem, PagingFunction generatorCollection = null, string optionsDisposed = null, ItemDescriptor[] namesToken= null)
             {
                 Name=captionSet;
                 FunctionName=urlInitialized;
@@ -51,7 +51,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             /// Copies name, regularity, regular, index and location from an existing
             /// NetworkFunctionId, so urlInitialized must not be null.
             /// </summary>
-            public AssistantFactory(string captionSet, NetworkFunctionId urlInitialized, PagingFunction generatorID=null, string rootManager=null, AssistantFactory[] versionCache=null)
+            public ItemDescriptor(string captionSet, NetworkFunctionId urlInitialized, PagingFunction generatorID=null, string rootManager=null, ItemDescriptor[] versionCache=null)
             {
                 Name=captionSet;
                 FunctionName=urlInitialized.Name;
@@ -69,7 +69,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             /// Child descriptors of the same type allow nested function trees; null when there are
             /// none.
             /// </summary>
-            public AssistantFactory[] SubItemIds { get; private set; }
+            public ItemDescriptor[] SubItemIds { get; private set; }
             public string FunctionName { get; private set; }
             public AssignerRegularity? FunctionRegularity { get; private set; }
             public int? FunctionRegular { get; private set; }

@@ -80,7 +80,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // combined switch is built separately below together with the Depth group ids.
             foreach (var page in new string[] { "FaderGain", "Fader2Gain", "FaderAFVDelayTime", "FaderAFVRiseTime", "FaderAFVOnTime", "FaderAFVHoldTime", "FaderAFVFallTime", "FaderAFVOnLevel", "FaderAFVOffLevel" })
             {
-                AssistantTree assistantTree = new AssistantTree();
+                FaderParamSelectSwitch assistantTree = new FaderParamSelectSwitch();
                 assistantTree.captionSet = page;
                 // The first id selects the parameter on the Weight sub-page. One more id is added
                 // for each Depth sub-page regular position. This is the same regularity used at

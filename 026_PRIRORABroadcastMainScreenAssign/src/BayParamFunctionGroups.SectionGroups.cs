@@ -23,40 +23,40 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
             // This is a plain function entry. Regularity and regular are left null, while index
             // and paging are optional. Section pages pass currentCaption as the caption, and
             // item-level entries pass pathHeader.
-            AssistantFactory Item(string path, string functionName, string caption, int? index = null, PagingFunction pagingFunction = null) =>
-                new AssistantFactory(path, functionName, null, null, index, AssignerFunctionLocation.Path, pagingFunction, caption, null);
+            ItemDescriptor Item(string path, string functionName, string caption, int? index = null, PagingFunction pagingFunction = null) =>
+                new ItemDescriptor(path, functionName, null, null, index, AssignerFunctionLocation.Path, pagingFunction, caption, null);
 
             // This is the fader placeholder. It takes its name, regularity and regular from
             // NoFunctionId and uses the Path location with no index.
-            AssistantFactory NoFunctionItem(string path) =>
-                new AssistantFactory(path, NoFunctionId.Name, NoFunctionId.Regularity, NoFunctionId.Regular, null, AssignerFunctionLocation.Path, null, pathHeader, null);
+            ItemDescriptor NoFunctionItem(string path) =>
+                new ItemDescriptor(path, NoFunctionId.Name, NoFunctionId.Regularity, NoFunctionId.Regular, null, AssignerFunctionLocation.Path, null, pathHeader, null);
 
             // Input placeholder. It differs from NoFunctionItem: it has the fixed name "No
             // Function", the Console regularity, regular 0, index 0 and the Global location.
             // NoFunctionItem takes its name, regularity and regular from NoFunctionId and uses the
             // Path location. The input section uses only this one, so swapping it for
             // NoFunctionItem changes what the unavailable slots carry.
-            AssistantFactory UnavailableInputItem(string path) =>
-                new AssistantFactory(path, "No Function", AssignerRegularity.Console, 0, 0, AssignerFunctionLocation.Global, null, pathHeader, null);
+            ItemDescriptor UnavailableInputItem(string path) =>
+                new ItemDescriptor(path, "No Function", AssignerRegularity.Console, 0, 0, AssignerFunctionLocation.Global, null, pathHeader, null);
 
             // Unlike Item, this binds the function to the Dynamics regularity with regular 0 and
             // index 0, and the function name has no section prefix. Every dynamics section of
             // every channel type therefore produces an identical entry for these functions. It is
             // used for limiter ratio, knee, attack, hold and lookahead delay, and for de-esser
             // knee. Switching one of them to Item would make it per section.
-            AssistantFactory SharedDynamicsItem(string path, string functionName) =>
-                new AssistantFactory(path, functionName, AssignerRegularity.Dynamics, 0, 0, AssignerFunctionLocation.Path, null, pathHeader, null);
+            ItemDescriptor SharedDynamicsItem(string path, string functionName) =>
+                new ItemDescriptor(path, functionName, AssignerRegularity.Dynamics, 0, 0, AssignerFunctionLocation.Path, null, pathHeader, null);
 
             // Swaps an unavailable control for a NoFunctionItem at the same path rather than
             // dropping it. Every channel type therefore gets the same fader slot count and
             // positions.
-            AssistantFactory FaderItem(string path, bool available, string functionName) =>
+            ItemDescriptor FaderItem(string path, bool available, string functionName) =>
                 available ? Item(path, functionName, pathHeader) : NoFunctionItem(path);
 
             // A page or container node has no function name and holds the given children in order.
             // A null caption leaves the node uncaptioned.
-            AssistantFactory Page(string path, string caption, AssistantFactory[] children) =>
-                new AssistantFactory(path, null, null, null, null, AssignerFunctionLocation.Path, null, caption, children);
+            ItemDescriptor Page(string path, string caption, ItemDescriptor[] children) =>
+                new ItemDescriptor(path, null, null, null, null, AssignerFunctionLocation.Path, null, caption, children);
 
             // Each specifier yields its own set of groups. Group ids come from ToFunctionGroupId,
             // so each section name is paired with the specifier.
@@ -73,7 +73,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 bool hasAutoMix = PathRegularityConfig.HasAutoMix(regular);
                 bool hasAfvControl = PathRegularityConfig.ControlledByAfv(regular);
 
-                var allFaderFunctions = new List<AssistantFactory>();
+                var allFaderFunctions = new List<ItemDescriptor>();
                 // There are ten fader slots in a fixed order: two gains, seven AFV controls gated
                 // by hasAfvControl, and the automix weight. Unavailable ones become placeholders,
                 // so the positions never shift.
@@ -116,7 +116,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         FaderItem("BayParamItem.Fader.AFVFallTime.Group" + autoMixGroup, hasAfvControl, "AFVFallTime"),
                         FaderItem("BayParamItem.Fader.AFVOnLevel.Group" + autoMixGroup, hasAfvControl, "AFVOnLevel"),
                         FaderItem("BayParamItem.Fader.AFVOffLevel.Group" + autoMixGroup, hasAfvControl, "AFVOffLevel"),
-                        new AssistantFactory("BayParamItem.Fader.Depth.Group" + autoMixGroup,
+                        new ItemDescriptor("BayParamItem.Fader.Depth.Group" + autoMixGroup,
                             "AutoMixGroupSlaveDepth",
                             AssignerRegularity.AutoMix,
                             autoMixGroup,
@@ -171,7 +171,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                     );
                 // The array size must match the seven assignments below. An eighth page needs the
                 // size raised, or the assignment throws IndexOutOfRangeException.
-                var eqOptionFunctionList = new AssistantFactory[7];
+                var eqOptionFunctionList = new ItemDescriptor[7];
                 // The index picks the filter or band. FilterFreq uses 1 for the HPF and 2 for the
                 // LPF, and each EQ band item uses its band number, 1 to 4.
                 eqOptionFunctionList[0] = Page("BayParamPage.EQ.HPF", parentKeywords, new[]
@@ -248,7 +248,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         // behaviour, such as threshold, ratio or range, knee and makeup. Three
                         // detector timings and three gate timings follow, and the lookahead delay
                         // comes last.
-                        var compOptionFunctionList1 = new AssistantFactory[11];
+                        var compOptionFunctionList1 = new ItemDescriptor[11];
                         compOptionFunctionList1[0] = Item(dynamPrefix + @"CompressorThreshold",
                             AllDynamicsSections[index].ToString() + "CompThreshold",
                             pathHeader
@@ -300,7 +300,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         // function names. Both pages therefore expose the same timing functions
                         // under different paths.
                         dynamPrefix = compPrefix + @"CompressorFilterSubPage.";
-                        var compOptionFunctionList2 = new AssistantFactory[9];
+                        var compOptionFunctionList2 = new ItemDescriptor[9];
                         compOptionFunctionList2[0] = Item(dynamPrefix + @"CompressorFilterFrequency",
                             AllDynamicsSections[index].ToString() + "CompFilterFreq",
                             pathHeader
@@ -343,7 +343,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         // The limiter mixes per-section functions (threshold, makeup and release)
                         // with functions shared across all sections through SharedDynamicsItem
                         // (ratio, knee, attack, hold and lookahead).
-                        var compOptionFunctionList3 = new AssistantFactory[11];
+                        var compOptionFunctionList3 = new ItemDescriptor[11];
                         compOptionFunctionList3[0] = Item(dynamPrefix + @"LimiterThreshold",
                             AllDynamicsSections[index].ToString() + "LimiterThreshold",
                             pathHeader
@@ -386,7 +386,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         var dynamPage3OptionFunctionList = compOptionFunctionList3;
 
                         dynamPrefix = compPrefix + @"LimiterFilterSubPage.";
-                        var compOptionFunctionList4 = new AssistantFactory[9];
+                        var compOptionFunctionList4 = new ItemDescriptor[9];
                         compOptionFunctionList4[0] = Item(dynamPrefix + @"LimiterFilterFrequency",
                             AllDynamicsSections[index].ToString() + "LimiterFilterFreq",
                             pathHeader
@@ -426,7 +426,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         // compressor's makeup, attack, hold, release and lookahead functions, not
                         // separate gate-compressor ones.
                         dynamPrefix = compPrefix + @"GateCompressorSubPage.";
-                        var compOptionFunctionList5 = new AssistantFactory[11];
+                        var compOptionFunctionList5 = new ItemDescriptor[11];
                         compOptionFunctionList5[0] = Item(dynamPrefix + @"GateThreshold",
                             AllDynamicsSections[index].ToString() + "GateThreshold",
                             pathHeader
@@ -474,7 +474,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         var dynamPage5OptionFunctionList = compOptionFunctionList5;
 
                         dynamPrefix = compPrefix + @"GateCompressorFilterSubPage.";
-                        var compOptionFunctionList6 = new AssistantFactory[9];
+                        var compOptionFunctionList6 = new ItemDescriptor[9];
                         compOptionFunctionList6[0] = Item(dynamPrefix + @"GateFilterFrequency",
                             AllDynamicsSections[index].ToString() + "GateFilterFreq",
                             pathHeader
@@ -517,7 +517,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         // section. Its attack, hold and lookahead are the shared limiter
                         // functions, the same as on the limiter page.
                         dynamPrefix = compPrefix + @"GateLimiterSubPage.";
-                        var compOptionFunctionList7 = new AssistantFactory[11];
+                        var compOptionFunctionList7 = new ItemDescriptor[11];
                         compOptionFunctionList7[0] = Item(dynamPrefix + @"GateThreshold",
                             AllDynamicsSections[index].ToString() + "GateThreshold",
                             pathHeader
@@ -562,7 +562,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         var dynamPage7OptionFunctionList = compOptionFunctionList7;
 
                         dynamPrefix = compPrefix + @"GateLimiterFilterSubPage.";
-                        var compOptionFunctionList8 = new AssistantFactory[9];
+                        var compOptionFunctionList8 = new ItemDescriptor[9];
                         compOptionFunctionList8[0] = Item(dynamPrefix + @"GateFilterFrequency",
                             AllDynamicsSections[index].ToString() + "GateFilterFreq",
                             pathHeader
@@ -601,7 +601,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         // The de-esser page has only three items, and its knee is the shared
                         // dynamics function rather than a per-section one.
                         dynamPrefix = compPrefix + @"DeEsserSubPage.";
-                        var compOptionFunctionList9 = new AssistantFactory[3];
+                        var compOptionFunctionList9 = new ItemDescriptor[3];
                         compOptionFunctionList9[0] = Item(dynamPrefix + @"DeEsserThreshold",
                             AllDynamicsSections[index].ToString() + "DeEsserThreshold",
                             pathHeader
@@ -616,7 +616,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         var dynamPage9OptionFunctionList = compOptionFunctionList9;
 
                         dynamPrefix = compPrefix + @"DeEsserFilterSubPage.";
-                        var compOptionFunctionList10 = new AssistantFactory[2];
+                        var compOptionFunctionList10 = new ItemDescriptor[2];
                         compOptionFunctionList10[0] = Item(dynamPrefix + @"DeEsserFilterFrequency",
                             AllDynamicsSections[index].ToString() + "DeEsserFilterFreq",
                             pathHeader
@@ -630,7 +630,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         // The ten sub pages always appear in this order under one page per
                         // section. For a section S, the first is "BayParamSubPage.S.Compressor".
                         string subDynamPrefix06 = "BayParamSubPage." + AllDynamicsSections[index].ToString() + ".";
-                        var compOptionFunctionList11 = new AssistantFactory[10];
+                        var compOptionFunctionList11 = new ItemDescriptor[10];
                         compOptionFunctionList11[0] = Page(subDynamPrefix06 + "Compressor",
                             currentCaption,
                             dynamPage1OptionFunctionList);
@@ -664,7 +664,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         var dynamSubPageList = compOptionFunctionList11;
 
                         string dynamPagePrefix = "BayParamPage." + AllDynamicsSections[index].ToString();
-                        var compOptionFunctionList12 = new AssistantFactory[1];
+                        var compOptionFunctionList12 = new ItemDescriptor[1];
                         compOptionFunctionList12[0] = Page(dynamPagePrefix,
                             currentCaption,
                             dynamSubPageList);
@@ -732,12 +732,12 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                         "PanThetaWidth",
                         pathHeader)
                     };
-                    var panSubPageList = new AssistantFactory[]
+                    var panSubPageList = new ItemDescriptor[]
                     {
                     Page("BayParamSubPage.Panner",
                         null,
                         panOptionFunctionList)};
-                    var panPageList = new AssistantFactory[]
+                    var panPageList = new ItemDescriptor[]
                     {
                     Page("BayParamPage.Panner",
                         null,
@@ -759,7 +759,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                 // balances, output level and talkback inject dim. Slot positions are the same for
                 // every channel type, so keep the available and unavailable branches adding the
                 // same paths in the same order.
-                var allInputFunctions = new List<AssistantFactory>();
+                var allInputFunctions = new List<ItemDescriptor>();
                 // The single trim is the first input slot, whether it is available or not.
                 if (PathRegularityConfig.HasSingleTrim(regular))
                     allInputFunctions.Add(
@@ -898,12 +898,12 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
                 if (allInputFunctions.Any())
                 {
-                    var inputOptionSubPageList = new AssistantFactory[]
+                    var inputOptionSubPageList = new ItemDescriptor[]
                     {
                     Page("BayParamSubPage.Input",
                         null,
                         allInputFunctions.ToArray())};
-                    var inputOptionPageList = new AssistantFactory[]
+                    var inputOptionPageList = new ItemDescriptor[]
                     {
                     Page("BayParamPage.Input",
                         null,
@@ -935,7 +935,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                     var busSectionGroup = new FunctionGroup(
                         spec.ToFunctionGroupId(SectionGroupNameStub + busType.ToString())
                         );
-                    var optionFunctionList = new List<AssistantFactory>();
+                    var optionFunctionList = new List<ItemDescriptor>();
                     // The bus type's string form appears twice. For a type whose string form is T,
                     // item paths read "BayParamSubPage.T.T.Gain", "BayParamSubPage.T.T.PanWidth"
                     // and so on.
@@ -980,7 +980,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
                             ? Item(subPagePrefix,
                                 "Backfeed.FaderGain",
                                 currentCaption)
-                            : new AssistantFactory(subPagePrefix,
+                            : new ItemDescriptor(subPagePrefix,
                                 GroupBuilder.NoFunctionId,
                                 null,
                                 currentCaption,

@@ -247,7 +247,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
         /// Each child id takes its name from the model and its regularity, regular and index from
         /// captionSet.
         /// </summary>
-        private static void ResolveActivity(FunctionGroup captionSet, AssistantFactory[] urlInitialized)
+        private static void ResolveActivity(FunctionGroup captionSet, ItemDescriptor[] urlInitialized)
         {
             foreach (var model in urlInitialized)
             {
