@@ -82,7 +82,7 @@ namespace PRIRORA.AssignerLib
             // If we didn't find a match, post an error to the trace
             if (realValue == null)
             {
-                ProcessOptions.Trace.TraceEvent(TraceEventType.Error, "EnumValueChanged: Failed to find real value for enum entry {0}", value);
+                EnumToRealLogging.Trace.TraceEvent(TraceEventType.Error, "EnumValueChanged: Failed to find real value for enum entry {0}", value);
                 // Always set a real value since we can't skip sending one
                 realValue = 0;
             }
@@ -104,12 +104,12 @@ namespace PRIRORA.AssignerLib
                 if (!enumValue.Equals(mNextEnumToSet))
                 {
                     Control.SetEnumValue(enumValue.Value, originatingSurfaceId);
-                    ProcessOptions.Trace.TraceEvent(TraceEventType.Verbose, "Setting Enum {0} for real value {1}", enumValue, realValue);
+                    EnumToRealLogging.Trace.TraceEvent(TraceEventType.Verbose, "Setting Enum {0} for real value {1}", enumValue, realValue);
                     mNextEnumToSet = enumValue;
                 }
                 else
                 {
-                    ProcessOptions.Trace.TraceEvent(TraceEventType.Verbose, "Not sending Enum {0} for real value {1} as it's already been sent.", enumValue, realValue);
+                    EnumToRealLogging.Trace.TraceEvent(TraceEventType.Verbose, "Not sending Enum {0} for real value {1} as it's already been sent.", enumValue, realValue);
                 }
             }
         }
@@ -151,7 +151,7 @@ namespace PRIRORA.AssignerLib
             {
                 // If we get and EventArg that is ONLY a PrepareEventArg, then assume it is a touch device and don't even bother showing a warning!
                 if (!(prepareDataArg.GetType() == typeof(PrepareEventArgs) && prepareDataArg.OutputValid == OutputValidity.Disabled))
-                    ProcessOptions.Trace.TraceEvent(TraceEventType.Error, "Received unsupported PrepareData {0}", prepareDataArg);
+                    EnumToRealLogging.Trace.TraceEvent(TraceEventType.Error, "Received unsupported PrepareData {0}", prepareDataArg);
                 newEnumList = new List<TEnum>();
             }
 
@@ -238,7 +238,7 @@ namespace PRIRORA.AssignerLib
                 var valueEventArgs = e as EnumValueEventArgs<TConEnum>;
                 if (valueEventArgs == null)
                 {
-                    ProcessOptions.Trace.TraceEvent(TraceEventType.Error, 0, "EnumToReal.Control Display() called but ValueEventArgs ({0}) isn't correct type ({1})", e.GetType(), typeof(EnumValueEventArgs<TConEnum>));
+                    EnumToRealLogging.Trace.TraceEvent(TraceEventType.Error, 0, "EnumToReal.Control Display() called but ValueEventArgs ({0}) isn't correct type ({1})", e.GetType(), typeof(EnumValueEventArgs<TConEnum>));
                     return;
                 }
 
@@ -285,7 +285,7 @@ namespace PRIRORA.AssignerLib
                         return;
                     }
 
-                    ProcessOptions.Trace.TraceEvent(TraceEventType.Error, 0, "EnumToReal.Function.Input() called, but value isn't an expected type: {0}", e);
+                    EnumToRealLogging.Trace.TraceEvent(TraceEventType.Error, 0, "EnumToReal.Function.Input() called, but value isn't an expected type: {0}", e);
                     return;
                 }
                 var surfaceId = valueEvent.SurfaceId;

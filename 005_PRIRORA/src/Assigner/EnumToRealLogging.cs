@@ -3,13 +3,13 @@ using PRIRORA.Severity;
 namespace Assigner
 {
     /// <summary>
-    /// The options of this process.
+    /// The trace source of EnumToReal.
     /// </summary>
-    internal static class ProcessOptions
+    internal static class EnumToRealLogging
     {
         /// <summary>
         /// One trace source, named for this adaptor, is shared by every user of
-        /// ProcessOptions.Trace.
+        /// EnumToRealLogging.Trace.
         /// </summary>
         private static readonly SeverityTraceSource traceEvent = new SeverityTraceSource("EnumToReal");
         public static SeverityTraceSource Trace { get { return traceEvent; } }
