@@ -42,7 +42,7 @@ namespace PRIRORA.AssignerGroups
         /// One manifest entry holds either a group id, resolved later through GroupManager, or a
         /// direct instance. Exactly one of the two is set.
         /// </summary>
-        private class XmlFileScope
+        private class ManifestEntry
         {
             public FunctionGroupId FunctionGroupId;
             public FunctionGroup FunctionGroupInstance;
@@ -53,7 +53,7 @@ namespace PRIRORA.AssignerGroups
         /// once it has been resolved into _functionGroups, and further AddFunctionGroup calls are
         /// refused after that.
         /// </summary>
-        private List<XmlFileScope> _manifest = new List<XmlFileScope>();
+        private List<ManifestEntry> _manifest = new List<ManifestEntry>();
         private readonly List<ControlGroup> _registeredControlGroups = new List<ControlGroup>();
         /// <summary>
         /// Maps a swap point name to a manifest position. _functionGroups uses the same position,
@@ -246,7 +246,7 @@ namespace PRIRORA.AssignerGroups
                     return;
                 }
 
-                _manifest.Add(new XmlFileScope { FunctionGroupId = functionGroupId, FunctionGroupInstance = functionGroup });
+                _manifest.Add(new ManifestEntry { FunctionGroupId = functionGroupId, FunctionGroupInstance = functionGroup });
                 if (swapPoint != null)
                 {
                     if (_swapPointNames == null)
