@@ -190,7 +190,7 @@ namespace PRIRORA.BulkIO
 
             // Connections are registered before streaming is configured; either failure throws
             // instead of returning false, so only a refused base integration returns false.
-            if (!new PartitionScope(this).FormatPciture(environment))
+            if (!new DeviceTdmConnections(this).FormatPciture(environment))
             {
                 throw new System.ApplicationException("Failed to register device driver's connection(s)");
             }
@@ -219,7 +219,7 @@ namespace PRIRORA.BulkIO
             // before the updated queue is published.
             new DevicePermissionsConfiguration(this).RefreshPermissions(t_environment);
 
-            new PartitionScope(this).PublishQueue(t_environment);
+            new DeviceTdmConnections(this).PublishQueue(t_environment);
         }
 
         private bool ConfigureSignalStreaming()

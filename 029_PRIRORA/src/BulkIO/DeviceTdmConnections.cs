@@ -12,13 +12,13 @@ namespace BulkIO
     /// <summary>
     /// Builds and registers the TDM connections between a device and its host.
     /// </summary>
-    internal class PartitionScope : DeviceDriverPropertyManager
+    internal class DeviceTdmConnections : DeviceDriverPropertyManager
     {
         /// <summary>
         /// Manages the host-to-device and device-to-host data connections for one device, choosing
         /// each direction by HostCanTransmitToDevice and HostCanReceiveFromDevice.
         /// </summary>
-        public PartitionScope(DeviceDriverBase deviceDriver) 
+        public DeviceTdmConnections(DeviceDriverBase deviceDriver) 
             : base(deviceDriver)
         {
         }
