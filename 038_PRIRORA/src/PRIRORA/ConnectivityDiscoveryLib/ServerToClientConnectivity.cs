@@ -81,7 +81,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
             // OnConnectionCommandReceive.
             var setter = new ConnectivityCommandAssignerFunction(ServerSetFuncName, AssignerRegularity.DiscreteControl, 0, 0, OnConnectionCommandReceive);
 
-            new PageType(this);
+            new MasterConnectivityDebugCommands(this);
             autoAuthenticateContext = new TemplateContext(1);
         }
         #endregion

@@ -9,10 +9,10 @@ namespace ConnectivityDiscovery
     /// <summary>
     /// Registers master-side debug commands that read from the given connectivity object.
     /// </summary>
-    class PageType
+    class MasterConnectivityDebugCommands
     {
         private readonly ServerToClientConnectivity _serverToClientConnectivity;
-        public PageType(ServerToClientConnectivity serverToClientConnectivity)
+        public MasterConnectivityDebugCommands(ServerToClientConnectivity serverToClientConnectivity)
         {
             _serverToClientConnectivity = serverToClientConnectivity;
             AddDebugCommands();
