@@ -83,7 +83,7 @@ namespace AudioEngine
         private uint previousLog;
 
         private readonly RegistrySettings generatorCollection;
-        private readonly PartitionTree optionsDisposed;
+        private readonly Dsp020CardUpdateFunction optionsDisposed;
 
         private readonly string namesToken;
         public Dsp020CardFirmwareUpdater(string captionSet, string urlInitialized)
@@ -100,7 +100,7 @@ namespace AudioEngine
             // Initialise is first called.
             generatorCollection.CleanDrive(string.Empty, string.Empty, "Error: Not connected", false);
 
-            optionsDisposed = new PartitionTree(captionSet, this);
+            optionsDisposed = new Dsp020CardUpdateFunction(captionSet, this);
         }
 
         private uint RequiredVersion
@@ -265,10 +265,10 @@ namespace AudioEngine
         /// <summary>
         /// The update push button. Each press starts at most one flash thread at a time.
         /// </summary>
-        private sealed class PartitionTree : AssignerFunction
+        private sealed class Dsp020CardUpdateFunction : AssignerFunction
         {
             private readonly Dsp020CardFirmwareUpdater variableSet;
-            public PartitionTree(string captionSet, Dsp020CardFirmwareUpdater urlInitialized) : base(captionSet + "Dsp020CardFirmwareUpdate", AssignerRegularity.Standard, type: DisplayAs.StatusPushButtonCtrl, outputValidity: OutputValidity.SourceCount)
+            public Dsp020CardUpdateFunction(string captionSet, Dsp020CardFirmwareUpdater urlInitialized) : base(captionSet + "Dsp020CardFirmwareUpdate", AssignerRegularity.Standard, type: DisplayAs.StatusPushButtonCtrl, outputValidity: OutputValidity.SourceCount)
             {
                 variableSet = urlInitialized;
             }

@@ -45,7 +45,7 @@ namespace AudioEngine
         /// <summary>
         /// These assigners will allow the user to invoke the update
         /// </summary>
-        private readonly UpdateActivator[] updateActivators = new UpdateActivator[2];
+        private readonly Internal051CardUpdateFunction[] updateActivators = new Internal051CardUpdateFunction[2];
 
 
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("Internal051CardFirmwareUpdater", SourceLevels.Information);
@@ -55,8 +55,8 @@ namespace AudioEngine
             this.dspConnections = dspConnections;
             this.versionDisplays[0] = new VersionDisplay(0);
             this.versionDisplays[1] = new VersionDisplay(1);
-            this.updateActivators[0] = new UpdateActivator(0, this, this.dspConnections);
-            this.updateActivators[1] = new UpdateActivator(1, this, this.dspConnections);
+            this.updateActivators[0] = new Internal051CardUpdateFunction(0, this, this.dspConnections);
+            this.updateActivators[1] = new Internal051CardUpdateFunction(1, this, this.dspConnections);
             this.requiredVersion = ReadRequiredVersion(Path.Combine(ProcessUtil.ExecutableDirectory, FirmwareFolder, VersionFile));
             this.dspConnections.NavigateIcon(ActivatorType.Internal051CardFirmwareVersionData, this.OnVersionData);
         }
@@ -202,13 +202,13 @@ namespace AudioEngine
             }
         }
 
-        private class UpdateActivator : AssignerFunction
+        private class Internal051CardUpdateFunction : AssignerFunction
         {
             private readonly Internal051CardFirmwareUpdater updater;
             private readonly int cardIndex;
             private readonly DspConnections dspConnections;
 
-            public UpdateActivator(int card, Internal051CardFirmwareUpdater updater, DspConnections dspConnections)
+            public Internal051CardUpdateFunction(int card, Internal051CardFirmwareUpdater updater, DspConnections dspConnections)
                 :
                 base("Internal051CardFirmwareUpdate", AssignerRegularity.DisplayUpdateIndex1, 0, card, PRIRORA.NetworkTypes.DisplayAs.VersionListLedOrButtonAction, null, InputValidity.RequireMomentaryAction, OutputValidity.InputOutputValidityAny, PRIRORA.NetworkTypes.DisplayUnits.FirstUnitIndex, PRIRORA.NetworkTypes.LedColourType.Green, true)
             {

@@ -10,13 +10,13 @@ namespace PRIRORA.AudioEngineLib
     public sealed class AllPassProcess : MonoProcessBlock, IBiquadProcess, IInOutProcess
     {
         private bool m_inState;
-        private readonly global::AudioEngine.VectorScope m_coeffs;
+        private readonly global::AudioEngine.BiquadCoefficients m_coeffs;
         private double m_combinedE;
 
         public AllPassProcess(ISendsToConnections connections, int allPassNum)
             : base(connections, allPassNum, 1202, FixedRoutes.ALLPASS_START_SLOT)
         {
-            m_coeffs = new global::AudioEngine.VectorScope();
+            m_coeffs = new global::AudioEngine.BiquadCoefficients();
             Init();
         }
 

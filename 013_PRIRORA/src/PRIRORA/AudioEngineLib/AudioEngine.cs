@@ -186,7 +186,7 @@ namespace PRIRORA.AudioEngineLib
     private readonly Dictionary<RedundancyRank, AudioEngineConnectionManager> connectionManagers=new Dictionary<RedundancyRank, AudioEngineConnectionManager>();
     private readonly EngineIOMemoryController[] ioMemoryControllers=new EngineIOMemoryController[NumMadiConnectors];
     private readonly MidiDataController[] midiControllers=new MidiDataController[NumMadiConnectors];
-    private readonly List<CommandSerializer> coreInputs=new List<CommandSerializer>();
+    private readonly List<IOCoreInput> coreInputs=new List<IOCoreInput>();
     private readonly List<ProcessStack> coreOutputs=new List<ProcessStack>();
     /// <summary>
     /// Builds every helper against one shared DspConnections object, so anything constructed here
@@ -233,7 +233,7 @@ namespace PRIRORA.AudioEngineLib
     // One input and one output object per routable slot, indexed 0 to 3135. GetIndexedInputs and
     // GetIndexedOutputs slice these lists by position, so the index must match the list position.
     for (int index=0;index<NumRoutableCoreIOs;index++){
-    coreInputs.Add(new CommandSerializer(index));
+    coreInputs.Add(new IOCoreInput(index));
     coreOutputs.Add(new ProcessStack(dspConnections,index));
     }
     // Controllers are stored by connector index, so the arrays hold one entry per connector, 0 to
@@ -2159,7 +2159,7 @@ namespace PRIRORA.AudioEngineLib
     public readonly SeverityTraceSource m_managementTrace;
     private readonly DspSoftwareUpdater memoryHelper;
     private readonly DspSoundCardFirmwareUpdater dspSoundCardFirmwareUpdater;
-    private readonly OutlineProvider brooklynSoftwareExporter;
+    private readonly BrooklynSoftwareExporter brooklynSoftwareExporter;
     private readonly D124CardFirmwareUpdater d124CardFirmwareUpdater;
     private readonly DspRedundancyControl dspRedundancyControl;
     private readonly DspHardwareVariantFunction dspHardwareVariant;
@@ -2192,7 +2192,7 @@ namespace PRIRORA.AudioEngineLib
     if (Options.Options.Has020SoundCard)
     {
     dspSoundCardFirmwareUpdater = new Dsp020CardFirmwareUpdater(Connection.DspRedundancyRank.ToString(), Connection.DisplayName);
-    brooklynSoftwareExporter = new OutlineProvider(Connection.DspRedundancyRank.ToString(), Connection.DisplayName);
+    brooklynSoftwareExporter = new BrooklynSoftwareExporter(Connection.DspRedundancyRank.ToString(), Connection.DisplayName);
     }
     else if (Options.Options.Has120SoundCard)
     {
@@ -2213,7 +2213,7 @@ namespace PRIRORA.AudioEngineLib
     internal DspSoftwareUpdater DspSoftwareUpdater { get { return memoryHelper; } }
     internal DspSoundCardFirmwareUpdater DspSoundCardFirmwareUpdater { get { return dspSoundCardFirmwareUpdater; } }
 
-    private OutlineProvider BrooklynSoftwareExporter { get { return brooklynSoftwareExporter; } }
+    private BrooklynSoftwareExporter BrooklynSoftwareExporter { get { return brooklynSoftwareExporter; } }
 
     private D124CardFirmwareUpdater D124CardFirmwareUpdater { get { return d124CardFirmwareUpdater; } }
 

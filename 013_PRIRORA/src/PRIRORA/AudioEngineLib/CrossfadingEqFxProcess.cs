@@ -19,7 +19,7 @@ namespace PRIRORA.AudioEngineLib
         readonly int GET_COEFFS;
         readonly int SET_COEFFS;
 
-        readonly List<VectorScope> m_biquads;
+        readonly List<BiquadCoefficients> m_biquads;
 
         public int NumBiquads { get { return m_numBiquads; } }
         readonly int m_numBiquads;
@@ -35,10 +35,10 @@ namespace PRIRORA.AudioEngineLib
         {
             m_type = typeId;
             m_numBiquads = numBiquads;
-            m_biquads = new List<VectorScope>();
+            m_biquads = new List<BiquadCoefficients>();
             for (int b = 0; b < m_numBiquads; ++b)
             {
-                m_biquads.Add(new VectorScope());
+                m_biquads.Add(new BiquadCoefficients());
             }
 
             m_initMsgCode = initMsgCode;
@@ -54,7 +54,7 @@ namespace PRIRORA.AudioEngineLib
         {
             m_inputRoute = FixedRoutes.SILENCE;
             m_inState = false;
-            foreach (VectorScope biquad in m_biquads)
+            foreach (BiquadCoefficients biquad in m_biquads)
                 biquad.Reset();
             m_outputGain = 1.0;
         }
@@ -70,7 +70,7 @@ namespace PRIRORA.AudioEngineLib
                 msg.AddBool(m_used);
                 msg.AddBool(m_inState);
                 msg.AddInt(m_inputRoute);
-                foreach (VectorScope a in m_biquads)
+                foreach (BiquadCoefficients a in m_biquads)
                 {
                     msg.AddDouble(a.A);
                     msg.AddDouble(a.B);
@@ -88,7 +88,7 @@ namespace PRIRORA.AudioEngineLib
             // its caller.
             TxMessage msg = TxMessage.Allocate(SET_COEFFS, 4 + 32 * m_numBiquads + 8);
             msg.AddInt(Num);
-            foreach (VectorScope a in m_biquads)
+            foreach (BiquadCoefficients a in m_biquads)
             {
                 msg.AddDouble(a.A);
                 msg.AddDouble(a.B);

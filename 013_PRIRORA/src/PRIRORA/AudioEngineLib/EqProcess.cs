@@ -14,7 +14,7 @@ namespace PRIRORA.AudioEngineLib
     {
         #region Fields
         private bool m_inState;
-        private readonly List<global::AudioEngine.VectorScope> m_biquadCoeffs = new List<global::AudioEngine.VectorScope>();
+        private readonly List<global::AudioEngine.BiquadCoefficients> m_biquadCoeffs = new List<global::AudioEngine.BiquadCoefficients>();
         private double m_combinedE;
         #endregion // Fields
 
@@ -24,7 +24,7 @@ namespace PRIRORA.AudioEngineLib
             // Coefficient slots are created before Init runs, so Init can reset each one.
             for (int i = 0; i < this.NumBiquads; ++i)
             {
-                m_biquadCoeffs.Add(new global::AudioEngine.VectorScope());
+                m_biquadCoeffs.Add(new global::AudioEngine.BiquadCoefficients());
             }
 
             Init();
@@ -46,7 +46,7 @@ namespace PRIRORA.AudioEngineLib
         {
             m_inputRoute = FixedRoutes.SILENCE;
             m_inState = false;
-            foreach (global::AudioEngine.VectorScope biquadCoeff in m_biquadCoeffs)
+            foreach (global::AudioEngine.BiquadCoefficients biquadCoeff in m_biquadCoeffs)
             {
                 biquadCoeff.Reset();
             }
@@ -63,7 +63,7 @@ namespace PRIRORA.AudioEngineLib
                 txMsg.AddInt(Num);
                 txMsg.AddInt(m_inputRoute);
                 txMsg.AddBool(m_inState);
-                foreach (global::AudioEngine.VectorScope biquadCoeff in m_biquadCoeffs)
+                foreach (global::AudioEngine.BiquadCoefficients biquadCoeff in m_biquadCoeffs)
                 {
                     txMsg.AddDouble(biquadCoeff.A);
                     txMsg.AddDouble(biquadCoeff.B);
@@ -134,7 +134,7 @@ namespace PRIRORA.AudioEngineLib
             TxMessage txMsg = TxMessage.Allocate(606, 140);
 
             txMsg.AddInt(Num);
-            foreach (global::AudioEngine.VectorScope biquadCoeff in m_biquadCoeffs)
+            foreach (global::AudioEngine.BiquadCoefficients biquadCoeff in m_biquadCoeffs)
             {
                 txMsg.AddDouble(biquadCoeff.A);
                 txMsg.AddDouble(biquadCoeff.B);

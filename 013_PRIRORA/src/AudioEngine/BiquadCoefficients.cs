@@ -5,7 +5,7 @@ namespace AudioEngine
     /// <summary>
     /// Holds five plain values with no checks on set; Reset leaves A to D at zero and E at one.
     /// </summary>
-    internal class VectorScope
+    internal class BiquadCoefficients
     {
         private double m_a;
         private double m_b;
@@ -17,7 +17,7 @@ namespace AudioEngine
         /// The constructor calls Reset, so a new instance starts at the same values as one that has
         /// been reset.
         /// </summary>
-        public VectorScope()
+        public BiquadCoefficients()
         {
             Reset();
         }

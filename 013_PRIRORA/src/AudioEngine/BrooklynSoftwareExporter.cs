@@ -11,7 +11,7 @@ namespace AudioEngine
 	/// <summary>
 	/// Holds the version list and update device item holders for DSP firmware update.
 	/// </summary>
-	internal class OutlineProvider
+	internal class BrooklynSoftwareExporter
 	{
 		#region Private Fields
 
@@ -21,7 +21,7 @@ namespace AudioEngine
 		#endregion
 
 		#region Constructor
-		public OutlineProvider(string assignPrefix, string dspDisplayName)
+		public BrooklynSoftwareExporter(string assignPrefix, string dspDisplayName)
 		{
 			this.versionListHolder = new BrooklynSoftware(assignPrefix, dspDisplayName);
 			this.updateHolder = new BrooklynSoftwareUpdateFunction(assignPrefix, dspDisplayName);

@@ -7,9 +7,9 @@ namespace AudioEngine
   /// <summary>
   /// Input whose output slot is offset into the IO range while connected.
   /// </summary>
-  internal sealed class CommandSerializer : CoreInput
+  internal sealed class IOCoreInput : CoreInput
   {
-    internal CommandSerializer(int slotIndex): base(slotIndex)
+    internal IOCoreInput(int slotIndex): base(slotIndex)
     {
     }
 
