@@ -478,10 +478,10 @@ namespace PRIRORA.AssignerLib
         protected internal abstract AssignableFunction FindFunction(FunctionId functionId, AssignerFunctionLocation functionLocation);
 
         #region Deferred Assignment
-        private List<PackageContext> deferredWork = new List<PackageContext>();
+        private List<DeferredAssignment> deferredWork = new List<DeferredAssignment>();
         private readonly object deferredWorkLock = new object();
 
-        private class PackageContext
+        private class DeferredAssignment
         {
             private readonly ControlId controlId;
             private readonly AssignerControlLocation controlLocation;
@@ -490,7 +490,7 @@ namespace PRIRORA.AssignerLib
             private readonly AssignableControl control;
             private readonly AssignableFunction assignableFunction;
 
-            public PackageContext(ControlId controlId, AssignerControlLocation controlLocation, FunctionId functionId, AssignerFunctionLocation functionLocation, AssignableControl control, AssignableFunction assignableFunction)
+            public DeferredAssignment(ControlId controlId, AssignerControlLocation controlLocation, FunctionId functionId, AssignerFunctionLocation functionLocation, AssignableControl control, AssignableFunction assignableFunction)
             {
                 this.controlId = controlId;
                 this.controlLocation = controlLocation;
@@ -527,7 +527,7 @@ namespace PRIRORA.AssignerLib
                     return;
                 }
 
-                deferredWork.Add(new PackageContext(controlId, controlLocation, functionId, functionLocation, assignableControl, null));
+                deferredWork.Add(new DeferredAssignment(controlId, controlLocation, functionId, functionLocation, assignableControl, null));
             }
         }
 
@@ -544,7 +544,7 @@ namespace PRIRORA.AssignerLib
                     return;
                 }
 
-                deferredWork.Add(new PackageContext(controlId, controlLocation, functionId, functionLocation, null, assignableFunction));
+                deferredWork.Add(new DeferredAssignment(controlId, controlLocation, functionId, functionLocation, null, assignableFunction));
             }
         }
 
@@ -554,7 +554,7 @@ namespace PRIRORA.AssignerLib
         /// </summary>
         private void FlushCommandQueue()
         {
-            List<PackageContext> toProcess;
+            List<DeferredAssignment> toProcess;
             lock (deferredWorkLock)
             {
                 toProcess = deferredWork;
