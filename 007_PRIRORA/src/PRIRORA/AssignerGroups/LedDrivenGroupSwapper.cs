@@ -9,8 +9,8 @@ namespace PRIRORA.AssignerGroups
 
 {
 	/// <summary>
-	/// Each detail with a function id gets its own StubStack; a detail with a null id becomes the
-	/// off image, restored when no StubStack's LED is on.
+	/// Each detail with a function id gets its own LedDrivenGroupSwapperControl; a detail with a null id becomes the
+	/// off image, restored when no LedDrivenGroupSwapperControl's LED is on.
 	/// </summary>
 	public class LedDrivenGroupSwapper
 	{
@@ -36,12 +36,12 @@ namespace PRIRORA.AssignerGroups
 				if (details.FunctionId != null)
 				{
 					NetworkFunctionId		functionId = details.FunctionId;
-					StubStack				stubStack = new StubStack(
+					LedDrivenGroupSwapperControl				stubStack = new LedDrivenGroupSwapperControl(
 						functionId.Name + controlNameSuffix, functionId.Regularity, functionId.Regular, functionId.Index, this);
 					
 					_stubStacks.Add(stubStack);
-					// Dictionary.Add throws if the same StubStack key is added twice; each
-					// StubStack here is new, so keys never collide.
+					// Dictionary.Add throws if the same LedDrivenGroupSwapperControl key is added twice; each
+					// LedDrivenGroupSwapperControl here is new, so keys never collide.
 					stubStacks.Add(stubStack, details.FunctionId);
 
 					// We'll return this to be filled
@@ -78,7 +78,7 @@ namespace PRIRORA.AssignerGroups
 			// Once everything is set up, assign the StubStacks!
 			foreach (KeyValuePair<AssignerControl, NetworkFunctionId> kvp in stubStacks)
 			{
-				// Assignment waits until every swapper is filled, because an assigned StubStack
+				// Assignment waits until every swapper is filled, because an assigned LedDrivenGroupSwapperControl
 				// can swap as soon as its LED reports on.
 				AssignerLib.Assigner.TheAssigner.AssignById(
 					kvp.Key, kvp.Value, kvp.Value.Location);
@@ -120,7 +120,7 @@ namespace PRIRORA.AssignerGroups
 
 		#region Private fields
 
-		private readonly List<StubStack>	_stubStacks = new List<StubStack>();
+		private readonly List<LedDrivenGroupSwapperControl>	_stubStacks = new List<LedDrivenGroupSwapperControl>();
 		private readonly FunctionGroupSwapper	_offImage;
 		
 		#endregion
@@ -128,7 +128,7 @@ namespace PRIRORA.AssignerGroups
 		#region Internal methods
 
 		/// <summary>
-		/// Restores the off image only when no StubStack reports its LED on; with no off image this
+		/// Restores the off image only when no LedDrivenGroupSwapperControl reports its LED on; with no off image this
 		/// does nothing.
 		/// </summary>
 		public void HandleLedSwitchOff()

@@ -3,17 +3,17 @@ using PRIRORA.NetworkTypes;
 
 namespace AssignerGroups
 {
-	#region StubStack class
+	#region LedDrivenGroupSwapperControl class
 
 	/// <summary>
 	/// Assigner control whose LED state drives its own group swapper and tells the owning
 	/// LedDrivenGroupSwapper when the LED goes off.
 	/// </summary>
-	internal class StubStack : AssignerControl
+	internal class LedDrivenGroupSwapperControl : AssignerControl
 	{
 		#region Constructors
 
-		public StubStack(string functionName,
+		public LedDrivenGroupSwapperControl(string functionName,
 						AssignerRegularity regularity, int regular, int index, PRIRORA.AssignerGroups.LedDrivenGroupSwapper swapper)
 		: base(functionName, regularity, regular, index)
 		{
