@@ -82,7 +82,7 @@ namespace AudioEngine
         /// </summary>
         private uint previousLog;
 
-        private readonly RegistrySettings generatorCollection;
+        private readonly Dsp020CardVersionDataFunction generatorCollection;
         private readonly Dsp020CardUpdateFunction optionsDisposed;
 
         private readonly string namesToken;
@@ -95,7 +95,7 @@ namespace AudioEngine
             CurrentVersion = 0;
             RequiredVersion = 0;
 
-            generatorCollection = new RegistrySettings(captionSet, this);
+            generatorCollection = new Dsp020CardVersionDataFunction(captionSet, this);
             // Show a disconnected state straight away so the display has a value before
             // Initialise is first called.
             generatorCollection.CleanDrive(string.Empty, string.Empty, "Error: Not connected", false);
@@ -220,10 +220,10 @@ namespace AudioEngine
         /// <summary>
         /// Display-only control that shows the version row; input from the console is ignored.
         /// </summary>
-        private sealed class RegistrySettings : AssignerFunction
+        private sealed class Dsp020CardVersionDataFunction : AssignerFunction
         {
             private readonly Dsp020CardFirmwareUpdater variableSet;
-            public RegistrySettings(string captionSet, Dsp020CardFirmwareUpdater urlInitialized) : base(captionSet + "Dsp020CardVersionData", AssignerRegularity.Standard, type: DisplayAs.VersionDataCtrl, inputValidity: InputValidity.None)
+            public Dsp020CardVersionDataFunction(string captionSet, Dsp020CardFirmwareUpdater urlInitialized) : base(captionSet + "Dsp020CardVersionData", AssignerRegularity.Standard, type: DisplayAs.VersionDataCtrl, inputValidity: InputValidity.None)
             {
                 variableSet = urlInitialized;
             }

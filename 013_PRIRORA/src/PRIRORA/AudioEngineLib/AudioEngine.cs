@@ -187,7 +187,7 @@ namespace PRIRORA.AudioEngineLib
     private readonly EngineIOMemoryController[] ioMemoryControllers=new EngineIOMemoryController[NumMadiConnectors];
     private readonly MidiDataController[] midiControllers=new MidiDataController[NumMadiConnectors];
     private readonly List<IOCoreInput> coreInputs=new List<IOCoreInput>();
-    private readonly List<ProcessStack> coreOutputs=new List<ProcessStack>();
+    private readonly List<RoutedCoreOutput> coreOutputs=new List<RoutedCoreOutput>();
     /// <summary>
     /// Builds every helper against one shared DspConnections object, so anything constructed here
     /// sends to whichever DSPs exist. The optional helpers stay null when their option is off, and
@@ -234,7 +234,7 @@ namespace PRIRORA.AudioEngineLib
     // GetIndexedOutputs slice these lists by position, so the index must match the list position.
     for (int index=0;index<NumRoutableCoreIOs;index++){
     coreInputs.Add(new IOCoreInput(index));
-    coreOutputs.Add(new ProcessStack(dspConnections,index));
+    coreOutputs.Add(new RoutedCoreOutput(dspConnections,index));
     }
     // Controllers are stored by connector index, so the arrays hold one entry per connector, 0 to
     // 48.

@@ -9,7 +9,7 @@ namespace AudioEngine
 	/// Output slot that holds one input route and sends it to the processor whenever the route
 	/// changes or the connection comes back.
 	/// </summary>
-	internal sealed class ProcessStack : CoreOutput
+	internal sealed class RoutedCoreOutput : CoreOutput
 	{
 		private readonly DspConnections connections;
 		private readonly Object routeLock = new Object();
@@ -18,7 +18,7 @@ namespace AudioEngine
     /// reconnection.
     /// </summary>
     private int inputRoute = FixedRoutes.SILENCE;
-    internal ProcessStack(DspConnections connections, int slotIndex) :
+    internal RoutedCoreOutput(DspConnections connections, int slotIndex) :
       base(slotIndex)
     {
       this.connections = connections;
