@@ -459,7 +459,7 @@ namespace BroadcastAudioServer
 
         private void InitLocalProjectClient(InitParameters parameters)
         {
-            ActionSettings settings = new ActionSettings();
+            BroadcastAudioServerClientInit settings = new BroadcastAudioServerClientInit();
             Singleton<Project>.Instance.InitClient(settings);
             // ProjectClient is only assigned after InitClient has completed.
             ProjectClient = Singleton<Project>.Instance.Client;

@@ -87,7 +87,7 @@ namespace BroadcastAudioServer
     }
 
     /// <summary>
-    /// The project item "IO Configuration" (loaded in the place <see cref="ActionSettings.LoadOrderList"/> gives it): the
+    /// The project item "IO Configuration" (loaded in the place <see cref="BroadcastAudioServerClientInit.LoadOrderList"/> gives it): the
     /// <see cref="ProjectItem"/> parts composed with the server's bootstrap components. It has unsaved data while its parts'
     /// mementos differ from those last saved or loaded.
     /// </summary>

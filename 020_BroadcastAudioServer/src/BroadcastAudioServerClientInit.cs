@@ -12,14 +12,14 @@ namespace BroadcastAudioServer
     /// <summary>
     /// The client initialization class.
     /// </summary>
-    public class ActionSettings : ClientInit
+    public class BroadcastAudioServerClientInit : ClientInit
     {
         #region Constructors and Destructors
 
         /// <summary>
-        /// Initialises a new instance of the <see cref="ActionSettings"/> class.
+        /// Initialises a new instance of the <see cref="BroadcastAudioServerClientInit"/> class.
         /// </summary>
-        public ActionSettings()
+        public BroadcastAudioServerClientInit()
             : base(ComponentType.AudioServer, ClientLocation.WithinServerApp)
         {
         }
