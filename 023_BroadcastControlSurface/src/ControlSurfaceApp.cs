@@ -204,7 +204,7 @@ namespace BroadcastControlSurface
                 s_tileManager.Initialise();
                 // Subscribed after Initialise but before StartManaging, so every tile created
                 // while managing is connected.
-                s_tileManager.TileCreated += BitmapSettings.ConnectDevice;
+                s_tileManager.TileCreated += TileControlAdaptors.ConnectDevice;
                 s_tileManager.StartManaging();
             }));
 

@@ -110,7 +110,7 @@ namespace BroadcastControlSurface.Tests
             // The tile manager's tile-created handler, as a channel tile (strips 8 and 9) and a TS300 centre tile
             // (focus and master faders with PFL switches) are found.
             surface.TypeLine("ASSigner LFuncs", "ID: PsuPowerStatus Local 0 1");
-            var connectDevice = Type.GetType("BroadcastControlSurface.BitmapSettings, BroadcastControlSurface", true)
+            var connectDevice = Type.GetType("BroadcastControlSurface.TileControlAdaptors, BroadcastControlSurface", true)
                 .GetMethod("ConnectDevice");
             connectDevice.Invoke(null, new object[]
                 { null, new ChanTileValueEventArgs { TileType = TileType.ChannelStrip, StripOffset = 8, NumStrips = 2 } });

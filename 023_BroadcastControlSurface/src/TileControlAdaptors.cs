@@ -10,7 +10,7 @@ namespace BroadcastControlSurface
 	/// <summary>
 	/// Creates the front panel adaptors for a connected tile.
 	/// </summary>
-	internal static class BitmapSettings 
+	internal static class TileControlAdaptors 
 	{
 		private static readonly SeverityTraceSource Trace = new SeverityTraceSource("TileControlAdaptors");
 
