@@ -313,7 +313,7 @@ namespace BroadcastFrontPanel
 
 
             initCompleted.AddLast(CreateInitElement("Function and Control Groups",
-                parameters => { SelectionContext.UncheckDockingPane(); }));
+                parameters => { FrontPanelGroups.UncheckDockingPane(); }));
             // AFter this point Audioserver can start sending requests to FrontPanel for control updates
             initCompleted.AddLast(CreateInitElement("Status bar time is time of day functions", parameters => { CreateStatusBarTimeFunctions(); }));
 

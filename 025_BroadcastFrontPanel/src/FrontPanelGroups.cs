@@ -15,7 +15,7 @@ namespace BroadcastFrontPanel
     /// Builds every control and function group in one fixed order, then applies the initial
     /// selections; group construction must finish before any selection is made.
     /// </summary>
-    public static class SelectionContext
+    public static class FrontPanelGroups
     {
         // NOTE: WE CANNOT CREATE CONDITIONAL GROUPS!
         public static void UncheckDockingPane()
