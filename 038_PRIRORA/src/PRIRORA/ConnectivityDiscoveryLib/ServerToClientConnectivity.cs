@@ -46,7 +46,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
         private List<RemoteMachineData> clientsForDisplay;
         private readonly object clientListLock = new object();
 
-        private readonly TemplateContext autoAuthenticateContext;
+        private readonly AutoAcceptSlotGenericFunction autoAuthenticateContext;
 
         /// <summary>
         /// Authentication and shutdown events are only subscribed when this is true, so on other
@@ -82,7 +82,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
             var setter = new ConnectivityCommandAssignerFunction(ServerSetFuncName, AssignerRegularity.DiscreteControl, 0, 0, OnConnectionCommandReceive);
 
             new MasterConnectivityDebugCommands(this);
-            autoAuthenticateContext = new TemplateContext(1);
+            autoAuthenticateContext = new AutoAcceptSlotGenericFunction(1);
         }
         #endregion
 

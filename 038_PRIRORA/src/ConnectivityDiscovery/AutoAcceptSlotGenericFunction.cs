@@ -9,9 +9,9 @@ using PRIRORA.UtilsLib;
 namespace ConnectivityDiscovery
 {
     /// <summary>
-    ///     Summary description for TemplateContext.
+    ///     Summary description for AutoAcceptSlotGenericFunction.
     /// </summary>
-    internal class TemplateContext : BoolGenericFunction
+    internal class AutoAcceptSlotGenericFunction : BoolGenericFunction
     {
         // added '_' here to avoid compile ambiguity
         // ReSharper disable once InconsistentNaming
@@ -19,7 +19,7 @@ namespace ConnectivityDiscovery
 
         private static readonly string[] commandNames = { "ASlt", "Auto Accept Slot" };
 
-        public TemplateContext(int regular) : base(_False, false)
+        public AutoAcceptSlotGenericFunction(int regular) : base(_False, false)
         {
             const string autoAcceptSlotSourceCommand = "Auto Accept Slot";
             const AssignerRegularity autoAcceptSlotSourceRegularity = (AssignerRegularity)71;
