@@ -110,7 +110,7 @@ namespace PRIRORA.Blacklight
                 // Any lock status change that arrives in redundant mode refreshes the pair flag.
                 if (_blacklightPortDriversManager.IsRedundancyEnabled)
                 {
-                    var partner = StreamSerializer.CopyActivity(_blacklightPortDriversManager, port);
+                    var partner = BlacklightPortLookup.CopyActivity(_blacklightPortDriversManager, port);
                     if (partner != null)
                     {
                         // Both sides of the pair get the same flag: true when their lock statuses
@@ -119,7 +119,7 @@ namespace PRIRORA.Blacklight
                     }
                 }
 
-                var deviceType = StreamSerializer.DeployAddin(_blacklightPortDriversManager, port);
+                var deviceType = BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port);
                 port.ErrorStateMonitor.UpdateLockConfiguredErrorState(deviceType);
             }
         }
@@ -132,7 +132,7 @@ namespace PRIRORA.Blacklight
         {
             PriroraAssert.Assert(signalLockEventArgs != null, "signalLockEventArgs != null");
 
-            port = StreamSerializer.PublishQueue(signalLockEventArgs);
+            port = BlacklightPortLookup.PublishQueue(signalLockEventArgs);
 
             if (port == null)
             {
@@ -142,19 +142,19 @@ namespace PRIRORA.Blacklight
 
             // In split mode only secondary ports are filtered here; the redundancy check below
             // rejects all ports in split mode.
-            if (StreamSerializer.FormatPciture(_blacklightPortDriversManager) && port is SecondaryBlacklightPortDriver)
+            if (BlacklightPortLookup.FormatPciture(_blacklightPortDriversManager) && port is SecondaryBlacklightPortDriver)
             {
                 TraceIgnoredEvent(signalLockEventArgs, "port is secondary and system is in split mode");
                 return false;
             }
 
-            if (StreamSerializer.DeployAddin(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
+            if (BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
             {
                 TraceIgnoredEvent(signalLockEventArgs, "no device is configured");
                 return false;
             }
 
-            var deviceType = StreamSerializer.DeployAddin(_blacklightPortDriversManager, port);
+            var deviceType = BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port);
             if (deviceType == BlacklightDeviceType.BlacklightPlusInternalMadi || deviceType == BlacklightDeviceType.BlacklightPlusInternal)
             {
                 TraceIgnoredEvent(signalLockEventArgs, "configured device is Internal");
@@ -186,7 +186,7 @@ namespace PRIRORA.Blacklight
         {
             PriroraAssert.Assert(redundancyStatusEventArgs != null, "redundancyStatusEventArgs != null");
 
-            port = StreamSerializer.PublishQueue(redundancyStatusEventArgs);
+            port = BlacklightPortLookup.PublishQueue(redundancyStatusEventArgs);
 
             if (port == null)
             {
@@ -196,19 +196,19 @@ namespace PRIRORA.Blacklight
 
             // Redundancy status means nothing in split mode, so every port is ignored, not just
             // the secondary ones.
-            if (StreamSerializer.FormatPciture(_blacklightPortDriversManager))
+            if (BlacklightPortLookup.FormatPciture(_blacklightPortDriversManager))
             {
                 TraceIgnoredEvent(redundancyStatusEventArgs, "system is in split mode");
                 return false;
             }
 
-            if (StreamSerializer.DeployAddin(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
+            if (BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
             {
                 TraceIgnoredEvent(redundancyStatusEventArgs, "no device is configured");
                 return false;
             }
 
-            var deviceType = StreamSerializer.DeployAddin(_blacklightPortDriversManager, port);
+            var deviceType = BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port);
             if (deviceType == BlacklightDeviceType.BlacklightPlusInternalMadi || deviceType == BlacklightDeviceType.BlacklightPlusInternal)
             {
                 TraceIgnoredEvent(redundancyStatusEventArgs, "configured device is Internal");
@@ -231,7 +231,7 @@ namespace PRIRORA.Blacklight
                                  port is PrimaryBlacklightPortDriver ? "Main" : "Backup",
                                  port.IndexInRange,
                                  port.GlobalIndex,
-                                 StreamSerializer.DeployAddin(_blacklightPortDriversManager, port));
+                                 BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port));
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace PRIRORA.Blacklight
             // Returns early so the port lookup is skipped when this severity is not traced.
             if (!TraceSource.Switch.ShouldTrace(severity)) return;
 
-            var port = StreamSerializer.PublishQueue(eventArgs);
+            var port = BlacklightPortLookup.PublishQueue(eventArgs);
 
             // An unknown port cannot give its role or index, so only the event and the reason are
             // logged.

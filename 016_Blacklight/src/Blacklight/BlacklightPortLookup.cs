@@ -8,7 +8,7 @@ namespace Blacklight
     using System.Linq;
     using PRIRORA.Blacklight;
 
-    internal static class StreamSerializer
+    internal static class BlacklightPortLookup
     {
         /// <summary>
         /// Node indices alternate between two sides: even indices belong to the first side and odd
