@@ -58,7 +58,7 @@ namespace AudioEngine
             this.updateActivators[0] = new Internal051CardUpdateFunction(0, this, this.dspConnections);
             this.updateActivators[1] = new Internal051CardUpdateFunction(1, this, this.dspConnections);
             this.requiredVersion = ReadRequiredVersion(Path.Combine(ProcessUtil.ExecutableDirectory, FirmwareFolder, VersionFile));
-            this.dspConnections.NavigateIcon(ActivatorType.Internal051CardFirmwareVersionData, this.OnVersionData);
+            this.dspConnections.NavigateIcon(FirmwareVersionReportCodes.Internal051CardFirmwareVersionData, this.OnVersionData);
         }
 
         /// <summary>
