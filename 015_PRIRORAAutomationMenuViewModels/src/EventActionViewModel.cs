@@ -160,7 +160,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
         /// SelectedActionEventUniqueId negative, and ActionWasApplied then unlinks instead of
         /// linking.
         /// </summary>
-        public List<EventLinkableEventArgs> LinkableEventModules
+        public List<LinkableEventModule> LinkableEventModules
         {
             get
             {
@@ -171,9 +171,9 @@ namespace PRIRORA.AutomationMenu.ViewModels
 
                 long start = Stopwatch.GetTimestamp();
 
-                var args = new List<EventLinkableEventArgs>();
+                var args = new List<LinkableEventModule>();
 
-                args.Add(new EventLinkableEventArgs(-1, -1, -1, "None", -1, string.Empty, string.Empty));
+                args.Add(new LinkableEventModule(-1, -1, -1, "None", -1, string.Empty, string.Empty));
 
                 // Each read of AutomationEventModules rebuilds the list. This loop works on a
                 // second build, not the one tested above.
@@ -198,7 +198,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
                         {
                             // have the actions linked to a cue
                             args.Add(
-                                new EventLinkableEventArgs(
+                                new LinkableEventModule(
                                     em.Event.UniqueId,
                                     em.EventModule.UniqueId,
                                     cue.UniqueId,
@@ -211,7 +211,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
                         else
                         {
                             args.Add(
-                                new EventLinkableEventArgs(
+                                new LinkableEventModule(
                                     em.Event.UniqueId,
                                     em.EventModule.UniqueId,
                                     0,
@@ -224,7 +224,7 @@ namespace PRIRORA.AutomationMenu.ViewModels
                     }
                     else
                     {
-                        args.Add(new EventLinkableEventArgs(
+                        args.Add(new LinkableEventModule(
                             em.Event.UniqueId,
                             em.EventModule.UniqueId,
                             0,

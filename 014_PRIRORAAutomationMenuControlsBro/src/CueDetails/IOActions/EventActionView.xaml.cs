@@ -20,11 +20,11 @@ namespace PRIRORA.AutomationMenu.Controls.Broadcast.CueDetails.IOActions
 
 		/// <summary>
 		/// Mouse and touch presses share this handler. Only a press on an element whose DataContext
-		/// is an EventLinkableEventArgs changes the link.
+		/// is a LinkableEventModule changes the link.
 		/// </summary>
 		private void EventItem_OnInputDown(object sender, InputEventArgs e)
 		{
-			if (e.OriginalSource is FrameworkElement source && source.DataContext is EventLinkableEventArgs context && DataContext is EventActionViewModel viewModel)
+			if (e.OriginalSource is FrameworkElement source && source.DataContext is LinkableEventModule context && DataContext is EventActionViewModel viewModel)
 			{
 				viewModel.SetEventAndEventModuleUniqueId(context.EventUniqueId, context.EventModuleUniqueId);
 			}

@@ -5,9 +5,9 @@ namespace PRIRORA.NetworkTypes.Events
     /// it, 014's EventActionView picks from it): the event and its module, the cue the module is linked to (0 for
     /// none) with its scene name and number, and the module's place in its event. -1 ids stand for "None".
     /// </summary>
-    public class EventLinkableEventArgs
+    public class LinkableEventModule
     {
-        public EventLinkableEventArgs(int eventUniqueId, int eventModuleUniqueId, int cueUniqueId, string eventName, int eventModuleIndex, string sceneName, string cueNumber)
+        public LinkableEventModule(int eventUniqueId, int eventModuleUniqueId, int cueUniqueId, string eventName, int eventModuleIndex, string sceneName, string cueNumber)
         {
             EventUniqueId = eventUniqueId;
             EventModuleUniqueId = eventModuleUniqueId;
