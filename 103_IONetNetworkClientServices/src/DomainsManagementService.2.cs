@@ -1,138 +1,96 @@
-using System;
-using System.Linq;
-using System.ServiceModel;
-using System.ComponentModel.Composition;
-using PRIRORA.NetworkUtils.Platform;
-using PRIRORA.RemotingFramework;
-using PRIRORA.IONet;
-using PRIRORA.IONet.Remote.Domains;
-using PRIRORA.Severity;
-using System.Diagnostics;
-using PRIRORA.IONet.Domains;
-using PRIRORA.UtilsLib;
-
 namespace IONet.NetworkClientServices
 {
-    /// <summary>
-    /// Implements <see cref="IDomainsManagementService"/>.
-    /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
-    internal sealed class DomainsManagementService : KeepAliveService, IDomainsManagementService
-    {
-        /// <summary>
-        /// The current version of the service.
-        /// </summary>
-        public const Int32 ServiceVersion = 1;
+	using PRIRORA.IONet;
+	using PRIRORA.IONet.Remote.Domains;
+	using PRIRORA.Severity;
+	using System;
+	using System.ComponentModel.Composition;
+	using System.Diagnostics;
+	using System.Linq;
+	using System.ServiceModel;
+	using PRIRORA.RemotingFramework;
+	using PRIRORA.NetworkUtils.Platform;
+	using PRIRORA.IONet.Domains;
+	using PRIRORA.IONet.Hosts;
+	using PRIRORA.UtilsLib;
 
-        /// <summary>
-        /// Two-way channel (tracing and service version).
-        /// </summary>
-        [Export(typeof(IDescribesService))]
-        private class Descriptor : ServiceDescriptor<DomainsManagementService, IDomainsManagementService> {}
+	/// <summary>
+	/// One instance per client session, so nothing kept in instance fields is shared between
+	/// sessions; the managers are reached through static properties instead.
+	/// </summary>
+	[ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+	sealed class DomainsManagementService : KeepAliveService, IDomainsManagementService
+	{
+		public const int ServiceVersion = 1;
 
-        /// <summary>
-        /// Constructor.
-        /// </summary>
-        public DomainsManagementService() : base() { }
+		[Export(typeof(IDescribesService))]
+		class Descriptor : ServiceDescriptor<DomainsManagementService, IDomainsManagementService> { }
+		static readonly SeverityTraceSource trace = new SeverityTraceSource(nameof(DomainsManagementService), SourceLevels.Information);
 
-        /// <summary>
-        /// The trace-source for this class.
-        /// </summary>
-        private static readonly SeverityTraceSource Tracer = new SeverityTraceSource("DomainsManagementService", SourceLevels.Information);
+		static DomainsManager Domains { get { return ConditionEventArgsPluginEventArgs.Instance.AttachDatabaseAndDeleteImage.Domains; } }
+		static HostsManager Hosts { get { return ConditionEventArgsPluginEventArgs.Instance.AttachDatabaseAndDeleteImage.Hosts; } }
+		/// <summary>
+		/// Returns the literal 1 rather than ServiceVersion, so both must be changed together.
+		/// </summary>
+		int IDomainsManagementService.DomainsManagementServiceVersion() { return 1; }
 
-        /// <summary>
-        /// Quick access to the domains manager.
-        /// </summary>
-        private static DomainsManager Domains
-        {
-            get { return NetStateBootstrap.Instance.NetState.Domains; }
-        }
+		bool IDomainsManagementService.DeleteOfflineHost(HostID hostId)
+		{
+			try
+			{
+				ThreadManager.AddAndSetDebugName("DomainsManagementService.DeleteOfflineHost");
+				var d = Domains.GetDomain(new Address(hostId));
+				// A missing domain or one with NetStatus Ignore is reported as false without
+				// deregistering anything.
+				if (d == null || d.NetStatus == NetworkStatus.Ignore) return false;
+				trace.TraceEvent(TraceEventType.Information, 0, "Deleting offline host \"{0}\".", d.Name);
+				// True only when Deregister returns at least one domain, so a call that removes
+				// nothing reports failure.
+				return Domains.Deregister(d.Address).Any();
+			}
+			catch (Exception e) { trace.TraceEvent(TraceEventType.Error, 0, $"DeleteOfflineHost: Encountered exception {e}"); }
+			finally { ThreadManager.ClearDebugName(); }
+			// Reached only after an exception was logged; callers see the same false as for a
+			// missing host.
+			return false;
+		}
 
-        /// <summary>
-        /// Quick access to the hosts view.
-        /// </summary>
-        private static HostsManager Hosts
-        {
-            get { return NetStateBootstrap.Instance.NetState.Hosts; }
-        }
+		Address[] IDomainsManagementService.PurgeOfflineHosts()
+		{
+			try
+			{
+				ThreadManager.AddAndSetDebugName("DomainsManagementService.PurgeOfflineHosts");
+				// Every host whose NetStatus is not Ignore is deregistered in one batch call.
+				var hosts = Hosts.AllHosts.Where(host => host.NetStatus != NetworkStatus.Ignore).ToArray();
+				if (hosts.Length == 0) return Array.Empty<Address>();
+				trace.TraceEvent(TraceEventType.Information, 0, "Deleting offline hosts {0}.", hosts.Select(host => host.Name).AsString(false, true, " "));
+				var hostAddresses = hosts.Select(host => host.Address).ToArray();
+				var deregisteredDomains = Domains.Deregister(hostAddresses);
+				// Returns the addresses Deregister actually removed, which may be fewer than those
+				// requested.
+				return deregisteredDomains.Select(domain => domain.Address).ToArray();
+			}
+			catch (Exception e) { trace.TraceEvent(TraceEventType.Error, 0, $"PurgeOfflineHosts: Encountered exception: {e}"); }
+			finally { ThreadManager.ClearDebugName(); }
+			return Array.Empty<Address>();
+		}
 
-        #region IDomainsManagementService
-
-        /// <summary>
-        /// Gets the version of the service.
-        /// </summary>
-        /// <returns>The service version.</returns>
-        Int32 IDomainsManagementService.DomainsManagementServiceVersion()
-        {
-            // Literal kept in step with ServiceVersion by hand.
-            return 1;
-        }
-        
-        /// <summary>
-        /// Deletes an offline host.
-        /// </summary>
-        /// <param name="hostID">The host id of target host.</param>
-        /// <returns><b>false</b> on failure (not offline or not recognised); <b>true</b> for success.</returns>
-        Boolean IDomainsManagementService.DeleteOfflineHost(HostID hostID)
-        {
-            // The host id is wrapped as an Address because hosts are found through the domains
-            // manager.
-            var domain = DomainsManagementService.Domains.GetDomain(new Address(hostID));
-            // Only Online blocks deletion, so any other status counts as offline.
-            if ((domain == null) || (domain.NetStatus == NetworkStatus.Online))
-            {
-                return false;
-            }
-            DomainsManagementService.Tracer.TraceEvent(TraceEventType.Information, 0, "Deleting offline host \"{0}\".", domain.Name);
-            // Deregister is true when it withdrew the host (with the domains below it).
-            return DomainsManagementService.Domains.Deregister(domain.Address);
-        }
-
-        /// <summary>
-        /// Deletes any offline hosts.
-        /// </summary>
-        /// <returns>A list of the addresses of deleted hosts.</returns>
-        Address[] IDomainsManagementService.PurgeOfflineHosts()
-        {
-            // Materialised once so the trace and the deregistration use the same snapshot of
-            // hosts.
-            var offlineHosts = DomainsManagementService.Hosts.AllHosts.Where(host => host.NetStatus != NetworkStatus.Online).ToArray();
-            if (offlineHosts.Length == 0)
-            {
-                // Returns early so nothing is traced and Deregister is not called with an empty
-                // set.
-                return new Address[0];
-            }
-            DomainsManagementService.Tracer.TraceEvent(TraceEventType.Information, 0, "Deleting offline hosts {0}.", EnumerableExtensions.AsString(offlineHosts.Select(host => host.Name), false, true, " "));
-            // Returns only what Deregister removed, which may be fewer than the offline hosts
-            // traced above.
-            var offlineAddresses = offlineHosts.Select(host => host.Address).ToArray();
-            return offlineAddresses.Except(DomainsManagementService.Domains.Deregister(offlineAddresses)).ToArray();
-        }
-        
-        /// <summary>
-        /// Sets the domain name.
-        /// </summary>
-        /// <param name="domainAddress">The address of the domain to rename.</param>
-        /// <param name="domainName">The domain name.</param>
-        /// <returns><b>false</b> on failure; <b>true</b> on success.</returns>
-        bool IDomainsManagementService.SetDomainName(Address domainAddress, String domainName)
-        {
-            var domain = DomainsManagementService.Domains.GetDomain(domainAddress);
-            if (domain == null)
-            {
-                return false;
-            }
-            // The old name is captured before the assignment so the trace shows both the old and
-            // new names.
-            var currentName = DomainsManagementService.Domains.Lookup(domain.Address);
-            DomainsManagementService.Tracer.TraceEvent(TraceEventType.Information, 0, "Setting domain {0} name to \"{1}\".", currentName, domainName);
-            domain.Name = domainName;
-            // Reading Name back lets the domain reject or change the value; any difference is
-            // reported as failure.
-            return domain.Name == domainName;
-        }
-
-        #endregion
-    }
+		bool IDomainsManagementService.SetDomainName(Address address, string name)
+		{
+			try
+			{
+				ThreadManager.AddAndSetDebugName("DomainsManagementService.SetDomainName");
+				var domain = Domains.GetDomain(address);
+				if (domain == null) return false;
+				var domainName = Domains.Lookup(domain.Address);
+				trace.TraceEvent(TraceEventType.Information, 0, "Setting domain {0} name to \"{1}\".", domainName, name);
+				domain.Name = name;
+				// Reads the name back, so a setter that rejects or alters the value yields false.
+				return domain.Name == name;
+			}
+			catch (Exception e) { trace.TraceEvent(TraceEventType.Error, 0, $"SetDomainName: Encountered exception: {e}"); }
+			finally { ThreadManager.ClearDebugName(); }
+			return false;
+		}
+	}
 }

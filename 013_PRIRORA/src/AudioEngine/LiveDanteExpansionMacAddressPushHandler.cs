@@ -1,69 +1,44 @@
 using System;
 using System.Diagnostics;
 using System.Net.NetworkInformation;
-
 using PRIRORA.AudioEngineLib;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.Severity;
-using PRIRORA.NetworkTypes;
 
 namespace AudioEngine
 {
     /// <summary>
-    /// Links to the DSP to receive Dante expansion module MAC address notifications.
+    /// Turns MAC address pushes on messaging class 89 into connected-device events, always for
+    /// connection 0.
     /// </summary>
-    internal class LiveDanteExpansionMacAddressPushHandler: IAnnouncesConnectedDeviceChanged
+    internal class LiveDanteExpansionMacAddressPushHandler : IAnnouncesConnectedDeviceChanged
     {
-        /// <summary>
-        /// Index of the expansion device reported in announcements.
-        /// </summary>
-        private const int ExpansionDeviceIndex = 0;
+        private static readonly SeverityTraceSource s_severityTraceSource = new SeverityTraceSource("LiveDanteExpansionMacAddressPushHandler", SourceLevels.Information);
+        private const int ConnectionNumber = 0;
+        private const int ConsoleMacAddressMessagingClass = 89;
 
-        /// <summary>
-        /// Severity trace source for this module.
-        /// </summary>
-        private static readonly SeverityTraceSource Source = new SeverityTraceSource("LiveDanteExpansionMacAddressPushHandler", SourceLevels.Information);
-
-        /// <summary>
-        /// Used by the outside world to get notified when a Dante expansion module MAC Address is available or changes.
-        /// </summary>
-        public event EventHandler<ConnectedDeviceEventArgs> ConnectedDeviceChanged;
-
-        /// <summary>
-        /// Constructor, receives a reference to a connection.
-        /// </summary>
-        /// <param name="dspConnections"><see cref="Connection"/> used.</param>
         public LiveDanteExpansionMacAddressPushHandler(DspConnections dspConnections)
         {
-            // register a handler to receive 'Live Active Dante Expansion Network Address' notifications.
-            dspConnections.RegisterMessageHandler((int)MessageCode.LiveActiveDanteExpExpansionNetworkAddress, OnMacAddressReceived);
+            // Registration happens in the constructor, so the handler lives as long as the DSP
+            // connections object holds it.
+            dspConnections.NavigateIcon(ConsoleMacAddressMessagingClass, OnReceiveLiveExpansionMacAddress);
+        }
+
+        public event EventHandler<ConnectedDeviceEventArgs> ConnectedDeviceChanged;
+
+        private void SendConnectedDeviceEvent(PhysicalAddress physicalAddress)
+        {
+            ConnectedDeviceChanged?.Invoke(this, new ConnectedDeviceEventArgs(ConnectionNumber, physicalAddress));
         }
 
         /// <summary>
-        /// Announces a newly received MAC Address.
+        /// Raises the event for every push, even when the address is the same as the last one.
         /// </summary>
-        /// <param name="macAddress">Raw MAC address received from DSP.</param>
-        private void AnnounceMacAddress(PhysicalAddress macAddress)
+        private void OnReceiveLiveExpansionMacAddress(RxMessage message)
         {
-            // Check if event has any subscribers
-            ConnectedDeviceChanged?.Invoke(this, new ConnectedDeviceEventArgs(ExpansionDeviceIndex, macAddress));
-        }
-
-        /// <summary>
-        /// Delegate called when the DSP reports the MAC address of the Dante expansion module.
-        /// </summary>
-        /// <param name="rxMessage">DSP RX message encapsulating the notification.</param>
-        private void OnMacAddressReceived(RxMessage rxMessage)
-        {
-            // The address is read from the message before tracing and is announced as is, without
-            // comparing it with an earlier value.
-            PhysicalAddress m = rxMessage.GetPhysicalAddress();
-
-            Source.TraceEvent(TraceEventType.Information, 0, "Received MAC Address: " + m.ToDisplayString() + " for Brooklyn module.");
-
-            // Announcements always report device index 0, so subscribers cannot tell several
-            // expansion modules apart through this handler.
-            this.AnnounceMacAddress(m);
+            PhysicalAddress physicalAddress = PhysicalAddressExtensions.ReadPhysicalAddress(message);
+            s_severityTraceSource.TraceEvent(TraceEventType.Information, ConnectionNumber, "Received MAC Address: " + physicalAddress.ToColonSeparatedString() + " for Brooklyn module.");
+            SendConnectedDeviceEvent(physicalAddress);
         }
     }
 }

@@ -7,25 +7,21 @@ using PRIRORA.DualDomainRouting;
 namespace DanteHC.Bridge
 {
     /// <summary>
-    /// Dante HC Device IP Addresses Monitor.
+    /// Shared init component; the base monitor uses the detector and setting name.
     /// </summary>
-    [Export(typeof (IDanteHcInitComponent))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    sealed class DanteHcDeviceIpAddressesMonitor : DeviceIpAddressesMonitor<DeviceConfiguration>, IDanteHcInitComponent
+    [Export(typeof (IDanteHcInitComponent))]
+    internal sealed class DanteHcDeviceIpAddressesMonitor : DeviceIpAddressesMonitor<DeviceConfiguration>, IDanteHcInitComponent
     {
         /// <summary>
-        /// Name under which the base monitor keeps the tracked addresses; changing it separates
-        /// them from anything already stored under the old name.
+        /// Passed unchanged to the base class as the setting name it watches.
         /// </summary>
-        const string dataName = "DanteHcDeviceIpAddress";
+        private const string IpAddressSettingName = "DanteHcDeviceIpAddress";
 
-        /// <summary>
-        /// Shares the detector with the other init components, so addresses follow the same set of
-        /// configured units.
-        /// </summary>
         [ImportingConstructor]
-        DanteHcDeviceIpAddressesMonitor(DanteHcConfiguredDeviceDetector deviceDetector)
-            : base(deviceDetector, dataName)
-        {}
+        private DanteHcDeviceIpAddressesMonitor(PaneStackPluginEventArgs deviceDetector)
+            : base(deviceDetector, IpAddressSettingName)
+        {
+        }
     }
 }

@@ -7,21 +7,25 @@ using PRIRORA.DualDomainRouting;
 namespace DanteHC.Bridge
 {
     /// <summary>
-    /// Shared init component; the base monitor uses the detector and setting name.
+    /// Dante HC Device IP Addresses Monitor.
     /// </summary>
-    [PartCreationPolicy(CreationPolicy.Shared)]
     [Export(typeof (IDanteHcInitComponent))]
-    internal sealed class DanteHcDeviceIpAddressesMonitor : DeviceIpAddressesMonitor<DeviceConfiguration>, IDanteHcInitComponent
+    [PartCreationPolicy(CreationPolicy.Shared)]
+    sealed class DanteHcDeviceIpAddressesMonitor : DeviceIpAddressesMonitor<DeviceConfiguration>, IDanteHcInitComponent
     {
         /// <summary>
-        /// Passed unchanged to the base class as the setting name it watches.
+        /// Name under which the base monitor keeps the tracked addresses; changing it separates
+        /// them from anything already stored under the old name.
         /// </summary>
-        private const string IpAddressSettingName = "DanteHcDeviceIpAddress";
+        const string dataName = "DanteHcDeviceIpAddress";
 
+        /// <summary>
+        /// Shares the detector with the other init components, so addresses follow the same set of
+        /// configured units.
+        /// </summary>
         [ImportingConstructor]
-        private DanteHcDeviceIpAddressesMonitor(PaneStackPluginEventArgs deviceDetector)
-            : base(deviceDetector, IpAddressSettingName)
-        {
-        }
+        DanteHcDeviceIpAddressesMonitor(DanteHcConfiguredDeviceDetector deviceDetector)
+            : base(deviceDetector, dataName)
+        {}
     }
 }

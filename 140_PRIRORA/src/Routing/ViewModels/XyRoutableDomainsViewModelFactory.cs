@@ -1,166 +1,228 @@
-using PRIRORA.IONet;
-using PRIRORA.NetworkTypes;
-using PRIRORA.Routing.Remote;
-using PRIRORA.Routing.Remote.Querying;
-using PRIRORA.Routing.ViewModels;
-using PRIRORA.Routing.ViewModels.XyRouting;
-using PRIRORA.Severity;
-using PRIRORA.UtilsLib;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using PRIRORA.IONet;
+using IODevice = PRIRORA.IONet.Domains;
+using PRIRORA.NetworkTypes;
+using PRIRORA.Routing.Remote.Querying;
+using PRIRORA.Routing.ViewModels;
+using PRIRORA.Routing.ViewModels.XyRouting;
+using PRIRORA.Severity;
+using PRIRORA.Utils;
+using PRIRORA.UtilsLib;
 
 namespace Routing.ViewModels
 {
-    /// <summary>Creates ViewModel instances for routable domains.</summary>
     internal static class XyRoutableDomainsViewModelFactory
     {
-        private static readonly SeverityTraceSource LoggerStatic = new SeverityTraceSource($"{nameof(XyRoutableDomainsViewModelFactory)}", SourceLevels.Information);
+        #region Fields
 
-        #region Build a ViewModel from a RoutingQueryResult object
+        private static readonly SeverityTraceSource Logger = new SeverityTraceSource("XyRoutableDomainsViewModelFactory",
+                                                                                     SourceLevels.Information);
+        #endregion
 
-        /// <summary>Get an instance.</summary>
-        /// <param name="queryResult">A <see cref="RoutingQueryResult"/> instance.</param>
-        /// <param name="domainsViewModel">The <see cref="RoutingQueryResult"/> holding all domains.</param>
-        /// <returns><see cref="XyRoutableDomainsLeafViewModel"/> or
-        /// <see cref="XyRoutableDomainsBranchViewModel"/>.</returns>
-        public static XyRoutableDomainsViewModel Build(RoutingQueryResult queryResult,
-            RoutingQueryResult domainsViewModel)
+        #region Methods
+
+        #region ViewModel factory methods
+
+        public static XyRoutableDomainsViewModel Build(RoutingQueryResult queryResult, RoutingQueryResult rootResult)
         {
             PriroraAssert.Assert(queryResult != null);
-            PriroraAssert.Assert(domainsViewModel != null);
+            PriroraAssert.Assert(rootResult != null);
 
-            if (queryResult.Address.Equals(Helpers.GetBlacklightVtlAddress())
-                || queryResult.Address.Equals(Helpers.GetSignalSwitcherAddress()))
+            // A "VtlSingle" (that is our name) is a virtual card and only has virtual connection and no real
+            // subnetwork. This prevents the expansion from further trying to expand its non-existent network nodes.
+            if (queryResult.Address.Equals(Helpers.GetBlacklightVtlAddress()) ||
+                queryResult.Address.Equals(Helpers.GetSignalSwitcherAddress()))
             {
-                return new XyRoutableDomainsBranchViewModel(queryResult, domainsViewModel);
+                return new XyRoutableDomainsBranchViewModel(queryResult, rootResult);
             }
 
-            int startLevelsToSkip;
-            if (queryResult.TryResolveToParentWithSingleChild(out startLevelsToSkip))
+            int depth;
+            // Results that branch somewhere below become branches; everything after this point is
+            // built as a leaf.
+            if (TryGetNestingDepth(queryResult, out depth))
             {
-                if (startLevelsToSkip > 0)
-                    queryResult = ResolveTreeNode(queryResult, startLevelsToSkip);
-
-                return new XyRoutableDomainsBranchViewModel(queryResult, domainsViewModel);
-            }
-
-            if (Helpers.GetSignalSwitcherAddress().Nests(queryResult.Address))
-            {
-                Address[] sources;
-                if (queryResult.Address.IsSlot)
-                    sources =
-                        queryResult.Nested[0].Nested.Select(qr => qr.Address).ToArray();
-                else if (queryResult.Address.IsIO) sources = queryResult.Nested.Select(qr => qr.Address).ToArray();
-                else
+                if (depth > 0)
                 {
-                    LoggerStatic.TraceEvent(TraceEventType.Warning, 0, "Could not build an AddressingScope for SignalSwitcher.");
-                    sources = new Address[0];
+                    queryResult = RemoveWrapperDevices(queryResult, depth);
                 }
 
-                AddressingScope termination = AddressingScope.Build(sources);
-                return new XyRoutableDomainsLeafViewModel(queryResult, termination);
+                return new XyRoutableDomainsBranchViewModel(queryResult, rootResult);
+            }
+
+            // Cheat a little here, since SignalSwitcher was made to make it look like it has a lot of full built outputs and inputs,
+            // when it really doesn't. Instead of making a more complicated system, I hijack the "AddressingScope.Build" function as well;
+            // it uses the Leaf as scanning for the first non-component on the top-route. Having the first element be an Address
+            // makes the function return the default AddressingScope.
+            if (Helpers.GetSignalSwitcherAddress().Nests(queryResult.Address))
+            {
+                Address[] array;
+                // For a slot the scope comes from the grandchildren through the first child, which
+                // must exist or the indexing throws.
+                if (queryResult.Address.IsSlot)
+                {
+                    array = queryResult.Nested[0].Nested.Select(nested => nested.Address).ToArray();
+                }
+                else if (queryResult.Address.IsIO)
+                {
+                    array = queryResult.Nested.Select(nested => nested.Address).ToArray();
+                }
+                else
+                {
+                    Logger.TraceEvent(TraceEventType.Warning, 0, "Could not build an AddressingScope for SignalSwitcher.");
+                    // An empty array still yields a scope, so the leaf is built even for
+                    // unexpected SignalSwitcher addresses.
+                    array = new Address[0];
+                }
+
+                AddressingScope addressingScope = AddressingScope.Build(array);
+                return new XyRoutableDomainsLeafViewModel(queryResult, addressingScope);
             }
 
             if (queryResult.Address.IsIO)
             {
-                AddressingScope termination = AddressingScope.Build(domainsViewModel.Nested.GetMostNestedChildren(q => q.Nested)
-                    .Where(q => q.Address.Host.Equals(queryResult.Address.Host)
-                                && q.Address.SubHost.Equals(queryResult.Address.SubHost)
-                                && q.Address.IOIndex.Equals(queryResult.Address.IOIndex)
-                                && q.Address.IsComponent)
-                    .Where(q => q.IsHidden == false)
-                    .Select(qr => qr.Address).ToArray());
-                return new XyRoutableDomainsLeafViewModel(queryResult, termination);
+                // An IO leaf takes its scope from the whole root tree, keeping visible components
+                // on the same host, subhost and IO index.
+                AddressingScope addressingScope = AddressingScope.Build(
+                                                                        rootResult.Nested.GetMostNestedChildren(nested => nested.Nested)
+                                                                         .Where(nested => nested.Address.HostID.Equals(queryResult.Address.HostID) &&
+                                                                                          nested.Address.SubHost.Equals(queryResult.Address.SubHost) &&
+                                                                                          nested.Address.IOIndex.Equals(queryResult.Address.IOIndex) &&
+                                                                                          nested.Address.IsComponent)
+                                                                         .Where(nested => !nested.IsHidden)
+                                                                         .Select(nested => nested.Address)
+                                                                         .ToArray());
+
+                return new XyRoutableDomainsLeafViewModel(queryResult, addressingScope);
             }
 
             {
-                AddressingScope termination = AddressingScope.Build(queryResult.Nested.DeepTraverseChildToParent(q => q.Nested)
-                    .Where(q => q.Address.IsComponent)
-                    .Where(q => q.IsHidden == false).Select(qr => qr.Address).ToArray());
-                return new XyRoutableDomainsLeafViewModel(queryResult, termination);
+                // Any other leaf takes its scope from its own visible component descendants,
+                // listed children before parents.
+                AddressingScope addressingScope = AddressingScope.Build(
+                                                                        queryResult.Nested.DeepTraverseChildToParent(nested => nested.Nested)
+                                                                         .Where(nested => nested.Address.IsComponent)
+                                                                         .Where(nested => !nested.IsHidden)
+                                                                         .Select(nested => nested.Address)
+                                                                         .ToArray());
+
+                return new XyRoutableDomainsLeafViewModel(queryResult, addressingScope);
             }
         }
 
-        private static RoutingQueryResult ResolveTreeNode(RoutingQueryResult moreNestedResult, int levels)
-        {
-            PriroraAssert.Assert(moreNestedResult != null);
-            PriroraAssert.Assert(moreNestedResult.Nested != null);
-
-            Func<RoutingQueryResult, int> resultIndex;
-            if (HasOnlyOneChildLevel(moreNestedResult)) resultIndex = s => 0;
-            else resultIndex = SelectResultWithGreaterLevels;
-
-            for (var i = 0; i < levels; i++)
-                if (!moreNestedResult.Nested.Any() || moreNestedResult.Nested[resultIndex(moreNestedResult)].Nested == null)
-                    break;
-                else moreNestedResult.Nested = moreNestedResult.Nested[resultIndex(moreNestedResult)].Nested;
-
-            return moreNestedResult;
-        }
-
-        private static bool TryResolveToParentWithSingleChild(this RoutingQueryResult queryResult, out int levels)
+        /// <summary>
+        /// For devices that are cards in a network like Cat*RE stack card or VtlSingle (our name), we need to remove the crystal device and just discover its network.
+        /// </summary>
+        private static RoutingQueryResult RemoveWrapperDevices(RoutingQueryResult queryResult, int depth)
         {
             PriroraAssert.Assert(queryResult != null);
-            levels = 0;
+            PriroraAssert.Assert(queryResult.Nested != null);
 
-            while (queryResult.HasAnyNested)
+            // The way to choose a child is fixed once, from the top-level result, and is not
+            // re-evaluated as the levels are peeled away.
+            Func<RoutingQueryResult, int> getChildIndex = !IsNetwork(queryResult) ? (Func<RoutingQueryResult, int>)GetFirstChildIndexFromNormalDevice : result => 0;
+            while (depth-- > 0)
             {
-                Func<RoutingQueryResult, int> resultIndex;
-                if (HasOnlyOneChildLevel(queryResult)) resultIndex = s => 0;
-                else resultIndex = SelectResultWithGreaterLevels;
-
-                RoutingQueryResult childViewModel = queryResult.Nested[resultIndex(queryResult)];
-
-                if (queryResult.Nested.Count == 1)
+                // Stops early and returns what has been unwrapped so far when a level has no
+                // children or the chosen child has no Nested list.
+                if (!queryResult.Nested.Any() || queryResult.Nested[getChildIndex(queryResult)].Nested == null)
                 {
-                    ++levels;
-                    queryResult = childViewModel;
+                    return queryResult;
                 }
-                else if (queryResult.ArrangementOfNested == IODevice.Arrangement.SignalProcessor)
-                {
-                    ++levels;
-                    queryResult = childViewModel;
-                }
-                else return true;
+
+                // Replaces Nested on the passed result itself, so the same object now stands for
+                // the deeper level while keeping its own address.
+                queryResult.Nested = queryResult.Nested[getChildIndex(queryResult)].Nested;
             }
 
+            return queryResult;
+        }
+
+        /// <summary>
+        /// For devices that are cards in a network like Cat*RE stack card or VtlSingle (our name), we need to remove the crystal device and just discover its network.
+        /// </summary>
+        private static bool TryGetNestingDepth(RoutingQueryResult queryResult, out int depth)
+        {
+            PriroraAssert.Assert(queryResult != null);
+
+            depth = 0;
+            // Counts single-child levels and single-chain rings as wrappers; the first level with
+            // several children in any other arrangement ends the walk.
+            while (queryResult.HasAnyNested)
+            {
+                // Networks always follow their first child; other devices follow the child with
+                // the most children.
+                Func<RoutingQueryResult, int> getFirstChildIndexFromNormalDevice = !IsNetwork(queryResult) ? (Func<RoutingQueryResult, int>)GetFirstChildIndexFromNormalDevice : result => 0;
+                RoutingQueryResult resultWithNestedItems = queryResult.Nested[getFirstChildIndexFromNormalDevice(queryResult)];
+                if (queryResult.Nested.Count == 1)
+                {
+                    ++depth;
+                    queryResult = resultWithNestedItems;
+                }
+                else if (queryResult.ArrangementOfNested == IODevice.Arrangement.SingleChainRing)
+                {
+                    ++depth;
+                    queryResult = resultWithNestedItems;
+                }
+                else
+                {
+                    // A real branching level was found, so the caller should build a branch; depth
+                    // may still be 0 when the top level itself branches.
+                    return true;
+                }
+            }
+
+            // Running out of nested results means the chain never branched, so the result is
+            // treated as a leaf.
             return false;
         }
 
-        private static int SelectResultWithGreaterLevels(RoutingQueryResult resultToExamine)
+        private static int GetFirstChildIndexFromNormalDevice(RoutingQueryResult queryResult)
         {
-            RoutingQueryResult result = resultToExamine;
+            RoutingQueryResult resultWithNestedItems = queryResult;
+            // This loop writes back into the Nested of the result it was given, so the caller's
+            // result loses its wrapper levels before an index is picked.
+            while (IsNetwork(resultWithNestedItems) && resultWithNestedItems.Nested.Any())
+            {
+                resultWithNestedItems.Nested = resultWithNestedItems.Nested.First().Nested;
+            }
 
-            while (HasOnlyOneChildLevel(result) && result.Nested.Any()) result.Nested = result.Nested.First().Nested;
-
-            return SelectIndexOfViewModelWithInputAdapterChildren(result.Nested);
+            return GetIndexOfMostNested(resultWithNestedItems.Nested);
         }
 
-        private static int SelectIndexOfViewModelWithInputAdapterChildren(IEnumerable<RoutingQueryResult> results)
+        private static int GetIndexOfMostNested(IEnumerable<RoutingQueryResult> results)
         {
-            RoutingQueryResult[] resultsArray = results.ToArray();
-
-            var indexOfResult = 0;
-            var nestedCount = 0;
-            var i = 0;
-
-            for (; i < resultsArray.Length; i++)
-                if (resultsArray[i].Nested.Count > nestedCount)
+            RoutingQueryResult[] array = results.ToArray();
+            int num = 0;
+            int num2 = 0;
+            for (int i = 0; i < array.Length; i++)
+            {
+                // Strictly greater keeps the earliest of tied children, so counts 2, 5, 5 give
+                // index 1; an empty or all-zero list gives 0.
+                if (array[i].Nested.Count > num2)
                 {
-                    nestedCount = resultsArray[i].Nested.Count;
-                    indexOfResult = i;
+                    num2 = array[i].Nested.Count;
+                    num = i;
                 }
+            }
 
-            return indexOfResult;
+            return num;
         }
 
-        private static bool HasOnlyOneChildLevel(RoutingQueryResult routingResult)
+        /// <summary>
+        /// If all of the device IDs are the same then the nested devices are a network.
+        /// </summary>
+        private static bool IsNetwork(RoutingQueryResult queryResult)
         {
-            return routingResult.Nested.Select(vm => vm.Nested.Count).Distinct().Count() == 1;
+            // True when every child has the same number of children; an empty Nested gives a
+            // distinct count of zero and so counts as not a network.
+            return queryResult.Nested.Select(nested => nested.Nested.Count).Distinct().Count() == 1;
         }
 
-        #endregion Build a ViewModel from a RoutingQueryResult object
+        #endregion
+
+        #endregion
     }
 }

@@ -1,43 +1,52 @@
-using System.Collections.Generic;
-using DanteFacade;
-using PRIRORA.Utils;
-using PRIRORA.DraneNo.IODevice;
+#pragma warning disable 1591
 
 namespace PRIRORA.SB_16_12.Driver
 {
+    using DanteFacade;
+    using DraneNo.IODevice;
+    using DraneNo.IODevice.Control;
+    using System.Collections.Generic;
+
     /// <summary>
-    /// Provides verification information in order to verify that the
-    /// correct driver is mounted upon the device.
-    /// </summary>    
-    public sealed class SB_16_12_B_DeviceClassification : PriroraDeviceClassification 
+    /// Device Classification for the SB 16.12.
+    /// </summary>
+    public sealed class SB_16_12_B_DeviceClassification :
+        PriroraDeviceClassification
     {
+        /// <summary>
+        /// The model id is eight bytes, compared against the id the hardware reports in order to
+        /// pick this classification.
+        /// </summary>
+        private static readonly Id64 modelId =
+            new Id64(new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0xbb, 0x17, 0x97 });
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SB_16_12_B_DeviceClassification"/> class.
+        /// DeviceClassification for the SB 16.12.
+        /// </summary>
         public SB_16_12_B_DeviceClassification()
-            : base("SB 16.12")
+            : base("SB 16.12 B")
         {
         }
 
         /// <summary>
-        /// Builds a new Id64 on every enumeration; its last byte differs from the other model's ID.
+        /// Gets a sequence of all Model IDs supported by this
+        /// DeviceClassification.
         /// </summary>
         public override IEnumerable<Id64> ModelIds
         {
-            get
-            {
-                // Get Model Id
-                Id64 ownedSb1612 = new Id64(
-                    new byte[] {0, 0, 0, 0, 0, 0xab, 0x17, 0x98});
-
-                yield return ownedSb1612;
-            }
+            // This classification matches exactly one model id.
+            get { yield return modelId; }
         }
 
         /// <summary>
-        /// Default name that tells this model apart from model A, because both pass the same name
-        /// to the base.
+        /// Gets the name to use when creating a new device of this type.
         /// </summary>
         public override string DefaultName
         {
-            get { return "SB1612-Ch"; }
+            // Used as the device name when a new device of this type is created. The user can
+            // rename it later.
+            get { return "SB1612-Comp"; }
         }
     }
 }
