@@ -56,7 +56,7 @@ namespace DspIO
         /// <summary>
         /// Returns the matching sources according to the specified mask.
         /// </summary>
-        public IEnumerable<DomainNamedDsp<I>> ListDeployment(Address address)
+        public IEnumerable<DomainNamedDsp<I>> FindSources(Address address)
         {
             // A fully masked address is rejected before the domain tree is walked.
             PriroraAssert.Assert(!address.IsFullyMasked, "!address.IsFullyMasked");
@@ -65,7 +65,7 @@ namespace DspIO
             return
                 DeployFunction.GetNestedDomains(address, P.Input)
                                  .Where(e => e.Address.IsComponent)
-                                 .Select(NamedSourceFactory.ResolveTreeNode)
+                                 .Select(NamedSourceFactory.Create)
                                  .WhereNotNull()
                                  .Distinct();
         }
@@ -73,14 +73,14 @@ namespace DspIO
         /// <summary>
         /// Returns the matching dests according to the specified mask.
         /// </summary>
-        public IEnumerable<DomainNamedDsp<O>> TestNode(Address address)
+        public IEnumerable<DomainNamedDsp<O>> FindDests(Address address)
         {
             PriroraAssert.Assert(!address.IsFullyMasked, "!address.IsFullyMasked");
-            // This mirrors ListDeployment but uses the dest style and dest registry.
+            // This mirrors FindSources but uses the dest style and dest registry.
             return
                 DeployFunction.GetNestedDomains(address, P.Output)
                                  .Where(e => e.Address.IsComponent)
-                                 .Select(NamedDestFactory.ResolveTreeNode)
+                                 .Select(NamedDestFactory.Create)
                                  .WhereNotNull()
                                  .Distinct();
         }

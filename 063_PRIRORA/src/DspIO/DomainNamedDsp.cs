@@ -74,7 +74,7 @@ namespace DspIO
             /// <summary>
             /// Returns a NamedDspXXXX from the specified domain.
             /// </summary>
-            public DomainNamedDsp<T0> ResolveTreeNode(PRIRORA.IONet.Domains.Domain domain)
+            public DomainNamedDsp<T0> Create(PRIRORA.IONet.Domains.Domain domain)
             {
                 PRIRORA.UtilsLib.PriroraAssert.Assert(domain != null, "domain != null");
                 int leg;
@@ -90,7 +90,7 @@ namespace DspIO
             /// <summary>
             /// Creates a NamedDspXXXX struct from the RoutableLeg.
             /// </summary>
-            public DomainNamedDsp<T0> ResolveTreeNode(PRIRORA.RoutingEngine.IO.RoutableLeg<T0> routableLeg)
+            public DomainNamedDsp<T0> Create(PRIRORA.RoutingEngine.IO.RoutableLeg<T0> routableLeg)
             {
                 var com = _registry.GetAddress(routableLeg.Routable);
                 // A fully masked address cannot name a domain, so no result is produced.

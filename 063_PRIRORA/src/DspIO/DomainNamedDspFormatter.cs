@@ -21,7 +21,7 @@ namespace DspIO
 		/// Pads the domain name with spaces to Justification characters so the routable names line
 		/// up in a column; longer names are not cut.
 		/// </summary>
-		public string DeleteImage<TDspObject>(DomainNamedDsp<TDspObject> item)
+		public string Format<TDspObject>(DomainNamedDsp<TDspObject> item)
 			where TDspObject : class, IRoutable
 		{
 			var domainName = $"{item.DomainName}";
@@ -37,7 +37,7 @@ namespace DspIO
 		/// Pads every name to the longest name in the list, e.g. "A" and "Main" give "A    (x)" and
 		/// "Main (y)". The result is lazy and evaluated on each enumeration.
 		/// </summary>
-		public static IEnumerable<string> DeleteImage<TDspObject>(IList<DomainNamedDsp<TDspObject>> items)
+		public static IEnumerable<string> Format<TDspObject>(IList<DomainNamedDsp<TDspObject>> items)
 			where TDspObject : class, IRoutable
 		{
 			PriroraAssert.Assert(items != null);
@@ -45,10 +45,10 @@ namespace DspIO
 
 			var domainNames = items.Select(x => $"{x.DomainName}");
 			var longest = Helper.Longest(domainNames);
-			var updateList = new DomainNamedDspFormatter();
+			var formatter = new DomainNamedDspFormatter();
 			// The cast to ushort wraps for names longer than 65535 characters.
-			updateList.Justification =(ushort)longest.Length;
-			return items.Select(x => updateList.DeleteImage(x));
+			formatter.Justification =(ushort)longest.Length;
+			return items.Select(x => formatter.Format(x));
 		}
 	}
 }

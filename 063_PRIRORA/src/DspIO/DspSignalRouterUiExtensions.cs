@@ -17,7 +17,7 @@ namespace DspIO
         /// <param name="sourceAddress">Domain name representing the source</param>
         /// <param name="dest">Domain name representing the dest</param>
         /// <returns>What happened</returns>
-        internal static Result UncheckDockingPane(this PRIRORA.DspIO.DspSignalRouter router, Address sourceAddress,
+        internal static Result MakeRoute(this PRIRORA.DspIO.DspSignalRouter router, Address sourceAddress,
                                     RoutableLeg<PRIRORA.DspIO.IDspDest> dest)
         {
             // The source is resolved before routing; a failure returns NoSuchSource and the router
@@ -38,7 +38,7 @@ namespace DspIO
         /// <param name="source">Source clue (not a domain name since we need to know which DSP-known leg is being used)</param>
         /// <param name="destAddress">Domain name representing the dest</param>
         /// <returns>What happened</returns>
-        internal static Result UncheckDockingPane(this PRIRORA.DspIO.DspSignalRouter router, PRIRORA.RoutingEngine.IO.RoutableLeg<PRIRORA.DspIO.IDspSource> source,
+        internal static Result MakeRoute(this PRIRORA.DspIO.DspSignalRouter router, PRIRORA.RoutingEngine.IO.RoutableLeg<PRIRORA.DspIO.IDspSource> source,
                                     Address destAddress)
         {
             var dest = ResolveDest(router, destAddress);
@@ -57,7 +57,7 @@ namespace DspIO
         /// <param name="sourceAddress">Domain name representing the source</param>
         /// <param name="destAddress">Domain name representing the dest</param>
         /// <returns>What happened</returns>
-        internal static Result UncheckDockingPane(this PRIRORA.DspIO.DspSignalRouter router, Address sourceAddress, Address destAddress)
+        internal static Result MakeRoute(this PRIRORA.DspIO.DspSignalRouter router, Address sourceAddress, Address destAddress)
         {
             // The source is checked before the dest, so if both fail the result is NoSuchSource.
             var source = ResolveSource(router, sourceAddress);
@@ -78,7 +78,7 @@ namespace DspIO
         /// <summary>
         /// Breaks all connections maintained by the specified dest.
         /// </summary>
-        internal static Result DeleteImage(this PRIRORA.DspIO.DspSignalRouter router, Address destAddress)
+        internal static Result UnmakeRoute(this PRIRORA.DspIO.DspSignalRouter router, Address destAddress)
         {
             var dest = ResolveDest(router, destAddress);
             if (dest == null)

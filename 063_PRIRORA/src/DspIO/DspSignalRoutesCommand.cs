@@ -75,7 +75,7 @@ namespace DspIO
         private void ShowSourceRoutes(Address domain)
         {
             PriroraAssert.Assert(!domain.IsFullyMasked);
-            var sources = this.ViewMemory(domain).ToArray();
+            var sources = this.FindSources(domain).ToArray();
 
             if (sources.Length == 0)
             {
@@ -113,7 +113,7 @@ namespace DspIO
         private void ShowDestinationRoutes(Address domain)
         {
             PriroraAssert.Assert(!domain.IsFullyMasked);
-            var destinations = this.FindAspect(domain).ToArray();
+            var destinations = this.FindDests(domain).ToArray();
 
             if (destinations.Length == 0)
             {
@@ -213,7 +213,7 @@ namespace DspIO
                     return null;
                 }
 
-                var routeInfo = this.owner.NamedSourceFactory.ConnectDevice(this.sourceLegs[responseId]);
+                var routeInfo = this.owner.NamedSourceFactory.Create(this.sourceLegs[responseId]);
                 if (routeInfo != null)
                 {
                     // Leading space indents the route under its "To" heading, e.g. " 2 <- name".
@@ -241,7 +241,7 @@ namespace DspIO
                     return null;
                 }
 
-                var routes = this.destinationLegs[config].Select(this.owner.NamedDestFactory.ConnectDevice).WhereNotNull().ToArray();
+                var routes = this.destinationLegs[config].Select(this.owner.NamedDestFactory.Create).WhereNotNull().ToArray();
 
                 if (routes.Length == 0)
                 {

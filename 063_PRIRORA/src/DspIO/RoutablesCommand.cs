@@ -94,11 +94,11 @@ namespace DspIO
 		{
 			PriroraAssert.Assert(!address.IsFullyMasked);
 
-			var sources = ListDeployment(address).ToArray();
+			var sources = FindSources(address).ToArray();
 			if(sources.Length == 0) { Console.WriteLine("No sources."); return; }
 
 			Console.WriteLine("Sources:");
-			foreach(var text in DomainNamedDspFormatter.DeleteImage(sources))
+			foreach(var text in DomainNamedDspFormatter.Format(sources))
 				Console.WriteLine(text);
 		}
 
@@ -107,11 +107,11 @@ namespace DspIO
 		{
 			PriroraAssert.Assert(!address.IsFullyMasked);
 			
-			var dests = TestNode(address).ToArray();
+			var dests = FindDests(address).ToArray();
 			if(dests.Length == 0) { Console.WriteLine("No destinations."); return; }
 
 			Console.WriteLine("Destinations:");
-			foreach(var text in DomainNamedDspFormatter.DeleteImage(dests))
+			foreach(var text in DomainNamedDspFormatter.Format(dests))
 				Console.WriteLine(text);
 		}
 

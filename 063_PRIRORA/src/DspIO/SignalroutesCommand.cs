@@ -73,7 +73,7 @@ namespace DspIO
 		{
 			PriroraAssert.Assert(!address.IsFullyMasked);
 
-			var sources = ListDeployment(address).ToArray();
+			var sources = FindSources(address).ToArray();
 			if(sources.Length == 0){Console.WriteLine("No sources."); return;}
 
 			// Entries are grouped by routable so that a routable with several legs in the domain
@@ -103,7 +103,7 @@ namespace DspIO
 		{
 			PriroraAssert.Assert(!address.IsFullyMasked);
 
-			var dests = TestNode(address).ToArray();
+			var dests = FindDests(address).ToArray();
 			if(dests.Length == 0){Console.WriteLine("No destinations."); return;}
 
 			var routeQuery =
@@ -143,7 +143,7 @@ namespace DspIO
 			Func<int, string> toPath = delegate(int inputSlot)
 			{
 				if(!sourceLegs.ContainsKey(inputSlot)) return null;
-				var source = NamedSourceFactory.ResolveTreeNode(sourceLegs[inputSlot]);
+				var source = NamedSourceFactory.Create(sourceLegs[inputSlot]);
 				return source != null ? $" {inputSlot} <- {source}" : null;
 			};
 
@@ -167,14 +167,14 @@ namespace DspIO
 			Func<int, string> toPath = delegate(int outputSlot)
 			{
 				if(!destLegs.ContainsKey(outputSlot)) return null;
-				var routedDests = destLegs[outputSlot].Select(NamedDestFactory.ResolveTreeNode)
+				var routedDests = destLegs[outputSlot].Select(NamedDestFactory.Create)
 					.WhereNotNull().ToArray();
 				// Legs whose destinations all fail to resolve are skipped so no empty block is
 				// printed.
 				if(routedDests.Length == 0) return null;
 
 				var sb = new StringBuilder();
-				foreach(var routestring in DomainNamedDspFormatter.DeleteImage(routedDests))
+				foreach(var routestring in DomainNamedDspFormatter.Format(routedDests))
 					sb.AppendLine($" {outputSlot} -> {routestring}");
 				return sb.ToString();
 			};

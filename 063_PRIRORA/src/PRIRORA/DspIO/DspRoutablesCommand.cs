@@ -106,10 +106,10 @@ namespace PRIRORA.DspIO
 		/// </summary>
 		private void ListSources(Address address)
 		{
-			// Callers must resolve the address first, since ViewMemory asserts the same condition.
+			// Callers must resolve the address first, since FindSources asserts the same condition.
 			PriroraAssert.Assert(!address.IsFullyMasked);
 
-			NamedDsp<IDspSource>[] sources = ViewMemory(address).ToArray();
+			NamedDsp<IDspSource>[] sources = FindSources(address).ToArray();
 			if (sources.Length == 0)
 			{
 				Console.WriteLine("No sources.");
@@ -128,7 +128,7 @@ namespace PRIRORA.DspIO
 		{
 			PriroraAssert.Assert(!address.IsFullyMasked);
 
-			NamedDsp<IDspDest>[] dests = FindAspect(address).ToArray();
+			NamedDsp<IDspDest>[] dests = FindDests(address).ToArray();
 			if (dests.Length == 0)
 			{
 				Console.WriteLine("No destinations.");

@@ -169,7 +169,7 @@ namespace PRIRORA.DspIO
 		/// <summary>
 		/// Lists all DSP sources within the scope of the given address.
 		/// </summary>
-		public IEnumerable<NamedDsp<IDspSource>> ViewMemory(Address address)
+		public IEnumerable<NamedDsp<IDspSource>> FindSources(Address address)
 		{
 			// A fully masked address is rejected, so a listing can never span every domain.
 			PriroraAssert.Assert(!address.IsFullyMasked, "!address.IsFullyMasked");
@@ -178,7 +178,7 @@ namespace PRIRORA.DspIO
 			// object, leg and name.
 			return RegisterAddin.GetNestedDomains(address, RoutingAssignerArgs.IoStyle.Input, Signals.None)
 				.Where(d => d.Address.IsComponent)
-				.Select(NamedSourceFactory.ConnectDevice)
+				.Select(NamedSourceFactory.Create)
 				.WhereNotNull()
 				.Distinct();
 		}
@@ -186,13 +186,13 @@ namespace PRIRORA.DspIO
 		/// <summary>
 		/// Lists all DSP destinations within the scope of the given address.
 		/// </summary>
-		public IEnumerable<NamedDsp<IDspDest>> FindAspect(Address address)
+		public IEnumerable<NamedDsp<IDspDest>> FindDests(Address address)
 		{
-			// Same rules as ViewMemory, applied to output domains and the destination registry.
+			// Same rules as FindSources, applied to output domains and the destination registry.
 			PriroraAssert.Assert(!address.IsFullyMasked, "!address.IsFullyMasked");
 			return RegisterAddin.GetNestedDomains(address, RoutingAssignerArgs.IoStyle.Output, Signals.None)
 				.Where(d => d.Address.IsComponent)
-				.Select(NamedDestFactory.ConnectDevice)
+				.Select(NamedDestFactory.Create)
 				.WhereNotNull()
 				.Distinct();
 		}

@@ -58,7 +58,7 @@ namespace PRIRORA.DspIO
 
 		public override string ToString()
 		{
-			// Assumes DspObject is set, which both ConnectDevice overloads always do.
+			// Assumes DspObject is set, which both Create overloads always do.
 			return string.Format("{0} ({1} [leg {2}])", DomainName, DspObject.Routable, DspObject.Leg);
 		}
 
@@ -85,7 +85,7 @@ namespace PRIRORA.DspIO
 			/// <summary>
 			/// Creates a NamedDsp from a domain.
 			/// </summary>
-			public NamedDsp<T0> ConnectDevice(Domain domain)
+			public NamedDsp<T0> Create(Domain domain)
 			{
 				PriroraAssert.Assert(domain != null, "domain != null");
 
@@ -105,7 +105,7 @@ namespace PRIRORA.DspIO
 			/// <summary>
 			/// Creates a NamedDsp from a RoutableLeg.
 			/// </summary>
-			public NamedDsp<T0> ConnectDevice(RoutableLeg<T0> dspLeg)
+			public NamedDsp<T0> Create(RoutableLeg<T0> dspLeg)
 			{
 				// A fully masked address means the routable is not registered, so no entry is
 				// made.
