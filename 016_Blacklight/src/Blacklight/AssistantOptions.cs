@@ -50,7 +50,7 @@ namespace Blacklight
         ///     Registers the slot assignments of each of the given port drivers.
         /// </summary>
         /// <param name="portDrivers"><see cref="BlacklightPortDriver" /> managed by <see cref="BlacklightPortDriversManager" />.</param>
-        public void ConnectDevice(
+        public void RegisterBlacklightPorts(
             IEnumerable<PrimaryBlacklightPortDriver> portDrivers)
         {
             PriroraAssert.Assert(portDrivers != null);
@@ -60,7 +60,7 @@ namespace Blacklight
 
             foreach (PrimaryBlacklightPortDriver portDriver in portDrivers)
             {
-                ExtractDrive(portDriver);
+                RegisterBlacklightPort(portDriver);
             }
         }
 
@@ -68,7 +68,7 @@ namespace Blacklight
         ///     Registers the slot assignments of the given port driver at its local host terminal.
         /// </summary>
         /// <param name="portDriver"><see cref="BlacklightPortDriver" />.</param>
-        private void ExtractDrive(PrimaryBlacklightPortDriver portDriver)
+        private void RegisterBlacklightPort(PrimaryBlacklightPortDriver portDriver)
         {
             PriroraAssert.Assert(portDriver != null);
 

@@ -43,7 +43,7 @@ namespace Blacklight
             return canonicalIndex;
         }
 
-        public static BlacklightPortDriver PublishQueue(RedundantDspResourceEventArgs eventArgs)
+        public static BlacklightPortDriver GetPortByEventIndex(RedundantDspResourceEventArgs eventArgs)
         {
             PriroraAssert.Assert(eventArgs != null, $"{nameof(eventArgs)} != null");
             // Looks up the port for the event's redundancy rank at the canonical index.
@@ -53,7 +53,7 @@ namespace Blacklight
         /// <summary>
         /// Returns true if redundancy is not enabled.
         /// </summary>
-        public static bool FormatPciture(this BlacklightPortDriversManager blacklightPortDriversManager)
+        public static bool IsRedundancyDisabled(this BlacklightPortDriversManager blacklightPortDriversManager)
         {
             PriroraAssert.Assert(blacklightPortDriversManager != null, $"{nameof(blacklightPortDriversManager)} != null");
             return !blacklightPortDriversManager.IsRedundancyEnabled;
@@ -64,7 +64,7 @@ namespace Blacklight
         /// </summary>
         /// <param name="blacklightPortDriversManager"></param>
         /// <param name="port">The port.</param>
-        public static BlacklightPortDriver CopyActivity(
+        public static BlacklightPortDriver GetOppositePort(
             this BlacklightPortDriversManager blacklightPortDriversManager,
             BlacklightPortDriver port)
         {
@@ -84,7 +84,7 @@ namespace Blacklight
         /// A primary port reports its own configured type. Any other port uses its opposite
         /// primary, but only when redundancy is enabled; otherwise the result is NoDevice.
         /// </summary>
-        public static BlacklightDeviceType DeployAddin(this BlacklightPortDriversManager blacklightPortDriversManager, BlacklightPortDriver port)
+        public static BlacklightDeviceType GetConfiguredDeviceType(this BlacklightPortDriversManager blacklightPortDriversManager, BlacklightPortDriver port)
         {
             PriroraAssert.Assert(blacklightPortDriversManager != null, $"{nameof(blacklightPortDriversManager)} != null");
             PriroraAssert.Assert(port != null, $"{nameof(port)} != null");
@@ -95,12 +95,12 @@ namespace Blacklight
                 return varPrimaryBlacklightPort21.ConfiguredDeviceType.GetValueOrDefault();
             }
 
-            if (blacklightPortDriversManager.FormatPciture())
+            if (blacklightPortDriversManager.IsRedundancyDisabled())
             {
                 return BlacklightDeviceType.NoDevice;
             }
 
-            var varOppositePort = blacklightPortDriversManager.CopyActivity(port);
+            var varOppositePort = blacklightPortDriversManager.GetOppositePort(port);
             if (varOppositePort as PrimaryBlacklightPortDriver is PrimaryBlacklightPortDriver varPrimaryBlacklightPort)
             {
                 return varPrimaryBlacklightPort.ConfiguredDeviceType.GetValueOrDefault();

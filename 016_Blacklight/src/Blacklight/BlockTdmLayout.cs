@@ -23,7 +23,7 @@ namespace Blacklight
         /// Connects the first connectors in order to consecutive TDM slot blocks and disconnects
         /// any connectors beyond that count.
         /// </summary>
-        public override void DeleteReference(IEnumerable<MadiConnector> madiConnectors)
+        public override void ConfigureConnectors(IEnumerable<MadiConnector> madiConnectors)
         {
             PriroraAssert.Assert(madiConnectors != null);
 

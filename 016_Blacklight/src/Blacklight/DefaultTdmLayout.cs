@@ -16,7 +16,7 @@ namespace Blacklight
         /// <summary>
         /// Every connector gets the default TDM slot configuration, with nothing disconnected.
         /// </summary>
-        public override void DeleteReference(IEnumerable<MadiConnector> madiConnectors)
+        public override void ConfigureConnectors(IEnumerable<MadiConnector> madiConnectors)
         {
             PriroraAssert.Assert(madiConnectors != null);
             // The sequence is enumerated once, before any connector is configured.

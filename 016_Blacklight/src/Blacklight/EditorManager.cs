@@ -10,7 +10,7 @@ namespace Blacklight
     /// Picks the sync mode from the option flag and the TDM scheme. This may return null, so
     /// callers must check for it.
     /// </summary>
-    public static XmlFileLayout ListDomain(TdmScheme tdmScheme, int index, SampleRateStatus sampleRateStatus)
+    public static XmlFileLayout CreateLayout(TdmScheme tdmScheme, int index, SampleRateStatus sampleRateStatus)
     {
       if (Options.Options.CanLockToMadiOverBlacklight)
       {

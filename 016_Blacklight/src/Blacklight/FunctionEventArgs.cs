@@ -14,7 +14,7 @@ namespace Blacklight
         ///     Causes the TDM slots of every <see cref="MadiConnector" /> to be connected.
         /// </summary>
         /// <param name="madiConnectors">The MADI connectors.</param>
-        public override void HideNetwork(IEnumerable<MadiConnector> madiConnectors)
+        public override void ConfigureConnectors(IEnumerable<MadiConnector> madiConnectors)
         {
             PriroraAssert.Assert(madiConnectors != null);
 

@@ -34,7 +34,7 @@ namespace Blacklight
         ///     ports and assign to madiConnectors.
         /// </summary>
         /// <param name="madiConnectors">The MADI connectors to connect to the TDM slots.</param>
-        public override void HideNetwork(IEnumerable<MadiConnector> madiConnectors)
+        public override void ConfigureConnectors(IEnumerable<MadiConnector> madiConnectors)
         {
             PriroraAssert.Assert(madiConnectors != null);
             MadiConnector[] madiConnectorsArray = madiConnectors.ToArray();

@@ -60,7 +60,7 @@ namespace Blacklight
                 = severityTraceSource;
         }
 
-        internal void EnableNetwork(
+        internal void ConfigureDevice(
             BlacklightDeviceType deviceType)
         {
             // The override applies only when both conditions hold. If the sample rate is unset,
@@ -79,12 +79,12 @@ namespace Blacklight
             }
         }
 
-        internal void GeneratePage(int activePortNumber)
+        internal void RefreshTdmChannelConnectionStates(int activePortNumber)
         {
-            // SaveRegistry pushes the scheme to every connector before the layout is built, so
+            // ApplyTdmScheme pushes the scheme to every connector before the layout is built, so
             // connectors carry the scheme before their slots are configured.
             using (XmlFileLayout tdmConfiguration
-                = EditorManager.ListDomain(SaveRegistry(), activePortNumber, blacklightEnvironment.SampleRateStatus))
+                = EditorManager.CreateLayout(ApplyTdmScheme(), activePortNumber, blacklightEnvironment.SampleRateStatus))
             {
                 // When no layout is produced for this scheme and port, the connectors keep their
                 // current connections.
@@ -100,14 +100,14 @@ namespace Blacklight
                     this,
                     tdmConfiguration);
 
-                tdmConfiguration.HideNetwork(
+                tdmConfiguration.ConfigureConnectors(
                     madiOnBlacklight.PrimaryMadiPortDrivers.Select(portDriver => portDriver.MadiConnector));
             }
         }
 
-        private TdmScheme SaveRegistry()
+        private TdmScheme ApplyTdmScheme()
         {
-            TdmScheme tdmScheme = NavigateDevice();
+            TdmScheme tdmScheme = GetTdmScheme();
 
             madiOnBlacklight.PrimaryMadiPortDrivers.ForEach(
                 portDriver => portDriver.MadiConnector.SetTdmScheme(tdmScheme));
@@ -115,7 +115,7 @@ namespace Blacklight
             return tdmScheme;
         }
 
-        private TdmScheme NavigateDevice()
+        private TdmScheme GetTdmScheme()
         {
             // Bridge mode forces the static scheme, but only when bridge devices are supported.
             // Otherwise the lock option decides.
@@ -150,7 +150,7 @@ namespace Blacklight
                 handler => handler);
         }
 
-        public IHandlesBlacklightDeviceType SplitFunction(BlacklightDeviceType deviceType)
+        public IHandlesBlacklightDeviceType GetDeviceTypeHandler(BlacklightDeviceType deviceType)
         {
             IHandlesBlacklightDeviceType handler;
             // An unhandled device type yields null instead of an exception, so callers must check

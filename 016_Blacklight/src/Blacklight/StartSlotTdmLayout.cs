@@ -49,7 +49,7 @@ namespace Blacklight
 
         #region --- Operations ---
 
-        public override void DeleteReference(IEnumerable<MadiConnector> ports)
+        public override void ConfigureConnectors(IEnumerable<MadiConnector> ports)
         {
             PriroraAssert.Assert(ports != null);
 

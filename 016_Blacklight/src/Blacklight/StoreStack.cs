@@ -27,7 +27,7 @@ namespace Blacklight
         /// map past the core-1 range, to ((slot+1)/2) + ChannelsPerPort - 1. For example, with
         /// ChannelsPerPort 8, slot 4 gives 2 and slot 3 gives 9.
         /// </summary>
-        private static int ConnectDevice(int originalTdmSlot)
+        private static int ToCanonicalNodeIndex(int originalTdmSlot)
         {
             int value;
             // Slots are assumed to be non-negative. A negative odd slot gives a remainder of -1,
@@ -56,7 +56,7 @@ namespace Blacklight
         /// <returns>
         ///     A <see cref="BlacklightPortDriver" />.
         /// </returns>
-        public static BlacklightPortDriver ExtractDrive(
+        public static BlacklightPortDriver GetPortByEventIndex(
             RedundantEnvironmentResourceEventArgs eventArgs)
         {
             PriroraAssert.Assert(
@@ -67,7 +67,7 @@ namespace Blacklight
             // slot can resolve to different drivers per rank.
             return BlacklightPortDriversRegistry.GetPortByGlobalIndex(
                 eventArgs.EnvironmentRedundancyRank,
-                ConnectDevice(eventArgs.Index));
+                ToCanonicalNodeIndex(eventArgs.Index));
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Blacklight
         /// <returns>
         ///     True if not redundant mode.
         /// </returns>
-        public static bool DeployDeployment(
+        public static bool IsRedundancyDisabled(
              this BlacklightPortDriversManager blacklightPortDriversManager)
         {
             PriroraAssert.Assert(
@@ -102,7 +102,7 @@ namespace Blacklight
         /// <returns>
         ///     A <see cref="BlacklightPortDriver" />.
         /// </returns>
-        public static BlacklightPortDriver OpenSolution(
+        public static BlacklightPortDriver GetOppositePort(
             this BlacklightPortDriversManager blacklightPortDriversManager,
             BlacklightPortDriver port)
         {
@@ -142,7 +142,7 @@ namespace Blacklight
         /// <returns>
         ///     A <see cref="BlacklightDeviceType" />
         /// </returns>
-        public static BlacklightDeviceType ConnectNetwork(
+        public static BlacklightDeviceType GetConfiguredDeviceType(
              this BlacklightPortDriversManager blacklightPortDriversManager,
              BlacklightPortDriver port)
         {
@@ -163,7 +163,7 @@ namespace Blacklight
             }
 
             // Without redundancy there is no partner port to borrow a type from.
-            if (blacklightPortDriversManager.DeployDeployment())
+            if (blacklightPortDriversManager.IsRedundancyDisabled())
             {
                 return BlacklightDeviceType.Null;
             }
@@ -171,7 +171,7 @@ namespace Blacklight
             // A non-primary port takes the device type configured on its matching primary on the
             // other core. If there is no match, or the match is not primary, the result is Null.
             PrimaryBlacklightPortDriver matchingPort
-                = blacklightPortDriversManager.OpenSolution(port) as PrimaryBlacklightPortDriver;
+                = blacklightPortDriversManager.GetOppositePort(port) as PrimaryBlacklightPortDriver;
             if (matchingPort != null)
             {
                 return matchingPort.ConfiguredDeviceType.GetValueOrDefault();

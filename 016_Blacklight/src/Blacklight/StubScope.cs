@@ -54,14 +54,14 @@ namespace Blacklight
                 // current rate. Other consoles take every routable input.
                 if (ConfigurationSection.IsLiveFamily)
                 {
-                    dspElementsFunc = AddEmulator;
+                    dspElementsFunc = GetLimitedInputs;
                 }
                 else
                 {
                     dspElementsFunc = (connector) => connector.AllRoutableInputs;
                 }
                 IEnumerable<IDspSource> result
-                    = CheckDisk(port, dspElementsFunc);
+                    = GetConfiguredChannels(port, dspElementsFunc);
                 PriroraAssert.Assert(result != null);
                 return result;
             }
@@ -78,20 +78,20 @@ namespace Blacklight
                 // This follows the same rule as the sources, applied to outputs.
                 if (ConfigurationSection.IsLiveFamily)
                 {
-                    dspElementsFunc = IncreaseMenuItem;
+                    dspElementsFunc = GetLimitedOutputs;
                 }
                 else
                 {
                     dspElementsFunc = (connector) => connector.AllRoutableOutputs;
                 }
                 IEnumerable<IDspDest> result
-                    = CheckDisk(port, dspElementsFunc);
+                    = GetConfiguredChannels(port, dspElementsFunc);
                 PriroraAssert.Assert(result != null);
                 return result;
             }
         }
 
-        private static IEnumerable<TElement> CheckDisk<TElement>(
+        private static IEnumerable<TElement> GetConfiguredChannels<TElement>(
              PrimaryBlacklightPortDriver port,
             Func<MadiConnector, IEnumerable<TElement>> selector)
         {
@@ -107,24 +107,24 @@ namespace Blacklight
                                           );
         }
 
-        private SampleRate ViewGroup()
+        private SampleRate GetSampleRate()
         {
             // When no sample rate is known, the enum default is used.
             return blacklightEnvironment.SampleRateStatus.SampleRate.GetValueOrDefault();
         }
 
-        private IEnumerable<IDspSource> AddEmulator(MadiConnector madiConnector)
+        private IEnumerable<IDspSource> GetLimitedInputs(MadiConnector madiConnector)
         {
             return
                 madiConnector.AllRoutableInputs
-                             .Take(ViewGroup().MadiConnectionChannelCount());
+                             .Take(GetSampleRate().MadiConnectionChannelCount());
         }
 
-        private IEnumerable<IDspDest> IncreaseMenuItem(MadiConnector madiConnector)
+        private IEnumerable<IDspDest> GetLimitedOutputs(MadiConnector madiConnector)
         {
             return
                 madiConnector.AllRoutableOutputs
-                             .Take(ViewGroup().MadiConnectionChannelCount());
+                             .Take(GetSampleRate().MadiConnectionChannelCount());
         }
     }
 }

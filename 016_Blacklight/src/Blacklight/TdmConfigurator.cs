@@ -67,7 +67,7 @@ namespace Blacklight
         {
             // The scheme is pushed to every connector before the configuration is built, even when
             // no configuration comes back.
-            using (var newConfig = TdmLayoutFactory.UncheckDockingPane(ApplyTdmScheme(), startSlot, _blacklightEnvironment.SampleRateStatus))
+            using (var newConfig = TdmLayoutFactory.CreateLayout(ApplyTdmScheme(), startSlot, _blacklightEnvironment.SampleRateStatus))
             {
                 // A null configuration leaves the port connections exactly as they were.
                 if (newConfig == null)
@@ -77,7 +77,7 @@ namespace Blacklight
                 _traceSource.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "RefreshTdmChannelConnectionStates {0}: applying {1}.", this, newConfig);
                // Ports are passed in driver order, which fixes which ports get slots and which get
                // disconnected.
-               newConfig.DeleteReference(_madiOnBlacklightDriver.PrimaryMadiPortDrivers.Select(madiPortDriver => madiPortDriver.MadiConnector));
+               newConfig.ConfigureConnectors(_madiOnBlacklightDriver.PrimaryMadiPortDrivers.Select(madiPortDriver => madiPortDriver.MadiConnector));
             }
         }
         private TdmScheme ApplyTdmScheme()

@@ -8,6 +8,6 @@ namespace Blacklight
         /// <summary>
         /// Receives the connectors to act on; an empty sequence is passed through as is.
         /// </summary>
-        public abstract void DeleteReference(System.Collections.Generic.IEnumerable<MadiConnector> connectors);
+        public abstract void ConfigureConnectors(System.Collections.Generic.IEnumerable<MadiConnector> connectors);
     }
 }

@@ -8,7 +8,7 @@ namespace Blacklight
         /// Returns null for InterleavedPorts when locking to MADI over Blacklight is off; callers must allow
         /// for no processor.
         /// </summary>
-        public static TdmLayout UncheckDockingPane(PRIRORA.BulkIO.TdmScheme scheme, int channelCount, PRIRORA.IODevice.SampleRateStatus sampleRateStatus)
+        public static TdmLayout CreateLayout(PRIRORA.BulkIO.TdmScheme scheme, int channelCount, PRIRORA.IODevice.SampleRateStatus sampleRateStatus)
         {
             // With the lock option on, only Block and InterleavedPorts are accepted and any other scheme
             // throws.

@@ -48,7 +48,7 @@ namespace Blacklight
         ///     Calculates tdm slots and assigns all the madiConnectors.
         /// </summary>
         /// <param name="madiConnectors">A collection of <see cref="MadiConnector" />s to be handled.</param>
-        public override void HideNetwork(IEnumerable<MadiConnector> madiConnectors)
+        public override void ConfigureConnectors(IEnumerable<MadiConnector> madiConnectors)
         {
             PriroraAssert.Assert(madiConnectors != null);
 

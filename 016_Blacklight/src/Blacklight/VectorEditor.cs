@@ -39,10 +39,10 @@ namespace Blacklight
             // The handler is subscribed on construction and never removed, so this component stays
             // reachable from the sample-rate status.
             blacklightEnvironment.SampleRateStatus.SampleRateChanged
-                += DisposeAssistant;
+                += OnSampleRateChanged;
         }
 
-        private void DisposeControl()
+        private void ConfigurePrimaryPorts()
         {
             // Only primary-rank primary drivers are registered. Their secondary counterparts are
             // not passed to the assigner.
@@ -54,10 +54,10 @@ namespace Blacklight
                                                     portDriver.DspCoreRedundancyRank
                                                     == RedundancyRank.Primary);
 
-            blacklightPortDriversSlotsAssigner.ConnectDevice(primaryBlacklightPortDrivers);
+            blacklightPortDriversSlotsAssigner.RegisterBlacklightPorts(primaryBlacklightPortDrivers);
         }
 
-        private void DisposeAssistant(object sender, SampleRateEventArgs e)
+        private void OnSampleRateChanged(object sender, SampleRateEventArgs e)
         {
             // Broadcast-family consoles skip reassignment when the rate changes.
             if (ConfigurationSection.IsBroadcastFamily)
@@ -65,7 +65,7 @@ namespace Blacklight
                 return;
             }
 
-            DisposeControl();
+            ConfigurePrimaryPorts();
         }
     }
 }

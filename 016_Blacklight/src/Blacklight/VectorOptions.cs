@@ -19,7 +19,7 @@ namespace Blacklight
     /// <summary>
     /// Builds main or backup drivers by rank; any other rank throws.
     /// </summary>
-    public static IEnumerable<PrimaryMadiPortDriver> SplitFunction(BlacklightPortNetDomains currentBlacklightPortNetDomains, RedundancyRank redundancyRank)
+    public static IEnumerable<PrimaryMadiPortDriver> CreatePrimaryMadiPorts(BlacklightPortNetDomains currentBlacklightPortNetDomains, RedundancyRank redundancyRank)
     {
       switch (redundancyRank)
       {
@@ -79,7 +79,7 @@ namespace Blacklight
     /// Each secondary driver takes the connector's port, lock and redundancy status indices, each
     /// shifted by valuesDisposed. For example, with a shift of 16, connector index 2 becomes 18.
     /// </summary>
-    public static IEnumerable<SecondaryMadiPortDriver> DeployDeployment(BlacklightPortNetDomains currentBlacklightPortNetDomains, RedundancyRank redundancyRank)
+    public static IEnumerable<SecondaryMadiPortDriver> CreateSecondaryMadiPorts(BlacklightPortNetDomains currentBlacklightPortNetDomains, RedundancyRank redundancyRank)
     {
       return currentBlacklightPortNetDomains.MadiPortsNetDomains.Select((madiPortNetDomains) => madiPortNetDomains.MadiConnector).Select((madiConnector, index) =>
       {

@@ -11,6 +11,6 @@ namespace Blacklight
   /// </summary>
   internal abstract class XmlFileLayout : DisposableObject
   {
-    public abstract void HideNetwork(IEnumerable<MadiConnector> mapping);
+    public abstract void ConfigureConnectors(IEnumerable<MadiConnector> mapping);
   }
 }

@@ -110,7 +110,7 @@ namespace PRIRORA.Blacklight
                 // Any lock status change that arrives in redundant mode refreshes the pair flag.
                 if (_blacklightPortDriversManager.IsRedundancyEnabled)
                 {
-                    var partner = BlacklightPortLookup.CopyActivity(_blacklightPortDriversManager, port);
+                    var partner = BlacklightPortLookup.GetOppositePort(_blacklightPortDriversManager, port);
                     if (partner != null)
                     {
                         // Both sides of the pair get the same flag: true when their lock statuses
@@ -119,7 +119,7 @@ namespace PRIRORA.Blacklight
                     }
                 }
 
-                var deviceType = BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port);
+                var deviceType = BlacklightPortLookup.GetConfiguredDeviceType(_blacklightPortDriversManager, port);
                 port.ErrorStateMonitor.UpdateLockConfiguredErrorState(deviceType);
             }
         }
@@ -132,7 +132,7 @@ namespace PRIRORA.Blacklight
         {
             PriroraAssert.Assert(signalLockEventArgs != null, "signalLockEventArgs != null");
 
-            port = BlacklightPortLookup.PublishQueue(signalLockEventArgs);
+            port = BlacklightPortLookup.GetPortByEventIndex(signalLockEventArgs);
 
             if (port == null)
             {
@@ -142,19 +142,19 @@ namespace PRIRORA.Blacklight
 
             // In split mode only secondary ports are filtered here; the redundancy check below
             // rejects all ports in split mode.
-            if (BlacklightPortLookup.FormatPciture(_blacklightPortDriversManager) && port is SecondaryBlacklightPortDriver)
+            if (BlacklightPortLookup.IsRedundancyDisabled(_blacklightPortDriversManager) && port is SecondaryBlacklightPortDriver)
             {
                 TraceIgnoredEvent(signalLockEventArgs, "port is secondary and system is in split mode");
                 return false;
             }
 
-            if (BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
+            if (BlacklightPortLookup.GetConfiguredDeviceType(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
             {
                 TraceIgnoredEvent(signalLockEventArgs, "no device is configured");
                 return false;
             }
 
-            var deviceType = BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port);
+            var deviceType = BlacklightPortLookup.GetConfiguredDeviceType(_blacklightPortDriversManager, port);
             if (deviceType == BlacklightDeviceType.BlacklightPlusInternalMadi || deviceType == BlacklightDeviceType.BlacklightPlusInternal)
             {
                 TraceIgnoredEvent(signalLockEventArgs, "configured device is Internal");
@@ -186,7 +186,7 @@ namespace PRIRORA.Blacklight
         {
             PriroraAssert.Assert(redundancyStatusEventArgs != null, "redundancyStatusEventArgs != null");
 
-            port = BlacklightPortLookup.PublishQueue(redundancyStatusEventArgs);
+            port = BlacklightPortLookup.GetPortByEventIndex(redundancyStatusEventArgs);
 
             if (port == null)
             {
@@ -196,19 +196,19 @@ namespace PRIRORA.Blacklight
 
             // Redundancy status means nothing in split mode, so every port is ignored, not just
             // the secondary ones.
-            if (BlacklightPortLookup.FormatPciture(_blacklightPortDriversManager))
+            if (BlacklightPortLookup.IsRedundancyDisabled(_blacklightPortDriversManager))
             {
                 TraceIgnoredEvent(redundancyStatusEventArgs, "system is in split mode");
                 return false;
             }
 
-            if (BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
+            if (BlacklightPortLookup.GetConfiguredDeviceType(_blacklightPortDriversManager, port) == BlacklightDeviceType.NoDevice)
             {
                 TraceIgnoredEvent(redundancyStatusEventArgs, "no device is configured");
                 return false;
             }
 
-            var deviceType = BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port);
+            var deviceType = BlacklightPortLookup.GetConfiguredDeviceType(_blacklightPortDriversManager, port);
             if (deviceType == BlacklightDeviceType.BlacklightPlusInternalMadi || deviceType == BlacklightDeviceType.BlacklightPlusInternal)
             {
                 TraceIgnoredEvent(redundancyStatusEventArgs, "configured device is Internal");
@@ -231,7 +231,7 @@ namespace PRIRORA.Blacklight
                                  port is PrimaryBlacklightPortDriver ? "Main" : "Backup",
                                  port.IndexInRange,
                                  port.GlobalIndex,
-                                 BlacklightPortLookup.DeployAddin(_blacklightPortDriversManager, port));
+                                 BlacklightPortLookup.GetConfiguredDeviceType(_blacklightPortDriversManager, port));
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace PRIRORA.Blacklight
             // Returns early so the port lookup is skipped when this severity is not traced.
             if (!TraceSource.Switch.ShouldTrace(severity)) return;
 
-            var port = BlacklightPortLookup.PublishQueue(eventArgs);
+            var port = BlacklightPortLookup.GetPortByEventIndex(eventArgs);
 
             // An unknown port cannot give its role or index, so only the event and the reason are
             // logged.
