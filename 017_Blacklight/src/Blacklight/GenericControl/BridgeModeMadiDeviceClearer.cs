@@ -27,12 +27,12 @@ namespace Blacklight.GenericControl
             _deviceManager = deviceManager;
             // The handler is never unsubscribed, so the driver keeps this object alive for as long
             // as it lives.
-            _blacklightPortDriver.ConfiguredDeviceTypeChanged += RestoreShowFile;
+            _blacklightPortDriver.ConfiguredDeviceTypeChanged += OnConfiguredDeviceTypeChanged;
 
             _madiOnBlacklightController = madiOnBlacklightController;
         }
 
-        private void RestoreShowFile(object sender, EventArgs e)
+        private void OnConfiguredDeviceTypeChanged(object sender, EventArgs e)
         {
             // Outside bridge mode a configured device type change leaves connectors and redundancy
             // untouched.

@@ -23,14 +23,14 @@ namespace Blacklight.GenericControl
             _blacklightPortDriver = blacklightPortDriver;
             // The handler is never unsubscribed, so the driver keeps this object alive for as long
             // as it lives.
-            _blacklightPortDriver.DetectedDeviceTypeChanged += BuildTreeNode;
+            _blacklightPortDriver.DetectedDeviceTypeChanged += OnDetectedDeviceTypeChanged;
 
             // Sends the current value at once, so displays are correct before the first change
             // event.
             UpdateControl();
         }
 
-        private void BuildTreeNode(object sender, EventArgs e)
+        private void OnDetectedDeviceTypeChanged(object sender, EventArgs e)
         {
             UpdateControl();
         }

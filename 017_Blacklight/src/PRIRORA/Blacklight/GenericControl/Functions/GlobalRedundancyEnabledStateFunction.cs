@@ -26,7 +26,7 @@ namespace  PRIRORA.Blacklight.GenericControl.Functions
       m_hardwareComponent = configurableRedundancyEnabledStateComponent;
       // The initial value is applied at construction, so the hardware gets a request before any
       // user input arrives.
-      ConnectSymbol(initValue);
+      RequestRedundancyEnabled(initValue);
     }
 
     protected override void Input(ValueEventArgs e)
@@ -38,16 +38,16 @@ namespace  PRIRORA.Blacklight.GenericControl.Functions
         s_trace.TraceEvent(TraceEventType.Information, 0, "Input received: {0}", valueEvent.BoolValue);
 
         StatusBarLib.StatusBar.SendMessage(new StatusMsgEventArgs($"Setting global redundancy state to: {(valueEvent.BoolValue ? "Enabled" : "Not Enabled")}"));
-        ConnectSymbol(valueEvent.BoolValue);
+        RequestRedundancyEnabled(valueEvent.BoolValue);
       }
     }
     
-    private void ConnectSymbol(bool captionSet)
+    private void RequestRedundancyEnabled(bool enabled)
     {
       // The hardware is asked first, then displays are updated with the requested value, not a
       // read-back of the hardware state.
-      m_hardwareComponent.RequestSetRedundancyEnabled(captionSet);
-      this.SendToDisplays(new BoolValueEventArgs(captionSet));
+      m_hardwareComponent.RequestSetRedundancyEnabled(enabled);
+      this.SendToDisplays(new BoolValueEventArgs(enabled));
     }
    
   }
