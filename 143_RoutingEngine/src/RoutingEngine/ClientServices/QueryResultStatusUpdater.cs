@@ -26,7 +26,7 @@ namespace RoutingEngine.ClientServices
 		/// report the route destination and destination subjects report the source. Subjects
 		/// of no I/O style always report the fully masked address. Any other style throws.
 		/// </summary>
-		public static Address UncheckDockingPane(
+		public static Address GetFarEndAddress(
 			this Route             route,
 			QuerySubjects          subjects)
 		{
@@ -53,7 +53,7 @@ namespace RoutingEngine.ClientServices
 			}
 		}
 
-		public static bool DeleteImage(
+		public static bool IsWithin(
 			this Route             route,
 			Domain                 domain)
 		{
@@ -78,7 +78,7 @@ namespace RoutingEngine.ClientServices
 
 				case IoStyle.Source:
 
-					// The route side used here is the opposite of the one UncheckDockingPane
+					// The route side used here is the opposite of the one GetFarEndAddress
 					// reports for the same style. The redirector maps a redirected address back to
 					// its original domain. Without a mapping, the raw route address is used.
 					var srcDomain = NetManager.Instance.Domains.Redirector
@@ -109,13 +109,13 @@ namespace RoutingEngine.ClientServices
 		/// <summary>
 		/// True when the route lies within any of the subjects' domains (see the domain overload).
 		/// </summary>
-		public static bool DeleteImage(
+		public static bool IsWithin(
 			this Route             route,
 			QuerySubjects          subjects)
 		{
 			foreach (var domain in subjects.Domains)
 			{
-				if (DeleteImage(route, domain))
+				if (IsWithin(route, domain))
 				{
 					return true;
 				}
@@ -128,7 +128,7 @@ namespace RoutingEngine.ClientServices
 		/// This is an iterator, so the asserts and the domain test run only when enumeration
 		/// starts, not at the call.
 		/// </summary>
-		public static IEnumerable<RoutingQueryResult> ResolveTreeNode(
+		public static IEnumerable<RoutingQueryResult> UpdateForRouteMade(
 			this Route             route,
 			QuerySubjects          subjects,
 			IEnumerable<RoutingQueryResult>
@@ -139,7 +139,7 @@ namespace RoutingEngine.ClientServices
 			PriroraAssert.Assert(inResults != null , "results is null");
 
 			// One test decides for the whole stream: either every result passes or none does.
-			if (!DeleteImage(route, subjects))
+			if (!IsWithin(route, subjects))
 			{
 				//
 				// The subject address is "external" (out of the domain),
@@ -156,7 +156,7 @@ namespace RoutingEngine.ClientServices
 
 				// The reported address depends only on the route and subjects, so every result
 				// gets the same value.
-				updResult.Address = UncheckDockingPane(route, subjects);
+				updResult.Address = GetFarEndAddress(route, subjects);
 
 				updResult.SubjectIsRouted   = true;
 				updResult.SubjectIsRoutable = true;
@@ -166,9 +166,9 @@ namespace RoutingEngine.ClientServices
 		}
 
 		/// <summary>
-		/// This is the same as ResolveTreeNode except that AnyIsRouted is left as it arrives.
+		/// This is the same as UpdateForRouteMade except that AnyIsRouted is left as it arrives.
 		/// </summary>
-		internal static IEnumerable<RoutingQueryResult> PublishQueue(
+		internal static IEnumerable<RoutingQueryResult> UpdateForRouteUnmade(
 			this Route             route,
 			QuerySubjects          subjects,
 			IEnumerable<RoutingQueryResult>
@@ -178,7 +178,7 @@ namespace RoutingEngine.ClientServices
 			PriroraAssert.Assert(subjects != null , "subjects is null");
 			PriroraAssert.Assert(inResults != null , "results is null");
 
-			if (!DeleteImage(route, subjects))
+			if (!IsWithin(route, subjects))
 			{
 				//
 				// The subject address is "external" (out of the domain),
@@ -191,7 +191,7 @@ namespace RoutingEngine.ClientServices
 			{
 				RoutingQueryResult updResult = result;
 
-				updResult.Address = UncheckDockingPane(route, subjects);
+				updResult.Address = GetFarEndAddress(route, subjects);
 
 				updResult.SubjectIsRouted   = true;
 				updResult.SubjectIsRoutable = true;
@@ -200,7 +200,7 @@ namespace RoutingEngine.ClientServices
 			}
 		}
 
-		internal static IEnumerable<RoutingQueryResult> FormatPciture(
+		internal static IEnumerable<RoutingQueryResult> UpdateForRouteMadeWithinDomain(
 			this Route             route,
 			IEnumerable<RoutingQueryResult>
 			                       inResults,
@@ -211,7 +211,7 @@ namespace RoutingEngine.ClientServices
 			PriroraAssert.Assert(subjectDomain != null , "subjectDomain is null");
 
 			// This inclusion test uses the subject domain, not the query subjects.
-			if (!DeleteImage(route, subjectDomain))
+			if (!IsWithin(route, subjectDomain))
 			{
 				//
 				// The subject address is "external" (out of the domain),
@@ -236,7 +236,7 @@ namespace RoutingEngine.ClientServices
 		}
 
 		// Only results for a subject domain outside the route are updated.
-		internal static IEnumerable<RoutingQueryResult> CopyActivity(
+		internal static IEnumerable<RoutingQueryResult> UpdateForRouteMadeOutsideDomain(
 			this Route             route,
 			IEnumerable<RoutingQueryResult>
 			                       inResults,
@@ -246,9 +246,9 @@ namespace RoutingEngine.ClientServices
 			PriroraAssert.Assert(inResults != null , "resultsToUpdate is null");
 			PriroraAssert.Assert(subjectDomain != null , "subjectDomain is null");
 
-			// This is the inverse of FormatPciture: results pass only when the route falls outside
+			// This is the inverse of UpdateForRouteMadeWithinDomain: results pass only when the route falls outside
 			// the subject domain, and the subject flags are left untouched.
-			if (!DeleteImage(route, subjectDomain))
+			if (!IsWithin(route, subjectDomain))
 			{
 				foreach (var result in inResults)
 				{
@@ -263,7 +263,7 @@ namespace RoutingEngine.ClientServices
 			}
 		}
 
-		internal static IEnumerable<RoutingQueryResult> DeployAddin(
+		internal static IEnumerable<RoutingQueryResult> UpdateForRouteUnmadeWithinDomain(
 			this Route             route,
 			IEnumerable<RoutingQueryResult>
 			                       inResults,
@@ -276,7 +276,7 @@ namespace RoutingEngine.ClientServices
 			// For routes inside the domain, AnyIsRouted comes from the route database per result
 			// address. The subject is marked routable but not routed, and the capacity-full flag
 			// is cleared.
-			if (DeleteImage(route, subjectDomain))
+			if (IsWithin(route, subjectDomain))
 			{
 				foreach (var result in inResults)
 				{
@@ -284,7 +284,7 @@ namespace RoutingEngine.ClientServices
 
 					Address address = updResult.Address;
 
-					// This reads the address before UncheckDockingPane runs on the result, so the
+					// This reads the address before GetFarEndAddress runs on the result, so the
 					// database lookup sees the incoming address.
 					var routedFlag = RouteDatabase.Instance.AddressIsRouted(address);
 
@@ -302,7 +302,7 @@ namespace RoutingEngine.ClientServices
 			}
 		}
 
-		internal static IEnumerable<RoutingQueryResult> SaveConfig(
+		internal static IEnumerable<RoutingQueryResult> UpdateForRouteUnmadeOutsideDomain(
 			this Route             route,
 			QuerySubjects          controlRoutes,
 			IEnumerable<RoutingQueryResult>
@@ -315,7 +315,7 @@ namespace RoutingEngine.ClientServices
 
 			// Only routes outside the subject domain pass. Each result is looked up in the route
 			// database and then adjusted against controlRoutes.
-			if (!DeleteImage(route, subjectDomain))
+			if (!IsWithin(route, subjectDomain))
 			{
 				foreach (var result in inResults)
 				{

@@ -29,7 +29,7 @@ namespace RoutingEngine.ClientServices
         private readonly int sessionId;
         private readonly Query query;
         /// <summary>
-        /// Starts unset; lookups through DisposeSymbol wait on it until the flattened lookup has
+        /// Starts unset; lookups through FindResult wait on it until the flattened lookup has
         /// been built.
         /// </summary>
         private readonly ManualResetEvent flattenedReady = new ManualResetEvent(false);
@@ -56,7 +56,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// Runs the query and starts building the flattened lookup.
         /// </summary>
-        public void DeployFunction()
+        public void RunQuery()
         {
             // The event is reset before the results are replaced, so a lookup made during the
             // rebuild waits instead of reading the old lookup.
@@ -70,7 +70,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// Appends results.
         /// </summary>
-        public void ListDeployment(IEnumerable<RoutingQueryResult> added)
+        public void AppendResults(IEnumerable<RoutingQueryResult> added)
         {
             // Appending makes a new array and rebuilds the flattened lookup, so lookups by
             // address wait for it and then see these results.
@@ -84,7 +84,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// Removes results.
         /// </summary>
-        public void TestNode(IEnumerable<RoutingQueryResult> removed)
+        public void RemoveResults(IEnumerable<RoutingQueryResult> removed)
         {
             var list = new List<RoutingQueryResult>(results);
             foreach (RoutingQueryResult result in removed)
@@ -106,12 +106,12 @@ namespace RoutingEngine.ClientServices
             }
             catch (Exception)
             {
-                // A failed build leaves no lookup, and DisposeSymbol then returns null.
+                // A failed build leaves no lookup, and FindResult then returns null.
                 flattenedResults = null;
             }
             finally
             {
-                // Set on every exit, so DisposeSymbol never waits forever.
+                // Set on every exit, so FindResult never waits forever.
                 flattenedReady.Set();
             }
         }
@@ -156,10 +156,10 @@ namespace RoutingEngine.ClientServices
         /// </summary>
         /// <param name="address">Address to look up.</param>
         /// <returns>Result or null.</returns>
-        public RoutingQueryResult DisposeSymbol(Address address)
+        public RoutingQueryResult FindResult(Address address)
         {
             // This blocks the caller with no timeout until the first flatten after construction or
-            // after DeployFunction has finished.
+            // after RunQuery has finished.
             flattenedReady.WaitOne();
             if (flattenedResults == null)
             {
@@ -181,7 +181,7 @@ namespace RoutingEngine.ClientServices
             return DomainsManager.Redirector.GetOriginalDomain(address)?.Address ?? address;
         }
 
-        public IEnumerable<RoutingQueryResult> ListEmulator(Route route)
+        public IEnumerable<RoutingQueryResult> GetResultsForRouteMade(Route route)
         {
             PriroraAssert.Assert(route != null, "route != null");
             Query currentQuery = Query;
@@ -189,10 +189,10 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return QueryResultStatusUpdater.ResolveTreeNode(route, currentQuery.Subjects, GetRelatedResults(route));
+            return QueryResultStatusUpdater.UpdateForRouteMade(route, currentQuery.Subjects, GetRelatedResults(route));
         }
 
-        public IEnumerable<RoutingQueryResult> DeployView(Route route)
+        public IEnumerable<RoutingQueryResult> GetResultsForRouteUnmade(Route route)
         {
             PriroraAssert.Assert(route != null, "route != null");
             Query currentQuery = Query;
@@ -200,16 +200,16 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return QueryResultStatusUpdater.PublishQueue(route, currentQuery.Subjects, GetRelatedResults(route));
+            return QueryResultStatusUpdater.UpdateForRouteUnmade(route, currentQuery.Subjects, GetRelatedResults(route));
         }
 
-        public IEnumerable<RoutingQueryResult> EditXmlFile(Route route, Domain subjectDomain)
+        public IEnumerable<RoutingQueryResult> GetResultsForRouteMadeWithinDomain(Route route, Domain subjectDomain)
         {
             PriroraAssert.Assert(route != null, "route != null");
             PriroraAssert.Assert(subjectDomain != null, "subjectDomain is null");
-            // EditXmlFile and DisposeTemplate split on the same DeleteImage test: the first goes
+            // GetResultsForRouteMadeWithinDomain and GetResultsForRouteMadeOutsideDomain split on the same IsWithin test: the first goes
             // on only when it is true, the second only when it is false.
-            if (!QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
+            if (!QueryResultStatusUpdater.IsWithin(route, subjectDomain))
             {
                 return new RoutingQueryResult[0];
             }
@@ -217,14 +217,14 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return QueryResultStatusUpdater.FormatPciture(route, GetRelatedResults(route), subjectDomain);
+            return QueryResultStatusUpdater.UpdateForRouteMadeWithinDomain(route, GetRelatedResults(route), subjectDomain);
         }
 
-        public IEnumerable<RoutingQueryResult> DisposeTemplate(Route route, Domain subjectDomain)
+        public IEnumerable<RoutingQueryResult> GetResultsForRouteMadeOutsideDomain(Route route, Domain subjectDomain)
         {
             PriroraAssert.Assert(route != null, "route != null");
             PriroraAssert.Assert(subjectDomain != null, "subjectDomain is null");
-            if (QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
+            if (QueryResultStatusUpdater.IsWithin(route, subjectDomain))
             {
                 return new RoutingQueryResult[0];
             }
@@ -232,15 +232,15 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return QueryResultStatusUpdater.CopyActivity(route, GetRelatedResults(route), subjectDomain);
+            return QueryResultStatusUpdater.UpdateForRouteMadeOutsideDomain(route, GetRelatedResults(route), subjectDomain);
         }
 
-        public IEnumerable<RoutingQueryResult> ChangeAssistant(Route route, Domain subjectDomain)
+        public IEnumerable<RoutingQueryResult> GetResultsForRouteUnmadeWithinDomain(Route route, Domain subjectDomain)
         {
             PriroraAssert.Assert(route != null, "route != null");
-            // Here a null subjectDomain skips the test and is passed on as it is; EnableDatabase
+            // Here a null subjectDomain skips the test and is passed on as it is; GetResultsForRouteUnmadeOutsideDomain
             // below flips the same test.
-            if (subjectDomain != null && !QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
+            if (subjectDomain != null && !QueryResultStatusUpdater.IsWithin(route, subjectDomain))
             {
                 return new RoutingQueryResult[0];
             }
@@ -248,13 +248,13 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return QueryResultStatusUpdater.DeployAddin(route, GetRelatedResults(route), subjectDomain);
+            return QueryResultStatusUpdater.UpdateForRouteUnmadeWithinDomain(route, GetRelatedResults(route), subjectDomain);
         }
 
-        public IEnumerable<RoutingQueryResult> EnableDatabase(Route route, Domain subjectDomain)
+        public IEnumerable<RoutingQueryResult> GetResultsForRouteUnmadeOutsideDomain(Route route, Domain subjectDomain)
         {
             PriroraAssert.Assert(route != null, "route != null");
-            if (subjectDomain != null && QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
+            if (subjectDomain != null && QueryResultStatusUpdater.IsWithin(route, subjectDomain))
             {
                 return new RoutingQueryResult[0];
             }
@@ -263,7 +263,7 @@ namespace RoutingEngine.ClientServices
             {
                 return new RoutingQueryResult[0];
             }
-            return QueryResultStatusUpdater.SaveConfig(route, currentQuery.Subjects, GetRelatedResults(route), subjectDomain);
+            return QueryResultStatusUpdater.UpdateForRouteUnmadeOutsideDomain(route, currentQuery.Subjects, GetRelatedResults(route), subjectDomain);
         }
 
         /// <summary>
@@ -280,7 +280,7 @@ namespace RoutingEngine.ClientServices
 
             // Address.FullyMasked means the route gives no usable address for these subjects, so
             // nothing is yielded.
-            Address address = QueryResultStatusUpdater.UncheckDockingPane(route, currentQuery.Subjects);
+            Address address = QueryResultStatusUpdater.GetFarEndAddress(route, currentQuery.Subjects);
             if (address == Address.FullyMasked)
             {
                 yield break;
@@ -301,7 +301,7 @@ namespace RoutingEngine.ClientServices
 
             // The result for the original address comes first, then the one from AliasedBy, then
             // the one from Aliasing. Each is yielded only if the lookup has an entry for it.
-            RoutingQueryResult result = DisposeSymbol(originalAddress);
+            RoutingQueryResult result = FindResult(originalAddress);
             if (result != null)
             {
                 yield return result;
@@ -319,7 +319,7 @@ namespace RoutingEngine.ClientServices
             Address aliasedBy = domain.AliasedBy;
             if (aliasedBy != Domain.NoAlias)
             {
-                RoutingQueryResult aliasedByResult = DisposeSymbol(aliasedBy);
+                RoutingQueryResult aliasedByResult = FindResult(aliasedBy);
                 if (aliasedByResult != null)
                 {
                     yield return aliasedByResult;
@@ -329,7 +329,7 @@ namespace RoutingEngine.ClientServices
             Address aliasing = domain.Aliasing;
             if (aliasing != Domain.NoAlias)
             {
-                RoutingQueryResult aliasingResult = DisposeSymbol(aliasing);
+                RoutingQueryResult aliasingResult = FindResult(aliasing);
                 if (aliasingResult != null)
                 {
                     yield return aliasingResult;

@@ -56,15 +56,15 @@ namespace RoutingEngine.ClientServices {
 		/// Returns the addresses of known routes that target any subjects in the SubjectAndMessageRoutes list.
 		/// </summary>
 		/// <returns>the addresses of the known routes that target any Subjects in the SubjectAndMessageRoutes list</returns>
-		protected abstract List<SubjectAndQueryResults> ToggleActivator(IEnumerable<Route> routes, out List<SubjectAndQueryResults> listeningResults);
+		protected abstract List<SubjectAndQueryResults> GetResultsForRoutesMade(IEnumerable<Route> routes, out List<SubjectAndQueryResults> listeningResults);
 
 		/// <summary>
 		/// Finds the known top-level addresses that are reachable through subjects in the SubjectAndMessageRoutes list.
 		/// </summary>
 		/// <returns>the known top-level addresses that are reachable through subjects in the SubjectAndMessageRoutes list</returns>
-		protected abstract List<SubjectAndQueryResults> TestDeployment(IEnumerable<Route> routes, out List<SubjectAndQueryResults> listeningResults);
+		protected abstract List<SubjectAndQueryResults> GetResultsForRoutesUnmade(IEnumerable<Route> routes, out List<SubjectAndQueryResults> listeningResults);
 
-		protected abstract Query JoinAddin(QuerySubjects querySubjects);
+		protected abstract Query CreateQuery(QuerySubjects querySubjects);
 
 		#endregion Query Methods
 
@@ -240,7 +240,7 @@ namespace RoutingEngine.ClientServices {
 
 			var r = new Dictionary<Subject, QueryResults>();
 			foreach (KeyValuePair<Subject, QuerySubjects> kvp in QuerySubjectsBySubject) {
-				Query query = JoinAddin(kvp.Value);
+				Query query = CreateQuery(kvp.Value);
 				if (query != null) {
 					r.Add(kvp.Key, new QueryResults(query, Id));
 				}
@@ -249,9 +249,9 @@ namespace RoutingEngine.ClientServices {
 			// The per-subject queries are independent and run in parallel, but ForEach returns
 			// only after all of them finish, so the results object below is built from completed
 			// queries.
-			Parallel.ForEach(r.Values, v => v.DeployFunction());
+			Parallel.ForEach(r.Values, v => v.RunQuery());
 
-			// With no queries built, for example when every JoinAddin call returned null,
+			// With no queries built, for example when every CreateQuery call returned null,
 			// LastQueryResults stays null and callers treat it as "no results".
 			if (r.Count > 0) {
 				LastQueryResults = new QueryResultsTable(r);
@@ -323,7 +323,7 @@ namespace RoutingEngine.ClientServices {
 		}
 
 
-		public bool ProcessOptions() {
+		public bool RefreshResults() {
 			QueryResultsTable previousResults;
 			QueryResultsTable refreshedResults;
 			// The previous and refreshed results are captured together under the lock, but
@@ -355,7 +355,7 @@ namespace RoutingEngine.ClientServices {
 			return false;
 		}
 		
-		protected Dictionary<Subject, RoutingQueryResult[]> AttachDirectory() {
+		protected Dictionary<Subject, RoutingQueryResult[]> GetDesiredState() {
 			if (LastQueryResults == null) {
 				return null;
 			}
@@ -449,7 +449,7 @@ namespace RoutingEngine.ClientServices {
 			OnQueryInProgressChanged(new BoolValueEventArgs(inProgress));
 		}
 		
-		protected bool EditResource(Route route) {
+		protected bool IsOnLayers(Route route) {
 			return Layers.HasBitFlag(route.Layer);
 		}
 
@@ -479,7 +479,7 @@ namespace RoutingEngine.ClientServices {
 					foreach (NameChangedEventArgs<Address> renamedArgs in nameChangedEventArgs) {
 						// Only results that match the renamed id are edited in place. Subjects
 						// with no matching result are left out of the event entirely.
-						RoutingQueryResult args = curr.DisposeSymbol(renamedArgs.Id);
+						RoutingQueryResult args = curr.FindResult(renamedArgs.Id);
 						if (args != null) {
 							args.DisplayName = renamedArgs.NewName;
 							eventArgsCollection.Add(args);
@@ -517,7 +517,7 @@ namespace RoutingEngine.ClientServices {
 					QueryResults curr = kvp.Value;
 
 					foreach (NetworkStatusEventArgs<Address> changedArgs in networkStatusEventArgs) {
-						RoutingQueryResult args = curr.DisposeSymbol(changedArgs.Id);
+						RoutingQueryResult args = curr.FindResult(changedArgs.Id);
 						if (args != null) {
 							// Any status other than Online is shown as offline.
 							args.IsOnline = (changedArgs.NewStatus == NetworkStatus.Online);
@@ -556,7 +556,7 @@ namespace RoutingEngine.ClientServices {
 				var copyRoutes = new List<Route>(routes.Count);
 				for (var i = 0; i < routes.Count; i++) {
 					Route route = routes[i];
-					if (EditResource(route)) {
+					if (IsOnLayers(route)) {
 						copyRoutes.Add(route);
 					}
 				}
@@ -574,10 +574,10 @@ namespace RoutingEngine.ClientServices {
 						subjectsChanged = true;
 					}
 				}
-				// ToggleActivator runs inside the lock so it sees the same subjects and cached
+				// GetResultsForRoutesMade runs inside the lock so it sees the same subjects and cached
 				// results that were just checked. Its outputs are raised after the lock is
 				// released.
-				refreshedResults = ToggleActivator(copyRoutes, out listeningResults);
+				refreshedResults = GetResultsForRoutesMade(copyRoutes, out listeningResults);
 			}
 			if (refreshedResults != null && refreshedResults.Count != 0) {
 				RaiseResultsRefreshed(refreshedResults);
@@ -611,7 +611,7 @@ namespace RoutingEngine.ClientServices {
 				var copyRoutes = new List<Route>(routes.Count);
 				for (var i = 0; i < routes.Count; i++) {
 					Route route = routes[i];
-					if (EditResource(route)) {
+					if (IsOnLayers(route)) {
 						copyRoutes.Add(route);
 					}
 				}
@@ -627,7 +627,7 @@ namespace RoutingEngine.ClientServices {
 					subjectsChanged = true;
 				}
 
-				refreshedResults = TestDeployment(copyRoutes, out listeningResults);
+				refreshedResults = GetResultsForRoutesUnmade(copyRoutes, out listeningResults);
 			}
 			bool hasRefreshed = refreshedResults != null && refreshedResults.Count != 0;
 			bool hasListening = listeningResults != null && listeningResults.Count != 0;

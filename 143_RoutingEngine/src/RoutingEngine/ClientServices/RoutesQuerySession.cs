@@ -58,19 +58,19 @@ namespace RoutingEngine.ClientServices
             }
         }
 
-        protected override Query JoinAddin(QuerySubjects x)
+        protected override Query CreateQuery(QuerySubjects x)
         {
             return new RoutesQuery(x, this.Context.RoutingContext);
         }
 
-        protected override List<SubjectAndQueryResults> ToggleActivator(IEnumerable<Route> routes,
+        protected override List<SubjectAndQueryResults> GetResultsForRoutesMade(IEnumerable<Route> routes,
             out List<SubjectAndQueryResults> precomputedResults)
         {
             precomputedResults = null;
             return ProcessResults(routes, true);
         }
 
-        protected override List<SubjectAndQueryResults> TestDeployment(IEnumerable<Route> routes,
+        protected override List<SubjectAndQueryResults> GetResultsForRoutesUnmade(IEnumerable<Route> routes,
             out List<SubjectAndQueryResults> precomputedTraces)
         {
             precomputedTraces = null;
@@ -103,7 +103,7 @@ namespace RoutingEngine.ClientServices
                 QuerySubjects subjectAsQuerySubject = QuerySubjects.BuildFromDomain(subjectDomain);
                 foreach (Route route in routes)
                 {
-                    if (QueryResultStatusUpdater.DeleteImage(route, subjectDomain))
+                    if (QueryResultStatusUpdater.IsWithin(route, subjectDomain))
                     {
                         // A source subject takes the route's destination and any other subject
                         // takes the route's source, so the result always names the far end,
@@ -113,12 +113,12 @@ namespace RoutingEngine.ClientServices
                             : route.Source.Address);
                         List<RoutingQueryResult> queryResults = new List<RoutingQueryResult>();
                         RoutesQuery.GetOrAddNestedResults(other, queryResults, subjectAsQuerySubject);
-                        // The same results go either to ListDeployment (query path) or to TestNode
+                        // The same results go either to AppendResults (query path) or to RemoveResults
                         // (test path); both paths keep them in the returned list.
                         if (doingQuery)
-                            routingServices.ListDeployment(queryResults);
+                            routingServices.AppendResults(queryResults);
                         else
-                            routingServices.TestNode(queryResults);
+                            routingServices.RemoveResults(queryResults);
                         subjectResults.AddRange(queryResults);
                     }
                 }

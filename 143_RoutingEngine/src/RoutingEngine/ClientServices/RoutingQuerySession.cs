@@ -58,10 +58,10 @@ namespace RoutingEngine.ClientServices
             }
         }
 
-        protected override List<SubjectAndQueryResults> ToggleActivator(IEnumerable<Route> routes, out List<SubjectAndQueryResults> secondaryResults)
+        protected override List<SubjectAndQueryResults> GetResultsForRoutesMade(IEnumerable<Route> routes, out List<SubjectAndQueryResults> secondaryResults)
         { return CollectResults(routes, true, out secondaryResults); }
 
-        protected override List<SubjectAndQueryResults> TestDeployment(IEnumerable<Route> routes, out List<SubjectAndQueryResults> secondaryResults)
+        protected override List<SubjectAndQueryResults> GetResultsForRoutesUnmade(IEnumerable<Route> routes, out List<SubjectAndQueryResults> secondaryResults)
         { return CollectResults(routes, false, out secondaryResults); }
 
         /// <summary>
@@ -87,24 +87,24 @@ namespace RoutingEngine.ClientServices
                     if (domain != null)
                         foreach (var route in routes)
                         {
-                            mainResults.AddRange(entry.Value.EditXmlFile(route, domain));
-                            extraResults.AddRange(entry.Value.DisposeTemplate(route, domain));
+                            mainResults.AddRange(entry.Value.GetResultsForRouteMadeWithinDomain(route, domain));
+                            extraResults.AddRange(entry.Value.GetResultsForRouteMadeOutsideDomain(route, domain));
                         }
                     else
                         foreach (var route in routes)
-                            mainResults.AddRange(entry.Value.ListEmulator(route));
+                            mainResults.AddRange(entry.Value.GetResultsForRouteMade(route));
                 }
                 else
                 {
                     if (domain != null)
                         foreach (var route in routes)
                         {
-                            mainResults.AddRange(entry.Value.ChangeAssistant(route, domain));
-                            extraResults.AddRange(entry.Value.EnableDatabase(route, domain));
+                            mainResults.AddRange(entry.Value.GetResultsForRouteUnmadeWithinDomain(route, domain));
+                            extraResults.AddRange(entry.Value.GetResultsForRouteUnmadeOutsideDomain(route, domain));
                         }
                     else
                         foreach (var route in routes)
-                            mainResults.AddRange(entry.Value.DeployView(route));
+                            mainResults.AddRange(entry.Value.GetResultsForRouteUnmade(route));
                 }
 
                 // A single lock on primary also guards secondary, since the parallel workers add
@@ -121,7 +121,7 @@ namespace RoutingEngine.ClientServices
             return primary;
         }
 
-        protected override Query JoinAddin(QuerySubjects querySubjects)
+        protected override Query CreateQuery(QuerySubjects querySubjects)
         {
             // Group names are copied into a new set, so later changes to the source do not affect
             // this query. A null source gives an empty set.
