@@ -83,7 +83,7 @@ namespace EmberPlus
         /// fails, for example when the port is already in use; the running event is raised only on
         /// success.
         /// </summary>
-        public bool ListDeployment()
+        public bool Start()
         {
             PriroraAssert.Assert(!this.DeployFunction);
 
@@ -94,8 +94,8 @@ namespace EmberPlus
                 this.m_tcpListener.Start();
                 // Only one accept is outstanding at a time; each completed accept queues the next
                 // one.
-                this.m_tcpListener.BeginAcceptSocket(this.ListEmulator, this.m_tcpListener);
-                this.DeployView();
+                this.m_tcpListener.BeginAcceptSocket(this.AcceptCallback, this.m_tcpListener);
+                this.OnRunningChanged();
                 return true;
             }
             catch (Exception ue)
@@ -113,12 +113,12 @@ namespace EmberPlus
         /// listener is cleared even if Stop throws, so the service always ends up stopped and
         /// raises the running event.
         /// </summary>
-        public void TestNode()
+        public void Stop()
         {
             PriroraAssert.Assert(this.DeployFunction);
 
             s_log.TraceEvent(TraceEventType.Information, 0, "Stopping Service: {0}", this.PortNumber);
-            this.ExitEmulator();
+            this.CloseAllClients();
             try
             {
                 this.m_tcpListener.Stop();
@@ -131,19 +131,19 @@ namespace EmberPlus
             {
                 this.m_tcpListener = null;
             }
-            this.DeployView();
+            this.OnRunningChanged();
         }
 
         /// <summary>
         /// The port may only change while stopped, because the listener is bound to the old port.
         /// </summary>
-        internal void UpdateReference(int num)
+        internal void ChangePort(int num)
         {
             PriroraAssert.Assert(!this.DeployFunction);
 
             s_log.TraceEvent(TraceEventType.Information, 0, "Changing Service Port: Old = {0}, New = {1}", this.PortNumber, num);
             this.PortNumber = num;
-            this.EditXmlFile();
+            this.OnPortNumberChanged();
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace EmberPlus
             }
         }
 
-        internal EmberPlusProviderClient InsertEditor(Socket socket)
+        internal EmberPlusProviderClient OpenClient(Socket socket)
         {
             s_log.TraceEvent(TraceEventType.Information, 0, "Opening Client: {0}", socket.RemoteEndPoint);
             EmberPlusProviderClient client = new EmberPlusProviderClient(this, socket);
@@ -176,7 +176,7 @@ namespace EmberPlus
         /// <summary>
         /// The client is removed under the lock but disposed outside it.
         /// </summary>
-        internal void DisposeSymbol(EmberPlusProviderClient gewClient)
+        internal void CloseClient(EmberPlusProviderClient gewClient)
         {
             s_log.TraceEvent(TraceEventType.Information, 0, "Closing Client: {0}", gewClient.Socket.RemoteEndPoint);
             
@@ -192,14 +192,14 @@ namespace EmberPlus
 
         #region Methods
 
-        private void ExitEmulator()
+        private void CloseAllClients()
         {
             lock (this.ioLockObj)
             {
                 // Iterates a copy, because closing a client removes it from the list being walked.
                 foreach (EmberPlusProviderClient client in this.r_clients.ToList())
                 {
-                    this.DisposeSymbol(client);
+                    this.CloseClient(client);
                 }
             }
         }
@@ -209,7 +209,7 @@ namespace EmberPlus
         /// ends the accept loop. A SocketException is logged and the next accept is queued, unless
         /// the listener has been stopped.
         /// </summary>
-        private void ListEmulator(IAsyncResult ar)
+        private void AcceptCallback(IAsyncResult ar)
         {
             TcpListener listener = (TcpListener)ar.AsyncState;
             Socket socket = null;
@@ -217,9 +217,9 @@ namespace EmberPlus
             try
             {
                 socket = listener.EndAcceptSocket(ar);
-                this.InsertEditor(socket);
+                this.OpenClient(socket);
                 socket = null;
-                listener.BeginAcceptSocket(this.ListEmulator, listener);
+                listener.BeginAcceptSocket(this.AcceptCallback, listener);
             }
             catch (SocketException se)
             {
@@ -227,7 +227,7 @@ namespace EmberPlus
                 socket?.Close();
                 try
                 {
-                    listener.BeginAcceptSocket(this.ListEmulator, listener);
+                    listener.BeginAcceptSocket(this.AcceptCallback, listener);
                 }
                 catch (InvalidOperationException)
                 {
@@ -252,7 +252,7 @@ namespace EmberPlus
         {
             if (this.DeployFunction)
             {
-                this.TestNode();
+                this.Stop();
             }
         }
         
@@ -262,7 +262,7 @@ namespace EmberPlus
 
         internal event EventHandler <BoolValueEventArgs> ServiceRunningChanged;
 
-        private void DeployView()
+        private void OnRunningChanged()
         {
             this.ServiceRunningChanged?.Invoke(this, BoolValueEventArgs.GetBoolValueEventArgs(this.DeployFunction));
         }
@@ -273,7 +273,7 @@ namespace EmberPlus
 
         internal event EventHandler <RealValueEventArgs> ServicePortChanged;
 
-        private void EditXmlFile()
+        private void OnPortNumberChanged()
         {
             this.ServicePortChanged?.Invoke(this, new RealValueEventArgs(this.PortNumber));
         }

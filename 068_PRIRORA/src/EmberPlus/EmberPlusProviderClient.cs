@@ -100,7 +100,7 @@ namespace EmberPlus
 		/// Sends a hidden element as an empty root. A visible node sends only its visible children,
 		/// not itself; any other element type also sends an empty root.
 		/// </summary>
-		public void DisposeSymbol(EmberPlusElement element)
+		public void SendElement(EmberPlusElement element)
 		{
 			GlowRootElementCollection root = GlowRootElementCollection.CreateRoot();
 			if (!element.Hidden)
@@ -108,7 +108,7 @@ namespace EmberPlus
 				EmberPlusParameter parameter = element as EmberPlusParameter;
 				if (parameter != null)
 				{
-					root.Insert(parameter.InsertEditor());
+					root.Insert(parameter.CreateGlowElement());
 				}
 				else
 				{
@@ -117,7 +117,7 @@ namespace EmberPlus
 					{
 						foreach (EmberPlusElement child in node.ChildElements.Where(a => !a.Hidden))
 						{
-							root.Insert(child.InsertEditor());
+							root.Insert(child.CreateGlowElement());
 						}
 					}
 				}
@@ -171,7 +171,7 @@ namespace EmberPlus
 			EmberPlusParameter parameter = sender as EmberPlusParameter;
 			if (parameter != null)
 			{
-				DisposeSymbol(parameter);
+				SendElement(parameter);
 			}
 		}
 
@@ -202,12 +202,12 @@ namespace EmberPlus
 					}
 					else
 					{
-						server.DisposeSymbol(this);
+						server.CloseClient(this);
 					}
 				}
 				catch (SocketException)
 				{
-					server.DisposeSymbol(this);
+					server.CloseClient(this);
 				}
 				catch (System.ObjectDisposedException)
 				{ /* Probably an intentional exception caused by this client being disposed - swallow it. */ }
@@ -329,7 +329,7 @@ namespace EmberPlus
 				{
 					// A failed send hands the client back to the server, just like a failed
 					// receive.
-					currentServer?.DisposeSymbol(this);
+					currentServer?.CloseClient(this);
 				}
 			}
 		}

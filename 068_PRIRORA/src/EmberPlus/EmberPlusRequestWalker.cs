@@ -58,8 +58,8 @@ namespace EmberPlus
                 {
                     // Glow paths are int arrays, but tree lookups take ushort, so each number is
                     // truncated to 16 bits.
-                    EmberPlusElement element = this.ResolveTreeNode.EditXmlFile(path.Select(i => (ushort)(i)).ToArray());
-                    this.r_gewClient.DisposeSymbol(element);
+                    EmberPlusElement element = this.ResolveTreeNode.FindElement(path.Select(i => (ushort)(i)).ToArray());
+                    this.r_gewClient.SendElement(element);
                 }
                 else
                 {
@@ -79,7 +79,7 @@ namespace EmberPlus
             GlowValue value = glow.Value;
             if (value != null)
             {
-                if (this.ResolveTreeNode.EditXmlFile(path.Select(i => (ushort)i).ToArray()) is EmberPlusParameter param)
+                if (this.ResolveTreeNode.FindElement(path.Select(i => (ushort)i).ToArray()) is EmberPlusParameter param)
                 {
                     bool send = true;
                     if (!param.Hidden)
@@ -94,7 +94,7 @@ namespace EmberPlus
 
                     if (send)
                     {
-                        this.r_gewClient.DisposeSymbol(param);
+                        this.r_gewClient.SendElement(param);
                     }
                 }
             }

@@ -16,7 +16,7 @@ namespace EmberPlus
 		/// The clients column shows whether any client is connected and how many. It reads Clients
 		/// twice, so under concurrent connects the two values can differ.
 		/// </summary>
-		private static readonly Tabulator<EmberPlusProvider> servicesTable = new Tabulator<EmberPlusProvider>(new ColumnDefinition<EmberPlusProvider>("id", service => EmberPlusServiceManager.Instance.FormatPciture(service)), new ColumnDefinition<EmberPlusProvider>("port", service => service.PortNumber), new ColumnDefinition<EmberPlusProvider>("running", service => service.DeployFunction.ToCheckMarkString()), new ColumnDefinition<EmberPlusProvider>("clients", service => string.Format("{0} ({1})", service.CopyOptions.Any().ToCheckMarkString(), service.CopyOptions.Count())), new ColumnDefinition<EmberPlusProvider>("root node", service => service.RootNode.GetType().Name));
+		private static readonly Tabulator<EmberPlusProvider> servicesTable = new Tabulator<EmberPlusProvider>(new ColumnDefinition<EmberPlusProvider>("id", service => EmberPlusServiceManager.Instance.IndexOf(service)), new ColumnDefinition<EmberPlusProvider>("port", service => service.PortNumber), new ColumnDefinition<EmberPlusProvider>("running", service => service.DeployFunction.ToCheckMarkString()), new ColumnDefinition<EmberPlusProvider>("clients", service => string.Format("{0} ({1})", service.CopyOptions.Any().ToCheckMarkString(), service.CopyOptions.Count())), new ColumnDefinition<EmberPlusProvider>("root node", service => service.RootNode.GetType().Name));
 
 		private const string Description = "List the Ember+ Services.";
 

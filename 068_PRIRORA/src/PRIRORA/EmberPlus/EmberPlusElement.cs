@@ -12,7 +12,7 @@ namespace PRIRORA.EmberPlus
 		private EmberPlusNode m_parent;
 		private bool m_hidden;
 
-		internal abstract GlowContentElement InsertEditor();
+		internal abstract GlowContentElement CreateGlowElement();
 
 		protected EmberPlusElement(string name)
 		{
@@ -41,7 +41,7 @@ namespace PRIRORA.EmberPlus
 		/// <summary>
 		/// Sets index and parent once; a second call trips the assertion.
 		/// </summary>
-		internal void ExitEmulator(EmberPlusNode parent, ushort index)
+		internal void Configure(EmberPlusNode parent, ushort index)
 		{
 			UtilsLib.PriroraAssert.Assert(Parent == null, "Parent already Configured!");
 			Index = index;
@@ -52,7 +52,7 @@ namespace PRIRORA.EmberPlus
 		/// Builds the number path from the root down, leaving out the root itself. For example,
 		/// child 2 of child 0 of the root gives {0, 2}, and the root gives an empty array.
 		/// </summary>
-		internal int[] ListEmulator()
+		internal int[] GetPath()
 		{
 			EmberPlusElement element = this;
 			List<int> path = new List<int>();

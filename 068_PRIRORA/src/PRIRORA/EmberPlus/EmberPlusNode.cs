@@ -48,9 +48,9 @@ namespace PRIRORA.EmberPlus
 			}
 		}
 
-		internal override GlowContentElement InsertEditor()
+		internal override GlowContentElement CreateGlowElement()
 		{
-			return new GlowQualifiedNode(ListEmulator())
+			return new GlowQualifiedNode(GetPath())
 			{
 				Identifier = Name,
 			};
@@ -60,7 +60,7 @@ namespace PRIRORA.EmberPlus
 		/// Walks the indices from this node; gives null if any step passes a leaf or runs out of
 		/// range. An empty path returns this node.
 		/// </summary>
-		internal EmberPlusElement EditXmlFile(ushort[] path)
+		internal EmberPlusElement FindElement(ushort[] path)
 		{
 			EmberPlusElement element = this;
 			for (ushort i = 0; i < path.Length; i++)
@@ -92,7 +92,7 @@ namespace PRIRORA.EmberPlus
 
 		private void ConfigureChild(Tuple<int, EmberPlusElement> indexedChild)
 		{
-			indexedChild.Item2.ExitEmulator(this, (ushort)indexedChild.Item1);
+			indexedChild.Item2.Configure(this, (ushort)indexedChild.Item1);
 		}
 	}
 }

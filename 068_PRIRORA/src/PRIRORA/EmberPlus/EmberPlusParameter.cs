@@ -59,9 +59,9 @@ namespace PRIRORA.EmberPlus
 
 		protected TValue Value { get => m_value; private set => m_value = value; }
 
-		internal override GlowContentElement InsertEditor()
+		internal override GlowContentElement CreateGlowElement()
 		{
-			return new GlowQualifiedParameter(ListEmulator())
+			return new GlowQualifiedParameter(GetPath())
 			{
 				Identifier = Name,
 				Value = GlowValue.TryParse(BuildStringValue(), Type, CultureInfo.InvariantCulture, out GlowValue parsed) ? parsed : GlowValue.Null,

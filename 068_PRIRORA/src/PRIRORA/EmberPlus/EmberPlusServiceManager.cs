@@ -73,7 +73,7 @@ namespace PRIRORA.EmberPlus
         /// <summary>
         /// Reverse lookup of a service's id by scanning the registry.
         /// </summary>
-        internal ushort FormatPciture(EmberPlusProvider service)
+        internal ushort IndexOf(EmberPlusProvider service)
         {
             PriroraAssert.Assert(this.r_services.Values.Contains(service), "Provided service is unmanaged.");
             ushort id;
@@ -88,7 +88,7 @@ namespace PRIRORA.EmberPlus
         /// The id must be registered; a missing id fails the assertion and then the dictionary
         /// lookup.
         /// </summary>
-        internal EmberPlusProvider CopyActivity(ushort id)
+        internal EmberPlusProvider GetService(ushort id)
         {
             PriroraAssert.Assert(this.r_services.Keys.Contains(id), "No EmberPlus Service found with that id.");
 
@@ -104,12 +104,12 @@ namespace PRIRORA.EmberPlus
         /// Returns the smallest free id starting at 1, so ids of destroyed services are reused.
         /// With ids 1 and 2 taken, this returns 3. Once all 65535 ids are used, First throws.
         /// </summary>
-        private ushort DeployAddin()
+        private ushort GetUnusedId()
         {
             ushort unusedKey;
             lock (this.ioLockObj)
             {
-                unusedKey = (ushort)Enumerable.Range(1, ushort.MaxValue).First(this.SaveConfig);
+                unusedKey = (ushort)Enumerable.Range(1, ushort.MaxValue).First(this.IsIdUnused);
             }
 
             return unusedKey;
@@ -128,7 +128,7 @@ namespace PRIRORA.EmberPlus
             ushort id;
             lock (this.ioLockObj)
             {
-                id = this.DeployAddin();
+                id = this.GetUnusedId();
                 this.r_services.Add(id, new EmberPlusProvider(port, rootNode));
             }
 
@@ -137,19 +137,19 @@ namespace PRIRORA.EmberPlus
 
         public bool GetIsServiceRunning(ushort id)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             return service.DeployFunction;
         }
 
         public bool StartService(ushort id)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             if (!service.DeployFunction)
             {
                 // The root is shown before the listener starts, so the first clients already see
                 // the tree.
                 service.RootNode.Hidden = false;
-                return service.ListDeployment();
+                return service.Start();
             }
 
             return true;
@@ -157,10 +157,10 @@ namespace PRIRORA.EmberPlus
 
         public void StopService(ushort id)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             if (service.DeployFunction)
             {
-                service.TestNode();
+                service.Stop();
                 service.RootNode.Hidden = true;
             }
         }
@@ -170,7 +170,7 @@ namespace PRIRORA.EmberPlus
         /// </summary>
         public void DestroyService(ushort id)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             lock (this.ioLockObj)
             {
                 this.r_services.Remove(id);
@@ -181,7 +181,7 @@ namespace PRIRORA.EmberPlus
 
         public int GetServicePort(ushort id)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             return service.PortNumber;
         }
 
@@ -191,7 +191,7 @@ namespace PRIRORA.EmberPlus
         /// </summary>
         public void UpdateServicePort(ushort id, int newPortNumber)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             if (service.PortNumber == newPortNumber)
             {
                 return;
@@ -204,12 +204,12 @@ namespace PRIRORA.EmberPlus
             bool restart = service.DeployFunction;
             if (restart)
             {
-                service.TestNode();
+                service.Stop();
             }
-            service.UpdateReference(newPortNumber);
+            service.ChangePort(newPortNumber);
             if (restart)
             {
-                service.ListDeployment();
+                service.Start();
             }
         }
 
@@ -218,13 +218,13 @@ namespace PRIRORA.EmberPlus
         /// </summary>
         public bool GetIsServiceNodeHidden(ushort id, ushort[] nodePath)
         {
-            EmberPlusElement element = this.CopyActivity(id)?.RootNode.EditXmlFile(nodePath);
+            EmberPlusElement element = this.GetService(id)?.RootNode.FindElement(nodePath);
             return element != null && element.Hidden;
         }
 
         public void UpdateServiceNodeHidden(ushort id, ushort[] nodePath, bool hiddenState)
         {
-            EmberPlusElement element = this.CopyActivity(id)?.RootNode.EditXmlFile(nodePath);
+            EmberPlusElement element = this.GetService(id)?.RootNode.FindElement(nodePath);
             if (element != null)
             {
                 element.Hidden = hiddenState;
@@ -233,7 +233,7 @@ namespace PRIRORA.EmberPlus
 
         public void RegisterForSeviceRunningEvent(ushort id, EventHandler <BoolValueEventArgs> handler)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             if (service != null)
             {
                 service.ServiceRunningChanged += handler;
@@ -242,7 +242,7 @@ namespace PRIRORA.EmberPlus
 
         public void DeregisterFromSeviceRunningEvent(ushort id, EventHandler <BoolValueEventArgs> handler)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             if (service != null)
             {
                 service.ServiceRunningChanged -= handler;
@@ -251,7 +251,7 @@ namespace PRIRORA.EmberPlus
 
         public void RegisterForSevicePortEvent(ushort id, EventHandler <RealValueEventArgs> handler)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             if (service != null)
             {
                 service.ServicePortChanged += handler;
@@ -260,7 +260,7 @@ namespace PRIRORA.EmberPlus
 
         public void DeregisterFromSevicePortEvent(ushort id, EventHandler <RealValueEventArgs> handler)
         {
-            EmberPlusProvider service = this.CopyActivity(id);
+            EmberPlusProvider service = this.GetService(id);
             if (service != null)
             {
                 service.ServicePortChanged -= handler;
@@ -269,7 +269,7 @@ namespace PRIRORA.EmberPlus
 
         public void RegisterForSeviceNodeHiddenEvent(ushort id, ushort[] nodePath, EventHandler <BoolValueEventArgs> handler)
         {
-            EmberPlusElement element = this.CopyActivity(id)?.RootNode.EditXmlFile(nodePath);
+            EmberPlusElement element = this.GetService(id)?.RootNode.FindElement(nodePath);
             if (element != null)
             {
                 element.versionCache += handler;
@@ -278,7 +278,7 @@ namespace PRIRORA.EmberPlus
 
         public void DeregisterFromSeviceNodeHiddenEvent(ushort id, ushort[] nodePath, EventHandler <BoolValueEventArgs> handler)
         {
-            EmberPlusElement element = this.CopyActivity(id)?.RootNode.EditXmlFile(nodePath);
+            EmberPlusElement element = this.GetService(id)?.RootNode.FindElement(nodePath);
             if (element != null)
             {
                 element.versionCache -= handler;
@@ -293,7 +293,7 @@ namespace PRIRORA.EmberPlus
         /// True when the candidate id is not yet in use. The cast is safe because candidates range
         /// over 1 through 65535.
         /// </summary>
-        private bool SaveConfig(int t)=> !this.r_services.ContainsKey((ushort)t);
+        private bool IsIdUnused(int t)=> !this.r_services.ContainsKey((ushort)t);
 
         #endregion
     }

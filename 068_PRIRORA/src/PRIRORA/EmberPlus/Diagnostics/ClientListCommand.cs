@@ -32,10 +32,10 @@ namespace PRIRORA.EmberPlus.Diagnostics
 
         public void AddToLevel(CmdLevel level)
         {
-            level.AddCmd(new Cmd("CLIents", CmdDescription, this.ListDeployment, new MandatoryArgument(KeyId, "ID of Service to Query")));
+            level.AddCmd(new Cmd("CLIents", CmdDescription, this.ListClients, new MandatoryArgument(KeyId, "ID of Service to Query")));
         }
 
-        private void ListDeployment(UserArgumentValues argStore)
+        private void ListClients(UserArgumentValues argStore)
         {
             // Returns silently when the id argument is missing or not an integer.
             if (!argStore.GetInt32ValueForArgument(KeyId, out int id))
@@ -44,7 +44,7 @@ namespace PRIRORA.EmberPlus.Diagnostics
             }
 
             // The id is cast to ushort, so values outside 0 to 65535 wrap before the lookup.
-            var service = EmberPlusServiceManager.Instance.CopyActivity((ushort)id);
+            var service = EmberPlusServiceManager.Instance.GetService((ushort)id);
             if (service == null)
             {
                 return;

@@ -56,11 +56,11 @@ namespace PRIRORA.EmberPlus.Diagnostics {
 			else treePath = rootString.Split('.').Select(ushort.Parse).ToArray();
 
 			// The id is read as a 32-bit value but truncated here, so 65537 selects service 1.
-			var data = EmberPlusServiceManager.Instance.CopyActivity((ushort)serviceIndex);
+			var data = EmberPlusServiceManager.Instance.GetService((ushort)serviceIndex);
 			if (data == null) return;
 
 			// Unlike the hide command, the result is not checked for null before it is printed.
-			var target = treePath == null ? data.RootNode : data.RootNode.EditXmlFile(treePath);
+			var target = treePath == null ? data.RootNode : data.RootNode.FindElement(treePath);
 
 			Console.WriteLine("Element Summary: " + target);
 			var node = target as EmberPlusNode;

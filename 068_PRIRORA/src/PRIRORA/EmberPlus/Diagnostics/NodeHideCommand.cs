@@ -37,10 +37,10 @@ namespace PRIRORA.EmberPlus.Diagnostics {
 			if (!args.GetValueForArgument(RootIndexPath, out rootString) || rootString.Length == 0) treePath = null;
 			else treePath = rootString.Split('.').Select(ushort.Parse).ToArray();
 
-			var data = EmberPlusServiceManager.Instance.CopyActivity((ushort)serviceIndex);
+			var data = EmberPlusServiceManager.Instance.GetService((ushort)serviceIndex);
 			if (data == null) return;
 
-			EmberPlusElement target = treePath == null ? data.RootNode : data.RootNode.EditXmlFile(treePath);
+			EmberPlusElement target = treePath == null ? data.RootNode : data.RootNode.FindElement(treePath);
 			// An unresolved path makes the command a silent no-op.
 			if (target == null) return;
 
