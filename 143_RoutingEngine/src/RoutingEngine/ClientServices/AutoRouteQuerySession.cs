@@ -52,10 +52,10 @@ namespace RoutingEngine.ClientServices
         /// Made and unmade routes are not inspected here; any route change re-runs every query and
         /// raises events from the difference.
         /// </summary>
-        public void HandleRoutesMade(System.Collections.Generic.List<Route> routes) { ProcessOptions(); }
-        public void HandleRoutesUnmade(System.Collections.Generic.List<Route> routes) { ProcessOptions(); }
+        public void HandleRoutesMade(System.Collections.Generic.List<Route> routes) { RefreshResults(); }
+        public void HandleRoutesUnmade(System.Collections.Generic.List<Route> routes) { RefreshResults(); }
 
-        public void HandleDomainUnregistrationsFinished() { ProcessOptions(); }
+        public void HandleDomainUnregistrationsFinished() { RefreshResults(); }
 
 
         public ISessionContext Context { get; private set; }
@@ -66,8 +66,8 @@ namespace RoutingEngine.ClientServices
 
 
         /// <summary>
-        /// A session is active exactly when InputSubjects is set, which happens in FindTextFile and
-        /// is undone by SelectClient and Dispose.
+        /// A session is active exactly when InputSubjects is set, which happens in Begin and
+        /// is undone by End and Dispose.
         /// </summary>
         internal bool JoinPath { get { return InputSubjects != null; } }
 
@@ -199,7 +199,7 @@ namespace RoutingEngine.ClientServices
         /// changes and the method returns false. Cached results are dropped so the next read
         /// re-queries. The maintainer is created only once and is kept across restarts.
         /// </summary>
-        public bool FindTextFile(SubjectCollection subjects)
+        public bool Begin(SubjectCollection subjects)
         {
             lock (syncRoot)
             {
@@ -223,7 +223,7 @@ namespace RoutingEngine.ClientServices
         /// Ends the session. Clearing the inputs in finally means JoinPath turns false even if
         /// disposing the maintainer throws.
         /// </summary>
-        public void SelectClient()
+        public void End()
         {
             lock (syncRoot)
             {
@@ -252,7 +252,7 @@ namespace RoutingEngine.ClientServices
         /// Returns false when no session is active. Events are raised after the lock is released,
         /// so handlers can call back into the session without deadlocking.
         /// </summary>
-        public bool ProcessOptions()
+        public bool RefreshResults()
         {
             AutoRoutesResultsTable newResults, oldResults;
             lock (syncRoot)
@@ -274,7 +274,7 @@ namespace RoutingEngine.ClientServices
         {
             if (SubjectDomainMap?.Domains.Any(d => d.Address.Equals(deregisteredAddress)) == true)
             {
-                SelectClient();
+                End();
                 return true;
             }
             return false;

@@ -310,7 +310,7 @@ namespace RoutingEngine.ClientServices
             Router router = currentQuery.Router;
             // The cast yields null for a domain that is not a Component, and that ends the
             // sequence after the direct result.
-            domain = router == null ? null : RoutingAssignerExt.DeployAddin(router, domain as Component);
+            domain = router == null ? null : RoutingAssignerExt.GetParentIfOnlyChild(router, domain as Component);
             if (domain == null)
             {
                 yield break;

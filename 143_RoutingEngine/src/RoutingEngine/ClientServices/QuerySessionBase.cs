@@ -345,7 +345,7 @@ namespace RoutingEngine.ClientServices {
 		
 		public bool HandleDomainUnregistered(Address deregisteredAddress) {
 			SubjectDomainMap subjectDomainMap = SubjectDomainMap;
-			// Only a domain that this session's map refers to tears the session down. SelectClient
+			// Only a domain that this session's map refers to tears the session down. End
 			// clears the subjects, results and maintainer.
 			if (subjectDomainMap != null && subjectDomainMap.Domains.Any(domain => domain.Address.Equals(deregisteredAddress))) {
 				End();

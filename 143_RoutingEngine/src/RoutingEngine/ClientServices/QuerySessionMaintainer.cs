@@ -65,7 +65,7 @@ namespace RoutingEngine.ClientServices
                 50);
             // Subscribes only after both batchers exist, so an event never arrives at a null
             // batcher here.
-            ConnectActions();
+            SubscribeToEvents();
         }
 
         #endregion
@@ -86,9 +86,9 @@ namespace RoutingEngine.ClientServices
         /// </summary>
         public ISessionContext SessionContext { get; private set; }
 
-        private void ConnectActions()
+        private void SubscribeToEvents()
         {
-            // Without a routing context nothing is subscribed, and DisconnectAction makes the same
+            // Without a routing context nothing is subscribed, and UnsubscribeFromEvents makes the same
             // check, so unsubscribing matches subscribing.
             Router routingContext = this.SessionContext?.RoutingContext;
             if ((object) routingContext == null)
@@ -108,7 +108,7 @@ namespace RoutingEngine.ClientServices
             routingServer.RouteUnmade += this.OnRouteUnmade;
         }
 
-        private void DisconnectAction()
+        private void UnsubscribeFromEvents()
         {
             Router routingContext = this.SessionContext?.RoutingContext;
             if ((object) routingContext == null)
@@ -251,7 +251,7 @@ namespace RoutingEngine.ClientServices
                     }
                 }
 
-                this.DisconnectAction();
+                this.UnsubscribeFromEvents();
                 this.RoutingServerUpdatesHandler = null;
                 this.DomainManagerUpdatesHandler = null;
                 this.SessionContext = null;

@@ -110,7 +110,7 @@ namespace RoutingEngine.ClientServices
 		/// Returns the address of the router that this class is running on.
 		/// </summary>
 		/// <returns>the address of this router</returns>
-		public static Address UncheckDockingPane()
+		public static Address GetRouterAddress()
 			{ return new Address(NetManager.Instance.LocalId); }
 
 		/// <summary>
@@ -118,12 +118,12 @@ namespace RoutingEngine.ClientServices
 		/// </summary>
 		/// <param name="router">the router</param>
 		/// <returns>the <see cref="Domain"/> object corresponding to this router</returns>
-		public static Domain DeleteImage(this Router router)
+		public static Domain GetRouterDomain(this Router router)
 		{
 			PriroraAssert.Assert(router != null);
 			// The router argument is only asserted; the domain is always looked up from the local
 			// network id, whatever router is passed.
-			return NetManager.Instance.Domains.GetDomain(UncheckDockingPane());
+			return NetManager.Instance.Domains.GetDomain(GetRouterAddress());
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace RoutingEngine.ClientServices
 		/// <param name="filters">filter specifications</param>
 		/// <returns>the list of filtered and sorted domains</returns>
 		/// <exception cref="ArgumentOutOfRangeException">if the specified grouping mode is invalid</exception>
-		public static IEnumerable<object> ResolveTreeNode(this Router router, GroupingMode mode,
+		public static IEnumerable<object> GetArrangedDomains(this Router router, GroupingMode mode,
 		QueryFilters filters)
 		{
 			PriroraAssert.Assert(router != null);
@@ -233,7 +233,7 @@ namespace RoutingEngine.ClientServices
 			PriroraAssert.Assert(router != null);
 
 			// create and return an IEnumerable
-			yield return router.DeleteImage();
+			yield return router.GetRouterDomain();
 
 			Slot[] allDevices = NetManager.Instance.LogicalDevicesRegistry.AllLogicalDeviceDomains;
 			var tagFilters = filters.TagFilters;
@@ -283,7 +283,7 @@ namespace RoutingEngine.ClientServices
 			var result = new List<Domain>(domains);
 			Domain domain = null;
 
-            var filerAddress = UncheckDockingPane();
+            var filerAddress = GetRouterAddress();
 
             // Only the first domain whose address equals the local address is moved to the front.
             foreach (Domain sub in result)
@@ -321,7 +321,7 @@ namespace RoutingEngine.ClientServices
 		/// <param name="router">the router</param>
 		/// <param name="component">the component to check</param>
 		/// <returns>the corresponding <see cref="Domain"/> or null if the specified component is null</returns>
-		public static Domain DeployAddin(this Router router, Component component)
+		public static Domain GetParentIfOnlyChild(this Router router, Component component)
         {
 			PriroraAssert.Assert(router != null);
 
@@ -340,7 +340,7 @@ namespace RoutingEngine.ClientServices
 				return component;
 		}
 
-        public static Address SaveConfig(Address address)
+        public static Address GetOnlySubDomainOrSelf(Address address)
         {
 			// A component address is returned as it is, and an IO address is replaced by its
 			// single sub domain when it has exactly one; any other address becomes FullyMasked.

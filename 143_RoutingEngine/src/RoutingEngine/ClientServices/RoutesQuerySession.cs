@@ -24,7 +24,7 @@ namespace RoutingEngine.ClientServices
         private static readonly object RoutesQuerySessionsLock = new object();
 
         /// <summary>
-        /// Holds every session between FindTextFile and SelectClient, keyed by Id; all reads and
+        /// Holds every session between Begin and End, keyed by Id; all reads and
         /// writes take RoutesQuerySessionsLock.
         /// </summary>
         private static readonly Dictionary<int, RoutesQuerySession> ActiveRoutesQuerySessions =

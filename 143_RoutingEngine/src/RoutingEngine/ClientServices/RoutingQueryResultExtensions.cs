@@ -284,7 +284,7 @@ namespace RoutingEngine.ClientServices
             // domain, makes the address unresolvable.
             if (baseDomain is Io)
             {
-                aliasDomain = domains.GetDomain(RoutingAssignerExt.SaveConfig(baseDomain.Address));
+                aliasDomain = domains.GetDomain(RoutingAssignerExt.GetOnlySubDomainOrSelf(baseDomain.Address));
             }
             else if (baseDomain is Component)
             {

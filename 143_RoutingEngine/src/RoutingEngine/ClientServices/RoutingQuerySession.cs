@@ -16,7 +16,7 @@ using PRIRORA.UtilsLib;
 namespace RoutingEngine.ClientServices
 {
     /// <summary>
-    /// Manual-route query session. While between FindTextFile and SelectClient it is registered in
+    /// Manual-route query session. While between Begin and End it is registered in
     /// a process-wide table keyed by Id.
     /// </summary>
     internal sealed class RoutingQuerySession : QuerySessionBase
@@ -147,7 +147,7 @@ namespace RoutingEngine.ClientServices
         public override bool Begin(SubjectCollection subjects)
         {
             TraceSource.TraceEvent(TraceEventType.Verbose, 0, "ManualRoutingQuerySession.Begin");
-            // The session is registered before base.FindTextFile runs, so it stays listed even if
+            // The session is registered before base.Begin runs, so it stays listed even if
             // that call returns false.
             lock (sessionsLock) activeSessions[Id] = this;
             return base.Begin(subjects);

@@ -187,7 +187,7 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			SubscribeToSessionEvents(newSession);
 			// When Begin fails, the session stays current and subscribed, and CloseSession still
 			// ends and disposes it on the next stop, restart or dispose.
-			if (!newSession.FindTextFile(subjectCollection))
+			if (!newSession.Begin(subjectCollection))
 			{
 				Trace.TraceEvent(TraceEventType.Error, 0, "InitNewSession failed: session failed to begin");
 				return;
@@ -206,7 +206,7 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			// raises while ending reaches the client.
 			UnsubscribeFromSessionEvents(session);
 			CurrentSession = null;
-			session.SelectClient();
+			session.End();
 			session.Dispose();
 		}
 

@@ -59,7 +59,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
                 return results;
             }
 
-            foreach (object domain in RoutingAssignerExt.ResolveTreeNode(this.Router, this.GroupingMode, this.Filters))
+            foreach (object domain in RoutingAssignerExt.GetArrangedDomains(this.Router, this.GroupingMode, this.Filters))
             {
                 // Items that are neither a DomainGroup nor a Domain, and items whose whole subtree
                 // is filtered out, come back null and are left out.

@@ -75,7 +75,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
             Address aliasing = domain.Aliasing;
             // An aliased domain routes under its alias; only Domain.NoAlias keeps the given
             // address.
-            return RoutingAssignerExt.SaveConfig((aliasing == Domain.NoAlias) ? address : aliasing);
+            return RoutingAssignerExt.GetOnlySubDomainOrSelf((aliasing == Domain.NoAlias) ? address : aliasing);
         }
 
         public static Domain GetAutoRoutableDomain(
