@@ -30,7 +30,7 @@ namespace AudioEngine
         internal BackstageDanteStatusPushHandler(DspConnections dspConnections)
             : base(dspConnections, hcDeviceTypes)
         {
-            DspConnections.NavigateIcon(BackstageDanteStatusMessageId, DeployFunction);
+            DspConnections.RegisterHandler(BackstageDanteStatusMessageId, DeployFunction);
         }
 
 
@@ -47,10 +47,10 @@ namespace AudioEngine
 
             // Wire order is both lock words, then both status words; the reads must keep this
             // order.
-            uint lock0 = m.ClearMethod();
-            uint lock1 = m.ClearMethod();
-            uint status0 = m.ClearMethod();
-            uint status1 = m.ClearMethod();
+            uint lock0 = m.ReadUInt();
+            uint lock1 = m.ReadUInt();
+            uint status0 = m.ReadUInt();
+            uint status1 = m.ReadUInt();
             RedundancyRank rank = m.ResolveMenuItem.DspRedundancyRank;
 
             ListDeployment(new BlacklightDeviceStatus

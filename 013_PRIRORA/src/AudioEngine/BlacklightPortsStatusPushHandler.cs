@@ -21,7 +21,7 @@ namespace AudioEngine
         internal BlacklightPortsStatusPushHandler(PRIRORA.AudioEngineLib.DspConnections dspConnections)
             : base(dspConnections, hcDeviceTypes)
         {
-            DspConnections.NavigateIcon(BlacklightPortsStatusMessageId, DeployFunction);
+            DspConnections.RegisterHandler(BlacklightPortsStatusMessageId, DeployFunction);
         }
 
         internal override void DeployFunction(RxMessage m)
@@ -32,11 +32,11 @@ namespace AudioEngine
             // Reordering these reads would misparse every later port.
             for (int i = 0; i < urlInitialized; ++i)
             {
-                uint lockStatus = m.ClearMethod();
-                uint status = m.ClearMethod();
-                int locationNumber = (int)m.DetachForm();
+                uint lockStatus = m.ReadUInt();
+                uint status = m.ReadUInt();
+                int locationNumber = (int)m.ReadInt();
                 // Only the exact value 1 counts as having SRC; any other value reads as false.
-                bool deviceHasSrc = m.DetachForm() == 1;
+                bool deviceHasSrc = m.ReadInt() == 1;
 
                 ListDeployment(new BlacklightDeviceStatus
                                    {

@@ -76,7 +76,7 @@ namespace AudioEngine
 			}
 
 			// register for AS status messages
-			connection.ResolveMenuItem(
+			connection.RegisterHandler(
 				63,
 				this.OnVersionStatus);
 		}
@@ -86,7 +86,7 @@ namespace AudioEngine
 		#region Methods
 
 		/// <summary>
-		/// Runs once per status message; ClearMethod is called once per card, so the six values are
+		/// Runs once per status message; ReadUInt is called once per card, so the six values are
 		/// taken in card order 0 to 5.
 		/// </summary>
 		private void OnVersionStatus(RxMessage message)
@@ -94,7 +94,7 @@ namespace AudioEngine
 			// For each card on this DSP...
 			foreach (int cardIndex in Enumerable.Range(0, CardCount))
 			{
-				uint currentVersion = message.ClearMethod();
+				uint currentVersion = message.ReadUInt();
 
 				// A required version of 0 means the file was missing, unreadable or skipped, so no
 				// update can be offered; the card's own version is still shown.

@@ -26,7 +26,7 @@ namespace AudioEngine
         public DspLoadMonitor(DspConnections connection)
         {
             this.connections = connection;
-            this.connections.NavigateIcon(DmaErrorCommand, new Connection.StubInfo(this.OnDmaErrorCommand));
+            this.connections.RegisterHandler(DmaErrorCommand, new Connection.StubInfo(this.OnDmaErrorCommand));
 
             // The constructor of LoadDataAssignerFunction immediately fetches load data through this
             // resolver, so the connections must be set first.
@@ -37,7 +37,7 @@ namespace AudioEngine
 
         private void OnDmaErrorCommand(RxMessage rxMsg)
         {
-            uint dmaErrors = rxMsg.ClearMethod();
+            uint dmaErrors = rxMsg.ReadUInt();
 
             s_trace.TraceEvent(
                 TraceEventType.Error, 
@@ -66,7 +66,7 @@ namespace AudioEngine
         {
             TxMessage request = TxMessage.Allocate(LoadReplyCommand, MessageSize);
 
-            RxMessage reply = (connectionToLoad ?? this.connections.ActiveConnection).ExitDevice(request, true);
+            RxMessage reply = (connectionToLoad ?? this.connections.ActiveConnection).SendMessageWaitReply(request, true);
 
             if (reply == null)
             {
@@ -75,45 +75,45 @@ namespace AudioEngine
 
             LoadData result = new LoadData
                               {
-                                  DmaErrors = reply.ClearMethod(), 
-                                  TotalDmaErrors = reply.ClearMethod(), 
-                                  SampleCount = reply.OrderMenu(), 
-                                  RebalanceCount = reply.ClearMethod()
+                                  DmaErrors = reply.ReadUInt(), 
+                                  TotalDmaErrors = reply.ReadUInt(), 
+                                  SampleCount = reply.ReadUInt64(), 
+                                  RebalanceCount = reply.ReadUInt()
                               };
 
             uint cptIdx;
             // The computes list ends with a UInt32.MaxValue marker instead of a count.
-            while ((cptIdx = reply.ClearMethod()) != UInt32.MaxValue)
+            while ((cptIdx = reply.ReadUInt()) != UInt32.MaxValue)
             {
 
                 ComputeData cpt = new ComputeData
                                   {
                                       Compute = cptIdx, 
-                                      ComputeName = reply.CheckTreeNode(), 
-                                      ComputeType = reply.ClearMethod(), 
+                                      ComputeName = reply.ReadString(), 
+                                      ComputeType = reply.ReadUInt(), 
                                       Funcs = new List<FuncData>()
                                   };
-                uint numFuncs = reply.ClearMethod();
+                uint numFuncs = reply.ReadUInt();
                 int f = 0;
                 // f counts only MaxValue separators. Each func record is followed by further
                 // records until a separator, so numFuncs is the number of groups, not the number
                 // of funcs.
                 while (f < numFuncs)
                 {
-                    uint funcIdx = reply.ClearMethod();
+                    uint funcIdx = reply.ReadUInt();
                     if (funcIdx != UInt32.MaxValue)
                     {
                         cpt.Funcs.Add(new FuncData
                                       {
                                           Func = funcIdx, 
-                                          FuncType = reply.DetachForm(), 
-                                          Num = reply.ClearMethod(), 
-                                          Size = reply.ClearMethod(), 
-                                          Thread = reply.ClearMethod(), 
-                                          Item = reply.ClearMethod(), 
-                                          AverageTime = reply.CheckTemplate(), 
-                                          MaxTime = reply.CheckTemplate(), 
-                                          Load = reply.CheckTemplate()
+                                          FuncType = reply.ReadInt(), 
+                                          Num = reply.ReadUInt(), 
+                                          Size = reply.ReadUInt(), 
+                                          Thread = reply.ReadUInt(), 
+                                          Item = reply.ReadUInt(), 
+                                          AverageTime = reply.ReadFloat(), 
+                                          MaxTime = reply.ReadFloat(), 
+                                          Load = reply.ReadFloat()
                                       });
                         continue;
                     }
@@ -122,15 +122,15 @@ namespace AudioEngine
                 result.Computes.Add(cpt);
             }
 
-            uint numThreads = reply.ClearMethod();
+            uint numThreads = reply.ReadUInt();
             for (int t = 0; t < numThreads; t++)
             {
                 ThreadData td = new ThreadData
                                 {
-                                    ComputesAverageTime = reply.CheckTemplate(), 
-                                    ComputesMaxTime = reply.CheckTemplate(), 
-                                    AllAverageTime = reply.CheckTemplate(), 
-                                    AllMaxTime = reply.CheckTemplate()
+                                    ComputesAverageTime = reply.ReadFloat(), 
+                                    ComputesMaxTime = reply.ReadFloat(), 
+                                    AllAverageTime = reply.ReadFloat(), 
+                                    AllMaxTime = reply.ReadFloat()
                                 };
                 result.Threads.Add(td);
             }

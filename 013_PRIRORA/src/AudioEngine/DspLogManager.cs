@@ -49,23 +49,23 @@ namespace AudioEngine
                 TxMessage message = TxMessage.Allocate((int)MessageCode.GetFwAlertLogBlock, 128);
                 // A null reply means the DSP did not answer; null is returned instead of any
                 // partial log, and the completion message is not sent.
-                RxMessage m = dsp.ExitDevice(message, true);
+                RxMessage m = dsp.SendMessageWaitReply(message, true);
                 if (m == null)
                 {
                     return null;
                 }
 
                 // validate response
-                if (m.ExitDevice())
+                if (m.ReadBool())
                 {
                     // log(error): Receiving logs failed with error from {0} DSP: {1}
-                    string errorMessage = m.CheckTreeNode();
+                    string errorMessage = m.ReadString();
                     Source.TraceEvent(TraceEventType.Error, 0, "Receiving logs failed with error from {0} DSP: {1}", dspName, errorMessage);                         
                     errorCount++;
                 }
                 else
                 {
-                    string retString = m.CheckTreeNode();
+                    string retString = m.ReadString();
                     // An empty block is the end marker, so it is neither appended nor counted.
                     if (retString == "")
                     {
@@ -84,7 +84,7 @@ namespace AudioEngine
 
                 // The reply is released on both the error and success paths before the cap is
                 // checked.
-                RxMessage.AddIcon(m);
+                RxMessage.Return(m);
 
                 // If a DSP is reporting blocks of logs non-stop, assume that it is not shutting down normally or it has crashed. 
                 if (logCount + errorCount > MaximumLogBlocks)

@@ -24,7 +24,7 @@ namespace AudioEngine
             // never handled.
             if (Options.Options.UsesLiveDsp)
             {
-                m_dspConnections.NavigateIcon(77,
+                m_dspConnections.RegisterHandler(77,
                     new PRIRORA.AudioEngineLib.Connection.StubInfo(HandlePushMessage));
             }
         }
@@ -35,10 +35,10 @@ namespace AudioEngine
             if (m_dspConnections.MessageSourceIsActiveConnection(msg.ResolveMenuItem))
             {
                 // Values must be popped in this order, matching the sender's layout.
-                var memoryNum = msg.DetachForm();
-                var memoryStartAddr = msg.DetachForm();
-                var addr = msg.DetachForm();
-                var len = msg.DetachForm();
+                var memoryNum = msg.ReadInt();
+                var memoryStartAddr = msg.ReadInt();
+                var addr = msg.ReadInt();
+                var len = msg.ReadInt();
                 // A negative memoryNum is not caught here and fails at the array index instead.
                 if (memoryNum >= m_ioMemoryControllers.Length)
                 {
@@ -54,7 +54,7 @@ namespace AudioEngine
 
                 var ioMemoryController = m_ioMemoryControllers[memoryNum];
                 PRIRORA.UtilsLib.PriroraAssert.Assert(ioMemoryController != null, "ioMemoryController != null");
-                msg.CleanIcon(len, m_tempBuff);
+                msg.ReadUIntArray(len, m_tempBuff);
                 ioMemoryController.UpdateMemory(memoryStartAddr, addr, len, m_tempBuff);
             }
         }

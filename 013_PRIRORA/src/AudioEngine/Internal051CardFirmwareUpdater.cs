@@ -58,7 +58,7 @@ namespace AudioEngine
             this.updateActivators[0] = new Internal051CardUpdateFunction(0, this, this.dspConnections);
             this.updateActivators[1] = new Internal051CardUpdateFunction(1, this, this.dspConnections);
             this.requiredVersion = ReadRequiredVersion(Path.Combine(ProcessUtil.ExecutableDirectory, FirmwareFolder, VersionFile));
-            this.dspConnections.NavigateIcon(FirmwareVersionReportCodes.Internal051CardFirmwareVersionData, this.OnVersionData);
+            this.dspConnections.RegisterHandler(FirmwareVersionReportCodes.Internal051CardFirmwareVersionData, this.OnVersionData);
         }
 
         /// <summary>
@@ -129,10 +129,10 @@ namespace AudioEngine
             {
                 return;
             }
-            // Card 0 must be read before card 1; each ClearMethod call yields the next card's
+            // Card 0 must be read before card 1; each ReadUInt call yields the next card's
             // version in order.
-            this.SetCardVersion(0, message.ClearMethod());
-            this.SetCardVersion(1, message.ClearMethod());
+            this.SetCardVersion(0, message.ReadUInt());
+            this.SetCardVersion(1, message.ReadUInt());
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace AudioEngine
         {
             // Registration happens in the constructor, so the handler lives as long as the DSP
             // connections object holds it.
-            dspConnections.NavigateIcon(ConsoleMacAddressMessagingClass, OnReceiveLiveExpansionMacAddress);
+            dspConnections.RegisterHandler(ConsoleMacAddressMessagingClass, OnReceiveLiveExpansionMacAddress);
         }
 
         public event EventHandler<ConnectedDeviceEventArgs> ConnectedDeviceChanged;

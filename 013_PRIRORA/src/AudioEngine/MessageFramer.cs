@@ -54,8 +54,8 @@ namespace AudioEngine
 
 		public static int TestNode(RxMessage messageStream, out int chunkSize, out int? messageCode)
 		{
-			int commandCode = messageStream.DetachForm();
-			chunkSize = messageStream.DetachForm();
+			int commandCode = messageStream.ReadInt();
+			chunkSize = messageStream.ReadInt();
 			// Positive codes are regular messages, returned through messageCode with a result of
 			// 0; zero or negative codes, such as the -1 push marker, are returned as they are.
 			if (commandCode > 0)
@@ -79,15 +79,15 @@ namespace AudioEngine
 			// A chunk shorter than the minimum push header is rejected with zeroed outputs.
 			if (chunkSize >= PushHeaderSizeMin)
 			{
-				ushort headerVersion = messageStream.SearchPartition();
-				int headerSize = messageStream.SearchPartition();
-				messageCode = messageStream.DetachForm();
+				ushort headerVersion = messageStream.ReadUInt16();
+				int headerSize = messageStream.ReadUInt16();
+				messageCode = messageStream.ReadInt();
 				int bytesRead = PushHeaderSizeMin;
 
 				if (headerVersion >= PushHeaderVersion)
 				{
 					// push command, with monitoring load timing in attachment
-					timeOfMonitoring = messageStream.ClearMethod();
+					timeOfMonitoring = messageStream.ReadUInt();
 					bytesRead += 4;
 				}
 
@@ -105,7 +105,7 @@ namespace AudioEngine
 					{
 						if (bytesToSkip > 0)
 						{
-							messageStream.OpenSolution(bytesToSkip);
+							messageStream.Skip(bytesToSkip);
 						}
 
 						result = true;

@@ -29,7 +29,7 @@ namespace AudioEngine
             this.connections = connections;
             this.controllers = controllers;
 
-            this.connections.NavigateIcon(MidiReceiveCommand, new Connection.StubInfo(this.OnMidiReceive));
+            this.connections.RegisterHandler(MidiReceiveCommand, new Connection.StubInfo(this.OnMidiReceive));
         }
 
         /// <summary>
@@ -44,9 +44,9 @@ namespace AudioEngine
                 return;
             }
 
-            int connectorNum = rxMsg.DetachForm();
-            int daisyChainIndex = rxMsg.DetachForm();
-            int messageLength = rxMsg.DetachForm();
+            int connectorNum = rxMsg.ReadInt();
+            int daisyChainIndex = rxMsg.ReadInt();
+            int messageLength = rxMsg.ReadInt();
 
             if (connectorNum < 0 || connectorNum >= this.controllers.Length)
             {
@@ -74,7 +74,7 @@ namespace AudioEngine
                 return;
             }
 
-            rxMsg.CheckMethod(messageLength, this.messageData);
+            rxMsg.ReadBytes(messageLength, this.messageData);
 
             MidiDataController controller = this.controllers[connectorNum];
 

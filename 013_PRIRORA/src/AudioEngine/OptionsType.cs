@@ -167,7 +167,7 @@ namespace AudioEngine
             // or ports outside the configured set.
             PopulateHcDevices();
 
-            dspConnections.NavigateIcon((int)MessageCode.HcPortSetup, this.OnHcPortSetup);
+            dspConnections.RegisterHandler((int)MessageCode.HcPortSetup, this.OnHcPortSetup);
         }
         #endregion //Constructors
 
@@ -209,7 +209,7 @@ namespace AudioEngine
             RedundancyRank rank = rxMessage.ResolveMenuItem.DspRedundancyRank;
             
             // Make sure DSP is in sync with UI regarding Blacklight ports
-            if (rxMessage.ClearMethod() != m_numberOfPorts)
+            if (rxMessage.ReadUInt() != m_numberOfPorts)
             {
                 // log(error): Mismatch between number of Blacklight ports reported by the OCP and the number of ports expected.
                 Source.TraceEvent(TraceEventType.Error, 0, "Mismatch between number of Blacklight ports reported by the OCP and the number of ports expected.");
@@ -223,7 +223,7 @@ namespace AudioEngine
             foreach (int port in m_ports)
             {
                 // Get device type
-                uint hcDeviceTypeInt = rxMessage.ClearMethod();
+                uint hcDeviceTypeInt = rxMessage.ReadUInt();
                 HcDeviceType hcDeviceType = ConvertHcDeviceType(hcDeviceTypeInt);
 
                 // A disallowed type is stored as None, which treats the port as empty, but its
@@ -236,7 +236,7 @@ namespace AudioEngine
                 }
 
                 // Get sample rate
-                uint hcDeviceSampleRateInt = rxMessage.ClearMethod();
+                uint hcDeviceSampleRateInt = rxMessage.ReadUInt();
 
                 // Get MAC address
                 PhysicalAddress macAddress = PhysicalAddressExtensions.ReadPhysicalAddress(rxMessage);

@@ -20,11 +20,11 @@ namespace AudioEngine
         {
             if (this.connections.MessageSourceIsActiveConnection(message.ResolveMenuItem))
             {
-                var numItems = message.ClearMethod();
+                var numItems = message.ReadUInt();
                 for (var idx = 0; idx < numItems; ++idx)
                 {
-                    int num = (int)message.ClearMethod();
-                    bool joinEmulator = message.ExitDevice();
+                    int num = (int)message.ReadUInt();
+                    bool joinEmulator = message.ReadBool();
                     if(num < processStore.GetTotalCount())
                     {
                         var processBlock = processStore.GetProcess(num);
@@ -44,7 +44,7 @@ namespace AudioEngine
             this.connections = connections;
             // Registers the handler in the constructor. From this point, messages with this code
             // reach this instance.
-            this.connections.NavigateIcon(messageCode, OnJoinEmulatorMessage);
+            this.connections.RegisterHandler(messageCode, OnJoinEmulatorMessage);
         }
     }
 }

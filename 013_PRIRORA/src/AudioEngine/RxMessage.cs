@@ -70,7 +70,7 @@ namespace AudioEngine
         /// <param name="source">Used when returning the message to the pool to ensure that 
         /// the message came from a network source</param>
         /// <returns>a Message taken from the MemoryPool</returns>
-        public static RxMessage CloseMenu(IRxMessageSource source)
+        public static RxMessage Allocate(IRxMessageSource source)
         {
             // Increments before taking from the pool, so the count covers every buffer handed out.
             Interlocked.Increment(ref numOfIncomingMessages);
@@ -83,7 +83,7 @@ namespace AudioEngine
         /// Return a message back to the MemoryPool for re-use
         /// </summary>
         /// <param name="message">the message to return</param>
-        public static void AddIcon(RxMessage message)
+        public static void Return(RxMessage message)
         {
             // The count check after Decrement reads the field without Interlocked, so the number
             // logged may already be out of date.
@@ -167,37 +167,37 @@ namespace AudioEngine
         /// Moves past length bytes without reading them. Nothing stops the position going past the
         /// message end.
         /// </summary>
-        public void OpenSolution(int length)
+        public void Skip(int length)
         {
             m_messageReader.BaseStream.Position += length;
         }
 
-        public bool ExitDevice()
+        public bool ReadBool()
         {
             return m_messageReader.ReadBoolean();
         }
 
-        public byte JoinFunction()
+        public byte ReadByte()
         {
             return m_messageReader.ReadByte();
         }
 
-        public ushort SearchPartition()
+        public ushort ReadUInt16()
         {
             return m_messageReader.ReadUInt16();
         }
 
-        public int DetachForm()
+        public int ReadInt()
         {
             return m_messageReader.ReadInt32();
         }
 
-        public uint ClearMethod()
+        public uint ReadUInt()
         {
             return m_messageReader.ReadUInt32();
         }
 
-        public ulong OrderMenu()
+        public ulong ReadUInt64()
         {
             return m_messageReader.ReadUInt64();
         }
@@ -205,7 +205,7 @@ namespace AudioEngine
         /// <summary>
         /// Reads length values into data, which must hold at least length elements.
         /// </summary>
-        public void CleanIcon(int length, uint[] data)
+        public void ReadUIntArray(int length, uint[] data)
         {
             for (uint i = 0; i < length; ++i)
             {
@@ -213,7 +213,7 @@ namespace AudioEngine
             }
         }
 
-        public void CheckDialog(int length, ushort[] data)
+        public void ReadUInt16Array(int length, ushort[] data)
         {
             for (uint i = 0; i < length; ++i)
             {
@@ -221,7 +221,7 @@ namespace AudioEngine
             }
         }
 
-        public void CheckMethod(int length, byte[] data)
+        public void ReadBytes(int length, byte[] data)
         {
             for (uint i = 0; i < length; ++i)
             {
@@ -229,12 +229,12 @@ namespace AudioEngine
             }
         }
 
-        public float CheckTemplate()
+        public float ReadFloat()
         {
             return m_messageReader.ReadSingle();
         }
 
-        public double DisconnectNetwork()
+        public double ReadDouble()
         {
             return m_messageReader.ReadDouble();
         }
@@ -243,7 +243,7 @@ namespace AudioEngine
         /// Reads single bytes up to a zero terminator, one character per byte. A missing terminator
         /// makes it read past the message until the stream ends and throws.
         /// </summary>
-        public string CheckTreeNode()
+        public string ReadString()
         {
             m_stringBuilder.Clear();
             byte ch;

@@ -130,37 +130,37 @@ namespace PRIRORA.AudioEngineLib
             var txMes = TxMessage.Allocate(1207);
             txMes.AddInt(Num);
 
-            var mgr = conn.ExitDevice(txMes);
+            var mgr = conn.SendMessageWaitReply(txMes);
             if (mgr == null)
                 return false;
 
             // Reply fields are read in the order they were sent: Num, then A, B, C, D and the
             // combined E.
-            var recNum = mgr.DetachForm();
+            var recNum = mgr.ReadInt();
             if (recNum != Num)
             {
                 Console.WriteLine("FAIL: check All Pass coeffs: Num=" + Num + ", recNum=" + recNum);
                 return false;
             }
 
-            var recA = mgr.DisconnectNetwork();
-            var recB = mgr.DisconnectNetwork();
-            var recC = mgr.DisconnectNetwork();
-            var recD = mgr.DisconnectNetwork();
+            var recA = mgr.ReadDouble();
+            var recB = mgr.ReadDouble();
+            var recC = mgr.ReadDouble();
+            var recD = mgr.ReadDouble();
             // Exact equality is required, so the engine has to return these doubles bit for bit.
             if (!recA.Equals(m_coeffs.A) || !recB.Equals(m_coeffs.B) || !recC.Equals(m_coeffs.C) || !recD.Equals(m_coeffs.D))
             {
                 Console.WriteLine("FAIL: check eq coeffs: Num=" + Num + ", A=" + m_coeffs.A + ", recA=" + recA + ", B=" + m_coeffs.B + ", recB=" + recB + ", C=" + m_coeffs.C + ", recC=" + recC + ", D=" + m_coeffs.D + ", recD=" + recD);
                 return false;
             }
-            var recCombinedE = mgr.DisconnectNetwork();
+            var recCombinedE = mgr.ReadDouble();
             // A mismatch in E is printed but does not make the check fail.
             if (!recCombinedE.Equals(m_combinedE))
             {
                 Console.WriteLine("FAIL: check All Pass coeffs: Num=" + Num + ", combinedE=" + m_combinedE + ", recCombinedE=" + recCombinedE);
             }
 
-            RxMessage.AddIcon(mgr);
+            RxMessage.Return(mgr);
 
             return true;
         }

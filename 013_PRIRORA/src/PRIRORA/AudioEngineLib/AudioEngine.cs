@@ -2186,8 +2186,8 @@ namespace PRIRORA.AudioEngineLib
 
     memoryHelper = new DspSoftwareUpdater(Connection, monitorFile, hwVarToAppFile);
 
-    Connection.ResolveMenuItem(24, HandleDspUpdateResult);
-    Connection.ResolveMenuItem(5, HandleDisconnectingForNewConnection);
+    Connection.RegisterHandler(24, HandleDspUpdateResult);
+    Connection.RegisterHandler(5, HandleDisconnectingForNewConnection);
 
     if (Options.Options.Has020SoundCard)
     {
@@ -2589,8 +2589,8 @@ namespace PRIRORA.AudioEngineLib
 
     private void HandleDspUpdateResult(RxMessage req)
     {
-    int messageId = req.DetachForm();
-    string failureInfo = req.CheckTreeNode();
+    int messageId = req.ReadInt();
+    string failureInfo = req.ReadString();
 
     // A non-zero id means the update failed and no reboot is sent. Either way the waiting loop is
     // released.
@@ -2607,9 +2607,9 @@ namespace PRIRORA.AudioEngineLib
     }
     private void HandleDisconnectingForNewConnection(RxMessage req)
     {
-    DisconnectingForNewConnectionReason disconnectReason = (DisconnectingForNewConnectionReason)req.DetachForm();
-    string disconnectTriggerDspIpAddress = req.CheckTreeNode();
-    string newConnectionAudioServerIpAddress = req.CheckTreeNode();
+    DisconnectingForNewConnectionReason disconnectReason = (DisconnectingForNewConnectionReason)req.ReadInt();
+    string disconnectTriggerDspIpAddress = req.ReadString();
+    string newConnectionAudioServerIpAddress = req.ReadString();
 
     // Unknown reason codes become Unknown so that ToDescription and listeners see a defined value.
     if (!Enum.IsDefined(typeof(DisconnectingForNewConnectionReason), disconnectReason))
@@ -2660,28 +2660,28 @@ namespace PRIRORA.AudioEngineLib
     RxMessage resp = null;
     try
     {
-    resp = Connection.ExitDevice(handshakeMsg, true);
+    resp = Connection.SendMessageWaitReply(handshakeMsg, true);
     if (null == resp) return null;
 
-    int respKey = resp.DetachForm();
+    int respKey = resp.ReadInt();
     AudioEngine.trace.TraceEvent(TraceEventType.Information, 0, "Got handshake message with ID {0}", respKey);
     if (11223344 == respKey)
     {
-    dspSoftwareVersion = resp.CheckTreeNode();
-    resp.CheckTreeNode();
-    dspSoftwareBuildDate = resp.CheckTreeNode();
-    soundCardFirmwareVersion = resp.ClearMethod();
-    dspHardwareVariant = resp.DetachForm();
-    soundCardHardwareVariant = (resp.SaveDomain > 0) ? resp.ClearMethod() : 0;
+    dspSoftwareVersion = resp.ReadString();
+    resp.ReadString();
+    dspSoftwareBuildDate = resp.ReadString();
+    soundCardFirmwareVersion = resp.ReadUInt();
+    dspHardwareVariant = resp.ReadInt();
+    soundCardHardwareVariant = (resp.SaveDomain > 0) ? resp.ReadUInt() : 0;
     result = true;
     }
     else if (11223345 == respKey)
     {
-    dspSoftwareVersion = resp.CheckTreeNode();
-    dspSoftwareBuildDate = resp.CheckTreeNode();
-    soundCardFirmwareVersion = resp.ClearMethod();
-    dspHardwareVariant = resp.DetachForm();
-    soundCardHardwareVariant = resp.ClearMethod();
+    dspSoftwareVersion = resp.ReadString();
+    dspSoftwareBuildDate = resp.ReadString();
+    soundCardFirmwareVersion = resp.ReadUInt();
+    dspHardwareVariant = resp.ReadInt();
+    soundCardHardwareVariant = resp.ReadUInt();
     result = true;
     }
     else
@@ -2693,17 +2693,17 @@ namespace PRIRORA.AudioEngineLib
     // is read only when the length is at least 1; otherwise the version stays 0.
     int messageTrailerCurrentLength = 0;
     if (resp.SaveDomain > 0)
-    messageTrailerCurrentLength = resp.DetachForm();
+    messageTrailerCurrentLength = resp.ReadInt();
 
     protocolVersion = 0;
     if (messageTrailerCurrentLength >= 1)
-    protocolVersion = resp.DetachForm();
+    protocolVersion = resp.ReadInt();
     }
     finally
     {
     // The response is always returned to its pool, even when parsing throws.
     if (null != resp)
-    RxMessage.AddIcon(resp);
+    RxMessage.Return(resp);
     }
 
     if (result)

@@ -303,7 +303,7 @@ namespace PRIRORA.AudioEngineLib
             // The buffer size is fixed at construction, and incoming data never resizes it.
             m_values = new float[size];
             m_connections = dspConnections;
-            m_connections.NavigateIcon(6929, OnDataMessage);
+            m_connections.RegisterHandler(6929, OnDataMessage);
         }
 
         public int NumSlots
@@ -323,13 +323,13 @@ namespace PRIRORA.AudioEngineLib
             // event.
             if (m_connections.MessageSourceIsActiveConnection(message.ResolveMenuItem))
             {
-                uint slotCount = message.ClearMethod();
+                uint slotCount = message.ReadUInt();
 
                 // Copies at most the buffer length; extra incoming values are not stored, and with
                 // fewer values the remaining slots keep their previous contents.
                 for (int slot = 0; slot < slotCount && slot < m_values.Length; ++slot)
                 {
-                    m_values[slot] = message.CheckTemplate();
+                    m_values[slot] = message.ReadFloat();
                 }
 
                 // The handler is copied first so that an unsubscribe on another thread between the

@@ -180,17 +180,17 @@ namespace PRIRORA.AudioEngineLib
 		{
 			TxMessage message = TxMessage.Allocate(2019, 128);
 			message.AddInt(Num);
-			RxMessage rx = connection.ExitDevice(message, false);
+			RxMessage rx = connection.SendMessageWaitReply(message, false);
 			// With no response the check fails and no buffer is returned.
 			if (rx == null)
 				return false;
-            int recProcNum = rx.DetachForm();
+            int recProcNum = rx.ReadInt();
 			float[] recVoiceVol = new float[4];
 			for (int i = 0; i < 4; ++i)
-				recVoiceVol[i] = rx.CheckTemplate();
+				recVoiceVol[i] = rx.ReadFloat();
 			// The buffer is returned before the comparison, so only local copies are used after
 			// this line.
-			RxMessage.AddIcon(rx);
+			RxMessage.Return(rx);
             if (recProcNum != Num || recVoiceVol[0] != (float)m_voiceVol[0] || recVoiceVol[1] != (float)m_voiceVol[1] || recVoiceVol[2] != (float)m_voiceVol[2] || recVoiceVol[3] != (float)m_voiceVol[3])
 			{
 				Console.WriteLine("FAIL: check vocal chorus voice vol: recNum=" + recProcNum.ToString() + ", Num=" + Num.ToString()

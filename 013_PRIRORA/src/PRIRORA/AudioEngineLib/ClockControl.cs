@@ -69,7 +69,7 @@ namespace PRIRORA.AudioEngineLib
 
             // Registers for clock status replies before any messages go out, so no status report
             // is missed.
-            m_connections.NavigateIcon((ushort)DspMajorResponses.ClockStatus, new Connection.StubInfo(ClockStatusUpdated));
+            m_connections.RegisterHandler((ushort)DspMajorResponses.ClockStatus, new Connection.StubInfo(ClockStatusUpdated));
 
             // Get the System Sample Rate, and keep it updated
             systemSampleRate.CurrentSampleRateChanged += UpdateSampleRate;
@@ -475,21 +475,21 @@ namespace PRIRORA.AudioEngineLib
             // Fields are read in the order the processor writes them: sample rate, then required
             // source, input and subinput, then actual source, input and subinput. Reordering these
             // reads would misparse the message.
-            double actualSampleRate = info.DisconnectNetwork();
+            double actualSampleRate = info.ReadDouble();
             Severity.TraceEvent(TraceEventType.Information, 0, "rx Actual Sample Rate: {0}", actualSampleRate);
 
-            int requiredClockSource = info.DetachForm();
+            int requiredClockSource = info.ReadInt();
             Severity.TraceEvent(TraceEventType.Information, 0, "rx Required Clock Source: {0}", requiredClockSource);
-            int requiredClockInput = info.DetachForm();
+            int requiredClockInput = info.ReadInt();
             Severity.TraceEvent(TraceEventType.Information, 0, "rx Required Clock Input: {0}", requiredClockInput);
-            uint requiredClockSubInput = info.ClearMethod();
+            uint requiredClockSubInput = info.ReadUInt();
             Severity.TraceEvent(TraceEventType.Information, 0, "rx Required Clock Subinput: {0}", requiredClockSubInput);
 
-            int actualClockSource = info.DetachForm();
+            int actualClockSource = info.ReadInt();
             Severity.TraceEvent(TraceEventType.Information, 0, "rx Actual Clock Source: {0}", actualClockSource);
-            int actualClockInput = info.DetachForm();
+            int actualClockInput = info.ReadInt();
             Severity.TraceEvent(TraceEventType.Information, 0, "rx Actual Clock Input: {0}", actualClockInput);
-            uint actualClockSubInput = info.ClearMethod();
+            uint actualClockSubInput = info.ReadUInt();
             Severity.TraceEvent(TraceEventType.Information, 0, "rx Actual Clock Subinput: {0}", actualClockSubInput);
 
             ClockLayout redundantClock = GetRedundantClock(info.ResolveMenuItem.DspRedundancyRank);

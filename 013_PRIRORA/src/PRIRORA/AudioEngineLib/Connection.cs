@@ -61,9 +61,9 @@ namespace PRIRORA.AudioEngineLib
             DisplayName = displayName;
             DspRedundancyRank = redundancyRank;
 
-            // Code 4 is the connection sync reply, handled by SyncFunction; registering it here
+            // Code 4 is the connection sync reply, handled by HandleConnectionSyncMessage; registering it here
             // means a second registration of code 4 would throw from Dictionary.Add.
-            ResolveMenuItem(4, SyncFunction);
+            RegisterHandler(4, HandleConnectionSyncMessage);
 
             MeterControl = new MeterControl(this);
 
@@ -124,7 +124,7 @@ namespace PRIRORA.AudioEngineLib
         ///     - We manage the association between message codes and functions here.
         ///     - Binds a received message code to the function which handles it. There can only be one function per code.
         /// </summary>
-        internal void ResolveMenuItem(int messageCode, StubInfo handler)
+        internal void RegisterHandler(int messageCode, StubInfo handler)
         {
             // Dictionary.Add throws on a duplicate code, so each message code can be bound once
             // only for the life of the connection.
@@ -307,7 +307,7 @@ namespace PRIRORA.AudioEngineLib
         /// <param name="txMessage"></param>
         /// <param name="overridePublished"></param>
         /// <returns>The Rx message received or null if there was none.</returns>
-        internal RxMessage ExitDevice(TxMessage txMessage, bool overridePublished = false)
+        internal RxMessage SendMessageWaitReply(TxMessage txMessage, bool overridePublished = false)
         {
             lock (m_syncLock)
             {
@@ -329,7 +329,7 @@ namespace PRIRORA.AudioEngineLib
                         m_log.TraceEvent(TraceEventType.Error, 0, DisplayName + "SendMessageWaitReply unexpected message code, expected: " + rxCmdNum + ", received: " + m_recvdMgr.CommandNum);
                         // A reply with the wrong code is released here because no caller will
                         // receive it.
-                        RxMessage.AddIcon(m_recvdMgr);
+                        RxMessage.Return(m_recvdMgr);
                         return null;
                     }
                     m_expectedRxMessageCode = 0;
@@ -342,7 +342,7 @@ namespace PRIRORA.AudioEngineLib
         /**
         * Called by the communications layer.
         */
-        internal void JoinFunction(RxMessage rxMessage, uint? uniqId, NRank networkRank)
+        internal void HandleRxMessage(RxMessage rxMessage, uint? uniqId, NRank networkRank)
         {
             var rxMessageCode = rxMessage.CommandNum;
 
@@ -350,7 +350,7 @@ namespace PRIRORA.AudioEngineLib
             if (rxMessageCode == 2)
             {
                 HandleSessionIdMessage(rxMessage, networkRank);
-                RxMessage.AddIcon(rxMessage);
+                RxMessage.Return(rxMessage);
                 return;
             }
 
@@ -426,13 +426,13 @@ namespace PRIRORA.AudioEngineLib
                     }
                     finally
                     {
-                        RxMessage.AddIcon(rxMessage);
+                        RxMessage.Return(rxMessage);
                     }
                 }
             }
             else
             {
-                RxMessage.AddIcon(rxMessage);
+                RxMessage.Return(rxMessage);
             }
 
             ++m_diagCounters.NumMessagesReceived;
@@ -452,7 +452,7 @@ namespace PRIRORA.AudioEngineLib
         /// <param name="rxMessage"></param>
         private void HandleSessionIdMessage(RxMessage rxMessage, NRank networkRank)
         {
-            var newSessionId = rxMessage.DetachForm();
+            var newSessionId = rxMessage.ReadInt();
             ManagementTrace.TraceEvent(TraceEventType.Information, 0, "Received DSP session ID 0x{0:X} from {1} engine {2}.", newSessionId, DisplayName, networkRank);
             SetReceivedSessionId(newSessionId);
         }
@@ -517,9 +517,9 @@ namespace PRIRORA.AudioEngineLib
             ManagementTrace.TraceEvent(TraceEventType.Information, 0, "Sent DSP engine {0} Connection Sync message with ID 0x{1:X}.", DisplayName, uniqId);
         }
 
-        private void SyncFunction(RxMessage rxMessage)
+        private void HandleConnectionSyncMessage(RxMessage rxMessage)
         {
-            var uniqId = rxMessage.DetachForm();
+            var uniqId = rxMessage.ReadInt();
             // A reply with a greater or equal ID also counts, so a reply to a newer request still
             // releases the sync if an older one was lost.
             if (uniqId >= m_expectedSyncId)

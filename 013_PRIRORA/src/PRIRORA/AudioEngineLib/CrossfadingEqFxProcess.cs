@@ -152,12 +152,12 @@ namespace PRIRORA.AudioEngineLib
         {
             TxMessage msgTx = TxMessage.Allocate(GET_COEFFS, 128);
             msgTx.AddInt(Num);
-            RxMessage msgRx = connection.ExitDevice(msgTx, false);
+            RxMessage msgRx = connection.SendMessageWaitReply(msgTx, false);
             if (msgRx == null)
             {
                 return false;
             }
-            int bExpectedNum = msgRx.DetachForm();
+            int bExpectedNum = msgRx.ReadInt();
             if (bExpectedNum != Num)
             {
                 Console.WriteLine("FAIL: check " + m_type + " coeffs: Num=" + Num + ", recNum=" + bExpectedNum);
@@ -166,10 +166,10 @@ namespace PRIRORA.AudioEngineLib
 
             for (int biquadCurrentNum = 0; biquadCurrentNum < m_biquads.Count; biquadCurrentNum++)
             {
-                double receivedA = msgRx.DisconnectNetwork();
-                double receivedB = msgRx.DisconnectNetwork();
-                double receivedC = msgRx.DisconnectNetwork();
-                double receivedD = msgRx.DisconnectNetwork();
+                double receivedA = msgRx.ReadDouble();
+                double receivedB = msgRx.ReadDouble();
+                double receivedC = msgRx.ReadDouble();
+                double receivedD = msgRx.ReadDouble();
                 if (!receivedA.Equals(m_biquads[biquadCurrentNum].A) ||
                     !receivedB.Equals(m_biquads[biquadCurrentNum].B) ||
                     !receivedC.Equals(m_biquads[biquadCurrentNum].C) ||
@@ -180,13 +180,13 @@ namespace PRIRORA.AudioEngineLib
                 }
             }
 
-            double combinedCoeffsERx = msgRx.DisconnectNetwork();
+            double combinedCoeffsERx = msgRx.ReadDouble();
             if (!combinedCoeffsERx.Equals(GetTotalOutputGain()))
             {
                 Console.WriteLine("FAIL: check eq coeffs: Num=" + Num + ", outputGain=" + GetTotalOutputGain() + ", recCombinedE=" + combinedCoeffsERx);
             }
 
-            RxMessage.AddIcon(msgRx);
+            RxMessage.Return(msgRx);
             return true;
         }
 

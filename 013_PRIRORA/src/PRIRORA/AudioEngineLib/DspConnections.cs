@@ -103,11 +103,11 @@ namespace PRIRORA.AudioEngineLib
 		/// <summary>
 		/// Registers the handler for the given message on every connection.
 		/// </summary>
-		internal void NavigateIcon(int messageId, Connection.StubInfo handler)
+		internal void RegisterHandler(int messageId, Connection.StubInfo handler)
 		{
 			foreach (Connection connection in this.Connections)
 			{
-				connection.ResolveMenuItem(messageId, handler);
+				connection.RegisterHandler(messageId, handler);
 			}
 		}
 

@@ -19,16 +19,16 @@ namespace PRIRORA.AudioEngineLib
         /// </summary>
         internal DspHardwareMonitorMessageHandler(Connection connection)
         {
-            connection.ResolveMenuItem(40, OnCpuTempsReceived);
+            connection.RegisterHandler(40, OnCpuTempsReceived);
 
-            connection.ResolveMenuItem(66, OnDebugInfoReceived);
+            connection.RegisterHandler(66, OnDebugInfoReceived);
         }
 
         void OnCpuTempsReceived(RxMessage reader)
         {
             // The reply starts with the CPU count; zero gives an empty dictionary but the event is
             // still raised.
-            int numCpus = reader.DetachForm();
+            int numCpus = reader.ReadInt();
 
             Dictionary<int, float> cpuDic = new Dictionary<int, float>();
 
@@ -36,7 +36,7 @@ namespace PRIRORA.AudioEngineLib
             // and 1.
             for (int i = 0; i < numCpus; ++i)
             {
-                float cpuTemp = reader.CheckTemplate();
+                float cpuTemp = reader.ReadFloat();
                 cpuDic.Add(i, cpuTemp);
             }
 
@@ -55,25 +55,25 @@ namespace PRIRORA.AudioEngineLib
             {
                 // Each group is four floats in this order: high alarm, low alarm, high warning,
                 // low warning.
-                thermalThap[t].HighAlarm = reader.CheckTemplate();
-                thermalThap[t].LowAlarm = reader.CheckTemplate();
-                thermalThap[t].HighWarning = reader.CheckTemplate();
-                thermalThap[t].LowWarning = reader.CheckTemplate();
+                thermalThap[t].HighAlarm = reader.ReadFloat();
+                thermalThap[t].LowAlarm = reader.ReadFloat();
+                thermalThap[t].HighWarning = reader.ReadFloat();
+                thermalThap[t].LowWarning = reader.ReadFloat();
             }
 
             // This single count sizes all three module lists that follow.
-            int numSfps = reader.DetachForm();
+            int numSfps = reader.ReadInt();
 
             List<SfpStatus> sfpEep = new List<SfpStatus>();
             for (int s = 0; s < numSfps; ++s)
             {
                 sfpEep.Add(new SfpStatus
                 {
-                    SfpPresent = !reader.ExitDevice(),
-                    Vcc = reader.CheckTemplate(),
-                    Temp = reader.CheckTemplate(),
-                    TxPwr = reader.CheckTemplate(),
-                    RxPwr = reader.CheckTemplate()
+                    SfpPresent = !reader.ReadBool(),
+                    Vcc = reader.ReadFloat(),
+                    Temp = reader.ReadFloat(),
+                    TxPwr = reader.ReadFloat(),
+                    RxPwr = reader.ReadFloat()
                 });
             }
 
@@ -82,11 +82,11 @@ namespace PRIRORA.AudioEngineLib
             {
                 hardwareEep.Add(new SfpStatus
                 {
-                    SfpPresent = !reader.ExitDevice(),
-                    Vcc = reader.CheckTemplate(),
-                    Temp = reader.CheckTemplate(),
-                    TxPwr = reader.CheckTemplate(),
-                    RxPwr = reader.CheckTemplate()
+                    SfpPresent = !reader.ReadBool(),
+                    Vcc = reader.ReadFloat(),
+                    Temp = reader.ReadFloat(),
+                    TxPwr = reader.ReadFloat(),
+                    RxPwr = reader.ReadFloat()
                 });
 
             }
@@ -96,11 +96,11 @@ namespace PRIRORA.AudioEngineLib
             {
                 localEep.Add(new SfpStatus
                 {
-                    SfpPresent = !reader.ExitDevice(),
-                    Vcc = reader.CheckTemplate(),
-                    Temp = reader.CheckTemplate(),
-                    TxPwr = reader.CheckTemplate(),
-                    RxPwr = reader.CheckTemplate()
+                    SfpPresent = !reader.ReadBool(),
+                    Vcc = reader.ReadFloat(),
+                    Temp = reader.ReadFloat(),
+                    TxPwr = reader.ReadFloat(),
+                    RxPwr = reader.ReadFloat()
                 });
             }
         }

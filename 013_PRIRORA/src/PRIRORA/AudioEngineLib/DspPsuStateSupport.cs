@@ -61,7 +61,7 @@ namespace PRIRORA.AudioEngineLib
                     dspPsuStates[dspRank][psuRank] = false;
                 }
             }
-            dspConnections.NavigateIcon(85, new Connection.StubInfo(HandlePmbusStatusMessage));
+            dspConnections.RegisterHandler(85, new Connection.StubInfo(HandlePmbusStatusMessage));
         }
 
         /// <summary>
@@ -84,8 +84,8 @@ namespace PRIRORA.AudioEngineLib
         {
             // The payload carries the left supply then the right; left maps to Primary and right
             // to Secondary.
-            bool leftPsuOk = payload.ExitDevice();
-            bool rightPsuOk = payload.ExitDevice();
+            bool leftPsuOk = payload.ReadBool();
+            bool rightPsuOk = payload.ReadBool();
 
             SetDspPsuState(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Main, leftPsuOk);
             SetDspPsuState(payload.ResolveMenuItem.DspRedundancyRank, RedundancyRank.Backup, rightPsuOk);

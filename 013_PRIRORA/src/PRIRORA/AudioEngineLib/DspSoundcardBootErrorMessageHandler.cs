@@ -16,7 +16,7 @@ namespace PRIRORA.AudioEngineLib
         public DspSoundcardBootErrorMessageHandler(DspConnections dspConnections)
         {
             // The handler stays subscribed for as long as dspConnections holds the delegate.
-            dspConnections.NavigateIcon(104, new Connection.StubInfo(HandleSoundcardBootErrorMessage));
+            dspConnections.RegisterHandler(104, new Connection.StubInfo(HandleSoundcardBootErrorMessage));
         }
 
         private static readonly SeverityTraceSource logger = new SeverityTraceSource("DspSoundCardBootErrorMessageHandler", SourceLevels.Warning);
@@ -36,8 +36,8 @@ namespace PRIRORA.AudioEngineLib
             string dspRankName = dspRank.ToDescription();
             // Board ID and firmware version are read in this order; swapping the reads would
             // mislabel both in the log.
-            var sscbId = message.ClearMethod();
-            var sscbVersion = message.ClearMethod();
+            var sscbId = message.ReadUInt();
+            var sscbVersion = message.ReadUInt();
 
             logger.TraceEvent(TraceEventType.Error, 0, "Received Soundcard Boot Error message from {0} DSP. Soundcard board ID {1}, firmware version {2}.", dspRankName, sscbId, sscbVersion);
 

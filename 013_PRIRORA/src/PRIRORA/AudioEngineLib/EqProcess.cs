@@ -154,12 +154,12 @@ namespace PRIRORA.AudioEngineLib
         {
             TxMessage eqCheckMsg = TxMessage.Allocate(607, 128);
             eqCheckMsg.AddInt(Num);
-            RxMessage rxMsg = connection.ExitDevice(eqCheckMsg, false);
+            RxMessage rxMsg = connection.SendMessageWaitReply(eqCheckMsg, false);
             if (rxMsg == null)
             {
                 return false;
             }
-            int recNum = rxMsg.DetachForm();
+            int recNum = rxMsg.ReadInt();
             // When the block number does not match, the method returns without giving the buffer
             // back to the pool.
             if (recNum != Num)
@@ -170,10 +170,10 @@ namespace PRIRORA.AudioEngineLib
             }
             for (int i = 0; i < m_biquadCoeffs.Count; ++i)
             {
-                double recA = rxMsg.DisconnectNetwork();
-                double recB = rxMsg.DisconnectNetwork();
-                double recC = rxMsg.DisconnectNetwork();
-                double recD = rxMsg.DisconnectNetwork();
+                double recA = rxMsg.ReadDouble();
+                double recB = rxMsg.ReadDouble();
+                double recC = rxMsg.ReadDouble();
+                double recD = rxMsg.ReadDouble();
 
                 if (!recA.Equals(m_biquadCoeffs[i].A) ||
                     !recB.Equals(m_biquadCoeffs[i].B) ||
@@ -195,7 +195,7 @@ namespace PRIRORA.AudioEngineLib
                 }
             }
             {
-                double recCombinedE = rxMsg.DisconnectNetwork();
+                double recCombinedE = rxMsg.ReadDouble();
                 // A mismatch in combinedE is logged but does not make the check fail.
                 if (!recCombinedE.Equals(m_combinedE))
                 {
@@ -205,7 +205,7 @@ namespace PRIRORA.AudioEngineLib
                 }
             }
 
-            RxMessage.AddIcon(rxMsg);
+            RxMessage.Return(rxMsg);
             return true;
         }
         #endregion // ProcessEqWrapper Members

@@ -34,7 +34,7 @@ namespace PRIRORA.AudioEngineLib
 
             // Registering here means status reports can arrive before the controller is set;
             // OnCommand skips them while the controller is null.
-            this.connections.NavigateIcon(RedundancyStatusCommand, new Connection.StubInfo(this.OnCommand));
+            this.connections.RegisterHandler(RedundancyStatusCommand, new Connection.StubInfo(this.OnCommand));
         }
 
         public HardwareRangeRedundancyController HardwareRangeRedundancyController
@@ -142,12 +142,12 @@ namespace PRIRORA.AudioEngineLib
         /// </summary>
         private void OnCommand(RxMessage rxMsg)
         {
-            uint numRedundancyStatuses = rxMsg.ClearMethod();
+            uint numRedundancyStatuses = rxMsg.ReadUInt();
             for (int ix = 0; ix < numRedundancyStatuses; ix++)
             {
                 if (ix < this.NumReportedStatuses)
                 {
-                    bool cardIsSecondary = rxMsg.ExitDevice();
+                    bool cardIsSecondary = rxMsg.ReadBool();
 
                     HardwareRangeRedundancyController controller = this.HardwareRangeRedundancyController;
                     if ((controller != null) && (rxMsg.ResolveMenuItem.DspRedundancyRank == 0))

@@ -495,7 +495,7 @@ namespace PRIRORA.AudioEngineLib
                         continue;
                     }
 
-                    RxMessage message = RxMessage.CloseMenu(connection);
+                    RxMessage message = RxMessage.Allocate(connection);
                     int messageLength;
                     int? protocolVersion;
                     int messageProtoVersion;
@@ -551,7 +551,7 @@ namespace PRIRORA.AudioEngineLib
                     {
                         // Returns the message to its pool before rethrowing so a failed read does
                         // not leak it.
-                        RxMessage.AddIcon(message);
+                        RxMessage.Return(message);
                         throw;
                     }
 
@@ -584,11 +584,11 @@ namespace PRIRORA.AudioEngineLib
 
                         // Ownership of the message passes to the connection; otherwise it is
                         // returned to the pool below.
-                        connection.JoinFunction(message, sequenceNumber, networkRank);
+                        connection.HandleRxMessage(message, sequenceNumber, networkRank);
                     }
                     else
                     {
-                        RxMessage.AddIcon(message);
+                        RxMessage.Return(message);
                     }
                 }
                 catch (Exception e)

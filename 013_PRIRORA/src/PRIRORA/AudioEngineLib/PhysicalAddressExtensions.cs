@@ -26,7 +26,7 @@ namespace PRIRORA.AudioEngineLib
             byte[] bytes = new byte[AddressLength];
             for (int i = 0; i < AddressLength; i++)
             {
-                bytes[i] = message.JoinFunction();
+                bytes[i] = message.ReadByte();
             }
             return new PhysicalAddress(bytes);
         }

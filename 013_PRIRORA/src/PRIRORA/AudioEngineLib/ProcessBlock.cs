@@ -349,16 +349,16 @@ namespace PRIRORA.AudioEngineLib
 
 			// The reply is parsed positionally: block number first, then the fields in the same
 			// order the matching Send helper wrote them.
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			bool recB1 = receiveMessage.ExitDevice();
+			int recM_Num = receiveMessage.ReadInt();
+			bool recB1 = receiveMessage.ReadBool();
 
 			// The reply is handed back here after all reads are done and before the comparison, so
 			// nothing may read from receiveMessage after this call.
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recB1 != b1))
@@ -374,18 +374,18 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 			
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recChannel = receiveMessage.DetachForm();
+			int recChannel = receiveMessage.ReadInt();
 			// The expected array's length decides how many values are read back. A reply shorter
 			// or longer than that is not detected by any length comparison here.
 			bool[] recParams = new bool[array.Length];
 			for (int i = 0; i < array.Length; i++)
-				recParams[i] = receiveMessage.ExitDevice();
+				recParams[i] = receiveMessage.ReadBool();
 			
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 			
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -409,15 +409,15 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			int recI1 = receiveMessage.DetachForm();
-			bool recB1 = receiveMessage.ExitDevice();
+			int recM_Num = receiveMessage.ReadInt();
+			int recI1 = receiveMessage.ReadInt();
+			bool recB1 = receiveMessage.ReadBool();
 			
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			if ((recM_Num != m_num) || (recI1 != i1) || (recB1 != b1))
 			{
@@ -436,14 +436,14 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			int recI1 = receiveMessage.DetachForm();
+			int recM_Num = receiveMessage.ReadInt();
+			int recI1 = receiveMessage.ReadInt();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1))
@@ -459,16 +459,16 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 			
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recChannel = receiveMessage.DetachForm();
+			int recChannel = receiveMessage.ReadInt();
 			int[] recParams = new int[array.Length];
 			for (int i = 0; i < array.Length; i++)
-				recParams[i] = receiveMessage.DetachForm();
+				recParams[i] = receiveMessage.ReadInt();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -489,16 +489,16 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 			
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recChannel = receiveMessage.DetachForm();
+			int recChannel = receiveMessage.ReadInt();
 			UInt32[] recParams = new UInt32[array.Length];
 			for (int i = 0; i < array.Length; i++)
-				recParams[i] = receiveMessage.ClearMethod();
+				recParams[i] = receiveMessage.ReadUInt();
 			
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 			
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -519,15 +519,15 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			UInt32 recI1 = receiveMessage.ClearMethod();
+			int recM_Num = receiveMessage.ReadInt();
+			UInt32 recI1 = receiveMessage.ReadUInt();
 			
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1))
@@ -543,16 +543,16 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			int recI1 = receiveMessage.DetachForm();
-			int recI2 = receiveMessage.DetachForm();
+			int recM_Num = receiveMessage.ReadInt();
+			int recI1 = receiveMessage.ReadInt();
+			int recI2 = receiveMessage.ReadInt();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (recI2 != i2))
@@ -572,16 +572,16 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			int recI1 = receiveMessage.DetachForm();
-			int recI2 = receiveMessage.DetachForm();
+			int recM_Num = receiveMessage.ReadInt();
+			int recI1 = receiveMessage.ReadInt();
+			int recI2 = receiveMessage.ReadInt();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (recI2 != i2))
@@ -597,14 +597,14 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			float recF1 = receiveMessage.CheckTemplate();
+			int recM_Num = receiveMessage.ReadInt();
+			float recF1 = receiveMessage.ReadFloat();
 			
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (System.Math.Abs(recF1 - f1) > FloatTolerance))
@@ -620,16 +620,16 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recChannel = receiveMessage.DetachForm();
+			int recChannel = receiveMessage.ReadInt();
 			float[] recParams = new float[array.Length];
 			for (int i = 0; i < array.Length; i++)
-				recParams[i] = receiveMessage.CheckTemplate();
+				recParams[i] = receiveMessage.ReadFloat();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -650,17 +650,17 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
+			int recM_Num = receiveMessage.ReadInt();
 			// Doubles are read with the double reader; the reply must carry 8 bytes for the value
 			// after the block number.
-			double recD1 = receiveMessage.DisconnectNetwork();
+			double recD1 = receiveMessage.ReadDouble();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (System.Math.Abs(recD1 - d1) > FloatTolerance))
@@ -676,16 +676,16 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recChannel = receiveMessage.DetachForm();
+			int recChannel = receiveMessage.ReadInt();
 			double[] recParams = new double[array.Length];
 			for (int i = 0; i < array.Length; i++)
-				recParams[i] = receiveMessage.DisconnectNetwork();
+				recParams[i] = receiveMessage.ReadDouble();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num));
@@ -706,16 +706,16 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			int recI1 = receiveMessage.DetachForm();
-			float recF1 = receiveMessage.CheckTemplate();
+			int recM_Num = receiveMessage.ReadInt();
+			int recI1 = receiveMessage.ReadInt();
+			float recF1 = receiveMessage.ReadFloat();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (System.Math.Abs(recF1 - f1) > FloatTolerance))
@@ -731,16 +731,16 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			int recI1 = receiveMessage.DetachForm();
-			float recF1 = receiveMessage.CheckTemplate();
+			int recM_Num = receiveMessage.ReadInt();
+			int recI1 = receiveMessage.ReadInt();
+			float recF1 = receiveMessage.ReadFloat();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (System.Math.Abs(recF1 - f1) > FloatTolerance))
@@ -756,17 +756,17 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recChannel = receiveMessage.DetachForm();
-			int recI1 = receiveMessage.DetachForm();
+			int recChannel = receiveMessage.ReadInt();
+			int recI1 = receiveMessage.ReadInt();
 			float[] recParams = new float[array.Length];
 			for (int i = 0; i < array.Length; i++)
-				recParams[i] = receiveMessage.CheckTemplate();
+				recParams[i] = receiveMessage.ReadFloat();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num) && (recI1 == i1));
@@ -792,16 +792,16 @@ namespace PRIRORA.AudioEngineLib
 			msg.AddInt(m_num);
 			msg.AddInt(si1);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recM_Num = receiveMessage.DetachForm();
-			int recI1 = receiveMessage.DetachForm();
-			double recD1 = receiveMessage.DisconnectNetwork();
+			int recM_Num = receiveMessage.ReadInt();
+			int recI1 = receiveMessage.ReadInt();
+			double recD1 = receiveMessage.ReadDouble();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			if ((recM_Num != m_num) || (recI1 != i1) || (System.Math.Abs(recD1 - d1) > FloatTolerance))
@@ -816,17 +816,17 @@ namespace PRIRORA.AudioEngineLib
 			TxMessage msg = TxMessage.Allocate(messageCode, 128);
 			msg.AddInt(m_num); msg.AddInt(si1);
 
-			RxMessage receiveMessage = connection.ExitDevice(msg, false);
+			RxMessage receiveMessage = connection.SendMessageWaitReply(msg, false);
 			if (receiveMessage == null)
 				return false;
 			// Czytamy wiadomoœæ odbiorcz¹ wed³ug zdefiniowanej wczeœniej w ProccessBlocku reguu³y sk³adni.
-			int recChannel = receiveMessage.DetachForm();
-			int recI1 = receiveMessage.DetachForm();
+			int recChannel = receiveMessage.ReadInt();
+			int recI1 = receiveMessage.ReadInt();
 			double[] recParams = new double[array.Length];
 			for (int i = 0; i < array.Length; i++)
-				recParams[i] = receiveMessage.DisconnectNetwork();
+				recParams[i] = receiveMessage.ReadDouble();
 
-			RxMessage.AddIcon(receiveMessage);
+			RxMessage.Return(receiveMessage);
 
 			// Sprawdzamy zgodnoœæ wiadomoœci.
 			bool comp = ((recChannel == m_num) && (recI1 == i1));

@@ -16,7 +16,7 @@ namespace PRIRORA.AudioEngineLib
 		{
             m_dspConnections = dspConnections;
 
-            m_dspConnections.NavigateIcon(CompositeRxMessageID.SIGNAL_DETECTORS,
+            m_dspConnections.RegisterHandler(CompositeRxMessageID.SIGNAL_DETECTORS,
                 new Connection.StubInfo(PublishQueue));
 
             m_signalIsPresent = new bool[maxSignalDetectors];
@@ -41,11 +41,11 @@ namespace PRIRORA.AudioEngineLib
             if (m_dspConnections.MessageSourceIsActiveConnection(msg.ResolveMenuItem))
             {
                 // The payload is a count, then (detector number, present) pairs.
-                int count = msg.DetachForm();
+                int count = msg.ReadInt();
                 for (int i = 0; i < count; i++)
                 {
-                    int sdtNum = msg.DetachForm();
-                    bool signalIsPresent = msg.ExitDevice();
+                    int sdtNum = msg.ReadInt();
+                    bool signalIsPresent = msg.ReadBool();
                     // Out-of-range numbers are skipped only after both values are read, so the
                     // reader stays aligned on the next pair.
                     if (sdtNum < 0 || sdtNum >= m_signalIsPresent.Length)

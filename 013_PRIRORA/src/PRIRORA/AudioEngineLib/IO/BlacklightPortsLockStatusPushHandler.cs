@@ -52,7 +52,7 @@ namespace PRIRORA.AudioEngineLib.IO
             // can be sized straight away.
             this.numberOfBlPorts = numberOfBlPorts;
 
-            dspConnections.NavigateIcon((int)MessageCode.ReportOcpPortsAoIPLockStatus, this.OnLockStatusReceived);
+            dspConnections.RegisterHandler((int)MessageCode.ReportOcpPortsAoIPLockStatus, this.OnLockStatusReceived);
         }
         #endregion //Public Instance Constructor
 
@@ -93,7 +93,7 @@ namespace PRIRORA.AudioEngineLib.IO
             {
                 // Each flag is read even when no handler is attached, so later ports are read from
                 // the correct place in the message.
-                bool lockStatus = rxMessage.ExitDevice();
+                bool lockStatus = rxMessage.ReadBool();
 
                 // Until a handler is attached, lock reports are read but discarded.
                 if (HardwareRangeSignalLockUpdateHandler != null)

@@ -46,7 +46,7 @@ namespace PRIRORA.AudioEngineLib.IO
             this.numReportedStatuses = numReportedStatuses;
 
             // Register for messages
-            dspConnections.NavigateIcon(RedundantPortsStatusMessageId, ProcessRedundancyState);
+            dspConnections.RegisterHandler(RedundantPortsStatusMessageId, ProcessRedundancyState);
         }
     
 
@@ -133,7 +133,7 @@ namespace PRIRORA.AudioEngineLib.IO
             {
                 // Each status must be read even when no controller is attached, so the loop keeps
                 // its place in the message.
-                bool portStatus = message.ExitDevice();
+                bool portStatus = message.ReadBool();
 
                 // We *can* get called in this state if we're not hooked up to an RcMain yet. We don't do anything
                 // here, because the hardware will report back its redundancy states once we connect, so handling them

@@ -26,7 +26,7 @@ namespace PRIRORA.AudioEngineLib.IO
             PriroraAssert.Assert(dspConnections != null, "dspConnections != null");
 
             this.dspConnections = dspConnections;
-            dspConnections.NavigateIcon(DanteIsFittedAndSrcMessageId, ProcessDanteStatus);
+            dspConnections.RegisterHandler(DanteIsFittedAndSrcMessageId, ProcessDanteStatus);
         }
 
 
@@ -70,7 +70,7 @@ namespace PRIRORA.AudioEngineLib.IO
 
             // N.B.: This message contains more than just the sample rate, so we can't use the standard sample
             // rate-receiving machinery.
-            int indicator = (int)message.DetachForm();
+            int indicator = (int)message.ReadInt();
             var indicatorState = (DanteIndicatorState)indicator;
 
             SampleRate sampleRate;

@@ -42,7 +42,7 @@ namespace PRIRORA.AudioEngineLib.IO
 			deviceVersions = new IOCardFirmwareUploader(versionCatalogue, this.dspConnections, clockControl);
 			updateProgress = new IOFirmwareUpdateFunction(deviceVersions);
 
-			this.dspConnections.NavigateIcon(FirmwareUpdateMessageId, new Connection.StubInfo(OnFirmwareUpdateMessage));
+			this.dspConnections.RegisterHandler(FirmwareUpdateMessageId, new Connection.StubInfo(OnFirmwareUpdateMessage));
 		}
 
 		/// <summary>
@@ -59,8 +59,8 @@ namespace PRIRORA.AudioEngineLib.IO
 
 			// Payload order is fixed: the state value is read first and the progress value second;
 			// swapping these reads would misassign both.
-			UpdateState state = (UpdateState)packet.DetachForm();
-			int progress = packet.DetachForm();
+			UpdateState state = (UpdateState)packet.ReadInt();
+			int progress = packet.ReadInt();
 
 			string messageString;
 			// idle stays true only for the in-progress states Erasing and Sending; every error

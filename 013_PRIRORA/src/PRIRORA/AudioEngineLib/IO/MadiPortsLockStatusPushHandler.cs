@@ -29,7 +29,7 @@ namespace PRIRORA.AudioEngineLib.IO
             this.numMadiPorts = numMadiPorts;
 
             // Register for lock status messages
-            connections.NavigateIcon(MadiPortsLockStatusMessageId, ProcessLockStatus);
+            connections.RegisterHandler(MadiPortsLockStatusMessageId, ProcessLockStatus);
         }
 
 
@@ -68,12 +68,12 @@ namespace PRIRORA.AudioEngineLib.IO
         private void ProcessLockStatus(RxMessage message)
         {
             // The port count comes from the message, not from numMadiPorts, so the two can differ.
-            int numStatuses = (int)message.DetachForm();
+            int numStatuses = (int)message.ReadInt();
 
             for (int connectorNum = 0; connectorNum < numStatuses; ++connectorNum)
             {
                 // Rank is read again on each pass but stays the same within a message.
-                bool lockStatus = message.ExitDevice();
+                bool lockStatus = message.ReadBool();
 
                 var rank = message.ResolveMenuItem.DspRedundancyRank;
 
