@@ -33,8 +33,8 @@ namespace RoutingEngine.ClientServices
       {
       }
 
-      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/CheckIcon/*'/>
-      public bool CheckIcon(Address[] addresses, RoutingBehaviour behaviour = null)
+      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/MakeRoutes/*'/>
+      public bool MakeRoutes(Address[] addresses, RoutingBehaviour behaviour = null)
       {
          Address[] subjectAddresses = addresses;
          List<Address> affinityDomains;
@@ -150,8 +150,8 @@ namespace RoutingEngine.ClientServices
          return !result;
       }
 
-      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/RemoveStub/*'/>
-      public void RemoveStub(Address[] addresses)
+      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/UnmakeRoutes/*'/>
+      public void UnmakeRoutes(Address[] addresses)
       {
          Router router;
          List<Result> results;
@@ -202,8 +202,8 @@ namespace RoutingEngine.ClientServices
          }
       }
 
-      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/QuoteQueue/*'/>
-      public void QuoteQueue(Address[] addresses, bool unmakeAffinity)
+      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/UnmakeSubjectRoutes/*'/>
+      public void UnmakeSubjectRoutes(Address[] addresses, bool unmakeAffinity)
       {
          Address[] domainAddresses = addresses;
          Address[] affinityAddresses = null;
@@ -243,7 +243,7 @@ namespace RoutingEngine.ClientServices
             {
                AddressedSubject[] affinitySubjects = GetAffinitySubjects().ToArray();
 
-               // Replace is always true here, unlike CheckIcon, where it follows the behaviour's
+               // Replace is always true here, unlike MakeRoutes, where it follows the behaviour's
                // replace mode.
                affinityAddresses = GetAutoRoutableAddresses(affinitySubjects,
                                                             true).ToArray();
@@ -301,8 +301,8 @@ namespace RoutingEngine.ClientServices
          }
       }
 
-      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/ResolveCondition/*'/>
-      public void ResolveCondition()
+      /// <include file='docs.xml' path='docs/ClientServices/ManualRoutingSessionContext/UnmakeAllSubjectRoutes/*'/>
+      public void UnmakeAllSubjectRoutes()
       {
          Address[] subjectAddresses;
          IList<RoutingQueryResult> subjectResults;

@@ -98,7 +98,7 @@ namespace RoutingEngine.ClientServices
                 {
                     // The replace flag selects between Replace and Satisfy; affinity routing is
                     // passed through as given.
-                    var success = autoRoutingSessionContext.CheckIcon(
+                    var success = autoRoutingSessionContext.MakeRoutes(
                         addresses,
                         new PRIRORA.RoutingEngine.RoutingBehaviour(
                             DefaultFailurePolicy,
@@ -219,7 +219,7 @@ namespace RoutingEngine.ClientServices
                 ManualRoutingSessionContext autoRoutingSessionContext;
                 if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
-                    autoRoutingSessionContext.ResolveCondition();
+                    autoRoutingSessionContext.UnmakeAllSubjectRoutes();
                 }
             }
             catch (Exception ex)
@@ -257,7 +257,7 @@ namespace RoutingEngine.ClientServices
                 ManualRoutingSessionContext autoRoutingSessionContext;
                 if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
-                    autoRoutingSessionContext.QuoteQueue(addresses, unmakeAffinityRoutes);
+                    autoRoutingSessionContext.UnmakeSubjectRoutes(addresses, unmakeAffinityRoutes);
                 }
             }
             catch (Exception ex)
@@ -289,7 +289,7 @@ namespace RoutingEngine.ClientServices
                 ManualRoutingSessionContext autoRoutingSessionContext;
                 if (this.TryGetSession(sessionId, out autoRoutingSessionContext))
                 {
-                    autoRoutingSessionContext.RemoveStub(addresses);
+                    autoRoutingSessionContext.UnmakeRoutes(addresses);
                 }
             }
             catch (Exception ex)
