@@ -46,7 +46,7 @@ namespace PRIRORA.AudioEngineLib
         private AmbisonicsDecoderSpeakerPairWidth m_rearWidth;
         private AmbisonicsDecoderMultiSpeakerFormat m_outputFormat;
         
-		public AmbisonicsTranscoderProcess(ISendsToConnections connections, int blockNum) : base (connections, blockNum, CopyPackage(blockNum)) 
+		public AmbisonicsTranscoderProcess(ISendsToConnections connections, int blockNum) : base (connections, blockNum, CreateMeterIds(blockNum)) 
         {
             Init();
         }
@@ -59,7 +59,7 @@ namespace PRIRORA.AudioEngineLib
         /// gets ids 32 to 47. It is static because it runs inside the base constructor call, before
         /// this instance exists.
         /// </summary>
-        private static List<MeterID> CopyPackage(int blockNum)
+        private static List<MeterID> CreateMeterIds(int blockNum)
         {
             return Enumerable.Range(blockNum * (NumInputMetersPerBlock + NumOutputMetersPerBlock), NumInputMetersPerBlock + NumOutputMetersPerBlock)
                 .Select(i => new MeterID(MeteringType.AmbisonicsTranscoderProcess, i)).ToList();

@@ -958,7 +958,7 @@ namespace PRIRORA.AudioEngineLib
     else
     {
     ActiveDspRank = activeRedundancyRank;
-    if (!dspConnections.CloseMenu(activeRedundancyRank))
+    if (!dspConnections.SetActiveRank(activeRedundancyRank))
     {
     result = false;
     trace.TraceEvent(TraceEventType.Error, 0, "SetActiveDsp: Failed to activate connection for {0} DSP.", activeRedundancyRank);

@@ -33,7 +33,7 @@ namespace PRIRORA.AudioEngineLib
         private float m_releaseMs;
 
         public AutoGainProcess(ISendsToConnections connections, int autoGainNum)
-            : base(connections, autoGainNum, CopyPackage(autoGainNum))
+            : base(connections, autoGainNum, CreateMeterIds(autoGainNum))
         {
             m_mesageOpcode = Ex.AUTO_GAIN_SET_INPUT_ROUTE;
             m_route = FixedRoutes.AUTO_GAIN_START_SLOT;
@@ -50,7 +50,7 @@ namespace PRIRORA.AudioEngineLib
         /// <summary>
         /// Meter IDs are packed by block number: block 2 uses meters 48 to 71.
         /// </summary>
-        private static List<MeterID> CopyPackage(int _autoGainNum)
+        private static List<MeterID> CreateMeterIds(int _autoGainNum)
         {
             var meters = new List<MeterID>();
             int meterOffset = _autoGainNum * MaxChannels;

@@ -40,7 +40,7 @@ namespace PRIRORA.AudioEngineLib
         private ReadWriteState pathCache;
 
         public AutoMixMemberProcess(ISendsToConnections connections, int blockNum) : base(connections, blockNum,
-            CopyPackage(blockNum))
+            CreateMeterIds(blockNum))
         {
             Init();
         }
@@ -49,12 +49,12 @@ namespace PRIRORA.AudioEngineLib
         /// Both meters use the block number as their second key, so each member reads its own
         /// gate-gain and auto-gain meters.
         /// </summary>
-        private static List<MeterID> CopyPackage(int captionSet)
+        private static List<MeterID> CreateMeterIds(int blockNum)
         {
             return new List<MeterID>
             {
-                new MeterID(32, captionSet),
-                new MeterID(33, captionSet)
+                new MeterID(32, blockNum),
+                new MeterID(33, blockNum)
             };
         }
 

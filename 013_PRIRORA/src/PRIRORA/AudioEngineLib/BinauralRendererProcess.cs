@@ -40,7 +40,7 @@ namespace PRIRORA.AudioEngineLib
 		float lfeGain;
 
 		public BinauralRendererProcess(ISendsToConnections connections, int blockNum)
-			: base(connections, blockNum, CopyPackage(blockNum)) => Init();
+			: base(connections, blockNum, CreateMeterIds(blockNum)) => Init();
 
 		public override int NumOutputs => NumLegs;
 
@@ -49,7 +49,7 @@ namespace PRIRORA.AudioEngineLib
 		/// <summary>
 		/// Each block owns a run of fourteen meter indices, e.g. block 2 uses 28..41.
 		/// </summary>
-		static List<MeterID> CopyPackage(int blockNum) => Enumerable.Range(NumMetersPerBlock * blockNum, NumMetersPerBlock)
+		static List<MeterID> CreateMeterIds(int blockNum) => Enumerable.Range(NumMetersPerBlock * blockNum, NumMetersPerBlock)
                 .Select(index => new MeterID((int)CommonMeters.BinauralRendererMeter, index))
                 .ToList();
 

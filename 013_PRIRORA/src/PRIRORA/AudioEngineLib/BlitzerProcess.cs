@@ -64,7 +64,7 @@ namespace PRIRORA.AudioEngineLib
         /// <summary>
         /// Three meter indices per block, e.g. block 4 uses 12..14.
         /// </summary>
-        static List<MeterID> CopyPackage(int blockNum) => Enumerable.Range(meterCount * blockNum, meterCount)
+        static List<MeterID> CreateMeterIds(int blockNum) => Enumerable.Range(meterCount * blockNum, meterCount)
                 .Select(index => new MeterID((int)CommonMeters.BlitzerMeter, index))
                 .ToList();
 
@@ -91,7 +91,7 @@ namespace PRIRORA.AudioEngineLib
 		float wetMixPercent;
 
         public BlitzerProcess(ISendsToConnections connections, int blockNum) 
-            : base(connections, blockNum, CopyPackage(blockNum)) => Init();
+            : base(connections, blockNum, CreateMeterIds(blockNum)) => Init();
 
         /// <summary>
         /// Read and write groups both default to this block's own number, so a fresh block starts

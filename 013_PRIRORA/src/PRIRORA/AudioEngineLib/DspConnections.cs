@@ -14,7 +14,7 @@ namespace PRIRORA.AudioEngineLib
 	{
 		private readonly Dictionary<RedundancyRank, Connection> connectionsByRank;
 		/// <summary>
-		/// Defaults to the enum's zero value until CloseMenu sets it; ActiveConnection throws if no
+		/// Defaults to the enum's zero value until SetActiveRank sets it; ActiveConnection throws if no
 		/// connection has that rank.
 		/// </summary>
 		private RedundancyRank activeRank;
@@ -133,7 +133,7 @@ namespace PRIRORA.AudioEngineLib
 		/// Switches the active rank only when a connection with that rank exists; returns true even
 		/// if it was already active.
 		/// </summary>
-		internal bool CloseMenu(RedundancyRank rank)
+		internal bool SetActiveRank(RedundancyRank rank)
 		{
 			bool changedRank = false;
 

@@ -45,7 +45,7 @@ namespace PRIRORA.AudioEngineLib
         protected DynamicsProcess(ISendsToConnections connections, int blockNum, int sectionNum)
             : base(connections, blockNum, CreateMeterIds(blockNum, sectionNum))
         {
-            // sectionNumber must be set before Init and before any CopyCommand call, because every
+            // sectionNumber must be set before Init and before any GetMessageCode call, because every
             // message code is picked by section.
             sectionNumber = sectionNum;
 
@@ -166,7 +166,7 @@ namespace PRIRORA.AudioEngineLib
             { FileOptions.firstColor                   , new int[]{ 7097, 7197 } }
         };
 
-        internal int CopyCommand(FileOptions option)
+        internal int GetMessageCode(FileOptions option)
         {
             if (messageCodes.TryGetValue(option, out int[] codes))
             {
@@ -255,9 +255,9 @@ namespace PRIRORA.AudioEngineLib
             lookaheadDelayMs = 0.0f;
             deEsserMode = false;
 
-            Comp.DisconnectProcess();
-            DeEsser.ListDeployment();
-            Gate.DisconnectProcess();
+            Comp.InitDefaults();
+            DeEsser.InitDefaults();
+            Gate.InitDefaults();
         }
 
         public override void ResendMessages(ISendsToConnections connectionsForResend)
@@ -269,7 +269,7 @@ namespace PRIRORA.AudioEngineLib
                 // The field order below is the wire layout the engine expects for the full-state
                 // message. Inserting, removing or reordering a field here breaks parsing on the
                 // engine side. The capacity is 4*64 bytes.
-                TxMessage message = TxMessage.Allocate(CopyCommand(FileOptions.captionSet), 4*64);
+                TxMessage message = TxMessage.Allocate(GetMessageCode(FileOptions.captionSet), 4*64);
                 message.AddUInt((uint)Num);
                 message.AddUInt((uint)inputRoutes[0]);
                 message.AddUInt((uint)inputRoutes[1]);
@@ -352,7 +352,7 @@ namespace PRIRORA.AudioEngineLib
             // Input 0 writes the main route and any other input value writes the external key
             // route under its own option. An index outside 0..1 throws when indexing inputRoutes,
             // and that throw happens after the message has been sent.
-            FormatDrive(input == 0 ? FileOptions.urlInitialized : FileOptions.rootManager, route, out inputRoutes[input]);
+            SetAndSendInt(input == 0 ? FileOptions.urlInitialized : FileOptions.rootManager, route, out inputRoutes[input]);
         }
 
         public override int NumOutputs
@@ -380,56 +380,56 @@ namespace PRIRORA.AudioEngineLib
         }
 
         /// <summary>
-        /// FreeStream and the other setters below store the value and send it under one lock, so a
+        /// SetAndSendBool and the other setters below store the value and send it under one lock, so a
         /// concurrent ResendMessages cannot send a state that mixes old and new fields. The out
         /// parameter must be the backing field that the matching getter reads.
         /// </summary>
-        internal void FreeStream(FileOptions option, bool value, out bool field)
+        internal void SetAndSendBool(FileOptions option, bool value, out bool field)
         {
             lock (m_lock)
             {
                 field=value;
-                SendBoolMessage(CopyCommand(option), field);
+                SendBoolMessage(GetMessageCode(option), field);
             }
         }
 
-        internal void SelectAspect(FileOptions option, uint value, out uint field)
+        internal void SetAndSendUInt(FileOptions option, uint value, out uint field)
         {
             lock (m_lock)
             {
                 field=value;
-                SendUIntMessage(CopyCommand(option), field);
+                SendUIntMessage(GetMessageCode(option), field);
             }
         }
 
-        internal void FormatDrive(FileOptions option, int value, out int field)
+        internal void SetAndSendInt(FileOptions option, int value, out int field)
         {
             lock (m_lock)
             {
                 field=value;
-                SendIntMessage(CopyCommand(option), field);
+                SendIntMessage(GetMessageCode(option), field);
             }
         }
 
-        internal void FormatOptions(FileOptions option, float value, out float field)
+        internal void SetAndSendFloat(FileOptions option, float value, out float field)
         {
             lock (m_lock)
             {
                 field=value;
-                SendFloatMessage(CopyCommand(option), field);
+                SendFloatMessage(GetMessageCode(option), field);
             }
         }
 
-        internal void ExtractIcon(FileOptions option, double value, out double field)
+        internal void SetAndSendDouble(FileOptions option, double value, out double field)
         {
             lock (m_lock)
             {
                 field=value;
-                SendDoubleMessage(CopyCommand(option), field);
+                SendDoubleMessage(GetMessageCode(option), field);
             }
         }
 
-        internal void CloneProcess<T> (FileOptions option, T value, out T field) where T : struct, IConvertible
+        internal void SetAndSendEnum<T> (FileOptions option, T value, out T field) where T : struct, IConvertible
         {
             lock (m_lock)
             {
@@ -437,20 +437,20 @@ namespace PRIRORA.AudioEngineLib
                 // An enum or other IConvertible goes to the engine as its Int32 value, so an enum
                 // value outside the int range throws OverflowException after the field has already
                 // been stored.
-                SendIntMessage(CopyCommand(option), Convert.ToInt32(field));
+                SendIntMessage(GetMessageCode(option), Convert.ToInt32(field));
             }
         }
 
         public float LookaheadDelayMs
         {
             get { return lookaheadDelayMs; }
-            set { FormatOptions(FileOptions.previousLog, value, out lookaheadDelayMs); }
+            set { SetAndSendFloat(FileOptions.previousLog, value, out lookaheadDelayMs); }
         }
 
         public bool DeEsserMode
         {
             get { return deEsserMode; }
-            set { FreeStream(FileOptions.rootQuery, value, out deEsserMode); }
+            set { SetAndSendBool(FileOptions.rootQuery, value, out deEsserMode); }
         }
 
         public DynamicsProcessCompSection Comp { get => comp; private set => comp = value; }
@@ -465,60 +465,60 @@ namespace PRIRORA.AudioEngineLib
             // Each check is combined with & rather than && so every parameter is compared and
             // reported even after a mismatch. The check codes are separate from the set codes used
             // by the setters.
-            bool retVal = CheckUInt (connection, CopyCommand(FileOptions.generatorID), s + "MainInputRoute", (uint)inputRoutes[0]);
-            retVal = CheckUInt(connection, CopyCommand(FileOptions.versionCache), s+"ExtKeyRoute", (uint)inputRoutes[1]) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.generatorCollection), s+"LookaheadDelay", lookaheadDelayMs) & retVal;
+            bool retVal = CheckUInt (connection, GetMessageCode(FileOptions.generatorID), s + "MainInputRoute", (uint)inputRoutes[0]);
+            retVal = CheckUInt(connection, GetMessageCode(FileOptions.versionCache), s+"ExtKeyRoute", (uint)inputRoutes[1]) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.generatorCollection), s+"LookaheadDelay", lookaheadDelayMs) & retVal;
 
             s = "Dynamics" + sectionNumber.ToString() + " Comp";
-            retVal = CheckBool(connection, CopyCommand(FileOptions.namesToken), s + "InState", Comp.InState) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.rootLock), s + "UseExtKey", Comp.UseExternalKey) & retVal;
-            retVal = CheckInt(connection, CopyCommand(FileOptions.categorySet), s + "ReadGroup", Comp.ReadGroup) & retVal;
-            retVal = CheckInt(connection, CopyCommand(FileOptions.sessionToken), s + "WriteGroup", Comp.WriteGroup) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.firstName), s + "MuteSidechain", Comp.MuteSidechain) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.addressToken), s + "FilterIn", Comp.FilterInState) & retVal;
-            retVal = CheckInt(connection, CopyCommand(FileOptions.optionsEnabled), s + "FilterType", (int)Comp.DspFilterType) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.nameCount), s + "FilterFreq", Comp.FilterFreqHz) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.lastCancel), s + "FilterBW", Comp.FilterBandwidthOct) & retVal;
-            retVal = CheckInt(connection, CopyCommand(FileOptions.activeLog), s + "SidechainType", (int)Comp.SidechainType) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.rootColor), s + "Threshold", Comp.ThresholdDb) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.wrapperInstance), s + "Ratio", Comp.Ratio) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.childId), s + "Knee", Comp.KneeDb) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.lastOutput), s + "Attack", Comp.AttackMs) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.containerCache), s + "Hold", Comp.HoldMs) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.activeLine), s + "Release", Comp.ReleaseMs) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.rootId), s + "MakeUp", Comp.MakeUpGainDb) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.namesToken), s + "InState", Comp.InState) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.rootLock), s + "UseExtKey", Comp.UseExternalKey) & retVal;
+            retVal = CheckInt(connection, GetMessageCode(FileOptions.categorySet), s + "ReadGroup", Comp.ReadGroup) & retVal;
+            retVal = CheckInt(connection, GetMessageCode(FileOptions.sessionToken), s + "WriteGroup", Comp.WriteGroup) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.firstName), s + "MuteSidechain", Comp.MuteSidechain) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.addressToken), s + "FilterIn", Comp.FilterInState) & retVal;
+            retVal = CheckInt(connection, GetMessageCode(FileOptions.optionsEnabled), s + "FilterType", (int)Comp.DspFilterType) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.nameCount), s + "FilterFreq", Comp.FilterFreqHz) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.lastCancel), s + "FilterBW", Comp.FilterBandwidthOct) & retVal;
+            retVal = CheckInt(connection, GetMessageCode(FileOptions.activeLog), s + "SidechainType", (int)Comp.SidechainType) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.rootColor), s + "Threshold", Comp.ThresholdDb) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.wrapperInstance), s + "Ratio", Comp.Ratio) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.childId), s + "Knee", Comp.KneeDb) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.lastOutput), s + "Attack", Comp.AttackMs) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.containerCache), s + "Hold", Comp.HoldMs) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.activeLine), s + "Release", Comp.ReleaseMs) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.rootId), s + "MakeUp", Comp.MakeUpGainDb) & retVal;
 
             s = "Dynamics" + sectionNumber.ToString() + " DeEsser";
-            retVal = CheckBool(connection, CopyCommand(FileOptions.sessionHandle), s + "Mode", deEsserMode) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.namesPosition), s + "UsePeakDetector", DeEsser.UsePeakDetector) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.fontPosition), s + "Split", DeEsser.Split) & retVal;
-            retVal = CheckInt(connection, CopyCommand(FileOptions.nodeInitialized), s + "FilterType", (int)DeEsser.DspFilterType) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.managerCount), s + "Freq", DeEsser.FreqHz) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.urlList), s + "BW", DeEsser.BandwidthOct) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.firstContainer), s + "AbsoluteThreshold", DeEsser.AbsoluteThresholdDb) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.activeSession), s + "RelativeThreshold", DeEsser.RelativeThresholdDb) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.nodePosition), s + "Ratio", DeEsser.Ratio) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.sessionHandle), s + "Mode", deEsserMode) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.namesPosition), s + "UsePeakDetector", DeEsser.UsePeakDetector) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.fontPosition), s + "Split", DeEsser.Split) & retVal;
+            retVal = CheckInt(connection, GetMessageCode(FileOptions.nodeInitialized), s + "FilterType", (int)DeEsser.DspFilterType) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.managerCount), s + "Freq", DeEsser.FreqHz) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.urlList), s + "BW", DeEsser.BandwidthOct) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.firstContainer), s + "AbsoluteThreshold", DeEsser.AbsoluteThresholdDb) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.activeSession), s + "RelativeThreshold", DeEsser.RelativeThresholdDb) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.nodePosition), s + "Ratio", DeEsser.Ratio) & retVal;
 
             s = "Dynamics" + sectionNumber.ToString() + " Gate";
-            retVal = CheckBool(connection, CopyCommand(FileOptions.activePropStore), s + "InState", Gate.InState) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.idLength), s + "UseExtKey", Gate.UseExternalKey) & retVal;
-            retVal = CheckInt(connection, CopyCommand(FileOptions.activeNames), s + "ReadGroup", Gate.ReadGroup) & retVal;
-            retVal = CheckInt(connection, CopyCommand(FileOptions.propStore), s + "WriteGroup", Gate.WriteGroup) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.parentKeywords), s + "MuteSidechain", Gate.MuteSidechain) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.pathHeader), s + "FilterIn", Gate.FilterInState) & retVal;
-            retVal = CheckInt(connection, CopyCommand(FileOptions.previousMessage), s + "FilterType", (int)Gate.DspFilterType) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.messageAvailable), s + "FilterFreq", Gate.FilterFreqHz) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.firstLine), s + "FilterBW", Gate.FilterBandwidthOct) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.parentVersion), s + "UsePeakDetector", Gate.UsePeakDetector) & retVal;
-            retVal = CheckBool(connection, CopyCommand(FileOptions.activeUri), s + "Invert", Gate.Invert) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.valuesPosition), s + "Threshold", Gate.ThresholdDb) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.childMessage), s + "Ratio", Gate.Ratio) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.keywordsDisposed), s + "Knee", Gate.KneeDb) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.nextQuery), s + "Depth", Gate.DepthDb) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.currentPropStore), s + "Attack", Gate.AttackMs) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.previousNames), s + "Hold", Gate.HoldMs) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.cancelCollection), s + "Release", Gate.ReleaseMs) & retVal;
-            retVal = CheckFloat(connection, CopyCommand(FileOptions.firstColor), s + "Hysteresis", Gate.HysteresisDb) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.activePropStore), s + "InState", Gate.InState) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.idLength), s + "UseExtKey", Gate.UseExternalKey) & retVal;
+            retVal = CheckInt(connection, GetMessageCode(FileOptions.activeNames), s + "ReadGroup", Gate.ReadGroup) & retVal;
+            retVal = CheckInt(connection, GetMessageCode(FileOptions.propStore), s + "WriteGroup", Gate.WriteGroup) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.parentKeywords), s + "MuteSidechain", Gate.MuteSidechain) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.pathHeader), s + "FilterIn", Gate.FilterInState) & retVal;
+            retVal = CheckInt(connection, GetMessageCode(FileOptions.previousMessage), s + "FilterType", (int)Gate.DspFilterType) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.messageAvailable), s + "FilterFreq", Gate.FilterFreqHz) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.firstLine), s + "FilterBW", Gate.FilterBandwidthOct) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.parentVersion), s + "UsePeakDetector", Gate.UsePeakDetector) & retVal;
+            retVal = CheckBool(connection, GetMessageCode(FileOptions.activeUri), s + "Invert", Gate.Invert) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.valuesPosition), s + "Threshold", Gate.ThresholdDb) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.childMessage), s + "Ratio", Gate.Ratio) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.keywordsDisposed), s + "Knee", Gate.KneeDb) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.nextQuery), s + "Depth", Gate.DepthDb) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.currentPropStore), s + "Attack", Gate.AttackMs) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.previousNames), s + "Hold", Gate.HoldMs) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.cancelCollection), s + "Release", Gate.ReleaseMs) & retVal;
+            retVal = CheckFloat(connection, GetMessageCode(FileOptions.firstColor), s + "Hysteresis", Gate.HysteresisDb) & retVal;
 
             return retVal;
         }

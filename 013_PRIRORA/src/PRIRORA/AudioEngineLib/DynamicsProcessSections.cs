@@ -16,7 +16,7 @@ namespace PRIRORA.AudioEngineLib
         /// Puts the section back to defaults by writing the fields directly, so no messages are
         /// sent. The processor must be brought back in line by a later full resend.
         /// </summary>
-        internal void DisconnectProcess()
+        internal void InitDefaults()
         {
             inState = false;
             useExternalKey = false;
@@ -49,9 +49,9 @@ namespace PRIRORA.AudioEngineLib
         /// All setters below pass the field by out, so the option value and the stored value are
         /// set in the same call.
         /// </summary>
-        public bool InState { get => inState; set => dynamicsProcess.FreeStream(FileOptions.optionsDisposed, value, out inState); }
+        public bool InState { get => inState; set => dynamicsProcess.SetAndSendBool(FileOptions.optionsDisposed, value, out inState); }
 
-        public bool UseExternalKey { get => useExternalKey; set => dynamicsProcess.FreeStream(FileOptions.rootNode, value, out useExternalKey); }
+        public bool UseExternalKey { get => useExternalKey; set => dynamicsProcess.SetAndSendBool(FileOptions.rootNode, value, out useExternalKey); }
 
         /// <summary>
         /// Group numbers use the Ex int setter, not the plain one used for float and bool options.
@@ -59,52 +59,52 @@ namespace PRIRORA.AudioEngineLib
         public int WriteGroup
         {
             get => sideChainInput;
-            set => dynamicsProcess.FormatDrive(FileOptions.queryID, value, out sideChainInput);
+            set => dynamicsProcess.SetAndSendInt(FileOptions.queryID, value, out sideChainInput);
         }
 
         public int ReadGroup
         {
             get => sideChainInOutFaderGroup;
-            set => dynamicsProcess.FormatDrive(FileOptions.versionCollection, value, out sideChainInOutFaderGroup);
+            set => dynamicsProcess.SetAndSendInt(FileOptions.versionCollection, value, out sideChainInOutFaderGroup);
         }
 
-        public bool MuteSidechain { get => muteSideChain; set => dynamicsProcess.FreeStream(FileOptions.managerInitialized, value, out muteSideChain); }
+        public bool MuteSidechain { get => muteSideChain; set => dynamicsProcess.SetAndSendBool(FileOptions.managerInitialized, value, out muteSideChain); }
 
-        public bool FilterInState { get => filterInState; set => dynamicsProcess.FreeStream(FileOptions.nextMessage, value, out filterInState); }
+        public bool FilterInState { get => filterInState; set => dynamicsProcess.SetAndSendBool(FileOptions.nextMessage, value, out filterInState); }
 
         public DynamicsDspFilterType DspFilterType
         {
             get => dspFilterType;
-            set => dynamicsProcess.CloneProcess(FileOptions.generatorHeader, value, out dspFilterType);
+            set => dynamicsProcess.SetAndSendEnum(FileOptions.generatorHeader, value, out dspFilterType);
         }
 
-        public float FilterFreqHz { get => filterFreqHz; set => dynamicsProcess.FormatOptions(FileOptions.currentLock, value, out filterFreqHz); }
+        public float FilterFreqHz { get => filterFreqHz; set => dynamicsProcess.SetAndSendFloat(FileOptions.currentLock, value, out filterFreqHz); }
 
-        public float FilterBandwidthOct { get => filterBandwidthOct; set => dynamicsProcess.FormatOptions(FileOptions.fontHandle, value, out filterBandwidthOct); }
+        public float FilterBandwidthOct { get => filterBandwidthOct; set => dynamicsProcess.SetAndSendFloat(FileOptions.fontHandle, value, out filterBandwidthOct); }
 
         public DynamicsCompSidechainType SidechainType
         {
             get => sidechainType;
-            set => dynamicsProcess.CloneProcess(FileOptions.captionInstance, value, out sidechainType);
+            set => dynamicsProcess.SetAndSendEnum(FileOptions.captionInstance, value, out sidechainType);
         }
 
-        public float ThresholdDb { get => thresholdDb; set => dynamicsProcess.FormatOptions(FileOptions.nameID, value, out thresholdDb); }
+        public float ThresholdDb { get => thresholdDb; set => dynamicsProcess.SetAndSendFloat(FileOptions.nameID, value, out thresholdDb); }
 
-        public float Ratio { get => ratio; set => dynamicsProcess.FormatOptions(FileOptions.dataCount, value, out ratio); }
+        public float Ratio { get => ratio; set => dynamicsProcess.SetAndSendFloat(FileOptions.dataCount, value, out ratio); }
 
         /// <summary>
         /// Knee is held at a minimum of 0.01 dB before sending. For example, 0 or -2 is sent and
         /// stored as 0.01. Larger values pass through unchanged.
         /// </summary>
-        public float KneeDb { get => kneeDb; set => dynamicsProcess.FormatOptions(FileOptions.dataMap, value < 0.01f ? 0.01f : value, out kneeDb); }
+        public float KneeDb { get => kneeDb; set => dynamicsProcess.SetAndSendFloat(FileOptions.dataMap, value < 0.01f ? 0.01f : value, out kneeDb); }
 
-        public float AttackMs { get => attackMs; set => dynamicsProcess.FormatOptions(FileOptions.urlLength, value, out attackMs); }
+        public float AttackMs { get => attackMs; set => dynamicsProcess.SetAndSendFloat(FileOptions.urlLength, value, out attackMs); }
 
-        public float HoldMs { get => holdMs; set => dynamicsProcess.FormatOptions(FileOptions.valuesCollection, value, out holdMs); }
+        public float HoldMs { get => holdMs; set => dynamicsProcess.SetAndSendFloat(FileOptions.valuesCollection, value, out holdMs); }
 
-        public float ReleaseMs { get => releaseMs; set => dynamicsProcess.FormatOptions(FileOptions.queryDisposed, value, out releaseMs); }
+        public float ReleaseMs { get => releaseMs; set => dynamicsProcess.SetAndSendFloat(FileOptions.queryDisposed, value, out releaseMs); }
 
-        public float MakeUpGainDb { get => makeUpGainDb; set => dynamicsProcess.FormatOptions(FileOptions.previousQuery, value, out makeUpGainDb); }
+        public float MakeUpGainDb { get => makeUpGainDb; set => dynamicsProcess.SetAndSendFloat(FileOptions.previousQuery, value, out makeUpGainDb); }
 
         bool inState;
         bool useExternalKey;
@@ -137,7 +137,7 @@ namespace PRIRORA.AudioEngineLib
         /// Restores de-esser defaults by direct field writes, without sending anything to the
         /// processor.
         /// </summary>
-        internal void ListDeployment()
+        internal void InitDefaults()
         {
             inState = false;
             usePeakDetector = true;
@@ -157,29 +157,29 @@ namespace PRIRORA.AudioEngineLib
         /// <summary>
         /// This property reads and writes the inState field through the Enabled option.
         /// </summary>
-        public bool UsePeakDetector { get => inState; set => dynamicsProcess.FreeStream(FileOptions.rootLog, value, out inState); }
+        public bool UsePeakDetector { get => inState; set => dynamicsProcess.SetAndSendBool(FileOptions.rootLog, value, out inState); }
 
         /// <summary>
         /// This property reads and writes the usePeakDetector field through the UsePeakDetect
         /// option.
         /// </summary>
-        public bool Split { get => usePeakDetector; set => dynamicsProcess.FreeStream(FileOptions.idCollection, value, out usePeakDetector); }
+        public bool Split { get => usePeakDetector; set => dynamicsProcess.SetAndSendBool(FileOptions.idCollection, value, out usePeakDetector); }
 
         public DynamicsDspFilterType DspFilterType
         {
             get => dspFilterType;
-            set => dynamicsProcess.CloneProcess(FileOptions.optionsInstance, value, out dspFilterType);
+            set => dynamicsProcess.SetAndSendEnum(FileOptions.optionsInstance, value, out dspFilterType);
         }
 
-        public float FreqHz { get => freqHz; set => dynamicsProcess.FormatOptions(FileOptions.uriToken, value, out freqHz); }
+        public float FreqHz { get => freqHz; set => dynamicsProcess.SetAndSendFloat(FileOptions.uriToken, value, out freqHz); }
 
-        public float BandwidthOct { get => bwOct; set => dynamicsProcess.FormatOptions(FileOptions.previousHandler, value, out bwOct); }
+        public float BandwidthOct { get => bwOct; set => dynamicsProcess.SetAndSendFloat(FileOptions.previousHandler, value, out bwOct); }
 
-        public float AbsoluteThresholdDb { get => absoluteThresholdDb; set => dynamicsProcess.FormatOptions(FileOptions.parentMessage, value, out absoluteThresholdDb); }
+        public float AbsoluteThresholdDb { get => absoluteThresholdDb; set => dynamicsProcess.SetAndSendFloat(FileOptions.parentMessage, value, out absoluteThresholdDb); }
 
-        public float RelativeThresholdDb { get => relativeThresholdDb; set => dynamicsProcess.FormatOptions(FileOptions.firstTimer, value, out relativeThresholdDb); }
+        public float RelativeThresholdDb { get => relativeThresholdDb; set => dynamicsProcess.SetAndSendFloat(FileOptions.firstTimer, value, out relativeThresholdDb); }
 
-        public float Ratio { get => ratio; set => dynamicsProcess.FormatOptions(FileOptions.colorList, value, out ratio); }
+        public float Ratio { get => ratio; set => dynamicsProcess.SetAndSendFloat(FileOptions.colorList, value, out ratio); }
 
         bool inState;
         bool usePeakDetector;
@@ -203,7 +203,7 @@ namespace PRIRORA.AudioEngineLib
         /// Resets to defaults by direct field writes, with no messages sent. The sidechain key
         /// again points at this process's own number.
         /// </summary>
-        internal void DisconnectProcess()
+        internal void InitDefaults()
         {
             inState = false;
             useExternalKey = false;
@@ -231,61 +231,61 @@ namespace PRIRORA.AudioEngineLib
             this.dynamicsProcess = dynamicsProcess;
         }
 
-        public bool InState { get => inState; set => dynamicsProcess.FreeStream(FileOptions.managerHandle, value, out inState); }
+        public bool InState { get => inState; set => dynamicsProcess.SetAndSendBool(FileOptions.managerHandle, value, out inState); }
 
-        public bool UseExternalKey { get => useExternalKey; set => dynamicsProcess.FreeStream(FileOptions.addressHeader, value, out useExternalKey); }
+        public bool UseExternalKey { get => useExternalKey; set => dynamicsProcess.SetAndSendBool(FileOptions.addressHeader, value, out useExternalKey); }
 
         public int WriteGroup
         {
             get => sideChainInput;
-            set => dynamicsProcess.FormatDrive(FileOptions.dataSet, value, out sideChainInput);
+            set => dynamicsProcess.SetAndSendInt(FileOptions.dataSet, value, out sideChainInput);
         }
 
         public int ReadGroup
         {
             get => sideChainInOutFaderGroup;
-            set => dynamicsProcess.FormatDrive(FileOptions.captionToken, value, out sideChainInOutFaderGroup);
+            set => dynamicsProcess.SetAndSendInt(FileOptions.captionToken, value, out sideChainInOutFaderGroup);
         }
 
-        public bool MuteSidechain { get => muteSideChain; set => dynamicsProcess.FreeStream(FileOptions.currentName, value, out muteSideChain); }
+        public bool MuteSidechain { get => muteSideChain; set => dynamicsProcess.SetAndSendBool(FileOptions.currentName, value, out muteSideChain); }
 
-        public bool FilterInState { get => filterInState; set => dynamicsProcess.FreeStream(FileOptions.currentCaption, value, out filterInState); }
+        public bool FilterInState { get => filterInState; set => dynamicsProcess.SetAndSendBool(FileOptions.currentCaption, value, out filterInState); }
 
         public DynamicsDspFilterType DspFilterType
         {
             get => dspFilterType;
-            set => dynamicsProcess.CloneProcess(FileOptions.firstCategory, value, out dspFilterType);
+            set => dynamicsProcess.SetAndSendEnum(FileOptions.firstCategory, value, out dspFilterType);
         }
 
-        public float FilterFreqHz { get => filterFreqHz; set => dynamicsProcess.FormatOptions(FileOptions.reasonCache, value, out filterFreqHz); }
+        public float FilterFreqHz { get => filterFreqHz; set => dynamicsProcess.SetAndSendFloat(FileOptions.reasonCache, value, out filterFreqHz); }
 
-        public float FilterBandwidthOct { get => filterBandwidthOct; set => dynamicsProcess.FormatOptions(FileOptions.captionMap, value, out filterBandwidthOct); }
+        public float FilterBandwidthOct { get => filterBandwidthOct; set => dynamicsProcess.SetAndSendFloat(FileOptions.captionMap, value, out filterBandwidthOct); }
 
         /// <summary>
         /// The peak-detector flag travels to the processor as the gate Mode option.
         /// </summary>
-        public bool UsePeakDetector { get => usePeakDetector; set => dynamicsProcess.FreeStream(FileOptions.activeNode, value, out usePeakDetector); }
+        public bool UsePeakDetector { get => usePeakDetector; set => dynamicsProcess.SetAndSendBool(FileOptions.activeNode, value, out usePeakDetector); }
 
-        public bool Invert { get => invert; set => dynamicsProcess.FreeStream(FileOptions.lockMap, value, out invert); }
+        public bool Invert { get => invert; set => dynamicsProcess.SetAndSendBool(FileOptions.lockMap, value, out invert); }
 
-        public float ThresholdDb { get => thresholdDb; set => dynamicsProcess.FormatOptions(FileOptions.syncObjectLength, value, out thresholdDb); }
+        public float ThresholdDb { get => thresholdDb; set => dynamicsProcess.SetAndSendFloat(FileOptions.syncObjectLength, value, out thresholdDb); }
 
-        public float Ratio { get => ratio; set => dynamicsProcess.FormatOptions(FileOptions.idCache, value, out ratio); }
+        public float Ratio { get => ratio; set => dynamicsProcess.SetAndSendFloat(FileOptions.idCache, value, out ratio); }
 
         /// <summary>
         /// The knee floor is 0.01 dB, as in the compressor, so values below it are sent as 0.01.
         /// </summary>
-        public float KneeDb { get => kneeDb; set => dynamicsProcess.FormatOptions(FileOptions.firstUserData, value < 0.01f ? 0.01f : value, out kneeDb); }
+        public float KneeDb { get => kneeDb; set => dynamicsProcess.SetAndSendFloat(FileOptions.firstUserData, value < 0.01f ? 0.01f : value, out kneeDb); }
 
-        public float DepthDb { get => depthDb; set => dynamicsProcess.FormatOptions(FileOptions.pathPosition, value, out depthDb); }
+        public float DepthDb { get => depthDb; set => dynamicsProcess.SetAndSendFloat(FileOptions.pathPosition, value, out depthDb); }
 
-        public float AttackMs { get => attackMs; set => dynamicsProcess.FormatOptions(FileOptions.containerSet, value, out attackMs); }
+        public float AttackMs { get => attackMs; set => dynamicsProcess.SetAndSendFloat(FileOptions.containerSet, value, out attackMs); }
 
-        public float HoldMs { get => holdMs; set => dynamicsProcess.FormatOptions(FileOptions.firstVersion, value, out holdMs); }
+        public float HoldMs { get => holdMs; set => dynamicsProcess.SetAndSendFloat(FileOptions.firstVersion, value, out holdMs); }
 
-        public float ReleaseMs { get => releaseMs; set => dynamicsProcess.FormatOptions(FileOptions.urlHandle, value, out releaseMs); }
+        public float ReleaseMs { get => releaseMs; set => dynamicsProcess.SetAndSendFloat(FileOptions.urlHandle, value, out releaseMs); }
 
-        public float HysteresisDb { get => hysteresisDb; set => dynamicsProcess.FormatOptions(FileOptions.nextLine, value, out hysteresisDb); }
+        public float HysteresisDb { get => hysteresisDb; set => dynamicsProcess.SetAndSendFloat(FileOptions.nextLine, value, out hysteresisDb); }
         bool inState;
         bool useExternalKey;
         int sideChainInput;

@@ -28,7 +28,7 @@ namespace PRIRORA.AudioEngineLib
 		readonly bool[] speakerEnabled = new bool[NumLegs];
 
 		public LtRtDecoderProcess(ISendsToConnections connections, int blockNum)
-			: base(connections, blockNum, CopyPackage(blockNum)) => Init();
+			: base(connections, blockNum, CreateMeterIds(blockNum)) => Init();
 
 		public override int NumOutputs => NumLegs;
 
@@ -37,7 +37,7 @@ namespace PRIRORA.AudioEngineLib
 		/// <summary>
 		/// Six meter indices per block, e.g. block 1 uses 6..11.
 		/// </summary>
-		static List<MeterID> CopyPackage(int blockNum) => Enumerable.Range(NumLegs * blockNum, NumLegs)
+		static List<MeterID> CreateMeterIds(int blockNum) => Enumerable.Range(NumLegs * blockNum, NumLegs)
                 .Select(index => new MeterID((int)CommonMeters.LtRtDecoderMeter, index))
                 .ToList();
 
