@@ -58,7 +58,7 @@ namespace RoutingEngine.ClientServices
         }
 
         /// <summary>
-        /// Passes true so each matching route's results go to ViewMemory; viewResult is always null
+        /// Passes true so each matching route's results go to AppendResults; viewResult is always null
         /// here.
         /// </summary>
         protected override List<SubjectAndQueryResults> ToggleMethod(IEnumerable<Route> routes, out List<SubjectAndQueryResults> viewResult)
@@ -68,7 +68,7 @@ namespace RoutingEngine.ClientServices
         }
 
         /// <summary>
-        /// Passes false so each matching route's results go to FindAspect; viewResult is always
+        /// Passes false so each matching route's results go to RemoveResults; viewResult is always
         /// null here.
         /// </summary>
         protected override List<SubjectAndQueryResults> DisableDisk(IEnumerable<Route> routes, out List<SubjectAndQueryResults> viewResult)
@@ -123,11 +123,11 @@ namespace RoutingEngine.ClientServices
                         RoutesQuery.ConnectNetwork(connectedExternalDomain, results, subjectQuery);
                         if (routesMade)
                         {
-                            cachedResultsForSubject.ViewMemory(results);
+                            cachedResultsForSubject.AppendResults(results);
                         }
                         else
                         {
-                            cachedResultsForSubject.FindAspect(results);
+                            cachedResultsForSubject.RemoveResults(results);
                         }
                         resultsForRoute.AddRange(results);
                     }

@@ -30,11 +30,11 @@ namespace RoutingEngine.ClientServices
         private readonly int sessionId;
         private readonly Query sourceQuery;
         /// <summary>
-        /// Starts unset so AttachToolbox blocks until the first RegisterAddin has built the lookup.
+        /// Starts unset so FindResult blocks until the first RunQuery has built the lookup.
         /// </summary>
         private readonly ManualResetEvent lookupReady = new ManualResetEvent(false);
         /// <summary>
-        /// Runs the background builds one at a time, as ViewMemory and FindAspect may start one
+        /// Runs the background builds one at a time, as AppendResults and RemoveResults may start one
         /// while another is running.
         /// </summary>
         private readonly object lookupLock = new object();
@@ -52,7 +52,7 @@ namespace RoutingEngine.ClientServices
 
 
 
-        public void RegisterAddin()
+        public void RunQuery()
         {
             // Reset first so lookups made during the rerun wait for the new dictionary instead of
             // reading the old one.
@@ -65,7 +65,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// Adds to the results list and rebuilds the address lookup in the background.
         /// </summary>
-        public void ViewMemory(IEnumerable<RoutingQueryResult> added)
+        public void AppendResults(IEnumerable<RoutingQueryResult> added)
         {
             var combined = new List<RoutingQueryResult>(results);
             combined.AddRange(added);
@@ -78,7 +78,7 @@ namespace RoutingEngine.ClientServices
         /// Removes one matching entry per item, by the result type's Equals, and rebuilds the
         /// address lookup in the background.
         /// </summary>
-        public void FindAspect(IEnumerable<RoutingQueryResult> removed)
+        public void RemoveResults(IEnumerable<RoutingQueryResult> removed)
         {
             List<RoutingQueryResult> remaining = new List<RoutingQueryResult>(results);
             foreach (RoutingQueryResult result in removed)
@@ -93,7 +93,7 @@ namespace RoutingEngine.ClientServices
 
         /// <summary>
         /// async void; an exception thrown by BuildLookup leaves the lookup unset, and lookupReady
-        /// is always set so AttachToolbox does not wait indefinitely.
+        /// is always set so FindResult does not wait indefinitely.
         /// </summary>
         private async void BuildLookupInBackground()
         {
@@ -166,10 +166,10 @@ namespace RoutingEngine.ClientServices
         /// Returns a <see cref="RoutingQueryResult"/> that has the specified <paramref name="address"/>;
         /// otherwise <c>null</c> if no cached results contained the specified address.
         /// </returns>
-        public RoutingQueryResult AttachToolbox(Address address)
+        public RoutingQueryResult FindResult(Address address)
         {
             // Blocks until the background build has finished; called before the first
-            // RegisterAddin, this waits indefinitely.
+            // RunQuery, this waits indefinitely.
             lookupReady.WaitOne();
 
             if (resultsByAddress == null)
@@ -194,7 +194,7 @@ namespace RoutingEngine.ClientServices
         }
 
 
-        public IEnumerable<RoutingQueryResult> AddSymbol(PRIRORA.RoutingEngine.Route route)
+        public IEnumerable<RoutingQueryResult> UpdateResultsForRoutedDomains(PRIRORA.RoutingEngine.Route route)
         {
             PriroraAssert.Assert(route != null, "route != null");
 
@@ -207,7 +207,7 @@ namespace RoutingEngine.ClientServices
             return query.UpdateRoutedDomains(route, GetAffectedResults(route));
         }
 
-        public IEnumerable<RoutingQueryResult> GenerateDevice(PRIRORA.RoutingEngine.Route route)
+        public IEnumerable<RoutingQueryResult> UpdateResultsForUnroutedDomains(PRIRORA.RoutingEngine.Route route)
         {
             PriroraAssert.Assert(route != null, "route != null");
 
@@ -283,7 +283,7 @@ namespace RoutingEngine.ClientServices
 
 
         /// <summary>
-        /// Lazy iterator: nothing runs until the caller enumerates, and each AttachToolbox call may
+        /// Lazy iterator: nothing runs until the caller enumerates, and each FindResult call may
         /// block on the lookup build. A result can be yielded more than once if an alias maps to
         /// the same cached entry.
         /// </summary>
@@ -318,7 +318,7 @@ namespace RoutingEngine.ClientServices
 
 
             // Get the cached query result for the address of the domain.
-            RoutingQueryResult result = AttachToolbox(address);
+            RoutingQueryResult result = FindResult(address);
             if (result != null)
                 yield return result;
 
@@ -339,7 +339,7 @@ namespace RoutingEngine.ClientServices
             if (alias != PRIRORA.IONet.Domains.Domain.NoAlias)
             {
                 // If there is a cached result for the aliasing address, yield back.
-                RoutingQueryResult aliasResult = AttachToolbox(alias);
+                RoutingQueryResult aliasResult = FindResult(alias);
                 if (aliasResult != null)
                 {
                     yield return aliasResult;
@@ -351,7 +351,7 @@ namespace RoutingEngine.ClientServices
             if (aliasing != PRIRORA.IONet.Domains.Domain.NoAlias)
             {
                 // If there is a cached result for the aliased address, yield back.
-                RoutingQueryResult aliasingResult = AttachToolbox(aliasing);
+                RoutingQueryResult aliasingResult = FindResult(aliasing);
                 if (aliasingResult != null)
                 {
                     yield return aliasingResult;
@@ -369,7 +369,7 @@ namespace RoutingEngine.ClientServices
         /// </returns>
         public IEnumerator<RoutingQueryResult> GetEnumerator()
         {
-            // Iterates the array read when enumeration starts; later ViewMemory or FindAspect
+            // Iterates the array read when enumeration starts; later AppendResults or RemoveResults
             // calls swap in a new array and do not affect it.
             foreach (RoutingQueryResult first in results)
             {

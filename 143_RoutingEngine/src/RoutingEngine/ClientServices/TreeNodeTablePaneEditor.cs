@@ -238,7 +238,7 @@ namespace RoutingEngine.ClientServices
                     {
                         foreach (var route in routes)
                         {
-                            results.AddRange(entry.Value.AddSymbol(route));
+                            results.AddRange(entry.Value.UpdateResultsForRoutedDomains(route));
                         }
                     }
                 }
@@ -260,7 +260,7 @@ namespace RoutingEngine.ClientServices
                     {
                         foreach (var route in routes)
                         {
-                            results.AddRange(entry.Value.GenerateDevice(route));
+                            results.AddRange(entry.Value.UpdateResultsForUnroutedDomains(route));
                         }
                     }
                 }
