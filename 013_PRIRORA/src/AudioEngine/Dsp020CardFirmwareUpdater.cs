@@ -389,7 +389,7 @@ namespace AudioEngine
 
                     RebuildDirectory(true, "Updating " + textOutput + " firmware", 50);
 
-                    if (UsbBlasterDriver.DeployDeployment(cableName, Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, materialKey, fileName)))
+                    if (UsbBlasterDriver.UpdateFirmware(cableName, Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, materialKey, fileName)))
                     {
                         log.TraceEvent(TraceEventType.Information, 0, "Update of " + textOutput + " firmware finished.");
                         RebuildDirectory(false, "Firmware update of " + textOutput + " finished (power cycle required)", 100);
@@ -427,7 +427,7 @@ namespace AudioEngine
             private static string PublishView(List<string[]> captionSet)
             {
                 Dictionary<string, List<string>> cableInfo;
-                if (!UsbBlasterDriver.ExtractDrive(out cableInfo))
+                if (!UsbBlasterDriver.ReadUsbBlasterInfo(out cableInfo))
                     throw new CableException("Could not read USB Blaster info.");
 
                 foreach (var CableQueue in cableInfo)

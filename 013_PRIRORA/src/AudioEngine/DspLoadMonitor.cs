@@ -51,7 +51,7 @@ namespace AudioEngine
         /// <summary>
         /// Sends a load request without waiting. Uses the active connection when none is given.
         /// </summary>
-        public void PublishQueue(Connection connectionToLoad = null)
+        public void SendLoadRequest(Connection connectionToLoad = null)
         {
             TxMessage request = TxMessage.Allocate(LoadRequestCommand, MessageSize);
 
@@ -62,7 +62,7 @@ namespace AudioEngine
         /// Sends a request and waits for the reply, and returns null if there is none. The reply is
         /// read strictly in order.
         /// </summary>
-        public LoadData FormatPciture(Connection connectionToLoad = null)
+        public LoadData RequestLoadData(Connection connectionToLoad = null)
         {
             TxMessage request = TxMessage.Allocate(LoadReplyCommand, MessageSize);
 
@@ -141,7 +141,7 @@ namespace AudioEngine
         /// A load of -1 means no load value, and both the Load and LoadErr columns are then left
         /// blank. LoadErr is Load minus AverageTime.
         /// </summary>
-        internal static void CopyActivity(LoadData load)
+        internal static void PrintLoadData(LoadData load)
         {
             if (load == null)
             {
@@ -218,7 +218,7 @@ namespace AudioEngine
             this.nodeResolver = nodeResolver;
             // Publishes an initial load report as soon as it is constructed, which blocks on the
             // DSP reply.
-            this.CloseConfig();
+            this.PublishLoadData();
         }
 
         protected static SeverityTraceSource s_trace = new SeverityTraceSource(
@@ -232,17 +232,17 @@ namespace AudioEngine
             switch (requestType)
             {
                 case LoadDataRequest.Get:
-                    this.nodeResolver.PublishQueue();
+                    this.nodeResolver.SendLoadRequest();
                     break;
                 case LoadDataRequest.Render:
-                    this.CloseConfig();
+                    this.PublishLoadData();
                     break;
             }
         }
 
-        public void CloseConfig()
+        public void PublishLoadData()
         {
-            LoadData loadData = this.nodeResolver.FormatPciture();
+            LoadData loadData = this.nodeResolver.RequestLoadData();
             this.SendToDisplays(new LoadDataValueEventArgs(loadData, LoadDataRequest.None));
         }
     }

@@ -245,7 +245,7 @@ namespace AudioEngine
                     this.ShowProgress(true, string.Format("Starting firmware update of internal 051 card {0}", this.cardIndex + 1), 0);
                     // Only the chosen card is passed as true, which is what lets the single cable
                     // search below find the cable for this card alone.
-                    UsbBlasterDriver.ConnectNetwork(this.dspConnections.ActiveConnection, this.cardIndex == 0, this.cardIndex == 1);
+                    UsbBlasterDriver.SetInternalBlacklightBlasters(this.dspConnections.ActiveConnection, this.cardIndex == 0, this.cardIndex == 1);
                     // Waits before searching for the cable so the change made by the previous call
                     // can take effect.
                     Thread.Sleep(4000);
@@ -258,7 +258,7 @@ namespace AudioEngine
 
                     // A false result means programming failed without throwing; progress is then
                     // reset to 0 rather than left at 50.
-                    if (UsbBlasterDriver.DeployDeployment(cableName, Path.Combine(ProcessUtil.ExecutableDirectory, Internal051CardFirmwareUpdater.FirmwareFolder, Internal051CardFirmwareUpdater.FirmwareFile)))
+                    if (UsbBlasterDriver.UpdateFirmware(cableName, Path.Combine(ProcessUtil.ExecutableDirectory, Internal051CardFirmwareUpdater.FirmwareFolder, Internal051CardFirmwareUpdater.FirmwareFile)))
                     {
                         trace.TraceEvent(TraceEventType.Information, 0, string.Format("Update of internal 051 card {0} firmware finished.", this.cardIndex));
                         this.ShowProgress(false, string.Format("Firmware update of internal 051 card {0} finished", this.cardIndex + 1), 100);
@@ -283,7 +283,7 @@ namespace AudioEngine
                 {
                     // Both selection flags are cleared on every exit path, so neither card stays
                     // selected after success, failure or an exception.
-                    UsbBlasterDriver.ConnectNetwork(this.dspConnections.ActiveConnection, false, false);
+                    UsbBlasterDriver.SetInternalBlacklightBlasters(this.dspConnections.ActiveConnection, false, false);
                     // Releases the update flag taken in Input; it runs in finally so a failed or
                     // throwing update never leaves further updates blocked.
                     Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
@@ -298,7 +298,7 @@ namespace AudioEngine
             private static string DetermineCableName()
             {
                 Dictionary<string, List<string>> dictionary;
-                if (!UsbBlasterDriver.ExtractDrive(out dictionary))
+                if (!UsbBlasterDriver.ReadUsbBlasterInfo(out dictionary))
                 {
                     // Thrown as CableException so RunUpdate reports it as a missing cable rather
                     // than a generic failure.

@@ -281,7 +281,7 @@ namespace AudioEngine
 
           // Disconnect from the DSP
           // This is required for the update to work
-          UsbBlasterDriver.ConnectNetwork(dspConnections.ActiveConnection, cardIndex == 0, cardIndex == 1);
+          UsbBlasterDriver.SetInternalBlacklightBlasters(dspConnections.ActiveConnection, cardIndex == 0, cardIndex == 1);
           // This gives the card time to drop off the DSP before the cable is queried.
           // DetermineCableName waits a further 5 s, so about 9 s pass before programming starts.
           Thread.Sleep(4000);
@@ -293,7 +293,7 @@ namespace AudioEngine
 
           ShowProgress(true, $"Updating firmware of internal 051 card {cardIndex + 1}", 50);
 
-          if (UsbBlasterDriver.DeployDeployment(updateCableName, Path.Combine(ProcessUtil.ExecutableDirectory, FirmwareFolder, FirmwareFile)))
+          if (UsbBlasterDriver.UpdateFirmware(updateCableName, Path.Combine(ProcessUtil.ExecutableDirectory, FirmwareFolder, FirmwareFile)))
           {
             Log.TraceEvent(TraceEventType.Information, 0, $"Update of internal 051 card {cardIndex} firmware finished.");
             ShowProgress(false, $"Firmware update of internal 051 card {cardIndex + 1} finished", 100);
@@ -317,7 +317,7 @@ namespace AudioEngine
         finally
         {
           // Reconnect to the DSP as normal
-          UsbBlasterDriver.ConnectNetwork(dspConnections.ActiveConnection, false, false);
+          UsbBlasterDriver.SetInternalBlacklightBlasters(dspConnections.ActiveConnection, false, false);
 
           // This releases the single-update guard taken in Input. It runs after the reconnect on
           // every path, so a failed or thrown update never leaves later requests locked out.
@@ -345,7 +345,7 @@ namespace AudioEngine
         // The cable list is read before the wait, so the wait does not change which cables are
         // seen. A failed read throws CableException, which the update thread reports as "cable not
         // found".
-        if (!UsbBlasterDriver.ExtractDrive(out var cableList))
+        if (!UsbBlasterDriver.ReadUsbBlasterInfo(out var cableList))
         {
           throw new CableException("Could not read USB Blaster info.");
         }

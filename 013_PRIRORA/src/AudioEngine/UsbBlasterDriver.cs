@@ -18,7 +18,7 @@ namespace AudioEngine
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("UsbBlasterDriver");
         
         /// <returns>false - Error reading cable list</returns>
-        public static bool ExtractDrive(out System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> cables)
+        public static bool ReadUsbBlasterInfo(out System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> cables)
         {
             try
             {
@@ -47,7 +47,7 @@ namespace AudioEngine
         }
 		
         /// <returns>false - Error</returns>
-        public static bool DeployDeployment( string cable, string filePath)
+        public static bool UpdateFirmware( string cable, string filePath)
         {
             try
             {
@@ -88,7 +88,7 @@ namespace AudioEngine
             }
         }
         
-        public static void OpenSolution( PRIRORA.AudioEngineLib.Connection connection, bool enable)
+        public static void SetSoundCardBlaster( PRIRORA.AudioEngineLib.Connection connection, bool enable)
         {
             // Sent with the false flag, then a 2 s pause before the caller continues; the same
             // pattern follows in the next two commands.
@@ -98,7 +98,7 @@ namespace AudioEngine
             System.Threading.Thread.Sleep( 2000 );
         }
         
-        public static void ConnectNetwork( PRIRORA.AudioEngineLib.Connection connection, bool first, bool second)
+        public static void SetInternalBlacklightBlasters( PRIRORA.AudioEngineLib.Connection connection, bool first, bool second)
         {
             var tx = PRIRORA.AudioEngineLib.TxMessage.Allocate(31, 128);	
             tx.AddBool( first ); 
@@ -107,7 +107,7 @@ namespace AudioEngine
             System.Threading.Thread.Sleep( 2000 );
         }
 
-        public static void ExitOptions( PRIRORA.AudioEngineLib.Connection connection, bool first, bool second )
+        public static void SetExternalBlacklightBlasters( PRIRORA.AudioEngineLib.Connection connection, bool first, bool second )
         {
             var tx = PRIRORA.AudioEngineLib.TxMessage.Allocate(32, 128);	
             tx.AddBool( first ); 

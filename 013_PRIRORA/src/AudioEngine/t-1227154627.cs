@@ -487,7 +487,7 @@ namespace AudioEngine
 					// This is the long, blocking programming step; it runs on the background
 					// thread started in Input so that the caller is not held up. A false return
 					// value means the programming failed, not that the cable was missing.
-					var onOff = UsbBlasterDriver.DeployDeployment(jtagCableName,
+					var onOff = UsbBlasterDriver.UpdateFirmware(jtagCableName,
 						Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, FirmwareSubdirectory, firmwareFile));
 
 					if (onOff)
@@ -535,7 +535,7 @@ namespace AudioEngine
 			/// <returns>USB Blaster name</returns>
 			private static string FindJtagCableName(List<string[]> supportedConfigurations)
 			{
-				if (!UsbBlasterDriver.ExtractDrive(out var dictCableNameToDevices))
+				if (!UsbBlasterDriver.ReadUsbBlasterInfo(out var dictCableNameToDevices))
 				{
 					throw new CableException("Could not read USB Blaster info.");
 				}

@@ -519,7 +519,7 @@ namespace PRIRORA.AudioEngineLib
     private void EnumerateBlasters()
     {
     Dictionary<string,List<string>> blasterInfo;
-    if(UsbBlasterDriver.ExtractDrive(out blasterInfo))
+    if(UsbBlasterDriver.ReadUsbBlasterInfo(out blasterInfo))
     {
     foreach(KeyValuePair<string,List<string>> keyValuePair in blasterInfo)
     {
@@ -536,7 +536,7 @@ namespace PRIRORA.AudioEngineLib
     bool card0IsEnabled,card1IsEnabled;
     if((connection!=null)&&(args.GetBoolValueForArgument("card 0 enabled",out card0IsEnabled))&&
     (args.GetBoolValueForArgument("card 1 enabled",out card1IsEnabled)))
-    {UsbBlasterDriver.ConnectNetwork(connection,card0IsEnabled,card1IsEnabled);}
+    {UsbBlasterDriver.SetInternalBlacklightBlasters(connection,card0IsEnabled,card1IsEnabled);}
     }
     private void SetExternalBlacklightBlasters(UserArgumentValues args)
     {
@@ -544,14 +544,14 @@ namespace PRIRORA.AudioEngineLib
     bool card0IsEnabled,card1IsEnabled;
     if((connection != null)&&(args.GetBoolValueForArgument("card 0 enabled",out card0IsEnabled))&&
     (args.GetBoolValueForArgument("card 1 enabled",out card1IsEnabled)))
-    {UsbBlasterDriver.ExitOptions(connection,card0IsEnabled,card1IsEnabled);}
+    {UsbBlasterDriver.SetExternalBlacklightBlasters(connection,card0IsEnabled,card1IsEnabled);}
     }
     private void SetSoundCardBlaster(UserArgumentValues args)
     {
     Connection connection=GetSelectedConnection(args,!Options.Options.SupportsRedundantDsp);
     bool isEnabled;
     if((connection != null)&&(args.GetBoolValueForArgument("enabled",out isEnabled)))
-    {UsbBlasterDriver.OpenSolution(connection,isEnabled);}
+    {UsbBlasterDriver.SetSoundCardBlaster(connection,isEnabled);}
     }
     /// <summary>
     /// Both switches together is an error and returns null. With neither switch, the active
@@ -621,7 +621,7 @@ namespace PRIRORA.AudioEngineLib
 
     if(connection != null)
     {
-    DspLoadMonitor.CopyActivity(loadMonitor.FormatPciture(connection));
+    DspLoadMonitor.PrintLoadData(loadMonitor.RequestLoadData(connection));
     }
     }
     private void ResetLoad(UserArgumentValues args)
@@ -629,7 +629,7 @@ namespace PRIRORA.AudioEngineLib
     Connection connection=GetSelectedConnection(args);
 
     if(connection != null)
-    {loadMonitor.PublishQueue(connection);}
+    {loadMonitor.SendLoadRequest(connection);}
     }
     private void ShowNetworkStats(UserArgumentValues args)
     {

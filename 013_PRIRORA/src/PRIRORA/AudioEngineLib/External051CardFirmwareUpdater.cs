@@ -106,7 +106,7 @@ namespace PRIRORA.AudioEngineLib
 
                 updateProgress(true, "Updating firmware of external 051 card", 50);
 
-                if (UsbBlasterDriver.DeployDeployment(cable, fileName))
+                if (UsbBlasterDriver.UpdateFirmware(cable, fileName))
                 {
                     s_trace.TraceEvent(
                         TraceEventType.Information, 
@@ -148,7 +148,7 @@ namespace PRIRORA.AudioEngineLib
         private static string GetUsbBlasterCable()
         {
             Dictionary<string, List<string>> cables;
-            if (!UsbBlasterDriver.ExtractDrive(out cables))
+            if (!UsbBlasterDriver.ReadUsbBlasterInfo(out cables))
             {
                 throw new UsbBlaster.CableException("Could not read USB Blaster info.");
             }

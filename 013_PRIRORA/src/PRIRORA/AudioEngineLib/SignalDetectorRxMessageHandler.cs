@@ -17,7 +17,7 @@ namespace PRIRORA.AudioEngineLib
             m_dspConnections = dspConnections;
 
             m_dspConnections.RegisterHandler(CompositeRxMessageID.SIGNAL_DETECTORS,
-                new Connection.StubInfo(PublishQueue));
+                new Connection.StubInfo(HandleSignalDetectorsMessage));
 
             m_signalIsPresent = new bool[maxSignalDetectors];
             for (int i = 0; i < maxSignalDetectors; i++)
@@ -34,7 +34,7 @@ namespace PRIRORA.AudioEngineLib
 
 		public event MessageReveivedHandler IsSignalPresentChanged;
 
-        private void PublishQueue(RxMessage msg)
+        private void HandleSignalDetectorsMessage(RxMessage msg)
 		{
             // Reports from a connection that is not the active one are dropped, so a standby host
             // cannot change the flags.
