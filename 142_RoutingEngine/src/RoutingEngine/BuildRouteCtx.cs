@@ -68,7 +68,7 @@ namespace RoutingEngine
 
                 // Evaluated lazily: each enumeration rebuilds every route and reads the database
                 // again, so enumerate once and before disposal.
-                return ValidatedRoute.UnregisterBitmapAndDeleteImage(ValidatedSources, ValidatedDestinations).Select(BuildRoute);
+                return ValidatedRoute.PairByPosition(ValidatedSources, ValidatedDestinations).Select(BuildRoute);
             }
         }
         
@@ -113,7 +113,7 @@ namespace RoutingEngine
 
                 // When this flag is set, the behaviour decides between ReplacesExistingRoute and
                 // DstAlreadyTaken; otherwise the result is plain Ok.
-                if(res.EditStubAndDeleteImage)
+                if(res.DestReplacesExistingRoute)
                 {
                     // No behaviour given means the default one, as the routing server reads it.
                     Result result = (m_routeInfo.Behaviour ?? RoutingBehaviour.DefaultBehaviour).ShouldReplace(route) ? Result.ReplacesExistingRoute : Result.DstAlreadyTaken;

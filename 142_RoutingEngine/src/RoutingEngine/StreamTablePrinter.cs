@@ -113,7 +113,7 @@ namespace RoutingEngine
         /// Prints a heading with the domain name and stream count, then the table. If the node's
         /// host maps to no domain, only an error is printed and no streams are shown.
         /// </summary>
-        public void CopyActivity(StreamingNode node, IEnumerable<Stream> streams)
+        public void PrintNodeStreams(StreamingNode node, IEnumerable<Stream> streams)
         {
             var hostID = node.LocalID;
 
@@ -129,10 +129,10 @@ namespace RoutingEngine
             var streamArray = streams.WhereNotNull().ToArray();
 
             Console.WriteLine("Streams at {0} (total: {1})", domain.Name, streamArray.Length);
-            DeployAddin(streamArray);
+            PrintStreams(streamArray);
         }
 
-        public void DeployAddin(IEnumerable<Stream> streams)
+        public void PrintStreams(IEnumerable<Stream> streams)
         {
             Console.WriteLine(this.tabulator.Tabulate(streams, false));
             Console.WriteLine();

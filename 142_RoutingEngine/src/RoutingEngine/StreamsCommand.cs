@@ -108,12 +108,12 @@ namespace RoutingEngine
 
                 foreach (var pathway in pathways)
                 {
-                    this.streamTabulator.DeployAddin(pathway);
+                    this.streamTabulator.PrintStreams(pathway);
                 }
             }
             else
             {
-                this.streamTabulator.DeployAddin(new[]
+                this.streamTabulator.PrintStreams(new[]
                 {
                     stream
                 });
@@ -144,7 +144,7 @@ namespace RoutingEngine
             }
 
             // The node-name branch also applies the kind and terminal filters.
-            this.streamTabulator.CopyActivity(node, SelectStreams(node, argv));
+            this.streamTabulator.PrintNodeStreams(node, SelectStreams(node, argv));
             return true;
         }
 
@@ -153,7 +153,7 @@ namespace RoutingEngine
             foreach (var node in RouterExtensions.GetStreamingNodes(this.router))
             {
                 var nodeForClosure = node;
-                this.streamTabulator.CopyActivity(node, SelectStreams(nodeForClosure, argv));
+                this.streamTabulator.PrintNodeStreams(node, SelectStreams(nodeForClosure, argv));
             }
         }
 

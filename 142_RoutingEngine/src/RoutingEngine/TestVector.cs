@@ -9,7 +9,7 @@ namespace RoutingEngine
     {
         private const string RestrictionReason = "restricted by the Allowed Devices list";
 
-        public Result FindDialogAndDeleteImage(Route route) {
+        public Result CheckRestrictions(Route route) {
             // A route is refused if either endpoint is restricted; the destination is checked
             // first.
             if (IsRestricted(route.Destination.Address) || IsRestricted(route.Source.Address)) {
@@ -19,7 +19,7 @@ namespace RoutingEngine
             return Result.Ok;
         }
 
-        public bool ChangeBuilderAndDeleteImage(AddressedRoutesSpecifier specifier, out string reason) {
+        public bool IsAnyAddressRestricted(AddressedRoutesSpecifier specifier, out string reason) {
             reason = string.Empty;
             // Stops at the first restricted address among sources and then destinations; reason
             // stays empty when it returns false.

@@ -44,17 +44,17 @@ namespace RoutingEngine
       get
       {
         if (Source == null || Dest == null) return false;
-        return (Source.Result == Result.Ok) && ((Dest.Result == Result.Ok) || EditStubAndDeleteImage);
+        return (Source.Result == Result.Ok) && ((Dest.Result == Result.Ok) || DestReplacesExistingRoute);
       }
     }
-    public bool EditStubAndDeleteImage
+    public bool DestReplacesExistingRoute
     {
       get
       {
         return (Dest != null) && (Dest.Result == Result.ReplacesExistingRoute);
       }
     }
-    public static IEnumerable<ValidatedRoute> UnregisterBitmapAndDeleteImage(ValidatedSources sources, ValidatedDestinations dests)
+    public static IEnumerable<ValidatedRoute> PairByPosition(ValidatedSources sources, ValidatedDestinations dests)
     {
       PriroraAssert.Assert(sources != null);
       PriroraAssert.Assert(dests != null);

@@ -361,11 +361,11 @@ namespace PRIRORA.RoutingEngine
 			}
 
 			// Test vector
-			Result tvStatus = Singleton<global::RoutingEngine.TestVector>.Instance.FindDialogAndDeleteImage(this);
+			Result tvStatus = Singleton<global::RoutingEngine.TestVector>.Instance.CheckRestrictions(this);
 			if (tvStatus == Result.Ok)
 			{
 				// Propagate to open streams
-				tvStatus = router.RouteStreamer.FormatMethodAndDeleteImage(this);
+				tvStatus = router.RouteStreamer.ConfigureStreams(this);
 			}
 			if (tvStatus != Result.Ok)
 			{
@@ -412,7 +412,7 @@ namespace PRIRORA.RoutingEngine
 			}
 
 			// Tell the router to close streams
-			Result rc = router.RouteStreamer.DisablePathAndDeleteImage(this);
+			Result rc = router.RouteStreamer.ReleaseStreams(this);
 			if (rc != Result.Ok)
 			{
 				router.Trace.TraceEvent(
@@ -449,7 +449,7 @@ namespace PRIRORA.RoutingEngine
 			}
 
 			// Tell the router to close the route
-			Result rc = router.RouteStreamer.DisablePathAndDeleteImage(this);
+			Result rc = router.RouteStreamer.ReleaseStreams(this);
 			if (rc != Result.Ok)
 			{
 				router.Trace.TraceEvent(

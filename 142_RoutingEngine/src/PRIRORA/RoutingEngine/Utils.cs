@@ -190,7 +190,7 @@ namespace PRIRORA.RoutingEngine {
         #region Methods
         /// <summary>Unmakes all routes belonging to the local routing client.</summary>
         public void UnmakeAllRoutes() {
-            var activity = CopyActivity();
+            var activity = NextActivityId();
             var count = RouteDatabase.Instance.GetRoutesOfClient(NetManager.Instance.LocalId).Length;
             Trace.TraceEvent(TraceEventType.Information, activity, "Starting to unmake all routes belonging to the local routing client (current: {0}).", count);
             // The routes are counted before and after disposal only for the trace. The count uses
@@ -205,7 +205,7 @@ namespace PRIRORA.RoutingEngine {
         /// <param name="reportFailuresAction">Action receiving failure reports.</param>
         public void UnmakeAllRoutesWithinDomain(Address scopeAddress, Action<string> reportFailuresAction) {
             PriroraAssert.Assert(reportFailuresAction != null, "reportFailuresAction != null");
-            var activity = CopyActivity();
+            var activity = NextActivityId();
             var domain = NetManager.Instance.Domains.Lookup(scopeAddress);
             // An address outside every known domain is rejected before any route is touched.
             if (domain == null) {
@@ -220,7 +220,7 @@ namespace PRIRORA.RoutingEngine {
 
         /// <summary>Drops all routes of the local routing client that leave or enter the local host.</summary>
         public void DropExternalRoutes() {
-            var activity = CopyActivity();
+            var activity = NextActivityId();
             // The selection is materialised before DropRoutes so the set that is dropped is the
             // same one that was counted.
             var routes = RouteDatabase.Instance.GetRoutesOfClient(_localClientId).Where(IsExternal).ToArray();
@@ -236,7 +236,7 @@ namespace PRIRORA.RoutingEngine {
         #region helpers
         /// <summary>Gets an inner sequence number.</summary>
         /// <returns>The sequence number the calling task has assigned to it.</returns>
-        private int CopyActivity() {
+        private int NextActivityId() {
             // The lock makes the increment atomic so concurrent callers get distinct activity ids;
             // for example, two calls starting with _activity at 5 return 5 and 6.
             int ret;

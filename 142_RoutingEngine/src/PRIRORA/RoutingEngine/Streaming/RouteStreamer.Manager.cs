@@ -61,7 +61,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         /// A path that already has streams is treated as configured and left as it is, so calling
         /// this twice does not double the usage.
         /// </summary>
-        internal Result FormatMethodAndDeleteImage(Route route)
+        internal Result ConfigureStreams(Route route)
         {
             if (route.Path == null)
             {
@@ -77,7 +77,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         /// Each stream is handed back to its node before the path drops them. A node that has since
         /// deregistered is skipped.
         /// </summary>
-        internal Result DisablePathAndDeleteImage(Route route)
+        internal Result ReleaseStreams(Route route)
         {
             foreach (var stream in route.Path.Streams)
             {
