@@ -49,7 +49,7 @@ namespace Project
     /// <summary>
     /// Should we try to restore data to this client (or are we already in the attempts because of other clients)
     /// </summary>
-    public bool DeployAddin(ProxyClientDetails client)
+    public bool IsRestoreUnderway(ProxyClientDetails client)
     {
       // A non-zero attempt count means restore work is already under way for this client.
       return m_restoreTracker.GetRestoreCount(client.TagName) > 0;
@@ -58,7 +58,7 @@ namespace Project
     /// <summary>
     /// Should we restore the venue (do we have data?)
     /// </summary>
-    public bool SaveConfig(ProxyClientDetails client, RestartSourceInfo parameters)
+    public bool ShouldRestore(ProxyClientDetails client, RestartSourceInfo parameters)
     {
       // Should we wait for the local audio to restore first?
       bool mainAudioCompletedFirst = StateChecksGoodToContinue(client);
@@ -76,7 +76,7 @@ namespace Project
       // Log a message if there is no backup data
       if (!parameters.ListDeployment)
       {
-        DeployFunction(client, parameters);
+        ReportNotRestoring(client, parameters);
       }
 
       return canRestore;
@@ -85,7 +85,7 @@ namespace Project
     /// <summary>
     /// Log a warning that we are not restoring data for some reason
     /// </summary>
-    public void DeployFunction(ProxyClientDetails client, RestartSourceInfo parameters)
+    public void ReportNotRestoring(ProxyClientDetails client, RestartSourceInfo parameters)
     {
       // Message details
       string not = "Cannot";
@@ -136,7 +136,7 @@ namespace Project
     /// <summary>
     /// Start tracking a restore attempt for this client
     /// </summary>
-    public void TestNode(ProxyClientDetails client)
+    public void RecordRestoreAttempt(ProxyClientDetails client)
     {
       // For the local Audio Server the indicator file is written before the attempt, so a crash
       // mid-restore leaves it in place and blocks the next restore.
@@ -157,7 +157,7 @@ namespace Project
       }
     }
 
-    public string UpdateReference(ProxyClientDetails client)
+    public string DescribeAttempt(ProxyClientDetails client)
     {
       return CopyFailureDueToRemErrRetrySymbol(client) ? "single attempt" : $"attempt {m_restoreTracker.GetRestoreCount(client.TagName)} of {MaxRetries} ({client.TagName})";
     }
@@ -165,7 +165,7 @@ namespace Project
     /// <summary>
     /// Take action when this client is restored (or not)
     /// </summary>
-    public void CopyOptions(ProxyClientDetails client)
+    public void RecordRestoreSuccess(ProxyClientDetails client)
     {
       // On completion the local Audio Server's indicator is handled instead of the remote counter.
       if (CopyFailureDueToRemErrRetrySymbol(client))
@@ -180,7 +180,7 @@ namespace Project
     /// <summary>
     /// Clear the remote restore failed indicator (if present)
     /// </summary>
-    public void InsertEditor()
+    public void ClearRestoringFile()
     {
       // Only deletes when the file exists; a deletion failure is logged and not rethrown.
       if (CopyFailureDueToLocalErr())

@@ -299,7 +299,7 @@ namespace Project
     /// <returns>True if the showfile is on a missing USB drive</returns>
     private bool IsZipDataMissing()
     {
-      bool noLocalClients = !Singleton<Project>.Instance.Server.Clients.DisposeSymbol();
+      bool noLocalClients = !Singleton<Project>.Instance.Server.Clients.IsLocalFrontPanelReady();
       // The drive counts as missing only when no client is local to the server; with a local
       // client present, this always returns false.
       return (this.ZipDataOnUsb && (!this.zipDataExists)) &

@@ -120,7 +120,7 @@ namespace Project
      /// </summary>
      /// <param name="remoteHostIp">The IP address of the host whose clients' tags are removed</param>
      /// <returns>True if any tag was removed.</returns>
-     public bool SaveConfig(string remoteHostIp)
+     public bool RemoveTagsForMachine(string remoteHostIp)
      {
       if (string.IsNullOrWhiteSpace(remoteHostIp))
       {

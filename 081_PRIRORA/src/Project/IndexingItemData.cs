@@ -23,11 +23,11 @@ namespace Project
 		#region Members
 
 		/// <summary>
-		/// Children already applied; CopyOptions rebuilds this list in natural name order.
+		/// Children already applied; ApplyRequests rebuilds this list in natural name order.
 		/// </summary>
 		private List<IProjectItem> dependentItems;
 		/// <summary>
-		/// Pending changes, at most one per child name, kept until CopyOptions applies and clears
+		/// Pending changes, at most one per child name, kept until ApplyRequests applies and clears
 		/// them.
 		/// </summary>
 		private readonly List<ChildItemRequest> requests;
@@ -88,7 +88,7 @@ namespace Project
 		/// </summary>
 		/// <param name="request">The request.</param>
 		/// <exception cref="InvalidOperationException">Indexed child item cannot have different Major data version to parent.</exception>
-		public void UpdateReference(ChildItemRequest request)
+		public void CreateRequest(ChildItemRequest request)
 		{
 			// Throws a NullReferenceException before validation if request or its RequestedItem is
 			// null.
@@ -150,7 +150,7 @@ namespace Project
 					// Switch
 					requests.Remove(existingRequest);
 					// Replacing rather than cancelling means Add then Remove of a new name leaves
-					// a Remove for an item that is not applied; CopyOptions then removes nothing.
+					// a Remove for an item that is not applied; ApplyRequests then removes nothing.
 					requests.Add(request);
 				}
 			}
@@ -160,7 +160,7 @@ namespace Project
 		/// Copies all options from the existing requests into the real options of the dependent items.
 		/// This should be used once the requests are complete to move the changes into the real options.
 		/// </summary>
-		public void CopyOptions()
+		public void ApplyRequests()
 		{
 			// Any type other than Remove is applied as an add, so an add of an existing name would
 			// give two entries.
@@ -187,13 +187,13 @@ namespace Project
             dependentItems = dependentItems.OrderBy(item => item.Name(), NaturalSortComparer.AscendingCaseSensitive).ToList();
 		}
 
-	    public override IEnumerable<ItemStatusData> GetTreeNodes()
+	    public override IEnumerable<ItemStatusData> GetItemStatuses()
 		{
 			// The parent node comes first, followed by applied children, then pending requests.
-			var item = new List<ItemStatusData>{ CreateTreeNode(Item, ProjectItemType.PackageData) };
+			var item = new List<ItemStatusData>{ CreateItemStatus(Item, ProjectItemType.PackageData) };
 
 			// ToList takes a snapshot so the children are iterated over a copy.
-			dependentItems.ToList().ForEach(child => item.Add(CreateTreeNode(child, ProjectItemType.PackageOutsideScope)));
+			dependentItems.ToList().ForEach(child => item.Add(CreateItemStatus(child, ProjectItemType.PackageOutsideScope)));
 
 			foreach (var request in requests)
 			{

@@ -54,10 +54,10 @@ namespace Project
 		/// Gets the tree nodes describing the status of this item.
 		/// </summary>
 		/// <returns></returns>
-		public virtual IEnumerable<ItemStatusData> GetTreeNodes()
+		public virtual IEnumerable<ItemStatusData> GetItemStatuses()
 		{
 			// Items without children show as a single File node.
-			return new List<ItemStatusData> { CreateTreeNode(Item, ProjectItemType.File) };
+			return new List<ItemStatusData> { CreateItemStatus(Item, ProjectItemType.File) };
 		}
 
 		/// <summary>
@@ -86,7 +86,7 @@ namespace Project
 		/// <param name="item"></param>
 		/// <param name="dataNodeType"></param>
 		/// <returns></returns>
-		protected ItemStatusData CreateTreeNode(IProjectItem item, ProjectItemType dataNodeType)
+		protected ItemStatusData CreateItemStatus(IProjectItem item, ProjectItemType dataNodeType)
 		{
 			// ClientName is always empty text so tree rows never carry a client.
 			return new ItemStatusData

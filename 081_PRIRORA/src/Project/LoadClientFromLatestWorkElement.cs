@@ -37,17 +37,17 @@ namespace Project
             {
                 var fileInfo = new RestartSourceInfo(ts);
 
-                if (this.savedInfo.SaveConfig(this.clientDetails, fileInfo))
+                if (this.savedInfo.ShouldRestore(this.clientDetails, fileInfo))
                 {
                     //has data, restore it
-                    this.savedInfo.TestNode(this.clientDetails);
+                    this.savedInfo.RecordRestoreAttempt(this.clientDetails);
                     this.RestoreFromSavedData(fileInfo);
                 }
                 else
                 {
                     this.ClearClients();
                 }
-                this.savedInfo.CopyOptions(this.clientDetails);
+                this.savedInfo.RecordRestoreSuccess(this.clientDetails);
 
             }
             catch (Exception ex)
@@ -103,7 +103,7 @@ namespace Project
                 pathStr = fileInfo.CurZipDataPath;
             }
             var msg = "Restoring last " + saveType + " data to " + this.clientDetails.TagName + " from " + pathStr + " (" + fileInfo.CurZipDataPath + ") " +
-                   this.savedInfo.UpdateReference(this.clientDetails);
+                   this.savedInfo.DescribeAttempt(this.clientDetails);
             ts.TraceEvent(TraceEventType.Information, 0, msg);
         }
 

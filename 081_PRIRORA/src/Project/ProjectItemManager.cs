@@ -25,7 +25,7 @@ namespace Project
 
         /// <summary>
         /// Every public member that reads or replaces registeredItems takes this lock, including
-        /// ListEmulator, which swaps in a new list.
+        /// ApplyProjectItemOrderList, which swaps in a new list.
         /// </summary>
         readonly object syncObject = new object();    //for thread locking
 
@@ -41,7 +41,7 @@ namespace Project
         /// duplicate names are rejected, and a name ending in '#' is registered as an indexed
         /// parent.
         /// </summary>
-        public void FormatPciture(IProjectItem item, MementoSerializationScheme defaultScheme, bool datalessItem = false)
+        public void AddProjectItem(IProjectItem item, MementoSerializationScheme defaultScheme, bool datalessItem = false)
         {
             lock (this.syncObject)
             {
@@ -87,7 +87,7 @@ namespace Project
         /// indexed parent, it goes into the child list; on any other item the flag is ignored and
         /// it goes into the item's own list.
         /// </summary>
-        public void CopyActivity(IProjectItem item, IMementoSerializer serializer, bool childSerializer)
+        public void AddSerializer(IProjectItem item, IMementoSerializer serializer, bool childSerializer)
         {
             lock (this.syncObject)
             {
@@ -126,7 +126,7 @@ namespace Project
         /// not end in '#' is routed through its parent to the child default scheme. It throws when
         /// nothing matches, including when no default scheme has a registered serializer.
         /// </summary>
-        public IMementoSerializer DeployAddin(string itemName)
+        public IMementoSerializer GetDefaultSerializer(string itemName)
         {
             lock (this.syncObject)
             {
@@ -158,10 +158,10 @@ namespace Project
         }
 
         /// <summary>
-        /// Same routing as DeployAddin, but it returns the whole list and throws when the resolved
+        /// Same routing as GetDefaultSerializer, but it returns the whole list and throws when the resolved
         /// list is empty.
         /// </summary>
-        public IEnumerable<IMementoSerializer> SaveConfig(string itemName)
+        public IEnumerable<IMementoSerializer> GetSerializers(string itemName)
         {
             lock (this.syncObject)
             {
@@ -191,10 +191,10 @@ namespace Project
         }
 
         /// <summary>
-        /// Sets the scheme DeployAddin uses for the children of an indexed parent. The name check
+        /// Sets the scheme GetDefaultSerializer uses for the children of an indexed parent. The name check
         /// comes before the lookup, so a registered non-indexed item fails on the name check.
         /// </summary>
-        public void DeployFunction(IProjectItem item, MementoSerializationScheme childDefaultScheme)
+        public void SetIndexedItemDefaultSerializationScheme(IProjectItem item, MementoSerializationScheme childDefaultScheme)
         {
             // Ensure item is  registered and is a container
             lock (this.syncObject)
@@ -220,7 +220,7 @@ namespace Project
         /// split into a parent "X#" and an index of at least 1, and the parent must already be
         /// registered.
         /// </summary>
-        public void ListDeployment(IProjectItem item, RequestType requestType)
+        public void CreateIndexedProjectItemRequest(IProjectItem item, RequestType requestType)
         {
             traceSource.TraceEvent(TraceEventType.Information, 0, "CreateIndexedProjectItemRequest: {0} => {1}", new object[]
             {
@@ -243,7 +243,7 @@ namespace Project
 
                 if (addinPluginParent != null)
                 {
-                    addinPluginParent.UpdateReference(new ChildItemRequest
+                    addinPluginParent.CreateRequest(new ChildItemRequest
                     {
                         RequestedItem = item,
                         ItemRequestType = requestType
@@ -259,7 +259,7 @@ namespace Project
         /// Returns the first item, in load order, that any record resolves for the name, along with
         /// the record that owns it. Both are null when nothing matches.
         /// </summary>
-        public IProjectItem TestNode(string itemName, out ItemData itemData)
+        public IProjectItem GetProjectItem(string itemName, out ItemData itemData)
         {
             lock (this.syncObject)
             {
@@ -280,20 +280,20 @@ namespace Project
             return null;
         }
 
-        public IProjectItem TestNode(string itemName)
+        public IProjectItem GetProjectItem(string itemName)
         {
             ItemData projectItemData;
-            return this.TestNode(itemName, out projectItemData);
+            return this.GetProjectItem(itemName, out projectItemData);
         }
 
         /// <summary>
         /// Tells every indexed parent to process its pending work. Other records are not affected.
         /// </summary>
-        public void UpdateReference()
+        public void ApplyIndexedItemRequests()
         {
             lock (this.syncObject)
             {
-                this.registeredItems.OfType<IndexingItemData>().ToList<IndexingItemData>().ForEach(parent => parent.CopyOptions());
+                this.registeredItems.OfType<IndexingItemData>().ToList<IndexingItemData>().ForEach(parent => parent.ApplyRequests());
             }
         }
 
@@ -301,13 +301,13 @@ namespace Project
         /// Builds a new list each call, so callers can change the result without touching the
         /// registry. Entries come in load order.
         /// </summary>
-        public List<ItemStatusData> CopyOptions()
+        public List<ItemStatusData> GetItemStatuses()
         {
             List<ItemStatusData> dataList = new List<ItemStatusData>();
 
             lock (this.syncObject)
             {
-                this.registeredItems.ForEach(data => dataList.AddRange(data.GetTreeNodes()));
+                this.registeredItems.ForEach(data => dataList.AddRange(data.GetItemStatuses()));
             }
 
             return dataList;
@@ -316,7 +316,7 @@ namespace Project
         /// <summary>
         /// Replaces any previous callback; only one callback is kept per item.
         /// </summary>
-        public void InsertEditor(IProjectItem item, SerializationSchemeDelegate callback)
+        public void RegisterSerializationSchemeCallback(IProjectItem item, SerializationSchemeDelegate callback)
         {
             lock (this.syncObject)
             {
@@ -332,10 +332,10 @@ namespace Project
         }
 
         /// <summary>
-        /// Unlike InsertEditor, this resolves by name, so a child item gets its parent's callback.
+        /// Unlike RegisterSerializationSchemeCallback, this resolves by name, so a child item gets its parent's callback.
         /// It returns null instead of throwing when none is set.
         /// </summary>
-        public SerializationSchemeDelegate DisposeSymbol(IProjectItem item)
+        public SerializationSchemeDelegate GetSerializationSchemeCallback(IProjectItem item)
         {
             SerializationSchemeDelegate result;
             lock (this.syncObject)
@@ -354,9 +354,9 @@ namespace Project
             return result;
         }
 
-        public IEnumerable<string> ExitEmulator()
+        public IEnumerable<string> GetItemNames()
         {
-            return this.CopyOptions().ConvertAll<string>(statusData => statusData.ItemName);
+            return this.GetItemStatuses().ConvertAll<string>(statusData => statusData.ItemName);
         }
 
         /// <summary>
@@ -364,7 +364,7 @@ namespace Project
         /// orderList are dropped from the registry entirely. Unknown names are traced and skipped,
         /// and a duplicate name asserts and keeps its first position.
         /// </summary>
-        public void ListEmulator(IEnumerable<string> orderList)
+        public void ApplyProjectItemOrderList(IEnumerable<string> orderList)
         {
             lock (this.syncObject)
             {

@@ -90,7 +90,7 @@ namespace Project
                         // through UpdateClientList.
                         client.Channel.Faulted += ChannelOnFaulted;
                         client.Channel.Closing += ChannelOnClosing;
-                        clientManager.DisposeTemplate(client);
+                        clientManager.AddRemoteProxyClient(client);
                     }
                     else
                     {
@@ -123,7 +123,7 @@ namespace Project
                 {
                     Trace.TraceEvent(TraceEventType.Information, 0, "Unsubscribe from ID:{0}", sessionID);
 
-                    clientManager.EnableDatabase(sessionID); // method also disposes of template, and shuts duplex client down properly
+                    clientManager.UnsubscribeClient(sessionID); // method also disposes of template, and shuts duplex client down properly
                 }
             }
             catch (Exception exception)
@@ -166,7 +166,7 @@ namespace Project
 
                     // Null when no client with this session is known, for example after it
                     // unsubscribed.
-                    ProxyClient proxyClient = clientManager.DeployView(sessionID);
+                    ProxyClient proxyClient = clientManager.GetProxyClientFromGuid(sessionID);
                     if (proxyClient != null)
                         proxyClient.ReceiveRequestReply(clientWorkRequest);
                     else
@@ -190,7 +190,7 @@ namespace Project
         {
             lock (objectLock)
             {
-                this.clientManager.EditXmlFile(client, callback);
+                this.clientManager.AddAppLocalProxyClient(client, callback);
             }
         }
 
@@ -230,7 +230,7 @@ namespace Project
             lock (objectLock)
             {
                 if (channel != null)
-                    this.clientManager.ChangeAssistant(channel);
+                    this.clientManager.FireProxyClientCommsDown(channel);
             }
         }
         #endregion Private

@@ -101,10 +101,10 @@ namespace Project
 			args.GetValueForArgument("dest", out dst);
 
 			Console.WriteLine("Copy {0} to {1}", src, dst);
-			var cltSrc = Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.ListEmulator(src);
-			var cltDst = Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.ListEmulator(dst);
+			var cltSrc = Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.GetProxyClientByTag(src);
+			var cltDst = Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.GetProxyClientByTag(dst);
 
-			// ListEmulator returns null for an unknown client name. Both clients must resolve
+			// GetProxyClientByTag returns null for an unknown client name. Both clients must resolve
 			// before any copy is attempted.
 			if (cltSrc == null || cltDst == null)
 			{
@@ -160,7 +160,7 @@ namespace Project
 		{
 			Console.WriteLine("Current project path is {0} {1}", Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.State.ProjectPath,
 				Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.State.ProjectPathValid ? "" : "(File does not exist)");
-			Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.HideFunction();
+			Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.DumpClients();
 		}
 
 		private void CheckUnsaved()

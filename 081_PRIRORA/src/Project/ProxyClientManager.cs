@@ -78,7 +78,7 @@ namespace Project
 
                 // hostIpAddress is passed on even when registration failed, so the tag table
                 // starts with whatever the out parameter holds. OnIpAddressChange corrects it
-                // later through UpdateReference.
+                // later through UpdateLocalServerIp.
                 DataAssignments = new ClientTagAssignments(hostIpAddress);
 
                 ConnectedProxies = new ProxyClientConnections();
@@ -92,7 +92,7 @@ namespace Project
             }
 
             // RestoreInfo is created outside the lock, after the handlers are attached.
-            // DisposeSymbol and IsUnassignedShowfileFollower read it without any null check.
+            // IsLocalFrontPanelReady and IsUnassignedShowfileFollower read it without any null check.
             RestoreInfo = new ClientRestoreInfo();
         }
 
@@ -102,7 +102,7 @@ namespace Project
         /// InSyncWithLoadedData is reset on the live clients before they are cloned, so the reset
         /// lasts beyond this call. The copies returned all show false.
         /// </summary>
-        public List<ProxyClient> TestNode()
+        public List<ProxyClient> ResetSyncAndGetActiveProxyClients()
         {
             lock (syncRoot)
             {
@@ -117,7 +117,7 @@ namespace Project
                 return CloneAll(proxyClients);
             }
         }
-        public List<ProxyClient> UpdateReference()
+        public List<ProxyClient> GetUnassignedShowfileFollowers()
         {
             lock (syncRoot)
             {
@@ -128,7 +128,7 @@ namespace Project
                 return CloneAll(proxyClients);
             }
         }
-        public IEnumerable<ProxyClient> CopyOptions()
+        public IEnumerable<ProxyClient> GetActiveProxyClients()
         {
             lock (syncRoot)
             {
@@ -151,7 +151,7 @@ namespace Project
         /// HasLocalFrontPanel takes the lock, but RestoreInfo.CopyActivity is read after the lock
         /// has been released.
         /// </summary>
-        public bool DisposeSymbol()
+        public bool IsLocalFrontPanelReady()
         {
             return HasLocalFrontPanel() && !RestoreInfo.CopyActivity;
         }
@@ -160,7 +160,7 @@ namespace Project
         /// All returns true when no client is on the host address. The address is taken from
         /// ListDeployment each time, so it follows host address changes.
         /// </summary>
-        public bool ExitEmulator()
+        public bool AreHostClientsInSync()
         {
             lock (syncRoot)
             {
@@ -174,7 +174,7 @@ namespace Project
         /// tagName must not be null, because Equals is called on it. If no client matches, the
         /// result is null.
         /// </summary>
-        public ProxyClient ListEmulator(string tagName)
+        public ProxyClient GetProxyClientByTag(string tagName)
         {
             lock (syncRoot)
             {
@@ -185,7 +185,7 @@ namespace Project
                 return proxyClient?.Clone();
             }
         }
-        internal ProxyClient DeployView(Guid uniqueId)
+        internal ProxyClient GetProxyClientFromGuid(Guid uniqueId)
         {
             lock (syncRoot)
             {
@@ -196,7 +196,7 @@ namespace Project
         /// Duplicate IPs within the group are allowed only when the client is in this host's own
         /// network group.
         /// </summary>
-        internal void EditXmlFile(Client client, IProjectServiceCallback callback)
+        internal void AddAppLocalProxyClient(Client client, IProjectServiceCallback callback)
         {
             lock (syncRoot)
             {
@@ -212,7 +212,7 @@ namespace Project
                 ConnectedProxies.AddProxyClient(proxyClient);
             }
         }
-        internal void DisposeTemplate(NetworkProxyClient proxyClient)
+        internal void AddRemoteProxyClient(NetworkProxyClient proxyClient)
         {
             lock (syncRoot)
             {
@@ -222,7 +222,7 @@ namespace Project
                 ConnectedProxies.AddProxyClient(proxyClient);
             }
         }
-        internal void ChangeAssistant(IContextChannel channel)
+        internal void FireProxyClientCommsDown(IContextChannel channel)
         {
             lock (syncRoot)
             {
@@ -233,7 +233,7 @@ namespace Project
         /// The client is looked up before removal so its details can still be checked afterwards.
         /// If the id is unknown, nothing happens and no unsubscribe is raised.
         /// </summary>
-        public void EnableDatabase(Guid uniqueId)
+        public void UnsubscribeClient(Guid uniqueId)
         {
             lock (syncRoot)
             {
@@ -260,7 +260,7 @@ namespace Project
                 }
             }
         }
-        public bool ConnectSolution(TagAssignmentData tagData)
+        public bool AddTagForRemote(TagAssignmentData tagData)
         {
             lock (syncRoot)
             {
@@ -273,7 +273,7 @@ namespace Project
             }
         }
 
-        public bool ResolveStream(TagAssignmentData tagData)
+        public bool RemoveTag(TagAssignmentData tagData)
         {
             lock (syncRoot)
             {
@@ -288,7 +288,7 @@ namespace Project
         /// Both collections are printed while the lock is held, so their contents cannot change
         /// partway through.
         /// </summary>
-        public void HideFunction()
+        public void DumpClients()
         {
             lock (syncRoot)
             {
@@ -303,7 +303,7 @@ namespace Project
         /// Only LocalCallbackProxyClient clients, the locally added ones, get the new address.
         /// Remote clients keep the address they connected from.
         /// </summary>
-        public void ResolveForm(string ipAddress)
+        public void ChangeLocalIpAddress(string ipAddress)
         {
             trace.TraceEvent(TraceEventType.Warning, 0, "IpAddressChange called, remaking local client assignments with IP address {0}", ipAddress);
             lock (syncRoot)
@@ -389,7 +389,7 @@ namespace Project
                 }
 
                 // For a local client, its slot entry is removed from the tag table. This undoes
-                // the CopyActivity call made in OnProxyClientAdded.
+                // the AddTag call made in OnProxyClientAdded.
                 if (proxyClient.Details.IsLocal)
                 {
                     // Remove the tag from Manager_host if a local panel has disconnected.
@@ -408,7 +408,7 @@ namespace Project
             {
                 trace.TraceEvent(TraceEventType.Information, 0, "OnProxyClientAdded called on client {0}", proxyClient);
 
-                // For local clients, CopyActivity is called with false, while ConnectSolution,
+                // For local clients, AddTag is called with false, while AddTagForRemote,
                 // used for remote requests, passes true. A false result means no slot could be
                 // joined to the showfile.
                 if (proxyClient.Details.IsLocal)
@@ -576,7 +576,7 @@ namespace Project
                 // Assert - NewIpAddress is never null or an empty string.
                 if (e.NewIpAddress.Equals(e.OldIpAddress) == false)
                 {
-                    ResolveForm(e.NewIpAddress);
+                    ChangeLocalIpAddress(e.NewIpAddress);
 
                     // Client tag name connection relations between Manager_host IP address and 127.0.0.1
                     // are not retained by ConnectedProxies. When restarting tag assigner with an
@@ -601,12 +601,12 @@ namespace Project
             OnIpAddressChange(sender, e);
         }
         /// <summary>
-        /// A showfile follower counts as unassigned when RestoreInfo.DeployAddin returns false for
+        /// A showfile follower counts as unassigned when RestoreInfo.IsRestoreUnderway returns false for
         /// its details.
         /// </summary>
         bool IsUnassignedShowfileFollower(ProxyClient proxyClient)
         {
-            return proxyClient.Details.CommandBehaviour == ClientDataBehaviour.DataOriginator && !RestoreInfo.DeployAddin(proxyClient.Details);
+            return proxyClient.Details.CommandBehaviour == ClientDataBehaviour.DataOriginator && !RestoreInfo.IsRestoreUnderway(proxyClient.Details);
         }
         bool IsOnHostAddress(ProxyClient proxyClient)
         {

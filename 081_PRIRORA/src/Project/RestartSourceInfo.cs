@@ -150,8 +150,8 @@ namespace Project
 
     bool IsZipDataMissingDuringBoot()
     {
-      // ExitEmulator returning false is read as clients being present.
-      bool anyClientsExist = !Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.ExitEmulator();
+      // AreHostClientsInSync returning false is read as clients being present.
+      bool anyClientsExist = !Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.AreHostClientsInSync();
       // Missing means on USB, file not found and clients present.
       return ZipDataOnUsb && !m_previousLoadComplete && anyClientsExist;
     }

@@ -31,7 +31,7 @@ namespace Project
 
             // The copy only runs after the base save has written the temp folder.
             copyToBackground.Run();
-            Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.RestoreInfo.InsertEditor();
+            Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.RestoreInfo.ClearRestoringFile();
         }
     }
 }

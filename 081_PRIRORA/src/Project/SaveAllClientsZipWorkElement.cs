@@ -41,7 +41,7 @@ namespace Project
             ConvertLegacyDirectoryNames();
             zipElement.Run();
 
-            Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.RestoreInfo.InsertEditor();
+            Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.Clients.RestoreInfo.ClearRestoringFile();
         }
 
         private void ConvertLegacyDirectoryNames()

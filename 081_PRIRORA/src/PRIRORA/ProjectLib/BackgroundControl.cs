@@ -482,9 +482,9 @@ namespace PRIRORA.ProjectLib
         /// false otherwise.</returns>
         private bool BackgroundCheckIsEnabled()
         {
-            // DisposeSymbol is taken here as the clients-ready test; a false result skips the
+            // IsLocalFrontPanelReady is taken here as the clients-ready test; a false result skips the
             // whole pass.
-            bool clientsOk = Singleton<Project>.Instance.Server.Clients.DisposeSymbol();
+            bool clientsOk = Singleton<Project>.Instance.Server.Clients.IsLocalFrontPanelReady();
 
             // Note: Server is always considered valid for background checks
 

@@ -10,7 +10,7 @@ namespace PRIRORA.ProjectLib
   public class CheckClientsUnsavedCommand : ServerCommand
   {
     public CheckClientsUnsavedCommand()
-      : base("Check clients for unsaved data", Singleton<Project>.Instance.Server.Clients.UpdateReference())
+      : base("Check clients for unsaved data", Singleton<Project>.Instance.Server.Clients.GetUnassignedShowfileFollowers())
     {
       NeedsModalDialog = false;
       NeedsStatusBarIndicator = false;

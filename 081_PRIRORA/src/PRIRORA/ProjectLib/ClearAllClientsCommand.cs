@@ -9,7 +9,7 @@ namespace PRIRORA.ProjectLib
   public class ClearAllClientsCommand : ServerCommand
   {
     public ClearAllClientsCommand()
-      : base("Clear all clients", Singleton<Project>.Instance.Server.Clients.TestNode())
+      : base("Clear all clients", Singleton<Project>.Instance.Server.Clients.ResetSyncAndGetActiveProxyClients())
     {
       NeedsModalDialog = true;
       NeedsStatusBarIndicator = true;

@@ -70,7 +70,7 @@ namespace PRIRORA.ProjectLib
         {
             lock (m_CriticalSection)
             {
-                m_InboundUrlQuery.UpdateReference();
+                m_InboundUrlQuery.ApplyIndexedItemRequests();
             }
         }
 
@@ -104,7 +104,7 @@ namespace PRIRORA.ProjectLib
                 // The serializer is looked up by item name. The scheme written into the header
                 // comes from this serializer, and on load that header is what picks the serializer
                 // when no scheme callback is registered.
-                IMementoSerializer serializer = m_InboundUrlQuery.DeployAddin(projectItem.Name());
+                IMementoSerializer serializer = m_InboundUrlQuery.GetDefaultSerializer(projectItem.Name());
                 byte[] toplevelData = serializer.Serialize(projectItemMemento);
                 byte[] header = ClientDataHeader.MakeDataHeader(projectItemMemento, serializer.Scheme);
                 TraceSource.TraceEvent(TraceEventType.Verbose, 0, "SaveAndSerializeItemMemento: using {0} item {1}", serializer.Scheme, projectItem.Name());
@@ -151,11 +151,11 @@ namespace PRIRORA.ProjectLib
             MementoSerializationScheme scheme;
             IMementoSerializer serializer;
 
-            IEnumerable<IMementoSerializer> serializers = m_InboundUrlQuery.SaveConfig(projectItem.Name());
+            IEnumerable<IMementoSerializer> serializers = m_InboundUrlQuery.GetSerializers(projectItem.Name());
 
             // before anything else, look for a registered serialization scheme callback for the item
             // if there is one, use its scheme.  otherwise, fallback to the scheme in the data header
-            SerializationSchemeDelegate schemeCb = m_InboundUrlQuery.DisposeSymbol(projectItem);
+            SerializationSchemeDelegate schemeCb = m_InboundUrlQuery.GetSerializationSchemeCallback(projectItem);
 
             if (schemeCb != null)
             {
@@ -206,7 +206,7 @@ namespace PRIRORA.ProjectLib
                     throw new InvalidOperationException("Cannot add IProjectItem serializer to Client at this time");
                 }
 
-                m_InboundUrlQuery.CopyActivity(item, serializer, indexedItem);
+                m_InboundUrlQuery.AddSerializer(item, serializer, indexedItem);
             }
         }
 
@@ -218,7 +218,7 @@ namespace PRIRORA.ProjectLib
         /// <returns></returns>
         private IProjectItem GetProjectItemDataByName(string projectItemName, out ItemData args)
         {
-            IProjectItem projectItem = m_InboundUrlQuery.TestNode(projectItemName, out args);
+            IProjectItem projectItem = m_InboundUrlQuery.GetProjectItem(projectItemName, out args);
 
             if ((projectItem == null) || (args == null))
             {
@@ -322,7 +322,7 @@ namespace PRIRORA.ProjectLib
 
                         // Hand over the allowed load order when becoming Ready. From then on,
                         // additions and serializer registrations throw.
-                        m_InboundUrlQuery.ListEmulator(m_ProjectItemNames);
+                        m_InboundUrlQuery.ApplyProjectItemOrderList(m_ProjectItemNames);
 
                         if (ReadyStateChanged != null)
                         {
@@ -374,7 +374,7 @@ namespace PRIRORA.ProjectLib
                     throw new InvalidOperationException(@"Cannot add IProjectItem to Client at this point");
                 }
 
-                m_InboundUrlQuery.FormatPciture(projectItem, defaultSerializationScheme, datalessItem);
+                m_InboundUrlQuery.AddProjectItem(projectItem, defaultSerializationScheme, datalessItem);
             }
         }
 
@@ -388,7 +388,7 @@ namespace PRIRORA.ProjectLib
         {
             lock (m_CriticalSection)
             {
-                m_InboundUrlQuery.ListDeployment(indexedItem, RequestType.Add);
+                m_InboundUrlQuery.CreateIndexedProjectItemRequest(indexedItem, RequestType.Add);
             }
         }
 
@@ -400,7 +400,7 @@ namespace PRIRORA.ProjectLib
         {
             lock (m_CriticalSection)
             {
-                m_InboundUrlQuery.ListDeployment(indexedItem, RequestType.Remove);
+                m_InboundUrlQuery.CreateIndexedProjectItemRequest(indexedItem, RequestType.Remove);
             }
         }
 
@@ -435,7 +435,7 @@ namespace PRIRORA.ProjectLib
         /// <param name="scheme">Serialization scheme to use for new data when saving memento</param>
         public void SetIndexedItemDefaultSerializationScheme(IProjectItem item, MementoSerializationScheme scheme)
         {
-            m_InboundUrlQuery.DeployFunction(item, scheme);
+            m_InboundUrlQuery.SetIndexedItemDefaultSerializationScheme(item, scheme);
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace PRIRORA.ProjectLib
             {
                 if (ReadyForLoadOrSave)
                 {
-                    return m_InboundUrlQuery.ExitEmulator();
+                    return m_InboundUrlQuery.GetItemNames();
                 }
 
                 throw new InvalidOperationException("Cannot run operation on non-ready Client");
@@ -880,7 +880,7 @@ namespace PRIRORA.ProjectLib
         {
             lock (m_CriticalSection)
             {
-                m_InboundUrlQuery.InsertEditor(item, callback);
+                m_InboundUrlQuery.RegisterSerializationSchemeCallback(item, callback);
             }
         }
 
@@ -984,7 +984,7 @@ namespace PRIRORA.ProjectLib
 
                 // The snapshot is taken before pending requests are merged, so the returned list
                 // reflects state as it was before this merge.
-                List<ItemStatusData> statusList = m_InboundUrlQuery.CopyOptions();
+                List<ItemStatusData> statusList = m_InboundUrlQuery.GetItemStatuses();
 
                 if (mergeRequests)
                 {

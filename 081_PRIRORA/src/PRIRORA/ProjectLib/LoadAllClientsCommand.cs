@@ -11,7 +11,7 @@ namespace PRIRORA.ProjectLib {
         private readonly string archivePath;
 
         public LoadAllClientsCommand(string archivePath)
-            : base("Load from file: '" + Path.GetFileName(archivePath) + "'", Singleton<Project>.Instance.Server.Clients.TestNode()) {
+            : base("Load from file: '" + Path.GetFileName(archivePath) + "'", Singleton<Project>.Instance.Server.Clients.ResetSyncAndGetActiveProxyClients()) {
             CommandFilePath = this.archivePath = archivePath;
             NeedsModalDialog = true;
             NeedsStatusBarIndicator = true;

@@ -47,10 +47,10 @@ namespace PRIRORA.ProjectLib
 
                     // The && stops at the first failure, so later tags are not attempted. Tags
                     // that were already connected are not undone when a later one fails.
-                    bool ok = m_server.Clients.ConnectSolution(network) && m_server.Clients.ConnectSolution(channels);
+                    bool ok = m_server.Clients.AddTagForRemote(network) && m_server.Clients.AddTagForRemote(channels);
                     if (meters != null)
                     {
-                        ok = ok && m_server.Clients.ConnectSolution(meters);
+                        ok = ok && m_server.Clients.AddTagForRemote(meters);
                     }
                     if (!ok)
                     {
@@ -64,10 +64,10 @@ namespace PRIRORA.ProjectLib
                 {
                     // Any command other than AddClients goes down this branch. As with adding,
                     // resolving stops at the first failure.
-                    bool ok = m_server.Clients.ResolveStream(network) && m_server.Clients.ResolveStream(channels);
+                    bool ok = m_server.Clients.RemoveTag(network) && m_server.Clients.RemoveTag(channels);
                     if (meters != null)
                     {
-                        ok = ok && m_server.Clients.ResolveStream(meters);
+                        ok = ok && m_server.Clients.RemoveTag(meters);
                     }
                     if (!ok)
                     {

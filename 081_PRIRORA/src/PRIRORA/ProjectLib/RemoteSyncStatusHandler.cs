@@ -68,7 +68,7 @@ namespace PRIRORA.ProjectLib
             {
                 // A null result means no emulator is listed under this panel's tag, and the button
                 // falls back to the default legend and becomes inactive.
-                var proxyClient = Singleton<Project>.Instance.Server.Clients.ListEmulator(tagName);
+                var proxyClient = Singleton<Project>.Instance.Server.Clients.GetProxyClientByTag(tagName);
                 if (proxyClient != null)
                 {
                     syncFunction.ReplaceLegends(new[] { Legend, "Sync " + proxyClient.Details.MachineName }, false);
@@ -99,7 +99,7 @@ namespace PRIRORA.ProjectLib
                 if (!SyncInProgress)
                 {
                     Log.TraceEvent(TraceEventType.Information, 0, "SyncRemoteFpData called for {0}", tagName);
-                    var openClients = Singleton<Project>.Instance.Server.Clients.CopyOptions().Where(proxyClient => (proxyClient.Details.Type == ComponentType.Emulator)).ToList();
+                    var openClients = Singleton<Project>.Instance.Server.Clients.GetActiveProxyClients().Where(proxyClient => (proxyClient.Details.Type == ComponentType.Emulator)).ToList();
                     var remoteEmulator = openClients.FirstOrDefault(proxyClient => (proxyClient.Details.TagName == LocalFrontPanelTag));
                     var remoteFrontPanelClient = openClients.FirstOrDefault(IsRemoteFrontPanel);
                     // The hide request needs both the local emulator and this panel's client; if

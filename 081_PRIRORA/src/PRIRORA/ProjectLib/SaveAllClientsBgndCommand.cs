@@ -9,7 +9,7 @@ namespace PRIRORA.ProjectLib
     public class SaveAllClientsBgndCommand : ServerCommand
     {         
         public SaveAllClientsBgndCommand(ThreadPriority? priority=null)
-            : base("Save to background", Singleton<Project>.Instance.Server.Clients.UpdateReference(), priority)
+            : base("Save to background", Singleton<Project>.Instance.Server.Clients.GetUnassignedShowfileFollowers(), priority)
         {
             this.NeedsModalDialog = false;
             this.NeedsStatusBarIndicator = true;

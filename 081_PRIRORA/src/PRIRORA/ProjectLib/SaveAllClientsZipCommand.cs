@@ -14,7 +14,7 @@ namespace PRIRORA.ProjectLib
     /// The description shows only the file name, while the full path is kept for the work element.
     /// </summary>
     public SaveAllClientsZipCommand(string archivePath)
-      : base($"Save to file: '{Path.GetFileName(archivePath)}'", Singleton<Project>.Instance.Server.Clients.UpdateReference() )
+      : base($"Save to file: '{Path.GetFileName(archivePath)}'", Singleton<Project>.Instance.Server.Clients.GetUnassignedShowfileFollowers() )
     {
       // Both fields hold the same archive path.
       CommandFilePath = saveAsPath = archivePath;

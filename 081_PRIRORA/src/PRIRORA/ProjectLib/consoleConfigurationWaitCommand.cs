@@ -11,7 +11,7 @@ namespace PRIRORA.ProjectLib
 		/// Create the consoleConfiguration wait command
 		/// </summary>
 		public ConsoleConfigurationWaitCommand()
-			: base("Console Configuration wait command", UtilsLib.Singleton<Project>.Instance.Server.Clients.TestNode())
+			: base("Console Configuration wait command", UtilsLib.Singleton<Project>.Instance.Server.Clients.ResetSyncAndGetActiveProxyClients())
 		{
 
 		}

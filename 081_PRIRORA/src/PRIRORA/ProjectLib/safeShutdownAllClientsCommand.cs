@@ -12,7 +12,7 @@ namespace PRIRORA.ProjectLib
         /// </summary>
         public SafeShutdownAllClientsCommand()
             : base("Safe shutdown all clients",
-                    UtilsLib.Singleton<Project>.Instance.Server.Clients.TestNode())
+                    UtilsLib.Singleton<Project>.Instance.Server.Clients.ResetSyncAndGetActiveProxyClients())
         {
             // The shutdown shows a modal dialog and a status bar indicator while it runs.
             // ConsoleConfigMonitor closes the modal dialog when configuration starts.
