@@ -30,13 +30,13 @@ namespace AudioEngine
         internal BackstageDanteStatusPushHandler(DspConnections dspConnections)
             : base(dspConnections, hcDeviceTypes)
         {
-            DspConnections.RegisterHandler(BackstageDanteStatusMessageId, DeployFunction);
+            DspConnections.RegisterHandler(BackstageDanteStatusMessageId, HandleStatusMessage);
         }
 
 
 
 
-        internal override void DeployFunction(RxMessage m)
+        internal override void HandleStatusMessage(RxMessage m)
         {
             // Only the active connection's reports are used, unlike BlacklightPortsStatusPushHandler, which takes
             // messages from every rank.
@@ -53,14 +53,14 @@ namespace AudioEngine
             uint status1 = m.ReadUInt();
             RedundancyRank rank = m.ResolveMenuItem.DspRedundancyRank;
 
-            ListDeployment(new BlacklightDeviceStatus
+            UpdateStatus(new BlacklightDeviceStatus
                                {
                                    BlacklightPortIndex = 0,
                                    LowerVer = lock0,
                                    UpperVer = status0,
                                    DspCoreRedundancyRank = rank,
                                });
-            ListDeployment(new BlacklightDeviceStatus
+            UpdateStatus(new BlacklightDeviceStatus
                                {
                                    BlacklightPortIndex = 1,
                                    LowerVer = lock1,

@@ -21,10 +21,10 @@ namespace AudioEngine
         internal BlacklightPortsStatusPushHandler(PRIRORA.AudioEngineLib.DspConnections dspConnections)
             : base(dspConnections, hcDeviceTypes)
         {
-            DspConnections.RegisterHandler(BlacklightPortsStatusMessageId, DeployFunction);
+            DspConnections.RegisterHandler(BlacklightPortsStatusMessageId, HandleStatusMessage);
         }
 
-        internal override void DeployFunction(RxMessage m)
+        internal override void HandleStatusMessage(RxMessage m)
         {
             RedundancyRank rank = m.ResolveMenuItem.DspRedundancyRank;
 
@@ -38,7 +38,7 @@ namespace AudioEngine
                 // Only the exact value 1 counts as having SRC; any other value reads as false.
                 bool deviceHasSrc = m.ReadInt() == 1;
 
-                ListDeployment(new BlacklightDeviceStatus
+                UpdateStatus(new BlacklightDeviceStatus
                                    {
                                        DspCoreRedundancyRank = rank,
                                        BlacklightPortIndex = i,

@@ -146,7 +146,7 @@ namespace AudioEngine
 
 
 
-        protected void ListDeployment(BlacklightDeviceStatus status)
+        protected void UpdateStatus(BlacklightDeviceStatus status)
         {
             // Statuses are keyed by the regular port number, not the raw index, so the HC device
             // status lookup and change events use the same key.
@@ -208,7 +208,7 @@ namespace AudioEngine
 
 
 
-        internal SampleRateStatus UpdateReference(RedundancyRank rank, int port)
+        internal SampleRateStatus GetSampleRateStatus(RedundancyRank rank, int port)
         {
             HcDeviceStatus status = deviceStatusProvider.GetHcDeviceStatus(rank, port);
 
@@ -290,6 +290,6 @@ namespace AudioEngine
 
 
 
-        internal abstract void DeployFunction(RxMessage captionSet);
+        internal abstract void HandleStatusMessage(RxMessage message);
     }
 }

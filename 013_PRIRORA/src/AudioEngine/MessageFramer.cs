@@ -24,7 +24,7 @@ namespace AudioEngine
 		/// </summary>
 		public static readonly int optionsDisposed = Math.Max(rootManager, rootManager + PushHeaderSize);
 
-		public static void DeployFunction(TcpClient tcpClient, byte[] buffer, BinaryWriter writer, TxMessage txMessage)
+		public static void WriteMessage(TcpClient tcpClient, byte[] buffer, BinaryWriter writer, TxMessage txMessage)
 		{
 			// The shared header buffer is reused; rewinding drops any header left from the
 			// previous send.
@@ -37,7 +37,7 @@ namespace AudioEngine
 			tcpClient.GetStream().Write(txMessage.Buffer, 0, txMessage.Length);
 		}
 
-		public static void ListDeployment(TcpClient tcpClient, byte[] buffer, BinaryWriter writer, TxMessage txMessage, uint monitorCount)
+		public static void WritePushMessage(TcpClient tcpClient, byte[] buffer, BinaryWriter writer, TxMessage txMessage, uint monitorCount)
 		{
 			writer.BaseStream.Position = 0;
 			// A command code of -1 marks a push frame; its length includes the 12-byte push
@@ -52,7 +52,7 @@ namespace AudioEngine
 			tcpClient.GetStream().Write(txMessage.Buffer, 0, txMessage.Length);
 		}
 
-		public static int TestNode(RxMessage messageStream, out int chunkSize, out int? messageCode)
+		public static int ReadHeader(RxMessage messageStream, out int chunkSize, out int? messageCode)
 		{
 			int commandCode = messageStream.ReadInt();
 			chunkSize = messageStream.ReadInt();
@@ -71,7 +71,7 @@ namespace AudioEngine
 			return commandCode;
 		}
 
-		public static bool UpdateReference(RxMessage messageStream, int chunkSize, out int messageCode, out int remainingLength, out uint? timeOfMonitoring)
+		public static bool ReadPushHeader(RxMessage messageStream, int chunkSize, out int messageCode, out int remainingLength, out uint? timeOfMonitoring)
 		{
 			bool result = false;
 			timeOfMonitoring = null;

@@ -2060,7 +2060,7 @@ namespace PRIRORA.AudioEngineLib
     /// </summary>
     public SampleRateStatus GetActiveDspBlacklightDeviceDanteSampleRateStatus(int portNumber)
     {
-    var sampleRateStatus = blacklightStatusPushHandler?.UpdateReference(ActiveDspRank, portNumber);
+    var sampleRateStatus = blacklightStatusPushHandler?.GetSampleRateStatus(ActiveDspRank, portNumber);
     if (null != sampleRateStatus)
     {
     return sampleRateStatus;

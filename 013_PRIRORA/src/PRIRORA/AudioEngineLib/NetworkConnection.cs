@@ -434,12 +434,12 @@ namespace PRIRORA.AudioEngineLib
                                 {
                                     case -1:
                                     {
-                                        MessageFramer.ListDeployment(tcpClient, buffer, writer, txMessage, sequenceNumber);
+                                        MessageFramer.WritePushMessage(tcpClient, buffer, writer, txMessage, sequenceNumber);
                                         continue;
                                     }
                                     case 0:
                                     {
-                                        MessageFramer.DeployFunction(tcpClient, buffer, writer, txMessage);
+                                        MessageFramer.WriteMessage(tcpClient, buffer, writer, txMessage);
                                         continue;
                                     }
                                 }
@@ -517,7 +517,7 @@ namespace PRIRORA.AudioEngineLib
                         message.MessageSize = bytesRead;
 
                         // Get payload length and protocol version of incoming message
-                        messageProtoVersion = MessageFramer.TestNode(message, out messageLength, out protocolVersion);
+                        messageProtoVersion = MessageFramer.ReadHeader(message, out messageLength, out protocolVersion);
 
                         // Caps the frame at 16384 bytes including the header, e.g. a 16377-byte
                         // payload is rejected.
@@ -571,7 +571,7 @@ namespace PRIRORA.AudioEngineLib
                     }
                     else if (messageProtoVersion == -1)
                     {
-                        processMessage = MessageFramer.UpdateReference(message, messageLength, out commandNum, out payloadLength, out sequenceNumber);
+                        processMessage = MessageFramer.ReadPushHeader(message, messageLength, out commandNum, out payloadLength, out sequenceNumber);
                     }
                     else
                     {
