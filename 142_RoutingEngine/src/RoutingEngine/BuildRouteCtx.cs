@@ -100,7 +100,7 @@ namespace RoutingEngine
 
                 Signals linkSignals;
                 // If the link cannot be built, its result is passed on as is, with no route.
-                Result linkResult = m_linkBuilder.ShowActivator(res, out linkSignals);
+                Result linkResult = m_linkBuilder.CheckSignalCompatibility(res, out linkSignals);
                 if(linkResult != Result.Ok)
                     return Tuple.Create(linkResult, default(Route));
 

@@ -33,7 +33,7 @@ namespace RoutingEngine
 		{
 			// An array length is never negative, so the unchecked cast to uint keeps its value; an
 			// empty route list passes zero.
-			return SummingDestinationCheck.UncheckDockingPane (Router, captionSet, 
+			return SummingDestinationCheck.CheckSummingCapacity (Router, captionSet, 
 			                                                  urlInitialized.Permission, 
 															  unchecked ((uint)urlInitialized.RoutesInvolvingTarget.Length));
 		}

@@ -24,7 +24,7 @@ namespace RoutingEngine {
             // Only IO addresses are looked up in the tree; every address is also checked for a
             // redirect.
             if (address.IsIO) {
-                foreach (var component in ResolveTreeNode(netManager, address)) yield return component;
+                foreach (var component in GetSubComponents(netManager, address)) yield return component;
             }
 
             // A redirect that is not a Component is skipped, but the tree lookup may still yield
@@ -37,7 +37,7 @@ namespace RoutingEngine {
         /// The domains one level below the IO at <paramref name="address"/>, each as a component
         /// (null for one that is not).
         /// </summary>
-        private static IEnumerable<Component> ResolveTreeNode(NetManager netManager, Address address) {
+        private static IEnumerable<Component> GetSubComponents(NetManager netManager, Address address) {
             foreach (var domain in netManager.Domains.GetSubDomains(address)) yield return domain as Component;
         }
     }

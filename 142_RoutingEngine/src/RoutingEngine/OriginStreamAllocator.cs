@@ -12,7 +12,7 @@ namespace RoutingEngine
             : base(path) {
         }
 
-        public Result ResolveTreeNode(Connection originConnection, Connection targetConnection, out OriginStream originStream) {
+        public Result AllocateOriginStream(Connection originConnection, Connection targetConnection, out OriginStream originStream) {
             PriroraAssert.Assert(originConnection is not null, "originConnection is null");
             originStream = null;
             // Result.UnknownNode is returned when either end of the connection has no streaming

@@ -28,7 +28,7 @@ namespace RoutingEngine
         /// Dispatches a state change for a single stream: internal streams go by signal type, and
         /// every other stream goes through the external streamer chosen for its receiving terminal.
         /// </summary>
-        public Result ResolveTreeNode(StateChange action, Stream stream)
+        public Result ChangeStateOfStream(StateChange action, Stream stream)
         {
             PriroraAssert.Assert(stream != null, "stream != null");
             Trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "ChangeStateOfStream({0}, {1})", action,

@@ -30,7 +30,7 @@ namespace RoutingEngine
     /// signals is None on every failure return and set to the shared signal type once the types
     /// match, even when the sample-rate check then fails.
     /// </summary>
-    public Result ShowActivator(ValidatedRoute addressPair, out Signals signals)
+    public Result CheckSignalCompatibility(ValidatedRoute addressPair, out Signals signals)
     {
       if (disposed)
       {

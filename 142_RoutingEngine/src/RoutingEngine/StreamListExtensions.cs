@@ -9,7 +9,7 @@ namespace RoutingEngine
         /// <summary>
         /// Returns the last stream in the list, or null when the list is empty.
         /// </summary>
-        public static Stream UncheckDockingPane(this List<Stream> streams)
+        public static Stream GetLastStream(this List<Stream> streams)
         {
             if (streams.Count == 0)
             {

@@ -14,7 +14,7 @@ namespace RoutingEngine
     /// below its summing count, e.g. 1 used of 2 allowed gives Ok, 2 of 2 falls to the permission
     /// checks.
     /// </summary>
-    public static Result UncheckDockingPane(this PRIRORA.RoutingEngine.Router router, Domain domain, Permission permission, uint usedSumCount)
+    public static Result CheckSummingCapacity(this PRIRORA.RoutingEngine.Router router, Domain domain, Permission permission, uint usedSumCount)
     {
       var summing = domain as ISumsSignals;
       if (summing == null)

@@ -31,7 +31,7 @@ namespace RoutingEngine
                 return PRIRORA.RoutingEngine.Result.UnknownNode;
             }
 
-            var feedingStream = StreamListExtensions.UncheckDockingPane(this.streams) as IStreamsOut;
+            var feedingStream = StreamListExtensions.GetLastStream(this.streams) as IStreamsOut;
 
             if (feedingStream == null)
             {

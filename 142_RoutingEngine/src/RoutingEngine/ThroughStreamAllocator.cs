@@ -68,7 +68,7 @@ namespace RoutingEngine
                 return PRIRORA.RoutingEngine.Result.NoStream;
             }
 
-            var stream = StreamListExtensions.UncheckDockingPane(this.streams) as OriginStream;
+            var stream = StreamListExtensions.GetLastStream(this.streams) as OriginStream;
 
             if (stream == null)
             {

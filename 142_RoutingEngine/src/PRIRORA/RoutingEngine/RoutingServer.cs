@@ -189,7 +189,7 @@ namespace PRIRORA.RoutingEngine
 
             lock (_routesLock)
             {
-                var destPermissionResult = Router.UncheckDockingPane(destinationDomain,
+                var destPermissionResult = Router.CheckSummingCapacity(destinationDomain,
                     thePermission, RouteDatabase.Instance.GetNumRoutes(destination));
                 switch (destPermissionResult)
                 {

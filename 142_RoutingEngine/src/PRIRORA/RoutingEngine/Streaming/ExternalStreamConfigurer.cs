@@ -217,7 +217,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             PriroraAssert.Assert(outConnection != null, "outConnection is null");
 
             OriginStreamAllocator originFactory = new OriginStreamAllocator(Path);
-            Result res = originFactory.ResolveTreeNode(outConnection, inConnection, out OriginStream originStream);
+            Result res = originFactory.AllocateOriginStream(outConnection, inConnection, out OriginStream originStream);
 
             if (!res.IsOk())
             {
@@ -239,7 +239,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             // If the stream just added is an origin that already feeds a through stream, that
             // through stream is reused and added here instead of building a new one with the
             // factory.
-            var previousStream = StreamListExtensions.UncheckDockingPane(Streams) as OriginStream;
+            var previousStream = StreamListExtensions.GetLastStream(Streams) as OriginStream;
             if (previousStream?.StreamToFeed is ThroughStream streamTailThroughStream)
             {
                 Streams.Add(streamTailThroughStream);

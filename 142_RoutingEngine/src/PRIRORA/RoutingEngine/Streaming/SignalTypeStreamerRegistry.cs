@@ -31,7 +31,7 @@ namespace PRIRORA.RoutingEngine.Streaming
       private SignalTypeStreamerRegistry([ImportMany] IEnumerable<IStreamsSignalTypes> sets)
       {
          CoreComponentsImporter.DomainsManager.DomainToBeDeregistered += ReleaseDomain;
-         CoreComponentsImporter.ConnectionsManager.ConnectionToBeDeregistered += LoseConnection;
+         CoreComponentsImporter.ConnectionsManager.ConnectionToBeDeregistered += ReleaseConnection;
 
          foreach (IStreamsSignalTypes set in sets)
          {
@@ -236,7 +236,7 @@ namespace PRIRORA.RoutingEngine.Streaming
       /// <summary>
       /// A connection going away clears the associations at both of its ends.
       /// </summary>
-      private void LoseConnection(object sender, RegistrationEventArgs<ConnectionID> e)
+      private void ReleaseConnection(object sender, RegistrationEventArgs<ConnectionID> e)
       {
          ConnectionID cid = e.Item;
 

@@ -295,9 +295,9 @@ namespace PRIRORA.RoutingEngine.Streaming
 
             try
             {
-                // This has to run before IncrementUsage, because UpdateReference only links the
+                // This has to run before IncrementUsage, because LinkFeedingStream only links the
                 // feeding stream while the usage count is still 0.
-                UpdateReference(stream, sendingStream);
+                LinkFeedingStream(stream, sendingStream);
 
                 bool firstUse;
                 lock (usageLock)
@@ -314,7 +314,7 @@ namespace PRIRORA.RoutingEngine.Streaming
                 // only add to the count.
                 if (firstUse)
                 {
-                    var result = routerStateMachine.ResolveTreeNode(StateChange.Start, stream);
+                    var result = routerStateMachine.ChangeStateOfStream(StateChange.Start, stream);
                     if (result != Result.Ok) 
                     {
                         Trace.TraceEvent(
@@ -342,7 +342,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             {
                 // This runs on every exit, including an exception thrown by the router. A stream
                 // left unused after a failed start does not keep the feeding stream set by
-                // UpdateReference.
+                // LinkFeedingStream.
                 var streamToFeed = stream as IStreamsIn;
                 if (streamToFeed != null && stream.UsageCount == 0)
                 {
@@ -379,7 +379,7 @@ namespace PRIRORA.RoutingEngine.Streaming
             // still goes ahead and Ok is still returned.
             if (lastUse)
             {
-                var result = routerStateMachine.ResolveTreeNode(StateChange.Stop, stream);
+                var result = routerStateMachine.ChangeStateOfStream(StateChange.Stop, stream);
                 if (result != Result.Ok)
                 {
                     Trace.TraceEvent(
@@ -423,7 +423,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         /// Only the first user links a feeding stream. Later users never replace a source that is
         /// already set.
         /// </summary>
-        private static void UpdateReference(Stream stream, Stream sendingStream) 
+        private static void LinkFeedingStream(Stream stream, Stream sendingStream) 
         {
             if (sendingStream == null)
             {
