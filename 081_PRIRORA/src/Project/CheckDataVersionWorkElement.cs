@@ -26,7 +26,7 @@ namespace Project
 
         protected override void DoTheWork()
         {
-            foreach (var statusData in this.EditRegistry().Where(notMetadata=>
+            foreach (var statusData in this.GetItemStatuses().Where(notMetadata=>
                 notMetadata.ItemType != ProjectItemType.File))
             {
                 var item = this.curNode.Execute(this.InputData.OfType<BinaryProjectItemData>(), statusData).

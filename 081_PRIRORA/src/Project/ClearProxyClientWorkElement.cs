@@ -50,7 +50,7 @@ namespace Project
         list.Add(new ClientWorkElement(this, this.Proxy, new SetInteractiveGcModeWorkRequest(Proxy.Details.TagName)));
       }
 
-      List<ProjectItemStatusData> unsavedTempPrograms = EditRegistry();
+      List<ProjectItemStatusData> unsavedTempPrograms = GetItemStatuses();
 
       // Items are cleared in the reverse of the order returned.
       unsavedTempPrograms.Reverse();
@@ -65,7 +65,7 @@ namespace Project
       // which reverses the interactive mode set earlier.
       if (waitClear)
       {
-        list.AddRange(AddPartition(unsavedTempPrograms));
+        list.AddRange(CreateWaitElements(unsavedTempPrograms));
         list.Add(new ClientWorkElement(this, this.Proxy, new SetLowLatencyGcModeWorkRequest(Proxy.Details.TagName)));
       }
 

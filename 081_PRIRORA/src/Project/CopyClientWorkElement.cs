@@ -52,7 +52,7 @@ namespace Project
             this.archiveWorkElement.InputData.AddRange(this.DataLoadWork.OutputData);
             this.metadataWorkElement.Run();
             this.archiveWorkElement.InputData.AddRange(this.metadataWorkElement.OutputData);
-            this.ShowServer();
+            this.RunLoadWork();
             this.archiveWorkElement.Run();
 
             this.dirGenWE.Run();

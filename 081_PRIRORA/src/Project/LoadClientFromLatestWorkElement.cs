@@ -85,7 +85,7 @@ namespace Project
                 DataDirectoryPath = fileInfo.CurBgndPath;
             }
             this.LoadClientData();
-            this.ShowServer();
+            this.RunLoadWork();
         }
 
         private void TraceRestoreSource(RestartSourceInfo fileInfo)

@@ -37,7 +37,7 @@ namespace Project
                                              , DataDirectoryPath,ZipMode.Uncompress);
             unzip.Run();
             this.LoadClientData();
-            this.ShowServer();
+            this.RunLoadWork();
         }
     }
 

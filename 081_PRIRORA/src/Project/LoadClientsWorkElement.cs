@@ -91,7 +91,7 @@ namespace Project
         /// <summary>
         /// Execute all the send and wait work elements and all attached post-success events.
         /// </summary>
-        protected void ShowServer()
+        protected void RunLoadWork()
         {
             // Pass on the data load output to the data version checks
             dataVersionChecks.ForEach(AddDataLoadOutput);
@@ -115,7 +115,7 @@ namespace Project
                 // to sub-items
                 loadWork.InputData.AddRange(DataLoadWork.OutputData);
 
-                // Load work items accumulate across calls, so running ShowServer twice on one
+                // Load work items accumulate across calls, so running RunLoadWork twice on one
                 // instance reruns earlier loads as well.
                 loadWorkItems.Add(loadWork);
             }
@@ -144,7 +144,7 @@ namespace Project
         /// <param name="we">The element we will add input data to.</param>
         private void AddDataLoadOutput(WorkElement we)
         {
-            // DataLoadWork must be set by the subclass before ShowServer runs; otherwise this
+            // DataLoadWork must be set by the subclass before RunLoadWork runs; otherwise this
             // dereference throws.
             we.InputData.AddRange(DataLoadWork.OutputData);
         }

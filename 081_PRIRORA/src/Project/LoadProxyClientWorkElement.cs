@@ -49,13 +49,13 @@ namespace Project
 
             // Asks the client itself for its current items, so only items it reports get loaded or
             // waited on.
-            var items = EditRegistry();
+            var items = GetItemStatuses();
             workElements.AddRange(GenerateItemLoadRequests(items));
 
             workElements.Add(new CommandCallbackWorkElement(this, CallbackOpType.LoadEnd, Proxy.Details));
 
             // wait outcomes
-            workElements.AddRange(AddPartition(items));
+            workElements.AddRange(CreateWaitElements(items));
 
             // (return to)configure
             workElements.Add(new ClientWorkElement(this, Proxy, new SetLowLatencyGcModeWorkRequest(Proxy.Details.TagName)));

@@ -55,7 +55,7 @@ namespace Project
             // The flag makes sure the aspect is freed once, even if the ready state changes again.
             if (m_doneShutDown) return;
             m_doneShutDown = true;
-            m_server.FreeAspect(ProjectClient, this);
+            m_server.AddAppLocalProxyClient(ProjectClient, this);
         }
     }
 }

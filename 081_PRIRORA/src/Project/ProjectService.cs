@@ -186,7 +186,7 @@ namespace Project
 
         #endregion IProjectService
 
-        public void FreeAspect(Client client, IProjectServiceCallback callback)
+        public void AddAppLocalProxyClient(Client client, IProjectServiceCallback callback)
         {
             lock (objectLock)
             {

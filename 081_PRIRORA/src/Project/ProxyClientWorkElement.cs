@@ -26,7 +26,7 @@ namespace Project
         /// <summary>
         /// Returns one wait request per item, in item order, all aimed at this client.
         /// </summary>
-        protected IEnumerable<ClientWorkElement> AddPartition(IEnumerable<ProjectItemStatusData> items)
+        protected IEnumerable<ClientWorkElement> CreateWaitElements(IEnumerable<ProjectItemStatusData> items)
         {
             List<ClientWorkElement> waitElements = new List<ClientWorkElement>();
 
@@ -39,7 +39,7 @@ namespace Project
             return waitElements;
         }
 
-        protected List<ProjectItemStatusData> EditRegistry()
+        protected List<ProjectItemStatusData> GetItemStatuses()
         {
             var statusElement = new ClientWorkElement(this, Proxy, new GetItemsStatusWorkRequest(Proxy.Details.TagName, ItemsGetMode.NoMergeRequests));
             statusElement.Run();

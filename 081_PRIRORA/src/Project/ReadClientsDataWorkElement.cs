@@ -58,13 +58,13 @@ namespace Project
             SavedClientTagNames = Metadata.SavedClients.Select(client => client.TagName).ToList();
         }
 
-        protected abstract BinaryProjectItemData DisableConfig(string clientTagName, string dataDir, string itemName);
+        protected abstract BinaryProjectItemData CreateItemData(string clientTagName, string dataDir, string itemName);
 
         /// <summary>
         /// Throws when the metadata lists no saved clients; otherwise reads data for every proxy
         /// client, including ones not named in the metadata.
         /// </summary>
-        protected void JoinAction()
+        protected void ReadDataForClients()
         {
             urlInitialized.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "ReadDataForClients called with saved metadata client tags: {0}", SavedClientTagNames.AsString());
 
@@ -88,7 +88,7 @@ namespace Project
             urlInitialized.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "TryReadDataForClient called for {0}", client.Details.TagName);
 
             // The client folder is relative to DataPath; both are combined before listing files.
-            var dataDir = CopyStub(client.Details);
+            var dataDir = GetClientDirectoryName(client.Details);
             var fileList = GetDataFileListForClient(dataDir);
 
             if (fileList.Count > 0)
@@ -100,7 +100,7 @@ namespace Project
                     // Each file in the client folder becomes one item, named by the file name
                     // without its extension.
                     var onlineItemName = Path.GetFileNameWithoutExtension(dataFilePath);
-                    var project = DisableConfig(client.Details.TagName, dataDir, onlineItemName);
+                    var project = CreateItemData(client.Details.TagName, dataDir, onlineItemName);
                     (project as IPerformsFileSystemOperations)?.LoadFromFileSystem(DataPath);
                     OutputData.Add(project);
                 }
@@ -128,18 +128,18 @@ namespace Project
         private List<string> GetDataFileListForClient(string clientDataDir)
         {
             var join = Path.Combine(DataPath, clientDataDir);
-            return CopyPage(join);
+            return GetFilesInDirectory(join);
         }
 
         /// <summary>
         /// A missing folder gives an empty list rather than an exception, which ReadDataForClient
         /// treats as no data.
         /// </summary>
-        protected List<string> CopyPage(string directory)
+        protected List<string> GetFilesInDirectory(string directory)
         {
             return !Directory.Exists(directory) ? new List<string>() : Directory.EnumerateFiles(directory).ToList();
         }
 
-        protected abstract string CopyStub(ProxyClientDetails details);
+        protected abstract string GetClientDirectoryName(ProxyClientDetails details);
     }
 }

@@ -18,7 +18,7 @@ namespace Project
         protected override void DoTheWork ()
         {
             this.LoadAllVersion1ClientData ();
-            this.JoinAction ();
+            this.ReadDataForClients ();
             this.ClearVersion1ClientFiles ("LocalAudioServer1");
             this.ClearVersion1ClientFiles ("LocalFrontPanel1");
         }
@@ -36,22 +36,22 @@ namespace Project
             urlInitialized.TraceEvent (TraceEventType.Information, 0, "ClearVersion1ClientFiles called for {0}", clientTag);
             string clientDataPath = Path.Combine (this.DataPath, clientTag);
 
-            var files = this.CopyPage (clientDataPath);
+            var files = this.GetFilesInDirectory (clientDataPath);
             foreach (string file in files)
                 File.Delete (Path.Combine (this.DataPath, clientTag, file));
         }
 
-        protected override BinaryProjectItemData DisableConfig (string captionSet, string urlInitialized, string generatorID)
+        protected override BinaryProjectItemData CreateItemData (string clientTagName, string dataDir, string itemName)
         {
             var memStream = new MemoryStream ();
             var dataStream = new LZ4Stream (memStream, CompressionMode.Compress, false, 1048576);
-            return new LegacyProjectItemData (captionSet, urlInitialized, generatorID)
+            return new LegacyProjectItemData (clientTagName, dataDir, itemName)
             { 
                 MemStream = memStream, CompressionStream = dataStream
             };
         }
 
-        protected override string CopyStub (ProxyClientDetails details)
+        protected override string GetClientDirectoryName (ProxyClientDetails details)
         {
             if (details.IsLocal && details.NetworkIndex == 1)
             {

@@ -16,16 +16,16 @@ namespace Project
 
         protected override void DoTheWork ()
         {
-            this.JoinAction ();
+            this.ReadDataForClients ();
             this.DeleteLegacyDirectoryNames ();
         }
 
-        protected override BinaryProjectItemData DisableConfig (string captionSet, string urlInitialized, string generatorID)
+        protected override BinaryProjectItemData CreateItemData (string clientTagName, string dataDir, string itemName)
         {
-            return new LoadableBinaryItemData (captionSet, urlInitialized, generatorID);
+            return new LoadableBinaryItemData (clientTagName, dataDir, itemName);
         }
 
-        protected override string CopyStub (ProxyClientDetails details)
+        protected override string GetClientDirectoryName (ProxyClientDetails details)
         {
             uint networkIndex = !details.IsLocal ? details.NetworkIndex : 0;
             return String.Format ("{0}{1}", details.Type.ToString (), networkIndex);
@@ -37,7 +37,7 @@ namespace Project
             {
                 foreach (var client in this.ProxyClients)
                 {
-                    string tagName = this.CopyStub (client.Details);
+                    string tagName = this.GetClientDirectoryName (client.Details);
                     string dir = Path.Combine (this.DataPath, tagName);
                     if (!Directory.Exists (dir))
                         continue;
@@ -54,7 +54,7 @@ namespace Project
 
         private bool IsClientDirectoryName (string dirName)
         {
-            return this.ProxyClients.Any (client => this.CopyStub (client.Details).Equals (dirName));
+            return this.ProxyClients.Any (client => this.GetClientDirectoryName (client.Details).Equals (dirName));
         }
     }
 }

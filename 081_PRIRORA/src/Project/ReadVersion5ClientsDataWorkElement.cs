@@ -11,15 +11,15 @@ namespace Project
 
         protected override void DoTheWork ()
         {
-            this.JoinAction ();
+            this.ReadDataForClients ();
         }
 
-        protected override BinaryProjectItemData DisableConfig (string captionSet, string urlInitialized, string generatorID)
+        protected override BinaryProjectItemData CreateItemData (string clientTagName, string dataDir, string itemName)
         {
-            return new LoadableBinaryItemData (captionSet, urlInitialized, generatorID);
+            return new LoadableBinaryItemData (clientTagName, dataDir, itemName);
         }
 
-        protected override string CopyStub (ProxyClientDetails details)
+        protected override string GetClientDirectoryName (ProxyClientDetails details)
         {
             return details.TagName;
         }

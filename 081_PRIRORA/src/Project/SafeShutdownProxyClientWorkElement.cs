@@ -38,7 +38,7 @@ namespace Project
                             };
 
             //get names to be used in safeshutdown work elements
-            var itemsToShutdown = this.EditRegistry();
+            var itemsToShutdown = this.GetItemStatuses();
             itemsToShutdown.Reverse();
 
             items.AddRange(this.CreateSafeShutdownElements(itemsToShutdown));

@@ -26,7 +26,7 @@ namespace Project
         /// </summary>
         protected override void DoTheWork()
         {
-            OpenVector(Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.State.ProjectNotes);
+            AddArchiveNotes(Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.State.ProjectNotes);
             base.DoTheWork();
 
             // The copy only runs after the base save has written the temp folder.

@@ -26,7 +26,7 @@ namespace Project
 
         protected override void DoTheWork()
         {
-            OpenVector(Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.State.ProjectNotes);
+            AddArchiveNotes(Singleton<PRIRORA.ProjectLib.Project>.Instance.Server.State.ProjectNotes);
 
             if (Options.Options.IsLiveFamily)
             {

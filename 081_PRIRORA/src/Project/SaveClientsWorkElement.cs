@@ -53,10 +53,10 @@ namespace Project
             FeedbackData.Add(new ClientModificationLogData { ModificationType = Modification.Save, DataModificationTime = DateTime.Now, ModifiedClientNames = clientNames });
         }
 
-        protected void OpenVector(string notes)
+        protected void AddArchiveNotes(string notes)
         {
-            ArchiveNotesWrapper splash = new ArchiveNotesWrapper{ Notes = new ArchiveNotes { UserEditableNotes = notes } };
-            writeElement.InputData.Add(splash);
+            ArchiveNotesWrapper notesWrapper = new ArchiveNotesWrapper{ Notes = new ArchiveNotes { UserEditableNotes = notes } };
+            writeElement.InputData.Add(notesWrapper);
         }
 
         private void CreateSaveClientElements()

@@ -334,7 +334,7 @@ namespace PRIRORA.ProjectLib
         /// </summary>
         /// <param name="sender">Sender of the result.</param>
         /// <param name="commandTaskArgs"></param>
-        internal void DisposeTemplate(object sender, ServerCommandDataEventArgs commandTaskArgs)
+        internal void OnCommandExecutionStateChanged(object sender, ServerCommandDataEventArgs commandTaskArgs)
         {
             // Check if any command has finished
             if (commandTaskArgs.Data.State == CommandState.CommandFinished)

@@ -50,7 +50,7 @@ namespace PRIRORA.ProjectLib
 
         #region Helper functions
 
-        private void ResolveForm()
+        private void CompleteInitialClientRestore()
         {
             lock (m_CriticalSection)
             {
@@ -840,7 +840,7 @@ namespace PRIRORA.ProjectLib
                 Singleton<Project>.Instance.GcModeControl.RestoreGcMode();
 
                 //restore our state
-                ResolveForm();
+                CompleteInitialClientRestore();
 
                 TraceSource.TraceEvent(TraceEventType.Information, 0, "SetLowLatencyGcMode finished in {0}ms.", Environment.TickCount - timestamp);
             }

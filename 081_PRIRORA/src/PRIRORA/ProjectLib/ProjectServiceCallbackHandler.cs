@@ -50,7 +50,7 @@ namespace PRIRORA.ProjectLib
                         "ExecuteWorkRequest called, setting status to Busy");
                     // Work runs on the below-normal queue so the service callback returns without
                     // waiting for the request.
-                    m_workQ.EnqueueTask(() => OpenConfig(cwr));
+                    m_workQ.EnqueueTask(() => ExecuteRequest(cwr));
                 }
                 else
                 {
@@ -130,13 +130,13 @@ namespace PRIRORA.ProjectLib
             return ProcessingStatus.Idle;
         }
 
-        private void OpenConfig(ClientWorkRequest workRequest)
+        private void ExecuteRequest(ClientWorkRequest workRequest)
         {
-            // If Execute throws, SearchIcon is skipped and the status stays Busy until a reconnect
+            // If Execute throws, FinishExecution is skipped and the status stays Busy until a reconnect
             // sets Idle.
             workRequest.Execute(ProjectClient);
 
-            SearchIcon(workRequest);
+            FinishExecution(workRequest);
         }
 
         public abstract void DisconnectFromService();
@@ -162,7 +162,7 @@ namespace PRIRORA.ProjectLib
             }
         }
 
-        private void SearchIcon(ClientWorkRequest workRequest)
+        private void FinishExecution(ClientWorkRequest workRequest)
         {
             try
             {

@@ -158,7 +158,7 @@ namespace PRIRORA.ProjectLib
         /// Sets the loaded show: stores the metadata with its disk path, saves it to the state file
         /// and reloads the notes. The path-changed event fires only when the path actually differs.
         /// </summary>
-        private void UpdateReference(string pathOnDisk, ProjectMetadata metadata)
+        private void SetNewProjectMetadata(string pathOnDisk, ProjectMetadata metadata)
         {
             if (pathOnDisk == null)
             {
@@ -330,7 +330,7 @@ namespace PRIRORA.ProjectLib
                     var metadataWrapper = e.Data.Result.OfType<XmlMetadataWrapper>().FirstOrDefault();
                     if (zipLogData != null && metadataWrapper != null)
                     {
-                        UpdateReference(zipLogData.ZipFilePath, metadataWrapper.GetMetadata());
+                        SetNewProjectMetadata(zipLogData.ZipFilePath, metadataWrapper.GetMetadata());
                     }
                     else
                     {
@@ -379,7 +379,7 @@ namespace PRIRORA.ProjectLib
 
         private void UpdateUserNotesForNewArchive()
         {
-            // Runs inside the lock from UpdateReference; the lock can be taken again on the same
+            // Runs inside the lock from SetNewProjectMetadata; the lock can be taken again on the same
             // thread, so reading ProjectPath here is allowed.
             if (ProjectPathValid)
             {

@@ -35,7 +35,7 @@ namespace PRIRORA.ProjectLib
             // Feedback fans command state changes out to background control and project state;
             // both must exist before these subscriptions, which is why they are created just
             // above.
-            feedback.CommandExecutionStatechanged += BackgroundCtrl.DisposeTemplate;
+            feedback.CommandExecutionStatechanged += BackgroundCtrl.OnCommandExecutionStateChanged;
             feedback.CommandExecutionStatechanged += State.OnCommandEvent;
             BackgroundCtrl.SavedStatusChanged += feedback.OnSavedStatusChange;
             BackgroundCtrl.SavedStatusChanged += State.OnSavedStatusChange;

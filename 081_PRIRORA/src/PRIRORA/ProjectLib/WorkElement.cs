@@ -67,7 +67,7 @@ namespace PRIRORA.ProjectLib
             Priority = priority;
 
             _info = new ElementInfo(jobId, description, 0, 0);
-            ConnectTreeNode();
+            InitializeDataLists();
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace PRIRORA.ProjectLib
             _info = new ElementInfo(parentElement.Info.JobId, description, parentElement.Info.HierarchyPosition + 1, parentElement.MaxChildCount);
             parentElement.AddChildWorkElement(this);
             parentElement.ConnectToChildEvents(this);
-            ConnectTreeNode();
+            InitializeDataLists();
         }
 
         private static readonly SeverityTraceSource TraceSource = new SeverityTraceSource(@"WorkElement", SourceLevels.Error);
@@ -249,7 +249,7 @@ namespace PRIRORA.ProjectLib
         /// <summary>
         /// Runs once per element; the asserts guard against the data lists being set up twice.
         /// </summary>
-        private void ConnectTreeNode()
+        private void InitializeDataLists()
         {
             PriroraAssert.Assert(InputData == null);
             PriroraAssert.Assert(OutputData == null);
