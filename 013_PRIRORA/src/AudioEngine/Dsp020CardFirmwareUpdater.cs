@@ -98,7 +98,7 @@ namespace AudioEngine
             generatorCollection = new Dsp020CardVersionDataFunction(captionSet, this);
             // Show a disconnected state straight away so the display has a value before
             // Initialise is first called.
-            generatorCollection.CleanDrive(string.Empty, string.Empty, "Error: Not connected", false);
+            generatorCollection.SendVersionData(string.Empty, string.Empty, "Error: Not connected", false);
 
             optionsDisposed = new Dsp020CardUpdateFunction(captionSet, this);
         }
@@ -128,7 +128,7 @@ namespace AudioEngine
             if (!ConsoleHardwareConfiguration.DspSoundCardHardwareVariantHelpers.Is020HardwareVariant(captionSet))
             {
                 log.TraceEvent(TraceEventType.Error, 0, DspDisplayName + " unsupported sound card hardware variant: " + HardwareVariant.ToDescription());
-                generatorCollection.CleanDrive(string.Empty, string.Empty, "Error: No current version", false);
+                generatorCollection.SendVersionData(string.Empty, string.Empty, "Error: No current version", false);
                 return;
             }
 
@@ -138,7 +138,7 @@ namespace AudioEngine
 
             if (RequiredVersion == 0)
             {
-                generatorCollection.CleanDrive(string.Empty, string.Empty, "Error: Missing update file", false);
+                generatorCollection.SendVersionData(string.Empty, string.Empty, "Error: Missing update file", false);
                 return;
             }
 
@@ -147,7 +147,7 @@ namespace AudioEngine
             if ((CurrentVersion == 0) || (CurrentVersion == 1))
             {
                 log.TraceEvent(TraceEventType.Error, 0, DspDisplayName + " 020 card firmware current version is missing: " + CurrentVersion);
-                generatorCollection.CleanDrive(string.Empty, string.Empty, "Error: No current version", false);
+                generatorCollection.SendVersionData(string.Empty, string.Empty, "Error: No current version", false);
                 return;
             }
 
@@ -156,13 +156,13 @@ namespace AudioEngine
 
             if (CurrentVersion == RequiredVersion)
             {
-                generatorCollection.CleanDrive(currentVersionString, requiredVersionString, "Up to date", false);
+                generatorCollection.SendVersionData(currentVersionString, requiredVersionString, "Up to date", false);
                 return;
             }
 
             // Only this path enables the button, so an update can only be started after both
             // versions have been read as valid and found to differ.
-            generatorCollection.CleanDrive(currentVersionString, requiredVersionString, "Press and hold button to start update (refer to install notes)", true);
+            generatorCollection.SendVersionData(currentVersionString, requiredVersionString, "Press and hold button to start update (refer to install notes)", true);
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace AudioEngine
             HardwareVariant = ConsoleHardwareConfiguration.DspSoundCardHardwareVariant.Mezz020;
             CurrentVersion = 0;
             RequiredVersion = 0;
-            generatorCollection.CleanDrive(string.Empty, string.Empty, "Error: Connection lost", false);
+            generatorCollection.SendVersionData(string.Empty, string.Empty, "Error: Connection lost", false);
         }
 
         
@@ -238,15 +238,15 @@ namespace AudioEngine
             /// and whether the Update button is enabled. The row label reads the updater's
             /// DspDisplayName and HardwareVariant, so set HardwareVariant before calling this.
             /// </summary>
-            public void CleanDrive(string captionSet, string urlInitialized, string generatorID, bool rootManager)
+            public void SendVersionData(string currentVersion, string requiredVersion, string status, bool updateAvailable)
             {
                 var valueEventArgs = new VersionListValueEventArgs(new []
                                                                    {
                                                                        new VersionData(FirmwareUpdater.DspDisplayName + " " + FirmwareUpdater.HardwareVariant.ToDescription() + " Card",
-                                                                                       captionSet,
-                                                                                       urlInitialized,
-                                                                                       generatorID,
-                                                                                       rootManager,
+                                                                                       currentVersion,
+                                                                                       requiredVersion,
+                                                                                       status,
+                                                                                       updateAvailable,
                                                                                        "Update",
                                                                                        0,
                                                                                        0,

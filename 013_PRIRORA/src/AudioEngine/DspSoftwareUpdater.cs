@@ -72,7 +72,7 @@ namespace AudioEngine
 			versionData = new DspSoftwareVersionDataFunction(this.connection);
 			// The status starts as not connected with no update offered, until a version is
 			// reported.
-			versionData.CleanDrive("", "", "Error: Not connected", false);
+			versionData.SendVersionData("", "", "Error: Not connected", false);
 
 			this.ConsoleRestartRequired = false;
 		}
@@ -83,16 +83,16 @@ namespace AudioEngine
 			private set { consoleRestartRequired = value; }
 		}
 
-		public void ListDeployment()
+		public void ResetCurrentVersion()
 		{
 			// Clearing the current version makes UpdateStatus report "No current version" until
-			// CopyOptions is called again.
+			// SetCurrentVersion is called again.
 			this.currentVersion = "";
 
-			versionData.CleanDrive("", "", "Error: Connection lost", false);
+			versionData.SendVersionData("", "", "Error: Connection lost", false);
 		}
 
-		public string TestNode()
+		public string GetCurrentVersion()
 		{
 			return currentVersion;
 		}
@@ -100,10 +100,10 @@ namespace AudioEngine
 		private void UpdateStatus(string current, string required)
 		{
 			// Checks read the stored currentVersion, not the "current" argument; callers set the
-			// field first, as CopyOptions does.
+			// field first, as SetCurrentVersion does.
 			if (this.currentVersion.Equals(""))
 			{
-				versionData.CleanDrive(this.currentVersion, required, "Error: No current version", false);
+				versionData.SendVersionData(this.currentVersion, required, "Error: No current version", false);
 				return;
 			}
 
@@ -111,48 +111,48 @@ namespace AudioEngine
 			// could not be read.
 			if (required.Equals(""))
 			{
-				versionData.CleanDrive(this.currentVersion, required, "Error: Missing update file", false);
+				versionData.SendVersionData(this.currentVersion, required, "Error: Missing update file", false);
 				return;
 			}
 
-			// After InsertEditor a matching version still reports a restart rather than up to
+			// After SetConsoleRestartRequired a matching version still reports a restart rather than up to
 			// date, and the flag is never reset in this class.
 			if (this.currentVersion.Equals(required) && this.ConsoleRestartRequired)
 			{
-				versionData.CleanDrive(this.currentVersion, required, "Console restart required", false);
+				versionData.SendVersionData(this.currentVersion, required, "Console restart required", false);
 				return;
 			}
 
 			if (this.currentVersion.Equals(required) && !this.ConsoleRestartRequired)
 			{
-				versionData.CleanDrive(this.currentVersion, required, "Up to date", false);
+				versionData.SendVersionData(this.currentVersion, required, "Up to date", false);
 				return;
 			}
 
 			// Only this final case offers the update; every case above passes false.
-			versionData.CleanDrive(this.currentVersion, required, "Automatic update pending", true);
+			versionData.SendVersionData(this.currentVersion, required, "Automatic update pending", true);
 		}
 
-		public void CopyOptions(string version, DspHardwareVariant variant)
+		public void SetCurrentVersion(string version, DspHardwareVariant variant)
 		{
 			this.currentVersion = version;
 
 			// Returns an empty string for an unknown variant, which UpdateStatus reports as a
 			// missing update file.
-			string required = this.DisposeSymbol(variant);
+			string required = this.GetRequiredVersion(variant);
 
 			this.UpdateStatus(version, required);
 		}
 
-		public void InsertEditor(DspHardwareVariant variant)
+		public void SetConsoleRestartRequired(DspHardwareVariant variant)
 		{
 			// Set before UpdateStatus so the new status already reflects the pending restart.
 			this.ConsoleRestartRequired = true;
 
-			this.UpdateStatus(this.currentVersion, this.DisposeSymbol(variant));
+			this.UpdateStatus(this.currentVersion, this.GetRequiredVersion(variant));
 		}
 
-		public string DisposeSymbol(DspHardwareVariant variant)
+		public string GetRequiredVersion(DspHardwareVariant variant)
 		{
 			if (this.appFiles.ContainsKey(variant))
 			{
@@ -163,9 +163,9 @@ namespace AudioEngine
 			return String.Empty;
 		}
 
-		public bool ExitEmulator(DspHardwareVariant variant)
+		public bool IsUpToDate(DspHardwareVariant variant)
 		{
-			string required = this.DisposeSymbol(variant);
+			string required = this.GetRequiredVersion(variant);
 			// False for an unknown variant unless the current version is also empty.
 			return this.currentVersion.Equals(required);
 		}
@@ -251,7 +251,7 @@ namespace AudioEngine
 			return -1;
 		}
 
-		public void EnableDatabase(DspHardwareVariant variant)
+		public void UpdateDspCode(DspHardwareVariant variant)
 		{
 			if (this.appFiles.ContainsKey(variant))
 			{
@@ -266,7 +266,7 @@ namespace AudioEngine
 
 		}
 
-		public void ConnectSolution()
+		public void UpdateDspMonitor()
 		{
 			trace.TraceEvent(TraceEventType.Information, 0, "Updating dsp monitor.");
 			this.UpdateFile(this.monitorFilePath, monitorFileName);
@@ -372,7 +372,7 @@ namespace AudioEngine
 				this.connection = connection;
 			}
 
-			public void CleanDrive(string currentVersion, string requiredVersion, string status, bool updateAvailable)
+			public void SendVersionData(string currentVersion, string requiredVersion, string status, bool updateAvailable)
 			{
 				VersionListValueEventArgs args = new VersionListValueEventArgs(new VersionData[] {
 										new VersionData(this.connection.DisplayName + " Software", currentVersion, requiredVersion, status, updateAvailable, "Update")

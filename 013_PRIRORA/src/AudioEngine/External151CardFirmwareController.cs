@@ -36,7 +36,7 @@ namespace AudioEngine
 
             if (requiredVersion == 0)
             {
-                versionData.CleanDrive(path, CurrentVersion, requiredVersion, "Error: Missing update file", false);
+                versionData.SendVersionData(path, CurrentVersion, requiredVersion, "Error: Missing update file", false);
             }
             else
             {
@@ -44,18 +44,18 @@ namespace AudioEngine
                 {
                     // Unlike the 051 cards, an up-to-date card still reports the update as
                     // available, so export stays possible.
-                    versionData.CleanDrive(path, CurrentVersion, requiredVersion, "Up to date", true);
+                    versionData.SendVersionData(path, CurrentVersion, requiredVersion, "Up to date", true);
                 }
                 else
                 {
-                    versionData.CleanDrive(path, CurrentVersion, requiredVersion, "Update required (refer to install notes)", true);
+                    versionData.SendVersionData(path, CurrentVersion, requiredVersion, "Update required (refer to install notes)", true);
                 }
             }
         }
 
         internal void ResetCurrentVersion()
         {
-            versionData.DisconnectBitmap();
+            versionData.ResetCurrentVersion();
         }
 
         public void SetDeviceType(BlacklightDeviceStatus bl)
@@ -197,7 +197,7 @@ namespace AudioEngine
             return version;
         }
 
-        internal void ExitEmulator()
+        internal void ResetCurrentVersions()
         {
             foreach (External151Card card in m_cards)
             {

@@ -28,19 +28,19 @@ namespace AudioEngine
         }
 
         /// <summary>
-        /// Publishes the "no current version" state; the zero version number makes CleanDrive send
+        /// Publishes the "no current version" state; the zero version number makes SendVersionData send
         /// an empty version list.
         /// </summary>
-        internal void DisconnectBitmap()
+        internal void ResetCurrentVersion()
         {
-            CleanDrive(name: "", versionNumber: 0, configurationVersionNumber: 0, description: "Error: No current version", sequenceCompatible: false);
+            SendVersionData(name: "", versionNumber: 0, configurationVersionNumber: 0, description: "Error: No current version", sequenceCompatible: false);
         }
 
         /// <summary>
         /// A version number of zero sends an empty version list instead of a VersionData entry, so
         /// name, description and sequenceCompatible are dropped in that case.
         /// </summary>
-        public void CleanDrive(
+        public void SendVersionData(
             string name, uint versionNumber, uint configurationVersionNumber, string description, bool sequenceCompatible)
         {
             string configurationVersionString = configurationVersionNumber.ToString(provider: System.Globalization.CultureInfo.InvariantCulture);

@@ -498,14 +498,14 @@ namespace PRIRORA.AudioEngineLib
     AudioEngineConnectionManager connectionManager=GetSelectedConnectionManager(args);
 
     if(connectionManager != null)
-    {connectionManager.DspSoftwareUpdater.ConnectSolution();}
+    {connectionManager.DspSoftwareUpdater.UpdateDspMonitor();}
     }
     private void SaveApplicationImage(UserArgumentValues args)
     {
     AudioEngineConnectionManager connectionManager=GetSelectedConnectionManager(args);
 
     if(connectionManager != null)
-    {connectionManager.DspSoftwareUpdater.EnableDatabase(connectionManager.CurrentDspHardwareVariant);}
+    {connectionManager.DspSoftwareUpdater.UpdateDspCode(connectionManager.CurrentDspHardwareVariant);}
     }
     private void RebootDspCommand(UserArgumentValues args)
     {
@@ -1128,7 +1128,7 @@ namespace PRIRORA.AudioEngineLib
     }
     if (blacklightDeviceMonitor != null)
     {
-    blacklightDeviceMonitor.ExitEmulator();
+    blacklightDeviceMonitor.ResetCurrentVersions();
     }
     }
     }
@@ -2241,7 +2241,7 @@ namespace PRIRORA.AudioEngineLib
     {
     get
     {
-    return DspSoftwareUpdater.TestNode();
+    return DspSoftwareUpdater.GetCurrentVersion();
     }
     }
     public bool Connected
@@ -2502,7 +2502,7 @@ namespace PRIRORA.AudioEngineLib
 
     // The variant is stored only after validation, so an unknown value never reaches the updaters.
     CurrentDspHardwareVariant = (DspHardwareVariant)dspHardwareVariant;
-    DspSoftwareUpdater.CopyOptions(dspSoftwareVersion, CurrentDspHardwareVariant);
+    DspSoftwareUpdater.SetCurrentVersion(dspSoftwareVersion, CurrentDspHardwareVariant);
     DspSoftwareBuildDate = dspSoftwareBuildDate;
     DspSoundCardHardwareVariant soundCardVariant = (DspSoundCardHardwareVariant)((int)soundCardHardwareVariant);
     DspSoundCardFirmwareUpdater.Initialise(soundCardVariant, soundCardFirmwareVersion);
@@ -2521,9 +2521,9 @@ namespace PRIRORA.AudioEngineLib
 
     // When the DSP's software does not match and downloading is enabled, an update is pushed. The
     // loop then disconnects and reconnects instead of using the old code.
-    if (!DspSoftwareUpdater.ExitEmulator(CurrentDspHardwareVariant) && TempestUtils.ProcessUtil.DownloadDspCode)
+    if (!DspSoftwareUpdater.IsUpToDate(CurrentDspHardwareVariant) && TempestUtils.ProcessUtil.DownloadDspCode)
     {
-    DspSoftwareUpdater.EnableDatabase(CurrentDspHardwareVariant);
+    DspSoftwareUpdater.UpdateDspCode(CurrentDspHardwareVariant);
 
     // Waits up to 90 seconds for HandleDspUpdateResult. On a timeout a reboot is sent anyway.
     if (!updateResult.WaitOne(new TimeSpan(0, 1, 30)))
@@ -2635,7 +2635,7 @@ namespace PRIRORA.AudioEngineLib
     }
     private void HandleConnectionLost()
     {
-    DspSoftwareUpdater.ListDeployment();
+    DspSoftwareUpdater.ResetCurrentVersion();
     DspSoundCardFirmwareUpdater.Refresh();
     if (null != BrooklynSoftwareExporter) BrooklynSoftwareExporter.PublishQueue();
     CurrentDspHardwareVariant = DspHardwareVariant.TypeH;
@@ -2653,7 +2653,7 @@ namespace PRIRORA.AudioEngineLib
     {
     bool result = false;
     TxMessage handshakeMsg = TxMessage.Allocate(10, 128);
-    handshakeMsg.AddString(DspSoftwareUpdater.DisposeSymbol(Options.Options.UsesLiveDsp ? DspHardwareVariant.Live : Options.Options.UsesBroadcastDsp ? DspHardwareVariant.Broadcast : DspHardwareVariant.TypeH));
+    handshakeMsg.AddString(DspSoftwareUpdater.GetRequiredVersion(Options.Options.UsesLiveDsp ? DspHardwareVariant.Live : Options.Options.UsesBroadcastDsp ? DspHardwareVariant.Broadcast : DspHardwareVariant.TypeH));
     handshakeMsg.AddInt(1);
     handshakeMsg.AddInt(-1);
 

@@ -27,7 +27,7 @@ namespace PRIRORA.AudioEngineLib
             // DSP is acted on.
             AudioEngine.AudioEngineConnectionManager audioEngineConnectionManager = AudioEngine.Instance.GetPerConnectionManager(dspRank);
             DspHardwareVariant dspHardwareVariant = audioEngineConnectionManager.CurrentDspHardwareVariant;
-            audioEngineConnectionManager.DspSoftwareUpdater.InsertEditor(dspHardwareVariant);
+            audioEngineConnectionManager.DspSoftwareUpdater.SetConsoleRestartRequired(dspHardwareVariant);
         }
 
         private void HandleSoundcardBootErrorMessage(RxMessage message)
