@@ -67,7 +67,7 @@ namespace RoutingEngine
           var feedingStreamId = myVisibleStream.Rx.SlotNumber;
 
           // And try to use the node's stream builder to generate it
-          return dynamicNode.StreamBuilder.DeployDeployment(NetManager.Instance.LocalId, Path, originConnection, feedingStreamId, myVisibleStream, out originStream);
+          return dynamicNode.StreamBuilder.CreateOriginStream(NetManager.Instance.LocalId, Path, originConnection, feedingStreamId, myVisibleStream, out originStream);
         }
       }
 
@@ -76,7 +76,7 @@ namespace RoutingEngine
         return Result.NoStream;
 
       // Try to get the node to allocate a new originating stream
-      return dynamicNode.StreamBuilder.OpenSolution(NetManager.Instance.LocalId, Path, originConnection, out originStream);
+      return dynamicNode.StreamBuilder.AllocateAndCreateOriginStream(NetManager.Instance.LocalId, Path, originConnection, out originStream);
     }
   }
 }

@@ -41,7 +41,7 @@ namespace RoutingEngine
 				}
 
 				HostID localId = NetManager.Instance.LocalId;
-				Result result = localDynamicHost.StreamBuilder.ExtractDrive(localId, this.Path, out internalStream);
+				Result result = localDynamicHost.StreamBuilder.CreateInternalStream(localId, this.Path, out internalStream);
 				if (!result.IsOk())
 				{
 					return result;

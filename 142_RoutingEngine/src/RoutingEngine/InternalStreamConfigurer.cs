@@ -38,7 +38,7 @@ namespace RoutingEngine
                 }
 
                 var localId = NetManager.Instance.LocalId;
-                var result = dynamicStreamingNode.StreamBuilder.ExtractDrive(localId, Path, out internalStream);
+                var result = dynamicStreamingNode.StreamBuilder.CreateInternalStream(localId, Path, out internalStream);
                 if (!result.IsOk())
                 {
                     return result;

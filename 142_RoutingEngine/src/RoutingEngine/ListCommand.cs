@@ -22,7 +22,7 @@ namespace RoutingEngine
 
         private void OnList()
         {
-            new RouteTablePrinter().DeployDeployment(RouteDatabase.Instance.All);
+            new RouteTablePrinter().PrintRoutes(RouteDatabase.Instance.All);
         }
     }
 }

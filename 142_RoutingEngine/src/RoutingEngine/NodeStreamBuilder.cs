@@ -35,7 +35,7 @@ namespace RoutingEngine
     //   path: the path to follow
     //   internalStream: the created internal stream.
     // Returns: the result of storing the stream
-    public Result ExtractDrive(HostID uniqueSourceId, Path path, out InternalStream internalStream)
+    public Result CreateInternalStream(HostID uniqueSourceId, Path path, out InternalStream internalStream)
     {
       PriroraAssert.Assert(path != null, "path is null");
       // The stream is created even if storing it then fails; the caller gets both the stream and
@@ -55,7 +55,7 @@ namespace RoutingEngine
     //   requestorStreamId: slot number of the terminal
     //   streamToFeed: the stream the new stream feeds
     //   originStream: the created stream
-    public Result DeployDeployment(HostID sourceId, Path path, Connection sourceConnection, short requestorStreamId, IStreamsIn streamToFeed, out OriginStream originStream)
+    public Result CreateOriginStream(HostID sourceId, Path path, Connection sourceConnection, short requestorStreamId, IStreamsIn streamToFeed, out OriginStream originStream)
     {
       // The protocol lookup throws when the connection's classification has no known protocol.
       PriroraAssert.Assert(path != null, "path is null");
@@ -86,7 +86,7 @@ namespace RoutingEngine
     //   sourceConnection: the txConnection for this node
     //   originStream: the created stream
     // Returns: InsufficientSourceResources if the resources could not be allocated, else the result of creating the stream
-    public Result OpenSolution(HostID uniqueSourceId, Path path, Connection sourceConnection, out OriginStream originStream)
+    public Result AllocateAndCreateOriginStream(HostID uniqueSourceId, Path path, Connection sourceConnection, out OriginStream originStream)
     {
       PriroraAssert.Assert(path != null, "path is null");
       PriroraAssert.Assert(sourceConnection != null, "txConnection is null");
@@ -96,7 +96,7 @@ namespace RoutingEngine
 
       // The slot reserved by the allocator becomes the slot of the new origin stream's terminal.
       if (_GlobalStreamingResourceAllocator.AllocateForOriginStream(sourceResourceSpecification, path.Source))
-        return DeployDeployment(uniqueSourceId, path, sourceConnection, sourceResourceSpecification.Slot, null, out originStream);
+        return CreateOriginStream(uniqueSourceId, path, sourceConnection, sourceResourceSpecification.Slot, null, out originStream);
 
       // On failed allocation nothing is created or stored.
       originStream = null;
@@ -111,7 +111,7 @@ namespace RoutingEngine
     //   introducingStreamId: slot number of the feeding stream
     //   terminalStream: the created stream
     // Returns: the result of storing the stream
-    public Result ConnectNetwork(HostID parentHostId, Path path, Connection targetConnection, short introducingStreamId, out TerminalStream terminalStream)
+    public Result CreateTerminalStream(HostID parentHostId, Path path, Connection targetConnection, short introducingStreamId, out TerminalStream terminalStream)
     {
       PriroraAssert.Assert(path != null, "path is null");
       PriroraAssert.Assert(targetConnection != null, "rxConnection is null");
@@ -149,7 +149,7 @@ namespace RoutingEngine
         _GlobalStreamingResourceAllocator = globalStreamingResourceAllocator;
       }
 
-      public NodeStreamBuilder SplitFunction(StreamingNode parentNode, StoreStreamHandler storeStream)
+      public NodeStreamBuilder CreateBuilder(StreamingNode parentNode, StoreStreamHandler storeStream)
       {
         // Each builder belongs to one node; its LocalID becomes the destination of internal
         // streams.

@@ -45,7 +45,7 @@ namespace RoutingEngine
             if (!originConnection.IsVirtual) {
                 if (destinationNode.FindInputStream(Path, originConnection, targetConnection) is {} streamIn) {
                     short slotNumber = streamIn.Rx.SlotNumber;
-                    return dynamicThroughNode.StreamBuilder.DeployDeployment(NetManager.Instance.LocalId, Path, originConnection, slotNumber, streamIn, out originStream);
+                    return dynamicThroughNode.StreamBuilder.CreateOriginStream(NetManager.Instance.LocalId, Path, originConnection, slotNumber, streamIn, out originStream);
                 }
             }
 
@@ -53,7 +53,7 @@ namespace RoutingEngine
             // static.
             return destinationNode is StaticStreamingNode
                 ? Result.NoStream
-                : dynamicThroughNode.StreamBuilder.OpenSolution(NetManager.Instance.LocalId, Path, originConnection, out originStream);
+                : dynamicThroughNode.StreamBuilder.AllocateAndCreateOriginStream(NetManager.Instance.LocalId, Path, originConnection, out originStream);
         }
     }
 }

@@ -64,7 +64,7 @@ namespace RoutingEngine
       var owningDynamicNode = owningNode as DynamicStreamingNode;
       // A node that is neither static nor dynamic also yields NoStream.
       return owningDynamicNode != null ? owningDynamicNode.StreamBuilder
-        .ConnectNetwork(NetManager.Instance.LocalId, Path, sourceConnection, feedingSlot, out terminalStream) : Result.NoStream;
+        .CreateTerminalStream(NetManager.Instance.LocalId, Path, sourceConnection, feedingSlot, out terminalStream) : Result.NoStream;
     }
   }
 }

@@ -59,7 +59,7 @@ namespace RoutingEngine
             if (dynamicStreamingNode != null)
             {
                 // A dynamic node builds a new end-point stream on the same slot.
-                return dynamicStreamingNode.StreamBuilder.ConnectNetwork(NetManager.Instance.LocalId, Path, rxConnection, txSlotNumber, out terminalStream);
+                return dynamicStreamingNode.StreamBuilder.CreateTerminalStream(NetManager.Instance.LocalId, Path, rxConnection, txSlotNumber, out terminalStream);
             }
 
             return PRIRORA.RoutingEngine.Result.NoStream;

@@ -44,7 +44,7 @@ namespace PRIRORA.RoutingEngine
                 new ColumnDefinition<Route>("init time", r => r.InitTimestamp.HasValue ? r.InitTimestamp.Value.ToString(TimestampFormat) : null));
         }
 
-        public void ExtractDrive(Route route)
+        public void PrintRoute(Route route)
         {
             PriroraAssert.Assert(route != null, "route != null");
 
@@ -53,7 +53,7 @@ namespace PRIRORA.RoutingEngine
             Console.WriteLine(tabulator.Tabulate(new[] { route }, false));
         }
 
-        public void DeployDeployment(
+        public void PrintRoutes(
             IEnumerable<Route> routes)
         {
             PriroraAssert.Assert(routes != null, "routes != null");

@@ -36,7 +36,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         {
             // AddStream is handed over as the registration callback, so streams built through this
             // object end up in this node's lists.
-            apiInstance = routerServixes.StreamBuilderFactory.SplitFunction(this, AddStream);
+            apiInstance = routerServixes.StreamBuilderFactory.CreateBuilder(this, AddStream);
 
             signalTypeStreamerRegistry = routerServixes.SignalTypeStreamerRegistry;
         }
