@@ -113,7 +113,7 @@ namespace Project
       string stsMessage;
       // The local Audio Server gets a single attempt, tracked through the indicator file, not the
       // retry counter.
-      if (CopyFailureDueToRemErrRetrySymbol(client))
+      if (IsLocalAudioServer(client))
       {
         logMessage = "Not restoring data to client '" + client.TagName + "' as the last attempt failed.";
         stsMessage = "Cannot restore the last showfile as the previous attempt failed.";
@@ -140,7 +140,7 @@ namespace Project
     {
       // For the local Audio Server the indicator file is written before the attempt, so a crash
       // mid-restore leaves it in place and blocks the next restore.
-      if (CopyFailureDueToRemErrRetrySymbol(client))
+      if (IsLocalAudioServer(client))
       {
         // Set indicator file showing single shot restore has failed
         m_restoreIndicator.SetFlagFile(m_stagingRestoringDir);
@@ -159,7 +159,7 @@ namespace Project
 
     public string DescribeAttempt(ProxyClientDetails client)
     {
-      return CopyFailureDueToRemErrRetrySymbol(client) ? "single attempt" : $"attempt {m_restoreTracker.GetRestoreCount(client.TagName)} of {MaxRetries} ({client.TagName})";
+      return IsLocalAudioServer(client) ? "single attempt" : $"attempt {m_restoreTracker.GetRestoreCount(client.TagName)} of {MaxRetries} ({client.TagName})";
     }
 
     /// <summary>
@@ -168,7 +168,7 @@ namespace Project
     public void RecordRestoreSuccess(ProxyClientDetails client)
     {
       // On completion the local Audio Server's indicator is handled instead of the remote counter.
-      if (CopyFailureDueToRemErrRetrySymbol(client))
+      if (IsLocalAudioServer(client))
       {
         m_restoreIndicator.DeleteFlagFile(m_stagingRestoringDir);
         return;
@@ -183,7 +183,7 @@ namespace Project
     public void ClearRestoringFile()
     {
       // Only deletes when the file exists; a deletion failure is logged and not rethrown.
-      if (CopyFailureDueToLocalErr())
+      if (RestoringFileExists())
       {
         try
         {
@@ -199,7 +199,7 @@ namespace Project
     /// <summary>
     /// True only for an Audio Server on this same machine.
     /// </summary>
-    bool CopyFailureDueToRemErrRetrySymbol(ProxyClientDetails client)
+    bool IsLocalAudioServer(ProxyClientDetails client)
     {
       return client.MachineName.Equals(ProcessUtil.MachineName) && client.Type == ComponentType.AudioServer;
     }
@@ -207,9 +207,9 @@ namespace Project
     bool StateChecksGoodToContinue(ProxyClientDetails client)
     {
       // While the indicator file exists, no client is restored, local or remote.
-      bool remoteRestoreIndicatorClear = !CopyFailureDueToLocalErr();
+      bool remoteRestoreIndicatorClear = !RestoringFileExists();
 
-      if (CopyFailureDueToRemErrRetrySymbol(client))
+      if (IsLocalAudioServer(client))
       {
         return remoteRestoreIndicatorClear;
       }
@@ -218,7 +218,7 @@ namespace Project
       return remoteRestoreIndicatorClear && m_restoreTracker.GetRestoreCount(client.TagName) < MaxRetries;
     }
 
-    bool CopyFailureDueToLocalErr()
+    bool RestoringFileExists()
     {
       return File.Exists(m_stagingRestoringDir);
     }

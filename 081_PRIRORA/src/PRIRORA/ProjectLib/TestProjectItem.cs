@@ -51,16 +51,16 @@ namespace PRIRORA.ProjectLib
             // Shares the "Projects" command level with other items, because FindOrAddLevel reuses
             // the level if it already exists.
             CmdLevel clTest = Singleton<Interp>.Instance.FindOrAddLevel("Projects", "Projects system");
-            clTest.AddCmd(new Cmd("REM", "Remove test index item", PrintDiskAndDeleteImage, new MandatoryArgument("item index", "item index")));
-            clTest.AddCmd(new Cmd("ADD", "Add test index item", ViewStoreAndDeleteImage, new MandatoryArgument("item index", "item index")));
+            clTest.AddCmd(new Cmd("REM", "Remove test index item", RemoveTestItem, new MandatoryArgument("item index", "item index")));
+            clTest.AddCmd(new Cmd("ADD", "Add test index item", AddTestItem, new MandatoryArgument("item index", "item index")));
             // Sends the value to every current child. Each map value is assumed to be a
             // TestProjectIndexItem, which holds because AddItem is the only place that
             // adds them.
-            clTest.AddCmd(new Cmd("Set", "Set data on indexed items", JoinDisk, new MandatoryArgument("item value", "item value")));
-            clTest.AddCmd(new Cmd("SHOW", "Show items", ExtractGroup));
+            clTest.AddCmd(new Cmd("Set", "Set data on indexed items", SetItemValues, new MandatoryArgument("item value", "item value")));
+            clTest.AddCmd(new Cmd("SHOW", "Show items", ShowItems));
         }
 
-        void ExtractGroup()
+        void ShowItems()
         {
             IEnumerable<ItemStatusData> datalist = ((IProjectClient)Singleton<Project>.Instance.Client).GetAllProjectItemsStatus(false);
             foreach (ItemStatusData data in datalist)
@@ -69,7 +69,7 @@ namespace PRIRORA.ProjectLib
             }
         }
         
-        void ViewStoreAndDeleteImage(UserArgumentValues argValues)
+        void AddTestItem(UserArgumentValues argValues)
         {
             int itemIndex = 0;
             // If the argument cannot be read, the index stays 0, and the registry later rejects
@@ -78,14 +78,14 @@ namespace PRIRORA.ProjectLib
             AddItem(itemIndex);
         }
 
-        void PrintDiskAndDeleteImage(UserArgumentValues argValues)
+        void RemoveTestItem(UserArgumentValues argValues)
         {
             int itemIndex = 0;
             argValues.GetInt32ValueForArgument("item index", out itemIndex);
             RemoveItem(itemIndex);
         }
 
-        void JoinDisk(UserArgumentValues argValues)
+        void SetItemValues(UserArgumentValues argValues)
         {
             string testVal = "";
             argValues.GetValueForArgument("item value", out testVal);
