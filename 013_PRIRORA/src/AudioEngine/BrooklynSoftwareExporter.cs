@@ -55,21 +55,21 @@ namespace AudioEngine
 		/// Receives a notification from the DSP of the variant of sound card that is installed.
 		/// The appropriate firmware update device item holder sends updated status event.
 		/// </summary>
-		public void ResolveTreeNode(DspSoundCardHardwareVariant hardwareVariant)
+		public void SetHardwareVariant(DspSoundCardHardwareVariant hardwareVariant)
 		{
 			// The version line is updated before the update button for the same variant.
 			this.VersionListFunc.UpdateVersion(hardwareVariant);
-			this.UpdateFunc.ShowBuilder(hardwareVariant);
+			this.UpdateFunc.SetHardwareVariant(hardwareVariant);
 		}
 
 		/// <summary>
 		/// Asks the device item holder to query and publish its queued data
 		/// </summary>
-		public void PublishQueue()
+		public void PublishStatus()
 		{
 			// Same order as above: version list first, then update.
 			this.VersionListFunc.ForceVersionListPush();
-			this.UpdateFunc.BatchBuildFunction();
+			this.UpdateFunc.ClearFileToExport();
 		}
 
 		#endregion

@@ -52,7 +52,7 @@ namespace AudioEngine
 		/// Any unsupported or unmapped variant clears FileToExport, so a later export request
 		/// reports that nothing is available.
 		/// </summary>
-		public void ShowBuilder( ConsoleHardwareConfiguration.DspSoundCardHardwareVariant hwVariant )
+		public void SetHardwareVariant( ConsoleHardwareConfiguration.DspSoundCardHardwareVariant hwVariant )
 		{
 			if (!ConsoleHardwareConfiguration.DspSoundCardHardwareVariantHelpers.Is020HardwareVariant(hwVariant))
 			{
@@ -72,7 +72,7 @@ namespace AudioEngine
 			this.FileToExport = fileName;
 		}
 
-		public void BatchBuildFunction()
+		public void ClearFileToExport()
 		{
 			this.FileToExport = System.String.Empty;
 		}
@@ -83,22 +83,22 @@ namespace AudioEngine
 			
 			if (System.String.IsNullOrEmpty(this.FileToExport))
 			{
-				LoadControl(false, "No Local Dante Expander software to export", 0);
+				SendProgress(false, "No Local Dante Expander software to export", 0);
 				trace.TraceEvent( System.Diagnostics.TraceEventType.Error, 0, "Could not export Local Dante Expander software as FileToExport is missing");
 				return;			
 			}
 
 			// The first removable drive in enumeration order is used.
-			DriveInfo tgtDrive = DriveInfo.GetDrives().FirstOrDefault(ConnectDevice);
+			DriveInfo tgtDrive = DriveInfo.GetDrives().FirstOrDefault(IsRemovableDrive);
 			if (tgtDrive == null)
 			{
-				LoadControl(false, "Could not find a removable drive to export to", 0);
+				SendProgress(false, "Could not find a removable drive to export to", 0);
 				return;				
 			}
 
 
 			// Progress runs from this 0 to 100 on success; failure resets it to 0.
-			LoadControl(true, "Beginning Local Dante Expander software export", 0);
+			SendProgress(true, "Beginning Local Dante Expander software export", 0);
 
 			try
 			{
@@ -112,22 +112,22 @@ namespace AudioEngine
 				// is removed first.
 				if (File.Exists(dstFilePath)) File.Delete(dstFilePath);
 				File.Copy(srcFilePath, dstFilePath);
-				LoadControl(false, "Local Dante Expander software export finished", 100);
+				SendProgress(false, "Local Dante Expander software export finished", 100);
 			}
 			catch (System.Exception ex)
 			{
-				LoadControl(false, "Local Dante Expander software export failed", 0);
+				SendProgress(false, "Local Dante Expander software export failed", 0);
 				trace.TraceEvent( System.Diagnostics.TraceEventType.Error, 0, "Could not export Local Dante Expander software with {0}", ex );
 				return;	
 			}
 		}
 
-		private void LoadControl( bool addFile, string programString, int value )
+		private void SendProgress( bool isRunning, string message, int value )
 		{
-			this.SendToDisplays( new ProgressPopupValueEventArgs( addFile, programString, value, null) );
+			this.SendToDisplays( new ProgressPopupValueEventArgs( isRunning, message, value, null) );
 		}
 
-		private static bool ConnectDevice(DriveInfo x)
+		private static bool IsRemovableDrive(DriveInfo x)
 		{
 			// Check if type is Removable
 			return x.DriveType == System.IO.DriveType.Removable;

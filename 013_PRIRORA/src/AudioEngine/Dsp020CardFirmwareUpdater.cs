@@ -132,9 +132,9 @@ namespace AudioEngine
                 return;
             }
 
-            // A required version of 0 covers every failure in ExitEmulator: update files not
+            // A required version of 0 covers every failure in ReadRequiredVersion: update files not
             // accessible, unknown variant, unreadable file or missing line.
-            RequiredVersion = ExitEmulator();
+            RequiredVersion = ReadRequiredVersion();
 
             if (RequiredVersion == 0)
             {
@@ -167,7 +167,7 @@ namespace AudioEngine
 
         /// <summary>
         /// Connection lost: go back to the default variant and zero both versions, so a later
-        /// button press is refused by the version check in ReduceStub.
+        /// button press is refused by the version check in RunUpdate.
         /// </summary>
         internal override void Refresh()
         {
@@ -184,7 +184,7 @@ namespace AudioEngine
         /// integer. Returns 0 when update files are not accessible, the variant is unknown, the
         /// file is unreadable, the second line is missing or it fails to parse.
         /// </summary>
-        private uint ExitEmulator()
+        private uint ReadRequiredVersion()
         {
             if (!PRIRORA.TempestUtils.ProcessUtil.AccessUpdateFiles)
                 return 0;
@@ -282,12 +282,12 @@ namespace AudioEngine
             {
                 log.TraceEvent(TraceEventType.Information, 0, "User requested {0} {1} card firmware update.", FirmwareUpdater.DspDisplayName, FirmwareUpdater.HardwareVariant.ToDescription());
 
-                // The shared lockError flag goes 0 to 1 here and back down when ReduceStub ends, in
+                // The shared lockError flag goes 0 to 1 here and back down when RunUpdate ends, in
                 // its finally block or at an early return. While it is 1, every other press is
                 // ignored, including presses for another card that uses the same flag.
                 if (Interlocked.CompareExchange(ref UpdateInProgressFlag.captionSet, 1, 0) == 0)
                 {
-                    var updateThread = new Thread(ReduceStub)
+                    var updateThread = new Thread(RunUpdate)
                                        {
                                            IsBackground = true,
                                            Name = "Internal " + FirmwareUpdater.DspDisplayName + " 020 Card Firmware Update"
@@ -308,9 +308,9 @@ namespace AudioEngine
             /// <summary>
             /// Shows a progress popup: visible flag, message text and percent.
             /// </summary>
-            private void RebuildDirectory(bool captionSet, string urlInitialized, int generatorID)
+            private void ShowProgress(bool visible, string message, int percent)
             {
-                base.SendToDisplays(new ProgressPopupValueEventArgs(captionSet, urlInitialized, generatorID));
+                base.SendToDisplays(new ProgressPopupValueEventArgs(visible, message, percent));
             }
 
             private class DriveStack
@@ -330,13 +330,13 @@ namespace AudioEngine
             /// message. The lock flag is released in finally, which covers the try block, and before
             /// each early return ahead of it, since the flag was already set to 1 in Input.
             /// </summary>
-            private void ReduceStub(object captionSet)
+            private void RunUpdate(object state)
             {
-                DriveStack driveStack = captionSet as DriveStack;
+                DriveStack driveStack = state as DriveStack;
 
                 if (driveStack == null)
                 {
-                    RebuildDirectory(false, "Firmware update failed", 0);
+                    ShowProgress(false, "Firmware update failed", 0);
                     Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
@@ -345,7 +345,7 @@ namespace AudioEngine
 
                 if (!ConsoleHardwareConfiguration.DspSoundCardHardwareVariantHelpers.Is020HardwareVariant(driveStack.HardwareVariant))
                 {
-                    RebuildDirectory(false, "Firmware update of " + textOutput + " failed - invalid hardware revision", 0);
+                    ShowProgress(false, "Firmware update of " + textOutput + " failed - invalid hardware revision", 0);
                     Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
@@ -354,7 +354,7 @@ namespace AudioEngine
                 // here.
                 if ((driveStack.CurrentVersion == 0) || (driveStack.RequiredVersion == 0))
                 {
-                    RebuildDirectory(false, "Firmware update of " + textOutput + " failed - invalid current or required version", 0);
+                    ShowProgress(false, "Firmware update of " + textOutput + " failed - invalid current or required version", 0);
                     Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
@@ -363,7 +363,7 @@ namespace AudioEngine
 
                 if (!deviceTypesToFind.TryGetValue(driveStack.HardwareVariant, out deviceTypes))
                 {
-                    RebuildDirectory(false, "Firmware update of " + textOutput + " failed - unknown firmware devices", 0);
+                    ShowProgress(false, "Firmware update of " + textOutput + " failed - unknown firmware devices", 0);
                     Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
@@ -372,43 +372,43 @@ namespace AudioEngine
 
                 if (!programmerFileName.TryGetValue(driveStack.HardwareVariant, out fileName))
                 {
-                    RebuildDirectory(false, "Firmware update of " + textOutput + " failed - unknown programmer file", 0);
+                    ShowProgress(false, "Firmware update of " + textOutput + " failed - unknown programmer file", 0);
                     Interlocked.Decrement(ref UpdateInProgressFlag.captionSet);
                     return;
                 }
 
                 try
                 {
-                    RebuildDirectory(true, "Starting firmware update of " + textOutput, 0);
+                    ShowProgress(true, "Starting firmware update of " + textOutput, 0);
 
                     // Throws CableException when no cable reports a matching device set, so the
                     // flash step is never reached.
-                    string cableName = PublishView(deviceTypes);
+                    string cableName = FindJtagCableName(deviceTypes);
 
                     log.TraceEvent(TraceEventType.Information, 0, "Writing new " + textOutput + " firmware: revision=" + driveStack.HardwareVariant + ", current version=" + driveStack.CurrentVersion + ", required version=" + driveStack.RequiredVersion);
 
-                    RebuildDirectory(true, "Updating " + textOutput + " firmware", 50);
+                    ShowProgress(true, "Updating " + textOutput + " firmware", 50);
 
                     if (UsbBlasterDriver.UpdateFirmware(cableName, Path.Combine(PRIRORA.UtilsLib.ProcessUtil.ExecutableDirectory, materialKey, fileName)))
                     {
                         log.TraceEvent(TraceEventType.Information, 0, "Update of " + textOutput + " firmware finished.");
-                        RebuildDirectory(false, "Firmware update of " + textOutput + " finished (power cycle required)", 100);
+                        ShowProgress(false, "Firmware update of " + textOutput + " finished (power cycle required)", 100);
                     }
                     else
                     {
                         log.TraceEvent(TraceEventType.Error, 0, "Update of " + textOutput + " firmware failed.");
-                        RebuildDirectory(false, "Firmware update of " + textOutput + " failed - programming error", 0);
+                        ShowProgress(false, "Firmware update of " + textOutput + " failed - programming error", 0);
                     }
                 }
                 catch (CableException e)
                 {
                     log.TraceEvent(TraceEventType.Error, 0, "Update of " + textOutput + " firmware failed with: {0}", e.Message);
-                    RebuildDirectory(false, "Firmware update of " + textOutput + " failed - cable not found", 0);
+                    ShowProgress(false, "Firmware update of " + textOutput + " failed - cable not found", 0);
                 }
                 catch (Exception e)
                 {
                     log.TraceEvent(TraceEventType.Error, 0, "Update of " + textOutput + " firmware failed with: {0}", e.Message);
-                    RebuildDirectory(false, "Firmware update of " + textOutput + " failed", 0);
+                    ShowProgress(false, "Firmware update of " + textOutput + " failed", 0);
                 }
                 finally
                 {
@@ -420,11 +420,11 @@ namespace AudioEngine
 
             /// <summary>
             /// Returns the key of the first cable whose device list holds every name in any one
-            /// entry of captionSet. Cables are searched in dictionary order, so the first match
+            /// entry of deviceTypeLists. Cables are searched in dictionary order, so the first match
             /// wins if several qualify. Throws CableException if the cable info cannot be read or
             /// no cable matches.
             /// </summary>
-            private static string PublishView(List<string[]> captionSet)
+            private static string FindJtagCableName(List<string[]> deviceTypeLists)
             {
                 Dictionary<string, List<string>> cableInfo;
                 if (!UsbBlasterDriver.ReadUsbBlasterInfo(out cableInfo))
@@ -436,7 +436,7 @@ namespace AudioEngine
 
                     log.TraceEvent(TraceEventType.Information, 0, "Looking on cable: " + Update.captionSet.Key);
 
-                    foreach (var deviceTypes in captionSet)
+                    foreach (var deviceTypes in deviceTypeLists)
                     {
                         var deviceTypesString = deviceTypes.Aggregate("Looking for devices:", (s, a) => s + " " + a);
                         log.TraceEvent(TraceEventType.Information, 0, deviceTypesString);
@@ -444,7 +444,7 @@ namespace AudioEngine
                         // Exact string match for each name. Patterns like
                         // "5CGTFD9(A5|C5|D5|E5)/.." must appear literally in the cable's device
                         // list; they are not used as regular expressions.
-                        if (deviceTypes.Count(Update.ResolveTreeNode) == deviceTypes.Length)
+                        if (deviceTypes.Count(Update.HasDevice) == deviceTypes.Length)
                         {
                             log.TraceEvent(TraceEventType.Information, 0, "Found cable: {0}", Update.captionSet.Key);
                             return Update.captionSet.Key;
@@ -459,9 +459,9 @@ namespace AudioEngine
             {
                 public System.Collections.Generic.KeyValuePair<string, List<string>> captionSet;
 
-                internal bool ResolveTreeNode(string captionSet)
+                internal bool HasDevice(string deviceName)
                 {
-                    return this.captionSet.Value.Contains(captionSet);
+                    return this.captionSet.Value.Contains(deviceName);
                 }
             }
         }

@@ -2506,7 +2506,7 @@ namespace PRIRORA.AudioEngineLib
     DspSoftwareBuildDate = dspSoftwareBuildDate;
     DspSoundCardHardwareVariant soundCardVariant = (DspSoundCardHardwareVariant)((int)soundCardHardwareVariant);
     DspSoundCardFirmwareUpdater.Initialise(soundCardVariant, soundCardFirmwareVersion);
-    if (null != BrooklynSoftwareExporter) BrooklynSoftwareExporter.ResolveTreeNode(soundCardVariant);
+    if (null != BrooklynSoftwareExporter) BrooklynSoftwareExporter.SetHardwareVariant(soundCardVariant);
 
     m_managementTrace.TraceEvent(TraceEventType.Information, 0,
     "{0} Handshaking completed with dspSwVer '{1}', dspHwVariant '{2}', soundCardFwVer '{3}', soundCardHwVariant '{4}', sending protocol '{5}'",
@@ -2637,7 +2637,7 @@ namespace PRIRORA.AudioEngineLib
     {
     DspSoftwareUpdater.ResetCurrentVersion();
     DspSoundCardFirmwareUpdater.Refresh();
-    if (null != BrooklynSoftwareExporter) BrooklynSoftwareExporter.PublishQueue();
+    if (null != BrooklynSoftwareExporter) BrooklynSoftwareExporter.PublishStatus();
     CurrentDspHardwareVariant = DspHardwareVariant.TypeH;
     OnConnectedStateChanged();
     audioEngine.ResetDeviceStatusIfNoDspConnected();
