@@ -137,7 +137,7 @@ namespace PatchRouting
 		/// <param name="address">Address of node to query</param>
 		/// <param name="errorMessage">Error message</param>
 		/// <returns>Properties of channel at Address</returns>
-		public PatchDestination PublishQueue(Address address, out string errorMessage)
+		public PatchDestination GetDestination(Address address, out string errorMessage)
 		{
 			errorMessage = null;
 			var component = Domains.GetDomain(address) as Component;
@@ -162,7 +162,7 @@ namespace PatchRouting
 			string componentName;
 
 			bool hasMultipleLegs = io?.SubDomains?.Count() > 1;
-			// The leg index is stored only when the IO has more than one subdomain; FormatPciture
+			// The leg index is stored only when the IO has more than one subdomain; GetDestinationAddress
 			// treats an empty index as leg 1.
 			componentName = hasMultipleLegs ? address.Component.ToString() : string.Empty;
 
@@ -178,7 +178,7 @@ namespace PatchRouting
 		/// <param name="channel">Channel ID to query</param>
 		/// <param name="errorMessage">Error message</param>
 		/// <returns>Channel address</returns>
-		public Address? FormatPciture(PatchDestination channel, out string errorMessage)
+		public Address? GetDestinationAddress(PatchDestination channel, out string errorMessage)
 		{
 			errorMessage = null;
 			if (!TryParseChannelId(channel.Id, out int number, out bool isOutput))
@@ -195,7 +195,7 @@ namespace PatchRouting
 			}
 
 			// Displayed channel numbers are mapped back to slots through the same viewer that
-			// PublishQueue used to produce them.
+			// GetDestination used to produce them.
 			var regular = PathNumMapViewer.TheViewer.GetRegular(isOutput ? AssignerRegularity.Output : AssignerRegularity.Input, number);
 
 			if (!(subHost.SubDomains.FirstOrDefault(domain => domain.Address.Slot == regular) is Slot slot))

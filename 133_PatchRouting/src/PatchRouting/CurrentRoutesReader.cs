@@ -26,11 +26,11 @@ namespace PatchRouting
 		/// Builds the list of Patch Loader objects based on the routing patches
 		/// </summary>
 		/// <returns>The list of PatchLoader objects</returns>
-		public IEnumerable<PatchLoader> ResolveTreeNode()
+		public IEnumerable<PatchLoader> BuildPatchLoaders()
 		{
 			// Each domain is paired with its first route, or null when it has none, before being
 			// handed to the translator.
-			return m_importer.DeployAddin(RoutingDomains.GetIoDomains().ToDictionary(d => d, GetFirstRoute));
+			return m_importer.ToPatchLoaders(RoutingDomains.GetIoDomains().ToDictionary(d => d, GetFirstRoute));
 		}
 		#endregion
 		private PRIRORA.RoutingEngine.Route GetFirstRoute(PRIRORA.IONet.Domains.Domain domain)

@@ -48,7 +48,7 @@ namespace PatchRouting
 		/// PatchSource.Type contents recognised as this translator
 		/// </summary>
 		/// <returns>Set of compatible device names</returns>
-		public string[] DeployAddin
+		public string[] DeviceTypes
 		{
 			// A new array is built on every read, so callers cannot change the recognised types.
 			get { return new[] { DeviceType }; }
@@ -164,7 +164,7 @@ namespace PatchRouting
 		/// <param name="address">Addres to query</param>
 		/// <param name="errorMessage">Error message</param>
 		/// <returns>Channel properties at indicated address</returns>
-		public PatchSource SaveConfig(Address address, out string errorMessage)
+		public PatchSource GetSource(Address address, out string errorMessage)
 		{
 			errorMessage = null;
 
@@ -206,7 +206,7 @@ namespace PatchRouting
 			}
 
 			// The stored ID uses the channel's own Number, not its list position, and
-			// DeployFunction matches on Number to resolve it.
+			// GetSourceAddress matches on Number to resolve it.
 			int channelNumber = channel.Number;
 
 			return new PatchSource(BuildChannelId(channelNumber, subHost, translatorSubHost.Value), deviceName, DeviceType);
@@ -218,11 +218,11 @@ namespace PatchRouting
 		/// <param name="channel">Channel properties to map to hardware</param>
 		/// <param name="errorMessage">Error message</param>
 		/// <returns>Channel address</returns>
-		public Address? DeployFunction(PatchSource channel, out string errorMessage)
+		public Address? GetSourceAddress(PatchSource channel, out string errorMessage)
 		{
 			errorMessage = null;
 
-			if (!DeployAddin.Contains(channel.Type))
+			if (!DeviceTypes.Contains(channel.Type))
 			{
 				trace.TraceEvent(TraceEventType.Information, 0, "Device Type not supported (Type: \"{0}\")", channel.Type);
 				return null;

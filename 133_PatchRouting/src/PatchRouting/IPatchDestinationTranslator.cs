@@ -15,7 +15,7 @@ namespace PatchRouting
 		/// <param name="address">Address to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>Model instance on success; null on failure.</returns>
-		PatchDestination PublishQueue(Address address, out string error);
+		PatchDestination GetDestination(Address address, out string error);
 
 		/// <summary>
 		/// Retrieves the address for the given model.
@@ -23,7 +23,7 @@ namespace PatchRouting
 		/// <param name="model">Model to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>The address on success; null on failure.</returns>
-        Address? FormatPciture(PatchDestination model, out string error);
+        Address? GetDestinationAddress(PatchDestination model, out string error);
 
 		#endregion
 	}

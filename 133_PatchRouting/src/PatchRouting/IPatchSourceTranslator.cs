@@ -12,7 +12,7 @@ namespace PatchRouting
 		/// <summary>
 		/// Device types that can be deployed with translator.
 		/// </summary>
-		string[] DeployAddin { get; }
+		string[] DeviceTypes { get; }
 
 		#endregion
 
@@ -24,7 +24,7 @@ namespace PatchRouting
 		/// <param name="address">Address to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>Model source instance on success; null on failure.</returns>
-		PatchSource SaveConfig(Address address, out string error);
+		PatchSource GetSource(Address address, out string error);
 
 		/// <summary>
 		/// Retrieves the address for the given model source.
@@ -32,7 +32,7 @@ namespace PatchRouting
 		/// <param name="source">Model source to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>The address on success; null on failure.</returns>
-		Address? DeployFunction(PatchSource source, out string error);
+		Address? GetSourceAddress(PatchSource source, out string error);
 
 		#endregion
 	}

@@ -40,7 +40,7 @@ namespace PatchRouting
 		/// Creates an import command.
 		/// </summary>
 		/// <returns>Import command.</returns>
-        internal CmdBase FormatPciture() {
+        internal CmdBase CreateCommand() {
             // The file path argument is optional. When it is left out, the handler falls back to
             // the default file.
             return new Cmd(commandId, commandDescription, HandleImport, new OptionalArgument(filePathArgumentId, filePathArgumentDescription));

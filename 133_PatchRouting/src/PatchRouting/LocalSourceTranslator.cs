@@ -21,7 +21,7 @@ namespace PatchRouting
 		/// The type names this converter handles; records whose source type is not listed are
 		/// rejected on import.
 		/// </summary>
-		public string[] DeployAddin
+		public string[] DeviceTypes
 			{
 			get
 				{
@@ -29,7 +29,7 @@ namespace PatchRouting
 				}
 			}
 
-		public PatchSource SaveConfig(Address source, out string error)
+		public PatchSource GetSource(Address source, out string error)
 			{
 			error = null;
 			if (source.HostID.Equals(NetManager.Instance.LocalId))
@@ -45,10 +45,10 @@ namespace PatchRouting
 			return null;
 			}
 
-		public Address? DeployFunction(PatchSource source, out string error)
+		public Address? GetSourceAddress(PatchSource source, out string error)
 			{
 			error = null;
-			string[] sNames = DeployAddin;
+			string[] sNames = DeviceTypes;
 			if (!sNames.Contains(source.Type))
 				{
 				m_eventLogSource.TraceEvent(TraceEventType.Information, 0, "Device Type not supported (Type: \"{0}\")", source.Type);

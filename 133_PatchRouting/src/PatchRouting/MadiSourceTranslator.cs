@@ -28,7 +28,7 @@ namespace PatchRouting
 		/// <summary>
 		/// Device types that can be deployed with translator.
 		/// </summary>
-		public string[] DeployAddin => new[] { madiDeviceType };
+		public string[] DeviceTypes => new[] { madiDeviceType };
 
 		#endregion
 
@@ -100,7 +100,7 @@ namespace PatchRouting
 		/// <param name="address">Address to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>Model source instance on success; null on failure.</returns>
-		public PatchSource SaveConfig(Address address, out string error) {
+		public PatchSource GetSource(Address address, out string error) {
 			error = null;
 
             var driver = FindDriverByAddress(address);
@@ -134,11 +134,11 @@ namespace PatchRouting
 		/// <param name="source">Model source to be translated.</param>
 		/// <param name="error">Error string on failure; null on success.</param>
 		/// <returns>The translated address on success; null on failure.</returns>
-        public Address? DeployFunction(PatchSource source, out string error) {
+        public Address? GetSourceAddress(PatchSource source, out string error) {
 			error = null;
 
             // The type match is case-sensitive, so only the exact string "MADI" is accepted.
-            if (!DeployAddin.Contains(source.Type)) {
+            if (!DeviceTypes.Contains(source.Type)) {
 				trace.TraceEvent(TraceEventType.Information, 0, "Device Type not supported (Type: \"{0}\")", source.Type);
 				return null;
 			}

@@ -180,7 +180,7 @@ namespace PatchRouting
         /// <summary>
         /// Hide the current patch name in the browser. Useful when the user is done saving a patch and you do not want them to see the name.
         /// </summary>
-        internal void HidePackageAndDeleteImage()
+        internal void HidePatchName()
         {
             // Save stays inhibited until an import or ExportAs sets a real name, because the name
             // now equals noPatchText.

@@ -158,7 +158,7 @@ namespace PatchRouting
         {
             if (e is CommandDetailsValueEventArgs commandDetailsValueEventArgs &&
                     commandDetailsValueEventArgs.CmdType == CommandType.HideShowfile)
-                fileBrowser.HidePackageAndDeleteImage();
+                fileBrowser.HidePatchName();
         }
 
         /// <summary>Generate display name from filename</summary>

@@ -45,7 +45,7 @@ namespace PatchRouting
 		/// <param name="sourceAddress">Source Address.</param>
 		/// <param name="destAddress">Destination Address.</param>
 		/// <returns>This instance (for chaining).</returns>
-        public PatchList DeleteImage(Address sourceAddress, Address destAddress) {
+        public PatchList AddPatch(Address sourceAddress, Address destAddress) {
             // Duplicate pairs are not filtered out here. Clashes on a destination are only
             // resolved later by the router.
             RouteSpecifications.Add(new AddressPair(sourceAddress, destAddress));

@@ -88,7 +88,7 @@ namespace PatchRouting
 		private Address? ResolveSourceAddress(IPatchSourceTranslator converter, PatchLoader loader)
 			{
 			string error;
-			Address? address = converter.DeployFunction(loader.Source, out error);
+			Address? address = converter.GetSourceAddress(loader.Source, out error);
 			// A converter that returns no address and no error does not handle this source, so
 			// nothing is reported; only a real error reaches the status bar.
 			if (address == null && error != null)
@@ -99,7 +99,7 @@ namespace PatchRouting
 		private PatchSource ResolveSource(IPatchSourceTranslator converter, KeyValuePair<Domain, Route> route)
 			{
 			string error;
-			var source = converter.SaveConfig(route.Value.Source.Address, out error);
+			var source = converter.GetSource(route.Value.Source.Address, out error);
 			if (source == null && error != null)
 				StatusBar.SendMessage(new ErrorMsgEventArgs(BuildCaption(route, "patch not exported", error), MsgAssignerArgs.StatusMessageDuration.Long));
 			return source;
@@ -110,13 +110,13 @@ namespace PatchRouting
 		/// <param name="loaders">
 		///   PatchLoader object to convert
 		/// </param>
-		public List<AddressPair> CopyActivity(IEnumerable<PatchLoader> loaders)
+		public List<AddressPair> ToAddressPairs(IEnumerable<PatchLoader> loaders)
 			{
 			var convertor = new PatchList();
 			foreach (var loader in loaders)
 				{
 				string error;
-				Address? address = tokenClass.FormatPciture(loader.Destination, out error);
+				Address? address = tokenClass.GetDestinationAddress(loader.Destination, out error);
 				// A fully masked destination address is treated the same as an unresolved one and
 				// the record is skipped.
 				if (address == null || address.IsFullyMasked)
@@ -130,7 +130,7 @@ namespace PatchRouting
 				// A source id of "none" in any letter case clears the destination by routing the
 				// fully masked address to it.
 				if (loader.Source.Id != null && loader.Source.Id.ToLower().Equals("none"))
-					convertor.DeleteImage(Address.FullyMasked, address);
+					convertor.AddPatch(Address.FullyMasked, address);
 				else if (!string.IsNullOrEmpty(loader.Source.Name) && !string.IsNullOrEmpty(loader.Source.Id))
 					{
 					var sources = (
@@ -152,7 +152,7 @@ namespace PatchRouting
 						m_eventLogSource.TraceEvent(TraceEventType.Error, 0, "Multiple Possible Sources found for {0}", loader.Source);
 						continue;
 						}
-					convertor.DeleteImage(sourceAddress, address);
+					convertor.AddPatch(sourceAddress, address);
 					}
 				else
 					{
@@ -173,7 +173,7 @@ namespace PatchRouting
 		/// <param name="routes">
 		///   List of routes to convert
 		/// </param>
-		public IEnumerable<PatchLoader> DeployAddin(IEnumerable<KeyValuePair<Domain, Route>> routes)
+		public IEnumerable<PatchLoader> ToPatchLoaders(IEnumerable<KeyValuePair<Domain, Route>> routes)
 			{
 			var newLoaders = new List<PatchLoader>();
 			foreach (var route in routes)
@@ -187,7 +187,7 @@ namespace PatchRouting
 					}
 
 				string error;
-				var destination = tokenClass.PublishQueue(route.Key.Address, out error);
+				var destination = tokenClass.GetDestination(route.Key.Address, out error);
 				if (destination == null)
 					{
 					m_eventLogSource.TraceEvent(TraceEventType.Information, 0, "No Destination found for {0}", route.Key.Address);

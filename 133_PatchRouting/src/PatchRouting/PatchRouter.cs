@@ -34,7 +34,7 @@ namespace PatchRouting
         /// requested source is left untouched. All clears run before any makes, so a destination is
         /// freed before its new route is requested.
         /// </summary>
-        public void ResolveTreeNode(List<AddressPair> patches)
+        public void ApplyPatches(List<AddressPair> patches)
         {
             var routesToClear = new List<AddressPair>();
             var routesToMake = new List<AddressPair>();

@@ -83,7 +83,7 @@ namespace PRIRORA.PatchRouting
                         sectionName: global::PatchRouting.PatchFileOptions
                             .PatchDataSection
                         ) });
-                var patchList = patchSource.ResolveTreeNode();
+                var patchList = patchSource.BuildPatchLoaders();
                 foreach (var cell in serializer
                     .ToRows(patchList))
                 {

@@ -152,10 +152,10 @@ namespace PRIRORA.PatchRouting
             var cells
                 = serializer.FromRows(columns);
             var destList
-                = database.CopyActivity(cells);
+                = database.ToAddressPairs(cells);
 
             // Only this step changes the routing, after every check has passed.
-            router.ResolveTreeNode(destList);
+            router.ApplyPatches(destList);
             StatusBar.SendMessage(
                 new StatusMsgEventArgs(
                     msg: "Patch File Imported.",

@@ -29,8 +29,8 @@ namespace PRIRORA.PatchRouting.Diagnostics
             Singleton<Interp>.Instance.AddCmd(commandLevel);
             // Build adds the commands again every time it is called, because commandLevel is
             // static and shared.
-            commandLevel.AddCmd(new ImportCommand().FormatPciture());
-            commandLevel.AddCmd(new ExportCommand().FormatPciture());
+            commandLevel.AddCmd(new ImportCommand().CreateCommand());
+            commandLevel.AddCmd(new ExportCommand().CreateCommand());
         }
 	    #endregion
 	}
