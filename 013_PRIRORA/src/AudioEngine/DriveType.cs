@@ -26,7 +26,7 @@ namespace AudioEngine
 			// The 023 card is always shown as card number 1. The cardNum argument is not used.
 			int cardNumber = 1;
 			int nodeId = info.Connector;
-			return SplitFunction(title, info.IsLocal ? VersionedComponent.Card023Local : VersionedComponent.Card023External, info.CurrentVersion, info.IsLocal, nodeId, info.DaisyChainIndex, cardNumber);
+			return CreateVersionData(title, info.IsLocal ? VersionedComponent.Card023Local : VersionedComponent.Card023External, info.CurrentVersion, info.IsLocal, nodeId, info.DaisyChainIndex, cardNumber);
 		}
 
 		public VersionData Get053VersionData(VersionedComponentInfo info, int cardNum)
@@ -35,16 +35,16 @@ namespace AudioEngine
 			// 053 cards are numbered from 3, so cardNum 0 becomes 3 and cardNum 1 becomes 4. The
 			// 041 card uses 0.
 			int cardNumber = 3 + cardNum;
-			return SplitFunction(title, VersionedComponent.Card053, info.CurrentVersion, isLocal: false, info.Connector, info.DaisyChainIndex, cardNumber);
+			return CreateVersionData(title, VersionedComponent.Card053, info.CurrentVersion, isLocal: false, info.Connector, info.DaisyChainIndex, cardNumber);
 		}
 
 		public VersionData Get041VersionData(VersionedComponentInfo info)
 		{
 			string title = info.DeviceName + " 041 Card";
-			return SplitFunction(title, VersionedComponent.Card041, info.CurrentVersion, isLocal: false, info.Connector, info.DaisyChainIndex, 0);
+			return CreateVersionData(title, VersionedComponent.Card041, info.CurrentVersion, isLocal: false, info.Connector, info.DaisyChainIndex, 0);
 		}
 
-		private VersionData SplitFunction(string title, VersionedComponent component, int currentVersion, bool isLocal, int nodeId, int daisyChainIndex, int cardNumber)
+		private VersionData CreateVersionData(string title, VersionedComponent component, int currentVersion, bool isLocal, int nodeId, int daisyChainIndex, int cardNumber)
 		{
 			string currentVer = string.Empty;
 			string fileVer = string.Empty;

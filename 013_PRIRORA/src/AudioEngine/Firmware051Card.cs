@@ -91,7 +91,7 @@ namespace AudioEngine
 		/// Clears the displayed current version on every card, e.g. when card state is no longer
 		/// known.
 		/// </summary>
-		internal void ListDeployment()
+		internal void ResetCurrentVersions()
 		{
 			foreach (External051CardConnector card in m_cards)
 			{

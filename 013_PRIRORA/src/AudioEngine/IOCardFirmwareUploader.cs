@@ -167,7 +167,7 @@ namespace AudioEngine
         /// Runs an update request from the UI. Returns false when updates are disabled or one is
         /// already running; otherwise it sends the firmware and then the header, in that order.
         /// </summary>
-        public bool ExitEmulator(int majorVersion,
+        public bool UpdateFirmware(int majorVersion,
             int minorVersion,
             IOCard cardToUpdate,
             bool localPSM)
@@ -371,7 +371,7 @@ namespace AudioEngine
         private void OnUpdateStarted(object sender, EventArgs e)
         {
             // Opens the progress popup at zero with an empty message when an update starts.
-            GenerateToolbox(new ProgressPopupValueEventArgs(true, string.Empty, 0, null));
+            ShowProgress(new ProgressPopupValueEventArgs(true, string.Empty, 0, null));
         }
 
 
@@ -387,7 +387,7 @@ namespace AudioEngine
 
         // AE callbacks
 
-        public void GenerateToolbox(ProgressPopupValueEventArgs e)
+        public void ShowProgress(ProgressPopupValueEventArgs e)
         {
             SendToDisplays(e);
         }
@@ -404,7 +404,7 @@ namespace AudioEngine
                 // flag where any non-zero value means local. A shorter list throws.
                 List<int> list = ileva.IntListValue;
 
-                childPropStore.ExitEmulator(
+                childPropStore.UpdateFirmware(
                     list[0],
                     list[1],
                     (IOCard)list[2],

@@ -2,7 +2,7 @@ namespace AudioEngine
 {
     /// <summary>
     /// Holds eight float settings with fixed start values; the constructor applies them through
-    /// ListEmulator, so a new instance never starts with all zeros.
+    /// Reset, so a new instance never starts with all zeros.
     /// </summary>
     internal class MultiBandCompBand
     {
@@ -17,7 +17,7 @@ namespace AudioEngine
 
         public MultiBandCompBand()
         {
-            ListEmulator();
+            Reset();
         }
 
         public float DeployFunction
@@ -65,7 +65,7 @@ namespace AudioEngine
         /// Puts every field back to its start value: 1.01 for ListDeployment, 0.5 for TestNode and
         /// UpdateReference, zero for the rest. It can be called again later to reset an instance.
         /// </summary>
-        public void ListEmulator()
+        public void Reset()
         {
             this.deployFunction = 0;
             this.listDeployment = 1.01f;

@@ -1,7 +1,7 @@
 namespace AudioEngine
 {
     /// <summary>
-    /// Holds default processing settings; every field is set by RegisterAddin, so construction and
+    /// Holds default processing settings; every field is set by Reset, so construction and
     /// a later reset give the same values.
     /// </summary>
     class PathProvider
@@ -16,9 +16,9 @@ namespace AudioEngine
         public double outputToken;
         public PathProvider()
         {
-            RegisterAddin();
+            Reset();
         }
-        public void RegisterAddin()
+        public void Reset()
         {
             valuesDisposed = 0;
             // 44100 is the default for currentPath; every other numeric field starts at zero

@@ -1120,7 +1120,7 @@ namespace PRIRORA.AudioEngineLib
     {
     if (blacklightStatusMonitor != null)
     {
-    blacklightStatusMonitor.ListDeployment();
+    blacklightStatusMonitor.ResetCurrentVersions();
     }
     if (ioStatusMonitor != null)
     {
@@ -2101,7 +2101,7 @@ namespace PRIRORA.AudioEngineLib
     {
     return;
     }
-    ioFirmwareUpdater.CopyActivity.ExitEmulator(connectorIndex,daisyChainIndex,(IOCard)cardIndex,isLocal);
+    ioFirmwareUpdater.CopyActivity.UpdateFirmware(connectorIndex,daisyChainIndex,(IOCard)cardIndex,isLocal);
     }
     /// <summary>
     /// Reads five integers from the interpreter in this order: controller, daisy-chain index, then
@@ -2144,14 +2144,14 @@ namespace PRIRORA.AudioEngineLib
     int first=Singleton<Interp>.Instance.GetInt();
     int second=Singleton<Interp>.Instance.GetInt();
     int third=Singleton<Interp>.Instance.GetInt();
-    clockControl.CopyOptions(ClockLevel.Primary,first,second,third,null,null,null);
+    clockControl.UpdateClockSelect(ClockLevel.Primary,first,second,third,null,null,null);
     }
     private void SetFallbackClockSource()
     {
     int first=Singleton<Interp>.Instance.GetInt();
     int second=Singleton<Interp>.Instance.GetInt();
     int third=Singleton<Interp>.Instance.GetInt();
-    clockControl.CopyOptions(ClockLevel.Fallback,first,second,third,null,null,null);
+    clockControl.UpdateClockSelect(ClockLevel.Fallback,first,second,third,null,null,null);
     }
     public class AudioEngineConnectionManager
     {

@@ -207,7 +207,7 @@ namespace PRIRORA.AudioEngineLib
         /// Null arguments leave the stored field unchanged, so callers can update one field at a
         /// time. The full selection is always re-sent afterwards.
         /// </summary>
-        internal void CopyOptions(ClockLevel clockLevel,
+        internal void UpdateClockSelect(ClockLevel clockLevel,
             int? clockSource = null,
             int? madiInput = null,
             int? blacklightInput = null,
@@ -295,7 +295,7 @@ namespace PRIRORA.AudioEngineLib
                 }
             }
 
-            CopyOptions(clockLevel, dspClockSource, zeroBasedMadiInput, zeroBasedBlacklightInput, zeroBasedOcpInput, zeroBasedMadiOnBlacklightInput, zeroBasedVideoFormat);
+            UpdateClockSelect(clockLevel, dspClockSource, zeroBasedMadiInput, zeroBasedBlacklightInput, zeroBasedOcpInput, zeroBasedMadiOnBlacklightInput, zeroBasedVideoFormat);
         }
 
         public void SendSampleRate(ISendsToConnections connectionsToSend)

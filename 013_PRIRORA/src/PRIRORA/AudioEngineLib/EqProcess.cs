@@ -150,7 +150,7 @@ namespace PRIRORA.AudioEngineLib
         /// Asks the hardware for its coefficients and compares them exactly, in the order they were
         /// sent.
         /// </summary>
-        internal bool CleanFunction(Connection connection)
+        internal bool CheckCoeffs(Connection connection)
         {
             TxMessage eqCheckMsg = TxMessage.Allocate(607, 128);
             eqCheckMsg.AddInt(Num);
@@ -216,7 +216,7 @@ namespace PRIRORA.AudioEngineLib
             return true
                 && CheckInt(connection, 603, "EQ input route", m_inputRoute)
                 && CheckBool(connection, 605, "EQ inState", m_inState)
-                && CleanFunction(connection); // note we do the actual check here, as we need to calculate each value uniquely.
+                && CheckCoeffs(connection); // note we do the actual check here, as we need to calculate each value uniquely.
                                                    // we cant do this with an XXCheck()
         }
     }

@@ -77,7 +77,7 @@ namespace PRIRORA.AudioEngineLib
 
         public void ResendMessages(ISendsToConnections connectionsForResend)
         {
-            this.UpdateReference(connectionsForResend);
+            this.SendRedundancyStates(connectionsForResend);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace PRIRORA.AudioEngineLib
             lock (this.redundancyLock)
             {
                 this.redundancyReceived = (bool[])redundancyState.Clone();
-                this.UpdateReference(this.connections);
+                this.SendRedundancyStates(this.connections);
             }
         }
 
@@ -115,7 +115,7 @@ namespace PRIRORA.AudioEngineLib
         /// Message layout is an int count followed by one bool per state. Before the first apply
         /// the count is zero. ResendMessages replays the last states to a given connection.
         /// </summary>
-        private void UpdateReference(ISendsToConnections connection)
+        private void SendRedundancyStates(ISendsToConnections connection)
         {
             lock (this.redundancyLock)
             {

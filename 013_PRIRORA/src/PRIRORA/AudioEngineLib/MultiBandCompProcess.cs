@@ -58,7 +58,7 @@ namespace PRIRORA.AudioEngineLib
 
             for (int i = 0; i < NumBands; ++i)
             {
-                m_bandsList[i].ListEmulator();
+                m_bandsList[i].Reset();
             }
         }
 

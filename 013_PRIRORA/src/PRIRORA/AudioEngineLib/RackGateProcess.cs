@@ -102,7 +102,7 @@ namespace PRIRORA.AudioEngineLib
                 m.AddInt(inputRoute);
                 // The sidechain slot sent here is the route currently in effect, not the stored
                 // sidechainRoute.
-                m.AddInt(FreeQueue());
+                m.AddInt(GetSidechainSourceRoute());
                 m.AddUInt(readGroup);
                 m.AddUInt(writeGroup);
                 m.AddBool(peakMode);
@@ -136,7 +136,7 @@ namespace PRIRORA.AudioEngineLib
         }
 
         // Return the current route with which to drive the sidechain
-        private int FreeQueue()
+        private int GetSidechainSourceRoute()
         {
             lock (m_lock)
             {
@@ -152,7 +152,7 @@ namespace PRIRORA.AudioEngineLib
             // selection changes.
             lock (m_lock)
             {
-                SendIntMessage(4508, FreeQueue());
+                SendIntMessage(4508, GetSidechainSourceRoute());
             }
         }
 
@@ -447,7 +447,7 @@ namespace PRIRORA.AudioEngineLib
         {
             return CheckBool(connection, 4505, "rack gate inState", inState) &&
                    CheckInt(connection, 4507, "rack gate input route", inputRoute) &&
-                   CheckInt(connection, 4509, "rack gate sidechain route", FreeQueue()) &&
+                   CheckInt(connection, 4509, "rack gate sidechain route", GetSidechainSourceRoute()) &&
                    CheckUInt(connection, 4513, "rack gate gain write group", writeGroup) &&
                    CheckUInt(connection, 4511, "rack gate gain read group", readGroup) &&
                    CheckBool(connection, 4529, "rack gate peakMode", peakMode) &&

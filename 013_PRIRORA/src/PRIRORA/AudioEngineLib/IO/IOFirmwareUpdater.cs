@@ -97,7 +97,7 @@ namespace PRIRORA.AudioEngineLib.IO
 					return;
 			}
 
-			updateProgress.GenerateToolbox(new ProgressPopupValueEventArgs(idle, messageString, progress, null));
+			updateProgress.ShowProgress(new ProgressPopupValueEventArgs(idle, messageString, progress, null));
 			Trace.TraceEvent(TraceEventType.Information, 0, messageString);
 			// The counter is decremented once per terminal report (an error or Done), never for
 			// the in-progress states.
