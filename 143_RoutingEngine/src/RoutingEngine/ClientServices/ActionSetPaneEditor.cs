@@ -254,7 +254,7 @@ namespace RoutingEngine.ClientServices {
                     OutlineInfoPaneEditor valueSet = resultsSource.DeployDeployment(subject);
                     if (valueSet != null) {
                         valuesAndKeys[i++] = new SubjectAndQueryResults(
-                            subject, SequenceExtensions.OpenSolution<RoutingQueryResult>(valueSet), valueSet.Id);
+                            subject, SequenceExtensions.ToNewArray<RoutingQueryResult>(valueSet), valueSet.Id);
                     } else {
                         // Subjects with no result set get an empty array and Id 0.
                         valuesAndKeys[i++] = new SubjectAndQueryResults(
@@ -265,7 +265,7 @@ namespace RoutingEngine.ClientServices {
             }
 
             // Otherwise return the first subject and its results, if there are any.
-            var firstUp = SequenceExtensions.ConnectDevice<KeyValuePair<Subject, OutlineInfoPaneEditor>>(resultsSource);
+            var firstUp = SequenceExtensions.FirstNonDefault<KeyValuePair<Subject, OutlineInfoPaneEditor>>(resultsSource);
 
             var valueSet = firstUp.Value;
             // If resultsSource has no entries, or its first value is null, this returns null, and
@@ -278,7 +278,7 @@ namespace RoutingEngine.ClientServices {
                 {
                     new SubjectAndQueryResults(
                         firstUp.Key ?? new Subject(subjects.IOStyle),
-                        SequenceExtensions.OpenSolution<RoutingQueryResult>(valueSet), valueSet.Id)
+                        SequenceExtensions.ToNewArray<RoutingQueryResult>(valueSet), valueSet.Id)
                 };
         }
 

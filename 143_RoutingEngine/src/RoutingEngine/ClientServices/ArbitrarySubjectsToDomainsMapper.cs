@@ -46,7 +46,7 @@ namespace RoutingEngine.ClientServices
             }
 
             // The subjects are copied once, so the loop works on a fixed set of subjects.
-            var subjects     = subjectCollection.OpenSolution() ;
+            var subjects     = subjectCollection.ToNewArray() ;
             var subjectPairs = new List<KeyValuePair<Subject , Domain>>(subjectCollection.Count) ;
 
             foreach (var subject in subjects)

@@ -212,7 +212,7 @@ namespace RoutingEngine.ClientServices
         private void EndAllSessions()
         {
             // The keys are copied because EndSession removes entries while the loop runs.
-            foreach (var id in CurrentSessions.Keys.OpenSolution())
+            foreach (var id in CurrentSessions.Keys.ToNewArray())
                 EndSession(id) ;
         }
 

@@ -61,7 +61,7 @@ namespace RoutingEngine.ClientServices
 
                     var subjectDomainMap = SubjectDomainMap ;
                     // With no map, the input subjects are used instead.
-                    var subjects = subjectDomainMap != null ? subjectDomainMap.Subjects : InputSubjects?.OpenSolution() ?? new[] {Subject.None} ;
+                    var subjects = subjectDomainMap != null ? subjectDomainMap.Subjects : InputSubjects?.ToNewArray() ?? new[] {Subject.None} ;
                     if (subjects == null)
                     {
                         TraceSource.TraceEvent(TraceEventType.Error , default , $"get_{nameof(MappedSubjects)}: subjects is null") ;

@@ -102,7 +102,7 @@ namespace RoutingEngine.ClientServices
             PriroraAssert.Assert(domain != null , "domain != null") ;
             if (domain.Address.HostID != NetManager.Instance.LogicalId) return true ;
             if (nested?.Count > 0)
-                return nested.SplitFunction(queryResult=> queryResult.IsComplete) ;
+                return nested.AllMatch(queryResult=> queryResult.IsComplete) ;
             return domain.Aliasing != Domain.NoAlias ;
         }
 

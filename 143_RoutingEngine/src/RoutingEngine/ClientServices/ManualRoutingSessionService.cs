@@ -159,7 +159,7 @@ namespace RoutingEngine.ClientServices
                     // Only the first subject decides the signal type used to find the remembered
                     // addresses.
                     PRIRORA.Routing.Remote.Subject subject =
-                        SequenceExtensions.OpenSolution<PRIRORA.Routing.Remote.Subject>(
+                        SequenceExtensions.ToNewArray<PRIRORA.Routing.Remote.Subject>(
                             autoRoutingSessionContext.MappedSubjects)[0];
                     PRIRORA.IONet.Domains.Domain domain =
                         RoutingSubjectToDomainConverter.Instance.ConvertSubjectToDomain(subject);

@@ -91,7 +91,7 @@ namespace RoutingEngine.ClientServices
         {
             // Copied once into an array because the route sequence is walked again for every
             // subject.
-            Route[] holder = routes.OpenSolution();
+            Route[] holder = routes.ToNewArray();
 
             var lastQueryResults = this.LastQueryResults;
             var subjectDomainMapping = this.SubjectDomainMap;

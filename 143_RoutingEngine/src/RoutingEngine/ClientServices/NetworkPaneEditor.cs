@@ -26,7 +26,7 @@ namespace RoutingEngine.ClientServices {
             {
                 PriroraAssert.Assert(pair.Value != null, "pair.Value is null");
                 // Results are copied out of the pair's value into an array.
-                list.Add(new SubjectAndQueryResults(pair.Key, SequenceExtensions.OpenSolution<RoutingQueryResult>(pair.Value), pair.Value.Id));
+                list.Add(new SubjectAndQueryResults(pair.Key, SequenceExtensions.ToNewArray<RoutingQueryResult>(pair.Value), pair.Value.Id));
             }
             return list;
         }
@@ -59,7 +59,7 @@ namespace RoutingEngine.ClientServices {
                 {
                     // A result counts as removed when no result at the same index in newResults is
                     // equal to it. Results that are only in newResults are not reported.
-                    if (!SequenceExtensions.ListDomain<RoutingQueryResult>(newResultsList[subjectIndex].Value, other => other.Equals(result)))
+                    if (!SequenceExtensions.HasAny<RoutingQueryResult>(newResultsList[subjectIndex].Value, other => other.Equals(result)))
                     {
                         removedList.Add(result);
                     }

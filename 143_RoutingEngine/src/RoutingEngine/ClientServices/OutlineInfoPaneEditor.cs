@@ -57,7 +57,7 @@ namespace RoutingEngine.ClientServices
             // Reset first so lookups made during the rerun wait for the new dictionary instead of
             // reading the old one.
             lookupReady.Reset();
-            results = SequenceExtensions.OpenSolution(Query.Run());
+            results = SequenceExtensions.ToNewArray(Query.Run());
             BuildLookupInBackground();
         }
 

@@ -61,7 +61,7 @@ namespace RoutingEngine.ClientServices
             // The event is reset before the results are replaced, so a lookup made during the
             // rebuild waits instead of reading the old lookup.
             flattenedReady.Reset();
-            results = SequenceExtensions.OpenSolution<RoutingQueryResult>(Query.Run());
+            results = SequenceExtensions.ToNewArray<RoutingQueryResult>(Query.Run());
             // This does not wait for the build: BuildFlattenedResults is async void and returns at
             // its first await, while flattening continues on a pool thread.
             BuildFlattenedResults();

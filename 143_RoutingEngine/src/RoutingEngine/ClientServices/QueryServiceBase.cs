@@ -191,7 +191,7 @@ namespace RoutingEngine.ClientServices
             foreach (var subject in subjects) {
                var rtGraph = graphs.Find(subject);
                if (rtGraph != null) {
-                  results[i++] = new SubjectAndQueryResults(subject, SequenceExtensions.OpenSolution<RoutingQueryResult>(rtGraph), rtGraph.Id);
+                  results[i++] = new SubjectAndQueryResults(subject, SequenceExtensions.ToNewArray<RoutingQueryResult>(rtGraph), rtGraph.Id);
                } else {
                   results[i++] = new SubjectAndQueryResults(subject, new RoutingQueryResult[0], 0);
                }
@@ -201,7 +201,7 @@ namespace RoutingEngine.ClientServices
          } else {
             // In every other case, including an empty collection, only the first subject/graph
             // pair in graphs is reported.
-            var firstPair = SequenceExtensions.ConnectDevice<KeyValuePair<Subject, QueryResults>>((IEnumerable<KeyValuePair<Subject, QueryResults>>)graphs);
+            var firstPair = SequenceExtensions.FirstNonDefault<KeyValuePair<Subject, QueryResults>>((IEnumerable<KeyValuePair<Subject, QueryResults>>)graphs);
             var firstRtGraph = firstPair.Value;
             if (firstRtGraph == null) {
                return null;
@@ -210,7 +210,7 @@ namespace RoutingEngine.ClientServices
             // When the first pair has no subject, a new Subject is built from the collection's
             // IOStyle, so callbacks always receive a non-null subject.
             return new[] {
-                            new SubjectAndQueryResults(firstPair.Key ?? new Subject(subjects.IOStyle), SequenceExtensions.OpenSolution<RoutingQueryResult>(firstRtGraph), firstRtGraph.Id)
+                            new SubjectAndQueryResults(firstPair.Key ?? new Subject(subjects.IOStyle), SequenceExtensions.ToNewArray<RoutingQueryResult>(firstRtGraph), firstRtGraph.Id)
                          };
          }
       }

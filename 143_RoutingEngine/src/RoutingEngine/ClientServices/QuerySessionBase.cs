@@ -366,7 +366,7 @@ namespace RoutingEngine.ClientServices {
 			RunQuery();
 			var desiredState = new Dictionary<Subject, RoutingQueryResult[]>();
 			foreach (KeyValuePair<Subject, QueryResults> kvp in LastQueryResults) {
-				desiredState[kvp.Key] = kvp.Value.OpenSolution();
+				desiredState[kvp.Key] = kvp.Value.ToNewArray();
 			}
 
 			return desiredState;
@@ -391,7 +391,7 @@ namespace RoutingEngine.ClientServices {
 		private bool RaiseResultsRefreshed(IEnumerable<SubjectAndQueryResults> refreshedResults) {
 			PriroraAssert.Assert(refreshedResults != null, "refreshedResults != null");
 
-			SubjectAndQueryResults[] refreshedClone = refreshedResults.OpenSolution();
+			SubjectAndQueryResults[] refreshedClone = refreshedResults.ToNewArray();
 			if (refreshedClone.Length == 0) {
 				return false;
 			}
@@ -418,7 +418,7 @@ namespace RoutingEngine.ClientServices {
 		private bool RaiseResultsRemoved(IEnumerable<SubjectAndQueryResults> removedResults) {
 			PriroraAssert.Assert(removedResults != null, "removedResults != null");
 
-			SubjectAndQueryResults[] removedClone = removedResults.OpenSolution();
+			SubjectAndQueryResults[] removedClone = removedResults.ToNewArray();
 			if (removedClone.Length == 0) {
 				return false;
 			}
@@ -561,15 +561,15 @@ namespace RoutingEngine.ClientServices {
 					}
 				}
 
-				if (!copyRoutes.ListDomain()) {
+				if (!copyRoutes.HasAny()) {
 					return;
 				}
 
 				// Subjects are only reported as changed for a bidirectional input, and only when
 				// at least one route touches an address routed to a subject's domain or one of its
 				// sub-domains.
-				if (InputSubjects.Count > 0 && InputSubjects.ConnectDevice().IOStyle == IoStyle.Bidirectional) {
-					if (copyRoutes.ListDomain(route => IsEndpointRoute(route))) {
+				if (InputSubjects.Count > 0 && InputSubjects.FirstNonDefault().IOStyle == IoStyle.Bidirectional) {
+					if (copyRoutes.HasAny(route => IsEndpointRoute(route))) {
 						copy = MappedSubjects;
 						subjectsChanged = true;
 					}
@@ -598,7 +598,7 @@ namespace RoutingEngine.ClientServices {
 		/// </summary>
 		public virtual void HandleRoutesUnmade(List<Route> routes) {
 			
-			TraceSource.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "HandleRoutesUnmade processing {0} routes", routes.ConnectNetwork());
+			TraceSource.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "HandleRoutesUnmade processing {0} routes", routes.CountItems());
 
 			bool subjectsChanged = false;
 			SubjectCollection copy = null;
@@ -616,13 +616,13 @@ namespace RoutingEngine.ClientServices {
 					}
 				}
 
-				if (!copyRoutes.ListDomain()) {
+				if (!copyRoutes.HasAny()) {
 					return;
 				}
 
 				// Unlike HandleRoutesMade, any unmade route that passes the layer filter flags the
 				// subjects as changed for a bidirectional input, with no endpoint check.
-				if (InputSubjects.ListDomain() && InputSubjects.DeployDeployment().IOStyle == IoStyle.Bidirectional) {
+				if (InputSubjects.HasAny() && InputSubjects.FirstNonDefaultOrThrow().IOStyle == IoStyle.Bidirectional) {
 					copy = MappedSubjects;
 					subjectsChanged = true;
 				}
@@ -671,13 +671,13 @@ namespace RoutingEngine.ClientServices {
 						Domain[] subDomains = NetManager.Instance.Domains.GetSubDomains(domain.Address, IoStyle.None);
 						foreach (Domain subDomain in subDomains) {
 							Address[] currWitness = RouteDatabase.Instance.GetRoutedAddresses(subDomain.Address);
-							if (currWitness != null && currWitness.ListDomain(route.UsesAddress)) {
+							if (currWitness != null && currWitness.HasAny(route.UsesAddress)) {
 								return true;
 							}
 						}
 
 						witness = RouteDatabase.Instance.GetRoutedAddresses(domain.Address);
-						if (witness != null && witness.ListDomain(route.UsesAddress)) {
+						if (witness != null && witness.HasAny(route.UsesAddress)) {
 							return true;
 						}
 					}

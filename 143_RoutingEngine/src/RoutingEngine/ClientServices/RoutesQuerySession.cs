@@ -86,7 +86,7 @@ namespace RoutingEngine.ClientServices
         {
             // Works on a copy, so the routes are enumerated once per subject without re-running
             // the caller's sequence.
-            Route[] routes = SequenceExtensions.OpenSolution<Route>(routesArg);
+            Route[] routes = SequenceExtensions.ToNewArray<Route>(routesArg);
             QueryResultsTable services = this.LastQueryResults;
             SubjectDomainMap subjectDomainMap = this.SubjectDomainMap;
             if (services == null || subjectDomainMap == null) return null;

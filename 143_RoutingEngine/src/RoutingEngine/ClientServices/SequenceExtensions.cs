@@ -11,7 +11,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// True when there is at least one element; it stops after the first.
         /// </summary>
-        public static bool ListDomain<T>(this IEnumerable<T> enumerable)
+        public static bool HasAny<T>(this IEnumerable<T> enumerable)
         {
             foreach (var unused in enumerable)
             {
@@ -21,7 +21,7 @@ namespace RoutingEngine.ClientServices
             return false;
         }
 
-        public static bool ListDomain<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
+        public static bool HasAny<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
         {
             foreach (var item in enumerable)
             {
@@ -37,7 +37,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// True for an empty sequence; stops at the first item that fails.
         /// </summary>
-        public static bool SplitFunction<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
+        public static bool AllMatch<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
         {
             foreach (var item in enumerable)
             {
@@ -54,7 +54,7 @@ namespace RoutingEngine.ClientServices
         /// First item that is not default(T); default(T) when there is none, so default items are
         /// never returned.
         /// </summary>
-        public static T ConnectDevice<T>(this IEnumerable<T> enumerable)
+        public static T FirstNonDefault<T>(this IEnumerable<T> enumerable)
         {
             foreach (var item in enumerable)
             {
@@ -67,7 +67,7 @@ namespace RoutingEngine.ClientServices
             return default(T);
         }
 
-        public static T ConnectDevice<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
+        public static T FirstNonDefault<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
         {
             foreach (var item in enumerable)
             {
@@ -84,7 +84,7 @@ namespace RoutingEngine.ClientServices
         /// Last item, default items included; default(T) when the sequence is empty. Walks the
         /// whole sequence.
         /// </summary>
-        public static T ExtractDrive<T>(this IEnumerable<T> enumerable)
+        public static T LastItem<T>(this IEnumerable<T> enumerable)
         {
             T output = default(T);
             foreach (var item in enumerable)
@@ -98,7 +98,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// Last non-default item that matches; default(T) when there is none.
         /// </summary>
-        public static T ExtractDrive<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
+        public static T LastItem<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
         {
             T output = default(T);
             foreach (var item in enumerable)
@@ -113,10 +113,10 @@ namespace RoutingEngine.ClientServices
         }
 
         /// <summary>
-        /// Like ConnectDevice, but throws InvalidOperationException instead of returning
+        /// Like FirstNonDefault, but throws InvalidOperationException instead of returning
         /// default(T).
         /// </summary>
-        public static T DeployDeployment<T>(this IEnumerable<T> enumerable)
+        public static T FirstNonDefaultOrThrow<T>(this IEnumerable<T> enumerable)
         {
             foreach (var item in enumerable)
             {
@@ -129,7 +129,7 @@ namespace RoutingEngine.ClientServices
             throw new System.InvalidOperationException("Item does not exist.");
         }
 
-        public static T DeployDeployment<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
+        public static T FirstNonDefaultOrThrow<T>(this IEnumerable<T> enumerable, System.Predicate<T> match)
         {
             foreach (var item in enumerable)
             {
@@ -145,7 +145,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// Always returns a new array, even when the input is already an array.
         /// </summary>
-        public static T[] OpenSolution<T>(this IEnumerable<T> enumerable)
+        public static T[] ToNewArray<T>(this IEnumerable<T> enumerable)
         {
             var list = new List<T>(enumerable);
             var output = new T[list.Count];
@@ -160,7 +160,7 @@ namespace RoutingEngine.ClientServices
         /// <summary>
         /// Walks the whole sequence; it does not use Count when available.
         /// </summary>
-        public static int ConnectNetwork<T>(this IEnumerable<T> enumerable)
+        public static int CountItems<T>(this IEnumerable<T> enumerable)
         {
             int count = 0;
             foreach (var unused in enumerable)

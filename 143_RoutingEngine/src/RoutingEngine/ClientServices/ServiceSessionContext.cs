@@ -139,7 +139,7 @@ namespace RoutingEngine.ClientServices
                 if (domain == null) continue;
 
                 var subDomains = NetManager.Instance.Domains.GetSubDomains(domain.Address);
-                if (SequenceExtensions.ListDomain(subDomains, IsFullyRouted)) return true;
+                if (SequenceExtensions.HasAny(subDomains, IsFullyRouted)) return true;
 
                 if (subDomains.Length == 0 && IsFullyRouted(domain)) return true;
             }

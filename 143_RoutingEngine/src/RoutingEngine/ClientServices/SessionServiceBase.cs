@@ -171,7 +171,7 @@ namespace RoutingEngine.ClientServices
         {
             // The keys are passed through this helper first because DisposeSession removes entries
             // from the same dictionary during the loop.
-            var sessionIds = SequenceExtensions.OpenSolution(this.CurrentSessions.Keys);
+            var sessionIds = SequenceExtensions.ToNewArray(this.CurrentSessions.Keys);
             foreach (var sessionId in sessionIds)
                 this.DisposeSession(sessionId);
         }

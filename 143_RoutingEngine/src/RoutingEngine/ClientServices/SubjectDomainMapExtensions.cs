@@ -37,7 +37,7 @@ namespace RoutingEngine.ClientServices
                 var subDomains = NetManager.Instance.Domains.GetSubDomains(domain.Address ,
                                                                           RoutingAssignerArgs.IoStyle.Unknown ,
                                                                           Signals.None) ;
-                if (subDomains.ListDomain(subDomain => subDomain.IsFullyRouted())) return true ;
+                if (subDomains.HasAny(subDomain => subDomain.IsFullyRouted())) return true ;
                 // A domain without sub domains is checked itself; one with sub domains is judged
                 // only by them.
                 if (subDomains.Length == 0 && domain.IsFullyRouted()) return true ;

@@ -41,7 +41,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Querying
             var domainToCheck = subaddress.ToString();
             // Matching is by address text, so a domain reached from several subjects gets one
             // shared entry rather than a duplicate.
-            var res = SequenceExtensions.ConnectDevice(levelResults,
+            var res = SequenceExtensions.FirstNonDefault(levelResults,
                 result => String.Equals(domainToCheck, result.Address.ToString()));
 
             if (res == null)

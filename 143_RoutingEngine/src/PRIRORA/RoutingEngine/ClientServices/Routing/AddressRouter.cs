@@ -43,12 +43,12 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
             PriroraAssert.Assert(router != null, "router != null");
 
             this.router = router;
-            localAddresses = SequenceExtensions.OpenSolution(addresses);
+            localAddresses = SequenceExtensions.ToNewArray(addresses);
             if (localAddresses.Length == 0)
             {
                 throw new ArgumentException("At least one Address is required", "addresses");
             }
-            _ioStyle = SequenceExtensions.DeployDeployment(localAddresses).IOStyle;
+            _ioStyle = SequenceExtensions.FirstNonDefaultOrThrow(localAddresses).IOStyle;
 
 #if DEBUG
             CheckSingleIoStyle();
@@ -186,12 +186,12 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
                 string decoratedName;
                 Address routingAddress = GetRoutingAddress(path, out decoratedName);
 
-                Route[] routes = SequenceExtensions.OpenSolution(
+                Route[] routes = SequenceExtensions.ToNewArray(
                     RouteDatabase.Instance.GetRoutesWithinDomain(routingAddress, RoutingAssignerArgs.IoStyle.None));
 
                 trace.TraceEvent(TraceEventType.Verbose, 0,
                     "UnmakeRoutes: got routes: {0}",
-                                SequenceExtensions.ListDomain(routes)
+                                SequenceExtensions.HasAny(routes)
                                 ? routes.AsString()
                                 : "NONE");
                 Func<IEnumerable<Address>> getRoutedAddresses;

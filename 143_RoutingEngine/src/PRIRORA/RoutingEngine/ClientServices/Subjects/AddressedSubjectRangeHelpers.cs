@@ -43,7 +43,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Subjects
             }
 
             // One fully masked subject rejects the whole list.
-            if (subjects.ListDomain(subject => subject.Address.IsFullyMasked))
+            if (subjects.HasAny(subject => subject.Address.IsFullyMasked))
             {
                 traceSource.TraceEvent(TraceEventType.Error  , default ,
                                      "{0} One or more provided subjects are invalid" , tracePrefix) ;

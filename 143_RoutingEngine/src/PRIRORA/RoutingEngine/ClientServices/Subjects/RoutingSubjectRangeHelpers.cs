@@ -41,7 +41,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Subjects
             }
 
             // Any subject equal to the None value makes the whole range invalid.
-            if (SequenceExtensions.ListDomain<RoutingSubject>(subjects, s => s.Equals(Subject.None)))
+            if (SequenceExtensions.HasAny<RoutingSubject>(subjects, s => s.Equals(Subject.None)))
             {
                 traceSource.TraceEvent(TraceEventType.Error,
                                        0,
@@ -52,7 +52,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Subjects
 
             // The first subject sets the IO style and regularity every other subject must share,
             // and the lowest display number allowed.
-            var first = SequenceExtensions.DeployDeployment<RoutingSubject>(subjects);
+            var first = SequenceExtensions.FirstNonDefaultOrThrow<RoutingSubject>(subjects);
 
             foreach (var subject in subjects)
             {

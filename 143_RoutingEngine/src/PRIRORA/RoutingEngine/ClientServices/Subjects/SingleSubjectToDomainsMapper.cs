@@ -37,7 +37,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Subjects
 
             // Only the first subject is mapped; any further subjects in the collection are
             // ignored.
-            var subjects = SequenceExtensions.OpenSolution<Subject>(subjectCollection)[0];
+            var subjects = SequenceExtensions.ToNewArray<Subject>(subjectCollection)[0];
 
             // A subject with IO style Off has no converter, so it fails here rather than yielding
             // a null domain.

@@ -44,7 +44,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Subjects
 
             // Any None key fails the whole construction; this check runs before any field is
             // filled.
-            if (SequenceExtensions.ListDomain<KeyValuePair<Subject, Domain>>(list, s => s.Key.Equals(Subject.None)))
+            if (SequenceExtensions.HasAny<KeyValuePair<Subject, Domain>>(list, s => s.Key.Equals(Subject.None)))
             { throw new System.ArgumentException("Invalid subject", nameof(domainsBySubject)); }
 
             _orderedSubjects = new List<Subject>(list.Count);

@@ -38,7 +38,7 @@ namespace PRIRORA.RoutingEngine.ClientServices.Subjects
             }
 
             // An empty collection is traced and returns null, not the empty map.
-            if (!SequenceExtensions.ListDomain<Subject>(subjects))
+            if (!SequenceExtensions.HasAny<Subject>(subjects))
             {
                 _context.Trace.TraceEvent(TraceEventType.Error, 0, "Empty subject collection");
                 return null;
@@ -74,8 +74,8 @@ namespace PRIRORA.RoutingEngine.ClientServices.Subjects
                     // This enumerator is "implied," so 1 to 2 is a contiguous list (there are no 2 values only between 1 & 2).
                     // We need to convert the implied range to a list before we extract the domain of each subject in the subjects range.
 
-                    foreach (var subject in RoutingSubjectRangeHelpers.BuildContiguousRangeOfSubjects(SequenceExtensions.DeployDeployment<RoutingSubject>(routingSubjects),
-                                                                           SequenceExtensions.ExtractDrive<RoutingSubject>(routingSubjects)))
+                    foreach (var subject in RoutingSubjectRangeHelpers.BuildContiguousRangeOfSubjects(SequenceExtensions.FirstNonDefaultOrThrow<RoutingSubject>(routingSubjects),
+                                                                           SequenceExtensions.LastItem<RoutingSubject>(routingSubjects)))
                     {
                         var d = _context.ConvertSubjectToDomain(subject);
                         // Subjects with no known domain are left out of the map altogether.
