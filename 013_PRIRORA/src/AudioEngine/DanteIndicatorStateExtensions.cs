@@ -31,7 +31,7 @@ namespace AudioEngine
         /// <summary>
         /// Returns false, with sampleRate left at its default value, for states not in the table.
         /// </summary>
-        public static bool DeleteImage(this DanteIndicatorState state, out SampleRate sampleRate)
+        public static bool TryGetSampleRate(this DanteIndicatorState state, out SampleRate sampleRate)
         {
             return sampleRatesByState.TryGetValue(state, out sampleRate);
         }

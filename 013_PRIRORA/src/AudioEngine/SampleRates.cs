@@ -18,7 +18,7 @@ namespace AudioEngine
         /// </summary>
         public static bool TryConvert(DspSampleRate dspSampleRate, out SampleRate sampleRate)
         {
-            return ((DanteIndicatorState)(int)dspSampleRate).DeleteImage(out sampleRate);
+            return ((DanteIndicatorState)(int)dspSampleRate).TryGetSampleRate(out sampleRate);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace PRIRORA.AudioEngineLib
             {
                 // create thread to carry out the update
                 Thread thread = new Thread(() =>
-                                           DeleteImage(
+                                           RunUpdate(
                                                args.updateProgress, 
                                                args.cardIndex, 
                                                args.fullFilePath, 
@@ -84,7 +84,7 @@ namespace PRIRORA.AudioEngineLib
         /// Runs on the background thread. Progress is reported as 0, then 50, then 100 on success
         /// or 0 on failure. The busy flag is always cleared in finally, even after an exception.
         /// </summary>
-        private static void DeleteImage(
+        private static void RunUpdate(
             UpdateProgress updateProgress, 
             int cardIndex, 
             string fileName, 

@@ -76,7 +76,7 @@ namespace PRIRORA.AudioEngineLib.IO
             SampleRate sampleRate;
             // An unknown raw value is logged and ignored, and both the fitted flag and the rate
             // keep their previous values.
-            if (!indicatorState.DeleteImage(out sampleRate))
+            if (!indicatorState.TryGetSampleRate(out sampleRate))
             {
                 traceSource.TraceEvent(
                     System.Diagnostics.TraceEventType.Error,
