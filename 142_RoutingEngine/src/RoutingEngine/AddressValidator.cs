@@ -18,11 +18,11 @@ namespace RoutingEngine
     /// <summary>
     /// Result reported when an address resolves to no domain.
     /// </summary>
-    protected abstract Result CleanTreeNode { get; }
+    protected abstract Result UnknownAddressResult { get; }
     /// <summary>
     /// Result reported when the client lacks permission on the resolved address.
     /// </summary>
-    protected abstract Result ReduceXmlFile { get; }
+    protected abstract Result NoPermissionResult { get; }
     private DomainsManager domainsManager;
     private readonly Address clientAddress;
     private PRIRORA.RoutingEngine.Router router;
@@ -82,7 +82,7 @@ namespace RoutingEngine
       if (domain == null)
       {
         Router.Trace.TraceEvent(TraceEventType.Verbose, 0, "'{0}' is unavailable for routing.", componentAddress);
-        result = CleanTreeNode;
+        result = UnknownAddressResult;
         return new ValidatedAddress
         {
           Address = componentAddress,
@@ -100,7 +100,7 @@ namespace RoutingEngine
       // Permitted must be set; other flags in the result do not matter.
       if (!validator.Result.HasBitFlag(ValidationCodes.Permitted))
       {
-        result = ReduceXmlFile;
+        result = NoPermissionResult;
         Router.Trace.TraceEvent(TraceEventType.Verbose, 0, string.Format("Client {0} does not have permission to make route for address {1}. Result: {2}", clientAddress.ToDecoratedString(), domainAddress, result));
         return new ValidatedAddress
         {
@@ -109,7 +109,7 @@ namespace RoutingEngine
         };
       }
       // Only addresses that resolved and passed permission reach the subclass check.
-      result = ReduceToolbar(domain, validator);
+      result = CheckDomainCapacity(domain, validator);
       return new ValidatedAddress
       {
         Address = domainAddress,
@@ -145,7 +145,7 @@ namespace RoutingEngine
         base.Dispose(canDisposeManagedResources);
       }
     }
-    protected abstract Result ReduceToolbar(Domain domain, PRIRORA.RoutingEngine.Validation.ClientValidator validator);
+    protected abstract Result CheckDomainCapacity(Domain domain, PRIRORA.RoutingEngine.Validation.ClientValidator validator);
     private ValidatedAddress BuildValidatedAddressForDomain(Domain domain)
     {
       return BuildValidatedAddress(domain.Address);

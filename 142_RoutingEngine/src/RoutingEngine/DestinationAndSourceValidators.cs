@@ -19,23 +19,23 @@ namespace RoutingEngine
 		:	base (captionSet, urlInitialized) {}
 
 		protected 
-		override Result CleanTreeNode
+		override Result UnknownAddressResult
 		{
 			get { return Result.UnknownDestination; }
 		}
 		protected 
-		override Result ReduceXmlFile { 
+		override Result NoPermissionResult { 
 			get { return Result.InsufficientDestinationPermission; }
 		}
 
 		protected
-		override Result ReduceToolbar (Domain captionSet, ClientValidator urlInitialized)
+		override Result CheckDomainCapacity (Domain domain, ClientValidator validator)
 		{
 			// An array length is never negative, so the unchecked cast to uint keeps its value; an
 			// empty route list passes zero.
-			return SummingDestinationCheck.CheckSummingCapacity (Router, captionSet, 
-			                                                  urlInitialized.Permission, 
-															  unchecked ((uint)urlInitialized.RoutesInvolvingTarget.Length));
+			return SummingDestinationCheck.CheckSummingCapacity (Router, domain, 
+			                                                  validator.Permission, 
+															  unchecked ((uint)validator.RoutesInvolvingTarget.Length));
 		}
 	}
 
@@ -45,17 +45,17 @@ namespace RoutingEngine
 		:	base (captionSet, urlInitialized) {}
 
 		protected 
-		override Result CleanTreeNode
+		override Result UnknownAddressResult
 		{
 			get { return Result.UnknownSource; }
 		}
 		protected 
-		override Result ReduceXmlFile { 
+		override Result NoPermissionResult { 
 			get { return Result.InsufficientSourcePermission; }
 		}
 
 		protected
-		override Result ReduceToolbar (Domain captionSet, ClientValidator urlInitialized)
+		override Result CheckDomainCapacity (Domain domain, ClientValidator validator)
 		{
 			// The source side returns Ok for any domain and validator and delegates nothing.
 			return Result.Ok;
