@@ -16,7 +16,7 @@ namespace RoutingEngine
         private readonly DynamicStreamingNode _dynamicThroughNode;
 
         public ConnectionChain(ConnectionID[] connectionIds) {
-            // At least one connection ID is required; FormatPciture and CopyActivity index the
+            // At least one connection ID is required; FirstTerminal and LastTerminal index the
             // first and last entries.
             PriroraAssert.Assert(connectionIds != null && connectionIds.Length != 0, "no connection IDs supplied");
             _connectionIds = connectionIds;
@@ -32,7 +32,7 @@ namespace RoutingEngine
 
         public ConnectionID[] ConnectionIds => _connectionIds;
 
-        public Connection[] PublishQueue {
+        public Connection[] Connections {
             get {
                 var connectionsManager = NetManager.Instance.Connections;
                 // Connections are resolved afresh on every read, so each access reflects the
@@ -41,16 +41,16 @@ namespace RoutingEngine
             }
         }
 
-        public Terminal FormatPciture => ConnectionIds[0].FromTerminal;
+        public Terminal FirstTerminal => ConnectionIds[0].FromTerminal;
 
-        public Terminal CopyActivity => ConnectionIds[ConnectionIds.Length - 1].ToTerminal;
+        public Terminal LastTerminal => ConnectionIds[ConnectionIds.Length - 1].ToTerminal;
 
         /// <summary>
         /// True only while none of the path's connections is marked Removed.
         /// </summary>
-        public bool DeployAddin => PublishQueue.All(connection => connection.NetStatus != NetworkStatus.Removed);
+        public bool NoConnectionRemoved => Connections.All(connection => connection.NetStatus != NetworkStatus.Removed);
 
-        public bool SaveConfig {
+        public bool AllHostsHaveNodes {
             get {
                 var nodes = Router.Instance.RouteStreamer.Nodes;
                 // True only if every visited host still has a streaming node.

@@ -84,10 +84,10 @@ namespace PRIRORA.RoutingEngine.Streaming
                 yield break;
             }
 
-            // Only chains whose SaveConfig is set are kept, and the array is built once so both
+            // Only chains whose AllHostsHaveNodes is set are kept, and the array is built once so both
             // ordering passes use the same set.
             ConnectionChain[] chains =
-                connectionChains.Select((connectionArray) => new ConnectionChain(connectionArray)).Where((chain) => chain.SaveConfig).ToArray();
+                connectionChains.Select((connectionArray) => new ConnectionChain(connectionArray)).Where((chain) => chain.AllHostsHaveNodes).ToArray();
 
             // All static chains are tried before any chain through a dynamic relay node.
             foreach (var chain in OrderChainAccordingToSymbolPreference(chains))
@@ -113,7 +113,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         private IEnumerable<ConnectionChain> OrderDynamicChainsByNomination(ConnectionChain[] chains)
         {
             ConnectionChain[] dynamicChains = chains.Where(chain => chain.DynamicThroughNode != null)
-                .OrderByDescending((chain) => chain.DeployAddin).ToArray();
+                .OrderByDescending((chain) => chain.NoConnectionRemoved).ToArray();
             // Several chains can share a through node, so the candidate nodes are given to the
             // nominator without duplicates.
             DynamicStreamingNode[] throughNodes = dynamicChains.Select(chain => chain.DynamicThroughNode).Distinct().ToArray();
@@ -130,7 +130,7 @@ namespace PRIRORA.RoutingEngine.Streaming
 
             // Chains through the nominated node come first, then all the others. A group with no
             // chains gives an empty sequence instead of a missing key. GroupBy keeps source order,
-            // so the DeployAddin ordering still holds within each group.
+            // so the NoConnectionRemoved ordering still holds within each group.
             return new[] { true, false }.SelectMany(nominated =>
                 chainsByNomination.TryGetValueOrDefault(nominated, Enumerable.Empty<ConnectionChain>()));
         }
@@ -139,7 +139,7 @@ namespace PRIRORA.RoutingEngine.Streaming
         {
             PriroraAssert.Assert(connectionChain != null, "connectionChain is null");
 
-            Connection[] connections = connectionChain.PublishQueue;
+            Connection[] connections = connectionChain.Connections;
 
             // An empty chain fails with NoPath, and AddStreams goes on to the next chain.
             if (connections.Length == 0)
