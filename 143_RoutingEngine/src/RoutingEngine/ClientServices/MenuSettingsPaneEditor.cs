@@ -120,7 +120,7 @@ namespace RoutingEngine.ClientServices
                         // original domain.
                         var connectedExternalDomain = redirectsDomains.GetOriginalDomain(domain.Address.IsSource ? route.Destination.Address : route.Source.Address);
                         var results = new List<RoutingQueryResult>();
-                        RoutesQuery.ConnectNetwork(connectedExternalDomain, results, subjectQuery);
+                        RoutesQuery.GetOrAddNestedResults(connectedExternalDomain, results, subjectQuery);
                         if (routesMade)
                         {
                             cachedResultsForSubject.AppendResults(results);
