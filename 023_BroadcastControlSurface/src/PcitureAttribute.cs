@@ -52,9 +52,9 @@ namespace BroadcastControlSurface
                     AssignerRegularity.SurfaceEndpoint, 0, 1,
                     AssignerFunctionLocation.HealthMonitorControlSurfaceApp);
 
-            // Power readings come from the first source and fan readings from the second.
-            RegisterRemoteDataSource(SysHealthInfoType.Power, GetFirstPsuData);
-            RegisterRemoteDataSource(SysHealthInfoType.Fan, GetSecondPsuData);
+            // PSU A's status comes from the first source and PSU B's from the second.
+            RegisterRemoteDataSource(SysHealthInfoType.MainFppPsuAStatus, GetFirstPsuData);
+            RegisterRemoteDataSource(SysHealthInfoType.MainFppPsuBStatus, GetSecondPsuData);
         }
 
         #endregion
