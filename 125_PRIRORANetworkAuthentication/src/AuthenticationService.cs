@@ -30,10 +30,10 @@ namespace PRIRORA.NetworkAuthentication
 
         public void Subscribe(string ipAddress, string componentType)
         {
-            // The operation context is stored before the address check, so even a caller rejected
-            // for a mismatched address still has its context recorded.
-            AuthenticationDatabase.Instance.StoreOperationContext(ipAddress, componentType);
             if (CheckForBadIpAddress("Subscribe", ipAddress, componentType)) return;
+            // The operation context is stored only after the address check, so a caller rejected
+            // for a mismatched address cannot take the callbacks meant for that address.
+            AuthenticationDatabase.Instance.StoreOperationContext(ipAddress, componentType);
             NetworkComponentType requestingComponentType;
             // An unrecognised component type string makes the subscribe a silent no-op rather than
             // an error.
@@ -138,9 +138,9 @@ namespace PRIRORA.NetworkAuthentication
 
         public void SubscribeWithSessionId(string ipAddress, string componentType, int sessionId)
         {
-            // Same ordering as Subscribe: context stored before the address check.
-            AuthenticationDatabase.Instance.StoreOperationContext(ipAddress, componentType);
             if (CheckForBadIpAddress("SubscribeWithSessionId", ipAddress, componentType)) return;
+            // Same ordering as Subscribe: context stored after the address check.
+            AuthenticationDatabase.Instance.StoreOperationContext(ipAddress, componentType);
             NetworkComponentType requestingComponentType;
             if (Enum.TryParse(componentType, out requestingComponentType))
             {

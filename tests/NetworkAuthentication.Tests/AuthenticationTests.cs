@@ -119,5 +119,19 @@ namespace NetworkAuthentication.Tests
             Assert.Equal(Us, ipAddress);
             Assert.False(m_client.CheckWeAreKnownAbout(Us, "RemoteAutomation"));
         }
+
+        [Fact]
+        public void AClientStatingAnotherAddressWhenSubscribingIsNotAskedWhatIsMeantForThatAddress()
+        {
+            var asked = new BlockingCollection<string>();
+            NetworkAuthenticationClient.Instance.DisconnectRequested += (s, e) => { if (e.IpAddress == "10.0.0.7") asked.Add(e.IpAddress); };
+            m_client.Subscribe("10.0.0.7", "Status");
+            m_client.SubscribeWithSessionId("10.0.0.7", "DcsEdit", 5);
+
+            Database.RequestDisconnection("10.0.0.7", "Status");
+            Database.RequestDisconnection("10.0.0.7", "DcsEdit");
+
+            Assert.False(asked.TryTake(out _, TimeSpan.FromSeconds(2)));
+        }
     }
 }
