@@ -199,6 +199,15 @@ namespace PRIRORA.ProjectLib
             "PRIRORA.TalbeVik.HardwareConfiguration"
         };
 
+        // The types a project info file holds: ProjectInfo, its fields' types, and the types the legacy names above map to.
+        private static readonly HashSet<Type> allowedTypes = new HashSet<Type>
+        {
+            typeof(ProjectInfo), typeof(Guid), typeof(Model), typeof(ComponentType), typeof(ClientDataBehaviour),
+            typeof(ClientInfo), typeof(List<ClientInfo>), typeof(ClientInfo[]),
+            typeof(ProxyClientDetails), typeof(List<ProxyClientDetails>), typeof(ProxyClientDetails[]),
+            typeof(PRIRORA.RalneRen.HardwareConfiguration), typeof(PRIRORA.RalneRen.Tile), typeof(PRIRORA.RalneRen.Screen)
+        };
+
         /// <inherit/>
         public override Type BindToType(string assemblyName, string typeName)
         {
@@ -212,7 +221,10 @@ namespace PRIRORA.ProjectLib
                 typeName = typeName.Replace("TalbeVik", "RalneRen");
                 assemblyName = System.Reflection.Assembly.GetAssembly(new PRIRORA.RalneRen.HardwareConfiguration().GetType()).FullName;
             }
-            return Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
+            Type type = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
+            if (type == null || !allowedTypes.Contains(type))
+                throw new System.Runtime.Serialization.SerializationException("Type " + typeName + " is not part of project metadata");
+            return type;
         }
     }
 
