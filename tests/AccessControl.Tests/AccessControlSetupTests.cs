@@ -118,5 +118,17 @@ namespace AccessControl.Tests
             Assert.Equal("C", renamed.GetAccessControlLevelValues()[2].Name);
             Assert.False(renamed.RefreshDataTable(levels, a.Id));
         }
+
+        [Fact]
+        public void ARenameToAnotherLevelsNameLeavesTheLevelAsItWas()
+        {
+            var a = TestConsole.Level("A");
+            var table = new AccessLevelsDetailsTable(new List<AccessControlLevelValues> { Admin, Default, a, TestConsole.Level("B") }, a.Id);
+
+            table.RenameAccessLevel(3, "B");
+
+            Assert.Equal(new[] { "Admin", "Default", "A", "B" }, table.GetAccessControlLevelValues().Select(l => l.Name));
+            Assert.False(Cell<AccessLevelTableStringCell>(table, 0, "A").HasPendingChanges);
+        }
     }
 }

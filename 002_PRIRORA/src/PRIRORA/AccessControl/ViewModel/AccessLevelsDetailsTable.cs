@@ -434,9 +434,10 @@ namespace PRIRORA.AccessControl.ViewModel
                 {
                     AccessLevelTableStringCell columnCell = this.Rows[STRING_ROW_INDEX][columnIndex] as AccessLevelTableStringCell;
                     string oldName = columnCell.CellValue;
+                    // The column is renamed first, so a name in use throws before the cell changes.
+                    this.Columns[columnIndex].ColumnName = name;
                     columnCell.CellValue = name;
                     columnCell.HasPendingChanges = true;
-                    this.Columns[columnIndex].ColumnName = name;
                     // After a rename, RefreshDataTable returns false until the table is built
                     // again.
                     ColumnRenamed = true;
