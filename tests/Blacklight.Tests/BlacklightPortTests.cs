@@ -175,5 +175,15 @@ namespace PRIRORA.Blacklight.Tests
             Assert.Equal(RedundancyScheme.Switched, main.Redundancy.Scheme);
             Assert.True(main.Redundancy.IsEnabled);
         }
+
+        // Only a port whose MADI card is fitted is offered as a Blacklight sync source (port 1's is never fitted).
+        [Fact]
+        public void SyncSourcesListOnlyFittedPorts()
+        {
+            var monitor = new BlacklightSyncSourcesMonitor(new[] { fixture.Main(0), fixture.Main(1) });
+            fixture.Main(0).MadiOnBlacklight.IsFitted = true;
+
+            Assert.Equal(new[] { 1 }, monitor.AvailableResources);
+        }
     }
 }

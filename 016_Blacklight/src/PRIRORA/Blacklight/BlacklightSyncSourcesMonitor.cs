@@ -48,7 +48,7 @@ namespace PRIRORA.Blacklight
         /// ID's of resources being available.
         /// </summary>
         public IEnumerable<int> AvailableResources
-            => _blacklightPorts.Select(it => it.GlobalIndex + 1);
+            => _blacklightPorts.Where(it => it.IsFitted).Select(it => it.GlobalIndex + 1);
 
         /// <summary>
         /// Secondary resource availability monitors <see cref="MadiOnBlacklightSyncSourcesMonitor"/> being correlated with corresponding <see cref="AvailableResources"/>.
