@@ -298,13 +298,13 @@ namespace AudioEngine
             private static string DetermineCableName()
             {
                 Dictionary<string, List<string>> dictionary;
+                Thread.Sleep(5000);
                 if (!UsbBlasterDriver.ReadUsbBlasterInfo(out dictionary))
                 {
                     // Thrown as CableException so RunUpdate reports it as a missing cable rather
                     // than a generic failure.
                     throw new CableException("Could not read USB Blaster info.");
                 }
-                Thread.Sleep(5000);
                 trace.TraceEvent(TraceEventType.Verbose, 0, string.Format("DetermineCableName Read {0} devices:", dictionary.Count));
                 List<KeyValuePair<string, List<string>>> list;
                 foreach (KeyValuePair<string, List<string>> keyValuePair in dictionary)

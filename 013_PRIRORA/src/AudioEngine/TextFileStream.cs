@@ -342,18 +342,18 @@ namespace AudioEngine
       /// <returns>Name of the cable.</returns>
       private static string DetermineCableName()
       {
-        // The cable list is read before the wait, so the wait does not change which cables are
-        // seen. A failed read throws CableException, which the update thread reports as "cable not
-        // found".
-        if (!UsbBlasterDriver.ReadUsbBlasterInfo(out var cableList))
-        {
-          throw new CableException("Could not read USB Blaster info.");
-        }
-
         // Added as the 051s needed a period of time to reinitialise after disconnecting from the DSP
         // After 2 seconds we could attach to USB Blaster while it was still in Bootloader mode, which every so often caused the update to fail
         // Add 5 seconds which seemed to be ok 100% of the time
         Thread.Sleep(5000);
+
+        // The cable list is read after the wait, so it shows the cables as they are once the card
+        // has settled. A failed read throws CableException, which the update thread reports as
+        // "cable not found".
+        if (!UsbBlasterDriver.ReadUsbBlasterInfo(out var cableList))
+        {
+          throw new CableException("Could not read USB Blaster info.");
+        }
 
         Log.TraceEvent(TraceEventType.Verbose, 0, $"DetermineCableName Read {cableList.Count} devices:");
 
