@@ -6,7 +6,9 @@ using PRIRORA.ChannelView.ViewModels.Broadcast.ChannelStrips;
 using PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow;
 using PRIRORA.RalneRen.Platform.PathNumberMapViewer;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Events;
 using PRIRORA.UIFramework.Assigner;
+using PRIRORA.ViewModel.Events;
 using PRIRORA.ViewModel.Presets;
 using InputViewModel = PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow.InputViewModel;
 using Xunit;
@@ -196,6 +198,36 @@ namespace ChannelView.ViewModels.Broadcast.Tests
 
             masters.Show(new IntListValueEventArgs(new List<int> { 3, 0, 1, 7 }));
             Assert.True(TestMenu.Eventually(() => overview.MasterRoutes.RoutedFeeds.Select(feed => feed.Regular).SequenceEqual(new[] { 2, 3 })));
+        }
+
+        // The fader start events of the details window: when the path's link arrives, the selection is told of only
+        // once the open events offered hold it, so a selector bound to both keeps showing it.
+        [Fact]
+        public void AFaderStartSelectionIsNotifiedWhenItsEntryIsOffered()
+        {
+            TestMenu.Start();
+            FaderStartEventsViewModel starts = null;
+            var offered = new List<bool>();
+            TestMenu.OnUi(() =>
+            {
+                var events = new EventListDisplayViewModel();
+                starts = new FaderStartEventsViewModel(events);
+                starts.LoadInScope(new AssignerScope { Regularity = AssignerRegularity.Global });
+                var go = new EventValueEventArgs(4, 40, "Go", default, default, true, false, true, true, null, null, 0);
+                go.Sources.Add(new EventSourceValueEventArgs(1, EventSourceType.FaderOpen, false, null));
+                events.UpdateFromEventArgs(new EventListValueEventArgs(new List<EventValueEventArgs> { go }));
+                starts.SetCurrentPath(Path, 2);
+                starts.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == "SelectedFaderOpenEventModule") { offered.Add(starts.SelectableFaderOpenEventModules.Contains(starts.SelectedFaderOpenEventModule)); }
+                };
+            });
+            var opens = new RecordingFunction("FaderStartOpens", AssignerRegularity.Global, 0).JoinedTo("FaderStartOpens", AssignerRegularity.Global, 0);
+
+            opens.Show(new EventModulePathListValueEventArgs(new List<EventModulePathValueEventArgs>
+                { new EventModulePathValueEventArgs(4, 1, Path, 2) }));
+            Assert.True(TestMenu.Eventually(() => starts.SelectedFaderOpenEventModule.Event != null && offered.Count > 0));
+            Assert.DoesNotContain(false, offered);
         }
     }
 }

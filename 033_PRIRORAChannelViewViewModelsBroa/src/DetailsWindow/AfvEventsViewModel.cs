@@ -77,8 +77,8 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
 
         void OnSourcePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            OnPropertyChanged("SelectedAfvModule");
             RefreshSelectableAfvEventModules();
+            OnPropertyChanged("SelectedAfvModule");
         }
 
         void RefreshSelectableAfvEventModules()
@@ -106,8 +106,8 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
         {
             pathType = regularity;
             pathId = regular;
-            OnPropertyChanged("SelectedAfvModule");
             RefreshSelectableAfvEventModules();
+            OnPropertyChanged("SelectedAfvModule");
         }
 
         public void SetCurrentPath(RegularityRegularValueEventArgs e)

@@ -149,15 +149,15 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
         }
 
         /// <summary>
-        /// Raises the selection notifications before the rebuild, and runs again on every property
-        /// change of any of the three sources.
+        /// Raises the selection notifications after the rebuild, so the selections are in the lists
+        /// when told of, and runs again on every property change of any of the three sources.
         /// </summary>
         private void UpdateState(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            UpdateEventsCollections();
+
             OnPropertyChanged("SelectedFaderOpenEventModule");
             OnPropertyChanged("SelectedFaderCloseEventModule");
-
-            UpdateEventsCollections();
         }
 
         /// <summary>
@@ -169,10 +169,10 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow
             componentRegularity = regularity;
             componentRegular = regular;
 
+            UpdateEventsCollections();
+
             OnPropertyChanged("SelectedFaderOpenEventModule");
             OnPropertyChanged("SelectedFaderCloseEventModule");
-
-            UpdateEventsCollections();
         }
 
         public void SetCurrentPath(RegularityRegularValueEventArgs e)

@@ -204,27 +204,27 @@ namespace PRIRORA.ChannelView.ViewModels.Broadcast.DetailsWindow {
         }
 
         /// <summary>
-        /// Any property change on either list, whatever its name, re-raises all three selections
-        /// and rebuilds the slot lists.
+        /// Any property change on either list, whatever its name, rebuilds the slot lists and
+        /// re-raises all three selections.
         /// </summary>
         private void HandleListPropertyChanged(object sender, PropertyChangedEventArgs e) {
+            RefreshPathListViewModels();
             OnPropertyChanged(nameof(SelectedPathEventModule1));
             OnPropertyChanged(nameof(SelectedPathEventModule2));
             OnPropertyChanged(nameof(SelectedPathEventModule3));
-            RefreshPathListViewModels();
         }
 
         /// <summary>
         /// Fields are set before the notifications so that the selection getters read the new path;
-        /// the lists are then rebuilt for that path.
+        /// the lists are rebuilt for that path before the notifications.
         /// </summary>
         public void SetCurrentPath(AssignerRegularity regularity, int regular) {
             _currentPathRegularity = regularity;
             _currentPathIndex = regular;
+            RefreshPathListViewModels();
             OnPropertyChanged(nameof(SelectedPathEventModule1));
             OnPropertyChanged(nameof(SelectedPathEventModule2));
             OnPropertyChanged(nameof(SelectedPathEventModule3));
-            RefreshPathListViewModels();
         }
 
         public void SetCurrentPath(RegularityRegularValueEventArgs e) {
