@@ -145,5 +145,22 @@ namespace AssignerGroups.Tests
             Assert.False(Eventually(controls[0], functions[0], seconds: 1));
             Assert.Equal(2, page.NumFunctions);
         }
+
+        [Fact]
+        public void APressAndReleaseOfAToggleSwitchFlipsItAndTheNextPressFlipsItBack()
+        {
+            var toggle = new ToggleSwitchFunction("ToggleUnderTest", AssignerRegularity.Global, 0, 0);
+            var control = new RecordingControl("ToggleUnderTestControl");
+            var shown = new List<LedStatus>();
+            control.DisplayChanged += (_, e) => shown.Add(((LedValueEventArgs)e).LedStatus);
+            TheAssigner.AssignById(control, toggle.Id, AssignerFunctionLocation.Local);
+
+            control.Send(SwitchValueEventArgs.Press);
+            control.Send(SwitchValueEventArgs.Release);
+            Assert.Equal(LedStatus.On, shown[shown.Count - 1]);
+            control.Send(SwitchValueEventArgs.Press);
+            control.Send(SwitchValueEventArgs.Release);
+            Assert.Equal(LedStatus.Off, shown[shown.Count - 1]);
+        }
     }
 }

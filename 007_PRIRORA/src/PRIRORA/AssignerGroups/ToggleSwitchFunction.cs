@@ -41,19 +41,19 @@ namespace PRIRORA.AssignerGroups
                 bool update = false;
 
                 // Combine a Press and Release into a Toggle.
-                if (switchInput.SwitchValue == SwitchEventType.Toggled)
+                if (switchInput.SwitchValue == SwitchEventType.Toggled || switchInput.SwitchValue == SwitchEventType.Pressed)
                 {
-                    // Toggled flips the state; Pressed and Released set it to on and off outright,
-                    // so a press and release pair ends off.
+                    // Toggled and Pressed flip the state, and the release after a press is ignored;
+                    // SwitchedOn and SwitchedOff set it to on and off outright.
                     switchState = !switchState;
                     update = true;
                 }
-                else if (switchInput.SwitchValue == SwitchEventType.Pressed)
+                else if (switchInput.SwitchValue == SwitchEventType.SwitchedOn)
                 {
                     switchState = true;
                     update = true;
                 }
-                else if (switchInput.SwitchValue == SwitchEventType.Released)
+                else if (switchInput.SwitchValue == SwitchEventType.SwitchedOff)
                 {
                     switchState = false;
                     update = true;
