@@ -365,17 +365,17 @@ namespace BroadcastChannelView
 			}
 
 			// One pair per DAW plugin instance, each keyed by the instance number as its ordinal.
-			foreach (int channelPluginInstance in AssignerRegularityHelper.AllRegulars(AssignerRegularity.USER_FUNCTION))
+			foreach (int channelPluginInstance in AssignerRegularityHelper.AllRegulars(AssignerRegularity.Daw))
 			{
 				Singleton<GroupManager>.Instance.Assign(
 					controlGroupId: new ControlGroupId(
 						name: "DawPopoutControls",
-						regularity: AssignerRegularity.USER_FUNCTION,
+						regularity: AssignerRegularity.Daw,
 						regular: channelPluginInstance,
 						index: 0),
 					functionGroupId: new FunctionGroupId(
 						name: "DawPopoutFunctions",
-						regularity: AssignerRegularity.USER_FUNCTION,
+						regularity: AssignerRegularity.Daw,
 						regular: channelPluginInstance,
 						index: 0));
 			}

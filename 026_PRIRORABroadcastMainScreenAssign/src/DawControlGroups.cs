@@ -30,11 +30,11 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
     private FunctionGroup noPortFunctionGroup;
 
     /// <summary>
-    /// One FirstPort watcher per Index regularity, so each DAW follows its own first port.
+    /// One FirstPort watcher per DAW regular, so each DAW follows its own first port.
     /// </summary>
     public DawControlGroups()
     {
-      foreach (int index in AssignerRegularityHelper.AllRegulars(AssignerRegularity.USER_FUNCTION))
+      foreach (int index in AssignerRegularityHelper.AllRegulars(AssignerRegularity.Daw))
       {
         AssignFirstPortControl(index);
       }
@@ -57,7 +57,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
     /// </summary>
     private void SwapInPort(int daw, int? port)
     {
-      var dawGroup = Singleton<GroupManager>.Instance.FindFunctionGroup(new FunctionGroupId(DawPopoutFunctionGroupName, AssignerRegularity.USER_FUNCTION, daw, 0));
+      var dawGroup = Singleton<GroupManager>.Instance.FindFunctionGroup(new FunctionGroupId(DawPopoutFunctionGroupName, AssignerRegularity.Daw, daw, 0));
       var portGroup = port.HasValue ? Singleton<GroupManager>.Instance.FindFunctionGroup(new FunctionGroupId(dawPopoutPortFunctionGroupName, AssignerRegularity.Port, port.Value, 0)) : noPortFunctionGroup;
       if (dawGroup == null || portGroup == null)
       {
@@ -76,7 +76,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
       // The local function captures daw, so each control reports changes for its own index.
       void Resolve(object o, ValueEventArgs e) => OnFirstPortDisplayChanged(e, daw);
       firstPortControl.DisplayChanged += Resolve;
-      AssignerLib.Assigner.TheAssigner.AssignByName(firstPortControl, "FirstPort", AssignerRegularity.USER_FUNCTION, daw, 0, AssignerFunctionLocation.FrontPanel);
+      AssignerLib.Assigner.TheAssigner.AssignByName(firstPortControl, "FirstPort", AssignerRegularity.Daw, daw, 0, AssignerFunctionLocation.FrontPanel);
     }
 
     private void OnFirstPortDisplayChanged(ValueEventArgs e, int daw)
@@ -94,7 +94,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
 
     private void BuildDawPopoutControlGroups()
     {
-      foreach (var specifier in GetControlGroupSpecifiers(AssignerRegularity.USER_FUNCTION))
+      foreach (var specifier in GetControlGroupSpecifiers(AssignerRegularity.Daw))
       {
         var controlGroup = new ControlGroup(specifier.ToControlGroupId(DawPopoutControlGroupName), AssignerControlLocation.FrontPanel);
         controlGroup.AddControl("Daw.QueryAuto").AddControl("Daw.QueryRec");
@@ -132,7 +132,7 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders
     {
       // The query functions sit at the Daw location. The per-port functions below use FrontPanel.
       var dawLocation = AssignerFunctionLocation.Daw;
-      foreach (var functionGroupSpecifier in GetFunctionGroupSpecifiers(AssignerRegularity.USER_FUNCTION))
+      foreach (var functionGroupSpecifier in GetFunctionGroupSpecifiers(AssignerRegularity.Daw))
       {
         var functionGroup = new FunctionGroup(functionGroupSpecifier.ToFunctionGroupId(DawPopoutFunctionGroupName));
         functionGroup.AddFunction("DawQueryAction.Auto", null, null, null, dawLocation).AddFunction("DawQueryAction.Rec", null, null, null, dawLocation);

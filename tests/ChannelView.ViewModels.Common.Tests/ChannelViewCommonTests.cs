@@ -139,5 +139,25 @@ namespace ChannelView.ViewModels.Common.Tests
             screen.Show(new LayerPositionValueEventArgs("FACT 7 3", 35));
             Assert.DoesNotContain(true, selector.BankPanel.Select(bank => bank.ShowAsSelected));
         }
+
+        // A DAW pop-out panel, loaded as the side bar loads it, joins its switches at its workstation's number in the DAW
+        // regularity the numbers come from: workstation 3's Pan switch lights from and presses to DAW 3's function.
+        [Fact]
+        public void ADawPopoutsSwitchJoinsItsWorkstationsFunction()
+        {
+            TestMenu.Start();
+            DawPopoutViewModel daw = null;
+            TestMenu.OnUi(() =>
+            {
+                daw = new DawPopoutViewModel(3);
+                daw.LoadInScope(new AssignerScope());
+            });
+            var pan = new RecordingFunction("DawPan", AssignerRegularity.Daw, 3).JoinedTo("Daw.Pan", AssignerRegularity.Daw, 3);
+
+            pan.Show(LedValueEventArgs.On);
+            Assert.True(TestMenu.Eventually(() => daw.Pan.BoolLedState));
+            daw.Pan.SendPress();
+            Assert.True(TestMenu.Eventually(() => pan.Presses == 1));
+        }
     }
 }

@@ -890,7 +890,7 @@ namespace PRIRORA.NetworkTypes
         StudioIdAndGlobal,
         RackA,
         // The channel view's common view models (034): the user key buttons' scope (Fixed; 026's automation screen
-        // groups name it too) and the DAW pop-out panels' switches (USER_FUNCTION).
+        // groups name it too), and USER_FUNCTION, under which no part registers.
         Fixed,
         USER_FUNCTION,
         // The channel view's bank selector (034) builds its controls under combinations of these, as flags: the

@@ -11,10 +11,10 @@ namespace PRIRORA.ChannelView.ViewModels.Common {
     /// </summary>
     public class DawPopoutViewModel : ContainerViewModel, ILoadsInAssignerScope {
         /// <summary>
-        /// Every switch on this panel registers as a user function, not as a fixed hardware
-        /// function.
+        /// Every switch on this panel registers under the DAW regularity, whose regulars are the
+        /// workstation numbers.
         /// </summary>
-        private const AssignerRegularity Regularity = AssignerRegularity.USER_FUNCTION;
+        private const AssignerRegularity Regularity = AssignerRegularity.Daw;
         /// <summary>
         /// Changing this prefix changes the name under which every control on this panel is
         /// registered.
