@@ -13,7 +13,7 @@ namespace PRIRORA.AssignerGroups
         #region Construction
 
         public ToggleSwitchFunction(string name, AssignerRegularity regularity, int regular, int index, string[] legends = null, bool initialState = false)
-            : base(name, regularity, regular, index, DisplayAs.ToggleSwitch, null, InputValidity.Valid, OutputValidity.Undefined, DisplayUnits.Words, LedColourType.Red, true)
+            : base(name, regularity, regular, index, DisplayAs.ToggleSwitch, null, InputValidity.InstantsOnly, OutputValidity.Undefined, DisplayUnits.Words, LedColourType.Red, true)
         {
             // Process any legends that were given.
             if (legends != null)

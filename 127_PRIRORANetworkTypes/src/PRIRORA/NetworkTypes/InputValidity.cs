@@ -15,7 +15,6 @@ namespace PRIRORA.NetworkTypes
         InvalidStateful,
         InvalidStateless,
         PositiveButton,
-        InstantsOnly,
         TextOnly,
         Analogue,
         // A file browser that only asks to confirm a delete (130).
@@ -52,6 +51,8 @@ namespace PRIRORA.NetworkTypes
         Disabled = InputInvalid,
         NoInput = InputInvalid,
         Both = InputValid,
+        // Takes a switch's presses (the toggle switch, 007).
+        InstantsOnly = InputValid,
         CompleteAndValid = InputValid,
         CompleteButInvalid = InputInvalid,
         Empty = InputValidUnknown,
