@@ -93,13 +93,13 @@ namespace BroadcastFrontPanel
         /// </summary>
         private static void AssignDawPopoutControls()
         {
-            // One control group is paired with one function group for every DAW, matching by DAW
-            // number.
-            foreach (int channel in AssignerRegularityHelper.AllRegulars(AssignerRegularity.Daw))
+            // One control group is paired with one function group for every regular of the DAW
+            // popout screen, matching by channel number.
+            foreach (int channel in AssignerRegularityHelper.AllRegulars(AssignerRegularity.DawPopoutScreen))
             {
                 Singleton<GroupManager>.Instance.Assign(
-                    new ControlGroupId("DawPopoutControls", AssignerRegularity.Daw, channel),
-                    new FunctionGroupId("DawPopoutFunctions", AssignerRegularity.Daw, channel));
+                    new ControlGroupId("DawPopoutControls", AssignerRegularity.DawPopoutScreen, channel),
+                    new FunctionGroupId("DawPopoutFunctions", AssignerRegularity.DawPopoutScreen, channel));
             }
         }
 
