@@ -30,12 +30,15 @@ namespace PRIRORA.WelveZo.Device.Tests
     class Gain : PriroraConMonDeviceComponent
     {
         public readonly List<Tuple<object, bool>> Received = new List<Tuple<object, bool>>();
+        public Gain Peer;
+        public int? PeerThreadWhenReceived;
 
         public Gain(ParameterId id = ParameterId.MicGain) : base(new ComponentId(id, 1), new VersionedActionHistory(new ISpecifiesVersionedAction[0])) { }
 
         protected override bool HandleLastReceivedStateChanged(object state, bool fromBulkStatus)
         {
             Received.Add(Tuple.Create(state, fromBulkStatus));
+            PeerThreadWhenReceived = Peer?.ReceivedStateDependencyThreadId;
             return true;
         }
     }
@@ -80,12 +83,14 @@ namespace PRIRORA.WelveZo.Device.Tests
 
         static Client client => DanteAPI.ConMonClient;
 
-        static PriroraConMonDevice Build(Gain gain, bool online = true)
+        static PriroraConMonDevice Build(Gain gain, bool online = true, Gain peer = null)
         {
             var id = new byte[] { 0, 0, 0, 0, 0, 0, 0x52, ++nextId };
             var device = (PriroraConMonDevice)Gateway.BuildOnlineDevice(new DeviceId(id),
                 new PriroraDeviceConstructionArguments("Stagebox-" + nextId, client, new HashSet<Version> { DeviceContract }));
-            device.Compose(new Dictionary<ComponentId, PriroraConMonDeviceComponent> { { gain.Id, gain } });
+            var components = new Dictionary<ComponentId, PriroraConMonDeviceComponent> { { gain.Id, gain } };
+            if (peer != null) components.Add(peer.Id, peer);
+            device.Compose(components);
             device.IsOnline = online;
             return device;
         }
@@ -183,6 +188,22 @@ namespace PRIRORA.WelveZo.Device.Tests
 
             device.IsOnline = false;
             Assert.False(device.State.IsValid);
+        }
+
+        [Fact]
+        public void StatesReceivedTogether_AreAllAppliedAsReceived_BeforeAnyComponentTakesActivityAgain()
+        {
+            Gain gain = new Gain(), gpo = new Gain(ParameterId.GpoState);
+            gain.Peer = gpo;
+            gpo.Peer = gain;
+            var device = Build(gain, peer: gpo);
+
+            Report(device, Agreed, MicGain(-12.5f), new ParameterStateCollection(ParameterId.GpoState, new[] { new ParameterChannelData(1u, true) }), BulkStatus);
+
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, gain.PeerThreadWhenReceived);
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, gpo.PeerThreadWhenReceived);
+            Assert.Null(gain.ReceivedStateDependencyThreadId);
+            Assert.Null(gpo.ReceivedStateDependencyThreadId);
         }
 
         [Fact]

@@ -279,19 +279,14 @@ namespace WelveZo.Device
                 if (component != null)
                 {
                     component.ProcessReceivedState(pair.Value, force);
-                    // Each component is released as soon as its own state is applied; the loop
-                    // after this one clears any that were left tagged.
-                    component.SetReceivedStateDependencyThread(null);
                 }
             }
 
             #endregion
 
-            // Reenable activity checking for all components.
+            // Reenable activity checking for all components, once every state has been applied.
             foreach (var component in components.Select(s => s.Key).WhereNotNull())
             {
-                // Running this loop a second time is harmless and makes sure the tags are cleared
-                // even for components skipped by the loop above.
                 component.SetReceivedStateDependencyThread(null);
             }
         }

@@ -192,12 +192,9 @@ namespace PRIRORA.WelveZo.Device
 				}
 
 				component.ResolveActivity(keyValuePair.Value, receivedFlag);
-
-				// Each mark is cleared right after its own state is applied; the final loop clears
-				// any left set if an earlier step threw midway.
-				component.SetReceivedStateDependencyThread(null);
 			}
 
+			// The marks are cleared only once every state in the batch has been applied.
 			foreach (var nextComponent in valuesList.Select(pair => pair.Key).WhereNotNull())
 			{
 				nextComponent.SetReceivedStateDependencyThread(null);
