@@ -40,12 +40,12 @@ namespace PRIRORA.GenericFunctionLib
         {
             var offsetMasterShift = currentMaster - masterWhenGrouped;
             // A master value of infinity would give an infinite shift and a result that is not a
-            // number, so the value recorded when grouping is returned instead.
+            // number, so the slave value is returned without the shift instead.
             if (double.IsInfinity(offsetMasterShift))
             {
                 s_trace.TraceEvent(TraceEventType.Warning, 0, 
                     "OffsetRelativeMasterSlaveGenericGrouping.RemoveRelativeGrouping trapped infinity value for {0}.", GenericFunction.GenericAssignerFunction.Id);
-                return masterWhenGrouped;
+                return groupedSlave;
             }
             
             // The exact inverse of ApplyRelativeGrouping when the master value is finite: -14

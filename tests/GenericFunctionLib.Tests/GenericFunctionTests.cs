@@ -153,6 +153,14 @@ namespace GenericFunctionLib.Tests
             ((MasterSlaveGenericGrouping)slave.GenericGrouping).RemoveMaster(master);
             Assert.Equal(5, slave.Shown);
             Assert.Empty(((MasterSlaveGenericGrouping)master.GenericGrouping).GetSlaveFunctions());
+
+            // With the master down at minus infinity, a move of the slave still sets its own value.
+            master.SetGroupedMinMax(double.NegativeInfinity, 10);
+            ((MasterSlaveGenericGrouping)slave.GenericGrouping).AddMaster(master, preserveValue: true);
+            master.SetValue(new RealValueEventArgs(double.NegativeInfinity));
+            slave.SetValue(new RealValueEventArgs(4));
+            ((MasterSlaveGenericGrouping)slave.GenericGrouping).RemoveMaster(master);
+            Assert.Equal(4, slave.Shown);
         }
 
         [Fact]
