@@ -98,7 +98,7 @@ namespace PRIRORA.Effects.ViewModels.Broadcast
                 {NetworkTypes.EffectsRackType.LtRtDecoder, LtRtDecoder = new LtRtDecoderViewModel()},
                 {NetworkTypes.EffectsRackType.LtRtDownMixer, LtRtDownMixer = new LtRtDownMixerViewModel()},
                 {NetworkTypes.EffectsRackType.MatrixMixerL, MatrixMixerLarge = new MatrixMixerViewModel(NetworkTypes.EffectsRackType.MatrixMixerL, 12)},
-                {NetworkTypes.EffectsRackType.MatrixMixerS, MatrixMixerSmall = new MatrixMixerViewModel(NetworkTypes.EffectsRackType.MatrixMixerS, 12)},
+                {NetworkTypes.EffectsRackType.MatrixMixerS, MatrixMixerSmall = new MatrixMixerViewModel(NetworkTypes.EffectsRackType.MatrixMixerS, 8)},
                 {NetworkTypes.EffectsRackType.MEq16, Multi16BandEq = new MEQViewModel(NetworkTypes.EffectsRackType.MEq16, 16)},
                 {NetworkTypes.EffectsRackType.MEq24, Multi24BandEq = new MEQViewModel(NetworkTypes.EffectsRackType.MEq24, 24)},
                 {NetworkTypes.EffectsRackType.MEq8, Multi8BandEq = new MEQViewModel(NetworkTypes.EffectsRackType.MEq8, 8)},
