@@ -119,9 +119,9 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
             m_meterBarVisualHostInterface.SetMeterDimensions(RenderSize.Width, RenderSize.Height);
-            // GetAsFrozen throws a NullReferenceException if any of these brushes, or Background,
-            // has not been set by the time the control is first sized. Their default is null.
-            m_meterBarVisualHostInterface.SetIndicatorBrushes((Brush)LitFill.GetAsFrozen(), (Brush)Background.GetAsFrozen(), (Brush)LitLabelBrush.GetAsFrozen(), (Brush)UnlitLabelBrush.GetAsFrozen());
+            // A brush left unset (null, the default of these and of Background) is passed on as
+            // null, and the renderer paints it transparent.
+            m_meterBarVisualHostInterface.SetIndicatorBrushes((Brush)LitFill?.GetAsFrozen(), (Brush)Background?.GetAsFrozen(), (Brush)LitLabelBrush?.GetAsFrozen(), (Brush)UnlitLabelBrush?.GetAsFrozen());
             // The same label is passed for the lit and the unlit state.
             m_meterBarVisualHostInterface.SetIndicatorText(Label, Label);
             m_meterBarVisualHostInterface.SetTextFontParameters(FontFamily, FontWeight, FontStyle, FontSize);

@@ -12,9 +12,9 @@ namespace PRIRORA.GUIFramework.Assigner.Meters.MeterVisuals
 	public class OnOffIndicatorRenderer : Control, IHandlesOnOffIndicatorUpdates
 	{
 		/// <summary>
-		/// Cyan is what gets painted for any brush that was never set or was passed as null.
+		/// Any brush that was never set or was passed as null paints nothing (transparent).
 		/// </summary>
-		private static readonly Brush s_transparentBrush = Brushes.Cyan;
+		private static readonly Brush s_transparentBrush = Brushes.Transparent;
 		private Brush _onBgndBrush = s_transparentBrush;
 		private Brush _offBgndBrush = s_transparentBrush;
 		private Brush _onTextBrush = s_transparentBrush;
