@@ -5,6 +5,7 @@ using System.Threading;
 using PRIRORA.AssignerGroups;
 using PRIRORA.AssignerLib;
 using PRIRORA.GraphicsAssignerLib;
+using PRIRORA.GraphicsAssignerLib.GroupHelpers;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 using Xunit;
@@ -21,8 +22,8 @@ namespace GraphicsAssigner.Tests
     /// <summary>Plays a function of another program: whatever it sends reaches the controls assigned to it.</summary>
     internal sealed class SourceFunction : AssignerFunction
     {
-        public SourceFunction(string name, AssignerRegularity regularity, int regular)
-            : base(name, regularity, regular, 0, DisplayAs.Switch) { }
+        public SourceFunction(string name, AssignerRegularity regularity, int regular, OutputValidity outputValid = OutputValidity.Enabled)
+            : base(name, regularity, regular, 0, DisplayAs.Switch, outputValid: outputValid) { }
 
         protected override void Input(ValueEventArgs e) { }
     }
@@ -227,6 +228,24 @@ namespace GraphicsAssigner.Tests
             control.Send(new RegularityRegularValueEventArgs(AssignerRegularity.Aux, 3));
             Assert.True(Eventually(() => { lock (pathA.Inputs) return pathA.Inputs.Count == 1; }));
             Assert.Empty(pathB.Inputs);
+        }
+
+        [Fact]
+        public void TheInsertedRackSlotHelperShowsA5FxSlotAndClearsForAnyOtherSlot()
+        {
+            Assert.NotNull(TheAssigner);
+            new EffectsRackSlotIdToRegularityRegularHelper("SlotHelper", AssignerRegularity.Hydra, 1, 0);
+            var slot = new SourceFunction("SlotHelperSlot", AssignerRegularity.Aux, 1, OutputValidity.WRITE_READ_VALUE);
+            TheAssigner.AssignById(new ControlId("SlotHelper.Ctrl", AssignerRegularity.Hydra, 1, 0), AssignerControlLocation.Local, slot);
+            var shown = new AutoEventAssignerControl("SlotHelperDisplay", AssignerRegularity.Gui, 0, 2);
+            ValueEventArgs last = null;
+            shown.DisplayChanged += (s, e) => last = e;
+            TheAssigner.AssignByName(shown, "SlotHelper.Fn", AssignerRegularity.Hydra, 1, 0, AssignerFunctionLocation.DirectlyAssigned);
+
+            slot.SendToDisplays(new EffectsRackSlotIdValueEventArgs { Regularity = AssignerRegularity.ASSIGNER_REG_EFFECTS_RACK_5FX, Regular = 2 });
+            Assert.True(Eventually(() => last is RegularityRegularValueEventArgs r && r.Regularity == AssignerRegularity.ASSIGNER_REG_EFFECTS_RACK_5FX && r.Regular == 2));
+            slot.SendToDisplays(new EffectsRackSlotIdValueEventArgs { Regularity = AssignerRegularity.EffectSlot, Regular = 3 });
+            Assert.True(Eventually(() => last is RegularityRegularValueEventArgs r && r.Regularity == AssignerRegularity.NotSet));
         }
 
         [Fact]

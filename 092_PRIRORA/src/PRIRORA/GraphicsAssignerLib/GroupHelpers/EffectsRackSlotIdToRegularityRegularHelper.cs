@@ -83,8 +83,8 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
       // Check that the data is ok.
       if (null != slotId && this._slotOutputValidity == OutputValidity.WRITE_READ_VALUE)
       {
-        // Only 5FX rack slots or NONE are forwarded. Other regularities with valid data are
-        // dropped silently and the displays keep their previous value.
+        // Only 5FX rack slots or NONE are forwarded. Other regularities with valid data fall
+        // through and clear the displays.
         if (slotId.Regularity == AssignerRegularity.ASSIGNER_REG_EFFECTS_RACK_5FX ||
             slotId.Regularity == AssignerRegularity.ASSIGNER_REG_NONE)
         {
@@ -93,11 +93,9 @@ namespace PRIRORA.GraphicsAssignerLib.GroupHelpers
           return;
         }
       }
-      else
-      {
-        // Invalid data or the wrong argument type clears the displays.
-        this._effectRackSlotToIdConverter.SendToDisplays(RegularityRegularValueEventArgs.NotSet);
-      }
+
+      // Invalid data, the wrong argument type or another regularity clears the displays.
+      this._effectRackSlotToIdConverter.SendToDisplays(RegularityRegularValueEventArgs.NotSet);
     }
 
 
