@@ -73,12 +73,12 @@ namespace PRIRORA.GraphicsAssignerLib.GroupAssigners
 		/// <param name="bayNumber">Bay number that will be used as the suffix for the function group name.</param>
 		public static void RegisterChanTile(int tileId, int bayNumber)
 		{
-			// Dictionary.Add throws ArgumentException for a tile id that is already present, so
-			// each tile can be registered only once.
-			s_tileBayNumbers.Add(tileId, bayNumber);
-
 			lock (s_lock)
             {
+                // Dictionary.Add throws ArgumentException for a tile id that is already present, so
+                // each tile can be registered only once.
+                s_tileBayNumbers.Add(tileId, bayNumber);
+
                 // UpdateReference takes s_lock again while this loop holds it. That works because
                 // Monitor locks are reentrant on the same thread.
                 foreach (var assigner in s_assigners)
