@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading;
 using DanteApi;
 using DanteFacade.Routing;
 using Xunit;
@@ -21,10 +22,12 @@ namespace DanteFacade.Tests
         class TestDevice : Device
         {
             public int CanCommunicateChanges;
+            public bool CloseOnCancel;
 
             public TestDevice(Devices devices) : base(new int[0], devices) { }
 
             public void Open(OpenRemoteRequest request) => OpenRemote(request);
+            public void Cancel(Request request) => CancelRequest(request, true);
 
             protected override void HandleCanCommunicateChanged() => CanCommunicateChanges++;
             protected override void RefreshTxChannels() { }
@@ -33,7 +36,15 @@ namespace DanteFacade.Tests
             protected override void TxChannelMarkStale(uint index) { }
             protected override void RxChannelMarkStale(uint index) { }
             protected override void InvalidateAllChannels() { }
-            protected override void TraceEvent(Enum level, int id, string message) { }
+            // Another thread closes the device just as a request is being cancelled.
+            protected override void TraceEvent(Enum level, int id, string message)
+            {
+                if (!CloseOnCancel || !message.Contains("cancelling")) return;
+                CloseOnCancel = false;
+                var closer = new Thread(Close);
+                closer.Start();
+                closer.Join();
+            }
             // A resolved device is queried for its capabilities, as the device layer does, which makes it active.
             protected override void QueryCapabilities() => QueryCapabilities(new QueryCapabilitiesRequest());
             protected override void UpdateStaleComponent(DeviceComponentId deviceComponentId) { }
@@ -106,6 +117,24 @@ namespace DanteFacade.Tests
                 Assert.False(device.MarkComponentAsStale(DeviceComponentId.Properties, new uint[0]));
                 Assert.Equal(0u, device.MarkedComponentStaleCount(DeviceComponentId.Properties));
                 device.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ARequestTimingOutAsTheDeviceClosesIsAnsweredAsTimedOut()
+        {
+            using (var environment = new DapiEnvironment())
+            using (var devices = new TestDevices(environment))
+            {
+                var device = new TestDevice(devices);
+                device.Open(new OpenRemoteRequest("amp-3", false));
+                var request = new PerformanceRequest();
+                device.CloseOnCancel = true;
+
+                device.Cancel(request);
+
+                Assert.False(device.IsOpen);
+                Assert.Equal(Result.AUD_ERR_TIMEDOUT, request.Result);
             }
         }
     }

@@ -1645,13 +1645,13 @@ namespace DanteFacade.Routing
         {
             // Cancel the request with Dapi
             //
-            var handle
-                = (CInterop.dr_dapi.dr_dapi.dr_device*) m_dapiResourceId.ToPointer();
-
             TraceEvent (TraceEventType.Verbose, 0, string.Format ("CancelRequest {0}: cancelling {1}.", DebugName, request));
 
             lock (m_dapiResourceIdLock)
             {
+                var handle
+                    = (CInterop.dr_dapi.dr_dapi.dr_device*) m_dapiResourceId.ToPointer();
+
                 // With a zero handle the native cancel is skipped, but the request is still
                 // removed and answered below.
                 if (handle != null)
