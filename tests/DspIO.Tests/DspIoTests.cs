@@ -113,6 +113,32 @@ namespace PRIRORA.DspIO.Tests
             Assert.Same(component.Parent, DspIoRegistry.Instance.Sources.GetDomain(input));
         }
 
+        // The prompt's DSPIO Routables -i takes the zero-based index that the card I/O shows as
+        // its UID, and shows that input or output with its domain.
+        [Fact]
+        public void RoutablesCommandFindsCardIoByItsZeroBasedIndex()
+        {
+            var (inCore, input, _) = fixture.AddInput();
+            var (outCore, output, _) = fixture.AddOutput();
+            var console = new System.IO.StringWriter();
+            var (stdin, stdout) = (System.Console.In, System.Console.Out);
+            System.Console.SetOut(console);
+            System.Console.SetIn(new System.IO.StringReader($"DSPIO Routables -i {inCore.UId} -s\nDSPIO Routables -i {outCore.UId} -d\n"));
+            try
+            {
+                Assert.NotNull(DspSignalRouter.Instance);
+                PRIRORA.CmdInterp.Interp.Instance.CmdInterpLoop(null, null);
+            }
+            finally
+            {
+                System.Console.SetIn(stdin);
+                System.Console.SetOut(stdout);
+            }
+
+            Assert.Contains($"{input} := \"", console.ToString());
+            Assert.Contains($"{output} := \"", console.ToString());
+        }
+
         // Starting an internal stream feeds the output from the input's DSP slot; when the input
         // moves to another slot the route is remade; stopping clears the output and later moves no
         // longer reach it.

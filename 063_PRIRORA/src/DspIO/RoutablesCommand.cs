@@ -122,7 +122,7 @@ namespace DspIO
 		/// </summary>
 		private void ShowCardInput(int index)
 		{
-			var instantiatedDspCardInput = RoutableDspCardInput.Get(index);
+			var instantiatedDspCardInput = RoutableDspCardInput.Get(index + 1);
 
 			if(instantiatedDspCardInput == null)
 			{
@@ -144,7 +144,7 @@ namespace DspIO
 
 		private void ShowCardOutput(int index)
 		{
-			var instantiatedDspCardOutput = RoutableDspCardOutput.Get(index);
+			var instantiatedDspCardOutput = RoutableDspCardOutput.Get(index + 1);
 			
 			if(instantiatedDspCardOutput == null)
 			{

@@ -147,7 +147,7 @@ namespace PRIRORA.DspIO
 		{
 			// Null means no card input has that index, including negative or out-of-range values,
 			// and a message is printed.
-			RoutableDspCardInput dspInput = RoutableDspCardInput.Get(index);
+			RoutableDspCardInput dspInput = RoutableDspCardInput.Get(index + 1);
 			if (dspInput == null)
 			{
 				Console.WriteLine(string.Format("No DSP card input is associated with index {0}", index));
@@ -171,7 +171,7 @@ namespace PRIRORA.DspIO
 		/// </summary>
 		private void ShowCardOutput(int index)
 		{
-			var dspOutput = RoutableDspCardOutput.Get(index);
+			var dspOutput = RoutableDspCardOutput.Get(index + 1);
 			if (dspOutput == null)
 			{
 				Console.WriteLine(string.Format("No DSP card output is associated with index {0}", index));
