@@ -26,7 +26,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
     public class ClientToServerConnectivity
     {
         // List of all available servers.
-        private List<ServerConnectionData> _allServerConnectionData;
+        private List<ServerConnectionData> _allServerConnectionData = new List<ServerConnectionData>();
 
         // List of available servers for display.
         private List<RemoteMachineData> _allRemoteServers;
@@ -341,7 +341,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
         {
             Console.WriteLine("All available connections:");
             Console.WriteLine();
-            // Throws if used before the first discovery change, because the list is still null.
+            // Empty before the first discovery change.
             foreach (var scd in _allServerConnectionData)
             {
                 scd.Show("    ");
@@ -354,7 +354,7 @@ namespace PRIRORA.ConnectivityDiscoveryLib
         {
             Console.WriteLine("Displayable connections:");
             Console.WriteLine();
-            // Also null until the first discovery change.
+            // Null until the first discovery change.
             foreach (var scd in _allRemoteServers)
             {
                 Console.WriteLine(scd);
