@@ -4,6 +4,7 @@ using PRIRORA.AssignerLib.FunctionViewer;
 using PRIRORA.DisplayUtils.DisplayStrings;
 using PRIRORA.NetworkTypes;
 using PRIRORA.RalneRen.Platform.DisplayStrings;
+using PRIRORA.RalneRen.Platform.ModelCompatibility;
 using PRIRORA.RalneRen.Platform.PathNumberMapViewer;
 using PRIRORA.RalneRen.Platform.SettingsViewer;
 using Xunit;
@@ -28,6 +29,7 @@ namespace RalneRen.Platform.Tests
             ChannelNameDisplayStringInit.Init();
             DisplayAsDelayUnitConverterHelper.RegisterWithSettingsViewerAndHelper();
             new PathNumMapViewer();
+            new SystemCapabilitiesViewer();
         }
 
         public static readonly PRIRORA.AssignerLib.Assigner Assigner;
@@ -109,6 +111,19 @@ namespace RalneRen.Platform.Tests
 
             // A regularity without a map numbers its paths as they are.
             Assert.Equal(4, viewer.GetDisplayNumber(AssignerRegularity.Channel, 4));
+        }
+
+        [Fact]
+        public void ShowfilesLoadOnlyFromModelsOfTheCurrentModelsFamily()
+        {
+            Assert.NotNull(Viewers.Assigner);
+            Viewers.Show(SystemCapabilitiesViewer.TheCapabilitiesViewer.CurrentModel, new EnumValueEventArgs<Model>(Model.L2));
+
+            HashSet<Model> models = ModelShowfileCompatibility.ModelsToLoadFrom;
+
+            Assert.Contains(Model.L2, models);
+            Assert.Contains(Model.TV_X3, models);
+            Assert.DoesNotContain(Model.T500A, models);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PRIRORA.NetworkTypes;
+using RalneRen.Platform;
 
 namespace PRIRORA.RalneRen.Platform.ModelCompatibility
 {
@@ -10,7 +11,7 @@ namespace PRIRORA.RalneRen.Platform.ModelCompatibility
     {
         /// <summary>
         /// Each model maps to every other model in its own family, never to itself. A model in
-        /// neither family is not a key, so it has no compatible models and is not listed.
+        /// neither family is not a key, so it has no compatible models.
         /// </summary>
         private static readonly Dictionary<Model, HashSet<Model>> compatibleModels = LiveModels
             .Concat(BroadcastModels)
@@ -33,8 +34,9 @@ namespace PRIRORA.RalneRen.Platform.ModelCompatibility
         // All classes who iterate the models should make use of this rather than using their own collection
         public static HashSet<Model> ModelsToLoadFrom
         {
-            // Returns a fresh copy, so callers can change it without touching the shared map.
-            get { return new HashSet<Model>(compatibleModels.Keys); }
+            // Returns a fresh set of the current model and its compatible models, so callers can change it
+            // without touching the shared map.
+            get { return CurrentModelCompatibility.GetCompatibleModels(compatibleModels); }
         }
     }
 }
