@@ -80,6 +80,15 @@ namespace MeterSlots.Tests
         }
 
         [Fact]
+        public void UnreadLogarithmicSlotIsUnderAThreshold()
+        {
+            Logarithmic.SetMeterValue(1, 0, double.NaN);
+            var threshold = new MeteredThresholdLevel(-9) { MeterInfo = Bar(MeterDomain.Core, 1, 0) };
+            threshold.Refresh();
+            Assert.True(threshold.LevelIsUnderThreshold);
+        }
+
+        [Fact]
         public void ScaleFillAndDecibelsConvertBothWays()
         {
             // Each label step is an equal share: -9 dB lies halfway between the 5th and 6th of 8 labels.

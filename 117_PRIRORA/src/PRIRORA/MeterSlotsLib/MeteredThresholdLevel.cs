@@ -81,10 +81,6 @@ namespace PRIRORA.MeterSlotsLib
                 foreach (MeterEntry entry in meterInfo.MeterEntries)
                 {
                     double newLevel = MeterSlots.GetRawMeterValue(entry);
-                    // NaN is replaced before conversion, so a logarithmic NaN becomes 0 dB, which
-                    // is linear 1.0, not 0.
-                    if (double.IsNaN(newLevel))
-                        newLevel = UnknownLevel;
 
                     switch (MeterSlots.GetSignalFormat(entry))
                     {
@@ -101,6 +97,10 @@ namespace PRIRORA.MeterSlotsLib
                         default:
                             throw new NotSupportedException("Unsupported meter signal format");
                     }
+
+                    // NaN is replaced after conversion, so it reads linear 0 in either format.
+                    if (double.IsNaN(newLevel))
+                        newLevel = UnknownLevel;
 
                     max = Math.Max(max, newLevel);
                 }
