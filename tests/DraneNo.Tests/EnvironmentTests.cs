@@ -31,10 +31,10 @@ namespace PRIRORA.DraneNo.Tests
             Assert.True(Until(() => started.Environment.Added.Contains("drane-1")));
         }
 
-        // Stopping ConMon drops the metering server: metering is then off, and a later start
-        // configures its channel off and starts no metering.
+        // Stopping ConMon stops the metering server and keeps it, so a later start, as on a
+        // network restart, configures its channel on and starts metering again.
         [Fact]
-        public void StoppedConMonLeavesMeteringOffOnRestart()
+        public void StoppedConMonRestartsMeteringOnRestart()
         {
             Setup();
             var metering = new TestMetering();
@@ -43,10 +43,10 @@ namespace PRIRORA.DraneNo.Tests
             environment.StopConMon();
 
             Assert.Equal(1, metering.Stops);
-            Assert.False(environment.MeteringIsEnabled);
+            Assert.True(environment.MeteringIsEnabled);
             environment.StartConMon();
-            Assert.False(DanteAPI.ConMonClientConfig.IsChannelEnabled(ChannelType.Metering));
-            Assert.Equal(1, metering.Starts);
+            Assert.True(DanteAPI.ConMonClientConfig.IsChannelEnabled(ChannelType.Metering));
+            Assert.Equal(2, metering.Starts);
         }
 
         // The domain manager's address typed at the prompt reaches the Dante domain handler, which

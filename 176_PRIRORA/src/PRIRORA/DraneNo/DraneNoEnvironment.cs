@@ -20,8 +20,7 @@ namespace PRIRORA.DraneNo
             }
             public virtual bool MeteringIsEnabled
             {
-                // Metering counts as enabled only while a metering server is held. StopConMon
-                // clears the server, so after a stop this is false unless a subclass overrides it.
+                // Metering counts as enabled only while a metering server is held.
                 get { return MeteringServer != null; }
             }
             public virtual bool SerialIsEnabled
@@ -78,9 +77,6 @@ namespace PRIRORA.DraneNo
                 if (MeteringIsEnabled)
                 {
                     MeteringServer?.Stop();
-                    // Once the server is dropped, a later StartConMon configures the metering
-                    // channel off and starts no metering.
-                    MeteringServer = null;
                 }
 
                 HandleConMonClientChanged();
