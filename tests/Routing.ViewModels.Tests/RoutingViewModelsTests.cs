@@ -167,5 +167,25 @@ namespace Routing.ViewModels.Tests
             Assert.False(made.RouteWillBeUnmadeByNewRoute);
             Assert.False(requested.IsChangeRequested);
         }
+
+        private static RoutingQueryResult Result(Address address, string name, params RoutingQueryResult[] nested) =>
+            new RoutingQueryResult { Address = address, DisplayName = name, Nested = nested.ToList() };
+
+        // A ring whose larger device wraps one device of two I/Os with a component each is shown as those two I/Os.
+        [Fact]
+        public void AWrappedDeviceIsShownAsItsIOsWhenTheyHoldEqualCounts()
+        {
+            var ring = new Address(new HostID(8));
+            var device = ring.CreateNested(2).CreateNested(1);
+            var top = Result(ring, "Ring", Result(ring.CreateNested(1), "Small"),
+                             Result(ring.CreateNested(2), "Large", Result(device, "Device",
+                                 Result(device.CreateNested(1, IoStyle.Source), "In 1", Result(device.CreateNested(1, IoStyle.Source).CreateNested(1), "In 1/1")),
+                                 Result(device.CreateNested(2, IoStyle.Source), "In 2", Result(device.CreateNested(2, IoStyle.Source).CreateNested(1), "In 2/1")))));
+            top.ArrangementOfNested = PRIRORA.IONet.Domains.Arrangement.SingleChainRing;
+
+            var built = XyRoutableDomainsViewModelFactory.Build(top, top);
+
+            Assert.Equal(new[] { "In 1", "In 2" }, built.Nested.Select(domain => domain.DisplayName));
+        }
     }
 }

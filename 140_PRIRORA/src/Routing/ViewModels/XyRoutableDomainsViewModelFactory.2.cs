@@ -133,7 +133,7 @@ namespace Routing.ViewModels
         {
             RoutingQueryResult result = resultToExamine;
 
-            while (HasOnlyOneChildLevel(result) && result.Nested.Any()) result.Nested = result.Nested.First().Nested;
+            if (HasOnlyOneChildLevel(result) && result.Nested.Any()) return 0;
 
             return SelectIndexOfViewModelWithInputAdapterChildren(result.Nested);
         }

@@ -182,11 +182,11 @@ namespace Routing.ViewModels
         private static int GetFirstChildIndexFromNormalDevice(RoutingQueryResult queryResult)
         {
             RoutingQueryResult resultWithNestedItems = queryResult;
-            // This loop writes back into the Nested of the result it was given, so the caller's
-            // result loses its wrapper levels before an index is picked.
-            while (IsNetwork(resultWithNestedItems) && resultWithNestedItems.Nested.Any())
+            // A network's children hold equal counts, so its first child is taken, as for a network
+            // level in TryGetNestingDepth; the result's own Nested is left as it is.
+            if (IsNetwork(resultWithNestedItems) && resultWithNestedItems.Nested.Any())
             {
-                resultWithNestedItems.Nested = resultWithNestedItems.Nested.First().Nested;
+                return 0;
             }
 
             return GetIndexOfMostNested(resultWithNestedItems.Nested);
