@@ -50,15 +50,12 @@ namespace RoutingEngine
 					throw new ArgumentException($"Key {key} is already present in collection", nameof(key));
 				}
 
-				this.domainsByKey.Add(key, domain);
-
-				// If the address is already mapped, the key has already been added to the first
-				// map when this throws, so the two maps then disagree.
 				if (this.keysByAddress.ContainsKey(domain.Address))
 				{
 					throw new ArgumentException($"Key {domain.Address} is already present in collection", nameof(domain));
 				}
 
+				this.domainsByKey.Add(key, domain);
 				this.keysByAddress.Add(domain.Address, key);
 				return true;
 			}
