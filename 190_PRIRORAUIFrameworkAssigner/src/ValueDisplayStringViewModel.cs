@@ -275,9 +275,9 @@ namespace PRIRORA.UIFramework.Assigner
                     var eventAssignerControl = EventAssignerControl;
                     if (eventAssignerControl != null)
                     {
-                        // Sends the current text marked as changed. Only the NameEditable display
-                        // type is handled.
-                        var valueEventArgs = new LongNameSetValueEventArgs(_inputText, NameEditStatus.Changed);
+                        // Sends no name, which asks for the default name. Only the NameEditable
+                        // display type is handled.
+                        var valueEventArgs = new LongNameSetValueEventArgs(string.Empty, NameEditStatus.NoValue);
                         eventAssignerControl.Send(valueEventArgs);
                     }
                 }
