@@ -30,10 +30,12 @@ namespace NorsaRo.Tests
     internal sealed class SoftKeyControl : EventAssignerControl
     {
         public readonly List<ValueEventArgs> Displays = new List<ValueEventArgs>();
+        public string[] Legends;
 
         public SoftKeyControl(string name) : base(name, AssignerRegularity.Global, 0, 0)
         {
             DisplayChanged += (s, e) => Displays.Add(e);
+            PrepareChanged += (s, e) => Legends = e.Legends;
         }
     }
 
@@ -78,6 +80,7 @@ namespace NorsaRo.Tests
             var softKey = new KeyboardSoftKeyAssignerFunction("SoftKeyShiftA", AssignerRegularity.Global, 0, 0, new[] { "A" },
                 Key(HidKeyboardKeyCode.Keyboard_A_And_a, HidKeyboardModifierKeys.LeftShiftModifier));
             var control = Assign(softKey);
+            Assert.Equal(new[] { "A" }, control.Legends);
 
             control.Send(SwitchValueEventArgs.Press);
             Assert.Equal("LeftShiftModifier | Keyboard_A_And_a", Next());

@@ -70,10 +70,6 @@ namespace PRIRORA.NorsaRo
         public KeyboardSoftKeyAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, string[] legends, HidKeyCommand keyCommand, LedColourType baseColour = LedColourType.Off)
             : this(name, regularity, regular, index, legends, baseColour)
         {
-            // The chained constructor has already added these legends, so they are added twice on
-            // this path.
-            this.AddLegends(legends);
-
             this.SetKeySequence(new HidKeyCommand[] { keyCommand });
         }
 
