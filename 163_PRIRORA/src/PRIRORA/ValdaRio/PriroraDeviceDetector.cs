@@ -107,9 +107,9 @@ namespace PRIRORA.ValdaRio
 			// The set must exist before polling, because the thread asserts on a missing entry.
 			// Registering the same DetectionType twice replaces the set and adds the detector to
 			// the list twice.
-			DetectedDevices[deviceDetector.DetectionType] = new HashSet<PriroraDeviceCommunication>();
 			lock (DeviceDetectorsLocker)
 			{
+				DetectedDevices[deviceDetector.DetectionType] = new HashSet<PriroraDeviceCommunication>();
 				DeviceDetectors.Add(deviceDetector);
 			}
 		}
