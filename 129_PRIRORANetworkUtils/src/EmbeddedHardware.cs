@@ -76,10 +76,9 @@ namespace PRIRORA.NetworkUtils
                 // Stops discovery early once everything is found. DiscoveryHasFinished then
                 // returns at once because of the flag.
                 Singleton<EmbeddedDiscoveryManager>.Instance.SetDetectionHasStopped();
-                DoAllAdapterDetectionFinishedChecks();
-                // Set after listeners are notified, so a listener added in between is stored, and
-                // because the event is not raised again it is never called.
+                // Set before listeners are notified, so they read detection as finished.
                 m_detectionFinished = true;
+                DoAllAdapterDetectionFinishedChecks();
             }
         }
 
@@ -98,8 +97,8 @@ namespace PRIRORA.NetworkUtils
             // verify all adapters found - the ones that have been reassigned should be available after running /wizard
             m_adapterAssigned = ((EmbeddedAdapterUtils)AdapterUtils).FindAdapters(true);
             AssignLicenceAdapter();
-            DoAllAdapterDetectionFinishedChecks();
             m_detectionFinished = true;
+            DoAllAdapterDetectionFinishedChecks();
         }
 
         private void DoAllAdapterDetectionFinishedChecks()

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading.Tasks;
 using PRIRORA.NetworkUtils.Platform;
 using PRIRORA.TalbeVik;
 using Xunit;
@@ -72,6 +73,17 @@ namespace NetworkUtils.Platform.Tests
             Assert.Equal(NetAdapterId.Lan, Assert.Single(lanOnly.AdaptersAssigned).Key);
             Assert.Null(lanOnly.GetCurrentSavedAdapter(NetAdapterId.DantePrimary));
             Assert.Null(lanOnly.FindLatestSavedAdapter(NetAdapterId.DantePrimary));
+        }
+
+        [Fact]
+        public void DetectionReadsFinishedWhenItsListenersAreTold()
+        {
+            LanFile();
+            var hardware = new PRIRORA.NetworkUtils.EmbeddedHardware(Start(DetectionScope.LocalOnly, false), false, false);
+            var told = new TaskCompletionSource<bool>();
+            hardware.AllAdaptersDetectionFinishedChanged += (s, e) => told.TrySetResult(hardware.AllAdaptersDetectionFinished);
+            hardware.DetectAdapters(DetectionScope.LocalOnly);
+            Assert.True(told.Task.Wait(60000) && told.Task.Result);
         }
 
         [Fact]
