@@ -211,6 +211,18 @@ namespace PRIRORA.RoutingEngine.ClientServices.Tests
             Assert.Null(single.MapSubjectsToDomains(Subjects(new Subject(IoStyle.Off))));
         }
 
+        // What the routes query answers for an input and for an output: the far end of each route, not the subject.
+        [Fact]
+        public void TheRoutesQueryAnswersTheFarEndOfAnInputsAndAnOutputsRoute()
+        {
+            var output = fixture.AddIo(IoStyle.Output);
+            var input = fixture.AddIo(IoStyle.Input);
+            Assert.Equal(new[] { Result.Ok }, fixture.Route(output, input));
+
+            Assert.Equal(new[] { output.Address }, new RoutesQuery(QuerySubjects.BuildFromDomain(input), fixture.Router).RunAndGetAddresses());
+            Assert.Equal(new[] { input.Address }, new RoutesQuery(QuerySubjects.BuildFromDomain(output), fixture.Router).RunAndGetAddresses());
+        }
+
         /// <summary>The session context a service gives its mappers: here, subjects by their address.</summary>
         private sealed class Context : ISessionContext
         {

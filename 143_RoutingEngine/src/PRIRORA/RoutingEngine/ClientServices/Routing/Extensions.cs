@@ -21,8 +21,8 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
             PriroraAssert.Assert(routeDatabase != null,
                           "GetRoutedAddressesWithinDomain: routeDatabase is null");
 
-            // Only Input and Output subjects decide which end of a route to report; an Unspecified
-            // subject yields an empty set.
+            // Only a subject on an IO has a side to report routes from; a subject on no IO yields an
+            // empty set.
             if (subjectAddress.IOStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.None)
             {
                 PriroraAssert.Assert(false, "Invalid subject IOStyle.");
@@ -32,8 +32,9 @@ namespace PRIRORA.RoutingEngine.ClientServices.Routing
             var addresses = new List<Address>();
             foreach (Route route in routeDatabase.GetRoutesWithinDomain(subjectAddress, NetworkTypes.RoutingAssignerArgs.IoStyle.None))
             {
-                // An Input subject reports each route's destination, any other style its source.
-                addresses.Add(subjectAddress.IOStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Input
+                // A source subject reports each route's destination, any other subject its source:
+                // the far end of the route.
+                addresses.Add(subjectAddress.IsSource
                                   ? route.Destination.Address
                                   : route.Source.Address);
             }
