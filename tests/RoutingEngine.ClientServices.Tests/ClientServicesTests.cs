@@ -223,6 +223,18 @@ namespace PRIRORA.RoutingEngine.ClientServices.Tests
             Assert.Equal(new[] { input.Address }, new RoutesQuery(QuerySubjects.BuildFromDomain(output), fixture.Router).RunAndGetAddresses());
         }
 
+        // The auto-route query service reports a session that fails to begin (a subject collection holding a null
+        // subject) as not started, as its contract says.
+        [Fact]
+        public void TheAutoRouteQueryServiceReportsASessionThatFailsToBeginAsNotStarted()
+        {
+            var descriptor = fixture.Descriptors.Single(d => d.ServiceContractType == typeof(IAutoRouteQueryService));
+            var service = (IAutoRouteQueryService)Activator.CreateInstance(descriptor.ServiceType);
+
+            Assert.False(service.StartSession(new SubjectCollection(new Subject[] { null }, IoStyle.Source, SubjectStyle.Multiple)));
+            ((IDisposable)service).Dispose();
+        }
+
         /// <summary>The session context a service gives its mappers: here, subjects by their address.</summary>
         private sealed class Context : ISessionContext
         {

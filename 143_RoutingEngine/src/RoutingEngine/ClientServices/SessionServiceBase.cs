@@ -68,7 +68,7 @@ namespace RoutingEngine.ClientServices
         /// </summary>
         /// <param name="subjects">The subject collection</param>
         /// <param name="sessionId">The session id</param>
-        /// <returns>Always true</returns>
+        /// <returns>true if the session has begun</returns>
         public bool StartSession(SubjectCollection subjects, int sessionId)
         {
             lock (this.sessionLock)
@@ -80,9 +80,7 @@ namespace RoutingEngine.ClientServices
                 // The subjects must be stored before InitNewSession, which reads them back by id
                 // and throws if none are found.
                 this.Subjects[sessionId] = subjects;
-                this.InitNewSession(sessionId);
-
-                return true;
+                return this.InitNewSession(sessionId);
             }
         }
 
@@ -121,9 +119,7 @@ namespace RoutingEngine.ClientServices
                     return false;
 
                 this.DisposeSession(sessionId);
-                this.InitNewSession(sessionId);
-
-                return true;
+                return this.InitNewSession(sessionId);
             }
         }
 
@@ -142,7 +138,8 @@ namespace RoutingEngine.ClientServices
         ///   Begins a new session.
         /// </summary>
         /// <param name="sessionId">The session identifier</param>
-        private void InitNewSession(int sessionId)
+        /// <returns>false when the session failed to begin</returns>
+        private bool InitNewSession(int sessionId)
         {
             if (!this.Subjects.TryGetValue(sessionId, out SubjectCollection subjects) || subjects == null)
                 throw new InvalidOperationException("New session can not be initialised because no subjects are specified");
@@ -158,10 +155,11 @@ namespace RoutingEngine.ClientServices
             if (!sessionContext.Begin(subjects))
             {
                 this.Trace.TraceEvent(TraceEventType.Error, 0, "InitNewSession failed: session failed to begin");
-                return;
+                return false;
             }
 
             this.OnSessionBegun(sessionContext);
+            return true;
         }
 
         /// <summary>

@@ -186,11 +186,12 @@ namespace PRIRORA.RoutingEngine.ClientServices
 			// the query is missed.
 			SubscribeToSessionEvents(newSession);
 			// When Begin fails, the session stays current and subscribed, and CloseSession still
-			// ends and disposes it on the next stop, restart or dispose.
+			// ends and disposes it on the next stop, restart or dispose; the throw makes
+			// StartSession and RestartSession return false.
 			if (!newSession.Begin(subjectCollection))
 			{
 				Trace.TraceEvent(TraceEventType.Error, 0, "InitNewSession failed: session failed to begin");
-				return;
+				throw new InvalidOperationException("New session failed to begin");
 			}
 			RunSessionQuery(newSession);
 		}
