@@ -61,6 +61,20 @@ namespace Assigner.Tests
         }
 
         [Fact]
+        public void ATextFunctionIsOfferedAsEditableTextAndGetsTheTypedText()
+        {
+            string typed = null;
+            var function = new TextAssignerFunction("TypedText", AssignerRegularity.Global, 0, 0, new TextValueEventArgs("old"), text => typed = text);
+            var control = new RecordingControl("TypedTextControl");
+
+            TheAssigner.AssignById(control, function.Id, AssignerFunctionLocation.Local);
+            control.Send(new TextValueEventArgs("new"));
+
+            Assert.Equal(DisplayAs.Text, Assert.Single(control.Prepares).DisplayAs);
+            Assert.Equal("new", typed);
+        }
+
+        [Fact]
         public void ScrollStepsAreHeldWithinTheFunctionsLimits()
         {
             var function = new ScrollInputRealOutputAssignerFunction("Scroll", AssignerRegularity.Global, 0, 0,

@@ -10,7 +10,7 @@ namespace PRIRORA.AssignerLib
   {
     #region Constructors
 
-    public TextAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, ValueEventArgs initialValue) : base(name, regularity, regular, index, DisplayAs.ReadOnlyText, initialValue, InputValidity.Valid, OutputValidity.Valid, DisplayUnits.None, LedColourType.None, true)
+    public TextAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, ValueEventArgs initialValue) : base(name, regularity, regular, index, DisplayAs.Text, initialValue, InputValidity.Valid, OutputValidity.Valid, DisplayUnits.None, LedColourType.None, true)
     {
     }
 
