@@ -56,7 +56,7 @@ namespace PRIRORA.VirtualKeyboard
         /// </summary>
         public override void SendKey()
         {
-            // TogglePlugin returns the control that receives keys, or null when there is none;
+            // GetInputControl returns the control that receives keys, or null when there is none;
             // with no target nothing is sent and shift stays pending.
             Control target = KeyboardWindow.Instance.GetInputControl();
             if (target != null)
