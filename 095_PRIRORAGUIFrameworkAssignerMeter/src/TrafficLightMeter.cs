@@ -118,15 +118,15 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 		}
 
 		/// <summary>
-		/// Brushes, size and orientation are pushed on every resize. GetAsFrozen is called on each
-		/// brush, so all three brush properties must be set before the first layout.
+		/// Brushes, size and orientation are pushed on every resize. A brush left unset (null, the
+		/// default of all three) is passed on as null, and its lamp is painted transparent.
 		/// </summary>
 		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
 		{
 			base.OnRenderSizeChanged(sizeInfo);
 
-			this._MeterController.SetTrafficLightBrushes((Brush)this.ClosedBrush.GetAsFrozen(),
-				(Brush)this.TransitionBrush.GetAsFrozen(), (Brush)this.OpenBrush.GetAsFrozen());
+			this._MeterController.SetTrafficLightBrushes((Brush)this.ClosedBrush?.GetAsFrozen(),
+				(Brush)this.TransitionBrush?.GetAsFrozen(), (Brush)this.OpenBrush?.GetAsFrozen());
 			this._MeterController.SetRenderDimensions(this.ActualWidth, this.ActualHeight);
 			this._MeterController.SetOrientation(this.MeterOrientation);
 		}

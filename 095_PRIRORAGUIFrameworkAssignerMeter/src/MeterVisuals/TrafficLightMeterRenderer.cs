@@ -72,10 +72,10 @@ namespace PRIRORA.GUIFramework.Assigner.Meters.MeterVisuals
         public void UpdateRectangleBrushes(Brush closedBrush, Brush transitionBrush, Brush openBrush)
         {
             // Each brush is cloned with its current value, so later changes or animations on the
-            // caller's brush don't reach the lamp.
-            closedBox.RenderBrush = closedBrush.CloneCurrentValue();
-            transBox.RenderBrush = transitionBrush.CloneCurrentValue();
-            openBox.RenderBrush = openBrush.CloneCurrentValue();
+            // caller's brush don't reach the lamp. A null brush stays null and draws nothing.
+            closedBox.RenderBrush = closedBrush?.CloneCurrentValue();
+            transBox.RenderBrush = transitionBrush?.CloneCurrentValue();
+            openBox.RenderBrush = openBrush?.CloneCurrentValue();
             InvalidateVisual();
         }
 
