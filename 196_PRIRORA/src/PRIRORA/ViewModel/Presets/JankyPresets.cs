@@ -107,9 +107,9 @@ namespace PRIRORA.ViewModel.Presets {
         public PathPresetsFilterViewModel.FilterType CellFilterType => filterType;
 
         private void ToggleState(bool isChecked) {
-            // Any state other than ImposeTrue or False becomes False. ImposeTrue and
-            // False both become ImposeTrue, so the isChecked argument is never read.
-            CellValue = (CellValue == PathPresetsFilterViewModel.FilterState.ImposeTrue) || (CellValue == PathPresetsFilterViewModel.FilterState.False) ? PathPresetsFilterViewModel.FilterState.ImposeTrue : PathPresetsFilterViewModel.FilterState.False;
+            // A ticked cell becomes the user's choice (True) and an unticked one False, whatever
+            // it held before.
+            CellValue = isChecked ? PathPresetsFilterViewModel.FilterState.True : PathPresetsFilterViewModel.FilterState.False;
         }
     }
 
