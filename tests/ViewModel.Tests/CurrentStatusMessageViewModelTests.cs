@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PRIRORA.DisplayUtils;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.MsgAssignerArgs;
 using PRIRORA.UIFramework.Assigner;
@@ -46,6 +47,16 @@ namespace ViewModel.Tests.StatusMessage
             TestMenu.OnUi(() => shown = current.StatusBarText);
             Assert.EndsWith("Sync source lost", shown);
             Assert.False(queued[0].IsPersistent);
+        }
+
+        // A debug error message is shown as a debug error, not as a plain debug message.
+        [Fact]
+        public void ADebugErrorMessageShowsAsADebugError()
+        {
+            TestMenu.Start();
+            StatusMessageItemViewModel item = null;
+            TestMenu.OnUi(() => item = new StatusMessageItemViewModel(new DebugErrorMsgEventArgs("USB RX slow")));
+            Assert.Equal(MsgDisplayType.DebugError, item.DisplayType);
         }
     }
 }

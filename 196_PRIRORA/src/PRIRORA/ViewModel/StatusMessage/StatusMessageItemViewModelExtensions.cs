@@ -12,7 +12,7 @@ namespace PRIRORA.ViewModel.StatusMessage
             if (vm.MessageType == typeof(ErrorMsgEventArgs)) return MsgDisplayType.Error;
             if (vm.MessageType == typeof(WarningMsgEventArgs)) return MsgDisplayType.Warning;
             if (vm.MessageType == typeof(DebugMsgEventArgs)) return MsgDisplayType.Debug;
-            if (vm.MessageType == typeof(DebugMsgEventArgs)) return MsgDisplayType.DebugError;
+            if (vm.MessageType == typeof(DebugErrorMsgEventArgs)) return MsgDisplayType.DebugError;
             // Any type not matched above falls back to Default.
             return MsgDisplayType.Default;
         }
