@@ -61,7 +61,8 @@ namespace PRIRORA.RoutingEngine.Tests
         public void HandleRouteMade(Route route) => Made++;
         public void HandleRouteInitialised(Route route) => Initialised++;
         public void HandleRouteUnmade(Route route) => Unmade++;
-        public void HandleRouteAdjusted(Route route) { }
+        public Route Adjusted;
+        public void HandleRouteAdjusted(Route route) => Adjusted = route;
         public void HandleMakeRouteFailed(Route failedRoute, Result failureResult) { }
     }
 
@@ -97,6 +98,24 @@ namespace PRIRORA.RoutingEngine.Tests
 
             Assert.Equal(new[] { Result.Ok }, server.UnmakeRoutes(source.Address, destination.Address, "test"));
             Assert.Null(RouteDatabase.Instance.GetRoute(source.Address, destination.Address));
+        }
+
+        // A permission over a routed destination is adjusted: the route is remade under it, and
+        // the client is told of the remade route that is now recorded.
+        [Fact]
+        public void TellsTheClientOfTheRouteRemadeUnderAnAdjustedPermission()
+        {
+            var source = fixture.AddIo(IoStyle.Source, Signals.Metering);
+            var destination = fixture.AddIo(IoStyle.Destination, Signals.Metering);
+            Assert.Equal(new[] { Result.Ok }, fixture.Router.RoutingServer.MakeRoutes(new AddressedRoutesSpecifier(source.Address, destination.Address)));
+            var permission = new Permission(fixture.Host.Address, destination.Address, OwnerLevel.Owned, Priority.Normal, ControlLevel.Default);
+            Assert.Equal(PRIRORA.IONet.Permissions.Result.Ok, NetManager.Instance.Permissions.Register(permission));
+
+            NetManager.Instance.Permissions.Adjust(permission);
+
+            var remade = RouteDatabase.Instance.GetRoute(source.Address, destination.Address);
+            Assert.Equal(permission, remade.Destination.Permission);
+            Assert.Same(remade, fixture.Client.Adjusted);
         }
 
         // A source and a destination that carry no signal in common are not routed.

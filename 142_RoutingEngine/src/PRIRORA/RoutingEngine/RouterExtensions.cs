@@ -81,9 +81,9 @@ namespace PRIRORA.RoutingEngine
                     return result;
                 }
             }
-            // The original route object is passed, not the rebuilt one, so an orphaned ownership
-            // mark lands on the original.
-            return router.NotifyClientRegistry(route, RoutingClientRegistry.HandleRouteAdjusted);
+            // The rebuilt route, now the stored one, is passed, so an orphaned ownership mark
+            // lands on it.
+            return router.NotifyClientRegistry(rebuilt, RoutingClientRegistry.HandleRouteAdjusted);
         }
         ///////////////////////////////////////////////////////////////////////////
         // receiving to new client
