@@ -71,6 +71,7 @@ namespace PRIRORA.DraneNo.IODevice.Tests
         public override IEnumerable<Id64> ModelIds { get { yield return Model; } }
     }
 
+    [DeviceSpecification(PsuCount = 1)]
     public sealed class StageBoxDriver : PriroraDanteDeviceDriver
     {
         private static readonly PRIRORA.Severity.SeverityTraceSource trace = new PRIRORA.Severity.SeverityTraceSource("StageBoxDriver");

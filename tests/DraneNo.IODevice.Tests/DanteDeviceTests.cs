@@ -30,5 +30,20 @@ namespace PRIRORA.DraneNo.IODevice.Tests
             Assert.Same(host, NetManager.Instance.Domains.GetDomain(host.Address));
             Assert.Equal("Network IO", host.GroupingID.Name);
         }
+
+        // A stage box's power supply, once built, gives its status parameter by id.
+        [Fact]
+        public void APowerSupplyGivesItsStatusParameterById()
+        {
+            Environment.Value.StartBrowsing();
+            DanteNetwork.Add(new SimDevice { Name = "stagebox-2", DefaultName = "SB2", DeviceId = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0x72 },
+                ManufacturerId = System.Text.Encoding.ASCII.GetBytes("PRIRORA\0"), ModelId = StageBoxClassification.Model.Bytes });
+
+            StageBoxDriver driver = null;
+            Assert.True(Until(() => (driver = DanteDevicesHost.Instance.HostedDevices.OfType<StageBoxDriver>()
+                .FirstOrDefault(d => d.Name == "stagebox-2" && d.DeviceIODriversReady)) != null));
+            PsuDriver psu = driver.GetDeviceIOCollection(SubHostId.Psu).Inputs.OfType<PsuDriver>().Single();
+            Assert.NotNull(psu.GetDeviceParameter<Control.SwitchDeviceParameter>(PRIRORA.DraneNo.PriroraVendor.PsuParameterId.Status));
+        }
     }
 }

@@ -104,10 +104,9 @@ namespace PRIRORA.DraneNo.IODevice
             var deviceParameters = new List<DeviceParameter>();
             var priroraConMonParameters = new List<PriroraConMonDeviceParameter>();
 
-            // BuildParameters never assigns ParametersById, so GetDeviceParameter can still return
-            // null once this has run.
             var statusParameter = new SwitchDeviceParameter(this.BuildDeviceParameterContext("Status"));
             deviceParameters.Add(statusParameter);
+            this.ParametersById = new EnumeratedParametersCollection<PsuParameterId>(new Dictionary<PsuParameterId, DeviceParameter> { { PsuParameterId.Status, statusParameter } });
             statusParameter.UpdateReadOnly(this, state: true);
             priroraConMonParameters.Add(this.BuildPriroraConMonParameter(ParameterId.PsuStatus, statusParameter, monitoringData));
 
