@@ -76,7 +76,7 @@ namespace DraneNo.IODevice
 
             private void UnsubscribeChannels()
             {
-                // Unsubscribes the audio channel subscription under the device's name, and only
+                // Unsubscribes the vendor broadcast channel subscription under the device's name, and only
                 // when ExitEmulator is set.
                 if (configuration.ExitEmulator) configuration.ConMonClient.DeviceChannelSubscriber.Unsubscribe(new SubscriptionRequest(ChannelType.VendorBroadcast, deviceDriver.Name));
             }

@@ -180,7 +180,7 @@ namespace DraneNo.IODevice
             private void SubscribeToConMon()
             {
                 // The subscription is made only when ExitEmulator is true; otherwise the driver
-                // gets no unicast transmitter channel subscription.
+                // gets no vendor broadcast channel subscription.
                 if (environment.ExitEmulator)
                 {
                     environment.ConMonClient.DeviceChannelSubscriber.Subscribe(new SubscriptionRequest(ChannelType.VendorBroadcast, driver.Name));
