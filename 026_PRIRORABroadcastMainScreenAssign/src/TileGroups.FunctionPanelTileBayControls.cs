@@ -12,7 +12,8 @@ namespace PRIRORA.BroadcastMainScreen.AssignerConfig.GroupBuilders {
 		/// </summary>
 		private void ConnectWindow(TileType captionSet) {
 
-			// One full set of bay controls is built for each tile specifier. Every name is
+			// One full set of bay controls is built for each tile specifier. Every name but the PFL
+			// switch's disable control (one ChanTile control that all caption sets share) is
 			// prefixed with captionSet, so each caption set gets its own distinct control names.
 			var tileGroups = GroupBuilder.GetControlGroupSpecifiers(AssignerRegularity.Tile);
 			bool isQuad = captionSet == TileType.Quad;
