@@ -187,5 +187,24 @@ namespace Routing.ViewModels.Tests
 
             Assert.Equal(new[] { "In 1", "In 2" }, built.Nested.Select(domain => domain.DisplayName));
         }
+
+        // The same ring inside a wrapper of one child: the unwrapping follows the ring's larger device, as the depth did.
+        [Fact]
+        public void AWrappedRingIsUnwrappedThroughItsLargerDevice()
+        {
+            var wrap = new Address(new HostID(9));
+            var ring = wrap.CreateNested(1);
+            var device = ring.CreateNested(2).CreateNested(1);
+            var inner = Result(ring, "Ring", Result(ring.CreateNested(1), "Small"),
+                               Result(ring.CreateNested(2), "Large", Result(device, "Device",
+                                   Result(device.CreateNested(1, IoStyle.Source), "In 1", Result(device.CreateNested(1, IoStyle.Source).CreateNested(1), "In 1/1")),
+                                   Result(device.CreateNested(2, IoStyle.Source), "In 2", Result(device.CreateNested(2, IoStyle.Source).CreateNested(1), "In 2/1")))));
+            inner.ArrangementOfNested = PRIRORA.IONet.Domains.Arrangement.SingleChainRing;
+            var top = Result(wrap, "Wrap", inner);
+
+            var built = XyRoutableDomainsViewModelFactory.Build(top, top);
+
+            Assert.Equal(new[] { "In 1", "In 2" }, built.Nested.Select(domain => domain.DisplayName));
+        }
     }
 }

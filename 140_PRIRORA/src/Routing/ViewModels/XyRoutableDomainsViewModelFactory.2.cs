@@ -88,9 +88,7 @@ namespace Routing.ViewModels
             PriroraAssert.Assert(moreNestedResult != null);
             PriroraAssert.Assert(moreNestedResult.Nested != null);
 
-            Func<RoutingQueryResult, int> resultIndex;
-            if (HasOnlyOneChildLevel(moreNestedResult)) resultIndex = s => 0;
-            else resultIndex = SelectResultWithGreaterLevels;
+            Func<RoutingQueryResult, int> resultIndex = s => HasOnlyOneChildLevel(s) ? 0 : SelectResultWithGreaterLevels(s);
 
             for (var i = 0; i < levels; i++)
                 if (!moreNestedResult.Nested.Any() || moreNestedResult.Nested[resultIndex(moreNestedResult)].Nested == null)

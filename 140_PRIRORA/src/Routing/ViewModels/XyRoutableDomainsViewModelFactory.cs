@@ -120,9 +120,9 @@ namespace Routing.ViewModels
             PriroraAssert.Assert(queryResult != null);
             PriroraAssert.Assert(queryResult.Nested != null);
 
-            // The way to choose a child is fixed once, from the top-level result, and is not
-            // re-evaluated as the levels are peeled away.
-            Func<RoutingQueryResult, int> getChildIndex = !IsNetwork(queryResult) ? (Func<RoutingQueryResult, int>)GetFirstChildIndexFromNormalDevice : result => 0;
+            // The child is chosen level by level, as TryGetNestingDepth chose it when counting the
+            // depth.
+            Func<RoutingQueryResult, int> getChildIndex = result => !IsNetwork(result) ? GetFirstChildIndexFromNormalDevice(result) : 0;
             while (depth-- > 0)
             {
                 // Stops early and returns what has been unwrapped so far when a level has no
