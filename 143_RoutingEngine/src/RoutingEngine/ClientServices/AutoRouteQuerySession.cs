@@ -328,7 +328,9 @@ namespace RoutingEngine.ClientServices
             lock (syncRoot)
             {
                 if (!JoinPath) return false;
-                matching = LastQueryResults?.FilterCurrent(results);
+                // Results made stale by a concurrent re-query are dropped; with no current results
+                // (the re-run built no query) every lost result is reported.
+                matching = LastQueryResults?.FilterCurrent(results) ?? results;
                 if (matching == null || matching.Length == 0) return false;
             }
 

@@ -430,8 +430,9 @@ namespace RoutingEngine.ClientServices {
 				}
 
 				// Removal events are likewise limited to entries that still overlap the cached
-				// results. An empty overlap raises nothing.
-				remainingClone = (LastQueryResults != null) ? LastQueryResults.FilterCurrent(removedClone) : null;
+				// results. An empty overlap raises nothing. With no cached results (the re-run
+				// built no query) every removal is raised.
+				remainingClone = (LastQueryResults != null) ? LastQueryResults.FilterCurrent(removedClone) : removedClone;
 				if (remainingClone == null || remainingClone.Length == 0) {
 					return false;
 				}
