@@ -362,8 +362,10 @@ namespace RoutingEngine.ClientServices {
 
 			// This re-runs the query and replaces LastQueryResults, so the copy below reflects the
 			// current state rather than the cached one. It returns null if no query was ever
-			// cached.
-			RunQuery();
+			// cached, or if the re-run builds none.
+			if (RunQuery() == null) {
+				return null;
+			}
 			var desiredState = new Dictionary<Subject, RoutingQueryResult[]>();
 			foreach (KeyValuePair<Subject, QueryResults> kvp in LastQueryResults) {
 				desiredState[kvp.Key] = kvp.Value.ToNewArray();
