@@ -171,17 +171,22 @@ namespace Routing.ViewModels.Tests
         private static RoutingQueryResult Result(Address address, string name, params RoutingQueryResult[] nested) =>
             new RoutingQueryResult { Address = address, DisplayName = name, Nested = nested.ToList() };
 
+        private static RoutingQueryResult Ring(Address ring)
+        {
+            var device = ring.CreateNested(2).CreateNested(1);
+            var result = Result(ring, "Ring", Result(ring.CreateNested(1), "Small"),
+                                Result(ring.CreateNested(2), "Large", Result(device, "Device",
+                                    Result(device.CreateNested(1, IoStyle.Source), "In 1", Result(device.CreateNested(1, IoStyle.Source).CreateNested(1), "In 1/1")),
+                                    Result(device.CreateNested(2, IoStyle.Source), "In 2", Result(device.CreateNested(2, IoStyle.Source).CreateNested(1), "In 2/1")))));
+            result.ArrangementOfNested = PRIRORA.IONet.Domains.Arrangement.SingleChainRing;
+            return result;
+        }
+
         // A ring whose larger device wraps one device of two I/Os with a component each is shown as those two I/Os.
         [Fact]
         public void AWrappedDeviceIsShownAsItsIOsWhenTheyHoldEqualCounts()
         {
-            var ring = new Address(new HostID(8));
-            var device = ring.CreateNested(2).CreateNested(1);
-            var top = Result(ring, "Ring", Result(ring.CreateNested(1), "Small"),
-                             Result(ring.CreateNested(2), "Large", Result(device, "Device",
-                                 Result(device.CreateNested(1, IoStyle.Source), "In 1", Result(device.CreateNested(1, IoStyle.Source).CreateNested(1), "In 1/1")),
-                                 Result(device.CreateNested(2, IoStyle.Source), "In 2", Result(device.CreateNested(2, IoStyle.Source).CreateNested(1), "In 2/1")))));
-            top.ArrangementOfNested = PRIRORA.IONet.Domains.Arrangement.SingleChainRing;
+            var top = Ring(new Address(new HostID(8)));
 
             var built = XyRoutableDomainsViewModelFactory.Build(top, top);
 
@@ -193,14 +198,7 @@ namespace Routing.ViewModels.Tests
         public void AWrappedRingIsUnwrappedThroughItsLargerDevice()
         {
             var wrap = new Address(new HostID(9));
-            var ring = wrap.CreateNested(1);
-            var device = ring.CreateNested(2).CreateNested(1);
-            var inner = Result(ring, "Ring", Result(ring.CreateNested(1), "Small"),
-                               Result(ring.CreateNested(2), "Large", Result(device, "Device",
-                                   Result(device.CreateNested(1, IoStyle.Source), "In 1", Result(device.CreateNested(1, IoStyle.Source).CreateNested(1), "In 1/1")),
-                                   Result(device.CreateNested(2, IoStyle.Source), "In 2", Result(device.CreateNested(2, IoStyle.Source).CreateNested(1), "In 2/1")))));
-            inner.ArrangementOfNested = PRIRORA.IONet.Domains.Arrangement.SingleChainRing;
-            var top = Result(wrap, "Wrap", inner);
+            var top = Result(wrap, "Wrap", Ring(wrap.CreateNested(1)));
 
             var built = XyRoutableDomainsViewModelFactory.Build(top, top);
 
